@@ -1,0 +1,67 @@
+using Android.App;
+using Android.Content;
+using Android.Content.PM;
+using Android.OS;
+using MvvmCross.Binding.BindingContext;
+using TorleMex.Mobile.Shared.ViewModels;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using Android.Graphics;
+using Xamarin.Auth;
+using Android.Views;
+using Android.Widget;
+using com.dallanix.torlemex.logbook.Platform.Controls;
+using SignaturePad;
+using System.IO;
+using Android.Graphics.Drawables;
+using com.dallanix.torlemex.logbook.Platform.Activities;
+using Utilities = com.dallanix.torlemex.logbook.Platform.Utilities;
+
+namespace com.dallanix.torlemex.logbook.Views.Documents
+{
+    [Activity(Label = "QAAssesmentDocuments")]
+    public class QAAssesmentDocumentsView : NotificationMvxActivity
+    {
+        protected override void OnViewModelSet()
+        {
+            base.OnViewModelSet();
+            // Must precede SetContentView, because window features cannot be requested once
+            // content is set.
+            RequestWindowFeature(WindowFeatures.NoTitle);
+            this.SetContentView(Resource.Layout.QAAssesmentDocuments);
+            (ViewModel as QAAssesmentDocumentsViewModel).Context = this;
+            var list = FindViewById<MvvmCross.Binding.Droid.Views.MvxListView>(Resource.Id.list);
+            if (list != null)
+            {
+                var adapter = new MyMvxAdapter(list, this, BindingContext);
+                list.Adapter = adapter;
+            }
+        }
+        protected override void OnResume()
+        {
+            var vm = ViewModel as QAAssesmentDocumentsViewModel;
+            // A temporary file from an earlier open or share is deleted on return, and the path is
+            // reset to null.
+            if (vm.FilePath != null)
+            {
+                System.IO.File.Delete(vm.FilePath);
+                vm.FilePath = null;
+            }
+            base.OnResume();
+        }
+        protected override void OnDestroy()
+        {
+            (ViewModel as QAAssesmentDocumentsViewModel).Context = null;
+            base.OnDestroy();
+        }
+        public override void OnWindowFocusChanged(bool hasFocus)
+        {
+            base.OnWindowFocusChanged(hasFocus);
+            if (hasFocus)
+            {
+                ViewModel.Start();
+            }
+        }
+    }
+
+}

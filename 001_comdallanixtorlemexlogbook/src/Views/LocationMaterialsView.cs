@@ -1,0 +1,42 @@
+using Android.OS;
+using Android.App;
+using MvvmCross.Droid.Views;
+using com.dallanix.torlemex.logbook.Platform.Activities;
+using com.dallanix.torlemex.logbook.Platform.Controls;
+using Android.Views;
+
+namespace com.dallanix.torlemex.logbook.Views
+{
+	/// <summary>
+	/// List screen for materials used at a location.
+	/// </summary>
+	[Activity(Label = "Materials")]
+	public class LocationMaterialsView : NotificationMvxActivity
+	{
+		protected override void OnViewModelSet()
+		{
+			base.OnViewModelSet();
+			RequestWindowFeature(WindowFeatures.NoTitle);
+			SetContentView(Resource.Layout.LocationMaterials);
+
+			// The custom adapter is set only when the layout holds an MvxListView with this id.
+			if (FindViewById(Resource.Id.list_view) is MvvmCross.Binding.Droid.Views.MvxListView listView)
+			{
+				var adapter = new MyMvxAdapter(listView, this, BindingContext);
+				listView.Adapter = adapter;
+			}
+		}
+
+		/// <summary>
+		/// The view model is started again each time the window gains focus.
+		/// </summary>
+		public override void OnWindowFocusChanged(bool hasFocus)
+		{
+			base.OnWindowFocusChanged(hasFocus);
+			if (hasFocus)
+			{
+				ViewModel.Start();
+			}
+		}
+	}
+}

@@ -1,0 +1,226 @@
+using System;
+using System.IO;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Annotations
+{
+	/// <summary>
+	/// Wraps a 3D stream dictionary and keeps the view, animation and script wrappers in step with
+	/// its entries.
+	/// </summary>
+	public class Pdf3DStream
+	{
+		#region Constructors
+
+		public Pdf3DStream()
+		{
+			activeValues = new PdfCosStream();
+			
+			activeValues[PdfNames.Type] = PdfNames._3D;
+			
+			activeValues[PdfNames.Subtype] = PdfNames.U3D;
+
+			// The view array is placed in the dictionary before the collection wraps it, so views
+			// added later land in the stream itself.
+			PdfCosArray vA = new PdfCosArray();
+			activeValues[PdfNames.VA] = vA;
+			
+			views = new Pdf3DViewCollection(vA);
+
+
+		}
+
+		internal Pdf3DStream(PdfCosDictionary activeValues)
+		{
+			
+			this.activeValues = activeValues;
+
+			PdfCosArray vA = activeValues[PdfNames.VA] as PdfCosArray;
+			
+			// Streams read without a view array get an empty one, so Views is never null.
+			if (vA == null)
+			{
+				vA = new PdfCosArray();
+				activeValues[PdfNames.VA] = vA;
+			}
+				
+			views = new Pdf3DViewCollection(vA);
+
+			PdfCosDictionary an = activeValues[PdfNames.AN] as PdfCosDictionary;
+
+			if (an != null)
+			{
+
+				animation = new Pdf3DAnimation(an);
+			
+			}
+
+		}
+
+
+		#endregion
+
+		#region Pdf
+
+		internal PdfCosDictionary ChangeToolbar
+		{
+			get
+			{
+				return activeValues;
+			}
+			set
+			{
+				activeValues = value;
+			}
+		}
+		#endregion
+
+		#region Private Fields
+
+		private PdfCosDictionary activeValues;
+		private PdfJavaScriptBlock onInstantiateScript;
+		private Pdf3DViewCollection views;
+		private Pdf3DView defaultView;
+		private Pdf3DAnimation animation;
+
+
+		#endregion
+		#region Public Methods
+
+
+		public byte[] Content
+		{
+			get
+			{
+				// Assumes the dictionary is a stream whose decoded data is a block stream; any
+				// other object fails here.
+				return ((activeValues as PdfCosStream).DecodedStream as PdfBlockStream).CleanStub();
+			}
+			set
+			{
+				// An empty array is accepted; only null is rejected.
+				if(value == null) throw new ArgumentNullException("Content", "Content canot be null.");
+
+				(activeValues as PdfCosStream).InternalStream = OptionsToken.CheckQueue(new MemoryStream(value));
+				// The filter is declared FlateDecode, which must agree with how CheckQueue encodes
+				// the data.
+				activeValues[PdfNames.Filter] = PdfNames.FlateDecode;
+			}
+		}
+
+
+		public PdfJavaScriptBlock OnInstantiate
+		{
+			get
+			{
+				return onInstantiateScript;
+			}
+			set
+			{
+				onInstantiateScript = value;
+
+				if (onInstantiateScript != null)
+				{
+					// Stores the script's JS entry, not the script block itself, under
+					// OnInstantiate.
+					PdfCosDictionary onInstantiate = onInstantiateScript.PrintServer[PdfNames.JS] as PdfCosDictionary;
+					activeValues[PdfNames.OnInstantiate] = onInstantiate;
+				}
+				else
+				{
+					activeValues[PdfNames.OnInstantiate] = null;
+				}
+
+			}
+		}
+				
+		public Pdf3DViewCollection Views
+		{
+			get
+			{
+				return views;
+			}
+		}
+
+
+		public Pdf3DView DefaultView
+		{
+			get
+			{
+				return defaultView;
+			}
+			set
+			{
+				defaultView = value;
+
+				if (defaultView != null)
+				{
+					// DefaultView, DefaultViewIndex and DefaultViewName all share the DV entry, so
+					// setting one replaces whatever the others wrote.
+					activeValues[PdfNames.DV] = defaultView.CheckQueue;
+				}
+				else
+				{
+					activeValues[PdfNames.DV] = null;
+				}
+			}
+		}
+
+		public int DefaultViewIndex
+		{
+			get
+			{
+				// Returns -1 when DV is absent.
+				return activeValues.SaveDevice("/DV", -1);
+			}
+			set
+			{
+				activeValues[PdfNames.DV] = new PdfCosNumber(value);
+			}
+		}
+
+		public string DefaultViewName
+		{
+			get
+			{
+				return activeValues.TestProcess("/DV", null);
+			}
+			set
+			{
+				if (value != null)
+				{
+					activeValues[PdfNames.DV] = new PdfCosString(value);
+				}
+				else
+				{
+					activeValues[PdfNames.DV] = null;
+				}
+			}
+		}
+
+		public Pdf3DAnimation Animation
+		{
+			get
+			{
+				return animation;
+			}
+			set
+			{
+				animation = value;
+
+				if (animation != null)
+				{
+					activeValues[PdfNames.AN] = animation.SplitPage;
+				}
+				else
+				{
+					activeValues[PdfNames.AN] = null;
+				}
+			}
+		}
+		#endregion
+
+	}
+}

@@ -1,0 +1,172 @@
+using System.Diagnostics;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Annotations
+{
+    /// <summary>
+    /// Represents an abstract base class from which all PDF markup annotation types are derived.
+    /// </summary>
+    /// <remarks>
+    /// Markup annotations may be displayed in a popup window that shows its text. 
+    /// Markup annotations may have subordinate annotations, known as replies, that represent 
+    /// a dialog between people.
+    /// </remarks>
+    [DebuggerDisplay("{annotationType}")]
+    public class PdfMarkupAnnotation : PdfAnnotation
+    {
+        // private variables
+        private PdfAnnotation variableCache;
+
+        protected PdfMarkupAnnotation()
+        {
+            // A new markup annotation is stamped with the creation time.
+            GenerateComponent[PdfNames.CreationDate] = new PdfCosString(StreamFactory.ChangeToolbar(System.DateTime.Now));
+            // The default subject is the runtime type name, for example "PdfCircleAnnotation" for
+            // a circle.
+            Subject = base.GetType().Name;
+        }
+
+        internal PdfMarkupAnnotation(PdfCosDictionary activeValues)
+            : base(activeValues)
+        {
+        }
+
+        /// <summary>
+        /// Gets or sets the constant opacity value to be used in painting operations, when drawing an annotation. 
+        /// Value must be greater than or equal to 0.0 and less than or equal to 1.0.
+        /// </summary>
+        public virtual double Opacity
+        {
+            get
+            {
+                // A missing /CA entry reads as 1.0, fully opaque, and stored values outside 0.0 to
+                // 1.0 are clamped on read.
+                double value = GenerateComponent.EditBookmark("/CA", 1.0);
+
+                // According to Pdf spec the CA value must lay in the range 0.0 to 1.0.
+                if (value > 1.0)
+                {
+                    value = 1.0;
+                }
+
+                if (value < 0.0)
+                {
+                    value = 0.0;
+                }
+
+                return value;
+            }
+            set
+            {
+                // The value is compared before clamping, so setting 1.5 when the stored opacity is
+                // already 1.0 still rewrites /CA as 1.0 and rebuilds the appearance.
+                if (Opacity != value)
+                {
+                    if (value > 1.0)
+                    {
+                        value = 1.0;
+                    }
+                    if (value < 0.0)
+                    {
+                        value = 0.0;
+                    }
+
+                    GenerateComponent[PdfNames.CA] = new PdfCosNumber(value);
+                    // The appearance stream is rebuilt because the stored opacity decides whether
+                    // a graphics state is emitted.
+                    SplitPciture(); 
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets text writer of an annotation.
+        /// </summary>
+        public string Author
+        {
+            get
+            {
+                // A missing /T entry reads as an empty string.
+                return GenerateComponent.TestProcess("/T", "");
+            }
+            set
+            {
+                // Writing only on change leaves /T untouched when the same author is set again.
+                if (value != Author)
+                {
+                    GenerateComponent[PdfNames.T] = new PdfCosString(value); 
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets annotation subject.
+        /// </summary>
+        public string Subject
+        {
+            get
+            {
+                return GenerateComponent.TestProcess("/Subj", "");
+            }
+            set
+            {
+                if (value != Subject)
+                {
+                    GenerateComponent[PdfNames.Subj] = new PdfCosString(value); 
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the annotation reply-to.
+        /// </summary>
+        /// <remarks>
+        /// Explores what annotation 'in-reply-to' is, if any. 
+        /// </remarks>
+        public PdfAnnotation InReplyTo
+        {
+            get
+            {
+                // The reply target is held only in memory; the getter does not read /IRT back, so
+                // an annotation loaded from a dictionary reports null here.
+                return variableCache;
+            }
+            set
+            {
+                if (value != this.InReplyTo)
+                {
+                    this.variableCache = value;
+                    if (value == null)
+                    {
+                        // Clearing the target also removes /RT, so no reply type is left without a
+                        // target.
+                        GenerateComponent[PdfNames.IRT] = null;
+                        GenerateComponent[PdfNames.RT] = null;
+                        return;
+                    }
+
+                    GenerateComponent[PdfNames.IRT] = value.GenerateComponent;
+                    // A reply is hidden, so it does not draw its own appearance on the page.
+                    this.Hidden = true;
+
+                    // /R, a plain reply, is set only when no reply type exists, so an existing one
+                    // is kept.
+                    if (GenerateComponent[PdfNames.RT] == null)
+                    {
+                        GenerateComponent[PdfNames.RT] = PdfNames.R;
+                    }
+
+                    // A reply without its own rectangle takes the target's, so it has a valid
+                    // /Rect.
+                    if (GenerateComponent[PdfNames.Rect] == null)
+                    {
+                        GenerateComponent[PdfNames.Rect] = this.variableCache.GenerateComponent[PdfNames.Rect];
+                    }
+                }
+            }
+        }
+    }
+}

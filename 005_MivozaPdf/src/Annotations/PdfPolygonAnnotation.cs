@@ -1,0 +1,40 @@
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.Annotations {
+    /// <summary>
+    /// Represents a polygon PDF annotation.
+    /// </summary>
+    public class PdfPolygonAnnotation : PdfPolylineAnnotation {
+        #region public methods
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="PdfPolygonAnnotation"/> class.
+        /// </summary>
+        public PdfPolygonAnnotation() {
+            GenerateComponent[PdfNames.Subtype] = PdfNames.Polygon;
+            GenerateComponent[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            GenerateComponent[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
+            // The type must be Polygon before SplitPciture runs, because only that type closes the
+            // path.
+            annotationType = PdfAnnotationType.Polygon;
+            SplitPciture();
+        }
+
+        #endregion
+
+        #region internal constructors
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="PdfPolygonAnnotation"/> class.
+        /// </summary>
+        /// <param name="activeValues">The dictionary object that represents the annotation.</param>
+        internal PdfPolygonAnnotation(PdfCosDictionary activeValues)
+            : base(activeValues) {
+            // Setting this after the base constructor makes later rebuilds close the path.
+            annotationType = PdfAnnotationType.Polygon;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,109 @@
+using System;
+using System.Collections.ObjectModel;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.Annotations
+{
+    /// <summary>
+    /// Specifies the collection of names of embedded file streams of a RichMedia.
+    /// </summary>
+    public class PdfRichMediaAssetCollection : Collection<PdfRichMediaAsset>
+    {
+        /// <summary>
+        /// The wrapped dictionary's Names array holds flat pairs, name then file dictionary, so
+        /// item i sits at array slots 2*i and 2*i+1.
+        /// </summary>
+        private PdfCosDictionary _dictionary;
+        
+        internal PdfRichMediaAssetCollection()
+        {
+            _dictionary = new PdfCosDictionaryContainer();
+            _dictionary[PdfNames.Names] = new PdfCosArray();
+        }
+
+        /// <summary>
+        /// Pairs whose name is not a string or whose value is not a dictionary are skipped, so
+        /// Count can be less than half the array length. A trailing odd entry is ignored.
+        /// </summary>
+        internal PdfRichMediaAssetCollection(PdfCosDictionary dictionary)
+        {
+            _dictionary = dictionary;
+            PdfCosArray arr = _dictionary[PdfNames.Names] as  PdfCosArray;
+            if (arr == null)
+            {
+                arr = new PdfCosArray();
+                _dictionary[PdfNames.Names] = arr;
+            }
+            int m = 0;
+            for (int i = 0; i < arr.Length / 2; ++i)
+            {
+                var name = arr[2 * i] as PdfCosString;
+                if (name != null)
+                {
+                    var fs = arr[2 * i + 1] as PdfCosDictionary;
+                    if (fs != null)
+                    {
+                        var fsItem = new PdfRichMediaAsset(name.Value, fs);
+                        // The base insert is used so the pairs are not written back into the array
+                        // they were read from.
+                        base.InsertItem(m++, fsItem);
+                    }
+                }
+            }
+        }
+
+        protected override void InsertItem(int index, PdfRichMediaAsset newItem)
+        {
+            var arr = _dictionary[PdfNames.Names] as PdfCosArray;
+
+            // An asset whose dictionary is already in the array is silently not added, so the same
+            // file dictionary never appears twice.
+            if (arr.IndexOf(newItem.SplitPage.PrintServer) == -1)
+            {
+                arr.Insert(2 * index, new PdfCosString(newItem.AssetName));
+                arr.Insert(2 * index + 1, newItem.SplitPage.PrintServer);
+                base.InsertItem(index, newItem);
+            }
+        }
+
+        protected override void SetItem(int index, PdfRichMediaAsset newItem)
+        {
+            var arr = _dictionary[PdfNames.Names] as PdfCosArray;
+
+            // If the new asset's dictionary is already present, the slot keeps its old asset and
+            // no error is raised.
+            if (arr.IndexOf(newItem.SplitPage.PrintServer) == -1)
+            {
+                arr[2 * index] = new PdfCosString(newItem.AssetName);
+                arr[2 * index + 1] = newItem.SplitPage.PrintServer; 
+
+                base.SetItem(index, newItem);
+            }
+        }
+
+        protected override void RemoveItem(int index)
+        {
+            // The pair at 2*index+1 is removed before the one at 2*index so the first removal does
+            // not shift the second. For index 1 this removes slot 3, then slot 2.
+            base.RemoveItem(index);
+
+            var arr = _dictionary[PdfNames.Names] as PdfCosArray;
+            arr.RemoveAt(2 * index + 1);
+            arr.RemoveAt(2 * index);
+        }
+
+        protected override void ClearItems()
+        {
+            var arr = _dictionary[PdfNames.Names] as PdfCosArray;
+            arr.Clear();
+            base.ClearItems();
+        }
+
+        internal PdfCosDictionary SplitPage
+        {
+            get { return _dictionary; }
+        }
+
+    }
+}

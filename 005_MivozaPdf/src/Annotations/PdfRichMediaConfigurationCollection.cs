@@ -1,0 +1,145 @@
+using System.Collections.ObjectModel;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.Annotations
+{
+    /// <summary>
+    /// Represents collection of configurations for rich media.
+    /// </summary>
+    public class PdfRichMediaConfigurationCollection : Collection<PdfRichMediaConfiguration>
+    {
+        private PdfRichMediaContent content;
+
+        #region internal PdfRichMediaConfigurationCollection(PdfRichMediaContent content, PdfRichMediaAssetCollection assets)
+
+        /// <summary>
+        /// The list mirrors the content's Configurations array, and the array is created when
+        /// missing so later edits have a target.
+        /// </summary>
+        internal PdfRichMediaConfigurationCollection(PdfRichMediaContent content, PdfRichMediaAssetCollection assets)
+        {
+            this.content = content;
+
+            PdfCosArray confs = content.NavigateClient[PdfNames.Configurations] as PdfCosArray;
+
+            if (confs == null)
+            {
+                confs = new PdfCosArray();
+                content.NavigateClient[PdfNames.Configurations] = confs;
+            }
+
+            int counter = 0;
+
+            for (int i = 0; i < confs.Length; i++)
+            {
+                // Entries that are not dictionaries are skipped, so list indexes can fall behind
+                // the array indexes.
+                PdfCosDictionary dict = confs[i] as PdfCosDictionary;
+
+                if (dict != null)
+                {
+                    PdfRichMediaConfiguration conf = new PdfRichMediaConfiguration(dict, assets);
+                    // The base insert is called so that loading does not append the same
+                    // dictionaries to the array a second time.
+                    base.InsertItem(counter, conf);
+                    counter++;
+                }
+            }
+        }
+
+        #endregion internal PdfRichMediaConfigurationCollection(PdfRichMediaContent content, PdfRichMediaAssetCollection assets)
+
+        #region protected override void InsertItem(int index, PdfRichMediaConfiguration newItem)
+
+        /// <summary>
+        /// Inserts an element into the Collection at the specified index.
+        /// </summary>
+        /// <param name="index">index – The zero-based index at which item should be inserted.</param>
+        /// <param name="newItem">The object to insert into rich media content configurations.</param>
+        protected override void InsertItem(int index, PdfRichMediaConfiguration newItem)
+        {
+            // Duplicates are ignored without an error.
+            if (IndexOf(newItem) == -1)
+            {
+                PdfCosArray confs = content.NavigateClient[PdfNames.Configurations] as PdfCosArray;
+
+                if (confs == null)
+                {
+                    confs = new PdfCosArray();
+                    content.NavigateClient[PdfNames.Configurations] = confs;
+                }
+
+                base.InsertItem(index, newItem);
+                // The item is always appended to the array whatever the index, so the array order
+                // matches the list only when inserts are at the end.
+                confs.Add(newItem.PrintServer);
+            }
+        }
+
+        #endregion protected override void InsertItem(int index, PdfRichMediaConfiguration newItem)
+
+        #region protected override void SetItem(int index, PdfRichMediaConfiguration newItem)
+
+        /// <summary>
+        /// Replaces the value of the item at the specific index with the specified value.
+        /// </summary>
+        /// <param name="index">The zero-based index of the item to replace.</param>
+        /// <param name="newItem">The new item to replace the old item at the specified index.</param>
+        protected override void SetItem(int index, PdfRichMediaConfiguration newItem)
+        {
+            PdfRichMediaConfiguration item = base.Items[index];
+            base.SetItem(index, newItem);
+
+            PdfCosArray confs = content.NavigateClient[PdfNames.Configurations] as PdfCosArray;
+
+            if (confs == null)
+            {
+                confs = new PdfCosArray();
+                content.NavigateClient[PdfNames.Configurations] = confs;
+            }
+
+            // The array is updated at the list index, which assumes that the list and the array
+            // are still aligned.
+            confs[index] = newItem.PrintServer;
+        }
+
+        #endregion protected override void SetItem(int index, PdfRichMediaConfiguration newItem)
+
+        #region protected override void RemoveItem(int index)
+
+        /// <summary>
+        /// Removes the item at the specified index;
+        /// </summary>
+        /// <param name="index">The zero-based index of the item to remove.</param>
+        protected override void RemoveItem(int index)
+        {
+            PdfRichMediaConfiguration item = base.Items[index];
+            base.RemoveItem(index);
+
+            PdfCosArray confs = content.NavigateClient[PdfNames.Configurations] as PdfCosArray;
+
+            if (confs != null)
+            {
+                confs.RemoveAt(index);
+            }
+        }
+
+        #endregion protected override void RemoveItem(int index)
+
+        #region protected override void ClearItems()
+
+        /// <summary>
+        /// Removes all items from the Collection.
+        /// </summary>
+        protected override void ClearItems()
+        {
+            // The whole Configurations entry is dropped instead of emptied, and later inserts
+            // create it again.
+            content.NavigateClient[PdfNames.Configurations] = null;
+            base.ClearItems();
+        }
+
+        #endregion protected override void ClearItems()
+    }
+}

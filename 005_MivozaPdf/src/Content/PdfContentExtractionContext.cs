@@ -1,0 +1,50 @@
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Content
+{
+    /// <summary>
+    /// Allows the configuration of parameters relevant to the page content extraction process. 
+    /// </summary>
+    public class PdfContentExtractionContext
+    {
+        private ViewList accountRecord;                         
+        private RegistryEventArgs instanceReference;             
+
+        /// <summary>
+        /// Initializes a new instance of PdfContentExtractionContext class.
+        /// </summary>
+        public PdfContentExtractionContext()
+        {
+            // Both members are created at construction, so the properties below never return null.
+            accountRecord = new ViewList(null);
+            instanceReference = new RegistryEventArgs(null);
+        }
+
+        internal ViewList PrintServer
+        {
+            get { return accountRecord; }
+        }
+
+        /// <summary>
+        /// Gets or set the configuration that is used by the extraction process when the content is converted to text format.
+        /// </summary>
+        public PdfTextExtractionOptions TextExtractionOptions
+        {
+            get
+            {
+                // Text options live on the shared list object, so setting them here changes what
+                // the extraction process reads through it.
+                return accountRecord.HidePage;
+            }
+            set
+            {
+                accountRecord.HidePage = value;
+            }
+        }
+
+        internal RegistryEventArgs NavigateClient
+        {
+            get { return instanceReference; }
+        }
+    }
+}

@@ -1,0 +1,459 @@
+using System;
+using System.Collections.Generic;
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Core.Cos
+{
+	#pragma warning disable 1591
+
+	/// <summary>
+	/// Ordered list of child objects, written out as "[a b c]"; the flag tracks whether the array
+	/// or anything nested in it has changed.
+	/// </summary>
+	public class PdfCosArray : PdfCosObject
+	{
+
+	#region Constructors
+
+		public PdfCosArray()
+			: this(new List<PdfCosObject>())
+		{
+		}
+
+		/// <summary>
+		/// The list is used as the backing store, not copied, so later changes by the caller show
+		/// up in the array.
+		/// </summary>
+		internal PdfCosArray(List<PdfCosObject> activeValues)
+		{
+			if (activeValues == null)
+			{
+				throw new ArgumentNullException("Items cannot be null");
+			}
+			parentGenerator = activeValues;
+			// A new array counts as modified, so it is written out even when nothing was added.
+			nextMessage = true;
+		    this.activeValues = PdfCosObjectType.Array;
+		}
+
+		internal PdfCosArray(double[] activeValues)
+			: this()
+		{
+			if (activeValues == null)
+			{
+				throw new ArgumentNullException("Items cannot be null");
+			}
+			for (int i = 0; i < activeValues.Length; i++)
+			{
+				parentGenerator.Add(new PdfCosNumber(activeValues[i]));
+			}
+		}
+
+		internal PdfCosArray(int[] activeValues)
+			: this()
+		{
+			if (activeValues == null)
+			{
+				throw new ArgumentNullException("Items cannot be null");
+			}
+			for (int i = 0; i < activeValues.Length; i++)
+			{
+				parentGenerator.Add(new PdfCosNumber(activeValues[i]));
+			}
+		}
+
+	#endregion // Constructors
+
+	#region Internal
+
+		/// <summary>
+		/// True if this array or any nested dictionary or array is marked modified; the search
+		/// stops at the first hit and goes as deep as the nesting does.
+		/// </summary>
+		internal bool FreeXmlFile
+		{
+			get
+			{
+				if (nextMessage)
+				{
+					return nextMessage;
+				}
+
+				for (int i = 0; i < parentGenerator.Count; i++)
+				{
+					PdfCosDictionary dict = parentGenerator[i] as PdfCosDictionary;
+					if (dict != null)
+					{
+						if (dict.Type == PdfCosObjectType.Dictionary)
+						{
+							if (dict.FreeXmlFile)
+							{
+								return dict.FreeXmlFile;
+							}
+						}
+					}
+					else
+					{
+						PdfCosArray array = parentGenerator[i] as PdfCosArray;
+						if (array != null && array.FreeXmlFile)
+						{
+							return array.FreeXmlFile;
+						}
+					}
+				}
+
+				return false;
+			}
+
+			set
+			{
+				nextMessage = value;
+			}
+		}
+
+		/// <summary>
+		/// Sets or clears the modified flag on this array and, recursively, on every nested
+		/// dictionary and array.
+		/// </summary>
+		internal void DisableToolbar(bool activeValues)
+		{
+			nextMessage = activeValues;
+
+			for (int i = 0; i < parentGenerator.Count; i++)
+			{
+				PdfCosDictionary dict = parentGenerator[i] as PdfCosDictionary;
+				if (dict != null)
+				{
+					dict.DisableToolbar(activeValues);
+					continue;
+				}
+
+				PdfCosArray array = parentGenerator[i] as PdfCosArray;
+				if (array != null)
+				{
+					array.DisableToolbar(activeValues);
+				}
+			}
+		}
+
+	#endregion // Internal
+
+	#region Public
+
+		public int Length
+		{
+			get { return parentGenerator.Count; }
+		}
+
+		public PdfCosObject this[int index]
+		{
+			get
+			{
+				if (index < 0 || index >= parentGenerator.Count)
+				{
+					throw new ArgumentOutOfRangeException("index");
+				}
+
+				return parentGenerator[index];
+			}
+
+			set
+			{
+				if (index < 0 || index >= parentGenerator.Count)
+				{
+					throw new ArgumentOutOfRangeException("index");
+				}
+
+				// A null value is accepted here, unlike in Add and Insert, and would later fail
+				// during writing or matching.
+				parentGenerator[index] = value;
+				nextMessage = true;
+			}
+		}
+
+		public void Add(PdfCosObject item)
+		{
+			if (item == null)
+			{
+				throw new ArgumentNullException("item", "item cannot be null.");
+			}
+
+			parentGenerator.Add(item);
+			nextMessage = true;
+		}
+
+		public void Insert(int index, PdfCosObject item)
+		{
+			if (item == null)
+			{
+				throw new ArgumentNullException("item", "item cannot be null.");
+			}
+
+			parentGenerator.Insert(index, item);
+			nextMessage = true;
+		}
+
+		/// <summary>
+		/// Unlike the other mutators, this does not set the modified flag.
+		/// </summary>
+		public void Clear()
+		{
+			parentGenerator.Clear();
+		}
+
+		public void RemoveAt(int index)
+		{
+			if (index < 0 || index >= parentGenerator.Count)
+			{
+				throw new ArgumentOutOfRangeException("index");
+			}
+			
+			parentGenerator.RemoveAt(index);
+			nextMessage = true;
+		}
+
+		public void Remove(PdfCosObject obj)
+		{
+			// The flag is set even when the object was not in the list and nothing was removed.
+			parentGenerator.Remove(obj);
+			nextMessage = true;
+		}
+
+		public int IndexOf(PdfCosObject obj)
+		{
+			return parentGenerator.IndexOf(obj);
+		}
+
+		#endregion // Public
+
+	#region Accessors
+
+		internal PdfCosObject OpenToolbox(int activeValues)
+		{
+			if (activeValues < 0 || activeValues >= parentGenerator.Count)
+			{
+				throw new ArgumentOutOfRangeException("index");
+			}
+
+			return parentGenerator[activeValues];
+		}
+
+		/// <summary>
+		/// A non-number element gives 0.0 rather than an error; only an index out of range throws.
+		/// </summary>
+		public double GetElementAsNumber(int index)
+		{
+			PdfCosNumber num = OpenToolbox(index) as PdfCosNumber;
+			if (num == null)
+			{
+				return 0.0;
+			}
+
+			return num.Value;
+		}
+
+		internal int HidePackage(int activeValues)
+		{
+			PdfCosNumber num = OpenToolbox(activeValues) as PdfCosNumber;
+			if (num == null)
+			{
+				return 0;
+			}
+
+			// The cast truncates toward zero, so 2.9 becomes 2 and -2.9 becomes -2.
+			return (int)num.Value;
+		}
+
+		public string GetElementAsString(int index)
+		{
+			// Only an element that holds null returns null; any other element returns its own text
+			// form.
+			PdfCosObject obj2 = OpenToolbox(index);
+			if (obj2 != null)
+			{
+				return obj2.ToString();
+			}
+
+			return null;
+		}
+
+		public bool GetElementAsBool(int index)
+		{
+			PdfCosBoolean boolean = OpenToolbox(index) as PdfCosBoolean;
+			if (boolean == null)
+			{
+				return false;
+			}
+
+			return boolean.Value;
+		}
+
+		#endregion // Accessors
+
+	#region Helpers
+
+		/// <summary>
+		/// Every element must be a number, because any other element makes the cast give null and
+		/// throws; each value is truncated to an int.
+		/// </summary>
+		internal int[] RebuildBuilder()
+		{
+			int[] numArray = new int[parentGenerator.Count];
+			for (int i = 0; i < numArray.Length; i++)
+			{
+				PdfCosNumber num2 = parentGenerator[i] as PdfCosNumber;
+				numArray[i] = (int)num2.Value;
+			}
+
+			return numArray;
+		}
+
+		/// <summary>
+		/// Non-number elements are left as 0 in the result, so the result always has the same
+		/// length as the array.
+		/// </summary>
+		internal Double[] SplitPciture()
+		{
+			double[] values = new Double[parentGenerator.Count];
+			var len = values.Length;
+			for (int i = 0; i < len; i++)
+			{
+				PdfCosNumber num = parentGenerator[i] as PdfCosNumber;
+				if (num != null)
+				{
+					values[i] = num.Value;	
+				}
+			}
+
+			return values;
+		}
+
+		#endregion // Helpers
+
+		#region Implementation
+
+		/// <summary>
+		/// A dictionary container is written as an indirect reference "N 0 R" and not inline, so
+		/// shared objects are written only once.
+		/// </summary>
+		internal override void CloseStub(StoreManager activeValues, long lastUri)
+		{
+			FileInfo.NavigateClient(activeValues.RegisterXmlFile, "[");
+
+			for (int i = 0; i < parentGenerator.Count; i++)
+			{
+				PdfCosDictionaryContainer container = parentGenerator[i] as PdfCosDictionaryContainer;
+				if (container != null)
+				{
+					FileInfo.CheckQueue(activeValues.RegisterXmlFile, container.RegisterConnection);
+					FileInfo.NavigateClient(activeValues.RegisterXmlFile, "0 R ");
+				}
+				else
+				{
+					parentGenerator[i].CloseStub(activeValues, lastUri);
+					FileInfo.NavigateClient(activeValues.RegisterXmlFile, " ");
+				}
+			}
+
+			FileInfo.NavigateClient(activeValues.RegisterXmlFile, "]");
+		}
+
+		/// <summary>
+		/// Releases children depth-first and then empties the list, so the array cannot be used
+		/// afterwards.
+		/// </summary>
+		internal override void CheckCondition()
+		{
+			for (int i = 0; i < parentGenerator.Count; i++)
+			{
+				parentGenerator[i].CheckCondition();
+			}
+
+			parentGenerator.Clear();
+		}
+
+		#endregion // Implementation
+		
+		#region Frameworks
+
+		/// <summary>
+		/// Deep copy: each child is cloned, so the copy shares no mutable children with the source.
+		/// </summary>
+		internal override PdfCosObject BatchBuildFile()
+		{
+			PdfCosArray array = new PdfCosArray();
+
+			for (int i = 0; i < parentGenerator.Count; i++)
+			{
+				array.Add(parentGenerator[i].BatchBuildFile());
+			}
+
+			return array;
+		}
+
+		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
+		{
+			PdfCosArray array = objectToMatch as PdfCosArray;
+			if (array == null)
+			{
+				return false;
+			}
+			
+			if (array.Length != Length)
+			{
+				return false;
+			}
+
+			for (int i = 0; i < Length; i++)
+			{
+				PdfCosObject c1 = array.OpenToolbox(i);
+				PdfCosObject c2 = OpenToolbox(i);
+
+				// Elements are compared one by one in order, so equal content in a different order
+				// does not match.
+				if (!c2.IsLogicalMatch(c1))
+				{
+					return false;
+				}
+			}
+
+			return true;
+		}
+
+		public override string ToString()
+		{
+			System.Text.StringBuilder builder = new System.Text.StringBuilder();
+			builder.Append("[");
+			for (int i = 0; i < parentGenerator.Count; i++)
+			{
+				PdfCosDictionaryContainer container = parentGenerator[i] as PdfCosDictionaryContainer;
+				if (container != null)
+				{
+					// Falls back to the other number when no object number has been assigned yet,
+					// which is 0.
+					builder.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "{0} 0 R ", (container.RegisterConnection != 0L) ? container.RegisterConnection : container.OrderRegistry);
+				}
+				else
+				{
+					builder.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "{0} ", new object[] { parentGenerator[i].ToString() });
+				}
+			}
+
+			builder.Append("]");
+
+			return builder.ToString();
+		}
+
+		#endregion Frameworks
+
+		#region Fields
+
+		private bool nextMessage;
+
+		private List<PdfCosObject> parentGenerator;
+
+		#endregion // Fields
+	}
+
+	#pragma warning restore 1591
+}

@@ -1,0 +1,104 @@
+using System;
+using System.Text;
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Core.Cos
+{
+	#pragma warning disable 1591
+
+	/// <summary>
+	/// Raw bytes written as a hex string such as &lt;0AFF&gt;.
+	/// </summary>
+	public class PdfCosBinaryString : PdfCosObject
+	{
+
+	#region Constructors
+
+		public PdfCosBinaryString()
+		{
+			activeValues = PdfCosObjectType.String;
+		}
+
+		public PdfCosBinaryString(byte[] value)
+			: this()
+		{
+			activeLine = value;
+		}
+
+	#endregion // Constructors
+
+	#region Properties
+
+		public byte[] Value
+		{
+			get{ return activeLine; }
+			set{ activeLine = value; }
+		}
+
+	#endregion // Properties
+
+	#region Overrides
+
+		public override string ToString()
+		{
+			StringBuilder builder = new StringBuilder();
+			if (activeLine != null)
+			{
+				for (int i = 0; i < activeLine.Length; i++)
+				{
+					// Two uppercase hex digits for each byte; a null value gives "<>".
+					builder.AppendFormat("{0:X02}", activeLine[i]);
+				}
+			}
+
+			return "<" + builder.ToString() + ">";
+		}
+
+		internal override void CloseStub(StoreManager activeValues, long lastUri)
+		{
+			string hexDigits = "0123456789ABCDEF";
+
+			int valueStart = 0;
+
+			// The bytes pass through the writer's transform with the object number first, so the
+			// file can hold different bytes than ToString shows.
+			byte[] output = activeValues.InsertActivity.ChangeDatabase(activeLine, (int)lastUri, 0);
+
+			activeValues.RegisterXmlFile.WriteByte((byte)'<');
+			if (output != null)
+			{
+				for (int i = 0; i < output.Length; i++)
+				{
+					valueStart = (output[i] >> 4) & 0xF;
+					activeValues.RegisterXmlFile.WriteByte((byte)hexDigits[valueStart]);
+
+					valueStart = output[i] & 0xF;
+					activeValues.RegisterXmlFile.WriteByte((byte)hexDigits[valueStart]);
+				}
+			}
+			activeValues.RegisterXmlFile.WriteByte((byte)'>');
+		}
+
+		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
+		{
+			// Never matches anything, not even an identical copy, so two binary strings are never
+			// treated as equal.
+			return false;
+		}
+
+		internal override PdfCosObject BatchBuildFile()
+		{
+			return new PdfCosBinaryString(activeLine);
+		}
+
+		#endregion // Overrides
+
+	#region Fields
+
+		private byte[] activeLine;
+
+		#endregion // Fields
+	}
+
+	#pragma warning restore 1591
+}

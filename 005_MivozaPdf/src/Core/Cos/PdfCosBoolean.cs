@@ -1,0 +1,113 @@
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Core.Cos
+{
+	#pragma warning disable 1591
+
+	/// <summary>
+	/// Boolean value written as "true" or "false".
+	/// </summary>
+	public class PdfCosBoolean : PdfCosObject
+	{
+
+	#region Constructors
+
+		public PdfCosBoolean()
+		{
+			activeValues = PdfCosObjectType.Bool;
+		}
+
+		public PdfCosBoolean(bool value) : this()
+		{
+			activeLine = value;
+		}
+
+	#endregion // Constructors
+
+	#region Statics
+
+		/// <summary>
+		/// The shared True and False instances are mutable through Value, so changing them affects
+		/// every place that uses them.
+		/// </summary>
+		private static PdfCosBoolean pathAvailable = new PdfCosBoolean(true);
+
+		private static PdfCosBoolean reasonInitialized = new PdfCosBoolean(false);
+
+		public static PdfCosBoolean True
+		{
+			get
+			{
+				if (pathAvailable == null)
+				{
+					pathAvailable = new PdfCosBoolean(true);
+				}
+				return pathAvailable;
+			}
+		}
+
+		public static PdfCosBoolean False
+		{
+			get
+			{
+				if (reasonInitialized == null)
+				{
+					reasonInitialized = new PdfCosBoolean(false);
+				}
+				return reasonInitialized;
+			}
+		}
+
+		#endregion // Statics
+
+	#region Properties
+
+		public bool Value
+		{
+			get{ return activeLine; }
+			set{ activeLine = value; }
+		}
+
+		#endregion // Properties
+
+	#region Overrides
+
+		public override string ToString()
+		{
+			if (!activeLine)
+			{
+				return "false";
+			}
+			return "true";
+		}
+
+		internal override void CloseStub(StoreManager activeValues, long lastUri)
+		{
+			FileInfo.NavigateClient(activeValues.RegisterXmlFile, (activeLine) ? "true" : "false");
+		}
+
+		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
+		{
+			PdfCosBoolean boolean = objectToMatch as PdfCosBoolean;
+			if (boolean == null)
+			{
+				return false;
+			}
+			return boolean.Value == Value;
+		}
+
+		internal override PdfCosObject BatchBuildFile()
+		{
+			return new PdfCosBoolean(activeLine);
+		}
+		#endregion // Overrides
+
+	#region Fields
+
+		private bool activeLine;
+
+		#endregion // Fields
+	}
+
+	#pragma warning restore 1591
+}

@@ -1,0 +1,396 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Core.Cos
+{
+	public class PdfCosDictionary : PdfCosObject
+	{
+		private bool nextMessage;
+
+		protected Dictionary<PdfCosName, PdfCosObject> items;
+
+		/// <summary>
+		/// True if this dictionary or any nested dictionary or array has been changed. A
+		/// non-dictionary Type is skipped here but is still checked as an array.
+		/// </summary>
+		internal bool FreeXmlFile
+		{
+			get
+			{
+				if (this.nextMessage)
+				{
+					return this.nextMessage;
+				}
+				foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in this.items)
+				{
+					PdfCosDictionary value = keyValuePair.Value as PdfCosDictionary;
+					if (value != null && value.Type == PdfCosObjectType.Dictionary)
+					{
+						if (!value.FreeXmlFile)
+						{
+							continue;
+						}
+						return value.FreeXmlFile;
+					}
+					PdfCosArray pdfCosArray = keyValuePair.Value as PdfCosArray;
+					if (pdfCosArray == null || !pdfCosArray.FreeXmlFile)
+					{
+						continue;
+					}
+					return pdfCosArray.FreeXmlFile;
+				}
+				return false;
+			}
+			set
+			{
+				this.nextMessage = value;
+			}
+		}
+
+		internal Dictionary<PdfCosName, PdfCosObject> SavePartition
+		{
+			get
+			{
+				return this.items;
+			}
+		}
+
+		public int Count
+		{
+			get
+			{
+				return this.items.Count;
+			}
+		}
+
+		public string[] Keys
+		{
+			get
+			{
+				string[] strArrays = new string[this.Count];
+				int num = 0;
+				foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in this.items)
+				{
+					strArrays[num] = keyValuePair.Key.Value;
+					num++;
+				}
+				return strArrays;
+			}
+		}
+
+		/// <summary>
+		/// String keys must start with "/". Reading a missing key returns null.
+		/// </summary>
+		public PdfCosObject this[string key]
+		{
+			get
+			{
+				PdfCosName matchingName = PdfNames.GetMatchingName(key);
+				return this[matchingName];
+			}
+			set
+			{
+				// Checks the key only when no value is stored under it yet. An invalid new key
+				// throws before anything is stored.
+				if (this[key] == null)
+				{
+					this.DisablePciture(key);
+				}
+				PdfCosName matchingName = PdfNames.GetMatchingName(key);
+				this[matchingName] = value;
+			}
+		}
+
+		public PdfCosObject this[PdfCosName key]
+		{
+			get
+			{
+				if (this.items.ContainsKey(key))
+				{
+					return this.items[key];
+				}
+				return null;
+			}
+			set
+			{
+				// Assigning null removes the key. Removing an absent key leaves the changed flag
+				// as it was.
+				if (value != null)
+				{
+					this.items[key] = value;
+					this.nextMessage = true;
+					return;
+				}
+				if (this.items.ContainsKey(key))
+				{
+					this.items.Remove(key);
+					this.nextMessage = true;
+				}
+			}
+		}
+
+		public PdfCosDictionary()
+		{
+			this.items = new Dictionary<PdfCosName, PdfCosObject>();
+			this.nextMessage = true;
+			this.activeValues = PdfCosObjectType.Dictionary;
+		}
+
+		/// <summary>
+		/// Wraps the given dictionary without copying it and starts unchanged. Null gives an empty
+		/// map.
+		/// </summary>
+		internal PdfCosDictionary(Dictionary<PdfCosName, PdfCosObject> activeValues)
+		{
+			this.items = (activeValues != null ? activeValues : new Dictionary<PdfCosName, PdfCosObject>());
+			this.nextMessage = false;
+			this.activeValues = PdfCosObjectType.Dictionary;
+		}
+
+		internal byte[] CopyDeployment(string activeValues, byte[] lastUri)
+		{
+			PdfCosString item = this[activeValues] as PdfCosString;
+			if (item != null)
+			{
+				return item.BinaryValue;
+			}
+			return lastUri;
+		}
+
+		internal int SaveDevice(string activeValues, int lastUri)
+		{
+			PdfCosNumber item = this[activeValues] as PdfCosNumber;
+			if (item != null)
+			{
+				// Truncates toward zero, so 2.9 becomes 2.
+				return (int)item.Value;
+			}
+			return lastUri;
+		}
+
+		internal int SaveDevice(PdfCosName activeValues, int lastUri)
+		{
+			PdfCosNumber item = this[activeValues] as PdfCosNumber;
+			if (item != null)
+			{
+				return (int)item.Value;
+			}
+			return lastUri;
+		}
+
+		internal double EditBookmark(string activeValues, double lastUri)
+		{
+			PdfCosNumber item = this[activeValues] as PdfCosNumber;
+			if (item != null)
+			{
+				return item.Value;
+			}
+			return lastUri;
+		}
+
+		internal string TestProcess(string activeValues, string lastUri)
+		{
+			PdfCosObject item = this[activeValues];
+			if (item != null)
+			{
+				return item.ToString();
+			}
+			return lastUri;
+		}
+
+		internal bool ClearEditor(string activeValues, bool lastUri)
+		{
+			PdfCosBoolean item = this[activeValues] as PdfCosBoolean;
+			if (item != null)
+			{
+				return item.Value;
+			}
+			return lastUri;
+		}
+
+		internal PdfCosArray QuoteConfig(string activeValues, PdfCosArray lastUri)
+		{
+			PdfCosArray item = this[activeValues] as PdfCosArray;
+			if (item != null)
+			{
+				return item;
+			}
+			return lastUri;
+		}
+
+		internal PdfCosDictionaryContainer EnableDockingPane(string activeValues, PdfCosDictionaryContainer lastUri)
+		{
+			PdfCosDictionaryContainer item = this[activeValues] as PdfCosDictionaryContainer;
+			if (item != null)
+			{
+				return item;
+			}
+			return lastUri;
+		}
+
+		/// <summary>
+		/// Throws on an invalid key. Otherwise removes the key and marks the dictionary changed
+		/// even if the key was absent.
+		/// </summary>
+		internal void OrderIcon(string activeValues)
+		{
+			this.DisablePciture(activeValues);
+			PdfCosName matchingName = PdfNames.GetMatchingName(activeValues);
+			this[matchingName] = null;
+			this.nextMessage = true;
+		}
+
+		public double GetKeyValueAsNumber(PdfCosName key, double defaultValue)
+		{
+			PdfCosNumber item = this[key] as PdfCosNumber;
+			if (item != null)
+			{
+				return item.Value;
+			}
+			return defaultValue;
+		}
+
+		public string GetKeyValueAsString(PdfCosName key, string defaultValue)
+		{
+			PdfCosObject item = this[key];
+			if (item != null)
+			{
+				return item.ToString();
+			}
+			return defaultValue;
+		}
+
+		public bool GetKeyValueAsBool(PdfCosName key, bool defaultValue)
+		{
+			PdfCosBoolean item = this[key] as PdfCosBoolean;
+			if (item != null)
+			{
+				return item.Value;
+			}
+			return defaultValue;
+		}
+
+		private void DisablePciture(string activeValues)
+		{
+			// Null or empty keys throw ArgumentNullException. The message is passed as the
+			// parameter name.
+			if (activeValues == null || (int)activeValues.Length == 0)
+			{
+				throw new ArgumentNullException("Dictionary key cannot be null or empty.");
+			}
+			// A bare "/" is also rejected.
+			if (!activeValues.StartsWith("/") || (int)activeValues.Length == 1)
+			{
+				throw new ArgumentException("Dictionary key must start with /.");
+			}
+		}
+
+		/// <summary>
+		/// The new object shares this item map, so changes in either are visible in both.
+		/// </summary>
+		internal PdfCosDictionaryContainer UnregisterReference()
+		{
+			return new PdfCosDictionaryContainer(this.items);
+		}
+
+		internal PdfCosStream OpenToolbar()
+		{
+			return new PdfCosStream(this.items);
+		}
+
+		public override string ToString()
+		{
+			StringBuilder stringBuilder = new StringBuilder();
+			stringBuilder.Append("<<\n");
+			foreach (KeyValuePair<PdfCosName, PdfCosObject> key in this.items)
+			{
+				PdfCosDictionaryContainer value = key.Value as PdfCosDictionaryContainer;
+				if (value == null)
+				{
+					StringBuilder stringBuilder1 = stringBuilder;
+					IFormatProvider invariantCulture = CultureInfo.InvariantCulture;
+					object[] objArray = new object[2];
+					objArray[0] = key.Key;
+					objArray[1] = key.Value.ToString();
+					stringBuilder1.AppendFormat(invariantCulture, "{0} {1}\n", objArray);
+				}
+				else
+				{
+					StringBuilder stringBuilder2 = stringBuilder;
+					IFormatProvider formatProvider = CultureInfo.InvariantCulture;
+					object[] objArray1 = new object[2];
+					objArray1[0] = key.Key;
+					objArray1[1] = (value.RegisterConnection != (long)0 ? value.RegisterConnection : value.OrderRegistry);
+					stringBuilder2.AppendFormat(formatProvider, "{0} {1} 0 R\n", objArray1);
+				}
+			}
+			stringBuilder.Append(">>");
+			return stringBuilder.ToString();
+		}
+
+		/// <summary>
+		/// Sets the changed flag recursively through nested dictionaries and arrays.
+		/// </summary>
+		internal void DisableToolbar(bool activeValues)
+		{
+			this.nextMessage = activeValues;
+			foreach (KeyValuePair<PdfCosName, PdfCosObject> key in this.items)
+			{
+				PdfCosObject value = key.Value;
+				PdfCosDictionary pdfCosDictionary = value as PdfCosDictionary;
+				if (pdfCosDictionary != null)
+				{
+					pdfCosDictionary.DisableToolbar(activeValues);
+				}
+				else
+				{
+					PdfCosArray pdfCosArray = value as PdfCosArray;
+					if (pdfCosArray == null)
+					{
+						continue;
+					}
+					pdfCosArray.DisableToolbar(activeValues);
+				}
+			}
+		}
+
+		internal override void CloseStub(StoreManager activeValues, long lastUri)
+		{
+			this.SelectProcess(activeValues, lastUri);
+		}
+
+		internal void SelectProcess(StoreManager activeValues, long lastUri)
+		{
+			FileInfo.NavigateClient(activeValues.RegisterXmlFile, "<<");
+			this.RebuildTextFile(activeValues, lastUri);
+			FileInfo.NavigateClient(activeValues.RegisterXmlFile, ">>");
+		}
+
+		internal void RebuildTextFile(StoreManager activeValues, long lastUri)
+		{
+			foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in this.items)
+			{
+				FileInfo.NavigateClient(activeValues.RegisterXmlFile, DiskOptions.OrderDrive(keyValuePair.Key.Value, true));
+				activeValues.RegisterXmlFile.WriteByte(32);
+				// Values that carry an object number are written as references, e.g. "/Length 12 0
+				// R". Other values are written inline.
+				ToolboxEditor pdfCosObject = keyValuePair.Value as ToolboxEditor;
+				if (pdfCosObject == null)
+				{
+					keyValuePair.Value.CloseStub(activeValues, lastUri);
+				}
+				else
+				{
+					System.IO.Stream registerXmlFile = activeValues.RegisterXmlFile;
+					long[] numArray = new long[1];
+					numArray[0] = pdfCosObject.Number;
+					FileInfo.CheckQueue(registerXmlFile, numArray);
+					FileInfo.NavigateClient(activeValues.RegisterXmlFile, "0 R");
+				}
+			}
+		}
+	}
+}

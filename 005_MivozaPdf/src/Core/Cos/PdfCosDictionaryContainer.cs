@@ -1,0 +1,179 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Core.Cos
+{
+	/// <summary>
+	/// A dictionary that is written as its own numbered indirect object.
+	/// </summary>
+	public class PdfCosDictionaryContainer : PdfCosDictionary, ToolboxEditor
+	{
+		private long activeGenerator;
+
+		private long nameCollection;
+
+		private long rootOutput;
+
+		private long parentUri;
+
+		protected int setObjectNumberContextID;
+
+		protected int saveContextID;
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public long Number
+		{
+			get
+			{
+				return this.activeGenerator;
+			}
+			// The setter ignores the value. Use ReplaceOptions or RegisterConnection instead.
+			set
+			{
+			}
+		}
+
+		internal long RegisterConnection
+		{
+			get
+			{
+				return this.activeGenerator;
+			}
+			set
+			{
+				this.activeGenerator = value;
+			}
+		}
+
+		internal long RemoveComponent
+		{
+			get
+			{
+				return this.nameCollection;
+			}
+			set
+			{
+				this.nameCollection = value;
+			}
+		}
+
+		internal long OrderRegistry
+		{
+			get
+			{
+				return this.rootOutput;
+			}
+			set
+			{
+				this.rootOutput = value;
+			}
+		}
+
+		public long OriginalObjectNumber
+		{
+			get
+			{
+				return this.parentUri;
+			}
+			internal set
+			{
+				this.parentUri = value;
+			}
+		}
+
+		public PdfCosDictionaryContainer()
+		{
+			this.rootOutput = (long)0;
+			this.activeValues = PdfCosObjectType.Cos;
+		}
+
+		internal PdfCosDictionaryContainer(Dictionary<PdfCosName, PdfCosObject> activeValues) : base(activeValues)
+		{
+			this.rootOutput = (long)0;
+			this.activeValues = PdfCosObjectType.Cos;
+		}
+
+		/// <summary>
+		/// Copies the entries through the checked string indexer and then clears the changed flag.
+		/// Nested objects are shared, not copied.
+		/// </summary>
+		public PdfCosDictionaryContainer(PdfCosDictionary dictionary)
+		{
+			this.rootOutput = (long)0;
+			this.activeValues = PdfCosObjectType.Cos;
+			string[] keys = dictionary.Keys;
+			int num = 0;
+			while (num < (int)keys.Length)
+			{
+				string str = keys[num];
+				this[str] = dictionary[str];
+				num++;
+			}
+			this.FreeXmlFile = false;
+		}
+
+		internal override void CheckCondition()
+		{
+			base.SavePartition.Clear();
+		}
+
+		internal virtual long ReplaceOptions(StoreManager activeValues, long lastUri)
+		{
+			if (activeValues.OrderProcess != this.setObjectNumberContextID)
+			{
+				this.setObjectNumberContextID = activeValues.OrderProcess;
+				// When HidePage is set and OrderRegistry is nonzero, that number is reused and no
+				// new number is consumed. Otherwise the next number is taken.
+				if (!activeValues.HidePage)
+				{
+					this.activeGenerator = lastUri;
+					lastUri += (long)1;
+				}
+				else if (this.rootOutput != (long)0)
+				{
+					this.activeGenerator = this.rootOutput;
+				}
+				else
+				{
+					this.activeGenerator = lastUri;
+					lastUri += (long)1;
+				}
+			}
+			return lastUri;
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public long AssignObjectNumber(object saveContext, long objectNumber)
+		{
+			return this.ReplaceOptions(saveContext as StoreManager, objectNumber);
+		}
+
+		internal override void CloseStub(StoreManager activeValues, long lastUri)
+		{
+			// When HidePage is set, only changed dictionaries are written again. At most one write
+			// happens per save pass.
+			if (this.FreeXmlFile || !activeValues.HidePage)
+			{
+				if (activeValues.OrderProcess != this.saveContextID)
+				{
+					this.saveContextID = activeValues.OrderProcess;
+					activeValues.ReplaceDatabase[this.activeGenerator] = activeValues.RegisterXmlFile.Position;
+					System.IO.Stream registerXmlFile = activeValues.RegisterXmlFile;
+					long[] numArray = new long[1];
+					numArray[0] = this.activeGenerator;
+					FileInfo.CheckQueue(registerXmlFile, numArray);
+					FileInfo.NavigateClient(activeValues.RegisterXmlFile, "0 obj\n");
+					base.CloseStub(activeValues, this.activeGenerator);
+					FileInfo.NavigateClient(activeValues.RegisterXmlFile, "\nendobj\r\n");
+				}
+			}
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public void Write(object saveContext, long objectNumber)
+		{
+            this.CloseStub(saveContext as StoreManager, objectNumber);
+		}
+	}
+}

@@ -1,0 +1,109 @@
+using System;
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Core.Cos
+{
+	#pragma warning disable 1591
+
+	/// <summary>
+	/// Name object; its value always includes the leading "/", for example "/Type".
+	/// </summary>
+	public class PdfCosName : PdfCosObject
+	{
+
+	#region Constructors
+
+		public PdfCosName()
+		{
+			activeValues = PdfCosObjectType.Name;
+		}
+
+		public PdfCosName(string value) : this()
+		{
+			Value = value;
+		}
+
+	#endregion // Constructors
+
+	#region Properties
+
+		public string Value
+		{
+			get{ return activeLine; }
+			set
+			{
+				// A null or empty value throws ArgumentNullException; a value without a leading
+				// "/" throws ArgumentException.
+				if (value == null || value.Length == 0)
+				{
+					throw new ArgumentNullException("Value cannot be null or empty.");
+				}
+
+				if (!value.StartsWith("/"))
+				{
+					throw new ArgumentException("PDF names must start with /.");
+				}
+
+				activeLine = value;
+			}
+		}
+
+		#endregion // Properties
+
+	#region Overrides
+
+		public override string ToString()
+		{
+			return activeLine;
+		}
+
+		internal override void CloseStub(StoreManager activeValues, long lastUri)
+		{
+			// The written form passes through an escaping step, so the bytes in the file can
+			// differ from ToString, which returns the raw text.
+			FileInfo.NavigateClient(activeValues.RegisterXmlFile, DiskOptions.OrderDrive(activeLine, true));
+		}
+
+		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
+		{
+			PdfCosName name = objectToMatch as PdfCosName;
+			if (name == null)
+			{
+				return false;
+			}
+			return name.Value == Value;
+		}
+
+		internal override PdfCosObject BatchBuildFile()
+		{
+			return new PdfCosName(activeLine);
+		}
+
+		#endregion // Overrides
+
+	#region Object.Override
+
+		public override bool Equals(object obj)
+		{
+			PdfCosName name = obj as PdfCosName;
+			if (name == null)
+				return false;
+			else
+				return activeLine.CompareTo(name.Value) == 0 ? true : false;
+		}
+
+		public override int GetHashCode()
+		{
+			return activeLine.GetHashCode();
+		}
+		#endregion //Object.Override
+
+	#region Fields
+
+		private string activeLine;
+
+		#endregion // Fields
+	}
+
+	#pragma warning restore 1591
+}

@@ -1,0 +1,50 @@
+using System;
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Core.Cos
+{
+	/// <summary>
+	/// Base of all PDF object models. Subclasses override the virtual hooks, and the defaults do
+	/// nothing.
+	/// </summary>
+	public abstract class PdfCosObject
+	{
+		internal PdfCosObjectType activeValues;
+
+		public PdfCosObjectType Type
+		{
+			get
+			{
+				return this.activeValues;
+			}
+		}
+
+		public PdfCosObject()
+		{
+		}
+
+		/// <summary>
+		/// The default returns this same instance.
+		/// </summary>
+		internal virtual PdfCosObject BatchBuildFile()
+		{
+			return this;
+		}
+
+		internal virtual void CheckCondition()
+		{
+		}
+
+		internal virtual void CloseStub(StoreManager activeValues, long lastUri)
+		{
+		}
+
+		/// <summary>
+		/// The default never matches, so subclasses must override it to take part in matching.
+		/// </summary>
+		protected internal virtual bool IsLogicalMatch(PdfCosObject objectToMatch)
+		{
+			return false;
+		}
+	}
+}

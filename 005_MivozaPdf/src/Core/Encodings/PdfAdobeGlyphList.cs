@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+
+namespace Mivoza.Pdf.Core.Encodings
+{
+    /// <summary>
+    ///     Represents glyph names.
+    /// </summary>
+    [EditorBrowsable(EditorBrowsableState.Never)]
+    public partial class PdfAdobeGlyphList
+    {
+        /// <summary>
+        /// Static, so one map serves every instance; stays null until assigned.
+        /// </summary>
+        private static Dictionary<string, char> activeValues;
+    }
+}

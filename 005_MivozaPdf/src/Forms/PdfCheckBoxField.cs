@@ -1,0 +1,203 @@
+using System;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Annotations;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Forms
+{
+    /// <summary>
+    /// A checkbox field. It counts as checked if any widget is checked, and its value is the export
+    /// value of the first checked widget.
+    /// </summary>
+    public class PdfCheckBoxField : PdfField
+    {
+        public PdfCheckBoxField(string name) :
+            base(name)
+        {
+            // The name is validated here because this constructor writes /T directly and does not
+            // go through the Name setter.
+            HideOptions(name);
+
+            Type = PdfFieldType.CheckBox;
+
+            OpenDialog[PdfNames.FT] = PdfNames.Btn;
+            OpenDialog[PdfNames.Type] = PdfNames.Annot;
+            OpenDialog[PdfNames.Subtype] = PdfNames.Widget;
+            OpenDialog[PdfNames.H] = PdfNames.I;
+            // New checkboxes start unchecked, with both the appearance state and the value set to
+            // /Off.
+            OpenDialog[PdfNames.AS] = PdfNames.Off;
+            OpenDialog[PdfNames.V] = PdfNames.Off;
+            // A 1x1 placeholder rectangle. The appearances created below use the same size.
+            OpenDialog[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            OpenDialog[PdfNames.F] = new PdfCosNumber((int)PdfAnnotationFlags.Print);
+            OpenDialog[PdfNames.T] = new PdfCosString(name);
+            PdfCosDictionary bsDictionary = new PdfCosDictionary();
+            bsDictionary[PdfNames.S] = PdfNames.S;
+            bsDictionary[PdfNames.W] = new PdfCosNumber(1);
+            OpenDialog[PdfNames.BS] = bsDictionary;
+            PdfCosDictionary stateToAppearance = new PdfCosDictionary();
+            stateToAppearance[PdfNames.Yes] = PdfCosNull.GenerateProcess;
+            PdfCosDictionary appearanceDictionary = new PdfCosDictionary();
+            appearanceDictionary[PdfNames.N] = stateToAppearance;
+            OpenDialog[PdfNames.AP] = appearanceDictionary;
+
+            CleanStub = Mivoza.Pdf.Pcl.PageType.InsertClient(OpenDialog);
+
+            // The widget is built from the finished dictionary, so every entry above must be in
+            // place before this call.
+            ViewConnection();
+
+            //default values
+            Widgets[0].Font = new Pdf.Graphics.PdfStandardFont(Pdf.Graphics.PdfStandardFontFace.Helvetica, 10);
+            Widgets[0].TextColor = new PdfRgbColor(0, 0, 0);
+
+            (Widgets[0] as PdfCheckBoxWidget).CheckedStateNormalAppearance = new PdfAnnotationAppearance(1, 1);
+            (Widgets[0] as PdfCheckBoxWidget).UncheckedStateNormalAppearance = new PdfAnnotationAppearance(1, 1);
+        }
+
+        /// <summary>
+        /// Wraps an existing dictionary. Assigning OpenDialog recomputes the name from /T and the
+        /// parents. When dictionaryCreator is true, the name passed in overrides that computed
+        /// name.
+        /// </summary>
+        internal PdfCheckBoxField(string name, PdfCosDictionary container, bool dictionaryCreator)
+            : base(name)
+        {
+            Type = PdfFieldType.CheckBox;
+
+            OpenDialog = container;
+
+            if (dictionaryCreator)
+            {
+                this.name = name;
+                CleanStub = Mivoza.Pdf.Pcl.PageType.InsertClient(OpenDialog);
+            }
+
+            ViewConnection();
+        }
+
+        public bool Checked
+        {
+            get
+            {
+                bool isChecked = false;
+                for (int i = 0; i < Widgets.Count; i++)
+                {
+                    PdfCheckBoxWidget checkBoxWidget = Widgets[i] as PdfCheckBoxWidget;
+                    // A checkbox with several widgets counts as checked when any one of them is.
+                    isChecked = isChecked || checkBoxWidget.Checked;
+                }
+
+                return isChecked;
+            }
+
+            set
+            {
+                // Setting the value applies the same state to every widget.
+                for (int i = 0; i < Widgets.Count; i++)
+                {
+                    PdfCheckBoxWidget checkBoxWidget = Widgets[i] as PdfCheckBoxWidget;
+                    checkBoxWidget.Checked = value;
+                }
+            }
+        }
+
+        protected override object GetFieldValue()
+        {
+            for (int i = 0; i < Widgets.Count; i++)
+            {
+                PdfCheckBoxWidget checkBoxWidget = Widgets[i] as PdfCheckBoxWidget;
+                if (checkBoxWidget.Checked)
+                {
+                    return checkBoxWidget.ExportValue;
+                }
+            }
+
+            // An empty string means no widget is checked.
+            return String.Empty;
+        }
+
+        /// <summary>
+        /// Null unchecks the field and a bool sets Checked directly. Any other value unchecks
+        /// everything and then checks only the first widget whose export value matches, so an
+        /// unknown value leaves the field unchecked.
+        /// </summary>
+        protected override void SetFieldValue(object value)
+        {
+            if (value == null)
+            {
+                Checked = false;
+                return;
+            }
+
+            if (value.GetType() == typeof(bool))
+            {
+                Checked = (bool)value;
+                return;
+            }
+
+            string exportValue = value.ToString();
+
+            Checked = false;
+
+            for (int i = 0; i < Widgets.Count; i++)
+            {
+                PdfCheckBoxWidget checkBoxWidget = Widgets[i] as PdfCheckBoxWidget;
+                if (checkBoxWidget.ExportValue == exportValue)
+                {
+                    checkBoxWidget.Checked = true;
+                    return;
+                }
+            }
+        }
+
+        protected override void SetFieldDefaultValue(object value)
+        {
+            if (value != Value)
+            {
+                string sv = (value != null) ? value.ToString() : "";
+
+                // A checkbox default is stored as a name object, not a string. This compares
+                // against Value, as in the base class.
+                OpenDialog[PdfNames.DV] = new PdfCosName(sv);
+            }
+        }
+
+        /// <summary>
+        /// ReadOnly is cleared around the value update and then restored. A leading "/" is
+        /// stripped, so "/Yes" becomes "Yes" before it is matched against export values.
+        /// </summary>
+        internal override void SelectConfig(Mivoza.Pdf.Pcl.MemoryHelper processor)
+        {
+            bool readOnly = ReadOnly;
+
+            ReadOnly = false;
+
+            if (processor.ReplaceDatabase.Length > 0)
+            {
+                int startIndex = processor.ReplaceDatabase.StartsWith("/") ? 1 : 0;
+                Value = processor.ReplaceDatabase.Substring(startIndex);
+            }
+
+            ReadOnly = readOnly;
+
+            // The base call runs after the value is set, so flags from the masks replace the
+            // ReadOnly value restored above.
+            base.SelectConfig(processor);
+        }
+
+		/// <summary>
+		/// As above, ReadOnly is cleared while the value is set and restored afterwards.
+		/// </summary>
+		internal override void HidePage(NodeTree processor)
+		{
+			bool readOnly = ReadOnly;
+			ReadOnly = false;
+			Value = processor.ChangeToolbar;
+			ReadOnly = readOnly;
+		}
+    }
+}

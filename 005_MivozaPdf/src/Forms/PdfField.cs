@@ -1,0 +1,589 @@
+using System;
+using System.Collections.Generic;
+using Mivoza.Pdf.Actions;
+using Mivoza.Pdf.Annotations;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Forms
+{
+    /// <summary>
+    /// A form field backed by a PDF field dictionary, with its widget annotations and optional
+    /// keystroke, format, validate and calculate scripts.
+    /// </summary>
+    public class PdfField
+    {
+        internal PdfField(string name)
+        {
+            this.name = name;
+            nameCollection = new PdfFieldWidgetCollection(this);
+            activePath = PdfFieldType.Unknown;
+			activeValues = new Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer();
+        }
+
+		/// <summary>
+		/// A mask value of long.MaxValue means "not set". The first mask, when set, wins outright
+		/// and the rest are skipped. Otherwise the second mask sets the flags and the third, read
+		/// inverted, overrides them.
+		/// </summary>
+		internal virtual void SelectConfig(MemoryHelper memoryHelper)
+        {
+            if (memoryHelper.HidePage != long.MaxValue)
+            {
+                ReadOnly = (memoryHelper.HidePage & 1) == 1;
+                Required = (memoryHelper.HidePage & 2) == 2;
+                Export = (memoryHelper.HidePage & 4) == 4;
+                return;
+            }
+
+            if (memoryHelper.ToggleDrive != long.MaxValue)
+            {
+                ReadOnly = (memoryHelper.ToggleDrive & 1) == 1;
+                Required = (memoryHelper.ToggleDrive & 2) == 2;
+                Export = (memoryHelper.ToggleDrive & 4) == 4;
+            }
+
+            if (memoryHelper.OpenDialog != long.MaxValue)
+            {
+                // A set bit here clears the flag: a mask of 5 gives ReadOnly false, Required true
+                // and Export false.
+                ReadOnly = !((memoryHelper.OpenDialog & 1) == 1);
+                Required = !((memoryHelper.OpenDialog & 2) == 2);
+                Export = !((memoryHelper.OpenDialog & 4) == 4);
+            }
+        }
+
+        internal virtual void HidePage(NodeTree processor)
+        {
+            Value = processor.ChangeToolbar;
+        }
+
+        internal virtual void ToggleDrive(string[] value)
+        {
+            Value = value[0];
+        }
+
+		/// <summary>
+		/// Setting the container rebuilds the dot-separated full name from the /T entries up the
+		/// /Parent chain, then reloads the script actions from /AA.
+		/// </summary>
+		internal PdfCosDictionary OpenDialog { 
+			get {
+				return activeValues;
+			}
+			set {
+				activeValues = value;
+ 
+				string fieldName = "";
+				PdfCosDictionary currentNode = activeValues;
+				bool fieldExist = true;
+				while (true)
+				{
+					// A dictionary with no /T is still walked for the starting node. Only an
+					// ancestor without /T ends the walk.
+					string currentName = currentNode.TestProcess("/T", "");
+
+					if (currentName == "" && fieldExist == false)
+					{//not a field
+						break;
+					}
+					else
+					{
+						if (fieldName != "")
+						{
+							// Parent names are prepended, so a chain kid "b" under parent "a"
+							// gives "a.b".
+							fieldName = currentName + "." + fieldName;
+						}
+						else
+						{
+							fieldName = currentName;
+						}
+					}
+
+					PdfCosDictionary parentNode = currentNode[PdfNames.Parent] as PdfCosDictionary;
+					fieldExist = false;
+					if (parentNode == null)
+					{
+						break;
+					}
+					else
+					{						
+						currentNode = parentNode;
+					}										
+				}
+				
+				this.name = fieldName;
+
+				HideActivity();
+
+			} 
+		}
+		
+        internal PdfCosDictionary CleanStub
+        {
+            get { return lastUri; }
+            set { lastUri = value; }
+        }
+		
+        /// <summary>
+        /// Returns this field's dictionary and its ancestors, root first. The walk stops below the
+        /// first ancestor that holds a /Fields array, and that ancestor is left out.
+        /// </summary>
+        internal List<PdfCosDictionary> LoadSolution
+        {
+            get
+            {
+				List<PdfCosDictionary> path = new List<PdfCosDictionary>();
+ 
+				path.Add(activeValues);
+ 
+				PdfCosDictionary top = activeValues;
+ 
+				while (true)
+				{
+					PdfCosDictionary parentNode = top[PdfNames.Parent] as PdfCosDictionary;
+					if (parentNode == null)
+					{//stop process if found top node
+						break;
+					}
+ 
+					top = parentNode;
+ 
+					PdfCosArray fields = top[PdfNames.Fields] as PdfCosArray;
+					if (fields != null)
+					{
+						break;
+					}
+ 
+					path.Insert(0, top);
+				}
+				
+                return path;
+             }
+        }
+        #region Flags
+        /// <summary>
+        /// The raw /Ff flag word, 0 when absent. ReadOnly, Required and Export all read and write
+        /// through it.
+        /// </summary>
+        internal int NavigateTreeNode
+        {
+            get { return activeValues.SaveDevice("/Ff", 0); }
+            set { activeValues[PdfNames.Ff] = new PdfCosNumber(value); }
+        }
+        #endregion
+
+        internal bool RegisterBookmark { get { return updateInProgress; } set { updateInProgress = value; } }
+        
+        public PdfForm Form { get { return activeGenerator; } internal set { activeGenerator = value; } }
+        public PdfFieldWidgetCollection Widgets { get { return nameCollection; } }
+        public PdfFieldType Type { get { return activePath; } internal set { activePath = value; } }
+
+        /// <summary>
+        /// The new name is validated first, so an invalid name throws before the form or the
+        /// dictionary changes.
+        /// </summary>
+        public string Name
+        {
+            get { return name; }
+            set
+            {
+                HideOptions( value);
+                if (Form != null)
+                {
+                    // When the form already has a field under the new name, this field is passed
+                    // to InsertClient on the form and on every page's field list before the rename
+                    // goes on.
+                    if (Form.Fields[value] != null)
+                    {
+                        Form.Fields.InsertClient(this);
+                        for (int i = 0; i < Form.RegisterXmlFile.Pages.Count; i++)
+                        {
+                            Form.RegisterXmlFile.Pages[i].Fields.InsertClient(this);
+                        }
+                    }
+
+                    Form.ReplaceDatabase(this);
+                }
+                OpenDialog[PdfNames.T] = new PdfCosString(value);
+                // /T has just been changed, so this result is taken again from the updated
+                // dictionary.
+                lastUri=Mivoza.Pdf.Pcl.PageType.InsertClient(activeValues);
+                
+				if (Form != null)
+                {
+                   Form.InsertActivity(this, value);
+                }
+                // The cached name is updated last, after the form has been told of the rename.
+                name = value;
+            }
+        }
+
+        public object Value { get { return GetFieldValue(); } set { SetFieldValue(value); } }
+        public object DefaultValue { get { return GetFieldDefaultValue(); } set { SetFieldDefaultValue(value); } }
+
+        public virtual string AlternateName
+        {
+            get { return activeValues.TestProcess("/TU", null); }
+            set
+            {
+                // Assigning the current value is a no-op. Null removes /TU.
+                if (value != AlternateName)
+                {
+                    if (value != null)
+                    {
+                        activeValues[PdfNames.TU] = new PdfCosString(value);
+                    }
+                    else
+                    {
+                        activeValues[PdfNames.TU] = null;
+                    }
+                }
+            }
+        }
+
+        public string MappingName
+        {
+            get { return activeValues.TestProcess("/TM", null); }
+            set
+            {
+                // Assigning the current value is a no-op. Null removes /TM.
+                if (value != MappingName)
+                {
+                    if (value != null)
+                    {
+                        activeValues[PdfNames.TM] = new PdfCosString(value);
+                    }
+                    else
+                    {
+                        activeValues[PdfNames.TM] = null;
+                    }
+                }
+            }
+        }
+
+        public bool ReadOnly
+        {
+            get
+            {
+                int ff = NavigateTreeNode;
+                return (ff & (int)PdfFieldFlags.ReadOnly) == (int)PdfFieldFlags.ReadOnly;
+            }
+            set
+            {
+                int ff = NavigateTreeNode;
+                if (value)
+                {
+                    ff |= (int)PdfFieldFlags.ReadOnly;
+                }
+                else
+                {
+                    ff &= ~((int)PdfFieldFlags.ReadOnly);
+                }
+                NavigateTreeNode = ff;
+            }
+        }
+
+        public bool Required
+        {
+            get
+            {
+                int ff = NavigateTreeNode;
+                return (ff & (int)PdfFieldFlags.Required) == (int)PdfFieldFlags.Required;
+            }
+            set
+            {
+                int ff = NavigateTreeNode;
+                if (value)
+                {
+                    ff |= (int)PdfFieldFlags.Required;
+                }
+                else
+                {
+                    ff &= ~((int)PdfFieldFlags.Required);
+                }
+                NavigateTreeNode = ff;
+            }
+        }
+
+        /// <summary>
+        /// Export is the inverse of the NoExport bit, so a field with no /Ff is exportable.
+        /// </summary>
+        public bool Export
+        {
+            get
+            {
+                int ff = NavigateTreeNode;
+                return !((ff & (int)PdfFieldFlags.NoExport) == (int)PdfFieldFlags.NoExport);
+            }
+            set
+            {
+                int ff = NavigateTreeNode;
+                if (value)
+                {
+                    ff &= ~((int)PdfFieldFlags.NoExport);
+                }
+                else
+                {
+                    ff |= (int)PdfFieldFlags.NoExport;
+                }
+                NavigateTreeNode = ff;
+            }
+        }
+
+        /// <summary>
+        /// Each setter updates the cached action and writes it into /AA under its event key. Null
+        /// removes that key.
+        /// </summary>
+        public PdfJavaScriptAction KeyPressAction { get { return optionsDisposed; } set { optionsDisposed = value; ChangeDatabase( "/K", optionsDisposed); } }
+        public PdfJavaScriptAction FormatAction { get { return nextMessage; } set { nextMessage = value; ChangeDatabase( "/F", nextMessage); } }
+        public PdfJavaScriptAction ValidateAction { get { return rootOutput; } set { rootOutput = value; ChangeDatabase( "/V", rootOutput); } }
+        public PdfJavaScriptAction CalculateAction { get { return parentUri; } set { parentUri = value; ChangeDatabase( "/C", parentUri); } }
+
+        /// <summary>
+        /// Returns an empty string when /V is absent.
+        /// </summary>
+        protected virtual object GetFieldValue()
+        {
+            return activeValues.TestProcess("/V", "");
+        }
+
+        protected virtual void SetFieldValue(object value)
+        {
+            // This is a reference comparison on object. Equal strings in different instances still
+            // get written.
+            if (value != Value)
+            {
+                string sv = (value != null) ? value.ToString() : "";
+                activeValues[PdfNames.V] = new PdfCosString(sv);
+            }
+        }
+
+        protected virtual object GetFieldDefaultValue()
+        {
+            return activeValues.TestProcess("/DV", "");
+        }
+
+        protected virtual void SetFieldDefaultValue(object value)
+        {
+            // This compares against Value, not DefaultValue, so a default equal to the current
+            // value is not written.
+            if (value != Value)
+            {
+                string sv = (value != null) ? value.ToString() : "";
+                activeValues[PdfNames.DV] = new PdfCosString(sv);
+            }
+        }
+
+        protected internal virtual void CreateAppearance()
+        {
+        }
+
+		/// <summary>
+		/// Applies only when the field and its widget share one dictionary. The dictionary is
+		/// rebuilt, assigned to the first widget, and put back in the page's /Annots at the same
+		/// index so page order is kept.
+		/// </summary>
+		internal void PublishNode()
+        {
+            if (activeValues.TestProcess("/Subtype", "") == "/Widget")
+            {
+                int fieldIndex = -1;
+
+                // fieldIndex stays -1 when the widget has no page, and then /Annots is left alone.
+                if (nameCollection[0].Page != null && nameCollection[0].Page.Annotations != null)
+                {
+                    fieldIndex = nameCollection[0].Page.Annotations.IndexOf(nameCollection[0]);
+                }
+
+                PdfCosDictionary newField = Mivoza.Pdf.Pcl.PageType.Build(activeValues);
+                if (newField != null)
+                {
+                    nameCollection[0].GenerateComponent = newField;
+                    if (fieldIndex != -1)
+                    {
+                        PdfCosArray annotations = nameCollection[0].Page.ContentStreamContainer[PdfNames.Annots] as PdfCosArray;
+                        annotations[fieldIndex] = newField;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// The parameter is the name to check. It throws on null or empty, and on any dot-separated
+        /// part that is blank after trimming, such as "a..b" or "a. .b".
+        /// </summary>
+        internal void HideOptions(string activeValues)
+        {
+            if (string.IsNullOrEmpty(activeValues))
+            {
+                throw new System.ArgumentNullException("name", "Name cannot be null or empty.");
+            }
+
+            string[] nameParts = activeValues.Split('.');
+            foreach (string namePart in nameParts)
+            {
+                if (namePart.Trim() == "")
+                {
+                    throw new System.ArgumentException("Invalid field name \"" + activeValues + "\". Empty string is not allowed between dots (.)", "name");
+                }
+            }
+        }
+
+		/// <summary>
+		/// A dictionary whose subtype is /Widget is its own single widget. Otherwise each /Kids
+		/// entry becomes a widget, and a field with neither gets none.
+		/// </summary>
+		internal void ViewConnection()
+        {
+            string subtype =activeValues.TestProcess("/Subtype", "");
+            if ( subtype== "/Widget")
+            {
+                PdfFieldWidget widget =DisableAssistant(activeValues);
+                nameCollection.Add(widget);
+            }
+            else
+            {
+                PdfCosArray kids = activeValues[PdfNames.Kids] as PdfCosArray;
+                if (kids != null)
+                {
+                    for (int i = 0; i < kids.Length; i++)
+                    {
+                        PdfCosDictionary kid = kids[i] as PdfCosDictionary;
+                        PdfFieldWidget widget =DisableAssistant(kid);
+                        nameCollection.Add(widget);
+                    }
+                }
+            }
+        }
+
+
+        /// <summary>
+        /// The widget class follows the field type, so Type must be set before this runs. Any type
+        /// not listed gives null.
+        /// </summary>
+        private PdfFieldWidget DisableAssistant(PdfCosDictionary activeValues)
+        {
+            PdfFieldWidget widget = null;
+            switch (activePath)
+            {
+                case PdfFieldType.TextBox:
+                    widget = new PdfTextBoxWidget(activeValues);
+                    break;
+                case PdfFieldType.PushButton:
+                    widget = new PdfPushButtonWidget(activeValues);
+                    break;
+                case PdfFieldType.CheckBox:
+                    widget = new PdfCheckBoxWidget(activeValues);
+                    break;
+                case PdfFieldType.RadioButton:
+                    widget = new PdfRadioButtonWidget(activeValues);
+                    break;
+                case PdfFieldType.ComboBox:
+                    widget = new PdfComboBoxWidget(activeValues);
+                    break;
+                case PdfFieldType.ListBox:
+                    widget = new PdfListBoxWidget(activeValues);
+                    break;
+                case PdfFieldType.Signature:
+                    widget = new PdfSignatureWidget(activeValues);
+                    break;
+                case PdfFieldType.Unknown:
+                    widget = new PdfFieldWidget(activeValues);
+                    break;
+            }
+
+            return widget;
+        }
+
+        /// <summary>
+        /// Loads the actions found under /AA. Absent event keys leave the cached actions as they
+        /// were.
+        /// </summary>
+        private void HideActivity()
+        {
+            PdfCosDictionary databaseUri = OpenDialog[PdfNames.AA] as PdfCosDictionary;
+            if (databaseUri != null)
+            {
+                PdfCosDictionary relativeDatabaseUri = databaseUri[PdfNames.C] as PdfCosDictionary;
+                if (relativeDatabaseUri != null)
+                {
+                    parentUri = new PdfJavaScriptAction(relativeDatabaseUri);
+                }
+
+                PdfCosDictionary calculateDatabaseUri = databaseUri[PdfNames.F] as PdfCosDictionary;
+                if (calculateDatabaseUri != null)
+                {
+                    nextMessage = new PdfJavaScriptAction(calculateDatabaseUri);
+                }
+
+                PdfCosDictionary validateAction = databaseUri[PdfNames.V] as PdfCosDictionary;
+                if (validateAction != null)
+                {
+                    rootOutput = new PdfJavaScriptAction(validateAction);
+                }
+
+                PdfCosDictionary keypressDatabaseUri = databaseUri[PdfNames.K] as PdfCosDictionary;
+                if (keypressDatabaseUri != null)
+                {
+                    optionsDisposed = new PdfJavaScriptAction(keypressDatabaseUri);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Creates /AA when the first action is added. Removing the last action deletes /AA
+        /// entirely.
+        /// </summary>
+        private void ChangeDatabase(string event_type, PdfAction activity)
+        {
+            if (activity != null)
+            {
+                PdfCosDictionary activityDatabaseUri = OpenDialog[PdfNames.AA] as PdfCosDictionary;
+                if (activityDatabaseUri == null)
+                {
+                    activityDatabaseUri = new PdfCosDictionary();
+                    OpenDialog[PdfNames.AA] = activityDatabaseUri;
+                }
+
+                activityDatabaseUri[event_type] = activity.CosAction;
+            }
+            else
+            {
+                PdfCosDictionary activityDatabaseUri = OpenDialog[PdfNames.AA] as PdfCosDictionary;
+                if (activityDatabaseUri != null)
+                {
+                    activityDatabaseUri[event_type] = null;
+
+                    // Removing the last entry drops /AA so no empty dictionary is left in the
+                    // field.
+                    if (activityDatabaseUri.Count == 0)
+                    {
+                        OpenDialog[PdfNames.AA] = null;
+                    }
+                }
+            }
+        }
+
+        private PdfCosDictionary activeValues;
+        private PdfCosDictionary lastUri;
+
+        private PdfFieldWidgetCollection nameCollection;
+        private PdfFieldType activePath;
+        protected string name;
+        protected object value;
+        protected object defaultValue;
+
+        private PdfJavaScriptAction optionsDisposed;
+        private PdfJavaScriptAction nextMessage;
+        private PdfJavaScriptAction rootOutput;
+        private PdfJavaScriptAction parentUri;
+		
+		private PdfForm activeGenerator;
+		
+		protected bool updateInProgress;
+    }
+}

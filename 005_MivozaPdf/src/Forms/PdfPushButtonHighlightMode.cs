@@ -1,0 +1,28 @@
+namespace Mivoza.Pdf.Forms
+{
+	/// <summary>
+	/// Specifies pushbutton annotations highlights.
+	/// </summary>
+	public enum PdfPushButtonHighlightMode
+	{
+		/// <summary>
+		/// No highlight.
+		/// </summary>
+		None,
+
+		/// <summary>
+		/// An appearance's content is replaced by application-specific alternate content.
+		/// </summary>
+		Invert,
+
+		/// <summary>
+		/// The appearance stream's rectangle edge is be offset by a distance specified in the PdfPushButtonAnnotationCharacteristics.BorderWidth.
+		/// </summary>
+		Outline,
+
+		/// <summary>
+		/// An appearance's content is display exactly as if it were in the down or rollover state.
+		/// </summary>
+		Push
+	}
+}

@@ -1,0 +1,118 @@
+using System;
+using System.Globalization;
+using Mivoza.Pdf.Annotations;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Pcl;
+
+
+namespace Mivoza.Pdf.Forms
+{
+	public class PdfSignatureWidget : PdfFieldWidget
+	{
+		public PdfSignatureWidget()
+		{ }
+
+		internal PdfSignatureWidget(PdfCosDictionary dictionary)
+			: base(dictionary)
+		{ }
+
+		internal PdfSignatureField CloneAssistant { get { return Field as PdfSignatureField; } }
+
+		/// <summary>
+		/// Builds the visible stamp: signer, reason, location and date in Helvetica 10, one line
+		/// for each non-empty value.
+		/// </summary>
+		internal override void SplitPciture()
+		{
+			if (CloneAssistant.Signature == null)
+				return;
+
+			PdfStandardRectangle rectangle = HidePackage;
+
+			int rotation = Rotation;
+
+			double width = rectangle.Width;
+			double height = rectangle.Height;
+
+			// At 90 or 270 degrees, width and height are swapped so the box fits the page after
+			// rotation.
+			if (rotation == 90 || rotation == 270 || rotation == -90 || rotation == -270)
+			{
+				double temp = width;
+				width = height;
+				height = temp;
+			}
+
+			NormalAppearance = new PdfAnnotationAppearance(width, height);
+
+			PdfCosArray toggleDrive = AddSelection();
+			// The matrix turns the appearance to match the page rotation.
+			appearance.ContentStreamContainer[PdfNames.Matrix] = toggleDrive;
+
+			PdfStandardFont font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
+
+			PdfBrush brush = new PdfBrush(TextColor != null ? TextColor : new PdfRgbColor(0, 0, 0));
+
+			string nameText = string.IsNullOrEmpty(CloneAssistant.Signature.ContactInfo) ? "" : "Digitally signed by " + CloneAssistant.Signature.ContactInfo;
+			string reasonText = string.IsNullOrEmpty(CloneAssistant.Signature.Reason) ? "" : "Reason: " + CloneAssistant.Signature.Reason;
+			string locationText = string.IsNullOrEmpty(CloneAssistant.Signature.Location) ? "" : "Location: " + CloneAssistant.Signature.Location;
+			string dateText = "";
+
+			PdfCosString dateCosString = CloneAssistant.Signature.SearchDatabase[PdfNames.M] as PdfCosString;
+			if (dateCosString != null)
+				dateText = string.Format(CultureInfo.InvariantCulture, "{0}", StreamFactory.InsertClient(dateCosString.Value));
+
+			double nameTextWidth = font.HideActivity(nameText);
+			double reasonTextWidth = font.HideActivity(reasonText);
+			double locationTextWidth = font.HideActivity(locationText);
+			double dateTextWidth = font.HideActivity(dateText);
+
+			double maxTextWidth = Math.Max(nameTextWidth, reasonTextWidth);
+			maxTextWidth = Math.Max(maxTextWidth, locationTextWidth);
+			// The +2 adds 1 point of padding on each side, matching the x offset of 1 used below.
+			// For example, text 98 points wide gives a form 100 points wide.
+			maxTextWidth = Math.Max(maxTextWidth, dateTextWidth) + 2;
+
+			// The height is fixed at 40, which fits four 10-point lines starting at y = 1.
+			PdfFormXObject textForm = new PdfFormXObject(maxTextWidth, 40);
+			textForm.ContentStreamContainer[PdfNames.Name] = new PdfCosName("/n2");
+
+			double y = 1;
+
+			if (nameText != "")
+			{
+				textForm.Graphics.DrawString(nameText, font, brush, 1, y);
+				y += 10;
+			}
+			if (reasonText != "")
+			{
+				textForm.Graphics.DrawString(reasonText, font, brush, 1, y);
+				y += 10;
+			}
+			if (locationText != "")
+			{
+				textForm.Graphics.DrawString(locationText, font, brush, 1, y);
+				y += 10;
+			}
+			if (dateText != "")
+			{
+				textForm.Graphics.DrawString(dateText, font, brush, 1, y);
+				y += 10;
+			}
+			// The n0 background form is left empty.
+			PdfFormXObject backForm = new PdfFormXObject(maxTextWidth, 40);
+			backForm.ContentStreamContainer[PdfNames.Name] = new PdfCosName("/n0");
+
+			// Both layers are drawn into a 100×100 form, which is then scaled to the widget size.
+			// The text is therefore stretched and does not keep its proportions.
+			PdfFormXObject signatureForm = new PdfFormXObject(100, 100);
+
+			signatureForm.Graphics.DrawFormXObject(backForm, 0, 0, signatureForm.Width, signatureForm.Height);
+			signatureForm.Graphics.DrawFormXObject(textForm, 0, 0, signatureForm.Width, signatureForm.Height);
+
+			appearance.Graphics.DrawFormXObject(signatureForm, 0, 0, width, height);
+		}
+	}
+}

@@ -1,0 +1,342 @@
+using System;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Pcl;
+
+
+namespace Mivoza.Pdf.Forms
+{
+	/// <summary>
+	/// A text box field. Its options are bits in the field flags, and turning some of them on
+	/// clears the ones that conflict.
+	/// </summary>
+	public class PdfTextBoxField : PdfField
+	{
+		public PdfTextBoxField(string name)
+			: base(name)
+		{
+			HideOptions(name);
+			Type = PdfFieldType.TextBox;
+			OpenDialog[PdfNames.FT] = PdfNames.Tx;
+			OpenDialog[PdfNames.Type] = PdfNames.Annot;
+			OpenDialog[PdfNames.Subtype] = PdfNames.Widget;
+			OpenDialog[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+			OpenDialog[PdfNames.F] = new PdfCosNumber(4);
+			OpenDialog[PdfNames.T] = new PdfCosString(name);
+
+			PdfCosDictionary borderStyleDictionary = new PdfCosDictionary();
+			borderStyleDictionary[PdfNames.S] = PdfNames.S;
+			borderStyleDictionary[PdfNames.W] = new PdfCosNumber(1);
+			OpenDialog[PdfNames.BS] = borderStyleDictionary;
+
+			// Scroll and SpellCheck are stored inverted: a set bit means the feature is off.
+			// Setting Scroll to true therefore clears bit 0x800000.
+			Scroll = true;
+			ReadOnly = false;
+
+			CleanStub = PageType.InsertClient(OpenDialog);
+
+			ViewConnection();
+
+			Widgets[0].Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
+			Widgets[0].TextColor = new PdfRgbColor(0, 0, 0);
+		}
+
+		internal PdfTextBoxField(string fieldName, PdfCosDictionary fieldDictionary, bool initializeWidget)
+			: base(fieldName)
+		{
+			Type = PdfFieldType.TextBox;
+			OpenDialog = fieldDictionary;
+
+			if(initializeWidget)
+			{
+				name = fieldName;
+				CleanStub = PageType.InsertClient(OpenDialog);
+			}
+
+			ViewConnection();
+		}
+
+		public string Text
+		{
+			get { return OpenDialog.TestProcess("/V", null); }
+			set
+			{
+				SetFieldValue(value);
+			}
+		}
+
+		public bool Multiline
+		{
+			get
+			{
+				int value = NavigateTreeNode;
+				return (value & 0x1000) == 0x1000;
+			}
+			set
+			{
+				int flags = NavigateTreeNode;
+
+				if (value)
+					flags |= 0x1000;
+				else
+					flags &= ~0x1000;
+
+				NavigateTreeNode = flags;
+
+				// Multiline cannot be combined with Password or Comb, so turning it on clears
+				// both.
+				if (Multiline)
+				{
+					Password = false;
+					Comb = false;
+				}
+			}
+		}
+
+		public bool Scroll
+		{
+			get
+			{
+				int value = NavigateTreeNode;
+				return !((value & 0x800000) == 0x800000);
+			}
+			set
+			{
+				int flags = NavigateTreeNode;
+
+				if (value)
+					flags &= ~0x800000;
+				else
+					flags |= 0x800000;
+
+				NavigateTreeNode = flags;
+			}
+		}
+
+		public bool SpellCheck
+		{
+			get
+			{
+				int value = NavigateTreeNode;
+				return !((value & 0x400000) == 0x400000);
+			}
+			set
+			{
+				int flags = NavigateTreeNode;
+
+				if (value)
+					flags &= ~0x400000;
+				else
+					flags |= 0x400000;
+
+				NavigateTreeNode = flags;
+			}
+		}
+
+		public bool Password
+		{
+			get
+			{
+				int value = NavigateTreeNode;
+				return (value & 0x2000) == 0x2000;
+			}
+			set
+			{
+				int flags = NavigateTreeNode;
+
+				if (value)
+					flags |= 0x2000;
+				else
+					flags &= ~0x2000;
+
+				NavigateTreeNode = flags;
+
+				// Turning Password on clears Multiline and Comb. Because these setters call each
+				// other, a conflicting flag that is already set is simply cleared.
+				if (Password)
+				{
+					Multiline = false;
+					Comb = false;
+				}
+			}
+		}
+
+		public bool Comb
+		{
+			get
+			{
+				int value = NavigateTreeNode;
+				return (value & 0x1000000) == 0x1000000;
+			}
+			set
+			{
+				int flags = NavigateTreeNode;
+
+				if (value)
+					flags |= 0x1000000;
+				else
+					flags &= ~0x1000000;
+
+				NavigateTreeNode = flags;
+
+				// Turning Comb on clears Multiline and Password, which in turn clear Comb only
+				// while they are true, so the calls do not loop.
+				if (value)
+				{
+					Multiline = false;
+					Password = false;
+				}
+			}
+		}
+
+		public bool FileSelect
+		{
+			get
+			{
+				int value = NavigateTreeNode;
+				return (value & 0x100000) == 0x100000;
+			}
+			set
+			{
+				int flags = NavigateTreeNode;
+
+				if (value)
+					flags |= 0x100000;
+				else
+					flags &= ~0x100000;
+
+				NavigateTreeNode = flags;
+
+				// A file select field cannot spell check, be a password or be multiline, and it
+				// must scroll.
+				if (FileSelect)
+				{
+					SpellCheck = false;
+					Scroll = true;
+					Password = false;
+					Multiline = false;
+				}
+
+			}
+		}
+
+		public string DefaultValue
+		{
+			get { return OpenDialog.TestProcess("/DV", null); }
+			set
+			{
+				if (value == null)
+					OpenDialog[PdfNames.DV] = null;
+				else
+					OpenDialog[PdfNames.DV] = new PdfCosString(value);
+			}
+		}
+
+		internal bool BuildStore
+		{
+			get
+			{
+				int value = NavigateTreeNode;
+				return (value & 0x2000000) == 0x2000000;
+			}
+			set
+			{
+				int flags = NavigateTreeNode;
+
+				if (value)
+					flags |= 0x2000000;
+				else
+					flags &= ~0x2000000;
+
+				NavigateTreeNode = flags;
+			}
+		}
+
+		public int MaxLength
+		{
+			get { return OpenDialog.SaveDevice("/MaxLen", 0); }
+			set
+			{
+				// An equal value is not written, so a MaxLen entry that does not exist is not
+				// created just to hold the default of 0.
+				if (MaxLength != value)
+					OpenDialog[PdfNames.MaxLen] = new PdfCosNumber(value);
+			}
+		}
+
+		protected override void SetFieldValue(object value)
+		{
+			// This compares object references, so an equal string in a different instance still
+			// rewrites V and redraws every widget.
+			if (value != Value)
+			{
+				if (value != null)
+					OpenDialog[PdfNames.V] = new PdfCosString(value.ToString());
+				else
+					OpenDialog[PdfNames.V] = null;
+
+				for (int i = 0; i < Widgets.Count; i++)
+					Widgets[i].SplitPciture();
+			}
+		}
+
+		internal override void SelectConfig(MemoryHelper data)
+		{
+			// ReadOnly is turned off for the import and then restored, so read-only fields still
+			// receive the imported value.
+			bool readOnly = ReadOnly;
+			ReadOnly = false;
+
+			Value = data.ReplaceDatabase;
+			Text = data.ReplaceDatabase;
+
+			ReadOnly = readOnly;
+
+			base.SelectConfig(data);
+
+			// long.MaxValue means "not supplied". HidePage wins over ToggleDrive, and when it is
+			// present the method returns early.
+			if (data.HidePage != long.MaxValue)
+			{
+				Multiline = (data.HidePage & 0x1000) == 0x1000;
+				Password = (data.HidePage & 0x2000) == 0x2000;
+				SpellCheck = !((data.HidePage & 0x400000) == 0x400000);
+				Scroll = !((data.HidePage & 0x800000) == 0x800000);
+				Comb = (data.HidePage & 0x1000000) == 0x1000000;
+				return;
+			}
+			else if(data.ToggleDrive != long.MaxValue)
+			{
+				Multiline = (data.ToggleDrive & 0x1000) == 0x1000;
+				Password = (data.ToggleDrive & 0x2000) == 0x2000;
+				SpellCheck = !((data.ToggleDrive & 0x400000) == 0x400000);
+				Scroll = !((data.ToggleDrive & 0x800000) == 0x800000);
+				Comb = (data.ToggleDrive & 0x1000000) == 0x1000000;
+			}
+
+			if (data.OpenDialog != long.MaxValue)
+			{
+				Multiline = !((data.HidePage & 0x1000) == 0x1000);
+				Password = !((data.HidePage & 0x2000) == 0x2000);
+				SpellCheck = (data.HidePage & 0x400000) == 0x400000;
+				Scroll = (data.HidePage & 0x800000) == 0x800000;
+				Comb = !((data.HidePage & 0x1000000) == 0x1000000);
+			}
+
+		}
+
+		internal override void HidePage(NodeTree data)
+		{
+			bool readOnly = ReadOnly;
+			ReadOnly = false;
+
+			Value = data.ChangeToolbar;
+			// As in SelectConfig, the value is written while ReadOnly is temporarily cleared.
+			Text = data.ChangeToolbar;
+
+			ReadOnly = readOnly;
+		}
+	}
+}

@@ -1,0 +1,117 @@
+using System.IO;
+
+using Mivoza.Pdf.Core;
+
+namespace Mivoza.Pdf.Graphics.Operators
+{
+    /// <summary>
+    /// Represents a PDF content stream k (set CMYK for non-stroking use) operation.
+    /// </summary>
+    public class PdfSetCmykFillOperator : PdfContentStreamOperator
+    {
+        /// <summary>
+        /// Initializes a new instance of PdfSetCmykFillOperator class.
+        /// </summary>
+        public PdfSetCmykFillOperator()
+            : base(PdfContentStreamOperatorType.SetCmykFill)
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of PdfSetCmykFillOperator class with specified four component values.
+        /// </summary>
+        /// <param name="c">The C (cyan) value.</param>
+        /// <param name="m">The M (magenta) value.</param>
+        /// <param name="y">The Y (yellow) value.</param>
+        /// <param name="k">The K (black) value.</param>
+        public PdfSetCmykFillOperator(double c, double m, double y, double k)
+            : base(PdfContentStreamOperatorType.SetCmykFill)
+        {
+            // The properties are assigned rather than the fields, so the constructor values are
+            // clamped too.
+            C = c;
+            M = m;
+            Y = y;
+            K = k;
+        }
+
+        private double cyan;
+
+        /// <summary>
+        /// Gets or sets the C (cyan) value.
+        /// </summary>
+        public double C
+        {
+            get
+            {
+                return cyan;
+            }
+            set
+            {
+                // Each component is clamped to 0..1. For example, 1.5 is stored as 1 and -0.2 as
+                // 0.
+                cyan = value < 0 ? 0 : value > 1 ? 1 : value;
+            }
+        }
+
+        private double magenta;
+
+        /// <summary>
+        /// Gets or sets the M (magenta) value.
+        /// </summary>
+        public double M
+        {
+            get
+            {
+                return magenta;
+            }
+            set
+            {
+                magenta = value < 0 ? 0 : value > 1 ? 1 : value;
+            }
+        }
+
+        private double yellow;
+
+        /// <summary>
+        /// Gets or sets the Y (yellow) value.
+        /// </summary>
+        public double Y
+        {
+            get
+            {
+                return yellow;
+            }
+            set
+            {
+                yellow = value < 0 ? 0 : value > 1 ? 1 : value;
+            }
+        }
+
+        private double black;
+
+        /// <summary>
+        /// Gets or sets the K (black) value.
+        /// </summary>
+        public double K
+        {
+            get
+            {
+                return black;
+            }
+            set
+            {
+                black = value < 0 ? 0 : value > 1 ? 1 : value;
+            }
+        }
+
+        /// <summary>
+        /// The four values are written in C M Y K order, already clamped.
+        /// </summary>
+        internal override void AddSelection(Stream stream)
+        {
+            Mivoza.Pdf.Pcl.FileInfo.InsertClient(stream, new double[] { cyan, magenta, yellow, black });
+            base.AddSelection(stream);
+        }
+    }
+}

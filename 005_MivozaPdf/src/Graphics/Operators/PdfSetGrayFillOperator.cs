@@ -1,0 +1,76 @@
+using System.IO;
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Graphics.Operators
+{
+    /// <summary>
+    /// Represents operator that set the colors for nonstroking operations.
+    /// </summary>
+    public class PdfSetGrayFillOperator:PdfContentStreamOperator
+    {
+        #region Private field(s)
+
+        /// <summary>
+        /// Gray color.
+        /// </summary>
+        private double g;
+
+        #endregion
+
+        #region Public constructor(s)
+
+        /// <summary>
+        /// Creates new instance of the PdfSetGrayFillOperator class.
+        /// </summary>
+        public PdfSetGrayFillOperator() : base(PdfContentStreamOperatorType.SetGrayFill) {}
+
+        /// <summary>
+        /// Creates new instance of the PdfSetGrayFillOperator class.
+        /// </summary>
+        /// <param name="g">Gray color from range from 0 to 1.</param>
+        public PdfSetGrayFillOperator(double g) : base(PdfContentStreamOperatorType.SetGrayFill)
+        {
+            // This assigns through the property rather than the field, so constructor input is
+            // clamped the same way as later assignments.
+            this.G = g;
+        }
+
+        #endregion
+
+        #region Public propertie(s)
+
+        /// <summary>
+        /// Gets or sets gray color.
+        /// </summary>
+        public double G
+        {
+            get
+            {
+                return g;
+            }
+            set
+            {
+                // Clamps to the range 0 to 1, for example -0.2 becomes 0 and 1.5 becomes 1. NaN
+                // fails both comparisons and is stored unchanged.
+                g = value < 0 ? 0 : (value > 1 ? 1 : value);
+            }
+        }
+
+        #endregion
+
+        #region Overriden method(s)
+
+        /// <summary>
+        /// Adss operator selection.
+        /// </summary>
+        /// <param name="activeValues">Stream to add selection.</param>
+        internal override void AddSelection(Stream activeValues)
+        {
+            // The operand is written before the base call adds the operator token.
+            activeValues.InsertClient(g);
+            base.AddSelection(activeValues);
+        }
+
+        #endregion
+    }
+}

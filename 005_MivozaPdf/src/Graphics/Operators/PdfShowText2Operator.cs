@@ -1,0 +1,99 @@
+using System;
+using System.IO;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Graphics.Operators
+{
+    /// <summary>
+    /// Represents operator that shows one or more text strings, allowing individual glyph positioning.
+    /// </summary>
+    public class PdfShowText2Operator:PdfContentStreamOperator
+    {
+        #region Private field(s)
+
+        /// <summary>
+        /// Text represented as array.
+        /// </summary>
+        private PdfCosArray text;
+
+        #endregion
+
+        #region Public constructor(s)
+
+        /// <summary>
+        /// Creates new instance of the PdfShowText2Operator class.
+        /// </summary>
+        public PdfShowText2Operator() : base(PdfContentStreamOperatorType.ShowText2) {}
+
+        /// <summary>
+        /// Creates new instance of the PdfShowText2Operator class.
+        /// </summary>
+        /// <param name="text">Text represented as array.</param>
+        public PdfShowText2Operator(PdfCosArray text) : base(PdfContentStreamOperatorType.ShowText2)
+        {
+            // The array reference is kept rather than copied, so later changes to it show up in
+            // the output.
+            this.text = text;
+        }
+
+        #endregion
+
+        #region Public propertie(s)
+
+        /// <summary>
+        /// Gets or sets text represented as array.
+        /// </summary>
+        public PdfCosArray Text
+        {
+            get
+            {
+                return text;
+            }
+            set
+            {
+                text = value;
+            }
+        }
+
+        #endregion
+
+        #region Overriden method(s)
+        /// <summary>
+        /// Adss operator selection.
+        /// </summary>
+        /// <param name="activeValues">Stream to add selection.</param>
+        internal override void AddSelection(Stream activeValues)
+        {
+            // A null array writes nothing, not even the brackets or the operator.
+            if(text != null)
+            {
+                activeValues.WriteByte(StreamFactory.SQOPEN);
+                for(int i = 0; i < text.Length; i++)
+                {
+                    // Only numbers and strings are written. Elements of any other type are skipped
+                    // without an error.
+                    if(text[i].Type == PdfCosObjectType.Number)
+                    {
+                        activeValues.InsertClient(((PdfCosNumber)text[i]).Value);
+                    }
+                    else if(text[i].Type == PdfCosObjectType.String)
+                    {
+                        PdfCosString innerWrapper = text[i] as PdfCosString;
+
+                        // Raw bytes are preferred when present. Only otherwise is the string value
+                        // converted.
+                        byte[] wrapperManager = innerWrapper.BinaryValue != null ? innerWrapper.BinaryValue : StreamFactory.Build(innerWrapper.Value);
+                        
+                        innerWrapper.OpenProcess(activeValues, wrapperManager);
+                    }
+                }
+                // The brackets close the array before the operator token is added. An empty array
+                // still gives an empty bracket pair.
+                activeValues.WriteByte(StreamFactory.SQCLOSE);
+                base.AddSelection(activeValues);
+            }
+        }
+        #endregion
+    }
+}

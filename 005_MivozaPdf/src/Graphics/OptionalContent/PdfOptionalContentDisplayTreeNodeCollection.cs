@@ -1,0 +1,161 @@
+using System;
+using System.Collections.ObjectModel;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Data;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core.Compression;
+using Mivoza.Pdf.Core.Compression.Filters;
+using Mivoza.Pdf.Core.FileStructure;
+using Mivoza.Pdf.Core.FileStructure.File;
+using Mivoza.Pdf.Core.FileStructure.File.Trailer;
+using Mivoza.Pdf.Core.FileStructure.File.CrossReference;
+using Mivoza.Pdf.Core.IntegratedForms.Fields;
+using Mivoza.Pdf.Core.Logging;
+using Mivoza.Pdf.Core.OpenType;
+using Mivoza.Pdf.Core.PageLabels;
+using Mivoza.Pdf.Core.PageTree;
+using Mivoza.Pdf.Core.SoftMasks;
+using Mivoza.Pdf.Core.Validation;
+using Mivoza.Pdf.Core.Validation.PdfA;
+using Mivoza.Pdf.Core.Validation.PdfX;
+using Mivoza.Pdf.Core.Forms;
+using Mivoza.Pdf.Core.Metadata;
+using Mivoza.Pdf.Core.Security;
+using Mivoza.Pdf.Graphics.Color;
+using Mivoza.Pdf.Graphics.Color.C3;
+using Mivoza.Pdf.Graphics.Color.C4;
+using Mivoza.Pdf.Graphics.Color.Indexed;
+using Mivoza.Pdf.Graphics.Color.Separation;
+using Mivoza.Pdf.Graphics.Color.ICCBased;
+using Mivoza.Pdf.Graphics.Color.PatternColorSpace;
+using Mivoza.Pdf.Graphics.Color.DeviceN;
+using Mivoza.Pdf.Graphics.Color.Lab;
+using Mivoza.Pdf.Graphics.Color.CalGray;
+using Mivoza.Pdf.Graphics.Color.CalRGB;
+using Mivoza.Pdf.Graphics.Shading;
+using Mivoza.Pdf.Graphics.Text;
+using Mivoza.Pdf.Graphics.Operators;
+using Mivoza.Pdf.Core.Functions;
+#region Mivoza.Pdf.Portable file referencies
+//Mivoza.Pdf.Graphics.OptionalContent.PdfOptionalContentDisplayTreeNode
+#endregion
+namespace Mivoza.Pdf.Graphics.OptionalContent
+{
+	///<summary>
+	///Represents a collection of PdfOptionalContentDisplayTreeNode objects.                                     
+	///</summary>
+    public class PdfOptionalContentDisplayTreeNodeCollection : Collection<PdfOptionalContentDisplayTreeNode>
+    {
+        /// <summary>
+        /// Initializes a new instance of the PdfOptionalContentDisplayTreeNodeCollection class.
+        /// </summary>
+        public PdfOptionalContentDisplayTreeNodeCollection()
+        {
+        }
+        /// <summary>
+        /// Reads one nested array. A string in the first position becomes the label node, and the
+        /// following entries become its children. Strings in later positions become siblings
+        /// instead.
+        /// </summary>
+        internal PdfOptionalContentDisplayTreeNodeCollection(PdfCosArray nodesArray, PdfOptionalContentGroupList ocgList)
+        {
+            PdfOptionalContentDisplayTreeNodeCollection currentCollection = this;
+            PdfOptionalContentDisplayTreeNode node = null;
+            for (int x = 0; x < nodesArray.Length; x++)
+            {
+                PdfCosDictionaryContainer ocgItem = nodesArray[x] as PdfCosDictionaryContainer;
+                if (ocgItem != null)
+                {
+                    PdfOptionalContentGroup group = ocgList.GetOptionalContentGroupForCosObject(ocgItem);
+                    if (group != null)
+                    {
+                        node = new PdfOptionalContentDisplayTreeNode(group);
+                        currentCollection.Add(node);
+                    }
+                }
+                PdfCosString label = nodesArray[x] as PdfCosString;
+                {
+                    if (label != null)
+                    {
+                        node = new PdfOptionalContentDisplayTreeNode(label.Value);
+                        currentCollection.Add(node);
+                        // Only a leading string is treated as the title of the nested list. From
+                        // here on, entries go into that label's Nodes.
+                        if (x == 0)
+                        {
+                            currentCollection = node.Nodes;
+                        }
+                    }
+                }
+                PdfCosArray array = nodesArray[x] as PdfCosArray;
+                {
+                    if (array != null)
+                    {
+                        // An array replaces the children of the node created just before it. An
+                        // array that appears before any node is ignored.
+                        if (node != null)
+                        {
+                            node.Nodes = new PdfOptionalContentDisplayTreeNodeCollection(array, ocgList);
+                        }
+                    }
+                }
+            }
+        }
+        /// <summary>
+        /// This method adds new PdfOptionalContentDisplayTreeNode object to collection.
+        /// </summary>
+        /// <param name="index">Index.</param>
+        /// <param name="newItem">PdfOptionalContentDisplayTreeNode object.</param>
+        protected override void InsertItem(int index, PdfOptionalContentDisplayTreeNode newItem)
+        {
+            // The same node instance is added only once; a duplicate add is ignored silently.
+            if (IndexOf(newItem) == -1)
+            {
+                base.InsertItem(index, newItem);
+            }
+        }
+        /// <summary>
+        /// This method changes PdfOptionalContentDisplayTreeNode object in collection.
+        /// </summary>
+        /// <param name="index">Index.</param>
+        /// <param name="newItem">PdfOptionalContentDisplayTreeNode object.</param>
+        protected override void SetItem(int index, PdfOptionalContentDisplayTreeNode newItem)
+        {
+            base.SetItem(index, newItem);
+        }
+        /// <summary>
+        /// This method removes an item.
+        /// </summary>
+        /// <param name="index">Index.</param>
+        protected override void RemoveItem(int index)
+        {
+            base.RemoveItem(index);
+        }
+        /// <summary>
+        /// This method clears the collection.
+        /// </summary>
+        protected override void ClearItems()
+        {
+            base.ClearItems();
+        }
+        /// <summary>
+        /// Concatenates the entries of each child, so label nodes with children show up as nested
+        /// arrays.
+        /// </summary>
+        internal PdfCosArray Build()
+        {
+            PdfCosArray array = new PdfCosArray();
+            for (int x = 0; x < Count; x++)
+            {
+                PdfCosArray currentArray = this[x].NavigateClient();
+                for (int n = 0; n < currentArray.Length; n++)
+                {
+                    array.Add(currentArray[n]);
+                }
+            }
+            return array;
+        }
+    }
+}

@@ -1,0 +1,116 @@
+using System;
+using System.Collections.ObjectModel;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Data;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core.Compression;
+using Mivoza.Pdf.Core.Compression.Filters;
+using Mivoza.Pdf.Core.FileStructure;
+using Mivoza.Pdf.Core.FileStructure.File;
+using Mivoza.Pdf.Core.FileStructure.File.Trailer;
+using Mivoza.Pdf.Core.FileStructure.File.CrossReference;
+using Mivoza.Pdf.Core.Function;
+using Mivoza.Pdf.Core.Images;
+using Mivoza.Pdf.Core.IntegratedForms.Fields;
+using Mivoza.Pdf.Core.Logging;
+using Mivoza.Pdf.Core.OpenType;
+using Mivoza.Pdf.Core.PageLabels;
+using Mivoza.Pdf.Core.PageTree;
+using Mivoza.Pdf.Core.SoftMasks;
+using Mivoza.Pdf.Core.Validation;
+using Mivoza.Pdf.Core.Validation.PdfA;
+using Mivoza.Pdf.Core.Validation.PdfX;
+using Mivoza.Pdf.Core.Forms;
+using Mivoza.Pdf.Core.Metadata;
+using Mivoza.Pdf.Core.Security;
+using Mivoza.Pdf.Graphics.Color;
+using Mivoza.Pdf.Graphics.Color.C3;
+using Mivoza.Pdf.Graphics.Color.C4;
+using Mivoza.Pdf.Graphics.Color.Indexed;
+using Mivoza.Pdf.Graphics.Color.Separation;
+using Mivoza.Pdf.Graphics.Color.ICCBased;
+using Mivoza.Pdf.Graphics.Color.PatternColorSpace;
+using Mivoza.Pdf.Graphics.Color.DeviceN;
+using Mivoza.Pdf.Graphics.Color.Lab;
+using Mivoza.Pdf.Graphics.Color.CalGray;
+using Mivoza.Pdf.Graphics.Color.CalRGB;
+using Mivoza.Pdf.Graphics.Shading;
+using Mivoza.Pdf.Graphics.Text;
+using Mivoza.Pdf.Graphics.Operators;
+#region Mivoza.Pdf.Portable file referencies
+//Mivoza.Pdf.Graphics.OptionalContent.PdfOptionalContentGroup
+#endregion
+namespace Mivoza.Pdf.Graphics.OptionalContent
+{
+    /// <summary>
+    /// Represents the Optional Content Groups for the document.
+    /// </summary>
+	public class PdfOptionalContentGroupCollection : Collection<PdfOptionalContentGroup>
+	{
+		/// <summary>
+		/// A switch used inside the library. While it is false, public insertion or replacement
+		/// throws, and removal and clearing always throw.
+		/// </summary>
+		bool splitPage;
+        internal PdfOptionalContentGroupCollection() : base()
+        {
+            splitPage = false;
+        }
+        internal bool SplitPage
+        {
+            get
+            {
+                return splitPage;
+            }
+            set 
+            {
+                splitPage = value;
+            }
+        }
+        /// <summary>
+        /// This method adds new element to the collection.
+        /// </summary>
+        /// <param name="index">Index.</param>
+        /// <param name="item">Optional content group.</param>
+        protected override void InsertItem(int index, PdfOptionalContentGroup item)
+        {
+            // Callers outside the library cannot add groups unless the switch is on. This keeps
+            // the collection in step with the document's groups.
+            if (!splitPage)
+            {
+                throw new NotSupportedException("Optional content groups cannot be inserted in the collection.");
+            }
+            base.InsertItem(index, item);
+        }
+        /// <summary>
+        /// This method changes the element in collection.
+        /// </summary>
+        /// <param name="index">Index.</param>
+        /// <param name="item">Optional content group.</param>
+		protected override void SetItem(int index, PdfOptionalContentGroup item)
+		{
+            if (!splitPage)
+            {
+                throw new NotSupportedException("Optional content groups cannot be inserted in the collection.");
+            }
+            base.SetItem (index, item);
+		}
+        /// <summary>
+        /// This method clears the collection.
+        /// </summary>
+		protected override void ClearItems()
+		{
+			// Clearing is refused unconditionally, even when the switch is on.
+			throw new NotSupportedException("Optional content groups cannot be removed.");
+		}
+        /// <summary>
+        /// This method removes an optional content group.
+        /// </summary>
+        /// <param name="index">Index.</param>
+        protected override void RemoveItem(int index)
+        {
+            throw new NotSupportedException("Optional content groups cannot be removed.");
+        }
+	}
+}

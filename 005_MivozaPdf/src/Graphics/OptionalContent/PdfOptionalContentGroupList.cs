@@ -1,0 +1,141 @@
+using System;
+using System.Collections.ObjectModel;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Data;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core.Compression;
+using Mivoza.Pdf.Core.Compression.Filters;
+using Mivoza.Pdf.Core.FileStructure;
+using Mivoza.Pdf.Core.FileStructure.File;
+using Mivoza.Pdf.Core.FileStructure.File.Trailer;
+using Mivoza.Pdf.Core.FileStructure.File.CrossReference;
+using Mivoza.Pdf.Core.IntegratedForms.Fields;
+using Mivoza.Pdf.Core.Logging;
+using Mivoza.Pdf.Core.OpenType;
+using Mivoza.Pdf.Core.PageLabels;
+using Mivoza.Pdf.Core.PageTree;
+using Mivoza.Pdf.Core.SoftMasks;
+using Mivoza.Pdf.Core.Validation;
+using Mivoza.Pdf.Core.Validation.PdfA;
+using Mivoza.Pdf.Core.Validation.PdfX;
+using Mivoza.Pdf.Core.Forms;
+using Mivoza.Pdf.Core.Metadata;
+using Mivoza.Pdf.Core.Security;
+using Mivoza.Pdf.Graphics.Color;
+using Mivoza.Pdf.Graphics.Color.C3;
+using Mivoza.Pdf.Graphics.Color.C4;
+using Mivoza.Pdf.Graphics.Color.Indexed;
+using Mivoza.Pdf.Graphics.Color.Separation;
+using Mivoza.Pdf.Graphics.Color.ICCBased;
+using Mivoza.Pdf.Graphics.Color.PatternColorSpace;
+using Mivoza.Pdf.Graphics.Color.DeviceN;
+using Mivoza.Pdf.Graphics.Color.Lab;
+using Mivoza.Pdf.Graphics.Color.CalGray;
+using Mivoza.Pdf.Graphics.Color.CalRGB;
+using Mivoza.Pdf.Graphics.Shading;
+using Mivoza.Pdf.Graphics.Text;
+using Mivoza.Pdf.Graphics.Operators;
+using Mivoza.Pdf.Core.Function;
+#region Mivoza.Pdf.Portable file referencies
+//Mivoza.Pdf.Graphics.OptionalContent.PdfOptionalContentGroup
+#endregion
+namespace Mivoza.Pdf.Graphics.OptionalContent
+{
+    internal class PdfOptionalContentGroupList : Collection<PdfOptionalContentGroup>
+    {
+        /// <summary>
+        /// The document's OCGs array. The list and this array are kept index-aligned by the
+        /// overrides below.
+        /// </summary>
+        PdfCosArray cosOCGArray;
+        internal PdfOptionalContentGroupList() : base()
+        {
+            cosOCGArray = new PdfCosArray();
+        }
+        internal PdfOptionalContentGroupList(PdfCosDictionary cosOCPropertiesDictionary)
+        {
+            // A missing OCGs entry is created and stored in the properties dictionary, so later
+            // additions reach the document.
+            cosOCGArray = cosOCPropertiesDictionary[PdfNames.OCGs] as PdfCosArray;
+            if (cosOCGArray == null)
+            {
+                cosOCGArray = new PdfCosArray();
+                cosOCPropertiesDictionary[PdfNames.OCGs] = cosOCGArray;
+            }
+            for (int x = 0; x < cosOCGArray.Length; x++)
+            {
+                PdfCosDictionary cosOCG = cosOCGArray[x] as PdfCosDictionary;
+                if (cosOCG != null)
+                {
+                    PdfOptionalContentGroup group = new PdfOptionalContentGroup(cosOCG);
+                    // The base insert skips the override, so the dictionaries already in the array
+                    // are not added a second time.
+                    base.InsertItem(Count, group);
+                }
+            }
+        }
+        internal PdfCosArray CosOCGArray
+        {
+            get
+            {
+                return cosOCGArray;
+            }
+            set
+            {
+                cosOCGArray = value;
+            }
+        }
+        /// <summary>
+        /// Duplicates are ignored on both sides. If the group is already listed but its dictionary
+        /// is missing from the array, only the array is updated.
+        /// </summary>
+        protected override void InsertItem(int index, PdfOptionalContentGroup newItem)
+        {
+            if (IndexOf(newItem) == -1)
+            {
+                base.InsertItem(index, newItem);
+            }
+            if (cosOCGArray.IndexOf(newItem.OrderDrive) == -1)
+            {
+                // An index past the end of the array appends, avoiding an out-of-range insert.
+                if (index > cosOCGArray.Length)
+                {
+                    cosOCGArray.Add(newItem.OrderDrive);
+                    return;
+                }
+                cosOCGArray.Insert(index, newItem.OrderDrive);
+            }
+        }
+        protected override void SetItem(int index, PdfOptionalContentGroup newItem)
+        {
+            base.SetItem(index, newItem);
+            cosOCGArray[index] = newItem.OrderDrive;
+        }
+        protected override void RemoveItem(int index)
+        {
+            base.RemoveItem(index);
+            cosOCGArray.RemoveAt(index);
+        }
+        protected override void ClearItems()
+        {
+            base.ClearItems();
+            cosOCGArray.Clear();
+        }
+        /// <summary>
+        /// Looks up the array position of the dictionary and returns the list item at the same
+        /// position. This relies on the two staying aligned. Returns null when the dictionary is
+        /// not listed.
+        /// </summary>
+        internal PdfOptionalContentGroup GetOptionalContentGroupForCosObject(PdfCosObject cosOCG)
+        {
+            PdfOptionalContentGroup OCGroup = null;
+            int indexOCG = cosOCGArray.IndexOf(cosOCG);
+            if (indexOCG != -1)
+            {
+                OCGroup = this[indexOCG];
+            }
+            return OCGroup;
+        }
+    }
+}

@@ -1,0 +1,150 @@
+using System.Text;
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Graphics
+{
+	public class PdfCode32Barcode : PdfCode39Barcode
+	{
+		#region Members
+
+		string code32Alphabet = "0123456789BCDFGHJKLMNPQRSTUVWXYZ";
+
+		#endregion
+
+		#region Constructors
+
+		public PdfCode32Barcode()
+		{
+		}
+
+		public PdfCode32Barcode(string data)
+		{
+			Data = data;
+		}
+
+		#endregion
+
+		#region Methods
+
+		protected override void Initialize()
+		{
+			startSymbol = '*';
+			stopSymbol = '*';
+			wideToNarrowRatio = 3d;
+			allowedSymbols = "0123456789";
+			requiredLength = new int[] { 8 };
+			showCheckSum = true;
+			// Each pattern has nine widths of 1 or 3, matching wideToNarrowRatio. The number in
+			// each entry equals the symbol's position in code32Alphabet.
+			previousUrl['0'] = new FileProvider('0', 0, new byte[] { 1, 1, 1, 3, 3, 1, 3, 1, 1 });
+			previousUrl['1'] = new FileProvider('1', 1, new byte[] { 3, 1, 1, 3, 1, 1, 1, 1, 3 });
+			previousUrl['2'] = new FileProvider('2', 2, new byte[] { 1, 1, 3, 3, 1, 1, 1, 1, 3 });
+			previousUrl['3'] = new FileProvider('3', 3, new byte[] { 3, 1, 3, 3, 1, 1, 1, 1, 1 });
+			previousUrl['4'] = new FileProvider('4', 4, new byte[] { 1, 1, 1, 3, 3, 1, 1, 1, 3 });
+			previousUrl['5'] = new FileProvider('5', 5, new byte[] { 3, 1, 1, 3, 3, 1, 1, 1, 1 });
+			previousUrl['6'] = new FileProvider('6', 6, new byte[] { 1, 1, 3, 3, 3, 1, 1, 1, 1 });
+			previousUrl['7'] = new FileProvider('7', 7, new byte[] { 1, 1, 1, 3, 1, 1, 3, 1, 3 });
+			previousUrl['8'] = new FileProvider('8', 8, new byte[] { 3, 1, 1, 3, 1, 1, 3, 1, 1 });
+			previousUrl['9'] = new FileProvider('9', 9, new byte[] { 1, 1, 3, 3, 1, 1, 3, 1, 1 });
+			previousUrl['B'] = new FileProvider('B', 10, new byte[] { 1, 1, 3, 1, 1, 3, 1, 1, 3 });
+			previousUrl['C'] = new FileProvider('C', 11, new byte[] { 3, 1, 3, 1, 1, 3, 1, 1, 1 });
+			previousUrl['D'] = new FileProvider('D', 12, new byte[] { 1, 1, 1, 1, 3, 3, 1, 1, 3 });
+			previousUrl['F'] = new FileProvider('F', 13, new byte[] { 1, 1, 3, 1, 3, 3, 1, 1, 1 });
+			previousUrl['G'] = new FileProvider('G', 14, new byte[] { 1, 1, 1, 1, 1, 3, 3, 1, 3 });
+			previousUrl['H'] = new FileProvider('H', 15, new byte[] { 3, 1, 1, 1, 1, 3, 3, 1, 1 });
+			previousUrl['J'] = new FileProvider('J', 16, new byte[] { 1, 1, 1, 1, 3, 3, 3, 1, 1 });
+			previousUrl['K'] = new FileProvider('K', 17, new byte[] { 3, 1, 1, 1, 1, 1, 1, 3, 3 });
+			previousUrl['L'] = new FileProvider('L', 18, new byte[] { 1, 1, 3, 1, 1, 1, 1, 3, 3 });
+			previousUrl['M'] = new FileProvider('M', 19, new byte[] { 3, 1, 3, 1, 1, 1, 1, 3, 1 });
+			previousUrl['N'] = new FileProvider('N', 20, new byte[] { 1, 1, 1, 1, 3, 1, 1, 3, 3 });
+			previousUrl['P'] = new FileProvider('P', 21, new byte[] { 1, 1, 3, 1, 3, 1, 1, 3, 1 });
+			previousUrl['Q'] = new FileProvider('Q', 22, new byte[] { 1, 1, 1, 1, 1, 1, 3, 3, 3 });
+			previousUrl['R'] = new FileProvider('R', 23, new byte[] { 3, 1, 1, 1, 1, 1, 3, 3, 1 });
+			previousUrl['S'] = new FileProvider('S', 24, new byte[] { 1, 1, 3, 1, 1, 1, 3, 3, 1 });
+			previousUrl['T'] = new FileProvider('T', 25, new byte[] { 1, 1, 1, 1, 3, 1, 3, 3, 1 });
+			previousUrl['U'] = new FileProvider('U', 26, new byte[] { 3, 3, 1, 1, 1, 1, 1, 1, 3 });
+			previousUrl['V'] = new FileProvider('V', 27, new byte[] { 1, 3, 3, 1, 1, 1, 1, 1, 3 });
+			previousUrl['W'] = new FileProvider('W', 28, new byte[] { 3, 3, 3, 1, 1, 1, 1, 1, 1 });
+			previousUrl['X'] = new FileProvider('X', 29, new byte[] { 1, 3, 1, 1, 3, 1, 1, 1, 3 });
+			previousUrl['Y'] = new FileProvider('Y', 30, new byte[] { 3, 3, 1, 1, 3, 1, 1, 1, 1 });
+			previousUrl['Z'] = new FileProvider('Z', 31, new byte[] { 1, 3, 3, 1, 3, 1, 1, 1, 1 });
+			previousUrl['*'] = new FileProvider('*', 0, new byte[] { 1, 3, 1, 1, 3, 1, 3, 1, 1 });
+		}
+
+		protected internal override char[] GetCheckSumSymbols()
+		{
+			// Requires data to hold at least eight ASCII digits, since positions 0 to 7 are read
+			// as characters minus 48 ('0'). Digits in positions 1, 3, 5 and 7 are doubled, and the
+			// other four are added as they are.
+			int digit1 = data[0] - 48;
+			int doubledDigit2 = 2 * (data[1] - 48);
+			int digit3 = data[2] - 48;
+			int doubledDigit4 = 2 * (data[3] - 48);
+			int digit5 = data[4] - 48;
+			int doubledDigit6 = 2 * (data[5] - 48);
+			int digit7 = data[6] - 48;
+			int doubledDigit8 = 2 * (data[7] - 48);
+			// Each doubled digit contributes the sum of its decimal digits, e.g. 7 doubled is 14,
+			// which adds 1 + 4 = 5.
+			int doubledSum = doubledDigit2 / 10 + doubledDigit4 / 10 + doubledDigit6 / 10 + doubledDigit8 / 10 + doubledDigit2 % 10 + doubledDigit4 % 10 + doubledDigit6 % 10 + doubledDigit8 % 10;
+			int evenSum = digit1 + digit3 + digit5 + digit7;
+			// The result is one digit from 0 to 9, returned as its ASCII character.
+			int checkDigit = (doubledSum + evenSum) % 10;
+			return new char[] { (char)(checkDigit + 48) };
+		}
+
+		protected override string GetBarcodeSymbols()
+		{
+			string startChar = (startSymbol == '\0') || (!showStartStopCharacters) ? "" : new string(startSymbol, 1);
+			string stopChar = (stopSymbol == '\0') || (!showStartStopCharacters) ? "" : new string(stopSymbol, 1);
+
+			char[] checkSum = null;
+			string checkSumString = "";
+
+			checkSum = GetCheckSumSymbols();
+
+			if (checkSum != null)
+			{
+				for (int i = 0; i < checkSum.Length; i++)
+					checkSumString += checkSum[i];
+			}
+
+			// The check digit is appended before the base-32 conversion, so it becomes the last
+			// decimal digit of the number being converted.
+			string barcodeSymbols = startChar + GetDataToEncode(data + checkSumString) + stopChar;
+
+			return barcodeSymbols;
+		}
+
+		protected override string GetDataToEncode(string originalData)
+		{
+			StringBuilder symbols = new StringBuilder();
+			// Eight digits plus the check digit give at most 999,999,999, which fits in an int.
+			// That is below 32^6, so the loop produces at most six symbols.
+			int dataInt = int.Parse(originalData);
+
+			// Each remainder (0 to 31) is inserted at the front, so the most significant symbol
+			// comes first. For example, 123 gives 3 remainder 27, which becomes "3V", and the
+			// method returns "03V".
+			while (dataInt != 0)
+			{
+				int remainder = dataInt % 32;
+				dataInt /= 32;
+
+				symbols.Insert(0, code32Alphabet[remainder].ToString());
+			}
+
+			// Exactly one "0" is always prepended, whatever the number of symbols. An input of
+			// zero returns just "0".
+			return "0" + symbols.ToString();
+		}
+
+		protected override string GetBarcodeText()
+		{
+			// The "A" appears only in the human-readable text and is never encoded in the bars.
+			return "A" + base.GetBarcodeText();
+		}
+
+		#endregion
+	}
+}

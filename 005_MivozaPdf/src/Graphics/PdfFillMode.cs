@@ -1,0 +1,18 @@
+namespace Mivoza.Pdf.Graphics
+{
+	/// <summary>
+	/// Specifies winding rule used in filling algorithm.
+	/// </summary>
+	public enum PdfFillMode
+	{
+		/// <summary>
+		/// Selects nonzero winding rule as the filling rule. 
+		/// </summary>
+		NonZeroWinding = 2,
+
+		/// <summary>
+		/// Selects alternate area rule as the filling rule.
+		/// </summary>
+		EvenOdd = 1
+	}
+}

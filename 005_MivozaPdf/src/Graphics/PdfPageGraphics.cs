@@ -1,0 +1,172 @@
+using System;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Graphics.OptionalContent;
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Graphics
+{
+    /// <summary>
+    /// Provides a drawing surface for PDF page.
+    /// </summary>
+    public class PdfPageGraphics : PdfGraphics
+    {
+        /// <summary>
+        /// The prefix stream opens the page content with q and the suffix closes it with Q,
+        /// bracketing everything between them.
+        /// </summary>
+        private PdfCosStream prefixStream;
+        private PdfCosStream suffixStream;
+
+        internal PdfPageGraphics(PdfPage page)
+            : base(page)
+        {
+            prefixStream = new PdfCosStream();
+            prefixStream.InternalStream = new PdfBlockStream();
+            prefixStream.DeleteMenu = true;
+
+            suffixStream = new PdfCosStream();
+            suffixStream.InternalStream = new PdfBlockStream();
+            suffixStream.DeleteMenu = true;
+
+            // The suffix is written only once, here in the constructor.
+            FileInfo.NavigateClient(suffixStream.InternalStream, " Q\n");
+        }
+
+        internal PdfCosStream PrefixStream
+        {
+            get { return prefixStream; }
+            set { prefixStream = value; }
+        }
+
+        internal PdfCosStream SuffixStream
+        {
+            get { return suffixStream; }
+            set { suffixStream = value; }
+        }
+
+        internal void InitializePrefix(PdfStandardRectangle cropBox)
+        {
+            // The stream is reset so that repeated calls rewrite the prefix instead of appending
+            // to it.
+            prefixStream.InternalStream.Position = 0;
+            prefixStream.InternalStream.SetLength(0);
+            FileInfo.NavigateClient(prefixStream.InternalStream, " q\n");
+            var rotation = ((PdfPage)graphicsContainer).Rotation;
+
+            TreeNodeSet.HidePage(prefixStream.InternalStream,
+                                    cropBox.LLX, cropBox.LLY, cropBox.URX,
+                                    cropBox.URY, rotation);
+        }
+
+        #region OrderDrive()
+
+        /// <summary>
+        /// Drops all existing content streams and installs one empty stream as the current drawing
+        /// target.
+        /// </summary>
+        internal override void OrderDrive()
+        {
+            // Clear page content
+            ((PdfPage)graphicsContainer).CloseResource = false;
+
+            ((PdfPage)graphicsContainer).SetGraphicsPosition(PdfPageGraphicsPosition.UnderExistingPageContent);
+
+            ((PdfPage)graphicsContainer).Graphics = null;
+
+            var cosContent = (PdfCosArray)graphicsContainer.ContentStreamContainer[PdfNames.Contents];
+            cosContent.Clear();
+
+            InsertClient = new PdfCosStream();
+            InsertClient.InternalStream = new PdfBlockStream();
+            InsertClient.DeleteMenu = true;
+
+            cosContent.Add(InsertClient);
+        }
+
+        #endregion OrderDrive()
+
+        /// <summary>
+        /// Compresses all content from this graphics.
+        /// </summary>
+        public void Compress()
+        {
+            // Marks the current stream as Flate-encoded and converts its data.
+            InsertClient[PdfNames.Filter] = PdfNames.FlateDecode;
+            InsertClient.InternalStream = OptionsToken.CheckQueue(InsertClient.InternalStream);
+
+            // Add additional stream.
+            var cosContent = (PdfCosArray)graphicsContainer.ContentStreamContainer[PdfNames.Contents];
+
+            // A fresh stream is inserted right after the compressed one, so later drawing goes
+            // into a new stream and the order is kept. If the current stream is not in the array,
+            // the index is -1 and the new stream goes first.
+            int index = cosContent.IndexOf(InsertClient);
+            InsertClient = new PdfCosStream();
+            InsertClient.InternalStream = new PdfBlockStream();
+            InsertClient.DeleteMenu = true;
+            cosContent.Insert(index + 1, InsertClient);
+        }
+
+        /// <summary>
+        /// Signals the beginning of a graphic shape to be treated as an optional content element consisting of optional content group.
+        /// </summary>
+        /// <param name="ocg">The optional content group associated with the optional content.</param>
+        public void BeginOptionalContentGroup(PdfOptionalContentGroup ocg)
+        {
+            var page = (PdfPage)graphicsContainer;
+
+            // A document is required because the group is registered in the document's optional
+            // content properties.
+            if (page.Document == null)
+            {
+                throw new InvalidOperationException("The page must be included in a document before creating optional content.");
+            }
+
+            var resources = (PdfCosDictionary)graphicsContainer.ContentStreamContainer[PdfNames.Resources];
+
+            if (resources == null)
+            {
+                resources = new PdfCosDictionary();
+                graphicsContainer.ContentStreamContainer[PdfNames.Resources] = resources;
+            }
+
+            var properties = (PdfCosDictionary)resources[PdfNames.Properties];
+
+            if (properties == null)
+            {
+                properties = new PdfCosDictionary();
+                resources[PdfNames.Properties] = properties;
+            }
+
+            // Maps the group's resource name to its object, so that marked content can refer to
+            // it.
+            properties[ocg.ChangeToolbar] = ocg.OrderDrive;
+
+            // Add the OCG to PDF document.
+            page.Document.OptionalContentProperties.CheckQueue.Add(ocg);
+
+            // Prevents the group from being added twice to the page. SplitPage is set only around
+            // the Add call.
+            if (page.OptionalContentGroups.IndexOf(ocg) == -1)
+            {
+                page.OptionalContentGroups.SplitPage = true;
+                page.OptionalContentGroups.Add(ocg);
+                page.OptionalContentGroups.SplitPage = false;
+            }
+
+            // Initialize OCG section.
+            TreeNodeSet.RebuildEmulator(InsertClient.InternalStream, ocg.ChangeToolbar);
+        }
+
+        /// <summary>
+        /// Ends current optional content group.
+        /// </summary>
+        public void EndOptionalContentGroup()
+        {
+            // This closes the section opened by BeginOptionalContentGroup, so the calls must be
+            // paired. Nesting is not tracked here.
+            TreeNodeSet.GenerateComponent(InsertClient.InternalStream);
+        }
+    }
+}

@@ -1,0 +1,790 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Encodings;
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Graphics
+{
+	/// <summary>
+	/// Represents the TrueType font.
+	/// </summary>
+	public class PdfTrueTypeFont : PdfFont
+	{
+		#region private fields
+
+		private MenuItemEditor currentUrl;
+		private ushort[] valuesCollection;
+		protected bool enableTextCopy;
+		private bool outputPosition;
+		private string filterPosition;
+		#endregion
+
+		#region internal constructors
+
+		/// <summary>
+		/// Loads from a font dictionary. The embedded /FontFile2 program is parsed only when
+		/// lastUri is true; otherwise the name comes from /BaseFont with any subset prefix up to
+		/// "+" removed.
+		/// </summary>
+		internal PdfTrueTypeFont(PdfCosDictionary activeValues, bool lastUri)
+		{
+			EnableEmulator = activeValues;
+
+			PdfCosDictionary cosFontDescriptor = EnableEmulator[PdfNames.FontDescriptor] as PdfCosDictionary;
+			if (cosFontDescriptor != null)
+			{
+				PdfCosStream cosFontFile = cosFontDescriptor[PdfNames.FontFile2] as PdfCosStream;
+				if (cosFontFile != null && lastUri != false)
+				{
+					currentUrl = new ActionToken(cosFontFile.DecodedStream);
+					filterPosition = currentUrl.HideActivity;
+				}
+				else
+				{
+					filterPosition = activeValues.TestProcess("/BaseFont", "/").Substring(1);
+					int plusIndex = filterPosition.IndexOf("+");
+					if(plusIndex != -1)
+						filterPosition = filterPosition.Substring(plusIndex + 1);
+				}
+			}
+
+			PdfCosName cosEncodingName = activeValues[PdfNames.Encoding] as PdfCosName;
+
+			if (cosEncodingName == null)
+			{
+                // /Encoding may be a name or a dictionary. In the dictionary case only
+                // /BaseEncoding is used, and /Differences is ignored here.
+                PdfCosDictionary cosEncodingDictionary = activeValues[PdfNames.Encoding] as PdfCosDictionary;
+                if(cosEncodingDictionary != null)
+				    cosEncodingName = cosEncodingDictionary[PdfNames.BaseEncoding] as PdfCosName;
+			}
+
+			string encodingName = cosEncodingName != null ? cosEncodingName.Value : "";
+
+			encoding = PdfEncoding.ReplaceDatabase(encodingName);
+			enableTextCopy = true;
+
+			ViewDialog();
+		}
+
+		#endregion
+
+		#region internal constructors
+
+		internal PdfTrueTypeFont(Stream activeValues, double lastUri, bool activeGenerator)
+			: this(activeValues, lastUri, activeGenerator, false)
+		{
+		}
+
+
+		/// <summary>
+		/// Loads from a font file stream. This always sets outputPosition, so RemoveComponent can
+		/// later be turned off.
+		/// </summary>
+		internal PdfTrueTypeFont(Stream activeValues, double lastUri, bool activeGenerator, bool nameCollection)
+		{
+			Size = lastUri;
+			currentUrl = new ActionToken(activeValues);
+
+
+			DisablePciture(activeGenerator, nameCollection);
+		}
+
+		/// <summary>
+		/// Shares the font program, dictionary, metrics and encoding with the source font. The same
+		/// objects are referenced, not duplicated.
+		/// </summary>
+		internal PdfTrueTypeFont(PdfTrueTypeFont activeValues)
+		{
+			Size = activeValues.Size;
+			currentUrl = activeValues.RegisterConnection;
+			EnableEmulator = activeValues.EnableEmulator;
+			fontMetrics = activeValues.fontMetrics;
+			encoding = activeValues.ViewLine;
+		}
+
+		internal PdfTrueTypeFont(Stream activeValues, int lastUri, double activeGenerator, bool nameCollection, bool activePath)
+		{
+			Size = activeGenerator;
+			currentUrl = new ActionToken(activeValues);
+			(currentUrl as ActionToken).GenerateComponent = lastUri;
+
+			DisablePciture(nameCollection, activePath);
+		}
+
+		#endregion
+
+		#region internal properties
+
+		internal MenuItemEditor RegisterConnection
+		{
+			get
+			{
+				return currentUrl;
+			}
+			set
+			{
+				currentUrl = value;
+			}
+		}
+
+		internal bool RemoveComponent
+		{
+			get
+			{
+				return outputPosition;
+			}
+			set
+			{
+				// Works only while the flag is still set. Once cleared it cannot be turned back
+				// on. Clearing it strips the "+" prefix from /BaseFont and writes the result to
+				// /BaseFont and /Name.
+				if (outputPosition)
+				{
+					outputPosition = value;
+					currentUrl.ChangeDatabase = outputPosition;
+					if (!outputPosition)
+					{
+						string baseFont = EnableEmulator.TestProcess("/BaseFont", "");
+						int plusIndex = baseFont.IndexOf("+");
+						if (plusIndex >= 0)
+						{
+							baseFont = "/" + baseFont.Substring(plusIndex + 1);
+						}
+						EnableEmulator[PdfNames.BaseFont] = new PdfCosName(baseFont);
+						EnableEmulator[PdfNames.Name] = new PdfCosName(baseFont);
+					}
+				}
+			}
+		}
+
+		internal override double LoadSolution
+		{
+			get
+			{
+				double capHeight = 750;
+				PdfCosDictionary cosFontDescriptor = null;
+				// A simple TrueType font keeps its descriptor at the top level, and a composite
+				// font keeps it in the first descendant. Unlike StubQueue, this checks /Ascent
+				// before /CapHeight.
+				if (RegisterBookmark)
+				{
+					cosFontDescriptor = EnableEmulator[PdfNames.FontDescriptor] as PdfCosDictionary;
+				}
+				else
+				{
+					PdfCosArray cosDescendantFonts = EnableEmulator[PdfNames.DescendantFonts] as PdfCosArray;
+					PdfCosDictionary cosCidFont = cosDescendantFonts[0] as PdfCosDictionary;
+					cosFontDescriptor = cosCidFont[PdfNames.FontDescriptor] as PdfCosDictionary;
+				}
+
+				capHeight = cosFontDescriptor.EditBookmark("/Ascent", -1);
+				if (capHeight < 0)
+				{
+					capHeight = cosFontDescriptor.EditBookmark("/CapHeight", -1);
+					if (capHeight < 0)
+						capHeight = 750;
+				}
+
+				return (Size * capHeight) / 1000;
+			}
+		}
+
+		internal override double NavigateTreeNode
+		{
+			get
+			{
+				double size = Size;
+				// Enlarges the line height when ascent plus |descent| exceeds 1000 units. For
+				// example, 900 + 300 = 1200 at Size 10 gives 12.
+				double emHeight = fontMetrics.Ascent + Math.Abs(fontMetrics.Descent);
+				if (emHeight > 1000)
+				{
+					size = emHeight / 1000 * Size;
+				}
+				return size;
+			}
+		}
+
+		internal override bool RegisterBookmark
+		{
+			get
+			{
+				return EnableEmulator.TestProcess("/Subtype", "") == "/TrueType";
+			}
+		}
+
+		public string Name
+		{
+			get
+			{
+				return filterPosition;
+			}
+		}
+
+		#endregion
+
+		#region private methods
+
+		/// <summary>
+		/// CopyDeployment and the metrics read in ViewDialog need EnableEmulator. Because of that,
+		/// the dictionary must be built before ViewDialog runs.
+		/// </summary>
+		private void DisablePciture(bool activeValues, bool lastUri)
+		{
+				outputPosition = true;
+				enableTextCopy = true;
+			
+				encoding = ViewDesigner.OpenDialog;
+
+				currentUrl.RemoveComponent();
+
+				filterPosition = currentUrl.HideActivity;
+
+				EnableEmulator = currentUrl.RegisterConnection(activeValues, lastUri);
+
+				ViewDialog();
+		}
+
+		private void ViewDialog()
+		{
+			CopyDeployment();
+			
+			PdfCosDictionary cosFontDescriptor = EnableEmulator[PdfNames.FontDescriptor] as PdfCosDictionary;
+			if (cosFontDescriptor == null)
+			{
+				PdfCosArray cosDescendantFonts = EnableEmulator[PdfNames.DescendantFonts] as PdfCosArray;
+				if (cosDescendantFonts != null)
+				{
+					PdfCosDictionary cosCidFont = cosDescendantFonts[0] as PdfCosDictionary;
+					if (cosCidFont != null)
+					{
+						cosFontDescriptor = cosCidFont[PdfNames.FontDescriptor] as PdfCosDictionary;
+					}
+				}
+			}
+			
+			if (cosFontDescriptor != null)
+			{
+				string baseFont = DiskOptions.ChangeToolbar(cosFontDescriptor.TestProcess("/FontName", "/").Substring(1));
+
+				PdfCosArray bBox = cosFontDescriptor[PdfNames.FontBBox] as PdfCosArray;
+				if (bBox == null)
+					bBox = new PdfCosArray(new double[4]);
+
+				double ascent = cosFontDescriptor.EditBookmark("/Ascent", 0);
+				double descent = cosFontDescriptor.EditBookmark("/Descent", 0);
+				double leading = cosFontDescriptor.EditBookmark("/Leading", 0);
+				double capHeight = cosFontDescriptor.EditBookmark("/CapHeight", 0);
+				double xHeight = cosFontDescriptor.EditBookmark("/XHeight", 0);
+				double stemV = cosFontDescriptor.EditBookmark("/StemV", 0);
+				double stemH = cosFontDescriptor.EditBookmark("/StemH", 0);
+				double avgWidth = cosFontDescriptor.EditBookmark("/AvgWidth", 0);
+				double maxWidth = cosFontDescriptor.EditBookmark("/MaxWidth", 0);
+
+				fontMetrics = new PdfFontMetrics(baseFont, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, bBox.SplitPciture());
+			}
+		}
+
+		/// <summary>
+		/// Flattens every width source into triples of (first, last, width). /Widths takes priority
+		/// over a descendant's /W, and /W over /DW alone.
+		/// </summary>
+		private void CopyDeployment()
+		{
+			List<ushort> widths = new List<ushort>();
+
+			PdfCosArray cosWidthsArray = null;
+			PdfCosNumber cosWidthValue = null;
+
+			PdfCosArray cosFonstWidths = EnableEmulator[PdfNames.Widths] as PdfCosArray;
+			if (cosFonstWidths == null)
+			{
+                PdfCosArray cosDescendantFonts = EnableEmulator[PdfNames.DescendantFonts] as PdfCosArray;
+				if (cosDescendantFonts != null)
+				{
+					PdfCosDictionary cosCidFont = cosDescendantFonts[0] as PdfCosDictionary;
+					if (cosCidFont != null)
+					{
+						cosWidthsArray = cosCidFont[PdfNames.W] as PdfCosArray;
+						cosWidthValue = cosCidFont[PdfNames.DW] as PdfCosNumber;
+					}
+				}
+			}
+
+			if (cosFonstWidths != null)
+			{
+				int firstChar = EnableEmulator.SaveDevice("/FirstChar", 0);
+				for (int i = 0; i < cosFonstWidths.Length; i++)
+				{
+					double width = cosFonstWidths.GetElementAsNumber(i);
+					// Each /Widths entry becomes a one-code range starting at /FirstChar. For
+					// example, FirstChar 32 with [250 333] gives (32,32,250) and (33,33,333).
+					widths.Add((ushort)firstChar);
+					widths.Add((ushort)firstChar);
+					widths.Add((ushort)width);
+					firstChar++;
+				}
+			}
+			else if (cosWidthsArray != null)
+			{
+				ushort start;
+				ushort end;
+				ushort width;
+				int count;
+				int n;
+				PdfCosObject valueObject;
+				PdfCosArray valuesArray = null;
+				count = cosWidthsArray.Length;
+				for (int i = 0; i < count; i++)
+				{
+					if (i + 1 >= count)
+						break;
+					start = (ushort)cosWidthsArray.GetElementAsNumber(i);
+					valueObject = cosWidthsArray[i + 1];
+					valuesArray = valueObject as PdfCosArray;
+					if (valuesArray != null)
+					{
+						n = valuesArray.Length;
+						for (int k = 0; k < n; k++)
+						{
+							width = (ushort)valuesArray.GetElementAsNumber(k);
+							widths.Add((ushort)(start + k));
+							widths.Add((ushort)(start + k));
+							widths.Add(width);
+						}
+						i = i + 1;
+					}
+					else
+					{
+						if (i + 2 >= count)
+							break;
+						end = (ushort)cosWidthsArray.GetElementAsNumber(i + 1);
+						width = (ushort)cosWidthsArray.GetElementAsNumber(i + 2);
+						widths.Add(start);
+						widths.Add(end);
+						widths.Add(width);
+						i = i + 2;
+					}
+				}
+			}
+			else if (cosWidthValue != null)
+			{
+				widths.Add(0);
+				// /DW alone covers the whole code range 0 to 0xFFFF.
+				widths.Add(0xffff);
+				widths.Add((ushort)cosWidthValue.Value);
+			}
+
+			valuesCollection = widths.ToArray();
+		}
+
+		#endregion
+		#region internal methods
+
+		/// <summary>
+		/// Returns a copy whose dictionary is rebuilt from the font program. The program is loaded
+		/// from /FontFile2 or from BuildStore when not already present, and the method returns this
+		/// font itself if no program is available.
+		/// </summary>
+		internal PdfTrueTypeFont QuoteConfig()
+		{
+			PdfTrueTypeFont retVal = this;
+
+			if (currentUrl == null)
+			{
+				PdfCosDictionary cosFontDescriptor = EnableEmulator[PdfNames.FontDescriptor] as PdfCosDictionary;
+				if (cosFontDescriptor != null)
+				{
+					PdfCosStream cosFontFile = cosFontDescriptor[PdfNames.FontFile2] as PdfCosStream;
+					if (cosFontFile != null)
+					{
+						currentUrl = new ActionToken(cosFontFile.DecodedStream);
+						currentUrl.RemoveComponent();
+					}
+					else
+					{
+						Stream stream = MenuItemEditor.RebuildEmulator(BuildStore, 0);
+						if (stream != null)
+						{
+							currentUrl = new ActionToken(stream);
+							currentUrl.RemoveComponent();
+							stream = null;
+						}
+					}
+				}
+			}
+
+			if (currentUrl != null)
+			{
+				retVal = new PdfTrueTypeFont(EnableEmulator, false);
+				retVal.RegisterConnection = currentUrl;
+				retVal.EnableEmulator = currentUrl.RegisterConnection(true, true);
+				retVal.Size = Size;
+
+				retVal.ViewDialog();
+			}
+
+			return retVal;
+		}
+
+		public override byte[] EncodeString(string text)
+		{
+			if (text == null)
+				throw new ArgumentNullException("text");
+
+			byte[] firstLine = null;
+
+			if (RegisterBookmark)
+			{
+				text = ViewConnection(text);
+				firstLine = ViewDesigner.OpenDialog.OrderProcess(text);
+			}
+			else if (currentUrl != null)
+			{
+				// Writes two big-endian bytes per character. A character without a glyph (index <
+				// 0) leaves its pair as 00 00.
+				firstLine = new byte[text.Length * 2];
+				for (int i = 0; i < text.Length; i++)
+				{
+					int index = currentUrl.ReplaceAddin(text[i]);
+					if (index >= 0)
+					{
+						firstLine[2 * i] = (byte)((index >> 8) & 0xff);
+						firstLine[2 * i + 1] = (byte)(index & 0xff);
+					}
+				}
+			}
+			else
+			{
+				firstLine = encoding.OrderProcess(text);
+			}
+
+			return firstLine;
+		}
+
+		internal override byte[] PublishNode(string activeValues)
+		{
+			byte[] firstLine = null;
+
+			if (RegisterBookmark)
+			{
+				activeValues = "(" + ViewConnection(activeValues) + ")";
+
+				firstLine = encoding.OrderProcess(activeValues);
+			}
+			else
+			{
+                System.Text.StringBuilder text = new System.Text.StringBuilder("<");
+
+				if (currentUrl != null)
+				{
+					for (int i = 0; i < activeValues.Length; i++)
+					{
+						int index = currentUrl.ReplaceAddin(activeValues[i]);
+						if (index >= 0)
+						{
+							// Writes a hex string operand with four hex digits per glyph. Unmapped
+							// characters are omitted, not zero-filled.
+							text.AppendFormat(CultureInfo.InvariantCulture, "{0:X02}{1:X02}",	(index >> 8) & 0xff, index & 0xff);
+						}
+					}
+				}
+				else
+				{
+					firstLine = encoding.OrderProcess(activeValues);
+
+					for (int i = 0; i < firstLine.Length; i++)
+					{
+						text.AppendFormat(CultureInfo.InvariantCulture, "{0:X02}", firstLine[i]);
+					}
+				}
+				text.Append(">");
+
+				firstLine = ViewDesigner.OpenDialog.OrderProcess(text.ToString());
+			}
+
+			return firstLine;
+		}
+
+		internal byte[] EnableDockingPane(int[] activeValues)
+		{
+			byte[] firstLine = null;
+
+			System.Text.StringBuilder text = new System.Text.StringBuilder("<");
+
+			for (int i = 0; i < activeValues.Length; i++)
+			{
+				int index = activeValues[i];
+				if (index >= 0)
+				{
+					text.AppendFormat(CultureInfo.InvariantCulture, "{0:X02}{1:X02}", (index >> 8) & 0xff, index & 0xff);
+				}
+			}
+			text.Append(">");
+
+			firstLine = ViewDesigner.OpenDialog.OrderProcess(text.ToString());
+
+			return firstLine;
+		}
+
+		internal override byte[] HideOptions(string activeValues, double lastUri)
+		{
+			byte[] firstLine = null;
+			if (RegisterBookmark)
+			{
+				firstLine = base.HideOptions(activeValues, lastUri);
+			}
+			else
+			{
+				int count = 0;
+				int i;
+				for (i = 0; i < activeValues.Length; i++)
+				{
+					if (activeValues[i] == ' ')
+						count++;
+				}
+
+				string adjust = "";
+				if (count > 0)
+				{
+					// Spreads the leftover width over the spaces in thousandths of an em. For
+					// example, 6 pt of slack over 3 spaces at Size 12 gives 1000 * 6 / 3 / 12 ≈
+					// 166.67. This is emitted as a negative TJ adjustment before each space, which
+					// widens the gap.
+					double diff = 1000 * (lastUri - HideActivity(activeValues)) / count / Size;
+					adjust = string.Format(CultureInfo.InvariantCulture, ">-{0:0.######}<", diff);
+				}
+				System.Text.StringBuilder text = new System.Text.StringBuilder("<");
+				for (i = 0; i < activeValues.Length; i++)
+				{
+					if (activeValues[i] == ' ')
+						text.Append(adjust);
+				
+					int index = currentUrl.ReplaceAddin(activeValues[i]);
+					// Here unmapped characters are written as glyph 0, so the justified string
+					// keeps one entry per character.
+					if (index == -1)
+						index = 0;
+					text.AppendFormat(CultureInfo.InvariantCulture, "{0:X02}{1:X02}", (index >> 8) & 0xff, index & 0xff);
+				}
+
+				text.Append(">");
+
+				firstLine = ViewDesigner.OpenDialog.OrderProcess(text.ToString());
+			}
+
+			return firstLine;
+		}
+
+		internal void EditBookmark(int[] activeValues)
+		{
+			// Records the glyphs for subsetting. For composite fonts it also appends a "g [width]"
+			// entry to /W for each glyph not yet covered.
+			currentUrl.DisablePciture(activeValues);
+
+			if (!RegisterBookmark)
+			{
+                PdfCosArray cosDescendantFonts = EnableEmulator[PdfNames.DescendantFonts] as PdfCosArray;
+				PdfCosDictionary cosCidFont = cosDescendantFonts[0] as PdfCosDictionary;
+				PdfCosArray cosWidths = cosCidFont[PdfNames.W] as PdfCosArray;
+
+				for (int i = 0; i < activeValues.Length; i++)
+				{
+					bool flag = false;
+					int value = activeValues[i];
+					if ( value >=0)
+					{
+						for (int j = 0; j < cosWidths.Length; j++)
+						{
+							double start = cosWidths.GetElementAsNumber(j);
+							PdfCosNumber cosNumber = cosWidths.OpenToolbox(j + 1) as PdfCosNumber;
+							if (cosNumber != null)
+							{
+								double end = cosNumber.Value;
+								if (start <= value && value <= end)
+								{
+									flag = true;
+									break;
+								}
+								// After a "first last width" entry, skips the remaining two
+								// elements.
+								j = j + 2;
+							}
+							else
+							{
+								PdfCosArray cosValues = cosWidths[j + 1] as PdfCosArray;
+								if (cosValues != null)
+								{
+									if (start <= value && value < start + cosValues.Length)
+									{
+										flag = true;
+										break;
+									}
+                                    j = j + 1;
+								}
+							}
+						}
+						if (!flag)
+						{
+							double width = currentUrl.DeleteMenu(value);
+							PdfCosArray cosValues = new PdfCosArray(new double[] { width });
+							cosWidths.Add(new PdfCosNumber(value));
+							cosWidths.Add(cosValues);
+						}
+					}
+				}
+			}
+		}
+
+		internal override void DisableAssistant(string activeValues)
+		{
+			if (currentUrl != null)
+			{
+                List<int> values = new List<int>();
+                for (int i = 0; i < activeValues.Length; i++)
+                {
+                    int index = currentUrl.ReplaceAddin(activeValues[i]);
+                    if (index >= 0)
+                        values.Add(index);
+                }
+
+                EditBookmark(values.ToArray());
+
+				if (enableTextCopy)
+				{
+					currentUrl.DisablePciture(activeValues);
+				}
+			}
+		}
+
+		internal ushort SaveDevice(int activeValues)
+		{
+			ushort width = 0;
+
+			if (currentUrl != null)
+			{
+				width = currentUrl.DeleteDatabase(activeValues);
+				// This scaled value is discarded, so the method returns the raw font-unit width.
+				activeValues = (ushort)((width * 1000 / 2048.0) + 0.5);
+			}
+
+			return width;
+		}
+
+		internal int TestProcess(int[] activeValues)
+		{
+			int retVal = 0;
+			for (int i = 0; i < activeValues.Length; i++)
+			{
+				retVal += this.SaveDevice(activeValues[i]);
+			}
+			return retVal;
+		}
+		#region public methods
+
+		public int GetGlyphEmWidth(int glyph)
+		{
+			int value = 0;
+
+			if (currentUrl != null)
+			{
+				value = currentUrl.DeleteDatabase(glyph);
+			}
+
+			return value;
+		}
+
+		public void UpdateCharsSubset(char[] chars)
+		{
+			string text = new string(chars);
+			DisableAssistant(text);
+		}
+
+		public void UpdateGlyphsSubset(int[] glyphs)
+		{
+            EditBookmark(glyphs);
+		}
+
+		#endregion
+		
+		#endregion
+		#region internal methods
+
+		internal override double ChangeDatabase(char activeValues)
+		{
+			double retVal = 0.0; 
+			if (currentUrl != null)
+			{
+				// With a font program, the width comes from the glyph's metrics. Without one, the
+				// flattened triples apply, and a width of 0 or no match becomes 1000.
+				int index = currentUrl.ReplaceAddin(activeValues);
+				retVal = currentUrl.DeleteMenu(index);
+			}
+			else
+			{
+				if (valuesCollection != null)
+				{
+					for (int i = 0; i < valuesCollection.Length; i = i + 3)
+					{
+						if (activeValues >= valuesCollection[i] && activeValues <= valuesCollection[i + 1])
+						{
+							retVal = valuesCollection[i + 2];
+							break;
+						}
+					}
+				}
+				if (retVal == 0.0)
+				{
+					retVal = 1000;
+				}
+			}
+
+			return retVal;
+		}
+
+		#endregion
+	}
+
+	public class PdfAnsiTrueTypeFont : PdfTrueTypeFont
+	{
+		#region internal constructors
+
+		internal PdfAnsiTrueTypeFont(PdfCosDictionary activeValues, bool lastUri)
+			: base(activeValues, lastUri)
+		{
+		}
+
+		#endregion
+
+		#region public constructors
+
+		public PdfAnsiTrueTypeFont(Stream stream, double size, bool embed)
+			: base(stream, size, embed, false)
+		{
+		}
+
+		public PdfAnsiTrueTypeFont(Stream stream, int index, double size, bool embed)
+			: base(stream, index, size, embed, false)
+		{
+		}
+
+		public PdfAnsiTrueTypeFont(PdfAnsiTrueTypeFont font)
+			: base(font)
+		{
+		}
+
+		public PdfAnsiTrueTypeFont(PdfAnsiTrueTypeFont font, double size)
+			: this(font)
+		{
+			Size = size;
+		}
+
+		#endregion
+	}
+}

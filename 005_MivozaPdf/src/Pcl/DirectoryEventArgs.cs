@@ -1,0 +1,82 @@
+namespace Mivoza.Pdf.Pcl
+{
+    using Mivoza.Pdf.Core;
+    using System.IO;
+    using Mivoza.Pdf.Core.Cos;
+
+    /// <summary>
+    /// DCT filter utility.
+    /// </summary>
+    internal class DirectoryEventArgs
+    {
+        PdfCosDictionary activeValues;
+
+        bool lastUri;
+
+        bool activeGenerator;
+
+        /// <summary>
+        /// Initializes new instance of the filter.
+        /// </summary>
+        /// <param name="activeValues">Filter parameters.</param>
+        internal DirectoryEventArgs(PdfCosDictionary activeValues)
+        {
+            this.activeValues = activeValues;
+
+            if (this.activeValues != null)
+            {
+                this.activeValues.TestProcess("/ColorSpace", string.Empty);
+                lastUri = OrderDrive(this.activeValues);
+            }
+        }
+
+        internal bool NavigateClient
+        {
+            get
+            {
+                return activeGenerator;
+            }
+            set
+            {
+                activeGenerator = value;
+            }
+        }
+
+        bool OrderDrive(PdfCosDictionary activeValues)
+        {
+            bool value = false;
+
+            PdfCosName colorSpaceName = activeValues[PdfNames.ColorSpace] as PdfCosName;
+            if (colorSpaceName != null)
+            {
+                value = (colorSpaceName.Value == "/DeviceCMYK" || colorSpaceName.Value == "/CMYK");
+            }
+            else
+            {
+                PdfCosArray colorSpaceCosArray = activeValues[PdfNames.ColorSpace] as PdfCosArray;
+                if (colorSpaceCosArray != null && colorSpaceCosArray.Length > 0)
+                {
+                    colorSpaceName = colorSpaceCosArray[0] as PdfCosName;
+                    if (colorSpaceName != null && colorSpaceName.Value == "/ICCBased")
+                    {
+                        PdfCosStream iccStmObj = colorSpaceCosArray[1] as PdfCosStream;
+                        if (iccStmObj != null)
+                        {
+                            value = (iccStmObj.SaveDevice(PdfNames.N, 0) == 4);
+                        }
+                    }
+                }
+            }
+
+            return value;
+        }
+
+        internal void ChangeToolbar(Stream activeValues, PdfStream lastUri, bool activeGenerator)
+        {
+            ActivatorSettings metafunctionDecoder = new ActivatorSettings(activeValues);
+            metafunctionDecoder.CloseView(this.lastUri);
+
+            metafunctionDecoder.OpenToolbox(lastUri, activeGenerator);
+        }
+    }
+}

@@ -1,0 +1,84 @@
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.Pcl
+{
+	/// <summary>
+	/// Media clip entry wrapping a dictionary whose S is MCD; the data source stays in step with
+	/// the D entry whenever set through ChangeToolbar.
+	/// </summary>
+	internal class DriveEventArgs
+	{
+		private PdfCosDictionaryContainer activeValues;
+		private TreeNodeOptions            lastUri;
+
+		internal DriveEventArgs()
+		{
+			this.activeValues = new PdfCosDictionaryContainer();
+			this.activeValues[PdfNames.S] = PdfNames.MCD;
+			PdfCosDictionary asset = new PdfCosDictionary();
+			// New clips always start with the temporary-access permission TEMPACCESS under P/TF.
+			asset[PdfNames.TF] = new PdfCosString("TEMPACCESS");
+			this.activeValues[PdfNames.P] = asset;
+		}
+
+		internal PdfCosDictionaryContainer PrintServer
+		{
+			get
+			{
+				return this.activeValues;
+			}
+			set
+			{
+				this.activeValues = value;
+			}
+		}
+
+		internal string NavigateClient
+		{
+			get
+			{
+				// A missing name reads back as an empty string rather than null.
+				return this.activeValues.TestProcess("/N", "");
+			}
+			set
+			{
+				this.activeValues[PdfNames.N] = new PdfCosString(value);
+			}
+		}
+
+		public string OrderDrive
+		{
+			get
+			{
+				return this.activeValues.TestProcess("/CT", "");
+			}
+			set
+			{
+				this.activeValues[PdfNames.CT] = new PdfCosString(value);
+			}
+		}
+
+		internal TreeNodeOptions ChangeToolbar
+		{
+			get
+			{
+				return this.lastUri;
+			}
+			set
+			{
+				this.lastUri = value;
+				// Clearing the source also clears D, so the dictionary never points at a stale
+				// source.
+				if (this.lastUri != null)
+				{
+					this.activeValues[PdfNames.D] = (PdfCosObject)this.lastUri.PrintServer;
+				}
+				else
+				{
+					this.activeValues[PdfNames.D] = null;
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace Mivoza.Pdf.Pcl
+{
+	internal enum IconEventArgs
+	{
+		activeValues,
+		lastUri,
+		activeGenerator,
+	}
+}

@@ -1,0 +1,38 @@
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.Pcl
+{
+	/// <summary>
+	/// Wraps an arbitrary object but always writes "null", whatever it holds.
+	/// </summary>
+	internal class LineProvider : PdfCosObject
+	{
+		private object urlHeader;
+
+		internal LineProvider()
+		{
+		}
+
+		internal LineProvider(object activeValues)
+		{
+			urlHeader = activeValues;
+		}
+
+		internal object FindDisk
+		{
+			get { return urlHeader; }
+			set { urlHeader = value; }
+		}
+
+		public virtual string RemoveMethod()
+		{
+			return "null";
+		}
+
+		internal override void CloseStub(StoreManager activeValues, long lastUri)
+		{
+			FileInfo.NavigateClient(activeValues.RegisterXmlFile, "null");
+		}
+	}
+}

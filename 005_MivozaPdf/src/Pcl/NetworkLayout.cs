@@ -1,0 +1,12 @@
+namespace Mivoza.Pdf.Pcl
+{
+	internal enum NetworkLayout
+	{
+		activeValues,
+		lastUri,
+		activeGenerator,
+		nameCollection,
+		activePath,
+		optionsDisposed
+	}
+}

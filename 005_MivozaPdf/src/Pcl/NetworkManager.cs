@@ -1,0 +1,11 @@
+namespace Mivoza.Pdf.Pcl
+{
+	internal enum NetworkManager
+	{
+		activeValues,
+		lastUri,
+		activeGenerator,
+		nameCollection,
+		activePath
+	}
+}

@@ -1,0 +1,327 @@
+using System;
+
+namespace Mivoza.Pdf.Pcl
+{
+	internal class PathService
+	{
+
+		private static readonly int ServiceValue = 588;
+		private const int LocalizationRange = 44032;
+		internal static string RegisterXmlFile(string InputString)
+		{
+			// Korean syllables split arithmetically; other characters use the decomposition table.
+			// Output is then reordered and recomposed, so the sequence matters.
+			System.Text.StringBuilder OutputString = new System.Text.StringBuilder();
+			for (int I = 0; I < InputString.Length; I++)
+			{
+				char C = InputString[I];
+
+				// Only code points below 55204 are real syllables; OpenDialog returns any others
+				// in this range unchanged.
+				if (C >= LocalizationRange && C <= 55215)
+				{
+					OutputString.Append(OpenDialog(C));
+				}
+				else
+				{
+					int Pos = InsertActivity(C);
+
+					if (Pos == -1)
+					{
+						OutputString.Append(C);
+					}
+					else
+					{
+						OutputString.Append(PluginManager.activeValues[Pos]);
+					}
+				}
+			}
+
+			// Marks must be in canonical order before composing, because the blocking test below
+			// compares neighbouring classes.
+			SelectConfig(OutputString);
+
+			// last is the index of the most recent starter, meaning class 0, that later characters
+			// may combine with.
+			int order = 0;
+			int last = 0;
+			for (int I = 0; I < OutputString.Length; I++)
+			{
+				int order1 = ReplaceDatabase(OutputString[I]);
+				if (I > 0)
+				{
+					// A mark is blocked when the previous mark has the same nonzero class. Class 0
+					// after class 0 may still combine, as with Hangul jamo.
+					if (order == 0 || order != order1)
+					{
+						char E = OutputString[last];
+						char V = OutputString[I];
+						int com = ToggleDrive(E, V);
+						if (com != -1)
+						{
+							OutputString[last] = (char)com;
+							OutputString.Remove(I, 1);
+							// After removing the merged character, step back and recompute the
+							// class of the preceding character, so the next character is tested
+							// against the new composite.
+							I--;
+							if (I == last)
+							{
+								order = 0;
+							}
+							else
+							{
+								order = ReplaceDatabase(OutputString[I - 1]);
+							}
+							continue;
+						}
+					}
+				}
+
+				if (order1 == 0)
+				{
+					last = I;
+				}
+
+				order = order1;
+			}
+
+			return OutputString.ToString();
+		}
+
+		/// <summary>
+		/// 19 leading consonants times 588 gives 11172 precomposed syllables.
+		/// </summary>
+		private static readonly int SelectCategory = ActivePath * ServiceValue;
+		private const int LastUri = 4352;
+		private const int ActiveGenerator = 4449;
+		private const int NameCollection = 4519;
+		private const int ActivePath = 19;
+		private const int OptionsDisposed = 21;
+		private const int NextMessage = 28;
+		private static int InsertActivity(char InputByte)
+		{
+			// Binary search over pairs of code and index. Keys must be sorted ascending. Returns
+			// -1 when absent.
+			int From = 0;
+			int To = PartitionType.activeValues.Length / 2;
+
+			while (true)
+			{
+				int Mid = (From + To) / 2;
+
+				int k = (int)PartitionType.activeValues[Mid * 2];
+				if (InputByte == k)
+				{
+					return PartitionType.activeValues[(Mid * 2) + 1];
+				}
+
+				// no match
+				if (Mid == From)
+				{
+					return -1;
+				}
+
+				if (InputByte > k)
+				{
+					From = Mid;
+				}
+				else
+				{
+					To = Mid;
+				}
+			}
+		}
+
+		private static int ReplaceDatabase(char InputByte)
+		{
+			// Two-level lookup: the high byte picks a page, the low byte picks the class. A page
+			// of -1 means class 0 for the whole page.
+			int Parent = InputByte >> 8;
+			int LastParent = InputByte & 255;
+
+			int Value = ActivityOptions.lastUri[Parent];
+
+			if (Value > -1)
+			{
+				return ActivityOptions.activeValues[Value, LastParent];
+			}
+
+			return 0;
+		}
+
+		private static void SelectConfig(System.Text.StringBuilder InputString)
+		{
+			bool Sorted = false;
+			while (!Sorted)
+			{
+				Sorted = true;
+				int num = 0;
+				if (InputString.Length > 0)
+				{
+					num = ReplaceDatabase(InputString[0]);
+				}
+
+				for (int I = 0; I < InputString.Length - 1; I++)
+				{
+					int num1 = ReplaceDatabase(InputString[I + 1]);
+					// Class 0 characters never move. They act as barriers between runs of marks.
+					if (!(num1 == 0 || (int)num <= num1))
+					{
+						int z = I + 1;
+						// Insertion step: move the mark left past every higher-class mark. Equal
+						// classes keep their relative order.
+						while (true)
+						{
+							if (z <= 0)
+							{
+								break;
+							}
+
+							if (ReplaceDatabase(InputString[z - 1]) <= num1)
+							{
+								break;
+							}
+
+							char switchnum = InputString[z];
+							InputString[z] = InputString[z - 1];
+							InputString[z - 1] = switchnum;
+							Sorted = false;
+							z--;
+						}
+						num1 = num;
+					}
+					num = num1;
+				}
+			}
+		}
+
+		private static int HidePage(char InputByte)
+		{
+			int Parent = InputByte >> 8;
+
+			if (Parent >= SolutionSet.nextMessage.Length)
+			{
+				return -1;
+
+			}
+			int ParentLine = SolutionSet.nextMessage[Parent];
+
+			if (ParentLine == -1)
+			{
+				return -1;
+			}
+
+			int Value = SolutionSet.rootOutput[ParentLine, InputByte & 255];
+
+			return Value;
+		}
+
+		private static int ToggleDrive(char E, char V)
+		{
+			int com = CleanStub(E, V);
+			if (com != -1)
+			{
+				return com;
+			}
+			int Pos = HidePage(E);
+			if (Pos >= SolutionSet.activePath && Pos < SolutionSet.optionsDisposed)
+			{
+				if (V == SolutionSet.lastUri[Pos - SolutionSet.activePath, 0])
+				{
+					return SolutionSet.lastUri[Pos - SolutionSet.activePath, 1];
+				}
+				else
+				{
+					return -1;
+				}
+			}
+			int Pos1 = HidePage(V);
+			if (Pos1 >= SolutionSet.optionsDisposed)
+			{
+				if (E == SolutionSet.activeGenerator[Pos1 - SolutionSet.optionsDisposed, 0])
+				{
+					return SolutionSet.activeGenerator[Pos1 - SolutionSet.optionsDisposed, 1];
+				}
+				else
+				{
+					return -1;
+				}
+			}
+
+			if (Pos >= 0 && Pos < SolutionSet.nameCollection && Pos1 >= SolutionSet.nameCollection && Pos1 < SolutionSet.activePath)
+			{
+				char[] res = SolutionSet.activeValues[Pos];
+				int cm = Pos1 - SolutionSet.nameCollection;
+				if (cm < res.Length)
+				{
+					char r = res[cm];
+					if (r == 0)
+					{
+						return -1;
+					}
+					return r;
+				}
+			}
+
+			return -1;
+		}
+
+		private static string OpenDialog(char TheBuffer)
+		{
+			int TheData = (int)TheBuffer - LocalizationRange;
+
+			if (TheData < 0 || TheData >= SelectCategory)
+			{ // outside of Hangul syllables
+				return TheBuffer.ToString();
+			}
+
+			System.Text.StringBuilder buffer = new System.Text.StringBuilder();
+
+			// Example: 44032 + 1 gives TheData 1, which decomposes to 4352, 4449 and 4520.
+			int Field1 = LastUri + TheData / ServiceValue;
+			int Field2 = ActiveGenerator + (TheData % ServiceValue) / NextMessage;
+			int Field3 = NameCollection + (TheData % NextMessage);
+
+
+			buffer.Append((char)Field1);
+			buffer.Append((char)Field2);
+			// A trailing index of 0 means no final consonant, so only two jamo are emitted.
+			if (Field3 != NameCollection)
+			{
+				buffer.Append((char)Field3);
+			}
+
+			return buffer.ToString();
+		}
+		private static int CleanStub(char InputByte, char Type)
+		{
+			int ch = (int)(InputByte - LastUri);
+			if (0 <= ch && ch < ActivePath)
+			{
+				int cr = Type - ActiveGenerator;
+				if (0 <= cr && cr < OptionsDisposed)
+				{
+					// Leading plus vowel form a syllable with no final. Example: 4352 and 4449
+					// give 44032.
+					return LocalizationRange + (ch * OptionsDisposed + cr) * NextMessage;
+				}
+			}
+			ch = InputByte - LocalizationRange;
+			// Only syllables without a final, a multiple of 28, may take a trailing consonant.
+			if (0 <= ch && ch < SelectCategory && ch % NextMessage == 0)
+			{
+				int htofl = Type - NameCollection;
+				if (0 <= htofl && htofl <= NextMessage)
+				{
+					return InputByte + htofl;
+				}
+			}
+			return -1;
+		}
+
+        public PathService()
+        {
+        }
+    }
+}

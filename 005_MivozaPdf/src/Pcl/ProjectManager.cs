@@ -1,0 +1,95 @@
+using System;
+
+namespace Mivoza.Pdf.Pcl
+{
+    /// <summary>
+    /// A growable array of bytes.
+    /// </summary>
+    internal sealed class ProjectManager
+    {
+        private const int CHUNK_SIZE = 32;
+
+        private byte[] bytes;
+        private int count;
+
+        internal ProjectManager()
+        {
+            bytes = null;
+            count = 0;
+        }
+
+        internal ProjectManager(int size)
+        {
+            bytes = new byte[size];
+            // count equals size, so the zeroed bytes count as content and CheckQueue appends after
+            // them.
+            count = size;
+        }
+
+        internal ProjectManager(byte[] bytes)
+        {
+            // Keeps the caller's array itself, so OrderDrive writes show up there until CheckQueue
+            // grows the storage.
+            this.bytes = bytes;
+            count = this.bytes.Length;
+        }
+
+        internal int NavigateClient(int index)
+        {
+            // Reads the byte as unsigned, so the result is 0..255.
+            return bytes[index] & 0xff;
+        }
+
+        internal void OrderDrive(int index, int value)
+        {
+            bytes[index] = (byte) value;
+        }
+
+        internal int ChangeToolbar()
+        {
+            return count;
+        }
+
+        internal bool InsertClient()
+        {
+            return count == 0;
+        }
+
+        internal void CheckQueue(int value)
+        {
+            if (count == 0 || count >= bytes.Length)
+            {
+                // An empty manager gets at least CHUNK_SIZE bytes. After that, capacity doubles:
+                // 32, then 64.
+                int newSize = Math.Max(CHUNK_SIZE, count << 1);
+                OrderProcess(newSize);
+            }
+            bytes[count] = (byte) value;
+            count++;
+        }
+
+        internal void OrderProcess(int desiredCapacity)
+        {
+            if (bytes == null || bytes.Length < desiredCapacity)
+            {
+                byte[] newArray = new byte[desiredCapacity];
+                if (bytes != null)
+                {
+                    Array.Copy(bytes, 0, newArray, 0, bytes.Length);
+                }
+                bytes = newArray;
+            }
+        }
+
+        internal void OrderDrive(byte[] source, int offset, int length)
+        {
+            // Replaces the contents with a copy of length bytes taken from source at offset.
+            bytes = new byte[length];
+            count = length;
+            for (int i = 0; i < length; i++)
+            {
+                bytes[i] = source[offset + i];
+            }
+        }
+    }
+}

@@ -1,0 +1,30 @@
+namespace Mivoza.Pdf.Pcl
+{
+    /// <summary>
+    /// Symbol whose elements are all one module wide, with a one-module space between them.
+    /// </summary>
+    internal class ServerSite : FileProvider
+    {
+        internal ServerSite()
+        {
+        }
+
+        internal ServerSite(char symbol, int value, byte[] pattern)
+            : base(symbol, value, pattern)
+        {
+        }
+
+        internal override double NavigateClient(double wideRatio)
+        {
+            double pdfBarcode = 0;
+
+            if (activeGenerator != null)
+            {
+                // n elements plus n - 1 gaps: a 4-element pattern is 7 modules wide.
+                pdfBarcode = 2.0 * activeGenerator.Length - 1.0;
+            }
+
+            return pdfBarcode;
+        }
+    }
+}

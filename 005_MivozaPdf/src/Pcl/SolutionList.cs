@@ -1,0 +1,46 @@
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.Pcl {
+    /// <summary>
+    /// Wraps an embedded-files dictionary and its /F stream.
+    /// </summary>
+    internal class SolutionList {
+        PdfCosDictionary dictionary;
+        AssemblyHelper fileStream;
+
+        internal SolutionList() {
+            dictionary = new PdfCosDictionary();
+        }
+
+        internal SolutionList(PdfCosDictionary dictionary) {
+            this.dictionary = dictionary;
+            // The helper exists only when /F is a stream; otherwise NavigateClient stays null.
+            PdfCosStream stream = dictionary[PdfNames.F] as PdfCosStream;
+            if (stream != null) {
+                fileStream = new AssemblyHelper(stream);
+            }
+        }
+
+        internal PdfCosDictionary PrintServer {
+            get {
+                return dictionary;
+            }
+        }
+
+        internal AssemblyHelper NavigateClient {
+            get {
+                return fileStream;
+            }
+            set {
+                fileStream = value;
+                // Setting null also clears /F so the dictionary matches the wrapper.
+                if (fileStream != null) {
+                    dictionary[PdfNames.F] = fileStream.SplitPage;
+                } else {
+                    dictionary[PdfNames.F] = null;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,80 @@
+using System;
+
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.Pcl {
+    internal class TreeNodeOptions {
+        PdfCosDictionary fileSpec;
+        SolutionList embeddedFile;
+
+        /// <summary>
+        /// A new file spec is tagged with /Type /Filespec; a wrapped one is left as it is.
+        /// </summary>
+        internal TreeNodeOptions() : this(new PdfCosDictionaryContainer()) {
+            fileSpec[PdfNames.Type] = PdfNames.Filespec;
+        }
+        internal TreeNodeOptions(PdfCosDictionary fileSpec) {
+            this.fileSpec = fileSpec;
+            PdfCosDictionary embeddedFiles = fileSpec[PdfNames.EF] as PdfCosDictionary;
+            if (embeddedFiles != null) {
+                embeddedFile = new SolutionList(embeddedFiles);
+            }
+        }
+
+        internal PdfCosDictionary PrintServer {
+            get {
+                return fileSpec;
+            }
+        }
+
+        internal string NavigateClient {
+            get {
+                // /UF is preferred; /F is the fallback, and the result is empty when both are
+                // missing.
+                string name = fileSpec.TestProcess("/UF", null);
+                if (name == null)
+                {
+                    name = fileSpec.TestProcess("/F", "");
+                }
+                return name;
+            }
+            set {
+                // The same name goes into both /F and /UF so either key reads back the same value.
+                if (string.IsNullOrEmpty(value)) throw new ArgumentNullException("FileName");
+                fileSpec[PdfNames.F] = new PdfCosString(value);
+                fileSpec[PdfNames.UF] = new PdfCosString(value);
+            }
+        }
+
+        internal string OrderDrive {
+            get {
+                return fileSpec.TestProcess("/Desc", "");
+            }
+            set {
+                if (value != null)
+                {
+                    fileSpec[PdfNames.Desc] = new PdfCosString(value);
+                }
+                else {
+                    // Null removes /Desc; reading it then gives an empty string.
+                    fileSpec[PdfNames.Desc] = null;
+                }
+            }
+        }
+
+        internal SolutionList ChangeToolbar {
+            get {
+                return embeddedFile;
+            }
+            set {
+                embeddedFile = value;
+                if (embeddedFile != null) {
+                    fileSpec[PdfNames.EF] = embeddedFile.PrintServer;
+                } else {
+                    fileSpec[PdfNames.EF] = null;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,1592 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Graphics;
+
+namespace Mivoza.Pdf.Pcl
+{
+    /// <summary>
+    /// Writes content stream operators and computes path geometry.
+    /// </summary>
+    internal class TreeNodeSet
+    {
+        /// <summary>
+        /// Rotates the point <c>(C,D)</c> around the center <c>(A,B)</c> by the specified angle.
+        /// </summary>
+        /// <param name="activeValues">The X coordinate of the center.</param>
+        /// <param name="lastUri">The Y coordinate of the center.</param>
+        /// <param name="activeGenerator">The X coordinate of the point.</param>
+        /// <param name="nameCollection">The Y coordinate of the point.</param>
+        /// <param name="activePath">The rotation angle in degrees.</param>
+        /// <param name="optionsDisposed">The X coordinate of the rotated point.</param>
+        /// <param name="nextMessage">The Y coordinate of the rotated point.</param>
+        internal static void Build(double activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, out double optionsDisposed, out double nextMessage)
+        {
+            // These values are overwritten below.
+            optionsDisposed = activeGenerator;
+            nextMessage = nameCollection;
+            // This is the distance from the center to the point. It stays the same under rotation,
+            // so it becomes the radius of the rotated position.
+            var distEnd = Math.Sqrt((activeGenerator - activeValues) * (activeGenerator - activeValues) + (nameCollection - lastUri) * (nameCollection - lastUri));
+            // The Y difference is taken as center minus point, so the angle is measured with Y
+            // growing downward. Adding a positive angle therefore moves the point toward smaller
+            // Y. For example, center (0,0), point (10,0) and an angle of 90 give (0,-10).
+            var deltaAngle = Math.Atan2(lastUri - nameCollection, activeGenerator - activeValues) * 180 / Math.PI;
+
+            deltaAngle += activePath;
+            // Y is subtracted in the next line as well, so it stays consistent with the flipped
+            // angle measured above.
+            optionsDisposed = activeValues + distEnd * Math.Cos(deltaAngle * Math.PI / 180);
+            nextMessage = lastUri - distEnd * Math.Sin(deltaAngle * Math.PI / 180);
+        }
+
+        /// <summary>
+        /// Gets the width or height of the page.
+        /// </summary>
+        /// <param name="activeValues">The bounding box array.</param>
+        /// <returns>Gets the width or height of the page.</returns>
+        internal static double SplitPage(double[] activeValues)
+        {
+            // The bounding box array goes to PdfMatrix, and the size comes from its OrderProcess
+            // result.
+            var nextMessage = new PdfMatrix(activeValues);
+            return nextMessage.OrderProcess();
+        }
+
+        /// <summary>
+        /// Gets the normalization transformation matrix for specified bounding box and page rotation.
+        /// </summary>
+        /// <param name="activeValues">The bounding box of the virtual page.</param>
+        /// <param name="lastUri">The rotation angle of virtual page in degrees.</param>
+        /// <returns>Normalization matrix cm.</returns>
+        internal static double[] PrintServer(double[] activeValues, int lastUri)
+        {
+            // Only rotations of 0, 90, 180 and 270 build a matrix. Any other value, including -90
+            // or 360, returns null, so callers must handle a null result.
+            double[] parentUri = null;
+            switch (lastUri)
+            {
+                case 0:
+                    // The array is read as [llx, lly, urx, ury]. With no rotation, the box is only
+                    // shifted so that its lower left corner lands on the origin. For example, a
+                    // box starting at (10,20) gets a translation of (-10,-20).
+                    parentUri = new double[6] { 1, 0, 0, 1, -activeValues[0], -activeValues[1] };
+                    break;
+
+                case 90:
+                    // For 90 degrees, x' = -y + ury and y' = x - llx. This maps the corner (llx,
+                    // ury) to the origin.
+                    parentUri = new double[6] { 0, 1, -1, 0, activeValues[3], -activeValues[0] };
+                    break;
+
+                case 180:
+                    // For 180 degrees, the page is turned half way and the upper right corner
+                    // (urx, ury) moves to the origin.
+                    parentUri = new double[6] { -1, 0, 0, -1, activeValues[2], activeValues[3] };
+                    break;
+
+                case 270:
+                    // For 270 degrees, x' = y - lly and y' = -x + urx. This maps the corner (urx,
+                    // lly) to the origin.
+                    parentUri = new double[6] { 0, -1, 1, 0, -activeValues[1], activeValues[2] };
+                    break;
+            }
+
+            return parentUri;
+        }
+
+        /// <summary>
+        /// Tests if rectangle has some visible part.
+        /// </summary>
+        /// <param name="activeValues">The bounding rectangle.</param>
+        /// <param name="lastUri">The path.</param>
+        /// <returns><c>true</c> if rectangle has some visible part; otherwise <c>false</c>.</returns>
+        internal static bool NavigateClient(PdfStandardRectangle activeValues, PdfPoint[] lastUri)
+        {
+            // The result is true when clipping the path to the rectangle leaves at least one
+            // vertex. A path lying entirely outside gives false.
+            var activeGenerator = activeValues.OrderDrive(lastUri);
+            return activeGenerator.Length > 0;
+        }
+
+        /// <summary>
+        /// Intersects the rectangle with specified path.
+        /// </summary>
+        /// <param name="activeValues">The bounding rectangle.</param>
+        /// <param name="lastUri">The path.</param>
+        /// <returns>Path polygon.</returns>
+        internal static PdfPoint[] OrderDrive(PdfPoint[] activeValues, PdfPoint[] lastUri)
+        {
+            // The four passes clip one edge each. Each pass takes the previous pass's output, so
+            // the order only decides which boundary is applied first. Point [1] is used as the
+            // upper bound in Y and X, and point [0] as the lower bound. An empty path stays empty
+            // through every pass and gives an empty array.
+            var nextMessage = TreeNodeSet.ChangeToolbar(activeValues[1].Y, new List<PdfPoint>(lastUri));
+            nextMessage = TreeNodeSet.InsertClient(activeValues[1].X, nextMessage);
+            nextMessage = TreeNodeSet.CheckQueue(activeValues[0].Y, nextMessage);
+            nextMessage = TreeNodeSet.OrderProcess(activeValues[0].X, nextMessage);
+            return nextMessage.ToArray();
+        }
+
+        /// <summary>
+        /// Removts all points in the path under the c<paramref name="valueMinY"/>.
+        /// </summary>
+        /// <param name="valueMinY">The boundary.</param>
+        /// <param name="valuesList">The polygon path.</param>
+        /// <returns>Clipped polygon.</returns>
+        private static List<PdfPoint> ChangeToolbar(double activeValues, List<PdfPoint> lastUri)
+        {
+            // This is one clipping step against the line Y = activeValues. Vertices with Y at or
+            // below the line are kept. Each edge runs from a vertex to the next one, and the last
+            // vertex wraps back to the first, so the polygon is treated as closed.
+            var activeGenerator = new List<PdfPoint>();
+            for (var nameCollection = 0; nameCollection < lastUri.Count; nameCollection++)
+            {
+                var activePath = lastUri[nameCollection];
+                var optionsDisposed = nameCollection == lastUri.Count - 1 ? lastUri[0] : lastUri[nameCollection + 1];
+                if (activePath.Y <= activeValues)
+                {
+                    activeGenerator.Add(activePath);
+                }
+
+                // A crossing point is added only when the edge strictly crosses the line. A vertex
+                // lying exactly on the line is already kept by the test above, so it is not added
+                // a second time.
+                if (activePath.Y < activeValues && optionsDisposed.Y > activeValues || activePath.Y > activeValues && optionsDisposed.Y < activeValues)
+                {
+                    // A vertical edge has no finite slope, so the crossing point is built directly
+                    // from its X. Otherwise InsertActivity would divide by an infinite slope.
+                    if (activePath.X == optionsDisposed.X)
+                    {
+                        activeGenerator.Add(new PdfPoint(activePath.X, activeValues));
+                    }
+                    else
+                    {
+                        var nextMessage = TreeNodeSet.InsertActivity(activeValues, activePath, optionsDisposed);
+                        activeGenerator.Add(nextMessage);
+                    }
+                }
+            }
+
+            return activeGenerator;
+        }
+
+        /// <summary>
+        /// Removts all points in the path under the c<paramref name="valueMinX"/>.
+        /// </summary>
+        /// <param name="valueMinX">The boundary.</param>
+        /// <param name="valuesList">The polygon path.</param>
+        /// <returns>Clipped polygon.</returns>
+        private static List<PdfPoint> InsertClient(double activeValues, List<PdfPoint> lastUri)
+        {
+            // This is one clipping step against the line X = activeValues, keeping vertices with X
+            // at or below it. Wrapping from the last vertex to the first closes the polygon.
+            var activeGenerator = new List<PdfPoint>();
+            for (var nameCollection = 0; nameCollection < lastUri.Count; nameCollection++)
+            {
+                var activePath = lastUri[nameCollection];
+                var optionsDisposed = nameCollection == lastUri.Count - 1 ? lastUri[0] : lastUri[nameCollection + 1];
+                if (activePath.X <= activeValues)
+                {
+                    activeGenerator.Add(activePath);
+                }
+
+                // The strict comparisons mean that endpoints sitting on the boundary add no extra
+                // intersection point.
+                if (activePath.X < activeValues && optionsDisposed.X > activeValues || activePath.X > activeValues && optionsDisposed.X < activeValues)
+                {
+                    // A horizontal edge crosses the vertical line at its own Y. Handling it here
+                    // means RegisterXmlFile is never called with a zero slope.
+                    if (activePath.Y == optionsDisposed.Y)
+                    {
+                        activeGenerator.Add(new PdfPoint(activeValues, activePath.Y));
+                    }
+                    else
+                    {
+                        var nextMessage = TreeNodeSet.RegisterXmlFile(activeValues, activePath, optionsDisposed);
+                        activeGenerator.Add(nextMessage);
+                    }
+                }
+            }
+
+            return activeGenerator;
+        }
+
+        /// <summary>
+        /// Removts all points in the path above the c<paramref name="valueMaxY"/>.
+        /// </summary>
+        /// <param name="valueMaxY">The boundary.</param>
+        /// <param name="valuesList">The polygon path.</param>
+        /// <returns>Clipped polygon.</returns>
+        private static List<PdfPoint> CheckQueue(double activeValues, List<PdfPoint> lastUri)
+        {
+            // This is one clipping step against the line Y = activeValues, keeping vertices with Y
+            // at or above it. It mirrors ChangeToolbar.
+            var activeGenerator = new List<PdfPoint>();
+            for (var nameCollection = 0; nameCollection < lastUri.Count; nameCollection++)
+            {
+                var activePath = lastUri[nameCollection];
+                var optionsDisposed = nameCollection == lastUri.Count - 1 ? lastUri[0] : lastUri[nameCollection + 1];
+                if (activePath.Y >= activeValues)
+                {
+                    activeGenerator.Add(activePath);
+                }
+
+                if (activePath.Y > activeValues && optionsDisposed.Y < activeValues || activePath.Y < activeValues && optionsDisposed.Y > activeValues)
+                {
+                    // A vertical edge is handled on its own, for the same reason as in
+                    // ChangeToolbar: its slope would be infinite.
+                    if (activePath.X == optionsDisposed.X)
+                    {
+                        activeGenerator.Add(new PdfPoint(activePath.X, activeValues));
+                    }
+                    else
+                    {
+                        var nextMessage = TreeNodeSet.InsertActivity(activeValues, activePath, optionsDisposed);
+                        activeGenerator.Add(nextMessage);
+                    }
+                }
+            }
+
+            return activeGenerator;
+        }
+
+        /// <summary>
+        /// Removts all points in the path above the c<paramref name="valueMaxX"/>.
+        /// </summary>
+        /// <param name="valueMaxX">The boundary.</param>
+        /// <param name="valuesList">The polygon path.</param>
+        /// <returns>Clipped polygon.</returns>
+        private static List<PdfPoint> OrderProcess(double activeValues, List<PdfPoint> lastUri)
+        {
+            // This is one clipping step against the line X = activeValues, keeping vertices with X
+            // at or above it. It mirrors InsertClient.
+            var activeGenerator = new List<PdfPoint>();
+            for (var nameCollection = 0; nameCollection < lastUri.Count; nameCollection++)
+            {
+                var activePath = lastUri[nameCollection];
+                var optionsDisposed = nameCollection == lastUri.Count - 1 ? lastUri[0] : lastUri[nameCollection + 1];
+                if (activePath.X >= activeValues)
+                {
+                    activeGenerator.Add(activePath);
+                }
+
+                if (activePath.X < activeValues && optionsDisposed.X > activeValues || activePath.X > activeValues && optionsDisposed.X < activeValues)
+                {
+                    // A horizontal edge keeps its own Y at the crossing, which avoids a zero
+                    // slope.
+                    if (activePath.Y == optionsDisposed.Y)
+                    {
+                        activeGenerator.Add(new PdfPoint(activeValues, activePath.Y));
+                    }
+                    else
+                    {
+                        var nextMessage = TreeNodeSet.RegisterXmlFile(activeValues, activePath, optionsDisposed);
+                        activeGenerator.Add(nextMessage);
+                    }
+                }
+            }
+
+            return activeGenerator;
+        }
+
+        /// <summary>
+        /// Creates vertical deviational point.
+        /// </summary>
+        /// <param name="valueX">The X coordinate.</param>
+        /// <param name="valueA">The point A.</param>
+        /// <param name="valueB">The point B.</param>
+        /// <returns></returns>
+        private static PdfPoint RegisterXmlFile(double activeValues, PdfPoint lastUri, PdfPoint activeGenerator)
+        {
+            // This finds where the line through the two points meets the vertical line X =
+            // activeValues. The caller must have ruled out a vertical segment, because
+            // ReplaceDatabase divides by the X difference.
+            double nameCollection, activePath;
+
+            ReplaceDatabase(lastUri, activeGenerator, out nameCollection, out activePath);
+            var optionsDisposed = new PdfPoint();
+            optionsDisposed.X = activeValues;
+            // The crossing uses y = m * x + b. For example, points (0,0) and (10,5) give m = 0.5
+            // and b = 0, so at X = 4 the point is (4, 2).
+            optionsDisposed.Y = nameCollection * activeValues + activePath;
+            return optionsDisposed;
+        }
+
+        /// <summary>
+        /// Creates horizontal deviational point.
+        /// </summary>
+        /// <param name="valueY">The Y coordinate.</param>
+        /// <param name="valueA">The point A.</param>
+        /// <param name="valueB">The point B.</param>
+        /// <returns></returns>
+        private static PdfPoint InsertActivity(double activeValues, PdfPoint lastUri, PdfPoint activeGenerator)
+        {
+            // This finds where the line through the two points meets the horizontal line Y =
+            // activeValues. The caller rules out a vertical segment.
+            double nameCollection, activePath;
+
+            ReplaceDatabase(lastUri, activeGenerator, out nameCollection, out activePath);
+            var optionsDisposed = new PdfPoint();
+            // The crossing uses x = (y - b) / m. The slope is never zero here, because a
+            // horizontal edge cannot strictly cross a horizontal boundary. For example, m = 2 and
+            // b = -3 give x = 2 at Y = 1.
+            optionsDisposed.X = (activeValues - activePath) / nameCollection;
+            optionsDisposed.Y = activeValues;
+            return optionsDisposed;
+        }
+
+        /// <summary>
+        /// Calculates the slope and Y intercept.
+        /// </summary>
+        /// <param name="valueA">The point A.</param>
+        /// <param name="valueB">The point B.</param>
+        /// <param name="valueSlope">The slope.</param>
+        /// <param name="valueYIntercept">The Y intercept.</param>
+        private static void ReplaceDatabase(PdfPoint activeValues, PdfPoint lastUri, out double activeGenerator, out double nameCollection)
+        {
+            // Both values divide by the X difference, so a vertical segment gives an infinite or
+            // NaN result. For example, A(2,1) and B(4,5) give a slope of 2 and an intercept of
+            // (1*4 - 5*2) / 2 = -3.
+            activeGenerator = (lastUri.Y - activeValues.Y) / (lastUri.X - activeValues.X);
+            nameCollection = (activeValues.Y * lastUri.X - lastUri.Y * activeValues.X) / (lastUri.X - activeValues.X);
+        }
+
+        /// <summary>
+        /// Gets the control points of Bezier segment for specified angle.
+        /// </summary>
+        /// <param name="valueX">The X.</param>
+        /// <param name="valueY">The Y.</param>
+        /// <param name="valueWidth">The width.</param>
+        /// <param name="valueHeight">The height.</param>
+        /// <param name="valueAspect">The aspect.</param>
+        /// <param name="valueAngle">The angle.</param>
+        /// <returns>Control points.</returns>
+        internal static double[] SelectConfig(double activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed)
+        {
+            // Segments are at most 90 degrees each, so the cubic approximation stays close to the
+            // true ellipse.
+            double nextMessage;
+            int parentUri;
+
+            if (Math.Abs(optionsDisposed) <= 90)
+            {
+                nextMessage = optionsDisposed;
+                parentUri = 1;
+            }
+            else
+            {
+                // A sweep over 90 degrees is split into equal parts. For example, 200 degrees
+                // gives ceil(200/90) = 3 segments of 66.67 degrees. The sign of the sweep is kept
+                // in nextMessage.
+                parentUri = (int)Math.Ceiling(Math.Abs(optionsDisposed) / 90);
+                nextMessage = optionsDisposed / parentUri;
+            }
+
+            // Each segment takes 8 values: start point, first control point, second control point
+            // and end point, as X,Y pairs.
+            var rootOutput = new double[parentUri * 8];
+
+            // These are the radii. The width and height are the bounding box of the ellipse, not
+            // its radii.
+            var currentOutput = activeGenerator / 2;
+            var valuesCollection = nameCollection / 2;
+            // langId is half the segment angle in radians. (1 - cos) / sin of it equals tan of a
+            // quarter of the segment angle, so cleanSize is 4/3 * tan(angle/4). For 90 degrees
+            // this is about 0.5523.
+            var langId = (double)(nextMessage * Math.PI / 360);
+            // The absolute value makes the handle length positive, and the branch below supplies
+            // the direction. A sweep of zero makes sin zero and the result NaN.
+            var cleanSize = (double)Math.Abs(1.3333333333333333 * (1 - Math.Cos(langId)) / Math.Sin(langId));
+
+            // Calculating Bezier control points for each 90 degree rotation.
+            for (var searchDehaze = 0; searchDehaze < parentUri; searchDehaze++)
+            {
+                // Ellisse center.
+                var monitorCustomOption = activeValues + activeGenerator / 2;
+                // Y values below are subtracted from the center, so the angles increase toward
+                // smaller Y, matching Build.
+                var hand = lastUri + nameCollection / 2;
+
+                // Start angle.
+                var copyMaster = (double)((activePath + searchDehaze * nextMessage) * Math.PI / 180);
+
+                // End angle.
+                var sidebarBase = (double)((activePath + (searchDehaze + 1) * nextMessage) * Math.PI / 180);
+
+                var thumb = (double)Math.Cos(copyMaster);
+                var cellsize = (double)Math.Cos(sidebarBase);
+
+                var orderQueue = (double)Math.Sin(copyMaster);
+                var toto = (double)Math.Sin(sidebarBase);
+                // The direction of the tangent handles depends on the sweep direction. A negative
+                // sweep flips the sign of each handle term.
+                if (nextMessage > 0)
+                {
+                    ////  (rx + r*k*sin(a1), ry + r/k*cos(a1)) equation of the Ellipse; k - aspect ratio
+                    ////  (rx + r*k*sin(Math.PI/2 - a1), ry + r/k*cos(Math.PI/2 - a1)) equation of the derivation value
+
+                    rootOutput[8 * searchDehaze] = monitorCustomOption + currentOutput * thumb;
+                    rootOutput[8 * searchDehaze + 1] = hand - valuesCollection * orderQueue;
+                    rootOutput[8 * searchDehaze + 2] = monitorCustomOption + currentOutput * (thumb - cleanSize * orderQueue);
+                    rootOutput[8 * searchDehaze + 3] = hand - valuesCollection * (orderQueue + cleanSize * thumb);
+                    rootOutput[8 * searchDehaze + 4] = monitorCustomOption + currentOutput * (cellsize + cleanSize * toto);
+                    rootOutput[8 * searchDehaze + 5] = hand - valuesCollection * (toto - cleanSize * cellsize);
+                    rootOutput[8 * searchDehaze + 6] = monitorCustomOption + currentOutput * cellsize;
+                    rootOutput[8 * searchDehaze + 7] = hand - valuesCollection * toto;
+                }
+                else
+                {
+                    ////  v2.1 (rx + r*k*sin(a1), ry - r/k*cos(a1)) equation of the Ellipse; k - aspect ratio
+                    ////  v2.2 (rx + r*k*sin(Math.PI/2 - a1), ry - r/k*cos(Math.PI/2 - a1)) equation of the derivation
+
+                    rootOutput[8 * searchDehaze] = monitorCustomOption + currentOutput * thumb;
+                    rootOutput[8 * searchDehaze + 1] = hand - valuesCollection * orderQueue;
+                    rootOutput[8 * searchDehaze + 2] = monitorCustomOption + currentOutput * (thumb + cleanSize * orderQueue);
+                    rootOutput[8 * searchDehaze + 3] = hand - valuesCollection * (orderQueue - cleanSize * thumb);
+                    rootOutput[8 * searchDehaze + 4] = monitorCustomOption + currentOutput * (cellsize - cleanSize * toto);
+                    rootOutput[8 * searchDehaze + 5] = hand - valuesCollection * (toto + cleanSize * cellsize);
+                    rootOutput[8 * searchDehaze + 6] = monitorCustomOption + currentOutput * cellsize;
+                    rootOutput[8 * searchDehaze + 7] = hand - valuesCollection * toto;
+                }
+            }
+
+            return rootOutput;
+        }
+
+        /// <summary>
+        /// Writes the transformation for the specified rotation.
+        /// </summary>
+        /// <param name="valueStream">The stream to write path in.</param>
+        /// <param name="valueX">The X.</param>
+        /// <param name="valueY">The Y.</param>
+        /// <param name="valueWidth">The width.</param>
+        /// <param name="valueHeight">The height.</param>
+        /// <param name="valueRotation">The rotation angle in degrees.</param>
+        internal static void HidePage(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, int optionsDisposed)
+        {
+            // Each cm is concatenated onto the current matrix, so the order of the writes matters.
+            // The translation comes first, then the rotation, then the vertical flip. Rotations
+            // other than 0, 90, 180, 270 and -90 write nothing.
+            if (optionsDisposed == 0)
+            {
+                FileInfo.NavigateClient(activeValues, "1 0 0 1 ");
+                // The origin is moved to (x, y + height). The flip that follows makes the content
+                // run downward from there.
+                FileInfo.InsertClient(activeValues, lastUri, activePath);
+                FileInfo.NavigateClient(activeValues, "cm\n");
+                FileInfo.NavigateClient(activeValues, "1 0 0 -1 0 0 cm\n");
+            }
+
+            if (optionsDisposed == 90)
+            {
+                FileInfo.NavigateClient(activeValues, "1 0 0 1 ");
+                // For 90 degrees, the origin is moved to (x, y) before the quarter turn and the
+                // flip.
+                FileInfo.InsertClient(activeValues, lastUri, activeGenerator);
+                FileInfo.NavigateClient(activeValues, "cm\n");
+
+                FileInfo.NavigateClient(activeValues, "0 1 -1 0 0 0 cm\n");
+                FileInfo.NavigateClient(activeValues, "1 0 0 -1 0 0 cm\n");
+            }
+
+            if (optionsDisposed == 180)
+            {
+                FileInfo.NavigateClient(activeValues, "1 0 0 1 ");
+                // For 180 degrees, the origin is (x + width, y), and only X is mirrored. No
+                // separate vertical flip is written.
+                FileInfo.InsertClient(activeValues, nameCollection, activeGenerator);
+                FileInfo.NavigateClient(activeValues, "cm\n");
+
+                FileInfo.NavigateClient(activeValues, "-1 0 0 1 0 0 cm\n");
+            }
+
+            // -90 is handled the same way as 270.
+            if (optionsDisposed == 270 || optionsDisposed == -90)
+            {
+                FileInfo.NavigateClient(activeValues, "1 0 0 1 ");
+                // The origin is (x + width, y + height) before the three-quarter turn and the
+                // flip.
+                FileInfo.InsertClient(activeValues, nameCollection, activePath);
+                FileInfo.NavigateClient(activeValues, "cm\n");
+
+                FileInfo.NavigateClient(activeValues, "0 -1 1 0 0 0 cm\n");
+                FileInfo.NavigateClient(activeValues, "1 0 0 -1 0 0 cm\n");
+            }
+        }
+
+        /// <summary>
+        /// Sets line width.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        /// <param name="valueLineWidth"></param>
+        internal static void ToggleDrive(Stream activeValues, double lastUri)
+        {
+            FileInfo.InsertClient(activeValues, lastUri);
+            FileInfo.NavigateClient(activeValues, "w\n");
+        }
+
+        /// <summary>
+        /// Sets miter limit.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        /// <param name="valueArgument"></param>
+        internal static void OpenDialog(Stream activeValues, double lastUri)
+        {
+            FileInfo.InsertClient(activeValues, lastUri);
+            FileInfo.NavigateClient(activeValues, "M\n");
+        }
+
+        /// <summary>
+        /// Sets line cap style.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        /// <param name="valueArgument"></param>
+        internal static void CleanStub(Stream activeValues, int lastUri)
+        {
+            FileInfo.InsertClient(activeValues, lastUri);
+            FileInfo.NavigateClient(activeValues, "J\n");
+        }
+
+        /// <summary>
+        /// Sets line join style.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        /// <param name="valueLineJoin"></param>
+        internal static void LoadSolution(Stream activeValues, int lastUri)
+        {
+            FileInfo.InsertClient(activeValues, lastUri);
+            FileInfo.NavigateClient(activeValues, "j\n");
+        }
+
+        /// <summary>
+        /// Sets dash pattern and dash pattern phase.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        /// <param name="valueDashPattern"></param>
+        /// <param name="valueDashPatternPhase"></param>
+        internal static void NavigateTreeNode(Stream activeValues, double[] lastUri, double activeGenerator)
+        {
+            // A null pattern writes an empty dash array with phase 0, which draws a solid line.
+            if (lastUri == null)
+            {
+                FileInfo.NavigateClient(activeValues, "[] 0 d\n");
+            }
+            else
+            {
+                FileInfo.NavigateClient(activeValues, "[");
+                FileInfo.InsertClient(activeValues, lastUri);
+                FileInfo.NavigateClient(activeValues, "] ");
+                FileInfo.InsertClient(activeValues, activeGenerator);
+                FileInfo.NavigateClient(activeValues, "d\n");
+            }
+        }
+
+        /// <summary>
+        /// Concatenates the transformation matrix.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        /// <param name="valueA"></param>
+        /// <param name="valueB"></param>
+        /// <param name="valueC"></param>
+        /// <param name="valueD"></param>
+        /// <param name="valueE"></param>
+        /// <param name="valueF"></param>
+        internal static void RegisterBookmark(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed, double nextMessage)
+        {
+            // The six values follow the cm operand order a b c d e f.
+            FileInfo.InsertClient(activeValues, lastUri, activeGenerator, nameCollection, activePath, optionsDisposed, nextMessage);
+            FileInfo.NavigateClient(activeValues, "cm\n");
+        }
+
+        /// <summary>
+        /// Sets the graphics state of the content stream to the one in resource dictionary.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        /// <param name="valueGsName"></param>
+        internal static void PublishNode(Stream activeValues, string lastUri)
+        {
+            FileInfo.NavigateClient(activeValues, lastUri);
+            FileInfo.NavigateClient(activeValues, " gs\n");
+        }
+
+        /// <summary>
+        /// Saves graphics state including the clip.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        internal static void HideOptions(Stream activeValues)
+        {
+            FileInfo.NavigateClient(activeValues, "q\n");
+        }
+
+        /// <summary>
+        /// Restores graphics state including the clip.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        internal static void ViewConnection(Stream activeValues)
+        {
+            FileInfo.NavigateClient(activeValues, "Q\n");
+        }
+
+        /// <summary>
+        /// Sets content clip to the path and ends the path.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        internal static void DisableAssistant(Stream activeValues)
+        {
+            // The clip operator does not end the path by itself, so n follows it. Without n, the
+            // clip path would still be open for the next painting operator.
+            FileInfo.NavigateClient(activeValues, "W\nn\n");
+        }
+
+        /// <summary>
+        /// Sets content clip to the path using even-odd rule and ends the path.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        internal static void HideActivity(Stream activeValues)
+        {
+            // This is the even-odd version of the same clip-then-end sequence.
+            FileInfo.NavigateClient(activeValues, "W*\nn\n");
+        }
+
+        /// <summary>
+        /// Sets color space of a stroke path.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        /// <param name="valueColorSpace"></param>
+        internal static void ChangeDatabase(Stream activeValues, string lastUri)
+        {
+            FileInfo.NavigateClient(activeValues, lastUri);
+            FileInfo.NavigateClient(activeValues, " CS\n");
+        }
+
+        /// <summary>
+        /// Sets color space of a fill path.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        /// <param name="valueColorSpace"></param>
+        internal static void ViewLine(Stream activeValues, string lastUri)
+        {
+            FileInfo.NavigateClient(activeValues, lastUri);
+            FileInfo.NavigateClient(activeValues, " cs\n");
+        }
+
+        /// <summary>
+        /// Sets color of a stroke path.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        /// <param name="valueColorSpace"></param>
+        /// <param name="valueArgument1"></param>
+        /// <param name="valueArgument2"></param>
+        /// <param name="valueArgument3"></param>
+        internal static void EnableEmulator(Stream activeValues, PdfColorSpace lastUri, double[] activeGenerator, int nameCollection, int activePath)
+        {
+            FileInfo.InsertClient(activeValues, activeGenerator, nameCollection, activePath);
+            // The operator text comes from the colour space, so the same components can be written
+            // for any colour space's stroke operator.
+            FileInfo.NavigateClient(activeValues, lastUri.LoadSolution + "\n");
+        }
+
+        /// <summary>
+        /// Sets color of a stroke path with specified arguments.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        /// <param name="valueColorSpace"></param>
+        /// <param name="valuePatternName"></param>
+        /// <param name="valueArgument1"></param>
+        /// <param name="valueArgument2"></param>
+        /// <param name="valueArgument3"></param>
+        internal static void BuildStore(Stream activeValues, PdfColorSpace lastUri, string activeGenerator, double[] nameCollection, int activePath, int optionsDisposed)
+        {
+            // For SCN, the components come before the pattern name. Either part may be null; with
+            // both null, only the operator is written.
+            if (nameCollection != null)
+            {
+                FileInfo.InsertClient(activeValues, nameCollection, activePath, optionsDisposed);
+            }
+
+            // The pattern name is written as given, so it must already carry its leading slash.
+            if (activeGenerator != null)
+            {
+                FileInfo.NavigateClient(activeValues, activeGenerator + " ");
+            }
+
+            FileInfo.NavigateClient(activeValues, "SCN\n");
+        }
+
+        /// <summary>
+        /// Sets color of a fill path.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        /// <param name="valueColorSpace"></param>
+        /// <param name="valueArgument1"></param>
+        /// <param name="valueArgument2"></param>
+        /// <param name="valueArgument3"></param>
+        internal static void CloseStub(Stream activeValues, PdfColorSpace lastUri, double[] activeGenerator, int nameCollection, int activePath)
+        {
+            FileInfo.InsertClient(activeValues, activeGenerator, nameCollection, activePath);
+            // The fill operator text comes from the colour space, matching EnableEmulator for
+            // strokes.
+            FileInfo.NavigateClient(activeValues, lastUri.NavigateTreeNode + "\n");
+        }
+
+        /// <summary>
+        /// Sets color of a fill path.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        /// <param name="valueColorSpace"></param>
+        /// <param name="valueArgument1"></param>
+        /// <param name="valueArgument2"></param>
+        /// <param name="valueArgument3"></param>
+        internal static void CheckCondition(Stream activeValues, PdfColorSpace lastUri, string activeGenerator, double[] nameCollection, int activePath, int optionsDisposed)
+        {
+            // The components come first and then the pattern name, as in BuildStore but ending
+            // with the fill operator scn.
+            if (nameCollection != null)
+            {
+                FileInfo.InsertClient(activeValues, nameCollection, activePath, optionsDisposed);
+            }
+
+            if (activeGenerator != null)
+            {
+                FileInfo.NavigateClient(activeValues, activeGenerator + " ");
+            }
+
+            FileInfo.NavigateClient(activeValues, "scn\n");
+        }
+
+        /// <summary>
+        /// Strokes path.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        internal static void BatchBuildFile(Stream activeValues)
+        {
+            FileInfo.NavigateClient(activeValues, "S\n");
+        }
+
+        /// <summary>
+        /// Fill path using nonzero winding number rule.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        internal static void ReplaceOptions(Stream activeValues)
+        {
+            FileInfo.NavigateClient(activeValues, "f\n");
+        }
+
+        /// <summary>
+        /// Fill path using even-odd rule.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        internal static void RemoveMethod(Stream activeValues)
+        {
+            FileInfo.NavigateClient(activeValues, "f*\n");
+        }
+
+        /// <summary>
+        /// Fill and stroke path using non-zero winding number rule.
+        /// </summary>
+        internal static void ViewDialog(Stream activeValues)
+        {
+            FileInfo.NavigateClient(activeValues, "B\n");
+        }
+
+        /// <summary>
+        /// Fill and stroke path using even-odd rule.
+        /// </summary>
+        internal static void RegisterConnection(Stream activeValues)
+        {
+            FileInfo.NavigateClient(activeValues, "B*\n");
+        }
+
+        /// <summary>
+        /// Ends path without filling or stroking.
+        /// </summary>
+        internal static void RemoveComponent(Stream activeValues)
+        {
+            FileInfo.NavigateClient(activeValues, "n\n");
+        }
+
+        /// <summary>
+        /// Shades clip region using specified shading name.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        /// <param name="valueShadingName"></param>
+        internal static void DisablePciture(Stream activeValues, string lastUri)
+        {
+            FileInfo.NavigateClient(activeValues, lastUri);
+            FileInfo.NavigateClient(activeValues, " sh\n");
+        }
+
+        /// <summary>
+        /// Closes path.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        internal static void CopyDeployment(Stream activeValues)
+        {
+            FileInfo.NavigateClient(activeValues, "h\n");
+        }
+
+        /// <summary>
+        /// Begins new subpath at the specified point.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        /// <param name="valueX"></param>
+        /// <param name="valueY"></param>
+        internal static void QuoteConfig(Stream activeValues, double lastUri, double activeGenerator)
+        {
+            FileInfo.InsertClient(activeValues, lastUri, activeGenerator);
+            FileInfo.NavigateClient(activeValues, "m\n");
+        }
+
+        /// <summary>
+        /// Appends path with line.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        /// <param name="valueX"></param>
+        /// <param name="valueY"></param>
+        internal static void EnableDockingPane(Stream activeValues, double lastUri, double activeGenerator)
+        {
+            FileInfo.InsertClient(activeValues, lastUri, activeGenerator);
+            FileInfo.NavigateClient(activeValues, "l\n");
+        }
+
+        /// <summary>
+        /// Appends path with Bezier(with 4 control points) segment.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        /// <param name="valueX1"></param>
+        /// <param name="valueY1"></param>
+        /// <param name="valueX2"></param>
+        /// <param name="valueY2"></param>
+        /// <param name="valueX3"></param>
+        /// <param name="valueY3"></param>
+        internal static void EditBookmark(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed, double nextMessage)
+        {
+            FileInfo.InsertClient(activeValues, lastUri, activeGenerator, nameCollection, activePath, optionsDisposed, nextMessage);
+            FileInfo.NavigateClient(activeValues, "c\n");
+        }
+
+        /// <summary>
+        /// Appends path with Bezier(with 3 control points) segment.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        /// <param name="valueX2"></param>
+        /// <param name="valueY2"></param>
+        /// <param name="valueX3"></param>
+        /// <param name="valueY3"></param>
+        internal static void SaveDevice(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath)
+        {
+            FileInfo.InsertClient(activeValues, lastUri, activeGenerator, nameCollection, activePath);
+            FileInfo.NavigateClient(activeValues, "v\n");
+        }
+
+        /// <summary>
+        /// Appends path with Bezier(with 3 control points) segment.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        /// <param name="valueX1"></param>
+        /// <param name="valueY1"></param>
+        /// <param name="valueX3"></param>
+        /// <param name="valueY3"></param>
+        internal static void TestProcess(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath)
+        {
+            FileInfo.InsertClient(activeValues, lastUri, activeGenerator, nameCollection, activePath);
+            FileInfo.NavigateClient(activeValues, "y\n");
+        }
+
+        /// <summary>
+        /// Draws a line from the first point to the second point.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        /// <param name="valueX1"></param>
+        /// <param name="valueY1"></param>
+        /// <param name="valueX2"></param>
+        /// <param name="valueY2"></param>
+        internal static void ClearEditor(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath)
+        {
+            // This writes only the path segment. No painting operator is added, so the caller must
+            // stroke it.
+            TreeNodeSet.QuoteConfig(activeValues, lastUri, activeGenerator);
+            TreeNodeSet.EnableDockingPane(activeValues, nameCollection, activePath);
+        }
+
+        /// <summary>
+        /// Draws the rectangle rotated around its corner.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        /// <param name="valueX"></param>
+        /// <param name="valueY"></param>
+        /// <param name="valueWidth"></param>
+        /// <param name="valueHeight"></param>
+        /// <param name="valueRotation"></param>
+        internal static void OrderIcon(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed)
+        {
+            double rootOutput, currentOutput;
+            // All corners are rotated around (x, y), so that corner stays fixed and only the other
+            // three are computed. Build uses the downward-Y angle convention.
+            TreeNodeSet.Build(lastUri, activeGenerator, lastUri + nameCollection, activeGenerator, optionsDisposed, out rootOutput, out currentOutput);
+            double valuesCollection, parentUri;
+            TreeNodeSet.Build(lastUri, activeGenerator, lastUri + nameCollection, activeGenerator + activePath, optionsDisposed, out valuesCollection, out parentUri);
+            double searchDehaze, monitorCustomOption;
+            TreeNodeSet.Build(lastUri, activeGenerator, lastUri, activeGenerator + activePath, optionsDisposed, out searchDehaze, out monitorCustomOption);
+
+            TreeNodeSet.QuoteConfig(activeValues, lastUri, activeGenerator);
+            TreeNodeSet.EnableDockingPane(activeValues, rootOutput, currentOutput);
+            TreeNodeSet.EnableDockingPane(activeValues, valuesCollection, parentUri);
+            TreeNodeSet.EnableDockingPane(activeValues, searchDehaze, monitorCustomOption);
+            // The path is closed with h, so the last edge back to (x, y) is drawn without a fourth
+            // line.
+            TreeNodeSet.CopyDeployment(activeValues);
+        }
+
+        /// <summary>
+        /// Draws the rotated rectangle with rounded corners.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        /// <param name="valueX"></param>
+        /// <param name="valueY"></param>
+        /// <param name="valueWidth"></param>
+        /// <param name="valueHeight"></param>
+        /// <param name="valueCornerWidth"></param>
+        /// <param name="valueCornerHeight"></param>
+        /// <param name="valueRotation"></param>
+        internal static void UnregisterReference(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed, double nextMessage, double rootOutput)
+        {
+            // The eight values are the four corners. From lines 857 to 873, each corner
+            // contributes two points, each half a corner size away from it.
+            var currentOutput = lastUri;
+            var valuesCollection = activeGenerator;
+            var parentUri = lastUri + nameCollection;
+            var searchDehaze = activeGenerator;
+            var monitorCustomOption = lastUri + nameCollection;
+            var intoView = activeGenerator + activePath;
+            var intoMargin = lastUri;
+            var infoBoxWidth = activeGenerator + activePath;
+
+            // The corner width and height are halved, so they are full diameters. For example, a
+            // corner width of 20 shortens each horizontal edge by 10 at both ends.
+            var changeTrust = currentOutput + optionsDisposed / 2;
+            var editApplication = valuesCollection;
+            var baseSettings = parentUri - optionsDisposed / 2;
+            var deviceDebugStub = searchDehaze;
+            var transientModel = parentUri;
+            var productId = searchDehaze + nextMessage / 2;
+            var resource = monitorCustomOption;
+            var normalizedPath = intoView - nextMessage / 2;
+            var cookieConsentDlg = monitorCustomOption - optionsDisposed / 2;
+            var monitorScriptPath = intoView;
+            var connection = intoMargin + optionsDisposed / 2;
+            var configFile = infoBoxWidth;
+
+            var diskPath = intoMargin;
+            var databaseDebugPath = infoBoxWidth - nextMessage / 2;
+            var stubPath = currentOutput;
+            var assetEditor = valuesCollection + nextMessage / 2;
+
+            // The first call reuses parentUri and searchDehaze for input and output, so their
+            // unrotated values are gone afterwards. All later uses expect the rotated values.
+            // Every point is rotated around (x, y).
+            TreeNodeSet.Build(lastUri, activeGenerator, parentUri, searchDehaze, rootOutput, out parentUri, out searchDehaze);
+            TreeNodeSet.Build(lastUri, activeGenerator, monitorCustomOption, intoView, rootOutput, out monitorCustomOption, out intoView);
+            TreeNodeSet.Build(lastUri, activeGenerator, intoMargin, infoBoxWidth, rootOutput, out intoMargin, out infoBoxWidth);
+            TreeNodeSet.Build(lastUri, activeGenerator, changeTrust, editApplication, rootOutput, out changeTrust, out editApplication);
+            TreeNodeSet.Build(lastUri, activeGenerator, baseSettings, deviceDebugStub, rootOutput, out baseSettings, out deviceDebugStub);
+            TreeNodeSet.Build(lastUri, activeGenerator, transientModel, productId, rootOutput, out transientModel, out productId);
+            TreeNodeSet.Build(lastUri, activeGenerator, resource, normalizedPath, rootOutput, out resource, out normalizedPath);
+            TreeNodeSet.Build(lastUri, activeGenerator, cookieConsentDlg, monitorScriptPath, rootOutput, out cookieConsentDlg, out monitorScriptPath);
+            TreeNodeSet.Build(lastUri, activeGenerator, connection, configFile, rootOutput, out connection, out configFile);
+            TreeNodeSet.Build(lastUri, activeGenerator, diskPath, databaseDebugPath, rootOutput, out diskPath, out databaseDebugPath);
+            TreeNodeSet.Build(lastUri, activeGenerator, stubPath, assetEditor, rootOutput, out stubPath, out assetEditor);
+
+            TreeNodeSet.QuoteConfig(activeValues, changeTrust, editApplication);
+            TreeNodeSet.EnableDockingPane(activeValues, baseSettings, deviceDebugStub);
+            // Each corner is drawn with y, which takes a first control point and an end point and
+            // reuses the end as the second control point. The sharp corner acts as the control
+            // point.
+            TreeNodeSet.TestProcess(activeValues, parentUri, searchDehaze, transientModel, productId);
+            TreeNodeSet.EnableDockingPane(activeValues, resource, normalizedPath);
+            TreeNodeSet.TestProcess(activeValues, monitorCustomOption, intoView, cookieConsentDlg, monitorScriptPath);
+            TreeNodeSet.EnableDockingPane(activeValues, connection, configFile);
+            TreeNodeSet.TestProcess(activeValues, intoMargin, infoBoxWidth, diskPath, databaseDebugPath);
+            TreeNodeSet.EnableDockingPane(activeValues, stubPath, assetEditor);
+            // The last curve ends at the start point written by QuoteConfig, so the outline closes
+            // without h.
+            TreeNodeSet.TestProcess(activeValues, currentOutput, valuesCollection, changeTrust, editApplication);
+        }
+
+        /// <summary>
+        /// Draws the rotated rectangle with elliptic rounded corners.
+        /// </summary>
+        internal static void OpenToolbar(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed, double nextMessage, double rootOutput)
+        {
+            // 0.55 approximates 4/3 * (sqrt(2) - 1), about 0.5523. That is the handle length, as a
+            // fraction of the radius, for a quarter ellipse drawn as one cubic curve.
+            const double epsilon = 0.55;
+
+            // These are the corner radii, half of the given corner width and height.
+            var searchDehaze = optionsDisposed / 2;
+            var monitorCustomOption = nextMessage / 2;
+
+            var intoView = lastUri + searchDehaze;
+            var changeTrust = activeGenerator;
+
+            var editApplication = lastUri + nameCollection - searchDehaze;
+            var baseSettings = activeGenerator;
+            var deviceDebugStub = editApplication + epsilon * searchDehaze;
+            var parentUri = activeGenerator;
+
+            var productId = lastUri + nameCollection;
+            var diskPath = activeGenerator + monitorCustomOption - epsilon * monitorCustomOption;
+            var databaseDebugPath = lastUri + nameCollection;
+            var stubPath = activeGenerator + monitorCustomOption;
+
+            var resource = lastUri + nameCollection;
+            var normalizedPath = activeGenerator + activePath - monitorCustomOption;
+            var cookieConsentDlg = lastUri + nameCollection;
+            var connection = normalizedPath + epsilon * monitorCustomOption;
+
+            var monitorScriptPath = lastUri + nameCollection - searchDehaze + epsilon * searchDehaze;
+            var diskDriver = activeGenerator + activePath;
+            var expirationDate = lastUri + nameCollection - searchDehaze;
+            var cdnResource = activeGenerator + activePath;
+
+            var copyConfiguration = lastUri + searchDehaze;
+            var debugState = activeGenerator + activePath;
+            var assetEditor = copyConfiguration - epsilon * searchDehaze;
+            var intoMargin = activeGenerator + activePath;
+
+            var infoBoxWidth = lastUri;
+            var ellisWidth = activeGenerator + activePath - monitorCustomOption + epsilon * monitorCustomOption;
+            var canAccessRoot = lastUri;
+            var changeTrustState = activeGenerator + activePath - monitorCustomOption;
+
+            var defaultSettings = lastUri;
+            var isDisposed = activeGenerator + monitorCustomOption;
+            var newConstraints = lastUri;
+            var transientModel = activeGenerator + monitorCustomOption - epsilon * monitorCustomOption;
+            var databaseId = lastUri + searchDehaze - epsilon * searchDehaze;
+            var debugger = activeGenerator;
+            // The closing curve ends at the first point. It is copied here, before rotation, so it
+            // is rotated the same way as the start.
+            var closeX = intoView;
+            var closeY = changeTrust;
+
+            // Every point is rotated around (x, y) with the same angle, so the shape turns as a
+            // whole.
+            TreeNodeSet.Build(lastUri, activeGenerator, intoView, changeTrust, rootOutput, out intoView, out changeTrust);
+            TreeNodeSet.Build(lastUri, activeGenerator, editApplication, baseSettings, rootOutput, out editApplication, out baseSettings);
+            TreeNodeSet.Build(lastUri, activeGenerator, deviceDebugStub, parentUri, rootOutput, out deviceDebugStub, out parentUri);
+
+            TreeNodeSet.Build(lastUri, activeGenerator, productId, diskPath, rootOutput, out productId, out diskPath);
+            TreeNodeSet.Build(lastUri, activeGenerator, databaseDebugPath, stubPath, rootOutput, out databaseDebugPath, out stubPath);
+
+            TreeNodeSet.Build(lastUri, activeGenerator, resource, normalizedPath, rootOutput, out resource, out normalizedPath);
+            TreeNodeSet.Build(lastUri, activeGenerator, cookieConsentDlg, connection, rootOutput, out cookieConsentDlg, out connection);
+
+            TreeNodeSet.Build(lastUri, activeGenerator, monitorScriptPath, diskDriver, rootOutput, out monitorScriptPath, out diskDriver);
+            TreeNodeSet.Build(lastUri, activeGenerator, expirationDate, cdnResource, rootOutput, out expirationDate, out cdnResource);
+
+            TreeNodeSet.Build(lastUri, activeGenerator, copyConfiguration, debugState, rootOutput, out copyConfiguration, out debugState);
+            TreeNodeSet.Build(lastUri, activeGenerator, assetEditor, intoMargin, rootOutput, out assetEditor, out intoMargin);
+
+            TreeNodeSet.Build(lastUri, activeGenerator, infoBoxWidth, ellisWidth, rootOutput, out infoBoxWidth, out ellisWidth);
+            TreeNodeSet.Build(lastUri, activeGenerator, canAccessRoot, changeTrustState, rootOutput, out canAccessRoot, out changeTrustState);
+
+            TreeNodeSet.Build(lastUri, activeGenerator, defaultSettings, isDisposed, rootOutput, out defaultSettings, out isDisposed);
+            TreeNodeSet.Build(lastUri, activeGenerator, newConstraints, transientModel, rootOutput, out newConstraints, out transientModel);
+            TreeNodeSet.Build(lastUri, activeGenerator, databaseId, debugger, rootOutput, out databaseId, out debugger);
+            TreeNodeSet.Build(lastUri, activeGenerator, closeX, closeY, rootOutput, out closeX, out closeY);
+
+            TreeNodeSet.QuoteConfig(activeValues, intoView, changeTrust);
+            TreeNodeSet.EnableDockingPane(activeValues, editApplication, baseSettings);
+            // Each corner is one cubic curve, with its two handles pulled from the adjoining edge
+            // points toward the sharp corner.
+            TreeNodeSet.EditBookmark(activeValues, deviceDebugStub, parentUri, productId, diskPath, databaseDebugPath, stubPath);
+            TreeNodeSet.EnableDockingPane(activeValues, resource, normalizedPath);
+            TreeNodeSet.EditBookmark(activeValues, cookieConsentDlg, connection, monitorScriptPath, diskDriver, expirationDate, cdnResource);
+            TreeNodeSet.EnableDockingPane(activeValues, copyConfiguration, debugState);
+            TreeNodeSet.EditBookmark(activeValues, assetEditor, intoMargin, infoBoxWidth, ellisWidth, canAccessRoot, changeTrustState);
+            TreeNodeSet.EnableDockingPane(activeValues, defaultSettings, isDisposed);
+            // The last curve returns to the start point. No h is written, so the caller decides
+            // how to paint.
+            TreeNodeSet.EditBookmark(activeValues, newConstraints, transientModel, databaseId, debugger, closeX, closeY);
+        }
+
+        /// <summary>
+        /// Draws the shape from points.
+        /// </summary>
+        /// <param name="valuePoints"></param>
+        internal static void FreeXmlFile(Stream activeValues, double[] lastUri)
+        {
+            // The array holds X,Y pairs and must have an even length of at least 2. An odd length
+            // makes the loop read past the end.
+            TreeNodeSet.QuoteConfig(activeValues, lastUri[0], lastUri[1]);
+
+            for (var activePath = 2; activePath < lastUri.Length; activePath += 2)
+            {
+                TreeNodeSet.EnableDockingPane(activeValues, lastUri[activePath], lastUri[activePath + 1]);
+            }
+
+            // The path is closed, so the last point connects back to the first.
+            TreeNodeSet.CopyDeployment(activeValues);
+        }
+
+        /// <summary>
+        /// Draws the shape from lines.
+        /// </summary>
+        /// <param name="valueLines"></param>
+        internal static void SavePartition(Stream activeValues, double[][] lastUri)
+        {
+            // Each inner array becomes its own closed subpath, all within the same path.
+            for (var activeGenerator = 0; activeGenerator < lastUri.Length; activeGenerator++)
+            {
+                TreeNodeSet.FreeXmlFile(activeValues, lastUri[activeGenerator]);
+            }
+        }
+
+        /// <summary>
+        /// Draws the rotated ellipse.
+        /// </summary>
+        internal static void DisableToolbar(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed)
+        {
+            // This is the same approximate handle length as in OpenToolbar.
+            const double epsilon = 0.55;
+
+            var searchDehaze = nameCollection / 2;
+            var monitorCustomOption = activePath / 2;
+
+            // The ellipse is inscribed in the box (x, y, width, height). Drawing starts at the
+            // middle of the right edge and goes round through the bottom, left and top middles.
+            var intoView = lastUri + nameCollection;
+            var changeTrust = activeGenerator + monitorCustomOption;
+
+            var editApplication = lastUri + nameCollection;
+            var baseSettings = activeGenerator + monitorCustomOption + epsilon * monitorCustomOption;
+            var deviceDebugStub = lastUri + searchDehaze + epsilon * searchDehaze;
+            var parentUri = activeGenerator + activePath;
+
+            var productId = lastUri + searchDehaze;
+            var diskPath = activeGenerator + activePath;
+            var databaseDebugPath = lastUri + searchDehaze - epsilon * searchDehaze;
+            var stubPath = activeGenerator + activePath;
+
+            var resource = lastUri;
+            var normalizedPath = activeGenerator + monitorCustomOption + epsilon * monitorCustomOption;
+            var cookieConsentDlg = lastUri;
+            var connection = activeGenerator + monitorCustomOption;
+
+            var monitorScriptPath = lastUri;
+            var diskDriver = activeGenerator + monitorCustomOption - epsilon * monitorCustomOption;
+            var expirationDate = lastUri + searchDehaze - epsilon * searchDehaze;
+            var cdnResource = activeGenerator;
+
+            var copyConfiguration = lastUri + searchDehaze;
+            var debugState = activeGenerator;
+            var assetEditor = lastUri + searchDehaze + epsilon * searchDehaze;
+            var intoMargin = activeGenerator;
+
+            var infoBoxWidth = lastUri + nameCollection;
+            var ellisWidth = activeGenerator + monitorCustomOption - epsilon * monitorCustomOption;
+            var canAccessRoot = lastUri + nameCollection;
+            var changeTrustState = activeGenerator + monitorCustomOption;
+
+            // All points are rotated around (x, y), the box corner, not around the ellipse center.
+            TreeNodeSet.Build(lastUri, activeGenerator, intoView, changeTrust, optionsDisposed, out intoView, out changeTrust);
+            TreeNodeSet.Build(lastUri, activeGenerator, editApplication, baseSettings, optionsDisposed, out editApplication, out baseSettings);
+            TreeNodeSet.Build(lastUri, activeGenerator, deviceDebugStub, parentUri, optionsDisposed, out deviceDebugStub, out parentUri);
+
+            TreeNodeSet.Build(lastUri, activeGenerator, productId, diskPath, optionsDisposed, out productId, out diskPath);
+            TreeNodeSet.Build(lastUri, activeGenerator, databaseDebugPath, stubPath, optionsDisposed, out databaseDebugPath, out stubPath);
+
+            TreeNodeSet.Build(lastUri, activeGenerator, resource, normalizedPath, optionsDisposed, out resource, out normalizedPath);
+            TreeNodeSet.Build(lastUri, activeGenerator, cookieConsentDlg, connection, optionsDisposed, out cookieConsentDlg, out connection);
+
+            TreeNodeSet.Build(lastUri, activeGenerator, monitorScriptPath, diskDriver, optionsDisposed, out monitorScriptPath, out diskDriver);
+            TreeNodeSet.Build(lastUri, activeGenerator, expirationDate, cdnResource, optionsDisposed, out expirationDate, out cdnResource);
+
+            TreeNodeSet.Build(lastUri, activeGenerator, copyConfiguration, debugState, optionsDisposed, out copyConfiguration, out debugState);
+            TreeNodeSet.Build(lastUri, activeGenerator, assetEditor, intoMargin, optionsDisposed, out assetEditor, out intoMargin);
+
+            TreeNodeSet.Build(lastUri, activeGenerator, infoBoxWidth, ellisWidth, optionsDisposed, out infoBoxWidth, out ellisWidth);
+            TreeNodeSet.Build(lastUri, activeGenerator, canAccessRoot, changeTrustState, optionsDisposed, out canAccessRoot, out changeTrustState);
+
+            TreeNodeSet.QuoteConfig(activeValues, intoView, changeTrust);
+            TreeNodeSet.EditBookmark(activeValues, editApplication, baseSettings, deviceDebugStub, parentUri, productId, diskPath);
+            TreeNodeSet.EditBookmark(activeValues, databaseDebugPath, stubPath, resource, normalizedPath, cookieConsentDlg, connection);
+            TreeNodeSet.EditBookmark(activeValues, monitorScriptPath, diskDriver, expirationDate, cdnResource, copyConfiguration, debugState);
+            // The fourth curve ends at the start point, so the ellipse closes without h.
+            TreeNodeSet.EditBookmark(activeValues, assetEditor, intoMargin, infoBoxWidth, ellisWidth, canAccessRoot, changeTrustState);
+        }
+
+        /// <summary>
+        /// Draws the swept arc.
+        /// </summary>
+        internal static void SelectProcess(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed, double nextMessage, double rootOutput, int parentUri)
+        {
+            double currentOutput;
+            int valuesCollection;
+
+            // The sweep is split exactly as in SelectConfig: at most 90 degrees per curve, with
+            // the sign kept. For example, -270 gives 3 curves of -90.
+            if (Math.Abs(nextMessage) <= 90)
+            {
+                currentOutput = nextMessage;
+                valuesCollection = 1;
+            }
+            else
+            {
+                valuesCollection = (int)Math.Ceiling(Math.Abs(nextMessage) / 90);
+                currentOutput = nextMessage / valuesCollection;
+            }
+
+            var searchDehaze = nameCollection / 2;
+            var monitorCustomOption = activePath / 2;
+
+            var langId = (double)(currentOutput * Math.PI / 360);
+            // This is the handle length 4/3 * tan(segment/4), the same as in SelectConfig. A zero
+            // sweep gives NaN.
+            var cleanSize = (double)Math.Abs(1.3333333333333333 * (1 - Math.Cos(langId)) / Math.Sin(langId));
+
+            // The flag makes sure the path start is written only once, before the first curve, and
+            // never again for later segments.
+            var hand = true;
+
+            //  Calculating Bezier control points for each 90 degree rotation.
+            for (var searchDehaze1 = 0; searchDehaze1 < valuesCollection; searchDehaze1++)
+            {
+                var ellisHeight1 = lastUri + nameCollection / 2;
+                var ellisHeight2 = activeGenerator + activePath / 2;
+
+                var copyMaster = (double)((optionsDisposed + searchDehaze1 * currentOutput) * Math.PI / 180);      //   Start angle
+                var sidebarBase = (double)((optionsDisposed + (searchDehaze1 + 1) * currentOutput) * Math.PI / 180);  //   End angle
+
+                var thumb = (double)Math.Cos(copyMaster);
+                var cellsize = (double)Math.Cos(sidebarBase);
+
+                var orderQueue = (double)Math.Sin(copyMaster);
+                var toto = (double)Math.Sin(sidebarBase);
+
+                double[] values;
+
+                if (currentOutput > 0)
+                {
+                    //  (rx + r*k*sin(a1), ry + r/k*cos(a1)) equation of the Ellipse; k - aspect ratio
+                    //  (rx + r*k*sin(Math.PI/2 - a1), ry + r/k*cos(Math.PI/2 - a1)) equation of the derivation value
+
+                    values = new double[] { ellisHeight1 + searchDehaze * thumb, ellisHeight2 - monitorCustomOption * orderQueue,
+                        ellisHeight1 + searchDehaze * (thumb - cleanSize * orderQueue), ellisHeight2 - monitorCustomOption * (orderQueue + cleanSize * thumb),
+                        ellisHeight1 + searchDehaze * (cellsize + cleanSize * toto), ellisHeight2 - monitorCustomOption * (toto - cleanSize * cellsize),
+                        ellisHeight1 + searchDehaze * cellsize, ellisHeight2 - monitorCustomOption * toto };
+                }
+                else
+                {
+                    //  v2.1 (rx + r*k*sin(a1), ry - r/k*cos(a1)) equation of the Ellipse; k - aspect ratio
+                    //  v2.2 (rx + r*k*sin(Math.PI/2 - a1), ry - r/k*cos(Math.PI/2 - a1)) equation of the derivation
+
+                    values = new double[] { ellisHeight1 + searchDehaze * thumb, ellisHeight2 - monitorCustomOption * orderQueue,
+                        ellisHeight1 + searchDehaze * (thumb + cleanSize * orderQueue), ellisHeight2 - monitorCustomOption * (orderQueue - cleanSize * thumb),
+                        ellisHeight1 + searchDehaze * (cellsize - cleanSize * toto), ellisHeight2 - monitorCustomOption * (toto + cleanSize * cellsize),
+                        ellisHeight1 + searchDehaze * cellsize, ellisHeight2 - monitorCustomOption * toto };
+                }
+
+                //  Transforming back to the coordinate system with the center at (valueX,valueY)
+                TreeNodeSet.Build(lastUri, activeGenerator, ellisHeight1, ellisHeight2, rootOutput, out ellisHeight1, out ellisHeight2);
+                // The center and every control point are rotated around (x, y) with the same
+                // angle, so the arc turns as a whole.
+                TreeNodeSet.Build(lastUri, activeGenerator, values[0], values[1], rootOutput, out values[0], out values[1]);
+                TreeNodeSet.Build(lastUri, activeGenerator, values[2], values[3], rootOutput, out values[2], out values[3]);
+                TreeNodeSet.Build(lastUri, activeGenerator, values[4], values[5], rootOutput, out values[4], out values[5]);
+                TreeNodeSet.Build(lastUri, activeGenerator, values[6], values[7], rootOutput, out values[6], out values[7]);
+
+                if (hand)
+                {
+                    // Mode 0 and 2 start at the arc's first point. Mode 1 starts at the center and
+                    // draws a line to the arc, forming a pie. Any other mode writes no start
+                    // point.
+                    switch (parentUri)
+                    {
+                        case 0:
+                        case 2:
+                            TreeNodeSet.QuoteConfig(activeValues, values[0], values[1]);
+                            break;
+
+                        case 1:
+                            TreeNodeSet.QuoteConfig(activeValues, ellisHeight1, ellisHeight2);
+                            TreeNodeSet.EnableDockingPane(activeValues, values[0], values[1]);
+                            break;
+                    }
+                    hand = false;
+                }
+
+                // Only the two handles and the end are written. The start is the current point,
+                // either from the move above or from the previous curve.
+                TreeNodeSet.EditBookmark(activeValues, values[2], values[3], values[4], values[5], values[6], values[7]);
+            }
+
+            // Modes 1 and 2 close the path. Mode 2 joins the arc's ends with a chord, and mode 1
+            // closes back to the center. Mode 0 leaves the arc open.
+            if (parentUri == 1 || parentUri == 2)
+            {
+                TreeNodeSet.CopyDeployment(activeValues);
+            }
+        }
+
+        /// <summary>
+        /// Draws the oval.
+        /// </summary>
+        internal static void RebuildTextFile(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed, double nextMessage, double rootOutput, double parentUri)
+        {
+            TreeNodeSet.QuoteConfig(activeValues, lastUri, activeGenerator); //   First go to the starting point.
+            // This writes one cubic curve from the start point, with no close and no painting.
+            TreeNodeSet.EditBookmark(activeValues, nameCollection, activePath, optionsDisposed, nextMessage, rootOutput, parentUri); //   Add arc.
+        }
+
+        /// <summary>
+        /// Draws the sequential curves.
+        /// </summary>
+        /// <param name="valuePoints"></param>
+        internal static void OrderRegistry(Stream activeValues, double[] lastUri)
+        {
+            TreeNodeSet.QuoteConfig(activeValues, lastUri[0], lastUri[1]); //   First go to the starting point.
+            // After the start pair, the array must hold groups of six values. Any other length
+            // reads past the end.
+            for (var activeGenerator = 2; activeGenerator < lastUri.Length; activeGenerator += 6) //   Run through each 6 elements and add curves.
+            {
+                TreeNodeSet.EditBookmark(activeValues, lastUri[activeGenerator], lastUri[activeGenerator + 1], lastUri[activeGenerator + 2],
+                    lastUri[activeGenerator + 3], lastUri[activeGenerator + 4], lastUri[activeGenerator + 5]);
+            }
+
+            TreeNodeSet.CopyDeployment(activeValues);
+        }
+
+        /// <summary>
+        /// Writes xform.
+        /// </summary>
+        internal static void DeleteMenu(Stream activeValues, string lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed, double nextMessage, double rootOutput, double parentUri, int currentOutput, int valuesCollection)
+        {
+            // The angle is negated so the cm below rotates in the same direction as Build's
+            // downward-Y convention.
+            nextMessage = -nextMessage;
+            var searchDehaze = Math.Sin(Math.PI * nextMessage / 180);
+            var monitorCustomOption = Math.Cos(Math.PI * nextMessage / 180);
+
+            // By default the origin is the point (x, y + height) rotated around (x, y). For
+            // example, with an angle of 0 it is (x, y + height).
+            var intoView = activeGenerator - optionsDisposed * searchDehaze;
+            var changeTrust = nameCollection + optionsDisposed * monitorCustomOption;
+
+            // Both flags at -1 move the origin to the rotated (x + width, y). The mirrored X and Y
+            // then place the content back inside the same box.
+            if (currentOutput == -1 && valuesCollection == -1)
+            {
+                TreeNodeSet.Build(activeGenerator, nameCollection, activeGenerator + activePath, nameCollection, -nextMessage, out intoView, out changeTrust);
+            }
+            else if (currentOutput == -1)
+            {
+                // With only the Y factor at -1, the origin is (x, y) itself.
+                intoView = activeGenerator;
+                changeTrust = nameCollection;
+            }
+            else if (valuesCollection == -1)
+            {
+                // With only the X factor at -1, the origin is the rotated (x + width, y + height).
+                TreeNodeSet.Build(activeGenerator, nameCollection, activeGenerator + activePath, nameCollection + optionsDisposed, -nextMessage, out intoView, out changeTrust);
+            }
+
+            ////  Save graphics state.
+            FileInfo.NavigateClient(activeValues, "q\n");
+
+            ////  Set rotation matrix.
+            FileInfo.InsertClient(activeValues, monitorCustomOption, searchDehaze, -searchDehaze, monitorCustomOption, intoView, changeTrust);
+            FileInfo.NavigateClient(activeValues, "cm\n");
+
+            ////  Scale and flip the xform.
+            FileInfo.InsertClient(activeValues, rootOutput * valuesCollection, 0, 0, -parentUri * currentOutput, 0, 0);
+            FileInfo.NavigateClient(activeValues, "cm\n");
+
+            ////  Draw xform and restore graphics state.
+            FileInfo.NavigateClient(activeValues, lastUri + " Do\nQ\n");
+        }
+
+        /// <summary>
+        /// Writes text object with the specified font and transformation.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        /// <param name="valueText"></param>
+        /// <param name="valueFontName"></param>
+        /// <param name="valueFontSize"></param>
+        /// <param name="valueRenderingMode"></param>
+        /// <param name="valueX"></param>
+        /// <param name="valueY"></param>
+        /// <param name="valueRotation"></param>
+        internal static void DeleteDatabase(Stream activeValues, byte[] lastUri, string activeGenerator, double nameCollection, int activePath, double optionsDisposed, double nextMessage, double rootOutput)
+        {
+            ////  Begins text and sets the text matrix.
+            TreeNodeSet.ReplaceAddin(activeValues, activePath, optionsDisposed, nextMessage, rootOutput);
+            ////  Sets text font.
+            TreeNodeSet.SplitPciture(activeValues, activeGenerator, nameCollection);
+            //  Outputs text.
+            TreeNodeSet.OpenToolbox(activeValues, lastUri);
+            ////  Ends text.
+            TreeNodeSet.FindDisk(activeValues);
+        }
+
+        /// <summary>
+        /// Begins text object with specified rendering mode and text matrix.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        /// <param name="valueRenderingMode"></param>
+        /// <param name="valueX"></param>
+        /// <param name="valueY"></param>
+        /// <param name="valueRotation"></param>
+        internal static void ReplaceAddin(Stream activeValues, int lastUri, double activeGenerator, double nameCollection, double activePath)
+        {
+            // The angle is negated to match the downward-Y rotation direction used by the other
+            // drawing methods.
+            activePath = -activePath;
+
+            var searchDehaze = Math.Sin(Math.PI * activePath / 180);
+            var monitorCustomOption = Math.Cos(Math.PI * activePath / 180);
+
+            //  Begin text.
+            FileInfo.NavigateClient(activeValues, "BT\n");
+
+            //  Font transformation matrix.
+            FileInfo.InsertClient(activeValues, monitorCustomOption, searchDehaze, searchDehaze, -monitorCustomOption, activeGenerator, nameCollection);
+            FileInfo.NavigateClient(activeValues, "Tm\n");
+
+            //  Text rendering mode.
+            FileInfo.NavigateClient(activeValues, lastUri + " Tr\n");
+        }
+
+        /// <summary>
+        /// Sets text rendering mode.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        /// <param name="valueRenderingMode"></param>
+        internal static void CloseView(Stream activeValues, int lastUri)
+        {
+            FileInfo.CheckQueue(activeValues, lastUri);
+            FileInfo.NavigateClient(activeValues, "Tr\n");
+        }
+
+        /// <summary>
+        /// Show text.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        internal static void OpenToolbox(Stream activeValues, byte[] lastUri)
+        {
+            // The bytes are written raw between the brackets. The caller must pass complete TJ
+            // array contents, already encoded and delimited.
+            activeValues.WriteByte((byte)'[');
+            activeValues.Write(lastUri, 0, lastUri.Length);
+            FileInfo.NavigateClient(activeValues, "] TJ\n");
+        }
+
+        /// <summary>
+        /// Sets word spacing.
+        /// </summary>
+        internal static void HidePackage(Stream activeValues, double lastUri)
+        {
+            FileInfo.InsertClient(activeValues, lastUri);
+            FileInfo.NavigateClient(activeValues, "Tw\n");
+        }
+
+        /// <summary>
+        /// Moves to next line with specified offsets.
+        /// </summary>
+        internal static void RebuildBuilder(Stream activeValues, double lastUri, double activeGenerator)
+        {
+            FileInfo.InsertClient(activeValues, lastUri, activeGenerator);
+            FileInfo.NavigateClient(activeValues, "Td\n");
+        }
+
+        /// <summary>
+        /// Sets font.
+        /// </summary>
+        internal static void SplitPciture(Stream activeValues, string lastUri, double activeGenerator)
+        {
+            // The font name is written as given, so it must already carry its leading slash.
+            FileInfo.NavigateClient(activeValues, lastUri + " ");
+            FileInfo.InsertClient(activeValues, activeGenerator);
+            FileInfo.NavigateClient(activeValues, "Tf\n");
+        }
+
+        /// <summary>
+        /// Ends text object.
+        /// </summary>
+        internal static void FindDisk(Stream activeValues)
+        {
+            FileInfo.NavigateClient(activeValues, "ET\n");
+        }
+
+        /// <summary>
+        /// Change horizontal spacing between caracters.
+        /// </summary>
+        internal static void QuoteVector(Stream activeValues, double lastUri)
+        {
+            FileInfo.InsertClient(activeValues, lastUri);
+            FileInfo.NavigateClient(activeValues, "Tc\n");
+        }
+
+        /// <summary>
+        /// Scales text horizontally.
+        /// </summary>
+        internal static void OrderQueue(Stream activeValues, double lastUri)
+        {
+            FileInfo.InsertClient(activeValues, lastUri);
+            FileInfo.NavigateClient(activeValues, "Tz\n");
+        }
+
+        /// <summary>
+        /// Begins marked content sequence associated with specified role type.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        /// <param name="valueRoleType"></param>
+        internal static void ToggleAssembly(Stream activeValues, string lastUri)
+        {
+            // The second argument tells whether the role type already starts with a slash.
+            var intoView = DiskOptions.OrderDrive(lastUri, lastUri.StartsWith("/"));
+            FileInfo.NavigateClient(activeValues, intoView + " BMC\n");
+        }
+
+        /// <summary>
+        /// Begins marked content sequence with specified property list.
+        /// </summary>
+        /// <param name="valueStream">The stream to write to.</param>
+        /// <param name="valueRoleType">The role type.</param>
+        /// <param name="valueAttributes">The property list.</param>
+        internal static void ToggleAssembly(Stream activeValues, string lastUri, PdfCosDictionary activeGenerator)
+        {
+            var nameCollection = DiskOptions.OrderDrive(lastUri, lastUri.StartsWith("/"));
+            FileInfo.NavigateClient(activeValues, nameCollection + " ");
+            // The property dictionary is written inline into the same stream, between the tag and
+            // BDC, so BDC gets its two operands in order.
+            var activePath = new StoreManager(0, activeValues, new RegistryTree(), false);
+            activeGenerator.CloseStub(activePath, 0L);
+            FileInfo.NavigateClient(activeValues, " BDC\n");
+        }
+
+        /// <summary>
+        /// Begins optional content sequence.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        /// <param name="valueName"></param>
+        internal static void RebuildEmulator(Stream activeValues, string lastUri)
+        {
+            // The name is written as given after /OC, so it must already carry its leading slash.
+            FileInfo.NavigateClient(activeValues, "/OC " + lastUri + " BDC\n");
+        }
+
+        /// <summary>
+        /// Ends marked content sequence.
+        /// </summary>
+        /// <param name="valueStream"></param>
+        internal static void GenerateComponent(Stream activeValues)
+        {
+            // Each BMC or BDC must be matched by one EMC in the same content stream.
+            FileInfo.NavigateClient(activeValues, "EMC\n");
+        }
+    }
+}

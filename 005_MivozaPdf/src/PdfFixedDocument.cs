@@ -1,0 +1,1935 @@
+using System;
+using System.IO;
+using Mivoza.Pdf.Actions;
+using Mivoza.Pdf.Annotations;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core.Security;
+using Mivoza.Pdf.Destinations;
+using Mivoza.Pdf.DigitalSignatures;
+using Mivoza.Pdf.Forms;
+using Mivoza.Pdf.Graphics.OptionalContent;
+using Mivoza.Pdf.Pcl;
+using Mivoza.Pdf.Standards;
+
+namespace Mivoza.Pdf
+{
+    public class PdfFixedDocument : PdfDocument
+    {
+
+        private StoreManager currentUrl;
+
+        private PdfPageCollection activeLine;
+
+        private PdfOutlineItemCollection pathAvailable;
+
+        private PdfForm reasonInitialized;
+
+        private PdfNamedDestinationCollection urlHeader;
+
+        private PdfJavaScriptBlockCollection urlList;
+
+        private PdfDocumentFileAttachmentCollection previousKeywords;
+
+        private PdfOutputIntentCollection rootSession;
+
+        private PdfPageLabelingRangeCollection filterInitialized;
+
+        private PdfOptionalContentProperties sessionDisposed;
+
+        private PdfXmpMetadata previousMessage;
+
+        private PdfAction outputDisposed;
+
+        private PdfJavaScriptAction namesID;
+
+        private PdfJavaScriptAction childReason;
+
+        private PdfJavaScriptAction urlCount;
+
+        private PdfJavaScriptAction sessionCollection;
+
+        private PdfJavaScriptAction managerToken;
+
+        private PdfDocumentInformation childData;
+
+        private PdfViewerPreferences firstContainer;
+
+        private long filterPosition;
+
+        private PdfCosObject[] messageHeader;
+
+        private PdfDocumentFeatures outputPosition;
+
+        private PdfVersionExtension parentGenerator;
+
+        public PdfFixedDocument()
+        {
+            pdfFile = new PdfFile();
+            InitDocument(pdfFile);
+        }
+        public PdfFixedDocument(Stream stream)
+            : this(stream, null, null)
+        {
+        }
+
+        public PdfFixedDocument(Stream stream, PdfDocumentFeatures documentFeatures)
+            : this(stream, null, documentFeatures)
+        {
+        }
+
+        public PdfFixedDocument(Stream stream, string password)
+            : this(stream, password, null)
+        {
+        }
+
+        public PdfFixedDocument(Stream stream, string password, PdfDocumentFeatures documentFeatures)
+        {
+            pdfFile = new PdfFile(stream, password, documentFeatures);
+            outputPosition = documentFeatures;
+            InitDocument(pdfFile);
+        }
+
+        public void AppendFile(Stream stream)
+        {
+            InsertFile(Pages.Count, Outline.Count, stream);
+        }
+
+        public void InsertFile(int pageIndex, int outlineIndex, Stream stream)
+        {
+            PdfFile insertingFile = new PdfFile(stream);
+
+            PdfPage page = null;
+
+            for (int i = 0; i < insertingFile.PageCount; i++)
+            {
+                page = insertingFile.OrderProcess(i, true);
+
+                Pages.Insert(pageIndex + i, page);
+            }
+
+            PdfOutlineItemCollection outlines = insertingFile.ExtractOutlines();
+
+            PdfNamedDestinationCollection namedDestinations = insertingFile.ExtractNamedDestinations(true);
+
+            for (int i = 0; i < namedDestinations.Count; i++)
+            {
+                PdfPageNumberDestination pageNumberDestination = namedDestinations[i].Destination as PdfPageNumberDestination;
+
+                if (pageNumberDestination != null)
+                {
+                    // Inserted pages occupy indices pageIndex onward, so a page-number destination
+                    // from the inserted file is shifted by pageIndex. For example, page 2 of the
+                    // inserted file inserted at index 5 becomes page 7.
+                    pageNumberDestination.PageNumber = pageNumberDestination.PageNumber + pageIndex;
+                }
+            }
+
+            // Links are rewritten only after every inserted page is in Pages, because the new
+            // direct destinations point at entries of this document's Pages collection.
+            OpenToolbar(this, pageIndex, insertingFile.PageCount, namedDestinations);
+
+            // Outline destinations are resolved against the shifted named destinations before the
+            // items are added to this document's Outline.
+            FreeXmlFile(this, pageIndex, outlines, namedDestinations);
+
+            for (int i = 0; i < outlines.Count; i++)
+            {
+                Outline.Insert(i + outlineIndex, outlines[i]);
+            }
+
+            PdfJavaScriptBlockCollection jsBlocks = insertingFile.ExtractJavaScriptFragments();
+
+            int num = 0;
+
+            for (int i = 0; i < jsBlocks.Count; i++)
+            {
+                // The suffix counter restarts for every block. On a clash the suffix is appended
+                // to the name that is already suffixed. For example, "a" becomes "a_0", then
+                // "a_0_1", then "a_0_1_2", until no block of that name exists.
+                num = 0;
+
+                // The indexer returns null when no block has that name, and a null result means
+                // the name is free.
+                if (JavaScriptBlocks[jsBlocks[i].Name] != null)
+                {
+                    jsBlocks[i].Name = jsBlocks[i].Name + "_" + num.ToString();
+
+                    while (JavaScriptBlocks[jsBlocks[i].Name] != null)
+                    {
+                        num++;
+
+                        jsBlocks[i].Name = jsBlocks[i].Name + "_" + num.ToString();
+                    }
+                }
+
+                JavaScriptBlocks.Add(jsBlocks[i]);
+            }
+
+            PdfDocumentFileAttachmentCollection fileAttachments = insertingFile.ExtractFileAttachments();
+
+            for (int i = 0; i < fileAttachments.Count; i++)
+            {
+                // Attachment names are made unique the same way as script names. For example, "f"
+                // becomes "f_0", then "f_0_1".
+                num = 0;
+
+                if (FileAttachments[fileAttachments[i].NavigateClient.Value] != null)
+                {
+                    fileAttachments[i].NavigateClient.Value = fileAttachments[i].NavigateClient.Value + "_" + num.ToString();
+
+                    while (FileAttachments[fileAttachments[i].NavigateClient.Value] != null)
+                    {
+                        num++;
+
+                        fileAttachments[i].NavigateClient.Value = fileAttachments[i].NavigateClient.Value + "_" + num.ToString();
+                    }
+                }
+
+                FileAttachments.Add(fileAttachments[i]);
+            }
+
+            // The inserted file's display order is merged only when this document already has
+            // optional content properties and the inserted file has an entry to read from.
+            if (sessionDisposed != null && insertingFile.ToggleDrive.SaveDevice != null)
+            {
+                PdfCosDictionary ocPropertiesCosDic = insertingFile.ToggleDrive.SaveDevice[PdfNames.D] as PdfCosDictionary;
+
+                if (ocPropertiesCosDic != null)
+                {
+                    PdfCosArray ocOrder = ocPropertiesCosDic[PdfNames.Order] as PdfCosArray;
+
+                    if (ocOrder != null)
+                    {
+                        // This node is only a temporary root. Only its children are moved into
+                        // this document's display tree.
+                        PdfOptionalContentDisplayTreeNode ocDisplayTree = new PdfOptionalContentDisplayTreeNode("dummy");
+
+                        UnregisterReference(ocDisplayTree, ocOrder);
+
+                        for (int i = 0; i < ocDisplayTree.Nodes.Count; i++)
+                        {
+                            sessionDisposed.DisplayTree.Nodes.Add(ocDisplayTree.Nodes[i]);
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Builds display tree nodes from an optional content order array. References become group
+        /// nodes, strings become label nodes, and nested arrays become children of the node created
+        /// last.
+        /// </summary>
+        private void UnregisterReference(PdfOptionalContentDisplayTreeNode activeValues, PdfCosArray lastUri)
+        {
+            PdfOptionalContentDisplayTreeNode newNode = activeValues as PdfOptionalContentDisplayTreeNode;
+
+            for (int i = 0; i < lastUri.Length; i++)
+            {
+                ConfigEventArgs reference = lastUri[i] as ConfigEventArgs;
+
+                if (reference != null)
+                {
+                    for (int index = 0; index < sessionDisposed.CheckQueue.Count; index++)
+                    {
+                        // A reference matches a group of this document whose original object
+                        // number equals the referenced object number. Every matching group adds a
+                        // node, and a reference with no match adds nothing.
+                        if ((sessionDisposed.CheckQueue[index].OrderDrive as PdfCosDictionaryContainer).OriginalObjectNumber == reference.RegisterConnection)
+                        {
+                            newNode = new PdfOptionalContentDisplayTreeNode(sessionDisposed.CheckQueue[index]);
+
+                            activeValues.Nodes.Add(newNode);
+                        }
+                    }
+                }
+                else
+                {
+                    PdfCosString str = lastUri[i] as PdfCosString;
+
+                    if (str != null)
+                    {
+                        newNode = new PdfOptionalContentDisplayTreeNode(str.Value);
+
+                        activeValues.Nodes.Add(newNode);
+                    }
+                    else
+                    {
+                        PdfCosArray arr = lastUri[i] as PdfCosArray;
+
+                        if (arr != null)
+                        {
+                            // A nested array is attached to the node created most recently in this
+                            // array. If no node has been created yet, it is attached to the node
+                            // passed in.
+                            UnregisterReference(newNode, arr);
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Rewrites link destinations on the inserted pages, from page lastUri for activeGenerator
+        /// pages. Named destinations are replaced by the target found in nameCollection.
+        /// Page-number destinations become direct destinations to pages of this document.
+        /// </summary>
+        private void OpenToolbar(PdfFixedDocument activeValues, int lastUri, int activeGenerator, PdfNamedDestinationCollection nameCollection)
+        {
+            for (int i = 0; i < activeGenerator; i++)
+            {
+                PdfAnnotationCollection annotations = Pages[i + lastUri].Annotations;
+
+                for (int j = 0; j < annotations.Count; j++)
+                {
+                    PdfLinkAnnotation linkAnnot = annotations[j] as PdfLinkAnnotation;
+
+                    if (linkAnnot != null)
+                    {
+                        if (linkAnnot.Destination != null)
+                        {
+                            if (linkAnnot.Destination.Type == PdfDestinationType.NamedDestination)
+                            {
+                                // A name missing from nameCollection leaves the link's named
+                                // destination unchanged.
+                                PdfNamedDestination namedDestination = nameCollection[(linkAnnot.Destination as PdfNamedDestination).Name];
+
+                                if (namedDestination != null)
+                                {
+                                    linkAnnot.Destination = namedDestination.Destination;
+                                }
+                            }
+                            else if (linkAnnot.Destination.Type == PdfDestinationType.PageNumberDestination)
+                            {
+                                PdfPageNumberDestination pageDestination = linkAnnot.Destination as PdfPageNumberDestination;
+
+                                PdfCosArray pageDestinationArray = new PdfCosArray();
+
+                                // The destination array items are copied into a new array, so the
+                                // new direct destination does not share the original array object.
+                                for (int k = 0; k < pageDestination.ChangeToolbar.Length; k++)
+                                {
+                                    pageDestinationArray.Add(pageDestination.ChangeToolbar[k]);
+                                }
+
+                                PdfPageDirectDestination newPageDestination = null;
+
+                                // A target index at or beyond the page count sets the destination
+                                // to null instead of a direct destination.
+                                if (lastUri + pageDestination.PageNumber < activeValues.Pages.Count)
+                                {
+                                    newPageDestination = new PdfPageDirectDestination(pageDestinationArray);
+                                    newPageDestination.Page = activeValues.Pages[lastUri + pageDestination.PageNumber];
+                                }
+
+                                linkAnnot.Destination = newPageDestination;
+                            }
+                        }
+                        else if (linkAnnot.Action is PdfGoToAction)
+                        {
+                            PdfGoToAction goToAction = linkAnnot.Action as PdfGoToAction;
+
+                            if (goToAction.Destination != null)
+                            {
+                                if (goToAction.Destination.Type == PdfDestinationType.NamedDestination)
+                                {
+                                    PdfNamedDestination namedDestination = nameCollection[(goToAction.Destination as PdfNamedDestination).Name];
+
+                                    if (namedDestination != null)
+                                    {
+                                        goToAction.Destination = namedDestination.Destination;
+                                    }
+                                }
+                                else if (goToAction.Destination.Type == PdfDestinationType.PageNumberDestination)
+                                {
+                                    PdfPageNumberDestination pageDestination = goToAction.Destination as PdfPageNumberDestination;
+
+                                    PdfCosArray pageDestinationArray = new PdfCosArray();
+
+                                    for (int k = 0; k < pageDestination.ChangeToolbar.Length; k++)
+                                    {
+                                        pageDestinationArray.Add(pageDestination.ChangeToolbar[k]);
+                                    }
+
+                                    PdfPageDirectDestination newPageDestination = null;
+
+                                    if (lastUri + pageDestination.PageNumber < activeValues.Pages.Count)
+                                    {
+                                        newPageDestination = new PdfPageDirectDestination(pageDestinationArray);
+                                        newPageDestination.Page = activeValues.Pages[lastUri + pageDestination.PageNumber];
+                                    }
+
+                                    goToAction.Destination = newPageDestination;
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Rewrites outline destinations and GoTo actions from the inserted file in the same way as
+        /// link annotations. It then recurses into child items, so the whole tree is shifted by
+        /// lastUri.
+        /// </summary>
+        private void FreeXmlFile(PdfFixedDocument activeValues, int lastUri, PdfOutlineItemCollection activeGenerator, PdfNamedDestinationCollection nameCollection)
+        {
+            for (int i = 0; i < activeGenerator.Count; i++)
+            {
+                if (activeGenerator[i].Destination != null)
+                {
+                    if (activeGenerator[i].Destination.Type == PdfDestinationType.NamedDestination)
+                    {
+                        PdfNamedDestination namedDestination = nameCollection[(activeGenerator[i].Destination as PdfNamedDestination).Name];
+
+                        if (namedDestination != null)
+                        {
+                            activeGenerator[i].Destination = namedDestination.Destination;
+                        }
+                    }
+                    else if (activeGenerator[i].Destination.Type == PdfDestinationType.PageNumberDestination)
+                    {
+                        PdfPageNumberDestination pageDestination = activeGenerator[i].Destination as PdfPageNumberDestination;
+
+                        PdfCosArray pageDestinationArray = new PdfCosArray();
+
+                        for (int j = 0; j < pageDestination.ChangeToolbar.Length; j++)
+                        {
+                            pageDestinationArray.Add(pageDestination.ChangeToolbar[j]);
+                        }
+
+                        PdfPageDirectDestination newPageDestination = new PdfPageDirectDestination(pageDestinationArray);
+                        // The target page is Pages[lastUri + PageNumber]. For example, page 0
+                        // inserted at 3 resolves to Pages[3].
+                        newPageDestination.Page = activeValues.Pages[lastUri + pageDestination.PageNumber];
+
+                        activeGenerator[i].Destination = newPageDestination;
+                    }
+                }
+                else if (activeGenerator[i].Action is PdfGoToAction)
+                {
+                    PdfGoToAction goToAction = activeGenerator[i].Action as PdfGoToAction;
+
+                    if (goToAction.Destination != null)
+                    {
+                        if (goToAction.Destination.Type == PdfDestinationType.NamedDestination)
+                        {
+                            PdfNamedDestination namedDestination = nameCollection[(goToAction.Destination as PdfNamedDestination).Name];
+
+                            if (namedDestination != null)
+                            {
+                                goToAction.Destination = namedDestination.Destination;
+                            }
+                        }
+                        else if (goToAction.Destination.Type == PdfDestinationType.PageNumberDestination)
+                        {
+                            PdfPageNumberDestination pageDestination = goToAction.Destination as PdfPageNumberDestination;
+
+                            PdfCosArray pageDestinationArray = new PdfCosArray();
+
+                            for (int j = 0; j < pageDestination.ChangeToolbar.Length; j++)
+                            {
+                                pageDestinationArray.Add(pageDestination.ChangeToolbar[j]);
+                            }
+
+                            PdfPageDirectDestination newPageDestination = new PdfPageDirectDestination(pageDestinationArray);
+                            newPageDestination.Page = activeValues.Pages[lastUri + pageDestination.PageNumber];
+
+                            goToAction.Destination = newPageDestination;
+                        }
+                    }
+                }
+
+                if (activeGenerator[i].Items.Count > 0)
+                {
+                    FreeXmlFile(activeValues, lastUri, activeGenerator[i].Items, nameCollection);
+                }
+            }
+        }
+
+        internal StoreManager SavePartition
+        {
+            get { return currentUrl; }
+        }
+
+        public PdfVersion PdfVersion
+        {
+            get
+            {
+                PdfVersion version = PdfVersion.Unknown;
+
+                // A Version entry in the catalog takes precedence over the file header version.
+                // The header value has no leading slash, so one is added before it is compared.
+                string name = DisablePciture.ReplaceDatabase.GetKeyValueAsString(PdfNames.Version, "");
+
+                if (name == "")
+                {
+                    name = "/" + pdfFile.ToggleDrive.CopyDeployment;
+                }
+
+                // Any value other than "/1.0" through "/1.7" is reported as Unknown.
+                switch (name)
+                {
+                    case "/1.0":
+
+                        version = PdfVersion.Version10;
+
+                        break;
+
+                    case "/1.1":
+
+                        version = PdfVersion.Version11;
+
+                        break;
+
+                    case "/1.2":
+
+                        version = PdfVersion.Version12;
+
+                        break;
+
+                    case "/1.3":
+
+                        version = PdfVersion.Version13;
+
+                        break;
+
+                    case "/1.4":
+
+                        version = PdfVersion.Version14;
+
+                        break;
+
+                    case "/1.5":
+
+                        version = PdfVersion.Version15;
+
+                        break;
+
+                    case "/1.6":
+
+                        version = PdfVersion.Version16;
+
+                        break;
+
+                    case "/1.7":
+
+                        version = PdfVersion.Version17;
+
+                        break;
+                }
+                return version;
+            }
+            set
+            {
+                if (value == PdfVersion.Unknown)
+                {
+                    throw new ArgumentOutOfRangeException("PdfVersion", "PdfVersion cannot be set to unknown.");
+                }
+                // The default is "/1.4". Every defined version other than Unknown is mapped below,
+                // and Unknown is rejected above.
+                string name = "/1.4";
+
+                switch (value)
+                {
+                    case PdfVersion.Version10:
+
+                        name = "/1.0";
+
+                        break;
+
+                    case PdfVersion.Version11:
+
+                        name = "/1.1";
+
+                        break;
+
+                    case PdfVersion.Version12:
+
+                        name = "/1.2";
+
+                        break;
+
+                    case PdfVersion.Version13:
+
+                        name = "/1.3";
+
+                        break;
+
+                    case PdfVersion.Version14:
+
+                        name = "/1.4";
+
+                        break;
+
+                    case PdfVersion.Version15:
+
+                        name = "/1.5";
+
+                        break;
+
+                    case PdfVersion.Version16:
+
+                        name = "/1.6";
+
+                        break;
+
+                    case PdfVersion.Version17:
+
+                        name = "/1.7";
+
+                        break;
+                }
+                DisablePciture.ReplaceDatabase[PdfNames.Version] = new PdfCosName(name);
+            }
+        }
+
+        public PdfVersionExtension VersionExtension
+        {
+            get { return parentGenerator; }
+            set
+            {
+                // Assigning the same instance again does nothing, so the catalog is not rewritten.
+                if (!ReferenceEquals(parentGenerator, value))
+                {
+                    parentGenerator = value;
+
+                    if (parentGenerator != null)
+                    {
+                        PdfCosDictionary extDic = DisablePciture.ReplaceDatabase[PdfNames.Extensions] as PdfCosDictionary;
+
+                        if (extDic == null)
+                        {
+                            extDic = new PdfCosDictionary();
+
+                            DisablePciture.ReplaceDatabase[PdfNames.Extensions] = extDic;
+                        }
+
+                        PdfCosDictionary developerExtDic = extDic[parentGenerator.ExtensionDeveloperID] as PdfCosDictionary;
+
+                        // A new developer entry uses the extension's own dictionary. An existing
+                        // entry keeps any other keys, and only its level and base version are
+                        // updated.
+                        if (developerExtDic == null)
+                        {
+                            extDic[parentGenerator.ExtensionDeveloperID] = parentGenerator.PrintServer;
+                        }
+                        else
+                        {
+                            developerExtDic[PdfNames.ExtensionLevel] = parentGenerator.PrintServer[PdfNames.ExtensionLevel];
+                            developerExtDic[PdfNames.BaseVersion] = parentGenerator.PrintServer[PdfNames.BaseVersion];
+                        }
+                    }
+                    else
+                    {
+                        // Clearing the property removes only the ADBE level and base version. The
+                        // Extensions dictionary and any other developers' entries are kept.
+                        PdfCosDictionary extDic = DisablePciture.ReplaceDatabase[PdfNames.Extensions] as PdfCosDictionary;
+
+                        if (extDic != null)
+                        {
+                            PdfCosDictionary adbeExtDic = extDic[PdfNames.ADBE] as PdfCosDictionary;
+
+                            if (adbeExtDic != null)
+                            {
+                                adbeExtDic[PdfNames.ExtensionLevel] = null;
+                                adbeExtDic[PdfNames.BaseVersion] = null;
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        public PdfPageCollection Pages
+        {
+            get { return activeLine; }
+        }
+
+        public PdfOutlineItemCollection Outline
+        {
+            get { return pathAvailable; }
+        }
+
+        public PdfForm Form
+        {
+            get { return reasonInitialized; }
+        }
+
+        public PdfNamedDestinationCollection NamedDestinations
+        {
+            get { return urlHeader; }
+        }
+
+        public PdfJavaScriptBlockCollection JavaScriptBlocks
+        {
+            get { return urlList; }
+        }
+
+        public PdfDocumentFileAttachmentCollection FileAttachments
+        {
+            get { return previousKeywords; }
+        }
+
+        public PdfOutputIntentCollection OutputIntents
+        {
+            get { return rootSession; }
+            set
+            {
+                rootSession = value;
+
+                if (rootSession != null)
+                {
+                    // The catalog entry follows the property. Null removes /OutputIntents.
+                    pdfFile.ReplaceDatabase[PdfNames.OutputIntents] = rootSession.SplitPage;
+                }
+                else
+                {
+                    pdfFile.ReplaceDatabase[PdfNames.OutputIntents] = null;
+                }
+            }
+        }
+
+        public PdfPageLabelingRangeCollection PageLabelingRanges
+        {
+            get { return filterInitialized; }
+        }
+
+        public PdfOptionalContentProperties OptionalContentProperties
+        {
+            get { return sessionDisposed; }
+            set
+            {
+                sessionDisposed = value;
+
+                if (sessionDisposed != null)
+                {
+                    pdfFile.ReplaceDatabase[PdfNames.OCProperties] = sessionDisposed.InsertClient;
+                }
+                else
+                {
+                    pdfFile.ReplaceDatabase[PdfNames.OCProperties] = null;
+                }
+            }
+        }
+
+        public PdfXmpMetadata XmpMetadata
+        {
+            get { return previousMessage; }
+            set
+            {
+                previousMessage = value;
+
+                if (previousMessage != null)
+                {
+                    pdfFile.ReplaceDatabase[PdfNames.Metadata] = previousMessage.ChangeToolbar;
+                }
+                else
+                {
+                    pdfFile.ReplaceDatabase[PdfNames.Metadata] = null;
+                }
+            }
+        }
+
+        public PdfAction OpenAction
+        {
+            get { return outputDisposed; }
+            set
+            {
+                outputDisposed = value;
+
+                if (outputDisposed != null)
+                {
+                    DisablePciture.ReplaceDatabase[PdfNames.OpenAction] = outputDisposed.CosAction;
+                }
+                else
+                {
+                    DisablePciture.ReplaceDatabase[PdfNames.OpenAction] = null;
+                }
+            }
+        }
+
+        public PdfJavaScriptAction BeforeCloseAction
+        {
+            get { return namesID; }
+            set
+            {
+                namesID = value;
+
+                // The before-close script is stored under /WC in the catalog's additional actions.
+                // Null removes it.
+                DisableToolbar(PdfNames.WC, namesID);
+            }
+        }
+
+        public PdfJavaScriptAction BeforeSaveAction
+        {
+            get { return childReason; }
+            set
+            {
+                childReason = value;
+
+                DisableToolbar(PdfNames.WS, childReason);
+            }
+        }
+
+        public PdfJavaScriptAction AfterSaveAction
+        {
+            get { return urlCount; }
+            set
+            {
+                urlCount = value;
+
+                DisableToolbar(PdfNames.DS, urlCount);
+            }
+        }
+
+        public PdfJavaScriptAction BeforePrintAction
+        {
+            get { return sessionCollection; }
+            set
+            {
+                sessionCollection = value;
+
+                DisableToolbar(PdfNames.WP, sessionCollection);
+            }
+        }
+
+        public PdfJavaScriptAction AfterPrintAction
+        {
+            get { return managerToken; }
+            set
+            {
+                managerToken = value;
+
+                DisableToolbar(PdfNames.DP, managerToken);
+            }
+        }
+
+        public PdfDocumentInformation DocumentInformation
+        {
+            get { return childData; }
+            set
+            {
+                if (!ReferenceEquals(childData, value))
+                {
+                    childData = value;
+                    if (childData != null)
+                    {
+                        // The document information dictionary is held by DisablePciture, not by
+                        // the catalog.
+                        DisablePciture.SelectConfig = childData.SplitPage;
+                    }
+                    else
+                    {
+                        DisablePciture.SelectConfig = null;
+                        // Clearing the document information also removes the catalog's /Metadata
+                        // stream.
+                        DisablePciture.ReplaceDatabase[PdfNames.Metadata] = null;
+                    }
+                }
+            }
+        }
+
+        public PdfViewerPreferences ViewerPreferences
+        {
+            get { return firstContainer; }
+            set
+            {
+                if (!ReferenceEquals(firstContainer, value))
+                {
+                    firstContainer = value;
+                    if (firstContainer != null)
+                    {
+                        DisablePciture.ReplaceDatabase[PdfNames.ViewerPreferences] = firstContainer.CosDictionary;
+                    }
+                    else
+                    {
+                        DisablePciture.ReplaceDatabase[PdfNames.ViewerPreferences] = null;
+                    }
+                }
+            }
+        }
+
+        public PdfDisplayMode DisplayMode
+        {
+            get
+            {
+                PdfDisplayMode pdfDisplayMode = PdfDisplayMode.UseNone;
+
+                string name = DisablePciture.ReplaceDatabase.GetKeyValueAsString(PdfNames.PageMode, "/UseNone");
+
+                if (name == "/UseNone")
+                {
+                    pdfDisplayMode = PdfDisplayMode.UseNone;
+                }
+                else if (name == "/UseOutlines")
+                {
+                    pdfDisplayMode = PdfDisplayMode.UseOutlines;
+                }
+                else if (name == "/UseThumbs")
+                {
+                    pdfDisplayMode = PdfDisplayMode.UseThumbs;
+                }
+                else if (name == "/FullScreen")
+                {
+                    pdfDisplayMode = PdfDisplayMode.FullScreen;
+                }
+                else if (name == "/UseOC")
+                {
+                    pdfDisplayMode = PdfDisplayMode.UseOC;
+                }
+                else if (name == "/UseAttachments")
+                {
+                    pdfDisplayMode = PdfDisplayMode.UseAttachments;
+                }
+                return pdfDisplayMode;
+            }
+            set
+            {
+                // The PDF name is "/" plus the enum member name, so the member names must match
+                // the PDF PageMode names. The value is written only when it differs from the
+                // current one.
+                if (DisplayMode != value)
+                {
+                    DisablePciture.ReplaceDatabase[PdfNames.PageMode] = new PdfCosName("/" + value.ToString());
+                }
+            }
+        }
+
+        public PdfPageLayout PageLayout
+        {
+            get
+            {
+                PdfPageLayout layout = PdfPageLayout.SinglePage;
+
+                // An unknown or missing /PageLayout is read as SinglePage.
+                string name = DisablePciture.ReplaceDatabase.TestProcess("/PageLayout", "/SinglePage");
+
+                if (name == "/SinglePage")
+                {
+                    layout = PdfPageLayout.SinglePage;
+                }
+                else if (name == "/OneColumn")
+                {
+                    layout = PdfPageLayout.OneColumn;
+                }
+                else if (name == "/TwoColumnLeft")
+                {
+                    layout = PdfPageLayout.TwoColumnLeft;
+                }
+                else if (name == "/TwoColumnRight")
+                {
+                    layout = PdfPageLayout.TwoColumnRight;
+                }
+                else if (name == "/TwoPageLeft")
+                {
+                    layout = PdfPageLayout.TwoPageLeft;
+                }
+                else if (name == "/TwoPageRight")
+                {
+                    layout = PdfPageLayout.TwoPageRight;
+                }
+                return layout;
+            }
+            set
+            {
+                // The value is written only on change, as "/" plus the enum member name.
+                if (PageLayout != value)
+                {
+                    DisablePciture.ReplaceDatabase[PdfNames.PageLayout] = new PdfCosName("/" + value.ToString());
+                }
+            }
+        }
+
+        /// <summary>
+        /// Sets or removes one entry of the catalog's /AA dictionary. The dictionary is created on
+        /// the first set. It is dropped from the catalog once its last entry is removed, so an
+        /// empty /AA is never left behind.
+        /// </summary>
+        private void DisableToolbar(PdfCosName activeValues, PdfAction lastUri)
+        {
+            if (lastUri != null)
+            {
+                PdfCosDictionary additionalActionsCosDic = DisablePciture.ReplaceDatabase[PdfNames.AA] as PdfCosDictionary;
+
+                if (additionalActionsCosDic == null)
+                {
+                    additionalActionsCosDic = new PdfCosDictionary();
+
+                    DisablePciture.ReplaceDatabase[PdfNames.AA] = additionalActionsCosDic;
+                }
+
+                additionalActionsCosDic[activeValues] = lastUri.CosAction;
+            }
+            else
+            {
+                PdfCosDictionary additionalActionsCosDic = DisablePciture.ReplaceDatabase[PdfNames.AA] as PdfCosDictionary;
+
+                if (additionalActionsCosDic != null)
+                {
+                    additionalActionsCosDic[activeValues] = null;
+
+                    if (additionalActionsCosDic.Count == 0)
+                    {
+                        DisablePciture.ReplaceDatabase[PdfNames.AA] = null;
+                    }
+                }
+            }
+        }
+
+        internal void SelectProcess()
+        {
+            if (activeLine != null)
+            {
+                for (int i = 0; i < Pages.Count; i++)
+                {
+                    Pages[i].CheckPlugin();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Detaches every top-level form field from its /Parent and merges each field's /DR
+        /// resources into the form's /DR.
+        /// </summary>
+        private void RebuildTextFile()
+        {
+            if (Form != null)
+            {
+                PdfCosDictionary docResourcesCosDic = Form.OrderProcess[PdfNames.DR] as PdfCosDictionary;
+
+                if (Form != null)
+                {
+                    PdfCosArray fields = Form.OrderProcess[PdfNames.Fields] as PdfCosArray;
+
+                    if (fields != null)
+                    {
+                        for (int i = 0; i < fields.Length; i++)
+                        {
+                            PdfCosDictionary fieldCosDic = fields[i] as PdfCosDictionary;
+
+                            if (fieldCosDic != null)
+                            {
+                                // The flag is read before /Parent is removed and restored
+                                // afterward, so removing the key leaves the flag as it was.
+                                bool value = fieldCosDic.FreeXmlFile;
+
+                                fieldCosDic[PdfNames.Parent] = null;
+
+                                fieldCosDic.FreeXmlFile = value;
+
+                                PdfCosDictionary fieldResourcesCosDic = fieldCosDic[PdfNames.DR] as PdfCosDictionary;
+
+                                if (fieldResourcesCosDic != null)
+                                {
+                                    // Resources are merged one field at a time, so the result
+                                    // accumulates every field's resources.
+                                    docResourcesCosDic = GroupProvider.ChangeToolbar(docResourcesCosDic, fieldResourcesCosDic);
+                                }
+                            }
+                        }
+                    }
+
+                    Form.OrderProcess[PdfNames.DR] = docResourcesCosDic;
+                }
+            }
+        }
+
+        private void OrderRegistry()
+        {
+            if (urlList != null && urlList.Count > 0)
+            {
+                PdfCosDictionary namesCosDic = pdfFile.ReplaceDatabase[PdfNames.Names] as PdfCosDictionary;
+
+                if (namesCosDic == null)
+                {
+                    namesCosDic = new PdfCosDictionary();
+
+                    pdfFile.ReplaceDatabase[PdfNames.Names] = namesCosDic;
+                }
+
+                PdfCosDictionary jsCosDic = namesCosDic[PdfNames.JavaScript] as PdfCosDictionary;
+
+                if (jsCosDic == null)
+                {
+                    jsCosDic = new PdfCosDictionaryContainer();
+
+                    namesCosDic[PdfNames.JavaScript] = jsCosDic;
+                }
+
+                // The collection is prepared before its array is written as the /Names entry of
+                // the JavaScript name tree.
+                urlList.OrderDrive();
+
+                jsCosDic[PdfNames.Names] = urlList.SplitPage;
+            }
+        }
+
+        private void DeleteMenu()
+        {
+            if (urlHeader != null && urlHeader.Count > 0)
+            {
+                PdfCosDictionary namesCosDic = pdfFile.ReplaceDatabase[PdfNames.Names] as PdfCosDictionary;
+
+                if (namesCosDic == null)
+                {
+                    namesCosDic = new PdfCosDictionary();
+
+                    pdfFile.ReplaceDatabase[PdfNames.Names] = namesCosDic;
+                }
+
+                PdfCosDictionary destsCosDic = namesCosDic[PdfNames.Dests] as PdfCosDictionary;
+
+                if (destsCosDic == null)
+                {
+                    destsCosDic = new PdfCosDictionaryContainer();
+
+                    namesCosDic[PdfNames.Dests] = destsCosDic;
+                }
+
+                urlHeader.ChangeToolbar();
+
+                destsCosDic[PdfNames.Names] = urlHeader.PrintServer;
+
+                // /Kids is removed so the tree holds only the flat /Names array. Otherwise stale
+                // child nodes from the loaded file would remain.
+                destsCosDic[PdfNames.Kids] = null;
+            }
+        }
+
+        protected override void UpdateFileAttachments()
+        {
+            if (previousKeywords != null && previousKeywords.Count > 0)
+            {
+                PdfCosDictionary namesCosDic = DisablePciture.ReplaceDatabase[PdfNames.Names] as PdfCosDictionary;
+
+                if (namesCosDic == null)
+                {
+                    namesCosDic = new PdfCosDictionary();
+
+                    DisablePciture.ReplaceDatabase[PdfNames.Names] = namesCosDic;
+                }
+
+                PdfCosDictionary embeddedFilesCosDic = namesCosDic[PdfNames.EmbeddedFiles] as PdfCosDictionary;
+
+                if (embeddedFilesCosDic == null)
+                {
+                    embeddedFilesCosDic = new PdfCosDictionaryContainer();
+
+                    namesCosDic[PdfNames.EmbeddedFiles] = embeddedFilesCosDic;
+                }
+
+                previousKeywords.ChangeToolbar();
+
+                // The embedded files name tree is rebuilt only when attachments exist. An existing
+                // tree is left as it is when the collection is empty.
+                embeddedFilesCosDic[PdfNames.Names] = previousKeywords.PrintServer;
+            }
+        }
+
+        private void DeleteDatabase()
+        {
+            PdfCosDictionary cosDic = pdfFile.ReplaceDatabase[PdfNames.Outlines] as PdfCosDictionary;
+
+            // The marker key exists only on an /Outlines dictionary created at load time by this
+            // class. A loaded file's own outline dictionary is never touched here.
+            if (cosDic != null && cosDic["/Source:MIVOZA.Pdf"] != null)
+            {
+                bool value = pdfFile.ReplaceDatabase.FreeXmlFile;
+
+                // A created outline dictionary that is still empty is removed entirely, so no
+                // empty outline is written.
+                if (Outline.Count == 0)
+                {
+                    pdfFile.ReplaceDatabase[PdfNames.Outlines] = null;
+                }
+
+                // The marker is removed before saving so it never reaches the output file.
+                cosDic["/Source:MIVOZA.Pdf"] = null;
+
+                pdfFile.ReplaceDatabase.FreeXmlFile = value;
+            }
+        }
+
+        private void ReplaceAddin()
+        {
+            // An empty labeling collection removes /PageLabels. The catalog flag is restored
+            // afterward so this removal leaves it unchanged.
+            if (filterInitialized.Count == 0)
+            {
+                bool value = pdfFile.ReplaceDatabase.FreeXmlFile;
+
+                DisablePciture.ReplaceDatabase[PdfNames.PageLabels] = null;
+
+                pdfFile.ReplaceDatabase.FreeXmlFile = value;
+            }
+        }
+
+        private void CloseView()
+        {
+            if (previousMessage != null && childData != null)
+            {
+                previousMessage.RegisterXmlFile(childData);
+            }
+        }
+
+        /// <summary>
+        /// Rebuilds the optional content configuration. Groups are sorted into the ON and OFF lists
+        /// by default state, and locked groups are listed. An /AS usage entry is added for each of
+        /// View, Print and Export that has at least one group with a defined state. Without groups,
+        /// /OCProperties is removed.
+        /// </summary>
+        private void OpenToolbox()
+        {
+            bool value = pdfFile.ReplaceDatabase.FreeXmlFile;
+
+            if (sessionDisposed != null && sessionDisposed.CheckQueue.Count > 0)
+            {
+                PdfCosArray viewEvArray = new PdfCosArray();
+
+                PdfCosArray printEvArray = new PdfCosArray();
+
+                PdfCosArray exportEvArray = new PdfCosArray();
+
+                for (int i = 0; i < sessionDisposed.CheckQueue.Count; i++)
+                {
+                    if (sessionDisposed.CheckQueue[i].DefaultState == PdfOptionalContentDefaultState.ON)
+                    {
+                        sessionDisposed.OrderProcess.Add(sessionDisposed.CheckQueue[i]);
+                    }
+                    else
+                    {
+                        sessionDisposed.RegisterXmlFile.Add(sessionDisposed.CheckQueue[i]);
+                    }
+
+                    if (sessionDisposed.CheckQueue[i].Locked)
+                    {
+                        sessionDisposed.InsertActivity.Add(sessionDisposed.CheckQueue[i]);
+                    }
+
+                    if (sessionDisposed.CheckQueue[i].VisibilityState != PdfOptionalContentVisibilityState.Undefined)
+                    {
+                        viewEvArray.Add(sessionDisposed.CheckQueue[i].OrderDrive);
+                    }
+
+                    if (sessionDisposed.CheckQueue[i].PrintState != PdfOptionalContentPrintState.Undefined)
+                    {
+                        printEvArray.Add(sessionDisposed.CheckQueue[i].OrderDrive);
+                    }
+
+                    if (sessionDisposed.CheckQueue[i].ExportState != PdfOptionalContentExportState.Undefined)
+                    {
+                        exportEvArray.Add(sessionDisposed.CheckQueue[i].OrderDrive);
+                    }
+                }
+                // The /D dictionary is expected to exist once optional content properties are
+                // present.
+                PdfCosDictionary ocPropertiesCosDic = sessionDisposed.InsertClient[PdfNames.D] as PdfCosDictionary;
+
+                // The /Order entry is regenerated from the display tree, so tree edits replace any
+                // loaded order.
+                ocPropertiesCosDic[PdfNames.Order] = sessionDisposed.DisplayTree.Nodes.Build();
+
+                PdfCosArray cosArr = null;
+
+                // /AS is written only when at least one event has groups.
+                if (viewEvArray.Length > 0 || printEvArray.Length > 0 || exportEvArray.Length > 0)
+                {
+                    cosArr = new PdfCosArray();
+
+                    ocPropertiesCosDic[PdfNames.AS] = cosArr;
+                }
+
+                if (viewEvArray.Length > 0)
+                {
+                    PdfCosArray catArr1 = new PdfCosArray();
+
+                    catArr1.Add(PdfNames.View);
+
+                    PdfCosDictionary asDic1 = new PdfCosDictionary();
+
+                    asDic1[PdfNames.Event] = PdfNames.View;
+
+                    asDic1[PdfNames.OCGs] = viewEvArray;
+
+                    asDic1[PdfNames.Category] = catArr1;
+
+                    cosArr.Add(asDic1);
+                }
+
+                if (printEvArray.Length > 0)
+                {
+                    PdfCosArray catArr2 = new PdfCosArray();
+
+                    catArr2.Add(PdfNames.Print);
+
+                    PdfCosDictionary asDic2 = new PdfCosDictionary();
+
+                    asDic2[PdfNames.Event] = PdfNames.Print;
+
+                    asDic2[PdfNames.OCGs] = printEvArray;
+
+                    asDic2[PdfNames.Category] = catArr2;
+
+                    cosArr.Add(asDic2);
+                }
+
+                if (exportEvArray.Length > 0)
+                {
+                    PdfCosArray catArr3 = new PdfCosArray();
+
+                    catArr3.Add(PdfNames.Export);
+
+                    PdfCosDictionary asDic3 = new PdfCosDictionary();
+
+                    asDic3[PdfNames.Event] = PdfNames.Export;
+
+                    asDic3[PdfNames.OCGs] = exportEvArray;
+
+                    asDic3[PdfNames.Category] = catArr3;
+
+                    cosArr.Add(asDic3);
+                }
+            }
+            else
+            {
+                pdfFile.ReplaceDatabase[PdfNames.OCProperties] = null;
+
+                pdfFile.ReplaceDatabase.FreeXmlFile = value;
+            }
+        }
+
+        public override void Save(Stream stream, PdfSecurityHandler securityHandler, bool enableObjectCompression)
+        {
+            RebuildTextFile();
+
+            DeleteDatabase();
+
+            ReplaceAddin();
+
+            OrderRegistry();
+
+            DeleteMenu();
+
+            UpdateFileAttachments();
+
+            OpenToolbox();
+
+            CloseView();
+
+            SelectProcess();
+
+            SearchDatabase();
+
+            if (securityHandler != null)
+            {
+                // The document id is handed to the security handler before HideActivity runs, so
+                // the handler is prepared with this document's id.
+                securityHandler.RemoveMethod = id;
+
+                securityHandler.HideActivity();
+            }
+            // When no PdfDocumentFeatures were given, the whole file is written through
+            // RegisterBookmark with the compression option. A document opened with explicit
+            // features is written through ViewLine, starting from filterPosition, and the
+            // compression flag is not used.
+            if (outputPosition == null)
+            {
+                pdfFile.RegisterBookmark(stream, id, securityHandler, enableObjectCompression);
+            }
+            else
+            {
+                pdfFile.ViewLine(stream, id, securityHandler, filterPosition);
+            }
+
+            AddSelection(stream);
+        }
+
+        public void BeginSave(Stream stream)
+        {
+            // Must be followed by EndSave, which uses the StoreManager created here.
+            BeginSave(stream, (PdfSecurityHandler)null);
+        }
+
+        public void BeginSave(Stream stream, PdfSecurityHandler securityHandler)
+        {
+            if (securityHandler != null)
+            {
+                // The document id is given to the handler before the writer is created.
+                securityHandler.RemoveMethod = id;
+
+                securityHandler.HideActivity();
+            }
+            currentUrl = pdfFile.HideActivity(stream, securityHandler, filterPosition);
+        }
+
+        public void BeginSave(Stream stream, PdfStandardFormatter standardFormatter)
+        {
+            // No security handler is used with a standard formatter.
+            currentUrl = pdfFile.HideActivity(stream, null, filterPosition);
+
+            // The formatter is kept on the store so EndSave can call it.
+            currentUrl.CheckQueue = standardFormatter;
+        }
+
+        /// <summary>
+        /// Finishes a save started by BeginSave and runs the same preparation steps as Save.
+        /// Calling it without BeginSave leaves currentUrl null.
+        /// </summary>
+        public void EndSave()
+        {
+            RebuildTextFile();
+
+            DeleteDatabase();
+
+            ReplaceAddin();
+
+            OrderRegistry();
+
+            DeleteMenu();
+
+            UpdateFileAttachments();
+
+            OpenToolbox();
+
+            if (currentUrl.CheckQueue != null)
+            {
+                // The formatter is called once after optional content is rebuilt. It is called
+                // again, through ChangeToolbar and InsertClient, after metadata and pages are
+                // updated, so it sees the final state.
+                currentUrl.CheckQueue.InsertClient(this);
+            }
+
+            CloseView();
+
+            SelectProcess();
+
+            SearchDatabase();
+
+            if (currentUrl.CheckQueue != null)
+            {
+                currentUrl.CheckQueue.ChangeToolbar(this, true);
+                currentUrl.CheckQueue.InsertClient(this);
+            }
+            pdfFile.ChangeDatabase(currentUrl, id);
+
+            AddSelection(currentUrl.RegisterXmlFile);
+        }
+
+        public int GetCosObjectCount()
+        {
+            // Returns 0 when the file had no object table.
+            int count = 0;
+
+            if (messageHeader != null)
+            {
+                count = messageHeader.Length;
+            }
+
+            return count;
+        }
+
+        public PdfCosObject GetCosObjectByNumber(uint objectNumber)
+        {
+            PdfCosObject cosObject = null;
+
+            // The object number is used as an index. Numbers at or beyond the table length return
+            // null.
+            if (objectNumber < messageHeader.Length)
+            {
+                cosObject = messageHeader[objectNumber];
+            }
+
+            return cosObject;
+        }
+
+        protected override void InitDocument(PdfFile file)
+        {
+            base.InitDocument(file);
+
+            securityHandler = file.SecurityHandler;
+
+            // Without explicit features, a PdfDocumentFeatures created with true is used.
+            PdfDocumentFeatures features = outputPosition ?? new PdfDocumentFeatures(true);
+
+            // /Perms is removed from the catalog on load, so a loaded permissions dictionary is
+            // not carried into the saved file.
+            file.ReplaceDatabase[PdfNames.Perms] = null;
+
+            if (features.EnablePages)
+            {
+                // Pages are created first, because outlines, forms, annotations, named
+                // destinations and optional content all resolve targets against this collection.
+                activeLine = new PdfPageCollection(this, features.EnablePageGraphics, features.EnablePageAnnotations, features.EnableDocumentFormFields);
+            }
+
+            HidePackage();
+
+            if (features.EnableDocumentOutline)
+            {
+                SplitPciture();
+            }
+
+            // Form fields and annotations are read only when pages are enabled, since they
+            // reference pages.
+            if (features.EnablePages && features.EnableDocumentFormFields)
+            {
+                FindDisk(file.ReplaceDatabase);
+            }
+
+            if (features.EnablePages && features.EnablePageAnnotations)
+            {
+                RebuildBuilder();
+            }
+            if (features.EnableDocumentFileAttachments)
+            {
+                GenerateComponent();
+            }
+
+            if (features.EnableDocumentNamedDestinations)
+            {
+                RebuildEmulator();
+            }
+
+            if (features.EnableDocumentJavaScriptFragments)
+            {
+                ToggleAssembly();
+            }
+
+            OpenProcess();
+
+            QuoteVector();
+
+            GenerateProcess();
+
+            FormatDeployment();
+
+            OrderQueue();
+
+            PdfCosDictionary dssCosDic = pdfFile.ReplaceDatabase[PdfNames.DSS] as PdfCosDictionary;
+
+            if (dssCosDic != null)
+            {
+                documentSecurityStore = new PdfDocumentSecurityStore(dssCosDic);
+            }
+
+            // Loading sets entries on the catalog. The flag is reset afterward, so the loaded
+            // state becomes the baseline.
+            pdfFile.ReplaceDatabase.FreeXmlFile = false;
+
+            // A new or fully loaded document starts at 1. A document opened with explicit features
+            // starts from the loaded file's value, which is then used by ViewLine and BeginSave.
+            filterPosition = 1;
+
+            if (outputPosition != null)
+            {
+                filterPosition = pdfFile.ToggleDrive.OpenToolbar;
+            }
+
+            if (pdfFile.ToggleDrive != null)
+            {
+                // The table is indexed by object number. Entries with no object stay null.
+                messageHeader = new PdfCosObject[pdfFile.ToggleDrive.ClearEditor.Length];
+
+                for (int i = 0; i < messageHeader.Length; i++)
+                {
+                    if (pdfFile.ToggleDrive.ClearEditor[i] != null)
+                    {
+                        messageHeader[i] = pdfFile.ToggleDrive.ClearEditor[i].CheckQueue;
+                    }
+                }
+            }
+        }
+
+        private void HidePackage()
+        {
+            PdfCosDictionary extDic = DisablePciture.ReplaceDatabase[PdfNames.Extensions] as PdfCosDictionary;
+
+            if (extDic != null)
+            {
+                PdfCosDictionary adbeExtDic = extDic[PdfNames.ADBE] as PdfCosDictionary;
+
+                if (adbeExtDic != null)
+                {
+                    parentGenerator = new PdfVersionExtension(adbeExtDic);
+                }
+            }
+        }
+
+        private void RebuildBuilder()
+        {
+            for (int i = 0; i < activeLine.Count; i++)
+            {
+                // Each page is prepared before its annotations are read.
+                activeLine[i].UncheckVector();
+
+                PdfAnnotationCollection annots = activeLine[i].Annotations;
+
+                for (int k = 0; k < annots.Count; k++)
+                {
+                    PdfLinkAnnotation linkAnnot = annots[k] as PdfLinkAnnotation;
+
+                    if (linkAnnot != null)
+                    {
+                        PdfGoToAction goToAction = linkAnnot.Action as PdfGoToAction;
+
+                        // A named GoTo destination has no page dictionary, so it is skipped here.
+                        // A non-GoTo link falls to the branch below and uses its direct
+                        // destination.
+                        if (goToAction != null && goToAction.Destination != null && goToAction.Destination.Type != PdfDestinationType.NamedDestination)
+                        {
+                            PdfCosDictionary pageCosDic = goToAction.Destination.ChangeToolbar[0] as PdfCosDictionary;
+
+                            if (pageCosDic != null)
+                            {
+                                int index = Pages.PrintServer(pageCosDic);
+
+                                // PrintServer returns -1 for a page dictionary that is not in the
+                                // collection, and such destinations are left unresolved.
+                                if (index != -1 && index < Pages.Count)
+                                {
+                                    (goToAction.Destination as PdfPageDirectDestination).Page = Pages[index];
+                                }
+                            }
+                        }
+                        else
+                        {
+                            PdfPageDirectDestination dest = linkAnnot.Destination as PdfPageDirectDestination;
+
+                            if (dest != null)
+                            {
+                                PdfCosDictionary pageCosDic = dest.ChangeToolbar[0] as PdfCosDictionary;
+
+                                if (pageCosDic != null)
+                                {
+                                    int index = Pages.PrintServer(pageCosDic);
+
+                                    if (index != -1 && index < Pages.Count)
+                                    {
+                                        dest.Page = Pages[index];
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        private void SplitPciture()
+        {
+            pathAvailable = new PdfOutlineItemCollection(null);
+            // The outline root has no parent item and is attached to this document.
+            pathAvailable.OrderDrive = this;
+            PdfCosDictionary outlinesCosDic = DisablePciture.ReplaceDatabase[PdfNames.Outlines] as PdfCosDictionary;
+
+            if (outlinesCosDic != null)
+            {
+                PdfCosDictionary firstItemCosDic = outlinesCosDic[PdfNames.First] as PdfCosDictionary;
+
+                SplitPciture(firstItemCosDic, pathAvailable);
+
+                outlinesCosDic.FreeXmlFile = false;
+            }
+            else
+            {
+                // When the file has no outlines, an empty dictionary is created. It carries the
+                // marker key, so saving can tell it apart from a loaded one and remove it if it is
+                // still empty.
+                outlinesCosDic = new PdfCosDictionaryContainer();
+
+                outlinesCosDic[PdfNames.Type] = PdfNames.Outlines;
+
+                outlinesCosDic[PdfNames.Count] = new PdfCosNumber(0);
+
+                outlinesCosDic["/Source:MIVOZA.Pdf"] = new PdfCosBoolean(true);
+
+                outlinesCosDic.FreeXmlFile = false;
+
+                DisablePciture.ReplaceDatabase[PdfNames.Outlines] = outlinesCosDic;
+            }
+        }
+
+        private void SplitPciture(PdfCosDictionary activeValues, PdfOutlineItemCollection lastUri)
+        {
+            // The collection is flagged while loading and cleared when the level is done. Items
+            // added from the file are therefore told apart from later user additions.
+            lastUri.ChangeToolbar = true;
+
+            while (activeValues != null)
+            {
+                // The next sibling is read before the item is created, and the walk continues from
+                // it after the children are loaded.
+                PdfCosDictionary nextOutlineItemCosDic = activeValues[PdfNames.Next] as PdfCosDictionary;
+
+                PdfOutlineItem item = new PdfOutlineItem(activeValues);
+
+                lastUri.Add(item);
+
+                if (lastUri.NavigateClient != null)
+                {
+                    lastUri.NavigateClient.ChangeToolbar.FreeXmlFile = false;
+                }
+
+                PdfPageDirectDestination pageDestination = item.Destination as PdfPageDirectDestination;
+
+                if (pageDestination != null)
+                {
+                    PdfCosDictionary pageCosDic = pageDestination.ChangeToolbar[0] as PdfCosDictionary;
+
+                    if (pageCosDic != null)
+                    {
+                        for (int i = 0; i < Pages.Count; i++)
+                        {
+                            // Pages are matched by object identity with the page dictionary, not
+                            // by equal content.
+                            if (ReferenceEquals(pageCosDic, Pages[i].ContentStreamContainer))
+                            {
+                                pageDestination.Page = Pages[i];
+
+                                break;
+                            }
+                        }
+                    }
+                }
+                else
+                {
+                    PdfGoToAction goToAction = item.Action as PdfGoToAction;
+
+                    if (goToAction != null)
+                    {
+                        pageDestination = goToAction.Destination as PdfPageDirectDestination;
+
+                        if (pageDestination != null)
+                        {
+                            PdfCosDictionary pageCosDic = pageDestination.ChangeToolbar[0] as PdfCosDictionary;
+
+                            if (pageCosDic != null)
+                            {
+                                for (int i = 0; i < Pages.Count; i++)
+                                {
+                                    if (ReferenceEquals(pageCosDic, Pages[i].ContentStreamContainer))
+                                    {
+                                        pageDestination.Page = Pages[i];
+
+                                        break;
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+
+                // Children are loaded depth-first, before moving to the next sibling.
+                SplitPciture(activeValues[PdfNames.First] as PdfCosDictionary, item.Items);
+
+                activeValues = nextOutlineItemCosDic;
+
+                item.ChangeToolbar.FreeXmlFile = false;
+            }
+
+            lastUri.ChangeToolbar = false;
+        }
+
+        private void FindDisk(PdfCosDictionary activeValues)
+        {
+            reasonInitialized = new PdfForm(this, activeValues);
+            // Fields are loaded right after the form is created from the catalog.
+            reasonInitialized.SelectConfig();
+        }
+
+        private void QuoteVector()
+        {
+            PdfCosDictionary openActionCosDic = DisablePciture.ReplaceDatabase[PdfNames.OpenAction] as PdfCosDictionary;
+
+            if (openActionCosDic != null)
+            {
+                outputDisposed = PdfAction.CreateAction(openActionCosDic);
+            }
+            PdfCosDictionary additionalActionsCosDic = DisablePciture.ReplaceDatabase[PdfNames.AA] as PdfCosDictionary;
+
+            if (additionalActionsCosDic != null)
+            {
+                PdfCosDictionary actionCosDic = additionalActionsCosDic[PdfNames.WC] as PdfCosDictionary;
+
+                if (actionCosDic != null)
+                {
+                    // An additional action that is not a JavaScript action yields null after the
+                    // cast, and it is not exposed.
+                    namesID = PdfAction.CreateAction(actionCosDic) as PdfJavaScriptAction;
+                }
+
+                actionCosDic = additionalActionsCosDic[PdfNames.WS] as PdfCosDictionary;
+
+                if (actionCosDic != null)
+                {
+                    childReason = PdfAction.CreateAction(actionCosDic) as PdfJavaScriptAction;
+                }
+
+                actionCosDic = additionalActionsCosDic[PdfNames.DS] as PdfCosDictionary;
+
+                if (actionCosDic != null)
+                {
+                    urlCount = PdfAction.CreateAction(actionCosDic) as PdfJavaScriptAction;
+                }
+
+                actionCosDic = additionalActionsCosDic[PdfNames.WP] as PdfCosDictionary;
+
+                if (actionCosDic != null)
+                {
+                    sessionCollection = PdfAction.CreateAction(actionCosDic) as PdfJavaScriptAction;
+                }
+
+                actionCosDic = additionalActionsCosDic[PdfNames.DP] as PdfCosDictionary;
+
+                if (actionCosDic != null)
+                {
+                    managerToken = PdfAction.CreateAction(actionCosDic) as PdfJavaScriptAction;
+                }
+            }
+        }
+
+        private void OrderQueue()
+        {
+            if (DisablePciture.SelectConfig != null)
+            {
+                childData = new PdfDocumentInformation(DisablePciture.SelectConfig);
+            }
+            PdfCosDictionary viewerPreferencesCosDic = DisablePciture.ReplaceDatabase[PdfNames.ViewerPreferences] as PdfCosDictionary;
+
+            if (viewerPreferencesCosDic != null)
+            {
+                firstContainer = new PdfViewerPreferences(viewerPreferencesCosDic);
+            }
+            // Only a stream is accepted as /Metadata, and any other object type is ignored.
+            PdfCosStream metadataStreamCosStream = DisablePciture.ReplaceDatabase[PdfNames.Metadata] as PdfCosStream;
+
+            if (metadataStreamCosStream != null)
+            {
+                previousMessage = new PdfXmpMetadata(metadataStreamCosStream);
+            }
+        }
+
+        private void ToggleAssembly()
+        {
+            urlList = new PdfJavaScriptBlockCollection(pdfFile.ReplaceDatabase);
+        }
+
+        private void RebuildEmulator()
+        {
+            urlHeader = new PdfNamedDestinationCollection(pdfFile.ReplaceDatabase, false);
+
+            for (int i = 0; i < urlHeader.Count; i++)
+            {
+                PdfPageDirectDestination pageDestination = urlHeader[i].Destination as PdfPageDirectDestination;
+
+                if (pageDestination != null)
+                {
+                    PdfCosDictionaryContainer pageCosDic = pageDestination.ChangeToolbar[0] as PdfCosDictionaryContainer;
+
+                    if (pageCosDic != null)
+                    {
+                        // The page index is looked up by the page's object number in the file. A
+                        // negative result leaves the destination unresolved.
+                        int pageIndex = pdfFile.ToggleDrive.FindDisk(pageCosDic.OrderRegistry);
+
+                        if (pageIndex >= 0)
+                        {
+                            pageDestination.Page = Pages[pageIndex];
+                        }
+                    }
+                }
+            }
+        }
+
+        private void GenerateComponent()
+        {
+            // /AF is replaced by an empty array on load, so any associated-files list in the file
+            // is dropped.
+            pdfFile.ReplaceDatabase["/AF"] = new PdfCosArray();
+
+            previousKeywords = new PdfDocumentFileAttachmentCollection(pdfFile.ReplaceDatabase);
+        }
+
+        private void GenerateProcess()
+        {
+            PdfCosArray outputIntentsCosArray = DisablePciture.ReplaceDatabase[PdfNames.OutputIntents] as PdfCosArray;
+
+            if (outputIntentsCosArray != null)
+            {
+                rootSession = new PdfOutputIntentCollection(outputIntentsCosArray);
+            }
+        }
+
+        private void FormatDeployment()
+        {
+            PdfCosDictionary ocProperitiesCosDic = pdfFile.ReplaceDatabase[PdfNames.OCProperties] as PdfCosDictionary;
+
+            if (ocProperitiesCosDic != null)
+            {
+                sessionDisposed = new PdfOptionalContentProperties(ocProperitiesCosDic);
+
+                for (int i = 0; i < activeLine.Count; i++)
+                {
+                    PdfCosDictionary resourcesCosDic = activeLine[i].CosDictionary[PdfNames.Resources] as PdfCosDictionary;
+
+                    if (resourcesCosDic != null)
+                    {
+                        PdfCosDictionary propertiesCosDic = resourcesCosDic[PdfNames.Properties] as PdfCosDictionary;
+
+                        if (propertiesCosDic != null)
+                        {
+                            // The group collection is flagged while it is filled from the file and
+                            // cleared afterward, so these additions count as loaded state.
+                            activeLine[i].OptionalContentGroups.SplitPage = true;
+
+                            string[] keys = propertiesCosDic.Keys;
+
+                            foreach (string key in keys)
+                            {
+                                PdfCosDictionary ocgCosDic = propertiesCosDic[key] as PdfCosDictionary;
+
+                                if (ocgCosDic != null)
+                                {
+                                    string name = ocgCosDic.GetKeyValueAsString(PdfNames.Type, "");
+
+                                    // Only entries whose /Type is /OCG are added to the page.
+                                    // Other property dictionaries are skipped.
+                                    if (name == "/OCG")
+                                    {
+                                        PdfOptionalContentGroup optionalContentGroup = sessionDisposed.CheckQueue.GetOptionalContentGroupForCosObject(ocgCosDic);
+
+                                        // A group missing from the document-level list is not
+                                        // added to the page.
+                                        if (optionalContentGroup != null)
+                                        {
+                                            activeLine[i].OptionalContentGroups.Add(optionalContentGroup);
+                                        }
+                                    }
+                                }
+                            }
+
+                            activeLine[i].OptionalContentGroups.SplitPage = false;
+                        }
+                    }
+                }
+            }
+        }
+
+        private void OpenProcess()
+        {
+            filterInitialized = new PdfPageLabelingRangeCollection(pdfFile.ReplaceDatabase);
+        }
+
+        private void SearchDatabase()
+        {
+        }
+
+        private void AddSelection(Stream activeValues)
+        {
+        }
+    }
+}

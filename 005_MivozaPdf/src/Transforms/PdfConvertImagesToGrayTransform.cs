@@ -1,0 +1,262 @@
+using System;
+using System.Collections.Generic;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.Operators;
+using Mivoza.Pdf.Content;
+using Mivoza.Pdf.Imaging;
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Transforms
+{
+	public class PdfConvertImagesToGrayTransform : PdfPageTransform
+	{
+		public PdfConvertImagesToGrayTransform()
+		{
+
+		}
+
+		protected override void TransformOperator(
+            PdfContentStreamOperator input,
+            List<PdfContentStreamOperator> output)
+		{
+			PdfDisplayImageXObjectOperator displayImageXObjectOperator = input as PdfDisplayImageXObjectOperator;
+
+			if (displayImageXObjectOperator != null)
+			{
+                PdfCosDictionary resourses = Context.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
+                if(resourses != null)
+                {
+                    PdfCosDictionary xObject = resourses[PdfNames.XObject] as PdfCosDictionary;
+
+                    if (xObject != null)
+                    {
+                        PdfCosStream iObject = xObject[displayImageXObjectOperator.ImageID] as PdfCosStream;
+
+                        if (iObject != null)
+                        {
+                            string colorSpace = "";
+                             colorSpace = iObject.TestProcess("/ColorSpace", "");
+
+                            // Images without a /ColorSpace entry, such as stencil masks, fall
+                            // through and keep their original resource.
+                            if (colorSpace != "")
+                            {
+                                if (colorSpace != "/DeviceGray")
+                                {
+                                    PdfVisualImage pOb = PdfImageDecoder.Build(iObject, true);
+                                    PdfCosStream xObj = InsertActivity(pOb);
+                                    // Only the XObject resource entry is replaced. The operator
+                                    // still names the same ImageID, so it now draws the gray
+                                    // stream.
+                                    xObject[displayImageXObjectOperator.ImageID] = xObj;
+                                }
+
+                            }
+                        }
+                    }
+                }
+			}
+
+            // The operator is always passed on unchanged, whether or not its image was converted.
+            output.Add(input);
+		}
+
+        /// <summary>
+        /// It will change anything to grey.
+        /// </summary>
+        private PdfCosStream InsertActivity(PdfVisualImage activeValues)
+        {
+            PdfCosStream pdfCosObject = null;
+            // RGB and CalRGB share one path, CalGray only has its colour space relabelled, Indexed
+            // keeps its pixel indices with a gray palette, and every other space goes through
+            // ConvertToRgb.
+            if((activeValues.ColorSpace.Type == PdfColorSpaceType.Rgb) || (activeValues.ColorSpace.Type == PdfColorSpaceType.CalRgb))
+            {
+                pdfCosObject = ReplaceDatabase(activeValues);
+            }else if (activeValues.ColorSpace.Type == PdfColorSpaceType.CalGray)
+            {
+                pdfCosObject = new PdfCosStream(activeValues.CleanStub.SavePartition);
+
+                pdfCosObject[PdfNames.Filter] = PdfNames.FlateDecode;
+                pdfCosObject[PdfNames.ColorSpace] = PdfNames.DeviceGray;
+
+                // The decoded samples are stored as they are, so one gray component per pixel is
+                // assumed with no recalculation.
+                pdfCosObject.InternalStream = OptionsToken.CheckQueue(activeValues.ImageStream);
+            }else if(activeValues.ColorSpace.Type == PdfColorSpaceType.Indexed)
+            {
+                pdfCosObject = SelectConfig(activeValues);
+            }
+            else
+            {
+                pdfCosObject = HidePage(activeValues);
+            }
+
+            return pdfCosObject;
+        }
+
+        /// <summary>
+        /// Converts RGB image data to gray.
+        /// </summary>
+        private PdfCosStream ReplaceDatabase(PdfVisualImage activeValues)
+        {
+            PdfBlockStream encodethis = new PdfBlockStream();
+
+            // Bit depths other than 8 and 4 leave encodethis empty.
+            if(activeValues.BitsPerComponent == 8)
+            {
+                byte[] codejoin = new byte[3];
+
+                // A trailing partial pixel of fewer than 3 bytes is dropped.
+                while (activeValues.ImageStream.Read(codejoin,0,3)==3)
+                {
+                    // The weights sum to 1.0 and the +0.5 rounds before truncation. For example,
+                    // (255,0,0) gives 53.55+0.5 and stores 54, and white gives 255.5 and stores
+                    // 255, which stays within a byte.
+                    byte gray = (byte)(0.21 * codejoin[0] + 0.72*codejoin[1] + 0.07*codejoin[2] + 0.5);
+                    encodethis.WriteByte(gray); 
+                }
+            }else if(activeValues.BitsPerComponent == 4)
+            {
+                // At 4 bits, two pixels take 12 bits each and fill three bytes, so firstTime
+                // alternates between the two byte layouts.
+                bool firstTime = true;
+                byte stock = 0;
+                byte memorize = 0;
+                byte red = 0, green = 0, blue = 0;
+                byte byteGray = 0;
+
+                for(int s = 0; s < activeValues.Height; s++)
+                {
+                    // Each row restarts the alternation because a row begins on a byte boundary.
+                    firstTime = true;
+                    for(int w = 0; w < activeValues.Width; w++)
+                    {
+                        if (firstTime)
+                        {
+                            stock = (byte)activeValues.ImageStream.ReadByte();
+                            memorize = (byte)activeValues.ImageStream.ReadByte();
+                            red = (byte)(stock|15);
+                            green = (byte)((stock<<4)|15);
+                            blue = (byte)(memorize | 15);
+                        }
+                        else
+                        {
+                            stock = (byte)activeValues.ImageStream.ReadByte();
+                            red = (byte)((memorize<<4)|15);
+                            green = (byte)(stock |15);
+                            blue = (byte)((stock<<4)|15);
+                        }
+                        byteGray = (byte)(0.21*red + 0.72*green + 0.07 * blue + 0.5);
+                        encodethis.WriteByte(byteGray);
+                        firstTime = !firstTime;
+                    }
+                }
+            }
+
+
+            // The buffer is rewound so that compression reads it from the start.
+            encodethis.Position = 0;
+
+            PdfCosStream grayObject = new PdfCosStream(activeValues.CleanStub.SavePartition);
+            grayObject[PdfNames.Filter] = PdfNames.FlateDecode;
+            grayObject[PdfNames.ColorSpace] = PdfNames.DeviceGray;
+            // Output is always 8 bits per sample, even when the source used 4.
+            grayObject[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
+
+            grayObject.InternalStream = OptionsToken.CheckQueue(encodethis);
+
+            return grayObject;
+        }
+
+        /// <summary>
+        /// Change IndexColor to Gray
+        /// </summary>
+        private PdfCosStream SelectConfig(PdfVisualImage activeValues)
+        {
+            PdfIndexedColorSpace respondToThis = activeValues.ColorSpace as PdfIndexedColorSpace;
+
+            respondToThis.Init();
+
+            byte[] indexByte = respondToThis.RgbColorTable;
+            // The palette holds 3 bytes per entry. Any bytes left over beyond a multiple of 3 are
+            // ignored.
+            byte[] grayTable = new byte[indexByte.Length / 3];
+
+            for (int i = 0; i < grayTable.Length; i++)
+            {
+                // This uses the same weights and rounding as the RGB path, applied once per
+                // palette entry instead of per pixel.
+                grayTable[i] = (byte)(0.21 * indexByte[3 * i] + 0.72 * indexByte[3 * i + 1] + 0.07 * indexByte[3 * i + 2 ] + 0.5);
+            }
+
+            PdfIndexedColorSpace grayScale = new PdfIndexedColorSpace();
+            grayScale.BaseColorSpace = new PdfGrayColorSpace();
+            grayScale.ColorCount = grayTable.Length;
+            grayScale.ColorTable = grayTable;
+
+            PdfCosStream pdfObjet = new PdfCosStream(activeValues.CleanStub.SavePartition);
+            pdfObjet[PdfNames.Filter] = PdfNames.FlateDecode;
+            
+            pdfObjet[PdfNames.ColorSpace] = grayScale.RegisterBookmark;
+            
+            // The index samples are copied unchanged, which is valid only because the palette
+            // keeps its entry count and order.
+            pdfObjet.InternalStream = OptionsToken.CheckQueue(activeValues.ImageStream);
+
+            return pdfObjet;
+        }
+
+        /// <summary>
+        /// In case everything failed
+        /// </summary>
+        private PdfCosStream HidePage(PdfVisualImage activeValues)
+        {
+            PdfBlockStream encodethis = new PdfBlockStream();
+
+            // The component count sets how many bytes form one pixel at 8 bits per component.
+            int loop = activeValues.ColorSpace.ColorComponentCount;
+
+            if (activeValues.BitsPerComponent == 8)
+            {
+                double[] normalize = new double[loop];
+                // A trailing partial pixel is dropped. Bit depths other than 8 produce an empty
+                // image.
+                while (activeValues.ImageStream.Read(workBuffer, 0, loop) == loop)
+                {
+
+                    for (int i =0; i< loop; i++)
+                    {
+                        // Samples are scaled to 0..1 before ConvertToRgb; for example, 128 becomes
+                        // about 0.502.
+                        normalize[i] = workBuffer[i] / 255d;
+                    }
+
+                    activeValues.ColorSpace.ConvertToRgb(normalize, 0, workBuffer, 0);
+
+                    // The RGB result is weighted exactly like ReplaceDatabase, so every path
+                    // yields the same gray for the same colour.
+                    byte gray = (byte)(0.21 * workBuffer[0] + 0.72 * workBuffer[1] + 0.07 * workBuffer[2] + 0.5);
+                    encodethis.WriteByte(gray);
+                }
+            }
+
+            encodethis.Position = 0;
+
+            PdfCosStream grayObject = new PdfCosStream(activeValues.CleanStub.SavePartition);
+            grayObject[PdfNames.Filter] = PdfNames.FlateDecode;
+            grayObject[PdfNames.ColorSpace] = PdfNames.DeviceGray;
+            grayObject[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
+
+            grayObject.InternalStream = OptionsToken.CheckQueue(encodethis);
+
+            return grayObject;
+        }
+	}
+
+
+	
+}

@@ -1,0 +1,48 @@
+using System;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.Render.Pcl
+{
+    class Builder
+    {
+        /// <summary>
+        /// Unlike SplitPage, a null array is not handled here; the array and every element must be
+        /// present numbers.
+        /// </summary>
+        internal static int[] Build(PdfCosArray activeValues)
+        {
+            int[] values = new int[activeValues.Length];
+            for (int index = 0; index < values.Length; index++)
+            {
+                PdfCosNumber number = activeValues[index] as PdfCosNumber;
+                // The cast to int truncates toward zero, so 2.9 gives 2 and -2.9 gives -2.
+                values[index] = (int)number.Value;
+            }
+            return values;
+        }
+
+        internal static double[] SplitPage(PdfCosArray activeValues)
+        {
+            if (activeValues != null)
+            {
+                double[] values = new double[activeValues.Length];
+                for (int index = 0; index < values.Length; index++)
+                {
+                    PdfCosNumber number = activeValues[index] as PdfCosNumber;
+                    values[index] = number.Value;
+                }
+                return values;
+            }
+            // A null array yields an empty list rather than null, so callers can iterate without
+            // checking.
+            return new double[0];
+        }
+    }
+
+    class AssemblyInfoAttribute : Attribute
+    {
+        public AssemblyInfoAttribute(string str)
+        {
+        }
+    }
+}

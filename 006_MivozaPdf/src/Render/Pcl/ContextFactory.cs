@@ -1,0 +1,1413 @@
+using System;
+using System.Collections.Generic;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Rendering.Core;
+using Mivoza.Pdf.Rendering.Core.Fonts;
+
+namespace Mivoza.Pdf.Render.Pcl
+{
+	/// <summary>
+	/// Class used to create positioned glyph definition.
+	/// </summary>
+	internal class ContextFactory
+	{
+		#region Fields
+
+		private Dictionary<int, int> hpExemplar;
+		private int subrCount;
+		private byte[] hexGlyph;
+		private ControlSerializer hexFont;
+		private double[] transiTable;
+		private bool hpPatt;
+		private PdfPoint[] alchemyColorTable;
+		private int alchemyColorCounter;
+
+		#endregion Fields
+
+		#region Constructors
+
+		/// <summary>
+		/// Initializes a new instance of the ContextFactory class.
+		/// </summary>
+		/// <param name="dgcFont">font where glyph is defined</param>
+		internal ContextFactory(ControlSerializer dgcFont)
+		{
+			hexFont = dgcFont;
+			hexGlyph = new byte[32];
+			transiTable = new double[64];
+			alchemyColorTable = new PdfPoint[7];
+			hpExemplar = new Dictionary<int, int>();
+		}
+
+		#endregion Constructors
+
+		#region Methods
+
+		/// <summary>
+		/// Gets glyph definition from dcg font for specified character code.
+		/// </summary>
+		/// <param name="glyphKey">character code for which glyph need to be found</param>
+		/// <returns>glyph definition</returns>
+		internal GlyphDefinition OrderProcess(int glyphKey)
+		{
+			// A key of 256 or more yields an empty definition with no outline, so callers always
+			// receive a non-null result.
+			GlyphDefinition result = new GlyphDefinition();
+
+			if (glyphKey >= 256)
+			{
+				return result;
+			}
+
+			// get binary glyph data
+			byte[] byteGlyph = hexFont.IncreaseComponent(glyphKey);
+			if (byteGlyph != null)
+			{
+				// Per-glyph state is reset here because the same factory is reused across glyphs;
+				// leftover subroutine depth, flex mode or flex point count from an earlier glyph
+				// would corrupt this one.
+				hpExemplar.Clear();
+				subrCount = 0;
+				hpPatt = false;
+				alchemyColorCounter = 0;
+
+				// set current point to zero
+				GraphicPathItem hmnt = new GraphicPathItem();
+				hmnt.ItemCommand = 1;
+				hmnt.Points = new double[2];
+				GraphicPath glyphPath = new GraphicPath(hmnt);
+
+				// create stacks for glyph drawing
+				NodeStack argumentStack = new NodeStack();
+				NodeStack transientStack = new NodeStack();
+
+				// The same dictionary instance is handed down through every nested subroutine
+				// call, so recursion guards see the whole call chain rather than one level.
+				RegisterXmlFile(byteGlyph, 0, argumentStack, transientStack, glyphPath, hpExemplar);
+
+				// create scale matrix to scale glyph from 1 x 1 to 1 x height size
+				PdfMatrix scaleMatrix = new PdfMatrix(1 / hexFont.ProcessContext, 0, 0, 1 / hexFont.ProcessContext, 0, 0);
+
+				glyphPath.HideActivity(scaleMatrix);
+
+				result.SplitPage.Add(glyphPath);
+			}
+
+			return result;
+		}
+
+		/// <summary>
+		/// Draws a glyph.
+		/// </summary>
+		/// <param name="charString">buffer array containing char strings bytes</param>
+		/// <param name="startIndex">start index in buffer array</param>
+		/// <param name="argumentsStack">arguments stack</param>
+		/// <param name="transientStack">transient stack</param>
+		/// <param name="currentPath">current glyph graphic path</param>
+		/// <param name="sbsw">set side bearing in x direction</param>
+		private void RegisterXmlFile(byte[] charString, int startIndex, NodeStack argumentsStack, NodeStack transientStack, GraphicPath currentPath, Dictionary<int, int> sbsw)
+		{
+			// The flag is passed by reference to the move operators but is never read or changed
+			// in the shown code.
+			bool width = true;
+
+			int value1 = 0;
+			double value = 0;
+
+			// Each byte is either an operand encoding or an operator; multi-byte operands advance
+			// the index past their extra bytes so they are not read again as operators.
+			for (int i = 0; i < charString.Length; i++)
+			{
+				value1 = charString[i];
+
+				// A single byte from 32 to 246 encodes a small integer directly: 32 gives -107,
+				// 139 gives 0 and 246 gives 107.
+				if (value1 >= 32 && value1 <= 246)
+				{
+					value = value1 - 139;
+					argumentsStack.ChangeToolbar(value);
+				}
+				else
+				{
+					if (value1 >= 247 && value1 <= 250)
+					{
+						// A truncated two-byte operand clears the stack and stops decoding this
+						// stream rather than reading past the end of the buffer.
+						if (i + 1 >= charString.Length)
+						{
+							argumentsStack.RegisterXmlFile();
+							break;
+						}
+
+						int value2 = charString[i + 1];
+
+						// Bytes 247 to 250 encode 108 to 1131; for example 248 followed by 10
+						// gives (1 * 256) + 10 + 108 = 374.
+						value = ((value1 - 247) * 256) + value2 + 108;
+						argumentsStack.ChangeToolbar(value);
+						
+						i++;
+					}
+					else
+					{
+						if (value1 >= 251 && value1 <= 254)
+						{
+							if (i + 1 < charString.Length)
+							{
+								int value3 = charString[i + 1];
+
+								// Bytes 251 to 254 mirror the positive range and encode -108 to
+								// -1131; for example 251 followed by 0 gives -108.
+								value = -((value1 - 251) * 256) - value3 - 108;
+								argumentsStack.ChangeToolbar(value);
+								i++;
+							}
+							else
+							{
+								argumentsStack.RegisterXmlFile();
+								break;
+							}
+						}
+						else
+						{
+							switch (value1)
+							{
+								case 255:
+									// Byte 255 carries a 32-bit big-endian integer in the next
+									// four bytes; if fewer remain the stack is cleared and the
+									// loop moves on to the next byte.
+									if (i + 4 < charString.Length)
+									{
+										value = (charString[i + 1] << 24) | (charString[i + 2] << 16) | (charString[i + 3] << 8) | charString[i + 4];
+									}
+									else
+									{
+										argumentsStack.RegisterXmlFile();
+										continue;
+									}
+
+									argumentsStack.ChangeToolbar(value);
+									i += 4;
+									break;
+								case 28:
+									if (i + 2 < charString.Length)
+									{
+										// Byte 28 carries a signed 16-bit big-endian integer; the
+										// short cast keeps the sign, so 0xFF 0xFE gives -2 rather
+										// than 65534.
+										value = (short)((charString[i + 1] << 8) | charString[i + 2]);
+										argumentsStack.ChangeToolbar(value);
+										i += 2;
+									}
+									else
+									{
+										// A truncated 16-bit operand only clears the stack;
+										// decoding then continues with the next byte.
+										argumentsStack.RegisterXmlFile();
+									}
+
+									break;
+								case 1:
+									InsertActivity(argumentsStack);
+									break;
+								case 3:
+									SelectConfig(argumentsStack);
+									break;
+								case 4:
+									HideOptions(argumentsStack, currentPath, ref width);
+									break;
+								case 5:
+									ViewConnection(argumentsStack, currentPath);
+									break;
+								case 6:
+									DisableAssistant(argumentsStack, currentPath);
+									break;
+								case 7:
+									HideActivity(argumentsStack, currentPath);
+									break;
+								case 8:
+									ChangeDatabase(argumentsStack, currentPath);
+									break;
+								case 9:
+									RemoveComponent(argumentsStack, currentPath);
+									break;
+								case 10:
+									// The subroutine call gets the original start index, not the
+									// current position; the called stream is always decoded from
+									// its own first byte.
+									EditBookmark(startIndex, argumentsStack, transientStack, currentPath, sbsw);
+									break;
+								case 11: 
+									EnableDockingPane();
+									break;
+								case 12:
+									// Byte 12 is an escape whose operator is in the next byte; at
+									// the end of the buffer a zero is used, which matches no case
+									// here.
+									byte value12 = i + 1 < charString.Length ? charString[i + 1] : (byte)0;
+									switch (value12)
+									{
+										case 1:
+											HidePage(argumentsStack);
+											break;
+										case 2:
+											ReplaceDatabase(argumentsStack);
+											break;
+										case 6:
+											CopyDeployment(argumentsStack, transientStack, currentPath, sbsw);
+											break;
+										case 7:
+											NavigateTreeNode(argumentsStack, currentPath);
+											break;
+										case 12:
+											DeleteMenu(argumentsStack);
+											break;
+										case 16:
+											SaveDevice(argumentsStack, transientStack, currentPath);
+											break;
+										case 17:
+											TestProcess(argumentsStack, transientStack);
+											break;
+										case 33:
+											CleanStub(argumentsStack, currentPath);
+											break;
+										default:
+											break;
+									}
+
+									// The escape's second byte is skipped unconditionally,
+									// including when it was not recognised.
+									i++;
+									break;
+								case 13:
+									LoadSolution(argumentsStack, currentPath);
+									break;
+								case 14:
+									DisablePciture(argumentsStack, currentPath);
+									break;
+								case 18:
+									InsertActivity(argumentsStack);
+									break;
+								case 21:
+									RegisterBookmark(argumentsStack, currentPath, ref width);
+									break;
+								case 22:
+									PublishNode(argumentsStack, currentPath, ref width);
+									break;
+								case 30:
+									CheckCondition(argumentsStack, currentPath);
+									break;
+								case 31:
+									BatchBuildFile(argumentsStack, currentPath);
+									break;
+								default:
+									break;
+							}
+						}
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Moves into a new location in the Type 2 charstring dictionary without first closing the current subpath.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		private void InsertActivity(NodeStack argumentsStack)
+		{
+			// The two popped operands are discarded and the stack is cleared; no point is added to
+			// the path.
+			argumentsStack.CheckQueue();
+			argumentsStack.CheckQueue();
+			argumentsStack.RegisterXmlFile();
+		}
+
+		/// <summary>
+		/// Draws a Bezier curve when the curve is non-vertical.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		private void ReplaceDatabase(NodeStack argumentsStack)
+		{
+			argumentsStack.CheckQueue();
+			argumentsStack.CheckQueue();
+			argumentsStack.CheckQueue();
+			argumentsStack.CheckQueue();
+			argumentsStack.CheckQueue();
+			argumentsStack.CheckQueue();
+			argumentsStack.RegisterXmlFile();
+		}
+
+		/// <summary>
+		/// Reserves storage for flex hints not previously reserved in the font dictionary.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		private void SelectConfig(NodeStack argumentsStack)
+		{
+			argumentsStack.CheckQueue();
+			argumentsStack.CheckQueue();
+			argumentsStack.RegisterXmlFile();
+		}
+
+		/// <summary>
+		/// Performs a hint-replacement operation.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		private void HidePage(NodeStack argumentsStack)
+		{
+			argumentsStack.CheckQueue();
+			argumentsStack.CheckQueue();
+			argumentsStack.CheckQueue();
+			argumentsStack.CheckQueue();
+			argumentsStack.CheckQueue();
+			argumentsStack.CheckQueue();
+			argumentsStack.RegisterXmlFile();
+		}
+
+		/// <summary>
+		/// Hint-replacement operator. Reserves storage for hints that are neither horizontal nor vertical.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		/// <param name="dualCompile">dual compile</param>
+		/// <param name="hpPatt">hp patt</param>
+		/// <returns>number of hint pairs</returns>
+		private int ToggleDrive(NodeStack argumentsStack, ref int dualCompile, ref bool hpPatt)
+		{
+			int hintCount = 0;
+
+			if (argumentsStack.OrderDrive > 0)
+			{
+				SelectConfig(argumentsStack);
+			}
+
+			if (dualCompile > 0)
+			{
+				hintCount = ((dualCompile - 1) / 8) + 1;
+			}
+
+			argumentsStack.RegisterXmlFile();
+
+			return hintCount;
+		}
+
+		/// <summary>
+		/// Performs a hint-replacement operation. 
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		/// <param name="dualCompile">dual compile</param>
+		/// <param name="hpPatt">hp patt</param>
+		/// <returns>number of hint pairs</returns>
+		private int OpenDialog(NodeStack argumentsStack, ref int dualCompile, ref bool hpPatt)
+		{
+			int hintCount = 0;
+
+			if (argumentsStack.OrderDrive > 0)
+			{
+				SelectConfig(argumentsStack);
+			}
+
+			if (dualCompile > 0)
+			{
+				hintCount = ((dualCompile - 1) / 8) + 1;
+			}
+
+			argumentsStack.RegisterXmlFile();
+
+			return hintCount;
+		}
+
+		/// <summary>
+		/// Hint operator. Removes two numbers from the argument stack and ignores them.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		/// <param name="glyphPath">glyph path</param>
+		private void CleanStub(NodeStack argumentsStack, GraphicPath glyphPath)
+		{
+			argumentsStack.CheckQueue();
+			argumentsStack.CheckQueue();
+			argumentsStack.RegisterXmlFile();
+		}
+
+		/// <summary>
+		/// Moves current point to the absolute y value (x, y).
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		/// <param name="glyphPath">glyph path</param>
+		private void LoadSolution(NodeStack argumentsStack, GraphicPath glyphPath)
+		{
+			// The first popped value is discarded; only the second is used as the x of the point
+			// with y fixed at zero.
+			argumentsStack.CheckQueue();
+			double xFromY = argumentsStack.CheckQueue();
+
+			glyphPath.CleanStub(xFromY, 0);
+
+			argumentsStack.RegisterXmlFile();
+		}
+
+		/// <summary>
+		/// Moves current point to the absolute x value (x, y).
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		/// <param name="glyphPath">glyph path</param>
+		private void NavigateTreeNode(NodeStack argumentsStack, GraphicPath glyphPath)
+		{
+			argumentsStack.CheckQueue();
+			argumentsStack.CheckQueue();
+			double yFromX = argumentsStack.CheckQueue();
+			double x = argumentsStack.CheckQueue();
+
+			glyphPath.CleanStub(x, yFromX);
+			argumentsStack.RegisterXmlFile();
+		}
+
+		/// <summary>
+		/// Moves current point to the absolute x value (x, y).
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		/// <param name="glyphPath">glyph path</param>
+		private void RegisterBookmark(NodeStack argumentsStack, GraphicPath glyphPath, ref bool width)
+		{
+			double yFromX = argumentsStack.CheckQueue();
+			double x = argumentsStack.CheckQueue();
+
+			// While flex mode is on, the move is stored as a flex point at the current counter
+			// slot instead of being drawn; once the counter leaves 0 to 6 the move goes to the
+			// path again.
+			if (hpPatt == true && alchemyColorCounter >= 0 && alchemyColorCounter < alchemyColorTable.Length)
+			{
+				alchemyColorTable[alchemyColorCounter] = new PdfPoint(x, yFromX);
+			}
+			else
+			{
+				glyphPath.NavigateTreeNode(x, yFromX);
+			}
+			
+			argumentsStack.RegisterXmlFile();
+		}
+
+		/// <summary>
+		/// Moves current point to the absolute x value (x, y).
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		/// <param name="glyphPath">glyph path</param>
+		private void PublishNode(NodeStack argumentsStack, GraphicPath glyphPath, ref bool width)
+		{
+			double xFromY = argumentsStack.CheckQueue();
+
+			if (hpPatt == true && alchemyColorCounter >= 0 && alchemyColorCounter < alchemyColorTable.Length)
+			{
+				// The float cast drops precision compared with the direct path call below.
+				alchemyColorTable[alchemyColorCounter] = new PdfPoint((float)xFromY, 0);
+			}
+			else
+			{
+				glyphPath.NavigateTreeNode(xFromY, 0);
+			}
+
+			argumentsStack.RegisterXmlFile();
+		}
+
+		/// <summary>
+		/// Moves current point to the absolute x value (x, y).
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		/// <param name="glyphPath">glyph path</param>
+		private void HideOptions(NodeStack argumentsStack, GraphicPath glyphPath, ref bool width)
+		{
+			double x = argumentsStack.CheckQueue();
+
+
+			if (hpPatt == true && alchemyColorCounter >= 0 && alchemyColorCounter < alchemyColorTable.Length)
+			{
+				alchemyColorTable[alchemyColorCounter] = new PdfPoint(0, x);
+			}
+			else
+			{
+				glyphPath.NavigateTreeNode(0, x);
+			}
+
+			argumentsStack.RegisterXmlFile();
+		}
+
+		/// <summary>
+		/// Draws a Bezier curve described by six numeric arguments, starting in the current point. 
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		/// <param name="glyphPath">glyph path</param>
+		private void ViewConnection(NodeStack argumentsStack, GraphicPath glyphPath)
+		{
+			// The top of the stack becomes the second coordinate and the value beneath it the
+			// first.
+			double x3 = argumentsStack.CheckQueue();
+			double x2 = argumentsStack.CheckQueue();
+
+			glyphPath.PublishNode(x2, x3);
+			argumentsStack.RegisterXmlFile();
+		}
+
+		/// <summary>
+		/// Moves current point in x direction followed by draw Bezier curve.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		/// <param name="glyphPath">glyph path</param>
+		private void DisableAssistant(NodeStack argumentsStack, GraphicPath glyphPath)
+		{
+			double xInX = argumentsStack.CheckQueue();
+
+			glyphPath.PublishNode(xInX, 0);
+			argumentsStack.RegisterXmlFile();
+		}
+
+		/// <summary>
+		/// Moves current point to y direction followed by Bezier curve.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		/// <param name="glyphPath">glyph path</param>
+		private void HideActivity(NodeStack argumentsStack, GraphicPath glyphPath)
+		{
+			// Unlike the sibling operators, this one leaves the argument stack uncleared, so
+			// remaining operands stay for the next operator.
+			double yInX = argumentsStack.CheckQueue();
+			glyphPath.PublishNode(0, yInX);
+		}
+
+		/// <summary>
+		/// Draws one Bezier curve.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		/// <param name="glyphPath">glyph path</param>
+		private void ChangeDatabase(NodeStack argumentsStack, GraphicPath glyphPath)
+		{
+			double y3InX3 = argumentsStack.CheckQueue();
+			double y2InX3 = argumentsStack.CheckQueue();
+
+			double x3InX2 = argumentsStack.CheckQueue();
+			double y1InX2 = argumentsStack.CheckQueue();
+
+			double x2InX1 = argumentsStack.CheckQueue();
+			double x1InX = argumentsStack.CheckQueue();
+
+			glyphPath.ViewConnection(x1InX, x2InX1, y1InX2, x3InX2, y2InX3, y3InX3);
+			argumentsStack.RegisterXmlFile();
+		}
+
+		/// <summary>
+		/// Draws another line between two y side bearings and then draws a Bezier curve described by six numeric arguments. 
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		/// <param name="glyphPath">glyph path</param>
+		private void ViewLine(NodeStack argumentsStack, GraphicPath glyphPath)
+		{
+			for (; ; )
+			{
+				// Each pass consumes six operands for one curve while at least eight remain; the
+				// last two then form the closing point.
+				if (argumentsStack.OrderDrive < 8)
+				{
+					break;
+				}
+
+				double x = argumentsStack.OrderProcess();
+				double y = argumentsStack.OrderProcess();
+				double x1 = argumentsStack.OrderProcess();
+				double y1 = argumentsStack.OrderProcess();
+				double x2 = argumentsStack.OrderProcess();
+				double y2 = argumentsStack.OrderProcess();
+
+				glyphPath.ViewConnection(x, y, x1, y1, x2, y2);
+			}
+
+			double x3 = argumentsStack.OrderProcess();
+			double y3 = argumentsStack.OrderProcess();
+
+			glyphPath.PublishNode(x3, y3);
+			argumentsStack.RegisterXmlFile();
+		}
+
+		/// <summary>
+		/// Draws a side bearings before draw Bezier curve.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		/// <param name="glyphPath">glyph path</param>
+		private void EnableEmulator(NodeStack argumentsStack, GraphicPath glyphPath)
+		{
+			for (; ; )
+			{
+				if (argumentsStack.OrderDrive < 8)
+				{
+					break;
+				}
+
+				double x = argumentsStack.OrderProcess();
+				double y = argumentsStack.OrderProcess();
+				glyphPath.PublishNode(x, y);
+			}
+
+			double x1 = argumentsStack.OrderProcess();
+			double y1 = argumentsStack.OrderProcess();
+			double x2 = argumentsStack.OrderProcess();
+			double y2 = argumentsStack.OrderProcess();
+			double x3 = argumentsStack.OrderProcess();
+			double y3 = argumentsStack.OrderProcess();
+
+			glyphPath.ViewConnection(x1, y1, x2, y2, x3, y3);
+			argumentsStack.RegisterXmlFile();
+		}
+
+		/// <summary>
+		/// Creates one or more horizontal flex curves 
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		/// <param name="glyphPath">glyph path</param>
+		private void BuildStore(NodeStack argumentsStack, GraphicPath glyphPath)
+		{
+			double firstDeltY = 0;
+
+			// With an odd operand count the extra first value is applied only to the first curve,
+			// then reset to zero for the rest.
+			if (argumentsStack.OrderDrive % 2 == 1)
+			{
+				firstDeltY = argumentsStack.OrderProcess();
+			}
+
+			// Operands are taken in groups of four; any remainder smaller than four is dropped
+			// when the stack is cleared.
+			while (argumentsStack.OrderDrive >= 4)
+			{
+				double dx1 = argumentsStack.OrderProcess();
+				double dx2 = argumentsStack.OrderProcess();
+				double dy2 = argumentsStack.OrderProcess();
+				double dx3 = argumentsStack.OrderProcess();
+
+				glyphPath.ViewConnection(firstDeltY, dx1, dx2, dy2, 0, dx3);
+
+				firstDeltY = 0;
+			}
+
+			argumentsStack.RegisterXmlFile();
+		}
+
+		/// <summary>
+		/// Creates one or more vertical flex curves 
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		/// <param name="glyphPath">glyph path</param>
+		private void CloseStub(NodeStack argumentsStack, GraphicPath glyphPath)
+		{
+			double firstdeltX = 0;
+
+			if (argumentsStack.OrderDrive % 2 == 1)
+			{
+				firstdeltX = argumentsStack.OrderProcess();
+			}
+
+			while (argumentsStack.OrderDrive >= 4)
+			{
+				double dy1 = argumentsStack.OrderProcess();
+				double dx2 = argumentsStack.OrderProcess();
+				double dy2 = argumentsStack.OrderProcess();
+				double dy3 = argumentsStack.OrderProcess();
+
+				glyphPath.ViewConnection(dy1, firstdeltX, dx2, dy2, dy3, 0);
+
+				firstdeltX = 0;
+			}
+
+			argumentsStack.RegisterXmlFile();
+		}
+
+		/// <summary>
+		/// Causes two hints to be executed as a pair. 
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		/// <param name="glyphPath">glyph path</param>
+		private void CheckCondition(NodeStack argumentsStack, GraphicPath glyphPath)
+		{
+			double dx1 = argumentsStack.CheckQueue();
+			double dx2 = argumentsStack.CheckQueue();
+			double dy2 = argumentsStack.CheckQueue();
+			double dy1 = argumentsStack.CheckQueue();
+
+			glyphPath.ViewConnection(0, dy1, dy2, dx2, dx1, 0);
+			argumentsStack.RegisterXmlFile();
+		}
+
+		/// <summary>
+		/// Draws a Bezier curve described by 8 numeric arguments 
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		/// <param name="glyphPath">glyph path</param>
+		private void BatchBuildFile(NodeStack argumentsStack, GraphicPath glyphPath)
+		{
+			double dx1 = argumentsStack.CheckQueue();
+			double dx2 = argumentsStack.CheckQueue();
+			double dy2 = argumentsStack.CheckQueue();
+			double dy3 = argumentsStack.CheckQueue();
+
+			glyphPath.ViewConnection(dy3, 0, dy2, dx2, 0, dx1);
+			argumentsStack.RegisterXmlFile();
+		}
+
+		/// <summary>
+		/// Draws a Bezier curve and a line.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		/// <param name="glyphPath">glyph path</param>
+		private void ReplaceOptions(NodeStack argumentsStack, GraphicPath glyphPath)
+		{
+			double dx1 = argumentsStack.OrderProcess();
+			double dy1 = argumentsStack.OrderProcess();
+			double dx2 = argumentsStack.OrderProcess();
+			double dy2 = argumentsStack.OrderProcess();
+			double dx3 = argumentsStack.OrderProcess();
+			double dy3 = argumentsStack.OrderProcess();
+			glyphPath.ViewConnection(dx1, dy1, dx2, dy2, dx3, dy3);
+
+			dx1 = argumentsStack.OrderProcess();
+			dy1 = argumentsStack.OrderProcess();
+			dx2 = argumentsStack.OrderProcess();
+			dy2 = argumentsStack.OrderProcess();
+			dx3 = argumentsStack.OrderProcess();
+			dy3 = argumentsStack.OrderProcess();
+			glyphPath.ViewConnection(dx1, dy1, dx2, dy2, dx3, dy3);
+
+			argumentsStack.RegisterXmlFile();
+		}
+
+		/// <summary>
+		/// Draws two Bezier curves.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		/// <param name="glyphPath">glyph path</param>
+		private void RemoveMethod(NodeStack argumentsStack, GraphicPath glyphPath)
+		{
+
+			double dx1 = argumentsStack.OrderProcess();
+			double dx2 = argumentsStack.OrderProcess();
+			double dy2 = argumentsStack.OrderProcess();
+			double dx3 = argumentsStack.OrderProcess();
+			double dx4 = argumentsStack.OrderProcess();
+			double dy4 = argumentsStack.OrderProcess();
+			double dx5 = argumentsStack.OrderProcess();
+
+			glyphPath.ViewConnection(dx1, 0, dx2, dy2, dx3, 0);
+			glyphPath.ViewConnection(dx4, 0, dy4, 0, dx5, 0);
+
+			argumentsStack.RegisterXmlFile();
+		}
+
+		/// <summary>
+		/// Draws a Bezier curve with a specific bending option.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		/// <param name="glyphPath">glyph path</param>
+		private void ViewDialog(NodeStack argumentsStack, GraphicPath glyphPath)
+		{
+			double dx1 = argumentsStack.OrderProcess();
+			double dy1 = argumentsStack.OrderProcess();
+			double dx2 = argumentsStack.OrderProcess();
+			double dy2 = argumentsStack.OrderProcess();
+			double dx3 = argumentsStack.OrderProcess();
+			double dy3 = argumentsStack.OrderProcess();
+
+			double dx4 = argumentsStack.OrderProcess();
+			double dy4 = argumentsStack.OrderProcess();
+			double dx5 = argumentsStack.OrderProcess();
+			double dy5 = argumentsStack.OrderProcess();
+
+			// The sum of the five deltas decides which axis the final single value moves along;
+			// for deltas summing to (30, 5) the last value is taken as dx.
+			double dx6 = dx1 + dx2 + dx3 + dx4 + dx5;
+			double dy6 = dy1 + dy2 + dy3 + dy4 + dy5;
+
+			double endValue = argumentsStack.OrderProcess();
+
+			double dx = 0;
+			double dy = 0;
+
+			if (System.Math.Abs(dx6) > System.Math.Abs(dy6))
+			{
+				dx = endValue;
+			}
+			else
+			{
+				dy = endValue;
+			}
+
+			glyphPath.ViewConnection(dx1, dy1, dx2, dy2, dx3, dy3);
+			glyphPath.ViewConnection(dx4, dy4, dx5, dy5, dx, dy);
+
+			argumentsStack.RegisterXmlFile();
+		}
+
+		/// <summary>
+		/// Draws one or two Bezier curves from current point without using operands on the argument stack.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		/// <param name="glyphPath">glyph path</param>
+		private void RegisterConnection(NodeStack argumentsStack, GraphicPath glyphPath)
+		{
+			double dx1 = argumentsStack.OrderProcess();
+			double dy1 = argumentsStack.OrderProcess();
+			double dx2 = argumentsStack.OrderProcess();
+			double dy2 = argumentsStack.OrderProcess();
+			double dx3 = argumentsStack.OrderProcess();
+			double dx4 = argumentsStack.OrderProcess();
+			double dy4 = argumentsStack.OrderProcess();
+			double dx5 = argumentsStack.OrderProcess();
+			double dy5 = argumentsStack.OrderProcess();
+
+			glyphPath.ViewConnection(dx1, dy1, dx2, dy2, dx3, 0);
+			glyphPath.ViewConnection(dx4, 0, dy4, dx5, dy5, 0);
+
+			argumentsStack.RegisterXmlFile();
+		}
+
+		/// <summary>
+		/// Closes the current subpath.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		/// <param name="glyphPath">glyph path</param>
+		private void RemoveComponent(NodeStack argumentsStack, GraphicPath glyphPath)
+		{
+			glyphPath.ToggleDrive();
+		}
+
+		/// <summary>
+		/// Closes the current subpath at the end of the glyph.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		/// <param name="glyphPath">glyph path</param>
+		private void DisablePciture(NodeStack argumentsStack, GraphicPath glyphPath)
+		{
+			glyphPath.ToggleDrive();
+		}
+
+		/// <summary>
+		/// Draws a glyph from call subroutine.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		/// <param name="transientStack">transient stack</param>
+		/// <param name="glyphPath">glyph path</param>
+		/// <param name="sbsw">set side bearing in x direction</param>
+		private void CopyDeployment(NodeStack argumentsStack, NodeStack transientStack, GraphicPath glyphPath, Dictionary<int, int> sbsw)
+		{
+			// Nesting deeper than seven calls is cut off; the counter is decremented only on paths
+			// that pass this check, so a refused call leaves it raised.
+			subrCount++;
+
+			if (subrCount >= 8)
+			{
+				return;
+			}
+
+			byte[] subrBytes;
+			byte[] globalSubrBytes;
+
+			double pos;
+			double bias;
+
+			QuoteConfig(argumentsStack, out subrBytes, out globalSubrBytes, out pos, out bias);
+
+			// The call draws nothing unless both the local and global streams exist.
+			if (subrBytes != null)
+			{
+				if (globalSubrBytes != null)
+				{
+					RegisterXmlFile(globalSubrBytes, 0, argumentsStack, transientStack, glyphPath, sbsw);
+					// The two positional values popped with the indices are applied between the
+					// global and the local stream.
+					glyphPath.LoadSolution(pos, bias);
+
+					RegisterXmlFile(subrBytes, 0, argumentsStack, transientStack, glyphPath, sbsw);
+				}
+			}
+
+			subrCount--;
+		}
+
+		/// <summary>
+		/// Calls a subroutine.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		/// <param name="subR">local subroutine</param>
+		/// <param name="globSub">global subroutine</param>
+		/// <param name="pos">position in local subroutines dt</param>
+		/// <param name="bias">position in global subroutines dt</param>
+		private void QuoteConfig(NodeStack argumentsStack, out byte[] subR, out byte[] globSub, out double pos, out double bias)
+		{
+			int subrIndex = 0;
+			int globSubrIndex = 0;
+			pos = bias = 0;
+
+			subR = globSub = null;
+
+			// With fewer than four operands nothing is popped and both streams stay null, so the
+			// caller draws nothing.
+			if (argumentsStack.OrderDrive >= 4)
+			{
+				// Extra operands beyond the top four are popped and discarded first, so the
+				// positions and indices always come from the last four pushed.
+				while (argumentsStack.OrderDrive >= 5)
+				{
+					double val = argumentsStack.OrderProcess();
+				}
+
+				pos = argumentsStack.OrderProcess();
+				bias = argumentsStack.OrderProcess();
+
+				globSubrIndex = (int)argumentsStack.OrderProcess();
+				subrIndex = (int)argumentsStack.OrderProcess();
+
+				subR = hexFont.IncreaseComponent(subrIndex);
+				globSub = hexFont.IncreaseComponent(globSubrIndex);
+			}
+		}
+
+		/// <summary>
+		/// Handles the return operator; nothing needs to be done.
+		/// </summary>
+		private void EnableDockingPane()
+		{
+			return;
+		}
+
+		/// <summary>
+		/// Draws a glyph by calling subroutine.
+		/// </summary>
+		/// <param name="subrCount">target subr count</param>
+		/// <param name="argumentsStack">arguments stack</param>
+		/// <param name="transientStack">transient stack</param>
+		/// <param name="glyphPath">glyph path</param>
+		/// <param name="sbsw">set side bearing in x direction</param>
+		private void EditBookmark(int subrCount, NodeStack argumentsStack, NodeStack transientStack, GraphicPath glyphPath, Dictionary<int, int> sbsw)
+		{
+			// The id is recorded for the duration of the call so a subroutine that calls itself,
+			// directly or through others, is skipped instead of recursing forever.
+			int id = (int)argumentsStack.CheckQueue();
+
+			if (sbsw.ContainsKey(id) == true)
+			{
+				return;
+			}
+
+			sbsw[id] = id;
+			byte[] subrBytes = hexFont.NavigateBitmap(id);
+
+			if (subrBytes != null)
+			{
+				RegisterXmlFile(subrBytes, subrCount, argumentsStack, transientStack, glyphPath, sbsw);
+			}
+
+			// The id is removed afterwards, so the same subroutine may be called again later in
+			// sequence, just not while it is running.
+			sbsw.Remove(id);
+		}
+
+		/// <summary>
+		/// Operator that flexes the image by combining two curves into one curver and exit the caller subroutine.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		/// <param name="transientStack">transient stack</param>
+		/// <param name="glyphPath">glyph path</param>
+		private void SaveDevice(NodeStack argumentsStack, NodeStack transientStack, GraphicPath glyphPath)
+		{
+			// The top value selects the action; the value beneath it is popped and ignored.
+			int eflag = (int)argumentsStack.CheckQueue();
+			argumentsStack.CheckQueue();
+
+			switch (eflag)
+			{
+				case 0: // flex
+					int oldhintCount = (int)argumentsStack.CheckQueue();
+					int hintCount = (int)argumentsStack.CheckQueue();
+
+					argumentsStack.CheckQueue(); // ignore flex depth
+
+					// Curves are drawn only when exactly seven flex points were collected; with
+					// any other count the points are dropped and only the state is reset.
+					if (alchemyColorCounter == 7)
+					{
+						double dx1 = alchemyColorTable[0].X;
+						double dy1 = alchemyColorTable[0].Y;
+						// The second control point is offset by the first stored point, folding
+						// the reference move into the first curve.
+						double dx2 = dx1 + alchemyColorTable[1].X;
+						double dy2 = dy1 + alchemyColorTable[1].Y;
+						double dx3 = alchemyColorTable[2].X;
+						double dy3 = alchemyColorTable[2].Y;
+						double dx4 = alchemyColorTable[3].X;
+						double dy4 = alchemyColorTable[3].Y;
+
+						glyphPath.ViewConnection(dx2, dy2, dx3, dy3, dx4, dy4);
+
+						dx2 = alchemyColorTable[4].X;
+						dy2 = alchemyColorTable[4].Y;
+						dx3 = alchemyColorTable[5].X;
+						dy3 = alchemyColorTable[5].Y;
+
+						dx4 = alchemyColorTable[6].X;
+						dy4 = alchemyColorTable[6].Y;
+
+						glyphPath.ViewConnection(dx2, dy2, dx3, dy3, dx4, dy4);
+					}
+
+					hpPatt = false;
+					alchemyColorCounter = 0;
+
+					// The two hint counts are pushed onto the transient stack for a later pop
+					// operator to return.
+					transientStack.ChangeToolbar(oldhintCount);
+					transientStack.ChangeToolbar(hintCount);
+
+					break;
+
+				case 1:
+					hpPatt = true;
+					alchemyColorCounter = 0;
+
+					break;
+
+				case 2: // get next value
+					alchemyColorCounter++;
+					break;
+
+				case 3: // reset to use normal hintmask replacement
+					transientStack.ChangeToolbar(3);
+					break;
+
+				default:
+					break;
+			}
+		}
+
+		/// <summary>
+		/// Draws a glyph by using random access.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		/// <param name="transientStack">transient stack</param>
+		private void TestProcess(NodeStack argumentsStack, NodeStack transientStack)
+		{
+			// With an empty transient stack a zero is pushed, so later operators still find an
+			// operand.
+			if (transientStack.OrderDrive > 0)
+			{
+				double storeValue = transientStack.CheckQueue();
+				argumentsStack.ChangeToolbar(storeValue);
+			}
+			else
+			{
+				// if index not found store zero.
+				argumentsStack.ChangeToolbar(0);
+			}
+		}
+
+		/// <summary>
+		/// Used on AND conditional test.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		private void ClearEditor(NodeStack argumentsStack)
+		{
+			double v1 = argumentsStack.CheckQueue();
+			double v2 = argumentsStack.CheckQueue();
+
+			if (v2 == 0 || v1 == 0)
+			{
+				argumentsStack.ChangeToolbar(0);
+			}
+			else
+			{
+				argumentsStack.ChangeToolbar(1);
+			}
+		}
+
+		/// <summary>
+		/// Used on inclusive OR conditional test.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		private void OrderIcon(NodeStack argumentsStack)
+		{
+			double v1 = argumentsStack.CheckQueue();
+			double v2 = argumentsStack.CheckQueue();
+
+			if (v2 != 0 || v1 != 0)
+			{
+				argumentsStack.ChangeToolbar(1);
+			}
+			else
+			{
+				argumentsStack.ChangeToolbar(0);
+			}
+		}
+
+		/// <summary>
+		/// Used on NOT conditional test.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		private void UnregisterReference(NodeStack argumentsStack)
+		{
+			double value = argumentsStack.CheckQueue();
+
+			if (value != 0)
+			{
+				argumentsStack.ChangeToolbar(0);
+			}
+			else
+			{
+				argumentsStack.ChangeToolbar(1);
+			}
+		}
+
+		/// <summary>
+		/// Used on equals conditional test dataset.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		private void OpenToolbar(NodeStack argumentsStack)
+		{
+			double v1 = argumentsStack.CheckQueue();
+			double v2 = argumentsStack.CheckQueue();
+
+			if (v2 == v1)
+			{
+				argumentsStack.ChangeToolbar(1);
+			}
+			else
+			{
+				argumentsStack.ChangeToolbar(0);
+			}
+		}
+
+		/// <summary>
+		/// Used on less then or equal conditional test..
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		private void FreeXmlFile(NodeStack argumentsStack)
+		{
+			double v1 = argumentsStack.CheckQueue();
+			double v2 = argumentsStack.CheckQueue();
+
+			double thenValue = argumentsStack.CheckQueue();
+			double elseValue = argumentsStack.CheckQueue();
+
+			// When the second popped value is at most the first, the value popped fourth is
+			// pushed; otherwise the third.
+			if (v2 <= v1)
+			{
+				argumentsStack.ChangeToolbar(elseValue);
+			}
+			else
+			{
+				argumentsStack.ChangeToolbar(thenValue);
+			}
+		}
+
+		/// <summary>
+		/// Used on put dataset.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		private void SavePartition(NodeStack argumentsStack)
+		{
+			int idx = (int)argumentsStack.CheckQueue();
+			double val = argumentsStack.CheckQueue();
+
+			// Indices outside 0 to 63 are ignored, so an out-of-range store writes nothing.
+			if (idx >= 0 && idx < transiTable.Length)
+			{
+				transiTable[idx] = val;
+			}
+		}
+
+		/// <summary>
+		/// Used on get dataset.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		private void DisableToolbar(NodeStack argumentsStack)
+		{
+			int idx = (int)argumentsStack.CheckQueue();
+
+			// An out-of-range read pushes nothing, which leaves the stack one value shorter than a
+			// successful read.
+			if (idx >= 0 && idx < transiTable.Length)
+			{
+				argumentsStack.ChangeToolbar(transiTable[idx]);
+			}
+		}
+
+		/// <summary>
+		/// Used on abs value operator.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		private void SelectProcess(NodeStack argumentsStack)
+		{
+			double v1 = argumentsStack.CheckQueue();
+
+			argumentsStack.ChangeToolbar(System.Math.Abs(v1));
+		}
+
+		/// <summary>
+		/// Used on add value operator.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		private void RebuildTextFile(NodeStack argumentsStack)
+		{
+			double v1 = argumentsStack.CheckQueue();
+			double v2 = argumentsStack.CheckQueue();
+
+			argumentsStack.ChangeToolbar(v2 + v1);
+		}
+
+		/// <summary>
+		/// Used on sub value operator.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		private void OrderRegistry(NodeStack argumentsStack)
+		{
+			double v1 = argumentsStack.CheckQueue();
+			double v2 = argumentsStack.CheckQueue();
+
+			argumentsStack.ChangeToolbar(v2 - v1);
+		}
+
+		/// <summary>
+		/// Used on div operator.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		private void DeleteMenu(NodeStack argumentsStack)
+		{
+			double v1 = argumentsStack.CheckQueue();
+			double v2 = argumentsStack.CheckQueue();
+
+			// Division by zero pushes 0 instead of an infinity or NaN.
+			if (v1 == 0)
+			{
+				argumentsStack.ChangeToolbar(0);
+			}
+			else
+			{
+				argumentsStack.ChangeToolbar(v2 / v1);
+			}
+		}
+
+		/// <summary>
+		/// Used on neg operator.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		private void DeleteDatabase(NodeStack argumentsStack)
+		{
+			double v1 = argumentsStack.CheckQueue();
+			argumentsStack.ChangeToolbar(-v1);
+		}
+
+		/// <summary>
+		/// Used on random operator.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		private void ReplaceAddin(NodeStack argumentsStack)
+		{
+			System.Random rnd = new Random();
+			double rndVal = (float)rnd.NextDouble();
+
+			// Zero is replaced by 1 so the result always lies in (0, 1].
+			if (rndVal == 0)
+			{
+				rndVal = 1;
+			}
+
+			argumentsStack.ChangeToolbar(rndVal);
+		}
+
+		/// <summary>
+		/// Used on mul operator.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		private void CloseView(NodeStack argumentsStack)
+		{
+			double v1 = argumentsStack.CheckQueue();
+			double v2 = argumentsStack.CheckQueue();
+			argumentsStack.ChangeToolbar(v2 * v1);
+		}
+
+		/// <summary>
+		/// Used on sqrt operator.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		private void OpenToolbox(NodeStack argumentsStack)
+		{
+			double v1 = argumentsStack.CheckQueue();
+
+			// Negative input is treated as zero, giving 0 instead of NaN.
+			if (v1 < 0)
+			{
+				v1 = 0;
+			}
+
+			argumentsStack.ChangeToolbar((float)System.Math.Sqrt(v1));
+		}
+
+		/// <summary>
+		/// Used on drop operator.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		private void HidePackage(NodeStack argumentsStack)
+		{
+			argumentsStack.CheckQueue();
+		}
+
+		/// <summary>
+		/// Used on exchange operator.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		private void RebuildBuilder(NodeStack argumentsStack)
+		{
+			double v1 = argumentsStack.CheckQueue();
+			double v2 = argumentsStack.CheckQueue();
+
+			argumentsStack.ChangeToolbar(v1);
+			argumentsStack.ChangeToolbar(v2);
+		}
+
+		/// <summary>
+		/// Used on index operator.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		private void SplitPciture(NodeStack argumentsStack)
+		{
+			int idx = (int)argumentsStack.CheckQueue();
+
+			// An index outside the stack depth falls back to 0, copying the top element.
+			if (idx < 0 || idx >= argumentsStack.OrderDrive)
+			{
+				idx = 0;
+			}
+				
+			argumentsStack.ChangeToolbar(argumentsStack[argumentsStack.OrderDrive - idx - 1]);
+		}
+
+		/// <summary>
+		/// Used on roll operator.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		private void FindDisk(NodeStack argumentsStack)
+		{
+			int N = (int)argumentsStack.CheckQueue();
+			int J = (int)argumentsStack.CheckQueue();
+
+			// A non-positive shift amount leaves the stack as it is.
+			if (J > 0)
+			{
+				argumentsStack.ReplaceDatabase(J, N);
+			}
+		}
+
+		/// <summary>
+		/// Used on dup operator.
+		/// </summary>
+		/// <param name="argumentsStack">arguments stack</param>
+		private void QuoteVector(NodeStack argumentsStack)
+		{
+			argumentsStack.ChangeToolbar(argumentsStack.InsertClient());
+		}
+
+		#endregion Methods
+	}
+}

@@ -1,0 +1,7 @@
+namespace Mivoza.Pdf.Render.Pcl
+{
+	/// <summary>
+	/// Maps one double to another.
+	/// </summary>
+	internal delegate double DoubleTransform(double d);
+}

@@ -1,0 +1,37 @@
+namespace Mivoza.Pdf.Render.Pcl
+{
+    /// <summary>
+    /// Plain holder of three ushort values, reached through First, Second and Third.
+    /// </summary>
+    internal class PluginLoader
+    {
+        private ushort first;
+        private ushort second;
+        private ushort third;
+
+        internal PluginLoader(ushort first, ushort second, ushort third)
+        {
+            this.first = first;
+            this.second = second;
+            this.third = third;
+        }
+
+        internal ushort First
+        {
+            get => first;
+            set => first = value;
+        }
+
+        internal ushort Second
+        {
+            get => second;
+            set => second = value;
+        }
+
+        internal ushort Third
+        {
+            get => third;
+            set => third = value;
+        }
+    }
+}

@@ -1,0 +1,1292 @@
+using System;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Rendering.Core;
+using Mivoza.Pdf.Rendering.Core.Fonts;
+
+namespace Mivoza.Pdf.Render.Pcl
+{
+	/// <summary>
+	/// Runs one glyph's charstring program into a vector path. Hint operators only count stems and
+	/// drop their operands, so the output carries no hinting. One instance keeps a subroutine
+	/// nesting counter, so calls on it must not overlap.
+	/// </summary>
+	internal class StreamStream
+	{
+		private byte[] activeValues = new byte[32];
+		private RegistryService lastUri;
+		/// <summary>
+		/// Scratch storage for put and get. It has 64 slots and is shared by every glyph this
+		/// instance translates.
+		/// </summary>
+		private double[] activeGenerator = new double[64];
+		// ten nested subroutine levels plus one accent component level
+		private const int MaxNestingDepth = 11;
+		private int nestingDepth;
+		#region Constructor
+		internal StreamStream(RegistryService activeValues)
+		{
+			lastUri = activeValues;
+		}
+
+		#endregion
+
+		#region Methods
+
+		/// <summary>
+		/// Returns an empty glyph, never null, when the code is unmapped, out of range, has no
+		/// charstring or fails to run.
+		/// </summary>
+		internal GlyphDefinition NavigateClient(int activeValues)
+		{
+			var currentUrl = new GlyphDefinition();
+
+			//
+			// Character glyph description
+			//
+			var checkRange = true;
+
+			// The user-defined mapping applies only when this value is not 65535. When it applies,
+			// the range check below is skipped.
+			if (lastUri.RemoveServer.previousMessage != 65535)
+			{
+				//
+				// check user-defined symbol sets.
+				//				
+				if (lastUri.CheckOptions.activeGenerator != null)
+				{
+					checkRange = false;
+
+					if (activeValues != 0)
+					{
+						// A mapped result of 0 means the code has no glyph, so nothing is drawn.
+						activeValues = lastUri.CheckOptions.OrderDrive((ushort)activeValues);
+
+						if (activeValues == 0)
+						{
+							return currentUrl;
+						}
+					}
+				}
+			}
+
+			// check for range
+			if (checkRange && activeValues >= lastUri.Delete)
+			{
+				return currentUrl;
+			}
+
+			byte[] charString = lastUri.IncreaseComponent(activeValues);
+
+			if (charString != null)
+			{
+				var charStringKey = lastUri.AddToolbox(activeValues);
+
+				var rootHeader = 0;
+
+				// The path opens with a move to the origin, so the first relative move is measured
+				// from (0, 0).
+				var graphicPath = new GraphicPath(new GraphicPathItem { ItemCommand = GraphicPathItemCommand.MoveTo, Points = new double[2] });
+				var rootStack = new NodeStack();
+
+				try
+				{
+					// The stem count starts at 0 for each glyph. The mask operators size their
+					// mask bytes from it.
+					Translate(charString, charStringKey, rootStack, ref rootHeader, graphicPath);
+
+					PdfMatrix matrix = lastUri.RemoveServer.currentUrl;
+
+					if (lastUri.AddOptions != null && lastUri.AddOptions.Count > 0)
+					{
+						var options = lastUri.AddOptions[0];
+
+						if (options != null && options.currentUrl != null)
+						{
+							// A matrix that keeps unit scale on both diagonal entries is ignored,
+							// and the default matrix stays in force.
+							if (options.currentUrl.M11 != 1 || options.currentUrl.M22 != 1)
+							{
+								matrix = options.currentUrl;
+							}
+						}
+					}
+
+					var matrix2 = new PdfMatrix(matrix);
+
+					// The transform is applied once, after the whole program has run. Subroutines
+					// and accent components are therefore drawn in glyph units.
+					graphicPath.HideActivity(matrix2);
+
+					currentUrl.SplitPage.Add(graphicPath);
+				}
+				catch
+				{
+					// a malformed glyph program yields an empty glyph
+				}
+			}
+
+			return currentUrl;
+		}
+
+		private void Translate(byte[] activeValues, int lastUri, NodeStack activeGenerator, ref int nameCollection, GraphicPath activePath)
+		{
+			// This stays true until the first operator that may carry a leading advance width has
+			// decided whether one is present. Only that first operator may take it.
+			var hasRegistered = true;
+
+			int optionsDisposed = 0; // the last byte we got off the stream, inc escape bytes;
+			double parameter = 0; // constructed number based on parameter bytes in stream
+
+			for (var i = 0; i < activeValues.Length; i++)
+			{
+				optionsDisposed = activeValues[i];
+
+				// Single-byte operand: the value is the byte minus 139. For example 32 gives -107,
+				// 139 gives 0 and 246 gives 107.
+				if (optionsDisposed >= 32 && optionsDisposed <= 246)
+				{
+					parameter = optionsDisposed - 139;
+					activeGenerator.ChangeToolbar(parameter);
+				}
+				else if (optionsDisposed >= 247 && optionsDisposed <= 250)
+				{
+					// Reading past the end of a truncated program throws. NavigateClient catches
+					// that and returns an empty glyph.
+					var myIdx = activeValues[i + 1];
+
+					// Positive two-byte operand, from 108 to 1131. For example 247,0 gives 108 and
+					// 250,255 gives 1131.
+					parameter = ((optionsDisposed - 247) * 256) + myIdx + 108;
+
+					activeGenerator.ChangeToolbar(parameter);
+					i++;
+				}
+				else if (optionsDisposed >= 251 && optionsDisposed <= 254)
+				{
+					var myIdx = activeValues[i + 1];
+					// Negative two-byte operand, from -108 to -1131. For example 251,0 gives -108
+					// and 254,255 gives -1131.
+					parameter = (-(optionsDisposed - 251) * 256) - myIdx - 108;
+					activeGenerator.ChangeToolbar(parameter);
+					i++;
+				}
+				else switch (optionsDisposed)
+					{
+						case 28: // 16bit integer follows
+							{
+								// Big-endian signed 16-bit value. For example 0xFF,0xFE gives -2.
+								parameter = (short)((activeValues[i + 1] << 8) + activeValues[i + 2]);
+								activeGenerator.ChangeToolbar(parameter);
+								i += 2;
+								break;
+							}
+
+						case 255: // fixed point number
+							{
+								// 16.16 fixed point. For example int 1 with frac 0x8000 gives 1.5.
+								var int_part = (short)((activeValues[i + 1] << 8) + activeValues[i + 2]);
+								var frac_part = (activeValues[i + 3] << 8) + activeValues[i + 4];
+
+								parameter = int_part + (((float)frac_part) / 65536);
+								activeGenerator.ChangeToolbar(parameter);
+								i += 4;
+								break;
+							}
+
+						case 1:
+							ChangeToolbar(activeGenerator, ref nameCollection, ref hasRegistered);
+							break; // hstem
+						case 3:
+							InsertClient(activeGenerator, ref nameCollection, ref hasRegistered);
+							break; // vstem
+						case 4:
+							ReplaceDatabase(activeGenerator, activePath, ref hasRegistered);
+							break; // vmoveto
+						case 5:
+							SelectConfig(activeGenerator, activePath);
+							break; // rlineto
+						case 6:
+							HidePage(activeGenerator, activePath);
+							break; // hlineto
+						case 7:
+							ToggleDrive(activeGenerator, activePath);
+							break; // vlineto
+						case 8:
+							OpenDialog(activeGenerator, activePath);
+							break; // rrcurveto
+						case 10:
+							BuildStore(lastUri, activeGenerator, ref nameCollection, activePath);
+							break; // callsubr
+
+						case 12: // escape
+							{
+								// An escape code that is not listed here is ignored, but its
+								// second byte is still skipped.
+								switch (activeValues[i + 1])
+								{
+									case 3:
+										CheckCondition(activeGenerator);
+										break; // and
+									case 4:
+										BatchBuildFile(activeGenerator);
+										break; // or
+									case 5:
+										ReplaceOptions(activeGenerator);
+										break; // not
+									case 9:
+										DisablePciture(activeGenerator);
+										break; // abs
+									case 10:
+										CopyDeployment(activeGenerator);
+										break; // add
+									case 11:
+										QuoteConfig(activeGenerator);
+										break; // sub
+									case 12:
+										EnableDockingPane(activeGenerator);
+										break; // div
+									case 14:
+										EditBookmark(activeGenerator);
+										break; // neg
+									case 15:
+										RemoveMethod(activeGenerator);
+										break; // eq
+									case 18:
+										OrderIcon(activeGenerator);
+										break; // drop
+									case 20:
+										RegisterConnection(activeGenerator);
+										break; // put
+									case 21:
+										RemoveComponent(activeGenerator);
+										break; // get
+									case 22:
+										ViewDialog(activeGenerator);
+										break; // ifelse
+									case 23:
+										SaveDevice(activeGenerator);
+										break; // random
+									case 24:
+										TestProcess(activeGenerator);
+										break; // mul
+									case 26:
+										ClearEditor(activeGenerator);
+										break; // sqrt
+									case 27:
+										SavePartition(activeGenerator);
+										break; // dup
+									case 28:
+										UnregisterReference(activeGenerator);
+										break; // exch
+									case 29:
+										OpenToolbar(activeGenerator);
+										break; // index
+									case 30:
+										FreeXmlFile(activeGenerator);
+										break; // roll
+									case 34:
+										DisableAssistant(activeGenerator, activePath);
+										break; // hflex
+									case 35:
+										ViewConnection(activeGenerator, activePath);
+										break; // flex
+									case 36:
+										ChangeDatabase(activeGenerator, activePath);
+										break; // hflex1
+									case 37:
+										HideActivity(activeGenerator, activePath);
+										break; // flex1
+								}
+
+								// Skips the second byte of the escape pair.
+								i++;
+								break;
+							}
+
+						case 11:
+							// The inner Translate returns when its bytes run out, so this byte
+							// needs no action.
+							break; // return
+
+						case 14:
+							ViewLine(lastUri, activeGenerator, ref nameCollection, activePath);
+							break; // endchar
+						case 18:
+							ChangeToolbar(activeGenerator, ref nameCollection, ref hasRegistered);
+							break; // hstemhm
+						case 19: // hintmask
+							// The mask bytes that follow the operator are skipped here. They are
+							// not interpreted as operands.
+							i += CheckQueue(activeGenerator, ref nameCollection, ref hasRegistered);
+							break;
+						case 20: // cntrmask
+							i += OrderProcess(activeGenerator, ref nameCollection, ref hasRegistered);
+							break;
+						case 21:
+							RegisterXmlFile(activeGenerator, activePath, ref hasRegistered);
+							break; // rmoveto
+						case 22:
+							InsertActivity(activeGenerator, activePath, ref hasRegistered);
+							break; // hmoveto
+
+						case 23: // vstemhm
+							InsertClient(activeGenerator, ref nameCollection, ref hasRegistered);
+							break;
+
+						case 24: // rcurveline
+							CleanStub(activeGenerator, activePath);
+							break;
+
+						case 25: // rlinecurve
+							LoadSolution(activeGenerator, activePath);
+							break;
+
+						case 26: // vvcurveto
+							NavigateTreeNode(activeGenerator, activePath);
+							break;
+
+						case 27: // hhcurveto
+							RegisterBookmark(activeGenerator, activePath);
+							break;
+
+						case 29:
+							CloseStub(lastUri, activeGenerator, ref nameCollection, activePath);
+							break; // callgsubr
+
+						case 30: // vhcurveto
+							PublishNode(activeGenerator, activePath);
+							break;
+
+						case 31: // hvcurveto
+							HideOptions(activeGenerator, activePath);
+							break;
+					}
+			}
+		}
+
+		private void ChangeToolbar(NodeStack activeValues, ref int lastUri, ref bool activeGenerator)
+		{
+			// An odd operand count means a leading width value, which is dropped. Each remaining
+			// pair then counts as one stem.
+			if ((activeGenerator) && ((activeValues.OrderDrive % 2) == 1))
+			{
+				double b = activeValues.OrderProcess();
+				activeGenerator = false;
+			}
+
+			while (activeValues.OrderDrive > 0)
+			{
+				lastUri += 1;
+
+				double height = activeValues.CheckQueue();
+				double y = activeValues.CheckQueue();
+			}
+		}
+
+		private void InsertClient(NodeStack activeValues, ref int lastUri, ref bool activeGenerator)
+		{
+			if ((activeGenerator) && ((activeValues.OrderDrive % 2) == 1))
+			{
+				double x = activeValues.OrderProcess();
+				activeGenerator = false;
+			}
+
+			while (activeValues.OrderDrive > 0)
+			{
+				lastUri += 1;
+				double width = activeValues.CheckQueue();
+				double y = activeValues.CheckQueue();
+			}
+		}
+
+		/// <summary>
+		/// Operands still on the stack are implicit vertical stems. They are counted before the
+		/// mask length is worked out.
+		/// </summary>
+		private int CheckQueue(NodeStack activeValues, ref int lastUri, ref bool activeGenerator)
+		{
+			var bytes = 0;
+
+			if (activeValues.OrderDrive > 0)
+			{
+				InsertClient(activeValues, ref lastUri, ref activeGenerator);
+			}
+
+			// Calculate how many bytes the mask takes up, one bit per stem.
+			if (lastUri > 0)
+			{
+				// One bit per stem, rounded up to whole bytes. For example 8 stems take 1 byte, 9
+				// take 2, and 0 stems take none.
+				bytes = ((lastUri - 1) / 8) + 1;
+			}
+
+			// we are done with the numbers
+			activeValues.RegisterXmlFile();
+
+			return bytes;
+		}
+
+		private int OrderProcess(NodeStack activeValues, ref int lastUri, ref bool activeGenerator)
+		{
+			var bytes = 0;
+
+			if (activeValues.OrderDrive > 0)
+			{
+				InsertClient(activeValues, ref lastUri, ref activeGenerator);
+			}
+
+			// Calculate how many bytes the mask takes up, one bit per stem.
+			if (lastUri > 0)
+			{
+				bytes = ((lastUri - 1) / 8) + 1;
+			}
+
+			// we are done with the numbers
+			activeValues.RegisterXmlFile();
+
+			return bytes;
+		}
+
+		private void RegisterXmlFile(NodeStack activeValues, GraphicPath lastUri, ref bool activeGenerator)
+		{
+			// For rmoveto, a width is present when the operand count is odd, such as 3 instead of
+			// 2.
+			if (activeGenerator)
+			{
+				if ((activeValues.OrderDrive % 2) == 1)
+				{
+					double x1 = activeValues.OrderProcess();
+
+					activeGenerator = false;
+				}
+			}
+			double dx = activeValues.OrderProcess();
+			double dy = activeValues.OrderProcess();
+
+			lastUri.NavigateTreeNode(dx, dy);
+
+			activeValues.RegisterXmlFile();
+		}
+
+		private void InsertActivity(NodeStack activeValues, GraphicPath lastUri, ref bool activeGenerator)
+		{
+			if (activeGenerator)
+			{
+				// hmoveto normally takes one operand, so an even count means a width is present
+				// before it.
+				if ((activeValues.OrderDrive % 2) == 0)
+				{
+					double y1 = activeValues.OrderProcess();
+					activeGenerator = false;
+				}
+			}
+			double dx = activeValues.OrderProcess();
+			lastUri.NavigateTreeNode(dx, 0);
+
+
+			activeValues.RegisterXmlFile();
+		}
+
+		private void ReplaceDatabase(NodeStack activeValues, GraphicPath lastUri, ref bool activeGenerator)
+		{
+			if (activeGenerator)
+			{
+				// vmoveto normally takes one operand, so an even count means a width is present
+				// before it.
+				if ((activeValues.OrderDrive % 2) == 0)
+				{
+					double x1 = activeValues.OrderProcess();
+					activeGenerator = false;
+				}
+			}
+			double dy = activeValues.OrderProcess();
+			lastUri.NavigateTreeNode(0, dy);
+
+			activeValues.RegisterXmlFile();
+		}
+
+		private void SelectConfig(NodeStack activeValues, GraphicPath lastUri)
+		{
+			while (activeValues.OrderDrive >= 2)
+			{
+				var x = activeValues.OrderProcess();
+				var y = activeValues.OrderProcess();
+				lastUri.PublishNode(x, y);
+			}
+			activeValues.RegisterXmlFile();
+		}
+
+		private void HidePage(NodeStack activeValues, GraphicPath lastUri)
+		{
+			// Odd count: the segments start horizontal and then alternate. Even count: they come
+			// in horizontal-vertical pairs.
+			if ((activeValues.OrderDrive % 2) == 1)
+			{
+				double dx = activeValues.OrderProcess();
+				lastUri.PublishNode(dx, 0);
+
+				while (activeValues.OrderDrive > 0)
+				{
+					double dy = activeValues.OrderProcess();
+					lastUri.PublishNode(0, dy);
+					dx = activeValues.OrderProcess();
+					lastUri.PublishNode(dx, 0);
+				}
+			}
+			else
+			{
+				while (activeValues.OrderDrive > 0)
+				{
+					double dx = activeValues.OrderProcess();
+					lastUri.PublishNode(dx, 0);
+					double dy = activeValues.OrderProcess();
+					lastUri.PublishNode(0, dy);
+				}
+			}
+		}
+
+
+		private void ToggleDrive(NodeStack activeValues, GraphicPath lastUri)
+		{
+			// Odd count: the segments start vertical and then alternate. Even count: they come in
+			// vertical-horizontal pairs.
+			if ((activeValues.OrderDrive % 2) == 1)
+			{
+				double dy = activeValues.OrderProcess();
+				lastUri.PublishNode(0, dy);
+				while (activeValues.OrderDrive > 0)
+				{
+					double dx = activeValues.OrderProcess();
+					lastUri.PublishNode(dx, 0);
+					dy = activeValues.OrderProcess();
+					lastUri.PublishNode(0, dy);
+				}
+			}
+			else
+			{
+				while (activeValues.OrderDrive > 0)
+				{
+					double dy = activeValues.OrderProcess();
+					lastUri.PublishNode(0, dy);
+					double dx = activeValues.OrderProcess();
+					lastUri.PublishNode(dx, 0);
+				}
+			}
+		}
+
+		private void OpenDialog(NodeStack activeValues, GraphicPath lastUri)
+		{
+			// Fewer than 6 leftover operands draw nothing and are cleared below.
+			while (activeValues.OrderDrive >= 6)
+			{
+				var x1 = activeValues.OrderProcess();
+				var y1 = activeValues.OrderProcess();
+
+				var x2 = activeValues.OrderProcess();
+				var y2 = activeValues.OrderProcess();
+
+				var x = activeValues.OrderProcess();
+				var y = activeValues.OrderProcess();
+
+				lastUri.ViewConnection(x1, y1, x2, y2, x, y);
+			}
+
+			activeValues.RegisterXmlFile();
+		}
+
+		private void CleanStub(NodeStack activeValues, GraphicPath lastUri)
+		{
+			double x1, y1, x2, y2, x, y;
+
+			// Curves are drawn while at least 8 operands remain. The last 2 form the closing line.
+			while (activeValues.OrderDrive >= 8)
+			{
+				x1 = activeValues.OrderProcess();
+				y1 = activeValues.OrderProcess();
+
+				x2 = activeValues.OrderProcess();
+				y2 = activeValues.OrderProcess();
+
+				x = activeValues.OrderProcess();
+				y = activeValues.OrderProcess();
+
+				lastUri.ViewConnection(x1, y1, x2, y2, x, y);
+			}
+
+			x = activeValues.OrderProcess();
+			y = activeValues.OrderProcess();
+
+			lastUri.PublishNode(x, y);
+
+			activeValues.RegisterXmlFile();
+		}
+
+		private void LoadSolution(NodeStack activeValues, GraphicPath lastUri)
+		{
+			double x1, y1, x2, y2, x, y;
+
+			// Lines are drawn while at least 8 operands remain. The last 6 form the closing curve.
+			while (activeValues.OrderDrive >= 8)
+			{
+				x = activeValues.OrderProcess();
+				y = activeValues.OrderProcess();
+				lastUri.PublishNode(x, y);
+			}
+
+			x1 = activeValues.OrderProcess();
+			y1 = activeValues.OrderProcess();
+
+			x2 = activeValues.OrderProcess();
+			y2 = activeValues.OrderProcess();
+
+			x = activeValues.OrderProcess();
+			y = activeValues.OrderProcess();
+
+			lastUri.ViewConnection(x1, y1, x2, y2, x, y);
+
+			activeValues.RegisterXmlFile();
+		}
+
+		private void NavigateTreeNode(NodeStack activeValues, GraphicPath lastUri)
+		{
+			double x = 0;
+
+			// An odd count supplies a dx for the first curve only. The reset below makes each
+			// later curve start vertical.
+			if ((activeValues.OrderDrive % 2) == 1)
+			{
+				x = activeValues.OrderProcess();
+			}
+
+			while (activeValues.OrderDrive >= 4)
+			{
+				double y1 = activeValues.OrderProcess();
+
+				double x2 = activeValues.OrderProcess();
+				double y2 = activeValues.OrderProcess();
+
+				double y = activeValues.OrderProcess();
+
+				lastUri.ViewConnection(x, y1, x2, y2, 0, y);
+				x = 0;
+			}
+
+			activeValues.RegisterXmlFile();
+		}
+
+		private void RegisterBookmark(NodeStack activeValues, GraphicPath lastUri)
+		{
+			double y = 0;
+
+			// An odd count supplies a dy for the first curve only. Each later curve starts
+			// horizontal.
+			if ((activeValues.OrderDrive % 2) == 1)
+			{
+				y = activeValues.OrderProcess();
+			}
+
+			while (activeValues.OrderDrive >= 4)
+			{
+				double x1 = activeValues.OrderProcess();
+
+				double x2 = activeValues.OrderProcess();
+				double y2 = activeValues.OrderProcess();
+
+				double x = activeValues.OrderProcess();
+
+				lastUri.ViewConnection(x1, y, x2, y2, x, 0);
+				y = 0;
+			}
+
+			activeValues.RegisterXmlFile();
+		}
+
+		private void PublishNode(NodeStack activeValues, GraphicPath lastUri)
+		{
+			int i = activeValues.OrderDrive;
+
+			// A count of 4+8k or 5+8k starts with a single curve and then alternates in pairs. A
+			// count of 8k or 8k+1 is pairs only. Any other count draws nothing and only clears the
+			// stack.
+			if ((i - 4) % 8 == 0 || (i - 4) % 8 == 1)
+			{
+				var y = 0.0D;
+				// With exactly 5 operands, the extra one is the final delta of the last curve.
+				if (i == 5)
+				{
+					y = activeValues.CheckQueue();
+				}
+
+				lastUri.ViewConnection(0,
+						   activeValues.OrderProcess(),
+						   activeValues.OrderProcess(),
+						   activeValues.OrderProcess(),
+						   activeValues.OrderProcess(),
+						   y);
+				while (activeValues.OrderDrive >= 8)
+				{
+					lastUri.ViewConnection(activeValues.OrderProcess(), 0,
+							   activeValues.OrderProcess(),
+							   activeValues.OrderProcess(),
+							   0,
+							   activeValues.OrderProcess());
+
+					// In this loop an optional extra operand is picked up only when exactly 5
+					// operands remain, which makes it the trailing delta of the final curve.
+					y = activeValues.OrderDrive == 5 ? activeValues.CheckQueue() : 0;
+					lastUri.ViewConnection(0,
+							   activeValues.OrderProcess(),
+							   activeValues.OrderProcess(),
+							   activeValues.OrderProcess(),
+							   activeValues.OrderProcess(),
+							   y);
+				}
+			}
+			else if ((i % 8) == 0 || (i % 8) == 1)
+			{
+				while (activeValues.OrderDrive >= 8)
+				{
+					lastUri.ViewConnection(0,
+						   activeValues.OrderProcess(),
+						   activeValues.OrderProcess(),
+						   activeValues.OrderProcess(),
+						   activeValues.OrderProcess(),
+						   0);
+
+
+					var y = activeValues.OrderDrive == 5 ? activeValues.CheckQueue() : 0;
+
+					lastUri.ViewConnection(activeValues.OrderProcess(),
+						   0,
+						   activeValues.OrderProcess(),
+						   activeValues.OrderProcess(),
+						   y,
+						   activeValues.OrderProcess());
+				}
+			}
+			activeValues.RegisterXmlFile();
+		}
+
+		private void HideOptions(NodeStack activeValues, GraphicPath lastUri)
+		{
+			int i = activeValues.OrderDrive;
+
+			if ((i - 4) % 8 == 0 || (i - 4) % 8 == 1)
+			{
+				var y = 0.0D;
+				if (i == 5)
+				{
+					y = activeValues.CheckQueue();
+				}
+
+				lastUri.ViewConnection(activeValues.OrderProcess(),
+						   0,
+						   activeValues.OrderProcess(),
+						   activeValues.OrderProcess(),
+						   y,
+						   activeValues.OrderProcess()
+				);
+
+				while (activeValues.OrderDrive >= 8)
+				{
+					lastUri.ViewConnection(0,
+							   activeValues.OrderProcess(),
+							   activeValues.OrderProcess(),
+							   activeValues.OrderProcess(),
+							   activeValues.OrderProcess(),
+							   0);
+
+					y = activeValues.OrderDrive == 5 ? activeValues.CheckQueue() : 0;
+
+					lastUri.ViewConnection(activeValues.OrderProcess(),
+								0,
+								activeValues.OrderProcess(),
+								activeValues.OrderProcess(),
+								y,
+								activeValues.OrderProcess()
+					);
+
+				}
+			}
+			else if ((i % 8) == 0 || (i % 8) == 1)
+			{
+				while (activeValues.OrderDrive >= 8)
+				{
+					lastUri.ViewConnection(activeValues.OrderProcess(),
+						   0,
+						   activeValues.OrderProcess(),
+						   activeValues.OrderProcess(),
+						   0,
+						   activeValues.OrderProcess()
+					);
+
+					var y = activeValues.OrderDrive == 5 ? activeValues.CheckQueue() : 0;
+
+					lastUri.ViewConnection(0,
+						   activeValues.OrderProcess(),
+						   activeValues.OrderProcess(),
+						   activeValues.OrderProcess(),
+						   activeValues.OrderProcess(),
+						   y);
+
+				}
+			}
+
+			activeValues.RegisterXmlFile();
+		}
+
+		/// <summary>
+		/// Flex is drawn as its two curves. The flex depth operand is left on the stack and
+		/// discarded by the clear.
+		/// </summary>
+		private void ViewConnection(NodeStack activeValues, GraphicPath lastUri)
+		{
+
+			var x1 = activeValues.OrderProcess();
+			var y1 = activeValues.OrderProcess();
+
+			var x2 = activeValues.OrderProcess();
+			var y2 = activeValues.OrderProcess();
+
+			var x = activeValues.OrderProcess();
+			var y = activeValues.OrderProcess();
+
+			lastUri.ViewConnection(x1, y1, x2, y2, x, y);
+
+			x1 = activeValues.OrderProcess();
+			y1 = activeValues.OrderProcess();
+
+			x2 = activeValues.OrderProcess();
+			y2 = activeValues.OrderProcess();
+
+			x = activeValues.OrderProcess();
+			y = activeValues.OrderProcess();
+
+			lastUri.ViewConnection(x1, y1, x2, y2, x, y);
+
+			activeValues.RegisterXmlFile();
+		}
+		private void DisableAssistant(NodeStack activeValues, GraphicPath lastUri)
+		{
+			double dx2 = activeValues.OrderProcess();
+			double dy2 = activeValues.OrderProcess();
+
+			double dx3 = activeValues.OrderProcess();
+			double dy3 = activeValues.OrderProcess();
+
+			double dx4 = activeValues.OrderProcess();
+			double dy4 = activeValues.OrderProcess();
+
+			double dx5 = activeValues.OrderProcess();
+
+			lastUri.ViewConnection(dx2, 0, dy2, dx3, dy3, 0);
+
+			lastUri.ViewConnection(dx4, 0, dy4, 0, dx5, 0);
+
+			activeValues.RegisterXmlFile();
+		}
+		private void HideActivity(NodeStack activeValues, GraphicPath lastUri)
+		{
+			var dx1 = activeValues.OrderProcess();
+			var dy1 = activeValues.OrderProcess();
+
+			var dx2 = activeValues.OrderProcess();
+			var dy2 = activeValues.OrderProcess();
+
+			var dx3 = activeValues.OrderProcess();
+			var dy3 = activeValues.OrderProcess();
+
+			var dx4 = activeValues.OrderProcess();
+			var dy4 = activeValues.OrderProcess();
+
+			var dx5 = activeValues.OrderProcess();
+			var dy5 = activeValues.OrderProcess();
+
+			// The combined offset picks the axis of the last point. For example dx6=10 and dy6=3
+			// make d6 horizontal, and the end y returns to the start.
+			var dx6 = dx1 + dx2 + dx3 + dx4 + dx5;
+			var dy6 = dy1 + dy2 + dy3 + dy4 + dy5;
+
+			var d6 = activeValues.OrderProcess();
+
+			double dx, dy;
+
+			if (Math.Abs(dx6) > Math.Abs(dy6))
+			{
+				dx = d6;
+				dy = 0;
+			}
+			else
+			{
+				dx = 0;
+				dy = d6;
+			}
+
+			lastUri.ViewConnection(dx1, dy1, dx2, dy2, dx3, dy3);
+			lastUri.ViewConnection(dx4, dy4, dx5, dy5, dx, dy);
+
+			activeValues.RegisterXmlFile();
+		}
+
+		private void ChangeDatabase(NodeStack activeValues, GraphicPath lastUri)
+		{
+			var dx1 = activeValues.OrderProcess();
+			var dy1 = activeValues.OrderProcess();
+
+			var dx2 = activeValues.OrderProcess();
+			var dy2 = activeValues.OrderProcess();
+
+			var dx3 = activeValues.OrderProcess();
+
+			var dx4 = activeValues.OrderProcess();
+
+			var dx5 = activeValues.OrderProcess();
+			var dy5 = activeValues.OrderProcess();
+
+			var dx6 = activeValues.OrderProcess();
+
+			lastUri.ViewConnection(dx1, dy1, dx2, dy2, dx3, 0);
+
+			lastUri.ViewConnection(dx4, 0, dx5, dy5, dx6, 0);
+
+			activeValues.RegisterXmlFile();
+		}
+
+		private void ViewLine(int activeValues, NodeStack lastUri, ref int activeGenerator, GraphicPath nameCollection)
+		{
+			byte[] blendCalls;
+			byte[] activeLine;
+			double validationResult;
+			double offsetY;
+
+			// Only the last four operands are used: x and y offsets, then the base and accent
+			// codes. Any extra leading values are popped and discarded.
+			EnableEmulator(lastUri, out blendCalls, out activeLine, out validationResult, out offsetY);
+
+			if (blendCalls != null && activeLine != null)
+			{
+				//
+				// Use subroutine reserved for flex character rendering
+				//
+				TranslateNested(activeLine, activeValues, lastUri, ref activeGenerator, nameCollection);
+				nameCollection.LoadSolution(validationResult, offsetY);
+
+				// The stem count is reset because the base component's masks are sized from its
+				// own stems.
+				activeGenerator = 0;
+
+				// execute subroutine
+				TranslateNested(blendCalls, activeValues, lastUri, ref activeGenerator, nameCollection);
+			}
+		}
+
+		private void EnableEmulator(NodeStack activeValues, out byte[] lastUri, out byte[] activeGenerator, out double nameCollection, out double activePath)
+		{
+			var validationResult = 0;
+			var initializedBuilders = 0;
+
+			lastUri = activeGenerator = null;
+			nameCollection = activePath = 0;
+
+			if (activeValues.OrderDrive >= 4)
+			{
+				while (activeValues.OrderDrive >= 5)
+				{
+					activeValues.OrderProcess();
+				}
+
+				nameCollection = activeValues.OrderProcess();
+				activePath = activeValues.OrderProcess();
+				initializedBuilders = (int)activeValues.OrderProcess();
+				validationResult = (int)activeValues.OrderProcess();
+
+				// Both codes are mapped before their charstrings are fetched. A missing charstring
+				// leaves the out value null, and then nothing is drawn.
+				validationResult = this.lastUri.DisableOptions(validationResult);
+				lastUri = this.lastUri.IncreaseComponent(validationResult);
+
+				initializedBuilders = this.lastUri.DisableOptions(initializedBuilders);
+				activeGenerator = this.lastUri.IncreaseComponent(initializedBuilders);
+			}
+		}
+
+		private void BuildStore(int activeValues, NodeStack lastUri, ref int activeGenerator, GraphicPath nameCollection)
+		{
+			var validationResult = (int)lastUri.CheckQueue();
+
+			var bytes = this.lastUri.ViewAddin(activeValues, validationResult, true);
+
+			if (bytes != null)
+			{
+				TranslateNested(bytes, activeValues, lastUri, ref activeGenerator, nameCollection);
+			}
+		}
+
+		private void CloseStub(int activeValues, NodeStack lastUri, ref int activeGenerator, GraphicPath nameCollection)
+		{
+			var validationResult = (int)lastUri.CheckQueue();
+
+			var bytes = this.lastUri.UncheckDevice(validationResult, true);
+			if (bytes != null)
+			{
+				TranslateNested(bytes, activeValues, lastUri, ref activeGenerator, nameCollection);
+			}
+		}
+
+		private void TranslateNested(byte[] charString, int key, NodeStack stack, ref int stemCount, GraphicPath path)
+		{
+			// Exceeding the limit throws, and NavigateClient turns that into an empty glyph. This
+			// stops a subroutine that calls itself from recursing without end.
+			if (nestingDepth >= MaxNestingDepth)
+			{
+				throw new InvalidOperationException("Charstring nesting is too deep.");
+			}
+
+			nestingDepth++;
+			try
+			{
+				Translate(charString, key, stack, ref stemCount, path);
+			}
+			finally
+			{
+				// Runs even when the nested program throws, so the counter stays balanced for the
+				// next glyph.
+				nestingDepth--;
+			}
+		}
+
+		#endregion
+
+		#region // Specification appendix functions
+
+		/// <summary>
+		/// Logical and.
+		/// </summary>
+		private void CheckCondition(NodeStack activeValues)
+		{
+			var v2 = activeValues.CheckQueue();
+			var v1 = activeValues.CheckQueue();
+
+			if (v2 != 0 && v1 != 0)
+			{
+				activeValues.ChangeToolbar(1);
+			}
+			else
+			{
+				activeValues.ChangeToolbar(0);
+			}
+		}
+
+		private void BatchBuildFile(NodeStack activeValues)
+		{
+			var v2 = activeValues.CheckQueue();
+			var v1 = activeValues.CheckQueue();
+
+			if (v1 != 0 || v2 != 0)
+			{
+				activeValues.ChangeToolbar(1);
+
+				return;
+			}
+
+			activeValues.ChangeToolbar(0);
+		}
+
+		/// <summary>
+		/// Logical not.
+		/// </summary>
+		private void ReplaceOptions(NodeStack activeValues)
+		{
+			var v = activeValues.CheckQueue();
+
+			if (v != 0)
+			{
+				activeValues.ChangeToolbar(0);
+			}
+			else
+			{
+				activeValues.ChangeToolbar(1);
+			}
+		}
+
+		private void RemoveMethod(NodeStack activeValues)
+		{
+			var v2 = activeValues.CheckQueue();
+			var v1 = activeValues.CheckQueue();
+
+			if (v1 == v2)
+			{
+				activeValues.ChangeToolbar(1);
+			}
+			else
+			{
+				activeValues.ChangeToolbar(0);
+			}
+		}
+
+		private void ViewDialog(NodeStack activeValues)
+		{
+			var v2 = activeValues.CheckQueue();
+			var v1 = activeValues.CheckQueue();
+			var v3 = activeValues.CheckQueue();
+			var v4 = activeValues.CheckQueue();
+
+			// Pushes v3 when v1 is greater than v2, otherwise v4. All four operands are popped
+			// either way.
+			if (v1 > v2)
+			{
+				activeValues.ChangeToolbar(v3);
+			}
+			else
+			{
+				activeValues.ChangeToolbar(v4);
+			}
+		}
+
+		private void RegisterConnection(NodeStack activeValues)
+		{
+			var index = (int)activeValues.CheckQueue();
+			var value = activeValues.CheckQueue();
+
+			// An out-of-range index is ignored, and the value is still consumed.
+			if (index >= 0 && index < activeGenerator.Length)
+			{
+				activeGenerator[index] = value;
+			}
+		}
+
+		private void RemoveComponent(NodeStack activeValues)
+		{
+			var index = (int)activeValues.CheckQueue();
+
+			// An out-of-range index pushes nothing, so the stack ends one entry shorter.
+			if (index >= 0 && index < activeGenerator.Length)
+			{
+				activeValues.ChangeToolbar(activeGenerator[index]);
+			}
+		}
+
+		private void DisablePciture(NodeStack activeValues)
+		{
+			var b = activeValues.CheckQueue();
+
+			activeValues.ChangeToolbar(Math.Abs(b));
+		}
+
+		private void CopyDeployment(NodeStack activeValues)
+		{
+			var b = activeValues.CheckQueue();
+			var a = activeValues.CheckQueue();
+			activeValues.ChangeToolbar(a + b);
+		}
+
+		private void QuoteConfig(NodeStack activeValues)
+		{
+			var b = activeValues.CheckQueue();
+			var a = activeValues.CheckQueue();
+			activeValues.ChangeToolbar(a - b);
+		}
+
+		private void EnableDockingPane(NodeStack activeValues)
+		{
+			var b = activeValues.CheckQueue();
+			var a = activeValues.CheckQueue();
+
+			// Division by zero pushes 0 instead of failing.
+			if (b == 0)
+			{
+				activeValues.ChangeToolbar(0);
+				return;
+			}
+
+			activeValues.ChangeToolbar(a / b);
+		}
+
+		private void EditBookmark(NodeStack activeValues)
+		{
+			var a = activeValues.CheckQueue();
+
+			activeValues.ChangeToolbar(-a);
+		}
+
+		private void SaveDevice(NodeStack activeValues)
+		{
+			// use System.Random local for thread safety
+			var random = new Random();
+			double number = (float)random.NextDouble();
+			// The result lies in (0, 1]. A 0 is replaced by 1.
+			if (number == 0)
+			{
+				number = 1;
+			}
+			activeValues.ChangeToolbar(number);
+		}
+
+		private void TestProcess(NodeStack activeValues)
+		{
+			var b = activeValues.CheckQueue();
+			var a = activeValues.CheckQueue();
+
+			activeValues.ChangeToolbar(b * a);
+		}
+
+		private void ClearEditor(NodeStack activeValues)
+		{
+			var a = activeValues.CheckQueue();
+
+			// A negative operand is clamped to 0, so the result is never NaN.
+			if (a < 0)
+			{
+				a = 0;
+			}
+
+			activeValues.ChangeToolbar((float)Math.Sqrt(a));
+		}
+
+		private void OrderIcon(NodeStack activeValues)
+		{
+			activeValues.CheckQueue();
+		}
+
+		private void UnregisterReference(NodeStack activeValues)
+		{
+			var b = activeValues.CheckQueue();
+			var a = activeValues.CheckQueue();
+
+			activeValues.ChangeToolbar(b);
+			activeValues.ChangeToolbar(a);
+		}
+
+		private void OpenToolbar(NodeStack activeValues)
+		{
+			var index = (int)activeValues.CheckQueue();
+
+			// An index outside the stack is treated as 0, which copies the top entry.
+			if (index < 0 || index >= activeValues.OrderDrive)
+			{
+				index = 0;
+			}
+
+			activeValues.ChangeToolbar(activeValues[activeValues.OrderDrive - index - 1]);
+		}
+
+		private void FreeXmlFile(NodeStack activeValues)
+		{
+			var j = (int)activeValues.CheckQueue();
+			var i = (int)activeValues.CheckQueue();
+
+			// A count of zero or less leaves the stack unchanged.
+			if (i > 0)
+			{
+				activeValues.ReplaceDatabase(i, j);
+			}
+		}
+
+		private void SavePartition(NodeStack activeValues)
+		{
+			activeValues.ChangeToolbar(activeValues.InsertClient());
+		}
+
+		#endregion
+	}
+}

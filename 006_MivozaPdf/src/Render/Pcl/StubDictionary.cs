@@ -1,0 +1,7 @@
+namespace Mivoza.Pdf.Render.Pcl
+{
+	/// <summary>
+	/// Callback with no arguments and no result.
+	/// </summary>
+	internal delegate void SimpleCallback();
+}

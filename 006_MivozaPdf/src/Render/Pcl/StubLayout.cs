@@ -1,0 +1,65 @@
+using System;
+
+namespace Mivoza.Pdf.Render.Pcl
+{
+    /// <summary>
+    /// Describes a span by a ushort Offset and Length, plus a PartitionSerializer and an Index.
+    /// </summary>
+    internal class StubLayout
+    {
+        private ushort offset;
+        private ushort length;
+        private PartitionSerializer data;
+        private ushort index;
+
+        internal StubLayout()
+        {
+        }
+
+        internal StubLayout(ushort offset, ushort length, PartitionSerializer data, ushort index)
+        {
+            this.offset = offset;
+            this.length = length;
+            this.data = data;
+            this.index = index;
+        }
+
+        internal ushort Offset
+        {
+            get => offset;
+            set => offset = value;
+        }
+
+        internal ushort Length
+        {
+            get => length;
+            set => length = value;
+        }
+
+        /// <summary>
+        /// Computed in ushort, so a sum past 65535 wraps, e.g. 65530 + 10 gives 4.
+        /// </summary>
+        internal ushort End => (ushort)(offset + length);
+
+        internal PartitionSerializer Data
+        {
+            get => data;
+            set => data = value;
+        }
+
+        internal ushort Index
+        {
+            get => index;
+            set => index = value;
+        }
+
+        /// <summary>
+        /// Both offsets widen to int before subtracting, so the result cannot overflow and its sign
+        /// gives the order.
+        /// </summary>
+        internal static int CompareByOffset(StubLayout x, StubLayout y)
+        {
+            return x.Offset - y.Offset;
+        }
+    }
+}

@@ -1,0 +1,46 @@
+namespace Mivoza.Pdf.Render.Pcl
+{
+    /// <summary>
+    /// A mutable pair of doubles; the parameterless constructor leaves both values at zero.
+    /// </summary>
+    internal class SymbolToken
+    {
+        private double first;
+
+
+
+        private double second;
+
+
+
+        internal SymbolToken()
+        { }
+
+
+        internal SymbolToken(double first, double second)
+
+        {
+            this.first = first;
+
+            this.second = second;
+        }
+
+
+
+        internal double PrintServer
+        {
+            get { return first; }
+
+            set { first = value; }
+        }
+
+
+
+        internal double NavigateClient
+        {
+            get { return second; }
+
+            set { second = value; }
+        }
+    }
+}

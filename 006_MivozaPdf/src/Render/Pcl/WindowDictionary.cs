@@ -1,0 +1,785 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core.Encodings;
+using Mivoza.Pdf.Graphics.Fonts.TrueType;
+using Mivoza.Pdf.Rendering;
+using Mivoza.Pdf.Services;
+
+namespace Mivoza.Pdf.Render.Pcl
+{
+    /// <summary>
+    /// Builds render-side font data from a PDF font dictionary: simple fonts via Build, composite
+    /// fonts via SplitPage, procedure-drawn fonts via RegisterXmlFile.
+    /// </summary>
+    internal class WindowDictionary
+    {
+        /// <summary>
+        /// Returns null when no font program could be resolved, so callers must handle a missing
+        /// font rather than a partial one.
+        /// </summary>
+        internal static DockingPaneLayout Build(PdfCosDictionary fontDictionary, PdfFontSubstitution fontSubstitution)
+        {
+            string baseFont = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
+
+            DockingPaneLayout font = new DockingPaneLayout();
+
+            var fontDescriptor = fontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
+
+            if (fontDescriptor != null)
+            {
+                LoadFontProgram(font, fontDescriptor, null, baseFont, "", false, fontSubstitution);
+            }
+            else
+            {
+                LoadStandardFont(font, baseFont, false);
+            }
+
+            // Encoding and widths both read the loaded program, so they must not run when loading
+            // produced no program.
+            if (font.HideActivity.OrderProcess == null)
+            {
+                return null;
+            }
+
+            BuildEncoding(font, fontDictionary);
+            BuildWidths(font, fontDictionary);
+
+            return font;
+        }
+
+        /// <summary>
+        /// Only the first descendant is used; a missing array, an empty array, a non-dictionary
+        /// entry or a subtype other than CIDFontType0/CIDFontType2 yields null.
+        /// </summary>
+        internal static DockingPaneLayout SplitPage(PdfCosDictionary fontDictionary, PdfFontSubstitution fontSubstitution)
+        {
+            var descendantFonts = fontDictionary[PdfNames.DescendantFonts] as PdfCosArray;
+
+            if (descendantFonts == null || descendantFonts.Length == 0)
+            {
+                return null;
+            }
+
+            PdfCosDictionary descendantFont = descendantFonts[0] as PdfCosDictionary;
+            if (descendantFont == null)
+            {
+                return null;
+            }
+
+            string subType = descendantFont.GetKeyValueAsString(PdfNames.Subtype, "");
+            if (subType != PdfNames.CIDFontType0 && subType != PdfNames.CIDFontType2)
+            {
+                return null;
+            }
+
+
+            var encodingObject = fontDictionary[PdfNames.Encoding];
+            var toUnicodeStream = fontDictionary[PdfNames.ToUnicode] as PdfCosStream;
+
+            var ret = BuildCidFont(descendantFont, encodingObject, toUnicodeStream, fontSubstitution);
+            return ret;
+        }
+
+        /// <summary>
+        /// Resolution order is embedded stream, then the substitution entry for the exact base font
+        /// name, then the "/Default" substitution entry, then a standard or substitute font. Each
+        /// step returns as soon as it applies.
+        /// </summary>
+        private static void LoadFontProgram(DockingPaneLayout font, PdfCosDictionary fontDescriptor, string reservedName, string baseFont, string fontType, bool isCidFont, PdfFontSubstitution fontSubstitution)
+        {
+            // An empty BaseFont falls back to the descriptor's FontName for loading. The
+            // substitution lookups below still use baseFont unchanged.
+            string value = baseFont;
+            if (value == "")
+            {
+                value = fontDescriptor.GetKeyValueAsString(PdfNames.FontName, "");
+            }
+
+            // Descriptor metrics are copied before any program loads. LoadStandardFont overwrites
+            // the flags with the standard font's own value.
+            font.LoadSolution = (int)fontDescriptor.GetKeyValueAsNumber(PdfNames.Flags, 0);
+            font.NavigateTreeNode = fontDescriptor.GetKeyValueAsNumber(PdfNames.ItalicAngle, 0);
+            font.RegisterBookmark = fontDescriptor.GetKeyValueAsNumber(PdfNames.Ascent, 0);
+            font.PublishNode = fontDescriptor.GetKeyValueAsNumber(PdfNames.Descent, 0);
+            font.HideOptions = fontDescriptor.GetKeyValueAsNumber(PdfNames.CapHeight, 0);
+            font.ViewConnection = fontDescriptor.GetKeyValueAsNumber(PdfNames.XHeight, 0);
+            font.DisableAssistant = fontDescriptor.GetKeyValueAsNumber(PdfNames.MissingWidth, 0);
+
+            var fontFile = fontDescriptor[PdfNames.FontFile] as PdfCosStream;
+            var fontFile2 = fontDescriptor[PdfNames.FontFile2] as PdfCosStream;
+            var fontFile3 = fontDescriptor[PdfNames.FontFile3] as PdfCosStream;
+
+            // When several font files are present, FontFile wins over FontFile2, and FontFile2
+            // wins over FontFile3.
+            PdfCosStream fontStream = fontFile != null ? fontFile : fontFile2 != null ? fontFile2 : fontFile3;
+
+            if (fontStream != null)
+            {
+                LoadEmbeddedFont(font, value, fontType, fontStream, isCidFont);
+                return;
+            }
+
+            // PrintServer caches loaded substitutes per key. A cache hit shares the loaded program
+            // and marks it non-embedded, so each substitute stream is parsed once.
+            if (fontSubstitution != null && fontSubstitution.Mappings.ContainsKey(baseFont))
+            {
+                if (fontSubstitution.PrintServer.ContainsKey(baseFont))
+                {
+                    font.HideActivity = fontSubstitution.PrintServer[baseFont].HideActivity;
+                    font.ChangeDatabase = false;
+                }
+                else
+                {
+                    bool rv = LoadEmbeddedFont(font, value, fontType, fontSubstitution.Mappings[baseFont], false, isCidFont);
+                    // The whole font object is cached even when loading failed. Later hits then
+                    // share its null program.
+                    fontSubstitution.PrintServer[baseFont] = font;
+                }
+                return;
+            }
+
+            if (fontSubstitution != null && fontSubstitution.Mappings.ContainsKey("/Default"))
+            {
+                if (fontSubstitution.PrintServer.ContainsKey("/Default"))
+                {
+                    font.HideActivity = fontSubstitution.PrintServer["/Default"].HideActivity;
+                    font.ChangeDatabase = false;
+                }
+                else
+                {
+                    bool rv = LoadEmbeddedFont(font, value, fontType, fontSubstitution.Mappings["/Default"], false, isCidFont);
+                    fontSubstitution.PrintServer["/Default"] = font;
+                }
+                return;
+            }
+
+            // Composite fonts never take the standard-font path, even when the name matches a
+            // standard font.
+            if (!isCidFont && ComponentEventArgs.SelectSelection(value))
+            {
+                LoadStandardFont(font, baseFont, true);
+            }
+            else
+            {
+                LoadSubstituteFont(font, baseFont, true, isCidFont);
+            }
+        }
+
+        private static void LoadStandardFont(DockingPaneLayout font, string fontName, bool hasDescriptor)
+        {
+            font.ChangeDatabase = false;
+            font.HideActivity = SymbolList.LoadSolution(null, "", fontName, 0, true, false);
+            // A standard font has no descriptor flags of its own, so the program's flags replace
+            // whatever the descriptor gave.
+            font.LoadSolution = font.HideActivity.OrderProcess.ClearComponent;
+        }
+
+        private static void LoadSubstituteFont(DockingPaneLayout font, string fontName, bool hasDescriptor, bool isCidFont)
+        {
+            font.ChangeDatabase = false;
+            font.HideActivity = SymbolList.LoadSolution(null, "", fontName, 0, true, isCidFont);
+        }
+
+        private static bool LoadEmbeddedFont(DockingPaneLayout font, string fontName, string fontType, PdfCosStream fontStream, bool isCidFont)
+        {
+            // The stream's own Subtype overrides the caller's type; the caller's value is only the
+            // fallback.
+            fontType = ((PdfCosDictionary)fontStream).GetKeyValueAsString(PdfNames.Subtype, fontType);
+            Stream stream = fontStream.DecodedStream;
+            return LoadEmbeddedFont(font, fontName, fontType, stream, true, isCidFont);
+        }
+
+        private static bool LoadEmbeddedFont(DockingPaneLayout font, string fontName, string fontType, Stream fontStream, bool isEmbedded, bool isCidFont)
+        {
+            // The stream position is restored after loading so that a shared substitute stream can
+            // be read again from the same place.
+            long position = fontStream.Position;
+
+            font.ChangeDatabase = isEmbedded;
+            font.HideActivity = SymbolList.LoadSolution(fontStream, fontType, fontName, 0, true, isCidFont);
+            fontStream.Position = position;
+            return font.HideActivity != null;
+        }
+
+        /// <summary>
+        /// Добавляет кодировку. Стр. 258 PDF 32000-1:2008
+        /// </summary>
+        private static void BuildEncoding(DockingPaneLayout font, PdfCosDictionary fontDictionary)
+        {
+            FormSite type1Font = font.HideActivity.OrderProcess;
+            int i;
+
+            // Flag bit value 4 marks a symbolic font. It decides whether standard-encoding
+            // defaults and Unicode cmap lookups apply.
+            bool isSymbolicFont = (font.LoadSolution & 4) == 4;
+
+            EncodingRecord symbolEncodingRecord = null;
+
+            // This loop reads UnregisterBuilder.Length without a null check, so the program must
+            // always supply the array, possibly empty. When no record matches, the first record
+            // stays the default.
+            if (type1Font.UnregisterBuilder != null)
+                if (type1Font.UnregisterBuilder.Length > 0)
+                    symbolEncodingRecord = type1Font.UnregisterBuilder[0];
+
+            DiskSerializer fontFormat = type1Font.ExtractConfig;
+
+            for (i = 0; i < type1Font.UnregisterBuilder.Length; i++)
+            {
+                var rcd = type1Font.UnregisterBuilder[i];
+
+                // Later matches overwrite earlier ones, so the last qualifying record in table
+                // order wins.
+                if (fontFormat == DiskSerializer.lastUri)
+                {
+                    if (rcd.PlatformID == 7) symbolEncodingRecord = rcd;
+                }
+                else if (fontFormat == DiskSerializer.activeValues)
+                {
+                    if (rcd.PlatformID == 1 && rcd.EncodingID == 0) symbolEncodingRecord = rcd;
+                    else if (rcd.PlatformID == 3 && rcd.EncodingID == 1) symbolEncodingRecord = rcd;
+                    else if (isSymbolicFont && rcd.PlatformID == 3 && rcd.EncodingID == 0) symbolEncodingRecord = rcd;
+                }
+            }
+
+            if (symbolEncodingRecord != null)
+                type1Font.PrintDomain = symbolEncodingRecord;
+
+            // j holds the current code inside Differences. A number resets it and each name
+            // advances it. Example: [32 /a /b] assigns codes 32 and 33.
+            int j = 0;
+
+            ushort[] codes = new ushort[256];
+            string[] charNames = new string[256];
+
+            var encodingName = fontDictionary[PdfNames.Encoding] as PdfCosName;
+
+            if (encodingName != null)
+            {
+                charNames = ToolboxDictionary.InsertClient(encodingName.Value);
+            }
+            else
+            {
+                var encoding = fontDictionary[PdfNames.Encoding] as PdfCosDictionary;
+                if (encoding != null)
+                {
+                    PdfCosName baseEncoding = encoding[PdfNames.BaseEncoding] as PdfCosName;
+                    if (baseEncoding != null)
+                    {
+                        charNames = ToolboxDictionary.InsertClient(baseEncoding.Value);
+                    }
+                    else if (!font.ChangeDatabase && !isSymbolicFont)
+                    {
+                        charNames = ToolboxDictionary.InsertClient(@"/StandardEncoding");
+                    }
+
+                    PdfCosArray differences = encoding[PdfNames.Differences] as PdfCosArray;
+                    if (differences != null)
+                    {
+                        for (i = 0; i < differences.Length; i++)
+                        {
+                            PdfCosNumber diffNumber = differences[i] as PdfCosNumber;
+                            if (diffNumber != null)
+                            {
+                                j = (int)diffNumber.Value;
+                            }
+
+                            PdfCosName diffName = differences[i] as PdfCosName;
+                            if (diffName != null)
+                            {
+                                // Names outside 0..255 are dropped. A bare "/" is ignored and does
+                                // not advance j.
+                                if (j >= 0 && j < charNames.Length)
+                                {
+                                    if (diffName.Value.Length > 1)
+                                    {
+                                        // The leading slash is stripped, so "/space" is stored as
+                                        // "space".
+                                        charNames[j] = diffName.Value.Substring(1);
+                                        j++;
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+                else
+                {
+                    // Without an Encoding entry, an embedded program of this format uses its
+                    // built-in encoding. A non-embedded, non-symbolic font uses StandardEncoding.
+                    if (font.ChangeDatabase && font.HideActivity.OrderProcess.ExtractConfig == DiskSerializer.lastUri)
+                    {
+                        charNames = ((ControlSerializer)font.HideActivity.OrderProcess).FreePage;
+                    }
+                    else if (!font.ChangeDatabase && !isSymbolicFont)
+                    {
+                        charNames = ToolboxDictionary.InsertClient(@"/StandardEncoding");
+                    }
+                    else if (font.HideActivity.OrderProcess.EnableSolution == "Symbol")
+                    {
+                        charNames = ToolboxDictionary.InsertClient(@"/Symbol");
+                    }
+                    else if (font.HideActivity.OrderProcess.EnableSolution == "ZapfDingbats")
+                    {
+                        charNames = ToolboxDictionary.InsertClient(@"/ZapfDingbats");
+                    }
+                }
+            }
+
+            // Names are assigned before the code pass so that ChangeSymbol sees the current
+            // encoding.
+            type1Font.FreePage = charNames;
+
+            for (i = 0; i < 256; i++)
+            {
+                codes[i] = (ushort)type1Font.ChangeSymbol(i);
+            }
+
+            string subtype = fontDictionary.GetKeyValueAsString(PdfNames.Subtype, "");
+
+            // The PDF Subtype, not the detected program format, chooses how names become glyphs.
+            // An unknown subtype keeps the detected format.
+            DiskSerializer nm = fontFormat;
+
+            switch (subtype)
+            {
+                case PdfNames.Type1:
+                    nm = DiskSerializer.lastUri;
+                    if (type1Font is BitmapConverter)
+                    {
+                        nm = ((BitmapConverter)type1Font).DisconnectSelection;
+                    }
+                    break;
+                case PdfNames.MMType1:
+                    nm = DiskSerializer.lastUri;
+                    break;
+                case PdfNames.TrueType:
+                    if (type1Font is ComponentEventArgs || type1Font is RegistryService)
+                    {
+                        nm = DiskSerializer.lastUri;
+                    }
+                    else
+                    {
+                        nm = DiskSerializer.activeValues;
+                    }
+                    break;
+                case PdfNames.CIDFontType0:
+                    nm = DiskSerializer.lastUri;
+                    break;
+                case PdfNames.CIDFontType2:
+                    nm = DiskSerializer.activeValues;
+                    break;
+            }
+
+
+            if (nm == DiskSerializer.lastUri)
+            {
+                for (i = 0; i < 256; i++)
+                {
+                    if (charNames[i] != null)
+                    {
+                        codes[i] = (ushort)type1Font.DisposePage(charNames[i]);
+                    }
+                }
+            }
+            else if (nm == DiskSerializer.activeValues)
+            {
+                // With a Windows cmap (platform 3), names go through the glyph list to a Unicode
+                // value. A name with no Unicode value maps to glyph 0.
+                if (!isSymbolicFont && type1Font.PrintDomain != null && type1Font.PrintDomain.PlatformID == 3)
+                {
+                    for (i = 0; i < 256; i++)
+                    {
+                        if (charNames[i] != null)
+                        {
+                            int nc = PdfAdobeGlyphList.LookupGlyphCode(charNames[i]);
+                            if (nc == 0)
+                                codes[i] = 0;
+                            else codes[i] = (ushort)type1Font.ChangeSymbol(nc);
+                        }
+
+                    }
+                }
+                else if (!isSymbolicFont && type1Font.PrintDomain != null && type1Font.PrintDomain.PlatformID == 1)
+                {
+                    for (i = 0; i < 256; i++)
+                    {
+                        if (charNames[i] != null)
+                        {
+                            // With a Mac cmap (platform 1), a name's position in the lastUri table
+                            // is used as the code. A name that is not found, or found at index 0,
+                            // falls back to lookup by name.
+                            j = Array.IndexOf(ToolboxDictionary.lastUri, charNames[i]);
+                            if (j <= 0)
+                                codes[i] = (ushort)type1Font.DisposePage(charNames[i]);
+                            else codes[i] = (ushort)type1Font.ChangeSymbol(j);
+                        }
+                    }
+                }
+                else if (type1Font.PrintDomain == null || type1Font.PrintDomain.Encoding != PdfFontEncoding.lastUri)
+                {
+                    for (i = 0; i < 256; i++)
+                    {
+                        if (charNames[i] != null)
+                        {
+                            codes[i] = (ushort)type1Font.DisposePage(charNames[i]);
+                            if (codes[i] == 0)
+                                codes[i] = (ushort)type1Font.ChangeSymbol(i); // use TrueType supplied encoding (some times is ASCII)
+                        }
+                    }
+                }
+            }
+
+            // Codes that resolved to a glyph without a name get a default name, so later lookups
+            // by name still find them.
+            for (i = 0; i < 256; i++)
+            {
+                if (codes[i] != 0 && charNames[i] == null)
+                {
+                    charNames[i] = ToolboxDictionary.nameCollection[i];
+                }
+            }
+
+            type1Font.FreePage = charNames;
+
+            font.CheckCondition = codes;
+
+            font.EnableEmulator = AssistantInvoker.RegisterBookmark(true, 1);
+            if (encodingName != null)
+                font.EnableEmulator.InsertClient = encodingName.Value;
+        }
+
+        private static void BuildWidths(DockingPaneLayout font, PdfCosDictionary fontDictionary)
+        {
+            BuildWidths(font, fontDictionary, 1);
+        }
+
+        private static void BuildWidths(DockingPaneLayout font, PdfCosDictionary fontDictionary, double scale)
+        {
+            // MissingWidth is the default width for codes that have no entry.
+            font.ReplaceOptions[2] = (ushort)font.DisableAssistant;
+
+            PdfCosArray widthArray = fontDictionary[PdfNames.Widths] as PdfCosArray;
+
+            if (widthArray != null)
+            {
+                int firstChar = (int)fontDictionary.GetKeyValueAsNumber(PdfNames.FirstChar, 0);
+                int lastChar = (int)fontDictionary.GetKeyValueAsNumber(PdfNames.LastChar, 0);
+
+                // An invalid FirstChar/LastChar range collapses to the single code 0, so only the
+                // first width is used.
+                if (firstChar < 0 || lastChar > 255 || firstChar > lastChar)
+                {
+                    firstChar = lastChar = 0;
+                }
+
+                ushort diffWidth = 0;
+
+                // Width entries are triples of first code, last code and width. Example: FirstChar
+                // 32 with widths [250 333] gives {32,32,250, 33,33,333}.
+                font.RemoveMethod = new ushort[3 * (lastChar - firstChar + 1)];
+
+                int len = lastChar - firstChar + 1;
+                // A short Widths array leaves the remaining triples as zeros.
+                if (len > widthArray.Length)
+                {
+                    len = widthArray.Length;
+                }
+
+                for (int i = 0; i < len; i++)
+                {
+                    // Example: a Type3 font matrix with M11 0.001 gives a scale of 1. A width of
+                    // 500 becomes 500 in 1000-unit text space.
+                    diffWidth = (ushort)(widthArray.GetElementAsNumber(i) * scale);
+                    font.RemoveMethod[3 * i] = (ushort)(i + firstChar);
+                    font.RemoveMethod[3 * i + 1] = (ushort)(i + firstChar);
+                    font.RemoveMethod[3 * i + 2] = diffWidth;
+                }
+
+                return;
+            }
+
+            // Without a Widths array, the default range covers all codes with width 1000. The
+            // widths then come from the base font's metrics for the current names.
+            font.ReplaceOptions = new ushort[3] { 0, 0xFFFF, 1000 };
+            string lastValue = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
+            font.RemoveMethod = ComponentEventArgs.RebuildNetwork(lastValue, font.HideActivity.OrderProcess.FreePage);
+        }
+
+        private static DockingPaneLayout BuildCidFont(PdfCosDictionary cidFont, PdfCosObject encodingObject, PdfCosStream toUnicodeStream, PdfFontSubstitution fontSubstitution)
+        {
+            DockingPaneLayout ret = new DockingPaneLayout();
+
+            var fontDescriptor = cidFont[PdfNames.FontDescriptor] as PdfCosDictionary;
+
+            if (fontDescriptor == null)
+            {
+                return null;
+            }
+
+            string ordering = "";
+            var CIDSystemInfo = cidFont[PdfNames.CIDSystemInfo] as PdfCosDictionary;
+
+            if (CIDSystemInfo != null)
+            {
+                string registry = CIDSystemInfo.GetKeyValueAsString(PdfNames.Registry, "");
+                string orrdering = CIDSystemInfo.GetKeyValueAsString(PdfNames.Ordering, "");
+                // Registry and Ordering are joined with a hyphen, for example "Adobe-Japan1", to
+                // match the UCS2 map names below.
+                ordering = registry + "-" + orrdering;
+            }
+
+            PdfCosName tempName = encodingObject as PdfCosName;
+            if (tempName != null)
+            {
+                if (tempName.Value == "/Identity-H")
+                {
+                    ret.EnableEmulator = AssistantInvoker.RegisterBookmark(true, 2);
+                }
+                else if (tempName.Value == "/Identity-V")
+                {
+                    ret.EnableEmulator = AssistantInvoker.RegisterBookmark(false, 2);
+                }
+                else
+                {
+                    ret.EnableEmulator = AssistantInvoker.HideActivity(tempName.Value);
+                }
+            }
+            else if (encodingObject is PdfCosStream)
+            {
+                var cmapName = ((PdfCosDictionary)(encodingObject as PdfCosStream))[PdfNames.CMapName] as PdfCosName;
+                if (cmapName != null)
+                {
+                    if (cmapName.Value == "/GB-EUC-H")
+                    {
+                        // GB-EUC-H is served by the GBK-EUC-H map.
+                        ret.EnableEmulator = AssistantInvoker.HideActivity("/GBK-EUC-H");
+                    }
+                    else if (cmapName.Value == "/DLIdent-H")
+                    {
+                        ret.EnableEmulator = AssistantInvoker.RegisterBookmark(true, 2);
+                    }
+                    else
+                    {
+                        ret.EnableEmulator = AssistantInvoker.PublishNode(encodingObject as PdfCosStream);
+                    }
+                }
+            }
+
+            string subType = cidFont.GetKeyValueAsString(PdfNames.Subtype, "");
+            LoadFontProgram(ret, fontDescriptor, "", cidFont.GetKeyValueAsString(PdfNames.BaseFont, ""), subType, true, fontSubstitution);
+
+            FormSite type1Font = ret.HideActivity.OrderProcess;
+
+            if (type1Font == null)
+            {
+                return null;
+            }
+
+            DiskSerializer format = type1Font.ExtractConfig;
+
+            var cIDToGIDMap = cidFont[PdfNames.CIDToGIDMap] as PdfCosStream;
+
+            if (cIDToGIDMap != null)
+            {
+                Stream decodedStream = cIDToGIDMap.DecodedStream;
+                // A CIDToGIDMap holds big-endian 16-bit glyph ids indexed by CID. At most 65536
+                // entries are read, so an odd trailing byte is ignored.
+                ret.CheckCondition = new ushort[Math.Min(decodedStream.Length / 2, 0x10000L)];
+                for (int i = 0; i < ret.CheckCondition.Length; i++)
+                {
+                    ret.CheckCondition[i] = (ushort)((decodedStream.ReadByte() << 8) + decodedStream.ReadByte());
+                }
+            }
+            else if (!ret.ChangeDatabase)
+            {
+                // Only non-embedded fonts without a CIDToGIDMap take a CID-to-Unicode map chosen
+                // from the character collection. Unknown orderings get none.
+                type1Font.DetachServer();
+
+                switch (ordering)
+                {
+                    case "Adobe-CNS1":
+                        {
+                            ret.CloseStub = AssistantInvoker.HideActivity("/Adobe-CNS1-UCS2");
+                            break;
+                        }
+                    case "Adobe-GB1":
+                        {
+                            ret.CloseStub = AssistantInvoker.HideActivity("/Adobe-GB1-UCS2");
+                            break;
+                        }
+                    case "Adobe-Japan1":
+                        {
+                            ret.CloseStub = AssistantInvoker.HideActivity("/Adobe-Japan1-UCS2");
+                            break;
+                        }
+                    case "Adobe-Japan2":
+                        {
+                            ret.CloseStub = AssistantInvoker.HideActivity("/Adobe-Japan2-UCS2");
+                            break;
+                        }
+                    case "Adobe-Korea1":
+                        {
+                            ret.CloseStub = AssistantInvoker.HideActivity("/Adobe-Korea1-UCS2");
+                            break;
+                        }
+                    default:
+                        break;
+                }
+            }
+
+
+            // This dereferences EnableEmulator, so an Encoding that is neither a name nor a stream
+            // carrying CMapName reaches here with no map set.
+            ret.ViewLine = ret.EnableEmulator.OrderProcess;
+
+            // For these formats the map is read a second time and replaces the first result.
+            if (format == DiskSerializer.activeValues || format == DiskSerializer.activeGenerator)
+            {
+                var cIDToGIDMapStream = cidFont[PdfNames.CIDToGIDMap] as PdfCosStream;
+                if (cIDToGIDMapStream != null)
+                {
+                    byte[] tmp = new byte[64];
+                    Stream decodedStream = cIDToGIDMapStream.DecodedStream;
+                    ret.CheckCondition = new ushort[Math.Min(decodedStream.Length / 2, 0x10000L)];
+                    for (int i = 0; i < ret.CheckCondition.Length; i++)
+                    {
+                        ret.CheckCondition[i] = PdfNumberReader.ReadUShort(decodedStream, tmp);
+                    }
+                }
+            }
+
+            // DW defaults to 1000 when absent, and it applies to every CID not covered by W.
+            ushort DW = (ushort)cidFont.GetKeyValueAsNumber(PdfNames.DW, 1000);
+            ret.ReplaceOptions = new ushort[3] { 0, 0xFFFF, DW };
+
+            var wArray = cidFont[PdfNames.W] as PdfCosArray;
+
+            if (wArray != null)
+            {
+                PdfCosObject pdfCosObject = null;
+
+                List<ushort> extObject = new List<ushort>();
+
+                int num0 = 0;
+
+                int length = wArray.Length;
+                // W holds two entry forms. "c [w1 w2 ...]" gives consecutive widths starting at
+                // CID c. "c1 c2 w" gives one width for a whole range. An incomplete trailing entry
+                // ends parsing.
+                for (int i = 0; i < length; i++)
+                {
+                    if (i + 1 >= length)
+                    {
+                        break;
+                    }
+
+                    ushort cidFirst = (ushort)wArray.GetElementAsNumber(i);
+                    pdfCosObject = wArray[i + 1];
+                    PdfCosArray pdfCosArray = pdfCosObject as PdfCosArray;
+
+                    num0 = extObject.Count;
+                    // Triples are kept sorted by first CID. A new entry goes before the first
+                    // existing triple that starts after it.
+                    for (int j = extObject.Count - 3; j >= 0; j -= 3)
+                    {
+                        if (cidFirst >= extObject[j]) break;
+                        num0 = j;
+                    }
+
+                    if (pdfCosArray != null)
+                    {
+                        int cNum1 = pdfCosArray.Length;
+                        for (ushort k = 0; k < cNum1; k++)
+                        {
+                            ushort wx = (ushort)pdfCosArray.GetElementAsNumber(k);
+                            extObject.Insert(num0++, (ushort)(cidFirst + k));
+                            extObject.Insert(num0++, (ushort)(cidFirst + k));
+                            extObject.Insert(num0++, wx);
+                        }
+
+                        i++;
+                    }
+                    else
+                    {
+                        if (i + 2 >= length)
+                        {
+                            break;
+                        }
+
+                        ushort cidLast = (ushort)wArray.GetElementAsNumber(i + 1);
+                        ushort wx = (ushort)wArray.GetElementAsNumber(i + 2);
+                        extObject.Insert(num0++, cidFirst);
+                        extObject.Insert(num0++, cidLast);
+                        extObject.Insert(num0++, wx);
+                        i += 2;
+                    }
+                }
+
+                // A leading zero triple is added whenever the first range does not start at CID 0.
+                if (extObject.Count > 0 && extObject[0] != 0)
+                {
+                    extObject.InsertRange(0, new[] { (ushort)0, (ushort)0, (ushort)0 });
+                }
+
+                ret.RemoveMethod = extObject.ToArray();
+            }
+
+            return ret;
+        }
+
+
+        /// <summary>
+        /// Type3 fonts draw glyphs with CharProcs content. Widths are scaled by the font matrix,
+        /// and FontBBox is stored in glyph space.
+        /// </summary>
+        internal static DockingPaneLayout RegisterXmlFile(PdfCosDictionary fontDictionary)
+        {
+            string baseFont = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
+
+            DockingPaneLayout typeOptions = new DockingPaneLayout();
+            typeOptions.HideActivity = SymbolList.LoadSolution(null, PdfNames.Type3, "", 0, false, false);
+            PaneAttribute bitmapFont = typeOptions.HideActivity.OrderProcess as PaneAttribute;
+
+
+            var fontMatrix = fontDictionary[PdfNames.FontMatrix] as PdfCosArray;
+
+            double[] matrix;
+            if (fontMatrix != null)
+            {
+                // A malformed FontMatrix leaves the program's default matrix unchanged.
+                if (fontMatrix.Length == 6)
+                {
+                    matrix = Builder.SplitPage(fontMatrix);
+                    bitmapFont.ToggleMethod = new Graphics.PdfMatrix(matrix[0], matrix[1], matrix[2], matrix[3], matrix[4], matrix[5]);
+                }
+            }
+            var fontBBox = fontDictionary[PdfNames.FontBBox] as PdfCosArray;
+            if (fontBBox != null)
+            {
+                // FontBBox only takes effect here with six elements. The transform below reads
+                // only the first four.
+                if (fontBBox.Length == 6)
+                {
+                    bitmapFont.DisconnectForm = Builder.SplitPage(fontBBox);
+                }
+            }
+            bitmapFont.DisconnectForm = bitmapFont.ToggleMethod.TransformRectangle(bitmapFont.DisconnectForm[0], bitmapFont.DisconnectForm[1], bitmapFont.DisconnectForm[2], bitmapFont.DisconnectForm[3]);
+
+            BuildEncoding(typeOptions, fontDictionary);
+            BuildWidths(typeOptions, fontDictionary, bitmapFont.ToggleMethod.M11 * 1000);
+
+            var charProcs = fontDictionary[PdfNames.CharProcs] as PdfCosDictionary;
+            if (charProcs != null)
+            {
+                bitmapFont.InsertAddin(charProcs);
+            }
+
+            return typeOptions;
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using System.Collections.Generic;
+using System.IO;
+using Mivoza.Pdf.Rendering.Core;
+using Mivoza.Pdf.Render.Pcl;
+
+
+namespace Mivoza.Pdf.Rendering
+{
+	public class PdfFontSubstitution
+	{
+		/// <summary>
+		/// Keys are font names; PrintServer exposes this map internally and Mappings exposes the
+		/// stream map publicly, and neither is copied.
+		/// </summary>
+		private Dictionary<string, DockingPaneLayout> fonts;
+		private Dictionary<string, Stream> mappings;
+
+		public PdfFontSubstitution()
+		{
+			this.mappings = new Dictionary<string, Stream>();
+			this.fonts = new Dictionary<string, DockingPaneLayout>();
+		}
+
+		internal Dictionary<string, DockingPaneLayout> PrintServer
+		{
+			get { return this.fonts; }
+		}
+
+		public Dictionary<string, Stream> Mappings
+		{
+			get { return this.mappings; }
+		}
+	}
+}

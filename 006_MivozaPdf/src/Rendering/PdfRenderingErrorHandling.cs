@@ -1,0 +1,11 @@
+namespace Mivoza.Pdf.Rendering
+{
+	/// <summary>
+	/// Chooses whether page content errors throw or are ignored.
+	/// </summary>
+	public enum PdfRenderingErrorHandling
+	{
+		ThrowException,
+		IgnorePageContentErrors
+	}
+}

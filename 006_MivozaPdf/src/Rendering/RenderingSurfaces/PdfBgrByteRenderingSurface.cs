@@ -1,0 +1,182 @@
+using System.ComponentModel;
+using Mivoza.Pdf.Graphics;
+using System.IO;
+using Mivoza.Pdf.Render.Pcl;
+using Mivoza.Pdf.Rendering.Core;
+
+namespace Mivoza.Pdf.Rendering.RenderingSurfaces
+{
+    /// <summary>
+    /// Stores three bytes per pixel in blue, green, red order, and exchanges four bytes per pixel
+    /// with callers, in red, green, blue, alpha order.
+    /// </summary>
+    public class PdfBgrByteRenderingSurface : PdfRenderingSurface, DomainResolver
+    {
+        public PdfBgrByteRenderingSurface(int width, int height)
+            : this(0, 0, width, height)
+        {
+            // Runs after InitializeSurface, so this constructor leaves the alpha flag false while
+            // the internal constructor leaves it as the base sets it.
+            hasAlphaChannel = false;
+        }
+
+        public PdfBgrByteRenderingSurface()
+        {
+            InitializeSurface(0, 0, 0, 0);
+        }
+
+
+        internal PdfBgrByteRenderingSurface(int x, int y, int width, int height)
+            : base()
+        {
+            InitializeSurface(x, y, width, height);
+        }
+
+        public byte[] Bitmap
+        {
+            get
+            {
+                return buffer;
+            }
+        }
+
+        internal override void InitializeSurface(int x, int y, int width, int height)
+        {
+            this.width = width;
+            this.height = height;
+            // Three bytes per pixel with no row padding, so a 10 by 4 surface needs 120 bytes.
+            buffer = new byte[width * height * 3];
+            // Counts the four channels that GetPixel and GetSpan write, not the three bytes stored
+            // per pixel.
+            channelCount = 4;
+
+            colorSpace = new PdfRgbColorSpace();
+            type = PdfRenderingSurfaceType.BgrByte;
+            Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
+        }
+
+        internal override PdfRenderingSurface CreateSharedSurface()
+        {
+            // Made at 0 by 0, so its own width and height stay zero while it holds this surface's
+            // buffer.
+            PdfBgrByteRenderingSurface surface = new PdfBgrByteRenderingSurface(0, 0);
+            surface.buffer = this.buffer;
+            return surface;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public override PdfRenderingSurface CreateCompatibleSurface(int x, int y, int width, int height, bool copyData)
+        {
+            // Returns a four-byte-per-pixel surface and never copies pixels, even when copyData is
+            // true.
+            PdfBgraByteRenderingSurface surface = new PdfBgraByteRenderingSurface(x, y, width, height);
+
+            return surface;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public override void Clear(int color)
+        {
+            // Byte 0 of each pixel takes bits 16 to 23 of the colour and byte 2 takes bits 0 to 7;
+            // the top byte is dropped.
+            byte r = (byte)((color >> 16) & 0xff);
+            byte g = (byte)((color >> 8) & 0xff);
+            byte b = (byte)(color & 0xff);
+            for (int i = 0; i < buffer.Length; i = i + 3)
+            {
+                buffer[i] = r;
+                buffer[i + 1] = g;
+                buffer[i + 2] = b;
+            }
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public override int GetPixel(int x, int y, byte[] color, int colorOffset)
+        {
+            int pixelOffset = 3 * (y * width + x);
+            // Swaps the stored blue, green, red order into red, green, blue, then reports opaque
+            // alpha.
+            color[colorOffset] = buffer[pixelOffset + 2];
+            color[colorOffset + 1] = buffer[pixelOffset + 1];
+            color[colorOffset + 2] = buffer[pixelOffset];
+            color[colorOffset + 3] = 255;
+            return channelCount;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public override void SetPixel(int x, int y, byte[] color, int colorOffset)
+        {
+            int pixelOffset = 3 * (y * width + x);
+            // Writes caller bytes 2, 1, 0 into stored bytes 0, 1, 2; caller byte 3 is ignored.
+            buffer[pixelOffset] = color[colorOffset + 2];
+            buffer[pixelOffset + 1] = color[colorOffset + 1];
+            buffer[pixelOffset + 2] = color[colorOffset + 0];
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public override void GetSpan(int x, int y, int width, byte[] span, int spanOffset)
+        {
+            // The start is computed from the surface width; the width parameter is only the number
+            // of pixels in the run.
+            int pixelOffset = 3 * (y * this.width + x);
+            for (int i = 0; i < width; i++)
+            {
+                span[spanOffset] = buffer[pixelOffset + 2];
+                span[spanOffset + 1] = buffer[pixelOffset + 1];
+                span[spanOffset + 2] = buffer[pixelOffset];
+                span[spanOffset + 3] = 255;
+
+
+                // The caller's span advances four bytes per pixel while the buffer advances three.
+                spanOffset += 4;
+                pixelOffset += 3;
+            }
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public override void SetSpan(int x, int y, int width, byte[] span, int spanOffset)
+        {
+            int pixelOffset = 3 * (y * this.width + x);
+
+            while (width-- > 0)
+            {
+                buffer[pixelOffset] = span[spanOffset + 2];
+                buffer[pixelOffset + 1] = span[spanOffset + 1];
+                buffer[pixelOffset + 2] = span[spanOffset];
+                spanOffset += 4;
+                pixelOffset += 3;
+            }
+        }
+
+        internal override void CloneContents(Stream stream)
+        {
+            // Writes only width times height times three bytes, so a larger loaded buffer is
+            // truncated in the stream.
+            stream.Write(buffer, 0, this.width * this.height * 3);
+        }
+
+        internal override DockingPaneSettings UpdateTransformationMatrix()
+        {
+            return new NetworkToken(this);
+        }
+
+        internal override PackageTree AddResource()
+        {
+            return new FunctionSettings(this);
+        }
+
+        internal override bool ResolveRelativeReference(int width, int height)
+        {
+            // Checks whether the current buffer can hold a surface of the given size, for example
+            // 10 by 4 needs at least 120 bytes.
+            return width * height * 3 <= buffer.Length;
+        }
+
+        internal override void LoadFromBitmap(object bitmap)
+        {
+            // Adopts the caller's array without copying and without changing width, height or
+            // bounds.
+            buffer = (byte[])bitmap;
+        }
+    }
+}

@@ -1,0 +1,425 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Rendering.Core;
+using Mivoza.Pdf.Render.Pcl;
+
+namespace Mivoza.Pdf.Rendering.RenderingSurfaces
+{
+    /// <summary>
+    /// Base for pixel surfaces; Bounds gives the position in page pixels, while Width and Height
+    /// are kept separately and must match the bounds.
+    /// </summary>
+    public abstract class PdfRenderingSurface
+    {
+        #region Declarations
+
+        protected PdfRenderingSurfaceType type;
+        internal int activeValues;
+        internal int lastUri;
+        protected int channelCount;
+        #endregion
+
+        #region Public Fields
+
+        [EditorBrowsable(EditorBrowsableState.Never)] public BoundingBox Bounds;
+
+        #endregion
+
+        #region Protected Fields
+
+        protected object rawBitmap;
+        protected PdfColorSpace colorSpace;
+        protected bool hasAlphaChannel;
+
+        #endregion
+
+        #region Private Fields
+
+        private bool isIsolated;
+        private bool isKnockout;
+        private double alpha;
+
+        #endregion
+
+        #region Constructor
+
+        protected PdfRenderingSurface() { }
+
+        #endregion
+
+        #region Public Properties
+
+        public PdfRenderingSurfaceType Type
+        {
+            get { return type; }
+        }
+
+        /// <summary>
+        /// Groups the surface types by pixel layout: four-channel int, four-channel byte, and byte
+        /// layouts with fewer channels; any other type throws.
+        /// </summary>
+        internal MenuItemHelper RegisterBookmark
+        {
+            get
+            {
+                MenuItemHelper result = MenuItemHelper.activeGenerator;
+
+                switch (type)
+                {
+                    case PdfRenderingSurfaceType.ArgbInt:
+                    case PdfRenderingSurfaceType.RgbaInt:
+                    case PdfRenderingSurfaceType.BgraInt:
+                        result = MenuItemHelper.activeValues;
+                        break;
+
+                    case PdfRenderingSurfaceType.ArgbByte:
+                    case PdfRenderingSurfaceType.RgbaByte:
+                    case PdfRenderingSurfaceType.BgraByte:
+                        result = MenuItemHelper.lastUri;
+                        break;
+
+                    case PdfRenderingSurfaceType.RgbByte:
+                    case PdfRenderingSurfaceType.BgrByte:
+                    case PdfRenderingSurfaceType.GrayscaleByte:
+                    case PdfRenderingSurfaceType.BlackWhiteByte:
+                        result = MenuItemHelper.activeGenerator;
+                        break;
+
+                    default:
+                        throw new NotImplementedException();
+                }
+
+                return result;
+            }
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public int X
+        {
+            get
+            {
+                return this.Bounds.X1;
+            }
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public int Y
+        {
+            get
+            {
+                return this.Bounds.Y1;
+            }
+        }
+
+        public int Width
+        {
+            get
+            {
+                return this.activeValues;
+            }
+        }
+
+        public int Height
+        {
+            get
+            {
+                return this.lastUri;
+            }
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public virtual int InsertActivity
+        {
+            get
+            {
+                return this.channelCount;
+            }
+            internal set
+            {
+                this.channelCount = value;
+            }
+        }
+
+
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public virtual PdfColorSpace ColorSpace
+        {
+            get { return this.colorSpace; }
+            set { this.colorSpace = value; }
+        }
+
+        internal bool PublishNode
+        {
+            get { return this.hasAlphaChannel; }
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public bool IsIsolated
+        {
+            get { return this.isIsolated; }
+            set { this.isIsolated = value; }
+        }
+
+
+
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public bool IsKnockout
+        {
+            get { return this.isKnockout; }
+            set { this.isKnockout = value; }
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public double Alpha
+        {
+            get { return this.alpha; }
+            set { this.alpha = value; }
+        }
+
+        #endregion
+
+        #region Public Methods
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public void SetSize(int width, int height)
+        {
+            this.ReplaceDatabase(0, 0, width, height);
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public void SetLocation(int x, int y)
+        {
+            // The size stays fixed: the far corner moves by the same offset as the near corner.
+            this.Bounds.X2 = x + (this.Bounds.X2 - this.Bounds.X1);
+            this.Bounds.Y2 = y + (this.Bounds.Y2 - this.Bounds.Y1);
+
+            this.Bounds.X1 = x;
+            this.Bounds.Y1 = y;
+        }
+
+
+        internal virtual void ReplaceDatabase(int x, int y, int width, int height)
+        {
+        }
+
+        internal virtual void SelectConfig()
+        {
+        }
+
+
+
+        /// <summary>
+        /// Subclasses create the instance in HidePage; this copies only the descriptive fields, and
+        /// what HidePage does with pixel data decides whether pixels are shared.
+        /// </summary>
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public PdfRenderingSurface ShallowClone()
+        {
+            PdfRenderingSurface result = this.HidePage();
+
+            result.Bounds.X1 = this.Bounds.X1;
+            result.Bounds.Y1 = this.Bounds.Y1;
+            result.Bounds.X2 = this.Bounds.X2;
+            result.Bounds.Y2 = this.Bounds.Y2;
+            result.activeValues = this.activeValues;
+            result.lastUri = this.lastUri;
+
+            result.type = this.type;
+            result.channelCount = this.channelCount;
+            result.colorSpace = this.colorSpace;
+            result.hasAlphaChannel = this.hasAlphaChannel;
+            result.isIsolated = this.isIsolated;
+            result.isKnockout = this.isKnockout;
+            result.alpha = this.alpha;
+
+            return result;
+        }
+
+        internal virtual PdfRenderingSurface HidePage()
+        {
+            throw new NotImplementedException();
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public PdfRenderingSurface CreateCompatibleSurface(int x, int y, int width, int height)
+        {
+            return this.CreateCompatibleSurface(x, y, width, height, false);
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public virtual PdfRenderingSurface CreateCompatibleSurface(int x, int y, int width, int height, bool copyData)
+        {
+            throw new NotImplementedException();
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public virtual void Clear(int color)
+        {
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public virtual void SetPixel(int x, int y, byte[] color, int colorOffset)
+        {
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public virtual int GetPixel(int x, int y, byte[] color, int colorOffset)
+        {
+            return -1;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public virtual void GetSpan(int x, int y, int width, byte[] span, int spanOffset)
+        {
+            throw new NotImplementedException();
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public virtual void SetSpan(int x, int y, int width, byte[] span, int spanOffset)
+        {
+            throw new NotImplementedException();
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public int GetNthPixel(int pixelIndex, byte[] color, int colorOffset)
+        {
+            // The index runs row by row over the surface width; with width 100, index 250 is x 50,
+            // y 2. A zero width throws on division.
+            int x = pixelIndex % this.activeValues;
+            int y = pixelIndex / this.activeValues;
+
+            return this.GetPixel(x, y, color, colorOffset);
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public void GetNthPixels(int pixelIndex, int width, byte[] color, int colorOffset)
+        {
+            int x = pixelIndex % this.activeValues;
+            int y = pixelIndex / this.activeValues;
+
+            this.GetSpan(x, y, width, color, colorOffset);
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public void SetNthPixel(int pixelIndex, byte[] color, int colorOffset)
+        {
+            int x = pixelIndex % this.activeValues;
+            int y = pixelIndex / this.activeValues;
+
+            this.SetPixel(x, y, color, colorOffset);
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public void SetNthPixels(int pixelIndex, int width, byte[] color, int colorOffset)
+        {
+            int x = pixelIndex % this.activeValues;
+            int y = pixelIndex / this.activeValues;
+
+            this.SetSpan(x, y, width, color, colorOffset);
+        }
+
+        internal virtual void ToggleDrive(Stream stream)
+        {
+        }
+
+        internal virtual DockingPaneSettings OpenDialog()
+        {
+            return null;
+        }
+
+        internal virtual PackageTree CleanStub()
+        {
+            return null;
+        }
+
+        internal virtual bool LoadSolution(int x, int y)
+        {
+            throw new NotImplementedException();
+        }
+
+        internal virtual void NavigateTreeNode(object bitmap)
+        {
+        }
+
+        /// <summary>
+        /// Grows the surface to cover the given bounds, keeping existing pixels at their page
+        /// position; if the union equals the current bounds nothing changes.
+        /// </summary>
+        internal void HideOptions(BoundingBox bounds)
+        {
+            BoundingBox a = BoundingBox.Union(this.Bounds, bounds);
+
+            if (BoundingBox.AreEqual(a, this.Bounds) == false)
+            {
+                // Byte surfaces copy with their channel count; every other surface is treated as
+                // one int per pixel.
+                DomainResolver rgbByte = this as DomainResolver;
+                if (rgbByte != null)
+                {
+                    byte[] rawBitmap = new byte[a.Width * a.Height * this.channelCount];
+                    this.CopyBitmap(rawBitmap, a, rgbByte.Bitmap, this.Bounds, this.channelCount);
+                    this.NavigateTreeNode(rawBitmap);
+                }
+                else
+                {
+                    TemplateManager argbInt = this as TemplateManager;
+                    int[] rawBitmap = new int[a.Width * a.Height];
+                    this.CopyBitmap(rawBitmap, a, argbInt.Bitmap, this.Bounds);
+                    this.NavigateTreeNode(rawBitmap);
+                }
+                // Bounds and the stored width and height are updated together, after the pixels
+                // are copied, so the indexing above stays consistent.
+                this.Bounds = a;
+                this.activeValues = a.Width;
+                this.lastUri = a.Height;
+            }
+        }
+
+        #endregion
+
+        #region Utility Methods
+
+        /// <summary>
+        /// Copies each source row into the larger target at the source's offset; with source X1 10
+        /// and target X1 0, each row lands 10 pixels in.
+        /// </summary>
+        void CopyBitmap(byte[] target, BoundingBox targetBounds, byte[] source, BoundingBox sourceBounds, int pixelSize)
+        {
+            int offsetX = sourceBounds.X1 - targetBounds.X1;
+            int offsetY = sourceBounds.Y1 - targetBounds.Y1;
+            int targetWidth = targetBounds.Width;
+            // Row length in bytes is pixels times channels, because the byte buffers pack channels
+            // together.
+            int rowLength = sourceBounds.Width * pixelSize;
+            int rowCount = sourceBounds.Height;
+            for (int i = 0; i < rowCount; i++)
+            {
+                Buffer.BlockCopy(source, i * rowLength, target, ((i + offsetY) * targetWidth + offsetX) * pixelSize, rowLength);
+            }
+        }
+
+        /// <summary>
+        /// Copies each int source row into the larger int target at the source's offset within it.
+        /// </summary>
+        private void CopyBitmap(int[] target, BoundingBox targetBounds, int[] source, BoundingBox sourceBounds)
+        {
+            int offsetX = sourceBounds.X1 - targetBounds.X1;
+            int offsetY = sourceBounds.Y1 - targetBounds.Y1;
+            int targetWidth = targetBounds.Width;
+            int rowLength = sourceBounds.Width;
+            int rowCount = sourceBounds.Height;
+            for (int i = 0; i < rowCount; i++)
+            {
+                // The last argument counts bytes, four per int pixel.
+                Buffer.BlockCopy(source, i * rowLength, target, (i + offsetY) * targetWidth + offsetX, rowLength * 4);
+            }
+        }
+
+        #endregion
+
+    }
+}
