@@ -19,7 +19,7 @@ namespace TorleMex.Mobile.Model.Audit
         public Audit.AuditDetail AuditDetail { get; set; }
         public string NoUploadReason { get; set; }
         public bool ShowReason { get; set; }
-        public Audit.Location Facility { get; set; }
+        public Location Facility { get; set; }
         public List<QuestionGroup> QuestionGroups { get; set; }
 
         public List<Partner.Partner> Partners { get; set; }
