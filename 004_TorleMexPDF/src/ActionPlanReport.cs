@@ -1,9 +1,7 @@
 using TorleMex.Mobile.Model;
 using TorleMex.Mobile.Model.ActionPlan;
 using TorleMex.Mobile.Model.ActionPlans;
-using TorleMex.Mobile.Model.Logging;
 using TorleMex.Mobile.Model.V3.ActionPlan;
-using TorleMex.Mobile.Model.V3.Reporting;
 using System;
 using System.Collections.Generic;
 using System.IO;

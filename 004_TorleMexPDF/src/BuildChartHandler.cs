@@ -1,7 +1,7 @@
 namespace TorleMex.PDF
 {
     using System.Collections.Generic;
-    using Mobile.Model.Pest;
+    using TorleMex.Mobile.Model.Pest;
 
     /// <summary>
     /// Chart handler method.

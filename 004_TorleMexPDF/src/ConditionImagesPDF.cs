@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Mivoza.Pdf;
-using Mivoza.Pdf.Content.Streams;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Graphics.Text;
 

@@ -16,7 +16,7 @@ namespace TorleMex.PDF
             private PdfPngImage cpnLogo;
             private PdfPngImage rtLogo;            
             private PdfStandardFont fontBold = new PdfStandardFont(PdfStandardFontFace.HelveticaBold, 8);
-            protected PdfStandardFont fa = new PdfStandardFont(PdfStandardFontFace.Helvetica, 8);
+            protected PdfStandardFont font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 8);
             #endregion
             
             #region Properties
@@ -94,6 +94,11 @@ namespace TorleMex.PDF
                 page.Graphics.DrawImage(TorleMexLogo, 468, 760, 132, 20);
                 // The rule is at y=50, so content starting at 55 leaves 5 units below it.
                 return 55; //return top of content area
+            }
+
+            public int DrawHeaderAndFooter(ref PdfPage page)
+            {
+                return DrawHeaderAndFooter(ref page, null, null, false);
             }
 
             /// <summary>
