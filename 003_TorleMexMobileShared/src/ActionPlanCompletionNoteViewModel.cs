@@ -5,7 +5,6 @@ using TorleMex.Mobile.Model.Parameters;
 using TorleMex.Mobile.Shared.Data.Repository;
 using TorleMex.Mobile.Shared.Data.Server;
 using TorleMex.Mobile.Shared.Data.Storage.Items;
-using TorleMex.Mobile.Shared.Services.Streams;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -6,7 +6,6 @@ using TorleMex.Mobile.Shared.Data.Repository;
 using TorleMex.Mobile.Shared.Data.Server;
 using System;
 using System.Windows.Input;
-using TorleMex.Mobile.Shared.Navigation;
 namespace TorleMex.Mobile.Shared
 {
     /// <summary>

@@ -1,7 +1,6 @@
 using MvvmCross.Platform.Converters;
 using MvvmCross.Platform.IoC;
 using TorleMex.Mobile.Shared.ViewModels;
-using TorleMex.Mobile.Shared.Converters;
 
 namespace TorleMex.Mobile.Shared
 {

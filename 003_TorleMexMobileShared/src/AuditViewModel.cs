@@ -481,7 +481,7 @@ namespace TorleMex.Mobile.Shared
                     // The audit is saved before the signature screen opens, which receives only
                     // the location and audit ids.
                     await SaveAudit(true);
-                    ShowViewModel<SetSignaturesViewModel>(new Cortege<Guid,Guid>(_location.Id,Audit.AuditDetail.Id));
+                    ShowViewModel<SetSignaturesViewModel>(new { locationId = _location.Id, auditDetailId = Audit.AuditDetail.Id });
                     
                 });
             }

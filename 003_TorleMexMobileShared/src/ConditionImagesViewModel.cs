@@ -8,7 +8,6 @@ using Newtonsoft.Json;
 using TorleMex.Mobile.Model.Mobile;
 using TorleMex.Mobile.Model.V3.Mobile;
 using TorleMex.Mobile.Shared.Data.Server;
-using TorleMex.Mobile.Shared.Data.Storage.Queries;
 using TorleMex.Mobile.Shared.Data.Repository;
 using TorleMex.Mobile.Shared.Data.Storage.Items;
 using System;

@@ -13,7 +13,6 @@ using TorleMex.Mobile.Model.Mobile;
 using TorleMex.Mobile.Model.Parameters;
 using TorleMex.Mobile.Model.Pest;
 using TorleMex.Mobile.Model.V3.Activity;
-using TorleMex.Mobile.Model.V3.Device;
 using TorleMex.Mobile.Model.V3.Mobile;
 using TorleMex.Mobile.Shared.Data.Repository;
 using TorleMex.Mobile.Shared.Data.Server;

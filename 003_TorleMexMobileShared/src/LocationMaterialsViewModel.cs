@@ -11,7 +11,6 @@ using TorleMex.Mobile.Shared.Data.Repository;
 using TorleMex.Mobile.Shared.Data.Storage.Items;
 using System.Threading.Tasks;
 using TorleMex.Mobile.Model;
-using TorleMex.Mobile.Model.Parameters.Settings;
 
 namespace TorleMex.Mobile.Shared
 {

@@ -145,7 +145,7 @@ namespace TorleMex.Mobile.Shared
                 c.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/x-www-form-urlencoded");
                 c.Headers.ContentType.CharSet = "UTF-8";
 
-                var req = new HttpRequestMessage(HttpMethod.Post, "https://logbook.example/api/Error");
+                var req = new HttpRequestMessage(HttpMethod.Post, (Environment.GetEnvironmentVariable("LOGBOOK_BASE_URI") ?? "https://logbook.example/") + "api/Error");
                 req.Content = c;
                 var b = await _httpClient.SendAsync(req);
                 return b.IsSuccessStatusCode;

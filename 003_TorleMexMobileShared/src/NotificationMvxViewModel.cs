@@ -2,18 +2,10 @@ using System;
 using System.Threading.Tasks;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Platform;
-using TorleMex.Mobile.Shared.Messages;
 using TorleMex.Mobile.Shared.ViewModels;
 
 namespace TorleMex.Mobile.Shared
 {
-    public interface INotificationMvxViewModel
-    {
-        void ShowStickyNotification(string text);
-        void ShowStickyErrorNotification(string text);
-        void CloseStickyNotifcation();
-    }
-
     public abstract class NotificationMvxViewModel : MvxViewModel, INotificationMvxViewModel
     {
         private readonly IAuthorizer _auth;

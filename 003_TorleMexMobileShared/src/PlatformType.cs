@@ -5,9 +5,7 @@ using TorleMex.Mobile.Model;
 using TorleMex.Mobile.Shared.Data.Storage;
 using TorleMex.Mobile.Shared.Data.Repository;
 using TorleMex.Mobile.Shared.Data.Server;
-using Mivoza.Pdf;
 
-using TorleMex.PDF;
 using MvvmCross.Platform.IoC;
 
 namespace TorleMex.Mobile.Shared

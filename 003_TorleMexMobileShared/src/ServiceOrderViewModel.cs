@@ -4,7 +4,6 @@ using MvvmCross.Core.ViewModels;
 using System.Linq;
 using MvvmCross.Plugins.Messenger;
 using TorleMex.Mobile.Model;
-using TorleMex.Mobile.Model.Model;
 using TorleMex.Mobile.Model.Mobile;
 using TorleMex.Mobile.Model.Parameters;
 using TorleMex.Mobile.Model.TableView;

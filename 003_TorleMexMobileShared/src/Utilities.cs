@@ -2,7 +2,6 @@ using System;
 using System.Net.Http;
 using System.Threading.Tasks;
 
-using traxapp4.Network;
 
 namespace TorleMex.Mobile.Shared
 {

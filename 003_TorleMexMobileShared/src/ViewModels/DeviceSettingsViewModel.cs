@@ -11,9 +11,7 @@ using System.Windows.Input;
 using TorleMex.Mobile.Shared.Data.Repository;
 using TorleMex.Mobile.Shared.Data.Storage.Items;
 using TorleMex.Mobile.Shared.Data.Server;
-using TorleMex.PDF.Mobile.Markup;
 
-using TorleMex.Mobile.Shared.ViewModels.Popups;
 
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Platform;
@@ -27,11 +25,7 @@ using TorleMex.Mobile.Shared.Utilities;
 
 using Newtonsoft.Json;
 
-using TorleMex.Mobile.Model.Devices;
 using TorleMex.Mobile.Model.Mapping;
-using TorleMex.Mobile.Model.Team;
-using TorleMex.Mobile.Model.MonitorItems;
-using TorleMex.Mobile.Model.Infrared;
 
 using TorleMex.Mobile.Model;
 
@@ -233,7 +227,7 @@ namespace TorleMex.Mobile.Shared.ViewModels
             {
                 setAll = value;
                 
-                RaisePropertyChanged(() => setAll);
+                RaisePropertyChanged(() => SetAll);
             }
         }
 

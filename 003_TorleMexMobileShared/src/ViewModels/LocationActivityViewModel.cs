@@ -6,7 +6,6 @@ using TorleMex.Mobile.Model.Pest;
 using TorleMex.Mobile.Model.V3.Activity;
 using TorleMex.Mobile.Model.V3.Mobile;
 using TorleMex.Mobile.Shared.Data.Repository;
-using TorleMex.Mobile.Shared.Messages;
 using TorleMex.Mobile.Shared.Utilities;
 using TorleMex.PDF;
 using System;

@@ -5,11 +5,8 @@ using TorleMex.Mobile.Shared.Data.Repository;
 using TorleMex.Mobile.Model;
 using System.Collections.Generic;
 using TorleMex.Mobile.Shared.Data.Storage.Items;
-using TorleMex.Mobile.Model.Search;
 using System;
 using System.Linq;
-using TorleMex.Mobile.Model.Event;
-using TorleMex.Mobile.Model.Messenger;
 using TorleMex.Mobile.Shared.Utilities;
 using TorleMex.PDF;
 using TorleMex.Mobile.Model.Mobile;
@@ -316,7 +313,7 @@ namespace TorleMex.Mobile.Shared.ViewModels
                                         // One server call per condition that has images, then one
                                         // download per image link, all one after another.
                                         Uri uri = _serverCalls.BuildUri(String.Format("api/Condition/Images?conditionId={0}", condition.Id));
-                                        List<ConditionImageWithImage> cimages = JsonConvert.DeserializeObject<List<ConditionImageWithImage>>(await _serverCalls.GetStringAsync(uri, HttpMethod.Get));
+                                        List<ConditionImageWithImage> cimages = JsonConvert.DeserializeObject<List<ConditionImageWithImage>>(await _serverCalls.GetStringAsync(uri, HttpMethod.Get, null));
                                         foreach (ConditionImageWithImage cimage in cimages)
                                         {
                                             var response = await cl.GetAsync(cimage.Link);
@@ -349,7 +346,7 @@ namespace TorleMex.Mobile.Shared.ViewModels
                             }
                         }
 
-                        _utils.ShowPDF(Context, filename);
+                        _utils.ShowPDF(Context, filename, null);
                     }
                     catch (Exception)
                     {

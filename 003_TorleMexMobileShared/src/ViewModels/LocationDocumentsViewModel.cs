@@ -4,9 +4,7 @@ using MvvmCross.Core.ViewModels;
 using MvvmCross.Plugins.Messenger;
 using TorleMex.Mobile.Model;
 using TorleMex.Mobile.Model.Parameters;
-using TorleMex.Mobile.Shared.Data.Query;
 using TorleMex.Mobile.Shared.Data.Repository;
-using TorleMex.Mobile.Shared.Menu;
 
 namespace TorleMex.Mobile.Shared.ViewModels
 {

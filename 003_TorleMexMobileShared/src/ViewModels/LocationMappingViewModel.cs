@@ -712,7 +712,7 @@ namespace TorleMex.Mobile.Shared.ViewModels
                                 lastMap = MapDetail.History.OrderByDescending(d => d.MapDate).FirstOrDefault();
                             }
                             //Here we pass in the devices in view as well 
-                            deviceMapPDF.Generate(ActivityType, DevicesInView, lastMap, _signature, startDate, endDate, Location, _mapImg, LegendItems, memoryStream);
+                            deviceMapPDF.Generate(ActivityType, DevicesInView, lastMap, _signature, startDate, endDate, Location, _mapImg, LegendItems, memoryStream, 0, 0);
 
                             // Saved under a fixed name, so each export overwrites the previous
                             // file.

@@ -12,11 +12,9 @@ using MvvmCross.Plugins.Messenger;
 using TorleMex.Mobile.Model;
 using TorleMex.Mobile.Model.Audit;
 using TorleMex.Mobile.Model.V3.Mobile;
-using TorleMex.Mobile.Shared.Converters;
 using TorleMex.Mobile.Shared.Data.Repository;
 using TorleMex.Mobile.Shared.Data.Server;
 using TorleMex.Mobile.Shared.Data.Storage.Items;
-using TorleMex.Mobile.Shared.Services;
 using TorleMex.Mobile.Shared.Utilities;
 
 namespace TorleMex.Mobile.Shared.ViewModels

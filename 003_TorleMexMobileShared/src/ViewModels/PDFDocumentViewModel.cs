@@ -2,7 +2,6 @@ using System;
 using System.Windows.Input;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Plugins.Messenger;
-using TorleMex.Mobile.Shared.Messages;
 using TorleMex.Mobile.Shared.Utilities;
 using System.Threading.Tasks;
 using TorleMex.Mobile.Model.Document;
@@ -11,11 +10,6 @@ using TorleMex.Mobile.Shared.Data.Repository;
 
 namespace TorleMex.Mobile.Shared.ViewModels
 {
-    /// <summary>
-    /// Signature for a notice that a document has loaded, carrying an integer value.
-    /// </summary>
-    public delegate void DocumentLoadedHandler(NotificationMvxViewModel sender, int value);
-
     /// <summary>
     /// Shows one PDF given by an RTDocument: fetches its file path, and shares it through a
     /// temporary copy that DeleteTempFile removes.

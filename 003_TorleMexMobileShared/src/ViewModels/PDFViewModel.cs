@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using MvvmCross.Plugins.Messenger;
 using MvvmCross.Core.ViewModels;
 using System.Windows.Input;
-using TorleMex.Mobile.Model.Messenger;
 using TorleMex.Mobile.Shared.Data.Repository;
 using TorleMex.Mobile.Model;
 using TorleMex.Mobile.Shared.Utilities;

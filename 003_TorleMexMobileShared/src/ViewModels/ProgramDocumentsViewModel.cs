@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Mivoza.Pdf;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Plugins.Messenger;
 using TorleMex.Mobile.Model;

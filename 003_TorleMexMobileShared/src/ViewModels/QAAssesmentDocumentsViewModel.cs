@@ -9,7 +9,6 @@ using MvvmCross.Plugins.Messenger;
 using TorleMex.Mobile.Model;
 using TorleMex.Mobile.Shared.Data.Repository;
 using TorleMex.Mobile.Shared.Utilities;
-using Mivoza.Pdf;
 
 namespace TorleMex.Mobile.Shared.ViewModels
 {

@@ -15,14 +15,6 @@ using System.IO;
 namespace TorleMex.Mobile.Shared.ViewModels
 {
     /// <summary>
-    /// Lets the owner release resources such as the repository when a view model is torn down.
-    /// </summary>
-    public interface IClean
-    {
-        void CleanUp();
-    }
-
-    /// <summary>
     /// Sign-in settings: credentials, licence and proxy flags, password reset, sending the database
     /// and clearing the cache.
     /// </summary>

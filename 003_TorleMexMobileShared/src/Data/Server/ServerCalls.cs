@@ -21,7 +21,11 @@ namespace TorleMex.Mobile.Shared.Data.Server
     {
         private IHttpClient _client;
         private readonly ICredentialStore _credentialStore;
-        private readonly string _baseUri = "https://logbook.example/";
+        /// <summary>
+        /// The service's base address, ending in '/': the LOGBOOK_BASE_URI setting, or the logbook
+        /// service itself.
+        /// </summary>
+        private readonly string _baseUri = Environment.GetEnvironmentVariable("LOGBOOK_BASE_URI") ?? "https://logbook.example/";
         private readonly IPlatformUtilities _utilities;
 
         public ServerCalls(IHttpClient client, ICredentialStore credentialStore, IPlatformUtilities utils)

@@ -1,0 +1,162 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Threading.Tasks;
+using TorleMex.Mobile.Shared;
+using TorleMex.Mobile.Shared.Data.Repository;
+using TorleMex.Mobile.Shared.Data.Server;
+using TorleMex.Mobile.Shared.Data.Storage.Items;
+using Xunit;
+
+namespace TorleMex.Tests.Shared
+{
+    /// <summary>
+    /// ServerCalls reads LOGBOOK_BASE_URI when it is built, so these tests run one at a time.
+    /// </summary>
+    [Collection("LOGBOOK_BASE_URI")]
+    public class ServerCallsTests : IDisposable
+    {
+        readonly RecordingHttpClient _http = new RecordingHttpClient();
+
+        public ServerCallsTests()
+        {
+            Environment.SetEnvironmentVariable("LOGBOOK_BASE_URI", "http://127.0.0.1:5123/");
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("LOGBOOK_BASE_URI", null);
+        }
+
+        ServerCalls NewServerCalls()
+        {
+            return new ServerCalls(_http, new TokenStore(), null);
+        }
+
+        static List<KeyValuePair<string, string>> Values(params string[] keysAndValues)
+        {
+            var values = new List<KeyValuePair<string, string>>();
+            for (int i = 0; i < keysAndValues.Length; i += 2)
+                values.Add(new KeyValuePair<string, string>(keysAndValues[i], keysAndValues[i + 1]));
+            return values;
+        }
+
+        [Fact]
+        public void BaseAddress_IsTheSetting_OrTheServiceByDefault()
+        {
+            Assert.Equal("http://127.0.0.1:5123/api/Version/GetVersions", NewServerCalls().BuildUri("api/Version/GetVersions").ToString());
+
+            Environment.SetEnvironmentVariable("LOGBOOK_BASE_URI", null);
+            Assert.Equal("https://logbook.example/api/Version/GetVersions", NewServerCalls().BuildUri("api/Version/GetVersions").ToString());
+        }
+
+        [Fact]
+        public void BuildGetQueryUri_PutsEachValueInItsPlaceholder()
+        {
+            var uri = NewServerCalls().BuildGetQueryUri(new ServiceRequestDetailItem().Route, Values("facilityId", "f1", "servicerequestId", "r9"));
+
+            Assert.Equal("http://127.0.0.1:5123/api/ServiceRequestV1/Detail?facilityId=f1&servicerequestId=r9", uri.ToString());
+        }
+
+        [Fact]
+        public void BuildGetUri_ReplacesPathSegments_AndDropsBlankOnes()
+        {
+            var uri = NewServerCalls().BuildGetUri("http://host/api/facilityId/historyId/x?q=1", Values("facilityId", "42", "historyId", ""));
+
+            Assert.Equal("http://host/api/42/x?q=1", uri.ToString());
+        }
+
+        [Fact]
+        public async Task GetFacilityData_SendsTheHash_AndA304KeepsTheReplysHash()
+        {
+            _http.Reply = new HttpResponseMessage(HttpStatusCode.NotModified) { Content = new StringContent("") };
+            _http.Reply.Headers.Add("RTHash", "h2");
+            var facilityId = Guid.NewGuid();
+
+            var item = await new TorleMexV1(NewServerCalls()).GetFacilityData<PestActivityItem>(facilityId, null, Values("facilityId", facilityId.ToString()), "h1");
+
+            Assert.Equal("http://127.0.0.1:5123/api/ActivityV1/PestActivity?facilityId=" + facilityId, _http.Request.RequestUri.ToString());
+            Assert.Equal("h1", _http.Request.Headers.GetValues("RTHash").Single());
+            Assert.Equal("Bearer token", _http.Request.Headers.Authorization.ToString());
+            Assert.Equal(facilityId.ToKey(), item.Key);
+            Assert.Equal("h2", item.Hash);
+            Assert.Equal("", item.Data);
+        }
+
+        [Fact]
+        public async Task GetFacilityData_KeepsTheBody_AndAFailureThrows()
+        {
+            _http.Reply = new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent("[{\"Id\":1}]") };
+            var item = await new TorleMexV1(NewServerCalls()).GetFacilityData<ServiceRequestDetailItem>(Guid.Empty, "r9", Values("facilityId", "f", "servicerequestId", "r9"), null);
+            Assert.Equal("[{\"Id\":1}]", item.Data);
+            Assert.Equal("r9", item.SecondaryKey);
+            Assert.False(_http.Request.Headers.Contains("RTHash"));
+
+            _http.Reply = new HttpResponseMessage(HttpStatusCode.Unauthorized) { Content = new StringContent("") };
+            await Assert.ThrowsAsync<RTServerException>(() => new TorleMexV1(NewServerCalls()).GetFacilityData<ActionPlanItem>(Guid.Empty, null, Values("facilityId", "f"), null));
+        }
+
+        [Fact]
+        public async Task FindNearbyLocationsAsync_SendsTheSearchValues_AndReadsTheLocations()
+        {
+            var id = Guid.NewGuid();
+            _http.Reply = new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent("[{\"Id\":\"" + id + "\"}]", System.Text.Encoding.UTF8, "application/json") };
+
+            var locations = await new TorleMexV1(NewServerCalls()).FindNearbyLocationsAsync("Mill", "Ames", null, "IA", "7");
+
+            Assert.Equal("http://127.0.0.1:5123/api/LocationV1/Search?name=Mill&city=Ames&zip=&state=IA&number=7", _http.Request.RequestUri.ToString());
+            Assert.Equal(id, Assert.Single(locations).Id);
+        }
+
+        [Fact]
+        public async Task GetDocumentData_DecodesTheBase64Body()
+        {
+            _http.Reply = new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent("\"AQID\"") };
+
+            var data = await new TorleMexV1(NewServerCalls()).GetDocumentData(Guid.Empty, Values("facilityId", "f", "documentId", "d", "docType", "Program"));
+
+            Assert.Equal("http://127.0.0.1:5123/api/DocumentV1/Data?facilityId=f&documentId=d&docType=Program", _http.Request.RequestUri.ToString());
+            Assert.Equal(new byte[] { 1, 2, 3 }, data);
+        }
+
+        class RecordingHttpClient : IHttpClient
+        {
+            public HttpRequestMessage Request;
+            public HttpResponseMessage Reply;
+
+            public Task<HttpResponseMessage> GetAsync(Uri uri)
+            {
+                throw new NotSupportedException();
+            }
+
+            public Task<HttpResponseMessage> SendAsync(HttpRequestMessage request)
+            {
+                Request = request;
+                return Task.FromResult(Reply);
+            }
+
+            public void CancelPendingRequests()
+            {
+            }
+
+            public void Dispose()
+            {
+            }
+        }
+
+        class TokenStore : ICredentialStore
+        {
+            public string BSSID { get; set; } = "ap";
+            public string Username { get; set; }
+            public string GetPassword(string serviceId) { return serviceId == "ap" ? "token" : null; }
+            public void SavePassword(string serviceId, string password, bool useProxy) { throw new NotSupportedException(); }
+            public void ForgetCredentials() { throw new NotSupportedException(); }
+            public bool UseProxy(string username) { throw new NotSupportedException(); }
+            public bool HasAcceptedLicenseLocally(string username) { throw new NotSupportedException(); }
+            public IWebProxy Proxy { get { throw new NotSupportedException(); } }
+            public HttpClient Client { get { throw new NotSupportedException(); } }
+        }
+    }
+}

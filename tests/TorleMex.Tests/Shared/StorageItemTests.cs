@@ -1,0 +1,52 @@
+using System;
+using System.Collections.Generic;
+using TorleMex.Mobile.Model;
+using TorleMex.Mobile.Shared.Data.Storage.Items;
+using Xunit;
+
+namespace TorleMex.Tests.Shared
+{
+    public class StorageItemTests
+    {
+        [Fact]
+        public void SerializeData_KeepsTheDataAsJsonThatDeserializesBack()
+        {
+            var id = Guid.NewGuid();
+            var item = new FavoriteStorageItem { Key = "user@example.com" };
+
+            item.SerializeData(new List<Location> { new Location { Id = id, Name = "Plant 7" } });
+
+            Assert.Contains("\"Plant 7\"", item.Data);
+            var locations = item.DeserializeData<List<Location>>();
+            Assert.Equal(id, Assert.Single(locations).Id);
+        }
+
+        [Fact]
+        public void DeserializeData_WithoutData_GivesDefault()
+        {
+            Assert.Null(new SiteConditionItem().DeserializeData<List<Location>>());
+        }
+
+        [Theory]
+        [InlineData(typeof(AuditWrapperItemLocal), "AuditWrapperLocal")]
+        [InlineData(typeof(ActionPlanItem), "ActionPlan")]
+        [InlineData(typeof(MapHierarchyItem), "MapHierarchy")]
+        [InlineData(typeof(UnMappedDeviceItem), "MapDevice")]
+        [InlineData(typeof(ClientPestSightingItem), "ClientPestSighting")]
+        public void DataType_IsTheNameTheSubscribersCompare(Type itemType, string dataType)
+        {
+            Assert.Equal(dataType, ((DbStorageBase)Activator.CreateInstance(itemType)).DataType);
+        }
+
+        [Fact]
+        public void RowKey_ComesFromKeyAndSecondaryKey()
+        {
+            var a = new ServiceRequestDetailItem { Key = "f", SecondaryKey = "r1" };
+            var b = new ServiceRequestDetailItem { Key = "f", SecondaryKey = "r2", Data = "x" };
+            var c = new ServiceRequestDetailItem { Key = "f", SecondaryKey = "r1", Data = "y" };
+
+            Assert.NotEqual(a.RowKey, b.RowKey);
+            Assert.Equal(a.RowKey, c.RowKey);
+        }
+    }
+}
