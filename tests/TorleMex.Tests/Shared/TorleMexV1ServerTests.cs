@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Reflection;
+using System.Threading.Tasks;
+using TorleMex.Mobile.Model.ActionPlans;
+using TorleMex.Mobile.Model.Mobile;
+using TorleMex.Mobile.Model.V3.Mobile;
+using TorleMex.Mobile.Shared;
+using TorleMex.Mobile.Shared.Data.Repository;
+using TorleMex.Mobile.Shared.Data.Server;
+using TorleMex.Mobile.Shared.Data.Storage.Items;
+using TorleMex.Mobile.Shared.Utilities;
+using Xunit;
+
+namespace TorleMex.Tests.Shared
+{
+    /// <summary>
+    /// The items' routes against the in-process LogbookServer: each answers with data and an RTHash,
+    /// and with 304 when asked again with that hash.
+    /// </summary>
+    [Collection("LOGBOOK_BASE_URI")]
+    public class TorleMexV1ServerTests
+    {
+        static List<KeyValuePair<string, string>> Values(params string[] keysAndValues)
+        {
+            var values = new List<KeyValuePair<string, string>>();
+            for (int i = 0; i < keysAndValues.Length; i += 2)
+                values.Add(new KeyValuePair<string, string>(keysAndValues[i], keysAndValues[i + 1]));
+            return values;
+        }
+
+        [Fact]
+        public async Task EveryItemRoute_IsServed_WithItsHash()
+        {
+            var app = LogbookServer.Program.Start("http://127.0.0.1:0", null);
+            Environment.SetEnvironmentVariable("LOGBOOK_BASE_URI", app.Urls.First() + "/");
+            try
+            {
+                var credentials = new Credentials();
+                var utilities = DispatchProxy.Create<IPlatformUtilities, AndroidPlatform>();
+                var calls = new ServerCalls(new Http(), credentials, utilities);
+                credentials.Token = await calls.GetTokenAsync("auditor@torlemex.example", "Audit123!", DateTime.UtcNow);
+                var v1 = new TorleMexV1(calls);
+
+                var facilityId = (await v1.FindNearbyLocationsAsync(null, null, null, null, null)).First().Id;
+                var facility = Values("facilityId", facilityId.ToString());
+                var user = (await v1.GetFacilityData<UserInfoItem>(Guid.Empty, null, Values(), null)).DeserializeData<UserDetail>();
+                var order = (await v1.GetFacilityData<FacilityServiceRequestItem>(facilityId, null, facility, null)).DeserializeData<List<FacilityServiceRequest>>().First();
+                var plan = (await v1.GetFacilityData<ActionPlanItem>(facilityId, null, facility, null)).DeserializeData<List<ActionPlan>>().First();
+                var history = (await v1.GetFacilityData<MapHierarchyItem>(facilityId, null, facility, null)).DeserializeData<TorleMex.Mobile.Model.Mapping.MapHierarchy>().History.First();
+
+                var checks = new List<Func<string, Task<DbStorageBase>>>
+                {
+                    async h => await v1.GetFacilityData<UserInfoItem>(Guid.Empty, null, Values(), h),
+                    async h => await v1.GetFacilityData<PestActivityItem>(facilityId, null, facility, h),
+                    async h => await v1.GetFacilityData<DeviceThresholdsItem>(facilityId, null, facility, h),
+                    async h => await v1.GetFacilityData<AuditWrapperItem>(facilityId, null, facility, h),
+                    async h => await v1.GetFacilityData<AssessmentItem>(facilityId, null, facility, h),
+                    async h => await v1.GetFacilityData<PesticideApplicationV2Item>(facilityId, null, facility, h),
+                    async h => await v1.GetFacilityData<DeviceConditionItem>(facilityId, null, facility, h),
+                    async h => await v1.GetFacilityData<SiteConditionItem>(facilityId, null, facility, h),
+                    async h => await v1.GetFacilityData<FacilityServiceRequestItem>(facilityId, null, facility, h),
+                    async h => await v1.GetFacilityData<ServiceRequestDetailItem>(facilityId, order.Id.ToKey(), Values("facilityId", facilityId.ToString(), "servicerequestId", order.Id.ToString()), h),
+                    async h => await v1.GetFacilityData<ActionPlanItem>(facilityId, null, facility, h),
+                    async h => await v1.GetFacilityData<ActionPlanDetailItem>(plan.Id, null, Values("actionPlanId", plan.Id.ToString()), h),
+                    async h => await v1.GetFacilityData<ClientPestSightingItem>(facilityId, null, facility, h),
+                    async h => await v1.GetFacilityData<ProgramDocumentItem>(facilityId, null, facility, h),
+                    async h => await v1.GetFacilityData<LocationDocumentItem>(facilityId, null, facility, h),
+                    async h => await v1.GetFacilityData<FacilityChemicalDocumentItem>(facilityId, null, facility, h),
+                    async h => await v1.GetFacilityData<EmployeeDocumentItem>(facilityId, null, facility, h),
+                    async h => await v1.GetFacilityData<DeviceTypeItem>(facilityId, null, facility, h),
+                    async h => await v1.GetFacilityData<MapHierarchyItem>(facilityId, null, facility, h),
+                    async h => await v1.GetFacilityData<MapVersionItem>(facilityId, null, Values("historyId", history.Id.ToString()), h),
+                    async h => await v1.GetFacilityData<UnMappedDeviceItem>(facilityId, null, facility, h)
+                };
+                foreach (var check in checks)
+                {
+                    var item = await check(null);
+                    Assert.False(string.IsNullOrEmpty(item.Data), item.GetType().Name);
+                    Assert.NotNull(item.Hash);
+                    Assert.Equal("", (await check(item.Hash)).Data);
+                }
+
+                var draft = await v1.GetFacilityData<AuditWrapperItemLocal>(facilityId, "", Values("facilityId", facilityId.ToString(), "auditType", user.AuditTypes.First().Id.ToString()), null);
+                Assert.NotNull(draft.DeserializeData<TorleMex.Mobile.Model.Audit.AuditWrapper>().AuditDetail);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("LOGBOOK_BASE_URI", null);
+                await app.StopAsync();
+            }
+        }
+
+        class Http : IHttpClient
+        {
+            readonly HttpClient _client = new HttpClient();
+
+            public Task<HttpResponseMessage> GetAsync(Uri uri)
+            {
+                return _client.GetAsync(uri);
+            }
+
+            public Task<HttpResponseMessage> SendAsync(HttpRequestMessage request)
+            {
+                return _client.SendAsync(request);
+            }
+
+            public void CancelPendingRequests()
+            {
+            }
+
+            public void Dispose()
+            {
+                _client.Dispose();
+            }
+        }
+
+        class Credentials : ICredentialStore
+        {
+            public string Token;
+            public string BSSID { get; set; } = "ap";
+            public string Username { get; set; }
+            public string GetPassword(string serviceId) { return Token; }
+            public void SavePassword(string serviceId, string password, bool useProxy) { throw new NotSupportedException(); }
+            public void ForgetCredentials() { throw new NotSupportedException(); }
+            public bool UseProxy(string username) { throw new NotSupportedException(); }
+            public bool HasAcceptedLicenseLocally(string username) { throw new NotSupportedException(); }
+            public IWebProxy Proxy { get { throw new NotSupportedException(); } }
+            public HttpClient Client { get { throw new NotSupportedException(); } }
+        }
+
+        public class AndroidPlatform : DispatchProxy
+        {
+            protected override object Invoke(MethodInfo targetMethod, object[] args)
+            {
+                if (targetMethod.Name == "get_PlatformType")
+                    return PlatformType.Android;
+                throw new NotSupportedException(targetMethod.Name);
+            }
+        }
+    }
+}
