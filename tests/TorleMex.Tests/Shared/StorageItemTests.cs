@@ -22,6 +22,23 @@ namespace TorleMex.Tests.Shared
         }
 
         [Fact]
+        public void ADraftAuditWithNoPartnerChosen_ReadsBack()
+        {
+            var item = new AuditWrapperItemLocal { Key = "f" };
+            item.SerializeData(new List<TorleMex.Mobile.Model.Audit.AuditWrapper>
+            {
+                new TorleMex.Mobile.Model.Audit.AuditWrapper
+                {
+                    AuditDetail = new TorleMex.Mobile.Model.Audit.AuditDetail { ServicePartnerId = Guid.NewGuid() },
+                    Partners = new List<TorleMex.Mobile.Model.Partner.Partner> { new TorleMex.Mobile.Model.Partner.Partner { Id = Guid.NewGuid() } }
+                }
+            });
+
+            var audit = Assert.Single(item.DeserializeData<List<TorleMex.Mobile.Model.Audit.AuditWrapper>>());
+            Assert.Null(audit.SelectedPartner);
+        }
+
+        [Fact]
         public void DeserializeData_WithoutData_GivesDefault()
         {
             Assert.Null(new SiteConditionItem().DeserializeData<List<Location>>());

@@ -45,9 +45,13 @@ namespace TorleMex.Mobile.Shared.Data.Storage.Items
             get { return null; }
         }
 
+        /// <summary>
+        /// Nulls are left out, as the server leaves them out: a setter such as
+        /// AuditWrapper.SelectedPartner throws when null is read back into it.
+        /// </summary>
         public void SerializeData(object data)
         {
-            Data = JsonConvert.SerializeObject(data);
+            Data = JsonConvert.SerializeObject(data, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
         }
 
         public T DeserializeData<T>()
