@@ -324,7 +324,7 @@ namespace Mivoza.Pdf
             string shadingName = "";
             foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in shadings.SavePartition)
             {
-                if (entry.Value == shading.ChangeToolbar)
+                if (entry.Value == shading.ShadingDictionary)
                 {
                     shadingName = entry.Key.Value;
                     break;
@@ -340,7 +340,7 @@ namespace Mivoza.Pdf
                     iter++;
                     shadingName = string.Format("/SH{0}", iter);
                 }
-                shadings[shadingName] = shading.ChangeToolbar;
+                shadings[shadingName] = shading.ShadingDictionary;
             }
             return shadingName;
         }

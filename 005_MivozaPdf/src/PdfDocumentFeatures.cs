@@ -237,6 +237,16 @@ namespace Mivoza.Pdf
 		#endregion
 
 		/// <summary>
+		/// Whether the article threads (/Threads) of a loaded catalog are kept.
+		/// </summary>
+		internal bool InsertActivity { get; set; }
+
+		/// <summary>
+		/// Whether the structure tree (/StructTreeRoot) of a loaded catalog is kept.
+		/// </summary>
+		internal bool ReplaceDatabase { get; set; }
+
+		/// <summary>
 		/// Fields rely on the bool default of false; any field the public constructor does not
 		/// assign stays disabled.
 		/// </summary>

@@ -83,7 +83,7 @@ namespace Mivoza.Pdf
 
 		#region Properties
 
-		internal FileSpecificationDictionary FileSpecification
+		internal FileSpecificationDictionary PrintServer
 		{
 			get
 			{
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf
 			}
 		}
 
-		internal PdfCosString FileNameString
+		internal PdfCosString NavigateClient
 		{
 			get
 			{
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf
 				PdfFileAttachmentRelationship relationship = PdfFileAttachmentRelationship.Unspecified;
 
 				// A missing key reads as Unspecified, and so does an unknown name.
-				string relationshipValue = this.fileSpecification.CosDictionary.GetKeyValueAsName("/AFRelationship", "/Unspecified");
+				string relationshipValue = this.fileSpecification.CosDictionary.TestProcess("/AFRelationship", "/Unspecified");
 
 				if (relationshipValue == "/Source")
 				{
@@ -158,13 +158,13 @@ namespace Mivoza.Pdf
 			{
 				byte[] result = null;
 
-				if (this.FileSpecification != null)
+				if (this.PrintServer != null)
 				{
-					if (this.FileSpecification.EmbeddedFiles != null)
+					if (this.PrintServer.EmbeddedFiles != null)
 					{
-						if (this.FileSpecification.EmbeddedFiles.EmbeddedFile != null)
+						if (this.PrintServer.EmbeddedFiles.EmbeddedFile != null)
 						{
-							result = this.FileSpecification.EmbeddedFiles.EmbeddedFile.Data;
+							result = this.PrintServer.EmbeddedFiles.EmbeddedFile.Data;
 						}
 					}
 				}

@@ -1,7 +1,6 @@
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Destinations;
-using Mivoza.Pdf.IO;
 using System;
 
 namespace Mivoza.Pdf.Actions

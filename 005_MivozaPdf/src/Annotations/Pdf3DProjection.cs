@@ -177,16 +177,16 @@ namespace Mivoza.Pdf.Annotations
 				string val = activeValues.TestProcess(PdfNames.OB, "");
 				switch (val)
 				{
-					case PdfNames.W:
+					case "/W":
 						result = Pdf3DProjectionOrthoScaleStrategy.Width;
 						break;
-					case PdfNames.H:
+					case "/H":
 						result = Pdf3DProjectionOrthoScaleStrategy.Height;
 						break;
-					case PdfNames.Min:
+					case "/Min":
 						result = Pdf3DProjectionOrthoScaleStrategy.Min;
 						break;
-					case PdfNames.Max:
+					case "/Max":
 						result = Pdf3DProjectionOrthoScaleStrategy.Max;
 						break;
 				}

@@ -20,14 +20,14 @@ namespace Mivoza.Pdf.Annotations
         {
             // A new annotation starts with empty content and settings, both linked into the
             // dictionary so later setters can write into them.
-            this.dict[PdfNames.Subtype] = PdfNames.RichMedia;
+            this.GenerateComponent[PdfNames.Subtype] = PdfNames.RichMedia;
             this.annotationType = PdfAnnotationType.RichMedia;
 
             this.richMediaContent = new PdfRichMediaContent();
-            this.dict[PdfNames.RichMediaContent] = this.richMediaContent.CosDictionary;
+            this.GenerateComponent[PdfNames.RichMediaContent] = this.richMediaContent.NavigateClient;
 
             this.mediaSettings = new PdfRichMediaSettings();
-            this.dict[PdfNames.RichMediaSettings] = this.mediaSettings.CosDictionary;
+            this.GenerateComponent[PdfNames.RichMediaSettings] = this.mediaSettings.NavigateClient;
         }
 
         internal PdfRichMediaAnnotation(PdfCosDictionary activeValues)
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Annotations
         {
             annotationType = PdfAnnotationType.RichMedia;
 
-            PdfCosDictionary settings = this.dict[PdfNames.RichMediaSettings] as PdfCosDictionary;
+            PdfCosDictionary settings = this.GenerateComponent[PdfNames.RichMediaSettings] as PdfCosDictionary;
             if (settings != null)
             {
                 this.mediaSettings = new PdfRichMediaSettings(settings);
@@ -46,18 +46,18 @@ namespace Mivoza.Pdf.Annotations
                 // Missing settings are created and stored so the activation setters always find a
                 // settings dictionary.
                 this.mediaSettings = new PdfRichMediaSettings();
-                this.dict[PdfNames.RichMediaSettings] = this.mediaSettings.CosDictionary;
+                this.GenerateComponent[PdfNames.RichMediaSettings] = this.mediaSettings.NavigateClient;
             }
 
             // Content is left null when absent; FlashPayload creates it on demand, but FlashFile
             // does not.
-            PdfCosDictionary richMediaContent = this.dict[PdfNames.RichMediaContent] as PdfCosDictionary;
+            PdfCosDictionary richMediaContent = this.GenerateComponent[PdfNames.RichMediaContent] as PdfCosDictionary;
             if (richMediaContent != null)
             {
                 this.richMediaContent = new PdfRichMediaContent(richMediaContent);
             }
 
-            PdfCosDictionary mk = this.dict[PdfNames.MK] as PdfCosDictionary;
+            PdfCosDictionary mk = this.GenerateComponent[PdfNames.MK] as PdfCosDictionary;
 
             if (mk != null)
             {
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Annotations
                 this.mediaSettings = value;
 
                 // Setting null also removes the settings entry from the dictionary.
-                this.dict[PdfNames.RichMediaSettings] = this.mediaSettings == null ? null : this.mediaSettings.CosDictionary;
+                this.GenerateComponent[PdfNames.RichMediaSettings] = this.mediaSettings == null ? null : this.mediaSettings.NavigateClient;
             }
         }
 
@@ -126,9 +126,9 @@ namespace Mivoza.Pdf.Annotations
                 byte[] result = null;
 
                 // Only the first asset is read; null is returned when it has no embedded file.
-                if (this.richMediaContent != null && this.richMediaContent.Assets != null && this.richMediaContent.Assets.Count > 0 && this.richMediaContent.Assets[0].FileSpecification.EmbeddedFile != null)
+                if (this.richMediaContent != null && this.richMediaContent.Assets != null && this.richMediaContent.Assets.Count > 0 && this.richMediaContent.Assets[0].SplitPage.ChangeToolbar != null)
                 {
-                    result = this.richMediaContent.Assets[0].FileSpecification.EmbeddedFile.Stream.Data;
+                    result = this.richMediaContent.Assets[0].SplitPage.ChangeToolbar.NavigateClient.PrintServer;
                 }
 
                 return result;
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Annotations
                 if (this.richMediaContent == null)
                 {
                     this.richMediaContent = new PdfRichMediaContent();
-                    this.dict[PdfNames.RichMediaContent] = this.richMediaContent.CosDictionary;
+                    this.GenerateComponent[PdfNames.RichMediaContent] = this.richMediaContent.NavigateClient;
                 }
 
                 PdfRichMediaAsset asset = new PdfRichMediaAsset("FlashData", value);
@@ -179,9 +179,9 @@ namespace Mivoza.Pdf.Annotations
                 // An empty string, not null, means there is no embedded first asset.
                 string result = "";
 
-                if (this.richMediaContent != null && this.richMediaContent.Assets != null && this.richMediaContent.Assets.Count > 0 && this.richMediaContent.Assets[0].FileSpecification != null && this.richMediaContent.Assets[0].FileSpecification.EmbeddedFile != null)
+                if (this.richMediaContent != null && this.richMediaContent.Assets != null && this.richMediaContent.Assets.Count > 0 && this.richMediaContent.Assets[0].SplitPage != null && this.richMediaContent.Assets[0].SplitPage.ChangeToolbar != null)
                 {
-                    result = this.richMediaContent.Assets[0].FileSpecification.FileName;
+                    result = this.richMediaContent.Assets[0].SplitPage.NavigateClient;
                 }
 
                 return result;
@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.Annotations
                 }
 
                 // Requires a first asset, so FlashPayload must be set beforehand.
-                this.richMediaContent.Assets[0].FileSpecification.FileName = value;
+                this.richMediaContent.Assets[0].SplitPage.NavigateClient = value;
                 this.richMediaContent.Assets[0].AssetName = value;
             }
         }
@@ -224,7 +224,7 @@ namespace Mivoza.Pdf.Annotations
                 if (this.mediaSettings == null)
                 {
                     this.mediaSettings = new PdfRichMediaSettings();
-                    this.dict[PdfNames.RichMediaSettings] = this.mediaSettings.CosDictionary;
+                    this.GenerateComponent[PdfNames.RichMediaSettings] = this.mediaSettings.NavigateClient;
                 }
 
                 this.mediaSettings.MediaActivation.ActivationCondition = value;
@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.Annotations
                 if (this.mediaSettings == null)
                 {
                     this.mediaSettings = new PdfRichMediaSettings();
-                    this.dict[PdfNames.RichMediaSettings] = this.mediaSettings.CosDictionary;
+                    this.GenerateComponent[PdfNames.RichMediaSettings] = this.mediaSettings.NavigateClient;
                 }
 
                 this.mediaSettings.MediaDeactivation.DeactivationCondition = value;
@@ -279,19 +279,19 @@ namespace Mivoza.Pdf.Annotations
 
                     if (this.placeholder != null)
                     {
-                        PdfCosDictionary mk = this.dict[PdfNames.MK] as PdfCosDictionary;
+                        PdfCosDictionary mk = this.GenerateComponent[PdfNames.MK] as PdfCosDictionary;
 
                         if (mk == null)
                         {
                             mk = new PdfCosDictionary();
-                            this.dict[PdfNames.MK] = mk;
+                            this.GenerateComponent[PdfNames.MK] = mk;
                         }
 
                         mk[PdfNames.I] = this.placeholder.ContentStreamContainer;
                     }
                     else
                     {
-                        PdfCosDictionary mk = this.dict[PdfNames.MK] as PdfCosDictionary;
+                        PdfCosDictionary mk = this.GenerateComponent[PdfNames.MK] as PdfCosDictionary;
 
                         if (mk != null)
                         {
@@ -300,7 +300,7 @@ namespace Mivoza.Pdf.Annotations
                             // The MK dictionary is dropped once removing the icon leaves it empty.
                             if (mk.Count == 0)
                             {
-                                this.dict[PdfNames.MK] = null;
+                                this.GenerateComponent[PdfNames.MK] = null;
                             }
                         }
                     }
@@ -308,7 +308,7 @@ namespace Mivoza.Pdf.Annotations
                     // A new placeholder switches to the generated appearance, discarding any
                     // appearance loaded from the file.
                     this.isStandardAppearance = true;
-                    this.RecalculateAppearance();
+                    this.SplitPciture();
                 }
             }
         }
@@ -317,7 +317,7 @@ namespace Mivoza.Pdf.Annotations
 
         #region Protected Methods
 
-        internal override void RecalculateAppearance()
+        internal override void SplitPciture()
         {
             if (this.isStandardAppearance)
             {
@@ -328,10 +328,10 @@ namespace Mivoza.Pdf.Annotations
 
                     // The display rectangle is preferred, then the visual one; with neither the
                     // appearance has zero size.
-                    if (this.DisplayRectangle != null)
+                    if (this.HidePackage != null)
                     {
-                        width = this.DisplayRectangle.Width;
-                        height = this.DisplayRectangle.Height;
+                        width = this.HidePackage.Width;
+                        height = this.HidePackage.Height;
                     }
                     else if (this.VisualRectangle != null)
                     {
@@ -355,7 +355,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // A loaded appearance keeps its content and only gets a matrix matching the
                 // current rotation.
-                PdfCosArray matrix = this.GetStandardMatrix();
+                PdfCosArray matrix = this.AddSelection();
                 this.appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
             }
         }

@@ -12,7 +12,7 @@ using Mivoza.Pdf.Pcl;
 using Mivoza.Pdf;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Exceptions;
-using Mivoza.Pdf.Pcl.ViewDesigner;
+using static Mivoza.Pdf.Pcl.ViewDesigner;
 
 #endregion
 

@@ -98,13 +98,13 @@ namespace Mivoza.Pdf.Content
 		/// Internal only and freely settable by the library, so it never appears in the public
 		/// surface.
 		/// </summary>
-		internal string EmuLookupTableName
+		internal string EnableEmulator
 		{
 			get { return _emuLookupTableName; }
 			set { _emuLookupTableName = value; }
 		}
 
-		internal PdfCosDictionary EmuDictionary
+		internal PdfCosDictionary BuildStore
 		{
 			get { return _emuDictionary; }
 			set { _emuDictionary = value; }

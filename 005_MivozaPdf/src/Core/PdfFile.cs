@@ -940,10 +940,10 @@ namespace Mivoza.Pdf.Core
                 List<ToolboxEditor> streamObjects = new List<ToolboxEditor>();
                 foreach (KeyValuePair<ToolboxEditor, bool> objectId in objectIds)
                 {
-                    PdfCosStream stream = objectId.Key as PdfCosStream;
-                    if (stream != null)
+                    PdfCosStream cosStream = objectId.Key as PdfCosStream;
+                    if (cosStream != null)
                     {
-                        streamObjects.Add(stream);
+                        streamObjects.Add(cosStream);
                     }
                     else
                     {

@@ -20,12 +20,12 @@ namespace Mivoza.Pdf.Destinations
 		{
 			// Default destination: [null /XYZ 0 792 1], with left 0, top 792 and zoom 1. The first
 			// slot is empty.
-			this.value = new PdfCosArray();
-			this.value.Add(PdfCosNull.GenerateProcess);
-			this.value.Add(PdfNames.XYZ);
-			this.value.Add(new PdfCosNumber(0d));
-			this.value.Add(new PdfCosNumber(792d));
-			this.value.Add(new PdfCosNumber(1d));
+			this.internalObject = new PdfCosArray();
+			this.internalObject.Add(PdfCosNull.GenerateProcess);
+			this.internalObject.Add(PdfNames.XYZ);
+			this.internalObject.Add(new PdfCosNumber(0d));
+			this.internalObject.Add(new PdfCosNumber(792d));
+			this.internalObject.Add(new PdfCosNumber(1d));
 		}
 
 		#endregion
@@ -35,15 +35,15 @@ namespace Mivoza.Pdf.Destinations
         /// <summary>
         /// Gets or sets an array destination value.
         /// </summary>
-        internal PdfCosArray Value
+        internal PdfCosArray ChangeToolbar
 		{
 			get
 			{
-				return this.value;
+				return this.internalObject;
 			}
 			set
 			{
-				this.value = value;
+				this.internalObject = value;
 			}
 		}
 
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Destinations
         /// <summary>
         /// Field for holding the destination array.
         /// </summary>
-        private PdfCosArray value;
+        protected PdfCosArray internalObject;
 
         /// <summary>
         /// Protected field for holding the destination type.
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Destinations
         /// </summary>
         public PdfNamedDestination()
 		{
-			this.Value = null;
+			this.ChangeToolbar = null;
 
             // With no name given, the current tick count is used as the name, so names made close
             // together can be the same.
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Destinations
 			{
 				throw new ArgumentNullException("name");
 			}
-			this.Value = null;
+			this.ChangeToolbar = null;
 
 			this.destinationName = new PdfCosString(name);
 			this.cosDictionary = new PdfCosDictionaryContainer();
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Destinations
 
 		internal PdfNamedDestination(PdfCosDictionary destination)
 		{
-			this.Value = null;
+			this.ChangeToolbar = null;
 
 			this.cosDictionary = destination;
 			PdfCosArray value = destination[PdfNames.D] as PdfCosArray;
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Destinations
         /// <summary>
         /// Gets or sets the name object.
         /// </summary>
-        internal PdfCosObject CosName
+        internal PdfCosObject CheckQueue
 		{
 			get
 			{
@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Destinations
 
 				// Writing the array into the D entry keeps the name tree value in step with the
 				// managed object.
-				this.cosDictionary[PdfNames.D] = this.destination.Value;
+				this.cosDictionary[PdfNames.D] = this.destination.ChangeToolbar;
 			}
 		}
 
@@ -293,7 +293,7 @@ namespace Mivoza.Pdf.Destinations
 				if (value != null)
 				{
 					PdfNamedDestination iValue = new PdfNamedDestination(value);
-					iValue.CosName = this.array[i] as PdfCosString;
+					iValue.CheckQueue = this.array[i] as PdfCosString;
                     // base.InsertItem is used so the entries already in the array are not added
                     // again by the override.
                     base.InsertItem(index, iValue);
@@ -345,7 +345,7 @@ namespace Mivoza.Pdf.Destinations
 			}
 		}
 
-        internal PdfCosArray Value
+        internal PdfCosArray PrintServer
 		{
 			get
 			{
@@ -364,13 +364,13 @@ namespace Mivoza.Pdf.Destinations
                 base.InsertItem(index, item);
                 if (string.IsNullOrEmpty(item.Name))
                 {
-                    // A nameless item gets a tick-based string key in the array only. item.CosName
+                    // A nameless item gets a tick-based string key in the array only. item.CheckQueue
                     // itself is left unchanged.
                     this.array.Insert(index*2, new PdfCosString(DateTime.Now.Ticks + Count.ToString()));
                 }
                 else
                 {
-                    array.Insert(index*2, item.CosName);
+                    array.Insert(index*2, item.CheckQueue);
                 }
                 this.array.Insert(index*2 + 1, item.Dictionary);
             }
@@ -379,7 +379,7 @@ namespace Mivoza.Pdf.Destinations
         protected override void SetItem(int index, PdfNamedDestination item)
         {
             base.SetItem(index, item);
-            this.array[index*2] = item.CosName;
+            this.array[index*2] = item.CheckQueue;
             this.array[index*2 + 1] = item.Dictionary;
         }
 
@@ -452,7 +452,7 @@ namespace Mivoza.Pdf.Destinations
 		/// A bubble sort by Name using culture-sensitive CompareTo. Each swap goes through SetItem,
 		/// so the array stays in the same order.
 		/// </summary>
-		internal void Sort()
+		internal void ChangeToolbar()
 		{
 			bool done = false;
 			while (!done)

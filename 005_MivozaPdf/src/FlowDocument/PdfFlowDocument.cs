@@ -623,11 +623,11 @@ namespace Mivoza.Pdf.FlowDocument
 
 			// The number block copies the formatting of the heading's first text block and is put
 			// before it, so the number shows in the drawn heading.
-			PdfFormattedTextBlock tocFormattedTextBlock = new PdfFormattedTextBlock(headingContent.IndentedTextBlock.Paragraphs[0].Blocks[0] as PdfFormattedTextBlock);
+			PdfFormattedTextBlock tocFormattedTextBlock = new PdfFormattedTextBlock(headingContent.Content.Paragraphs[0].Blocks[0] as PdfFormattedTextBlock);
 
 			tocFormattedTextBlock.Text = headingContent.HeadingNumberAsString + " ";
 
-			headingContent.IndentedTextBlock.Paragraphs[0].Blocks.Insert(0, tocFormattedTextBlock);
+			headingContent.Content.Paragraphs[0].Blocks.Insert(0, tocFormattedTextBlock);
 		}
 
 		private void GenerateTOCPage(PdfFlowDocumentTOCSettings tocSettings)
@@ -696,7 +696,7 @@ namespace Mivoza.Pdf.FlowDocument
 				{
 					if (_lastHeadingContent[i].Level <= tocSettings.MaxHeadingLevelForContentsPage || tocSettings.MaxHeadingLevelForContentsPage == 0)
 					{
-						PdfFormattedTextBlock leftFormattedTextBlock = new PdfFormattedTextBlock(_lastHeadingContent[i].IndentedTextBlock.ToString(), tocSettings.ContentsTextFont);
+						PdfFormattedTextBlock leftFormattedTextBlock = new PdfFormattedTextBlock(_lastHeadingContent[i].Content.ToString(), tocSettings.ContentsTextFont);
 
 						leftFormattedTextBlock.TextColor = tocSettings.ContentsTextColor;
 
@@ -776,7 +776,7 @@ namespace Mivoza.Pdf.FlowDocument
 
 						goToAction.Destination = namedPageDestination;
 
-						PdfFormattedTextBlock leftFormattedTextBlock = new PdfFormattedTextBlock(_lastHeadingContent[i].IndentedTextBlock.ToString(), tocSettings.ContentsTextFont);
+						PdfFormattedTextBlock leftFormattedTextBlock = new PdfFormattedTextBlock(_lastHeadingContent[i].Content.ToString(), tocSettings.ContentsTextFont);
 
 						leftFormattedTextBlock.TextColor = tocSettings.ContentsTextColor;
 

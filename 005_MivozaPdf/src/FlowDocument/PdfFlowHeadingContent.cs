@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.FlowDocument
 		{
 			_Level = 1;
 			_AutoNumber = false;
-			// An empty number array is used until numbers are assigned, so Number cannot index it
+			// An empty number array is used until numbers are assigned, so HeadingNumberAsString cannot index it
 			// when AutoNumber is off.
 			_Numbers = new int[] { };
 		}
@@ -70,13 +70,13 @@ namespace Mivoza.Pdf.FlowDocument
 			set { _AutoNumber = value; }
 		}
 
-		internal int[] Numbers
+		internal int[] HeadingNumber
 		{
 			get { return _Numbers; }
 			set { _Numbers = value; }
 		}
 
-		internal string Number
+		internal string HeadingNumberAsString
 		{
 			get
 			{
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.FlowDocument
 			}
 		}
 
-		internal string TargetName
+		internal string HeadingDestinationName
 		{
 			get { return _TargetName; }
 			set { _TargetName = value; }
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.FlowDocument
 			set { _ParentHeading = value; }
 		}
 
-		internal PdfPage Page
+		internal PdfPage DestinationPage
 		{
 			get { return _Page; }
 			set { _Page = value; }

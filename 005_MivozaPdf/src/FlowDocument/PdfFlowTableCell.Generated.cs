@@ -346,7 +346,7 @@ namespace Mivoza.Pdf.FlowDocument
 
                     // Round or square caps already extend past the end point, so the extension
                     // would overshoot.
-                    if (topOuterPen.LineCap != Graphics.PdfPenLineCap.Butt)
+                    if (topOuterPen.LineCap != Graphics.PdfLineCap.Flat)
                     {
                         xAdjustment = 0.0;
                         widthAdjustment = 0.0;
@@ -361,7 +361,7 @@ namespace Mivoza.Pdf.FlowDocument
                     double yAdjustment = topAdjustment;
                     double heightAdjustment = bottomAdjustment;
 
-                    if (bottomOuterPen.LineCap != Graphics.PdfPenLineCap.Butt)
+                    if (bottomOuterPen.LineCap != Graphics.PdfLineCap.Flat)
                     {
                         yAdjustment = 0.0;
                         heightAdjustment = 0.0;
@@ -523,5 +523,18 @@ namespace Mivoza.Pdf.FlowDocument
             return columnVerticalAlign;
         }
         #endregion
+
+        /// <summary>
+        /// Border setting copied along with Borders when a cell is copied.
+        /// </summary>
+        internal object RegisterConnection { get; set; }
+
+        /// <summary>
+        /// Layout flags of a cell; a copied cell starts with both cleared.
+        /// </summary>
+        internal bool RemoveMethod { get; set; }
+
+        internal bool ViewDialog { get; set; }
+
     }
 }

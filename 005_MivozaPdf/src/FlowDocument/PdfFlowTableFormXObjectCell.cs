@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// Initializes new instance of the PdfFlowTableFormXObjectCell class.
         /// </summary>
         public PdfFlowTableFormXObjectCell()
-            : this(null)
+            : this((PdfFormXObject)null)
         {
         }
 

@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// Initializes new instance of the PdfFlowTableImageCell class.
         /// </summary>
         public PdfFlowTableImageCell()
-            : this(null)
+            : this((PdfImage)null)
         {
         }
 

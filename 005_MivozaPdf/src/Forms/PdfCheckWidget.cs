@@ -6,7 +6,6 @@ using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Annotations;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Graphics.Text;
-using Mivoza.Pdf.Graphics.Fonts.Resource;
 using Mivoza.Pdf.Pcl;
 
 namespace Mivoza.Pdf.Forms

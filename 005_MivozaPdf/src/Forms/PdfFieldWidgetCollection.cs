@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Core;
-using Mivoza.Pdf.Fonts;
 
 namespace Mivoza.Pdf.Forms
 {

@@ -23,6 +23,9 @@ namespace Mivoza.Pdf.Forms
 		/// <summary>
 		/// Invisible but printable widget.
 		/// </summary>
-		HiddenPrintable = 32 | 4
+		HiddenPrintable = 32 | 4,
+
+		// Other names the callers use.
+		Nonprintable = VisibleNonPrintable,
 	}
 }

@@ -2,6 +2,7 @@ using System;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.DigitalSignatures;
+using Mivoza.Pdf.Pcl;
 
 
 namespace Mivoza.Pdf.Forms

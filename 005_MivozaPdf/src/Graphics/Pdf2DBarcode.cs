@@ -1,5 +1,5 @@
 using System;
-using Mivoza.Pdf.Pcl.ViewDesigner;
+using static Mivoza.Pdf.Pcl.ViewDesigner;
 
 namespace Mivoza.Pdf.Graphics
 {

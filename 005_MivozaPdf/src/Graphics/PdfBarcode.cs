@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Graphics
         protected PdfColor textColor;
         protected string data;
 
-        private PdfBarcodeQuietZones quietZones;
+        protected PdfBarcodeQuietZones quietZones;
         protected double xDimension;
         protected double yDimension;
 

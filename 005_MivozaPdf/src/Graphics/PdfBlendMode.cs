@@ -88,6 +88,9 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Luminosity blend mode.
 		/// </summary>
-		Luminosity
+		Luminosity,
+
+		// Other names the callers use.
+		Compatible = Normal,
 	}
 }

@@ -50,63 +50,63 @@ namespace Mivoza.Pdf.Graphics
             intercharacterGapSize = 0;
 
             // encoding widths for Code93 symbols
-            this.codes['0'] = new Pdf1DBarcodeCodeInfo('0', 0, new byte[] { 1, 3, 1, 1, 1, 2, });
-            this.codes['1'] = new Pdf1DBarcodeCodeInfo('1', 1, new byte[] { 1, 1, 1, 2, 1, 3, });
-            this.codes['2'] = new Pdf1DBarcodeCodeInfo('2', 2, new byte[] { 1, 1, 1, 3, 1, 2, });
-            this.codes['3'] = new Pdf1DBarcodeCodeInfo('3', 3, new byte[] { 1, 1, 1, 4, 1, 1, });
-            this.codes['4'] = new Pdf1DBarcodeCodeInfo('4', 4, new byte[] { 1, 2, 1, 1, 1, 2, });
-            this.codes['5'] = new Pdf1DBarcodeCodeInfo('5', 5, new byte[] { 1, 2, 1, 2, 1, 2, });
-            this.codes['6'] = new Pdf1DBarcodeCodeInfo('6', 6, new byte[] { 1, 2, 1, 3, 1, 1, });
-            this.codes['7'] = new Pdf1DBarcodeCodeInfo('7', 7, new byte[] { 1, 1, 1, 1, 1, 4, });
-            this.codes['8'] = new Pdf1DBarcodeCodeInfo('8', 8, new byte[] { 1, 3, 1, 2, 1, 1, });
-            this.codes['9'] = new Pdf1DBarcodeCodeInfo('9', 9, new byte[] { 1, 4, 1, 1, 1, 1, });
+            this.previousUrl['0'] = new Pdf1DBarcodeCodeInfo('0', 0, new byte[] { 1, 3, 1, 1, 1, 2, });
+            this.previousUrl['1'] = new Pdf1DBarcodeCodeInfo('1', 1, new byte[] { 1, 1, 1, 2, 1, 3, });
+            this.previousUrl['2'] = new Pdf1DBarcodeCodeInfo('2', 2, new byte[] { 1, 1, 1, 3, 1, 2, });
+            this.previousUrl['3'] = new Pdf1DBarcodeCodeInfo('3', 3, new byte[] { 1, 1, 1, 4, 1, 1, });
+            this.previousUrl['4'] = new Pdf1DBarcodeCodeInfo('4', 4, new byte[] { 1, 2, 1, 1, 1, 2, });
+            this.previousUrl['5'] = new Pdf1DBarcodeCodeInfo('5', 5, new byte[] { 1, 2, 1, 2, 1, 2, });
+            this.previousUrl['6'] = new Pdf1DBarcodeCodeInfo('6', 6, new byte[] { 1, 2, 1, 3, 1, 1, });
+            this.previousUrl['7'] = new Pdf1DBarcodeCodeInfo('7', 7, new byte[] { 1, 1, 1, 1, 1, 4, });
+            this.previousUrl['8'] = new Pdf1DBarcodeCodeInfo('8', 8, new byte[] { 1, 3, 1, 2, 1, 1, });
+            this.previousUrl['9'] = new Pdf1DBarcodeCodeInfo('9', 9, new byte[] { 1, 4, 1, 1, 1, 1, });
             // Each value is the character's position in allowedSymbols. The check sum depends on
             // these values, so changing one changes every check digit built from it.
-            this.codes['A'] = new Pdf1DBarcodeCodeInfo('A', 10, new byte[] { 2, 1, 1, 1, 1, 3, });
-            this.codes['B'] = new Pdf1DBarcodeCodeInfo('B', 11, new byte[] { 2, 1, 1, 2, 1, 2, });
-            this.codes['C'] = new Pdf1DBarcodeCodeInfo('C', 12, new byte[] { 2, 1, 1, 3, 1, 1, });
-            this.codes['D'] = new Pdf1DBarcodeCodeInfo('D', 13, new byte[] { 2, 2, 1, 1, 1, 2, });
-            this.codes['E'] = new Pdf1DBarcodeCodeInfo('E', 14, new byte[] { 2, 2, 1, 2, 1, 1, });
-            this.codes['F'] = new Pdf1DBarcodeCodeInfo('F', 15, new byte[] { 2, 3, 1, 1, 1, 1, });
-            this.codes['G'] = new Pdf1DBarcodeCodeInfo('G', 16, new byte[] { 1, 1, 2, 1, 1, 3, });
-            this.codes['H'] = new Pdf1DBarcodeCodeInfo('H', 17, new byte[] { 1, 1, 2, 2, 1, 2, });
-            this.codes['I'] = new Pdf1DBarcodeCodeInfo('I', 18, new byte[] { 1, 1, 2, 3, 1, 1, });
-            this.codes['J'] = new Pdf1DBarcodeCodeInfo('J', 19, new byte[] { 1, 2, 2, 1, 1, 2, });
-            this.codes['K'] = new Pdf1DBarcodeCodeInfo('K', 20, new byte[] { 1, 3, 2, 1, 1, 1, });
-            this.codes['L'] = new Pdf1DBarcodeCodeInfo('L', 21, new byte[] { 1, 1, 1, 1, 2, 3, });
-            this.codes['M'] = new Pdf1DBarcodeCodeInfo('M', 22, new byte[] { 1, 1, 1, 2, 2, 2, });
-            this.codes['N'] = new Pdf1DBarcodeCodeInfo('N', 23, new byte[] { 1, 1, 1, 3, 2, 1, });
-            this.codes['O'] = new Pdf1DBarcodeCodeInfo('O', 24, new byte[] { 1, 2, 1, 1, 2, 2, });
-            this.codes['P'] = new Pdf1DBarcodeCodeInfo('P', 25, new byte[] { 1, 3, 1, 1, 2, 1, });
-            this.codes['Q'] = new Pdf1DBarcodeCodeInfo('Q', 26, new byte[] { 2, 1, 2, 1, 1, 2, });
-            this.codes['R'] = new Pdf1DBarcodeCodeInfo('R', 27, new byte[] { 2, 1, 2, 2, 1, 1, });
-            this.codes['S'] = new Pdf1DBarcodeCodeInfo('S', 28, new byte[] { 2, 1, 1, 1, 2, 2, });
-            this.codes['T'] = new Pdf1DBarcodeCodeInfo('T', 29, new byte[] { 2, 1, 1, 2, 2, 1, });
-            this.codes['U'] = new Pdf1DBarcodeCodeInfo('U', 30, new byte[] { 2, 2, 1, 1, 2, 1, });
-            this.codes['V'] = new Pdf1DBarcodeCodeInfo('V', 31, new byte[] { 2, 2, 2, 1, 1, 1, });
-            this.codes['W'] = new Pdf1DBarcodeCodeInfo('W', 32, new byte[] { 1, 1, 2, 1, 2, 2, });
-            this.codes['X'] = new Pdf1DBarcodeCodeInfo('X', 33, new byte[] { 1, 1, 2, 2, 2, 1, });
-            this.codes['Y'] = new Pdf1DBarcodeCodeInfo('Y', 34, new byte[] { 1, 2, 2, 1, 2, 1, });
-            this.codes['Z'] = new Pdf1DBarcodeCodeInfo('Z', 35, new byte[] { 1, 2, 3, 1, 1, 1, });
-            this.codes['-'] = new Pdf1DBarcodeCodeInfo('-', 36, new byte[] { 1, 2, 1, 1, 3, 1, });
-            this.codes['.'] = new Pdf1DBarcodeCodeInfo('.', 37, new byte[] { 3, 1, 1, 1, 1, 2, });
-            this.codes[' '] = new Pdf1DBarcodeCodeInfo(' ', 38, new byte[] { 3, 1, 1, 2, 1, 1, });
-            this.codes['$'] = new Pdf1DBarcodeCodeInfo('$', 39, new byte[] { 3, 2, 1, 1, 1, 1, });
-            this.codes['/'] = new Pdf1DBarcodeCodeInfo('/', 40, new byte[] { 1, 1, 2, 1, 3, 1, });
-            this.codes['+'] = new Pdf1DBarcodeCodeInfo('+', 41, new byte[] { 1, 1, 3, 1, 2, 1, });
-            this.codes['%'] = new Pdf1DBarcodeCodeInfo('%', 42, new byte[] { 2, 1, 1, 1, 3, 1, });
+            this.previousUrl['A'] = new Pdf1DBarcodeCodeInfo('A', 10, new byte[] { 2, 1, 1, 1, 1, 3, });
+            this.previousUrl['B'] = new Pdf1DBarcodeCodeInfo('B', 11, new byte[] { 2, 1, 1, 2, 1, 2, });
+            this.previousUrl['C'] = new Pdf1DBarcodeCodeInfo('C', 12, new byte[] { 2, 1, 1, 3, 1, 1, });
+            this.previousUrl['D'] = new Pdf1DBarcodeCodeInfo('D', 13, new byte[] { 2, 2, 1, 1, 1, 2, });
+            this.previousUrl['E'] = new Pdf1DBarcodeCodeInfo('E', 14, new byte[] { 2, 2, 1, 2, 1, 1, });
+            this.previousUrl['F'] = new Pdf1DBarcodeCodeInfo('F', 15, new byte[] { 2, 3, 1, 1, 1, 1, });
+            this.previousUrl['G'] = new Pdf1DBarcodeCodeInfo('G', 16, new byte[] { 1, 1, 2, 1, 1, 3, });
+            this.previousUrl['H'] = new Pdf1DBarcodeCodeInfo('H', 17, new byte[] { 1, 1, 2, 2, 1, 2, });
+            this.previousUrl['I'] = new Pdf1DBarcodeCodeInfo('I', 18, new byte[] { 1, 1, 2, 3, 1, 1, });
+            this.previousUrl['J'] = new Pdf1DBarcodeCodeInfo('J', 19, new byte[] { 1, 2, 2, 1, 1, 2, });
+            this.previousUrl['K'] = new Pdf1DBarcodeCodeInfo('K', 20, new byte[] { 1, 3, 2, 1, 1, 1, });
+            this.previousUrl['L'] = new Pdf1DBarcodeCodeInfo('L', 21, new byte[] { 1, 1, 1, 1, 2, 3, });
+            this.previousUrl['M'] = new Pdf1DBarcodeCodeInfo('M', 22, new byte[] { 1, 1, 1, 2, 2, 2, });
+            this.previousUrl['N'] = new Pdf1DBarcodeCodeInfo('N', 23, new byte[] { 1, 1, 1, 3, 2, 1, });
+            this.previousUrl['O'] = new Pdf1DBarcodeCodeInfo('O', 24, new byte[] { 1, 2, 1, 1, 2, 2, });
+            this.previousUrl['P'] = new Pdf1DBarcodeCodeInfo('P', 25, new byte[] { 1, 3, 1, 1, 2, 1, });
+            this.previousUrl['Q'] = new Pdf1DBarcodeCodeInfo('Q', 26, new byte[] { 2, 1, 2, 1, 1, 2, });
+            this.previousUrl['R'] = new Pdf1DBarcodeCodeInfo('R', 27, new byte[] { 2, 1, 2, 2, 1, 1, });
+            this.previousUrl['S'] = new Pdf1DBarcodeCodeInfo('S', 28, new byte[] { 2, 1, 1, 1, 2, 2, });
+            this.previousUrl['T'] = new Pdf1DBarcodeCodeInfo('T', 29, new byte[] { 2, 1, 1, 2, 2, 1, });
+            this.previousUrl['U'] = new Pdf1DBarcodeCodeInfo('U', 30, new byte[] { 2, 2, 1, 1, 2, 1, });
+            this.previousUrl['V'] = new Pdf1DBarcodeCodeInfo('V', 31, new byte[] { 2, 2, 2, 1, 1, 1, });
+            this.previousUrl['W'] = new Pdf1DBarcodeCodeInfo('W', 32, new byte[] { 1, 1, 2, 1, 2, 2, });
+            this.previousUrl['X'] = new Pdf1DBarcodeCodeInfo('X', 33, new byte[] { 1, 1, 2, 2, 2, 1, });
+            this.previousUrl['Y'] = new Pdf1DBarcodeCodeInfo('Y', 34, new byte[] { 1, 2, 2, 1, 2, 1, });
+            this.previousUrl['Z'] = new Pdf1DBarcodeCodeInfo('Z', 35, new byte[] { 1, 2, 3, 1, 1, 1, });
+            this.previousUrl['-'] = new Pdf1DBarcodeCodeInfo('-', 36, new byte[] { 1, 2, 1, 1, 3, 1, });
+            this.previousUrl['.'] = new Pdf1DBarcodeCodeInfo('.', 37, new byte[] { 3, 1, 1, 1, 1, 2, });
+            this.previousUrl[' '] = new Pdf1DBarcodeCodeInfo(' ', 38, new byte[] { 3, 1, 1, 2, 1, 1, });
+            this.previousUrl['$'] = new Pdf1DBarcodeCodeInfo('$', 39, new byte[] { 3, 2, 1, 1, 1, 1, });
+            this.previousUrl['/'] = new Pdf1DBarcodeCodeInfo('/', 40, new byte[] { 1, 1, 2, 1, 3, 1, });
+            this.previousUrl['+'] = new Pdf1DBarcodeCodeInfo('+', 41, new byte[] { 1, 1, 3, 1, 2, 1, });
+            this.previousUrl['%'] = new Pdf1DBarcodeCodeInfo('%', 42, new byte[] { 2, 1, 1, 1, 3, 1, });
             // Start and stop both carry value 0, the same as '0'. They sit outside the data being
             // summed, so that value does not feed the check sums.
-            this.codes['*'] = new Pdf1DBarcodeCodeInfo('*', 0, new byte[] { 1, 1, 1, 1, 4, 1, });
+            this.previousUrl['*'] = new Pdf1DBarcodeCodeInfo('*', 0, new byte[] { 1, 1, 1, 1, 4, 1, });
             // The stop pattern has seven widths where the others have six. The extra element ends
             // the symbol with a final bar.
-            this.codes['ÿ'] = new Pdf1DBarcodeCodeInfo('ÿ', 0, new byte[] { 1, 1, 1, 1, 4, 1, 1, });
+            this.previousUrl['ÿ'] = new Pdf1DBarcodeCodeInfo('ÿ', 0, new byte[] { 1, 1, 1, 1, 4, 1, 1, });
             // Values 43 to 46 belong to the four shift symbols. Together with 0 to 42 they fill
             // the 0 to 46 range that the modulo 47 step can produce.
-            this.codes['û'] = new Pdf1DBarcodeCodeInfo('û', 43, new byte[] { 1, 2, 1, 2, 2, 0, });
-            this.codes['ü'] = new Pdf1DBarcodeCodeInfo('ü', 44, new byte[] { 3, 1, 2, 1, 1, 1, });
-            this.codes['ý'] = new Pdf1DBarcodeCodeInfo('ý', 45, new byte[] { 3, 1, 1, 1, 2, 1, });
-            this.codes['þ'] = new Pdf1DBarcodeCodeInfo('þ', 46, new byte[] { 1, 2, 2, 2, 1, 1, });
+            this.previousUrl['û'] = new Pdf1DBarcodeCodeInfo('û', 43, new byte[] { 1, 2, 1, 2, 2, 0, });
+            this.previousUrl['ü'] = new Pdf1DBarcodeCodeInfo('ü', 44, new byte[] { 3, 1, 2, 1, 1, 1, });
+            this.previousUrl['ý'] = new Pdf1DBarcodeCodeInfo('ý', 45, new byte[] { 3, 1, 1, 1, 2, 1, });
+            this.previousUrl['þ'] = new Pdf1DBarcodeCodeInfo('þ', 46, new byte[] { 1, 2, 2, 2, 1, 1, });
         }
 
         /// <summary>
@@ -139,12 +139,12 @@ namespace Mivoza.Pdf.Graphics
                     {
                         weight = 20;
                     }
-                    Pdf1DBarcodeCodeInfo codeInfo = this.codes[dataToEncode[i]];
+                    Pdf1DBarcodeCodeInfo codeInfo = (Pdf1DBarcodeCodeInfo)this.previousUrl[dataToEncode[i]];
                     // A character with no code entry adds nothing to the sum, yet it still takes
                     // up a weight position.
                     if (codeInfo != null)
                     {
-                        checkSumValue += codeInfo.Value * weight;
+                        checkSumValue += codeInfo.ChangeToolbar * weight;
                     }
                 }
                 // modulo - 47, because values from 0 - 46
@@ -176,10 +176,10 @@ namespace Mivoza.Pdf.Graphics
                     {
                         weight = 15;
                     }
-                    Pdf1DBarcodeCodeInfo codeInfo = this.codes[dataToEncode[i]];
+                    Pdf1DBarcodeCodeInfo codeInfo = (Pdf1DBarcodeCodeInfo)this.previousUrl[dataToEncode[i]];
                     if (codeInfo != null)
                     {
-                        checkSumValue += codeInfo.Value * weight;
+                        checkSumValue += codeInfo.ChangeToolbar * weight;
                     }
                 }
                 // modulo - 47, because values from 0 - 46

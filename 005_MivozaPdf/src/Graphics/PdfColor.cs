@@ -28,15 +28,15 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal double[] Components
+		internal double[] NavigateTreeNode
 		{
 			get
 			{
 				double[] components;
-				// The array is sized from the colour space's component count, so GetComponents
+				// The array is sized from the colour space's component count, so LoadSolution
 				// must not write more values than that.
 				components = new double[this.colorSpace.ColorComponentCount];
-				GetComponents(components, 0);
+				LoadSolution(components, 0);
 
 				return components;
 			}
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Always returns false.
 		/// </summary>
-		internal bool IsRegistered(double[] components)
+		internal bool RegisterBookmark(double[] components)
 		{
 			bool registered;
 			registered = false;
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Graphics
 
 		public virtual PdfRgbColor ToRgbColor()
 		{
-			return colorSpace.ToRgbColor(Components);
+			return colorSpace.ToRgbColor(NavigateTreeNode);
 		}
 	}
 }

@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Graphics
 			workBuffer = new byte[8];
 		}
 
-		internal string StrokeOperator
+		internal string LoadSolution
 		{
 			get
 			{
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal string FillOperator
+		internal string NavigateTreeNode
 		{
 			get
 			{
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal PdfCosObject InternalCosObject
+		internal PdfCosObject RegisterBookmark
 		{
 			get
 			{
@@ -56,6 +56,17 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
+		/// <summary>
+		/// The colour space array, for spaces that are written as one.
+		/// </summary>
+		internal PdfCosArray ViewConnection
+		{
+			get
+			{
+				return cosObject as PdfCosArray;
+			}
+		}
+
 		public PdfCosObject CosObject
 		{
 			get
@@ -64,7 +75,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal virtual string ResourceName
+		internal virtual string SelectConfig
 		{
 			get
 			{
@@ -96,7 +107,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal virtual PdfColorSpaceType BaseColorSpaceType
+		internal virtual PdfColorSpaceType HidePage
 		{
 			get
 			{
@@ -127,9 +138,17 @@ namespace Mivoza.Pdf.Graphics
 		{
 		}
 
-		internal virtual PdfColor CreateColor(double[] components)
+		internal virtual PdfColor CleanStub(double[] components)
 		{
 			return null;
+		}
+
+		/// <summary>
+		/// Converts components of this space to components of its base space. The base copies them unchanged.
+		/// </summary>
+		internal virtual void OpenDialog(double[] sourceValues, int sourceOffset, double[] destination, int destinationOffset)
+		{
+			Array.Copy(sourceValues, sourceOffset, destination, destinationOffset, ColorComponentCount);
 		}
 
 		/// <summary>

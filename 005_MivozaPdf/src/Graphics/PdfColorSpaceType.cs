@@ -63,6 +63,18 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		///  A special color space in which the colors themselves are described by separate operands.
 		/// </summary>
-		Pattern
+		Pattern,
+
+		// Other names the callers use.
+		DeviceGray = Gray,
+		DeviceRgb = Rgb,
+		DeviceCmyk = Cmyk,
+		RGB = Rgb,
+		CMYK = Cmyk,
+		ICCBased = IccBased,
+		ICCBasedColorSpace = IccBased,
+		LabColorSpace = Lab,
+		CalGrayColorSpace = CalGray,
+		CalRGBColorSpace = CalRgb,
 	}
 }

@@ -13,6 +13,13 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Selects alternate area rule as the filling rule.
 		/// </summary>
-		EvenOdd = 1
+		EvenOdd = 1,
+
+		// Other names the callers use.
+		NotZero = NonZeroWinding,
+		NonzeroWinding = NonZeroWinding,
+		Winding = NonZeroWinding,
+		Alternate = EvenOdd,
+		AltenateMode = EvenOdd,
 	}
 }

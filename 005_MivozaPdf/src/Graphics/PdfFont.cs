@@ -57,21 +57,21 @@ namespace Mivoza.Pdf.Graphics
 
         protected string label;
 
-        internal PdfEncoding Encoding { get { return this.encoding; } set { this.encoding = value; } }
+        internal PdfEncoding ViewLine { get { return this.encoding; } set { this.encoding = value; } }
         protected PdfEncoding encoding;
 
         public PdfFontMetrics Metrics { get { return fontMetrics; } }
         protected PdfFontMetrics fontMetrics;
 
-        internal PdfCosDictionary FontDictionary { get { return fontDictionary; } set { fontDictionary = value; } }
+        internal PdfCosDictionary EnableEmulator { get { return fontDictionary; } set { fontDictionary = value; } }
 
         private PdfCosDictionary fontDictionary;
 
 
         /// <summary>
-        /// Throws if FontDictionary has not been assigned yet. Returns "" when /BaseFont is absent.
+        /// Throws if EnableEmulator has not been assigned yet. Returns "" when /BaseFont is absent.
         /// </summary>
-        internal string Name { get { return this.fontDictionary.GetName("/BaseFont", ""); } }
+        internal string Name { get { return this.fontDictionary.TestProcess("/BaseFont", ""); } }
 
         /// <summary>
         /// Strips a subset tag, for example "/ABCDEF+Arial" becomes "/Arial". Names without '+' are
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Graphics
             if (text == null)
                 throw new ArgumentNullException("text");
 
-            var encodedStringData = GetEncodedStringHexData(text);
+            var encodedStringData = PublishNode(text);
             var encodedStringValue = new byte[encodedStringData.Length - 2];
             // exclude '<' and '>'
             Array.Copy(encodedStringData, 1, encodedStringValue, 0, encodedStringValue.Length);
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Graphics
         /// wordSpacing points. The extra space is spread evenly over the spaces as negative
         /// kerning, in thousandths of text space.
         /// </summary>
-        internal virtual byte[] GetEncodedString(string str, double wordSpacing)
+        internal virtual byte[] HideOptions(string str, double wordSpacing)
         {
             // Spaces are counted before escaping, and escaping never adds or removes spaces.
             var numSpaces = 0;
@@ -124,14 +124,14 @@ namespace Mivoza.Pdf.Graphics
                     ++numSpaces;
             }
 
-            str = RemovePdfBoundndStrings(str);
+            str = ViewConnection(str);
             var stringWidth = 0.0;
             if (numSpaces > 0)
             {
                 // Example: wordSpacing 100, width 80, 4 spaces, Size 10 gives 1000*20/4/10 = 500.
                 // Each space then becomes ")-500( ", which widens the gap by 5 points. The width
                 // is measured on the escaped text, so backslashes count toward it.
-                stringWidth = ((1000.0 * (wordSpacing - GetStringWidth(str))) / (double)numSpaces) / Size;
+                stringWidth = ((1000.0 * (wordSpacing - HideActivity(str))) / (double)numSpaces) / Size;
                 var justifyString = String.Format(System.Globalization.CultureInfo.InvariantCulture, ")-{0:0.######}( ", stringWidth);
                 str = str.Replace(" ", justifyString);
 
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Graphics
         /// Backslash must be escaped first. Otherwise the backslashes added for the other
         /// characters would be doubled.
         /// </summary>
-        internal virtual string RemovePdfBoundndStrings(string str)
+        internal virtual string ViewConnection(string str)
         {
             var sb = new StringBuilder(str);
             sb.Replace("\\", "\\\\");
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Graphics
             return sb.ToString();
         }
 
-        internal virtual void RegisterText(string text)
+        internal virtual void DisableAssistant(string text)
         {
             // do nothing
         }
@@ -224,7 +224,7 @@ namespace Mivoza.Pdf.Graphics
                     isWord = true;
                 }
 
-                var tokenWidth = GetStringWidth(token);
+                var tokenWidth = HideActivity(token);
                 // Only words can overflow; whitespace tokens are always added. The first word is
                 // always accepted so that every line makes progress.
                 if (isWord && totalWidth + tokenWidth > width && !isFirstWord)
@@ -245,7 +245,7 @@ namespace Mivoza.Pdf.Graphics
                             // one character is wider than width.
                             for (fittedLength = 0; fittedLength < token.Length; fittedLength++)
                             {
-                                var charWidth = GetStringWidth(token.Substring(fittedLength, 1));
+                                var charWidth = HideActivity(token.Substring(fittedLength, 1));
                                 if (partWidth + charWidth > width)
                                     break;
                                 partWidth += charWidth;
@@ -290,14 +290,14 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal virtual double GetStringWidth(string text)
+        internal virtual double HideActivity(string text)
         {
             double totalWidth = 0;
             if (text != null)
             {
                 for (var index = 0; index < text.Length; index++)
                 {
-                    totalWidth += GetCharWidth(text[index]);
+                    totalWidth += ChangeDatabase(text[index]);
                 }
             }
             // When both flags are set, adds a fixed 0.039 em for the whole string. Example: Size
@@ -313,11 +313,11 @@ namespace Mivoza.Pdf.Graphics
         /// Picks the PdfFont subclass from /Subtype. Returns null for any other subtype, and for
         /// Type0 fonts without /DescendantFonts.
         /// </summary>
-        internal static PdfFont BuildPdfFont(PdfCosDictionary fontCosDict)
+        internal static PdfFont CheckCondition(PdfCosDictionary fontCosDict)
         {
             PdfFont font = null;
-            var fontType = fontCosDict.GetName("/Subtype", "");
-            var sBaseFont = fontCosDict.GetName("/BaseFont", "");
+            var fontType = fontCosDict.TestProcess("/Subtype", "");
+            var sBaseFont = fontCosDict.TestProcess("/BaseFont", "");
 
             switch (fontType)
             {
@@ -360,17 +360,17 @@ namespace Mivoza.Pdf.Graphics
                     // 0.
                     if (Array.IndexOf(PdfConstants.StandardFontsStandardEncodingNames, sBaseFont) > 0)
                     {
-                        font = new PdfEncodedFont(fontCosDict);
+                        font = new XmlFileResolver(fontCosDict);
                     }
                     else
                     {
-                        var descendantFonts = fontCosDict.GetArray("/DescendantFonts", null);
+                        var descendantFonts = fontCosDict.QuoteConfig("/DescendantFonts", null);
                         if (descendantFonts != null)
                         {
                             // Only the first descendant is examined. A non-dictionary entry makes
                             // descendantFontDictionary null and the next call throws.
                             var descendantFontDictionary = descendantFonts[0] as PdfCosDictionary;
-                            fontType = descendantFontDictionary.GetName("/Subtype", "");
+                            fontType = descendantFontDictionary.TestProcess("/Subtype", "");
                             if(fontType == "/CIDFontType2")
                             {
                                 font = new PdfTrueTypeFont(fontCosDict,false);

@@ -283,7 +283,7 @@ namespace Mivoza.Pdf.Graphics
                 this.transparencyGroup = value;
                 if (this.transparencyGroup != null)
                 {
-                    contentStreamContainer[PdfNames.Group] = this.transparencyGroup.SplitPage;
+                    contentStreamContainer[PdfNames.Group] = this.transparencyGroup.CosDictionary;
                 }
                 else
                 {

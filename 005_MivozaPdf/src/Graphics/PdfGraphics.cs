@@ -1119,7 +1119,7 @@ namespace Mivoza.Pdf.Graphics
 
       // The mask is registered as a resource up front, and its pixel Width and Height are read
       // from the stream dictionary, defaulting to 0 when absent.
-      PdfCosStream pdfCosStream = stencilMask.PrintServer() as PdfCosStream;
+      PdfCosStream pdfCosStream = stencilMask.GetMaskObject() as PdfCosStream;
       string imageResName = graphicsContainer.ReplaceOptions(pdfCosStream);
       double intialWidth = pdfCosStream.EditBookmark("/Width", 0);
       double intialHeight = pdfCosStream.EditBookmark("/Height", 0);
@@ -2560,9 +2560,9 @@ namespace Mivoza.Pdf.Graphics
       }
 
       PdfSvgDrawing svg = formXObject as PdfSvgDrawing;
-      // An SVG drawing is rendered into its content once. The EditBookmark flag skips it on later
+      // An SVG drawing is rendered into its content once. The Loaded flag skips it on later
       // draws.
-      if (svg != null && !svg.EditBookmark)
+      if (svg != null && !svg.Loaded)
       {
         svg.RenderSvgDrawing();
       }

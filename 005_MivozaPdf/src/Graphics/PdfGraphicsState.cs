@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Graphics
         public PdfGraphicsState()
         {
             // The defaults stand for an initial state of black gray stroke and fill, a width of 1,
-            // flat caps, miter joins, a miter limit of 10 and no dash, so that WriteChanges emits
+            // flat caps, miter joins, a miter limit of 10 and no dash, so that TestProcess emits
             // an operator only when a pen or brush moves away from these values.
             this._strokeColorSpace = new PdfGrayColorSpace();
             this._strokeColorSpaceId = "/DeviceGray";
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Graphics
             this._lineCap = PdfLineCap.Flat;
             this._lineJoin = PdfLineJoin.Miter;
             this._dashPhase = 0.0d;
-            // A null dash pattern means a solid line; WriteChanges compares against this
+            // A null dash pattern means a solid line; TestProcess compares against this
             // reference, so a pen whose pattern is also null writes no dash operator.
             this._dashPattern = null;
             this._miterLimit = 10.0d;
@@ -117,13 +117,13 @@ namespace Mivoza.Pdf.Graphics
 
             this._cDepth = source.ClipDepth;
             this._blendMode = source.BlendMode;
-            this._softClipName = source.SoftClipName;
+            this._softClipName = source.SaveDevice;
             this._activeClipMask = source._activeClipMask;
         }
         #endregion
 
         #region Public members
-        internal PdfPathVisualObject ActiveClipMask
+        internal PdfPathVisualObject EditBookmark
         {
             get {
                 return this._activeClipMask;
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal string SoftClipName
+        internal string SaveDevice
         {
             get {
                 return this._softClipName; }
@@ -548,7 +548,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Writes the stroke color and line settings of the given pen where they differ from the current state.
         /// </summary>
-        internal void WriteChanges(Stream stream, PdfPen activePenBase, PdfContentStreamContainer content)
+        internal void TestProcess(Stream stream, PdfPen activePenBase, PdfContentStreamContainer content)
         {
 
             // A null pen changes nothing; neither color nor line settings are written.
@@ -658,7 +658,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Writes the fill color of the given brush where it differs from the current state.
         /// </summary>
-        internal void WriteChanges(Stream stream, PdfBrush activeBrush, PdfContentStreamContainer content)
+        internal void TestProcess(Stream stream, PdfBrush activeBrush, PdfContentStreamContainer content)
         {
             // A brush with no color leaves the fill state untouched.
             if (activeBrush == null || activeBrush.Color == null)
@@ -727,7 +727,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// returns font name without sub-type prefix
         /// </summary>
-        internal string GetFontName()
+        internal string ClearEditor()
         {
             // The method returns an empty string when no font is set or the dictionary has no
             // BaseFont entry.

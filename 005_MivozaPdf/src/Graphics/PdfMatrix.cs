@@ -695,7 +695,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal double CalculateRotation()
+        internal double OrderProcess()
         {
             // Returns radians, measured as the direction of the transformed x axis.
             return Math.Atan2(m12, m11);
@@ -710,7 +710,7 @@ namespace Mivoza.Pdf.Graphics
             var sourceVector = new[] { new PdfPoint(1, 1) };
             var transformedVector = new[] { new PdfPoint(1, 1) };
 
-            double rotation = CalculateRotation() * 180 / Math.PI;
+            double rotation = OrderProcess() * 180 / Math.PI;
 
             var rotatingMatrix = new PdfMatrix();
             // Casting to float drops some precision from the angle.
@@ -741,9 +741,9 @@ namespace Mivoza.Pdf.Graphics
 
         #endregion BoundingBoxToRotationAngle
 
-        #region FixBoundingBoxToVisibleSize
+        #region InsertActivity
 
-        internal PdfPoint FixBoundingBoxToVisibleSize()
+        internal PdfPoint InsertActivity()
         {
             double xnorm;
             double ynorm;
@@ -765,7 +765,7 @@ namespace Mivoza.Pdf.Graphics
             return new PdfPoint(xnorm, ynorm);
         }
 
-        #endregion FixBoundingBoxToVisibleSize
+        #endregion InsertActivity
 
         #region ApplyTransform(PdfPoint point)
 

@@ -33,19 +33,19 @@ namespace Mivoza.Pdf.Graphics
             FileInfo.NavigateClient(suffixStream.InternalStream, " Q\n");
         }
 
-        internal PdfCosStream PrefixStream
+        internal PdfCosStream LoadSolution
         {
             get { return prefixStream; }
             set { prefixStream = value; }
         }
 
-        internal PdfCosStream SuffixStream
+        internal PdfCosStream NavigateTreeNode
         {
             get { return suffixStream; }
             set { suffixStream = value; }
         }
 
-        internal void InitializePrefix(PdfStandardRectangle cropBox)
+        internal void RegisterBookmark(PdfStandardRectangle cropBox)
         {
             // The stream is reset so that repeated calls rewrite the prefix instead of appending
             // to it.

@@ -23,11 +23,11 @@ namespace Mivoza.Pdf.Graphics
 
 		void Initialize(Stream stream)
 		{
-			PngDecoder pngDecoder = new PngDecoder();
+			LineContext pngDecoder = new LineContext();
 
-			pngDecoder.Initialize(stream);
+			pngDecoder.CheckQueue(stream);
 
-			this.m_imageDictionary = pngDecoder.CreatePdfImage();
+			this.m_imageDictionary = pngDecoder.OrderProcess();
 			// The "N" format gives 32 hex digits with no dashes; upper-casing them yields a name
 			// that is unique for each instance.
 			string imageName = Guid.NewGuid().ToString("N").ToUpper();
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Graphics
 			// are still given distinct names.
 			this.m_imageDictionary[PdfNames.Name] = new PdfCosName("/Image_" + imageName);
 
-			// This must run after CreatePdfImage, because that call supplies the /ColorSpace entry
+			// This must run after OrderProcess, because that call supplies the /ColorSpace entry
 			// read here.
 			this.colorSpace = PdfColorSpace.CreateFromCosColorSpace(this.m_imageDictionary[PdfNames.ColorSpace]);
 		}
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return this.m_imageDictionary.GetKeyValueAsInt("/Width", 0);
+				return this.m_imageDictionary.SaveDevice("/Width", 0);
 			}
 			set
 			{
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return this.m_imageDictionary.GetKeyValueAsInt("/Height", 0);
+				return this.m_imageDictionary.SaveDevice("/Height", 0);
 			}
 			set
 			{

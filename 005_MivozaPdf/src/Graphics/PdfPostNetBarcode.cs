@@ -32,19 +32,19 @@ namespace Mivoza.Pdf.Graphics
 			allowedSymbols = "0123456789";
 			requiredLength = new int[] {5, 9, 11};
 
-			barPatterns['0'] = new PostalBarcodeCharacter('0', 0, new byte[] { 2, 2, 1, 1, 1 });
-			barPatterns['1'] = new PostalBarcodeCharacter('1', 1, new byte[] { 1, 1, 1, 2, 2 });
-			barPatterns['2'] = new PostalBarcodeCharacter('2', 2, new byte[] { 1, 1, 2, 1, 2 });
-			barPatterns['3'] = new PostalBarcodeCharacter('3', 3, new byte[] { 1, 1, 2, 2, 1 });
-			barPatterns['4'] = new PostalBarcodeCharacter('4', 4, new byte[] { 1, 2, 1, 1, 2 });
-			barPatterns['5'] = new PostalBarcodeCharacter('5', 5, new byte[] { 1, 2, 1, 2, 1 });
-			barPatterns['6'] = new PostalBarcodeCharacter('6', 6, new byte[] { 1, 2, 2, 1, 1 });
-			barPatterns['7'] = new PostalBarcodeCharacter('7', 7, new byte[] { 2, 1, 1, 1, 2 });
-			barPatterns['8'] = new PostalBarcodeCharacter('8', 8, new byte[] { 2, 1, 1, 2, 1 });
-			barPatterns['9'] = new PostalBarcodeCharacter('9', 9, new byte[] { 2, 1, 2, 1, 1 });
+			previousUrl['0'] = new PostalBarcodeCharacter('0', 0, new byte[] { 2, 2, 1, 1, 1 });
+			previousUrl['1'] = new PostalBarcodeCharacter('1', 1, new byte[] { 1, 1, 1, 2, 2 });
+			previousUrl['2'] = new PostalBarcodeCharacter('2', 2, new byte[] { 1, 1, 2, 1, 2 });
+			previousUrl['3'] = new PostalBarcodeCharacter('3', 3, new byte[] { 1, 1, 2, 2, 1 });
+			previousUrl['4'] = new PostalBarcodeCharacter('4', 4, new byte[] { 1, 2, 1, 1, 2 });
+			previousUrl['5'] = new PostalBarcodeCharacter('5', 5, new byte[] { 1, 2, 1, 2, 1 });
+			previousUrl['6'] = new PostalBarcodeCharacter('6', 6, new byte[] { 1, 2, 2, 1, 1 });
+			previousUrl['7'] = new PostalBarcodeCharacter('7', 7, new byte[] { 2, 1, 1, 1, 2 });
+			previousUrl['8'] = new PostalBarcodeCharacter('8', 8, new byte[] { 2, 1, 1, 2, 1 });
+			previousUrl['9'] = new PostalBarcodeCharacter('9', 9, new byte[] { 2, 1, 2, 1, 1 });
 
 			// start/stop
-			barPatterns['*'] = new PostalBarcodeCharacter('*', 0, new byte[] { 2 });
+			previousUrl['*'] = new PostalBarcodeCharacter('*', 0, new byte[] { 2 });
 		}
 
 		internal protected override char[] GetCheckSumSymbols()

@@ -51,9 +51,9 @@ namespace Mivoza.Pdf.Graphics
 			{
 				BarcodeCharacter bc;
 
-				bc = barPatterns[dataToEncode[j]];
+				bc = (BarcodeCharacter)previousUrl[dataToEncode[j]];
 
-				weight += (bc.Index * i);
+				weight += (bc.ChangeToolbar * i);
 				i += 1;
 			}
 

@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     // The pattern stores the shading's own object, so later changes to that
                     // shading are seen through this pattern.
-                    patternDictionary[PdfNames.Shading] = shading.ChangeToolbar;
+                    patternDictionary[PdfNames.Shading] = shading.ShadingDictionary;
                 }
                 else
                 {

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public PdfStandardRectangle()
         {
-            // All four values start at zero, and IsEmpty treats an all-zero rectangle as empty.
+            // All four values start at zero, and NavigateClient treats an all-zero rectangle as empty.
             this.rectangle = new PdfCosArray(new double[4]);
         }
 
@@ -367,24 +367,24 @@ namespace Mivoza.Pdf.Graphics
 
         private PdfCosArray rectangle;
 
-        internal PdfCosArray CosArray
+        internal PdfCosArray SplitPage
         {
             get { return rectangle; }
             set { rectangle = value; }
         }
 
-        internal double[] ToArray()
+        internal double[] PrintServer()
         {
             return rectangle.SplitPciture();
         }
 
-        internal bool IsEmpty
+        internal bool NavigateClient
         {
             // A null array, or one whose four coordinates are all zero, counts as empty.
             get { return rectangle == null || (LLX == 0 && LLY == 0 && URX == 0 && URY == 0); }
         }
 
-        internal PdfPoint[] MapPoints(PdfPoint[] points)
+        internal PdfPoint[] OrderDrive(PdfPoint[] points)
         {
             // Only the lower-left and upper-right corners are passed along with the points.
             var corners = new[] { new PdfPoint(LLX, LLY), new PdfPoint(URX, URY) };

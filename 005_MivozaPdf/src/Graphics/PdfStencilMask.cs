@@ -1,5 +1,6 @@
 using System;
 
+using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 
 namespace Mivoza.Pdf.Graphics

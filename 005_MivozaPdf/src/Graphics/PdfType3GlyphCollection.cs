@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 
 namespace Mivoza.Pdf.Graphics

@@ -37,10 +37,10 @@ namespace Mivoza.Pdf.Graphics
 			intercharacterGapSize = 0d;
 
 			// Bar and space widths alternate, so patterns have odd lengths.
-			barPatterns['A'] = new BarcodeCharacter('A', 0, new byte[] { 1, 1, 1, 5, 1, 5, 1, 1, 1 });
-			barPatterns['B'] = new BarcodeCharacter('B', 1, new byte[] { 1, 3, 1, 1, 1, 3, 1, 1, 1, 3, 1 });
-			barPatterns['C'] = new BarcodeCharacter('C', 2, new byte[] { 1, 1, 1, 3, 1, 3, 1, 3, 1, 1, 1 });
-			barPatterns['D'] = new BarcodeCharacter('D', 3, new byte[] { 1, 1, 1, 1, 1, 3, 1, 3, 1, 1, 1, 1, 1 });
+			previousUrl['A'] = new BarcodeCharacter('A', 0, new byte[] { 1, 1, 1, 5, 1, 5, 1, 1, 1 });
+			previousUrl['B'] = new BarcodeCharacter('B', 1, new byte[] { 1, 3, 1, 1, 1, 3, 1, 1, 1, 3, 1 });
+			previousUrl['C'] = new BarcodeCharacter('C', 2, new byte[] { 1, 1, 1, 3, 1, 3, 1, 3, 1, 1, 1 });
+			previousUrl['D'] = new BarcodeCharacter('D', 3, new byte[] { 1, 1, 1, 1, 1, 3, 1, 3, 1, 1, 1, 1, 1 });
 		}
 	}
 }

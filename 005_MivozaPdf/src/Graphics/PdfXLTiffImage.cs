@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Graphics
 			get
 			{
 				// A missing /Width reads as 0, never as an exception.
-				return this.m_imageDictionary.GetKeyValueAsInt("/Width", 0);
+				return this.m_imageDictionary.SaveDevice("/Width", 0);
 			}
 			set
 			{
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return this.m_imageDictionary.GetKeyValueAsInt("/Height", 0);
+				return this.m_imageDictionary.SaveDevice("/Height", 0);
 			}
 			set
 			{

@@ -8,6 +8,10 @@ namespace Mivoza.Pdf.Pcl
 		activeValues = 2,
 		lastUri,
 		activeGenerator,
-		nameCollection
+		nameCollection,
+
+		// TIFF field types.
+		Short = lastUri,
+		Long = activeGenerator,
 	}
 }

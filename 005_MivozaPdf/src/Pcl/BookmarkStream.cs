@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Pcl
 		/// Gets or sets a value indicating whether Bates number content is filtered out.
 		/// </summary>
 		/// 
-		internal bool SelBuffer
+		internal bool SplitPciture
 		{
 			get
 			{
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Pcl
 		/// Gets or sets output stream.
 		/// </summary>
 		/// 
-		internal PdfBlockStream OperatorQueue
+		internal PdfBlockStream FindDisk
 		{
 			get
 			{
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Pcl
 		/// Gets collected Bates numbers.
 		/// </summary>
 		/// 
-		internal List<String> DispResults
+		internal List<String> QuoteVector
 		{
 			get
 			{
@@ -89,8 +89,8 @@ namespace Mivoza.Pdf.Pcl
 
 		/// <summary>
 		/// Routes each operator either to stripping mode, which copies everything except
-		/// Bates-marked content to OperatorQueue, or to collecting mode, which gathers Bates values
-		/// into DispResults.
+		/// Bates-marked content to FindDisk, or to collecting mode, which gathers Bates values
+		/// into QuoteVector.
 		/// </summary>
 		public override void HandleOperator(PdfContentStreamOperatorType op, double[] doubleOperands, List<PdfCosObject> objectOperands)
 		{
@@ -130,13 +130,13 @@ namespace Mivoza.Pdf.Pcl
 						// is left as it was found.
 						xobjectStream[PdfNames.Parent] = context as PdfCosDictionary;
 						formParser.Context = xobjectStream;
-						formParser.SelBuffer = m_isSelPath;
+						formParser.SplitPciture = m_isSelPath;
 						formParser.ParseContent(xobjectStream.DecodedStream, false, true);
 						xobjectStream[PdfNames.Parent] = null;
 
-						for (int i = 0; i < formParser.DispResults.Count; i++)
+						for (int i = 0; i < formParser.QuoteVector.Count; i++)
 						{
-							m_results.Add(formParser.DispResults[i]);
+							m_results.Add(formParser.QuoteVector[i]);
 						}
 					}
 				}

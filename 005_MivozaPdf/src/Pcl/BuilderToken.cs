@@ -23,6 +23,9 @@ namespace Mivoza.Pdf.Pcl
 		valuesCollection,
 		variableCache = 8,
 		currentUrl = 9,
-		outputPosition = 9
+		outputPosition = 9,
+
+		// Compression levels by number.
+		Level8 = variableCache,
 	}
 }

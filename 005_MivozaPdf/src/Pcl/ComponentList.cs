@@ -17,6 +17,15 @@ namespace Mivoza.Pdf.Pcl
 		/// These two explicit values sit far outside the 1 to 8 run above.
 		/// </summary>
 		parentUri = 0x80b2,
-		currentOutput = 0x8005
+		currentOutput = 0x8005,
+
+		// TIFF compression schemes.
+		None = activeValues,
+		CcittRle = lastUri,
+		CcittGroup3 = activeGenerator,
+		CcittGroup4 = nameCollection,
+		Lzw = activePath,
+		AdobeDeflate = rootOutput,
+		Deflate = parentUri,
 	}
 }

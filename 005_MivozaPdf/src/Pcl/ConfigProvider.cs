@@ -84,6 +84,24 @@ namespace Mivoza.Pdf.Pcl
 		activeNames = 0x212,
 		windowSet = 0x213,
 		managerSet = 0x214,
-		currentSyncObject = 0x8298
+		currentSyncObject = 0x8298,
+
+		// TIFF tags.
+		ImageWidth = activeGenerator,
+		ImageLength = nameCollection,
+		BitsPerSample = activePath,
+		Compression = optionsDisposed,
+		PhotometricInterpretation = nextMessage,
+		FillOrder = valuesCollection,
+		StripOffsets = messageHeader,
+		RowsPerStrip = pathAvailable,
+		StripByteCounts = reasonInitialized,
+		T4Options = managerToken,
+		Predictor = lineLength,
+		ColorMap = colorInitialized,
+		TileWidth = outputLength,
+		TileOffsets = rootFilter,
+		TileByteCounts = cancelAvailable,
+		ExtraSamples = containerEnabled,
 	}
 }

@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Pcl {
 
 				return OrderProcess(aValue2);
 			}
-			catch (HostProtectionException) {
+			catch (System.Security.SecurityException) {
 
 				return InsertActivity(0x61, aValue2);
 			}

@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Pcl
 			securityHandler = new RegistryTree();
 		}
 
-		internal Mivoza.Pdf.Core.PdfStream Stream
+		internal Mivoza.Pdf.Core.PdfStream NavigateClient
 		{
 			get
 			{
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal IconContext Tokenizer
+		internal IconContext OrderDrive
 		{
 			get
 			{
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal Mivoza.Pdf.Core.Security.PdfSecurityHandler SecurityHandler
+		internal Mivoza.Pdf.Core.Security.PdfSecurityHandler ChangeToolbar
 		{
 			get
 			{
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal Mivoza.Pdf.Core.Cos.PdfCosArray ParseArray(byte[] parsingBuffer, long objectNumber, int generationNumber)
+		internal Mivoza.Pdf.Core.Cos.PdfCosArray InsertClient(byte[] parsingBuffer, long objectNumber, int generationNumber)
 		{
 			int num = 0;
 			int num2 = 0;
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Pcl
 				{
 					// Nested arrays recurse with the same object and generation numbers, so
 					// strings at any depth are decrypted with the enclosing object's key.
-					Mivoza.Pdf.Core.Cos.PdfCosArray pdfCosArray2 = ParseArray(parsingBuffer, objectNumber, generationNumber);
+					Mivoza.Pdf.Core.Cos.PdfCosArray pdfCosArray2 = InsertClient(parsingBuffer, objectNumber, generationNumber);
 					if (pdfCosArray2 == null)
 					{
 						return null;
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.Pcl
 				}
 				case StubFactory.parentGenerator:
 				{
-					Mivoza.Pdf.Core.Cos.PdfCosDictionary pdfCosDictionary = ParseDictionary(parsingBuffer, objectNumber, generationNumber);
+					Mivoza.Pdf.Core.Cos.PdfCosDictionary pdfCosDictionary = CheckQueue(parsingBuffer, objectNumber, generationNumber);
 					if (pdfCosDictionary == null)
 					{
 						return null;
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal Mivoza.Pdf.Core.Cos.PdfCosDictionary ParseDictionary(byte[] parsingBuffer, long objectNumber, int generationNumber)
+		internal Mivoza.Pdf.Core.Cos.PdfCosDictionary CheckQueue(byte[] parsingBuffer, long objectNumber, int generationNumber)
 		{
 			// The helper returns null on malformed input; that null is handed straight to the
 			// dictionary constructor.
@@ -248,14 +248,14 @@ namespace Mivoza.Pdf.Pcl
 					switch (token)
 					{
 					case StubFactory.pathAvailable:
-						pdfCosObject = ParseArray(parsingBuffer, objectNumber, generationNumber);
+						pdfCosObject = InsertClient(parsingBuffer, objectNumber, generationNumber);
 						if (pdfCosObject == null)
 						{
 							return null;
 						}
 						break;
 					case StubFactory.parentGenerator:
-						pdfCosObject = ParseDictionary(parsingBuffer, objectNumber, generationNumber);
+						pdfCosObject = CheckQueue(parsingBuffer, objectNumber, generationNumber);
 						if (pdfCosObject == null)
 						{
 							return null;
@@ -344,7 +344,7 @@ namespace Mivoza.Pdf.Pcl
 		/// Parses a single value without an "n g obj" header. Nested content uses object number 0
 		/// and strings are not decrypted, unlike ParseObject.
 		/// </summary>
-		internal Mivoza.Pdf.Core.Cos.PdfCosObject ParseReferenceObject(byte[] parsingBuffer, int generationNumber)
+		internal Mivoza.Pdf.Core.Cos.PdfCosObject RegisterXmlFile(byte[] parsingBuffer, int generationNumber)
 		{
 			StubFactory token;
 			Mivoza.Pdf.Core.Cos.PdfCosObject result = null;
@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.Pcl
 			switch (token)
 			{
 			case StubFactory.pathAvailable:
-				result = ParseArray(parsingBuffer, 0L, 0);
+				result = InsertClient(parsingBuffer, 0L, 0);
 				if (result == null)
 				{
 					return null;
@@ -403,7 +403,7 @@ namespace Mivoza.Pdf.Pcl
 		/// Expects "objNum genNum obj" followed by a value, then optionally "stream" data; any
 		/// deviation returns null.
 		/// </summary>
-		internal Mivoza.Pdf.Core.Cos.PdfCosObject ParseObject(byte[] parsingBuffer)
+		internal Mivoza.Pdf.Core.Cos.PdfCosObject InsertActivity(byte[] parsingBuffer)
 		{
 			Mivoza.Pdf.Core.Cos.PdfCosObject pdfCosObject = null;
 			long num = 0L;
@@ -452,14 +452,14 @@ namespace Mivoza.Pdf.Pcl
 			switch (token)
 			{
 			case StubFactory.pathAvailable:
-				pdfCosObject = ParseArray(parsingBuffer, num, num2);
+				pdfCosObject = InsertClient(parsingBuffer, num, num2);
 				if (pdfCosObject == null)
 				{
 					return null;
 				}
 				break;
 			case StubFactory.parentGenerator:
-				pdfCosObject = ParseDictionary(parsingBuffer, num, num2);
+				pdfCosObject = CheckQueue(parsingBuffer, num, num2);
 				if (pdfCosObject == null)
 				{
 					return null;
@@ -569,7 +569,7 @@ namespace Mivoza.Pdf.Pcl
 				num5 = (pdfCosObject as Mivoza.Pdf.Core.Cos.PdfCosDictionary).SaveDevice("/Length", -1);
 				if (num5 >= 0)
 				{
-					blockStream = ReadStreamData(num5, (int)num, num2, securityHandler, parsingBuffer);
+					blockStream = ReplaceDatabase(num5, (int)num, num2, securityHandler, parsingBuffer);
 				}
 			}
 			else if (token == StubFactory.rootOutput)
@@ -608,7 +608,7 @@ namespace Mivoza.Pdf.Pcl
 		/// Reads exactly length bytes in chunks no larger than the parsing buffer, reusing it as
 		/// scratch space, then decrypts the whole stream with the object's key.
 		/// </summary>
-		internal Mivoza.Pdf.Core.PdfBlockStream ReadStreamData(int length, int objectNumber, int generationNumber, Mivoza.Pdf.Core.Security.PdfSecurityHandler securityHandler, byte[] parsingBuffer)
+		internal Mivoza.Pdf.Core.PdfBlockStream ReplaceDatabase(int length, int objectNumber, int generationNumber, Mivoza.Pdf.Core.Security.PdfSecurityHandler securityHandler, byte[] parsingBuffer)
 		{
 			int num = 0;
 			int num2 = 0;

@@ -2,7 +2,6 @@ using System;
 using Mivoza.Pdf.Actions;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
-using Mivoza.Pdf.IO;
 using Mivoza.Pdf.Annotations;
 
 namespace Mivoza.Pdf.Pcl

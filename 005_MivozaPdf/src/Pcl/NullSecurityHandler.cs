@@ -9,9 +9,9 @@ namespace Mivoza.Pdf.Pcl
     /// Handler for unencrypted documents: every call hands the data back unchanged, or copies it
     /// straight across.
     /// </summary>
-    internal class NullSecurityHandler : PdfSecurityHandler
+    internal class RegistryTree : PdfSecurityHandler
     {
-        public NullSecurityHandler()
+        public RegistryTree()
         {
         }
 

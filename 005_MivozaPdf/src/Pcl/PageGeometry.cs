@@ -5,12 +5,12 @@ using Mivoza.Pdf.Graphics;
 
 namespace Mivoza.Pdf.Pcl
 {
-    internal class PageGeometry
+    internal class GroupProvider
     {
         /// <summary>
         /// The crop box is used when present and the media box otherwise.
         /// </summary>
-        internal static PdfPoint ToVisualPoint(PdfPoint point, PdfPage page)
+        internal static PdfPoint Build(PdfPoint point, PdfPage page)
         {
             PdfStandardRectangle pageBox = page.CropBox;
 
@@ -18,9 +18,9 @@ namespace Mivoza.Pdf.Pcl
             {
                 pageBox = page.MediaBox;
             }
-            PdfPoint visualPoint = new PdfPoint(point.activeValues, point.lastUri);
+            PdfPoint visualPoint = new PdfPoint(point.X, point.Y);
             // The copy is converted in place, which leaves the caller's point unchanged.
-            ToVisualPoint(visualPoint, pageBox.LLX, pageBox.LLY, pageBox.URX, pageBox.URY, page.Rotation);
+            Build(visualPoint, pageBox.LLX, pageBox.LLY, pageBox.URX, pageBox.URY, page.Rotation);
             return visualPoint;
         }
 
@@ -29,42 +29,42 @@ namespace Mivoza.Pdf.Pcl
         /// (top-left origin after page rotation), overwriting the point. Rotations other than the
         /// listed multiples of 90 yield (0, 0).
         /// </summary>
-        internal static void ToVisualPoint(PdfPoint point, double llx, double lly, double urx, double ury, int rotation)
+        internal static void Build(PdfPoint point, double llx, double lly, double urx, double ury, int rotation)
         {
             double x = 0.0;
             double y = 0.0;
             switch (rotation)
             {
                 case 0:
-                    x = point.activeValues - llx;
+                    x = point.X - llx;
                     // With no rotation, a point at the top of the box (y = ury) maps to visual y =
                     // 0.
-                    y = ury - point.lastUri;
+                    y = ury - point.Y;
                     break;
 
                 case 90:
                 case -270:
-                    x = point.lastUri - lly;
-                    y = point.activeValues - llx;
+                    x = point.Y - lly;
+                    y = point.X - llx;
                     break;
 
                 case 270:
                 case -90:
-                    x = ury - point.lastUri;
-                    y = urx - point.activeValues;
+                    x = ury - point.Y;
+                    y = urx - point.X;
                     break;
 
                 case 180:
                 case -180:
-                    x = urx - point.activeValues;
-                    y = point.lastUri - lly;
+                    x = urx - point.X;
+                    y = point.Y - lly;
                     break;
             }
-            point.activeValues = x;
-            point.lastUri = y;
+            point.X = x;
+            point.Y = y;
         }
 
-        internal static PdfPoint ToStandardPoint(PdfPoint point, PdfPage page)
+        internal static PdfPoint SplitPage(PdfPoint point, PdfPage page)
         {
             PdfStandardRectangle pageBox = page.CropBox;
 
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Pcl
             double urx = pageBox.URX;
             double ury = pageBox.URY;
             int rotation = page.Rotation;
-            PdfPoint result = ToStandardPoint(point, llx, lly, urx, ury, rotation);
+            PdfPoint result = SplitPage(point, llx, lly, urx, ury, rotation);
             return result;
         }
 
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Pcl
         /// This is the inverse of ToVisualPoint for the same box and rotation. Unlisted rotations
         /// yield (0, 0).
         /// </summary>
-        internal static PdfPoint ToStandardPoint(PdfPoint point, double llx, double lly, double urx, double ury, int rotation)
+        internal static PdfPoint SplitPage(PdfPoint point, double llx, double lly, double urx, double ury, int rotation)
         {
             double x = 0.0;
             double y = 0.0;
@@ -118,12 +118,12 @@ namespace Mivoza.Pdf.Pcl
             return result;
         }
 
-        internal static PdfVisualRectangle ToVisualRectangle(PdfStandardRectangle rectangle, PdfPage page)
+        internal static PdfVisualRectangle PrintServer(PdfStandardRectangle rectangle, PdfPage page)
         {
             PdfPoint lowerLeft = rectangle.LL;
-            PdfPoint visualLowerLeft = PageGeometry.ToVisualPoint(lowerLeft, page);
+            PdfPoint visualLowerLeft = GroupProvider.Build(lowerLeft, page);
             PdfPoint upperRight = rectangle.UR;
-            PdfPoint visualUpperRight = PageGeometry.ToVisualPoint(upperRight, page);
+            PdfPoint visualUpperRight = GroupProvider.Build(upperRight, page);
             // After rotation the corners may swap, so the minimum and absolute difference give a
             // normalized rectangle.
             double left = Math.Min(visualLowerLeft.X, visualUpperRight.X);
@@ -134,12 +134,12 @@ namespace Mivoza.Pdf.Pcl
             return result;
         }
 
-        internal static PdfStandardRectangle ToStandardRectangle(PdfVisualRectangle rectangle, PdfPage page)
+        internal static PdfStandardRectangle NavigateClient(PdfVisualRectangle rectangle, PdfPage page)
         {
             PdfPoint topLeft = new PdfPoint(rectangle.Left, rectangle.Top);
-            PdfPoint standardTopLeft = PageGeometry.ToStandardPoint(topLeft, page);
+            PdfPoint standardTopLeft = GroupProvider.SplitPage(topLeft, page);
             PdfPoint bottomRight = new PdfPoint(rectangle.Left + rectangle.Width, rectangle.Top + rectangle.Height);
-            PdfPoint standardBottomRight = PageGeometry.ToStandardPoint(bottomRight, page);
+            PdfPoint standardBottomRight = GroupProvider.SplitPage(bottomRight, page);
             PdfStandardRectangle result = new PdfStandardRectangle(standardTopLeft.X, standardTopLeft.Y, standardBottomRight.X, standardBottomRight.Y);
             return result;
         }
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Pcl
         /// XObjects. The /SubsetInProgress marker stops endless recursion when forms share or cycle
         /// back to the same resources.
         /// </summary>
-        internal static void EmbedFontSubsets(PdfCosDictionary resources)
+        internal static void OrderDrive(PdfCosDictionary resources)
         {
             if (resources["/SubsetInProgress"] != null)
             {
@@ -244,7 +244,7 @@ namespace Mivoza.Pdf.Pcl
                             PdfCosDictionary formResources = xObject[PdfNames.Resources] as PdfCosDictionary;
                             if (formResources != null)
                             {
-                                PageGeometry.EmbedFontSubsets(formResources);
+                                GroupProvider.OrderDrive(formResources);
                             }
                         }
                     }
@@ -259,23 +259,23 @@ namespace Mivoza.Pdf.Pcl
         /// Builds a new resource dictionary with entries from first and then second. On a name
         /// clash the entry from second wins.
         /// </summary>
-        internal static PdfCosDictionary MergeResources(PdfCosDictionary first, PdfCosDictionary second)
+        internal static PdfCosDictionary ChangeToolbar(PdfCosDictionary first, PdfCosDictionary second)
         {
             PdfCosDictionary dest = new PdfCosDictionary();
-            PageGeometry.MergeResourceCategory("/Font", dest, first);
-            PageGeometry.MergeResourceCategory("/XObject", dest, first);
-            PageGeometry.MergeResourceCategory("/ExtGState", dest, first);
-            PageGeometry.MergeResourceCategory("/Shading", dest, first);
-            PageGeometry.MergeResourceCategory("/Pattern", dest, first);
-            PageGeometry.MergeResourceCategory("/Properties", dest, first);
-            PageGeometry.MergeResourceCategory("/ColorSpace", dest, first);
-            PageGeometry.MergeResourceCategory("/Font", dest, second);
-            PageGeometry.MergeResourceCategory("/XObject", dest, second);
-            PageGeometry.MergeResourceCategory("/ExtGState", dest, second);
-            PageGeometry.MergeResourceCategory("/Shading", dest, second);
-            PageGeometry.MergeResourceCategory("/Pattern", dest, second);
-            PageGeometry.MergeResourceCategory("/Properties", dest, second);
-            PageGeometry.MergeResourceCategory("/ColorSpace", dest, second);
+            GroupProvider.MergeResourceCategory("/Font", dest, first);
+            GroupProvider.MergeResourceCategory("/XObject", dest, first);
+            GroupProvider.MergeResourceCategory("/ExtGState", dest, first);
+            GroupProvider.MergeResourceCategory("/Shading", dest, first);
+            GroupProvider.MergeResourceCategory("/Pattern", dest, first);
+            GroupProvider.MergeResourceCategory("/Properties", dest, first);
+            GroupProvider.MergeResourceCategory("/ColorSpace", dest, first);
+            GroupProvider.MergeResourceCategory("/Font", dest, second);
+            GroupProvider.MergeResourceCategory("/XObject", dest, second);
+            GroupProvider.MergeResourceCategory("/ExtGState", dest, second);
+            GroupProvider.MergeResourceCategory("/Shading", dest, second);
+            GroupProvider.MergeResourceCategory("/Pattern", dest, second);
+            GroupProvider.MergeResourceCategory("/Properties", dest, second);
+            GroupProvider.MergeResourceCategory("/ColorSpace", dest, second);
             PdfCosArray procSet = new PdfCosArray();
             procSet.Add(new PdfCosName("/Pdf"));
             procSet.Add(new PdfCosName("/Text"));
@@ -317,7 +317,7 @@ namespace Mivoza.Pdf.Pcl
         /// Looks up a key on a page tree node and then up its /Parent chain. A node that is its own
         /// parent ends the search with null, but longer cycles are not detected.
         /// </summary>
-        internal static PdfCosObject GetInheritedValue(PdfCosDictionary node, PdfCosName key)
+        internal static PdfCosObject InsertClient(PdfCosDictionary node, PdfCosName key)
         {
             PdfCosDictionary parent = null;
             PdfCosObject value = node[key];

@@ -6,6 +6,10 @@ namespace Mivoza.Pdf.Pcl
 		/// Implicit values 0 and 1.
 		/// </summary>
 		activeValues,
-		lastUri
+		lastUri,
+
+		// Codec directions.
+		Compress = activeValues,
+		Decompress = lastUri,
 	}
 }

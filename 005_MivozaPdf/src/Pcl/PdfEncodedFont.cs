@@ -3,7 +3,6 @@ using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Core;
 using System.Text;
 using Mivoza.Pdf.Core.Encodings;
-using Mivoza.Pdf.Core.OpenType;
 using System.Globalization;
 using Mivoza.Pdf.Graphics;
 namespace Mivoza.Pdf.Pcl
@@ -11,44 +10,44 @@ namespace Mivoza.Pdf.Pcl
     /// <summary>
     /// Represents a standard font without embedded font data.
     /// </summary>
-    internal class PdfEncodedFont : PdfFont
+    internal class XmlFileResolver : PdfFont
     {
-        private PdfStandardCidFontFace fontFace;
+        private PathTable fontFace;
 
         /// <summary>
         /// Standard face values are assumed to sit 100 above the matching CID face values.
         /// </summary>
-        internal PdfEncodedFont(PdfStandardFontFace fontFace, double size)
+        internal XmlFileResolver(PdfStandardFontFace fontFace, double size)
         {
             int fontNameIndex = (int)fontFace;
-            this.fontFace = (PdfStandardCidFontFace)(fontNameIndex - 100);
+            this.fontFace = (PathTable)(fontNameIndex - 100);
             this.Size = size;
             // The dictionary must exist before LoadFontMetrics, which reads it.
-            this.FontDictionary = BuildFontProgram();
+            this.EnableEmulator = BuildFontProgram();
             LoadFontMetrics();
         }
 
 
 
-        internal PdfEncodedFont(PdfStandardCidFontFace fontFace, double size)
+        internal XmlFileResolver(PathTable fontFace, double size)
         {
             this.fontFace = fontFace;
             this.Size = size;            
-            this.FontDictionary = BuildFontProgram();
+            this.EnableEmulator = BuildFontProgram();
             LoadFontMetrics();
         }
 
         /// <summary>
-        /// fontFace stays at its default here, so LineHeight uses table row 0 no matter what the
+        /// fontFace stays at its default here, so LoadSolution uses table row 0 no matter what the
         /// dictionary describes.
         /// </summary>
-        internal PdfEncodedFont(PdfCosDictionary fontDictionary)
+        internal XmlFileResolver(PdfCosDictionary fontDictionary)
         {
-            this.FontDictionary = fontDictionary;
+            this.EnableEmulator = fontDictionary;
             LoadFontMetrics();
         }
 
-        internal PdfStandardCidFontFace FontFace
+        internal PathTable FontFace
         {
             get { return this.fontFace; }
             // Rebuilds the dictionary, but fontMetrics keeps the values of the previous face.
@@ -57,22 +56,22 @@ namespace Mivoza.Pdf.Pcl
                 if (value != this.fontFace)
                 {
                     this.fontFace = value;
-                    FontDictionary = BuildFontProgram();
+                    EnableEmulator = BuildFontProgram();
                     
                 }
             }
         }
 
-        internal override double GetCharWidth(char ch)
+        internal override double ChangeDatabase(char ch)
         {
-            return GetGlyphUnitsCharWidth(ch);
+            return ReplaceOptions(ch);
         }
 
         /// <summary>
         /// Fixed metrics: codes below 256 are half width (500 units) and all others are full width
         /// (1000), matching DW 1000.
         /// </summary>
-        internal double GetGlyphUnitsCharWidth(char ch)
+        internal double ReplaceOptions(char ch)
         {
             if (ch < 256)
                 return 500.0;
@@ -142,11 +141,11 @@ namespace Mivoza.Pdf.Pcl
         {
             // Throws if /DescendantFonts or its first entry or /FontDescriptor is missing. The
             // chain assumes a valid Type0 CID font.
-            PdfCosArray descendantFonts = this.FontDictionary[PdfNames.DescendantFonts] as PdfCosArray;
+            PdfCosArray descendantFonts = this.EnableEmulator[PdfNames.DescendantFonts] as PdfCosArray;
             PdfCosDictionary descendantFontDict = descendantFonts[0] as PdfCosDictionary;
             PdfCosDictionary fontDesriptor = descendantFontDict[PdfNames.FontDescriptor] as PdfCosDictionary;
             // The default "/" makes a missing name an empty string once the slash is removed.
-            string fontName = fontDesriptor.GetName("/FontName", "/").Substring(1);
+            string fontName = fontDesriptor.TestProcess("/FontName", "/").Substring(1);
             fontName = FontNameHelper.NormalizeName(fontName);
             PdfCosArray fontBBox = fontDesriptor[PdfNames.FontBBox] as PdfCosArray;
 
@@ -181,19 +180,19 @@ namespace Mivoza.Pdf.Pcl
             }
 
 
-            double fontAscent = fontDesriptor.GetNumber("/Ascent", 0.0);
-            double fontDescent = fontDesriptor.GetNumber("/Descent", 0.0);
-            double fontLeading = fontDesriptor.GetNumber("/Leading", 0.0);
-            double fontCapHeight = fontDesriptor.GetNumber("/CapHeight", 0.0);
-            double fontXHeight = fontDesriptor.GetNumber("/XHeight", 0.0);
-            double fontStemV = fontDesriptor.GetNumber("/StemV", 0.0);
-            double fontStemH = fontDesriptor.GetNumber("/StemH", 0.0);
-            double fontAvgWidth = fontDesriptor.GetNumber("/AvgWidth", 0.0);
-            double fontMaxWidth = fontDesriptor.GetNumber("/MaxWidth", 0.0);
-            this.fontMetrics = new PdfFontMetrics(fontName, fontAscent, fontDescent, fontLeading, fontCapHeight, fontXHeight, fontStemV, fontStemH, fontAvgWidth, fontMaxWidth, fontBBox.ToArray());
+            double fontAscent = fontDesriptor.EditBookmark("/Ascent", 0.0);
+            double fontDescent = fontDesriptor.EditBookmark("/Descent", 0.0);
+            double fontLeading = fontDesriptor.EditBookmark("/Leading", 0.0);
+            double fontCapHeight = fontDesriptor.EditBookmark("/CapHeight", 0.0);
+            double fontXHeight = fontDesriptor.EditBookmark("/XHeight", 0.0);
+            double fontStemV = fontDesriptor.EditBookmark("/StemV", 0.0);
+            double fontStemH = fontDesriptor.EditBookmark("/StemH", 0.0);
+            double fontAvgWidth = fontDesriptor.EditBookmark("/AvgWidth", 0.0);
+            double fontMaxWidth = fontDesriptor.EditBookmark("/MaxWidth", 0.0);
+            this.fontMetrics = new PdfFontMetrics(fontName, fontAscent, fontDescent, fontLeading, fontCapHeight, fontXHeight, fontStemV, fontStemH, fontAvgWidth, fontMaxWidth, fontBBox.SplitPciture());
         }
 
-        internal override double LineHeight
+        internal override double LoadSolution
         {
             get
             {
@@ -205,7 +204,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal override double TextLineHeight
+        internal override double NavigateTreeNode
         {
             get
             {
@@ -213,7 +212,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal override bool HasGraphicsOperators
+        internal override bool RegisterBookmark
         {
             get
             {
@@ -249,8 +248,8 @@ namespace Mivoza.Pdf.Pcl
                     break;
                 }
 
-                // Bold or italic extra width is not applied here, unlike GetStringWidth.
-                double currentCharWidth = GetCharWidth(text[index]) * this.Size / 1000.0;
+                // Bold or italic extra width is not applied here, unlike HideActivity.
+                double currentCharWidth = ChangeDatabase(text[index]) * this.Size / 1000.0;
                 if (totalWidth + currentCharWidth > width)
                     break;
 
@@ -297,7 +296,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="text">String to encode.</param>
         /// <returns>Encoded bytes.</returns>
-        internal override byte[] GetEncodedStringHexData(string text)
+        internal override byte[] PublishNode(string text)
         {
             StringBuilder str = new StringBuilder("<");
             for (int i = 0; i < text.Length; i++)
@@ -312,7 +311,7 @@ namespace Mivoza.Pdf.Pcl
             return data;
         }
 
-        internal override byte[] GetEncodedString(string str, double wordSpacing)
+        internal override byte[] HideOptions(string str, double wordSpacing)
         {
             byte[] data = null;
             var numSpaces = 0;
@@ -328,7 +327,7 @@ namespace Mivoza.Pdf.Pcl
             {
                 // Same spreading rule as the base class, but written as hex strings split with
                 // ">-n<" inside the TJ array.
-                var jSize = (1000.0 * (wordSpacing - GetStringWidth(str))) / (double)numSpaces / this.Size;
+                var jSize = (1000.0 * (wordSpacing - HideActivity(str))) / (double)numSpaces / this.Size;
                 justifyString = String.Format(System.Globalization.CultureInfo.InvariantCulture, ">-{0:0.######}<", jSize);
             }
 

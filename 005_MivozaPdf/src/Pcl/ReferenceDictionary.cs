@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Pcl
                         documentId = (idArray[0] as PdfCosString).BinaryValue;
                     }
 
-                    m_securityHandler = PdfStandardSecurityHandler.TestProcess(encryptDictionary, documentId, password);
+                    m_securityHandler = PdfStandardSecurityHandler.Initialize(encryptDictionary, documentId, password);
                     m_streamScanner.ChangeToolbar = m_securityHandler;
                 }
             }
@@ -81,15 +81,15 @@ namespace Mivoza.Pdf.Pcl
                     byte[] userPasswordKey;
                     byte[] ovEntry;
                     byte[] keyValue;
-                    this.m_securityHandler = PdfStandardSecurityHandler.ClearEditor(encryptDictionary, documentId, accessPassword, out authKey, out ownerPasswordKey, out userPasswordKey, out ovEntry, out keyValue);
+                    this.m_securityHandler = PdfStandardSecurityHandler.InitailzeStandardSecurityHandler(encryptDictionary, documentId, accessPassword, out authKey, out ownerPasswordKey, out userPasswordKey, out ovEntry, out keyValue);
                     
                     switch (permissionToModify)
                     {
                         case 1:
-                            authenticationResult = ((PdfStandardSecurityHandler)this.m_securityHandler).EditBookmark(authKey, ownerPasswordKey);
+                            authenticationResult = ((PdfStandardSecurityHandler)this.m_securityHandler).EncryptionAuthorization(authKey, ownerPasswordKey);
                             break;
                         case 2:
-                            authenticationResult = ((PdfStandardSecurityHandler)this.m_securityHandler).SaveDevice(authKey, ownerPasswordKey);
+                            authenticationResult = ((PdfStandardSecurityHandler)this.m_securityHandler).OwnerAuthorization(authKey, ownerPasswordKey);
                             break;
                     };
                 }

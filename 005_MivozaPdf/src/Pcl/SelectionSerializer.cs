@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Pcl
                     {
                         for (int i = 0; i < encodings.Count; i++)
                         {
-                            if (encodingName.Value == encodings[i].HidePage)
+                            if (encodingName.Value == encodings[i].Name)
                             {
                                 this.encoding = encodings[i];
                                 break;

@@ -15,5 +15,12 @@ namespace Mivoza.Pdf.Pcl
         optionsDisposed = 5,
         nextMessage = 6,
         rootOutput = 8,
+
+        // TIFF photometric interpretations.
+        WhiteIsZero = activeValues,
+        BlackIsZero = lastUri,
+        Rgb = activeGenerator,
+        Palette = nameCollection,
+        Separated = optionsDisposed,
     }
 }

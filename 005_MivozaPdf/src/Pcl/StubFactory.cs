@@ -31,5 +31,8 @@ namespace Mivoza.Pdf.Pcl
         urlList = 21,
         previousKeywords = 22,
         rootSession = 23,
+
+        // Token kinds.
+        Number = activeValues,
     }
 }

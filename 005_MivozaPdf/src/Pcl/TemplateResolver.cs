@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Pcl
             cosObject[PdfNames.Type] = PdfNames.Collection;
             // The property setter is used rather than the field, so the root folder also gets
             // written under /Folders.
-            Folders = new PdfPortfolioFolder();
+            InsertActivity = new PdfPortfolioFolder();
         }
 
         internal TemplateResolver(PdfCosDictionary cosObject)
@@ -52,20 +52,20 @@ namespace Mivoza.Pdf.Pcl
             {
                 // A dictionary with no /Folders gets an empty root folder added, which changes the
                 // dictionary being read.
-                Folders = new PdfPortfolioFolder();
+                InsertActivity = new PdfPortfolioFolder();
             }
         }
 
-        internal PdfCosDictionary CosObject { get { return cosObject; } }
+        internal PdfCosDictionary ChangeToolbar { get { return cosObject; } }
 
-        internal PdfPortfolioDisplayMode Display
+        internal PdfPortfolioDisplayMode InsertClient
         {
             get
             {
                 PdfPortfolioDisplayMode display = PdfPortfolioDisplayMode.Details;
 
                 // A missing /View is treated as /D, the details view.
-                string strDisplay = cosObject.GetString("/View", "/D");
+                string strDisplay = cosObject.TestProcess("/View", "/D");
 
                 switch (strDisplay)
                 {
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal PdfPortfolioItem Item
+        internal PdfPortfolioItem CheckQueue
         {
             get
             {
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal PdfPortfolioSortInformation SortInformation
+        internal PdfPortfolioSortInformation OrderProcess
         {
             get
             {
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal PdfPortfolioAttributeDefinitions PortfolioAttributeDefinitions
+        internal PdfPortfolioAttributeDefinitions RegisterXmlFile
         {
             get
             {
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Pcl
                     portfolioAttributeDefinitions = value;
                     if(portfolioAttributeDefinitions != null)
                     {
-                        cosObject[PdfNames.Schema] = portfolioAttributeDefinitions.Portfolio;
+                        cosObject[PdfNames.Schema] = portfolioAttributeDefinitions.PrintServer;
                     }
                     else
                     {
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal PdfPortfolioFolder Folders
+        internal PdfPortfolioFolder InsertActivity
         {
             get
             {

@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Pcl
 
 		#region Properties
 
-		internal Dictionary<ConfigProvider, AssemblyLoader> Entries
+		internal Dictionary<ConfigProvider, AssemblyLoader> HidePage
 		{
 			get
 			{

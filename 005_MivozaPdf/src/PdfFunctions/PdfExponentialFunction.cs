@@ -14,7 +14,7 @@ public class PdfExponentialFunction : PdfFunction
 
     public PdfExponentialFunction()
     {
-        CosFunction[PdfNames.FunctionType] = new PdfCosNumber(2);
+        ChangeToolbar[PdfNames.FunctionType] = new PdfCosNumber(2);
     }
 
     /// <summary>
@@ -28,7 +28,7 @@ public class PdfExponentialFunction : PdfFunction
         Range = new double[8] { 0, 1, 0, 1, 0, 1, 0, 1 };
         Exponent = 1;
         C0 = new double[4];
-        CosFunction[PdfNames.FunctionType] = new PdfCosNumber(2);
+        ChangeToolbar[PdfNames.FunctionType] = new PdfCosNumber(2);
     }
 
     public PdfExponentialFunction(double[] c0, double[] c1, int exponent)
@@ -36,7 +36,7 @@ public class PdfExponentialFunction : PdfFunction
         C0 = c0;
         C1 = c1;
         Exponent = exponent;
-        CosFunction[PdfNames.FunctionType] = new PdfCosNumber(2);
+        ChangeToolbar[PdfNames.FunctionType] = new PdfCosNumber(2);
     }
 
     public double[] C0
@@ -44,7 +44,7 @@ public class PdfExponentialFunction : PdfFunction
         get
         {
             double[] result = null;
-            PdfCosArray pdfCosArray = CosFunction[PdfNames.C0] as PdfCosArray;
+            PdfCosArray pdfCosArray = ChangeToolbar[PdfNames.C0] as PdfCosArray;
             if (pdfCosArray != null)
             {
                 result = pdfCosArray.SplitPciture();
@@ -56,11 +56,11 @@ public class PdfExponentialFunction : PdfFunction
         {
             if (value != null)
             {
-                CosFunction[PdfNames.C0] = new PdfCosArray(value);
+                ChangeToolbar[PdfNames.C0] = new PdfCosArray(value);
             }
             else
             {
-                CosFunction[PdfNames.C0] = null;
+                ChangeToolbar[PdfNames.C0] = null;
             }
         }
     }
@@ -70,7 +70,7 @@ public class PdfExponentialFunction : PdfFunction
         get
         {
             double[] result = null;
-            PdfCosArray pdfCosArray = CosFunction[PdfNames.C1] as PdfCosArray;
+            PdfCosArray pdfCosArray = ChangeToolbar[PdfNames.C1] as PdfCosArray;
             if (pdfCosArray != null)
             {
                 result = pdfCosArray.SplitPciture();
@@ -82,11 +82,11 @@ public class PdfExponentialFunction : PdfFunction
         {
             if (value != null)
             {
-                CosFunction[PdfNames.C1] = new PdfCosArray(value);
+                ChangeToolbar[PdfNames.C1] = new PdfCosArray(value);
             }
             else
             {
-                CosFunction[PdfNames.C1] = null;
+                ChangeToolbar[PdfNames.C1] = null;
             }
         }
     }
@@ -94,17 +94,17 @@ public class PdfExponentialFunction : PdfFunction
     public double Exponent
     {
         // N defaults to 0 when missing, and with x to the power 0 equal to 1 every output is C1.
-        get => CosFunction.EditBookmark("/N", 0);
-        set => CosFunction[PdfNames.N] = new PdfCosNumber(value);
+        get => ChangeToolbar.EditBookmark("/N", 0);
+        set => ChangeToolbar[PdfNames.N] = new PdfCosNumber(value);
     }
 
-    internal override int OutputCount
+    internal override int OrderDrive
     {
         get
         {
             // Without Range the output count comes from the length of C0, then of C1, and is 1
             // when both are missing.
-            int num = base.OutputCount;
+            int num = base.OrderDrive;
             if (num == 0)
             {
                 double[] c = C0;
@@ -126,7 +126,7 @@ public class PdfExponentialFunction : PdfFunction
     [EditorBrowsable(EditorBrowsableState.Never)]
     public override double[] Calculate(double[] input)
     {
-        var psArgsCountOut = OutputCount;
+        var psArgsCountOut = OrderDrive;
         // Missing C0 or C1 fall back to arrays of zeros of the output count.
         var array = C0 ?? new double[psArgsCountOut];
         var array2 = C1 ?? new double[psArgsCountOut];

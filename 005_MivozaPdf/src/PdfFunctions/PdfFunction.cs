@@ -23,13 +23,13 @@ public abstract class PdfFunction
         cosFunction = new PdfCosDictionaryContainer();
     }
 
-    internal PdfCosDictionary CosFunction
+    internal PdfCosDictionary ChangeToolbar
     {
         get => cosFunction;
         set => cosFunction = value;
     }
 
-    internal int InputCount
+    internal int InsertClient
     {
         get
         {
@@ -43,7 +43,7 @@ public abstract class PdfFunction
         }
     }
 
-    internal virtual int OutputCount
+    internal virtual int OrderDrive
     {
         get
         {
@@ -61,7 +61,7 @@ public abstract class PdfFunction
         get
         {
             double[] result = null;
-            PdfCosArray pdfCosArray = CosFunction[PdfNames.Domain] as PdfCosArray;
+            PdfCosArray pdfCosArray = ChangeToolbar[PdfNames.Domain] as PdfCosArray;
             if (pdfCosArray != null)
             {
                 result = pdfCosArray.SplitPciture();
@@ -78,7 +78,7 @@ public abstract class PdfFunction
                 throw new ArgumentNullException("Domain");
             }
 
-            CosFunction[PdfNames.Domain] = new PdfCosArray(value);
+            ChangeToolbar[PdfNames.Domain] = new PdfCosArray(value);
         }
     }
 
@@ -87,7 +87,7 @@ public abstract class PdfFunction
         get
         {
             double[] result = null;
-            PdfCosArray pdfCosArray = CosFunction[PdfNames.Range] as PdfCosArray;
+            PdfCosArray pdfCosArray = ChangeToolbar[PdfNames.Range] as PdfCosArray;
             if (pdfCosArray != null)
             {
                 result = pdfCosArray.SplitPciture();
@@ -99,11 +99,11 @@ public abstract class PdfFunction
         {
             if (value != null)
             {
-                CosFunction[PdfNames.Range] = new PdfCosArray(value);
+                ChangeToolbar[PdfNames.Range] = new PdfCosArray(value);
             }
             else
             {
-                CosFunction[PdfNames.Range] = null;
+                ChangeToolbar[PdfNames.Range] = null;
             }
         }
     }

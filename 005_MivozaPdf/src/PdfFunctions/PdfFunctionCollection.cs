@@ -44,23 +44,23 @@ public class PdfFunctionCollection : Collection<PdfFunction>
     {
         base.InsertItem(index, newItem);
         // An existing COS function is not added to the array a second time.
-        if (functions.IndexOf(newItem.CosFunction) == -1)
+        if (functions.IndexOf(newItem.ChangeToolbar) == -1)
         {
-            functions.Insert(index, newItem.CosFunction);
+            functions.Insert(index, newItem.ChangeToolbar);
         }
     }
 
     protected override void SetItem(int index, PdfFunction newItem)
     {
         base.SetItem(index, newItem);
-        functions[index] = newItem.CosFunction;
+        functions[index] = newItem.ChangeToolbar;
     }
 
     protected override void RemoveItem(int index)
     {
         PdfFunction removedItem = this[index];
         base.RemoveItem(index);
-        functions.Remove(removedItem.CosFunction);
+        functions.Remove(removedItem.ChangeToolbar);
     }
 
     protected override void ClearItems()

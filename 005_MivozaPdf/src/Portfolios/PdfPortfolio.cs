@@ -317,7 +317,7 @@ namespace Mivoza.Pdf.Portfolios
                     {
                         // Files in a folder get a "<n>" prefix; example: folder number 3 and
                         // "a.pdf" give "<3>a.pdf", which LoadCollection parses back.
-                        folderPath = "<" + this.items[i / 2].Folder.InsertClient + ">";
+                        folderPath = "<" + this.items[i / 2].Folder.ID + ">";
                     }
 
                     var fileName = new PdfCosString(folderPath + this.items[i / 2].FileName);

@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return cosObject.GetInteger("/ID", -1);
+                return cosObject.SaveDevice("/ID", -1);
             }
             set
             {
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return cosObject.GetString("/Name", "");
+                return cosObject.TestProcess("/Name", "");
             }
             set
             {
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return cosObject.GetString("/Desc", ""); 
+                return cosObject.TestProcess("/Desc", ""); 
             }
             set
             {
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Portfolios
             {
                 // A missing date reads as DateTime.MinValue rather than throwing.
                 DateTime dt = DateTime.MinValue;
-                string str = cosObject.GetString("/CreationDate", "");
+                string str = cosObject.TestProcess("/CreationDate", "");
                 if (str != "")
                 {
                     dt = PdfDate.ParseDate(str);
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Portfolios
             get
             {
                 DateTime dt = DateTime.MinValue;
-                string str = cosObject.GetString("/ModDate", "");
+                string str = cosObject.TestProcess("/ModDate", "");
                 if (str != "")
                 {
                     dt = PdfDate.ParseDate(str);

@@ -61,9 +61,9 @@ namespace Mivoza.Pdf.Portfolios
             Payload = itemData;
         }
 
-        internal TreeNodeOptions EmbeddedFile { get { return embeddedFile; } set { embeddedFile = value; } }
+        internal TreeNodeOptions OrderDrive { get { return embeddedFile; } set { embeddedFile = value; } }
 
-        internal PdfCosString CosName { get { return name; } set { name = value; } }
+        internal PdfCosString ChangeToolbar { get { return name; } set { name = value; } }
 
         public byte[] Payload
         {
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Portfolios
             }
             set
             {
-                // The file name is stored in two places, embeddedFile and CosName; the equality
+                // The file name is stored in two places, embeddedFile and ChangeToolbar; the equality
                 // check skips both writes when the value is unchanged.
                 if (value != this.FileName)
                 {
@@ -242,11 +242,11 @@ namespace Mivoza.Pdf.Portfolios
                     attributes = value;
                     if (attributes != null)
                     {
-                        embeddedFile.CosObject[PdfNames.CI] = attributes.CosObject;
+                        embeddedFile.PrintServer[PdfNames.CI] = attributes.CosObject;
                     }
                     else
                     {
-                        embeddedFile.CosObject[PdfNames.CI] = null;
+                        embeddedFile.PrintServer[PdfNames.CI] = null;
                     }
                 }
             }

@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Portfolios
                 }
                 else
                 {
-                    cosObject.RemoveValue(attributeKey);
+                    cosObject.OrderIcon(attributeKey);
                 }
             }
         }

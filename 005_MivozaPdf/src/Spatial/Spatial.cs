@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Spatial
 
 				// The cached object and the dictionary entry are updated together so that the
 				// getter and the stored data agree.
-				cosMeasure[PdfNames.GCS] = coordinateSystem.Build;
+				cosMeasure[PdfNames.GCS] = coordinateSystem.CosDictionary;
 			}
 		}
 
@@ -202,7 +202,7 @@ namespace Mivoza.Pdf.Spatial
 
 				if (displayCoordinateSystem != null)
 				{
-					cosMeasure[PdfNames.DCS] = displayCoordinateSystem.Build;
+					cosMeasure[PdfNames.DCS] = displayCoordinateSystem.CosDictionary;
 				}
 				else
 				{

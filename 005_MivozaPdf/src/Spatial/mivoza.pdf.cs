@@ -447,7 +447,7 @@ namespace Mivoza.Pdf.Spatial
             }
         }
 
-        internal PdfCosArray CosArray
+        internal PdfCosArray SplitPage
         {
             get
             {

@@ -205,5 +205,23 @@ namespace Mivoza.Pdf.Standards
         /// Document content CMYK color is not compatible with document named output intent CMYK profile.
         /// </summary>
         CmykOutputProfileDoesNotMatchDocumentContent = 49,
+
+        // Other names the callers use.
+        AnnotationSubtypeIsNotAllowed = AnnotationTypeIsNotAllowed,
+        AnnotationFlagIsMissing = AnnotationFKeyIsMissing,
+        AnnotationInvisibleFlagIsNotAllowed = AnnotationIsNotVisible,
+        AnnotationHiddenFlagIsNotAllowed = AnnotationIsHidden,
+        AnnotationNoViewFlagIsNotAllowed = AnnotationIsNotVisible,
+        AnnotationNoZoomFlagIsNotValid = TextAnnotationCanBeZoomed,
+        AnnotationNoRotateFlagIsNotValid = TextAnnotationCanBeRotated,
+        AnnotationPaintingColorIsNotValid = AnnotationColorIsNotRgb,
+        AnnotationInteriorColorIsNotValid = AnnotationInteriorColorIsNotRgb,
+        AnnotationApNEntryIsMissing = AnnotationNormalAppearanceIsMissing,
+        AnnotationApRDEntryIsNotAllowed = AnnotationAppearancesAreNotAllowed,
+        AnnotationApNIsValidAppearance = AnnotationAppearanceIsInvalid,
+        WidgetActionEntryIsNotAllowed = FieldWidgetActionIsNotAllowed,
+        WidgetApEntryIsMissing = FieldWidgetAppearanceIsMissing,
+        WidgetAAEntryIsNotAllowed = FieldWidgetAdditionalActionsAreNotAllowed,
+        PsXObjectNotAllowed = PostScriptFormXObjectIsNotAllowed,
     }
 }

@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
-using Mivoza.Pdf.Core.Cryptography;
-using Mivoza.Pdf.Core.Embedding;
 using Mivoza.Pdf.Core.Exceptions;
-using Mivoza.Pdf.Core.XmlStorage;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Graphics.Operators;
 

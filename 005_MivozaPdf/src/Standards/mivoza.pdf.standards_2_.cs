@@ -29,11 +29,11 @@ namespace Mivoza.Pdf.Standards
         {
         }
 
-        internal virtual void FormatDocument(PdfFixedDocument doc, bool metadataOnly)
+        internal virtual void ChangeToolbar(PdfFixedDocument doc, bool metadataOnly)
         {
         }
 
-        internal virtual void CompleteDocument(PdfFixedDocument doc)
+        internal virtual void InsertClient(PdfFixedDocument doc)
         {
         }
     }

@@ -4,7 +4,6 @@ using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Graphics.Operators;
-using Mivoza.Pdf.Text;
 
 namespace Mivoza.Pdf.Transforms
 {
@@ -32,7 +31,7 @@ namespace Mivoza.Pdf.Transforms
             this.activeContainers = new List<object>();
         }
         
-        internal virtual void ProcessContent()
+        internal virtual void OrderProcess()
         {
             this.transformedStreams.Push(new PdfBlockStream());
             this.outputOperators = new List<PdfContentStreamOperator>();
@@ -154,7 +153,7 @@ namespace Mivoza.Pdf.Transforms
             this.context = container;
             try
             {
-                this.ProcessContent();
+                this.OrderProcess();
             }
             finally
             {

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Core.Cos
 		    this.activeValues = PdfCosObjectType.Array;
 		}
 
-		internal PdfCosArray(double[] activeValues)
+		internal PdfCosArray(params double[] activeValues)
 			: this()
 		{
 			if (activeValues == null)

@@ -211,6 +211,24 @@ namespace Mivoza.Pdf.Core.Cos
 			return lastUri;
 		}
 
+		/// <summary>
+		/// The default appearance string (/DA), or "" when there is none.
+		/// </summary>
+		internal string PrintServer()
+		{
+			return this.TestProcess("/DA", "");
+		}
+
+		/// <summary>
+		/// The font dictionary named fontName in the default resources (/DR /Font), or null.
+		/// </summary>
+		internal PdfCosDictionary NavigateClient(string fontName)
+		{
+			PdfCosDictionary resources = this["/DR"] as PdfCosDictionary;
+			PdfCosDictionary fonts = resources != null ? resources["/Font"] as PdfCosDictionary : null;
+			return fonts != null ? fonts[fontName] as PdfCosDictionary : null;
+		}
+
 		internal PdfCosArray QuoteConfig(string activeValues, PdfCosArray lastUri)
 		{
 			PdfCosArray item = this[activeValues] as PdfCosArray;

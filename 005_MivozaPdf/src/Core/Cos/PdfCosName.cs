@@ -57,6 +57,14 @@ namespace Mivoza.Pdf.Core.Cos
 			return activeLine;
 		}
 
+		/// <summary>
+		/// A name used where text is expected gives its value, for example "/Type".
+		/// </summary>
+		public static implicit operator string(PdfCosName name)
+		{
+			return (object)name == null ? null : name.activeLine;
+		}
+
 		internal override void CloseStub(StoreManager activeValues, long lastUri)
 		{
 			// The written form passes through an escaping step, so the bytes in the file can

@@ -13,5 +13,13 @@ namespace Mivoza.Pdf.Core.Encodings
         /// Static, so one map serves every instance; stays null until assigned.
         /// </summary>
         private static Dictionary<string, char> activeValues;
+
+        /// <summary>
+        /// The glyph name to Unicode map filled by the static constructor.
+        /// </summary>
+        internal static Dictionary<string, char> SplitPage
+        {
+            get { return activeValues; }
+        }
     }
 }

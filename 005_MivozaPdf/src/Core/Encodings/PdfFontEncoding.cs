@@ -73,6 +73,16 @@ namespace Mivoza.Pdf.Core.Encodings
 		/// <summary>
 		/// Mac Roman encoding.
 		/// </summary>
-		MacRoman
+		MacRoman,
+
+		// Other names the callers use.
+		lastUri = MicrosoftSymbol,
+		MSSymbolic = MicrosoftSymbol,
+		Symbol = MicrosoftSymbol,
+		MicrosoftUnicode = Unicode,
+		MacintoshRoman = MacRoman,
+		ShiftJIS = ShiftJis,
+		PRC = GB2312,
+		Undefined = None,
 	}
 }

@@ -14,6 +14,7 @@ namespace Mivoza.Pdf.Core.Security
         /// 256-bit keys it is not used.
         /// </summary>
         private byte[] aesSalt = new byte[] { 0x00, 0x00, 0x00, 0x00 };
+        private IvGenerator ivGenerator;
         private byte[] encryptionKey;
         private bool useEnhancedPasswordValidation;
 
@@ -156,7 +157,7 @@ namespace Mivoza.Pdf.Core.Security
             byte[] k = hash.ComputeHash(tempSalt);
 
             // Set this flag and revision 6 (see BuildEncryptionDictionary) together, because
-            // ValidatePasswords applies the strong hash only when Revision is 6.
+            // InitializeEnhancedHandler applies the strong hash only when Revision is 6.
             if (this.useEnhancedPasswordValidation)
             {
                 k = ComputeStrongHash(pwd, k, null);
@@ -255,7 +256,7 @@ namespace Mivoza.Pdf.Core.Security
             byte[] tempPerms = new byte[16];
 
             //permissions
-            long permissions = (long)this.PermissionFlags;
+            long permissions = (long)this.Permission;
             for (int i = 0; i < 8; i++)
             {
                 tempPerms[i] = (byte)((permissions >> (8 * i)) & 0xFF);
@@ -518,7 +519,7 @@ namespace Mivoza.Pdf.Core.Security
         /// at bytes 40-47 of the U or O value. A wrong password is not rejected here; it just gives
         /// a different key.
         /// </summary>
-        internal void ValidatePasswords(bool userValidation, byte[] userValue, byte[] userEncryptedKey, byte[] ownerValue, byte[] ownerEncryptedKey, byte[] encryptedPerms)
+        internal void InitializeEnhancedHandler(bool userValidation, byte[] userValue, byte[] userEncryptedKey, byte[] ownerValue, byte[] ownerEncryptedKey, byte[] encryptedPerms)
         {
             byte[] tempKey = new byte[8];
             byte[] decryptedPerms = new byte[16];
@@ -660,5 +661,4 @@ namespace Mivoza.Pdf.Core.Security
             return dict;
         }
     }
-
 }

@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.Core.Security
             dict["/O"] = new PdfCosString(this.ownerKey);
             dict["/U"] = new PdfCosString(this.userKey);
             // The flags are cast to int, so high bits show up as a negative /P value.
-            dict["/P"] = new PdfCosNumber((int)this.PermissionFlags);
+            dict["/P"] = new PdfCosNumber((int)this.Permission);
             dict["/V"] = new PdfCosNumber(version);
             dict["/R"] = new PdfCosNumber(revision);
 

@@ -885,15 +885,15 @@ namespace Mivoza.Pdf.Core.Security
 
     internal static PdfStandardSecurityHandler InitailzeStandardSecurityHandler(PdfCosDictionaryContainer encryptionDictionaryContainer, byte[] fileUniqueId, string password, out byte[] userValue, out byte[] ownerValue, out byte[] userKeyEnhanced, out byte[] ownerKeyEnhanced, out byte[] perms)
     {
-      string filter = encryptionDictionaryContainer.GetNameValue("/Filter", "");
+      string filter = encryptionDictionaryContainer.TestProcess("/Filter", "");
 
       if (filter != "/Standard")
       {
         throw new PdfEncryptionException("Unknown encryption filter.");
       }
 
-      int version = encryptionDictionaryContainer.GetInteger("/V", -1);
-      int revision = encryptionDictionaryContainer.GetInteger("/R", -1);
+      int version = encryptionDictionaryContainer.SaveDevice("/V", -1);
+      int revision = encryptionDictionaryContainer.SaveDevice("/R", -1);
 
       if (version != 1 || revision != 2)
       {
@@ -918,33 +918,33 @@ namespace Mivoza.Pdf.Core.Security
         }
       }
 
-      long permission = (long)encryptionDictionaryContainer.GetNumberValue("/P", -1d);
-      int length = encryptionDictionaryContainer.GetInteger("/Length", -1);
+      long permission = (long)encryptionDictionaryContainer.EditBookmark("/P", -1d);
+      int length = encryptionDictionaryContainer.SaveDevice("/Length", -1);
 
-      userValue = encryptionDictionaryContainer.GetString("/U", null);
+      userValue = encryptionDictionaryContainer.CopyDeployment("/U", null);
 
       if (userValue == null)
       {
         throw new PdfEncryptionException("/U key is mising.");
       }
 
-      ownerValue = encryptionDictionaryContainer.GetString("/O", null);
+      ownerValue = encryptionDictionaryContainer.CopyDeployment("/O", null);
 
       if (ownerValue == null)
       {
         throw new PdfEncryptionException("/O key is mising.");
       }
 
-      userKeyEnhanced = encryptionDictionaryContainer.GetString("/UE", null);
-      ownerKeyEnhanced = encryptionDictionaryContainer.GetString("/OE", null);
+      userKeyEnhanced = encryptionDictionaryContainer.CopyDeployment("/UE", null);
+      ownerKeyEnhanced = encryptionDictionaryContainer.CopyDeployment("/OE", null);
 
-      perms = encryptionDictionaryContainer.GetString("/Perms", null);
+      perms = encryptionDictionaryContainer.CopyDeployment("/Perms", null);
 
       PdfStandardSecurityHandler securityHandler = null;
 
       if (version == 4 && revision == 4 || version == 5 && revision == 6 || version == 5 && revision == 5)
       {
-        string streamFilter = encryptionDictionaryContainer.GetNameValue("/StmF", "");
+        string streamFilter = encryptionDictionaryContainer.TestProcess("/StmF", "");
         PdfCosDictionary cryptFilters = encryptionDictionaryContainer[PdfNames.CF] as PdfCosDictionary;
 
         if (cryptFilters != null)
@@ -953,7 +953,7 @@ namespace Mivoza.Pdf.Core.Security
 
           if (objectCryptFilter != null)
           {
-            string cryptFilterMethod = objectCryptFilter.GetNameValue("/CFM", "");
+            string cryptFilterMethod = objectCryptFilter.TestProcess("/CFM", "");
 
             if (cryptFilterMethod == "/AESV2" || cryptFilterMethod == "/AESV3")
             {
@@ -976,7 +976,7 @@ namespace Mivoza.Pdf.Core.Security
           throw new PdfEncryptionException("Unknown encryption filter.");
         }
 
-        securityHandler.EncryptMetadata = encryptionDictionaryContainer.GetBoolean("/EncryptMetadata", true);
+        securityHandler.EncryptMetadata = encryptionDictionaryContainer.ClearEditor("/EncryptMetadata", true);
       }
       else
       {

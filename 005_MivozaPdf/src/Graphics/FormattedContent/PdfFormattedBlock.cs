@@ -9,6 +9,13 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
                 return 0;
             }
         }
+        internal virtual double MeasuredWidth
+        {
+            get
+            {
+                return 0;
+            }
+        }
         internal virtual double ReplaceDatabase
         {
             get

@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			s_OpCodes[PdfContentStreamOperatorType.EndCompatibilitySection] = "EX";
 			s_OpCodes[PdfContentStreamOperatorType.FillNonZero] = "f";
 			// FillNonZero2 maps to the upper-case "F" code, while FillNonZero maps to "f". Parse
-			// and ParseOpCode return different enum values for the two.
+			// and CopyNetwork return different enum values for the two.
 			s_OpCodes[PdfContentStreamOperatorType.FillNonZero2] = "F";
 			s_OpCodes[PdfContentStreamOperatorType.FillOddEven] = "f*";
 			s_OpCodes[PdfContentStreamOperatorType.SetGrayFill] = "g";
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			}
 		}
 
-		internal virtual void WriteToContent(Stream stream)
+		internal virtual void AddSelection(Stream stream)
 		{
 			PdfAsciiWriter.Write(stream, PdfContentStreamOperator.s_OpCodes[this.type]);
 		}
@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// </summary>
 		/// <param name="type">A content stream operator type.</param>
 		/// <returns>A string that represents the content stream operator opcode.</returns>
-		internal static string TypeToOpCode(PdfContentStreamOperatorType type)
+		internal static string DetachStream(PdfContentStreamOperatorType type)
 		{
 			return PdfContentStreamOperator.s_OpCodes[type];
 		}
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// <param name="content">A byte array representing the opcode.</param>
 		/// <param name="count">The number of bytes to process.</param>
 		/// <returns>PdfContentStreamOperatorType constant equivalent to the opcode.</returns>
-		internal static PdfContentStreamOperatorType ParseOpCode(byte[] content, int count)
+		internal static PdfContentStreamOperatorType CopyNetwork(byte[] content, int count)
 		{
 			// This packs bytes the same way as Parse, so the two give equal values for equal ASCII
 			// text. Only the first count bytes of content are read.

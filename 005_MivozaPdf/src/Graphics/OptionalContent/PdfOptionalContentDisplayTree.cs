@@ -1,41 +1,10 @@
 using Mivoza.Pdf;
-using Mivoza.Pdf.Data;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
-using Mivoza.Pdf.Core.Compression;
-using Mivoza.Pdf.Core.Compression.Filters;
-using Mivoza.Pdf.Core.FileStructure;
-using Mivoza.Pdf.Core.FileStructure.File;
-using Mivoza.Pdf.Core.FileStructure.File.Trailer;
-using Mivoza.Pdf.Core.FileStructure.File.CrossReference;
-using Mivoza.Pdf.Core.IntegratedForms.Fields;
-using Mivoza.Pdf.Core.Logging;
-using Mivoza.Pdf.Core.OpenType;
-using Mivoza.Pdf.Core.PageLabels;
-using Mivoza.Pdf.Core.PageTree;
-using Mivoza.Pdf.Core.SoftMasks;
-using Mivoza.Pdf.Core.Validation;
-using Mivoza.Pdf.Core.Validation.PdfA;
-using Mivoza.Pdf.Core.Validation.PdfX;
-using Mivoza.Pdf.Core.Forms;
-using Mivoza.Pdf.Core.Metadata;
 using Mivoza.Pdf.Core.Security;
-using Mivoza.Pdf.Graphics.Color;
-using Mivoza.Pdf.Graphics.Color.C3;
-using Mivoza.Pdf.Graphics.Color.C4;
-using Mivoza.Pdf.Graphics.Color.Indexed;
-using Mivoza.Pdf.Graphics.Color.Separation;
-using Mivoza.Pdf.Graphics.Color.ICCBased;
-using Mivoza.Pdf.Graphics.Color.PatternColorSpace;
-using Mivoza.Pdf.Graphics.Color.DeviceN;
-using Mivoza.Pdf.Graphics.Color.Lab;
-using Mivoza.Pdf.Graphics.Color.CalGray;
-using Mivoza.Pdf.Graphics.Color.CalRGB;
-using Mivoza.Pdf.Graphics.Shading;
 using Mivoza.Pdf.Graphics.Text;
 using Mivoza.Pdf.Graphics.Operators;
-using Mivoza.Pdf.Core.Functions;
 #region Mivoza.Pdf.Portable file referencies
 //Mivoza.Pdf.Graphics.OptionalContent.PdfOptionalContentDisplayTreeNodeCollection
 #endregion

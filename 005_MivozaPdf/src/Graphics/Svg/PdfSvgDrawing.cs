@@ -172,10 +172,10 @@ namespace Mivoza.Pdf.Graphics.Svg
 			{
 				contentStreamContainer[PdfNames.BBox] = new PdfCosArray(new double[] { 0, 0, width, height });
 
-				Graphics.ContentWriter.InternalStream = new PdfBlockStream();
+				Graphics.InsertClient.InternalStream = new PdfBlockStream();
 
 
-				SvgHelper.FillArea(Graphics.ContentWriter.InternalStream, 0, 0, width, height, 0);
+				SvgHelper.FillArea(Graphics.InsertClient.InternalStream, 0, 0, width, height, 0);
 
 				PdfGraphics currentgraphic = Graphics;
 
@@ -710,7 +710,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 			// pen and brush
 			PdfPen pen = null;
 			PdfBrush brush = null;
-			SvgRenderer.CreatePenBrush(node, m_xmlNc.GetName("stroke"), m_xmlNc.GetName("fill"), path.Bounds, out pen, out brush);
+			SvgRenderer.CreatePenBrush(node, m_xmlNc.GetName("stroke"), m_xmlNc.GetName("fill"), path.BoundingBox, out pen, out brush);
 
 			graphics.DrawPath(pen, brush, path);
 		}
@@ -742,7 +742,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 			// pen and brush
 			PdfPen pen = null;
 			PdfBrush brush = null;
-			SvgRenderer.CreatePenBrush(node, m_xmlNc.GetName("stroke"), m_xmlNc.GetName("fill"), newPath.Bounds, out pen, out brush);
+			SvgRenderer.CreatePenBrush(node, m_xmlNc.GetName("stroke"), m_xmlNc.GetName("fill"), newPath.BoundingBox, out pen, out brush);
 
 			graphics.DrawPath(pen, brush, newPath);
 		}
@@ -931,9 +931,9 @@ namespace Mivoza.Pdf.Graphics.Svg
 					for (int i = 0; i < Length - 1; i += 2)
 					{
 						if (i == 0)
-							path.StartRelativeSubpath(numbers[i], numbers[i + 1]);
+							path.RelativeStartSubpath(numbers[i], numbers[i + 1]);
 						else
-							path.AddRelativeLineTo(numbers[i], numbers[i + 1]);
+							path.RelativeLineTo(numbers[i], numbers[i + 1]);
 					}
 					break;
 				case 'L':
@@ -946,31 +946,31 @@ namespace Mivoza.Pdf.Graphics.Svg
 				case 'l':
 					for (int i = 0; i < Length - 1; i += 2)
 					{
-						path.AddRelativeLineTo(numbers[i], numbers[i + 1]);
+						path.RelativeLineTo(numbers[i], numbers[i + 1]);
 					}
 					break;
 				case 'H':
 					for (int i = 0; i < Length; i++)
 					{
-						path.AddLineTo(numbers[i], path.RecentPoint.Y);
+						path.AddLineTo(numbers[i], path.CurrentPoint.Y);
 					}
 					break;
 				case 'h':
 					for (int i = 0; i < Length; i++)
 					{
-						path.AddRelativeLineTo(numbers[i], 0);
+						path.RelativeLineTo(numbers[i], 0);
 					}
 					break;
 				case 'V':
 					for (int i = 0; i < Length; i++)
 					{
-						path.AddLineTo(path.RecentPoint.X, numbers[i]);
+						path.AddLineTo(path.CurrentPoint.X, numbers[i]);
 					}
 					break;
 				case 'v':
 					for (int i = 0; i < Length; i++)
 					{
-						path.AddRelativeLineTo(0, numbers[i]);
+						path.RelativeLineTo(0, numbers[i]);
 					}
 					break;
 				case 'C':
@@ -984,27 +984,27 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 					for (int i = 0; i < Length - 5; i += 6)
 					{
-						path.AddRelativeBezierTo(numbers[i], numbers[i + 1], numbers[i + 2], numbers[i + 3], numbers[i + 4], numbers[i + 5]);
+						path.RelativeBezierTo(numbers[i], numbers[i + 1], numbers[i + 2], numbers[i + 3], numbers[i + 4], numbers[i + 5]);
 					}
 					break;
 				case 'S':
 
 					for (int i = 0; i < Length - 3; i += 4)
 					{
-						path.AddBezier2To(numbers[i], numbers[i + 1], numbers[i + 2], numbers[i + 3]);
+						path.BezierTo(numbers[i], numbers[i + 1], numbers[i + 2], numbers[i + 3]);
 					}
 					break;
 				case 's':
 
 					for (int i = 0; i < Length - 3; i += 4)
 					{
-						path.AddRelativeBezier2To(numbers[i], numbers[i + 1], numbers[i + 2], numbers[i + 3]);
+						path.RelativeBezierTo(numbers[i], numbers[i + 1], numbers[i + 2], numbers[i + 3]);
 					}
 					break;
 				case 'Q':
 					for (int i = 0; i < Length - 3; i += 4)
 					{
-						path.AddBezier3To(numbers[i], numbers[i + 1], numbers[i + 2], numbers[i + 3]);
+						path.Curve(numbers[i], numbers[i + 1], numbers[i + 2], numbers[i + 3]);
 					}
 
 					break;
@@ -1012,21 +1012,21 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 					for (int i = 0; i < Length - 3; i += 4)
 					{
-						path.AddRelativeBezier3To(numbers[i], numbers[i + 1], numbers[i + 2], numbers[i + 3]);
+						path.RelativeCurve(numbers[i], numbers[i + 1], numbers[i + 2], numbers[i + 3]);
 					}
 
 					break;
 				case 'T':
 					for (int i = 0; i < Length - 1; i += 2)
 					{
-						path.AddBezier4To(numbers[i], numbers[i + 1]);
+						path.SmoothCurve(numbers[i], numbers[i + 1]);
 					}
 					break;
 				case 't':
 
 					for (int i = 0; i < Length - 1; i += 2)
 					{
-						path.AddRelativeBezier4To(numbers[i], numbers[i + 1]);
+						path.RelativeSmoothCurve(numbers[i], numbers[i + 1]);
 					}
 					break;
 
@@ -1058,10 +1058,10 @@ namespace Mivoza.Pdf.Graphics.Svg
 							cp = new PdfPoint(xEnd, yEnd);
 							if (command == 'a')
 							{
-								cp.X = path.RecentPoint.X + cp.X;
-								cp.Y = path.RecentPoint.Y + cp.Y;
+								cp.X = path.CurrentPoint.X + cp.X;
+								cp.Y = path.CurrentPoint.Y + cp.Y;
 							}
-							arcPoints = SvgRenderer.CalculateCP(path.RecentPoint, cp, rx, ry, rotateAngle, bLargeArc, bClockwise);
+							arcPoints = SvgRenderer.CalculateCP(path.CurrentPoint, cp, rx, ry, rotateAngle, bLargeArc, bClockwise);
 
 							xEnd = arcPoints[2] - arcPoints[0];
 							yEnd = arcPoints[3] - arcPoints[1];
@@ -1259,7 +1259,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				// pen and brush
 				PdfPen pen = null;
 				PdfBrush brush = null;
-				SvgRenderer.CreatePenBrush(node, m_xmlNc.GetName("stroke"), m_xmlNc.GetName("fill"), new PdfVisualRectangle(x, y, curFont.GetTextRenderedWidth(node.Content), fontsize), out pen, out brush);
+				SvgRenderer.CreatePenBrush(node, m_xmlNc.GetName("stroke"), m_xmlNc.GetName("fill"), new PdfVisualRectangle(x, y, curFont.HideActivity(node.Content), fontsize), out pen, out brush);
 
 				// draw string
 				PdfStringLayoutOptions layoutOptions = new PdfStringLayoutOptions();
@@ -1274,7 +1274,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				graphics.DrawString(node.Content + " ", appOptions, layoutOptions);
 
 				// detect used area
-				double renderedWidth = curFont.GetTextRenderedWidth(node.Content + " ");
+				double renderedWidth = curFont.HideActivity(node.Content + " ");
 
 				renderedSize.Width = dx + renderedWidth;
 				renderedSize.Height = dy;

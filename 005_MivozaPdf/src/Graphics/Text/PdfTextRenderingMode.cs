@@ -48,6 +48,12 @@ namespace Mivoza.Pdf.Graphics.Text
 		/// <summary>
 		/// Clip text.
 		/// </summary>
-		ClipText
+		ClipText,
+
+		// Other names the callers use.
+		FillThanStrokeText = FillStrokeText,
+		FillThanClipText = FillAndClipText,
+		StrokeThanClipText = StrokeAndClipText,
+		FillThanStrokeThanClipText = FillStrokeAndClipText,
 	}
 }

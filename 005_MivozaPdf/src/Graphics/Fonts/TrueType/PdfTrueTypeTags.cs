@@ -27,6 +27,18 @@ namespace Mivoza.Pdf.Graphics.Fonts.TrueType
 		Os2 = 1330851634,
 		Loca = 1819239265,
 		Glyf = 1735162214,
-		Cff = 1128678944
+		Cff = 1128678944,
+
+		// Table tags under the names the callers use.
+		CffTable = Cff,
+		HeadTable = Head,
+		MaxpTable = Maxp,
+		CmapTable = Cmap,
+		PostTable = Post,
+		HheaTable = Hhea,
+		HmtxTable = Hmtx,
+		OS2Table = Os2,
+		LocaTable = Loca,
+		GlyfTable = Glyf,
 	}
 }

@@ -1,0 +1,156 @@
+using System.IO;
+
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.Core.Security
+{
+    /// <summary>
+    /// Base of the security handlers. The base passes data through unchanged; the standard
+    /// handlers override the descriptive members, and the writer and parser call the short
+    /// names, which hand on to them.
+    /// </summary>
+    public abstract class PdfSecurityHandler
+    {
+        /// <summary>
+        /// First part of the file identifier of the document being written or read.
+        /// </summary>
+        protected byte[] documentID;
+
+        internal byte[] DocumentID
+        {
+            get { return this.documentID; }
+            set { this.documentID = value; }
+        }
+
+        internal byte[] RemoveMethod
+        {
+            get { return this.documentID; }
+            set { this.documentID = value; }
+        }
+
+        internal virtual void Initialize()
+        {
+        }
+
+        internal virtual byte[] EncryptBytes(byte[] data, int objectID, int generationID)
+        {
+            return data;
+        }
+
+        internal virtual byte[] DecryptBytes(byte[] data, int objectID, int generationID)
+        {
+            return data;
+        }
+
+        internal virtual PdfCosDictionaryContainer GetEncryptionDictionary()
+        {
+            return null;
+        }
+
+        internal virtual byte[] EncryptData(byte[] data, int objectNumber, int generationNumber)
+        {
+            return data;
+        }
+
+        internal virtual byte[] DecryptData(byte[] data, int objectNumber, int generationNumber)
+        {
+            return data;
+        }
+
+        internal virtual Stream EncryptData(Stream data, int objectNumber, int generationNumber)
+        {
+            return data;
+        }
+
+        internal virtual Stream DecryptData(Stream data, int objectNumber, int generationNumber)
+        {
+            return data;
+        }
+
+        /// <summary>
+        /// Encrypts the whole of source into destination.
+        /// </summary>
+        internal virtual void EncryptTransform(Stream source, Stream destination, int objectNumber, int generationNumber)
+        {
+            this.Encrypt(objectNumber, generationNumber);
+            byte[] buffer = new byte[65536];
+            int rb = source.Read(buffer, 0, buffer.Length);
+            while (rb > 0)
+            {
+                this.EncryptData(buffer, 0, rb, destination);
+                rb = source.Read(buffer, 0, buffer.Length);
+            }
+            this.FinishEncryption(destination);
+        }
+
+        /// <summary>
+        /// Starts encrypting the data of one object; EncryptData(chunk) and FinishEncryption follow.
+        /// </summary>
+        internal virtual void Encrypt(int objectNumber, int generationNumber)
+        {
+        }
+
+        internal virtual void EncryptData(byte[] data, int offset, int length, Stream output)
+        {
+            output.Write(data, offset, length);
+        }
+
+        internal virtual void FinishEncryption(Stream output)
+        {
+        }
+
+        internal virtual PdfCosDictionaryContainer BuildEncryptionDictionary()
+        {
+            return this.GetEncryptionDictionary();
+        }
+
+        internal virtual void ResetEncryptionKey(byte[] encryptionKey)
+        {
+        }
+
+        internal void HideActivity()
+        {
+            this.Initialize();
+        }
+
+        internal PdfCosDictionaryContainer BatchBuildFile()
+        {
+            return this.BuildEncryptionDictionary();
+        }
+
+        internal byte[] ChangeDatabase(byte[] data, int objectNumber, int generationNumber)
+        {
+            return this.EncryptData(data, objectNumber, generationNumber);
+        }
+
+        internal Stream ChangeDatabase(Stream data, int objectNumber, int generationNumber)
+        {
+            return this.EncryptData(data, objectNumber, generationNumber);
+        }
+
+        internal byte[] ViewLine(byte[] data, int objectNumber, int generationNumber)
+        {
+            return this.DecryptData(data, objectNumber, generationNumber);
+        }
+
+        internal Stream ViewLine(Stream data, int objectNumber, int generationNumber)
+        {
+            return this.DecryptData(data, objectNumber, generationNumber);
+        }
+
+        internal void EnableEmulator(int objectNumber, int generationNumber)
+        {
+            this.Encrypt(objectNumber, generationNumber);
+        }
+
+        internal void BuildStore(byte[] data, int offset, int length, Stream output)
+        {
+            this.EncryptData(data, offset, length, output);
+        }
+
+        internal void CloseStub(Stream output)
+        {
+            this.FinishEncryption(output);
+        }
+    }
+}

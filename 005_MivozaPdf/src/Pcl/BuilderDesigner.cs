@@ -1,0 +1,40 @@
+using System.IO;
+
+namespace Mivoza.Pdf.Pcl
+{
+    /// <summary>
+    /// Reads the big-endian fields of PNG chunks: four-byte lengths, types and sizes, and single
+    /// bytes. Missing bytes at the end of the stream read as 0.
+    /// </summary>
+    internal class BuilderDesigner
+    {
+        private Stream activeValues;
+
+        internal BuilderDesigner(Stream activeValues)
+        {
+            this.activeValues = activeValues;
+        }
+
+        /// <summary>
+        /// Reads a big-endian 32-bit integer.
+        /// </summary>
+        internal int ChangeToolbar()
+        {
+            int value = 0;
+            for (int i = 0; i < 4; i++)
+            {
+                value = (value << 8) | this.PrintServer();
+            }
+            return value;
+        }
+
+        /// <summary>
+        /// Reads one byte.
+        /// </summary>
+        internal int PrintServer()
+        {
+            int value = this.activeValues.ReadByte();
+            return value == -1 ? 0 : value;
+        }
+    }
+}

@@ -1,0 +1,19 @@
+namespace Mivoza.Pdf.Pcl
+{
+    // Placeholder: declared so the library compiles; not written yet (listed in the README).
+    internal class ConfigTree
+    {
+        internal ConfigTree(Mivoza.Pdf.Core.Cos.PdfCosDictionary p0)
+        {
+        }
+
+        internal void SplitPage(Mivoza.Pdf.Core.PdfBlockStream p0, Mivoza.Pdf.Core.PdfBlockStream p1)
+        {
+            throw new Mivoza.Pdf.Core.Exceptions.PdfUnsupportedDataException("JBIG2 data is not supported.");
+        }
+
+        internal ConfigTree()
+        {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Mivoza.Pdf.Pcl
+{
+    // Placeholder: declared so the library compiles; not written yet (listed in the README).
+    internal class DirectorySet
+    {
+
+    }
+}

@@ -1,0 +1,145 @@
+using System.Globalization;
+using System.Text;
+
+namespace Mivoza.Pdf.Pcl
+{
+    /// <summary>
+    /// PDF name escaping ("#20" for a space), the white-space test of the PDF lexer and byte
+    /// search and compare helpers.
+    /// </summary>
+    internal class DiskOptions
+    {
+        /// <summary>
+        /// Escapes a name without its leading slash. Characters below 33, '#' and the delimiters
+        /// become "#" and two hex digits; characters above 126 are written as their UTF-8 bytes,
+        /// each escaped the same way.
+        /// </summary>
+        internal static string OrderDrive(string activeValues)
+        {
+            return OrderDrive(activeValues, false);
+        }
+
+        /// <summary>
+        /// As OrderDrive(string); when lastUri is true the first character is the name's leading
+        /// slash and is kept as it is.
+        /// </summary>
+        internal static string OrderDrive(string activeValues, bool lastUri)
+        {
+            StringBuilder name = new StringBuilder(activeValues.Length + 8);
+            int start = 0;
+            if (lastUri && activeValues.Length > 0)
+            {
+                name.Append(activeValues[0]);
+                start = 1;
+            }
+
+            for (int i = start; i < activeValues.Length; i++)
+            {
+                char c = activeValues[i];
+                if (c > 126)
+                {
+                    foreach (byte b in Encoding.UTF8.GetBytes(activeValues[i].ToString()))
+                    {
+                        name.Append('#').Append(b.ToString("X2", CultureInfo.InvariantCulture));
+                    }
+                }
+                else if (c < 33 || c == '#' || "()<>[]{}/%".IndexOf(c) >= 0)
+                {
+                    name.Append('#').Append(((int)c).ToString("X2", CultureInfo.InvariantCulture));
+                }
+                else
+                {
+                    name.Append(c);
+                }
+            }
+            return name.ToString();
+        }
+
+        /// <summary>
+        /// Undoes the "#XX" escapes of a name. The bytes are read as UTF-8 when they form valid
+        /// UTF-8, otherwise one character per byte.
+        /// </summary>
+        internal static string ChangeToolbar(string activeValues)
+        {
+            if (activeValues.IndexOf('#') < 0)
+            {
+                return activeValues;
+            }
+
+            byte[] bytes = new byte[activeValues.Length];
+            int count = 0;
+            for (int i = 0; i < activeValues.Length; i++)
+            {
+                int value;
+                if (activeValues[i] == '#' && i + 2 < activeValues.Length && int.TryParse(activeValues.Substring(i + 1, 2), NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out value))
+                {
+                    bytes[count++] = (byte)value;
+                    i += 2;
+                }
+                else
+                {
+                    bytes[count++] = (byte)activeValues[i];
+                }
+            }
+
+            try
+            {
+                return new UTF8Encoding(false, true).GetString(bytes, 0, count);
+            }
+            catch (DecoderFallbackException)
+            {
+                StringBuilder name = new StringBuilder(count);
+                for (int i = 0; i < count; i++)
+                {
+                    name.Append((char)bytes[i]);
+                }
+                return name.ToString();
+            }
+        }
+
+        /// <summary>
+        /// True for the PDF white-space bytes: NUL, tab, line feed, form feed, carriage return
+        /// and space.
+        /// </summary>
+        internal static bool PrintServer(int activeValues)
+        {
+            return activeValues == 32 || activeValues == 10 || activeValues == 13 || activeValues == 9 || activeValues == 12 || activeValues == 0;
+        }
+
+        /// <summary>
+        /// Returns the index of the first occurrence of activeGenerator in activeValues at or
+        /// after lastUri, or -1.
+        /// </summary>
+        internal static int Build(byte[] activeValues, int lastUri, byte[] activeGenerator)
+        {
+            for (int i = lastUri; i <= activeValues.Length - activeGenerator.Length; i++)
+            {
+                if (SplitPage(activeValues, i, activeGenerator, 0, activeGenerator.Length))
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
+
+        /// <summary>
+        /// True when count bytes of both arrays, from their offsets, are equal.
+        /// </summary>
+        internal static bool SplitPage(byte[] activeValues, int lastUri, byte[] activeGenerator, int nameCollection, int activePath)
+        {
+            if (lastUri + activePath > activeValues.Length || nameCollection + activePath > activeGenerator.Length)
+            {
+                return false;
+            }
+
+            for (int i = 0; i < activePath; i++)
+            {
+                if (activeValues[lastUri + i] != activeGenerator[nameCollection + i])
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+    }
+}

@@ -1,0 +1,224 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+
+namespace Mivoza.Pdf.Pcl
+{
+    /// <summary>
+    /// Flate codec with zlib framing (RFC 1950) over DeflateStream: a two-byte header, the
+    /// deflate data and the Adler-32 checksum of the uncompressed data. Data is pushed in with
+    /// SelectConfig and the result goes to the target stream.
+    /// </summary>
+    internal class DomainTree
+    {
+        /// <summary>
+        /// Target stream, mode (activeValues compresses, lastUri decompresses) and deflate stream.
+        /// </summary>
+        private Stream activeValues;
+        private PaneProvider lastUri;
+        private DeflateStream activeGenerator;
+
+        /// <summary>
+        /// Compression: level, Adler-32 sums and the count of bytes taken in.
+        /// </summary>
+        private BuilderToken nameCollection;
+        private uint adlerA = 1;
+        private uint adlerB = 0;
+        private long bytesIn;
+
+        /// <summary>
+        /// Decompression: bytes still to skip before and after the deflate data, whether the
+        /// deflate data has ended, and the stream the inflater reads from.
+        /// </summary>
+        private int headerLeft = 2;
+        private int trailerLeft = 4;
+        private bool finished;
+        private InputQueue input;
+        private byte[] buffer;
+
+        internal DomainTree(Stream activeValues, PaneProvider lastUri, BuilderToken nameCollection)
+        {
+            this.activeValues = activeValues;
+            this.lastUri = lastUri;
+            this.nameCollection = nameCollection;
+        }
+
+        /// <summary>
+        /// Passes count bytes through the codec. When decompressing, returns how many of these
+        /// bytes lie after the end of the compressed data (checksum excluded), so the caller can
+        /// step back over them; otherwise returns 0.
+        /// </summary>
+        internal int SelectConfig(byte[] data, int offset, int count)
+        {
+            if (this.lastUri == PaneProvider.activeValues)
+            {
+                this.Compress(data, offset, count);
+                return 0;
+            }
+            return this.Decompress(data, offset, count);
+        }
+
+        /// <summary>
+        /// Ends the data: a compressed stream gets its final block and checksum.
+        /// </summary>
+        internal void HidePage()
+        {
+            if (this.lastUri == PaneProvider.activeValues)
+            {
+                if (this.activeGenerator == null)
+                {
+                    this.Compress(new byte[0], 0, 0);
+                }
+
+                this.activeGenerator.Dispose();
+                if (this.bytesIn == 0)
+                {
+                    // An empty final block, since DeflateStream writes nothing for no data.
+                    this.activeValues.WriteByte(0x03);
+                    this.activeValues.WriteByte(0x00);
+                }
+
+                uint adler = (this.adlerB << 16) | this.adlerA;
+                this.activeValues.WriteByte((byte)(adler >> 24));
+                this.activeValues.WriteByte((byte)(adler >> 16));
+                this.activeValues.WriteByte((byte)(adler >> 8));
+                this.activeValues.WriteByte((byte)adler);
+            }
+        }
+
+        /// <summary>
+        /// Releases the deflate stream; the target stream stays open.
+        /// </summary>
+        internal void ToggleDrive()
+        {
+            if (this.activeGenerator != null)
+            {
+                this.activeGenerator.Dispose();
+                this.activeGenerator = null;
+            }
+        }
+
+        private void Compress(byte[] data, int offset, int count)
+        {
+            if (this.activeGenerator == null)
+            {
+                int level = (int)this.nameCollection;
+                CompressionLevel compressionLevel = level <= 0 ? CompressionLevel.NoCompression : (level < 6 ? CompressionLevel.Fastest : CompressionLevel.Optimal);
+                this.activeValues.WriteByte(0x78);
+                this.activeValues.WriteByte((byte)(level < 6 ? 0x01 : 0x9C));
+                this.activeGenerator = new DeflateStream(this.activeValues, compressionLevel, true);
+            }
+
+            for (int i = offset; i < offset + count; i++)
+            {
+                this.adlerA = (this.adlerA + data[i]) % 65521;
+                this.adlerB = (this.adlerB + this.adlerA) % 65521;
+            }
+            this.bytesIn += count;
+            this.activeGenerator.Write(data, offset, count);
+        }
+
+        private int Decompress(byte[] data, int offset, int count)
+        {
+            if (this.finished)
+            {
+                return this.SkipTrailer(count);
+            }
+
+            while (this.headerLeft > 0 && count > 0)
+            {
+                // A preset dictionary flag (0x20 in the second byte) adds a four-byte dictionary id.
+                if (this.headerLeft == 1 && (data[offset] & 0x20) != 0)
+                {
+                    this.headerLeft += 4;
+                }
+                this.headerLeft--;
+                offset++;
+                count--;
+            }
+
+            if (this.activeGenerator == null)
+            {
+                this.input = new InputQueue();
+                this.buffer = new byte[16384];
+                this.activeGenerator = new DeflateStream(this.input, CompressionMode.Decompress, true);
+            }
+
+            this.input.Add(data, offset, count);
+            this.input.Starved = false;
+            int read;
+            while ((read = this.activeGenerator.Read(this.buffer, 0, this.buffer.Length)) > 0)
+            {
+                this.activeValues.Write(this.buffer, 0, read);
+            }
+
+            // The inflater stops without asking for more input only at the end of the deflate data.
+            if (!this.input.Starved)
+            {
+                this.finished = true;
+                return this.SkipTrailer(this.input.Count);
+            }
+            return 0;
+        }
+
+        private int SkipTrailer(int count)
+        {
+            int skip = Math.Min(this.trailerLeft, count);
+            this.trailerLeft -= skip;
+            return count - skip;
+        }
+
+        /// <summary>
+        /// Input of the inflater. It hands out one byte per read, so the inflater never takes
+        /// bytes beyond the end of the deflate data, and it notes when it had nothing to give.
+        /// </summary>
+        private class InputQueue : Stream
+        {
+            private byte[] data = new byte[0];
+            private int start;
+            private int end;
+
+            internal bool Starved;
+
+            internal int Count
+            {
+                get { return this.end - this.start; }
+            }
+
+            internal void Add(byte[] bytes, int offset, int count)
+            {
+                if (this.end + count > this.data.Length)
+                {
+                    byte[] grown = this.Count + count > this.data.Length ? new byte[(this.Count + count) * 2] : this.data;
+                    Array.Copy(this.data, this.start, grown, 0, this.Count);
+                    this.end = this.Count;
+                    this.start = 0;
+                    this.data = grown;
+                }
+                Array.Copy(bytes, offset, this.data, this.end, count);
+                this.end += count;
+            }
+
+            public override int Read(byte[] buffer, int offset, int count)
+            {
+                if (this.start == this.end || count == 0)
+                {
+                    this.Starved = true;
+                    return 0;
+                }
+                buffer[offset] = this.data[this.start++];
+                return 1;
+            }
+
+            public override bool CanRead { get { return true; } }
+            public override bool CanSeek { get { return false; } }
+            public override bool CanWrite { get { return false; } }
+            public override long Length { get { throw new NotSupportedException(); } }
+            public override long Position { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
+            public override void Flush() { }
+            public override long Seek(long offset, SeekOrigin origin) { throw new NotSupportedException(); }
+            public override void SetLength(long value) { throw new NotSupportedException(); }
+            public override void Write(byte[] buffer, int offset, int count) { throw new NotSupportedException(); }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Mivoza.Pdf.Pcl
+{
+    // Placeholder: declared so the library compiles; not written yet (listed in the README).
+    internal class PdfOptionalContentDefaultState
+    {
+        internal static Mivoza.Pdf.Graphics.OptionalContent.PdfOptionalContentGroupDefaultState ON { get; set; }
+
+        internal PdfOptionalContentDefaultState()
+        {
+        }
+    }
+}

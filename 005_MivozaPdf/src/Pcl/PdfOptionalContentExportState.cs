@@ -1,0 +1,12 @@
+namespace Mivoza.Pdf.Pcl
+{
+    // Placeholder: declared so the library compiles; not written yet (listed in the README).
+    internal class PdfOptionalContentExportState
+    {
+        internal static Mivoza.Pdf.Graphics.OptionalContent.PdfOptionalContentGroupExportState Undefined { get; set; }
+
+        internal PdfOptionalContentExportState()
+        {
+        }
+    }
+}
