@@ -1,3 +1,5 @@
+using Mivoza.Pdf;
+using TorleMex.PDF;
 using Newtonsoft.Json;
 using MvvmCross.Platform;
 using TorleMex.Mobile.Shared.Data.Sync;

@@ -1,3 +1,4 @@
+using TorleMex.PDF;
 using System.Linq;
 using System.Windows.Input;
 using MvvmCross.Core.ViewModels;

@@ -1,3 +1,4 @@
+using Mivoza.Pdf;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -338,7 +338,7 @@ namespace Mivoza.Pdf.Rendering
 			var renderList = new PdfRenderList(taskList);
 
 			// Stores the rotation because drawing the list later needs it without the page.
-			renderList.PageRotation = _page.Rotation;
+			renderList.NavigateClient = _page.Rotation;
 
 			return renderList;
 		}
@@ -475,7 +475,7 @@ namespace Mivoza.Pdf.Rendering
 			short photometricInterpretation = 2;
 			int bitsPerComponent = 8;
 
-			var pixelData = scanConvertor.CleanStub();
+			PdfStream pixelData = scanConvertor.CleanStub();
 
 			if (scanConvertor.Type == PdfRenderingSurfaceType.GrayscaleByte)
 			{

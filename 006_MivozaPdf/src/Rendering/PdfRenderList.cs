@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Rendering
 		/// <summary>
 		/// Gets or sets render node.
 		/// </summary>
-		internal PdfRenderNode RenderNode
+		internal PdfRenderNode PrintServer
 		{
 			get
 			{
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Rendering
 		/// <summary>
 		/// Gets or sets page rotation.
 		/// </summary>
-		internal int PageRotation
+		internal int NavigateClient
 		{
 			get
 			{

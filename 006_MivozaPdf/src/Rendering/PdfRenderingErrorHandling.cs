@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.Rendering
 	/// </summary>
 	public enum PdfRenderingErrorHandling
 	{
-		ThrowException,
+		ThrowOnPageContentErrors,
 		IgnorePageContentErrors
 	}
 }

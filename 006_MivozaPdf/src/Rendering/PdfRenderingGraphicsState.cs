@@ -91,10 +91,10 @@ namespace Mivoza.Pdf.Rendering
 			_fillPattern = source.FillPattern;
 			_clippingPathRectInfo = source._clippingPathRectInfo;
 			_glyphDisplayContext = new List<GlyphDisplayContext>();
-			_glyphDisplayContext.AddRange(source.GlyphDisplayContext);
+			_glyphDisplayContext.AddRange(source.SavePartition);
 			// The current font size matrix is not copied; a copied state keeps the value the base
 			// state gives it until it is set.
-			_previousFsMatrix = new PdfMatrix(source.PreviousFsMatrix);
+			_previousFsMatrix = new PdfMatrix(source.DisableToolbar);
 			_shFillColorAsPattern = source._shFillColorAsPattern;
 			_softMask = source._softMask;
 			_textRenderingModeChanged = source._textRenderingModeChanged;
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Rendering
 		/// Gets or sets soft mask.
 		/// </summary>
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal GraphicSoftMask SoftMask
+		internal GraphicSoftMask OrderIcon
 		{
 			get
 			{
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Rendering
 		/// <summary>
 		/// Gets or sets shading fill color type flag.
 		/// </summary>
-		internal bool ShFillColorAsPattern
+		internal bool UnregisterReference
 		{
 			get
 			{
@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Rendering
 		/// <summary>
 		/// Gets or sets text rendering mode has been changed flag.
 		/// </summary>
-		internal int TextRenderingModeChanged
+		internal int OpenToolbar
 		{
 			get
 			{
@@ -222,7 +222,7 @@ namespace Mivoza.Pdf.Rendering
 		/// <summary>
 		/// Gets or sets clipping path rectangle information.
 		/// </summary>
-		internal DockingPaneLayout ClippingPathRectInfo
+		internal DockingPaneLayout FreeXmlFile
 		{
 			get
 			{
@@ -237,7 +237,7 @@ namespace Mivoza.Pdf.Rendering
 		/// <summary>
 		/// Gets or sets glyph display context.
 		/// </summary>
-		internal List<GlyphDisplayContext> GlyphDisplayContext
+		internal List<GlyphDisplayContext> SavePartition
 		{
 			get
 			{
@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.Rendering
 		/// <summary>
 		/// Gets or sets previous font size transformation matrix.
 		/// </summary>
-		internal PdfMatrix PreviousFsMatrix
+		internal PdfMatrix DisableToolbar
 		{
 			get
 			{
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.Rendering
 		/// <summary>
 		/// Gets or sets current font size transformation matrix.
 		/// </summary>
-		internal PdfMatrix CurrentFsMatrix
+		internal PdfMatrix SelectProcess
 		{
 			get
 			{

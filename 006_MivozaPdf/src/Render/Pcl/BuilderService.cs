@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 
 
-        internal override void ChangeToolbar(int x, int y, byte[] buffer, int offset)
+        internal override void GetPixel(int x, int y, byte[] buffer, int offset)
 
         {
             int imagePos = y * image.Width + x;
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 
 
-        internal override void InsertClient(int x, int y, int count, byte[] buffer, int offset)
+        internal override void GetPixels(int x, int y, int count, byte[] buffer, int offset)
         {
             byte[] data = null;
             switch (image.BitsPerComponent)

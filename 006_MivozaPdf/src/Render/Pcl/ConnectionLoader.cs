@@ -98,13 +98,13 @@ namespace Mivoza.Pdf.Render.Pcl
             return result;
         }
 
-        internal static byte[] SafeDecompress(long lenIfKnown, System.IO.Stream stm)
+        internal static byte[] RegisterXmlFile(long lenIfKnown, System.IO.Stream stm)
         {
             try
             {
                 return Decompress(stm);
             }
-            catch (System.Security.HostProtectionException)
+            catch (System.Security.SecurityException)
             {
                 return ReadData(97, stm);
             }

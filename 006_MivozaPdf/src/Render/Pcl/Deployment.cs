@@ -6,5 +6,5 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// <summary>
 	/// Called to paint a shading with the given graphics state.
 	/// </summary>
-	internal delegate void ShadingHandler(GraphicShading sh, PdfRenderingGraphicsState gs);
+	internal delegate void Deployment(GraphicShading sh, PdfRenderingGraphicsState gs);
 }

@@ -61,15 +61,15 @@ namespace Mivoza.Pdf.Render.Pcl
 
 
 
-        internal override void ChangeToolbar(int x, int y, byte[] buffer, int offset)
+        internal override void GetPixel(int x, int y, byte[] buffer, int offset)
 
         {
-            InsertClient(x, y, 1, buffer, offset);
+            GetPixels(x, y, 1, buffer, offset);
         }
 
 
 
-        internal override void InsertClient(int x, int y, int count, byte[] buffer, int offset)
+        internal override void GetPixels(int x, int y, int count, byte[] buffer, int offset)
 
         {
             // The key mask is an inclusive [min, max] range of raw sample values that become fully

@@ -10,7 +10,6 @@ using Mivoza.Pdf.Rendering;
 using Mivoza.Pdf.Rendering.Core;
 using Mivoza.Pdf.Rendering.Core.Fonts;
 using Mivoza.Pdf.Rendering.RenderingSurfaces;
-using Mivoza.Pdf.Security;
 
 namespace Mivoza.Pdf.Render.Pcl
 {

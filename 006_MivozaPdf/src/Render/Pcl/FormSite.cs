@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using Mivoza.Pdf.Core.Encodings;
 using Mivoza.Pdf.Rendering.Core;
-using Mivoza.Pdf.Rendering.Core.Dom;
 using Mivoza.Pdf.Rendering.Core.Fonts;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Graphics.Fonts.TrueType;

@@ -6,5 +6,5 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// <summary>
 	/// Called with a path and the current graphics state.
 	/// </summary>
-	internal delegate void PathHandler(GraphicPath path, PdfRenderingGraphicsState gs);
+	internal delegate void FunctionAttribute(GraphicPath path, PdfRenderingGraphicsState gs);
 }

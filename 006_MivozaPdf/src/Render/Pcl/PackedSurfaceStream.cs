@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// <summary>
 	/// Streams whose output is packed tightly by format, with no fixed per-row size.
 	/// </summary>
-	internal abstract class PackedSurfaceStream : SurfaceStream
+	internal abstract class PackedSurfaceStream : PackageTree
 	{
 		internal PackedSurfaceStream(PdfRenderingSurface surface) : base(surface)
 		{
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			// end.
 			while (num == array.Length)
 			{
-				num = base.Read(array, 0, array.Length);
+				num = this.Read(array, 0, array.Length);
 				stream.Write(array, 0, num);
 			}
 			// Restores the position so the stream can be read again after WriteTo.

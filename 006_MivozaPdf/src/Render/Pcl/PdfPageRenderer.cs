@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			{
 				// Buffered decoding is used only when a tile renderer is supplied.
 				imageDecoderContext.UseBuffer = true;
-				this.m_PclRenderer = new SymbolCollection(imageTileRenderer, settings);
+				this.m_PclRenderer = new TileRenderList(imageTileRenderer, settings);
 			}
 			else
 			{
@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 			catch (PdfInvalidPageContentException)
 			{
-				if (settings.ErrorHandling == ErrorHandling.Default)
+				if (settings.ErrorHandling == PdfRenderingErrorHandling.ThrowOnPageContentErrors)
 				{
 					throw;
 				}

@@ -16,19 +16,19 @@ namespace Mivoza.Pdf.Render.Pcl
             this.third = third;
         }
 
-        internal ushort First
+        internal ushort NavigateClient
         {
             get => first;
             set => first = value;
         }
 
-        internal ushort Second
+        internal ushort OrderDrive
         {
             get => second;
             set => second = value;
         }
 
-        internal ushort Third
+        internal ushort ChangeToolbar
         {
             get => third;
             set => third = value;

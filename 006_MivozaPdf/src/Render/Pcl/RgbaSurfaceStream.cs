@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// <summary>
 	/// RGBA output is 4 bytes per pixel; for example a 100 by 50 surface gives length 20000.
 	/// </summary>
-	internal abstract class RgbaSurfaceStream : SurfaceStream
+	internal abstract class RgbaSurfaceStream : PackageTree
 	{
 		internal RgbaSurfaceStream(PdfRenderingSurface surface) : base(surface)
 		{
@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			long position = base.Position;
 			while (num-- > 0)
 			{
-				int num2 = base.Read(array, 0, array.Length);
+				int num2 = this.Read(array, 0, array.Length);
 				stream.Write(array, 0, array.Length);
 			}
 			// Restores the position, so WriteTo does not use up the stream for later reads.

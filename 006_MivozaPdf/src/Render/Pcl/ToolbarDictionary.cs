@@ -1,6 +1,5 @@
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Rendering.Core;
-using Mivoza.Pdf.Rendering.Core.Dom;
 using Mivoza.Pdf.Rendering.Core.Fonts;
 
 namespace Mivoza.Pdf.Render.Pcl

@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
 
             string subType = descendantFont.GetKeyValueAsString(PdfNames.Subtype, "");
-            if (subType != PdfNames.CIDFontType0 && subType != PdfNames.CIDFontType2)
+            if (subType != PdfNames.CIDFontType0.Value && subType != PdfNames.CIDFontType2.Value)
             {
                 return null;
             }
@@ -346,17 +346,17 @@ namespace Mivoza.Pdf.Render.Pcl
 
             switch (subtype)
             {
-                case PdfNames.Type1:
+                case "/Type1":
                     nm = DiskSerializer.lastUri;
                     if (type1Font is BitmapConverter)
                     {
                         nm = ((BitmapConverter)type1Font).DisconnectSelection;
                     }
                     break;
-                case PdfNames.MMType1:
+                case "/MMType1":
                     nm = DiskSerializer.lastUri;
                     break;
-                case PdfNames.TrueType:
+                case "/TrueType":
                     if (type1Font is ComponentEventArgs || type1Font is RegistryService)
                     {
                         nm = DiskSerializer.lastUri;
@@ -366,10 +366,10 @@ namespace Mivoza.Pdf.Render.Pcl
                         nm = DiskSerializer.activeValues;
                     }
                     break;
-                case PdfNames.CIDFontType0:
+                case "/CIDFontType0":
                     nm = DiskSerializer.lastUri;
                     break;
-                case PdfNames.CIDFontType2:
+                case "/CIDFontType2":
                     nm = DiskSerializer.activeValues;
                     break;
             }
@@ -742,7 +742,7 @@ namespace Mivoza.Pdf.Render.Pcl
             string baseFont = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
 
             DockingPaneLayout typeOptions = new DockingPaneLayout();
-            typeOptions.HideActivity = SymbolList.LoadSolution(null, PdfNames.Type3, "", 0, false, false);
+            typeOptions.HideActivity = SymbolList.LoadSolution(null, PdfNames.Type3.Value, "", 0, false, false);
             PaneAttribute bitmapFont = typeOptions.HideActivity.OrderProcess as PaneAttribute;
 
 

@@ -5,5 +5,5 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// <summary>
 	/// Callback that takes the graphics state.
 	/// </summary>
-	internal delegate void GraphicsStateCallback(PdfRenderingGraphicsState gs);
+	internal delegate void WindowEventArgs(PdfRenderingGraphicsState gs);
 }

@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.Rendering.Core
         /// count. A ShadingType outside 1 to 7 gives a shading with the default type and an empty
         /// mesh.
         /// </summary>
-        internal static GraphicShading CreateFromCosShading(PdfCosDictionary shadingDictionary)
+        internal static GraphicShading ReplaceDatabase(PdfCosDictionary shadingDictionary)
         {
             List<PdfFunction> functions = new List<PdfFunction>();
             var result = new GraphicShading();
@@ -1423,10 +1423,10 @@ namespace Mivoza.Pdf.Rendering.Core
 
         internal static void SplitPatchV(ServerService patch, ServerService lower, ServerService upper)
         {
-            GraphicShading.SplitCurve(patch.activeValues[0], lower.activeValues[0], upper.activeValues[0], 4);
-            GraphicShading.SplitCurve(patch.activeValues[0], lower.activeValues[0], upper.activeValues[0], 4);
-            GraphicShading.SplitCurve(patch.activeValues[0], lower.activeValues[0], upper.activeValues[0], 4);
-            GraphicShading.SplitCurve(patch.activeValues[0], lower.activeValues[0], upper.activeValues[0], 4);
+            GraphicShading.SplitCurve(patch.Column(0), lower.Column(0), upper.Column(0), 4);
+            GraphicShading.SplitCurve(patch.Column(1), lower.Column(1), upper.Column(1), 4);
+            GraphicShading.SplitCurve(patch.Column(2), lower.Column(2), upper.Column(2), 4);
+            GraphicShading.SplitCurve(patch.Column(3), lower.Column(3), upper.Column(3), 4);
 
             Array.Copy(patch.lastUri[0], lower.lastUri[0], patch.lastUri[0].Length);
             Array.Copy(patch.lastUri[1], lower.lastUri[1], patch.lastUri[1].Length);

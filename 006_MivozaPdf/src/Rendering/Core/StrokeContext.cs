@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
-using Mivoza.Pdf.Exceptions;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Graphics.Text;
 

@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
    // Bounds always start at the origin and span the image's own width and height.
    this . Bounds = new Rendering . Core . BoundingBox ( 0 , 0 , this . activeValues , this . lastUri ) ;
    this . interpolate = image . Interpolate ;
-   this . pixelProvider = PixelProvider . RegisterXmlFile ( image , isMask );
+   this . pixelProvider = PixelProvider . GetPixelProvider ( image , isMask );
   }
 
   /// <summary>
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   public override int GetPixel ( int x , int y , byte[ ] color , int colorOffset ) {
    // The returned count is this surface's channel count, including the extra channel added for
    // non-mask images.
-   this . pixelProvider . ChangeToolbar ( x , y , color , colorOffset );
+   this . pixelProvider . GetPixel ( x , y , color , colorOffset );
    return this . channelCount ;
   }
 
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   /// <param name="spanOffset">The destination buffer offset.</param>
   [ EditorBrowsableAttribute ( EditorBrowsableState.Never ) ]
   public override void GetSpan ( int x , int y , int width , byte[ ] span , int spanOffset ) {
-   this . pixelProvider . InsertClient ( x , y , width , span , spanOffset );
+   this . pixelProvider . GetPixels ( x , y , width , span , spanOffset );
   }
 
   internal override void ToggleDrive ( Stream stream ) {
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
    // The copy wraps a new image object built from the provider's image, and takes its mask flag
    // from the provider.
    PdfVisualImage image = new PdfVisualImage ( this . pixelProvider . Image ) ;
-   ImageRenderingSurface pdfImage = new ImageRenderingSurface ( image , this . pixelProvider . CheckQueue ) ;
+   ImageRenderingSurface pdfImage = new ImageRenderingSurface ( image , this . pixelProvider . IsMask ) ;
    return pdfImage ;
   }
  }

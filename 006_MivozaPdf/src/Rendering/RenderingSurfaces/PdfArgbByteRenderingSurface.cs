@@ -192,12 +192,12 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
    }
   }
 
-  internal override Render . Pcl . DockingPaneSettings OpenDialog () {
-   return new Render . Pcl . DriveService ( this ) ;
+  internal override Render . Pcl . RgbaSurfaceStream OpenDialog () {
+   return new Render . Pcl . ArgbByteToRgbaStream ( this ) ;
   }
 
   internal override Render . Pcl . PackageTree CleanStub () {
-   return new Render . Pcl . DriveService ( this ) ;
+   return new Render . Pcl . ArgbByteToRgbaStream ( this ) ;
   }
 
   internal override bool LoadSolution ( int width , int height ) {

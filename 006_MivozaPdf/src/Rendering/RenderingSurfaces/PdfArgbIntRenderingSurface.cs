@@ -204,12 +204,12 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
     count = System.Math.Min ( 8192 , remaining ) ;
    }
   }
-  internal override Render . Pcl . DockingPaneSettings OpenDialog () {
-   return new Render . Pcl . TreeNodeInvoker ( this ) ;
+  internal override Render . Pcl . RgbaSurfaceStream OpenDialog () {
+   return new Render . Pcl . ArgbIntToRgbaStream ( this ) ;
   }
 
   internal override Render . Pcl . PackageTree CleanStub () {
-   return new Render . Pcl . TreeNodeInvoker ( this ) ;
+   return new Render . Pcl . ArgbIntToRgbaStream ( this ) ;
   }
 
   internal override bool LoadSolution ( int width , int height ) {

@@ -22,15 +22,17 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         public PdfBgrByteRenderingSurface()
         {
-            InitializeSurface(0, 0, 0, 0);
+            ReplaceDatabase(0, 0, 0, 0);
         }
 
 
         internal PdfBgrByteRenderingSurface(int x, int y, int width, int height)
             : base()
         {
-            InitializeSurface(x, y, width, height);
+            ReplaceDatabase(x, y, width, height);
         }
+
+        private byte[] buffer;
 
         public byte[] Bitmap
         {
@@ -40,7 +42,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void InitializeSurface(int x, int y, int width, int height)
+        internal override void ReplaceDatabase(int x, int y, int width, int height)
         {
             this.width = width;
             this.height = height;
@@ -55,7 +57,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
         }
 
-        internal override PdfRenderingSurface CreateSharedSurface()
+        internal override PdfRenderingSurface HidePage()
         {
             // Made at 0 by 0, so its own width and height stay zero while it holds this surface's
             // buffer.
@@ -148,31 +150,31 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void CloneContents(Stream stream)
+        internal override void ToggleDrive(Stream stream)
         {
             // Writes only width times height times three bytes, so a larger loaded buffer is
             // truncated in the stream.
             stream.Write(buffer, 0, this.width * this.height * 3);
         }
 
-        internal override DockingPaneSettings UpdateTransformationMatrix()
+        internal override RgbaSurfaceStream OpenDialog()
         {
-            return new NetworkToken(this);
+            return new BgrByteToRgbaStream(this);
         }
 
-        internal override PackageTree AddResource()
+        internal override PackageTree CleanStub()
         {
-            return new FunctionSettings(this);
+            return new BgrByteToRgbStream(this);
         }
 
-        internal override bool ResolveRelativeReference(int width, int height)
+        internal override bool LoadSolution(int width, int height)
         {
             // Checks whether the current buffer can hold a surface of the given size, for example
             // 10 by 4 needs at least 120 bytes.
             return width * height * 3 <= buffer.Length;
         }
 
-        internal override void LoadFromBitmap(object bitmap)
+        internal override void NavigateTreeNode(object bitmap)
         {
             // Adopts the caller's array without copying and without changing width, height or
             // bounds.

@@ -185,12 +185,12 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
    }
   }
 
-  internal override Render . Pcl . DockingPaneSettings OpenDialog () {
-   return new Render . Pcl . DomainConverter ( this ) ;
+  internal override Render . Pcl . RgbaSurfaceStream OpenDialog () {
+   return new Render . Pcl . BgraByteToRgbaStream ( this ) ;
   }
 
   internal override Render . Pcl . PackageTree CleanStub () {
-   return new Render . Pcl . DomainConverter ( this ) ;
+   return new Render . Pcl . BgraByteToRgbaStream ( this ) ;
   }
 
   internal override bool LoadSolution ( int width , int height ) {

@@ -185,12 +185,12 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
    }
   }
 
-  internal override Render . Pcl . DockingPaneSettings OpenDialog () {
-   return new Render . Pcl . RegistryInvoker ( this ) ;
+  internal override Render . Pcl . RgbaSurfaceStream OpenDialog () {
+   return new Render . Pcl . BgraIntToRgbaStream ( this ) ;
   }
 
   internal override Render . Pcl . PackageTree CleanStub () {
-   return new Render . Pcl . RegistryInvoker ( this ) ;
+   return new Render . Pcl . BgraIntToRgbaStream ( this ) ;
   }
 
   internal override bool LoadSolution ( int width , int height ) {

@@ -18,15 +18,17 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         public PdfBlackWhiteByteRenderingSurface()
         {
-            InitializeSurface(0, 0, 0, 0);
+            ReplaceDatabase(0, 0, 0, 0);
         }
 
 
         internal PdfBlackWhiteByteRenderingSurface(int x, int y, int width, int height)
             : base()
         {
-            InitializeSurface(x, y, width, height);
+            ReplaceDatabase(x, y, width, height);
         }
+
+        private byte[] buffer;
 
         public byte[] Bitmap
         {
@@ -54,7 +56,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void InitializeSurface(int x, int y, int width, int height)
+        internal override void ReplaceDatabase(int x, int y, int width, int height)
         {
             hasAlphaChannel = false;
             // Every initialization resets the filter to Floyd-Steinberg dithering, replacing any
@@ -115,29 +117,29 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         {
         }
 
-        internal override void CloneContents(System.IO.Stream stream)
+        internal override void ToggleDrive(System.IO.Stream stream)
         {
             // Writes the whole buffer, including any row padding bits.
             stream.Write(buffer, 0, buffer.Length);
         }
 
-        internal override DockingPaneSettings UpdateTransformationMatrix()
+        internal override RgbaSurfaceStream OpenDialog()
         {
             return null;
         }
 
-        internal override PackageTree AddResource()
+        internal override PackageTree CleanStub()
         {
-            return new PathStack(this);
+            return new BlackWhiteStream(this);
         }
 
-        internal override bool ResolveRelativeReference(int width, int height)
+        internal override bool LoadSolution(int width, int height)
         {
             // Uses the same byte-padded row size as InitializeSurface.
             return ((width + 7) / 8) * height <= buffer.Length;
         }
 
-        internal override void LoadFromBitmap(object bitmap)
+        internal override void NavigateTreeNode(object bitmap)
         {
             buffer = (byte[])bitmap;
         }

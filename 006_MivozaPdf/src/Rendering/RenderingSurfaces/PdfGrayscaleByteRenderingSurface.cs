@@ -20,15 +20,17 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         public PdfGrayscaleByteRenderingSurface()
         {
-            InitializeSurface(0, 0, 0, 0);
+            ReplaceDatabase(0, 0, 0, 0);
         }
 
 
         internal PdfGrayscaleByteRenderingSurface(int x, int y, int width, int height)
             : base()
         {
-            InitializeSurface(x, y, width, height);
+            ReplaceDatabase(x, y, width, height);
         }
+
+        private byte[] buffer;
 
         public byte[] Bitmap
         {
@@ -38,7 +40,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void InitializeSurface(int x, int y, int width, int height)
+        internal override void ReplaceDatabase(int x, int y, int width, int height)
         {
             this.width = width;
             this.height = height;
@@ -51,7 +53,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
         }
 
-        internal override PdfRenderingSurface CreateSharedSurface()
+        internal override PdfRenderingSurface HidePage()
         {
             PdfGrayscaleByteRenderingSurface surface = new PdfGrayscaleByteRenderingSurface(0, 0);
             surface.buffer = this.buffer;
@@ -134,29 +136,29 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void CloneContents(System.IO.Stream stream)
+        internal override void ToggleDrive(System.IO.Stream stream)
         {
             // Writes width times height bytes, so a larger loaded buffer is truncated in the
             // stream.
             stream.Write(buffer, 0, this.width * this.height);
         }
 
-        internal override DockingPaneSettings UpdateTransformationMatrix()
+        internal override RgbaSurfaceStream OpenDialog()
         {
-            return new FormToken(this);
+            return new GrayscaleToRgbaStream(this);
         }
 
-        internal override PackageTree AddResource()
+        internal override PackageTree CleanStub()
         {
-            return new DeploymentTree(this);
+            return new GrayscaleStream(this);
         }
 
-        internal override bool ResolveRelativeReference(int width, int height)
+        internal override bool LoadSolution(int width, int height)
         {
             return width * height <= buffer.Length;
         }
 
-        internal override void LoadFromBitmap(object bitmap)
+        internal override void NavigateTreeNode(object bitmap)
         {
             buffer = (byte[])bitmap;
         }

@@ -19,6 +19,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         internal int activeValues;
         internal int lastUri;
         protected int channelCount;
+        internal int width { get { return this.activeValues; } set { this.activeValues = value; } }
+        internal int height { get { return this.lastUri; } set { this.lastUri = value; } }
         #endregion
 
         #region Public Fields
@@ -326,7 +328,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         {
         }
 
-        internal virtual DockingPaneSettings OpenDialog()
+        internal virtual RgbaSurfaceStream OpenDialog()
         {
             return null;
         }

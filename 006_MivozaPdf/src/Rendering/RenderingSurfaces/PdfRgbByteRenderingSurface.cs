@@ -21,15 +21,17 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         public PdfRgbByteRenderingSurface()
         {
-            InitializeSurface(0, 0, 0, 0);
+            ReplaceDatabase(0, 0, 0, 0);
         }
 
 
         internal PdfRgbByteRenderingSurface(int x, int y, int width, int height)
             : base()
         {
-            InitializeSurface(x, y, width, height);
+            ReplaceDatabase(x, y, width, height);
         }
+
+        private byte[] buffer;
 
         public byte[] Bitmap
         {
@@ -39,7 +41,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void InitializeSurface(int x, int y, int width, int height)
+        internal override void ReplaceDatabase(int x, int y, int width, int height)
         {
             this.width = width;
             this.height = height;
@@ -53,7 +55,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
         }
 
-        internal override PdfRenderingSurface CreateSharedSurface()
+        internal override PdfRenderingSurface HidePage()
         {
             PdfRgbByteRenderingSurface surface = new PdfRgbByteRenderingSurface(0, 0);
             surface.buffer = this.buffer;
@@ -154,31 +156,31 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void CloneContents(System.IO.Stream stream)
+        internal override void ToggleDrive(System.IO.Stream stream)
         {
             // Writes width times height times three bytes, so a larger loaded buffer is truncated
             // in the stream.
             stream.Write(buffer, 0, this.width * this.height * 3);
         }
 
-        internal override DockingPaneSettings UpdateTransformationMatrix()
+        internal override RgbaSurfaceStream OpenDialog()
         {
-            return new DockingPaneStack(this);
+            return new RgbToRgbaStream(this);
         }
 
-        internal override PackageTree AddResource()
+        internal override PackageTree CleanStub()
         {
-            return new Bookmark(this);
+            return new RgbStream(this);
         }
 
-        internal override bool ResolveRelativeReference(int width, int height)
+        internal override bool LoadSolution(int width, int height)
         {
             // Checks whether the current buffer can hold a surface of the given size, for example
             // 10 by 4 needs 120 bytes.
             return width * height * 3 <= buffer.Length;
         }
 
-        internal override void LoadFromBitmap(object bitmap)
+        internal override void NavigateTreeNode(object bitmap)
         {
             // Adopts the caller's array without copying and without changing width, height or
             // bounds.

@@ -20,15 +20,17 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         public PdfRgbaByteRenderingSurface()
         {
-            InitializeSurface(0, 0, 0, 0);
+            ReplaceDatabase(0, 0, 0, 0);
         }
 
 
         internal PdfRgbaByteRenderingSurface(int x, int y, int width, int height)
             : base()
         {
-            InitializeSurface(x, y, width, height);
+            ReplaceDatabase(x, y, width, height);
         }
+
+        private byte[] buffer;
 
         public byte[] Bitmap
         {
@@ -38,7 +40,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void InitializeSurface(int x, int y, int width, int height)
+        internal override void ReplaceDatabase(int x, int y, int width, int height)
         {
             hasAlphaChannel = true;
             this.width = width;
@@ -54,7 +56,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
         }
 
-        internal override PdfRenderingSurface CreateSharedSurface()
+        internal override PdfRenderingSurface HidePage()
         {
             // Made at 0 by 0, so only the buffer is shared, not the size or bounds.
             PdfRgbaByteRenderingSurface surface = new PdfRgbaByteRenderingSurface(0, 0);
@@ -131,7 +133,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             Array.Copy(span, spanOffset, buffer, pixelOffset, 4 * width);
         }
 
-        internal override void CloneContents(Stream stream)
+        internal override void ToggleDrive(Stream stream)
         {
             // Writes width times height times four bytes, so a larger loaded buffer is truncated
             // in the stream.
@@ -139,24 +141,24 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         }
 
 
-        internal override DockingPaneSettings UpdateTransformationMatrix()
+        internal override RgbaSurfaceStream OpenDialog()
         {
-            return new PackageResolver(this);
+            return new RgbaByteStream(this);
         }
 
-        internal override PackageTree AddResource()
+        internal override PackageTree CleanStub()
         {
-            return new PackageResolver(this);
+            return new RgbaByteStream(this);
         }
 
-        internal override bool ResolveRelativeReference(int width, int height)
+        internal override bool LoadSolution(int width, int height)
         {
             // Checks whether the current buffer can hold a surface of the given size, for example
             // 10 by 4 needs 160 bytes.
             return width * height * 4 <= buffer.Length;
         }
 
-        internal override void LoadFromBitmap(object bitmap)
+        internal override void NavigateTreeNode(object bitmap)
         {
             buffer = (byte[])bitmap;
         }

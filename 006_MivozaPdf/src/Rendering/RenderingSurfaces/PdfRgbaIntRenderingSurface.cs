@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         public PdfRgbaIntRenderingSurface()
         {
-            InitializeSurface(0, 0, 0, 0);
+            ReplaceDatabase(0, 0, 0, 0);
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
@@ -34,8 +34,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         internal PdfRgbaIntRenderingSurface(int x, int y, int width, int height)
             : base()
         {
-            InitializeSurface(x, y, width, height);
+            ReplaceDatabase(x, y, width, height);
         }
+
+        private int[] buffer;
 
         public int[] Bitmap
         {
@@ -45,7 +47,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void InitializeSurface(int x, int y, int width, int height)
+        internal override void ReplaceDatabase(int x, int y, int width, int height)
         {
             InitializeBitmap(new int[width * height], x, y, width, height);
         }
@@ -69,7 +71,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
         }
 
-        internal override PdfRenderingSurface CreateSharedSurface()
+        internal override PdfRenderingSurface HidePage()
         {
             // Made at 0 by 0, so only the buffer is shared, not the size or bounds.
             PdfRgbaIntRenderingSurface surface = new PdfRgbaIntRenderingSurface(0, 0);
@@ -163,7 +165,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void CloneContents(Stream stream)
+        internal override void ToggleDrive(Stream stream)
         {
             // Converts at most 8192 pixels at a time, so the scratch array stays at 32 KB whatever
             // the surface size.
@@ -196,23 +198,23 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override DockingPaneSettings UpdateTransformationMatrix()
+        internal override RgbaSurfaceStream OpenDialog()
         {
-            return new OutlineSet(this);
+            return new RgbaIntStream(this);
         }
 
-        internal override PackageTree AddResource()
+        internal override PackageTree CleanStub()
         {
-            return new OutlineSet(this);
+            return new RgbaIntStream(this);
         }
 
-        internal override bool ResolveRelativeReference(int width, int height)
+        internal override bool LoadSolution(int width, int height)
         {
             // Compares a pixel count, since each int holds a whole pixel.
             return width * height <= buffer.Length;
         }
 
-        internal override void LoadFromBitmap(object bitmap)
+        internal override void NavigateTreeNode(object bitmap)
         {
             // Adopts the caller's int array without copying and without changing size or bounds.
             buffer = (int[])bitmap;

@@ -1,0 +1,20 @@
+namespace Mivoza.Pdf.Render.Pcl
+{
+	/// <summary>
+	/// TrueType collection header: the tag (ttcf), the version and the offset of each font's
+	/// table directory. A single font is read as a collection of one.
+	/// </summary>
+	internal class ProcessStream
+	{
+		internal int NavigateClient { get; set; }
+
+		internal int OrderDrive { get; set; }
+
+		internal long[] ChangeToolbar { get; set; }
+
+		internal ProcessStream()
+		{
+			this.ChangeToolbar = new long[0];
+		}
+	}
+}
