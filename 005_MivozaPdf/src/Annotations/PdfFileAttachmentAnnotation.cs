@@ -1,23 +1,48 @@
+using System;
+using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Graphics;
 
 namespace Mivoza.Pdf.Annotations
 {
-    // Placeholder: declared so the library compiles; loaded file attachment annotations are kept as
-    // plain annotations and the attachment members are not written yet (listed in the README).
-    public class PdfFileAttachmentAnnotation : PdfAnnotation
+    /// <summary>
+    /// File attachment annotation: an icon on the page (the reader draws its push pin) standing
+    /// for an attached file.
+    /// </summary>
+    public class PdfFileAttachmentAnnotation : PdfMarkupAnnotation
     {
         internal PdfFileAttachmentAnnotation(PdfCosDictionary annotationDictionary) : base(annotationDictionary)
         {
+            this.annotationType = PdfAnnotationType.FileAttachment;
         }
 
-        public PdfFileAttachmentAnnotation() : base()
+        public PdfFileAttachmentAnnotation()
         {
+            this.GenerateComponent[PdfNames.Subtype] = new PdfCosName("/FileAttachment");
+            this.GenerateComponent[PdfNames.Name] = new PdfCosName("/PushPin");
+            this.GenerateComponent[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 20, 20 });
+            this.annotationType = PdfAnnotationType.FileAttachment;
+            this.Print = true;
         }
 
-        public Mivoza.Pdf.Graphics.PdfPoint Location
+        /// <summary>
+        /// Top-left corner of the icon; the icon is 20 by 20 points.
+        /// </summary>
+        public PdfPoint Location
         {
-            get { throw new System.NotImplementedException("PdfFileAttachmentAnnotation is not written yet."); }
-            set { throw new System.NotImplementedException("PdfFileAttachmentAnnotation is not written yet."); }
+            get
+            {
+                PdfVisualRectangle rectangle = this.VisualRectangle;
+                return rectangle == null ? null : new PdfPoint(rectangle.Left, rectangle.Top);
+            }
+            set
+            {
+                if (value == null)
+                {
+                    throw new ArgumentNullException("Location");
+                }
+                this.VisualRectangle = new PdfVisualRectangle(value.X, value.Y, 20, 20);
+            }
         }
     }
 }

@@ -1,12 +1,11 @@
 namespace Mivoza.Pdf.FlowDocument
 {
-    // Placeholder: declared so the library compiles; not written yet (listed in the README).
-    public class PdfFlowVerticalAlign
+    /// <summary>
+    /// Vertical alignment of flow content, given as the graphic alignment it stands for: the
+    /// top is the near side.
+    /// </summary>
+    internal static class PdfFlowVerticalAlign
     {
-        internal static Mivoza.Pdf.Graphics.PdfGraphicAlign Top { get; set; }
-
-        internal PdfFlowVerticalAlign()
-        {
-        }
+        internal const Mivoza.Pdf.Graphics.PdfGraphicAlign Top = Mivoza.Pdf.Graphics.PdfGraphicAlign.Near;
     }
 }

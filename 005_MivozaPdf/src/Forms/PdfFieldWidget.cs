@@ -50,8 +50,8 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         public PdfField Field
         {
-            get{return field;}
-            internal set { field = value; }
+            get{return this.field;}
+            internal set { this.field = value; }
         }
 
         public PdfAction Focus

@@ -1,20 +1,13 @@
 namespace Mivoza.Pdf.Pcl
 {
-    // Placeholder: declared so the library compiles; not written yet (listed in the README).
-    internal class AES128
+    /// <summary>
+    /// AES-128 in CBC mode without padding for the revision 6 password hash (Init with the IV
+    /// first, then the key).
+    /// </summary>
+    internal class AES128 : AesBlockCipher
     {
         internal AES128()
         {
-        }
-
-        internal void Init(bool p0, byte[] p1, byte[] p2)
-        {
-            throw new System.NotImplementedException("AES128 is not written yet.");
-        }
-
-        internal void ProcessBlock(byte[] p0, int p1, byte[] p2, int p3)
-        {
-            throw new System.NotImplementedException("AES128 is not written yet.");
         }
     }
 }

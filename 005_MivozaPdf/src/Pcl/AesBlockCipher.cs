@@ -1,16 +1,28 @@
+using System.Security.Cryptography;
+
 namespace Mivoza.Pdf.Pcl
 {
-    // Placeholder: declared so the library compiles; not written yet (listed in the README).
+    /// <summary>
+    /// AES in CBC mode without padding, one 16-byte block per call; the chaining value is kept
+    /// from block to block. The key size (16, 24 or 32 bytes) comes from the key.
+    /// </summary>
     internal class AesBlockCipher
     {
-        internal void Init(bool p0, byte[] p1, byte[] p2)
+        private ICryptoTransform activeValues;
+
+        internal void Init(bool forEncryption, byte[] iv, byte[] key)
         {
-            throw new System.NotImplementedException("AesBlockCipher is not written yet.");
+            Aes aes = Aes.Create();
+            aes.Mode = CipherMode.CBC;
+            aes.Padding = PaddingMode.None;
+            aes.Key = key;
+            aes.IV = iv;
+            this.activeValues = forEncryption ? aes.CreateEncryptor() : aes.CreateDecryptor();
         }
 
-        internal void ProcessBlock(byte[] p0, int p1, byte[] p2, int p3)
+        internal void ProcessBlock(byte[] input, int inputOffset, byte[] output, int outputOffset)
         {
-            throw new System.NotImplementedException("AesBlockCipher is not written yet.");
+            this.activeValues.TransformBlock(input, inputOffset, 16, output, outputOffset);
         }
     }
 }

@@ -1,20 +1,30 @@
+using System.Security.Cryptography;
+
 namespace Mivoza.Pdf.Pcl
 {
-    // Placeholder: declared so the library compiles; not written yet (listed in the README).
+    /// <summary>
+    /// AES in ECB mode without padding, one 16-byte block per call (the /Perms entry).
+    /// </summary>
     internal class AesEcbCipher
     {
+        private ICryptoTransform activeValues;
+
         internal AesEcbCipher()
         {
         }
 
-        internal void Init(bool p0, byte[] p1)
+        internal void Init(bool forEncryption, byte[] key)
         {
-            throw new System.NotImplementedException("AesEcbCipher is not written yet.");
+            Aes aes = Aes.Create();
+            aes.Mode = CipherMode.ECB;
+            aes.Padding = PaddingMode.None;
+            aes.Key = key;
+            this.activeValues = forEncryption ? aes.CreateEncryptor() : aes.CreateDecryptor();
         }
 
-        internal void ProcessBlock(byte[] p0, int p1, byte[] p2, int p3)
+        internal void ProcessBlock(byte[] input, int inputOffset, byte[] output, int outputOffset)
         {
-            throw new System.NotImplementedException("AesEcbCipher is not written yet.");
+            this.activeValues.TransformBlock(input, inputOffset, 16, output, outputOffset);
         }
     }
 }

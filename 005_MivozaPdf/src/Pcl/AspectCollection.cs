@@ -1,25 +1,12 @@
 namespace Mivoza.Pdf.Pcl
 {
-    // Placeholder: declared so the library compiles; not written yet (listed in the README).
-    internal class AspectCollection
+    /// <summary>
+    /// The content parser of the transform that collects a page's operators (ControlDictionary):
+    /// the page transform parser, which hands every operator to the transform.
+    /// </summary>
+    internal class AspectCollection : TransformContentParser
     {
-        internal AspectCollection(Mivoza.Pdf.Pcl.ControlDictionary p0)
-        {
-        }
-
-        internal Mivoza.Pdf.PdfContentStreamContainer Context { get; set; }
-
-        internal void ParseContent(Mivoza.Pdf.Core.PdfStream p0, bool p1, bool p2)
-        {
-            throw new System.NotImplementedException("AspectCollection is not written yet.");
-        }
-
-        internal void HandleEndParsing()
-        {
-            throw new System.NotImplementedException("AspectCollection is not written yet.");
-        }
-
-        internal AspectCollection()
+        internal AspectCollection(ControlDictionary transform) : base(transform)
         {
         }
     }

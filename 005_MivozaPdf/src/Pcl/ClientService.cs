@@ -1,15 +1,68 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Xml;
 
 namespace Mivoza.Pdf.Pcl
 {
-    // Placeholder: declared so the library compiles; XFDF import is not written yet (listed in the README).
+    /// <summary>
+    /// Form data read from an XFDF document: &lt;fields&gt; holds &lt;field name=".."&gt;
+    /// elements, nested for child fields, each with one or more &lt;value&gt; elements.
+    /// </summary>
     internal class ClientService
     {
-        internal static ClientService CheckQueue(System.IO.Stream stream)
+        /// <summary>
+        /// The field values in document order.
+        /// </summary>
+        internal List<NodeTree> InsertClient { get; set; }
+
+        internal static ClientService CheckQueue(Stream stream)
         {
-            throw new System.NotImplementedException("ClientService is not written yet.");
+            XmlDocument document = new XmlDocument();
+            document.Load(stream);
+
+            ClientService data = new ClientService();
+            data.InsertClient = new List<NodeTree>();
+            foreach (XmlNode node in document.DocumentElement.ChildNodes)
+            {
+                if (node.LocalName == "fields")
+                {
+                    ReadFields(node, null, data.InsertClient);
+                }
+            }
+            return data;
         }
 
-        internal List<NodeTree> InsertClient { get; set; }
+        private static void ReadFields(XmlNode parent, string parentName, List<NodeTree> values)
+        {
+            foreach (XmlNode node in parent.ChildNodes)
+            {
+                if (node.LocalName != "field")
+                {
+                    continue;
+                }
+                XmlAttribute nameAttribute = node.Attributes == null ? null : node.Attributes["name"];
+                string name = nameAttribute == null ? string.Empty : nameAttribute.Value;
+                string fullName = string.IsNullOrEmpty(parentName) ? name : (name.Length == 0 ? parentName : parentName + "." + name);
+
+                List<string> fieldValues = new List<string>();
+                foreach (XmlNode child in node.ChildNodes)
+                {
+                    if (child.LocalName == "value" || child.LocalName == "value-richtext")
+                    {
+                        fieldValues.Add(child.InnerText);
+                    }
+                }
+                if (fieldValues.Count > 0)
+                {
+                    NodeTree value = new NodeTree();
+                    value.OrderDrive = fullName;
+                    value.ChangeToolbar = fieldValues[0];
+                    value.InsertClient = fieldValues.Count > 1 ? fieldValues.ToArray() : null;
+                    values.Add(value);
+                }
+
+                ReadFields(node, fullName, values);
+            }
+        }
     }
 }

@@ -1,17 +1,49 @@
+using System.Collections.Generic;
+using Mivoza.Pdf.Imaging.Tiff;
+
 namespace Mivoza.Pdf.Pcl
 {
-    // Placeholder: declared so the library compiles; not written yet (listed in the README).
+    /// <summary>
+    /// Reads the TIFF structure of a JPEG's Exif segment: its image file directories, whose
+    /// entries (orientation, ...) the JPEG reader looks up.
+    /// </summary>
     internal class EditorEditor
     {
         internal EditorEditor()
         {
+            this.SplitPage = new List<ToolbarHelper>();
         }
 
-        internal void PrintServer(System.IO.MemoryStream p0, long p1, bool p2, bool p3)
+        /// <summary>
+        /// The directories, in file order. Exif data that cannot be read gives one empty
+        /// directory, so a damaged Exif segment does not stop the image from loading.
+        /// </summary>
+        internal List<ToolbarHelper> SplitPage { get; set; }
+
+        /// <summary>
+        /// Reads the TIFF data that starts at offset in the stream (offsets in it count from
+        /// there).
+        /// </summary>
+        internal void PrintServer(System.IO.MemoryStream stream, long offset, bool firstFrameOnly, bool onDemand)
         {
-            throw new System.NotImplementedException("EditorEditor is not written yet.");
+            this.SplitPage = new List<ToolbarHelper>();
+            try
+            {
+                TiffDecoder decoder = new TiffDecoder();
+                decoder.Initialize(stream, (int)offset, firstFrameOnly, onDemand);
+                foreach (TiffDecoder.TiffImageInfo frame in decoder.TiffImageInfos)
+                {
+                    this.SplitPage.Add(frame.Frame);
+                }
+            }
+            catch (TiffDecodeException)
+            {
+                this.SplitPage.Add(new ToolbarHelper(null, false));
+            }
+            catch (System.IO.EndOfStreamException)
+            {
+                this.SplitPage.Add(new ToolbarHelper(null, false));
+            }
         }
-
-        internal System.Collections.Generic.List<ToolbarHelper> SplitPage { get; set; }
     }
 }

@@ -1,15 +1,37 @@
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
 namespace Mivoza.Pdf.Pcl
 {
-    // Placeholder: declared so the library compiles; not written yet (listed in the README).
-    internal class EmbeddedFileDictionary
+    /// <summary>
+    /// The document attachments' names for the /EF dictionary (SolutionList): its embedded file
+    /// stream.
+    /// </summary>
+    internal class EmbeddedFileDictionary : SolutionList
     {
         internal EmbeddedFileDictionary()
         {
-            throw new System.NotImplementedException("EmbeddedFileDictionary is not written yet.");
         }
 
-        internal EmbeddedFileStream EmbeddedFile { get; set; }
+        internal EmbeddedFileDictionary(PdfCosDictionary dictionary) : base(dictionary)
+        {
+            PdfCosStream stream = dictionary[PdfNames.F] as PdfCosStream;
+            if (stream != null)
+            {
+                this.NavigateClient = new EmbeddedFileStream(stream);
+            }
+        }
 
-        internal EmbeddedFileStream Stream { get; set; }
+        internal EmbeddedFileStream EmbeddedFile
+        {
+            get { return this.NavigateClient as EmbeddedFileStream; }
+            set { this.NavigateClient = value; }
+        }
+
+        internal EmbeddedFileStream Stream
+        {
+            get { return this.EmbeddedFile; }
+            set { this.EmbeddedFile = value; }
+        }
     }
 }

@@ -1,19 +1,44 @@
+using System;
+using Mivoza.Pdf.Core.Cos;
+
 namespace Mivoza.Pdf.Pcl
 {
-    // Placeholder: declared so the library compiles; not written yet (listed in the README).
-    internal class EmbeddedFileStream
+    /// <summary>
+    /// The document attachments' names for the embedded file stream (AssemblyHelper): data,
+    /// dates and MIME type.
+    /// </summary>
+    internal class EmbeddedFileStream : AssemblyHelper
     {
         internal EmbeddedFileStream()
         {
-            throw new System.NotImplementedException("EmbeddedFileStream is not written yet.");
         }
 
-        internal byte[] Data { get; set; }
+        internal EmbeddedFileStream(PdfCosStream stream) : base(stream)
+        {
+        }
 
-        internal System.DateTime CreationDate { get; set; }
+        internal byte[] Data
+        {
+            get { return this.PrintServer; }
+            set { this.PrintServer = value; }
+        }
 
-        internal System.DateTime ModifyDate { get; set; }
+        internal DateTime CreationDate
+        {
+            get { return this.OrderDrive; }
+            set { this.OrderDrive = value; }
+        }
 
-        internal string MimeType { get; set; }
+        internal DateTime ModifyDate
+        {
+            get { return this.ChangeToolbar; }
+            set { this.ChangeToolbar = value; }
+        }
+
+        internal string MimeType
+        {
+            get { return this.NavigateClient; }
+            set { this.NavigateClient = value; }
+        }
     }
 }

@@ -1,30 +1,54 @@
+using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 
 namespace Mivoza.Pdf.Pcl
 {
-    // Placeholder: declared so the library compiles; the file specification is not written yet (listed in the README).
-    internal class FileSpecificationDictionary
+    /// <summary>
+    /// The document attachments' names for the file specification (TreeNodeOptions): file name,
+    /// description and the /EF dictionary.
+    /// </summary>
+    internal class FileSpecificationDictionary : TreeNodeOptions
     {
         internal FileSpecificationDictionary()
         {
-            throw new System.NotImplementedException("FileSpecificationDictionary is not written yet.");
         }
 
-        internal FileSpecificationDictionary(PdfCosDictionary dictionary)
+        internal FileSpecificationDictionary(PdfCosDictionary dictionary) : base(dictionary)
         {
-            throw new System.NotImplementedException("FileSpecificationDictionary is not written yet.");
+            PdfCosDictionary embeddedFiles = dictionary[PdfNames.EF] as PdfCosDictionary;
+            if (embeddedFiles != null)
+            {
+                this.ChangeToolbar = new EmbeddedFileDictionary(embeddedFiles);
+            }
         }
 
-        internal EmbeddedFileDictionary EmbeddedFiles { get; set; }
+        internal EmbeddedFileDictionary EmbeddedFiles
+        {
+            get { return this.ChangeToolbar as EmbeddedFileDictionary; }
+            set { this.ChangeToolbar = value; }
+        }
 
-        internal EmbeddedFileDictionary EmbeddedFile { get; set; }
+        internal EmbeddedFileDictionary EmbeddedFile
+        {
+            get { return this.EmbeddedFiles; }
+            set { this.EmbeddedFiles = value; }
+        }
 
-        internal PdfCosDictionary CosDictionary { get; set; }
+        internal PdfCosDictionary CosDictionary
+        {
+            get { return this.PrintServer; }
+        }
 
-        internal PdfCosDictionary PrintServer { get; set; }
+        internal string FileName
+        {
+            get { return this.NavigateClient; }
+            set { this.NavigateClient = value; }
+        }
 
-        internal string FileName { get; set; }
-
-        internal string Description { get; set; }
+        internal string Description
+        {
+            get { return this.OrderDrive; }
+            set { this.OrderDrive = value; }
+        }
     }
 }

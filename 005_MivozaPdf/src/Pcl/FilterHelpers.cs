@@ -1,15 +1,17 @@
 namespace Mivoza.Pdf.Pcl
 {
-    // Placeholder: declared so the library compiles; not written yet (listed in the README).
+    /// <summary>
+    /// The stream data as it is written with the /FlateDecode filter.
+    /// </summary>
     internal class FilterHelpers
     {
-        internal static Mivoza.Pdf.Core.PdfStream FilteringStreamForWriting(Mivoza.Pdf.Core.PdfStream p0)
-        {
-            throw new System.NotImplementedException("FilterHelpers is not written yet.");
-        }
-
         internal FilterHelpers()
         {
+        }
+
+        internal static Mivoza.Pdf.Core.PdfStream FilteringStreamForWriting(Mivoza.Pdf.Core.PdfStream data)
+        {
+            return OptionsToken.CheckQueue(data);
         }
     }
 }

@@ -1,28 +1,61 @@
+using System.Collections.Generic;
+using Mivoza.Pdf.Content;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Graphics.Operators;
+
 namespace Mivoza.Pdf.Pcl
 {
-    // Placeholder: declared so the library compiles; not written yet (listed in the README).
-    internal class FunctionSite
+    /// <summary>
+    /// Content parser of the PDF/A check that finds the device colours a page uses: RGB (rg, RG
+    /// or the DeviceRGB colour space) and CMYK (k, K or DeviceCMYK).
+    /// </summary>
+    internal class FunctionSite : PdfContentParser
     {
         internal FunctionSite()
         {
         }
 
-        internal Mivoza.Pdf.Core.Cos.PdfCosDictionary Context { get; set; }
-
-        internal void ParseContent(Mivoza.Pdf.Core.PdfStream p0, bool p1, bool p2)
-        {
-            throw new System.NotImplementedException("FunctionSite is not written yet.");
-        }
-
+        /// <summary>
+        /// An RGB device colour was used.
+        /// </summary>
         internal bool SplitAssembly { get; set; }
 
+        /// <summary>
+        /// A CMYK device colour was used.
+        /// </summary>
         internal bool ReduceBookmark { get; set; }
 
+        /// <summary>
+        /// Both RGB and CMYK device colours were used.
+        /// </summary>
         internal bool CloneAssistant { get; set; }
 
-        internal void HandleEndParsing()
+        public override void HandleOperator(PdfContentStreamOperatorType op, double[] doubleOperands, List<PdfCosObject> objectOperands)
         {
-            throw new System.NotImplementedException("FunctionSite is not written yet.");
+            switch (op)
+            {
+                case PdfContentStreamOperatorType.SetRgbFill:
+                case PdfContentStreamOperatorType.SetRgbStroke:
+                    this.SplitAssembly = true;
+                    break;
+                case PdfContentStreamOperatorType.SetCmykFill:
+                case PdfContentStreamOperatorType.SetCmykStroke:
+                    this.ReduceBookmark = true;
+                    break;
+                case PdfContentStreamOperatorType.SetFillColorSpace:
+                case PdfContentStreamOperatorType.SetStrokeColorSpace:
+                    string space = objectOperands != null && objectOperands.Count > 0 ? objectOperands[0].ToString() : "";
+                    if (space == "/DeviceRGB")
+                    {
+                        this.SplitAssembly = true;
+                    }
+                    else if (space == "/DeviceCMYK")
+                    {
+                        this.ReduceBookmark = true;
+                    }
+                    break;
+            }
+            this.CloneAssistant = this.SplitAssembly && this.ReduceBookmark;
         }
     }
 }

@@ -1,11 +1,20 @@
+using System.Collections.Generic;
 using Mivoza.Pdf.Graphics.FormattedContent;
 
 namespace Mivoza.Pdf.Pcl
 {
-    // Placeholder: declared so the library compiles; not written yet (listed in the README).
+    /// <summary>
+    /// Tab block of formatted text: its text is drawn at the right edge of the line, and the gap
+    /// before it is filled with the filler character when there is one. A tab is never split
+    /// into words.
+    /// </summary>
     internal class FunctionTable : PdfFormattedTextBlock
     {
         internal FunctionTable()
+        {
+        }
+
+        internal FunctionTable(string text, Mivoza.Pdf.Graphics.PdfFont font) : base(text, font)
         {
         }
 
@@ -13,5 +22,16 @@ namespace Mivoza.Pdf.Pcl
         /// Filler character of the tab; 0 when the tab is left empty.
         /// </summary>
         internal char HideActivity { get; set; }
+
+        internal override List<PdfFormattedTextBlock> SplitIntoWords()
+        {
+            FunctionTable copy = new FunctionTable(this.Text, this.Font);
+            copy.TextColor = this.TextColor;
+            copy.BackgroundColor = this.BackgroundColor;
+            copy.BackgroundBaselineOffset = this.BackgroundBaselineOffset;
+            copy.Action = this.Action;
+            copy.HideActivity = this.HideActivity;
+            return new List<PdfFormattedTextBlock>() { copy };
+        }
     }
 }

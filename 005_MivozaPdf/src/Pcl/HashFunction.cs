@@ -1,30 +1,25 @@
 namespace Mivoza.Pdf.Pcl
 {
     /// <summary>
-    /// A hash algorithm of the security handlers; the framework's implementation does the work.
+    /// Base of the SHA-2 digests used by the revision 6 password hash, which picks one of them
+    /// per round.
     /// </summary>
-    internal class HashFunction
+    internal abstract class HashFunction
     {
-        private readonly System.Security.Cryptography.HashAlgorithm algorithm;
-
-        internal HashFunction(System.Security.Cryptography.HashAlgorithm algorithm)
+        internal HashFunction()
         {
-            this.algorithm = algorithm;
         }
+
+        protected abstract System.Security.Cryptography.HashAlgorithm Algorithm { get; }
 
         internal byte[] ComputeHash(byte[] data)
         {
-            return this.algorithm.ComputeHash(data);
+            return this.Algorithm.ComputeHash(data);
         }
 
         internal byte[] ComputeHash(byte[] data, int offset, int count)
         {
-            return this.algorithm.ComputeHash(data, offset, count);
-        }
-
-        internal void Reset()
-        {
-            this.algorithm.Initialize();
+            return this.Algorithm.ComputeHash(data, offset, count);
         }
     }
 }

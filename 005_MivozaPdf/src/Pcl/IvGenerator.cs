@@ -1,15 +1,28 @@
+using System.Security.Cryptography;
+
 namespace Mivoza.Pdf.Pcl
 {
-    // Placeholder: declared so the library compiles; not written yet (listed in the README).
+    /// <summary>
+    /// Makes the initialization vectors for AES encryption: the caller's 16-byte seed mixed with
+    /// bytes from the system random number generator.
+    /// </summary>
     internal class IvGenerator
     {
+        private RandomNumberGenerator activeValues = RandomNumberGenerator.Create();
+
         internal IvGenerator()
         {
         }
 
-        internal byte[] Generate(byte[] p0)
+        internal byte[] Generate(byte[] seed)
         {
-            throw new System.NotImplementedException("IvGenerator is not written yet.");
+            byte[] iv = new byte[16];
+            this.activeValues.GetBytes(iv);
+            for (int i = 0; i < iv.Length && i < seed.Length; i++)
+            {
+                iv[i] ^= seed[i];
+            }
+            return iv;
         }
     }
 }

@@ -1,12 +1,23 @@
 namespace Mivoza.Pdf.Pcl
 {
     /// <summary>
-    /// MD5, for the RC4 and AES-128 key computations.
+    /// MD5 digest for the standard security handler (key and password computations).
     /// </summary>
-    internal class MD5 : HashFunction
+    internal class MD5
     {
-        internal MD5() : base(System.Security.Cryptography.MD5.Create())
+        private System.Security.Cryptography.MD5 activeValues = System.Security.Cryptography.MD5.Create();
+
+        internal byte[] ComputeHash(byte[] data)
         {
+            return this.activeValues.ComputeHash(data);
+        }
+
+        /// <summary>
+        /// Starts a fresh digest. Each ComputeHash call is already complete on its own.
+        /// </summary>
+        internal void Reset()
+        {
+            this.activeValues.Initialize();
         }
     }
 }

@@ -1,21 +1,18 @@
 namespace Mivoza.Pdf.Pcl
 {
-    // Placeholder: declared so the library compiles; XFDF field data is not written yet (listed in the README).
+    /// <summary>
+    /// One field value read from XFDF: the field's full name, its value, and for fields with
+    /// several values (list boxes) all of them; InsertClient is null for a single value.
+    /// </summary>
     internal class NodeTree
     {
-        /// <summary>
-        /// Field name.
-        /// </summary>
+        /// <summary>Full field name, parent names joined by dots.</summary>
         internal string OrderDrive { get; set; }
 
-        /// <summary>
-        /// Single field value.
-        /// </summary>
+        /// <summary>The (first) value.</summary>
         internal string ChangeToolbar { get; set; }
 
-        /// <summary>
-        /// Values of a multiple-choice field, or null.
-        /// </summary>
+        /// <summary>All values when there are several, else null.</summary>
         internal string[] InsertClient { get; set; }
     }
 }

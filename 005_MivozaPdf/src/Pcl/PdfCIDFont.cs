@@ -1,39 +1,125 @@
+using System.Globalization;
+using System.Text;
+using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Graphics;
 
 namespace Mivoza.Pdf.Pcl
 {
-    // Placeholder: declared so the library compiles; CID fonts loaded from a document are not written yet (listed in the README).
+    /// <summary>
+    /// A composite font read from a document whose descendant is not a TrueType CID font
+    /// (CIDFontType0). Text is written as two-byte codes equal to the UTF-16 code units
+    /// (Identity-H); widths come from the descendant's /W and /DW.
+    /// </summary>
     internal class PdfCIDFont : PdfFont
     {
+        private System.Collections.Generic.Dictionary<int, double> widths = new System.Collections.Generic.Dictionary<int, double>();
+        private double defaultWidth = 1000;
+        private PdfCosDictionary descriptor;
+
+        internal PdfCIDFont()
+        {
+        }
+
         internal PdfCIDFont(PdfCosDictionary fontDictionary)
         {
-            throw new System.NotImplementedException("PdfCIDFont is not written yet.");
+            this.EnableEmulator = fontDictionary;
+
+            PdfCosArray descendants = fontDictionary[PdfNames.DescendantFonts] as PdfCosArray;
+            PdfCosDictionary cidFont = descendants != null && descendants.Length > 0 ? descendants[0] as PdfCosDictionary : null;
+            if (cidFont == null)
+            {
+                return;
+            }
+
+            this.defaultWidth = cidFont.EditBookmark("/DW", 1000);
+            PdfCosArray w = cidFont[PdfNames.W] as PdfCosArray;
+            if (w != null)
+            {
+                int i = 0;
+                while (i + 1 < w.Length)
+                {
+                    int first = (int)w.GetElementAsNumber(i);
+                    PdfCosArray list = w[i + 1] as PdfCosArray;
+                    if (list != null)
+                    {
+                        for (int k = 0; k < list.Length; k++)
+                        {
+                            this.widths[first + k] = list.GetElementAsNumber(k);
+                        }
+                        i += 2;
+                    }
+                    else
+                    {
+                        if (i + 2 >= w.Length)
+                        {
+                            break;
+                        }
+                        int last = (int)w.GetElementAsNumber(i + 1);
+                        double width = w.GetElementAsNumber(i + 2);
+                        for (int c = first; c <= last && c - first < 65536; c++)
+                        {
+                            this.widths[c] = width;
+                        }
+                        i += 3;
+                    }
+                }
+            }
+
+            this.descriptor = cidFont[PdfNames.FontDescriptor] as PdfCosDictionary;
+            if (this.descriptor != null)
+            {
+                string name = FontNameHelper.NormalizeName(this.descriptor.TestProcess("/FontName", "/").Substring(1));
+                PdfCosArray box = this.descriptor[PdfNames.FontBBox] as PdfCosArray ?? new PdfCosArray(new double[4]);
+                this.fontMetrics = new PdfFontMetrics(name, this.descriptor.EditBookmark("/Ascent", 0), this.descriptor.EditBookmark("/Descent", 0), this.descriptor.EditBookmark("/Leading", 0), this.descriptor.EditBookmark("/CapHeight", 0), this.descriptor.EditBookmark("/XHeight", 0), this.descriptor.EditBookmark("/StemV", 0), this.descriptor.EditBookmark("/StemH", 0), this.descriptor.EditBookmark("/AvgWidth", 0), this.descriptor.EditBookmark("/MaxWidth", 0), box.SplitPciture());
+            }
         }
 
         internal override double ChangeDatabase(char c)
         {
-            throw new System.NotImplementedException("PdfCIDFont is not written yet.");
+            double width;
+            return this.widths.TryGetValue(c, out width) ? width : this.defaultWidth;
         }
 
+        /// <summary>
+        /// Cap height (or ascent) at the font size; 750 units without a descriptor.
+        /// </summary>
         internal override double LoadSolution
         {
-            get { throw new System.NotImplementedException("PdfCIDFont is not written yet."); }
+            get
+            {
+                double height = this.descriptor == null ? -1 : this.descriptor.EditBookmark("/CapHeight", -1);
+                if (height < 0 && this.descriptor != null)
+                {
+                    height = this.descriptor.EditBookmark("/Ascent", -1);
+                }
+                if (height < 0)
+                {
+                    height = 750;
+                }
+                return this.Size * height / 1000.0;
+            }
         }
 
         internal override double NavigateTreeNode
         {
-            get { throw new System.NotImplementedException("PdfCIDFont is not written yet."); }
+            get { return this.Size; }
         }
 
         internal override bool RegisterBookmark
         {
-            get { throw new System.NotImplementedException("PdfCIDFont is not written yet."); }
+            get { return false; }
         }
 
         internal override byte[] PublishNode(string text)
         {
-            throw new System.NotImplementedException("PdfCIDFont is not written yet.");
+            StringBuilder hex = new StringBuilder("<");
+            for (int i = 0; i < text.Length; i++)
+            {
+                hex.AppendFormat(CultureInfo.InvariantCulture, "{0:X4}", (int)text[i]);
+            }
+            hex.Append(">");
+            return PdfStringHelper.GetBytes(hex.ToString());
         }
     }
 }

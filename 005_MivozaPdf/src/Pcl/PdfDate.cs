@@ -1,20 +1,23 @@
 namespace Mivoza.Pdf.Pcl
 {
-    // Placeholder: declared so the library compiles; not written yet (listed in the README).
+    /// <summary>
+    /// PDF dates of the portfolio entries ("D:YYYYMMDDHHmmSSOHH'mm'"), through the library's date
+    /// format in StreamFactory.
+    /// </summary>
     internal class PdfDate
     {
-        internal static System.DateTime ParseDate(string p0)
-        {
-            throw new System.NotImplementedException("PdfDate is not written yet.");
-        }
-
-        internal static string InternalToString(System.DateTime p0)
-        {
-            throw new System.NotImplementedException("PdfDate is not written yet.");
-        }
-
         internal PdfDate()
         {
+        }
+
+        internal static System.DateTime ParseDate(string value)
+        {
+            return StreamFactory.InsertClient(value);
+        }
+
+        internal static string InternalToString(System.DateTime value)
+        {
+            return StreamFactory.ChangeToolbar(value);
         }
     }
 }

@@ -1,20 +1,23 @@
 namespace Mivoza.Pdf.Pcl
 {
-    // Placeholder: declared so the library compiles; not written yet (listed in the README).
+    /// <summary>
+    /// PDF dates of the signature dictionary (/M), through the library's date format in
+    /// StreamFactory.
+    /// </summary>
     internal class PdfDateTimeConverter
     {
-        internal static System.DateTime FromPdfString(string p0)
-        {
-            throw new System.NotImplementedException("PdfDateTimeConverter is not written yet.");
-        }
-
-        internal static string ToPdfString(System.DateTime p0)
-        {
-            throw new System.NotImplementedException("PdfDateTimeConverter is not written yet.");
-        }
-
         internal PdfDateTimeConverter()
         {
+        }
+
+        internal static System.DateTime FromPdfString(string value)
+        {
+            return StreamFactory.InsertClient(value);
+        }
+
+        internal static string ToPdfString(System.DateTime value)
+        {
+            return StreamFactory.ChangeToolbar(value);
         }
     }
 }

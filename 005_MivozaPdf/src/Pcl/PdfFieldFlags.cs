@@ -1,16 +1,12 @@
 namespace Mivoza.Pdf.Pcl
 {
-    // Placeholder: declared so the library compiles; not written yet (listed in the README).
-    internal class PdfFieldFlags
+    /// <summary>
+    /// Flags common to all form fields (/Ff): bit 1 read only, bit 2 required, bit 3 no export.
+    /// </summary>
+    internal enum PdfFieldFlags
     {
-        internal static object ReadOnly { get; set; }
-
-        internal static object Required { get; set; }
-
-        internal static object NoExport { get; set; }
-
-        internal PdfFieldFlags()
-        {
-        }
+        ReadOnly = 1,
+        Required = 2,
+        NoExport = 4
     }
 }

@@ -1,17 +1,17 @@
-using Mivoza.Pdf.Graphics;
-
 namespace Mivoza.Pdf.Pcl
 {
     /// <summary>
-    /// Tab block of a table-of-contents entry: a text block whose gap is filled with the Filler
-    /// character.
+    /// The flow document's name for a tab block (table of contents page numbers): Filler is the
+    /// tab's filler character.
     /// </summary>
     internal class PdfFormattedTabBlock : FunctionTable
     {
-        internal PdfFormattedTabBlock(string text, PdfFont font)
+        internal PdfFormattedTabBlock(string text, Mivoza.Pdf.Graphics.PdfFont font) : base(text, font)
         {
-            this.Text = text;
-            this.Font = font;
+        }
+
+        internal PdfFormattedTabBlock()
+        {
         }
 
         internal char Filler

@@ -1,12 +1,15 @@
+using Mivoza.Pdf.Graphics.OptionalContent;
+
 namespace Mivoza.Pdf.Pcl
 {
-    // Placeholder: declared so the library compiles; not written yet (listed in the README).
-    internal class PdfOptionalContentDefaultState
+    /// <summary>
+    /// Named values of PdfOptionalContentGroupDefaultState used when optional content is written.
+    /// </summary>
+    internal static class PdfOptionalContentDefaultState
     {
-        internal static Mivoza.Pdf.Graphics.OptionalContent.PdfOptionalContentGroupDefaultState ON { get; set; }
-
-        internal PdfOptionalContentDefaultState()
-        {
-        }
+        /// <summary>
+        /// The state a new group starts in: on.
+        /// </summary>
+        internal const PdfOptionalContentGroupDefaultState ON = PdfOptionalContentGroupDefaultState.On;
     }
 }

@@ -1,12 +1,15 @@
+using Mivoza.Pdf.Graphics.OptionalContent;
+
 namespace Mivoza.Pdf.Pcl
 {
-    // Placeholder: declared so the library compiles; not written yet (listed in the README).
-    internal class PdfOptionalContentExportState
+    /// <summary>
+    /// Named values of PdfOptionalContentGroupExportState used when optional content is written.
+    /// </summary>
+    internal static class PdfOptionalContentExportState
     {
-        internal static Mivoza.Pdf.Graphics.OptionalContent.PdfOptionalContentGroupExportState Undefined { get; set; }
-
-        internal PdfOptionalContentExportState()
-        {
-        }
+        /// <summary>
+        /// The state that needs no /Usage entry, so the group is left out of the usage application for it.
+        /// </summary>
+        internal const PdfOptionalContentGroupExportState Undefined = PdfOptionalContentGroupExportState.ExportWhenVisible;
     }
 }

@@ -1,12 +1,15 @@
+using Mivoza.Pdf.Graphics.OptionalContent;
+
 namespace Mivoza.Pdf.Pcl
 {
-    // Placeholder: declared so the library compiles; not written yet (listed in the README).
-    internal class PdfOptionalContentPrintState
+    /// <summary>
+    /// Named values of PdfOptionalContentGroupPrintState used when optional content is written.
+    /// </summary>
+    internal static class PdfOptionalContentPrintState
     {
-        internal static Mivoza.Pdf.Graphics.OptionalContent.PdfOptionalContentGroupPrintState Undefined { get; set; }
-
-        internal PdfOptionalContentPrintState()
-        {
-        }
+        /// <summary>
+        /// The state that needs no /Usage entry, so the group is left out of the usage application for it.
+        /// </summary>
+        internal const PdfOptionalContentGroupPrintState Undefined = PdfOptionalContentGroupPrintState.PrintWhenVisible;
     }
 }

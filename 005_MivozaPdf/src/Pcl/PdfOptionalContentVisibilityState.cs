@@ -1,12 +1,15 @@
+using Mivoza.Pdf.Graphics.OptionalContent;
+
 namespace Mivoza.Pdf.Pcl
 {
-    // Placeholder: declared so the library compiles; not written yet (listed in the README).
-    internal class PdfOptionalContentVisibilityState
+    /// <summary>
+    /// Named values of PdfOptionalContentGroupVisibilityState used when optional content is written.
+    /// </summary>
+    internal static class PdfOptionalContentVisibilityState
     {
-        internal static Mivoza.Pdf.Graphics.OptionalContent.PdfOptionalContentGroupVisibilityState Undefined { get; set; }
-
-        internal PdfOptionalContentVisibilityState()
-        {
-        }
+        /// <summary>
+        /// The state that needs no /Usage entry, so the group is left out of the usage application for it.
+        /// </summary>
+        internal const PdfOptionalContentGroupVisibilityState Undefined = PdfOptionalContentGroupVisibilityState.VisibleWhenOn;
     }
 }

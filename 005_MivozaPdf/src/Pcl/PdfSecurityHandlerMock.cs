@@ -3,8 +3,7 @@ using Mivoza.Pdf.Core.Security;
 namespace Mivoza.Pdf.Pcl
 {
     /// <summary>
-    /// Handler returned when a document names no encryption dictionary: data passes through
-    /// unchanged, as with the base handler.
+    /// Handler given when the file has no encryption dictionary: data passes through unchanged.
     /// </summary>
     internal class PdfSecurityHandlerMock : PdfSecurityHandler
     {

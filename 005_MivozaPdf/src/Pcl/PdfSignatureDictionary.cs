@@ -2,14 +2,21 @@ using Mivoza.Pdf.Core.Cos;
 
 namespace Mivoza.Pdf.Pcl
 {
-    // Placeholder: declared so the library compiles; the signature dictionary writer (offsets of
-    // /Contents and /ByteRange) is not written yet (listed in the README).
-    internal class PdfSignatureDictionary : PdfCosDictionaryContainer
+    /// <summary>
+    /// The signature dictionary (/Type /Sig) of a digital signature. Made from a dictionary read
+    /// from a document it shares that dictionary's entries, so changes show in both. The
+    /// offsets record where /Contents and /ByteRange sit in the saved file, for signing.
+    /// </summary>
+    internal class PdfSignatureDictionary : PdfCosDictionary
     {
-        internal PdfSignatureDictionary(PdfCosDictionary dictionary) : base(dictionary)
+        internal PdfSignatureDictionary(PdfCosDictionary dictionary) : base(dictionary.SavePartition)
         {
+            this.IsNew = true;
         }
 
+        /// <summary>
+        /// False for a signature read from a file.
+        /// </summary>
         internal bool IsNew { get; set; }
 
         internal long ContentsOffset { get; set; }

@@ -1,11 +1,18 @@
 namespace Mivoza.Pdf.Pcl
 {
-    // Placeholder: declared so the library compiles; not written yet (listed in the README).
-    internal static class PdfStandardFontTable
+    /// <summary>
+    /// Base font names of the 14 standard fonts (with their leading slash), in the order of
+    /// PdfStandardFontFace.
+    /// </summary>
+    internal class PdfStandardFontTable
     {
+        internal PdfStandardFontTable()
+        {
+        }
+
         internal static string[] FontNames
         {
-            get { throw new System.NotImplementedException("PdfStandardFontTable is not written yet."); }
+            get { return DomainEditor.activeValues; }
         }
     }
 }

@@ -1,13 +1,31 @@
 namespace Mivoza.Pdf.Pcl
 {
-    // Placeholder: declared so the library compiles; PDFDocEncoding of passwords is not written yet (listed in the README).
+    /// <summary>
+    /// Single-byte PDFDocEncoding for passwords of the RC4 and AES-128 handlers. A character with
+    /// no PDFDocEncoding code becomes '?'.
+    /// </summary>
     internal class PdfTextEncoding
     {
-        internal static readonly PdfTextEncoding PdfDocEncoding = new PdfTextEncoding();
+        private static PdfTextEncoding activeValues = new PdfTextEncoding();
+
+        internal static PdfTextEncoding PdfDocEncoding
+        {
+            get { return activeValues; }
+        }
+
+        internal PdfTextEncoding()
+        {
+        }
 
         internal byte[] GetBytes(string text)
         {
-            throw new System.NotImplementedException("PdfTextEncoding is not written yet.");
+            byte[] result = new byte[text.Length];
+            for (int i = 0; i < text.Length; i++)
+            {
+                byte[] code = StreamFactory.Build(text[i].ToString());
+                result[i] = code.Length == 1 ? code[0] : (byte)'?';
+            }
+            return result;
         }
     }
 }

@@ -1,6 +1,6 @@
 namespace Mivoza.Pdf.Pcl
 {
-    // Placeholder: declared so the library compiles; not written yet (listed in the README).
+    // Stand-in: JPEG 2000 (JPX) decoding is not supported; every call throws PdfUnsupportedDataException (listed in the README).
     internal class ProcessContext
     {
         internal ProcessContext()

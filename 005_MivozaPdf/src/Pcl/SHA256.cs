@@ -1,21 +1,28 @@
 namespace Mivoza.Pdf.Pcl
 {
     /// <summary>
-    /// SHA-256.
+    /// SHA-256 digest (AES-256 password and key computations).
     /// </summary>
     internal class SHA256 : HashFunction
     {
-        internal SHA256() : base(System.Security.Cryptography.SHA256.Create())
+        private System.Security.Cryptography.SHA256 activeValues = System.Security.Cryptography.SHA256.Create();
+
+        internal SHA256()
         {
+        }
+
+        protected override System.Security.Cryptography.HashAlgorithm Algorithm
+        {
+            get { return this.activeValues; }
         }
     }
 
     /// <summary>
-    /// SHA-256, under the name the AES handler uses.
+    /// The AES handler's name for the same SHA-256 digest.
     /// </summary>
-    internal class Sha256 : HashFunction
+    internal class Sha256 : SHA256
     {
-        internal Sha256() : base(System.Security.Cryptography.SHA256.Create())
+        internal Sha256()
         {
         }
     }

@@ -1,17 +1,31 @@
 namespace Mivoza.Pdf.Pcl
 {
     /// <summary>
-    /// SHA-2 with a 384 or 512 bit result.
+    /// SHA-512 digest, or SHA-384 when made with a size of 384.
     /// </summary>
     internal class SHA512 : HashFunction
     {
-        internal SHA512(int bits)
-            : base(bits == 384 ? (System.Security.Cryptography.HashAlgorithm)System.Security.Cryptography.SHA384.Create() : System.Security.Cryptography.SHA512.Create())
+        private System.Security.Cryptography.HashAlgorithm activeValues;
+
+        internal SHA512(int size)
         {
+            if (size == 384)
+            {
+                this.activeValues = System.Security.Cryptography.SHA384.Create();
+            }
+            else
+            {
+                this.activeValues = System.Security.Cryptography.SHA512.Create();
+            }
         }
 
         internal SHA512() : this(512)
         {
+        }
+
+        protected override System.Security.Cryptography.HashAlgorithm Algorithm
+        {
+            get { return this.activeValues; }
         }
     }
 }

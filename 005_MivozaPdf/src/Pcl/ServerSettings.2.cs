@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Pcl
 
         internal Mivoza.Pdf.Core.PdfBlockStream RebuildTextFile()
         {
-            // Placeholder: CCITT fax decoding is not supported (listed in the README).
+            // Stand-in: CCITT fax decoding is not supported (listed in the README).
             throw new Mivoza.Pdf.Core.Exceptions.PdfUnsupportedDataException("CCITT fax data is not supported.");
         }
     }

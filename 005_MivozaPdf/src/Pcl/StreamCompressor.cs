@@ -1,15 +1,17 @@
 namespace Mivoza.Pdf.Pcl
 {
-    // Placeholder: declared so the library compiles; not written yet (listed in the README).
+    /// <summary>
+    /// Flate-compresses raw image data from its start (/FlateDecode).
+    /// </summary>
     internal class StreamCompressor
     {
-        internal static Mivoza.Pdf.Core.PdfStream Compress(System.IO.Stream p0)
-        {
-            throw new System.NotImplementedException("StreamCompressor is not written yet.");
-        }
-
         internal StreamCompressor()
         {
+        }
+
+        internal static Mivoza.Pdf.Core.PdfBlockStream Compress(System.IO.Stream data)
+        {
+            return OptionsToken.CheckQueue(data);
         }
     }
 }

@@ -1,12 +1,12 @@
 namespace Mivoza.Pdf.Pcl
 {
     /// <summary>
-    /// TIFF compression schemes the image classes refuse.
+    /// TIFF compression schemes (tag 259) the library does not decode.
     /// </summary>
     internal enum TiffCompression
     {
         OldJpeg = 6,
         Next = 32766,
-        ThunderScan = 32809,
+        ThunderScan = 32809
     }
 }

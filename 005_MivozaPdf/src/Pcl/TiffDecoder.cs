@@ -1,41 +1,217 @@
 using System.Collections.Generic;
-
+using System.IO;
 using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Imaging.Tiff;
 
 namespace Mivoza.Pdf.Pcl
 {
-    // Placeholder: declared so the library compiles; TIFF input is not written yet (listed in the README).
+    /// <summary>
+    /// Reads the image file directories of a TIFF file ("II*" little endian or "MM*" big
+    /// endian): one frame per directory. Each frame turns into a PDF image through
+    /// ToolbarHelper.
+    /// </summary>
     internal class TiffDecoder
     {
-        internal void Initialize(System.IO.Stream stream)
+        private List<TiffImageInfo> activeValues = new List<TiffImageInfo>();
+
+        /// <summary>
+        /// The frames, in file order.
+        /// </summary>
+        internal List<TiffImageInfo> TiffImageInfos
         {
-            throw new System.NotImplementedException("TiffDecoder is not written yet.");
+            get { return this.activeValues; }
         }
 
-        internal void Initialize(System.IO.Stream stream, int startFrame, bool closeStream, bool largeImage)
+        internal void Initialize(Stream stream)
         {
-            throw new System.NotImplementedException("TiffDecoder is not written yet.");
+            this.Initialize(stream, 0, false, false);
         }
 
-        internal List<TiffImageInfo> TiffImageInfos { get; set; }
-
-        internal class TiffImageInfo
+        /// <summary>
+        /// Reads the directories of the TIFF data that starts at offset. firstFrameOnly stops after
+        /// the first directory; onDemand leaves the image data in the stream until the image is
+        /// written.
+        /// </summary>
+        internal void Initialize(Stream stream, int offset, bool firstFrameOnly, bool onDemand)
         {
-            internal Dictionary<TiffTagId, TiffTag> TiffTags { get; set; }
-
-            internal int Width { get; set; }
-
-            internal int Height { get; set; }
-
-            internal PdfCosStream CreatePdfForPage(bool decompress)
+            if (offset != 0 || !stream.CanSeek)
             {
-                throw new System.NotImplementedException("TiffDecoder is not written yet.");
+                MemoryStream copy = new MemoryStream();
+                if (stream.CanSeek)
+                {
+                    stream.Position = offset;
+                }
+                stream.CopyTo(copy);
+                copy.Position = 0;
+                stream = copy;
+            }
+            stream.Position = 0;
+
+            int b0 = stream.ReadByte();
+            int b1 = stream.ReadByte();
+            bool bigEndian;
+            if (b0 == 'I' && b1 == 'I')
+            {
+                bigEndian = false;
+            }
+            else if (b0 == 'M' && b1 == 'M')
+            {
+                bigEndian = true;
+            }
+            else
+            {
+                throw new TiffDecodeException("The data is not a TIFF image.");
+            }
+
+            XmlFileDesigner reader = new XmlFileDesigner(stream, bigEndian);
+            if (reader.OrderDrive() != 42)
+            {
+                throw new TiffDecodeException("The data is not a TIFF image.");
+            }
+
+            this.activeValues.Clear();
+            uint directory = reader.InsertClient();
+            HashSet<uint> seen = new HashSet<uint>();
+            while (directory != 0 && directory < stream.Length && seen.Add(directory))
+            {
+                stream.Position = directory;
+                ToolbarHelper frame = new ToolbarHelper(reader, onDemand);
+                TiffImageInfo info = new TiffImageInfo(frame, onDemand);
+                int count = reader.OrderDrive();
+                for (int i = 0; i < count; i++)
+                {
+                    long at = stream.Position;
+                    AssemblyLoader entry = new AssemblyLoader();
+                    entry.OrderDrive = (ConfigProvider)reader.OrderDrive();
+                    entry.ChangeToolbar = (ActivatorService)reader.OrderDrive();
+                    entry.CheckQueue = (int)reader.InsertClient();
+                    int size = TypeSize(entry.ChangeToolbar) * entry.CheckQueue;
+                    if (size > 4)
+                    {
+                        entry.InsertClient = reader.InsertClient();
+                    }
+                    else if (entry.CheckQueue > 1)
+                    {
+                        // Several small values sit in the entry itself; readers seek to them.
+                        entry.InsertClient = (uint)(at + 8);
+                        reader.InsertClient();
+                    }
+                    else if (entry.ChangeToolbar == ActivatorService.Short)
+                    {
+                        entry.InsertClient = reader.OrderDrive();
+                        reader.OrderDrive();
+                    }
+                    else if (TypeSize(entry.ChangeToolbar) == 1)
+                    {
+                        entry.InsertClient = (uint)reader.PrintServer();
+                        reader.OrderProcess(3);
+                    }
+                    else
+                    {
+                        entry.InsertClient = reader.InsertClient();
+                    }
+                    frame.HidePage[entry.OrderDrive] = entry;
+                    info.TiffTags[entry.OrderDrive] = new TiffTag(entry.InsertClient);
+                }
+                this.activeValues.Add(info);
+                directory = reader.InsertClient();
+                if (firstFrameOnly)
+                {
+                    break;
+                }
+            }
+
+            if (this.activeValues.Count == 0)
+            {
+                throw new TiffDecodeException("The TIFF image has no frames.");
             }
         }
 
+        /// <summary>
+        /// Bytes per value of a TIFF field type.
+        /// </summary>
+        private static int TypeSize(ActivatorService type)
+        {
+            switch ((int)type)
+            {
+                case 3:
+                case 8:
+                    return 2;
+                case 4:
+                case 9:
+                case 11:
+                    return 4;
+                case 5:
+                case 10:
+                case 12:
+                    return 8;
+                default:
+                    return 1;
+            }
+        }
+
+        /// <summary>
+        /// A tag's value (or the offset of its values).
+        /// </summary>
         internal class TiffTag
         {
-            internal object TagValue { get; set; }
+            internal TiffTag(uint value)
+            {
+                this.TagValue = value;
+            }
+
+            internal uint TagValue { get; set; }
+        }
+
+        /// <summary>
+        /// One frame (image file directory).
+        /// </summary>
+        internal class TiffImageInfo
+        {
+            private ToolbarHelper activeValues;
+            private bool lastUri;
+
+            internal TiffImageInfo(ToolbarHelper frame, bool onDemand)
+            {
+                this.activeValues = frame;
+                this.lastUri = onDemand;
+                this.TiffTags = new Dictionary<ConfigProvider, TiffTag>();
+            }
+
+            internal Dictionary<ConfigProvider, TiffTag> TiffTags { get; private set; }
+
+            /// <summary>
+            /// The directory with its entries.
+            /// </summary>
+            internal ToolbarHelper Frame
+            {
+                get { return this.activeValues; }
+            }
+
+            internal int Width
+            {
+                get { return this.activeValues.Width; }
+            }
+
+            internal int Height
+            {
+                get { return this.activeValues.Height; }
+            }
+
+            /// <summary>
+            /// The frame as a PDF image XObject.
+            /// </summary>
+            internal PdfCosStream CreatePdfForPage(bool closeStream)
+            {
+                this.activeValues.GetBitsPerSample();
+                this.activeValues.GetExtraSamples();
+                this.activeValues.GetColorMap();
+                if (!this.lastUri && this.activeValues.Data.Count == 0 && this.activeValues.Data2.Count == 0)
+                {
+                    this.activeValues.ReadData();
+                }
+                return this.activeValues.GetImageXObject(closeStream);
+            }
         }
     }
 }

@@ -1,10 +1,10 @@
 namespace Mivoza.Pdf.Pcl
 {
     /// <summary>
-    /// TIFF tag numbers.
+    /// TIFF tag numbers the image classes look up in a frame's tags.
     /// </summary>
-    internal enum TiffTagId
+    internal static class TiffTagId
     {
-        Compression = 259,
+        internal const ConfigProvider Compression = ConfigProvider.Compression;
     }
 }

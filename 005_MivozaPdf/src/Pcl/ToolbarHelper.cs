@@ -196,11 +196,11 @@ namespace Mivoza.Pdf.Pcl
 					{
 						if (tileOffsetsDirEntry.ChangeToolbar == ActivatorService.Short)
 						{
-							tileOffsets[i] = _reader.InsertClient();
+							tileOffsets[i] = _reader.OrderDrive();
 						}
 						else
 						{
-							tileOffsets[i] = _reader.OrderDrive();
+							tileOffsets[i] = _reader.InsertClient();
 						}
 					}
 				}
@@ -222,11 +222,11 @@ namespace Mivoza.Pdf.Pcl
 					{
 						if (tileByteCountsDirEntry.ChangeToolbar == ActivatorService.Short)
 						{
-							tileByteCounts[i] = _reader.InsertClient();
+							tileByteCounts[i] = _reader.OrderDrive();
 						}
 						else
 						{
-							tileByteCounts[i] = _reader.OrderDrive();
+							tileByteCounts[i] = _reader.InsertClient();
 						}
 					}
 				}
@@ -276,11 +276,11 @@ namespace Mivoza.Pdf.Pcl
 					{
 						if (stripOffsetsDirEntry.ChangeToolbar == ActivatorService.Short)
 						{
-							_stripOffsets[i] = _reader.InsertClient();
+							_stripOffsets[i] = _reader.OrderDrive();
 						}
 						else
 						{
-							_stripOffsets[i] = _reader.OrderDrive();
+							_stripOffsets[i] = _reader.InsertClient();
 						}
 					}
 				}
@@ -303,11 +303,11 @@ namespace Mivoza.Pdf.Pcl
 					{
 						if (stripByteCountsDirEntry.ChangeToolbar == ActivatorService.Short)
 						{
-							_stripByteCounts[i] = _reader.InsertClient();
+							_stripByteCounts[i] = _reader.OrderDrive();
 						}
 						else
 						{
-							_stripByteCounts[i] = _reader.OrderDrive();
+							_stripByteCounts[i] = _reader.InsertClient();
 						}
 					}
 				}
@@ -396,11 +396,11 @@ namespace Mivoza.Pdf.Pcl
 				{
 					if (bitsPerSampleDirEntry.ChangeToolbar == ActivatorService.Long)
 					{
-						_bitsPerSample[i] = _reader.OrderDrive();
+						_bitsPerSample[i] = _reader.InsertClient();
 					}
 					else
 					{
-						_bitsPerSample[i] = _reader.InsertClient();
+						_bitsPerSample[i] = _reader.OrderDrive();
 					}
 				}
 			}
@@ -423,11 +423,11 @@ namespace Mivoza.Pdf.Pcl
 				{
 					if (extraSamplesDirEntry.ChangeToolbar == ActivatorService.Long)
 					{
-						_extraSamples[i] = _reader.OrderDrive();
+						_extraSamples[i] = _reader.InsertClient();
 					}
 					else
 					{
-						_extraSamples[i] = _reader.InsertClient();
+						_extraSamples[i] = _reader.OrderDrive();
 					}
 				}
 			}

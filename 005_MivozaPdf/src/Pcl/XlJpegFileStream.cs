@@ -1,17 +1,48 @@
 using System.IO;
 
-using Mivoza.Pdf.Core.Cos;
-
 namespace Mivoza.Pdf.Pcl
 {
-    // Placeholder: declared so the library compiles; the large JPEG image stream is not written yet (listed in the README).
-    internal class XlJpegFileStream : PdfCosStream
+    /// <summary>
+    /// Image stream of a large JPEG: the JPEG data is not held in memory but copied from the
+    /// source stream, from where the image starts, when the document is written. The owner is
+    /// asked (SeekNeeded) to put the source stream at that address first.
+    /// </summary>
+    internal class XlJpegFileStream : XmlFileSettings
     {
-        internal XlJpegFileStream(Stream stream, bool disposeStream)
+        private long activeValues;
+
+        internal XlJpegFileStream(Stream stream, bool disposeStream) : base(stream, disposeStream)
         {
-            throw new System.NotImplementedException("XlJpegFileStream is not written yet.");
+            this.activeValues = stream.Position;
+            this.messageHeader += new DockingPaneInvoker(this.WriteJpeg);
         }
 
         internal event SeekNeededEventHandler SeekNeeded;
+
+        private void WriteJpeg(Stream source, StoreManager context, long objectNumber)
+        {
+            StreamController controller = new StreamController();
+            controller.PageStream = source;
+            controller.PdlPageNumber = new StreamController.PageLocator();
+            if (this.SeekNeeded != null)
+            {
+                this.SeekNeeded(source, controller, this.activeValues);
+            }
+            else
+            {
+                source.Position = this.activeValues;
+            }
+
+            Stream output = context.RegisterXmlFile;
+            context.InsertActivity.EnableEmulator((int)objectNumber, 0);
+            byte[] buffer = new byte[65536];
+            int read = source.Read(buffer, 0, buffer.Length);
+            while (read > 0)
+            {
+                context.InsertActivity.BuildStore(buffer, 0, read, output);
+                read = source.Read(buffer, 0, buffer.Length);
+            }
+            context.InsertActivity.CloseStub(output);
+        }
     }
 }

@@ -1,12 +1,10 @@
 namespace Mivoza.Pdf.Core.Cos
 {
-    // Placeholder: declared so the library compiles; not written yet (listed in the README).
-    public class PdfAnnotationFlags
+    /// <summary>
+    /// Annotation flags (/F): bit 3 prints the annotation.
+    /// </summary>
+    public enum PdfAnnotationFlags
     {
-        internal static object Print { get; set; }
-
-        internal PdfAnnotationFlags()
-        {
-        }
+        Print = 4
     }
 }

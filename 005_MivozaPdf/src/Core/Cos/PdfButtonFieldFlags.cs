@@ -1,12 +1,10 @@
 namespace Mivoza.Pdf.Core.Cos
 {
-    // Placeholder: declared so the library compiles; not written yet (listed in the README).
-    public class PdfButtonFieldFlags
+    /// <summary>
+    /// Button field flags (/Ff): bit 17 makes a push button.
+    /// </summary>
+    public enum PdfButtonFieldFlags
     {
-        internal static object PushButton { get; set; }
-
-        internal PdfButtonFieldFlags()
-        {
-        }
+        PushButton = 1 << 16
     }
 }

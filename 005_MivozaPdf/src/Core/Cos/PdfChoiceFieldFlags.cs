@@ -1,12 +1,10 @@
 namespace Mivoza.Pdf.Core.Cos
 {
-    // Placeholder: declared so the library compiles; not written yet (listed in the README).
-    public class PdfChoiceFieldFlags
+    /// <summary>
+    /// Choice field flags (/Ff): bit 22 lets a list box select several items.
+    /// </summary>
+    public enum PdfChoiceFieldFlags
     {
-        internal static object MultiSelect { get; set; }
-
-        internal PdfChoiceFieldFlags()
-        {
-        }
+        MultiSelect = 1 << 21
     }
 }

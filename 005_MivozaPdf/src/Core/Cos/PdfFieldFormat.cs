@@ -1,14 +1,12 @@
 namespace Mivoza.Pdf.Core.Cos
 {
-    // Placeholder: declared so the library compiles; not written yet (listed in the README).
-    public class PdfFieldFormat
+    /// <summary>
+    /// Choice field flags (/Ff) of the list box format: bit 20 sorts the items, bit 27 commits
+    /// the value as soon as the selection changes.
+    /// </summary>
+    public enum PdfFieldFormat : long
     {
-        internal static object Sort { get; set; }
-
-        internal static object CommitOnSelChange { get; set; }
-
-        internal PdfFieldFormat()
-        {
-        }
+        Sort = 1 << 19,
+        CommitOnSelChange = 1 << 26
     }
 }

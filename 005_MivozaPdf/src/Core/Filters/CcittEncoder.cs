@@ -2,7 +2,7 @@ using System.IO;
 
 namespace Mivoza.Pdf.Core.Filters
 {
-    // Placeholder: CCITT fax encoding is not supported (listed in the README).
+    // Stand-in: CCITT fax encoding is not supported; Encode throws PdfUnsupportedDataException (listed in the README).
     public class CcittEncoder
     {
         public CcittEncoder(int width, int height, Stream input)

@@ -13,8 +13,8 @@ namespace Mivoza.Pdf.Core.Security
         /// Appended to the object key when KeySize is 128, through GetObjectEncryptionKey; for
         /// 256-bit keys it is not used.
         /// </summary>
-        private byte[] aesSalt = new byte[] { 0x00, 0x00, 0x00, 0x00 };
-        private IvGenerator ivGenerator;
+        private byte[] aesSalt = new byte[] { 0x73, 0x41, 0x6C, 0x54 };
+        private IvGenerator ivGenerator = new IvGenerator();
         private byte[] encryptionKey;
         private bool useEnhancedPasswordValidation;
 
@@ -286,7 +286,7 @@ namespace Mivoza.Pdf.Core.Security
 
         /// <summary>
         /// The 16-byte seed is built from memory use and time values and passed through
-        /// ivGenerator, so SetEncryptionKey or ResetEncryptionKey must have run first.
+        /// ivGenerator.
         /// </summary>
         internal override byte[] EncryptData(byte[] data, int objectNumber, int generationNumber)
         {

@@ -108,9 +108,14 @@ namespace Mivoza.Pdf.Core.Security
         {
         }
 
+        /// <summary>
+        /// Prepares the handler for writing: derives the keys, then lets handlers that make a
+        /// fresh file key (AES-256) make it.
+        /// </summary>
         internal void HideActivity()
         {
             this.Initialize();
+            this.ResetEncryptionKey(null);
         }
 
         internal PdfCosDictionaryContainer BatchBuildFile()

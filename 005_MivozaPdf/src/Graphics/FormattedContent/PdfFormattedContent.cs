@@ -1,8 +1,14 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
 using Mivoza.Pdf.Pcl;
 
 namespace Mivoza.Pdf.Graphics.FormattedContent
 {
-    // Placeholder: declared so the library compiles; the layout methods are not written yet (listed in the README).
+    /// <summary>
+    /// Rich text made of paragraphs. The content is laid out for a width (word wrap, indents,
+    /// alignment, line spacing) before it is drawn, measured or split over several boxes.
+    /// </summary>
     public class PdfFormattedContent
     {
         private PdfFormattedParagraphCollection paragraphs = new PdfFormattedParagraphCollection();
@@ -11,9 +17,22 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         {
         }
 
+        /// <summary>
+        /// Copies the paragraphs (their blocks are shared with the source) and the split state.
+        /// </summary>
         public PdfFormattedContent(PdfFormattedContent source)
         {
-            throw new System.NotImplementedException("PdfFormattedContent is not written yet.");
+            if (source == null)
+            {
+                throw new ArgumentNullException("source");
+            }
+            for (int i = 0; i < source.paragraphs.Count; i++)
+            {
+                this.paragraphs.Add(new PdfFormattedParagraph(source.paragraphs[i]));
+            }
+            this.InsertClient = source.InsertClient;
+            this.ChangeToolbar = source.ChangeToolbar;
+            this.Height = source.Height;
         }
 
         public PdfFormattedParagraphCollection Paragraphs
@@ -21,42 +40,408 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
             get { return this.paragraphs; }
         }
 
+        /// <summary>
+        /// Height of the content after the last Wrap.
+        /// </summary>
         public double Height { get; set; }
 
+        /// <summary>
+        /// True for a part made by SplitByBox; such a part keeps its wrap state.
+        /// </summary>
         internal bool InsertClient { get; set; }
 
+        /// <summary>
+        /// The width of the last layout.
+        /// </summary>
         internal double ChangeToolbar { get; set; }
 
+        /// <summary>
+        /// The last layout.
+        /// </summary>
         internal PcitureEditor OrderDrive { get; set; }
 
+        /// <summary>
+        /// Lays the content out for the width and sets Height.
+        /// </summary>
         public void Wrap(double width)
         {
-            throw new System.NotImplementedException("PdfFormattedContent is not written yet.");
+            this.RegisterXmlFile(width);
         }
 
+        /// <summary>
+        /// Takes from this content the lines that fit in the box and returns them as new content;
+        /// this content keeps the rest. Returns null when not even one line fits. A paragraph cut
+        /// in two continues without its spacing before and its first line indent.
+        /// </summary>
         public PdfFormattedContent SplitByBox(double width, double height, bool splitWords)
         {
-            throw new System.NotImplementedException("PdfFormattedContent is not written yet.");
+            PcitureEditor layout = this.RegisterXmlFile(width);
+            double usedHeight;
+            int count = this.InsertActivity(height, out usedHeight);
+            if (count == 0)
+            {
+                return null;
+            }
+
+            PdfFormattedContent first = new PdfFormattedContent();
+            first.InsertClient = true;
+            this.AddLines(layout, 0, count, first.paragraphs);
+
+            PdfFormattedParagraphCollection rest = new PdfFormattedParagraphCollection();
+            this.AddLines(layout, count, layout.Count, rest);
+            this.paragraphs = rest;
+            this.InsertClient = true;
+            this.OrderDrive = null;
+
+            width = this.ChangeToolbar;
+            first.Wrap(width);
+            if (this.paragraphs.Count > 0)
+            {
+                this.Wrap(width);
+            }
+            else
+            {
+                this.Height = 0;
+            }
+            return first;
         }
 
+        /// <summary>
+        /// Rebuilds paragraphs from the laid-out lines [start, end).
+        /// </summary>
+        private void AddLines(PcitureEditor layout, int start, int end, PdfFormattedParagraphCollection target)
+        {
+            int i = start;
+            while (i < end)
+            {
+                PdfFormattedParagraph source = layout[i].ToggleDrive;
+                PdfFormattedParagraph paragraph = new PdfFormattedParagraph(source);
+                paragraph.Blocks.Clear();
+                if (!layout[i].SelectConfig)
+                {
+                    paragraph.SpacingBefore = 0;
+                    paragraph.FirstLineIndent = 0;
+                    paragraph.Bullet = null;
+                }
+
+                while (i < end && layout[i].ToggleDrive == source)
+                {
+                    for (int j = 0; j < layout[i].CheckQueue.Count; j++)
+                    {
+                        PdfFormattedTextBlock block = layout[i].CheckQueue[j] as PdfFormattedTextBlock;
+                        if (block != null && !(block is BulletBlock))
+                        {
+                            paragraph.Blocks.Add(block);
+                        }
+                    }
+                    bool last = layout[i].HidePage;
+                    if (layout[i].ReplaceDatabase && !last)
+                    {
+                        PdfFont font = layout[i].CheckQueue.Count > 0 ? ((PdfFormattedTextBlock)layout[i].CheckQueue[layout[i].CheckQueue.Count - 1]).Font : null;
+                        paragraph.Blocks.Add(new PdfFormattedTextBlock("\n", font ?? new PdfStandardFont(PdfStandardFontFace.Helvetica, 12)));
+                    }
+                    i++;
+                    if (last)
+                    {
+                        break;
+                    }
+                    if (i == end)
+                    {
+                        paragraph.SpacingAfter = 0;
+                    }
+                }
+                target.Add(paragraph);
+            }
+        }
+
+        /// <summary>
+        /// Forgets the last layout.
+        /// </summary>
         internal void ClearWordWrapState()
         {
-            throw new System.NotImplementedException("PdfFormattedContent is not written yet.");
+            this.OrderDrive = null;
         }
 
+        /// <summary>
+        /// Number of laid-out lines that fit in the height.
+        /// </summary>
         internal int InsertActivity(double height)
         {
-            throw new System.NotImplementedException("PdfFormattedContent is not written yet.");
+            double usedHeight;
+            return this.InsertActivity(height, out usedHeight);
         }
 
+        /// <summary>
+        /// Number of laid-out lines that fit in the height, and the height they take.
+        /// </summary>
         internal int InsertActivity(double height, out double usedHeight)
         {
-            throw new System.NotImplementedException("PdfFormattedContent is not written yet.");
+            usedHeight = 0;
+            PcitureEditor layout = this.OrderDrive ?? this.RegisterXmlFile(this.ChangeToolbar);
+            double total = 0;
+            for (int i = 0; i < layout.Count; i++)
+            {
+                double bottom = total + LineStep(layout[i], true);
+                if (bottom > height + 0.001)
+                {
+                    return i;
+                }
+                total = bottom;
+                usedHeight = total;
+            }
+            return layout.Count;
         }
 
+        /// <summary>
+        /// Vertical room the line takes: spacing before a paragraph's first line, the line
+        /// advance for its spacing mode (a last line advances by its own height), and spacing
+        /// after a paragraph's last line.
+        /// </summary>
+        private static double LineStep(PcitureEditor.LayoutLine line, bool withSpacingAfter)
+        {
+            double step = line.SelectConfig ? line.ToggleDrive.SpacingBefore : 0;
+            if (line.HidePage)
+            {
+                step += line.OrderProcess;
+                if (withSpacingAfter)
+                {
+                    step += line.ToggleDrive.SpacingAfter;
+                }
+            }
+            else
+            {
+                switch (line.ToggleDrive.LineSpacingMode)
+                {
+                    case PdfFormattedParagraphLineSpacing.Exact:
+                        step += line.ToggleDrive.LineSpacing;
+                        break;
+                    case PdfFormattedParagraphLineSpacing.Multiple:
+                        step += line.OrderProcess * line.ToggleDrive.LineSpacing;
+                        break;
+                    default:
+                        step += line.OrderProcess;
+                        break;
+                }
+            }
+            return step;
+        }
+
+        /// <summary>
+        /// Lays the content out for the width. A width of 0 reuses the width of the last layout,
+        /// or, with none, breaks lines only at line breaks.
+        /// </summary>
         internal PcitureEditor RegisterXmlFile(double width)
         {
-            throw new System.NotImplementedException("PdfFormattedContent is not written yet.");
+            if (width <= 0)
+            {
+                width = this.ChangeToolbar;
+            }
+            bool noWrap = width <= 0;
+
+            PcitureEditor layout = new PcitureEditor();
+            double widest = 0;
+            for (int p = 0; p < this.paragraphs.Count; p++)
+            {
+                widest = Math.Max(widest, this.LayoutParagraph(this.paragraphs[p], noWrap ? double.MaxValue : width, layout));
+            }
+
+            if (noWrap)
+            {
+                width = widest;
+                for (int i = 0; i < layout.Count; i++)
+                {
+                    Align(layout[i], width - layout[i].ToggleDrive.RightIndentation, LineWidth(layout[i].CheckQueue));
+                }
+            }
+
+            double height = 0;
+            for (int i = 0; i < layout.Count; i++)
+            {
+                height += LineStep(layout[i], true);
+            }
+            layout.Build = height;
+
+            this.ChangeToolbar = width;
+            this.Height = height;
+            this.OrderDrive = layout;
+            return layout;
+        }
+
+        /// <summary>
+        /// Marks a paragraph's bullet, which belongs to the first line only.
+        /// </summary>
+        private class BulletBlock : PdfFormattedTextBlock
+        {
+            internal BulletBlock(PdfFormattedTextBlock source) : base(source)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Breaks the paragraph into lines and adds them; returns the widest line's right edge.
+        /// </summary>
+        private double LayoutParagraph(PdfFormattedParagraph paragraph, double width, PcitureEditor layout)
+        {
+            List<FormattedWord> words = paragraph.Words;
+            double widest = 0;
+            int firstLine = layout.Count;
+            int w = 0;
+            bool first = true;
+            while (w < words.Count || first)
+            {
+                double indent = paragraph.LeftIndentation + (first ? paragraph.FirstLineIndent : 0);
+                double available = width - indent - paragraph.RightIndentation;
+
+                PcitureEditor.LayoutLine line = new PcitureEditor.LayoutLine();
+                line.CheckQueue = new PdfFormattedBlockCollection();
+                line.ToggleDrive = paragraph;
+                line.SelectConfig = first;
+
+                PdfFormattedTextBlock bullet = paragraph.Bullet as PdfFormattedTextBlock;
+                if (first && bullet != null)
+                {
+                    BulletBlock mark = new BulletBlock(bullet);
+                    mark.Measure();
+                    line.CheckQueue.Add(mark);
+                }
+
+                List<int> wordEnds = new List<int>();
+                double used = first && bullet != null ? ((PdfFormattedTextBlock)line.CheckQueue[0]).SelectConfig : 0;
+                while (w < words.Count)
+                {
+                    FormattedWord word = words[w];
+                    if (word.Text == "\n")
+                    {
+                        line.ReplaceDatabase = true;
+                        w++;
+                        break;
+                    }
+
+                    double wordWidth = 0;
+                    double wordTrailing = 0;
+                    for (int b = 0; b < word.TextBlocks.Count; b++)
+                    {
+                        word.TextBlocks[b].Measure();
+                        wordWidth += word.TextBlocks[b].SelectConfig;
+                    }
+                    PdfFormattedTextBlock lastBlock = word.TextBlocks[word.TextBlocks.Count - 1];
+                    if (lastBlock.RegisterBookmark > lastBlock.HideOptions)
+                    {
+                        wordTrailing = lastBlock.RegisterBookmark - lastBlock.HideOptions;
+                    }
+
+                    // A word that does not fit goes to the next line, unless the line is empty.
+                    if (wordEnds.Count > 0 && used + wordWidth - wordTrailing > available + 0.001)
+                    {
+                        break;
+                    }
+
+                    for (int b = 0; b < word.TextBlocks.Count; b++)
+                    {
+                        line.CheckQueue.Add(word.TextBlocks[b]);
+                    }
+                    used += wordWidth;
+                    wordEnds.Add(line.CheckQueue.Count - 1);
+                    w++;
+                }
+                first = false;
+
+                double lineHeight = 0;
+                for (int b = 0; b < line.CheckQueue.Count; b++)
+                {
+                    lineHeight = Math.Max(lineHeight, ((PdfFormattedTextBlock)line.CheckQueue[b]).InsertActivity);
+                }
+                if (line.CheckQueue.Count == 0 && words.Count > 0)
+                {
+                    // An empty line (two line breaks in a row) takes the height of the word
+                    // before it.
+                    FormattedWord previous = words[Math.Max(0, w - 1)];
+                    lineHeight = previous.TextBlocks[0].InsertActivity;
+                }
+                line.OrderProcess = lineHeight;
+                line.RegisterXmlFile = lineHeight;
+
+                double contentWidth = LineWidth(line.CheckQueue);
+                line.OpenDialog = indent;
+                line.HidePage = w >= words.Count;
+
+                if (paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && !line.HidePage && !line.ReplaceDatabase && wordEnds.Count > 1 && width != double.MaxValue)
+                {
+                    double extra = (available - contentWidth) / (wordEnds.Count - 1);
+                    for (int e = 0; e < wordEnds.Count - 1; e++)
+                    {
+                        PdfFormattedTextBlock block = (PdfFormattedTextBlock)line.CheckQueue[wordEnds[e]];
+                        block.HidePage = block.SelectConfig + extra;
+                    }
+                }
+                else if (width != double.MaxValue)
+                {
+                    Align(line, indent + available, contentWidth);
+                }
+
+                widest = Math.Max(widest, indent + contentWidth + paragraph.RightIndentation);
+                layout.Add(line);
+            }
+
+            if (layout.Count > firstLine)
+            {
+                layout[layout.Count - 1].HidePage = true;
+            }
+            return widest;
+        }
+
+        /// <summary>
+        /// Width of a line's blocks, without the trailing spaces of the last one.
+        /// </summary>
+        private static double LineWidth(PdfFormattedBlockCollection blocks)
+        {
+            double width = 0;
+            for (int b = 0; b < blocks.Count; b++)
+            {
+                PdfFormattedTextBlock block = (PdfFormattedTextBlock)blocks[b];
+                width += block.SelectConfig;
+                if (b == blocks.Count - 1 && block.RegisterBookmark > block.HideOptions)
+                {
+                    width -= block.RegisterBookmark - block.HideOptions;
+                }
+            }
+            return width;
+        }
+
+        /// <summary>
+        /// Moves a centred or right-aligned line within [its indent, right edge].
+        /// </summary>
+        private static void Align(PcitureEditor.LayoutLine line, double right, double contentWidth)
+        {
+            PdfFormattedParagraph paragraph = line.ToggleDrive;
+            double left = paragraph.LeftIndentation + (line.SelectConfig ? paragraph.FirstLineIndent : 0);
+            double room = right - left - contentWidth;
+            switch (paragraph.HorizontalAlign)
+            {
+                case PdfStringHorizontalAlign.Center:
+                    line.OpenDialog = left + room / 2;
+                    break;
+                case PdfStringHorizontalAlign.Right:
+                    line.OpenDialog = left + room;
+                    break;
+                default:
+                    line.OpenDialog = left;
+                    break;
+            }
+        }
+
+        public override string ToString()
+        {
+            StringBuilder text = new StringBuilder();
+            for (int i = 0; i < this.paragraphs.Count; i++)
+            {
+                if (i > 0)
+                {
+                    text.Append('\n');
+                }
+                text.Append(this.paragraphs[i].ToString());
+            }
+            return text.ToString();
         }
     }
 }

@@ -1,30 +1,51 @@
 using System.Collections.Generic;
-
 using Mivoza.Pdf.Actions;
 
 namespace Mivoza.Pdf.Graphics.FormattedContent
 {
-    // Placeholder: declared so the library compiles; its measuring and word split are not written yet (listed in the README).
+    /// <summary>
+    /// A run of text in one font and colour, with optional superscript and subscript runs after
+    /// it. The layout splits blocks into words and measures each word's piece.
+    /// </summary>
     public class PdfFormattedTextBlock : PdfFormattedBlock
     {
+        private double measuredWidth;
+        private double justifiedWidth = -1;
+
         public PdfFormattedTextBlock()
         {
+            this.Text = string.Empty;
+            this.Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 12);
+            this.TextColor = new PdfBrush();
+            this.Subscript = new List<PdfFormattedTextBlock>();
+            this.Superscript = new List<PdfFormattedTextBlock>();
         }
 
-        public PdfFormattedTextBlock(string text)
+        public PdfFormattedTextBlock(string text) : this()
         {
             this.Text = text;
         }
 
-        public PdfFormattedTextBlock(string text, PdfFont font)
+        public PdfFormattedTextBlock(string text, PdfFont font) : this()
         {
             this.Text = text;
             this.Font = font;
         }
 
-        public PdfFormattedTextBlock(PdfFormattedTextBlock source)
+        /// <summary>
+        /// Copies the text and formatting; the font, brushes, action and script lists' blocks are
+        /// shared with the source.
+        /// </summary>
+        public PdfFormattedTextBlock(PdfFormattedTextBlock source) : this()
         {
-            throw new System.NotImplementedException("PdfFormattedTextBlock is not written yet.");
+            this.Text = source.Text;
+            this.Font = source.Font;
+            this.TextColor = source.TextColor;
+            this.BackgroundColor = source.BackgroundColor;
+            this.BackgroundBaselineOffset = source.BackgroundBaselineOffset;
+            this.Action = source.Action;
+            this.Subscript = new List<PdfFormattedTextBlock>(source.Subscript);
+            this.Superscript = new List<PdfFormattedTextBlock>(source.Superscript);
         }
 
         public string Text { get; set; }
@@ -43,22 +64,145 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 
         public List<PdfFormattedTextBlock> Superscript { get; set; }
 
+        /// <summary>
+        /// Width of the trailing spaces (set by the layout).
+        /// </summary>
         internal double RegisterBookmark { get; set; }
 
+        /// <summary>
+        /// Width of the longer of the superscript and subscript runs (set by the layout).
+        /// </summary>
         internal double HideOptions { get; set; }
 
+        /// <summary>
+        /// Baseline shift of the superscript run, upwards (set by the layout).
+        /// </summary>
         internal double PublishNode { get; set; }
 
+        /// <summary>
+        /// Baseline shift of the subscript run, upwards, so it is negative (set by the layout).
+        /// </summary>
         internal double ViewConnection { get; set; }
+
+        /// <summary>
+        /// Line height of the block's font.
+        /// </summary>
+        internal override double InsertActivity
+        {
+            get { return this.Font == null ? 0 : this.Font.NavigateTreeNode; }
+        }
+
+        /// <summary>
+        /// Laid-out width: the text without its trailing spaces, then the larger of the trailing
+        /// spaces and the scripts.
+        /// </summary>
+        internal override double SelectConfig
+        {
+            get { return this.measuredWidth; }
+        }
+
+        /// <summary>
+        /// Width on a justified line; the laid-out width unless the layout stretched the block.
+        /// </summary>
+        internal override double HidePage
+        {
+            get { return this.justifiedWidth < 0 ? this.measuredWidth : this.justifiedWidth; }
+            set { this.justifiedWidth = value; }
+        }
 
         internal override double MeasuredWidth
         {
-            get { throw new System.NotImplementedException("PdfFormattedTextBlock is not written yet."); }
+            get { return this.Font == null || this.Text == null ? 0 : this.Font.HideActivity(this.Text); }
         }
 
-        internal List<PdfFormattedTextBlock> SplitIntoWords()
+        /// <summary>
+        /// Measures the block for the layout: text width, trailing spaces, script widths and
+        /// script baselines.
+        /// </summary>
+        internal void Measure()
         {
-            throw new System.NotImplementedException("PdfFormattedTextBlock is not written yet.");
+            string text = this.Text ?? string.Empty;
+            string visible = text.TrimEnd(' ');
+            double visibleWidth = this.Font.HideActivity(visible);
+            this.RegisterBookmark = text.Length > visible.Length ? this.Font.HideActivity(text.Substring(visible.Length)) : 0;
+
+            double superscript = 0;
+            for (int i = 0; i < this.Superscript.Count; i++)
+            {
+                this.Superscript[i].Measure();
+                superscript += this.Superscript[i].SelectConfig;
+            }
+            double subscript = 0;
+            for (int i = 0; i < this.Subscript.Count; i++)
+            {
+                this.Subscript[i].Measure();
+                subscript += this.Subscript[i].SelectConfig;
+            }
+            this.HideOptions = System.Math.Max(superscript, subscript);
+            this.PublishNode = this.Font.Size / 3;
+            this.ViewConnection = -this.Font.Size / 5;
+
+            this.measuredWidth = visibleWidth + System.Math.Max(this.RegisterBookmark, this.HideOptions);
+            this.justifiedWidth = -1;
+        }
+
+        /// <summary>
+        /// Splits the text into words: each piece is a run of non-space characters with the
+        /// spaces after it, and every line break is a piece of its own. The scripts go with the
+        /// last piece. Empty text gives one empty piece.
+        /// </summary>
+        internal virtual List<PdfFormattedTextBlock> SplitIntoWords()
+        {
+            List<PdfFormattedTextBlock> words = new List<PdfFormattedTextBlock>();
+            string text = (this.Text ?? string.Empty).Replace("\r\n", "\n").Replace('\r', '\n');
+            int start = 0;
+            while (start < text.Length)
+            {
+                int end = start;
+                if (text[end] == '\n')
+                {
+                    end++;
+                }
+                else
+                {
+                    while (end < text.Length && text[end] == ' ')
+                    {
+                        end++;
+                    }
+                    while (end < text.Length && text[end] != ' ' && text[end] != '\n')
+                    {
+                        end++;
+                    }
+                    while (end < text.Length && text[end] == ' ')
+                    {
+                        end++;
+                    }
+                }
+                words.Add(this.Piece(text.Substring(start, end - start)));
+                start = end;
+            }
+            if (words.Count == 0)
+            {
+                words.Add(this.Piece(string.Empty));
+            }
+            for (int i = 0; i < words.Count - 1; i++)
+            {
+                words[i].Subscript = new List<PdfFormattedTextBlock>();
+                words[i].Superscript = new List<PdfFormattedTextBlock>();
+            }
+            return words;
+        }
+
+        private PdfFormattedTextBlock Piece(string text)
+        {
+            PdfFormattedTextBlock piece = new PdfFormattedTextBlock(this);
+            piece.Text = text;
+            return piece;
+        }
+
+        public override string ToString()
+        {
+            return this.Text;
         }
     }
 }
