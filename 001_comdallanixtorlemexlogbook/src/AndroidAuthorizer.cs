@@ -6,7 +6,6 @@ using Android.OS;
 
 using Org.Json;
 
-using TorleMex.Mobile.Model.ServerModels;
 using TorleMex.Mobile.Shared;
 using TorleMex.Mobile.Shared.Data.Repository;
 using TorleMex.Mobile.Shared.Data.Server;
@@ -38,7 +37,7 @@ namespace com.dallanix.torlemex.logbook
 
             var uri = _calls.BuildUri ("Account/IsAuthorize");
 
-			using (var response = await _calls.SendAsync (uri, System.Net.Http.HttpMethod.Get)) {
+			using (var response = await _calls.SendAsync (uri, System.Net.Http.HttpMethod.Get, null, true, null)) {
 				if (response.StatusCode == System.Net.HttpStatusCode.OK) {
 
 					var content = await response.Content.ReadAsStringAsync ();

@@ -1,6 +1,5 @@
 using System.Net.Http;
 
-using TorleMex.Mobile.Model.ServerModels;
 using TorleMex.Mobile.Shared;
 using TorleMex.Mobile.Shared.Data.Repository;
 using TorleMex.Mobile.Shared.Data.Server;

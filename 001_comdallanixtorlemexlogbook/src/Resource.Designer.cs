@@ -5,6 +5,214 @@ namespace com.dallanix.torlemex.logbook {
 	
 	public partial class Resource {
 		
+		public class Attribute {
+			
+			public const int imageTextColor = 2130903278;
+			
+			public const int imageTextPosition = 2130903279;
+			
+			public const int showText = 2130903386;
+			
+			public const int srcImage = 2130903403;
+			
+			public const int srcImageDisabled = 2130903405;
+			
+			public const int text = 2130903448;
+			
+			static Attribute() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Attribute() {
+			}
+		}
+		
+		public class Drawable {
+			
+			public const int logo = 2131165184;
+			
+			public const int rt_logo = 2131165185;
+			
+			public const int RT_Logo_Relaxed_SMALL = 2131165186;
+			
+			public const int rtappicon = 2131165187;
+			
+			public const int signaturedefault = 2131165188;
+			
+			public const int TorleMex = 2131165189;
+			
+			static Drawable() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Drawable() {
+			}
+		}
+		
+		public partial class Styleable {
+			
+			public static int[] ActionBar;
+			
+			public static int[] ActionBarLayout;
+			
+			public static int[] ActionMenuItemView;
+			
+			public static int[] ActionMenuView;
+			
+			public static int[] ActionMode;
+			
+			public static int[] ActivityChooserView;
+			
+			public static int[] AlertDialog;
+			
+			public static int[] AppBarLayout;
+			
+			public static int[] AppBarLayoutStates;
+			
+			public static int[] AppBarLayout_Layout;
+			
+			public static int[] AppCompatImageView;
+			
+			public static int[] AppCompatSeekBar;
+			
+			public static int[] AppCompatTextHelper;
+			
+			public static int[] AppCompatTextView;
+			
+			public static int[] AppCompatTheme;
+			
+			public static int[] BackgroundStyle;
+			
+			public static int[] BottomNavigationView;
+			
+			public static int[] BottomSheetBehavior_Layout;
+			
+			public static int[] ButtonBarLayout;
+			
+			public static int[] CheckBoxPreference;
+			
+			public static int[] CollapsingToolbarLayout;
+			
+			public static int[] CollapsingToolbarLayout_Layout;
+			
+			public static int[] ColorStateListItem;
+			
+			public static int[] CompoundButton;
+			
+			public static int[] CoordinatorLayout;
+			
+			public static int[] CoordinatorLayout_Layout;
+			
+			public static int[] DesignTheme;
+			
+			public static int[] DialogPreference;
+			
+			public static int[] DrawerArrowToggle;
+			
+			public static int[] FloatingActionButton;
+			
+			public static int[] FloatingActionButton_Behavior_Layout;
+			
+			public static int[] FontFamily;
+			
+			public static int[] FontFamilyFont;
+			
+			public static int[] ForegroundLinearLayout;
+			
+			public static int[] LinearLayoutCompat;
+			
+			public static int[] LinearLayoutCompat_Layout;
+			
+			public static int[] ListPopupWindow;
+			
+			public static int[] ListPreference;
+			
+			public static int[] LoadingImageView;
+			
+			public static int[] MapAttrs;
+			
+			public static int[] MenuGroup;
+			
+			public static int[] MenuItem;
+			
+			public static int[] MenuView;
+			
+			public static int[] MultiSelectListPreference;
+			
+			public static int[] MvxBinding;
+			
+			public static int[] MvxControl;
+			
+			public static int[] MvxExpandableListView;
+			
+			public static int[] MvxImageView;
+			
+			public static int[] MvxListView;
+			
+			public static int[] MvxRecyclerView;
+			
+			public static int[] NavigationView;
+			
+			public static int[] PopupWindow;
+			
+			public static int[] PopupWindowBackgroundState;
+			
+			public static int[] Preference;
+			
+			public static int[] PreferenceFragmentCompat;
+			
+			public static int[] PreferenceGroup;
+			
+			public static int[] PreferenceImageView;
+			
+			public static int[] PreferenceTheme;
+			
+			public static int[] ProgressWheel;
+			
+			public static int[] RecycleListView;
+			
+			public static int[] RecyclerView;
+			
+			public static int[] RTImageButton;
+			
+			public static int[] ScrimInsetsFrameLayout;
+			
+			public static int[] ScrollingViewBehavior_Layout;
+			
+			public static int[] SearchView;
+			
+			public static int[] SeekBarPreference;
+			
+			public static int[] SignaturePadView;
+			
+			public static int[] SignInButton;
+			
+			public static int[] SnackbarLayout;
+			
+			public static int[] Spinner;
+			
+			public static int[] SwitchCompat;
+			
+			public static int[] SwitchPreferenceCompat;
+			
+			public static int[] TabItem;
+			
+			public static int[] TabLayout;
+			
+			public static int[] TextAppearance;
+			
+			public static int[] TextInputLayout;
+			
+			public static int[] Toolbar;
+			
+			public static int[] View;
+			
+			public static int[] ViewBackgroundHelper;
+			
+			public static int[] ViewStubCompat;
+			
+		}
+		
 		public class Id {
 			
 			public const int action0 = 2131230732;
@@ -619,6 +827,288 @@ namespace com.dallanix.torlemex.logbook {
 			
 			public const int wrap_content = 2131231025;
 			
+			public const int addAudit = 2131231026;
+			
+			public const int addClientSighting = 2131231027;
+			
+			public const int addToFavorites = 2131231028;
+			
+			public const int answerChoice = 2131231029;
+			
+			public const int answerNumeric = 2131231030;
+			
+			public const int answerText = 2131231031;
+			
+			public const int areafilter = 2131231032;
+			
+			public const int assessmentReport = 2131231033;
+			
+			public const int auditItems = 2131231034;
+			
+			public const int auditNotes = 2131231035;
+			
+			public const int auditorSignature = 2131231036;
+			
+			public const int chartLayout = 2131231037;
+			
+			public const int city = 2131231038;
+			
+			public const int clearCache = 2131231039;
+			
+			public const int clientSignature = 2131231040;
+			
+			public const int colorfill = 2131231041;
+			
+			public const int comment = 2131231042;
+			
+			public const int createpdf = 2131231043;
+			
+			public const int day = 2131231044;
+			
+			public const int dayDown = 2131231045;
+			
+			public const int dayUp = 2131231046;
+			
+			public const int department = 2131231047;
+			
+			public const int device = 2131231048;
+			
+			public const int devicetypefilter = 2131231049;
+			
+			public const int downloadAll = 2131231050;
+			
+			public const int droplistlayout = 2131231051;
+			
+			public const int errorMessage = 2131231052;
+			
+			public const int forgotPassword = 2131231053;
+			
+			public const int goBack = 2131231054;
+			
+			public const int label = 2131231055;
+			
+			public const int licenseAccepted = 2131231056;
+			
+			public const int licenseWebView = 2131231057;
+			
+			public const int linearMyChart = 2131231058;
+			
+			public const int list_view = 2131231059;
+			
+			public const int listViewList = 2131231060;
+			
+			public const int locateButton = 2131231061;
+			
+			public const int LocationConditionsList = 2131231062;
+			
+			public const int main_changelist = 2131231063;
+			
+			public const int mapActivityTypes = 2131231064;
+			
+			public const int mapDevices = 2131231065;
+			
+			public const int mappedDevices = 2131231066;
+			
+			public const int mapTypes = 2131231067;
+			
+			public const int month = 2131231068;
+			
+			public const int monthDown = 2131231069;
+			
+			public const int months = 2131231070;
+			
+			public const int monthUp = 2131231071;
+			
+			public const int note = 2131231072;
+			
+			public const int notedBy = 2131231073;
+			
+			public const int notes = 2131231074;
+			
+			public const int number = 2131231075;
+			
+			public const int onlyExpired = 2131231076;
+			
+			public const int password = 2131231077;
+			
+			public const int pestFindList = 2131231078;
+			
+			public const int pestTable = 2131231079;
+			
+			public const int pestTypes = 2131231080;
+			
+			public const int remove = 2131231081;
+			
+			public const int removeAudit = 2131231082;
+			
+			public const int removeDeviceFromMap = 2131231083;
+			
+			public const int removeFavorite = 2131231084;
+			
+			public const int reportPeriods = 2131231085;
+			
+			public const int reviewerName = 2131231086;
+			
+			public const int save = 2131231087;
+			
+			public const int saveSignatures = 2131231088;
+			
+			public const int search = 2131231089;
+			
+			public const int searchString = 2131231090;
+			
+			public const int searchText = 2131231091;
+			
+			public const int setAll = 2131231092;
+			
+			public const int setDeviceAsPermanent = 2131231093;
+			
+			public const int setDeviceExpiration = 2131231094;
+			
+			public const int setDeviceThreshold = 2131231095;
+			
+			public const int setDeviceThresholdAll = 2131231096;
+			
+			public const int setSignatures = 2131231097;
+			
+			public const int showActionPlanCompletion = 2131231098;
+			
+			public const int showActionPlanDetail = 2131231099;
+			
+			public const int showActivity = 2131231100;
+			
+			public const int showAddAudit = 2131231101;
+			
+			public const int showAddSighting = 2131231102;
+			
+			public const int showAssesmentDocuments = 2131231103;
+			
+			public const int showAuditDetail = 2131231104;
+			
+			public const int showAuditorGuide = 2131231105;
+			
+			public const int showChemicalDocuments = 2131231106;
+			
+			public const int showCompleted = 2131231107;
+			
+			public const int showCompleteOnly = 2131231108;
+			
+			public const int showCompletion = 2131231109;
+			
+			public const int showConditionComments = 2131231110;
+			
+			public const int showConditionImages = 2131231111;
+			
+			public const int showDeviceConfiguration = 2131231112;
+			
+			public const int showEmployeeDocuments = 2131231113;
+			
+			public const int showItemNotes = 2131231114;
+			
+			public const int showLocationActionPlans = 2131231115;
+			
+			public const int showLocationActivity = 2131231116;
+			
+			public const int showLocationAudits = 2131231117;
+			
+			public const int showLocationConditions = 2131231118;
+			
+			public const int showLocationDocuments = 2131231119;
+			
+			public const int showLocationMapping = 2131231120;
+			
+			public const int showLocationMaterials = 2131231121;
+			
+			public const int showLocationNameSearch = 2131231122;
+			
+			public const int showLocationOrders = 2131231123;
+			
+			public const int showLocationSightings = 2131231124;
+			
+			public const int showLogbook = 2131231125;
+			
+			public const int showMapReview = 2131231126;
+			
+			public const int showOrderDetail = 2131231127;
+			
+			public const int showPdf = 2131231128;
+			
+			public const int showPestCaughtChart = 2131231129;
+			
+			public const int showPestDetailChart = 2131231130;
+			
+			public const int showPestEvidenceChart = 2131231131;
+			
+			public const int showPesticideUsageChart = 2131231132;
+			
+			public const int showPestSightingChart = 2131231133;
+			
+			public const int showPlanNotes = 2131231134;
+			
+			public const int showProgramDocuments = 2131231135;
+			
+			public const int showResolved = 2131231136;
+			
+			public const int showReviewDocuments = 2131231137;
+			
+			public const int showSds = 2131231138;
+			
+			public const int showSettings = 2131231139;
+			
+			public const int showViewEditSighting = 2131231140;
+			
+			public const int sightingActions = 2131231141;
+			
+			public const int signature_pad = 2131231142;
+			
+			public const int signaturePad = 2131231143;
+			
+			public const int states = 2131231144;
+			
+			public const int statusMessage = 2131231145;
+			
+			public const int targetbutton = 2131231146;
+			
+			public const int testDate = 2131231147;
+			
+			public const int thresholdDown = 2131231148;
+			
+			public const int thresholdList = 2131231149;
+			
+			public const int thresholdType = 2131231150;
+			
+			public const int thresholdUp = 2131231151;
+			
+			public const int thresholdValue = 2131231152;
+			
+			public const int txtdevicename = 2131231153;
+			
+			public const int unMappedDevices = 2131231154;
+			
+			public const int uploadAudit = 2131231155;
+			
+			public const int uploadMapHistory = 2131231156;
+			
+			public const int useProxy = 2131231157;
+			
+			public const int username = 2131231158;
+			
+			public const int versions = 2131231159;
+			
+			public const int viewDocument = 2131231160;
+			
+			public const int withOpenAudits = 2131231161;
+			
+			public const int year = 2131231162;
+			
+			public const int yearDown = 2131231163;
+			
+			public const int years = 2131231164;
+			
+			public const int yearUp = 2131231165;
+			
+			public const int status_list = 2131231100;
+			
 			static Id() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}
@@ -1004,6 +1494,98 @@ namespace com.dallanix.torlemex.logbook {
 			public const int ThresholdDeviceDetail = 2131361962;
 			
 			public const int tooltip = 2131361963;
+			
+			public const int activity_actionitemcompletionnoteview = 2131361964;
+			
+			public const int activity_actionItemnotesview = 2131361965;
+			
+			public const int activity_actionplancompletionnoteview = 2131361966;
+			
+			public const int activity_actionplandetailview = 2131361967;
+			
+			public const int activity_actionplannotesview = 2131361968;
+			
+			public const int activity_addaudit = 2131361969;
+			
+			public const int activity_audit = 2131361970;
+			
+			public const int activity_auditdetailview = 2131361971;
+			
+			public const int activity_auditgroupsview = 2131361972;
+			
+			public const int activity_auditnotesview = 2131361973;
+			
+			public const int activity_auditsinstructionview = 2131361974;
+			
+			public const int activity_audittabsview = 2131361975;
+			
+			public const int activity_auth = 2131361976;
+			
+			public const int AuditorGuideThresholds = 2131361977;
+			
+			public const int AuditorGuideView = 2131361978;
+			
+			public const int ChartView = 2131361979;
+			
+			public const int ChemicalDocumentsView = 2131361980;
+			
+			public const int ConditionComments = 2131361981;
+			
+			public const int ConditionImagesView = 2131361982;
+			
+			public const int CtrlAuditItemFreeForm = 2131361983;
+			
+			public const int CtrlAuditItemNumeric = 2131361984;
+			
+			public const int CtrlAuditItemYesNo = 2131361985;
+			
+			public const int DeviceActivityView = 2131361986;
+			
+			public const int DevicesSettingsView = 2131361987;
+			
+			public const int EmployeeDocumentsView = 2131361988;
+			
+			public const int FirstView = 2131361989;
+			
+			public const int Item_QuestionGroup = 2131361990;
+			
+			public const int Item_ThresholdActivity = 2131361991;
+			
+			public const int LocationAudit = 2131361992;
+			
+			public const int LocationMappingAndroidView = 2131361993;
+			
+			public const int LocationMappingAndroidView_Checkbox = 2131361994;
+			
+			public const int LocationMappingAndroidView_DeviceHoverContent = 2131361995;
+			
+			public const int LocationMappingAndroidView_DeviceTypeImage = 2131361996;
+			
+			public const int LogbookView = 2131361997;
+			
+			public const int MainView = 2131361998;
+			
+			public const int OrderView = 2131361999;
+			
+			public const int PestChartView = 2131362000;
+			
+			public const int PestSightingDetailView = 2131362001;
+			
+			public const int PestSightingsList = 2131362002;
+			
+			public const int ProgramDocumentsView = 2131362003;
+			
+			public const int ReviewDocumentView = 2131362004;
+			
+			public const int SetReviewerSignaturesView = 2131362005;
+			
+			public const int SetSignaturesView = 2131362006;
+			
+			public const int SettingsView = 2131362007;
+			
+			public const int SpinnerGridItem = 2131362008;
+			
+			public const int SpinnerLayout = 2131362009;
 			
 			static Layout() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();

@@ -44,7 +44,7 @@ namespace com.dallanix.torlemex.logbook
 
             Mvx.RegisterSingleton<TorleMex.Mobile.Shared.Data.Repository.IWiFi>(new AndroidWiFi(ApplicationContext));
             Mvx.RegisterType<IDeviceInfo, AndroidDeviceInfo>();
-            Mvx.RegisterType<IHttpClient, HttpClientWrapper>();
+            Mvx.RegisterType<IHttpClient, Platform.HttpClientWrapper>();
             Mvx.RegisterType<ILogger, global::TorleMex.Mobile.Shared.Logger>();
             Mvx.RegisterSingleton<IPlatformUtilities>(new com.dallanix.torlemex.logbook.Platform.Utilities(ApplicationContext));
             Mvx.RegisterSingleton<TorleMex.Mobile.Shared.Data.Repository.ICredentialStore>(new AndroidCredentialStore(ApplicationContext));

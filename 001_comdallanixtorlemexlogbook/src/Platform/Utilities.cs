@@ -2,7 +2,6 @@ using com.dallanix.torlemex.logbook.Platform.Wifi;
 using Newtonsoft.Json;
 using TorleMex.Mobile.Shared;
 using TorleMex.Mobile.Shared.Utilities;
-using TorleMex.Mobile.Shared.Views.ViewModel;
 using System;
 using System.IO;
 using System.IO.Compression;

@@ -5,7 +5,6 @@ using Android.OS;
 using MvvmCross.Binding.BindingContext;
 using TorleMex.Mobile.Shared;
 using TorleMex.Mobile.Shared.ViewModels;
-using TorleMex.Mobile.Shared.ViewModels.Treatments;
 
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -15,15 +14,12 @@ using Android.Views;
 using Android.Widget;
 using com.dallanix.torlemex.logbook.Platform.Controls;
 using SignaturePad;
-using com.dallanix.torlemex.logbook.Platform.Helpers;
 using TorleMex.PDF;
 using Android.Graphics.Drawables;
 using Android.Support.V4.Content;
 using Android.Support.V4.App;
-using MvvmCross.Droid.Support.V7.RecyclerView;
 using System.Net.Http;
 using Android.Net;
-using TorleMex.Mobile.Model.Treatments;
 using com.dallanix.torlemex.logbook.Platform.Activities;
 
 namespace com.dallanix.torlemex.logbook.Views
@@ -43,7 +39,7 @@ namespace com.dallanix.torlemex.logbook.Views
             var list = FindViewById<MvvmCross.Binding.Droid.Views.MvxListView>(Resource.Id.list);
             if (list != null)
             {
-                var adapter = new MyMvxAdapter(list,this,BindingContext);
+                var adapter = new MyMvxAdapter(list,this,(MvvmCross.Binding.Droid.BindingContext.IMvxAndroidBindingContext)BindingContext);
                 list.Adapter = adapter;
             }       
         }

@@ -4,7 +4,6 @@ using com.dallanix.torlemex.logbook.Platform.Activities;
 using com.dallanix.torlemex.logbook.Platform.Controls;
 using MvvmCross.Binding.Droid.Views;
 using TorleMex.Mobile.Model.V3.Mobile;
-using TorleMex.Mobile.Shared.Messages;
 
 namespace com.dallanix.torlemex.logbook.Views
 {

@@ -4,7 +4,6 @@ using Android.Views;
 using com.dallanix.torlemex.logbook.Platform.Activities;
 using com.dallanix.torlemex.logbook.Platform.Controls;
 using MvvmCross.Binding.Droid.Views;
-using TorleMex.Mobile.Shared.Messages;
 using TorleMex.Mobile.Shared.Utilities;
 
 namespace com.dallanix.torlemex.logbook.Views

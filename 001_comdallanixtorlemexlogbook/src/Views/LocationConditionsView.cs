@@ -25,13 +25,13 @@ namespace com.dallanix.torlemex.logbook.Views
 			// Each list is given its own MyMvxAdapter only if its view is present in the layout.
 			if (FindViewById(Resource.Id.status_list) is MvvmCross.Binding.Droid.Views.MvxListView listView)
 			{
-				var adapter = new MyMvxAdapter(listView, this, BindingContext);
+				var adapter = new MyMvxAdapter(listView, this, (MvvmCross.Binding.Droid.BindingContext.IMvxAndroidBindingContext)BindingContext);
 				listView.Adapter = adapter;
 			}
 
 			if (FindViewById(Resource.Id.LocationConditionsList) is MvvmCross.Binding.Droid.Views.MvxListView listView2)
 			{
-				var adapter = new MyMvxAdapter(listView2, this, BindingContext);
+				var adapter = new MyMvxAdapter(listView2, this, (MvvmCross.Binding.Droid.BindingContext.IMvxAndroidBindingContext)BindingContext);
 				listView2.Adapter = adapter;
 			}
 			

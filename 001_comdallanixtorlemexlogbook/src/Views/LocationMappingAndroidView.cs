@@ -30,7 +30,6 @@ using TorleMex.Mobile.Model.Mobile;
 using System.Diagnostics;
 using MvvmCross.Binding;
 using Android.Util;
-using MvvmCross.Droid.Support.V7.RecyclerView;
 using TorleMex.Mobile.Model.V3.Mobile;
 using Java.Lang;
 
@@ -48,7 +47,6 @@ using Bitmap = Android.Graphics.Bitmap;
 using Point = TorleMex.Mobile.Model.Mapping.Point;
 using PointF = System.Drawing.PointF;
 using DeviceType = TorleMex.Mobile.Model.Mapping.DeviceType;
-using Android.Widget.Helpers;
 using System.Threading.Tasks;
 using System.Threading;
 
@@ -163,6 +161,7 @@ namespace com.dallanix.torlemex.logbook.Views
             await BackgroundSleepOperation();
 
             var fragment = (MapFragment)this.FragmentManager.FindFragmentById(Resource.Id.map);
+            map.Snapshot(this);
         }
 
         public void OnSnapshotReady(Bitmap snapshot)
@@ -255,7 +254,7 @@ namespace com.dallanix.torlemex.logbook.Views
 
 
             vm.CloseStickyNotifcation();
-            utils.ShowPDF(this, report);
+            utils.ShowPDF(this, report, "DeviceMap.pdf");
         }
 
 

@@ -12,7 +12,6 @@ using Android.Widget;
 using com.dallanix.torlemex.logbook.Platform;
 using com.dallanix.torlemex.logbook.Platform.Activities;
 using MvvmCross.Binding.Droid.Views;
-using MvvmCross.Droid.Support.V7.RecyclerView;
 using TorleMex.Mobile.Model.V3.Mobile;
 using TorleMex.Mobile.Shared.ViewModels;
 using Steema.TeeChart;

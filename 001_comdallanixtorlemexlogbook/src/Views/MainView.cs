@@ -10,11 +10,9 @@ using Android.Widget;
 using com.dallanix.torlemex.logbook.Platform.Activities;
 using MvvmCross.Binding.Droid.BindingContext;
 using MvvmCross.Binding.Droid.Views;
-using TorleMex.Mobile.Model.Responses;
 using TorleMex.Mobile.Shared;
 using TorleMex.Mobile.Shared.Data.Repository;
 using TorleMex.Mobile.Shared.Data.Server;
-using TorleMex.Mobile.Shared.Messages;
 
 namespace com.dallanix.torlemex.logbook.Views
 {
@@ -38,8 +36,8 @@ namespace com.dallanix.torlemex.logbook.Views
             AppDomain.CurrentDomain.UnhandledException += async (sender, e) =>
             {
                 var exception = e.ExceptionObject as Exception;
-                var logger = new Logger(new AndroidDeviceInfo(), new Platform.Utilities(this), new Platform.Credentials.AndroidCredentialStore(this), new HttpClientWrapper());
-                await logger.LogException("Unhandled Exception", exception);
+                var logger = new Logger(new AndroidDeviceInfo(), new Platform.Utilities(this), new Platform.Credentials.AndroidCredentialStore(this), new Platform.HttpClientWrapper());
+                await logger.LogException("Unhandled Exception", exception, false);
             };
 
             // Log unhandled exceptions
@@ -47,8 +45,8 @@ namespace com.dallanix.torlemex.logbook.Views
             Android.Runtime.AndroidEnvironment.UnhandledExceptionRaiser += async (s, e) =>
             {
 
-                var logger = new Logger(new AndroidDeviceInfo(), new Platform.Utilities(this), new Platform.Credentials.AndroidCredentialStore(this), new HttpClientWrapper());
-                await logger.LogException("Unhandled Exception", e.Exception);
+                var logger = new Logger(new AndroidDeviceInfo(), new Platform.Utilities(this), new Platform.Credentials.AndroidCredentialStore(this), new Platform.HttpClientWrapper());
+                await logger.LogException("Unhandled Exception", e.Exception, false);
 
                 // Mark the exception as "handled" so the app won't crash:
                 e.Handled = true;
