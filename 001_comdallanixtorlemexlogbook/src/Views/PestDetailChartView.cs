@@ -66,7 +66,7 @@ namespace com.dallanix.torlemex.logbook.Views
                     var parent = this.FindViewById<LinearLayout>(Resource.Id.chartLayout);
 
                     // Builds the on-screen chart first, then a separate copy drawn into the bitmap
-                    // and stored as PNG bytes.
+                    // and stored as JPEG bytes, which the chart PDF reads.
                     this.BuildChart(parent, pc, null);
 
                     // Graph Phone Image
@@ -78,7 +78,7 @@ namespace com.dallanix.torlemex.logbook.Views
                         canvas.Save();
                         using (var ms = new MemoryStream())
                         {
-                            bitmap.Compress(Bitmap.CompressFormat.Png, 95, ms);
+                            bitmap.Compress(Bitmap.CompressFormat.Jpeg, 95, ms);
                             pc.ChartImage = ms.ToArray();
                         }
                     }
