@@ -1,8 +1,10 @@
 namespace Mivoza.Pdf.Pcl
 {
-    // Placeholder: declared so the library compiles; not written yet (listed in the README).
+    /// <summary>
+    /// Parameter and result type of the interfaces QueueConverter and ServerSerializer. Nothing in the library
+    /// implements or calls those interfaces, so the type has no members.
+    /// </summary>
     internal class PartitionContext
     {
-
     }
 }

@@ -1,0 +1,72 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Content;
+using Mivoza.Pdf.Core.Security;
+
+namespace TorleMex.Tests.Pdf
+{
+    /// <summary>
+    /// Saving, reopening and checking PDF files for the library tests: the library's own reader,
+    /// and Debian's poppler-utils (pdftotext, pdffonts, pdfinfo) as an outside reader.
+    /// </summary>
+    internal static class PdfTools
+    {
+        internal static byte[] Save(PdfFixedDocument document, PdfSecurityHandler security = null)
+        {
+            MemoryStream output = new MemoryStream();
+            if (security == null)
+            {
+                document.Save(output);
+            }
+            else
+            {
+                document.Save(output, security);
+            }
+            return output.ToArray();
+        }
+
+        internal static string PageText(PdfFixedDocument document, int page)
+        {
+            return Normalize(new PdfContentExtractor(document.Pages[page]).ExtractText());
+        }
+
+        internal static string Normalize(string text)
+        {
+            return string.Join(" ", text.Split(new[] { ' ', '\r', '\n', '\t' }, StringSplitOptions.RemoveEmptyEntries));
+        }
+
+        internal static string WriteFile(byte[] pdf)
+        {
+            string file = Path.Combine(Path.GetTempPath(), "pdf-rest-" + Guid.NewGuid().ToString("N") + ".pdf");
+            File.WriteAllBytes(file, pdf);
+            return file;
+        }
+
+        /// <summary>
+        /// Runs a poppler tool on the file; returns standard output, or throws with its errors.
+        /// </summary>
+        internal static string Poppler(string tool, params string[] arguments)
+        {
+            ProcessStartInfo start = new ProcessStartInfo(tool);
+            foreach (string argument in arguments)
+            {
+                start.ArgumentList.Add(argument);
+            }
+            start.RedirectStandardOutput = true;
+            start.RedirectStandardError = true;
+            using (Process process = Process.Start(start))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                string errors = process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                if (process.ExitCode != 0)
+                {
+                    throw new InvalidOperationException(tool + " failed: " + errors);
+                }
+                return output;
+            }
+        }
+    }
+}
