@@ -1587,6 +1587,10 @@ namespace com.dallanix.torlemex.logbook {
 			
 			public const int SpinnerLayout = 2131362009;
 			
+			public const int Item_DeviceLocation = 2131362010;
+			
+			public const int Item_MapVersion = 2131362011;
+			
 			static Layout() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}
