@@ -1,0 +1,30 @@
+using Xunit;
+
+namespace TorleMex.Tests.App
+{
+    [Collection("LOGBOOK_BASE_URI")]
+    public class ReviewTests
+    {
+        [Fact]
+        public void ACompletedAssessmentGivesItsAuditPdf()
+        {
+            using (var app = new AppSession())
+            {
+                ServiceOrdersTests.OpenLogbook(app);
+                var review = app.Do("tap showLocationDocuments", "tap showReviewDocuments");
+                Assert.Contains("== ReviewDocumentView", review);
+                Assert.Contains("[0] Pest Program Review |", review);
+                Assert.Contains("Button #showPdf \"PDF\" (disabled)", review);
+
+                var report = ServiceOrdersTests.ShownPdf(app.Do("pick list 0", "tap showPdf"), "Chart.pdf");
+                Assert.Contains("Pest Program Review", report.Text);
+                Assert.Contains("Harbor Foods Plant", report.Text);
+                Assert.Contains("400 Harbor Way", report.Text);
+                Assert.Contains("Location Contact: Dana Cruz", report.Text);
+                Assert.Contains("Were all scheduled services performed? - No", report.Text);
+                Assert.Contains("Facility Assessment Report", report.Text);
+                Assert.Contains("Insect Light Trap", report.Text);
+            }
+        }
+    }
+}

@@ -1,0 +1,69 @@
+using System.IO;
+using System.Text.RegularExpressions;
+using TorleMex.Tests.Reports;
+using Xunit;
+
+namespace TorleMex.Tests.App
+{
+    [Collection("LOGBOOK_BASE_URI")]
+    public class ServiceOrdersTests
+    {
+        /// <summary>Finds the Harbor Foods Plant (1001) by its number and opens its logbook.</summary>
+        internal static string OpenLogbook(AppSession app)
+        {
+            app.Do("tap showLocationNameSearch", "type number 1001", "tap search", "pick list_view 0");
+            var logbook = app.Do("tap showLogbook");
+            Assert.Contains("== LogbookView", logbook);
+            return logbook;
+        }
+
+        /// <summary>The PDF the screen handed to the viewer (ShowPDF's intent), read back with poppler.</summary>
+        internal static ReportPdf ShownPdf(string screen, string name)
+        {
+            var shown = Regex.Match(screen, @"\[Intent: android\.intent\.action\.VIEW \S+ = (\S+) \(application/pdf\)\]");
+            Assert.True(shown.Success, screen);
+            Assert.Equal(name, Path.GetFileName(shown.Groups[1].Value));
+            return ReportPdf.Read(new MemoryStream(File.ReadAllBytes(shown.Groups[1].Value)));
+        }
+
+        [Fact]
+        public void ACompletedOrderShowsItsDetailAndItsServiceReport()
+        {
+            using (var app = new AppSession())
+            {
+                OpenLogbook(app);
+                var orders = app.Do("tap showLocationOrders");
+                Assert.Contains("MvxListView #list_view (3 items)", orders);
+                Assert.Contains("[0] SO-1001-120 | Complete", orders);
+
+                var order = app.Do("pick list_view 0", "tap showOrderDetail");
+                Assert.Contains("== ServiceOrderView", order);
+                Assert.Contains("TextView \"Harbor Foods Plant\"", order);
+                Assert.Contains("Serviced all devices. Recommend sealing gap under dock door 3.", order);
+
+                var report = ShownPdf(app.Do("tap showPdf"), "Service.pdf");
+                Assert.Contains("Service Summary: SO-1001-120", report.Text);
+                Assert.Contains("Harbor Foods Plant", report.Text);
+                Assert.Contains("400 Harbor Way", report.Text);
+                Assert.Contains("91234-12 RodentGuard Blocks 4.0 oz", report.Text);
+                Assert.Contains("Gap under dock door 3", report.Text);
+            }
+        }
+
+        [Fact]
+        public void OnlyCompletedOrdersOpenTheirDetail()
+        {
+            using (var app = new AppSession())
+            {
+                OpenLogbook(app);
+                app.Do("tap showLocationOrders");
+                var all = app.Do("untick showCompleteOnly");
+                Assert.Contains("MvxListView #list_view (4 items)", all);
+
+                var scheduled = app.Do("pick list_view SO-1001-117");
+                Assert.Contains("Button #showOrderDetail \"Detail\" (disabled)", scheduled);
+                Assert.Contains("Button #showOrderDetail \"Detail\"\n", app.Do("pick list_view SO-1001-119"));
+            }
+        }
+    }
+}
