@@ -1591,6 +1591,8 @@ namespace com.dallanix.torlemex.logbook {
 			
 			public const int Item_MapVersion = 2131362011;
 			
+			public const int Item_Choice = 2131362012;
+			
 			static Layout() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}

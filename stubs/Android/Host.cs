@@ -312,10 +312,21 @@ namespace Android.App
             get { lock (gate) return crashes.ToList(); }
         }
 
+        static readonly List<Exception> raised = new List<Exception>();
+
+        /// <summary>Every exception that reached the UI loop, also those an UnhandledExceptionRaiser handler marked
+        /// handled (the app logs and swallows them), oldest first.</summary>
+        public static IList<Exception> RaisedExceptions
+        {
+            get { lock (gate) return raised.ToList(); }
+        }
+
         internal static void ReportCrash(Exception e)
         {
             if (e is TargetInvocationException && e.InnerException != null)
                 e = e.InnerException;
+            lock (gate)
+                raised.Add(e);
             var args = new Android.Runtime.RaiseThrowableEventArgs(e);
             Android.Runtime.AndroidEnvironment.Raise(args);
             if (args.Handled)

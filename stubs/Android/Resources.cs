@@ -77,8 +77,9 @@ namespace Android.Content.Res
         static void Load(string kind, bool framework)
         {
             string key = (framework ? "android:" : "") + kind;
-            if (namesById.ContainsKey(key))
+            if (namesById.ContainsKey(key) && !(unloaded.Contains(key) && ResourceClass != null))
                 return;
+            unloaded.Remove(key);
             var byId = new Dictionary<int, string>();
             var byName = new Dictionary<string, int>(StringComparer.Ordinal);
             var cls = KindClass(kind, framework);
@@ -96,7 +97,12 @@ namespace Android.Content.Res
             }
             namesById[key] = byId;
             idsByName[key] = byName;
+            // Without a Resource class yet, read the class again once one is known (AppAssembly set later).
+            if (cls == null && !framework && ResourceClass == null)
+                unloaded.Add(key);
         }
+
+        static readonly HashSet<string> unloaded = new HashSet<string>();
 
         /// <summary>Name of a resource id of the given kind ("Layout", "Id", "Drawable", "Attribute", "String", ...),
         /// from the app's Resource class (or Android.Resource for framework ids 0x01xxxxxx); null when unknown.</summary>

@@ -1280,18 +1280,19 @@ namespace Android.Widget
         {
         }
 
-        /// <summary>As Android does on its next layout: with items and nothing selected, item 0 gets selected
-        /// (ItemSelected raised) soon after, on the UI thread.</summary>
+        /// <summary>As Android does on its next layout pass: with items and nothing selected, item 0 gets selected
+        /// (ItemSelected raised) on the UI thread after the messages already queued (queued twice over, so that what
+        /// the activity's start posts, e.g. a map's ready callback, comes first, as the layout pass comes after it).</summary>
         protected override void OnDataChanged()
         {
             base.OnDataChanged();
             var adapter = RawAdapter;
             if (adapter != null && adapter.Count > 0 && SelectedItemPosition < 0)
-                AndroidHost.Post(() =>
+                AndroidHost.Post(() => AndroidHost.Post(() =>
                 {
                     if (SelectedItemPosition < 0 && RawAdapter == adapter && adapter.Count > 0)
                         SetSelection(0);
-                });
+                }));
         }
 
         internal override int ChildIndexOfPosition(int position) => 0;

@@ -17,8 +17,9 @@ namespace TorleMex.Device
     {
         public const string Help =
             "commands: tap <view> | type <view> <text> | tick <view> | untick <view> | pick <list or spinner> <item no. or text>\n" +
-            "          sign <signature pad> | marker <title> | back | ok | cancel | screen | help\n" +
-            "<view> is an id name (as in the screen print) or a view's text.";
+            "          pick <chart> <series no.> <bar no. or label>\n" +
+            "          sign <signature pad> | marker <title> (again: its info window) | back | ok | cancel | screen | help\n" +
+            "<view> is an id name (as in the screen print; id:2 for the second view with that id), a view's text or a widget type (Spinner:2).";
 
         readonly Assembly app;
         int crashesShown;
@@ -88,7 +89,7 @@ namespace TorleMex.Device
 
         string Act(string command, string rest)
         {
-            var root = AndroidHost.FocusedActivity?.Window?.DecorView ?? AndroidHost.CurrentContentView;
+            var root = AndroidHost.CurrentActivity?.Window?.DecorView ?? AndroidHost.CurrentContentView;
             if (root == null)
                 return "no screen";
             string name = rest, argument = "";
@@ -132,6 +133,8 @@ namespace TorleMex.Device
 
         static string Pick(View view, string argument)
         {
+            if (view is Steema.TeeChart.TChart chart)
+                return PickBar(chart, argument);
             if (!(view is AdapterView list))
                 return "not a list";
             int position = -1;
@@ -153,6 +156,20 @@ namespace TorleMex.Device
             return null;
         }
 
+        /// <summary>Taps a bar of a chart: "<series no.> <value no. or label>".</summary>
+        static string PickBar(Steema.TeeChart.TChart chart, string argument)
+        {
+            var parts = argument.Split(new[] { ' ' }, 2);
+            if (parts.Length < 2 || !int.TryParse(parts[0], out var series) || series < 0 || series >= chart.Series.Count)
+                return "no series " + parts[0];
+            var labels = chart.Series[series].Labels;
+            int value = int.TryParse(parts[1], out var n) ? n : labels.FindIndex(l => string.Equals(l, parts[1], StringComparison.OrdinalIgnoreCase));
+            if (value < 0 || value >= chart.Series[series].Count)
+                return "no bar " + parts[1];
+            chart.PerformClickSeries(series, value);
+            return null;
+        }
+
         static string Sign(View view)
         {
             var pad = view as SignaturePad.SignaturePadView;
@@ -164,21 +181,37 @@ namespace TorleMex.Device
 
         static string TapMarker(string title)
         {
-            var mapView = Walk(AndroidHost.FocusedActivity.Window.DecorView).OfType<Android.Gms.Maps.MapView>().FirstOrDefault();
-            var marker = mapView?.Map?.Markers.FirstOrDefault(m => string.Equals(m.Title, title, StringComparison.OrdinalIgnoreCase));
+            var mapView = Walk(AndroidHost.CurrentActivity.Window.DecorView).OfType<Android.Gms.Maps.MapView>().FirstOrDefault();
+            var marker = mapView?.Map?.Markers.FirstOrDefault(m => string.Equals(m.Title, title, StringComparison.OrdinalIgnoreCase))
+                ?? mapView?.Map?.Markers.FirstOrDefault(m => m.Title != null && m.Title.EndsWith(title, StringComparison.OrdinalIgnoreCase));
             if (marker == null)
                 return mapView == null ? "no map" : "no marker " + title;
-            mapView.Map.TapMarker(marker);
+            // A marker whose info window is open: the tap lands on the window.
+            if (marker.IsInfoWindowShown)
+                mapView.Map.TapInfoWindow(marker);
+            else
+                mapView.Map.TapMarker(marker);
             return null;
         }
 
         static View Find(View root, string name)
         {
             var all = Walk(root).Where(v => v.Visibility != ViewStates.Gone).ToList();
-            var byId = all.FirstOrDefault(v => IdName(v) == name)
-                ?? all.FirstOrDefault(v => string.Equals(IdName(v), name, StringComparison.OrdinalIgnoreCase));
+            // "id:n" is the n-th view with that id (rows of a list or a question control repeat ids).
+            int nth = 1;
+            var m = Regex.Match(name, @"^(.+):(\d+)$");
+            if (m.Success)
+            {
+                name = m.Groups[1].Value;
+                nth = int.Parse(m.Groups[2].Value);
+            }
+            var byId = all.Where(v => string.Equals(IdName(v), name, StringComparison.OrdinalIgnoreCase)).Skip(nth - 1).FirstOrDefault();
             if (byId != null)
                 return byId;
+            // By widget type ("Spinner:2" is the second spinner), for views without an id.
+            var byType = all.Where(v => v.GetType().Name == name).Skip(nth - 1).FirstOrDefault();
+            if (byType != null)
+                return byType;
             // By text: a label inside a clickable view (an image button's caption) stands for that view.
             var view = all.FirstOrDefault(v => v is TextView t && string.Equals(t.Text, name, StringComparison.OrdinalIgnoreCase));
             for (var v = view; v != null; v = v.Parent as View)
@@ -210,7 +243,7 @@ namespace TorleMex.Device
             else
             {
                 sb.AppendLine("== " + activity.GetType().Name + (activity.Title == null ? "" : " \"" + activity.Title + "\""));
-                var root = AndroidHost.FocusedActivity?.Window?.DecorView ?? activity.ContentView;
+                var root = activity.Window?.DecorView ?? activity.ContentView;
                 if (root != null)
                     PrintView(sb, root, 1);
             }
@@ -242,8 +275,17 @@ namespace TorleMex.Device
                 line.Append(" (disabled)");
             if (v is Android.Webkit.WebView web)
                 line.Append(" " + WebText(web));
+            if (v is SignaturePad.SignaturePadView pad)
+                line.Append(pad.IsBlank ? " (blank)" : " (signed)");
             if (v is Android.Gms.Maps.MapView mapView && mapView.Map != null)
-                line.Append(" (markers: " + string.Join(", ", mapView.Map.Markers.Select(k => k.Title)) + ")");
+                line.Append(" (markers: " + string.Join(", ", mapView.Map.Markers.Select(k => k.Title?.Substring(k.Title.LastIndexOf('~') + 1))) + ")");
+            if (v is Steema.TeeChart.TChart chart)
+            {
+                sb.AppendLine(line.ToString());
+                foreach (var row in chart.Describe().Split('\n').Where(r => r.Length > 0))
+                    sb.AppendLine(new string(' ', depth * 2 + 2) + row);
+                return;
+            }
             if (v is AbsSpinner spinner)
             {
                 var selected = spinner.SelectedItemPosition;

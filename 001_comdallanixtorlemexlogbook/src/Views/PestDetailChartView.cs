@@ -47,8 +47,8 @@ namespace com.dallanix.torlemex.logbook.Views
 
             var pc = this.ViewModel as PestDetailChartViewModel;
             pc.Context = this;
-            // The chart is only built when ChartingSummary changes; a summary already set before
-            // this subscription is not drawn.
+            // The chart is built when ChartingSummary changes; a summary already set before this
+            // subscription is raised again below.
             pc.PropertyChanged += (sender, e) =>
             {
                 if (e.PropertyName == "ChartingSummary")
@@ -84,6 +84,8 @@ namespace com.dallanix.torlemex.logbook.Views
                     }
                 }
             };
+            if (pc.ChartingSummary != null)
+                pc.ChartingSummary = pc.ChartingSummary;
         }
 
         private int ConvertPixelsToDp(float pixelValue)

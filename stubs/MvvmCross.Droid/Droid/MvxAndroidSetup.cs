@@ -133,6 +133,9 @@ namespace MvvmCross.Droid.Views
             AndroidHost.Post(() =>
             {
                 var activity = AndroidHost.Activities.LastOrDefault(a => (a as IMvxView)?.ViewModel == viewModel);
+                // A tab's activity is no stack entry; finishing it finishes its TabActivity.
+                if (activity == null && (AndroidHost.FocusedActivity as IMvxView)?.ViewModel == viewModel)
+                    activity = AndroidHost.FocusedActivity;
                 activity?.Finish();
             });
         }

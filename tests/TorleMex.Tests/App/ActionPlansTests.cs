@@ -88,7 +88,7 @@ namespace TorleMex.Tests.App
             using (var app = new AppSession())
             {
                 OpenRodentPlan(app);
-                var report = ServiceOrdersTests.ShownPdf(app.Do("tap showPdf"), "Chart.pdf");
+                var report = ShownPdf.Read(app.Do("tap showPdf"), "Chart.pdf");
                 Assert.Contains("Action Plan Summary", report.Text);
                 Assert.Contains("Harbor Foods Plant", report.Text);
                 Assert.Contains("Plan Name: Rodent activity in warehouse", report.Text);

@@ -8,6 +8,10 @@ using Microsoft.Extensions.DependencyInjection;
 using TorleMex.Device;
 using Xunit;
 
+// The Device waits for the app to settle by watching the process's thread pool, which other tests
+// running beside it would keep busy: the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace TorleMex.Tests.App
 {
     /// <summary>

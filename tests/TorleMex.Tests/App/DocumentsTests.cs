@@ -27,7 +27,7 @@ namespace TorleMex.Tests.App
                 Assert.Contains("[0] Service Schedule | service-schedule.pdf", program);
                 Assert.Contains("[1] Program Plan | pest-program-plan.pdf", program);
                 Assert.Contains("Button #viewDocument \"View\" (disabled)", program);
-                var schedule = ServiceOrdersTests.ShownPdf(app.Do("pick list Service Schedule", "tap viewDocument"), "8dea12ad-78db-56c4-b6d1-fd058be13dfc.pdf");
+                var schedule = ShownPdf.Read(app.Do("pick list Service Schedule", "tap viewDocument"), "8dea12ad-78db-56c4-b6d1-fd058be13dfc.pdf");
                 Assert.Contains("Monthly interior and exterior service", schedule.Text);
                 app.Do("tap goBack");
 
@@ -53,7 +53,7 @@ namespace TorleMex.Tests.App
 
                 lock (app.Store.Sync)
                     app.Store.Data.Facilities.First(f => f.Location.Number == "1001").ChemicalDocuments.Clear();
-                var sds = ServiceOrdersTests.ShownPdf(app.Do("pick list sds-rodentguard-blocks.pdf", "tap viewDocument"), "8a658444-eb84-53f6-9895-65127174dff9.pdf");
+                var sds = ShownPdf.Read(app.Do("pick list sds-rodentguard-blocks.pdf", "tap viewDocument"), "8a658444-eb84-53f6-9895-65127174dff9.pdf");
                 Assert.Contains("RodentGuard", sds.Text);
             }
         }

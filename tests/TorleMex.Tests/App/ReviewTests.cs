@@ -16,7 +16,7 @@ namespace TorleMex.Tests.App
                 Assert.Contains("[0] Pest Program Review |", review);
                 Assert.Contains("Button #showPdf \"PDF\" (disabled)", review);
 
-                var report = ServiceOrdersTests.ShownPdf(app.Do("pick list 0", "tap showPdf"), "Chart.pdf");
+                var report = ShownPdf.Read(app.Do("pick list 0", "tap showPdf"), "Chart.pdf");
                 Assert.Contains("Pest Program Review", report.Text);
                 Assert.Contains("Harbor Foods Plant", report.Text);
                 Assert.Contains("400 Harbor Way", report.Text);

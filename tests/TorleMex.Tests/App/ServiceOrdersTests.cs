@@ -1,6 +1,3 @@
-using System.IO;
-using System.Text.RegularExpressions;
-using TorleMex.Tests.Reports;
 using Xunit;
 
 namespace TorleMex.Tests.App
@@ -15,15 +12,6 @@ namespace TorleMex.Tests.App
             var logbook = app.Do("tap showLogbook");
             Assert.Contains("== LogbookView", logbook);
             return logbook;
-        }
-
-        /// <summary>The PDF the screen handed to the viewer (ShowPDF's intent), read back with poppler.</summary>
-        internal static ReportPdf ShownPdf(string screen, string name)
-        {
-            var shown = Regex.Match(screen, @"\[Intent: android\.intent\.action\.VIEW \S+ = (\S+) \(application/pdf\)\]");
-            Assert.True(shown.Success, screen);
-            Assert.Equal(name, Path.GetFileName(shown.Groups[1].Value));
-            return ReportPdf.Read(new MemoryStream(File.ReadAllBytes(shown.Groups[1].Value)));
         }
 
         [Fact]
@@ -41,7 +29,7 @@ namespace TorleMex.Tests.App
                 Assert.Contains("TextView \"Harbor Foods Plant\"", order);
                 Assert.Contains("Serviced all devices. Recommend sealing gap under dock door 3.", order);
 
-                var report = ShownPdf(app.Do("tap showPdf"), "Service.pdf");
+                var report = ShownPdf.Read(app.Do("tap showPdf"), "Service.pdf");
                 Assert.Contains("Service Summary: SO-1001-120", report.Text);
                 Assert.Contains("Harbor Foods Plant", report.Text);
                 Assert.Contains("400 Harbor Way", report.Text);
