@@ -94,6 +94,44 @@ namespace TorleMex.Tests.Shared
             }
         }
 
+        [Fact]
+        public async Task AStaleCacheIsKeptOn304_AndReplacedWhenTheServerDataChanged()
+        {
+            var app = LogbookServer.Program.Start("http://127.0.0.1:0", null);
+            Environment.SetEnvironmentVariable("LOGBOOK_BASE_URI", app.Urls.First() + "/");
+            var folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "updating-" + Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(folder);
+            try
+            {
+                var credentials = new Credentials();
+                var calls = new ServerCalls(new Http(), credentials, DispatchProxy.Create<IPlatformUtilities, AndroidPlatform>());
+                credentials.Token = await calls.GetTokenAsync("auditor@torlemex.example", "Audit123!", DateTime.UtcNow);
+                var v1 = new TorleMexV1(calls);
+                var paths = DispatchProxy.Create<IPlatformUtilities, SqlStorageTests.DatabasePathProxy>();
+                ((SqlStorageTests.DatabasePathProxy)(object)paths).Path = folder;
+                var repository = new UpdatingRepository(null, new TorleMex.Mobile.Shared.Data.Storage.SqlStorage(paths), new MvvmCross.Plugins.Messenger.MvxMessengerHub(), credentials, v1);
+                var facilityId = (await v1.FindNearbyLocationsAsync(null, null, null, null, null)).First().Id;
+                var facility = Values("facilityId", facilityId.ToString());
+
+                var first = await repository.QueryAndSave<ClientPestSightingItem>(facilityId, null, facility, null, null);
+                var kept = await repository.QueryAndSave<ClientPestSightingItem>(facilityId, null, facility, first.Data, first.Hash);
+                Assert.Equal(first.Data, kept.Data);
+                Assert.Equal(first.Data, (await repository.GetObjectByFacilityId<ClientPestSightingItem>(facilityId)).Data);
+
+                var store = (LogbookServer.LogbookStore)app.Services.GetService(typeof(LogbookServer.LogbookStore));
+                lock (store.Sync)
+                    store.Facility(facilityId).ClientPestSightings.Clear();
+                var changed = await repository.QueryAndSave<ClientPestSightingItem>(facilityId, null, facility, kept.Data, kept.Hash);
+                Assert.NotEqual(first.Hash, changed.Hash);
+                Assert.Empty((await repository.GetObjectByFacilityId<ClientPestSightingItem>(facilityId)).DeserializeData<List<ClientPestSighting>>());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("LOGBOOK_BASE_URI", null);
+                await app.StopAsync();
+            }
+        }
+
         class Http : IHttpClient
         {
             readonly HttpClient _client = new HttpClient();
