@@ -43,6 +43,8 @@ namespace TorleMex.Device
             AndroidHost.DataDirectory = DataDirectory;
             AndroidHost.ResourceRoot = AppContext.BaseDirectory;
             AndroidHost.AppAssembly = app;
+            // Each launch is a new run of the app, as in a new process: its Setup is built again.
+            MvvmCross.Droid.Platform.MvxAndroidSetup.Reset();
             AndroidHost.LaunchMainLauncher(app);
             var first = AndroidHost.Invoke(() => Print());
             AndroidHost.WaitForIdle();
