@@ -394,6 +394,8 @@ namespace Android.App
         /// <summary>Launches the app: starts its MainLauncher activity and waits until the app is idle.</summary>
         public static Activity LaunchMainLauncher(Assembly assembly)
         {
+            // A new run of the app: threads that an earlier run in this process left blocked are the process's own.
+            fewestBusyEver = int.MaxValue;
             var type = FindMainLauncher(assembly);
             if (type == null)
                 throw new InvalidOperationException("No [Activity(MainLauncher = true)] in " + assembly.GetName().Name);
