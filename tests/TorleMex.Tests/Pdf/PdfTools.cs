@@ -49,23 +49,30 @@ namespace TorleMex.Tests.Pdf
         /// </summary>
         internal static string Poppler(string tool, params string[] arguments)
         {
-            ProcessStartInfo start = new ProcessStartInfo(tool);
+            var run = RunPoppler(tool, arguments);
+            if (run.ExitCode != 0)
+            {
+                throw new InvalidOperationException(tool + " failed: " + run.Errors);
+            }
+            return run.Output;
+        }
+
+        /// <summary>
+        /// Runs a poppler tool; gives its exit code, standard output and (trimmed) standard error.
+        /// </summary>
+        internal static (int ExitCode, string Output, string Errors) RunPoppler(string tool, params string[] arguments)
+        {
+            ProcessStartInfo start = new ProcessStartInfo(tool) { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
             foreach (string argument in arguments)
             {
                 start.ArgumentList.Add(argument);
             }
-            start.RedirectStandardOutput = true;
-            start.RedirectStandardError = true;
             using (Process process = Process.Start(start))
             {
-                string output = process.StandardOutput.ReadToEnd();
+                var output = process.StandardOutput.ReadToEndAsync();
                 string errors = process.StandardError.ReadToEnd();
                 process.WaitForExit();
-                if (process.ExitCode != 0)
-                {
-                    throw new InvalidOperationException(tool + " failed: " + errors);
-                }
-                return output;
+                return (process.ExitCode, output.Result, errors.Trim());
             }
         }
     }

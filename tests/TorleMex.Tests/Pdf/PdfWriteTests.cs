@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -42,17 +41,17 @@ namespace TorleMex.Tests.Pdf
 
             string file = Save(document);
 
-            Poppler info = Poppler.Run("pdfinfo", file);
+            var info = PdfTools.RunPoppler("pdfinfo", file);
             Assert.Equal(0, info.ExitCode);
             Assert.Equal("", info.Errors);
             Assert.Matches(@"Pages:\s+1\n", info.Output);
 
-            string text = Normalize(Poppler.Run("pdftotext", file, "-").Output);
+            string text = Normalize(PdfTools.RunPoppler("pdftotext", file, "-").Output);
             Assert.Contains("Service Report 4711", text);
             Assert.Contains(Normalize(Paragraph), text);
             Assert.Contains("Technician: J. Doe", text);
 
-            Poppler images = Poppler.Run("pdfimages", "-list", file);
+            var images = PdfTools.RunPoppler("pdfimages", "-list", file);
             Assert.Equal("", images.Errors);
             string[] rows = images.Output.Split('\n').Where(l => Regex.IsMatch(l, @"^\s*1\s+\d+\s+image")).ToArray();
             Assert.Equal(2, rows.Length);
@@ -60,7 +59,7 @@ namespace TorleMex.Tests.Pdf
             Assert.Contains(rows, r => Regex.IsMatch(r, @"image\s+32\s+16\s+gray\s+1\s+8\s+jpeg"));
 
             // Rendering decodes every stream (Flate, PNG predictors, DCT); any fault shows on stderr.
-            Poppler render = Poppler.Run("pdftoppm", "-r", "20", "-png", file, Path.Combine(Path.GetDirectoryName(file), "page"));
+            var render = PdfTools.RunPoppler("pdftoppm", "-r", "20", "-png", file, Path.Combine(Path.GetDirectoryName(file), "page"));
             Assert.Equal(0, render.ExitCode);
             Assert.Equal("", render.Errors);
         }
@@ -98,7 +97,7 @@ namespace TorleMex.Tests.Pdf
             PdfPage page = document.Pages.Add();
             page.Graphics.DrawString("Café – 20 € (Größe: naïve) \\ done", new PdfStandardFont(PdfStandardFontFace.TimesRoman, 12), new PdfBrush(new PdfRgbColor(0, 0, 0)), 50, 50);
 
-            string text = Poppler.Run("pdftotext", Save(document), "-").Output;
+            string text = PdfTools.RunPoppler("pdftotext", Save(document), "-").Output;
 
             Assert.Contains("Café – 20 € (Größe: naïve) \\ done", text);
         }
@@ -135,7 +134,7 @@ namespace TorleMex.Tests.Pdf
             document.DocumentInformation.Title = "Audit (Zone 2)";
             document.DocumentInformation.CreationDate = new DateTime(2024, 3, 5, 14, 30, 15, DateTimeKind.Utc);
 
-            string info = Poppler.Run("pdfinfo", "-isodates", Save(document)).Output;
+            string info = PdfTools.RunPoppler("pdfinfo", "-isodates", Save(document)).Output;
 
             Assert.Matches(@"Title:\s+Audit \(Zone 2\)\n", info);
             Assert.Matches(@"CreationDate:\s+2024-03-05T14:30:15Z\n", info);
@@ -160,7 +159,7 @@ namespace TorleMex.Tests.Pdf
 
         private static Word[] Words(string file)
         {
-            string html = Poppler.Run("pdftotext", "-bbox", file, "-").Output;
+            string html = PdfTools.RunPoppler("pdftotext", "-bbox", file, "-").Output;
             return Regex.Matches(html, "<word xMin=\"([^\"]+)\" yMin=\"([^\"]+)\" xMax=\"([^\"]+)\" yMax=\"([^\"]+)\">([^<]*)</word>")
                 .Cast<Match>()
                 .Select(m => new Word
@@ -179,29 +178,6 @@ namespace TorleMex.Tests.Pdf
             public double XMin;
             public double YMin;
             public double XMax;
-        }
-
-        private class Poppler
-        {
-            public int ExitCode;
-            public string Output;
-            public string Errors;
-
-            public static Poppler Run(string tool, params string[] arguments)
-            {
-                ProcessStartInfo start = new ProcessStartInfo(tool) { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
-                foreach (string argument in arguments)
-                {
-                    start.ArgumentList.Add(argument);
-                }
-                using (Process process = Process.Start(start))
-                {
-                    var output = process.StandardOutput.ReadToEndAsync();
-                    string errors = process.StandardError.ReadToEnd();
-                    process.WaitForExit();
-                    return new Poppler { ExitCode = process.ExitCode, Output = output.Result, Errors = errors.Trim() };
-                }
-            }
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Text.RegularExpressions;
 using TorleMex.Mobile.Model;
@@ -50,20 +49,10 @@ namespace TorleMex.Tests.Reports
 
         private static string Run(string tool, params string[] arguments)
         {
-            ProcessStartInfo start = new ProcessStartInfo(tool) { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
-            foreach (string argument in arguments)
-            {
-                start.ArgumentList.Add(argument);
-            }
-            using (Process process = Process.Start(start))
-            {
-                var output = process.StandardOutput.ReadToEndAsync();
-                string errors = process.StandardError.ReadToEnd();
-                process.WaitForExit();
-                // poppler writes "Syntax Error" and the like to stderr for a damaged file.
-                Assert.True(process.ExitCode == 0 && errors.Trim() == "", tool + ": " + errors);
-                return output.Result;
-            }
+            var run = PdfTools.RunPoppler(tool, arguments);
+            // poppler writes "Syntax Error" and the like to stderr for a damaged file.
+            Assert.True(run.ExitCode == 0 && run.Errors == "", tool + ": " + run.Errors);
+            return run.Output;
         }
     }
 }
