@@ -96,14 +96,6 @@ namespace TorleMex.Mobile.Shared
                             Value = pestFinds.Where(grp => grp.PestGroup == group && grp.Pest == pest).Sum(i => i.Quantity),
                         };
                        
-                        //Get a distinct list of all site ids in this group
-                        if (pestFinds.Where(grp => grp.PestGroup == group).Select(rt => rt.SiteId).Distinct().ToList().Count > 0)
-                        {
-                            foreach (var childSiteId in pestFinds.Where(grp => grp.PestGroup == group).Select(rt => rt.SiteId).Distinct().ToList())
-                            {
-                                ctrlptType.Value += ChildSitePestFindPieChartData(pestFinds, childSiteId, ctrlptType, group, pest);
-                            }
-                        }
                         if (ctrlptType.Value > 0)
                         {
                             //Add the PestPieChartData to the PestGroup
@@ -228,14 +220,6 @@ namespace TorleMex.Mobile.Shared
                             Value = pestFinds.Where(grp => grp.PestGroup == group && grp.Pest == pest).Sum(i => i.Quantity),
                         };
 
-                        //Get a distinct list of all site ids in this group
-                        if (pestFinds.Where(grp => grp.PestGroup == group).Select(rt => rt.SiteId).Distinct().ToList().Count > 0)
-                        {
-                            foreach (var childSiteId in pestFinds.Where(grp => grp.PestGroup == group).Select(rt => rt.SiteId).Distinct().ToList())
-                            {
-                                ctrlptType.Value += ChildSitePestSightingPieChartData(pestFinds, childSiteId, ctrlptType, group, pest);
-                            }
-                        }
                         if (ctrlptType.Value > 0)
                         {
                             //Add the PestPieChartData to the PestGroup
@@ -357,14 +341,6 @@ namespace TorleMex.Mobile.Shared
                             Value = pestFinds.Where(grp => grp.PestGroup == group && grp.Pest == pest).Count(),
                         };
 
-                        //Get a distinct list of all site ids in this group
-                        if (pestFinds.Where(grp => grp.PestGroup == group).Select(rt => rt.SiteId).Distinct().ToList().Count > 0)
-                        {
-                            foreach (var childSiteId in pestFinds.Where(grp => grp.PestGroup == group).Select(rt => rt.SiteId).Distinct().ToList())
-                            {
-                                ctrlptType.Value += ChildSitePestEvidencePieChartData(pestFinds, childSiteId, ctrlptType, group, pest);
-                            }
-                        }
                         if (ctrlptType.Value > 0)
                         {
                             //Add the PestPieChartData to the PestGroup

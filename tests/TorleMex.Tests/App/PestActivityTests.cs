@@ -33,9 +33,9 @@ namespace TorleMex.Tests.App
 
                 var detail = app.Do("pick TChart 1 " + lastMonth.ToString("MMM", CultureInfo.InvariantCulture));
                 Assert.Contains("== PestDetailChartView", detail);
-                // One slice a pest of the month.
-                Assert.Contains("series 0 \"Stored Product Beetle ", detail);
-                Assert.Contains("series 1 \"House Fly ", detail);
+                // One slice a pest of the month, with the seed's totals.
+                Assert.Contains("series 0 \"Stored Product Beetle 3\": Insect=3", detail);
+                Assert.Contains("series 1 \"House Fly 1\": Insect=1", detail);
                 var pdf = ShownPdf.Read(app.Do("tap showPdf"), "Chart.pdf");
                 Assert.Contains("Device: MON 2 Pest: Stored Product Beetle Quantity: 3", pdf.Text);
                 Assert.Contains("Device: ILT 1 Pest: House Fly Quantity: 1", pdf.Text);
