@@ -18,13 +18,13 @@ namespace TorleMex.Tests.Pdf
             PdfStandardFont font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 12);
             PdfBrush black = new PdfBrush(new PdfRgbColor(0, 0, 0));
             document.Pages.Add().Graphics.DrawString("Service order 4711", font, black, 50, 50);
-            document.Pages.Add().Graphics.DrawString("Bait station 12 replaced", font, black, 50, 50);
+            document.Pages.Add().Graphics.DrawString("Bait station 12 replaced: €9 ‘ok’ – “done” — • ™", font, black, 50, 50);
 
             PdfFixedDocument reopened = new PdfFixedDocument(new MemoryStream(PdfTools.Save(document)));
 
             Assert.Equal(2, reopened.Pages.Count);
             Assert.Contains("Service order 4711", PdfTools.PageText(reopened, 0));
-            Assert.Contains("Bait station 12 replaced", PdfTools.PageText(reopened, 1));
+            Assert.Contains("Bait station 12 replaced: €9 ‘ok’ – “done” — • ™", PdfTools.PageText(reopened, 1));
         }
 
         [Fact]
