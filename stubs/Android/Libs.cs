@@ -35,6 +35,9 @@ namespace SignaturePad
         {
         }
 
+        /// <summary>Wrapping, the pad (its drawing canvas fills it) takes the height left to it, as the control does.</summary>
+        protected internal override int WrapHeight(int available) => available;
+
         public float StrokeWidth { get; set; } = 2f;
 
         public Color StrokeColor { get; set; } = Color.Black;

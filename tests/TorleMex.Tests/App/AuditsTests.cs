@@ -1,5 +1,8 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
+using TorleMex.Tests.Pdf;
+using TorleMex.Tests.Reports;
 using Xunit;
 
 namespace TorleMex.Tests.App
@@ -35,6 +38,15 @@ namespace TorleMex.Tests.App
             app.Do("sign clientSignature", "sign auditorSignature", "tap saveSignatures");
             Assert.Contains("== AuditTabView", app.Screen);
             return app.Do("tap goBack");
+        }
+
+        /// <summary>Both signatures (the JPEGs of page 1, each drawn in a box 200 wide by 65 high) are at least as
+        /// high as their boxes at the scale of their width: the pads the views redraw them on have a height.</summary>
+        internal static void AssertSignaturesFillTheirBoxes(ReportPdf report)
+        {
+            var signatures = Regex.Matches(PdfTools.RunPoppler("pdfimages", "-list", report.File).Output, @"^\s+1\s+\d+\s+image\s+(\d+)\s+(\d+)\s.*\sjpeg\s", RegexOptions.Multiline);
+            Assert.Equal(2, signatures.Count);
+            Assert.All(signatures, m => Assert.True(int.Parse(m.Groups[2].Value) * 200 >= int.Parse(m.Groups[1].Value) * 65, m.Value));
         }
 
         [Fact]
@@ -104,13 +116,15 @@ namespace TorleMex.Tests.App
             {
                 AddAudit(app);
                 var shown = app.Do("tick showCompleted", "pick list_view 0", "tap showPdf");
-                var text = ShownPdf.Read(shown, "Chart.pdf").Text;
+                var report = ShownPdf.Read(shown, "Chart.pdf");
+                var text = report.Text;
                 Assert.Contains("Harbor Foods Plant", text);
                 Assert.Contains("Food Safety Audit", text);
                 Assert.Contains("Location Contact: Dana Cruz", text);
                 Assert.Contains("Question Group: Exterior", text);
                 Assert.Contains("Are insect light traps working? - No", text);
                 Assert.Contains("Facility Assessment Report", text);
+                AssertSignaturesFillTheirBoxes(report);
             }
         }
     }

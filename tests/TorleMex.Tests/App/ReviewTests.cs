@@ -24,6 +24,7 @@ namespace TorleMex.Tests.App
                 Assert.Contains("Were all scheduled services performed? - No", report.Text);
                 Assert.Contains("Facility Assessment Report", report.Text);
                 Assert.Contains("Insect Light Trap", report.Text);
+                AuditsTests.AssertSignaturesFillTheirBoxes(report);
             }
         }
     }
