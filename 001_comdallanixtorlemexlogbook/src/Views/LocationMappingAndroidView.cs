@@ -92,9 +92,12 @@ namespace com.dallanix.torlemex.logbook.Views
             var mapFragment = (MapFragment)FragmentManager.FindFragmentById(Resource.Id.map);
 
             var mapReadyCallback = new OnMapReadyClass();
-            mapReadyCallback.MapReadyAction += (googleMap) =>
+            mapReadyCallback.MapReadyAction += async (googleMap) =>
             {
                 map = googleMap;
+                // Map detail that came (from the cache) before the map was ready is processed now.
+                if (!mapMakerClickAdded)
+                    await ProcessMapDetail((LocationMappingAndroidViewModel)ViewModel);
             };
             mapFragment.GetMapAsync(mapReadyCallback);
         }

@@ -49,6 +49,8 @@ namespace TorleMex.Tests.App
                 Assert.Contains("== DeviceActivityView", device);
                 Assert.Contains("\"ILT-ILT-1\"", device);
                 Assert.Contains("[0] ILT-1 | Moth | 10", device);
+                // On a second visit the map's data (from the cache) is there before the map is ready.
+                Assert.Contains("== DeviceActivityView", app.Do("back", "back", "tap showLocationMapping", "marker ILT-1", "marker ILT-1"));
             }
         }
     }
