@@ -1,6 +1,6 @@
-// Part of the Mono.Android stand-in: the host that plays the Android system for the app off-device. It keeps the
-// UI thread, the activity stack, the pop-up messages and where the app's resources live. Documented in
-// /work/staging/android-API.md.
+// Part of the Mono.Android stand-in: the host that plays the Android system (the device's OS and its activity
+// manager) for the app off-device. It keeps the UI thread, the activity stack, the pop-up messages and where the
+// app's resources live.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
