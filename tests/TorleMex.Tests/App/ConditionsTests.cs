@@ -3,7 +3,7 @@ using Xunit;
 
 namespace TorleMex.Tests.App
 {
-    /// <summary>Job 8: conditions: the filter, comments, images and the conditions PDF.</summary>
+    /// <summary>The conditions job: the filter, comments, images and the conditions PDF.</summary>
     [Collection("LOGBOOK_BASE_URI")]
     public class ConditionsTests
     {

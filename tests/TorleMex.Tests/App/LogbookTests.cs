@@ -4,7 +4,7 @@ using Xunit;
 
 namespace TorleMex.Tests.App
 {
-    /// <summary>Job 6: the logbook's threshold charts, threshold activity per device type, device activity.</summary>
+    /// <summary>The logbook job: its threshold charts, threshold activity per device type, device activity.</summary>
     [Collection("LOGBOOK_BASE_URI")]
     public class LogbookTests
     {

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace TorleMex.Tests.App
 {
-    /// <summary>Job 10: materials (pesticide applications) and their safety data sheets.</summary>
+    /// <summary>The materials job: materials (pesticide applications) and their safety data sheets.</summary>
     [Collection("LOGBOOK_BASE_URI")]
     public class MaterialsTests
     {

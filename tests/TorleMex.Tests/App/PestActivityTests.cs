@@ -4,7 +4,7 @@ using Xunit;
 
 namespace TorleMex.Tests.App
 {
-    /// <summary>Job 7: pest activity and its charts, the chart PDF, the pesticide usage and assessment report PDFs.</summary>
+    /// <summary>The pest activity job: its charts, the chart PDF, the pesticide usage and assessment report PDFs.</summary>
     [Collection("LOGBOOK_BASE_URI")]
     public class PestActivityTests
     {
