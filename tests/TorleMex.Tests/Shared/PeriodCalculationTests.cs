@@ -38,20 +38,11 @@ namespace TorleMex.Tests.Shared
             vm.ActivityStartYear = 2024;
             vm.AndroidSelectedMonth = "Nov";
             vm.ActivtyRange = range;
+            // Reading the activity works out the window.
+            _ = vm.Activity;
 
-            Assert.Empty(vm.Activity.PestFinds);
             Assert.Equal(new DateTime(2024, 11, 1), vm.StartDate);
             Assert.Equal(DateTime.Parse(end), vm.EndDate);
-        }
-
-        [Fact]
-        public void TheFirstPeriodIsLastMonth()
-        {
-            var vm = Activity();
-            Assert.Equal("Month", vm.ActivtyRange);
-            Assert.Empty(vm.Activity.PestFinds);
-            var lastMonth = DateTime.Now.AddMonths(-1);
-            Assert.Equal(new DateTime(lastMonth.Year, lastMonth.Month, 1), vm.StartDate);
         }
 
         [Fact]

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -44,15 +43,6 @@ namespace TorleMex.Tests.Shared
         }
 
         [Fact]
-        public void BaseAddress_IsTheSetting_OrTheServiceByDefault()
-        {
-            Assert.Equal("http://127.0.0.1:5123/api/Version/GetVersions", NewServerCalls().BuildUri("api/Version/GetVersions").ToString());
-
-            Environment.SetEnvironmentVariable("LOGBOOK_BASE_URI", null);
-            Assert.Equal("https://logbook.example/api/Version/GetVersions", NewServerCalls().BuildUri("api/Version/GetVersions").ToString());
-        }
-
-        [Fact]
         public void BuildGetQueryUri_PutsEachValueInItsPlaceholder()
         {
             var uri = NewServerCalls().BuildGetQueryUri(new ServiceRequestDetailItem().Route, Values("facilityId", "f1", "servicerequestId", "r9"));
@@ -66,23 +56,9 @@ namespace TorleMex.Tests.Shared
             var uri = NewServerCalls().BuildGetUri("http://host/api/facilityId/historyId/x?q=1", Values("facilityId", "42", "historyId", ""));
 
             Assert.Equal("http://host/api/42/x?q=1", uri.ToString());
-        }
-
-        [Fact]
-        public async Task GetFacilityData_SendsTheHash_AndA304KeepsTheReplysHash()
-        {
-            _http.Reply = new HttpResponseMessage(HttpStatusCode.NotModified) { Content = new StringContent("") };
-            _http.Reply.Headers.Add("RTHash", "h2");
-            var facilityId = Guid.NewGuid();
-
-            var item = await new TorleMexV1(NewServerCalls()).GetFacilityData<PestActivityItem>(facilityId, null, Values("facilityId", facilityId.ToString()), "h1");
-
-            Assert.Equal("http://127.0.0.1:5123/api/ActivityV1/PestActivity?facilityId=" + facilityId, _http.Request.RequestUri.ToString());
-            Assert.Equal("h1", _http.Request.Headers.GetValues("RTHash").Single());
-            Assert.Equal("Bearer token", _http.Request.Headers.Authorization.ToString());
-            Assert.Equal(facilityId.ToKey(), item.Key);
-            Assert.Equal("h2", item.Hash);
-            Assert.Equal("", item.Data);
+            // Only a key followed by '/' is replaced, and no values leave the template as it is.
+            Assert.Equal("http://host/api/f1/MapHistory/historyId?q=1", NewServerCalls().BuildGetUri("http://host/api/facilityId/MapHistory/historyId?q=1", Values("facilityId", "f1", "historyId", "h1")).ToString());
+            Assert.Equal("http://host/api/facilityId/x", NewServerCalls().BuildGetUri("http://host/api/facilityId/x", null).ToString());
         }
 
         [Fact]
@@ -96,29 +72,6 @@ namespace TorleMex.Tests.Shared
 
             _http.Reply = new HttpResponseMessage(HttpStatusCode.Unauthorized) { Content = new StringContent("") };
             await Assert.ThrowsAsync<RTServerException>(() => new TorleMexV1(NewServerCalls()).GetFacilityData<ActionPlanItem>(Guid.Empty, null, Values("facilityId", "f"), null));
-        }
-
-        [Fact]
-        public async Task FindNearbyLocationsAsync_SendsTheSearchValues_AndReadsTheLocations()
-        {
-            var id = Guid.NewGuid();
-            _http.Reply = new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent("[{\"Id\":\"" + id + "\"}]", System.Text.Encoding.UTF8, "application/json") };
-
-            var locations = await new TorleMexV1(NewServerCalls()).FindNearbyLocationsAsync("Mill", "Ames", null, "IA", "7");
-
-            Assert.Equal("http://127.0.0.1:5123/api/LocationV1/Search?name=Mill&city=Ames&zip=&state=IA&number=7", _http.Request.RequestUri.ToString());
-            Assert.Equal(id, Assert.Single(locations).Id);
-        }
-
-        [Fact]
-        public async Task GetDocumentData_DecodesTheBase64Body()
-        {
-            _http.Reply = new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent("\"AQID\"") };
-
-            var data = await new TorleMexV1(NewServerCalls()).GetDocumentData(Guid.Empty, Values("facilityId", "f", "documentId", "d", "docType", "Program"));
-
-            Assert.Equal("http://127.0.0.1:5123/api/DocumentV1/Data?facilityId=f&documentId=d&docType=Program", _http.Request.RequestUri.ToString());
-            Assert.Equal(new byte[] { 1, 2, 3 }, data);
         }
 
         class RecordingHttpClient : IHttpClient

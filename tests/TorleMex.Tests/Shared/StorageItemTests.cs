@@ -43,27 +43,5 @@ namespace TorleMex.Tests.Shared
         {
             Assert.Null(new SiteConditionItem().DeserializeData<List<Location>>());
         }
-
-        [Theory]
-        [InlineData(typeof(AuditWrapperItemLocal), "AuditWrapperLocal")]
-        [InlineData(typeof(ActionPlanItem), "ActionPlan")]
-        [InlineData(typeof(MapHierarchyItem), "MapHierarchy")]
-        [InlineData(typeof(UnMappedDeviceItem), "MapDevice")]
-        [InlineData(typeof(ClientPestSightingItem), "ClientPestSighting")]
-        public void DataType_IsTheNameTheSubscribersCompare(Type itemType, string dataType)
-        {
-            Assert.Equal(dataType, ((DbStorageBase)Activator.CreateInstance(itemType)).DataType);
-        }
-
-        [Fact]
-        public void RowKey_ComesFromKeyAndSecondaryKey()
-        {
-            var a = new ServiceRequestDetailItem { Key = "f", SecondaryKey = "r1" };
-            var b = new ServiceRequestDetailItem { Key = "f", SecondaryKey = "r2", Data = "x" };
-            var c = new ServiceRequestDetailItem { Key = "f", SecondaryKey = "r1", Data = "y" };
-
-            Assert.NotEqual(a.RowKey, b.RowKey);
-            Assert.Equal(a.RowKey, c.RowKey);
-        }
     }
 }

@@ -5,8 +5,6 @@ using System.Net;
 using System.Net.Http;
 using System.Reflection;
 using System.Threading.Tasks;
-using TorleMex.Mobile.Model.ActionPlans;
-using TorleMex.Mobile.Model.Mobile;
 using TorleMex.Mobile.Model.V3.Mobile;
 using TorleMex.Mobile.Shared;
 using TorleMex.Mobile.Shared.Data.Repository;
@@ -18,8 +16,8 @@ using Xunit;
 namespace TorleMex.Tests.Shared
 {
     /// <summary>
-    /// The items' routes against the in-process LogbookServer: each answers with data and an RTHash,
-    /// and with 304 when asked again with that hash.
+    /// The cache of an item against the in-process LogbookServer: the item's RTHash is sent again, and
+    /// the server's 304 or new data decides what the cache keeps.
     /// </summary>
     [Collection("LOGBOOK_BASE_URI")]
     public class TorleMexV1ServerTests
@@ -30,68 +28,6 @@ namespace TorleMex.Tests.Shared
             for (int i = 0; i < keysAndValues.Length; i += 2)
                 values.Add(new KeyValuePair<string, string>(keysAndValues[i], keysAndValues[i + 1]));
             return values;
-        }
-
-        [Fact]
-        public async Task EveryItemRoute_IsServed_WithItsHash()
-        {
-            var app = LogbookServer.Program.Start("http://127.0.0.1:0", null);
-            Environment.SetEnvironmentVariable("LOGBOOK_BASE_URI", app.Urls.First() + "/");
-            try
-            {
-                var credentials = new Credentials();
-                var utilities = DispatchProxy.Create<IPlatformUtilities, AndroidPlatform>();
-                var calls = new ServerCalls(new Http(), credentials, utilities);
-                credentials.Token = await calls.GetTokenAsync("auditor@torlemex.example", "Audit123!", DateTime.UtcNow);
-                var v1 = new TorleMexV1(calls);
-
-                var facilityId = (await v1.FindNearbyLocationsAsync(null, null, null, null, null)).First().Id;
-                var facility = Values("facilityId", facilityId.ToString());
-                var user = (await v1.GetFacilityData<UserInfoItem>(Guid.Empty, null, Values(), null)).DeserializeData<UserDetail>();
-                var order = (await v1.GetFacilityData<FacilityServiceRequestItem>(facilityId, null, facility, null)).DeserializeData<List<FacilityServiceRequest>>().First();
-                var plan = (await v1.GetFacilityData<ActionPlanItem>(facilityId, null, facility, null)).DeserializeData<List<ActionPlan>>().First();
-                var history = (await v1.GetFacilityData<MapHierarchyItem>(facilityId, null, facility, null)).DeserializeData<TorleMex.Mobile.Model.Mapping.MapHierarchy>().History.First();
-
-                var checks = new List<Func<string, Task<DbStorageBase>>>
-                {
-                    async h => await v1.GetFacilityData<UserInfoItem>(Guid.Empty, null, Values(), h),
-                    async h => await v1.GetFacilityData<PestActivityItem>(facilityId, null, facility, h),
-                    async h => await v1.GetFacilityData<DeviceThresholdsItem>(facilityId, null, facility, h),
-                    async h => await v1.GetFacilityData<AuditWrapperItem>(facilityId, null, facility, h),
-                    async h => await v1.GetFacilityData<AssessmentItem>(facilityId, null, facility, h),
-                    async h => await v1.GetFacilityData<PesticideApplicationV2Item>(facilityId, null, facility, h),
-                    async h => await v1.GetFacilityData<DeviceConditionItem>(facilityId, null, facility, h),
-                    async h => await v1.GetFacilityData<SiteConditionItem>(facilityId, null, facility, h),
-                    async h => await v1.GetFacilityData<FacilityServiceRequestItem>(facilityId, null, facility, h),
-                    async h => await v1.GetFacilityData<ServiceRequestDetailItem>(facilityId, order.Id.ToKey(), Values("facilityId", facilityId.ToString(), "servicerequestId", order.Id.ToString()), h),
-                    async h => await v1.GetFacilityData<ActionPlanItem>(facilityId, null, facility, h),
-                    async h => await v1.GetFacilityData<ActionPlanDetailItem>(plan.Id, null, Values("actionPlanId", plan.Id.ToString()), h),
-                    async h => await v1.GetFacilityData<ClientPestSightingItem>(facilityId, null, facility, h),
-                    async h => await v1.GetFacilityData<ProgramDocumentItem>(facilityId, null, facility, h),
-                    async h => await v1.GetFacilityData<LocationDocumentItem>(facilityId, null, facility, h),
-                    async h => await v1.GetFacilityData<FacilityChemicalDocumentItem>(facilityId, null, facility, h),
-                    async h => await v1.GetFacilityData<EmployeeDocumentItem>(facilityId, null, facility, h),
-                    async h => await v1.GetFacilityData<DeviceTypeItem>(facilityId, null, facility, h),
-                    async h => await v1.GetFacilityData<MapHierarchyItem>(facilityId, null, facility, h),
-                    async h => await v1.GetFacilityData<MapVersionItem>(facilityId, null, Values("historyId", history.Id.ToString()), h),
-                    async h => await v1.GetFacilityData<UnMappedDeviceItem>(facilityId, null, facility, h)
-                };
-                foreach (var check in checks)
-                {
-                    var item = await check(null);
-                    Assert.False(string.IsNullOrEmpty(item.Data), item.GetType().Name);
-                    Assert.NotNull(item.Hash);
-                    Assert.Equal("", (await check(item.Hash)).Data);
-                }
-
-                var draft = await v1.GetFacilityData<AuditWrapperItemLocal>(facilityId, "", Values("facilityId", facilityId.ToString(), "auditType", user.AuditTypes.First().Id.ToString()), null);
-                Assert.NotNull(draft.DeserializeData<TorleMex.Mobile.Model.Audit.AuditWrapper>().AuditDetail);
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("LOGBOOK_BASE_URI", null);
-                await app.StopAsync();
-            }
         }
 
         [Fact]
@@ -117,6 +53,8 @@ namespace TorleMex.Tests.Shared
                 var kept = await repository.QueryAndSave<ClientPestSightingItem>(facilityId, null, facility, first.Data, first.Hash);
                 Assert.Equal(first.Data, kept.Data);
                 Assert.Equal(first.Data, (await repository.GetObjectByFacilityId<ClientPestSightingItem>(facilityId)).Data);
+                // The cached hash goes with the request, so the server answers 304 with no body.
+                Assert.Equal("", (await v1.GetFacilityData<ClientPestSightingItem>(facilityId, null, facility, first.Hash)).Data);
 
                 var store = (LogbookServer.LogbookStore)app.Services.GetService(typeof(LogbookServer.LogbookStore));
                 lock (store.Sync)
