@@ -94,6 +94,10 @@ namespace TorleMex.Tests.App
                 Assert.Contains("Plan Name: Rodent activity in warehouse", report.Text);
                 Assert.Contains("Seal dock door gaps", report.Text);
                 Assert.Contains("Increase monitor checks to weekly", report.Text);
+                // The plan's and the items' notes, and who completed the completed item.
+                Assert.Contains("Plan reviewed with the facility manager.", report.Text);
+                Assert.Contains("Work order raised.", report.Text);
+                Assert.Contains("Completed By: Ann Lee", report.Text);
             }
         }
     }

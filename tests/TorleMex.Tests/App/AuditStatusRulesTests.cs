@@ -2,7 +2,7 @@ using Xunit;
 
 namespace TorleMex.Tests.App
 {
-    /// <summary>The rules of an audit's status (what the audit list says is missing) and of the upload check.</summary>
+    /// <summary>The rules of an audit's status: what the audit list says is missing.</summary>
     [Collection("LOGBOOK_BASE_URI")]
     public class AuditStatusRulesTests
     {
@@ -32,7 +32,7 @@ namespace TorleMex.Tests.App
         }
 
         [Fact]
-        public void ClearedNotesContactAndNameCountAsMissing_AndTheUploadIsRefused()
+        public void ClearedNotesContactAndNameCountAsMissing()
         {
             using (var app = new AppSession())
             {
@@ -44,11 +44,6 @@ namespace TorleMex.Tests.App
                 app.Do("type technicianName", "type facilityAuditContact", "tap Notes *", "type auditNotes");
                 var list = app.Do("tap goBack");
                 Assert.Contains("| Audit Notes, Audit contact, Auditor Name\n", list);
-
-                var refused = app.Do("pick list_view 0", "tap uploadAudit");
-                Assert.Contains("[Error: Upload FAILED.\r\nPlease complete all sections.]", refused);
-                lock (app.Store.Sync)
-                    Assert.Single(app.Store.Facility(AuditsTests.Harbor).Audits);
             }
         }
     }

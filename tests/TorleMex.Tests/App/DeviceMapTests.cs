@@ -85,7 +85,8 @@ namespace TorleMex.Tests.App
             using (var app = new AppSession())
             {
                 OpenMap(app);
-                var text = ShownPdf.Read(app.Do("tap createpdf"), "DeviceMap.pdf").Text;
+                var text = ShownPdf.Read(app.Do("tick showActivity", "tap createpdf"), "DeviceMap.pdf").Text;
+                Assert.Contains("Activity Type: Catches", text);
                 Assert.Contains("Harbor Foods Plant", text);
                 Assert.Contains("400 Harbor Way", text);
                 Assert.Contains("Reviewed By: Dana Cruz", text);

@@ -65,6 +65,9 @@ namespace TorleMex.Tests.App
                 Assert.Contains("Harbor Foods Plant", assessment.Text);
                 Assert.Contains("Pest Captures: Insect", assessment.Text);
                 Assert.Contains("MON-2", assessment.Text);
+                // No sightings chart, and ILT-1's two finds of the period summed.
+                Assert.Contains("No Pest Sightings: Insect", assessment.Text);
+                Assert.Contains("ILT-1 11 0 0 1", assessment.Text);
             }
         }
     }

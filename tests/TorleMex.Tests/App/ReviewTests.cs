@@ -21,9 +21,14 @@ namespace TorleMex.Tests.App
                 Assert.Contains("Harbor Foods Plant", report.Text);
                 Assert.Contains("400 Harbor Way", report.Text);
                 Assert.Contains("Location Contact: Dana Cruz", report.Text);
+                // The partner whose id the audit holds, not the first of the list.
+                Assert.Contains("Partner: Northline Services", report.Text);
+                Assert.Contains("Recommendations: No issues noted.", report.Text);
                 Assert.Contains("Were all scheduled services performed? - No", report.Text);
                 Assert.Contains("Facility Assessment Report", report.Text);
                 Assert.Contains("Insect Light Trap", report.Text);
+                // Numbered once the assessment's pages are in.
+                Assert.Contains("Page 1 of " + report.Pages, report.Text);
             }
         }
     }
