@@ -4,7 +4,7 @@ using Xunit;
 
 namespace TorleMex.Tests.App
 {
-    /// <summary>Job 7: pest activity and its charts, the chart PDF, the pesticide usage and assessment report PDFs.</summary>
+    /// <summary>The pest activity job: its charts, the chart PDF, the pesticide usage and assessment report PDFs.</summary>
     [Collection("LOGBOOK_BASE_URI")]
     public class PestActivityTests
     {
@@ -65,6 +65,9 @@ namespace TorleMex.Tests.App
                 Assert.Contains("Harbor Foods Plant", assessment.Text);
                 Assert.Contains("Pest Captures: Insect", assessment.Text);
                 Assert.Contains("MON-2", assessment.Text);
+                // No sightings chart, and ILT-1's two finds of the period summed.
+                Assert.Contains("No Pest Sightings: Insect", assessment.Text);
+                Assert.Contains("ILT-1 11 0 0 1", assessment.Text);
             }
         }
     }
