@@ -156,6 +156,7 @@ namespace TorleMex.Mobile.Shared
                 _item.CompletionNotes = _note;
                 _item.IsComplete = true;
                 _item.CompletedByUserId = _userDetail.Id;
+                _item.CompletedByName = _userDetail.FirstName + " " + _userDetail.LastName;
 
                 var r = await _serverCalls.PostObject<ActionPlanDetail, string>("api/ActionPlanV1/CompleteItem/", _item);
                 // The plan flag is updated only on this exact reply string; any other reply still

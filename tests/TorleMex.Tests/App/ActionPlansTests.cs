@@ -60,6 +60,7 @@ namespace TorleMex.Tests.App
                 app.Do("tap showActionPlanDetail", "pick listViewList 1", "tap showCompletion", "type note Weekly checks in place");
                 Assert.Contains("[Success: Marked Complete]", app.Do("tap save"));
                 Assert.Contains("[1] Increase monitor checks to weekly | Complete", app.Do("tap goBack"));
+                Assert.Contains("Completed By: Ann Lee Completion Notes: Weekly checks in place", ShownPdf.Read(app.Do("tap showPdf"), "Chart.pdf").Text);
                 app.Do("tap goBack");
 
                 app.Do("pick list_view Rodent activity", "tap showActionPlanCompletion", "type note All actions done");
