@@ -412,7 +412,7 @@ namespace TorleMex.Mobile.Shared.ViewModels
             get
             {
                 return new MvxCommand(
-                    () => { ShowViewModel<SettingsViewModel>(); }
+                    () => { start = true; ShowViewModel<SettingsViewModel>(); }
                     );
             }
         }

@@ -14,10 +14,12 @@ namespace TorleMex.Tests.App
                 var settings = app.Do("tap remove");
                 Assert.Contains("EditText #username\n", settings);
                 Assert.Contains("CheckBox #licenseAccepted [ ]", settings);
+                Assert.Contains("Button #goBack \"Back\" (disabled)", settings);
 
-                // Only the user's account goes; the token for this network stays, so the home screen still opens.
-                Assert.Contains("== MainView", app.Do("tap goBack"));
-                Assert.Contains("EditText #username\n", app.Do("tap showSettings"));
+                // The token was filed under the forgotten user, so the next start asks to sign in.
+                var next = app.Phone.Launch();
+                Assert.StartsWith("== SettingsView", next.Substring(next.LastIndexOf("== ")));
+                Assert.Contains("EditText #username\n", next);
                 Assert.Contains("CheckBox #licenseAccepted [ ]", app.Do("type username " + AppSession.User));
             }
         }

@@ -21,6 +21,10 @@ namespace TorleMex.Tests.App
                 var home = app.Do("tap save");
                 Assert.Contains("== MainView", home);
                 Assert.DoesNotContain("== SettingsView", home);
+
+                // A second user on the same network is signed in with their own token.
+                var second = app.Do("tap showSettings", "type username client@torlemex.example", "type password Client123!", "tick licenseAccepted", "tap save");
+                Assert.Contains("TextView \"client@torlemex.example\"", second);
             }
         }
     }

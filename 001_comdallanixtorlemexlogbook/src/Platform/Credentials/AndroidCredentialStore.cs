@@ -102,7 +102,7 @@ namespace com.dallanix.torlemex.logbook.Platform.Credentials
         {
             string pass = null;
 
-            Account acc = SecureStorageAccountStore.FindAccountsForServiceAsync(serviceId).Result?.FirstOrDefault();
+            Account acc = SecureStorageAccountStore.FindAccountsForServiceAsync(serviceId).Result?.FirstOrDefault(a => a.Username == $"{Username}@{BSSID}");
             if(acc != null)
             {
                 if(acc.Properties.ContainsKey("password"))
