@@ -1107,7 +1107,7 @@ namespace com.dallanix.torlemex.logbook {
 			
 			public const int yearUp = 2131231165;
 			
-			public const int status_list = 2131231100;
+			public const int status_list = 2131231166;
 			
 			static Id() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
