@@ -43,10 +43,10 @@ namespace TorleMex.Tests.App
             {
                 var map = OpenMap(app);
                 Assert.Contains("MapView #map (markers: MON-MON-1, MON-MON-2, ILT-ILT-1, MON-MON-3, ILT-ILT-2, BAIT-BAIT-1, BAIT-BAIT-2)", map);
-                Assert.Contains("[0] MON-4 | MON", map);
 
                 app.Do("pick mapModes Move", "pick mappedDevices MON-1", "tap targetbutton");
-                var placed = app.Do("pick mapModes Add", "pick unMappedDevices MON-4", "tap targetbutton");
+                Assert.Contains("[0] MON-4 | MON", app.Do("pick mapModes Add"));
+                var placed = app.Do("pick unMappedDevices MON-4", "tap targetbutton");
                 Assert.Contains("MON-MON-4", placed);
                 Assert.Contains("MvxListView #unMappedDevices (1 items)", placed);
 
@@ -100,7 +100,8 @@ namespace TorleMex.Tests.App
             using (var app = new AppSession())
             {
                 OpenMap(app);
-                app.Do("tap showDeviceConfiguration", "pick main_changelist MON-1");
+                Assert.Contains("Button #setDeviceThresholdAll \"Set threshold for all\" (disabled)", app.Do("tap showDeviceConfiguration"));
+                app.Do("pick main_changelist MON-1");
                 Assert.Contains("TextView #thresholdValue \"5\"", app.Do("tap thresholdUp", "tap thresholdUp"));
                 Assert.Contains("[Success: Threshold Set]", app.Do("tap setDeviceThreshold"));
                 Assert.Contains("[Success: Expiration Date Set]", app.Do("tap setDeviceExpiration"));

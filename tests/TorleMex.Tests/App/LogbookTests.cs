@@ -49,6 +49,11 @@ namespace TorleMex.Tests.App
                 Assert.Contains("== DeviceActivityView", device);
                 Assert.Contains("\"ILT-ILT-1\"", device);
                 Assert.Contains("[0] ILT-1 | Moth | 10", device);
+
+                // The month picked on the map's period pickers: last month's find only.
+                var previous = DateTime.Now.AddMonths(-1);
+                app.Do("back", "pick months " + previous.ToString("MMM", CultureInfo.InvariantCulture), "pick years " + (DateTime.Now.Year - previous.Year), "marker ILT-1");
+                Assert.Contains("MvxListView #main_changelist (1 items)\n        [0] ILT-1 | House Fly | 1\n", app.Do("marker ILT-1"));
             }
         }
     }
