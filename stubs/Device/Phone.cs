@@ -279,6 +279,8 @@ namespace TorleMex.Device
                 line.Append(" " + WebText(web));
             if (v is SignaturePad.SignaturePadView pad)
                 line.Append(pad.IsBlank ? " (blank)" : " (signed)");
+            if (Picture(v) != null)
+                line.Append(" " + Picture(v));
             if (v is Android.Gms.Maps.MapView mapView && mapView.Map != null)
                 line.Append(" (markers: " + string.Join(", ", mapView.Map.Markers.Select(k => k.Title?.Substring(k.Title.LastIndexOf('~') + 1))) + ")");
             if (v is Steema.TeeChart.TChart chart)
@@ -316,7 +318,14 @@ namespace TorleMex.Device
 
         static IEnumerable<string> LeafTexts(View v)
         {
-            return Walk(v).OfType<TextView>().Where(t => t.Visibility != ViewStates.Gone && !string.IsNullOrEmpty(t.Text)).Select(t => t.Text);
+            return Walk(v).Where(t => t.Visibility != ViewStates.Gone).Select(t => t is TextView text ? text.Text : Picture(t)).Where(t => !string.IsNullOrEmpty(t));
+        }
+
+        /// <summary>The size of the picture an image view shows, or null.</summary>
+        static string Picture(View v)
+        {
+            var bitmap = ((v as ImageView)?.Drawable as Android.Graphics.Drawables.BitmapDrawable)?.Bitmap;
+            return bitmap == null ? null : "(picture " + bitmap.Width + "x" + bitmap.Height + ")";
         }
 
         /// <summary>The texts of a list row (its item view, else the item).</summary>

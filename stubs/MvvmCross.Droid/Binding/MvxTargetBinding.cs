@@ -50,6 +50,8 @@ namespace MvvmCross.Binding
                 return new MvxCheckedBinding(button);
             if (name == "Visibility" && target is View visibilityView)
                 return new MvxVisibilityBinding(visibilityView);
+            if (name == "Bitmap" && target is ImageView imageView)
+                return new MvxImageViewBitmapBinding(imageView);
             var property = MvxBindingValue.FindProperty(target.GetType(), name);
             if (property == null)
                 return null;
@@ -210,6 +212,21 @@ namespace MvvmCross.Binding.Droid.Target
             if (Target is CompoundButton view)
                 view.CheckedChange -= OnCheckedChange;
             base.Dispose();
+        }
+    }
+
+    /// <summary>The bitmap an ImageView shows.</summary>
+    public class MvxImageViewBitmapBinding : MvxTargetBinding
+    {
+        public MvxImageViewBitmapBinding(ImageView view) : base(view)
+        {
+        }
+
+        public override Type TargetType => typeof(Android.Graphics.Bitmap);
+
+        public override void SetValue(object value)
+        {
+            (Target as ImageView)?.SetImageBitmap(value as Android.Graphics.Bitmap);
         }
     }
 

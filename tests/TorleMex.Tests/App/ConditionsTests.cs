@@ -70,7 +70,7 @@ namespace TorleMex.Tests.App
             {
                 app.Do(LogbookTests.OpenLogbook);
                 app.Do("tap showLocationConditions", "pick LocationConditionsList Gap under dock door");
-                Assert.Contains("[0] gap-under-door.jpg", app.Do("tap showConditionImages"));
+                Assert.Contains("[0] gap-under-door.jpg | (picture 64x48)", app.Do("tap showConditionImages"));
 
                 var pdf = ShownPdf.Read(app.Do("back", "tap showPdf"), "ConditionImages.pdf");
                 Assert.Contains("Location Conditions", pdf.Text);
