@@ -14,7 +14,7 @@ namespace TorleMex.Tests.App
                 var list = AuditsTests.AddAudit(app);
                 Assert.Contains("| Auditor signature, Client signature, Servicing Partner, Documentation group question, " +
                     "Exterior group question, Interior group question\n", list);
-                Assert.Contains("[0] Food Safety Audit | 11/06/2026 13:15:00 | True\n", app.Do("tick showCompleted"));
+                Assert.Contains("[0] Food Safety Audit | 11/06/2026 13:15:00 | Yes\n", app.Do("tick showCompleted"));
             }
         }
 
