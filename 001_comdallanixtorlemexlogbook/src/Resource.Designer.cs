@@ -1593,6 +1593,8 @@ namespace com.dallanix.torlemex.logbook {
 			
 			public const int Item_Choice = 2131362012;
 			
+			public const int Item_TitleSubTitle = 2131362013;
+			
 			static Layout() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}
