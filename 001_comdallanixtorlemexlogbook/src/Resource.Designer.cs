@@ -1107,7 +1107,7 @@ namespace com.dallanix.torlemex.logbook {
 			
 			public const int yearUp = 2131231165;
 			
-			public const int status_list = 2131231100;
+			public const int status_list = 2131231166;
 			
 			static Id() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
@@ -1592,6 +1592,8 @@ namespace com.dallanix.torlemex.logbook {
 			public const int Item_MapVersion = 2131362011;
 			
 			public const int Item_Choice = 2131362012;
+			
+			public const int Item_TitleSubTitle = 2131362013;
 			
 			static Layout() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();

@@ -51,6 +51,11 @@ namespace TorleMex.Tests.App
                 Assert.Contains("[0] ILT-1 | Moth | 10", device);
                 // On a second visit the map's data (from the cache) is there before the map is ready.
                 Assert.Contains("== DeviceActivityView", app.Do("back", "back", "tap showLocationMapping", "marker ILT-1", "marker ILT-1"));
+
+                // The month picked on the map's period pickers: last month's find only.
+                var previous = DateTime.Now.AddMonths(-1);
+                app.Do("back", "pick months " + previous.ToString("MMM", CultureInfo.InvariantCulture), "pick years " + (DateTime.Now.Year - previous.Year), "marker ILT-1");
+                Assert.Contains("MvxListView #main_changelist (1 items)\n        [0] ILT-1 | House Fly | 1\n", app.Do("marker ILT-1"));
             }
         }
     }
