@@ -32,8 +32,12 @@ namespace Mivoza.Pdf.Render.Pcl
 
         {
             int imagePos = y * image.Width + x;
+            if (image.BitsPerComponent == 1)
+                imagePos = y * ((image.Width + 7) / 8) + x / 8;
             image.ImageStream.Position = imagePos;
             byte value = (byte)image.ImageStream.ReadByte();
+            if (image.BitsPerComponent == 1)
+                value = (byte)(((value >> (7 - x % 8)) & 1) * 255);
             // The sample is normalized to 0..1 for the color space, which writes RGB at offset;
             // alpha then goes at offset + 3.
             this.components[0] = value / (255.0);
@@ -50,7 +54,7 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 case 1:
                     {
-                        data = new byte[(count + 7) / 8];
+                        data = new byte[(x % 8 + count + 7) / 8];
                         int width = (image.Width + 7) / 8;
                         image.ImageStream.Position = y * width + x / 8;
                         int j = image.ImageStream.Read(data, 0, data.Length);
@@ -58,7 +62,7 @@ namespace Mivoza.Pdf.Render.Pcl
                         for (int i = 0; i < count; i++)
                         {
                             // Expands each bit, most significant first, to 0 or 255 gray.
-                            buffer[offset] = (byte)(((data[i / 8] >> (7 - i % 8)) & 1) * 255);
+                            buffer[offset] = (byte)(((data[(x % 8 + i) / 8] >> (7 - (x + i) % 8)) & 1) * 255);
                             // Always opaque, since this provider applies no key mask.
                             buffer[offset + 1] = 255;
                             offset += 2;
