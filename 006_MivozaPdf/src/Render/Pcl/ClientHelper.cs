@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             int temp = source << 1;
             if (source <= 0x7F) return InsertClient(backdrop, temp);
-            else return CheckQueue(backdrop, temp);
+            else return CheckQueue(backdrop, temp - 255);
         }
 
         /// <summary>
