@@ -153,6 +153,13 @@ namespace Mivoza.Pdf.Render.Pcl
 
             if (signature == 0x74746366)
             {
+                PdfNumberReader.ReadUInt(stream, this.buffer);
+                uint numFonts = PdfNumberReader.ReadUInt(stream, this.buffer);
+                this.collectionHeader.ChangeToolbar = new long[numFonts];
+                for (uint k = 0; k < numFonts; k++)
+                {
+                    this.collectionHeader.ChangeToolbar[k] = offset + PdfNumberReader.ReadUInt(stream, this.buffer);
+                }
                 return;
             }
 
@@ -355,10 +362,14 @@ namespace Mivoza.Pdf.Render.Pcl
 
                                 for (int j = 0; j < entryCounts[k]; j++)
                                 {
-                                    int index = ((k * 8) << 8) + (firstCode + j);
                                     int glyphIndex = PdfNumberReader.ReadUShort(stream, this.buffer);
                                     glyphIndex += idDeltas[k] % 65536;
-                                    cmapTable.EncodingRecords[i].EncodingMap[(char)index] = glyphIndex;
+                                    for (int h = 0; h < subHeaderKeys.Length; h++)
+                                    {
+                                        if (subHeaderKeys[h] / 8 != k || (k == 0 && h != firstCode + j)) continue;
+                                        int index = (k == 0 ? 0 : (h << 8)) + (firstCode + j);
+                                        cmapTable.EncodingRecords[i].EncodingMap[(char)index] = glyphIndex;
+                                    }
                                 }
                             }
 
@@ -422,10 +433,14 @@ namespace Mivoza.Pdf.Render.Pcl
                                         ushort glypId = 0;
                                         if (idRangeOffset[j] > 0)
                                         {
-                                            int l = ((idRangeOffset[j] + (j + 1) * 2) / 2 - (segCount + 1) + (charCode - startCodes[j]) + idDelta[j]) % 65536;
+                                            int l = ((idRangeOffset[j] + (j + 1) * 2) / 2 - (segCount + 1) + (charCode - startCodes[j])) % 65536;
                                             if (l >= 0 && l < glypIdArray.Length)
                                             {
                                                 glypId = glypIdArray[l];
+                                                if (glypId != 0)
+                                                {
+                                                    glypId = (ushort)((glypId + idDelta[j]) % 65536);
+                                                }
                                             }
                                         }
                                         else
