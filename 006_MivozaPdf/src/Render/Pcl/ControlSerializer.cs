@@ -497,6 +497,11 @@ namespace Mivoza.Pdf.Render.Pcl
 
             if (lastUri < activeGenerator)
             {
+                if (nameCollection == '[' && activeValues[lastUri] == '{')
+                {
+                    nameCollection = '{';
+                    activePath = '}';
+                }
                 if (activeValues[lastUri] == nameCollection)
                 {
                     lastUri += 1;
@@ -509,9 +514,10 @@ namespace Mivoza.Pdf.Render.Pcl
                     {
                         break;
                     }
-                    if (rootSession[position - 1] == activePath)
+                    int endIndex = Array.IndexOf(rootSession, (byte)activePath, 0, position);
+                    if (endIndex >= 0)
                     {
-                        position -= 1;
+                        position = endIndex;
                         if (position == 0)
                         {
                             break;
