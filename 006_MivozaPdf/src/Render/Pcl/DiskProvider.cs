@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             if (image.BitsPerComponent == 1)
             {
-                int byteCount = (count + 7) / 8;
+                int byteCount = (x % 8 + count + 7) / 8;
                 byte[] rowData = new byte[byteCount];
                 this.streamPosition = y * this.rowLength + x / 8;
                 image.ImageStream.Position = this.streamPosition;
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 for (int index = 0; index < count; index++)
                 {
-                    buffer[offset + 2 * index] = (byte)(rowData[index / 8] >> (7 - index % 8) & 1);
+                    buffer[offset + 2 * index] = (byte)(rowData[(index + x % 8) / 8] >> (7 - (index + x) % 8) & 1);
                     // Alpha is tested against the raw 0 or 1 sample, not against a scaled gray
                     // level.
                     buffer[offset + 2 * index + 1] = buffer[offset + 2 * index] >= keyMask[0] && buffer[offset + 2 * index] <= keyMask[1] ? (byte)0 : (byte)255;
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
             else if (image.BitsPerComponent == 2)
             {
-                int byteCount = (count + 3) / 4;
+                int byteCount = (x % 4 + count + 3) / 4;
                 byte[] rowData = new byte[byteCount];
                 this.streamPosition = y * this.rowLength + x / 4;
                 image.ImageStream.Position = this.streamPosition;
@@ -111,13 +111,13 @@ namespace Mivoza.Pdf.Render.Pcl
                 {
                     // Example: with x = 1 and index = 0 the shift is 2 * (3 - 1) = 4, which picks
                     // the second 2-bit field of the byte.
-                    buffer[offset + 2 * index] = (byte)(rowData[index / 4] >> (2 * (3 - (index + x) % 4)) & 3);
+                    buffer[offset + 2 * index] = (byte)(rowData[(index + x % 4) / 4] >> (2 * (3 - (index + x) % 4)) & 3);
                     buffer[offset + 2 * index + 1] = buffer[offset + 2 * index] >= keyMask[0] && buffer[offset + 2 * index] <= keyMask[1] ? (byte)0 : (byte)255;
                 }
             }
             else if (image.BitsPerComponent == 4)
             {
-                int byteCount = (count + 1) / 2;
+                int byteCount = (x % 2 + count + 1) / 2;
                 byte[] rowData = new byte[byteCount];
                 this.streamPosition = y * this.rowLength + x / 2;
                 image.ImageStream.Position = this.streamPosition;
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 int readCount = image.ImageStream.Read(rowData, 0, byteCount);
                 for (int index = 0; index < count; index++)
                 {
-                    buffer[offset + 2 * index] = (byte)(rowData[index / 2] >> (4 * (1 - index % 2)) & 15);
+                    buffer[offset + 2 * index] = (byte)(rowData[(index + x % 2) / 2] >> (4 * (1 - (index + x) % 2)) & 15);
                     buffer[offset + 2 * index + 1] = buffer[offset + 2 * index] >= keyMask[0] && buffer[offset + 2 * index] <= keyMask[1] ? (byte)0 : (byte)255;
                 }
             }
