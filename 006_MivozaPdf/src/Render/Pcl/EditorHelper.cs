@@ -433,8 +433,9 @@ namespace Mivoza.Pdf.Render.Pcl
             }
 
             PdfRenderingSurface helper = m_currentSurface;
-            // With partial alpha, a separate surface is created as the helper. The background is
-            // filled into it and it is blended in afterwards with the alpha scaled to 0 to 255.
+            // With partial alpha, a separate surface is created as the helper. The background and
+            // the shading are painted into it and it is blended in afterwards with the alpha
+            // scaled to 0 to 255.
             if (node.Alpha < 1)
             {
                 helper = m_currentSurface.CreateCompatibleSurface(drawingRegion.X1, drawingRegion.Y1,
@@ -444,9 +445,9 @@ namespace Mivoza.Pdf.Render.Pcl
             if (shading.UseBackground)
             {
                 shading.ColorSpace.ConvertToRgb(shading.Background, 0, m_argbByteColor, 0);
-                // Alpha is written right after the colour components, so its index depends on the
+                // Alpha is written to byte 3, after the RGB result in bytes 0 to 2, whatever the
                 // component count of the colour space.
-                m_argbByteColor[shading.ColorSpace.ColorComponentCount] = 255;
+                m_argbByteColor[3] = 255;
 
                 if (helper.Type == PdfRenderingSurfaceType.GrayscaleByte ||
                     helper.InsertActivity == 2)
@@ -464,7 +465,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 }
             }
 
-            ViewSet.OrderProcess(shading, renderingMatrix, m_currentSurface, drawingRegion);
+            ViewSet.OrderProcess(shading, renderingMatrix, helper, drawingRegion);
 
             if (node.Alpha < 1)
             {
