@@ -22,20 +22,15 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 			else
 			{
-				// Each loop writes 4 bytes at a time, so position and count must stay multiples of
-				// 4, or the last bytes run past count.
 				int num = (int)Math.Min(this.length - this.position, (long)count);
 				count = num;
 				PdfArgbByteRenderingSurface pdfArgbByteRenderingSurface = this.surface as PdfArgbByteRenderingSurface;
 				while (count > 0)
 				{
-					buffer[offset] = pdfArgbByteRenderingSurface.Bitmap[this.position + 1L];
-					buffer[offset + 1] = pdfArgbByteRenderingSurface.Bitmap[this.position + 2L];
-					buffer[offset + 2] = pdfArgbByteRenderingSurface.Bitmap[this.position + 3L];
-					buffer[offset + 3] = pdfArgbByteRenderingSurface.Bitmap[this.position];
-					count -= 4;
-					offset += 4;
-					this.position += 4L;
+					buffer[offset] = pdfArgbByteRenderingSurface.Bitmap[this.position - this.position % 4L + (this.position + 1L) % 4L];
+					count -= 1;
+					offset += 1;
+					this.position += 1L;
 				}
 				result = num;
 			}

@@ -22,19 +22,15 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 			else
 			{
-				// Works 4 bytes at a time, so reads must stay aligned to whole pixels.
 				int num = (int)Math.Min(this.length - this.position, (long)count);
 				count = num;
 				PdfBgraByteRenderingSurface pdfBgraByteRenderingSurface = this.surface as PdfBgraByteRenderingSurface;
 				while (count > 0)
 				{
-					buffer[offset] = pdfBgraByteRenderingSurface.Bitmap[this.position + 2L];
-					buffer[offset + 1] = pdfBgraByteRenderingSurface.Bitmap[this.position + 1L];
-					buffer[offset + 2] = pdfBgraByteRenderingSurface.Bitmap[this.position];
-					buffer[offset + 3] = pdfBgraByteRenderingSurface.Bitmap[this.position + 3L];
-					count -= 4;
-					offset += 4;
-					this.position += 4L;
+					buffer[offset] = pdfBgraByteRenderingSurface.Bitmap[(this.position % 4L == 3L) ? this.position : this.position + 2L - 2L * (this.position % 4L)];
+					count -= 1;
+					offset += 1;
+					this.position += 1L;
 				}
 				result = num;
 			}

@@ -28,11 +28,10 @@ namespace Mivoza.Pdf.Render.Pcl
 				while (count > 0)
 				{
 					// The source index is position / 4, so output byte 8 reads gray pixel 2.
-					buffer[offset] = (buffer[offset + 1] = (buffer[offset + 2] = pdfGrayscaleByteRenderingSurface.Bitmap[this.position / 4L]));
-					buffer[offset + 3] = byte.MaxValue;
-					this.position += 4L;
-					count -= 4;
-					offset += 4;
+					buffer[offset] = (this.position % 4L == 3L) ? byte.MaxValue : pdfGrayscaleByteRenderingSurface.Bitmap[this.position / 4L];
+					this.position += 1L;
+					count -= 1;
+					offset += 1;
 				}
 				result = num;
 			}
