@@ -267,10 +267,9 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			for (; index < optionsDisposed; index++)
 			{
-				// The weight is taken from the byte after the current one, so source pixels here
-				// are read as value/alpha pairs, and the source buffer must hold one more byte
-				// past the span.
-				covers = ClientHelper.Build(255 - nameCollection[activePath + 1]);
+				// The weight is taken from the current byte, the only channel of a one-byte pixel,
+				// which therefore also serves as its alpha.
+				covers = ClientHelper.Build(255 - nameCollection[activePath]);
 
 				// Premultiplied source-over: the result is src + dest * (255 - srcAlpha). This is
 				// only right if the source is premultiplied; otherwise the sum can exceed 255 and
