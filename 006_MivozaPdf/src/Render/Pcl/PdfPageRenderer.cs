@@ -184,6 +184,8 @@ namespace Mivoza.Pdf.Render.Pcl
 				settings.RenderImages = true;
 				settings.RenderGraphics = true;
 
+				try
+				{
 				for (int i = 0; i < this.m_CurrentPage.Annotations.Count; i++)
 				{
 					if (this.m_OperationsDisposed)
@@ -212,9 +214,13 @@ namespace Mivoza.Pdf.Render.Pcl
 					}
 				}
 
-				settings.RenderText = renderText;
-				settings.RenderImages = renderImages;
-				settings.RenderGraphics = renderGraphics;
+				}
+				finally
+				{
+					settings.RenderText = renderText;
+					settings.RenderImages = renderImages;
+					settings.RenderGraphics = renderGraphics;
+				}
 			}
 			catch (PdfInvalidPageContentException)
 			{
@@ -302,8 +308,8 @@ namespace Mivoza.Pdf.Render.Pcl
 						double scaleY = appearanceStreamBBox[3] == appearanceStreamBBox[1] ? 0 : fieldRectHeight / (appearanceStreamBBox[3] - appearanceStreamBBox[1]);
 
 						// With that example (Rect X1 = 100, bbox x0 = 0), translateX is 100.
-						double translateX = fieldRectX1 - appearanceStreamBBox[0];
-						double translateY = fieldRectY1 - appearanceStreamBBox[1];
+						double translateX = fieldRectX1 - appearanceStreamBBox[0] * scaleX;
+						double translateY = fieldRectY1 - appearanceStreamBBox[1] * scaleY;
 
 						PdfRenderingGraphicsState renderingState = new PdfRenderingGraphicsState();
 						renderingState.CTM = new PdfMatrix(scaleX, 0, 0, scaleY, translateX, translateY);
@@ -582,10 +588,10 @@ namespace Mivoza.Pdf.Render.Pcl
 
 					if (group != null)
 					{
-						// When the blend mode is not Normal, the bbox was already passed through
-						// NavigateClient for the blend layer above. This guard keeps it from being
-						// transformed a second time.
-						if (currentState.BlendMode == PdfBlendMode.Normal)
+						// When the blend mode is not Normal or a soft mask is set, the bbox was
+						// already passed through NavigateClient for the blend layer above. This
+						// guard keeps it from being transformed a second time.
+						if (currentState.BlendMode == PdfBlendMode.Normal && currentState.OrderIcon == null)
 						{
 							DatabaseStack.NavigateClient(CTMMatrix, bbox);
 						}
