@@ -320,7 +320,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			else
 
-				return Math.Sin(Math.PI * x) * Math.Sin(Math.PI * x / 2) / (Math.PI * x) / (Math.PI * x / 2);
+				return x == 0 ? 1 : Math.Sin(Math.PI * x) * Math.Sin(Math.PI * x / 2) / (Math.PI * x) / (Math.PI * x / 2);
 
 		}
 
@@ -336,7 +336,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			else
 
-				return Math.Sin(Math.PI * x) * Math.Sin(Math.PI * x / 3) / (Math.PI * x) / (Math.PI * x / 3);
+				return x == 0 ? 1 : Math.Sin(Math.PI * x) * Math.Sin(Math.PI * x / 3) / (Math.PI * x) / (Math.PI * x / 3);
 
 		}
 
