@@ -27,15 +27,18 @@ namespace Mivoza.Pdf.Render.Pcl
 				// Output byte 8 (pixel 2) maps to source byte 6.
 				int num2 = (int)(this.position / 4L) * 3;
 				PdfRgbByteRenderingSurface pdfRgbByteRenderingSurface = this.surface as PdfRgbByteRenderingSurface;
+				int num3 = (int)(this.position % 4L);
 				while (count > 0)
 				{
-					buffer[offset] = pdfRgbByteRenderingSurface.Bitmap[num2];
-					buffer[offset + 1] = pdfRgbByteRenderingSurface.Bitmap[num2 + 1];
-					buffer[offset + 2] = pdfRgbByteRenderingSurface.Bitmap[num2 + 2];
-					buffer[offset + 3] = byte.MaxValue;
-					num2 += 3;
-					count -= 4;
-					offset += 4;
+					buffer[offset] = (num3 == 3) ? byte.MaxValue : pdfRgbByteRenderingSurface.Bitmap[num2 + num3];
+					num3++;
+					if (num3 == 4)
+					{
+						num3 = 0;
+						num2 += 3;
+					}
+					count--;
+					offset++;
 				}
 				this.position += (long)num;
 				result = num;
