@@ -881,7 +881,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			lastUri.ViewConnection(dx2, 0, dy2, dx3, dy3, 0);
 
-			lastUri.ViewConnection(dx4, 0, dy4, 0, dx5, 0);
+			lastUri.ViewConnection(dx4, 0, dy4, -dx3, dx5, 0);
 
 			activeValues.RegisterXmlFile();
 		}
@@ -914,11 +914,11 @@ namespace Mivoza.Pdf.Render.Pcl
 			if (Math.Abs(dx6) > Math.Abs(dy6))
 			{
 				dx = d6;
-				dy = 0;
+				dy = -dy6;
 			}
 			else
 			{
-				dx = 0;
+				dx = -dx6;
 				dy = d6;
 			}
 
@@ -947,7 +947,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			lastUri.ViewConnection(dx1, dy1, dx2, dy2, dx3, 0);
 
-			lastUri.ViewConnection(dx4, 0, dx5, dy5, dx6, 0);
+			lastUri.ViewConnection(dx4, 0, dx5, dy5, dx6, -(dy1 + dy2 + dy5));
 
 			activeValues.RegisterXmlFile();
 		}
