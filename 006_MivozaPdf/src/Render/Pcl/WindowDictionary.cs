@@ -761,9 +761,9 @@ namespace Mivoza.Pdf.Render.Pcl
             var fontBBox = fontDictionary[PdfNames.FontBBox] as PdfCosArray;
             if (fontBBox != null)
             {
-                // FontBBox only takes effect here with six elements. The transform below reads
+                // FontBBox only takes effect here with four elements. The transform below reads
                 // only the first four.
-                if (fontBBox.Length == 6)
+                if (fontBBox.Length == 4)
                 {
                     bitmapFont.DisconnectForm = Builder.SplitPage(fontBBox);
                 }
