@@ -323,10 +323,11 @@ namespace Mivoza.Pdf.Rendering
 			// that is running or the next one.
 			_renderNdoeList = new LineAttribute(_page);
 
-			// Once the renderer has been stopped the flag is never cleared, so every later call on
-			// this renderer returns null.
+			// A stop requested before this point cancels this call; the flag is then cleared so
+			// later calls on this renderer run normally.
 			if (_cancelled)
 			{
+				_cancelled = false;
 				return null;
 			}
 
@@ -334,6 +335,7 @@ namespace Mivoza.Pdf.Rendering
 			// No tile renderer and zero scales: the list is built independently of resolution and
 			// is scaled when it is drawn later.
 			var taskList = _renderNdoeList.InsertClient(null, 0, 0, settings, capabilities);
+			_cancelled = false;
 
 			var renderList = new PdfRenderList(taskList);
 
