@@ -262,11 +262,18 @@ namespace Mivoza.Pdf.Rendering
                         }
 
                         object scaledImageKey = null;
+                        object cachedImageMatrix = null;
+                        bool imageCached;
                         // Locking on the node keeps two renders sharing one cache from scaling the
-                        // same image twice; the cache itself is locked again for its writes.
+                        // same image twice; the cache itself is locked again for each access.
                         lock (node)
                         {
-                            if (!m_renderingCache.TryGetValue(node, out scaledImageKey))
+                            lock (m_renderingCache)
+                            {
+                                imageCached = m_renderingCache.TryGetValue(node, out scaledImageKey)
+                                    && m_renderingCache.TryGetValue(scaledImageKey, out cachedImageMatrix);
+                            }
+                            if (!imageCached)
                             {
                                 // compute object transformation
                                 m1 = new PdfMatrix(m);
@@ -284,14 +291,18 @@ namespace Mivoza.Pdf.Rendering
                             }
 
                             // retrieve scaled, prepare and pass to rendering engine
-                            m1 = (PdfMatrix)m_renderingCache[scaledImageKey];
+                            if (imageCached)
+                                m1 = (PdfMatrix)cachedImageMatrix;
 
-                            // With caching off the entries are still written and read back once,
-                            // then dropped, so each render scales its images again.
+                            // With caching off the entries are still written, then dropped, so
+                            // each render scales its images again.
                             if (m_enableRenderingCache == false)
                             {
                                 // clear rendering cache on each render
-                                m_renderingCache.Clear();
+                                lock (m_renderingCache)
+                                {
+                                    m_renderingCache.Clear();
+                                }
                             }
 
                             m_renderer.PrepareImage((GraphicImage)scaledImageKey);
@@ -307,9 +318,16 @@ namespace Mivoza.Pdf.Rendering
                     // when images are off.
                     case PdfRenderCommand.ClipImageMask:
                         object scaledImageStencil = null;
+                        object cachedStencilMatrix = null;
+                        bool stencilCached;
                         lock (node)
                         {
-                            if (!m_renderingCache.TryGetValue(node, out scaledImageStencil))
+                            lock (m_renderingCache)
+                            {
+                                stencilCached = m_renderingCache.TryGetValue(node, out scaledImageStencil)
+                                    && m_renderingCache.TryGetValue(scaledImageStencil, out cachedStencilMatrix);
+                            }
+                            if (!stencilCached)
                             {
                                 // compute object transformation
                                 m1 = new PdfMatrix(m);
@@ -325,12 +343,16 @@ namespace Mivoza.Pdf.Rendering
                             }
 
                             // retrieve scaled, prepare and pass to rendering engine
-                            m1 = (PdfMatrix)m_renderingCache[scaledImageStencil];
+                            if (stencilCached)
+                                m1 = (PdfMatrix)cachedStencilMatrix;
 
                             if (m_enableRenderingCache == false)
                             {
                                 // clear rendering cache on each render
-                                m_renderingCache.Clear();
+                                lock (m_renderingCache)
+                                {
+                                    m_renderingCache.Clear();
+                                }
                             }
                         }
 
@@ -345,10 +367,17 @@ namespace Mivoza.Pdf.Rendering
                         }
 
                         object imageWithMaskInfo = null;
+                        object cachedMaskInfo = null;
+                        bool maskInfoCached;
                         object tempObject = null;
                         lock (node)
                         {
-                            if (!m_renderingCache.TryGetValue(node, out imageWithMaskInfo))
+                            lock (m_renderingCache)
+                            {
+                                maskInfoCached = m_renderingCache.TryGetValue(node, out imageWithMaskInfo)
+                                    && m_renderingCache.TryGetValue(imageWithMaskInfo, out cachedMaskInfo);
+                            }
+                            if (!maskInfoCached)
                             {
                                 // The display item holds the image first and the mask second; both
                                 // are scaled with the same page matrix m.
@@ -385,15 +414,21 @@ namespace Mivoza.Pdf.Rendering
 
                             // retrieve scaled, prepare and pass to rendering engine
 
-                            object[] info_ = (object[])m_renderingCache[imageWithMaskInfo];
-                            m1 = (PdfMatrix)info_[0];
-                            m2 = (PdfMatrix)info_[1];
-                            tempObject = info_[2];
+                            if (maskInfoCached)
+                            {
+                                object[] info_ = (object[])cachedMaskInfo;
+                                m1 = (PdfMatrix)info_[0];
+                                m2 = (PdfMatrix)info_[1];
+                                tempObject = info_[2];
+                            }
 
                             if (m_enableRenderingCache == false)
                             {
                                 // clear rendering cache on each render
-                                m_renderingCache.Clear();
+                                lock (m_renderingCache)
+                                {
+                                    m_renderingCache.Clear();
+                                }
                             }
 
                             m_renderer.PrepareImage((GraphicImage)imageWithMaskInfo);
@@ -411,9 +446,16 @@ namespace Mivoza.Pdf.Rendering
                         }
 
                         object imageMaskInfo = null;
+                        object cachedImageMaskMatrix = null;
+                        bool imageMaskCached;
                         lock (node)
                         {
-                            if (!m_renderingCache.TryGetValue(node, out imageMaskInfo))
+                            lock (m_renderingCache)
+                            {
+                                imageMaskCached = m_renderingCache.TryGetValue(node, out imageMaskInfo)
+                                    && m_renderingCache.TryGetValue(imageMaskInfo, out cachedImageMaskMatrix);
+                            }
+                            if (!imageMaskCached)
                             {
                                 // compute object transformation
                                 m1 = new PdfMatrix(m);
@@ -429,12 +471,16 @@ namespace Mivoza.Pdf.Rendering
                             }
 
                             // retrieve scaled, prepare and pass to rendering engine
-                            m1 = (PdfMatrix)m_renderingCache[imageMaskInfo];
+                            if (imageMaskCached)
+                                m1 = (PdfMatrix)cachedImageMaskMatrix;
 
                             if (m_enableRenderingCache == false)
                             {
                                 // clear rendering cache on each render
-                                m_renderingCache.Clear();
+                                lock (m_renderingCache)
+                                {
+                                    m_renderingCache.Clear();
+                                }
                             }
                         }
 
