@@ -79,16 +79,16 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override void Clear(int color)
         {
-            // Byte 0 of each pixel takes bits 16 to 23 of the colour and byte 2 takes bits 0 to 7;
+            // Byte 0 of each pixel takes bits 0 to 7 of the colour and byte 2 takes bits 16 to 23;
             // the top byte is dropped.
             byte r = (byte)((color >> 16) & 0xff);
             byte g = (byte)((color >> 8) & 0xff);
             byte b = (byte)(color & 0xff);
             for (int i = 0; i < buffer.Length; i = i + 3)
             {
-                buffer[i] = r;
+                buffer[i] = b;
                 buffer[i + 1] = g;
-                buffer[i + 2] = b;
+                buffer[i + 2] = r;
             }
         }
 
