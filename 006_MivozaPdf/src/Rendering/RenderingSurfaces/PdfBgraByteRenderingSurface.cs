@@ -83,10 +83,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
    byte g = (byte)( ( color >> 8 ) & 0xff ) ;
    byte b = (byte)( ( color >> 0 ) & 0xff ) ;
    for ( int i = 0 ; i < this . bitmap . Length ; i += 4 ) {
-    this . bitmap [ i ] = a ;
-    this . bitmap [ i + 1 ] = r ;
-    this . bitmap [ i + 2 ] = g ;
-    this . bitmap [ i + 3 ] = b ;
+    this . bitmap [ i ] = b ;
+    this . bitmap [ i + 1 ] = g ;
+    this . bitmap [ i + 2 ] = r ;
+    this . bitmap [ i + 3 ] = a ;
    }
   }
   /// <summary>

@@ -90,8 +90,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   /// <param name="color">The color.</param>
   [ EditorBrowsableAttribute ( EditorBrowsableState.Never ) ]
   public override void Clear ( int color ) {
+   // The ARGB colour is byte-reversed into the packed blue, green, red, alpha order.
+   int pixel = ( ( color & 0xff ) << 24 ) | ( ( color & 0xff00 ) << 8 ) | ( ( color >> 8 ) & 0xff00 ) | ( ( color >> 24 ) & 0xff ) ;
    for ( int i = 0 ; i < this . bitmap . Length ; i ++ ) {
-    this . bitmap [ i ] = color ;
+    this . bitmap [ i ] = pixel ;
    }
   }
   /// <summary>
