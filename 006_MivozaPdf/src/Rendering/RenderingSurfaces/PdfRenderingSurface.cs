@@ -417,7 +417,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             for (int i = 0; i < rowCount; i++)
             {
                 // The last argument counts bytes, four per int pixel.
-                Buffer.BlockCopy(source, i * rowLength, target, (i + offsetY) * targetWidth + offsetX, rowLength * 4);
+                Buffer.BlockCopy(source, i * rowLength * 4, target, ((i + offsetY) * targetWidth + offsetX) * 4, rowLength * 4);
             }
         }
 
