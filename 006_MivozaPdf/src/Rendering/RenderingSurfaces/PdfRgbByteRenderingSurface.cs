@@ -77,9 +77,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
                 {
                     for (int i = 0; i < width; i++)
                     {
-                        // This offset adds x and y directly rather than subtracting the bounds
-                        // origin as the other surfaces do.
-                        bufferCoor = (((j + y) * this.width + (i + x)) * 3);
+                        // This offset subtracts the bounds origin as the other surfaces do.
+                        bufferCoor = (((j + y - Bounds.Y1) * this.width + (i + x - Bounds.X1)) * 3);
                         coor = (j * width + i) * 4;
 
                         surface.Bitmap[coor] = buffer[bufferCoor];
