@@ -85,18 +85,18 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override void Clear(int color)
         {
-            // Byte 0 of each pixel takes the top byte of the colour, so an ARGB colour lands in
-            // the first four bytes as alpha, red, green, blue.
+            // The top byte of an ARGB colour is alpha; each pixel stores the four bytes as red,
+            // green, blue, alpha.
             byte a = (byte)((color >> 24) & 0xff);
             byte r = (byte)((color >> 16) & 0xff);
             byte g = (byte)((color >> 8) & 0xff);
             byte b = (byte)(color & 0xff);
             for (int i = 0; i < buffer.Length; i = i + 4)
             {
-                buffer[i] = a;
-                buffer[i + 1] = r;
-                buffer[i + 2] = g;
-                buffer[i + 3] = b;
+                buffer[i] = r;
+                buffer[i + 1] = g;
+                buffer[i + 2] = b;
+                buffer[i + 3] = a;
             }
         }
 

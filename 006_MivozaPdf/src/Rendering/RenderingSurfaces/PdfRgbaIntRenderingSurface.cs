@@ -100,10 +100,11 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override void Clear(int color)
         {
+            // The ARGB colour's red and blue trade places, so red becomes pixel byte 0 on reads.
+            int pixel = (color & ~0xff00ff) | ((color >> 16) & 0xff) | ((color & 0xff) << 16);
             for (int i = 0; i < buffer.Length; i++)
             {
-                // The colour is stored as is, so its low byte becomes pixel byte 0 on reads.
-                buffer[i] = color;
+                buffer[i] = pixel;
             }
         }
 
