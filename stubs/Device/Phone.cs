@@ -45,8 +45,8 @@ namespace TorleMex.Device
             AndroidHost.AppAssembly = app;
             // Each launch is a new run of the app, as in a new process: its Setup is built again.
             MvvmCross.Droid.Platform.MvxAndroidSetup.Reset();
-            AndroidHost.LaunchMainLauncher(app);
-            var first = AndroidHost.Invoke(() => Print());
+            // Printed in the same UI step as the launch, before the first screen's queued start of the next one runs.
+            var first = AndroidHost.Invoke(() => { AndroidHost.LaunchMainLauncher(app); return Print(); });
             AndroidHost.WaitForIdle();
             return first + "\n" + Screen();
         }
