@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 // Below 64 a cubic-style polynomial stands in for the square root, and from 64
                 // upward sqrt(255 * backdrop) is used; at 64 the square root is about 127.
                 if (backdrop < 64)
-                    t = InsertClient(InsertClient((backdrop << 4) - 12, backdrop) + 4, backdrop);
+                    t = InsertClient(InsertClient((backdrop << 4) - 12 * 255, backdrop) + 4 * 255, backdrop);
                 else
                     t = (int)Math.Sqrt(255 * backdrop);
                 return backdrop + InsertClient((source << 1) - 255, t - backdrop);
