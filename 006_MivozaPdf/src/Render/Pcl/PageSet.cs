@@ -787,13 +787,13 @@ namespace Mivoza.Pdf.Render.Pcl
 				int convertedBackdrop = backdropAlpha != 0 ? 0xFF00 / backdropAlpha : 0;
 
 				// Adjust pixel value! Pixels are pre multiplied with ALPHA-channels 
-				int sourceRed = (nameCollection[activePath + 2]*convertedSource) >> 8;
+				int sourceRed = (nameCollection[activePath]*convertedSource) >> 8;
 				int sourceGreen = (nameCollection[activePath + 1]*convertedSource) >> 8;
-				int sourceBlue = (nameCollection[activePath]*convertedSource) >> 8;
+				int sourceBlue = (nameCollection[activePath + 2]*convertedSource) >> 8;
 
-				int backdropRed = (rootOutput[arrayDest + 2]*convertedBackdrop) >> 8;
+				int backdropRed = (rootOutput[arrayDest]*convertedBackdrop) >> 8;
 				int backdropGreen = (rootOutput[arrayDest + 1]*convertedBackdrop) >> 8;
-				int backdropBlue = (rootOutput[arrayDest]*convertedBackdrop) >> 8;
+				int backdropBlue = (rootOutput[arrayDest + 2]*convertedBackdrop) >> 8;
 
 				#region Color Blend modes
 
@@ -819,7 +819,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 				rootOutput[arrayDest + 2] = (byte) ((ClientHelper.InsertClient(255 - sourceAlpha, rootOutput[arrayDest + 2]) +
 										(ClientHelper.InsertClient(255 - backdropAlpha, nameCollection[activePath + 2])) +
-										(ClientHelper.InsertClient(convergeAlpha, tempRed))));
+										(ClientHelper.InsertClient(convergeAlpha, tempBlue))));
 
 				rootOutput[arrayDest + 1] = (byte) ((ClientHelper.InsertClient(255 - sourceAlpha, rootOutput[arrayDest + 1]) +
 										(ClientHelper.InsertClient(255 - backdropAlpha, nameCollection[activePath + 1])) +
@@ -827,7 +827,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 				rootOutput[arrayDest] = (byte) ((ClientHelper.InsertClient(255 - sourceAlpha, rootOutput[arrayDest]) +
 									(ClientHelper.InsertClient(255 - backdropAlpha, nameCollection[activePath])) +
-									(ClientHelper.InsertClient(convergeAlpha, tempBlue))));
+									(ClientHelper.InsertClient(convergeAlpha, tempRed))));
 
 				// The union alpha is written last, because each colour line above still reads the
 				// old backdrop alpha through backdropAlpha, which was captured earlier.
