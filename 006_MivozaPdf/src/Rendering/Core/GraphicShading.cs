@@ -607,7 +607,9 @@ namespace Mivoza.Pdf.Rendering.Core
                 {
                     case 0:
                         {
+                            DirectoryType unused = triangle[0];
                             triangle[0] = triangle[3];
+                            triangle[3] = unused;
 
                             var flags = reader.ReadBits(parameters.lastUri);
 
@@ -635,9 +637,11 @@ namespace Mivoza.Pdf.Rendering.Core
                     // vertices.
                     case 1:
                         {
+                            DirectoryType unused = triangle[0];
                             triangle[0] = triangle[1];
                             triangle[1] = triangle[2];
                             triangle[2] = triangle[3];
+                            triangle[3] = unused;
 
                             GraphicShading.AddTriangle(shading, triangle[0], triangle[1], triangle[2]);
                         }
@@ -647,8 +651,10 @@ namespace Mivoza.Pdf.Rendering.Core
                     // between its first and third vertices.
                     case 2:
                         {
+                            DirectoryType unused = triangle[1];
                             triangle[1] = triangle[2];
                             triangle[2] = triangle[3];
+                            triangle[3] = unused;
 
                             GraphicShading.AddTriangle(shading, triangle[0], triangle[1], triangle[2]);
                         }
