@@ -1,5 +1,6 @@
 using Mivoza.Pdf;
 using Mivoza.Pdf.Content;
+using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Rendering.Core.PixelProviders;
 
 namespace Mivoza.Pdf.Render.Pcl
@@ -50,6 +51,8 @@ namespace Mivoza.Pdf.Render.Pcl
 
         internal override void GetPixels(int x, int y, int w, byte[] output, int offset)
         {
+            // An Indexed sample is a palette index, so it is kept as read, not scaled to 0..255.
+            bool indexed = image.ColorSpace != null && image.ColorSpace.Type == PdfColorSpaceType.Indexed;
             if (image.BitsPerComponent == 1)
             {
                 // One extra byte is read because a run that starts partway into a byte can cross
@@ -76,7 +79,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     int x1 = 0;
                     for (int i = 0; i < w; i++)
                     {
-                        output[offset + 2 * i] = (byte)(((pixels[x1] >> (7 - (x % 8))) & (byte)0x01) * 255);
+                        output[offset + 2 * i] = (byte)(((pixels[x1] >> (7 - (x % 8))) & (byte)0x01) * (indexed ? 1 : 255));
                         output[offset + 2 * i + 1] = 255;
                         x++;
                         if (x % 8 == 0 && x != 0) x1++;
@@ -103,7 +106,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 {
                     for (int i = 0; i < w; i++)
                     {
-                        output[offset + 2 * i] = (byte)((pixels[(x % 4 + i) / 4] >> (2 * (3 - ((x + i) % 4))) & (byte)0x03) * 85);
+                        output[offset + 2 * i] = (byte)((pixels[(x % 4 + i) / 4] >> (2 * (3 - ((x + i) % 4))) & (byte)0x03) * (indexed ? 1 : 85));
                         output[offset + 2 * i + 1] = 255;
                     }
                 }
@@ -130,7 +133,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     for (int i = 0; i < w; i++)
                     {
                         output[offset + 2 * i] = (byte)(((pixels[(x % 2 + i) / 2] >> (4 * (1 - ((x + i) % 2)))) & (byte)0x0f));
-                        output[offset + 2 * i] = (byte)(output[offset + 2 * i] + (output[offset + 2 * i] << 4));
+                        if (!indexed) output[offset + 2 * i] = (byte)(output[offset + 2 * i] + (output[offset + 2 * i] << 4));
                         output[offset + 2 * i + 1] = 255;
                     }
                 }
