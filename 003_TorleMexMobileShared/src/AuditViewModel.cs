@@ -167,7 +167,8 @@ namespace TorleMex.Mobile.Shared
             else
             {
                 _activityStartYear =_audit.AssesmentStartDate.Value.Year;
-                _selectedMonth = Months[_audit.AssesmentStartDate.Value.AddMonths(-1).Month - 1];
+                _selectedMonthNumber = _audit.AssesmentStartDate.Value.Month;
+                _selectedMonth = Months[_selectedMonthNumber - 1];
                 // Years only holds this year and the two before it. A stored start year outside
                 // that range is added so the picker can still show it.
                 if (_years.Contains(_activityStartYear) == false)

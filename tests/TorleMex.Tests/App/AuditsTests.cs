@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using TorleMex.Tests.Pdf;
@@ -55,7 +56,13 @@ namespace TorleMex.Tests.App
             using (var app = new AppSession())
             {
                 AddAudit(app);
-                app.Do("pick list_view 0", "tap showAuditDetail");
+                // A new draft's quarter starts four months back; reopened, it keeps that month and,
+                // on a period of Month, that month's start.
+                var start = DateTime.Now.AddMonths(-4);
+                var month = "MvxSpinner #months \"" + start.ToString("MMM", CultureInfo.InvariantCulture) + "\"";
+                Assert.Contains(month, app.Do("pick list_view 0", "tap showAuditDetail"));
+                Assert.Contains(month, app.Do("back", "pick list_view 0", "tap showAuditDetail"));
+                app.Do("pick reportPeriods Month");
                 AnswerAll(app);
                 var list = CompleteAndSign(app);
                 Assert.Contains("== LocationAuditsView", list);
@@ -71,6 +78,8 @@ namespace TorleMex.Tests.App
                     var audit = app.Store.Facility(Harbor).Audits.Single(a => a.AuditDetail.Notes == "Overall good.");
                     Assert.Equal("Dana Cruz", audit.AuditDetail.FacilityAuditContact);
                     Assert.Equal("Northline Services", audit.Partners.Single(p => p.Id == audit.AuditDetail.ServicePartnerId).Name);
+                    Assert.Equal(new DateTime(start.Year, start.Month, 1), audit.AssesmentStartDate);
+                    Assert.Equal(new DateTime(start.Year, start.Month, 1).AddMonths(1).AddSeconds(-1), audit.AssesmentEndDate);
                     Assert.StartsWith("[{", audit.AuditDetail.ClientSignature);
                     Assert.StartsWith("[{", audit.AuditDetail.AuditorSignature);
                     var answers = audit.QuestionGroups.SelectMany(g => g.Questions).Select(q => q.Answer.RawValue).ToList();
