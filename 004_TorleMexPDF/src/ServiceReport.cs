@@ -358,12 +358,11 @@ namespace TorleMex.PDF
                 DateTime maxTime = eventTimes.Max(t => t.EndTime);
 
                 page.Graphics.DrawString(minTime.ToString(format), fontBold, brush, 495, startCurrentLine);
-                startCurrentLine += 10;
-                page.Graphics.DrawString(maxTime.ToString(format), fontBold, brush, 495, startCurrentLine);
+                page.Graphics.DrawString(maxTime.ToString(format), fontBold, brush, 495, startCurrentLine + 10);
 
             }
 
-            startCurrentLine += 10;
+            startCurrentLine += 20;
 
             // The status is drawn whether or not any event times exist.
             page.Graphics.DrawString(status, fontBold, brush, 495, startCurrentLine);

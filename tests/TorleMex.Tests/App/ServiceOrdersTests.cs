@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 namespace TorleMex.Tests.App
@@ -17,7 +18,8 @@ namespace TorleMex.Tests.App
         [Fact]
         public void ACompletedOrderShowsItsDetailAndItsServiceReport()
         {
-            using (var app = new AppSession())
+            // SO-1001-119 has no event times: its report leaves Time In and Time Out empty, Status on its own row.
+            using (var app = new AppSession(seed: s => s.Facility(AuditsTests.Harbor).ServiceRequestDetails.Single(d => d.Number == "SO-1001-119").EventTimes.Clear()))
             {
                 OpenLogbook(app);
                 var orders = app.Do("tap showLocationOrders");
@@ -35,6 +37,9 @@ namespace TorleMex.Tests.App
                 Assert.Contains("400 Harbor Way", report.Text);
                 Assert.Contains("91234-12 RodentGuard Blocks 4.0 oz", report.Text);
                 Assert.Contains("Gap under dock door 3", report.Text);
+
+                var untimed = ShownPdf.Read(app.Do("back", "pick list_view SO-1001-119", "tap showOrderDetail", "tap showPdf"), "Service.pdf");
+                Assert.Contains("Time In: Time Out: Status: Complete", untimed.Text);
             }
         }
 
