@@ -167,7 +167,7 @@ namespace TorleMex.PDF
             page.Graphics.DrawString(location.StreetAddress1, this.fontBold, this.brush, 450, 15);
             page.Graphics.DrawString(location.City + ", " + location.State + "  " + location.Zip, this.fontBold, this.brush, 450, 25);
             page.Graphics.DrawLine(this.blackPen, 5, 50, 580, 50);
-            page.Graphics.DrawImage(this.TorleMexLogo, 660, 570, 132, 20);
+            page.Graphics.DrawImage(this.TorleMexLogo, 468, 760, 132, 20);
         }
 
         public void DrawReportColumnHeaders(ref PdfPage page, ref PdfFixedDocument doc, ref int currentLine)

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using TorleMex.Tests.Pdf;
 using Xunit;
 
 namespace TorleMex.Tests.App
@@ -68,6 +69,8 @@ namespace TorleMex.Tests.App
                 // No sightings chart, and ILT-1's two finds of the period summed.
                 Assert.Contains("No Pest Sightings: Insect", assessment.Text);
                 Assert.Contains("ILT-1 11 0 0 1", assessment.Text);
+                // The logo on the page, in the footer row the usage report and the others use.
+                Assert.Contains("<image top=\"760\" left=\"468\" width=\"132\" height=\"20\"", PdfTools.Poppler("pdftohtml", "-xml", "-stdout", "-zoom", "1", "-f", "1", "-l", "1", assessment.File));
             }
         }
     }
