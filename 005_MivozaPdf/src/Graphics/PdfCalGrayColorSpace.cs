@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.Graphics
 			// Linear XYZ to linear RGB matrix; these values hold linear RGB, not XYZ, despite the
 			// array name.
 			XYZ[0] = 3.241 * X - 1.5374 * Y - 0.4986 * Z;
-			XYZ[1] = -0.9692 * X + 1.876 * Y - 0.0416 * Z;
+			XYZ[1] = -0.9692 * X + 1.876 * Y + 0.0416 * Z;
 			XYZ[2] = 0.0556 * X - 0.204 * Y + 1.057 * Z;
 
 			for (int i = 0; i < 3; ++i)
@@ -223,7 +223,7 @@ namespace Mivoza.Pdf.Graphics
 			double[] XYZ = new double[3];
 
 			XYZ[0] = 3.241 * X - 1.5374 * Y - 0.4986 * Z;
-			XYZ[1] = -0.9692 * X + 1.876 * Y - 0.0416 * Z;
+			XYZ[1] = -0.9692 * X + 1.876 * Y + 0.0416 * Z;
 			XYZ[2] = 0.0556 * X - 0.204 * Y + 1.057 * Z;
 
 			for (int i = 0; i < 3; ++i)
