@@ -88,9 +88,8 @@ namespace Mivoza.Pdf.Graphics
 			}
 			set
 			{
-				// The bounds check reads the stored index, not the incoming value.
 				PdfIndexedColorSpace colorSpace = this.ColorSpace as PdfIndexedColorSpace;
-				if (this.colorIndex < 0 || this.colorIndex >= colorSpace.ColorCount)
+				if (value < 0 || value >= colorSpace.ColorCount)
 				{
 					throw new ArgumentOutOfRangeException("ColorIndex", "ColorIndex cannot be less than 0 or greater than number of colors defined in the colorspace.");
 
