@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Graphics
             previousUrl['.'] = new FileProvider('.', 0, new byte[] { 2, 1, 2, 1, 2, 1, 1 });
             previousUrl['+'] = new FileProvider('+', 0, new byte[] { 1, 1, 2, 1, 2, 1, 2 });
             previousUrl['A'] = new FileProvider('A', 0, new byte[] { 1, 1, 2, 2, 1, 2, 1 });
-            previousUrl['B'] = new FileProvider('B', 0, new byte[] { 1, 1, 1, 2, 1, 2, 2 });
+            previousUrl['B'] = new FileProvider('B', 0, new byte[] { 1, 2, 1, 2, 1, 1, 2 });
         }
     }
 }
