@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Graphics
             this.previousUrl['1'] = new Pdf1DBarcodeCodeInfo('1', 1, new byte[] { 1, 1, 1, 2, 1, 3, });
             this.previousUrl['2'] = new Pdf1DBarcodeCodeInfo('2', 2, new byte[] { 1, 1, 1, 3, 1, 2, });
             this.previousUrl['3'] = new Pdf1DBarcodeCodeInfo('3', 3, new byte[] { 1, 1, 1, 4, 1, 1, });
-            this.previousUrl['4'] = new Pdf1DBarcodeCodeInfo('4', 4, new byte[] { 1, 2, 1, 1, 1, 2, });
+            this.previousUrl['4'] = new Pdf1DBarcodeCodeInfo('4', 4, new byte[] { 1, 2, 1, 1, 1, 3, });
             this.previousUrl['5'] = new Pdf1DBarcodeCodeInfo('5', 5, new byte[] { 1, 2, 1, 2, 1, 2, });
             this.previousUrl['6'] = new Pdf1DBarcodeCodeInfo('6', 6, new byte[] { 1, 2, 1, 3, 1, 1, });
             this.previousUrl['7'] = new Pdf1DBarcodeCodeInfo('7', 7, new byte[] { 1, 1, 1, 1, 1, 4, });
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Graphics
             this.previousUrl['ÿ'] = new Pdf1DBarcodeCodeInfo('ÿ', 0, new byte[] { 1, 1, 1, 1, 4, 1, 1, });
             // Values 43 to 46 belong to the four shift symbols. Together with 0 to 42 they fill
             // the 0 to 46 range that the modulo 47 step can produce.
-            this.previousUrl['û'] = new Pdf1DBarcodeCodeInfo('û', 43, new byte[] { 1, 2, 1, 2, 2, 0, });
+            this.previousUrl['û'] = new Pdf1DBarcodeCodeInfo('û', 43, new byte[] { 1, 2, 1, 2, 2, 1, });
             this.previousUrl['ü'] = new Pdf1DBarcodeCodeInfo('ü', 44, new byte[] { 3, 1, 2, 1, 1, 1, });
             this.previousUrl['ý'] = new Pdf1DBarcodeCodeInfo('ý', 45, new byte[] { 3, 1, 1, 1, 2, 1, });
             this.previousUrl['þ'] = new Pdf1DBarcodeCodeInfo('þ', 46, new byte[] { 1, 2, 2, 2, 1, 1, });
