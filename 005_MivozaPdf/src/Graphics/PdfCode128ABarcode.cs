@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Graphics
         }
 
         /// <summary>
-        /// The base data constructor does not set isMixedBarcode, so it is set explicitly here.
+        /// The base data constructor sets isMixedBarcode, so it is cleared again here.
         /// </summary>
         public PdfCode128ABarcode(string data)
             : base(data)

@@ -42,10 +42,10 @@ namespace Mivoza.Pdf.Graphics
         }
 
         /// <summary>
-        /// Only sets Data; the quiet zones and isMixedBarcode are set only by the parameterless
-        /// constructor.
+        /// Initializes a new instance of the CODE-128 barcode with the given data.
         /// </summary>
         public PdfCode128Barcode(string data)
+            : this()
         {
             Data = data;
         }
@@ -210,6 +210,7 @@ namespace Mivoza.Pdf.Graphics
                     checkSum %= 103;
                     char checkSymbol = code128A.GetSymbolByValue(checkSum);
                     previousUrl[checkSymbol] = code128A.TestDrive[checkSymbol];
+                    lockCount = checkSymbol - checkSum;
                     return originalData;
                 }
                 else
@@ -226,6 +227,7 @@ namespace Mivoza.Pdf.Graphics
                     checkSum %= 103;
                     char checkSymbol = code128B.GetSymbolByValue(checkSum);
                     previousUrl[checkSymbol] = code128B.TestDrive[checkSymbol];
+                    lockCount = checkSymbol - checkSum;
                     return originalData;
                 }
             }
@@ -553,9 +555,8 @@ namespace Mivoza.Pdf.Graphics
         /// <returns>The unused symbol.</returns>
         private char GetUniqueSymbol(char symbol)
         {
-            // Each step adds 256 until a free key is found; this relies on the mapping returning
-            // null for missing keys.
-            while (previousUrl[symbol] != null)
+            // Each step adds 256 until a free key is found.
+            while (previousUrl.ContainsKey(symbol))
             {
                 symbol += (char)256;
             }
