@@ -102,9 +102,7 @@ namespace Mivoza.Pdf.Graphics
       /// <returns>Returns a character's width in barcode units.</returns>
       internal override double DeleteMenu(char symbol, double left, double top, double height, double unit)
       {
-         // The cast requires every postal character map entry to be a FontInfoArray; other types
-         // throw.
-         var fontInfo = (FontInfoArray)previousUrl[symbol];
+         var fontInfo = previousUrl[symbol];
 
          var offset = left;
 
