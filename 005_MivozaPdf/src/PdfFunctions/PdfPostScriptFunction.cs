@@ -355,7 +355,7 @@ namespace Mivoza.Pdf.PdfFunctions
 						stack.PushNumber(Math.Cos(first * 3.141592653589793 / 180));
 						break;
 					case "cvi":
-						stack.PushNumber(stack.Pop());
+						stack.PushNumber((int)stack.Pop());
 						break;
 					case "cvr":
 						stack.PushNumber(stack.Pop());
@@ -479,7 +479,7 @@ namespace Mivoza.Pdf.PdfFunctions
 						break;
 					case "round":
 						first = stack.Pop();
-						stack.PushNumber(Math.Round(first));
+						stack.PushNumber(Math.Floor(first + 0.5));
 						break;
 					case "sin":
 						first = stack.Pop();

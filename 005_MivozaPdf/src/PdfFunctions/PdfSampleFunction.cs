@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.PdfFunctions
         /// <summary>
         /// Creates sample function.
         /// </summary>
-        public PdfSampleFunction()
+        public PdfSampleFunction() : base(new PdfCosStream())
         {
             // Marks the dictionary as PDF function type 0 so readers treat it as a sampled
             // function.
