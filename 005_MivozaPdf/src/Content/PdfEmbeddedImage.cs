@@ -465,7 +465,7 @@ namespace Mivoza.Pdf.Content
 				{
 					TiffEncoder tiffEncoder = new TiffEncoder(m_width, m_height, imageStream);
 					tiffEncoder.BitsPerComponent = m_bitsPerComponent;
-					// TIFF photometric values are 2 for RGB, 0 for gray, 3 for palette and 5 for
+					// TIFF photometric values are 2 for RGB, 1 for gray, 3 for palette and 5 for
 					// CMYK. Any other color space is converted per pixel to 8-bit RGB.
 					switch (m_colorSpace.Type)
 					{
@@ -475,7 +475,7 @@ namespace Mivoza.Pdf.Content
 							break;
 						case PdfColorSpaceType.Gray:
 						case PdfColorSpaceType.CalGray:
-							tiffEncoder.PhotometricInterpretation = 0;
+							tiffEncoder.PhotometricInterpretation = 1;
 							break;
 						case PdfColorSpaceType.Indexed:
 							tiffEncoder.PhotometricInterpretation = 3;
@@ -525,7 +525,7 @@ namespace Mivoza.Pdf.Content
 						break;
 					case PdfColorSpaceType.Gray:
 					case PdfColorSpaceType.CalGray:
-						encoder.PhotometricInterpretation = 0;
+						encoder.PhotometricInterpretation = 1;
 						break;
 					case PdfColorSpaceType.Indexed:
 						encoder.PhotometricInterpretation = 3;
@@ -772,7 +772,7 @@ namespace Mivoza.Pdf.Content
 			// The first byte covers at most the bits from bitsOffset to its end. Here, the mask
 			// sets those bits, is inverted, and the AND clears them.
 			int cnt = Math.Min(count, 8 - bitsOffset);
-			int mask = (0xff >> bitsOffset);
+			int mask = (0xff >> (8 - cnt));
 			mask <<= 8 - bitsOffset - cnt;
 			mask = ~mask;
 			stm.Buffer[bytesOffset] = (b &= (byte)mask);

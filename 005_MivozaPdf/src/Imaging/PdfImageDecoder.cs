@@ -299,6 +299,11 @@ namespace Mivoza.Pdf.Imaging
 
                             if (decodeParms != null)
                             {
+                                if (input == inputOriginal)
+                                {
+                                    input = new PdfBlockStream();
+                                }
+
                                 temp = input;
                                 input = output;
                                 output = temp;
