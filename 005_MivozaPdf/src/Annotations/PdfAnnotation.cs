@@ -956,8 +956,8 @@ namespace Mivoza.Pdf.Annotations
                 // from 0 to 50 and a width of 100 give scaleX 2.
                 double scaleX = rectArray[2] == rectArray[0] ? 0 : width / (rectArray[2] - rectArray[0]);
                 double scaleY = rectArray[3] == rectArray[1] ? 0 : height / (rectArray[3] - rectArray[1]);
-                double translateX = offsetX - rectArray[0];
-                double translateY = offsetY - rectArray[1];
+                double translateX = offsetX - scaleX * rectArray[0];
+                double translateY = offsetY - scaleY * rectArray[1];
 
                 // Drawing is appended after the existing layer content.
                 contentStream.Seek(0, System.IO.SeekOrigin.End);

@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.Forms
 			}
 			set
 			{
-				if (exportValue == null || exportValue.Length == 0)
+				if (value == null || value.Length == 0)
 				{
 					throw new ArgumentException("ExportValue cannot be null or an empty string for a check widget.");
 				}

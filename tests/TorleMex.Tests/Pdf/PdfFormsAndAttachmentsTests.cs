@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using Mivoza.Pdf;
@@ -52,6 +54,65 @@ namespace TorleMex.Tests.Pdf
             Assert.Equal("Threshold export", reopened.FileAttachments[0].Description);
             Assert.Equal("text/csv", reopened.FileAttachments[0].MimeType);
             Assert.Equal(data, reopened.FileAttachments[0].Payload);
+        }
+
+        [Fact]
+        public void FlattenedAppearanceFillsItsRectAndCheckWidgetTakesOnlyARealExportValue()
+        {
+            // The appearance box (10, 10)-(60, 60) is half the size of the Rect (50, 50)-(150, 150).
+            string form = "1 0 0 rg 10 10 50 50 re f";
+            PdfFixedDocument document = new PdfFixedDocument(new MemoryStream(OnePage(
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 200 200] /Contents [4 0 R] /Annots [5 0 R] >>",
+                "<< /Length 0 >>\nstream\n\nendstream",
+                "<< /Type /Annot /Subtype /Square /Rect [50 50 150 150] /AP << /N 6 0 R >> >>",
+                "<< /Type /XObject /Subtype /Form /BBox [10 10 60 60] /Length " + form.Length + " >>\nstream\n" + form + "\nendstream")));
+            document.Pages[0].Annotations[0].Flatten();
+            Func<int, int, byte[]> rgb = Rendered(PdfTools.WriteFile(PdfTools.Save(document)));
+            PdfCheckWidget widget = new PdfCheckWidget();
+
+            Assert.Throws<ArgumentException>(() => widget.ExportValue = null);
+            Assert.Throws<ArgumentException>(() => widget.ExportValue = "");
+            widget.ExportValue = "B";
+            Assert.Equal("B", widget.ExportValue);
+            Assert.Equal(new byte[] { 255, 0, 0 }, rgb(52, 52));
+            Assert.Equal(new byte[] { 255, 0, 0 }, rgb(52, 147));
+            Assert.Equal(new byte[] { 255, 0, 0 }, rgb(147, 147));
+            Assert.Equal(new byte[] { 255, 255, 255 }, rgb(45, 100));
+        }
+
+        /// <summary>
+        /// A one-page PDF: a catalog, a page tree and the given objects, numbered from 3, the first
+        /// being the page.
+        /// </summary>
+        private static byte[] OnePage(params string[] pageObjects)
+        {
+            StringBuilder pdf = new StringBuilder("%PDF-1.4\n");
+            List<string> objects = new List<string> { "<< /Type /Catalog /Pages 2 0 R >>", "<< /Type /Pages /Kids [3 0 R] /Count 1 >>" };
+            objects.AddRange(pageObjects);
+            StringBuilder xref = new StringBuilder("xref\n0 " + (objects.Count + 1) + "\n0000000000 65535 f \n");
+            for (int i = 0; i < objects.Count; i++)
+            {
+                xref.Append(pdf.Length.ToString("D10") + " 00000 n \n");
+                pdf.Append((i + 1) + " 0 obj\n" + objects[i] + "\nendobj\n");
+            }
+            int start = pdf.Length;
+            pdf.Append(xref).Append("trailer\n<< /Size " + (objects.Count + 1) + " /Root 1 0 R >>\nstartxref\n" + start + "\n%%EOF\n");
+            return Encoding.ASCII.GetBytes(pdf.ToString());
+        }
+
+        /// <summary>
+        /// The colours of the first page at (x, y) points from its top left, rendered by poppler at 72 dpi.
+        /// </summary>
+        private static Func<int, int, byte[]> Rendered(string pdf)
+        {
+            string root = Path.Combine(Path.GetTempPath(), "pdf-rest-" + Guid.NewGuid().ToString("N"));
+            PdfTools.Poppler("pdftoppm", "-r", "72", "-singlefile", pdf, root);
+            byte[] ppm = File.ReadAllBytes(root + ".ppm");
+            File.Delete(root + ".ppm");
+            string[] header = Encoding.ASCII.GetString(ppm, 0, 20).Split(new[] { ' ', '\n' }, 4);
+            int width = int.Parse(header[1]);
+            int start = ppm.Length - width * int.Parse(header[2]) * 3;
+            return (x, y) => new[] { ppm[start + (y * width + x) * 3], ppm[start + (y * width + x) * 3 + 1], ppm[start + (y * width + x) * 3 + 2] };
         }
     }
 }
