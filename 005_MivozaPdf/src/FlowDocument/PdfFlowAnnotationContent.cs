@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.FlowDocument
             _section = 0;
         }
 
-        internal override int TestProcess(double top, double left, double width, double height, PdfVisualRectangle[] p, ref double contentHeight)
+        internal override int TestProcess(double left, double top, double width, double height, PdfVisualRectangle[] p, ref double contentHeight)
         {
             PdfPoint pc = new PdfPoint();
             PdfSize sc = new PdfSize();

@@ -577,7 +577,7 @@ namespace Mivoza.Pdf.FlowDocument
             if (_headerRows != null && _headerRows.Rows.Count > 0)
             {
                 _headerRows.ClearEditor(graphics, columnLeft, columnTop, columnWidth, columnHeight, beginningY, sizeAndCutExtents);
-                headerRowsHeight = _headerRows.UnregisterReference(columnHeight);
+                headerRowsHeight = _headerRows.UnregisterReference(columnWidth);
                 headerRowsHeight -= _headerRows.OuterMargins.Top + _headerRows.OuterMargins.Bottom;
                 headerRowsHeight -= _headerRows.InnerMargins.Top + _headerRows.InnerMargins.Bottom;
             }
@@ -675,6 +675,7 @@ namespace Mivoza.Pdf.FlowDocument
                             if (m - i > 1 || k - n > 1)
                             {
                                 // check if no other span cell is included.
+                                nextCellBlocked = false;
                                 for (int p = i; p < m && !nextCellBlocked; p++)
                                 {
                                     for (int q = n; q < k && !nextCellBlocked; q++)
