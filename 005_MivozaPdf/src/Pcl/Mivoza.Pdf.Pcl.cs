@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Pcl
             else if (op == PdfContentStreamOperatorType.BeginText)
             {
                 insideText = true;
-                graphicsState.Tm = new PdfMatrix(graphicsState.CTM);
+                graphicsState.Tm = new PdfMatrix();
             }
             else if (op == PdfContentStreamOperatorType.EndText)
             {
