@@ -355,8 +355,8 @@ namespace Mivoza.Pdf.Pcl
 
 						if (_bitsPerComponent == 16)
 						{
-							int completeWord = packedBuffer[i * (c + 1) * 16 / 8 + c * 16 / 8] + packedBuffer[i * (c + 1) * 16 / 8 + c * 16 / 8 + 1];
-							alpha = (byte)(completeWord / 2);
+							int completeWord = (packedBuffer[i * (c + 1) * 16 / 8 + c * 16 / 8] << 8) + packedBuffer[i * (c + 1) * 16 / 8 + c * 16 / 8 + 1];
+							alpha = (byte)(completeWord >> 8);
 						}
 
 						theLCD.WriteByte(alpha);
