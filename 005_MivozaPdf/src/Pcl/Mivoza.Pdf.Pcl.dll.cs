@@ -631,7 +631,7 @@ namespace Mivoza.Pdf.Pcl {
 						k = ReadBit ();
 						if (k == -1) { return false; }
 						if (k != 0) {
-							block[z] += (1 << scan.rootOutput);
+							block[z] += (block[z] > 0 ? 1 : -1) << scan.rootOutput;
 						}
 					}
 				}
@@ -650,7 +650,7 @@ namespace Mivoza.Pdf.Pcl {
 							k = ReadBit ();
 							if (k == -1) { return false; }
 							if (k != 0) {
-								block[z] += 1 << scan.rootOutput;
+								block[z] += (block[z] > 0 ? 1 : -1) << scan.rootOutput;
 							}
 						}
 					}
@@ -672,7 +672,7 @@ namespace Mivoza.Pdf.Pcl {
 							k = ReadBit ();
 							if (k == -1) { return false; }
 							if (k != 0) {
-								block[z] += 1 << scan.rootOutput;
+								block[z] += (block[z] > 0 ? 1 : -1) << scan.rootOutput;
 							}
 						}
 					}
@@ -692,7 +692,7 @@ namespace Mivoza.Pdf.Pcl {
 						while (block[z] != 0) {
 							k = ReadBit ();
 							if (k == -1) { return false; }
-							if (k != 0) { block[z] += 1 << scan.rootOutput; }
+							if (k != 0) { block[z] += (block[z] > 0 ? 1 : -1) << scan.rootOutput; }
 							z = zigZag[a++];
 						}
 						l++;
