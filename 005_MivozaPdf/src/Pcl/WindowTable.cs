@@ -27,10 +27,10 @@ namespace Mivoza.Pdf.Pcl
             int[] widths = ReadWidths(reader, (long)header.extentTable, (byte)header.firstChar, (byte)header.lastChar);
             TextFileInfo info = new TextFileInfo();
             info.ViewConnection = fontName;
-            info.EnableEmulator = (header.pitchAndFamily & 1) != 1 && header.averageWidth != header.maxWidth ? false : true;
+            info.EnableEmulator = (header.pitchAndFamily & 1) == 1 && header.averageWidth != header.maxWidth ? false : true;
             info.RegisterConnection = header.ascent;
             info.RemoveMethod = metrics.capHeight;
-            info.RemoveComponent = metrics.lowerCaseDescent;
+            info.RemoveComponent = -metrics.lowerCaseDescent;
             info.CloseStub = new double[]
             {
                 info.EnableEmulator ? -20 : -100,
