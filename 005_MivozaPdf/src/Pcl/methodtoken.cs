@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Pcl
             MemoryStream stream = new MemoryStream();
             for (int i = 0; i < data.Length; i++)
             {
-                if (data[i] < 127)
+                if (data[i] < 128)
                 {
                     bool written = false;
                     if ((data[i] >= 0x30 && data[i] <= 0x39) &&
@@ -49,13 +49,13 @@ namespace Mivoza.Pdf.Pcl
                     }
                     if (!written)
                     {
-                        // Single values below 127 are written plus one.
+                        // Single values below 128 are written plus one.
                         stream.WriteByte((byte)(data[i] + 1));
                     }
                 }
                 else
                 {
-                    // Values of 127 and up are written as a shift codeword 235 followed by the
+                    // Values of 128 and up are written as a shift codeword 235 followed by the
                     // value minus 127.
                     stream.WriteByte((byte)235);
                     stream.WriteByte((byte)(data[i] - 128 + 1));
