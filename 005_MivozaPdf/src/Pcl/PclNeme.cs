@@ -246,8 +246,8 @@ namespace Mivoza.Pdf.Pcl
             {
                 // The " operator sets word and character spacing before moving to the next line
                 // and showing text.
-                gs.WordSpacing = doubleOperands[0];
-                gs.CharacterSpacing = doubleOperands[1];
+                gs.WordSpacing = doubleOperands[1];
+                gs.CharacterSpacing = doubleOperands[2];
 
                 HandleMoveStartNextTextLine(gs);
 
