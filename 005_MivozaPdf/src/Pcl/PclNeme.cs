@@ -329,7 +329,7 @@ namespace Mivoza.Pdf.Pcl
                     // 1000 of the font size.
                     if (xm != 0)
                     {
-                        gs.Tlm.Translate(-xm * gs.FontSize / 1000, 0);
+                        gs.Tlm.Translate(-xm * gs.FontSize / 1000 * gs.HorizontalScaling, 0);
                     }
                 }
             }
@@ -462,8 +462,7 @@ namespace Mivoza.Pdf.Pcl
             }
 
             // The advance moves Tlm, not Tm, so the next show operator starts after this text.
-            // Horizontal scaling is not applied to this advance.
-            state.Tlm.Translate(twx * fontScale, 0);
+            state.Tlm.Translate(twx * fontScale * state.HorizontalScaling, 0);
 
             if (options != null && options.NavigateClient != null)
             {
