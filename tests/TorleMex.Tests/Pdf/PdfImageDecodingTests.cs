@@ -56,6 +56,10 @@ namespace TorleMex.Tests.Pdf
             string prefix = Path.Combine(Path.GetTempPath(), "pdf-images-" + Guid.NewGuid().ToString("N"));
             PdfTools.Poppler("pdfimages", PdfTools.WriteFile(pdf), prefix);
             byte[] ppm = File.ReadAllBytes(prefix + "-00" + image + ".ppm");
+            foreach (string file in Directory.GetFiles(Path.GetTempPath(), Path.GetFileName(prefix) + "-*"))
+            {
+                File.Delete(file);
+            }
             return Enumerable.Range(0, pixels).Select(i => ppm[ppm.Length - (pixels - i) * 3]).ToArray();
         }
 
