@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Core.Encodings
 
             var c2 = '\0';
             // A name found in the table takes precedence over the numeric forms below.
-            if(s_codemapping.TryGetValue(charName, out c2))
+            if(activeValues.TryGetValue(charName, out c2))
             {
                 return c2;
             }
