@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Core.Encodings
                         if((name2 != null) && (name2.Value.Length > 1))
                         {
                             var c = (char)PdfAdobeGlyphList.LookupGlyphCode(name2.Value.Substring(1));
-                            table.ChangeToolbar(point, c.ToString());
+                            table.ChangeToolbar(point++, c.ToString());
                         }
                     }
                 }
