@@ -137,12 +137,12 @@ namespace Mivoza.Pdf.Core.Encodings
         }
         /// <summary>
         /// A name selects the encoding directly. A dictionary takes BaseEncoding, then applies
-        /// Differences on top of it. ViewDesigner.OpenDialog is used when neither a name nor a
+        /// Differences on top of it. A new ViewDesigner is used when neither a name nor a
         /// BaseEncoding is given.
         /// </summary>
         internal static PdfEncoding SelectConfig(PdfCosObject encoding)
         {
-            PdfEncoding table = ViewDesigner.OpenDialog;
+            PdfEncoding table = new ViewDesigner();
             var name = encoding as PdfCosName;
             if(name != null)
             {
