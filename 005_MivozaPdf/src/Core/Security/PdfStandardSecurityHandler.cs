@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Core.Security
       {
         this.encryptMetadata = value;
 
-        if (this.encryptMetadata && this.keySize == 40) //encrypt metadata require 128bit and more encryption
+        if (!this.encryptMetadata && this.keySize == 40) //unencrypted metadata require 128bit and more encryption
         {
           this.keySize = 128;
         }
