@@ -889,6 +889,7 @@ namespace Mivoza.Pdf.Core
                 objectNumber = info.ReplaceOptions(indexer, objectNumber);
             }
 
+            encryptDictionary = null;
             if (handler != null)
             {
                 encryptDictionary = handler.BatchBuildFile();
@@ -1084,6 +1085,7 @@ namespace Mivoza.Pdf.Core
                 writePdfHeader = false;
             }
 
+            encryptDictionary = null;
             if (handler != null)
             {
                 encryptDictionary = handler.BatchBuildFile();
