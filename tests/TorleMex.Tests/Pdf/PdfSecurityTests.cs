@@ -53,6 +53,26 @@ namespace TorleMex.Tests.Pdf
             Assert.Contains(Secret, PdfTools.PageText(new PdfFixedDocument(new MemoryStream(pdf), "owner-77"), 0));
         }
 
+        [Fact]
+        public void UnencryptedMetadataNeedsA128BitKeyAndASecondSaveWithoutHandlerIsPlain()
+        {
+            Assert.Equal(40, new PdfRc4SecurityHandler { KeySize = 40, EncryptMetadata = true }.KeySize);
+            PdfRc4SecurityHandler handler = new PdfRc4SecurityHandler { KeySize = 40, EncryptMetadata = false, UserPassword = "u" };
+            PdfFixedDocument document = Document();
+
+            string file = PdfTools.WriteFile(PdfTools.Save(document, handler));
+            MemoryStream begun = new MemoryStream();
+            document.BeginSave(begun);
+            document.EndSave();
+            PdfTools.Save(document, handler);
+            byte[] plain = PdfTools.Save(document);
+
+            Assert.Equal(128, handler.KeySize);
+            Assert.Contains(Secret, PdfTools.Normalize(PdfTools.Poppler("pdftotext", "-upw", "u", file, "-")));
+            Assert.Contains(Secret, PdfTools.PageText(new PdfFixedDocument(new MemoryStream(plain)), 0));
+            Assert.Contains(Secret, PdfTools.PageText(new PdfFixedDocument(new MemoryStream(begun.ToArray())), 0));
+        }
+
         private static PdfFixedDocument Document()
         {
             PdfFixedDocument document = new PdfFixedDocument();
