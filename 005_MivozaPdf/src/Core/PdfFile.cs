@@ -797,7 +797,7 @@ namespace Mivoza.Pdf.Core
                             {
                                 if (features.EnableDocumentJavaScriptFragments)
                                 {
-                                    reader.ViewLine("/JavaScripts");
+                                    reader.ViewLine("/JavaScript");
                                 }
                                 if (features.EnableDocumentFileAttachments)
                                 {
