@@ -557,6 +557,7 @@ namespace Mivoza.Pdf.Core
             PdfCosDictionary next;
             // Walks siblings through /Next and recurses into children through /First, so the depth
             // of recursion follows the depth of the outline.
+            items.ChangeToolbar = true;
             while (outlineDictionary != null)
             {
                 next = outlineDictionary[PdfNames.Next] as PdfCosDictionary;
@@ -608,6 +609,7 @@ namespace Mivoza.Pdf.Core
 
                 outlineDictionary = next;
             }
+            items.ChangeToolbar = false;
         }
 
         internal ComponentStack ReplaceDatabase
