@@ -1,6 +1,7 @@
 using System.IO;
 using System.Text;
 using Mivoza.Pdf;
+using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Graphics;
 using Xunit;
 
@@ -58,6 +59,27 @@ namespace TorleMex.Tests.Pdf
             PdfFixedDocument document = new PdfFixedDocument(new MemoryStream(pdf));
 
             Assert.Contains("Rows with PNG Up prediction", PdfTools.PageText(document, 0));
+        }
+
+        [Fact]
+        public void NamedJavaScriptOpensAgainAndMergedOutlineKeepsItsCount()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add();
+            PdfOutlineItem chapter = new PdfOutlineItem { Title = "A" };
+            document.Outline.Add(chapter);
+            chapter.Items.Add(new PdfOutlineItem { Title = "A.1" });
+            chapter.Items.Add(new PdfOutlineItem { Title = "A.2" });
+            chapter.Expanded = true;
+            document.JavaScriptBlocks.Add(new PdfJavaScriptBlock("app.alert('Audit');") { Name = "audit" });
+            byte[] pdf = PdfTools.Save(document);
+
+            PdfFixedDocument reopened = new PdfFixedDocument(new MemoryStream(pdf), new PdfDocumentFeatures { EnableDocumentJavaScriptFragments = true });
+            PdfFixedDocument merged = new PdfFixedDocument();
+            merged.AppendFile(new MemoryStream(pdf));
+
+            Assert.Equal("app.alert('Audit');", Assert.Single(reopened.JavaScriptBlocks).SourceCode);
+            Assert.Equal(2, ((PdfCosNumber)merged.Outline[0].CosDictionary["/Count"]).Value);
         }
 
         /// <summary>
