@@ -67,7 +67,7 @@ namespace TorleMex.Tests.Pdf
                 "<< /Type /Annot /Subtype /Square /Rect [50 50 150 150] /AP << /N 6 0 R >> >>",
                 "<< /Type /XObject /Subtype /Form /BBox [10 10 60 60] /Length " + form.Length + " >>\nstream\n" + form + "\nendstream")));
             document.Pages[0].Annotations[0].Flatten();
-            Func<int, int, byte[]> rgb = Rendered(PdfTools.WriteFile(PdfTools.Save(document)));
+            Func<int, int, byte[]> rgb = PdfTools.Rendered(PdfTools.WriteFile(PdfTools.Save(document)));
             PdfCheckWidget widget = new PdfCheckWidget();
 
             Assert.Throws<ArgumentException>(() => widget.ExportValue = null);
@@ -98,21 +98,6 @@ namespace TorleMex.Tests.Pdf
             int start = pdf.Length;
             pdf.Append(xref).Append("trailer\n<< /Size " + (objects.Count + 1) + " /Root 1 0 R >>\nstartxref\n" + start + "\n%%EOF\n");
             return Encoding.ASCII.GetBytes(pdf.ToString());
-        }
-
-        /// <summary>
-        /// The colours of the first page at (x, y) points from its top left, rendered by poppler at 72 dpi.
-        /// </summary>
-        private static Func<int, int, byte[]> Rendered(string pdf)
-        {
-            string root = Path.Combine(Path.GetTempPath(), "pdf-rest-" + Guid.NewGuid().ToString("N"));
-            PdfTools.Poppler("pdftoppm", "-r", "72", "-singlefile", pdf, root);
-            byte[] ppm = File.ReadAllBytes(root + ".ppm");
-            File.Delete(root + ".ppm");
-            string[] header = Encoding.ASCII.GetString(ppm, 0, 20).Split(new[] { ' ', '\n' }, 4);
-            int width = int.Parse(header[1]);
-            int start = ppm.Length - width * int.Parse(header[2]) * 3;
-            return (x, y) => new[] { ppm[start + (y * width + x) * 3], ppm[start + (y * width + x) * 3 + 1], ppm[start + (y * width + x) * 3 + 2] };
         }
     }
 }

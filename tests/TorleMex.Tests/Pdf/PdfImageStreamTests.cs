@@ -44,7 +44,7 @@ namespace TorleMex.Tests.Pdf
 
             Assert.Equal(new byte[] { 0xE7, 0xFF }, Bytes(images[1].ImageStream, 2));
             Assert.Equal(1, TiffTag(tiff.ToArray(), 262));
-            Assert.Equal(new byte[] { 200, 0, 0 }, RenderedRgb(file, 45, 45));
+            Assert.Equal(new byte[] { 200, 0, 0 }, PdfTools.Rendered(file)(45, 45));
         }
 
         /// <summary>
@@ -83,21 +83,6 @@ namespace TorleMex.Tests.Pdf
                 }
             }
             return -1;
-        }
-
-        /// <summary>
-        /// The colour of the first page at (x, y) points from its top left, rendered by poppler at 72 dpi.
-        /// </summary>
-        private static byte[] RenderedRgb(string pdf, int x, int y)
-        {
-            string root = Path.Combine(Path.GetTempPath(), "pdf-rest-" + Guid.NewGuid().ToString("N"));
-            PdfTools.Poppler("pdftoppm", "-r", "72", "-singlefile", pdf, root);
-            byte[] ppm = File.ReadAllBytes(root + ".ppm");
-            File.Delete(root + ".ppm");
-            string[] header = Encoding.ASCII.GetString(ppm, 0, 20).Split(new[] { ' ', '\n' }, 4);
-            int width = int.Parse(header[1]);
-            int at = ppm.Length - width * int.Parse(header[2]) * 3 + (y * width + x) * 3;
-            return new[] { ppm[at], ppm[at + 1], ppm[at + 2] };
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Text;
 using Mivoza.Pdf;
 using Mivoza.Pdf.Content;
 using Mivoza.Pdf.Core.Security;
@@ -9,7 +10,7 @@ namespace TorleMex.Tests.Pdf
 {
     /// <summary>
     /// Saving, reopening and checking PDF files for the library tests: the library's own reader,
-    /// and Debian's poppler-utils (pdftotext, pdffonts, pdfinfo) as an outside reader.
+    /// and Debian's poppler-utils (pdftotext, pdffonts, pdfinfo, pdftoppm) as an outside reader.
     /// </summary>
     internal static class PdfTools
     {
@@ -74,6 +75,21 @@ namespace TorleMex.Tests.Pdf
                 process.WaitForExit();
                 return (process.ExitCode, output.Result, errors.Trim());
             }
+        }
+
+        /// <summary>
+        /// The colours of the first page at (x, y) points from its top left, rendered by poppler at 72 dpi.
+        /// </summary>
+        internal static Func<int, int, byte[]> Rendered(string pdf)
+        {
+            string root = Path.Combine(Path.GetTempPath(), "pdf-rest-" + Guid.NewGuid().ToString("N"));
+            PdfTools.Poppler("pdftoppm", "-r", "72", "-singlefile", pdf, root);
+            byte[] ppm = File.ReadAllBytes(root + ".ppm");
+            File.Delete(root + ".ppm");
+            string[] header = Encoding.ASCII.GetString(ppm, 0, 20).Split(new[] { ' ', '\n' }, 4);
+            int width = int.Parse(header[1]);
+            int start = ppm.Length - width * int.Parse(header[2]) * 3;
+            return (x, y) => new[] { ppm[start + (y * width + x) * 3], ppm[start + (y * width + x) * 3 + 1], ppm[start + (y * width + x) * 3 + 2] };
         }
     }
 }
