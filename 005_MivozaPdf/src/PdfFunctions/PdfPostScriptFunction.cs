@@ -92,6 +92,7 @@ namespace Mivoza.Pdf.PdfFunctions
                     throw new ArgumentNullException("Stream", "Stream cannot be null.");
                 }
                 (this.ChangeToolbar as Core.Cos.PdfCosStream).Stream = value;
+                this.instructions = null;
 			}
 		}
 
@@ -117,6 +118,7 @@ namespace Mivoza.Pdf.PdfFunctions
 			double[] output = new double[outputCount];
 			double[] domain = this.Domain;
 			double[] range = this.Range;
+			ParseProgram();
 			for (int i = 0; i < inputCount; i++)
 			{
 				double value = (input[i] > domain[2 * i + 1]) ? domain[2 * i + 1] : ((input[i] >= domain[2 * i]) ? input[i] : domain[2 * i]);

@@ -1,5 +1,5 @@
 using System.Text;
-using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.PdfFunctions;
 using Xunit;
 
@@ -13,10 +13,7 @@ namespace TorleMex.Tests.Pdf
         [Fact]
         public void PostScriptAndSampleFunctionsCalculateTheirValues()
         {
-            PdfCosStream program = new PdfCosStream();
-            program["/FunctionType"] = new PdfCosNumber(4);
-            program.Stream = Encoding.ASCII.GetBytes("{ dup cvi exch 0.5 add round }");
-            PdfFunction postScript = PdfFunction.CreateFromCosFunction(program);
+            PdfFunction postScript = new PdfPostScriptFunction(Encoding.ASCII.GetBytes("{ dup cvi exch 0.5 add round }"));
             postScript.Domain = new double[] { 0, 10 };
             postScript.Range = new double[] { 0, 10, 0, 10 };
             PdfSampleFunction sample = new PdfSampleFunction(new[] { 2 }, 8, PdfFunctionInterpolationMode.Linear, null, null, new byte[] { 0, 255 });
@@ -26,6 +23,12 @@ namespace TorleMex.Tests.Pdf
             Assert.Equal(new double[] { 2, 3 }, postScript.Calculate(new double[] { 2.7 }));
             Assert.Equal(new double[] { 2, 3 }, postScript.Calculate(new double[] { 2 }));
             Assert.Equal(0.5, sample.Calculate(new double[] { 0.5 })[0], 3);
+
+            byte[] separationRgb = new byte[3];
+            byte[] cmykRgb = new byte[3];
+            new PdfSeparationColorSpace().ConvertToRgb(new double[] { 0.5 }, 0, separationRgb, 0);
+            new PdfCmykColorSpace().ConvertToRgb(new double[] { 0.5, 0.5, 0.5, 0.5 }, 0, cmykRgb, 0);
+            Assert.Equal(cmykRgb, separationRgb);
         }
     }
 }
