@@ -77,7 +77,7 @@ namespace com.dallanix.torlemex.logbook
 
 					// The Count check keeps Max off an empty list; a missing or empty period
 					// leaves its maximum at 0.
-					previousMaxValue = summary.PestCaughtDataPreviousPeriod.SelectMany (t => t.Values).Max ();
+					previousMaxValue = summary.PestCaughtDataPreviousPeriod.Select (t => t.Values.Sum ()).Max ();
 
                     foreach (var d in summary.PestCaughtDataPreviousPeriod)
 					{
@@ -96,7 +96,7 @@ namespace com.dallanix.torlemex.logbook
 
                 if (summary.PestCaughtData != null && summary.PestCaughtData.Count > 0) {
 
-					currentMaxValue = summary.PestCaughtData.SelectMany (t => t.Values).Max ();
+					currentMaxValue = summary.PestCaughtData.Select (t => t.Values.Sum ()).Max ();
 
                     foreach (var d in summary.PestCaughtData)
                     {
