@@ -111,6 +111,7 @@ namespace com.dallanix.torlemex.logbook
 		}
 
 		void Initialize() {
+			SetWillNotDraw(false);
 			}
 
 		

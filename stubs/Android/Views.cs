@@ -513,12 +513,18 @@ namespace Android.Views
         {
         }
 
+        /// <summary>Set for view groups: with no background, OnDraw is skipped until SetWillNotDraw(false).</summary>
+        internal bool willNotDraw;
+
+        public void SetWillNotDraw(bool willNotDraw) => this.willNotDraw = willNotDraw;
+
         /// <summary>Draws the background colour, then OnDraw (the widgets here draw nothing of their own).</summary>
         public virtual void Draw(Canvas canvas)
         {
             if (Background is ColorDrawable cd)
                 canvas.DrawColor(cd.Color);
-            OnDraw(canvas);
+            if (!willNotDraw || Background != null)
+                OnDraw(canvas);
             DispatchDraw(canvas);
         }
 
@@ -664,14 +670,17 @@ namespace Android.Views
 
         public ViewGroup(Context context) : base(context)
         {
+            willNotDraw = true;
         }
 
         public ViewGroup(Context context, IAttributeSet attrs) : base(context, attrs)
         {
+            willNotDraw = true;
         }
 
         public ViewGroup(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs)
         {
+            willNotDraw = true;
         }
 
         public class LayoutParams : Java.Lang.Object
