@@ -28,6 +28,8 @@ namespace com.dallanix.torlemex.logbook.Views
 	{
 		private ChartViewModel ChartViewModel => ViewModel as ChartViewModel;
 
+		private TChart _chart;
+
 		protected override void OnCreate(Bundle bundle)
 		{
 			base.OnCreate(bundle);
@@ -99,9 +101,9 @@ namespace com.dallanix.torlemex.logbook.Views
 
 			if (previousDeviceTypeSales.Count > 0)
 			{
-				// The axis top is taken from the largest single value, while each bar is the sum
-				// of its row's values, so a bar can be taller than this maximum.
-				previousMax = (previousDeviceTypeSales.SelectMany(t => t.Values).Max());
+				// The axis top is taken from the largest bar, each bar being the sum of its
+				// row's values.
+				previousMax = (previousDeviceTypeSales.Select(t => t.Values.Sum()).Max());
 				foreach (var z in previousDeviceTypeSales)
 				{
 					var gsum = z.Values.Sum();
@@ -121,7 +123,7 @@ namespace com.dallanix.torlemex.logbook.Views
 
 			if (currentDeviceTypeSales.Count > 0)
 			{
-				currentMax = (currentDeviceTypeSales.SelectMany(t => t.Values).Max());
+				currentMax = (currentDeviceTypeSales.Select(t => t.Values.Sum()).Max());
 				foreach (var z in currentDeviceTypeSales)
 				{
 					var gsum = z.Values.Sum();
@@ -160,12 +162,15 @@ namespace com.dallanix.torlemex.logbook.Views
 			series1.Marks.Font.Size = 25;
 			series2.Marks.Font.Size = 25;
 
+			if (_chart != null)
+				mainLayout.RemoveView(_chart);
+			_chart = chart;
 			mainLayout.AddView(chart, mainLayout.Width, mainLayout.Height);
 		}
 
 		/// <summary>
 		/// Start and BuildChart run each time the window regains focus, so every return to this
-		/// screen starts the view model again and adds another chart to the layout.
+		/// screen starts the view model again and replaces the chart in the layout.
 		/// </summary>
 		public override void OnWindowFocusChanged(bool hasFocus)
 		{
