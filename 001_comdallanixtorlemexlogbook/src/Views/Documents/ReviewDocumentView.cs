@@ -132,6 +132,7 @@ namespace com.dallanix.torlemex.logbook.Views.Documents
         }
         protected override void OnDestroy()
         {
+            (ViewModel as ReviewDocumentViewModel).SignatureBytesRequest -= SignatureRequest;
             (ViewModel as ReviewDocumentViewModel).Context = null;
             base.OnDestroy();
         }
