@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Globalization;
 using System.Linq;
 using Android.App;
 using Android.Content;
@@ -186,12 +187,12 @@ namespace com.dallanix.torlemex.logbook.Views
 					chart.Footer.Visible = false;
 					chart.SubFooter.Visible = false;
 					
-					// Maximum of the individual values across all months of the previous year, not
-					// of the monthly sums the bars show; 0 when there is no data.
+					// Maximum of the monthly sums the bars show for the previous year; 0 when there
+					// is no data.
 					var max1 = 0;
 					if (selectedPrevious.Count > 0)
 					{
-						max1 = selectedPrevious.SelectMany(t => t.Values).Max();
+						max1 = selectedPrevious.Select(t => t.Values.Sum()).Max();
 					}
 
 					//Series for previous year
@@ -219,7 +220,7 @@ namespace com.dallanix.torlemex.logbook.Views
 					var max2 = 0;
 					if (selectedCurrent.Count > 0)
 					{
-						max2 = selectedCurrent.SelectMany(t => t.Values).Max();
+						max2 = selectedCurrent.Select(t => t.Values.Sum()).Max();
 					}
 					foreach (var data in selectedCurrent)
 					{
@@ -322,9 +323,9 @@ namespace com.dallanix.torlemex.logbook.Views
 					return;
 				}
 				var month = months[e.Position];
-				// Parsed with the device's culture from the month label and year; the range ends
+				// Parsed exactly, in the culture that wrote the month label, with the year; the range ends
 				// one second before the next month, e.g. 1 March 00:00:00 to 31 March 23:59:59.
-				var startDate = DateTime.Parse($"{month}-1-{year} 00:00:00");
+				var startDate = DateTime.ParseExact($"{month}-1-{year} 00:00:00", "MMM-d-yyyy HH:mm:ss", CultureInfo.CurrentCulture);
 				var endDate = startDate.AddMonths(1).AddSeconds(-1);
 				var parameter = new TorleMex.Mobile.Model.Parameters.DeviceTypeActivityParameter()
 				{
