@@ -31,10 +31,10 @@ namespace TorleMex.Mobile.Model.Audit
             }
             set
             {
-                // With no Answer the selection is dropped without notice; a null value throws.
+                // With no Answer the selection is dropped without notice; a null value clears the raw value.
                 if (Answer != null)
                 {
-                    Answer.RawValue = value.ChoiceValue;
+                    Answer.RawValue = value != null ? value.ChoiceValue : null;
                     RaisePropertyChanged("SelectedChoice");
                 }
             }
@@ -50,6 +50,7 @@ namespace TorleMex.Mobile.Model.Audit
                 RaisePropertyChanged("Answer");
                 // TextValue is computed from Answer, so it must be raised when Answer is swapped.
                 RaisePropertyChanged("TextValue");
+                RaisePropertyChanged("SelectedChoice");
             }
         }
 
