@@ -129,9 +129,12 @@ namespace TorleMex.Mobile.Shared
                {
                    // Each failed attempt repeats the whole save, including the post to the server.
                    var saved = await RetryRunner.Run<bool>(3, SaveData, b => b);
-                   if (!saved && _loadError != "")
+                   if (!saved)
                    {
-                       ShowMomentaryNotification(_loadError);
+                       if (_loadError != "")
+                       {
+                           ShowMomentaryNotification(_loadError);
+                       }
                    }
                    else
                    {
@@ -160,7 +163,7 @@ namespace TorleMex.Mobile.Shared
 
                 var r = await _serverCalls.PostObject<ActionPlanDetail, string>("api/ActionPlanV1/CompleteItem/", _item);
                 // The plan flag is updated only on this exact reply string; any other reply still
-                // closes the notification and counts as a success.
+                // closes the notification but counts as a failure.
                 if (r == "Success")
                 {
                     var filters = new List<KeyValuePair<string, string>>();
@@ -190,7 +193,7 @@ namespace TorleMex.Mobile.Shared
                     }
                 }
                 CloseStickyNotifcation();
-                ret = true;
+                ret = r == "Success";
             }
             catch (System.Exception ex)
             {
