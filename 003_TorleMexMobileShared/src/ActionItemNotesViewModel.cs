@@ -179,10 +179,19 @@ namespace TorleMex.Mobile.Shared
                 // does not throw.
                 var r = await _serverCalls.PostObject<ActionPlanNote, string>("api/ActionPlanV1/SaveNote/", apn);
 
-                // Adding assumes the detail was found and that it has a note collection; otherwise
-                // the exception is caught and the save reports failure.
-                _details.Where(i => i.Id == _param.SelectedDetailId).FirstOrDefault().ActionPlanNotes.Add(apn);
-                Notes = _details.Where(i => i.Id == _param.SelectedDetailId).FirstOrDefault().ActionPlanNotes.ToList();
+                // Adding assumes the detail was found; a detail without a note collection keeps its
+                // notes in the loaded list instead.
+                var detail = _details.Where(i => i.Id == _param.SelectedDetailId).FirstOrDefault();
+                if (detail.ActionPlanNotes != null)
+                {
+                    detail.ActionPlanNotes.Add(apn);
+                    Notes = detail.ActionPlanNotes.ToList();
+                }
+                else
+                {
+                    _notes.Add(apn);
+                    Notes = _notes.ToList();
+                }
 
                 // Clearing the note also clears CanSave through the Note setter.
                 Note = "";
