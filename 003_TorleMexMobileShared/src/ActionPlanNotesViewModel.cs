@@ -114,6 +114,7 @@ namespace TorleMex.Mobile.Shared
                 ret = true;
             }catch (Exception ex)
             {
+                CloseStickyNotifcation();
                 _error =ex.Message;
                 if(ex.InnerException !=null)
                 {
@@ -154,11 +155,12 @@ namespace TorleMex.Mobile.Shared
         private async Task<bool> SaveData()
         {
             var ret = false;
+            List<ActionPlan_PlanNote> notes = null;
+            ActionPlan_PlanNote newNote = null;
             try
             {
                 NotificationText = "Saving...";
                 NeedsStickyNotification = true;
-                List<ActionPlan_PlanNote> notes;
                 // A plan may arrive with no note list; one is created so the new note can be
                 // added.
                 if (Plan.ActionPlan_PlanNote == null)
@@ -167,7 +169,7 @@ namespace TorleMex.Mobile.Shared
                 }
 
                 notes = Plan.ActionPlan_PlanNote;
-                var newNote = new ActionPlan_PlanNote()
+                newNote = new ActionPlan_PlanNote()
                 {
                     Id = Guid.NewGuid(),
                     ActionPlanId = Plan.Id,
@@ -178,8 +180,8 @@ namespace TorleMex.Mobile.Shared
                     UpdatedDate = DateTime.Now,
                     UpdatedBy = _userDetail.Id
                 };
-                // The note is added to the current plan's list before posting, so it remains in
-                // that list even if the post fails.
+                // The note is added to the current plan's list before posting, and is taken out
+                // again if this attempt fails.
                 notes.Add(newNote);
                 var serverResponse = await _serverCalls.PostObject<ActionPlan_PlanNote, string>("api/ActionPlanV1/SavePlanNote/", newNote);
                 var query = new List<KeyValuePair<string, string>>()
@@ -206,6 +208,8 @@ namespace TorleMex.Mobile.Shared
             }
             catch (Exception ex)
             {
+                notes?.Remove(newNote);
+                NeedsStickyNotification = false;
                 _loadError = ex.Message;
                 if (ex.InnerException != null)
                 {
