@@ -172,6 +172,8 @@ namespace TorleMex.Mobile.Shared
 
                         // The server post completes before the local save, for both site and
                         // device comments.
+                        try
+                        {
                         await this._serverCalls.PostObject<ConditionComment, String>("api/DeviceConditionV1", comment);
                 
                 
@@ -190,6 +192,14 @@ namespace TorleMex.Mobile.Shared
                         // Clearing the text also raises CanSave, which turns false again.
                         this.Comment = "";
                         this.NeedsStickyNotification = false;
+                        }
+                        catch (Exception)
+                        {
+                            this.Comments.Remove(comment);
+                            this.RaisePropertyChanged(()=> Comments);
+                            this.NeedsStickyNotification = false;
+                            this.ShowMomentaryNotification("Could not save comment.");
+                        }
                     });
             }
         }
