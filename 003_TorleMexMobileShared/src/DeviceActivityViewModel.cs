@@ -40,12 +40,13 @@ namespace TorleMex.Mobile.Shared
 		}
 
         /// <summary>
-        /// async void: a failed load leaves "Processing..." showing, because CloseStickyNotifcation
-        /// is reached only on success.
+        /// async void: failures are caught here and "Processing..." is always closed.
         /// </summary>
         public async void Init(DeviceActivityParameter device)
         {
             ShowStickyNotification("Processing...");
+            try
+            {
             DeviceName = device.Name;
             var op = new List<KeyValuePair<string, string>>
 			{
@@ -54,7 +55,14 @@ namespace TorleMex.Mobile.Shared
             var allActivity = await _updatingRepository.GetFacilityData<PestActivityItem, PestActivity>(device.LocationId, op);
             // Exclusive date bounds on both ends. Newest finds are listed first.
             PestFinds = allActivity.PestFinds.Where(d => d.DeviceId == device.Id && d.NotedDate > device.StartDate && d.NotedDate < device.EndDate).OrderByDescending(o => o.NotedDate).ToList();
-            CloseStickyNotifcation();
+            }
+            catch (Exception)
+            {
+            }
+            finally
+            {
+                CloseStickyNotifcation();
+            }
         }
 
 		#region Commands
