@@ -388,7 +388,7 @@ namespace TorleMex.Mobile.Shared
 
 
 		    // The server audits are sorted newest first by creation date before being shown.
-		    var audits = await _updatingRepository.GetFacilityData<AuditWrapperItem, List<AuditWrapper>>(_location.Id, parameters);
+		    var audits = await _updatingRepository.GetFacilityData<AuditWrapperItem, List<AuditWrapper>>(_location.Id, parameters) ?? new List<AuditWrapper>();
             CalculateStatuses(audits);
 		    _audits.Clear();
 		    foreach (AuditWrapper auditWrapper in audits.OrderByDescending(d => d.AuditDetail.CreatedDate))
@@ -436,15 +436,19 @@ namespace TorleMex.Mobile.Shared
                 PestGroupSummary summary = new PestGroupSummary();
                 summary.PestGroup = group;
                 // Catches and sightings sum their Quantity values, while evidence counts records.
-                // These lines read the lists without null checks, unlike the group collection
-                // above.
-                summary.CatchCount = Activity.PestFinds.Where(d => d.PestGroup == group).Sum(p => p.Quantity);
-                summary.SightingCount = Activity.PestSightings.Where(d => d.PestGroup == group).Sum(p => p.Quantity);
-                summary.EvidenceCount = Activity.PestEvidence.Where(d => d.PestGroup == group).Count();
+                // A missing list counts as empty.
+                summary.CatchCount = OrEmpty(Activity.PestFinds).Where(d => d.PestGroup == group).Sum(p => p.Quantity);
+                summary.SightingCount = OrEmpty(Activity.PestSightings).Where(d => d.PestGroup == group).Sum(p => p.Quantity);
+                summary.EvidenceCount = OrEmpty(Activity.PestEvidence).Where(d => d.PestGroup == group).Count();
                 _pestSummary.Add(summary);
             }
             RaisePropertyChanged(() => PestSummary);
             RaisePropertyChanged(() => ActivityPestGroups);
+        }
+
+        private static IEnumerable<T> OrEmpty<T>(IEnumerable<T> items)
+        {
+            return items ?? Enumerable.Empty<T>();
         }
 
         public async void UpdateLocalAuditList()
@@ -555,9 +559,9 @@ namespace TorleMex.Mobile.Shared
                         deviceThresholds = new List<DeviceThresholds>();
                     }
                     List<string> pestGroups = new List<string>();
-                    if (activity.PestFinds != null)
+                    if (activity != null && activity.PestFinds != null)
                         pestGroups.AddRange(activity.PestFinds.Where(w => w.Pest != "Bait Station Activity").Select(d => d.PestGroup).Distinct().ToList());
-                    if (activity.PestEvidence != null)
+                    if (activity != null && activity.PestEvidence != null)
                         foreach (string groupName in activity.PestEvidence.Select(d => d.PestGroup).Distinct().ToList())
                         {
                             if (!pestGroups.Contains(groupName))
@@ -565,7 +569,7 @@ namespace TorleMex.Mobile.Shared
                                 pestGroups.Add(groupName);
                             }
                         }
-                    if (activity.PestSightings != null)
+                    if (activity != null && activity.PestSightings != null)
                         foreach (string groupName in activity.PestSightings.Select(d => d.PestGroup).Distinct().ToList())
                         {
                             if (!pestGroups.Contains(groupName))
@@ -625,16 +629,16 @@ namespace TorleMex.Mobile.Shared
             DateTime _startDatePrevious = StartDate.AddYears(-1);
             PestActivity tempActivity = new PestActivity();
             // Both bounds are exclusive, so records at exactly the start or end time are left out.
-            tempActivity.PestFinds = _activity.PestFinds.Where(d => d.NotedDate > StartDate && d.NotedDate < EndDate && d.PestGroup == pestGroup).ToList();
-            tempActivity.PestEvidence = _activity.PestEvidence.Where(d => d.NotedDate > StartDate && d.NotedDate < EndDate && d.PestGroup == pestGroup).ToList();
-            tempActivity.PestSightings = _activity.PestSightings.Where(d => d.NotedDate > StartDate && d.NotedDate < EndDate && d.PestGroup == pestGroup).ToList();
+            tempActivity.PestFinds = OrEmpty(_activity.PestFinds).Where(d => d.NotedDate > StartDate && d.NotedDate < EndDate && d.PestGroup == pestGroup).ToList();
+            tempActivity.PestEvidence = OrEmpty(_activity.PestEvidence).Where(d => d.NotedDate > StartDate && d.NotedDate < EndDate && d.PestGroup == pestGroup).ToList();
+            tempActivity.PestSightings = OrEmpty(_activity.PestSightings).Where(d => d.NotedDate > StartDate && d.NotedDate < EndDate && d.PestGroup == pestGroup).ToList();
 
             // duplicate above for previous years data in the same 90 day period
             DateTime _endDatePrevious = EndDate.AddYears(-1);
             PestActivity tempActivityPrevious = new PestActivity();
-            tempActivityPrevious.PestFinds = _activity.PestFinds.Where(d => d.NotedDate > _startDatePrevious && d.NotedDate < _endDatePrevious && d.PestGroup == pestGroup).ToList();
-            tempActivityPrevious.PestEvidence = _activity.PestEvidence.Where(d => d.NotedDate > _startDatePrevious && d.NotedDate < _endDatePrevious && d.PestGroup == pestGroup).ToList();
-            tempActivityPrevious.PestSightings = _activity.PestSightings.Where(d => d.NotedDate > _startDatePrevious && d.NotedDate < _endDatePrevious && d.PestGroup == pestGroup).ToList();
+            tempActivityPrevious.PestFinds = OrEmpty(_activity.PestFinds).Where(d => d.NotedDate > _startDatePrevious && d.NotedDate < _endDatePrevious && d.PestGroup == pestGroup).ToList();
+            tempActivityPrevious.PestEvidence = OrEmpty(_activity.PestEvidence).Where(d => d.NotedDate > _startDatePrevious && d.NotedDate < _endDatePrevious && d.PestGroup == pestGroup).ToList();
+            tempActivityPrevious.PestSightings = OrEmpty(_activity.PestSightings).Where(d => d.NotedDate > _startDatePrevious && d.NotedDate < _endDatePrevious && d.PestGroup == pestGroup).ToList();
 
             PestChartingSummary summary = new PestChartingSummary();
 
