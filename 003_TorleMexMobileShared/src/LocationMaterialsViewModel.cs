@@ -39,12 +39,12 @@ namespace TorleMex.Mobile.Shared
                 else
                 {
                     var lowerSearch = SearchString.ToLower();
-                    // Throws if any of Material, Device, EPANumber or SitePath is null. Filtered
+                    // A null Material, Device, EPANumber or SitePath is treated as empty. Filtered
                     // results are newest first, but the unfiltered list keeps its loaded order.
-                    var ret = _applications.Where(w => w.Material.ToLower().Contains(lowerSearch) ||
-                     w.Device.ToLower().Contains(lowerSearch) ||
-                     w.EPANumber.ToLower().Contains(lowerSearch) ||
-                     w.SitePath.ToLower().Contains(lowerSearch)).OrderByDescending(o => o.AppliedDate).ToList();
+                    var ret = _applications.Where(w => (w.Material ?? "").ToLower().Contains(lowerSearch) ||
+                     (w.Device ?? "").ToLower().Contains(lowerSearch) ||
+                     (w.EPANumber ?? "").ToLower().Contains(lowerSearch) ||
+                     (w.SitePath ?? "").ToLower().Contains(lowerSearch)).OrderByDescending(o => o.AppliedDate).ToList();
                     ApplicationCount = ret.Count;
                     return ret;
                 }
@@ -141,13 +141,14 @@ namespace TorleMex.Mobile.Shared
                 };
                 _detail = await _updatingRepository.GetFacilityData<PesticideApplicationV2Item, ApplicationDetail>(_location.Id, op);
                 Applications = _detail.Applications.ToList();
-                // The sticky notification is cleared only on success, so after a failed attempt
-                // "Loading..." stays up.
+                // The sticky notification is cleared after each attempt, whether it succeeded
+                // or failed.
                 NeedsStickyNotification = false;
                 ret =  true;
             }
             catch (Exception ex)
             {
+                NeedsStickyNotification = false;
                 _error = ex.Message;
                 if (ex.InnerException != null)
                 { _error = _error + "\r\n" + ex.InnerException.Message; }
