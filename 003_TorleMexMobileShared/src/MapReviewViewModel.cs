@@ -147,10 +147,10 @@ namespace TorleMex.Mobile.Shared
 							if (SaveSignature != null)
 							{
 								ShowStickyNotification("Creating Version..");
-								// Not awaited: the outer CloseStickyNotifcation runs at once,
-								// while this work carries on. Exceptions inside this task are not
-								// caught by the surrounding try.
-								Task.Run(async () => 
+								// Awaited: the outer CloseStickyNotifcation runs once this work
+								// ends. Exceptions inside this task are caught by the surrounding
+								// try.
+								await Task.Run(async () => 
 									{
 										// The handler is expected to fill AuditorSignature on the
 										// args it is given. Both constructor values start as null.
