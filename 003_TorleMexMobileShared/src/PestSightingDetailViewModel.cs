@@ -33,8 +33,8 @@ namespace TorleMex.Mobile.Shared
 
 
         /// <summary>
-        /// Starts non-null so the bound property getters work before LoadData runs; it can become
-        /// null if the requested id is not in the loaded list.
+        /// Starts non-null so the bound property getters work before LoadData runs; it is kept
+        /// as is if the requested id is not in the loaded list.
         /// </summary>
         ClientPestSighting selectedSighting = new ClientPestSighting();
         public ClientPestSighting SelectedSighting
@@ -234,9 +234,9 @@ namespace TorleMex.Mobile.Shared
                     if (sightings != null)
                     {
 
-                        // FirstOrDefault yields null when the id is missing, leaving the field
-                        // getters to dereference null.
-                        SelectedSighting = sightings.Where(t => t.Id == _sightingId).FirstOrDefault();
+                        // FirstOrDefault yields null when the id is missing, so the current
+                        // object is kept for the field getters.
+                        SelectedSighting = sightings.Where(t => t.Id == _sightingId).FirstOrDefault() ?? selectedSighting;
                     }
 
                 }
@@ -288,8 +288,12 @@ namespace TorleMex.Mobile.Shared
                             // list.
                             if (CanEdit)
                             {
-                                // sightings is null if the repository returned none, which lands
-                                // in the empty catch below.
+                                // sightings is null if the repository returned none, so a new
+                                // list is started.
+                                if (sightings == null)
+                                {
+                                    sightings = new List<ClientPestSighting>();
+                                }
                                 sightings.Add(selectedSighting);
                             }
                             
@@ -310,6 +314,7 @@ namespace TorleMex.Mobile.Shared
                     }
                     catch (Exception)
                     {
+                        ShowMomentaryNotification("Unable to Add Sighting");
                     }
 
                     // Runs whether the save succeeded, failed or threw, so the "Saving..." banner
