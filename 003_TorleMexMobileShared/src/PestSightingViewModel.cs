@@ -154,15 +154,22 @@ namespace TorleMex.Mobile.Shared
         }
 
         /// <summary>
-        /// Unlike LoadData this has no catch, so a failed reload escapes the async void.
+        /// Like LoadData this catches a failed reload; the message is shown briefly.
         /// </summary>
         async void UpdateSightings()
         {
-            var parms = new List<KeyValuePair<string, string>>();
-            parms.Add(new KeyValuePair<string, string>("facilityId", _location.Id.ToString()));
+            try
+            {
+                var parms = new List<KeyValuePair<string, string>>();
+                parms.Add(new KeyValuePair<string, string>("facilityId", _location.Id.ToString()));
 
-            Sightings = await _updatingRepository.GetFacilityData<
-            ClientPestSightingItem, List<ClientPestSighting>>(_location.Id, parms);
+                Sightings = await _updatingRepository.GetFacilityData<
+                ClientPestSightingItem, List<ClientPestSighting>>(_location.Id, parms);
+            }
+            catch (Exception ex)
+            {
+                ShowMomentaryNotification(ex.Message);
+            }
 
         }
         public ICommand GoBack
