@@ -232,10 +232,9 @@ namespace TorleMex.Mobile.Shared
                 PestGroupSummary item = new PestGroupSummary();
                 item.PestGroup = pestGroup;
                         
-                // These totals read Activity's three lists without a null check, although the list
-                // building above allows them to be null, so all three must be present whenever any
-                // group exists.
-                item.CatchCount = Activity.PestFinds.Where(d => 
+                // These totals treat a null list in Activity as empty, since the list building
+                // above allows any of the three to be null.
+                item.CatchCount = OrEmpty(Activity.PestFinds).Where(d => 
                                     d.PestGroup == pestGroup
                     ).Sum(p => p.Quantity
                     );
@@ -243,14 +242,14 @@ namespace TorleMex.Mobile.Shared
                 // Catches and sightings add up Quantity, while evidence counts records. For
                 // example, two sightings with quantities 3 and 4 give 7, but two evidence records
                 // give 2.
-                item.SightingCount = Activity.PestSightings.Where(
+                item.SightingCount = OrEmpty(Activity.PestSightings).Where(
                     d => 
                         d.PestGroup == pestGroup
                     ).Sum(p => p.Quantity
                     );
 
                 
-                item.EvidenceCount = Activity.PestEvidence.Where(d => 
+                item.EvidenceCount = OrEmpty(Activity.PestEvidence).Where(d => 
                                     d.PestGroup == pestGroup
                     ).Count();
                 _pestSummary.Add(item);
@@ -277,7 +276,7 @@ namespace TorleMex.Mobile.Shared
         {
             get{ 
                 return new MvxCommand(async ()=>{
-
+                    try{
                     ShowStickyNotification("Generating Report...");
                     AuditReport pdf = new AuditReport(_copeImage,_rtImage);
 
@@ -312,18 +311,18 @@ namespace TorleMex.Mobile.Shared
                     var pestGroups = new List<string>();
                     // The pest groups are rebuilt in the same order as in UpdateSummary: finds
                     // first, then evidence, then sightings, with no duplicates.
-                    if(activity.PestFinds != null){
+                    if(activity != null && activity.PestFinds != null){
                         pestGroups.AddRange((from d in activity.PestFinds where d.Pest != "Bait Station Activity" select d.PestGroup).Distinct().ToList());
                     }
 
-                    if(activity.PestEvidence != null){
+                    if(activity != null && activity.PestEvidence != null){
                         foreach(var group in (from d in activity.PestEvidence select d.PestGroup).Distinct().ToList()){
                             if(!pestGroups.Contains(group)){
                                 pestGroups.Add(group);
                             }
                         }
                     }
-                    if(activity.PestSightings != null){
+                    if(activity != null && activity.PestSightings != null){
                         foreach(var group in (from d in activity.PestSightings select d.PestGroup).Distinct().ToList()){
                             if(!pestGroups.Contains(group)){
                                 pestGroups.Add(group);
@@ -359,14 +358,17 @@ namespace TorleMex.Mobile.Shared
 
                     CloseStickyNotifcation();
                     _utils.ShowPDF(Context, filePath, null);
-
+                    } catch (Exception ex) {
+                        CloseStickyNotifcation();
+                        ShowMomentaryNotification(ex.Message);
+                    }
                 });}
         }
 
         /// <summary>
         /// Called by the report generator once per pest group. It reads _activity as loaded by
         /// LoadData rather than the fresh copy ShowPDF fetches, so it needs LoadData to have
-        /// succeeded and all three activity lists to be non-null.
+        /// succeeded, and any null activity list is treated as empty.
         /// </summary>
         List<byte[]> GetCharts(string pestGroup){
             DateTime startDate;
@@ -396,7 +398,7 @@ namespace TorleMex.Mobile.Shared
             PestActivity activity = new PestActivity();
             // Both bounds are exclusive, so a find stamped exactly at startDate or endDate falls
             // outside the window.
-            activity.PestFinds = _activity.PestFinds.Where(d => 
+            activity.PestFinds = OrEmpty(_activity.PestFinds).Where(d => 
                                                            d.NotedDate > startDate
                                                            &&
                                                            d.NotedDate < endDate
@@ -404,14 +406,14 @@ namespace TorleMex.Mobile.Shared
                                                            d.PestGroup == pestGroup
                                                            ).ToList();
             
-            activity.PestEvidence = _activity.PestEvidence.Where(d => 
+            activity.PestEvidence = OrEmpty(_activity.PestEvidence).Where(d => 
                                                                  d.NotedDate > startDate
                                                                  &&
                                                                  d.NotedDate < endDate
                                                                  &&
                                                                  d.PestGroup == pestGroup
                                                                  ).ToList();
-            activity.PestSightings = _activity.PestSightings.Where(d => 
+            activity.PestSightings = OrEmpty(_activity.PestSightings).Where(d => 
                                                                    d.NotedDate > startDate
                                                                    &&
                                                                    d.NotedDate < endDate
@@ -420,7 +422,7 @@ namespace TorleMex.Mobile.Shared
             ).ToList();
             DateTime _endDatePrevious = endDate.AddYears(-1);
             PestActivity activityPreviousPeriod = new PestActivity();
-            activityPreviousPeriod.PestFinds = _activity.PestFinds.Where(d => 
+            activityPreviousPeriod.PestFinds = OrEmpty(_activity.PestFinds).Where(d => 
                 d.NotedDate > _startDatePrevious
                 &&
                 d.NotedDate < _endDatePrevious
@@ -428,7 +430,7 @@ namespace TorleMex.Mobile.Shared
                 d.PestGroup == pestGroup
             ).ToList();
             
-            activityPreviousPeriod.PestEvidence = _activity.PestEvidence.Where(d => 
+            activityPreviousPeriod.PestEvidence = OrEmpty(_activity.PestEvidence).Where(d => 
                 d.NotedDate > _startDatePrevious
                 &&
                 d.NotedDate < _endDatePrevious
@@ -436,7 +438,7 @@ namespace TorleMex.Mobile.Shared
                 d.PestGroup == pestGroup
             ).ToList();
 
-            activityPreviousPeriod.PestSightings = _activity.PestSightings.Where(d => 
+            activityPreviousPeriod.PestSightings = OrEmpty(_activity.PestSightings).Where(d => 
                 d.NotedDate > _startDatePrevious
                 &&
                 d.NotedDate < _endDatePrevious
@@ -490,6 +492,11 @@ namespace TorleMex.Mobile.Shared
                 charts.Add(chart1);
             }
             return charts;
+        }
+
+        private static IEnumerable<T> OrEmpty<T>(IEnumerable<T> items)
+        {
+            return items ?? Enumerable.Empty<T>();
         }
 
         private string _filePath;
