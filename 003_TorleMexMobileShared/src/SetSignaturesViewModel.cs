@@ -138,7 +138,7 @@ namespace TorleMex.Mobile.Shared
             {
                 return new MvxCommand(async () =>
                 {
-                    if (SaveSignature != null)
+                    if (SaveSignature != null && _audit != null)
                     {
 
                         ShowStickyNotification("Saving..");
