@@ -191,16 +191,10 @@ namespace TorleMex.Mobile.Shared
                         locations = item.DeserializeData<List<Location>>();
                     }
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
-                    // A read failure deletes the whole user database, which removes favourites and
-                    // profile data for every user stored in it.
-                    try
-                    {
-                        DeleteStorageFile(USER_SPECIFIC_DB);
-                        // ignore problem deleting
-                    }
-                    catch (Exception) { }
+                    // A read failure is logged and leaves the user database in place.
+                    _logger.LogException("Failed to load favorites", e, true);
                 }
                 return locations ?? new List<Location>();
             });
