@@ -74,12 +74,14 @@ namespace TorleMex.Mobile.Shared
         }
 
         /// <summary>
-        /// async void: callers cannot await this, and an exception after the first await is not
-        /// caught here, so the sticky notification would stay open.
+        /// async void: callers cannot await this; a failure while loading is caught here and the
+        /// sticky notification is closed either way.
         /// </summary>
         public async void Init(DeviceTypeActivityParameter param)
         {
             ShowStickyNotification("Processing...");
+            try
+            {
 
             var op = new List<KeyValuePair<string, string>>
 			{
@@ -93,7 +95,14 @@ namespace TorleMex.Mobile.Shared
             // Built from the already filtered finds, so the thresholds see only this device type
             // and date window.
             ThresholdActivity = ChartDataConverters.GetPerVisitPestFindThresholdActivity(_pestFinds, allDevThresholds);
-            CloseStickyNotifcation();
+            }
+            catch (Exception)
+            {
+            }
+            finally
+            {
+                CloseStickyNotifcation();
+            }
         }
 
         private void UpdateThresholdPestFindList()
