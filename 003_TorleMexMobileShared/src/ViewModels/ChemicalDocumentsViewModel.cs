@@ -280,18 +280,25 @@ namespace TorleMex.Mobile.Shared.ViewModels
             {
                 return new MvvmCross.Core.ViewModels.MvxCommand(async () =>
                 {
-                    var param = new List<KeyValuePair<string, string>>
+                    try
                     {
-                        new KeyValuePair<string, string>("facilityId", _location.Id.ToString()),
-                        new KeyValuePair<string, string>("documentId", SelectedDocument.Id.ToString()),
-                        new KeyValuePair<string, string>("docType", "Chemical")
-                    };
+                        var param = new List<KeyValuePair<string, string>>
+                        {
+                            new KeyValuePair<string, string>("facilityId", _location.Id.ToString()),
+                            new KeyValuePair<string, string>("documentId", SelectedDocument.Id.ToString()),
+                            new KeyValuePair<string, string>("docType", "Chemical")
+                        };
 
 
-                    var path = await _updatingRepository.GetDocument(_location.Id, SelectedDocument.Id, param);
-                    SelectedDocument.IsDownloaded = true;
+                        var path = await _updatingRepository.GetDocument(_location.Id, SelectedDocument.Id, param);
+                        SelectedDocument.IsDownloaded = true;
 
-                    FilePath = _utils.ShowPDF(Context, path, SelectedDocument.FileName);
+                        FilePath = _utils.ShowPDF(Context, path, SelectedDocument.FileName);
+                    }
+                    catch (Exception ex)
+                    {
+                        ShowMomentaryNotification(ex.Message);
+                    }
 
                 });
             }
