@@ -200,6 +200,7 @@ namespace TorleMex.Mobile.Shared.ViewModels
 			{
 				return new MvxCommand(async () =>
 				{
+					try {
 					var par = new List<KeyValuePair<string, string>> { 
 						new KeyValuePair<string, string> ("facilityId", _location.Id.ToString ()),
 						new KeyValuePair<string, string> ("documentId", SelectedDocument.Id.ToString ()),
@@ -210,6 +211,9 @@ namespace TorleMex.Mobile.Shared.ViewModels
 					// document.
 					SelectedDocument.IsDownloaded = true;
 					FilePath = _utils.ShowPDF(Context, file, SelectedDocument.FileName);
+					} catch (Exception ex) {
+						ShowMomentaryNotification (ex.Message);
+					}
 				});
 			}
         }
