@@ -185,10 +185,17 @@ namespace TorleMex.Mobile.Shared.ViewModels
         /// </summary>
         public async void LoadActionPlans()
         {
-            var filters = new List<KeyValuePair<string, string>>();
-            filters.Add(new KeyValuePair<string, string>("facilityId", _location.Id.ToString()));
+            try
+            {
+                var filters = new List<KeyValuePair<string, string>>();
+                filters.Add(new KeyValuePair<string, string>("facilityId", _location.Id.ToString()));
 
-            ActionPlans = await _updatingRepository.GetFacilityData<ActionPlanItem, List<ActionPlan>>(_location.Id, filters);
+                ActionPlans = await _updatingRepository.GetFacilityData<ActionPlanItem, List<ActionPlan>>(_location.Id, filters);
+            }
+            catch (Exception e)
+            {
+                ShowMomentaryNotification(e.Message);
+            }
         }
 
         /// <summary>
