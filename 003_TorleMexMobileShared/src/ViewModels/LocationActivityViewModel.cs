@@ -102,12 +102,12 @@ namespace TorleMex.Mobile.Shared.ViewModels
                 PestActivity result = new PestActivity();
                 CalculateDates();
 
-                // Both bounds are exclusive, and the read first runs CalculateDates, so it also
+                // The lower bound is inclusive and the upper exclusive, and the read first runs CalculateDates, so it also
                 // refreshes startDate and endDate as a side effect. Callers must have set
                 // _activity and all three of its lists, or this getter throws.
-                result.PestFinds = _activity.PestFinds.Where(d => (d.NotedDate > startDate && d.NotedDate < endDate)).ToList();
-                result.PestSightings = _activity.PestSightings.Where(d => (d.NotedDate > startDate && d.NotedDate < endDate)).ToList();
-                result.PestEvidence = _activity.PestEvidence.Where(d => (d.NotedDate > startDate && d.NotedDate < endDate)).ToList();
+                result.PestFinds = _activity.PestFinds.Where(d => (d.NotedDate >= startDate && d.NotedDate < endDate)).ToList();
+                result.PestSightings = _activity.PestSightings.Where(d => (d.NotedDate >= startDate && d.NotedDate < endDate)).ToList();
+                result.PestEvidence = _activity.PestEvidence.Where(d => (d.NotedDate >= startDate && d.NotedDate < endDate)).ToList();
 
                 return result;
             }
@@ -649,7 +649,7 @@ namespace TorleMex.Mobile.Shared.ViewModels
             }
             else
             {
-                var i = ChartCreator(Context, s, StartDate, EndDate, "Sighting", pestGroup);
+                var i = ChartCreator(Context, s, StartDate, EndDate, "Evidence", pestGroup);
                 result.Add(i);
             }
 

@@ -11,7 +11,7 @@ namespace TorleMex.Tests.Shared
     /// <summary>
     /// The report periods (Month, Qtr, Year) and the date windows that the activity and map view models
     /// compute from them: from the first of the chosen month to one second before the next period starts,
-    /// both bounds exclusive, compared with the same window a year earlier.
+    /// the start bound included and the end bound left out, compared with the same window a year earlier.
     /// </summary>
     public class PeriodCalculationTests
     {
@@ -50,7 +50,7 @@ namespace TorleMex.Tests.Shared
         {
             var start = new DateTime(2024, 3, 1);
             var vm = Activity(
-                Find(start),                                  // on the start bound: left out
+                Find(start),                                  // on the start bound: counted
                 Find(start.AddHours(9), 2),
                 Find(new DateTime(2024, 3, 31, 23, 59, 59)),  // on the end bound: left out
                 Find(new DateTime(2024, 4, 1, 8, 0, 0), 5),   // the next month
@@ -58,11 +58,11 @@ namespace TorleMex.Tests.Shared
             vm.ActivityStartYear = 2024;
             vm.AndroidSelectedMonth = "Mar";
 
-            Assert.Equal(2, vm.PestSummary.Single(s => s.PestGroup == "Rodent").CatchCount);
+            Assert.Equal(3, vm.PestSummary.Single(s => s.PestGroup == "Rodent").CatchCount);
             Assert.Equal(7, vm.ActivityPreviousPeriod.PestFinds.Single().Quantity);
 
             vm.ActivtyRange = "Qtr";
-            Assert.Equal(8, vm.PestSummary.Single().CatchCount);
+            Assert.Equal(9, vm.PestSummary.Single().CatchCount);
         }
 
         [Fact]
