@@ -348,8 +348,9 @@ namespace TorleMex.Mobile.Shared.ViewModels
 
                         _utils.ShowPDF(Context, filename, null);
                     }
-                    catch (Exception)
+                    catch (Exception e)
                     {
+                        ShowMomentaryNotification(e.Message);
                     }
                 });
             }
