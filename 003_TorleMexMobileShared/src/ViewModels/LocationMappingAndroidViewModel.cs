@@ -597,11 +597,11 @@ namespace TorleMex.Mobile.Shared.ViewModels
                     break;
             }
 
-            // Both bounds are exclusive, so a find noted exactly at midnight on the first of the
-            // start month is left out. The end bound already stops one second short of the next
-            // period. For a Month range starting 2024-03, finds strictly between 2024-03-01
-            // 00:00:00 and 2024-03-31 23:59:59 are kept.
-            _pestActivity.PestFinds = _activity.PestFinds.Where(d => d.NotedDate > startDate && d.NotedDate < endDate).ToList();
+            // The lower bound is inclusive, so a find noted exactly at midnight on the first of the
+            // start month is kept. The end bound already stops one second short of the next
+            // period. For a Month range starting 2024-03, finds from 2024-03-01 00:00:00 up to
+            // but not including 2024-03-31 23:59:59 are kept.
+            _pestActivity.PestFinds = _activity.PestFinds.Where(d => d.NotedDate >= startDate && d.NotedDate < endDate).ToList();
             return _pestActivity;
         }
 
@@ -897,7 +897,7 @@ namespace TorleMex.Mobile.Shared.ViewModels
         public async Task<List<AreaItem>> LoadVersionDataAndroid()
         {
             // This needs a selected version. "Current" has no History, so the return below
-            // dereferences History even for that entry.
+            // gives the live hierarchy for that entry.
             if (_selectedVersion.Title != "Current" && _selectedVersion.History.MapDetail == null)
             {
                 ShowStickyNotification("Processing...");
@@ -916,7 +916,7 @@ namespace TorleMex.Mobile.Shared.ViewModels
                 }
                 CloseStickyNotifcation();
             }
-            return _selectedVersion.History.MapDetail;
+            return _selectedVersion.History != null ? _selectedVersion.History.MapDetail : (MapDetail != null ? MapDetail.Hierarchy : null);
         }
         #endregion
 
