@@ -364,9 +364,9 @@ namespace TorleMex.Mobile.Shared.ViewModels
                         endDate = startDate.AddMonths(3).Subtract(new TimeSpan(0, 0, 1));
                         break;
                 }
-                // Both bounds are exclusive, so a find noted exactly at midnight on the first day,
-                // or in the last second, is left out.
-                tmpActivity.PestFinds = _activity.PestFinds.Where(d => d.NotedDate > startDate && d.NotedDate < endDate).ToList();
+                // The lower bound is inclusive and the upper exclusive, so a find noted in the
+                // last second is left out.
+                tmpActivity.PestFinds = _activity.PestFinds.Where(d => d.NotedDate >= startDate && d.NotedDate < endDate).ToList();
                 return tmpActivity;
             }
             set
@@ -457,13 +457,13 @@ namespace TorleMex.Mobile.Shared.ViewModels
             _deviceSourceType = "UnMapped";
             _activity = new PestActivity();
             _activtyRange = "Month";
-            // The month is taken from one month ago but the year from today, so in January the
-            // default window is December of the current year, not the year just ended.
+            // The month and year are both taken from one month ago, so in January the default
+            // window is December of the year just ended.
             var dt = DateTime.Now;
             dt = dt.AddMonths(-1);
             _activityStartMonth = dt.Month;
             dt = DateTime.Now;
-            _activityStartYear = dt.Year;
+            _activityStartYear = dt.AddMonths(-1).Year;
             _serverCalls = serverCalls;
             _updatingRepository = updatingRepository;
             _messenger = messenger;
