@@ -272,7 +272,7 @@ namespace TorleMex.Mobile.Shared.ViewModels
             // 23:59:59. Both bounds are strict, so a find stamped exactly on a bound is left out.
             DateTime dateStartLastYear = new DateTime(DateTime.Now.Year - 1, 1, 1);
             DateTime dateStopLastYear = new DateTime(dateStartLastYear.Year, 12, 31, 23, 59, 59);
-            if (_pestActivity != null)
+            if (_pestActivity != null && _pestActivity.PestFinds != null)
             {
                 // PestFinds must be non-null here. Each find is then turned into per-visit
                 // threshold activity against the loaded thresholds.
