@@ -211,6 +211,8 @@ namespace TorleMex.Mobile.Shared.ViewModels
         /// </summary>
         public ICommand ViewDocument { get { return new MvxCommand(async () =>
                                                                        {
+                                                                           try
+                                                                           {
                                                                            // The server picks the item from facility, document
                                                                            // id and the "Program" document type.
                                                                            var parms = new List<KeyValuePair<string, string>>()
@@ -225,6 +227,11 @@ namespace TorleMex.Mobile.Shared.ViewModels
                                                                            // skips it later.
                                                                            SelectedDocument.IsDownloaded = true;
                                                                            FilePath = _utils.ShowPDF(Context, file, SelectedDocument.FileName);
+                                                                           }
+                                                                           catch (Exception ex)
+                                                                           {
+                                                                               ShowMomentaryNotification(ex.Message);
+                                                                           }
                                                                            });}}
 
         private List<KeyValuePair<string, string>> _fileToDownload;
