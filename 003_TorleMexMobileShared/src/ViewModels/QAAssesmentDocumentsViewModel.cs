@@ -211,17 +211,25 @@ namespace TorleMex.Mobile.Shared.ViewModels
                 {
 
 
-                    var parms = new List<KeyValuePair<string, string>>()
+                    var doc = SelectedDocument;
+                    try
+                    {
+                        var parms = new List<KeyValuePair<string, string>>()
                                     {
                                         new KeyValuePair<string, string>("facilityId", _location.Id+""),
-                                        new KeyValuePair<string, string>("documentId", SelectedDocument.Id+""),
+                                        new KeyValuePair<string, string>("documentId", doc.Id+""),
                                         new KeyValuePair<string, string>("docType", "Location"),
                                     };
 
-                    var file = await _updatingRepository.GetDocument(_location.Id, SelectedDocument.Id, parms);
-                    // Marked as offline so a later DownloadAll skips it.
-                    SelectedDocument.IsDownloaded = true;
-                    FilePath = _utils.ShowPDF(Context, file, SelectedDocument.FileName);
+                        var file = await _updatingRepository.GetDocument(_location.Id, doc.Id, parms);
+                        // Marked as offline so a later DownloadAll skips it.
+                        doc.IsDownloaded = true;
+                        FilePath = _utils.ShowPDF(Context, file, doc.FileName);
+                    }
+                    catch (Exception ex)
+                    {
+                        ShowMomentaryNotification(ex.Message);
+                    }
                 });
             }
         }
