@@ -331,7 +331,7 @@ namespace TorleMex.PDF
                             page.Graphics.DrawLine(this.blackPen, 25, currentLine, 580, currentLine);
                             currentLine = currentLine + 10;
                             // Device names are gathered within this site and device type. The
-                            // totals printed for each one are not limited to them.
+                            // totals printed for each one are limited to them as well.
                             var listp = _pa.PestFinds.Where(g => g.PestGroup == pestGroup && g.SitePath == s && g.DeviceType == t && g.NotedDate > _startdate && g.NotedDate < _enddate).Select(d => d.DeviceName).Distinct().ToList();
                             foreach (var device in _pa.PestSightings.Where(g => g.PestGroup == pestGroup && g.SitePath == s && g.DeviceType == t && g.NotedDate > _startdate && g.NotedDate < _enddate).Select(d => d.DeviceName).Distinct().ToList())
                             {
@@ -358,12 +358,11 @@ namespace TorleMex.PDF
                                         this.DrawGroupHeader(ref page, ref doc, pestGroup + " (Continued)", ref currentLine);
                                     }
                                     page.Graphics.DrawString(d, this.fontBold, this.brush, 30, currentLine);
-                                    // Device totals match on device name and pest group only, so a
-                                    // device name that appears under more than one site or device
-                                    // type gets the same totals on each of those rows.
-                                    var dcount = _pa.PestFinds.Where(i => i.DeviceName == d && i.PestGroup == pestGroup && i.NotedDate > _startdate && i.NotedDate < _enddate).Sum(c => c.Quantity);
-                                    var dscount = _pa.PestSightings.Where(i => i.DeviceName == d && i.PestGroup == pestGroup && i.NotedDate > _startdate && i.NotedDate < _enddate).Sum(c => c.Quantity);
-                                    var devecount = _pa.PestEvidence.Where(i => i.DeviceName == d && i.PestGroup == pestGroup && i.NotedDate > _startdate && i.NotedDate < _enddate).Count();
+                                    // Device totals match on device name, pest group, site and
+                                    // device type, so each row shows only its own counts.
+                                    var dcount = _pa.PestFinds.Where(i => i.DeviceName == d && i.PestGroup == pestGroup && i.SitePath == s && i.DeviceType == t && i.NotedDate > _startdate && i.NotedDate < _enddate).Sum(c => c.Quantity);
+                                    var dscount = _pa.PestSightings.Where(i => i.DeviceName == d && i.PestGroup == pestGroup && i.SitePath == s && i.DeviceType == t && i.NotedDate > _startdate && i.NotedDate < _enddate).Sum(c => c.Quantity);
+                                    var devecount = _pa.PestEvidence.Where(i => i.DeviceName == d && i.PestGroup == pestGroup && i.SitePath == s && i.DeviceType == t && i.NotedDate > _startdate && i.NotedDate < _enddate).Count();
                                     page.Graphics.DrawString(dcount.ToString(), this.font, this.brush, 385, currentLine);
                                     page.Graphics.DrawString(dscount.ToString(), this.font, this.brush, 425, currentLine);
                                     page.Graphics.DrawString(devecount.ToString(), this.font, this.brush, 465, currentLine);
@@ -424,9 +423,9 @@ namespace TorleMex.PDF
         private int CalculatePestGroupThresholds(string pestGroup)
         {
             List<VisitThresholdActivity> vts = new List<VisitThresholdActivity>();
-            // Threshold counts look at every find in the group regardless of the report date
-            // range, so they can include days outside the From/To dates shown in the header.
-            foreach (var pf in _pa.PestFinds.Where(g => g.PestGroup == pestGroup))
+            // Threshold counts look at the finds in the group within the report date range, the
+            // same From/To dates shown in the header.
+            foreach (var pf in _pa.PestFinds.Where(g => g.PestGroup == pestGroup && g.NotedDate > _startdate && g.NotedDate < _enddate))
             {
                 // Thresholds are matched on the device id. A device with no entry, or with a
                 // threshold of zero or less, never contributes to the count.
