@@ -66,6 +66,7 @@ namespace TorleMex.PDF
             } catch (Exception ex) {
             }
 
+            PdfPage firstPage = page;
             DrawAuditInformation(ref document, ref page, ref currentLine,
                                         selectedAudit.AuditDetail.FacilityAuditContact,
                                         selectedAudit.AuditDetail.FacilityAuditContactPhone,
@@ -73,7 +74,7 @@ namespace TorleMex.PDF
                                         selectedAudit.AuditDetail.ReferenceNumber,
                                         selectedAudit.AuditDetail.Notes,
                                         partnerName);
-            DrawSignatures(ref document, ref page, clientSignature, auditorSignature, selectedAudit.AuditDetail.AuditorName);
+            DrawSignatures(ref document, ref firstPage, clientSignature, auditorSignature, selectedAudit.AuditDetail.AuditorName);
             DrawQuestions(ref document, ref page, ref currentLine, new WeakReference<AuditWrapper>(selectedAudit), location);
 
             AssessmentReport assessmentReport = new AssessmentReport(dallanixLogo, torleMexLogo, startDate, endDate, pa, thresholds);
@@ -111,8 +112,8 @@ namespace TorleMex.PDF
 
         /// <summary>
         /// Advances currentLine past five 10-point detail lines, a 40-point gap, the notes heading
-        /// and the notes text. Notes are drawn in one block on the current page and are never split
-        /// across pages.
+        /// and the notes text. Notes that do not fit above line 695 continue on new pages, and the
+        /// page ref is left on the last page used.
         /// </summary>
         public void DrawAuditInformation( ref PdfFixedDocument doc, ref PdfPage page, ref int currentLine, string contactName, string contactPhone,string technician, string referenceNumber, string notes, string partnerName)
         {
@@ -144,12 +145,37 @@ namespace TorleMex.PDF
             sao.Font = this.fontMedium;
             if (notes != null)
             {
-                page.Graphics.DrawString(notes, sao, options);
-                // The height is measured at width 550, the same width used for layout, so the
-                // advance matches the wrapped text. When notes are null, nothing below the heading
-                // is advanced.
-                double noteshght = PdfTextEngine.GetStringHeight(notes, sao.Font, 550);
-                currentLine += (int)noteshght;
+                int startIndex = 0;
+                do
+                {
+                    // The longest part that fits above 695 is found by halving, at least one character.
+                    int endIndex = notes.Length, fits = startIndex + 1;
+                    while (fits < endIndex)
+                    {
+                        int middle = (fits + endIndex + 1) / 2;
+                        if (PdfTextEngine.GetStringHeight(notes.Substring(startIndex, middle - startIndex), sao.Font, 550) + currentLine < 695)
+                            fits = middle;
+                        else
+                            endIndex = middle - 1;
+                    }
+                    options.Y = currentLine;
+                    page.Graphics.DrawString(notes.Substring(startIndex, endIndex - startIndex), sao, options);
+                    // The height is measured at width 550, the same width used for layout, so the
+                    // advance matches the wrapped text. When notes are null, nothing below the heading
+                    // is advanced.
+                    double noteshght = PdfTextEngine.GetStringHeight(notes.Substring(startIndex, endIndex - startIndex), sao.Font, 550);
+                    currentLine += (int)noteshght;
+                    startIndex = endIndex;
+                    if (startIndex < notes.Length)
+                    {
+                        page = doc.Pages.Add();
+                        this.DrawHeaderAndFooter(ref page);
+                        currentLine = 55;
+                        currentLine += 10;
+                        page.Graphics.DrawString("Audit Notes: ", this.fontBoldMedium, this.brush, 10, currentLine);
+                        currentLine += 15;
+                    }
+                } while (startIndex < notes.Length);
                 currentLine += 10;
             }
         }
