@@ -143,13 +143,13 @@ namespace TorleMex.PDF
 
                 page.Graphics.DrawImage(TorleMexLogo, 468, 760, 132, 20);
                                                 
-                // Content top is 55 with the invoice row and 45 without, but the divider is at
+                // Content top is 65 with the invoice row and 55 without. The divider is at
                 // y=60 in the first case and y=50 in the second, so the first content line starts
-                // 5 units above the line either way.
+                // 5 units below the line either way.
                 if(forInvoice)
-                    return 55; //return top of content area
+                    return 65; //return top of content area
                 else
-                    return 45;
+                    return 55;
             }            
             #endregion
         }
