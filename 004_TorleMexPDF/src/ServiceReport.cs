@@ -173,10 +173,10 @@ namespace TorleMex.PDF
             // the same line. Each side keeps its own cursor.
             int devCurrentLine = currentLine;
 
+            DrawDeviceInspectionSummaryData(serviceRequestDetail.DeviceInspections, ref page, ref devCurrentLine);
+
             DrawActivitySummarySectionDetail(ref doc, ref page, serviceRequestDetail, ref currentLine, serviceRequestDetail.PestFinds, serviceRequestDetail.PestEvidence,
                 serviceRequestDetail.PestSightings, forInvoice);
-
-            DrawDeviceInspectionSummaryData(serviceRequestDetail.DeviceInspections, ref page, ref devCurrentLine);
 
             // Continues below whichever column is longer, so the next section clears both.
             if (devCurrentLine > currentLine)
@@ -735,7 +735,7 @@ namespace TorleMex.PDF
                         page = doc.Pages.Add();
                         DrawHeaderAndFooter(ref page, serviceRequestDetail.ServiceCharge, serviceRequestDetail.Tax, forInvoice);
                         currentLine = 55;
-                        DrawOpenConditionsSection(ref doc, ref page, serviceRequestDetail, ref currentLine, forInvoice);
+                        DrawResolvedConditionsSection(ref page, ref currentLine);
                         currentLine += 10;
                     }
                 }
@@ -858,14 +858,13 @@ namespace TorleMex.PDF
                     page.Graphics.DrawString(pf.Where(l => l.Pest == device).Select(s => s.Quantity).Sum().ToString(), font, brush, 162, currentLine);
                     currentLine += 10;
 
-                    // After a break the header drawn is the device-inspection header, not the pest
-                    // summary header.
+                    // After a break the summary header is drawn again on the new page.
                     if (currentLine > 760)
                     {
                         page = doc.Pages.Add();
                         DrawHeaderAndFooter(ref page, serviceRequestDetail.ServiceCharge, serviceRequestDetail.Tax, forInvoice);
                         currentLine = 55;
-                        DrawDeviceInspectionSection(ref doc, ref page, serviceRequestDetail, ref currentLine, forInvoice);
+                        DrawActivitySummarySection(ref page, ref currentLine);
                     }
                 }
             }
