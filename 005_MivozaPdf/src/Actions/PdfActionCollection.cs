@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Actions
                     PdfAction action = PdfAction.CreateAction(actionCos);
                     // Calls the base insert directly, because the override would try to insert the
                     // dictionary into the array that already holds it.
-                    base.InsertItem(i, action);
+                    base.InsertItem(Count, action);
                 }
             }
         }
@@ -62,12 +62,22 @@ namespace Mivoza.Pdf.Actions
         }
 
         /// <summary>
-        /// Only the item is replaced here. The array keeps the old dictionary, so a replaced action
-        /// is not written to the document.
+        /// The item is replaced, and the old dictionary in the array is replaced by the new one.
         /// </summary>
         protected override void SetItem(int index, PdfAction action)
         {
+            PdfAction oldAction = this[index];
             base.SetItem(index, action);
+            int cosIndex = oldAction == null ? -1 : cosArray.IndexOf(oldAction.CosAction);
+            if (cosIndex != -1)
+            {
+                cosArray.Remove(oldAction.CosAction);
+                cosArray.Insert(cosIndex, action.CosAction);
+            }
+            else if (cosArray.IndexOf(action.CosAction) == -1)
+            {
+                cosArray.Insert(index, action.CosAction);
+            }
         }
 
         protected override void RemoveItem(int index)
@@ -78,7 +88,10 @@ namespace Mivoza.Pdf.Actions
 
             // The array entry is removed by identity after the item is removed, which works
             // because each item shares its dictionary with the array.
-            cosArray.Remove(removedAction.CosAction);
+            if (removedAction != null)
+            {
+                cosArray.Remove(removedAction.CosAction);
+            }
         }
 
         protected override void ClearItems()
