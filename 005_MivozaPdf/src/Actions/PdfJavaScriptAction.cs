@@ -96,8 +96,10 @@ namespace Mivoza.Pdf.Actions
                 }
                 else
                 {
-                    // The short branch does not remove an existing /Filter, so a value that was
-                    // compressed earlier keeps the filter.
+                    // The short branch stores a fresh stream, so a /Filter from a value that was
+                    // compressed earlier is not kept.
+                    streamObject = new PdfCosStream();
+                    CosAction[PdfNames.JS] = streamObject;
                     streamObject.InternalStream = new PdfBlockStream();
                     streamObject.InternalStream.Write(stringBytes, 0, stringBytes.Length);
                 }
