@@ -142,6 +142,10 @@ namespace Mivoza.Pdf.Actions {
 
 				// get existing cos array
 				PdfCosArray cosFields = CosAction[PdfNames.Fields] as PdfCosArray;
+				if (cosFields == null) {
+					cosFields = new PdfCosArray();
+					CosAction[PdfNames.Fields] = cosFields;
+				}
 				if (cosFields != null) {
 					cosFields.Clear();
 
