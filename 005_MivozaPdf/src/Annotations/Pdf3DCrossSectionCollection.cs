@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Annotations
 					if (splitPage != null)
 					{
 						Pdf3DCrossSection crossSection = new Pdf3DCrossSection(splitPage);
-						Add(crossSection);
+						Items.Add(crossSection);
 					}
 				}
 			}
