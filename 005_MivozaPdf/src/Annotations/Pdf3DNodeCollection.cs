@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Annotations
 					if (splitPage != null)
 					{
 						Pdf3DNode node = new Pdf3DNode(splitPage);
-						Add(node);
+						Items.Add(node);
 					}
 				}
 			}
