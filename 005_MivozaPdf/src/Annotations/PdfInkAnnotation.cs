@@ -85,10 +85,10 @@ namespace Mivoza.Pdf.Annotations
                 }
                 if (value == null)
                 {
-                    // A null value removes InkList and returns at once, leaving Rect and the
-                    // existing appearance untouched, because the SplitPciture call below is
-                    // skipped.
+                    // A null value removes InkList, leaving Rect untouched, and rebuilds the
+                    // appearance so that no strokes are drawn.
                     GenerateComponent[PdfNames.InkList] = null;
+                    SplitPciture();
                     return;
                 }
                 else
@@ -352,7 +352,7 @@ namespace Mivoza.Pdf.Annotations
                                 FileInfo.NavigateClient(apStream.InternalStream, "m\n");
                             }
 
-                            for (int j = 2; j < itemArray.Length; j += 2)
+                            for (int j = 2; j + 1 < itemArray.Length; j += 2)
                             {
                                 double x = itemArray[j] - pageRect.LLX;
                                 double y = itemArray[j + 1] - pageRect.LLY;
