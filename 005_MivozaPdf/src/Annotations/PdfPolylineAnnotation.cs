@@ -85,10 +85,8 @@ namespace Mivoza.Pdf.Annotations {
                 }
 
                 if (value == null) {
-                    // Clearing the vertices returns early, so the appearance is not rebuilt and
-                    // still shows the old path.
+                    // Clearing the vertices rebuilds the appearance, which then draws no path.
                     GenerateComponent[PdfNames.Vertices] = null;
-                    return;
                 }
                 else {
                     // These bounds start as sentinels, so the first non-null point replaces all
@@ -406,7 +404,7 @@ namespace Mivoza.Pdf.Annotations {
                     FileInfo.NavigateClient(appearanceStream.InternalStream, "m\n");
                 }
 
-                for (int i = 2; i < polygonPoints.Length; i += 2) {
+                for (int i = 2; i + 1 < polygonPoints.Length; i += 2) {
                     double pX = polygonPoints[i] - pdfRect.LLX;
                     double pY = polygonPoints[i + 1] - pdfRect.LLY;
 
