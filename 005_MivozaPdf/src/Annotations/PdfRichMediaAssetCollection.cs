@@ -84,13 +84,15 @@ namespace Mivoza.Pdf.Annotations
 
         protected override void RemoveItem(int index)
         {
-            // The pair at 2*index+1 is removed before the one at 2*index so the first removal does
-            // not shift the second. For index 1 this removes slot 3, then slot 2.
+            // The item's file dictionary is located in the array and removed before its name so
+            // the first removal does not shift the second.
+            var item = this[index];
             base.RemoveItem(index);
 
             var arr = _dictionary[PdfNames.Names] as PdfCosArray;
-            arr.RemoveAt(2 * index + 1);
-            arr.RemoveAt(2 * index);
+            int pos = arr.IndexOf(item.SplitPage.PrintServer);
+            arr.RemoveAt(pos);
+            arr.RemoveAt(pos - 1);
         }
 
         protected override void ClearItems()
