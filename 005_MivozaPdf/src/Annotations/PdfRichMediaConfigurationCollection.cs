@@ -70,10 +70,21 @@ namespace Mivoza.Pdf.Annotations
                     content.NavigateClient[PdfNames.Configurations] = confs;
                 }
 
+                int slot = index < Count ? FindArrayIndex(confs, base.Items[index]) : -1;
                 base.InsertItem(index, newItem);
-                // The item is always appended to the array whatever the index, so the array order
-                // matches the list only when inserts are at the end.
+                // The item is appended to the array and then moved in front of the array entry
+                // of the configuration that held this list index before.
                 confs.Add(newItem.PrintServer);
+
+                if (slot >= 0)
+                {
+                    for (int j = confs.Length - 1; j > slot; j--)
+                    {
+                        confs[j] = confs[j - 1];
+                    }
+
+                    confs[slot] = newItem.PrintServer;
+                }
             }
         }
 
@@ -99,9 +110,17 @@ namespace Mivoza.Pdf.Annotations
                 content.NavigateClient[PdfNames.Configurations] = confs;
             }
 
-            // The array is updated at the list index, which assumes that the list and the array
-            // are still aligned.
-            confs[index] = newItem.PrintServer;
+            // The array is updated at the slot that holds the replaced configuration.
+            int slot = FindArrayIndex(confs, item);
+
+            if (slot >= 0)
+            {
+                confs[slot] = newItem.PrintServer;
+            }
+            else
+            {
+                confs.Add(newItem.PrintServer);
+            }
         }
 
         #endregion protected override void SetItem(int index, PdfRichMediaConfiguration newItem)
@@ -121,7 +140,12 @@ namespace Mivoza.Pdf.Annotations
 
             if (confs != null)
             {
-                confs.RemoveAt(index);
+                int slot = FindArrayIndex(confs, item);
+
+                if (slot >= 0)
+                {
+                    confs.RemoveAt(slot);
+                }
             }
         }
 
@@ -141,5 +165,18 @@ namespace Mivoza.Pdf.Annotations
         }
 
         #endregion protected override void ClearItems()
+
+        private static int FindArrayIndex(PdfCosArray confs, PdfRichMediaConfiguration item)
+        {
+            for (int i = 0; i < confs.Length; i++)
+            {
+                if (object.ReferenceEquals(confs[i], item.PrintServer))
+                {
+                    return i;
+                }
+            }
+
+            return -1;
+        }
     }
 }
