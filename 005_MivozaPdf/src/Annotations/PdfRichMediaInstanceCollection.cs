@@ -70,10 +70,17 @@ namespace Mivoza.Pdf.Annotations
                     configuration.PrintServer[PdfNames.Instances] = instances;
                 }
 
+                int arrayIndex = index < Count ? FindInArray(instances, base.Items[index].NavigateClient) : -1;
                 base.InsertItem(index, newItem);
-                // The item is always appended whatever the index, so the order stays aligned only
-                // when adding at the end.
+                // The item is placed before the array entry of the item it precedes in the list,
+                // or appended when adding at the end.
                 instances.Add(newItem.NavigateClient);
+                if (arrayIndex != -1)
+                {
+                    for (int i = instances.Length - 1; i > arrayIndex; i--)
+                        instances[i] = instances[i - 1];
+                    instances[arrayIndex] = newItem.NavigateClient;
+                }
             }
         }
 
@@ -99,9 +106,12 @@ namespace Mivoza.Pdf.Annotations
                 configuration.PrintServer[PdfNames.Instances] = instances;
             }
 
-            // The array is replaced at the list index, which assumes that the list and the array
-            // are aligned.
-            instances[index] = newItem.NavigateClient;
+            // The array entry of the replaced item is overwritten.
+            int arrayIndex = FindInArray(instances, item.NavigateClient);
+            if (arrayIndex != -1)
+                instances[arrayIndex] = newItem.NavigateClient;
+            else
+                instances.Add(newItem.NavigateClient);
         }
 
         #endregion protected override void SetItem(int index, PdfRichMediaInstance newItem)
@@ -120,7 +130,19 @@ namespace Mivoza.Pdf.Annotations
             PdfCosArray instances = configuration.PrintServer[PdfNames.Instances] as PdfCosArray;
             // No null check is made here, so the Instances array must exist; after ClearItems it
             // no longer does.
-            instances.RemoveAt(index);
+            int arrayIndex = FindInArray(instances, item.NavigateClient);
+            if (arrayIndex != -1)
+                instances.RemoveAt(arrayIndex);
+        }
+
+        private static int FindInArray(PdfCosArray instances, object client)
+        {
+            for (int i = 0; i < instances.Length; i++)
+            {
+                if (ReferenceEquals(instances[i], client))
+                    return i;
+            }
+            return -1;
         }
 
         #endregion protected override void RemoveItem(int index)
