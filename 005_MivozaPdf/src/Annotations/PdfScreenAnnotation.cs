@@ -95,7 +95,11 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				byte[] m_MoviePayload = null;
-				if (renditionAction != null)
+				if (renditionAction != null && renditionAction.OrderProcess != null
+					&& renditionAction.OrderProcess.OrderDrive != null
+					&& renditionAction.OrderProcess.OrderDrive.ChangeToolbar != null
+					&& renditionAction.OrderProcess.OrderDrive.ChangeToolbar.ChangeToolbar != null
+					&& renditionAction.OrderProcess.OrderDrive.ChangeToolbar.ChangeToolbar.NavigateClient != null)
 				{
 					// This chain is only built by the public constructor; a loaded action may
 					// leave parts of it unset.
