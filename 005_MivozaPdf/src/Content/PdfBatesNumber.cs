@@ -197,6 +197,7 @@ namespace  Mivoza.Pdf.Content
                                 contents.RemoveAt(n);
                             }
                             contents.Insert(n, stream);
+                            j = n;
                             n = -1;
                             dl.SetLength(0);
                         }
@@ -220,6 +221,21 @@ namespace  Mivoza.Pdf.Content
                     }
                     j++;
                 } while (j < contents.Length);
+                if (dl.Position > 0)
+                {
+                    dl.Position = 0;
+                    blocksT.FindDisk = new PdfBlockStream();
+                    blocksT.ParseContent(dl, true, true);
+                    blocksT.FindDisk.Position = 0;
+                    var merged = new PdfCosStream();
+                    merged[PdfNames.Filter] = PdfNames.FlateDecode;
+                    merged.InternalStream = OptionsToken.CheckQueue(blocksT.FindDisk);
+                    for (; nsc > 0; nsc--)
+                    {
+                        contents.RemoveAt(n);
+                    }
+                    contents.Insert(n, merged);
+                }
             }
         }
 
