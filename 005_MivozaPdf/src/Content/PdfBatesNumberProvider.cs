@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Content
 		{
 			CultureInfo ci = CultureInfo.InvariantCulture;
 			String template = @"<Bates start=""{0}"" ndigits=""{1}"" prefix=""{2}"" suffix=""{3}""/>";
-			string val = String.Format(ci, template, m_startNumber, m_numberOfDigits, m_prefix, m_suffix);
+			string val = String.Format(ci, template, m_startNumber, m_numberOfDigits, System.Security.SecurityElement.Escape(m_prefix), System.Security.SecurityElement.Escape(m_suffix));
 			return val;
 		}
 
