@@ -746,7 +746,7 @@ namespace Mivoza.Pdf.Content
                     search = search.ToLower();
                 }
 
-                int index = input.IndexOf(search);
+                int index = search.Length > 0 ? input.IndexOf(search) : -1;
 
                 bool searchOk = true;
                 while (index != -1)
