@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Content
 			m_imageCorners = source.m_imageCorners;
 			// The image stream is cloned, but the corner array, chroma key and color space stay
 			// shared with the source, and any mask is copied in depth.
-			m_imageStream = source.m_imageStream.Clone();
+			m_imageStream = source.m_imageStream != null ? source.m_imageStream.Clone() : null;
 			m_bitsPerComponent = source.m_bitsPerComponent;
 			m_colorSpace = source.m_colorSpace;
 			m_chromaKey = source.m_chromaKey;
@@ -488,18 +488,19 @@ namespace Mivoza.Pdf.Content
 						default:
 							PdfBlockStream rgbImageStream1 = new PdfBlockStream();
 							byte[] rgbData1 = new byte[3];
-							// The conversion reads one byte per component for each pixel, so it
-							// assumes 8 bits per component.
-							byte[] compData1 = new byte[m_colorSpace.ColorComponentCount];
+							// Each row holds one bit per component, padded to whole bytes, and is
+							// unpacked per pixel before conversion to 8-bit RGB.
+							byte[] compData1 = new byte[(m_width * m_colorSpace.ColorComponentCount + 7) / 8];
 							double[] compDataNextd = new double[m_colorSpace.ColorComponentCount];
 							for (int height = 0; height < m_height; height++)
 							{
+								imageStream.Read(compData1, 0, compData1.Length);
 								for (int width = 0; width < m_width; width++)
 								{
-									imageStream.Read(compData1, 0, compData1.Length);
 									for (int p = 0; p < compDataNextd.Length; p++)
 									{
-										compDataNextd[p] = (double)compData1[p] / (double)255;
+										int bit = width * compDataNextd.Length + p;
+										compDataNextd[p] = (compData1[bit >> 3] >> (7 - (bit & 7))) & 1;
 									}
 									m_colorSpace.ConvertToRgb(compDataNextd, 0, rgbData1, 0);
 									rgbImageStream1.Write(rgbData1, 0, 3);
@@ -507,6 +508,7 @@ namespace Mivoza.Pdf.Content
 							}
 							rgbImageStream1.Position = 0;
 							tiffEncoder.Input = rgbImageStream1;
+							tiffEncoder.BitsPerComponent = 8;
 							tiffEncoder.PhotometricInterpretation = 2;
 							break;
 					}
@@ -738,7 +740,7 @@ namespace Mivoza.Pdf.Content
 
 			// The bits per pixel pick the byte layout, and only 1, 8, 24 and 32 bits per pixel are
 			// supported. Every path writes zeros straight into the in-memory buffer.
-			int bitsPerPixel = this.m_bitsPerComponent * this.m_colorSpace.ColorComponentCount;
+			int bitsPerPixel = this.m_bitsPerComponent * (this.m_colorSpace != null ? this.m_colorSpace.ColorComponentCount : 1);
 			switch (bitsPerPixel)
 			{
 				case 1:
