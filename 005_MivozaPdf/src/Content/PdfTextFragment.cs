@@ -345,6 +345,7 @@ namespace Mivoza.Pdf.Content
             PdfTextFragment f = new PdfTextFragment();
             f.PostScriptFontName = this.postScriptFontName;
             f.FontSize = fontSize;
+            f.TransformedFontSize = transformedFontSize;
             f.Pen = pen;
             f.Brush = brush;
             List<PdfTextGlyph> a = new List<PdfTextGlyph>();
