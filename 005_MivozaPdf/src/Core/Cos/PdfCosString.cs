@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.IO;
+using System.Linq;
 using Mivoza.Pdf.Pcl;
 
 namespace Mivoza.Pdf.Core.Cos
@@ -167,17 +168,17 @@ namespace Mivoza.Pdf.Core.Cos
 				return false;
 			}
 
-			// Only Value is compared, so two strings that differ only in BinaryValue count as a
-			// match.
-			return tempValue.Value == Value;
+			// Both Value and BinaryValue are compared.
+			return tempValue.Value == Value && (tempValue.BinaryValue == BinaryValue ||
+				(tempValue.BinaryValue != null && BinaryValue != null && tempValue.BinaryValue.SequenceEqual(BinaryValue)));
 		}
 
 		/// <summary>
-		/// The copy takes only the text; any binary content is left out.
+		/// The copy takes the text and a copy of any binary content.
 		/// </summary>
 		internal override PdfCosObject BatchBuildFile()
 		{
-			return new PdfCosString(activeLine);
+			return new PdfCosString(activeLine) { BinaryValue = previousMessage == null ? null : (byte[])previousMessage.Clone() };
 		}
 	}
 }
