@@ -1163,7 +1163,7 @@ namespace Mivoza.Pdf.Core
                     // We only need to write xref table
                     // when the source pdf does not utilize cross-reference streams
                     // and we have not written out new cross-reference stream(s)
-                    xrefLocation = WriteXrefTable(writer);
+                    xrefLocation = this.previousXrefOffset < 0 ? writer.RegisterXmlFile.Position : WriteXrefTable(writer);
                 }
 
                 WriteTrailer(writer, xrefLocation, this.previousXrefOffset, fileId, false);
