@@ -48,13 +48,12 @@ namespace Mivoza.Pdf.Core {
             this.bleedBox = new PdfStandardRectangle (bleedBoxArray);
             }
 
-            // Rotate is read as given and truncated to int; the range normalization in the
-            // Rotation setter is not applied here, so a stored value may be negative or 360 or
-            // more.
+            // Rotate is truncated to int and passed through the Rotation setter, which brings
+            // the stored value into 0..359.
             PdfCosNumber rotationNumber = GroupProvider.InsertClient (dict, PdfNames.Rotate) as PdfCosNumber;
 
             if (rotationNumber != null) {
-            this.rotation = (int) rotationNumber.Value;
+            this.Rotation = (int) rotationNumber.Value;
             }
         }
         /// <summary>
@@ -97,8 +96,8 @@ namespace Mivoza.Pdf.Core {
         /// </summary>
         public double Width {
             get {
-                // Math.Abs makes -90 and 90 alike, but any value other than 0 or 180, including
-                // 360 or 45, falls to the swapped branch.
+                // Math.Abs makes -90 and 90 alike, but any value other than 0 or 180, such as 45,
+                // falls to the swapped branch.
                 int rotation = Math.Abs (Rotation);
 
                 // Crop box wins over media box; if both are null the switch below throws
