@@ -330,7 +330,7 @@ namespace Mivoza.Pdf.Core.Security
       }
       else
       {
-        this.objectKeyLength = 10;
+        this.objectKeyLength = Math.Min(this.encryptionKey.Length + 5, 16);
       }
     }
 
@@ -369,7 +369,7 @@ namespace Mivoza.Pdf.Core.Security
 
     void ComputeEncryptionKey()
     {
-      this.encryptionKey = new byte[this.keySize == 128 ? 16 : 5];
+      this.encryptionKey = new byte[this.keySize == 128 ? 16 : (this.keySize > 40 && this.keySize < 128 ? this.keySize / 8 : 5)];
 
       MemoryStream stream = new MemoryStream();
 
@@ -708,7 +708,7 @@ namespace Mivoza.Pdf.Core.Security
         }
       }
 
-      byte[] rc4Key = new byte[this.keySize == 128 ? 16 : 5];
+      byte[] rc4Key = new byte[this.keySize == 128 ? 16 : (this.keySize > 40 && this.keySize < 128 ? this.keySize / 8 : 5)];
       Array.Copy(tempBytes, 0, rc4Key, 0, rc4Key.Length);
 
       byte[] decryptedUserPasswordBytes = new byte[32];
@@ -993,9 +993,14 @@ namespace Mivoza.Pdf.Core.Security
       {
         securityHandler.KeySize = 40;
       }
+      else if (version == 2 && length > 40 && length < 128)
+      {
+        // The RC4 setter takes only the 40 and 128 bits it writes, so a read length is stored as given.
+        securityHandler.keySize = length;
+      }
       else
       {
-        securityHandler.KeySize = length;
+        securityHandler.KeySize = (version == 4 && length == -1) ? 128 : length;
       }
 
       int requiredKeyValueLength = securityHandler.KeySize == 256 ? 48 : 32;
