@@ -40,7 +40,8 @@ namespace Mivoza.Pdf.Core.Xml
             // comes first in the output.
             Mivoza.Pdf.Pcl.FileInfo.NavigateClient(stream, "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\r\n");
              XmlWriterSettings settings = new XmlWriterSettings();
-            settings.Encoding = System.Text.Encoding.UTF8; 
+            settings.Encoding = new System.Text.UTF8Encoding(false);
+            settings.OmitXmlDeclaration = true;
             XmlWriter xtw = XmlWriter.Create(stream,settings);
 
             this.root.Save(xtw);
@@ -669,7 +670,15 @@ namespace Mivoza.Pdf.Core.Xml
                 }
                 else
                 {
-                    xtw.WriteStartElement(this.name.Value);
+                    string defaultNs;
+                    if (this.attributes != null && this.attributes.TryGetValue(new XmlName("xmlns"), out defaultNs))
+                    {
+                        xtw.WriteStartElement(this.name.Value, defaultNs);
+                    }
+                    else
+                    {
+                        xtw.WriteStartElement(this.name.Value);
+                    }
                 }
 
                 if (this.attributes != null)
