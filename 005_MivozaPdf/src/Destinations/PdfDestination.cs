@@ -373,6 +373,7 @@ namespace Mivoza.Pdf.Destinations
                     array.Insert(index*2, item.CheckQueue);
                 }
                 this.array.Insert(index*2 + 1, item.Dictionary);
+                this.RefreshMap();
             }
         }
 
@@ -381,6 +382,7 @@ namespace Mivoza.Pdf.Destinations
             base.SetItem(index, item);
             this.array[index*2] = item.CheckQueue;
             this.array[index*2 + 1] = item.Dictionary;
+            this.RefreshMap();
         }
 
         protected override void RemoveItem(int index)
@@ -390,12 +392,27 @@ namespace Mivoza.Pdf.Destinations
             // down to index*2.
             this.array.RemoveAt(index*2 + 1);
             this.array.RemoveAt(index*2);
+            this.RefreshMap();
         }
 
         protected override void ClearItems()
         {
             this.array.Clear();
             base.ClearItems();
+            this.RefreshMap();
+        }
+
+        private void RefreshMap()
+        {
+            if (this.dictionary == null)
+            {
+                return;
+            }
+            this.dictionary.Clear();
+            for (int i = 0; i < base.Count; i++)
+            {
+                this.dictionary[base[i].Name] = base[i];
+            }
         }
 
         #endregion
@@ -449,7 +466,7 @@ namespace Mivoza.Pdf.Destinations
 		}
 
 		/// <summary>
-		/// A bubble sort by Name using culture-sensitive CompareTo. Each swap goes through SetItem,
+		/// A bubble sort by Name using ordinal comparison. Each swap goes through SetItem,
 		/// so the array stays in the same order.
 		/// </summary>
 		internal void ChangeToolbar()
@@ -460,7 +477,7 @@ namespace Mivoza.Pdf.Destinations
 				done = true;
                 for (var i = 0; i < base.Count - 1; i++)
                 {
-                    if (base[i].Name.CompareTo(base[i+1].Name) > 0)
+                    if (string.CompareOrdinal(base[i].Name, base[i+1].Name) > 0)
                     {
 						PdfNamedDestination dest = base[i];
 						base[i] = base[i+1];
