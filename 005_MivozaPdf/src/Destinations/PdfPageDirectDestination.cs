@@ -77,8 +77,24 @@ namespace Mivoza.Pdf.Destinations
 				if (this.Page != null)
 				{
 					// Gives top measured from the upper edge of the page, e.g. a height of 792 and
-					// a stored 700 read back as 92.
-					top = this.Page.Height - top;
+					// a stored 700 read back as 92. Rotated pages undo the mapping used by the setter.
+					switch (this.Page.Rotation)
+					{
+						case 90:
+							top = this.Left;
+							break;
+
+						case 180:
+							break;
+
+						case 270:
+							top = this.Page.Height - this.Left;
+							break;
+
+						default:
+							top = this.Page.Height - top;
+							break;
+					}
 				}
 
 				return top;
