@@ -29,17 +29,17 @@ namespace Mivoza.Pdf.FlowDocument
             if (source.Borders != null)
             {
                 this.Borders = new PdfFlowContentBorders(source.Borders);
-                // When the source has no borders the flag stays false, so a copy of a cell whose
-                // borders were explicitly set to null inherits the table border instead.
-                this.BordersIsSet = source.BordersIsSet;
             }
+            // The flag is copied in every case, so a copy of a cell whose borders were explicitly
+            // set to null keeps them off.
+            this.BordersIsSet = source.BordersIsSet;
 
             this.HorizontalAlign = source.HorizontalAlign;
-            // Resetting the flags after the setters makes the copy inherit column alignment again,
-            // even where the source had set its own.
-            this.HorizontalAlignIsSet = false;
+            // The flags are copied after the setters, so the copy inherits column alignment only
+            // where the source did not set its own.
+            this.HorizontalAlignIsSet = source.HorizontalAlignIsSet;
             this.VerticalAlign = source.VerticalAlign;
-            this.VerticalAlignIsSet = false;
+            this.VerticalAlignIsSet = source.VerticalAlignIsSet;
             this.ColSpan = source.ColSpan;
             this.RowSpan = source.RowSpan;
 
