@@ -308,6 +308,13 @@ namespace Mivoza.Pdf.FlowDocument
             else if (fitStatus == 0)
             {
                 var tableContent1 = new PdfFlowTableContent(_columns);
+                if (_headerRows != null)
+                {
+                    for (int i = 0; i < _headerRows.Rows.Count; i++)
+                    {
+                        tableContent1.HeaderRows.Add(_headerRows.Rows[i].ChangeToolbar());
+                    }
+                }
                 tableContent1.DefaultCell = _cell;
                 tableContent1.Background = Background;
                 tableContent1.Border = _tableBorder;
@@ -332,6 +339,13 @@ namespace Mivoza.Pdf.FlowDocument
                 }
 
                 var tableContent2 = new PdfFlowTableContent(_columns);
+                if (_headerRows != null)
+                {
+                    for (int i = 0; i < _headerRows.Rows.Count; i++)
+                    {
+                        tableContent2.HeaderRows.Add(_headerRows.Rows[i].ChangeToolbar());
+                    }
+                }
                 tableContent2.DefaultCell = _cell;
                 tableContent2.Background = Background;
                 tableContent2.Border = _tableBorder;
@@ -505,7 +519,7 @@ namespace Mivoza.Pdf.FlowDocument
             tableContentHeight += headerRowsHeight;
             // If no row fits, _headerRowsProcessed counts the empty attempt and the caller has to
             // move to new space.
-            if (lastRowIndex == 0)
+            if (lastRowIndex == _rowsProcessed)
             {
                 _headerRowsProcessed++;
                 return -1;
