@@ -467,10 +467,10 @@ namespace Mivoza.Pdf.Forms
 
 		private void UpdateAppearance(string key, string stateName, PdfAnnotationAppearance appearanceGenerator)
 		{
-			// The state name is re-encoded the same way as UncheckVector, so passing a name that
-			// UncheckVector has already encoded runs the encoding twice.
+			// The state name is decoded and then encoded the same way as UncheckVector, so a name
+			// that UncheckVector has already encoded ends up encoded only once.
 			stateName = stateName.Substring(1);
-			stateName = DiskOptions.OrderDrive(stateName);
+			stateName = DiskOptions.OrderDrive(DiskOptions.ChangeToolbar(stateName));
 			stateName = "/" + stateName;
 
 			// A null appearance removes the state entry, and removes the whole /N, /R or /D entry
