@@ -148,8 +148,8 @@ namespace Mivoza.Pdf.Forms
 
             base.SelectConfig(fieldModel);
 
-            // long.MaxValue marks an unset model entry. Every branch below reads HidePage,
-            // whichever test selected it.
+            // long.MaxValue marks an unset model entry. Every branch below reads the entry
+            // that its test selected.
             if (fieldModel.HidePage != long.MaxValue)
             {
                 Editable = (fieldModel.HidePage & 0x40000) == 0x40000;
@@ -160,19 +160,19 @@ namespace Mivoza.Pdf.Forms
             }
             else if (fieldModel.ToggleDrive != long.MaxValue)
             {
-                Editable = (fieldModel.HidePage & 0x40000) == 0x40000;
-                Sort = (fieldModel.HidePage & 0x80000) == 0x80000;
-                EnableSpellCheck = (fieldModel.HidePage & 0x400000) != 0x400000;
-                CommitOnSelectionChange = (fieldModel.HidePage & 0x4000000) == 0x4000000;
+                Editable = (fieldModel.ToggleDrive & 0x40000) == 0x40000;
+                Sort = (fieldModel.ToggleDrive & 0x80000) == 0x80000;
+                EnableSpellCheck = (fieldModel.ToggleDrive & 0x400000) != 0x400000;
+                CommitOnSelectionChange = (fieldModel.ToggleDrive & 0x4000000) == 0x4000000;
             }
 
             if (fieldModel.OpenDialog != long.MaxValue)
             {
                 // This branch inverts each test of the ones above.
-                Editable = (fieldModel.HidePage & 0x40000) != 0x40000;
-                Sort = (fieldModel.HidePage & 0x80000) != 0x80000;
-                EnableSpellCheck = (fieldModel.HidePage & 0x400000) == 0x400000;
-                CommitOnSelectionChange = (fieldModel.HidePage & 0x4000000) != 0x4000000;
+                Editable = (fieldModel.OpenDialog & 0x40000) != 0x40000;
+                Sort = (fieldModel.OpenDialog & 0x80000) != 0x80000;
+                EnableSpellCheck = (fieldModel.OpenDialog & 0x400000) == 0x400000;
+                CommitOnSelectionChange = (fieldModel.OpenDialog & 0x4000000) != 0x4000000;
             }
         }
     }
