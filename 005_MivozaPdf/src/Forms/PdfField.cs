@@ -369,9 +369,8 @@ namespace Mivoza.Pdf.Forms
 
         protected virtual void SetFieldDefaultValue(object value)
         {
-            // This compares against Value, not DefaultValue, so a default equal to the current
-            // value is not written.
-            if (value != Value)
+            // This compares against DefaultValue, so assigning the current default is a no-op.
+            if (value != DefaultValue)
             {
                 string sv = (value != null) ? value.ToString() : "";
                 activeValues[PdfNames.DV] = new PdfCosString(sv);
