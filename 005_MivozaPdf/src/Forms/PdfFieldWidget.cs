@@ -328,7 +328,7 @@ namespace Mivoza.Pdf.Forms
                                     for (int j = i - 1; j >= 0; j--)
                                     {
                                         double result = 0;
-                                        if (double.TryParse(daTokens[j], out result))
+                                        if (double.TryParse(daTokens[j], NumberStyles.Float, CultureInfo.InvariantCulture, out result))
                                         {
                                             activeValues.Insert(0, result);
                                         }
