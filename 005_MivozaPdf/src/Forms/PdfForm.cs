@@ -767,10 +767,10 @@ namespace Mivoza.Pdf.Forms
 
             if (fieldName != string.Empty)
             {
-                if (char.IsDigit(fieldName[0]))
+                if (char.IsDigit(fieldName[0]) || System.Xml.XmlConvert.EncodeLocalName(fieldName) != fieldName)
                 {
                     writer.WriteStartElement("field");
-                    writer.WriteAttributeString("xfdf:original", fieldName);
+                    writer.WriteAttributeString("xfdf", "original", "http://ns.adobe.com/xfdf/", fieldName);
                 }
                 else
                 {
