@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Forms
             base.SelectConfig(config);
 
             // long.MaxValue marks "not supplied". The first supplied mask wins and returns; the
-            // later branches still test the HidePage bits.
+            // later branches test their own mask bits.
             if (config.HidePage != long.MaxValue)
             {
                 Sort = (config.HidePage & (long)PdfFieldFormat.Sort) == (long)PdfFieldFormat.Sort;
@@ -157,16 +157,16 @@ namespace Mivoza.Pdf.Forms
             }
             else if (config.ToggleDrive != long.MaxValue)
             {
-                Sort = (config.HidePage & (long)PdfFieldFormat.Sort) == (long)PdfFieldFormat.Sort;
-                CommitOnSelectionChange = (config.HidePage & (long)PdfFieldFormat.CommitOnSelChange) == (long)PdfFieldFormat.CommitOnSelChange;
+                Sort = (config.ToggleDrive & (long)PdfFieldFormat.Sort) == (long)PdfFieldFormat.Sort;
+                CommitOnSelectionChange = (config.ToggleDrive & (long)PdfFieldFormat.CommitOnSelChange) == (long)PdfFieldFormat.CommitOnSelChange;
             }
 
             if (config.OpenDialog != long.MaxValue)
             {
-                // Here each flag is set when its bit is absent in HidePage, the reverse of the
+                // Here each flag is cleared when its bit is present in OpenDialog, the reverse of the
                 // branches above.
-                Sort = (config.HidePage & (long)PdfFieldFormat.Sort) != (long)PdfFieldFormat.Sort;
-                CommitOnSelectionChange = (config.HidePage & (long)PdfFieldFormat.CommitOnSelChange) != (long)PdfFieldFormat.CommitOnSelChange;
+                Sort = Sort && (config.OpenDialog & (long)PdfFieldFormat.Sort) != (long)PdfFieldFormat.Sort;
+                CommitOnSelectionChange = CommitOnSelectionChange && (config.OpenDialog & (long)PdfFieldFormat.CommitOnSelChange) != (long)PdfFieldFormat.CommitOnSelChange;
             }
         }
     }
