@@ -288,13 +288,13 @@ namespace Mivoza.Pdf.Forms
                     // otherwise dropped.
                     if (!found)
                     {
+                        CurrentIndex = -1;
+
                         if (edit)
                         {
                             isUnlistedValue = true;
                             base.SetFieldValue(value);
                         }
-
-                        CurrentIndex = -1;
                     }
                 }
             }
@@ -422,6 +422,7 @@ namespace Mivoza.Pdf.Forms
                             // For a single string V, the last item whose value matches sets the
                             // index.
                             selectedIndex = currentOutput.Count - 1;
+                            selectedIndexes = new int[] { selectedIndex };
                         }
                         else if (selectedIndexes1.Contains(currentOutput.Count - 1))
                         {
