@@ -100,9 +100,12 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         protected override void ClearItems()
         {
-            // Clearing ignores the read-only flag and always empties /Opt as well.
-            PdfCosArray opt = field.OpenDialog[PdfNames.Opt] as PdfCosArray;
-            opt.Clear();
+            // Clearing also empties /Opt unless the read-only flag is set.
+            if (!readOnly)
+            {
+                PdfCosArray opt = field.OpenDialog[PdfNames.Opt] as PdfCosArray;
+                opt.Clear();
+            }
             base.ClearItems();
         }
 
