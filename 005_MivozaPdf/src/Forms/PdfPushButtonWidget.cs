@@ -396,6 +396,11 @@ namespace Mivoza.Pdf.Forms
                 if (iconStreamContainer != null)
                 {
                     _icon = new PdfFormXObject(iconStreamContainer);
+
+                    if (_iconSize == null || (_iconSize.Height == 0 && _iconSize.Width == 0))
+                    {
+                        _iconSize = new PdfSize(_icon.Width, _icon.Height);
+                    }
                 }
             }
         }
@@ -463,10 +468,15 @@ namespace Mivoza.Pdf.Forms
 
             string strCaption = this.Caption;
 
-            // With no font or no caption, the method returns before the caption and icon are
-            // drawn, and without calling CompressAndClose.
+            // With no font or no caption, only the icon is drawn, centred, before the graphics
+            // are closed.
             if (this.Font == null || string.IsNullOrEmpty(strCaption) == true)
             {
+                if (_icon != null && _iconSize != null && _iconSize.Width > 0 && _iconSize.Height > 0 && this.IconLayout != PdfPushButtonIconLayout.NoIcon)
+                {
+                    appearance.Graphics.DrawFormXObject(_icon, (appearance.Width - _iconSize.Width) / 2, (appearance.Height - _iconSize.Height) / 2, _iconSize.Width, _iconSize.Height);
+                }
+                appearance.Graphics.CompressAndClose();
                 return;
             }
 
@@ -617,7 +627,7 @@ namespace Mivoza.Pdf.Forms
                 }
             }
 
-            // With IconOnly no text is shown, but the BT written above has no matching ET.
+            // With IconOnly no text is shown; the text block is still closed below.
             if (this.IconLayout != PdfPushButtonIconLayout.IconOnly)
             {
                 // Writes the x and y operands followed by Td. The caption bytes come from the
@@ -628,9 +638,9 @@ namespace Mivoza.Pdf.Forms
                 byte[] contentText = font.PublishNode(strCaption);
                 appearance.Graphics.InsertClient.InternalStream.Write(contentText, 0, contentText.Length);
                 FileInfo.NavigateClient(appearance.Graphics.InsertClient.InternalStream, " Tj\n");
-
-                FileInfo.NavigateClient(appearance.Graphics.InsertClient.InternalStream, "ET\n");
             }
+
+            FileInfo.NavigateClient(appearance.Graphics.InsertClient.InternalStream, "ET\n");
 
             appearance.Graphics.CompressAndClose();
         }
