@@ -315,15 +315,20 @@ namespace Mivoza.Pdf.Forms
 
             this.ReadOnly = false;
 
-            if (specification.ReplaceDatabase.Length > 0)
+            try
             {
-                // A leading slash is dropped, for example "/Yes" becomes "Yes".
-                int nameStartIndex = specification.ReplaceDatabase.StartsWith("/") ? 1 : 0;
+                if (specification.ReplaceDatabase.Length > 0)
+                {
+                    // A leading slash is dropped, for example "/Yes" becomes "Yes".
+                    int nameStartIndex = specification.ReplaceDatabase.StartsWith("/") ? 1 : 0;
 
-                this.SelectedValue = specification.ReplaceDatabase.Substring(nameStartIndex);
+                    this.SelectedValue = specification.ReplaceDatabase.Substring(nameStartIndex);
+                }
             }
-
-            this.ReadOnly = readOnly;
+            finally
+            {
+                this.ReadOnly = readOnly;
+            }
 
             base.SelectConfig(specification);
 
@@ -341,13 +346,16 @@ namespace Mivoza.Pdf.Forms
             if (specification.OpenDialog != Int64.MaxValue)
             {
                 // Unlike the two checks above, a set bit here turns NoToggleToOff off.
-                this.NoToggleToOff = (specification.OpenDialog & NoToggleToOffFlag) != NoToggleToOffFlag;
+                if ((specification.OpenDialog & NoToggleToOffFlag) == NoToggleToOffFlag)
+                {
+                    this.NoToggleToOff = false;
+                }
             }
         }
 
         /// <summary>
         /// The same read-only bypass as in SelectConfig. An unknown non-empty value throws from
-        /// SelectedValue and leaves ReadOnly set to false.
+        /// SelectedValue after ReadOnly has been restored.
         /// </summary>
         internal override void HidePage(NodeTree plugin)
         {
@@ -355,9 +363,14 @@ namespace Mivoza.Pdf.Forms
             
             this.ReadOnly = false;
 
-            this.SelectedValue = plugin.ChangeToolbar;
-            
-            this.ReadOnly = readOnly;
+            try
+            {
+                this.SelectedValue = plugin.ChangeToolbar;
+            }
+            finally
+            {
+                this.ReadOnly = readOnly;
+            }
         }
     }
 }
