@@ -55,7 +55,8 @@ namespace Mivoza.Pdf.Forms
 
 			PdfBrush brush = new PdfBrush(TextColor != null ? TextColor : new PdfRgbColor(0, 0, 0));
 
-			string nameText = string.IsNullOrEmpty(CloneAssistant.Signature.ContactInfo) ? "" : "Digitally signed by " + CloneAssistant.Signature.ContactInfo;
+			PdfCosString nameCosString = CloneAssistant.Signature.SearchDatabase[PdfNames.Name] as PdfCosString;
+			string nameText = (nameCosString == null || string.IsNullOrEmpty(nameCosString.Value)) ? "" : "Digitally signed by " + nameCosString.Value;
 			string reasonText = string.IsNullOrEmpty(CloneAssistant.Signature.Reason) ? "" : "Reason: " + CloneAssistant.Signature.Reason;
 			string locationText = string.IsNullOrEmpty(CloneAssistant.Signature.Location) ? "" : "Location: " + CloneAssistant.Signature.Location;
 			string dateText = "";
