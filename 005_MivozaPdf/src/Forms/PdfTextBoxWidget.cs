@@ -95,10 +95,10 @@ public class PdfTextBoxWidget : PdfFieldWidget
             num - array[0] - array[2], num2 - array[1] - array[3], 0);
         Pcl.TreeNodeSet.DisableAssistant(appearance.Graphics.InsertClient.InternalStream);
         double num4 = 0;
-        if (TextBoxField.Comb)
+        if (TextBoxField.Comb && TextBoxField.MaxLength > 0)
         {
             // Each comb cell is the full width divided by MaxLength, so a width of 100 with
-            // MaxLength 5 gives cells 20 wide; a MaxLength of 0 divides by zero here.
+            // MaxLength 5 gives cells 20 wide; with no MaxLength the field is drawn as plain text.
             num4 = num / TextBoxField.MaxLength;
             if (TextBoxField.OpenDialog["/XFld"] != null && array[0] > 0)
             {
@@ -258,7 +258,7 @@ public class PdfTextBoxWidget : PdfFieldWidget
         var num10 = num8;
         var num11 = array[0] * 2;
         double num12 = 0;
-        if (TextBoxField.Comb == false)
+        if (TextBoxField.Comb == false || TextBoxField.MaxLength <= 0)
         {
             for (int k = 0; k < activityQueue.Count; k++)
             {
