@@ -256,9 +256,13 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
                 {
                     for (int i = 0; i < mBlocks.Count; i++)
                     {
-                        // Every block is treated as a text block; a block of any other type gives
-                        // null here and the next line throws.
+                        // Only text blocks give words; a block of any other type gives null here
+                        // and is skipped.
                         PdfFormattedTextBlock textBlock = mBlocks[i] as PdfFormattedTextBlock;
+                        if (textBlock == null)
+                        {
+                            continue;
+                        }
                         List<PdfFormattedTextBlock> parts = textBlock.SplitIntoWords();
 
                         if (parts.Count > 0)
