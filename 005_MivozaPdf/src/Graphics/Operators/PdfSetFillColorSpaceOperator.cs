@@ -77,9 +77,9 @@ namespace Mivoza.Pdf.Graphics.Operators
             }
             set
             {
-                // The flag records only whether the value differs from the one currently held.
-                // Setting the same value again clears it.
-                colorSpaceChanged = value != colorSpace;
+                // The flag is set once a value differing from the one currently held is assigned.
+                // Setting the same value again leaves it as it is.
+                colorSpaceChanged = colorSpaceChanged || value != colorSpace;
                 colorSpace = value;
             }
         }
