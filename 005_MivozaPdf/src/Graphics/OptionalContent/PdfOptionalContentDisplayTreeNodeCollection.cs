@@ -62,9 +62,18 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
                 {
                     if (array != null)
                     {
-                        // An array replaces the children of the node created just before it. An
-                        // array that appears before any node is ignored.
-                        if (node != null)
+                        // An array that starts with a string is a labelled node and is added as a
+                        // sibling. Any other array replaces the children of the node created just
+                        // before it, and is ignored when it appears before any node.
+                        if (array.Length > 0 && array[0] is PdfCosString)
+                        {
+                            PdfOptionalContentDisplayTreeNodeCollection labelled = new PdfOptionalContentDisplayTreeNodeCollection(array, ocgList);
+                            for (int n = 0; n < labelled.Count; n++)
+                            {
+                                currentCollection.Add(labelled[n]);
+                            }
+                        }
+                        else if (node != null)
                         {
                             node.Nodes = new PdfOptionalContentDisplayTreeNodeCollection(array, ocgList);
                         }
