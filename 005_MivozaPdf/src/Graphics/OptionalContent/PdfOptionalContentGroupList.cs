@@ -83,8 +83,13 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
         }
         protected override void RemoveItem(int index)
         {
+            PdfOptionalContentGroup item = this[index];
             base.RemoveItem(index);
-            cosOCGArray.RemoveAt(index);
+            int cosIndex = cosOCGArray.IndexOf(item.OrderDrive);
+            if (cosIndex != -1)
+            {
+                cosOCGArray.RemoveAt(cosIndex);
+            }
         }
         protected override void ClearItems()
         {
