@@ -180,11 +180,12 @@ namespace Mivoza.Pdf.Graphics
 			// to a default.
 			double[] whitePoint = WhitePoint;
 
-			// Scales the white point by the single gray component; gamma and black point are not
+			// Scales the white point by the gamma-adjusted gray component; black point is not
 			// applied here.
-			double X = whitePoint[0] * color[colorOffset];
-			double Y = whitePoint[1] * color[colorOffset];
-			double Z = whitePoint[2] * color[colorOffset];
+			double gray = Math.Pow(color[colorOffset], Gamma);
+			double X = whitePoint[0] * gray;
+			double Y = whitePoint[1] * gray;
+			double Z = whitePoint[2] * gray;
 
 			double[] XYZ = new double[3];
 
@@ -216,9 +217,10 @@ namespace Mivoza.Pdf.Graphics
 		{
 			double[] whitePoint = WhitePoint;
 
-			double X = whitePoint[0] * color[colorOffset];
-			double Y = whitePoint[1] * color[colorOffset];
-			double Z = whitePoint[2] * color[colorOffset];
+			double gray = Math.Pow(color[colorOffset], Gamma);
+			double X = whitePoint[0] * gray;
+			double Y = whitePoint[1] * gray;
+			double Z = whitePoint[2] * gray;
 
 			double[] XYZ = new double[3];
 
