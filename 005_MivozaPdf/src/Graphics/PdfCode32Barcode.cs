@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Graphics
 
 			// Each remainder (0 to 31) is inserted at the front, so the most significant symbol
 			// comes first. For example, 123 gives 3 remainder 27, which becomes "3V", and the
-			// method returns "03V".
+			// method returns "00003V".
 			while (dataInt != 0)
 			{
 				int remainder = dataInt % 32;
@@ -134,9 +134,9 @@ namespace Mivoza.Pdf.Graphics
 				symbols.Insert(0, code32Alphabet[remainder].ToString());
 			}
 
-			// Exactly one "0" is always prepended, whatever the number of symbols. An input of
-			// zero returns just "0".
-			return "0" + symbols.ToString();
+			// The symbols are padded on the left with "0" to exactly six. An input of
+			// zero returns "000000".
+			return symbols.ToString().PadLeft(6, '0');
 		}
 
 		protected override string GetBarcodeText()
