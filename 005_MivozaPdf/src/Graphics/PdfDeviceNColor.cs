@@ -24,9 +24,8 @@ namespace Mivoza.Pdf.Graphics
 				throw new ArgumentNullException("colorSpace", "colorSpace cannot be null");
 			}
 
-			// Starts with one component, whatever the number of colorants, until ColorComponents
-			// is set.
-			_c = new double[1];
+			// Starts with one component per colorant of the color space.
+			_c = new double[colorSpace.ColorantNames.Count];
 		}
 
 		/// <summary>
