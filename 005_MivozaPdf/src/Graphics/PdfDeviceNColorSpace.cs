@@ -112,11 +112,12 @@ namespace Mivoza.Pdf.Graphics
         {
 			// With more than one tint the result is computed every time; the cache is used only
 			// for single-tint colors.
-			if (color.Length > 1)
+			double[] input = new double[this.ColorComponentCount];
+			Array.Copy(color, colorOffset, input, 0, input.Length);
+			if (input.Length > 1)
 			{
-				// The whole color array is passed to the function, so colorOffset is not applied
-				// on this path.
-				double[] output = this.activeGenerator.Calculate(color);
+				// The components starting at colorOffset are passed to the function.
+				double[] output = this.activeGenerator.Calculate(input);
 				this.activePath.ConvertToRgb(output, 0, rgb, rgbOffset);
 			}
 			else
@@ -125,9 +126,9 @@ namespace Mivoza.Pdf.Graphics
 				// A single tint repeats often, for example across the pixels of one image, so its
 				// RGB triple is reused. For tint 0.5 the first call stores three bytes and later
 				// calls copy them back.
-				if (this.nextMessage.ContainsKey(color[0]))
+				if (this.nextMessage.ContainsKey(input[0]))
 				{
-					resultRgb = this.nextMessage[color[0]];
+					resultRgb = this.nextMessage[input[0]];
 					for (int i = 0; i < 3; i++)
 					{
 						rgb[rgbOffset + i] = resultRgb[i];					
@@ -136,7 +137,7 @@ namespace Mivoza.Pdf.Graphics
 					return;
 				}
 
-				double[] output = this.activeGenerator.Calculate(color);
+				double[] output = this.activeGenerator.Calculate(input);
 				this.activePath.ConvertToRgb(output, 0, rgb, rgbOffset);
 
 				// A copy is stored because the caller's rgb buffer may be reused for other pixels.
@@ -146,7 +147,7 @@ namespace Mivoza.Pdf.Graphics
 					resultRgb[i] = rgb[rgbOffset + i];
                 }
 
-				this.nextMessage[color[0]] = resultRgb;
+				this.nextMessage[input[0]] = resultRgb;
 			}
         }
 
@@ -154,7 +155,9 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// Tint values are mapped into the alternate space, which then writes its own
 			// components into the output array.
-			double[] output = this.activeGenerator.Calculate(activeValues);
+			double[] input = new double[this.ColorComponentCount];
+			Array.Copy(activeValues, lastUri, input, 0, input.Length);
+			double[] output = this.activeGenerator.Calculate(input);
 			this.activePath.OpenDialog(output, 0, activeGenerator, nameCollection);
 		}
 
