@@ -1328,9 +1328,9 @@ namespace Mivoza.Pdf.Graphics
         // is a tenth of the "i" width. Otherwise it is a third. An "i" width of 3 gives a
         // thickness of 1 and a pen width of 0.75.
         double lineWidth = m_widthOf_i == m_widthOf_m ? m_widthOf_i / 10 : m_widthOf_i / 3;
-        // The decoration pen takes the brush color, so the decorations need a non-null brush even
-        // when the text is drawn with a pen only.
-        PdfPen decorationPen = new PdfPen(brush.Color, lineWidth * 0.75);
+        // The decoration pen takes the brush color, or the pen color when the text is drawn with a
+        // pen only.
+        PdfPen decorationPen = new PdfPen(brush != null ? brush.Color : pen.Color, lineWidth * 0.75);
         if (font.Underline)
         {
           double x1 = x;
@@ -1509,8 +1509,8 @@ namespace Mivoza.Pdf.Graphics
           double m_widthOf_m = appearanceOptions.Font.HideActivity("m");
           double lineWidth = m_widthOf_i == m_widthOf_m ? m_widthOf_i / 10 : m_widthOf_i / 3;
           // This pen uses the full thickness, unlike the 0.75 factor used at a point, and it takes
-          // the brush color.
-          PdfPen pen = new PdfPen(appearanceOptions.Brush.Color, lineWidth);
+          // the brush color, or the pen color when there is no brush.
+          PdfPen pen = new PdfPen(appearanceOptions.Brush != null ? appearanceOptions.Brush.Color : appearanceOptions.Pen.Color, lineWidth);
 
           // Walks the triples written in the loop above: x, y and width per line.
           for (int i = 0; i < underlineStrikethrough.Count; i += 3)
