@@ -375,7 +375,7 @@ namespace Mivoza.Pdf.Graphics
 								array[j] = number2[i * cmykCC + j] / 255.0;
 							}
 
-							this.rootOutput.OpenDialog(array, 0, this.afGroup, i * cmykCC);
+							this.rootOutput.OpenDialog(array, 0, this.afGroup, i * gg2);
 						}
 						break;
 				}
@@ -408,6 +408,17 @@ namespace Mivoza.Pdf.Graphics
 		{
 			int index = (int)activeValues[lastUri];			
 			int count = this.rootOutput.ColorComponentCount;
+			// Separation and DeviceN entries were stored with the alternate space's component count.
+			PdfDeviceNColorSpace deviceN = this.rootOutput as PdfDeviceNColorSpace;
+			PdfSeparationColorSpace separation = this.rootOutput as PdfSeparationColorSpace;
+			if (deviceN != null)
+			{
+				count = deviceN.AlternateColorSpace.ColorComponentCount;
+			}
+			else if (separation != null)
+			{
+				count = separation.AlternateColorSpace.ColorComponentCount;
+			}
 			// The check is done in long so that count * index cannot overflow int. Out-of-range or
 			// uninitialized lookups write nothing.
 			if (index < 0 || this.afGroup == null || (long)count * index + count > this.afGroup.Length)
