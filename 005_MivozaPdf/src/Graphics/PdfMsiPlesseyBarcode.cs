@@ -82,10 +82,14 @@ namespace Mivoza.Pdf.Graphics
                 }
 
                 // Example: "12" gives 2*2 + 1*3 = 7 and 11 - 7 = 4, so the check digit is '4'. A
-                // remainder of 1 gives 10, and 48 + 10 is ':' rather than a digit.
+                // remainder of 1 gives 10, which is written as the two digits "10".
                 if ((checksum % 11) == 0)
                 {
                     result[0] = '0';
+                }
+                else if ((checksum % 11) == 1)
+                {
+                    result = new char[] { '1', '0' };
                 }
                 else
                 {
