@@ -92,11 +92,16 @@ namespace Mivoza.Pdf.Graphics
                 internalContentStreamContainer.InternalStream = OptionsToken.CheckQueue(internalContentStreamContainer.InternalStream);
                 internalContentStreamContainer[PdfNames.Filter] = PdfNames.FlateDecode;
             }
-            else
+            else if (quoteText.Length == 1)
             {
                 //use the first stream dictionary any raw encoded data
                 internalContentStreamContainer.InternalStream = (quoteText[0] as PdfCosStream).InternalStream;
                 internalContentStreamContainer[PdfNames.Filter] = (quoteText[0] as PdfCosStream)[PdfNames.Filter];
+            }
+            else
+            {
+                //no contents, use an empty stream
+                internalContentStreamContainer.InternalStream = new PdfBlockStream();
             }
 
             //configure the resources
@@ -121,9 +126,10 @@ namespace Mivoza.Pdf.Graphics
             viewBox[2] = x2;
             viewBox[3] = y2;
 
-            // Rotate values outside -90, 0, 90, 180 and 270 match no case, which leaves the matrix
-            // null and the source size entries unset.
+            // Rotate is brought into the range 0 to 359; values that are not a multiple of 90 match
+            // no case, which leaves the matrix null and the source size entries unset.
             int settingsRotate = activeValues.SaveDevice("/Rotate", 0);
+            settingsRotate = ((settingsRotate % 360) + 360) % 360;
 
             switch (settingsRotate)
             {
