@@ -44,6 +44,7 @@ namespace Mivoza.Pdf.Graphics
             this.width = source.Width;
             this.height = source.Height;
             this.rotation = source.Rotation;
+            this.lineSpacingAdjustment = source.LineSpacingAdjustment;
             this.forceLongWordsWrap = source.ForceLongWordsWrap;
         }
 
