@@ -106,6 +106,9 @@ namespace Mivoza.Pdf.Graphics
 			EnableEmulator = activeValues.EnableEmulator;
 			fontMetrics = activeValues.fontMetrics;
 			encoding = activeValues.ViewLine;
+			filterPosition = activeValues.filterPosition;
+			enableTextCopy = activeValues.enableTextCopy;
+			outputPosition = activeValues.outputPosition;
 		}
 
 		internal PdfTrueTypeFont(Stream activeValues, int lastUri, double activeGenerator, bool nameCollection, bool activePath)
@@ -443,7 +446,7 @@ namespace Mivoza.Pdf.Graphics
 			if (RegisterBookmark)
 			{
 				text = ViewConnection(text);
-				firstLine = ViewDesigner.OpenDialog.OrderProcess(text);
+				firstLine = encoding.OrderProcess(text);
 			}
 			else if (currentUrl != null)
 			{
@@ -566,6 +569,12 @@ namespace Mivoza.Pdf.Graphics
 					if (activeValues[i] == ' ')
 						text.Append(adjust);
 				
+					if (currentUrl == null)
+					{
+						foreach (byte b in encoding.OrderProcess(activeValues[i].ToString()))
+							text.AppendFormat(CultureInfo.InvariantCulture, "{0:X02}", b);
+						continue;
+					}
 					int index = currentUrl.ReplaceAddin(activeValues[i]);
 					// Here unmapped characters are written as glyph 0, so the justified string
 					// keeps one entry per character.
