@@ -181,11 +181,11 @@ namespace Mivoza.Pdf.Graphics
 				double ascent = 750;
 
 				PdfCosDictionary fontDescriptor = EnableEmulator[PdfNames.FontDescriptor] as PdfCosDictionary;
-				ascent = fontDescriptor.EditBookmark("/CapHeight", -1);
+				ascent = fontDescriptor != null ? fontDescriptor.EditBookmark("/CapHeight", -1) : -1;
 
 				if (ascent < 0)
 				{
-					ascent = fontDescriptor.EditBookmark("/Ascent", -1);
+					ascent = fontDescriptor != null ? fontDescriptor.EditBookmark("/Ascent", -1) : -1;
 
 					if (ascent < 0)
 					{
@@ -223,11 +223,11 @@ namespace Mivoza.Pdf.Graphics
 
 		internal override double ChangeDatabase(char c)
 		{
-			byte[] bytes = ViewDesigner.OpenDialog.OrderProcess(c.ToString());
+			byte[] bytes = encoding.OrderProcess(c.ToString());
 
 			double width = 0;
 
-			if (bytes[0] < widths.Length)
+			if (widths != null && bytes[0] < widths.Length)
 			{
 				width = widths[(int)bytes[0]];
 			}
