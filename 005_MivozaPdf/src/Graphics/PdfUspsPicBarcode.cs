@@ -52,9 +52,11 @@ namespace Mivoza.Pdf.Graphics
 						humanReadableData.Substring(8, 4) + " " +
 						humanReadableData.Substring(12, 4) + " " +
 						humanReadableData.Substring(16, 4) + " " +
-						humanReadableData.Substring(20, 4) + " " +
-						humanReadableData.Substring(24, 4) + " " +
-						humanReadableData.Substring(28);
+						(humanReadableData.Length > 24
+							? humanReadableData.Substring(20, 4) + " " +
+							  humanReadableData.Substring(24, 4) + " " +
+							  humanReadableData.Substring(28)
+							: humanReadableData.Substring(20));
 			}
 		}
 
