@@ -59,8 +59,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <exception cref="T:System.ArgumentOutOfRangeException">frameIndex parameter is out of range.</exception>
 		public PdfXLTiffImage(Stream stream, int frameIndex, bool disposeStream)
 		{
-			// The constructor's disposeStream value is passed on as ActiveFrame's decompressImage
-			// argument, so true here makes the frame be built decompressed.
+			// The frame is always built without decompressing the image data.
 			Initialize(stream, frameIndex, disposeStream);
 		}
 
@@ -75,7 +74,7 @@ namespace Mivoza.Pdf.Graphics
 			// afterwards.
 			this.m_frameCount = this.m_tiffDecoder.TiffImageInfos.Count;
 
-			this.ActiveFrame(frameIndex, disposeStream);
+			this.ActiveFrame(frameIndex, false);
 		}
 
 		/// <summary>
