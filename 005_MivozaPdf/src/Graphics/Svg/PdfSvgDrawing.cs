@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 			if (viewBoxStr != null)
 			{
-				string[] coords = viewBoxStr.Split(new char[] { ' ', ',' });
+				string[] coords = viewBoxStr.Split(new char[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
 
 				if (coords.Length >= 4)
 				{
@@ -138,6 +138,8 @@ namespace Mivoza.Pdf.Graphics.Svg
 					double.TryParse(coords[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out view_boxy1);
 					double.TryParse(coords[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out view_boxx2);
 					double.TryParse(coords[3], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out view_boxy2);
+					view_boxx2 += view_boxx1;
+					view_boxy2 += view_boxy1;
 				}
 			}
 
@@ -195,6 +197,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 
 						currentgraphic = svggraphics.Graphics;
+						currentgraphic.TranslateTransform(-view_boxx1, -view_boxy1);
 					}
 
 
@@ -373,7 +376,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 			//if there is viewbox attribute , convert to ctm
 			if (viewBoxStr != null)
 			{
-				string[] coords = viewBoxStr.Split(new char[] { ' ', ',' });
+				string[] coords = viewBoxStr.Split(new char[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
 
 				if (coords.Length < 4)
 					return;
@@ -389,6 +392,8 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 				double y2 = 0;
 				double.TryParse(coords[3], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out y2);
+				x2 += x1;
+				y2 += y1;
 
 
 				if (x2 - x1 > 0 && y2 - y1 > 0)
@@ -485,6 +490,8 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 					if (directzoom)
 						graphics.ScaleTransform(width / (x2 - x1), height / (y2 - y1));
+
+					graphics.TranslateTransform(-x1, -y1);
 				}
 
 			}
@@ -679,12 +686,12 @@ namespace Mivoza.Pdf.Graphics.Svg
 			if (node.Attributes.ContainsKey(m_xmlNc.GetName("points")))
 				points = node.Attributes[m_xmlNc.GetName("points")];
 
-			string[] coordss = points.Split(new char[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+			string[] coordss = points.Split(new char[] { ' ', ',', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
 
 			bool first = true;
-			for (int i=0;i< coordss.Length;i++)			
+			for (int i=0;i< coordss.Length;i+=2)			
 			{
-				String[] coords = coordss[i].Split(new char[] { ',' });
+				String[] coords = (i + 1 < coordss.Length) ? new String[] { coordss[i], coordss[i + 1] } : new String[] { coordss[i] };
 
 				double x = 0;
 				double.TryParse(coords[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out x);
