@@ -768,7 +768,7 @@ namespace Mivoza.Pdf.Pcl
 
             PdfPathVisualObject path = new PdfPathVisualObject();
             path.PathItems = new PdfPathItemCollection(itemList);
-            path.FillMode = op == PdfContentStreamOperatorType.FillEvenOddStroke ? PdfFillMode.Alternate : PdfFillMode.Winding;
+            path.FillMode = (op == PdfContentStreamOperatorType.FillEvenOddStroke || op == PdfContentStreamOperatorType.CloseFillEvenOddStroke) ? PdfFillMode.Alternate : PdfFillMode.Winding;
 
             SetPathPen(activeValues, path);
             if (activeValues.FillColorSpace.Type == PdfColorSpaceType.Pattern)
