@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Pcl {
 
         /// <summary>
         /// Output is the processed input followed by the final bytes from PrintServer; any
-        /// exception from PrintServer is swallowed, leaving only the first part.
+        /// exception from PrintServer is passed on to the caller.
         /// </summary>
         internal byte[] NavigateClient (byte[] data) {
             using (MemoryStream resultStream = new MemoryStream ()) {
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Pcl {
 
                     resultStream.Write (encodedData, 0, encodedData.Length);
                 }
-                catch { }
+                catch { throw; }
 
                 return resultStream.ToArray ();
             }
