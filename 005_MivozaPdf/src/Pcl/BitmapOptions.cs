@@ -137,9 +137,9 @@ namespace Mivoza.Pdf.Pcl
 
             XmlName id = new XmlName("id");
 
-            string uri = null;
+            string uri = LoadSolution(activeValues, lastUri);
 
-            if (activeValues.Attributes.TryGetValue(lastUri, out uri))
+            if (uri.Length > 0)
             {
                 if (uri.StartsWith("url("))
                     uri = uri.Substring(4, uri.Length - 5);
@@ -258,10 +258,11 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         private static PdfColor ChangeToolbar(XmlNode activeValues, PdfVisualRectangle lastUri)
         {
-            double x1 = SelectConfig(activeValues, new XmlName("x1"), 0);
-            double y1 = SelectConfig(activeValues, new XmlName("y1"), 0);
-            double x2 = SelectConfig(activeValues, new XmlName("x2"), 1);
-            double y2 = SelectConfig(activeValues, new XmlName("y2"), 1);
+            bool percent;
+            double x1 = SelectConfig(activeValues, new XmlName("x1"), 0, out percent) / (percent ? 100 : 1);
+            double y1 = SelectConfig(activeValues, new XmlName("y1"), 0, out percent) / (percent ? 100 : 1);
+            double x2 = SelectConfig(activeValues, new XmlName("x2"), 1, out percent) / (percent ? 100 : 1);
+            double y2 = SelectConfig(activeValues, new XmlName("y2"), 0, out percent) / (percent ? 100 : 1);
 
             string gradientUnits;
             if (!activeValues.Attributes.TryGetValue(new XmlName("gradientUnits"), out gradientUnits))
@@ -280,6 +281,8 @@ namespace Mivoza.Pdf.Pcl
 
 
             PdfFunction function = CheckQueue(activeValues);
+            if (function == null)
+                return null;
 
             PdfAxialShading axial = new PdfAxialShading();
             // Extending both ends paints the area beyond the start and end points with the end
@@ -308,11 +311,11 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         private static PdfColor InsertClient(XmlNode activeValues, PdfVisualRectangle lastUri)
         {
-            double cx = SelectConfig(activeValues, new XmlName("cx"), 0);
-            double cy = SelectConfig(activeValues, new XmlName("cy"), 0);
+            double cx = SelectConfig(activeValues, new XmlName("cx"), 0.5);
+            double cy = SelectConfig(activeValues, new XmlName("cy"), 0.5);
             double r = SelectConfig(activeValues, new XmlName("r"), 0.5);
-            double fx = SelectConfig(activeValues, new XmlName("fx"), 1);
-            double fy = SelectConfig(activeValues, new XmlName("fy"), 1);
+            double fx = SelectConfig(activeValues, new XmlName("fx"), cx);
+            double fy = SelectConfig(activeValues, new XmlName("fy"), cy);
 
             string gradientUnits;
             if (!activeValues.Attributes.TryGetValue(new XmlName("gradientUnits"), out gradientUnits))
@@ -322,11 +325,14 @@ namespace Mivoza.Pdf.Pcl
             {
                 cx = lastUri.Left + lastUri.Width * cx;
                 cy = lastUri.Top + lastUri.Height * cy;
-                r = lastUri.Left + lastUri.Width * r;
-                fx = lastUri.Top + lastUri.Height * fx;
+                r = lastUri.Width * r;
+                fx = lastUri.Left + lastUri.Width * fx;
+                fy = lastUri.Top + lastUri.Height * fy;
             }
 
             PdfFunction function = CheckQueue(activeValues);
+            if (function == null)
+                return null;
 
 
             // Extending both ends fills inside the focal circle and outside the outer circle with
@@ -381,6 +387,9 @@ namespace Mivoza.Pdf.Pcl
             // The function must cover the whole domain. A first stop after 0 gets a copy of its
             // colour at 0, and a last stop before 1 gets one at 1. Example: offsets 0.2 and 0.8
             // become 0, 0.2, 0.8, 1.
+            if (positions.Count == 0)
+                return null;
+
             if (positions[0] > 0)
             {
                 positions.Insert(0, 0);
