@@ -43,17 +43,24 @@ namespace Mivoza.Pdf.Pcl
 
 			this.Setup();
 
-			// Only an array of content streams is processed; a single stream or a missing Contents
+			// Both an array of content streams and a single stream are processed; a missing Contents
 			// entry produces no operators.
-			PdfCosArray contents = this.context.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
+			object contentsEntry = this.context.ContentStreamContainer[PdfNames.Contents];
+			PdfCosArray contents = contentsEntry as PdfCosArray;
+			PdfCosStream singleStream = contentsEntry as PdfCosStream;
 
-			if (contents != null)
+			if (contents != null || singleStream != null)
 			{
 				AspectCollection parser = new AspectCollection(this);
 
 				parser.Context = this.context;
 
-				for (int i = 0; i < contents.Length; i++)
+				if (singleStream != null)
+				{
+					parser.ParseContent(singleStream.DecodedStream, false, false);
+				}
+
+				for (int i = 0; contents != null && i < contents.Length; i++)
 				{
 					PdfCosStream contentStream = contents[i] as PdfCosStream;
 					if (contentStream != null)
