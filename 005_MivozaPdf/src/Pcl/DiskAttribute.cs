@@ -645,6 +645,7 @@ namespace Mivoza.Pdf.Pcl
 			// The rewritten content is always stored with Flate, whatever filter the form had
 			// before.
 			form[PdfNames.Filter] = PdfNames.FlateDecode;
+			form[PdfNames.DecodeParms] = null;
 			form.InternalStream = OptionsToken.CheckQueue (contentFilter.UncheckVector);
 		}
 	}
