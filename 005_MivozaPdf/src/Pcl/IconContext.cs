@@ -470,7 +470,7 @@ namespace Mivoza.Pdf.Pcl
         internal int OrderProcess( byte[] activeValues )
         {
             int wIndex = 0;
-            int wResult = 0;
+            int wResult = activeValues.Length;
             int wBraceCount = 1;
             int wOctalValue;
             int wValue = 0;
@@ -606,7 +606,7 @@ namespace Mivoza.Pdf.Pcl
         internal int RegisterXmlFile( byte[] activeValues )
         {
             int wIndex = 0;
-            int wResult = 0;
+            int wResult = activeValues.Length;
             bool wDigit = false;
             int wStoredValue = 0;
             int wValue;
