@@ -189,9 +189,12 @@ namespace Mivoza.Pdf.Pcl
 
 		internal Mivoza.Pdf.Core.Cos.PdfCosDictionary CheckQueue(byte[] parsingBuffer, long objectNumber, int generationNumber)
 		{
-			// The helper returns null on malformed input; that null is handed straight to the
-			// dictionary constructor.
+			// The helper returns null on malformed input; that null is passed on to the caller.
 			Dictionary<Mivoza.Pdf.Core.Cos.PdfCosName, Mivoza.Pdf.Core.Cos.PdfCosObject> result = ParseDictionaryHelper(parsingBuffer, objectNumber, generationNumber);
+			if (result == null)
+			{
+				return null;
+			}
 			return new Mivoza.Pdf.Core.Cos.PdfCosDictionary(result);
 		}
 
