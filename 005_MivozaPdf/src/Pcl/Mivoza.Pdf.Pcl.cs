@@ -251,7 +251,9 @@ namespace Mivoza.Pdf.Pcl
                 int bpc = dict.SaveDevice("/BPC", 0);
                 string cm = dict.TestProcess("/CS", "/Mask");
 
-                if (width > 0 && height > 0 && bpc > 0)
+                bool hasFilter = dict.TestProcess("/F", "") != "" || dict.TestProcess("/Filter", "") != "";
+
+                if (width > 0 && height > 0 && bpc > 0 && !hasFilter)
                 {
                     if (bpc == 8)
                     {
