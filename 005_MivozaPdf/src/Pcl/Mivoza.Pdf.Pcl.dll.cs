@@ -236,7 +236,7 @@ namespace Mivoza.Pdf.Pcl {
 				else {
 					for (int index = 0; index < width * height; index++) {
 						SplitPciture (buff, 0);
-						pixels[index] = unchecked(((int)-16777216) + (buff[0] << 16) + (buff[1] << 8) + buff[2]);
+						pixels[index] = unchecked(((int)-16777216) + (buff[0] << 16) + (buff[_componentCount >= 3 ? 1 : 0] << 8) + buff[_componentCount >= 3 ? 2 : 0]);
 					}
 				}
 			}
