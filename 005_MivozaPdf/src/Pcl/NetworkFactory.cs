@@ -1,5 +1,6 @@
 #nullable disable
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text;
 
@@ -63,7 +64,7 @@ namespace Mivoza.Pdf.Pcl
 							break;
 
 						case "FontBBox":
-							metrics.CloseStub = [double.Parse(tokens[1]), double.Parse(tokens[2]), double.Parse(tokens[3]), double.Parse(tokens[4])];
+							metrics.CloseStub = [double.Parse(tokens[1], CultureInfo.InvariantCulture), double.Parse(tokens[2], CultureInfo.InvariantCulture), double.Parse(tokens[3], CultureInfo.InvariantCulture), double.Parse(tokens[4], CultureInfo.InvariantCulture)];
 							break;
 
 						case "EncodingScheme":
@@ -75,39 +76,39 @@ namespace Mivoza.Pdf.Pcl
 							break;
 
 						case "CapHeight":
-							metrics.RemoveMethod = double.Parse(tokens[1]);
+							metrics.RemoveMethod = double.Parse(tokens[1], CultureInfo.InvariantCulture);
 							break;
 
 						case "XHeight":
-							metrics.ViewDialog = double.Parse(tokens[1]);
+							metrics.ViewDialog = double.Parse(tokens[1], CultureInfo.InvariantCulture);
 							break;
 
 						case "Ascender":
-							metrics.RegisterConnection = double.Parse(tokens[1]);
+							metrics.RegisterConnection = double.Parse(tokens[1], CultureInfo.InvariantCulture);
 							break;
 
 						case "Descender":
-							metrics.RemoveComponent = double.Parse(tokens[1]);
+							metrics.RemoveComponent = double.Parse(tokens[1], CultureInfo.InvariantCulture);
 							break;
 
 						case "StdHW":
-							metrics.DisablePciture = double.Parse(tokens[1]);
+							metrics.DisablePciture = double.Parse(tokens[1], CultureInfo.InvariantCulture);
 							break;
 
 						case "StdVW":
-							metrics.CopyDeployment = double.Parse(tokens[1]);
+							metrics.CopyDeployment = double.Parse(tokens[1], CultureInfo.InvariantCulture);
 							break;
 
 						case "UnderlinePosition":
-							metrics.CheckCondition = double.Parse(tokens[1]);
+							metrics.CheckCondition = double.Parse(tokens[1], CultureInfo.InvariantCulture);
 							break;
 
 						case "UnderlineThickness":
-							metrics.BatchBuildFile = double.Parse(tokens[1]);
+							metrics.BatchBuildFile = double.Parse(tokens[1], CultureInfo.InvariantCulture);
 							break;
 
 						case "ItalicAngle":
-							metrics.ViewLine = double.Parse(tokens[1]);
+							metrics.ViewLine = double.Parse(tokens[1], CultureInfo.InvariantCulture);
 							break;
 
 						case "IsFixedPitch":
@@ -165,12 +166,12 @@ namespace Mivoza.Pdf.Pcl
 					switch (charTokens[tokenIndex])
 					{
 						case "C":
-							charCode = int.Parse(charTokens[tokenIndex + 1]);
+							charCode = int.Parse(charTokens[tokenIndex + 1], CultureInfo.InvariantCulture);
 
 							break;
 
 						case "WX":
-							metrics.QuoteConfig[charCode] = double.Parse(charTokens[tokenIndex + 1]);
+							metrics.QuoteConfig[charCode] = double.Parse(charTokens[tokenIndex + 1], CultureInfo.InvariantCulture);
 
 							widthFound = true;
 
