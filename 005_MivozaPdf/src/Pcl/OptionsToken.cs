@@ -700,7 +700,10 @@ namespace Mivoza.Pdf.Pcl
                         break;
                 }
 
-                nameCollection.Write(decoded, 0, lastUri);
+                if (doLoop)
+                {
+                    nameCollection.Write(decoded, 0, lastUri);
+                }
                 if (readCount < lastUri)
                 {
                     doLoop = false;
