@@ -196,10 +196,10 @@ namespace Mivoza.Pdf.Pcl
                                 PdfCosArray descendantFonts = font[PdfNames.DescendantFonts] as PdfCosArray;
                                 if (descendantFonts != null)
                                 {
-                                    font = (descendantFonts[0] as PdfCosDictionary);
-                                    if (font != null)
+                                    PdfCosDictionary descendantFont = (descendantFonts[0] as PdfCosDictionary);
+                                    if (descendantFont != null)
                                     {
-                                        fontDescriptor = (font[PdfNames.FontDescriptor] as PdfCosDictionary);
+                                        fontDescriptor = (descendantFont[PdfNames.FontDescriptor] as PdfCosDictionary);
                                     }
                                 }
                             }
