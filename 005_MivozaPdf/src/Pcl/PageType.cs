@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.Pcl
                         {
                             result[key] = parent[key].BatchBuildFile();
                         }
-                        else if (key == "/AA" || parent[PdfNames.AA] != null)
+                        else if (key == "/AA")
                         {
                             PdfCosDictionary aa = result[PdfNames.AA] as PdfCosDictionary;
                             if (aa == null)
@@ -274,7 +274,10 @@ namespace Mivoza.Pdf.Pcl
                             string[] aaKeys = pAA.Keys;
                             foreach (string aaKey in aaKeys)
                             {
-                                aa[aaKey] = pAA[aaKey].BatchBuildFile();
+                                if (aa[aaKey] == null)
+                                {
+                                    aa[aaKey] = pAA[aaKey].BatchBuildFile();
+                                }
                             }
                             // An empty merged action dictionary is not stored.
                             if (aa.Count > 0)
