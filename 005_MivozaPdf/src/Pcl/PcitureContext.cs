@@ -106,9 +106,9 @@ namespace Mivoza.Pdf.Pcl
                     }
                 case SeekOrigin.End:
                     {
-                        // This subtracts offset from the length, so a positive offset moves back
+                        // This adds offset to the length, so a negative offset moves back
                         // from the end.
-                        this.Position = this.nameCollection - offset;
+                        this.Position = this.nameCollection + offset;
                         break;
                     }
             }
