@@ -237,10 +237,12 @@ namespace Mivoza.Pdf.Pcl
 
             while (index < length)
             {
-                lastWordIndex = index;
                 // Remembers the position of the most recent space for the word-break fallback.
                 if (text[index] == ' ')
+                {
                     lenghtTrimStart = index;
+                    lastWordIndex = index;
+                }
 
                 if (text[index] == '\r' || text[index] == '\n')
                 {
@@ -284,8 +286,8 @@ namespace Mivoza.Pdf.Pcl
             }
             else
             {
-                // lastWordIndex equals index here, so this branch is never reached after a width
-                // overflow.
+                // lastWordIndex holds the last space before the overflow, so the line breaks after
+                // that space.
                 fittedTextLength = lastWordIndex + 1;
             }
             return fittedTextLength;
