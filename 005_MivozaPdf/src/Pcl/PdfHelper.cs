@@ -201,17 +201,16 @@ namespace Mivoza.Pdf.Pcl
 		}
 
 		/// <summary>
-		/// The seed mixes memory size and clock values, cast to int. System.Random output is
-		/// predictable from its seed.
+		/// The bytes come from the platform's cryptographic random number generator.
 		/// </summary>
 		internal static byte[] GenerateRandomBytes ( int length )
 		{
 			byte[] buf = new byte[length];
 
-			System.Random rand = new System.Random( (int) ( System.GC.GetTotalMemory(false) +
-				System.DateTime.Now.Ticks + System.Environment.TickCount ) );
+			System.Security.Cryptography.RandomNumberGenerator rand =
+				System.Security.Cryptography.RandomNumberGenerator.Create();
 			
-			rand.NextBytes ( buf );
+			rand.GetBytes ( buf );
 			
 			return buf;
 		}
