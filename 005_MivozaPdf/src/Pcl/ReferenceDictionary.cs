@@ -25,6 +25,7 @@ namespace Mivoza.Pdf.Pcl
         private List<long> m_validatedIndirectObjects;
         private int m_pageRootCount;
         private byte[] m_focusedLinePosition = new byte[1048576];
+        private HashSet<long> m_readXrefOffsets = new HashSet<long>();
 
         internal ReferenceDictionary(Stream stream)
         {
@@ -438,7 +439,7 @@ namespace Mivoza.Pdf.Pcl
                     if (page != null)
                     {
                         kidsArray[i] = page;
-                        RemoveUnreferencedPages(page as PdfCosDictionaryContainer);
+                        DiscardPageTree(page as PdfCosDictionaryContainer);
                     }
                 }
                 kidsArray.FreeXmlFile = false;
@@ -1207,6 +1208,11 @@ namespace Mivoza.Pdf.Pcl
 
         internal bool RebuildTextFile(byte[] programBuffer, long offset)
         {
+            if (!m_readXrefOffsets.Add(offset))
+            {
+                return true;
+            }
+
             if (OrderRegistry(programBuffer, offset) == false)
             {
                 return false;
