@@ -50,6 +50,10 @@ namespace Mivoza.Pdf.Pcl
                 {
                     decodedStream.WriteByte(alphaByte);
                 }
+                else
+                {
+                    decodedStream.ReadByte();
+                }
             }
             // Re-encoding replaces the data, so /Length must be refreshed on the next line.
             softMask.InternalStream = OptionsToken.CheckQueue(decodedStream);
