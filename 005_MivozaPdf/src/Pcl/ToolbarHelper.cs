@@ -543,6 +543,7 @@ namespace Mivoza.Pdf.Pcl
 			if (_extraSamples != null)
 			{
 				mainStream = new PdfBlockStream();
+				_alphaTransparencyFound = false;
 			}
 
 			PdfBlockStream stripsStream = new PdfBlockStream();
@@ -699,6 +700,10 @@ namespace Mivoza.Pdf.Pcl
 					imageXObject[PdfNames.DecodeParms] = decodeParms;
 					break;
 			}
+			if (mainStream != null && !_alphaTransparencyFound)
+			{
+				mainStream.SetLength(0);
+			}
 			if ((mainStream != null && mainStream.Length > 0) || (_byteReverse && _extraSamples != null))
 			{
 				PdfCosStream smask = null;
@@ -736,7 +741,6 @@ namespace Mivoza.Pdf.Pcl
 			int size = 0;
 			int bytesPerPixel = 0;
 			int width = (int)Width;
-			bool transparencyFound = false;
 
 			if (photometric == StreamOptions.Rgb)
 			{
@@ -761,16 +765,12 @@ namespace Mivoza.Pdf.Pcl
 						alphaImageData.WriteByte(tiffBytes[4 * i + 3]);
 						if (tiffBytes[4 * i + 3] != 255)
 						{
-							transparencyFound = true;
+							_alphaTransparencyFound = true;
 						}
 					}
 				}
 
 				compressedStream.Write(outputBytes, 0, outputBytes.Length);
-			}
-			if (!transparencyFound)
-			{
-				alphaImageData.SetLength(0);
 			}
 			return compressedStream;
 		}
@@ -948,6 +948,10 @@ namespace Mivoza.Pdf.Pcl
 
 			switch (_photometric)
 			{
+				case StreamOptions.WhiteIsZero:
+				case StreamOptions.BlackIsZero:
+					bytesPerPixel = 1;
+					break;
 				case StreamOptions.Rgb:
 					bytesPerPixel = 3;
 					break;
@@ -1276,6 +1280,7 @@ namespace Mivoza.Pdf.Pcl
 
 		private uint[] _bitsPerSample = null;
 		private uint[] _extraSamples = null;
+		private bool _alphaTransparencyFound;
 
 		private byte[] _colorMapData;
 
