@@ -276,9 +276,8 @@ namespace Mivoza.Pdf.Pcl
 				}
 			}
 
-			// This reads the /F entry of the FDF dictionary, which is expected to be present when
-			// this point is reached.
-			this.targetFile = fdf.TestProcess("/F", "");
+			// This reads the /F entry of the FDF dictionary when that dictionary is present.
+			this.targetFile = fdf != null ? fdf.TestProcess("/F", "") : "";
 
 			// The stream is closed only when a file name was given; a caller passing an empty name
 			// keeps ownership of its stream.
@@ -286,6 +285,12 @@ namespace Mivoza.Pdf.Pcl
 			{
 				stream.Dispose();
 			}
+		}
+
+		private static long ReadFlag(Mivoza.Pdf.Core.Cos.PdfCosDictionary field, string key)
+		{
+			double flag = field.EditBookmark(key, (double)long.MaxValue);
+			return flag >= (double)long.MaxValue ? long.MaxValue : (long)flag;
 		}
 
 		/// <summary>
@@ -335,14 +340,14 @@ namespace Mivoza.Pdf.Pcl
 						form.ReplaceDatabase = field.GetKeyValueAsString(Mivoza.Pdf.Core.PdfNames.V, "");
 					}
 
-					// The defaults pass through double, and long.MaxValue cast back through double
-					// stays at the sentinel, marking the flag as absent.
-					form.HidePage = (long)field.EditBookmark("/Ff", (double)long.MaxValue);
-					form.ToggleDrive = (long)field.EditBookmark("/SetFf", (double)long.MaxValue);
-					form.OpenDialog = (long)field.EditBookmark("/ClrFf", (double)long.MaxValue);
-					form.CleanStub = (long)field.EditBookmark("/F", (double)long.MaxValue);
-					form.LoadSolution = (long)field.EditBookmark("/SetF", (double)long.MaxValue);
-					form.NavigateTreeNode = (long)field.EditBookmark("/ClrF", (double)long.MaxValue);
+					// The defaults pass through double, and a value at or above long.MaxValue is
+					// mapped back to the sentinel, marking the flag as absent.
+					form.HidePage = ReadFlag(field, "/Ff");
+					form.ToggleDrive = ReadFlag(field, "/SetFf");
+					form.OpenDialog = ReadFlag(field, "/ClrFf");
+					form.CleanStub = ReadFlag(field, "/F");
+					form.LoadSolution = ReadFlag(field, "/SetF");
+					form.NavigateTreeNode = ReadFlag(field, "/ClrF");
 
 					fieldCollection.Add(form);
 				}
