@@ -15,6 +15,7 @@ namespace Mivoza.Pdf.Pcl
         private bool usesDeviceRgb;
         private bool usesDeviceCmyk;
         private bool usesDeviceGray;
+        private HashSet<object> activeForms = new HashSet<object>();
         /// <summary>
         /// Initialize new instance of DeviceColorSpaceParser class.
         /// </summary>
@@ -68,12 +69,13 @@ namespace Mivoza.Pdf.Pcl
                     // Only form XObjects carry their own content stream; images and other subtypes
                     // are not scanned for color operators.
                     string subtype = xobj.TestProcess("/Subtype", "");
-                    if (subtype == "/Form")
+                    if (subtype == "/Form" && this.activeForms.Add(xobj))
                     {
                         // A fresh parser keeps the form's flags apart until they are merged below,
                         // so the outer parser's state is not touched while the nested stream is
                         // parsed.
                         DeviceColorSpaceParser parser = new DeviceColorSpaceParser();
+                        parser.activeForms = this.activeForms;
 
                         // The current context is set as the form's Parent for the duration of the
                         // nested parse, and then cleared at line 76, so the form dictionary is not
@@ -84,6 +86,7 @@ namespace Mivoza.Pdf.Pcl
                         parser.ParseContent(xobj.DecodedStream, false, true);
 
                         xobj[PdfNames.Parent] = null;
+                        this.activeForms.Remove(xobj);
                         // The results are ORed in, so a color model found in either the page or
                         // any nested form stays reported.
                         this.usesDeviceRgb = this.usesDeviceRgb || parser.UsesDeviceRgb;
