@@ -71,9 +71,9 @@ namespace Mivoza.Pdf
             while (pending.Count > 0)
             {
                 PdfCosDictionary node = pending.Pop();
-                // A null node (a Kids entry that is not a dictionary) passes this check and
-                // reaches the indexer below.
-                if (node != null && !visited.Add(node))
+                // A null node (a Kids entry that is not a dictionary) is skipped by this check
+                // and never reaches the indexer below.
+                if (node == null || !visited.Add(node))
                 {
                     continue;
                 }
