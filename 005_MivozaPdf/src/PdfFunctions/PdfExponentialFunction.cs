@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 
@@ -127,9 +128,9 @@ public class PdfExponentialFunction : PdfFunction
     public override double[] Calculate(double[] input)
     {
         var psArgsCountOut = OrderDrive;
-        // Missing C0 or C1 fall back to arrays of zeros of the output count.
+        // Missing C0 falls back to an array of zeros and missing C1 to an array of ones, of the output count.
         var array = C0 ?? new double[psArgsCountOut];
-        var array2 = C1 ?? new double[psArgsCountOut];
+        var array2 = C1 ?? Enumerable.Repeat(1.0, psArgsCountOut).ToArray();
         var array3 = Range;
         if (array3 == null)
         {
