@@ -107,6 +107,10 @@ namespace Mivoza.Pdf
                     ms = OptionsToken.CheckQueue(ms);
                     cosStream[PdfNames.Filter] = PdfNames.FlateDecode;
                 }
+                else
+                {
+                    cosStream[PdfNames.Filter] = null;
+                }
                    
                 cosStream.InternalStream = ms;
             }
