@@ -120,8 +120,15 @@ namespace Mivoza.Pdf
         }
         protected override void SetItem(int index, PdfJavaScriptBlock newItem)
         {
+            PdfCosString key = newItem.NavigateClient;
+            if (string.IsNullOrEmpty(newItem.Name))
+            {
+                // An unnamed block keeps the array name it already has, or gets a generated one.
+                int oldIndex = IndexOf(newItem);
+                key = oldIndex != -1 ? nameArray[oldIndex * 2] as PdfCosString : new PdfCosString(DateTime.Now.Ticks.ToString() + index.ToString());
+            }
             base.SetItem(index, newItem);
-            nameArray[index * 2] = newItem.NavigateClient;
+            nameArray[index * 2] = key;
             nameArray[(index * 2) + 1] = newItem.PrintServer;
         }
         protected override void RemoveItem(int index)
@@ -146,9 +153,9 @@ namespace Mivoza.Pdf
                 needSort = true;
                 for(int i = 0; i < Count-1; i++)
                 {
-                    // Uses culture-sensitive CompareTo, unlike the ordinal sort of attachments; a
-                    // null Name here would throw.
-                    if (this[i].Name.CompareTo(this[i + 1].Name) > 0)
+                    // Ordinal, like the sort of attachments; an unnamed block (null Name) sorts
+                    // first.
+                    if (string.CompareOrdinal(this[i].Name, this[i + 1].Name) > 0)
                     {
                         // swap
                         PdfJavaScriptBlock temp = this[i];
