@@ -502,7 +502,8 @@ namespace Mivoza.Pdf
 
             // Image XObjects are removed only after the page is written, so the written output
             // still refers to them. The loaded page then no longer holds their data.
-            RemoveImageResources(resources);
+            if (resources != null)
+                RemoveImageResources(resources);
         }
 
         /// <summary>
