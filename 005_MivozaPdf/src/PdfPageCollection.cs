@@ -147,14 +147,22 @@ namespace Mivoza.Pdf
         /// <param name="newItem">The new value for the element at the specified index.</param>
         protected override void SetItem(int index, PdfPage newItem)
         {
-            // Replacement assumes the root /Kids index equals the collection index, which holds
-            // only for a flat tree.
+            // The new page takes the old page's slot in whatever node holds it; /Count values
+            // stay the same because one page replaces one page.
+            PdfPage oldItem = this[index];
             base.SetItem(index, newItem);
 
-            PdfCosArray pages = pagesDictionary[PdfNames.Kids] as PdfCosArray;
-            pages[index] = newItem.ContentStreamContainer;
-            newItem.ContentStreamContainer[PdfNames.Parent] = pagesDictionary;
-            pagesDictionary[PdfNames.Count] = new PdfCosNumber(pages.Length);
+            PdfCosDictionary container = oldItem.CosDictionary[PdfNames.Parent] as PdfCosDictionary;
+            PdfCosArray pages = container != null ? container[PdfNames.Kids] as PdfCosArray : pagesDictionary[PdfNames.Kids] as PdfCosArray;
+            pages[pages.IndexOf(oldItem.CosDictionary)] = newItem.ContentStreamContainer;
+            if (container != null)
+            {
+                newItem.ContentStreamContainer[PdfNames.Parent] = container;
+            }
+            else
+            {
+                newItem.ContentStreamContainer[PdfNames.Parent] = pagesDictionary;
+            }
             newItem.Document = document;
         }
 
