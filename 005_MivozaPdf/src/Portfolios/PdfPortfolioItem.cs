@@ -40,8 +40,8 @@ namespace Mivoza.Pdf.Portfolios
         {
             name = new PdfCosString();
 
-            // Creation and modification dates are then overwritten with the current time, so dates
-            // read from the file are not kept.
+            // Creation and modification dates are set to the current time only when the file has
+            // none, so dates read from the file are kept.
             embeddedFile = new TreeNodeOptions(cosObject);
 
             PdfCosDictionary attrColl = cosObject[PdfNames.CI] as PdfCosDictionary;
@@ -51,8 +51,10 @@ namespace Mivoza.Pdf.Portfolios
             }
 
             DateTime now = DateTime.Now;
-            CreationDate = now;
-            ModifyDate = now;
+            if (CreationDate == DateTime.MinValue)
+                CreationDate = now;
+            if (ModifyDate == DateTime.MinValue)
+                ModifyDate = now;
 
         }
 
