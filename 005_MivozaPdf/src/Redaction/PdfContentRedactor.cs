@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.Redaction
                         else
                         {
                             // A pending merged run is redacted as one unit and replaces all its
-                            // streams; the current stream is neither rewritten itself nor removed.
+                            // streams; the current stream is then redacted on its own.
                             if (mergedContentStream.Position > 0)
                             {
                                 mergedContentStream.Position = 0;
@@ -282,15 +282,17 @@ namespace Mivoza.Pdf.Redaction
                                 }
 
                                 // After a run of 3 collapses into 1 entry, the array is 2 shorter,
-                                // yet contentIndex still advances by one, so the next 2 entries
-                                // are skipped.
+                                // so contentIndex is moved to the current stream, which now
+                                // follows the inserted one.
                                 pageContent.Insert(emptyStartIndex, activeStream);
+                                contentIndex = emptyStartIndex + 1;
+                                activeStream = pageContent[contentIndex] as PdfCosStream;
                                 emptyStartIndex = -1;
                                 // Clearing the buffer resets its position to 0, so the next run
                                 // starts cleanly.
                                 mergedContentStream.SetLength(0);
                             }
-                            else
+
                             {
                                 redactor.UncheckVector = new PdfBlockStream();
 
@@ -311,9 +313,29 @@ namespace Mivoza.Pdf.Redaction
                             }
                         }
                     }
-                    // A run still open when the loop ends is neither redacted nor replaced.
+                    // A run still open when the loop ends is redacted and replaced below.
                     contentIndex++;
                 } while ((contentIndex < pageContent.Length));
+
+                if (mergedContentStream.Position > 0)
+                {
+                    mergedContentStream.Position = 0;
+                    redactor.UncheckVector = new PdfBlockStream();
+                    redactor.ParseContent(mergedContentStream, true, true);
+                    redactor.UncheckVector.Position = 0;
+
+                    PdfCosStream mergedStream = new PdfCosStream();
+                    mergedStream[PdfNames.Filter] = PdfNames.FlateDecode;
+                    mergedStream.InternalStream = OptionsToken.CheckQueue(redactor.UncheckVector);
+
+                    while (emptyStreamLength > 0)
+                    {
+                        pageContent.RemoveAt(emptyStartIndex);
+                        emptyStreamLength--;
+                    }
+
+                    pageContent.Insert(emptyStartIndex, mergedStream);
+                }
             }
 
             // Fills empty rectangles.
