@@ -102,9 +102,9 @@ namespace Mivoza.Pdf.Services
         /// <returns>Read Fixed.</returns>
         public static double ReadFixed(Stream stream, byte[] buffer)
         {
-            // This is a 16.16 fixed-point value read as unsigned, so 0x00018000 gives 1.5. The
+            // This is a signed 16.16 fixed-point value, so 0x00018000 gives 1.5. The
             // division uses float precision.
-            return PdfNumberReader.ReadUInt(stream, buffer) / 65536f;
+            return PdfNumberReader.ReadInt(stream, buffer) / 65536f;
         }
 
         /// <summary>
