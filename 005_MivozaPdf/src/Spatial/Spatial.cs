@@ -816,13 +816,11 @@ namespace Mivoza.Pdf.Spatial
 		{
 			get
 			{
-				return cosNumberFormat.ClearEditor(PdfNames.O.Value, false);
+				return cosNumberFormat.TestProcess(PdfNames.O.Value, PdfNames.S.Value) == PdfNames.P.Value;
 			}
 			set
 			{
-				// The setter stores a name, P or S, while the getter reads O as a boolean. A
-				// written name therefore reads back through the boolean getter with the false
-				// default.
+				// The setter stores a name, P or S, and the getter reads O back as that name.
 				cosNumberFormat[PdfNames.O] = value ? PdfNames.P : PdfNames.S;
 			}
 		}
@@ -852,7 +850,7 @@ namespace Mivoza.Pdf.Spatial
 		{
 			this.cosNumberFormats = numberFormatsArray;
 
-			// Items are inserted at the array index i, so a non-dictionary entry leaves a gap
+			// Items are appended in array order, so a non-dictionary entry leaves a gap
 			// between collection positions and array positions.
 			for (int i = 0; i < numberFormatsArray.Length; i++)
 			{
@@ -864,7 +862,7 @@ namespace Mivoza.Pdf.Spatial
 
 					// This calls base.InsertItem, which skips the override, so the array is not
 					// given a second copy of an entry it already holds.
-					base.InsertItem(i, numberFormat);
+					base.InsertItem(Count, numberFormat);
 				}
 			}
 		}
@@ -902,12 +900,21 @@ namespace Mivoza.Pdf.Spatial
 		}
 
 		/// <summary>
-		/// The base replacement touches only the collection, not the array, so the two can fall out
-		/// of step.
+		/// The replacement updates the collection and the array entry that held the old dictionary,
+		/// so the two stay in step.
 		/// </summary>
 		protected override void SetItem(int index, PdfNumberFormat viewport)
 		{
+			PdfNumberFormat oldNumberFormat = base[index];
+
 			base.SetItem(index, viewport);
+
+			int arrayIndex = cosNumberFormats.IndexOf(oldNumberFormat.SplitPage);
+
+			if (arrayIndex != -1)
+			{
+				cosNumberFormats[arrayIndex] = viewport.SplitPage;
+			}
 		}
 
 		protected override void RemoveItem(int index)
