@@ -442,7 +442,7 @@ namespace Mivoza.Pdf.Spatial
                     PdfViewport vp = new PdfViewport(item);
                     // Calls the base method on purpose: the override would try to insert the
                     // dictionary into the array that already holds it.
-                    base.InsertItem(i, vp);
+                    base.InsertItem(Count, vp);
                 }
             }
         }
@@ -480,8 +480,15 @@ namespace Mivoza.Pdf.Spatial
         /// <param name="viewport">The item that replaces the element at the given position.</param>
         protected override void SetItem(int index, PdfViewport viewport)
         {
-            // Only the wrapper list is replaced, so the array keeps the old viewport's dictionary.
+            // The old viewport's dictionary is replaced by reference in the array, at its own position.
+            PdfViewport old = base[index];
+            int pos = this.collection.IndexOf(old.CosDictionary);
             base.SetItem(index, viewport);
+            if (pos != -1)
+            {
+                this.collection.Remove(old.CosDictionary);
+                this.collection.Insert(pos, viewport.CosDictionary);
+            }
         }
 
         /// <summary>
