@@ -122,6 +122,8 @@ namespace Mivoza.Pdf.Standards
 			// The list is cleared first because this instance may be reused. Without this,
 			// violations from an earlier call would be reported again.
 			m_currentExceptions.Clear();
+			m_outputIntentKindRgb = false;
+			m_outputIntentKindCmyk = false;
 			CheckQueue(document.CosDictionary, execute);
 			if (m_currentExceptions.Count > 0)
 			{
