@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Transforms
         {
             PdfBlockStream encodethis = new PdfBlockStream();
 
-            // Bit depths other than 8 and 4 leave encodethis empty.
+            // 8 and 4 bits have their own paths; other bit depths are unpacked bit by bit.
             if(activeValues.BitsPerComponent == 8)
             {
                 byte[] codejoin = new byte[3];
@@ -153,6 +153,35 @@ namespace Mivoza.Pdf.Transforms
                         byteGray = (byte)(0.21*red + 0.72*green + 0.07 * blue + 0.5);
                         encodethis.WriteByte(byteGray);
                         firstTime = !firstTime;
+                    }
+                }
+            }else
+            {
+                // Samples are unpacked bit by bit and scaled to 0..255; each row begins on a byte boundary.
+                int bits = activeValues.BitsPerComponent;
+                int maxSample = (1 << bits) - 1;
+                int[] rgb = new int[3];
+
+                for (int s = 0; s < activeValues.Height; s++)
+                {
+                    int bitBuffer = 0;
+                    int bitCount = 0;
+                    for (int w = 0; w < activeValues.Width; w++)
+                    {
+                        for (int c = 0; c < 3; c++)
+                        {
+                            while (bitCount < bits)
+                            {
+                                int next = activeValues.ImageStream.ReadByte();
+                                bitBuffer = (bitBuffer << 8) | (next < 0 ? 0 : next);
+                                bitCount += 8;
+                            }
+                            bitCount -= bits;
+                            rgb[c] = ((bitBuffer >> bitCount) & maxSample) * 255 / maxSample;
+                            bitBuffer &= (1 << bitCount) - 1;
+                        }
+                        byte gray = (byte)(0.21 * rgb[0] + 0.72 * rgb[1] + 0.07 * rgb[2] + 0.5);
+                        encodethis.WriteByte(gray);
                     }
                 }
             }
