@@ -290,6 +290,8 @@ namespace Mivoza.Pdf.Transforms
 					PdfCosStream cmykImage = ConvertImageToCmyk(imageStream, imageColorSpace, false);
 					imageDataOperator.ImageData = (cmykImage.DecodedStream as PdfBlockStream).CleanStub();
 					imageDataOperator.ImageDictionary[PdfNames.ColorSpace] = cmykImage[PdfNames.ColorSpace];
+					imageDataOperator.ImageDictionary[PdfNames.BitsPerComponent] = cmykImage[PdfNames.BitsPerComponent];
+					imageDataOperator.ImageDictionary[PdfNames.Filter] = null;
 				}
 			}
 			else if (input.Type == PdfContentStreamOperatorType.DisplayXObject)
@@ -321,6 +323,22 @@ namespace Mivoza.Pdf.Transforms
 				}
 			}
 			output.Add(input);
+		}
+
+		/// <summary>
+		/// Each page starts with the CMYK setup and the initial grey colour spaces; nested content
+		/// (forms, patterns) goes on with the state of its page.
+		/// </summary>
+		protected override void Setup()
+		{
+			if (transformedStreams.Count == 1)
+			{
+				isFirstOperator = true;
+				strokeColorSpaces.Clear();
+				strokeColorSpaces.Add(new PdfGrayColorSpace());
+				fillColorSpaces.Clear();
+				fillColorSpaces.Add(new PdfGrayColorSpace());
+			}
 		}
 
 		/// <summary>
@@ -388,8 +406,8 @@ namespace Mivoza.Pdf.Transforms
 			byte[] buffer = workBuffer;
 			PdfBlockStream cmykStream = new PdfBlockStream();
 			int componentCount = image.ColorSpace.ColorComponentCount;
-			// Only 8-bit samples are converted. At any other depth the stream stays empty, but the
-			// dictionary below still describes an 8-bit CMYK image of full size.
+			// 8-bit samples are read one byte per component; other depths are unpacked row by
+			// row below. Either way the output is an 8-bit CMYK image of full size.
 			if (image.BitsPerComponent == 8)
 			{
 				double[] components = new double[componentCount];
@@ -419,6 +437,55 @@ namespace Mivoza.Pdf.Transforms
 					buffer[2] = (byte)(cmyk[2] * 255 + 0.5);
 					buffer[3] = (byte)(cmyk[3] * 255 + 0.5);
 					cmykStream.Write(buffer, 0, 4);
+				}
+			}
+			else
+			{
+				double[] components = new double[componentCount];
+				double[] cmyk = new double[4];
+				int bits = (int)image.BitsPerComponent;
+				int width = (int)image.Width;
+				int height = (int)image.Height;
+				double maxValue = (1 << bits) - 1;
+				byte[] row = new byte[(width * componentCount * bits + 7) / 8];
+				for (int y = 0; y < height; ++y)
+				{
+					int read = 0;
+					int count;
+					while (read < row.Length && (count = image.ImageStream.Read(row, read, row.Length - read)) > 0) read += count;
+					if (read < row.Length) break;
+					int bitPosition = 0;
+					for (int x = 0; x < width; ++x)
+					{
+						for (int i = 0; i < componentCount; ++i)
+						{
+							int value = 0;
+							for (int b = 0; b < bits; ++b, ++bitPosition)
+							{
+								value = (value << 1) | ((row[bitPosition >> 3] >> (7 - (bitPosition & 7))) & 1);
+							}
+							components[i] = value / maxValue;
+						}
+						image.ColorSpace.OpenDialog(components, 0, colorComponents, 0);
+						if (image.ColorSpace.HidePage == PdfColorSpaceType.Rgb)
+						{
+							PdfColorUtility.Build(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
+						}
+						else if (image.ColorSpace.HidePage == PdfColorSpaceType.Cmyk)
+						{
+							for (int j = 0; j < cmyk.Length; ++j) cmyk[j] = colorComponents[j];
+						}
+						else if (image.ColorSpace.HidePage == PdfColorSpaceType.Gray)
+						{
+							cmyk[0] = cmyk[1] = cmyk[2] = 0;
+							cmyk[3] = 1 - colorComponents[0];
+						}
+						buffer[0] = (byte)(cmyk[0] * 255 + 0.5);
+						buffer[1] = (byte)(cmyk[1] * 255 + 0.5);
+						buffer[2] = (byte)(cmyk[2] * 255 + 0.5);
+						buffer[3] = (byte)(cmyk[3] * 255 + 0.5);
+						cmykStream.Write(buffer, 0, 4);
+					}
 				}
 			}
 			cmykStream.Position = 0;
