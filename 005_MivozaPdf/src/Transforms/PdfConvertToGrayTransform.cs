@@ -57,10 +57,13 @@ namespace Mivoza.Pdf.Transforms
             }
             else if (input.Type == PdfContentStreamOperatorType.RestoreGraphicsState)
             {
-                // Each restore must follow a matching save. Otherwise the bottom entry is popped,
-                // and the next colour operator finds an empty list.
-                strokeColorSpaces.RemoveAt(strokeColorSpaces.Count - 1);
-                fillColorSpaces.RemoveAt(fillColorSpaces.Count - 1);
+                // A restore without a matching save is ignored, so the bottom entry always stays
+                // for the next colour operator.
+                if (strokeColorSpaces.Count > 1)
+                {
+                    strokeColorSpaces.RemoveAt(strokeColorSpaces.Count - 1);
+                    fillColorSpaces.RemoveAt(fillColorSpaces.Count - 1);
+                }
             }
             else if (input.Type == PdfContentStreamOperatorType.SetStrokeColorSpace || input.Type == PdfContentStreamOperatorType.SetFillColorSpace)
             {
