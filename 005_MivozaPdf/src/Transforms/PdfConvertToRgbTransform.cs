@@ -80,10 +80,10 @@ namespace Mivoza.Pdf.Transforms
 			}
 			else if (input.Type == PdfContentStreamOperatorType.RestoreGraphicsState)
 			{
-				// Restore drops the top; an unbalanced restore with only the initial entry left
-				// would empty the stack and make later reads throw.
-				strokingColorSpaceStack.RemoveAt(strokingColorSpaceStack.Count - 1);
-				nonStrokingColorSpaceStack.RemoveAt(nonStrokingColorSpaceStack.Count - 1);
+				// Restore drops the top; the initial entry is always kept, so an unbalanced restore
+				// leaves the stack readable.
+				if (strokingColorSpaceStack.Count > 1) strokingColorSpaceStack.RemoveAt(strokingColorSpaceStack.Count - 1);
+				if (nonStrokingColorSpaceStack.Count > 1) nonStrokingColorSpaceStack.RemoveAt(nonStrokingColorSpaceStack.Count - 1);
 			}
 			else if ((input.Type == PdfContentStreamOperatorType.SetStrokeColorSpace) || (input.Type == PdfContentStreamOperatorType.SetFillColorSpace))
 			{
@@ -114,10 +114,10 @@ namespace Mivoza.Pdf.Transforms
 				{
 					cs = colorSpaceMap[csID];
 				}
-				else if ((csID.Value == "/DeviceRGB") || (csID.Value == "/DeviceCMYK") || (csID.Value == "/DeviceGray"))
+				else if ((csID.Value == "/DeviceRGB") || (csID.Value == "/DeviceCMYK") || (csID.Value == "/DeviceGray") || (csID.Value == "/Pattern"))
 				{
-					// Device names are built directly, since they are not looked up in the
-					// resource dictionary.
+					// Device names and the Pattern family name are built directly, since they are
+					// not looked up in the resource dictionary.
 					cs = PdfColorSpace.CreateFromCosColorSpace(csID);
 				}
 				else
@@ -297,9 +297,14 @@ namespace Mivoza.Pdf.Transforms
 
 					op.ImageData = (newImageStream.DecodedStream as PdfBlockStream).CleanStub();
 
+					// The data is decoded, so no filter is left.
+					op.ImageDictionary[PdfNames.Filter] = null;
+					op.ImageDictionary[PdfNames.BitsPerComponent] = newImageStream[PdfNames.BitsPerComponent];
+
 					// The colour space entry is copied from the converted stream so the dictionary
 					// matches the rewritten data.
-					op.ImageDictionary[PdfNames.ColorSpace] = newImageStream[PdfNames.ColorSpace];
+					if (newImageStream[PdfNames.ColorSpace] != null)
+						op.ImageDictionary[PdfNames.ColorSpace] = newImageStream[PdfNames.ColorSpace];
 				}
 			}
 			else if (input.Type == PdfContentStreamOperatorType.DisplayXObject)
@@ -385,8 +390,8 @@ namespace Mivoza.Pdf.Transforms
 			PdfBlockStream destination = new PdfBlockStream();
 			int componentCount = image.ColorSpace.ColorComponentCount;
 
-			// Only 8-bit samples are converted; at any other depth the output stream stays empty
-			// although the dictionary still states width and height.
+			// 8-bit samples are read byte by byte; other depths are unpacked from packed rows
+			// below.
 			if (image.BitsPerComponent == 8)
 			{
 				double[] srcColor = new double[componentCount];
@@ -402,6 +407,37 @@ namespace Mivoza.Pdf.Transforms
 
 					image.ColorSpace.ConvertToRgb(srcColor, 0, workBuffer, 0);
 					destination.Write(workBuffer, 0, 3);
+				}
+			}
+			else
+			{
+				// Rows of packed samples start on a byte boundary.
+				int bitsPerComponent = image.BitsPerComponent;
+				double maxValue = (1 << bitsPerComponent) - 1;
+				int rowLength = (int)(((long)image.Width * componentCount * bitsPerComponent + 7) / 8);
+				byte[] row = new byte[rowLength];
+				double[] srcColor = new double[componentCount];
+
+				for (int y = 0; y < image.Height; y++)
+				{
+					if (image.ImageStream.Read(row, 0, rowLength) != rowLength) break;
+
+					int bitPosition = 0;
+					for (int x = 0; x < image.Width; x++)
+					{
+						for (int i = 0; i < componentCount; i++)
+						{
+							int value = 0;
+							for (int b = 0; b < bitsPerComponent; b++, bitPosition++)
+							{
+								value = (value << 1) | ((row[bitPosition >> 3] >> (7 - (bitPosition & 7))) & 1);
+							}
+							srcColor[i] = value / maxValue;
+						}
+
+						image.ColorSpace.ConvertToRgb(srcColor, 0, workBuffer, 0);
+						destination.Write(workBuffer, 0, 3);
+					}
 				}
 			}
           
