@@ -41,7 +41,15 @@ namespace Mivoza.Pdf.Transforms
             if (contents == null)
             {
                 contents = new PdfCosArray();
-                contents.Add(this.Context.ContentStreamContainer);
+                PdfCosStream singleStream = this.context.ContentStreamContainer[PdfNames.Contents] as PdfCosStream;
+                if (singleStream != null)
+                {
+                    contents.Add(singleStream);
+                }
+                else
+                {
+                    contents.Add(this.Context.ContentStreamContainer);
+                }
             }
             
             if (contents != null)
@@ -67,7 +75,7 @@ namespace Mivoza.Pdf.Transforms
                 filter = PdfNames.FlateDecode;
             }
 
-            if (this.context.ContentStreamContainer[PdfNames.Contents] != null)
+            if (this.context.ContentStreamContainer[PdfNames.Contents] != null || !(this.context.ContentStreamContainer is PdfCosStream))
             {
                 PdfCosStream contentsStream = new PdfCosStream();
                 contentsStream[PdfNames.Filter] = filter;
