@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Render.Pcl
             StubLayout candidate = this.activePath[j];
             while (j < this.activePath.Count)
             {
-                if (candidate.CheckQueue == PartitionSerializer.nameCollection)
+                if (this.activePath[j].CheckQueue == PartitionSerializer.nameCollection)
                 {
                     this.activePath[++i] = this.activePath[j];
                 }
@@ -182,8 +182,8 @@ namespace Mivoza.Pdf.Render.Pcl
                             && this.activePath[j].CheckQueue == PartitionSerializer.activeValues)
                         {
                             bool flag = this.SelectConfig(this.activePath[i].OrderProcess);
-                            flag |= this.SelectConfig(this.activePath[j].OrderProcess);
-                            if (!flag)
+                            flag &= this.SelectConfig(this.activePath[j].OrderProcess);
+                            if (flag)
                             {
                                 this.activePath[i].CheckQueue = PartitionSerializer.activeGenerator;
                                 this.activePath[i].ChangeToolbar = (ushort)(this.activePath[j].InsertClient - this.activePath[i].OrderDrive);
@@ -198,7 +198,7 @@ namespace Mivoza.Pdf.Render.Pcl
                             && this.activePath[j].CheckQueue == PartitionSerializer.activeValues
                             && this.activePath[j].InsertClient - this.activePath[i].OrderDrive <= 16383)
                         {
-                            if (!this.SelectConfig(this.activePath[j].OrderProcess))
+                            if (this.SelectConfig(this.activePath[j].OrderProcess))
                             {
                                 this.activePath[i].ChangeToolbar = (ushort)(this.activePath[j].InsertClient - this.activePath[i].OrderDrive);
                             }
@@ -219,6 +219,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 }
                 j++;
             }
+            this.activePath.RemoveRange(i + 1, this.activePath.Count - i - 1);
         }
 
         internal int CleanStub(byte[] activeValues, int lastUri, out int activeGenerator)
