@@ -100,12 +100,12 @@ namespace Mivoza.Pdf.Render.Pcl
                 pList = pList.Next;
             }
 
-            // Pads each side by half of the larger of the line width and the sine of half the
-            // miter limit.
+            // Pads each side by half of the larger of the line width and the longest miter
+            // allowed (line width times the miter limit).
             if (isStroke)
             {
-                var sin_miter = System.Math.Sin(linemiter * 0.5);
-                var scale = System.Math.Max(sin_miter, lwidth) * 0.5;
+                var miter_len = lwidth * linemiter;
+                var scale = System.Math.Max(miter_len, lwidth) * 0.5;
                 wrect[0] -= scale;
                 wrect[1] -= scale;
                 wrect[2] += scale;
