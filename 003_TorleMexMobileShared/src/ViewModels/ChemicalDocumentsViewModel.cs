@@ -280,20 +280,21 @@ namespace TorleMex.Mobile.Shared.ViewModels
             {
                 return new MvvmCross.Core.ViewModels.MvxCommand(async () =>
                 {
+                    var doc = SelectedDocument;
                     try
                     {
                         var param = new List<KeyValuePair<string, string>>
                         {
                             new KeyValuePair<string, string>("facilityId", _location.Id.ToString()),
-                            new KeyValuePair<string, string>("documentId", SelectedDocument.Id.ToString()),
+                            new KeyValuePair<string, string>("documentId", doc.Id.ToString()),
                             new KeyValuePair<string, string>("docType", "Chemical")
                         };
 
 
-                        var path = await _updatingRepository.GetDocument(_location.Id, SelectedDocument.Id, param);
-                        SelectedDocument.IsDownloaded = true;
+                        var path = await _updatingRepository.GetDocument(_location.Id, doc.Id, param);
+                        doc.IsDownloaded = true;
 
-                        FilePath = _utils.ShowPDF(Context, path, SelectedDocument.FileName);
+                        FilePath = _utils.ShowPDF(Context, path, doc.FileName);
                     }
                     catch (Exception ex)
                     {
