@@ -200,17 +200,18 @@ namespace TorleMex.Mobile.Shared.ViewModels
 			{
 				return new MvxCommand(async () =>
 				{
+					var doc = SelectedDocument;
 					try {
 					var par = new List<KeyValuePair<string, string>> { 
 						new KeyValuePair<string, string> ("facilityId", _location.Id.ToString ()),
-						new KeyValuePair<string, string> ("documentId", SelectedDocument.Id.ToString ()),
+						new KeyValuePair<string, string> ("documentId", doc.Id.ToString ()),
 						new KeyValuePair<string, string> ("docType", "Employee"),
 					};
-					var file = await _updatingRepository.GetDocument(_location.Id, SelectedDocument.Id, par);
+					var file = await _updatingRepository.GetDocument(_location.Id, doc.Id, par);
 					// Marked downloaded after the fetch so later DownloadAll runs skip this
 					// document.
-					SelectedDocument.IsDownloaded = true;
-					FilePath = _utils.ShowPDF(Context, file, SelectedDocument.FileName);
+					doc.IsDownloaded = true;
+					FilePath = _utils.ShowPDF(Context, file, doc.FileName);
 					} catch (Exception ex) {
 						ShowMomentaryNotification (ex.Message);
 					}
