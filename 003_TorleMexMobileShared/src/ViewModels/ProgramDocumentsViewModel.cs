@@ -211,6 +211,7 @@ namespace TorleMex.Mobile.Shared.ViewModels
         /// </summary>
         public ICommand ViewDocument { get { return new MvxCommand(async () =>
                                                                        {
+                                                                           var doc = SelectedDocument;
                                                                            try
                                                                            {
                                                                            // The server picks the item from facility, document
@@ -218,15 +219,15 @@ namespace TorleMex.Mobile.Shared.ViewModels
                                                                            var parms = new List<KeyValuePair<string, string>>()
                                                                            {
                                                                                new KeyValuePair<string, string>("facilityId", _location.Id+""),
-                                                                               new KeyValuePair<string, string>("documentId", SelectedDocument.Id+""),
+                                                                               new KeyValuePair<string, string>("documentId", doc.Id+""),
                                                                                new KeyValuePair<string, string>("docType", "Program"),
                                                                            };
 
-                                                                           var file = await _updatingRepository.GetDocument(_location.Id, SelectedDocument.Id, parms);
+                                                                           var file = await _updatingRepository.GetDocument(_location.Id, doc.Id, parms);
                                                                            // Marked as offline once fetched, so DownloadAll
                                                                            // skips it later.
-                                                                           SelectedDocument.IsDownloaded = true;
-                                                                           FilePath = _utils.ShowPDF(Context, file, SelectedDocument.FileName);
+                                                                           doc.IsDownloaded = true;
+                                                                           FilePath = _utils.ShowPDF(Context, file, doc.FileName);
                                                                            }
                                                                            catch (Exception ex)
                                                                            {
