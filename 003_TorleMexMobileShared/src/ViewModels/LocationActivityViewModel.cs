@@ -159,9 +159,9 @@ namespace TorleMex.Mobile.Shared.ViewModels
                 DateTime previousEndDate = endDate.AddYears(-1);
                 return new PestActivity()
                 {
-                    PestFinds = _activity.PestFinds.Where(d => (d.NotedDate > previousStartDate && d.NotedDate < previousEndDate)).ToList(),
-                    PestSightings = _activity.PestSightings.Where(d => (d.NotedDate > previousStartDate && d.NotedDate < previousEndDate)).ToList(),
-                    PestEvidence = _activity.PestEvidence.Where(d => (d.NotedDate > previousStartDate && d.NotedDate < previousEndDate)).ToList()
+                    PestFinds = _activity.PestFinds.Where(d => (d.NotedDate >= previousStartDate && d.NotedDate < previousEndDate)).ToList(),
+                    PestSightings = _activity.PestSightings.Where(d => (d.NotedDate >= previousStartDate && d.NotedDate < previousEndDate)).ToList(),
+                    PestEvidence = _activity.PestEvidence.Where(d => (d.NotedDate >= previousStartDate && d.NotedDate < previousEndDate)).ToList()
                 };
             }
         }
@@ -597,21 +597,21 @@ namespace TorleMex.Mobile.Shared.ViewModels
         {
             var result = new List<byte[]>();
             // The comparison period is the same window shifted back one year. It is filtered with
-            // the same exclusive bounds as the current period.
+            // the same bounds as the current period.
             DateTime _startDatePrevious = StartDate.AddYears(-1);
             var activityCurrent = new PestActivity()
             {
-                PestFinds = _activity.PestFinds.Where(d => (d.NotedDate > StartDate && d.NotedDate < EndDate) && d.PestGroup == pestGroup).ToList(),
-                PestEvidence = _activity.PestEvidence.Where(d => (d.NotedDate > StartDate && d.NotedDate < EndDate) && d.PestGroup == pestGroup).ToList(),
-                PestSightings = _activity.PestSightings.Where(d => (d.NotedDate > StartDate && d.NotedDate < EndDate) && d.PestGroup == pestGroup).ToList()
+                PestFinds = _activity.PestFinds.Where(d => (d.NotedDate >= StartDate && d.NotedDate < EndDate) && d.PestGroup == pestGroup).ToList(),
+                PestEvidence = _activity.PestEvidence.Where(d => (d.NotedDate >= StartDate && d.NotedDate < EndDate) && d.PestGroup == pestGroup).ToList(),
+                PestSightings = _activity.PestSightings.Where(d => (d.NotedDate >= StartDate && d.NotedDate < EndDate) && d.PestGroup == pestGroup).ToList()
             };
 
             DateTime _endDatePrevious = EndDate.AddYears(-1);
             var activityPrevious = new PestActivity()
             {
-                PestFinds = _activity.PestFinds.Where(d => (d.NotedDate > _startDatePrevious && d.NotedDate < _endDatePrevious) && d.PestGroup == pestGroup).ToList(),
-                PestEvidence = _activity.PestEvidence.Where(d => (d.NotedDate > _startDatePrevious && d.NotedDate < _endDatePrevious) && d.PestGroup == pestGroup).ToList(),
-                PestSightings = _activity.PestSightings.Where(d => (d.NotedDate > _startDatePrevious && d.NotedDate < _endDatePrevious) && d.PestGroup == pestGroup).ToList()
+                PestFinds = _activity.PestFinds.Where(d => (d.NotedDate >= _startDatePrevious && d.NotedDate < _endDatePrevious) && d.PestGroup == pestGroup).ToList(),
+                PestEvidence = _activity.PestEvidence.Where(d => (d.NotedDate >= _startDatePrevious && d.NotedDate < _endDatePrevious) && d.PestGroup == pestGroup).ToList(),
+                PestSightings = _activity.PestSightings.Where(d => (d.NotedDate >= _startDatePrevious && d.NotedDate < _endDatePrevious) && d.PestGroup == pestGroup).ToList()
             };
 
             // One summary object is reused for all three charts. Each pair of assignments
