@@ -220,13 +220,13 @@ namespace TorleMex.PDF
             var xline = currentLine - 4;
             page.Graphics.DrawRectangle(this.brushShade, 8, xline, 572, 14);
             page.Graphics.DrawString(g, this.fontBold, this.brush, 10, currentLine);
-            // Both date bounds are exclusive, so a record noted exactly at the start or end
+            // The start bound is inclusive and the end exclusive, so a record noted at the end
             // instant is left out of every total in this report.
-            var captures = _pa.PestFinds.Where(t => t.PestGroup == g && t.NotedDate > _startdate && t.NotedDate < _enddate).Sum(c => c.Quantity);
-            var sightings = _pa.PestSightings.Where(t => t.PestGroup == g && t.NotedDate > _startdate && t.NotedDate < _enddate).Sum(c => c.Quantity);
+            var captures = _pa.PestFinds.Where(t => t.PestGroup == g && t.NotedDate >= _startdate && t.NotedDate < _enddate).Sum(c => c.Quantity);
+            var sightings = _pa.PestSightings.Where(t => t.PestGroup == g && t.NotedDate >= _startdate && t.NotedDate < _enddate).Sum(c => c.Quantity);
             // Evidence is shown as a count of records, while captures and sightings are sums of
             // their quantities.
-            var evidence = _pa.PestEvidence.Where(t => t.PestGroup == g && t.NotedDate > _startdate && t.NotedDate < _enddate).Count();
+            var evidence = _pa.PestEvidence.Where(t => t.PestGroup == g && t.NotedDate >= _startdate && t.NotedDate < _enddate).Count();
             page.Graphics.DrawString(captures.ToString(), this.font, this.brush, 385, currentLine);
             page.Graphics.DrawString(sightings.ToString(), this.font, this.brush, 425, currentLine);
             page.Graphics.DrawString(evidence.ToString(), this.font, this.brush, 465, currentLine);
@@ -241,13 +241,13 @@ namespace TorleMex.PDF
         {
             // Site rows are the union of sites with finds, then evidence, then sightings. The
             // first-seen order decides the print order, and Contains keeps each site to one row.
-            var fl = _pa.PestFinds.Where(g => g.PestGroup == pestGroup && g.NotedDate > _startdate && g.NotedDate < _enddate).Select(d => d.SitePath).Distinct().ToList();
-            foreach (var i in _pa.PestEvidence.Where(g => g.PestGroup == pestGroup && g.NotedDate > _startdate && g.NotedDate < _enddate).Select(d => d.SitePath).Distinct().ToList())
+            var fl = _pa.PestFinds.Where(g => g.PestGroup == pestGroup && g.NotedDate >= _startdate && g.NotedDate < _enddate).Select(d => d.SitePath).Distinct().ToList();
+            foreach (var i in _pa.PestEvidence.Where(g => g.PestGroup == pestGroup && g.NotedDate >= _startdate && g.NotedDate < _enddate).Select(d => d.SitePath).Distinct().ToList())
             {
                 if (!fl.Contains(i))
                     fl.Add(i);
             }
-            foreach (var i in _pa.PestSightings.Where(g => g.PestGroup == pestGroup && g.NotedDate > _startdate && g.NotedDate < _enddate).Select(d => d.SitePath).Distinct().ToList())
+            foreach (var i in _pa.PestSightings.Where(g => g.PestGroup == pestGroup && g.NotedDate >= _startdate && g.NotedDate < _enddate).Select(d => d.SitePath).Distinct().ToList())
             {
                 if (!fl.Contains(i))
                     fl.Add(i);
@@ -278,9 +278,9 @@ namespace TorleMex.PDF
                     var xline = currentLine - 4;
                     page.Graphics.DrawRectangle(this.brushShade, 13, xline, 567, 14);
                     page.Graphics.DrawString(s, this.fontBold, this.brush, 15, currentLine);
-                    var captures = _pa.PestFinds.Where(i => i.PestGroup == pestGroup && i.SitePath == s && i.NotedDate > _startdate && i.NotedDate < _enddate).Sum(c => c.Quantity);
-                    var sightings = _pa.PestSightings.Where(i => i.PestGroup == pestGroup && i.SitePath == s && i.NotedDate > _startdate && i.NotedDate < _enddate).Sum(c => c.Quantity);
-                    var evidence = _pa.PestEvidence.Where(i => i.PestGroup == pestGroup && i.SitePath == s && i.NotedDate > _startdate && i.NotedDate < _enddate).Count();
+                    var captures = _pa.PestFinds.Where(i => i.PestGroup == pestGroup && i.SitePath == s && i.NotedDate >= _startdate && i.NotedDate < _enddate).Sum(c => c.Quantity);
+                    var sightings = _pa.PestSightings.Where(i => i.PestGroup == pestGroup && i.SitePath == s && i.NotedDate >= _startdate && i.NotedDate < _enddate).Sum(c => c.Quantity);
+                    var evidence = _pa.PestEvidence.Where(i => i.PestGroup == pestGroup && i.SitePath == s && i.NotedDate >= _startdate && i.NotedDate < _enddate).Count();
                     page.Graphics.DrawString(captures.ToString(), this.font, this.brush, 385, currentLine);
                     page.Graphics.DrawString(sightings.ToString(), this.font, this.brush, 425, currentLine);
                     page.Graphics.DrawString(evidence.ToString(), this.font, this.brush, 465, currentLine);
@@ -291,14 +291,14 @@ namespace TorleMex.PDF
                     currentLine = currentLine + 10;
                     // Device types are gathered in the same union order as sites: finds first,
                     // then sightings, then evidence.
-                    var list = _pa.PestFinds.Where(g => g.PestGroup == pestGroup && g.SitePath == s && g.NotedDate > _startdate && g.NotedDate < _enddate).Select(d => d.DeviceType).Distinct().ToList();
+                    var list = _pa.PestFinds.Where(g => g.PestGroup == pestGroup && g.SitePath == s && g.NotedDate >= _startdate && g.NotedDate < _enddate).Select(d => d.DeviceType).Distinct().ToList();
 
-                    foreach (var i in _pa.PestSightings.Where(g => g.PestGroup == pestGroup && g.SitePath == s && g.NotedDate > _startdate && g.NotedDate < _enddate).Select(d => d.DeviceType).Distinct().ToList())
+                    foreach (var i in _pa.PestSightings.Where(g => g.PestGroup == pestGroup && g.SitePath == s && g.NotedDate >= _startdate && g.NotedDate < _enddate).Select(d => d.DeviceType).Distinct().ToList())
                     {
                         if (!list.Contains(i))
                             list.Add(i);
                     }
-                    foreach (var i in _pa.PestEvidence.Where(g => g.PestGroup == pestGroup && g.SitePath == s && g.NotedDate > _startdate && g.NotedDate < _enddate).Select(d => d.DeviceType).Distinct().ToList())
+                    foreach (var i in _pa.PestEvidence.Where(g => g.PestGroup == pestGroup && g.SitePath == s && g.NotedDate >= _startdate && g.NotedDate < _enddate).Select(d => d.DeviceType).Distinct().ToList())
                     {
                         if (!list.Contains(i))
                             list.Add(i);
@@ -320,9 +320,9 @@ namespace TorleMex.PDF
                             xline = currentLine - 4;
                             page.Graphics.DrawRectangle(this.brushShade, 25, xline, 555, 14);
                             page.Graphics.DrawString(t, this.fontBold, this.brush, 25, currentLine);
-                            var findcount = _pa.PestFinds.Where(i => i.DeviceType == t && i.PestGroup == pestGroup && i.SitePath == s && i.NotedDate > _startdate && i.NotedDate < _enddate).Sum(c => c.Quantity);
-                            var sightingcount = _pa.PestSightings.Where(i => i.DeviceType == t && i.PestGroup == pestGroup && i.SitePath == s && i.NotedDate > _startdate && i.NotedDate < _enddate).Sum(c => c.Quantity);
-                            var evidencecount = _pa.PestEvidence.Where(i => i.DeviceType == t && i.PestGroup == pestGroup && i.SitePath == s && i.NotedDate > _startdate && i.NotedDate < _enddate).Count();
+                            var findcount = _pa.PestFinds.Where(i => i.DeviceType == t && i.PestGroup == pestGroup && i.SitePath == s && i.NotedDate >= _startdate && i.NotedDate < _enddate).Sum(c => c.Quantity);
+                            var sightingcount = _pa.PestSightings.Where(i => i.DeviceType == t && i.PestGroup == pestGroup && i.SitePath == s && i.NotedDate >= _startdate && i.NotedDate < _enddate).Sum(c => c.Quantity);
+                            var evidencecount = _pa.PestEvidence.Where(i => i.DeviceType == t && i.PestGroup == pestGroup && i.SitePath == s && i.NotedDate >= _startdate && i.NotedDate < _enddate).Count();
                             page.Graphics.DrawString(findcount.ToString(), this.font, this.brush, 385, currentLine);
                             page.Graphics.DrawString(sightingcount.ToString(), this.font, this.brush, 425, currentLine);
                             page.Graphics.DrawString(evidencecount.ToString(), this.font, this.brush, 465, currentLine);
@@ -332,13 +332,13 @@ namespace TorleMex.PDF
                             currentLine = currentLine + 10;
                             // Device names are gathered within this site and device type. The
                             // totals printed for each one are limited to them as well.
-                            var listp = _pa.PestFinds.Where(g => g.PestGroup == pestGroup && g.SitePath == s && g.DeviceType == t && g.NotedDate > _startdate && g.NotedDate < _enddate).Select(d => d.DeviceName).Distinct().ToList();
-                            foreach (var device in _pa.PestSightings.Where(g => g.PestGroup == pestGroup && g.SitePath == s && g.DeviceType == t && g.NotedDate > _startdate && g.NotedDate < _enddate).Select(d => d.DeviceName).Distinct().ToList())
+                            var listp = _pa.PestFinds.Where(g => g.PestGroup == pestGroup && g.SitePath == s && g.DeviceType == t && g.NotedDate >= _startdate && g.NotedDate < _enddate).Select(d => d.DeviceName).Distinct().ToList();
+                            foreach (var device in _pa.PestSightings.Where(g => g.PestGroup == pestGroup && g.SitePath == s && g.DeviceType == t && g.NotedDate >= _startdate && g.NotedDate < _enddate).Select(d => d.DeviceName).Distinct().ToList())
                             {
                                 if (!listp.Contains(device))
                                     listp.Add(device);
                             }
-                            foreach (var device in _pa.PestEvidence.Where(g => g.PestGroup == pestGroup && g.SitePath == s && g.DeviceType == t && g.NotedDate > _startdate && g.NotedDate < _enddate).Select(d => d.DeviceName).Distinct().ToList())
+                            foreach (var device in _pa.PestEvidence.Where(g => g.PestGroup == pestGroup && g.SitePath == s && g.DeviceType == t && g.NotedDate >= _startdate && g.NotedDate < _enddate).Select(d => d.DeviceName).Distinct().ToList())
                             {
                                 if (!listp.Contains(device))
                                     listp.Add(device);
@@ -360,9 +360,9 @@ namespace TorleMex.PDF
                                     page.Graphics.DrawString(d, this.fontBold, this.brush, 30, currentLine);
                                     // Device totals match on device name, pest group, site and
                                     // device type, so each row shows only its own counts.
-                                    var dcount = _pa.PestFinds.Where(i => i.DeviceName == d && i.PestGroup == pestGroup && i.SitePath == s && i.DeviceType == t && i.NotedDate > _startdate && i.NotedDate < _enddate).Sum(c => c.Quantity);
-                                    var dscount = _pa.PestSightings.Where(i => i.DeviceName == d && i.PestGroup == pestGroup && i.SitePath == s && i.DeviceType == t && i.NotedDate > _startdate && i.NotedDate < _enddate).Sum(c => c.Quantity);
-                                    var devecount = _pa.PestEvidence.Where(i => i.DeviceName == d && i.PestGroup == pestGroup && i.SitePath == s && i.DeviceType == t && i.NotedDate > _startdate && i.NotedDate < _enddate).Count();
+                                    var dcount = _pa.PestFinds.Where(i => i.DeviceName == d && i.PestGroup == pestGroup && i.SitePath == s && i.DeviceType == t && i.NotedDate >= _startdate && i.NotedDate < _enddate).Sum(c => c.Quantity);
+                                    var dscount = _pa.PestSightings.Where(i => i.DeviceName == d && i.PestGroup == pestGroup && i.SitePath == s && i.DeviceType == t && i.NotedDate >= _startdate && i.NotedDate < _enddate).Sum(c => c.Quantity);
+                                    var devecount = _pa.PestEvidence.Where(i => i.DeviceName == d && i.PestGroup == pestGroup && i.SitePath == s && i.DeviceType == t && i.NotedDate >= _startdate && i.NotedDate < _enddate).Count();
                                     page.Graphics.DrawString(dcount.ToString(), this.font, this.brush, 385, currentLine);
                                     page.Graphics.DrawString(dscount.ToString(), this.font, this.brush, 425, currentLine);
                                     page.Graphics.DrawString(devecount.ToString(), this.font, this.brush, 465, currentLine);
@@ -425,7 +425,7 @@ namespace TorleMex.PDF
             List<VisitThresholdActivity> vts = new List<VisitThresholdActivity>();
             // Threshold counts look at the finds in the group within the report date range, the
             // same From/To dates shown in the header.
-            foreach (var pf in _pa.PestFinds.Where(g => g.PestGroup == pestGroup && g.NotedDate > _startdate && g.NotedDate < _enddate))
+            foreach (var pf in _pa.PestFinds.Where(g => g.PestGroup == pestGroup && g.NotedDate >= _startdate && g.NotedDate < _enddate))
             {
                 // Thresholds are matched on the device id. A device with no entry, or with a
                 // threshold of zero or less, never contributes to the count.
