@@ -455,7 +455,7 @@ namespace TorleMex.PDF
         private int CalculateSitePestGroupThresholds(string pestGroup, string sitePath)
         {
             List<VisitThresholdActivity> vts = new List<VisitThresholdActivity>();
-            foreach (var pf in _pa.PestFinds.Where(g => g.PestGroup == pestGroup && g.SitePath == sitePath))
+            foreach (var pf in _pa.PestFinds.Where(g => g.PestGroup == pestGroup && g.SitePath == sitePath && g.NotedDate >= _startdate && g.NotedDate < _enddate))
             {
                 var thres = _thresholds.Where(i => i.Id == pf.DeviceId).FirstOrDefault();
                 if (thres != null && thres.VisitCatchThreshold > 0 && vts.Where(d => d.DeviceId == pf.DeviceId && d.VisitDate.Month == pf.NotedDate.Month && d.VisitDate.Year == pf.NotedDate.Year && d.VisitDate.Day == pf.NotedDate.Day).FirstOrDefault() == null)
@@ -472,7 +472,7 @@ namespace TorleMex.PDF
         private int CalculateDeviceTypePestGroupThresholds(string pestGroup, string sitePath, string deviceType)
         {
             List<VisitThresholdActivity> vts = new List<VisitThresholdActivity>();
-            foreach (var pf in _pa.PestFinds.Where(g => g.PestGroup == pestGroup && g.SitePath == sitePath && g.DeviceType == deviceType))
+            foreach (var pf in _pa.PestFinds.Where(g => g.PestGroup == pestGroup && g.SitePath == sitePath && g.DeviceType == deviceType && g.NotedDate >= _startdate && g.NotedDate < _enddate))
             {
                 var thres = _thresholds.Where(i => i.Id == pf.DeviceId).FirstOrDefault();
                 if (thres != null && thres.VisitCatchThreshold > 0 && vts.Where(d => d.DeviceId == pf.DeviceId && d.VisitDate.Month == pf.NotedDate.Month && d.VisitDate.Year == pf.NotedDate.Year && d.VisitDate.Day == pf.NotedDate.Day).FirstOrDefault() == null)
@@ -489,7 +489,7 @@ namespace TorleMex.PDF
         private int CalculateDevicePestGroupThresholds(string pestGroup, string sitePath, string deviceType, string device)
         {
             List<VisitThresholdActivity> vts = new List<VisitThresholdActivity>();
-            foreach (var pf in _pa.PestFinds.Where(g => g.PestGroup == pestGroup && g.SitePath == sitePath && g.DeviceType == deviceType && g.DeviceName == device))
+            foreach (var pf in _pa.PestFinds.Where(g => g.PestGroup == pestGroup && g.SitePath == sitePath && g.DeviceType == deviceType && g.DeviceName == device && g.NotedDate >= _startdate && g.NotedDate < _enddate))
             {
                 var thres = _thresholds.Where(i => i.Id == pf.DeviceId).FirstOrDefault();
                 if (thres != null && thres.VisitCatchThreshold > 0 && vts.Where(d => d.DeviceId == pf.DeviceId && d.VisitDate.Month == pf.NotedDate.Month && d.VisitDate.Year == pf.NotedDate.Year && d.VisitDate.Day == pf.NotedDate.Day).FirstOrDefault() == null)
