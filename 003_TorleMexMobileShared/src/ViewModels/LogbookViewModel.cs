@@ -269,7 +269,8 @@ namespace TorleMex.Mobile.Shared.ViewModels
         private void CreateThresholdCharts()
         {
             // The previous period is the whole prior calendar year, from 1 January to 31 December
-            // 23:59:59. Both bounds are strict, so a find stamped exactly on a bound is left out.
+            // 23:59:59. The lower bound is inclusive and the upper strict, so a find stamped in the
+            // last second is left out.
             DateTime dateStartLastYear = new DateTime(DateTime.Now.Year - 1, 1, 1);
             DateTime dateStopLastYear = new DateTime(dateStartLastYear.Year, 12, 31, 23, 59, 59);
             if (_pestActivity != null && _pestActivity.PestFinds != null)
@@ -280,7 +281,7 @@ namespace TorleMex.Mobile.Shared.ViewModels
                     ChartDataConverters.GetPerVisitPestFindThresholdActivity(
                         _pestActivity.PestFinds
                             .Where(
-                                n => n.NotedDate > dateStartLastYear && n.NotedDate < dateStopLastYear)
+                                n => n.NotedDate >= dateStartLastYear && n.NotedDate < dateStopLastYear)
                             .ToList(), _thresholds);
                 DateTime dateStartThisYear = new DateTime(DateTime.Now.Year, 1, 1);
                 // The current period runs from 1 January of this year up to the moment the charts
@@ -289,7 +290,7 @@ namespace TorleMex.Mobile.Shared.ViewModels
                     ChartDataConverters.GetPerVisitPestFindThresholdActivity(
                         _pestActivity.PestFinds
                             .Where(
-                                n => n.NotedDate > dateStartThisYear && n.NotedDate < DateTime.Now)
+                                n => n.NotedDate >= dateStartThisYear && n.NotedDate < DateTime.Now)
                             .ToList(), _thresholds);
                 // The "Previous" and "Current" labels tell the two series apart in the bar chart
                 // data.
