@@ -58,5 +58,24 @@ namespace TorleMex.Tests.App
                 Assert.Contains("MvxListView #main_changelist (1 items)\n        [0] ILT-1 | House Fly | 1\n", app.Do("marker ILT-1"));
             }
         }
+
+        [Fact]
+        public void AMonthPickedOnAJapanesePhoneOpensItsThresholdActivity()
+        {
+            var culture = CultureInfo.DefaultThreadCurrentCulture;
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("ja-JP");
+            try
+            {
+                using (var app = new AppSession())
+                {
+                    app.Do(OpenLogbook);
+                    Assert.Contains("== ThresholdActivityView", app.Do("pick Spinner:2 " + DateTime.Now.ToString("MMM", CultureInfo.DefaultThreadCurrentCulture)));
+                }
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentCulture = culture;
+            }
+        }
     }
 }
