@@ -136,5 +136,18 @@ namespace TorleMex.Tests.App
                 AssertSignaturesFillTheirBoxes(report);
             }
         }
+
+        [Fact]
+        public void LongAuditNotesGoOnOnTheNextPage()
+        {
+            var notes = string.Join(" ", Enumerable.Range(1, 400).Select(i => "Bay " + i + " checked."));
+            using (var app = new AppSession(seed: s => s.Facility(Harbor).Audits.ForEach(a => a.AuditDetail.Notes = notes)))
+            {
+                AddAudit(app);
+                var text = ShownPdf.Read(app.Do("tick showCompleted", "pick list_view 0", "tap showPdf"), "Chart.pdf").Text;
+                Assert.Contains("Bay 1 checked.", text);
+                Assert.Contains("Bay 400 checked.", text);
+            }
+        }
     }
 }
