@@ -427,7 +427,11 @@ namespace TorleMex.Mobile.Shared
             }
             catch (Exception)
             {
-
+                if (showDialog)
+                {
+                    CloseStickyNotifcation();
+                }
+                ShowMomentaryNotification("Save Failed!!");
             }
            return false;
         }
