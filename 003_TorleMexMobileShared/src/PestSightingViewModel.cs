@@ -127,13 +127,14 @@ namespace TorleMex.Mobile.Shared
                 Sightings = await _updatingRepository.GetFacilityData<
                 ClientPestSightingItem, List<ClientPestSighting>>(_location.Id, parms);
 
-                // Only reached on success; after a throw the "Loading..." banner stays up.
+                // Cleared here on success, and in the catch after a throw.
                 NeedsStickyNotification = false;
                 ret = true;
 
             }
             catch (Exception ex)
             {
+                NeedsStickyNotification = false;
                 _error = ex.Message;
                 if (ex.InnerException != null)
                 {
