@@ -155,7 +155,7 @@ namespace TorleMex.Mobile.Shared
 
         /// <summary>
         /// Any exception is caught and its message, plus the inner message, is kept in _error for
-        /// Init to show. The sticky notification is closed only on success.
+        /// Init to show. The sticky notification is closed on success and on failure.
         /// </summary>
         private async Task<bool> LoadData()
         {
@@ -187,6 +187,7 @@ namespace TorleMex.Mobile.Shared
             }
             catch (Exception ex)
             {
+                CloseStickyNotifcation();
                 _error = ex.Message;
                 if (ex.InnerException != null)
                 {
