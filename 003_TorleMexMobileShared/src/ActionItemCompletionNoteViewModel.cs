@@ -197,6 +197,7 @@ namespace TorleMex.Mobile.Shared
             }
             catch (System.Exception ex)
             {
+                CloseStickyNotifcation();
                 _loadError = ex.Message;
                 if (ex.InnerException != null)
                 {
