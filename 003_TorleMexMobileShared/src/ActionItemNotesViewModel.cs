@@ -200,6 +200,7 @@ namespace TorleMex.Mobile.Shared
             }
             catch (System.Exception ex)
             {
+                NeedsStickyNotification = false;
                 _loadError = ex.Message;
                 if (ex.InnerException != null)
                 {
