@@ -523,6 +523,8 @@ namespace TorleMex.Mobile.Shared
             {
                 return new MvxCommand(async () =>
                 {
+                    try
+                    {
                     ShowStickyNotification("Generating Report...");
                     // The PDF is built from freshly loaded activity data, not the copy held for
                     // the summary.
@@ -608,6 +610,12 @@ namespace TorleMex.Mobile.Shared
                     }
                     CloseStickyNotifcation();
                     _utils.ShowPDF(Context, fileName, null);
+                    }
+                    catch (Exception ex)
+                    {
+                        CloseStickyNotifcation();
+                        ShowMomentaryNotification(ex.Message);
+                    }
                 });
             }
         }
