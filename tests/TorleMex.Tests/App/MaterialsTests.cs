@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 namespace TorleMex.Tests.App
@@ -27,6 +28,21 @@ namespace TorleMex.Tests.App
                 Assert.Contains("[0] sds-crackshield-gel.pdf", sheets);
 
                 Assert.Contains("Safety Data Sheet - CrackShield Gel", ShownPdf.Read(app.Do("pick list 0", "tap viewDocument")).Text);
+            }
+        }
+
+        [Fact]
+        public void AMaterialWithoutAnEpaNumberIsLeftOutOfASearchThatItDoesNotMatch()
+        {
+            using (var app = new AppSession(seed: store =>
+            {
+                foreach (var a in store.Data.Facilities.SelectMany(f => f.Applications.Applications).Where(a => a.Material == "RodentGuard Blocks"))
+                    a.EPANumber = null;
+            }))
+            {
+                app.Do(LogbookTests.OpenLogbook);
+                app.Do("tap showLocationMaterials");
+                Assert.Contains("MvxListView #list_view (2 items)", app.Do("type searchString gel"));
             }
         }
     }
