@@ -128,7 +128,11 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				string mimeType = null;
-				if (renditionAction != null)
+				if (renditionAction != null && renditionAction.OrderProcess != null
+					&& renditionAction.OrderProcess.OrderDrive != null
+					&& renditionAction.OrderProcess.OrderDrive.ChangeToolbar != null
+					&& renditionAction.OrderProcess.OrderDrive.ChangeToolbar.ChangeToolbar != null
+					&& renditionAction.OrderProcess.OrderDrive.ChangeToolbar.ChangeToolbar.NavigateClient != null)
 				{
 					mimeType = renditionAction.OrderProcess.OrderDrive.ChangeToolbar.ChangeToolbar.NavigateClient.NavigateClient;
 				}
@@ -203,7 +207,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				bool showUserInterface = false;
-				if (renditionAction != null)
+				if (renditionAction != null && renditionAction.OrderProcess != null)
 				{
 					showUserInterface = renditionAction.OrderProcess.ChangeToolbar;
 				}
@@ -228,7 +232,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// -1 is returned when there is no rendition to read a duration from.
 				double duration = -1.0;
-				if (renditionAction != null)
+				if (renditionAction != null && renditionAction.OrderProcess != null)
 				{
 					duration = renditionAction.OrderProcess.InsertClient;
 				}
@@ -293,7 +297,9 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				string url = "";
-				if (renditionAction != null)
+				if (renditionAction != null && renditionAction.OrderProcess != null
+					&& renditionAction.OrderProcess.OrderDrive != null
+					&& renditionAction.OrderProcess.OrderDrive.ChangeToolbar != null)
 				{
 					url = renditionAction.OrderProcess.OrderDrive.ChangeToolbar.NavigateClient;
 				}
