@@ -75,8 +75,9 @@ namespace Mivoza.Pdf.Annotations
             // no error is raised.
             if (arr.IndexOf(newItem.SplitPage.PrintServer) == -1)
             {
-                arr[2 * index] = new PdfCosString(newItem.AssetName);
-                arr[2 * index + 1] = newItem.SplitPage.PrintServer; 
+                int pos = arr.IndexOf(this[index].SplitPage.PrintServer);
+                arr[pos - 1] = new PdfCosString(newItem.AssetName);
+                arr[pos] = newItem.SplitPage.PrintServer; 
 
                 base.SetItem(index, newItem);
             }
