@@ -1,6 +1,7 @@
 using System.IO;
 using System.Text;
 using Mivoza.Pdf;
+using Mivoza.Pdf.Content;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Graphics;
 using Xunit;
@@ -80,6 +81,21 @@ namespace TorleMex.Tests.Pdf
 
             Assert.Equal("app.alert('Audit');", Assert.Single(reopened.JavaScriptBlocks).SourceCode);
             Assert.Equal(2, ((PdfCosNumber)merged.Outline[0].CosDictionary["/Count"]).Value);
+        }
+
+        [Fact]
+        public void BatesNumberStampedOnAReopenedPageIsRemoved()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawString("Service order 4711", new PdfStandardFont(PdfStandardFontFace.Helvetica, 12), new PdfBrush(new PdfRgbColor(0, 0, 0)), 50, 50);
+            PdfFixedDocument reopened = new PdfFixedDocument(new MemoryStream(PdfTools.Save(document)));
+            PdfBatesNumber.WriteBatesNumber(reopened, new PdfBatesNumberProvider { Prefix = "TMX" }, new PdfBatesNumberAppearance { Location = new PdfPoint(50, 100) });
+
+            PdfBatesNumber.RemoveBatesNumber(reopened.Pages[0]);
+
+            string text = PdfTools.Poppler("pdftotext", PdfTools.WriteFile(PdfTools.Save(reopened)), "-");
+            Assert.Contains("Service order 4711", text);
+            Assert.DoesNotContain("TMX", text);
         }
 
         /// <summary>
