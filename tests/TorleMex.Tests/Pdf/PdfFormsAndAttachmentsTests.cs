@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using Mivoza.Pdf;
+using Mivoza.Pdf.Actions;
+using Mivoza.Pdf.Annotations;
+using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Forms;
 using Xunit;
 
@@ -78,6 +81,42 @@ namespace TorleMex.Tests.Pdf
             Assert.Equal(new byte[] { 255, 0, 0 }, rgb(52, 147));
             Assert.Equal(new byte[] { 255, 0, 0 }, rgb(147, 147));
             Assert.Equal(new byte[] { 255, 255, 255 }, rgb(45, 100));
+        }
+
+        [Fact]
+        public void OpenActionsKeepTheirShortenedScriptAndSubmittedFields()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add();
+            PdfJavaScriptAction script = new PdfJavaScriptAction();
+            script.Script = "app.alert('The service report has been opened; please check the bait stations.');";
+            script.Script = "app.alert('Audit');";
+            PdfSubmitFormAction submit = new PdfSubmitFormAction();
+            submit.Fields = new List<string> { "technician" };
+            script.Actions = new PdfActionCollection { submit };
+            document.OpenAction = script;
+
+            PdfJavaScriptAction reopened = (PdfJavaScriptAction)new PdfFixedDocument(new MemoryStream(PdfTools.Save(document))).OpenAction;
+
+            Assert.Equal("app.alert('Audit');", reopened.Script);
+            Assert.Equal(new[] { "technician" }, ((PdfSubmitFormAction)reopened.Actions[0]).Fields);
+        }
+
+        [Fact]
+        public void ClearedInkAnnotationNoLongerShowsItsStroke()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfInkAnnotation ink = new PdfInkAnnotation();
+            page.Annotations.Add(ink);
+            ink.InkColor = new PdfRgbColor(255, 0, 0);
+            ink.InkWidth = 6;
+            ink.Points = new[] { new[] { new PdfPoint(50, 100), new PdfPoint(250, 100) } };
+
+            ink.Points = null;
+            Func<int, int, byte[]> rgb = PdfTools.Rendered(PdfTools.WriteFile(PdfTools.Save(document)));
+
+            Assert.Equal(new byte[] { 255, 255, 255 }, rgb(150, 100));
         }
 
         /// <summary>
