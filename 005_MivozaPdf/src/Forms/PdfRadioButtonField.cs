@@ -296,9 +296,9 @@ namespace Mivoza.Pdf.Forms
 
         protected override void SetFieldDefaultValue(object value)
         {
-            // This compares references through object. A value equal to Value is only skipped when
-            // it is the same instance, or for strings through the string operator.
-            if (value != this.Value)
+            // This compares references through object. A value equal to DefaultValue is only
+            // skipped when it is the same instance, or for strings through the string operator.
+            if (value != this.DefaultValue)
             {
                 string strValue = value != null ? value.ToString() : "";
 
