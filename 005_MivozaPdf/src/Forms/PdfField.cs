@@ -47,11 +47,11 @@ namespace Mivoza.Pdf.Forms
 
             if (memoryHelper.OpenDialog != long.MaxValue)
             {
-                // A set bit here clears the flag: a mask of 5 gives ReadOnly false, Required true
-                // and Export false.
-                ReadOnly = !((memoryHelper.OpenDialog & 1) == 1);
-                Required = !((memoryHelper.OpenDialog & 2) == 2);
-                Export = !((memoryHelper.OpenDialog & 4) == 4);
+                // A set bit here clears the flag, and a clear bit leaves it: a mask of 5 gives
+                // ReadOnly false and Export true (bit 3 is NoExport) and keeps Required.
+                ReadOnly = ReadOnly && !((memoryHelper.OpenDialog & 1) == 1);
+                Required = Required && !((memoryHelper.OpenDialog & 2) == 2);
+                Export = Export || (memoryHelper.OpenDialog & 4) == 4;
             }
         }
 
