@@ -168,11 +168,11 @@ namespace Mivoza.Pdf.Forms
 
             if (fieldModel.OpenDialog != long.MaxValue)
             {
-                // This branch inverts each test of the ones above.
-                Editable = (fieldModel.OpenDialog & 0x40000) != 0x40000;
-                Sort = (fieldModel.OpenDialog & 0x80000) != 0x80000;
-                EnableSpellCheck = (fieldModel.OpenDialog & 0x400000) == 0x400000;
-                CommitOnSelectionChange = (fieldModel.OpenDialog & 0x4000000) != 0x4000000;
+                // A set bit here clears its flag; a clear bit leaves the flag as it is.
+                Editable = Editable && (fieldModel.OpenDialog & 0x40000) != 0x40000;
+                Sort = Sort && (fieldModel.OpenDialog & 0x80000) != 0x80000;
+                EnableSpellCheck = EnableSpellCheck || (fieldModel.OpenDialog & 0x400000) == 0x400000;
+                CommitOnSelectionChange = CommitOnSelectionChange && (fieldModel.OpenDialog & 0x4000000) != 0x4000000;
             }
         }
     }
