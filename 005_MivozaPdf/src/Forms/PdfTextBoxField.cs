@@ -318,11 +318,11 @@ namespace Mivoza.Pdf.Forms
 
 			if (data.OpenDialog != long.MaxValue)
 			{
-				Multiline = !((data.OpenDialog & 0x1000) == 0x1000);
-				Password = !((data.OpenDialog & 0x2000) == 0x2000);
-				SpellCheck = (data.OpenDialog & 0x400000) == 0x400000;
-				Scroll = (data.OpenDialog & 0x800000) == 0x800000;
-				Comb = !((data.OpenDialog & 0x1000000) == 0x1000000);
+				Multiline = Multiline && !((data.OpenDialog & 0x1000) == 0x1000);
+				Password = Password && !((data.OpenDialog & 0x2000) == 0x2000);
+				SpellCheck = SpellCheck || (data.OpenDialog & 0x400000) == 0x400000;
+				Scroll = Scroll || (data.OpenDialog & 0x800000) == 0x800000;
+				Comb = Comb && !((data.OpenDialog & 0x1000000) == 0x1000000);
 			}
 
 		}
