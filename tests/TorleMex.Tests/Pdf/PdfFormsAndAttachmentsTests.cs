@@ -7,6 +7,7 @@ using Mivoza.Pdf.Actions;
 using Mivoza.Pdf.Annotations;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Forms;
+using Mivoza.Pdf.Graphics;
 using Xunit;
 
 namespace TorleMex.Tests.Pdf
@@ -117,6 +118,52 @@ namespace TorleMex.Tests.Pdf
             Func<int, int, byte[]> rgb = PdfTools.Rendered(PdfTools.WriteFile(PdfTools.Save(document)));
 
             Assert.Equal(new byte[] { 255, 255, 255 }, rgb(150, 100));
+        }
+
+        [Fact]
+        public void XmlExportWritesFieldsWhoseNamesAreNoXmlNames()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfTextBoxField visit = new PdfTextBoxField("1st visit");
+            visit.Value = "Monday";
+            page.Fields.Add(visit);
+            MemoryStream xml = new MemoryStream();
+
+            document.Form.ExportData(xml, PdfFormDataFormat.XML, null);
+
+            string exported = Encoding.UTF8.GetString(xml.ToArray());
+            Assert.Contains("<field xfdf:original=\"1st visit\"", exported);
+            Assert.Contains(">Monday</field>", exported);
+        }
+
+        [Fact]
+        public void TypedTextReplacingASelectedItemIsKept()
+        {
+            PdfComboBoxField trap = new PdfComboBoxField("trap");
+            trap.Items.Add(new PdfListItem("Glue board", "glue"));
+            trap.Editable = true;
+            trap.Value = "glue";
+
+            trap.Value = "Snap trap";
+
+            Assert.Equal("Snap trap", trap.Value);
+        }
+
+        [Fact]
+        public void CombTextWithoutMaxLengthIsDrawnAsPlainText()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfTextBoxField code = new PdfTextBoxField("code");
+            page.Fields.Add(code);
+            code.Widgets[0].VisualRectangle = new PdfVisualRectangle(50, 50, 200, 30);
+            code.Comb = true;
+            code.Value = "A12";
+
+            string text = PdfTools.Poppler("pdftotext", PdfTools.WriteFile(PdfTools.Save(document)), "-");
+
+            Assert.Contains("A12", text);
         }
 
         /// <summary>
