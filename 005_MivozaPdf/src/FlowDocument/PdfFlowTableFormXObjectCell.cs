@@ -74,6 +74,7 @@ namespace Mivoza.Pdf.FlowDocument
                 // default.
                 RegisterConnection = source.RegisterConnection;
             }
+            BordersIsSet = source.BordersIsSet;
             HorizontalAlign = source.HorizontalAlign;
             RemoveMethod = false;
             VerticalAlign = source.VerticalAlign;
