@@ -94,9 +94,9 @@ namespace Mivoza.Pdf.Graphics.Operators
             }
             set
             {
-                // Registration is flagged only when a different instance is assigned. Assigning
-                // the same instance again clears the flag.
-                register = value == colorSpace ? false : true;
+                // Registration is flagged once a different instance is assigned. Assigning the
+                // same instance again leaves the flag as it is.
+                register = register || value != colorSpace;
                 colorSpace = value;
             }
         }
