@@ -54,13 +54,14 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
                         nodes.Add(node);
                     }
                 }
-                // An array that comes before any node has nothing to attach to. A nested
-                // collection is built from it and only its first node is kept.
+                // An array that comes before any node, or that starts with a string (a labelled
+                // node), has nothing to attach to. A nested collection is built from it and only
+                // its first node is kept.
                 PdfCosArray array = nodesArray[x] as PdfCosArray;
                 {
                     if (array != null)
                     {
-                        if (node != null)
+                        if (node != null && !(array.Length > 0 && array[0] is PdfCosString))
                         {
                             node.Nodes = new PdfOptionalContentDisplayTreeNodeCollection(array, ocgList);
                         }
