@@ -164,10 +164,11 @@ namespace Mivoza.Pdf.Graphics
         public override void ConvertToRgb(double[] color, int colorOffset, byte[] rgb, int rgbOffset)
         {
             byte[] cachedRgb;
-            // The key is only color[0], so colorOffset is ignored; the tint must be at index 0.
-            if (rgbCache.ContainsKey(color[0]))
+            // The key is the tint at colorOffset.
+            double[] tint = new double[] { color[colorOffset] };
+            if (rgbCache.ContainsKey(tint[0]))
             {
-                cachedRgb = rgbCache[color[0]];
+                cachedRgb = rgbCache[tint[0]];
                 rgb[rgbOffset] = cachedRgb[0];
                 rgb[rgbOffset + 1] = cachedRgb[1];
                 rgb[rgbOffset + 2] = cachedRgb[2];
@@ -175,7 +176,7 @@ namespace Mivoza.Pdf.Graphics
             }
 
             byte[] rgbEntry = new byte[3];
-            double[] alternateColor = tintTransform.Calculate(color);
+            double[] alternateColor = tintTransform.Calculate(tint);
 
             // The alternate space writes straight into the caller's buffer, and the result is then
             // copied out for the cache.
@@ -185,13 +186,13 @@ namespace Mivoza.Pdf.Graphics
             rgbEntry[2] = rgb[rgbOffset + 2];
             // The cache never removes entries and is not changed when TintTransform or
             // AlternateColorSpace is replaced, so earlier results can go stale.
-            rgbCache[color[0]] = rgbEntry;
+            rgbCache[tint[0]] = rgbEntry;
         }
 
         internal override void OpenDialog(double[] sourceValues, int sourceOffset, double[] destination, int destinationOffset)
         {
-            // The whole source array is passed to the function, so sourceOffset is not used here.
-            double[] alternateValues = tintTransform.Calculate(sourceValues);
+            // The tint at sourceOffset is passed to the function.
+            double[] alternateValues = tintTransform.Calculate(new double[] { sourceValues[sourceOffset] });
             alternateColorSpace.OpenDialog(alternateValues, 0, destination, destinationOffset);
         }
 
