@@ -100,6 +100,32 @@ namespace TorleMex.Tests.Pdf
             Assert.Equal("111" + "1222" + "2122" + "1411" + "2311" + "1321" + "1114" + "111111", Elements(new PdfUpceBarcode("0123456")));
         }
 
+        [Fact]
+        public void MsiPlesseyWritesTheCheckValueTenAsTheDigitsOneAndZero()
+        {
+            // "6" weighs 6 * 2 = 12, which leaves 1 modulo 11: the check value is 11 - 1 = 10.
+            // Start 21, 6 = 0110, 1 = 0001, 0 = 0000, stop 121; a 0 bit is 12 and a 1 bit 21.
+            Assert.Equal("21" + "12212112" + "12121221" + "12121212" + "121", Elements(new PdfMsiPlesseyBarcode { Data = "6" }));
+        }
+
+        [Fact]
+        public void Code32AlwaysEncodesSixBase32Symbols()
+        {
+            // 12345678 with its check digit 8 is 123456788, which is 3 21 23 19 8 20 in base 32:
+            // six symbols and no padding, framed by the two * symbols, each of five bars.
+            Assert.Equal(8 * 5, Bars(new PdfCode32Barcode { Data = "12345678" }).Count);
+        }
+
+        [Fact]
+        public void UspsPicTextOfTwentyOneDigitsWithoutThe91PrefixIsGrouped()
+        {
+            // Check digit: 3 * 51 + 40 = 193, so 10 - 3 = 7.
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawBarcode(new PdfUspsPicBarcode("123456789012345678901"), 50, 50);
+
+            Assert.Contains("123 45678 9012 3456 7890 17", PdfTools.PageText(new PdfFixedDocument(new MemoryStream(PdfTools.Save(document))), 0));
+        }
+
         /// <summary>
         /// The bars of the barcode drawn alone on a page and read back from the saved file, each
         /// as { left, right, top, bottom }, left to right.
