@@ -103,6 +103,21 @@ namespace TorleMex.Tests.Pdf
         }
 
         [Fact]
+        public void UnderlinedTextDrawnWithAPenOnlyIsWritten()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfStringAppearanceOptions outline = new PdfStringAppearanceOptions { Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 20) { Underline = true }, Pen = new PdfPen(new PdfRgbColor(0, 0, 255), 1), Brush = null };
+            page.Graphics.DrawString("Outline at a point", outline, new PdfStringLayoutOptions { X = 50, Y = 50 });
+            page.Graphics.DrawString("Outline in a box", outline, new PdfStringLayoutOptions { X = 50, Y = 100, Width = 300 });
+
+            string text = Normalize(PdfTools.RunPoppler("pdftotext", Save(document), "-").Output);
+
+            Assert.Contains("Outline at a point", text);
+            Assert.Contains("Outline in a box", text);
+        }
+
+        [Fact]
         public void StringHeightCountsTheWrappedLines()
         {
             PdfStandardFont font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
