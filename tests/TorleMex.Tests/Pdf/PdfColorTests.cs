@@ -23,5 +23,26 @@ namespace TorleMex.Tests.Pdf
             color.ColorIndex = 1;
             Assert.Equal(1, color.ColorIndex);
         }
+
+        [Fact]
+        public void CalGrayConversionAppliesTheGamma()
+        {
+            // Gray 0.5 with gamma 2.2 is a luminance of 0.218, which sRGB encodes as 0.504.
+            byte[] rgb = new byte[3];
+            new PdfCalGrayColorSpace { Gamma = 2.2 }.ConvertToRgb(new double[] { 0.5 }, 0, rgb, 0);
+            Assert.InRange(rgb[0], 127, 130);
+        }
+
+        [Fact]
+        public void NewDeviceNColorOfTwoColorantsIsCopiedWithTwoComponents()
+        {
+            PdfDeviceNColorSpace space = new PdfDeviceNColorSpace();
+            space.ColorantNames.Add("Cyan");
+            space.ColorantNames.Add("Magenta");
+
+            PdfDeviceNColor copy = (PdfDeviceNColor)new PdfDeviceNColor(space).Copy();
+
+            Assert.Equal(new double[] { 0, 0 }, copy.ColorComponents);
+        }
     }
 }
