@@ -37,6 +37,25 @@ namespace TorleMex.Tests.Pdf
             Assert.Equal(new byte[] { 0, 0, 255 }, Pixel(ppm, 150, 30));
         }
 
+        [Fact]
+        public void ViewBoxWithAnOriginAndCommaSpacesAndSpaceSeparatedPointsAreDrawn()
+        {
+            // The view box starts at x = 50: the red square fills the left half, the blue one the
+            // right half, and the polygon covers the top of the blue one.
+            string svg = "<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"200\" height=\"100\" viewBox=\"50, 0, 200, 100\">"
+                + "<rect x=\"50\" y=\"0\" width=\"100\" height=\"100\" fill=\"#ff0000\"/>"
+                + "<rect x=\"150\" y=\"0\" width=\"100\" height=\"100\" fill=\"#0000ff\"/>"
+                + "<polygon points=\"150 0 250 0 250 50 150 50\" fill=\"#00ff00\"/></svg>";
+            PdfSvgDrawing drawing = new PdfSvgDrawing(new MemoryStream(Encoding.UTF8.GetBytes(svg)));
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawFormXObject(drawing, 0, 0, 200, 100);
+
+            byte[] ppm = Render(PdfTools.WriteFile(PdfTools.Save(document)));
+            Assert.Equal(new byte[] { 255, 0, 0 }, Pixel(ppm, 50, 20));
+            Assert.Equal(new byte[] { 0, 255, 0 }, Pixel(ppm, 150, 20));
+            Assert.Equal(new byte[] { 0, 0, 255 }, Pixel(ppm, 150, 80));
+        }
+
         private static byte[] Render(string file)
         {
             string prefix = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(file) + "-ppm");
