@@ -83,5 +83,21 @@ namespace TorleMex.Tests.Pdf
             Assert.True(xMaxLeft > 600, "right-aligned text ends at the right edge");
             Assert.NotEqual(System.Text.RegularExpressions.Regex.Match(lines[0], "yMin=\"([0-9.]+)\"").Value, System.Text.RegularExpressions.Regex.Match(lines[1], "yMin=\"([0-9.]+)\"").Value);
         }
+
+        [Fact]
+        public void ABlockThatIsNotTextDoesNotStopTheParagraph()
+        {
+            PdfFormattedContent content = new PdfFormattedContent();
+            content.Paragraphs.Add(new PdfFormattedTextBlock("Before ", new PdfStandardFont(PdfStandardFontFace.Helvetica, 12)), new OtherBlock(), new PdfFormattedTextBlock("after.", new PdfStandardFont(PdfStandardFontFace.Helvetica, 12)));
+
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawFormattedContent(content, 50, 50, 200, 0);
+
+            Assert.Contains("Before after.", PdfTools.PageText(new PdfFixedDocument(new MemoryStream(PdfTools.Save(document))), 0));
+        }
+
+        private class OtherBlock : PdfFormattedBlock
+        {
+        }
     }
 }
