@@ -1,4 +1,7 @@
+using System.IO;
+using System.Text;
 using Mivoza.Pdf;
+using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Graphics;
 using Xunit;
 
@@ -37,6 +40,21 @@ namespace TorleMex.Tests.Pdf
             Assert.InRange(standard.Y, 0, 792);
             Assert.Equal(30, visual.X, 6);
             Assert.Equal(50, visual.Y, 6);
+        }
+
+        [Fact]
+        public void PageWithoutContentsAndTurnedPastAFullTurnIsImported()
+        {
+            PdfFixedDocument source = new PdfFixedDocument();
+            source.Pages.Add().Rotation = 180;
+            // Edits of the same length: the page loses its contents and is turned 540 degrees,
+            // that is 180.
+            string pdf = Encoding.Latin1.GetString(PdfTools.Save(source)).Replace("/Contents [", "/Contentz [").Replace("/Rotate 180", "/Rotate 540");
+
+            PdfPageContent content = new PdfFile(new MemoryStream(Encoding.Latin1.GetBytes(pdf))).ExtractPageContent(0);
+
+            Assert.Equal(612, content.Width, 6);
+            Assert.Equal(792, content.Height, 6);
         }
     }
 }
