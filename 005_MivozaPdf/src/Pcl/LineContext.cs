@@ -254,18 +254,27 @@ namespace Mivoza.Pdf.Pcl
 						// convert indexed alpha to plain gray alpha
 						byte[] alphaIndexTable = _transparency.CleanStub();
 
-						for (int i = 0; i < _width * _height; i++)
+						int rowBytes = (_width * _bitsPerComponent + 7) / 8;
+						byte[] row = new byte[rowBytes];
+						for (int y = 0; y < _height; y++)
 						{
-							int index = _dataStream.ReadByte();
+							int got = _dataStream.Read(row, 0, rowBytes);
+							for (int x = 0; x < _width; x++)
+							{
+								int bit = x * _bitsPerComponent;
+								int index = (bit / 8 < got)
+									? (row[bit / 8] >> (8 - _bitsPerComponent - bit % 8)) & ((1 << _bitsPerComponent) - 1)
+									: -1;
 
-							if (index >= 0 && index < alphaIndexTable.Length)
-							{
-								alpha.WriteByte(alphaIndexTable[index]);
-							}
-							else
-							{
-								// no alpha entry, fully opaque
-								alpha.WriteByte(255);
+								if (index >= 0 && index < alphaIndexTable.Length)
+								{
+									alpha.WriteByte(alphaIndexTable[index]);
+								}
+								else
+								{
+									// no alpha entry, fully opaque
+									alpha.WriteByte(255);
+								}
 							}
 						}
 
