@@ -186,9 +186,9 @@ namespace Mivoza.Pdf.Pcl
                             // The form is popped in finally, so a parse error inside it does not
                             // leave it marked active and block later uses of the same form.
                             activeForms.RemoveAt(activeForms.Count - 1);
+                            xobject[PdfNames.Parent] = null;
+                            rt.RegisterXmlFile = res;
                         }
-                        xobject[PdfNames.Parent] = null;
-                        rt.RegisterXmlFile = res;
 
                         // Fragments from the form are appended after those already collected,
                         // keeping content-stream order.
