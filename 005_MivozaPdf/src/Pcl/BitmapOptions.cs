@@ -311,11 +311,12 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         private static PdfColor InsertClient(XmlNode activeValues, PdfVisualRectangle lastUri)
         {
-            double cx = SelectConfig(activeValues, new XmlName("cx"), 0.5);
-            double cy = SelectConfig(activeValues, new XmlName("cy"), 0.5);
-            double r = SelectConfig(activeValues, new XmlName("r"), 0.5);
-            double fx = SelectConfig(activeValues, new XmlName("fx"), cx);
-            double fy = SelectConfig(activeValues, new XmlName("fy"), cy);
+            bool percent;
+            double cx = SelectConfig(activeValues, new XmlName("cx"), 0.5, out percent) / (percent ? 100 : 1);
+            double cy = SelectConfig(activeValues, new XmlName("cy"), 0.5, out percent) / (percent ? 100 : 1);
+            double r = SelectConfig(activeValues, new XmlName("r"), 0.5, out percent) / (percent ? 100 : 1);
+            double fx = SelectConfig(activeValues, new XmlName("fx"), cx, out percent) / (percent ? 100 : 1);
+            double fy = SelectConfig(activeValues, new XmlName("fy"), cy, out percent) / (percent ? 100 : 1);
 
             string gradientUnits;
             if (!activeValues.Attributes.TryGetValue(new XmlName("gradientUnits"), out gradientUnits))
