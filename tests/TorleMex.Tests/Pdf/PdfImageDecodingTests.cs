@@ -41,6 +41,26 @@ namespace TorleMex.Tests.Pdf
             Assert.InRange(decoded.ToArray().Zip(reference, (a, b) => Math.Abs(a - b)).Max(), 0, 2);
         }
 
+        [Fact]
+        public void A1BitIndexedPngWithTransparencyGetsOneAlphaPerPixel()
+        {
+            // 8 pixels alternating palette entries 1 and 0; entry 0 is fully transparent.
+            MemoryStream data = new MemoryStream();
+            using (ZLibStream zlib = new ZLibStream(data, CompressionLevel.Optimal, true))
+            {
+                zlib.Write(new byte[] { 0, 0xAA }, 0, 2);
+            }
+            MemoryStream png = new MemoryStream();
+            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
+            Chunk(png, "IHDR", new byte[] { 0, 0, 0, 8, 0, 0, 0, 1, 1, 3, 0, 0, 0 });
+            Chunk(png, "PLTE", new byte[] { 0, 0, 0, 255, 0, 0 });
+            Chunk(png, "tRNS", new byte[] { 0 });
+            Chunk(png, "IDAT", data.ToArray());
+            Chunk(png, "IEND", new byte[0]);
+
+            Assert.Equal(new byte[] { 255, 0, 255, 0, 255, 0, 255, 0 }, PdfImages(Draw(new PdfPngImage(new MemoryStream(png.ToArray()))), 1, 8));
+        }
+
         private static byte[] Draw(PdfImage image)
         {
             PdfFixedDocument document = new PdfFixedDocument();
