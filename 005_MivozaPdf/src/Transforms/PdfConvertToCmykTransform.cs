@@ -79,10 +79,13 @@ namespace Mivoza.Pdf.Transforms
 			}
 			else if (input.Type == PdfContentStreamOperatorType.RestoreGraphicsState)
 			{
-				// Restore drops the top entry. A restore without a matching save would empty the
-				// stack, and the next colour operator would then fail on index -1.
-				strokeColorSpaces.RemoveAt(strokeColorSpaces.Count - 1);
-				fillColorSpaces.RemoveAt(fillColorSpaces.Count - 1);
+				// Restore drops the top entry; a restore without a matching save keeps the bottom
+				// entry, so the next colour operator still finds one.
+				if (strokeColorSpaces.Count > 1)
+				{
+					strokeColorSpaces.RemoveAt(strokeColorSpaces.Count - 1);
+					fillColorSpaces.RemoveAt(fillColorSpaces.Count - 1);
+				}
 			}
 			else if (input.Type == PdfContentStreamOperatorType.SetStrokeColorSpace || input.Type == PdfContentStreamOperatorType.SetFillColorSpace)
 			{
