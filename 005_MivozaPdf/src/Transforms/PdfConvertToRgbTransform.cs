@@ -40,8 +40,8 @@ namespace Mivoza.Pdf.Transforms
 
 			colorSpaceCollection = new Dictionary<PdfContentStreamContainer, Dictionary<PdfCosName, PdfColorSpace>>();
 
-			// Set only until the first operator is handled, so the RGB defaults are emitted once,
-			// ahead of all page content.
+			// Set only until the first operator is handled, so the RGB defaults are emitted once per
+			// page, ahead of its content.
 			transformPathOperators = true;
 		}
 
@@ -341,6 +341,22 @@ namespace Mivoza.Pdf.Transforms
 			}
 
 			output.Add(input);
+		}
+
+		/// <summary>
+		/// Each page starts with the RGB defaults and the initial gray colour spaces; nested content
+		/// (forms, patterns) goes on with the state of its page.
+		/// </summary>
+		protected override void Setup()
+		{
+			if (transformedStreams.Count == 1)
+			{
+				transformPathOperators = true;
+				strokingColorSpaceStack.Clear();
+				strokingColorSpaceStack.Add(new PdfGrayColorSpace());
+				nonStrokingColorSpaceStack.Clear();
+				nonStrokingColorSpaceStack.Add(new PdfGrayColorSpace());
+			}
 		}
 
 		/// <summary>
