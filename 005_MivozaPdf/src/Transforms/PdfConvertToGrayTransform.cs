@@ -290,6 +290,21 @@ namespace Mivoza.Pdf.Transforms
             output.Add(input);
         }
 
+        /// <summary>
+        /// Each page starts with the initial gray colour spaces; nested content (forms, patterns)
+        /// goes on with the state of its page.
+        /// </summary>
+        protected override void Setup()
+        {
+            if (transformedStreams.Count == 1)
+            {
+                strokeColorSpaces.Clear();
+                strokeColorSpaces.Add(new PdfGrayColorSpace());
+                fillColorSpaces.Clear();
+                fillColorSpaces.Add(new PdfGrayColorSpace());
+            }
+        }
+
         protected override void CleanUp()
         {
             PdfCosDictionary resources = Context.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
