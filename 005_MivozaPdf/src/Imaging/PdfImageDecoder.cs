@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Imaging
                 // Check if image data is encoded as JPEG2000.
                 if (imageObject.TestProcess("/Filter", "").IndexOf("/JPX") != -1)
                 {
-                    if (colorSpace == null || colorSpace.Type == PdfColorSpaceType.Indexed)
+                    if (decodedImageData != null && (colorSpace == null || colorSpace.Type == PdfColorSpaceType.Indexed))
                     {
                         if (decodedImageData.Length == width * height * 3)
                         {
