@@ -1,11 +1,16 @@
 using System;
+using System.Text;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Transforms;
 using Xunit;
 
 namespace TorleMex.Tests.Pdf
 {
     /// <summary>
-    /// Colour spaces: CIE-based gray to sRGB, and the index of an Indexed colour.
+    /// Colour spaces: CIE-based gray to sRGB, the index of an Indexed colour, and a page turned gray.
     /// </summary>
     public class PdfColorTests
     {
@@ -43,6 +48,22 @@ namespace TorleMex.Tests.Pdf
             PdfDeviceNColor copy = (PdfDeviceNColor)new PdfDeviceNColor(space).Copy();
 
             Assert.Equal(new double[] { 0, 0 }, copy.ColorComponents);
+        }
+
+        [Fact]
+        public void AGrayTransformKeepsTheContentOfAPageWithOneContentStream()
+        {
+            // A red square near the top left, as the page's only content stream.
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfCosStream content = new PdfCosStream();
+            content.Stream = Encoding.ASCII.GetBytes("1 0 0 rg 40 700 50 50 re f");
+            page.ContentStreamContainer[PdfNames.Contents] = content;
+
+            new PdfPageTransformer(page).ApplyTransform(new PdfConvertToGrayTransform());
+
+            // Red is 0.21 gray.
+            Assert.Equal(new byte[] { 54, 54, 54 }, PdfTools.Rendered(PdfTools.WriteFile(PdfTools.Save(document)))(60, 60));
         }
     }
 }
