@@ -30,5 +30,15 @@ namespace TorleMex.Tests.Pdf
             new PdfCmykColorSpace().ConvertToRgb(new double[] { 0.5, 0.5, 0.5, 0.5 }, 0, cmykRgb, 0);
             Assert.Equal(cmykRgb, separationRgb);
         }
+
+        [Fact]
+        public void AnExponentialFunctionWithoutC1GoesFromC0ToOne()
+        {
+            // C1 defaults to [1.0], so with N 1 the output is the input.
+            PdfFunction exponential = new PdfExponentialFunction(new double[] { 0 }, null, 1);
+            exponential.Domain = new double[] { 0, 1 };
+
+            Assert.Equal(0.5, exponential.Calculate(new double[] { 0.5 })[0], 3);
+        }
     }
 }
