@@ -162,8 +162,8 @@ namespace Mivoza.Pdf.Core.Encodings
                 var array = dictionary[PdfNames.Differences] as PdfCosArray;
                 if(array != null)
                 {
-                    // A number sets the code used for the names that follow it. Names that come
-                    // before any number go to code 0.
+                    // A number sets the code for the name that follows it, and each later name
+                    // takes the next code. Names that come before any number start at code 0.
                     var point = 0;
                     for(var i = 0; i < array.Length; i++)
                     {
