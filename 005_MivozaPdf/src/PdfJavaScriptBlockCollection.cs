@@ -63,8 +63,9 @@ namespace Mivoza.Pdf
             while (pending.Count > 0)
             {
                 PdfCosDictionary node = pending.Pop();
-                // Visited set guards against Kids cycles.
-                if (node != null && !visited.Add(node))
+                // Visited set guards against Kids cycles; a Kids entry that is not a dictionary
+                // is skipped.
+                if (node == null || !visited.Add(node))
                 {
                     continue;
                 }
