@@ -460,7 +460,10 @@ namespace Mivoza.Pdf.Destinations
 				for (int i = 0; i < kidsindirect.Length; i++)
 				{
 					PdfCosDictionary dict = kidsindirect[i] as PdfCosDictionary;
-					this.OrderPage(array, dict);
+					if (dict != null)
+					{
+						this.OrderPage(array, dict);
+					}
 				}
 			}
 		}
