@@ -253,7 +253,8 @@ namespace Mivoza.Pdf.Core
                 double bottom = mediaBoxArray.GetElementAsNumber(1);
                 double right = mediaBoxArray.GetElementAsNumber(2);
                 double top = mediaBoxArray.GetElementAsNumber(3);
-                int rotate = pageDictionary.SaveDevice(PdfNames.Rotate, 0);
+                // Rotate is brought into 0..359 as in PdfPageInfo, so 360 or 540 map like 0 or 180.
+                int rotate = (pageDictionary.SaveDevice(PdfNames.Rotate, 0) % 360 + 360) % 360;
 
                 PdfPoint point1 = GroupProvider.SplitPage(new PdfPoint(clipRectangle.Left, clipRectangle.Top), left, bottom, right, top, rotate);
                 PdfPoint point2 = GroupProvider.SplitPage(new PdfPoint(clipRectangle.Left + clipRectangle.Width, clipRectangle.Top + clipRectangle.Height), left, bottom, right, top, rotate);
