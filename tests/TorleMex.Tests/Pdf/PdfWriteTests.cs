@@ -155,6 +155,19 @@ namespace TorleMex.Tests.Pdf
             Assert.Matches(@"CreationDate:\s+2024-03-05T14:30:15Z\n", info);
         }
 
+        [Fact]
+        public void KeepsAnXmpElementThatDeclaresADefaultNamespace()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add();
+            document.DocumentInformation = new PdfDocumentInformation { Title = "Audit" };
+            document.XmpMetadata = new PdfXmpMetadata { Metadata = "<x:xmpmeta xmlns:x=\"adobe:ns:meta/\"><rdf:RDF xmlns:rdf=\"http://www.w3.org/1999/02/22-rdf-syntax-ns#\"><rdf:Description rdf:about=\"\"><Zone xmlns=\"http://example.com/audit/\">Z2</Zone></rdf:Description></rdf:RDF></x:xmpmeta>" };
+
+            string metadata = new PdfFixedDocument(new MemoryStream(PdfTools.Save(document))).XmpMetadata.Metadata;
+
+            Assert.Contains("<Zone xmlns=\"http://example.com/audit/\">Z2</Zone>", metadata);
+        }
+
         private static string Save(PdfFixedDocument document)
         {
             string folder = Path.Combine(Path.GetTempPath(), "pdfwrite-" + Guid.NewGuid().ToString("N"));
