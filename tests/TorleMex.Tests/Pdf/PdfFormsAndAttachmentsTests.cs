@@ -61,6 +61,23 @@ namespace TorleMex.Tests.Pdf
         }
 
         [Fact]
+        public void UnnamedJavaScriptBlockIsSavedBesideANamedOne()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add();
+            document.JavaScriptBlocks.Add(new PdfJavaScriptBlock("app.alert('named');") { Name = "zone" });
+            document.JavaScriptBlocks.Add("app.alert('unnamed');");
+
+            PdfFixedDocument reopened = new PdfFixedDocument(new MemoryStream(PdfTools.Save(document)));
+
+            Assert.Equal(2, reopened.JavaScriptBlocks.Count);
+            Assert.Equal("app.alert('named');", reopened.JavaScriptBlocks["zone"].SourceCode);
+            PdfJavaScriptBlock unnamed = reopened.JavaScriptBlocks[0] == reopened.JavaScriptBlocks["zone"] ? reopened.JavaScriptBlocks[1] : reopened.JavaScriptBlocks[0];
+            Assert.NotEmpty(unnamed.Name);
+            Assert.Equal("app.alert('unnamed');", unnamed.SourceCode);
+        }
+
+        [Fact]
         public void FlattenedAppearanceFillsItsRectAndCheckWidgetTakesOnlyARealExportValue()
         {
             // The appearance box (10, 10)-(60, 60) is half the size of the Rect (50, 50)-(150, 150).
