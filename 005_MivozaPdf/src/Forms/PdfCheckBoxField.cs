@@ -156,12 +156,12 @@ namespace Mivoza.Pdf.Forms
 
         protected override void SetFieldDefaultValue(object value)
         {
-            if (value != Value)
+            if (value != DefaultValue)
             {
                 string sv = (value != null) ? value.ToString() : "";
 
                 // A checkbox default is stored as a name object, not a string. This compares
-                // against Value, as in the base class.
+                // against DefaultValue, as in the base class.
                 OpenDialog[PdfNames.DV] = new PdfCosName(sv);
             }
         }
