@@ -69,6 +69,7 @@ namespace Mivoza.Pdf.FlowDocument
 				// borderless source leaves it at its default.
 				this.RegisterConnection = source.RegisterConnection;
 			}
+			this.BordersIsSet = source.BordersIsSet;
 
 			this.HorizontalAlign = source.HorizontalAlign;
 			// A copy never inherits these two flags from its source; they always start false.
