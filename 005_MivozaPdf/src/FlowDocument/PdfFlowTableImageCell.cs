@@ -71,6 +71,7 @@ namespace Mivoza.Pdf.FlowDocument
                 Borders = new PdfFlowContentBorders(source.Borders);
                 RegisterConnection = source.RegisterConnection;
             }
+            BordersIsSet = source.BordersIsSet;
             HorizontalAlign = source.HorizontalAlign;
             RemoveMethod = false;
             VerticalAlign = source.VerticalAlign;
