@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Annotations
 				if (dictionary != null)
 				{
 					Pdf3DView view = new Pdf3DView(dictionary);
-					base.Add(view);
+					Items.Add(view);
 				}
 			}
 		}
