@@ -35,7 +35,7 @@ public class PdfFunctionCollection : Collection<PdfFunction>
                 PdfFunction item = PdfFunction.CreateFromCosFunction(pdfCosDictionaryContainer);
                 // base.InsertItem is called so that loading adds no copy to the COS array it was
                 // read from.
-                base.InsertItem(i, item);
+                base.InsertItem(Count, item);
             }
         }
     }
