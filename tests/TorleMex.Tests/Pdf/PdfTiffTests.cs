@@ -44,6 +44,42 @@ namespace TorleMex.Tests.Pdf
             Assert.Equal(3, readBack.Height);
         }
 
+        [Fact]
+        public void AnOpaqueStripBeforeATransparentOneKeepsItsPixels()
+        {
+            // Two strips of one row each: the top row opaque red, the bottom row fully transparent.
+            MemoryStream tiff = new MemoryStream();
+            BinaryWriter writer = new BinaryWriter(tiff);
+            void Entry(int tag, int type, uint count, uint value) { writer.Write((ushort)tag); writer.Write((ushort)type); writer.Write(count); writer.Write(value); }
+            writer.Write(new byte[] { (byte)'I', (byte)'I', 42, 0 });
+            writer.Write(8u);
+            writer.Write((ushort)10);
+            uint data = 8 + 2 + 10 * 12 + 4;
+            Entry(256, 3, 1, 2);
+            Entry(257, 3, 1, 2);
+            Entry(258, 3, 4, data);
+            Entry(259, 3, 1, 1);
+            Entry(262, 3, 1, 2);
+            Entry(273, 4, 2, data + 8);
+            Entry(277, 3, 1, 4);
+            Entry(278, 3, 1, 1);
+            Entry(279, 4, 2, data + 16);
+            Entry(338, 3, 1, 2);
+            writer.Write(0u);
+            writer.Write(new ushort[] { 8, 8, 8, 8 }.SelectMany(System.BitConverter.GetBytes).ToArray());
+            writer.Write(data + 24); writer.Write(data + 32);
+            writer.Write(8u); writer.Write(8u);
+            writer.Write(new byte[] { 255, 0, 0, 255, 255, 0, 0, 255, 0, 0, 255, 0, 0, 0, 255, 0 });
+            writer.Flush();
+
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawImage(new PdfTiffImage(new MemoryStream(tiff.ToArray())), 40, 40, 40, 40);
+            var pixel = PdfTools.Rendered(PdfTools.WriteFile(PdfTools.Save(document)));
+
+            Assert.Equal(new byte[] { 255, 0, 0 }, pixel(60, 50));
+            Assert.Equal(new byte[] { 255, 255, 255 }, pixel(60, 70));
+        }
+
         /// <summary>
         /// An uncompressed RGB TIFF with one strip.
         /// </summary>
