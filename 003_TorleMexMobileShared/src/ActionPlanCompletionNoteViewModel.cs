@@ -103,6 +103,7 @@ namespace TorleMex.Mobile.Shared
             }
             catch (Exception ex)
             {
+                CloseStickyNotifcation();
                 _error = ex.Message;
                 if (ex.InnerException != null) { _error += "\r\n" + ex.InnerException.Message; };
             }
