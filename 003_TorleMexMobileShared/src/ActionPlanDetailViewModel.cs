@@ -78,8 +78,8 @@ namespace TorleMex.Mobile.Shared
 
         /// <summary>
         /// Loads the plan from local facility data and its items straight from the server. Returns
-        /// false and keeps the message in _error on any exception; the sticky notification is then
-        /// left open.
+        /// false and keeps the message in _error on any exception; the sticky notification is
+        /// closed either way.
         /// </summary>
         private async Task<bool> LoadData()
         {
@@ -111,6 +111,7 @@ namespace TorleMex.Mobile.Shared
             }
             catch (Exception ex)
             {
+                CloseStickyNotifcation();
                 ret = false;
                 _error = ex.Message;
                 if (ex.InnerException != null) { _error += "\r\n" + ex.InnerException.Message; };
