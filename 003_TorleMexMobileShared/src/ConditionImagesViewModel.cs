@@ -60,8 +60,8 @@ namespace TorleMex.Mobile.Shared
             try
             {
                 NotificationText = "Loading...";
-                // The sticky notification is cleared only on success. After a failure it stays
-                // visible until another notification replaces it.
+                // The sticky notification is cleared after each attempt, whether it succeeded
+                // or failed.
                 NeedsStickyNotification = true;
 
                 var uri = _serverCalls.BuildUri($"api/Condition/Images?conditionId={_condition.Id}");
@@ -74,6 +74,7 @@ namespace TorleMex.Mobile.Shared
             }
             catch (Exception e)
             {
+                NeedsStickyNotification = false;
                 _error = e.Message;
 
                 if (e.InnerException != null) _error += "\r\n" + e.InnerException.Message;
