@@ -346,8 +346,6 @@ namespace TorleMex.Mobile.Shared
             bool ret = false;
             try
             {
-                // On failure the catch does not close this notification, so "Loading..." stays up
-                // until a later attempt succeeds.
                 ShowStickyNotification("Loading...");
                 List<KeyValuePair<string, string>> parameters = new List<KeyValuePair<string, string>>
                 {
@@ -370,6 +368,7 @@ namespace TorleMex.Mobile.Shared
             }
             catch (Exception ex)
             {
+                CloseStickyNotifcation();
                 _error = ex.Message;
                 if (ex.InnerException != null)
                 {
