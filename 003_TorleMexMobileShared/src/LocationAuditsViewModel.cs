@@ -636,17 +636,17 @@ namespace TorleMex.Mobile.Shared
             // the audit is called on.
             DateTime _startDatePrevious = StartDate.AddYears(-1);
             PestActivity tempActivity = new PestActivity();
-            // Both bounds are exclusive, so records at exactly the start or end time are left out.
-            tempActivity.PestFinds = OrEmpty(_activity.PestFinds).Where(d => d.NotedDate > StartDate && d.NotedDate < EndDate && d.PestGroup == pestGroup).ToList();
-            tempActivity.PestEvidence = OrEmpty(_activity.PestEvidence).Where(d => d.NotedDate > StartDate && d.NotedDate < EndDate && d.PestGroup == pestGroup).ToList();
-            tempActivity.PestSightings = OrEmpty(_activity.PestSightings).Where(d => d.NotedDate > StartDate && d.NotedDate < EndDate && d.PestGroup == pestGroup).ToList();
+            // The lower bound is inclusive and the upper exclusive, so records at exactly the end time are left out.
+            tempActivity.PestFinds = OrEmpty(_activity.PestFinds).Where(d => d.NotedDate >= StartDate && d.NotedDate < EndDate && d.PestGroup == pestGroup).ToList();
+            tempActivity.PestEvidence = OrEmpty(_activity.PestEvidence).Where(d => d.NotedDate >= StartDate && d.NotedDate < EndDate && d.PestGroup == pestGroup).ToList();
+            tempActivity.PestSightings = OrEmpty(_activity.PestSightings).Where(d => d.NotedDate >= StartDate && d.NotedDate < EndDate && d.PestGroup == pestGroup).ToList();
 
             // duplicate above for previous years data in the same 90 day period
             DateTime _endDatePrevious = EndDate.AddYears(-1);
             PestActivity tempActivityPrevious = new PestActivity();
-            tempActivityPrevious.PestFinds = OrEmpty(_activity.PestFinds).Where(d => d.NotedDate > _startDatePrevious && d.NotedDate < _endDatePrevious && d.PestGroup == pestGroup).ToList();
-            tempActivityPrevious.PestEvidence = OrEmpty(_activity.PestEvidence).Where(d => d.NotedDate > _startDatePrevious && d.NotedDate < _endDatePrevious && d.PestGroup == pestGroup).ToList();
-            tempActivityPrevious.PestSightings = OrEmpty(_activity.PestSightings).Where(d => d.NotedDate > _startDatePrevious && d.NotedDate < _endDatePrevious && d.PestGroup == pestGroup).ToList();
+            tempActivityPrevious.PestFinds = OrEmpty(_activity.PestFinds).Where(d => d.NotedDate >= _startDatePrevious && d.NotedDate < _endDatePrevious && d.PestGroup == pestGroup).ToList();
+            tempActivityPrevious.PestEvidence = OrEmpty(_activity.PestEvidence).Where(d => d.NotedDate >= _startDatePrevious && d.NotedDate < _endDatePrevious && d.PestGroup == pestGroup).ToList();
+            tempActivityPrevious.PestSightings = OrEmpty(_activity.PestSightings).Where(d => d.NotedDate >= _startDatePrevious && d.NotedDate < _endDatePrevious && d.PestGroup == pestGroup).ToList();
 
             PestChartingSummary summary = new PestChartingSummary();
 
