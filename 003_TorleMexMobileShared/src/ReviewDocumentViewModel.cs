@@ -397,10 +397,10 @@ namespace TorleMex.Mobile.Shared
             DateTime _startDatePrevious = startDate.AddYears(-1);
 
             PestActivity activity = new PestActivity();
-            // Both bounds are exclusive, so a find stamped exactly at startDate or endDate falls
-            // outside the window.
+            // The lower bound is inclusive and the upper exclusive, so a find stamped exactly at
+            // endDate falls outside the window.
             activity.PestFinds = OrEmpty(_activity.PestFinds).Where(d => 
-                                                           d.NotedDate > startDate
+                                                           d.NotedDate >= startDate
                                                            &&
                                                            d.NotedDate < endDate
                                                            &&
@@ -408,14 +408,14 @@ namespace TorleMex.Mobile.Shared
                                                            ).ToList();
             
             activity.PestEvidence = OrEmpty(_activity.PestEvidence).Where(d => 
-                                                                 d.NotedDate > startDate
+                                                                 d.NotedDate >= startDate
                                                                  &&
                                                                  d.NotedDate < endDate
                                                                  &&
                                                                  d.PestGroup == pestGroup
                                                                  ).ToList();
             activity.PestSightings = OrEmpty(_activity.PestSightings).Where(d => 
-                                                                   d.NotedDate > startDate
+                                                                   d.NotedDate >= startDate
                                                                    &&
                                                                    d.NotedDate < endDate
             &&
@@ -424,7 +424,7 @@ namespace TorleMex.Mobile.Shared
             DateTime _endDatePrevious = endDate.AddYears(-1);
             PestActivity activityPreviousPeriod = new PestActivity();
             activityPreviousPeriod.PestFinds = OrEmpty(_activity.PestFinds).Where(d => 
-                d.NotedDate > _startDatePrevious
+                d.NotedDate >= _startDatePrevious
                 &&
                 d.NotedDate < _endDatePrevious
                 &&
@@ -432,7 +432,7 @@ namespace TorleMex.Mobile.Shared
             ).ToList();
             
             activityPreviousPeriod.PestEvidence = OrEmpty(_activity.PestEvidence).Where(d => 
-                d.NotedDate > _startDatePrevious
+                d.NotedDate >= _startDatePrevious
                 &&
                 d.NotedDate < _endDatePrevious
                 &&
@@ -440,7 +440,7 @@ namespace TorleMex.Mobile.Shared
             ).ToList();
 
             activityPreviousPeriod.PestSightings = OrEmpty(_activity.PestSightings).Where(d => 
-                d.NotedDate > _startDatePrevious
+                d.NotedDate >= _startDatePrevious
                 &&
                 d.NotedDate < _endDatePrevious
                 &&
