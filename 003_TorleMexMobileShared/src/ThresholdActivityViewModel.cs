@@ -89,9 +89,9 @@ namespace TorleMex.Mobile.Shared
 			};
             var allActivity = await _updatingRepository.GetFacilityData<PestActivityItem, PestActivity>(param.LocationId, op);
             var allDevThresholds = await _updatingRepository.GetFacilityData<DeviceThresholdsItem, List<DeviceThresholds>>(param.LocationId, op);
-            // Bait-station rows are dropped by their pest label. Both date bounds are exclusive,
-            // so a find stamped exactly at StartDate or EndDate is left out.
-            PestFinds = allActivity.PestFinds.Where(p => p.Pest != "Bait Station Activity" && p.DeviceTypeId == param.DeviceTypeId && p.NotedDate > param.StartDate && p.NotedDate < param.EndDate).OrderByDescending(d => d.NotedDate).ToList();
+            // Bait-station rows are dropped by their pest label. The lower date bound is inclusive
+            // and the upper exclusive, so a find stamped exactly at EndDate is left out.
+            PestFinds = allActivity.PestFinds.Where(p => p.Pest != "Bait Station Activity" && p.DeviceTypeId == param.DeviceTypeId && p.NotedDate >= param.StartDate && p.NotedDate < param.EndDate).OrderByDescending(d => d.NotedDate).ToList();
             // Built from the already filtered finds, so the thresholds see only this device type
             // and date window.
             ThresholdActivity = ChartDataConverters.GetPerVisitPestFindThresholdActivity(_pestFinds, allDevThresholds);
