@@ -108,14 +108,14 @@ namespace TorleMex.Mobile.Shared
             facilityParamter.Add(new KeyValuePair<string, string>("facilityId", param.LocaitonId.ToString()));
             var pestActivity = await _updatingRepository.GetFacilityData<PestActivityItem, PestActivity>(param.LocaitonId, facilityParamter);
             var currentPestActivity = new PestActivity();
-                 // Both date bounds are exclusive, so a record noted exactly at StartDate or
-                 // EndDate is dropped. "Bait Station Activity" finds are never counted as catches.
+                 // The lower date bound is inclusive and the upper exclusive, so a record noted exactly
+                 // at EndDate is dropped. "Bait Station Activity" finds are never counted as catches.
                  currentPestActivity.PestFinds = pestActivity.PestFinds.Where(d => d.Pest != "Bait Station Activity" && 
-                    d.NotedDate > param.StartDate && d.NotedDate < param.EndDate && d.PestGroup == param.PestGroup).ToList();
+                    d.NotedDate >= param.StartDate && d.NotedDate < param.EndDate && d.PestGroup == param.PestGroup).ToList();
                  currentPestActivity.PestEvidence = pestActivity.PestEvidence.Where(d =>
-                    d.NotedDate > param.StartDate && d.NotedDate < param.EndDate && d.PestGroup == param.PestGroup).ToList();
+                    d.NotedDate >= param.StartDate && d.NotedDate < param.EndDate && d.PestGroup == param.PestGroup).ToList();
                  currentPestActivity.PestSightings = pestActivity.PestSightings.Where(d =>
-                    d.NotedDate > param.StartDate && d.NotedDate < param.EndDate && d.PestGroup == param.PestGroup).ToList();
+                    d.NotedDate >= param.StartDate && d.NotedDate < param.EndDate && d.PestGroup == param.PestGroup).ToList();
 
             var previousPestActivity = new PestActivity();             
             
@@ -123,11 +123,11 @@ namespace TorleMex.Mobile.Shared
 			// with like.
 			previousPestActivity.PestFinds = pestActivity.PestFinds.Where(d => 
                 d.Pest != "Bait Station Activity" && 
-                d.NotedDate > _startDatePrevious && d.NotedDate < _endDatePrevious && d.PestGroup == param.PestGroup).ToList();
+                d.NotedDate >= _startDatePrevious && d.NotedDate < _endDatePrevious && d.PestGroup == param.PestGroup).ToList();
             previousPestActivity.PestEvidence = pestActivity.PestEvidence.Where(d => 
-                d.NotedDate > _startDatePrevious && d.NotedDate < _endDatePrevious && d.PestGroup == param.PestGroup).ToList();
+                d.NotedDate >= _startDatePrevious && d.NotedDate < _endDatePrevious && d.PestGroup == param.PestGroup).ToList();
             previousPestActivity.PestSightings = pestActivity.PestSightings.Where(d => 
-                d.NotedDate > _startDatePrevious && d.NotedDate < _endDatePrevious && d.PestGroup == param.PestGroup).ToList();
+                d.NotedDate >= _startDatePrevious && d.NotedDate < _endDatePrevious && d.PestGroup == param.PestGroup).ToList();
             var chartSummary = new PestChartingSummary();
             // Any chart type other than "Catch", "Sighting" or "Evidence" leaves both data sets
             // null, so the chart has nothing to draw.
