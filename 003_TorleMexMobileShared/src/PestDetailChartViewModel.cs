@@ -89,14 +89,14 @@ namespace TorleMex.Mobile.Shared
             facilityParamter.Add(new KeyValuePair<string, string>("facilityId", param.LocaitonId.ToString()));
             var pestActivity = await _updatingRepository.GetFacilityData<PestActivityItem, PestActivity>(param.LocaitonId, facilityParamter);
             var currentPestActivity = new PestActivity();
-                 // These use the same exclusive bounds and exclusions as the comparison chart. A
-                 // find noted exactly at the month boundary is therefore not shown.
+                 // These use the same bounds and exclusions as the comparison chart. A find noted
+                 // exactly at the month start is therefore shown.
                  currentPestActivity.PestFinds = pestActivity.PestFinds.Where(d => d.Pest != "Bait Station Activity" && 
-                    d.NotedDate > param.StartDate && d.NotedDate < param.EndDate && d.PestGroup == param.PestGroup).ToList();
+                    d.NotedDate >= param.StartDate && d.NotedDate < param.EndDate && d.PestGroup == param.PestGroup).ToList();
                  currentPestActivity.PestEvidence = pestActivity.PestEvidence.Where(d =>
-                    d.NotedDate > param.StartDate && d.NotedDate < param.EndDate && d.PestGroup == param.PestGroup).ToList();
+                    d.NotedDate >= param.StartDate && d.NotedDate < param.EndDate && d.PestGroup == param.PestGroup).ToList();
                  currentPestActivity.PestSightings = pestActivity.PestSightings.Where(d =>
-                    d.NotedDate > param.StartDate && d.NotedDate < param.EndDate && d.PestGroup == param.PestGroup).ToList();
+                    d.NotedDate >= param.StartDate && d.NotedDate < param.EndDate && d.PestGroup == param.PestGroup).ToList();
             // The filtered activity is kept because ShowPDF passes its PestFinds into the PDF,
             // whatever the chart type.
             Activity = currentPestActivity;
