@@ -4,6 +4,7 @@ namespace com.dallanix.torlemex.logbook.Views
     using Android.Content;
     using Android.Graphics;
     using Android.Graphics.Drawables;
+    using System.Globalization;
     using System.Linq;
     using System.IO;
     using TorleMex.Mobile.Shared;
@@ -189,9 +190,9 @@ namespace com.dallanix.torlemex.logbook.Views
                 {
                     var title = s.TitleOrName();
                     // Builds a date from the bar label and the series title, e.g. label "Mar" and
-                    // title "2018" parse as "Mar 1 2018"; a label that is not a month name makes
-                    // Parse throw.
-                    pc.DetailStartDate = DateTime.Parse(s.Labels[valueIndex] + " 1 " + title);
+                    // title "2018" parse as "Mar 1 2018", exactly and in the culture that wrote the
+                    // month label.
+                    pc.DetailStartDate = DateTime.ParseExact(s.Labels[valueIndex] + " 1 " + title, "MMM d yyyy", CultureInfo.CurrentCulture);
 
                     pc.ShowPestDetailChartView();
                 }
