@@ -53,8 +53,8 @@ namespace TorleMex.Mobile.Shared
 				new KeyValuePair<string, string>("facilityId", device.LocationId.ToString())
 			};
             var allActivity = await _updatingRepository.GetFacilityData<PestActivityItem, PestActivity>(device.LocationId, op);
-            // Exclusive date bounds on both ends. Newest finds are listed first.
-            PestFinds = allActivity.PestFinds.Where(d => d.DeviceId == device.Id && d.NotedDate > device.StartDate && d.NotedDate < device.EndDate).OrderByDescending(o => o.NotedDate).ToList();
+            // Inclusive start and exclusive end bounds. Newest finds are listed first.
+            PestFinds = allActivity.PestFinds.Where(d => d.DeviceId == device.Id && d.NotedDate >= device.StartDate && d.NotedDate < device.EndDate).OrderByDescending(o => o.NotedDate).ToList();
             }
             catch (Exception)
             {
