@@ -409,43 +409,47 @@ namespace Mivoza.Pdf.Transforms
 			byte[] buffer = workBuffer;
 			PdfBlockStream cmykStream = new PdfBlockStream();
 			int componentCount = image.ColorSpace.ColorComponentCount;
+			double[] cmyk = new double[4];
+			// Converts one pixel's components and writes it as four CMYK bytes.
+			void WriteCmykPixel(double[] components)
+			{
+				image.ColorSpace.OpenDialog(components, 0, colorComponents, 0);
+				if (image.ColorSpace.HidePage == PdfColorSpaceType.Rgb)
+				{
+					PdfColorUtility.Build(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
+				}
+				else if (image.ColorSpace.HidePage == PdfColorSpaceType.Cmyk)
+				{
+					for (int j = 0; j < cmyk.Length; ++j) cmyk[j] = colorComponents[j];
+				}
+				else if (image.ColorSpace.HidePage == PdfColorSpaceType.Gray)
+				{
+					cmyk[0] = cmyk[1] = cmyk[2] = 0;
+					cmyk[3] = 1 - colorComponents[0];
+				}
+				buffer[0] = (byte)(cmyk[0] * 255 + 0.5);
+				buffer[1] = (byte)(cmyk[1] * 255 + 0.5);
+				buffer[2] = (byte)(cmyk[2] * 255 + 0.5);
+				buffer[3] = (byte)(cmyk[3] * 255 + 0.5);
+				cmykStream.Write(buffer, 0, 4);
+			}
 			// 8-bit samples are read one byte per component; other depths are unpacked row by
 			// row below. Either way the output is an 8-bit CMYK image of full size.
 			if (image.BitsPerComponent == 8)
 			{
 				double[] components = new double[componentCount];
-				double[] cmyk = new double[4];
 				// Reads one pixel at a time. It stops at the first short read, so a trailing
 				// partial pixel is dropped. Each pixel is written as four bytes over the same
 				// buffer.
 				while (image.ImageStream.Read(workBuffer, 0, componentCount) == componentCount)
 				{
 					for (int i = 0; i < componentCount; ++i) components[i] = buffer[i] / 255.0;
-					image.ColorSpace.OpenDialog(components, 0, colorComponents, 0);
-					if (image.ColorSpace.HidePage == PdfColorSpaceType.Rgb)
-					{
-						PdfColorUtility.Build(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
-					}
-					else if (image.ColorSpace.HidePage == PdfColorSpaceType.Cmyk)
-					{
-						for (int j = 0; j < cmyk.Length; ++j) cmyk[j] = colorComponents[j];
-					}
-					else if (image.ColorSpace.HidePage == PdfColorSpaceType.Gray)
-					{
-						cmyk[0] = cmyk[1] = cmyk[2] = 0;
-						cmyk[3] = 1 - colorComponents[0];
-					}
-					buffer[0] = (byte)(cmyk[0] * 255 + 0.5);
-					buffer[1] = (byte)(cmyk[1] * 255 + 0.5);
-					buffer[2] = (byte)(cmyk[2] * 255 + 0.5);
-					buffer[3] = (byte)(cmyk[3] * 255 + 0.5);
-					cmykStream.Write(buffer, 0, 4);
+					WriteCmykPixel(components);
 				}
 			}
 			else
 			{
 				double[] components = new double[componentCount];
-				double[] cmyk = new double[4];
 				int bits = (int)image.BitsPerComponent;
 				int width = (int)image.Width;
 				int height = (int)image.Height;
@@ -469,25 +473,7 @@ namespace Mivoza.Pdf.Transforms
 							}
 							components[i] = value / maxValue;
 						}
-						image.ColorSpace.OpenDialog(components, 0, colorComponents, 0);
-						if (image.ColorSpace.HidePage == PdfColorSpaceType.Rgb)
-						{
-							PdfColorUtility.Build(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
-						}
-						else if (image.ColorSpace.HidePage == PdfColorSpaceType.Cmyk)
-						{
-							for (int j = 0; j < cmyk.Length; ++j) cmyk[j] = colorComponents[j];
-						}
-						else if (image.ColorSpace.HidePage == PdfColorSpaceType.Gray)
-						{
-							cmyk[0] = cmyk[1] = cmyk[2] = 0;
-							cmyk[3] = 1 - colorComponents[0];
-						}
-						buffer[0] = (byte)(cmyk[0] * 255 + 0.5);
-						buffer[1] = (byte)(cmyk[1] * 255 + 0.5);
-						buffer[2] = (byte)(cmyk[2] * 255 + 0.5);
-						buffer[3] = (byte)(cmyk[3] * 255 + 0.5);
-						cmykStream.Write(buffer, 0, 4);
+						WriteCmykPixel(components);
 					}
 				}
 			}
