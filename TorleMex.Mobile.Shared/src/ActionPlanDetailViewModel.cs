@@ -34,12 +34,12 @@ namespace TorleMex.Mobile.Shared
             _messenger = messenger;
             _platform = platform;
             // Reloads whenever a repository change for action plan items is announced.
-            _token = _messenger.Subscribe<RepositoryChangeMessage>(SomethingChanged);
+            _token = _messenger.Subscribe<RepositoryChangeMessage>(RepositoryChanged);
         }
 
         MvxSubscriptionToken _token;
 
-        public async void SomethingChanged(RepositoryChangeMessage fm)
+        public async void RepositoryChanged(RepositoryChangeMessage fm)
         {
 
             if (fm.DataType == "ActionPlanItem")

@@ -658,8 +658,7 @@ namespace TorleMex.Mobile.Shared
             }
             else
             {
-                byte[] img1 = ChartCreator(Context, summary, StartDate, EndDate, "Catch", pestGroup);
-                images.Add(img1);
+                images.Add(ChartCreator(Context, summary, StartDate, EndDate, "Catch", pestGroup));
             }
             // The same summary object is reused, and both of its fields are overwritten for each
             // chart kind.
@@ -671,8 +670,7 @@ namespace TorleMex.Mobile.Shared
             }
             else
             {
-                byte[] img2 = ChartCreator(Context, summary, StartDate, EndDate, "Sighting", pestGroup);
-                images.Add(img2);
+                images.Add(ChartCreator(Context, summary, StartDate, EndDate, "Sighting", pestGroup));
             }
 
             summary.PestCaughtData = ChartDataConverters.CreateMonthlyPestEvidenceBarChartData(tempActivity.PestEvidence, Guid.Empty, StartDate, EndDate, "");
@@ -683,8 +681,7 @@ namespace TorleMex.Mobile.Shared
             }
             else
             {
-                byte[] img3 = ChartCreator(Context, summary, StartDate, EndDate, "Sighting", pestGroup);
-                images.Add(img3);
+                images.Add(ChartCreator(Context, summary, StartDate, EndDate, "Sighting", pestGroup));
             }
             return images;
         }

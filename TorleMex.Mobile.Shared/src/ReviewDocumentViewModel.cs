@@ -458,9 +458,8 @@ namespace TorleMex.Mobile.Shared
             if((summary.PestCaughtData.Count == 0)&&(summary.PestCaughtDataPreviousPeriod.Count == 0)){
                 charts.Add(null);
             } else {
-                var chart1 = ChartCreator(Context, 
-                                          summary, startDate, endDate, "Catch", pestGroup);
-                charts.Add(chart1);
+                charts.Add(ChartCreator(Context, 
+                                          summary, startDate, endDate, "Catch", pestGroup));
             }
 
             summary.PestCaughtData = 
@@ -472,9 +471,8 @@ namespace TorleMex.Mobile.Shared
             if((summary.PestCaughtData.Count == 0)&&(summary.PestCaughtDataPreviousPeriod.Count == 0)){
                 charts.Add(null);
             } else {
-                var chart1 = ChartCreator(Context, 
-                                          summary, startDate, endDate, "Sighting", pestGroup);
-                charts.Add(chart1);
+                charts.Add(ChartCreator(Context, 
+                                          summary, startDate, endDate, "Sighting", pestGroup));
             }
                         
             summary.PestCaughtData = 
@@ -488,9 +486,8 @@ namespace TorleMex.Mobile.Shared
             if((summary.PestCaughtData.Count == 0)&&(summary.PestCaughtDataPreviousPeriod.Count == 0)){
                 charts.Add(null);
             } else {
-                var chart1 = ChartCreator(Context, 
-                                          summary, startDate, endDate, "Sighting", pestGroup);
-                charts.Add(chart1);
+                charts.Add(ChartCreator(Context, 
+                                          summary, startDate, endDate, "Sighting", pestGroup));
             }
             return charts;
         }

@@ -574,7 +574,7 @@ namespace TorleMex.Mobile.Shared.ViewModels
                     System.IO.MemoryStream ms = new System.IO.MemoryStream();
                     // GetCharts is passed as a callback. It is called per pest group while the
                     // report is built.
-                    report.Generate(GetCharts, Location, _activityPestGroups, ms, (PdfFixedDocument)null);
+                    report.Generate(GetCharts, Location, _activityPestGroups, ms, null);
                     string fileName = _platform.SaveFile("Report.pdf", ms.ToArray());
 
                     _platform.ShowPDF(Context, fileName, null);

@@ -594,8 +594,7 @@ namespace TorleMex.Mobile.Shared.ViewModels
                 var item = await _updatingRepository.GetFacilityDataFromServer<MapHierarchyItem>(_location.Id, "", completeParams);
                 try
                 {
-                    var tmp = item.DeserializeData<MapHierarchy>();
-                    await _updatingRepository.UpdateFacilityData<MapHierarchyItem, MapHierarchy>(_location.Id, tmp);
+                    await _updatingRepository.UpdateFacilityData<MapHierarchyItem, MapHierarchy>(_location.Id, item.DeserializeData<MapHierarchy>());
                     mapIsDirty = false;
                 }
                 catch (Exception)
