@@ -28,10 +28,10 @@ namespace TorleMex.Mobile.Shared
 
         private IServerCalls _serverCalls;
 
-        private DeviceConditionItem _di;
+        private DeviceConditionItem _deviceConditionItem;
         private List<DeviceCondition> _deviceConditions;
 
-        private SiteConditionItem _si;
+        private SiteConditionItem _siteConditionItem;
         private List<SiteCondition> _siteConditions;
 
         private SiteCondition _siteCondition;
@@ -58,13 +58,13 @@ namespace TorleMex.Mobile.Shared
 
             if (this._condition.ConditionType == "Site")
             {
-                this._si = await this._updatingRepository.GetObjectByFacilityId<SiteConditionItem>(condition.FacilityId);
+                this._siteConditionItem = await this._updatingRepository.GetObjectByFacilityId<SiteConditionItem>(condition.FacilityId);
 
-                this._siteConditions = this._si.DeserializeData<List<SiteCondition>>();
+                this._siteConditions = this._siteConditionItem.DeserializeData<List<SiteCondition>>();
        
                 // The raw data is cleared once it has been deserialized; the deserialized list is
                 // what gets saved back later.
-                this._si.Data = null;
+                this._siteConditionItem.Data = null;
 
                 // If no condition matches condition.Id the result is null, and the Comments check
                 // below throws.
@@ -78,11 +78,11 @@ namespace TorleMex.Mobile.Shared
             }
             else
             {
-                this._di = await this._updatingRepository.GetObjectByFacilityId<DeviceConditionItem>(condition.FacilityId);
+                this._deviceConditionItem = await this._updatingRepository.GetObjectByFacilityId<DeviceConditionItem>(condition.FacilityId);
 
-                this._deviceConditions = this._di.DeserializeData<List<DeviceCondition>>();
+                this._deviceConditions = this._deviceConditionItem.DeserializeData<List<DeviceCondition>>();
        
-                this._di.Data = null;
+                this._deviceConditionItem.Data = null;
 
                 this._deviceCondition = this._deviceConditions.Where(w => w.Id == condition.Id).FirstOrDefault();
 

@@ -67,20 +67,20 @@ namespace TorleMex.Mobile.Shared.Data.Repository
 
         public async Task<TData> GetFacilityData<T, TData>(Guid facilityId, string secondaryKey, List<KeyValuePair<string, string>> queryValues) where T : DbStorageBase, new()
         {
-            T fsrs = await GetObjectByFacilityIdAndKey<T>(facilityId, secondaryKey);
+            T cachedItem = await GetObjectByFacilityIdAndKey<T>(facilityId, secondaryKey);
 
-            if (fsrs == null)
+            if (cachedItem == null)
             {
-                fsrs = await QueryAndSave<T>(facilityId, secondaryKey, queryValues, null, null);
+                cachedItem = await QueryAndSave<T>(facilityId, secondaryKey, queryValues, null, null);
             }
-            else if (fsrs.Created.AddMinutes(CACHE_TIME_PERIOD_MINUTES) < DateTime.UtcNow)
+            else if (cachedItem.Created.AddMinutes(CACHE_TIME_PERIOD_MINUTES) < DateTime.UtcNow)
             {
                 // run the update in the background
                 await Task.Run(() =>
                 {
                     try
                     {
-                        var count = QueryAndSave<T>(facilityId, secondaryKey, queryValues, fsrs.Data, fsrs.Hash);
+                        QueryAndSave<T>(facilityId, secondaryKey, queryValues, cachedItem.Data, cachedItem.Hash);
                     }
                     catch (Exception ex)
                     {
@@ -90,42 +90,42 @@ namespace TorleMex.Mobile.Shared.Data.Repository
             }
 
             // The stale cached copy is returned even while a refresh runs.
-            return fsrs.DeserializeData<TData>();
+            return cachedItem.DeserializeData<TData>();
         }
 
         public async Task<TData> GetFacilityData<T, TData>(Guid facilityId, List<KeyValuePair<string, string>> queryValues) where T : DbStorageBase, new()
         {
             TData obj = default(TData);
 
-            T fsrs = await GetObjectByFacilityId<T>(facilityId);
+            T cachedItem = await GetObjectByFacilityId<T>(facilityId);
 
             try
             {
-                if (fsrs != null)
+                if (cachedItem != null)
                 {
-                    obj = fsrs.DeserializeData<TData>();
+                    obj = cachedItem.DeserializeData<TData>();
                 }
             }
             catch
             {
                 // Unreadable cached data is treated as missing, forcing a fresh download.
-                fsrs = null;
+                cachedItem = null;
             }
                 
 
-            if (fsrs == null)
+            if (cachedItem == null)
             {
-                fsrs = await QueryAndSave<T>(facilityId, null, queryValues, null, null);
-                obj = fsrs.DeserializeData<TData>();
+                cachedItem = await QueryAndSave<T>(facilityId, null, queryValues, null, null);
+                obj = cachedItem.DeserializeData<TData>();
             }
-            else if (fsrs.Created.AddMinutes(CACHE_TIME_PERIOD_MINUTES) < DateTime.UtcNow)
+            else if (cachedItem.Created.AddMinutes(CACHE_TIME_PERIOD_MINUTES) < DateTime.UtcNow)
             {
                 // run the update in the background
                 await Task.Run(() =>
                 {
                     try
                     {
-                        var count = QueryAndSave<T>(facilityId, null, queryValues, fsrs.Data, fsrs.Hash);
+                        QueryAndSave<T>(facilityId, null, queryValues, cachedItem.Data, cachedItem.Hash);
                     }
                     catch (Exception ex)
                     {
