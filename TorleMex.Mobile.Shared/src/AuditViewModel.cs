@@ -227,16 +227,13 @@ namespace TorleMex.Mobile.Shared
             switch (ActivtyRange)
             {
                     case "Month":
-                        var m = d.AddMonths(1);
-                        endDate = m.Subtract(new TimeSpan(0, 0, 1));
+                        endDate = d.AddMonths(1).Subtract(new TimeSpan(0, 0, 1));
                         break;
                     case "Qtr":
-                        var q = d.AddMonths(3);
-                        endDate = q.Subtract(new TimeSpan(0, 0, 1));
+                        endDate = d.AddMonths(3).Subtract(new TimeSpan(0, 0, 1));
                         break;
                     case "Year":
-                        var y = d.AddMonths(12);
-                        endDate = y.Subtract(new TimeSpan(0, 0, 1));
+                        endDate = d.AddMonths(12).Subtract(new TimeSpan(0, 0, 1));
                         break;
             }
 
