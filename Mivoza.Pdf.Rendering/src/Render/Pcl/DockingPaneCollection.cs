@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Render.Pcl
             do
             {
                 c = stream.ReadByte();
-            } while (VectorCollection.IsWhitespace(c));
+            } while (BytePatternSearch.IsWhitespace(c));
 
             if (c != -1)
             {

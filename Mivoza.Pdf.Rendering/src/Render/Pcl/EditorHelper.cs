@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             BoundingBox result = null;
 
-            double ctmScaleFactor = DatabaseStack.Build(renderingMatrix);
+            double ctmScaleFactor = MatrixHelper.Build(renderingMatrix);
             // Flattening tolerance is 0.3 device pixels expressed in user units. For example, a
             // scale of 2 gives 0.15.
             double flatness = 0.3 / ctmScaleFactor;
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Render.Pcl
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
         public void StrokePath(PdfRenderNode node, PdfMatrix renderingMatrix)
         {
-            double ctmScaleFactor = DatabaseStack.Build(renderingMatrix);
+            double ctmScaleFactor = MatrixHelper.Build(renderingMatrix);
             double flatness = 0.3 / ctmScaleFactor;
             double lineWidth = node.StrokeCtx.LineWidth;
             if (lineWidth * ctmScaleFactor < 0.3)
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 if (m_currentSurface.Type == PdfRenderingSurfaceType.GrayscaleByte ||
                     m_currentSurface.InsertActivity == 2)
                 {
-                    m_argbByteColor[0] = BuilderFactory.InsertActivity(m_argbByteColor, 0);
+                    m_argbByteColor[0] = SurfaceColorConverter.InsertActivity(m_argbByteColor, 0);
                     m_argbByteColor[1] = (byte)(node.Alpha * 255d);
                 }
 
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Render.Pcl
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
         public void ClipStrokePath(PdfRenderNode node, PdfMatrix renderingMatrix)
         {
-            double ctmScaleFactor = DatabaseStack.Build(renderingMatrix);
+            double ctmScaleFactor = MatrixHelper.Build(renderingMatrix);
             double flatness = 0.3 / ctmScaleFactor;
             double lineWidth = node.StrokeCtx.LineWidth;
             if (lineWidth * ctmScaleFactor < 0.3)
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Render.Pcl
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
         public void FillPath(PdfRenderNode node, PdfMatrix renderingMatrix)
         {
-            double ctmScaleFactor = DatabaseStack.Build(renderingMatrix);
+            double ctmScaleFactor = MatrixHelper.Build(renderingMatrix);
             double flatness = 0.3 / ctmScaleFactor;
 
 
@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 if (m_currentSurface.Type == PdfRenderingSurfaceType.GrayscaleByte ||
                     m_currentSurface.InsertActivity == 2)
                 {
-                    m_argbByteColor[0] = BuilderFactory.InsertActivity(m_argbByteColor, 0);
+                    m_argbByteColor[0] = SurfaceColorConverter.InsertActivity(m_argbByteColor, 0);
                     m_argbByteColor[1] = (byte)(node.Alpha * 255d);
                 }
 
@@ -277,7 +277,7 @@ namespace Mivoza.Pdf.Render.Pcl
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
         public void ClipPath(PdfRenderNode node, PdfMatrix renderingMatrix)
         {
-            double ctmScaleFactor = DatabaseStack.Build(renderingMatrix);
+            double ctmScaleFactor = MatrixHelper.Build(renderingMatrix);
             double flatness = 0.3 / ctmScaleFactor;
 
             bool disablePath = ((node.Flags & 1) == 1);
@@ -452,7 +452,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 if (helper.Type == PdfRenderingSurfaceType.GrayscaleByte ||
                     helper.InsertActivity == 2)
                 {
-                    m_argbByteColor[0] = BuilderFactory.InsertActivity(m_argbByteColor, 0);
+                    m_argbByteColor[0] = SurfaceColorConverter.InsertActivity(m_argbByteColor, 0);
                     m_argbByteColor[1] = 255;
                 }
 
@@ -695,7 +695,7 @@ namespace Mivoza.Pdf.Render.Pcl
             if (m_currentSurface.Type == PdfRenderingSurfaceType.GrayscaleByte ||
                 m_currentSurface.ColorSpace.Type == PdfColorSpaceType.Indexed)
             {
-                m_argbByteColor[0] = BuilderFactory.InsertActivity(m_argbByteColor, 0);
+                m_argbByteColor[0] = SurfaceColorConverter.InsertActivity(m_argbByteColor, 0);
                 m_argbByteColor[1] = (byte)(node.Alpha * 255d);
             }
 
@@ -743,7 +743,7 @@ namespace Mivoza.Pdf.Render.Pcl
             if (m_currentSurface.Type == PdfRenderingSurfaceType.GrayscaleByte ||
                 m_currentSurface.ColorSpace.Type == PdfColorSpaceType.Indexed)
             {
-                m_argbByteColor[0] = BuilderFactory.InsertActivity(m_argbByteColor, 0);
+                m_argbByteColor[0] = SurfaceColorConverter.InsertActivity(m_argbByteColor, 0);
                 m_argbByteColor[1] = (byte)(node.Alpha * 255d);
             }
 
@@ -818,7 +818,7 @@ namespace Mivoza.Pdf.Render.Pcl
             // prepare a slice of plane to draw a tile
             bool useRepeat = ((node.Flags & 8) == 8);
 
-            double[] surface = FormFactory.Build(path.Start, node.CTM,
+            double[] surface = PathDeviceBounds.Build(path.Start, node.CTM,
                 node.StrokeCtx.LineWidth, node.StrokeCtx.MiterLimit, useRepeat, true);
 
             // set surface to base coordinates
@@ -908,7 +908,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     colorSpace = new PdfGrayColorSpace();
 
                 double[] golor = new double[1];
-                BuilderFactory.RegisterXmlFile(colorSpace, softMask.BackdropColor, 0, new PdfGrayColorSpace(),
+                SurfaceColorConverter.RegisterXmlFile(colorSpace, softMask.BackdropColor, 0, new PdfGrayColorSpace(),
                     golor, 0);
                 toSurface.Clear((int)(golor[0] * 255d + 0.5));
             }
@@ -1173,7 +1173,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 if (m_currentSurface.Type == PdfRenderingSurfaceType.GrayscaleByte)
                 {
-                    m_argbByteColor[0] = BuilderFactory.InsertActivity(m_argbByteColor, 0);
+                    m_argbByteColor[0] = SurfaceColorConverter.InsertActivity(m_argbByteColor, 0);
                     m_argbByteColor[1] = (byte)(node.Alpha * 255d);
                 }
 
@@ -1303,7 +1303,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
         private BoundingBox OrderProcess(PdfContentStreamContainer nextSite, PdfStream site, PdfMatrix initMatrix)
         {
-            MenuResolver maker = new MenuResolver(initMatrix);
+            PaintedBoundsCollector maker = new PaintedBoundsCollector(initMatrix);
 
             ViewInvoker invoker = new ViewInvoker();
 

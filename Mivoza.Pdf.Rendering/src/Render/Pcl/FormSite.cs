@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Render.Pcl
     internal partial class FormSite
     {
         private DockingPaneLayout activeValues;
-        protected DiskSerializer lastUri;
+        protected FontProgramFormat lastUri;
         private int activeGenerator;
         private int nameCollection;
         private int activePath;
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Render.Pcl
             get { return this.activeValues; }
         }
 
-        internal DiskSerializer ExtractConfig
+        internal FontProgramFormat ExtractConfig
         {
             get { return this.lastUri; }
         }
@@ -187,11 +187,11 @@ namespace Mivoza.Pdf.Render.Pcl
                 // before every probe and every parse; without that the next reader would begin
                 // mid-file.
                 long position = activeValues.Position;
-                if (ContextInvoker.ResolveTreeNode(activeValues) == true)
+                if (TrueTypeFontProgram.ResolveTreeNode(activeValues) == true)
                 {
                     activeValues.Position = position;
 
-                    ContextInvoker invoker = new ContextInvoker();
+                    TrueTypeFontProgram invoker = new TrueTypeFontProgram();
                     // A null result means the data parsed as this type directly; otherwise the
                     // returned bytes hold a compact font program that is parsed again below.
                     byte[] bytes = invoker.DisposeMenu(activeValues, nameCollection);
@@ -200,7 +200,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     else
                     {
                         MemoryStream activeLine = new MemoryStream(bytes);
-                        RegistryService registry = new RegistryService();
+                        CffFontProgram registry = new CffFontProgram();
                         // Same parser call and flag as the Type1C and CIDFontType0C branch, since
                         // the extracted bytes are handled as that compact form.
                         registry.DisposeMenu(activeLine, true);
@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     else if (lastUri == "/CIDFontType0C" || lastUri == "/Type1C")
                     {
                         activeValues.Position = position;
-                        RegistryService compactRegistry = new RegistryService();
+                        CffFontProgram compactRegistry = new CffFontProgram();
                         compactRegistry.DisposeMenu(activeValues, true);
                         result = compactRegistry;
                     }
@@ -235,15 +235,15 @@ namespace Mivoza.Pdf.Render.Pcl
             }
             else if (lastUri == "/Type3")
                 result = new PaneAttribute();
-            else if (ComponentEventArgs.SelectSelection(activeGenerator) && activePath == false)
+            else if (StandardFontProgram.SelectSelection(activeGenerator) && activePath == false)
             {
-                ComponentEventArgs eventArgs = new ComponentEventArgs();
+                StandardFontProgram eventArgs = new StandardFontProgram();
                 eventArgs.DisposeMenu(activeGenerator);
                 result = eventArgs;
             }
             else
             {
-                BitmapConverter converter = new BitmapConverter();
+                SubstituteFontProgram converter = new SubstituteFontProgram();
                 converter.DisposeMenu(activeGenerator);
                 result = converter;
             }

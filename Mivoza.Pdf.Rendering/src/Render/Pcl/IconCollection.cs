@@ -5,7 +5,7 @@ using Mivoza.Pdf.Graphics;
 namespace Mivoza.Pdf.Render.Pcl
 {
 	/// <summary>
-	/// Same signature as DockingPaneType, kept as a separate delegate type.
+	/// Same signature as PathHandler, kept as a separate delegate type.
 	/// </summary>
 	internal delegate void IconCollection(GraphicPath path, PdfRenderingGraphicsState gs, PdfFillMode fillMode, bool isTextPath);
 }

@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Render.Pcl
             Mivoza.Pdf.Rendering.Core.BoundingBox box = null;
             // flatness scales inversely with zoom. With zoom 2 it is 0.15; with zoom 0.5 it is
             // 0.6.
-            double zoom = DatabaseStack.Build(activeGenerator);
+            double zoom = MatrixHelper.Build(activeGenerator);
             double flatness = 0.3 / zoom;
             EditorToken converter = new EditorToken();
             // The converter is seeded with a box of ±999999 before any path is added to it.

@@ -28,9 +28,9 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		internal PaneAttribute()
 		{
-			// The path source is taken from a shared static on DiskSerializer at construction
+			// The path source is taken from a shared static on FontProgramFormat at construction
 			// time.
-			lastUri = DiskSerializer.activePath;
+			lastUri = FontProgramFormat.activePath;
 			fontMatrix = new PdfMatrix();
 			// The default bounding box is the unit square, matching a font matrix left at its
 			// default.

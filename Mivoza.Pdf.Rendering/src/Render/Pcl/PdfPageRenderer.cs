@@ -297,9 +297,9 @@ namespace Mivoza.Pdf.Render.Pcl
 						appearanceStreamBBox[3] = appearanceStreamBBoxArray.GetElementAsNumber(3);
 
 						PdfCosArray appearanceStreamMatrixArray = appearanceStream[PdfNames.Matrix] as PdfCosArray;
-						PdfMatrix appearanceStreamMatrix = appearanceStreamMatrixArray != null ? DatabaseStack.PrintServer(appearanceStreamMatrixArray) : new PdfMatrix();
+						PdfMatrix appearanceStreamMatrix = appearanceStreamMatrixArray != null ? MatrixHelper.PrintServer(appearanceStreamMatrixArray) : new PdfMatrix();
 
-						DatabaseStack.NavigateClient(appearanceStreamMatrix, appearanceStreamBBox);
+						MatrixHelper.NavigateClient(appearanceStreamMatrix, appearanceStreamBBox);
 
 						// The scale maps the transformed appearance bbox onto the Rect. A Rect
 						// from x 100 to 300 with a bbox from 0 to 100 gives scaleX = 2. A bbox
@@ -324,15 +324,15 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			renderer.colorInitialized += new FunctionAttribute(this.OnStrokePath);
 			renderer.uriCount += new IconCollection(this.OnFillPath);
-			renderer.outputLength += new DockingPaneType(this.OnClipPath);
-			renderer.linePosition += new StubDictionary(this.OnRestoreClip);
+			renderer.outputLength += new PathHandler(this.OnClipPath);
+			renderer.linePosition += new SimpleHandler(this.OnRestoreClip);
 			renderer.rootFilter += new Deployment(this.OnShading);
-			renderer.cancelAvailable += new DeploymentToken(this.RenderSoftMask);
-			renderer.timerLength += new IconList(this.OnImage);
-			renderer.wrapperCount += new IconList(this.OnColorSpaceImage);
-			renderer.childUri += new IconList(this.OnEmbeddedImage);
-			renderer.userDataAvailable += new DomainQueue(this.RenderFormXObject);
-			renderer.versionMap += new ActionLoader(this.OnTilingPattern);
+			renderer.cancelAvailable += new GraphicsStateHandler(this.RenderSoftMask);
+			renderer.timerLength += new ImageHandler(this.OnImage);
+			renderer.wrapperCount += new ImageHandler(this.OnColorSpaceImage);
+			renderer.childUri += new ImageHandler(this.OnEmbeddedImage);
+			renderer.userDataAvailable += new FormXObjectHandler(this.RenderFormXObject);
+			renderer.versionMap += new PatternHandler(this.OnTilingPattern);
 			renderer.containerEnabled += new WindowEventArgs(this.OnText);
 		}
 
@@ -340,15 +340,15 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			renderer.colorInitialized -= new FunctionAttribute(this.OnStrokePath);
 			renderer.uriCount -= new IconCollection(this.OnFillPath);
-			renderer.outputLength -= new DockingPaneType(this.OnClipPath);
-			renderer.linePosition -= new StubDictionary(this.OnRestoreClip);
+			renderer.outputLength -= new PathHandler(this.OnClipPath);
+			renderer.linePosition -= new SimpleHandler(this.OnRestoreClip);
 			renderer.rootFilter -= new Deployment(this.OnShading);
-			renderer.cancelAvailable -= new DeploymentToken(this.RenderSoftMask);
-			renderer.timerLength -= new IconList(this.OnImage);
-			renderer.wrapperCount -= new IconList(this.OnColorSpaceImage);
-			renderer.childUri -= new IconList(this.OnEmbeddedImage);
-			renderer.userDataAvailable -= new DomainQueue(this.RenderFormXObject);
-			renderer.versionMap -= new ActionLoader(this.OnTilingPattern);
+			renderer.cancelAvailable -= new GraphicsStateHandler(this.RenderSoftMask);
+			renderer.timerLength -= new ImageHandler(this.OnImage);
+			renderer.wrapperCount -= new ImageHandler(this.OnColorSpaceImage);
+			renderer.childUri -= new ImageHandler(this.OnEmbeddedImage);
+			renderer.userDataAvailable -= new FormXObjectHandler(this.RenderFormXObject);
+			renderer.versionMap -= new PatternHandler(this.OnTilingPattern);
 			renderer.containerEnabled -= new WindowEventArgs(this.OnText);
 		}
 
@@ -564,7 +564,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			if (bboxArray != null)
 			{
-				double[] bbox = Builder.SplitPage(bboxArray);
+				double[] bbox = CosArrayConverter.SplitPage(bboxArray);
 
 				// A bbox with exactly these four values makes the form draw nothing at all.
 				if (bbox[0] == 32768 && bbox[1] == 32768 && bbox[2] == -32768 && bbox[3] == -32768)
@@ -580,7 +580,7 @@ namespace Mivoza.Pdf.Render.Pcl
 					// currentState, not newState, so a begin and an end always come as a pair.
 					if (currentState.BlendMode != PdfBlendMode.Normal || currentState.OrderIcon != null)
 					{
-						DatabaseStack.NavigateClient(CTMMatrix, bbox);
+						MatrixHelper.NavigateClient(CTMMatrix, bbox);
 						this.BeginBlendLayer(bbox, newState);
 					}
 
@@ -593,7 +593,7 @@ namespace Mivoza.Pdf.Render.Pcl
 						// guard keeps it from being transformed a second time.
 						if (currentState.BlendMode == PdfBlendMode.Normal && currentState.OrderIcon == null)
 						{
-							DatabaseStack.NavigateClient(CTMMatrix, bbox);
+							MatrixHelper.NavigateClient(CTMMatrix, bbox);
 						}
 						this.BeginTransparencyGroup(bbox, newState, group);
 					}
@@ -645,7 +645,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			if (currentState.OrderIcon != null)
 			{
 				PdfCosArray bboxArray = currentState.OrderIcon.Mask.CosDictionary[PdfNames.BBox] as PdfCosArray;
-				double[] bbox = Builder.SplitPage(bboxArray);
+				double[] bbox = CosArrayConverter.SplitPage(bboxArray);
 
 				PdfMatrix ctmMatrix = new PdfMatrix(currentState.CTM);
 
@@ -656,8 +656,8 @@ namespace Mivoza.Pdf.Render.Pcl
 
 				// The mask bbox goes first through the mask's CTM (with its Matrix) and then
 				// through the page transform, in that order.
-				DatabaseStack.NavigateClient(ctmMatrix, bbox);
-				DatabaseStack.NavigateClient(this.m_PreRenderingCTMReverse, bbox);
+				MatrixHelper.NavigateClient(ctmMatrix, bbox);
+				MatrixHelper.NavigateClient(this.m_PreRenderingCTMReverse, bbox);
 
 				this.m_PclRenderer.LoadSolution(bbox, currentState);
 
@@ -755,7 +755,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 				if (transformationMatrix != null)
 				{
-					matrix = Builder.SplitPage(transformationMatrix);
+					matrix = CosArrayConverter.SplitPage(transformationMatrix);
 				}
 
 				PdfMatrix PCTM = new PdfMatrix(matrix[0], matrix[1], matrix[2], matrix[3], matrix[4], matrix[5]);
@@ -771,7 +771,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 				if (bboxArray != null)
 				{
-					double[] bbox = Builder.SplitPage(bboxArray);
+					double[] bbox = CosArrayConverter.SplitPage(bboxArray);
 					if (bbox.Length >= 4)
 					{
 						pattern.Bbox = bbox;
@@ -807,7 +807,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			// Fonts of this kind draw each glyph from its own content stream rather than from a
 			// vector outline.
-			if (currentState.FreeXmlFile.HideActivity.OrderProcess.ExtractConfig == DiskSerializer.activePath)
+			if (currentState.FreeXmlFile.HideActivity.OrderProcess.ExtractConfig == FontProgramFormat.activePath)
 			{
 				this.RenderGlyphProcedures(currentState);
 				this.m_PclRenderer.DisableAssistant(currentState, CTMMatrix);
@@ -964,7 +964,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			double[] bbox = new double[groupBBox.Length];
 			Array.Copy(groupBBox, bbox, groupBBox.Length);
 
-			DatabaseStack.NavigateClient(this.m_PreRenderingCTMReverse, bbox);
+			MatrixHelper.NavigateClient(this.m_PreRenderingCTMReverse, bbox);
 
 			this.m_PclRenderer.HideOptions(bbox, currentState, CTMMatrix, group);
 		}
@@ -980,7 +980,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			double[] bbox = new double[layerBBox.Length];
 			Array.Copy(layerBBox, bbox, layerBBox.Length);
 
-			DatabaseStack.NavigateClient(this.m_PreRenderingCTMReverse, bbox);
+			MatrixHelper.NavigateClient(this.m_PreRenderingCTMReverse, bbox);
 
 			this.m_PclRenderer.RegisterBookmark(bbox, currentState);
 		}

@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// sizes the window as twice this.
 		/// </summary>
 		private int support;
-		private DriveList function;
+		private DoubleFunction function;
 
 		#region " predefined "
 
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 
 
-		internal ResizeFilter(int support, DriveList function)
+		internal ResizeFilter(int support, DoubleFunction function)
 
 		{
 
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <summary>
 		/// Gets or sets the kernel function.
 		/// </summary>
-		internal DriveList Function
+		internal DoubleFunction Function
 
 		{
 
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 				if (triangle == null)
 
-					triangle = new ResizeFilter(1, new DriveList(TriangleFunction));
+					triangle = new ResizeFilter(1, new DoubleFunction(TriangleFunction));
 
 
 
@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 				if (box == null)
 
-					box = new ResizeFilter(1, new DriveList(BoxFunction));
+					box = new ResizeFilter(1, new DoubleFunction(BoxFunction));
 
 
 
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 				if (hermite == null)
 
-					hermite = new ResizeFilter(1, new DriveList(HermiteFunction));
+					hermite = new ResizeFilter(1, new DoubleFunction(HermiteFunction));
 
 
 
@@ -193,7 +193,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 				if (lanczos2 == null)
 
-					lanczos2 = new ResizeFilter(2, new DriveList(Lanczos2Function));
+					lanczos2 = new ResizeFilter(2, new DoubleFunction(Lanczos2Function));
 
 
 
@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 				if (lanczos3 == null)
 
-					lanczos3 = new ResizeFilter(3, new DriveList(Lanczos3Function));
+					lanczos3 = new ResizeFilter(3, new DoubleFunction(Lanczos3Function));
 
 
 
@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 				if (mitchell == null)
 
-					mitchell = new ResizeFilter(2, new DriveList(MitchellFunction));
+					mitchell = new ResizeFilter(2, new DoubleFunction(MitchellFunction));
 
 
 

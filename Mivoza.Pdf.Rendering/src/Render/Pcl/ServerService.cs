@@ -8,19 +8,19 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// </summary>
 	internal class ServerService
 	{
-		internal SymbolToken[][] activeValues { get; set; }
+		internal DoublePair[][] activeValues { get; set; }
 
 		internal double[][] lastUri { get; set; }
 
 		internal ServerService()
 		{
-			this.activeValues = new SymbolToken[4][];
+			this.activeValues = new DoublePair[4][];
 			for (int i = 0; i < 4; i++)
 			{
-				this.activeValues[i] = new SymbolToken[4];
+				this.activeValues[i] = new DoublePair[4];
 				for (int j = 0; j < 4; j++)
 				{
-					this.activeValues[i][j] = new SymbolToken();
+					this.activeValues[i][j] = new DoublePair();
 				}
 			}
 			this.lastUri = new double[4][];
@@ -35,9 +35,9 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// curve split along v. The entries are the grid's own points, so the split writes into
 		/// the grid.
 		/// </summary>
-		internal SymbolToken[] Column(int column)
+		internal DoublePair[] Column(int column)
 		{
-			SymbolToken[] result = new SymbolToken[13];
+			DoublePair[] result = new DoublePair[13];
 			for (int row = 0; row < 4; row++)
 			{
 				result[4 * row] = this.activeValues[row][column];

@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Render.Pcl
 					break;
 				case "Symbol":
 				case "ZapfDingbats":
-					string[] builtIn = ComponentEventArgs.BuiltInEncoding(key);
+					string[] builtIn = StandardFontProgram.BuiltInEncoding(key);
 					if (builtIn != null)
 						return builtIn;
 					break;

@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             activeValues.SavePartition.Add(contextInformation);
 
-            if (activeValues.FreeXmlFile.HideActivity.OrderProcess.ExtractConfig != DiskSerializer.activePath)
+            if (activeValues.FreeXmlFile.HideActivity.OrderProcess.ExtractConfig != FontProgramFormat.activePath)
             {
                 // A space in WinAnsiEncoding that maps to glyph 0 gets no vector outline. Its
                 // position is still recorded.

@@ -47,15 +47,15 @@ namespace Mivoza.Pdf.Render.Pcl
         internal PdfFontSubstitution childName;
         internal FunctionAttribute colorInitialized;
         internal IconCollection uriCount;
-        internal DockingPaneType outputLength;
-        internal StubDictionary linePosition;
+        internal PathHandler outputLength;
+        internal SimpleHandler linePosition;
         internal Deployment rootFilter;
-        internal DeploymentToken cancelAvailable;
-        internal IconList timerLength;
-        internal IconList wrapperCount;
-        internal IconList childUri;
-        internal DomainQueue userDataAvailable;
-        internal ActionLoader versionMap;
+        internal GraphicsStateHandler cancelAvailable;
+        internal ImageHandler timerLength;
+        internal ImageHandler wrapperCount;
+        internal ImageHandler childUri;
+        internal FormXObjectHandler userDataAvailable;
+        internal PatternHandler versionMap;
         internal WindowEventArgs containerEnabled;
 
         /// <summary>
@@ -481,7 +481,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 PdfGraphicsState activity = graphicsState.Peek();
                 activity.DashPhase = doubleOperands[1];
                 // The dash array is an object operand, and the phase is a numeric operand.
-                activity.DashPattern = Builder.SplitPage(objectOperands[0] as PdfCosArray);
+                activity.DashPattern = CosArrayConverter.SplitPage(objectOperands[0] as PdfCosArray);
             }
             else if (op == PdfContentStreamOperatorType.S)
             {
@@ -842,7 +842,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     var array = activeValues[PdfNames.Matrix] as PdfCosArray;
                     if (array != null)
                     {
-                        double[] m = Builder.SplitPage(array);
+                        double[] m = CosArrayConverter.SplitPage(array);
                         patternMatrix = new PdfMatrix(m[0], m[1], m[2], m[3], m[4], m[5]);
                     }
 

@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				{
 					// Entry i converts Function[i] into the page colour space. The component after
 					// the colour components of Function[i] is that entry's alpha.
-					BuilderFactory.RegisterXmlFile(shading.ColorSpace, shading.Function[i], 0, surface.ColorSpace, colorv, 0);
+					SurfaceColorConverter.RegisterXmlFile(shading.ColorSpace, shading.Function[i], 0, surface.ColorSpace, colorv, 0);
 					for (j = 0; j < surface.ColorSpace.ColorComponentCount; j++)
 					{
 						// The conversion yields 0..1 per component, so 0.5 becomes byte 127 after
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.Render.Pcl
 					{
 						// Converts this vertex's colour into the page colour space. The result
 						// goes into coord starting at slot 2, after x and y.
-						BuilderFactory.RegisterXmlFile(shading.ColorSpace, data, input, surface.ColorSpace, coord[i], 2);
+						SurfaceColorConverter.RegisterXmlFile(shading.ColorSpace, data, input, surface.ColorSpace, coord[i], 2);
 						for (j = 0; j < surface.ColorSpace.ColorComponentCount; j++)
 						{
 							coord[i][j + 2] *= 255;

@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             // Composite fonts never take the standard-font path, even when the name matches a
             // standard font.
-            if (!isCidFont && ComponentEventArgs.SelectSelection(value))
+            if (!isCidFont && StandardFontProgram.SelectSelection(value))
             {
                 LoadStandardFont(font, baseFont, true);
             }
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 if (type1Font.UnregisterBuilder.Length > 0)
                     symbolEncodingRecord = type1Font.UnregisterBuilder[0];
 
-            DiskSerializer fontFormat = type1Font.ExtractConfig;
+            FontProgramFormat fontFormat = type1Font.ExtractConfig;
 
             for (i = 0; i < type1Font.UnregisterBuilder.Length; i++)
             {
@@ -233,11 +233,11 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 // Later matches overwrite earlier ones, so the last qualifying record in table
                 // order wins.
-                if (fontFormat == DiskSerializer.lastUri)
+                if (fontFormat == FontProgramFormat.lastUri)
                 {
                     if (rcd.PlatformID == 7) symbolEncodingRecord = rcd;
                 }
-                else if (fontFormat == DiskSerializer.activeValues)
+                else if (fontFormat == FontProgramFormat.activeValues)
                 {
                     if (rcd.PlatformID == 1 && rcd.EncodingID == 0) symbolEncodingRecord = rcd;
                     else if (rcd.PlatformID == 3 && rcd.EncodingID == 1) symbolEncodingRecord = rcd;
@@ -310,7 +310,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 {
                     // Without an Encoding entry, an embedded program of this format uses its
                     // built-in encoding. A non-embedded, non-symbolic font uses StandardEncoding.
-                    if (font.ChangeDatabase && font.HideActivity.OrderProcess.ExtractConfig == DiskSerializer.lastUri)
+                    if (font.ChangeDatabase && font.HideActivity.OrderProcess.ExtractConfig == FontProgramFormat.lastUri)
                     {
                         charNames = ((ControlSerializer)font.HideActivity.OrderProcess).FreePage;
                     }
@@ -342,40 +342,40 @@ namespace Mivoza.Pdf.Render.Pcl
 
             // The PDF Subtype, not the detected program format, chooses how names become glyphs.
             // An unknown subtype keeps the detected format.
-            DiskSerializer nm = fontFormat;
+            FontProgramFormat nm = fontFormat;
 
             switch (subtype)
             {
                 case "/Type1":
-                    nm = DiskSerializer.lastUri;
-                    if (type1Font is BitmapConverter)
+                    nm = FontProgramFormat.lastUri;
+                    if (type1Font is SubstituteFontProgram)
                     {
-                        nm = ((BitmapConverter)type1Font).DisconnectSelection;
+                        nm = ((SubstituteFontProgram)type1Font).DisconnectSelection;
                     }
                     break;
                 case "/MMType1":
-                    nm = DiskSerializer.lastUri;
+                    nm = FontProgramFormat.lastUri;
                     break;
                 case "/TrueType":
-                    if (type1Font is ComponentEventArgs || type1Font is RegistryService)
+                    if (type1Font is StandardFontProgram || type1Font is CffFontProgram)
                     {
-                        nm = DiskSerializer.lastUri;
+                        nm = FontProgramFormat.lastUri;
                     }
                     else
                     {
-                        nm = DiskSerializer.activeValues;
+                        nm = FontProgramFormat.activeValues;
                     }
                     break;
                 case "/CIDFontType0":
-                    nm = DiskSerializer.lastUri;
+                    nm = FontProgramFormat.lastUri;
                     break;
                 case "/CIDFontType2":
-                    nm = DiskSerializer.activeValues;
+                    nm = FontProgramFormat.activeValues;
                     break;
             }
 
 
-            if (nm == DiskSerializer.lastUri)
+            if (nm == FontProgramFormat.lastUri)
             {
                 for (i = 0; i < 256; i++)
                 {
@@ -385,7 +385,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     }
                 }
             }
-            else if (nm == DiskSerializer.activeValues)
+            else if (nm == FontProgramFormat.activeValues)
             {
                 // With a Windows cmap (platform 3), names go through the glyph list to a Unicode
                 // value. A name with no Unicode value maps to glyph 0.
@@ -506,7 +506,7 @@ namespace Mivoza.Pdf.Render.Pcl
             // widths then come from the base font's metrics for the current names.
             font.ReplaceOptions = new ushort[3] { 0, 0xFFFF, 1000 };
             string lastValue = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
-            font.RemoveMethod = ComponentEventArgs.RebuildNetwork(lastValue, font.HideActivity.OrderProcess.FreePage);
+            font.RemoveMethod = StandardFontProgram.RebuildNetwork(lastValue, font.HideActivity.OrderProcess.FreePage);
         }
 
         private static DockingPaneLayout BuildCidFont(PdfCosDictionary cidFont, PdfCosObject encodingObject, PdfCosStream toUnicodeStream, PdfFontSubstitution fontSubstitution)
@@ -579,7 +579,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 return null;
             }
 
-            DiskSerializer format = type1Font.ExtractConfig;
+            FontProgramFormat format = type1Font.ExtractConfig;
 
             var cIDToGIDMap = cidFont[PdfNames.CIDToGIDMap] as PdfCosStream;
 
@@ -638,7 +638,7 @@ namespace Mivoza.Pdf.Render.Pcl
             ret.ViewLine = ret.EnableEmulator.OrderProcess;
 
             // For these formats the map is read a second time and replaces the first result.
-            if (format == DiskSerializer.activeValues || format == DiskSerializer.activeGenerator)
+            if (format == FontProgramFormat.activeValues || format == FontProgramFormat.activeGenerator)
             {
                 var cIDToGIDMapStream = cidFont[PdfNames.CIDToGIDMap] as PdfCosStream;
                 if (cIDToGIDMapStream != null)
@@ -754,7 +754,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 // A malformed FontMatrix leaves the program's default matrix unchanged.
                 if (fontMatrix.Length == 6)
                 {
-                    matrix = Builder.SplitPage(fontMatrix);
+                    matrix = CosArrayConverter.SplitPage(fontMatrix);
                     bitmapFont.ToggleMethod = new Graphics.PdfMatrix(matrix[0], matrix[1], matrix[2], matrix[3], matrix[4], matrix[5]);
                 }
             }
@@ -765,7 +765,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 // only the first four.
                 if (fontBBox.Length == 4)
                 {
-                    bitmapFont.DisconnectForm = Builder.SplitPage(fontBBox);
+                    bitmapFont.DisconnectForm = CosArrayConverter.SplitPage(fontBBox);
                 }
             }
             bitmapFont.DisconnectForm = bitmapFont.ToggleMethod.TransformRectangle(bitmapFont.DisconnectForm[0], bitmapFont.DisconnectForm[1], bitmapFont.DisconnectForm[2], bitmapFont.DisconnectForm[3]);

@@ -237,13 +237,13 @@ namespace Mivoza.Pdf.Rendering.Core
             if (background != null)
             {
                 result.UseBackground = true;
-                result.Background = Builder.SplitPage(background);
+                result.Background = CosArrayConverter.SplitPage(background);
             }
 
             var bBox = shadingDictionary[PdfNames.BBox] as PdfCosArray;
             if (bBox != null)
             {
-                result.Bbox = Builder.SplitPage(bBox);
+                result.Bbox = CosArrayConverter.SplitPage(bBox);
             }
 
             // Function may be either a single dictionary or an array with one function per colour
@@ -338,7 +338,7 @@ namespace Mivoza.Pdf.Rendering.Core
             {
                 if (domain.Length == 4)
                 {
-                    var dArray = Builder.SplitPage(domain);
+                    var dArray = CosArrayConverter.SplitPage(domain);
                     x0 = dArray[0];
                     x1 = dArray[1];
                     y0 = dArray[2];
@@ -353,7 +353,7 @@ namespace Mivoza.Pdf.Rendering.Core
             {
                 if (matrixArray.Length == 6)
                 {
-                    var matrixValues = Builder.SplitPage(matrixArray);
+                    var matrixValues = CosArrayConverter.SplitPage(matrixArray);
                     matrix = new PdfMatrix(matrixValues[0], matrixValues[1], matrixValues[2], matrixValues[3], matrixValues[4],
                         matrixValues[5]);
                 }
@@ -422,7 +422,7 @@ namespace Mivoza.Pdf.Rendering.Core
             {
                 if (coords.Length == 4)
                 {
-                    var coordArray = Builder.SplitPage(coords);
+                    var coordArray = CosArrayConverter.SplitPage(coords);
                     x0 = coordArray[0];
                     y0 = coordArray[1];
                     x1 = coordArray[2];
@@ -438,7 +438,7 @@ namespace Mivoza.Pdf.Rendering.Core
             {
                 if (domain.Length == 2)
                 {
-                    var domainArray = Builder.SplitPage(domain);
+                    var domainArray = CosArrayConverter.SplitPage(domain);
                     t0 = domainArray[0];
                     t1 = domainArray[1];
                 }
@@ -501,7 +501,7 @@ namespace Mivoza.Pdf.Rendering.Core
             {
                 if (coords.Length == 6)
                 {
-                    var coordArray = Builder.SplitPage(coords);
+                    var coordArray = CosArrayConverter.SplitPage(coords);
                     x0 = coordArray[0];
                     y0 = coordArray[1];
                     r0 = coordArray[2];
@@ -518,7 +518,7 @@ namespace Mivoza.Pdf.Rendering.Core
             {
                 if (domain.Length == 2)
                 {
-                    var domainArray = Builder.SplitPage(domain);
+                    var domainArray = CosArrayConverter.SplitPage(domain);
                     t0 = domainArray[0];
                     t1 = domainArray[1];
                 }
@@ -568,7 +568,7 @@ namespace Mivoza.Pdf.Rendering.Core
         {
             int colorValuesCount;
 
-            DiskDictionary parameters = GraphicShading.ReadMeshParameters(shadingDictionary);
+            MeshShadingParameters parameters = GraphicShading.ReadMeshParameters(shadingDictionary);
 
             // With a function present, each vertex carries one parametric value decoded against
             // the first Decode colour range. The table is sampled over that same range.
@@ -671,7 +671,7 @@ namespace Mivoza.Pdf.Rendering.Core
         {
             int i, colorValuesCount;
 
-            DiskDictionary parameters = GraphicShading.ReadMeshParameters(shadingDictionary);
+            MeshShadingParameters parameters = GraphicShading.ReadMeshParameters(shadingDictionary);
             if (functions.Count > 0)
             {
                 colorValuesCount = 1;
@@ -748,13 +748,13 @@ namespace Mivoza.Pdf.Rendering.Core
             double[][] colorValues = ViewSet.CheckQueue<double>(4, GraphicShading.ValueCount);
             int j, colorValuesCount;
 
-            SymbolToken[] currentPatch = new SymbolToken[12];
+            DoublePair[] currentPatch = new DoublePair[12];
             for (j = 0; j < currentPatch.Length; ++j)
             {
-                currentPatch[j] = new SymbolToken();
+                currentPatch[j] = new DoublePair();
             }
 
-            DiskDictionary parameters = GraphicShading.ReadMeshParameters(shadingDictionary);
+            MeshShadingParameters parameters = GraphicShading.ReadMeshParameters(shadingDictionary);
 
             if (functions.Count > 0)
             {
@@ -770,10 +770,10 @@ namespace Mivoza.Pdf.Rendering.Core
 
             BitStreamReader reader1= new BitStreamReader(stream);
 
-            SymbolToken[] points = new SymbolToken[12];
+            DoublePair[] points = new DoublePair[12];
             for (j = 0; j < points.Length; ++j)
             {
-                points[j] = new SymbolToken();
+                points[j] = new DoublePair();
             }
 
             double[][] tempColorValues = ViewSet.CheckQueue<double>(4, GraphicShading.ValueCount);
@@ -911,13 +911,13 @@ namespace Mivoza.Pdf.Rendering.Core
             double[][] colorValues = ViewSet.CheckQueue<double>(4, GraphicShading.ValueCount);
             int j, colorValuesCount;
 
-            SymbolToken[] currentPatch = new SymbolToken[16];
+            DoublePair[] currentPatch = new DoublePair[16];
             for (j = 0; j < currentPatch.Length; ++j)
             {
-                currentPatch[j] = new SymbolToken();
+                currentPatch[j] = new DoublePair();
             }
 
-            DiskDictionary parameters = GraphicShading.ReadMeshParameters(shadingDictionary);
+            MeshShadingParameters parameters = GraphicShading.ReadMeshParameters(shadingDictionary);
 
             if (functions.Count > 0)
             {
@@ -933,10 +933,10 @@ namespace Mivoza.Pdf.Rendering.Core
 
             BitStreamReader reader1 = new BitStreamReader(stream);
 
-            SymbolToken[] points = new SymbolToken[16];
+            DoublePair[] points = new DoublePair[16];
             for (j = 0; j < points.Length; ++j)
             {
-                points[j] = new SymbolToken();
+                points[j] = new DoublePair();
             }
 
             double[][] tempColorValues = ViewSet.CheckQueue<double>(4, GraphicShading.ValueCount);
@@ -1147,10 +1147,10 @@ namespace Mivoza.Pdf.Rendering.Core
         /// Reads the bit widths, the row length and the Decode ranges for the mesh types. Any
         /// missing or unsupported width falls back to 8, and a row length below 2 becomes 2.
         /// </summary>
-        internal static DiskDictionary ReadMeshParameters(PdfCosDictionary shadingDictionary)
+        internal static MeshShadingParameters ReadMeshParameters(PdfCosDictionary shadingDictionary)
         {
             int i, m;
-            DiskDictionary parameters = new DiskDictionary();
+            MeshShadingParameters parameters = new MeshShadingParameters();
             // By default coordinates decode to the range 0 to 1, and each colour component decodes
             // to the range 0 to 1.
             parameters.activePath = parameters.nextMessage = 0;
@@ -1171,7 +1171,7 @@ namespace Mivoza.Pdf.Rendering.Core
             {
                 if (decode.Length >= 6)
                 {
-                    var decodeArray = Builder.SplitPage(decode);
+                    var decodeArray = CosArrayConverter.SplitPage(decode);
                     // The first four Decode entries are the x and y ranges, and each following
                     // pair is one colour range. For example, a 10-entry Decode gives (10 - 4) / 2
                     // = 3 colour ranges, capped by the capacity of parentUri.
@@ -1233,7 +1233,7 @@ namespace Mivoza.Pdf.Rendering.Core
         /// points 12 to 15 fill the inner cells in the order [1][1], [1][2], [2][2], [2][1]. Any
         /// other code leaves the grid as it was created.
         /// </summary>
-        internal static ServerService CreatePatch(int shadingType, SymbolToken[] points)
+        internal static ServerService CreatePatch(int shadingType, DoublePair[] points)
         {
             var result = new ServerService();
             if (shadingType == 6)
@@ -1301,10 +1301,10 @@ namespace Mivoza.Pdf.Rendering.Core
         /// divided by 9. The weights also total 9 (-4 + 12 - 4 + 6 - 1), so if all eight points are
         /// equal the result is that same point.
         /// </summary>
-        internal static SymbolToken ComputeInnerControlPoint(SymbolToken p0, SymbolToken p1, SymbolToken p2, SymbolToken p3, SymbolToken p4,
-                                               SymbolToken p5, SymbolToken p6, SymbolToken p7)
+        internal static DoublePair ComputeInnerControlPoint(DoublePair p0, DoublePair p1, DoublePair p2, DoublePair p3, DoublePair p4,
+                                               DoublePair p5, DoublePair p6, DoublePair p7)
         {
-            var result = new SymbolToken();
+            var result = new DoublePair();
 
             result.PrintServer = -4 * p0.PrintServer;
             result.PrintServer += 6 * (p1.PrintServer + p2.PrintServer);
@@ -1381,7 +1381,7 @@ namespace Mivoza.Pdf.Rendering.Core
         /// successive control points. For example, x values 0, 3, 6 and 9 split into 0, 1.5, 3, 4.5
         /// and 4.5, 6, 7.5, 9.
         /// </summary>
-        internal static void SplitCurve(SymbolToken[] curve, SymbolToken[] first, SymbolToken[] second, int step)
+        internal static void SplitCurve(DoublePair[] curve, DoublePair[] first, DoublePair[] second, int step)
         {
             double temporaryPointX, temporaryPointY;
 

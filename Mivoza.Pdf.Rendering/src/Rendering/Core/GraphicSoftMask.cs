@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Rendering.Core
 				PdfCosArray cosArray = cosObject[PdfNames.BC] as PdfCosArray;
 				if (cosArray != null)
 				{
-					softMaskObject.BackdropColor = Builder.SplitPage(cosArray);
+					softMaskObject.BackdropColor = CosArrayConverter.SplitPage(cosArray);
 				}
 				else
 				{

@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
  /// Represents rendering surface backed by array of bytes, organized as packed N channels, I.e NNNNN ... NNNNN
  /// </summary>
  [ EditorBrowsable ( EditorBrowsableState.Never ) ]
- public class NChannelRenderingSurface : PdfRenderingSurface , Render . Pcl . DomainResolver {
+ public class NChannelRenderingSurface : PdfRenderingSurface , Render . Pcl . IByteBitmapSurface {
   private byte[ ] bitmap ;
   /// <summary>
   /// Initializes a new instance of the <see cref="T:Mivoza.Pdf.Rendering.RenderingSurfaces.NChannelRenderingSurface" /> class.

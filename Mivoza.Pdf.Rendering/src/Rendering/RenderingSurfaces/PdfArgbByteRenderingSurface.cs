@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
  /// <summary>
  /// Represents rendering surface backed by array of bytes, organized as packed 4 bytes: alpha, red, green, blue, i.e AAAA RRRR GGGG BBBB ... AAAA RRRR GGGG BBBB.
  /// </summary>
- public class PdfArgbByteRenderingSurface : PdfRenderingSurface , Render . Pcl . DomainResolver {
+ public class PdfArgbByteRenderingSurface : PdfRenderingSurface , Render . Pcl . IByteBitmapSurface {
   /// <summary>
   /// Argbs the byte rendering surface.
   /// </summary>

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
     /// Stores three bytes per pixel in blue, green, red order, and exchanges four bytes per pixel
     /// with callers, in red, green, blue, alpha order.
     /// </summary>
-    public class PdfBgrByteRenderingSurface : PdfRenderingSurface, DomainResolver
+    public class PdfBgrByteRenderingSurface : PdfRenderingSurface, IByteBitmapSurface
     {
         public PdfBgrByteRenderingSurface(int width, int height)
             : this(0, 0, width, height)

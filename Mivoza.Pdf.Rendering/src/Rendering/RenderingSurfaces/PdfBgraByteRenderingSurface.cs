@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
  /// <summary>
  /// Represents rendering surface backed by array of bytes, organized as packed 4 bytes: blue, green, red, alpha, i.e BBBB GGGG RRRR AAAA ... BBBB GGGG RRRR AAAA.
  /// </summary>
- public class PdfBgraByteRenderingSurface : PdfRenderingSurface , Render . Pcl . DomainResolver {
+ public class PdfBgraByteRenderingSurface : PdfRenderingSurface , Render . Pcl . IByteBitmapSurface {
   /// <summary>
   /// Bgras the byte rendering surface.
   /// </summary>

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
     /// <summary>
     /// Packs one bit per pixel, with each row padded to a whole byte.
     /// </summary>
-    public class PdfBlackWhiteByteRenderingSurface : PdfRenderingSurface, DomainResolver
+    public class PdfBlackWhiteByteRenderingSurface : PdfRenderingSurface, IByteBitmapSurface
     {
         public PdfBlackWhiteByteRenderingSurface(int width, int height)
             : this(0, 0, width, height)

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
     /// Stores one gray byte per pixel and exchanges two bytes per pixel, gray then alpha, with
     /// callers.
     /// </summary>
-    public class PdfGrayscaleByteRenderingSurface : PdfRenderingSurface, DomainResolver
+    public class PdfGrayscaleByteRenderingSurface : PdfRenderingSurface, IByteBitmapSurface
     {
         public PdfGrayscaleByteRenderingSurface(int width, int height)
             : this(0, 0, width, height)

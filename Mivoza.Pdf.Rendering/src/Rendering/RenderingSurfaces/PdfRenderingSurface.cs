@@ -359,7 +359,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             {
                 // Byte surfaces copy with their channel count; every other surface is treated as
                 // one int per pixel.
-                DomainResolver rgbByte = this as DomainResolver;
+                IByteBitmapSurface rgbByte = this as IByteBitmapSurface;
                 if (rgbByte != null)
                 {
                     byte[] rawBitmap = new byte[a.Width * a.Height * this.channelCount];

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
     /// Stores three bytes per pixel in the same order callers pass, and adds an opaque alpha byte
     /// on reads.
     /// </summary>
-    public class PdfRgbByteRenderingSurface : PdfRenderingSurface, DomainResolver
+    public class PdfRgbByteRenderingSurface : PdfRenderingSurface, IByteBitmapSurface
     {
         public PdfRgbByteRenderingSurface(int width, int height)
             : this(0, 0, width, height)

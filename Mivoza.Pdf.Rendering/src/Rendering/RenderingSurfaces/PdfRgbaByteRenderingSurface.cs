@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
     /// Stores four bytes per pixel in the same order callers pass, so pixel and row access is a
     /// direct copy.
     /// </summary>
-    public class PdfRgbaByteRenderingSurface : PdfRenderingSurface, DomainResolver
+    public class PdfRgbaByteRenderingSurface : PdfRenderingSurface, IByteBitmapSurface
     {
         public PdfRgbaByteRenderingSurface(int width, int height)
             : this(0, 0, width, height)

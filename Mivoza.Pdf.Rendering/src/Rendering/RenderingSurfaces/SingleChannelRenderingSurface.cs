@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
     /// bytes.
     /// </summary>
     [EditorBrowsable(EditorBrowsableState.Never)]
-    public class SingleChannelRenderingSurface : PdfRenderingSurface, DomainResolver
+    public class SingleChannelRenderingSurface : PdfRenderingSurface, IByteBitmapSurface
     {
         private byte[] bitmap;
         [EditorBrowsable(EditorBrowsableState.Never)]

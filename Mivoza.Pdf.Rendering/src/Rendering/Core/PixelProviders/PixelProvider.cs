@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Rendering.Core.PixelProviders
             {
                 case PdfColorSpaceType.DeviceRgb:
                 case PdfColorSpaceType.Pattern:
-                    result = new Mivoza.Pdf.Render.Pcl.VectorLoader(image);
+                    result = new Mivoza.Pdf.Render.Pcl.RgbPixelProvider(image);
                     break;
 
                 case PdfColorSpaceType.DeviceCmyk:                
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Rendering.Core.PixelProviders
                     break;
                     
                 case PdfColorSpaceType.CalGrayColorSpace:
-                    result = new Mivoza.Pdf.Render.Pcl.BuilderService(image);
+                    result = new Mivoza.Pdf.Render.Pcl.CalGrayPixelProvider(image);
                     break;
                     
                 case PdfColorSpaceType.CalRGBColorSpace:

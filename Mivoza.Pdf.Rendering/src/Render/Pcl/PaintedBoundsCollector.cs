@@ -6,12 +6,12 @@ namespace Mivoza.Pdf.Render.Pcl
     /// Collects the union of device-space bounds covered by painted paths and images; the shading
     /// and other handlers add nothing.
     /// </summary>
-    class MenuResolver
+    class PaintedBoundsCollector
     {
         Rendering.Core.BoundingBox bounds;
         Mivoza.Pdf.Graphics.PdfMatrix mat;
 
-        internal MenuResolver(Mivoza.Pdf.Graphics.PdfMatrix matrix)
+        internal PaintedBoundsCollector(Mivoza.Pdf.Graphics.PdfMatrix matrix)
         {
             mat = matrix;
             // The default box is all zeros and has zero width, so Union ignores it and the first
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Render.Pcl
             CTM.Multiply(mat, true);
             // The fifth argument is true here and false in the fill handler below; the stroke
             // width and miter limit are passed to both.
-            double[] r = FormFactory.Build(path.Start, CTM, state.LineWidth, state.MiterLimit, true, false);
+            double[] r = PathDeviceBounds.Build(path.Start, CTM, state.LineWidth, state.MiterLimit, true, false);
             // The double constructor sorts the corners and rounds outward, so the box covers the
             // path.
             Rendering.Core.BoundingBox bd = new Rendering.Core.BoundingBox(r[0], r[1], r[2], r[3]);
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             Graphics.PdfMatrix CTM = new Graphics.PdfMatrix(state.CTM);
             CTM.Multiply(mat, true);
-            double[] r = FormFactory.Build(path.Start, CTM, state.LineWidth, state.MiterLimit, false, false);
+            double[] r = PathDeviceBounds.Build(path.Start, CTM, state.LineWidth, state.MiterLimit, false, false);
             Rendering.Core.BoundingBox bd = new Rendering.Core.BoundingBox(r[0], r[1], r[2], r[3]);
             bounds = Rendering.Core.BoundingBox.Union(bounds, bd);
         }

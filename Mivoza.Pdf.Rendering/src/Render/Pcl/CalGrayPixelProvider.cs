@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Render.Pcl
     /// Emits gray-plus-alpha pairs for 1-bit and 8-bit samples only; other bit depths write nothing
     /// to the buffer.
     /// </summary>
-    internal class BuilderService : PixelProvider
+    internal class CalGrayPixelProvider : PixelProvider
 
     {
         private Dictionary<byte,int> valueCache;
@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 
 
-        internal BuilderService(PdfVisualImage visualImage)
+        internal CalGrayPixelProvider(PdfVisualImage visualImage)
 
             : base(visualImage)
 

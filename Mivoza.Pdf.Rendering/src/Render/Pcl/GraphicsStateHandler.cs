@@ -5,5 +5,5 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// <summary>
 	/// Callback that takes only the current graphics state.
 	/// </summary>
-	internal delegate void DeploymentToken(PdfRenderingGraphicsState gs);
+	internal delegate void GraphicsStateHandler(PdfRenderingGraphicsState gs);
 }

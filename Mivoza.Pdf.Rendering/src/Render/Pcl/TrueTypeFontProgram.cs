@@ -11,10 +11,10 @@ using PdfTrueTypeTags = Mivoza.Pdf.Graphics.Fonts.TrueType.PdfTrueTypeTags;
 
 namespace Mivoza.Pdf.Render.Pcl
 {
-    internal class ContextInvoker : FormSite
+    internal class TrueTypeFontProgram : FormSite
     {
         private byte[] buffer;
-        private ProcessStream collectionHeader;
+        private TrueTypeCollectionHeader collectionHeader;
         private TrueType.OffsetTable offsetTable;
         private TrueType.HeadTable headTable;
         private TrueType.MaxpTable maxpTable;
@@ -27,11 +27,11 @@ namespace Mivoza.Pdf.Render.Pcl
         private int[] locaOffsets;
         private MemoryStream glyfData;
 
-        internal ContextInvoker()
+        internal TrueTypeFontProgram()
         {
             buffer = new byte[1024];
-            collectionHeader = new ProcessStream();
-            this.lastUri = DiskSerializer.activeValues;
+            collectionHeader = new TrueTypeCollectionHeader();
+            this.lastUri = FontProgramFormat.activeValues;
         }
 
         internal TrueType.HmtxTable RebuildRegistry
@@ -293,7 +293,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     cmapTable.EncodingRecords[i].PlatformID = PdfNumberReader.ReadUShort(stream, this.buffer);
                     cmapTable.EncodingRecords[i].EncodingID = PdfNumberReader.ReadUShort(stream, this.buffer);
                     cmapTable.EncodingRecords[i].Offset = PdfNumberReader.ReadInt(stream, this.buffer);
-                    cmapTable.EncodingRecords[i].Encoding = ContextInvoker.CleanConnection(cmapTable.EncodingRecords[i].PlatformID, cmapTable.EncodingRecords[i].EncodingID);
+                    cmapTable.EncodingRecords[i].Encoding = TrueTypeFontProgram.CleanConnection(cmapTable.EncodingRecords[i].PlatformID, cmapTable.EncodingRecords[i].EncodingID);
                 }
 
                 for (int i = 0; i < cmapTable.NumTables; i++)
@@ -757,7 +757,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
         protected override GlyphDefinition EditDeployment(int glyphIndex)
         {
-            ServerTable glyphTable = new ServerTable(this);
+            TrueTypeGlyphReader glyphTable = new TrueTypeGlyphReader(this);
             GlyphDefinition gd = glyphTable.PrintServer(glyphIndex);
 
             return gd;

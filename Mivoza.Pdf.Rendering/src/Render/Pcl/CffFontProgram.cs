@@ -10,9 +10,9 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// Compact font program (CFF: FontFile3 /Type1C and /CIDFontType0C, or the CFF table of an
 	/// OpenType font). Reads the Top DICT, the charstrings, the global and local subroutines, the
 	/// charset, the built-in encoding and, for CID-keyed fonts, the font DICTs and FDSelect. The
-	/// charstrings are drawn by StreamStream.
+	/// charstrings are drawn by CharStringInterpreter.
 	/// </summary>
-	internal class RegistryService : FormSite
+	internal class CffFontProgram : FormSite
 	{
 		private byte[] data;
 		private byte[][] charStrings = new byte[0][];
@@ -23,12 +23,12 @@ namespace Mivoza.Pdf.Render.Pcl
 		private ushort[] codeToGlyph = new ushort[256];
 		private string[] strings = new string[0];
 
-		internal RegistryService()
+		internal CffFontProgram()
 		{
 			this.RemoveServer = new ToolbarDictionary();
 			this.CheckOptions = new CharsetMap();
 			this.AddOptions = new List<ToolbarDictionary>();
-			this.lastUri = DiskSerializer.activeGenerator;
+			this.lastUri = FontProgramFormat.activeGenerator;
 		}
 
 		/// <summary>
@@ -182,7 +182,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 		protected override GlyphDefinition EditDeployment(int glyphIndex)
 		{
-			return new StreamStream(this).NavigateClient(glyphIndex);
+			return new CharStringInterpreter(this).NavigateClient(glyphIndex);
 		}
 
 		private static byte[] Subr(byte[][] subrs, int index, bool biased)

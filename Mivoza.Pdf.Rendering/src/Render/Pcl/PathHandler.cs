@@ -7,5 +7,5 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// <summary>
 	/// Fills a path with the given fill mode; isTextPath marks paths that come from glyphs.
 	/// </summary>
-	internal delegate void DockingPaneType(GraphicPath path, PdfRenderingGraphicsState gs, PdfFillMode fillMode, bool isTextPath);
+	internal delegate void PathHandler(GraphicPath path, PdfRenderingGraphicsState gs, PdfFillMode fillMode, bool isTextPath);
 }

@@ -3,7 +3,7 @@ namespace Mivoza.Pdf.Render.Pcl
     /// <summary>
     /// A mutable pair of doubles; the parameterless constructor leaves both values at zero.
     /// </summary>
-    internal class SymbolToken
+    internal class DoublePair
     {
         private double first;
 
@@ -13,11 +13,11 @@ namespace Mivoza.Pdf.Render.Pcl
 
 
 
-        internal SymbolToken()
+        internal DoublePair()
         { }
 
 
-        internal SymbolToken(double first, double second)
+        internal DoublePair(double first, double second)
 
         {
             this.first = first;

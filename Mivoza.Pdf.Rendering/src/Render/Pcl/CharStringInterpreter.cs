@@ -10,10 +10,10 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// drop their operands, so the output carries no hinting. One instance keeps a subroutine
 	/// nesting counter, so calls on it must not overlap.
 	/// </summary>
-	internal class StreamStream
+	internal class CharStringInterpreter
 	{
 		private byte[] activeValues = new byte[32];
-		private RegistryService lastUri;
+		private CffFontProgram lastUri;
 		/// <summary>
 		/// Scratch storage for put and get. It has 64 slots and is shared by every glyph this
 		/// instance translates.
@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		private const int MaxNestingDepth = 11;
 		private int nestingDepth;
 		#region Constructor
-		internal StreamStream(RegistryService activeValues)
+		internal CharStringInterpreter(CffFontProgram activeValues)
 		{
 			lastUri = activeValues;
 		}

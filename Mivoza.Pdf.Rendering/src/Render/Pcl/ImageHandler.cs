@@ -6,5 +6,5 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// <summary>
 	/// Called to draw an image with the given graphics state.
 	/// </summary>
-	internal delegate void IconList(GraphicImage img, PdfRenderingGraphicsState gs);
+	internal delegate void ImageHandler(GraphicImage img, PdfRenderingGraphicsState gs);
 }

@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// (nameCollection), the x range (activePath, optionsDisposed), the y range (nextMessage,
 	/// rootOutput) and the decode range of each colour component (parentUri, currentOutput).
 	/// </summary>
-	internal class DiskDictionary
+	internal class MeshShadingParameters
 	{
 		internal int activeValues { get; set; }
 
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 		internal double[] currentOutput { get; set; }
 
-		internal DiskDictionary()
+		internal MeshShadingParameters()
 		{
 			this.parentUri = new double[GraphicShading.ValueCount];
 			this.currentOutput = new double[GraphicShading.ValueCount];

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// folders, and are read by the Type 1 reader this class extends. Widths come from the AFM
 	/// files installed beside them.
 	/// </summary>
-	internal class ComponentEventArgs : ControlSerializer
+	internal class StandardFontProgram : ControlSerializer
 	{
 		private static readonly Dictionary<string, string> standardFiles = new Dictionary<string, string>
 		{
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		private static readonly Dictionary<string, string> foundFiles = new Dictionary<string, string>();
 		private static readonly Dictionary<string, Dictionary<string, int>> widthCache = new Dictionary<string, Dictionary<string, int>>();
 
-		internal ComponentEventArgs()
+		internal StandardFontProgram()
 		{
 		}
 

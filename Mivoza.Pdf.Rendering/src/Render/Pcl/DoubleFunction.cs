@@ -3,5 +3,5 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// <summary>
 	/// Maps one double to another.
 	/// </summary>
-	internal delegate double DriveList(double d);
+	internal delegate double DoubleFunction(double d);
 }

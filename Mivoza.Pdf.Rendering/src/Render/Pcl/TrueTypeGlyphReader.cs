@@ -14,12 +14,12 @@ namespace Mivoza.Pdf.Render.Pcl
     /// Instances share one stream position and one scratch buffer, so a single instance must not be
     /// used from more than one thread at a time.
     /// </summary>
-    internal class ServerTable
+    internal class TrueTypeGlyphReader
     {
         private byte[] buffer;
-        private ContextInvoker contextInvoker;
+        private TrueTypeFontProgram contextInvoker;
 
-        internal ServerTable(ContextInvoker contextInvoker)
+        internal TrueTypeGlyphReader(TrueTypeFontProgram contextInvoker)
         {
             this.contextInvoker = contextInvoker;
             this.buffer = new byte[32];

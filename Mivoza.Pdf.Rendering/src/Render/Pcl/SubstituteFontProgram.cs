@@ -5,18 +5,18 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// standard font closest to the name (serif, fixed pitch or sans, with its weight and slant)
 	/// is drawn instead, and its glyphs are looked up by name.
 	/// </summary>
-	internal class BitmapConverter : ComponentEventArgs
+	internal class SubstituteFontProgram : StandardFontProgram
 	{
-		internal BitmapConverter()
+		internal SubstituteFontProgram()
 		{
 		}
 
 		/// <summary>
 		/// How codes reach glyphs for a Type1 subtype: by glyph name, as in the standard fonts.
 		/// </summary>
-		internal DiskSerializer DisconnectSelection
+		internal FontProgramFormat DisconnectSelection
 		{
-			get { return DiskSerializer.lastUri; }
+			get { return FontProgramFormat.lastUri; }
 		}
 
 		internal new void DisposeMenu(string fontName)

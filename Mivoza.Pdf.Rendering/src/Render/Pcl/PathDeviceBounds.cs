@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// <summary>
 	/// Device bounds of a path, as [x1, y1, x2, y2].
 	/// </summary>
-	internal static class FormFactory
+	internal static class PathDeviceBounds
 	{
 		/// <summary>
 		/// The path is flattened and transformed. A stroked path grows by half the line width,
@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			List<double[]> subpaths = new List<double[]>();
 			List<bool> closed = new List<bool>();
-			double scale = DatabaseStack.Build(matrix);
+			double scale = MatrixHelper.Build(matrix);
 			EditorToken.Flatten(start, scale > 0 ? 0.3 / scale : 0.3, subpaths, closed);
 			double x1 = double.MaxValue, y1 = double.MaxValue, x2 = double.MinValue, y2 = double.MinValue;
 			for (int i = 0; i < subpaths.Count; i++)

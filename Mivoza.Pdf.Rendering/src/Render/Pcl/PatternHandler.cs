@@ -6,5 +6,5 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// <summary>
 	/// Called for a pattern fill or stroke; isStroke selects which of the two.
 	/// </summary>
-	internal delegate void ActionLoader(PdfCosDictionary cosPattern, PdfRenderingGraphicsState gs, bool isStroke);
+	internal delegate void PatternHandler(PdfCosDictionary cosPattern, PdfRenderingGraphicsState gs, bool isStroke);
 }

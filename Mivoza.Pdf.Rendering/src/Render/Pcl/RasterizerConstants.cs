@@ -1,6 +1,6 @@
 namespace Mivoza.Pdf.Render.Pcl
 {
-    internal class LineEditor
+    internal class RasterizerConstants
     {
         internal const int MinCoordinate = (-1)*0x100000;
         internal const int MaxCoordinate = 0x100000;

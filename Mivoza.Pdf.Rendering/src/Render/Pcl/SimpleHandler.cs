@@ -3,5 +3,5 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// <summary>
 	/// Callback with no arguments and no result.
 	/// </summary>
-	internal delegate void StubDictionary();
+	internal delegate void SimpleHandler();
 }

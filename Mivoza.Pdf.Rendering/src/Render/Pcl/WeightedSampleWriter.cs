@@ -5,5 +5,5 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// <summary>
 	/// Callback that writes a weighted sample of src into the dst array at dstIndex.
 	/// </summary>
-	internal delegate void ServerToken(int[] dst, int dstIndex, PdfRenderingSurface src, int srcIndex, Resampler weights);
+	internal delegate void WeightedSampleWriter(int[] dst, int dstIndex, PdfRenderingSurface src, int srcIndex, Resampler weights);
 }

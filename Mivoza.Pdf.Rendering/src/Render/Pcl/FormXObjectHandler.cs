@@ -6,5 +6,5 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// <summary>
 	/// Called to draw a form XObject stream with the given graphics state.
 	/// </summary>
-	internal delegate void DomainQueue(PdfCosStream formXObject, PdfRenderingGraphicsState gs);
+	internal delegate void FormXObjectHandler(PdfCosStream formXObject, PdfRenderingGraphicsState gs);
 }

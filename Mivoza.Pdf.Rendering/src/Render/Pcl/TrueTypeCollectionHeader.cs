@@ -4,7 +4,7 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// TrueType collection header: the tag (ttcf), the version and the offset of each font's
 	/// table directory. A single font is read as a collection of one.
 	/// </summary>
-	internal class ProcessStream
+	internal class TrueTypeCollectionHeader
 	{
 		internal int NavigateClient { get; set; }
 
@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 		internal long[] ChangeToolbar { get; set; }
 
-		internal ProcessStream()
+		internal TrueTypeCollectionHeader()
 		{
 			this.ChangeToolbar = new long[0];
 		}

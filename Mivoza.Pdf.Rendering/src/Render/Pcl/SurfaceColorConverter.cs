@@ -5,7 +5,7 @@ using Mivoza.Pdf.Rendering.RenderingSurfaces;
 
 namespace Mivoza.Pdf.Render.Pcl
 {
-    internal class BuilderFactory
+    internal class SurfaceColorConverter
     {
         internal static PdfRenderingSurface Build(PdfRenderingSurface source, int width, int height, PdfColorSpace destColorSpace)
         {

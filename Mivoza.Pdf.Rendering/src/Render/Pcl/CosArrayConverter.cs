@@ -3,7 +3,7 @@ using Mivoza.Pdf.Core.Cos;
 
 namespace Mivoza.Pdf.Render.Pcl
 {
-    class Builder
+    class CosArrayConverter
     {
         /// <summary>
         /// Unlike SplitPage, a null array is not handled here; the array and every element must be

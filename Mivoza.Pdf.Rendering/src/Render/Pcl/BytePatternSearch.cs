@@ -4,9 +4,9 @@ using System.Text;
 
 namespace Mivoza.Pdf.Render.Pcl
 {
-    internal class VectorCollection
+    internal class BytePatternSearch
     {
-        private VectorCollection()
+        private BytePatternSearch()
         {
         }
 

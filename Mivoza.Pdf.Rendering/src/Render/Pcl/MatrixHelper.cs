@@ -4,7 +4,7 @@ using Mivoza.Pdf.Graphics;
 
 namespace Mivoza.Pdf.Render.Pcl
 {
-    internal class DatabaseStack
+    internal class MatrixHelper
     {
         private const double MachineEpsilon = 2.220446049250313e-16;
 

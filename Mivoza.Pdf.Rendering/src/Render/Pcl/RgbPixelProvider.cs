@@ -7,12 +7,12 @@ namespace Mivoza.Pdf.Render.Pcl
     /// Produces RGBA, four bytes per pixel, from three-component samples at 16, 8 or 4 bits per
     /// component.
     /// </summary>
-    internal class VectorLoader : PixelProvider
+    internal class RgbPixelProvider : PixelProvider
 
     {
 
 
-        internal VectorLoader(PdfVisualImage visualImage)
+        internal RgbPixelProvider(PdfVisualImage visualImage)
 
             : base(visualImage)
 
