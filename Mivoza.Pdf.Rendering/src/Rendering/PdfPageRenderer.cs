@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Rendering
 		/// <summary>
 		/// Page render node list.
 		/// </summary>
-		private LineAttribute _renderNdoeList;
+		private PageRenderNodeBuilder _renderNdoeList;
 
 		/// <summary>
 		/// Cancellation variable.
@@ -259,7 +259,7 @@ namespace Mivoza.Pdf.Rendering
 			imageData.GraphicRenderer = _graphicRenderer;
 			imageData.InsertClient(renderingSurface, imageBounds, cropBox, cropBox, settings, _page.Rotation);
 
-			_renderNdoeList = new LineAttribute(_page);
+			_renderNdoeList = new PageRenderNodeBuilder(_page);
 
 			//create graphic capabilities dictionary
 			var capabilities = _graphicRenderer != null ? _graphicRenderer.Capabilities : new Dictionary<string, string>();
@@ -321,7 +321,7 @@ namespace Mivoza.Pdf.Rendering
 
 			// A new list is built on every call, so a stop request only reaches the conversion
 			// that is running or the next one.
-			_renderNdoeList = new LineAttribute(_page);
+			_renderNdoeList = new PageRenderNodeBuilder(_page);
 
 			// A stop requested before this point cancels this call; the flag is then cleared so
 			// later calls on this renderer run normally.

@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Rendering
             if (m_renderer == null)
             {
                 pbmSurface = new PdfArgbIntRenderingSurface(tileSurface, x, y, width, height);
-                m_renderer = new EditorHelper(pbmSurface, surfaceBounds);
+                m_renderer = new SurfaceGraphicRenderer(pbmSurface, surfaceBounds);
             }
             else
             {
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Rendering
 
 
             if (m_renderer == null)
-                m_renderer = new EditorHelper(rs, surfaceBounds);
+                m_renderer = new SurfaceGraphicRenderer(rs, surfaceBounds);
 
 
             // Dividing dpi by 72 gives the pixels per point for each axis; 96 dpi gives a factor

@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				// The path opens with a move to the origin, so the first relative move is measured
 				// from (0, 0).
 				var graphicPath = new GraphicPath(new GraphicPathItem { ItemCommand = GraphicPathItemCommand.MoveTo, Points = new double[2] });
-				var rootStack = new NodeStack();
+				var rootStack = new NumberStack();
 
 				try
 				{
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			return currentUrl;
 		}
 
-		private void Translate(byte[] activeValues, int lastUri, NodeStack activeGenerator, ref int nameCollection, GraphicPath activePath)
+		private void Translate(byte[] activeValues, int lastUri, NumberStack activeGenerator, ref int nameCollection, GraphicPath activePath)
 		{
 			// This stays true until the first operator that may carry a leading advance width has
 			// decided whether one is present. Only that first operator may take it.
@@ -364,7 +364,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		private void ChangeToolbar(NodeStack activeValues, ref int lastUri, ref bool activeGenerator)
+		private void ChangeToolbar(NumberStack activeValues, ref int lastUri, ref bool activeGenerator)
 		{
 			// An odd operand count means a leading width value, which is dropped. Each remaining
 			// pair then counts as one stem.
@@ -383,7 +383,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		private void InsertClient(NodeStack activeValues, ref int lastUri, ref bool activeGenerator)
+		private void InsertClient(NumberStack activeValues, ref int lastUri, ref bool activeGenerator)
 		{
 			if ((activeGenerator) && ((activeValues.OrderDrive % 2) == 1))
 			{
@@ -403,7 +403,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Operands still on the stack are implicit vertical stems. They are counted before the
 		/// mask length is worked out.
 		/// </summary>
-		private int CheckQueue(NodeStack activeValues, ref int lastUri, ref bool activeGenerator)
+		private int CheckQueue(NumberStack activeValues, ref int lastUri, ref bool activeGenerator)
 		{
 			var bytes = 0;
 
@@ -426,7 +426,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			return bytes;
 		}
 
-		private int OrderProcess(NodeStack activeValues, ref int lastUri, ref bool activeGenerator)
+		private int OrderProcess(NumberStack activeValues, ref int lastUri, ref bool activeGenerator)
 		{
 			var bytes = 0;
 
@@ -447,7 +447,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			return bytes;
 		}
 
-		private void RegisterXmlFile(NodeStack activeValues, GraphicPath lastUri, ref bool activeGenerator)
+		private void RegisterXmlFile(NumberStack activeValues, GraphicPath lastUri, ref bool activeGenerator)
 		{
 			// For rmoveto, a width is present when the operand count is odd, such as 3 instead of
 			// 2.
@@ -468,7 +468,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.RegisterXmlFile();
 		}
 
-		private void InsertActivity(NodeStack activeValues, GraphicPath lastUri, ref bool activeGenerator)
+		private void InsertActivity(NumberStack activeValues, GraphicPath lastUri, ref bool activeGenerator)
 		{
 			if (activeGenerator)
 			{
@@ -487,7 +487,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.RegisterXmlFile();
 		}
 
-		private void ReplaceDatabase(NodeStack activeValues, GraphicPath lastUri, ref bool activeGenerator)
+		private void ReplaceDatabase(NumberStack activeValues, GraphicPath lastUri, ref bool activeGenerator)
 		{
 			if (activeGenerator)
 			{
@@ -505,7 +505,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.RegisterXmlFile();
 		}
 
-		private void SelectConfig(NodeStack activeValues, GraphicPath lastUri)
+		private void SelectConfig(NumberStack activeValues, GraphicPath lastUri)
 		{
 			while (activeValues.OrderDrive >= 2)
 			{
@@ -516,7 +516,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.RegisterXmlFile();
 		}
 
-		private void HidePage(NodeStack activeValues, GraphicPath lastUri)
+		private void HidePage(NumberStack activeValues, GraphicPath lastUri)
 		{
 			// Odd count: the segments start horizontal and then alternate. Even count: they come
 			// in horizontal-vertical pairs.
@@ -546,7 +546,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		}
 
 
-		private void ToggleDrive(NodeStack activeValues, GraphicPath lastUri)
+		private void ToggleDrive(NumberStack activeValues, GraphicPath lastUri)
 		{
 			// Odd count: the segments start vertical and then alternate. Even count: they come in
 			// vertical-horizontal pairs.
@@ -574,7 +574,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		private void OpenDialog(NodeStack activeValues, GraphicPath lastUri)
+		private void OpenDialog(NumberStack activeValues, GraphicPath lastUri)
 		{
 			// Fewer than 6 leftover operands draw nothing and are cleared below.
 			while (activeValues.OrderDrive >= 6)
@@ -594,7 +594,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.RegisterXmlFile();
 		}
 
-		private void CleanStub(NodeStack activeValues, GraphicPath lastUri)
+		private void CleanStub(NumberStack activeValues, GraphicPath lastUri)
 		{
 			double x1, y1, x2, y2, x, y;
 
@@ -621,7 +621,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.RegisterXmlFile();
 		}
 
-		private void LoadSolution(NodeStack activeValues, GraphicPath lastUri)
+		private void LoadSolution(NumberStack activeValues, GraphicPath lastUri)
 		{
 			double x1, y1, x2, y2, x, y;
 
@@ -647,7 +647,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.RegisterXmlFile();
 		}
 
-		private void NavigateTreeNode(NodeStack activeValues, GraphicPath lastUri)
+		private void NavigateTreeNode(NumberStack activeValues, GraphicPath lastUri)
 		{
 			double x = 0;
 
@@ -674,7 +674,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.RegisterXmlFile();
 		}
 
-		private void RegisterBookmark(NodeStack activeValues, GraphicPath lastUri)
+		private void RegisterBookmark(NumberStack activeValues, GraphicPath lastUri)
 		{
 			double y = 0;
 
@@ -701,7 +701,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.RegisterXmlFile();
 		}
 
-		private void PublishNode(NodeStack activeValues, GraphicPath lastUri)
+		private void PublishNode(NumberStack activeValues, GraphicPath lastUri)
 		{
 			int i = activeValues.OrderDrive;
 
@@ -767,7 +767,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.RegisterXmlFile();
 		}
 
-		private void HideOptions(NodeStack activeValues, GraphicPath lastUri)
+		private void HideOptions(NumberStack activeValues, GraphicPath lastUri)
 		{
 			int i = activeValues.OrderDrive;
 
@@ -839,7 +839,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Flex is drawn as its two curves. The flex depth operand is left on the stack and
 		/// discarded by the clear.
 		/// </summary>
-		private void ViewConnection(NodeStack activeValues, GraphicPath lastUri)
+		private void ViewConnection(NumberStack activeValues, GraphicPath lastUri)
 		{
 
 			var x1 = activeValues.OrderProcess();
@@ -866,7 +866,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			activeValues.RegisterXmlFile();
 		}
-		private void DisableAssistant(NodeStack activeValues, GraphicPath lastUri)
+		private void DisableAssistant(NumberStack activeValues, GraphicPath lastUri)
 		{
 			double dx2 = activeValues.OrderProcess();
 			double dy2 = activeValues.OrderProcess();
@@ -885,7 +885,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			activeValues.RegisterXmlFile();
 		}
-		private void HideActivity(NodeStack activeValues, GraphicPath lastUri)
+		private void HideActivity(NumberStack activeValues, GraphicPath lastUri)
 		{
 			var dx1 = activeValues.OrderProcess();
 			var dy1 = activeValues.OrderProcess();
@@ -928,7 +928,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.RegisterXmlFile();
 		}
 
-		private void ChangeDatabase(NodeStack activeValues, GraphicPath lastUri)
+		private void ChangeDatabase(NumberStack activeValues, GraphicPath lastUri)
 		{
 			var dx1 = activeValues.OrderProcess();
 			var dy1 = activeValues.OrderProcess();
@@ -952,7 +952,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.RegisterXmlFile();
 		}
 
-		private void ViewLine(int activeValues, NodeStack lastUri, ref int activeGenerator, GraphicPath nameCollection)
+		private void ViewLine(int activeValues, NumberStack lastUri, ref int activeGenerator, GraphicPath nameCollection)
 		{
 			byte[] blendCalls;
 			byte[] activeLine;
@@ -980,7 +980,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		private void EnableEmulator(NodeStack activeValues, out byte[] lastUri, out byte[] activeGenerator, out double nameCollection, out double activePath)
+		private void EnableEmulator(NumberStack activeValues, out byte[] lastUri, out byte[] activeGenerator, out double nameCollection, out double activePath)
 		{
 			var validationResult = 0;
 			var initializedBuilders = 0;
@@ -1010,7 +1010,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		private void BuildStore(int activeValues, NodeStack lastUri, ref int activeGenerator, GraphicPath nameCollection)
+		private void BuildStore(int activeValues, NumberStack lastUri, ref int activeGenerator, GraphicPath nameCollection)
 		{
 			var validationResult = (int)lastUri.CheckQueue();
 
@@ -1022,7 +1022,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		private void CloseStub(int activeValues, NodeStack lastUri, ref int activeGenerator, GraphicPath nameCollection)
+		private void CloseStub(int activeValues, NumberStack lastUri, ref int activeGenerator, GraphicPath nameCollection)
 		{
 			var validationResult = (int)lastUri.CheckQueue();
 
@@ -1033,7 +1033,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		private void TranslateNested(byte[] charString, int key, NodeStack stack, ref int stemCount, GraphicPath path)
+		private void TranslateNested(byte[] charString, int key, NumberStack stack, ref int stemCount, GraphicPath path)
 		{
 			// Exceeding the limit throws, and NavigateClient turns that into an empty glyph. This
 			// stops a subroutine that calls itself from recursing without end.
@@ -1062,7 +1062,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <summary>
 		/// Logical and.
 		/// </summary>
-		private void CheckCondition(NodeStack activeValues)
+		private void CheckCondition(NumberStack activeValues)
 		{
 			var v2 = activeValues.CheckQueue();
 			var v1 = activeValues.CheckQueue();
@@ -1077,7 +1077,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		private void BatchBuildFile(NodeStack activeValues)
+		private void BatchBuildFile(NumberStack activeValues)
 		{
 			var v2 = activeValues.CheckQueue();
 			var v1 = activeValues.CheckQueue();
@@ -1095,7 +1095,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <summary>
 		/// Logical not.
 		/// </summary>
-		private void ReplaceOptions(NodeStack activeValues)
+		private void ReplaceOptions(NumberStack activeValues)
 		{
 			var v = activeValues.CheckQueue();
 
@@ -1109,7 +1109,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		private void RemoveMethod(NodeStack activeValues)
+		private void RemoveMethod(NumberStack activeValues)
 		{
 			var v2 = activeValues.CheckQueue();
 			var v1 = activeValues.CheckQueue();
@@ -1124,7 +1124,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		private void ViewDialog(NodeStack activeValues)
+		private void ViewDialog(NumberStack activeValues)
 		{
 			var v2 = activeValues.CheckQueue();
 			var v1 = activeValues.CheckQueue();
@@ -1143,7 +1143,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		private void RegisterConnection(NodeStack activeValues)
+		private void RegisterConnection(NumberStack activeValues)
 		{
 			var index = (int)activeValues.CheckQueue();
 			var value = activeValues.CheckQueue();
@@ -1155,7 +1155,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		private void RemoveComponent(NodeStack activeValues)
+		private void RemoveComponent(NumberStack activeValues)
 		{
 			var index = (int)activeValues.CheckQueue();
 
@@ -1166,28 +1166,28 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		private void DisablePciture(NodeStack activeValues)
+		private void DisablePciture(NumberStack activeValues)
 		{
 			var b = activeValues.CheckQueue();
 
 			activeValues.ChangeToolbar(Math.Abs(b));
 		}
 
-		private void CopyDeployment(NodeStack activeValues)
+		private void CopyDeployment(NumberStack activeValues)
 		{
 			var b = activeValues.CheckQueue();
 			var a = activeValues.CheckQueue();
 			activeValues.ChangeToolbar(a + b);
 		}
 
-		private void QuoteConfig(NodeStack activeValues)
+		private void QuoteConfig(NumberStack activeValues)
 		{
 			var b = activeValues.CheckQueue();
 			var a = activeValues.CheckQueue();
 			activeValues.ChangeToolbar(a - b);
 		}
 
-		private void EnableDockingPane(NodeStack activeValues)
+		private void EnableDockingPane(NumberStack activeValues)
 		{
 			var b = activeValues.CheckQueue();
 			var a = activeValues.CheckQueue();
@@ -1202,14 +1202,14 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.ChangeToolbar(a / b);
 		}
 
-		private void EditBookmark(NodeStack activeValues)
+		private void EditBookmark(NumberStack activeValues)
 		{
 			var a = activeValues.CheckQueue();
 
 			activeValues.ChangeToolbar(-a);
 		}
 
-		private void SaveDevice(NodeStack activeValues)
+		private void SaveDevice(NumberStack activeValues)
 		{
 			// use System.Random local for thread safety
 			var random = new Random();
@@ -1222,7 +1222,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.ChangeToolbar(number);
 		}
 
-		private void TestProcess(NodeStack activeValues)
+		private void TestProcess(NumberStack activeValues)
 		{
 			var b = activeValues.CheckQueue();
 			var a = activeValues.CheckQueue();
@@ -1230,7 +1230,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.ChangeToolbar(b * a);
 		}
 
-		private void ClearEditor(NodeStack activeValues)
+		private void ClearEditor(NumberStack activeValues)
 		{
 			var a = activeValues.CheckQueue();
 
@@ -1243,12 +1243,12 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.ChangeToolbar((float)Math.Sqrt(a));
 		}
 
-		private void OrderIcon(NodeStack activeValues)
+		private void OrderIcon(NumberStack activeValues)
 		{
 			activeValues.CheckQueue();
 		}
 
-		private void UnregisterReference(NodeStack activeValues)
+		private void UnregisterReference(NumberStack activeValues)
 		{
 			var b = activeValues.CheckQueue();
 			var a = activeValues.CheckQueue();
@@ -1257,7 +1257,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.ChangeToolbar(a);
 		}
 
-		private void OpenToolbar(NodeStack activeValues)
+		private void OpenToolbar(NumberStack activeValues)
 		{
 			var index = (int)activeValues.CheckQueue();
 
@@ -1270,7 +1270,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.ChangeToolbar(activeValues[activeValues.OrderDrive - index - 1]);
 		}
 
-		private void FreeXmlFile(NodeStack activeValues)
+		private void FreeXmlFile(NumberStack activeValues)
 		{
 			var j = (int)activeValues.CheckQueue();
 			var i = (int)activeValues.CheckQueue();
@@ -1282,7 +1282,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		private void SavePartition(NodeStack activeValues)
+		private void SavePartition(NumberStack activeValues)
 		{
 			activeValues.ChangeToolbar(activeValues.InsertClient());
 		}

@@ -78,8 +78,8 @@ namespace Mivoza.Pdf.Render.Pcl
 				GraphicPath glyphPath = new GraphicPath(hmnt);
 
 				// create stacks for glyph drawing
-				NodeStack argumentStack = new NodeStack();
-				NodeStack transientStack = new NodeStack();
+				NumberStack argumentStack = new NumberStack();
+				NumberStack transientStack = new NumberStack();
 
 				// The same dictionary instance is handed down through every nested subroutine
 				// call, so recursion guards see the whole call chain rather than one level.
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="transientStack">transient stack</param>
 		/// <param name="currentPath">current glyph graphic path</param>
 		/// <param name="sbsw">set side bearing in x direction</param>
-		private void RegisterXmlFile(byte[] charString, int startIndex, NodeStack argumentsStack, NodeStack transientStack, GraphicPath currentPath, Dictionary<int, int> sbsw)
+		private void RegisterXmlFile(byte[] charString, int startIndex, NumberStack argumentsStack, NumberStack transientStack, GraphicPath currentPath, Dictionary<int, int> sbsw)
 		{
 			// The flag is passed by reference to the move operators but is never read or changed
 			// in the shown code.
@@ -313,7 +313,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Moves into a new location in the Type 2 charstring dictionary without first closing the current subpath.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void InsertActivity(NodeStack argumentsStack)
+		private void InsertActivity(NumberStack argumentsStack)
 		{
 			// The two popped operands are discarded and the stack is cleared; no point is added to
 			// the path.
@@ -326,7 +326,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Draws a Bezier curve when the curve is non-vertical.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void ReplaceDatabase(NodeStack argumentsStack)
+		private void ReplaceDatabase(NumberStack argumentsStack)
 		{
 			argumentsStack.CheckQueue();
 			argumentsStack.CheckQueue();
@@ -341,7 +341,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Reserves storage for flex hints not previously reserved in the font dictionary.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void SelectConfig(NodeStack argumentsStack)
+		private void SelectConfig(NumberStack argumentsStack)
 		{
 			argumentsStack.CheckQueue();
 			argumentsStack.CheckQueue();
@@ -352,7 +352,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Performs a hint-replacement operation.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void HidePage(NodeStack argumentsStack)
+		private void HidePage(NumberStack argumentsStack)
 		{
 			argumentsStack.CheckQueue();
 			argumentsStack.CheckQueue();
@@ -370,7 +370,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="dualCompile">dual compile</param>
 		/// <param name="hpPatt">hp patt</param>
 		/// <returns>number of hint pairs</returns>
-		private int ToggleDrive(NodeStack argumentsStack, ref int dualCompile, ref bool hpPatt)
+		private int ToggleDrive(NumberStack argumentsStack, ref int dualCompile, ref bool hpPatt)
 		{
 			int hintCount = 0;
 
@@ -396,7 +396,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="dualCompile">dual compile</param>
 		/// <param name="hpPatt">hp patt</param>
 		/// <returns>number of hint pairs</returns>
-		private int OpenDialog(NodeStack argumentsStack, ref int dualCompile, ref bool hpPatt)
+		private int OpenDialog(NumberStack argumentsStack, ref int dualCompile, ref bool hpPatt)
 		{
 			int hintCount = 0;
 
@@ -420,7 +420,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void CleanStub(NodeStack argumentsStack, GraphicPath glyphPath)
+		private void CleanStub(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			argumentsStack.CheckQueue();
 			argumentsStack.CheckQueue();
@@ -432,7 +432,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void LoadSolution(NodeStack argumentsStack, GraphicPath glyphPath)
+		private void LoadSolution(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			// The first popped value is discarded; only the second is used as the x of the point
 			// with y fixed at zero.
@@ -449,7 +449,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void NavigateTreeNode(NodeStack argumentsStack, GraphicPath glyphPath)
+		private void NavigateTreeNode(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			argumentsStack.CheckQueue();
 			argumentsStack.CheckQueue();
@@ -465,7 +465,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void RegisterBookmark(NodeStack argumentsStack, GraphicPath glyphPath, ref bool width)
+		private void RegisterBookmark(NumberStack argumentsStack, GraphicPath glyphPath, ref bool width)
 		{
 			double yFromX = argumentsStack.CheckQueue();
 			double x = argumentsStack.CheckQueue();
@@ -490,7 +490,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void PublishNode(NodeStack argumentsStack, GraphicPath glyphPath, ref bool width)
+		private void PublishNode(NumberStack argumentsStack, GraphicPath glyphPath, ref bool width)
 		{
 			double xFromY = argumentsStack.CheckQueue();
 
@@ -512,7 +512,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void HideOptions(NodeStack argumentsStack, GraphicPath glyphPath, ref bool width)
+		private void HideOptions(NumberStack argumentsStack, GraphicPath glyphPath, ref bool width)
 		{
 			double x = argumentsStack.CheckQueue();
 
@@ -534,7 +534,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void ViewConnection(NodeStack argumentsStack, GraphicPath glyphPath)
+		private void ViewConnection(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			// The top of the stack becomes the second coordinate and the value beneath it the
 			// first.
@@ -550,7 +550,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void DisableAssistant(NodeStack argumentsStack, GraphicPath glyphPath)
+		private void DisableAssistant(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			double xInX = argumentsStack.CheckQueue();
 
@@ -563,7 +563,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void HideActivity(NodeStack argumentsStack, GraphicPath glyphPath)
+		private void HideActivity(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			// Unlike the sibling operators, this one leaves the argument stack uncleared, so
 			// remaining operands stay for the next operator.
@@ -576,7 +576,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void ChangeDatabase(NodeStack argumentsStack, GraphicPath glyphPath)
+		private void ChangeDatabase(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			double y3InX3 = argumentsStack.CheckQueue();
 			double y2InX3 = argumentsStack.CheckQueue();
@@ -596,7 +596,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void ViewLine(NodeStack argumentsStack, GraphicPath glyphPath)
+		private void ViewLine(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			for (; ; )
 			{
@@ -629,7 +629,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void EnableEmulator(NodeStack argumentsStack, GraphicPath glyphPath)
+		private void EnableEmulator(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			for (; ; )
 			{
@@ -659,7 +659,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void BuildStore(NodeStack argumentsStack, GraphicPath glyphPath)
+		private void BuildStore(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			double firstDeltY = 0;
 
@@ -692,7 +692,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void CloseStub(NodeStack argumentsStack, GraphicPath glyphPath)
+		private void CloseStub(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			double firstdeltX = 0;
 
@@ -721,7 +721,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void CheckCondition(NodeStack argumentsStack, GraphicPath glyphPath)
+		private void CheckCondition(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			double dx1 = argumentsStack.CheckQueue();
 			double dx2 = argumentsStack.CheckQueue();
@@ -737,7 +737,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void BatchBuildFile(NodeStack argumentsStack, GraphicPath glyphPath)
+		private void BatchBuildFile(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			double dx1 = argumentsStack.CheckQueue();
 			double dx2 = argumentsStack.CheckQueue();
@@ -753,7 +753,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void ReplaceOptions(NodeStack argumentsStack, GraphicPath glyphPath)
+		private void ReplaceOptions(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			double dx1 = argumentsStack.OrderProcess();
 			double dy1 = argumentsStack.OrderProcess();
@@ -779,7 +779,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void RemoveMethod(NodeStack argumentsStack, GraphicPath glyphPath)
+		private void RemoveMethod(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 
 			double dx1 = argumentsStack.OrderProcess();
@@ -801,7 +801,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void ViewDialog(NodeStack argumentsStack, GraphicPath glyphPath)
+		private void ViewDialog(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			double dx1 = argumentsStack.OrderProcess();
 			double dy1 = argumentsStack.OrderProcess();
@@ -845,7 +845,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void RegisterConnection(NodeStack argumentsStack, GraphicPath glyphPath)
+		private void RegisterConnection(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			double dx1 = argumentsStack.OrderProcess();
 			double dy1 = argumentsStack.OrderProcess();
@@ -868,7 +868,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void RemoveComponent(NodeStack argumentsStack, GraphicPath glyphPath)
+		private void RemoveComponent(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			glyphPath.ToggleDrive();
 		}
@@ -878,7 +878,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void DisablePciture(NodeStack argumentsStack, GraphicPath glyphPath)
+		private void DisablePciture(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			glyphPath.ToggleDrive();
 		}
@@ -890,7 +890,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="transientStack">transient stack</param>
 		/// <param name="glyphPath">glyph path</param>
 		/// <param name="sbsw">set side bearing in x direction</param>
-		private void CopyDeployment(NodeStack argumentsStack, NodeStack transientStack, GraphicPath glyphPath, Dictionary<int, int> sbsw)
+		private void CopyDeployment(NumberStack argumentsStack, NumberStack transientStack, GraphicPath glyphPath, Dictionary<int, int> sbsw)
 		{
 			// Nesting deeper than seven calls is cut off; the counter is decremented only on paths
 			// that pass this check, so a refused call leaves it raised.
@@ -934,7 +934,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="globSub">global subroutine</param>
 		/// <param name="pos">position in local subroutines dt</param>
 		/// <param name="bias">position in global subroutines dt</param>
-		private void QuoteConfig(NodeStack argumentsStack, out byte[] subR, out byte[] globSub, out double pos, out double bias)
+		private void QuoteConfig(NumberStack argumentsStack, out byte[] subR, out byte[] globSub, out double pos, out double bias)
 		{
 			int subrIndex = 0;
 			int globSubrIndex = 0;
@@ -980,7 +980,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="transientStack">transient stack</param>
 		/// <param name="glyphPath">glyph path</param>
 		/// <param name="sbsw">set side bearing in x direction</param>
-		private void EditBookmark(int subrCount, NodeStack argumentsStack, NodeStack transientStack, GraphicPath glyphPath, Dictionary<int, int> sbsw)
+		private void EditBookmark(int subrCount, NumberStack argumentsStack, NumberStack transientStack, GraphicPath glyphPath, Dictionary<int, int> sbsw)
 		{
 			// The id is recorded for the duration of the call so a subroutine that calls itself,
 			// directly or through others, is skipped instead of recursing forever.
@@ -1010,7 +1010,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="transientStack">transient stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void SaveDevice(NodeStack argumentsStack, NodeStack transientStack, GraphicPath glyphPath)
+		private void SaveDevice(NumberStack argumentsStack, NumberStack transientStack, GraphicPath glyphPath)
 		{
 			// The top value selects the action; the value beneath it is popped and ignored.
 			int eflag = (int)argumentsStack.CheckQueue();
@@ -1086,7 +1086,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="transientStack">transient stack</param>
-		private void TestProcess(NodeStack argumentsStack, NodeStack transientStack)
+		private void TestProcess(NumberStack argumentsStack, NumberStack transientStack)
 		{
 			// With an empty transient stack a zero is pushed, so later operators still find an
 			// operand.
@@ -1106,7 +1106,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on AND conditional test.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void ClearEditor(NodeStack argumentsStack)
+		private void ClearEditor(NumberStack argumentsStack)
 		{
 			double v1 = argumentsStack.CheckQueue();
 			double v2 = argumentsStack.CheckQueue();
@@ -1125,7 +1125,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on inclusive OR conditional test.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void OrderIcon(NodeStack argumentsStack)
+		private void OrderIcon(NumberStack argumentsStack)
 		{
 			double v1 = argumentsStack.CheckQueue();
 			double v2 = argumentsStack.CheckQueue();
@@ -1144,7 +1144,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on NOT conditional test.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void UnregisterReference(NodeStack argumentsStack)
+		private void UnregisterReference(NumberStack argumentsStack)
 		{
 			double value = argumentsStack.CheckQueue();
 
@@ -1162,7 +1162,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on equals conditional test dataset.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void OpenToolbar(NodeStack argumentsStack)
+		private void OpenToolbar(NumberStack argumentsStack)
 		{
 			double v1 = argumentsStack.CheckQueue();
 			double v2 = argumentsStack.CheckQueue();
@@ -1181,7 +1181,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on less then or equal conditional test..
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void FreeXmlFile(NodeStack argumentsStack)
+		private void FreeXmlFile(NumberStack argumentsStack)
 		{
 			double v1 = argumentsStack.CheckQueue();
 			double v2 = argumentsStack.CheckQueue();
@@ -1205,7 +1205,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on put dataset.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void SavePartition(NodeStack argumentsStack)
+		private void SavePartition(NumberStack argumentsStack)
 		{
 			int idx = (int)argumentsStack.CheckQueue();
 			double val = argumentsStack.CheckQueue();
@@ -1221,7 +1221,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on get dataset.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void DisableToolbar(NodeStack argumentsStack)
+		private void DisableToolbar(NumberStack argumentsStack)
 		{
 			int idx = (int)argumentsStack.CheckQueue();
 
@@ -1237,7 +1237,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on abs value operator.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void SelectProcess(NodeStack argumentsStack)
+		private void SelectProcess(NumberStack argumentsStack)
 		{
 			double v1 = argumentsStack.CheckQueue();
 
@@ -1248,7 +1248,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on add value operator.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void RebuildTextFile(NodeStack argumentsStack)
+		private void RebuildTextFile(NumberStack argumentsStack)
 		{
 			double v1 = argumentsStack.CheckQueue();
 			double v2 = argumentsStack.CheckQueue();
@@ -1260,7 +1260,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on sub value operator.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void OrderRegistry(NodeStack argumentsStack)
+		private void OrderRegistry(NumberStack argumentsStack)
 		{
 			double v1 = argumentsStack.CheckQueue();
 			double v2 = argumentsStack.CheckQueue();
@@ -1272,7 +1272,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on div operator.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void DeleteMenu(NodeStack argumentsStack)
+		private void DeleteMenu(NumberStack argumentsStack)
 		{
 			double v1 = argumentsStack.CheckQueue();
 			double v2 = argumentsStack.CheckQueue();
@@ -1292,7 +1292,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on neg operator.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void DeleteDatabase(NodeStack argumentsStack)
+		private void DeleteDatabase(NumberStack argumentsStack)
 		{
 			double v1 = argumentsStack.CheckQueue();
 			argumentsStack.ChangeToolbar(-v1);
@@ -1302,7 +1302,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on random operator.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void ReplaceAddin(NodeStack argumentsStack)
+		private void ReplaceAddin(NumberStack argumentsStack)
 		{
 			System.Random rnd = new Random();
 			double rndVal = (float)rnd.NextDouble();
@@ -1320,7 +1320,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on mul operator.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void CloseView(NodeStack argumentsStack)
+		private void CloseView(NumberStack argumentsStack)
 		{
 			double v1 = argumentsStack.CheckQueue();
 			double v2 = argumentsStack.CheckQueue();
@@ -1331,7 +1331,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on sqrt operator.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void OpenToolbox(NodeStack argumentsStack)
+		private void OpenToolbox(NumberStack argumentsStack)
 		{
 			double v1 = argumentsStack.CheckQueue();
 
@@ -1348,7 +1348,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on drop operator.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void HidePackage(NodeStack argumentsStack)
+		private void HidePackage(NumberStack argumentsStack)
 		{
 			argumentsStack.CheckQueue();
 		}
@@ -1357,7 +1357,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on exchange operator.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void RebuildBuilder(NodeStack argumentsStack)
+		private void RebuildBuilder(NumberStack argumentsStack)
 		{
 			double v1 = argumentsStack.CheckQueue();
 			double v2 = argumentsStack.CheckQueue();
@@ -1370,7 +1370,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on index operator.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void SplitPciture(NodeStack argumentsStack)
+		private void SplitPciture(NumberStack argumentsStack)
 		{
 			int idx = (int)argumentsStack.CheckQueue();
 
@@ -1387,7 +1387,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on roll operator.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void FindDisk(NodeStack argumentsStack)
+		private void FindDisk(NumberStack argumentsStack)
 		{
 			int N = (int)argumentsStack.CheckQueue();
 			int J = (int)argumentsStack.CheckQueue();
@@ -1403,7 +1403,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on dup operator.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void QuoteVector(NodeStack argumentsStack)
+		private void QuoteVector(NumberStack argumentsStack)
 		{
 			argumentsStack.ChangeToolbar(argumentsStack.InsertClient());
 		}

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Render.Pcl
         private double      fourthNumber;
         private double      fifthNumber;
         private double      sixthNumber;
-        private SymbolList font;
+        private FontHolder font;
         private bool          firstFlag;
         private bool          secondFlag;
         private AssistantInvoker  firstMapper;
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 this.sixthNumber = value;
             }
         }
-        internal SymbolList HideActivity
+        internal FontHolder HideActivity
         {
             get
             {

@@ -4,7 +4,7 @@ using Mivoza.Pdf.Rendering.RenderingSurfaces;
 namespace Mivoza.Pdf.Render.Pcl
 {
 	/// <summary>
-	/// One level of the EditorHelper surface stack (clip, group, soft mask, pattern tile): the
+	/// One level of the SurfaceGraphicRenderer surface stack (clip, group, soft mask, pattern tile): the
 	/// mask surface, the frame and surface to restore when the level is popped, and the shared
 	/// clip level (parent id plus one, 0 for a private level).
 	/// </summary>

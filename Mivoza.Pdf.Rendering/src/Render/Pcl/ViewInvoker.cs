@@ -912,41 +912,41 @@ namespace Mivoza.Pdf.Render.Pcl
                 {
                     if (temp.Value == "/Type0")
                     {
-                        env = WindowDictionary.SplitPage(font, this.childName);
+                        env = FontLoader.SplitPage(font, this.childName);
                     }
                     else if (temp.Value == "/Type1")
                     {
-                        env = WindowDictionary.Build(font, this.childName);
+                        env = FontLoader.Build(font, this.childName);
                     }
                     else if (temp.Value == "/MMType1")
                     {
-                        env = WindowDictionary.Build(font, this.childName);
+                        env = FontLoader.Build(font, this.childName);
                     }
                     else if (temp.Value == "/TrueType")
                     {
-                        env = WindowDictionary.Build(font, this.childName);
+                        env = FontLoader.Build(font, this.childName);
                     }
                     else if (temp.Value == "/Type3")
                     {
                         // An unrecognised subtype leaves env null. The caller then stores null as
                         // the font, and showing text is skipped.
-                        env = WindowDictionary.RegisterXmlFile(font);
+                        env = FontLoader.RegisterXmlFile(font);
                     }
                 }
                 else if (charProcs != null)
                 {
                     //Issue-> Some PDFs don't have font sub type specified according to PDF standard but charProc are also specified in font dictionary.
-                    env = WindowDictionary.RegisterXmlFile(font);
+                    env = FontLoader.RegisterXmlFile(font);
                 }
                 else if (descFonts != null)
                 {
-                    env = WindowDictionary.SplitPage(font, this.childName);
+                    env = FontLoader.SplitPage(font, this.childName);
                 }
                 else
                 {
                     //Issue here is that some files don't have standard defined font subtype nor descendant font nor charproc objects and
                     //we don't know what is actual font.
-                    env = WindowDictionary.Build(font, this.childName);
+                    env = FontLoader.Build(font, this.childName);
                 }
 
                 if (env != null)

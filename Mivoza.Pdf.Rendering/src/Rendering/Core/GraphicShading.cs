@@ -745,7 +745,7 @@ namespace Mivoza.Pdf.Rendering.Core
         internal static void ReadCoonsPatchMesh(PdfCosDictionary shadingDictionary, GraphicShading shading, List<PdfFunction> functions, Stream stream)
         {
             bool flagIsDefined;
-            double[][] colorValues = ViewSet.CheckQueue<double>(4, GraphicShading.ValueCount);
+            double[][] colorValues = ShadingRasterizer.CheckQueue<double>(4, GraphicShading.ValueCount);
             int j, colorValuesCount;
 
             DoublePair[] currentPatch = new DoublePair[12];
@@ -776,7 +776,7 @@ namespace Mivoza.Pdf.Rendering.Core
                 points[j] = new DoublePair();
             }
 
-            double[][] tempColorValues = ViewSet.CheckQueue<double>(4, GraphicShading.ValueCount);
+            double[][] tempColorValues = ShadingRasterizer.CheckQueue<double>(4, GraphicShading.ValueCount);
 
             while (reader1.MoreData)
             {
@@ -908,7 +908,7 @@ namespace Mivoza.Pdf.Rendering.Core
         internal static void ReadTensorPatchMesh(PdfCosDictionary shadingDictionary, GraphicShading shading, List<PdfFunction> functions, Stream stream)
         {
             bool flagIsDefined;
-            double[][] colorValues = ViewSet.CheckQueue<double>(4, GraphicShading.ValueCount);
+            double[][] colorValues = ShadingRasterizer.CheckQueue<double>(4, GraphicShading.ValueCount);
             int j, colorValuesCount;
 
             DoublePair[] currentPatch = new DoublePair[16];
@@ -939,7 +939,7 @@ namespace Mivoza.Pdf.Rendering.Core
                 points[j] = new DoublePair();
             }
 
-            double[][] tempColorValues = ViewSet.CheckQueue<double>(4, GraphicShading.ValueCount);
+            double[][] tempColorValues = ShadingRasterizer.CheckQueue<double>(4, GraphicShading.ValueCount);
 
             while (reader1.MoreData)
             {

@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.Render.Pcl
     /// Holds one loaded font: its program (null if loading failed), flags, stored points, bounding
     /// boxes and indices.
     /// </summary>
-    internal class SymbolList
+    internal class FontHolder
     {
         private FormSite                                        fontProgram;
         private bool                                              firstFlag;
@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Render.Pcl
         private Mivoza.Pdf.Rendering.Core.BoundingBox[] boxes;
         private int[] indices;
 
-        public SymbolList()
+        public FontHolder()
         {
         }
 
@@ -133,9 +133,9 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Builds a font holder from a stream; never throws for a bad font program and yields a
         /// holder whose program is null instead.
         /// </summary>
-        internal static SymbolList LoadSolution(Stream stream, string firstName, string secondName, int index, bool pageFlag, bool loadFlag)
+        internal static FontHolder LoadSolution(Stream stream, string firstName, string secondName, int index, bool pageFlag, bool loadFlag)
         {
-            SymbolList list             = new SymbolList();
+            FontHolder list             = new FontHolder();
             try
             {
                 list.OrderProcess = FormSite.DeployClient(stream, firstName, secondName, index, loadFlag);

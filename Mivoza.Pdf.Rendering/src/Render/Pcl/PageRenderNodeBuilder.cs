@@ -8,11 +8,11 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// Builds the render node list of one page through the content renderer. Kept by the public
 	/// page renderer so that a running conversion can be stopped from another call.
 	/// </summary>
-	internal class LineAttribute
+	internal class PageRenderNodeBuilder
 	{
 		private PdfPageRenderer renderer;
 
-		internal LineAttribute(PdfPage page)
+		internal PageRenderNodeBuilder(PdfPage page)
 		{
 			this.renderer = new PdfPageRenderer(page);
 		}

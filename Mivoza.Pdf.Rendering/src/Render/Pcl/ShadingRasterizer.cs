@@ -3,7 +3,7 @@ using System.Linq;
 
 namespace Mivoza.Pdf.Render.Pcl
 {
-	class ViewSet
+	class ShadingRasterizer
 	{
 		// Distance (in pixels) used to extend shadings past their defined geometry.
 		const int Extent = 32000;
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Render.Pcl
 						resultSurface.SetPixel(x - resultSurface.Bounds.X1, y - resultSurface.Bounds.Y1, targetPixel, 0);
 					}
 				}
-				PageSet.Build(surface, resultSurface, 255, data);
+				SurfaceCompositor.Build(surface, resultSurface, 255, data);
 			}
 		}
 

@@ -6,7 +6,7 @@ using System;
 
 namespace Mivoza.Pdf.Render.Pcl
 {
-	internal class PageSet
+	internal class SurfaceCompositor
 	{
 		internal static void Build(PdfRenderingSurface activeValues, PdfRenderingSurface lastUri, int activeGenerator,  byte[] nameCollection) 
 		{

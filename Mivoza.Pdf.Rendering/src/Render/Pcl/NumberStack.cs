@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// <summary>
 	/// A stack of numeric values.
 	/// </summary>
-	internal class NodeStack
+	internal class NumberStack
 	{
 		/// <summary>
 		/// The stack default capacity.
@@ -34,27 +34,27 @@ namespace Mivoza.Pdf.Render.Pcl
 		private bool _isActive;
 
 		/// <summary>
-		/// Initializes a new instance of the <see cref="NodeStack"/> class.
+		/// Initializes a new instance of the <see cref="NumberStack"/> class.
 		/// </summary>
-		internal NodeStack()
+		internal NumberStack()
 			: this(_stackDefaultCapacity)
 		{
 		}
 
 		/// <summary>
-		/// Initializes a new instance of the <see cref="NodeStack"/> class.
+		/// Initializes a new instance of the <see cref="NumberStack"/> class.
 		/// </summary>
 		/// <param name="capacity">The initial stack capacity.</param>
-		internal NodeStack(int capacity)
+		internal NumberStack(int capacity)
 			: this(capacity, false)
 		{
 		}
         /// <summary>
-        /// Initializes a new instance of the <see cref="NodeStack"/> class.
+        /// Initializes a new instance of the <see cref="NumberStack"/> class.
         /// </summary>
         /// <param name="capacity">The initial stack capacity.</param>
         /// <param name="isActive">Whether the stack should be active.</param>
-        internal NodeStack(int capacity, bool isActive)
+        internal NumberStack(int capacity, bool isActive)
         {
             _values = new double[capacity];
             _topIndex = -1;

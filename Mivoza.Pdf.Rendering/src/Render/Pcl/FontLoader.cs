@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Render.Pcl
     /// Builds render-side font data from a PDF font dictionary: simple fonts via Build, composite
     /// fonts via SplitPage, procedure-drawn fonts via RegisterXmlFile.
     /// </summary>
-    internal class WindowDictionary
+    internal class FontLoader
     {
         /// <summary>
         /// Returns null when no font program could be resolved, so callers must handle a missing
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Render.Pcl
         private static void LoadStandardFont(DockingPaneLayout font, string fontName, bool hasDescriptor)
         {
             font.ChangeDatabase = false;
-            font.HideActivity = SymbolList.LoadSolution(null, "", fontName, 0, true, false);
+            font.HideActivity = FontHolder.LoadSolution(null, "", fontName, 0, true, false);
             // A standard font has no descriptor flags of its own, so the program's flags replace
             // whatever the descriptor gave.
             font.LoadSolution = font.HideActivity.OrderProcess.ClearComponent;
@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.Render.Pcl
         private static void LoadSubstituteFont(DockingPaneLayout font, string fontName, bool hasDescriptor, bool isCidFont)
         {
             font.ChangeDatabase = false;
-            font.HideActivity = SymbolList.LoadSolution(null, "", fontName, 0, true, isCidFont);
+            font.HideActivity = FontHolder.LoadSolution(null, "", fontName, 0, true, isCidFont);
         }
 
         private static bool LoadEmbeddedFont(DockingPaneLayout font, string fontName, string fontType, PdfCosStream fontStream, bool isCidFont)
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.Render.Pcl
             long position = fontStream.Position;
 
             font.ChangeDatabase = isEmbedded;
-            font.HideActivity = SymbolList.LoadSolution(fontStream, fontType, fontName, 0, true, isCidFont);
+            font.HideActivity = FontHolder.LoadSolution(fontStream, fontType, fontName, 0, true, isCidFont);
             fontStream.Position = position;
             return font.HideActivity != null;
         }
@@ -742,7 +742,7 @@ namespace Mivoza.Pdf.Render.Pcl
             string baseFont = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
 
             DockingPaneLayout typeOptions = new DockingPaneLayout();
-            typeOptions.HideActivity = SymbolList.LoadSolution(null, PdfNames.Type3.Value, "", 0, false, false);
+            typeOptions.HideActivity = FontHolder.LoadSolution(null, PdfNames.Type3.Value, "", 0, false, false);
             PaneAttribute bitmapFont = typeOptions.HideActivity.OrderProcess as PaneAttribute;
 
 

@@ -14,7 +14,7 @@ using Mivoza.Pdf.Rendering.RenderingSurfaces;
 namespace Mivoza.Pdf.Render.Pcl
 {
     // provides callback functions for the PdfRenderer.
-    internal class EditorHelper : IGraphicRenderer
+    internal class SurfaceGraphicRenderer : IGraphicRenderer
     {
         private BoundingBox m_nextFrame;
         private EditorToken m_lastToken;
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
         private Dictionary<string, string> m_externalCapabilities;
 
-        internal EditorHelper(PdfRenderingSurface renderingSurface, BoundingBox pageImageBox)
+        internal SurfaceGraphicRenderer(PdfRenderingSurface renderingSurface, BoundingBox pageImageBox)
         {
             m_lastToken = new EditorToken();
             m_currentSurface = renderingSurface;
@@ -406,7 +406,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     if (childSurface != null && mainSurface != null)
                     {
                         PdfRenderingSurface memSurface = m_currentSurface;
-                        PageSet.ToggleDrive(mainSurface, memSurface, childSurface);
+                        SurfaceCompositor.ToggleDrive(mainSurface, memSurface, childSurface);
                         m_currentSurface = mainSurface;
                     }
                 }
@@ -465,11 +465,11 @@ namespace Mivoza.Pdf.Render.Pcl
                 }
             }
 
-            ViewSet.OrderProcess(shading, renderingMatrix, helper, drawingRegion);
+            ShadingRasterizer.OrderProcess(shading, renderingMatrix, helper, drawingRegion);
 
             if (node.Alpha < 1)
             {
-                PageSet.Build(m_currentSurface, helper, (int)(node.Alpha * 255d), m_argbByteColor);
+                SurfaceCompositor.Build(m_currentSurface, helper, (int)(node.Alpha * 255d), m_argbByteColor);
             }
 
             if (disableNode)
@@ -867,7 +867,7 @@ namespace Mivoza.Pdf.Render.Pcl
                         shallow.Bounds.X2 < bounds.X1 || shallow.Bounds.X1 > bounds.X2)
                         continue;
 
-                    PageSet.PrintServer(m_currentSurface, shallow,
+                    SurfaceCompositor.PrintServer(m_currentSurface, shallow,
                         255, bounds, m_argbByteColor);
                 }
             }
@@ -1068,7 +1068,7 @@ namespace Mivoza.Pdf.Render.Pcl
                             m_nextFrame = newState.ReplaceDatabase;
                             m_currentSurface = newState.SelectConfig;
 
-                            PageSet.RegisterBookmark(m_currentSurface, child,
+                            SurfaceCompositor.RegisterBookmark(m_currentSurface, child,
                                 (int)(child.Alpha * 255d + 0.5),
                         m_argbByteColor, blendMode);
                         }
@@ -1149,7 +1149,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     m_nextFrame = newState.ReplaceDatabase;
                     m_currentSurface = newState.SelectConfig;
 
-                    PageSet.Build(m_currentSurface, child,
+                    SurfaceCompositor.Build(m_currentSurface, child,
                         (int)(child.Alpha * 255d + 0.5),
             m_argbByteColor);
                 }
@@ -1196,7 +1196,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
                     if (glyphQueue[j].BitmapGlyph != null)
                     {
-                        PageSet.SplitPage(m_currentSurface, glyphQueue[j].BitmapGlyph,
+                        SurfaceCompositor.SplitPage(m_currentSurface, glyphQueue[j].BitmapGlyph,
                             valx, valy, m_argbByteColor);
                     }
                 }
