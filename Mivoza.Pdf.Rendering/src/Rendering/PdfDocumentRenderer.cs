@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Rendering
 
 			if (settings.RenderingSurface != null)
 			{
-				if (settings.RenderingSurface.PublishNode)
+				if (settings.RenderingSurface.HasAlphaChannel)
 				{
 					renderingType = 1;
 					multConsttMem = 4;
@@ -169,7 +169,7 @@ namespace Mivoza.Pdf.Rendering
 					// Bytes per pixel are on both sides of the comparison, so this is really a
 					// pixel-count comparison; the surface is only ever replaced by a larger one.
 					int newSurfaceMemory = (int) (pageImageSize.Width * pageImageSize.Height * multConsttMem);
-					int sourceSurfaceMemory = settings.RenderingSurface.activeValues * settings.RenderingSurface.lastUri * multConsttMem;
+					int sourceSurfaceMemory = settings.RenderingSurface.surfaceWidth * settings.RenderingSurface.surfaceHeight * multConsttMem;
 
 					// if new surface requires more memory than the old one, recreate it new one
 					if (newSurfaceMemory > sourceSurfaceMemory)
@@ -196,28 +196,28 @@ namespace Mivoza.Pdf.Rendering
 				// if binarilzation filter specified, then we create bw bit per pixel surface, perform binarization and use it to encode
 				if (indexed)
 				{
-					PdfBlackWhiteByteRenderingSurface surfaceBW = new PdfBlackWhiteByteRenderingSurface(surface.activeValues, surface.lastUri);
+					PdfBlackWhiteByteRenderingSurface surfaceBW = new PdfBlackWhiteByteRenderingSurface(surface.surfaceWidth, surface.surfaceHeight);
 					// The filter writes error values back into the grayscale pixels, so the
 					// grayscale surface is not reused as it was rendered.
 					binarizationFilter.ChangeToolbar(surface as PdfGrayscaleByteRenderingSurface, surfaceBW);
 					surface = surfaceBW;
 					// Bilevel frames are CCITT-compressed; other frames pass the raw surface data
 					// to the encoder.
-					CcittEncoder ccittEncoder = new CcittEncoder(surfaceBW.activeValues, surfaceBW.lastUri, surfaceBW.CleanStub());
+					CcittEncoder ccittEncoder = new CcittEncoder(surfaceBW.surfaceWidth, surfaceBW.surfaceHeight, surfaceBW.OpenImageStream());
 					compressedSurface = ccittEncoder.Encode();
 				}
 				else
 				{
-					compressedSurface = surface.CleanStub();
+					compressedSurface = surface.OpenImageStream();
 				}
 
 				tiffEncoder.Input = compressedSurface;
-				tiffEncoder.Width = surface.activeValues;
-				tiffEncoder.Height = surface.lastUri;
+				tiffEncoder.Width = surface.surfaceWidth;
+				tiffEncoder.Height = surface.surfaceHeight;
 				tiffEncoder.DpiX = (int) settings.DpiX;
 				tiffEncoder.DpiY = (int) settings.DpiY;
 				tiffEncoder.PhotometricInterpretation = photometricInterpretation;
-				tiffEncoder.IncludeAlphaChannel = surface.PublishNode;
+				tiffEncoder.IncludeAlphaChannel = surface.HasAlphaChannel;
 				tiffEncoder.BitsPerComponent = bitsPerSample;
 
 				tiffEncoder.EncodeFrame(output, framePos);

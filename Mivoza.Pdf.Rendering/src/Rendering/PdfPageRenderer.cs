@@ -244,16 +244,16 @@ namespace Mivoza.Pdf.Rendering
 			}
 
 			// Fails before anything is drawn when the surface cannot hold the computed pixel size.
-			if (!renderingSurface.LoadSolution(imageBounds.X2 - imageBounds.X1, imageBounds.Y2 - imageBounds.Y1))
+			if (!renderingSurface.CanHoldSize(imageBounds.X2 - imageBounds.X1, imageBounds.Y2 - imageBounds.Y1))
 			{
 				throw new ArgumentException("Rendering surface is too small for the page.");
 			}
 
 			// Bounds and both size fields must be set before drawing, because the encoders take
-			// the pixel size from activeValues and lastUri.
+			// the pixel size from surfaceWidth and surfaceHeight.
 			renderingSurface.Bounds = new BoundingBox(imageBounds);
-			renderingSurface.activeValues = imageBounds.X2 - imageBounds.X1;
-			renderingSurface.lastUri = imageBounds.Y2 - imageBounds.Y1;
+			renderingSurface.surfaceWidth = imageBounds.X2 - imageBounds.X1;
+			renderingSurface.surfaceHeight = imageBounds.Y2 - imageBounds.Y1;
 
 			var imageData = new PdfTileRenderer(settings.EnableRenderingCache);
 			imageData.GraphicRenderer = _graphicRenderer;
@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.Rendering
 						break;
 					case PdfPageImageFormat.Raw:
 					default:
-						renderingSurface.ToggleDrive(stream);
+						renderingSurface.WriteBitmap(stream);
 						break;
 				}
 			}
@@ -397,14 +397,14 @@ namespace Mivoza.Pdf.Rendering
 				renderingSurface = new PdfRgbaByteRenderingSurface(imageBounds.X1, imageBounds.Y1, imageBounds.X2 - imageBounds.X1, imageBounds.Y2 - imageBounds.Y1);
 			}
 
-			if (!renderingSurface.LoadSolution(imageBounds.X2 - imageBounds.X1, imageBounds.Y2 - imageBounds.Y1))
+			if (!renderingSurface.CanHoldSize(imageBounds.X2 - imageBounds.X1, imageBounds.Y2 - imageBounds.Y1))
 			{
 				throw new ArgumentException("Rendering surface is too small for the page.");
 			}
 
 			renderingSurface.Bounds = new BoundingBox(imageBounds);
-			renderingSurface.activeValues = imageBounds.X2 - imageBounds.X1;
-			renderingSurface.lastUri = imageBounds.Y2 - imageBounds.Y1;
+			renderingSurface.surfaceWidth = imageBounds.X2 - imageBounds.X1;
+			renderingSurface.surfaceHeight = imageBounds.Y2 - imageBounds.Y1;
 
 			// Unlike the page conversion, the rendering cache setting is not passed on here.
 			var tileRenderer = new PdfTileRenderer();
@@ -423,7 +423,7 @@ namespace Mivoza.Pdf.Rendering
 						break;
 					case PdfPageImageFormat.Raw:
 					default:
-						renderingSurface.ToggleDrive(stream);
+						renderingSurface.WriteBitmap(stream);
 						break;
 				}
 			}
@@ -458,7 +458,7 @@ namespace Mivoza.Pdf.Rendering
 				}
 			}
 
-			var imageEncoder = new PngEncoder(scanConvertor.activeValues, scanConvertor.lastUri, scanConvertor.CleanStub());
+			var imageEncoder = new PngEncoder(scanConvertor.surfaceWidth, scanConvertor.surfaceHeight, scanConvertor.OpenImageStream());
 			imageEncoder.BitsPerComponent = bitsPerComponent;
 
 			imageEncoder.Encode(stream);
@@ -477,7 +477,7 @@ namespace Mivoza.Pdf.Rendering
 			short photometricInterpretation = 2;
 			int bitsPerComponent = 8;
 
-			PdfStream pixelData = scanConvertor.CleanStub();
+			PdfStream pixelData = scanConvertor.OpenImageStream();
 
 			if (scanConvertor.Type == PdfRenderingSurfaceType.GrayscaleByte)
 			{
@@ -498,7 +498,7 @@ namespace Mivoza.Pdf.Rendering
 					scanConvertor = blackWhiteScanConvertor;
 
 					// Black-and-white data is CCITT-compressed before it is placed in the TIFF.
-					var ccittEncoder = new CcittEncoder(blackWhiteScanConvertor.activeValues, blackWhiteScanConvertor.lastUri, (Stream)blackWhiteScanConvertor.CleanStub());
+					var ccittEncoder = new CcittEncoder(blackWhiteScanConvertor.surfaceWidth, blackWhiteScanConvertor.surfaceHeight, (Stream)blackWhiteScanConvertor.OpenImageStream());
 
 					pixelData = ccittEncoder.Encode();
 				}
@@ -511,7 +511,7 @@ namespace Mivoza.Pdf.Rendering
 			imageEncoder.DpiY = (int)settings.DpiY;
 			imageEncoder.PhotometricInterpretation = photometricInterpretation;
 			// An alpha channel is written only when the surface reports one.
-			imageEncoder.IncludeAlphaChannel = scanConvertor.PublishNode;
+			imageEncoder.IncludeAlphaChannel = scanConvertor.HasAlphaChannel;
 			imageEncoder.BitsPerComponent = bitsPerComponent;
 
 			imageEncoder.Encode(stream);

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		internal BlackWhiteStream(PdfBlackWhiteByteRenderingSurface surface) : base(surface)
 		{
 			// Width 10 gives 2 bytes per row; with 50 rows the length is 100.
-			this.length = (long)((surface.activeValues + 7) / 8 * surface.lastUri);
+			this.length = (long)((surface.surfaceWidth + 7) / 8 * surface.surfaceHeight);
 		}
 
 		public override int Read(byte[] buffer, int offset, int count)

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Render.Pcl
 	{
 		internal GrayscaleStream(PdfGrayscaleByteRenderingSurface surface) : base(surface)
 		{
-			this.length = (long)(surface.activeValues * surface.lastUri);
+			this.length = (long)(surface.surfaceWidth * surface.surfaceHeight);
 		}
 
 		public override int Read(byte[] buffer, int offset, int count)

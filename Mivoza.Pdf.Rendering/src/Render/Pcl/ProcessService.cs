@@ -37,8 +37,8 @@ namespace Mivoza.Pdf.Render.Pcl
 			PdfMatrix inverse = new PdfMatrix(imageMatrix);
 			inverse.Invert();
 
-			int imageChannels = Math.Max(1, image.InsertActivity);
-			int surfaceChannels = Math.Max(1, surface.InsertActivity);
+			int imageChannels = Math.Max(1, image.ChannelCount);
+			int surfaceChannels = Math.Max(1, surface.ChannelCount);
 			bool isMaskTarget = surface is SingleChannelRenderingSurface;
 			byte[] sample = new byte[Math.Max(4, imageChannels)];
 			int width = bounds.X2 - bounds.X1;

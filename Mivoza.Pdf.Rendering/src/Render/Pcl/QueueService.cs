@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			List<double> crossingX = new List<double>();
 			List<double> crossingDir = new List<double>();
 			int nextEdge = 0;
-			int channels = surface.InsertActivity;
+			int channels = surface.ChannelCount;
 
 			for (int y = area.Y1; y < area.Y2; y++)
 			{
@@ -190,7 +190,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		private static void BlendSpan(PdfRenderingSurface surface, int x, int y, byte[] coverage, int offset, int count, byte[] color)
 		{
 			byte[] pixel = new byte[Math.Max(4, color.Length)];
-			int channels = Math.Max(1, surface.InsertActivity);
+			int channels = Math.Max(1, surface.ChannelCount);
 			int alphaIndex = channels - 1;
 			for (int i = 0; i < count; i++)
 			{

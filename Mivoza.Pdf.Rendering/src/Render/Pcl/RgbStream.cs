@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Render.Pcl
 	{
 		internal RgbStream(PdfRgbByteRenderingSurface surface) : base(surface)
 		{
-			this.length = (long)(surface.activeValues * surface.lastUri * 3);
+			this.length = (long)(surface.surfaceWidth * surface.surfaceHeight * 3);
 		}
 
 		public override int Read(byte[] buffer, int offset, int count)

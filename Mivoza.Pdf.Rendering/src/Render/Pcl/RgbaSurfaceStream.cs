@@ -10,15 +10,15 @@ namespace Mivoza.Pdf.Render.Pcl
 	{
 		internal RgbaSurfaceStream(PdfRenderingSurface surface) : base(surface)
 		{
-			this.length = (long)(surface.activeValues * surface.lastUri * 4);
+			this.length = (long)(surface.surfaceWidth * surface.surfaceHeight * 4);
 		}
 
 		public override void WriteTo(Stream stream)
 		{
 			// One output row per loop, width times 4 bytes, written whole even if Read returned
 			// fewer bytes.
-			byte[] array = new byte[this.surface.activeValues * 4];
-			int num = this.surface.lastUri;
+			byte[] array = new byte[this.surface.surfaceWidth * 4];
+			int num = this.surface.surfaceHeight;
 			long position = base.Position;
 			while (num-- > 0)
 			{

@@ -122,8 +122,8 @@ namespace Mivoza.Pdf.Render.Pcl
 						// Coverage is combined with the table's alpha to give the pixel's final
 						// alpha. Colours are then combined with the same alpha before the pixel is
 						// stored.
-						int alpha = ClientHelper.InsertClient(sourcePixel[1], lookupColors[colorIndex][resultSurface.InsertActivity - 1]);
-						for (j = 0; j < resultSurface.InsertActivity - 1; j++)
+						int alpha = ClientHelper.InsertClient(sourcePixel[1], lookupColors[colorIndex][resultSurface.ChannelCount - 1]);
+						for (j = 0; j < resultSurface.ChannelCount - 1; j++)
 						{
 							targetPixel[i++] = (byte)ClientHelper.InsertClient(lookupColors[colorIndex][j], alpha);
 						}

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		private static PdfRenderingSurface Reduce(PdfRenderingSurface source, int width, int height)
 		{
 			int sw = source.Width, sh = source.Height;
-			int channels = source.InsertActivity;
+			int channels = source.ChannelCount;
 			if (width <= 0 || height <= 0 || width >= sw || height >= sh || (channels != 1 && channels != 4))
 				return source;
 			PdfRenderingSurface target = channels == 4

@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			if ((ncols | nrows) == 0)
 				return;
 
-			int destStride = lastUri.InsertActivity * ncols;
+			int destStride = lastUri.ChannelCount * ncols;
 
 			// Allocate memory for certain rows (optimal for performance)
 			byte[] scanlineMem = new byte[destStride];
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			while (nrows-- > 0) 
 			{
 				lastUri.GetSpan(x - lastUri.X, y - lastUri.Y, ncols, scanlineMem, 0);
-				InsertClient(activeValues, x, y, scanlineMem, 0, activeValues.InsertActivity, ncols, activeGenerator, nameCollection);
+				InsertClient(activeValues, x, y, scanlineMem, 0, activeValues.ChannelCount, ncols, activeGenerator, nameCollection);
 				y++;
 			}
 		}
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			if (ncols == 0 || nrows == 0)
 				return;
 
-			int destStride = lastUri.InsertActivity * ncols;
+			int destStride = lastUri.ChannelCount * ncols;
 
 			// Allocate memory for certain rows (optimal for performance)
 			byte[] scanlineMem = new byte[destStride];
@@ -63,11 +63,11 @@ namespace Mivoza.Pdf.Render.Pcl
 				lastUri.GetSpan(x - lastUri.X - activeGenerator, y - lastUri.Y - nameCollection, ncols, scanlineMem, 0);
 				if (activeValues.ColorSpace != null)
 				{
-					NavigateClient(activeValues, x, y, scanlineMem, 0, activeValues.InsertActivity, ncols, activePath);
+					NavigateClient(activeValues, x, y, scanlineMem, 0, activeValues.ChannelCount, ncols, activePath);
 				}
 				else
 				{
-					InsertClient(activeValues, x, y, scanlineMem, 0, activeValues.InsertActivity, ncols, 255, activePath);
+					InsertClient(activeValues, x, y, scanlineMem, 0, activeValues.ChannelCount, ncols, 255, activePath);
 				}
 				y++;
 			}
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			if (ncols == 0 || nrows == 0)
 				return; 
 
-			int destStride = lastUri.InsertActivity * ncols;
+			int destStride = lastUri.ChannelCount * ncols;
 
 			// Allocate memory for certain rows (optimal for performance)
 			byte[] scanlineMem = new byte[destStride];
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			while (nrows-- > 0) 
 			{
 				lastUri.GetSpan(x - lastUri.X, y - lastUri.Y, ncols, scanlineMem, 0);
-				InsertClient(activeValues, x, y, scanlineMem, 0, activeValues.InsertActivity, ncols, activeGenerator, activePath);
+				InsertClient(activeValues, x, y, scanlineMem, 0, activeValues.ChannelCount, ncols, activeGenerator, activePath);
 				y++;
 			}
 
@@ -453,7 +453,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			// This is bytes per pixel of the source, not a row stride. It only chooses the
 			// per-pixel routine, so the three surfaces are assumed to share one layout.
-			int destStride = lastUri.InsertActivity; // bytes per pixel
+			int destStride = lastUri.ChannelCount; // bytes per pixel
 
 			while (nrows-- > 0)
 			{
@@ -519,8 +519,8 @@ namespace Mivoza.Pdf.Render.Pcl
 			int color;
 			int covers;
 
-			byte[] sourcePixels = new byte[optionsDisposed * lastUri.InsertActivity];
-			byte[] targetPixel = new byte[optionsDisposed * activeValues.InsertActivity];
+			byte[] sourcePixels = new byte[optionsDisposed * lastUri.ChannelCount];
+			byte[] targetPixel = new byte[optionsDisposed * activeValues.ChannelCount];
 			byte[] maskPixels = new byte[optionsDisposed];
 
 			lastUri.GetSpan(nameCollection - lastUri.X, activePath - lastUri.Y, optionsDisposed, sourcePixels, 0);
@@ -576,8 +576,8 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			int color;
 			int covers;
-			byte[] sourceBuffer = new byte[lastUri.InsertActivity];
-			byte[] destinationBuffer = new byte[activeValues.InsertActivity];
+			byte[] sourceBuffer = new byte[lastUri.ChannelCount];
+			byte[] destinationBuffer = new byte[activeValues.ChannelCount];
 			byte[] maskBuffer = new byte[1];
 			int color_index = 0;
 
@@ -626,7 +626,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			if ((ncols | nrows) == 0)
 				return;
 
-			int destStride = lastUri.InsertActivity * ncols;
+			int destStride = lastUri.ChannelCount * ncols;
 
 			// Allocate memory for certain rows (optimal for performance)
 			byte[] scanlineMem = new byte[destStride];
@@ -634,7 +634,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			// The non-separable modes (Hue and the modes after it in the enum) need three colour
 			// channels and an alpha, so they apply only to four-byte surfaces. Anything else goes
 			// to the per-channel path.
-			if (lastUri.InsertActivity == 4 && activePath >= PdfBlendMode.Hue)
+			if (lastUri.ChannelCount == 4 && activePath >= PdfBlendMode.Hue)
 			{
 				while (nrows-- > 0)
 				{
@@ -662,7 +662,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			// Here layerAlpha holds bytes per pixel, not an alpha value. Alpha is taken as the
 			// last byte of each pixel.
-			int layerAlpha = activeValues.InsertActivity;
+			int layerAlpha = activeValues.ChannelCount;
 			activeValues.GetSpan(lastUri - activeValues.X, activeGenerator - activeValues.Y, optionsDisposed, rootOutput, 0);
 			int arrayDest = 0;
 			int index;

@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 // Single-channel targets need gray and alpha in bytes 0 and 1 instead of RGBA.
                 // Bytes 0 to 2 hold the RGB result and byte 3 holds alpha.
                 if (m_currentSurface.Type == PdfRenderingSurfaceType.GrayscaleByte ||
-                    m_currentSurface.InsertActivity == 2)
+                    m_currentSurface.ChannelCount == 2)
                 {
                     m_argbByteColor[0] = SurfaceColorConverter.InsertActivity(m_argbByteColor, 0);
                     m_argbByteColor[1] = (byte)(node.Alpha * 255d);
@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 m_argbByteColor[3] = (byte)(node.Alpha * 255d);
 
                 if (m_currentSurface.Type == PdfRenderingSurfaceType.GrayscaleByte ||
-                    m_currentSurface.InsertActivity == 2)
+                    m_currentSurface.ChannelCount == 2)
                 {
                     m_argbByteColor[0] = SurfaceColorConverter.InsertActivity(m_argbByteColor, 0);
                     m_argbByteColor[1] = (byte)(node.Alpha * 255d);
@@ -376,8 +376,8 @@ namespace Mivoza.Pdf.Render.Pcl
                 }
                 else
                 {
-                    newState.HidePage.HideOptions(drawingRegion);
-                    m_currentSurface.HideOptions(drawingRegion);
+                    newState.HidePage.GrowToInclude(drawingRegion);
+                    m_currentSurface.GrowToInclude(drawingRegion);
                 }
 
                 // The coverage is rasterised only inside the frame that was saved when the shared
@@ -450,7 +450,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 m_argbByteColor[3] = 255;
 
                 if (helper.Type == PdfRenderingSurfaceType.GrayscaleByte ||
-                    helper.InsertActivity == 2)
+                    helper.ChannelCount == 2)
                 {
                     m_argbByteColor[0] = SurfaceColorConverter.InsertActivity(m_argbByteColor, 0);
                     m_argbByteColor[1] = 255;

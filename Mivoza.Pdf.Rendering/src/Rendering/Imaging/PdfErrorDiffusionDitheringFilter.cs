@@ -49,15 +49,15 @@ namespace Mivoza.Pdf.Rendering.Imaging
 
 			// Output rows are packed one bit per pixel and padded to whole bytes, e.g. a width of
 			// 10 gives 2 bytes per scanline.
-			int bytesPerScanline = (blackWhiteImage.activeValues + 7) / 8;
+			int bytesPerScanline = (blackWhiteImage.surfaceWidth + 7) / 8;
 
-			for (y = 0; y < grayscaleImage.lastUri; y++)
+			for (y = 0; y < grayscaleImage.surfaceHeight; y++)
 			{
-				for (x = 0; x < grayscaleImage.activeValues; x++)
+				for (x = 0; x < grayscaleImage.surfaceWidth; x++)
 				{
 					// Reads the value already adjusted by error pushed from earlier pixels, so the
 					// scan order, left to right then top to bottom, must not change.
-					nextBits = grayscaleImage.Bitmap[y * grayscaleImage.activeValues + x];
+					nextBits = grayscaleImage.Bitmap[y * grayscaleImage.surfaceWidth + x];
 
 					if (nextBits >= this.threshold)
 					{
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Rendering.Imaging
 
 					// Diffusion writes into the input bitmap, so the grayscale surface is modified
 					// by this call.
-					ErrorDiffusion(error, grayscaleImage.Bitmap, x, y, grayscaleImage.activeValues, grayscaleImage.lastUri);
+					ErrorDiffusion(error, grayscaleImage.Bitmap, x, y, grayscaleImage.surfaceWidth, grayscaleImage.surfaceHeight);
 
 					// Only white bits are set; the output bitmap must start zeroed, because black
 					// pixels are never written.

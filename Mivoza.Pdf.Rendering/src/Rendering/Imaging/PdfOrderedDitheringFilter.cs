@@ -47,14 +47,14 @@ namespace Mivoza.Pdf.Rendering.Imaging
 			int x, y;
 			byte bitPack = 0, bitValue = 0;
 
-			int bytesPerScanline = (blackWhiteImage.activeValues + 7) / 8;
+			int bytesPerScanline = (blackWhiteImage.surfaceWidth + 7) / 8;
 
-			for (y = 0; y < grayscaleImage.lastUri; y++)
+			for (y = 0; y < grayscaleImage.surfaceHeight; y++)
 			{
-				for (x = 0; x < grayscaleImage.activeValues; x++)
+				for (x = 0; x < grayscaleImage.surfaceWidth; x++)
 				{
 					// A threshold of 255 turns only pure white (255) pixels white.
-					bitValue = (byte)(grayscaleImage.Bitmap[y * grayscaleImage.activeValues + x] < matrix[y % rows, x % columns] ? 0 : 1);
+					bitValue = (byte)(grayscaleImage.Bitmap[y * grayscaleImage.surfaceWidth + x] < matrix[y % rows, x % columns] ? 0 : 1);
 
 					if (bitValue == 1)
 					{

@@ -28,15 +28,15 @@ namespace Mivoza.Pdf.Rendering.Imaging
 			int x, y;
 			byte bitPack = 0, bitValue = 0;
 
-			int bytesPerScanline = (blackWhiteImage.activeValues + 7) / 8;
+			int bytesPerScanline = (blackWhiteImage.surfaceWidth + 7) / 8;
 
-			for (y = 0; y < grayscaleImage.lastUri; y++)
+			for (y = 0; y < grayscaleImage.surfaceHeight; y++)
 			{
-				for (x = 0; x < grayscaleImage.activeValues; x++)
+				for (x = 0; x < grayscaleImage.surfaceWidth; x++)
 				{
 					// Pixels equal to the threshold count as white, so a threshold of 0 gives an
 					// all-white image.
-					bitValue = (byte)(grayscaleImage.Bitmap[y * grayscaleImage.activeValues + x] < this.threshold ? 0 : 1);
+					bitValue = (byte)(grayscaleImage.Bitmap[y * grayscaleImage.surfaceWidth + x] < this.threshold ? 0 : 1);
 					
 					// Black pixels are never written, so the output bitmap has to be all zeros
 					// beforehand.

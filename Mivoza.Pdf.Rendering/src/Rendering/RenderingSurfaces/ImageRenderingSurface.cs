@@ -29,8 +29,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
      this . colorSpace = ( image . ColorSpace as PdfIccColorSpace ) . AlternateColorSpace ;
     }
    }
-   this . activeValues = image . Width ;
-   this . lastUri = image . Height ;
+   this . surfaceWidth = image . Width ;
+   this . surfaceHeight = image . Height ;
    // With no colour space, one channel is assumed.
    this . channelCount = ( this . colorSpace != null ) ? this . colorSpace . ColorComponentCount : 1 ;
    // Non-mask images get one extra channel on top of the colour components; masks keep the plain
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
     this . channelCount ++ ;
    }
    // Bounds always start at the origin and span the image's own width and height.
-   this . Bounds = new Rendering . Core . BoundingBox ( 0 , 0 , this . activeValues , this . lastUri ) ;
+   this . Bounds = new Rendering . Core . BoundingBox ( 0 , 0 , this . surfaceWidth , this . surfaceHeight ) ;
    this . interpolate = image . Interpolate ;
    this . pixelProvider = PixelProvider . GetPixelProvider ( image , isMask );
   }
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   [ EditorBrowsableAttribute ( EditorBrowsableState.Never ) ]
   public bool Interpolate { get { return this . interpolate ; } }
 
-  internal override PdfRenderingSurface HidePage () {
+  internal override PdfRenderingSurface CreateCloneInstance () {
    // The clone is built anew from the provider's image and mask flag, so it gets its own pixel
    // provider rather than sharing this one.
    ImageRenderingSurface clone = new ImageRenderingSurface ( this . pixelProvider . Image , this . isMask ) ;
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
    this . pixelProvider . GetPixels ( x , y , width , span , spanOffset );
   }
 
-  internal override void ToggleDrive ( Stream stream ) {
+  internal override void WriteBitmap ( Stream stream ) {
    // Writes the image's stored stream as it is, not pixels decoded by the provider.
    this . pixelProvider . Image . ImageStream . WriteTo ( stream ) ;
   }

@@ -30,8 +30,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   /// <param name="channelCount">The channel count.</param>
   [ EditorBrowsable ( EditorBrowsableState.Never ) ]
   public NChannelRenderingSurface ( int x , int y , int width , int height , int channelCount ) {
-   this . activeValues = width ;
-   this . lastUri = height ;
+   this . surfaceWidth = width ;
+   this . surfaceHeight = height ;
    // One byte per channel, packed pixel after pixel. Example: 10 × 5 pixels with 2 channels need
    // 100 bytes.
    this . bitmap = new byte [ width * height * channelCount ] ;
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
    }
    // Bounds are absolute: the x and y origin plus the size, so (3, 4) with size 10 × 5 gives (3,
    // 4, 13, 9).
-   this . Bounds = new Rendering . Core . BoundingBox ( x , y , x + this . activeValues , y + this . lastUri ) ;
+   this . Bounds = new Rendering . Core . BoundingBox ( x , y , x + this . surfaceWidth , y + this . surfaceHeight ) ;
   }
 
   /// <summary>
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   /// </value>
   [ EditorBrowsableAttribute ( EditorBrowsableState.Never ) ]
   public byte[ ] Bitmap { get { return this . bitmap ; } }
-  internal override PdfRenderingSurface HidePage () {
+  internal override PdfRenderingSurface CreateCloneInstance () {
    // The clone is created 0 × 0 with one channel and then shares this buffer, so writes through
    // either surface show in both.
    NChannelRenderingSurface clone = new NChannelRenderingSurface ( 0 , 0 , 1 ) ;
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
      // Source rows are addressed relative to this surface's Bounds origin. Example: Bounds
      // starting at (2, 2), width 10, 2 channels, and a request at (5, 3) read row 0 from (1 × 10 +
      // 3) × 2 = 26.
-     Array . Copy ( this . bitmap , ( y - this . Bounds . Y1 + offset ) * this . activeValues * this . channelCount + ( x - this . Bounds . X1 ) * this . channelCount , ( surface as NChannelRenderingSurface ) . bitmap , offset * width * surface . channelCount , width * surface . channelCount ) ;
+     Array . Copy ( this . bitmap , ( y - this . Bounds . Y1 + offset ) * this . surfaceWidth * this . channelCount + ( x - this . Bounds . X1 ) * this . channelCount , ( surface as NChannelRenderingSurface ) . bitmap , offset * width * surface . channelCount , width * surface . channelCount ) ;
     }
    }
    return surface ;
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   public override int GetPixel ( int x , int y , byte[ ] color , int colorOffset ) {
    // x and y are local to the buffer, not offset by Bounds. Example: width 10, 2 channels, pixel
    // (3, 1) starts at (1 × 10 + 3) × 2 = 26.
-   int offset = ( y * this . activeValues + x ) * this . channelCount ;
+   int offset = ( y * this . surfaceWidth + x ) * this . channelCount ;
    Array . Copy ( this . bitmap , offset , color , colorOffset , this . channelCount ) ;
    return this . channelCount ;
   }
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   /// <param name="colorOffset">The color offset.</param>
   [ EditorBrowsableAttribute ( EditorBrowsableState.Never ) ]
   public override void SetPixel ( int x , int y , byte[ ] color , int colorOffset ) {
-   int offset = ( y * this . activeValues + x ) * this . channelCount ;
+   int offset = ( y * this . surfaceWidth + x ) * this . channelCount ;
    Array . Copy ( color , colorOffset , this . bitmap , offset , this . channelCount ) ;
   }
 
@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   /// <param name="spanOffset">The destination buffer offset.</param>
   [ EditorBrowsableAttribute ( EditorBrowsableState.Never ) ]
   public override void GetSpan ( int x , int y , int width , byte[ ] span , int spanOffset ) {
-   int offset = ( y * this . activeValues + x ) * this . channelCount ;
+   int offset = ( y * this . surfaceWidth + x ) * this . channelCount ;
    // The destination must hold width × channelCount bytes from spanOffset, and the span must not
    // run past the end of the row it starts in, because rows sit back to back.
    Array . Copy ( this . bitmap , offset , span , spanOffset , width * this . channelCount ) ;
@@ -155,22 +155,22 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   /// <param name="spanOffset">The span offset.</param>
   [ EditorBrowsableAttribute ( EditorBrowsableState.Never ) ]
   public override void SetSpan ( int x , int y , int width , byte[ ] span , int spanOffset ) {
-   int offset = ( y * this . activeValues + x ) * this . channelCount ;
+   int offset = ( y * this . surfaceWidth + x ) * this . channelCount ;
    Array . Copy ( span , spanOffset , this . bitmap , offset , width * this . channelCount ) ;
   }
 
-  internal override void ToggleDrive ( System . IO . Stream stream ) {
+  internal override void WriteBitmap ( System . IO . Stream stream ) {
    // Writes the whole buffer raw: rows top to bottom, channels interleaved per pixel.
    stream . Write ( this . bitmap , 0 , this . bitmap . Length ) ;
   }
 
-  internal override bool LoadSolution ( int width , int height ) {
+  internal override bool CanHoldSize ( int width , int height ) {
    // Tells whether the current buffer is large enough for the given size, so it can be reused
    // instead of reallocated.
    return width * height * this . channelCount <= this . bitmap . Length ;
   }
 
-  internal override void NavigateTreeNode ( object data ) {
+  internal override void SetBitmap ( object data ) {
    // Only the buffer is replaced; width, height, channel count and Bounds stay as they were.
    this . bitmap = (byte[])data;
   }

@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   /// </summary>
   public PdfArgbByteRenderingSurface () {
    // The parameterless form yields a 0 × 0 surface with an empty buffer.
-   this . ReplaceDatabase ( 0 , 0 , 0 , 0 ) ;
+   this . Initialize ( 0 , 0 , 0 , 0 ) ;
   }
 
   /// <summary>
@@ -33,25 +33,25 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   public byte[] Bitmap { get { return this.bitmap ; } }
   private byte[ ] bitmap ;
   internal PdfArgbByteRenderingSurface ( int x , int y , int width , int height ) {
-   this . ReplaceDatabase ( x , y , width , height );
+   this . Initialize ( x , y , width , height );
   }
   /// <summary>
   /// Resets every layout field together; all constructors go through this so size, buffer and
   /// Bounds stay consistent.
   /// </summary>
-  internal override void ReplaceDatabase ( int x , int y , int width , int height ) {
+  internal override void Initialize ( int x , int y , int width , int height ) {
    this . hasAlphaChannel = true ;
-   this . activeValues = width ;
-   this . lastUri = height ;
+   this . surfaceWidth = width ;
+   this . surfaceHeight = height ;
    // Four bytes per pixel. Example: 100 × 50 pixels need 20000 bytes.
    this . bitmap = new byte [ width * height * 4 ] ;
    this . channelCount = 4 ;
    this . colorSpace = new PdfRgbColorSpace ( ) ;
    this . type = PdfRenderingSurfaceType . ArgbByte ;
-   this . Bounds = new Rendering . Core . BoundingBox ( x , y , x + this . activeValues , y + this . lastUri ) ;
+   this . Bounds = new Rendering . Core . BoundingBox ( x , y , x + this . surfaceWidth , y + this . surfaceHeight ) ;
   }
 
-  internal override PdfRenderingSurface HidePage () {
+  internal override PdfRenderingSurface CreateCloneInstance () {
    PdfArgbByteRenderingSurface clone = new PdfArgbByteRenderingSurface ( 0 , 0 ) ;
    clone . bitmap = this . bitmap ;
    return clone ;
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
     for ( int offset = 0 ; offset < height ; offset ++ ) {
      // Offsets are in bytes, relative to this surface's Bounds origin. Example: Bounds at (0, 0),
      // width 100, request at (10, 2) reads row 0 from (2 × 100 + 10) × 4 = 840.
-     System . Array . Copy ( this . bitmap , ( y - this. Bounds . Y1 + offset ) * this . activeValues * 4 + ( x - this . Bounds . X1 ) * 4 , ( surface as PdfArgbByteRenderingSurface ) . bitmap , offset * width * 4 , width * 4 ) ;
+     System . Array . Copy ( this . bitmap , ( y - this. Bounds . Y1 + offset ) * this . surfaceWidth * 4 + ( x - this . Bounds . X1 ) * 4 , ( surface as PdfArgbByteRenderingSurface ) . bitmap , offset * width * 4 , width * 4 ) ;
     }
    }
    return surface ;
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   /// <returns>count of color channels written to destination buffer.</returns>
   [ EditorBrowsableAttribute ( EditorBrowsableState.Never ) ]
   public override int GetPixel ( int x , int y , byte[ ] color , int colorOffset ) {
-   int offset = 4 * ( y * this . activeValues + x ) ;
+   int offset = 4 * ( y * this . surfaceWidth + x ) ;
    // The buffer stores A, R, G, B, but callers receive R, G, B, A, so alpha moves from the first
    // byte to the last.
    color [ colorOffset ] = this . bitmap [ offset + 1 ] ;
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   /// <param name="colorOffset">Offset in color buffer.</param>
   [ EditorBrowsableAttribute ( EditorBrowsableState.Never ) ]
   public override void SetPixel ( int x , int y , byte[ ] color , int colorOffset ) {
-   int offset = 4 * ( y * this . activeValues + x ) ;
+   int offset = 4 * ( y * this . surfaceWidth + x ) ;
    // Reverse of GetPixel: caller bytes R, G, B, A are stored as A, R, G, B.
    this . bitmap [ offset ] = color [ 3 + colorOffset ] ;
    this . bitmap [ offset + 1 ] = color [ colorOffset ] ;
@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   /// <param name="spanOffset">Offset in destination color buffer.</param>
   [ EditorBrowsableAttribute ( EditorBrowsableState.Never ) ]
   public override void GetSpan ( int x , int y , int width , byte[ ] span , int spanOffset ) {
-   int offset = 4 * ( y * this . activeValues + x ) ;
+   int offset = 4 * ( y * this . surfaceWidth + x ) ;
    for ( int i = 0 ; i < width ; i ++ ) {
     span [ spanOffset ] = this . bitmap [ offset + 1 ] ;
     span [ spanOffset + 1 ] = this . bitmap [ offset + 2 ] ;
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   /// <param name="spanOffset">Offset in color span buffer.</param>
   [ EditorBrowsableAttribute ( EditorBrowsableState.Never ) ]
   public override void SetSpan ( int x , int y , int width , byte[ ] span , int spanOffset ) {
-   int offset = 4 * ( y * this . activeValues + x ) ;
+   int offset = 4 * ( y * this . surfaceWidth + x ) ;
    while ( width -- > 0 ) {
     this . bitmap [ offset ] = span [ 3 + spanOffset ] ;
     this . bitmap [ offset + 1 ] = span [ spanOffset ] ;
@@ -174,14 +174,14 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
    }
   }
 
-  internal override void ToggleDrive ( Stream stream ) {
+  internal override void WriteBitmap ( Stream stream ) {
    int offset = 0 ;
    // One row-sized buffer is reused for every row; the stream receives R, G, B, A per pixel.
-   byte[ ] writeBuffer = new byte[ 4 * this.activeValues];
-   for ( int j = 0 ; j < this . lastUri ; j++ ) {
-    offset = 4 * j * this . activeValues ;
+   byte[ ] writeBuffer = new byte[ 4 * this.surfaceWidth];
+   for ( int j = 0 ; j < this . surfaceHeight ; j++ ) {
+    offset = 4 * j * this . surfaceWidth ;
     int i;
-    for ( i = 0 ; i < this . activeValues ; i++ ) {
+    for ( i = 0 ; i < this . surfaceWidth ; i++ ) {
      writeBuffer[ 4 * i ] = this . bitmap[offset + 1];
      writeBuffer[ 4 * i + 1 ] = this . bitmap[offset + 2];
      writeBuffer[ 4 * i + 2 ] = this . bitmap[offset + 3];
@@ -192,20 +192,20 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
    }
   }
 
-  internal override Render . Pcl . RgbaSurfaceStream OpenDialog () {
+  internal override Render . Pcl . RgbaSurfaceStream OpenRgbaStream () {
    return new Render . Pcl . ArgbByteToRgbaStream ( this ) ;
   }
 
-  internal override Render . Pcl . PackageTree CleanStub () {
+  internal override Render . Pcl . PackageTree OpenImageStream () {
    return new Render . Pcl . ArgbByteToRgbaStream ( this ) ;
   }
 
-  internal override bool LoadSolution ( int width , int height ) {
+  internal override bool CanHoldSize ( int width , int height ) {
    // Capacity test in bytes: four per pixel.
    return width * height * 4 <= this . bitmap . Length ;
   }
 
-  internal override void NavigateTreeNode ( object data ) {
+  internal override void SetBitmap ( object data ) {
    // Only the buffer is replaced; size and Bounds are left unchanged.
    this . bitmap = (byte[])data;
   }

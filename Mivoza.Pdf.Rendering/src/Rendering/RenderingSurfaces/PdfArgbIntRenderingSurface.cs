@@ -20,10 +20,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   /// Initializes a new instance of the <see cref="PdfArgbIntRenderingSurface"/> class.
   /// </summary>
   public PdfArgbIntRenderingSurface () {
-   this . ReplaceDatabase ( 0 , 0 , 0 , 0 ) ;
+   this . Initialize ( 0 , 0 , 0 , 0 ) ;
   }
   internal PdfArgbIntRenderingSurface ( int x , int y , int width , int height ) {
-   this . ReplaceDatabase ( x , y , width , height ) ;
+   this . Initialize ( x , y , width , height ) ;
   }
 
   /// <summary>
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   /// </value>
   public int[] Bitmap { get { return this.bitmap ; } }
   private int[ ] bitmap ;
-  internal override void ReplaceDatabase ( int x , int y , int width , int height ) {
+  internal override void Initialize ( int x , int y , int width , int height ) {
    this . DisableAssistant ( null , x , y , width , height ) ;
   }
   /// <summary>
@@ -56,8 +56,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   /// </summary>
   internal void DisableAssistant ( int[] bitmap , int x , int y , int width , int height ) {
    this . hasAlphaChannel = true ;
-   this . activeValues = width ;
-   this . lastUri = height ;
+   this . surfaceWidth = width ;
+   this . surfaceHeight = height ;
    this . bitmap = bitmap ;
    if ( bitmap == null ) {
     this . bitmap = new int [ width * height ] ;
@@ -65,10 +65,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
    this . channelCount = 4 ;
    this . colorSpace = new PdfRgbColorSpace ( ) ;
    this . type = PdfRenderingSurfaceType . ArgbInt ;
-   this . Bounds = new Rendering . Core . BoundingBox ( x , y , x + this . activeValues , y + this . lastUri ) ;
+   this . Bounds = new Rendering . Core . BoundingBox ( x , y , x + this . surfaceWidth , y + this . surfaceHeight ) ;
   }
 
-  internal override PdfRenderingSurface HidePage () {
+  internal override PdfRenderingSurface CreateCloneInstance () {
    PdfArgbIntRenderingSurface clone = new PdfArgbIntRenderingSurface ( 0 , 0 ) ;
    clone . bitmap = this . bitmap ;
    return clone ;
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
     if ( this . bitmap . Length >= surface . Bitmap . Length ) {
      for ( int offset = 0 ; offset < height ; offset ++ ) {
       // Offsets count ints, one per pixel, relative to this surface's Bounds origin.
-      System . Array . Copy ( this . bitmap , ( y - this . Bounds . Y1 + offset ) * this . activeValues + ( x - this . Bounds . X1 ) , ( surface as PdfArgbIntRenderingSurface ) . bitmap , offset * width , width ) ;
+      System . Array . Copy ( this . bitmap , ( y - this . Bounds . Y1 + offset ) * this . surfaceWidth + ( x - this . Bounds . X1 ) , ( surface as PdfArgbIntRenderingSurface ) . bitmap , offset * width , width ) ;
      }
     }
    }
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   /// <returns>count of color channels written to destination buffer.</returns>
   [ EditorBrowsableAttribute ( EditorBrowsableState.Never ) ]
   public override int GetPixel ( int x , int y , byte[ ] color , int colorOffset ) {
-   int pixel = this . bitmap [ y * this . activeValues + x ] ;
+   int pixel = this . bitmap [ y * this . surfaceWidth + x ] ;
    // The int holds A, R, G, B from high byte to low; callers receive R, G, B, A.
    color [ colorOffset ] = (byte)( ( pixel >> 16 ) & 0xFF ) ;
    color [ colorOffset + 1 ] = (byte)( ( pixel >> 8 ) & 0xFF ) ;
@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
    // Alpha goes to the top byte; an alpha of 128 or more makes the int negative, which GetPixel
    // masks back correctly.
    int pixel = ( color [ 3 + colorOffset ] << 24 ) + ( color [ colorOffset ] << 16 ) + ( color [ 1 + colorOffset ] << 8 ) + ( color [ 2 + colorOffset ] << 0 ) ;
-   this . bitmap [ y * this . activeValues + x ] = pixel ;
+   this . bitmap [ y * this . surfaceWidth + x ] = pixel ;
   }
 
   /// <summary>
@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   [ EditorBrowsableAttribute ( EditorBrowsableState.Never ) ]
   public override void GetSpan ( int x , int y , int width , byte[ ] span , int spanOffset ) {
    for ( int i = 0 ; i < width ; i ++ ) {
-    int pixel = this . bitmap [ y * this . activeValues + x + i ] ;
+    int pixel = this . bitmap [ y * this . surfaceWidth + x + i ] ;
     span [ spanOffset ] = (byte)( ( pixel >> 16 ) & 0xFF ) ;
     span [ spanOffset + 1 ] = (byte)( ( pixel >> 8 ) & 0xFF ) ;
     span [ spanOffset + 2 ] = (byte)( ( pixel >> 0 ) & 0xFF ) ;
@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
    }
   }
 
-  internal override void ToggleDrive ( Stream stream ) {
+  internal override void WriteBitmap ( Stream stream ) {
    // Converts in chunks of at most 8192 pixels. Example: 20000 pixels are written as 8192, 8192
    // and 3616.
    int count = System.Math.Min ( 8192 , this . bitmap.Length ) ;
@@ -204,20 +204,20 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
     count = System.Math.Min ( 8192 , remaining ) ;
    }
   }
-  internal override Render . Pcl . RgbaSurfaceStream OpenDialog () {
+  internal override Render . Pcl . RgbaSurfaceStream OpenRgbaStream () {
    return new Render . Pcl . ArgbIntToRgbaStream ( this ) ;
   }
 
-  internal override Render . Pcl . PackageTree CleanStub () {
+  internal override Render . Pcl . PackageTree OpenImageStream () {
    return new Render . Pcl . ArgbIntToRgbaStream ( this ) ;
   }
 
-  internal override bool LoadSolution ( int width , int height ) {
+  internal override bool CanHoldSize ( int width , int height ) {
    // Capacity test in pixels, since each int holds a whole pixel.
    return width * height <= this . bitmap . Length ;
   }
 
-  internal override void NavigateTreeNode ( object data ) {
+  internal override void SetBitmap ( object data ) {
    // Only the buffer is replaced; size and Bounds are left unchanged.
    this . bitmap = (int[])data;
   }

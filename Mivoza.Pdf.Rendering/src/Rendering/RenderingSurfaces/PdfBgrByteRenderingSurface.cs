@@ -22,14 +22,14 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         public PdfBgrByteRenderingSurface()
         {
-            ReplaceDatabase(0, 0, 0, 0);
+            Initialize(0, 0, 0, 0);
         }
 
 
         internal PdfBgrByteRenderingSurface(int x, int y, int width, int height)
             : base()
         {
-            ReplaceDatabase(x, y, width, height);
+            Initialize(x, y, width, height);
         }
 
         private byte[] buffer;
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void ReplaceDatabase(int x, int y, int width, int height)
+        internal override void Initialize(int x, int y, int width, int height)
         {
             this.width = width;
             this.height = height;
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
         }
 
-        internal override PdfRenderingSurface HidePage()
+        internal override PdfRenderingSurface CreateCloneInstance()
         {
             // Made at 0 by 0, so its own width and height stay zero while it holds this surface's
             // buffer.
@@ -150,31 +150,31 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void ToggleDrive(Stream stream)
+        internal override void WriteBitmap(Stream stream)
         {
             // Writes only width times height times three bytes, so a larger loaded buffer is
             // truncated in the stream.
             stream.Write(buffer, 0, this.width * this.height * 3);
         }
 
-        internal override RgbaSurfaceStream OpenDialog()
+        internal override RgbaSurfaceStream OpenRgbaStream()
         {
             return new BgrByteToRgbaStream(this);
         }
 
-        internal override PackageTree CleanStub()
+        internal override PackageTree OpenImageStream()
         {
             return new BgrByteToRgbStream(this);
         }
 
-        internal override bool LoadSolution(int width, int height)
+        internal override bool CanHoldSize(int width, int height)
         {
             // Checks whether the current buffer can hold a surface of the given size, for example
             // 10 by 4 needs at least 120 bytes.
             return width * height * 3 <= buffer.Length;
         }
 
-        internal override void NavigateTreeNode(object bitmap)
+        internal override void SetBitmap(object bitmap)
         {
             // Adopts the caller's array without copying and without changing width, height or
             // bounds.

@@ -20,10 +20,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   /// Bgras the byte rendering surface.
   /// </summary>
   public PdfBgraByteRenderingSurface () {
-   this . ReplaceDatabase ( 0 , 0 , 0 , 0 ) ;
+   this . Initialize ( 0 , 0 , 0 , 0 ) ;
   }
   internal PdfBgraByteRenderingSurface ( int x , int y , int width , int height ) {
-   this . ReplaceDatabase ( x , y , width , height );
+   this . Initialize ( x , y , width , height );
   }
 
   /// <summary>
@@ -34,19 +34,19 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   /// </value>
   public byte[] Bitmap { get { return this.bitmap ; } }
   private byte[ ] bitmap ;
-  internal override void ReplaceDatabase ( int x , int y , int width , int height ) {
+  internal override void Initialize ( int x , int y , int width , int height ) {
    this . hasAlphaChannel = true ;
-   this . activeValues = width ;
-   this . lastUri = height ;
+   this . surfaceWidth = width ;
+   this . surfaceHeight = height ;
    // Four bytes per pixel, stored as B, G, R, A.
    this . bitmap = new byte [ width * height * 4 ] ;
    this . channelCount = 4 ;
    this . colorSpace = new PdfRgbColorSpace ( ) ;
    this . type = PdfRenderingSurfaceType . BgraByte ;
-   this . Bounds = new Rendering . Core . BoundingBox ( x , y , x + this . activeValues , y + this . lastUri ) ;
+   this . Bounds = new Rendering . Core . BoundingBox ( x , y , x + this . surfaceWidth , y + this . surfaceHeight ) ;
   }
 
-  internal override PdfRenderingSurface HidePage () {
+  internal override PdfRenderingSurface CreateCloneInstance () {
    PdfBgraByteRenderingSurface clone = new PdfBgraByteRenderingSurface ( 0 , 0 ) ;
    clone . bitmap = this . bitmap ;
    return clone ;
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
    if ( copyData ) {
     for ( int offset = 0 ; offset < height ; offset ++ ) {
      // Byte offsets relative to this surface's Bounds origin, four per pixel.
-     System . Array . Copy ( this . bitmap , ( y - this . Bounds . Y1 + offset ) * this . activeValues * 4 + ( x - this . Bounds . X1 ) * 4 , ( surface as PdfBgraByteRenderingSurface ) . bitmap , offset * width * 4 , width * 4 ) ;
+     System . Array . Copy ( this . bitmap , ( y - this . Bounds . Y1 + offset ) * this . surfaceWidth * 4 + ( x - this . Bounds . X1 ) * 4 , ( surface as PdfBgraByteRenderingSurface ) . bitmap , offset * width * 4 , width * 4 ) ;
     }
    }
    return surface ;
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   /// <returns>count of color channels written to destination buffer.</returns>
   [ EditorBrowsableAttribute ( EditorBrowsableState.Never ) ]
   public override int GetPixel ( int x , int y , byte[ ] color , int colorOffset ) {
-   int offset = 4 * ( y * this . activeValues + x ) ;
+   int offset = 4 * ( y * this . surfaceWidth + x ) ;
    // The buffer stores B, G, R, A; callers receive R, G, B, A, so red and blue swap places and
    // alpha stays last.
    color [ colorOffset ] = this . bitmap [ offset + 2 ] ;
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   /// <param name="colorOffset">Offset in color buffer.</param>
   [ EditorBrowsableAttribute ( EditorBrowsableState.Never ) ]
   public override void SetPixel ( int x , int y , byte[ ] color , int colorOffset ) {
-   int offset = 4 * ( y * this . activeValues + x ) ;
+   int offset = 4 * ( y * this . surfaceWidth + x ) ;
    // Reverse of GetPixel: caller bytes R, G, B, A are stored as B, G, R, A.
    this . bitmap [ offset ] = color [ 2 + colorOffset ] ;
    this . bitmap [ offset + 1 ] = color [ 1 + colorOffset ] ;
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   /// <param name="spanOffset">Offset in destination color buffer.</param>
   [ EditorBrowsableAttribute ( EditorBrowsableState.Never ) ]
   public override void GetSpan ( int x , int y , int width , byte[ ] span , int spanOffset ) {
-   int offset = 4 * ( y * this . activeValues + x ) ;
+   int offset = 4 * ( y * this . surfaceWidth + x ) ;
    for ( int i = 0 ; i < width ; i ++ ) {
     span [ spanOffset ] = this . bitmap [ offset + 2 ] ;
     span [ spanOffset + 1 ] = this . bitmap [ offset + 1 ] ;
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   /// <param name="spanOffset">Offset in color span buffer.</param>
   [ EditorBrowsableAttribute ( EditorBrowsableState.Never ) ]
   public override void SetSpan ( int x , int y , int width , byte[ ] span , int spanOffset ) {
-   int offset = 4 * ( y * this . activeValues + x ) ;
+   int offset = 4 * ( y * this . surfaceWidth + x ) ;
    while ( width -- > 0 ) {
     this . bitmap [ offset ] = span [ 2 + spanOffset ] ;
     this . bitmap [ offset + 1 ] = span [ 1 + spanOffset ] ;
@@ -167,14 +167,14 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
    }
   }
 
-  internal override void ToggleDrive ( Stream stream ) {
+  internal override void WriteBitmap ( Stream stream ) {
    int offset = 0 ;
    // One row-sized buffer is reused for every row; the stream receives R, G, B, A per pixel.
-   byte[ ] writeBuffer = new byte[ 4 * this.activeValues];
-   for ( int j = 0 ; j < this . lastUri; j++ ) {
-    offset = 4 * j * this . activeValues ;
+   byte[ ] writeBuffer = new byte[ 4 * this.surfaceWidth];
+   for ( int j = 0 ; j < this . surfaceHeight; j++ ) {
+    offset = 4 * j * this . surfaceWidth ;
     int i;
-    for ( i = 0 ; i < this . activeValues ; i++ ) {
+    for ( i = 0 ; i < this . surfaceWidth ; i++ ) {
      writeBuffer[ 4 * i ] = this . bitmap[offset + 2];
      writeBuffer[ 4 * i + 1 ] = this . bitmap[offset + 1];
      writeBuffer[ 4 * i + 2 ] = this . bitmap[offset];
@@ -185,20 +185,20 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
    }
   }
 
-  internal override Render . Pcl . RgbaSurfaceStream OpenDialog () {
+  internal override Render . Pcl . RgbaSurfaceStream OpenRgbaStream () {
    return new Render . Pcl . BgraByteToRgbaStream ( this ) ;
   }
 
-  internal override Render . Pcl . PackageTree CleanStub () {
+  internal override Render . Pcl . PackageTree OpenImageStream () {
    return new Render . Pcl . BgraByteToRgbaStream ( this ) ;
   }
 
-  internal override bool LoadSolution ( int width , int height ) {
+  internal override bool CanHoldSize ( int width , int height ) {
    // Capacity test in bytes: four per pixel.
    return width * height * 4 <= this . bitmap . Length ;
   }
 
-  internal override void NavigateTreeNode ( object data ) {
+  internal override void SetBitmap ( object data ) {
    // Only the buffer is replaced; size and Bounds are left unchanged.
    this . bitmap = (byte[])data;
   }

@@ -20,10 +20,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   /// Bgras the int rendering surface.
   /// </summary>
   public PdfBgraIntRenderingSurface () {
-   this . ReplaceDatabase ( 0 , 0 , 0 , 0 ) ;
+   this . Initialize ( 0 , 0 , 0 , 0 ) ;
   }
   internal PdfBgraIntRenderingSurface ( int x , int y , int width , int height ) {
-   this . ReplaceDatabase ( x , y , width , height ) ;
+   this . Initialize ( x , y , width , height ) ;
   }
   /// <summary>
   /// The given array becomes the backing buffer; a null array makes the surface allocate its own.
@@ -40,13 +40,13 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   /// </value>
   public int[] Bitmap { get { return this.bitmap ; } }
   private int[ ] bitmap ;
-  internal override void ReplaceDatabase ( int x , int y , int width , int height ) {
+  internal override void Initialize ( int x , int y , int width , int height ) {
    this . DisableAssistant ( null , x , y , width , height ) ;
   }
   internal void DisableAssistant ( int[] bitmap , int x , int y , int width , int height ) {
    this . hasAlphaChannel = true ;
-   this . activeValues = width ;
-   this . lastUri = height ;
+   this . surfaceWidth = width ;
+   this . surfaceHeight = height ;
    this . bitmap = bitmap ;
    if ( bitmap == null ) {
     // One int per pixel when no array is supplied.
@@ -55,10 +55,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
    this . channelCount = 4 ;
    this . colorSpace = new PdfRgbColorSpace ( ) ;
    this . type = PdfRenderingSurfaceType . BgraInt ;
-   this . Bounds = new Rendering . Core . BoundingBox ( x , y , x + this . activeValues , y + this . lastUri ) ;
+   this . Bounds = new Rendering . Core . BoundingBox ( x , y , x + this . surfaceWidth , y + this . surfaceHeight ) ;
   }
 
-  internal override PdfRenderingSurface HidePage () {
+  internal override PdfRenderingSurface CreateCloneInstance () {
    PdfBgraIntRenderingSurface clone = new PdfBgraIntRenderingSurface ( 0 , 0 ) ;
    clone . bitmap = this . bitmap ;
    return clone ;
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
    if ( copyData ) {
     for ( int offset = 0 ; offset < height ; offset ++ ) {
      // Offsets count ints, one per pixel, relative to this surface's Bounds origin.
-     System . Array . Copy ( this . bitmap , ( y - this . Bounds . Y1 + offset ) * this . activeValues + ( x - this . Bounds . X1 ) , ( surface as PdfBgraIntRenderingSurface ) . bitmap , offset * width , width ) ;
+     System . Array . Copy ( this . bitmap , ( y - this . Bounds . Y1 + offset ) * this . surfaceWidth + ( x - this . Bounds . X1 ) , ( surface as PdfBgraIntRenderingSurface ) . bitmap , offset * width , width ) ;
     }
    }
    return surface ;
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   /// <returns>count of color channels written to destination buffer.</returns>
   [ EditorBrowsableAttribute ( EditorBrowsableState.Never ) ]
   public override int GetPixel ( int x , int y , byte[ ] color , int colorOffset ) {
-   int pixel = this . bitmap [ y * this . activeValues + x ] ;
+   int pixel = this . bitmap [ y * this . surfaceWidth + x ] ;
    // The int holds B, G, R, A from high byte to low; callers receive R, G, B, A.
    color [ colorOffset ] = (byte)( ( pixel >> 8 ) & 0xFF ) ;
    color [ colorOffset + 1 ] = (byte)( ( pixel >> 16 ) & 0xFF ) ;
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
    // Blue goes to the top byte and alpha to the low byte; a blue of 128 or more makes the int
    // negative, which GetPixel masks back correctly.
    int pixel = ( color [ 2 + colorOffset ] << 24 ) + ( color [ 1 + colorOffset ] << 16 ) + ( color [ colorOffset ] << 8 ) + ( color [ 3 + colorOffset ] << 0 ) ;
-   this . bitmap [ y * this . activeValues + x ] = pixel ;
+   this . bitmap [ y * this . surfaceWidth + x ] = pixel ;
   }
 
   /// <summary>
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
    }
   }
 
-  internal override void ToggleDrive ( Stream stream ) {
+  internal override void WriteBitmap ( Stream stream ) {
    // Converts in chunks of at most 8192 pixels into a fixed 32768-byte buffer; the stream receives
    // R, G, B, A per pixel.
    int count = System.Math.Min ( 8192 , this . bitmap.Length ) ;
@@ -187,20 +187,20 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
    }
   }
 
-  internal override Render . Pcl . RgbaSurfaceStream OpenDialog () {
+  internal override Render . Pcl . RgbaSurfaceStream OpenRgbaStream () {
    return new Render . Pcl . BgraIntToRgbaStream ( this ) ;
   }
 
-  internal override Render . Pcl . PackageTree CleanStub () {
+  internal override Render . Pcl . PackageTree OpenImageStream () {
    return new Render . Pcl . BgraIntToRgbaStream ( this ) ;
   }
 
-  internal override bool LoadSolution ( int width , int height ) {
+  internal override bool CanHoldSize ( int width , int height ) {
    // Capacity test in pixels, since each int holds a whole pixel.
    return width * height <= this . bitmap . Length ;
   }
 
-  internal override void NavigateTreeNode ( object data ) {
+  internal override void SetBitmap ( object data ) {
    this . bitmap = (int[])data;
   }
  }

@@ -18,14 +18,14 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         public PdfBlackWhiteByteRenderingSurface()
         {
-            ReplaceDatabase(0, 0, 0, 0);
+            Initialize(0, 0, 0, 0);
         }
 
 
         internal PdfBlackWhiteByteRenderingSurface(int x, int y, int width, int height)
             : base()
         {
-            ReplaceDatabase(x, y, width, height);
+            Initialize(x, y, width, height);
         }
 
         private byte[] buffer;
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void ReplaceDatabase(int x, int y, int width, int height)
+        internal override void Initialize(int x, int y, int width, int height)
         {
             hasAlphaChannel = false;
             // Every initialization resets the filter to Floyd-Steinberg dithering, replacing any
@@ -117,29 +117,29 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         {
         }
 
-        internal override void ToggleDrive(System.IO.Stream stream)
+        internal override void WriteBitmap(System.IO.Stream stream)
         {
             // Writes the whole buffer, including any row padding bits.
             stream.Write(buffer, 0, buffer.Length);
         }
 
-        internal override RgbaSurfaceStream OpenDialog()
+        internal override RgbaSurfaceStream OpenRgbaStream()
         {
             return null;
         }
 
-        internal override PackageTree CleanStub()
+        internal override PackageTree OpenImageStream()
         {
             return new BlackWhiteStream(this);
         }
 
-        internal override bool LoadSolution(int width, int height)
+        internal override bool CanHoldSize(int width, int height)
         {
             // Uses the same byte-padded row size as InitializeSurface.
             return ((width + 7) / 8) * height <= buffer.Length;
         }
 
-        internal override void NavigateTreeNode(object bitmap)
+        internal override void SetBitmap(object bitmap)
         {
             buffer = (byte[])bitmap;
         }

@@ -20,14 +20,14 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         public PdfGrayscaleByteRenderingSurface()
         {
-            ReplaceDatabase(0, 0, 0, 0);
+            Initialize(0, 0, 0, 0);
         }
 
 
         internal PdfGrayscaleByteRenderingSurface(int x, int y, int width, int height)
             : base()
         {
-            ReplaceDatabase(x, y, width, height);
+            Initialize(x, y, width, height);
         }
 
         private byte[] buffer;
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void ReplaceDatabase(int x, int y, int width, int height)
+        internal override void Initialize(int x, int y, int width, int height)
         {
             this.width = width;
             this.height = height;
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
         }
 
-        internal override PdfRenderingSurface HidePage()
+        internal override PdfRenderingSurface CreateCloneInstance()
         {
             PdfGrayscaleByteRenderingSurface surface = new PdfGrayscaleByteRenderingSurface(0, 0);
             surface.buffer = this.buffer;
@@ -136,29 +136,29 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void ToggleDrive(System.IO.Stream stream)
+        internal override void WriteBitmap(System.IO.Stream stream)
         {
             // Writes width times height bytes, so a larger loaded buffer is truncated in the
             // stream.
             stream.Write(buffer, 0, this.width * this.height);
         }
 
-        internal override RgbaSurfaceStream OpenDialog()
+        internal override RgbaSurfaceStream OpenRgbaStream()
         {
             return new GrayscaleToRgbaStream(this);
         }
 
-        internal override PackageTree CleanStub()
+        internal override PackageTree OpenImageStream()
         {
             return new GrayscaleStream(this);
         }
 
-        internal override bool LoadSolution(int width, int height)
+        internal override bool CanHoldSize(int width, int height)
         {
             return width * height <= buffer.Length;
         }
 
-        internal override void NavigateTreeNode(object bitmap)
+        internal override void SetBitmap(object bitmap)
         {
             buffer = (byte[])bitmap;
         }

@@ -16,11 +16,11 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         #region Declarations
 
         protected PdfRenderingSurfaceType type;
-        internal int activeValues;
-        internal int lastUri;
+        internal int surfaceWidth;
+        internal int surfaceHeight;
         protected int channelCount;
-        internal int width { get { return this.activeValues; } set { this.activeValues = value; } }
-        internal int height { get { return this.lastUri; } set { this.lastUri = value; } }
+        internal int width { get { return this.surfaceWidth; } set { this.surfaceWidth = value; } }
+        internal int height { get { return this.surfaceHeight; } set { this.surfaceHeight = value; } }
         #endregion
 
         #region Public Fields
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// Groups the surface types by pixel layout: four-channel int, four-channel byte, and byte
         /// layouts with fewer channels; any other type throws.
         /// </summary>
-        internal MenuItemHelper RegisterBookmark
+        internal MenuItemHelper PixelLayout
         {
             get
             {
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         {
             get
             {
-                return this.activeValues;
+                return this.surfaceWidth;
             }
         }
 
@@ -127,12 +127,12 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         {
             get
             {
-                return this.lastUri;
+                return this.surfaceHeight;
             }
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        public virtual int InsertActivity
+        public virtual int ChannelCount
         {
             get
             {
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             set { this.colorSpace = value; }
         }
 
-        internal bool PublishNode
+        internal bool HasAlphaChannel
         {
             get { return this.hasAlphaChannel; }
         }
@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
         public void SetSize(int width, int height)
         {
-            this.ReplaceDatabase(0, 0, width, height);
+            this.Initialize(0, 0, width, height);
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         }
 
 
-        internal virtual void ReplaceDatabase(int x, int y, int width, int height)
+        internal virtual void Initialize(int x, int y, int width, int height)
         {
         }
 
@@ -215,20 +215,20 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 
         /// <summary>
-        /// Subclasses create the instance in HidePage; this copies only the descriptive fields, and
-        /// what HidePage does with pixel data decides whether pixels are shared.
+        /// Subclasses create the instance in CreateCloneInstance; this copies only the descriptive fields, and
+        /// what CreateCloneInstance does with pixel data decides whether pixels are shared.
         /// </summary>
         [EditorBrowsable(EditorBrowsableState.Never)]
         public PdfRenderingSurface ShallowClone()
         {
-            PdfRenderingSurface result = this.HidePage();
+            PdfRenderingSurface result = this.CreateCloneInstance();
 
             result.Bounds.X1 = this.Bounds.X1;
             result.Bounds.Y1 = this.Bounds.Y1;
             result.Bounds.X2 = this.Bounds.X2;
             result.Bounds.Y2 = this.Bounds.Y2;
-            result.activeValues = this.activeValues;
-            result.lastUri = this.lastUri;
+            result.surfaceWidth = this.surfaceWidth;
+            result.surfaceHeight = this.surfaceHeight;
 
             result.type = this.type;
             result.channelCount = this.channelCount;
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             return result;
         }
 
-        internal virtual PdfRenderingSurface HidePage()
+        internal virtual PdfRenderingSurface CreateCloneInstance()
         {
             throw new NotImplementedException();
         }
@@ -291,8 +291,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         {
             // The index runs row by row over the surface width; with width 100, index 250 is x 50,
             // y 2. A zero width throws on division.
-            int x = pixelIndex % this.activeValues;
-            int y = pixelIndex / this.activeValues;
+            int x = pixelIndex % this.surfaceWidth;
+            int y = pixelIndex / this.surfaceWidth;
 
             return this.GetPixel(x, y, color, colorOffset);
         }
@@ -300,8 +300,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
         public void GetNthPixels(int pixelIndex, int width, byte[] color, int colorOffset)
         {
-            int x = pixelIndex % this.activeValues;
-            int y = pixelIndex / this.activeValues;
+            int x = pixelIndex % this.surfaceWidth;
+            int y = pixelIndex / this.surfaceWidth;
 
             this.GetSpan(x, y, width, color, colorOffset);
         }
@@ -309,8 +309,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
         public void SetNthPixel(int pixelIndex, byte[] color, int colorOffset)
         {
-            int x = pixelIndex % this.activeValues;
-            int y = pixelIndex / this.activeValues;
+            int x = pixelIndex % this.surfaceWidth;
+            int y = pixelIndex / this.surfaceWidth;
 
             this.SetPixel(x, y, color, colorOffset);
         }
@@ -318,32 +318,32 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
         public void SetNthPixels(int pixelIndex, int width, byte[] color, int colorOffset)
         {
-            int x = pixelIndex % this.activeValues;
-            int y = pixelIndex / this.activeValues;
+            int x = pixelIndex % this.surfaceWidth;
+            int y = pixelIndex / this.surfaceWidth;
 
             this.SetSpan(x, y, width, color, colorOffset);
         }
 
-        internal virtual void ToggleDrive(Stream stream)
+        internal virtual void WriteBitmap(Stream stream)
         {
         }
 
-        internal virtual RgbaSurfaceStream OpenDialog()
-        {
-            return null;
-        }
-
-        internal virtual PackageTree CleanStub()
+        internal virtual RgbaSurfaceStream OpenRgbaStream()
         {
             return null;
         }
 
-        internal virtual bool LoadSolution(int x, int y)
+        internal virtual PackageTree OpenImageStream()
+        {
+            return null;
+        }
+
+        internal virtual bool CanHoldSize(int x, int y)
         {
             throw new NotImplementedException();
         }
 
-        internal virtual void NavigateTreeNode(object bitmap)
+        internal virtual void SetBitmap(object bitmap)
         {
         }
 
@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// Grows the surface to cover the given bounds, keeping existing pixels at their page
         /// position; if the union equals the current bounds nothing changes.
         /// </summary>
-        internal void HideOptions(BoundingBox bounds)
+        internal void GrowToInclude(BoundingBox bounds)
         {
             BoundingBox a = BoundingBox.Union(this.Bounds, bounds);
 
@@ -364,20 +364,20 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
                 {
                     byte[] rawBitmap = new byte[a.Width * a.Height * this.channelCount];
                     this.CopyBitmap(rawBitmap, a, rgbByte.Bitmap, this.Bounds, this.channelCount);
-                    this.NavigateTreeNode(rawBitmap);
+                    this.SetBitmap(rawBitmap);
                 }
                 else
                 {
                     TemplateManager argbInt = this as TemplateManager;
                     int[] rawBitmap = new int[a.Width * a.Height];
                     this.CopyBitmap(rawBitmap, a, argbInt.Bitmap, this.Bounds);
-                    this.NavigateTreeNode(rawBitmap);
+                    this.SetBitmap(rawBitmap);
                 }
                 // Bounds and the stored width and height are updated together, after the pixels
                 // are copied, so the indexing above stays consistent.
                 this.Bounds = a;
-                this.activeValues = a.Width;
-                this.lastUri = a.Height;
+                this.surfaceWidth = a.Width;
+                this.surfaceHeight = a.Height;
             }
         }
 

@@ -21,14 +21,14 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         public PdfRgbByteRenderingSurface()
         {
-            ReplaceDatabase(0, 0, 0, 0);
+            Initialize(0, 0, 0, 0);
         }
 
 
         internal PdfRgbByteRenderingSurface(int x, int y, int width, int height)
             : base()
         {
-            ReplaceDatabase(x, y, width, height);
+            Initialize(x, y, width, height);
         }
 
         private byte[] buffer;
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void ReplaceDatabase(int x, int y, int width, int height)
+        internal override void Initialize(int x, int y, int width, int height)
         {
             this.width = width;
             this.height = height;
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
         }
 
-        internal override PdfRenderingSurface HidePage()
+        internal override PdfRenderingSurface CreateCloneInstance()
         {
             PdfRgbByteRenderingSurface surface = new PdfRgbByteRenderingSurface(0, 0);
             surface.buffer = this.buffer;
@@ -155,31 +155,31 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void ToggleDrive(System.IO.Stream stream)
+        internal override void WriteBitmap(System.IO.Stream stream)
         {
             // Writes width times height times three bytes, so a larger loaded buffer is truncated
             // in the stream.
             stream.Write(buffer, 0, this.width * this.height * 3);
         }
 
-        internal override RgbaSurfaceStream OpenDialog()
+        internal override RgbaSurfaceStream OpenRgbaStream()
         {
             return new RgbToRgbaStream(this);
         }
 
-        internal override PackageTree CleanStub()
+        internal override PackageTree OpenImageStream()
         {
             return new RgbStream(this);
         }
 
-        internal override bool LoadSolution(int width, int height)
+        internal override bool CanHoldSize(int width, int height)
         {
             // Checks whether the current buffer can hold a surface of the given size, for example
             // 10 by 4 needs 120 bytes.
             return width * height * 3 <= buffer.Length;
         }
 
-        internal override void NavigateTreeNode(object bitmap)
+        internal override void SetBitmap(object bitmap)
         {
             // Adopts the caller's array without copying and without changing width, height or
             // bounds.

@@ -20,14 +20,14 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         public PdfRgbaByteRenderingSurface()
         {
-            ReplaceDatabase(0, 0, 0, 0);
+            Initialize(0, 0, 0, 0);
         }
 
 
         internal PdfRgbaByteRenderingSurface(int x, int y, int width, int height)
             : base()
         {
-            ReplaceDatabase(x, y, width, height);
+            Initialize(x, y, width, height);
         }
 
         private byte[] buffer;
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void ReplaceDatabase(int x, int y, int width, int height)
+        internal override void Initialize(int x, int y, int width, int height)
         {
             hasAlphaChannel = true;
             this.width = width;
@@ -50,13 +50,13 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
             colorSpace = new PdfRgbColorSpace();
             type = PdfRenderingSurfaceType.RgbaByte;
-            // Exposes the same array as rawBitmap; LoadFromBitmap changes buffer but not
+            // Exposes the same array as rawBitmap; SetBitmap changes buffer but not
             // rawBitmap.
             rawBitmap = buffer;
             Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
         }
 
-        internal override PdfRenderingSurface HidePage()
+        internal override PdfRenderingSurface CreateCloneInstance()
         {
             // Made at 0 by 0, so only the buffer is shared, not the size or bounds.
             PdfRgbaByteRenderingSurface surface = new PdfRgbaByteRenderingSurface(0, 0);
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             Array.Copy(span, spanOffset, buffer, pixelOffset, 4 * width);
         }
 
-        internal override void ToggleDrive(Stream stream)
+        internal override void WriteBitmap(Stream stream)
         {
             // Writes width times height times four bytes, so a larger loaded buffer is truncated
             // in the stream.
@@ -141,24 +141,24 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         }
 
 
-        internal override RgbaSurfaceStream OpenDialog()
+        internal override RgbaSurfaceStream OpenRgbaStream()
         {
             return new RgbaByteStream(this);
         }
 
-        internal override PackageTree CleanStub()
+        internal override PackageTree OpenImageStream()
         {
             return new RgbaByteStream(this);
         }
 
-        internal override bool LoadSolution(int width, int height)
+        internal override bool CanHoldSize(int width, int height)
         {
             // Checks whether the current buffer can hold a surface of the given size, for example
             // 10 by 4 needs 160 bytes.
             return width * height * 4 <= buffer.Length;
         }
 
-        internal override void NavigateTreeNode(object bitmap)
+        internal override void SetBitmap(object bitmap)
         {
             buffer = (byte[])bitmap;
         }

@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         public PdfRgbaIntRenderingSurface()
         {
-            ReplaceDatabase(0, 0, 0, 0);
+            Initialize(0, 0, 0, 0);
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         internal PdfRgbaIntRenderingSurface(int x, int y, int width, int height)
             : base()
         {
-            ReplaceDatabase(x, y, width, height);
+            Initialize(x, y, width, height);
         }
 
         private int[] buffer;
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void ReplaceDatabase(int x, int y, int width, int height)
+        internal override void Initialize(int x, int y, int width, int height)
         {
             InitializeBitmap(new int[width * height], x, y, width, height);
         }
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
         }
 
-        internal override PdfRenderingSurface HidePage()
+        internal override PdfRenderingSurface CreateCloneInstance()
         {
             // Made at 0 by 0, so only the buffer is shared, not the size or bounds.
             PdfRgbaIntRenderingSurface surface = new PdfRgbaIntRenderingSurface(0, 0);
@@ -166,7 +166,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void ToggleDrive(Stream stream)
+        internal override void WriteBitmap(Stream stream)
         {
             // Converts at most 8192 pixels at a time, so the scratch array stays at 32 KB whatever
             // the surface size.
@@ -199,23 +199,23 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override RgbaSurfaceStream OpenDialog()
+        internal override RgbaSurfaceStream OpenRgbaStream()
         {
             return new RgbaIntStream(this);
         }
 
-        internal override PackageTree CleanStub()
+        internal override PackageTree OpenImageStream()
         {
             return new RgbaIntStream(this);
         }
 
-        internal override bool LoadSolution(int width, int height)
+        internal override bool CanHoldSize(int width, int height)
         {
             // Compares a pixel count, since each int holds a whole pixel.
             return width * height <= buffer.Length;
         }
 
-        internal override void NavigateTreeNode(object bitmap)
+        internal override void SetBitmap(object bitmap)
         {
             // Adopts the caller's int array without copying and without changing size or bounds.
             buffer = (int[])bitmap;

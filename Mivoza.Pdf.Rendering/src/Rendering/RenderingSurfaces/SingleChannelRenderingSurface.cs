@@ -23,18 +23,18 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
         public SingleChannelRenderingSurface(int x, int y, int width, int height)
         {
-            // activeValues holds the width and lastUri the height; every index below is computed
-            // as y * activeValues + x.
-            base.activeValues = width;
-            this.lastUri = height;
+            // surfaceWidth holds the width and surfaceHeight the height; every index below is computed
+            // as y * surfaceWidth + x.
+            base.surfaceWidth = width;
+            this.surfaceHeight = height;
             // A zero width or height gives an empty array, so any pixel access on such a surface
             // throws.
-            this.bitmap = new byte[base.activeValues * this.lastUri];
+            this.bitmap = new byte[base.surfaceWidth * this.surfaceHeight];
             this.channelCount = 1;
             this.colorSpace = new PdfGrayColorSpace();
             // Bounds run from (x, y) to (x + width, y + height); for x = 10, y = 5, width 100,
             // height 50 that is (10, 5) to (110, 55).
-            base.Bounds = new BoundingBox(x, y, x + base.activeValues, y + this.lastUri);
+            base.Bounds = new BoundingBox(x, y, x + base.surfaceWidth, y + this.surfaceHeight);
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// The new surface gets this surface's array by reference, not a copy, so writes through
         /// either one show in both.
         /// </summary>
-        internal override PdfRenderingSurface HidePage()
+        internal override PdfRenderingSurface CreateCloneInstance()
         {
             return new SingleChannelRenderingSurface(0, 0)
             {
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
                 {
                     // The source row is offset by this surface's own Bounds origin and stride, so
                     // the rectangle must lie inside this surface or Array.Copy throws.
-                    Array.Copy(this.bitmap, (y - base.Bounds.Y1 + i) * base.activeValues + (x - base.Bounds.X1), singleChannelRenderingSurface.bitmap, i * width, width);
+                    Array.Copy(this.bitmap, (y - base.Bounds.Y1 + i) * base.surfaceWidth + (x - base.Bounds.X1), singleChannelRenderingSurface.bitmap, i * width, width);
                 }
             }
             return singleChannelRenderingSurface;
@@ -95,14 +95,14 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override int GetPixel(int x, int y, byte[] color, int colorOffset)
         {
-            color[colorOffset] = this.bitmap[y * base.activeValues + x];
+            color[colorOffset] = this.bitmap[y * base.surfaceWidth + x];
             return this.channelCount;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override void SetPixel(int x, int y, byte[] color, int colorOffset)
         {
-            this.bitmap[y * base.activeValues + x] = color[colorOffset];
+            this.bitmap[y * base.surfaceWidth + x] = color[colorOffset];
         }
 
         /// <summary>
@@ -112,19 +112,19 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override void GetSpan(int x, int y, int width, byte[] span, int spanOffset)
         {
-            Array.Copy(this.bitmap, y * base.activeValues + x, span, spanOffset, width);
+            Array.Copy(this.bitmap, y * base.surfaceWidth + x, span, spanOffset, width);
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override void SetSpan(int x, int y, int width, byte[] span, int spanOffset)
         {
-            Array.Copy(span, spanOffset, this.bitmap, y * base.activeValues + x, width);
+            Array.Copy(span, spanOffset, this.bitmap, y * base.surfaceWidth + x, width);
         }
 
         /// <summary>
         /// Writes the raw bytes with no header, row by row and with no padding.
         /// </summary>
-        internal override void ToggleDrive(Stream stream)
+        internal override void WriteBitmap(Stream stream)
         {
             stream.Write(this.bitmap, 0, this.bitmap.Length);
         }
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// True when a width by height image fits in the current array, so the array can be reused
         /// instead of reallocated.
         /// </summary>
-        internal override bool LoadSolution(int width, int height)
+        internal override bool CanHoldSize(int width, int height)
         {
             return width * height <= this.bitmap.Length;
         }
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// <summary>
         /// The array is replaced as given, with no check that its size matches width times height.
         /// </summary>
-        internal override void NavigateTreeNode(object data)
+        internal override void SetBitmap(object data)
         {
             this.bitmap = (byte[])data;
         }
