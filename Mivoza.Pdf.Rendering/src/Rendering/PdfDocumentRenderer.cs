@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Rendering
 
 			// Page numbers are not checked against the page count here; an index past the last
 			// page fails once it is used.
-			int[] pages = this.SplitPage(pageRange);
+			int[] pages = this.ParsePageRange(pageRange);
 
 			short photometricInterpretation = 2; // RGB
 			int bitsPerSample = 8;
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.Rendering
 					PdfBlackWhiteByteRenderingSurface surfaceBW = new PdfBlackWhiteByteRenderingSurface(surface.surfaceWidth, surface.surfaceHeight);
 					// The filter writes error values back into the grayscale pixels, so the
 					// grayscale surface is not reused as it was rendered.
-					binarizationFilter.ChangeToolbar(surface as PdfGrayscaleByteRenderingSurface, surfaceBW);
+					binarizationFilter.Apply(surface as PdfGrayscaleByteRenderingSurface, surfaceBW);
 					surface = surfaceBW;
 					// Bilevel frames are CCITT-compressed; other frames pass the raw surface data
 					// to the encoder.
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.Rendering
 		/// </summary>
 		/// <param name="pageRange">Comma-separated page numbers with hyphen-delimited ranges.</param>
 		/// <returns>Array of page numbers.</returns>
-		private int[] SplitPage(string pageRange)
+		private int[] ParsePageRange(string pageRange)
 		{
 			List<int> pages = new List<int>();
 			int pageNumber = 0;

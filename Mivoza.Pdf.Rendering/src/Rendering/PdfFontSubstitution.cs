@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Rendering
 	public class PdfFontSubstitution
 	{
 		/// <summary>
-		/// Keys are font names; PrintServer exposes this map internally and Mappings exposes the
+		/// Keys are font names; Fonts exposes this map internally and Mappings exposes the
 		/// stream map publicly, and neither is copied.
 		/// </summary>
 		private Dictionary<string, DockingPaneLayout> fonts;
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Rendering
 			this.fonts = new Dictionary<string, DockingPaneLayout>();
 		}
 
-		internal Dictionary<string, DockingPaneLayout> PrintServer
+		internal Dictionary<string, DockingPaneLayout> Fonts
 		{
 			get { return this.fonts; }
 		}

@@ -257,7 +257,7 @@ namespace Mivoza.Pdf.Rendering
 
 			var imageData = new PdfTileRenderer(settings.EnableRenderingCache);
 			imageData.GraphicRenderer = _graphicRenderer;
-			imageData.InsertClient(renderingSurface, imageBounds, cropBox, cropBox, settings, _page.Rotation);
+			imageData.Initialize(renderingSurface, imageBounds, cropBox, cropBox, settings, _page.Rotation);
 
 			_renderNdoeList = new PageRenderNodeBuilder(_page);
 
@@ -269,7 +269,7 @@ namespace Mivoza.Pdf.Rendering
 
 			// Must come before the stream is written so that all queued drawing is on the surface
 			// when it is read.
-			imageData.CheckQueue();
+			imageData.Release();
 
 			#endregion
 
@@ -340,7 +340,7 @@ namespace Mivoza.Pdf.Rendering
 			var renderList = new PdfRenderList(taskList);
 
 			// Stores the rotation because drawing the list later needs it without the page.
-			renderList.NavigateClient = _page.Rotation;
+			renderList.PageRotation = _page.Rotation;
 
 			return renderList;
 		}
@@ -452,7 +452,7 @@ namespace Mivoza.Pdf.Rendering
 					// surface, which then becomes the source of the encoded data.
 					var blackWhiteScanConvertor = settings.RenderingSurface as PdfBlackWhiteByteRenderingSurface;
 
-					blackWhiteScanConvertor.BinarizationFilter.ChangeToolbar(scanConvertor as PdfGrayscaleByteRenderingSurface, blackWhiteScanConvertor);
+					blackWhiteScanConvertor.BinarizationFilter.Apply(scanConvertor as PdfGrayscaleByteRenderingSurface, blackWhiteScanConvertor);
 
 					scanConvertor = blackWhiteScanConvertor;
 				}
@@ -493,7 +493,7 @@ namespace Mivoza.Pdf.Rendering
 
 					var blackWhiteScanConvertor = settings.RenderingSurface as PdfBlackWhiteByteRenderingSurface;
 
-					blackWhiteScanConvertor.BinarizationFilter.ChangeToolbar(scanConvertor as PdfGrayscaleByteRenderingSurface, blackWhiteScanConvertor);
+					blackWhiteScanConvertor.BinarizationFilter.Apply(scanConvertor as PdfGrayscaleByteRenderingSurface, blackWhiteScanConvertor);
 
 					scanConvertor = blackWhiteScanConvertor;
 

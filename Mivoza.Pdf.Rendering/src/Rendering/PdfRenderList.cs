@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Rendering
 		/// <summary>
 		/// Gets or sets render node.
 		/// </summary>
-		internal PdfRenderNode PrintServer
+		internal PdfRenderNode RenderNode
 		{
 			get
 			{
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Rendering
 		/// <summary>
 		/// Gets or sets page rotation.
 		/// </summary>
-		internal int NavigateClient
+		internal int PageRotation
 		{
 			get
 			{

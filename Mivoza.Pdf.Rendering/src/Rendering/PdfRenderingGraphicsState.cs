@@ -44,9 +44,9 @@ namespace Mivoza.Pdf.Rendering
 		private int _textRenderingModeChanged;
 
 		/// <summary>
-		/// Clipping path rectangle information.
+		/// Font.
 		/// </summary>
-		private DockingPaneLayout _clippingPathRectInfo;
+		private DockingPaneLayout _font;
 
 		/// <summary>
 		/// Glyph display context.
@@ -85,16 +85,16 @@ namespace Mivoza.Pdf.Rendering
 		/// <param name="source">Source graphics state.</param>
 		internal PdfRenderingGraphicsState(PdfRenderingGraphicsState source) : base(source)
 		{
-			// Patterns, the soft mask and the clipping information are shared by reference with
+			// Patterns, the soft mask and the font are shared by reference with
 			// the source, while the glyph list and the previous matrix are copied.
 			_strokePattern = source.StrokePattern;
 			_fillPattern = source.FillPattern;
-			_clippingPathRectInfo = source._clippingPathRectInfo;
+			_font = source._font;
 			_glyphDisplayContext = new List<GlyphDisplayContext>();
-			_glyphDisplayContext.AddRange(source.SavePartition);
+			_glyphDisplayContext.AddRange(source.GlyphDisplayContexts);
 			// The current font size matrix is not copied; a copied state keeps the value the base
 			// state gives it until it is set.
-			_previousFsMatrix = new PdfMatrix(source.DisableToolbar);
+			_previousFsMatrix = new PdfMatrix(source.PreviousFontSizeMatrix);
 			_shFillColorAsPattern = source._shFillColorAsPattern;
 			_softMask = source._softMask;
 			_textRenderingModeChanged = source._textRenderingModeChanged;
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Rendering
 		/// Gets or sets soft mask.
 		/// </summary>
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal GraphicSoftMask OrderIcon
+		internal GraphicSoftMask SoftMask
 		{
 			get
 			{
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Rendering
 		/// <summary>
 		/// Gets or sets shading fill color type flag.
 		/// </summary>
-		internal bool UnregisterReference
+		internal bool ShadingFillAsPattern
 		{
 			get
 			{
@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Rendering
 		/// <summary>
 		/// Gets or sets text rendering mode has been changed flag.
 		/// </summary>
-		internal int OpenToolbar
+		internal int TextRenderingModeChanged
 		{
 			get
 			{
@@ -220,24 +220,24 @@ namespace Mivoza.Pdf.Rendering
 		}
 
 		/// <summary>
-		/// Gets or sets clipping path rectangle information.
+		/// Gets or sets font.
 		/// </summary>
-		internal DockingPaneLayout FreeXmlFile
+		internal DockingPaneLayout Font
 		{
 			get
 			{
-				return _clippingPathRectInfo;
+				return _font;
 			}
 			set
 			{
-				_clippingPathRectInfo = value;
+				_font = value;
 			}
 		}
 
 		/// <summary>
 		/// Gets or sets glyph display context.
 		/// </summary>
-		internal List<GlyphDisplayContext> SavePartition
+		internal List<GlyphDisplayContext> GlyphDisplayContexts
 		{
 			get
 			{
@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.Rendering
 		/// <summary>
 		/// Gets or sets previous font size transformation matrix.
 		/// </summary>
-		internal PdfMatrix DisableToolbar
+		internal PdfMatrix PreviousFontSizeMatrix
 		{
 			get
 			{
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.Rendering
 		/// <summary>
 		/// Gets or sets current font size transformation matrix.
 		/// </summary>
-		internal PdfMatrix SelectProcess
+		internal PdfMatrix CurrentFontSizeMatrix
 		{
 			get
 			{

@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Rendering
         bool m_enableRenderingCache = false;
         /// <summary>
         /// Volatile so that a CancelRendering call from another thread is seen by the loop in
-        /// OrderProcess without further locking.
+        /// RenderNodes without further locking.
         /// </summary>
         volatile bool m_cancelRendering;
 
@@ -68,9 +68,9 @@ namespace Mivoza.Pdf.Rendering
         {
             // Order matters: the surface is cleared and the engine initialised, the node list is
             // replayed, then engine resources are released.
-            this.InsertClient(rs, pageImageBounds, pageBox, visibleBox, settings, rotation);
-            this.OrderProcess(renderList.PrintServer, settings);
-            this.CheckQueue();
+            this.Initialize(rs, pageImageBounds, pageBox, visibleBox, settings, rotation);
+            this.RenderNodes(renderList.RenderNode, settings);
+            this.Release();
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
@@ -98,11 +98,11 @@ namespace Mivoza.Pdf.Rendering
             // the array.
             pbmSurface.Clear(-1);
 
-            m_renderer.Init(pbmSurface, pageImageBounds, pageBox, renderList.NavigateClient, scale,
+            m_renderer.Init(pbmSurface, pageImageBounds, pageBox, renderList.PageRotation, scale,
                 scale, true);
-            // The tile scale is turned back into dpi here, and OrderProcess divides by 72 again;
+            // The tile scale is turned back into dpi here, and RenderNodes divides by 72 again;
             // scale 1.5 gives 108 dpi and factor 1.5.
-            this.OrderProcess(renderList.PrintServer, new PdfRendererSettings(scale * 72, scale * 72));
+            this.RenderNodes(renderList.RenderNode, new PdfRendererSettings(scale * 72, scale * 72));
 
             // release rendering sources
             m_renderer.Release();
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Rendering
         /// Clears to the background color first, then binds the engine to this surface with the
         /// page geometry and rotation.
         /// </summary>
-        internal void InsertClient(PdfRenderingSurface rs, BoundingBox pageImageBounds,
+        internal void Initialize(PdfRenderingSurface rs, BoundingBox pageImageBounds,
             PdfStandardRectangle pageBox, PdfStandardRectangle visibleBox, PdfRendererSettings settings, int rotation)
         {
             this.m_visibleBox = new double[] { visibleBox.LLX, visibleBox.LLY, visibleBox.URX, visibleBox.URY };
@@ -142,15 +142,15 @@ namespace Mivoza.Pdf.Rendering
 
         /// <summary>
         /// Releases engine resources once a render has finished; needs an engine, which
-        /// InsertClient always sets.
+        /// Initialize always sets.
         /// </summary>
-        internal void CheckQueue()
+        internal void Release()
         {
             // release rendering sources
             m_renderer.Release();
         }
 
-        internal void OrderProcess(PdfRenderNode node, PdfRendererSettings settings)
+        internal void RenderNodes(PdfRenderNode node, PdfRendererSettings settings)
         {
             PdfMatrix m;
             PdfMatrix m1 = null, m2 = null; // used when rendering cache is used, stores 1st and 2nd parent transf.

@@ -115,9 +115,9 @@ namespace Mivoza.Pdf.Render.Pcl
 
 					// The transform is applied once, after the whole program has run. Subroutines
 					// and accent components are therefore drawn in glyph units.
-					graphicPath.HideActivity(matrix2);
+					graphicPath.Transform(matrix2);
 
-					currentUrl.SplitPage.Add(graphicPath);
+					currentUrl.Paths.Add(graphicPath);
 				}
 				catch
 				{
@@ -463,7 +463,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			double dx = activeValues.OrderProcess();
 			double dy = activeValues.OrderProcess();
 
-			lastUri.NavigateTreeNode(dx, dy);
+			lastUri.RelativeMoveTo(dx, dy);
 
 			activeValues.RegisterXmlFile();
 		}
@@ -481,7 +481,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				}
 			}
 			double dx = activeValues.OrderProcess();
-			lastUri.NavigateTreeNode(dx, 0);
+			lastUri.RelativeMoveTo(dx, 0);
 
 
 			activeValues.RegisterXmlFile();
@@ -500,7 +500,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				}
 			}
 			double dy = activeValues.OrderProcess();
-			lastUri.NavigateTreeNode(0, dy);
+			lastUri.RelativeMoveTo(0, dy);
 
 			activeValues.RegisterXmlFile();
 		}
@@ -511,7 +511,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			{
 				var x = activeValues.OrderProcess();
 				var y = activeValues.OrderProcess();
-				lastUri.PublishNode(x, y);
+				lastUri.RelativeLineTo(x, y);
 			}
 			activeValues.RegisterXmlFile();
 		}
@@ -523,14 +523,14 @@ namespace Mivoza.Pdf.Render.Pcl
 			if ((activeValues.OrderDrive % 2) == 1)
 			{
 				double dx = activeValues.OrderProcess();
-				lastUri.PublishNode(dx, 0);
+				lastUri.RelativeLineTo(dx, 0);
 
 				while (activeValues.OrderDrive > 0)
 				{
 					double dy = activeValues.OrderProcess();
-					lastUri.PublishNode(0, dy);
+					lastUri.RelativeLineTo(0, dy);
 					dx = activeValues.OrderProcess();
-					lastUri.PublishNode(dx, 0);
+					lastUri.RelativeLineTo(dx, 0);
 				}
 			}
 			else
@@ -538,9 +538,9 @@ namespace Mivoza.Pdf.Render.Pcl
 				while (activeValues.OrderDrive > 0)
 				{
 					double dx = activeValues.OrderProcess();
-					lastUri.PublishNode(dx, 0);
+					lastUri.RelativeLineTo(dx, 0);
 					double dy = activeValues.OrderProcess();
-					lastUri.PublishNode(0, dy);
+					lastUri.RelativeLineTo(0, dy);
 				}
 			}
 		}
@@ -553,13 +553,13 @@ namespace Mivoza.Pdf.Render.Pcl
 			if ((activeValues.OrderDrive % 2) == 1)
 			{
 				double dy = activeValues.OrderProcess();
-				lastUri.PublishNode(0, dy);
+				lastUri.RelativeLineTo(0, dy);
 				while (activeValues.OrderDrive > 0)
 				{
 					double dx = activeValues.OrderProcess();
-					lastUri.PublishNode(dx, 0);
+					lastUri.RelativeLineTo(dx, 0);
 					dy = activeValues.OrderProcess();
-					lastUri.PublishNode(0, dy);
+					lastUri.RelativeLineTo(0, dy);
 				}
 			}
 			else
@@ -567,9 +567,9 @@ namespace Mivoza.Pdf.Render.Pcl
 				while (activeValues.OrderDrive > 0)
 				{
 					double dy = activeValues.OrderProcess();
-					lastUri.PublishNode(0, dy);
+					lastUri.RelativeLineTo(0, dy);
 					double dx = activeValues.OrderProcess();
-					lastUri.PublishNode(dx, 0);
+					lastUri.RelativeLineTo(dx, 0);
 				}
 			}
 		}
@@ -588,7 +588,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				var x = activeValues.OrderProcess();
 				var y = activeValues.OrderProcess();
 
-				lastUri.ViewConnection(x1, y1, x2, y2, x, y);
+				lastUri.RelativeCurveTo(x1, y1, x2, y2, x, y);
 			}
 
 			activeValues.RegisterXmlFile();
@@ -610,13 +610,13 @@ namespace Mivoza.Pdf.Render.Pcl
 				x = activeValues.OrderProcess();
 				y = activeValues.OrderProcess();
 
-				lastUri.ViewConnection(x1, y1, x2, y2, x, y);
+				lastUri.RelativeCurveTo(x1, y1, x2, y2, x, y);
 			}
 
 			x = activeValues.OrderProcess();
 			y = activeValues.OrderProcess();
 
-			lastUri.PublishNode(x, y);
+			lastUri.RelativeLineTo(x, y);
 
 			activeValues.RegisterXmlFile();
 		}
@@ -630,7 +630,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			{
 				x = activeValues.OrderProcess();
 				y = activeValues.OrderProcess();
-				lastUri.PublishNode(x, y);
+				lastUri.RelativeLineTo(x, y);
 			}
 
 			x1 = activeValues.OrderProcess();
@@ -642,7 +642,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			x = activeValues.OrderProcess();
 			y = activeValues.OrderProcess();
 
-			lastUri.ViewConnection(x1, y1, x2, y2, x, y);
+			lastUri.RelativeCurveTo(x1, y1, x2, y2, x, y);
 
 			activeValues.RegisterXmlFile();
 		}
@@ -667,7 +667,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 				double y = activeValues.OrderProcess();
 
-				lastUri.ViewConnection(x, y1, x2, y2, 0, y);
+				lastUri.RelativeCurveTo(x, y1, x2, y2, 0, y);
 				x = 0;
 			}
 
@@ -694,7 +694,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 				double x = activeValues.OrderProcess();
 
-				lastUri.ViewConnection(x1, y, x2, y2, x, 0);
+				lastUri.RelativeCurveTo(x1, y, x2, y2, x, 0);
 				y = 0;
 			}
 
@@ -717,7 +717,7 @@ namespace Mivoza.Pdf.Render.Pcl
 					y = activeValues.CheckQueue();
 				}
 
-				lastUri.ViewConnection(0,
+				lastUri.RelativeCurveTo(0,
 						   activeValues.OrderProcess(),
 						   activeValues.OrderProcess(),
 						   activeValues.OrderProcess(),
@@ -725,7 +725,7 @@ namespace Mivoza.Pdf.Render.Pcl
 						   y);
 				while (activeValues.OrderDrive >= 8)
 				{
-					lastUri.ViewConnection(activeValues.OrderProcess(), 0,
+					lastUri.RelativeCurveTo(activeValues.OrderProcess(), 0,
 							   activeValues.OrderProcess(),
 							   activeValues.OrderProcess(),
 							   0,
@@ -734,7 +734,7 @@ namespace Mivoza.Pdf.Render.Pcl
 					// In this loop an optional extra operand is picked up only when exactly 5
 					// operands remain, which makes it the trailing delta of the final curve.
 					y = activeValues.OrderDrive == 5 ? activeValues.CheckQueue() : 0;
-					lastUri.ViewConnection(0,
+					lastUri.RelativeCurveTo(0,
 							   activeValues.OrderProcess(),
 							   activeValues.OrderProcess(),
 							   activeValues.OrderProcess(),
@@ -746,7 +746,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			{
 				while (activeValues.OrderDrive >= 8)
 				{
-					lastUri.ViewConnection(0,
+					lastUri.RelativeCurveTo(0,
 						   activeValues.OrderProcess(),
 						   activeValues.OrderProcess(),
 						   activeValues.OrderProcess(),
@@ -756,7 +756,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 					var y = activeValues.OrderDrive == 5 ? activeValues.CheckQueue() : 0;
 
-					lastUri.ViewConnection(activeValues.OrderProcess(),
+					lastUri.RelativeCurveTo(activeValues.OrderProcess(),
 						   0,
 						   activeValues.OrderProcess(),
 						   activeValues.OrderProcess(),
@@ -779,7 +779,7 @@ namespace Mivoza.Pdf.Render.Pcl
 					y = activeValues.CheckQueue();
 				}
 
-				lastUri.ViewConnection(activeValues.OrderProcess(),
+				lastUri.RelativeCurveTo(activeValues.OrderProcess(),
 						   0,
 						   activeValues.OrderProcess(),
 						   activeValues.OrderProcess(),
@@ -789,7 +789,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 				while (activeValues.OrderDrive >= 8)
 				{
-					lastUri.ViewConnection(0,
+					lastUri.RelativeCurveTo(0,
 							   activeValues.OrderProcess(),
 							   activeValues.OrderProcess(),
 							   activeValues.OrderProcess(),
@@ -798,7 +798,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 					y = activeValues.OrderDrive == 5 ? activeValues.CheckQueue() : 0;
 
-					lastUri.ViewConnection(activeValues.OrderProcess(),
+					lastUri.RelativeCurveTo(activeValues.OrderProcess(),
 								0,
 								activeValues.OrderProcess(),
 								activeValues.OrderProcess(),
@@ -812,7 +812,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			{
 				while (activeValues.OrderDrive >= 8)
 				{
-					lastUri.ViewConnection(activeValues.OrderProcess(),
+					lastUri.RelativeCurveTo(activeValues.OrderProcess(),
 						   0,
 						   activeValues.OrderProcess(),
 						   activeValues.OrderProcess(),
@@ -822,7 +822,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 					var y = activeValues.OrderDrive == 5 ? activeValues.CheckQueue() : 0;
 
-					lastUri.ViewConnection(0,
+					lastUri.RelativeCurveTo(0,
 						   activeValues.OrderProcess(),
 						   activeValues.OrderProcess(),
 						   activeValues.OrderProcess(),
@@ -851,7 +851,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			var x = activeValues.OrderProcess();
 			var y = activeValues.OrderProcess();
 
-			lastUri.ViewConnection(x1, y1, x2, y2, x, y);
+			lastUri.RelativeCurveTo(x1, y1, x2, y2, x, y);
 
 			x1 = activeValues.OrderProcess();
 			y1 = activeValues.OrderProcess();
@@ -862,7 +862,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			x = activeValues.OrderProcess();
 			y = activeValues.OrderProcess();
 
-			lastUri.ViewConnection(x1, y1, x2, y2, x, y);
+			lastUri.RelativeCurveTo(x1, y1, x2, y2, x, y);
 
 			activeValues.RegisterXmlFile();
 		}
@@ -879,9 +879,9 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			double dx5 = activeValues.OrderProcess();
 
-			lastUri.ViewConnection(dx2, 0, dy2, dx3, dy3, 0);
+			lastUri.RelativeCurveTo(dx2, 0, dy2, dx3, dy3, 0);
 
-			lastUri.ViewConnection(dx4, 0, dy4, -dx3, dx5, 0);
+			lastUri.RelativeCurveTo(dx4, 0, dy4, -dx3, dx5, 0);
 
 			activeValues.RegisterXmlFile();
 		}
@@ -922,8 +922,8 @@ namespace Mivoza.Pdf.Render.Pcl
 				dy = d6;
 			}
 
-			lastUri.ViewConnection(dx1, dy1, dx2, dy2, dx3, dy3);
-			lastUri.ViewConnection(dx4, dy4, dx5, dy5, dx, dy);
+			lastUri.RelativeCurveTo(dx1, dy1, dx2, dy2, dx3, dy3);
+			lastUri.RelativeCurveTo(dx4, dy4, dx5, dy5, dx, dy);
 
 			activeValues.RegisterXmlFile();
 		}
@@ -945,9 +945,9 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			var dx6 = activeValues.OrderProcess();
 
-			lastUri.ViewConnection(dx1, dy1, dx2, dy2, dx3, 0);
+			lastUri.RelativeCurveTo(dx1, dy1, dx2, dy2, dx3, 0);
 
-			lastUri.ViewConnection(dx4, 0, dx5, dy5, dx6, -(dy1 + dy2 + dy5));
+			lastUri.RelativeCurveTo(dx4, 0, dx5, dy5, dx6, -(dy1 + dy2 + dy5));
 
 			activeValues.RegisterXmlFile();
 		}
@@ -969,7 +969,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				// Use subroutine reserved for flex character rendering
 				//
 				TranslateNested(activeLine, activeValues, lastUri, ref activeGenerator, nameCollection);
-				nameCollection.LoadSolution(validationResult, offsetY);
+				nameCollection.MoveTo(validationResult, offsetY);
 
 				// The stem count is reset because the base component's masks are sized from its
 				// own stems.

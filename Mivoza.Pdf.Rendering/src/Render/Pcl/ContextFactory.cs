@@ -88,9 +88,9 @@ namespace Mivoza.Pdf.Render.Pcl
 				// create scale matrix to scale glyph from 1 x 1 to 1 x height size
 				PdfMatrix scaleMatrix = new PdfMatrix(1.0 / hexFont.ProcessContext, 0, 0, 1.0 / hexFont.ProcessContext, 0, 0);
 
-				glyphPath.HideActivity(scaleMatrix);
+				glyphPath.Transform(scaleMatrix);
 
-				result.SplitPage.Add(glyphPath);
+				result.Paths.Add(glyphPath);
 			}
 
 			return result;
@@ -439,7 +439,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			argumentsStack.CheckQueue();
 			double xFromY = argumentsStack.CheckQueue();
 
-			glyphPath.CleanStub(xFromY, 0);
+			glyphPath.SetPendingOffset(xFromY, 0);
 
 			argumentsStack.RegisterXmlFile();
 		}
@@ -456,7 +456,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			double yFromX = argumentsStack.CheckQueue();
 			double x = argumentsStack.CheckQueue();
 
-			glyphPath.CleanStub(x, yFromX);
+			glyphPath.SetPendingOffset(x, yFromX);
 			argumentsStack.RegisterXmlFile();
 		}
 
@@ -479,7 +479,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 			else
 			{
-				glyphPath.NavigateTreeNode(x, yFromX);
+				glyphPath.RelativeMoveTo(x, yFromX);
 			}
 			
 			argumentsStack.RegisterXmlFile();
@@ -501,7 +501,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 			else
 			{
-				glyphPath.NavigateTreeNode(xFromY, 0);
+				glyphPath.RelativeMoveTo(xFromY, 0);
 			}
 
 			argumentsStack.RegisterXmlFile();
@@ -523,7 +523,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 			else
 			{
-				glyphPath.NavigateTreeNode(0, x);
+				glyphPath.RelativeMoveTo(0, x);
 			}
 
 			argumentsStack.RegisterXmlFile();
@@ -541,7 +541,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			double x3 = argumentsStack.CheckQueue();
 			double x2 = argumentsStack.CheckQueue();
 
-			glyphPath.PublishNode(x2, x3);
+			glyphPath.RelativeLineTo(x2, x3);
 			argumentsStack.RegisterXmlFile();
 		}
 
@@ -554,7 +554,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			double xInX = argumentsStack.CheckQueue();
 
-			glyphPath.PublishNode(xInX, 0);
+			glyphPath.RelativeLineTo(xInX, 0);
 			argumentsStack.RegisterXmlFile();
 		}
 
@@ -568,7 +568,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			// Unlike the sibling operators, this one leaves the argument stack uncleared, so
 			// remaining operands stay for the next operator.
 			double yInX = argumentsStack.CheckQueue();
-			glyphPath.PublishNode(0, yInX);
+			glyphPath.RelativeLineTo(0, yInX);
 		}
 
 		/// <summary>
@@ -587,7 +587,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			double x2InX1 = argumentsStack.CheckQueue();
 			double x1InX = argumentsStack.CheckQueue();
 
-			glyphPath.ViewConnection(x1InX, x2InX1, y1InX2, x3InX2, y2InX3, y3InX3);
+			glyphPath.RelativeCurveTo(x1InX, x2InX1, y1InX2, x3InX2, y2InX3, y3InX3);
 			argumentsStack.RegisterXmlFile();
 		}
 
@@ -614,13 +614,13 @@ namespace Mivoza.Pdf.Render.Pcl
 				double x2 = argumentsStack.OrderProcess();
 				double y2 = argumentsStack.OrderProcess();
 
-				glyphPath.ViewConnection(x, y, x1, y1, x2, y2);
+				glyphPath.RelativeCurveTo(x, y, x1, y1, x2, y2);
 			}
 
 			double x3 = argumentsStack.OrderProcess();
 			double y3 = argumentsStack.OrderProcess();
 
-			glyphPath.PublishNode(x3, y3);
+			glyphPath.RelativeLineTo(x3, y3);
 			argumentsStack.RegisterXmlFile();
 		}
 
@@ -640,7 +640,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 				double x = argumentsStack.OrderProcess();
 				double y = argumentsStack.OrderProcess();
-				glyphPath.PublishNode(x, y);
+				glyphPath.RelativeLineTo(x, y);
 			}
 
 			double x1 = argumentsStack.OrderProcess();
@@ -650,7 +650,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			double x3 = argumentsStack.OrderProcess();
 			double y3 = argumentsStack.OrderProcess();
 
-			glyphPath.ViewConnection(x1, y1, x2, y2, x3, y3);
+			glyphPath.RelativeCurveTo(x1, y1, x2, y2, x3, y3);
 			argumentsStack.RegisterXmlFile();
 		}
 
@@ -679,7 +679,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				double dy2 = argumentsStack.OrderProcess();
 				double dx3 = argumentsStack.OrderProcess();
 
-				glyphPath.ViewConnection(firstDeltY, dx1, dx2, dy2, 0, dx3);
+				glyphPath.RelativeCurveTo(firstDeltY, dx1, dx2, dy2, 0, dx3);
 
 				firstDeltY = 0;
 			}
@@ -708,7 +708,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				double dy2 = argumentsStack.OrderProcess();
 				double dy3 = argumentsStack.OrderProcess();
 
-				glyphPath.ViewConnection(dy1, firstdeltX, dx2, dy2, dy3, 0);
+				glyphPath.RelativeCurveTo(dy1, firstdeltX, dx2, dy2, dy3, 0);
 
 				firstdeltX = 0;
 			}
@@ -728,7 +728,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			double dy2 = argumentsStack.CheckQueue();
 			double dy1 = argumentsStack.CheckQueue();
 
-			glyphPath.ViewConnection(0, dy1, dy2, dx2, dx1, 0);
+			glyphPath.RelativeCurveTo(0, dy1, dy2, dx2, dx1, 0);
 			argumentsStack.RegisterXmlFile();
 		}
 
@@ -744,7 +744,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			double dy2 = argumentsStack.CheckQueue();
 			double dy3 = argumentsStack.CheckQueue();
 
-			glyphPath.ViewConnection(dy3, 0, dy2, dx2, 0, dx1);
+			glyphPath.RelativeCurveTo(dy3, 0, dy2, dx2, 0, dx1);
 			argumentsStack.RegisterXmlFile();
 		}
 
@@ -761,7 +761,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			double dy2 = argumentsStack.OrderProcess();
 			double dx3 = argumentsStack.OrderProcess();
 			double dy3 = argumentsStack.OrderProcess();
-			glyphPath.ViewConnection(dx1, dy1, dx2, dy2, dx3, dy3);
+			glyphPath.RelativeCurveTo(dx1, dy1, dx2, dy2, dx3, dy3);
 
 			dx1 = argumentsStack.OrderProcess();
 			dy1 = argumentsStack.OrderProcess();
@@ -769,7 +769,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			dy2 = argumentsStack.OrderProcess();
 			dx3 = argumentsStack.OrderProcess();
 			dy3 = argumentsStack.OrderProcess();
-			glyphPath.ViewConnection(dx1, dy1, dx2, dy2, dx3, dy3);
+			glyphPath.RelativeCurveTo(dx1, dy1, dx2, dy2, dx3, dy3);
 
 			argumentsStack.RegisterXmlFile();
 		}
@@ -790,8 +790,8 @@ namespace Mivoza.Pdf.Render.Pcl
 			double dy4 = argumentsStack.OrderProcess();
 			double dx5 = argumentsStack.OrderProcess();
 
-			glyphPath.ViewConnection(dx1, 0, dx2, dy2, dx3, 0);
-			glyphPath.ViewConnection(dx4, 0, dy4, 0, dx5, 0);
+			glyphPath.RelativeCurveTo(dx1, 0, dx2, dy2, dx3, 0);
+			glyphPath.RelativeCurveTo(dx4, 0, dy4, 0, dx5, 0);
 
 			argumentsStack.RegisterXmlFile();
 		}
@@ -834,8 +834,8 @@ namespace Mivoza.Pdf.Render.Pcl
 				dy = endValue;
 			}
 
-			glyphPath.ViewConnection(dx1, dy1, dx2, dy2, dx3, dy3);
-			glyphPath.ViewConnection(dx4, dy4, dx5, dy5, dx, dy);
+			glyphPath.RelativeCurveTo(dx1, dy1, dx2, dy2, dx3, dy3);
+			glyphPath.RelativeCurveTo(dx4, dy4, dx5, dy5, dx, dy);
 
 			argumentsStack.RegisterXmlFile();
 		}
@@ -857,8 +857,8 @@ namespace Mivoza.Pdf.Render.Pcl
 			double dx5 = argumentsStack.OrderProcess();
 			double dy5 = argumentsStack.OrderProcess();
 
-			glyphPath.ViewConnection(dx1, dy1, dx2, dy2, dx3, 0);
-			glyphPath.ViewConnection(dx4, 0, dy4, dx5, dy5, 0);
+			glyphPath.RelativeCurveTo(dx1, dy1, dx2, dy2, dx3, 0);
+			glyphPath.RelativeCurveTo(dx4, 0, dy4, dx5, dy5, 0);
 
 			argumentsStack.RegisterXmlFile();
 		}
@@ -870,7 +870,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="glyphPath">glyph path</param>
 		private void RemoveComponent(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
-			glyphPath.ToggleDrive();
+			glyphPath.ClosePath();
 		}
 
 		/// <summary>
@@ -880,7 +880,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="glyphPath">glyph path</param>
 		private void DisablePciture(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
-			glyphPath.ToggleDrive();
+			glyphPath.ClosePath();
 		}
 
 		/// <summary>
@@ -917,7 +917,7 @@ namespace Mivoza.Pdf.Render.Pcl
 					RegisterXmlFile(globalSubrBytes, 0, argumentsStack, transientStack, glyphPath, sbsw);
 					// The two positional values popped with the indices are applied between the
 					// global and the local stream.
-					glyphPath.LoadSolution(pos, bias);
+					glyphPath.MoveTo(pos, bias);
 
 					RegisterXmlFile(subrBytes, 0, argumentsStack, transientStack, glyphPath, sbsw);
 				}
@@ -1039,7 +1039,7 @@ namespace Mivoza.Pdf.Render.Pcl
 						double dx4 = alchemyColorTable[3].X;
 						double dy4 = alchemyColorTable[3].Y;
 
-						glyphPath.ViewConnection(dx2, dy2, dx3, dy3, dx4, dy4);
+						glyphPath.RelativeCurveTo(dx2, dy2, dx3, dy3, dx4, dy4);
 
 						dx2 = alchemyColorTable[4].X;
 						dy2 = alchemyColorTable[4].Y;
@@ -1049,7 +1049,7 @@ namespace Mivoza.Pdf.Render.Pcl
 						dx4 = alchemyColorTable[6].X;
 						dy4 = alchemyColorTable[6].Y;
 
-						glyphPath.ViewConnection(dx2, dy2, dx3, dy3, dx4, dy4);
+						glyphPath.RelativeCurveTo(dx2, dy2, dx3, dy3, dx4, dy4);
 					}
 
 					hpPatt = false;

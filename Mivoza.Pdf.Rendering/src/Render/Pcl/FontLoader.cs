@@ -126,9 +126,9 @@ namespace Mivoza.Pdf.Render.Pcl
             // and marks it non-embedded, so each substitute stream is parsed once.
             if (fontSubstitution != null && fontSubstitution.Mappings.ContainsKey(baseFont))
             {
-                if (fontSubstitution.PrintServer.ContainsKey(baseFont))
+                if (fontSubstitution.Fonts.ContainsKey(baseFont))
                 {
-                    font.HideActivity = fontSubstitution.PrintServer[baseFont].HideActivity;
+                    font.HideActivity = fontSubstitution.Fonts[baseFont].HideActivity;
                     font.ChangeDatabase = false;
                 }
                 else
@@ -136,22 +136,22 @@ namespace Mivoza.Pdf.Render.Pcl
                     bool rv = LoadEmbeddedFont(font, value, fontType, fontSubstitution.Mappings[baseFont], false, isCidFont);
                     // The whole font object is cached even when loading failed. Later hits then
                     // share its null program.
-                    fontSubstitution.PrintServer[baseFont] = font;
+                    fontSubstitution.Fonts[baseFont] = font;
                 }
                 return;
             }
 
             if (fontSubstitution != null && fontSubstitution.Mappings.ContainsKey("/Default"))
             {
-                if (fontSubstitution.PrintServer.ContainsKey("/Default"))
+                if (fontSubstitution.Fonts.ContainsKey("/Default"))
                 {
-                    font.HideActivity = fontSubstitution.PrintServer["/Default"].HideActivity;
+                    font.HideActivity = fontSubstitution.Fonts["/Default"].HideActivity;
                     font.ChangeDatabase = false;
                 }
                 else
                 {
                     bool rv = LoadEmbeddedFont(font, value, fontType, fontSubstitution.Mappings["/Default"], false, isCidFont);
-                    fontSubstitution.PrintServer["/Default"] = font;
+                    fontSubstitution.Fonts["/Default"] = font;
                 }
                 return;
             }

@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Render.Pcl
             Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.StrokePath);
 
             // The path bounds come back in path space, before any transformation.
-            activeValues.OrderProcess(ref activeGenerator_.LLX, ref activeGenerator_.LLY, ref activeGenerator_.URX, ref activeGenerator_.URY);
+            activeValues.GetBounds(ref activeGenerator_.LLX, ref activeGenerator_.LLY, ref activeGenerator_.URX, ref activeGenerator_.URY);
 
             // The box is grown by half the line width on each side while still in path space. For
             // example, a path spanning 0..10 with width 2 becomes -1..11.
@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.Render.Pcl
             activeGenerator_.BlendMode = lastUri.BlendMode;
             // The soft mask and blend mode are captured at append time. Later changes to the
             // graphics state do not reach this node.
-            activeGenerator_.SoftMask = lastUri.OrderIcon;
+            activeGenerator_.SoftMask = lastUri.SoftMask;
 
             // Appending means linking from the current tail and then advancing the tail. Every
             // builder below follows this two-step order.
@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
             Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.FillPath);
             // A fill is not padded by line width, unlike a stroke.
-            activeValues.OrderProcess(ref activeGenerator_.LLX, ref activeGenerator_.LLY, ref activeGenerator_.URX, ref activeGenerator_.URY);
+            activeValues.GetBounds(ref activeGenerator_.LLX, ref activeGenerator_.LLY, ref activeGenerator_.URX, ref activeGenerator_.URY);
             Mivoza.Pdf.Graphics.PdfPoint point = lastUri.CTM.TransformPoint(activeGenerator_.LLX, activeGenerator_.LLY);
             Mivoza.Pdf.Graphics.PdfPoint point2 = lastUri.CTM.TransformPoint(activeGenerator_.URX, activeGenerator_.URY);
             activeGenerator_.LLX = System.Math.Min(point.X, point2.X);
@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.Render.Pcl
             activeGenerator_.Alpha = lastUri.FillAlpha;
             activeGenerator_.Pattern = lastUri.FillPattern;
             activeGenerator_.BlendMode = lastUri.BlendMode;
-            activeGenerator_.SoftMask = lastUri.OrderIcon;
+            activeGenerator_.SoftMask = lastUri.SoftMask;
 
             // The flags are bit fields. 0x1 marks overprint and 0x2 marks the Winding fill mode,
             // while any other fill mode leaves 0x2 clear. Both set gives 3. Because the bits are
@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.Render.Pcl
             activeGenerator_.Color = lastUri.FillColor;
             activeGenerator_.Alpha = lastUri.FillAlpha;
             activeGenerator_.BlendMode = lastUri.BlendMode;
-            activeGenerator_.SoftMask = lastUri.OrderIcon;
+            activeGenerator_.SoftMask = lastUri.SoftMask;
 
             // This uses the same bit layout as fill nodes: 0x1 marks overprint and 0x2 marks
             // Winding.
@@ -271,7 +271,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 // With overprint, the low 8 bits of OpenToolbar go into bits 24..31. For example,
                 // a value of 1 with Winding and overprint gives 0x01000003.
-                uint num3 = (uint)lastUri.OpenToolbar & 0xff;
+                uint num3 = (uint)lastUri.TextRenderingModeChanged & 0xff;
                 activeGenerator_.Flags += num3 << 24;
             }
 
@@ -318,7 +318,7 @@ namespace Mivoza.Pdf.Render.Pcl
             activeGenerator_.StrokeCtx.Phase = 0;
 
             activeGenerator_.BlendMode = lastUri.BlendMode;
-            activeGenerator_.SoftMask = lastUri.OrderIcon;
+            activeGenerator_.SoftMask = lastUri.SoftMask;
 
             this.lastUri.Next = activeGenerator_;
             this.lastUri = activeGenerator_;
@@ -344,7 +344,7 @@ namespace Mivoza.Pdf.Render.Pcl
             activeGenerator_.RenderingMatrix = activeGenerator;
             activeGenerator_.Alpha = lastUri.FillAlpha;
             activeGenerator_.BlendMode = lastUri.BlendMode;
-            activeGenerator_.SoftMask = lastUri.OrderIcon;
+            activeGenerator_.SoftMask = lastUri.SoftMask;
 
             // Bit 0x4 is added to whatever Flags holds after construction; it is not cleared to 0
             // first.
@@ -383,7 +383,7 @@ namespace Mivoza.Pdf.Render.Pcl
             activeGenerator_.RenderingMatrix = new Mivoza.Pdf.Graphics.PdfMatrix(lastUri.CTM);
             activeGenerator_.Alpha = lastUri.FillAlpha;
             activeGenerator_.BlendMode = lastUri.BlendMode;
-            activeGenerator_.SoftMask = lastUri.OrderIcon;
+            activeGenerator_.SoftMask = lastUri.SoftMask;
 
             this.lastUri.Next = activeGenerator_;
             this.lastUri = activeGenerator_;
@@ -398,7 +398,7 @@ namespace Mivoza.Pdf.Render.Pcl
             activeGenerator_.RenderingMatrix = new Mivoza.Pdf.Graphics.PdfMatrix(lastUri.CTM);
             activeGenerator_.Alpha = lastUri.FillAlpha;
             activeGenerator_.BlendMode = lastUri.BlendMode;
-            activeGenerator_.SoftMask = lastUri.OrderIcon;
+            activeGenerator_.SoftMask = lastUri.SoftMask;
 
             this.lastUri.Next = activeGenerator_;
             this.lastUri = activeGenerator_;
@@ -417,7 +417,7 @@ namespace Mivoza.Pdf.Render.Pcl
             activeGenerator_.RenderingMatrix = new Mivoza.Pdf.Graphics.PdfMatrix(lastUri.CTM);
             activeGenerator_.Alpha = lastUri.FillAlpha;
             activeGenerator_.BlendMode = lastUri.BlendMode;
-            activeGenerator_.SoftMask = lastUri.OrderIcon;
+            activeGenerator_.SoftMask = lastUri.SoftMask;
 
             this.lastUri.Next = activeGenerator_;
             this.lastUri = activeGenerator_;
@@ -438,7 +438,7 @@ namespace Mivoza.Pdf.Render.Pcl
             activeGenerator_.Alpha = lastUri.FillAlpha;
             activeGenerator_.Pattern = lastUri.FillPattern;
             activeGenerator_.BlendMode = lastUri.BlendMode;
-            activeGenerator_.SoftMask = lastUri.OrderIcon;
+            activeGenerator_.SoftMask = lastUri.SoftMask;
 
             this.lastUri.Next = activeGenerator_;
             this.lastUri = activeGenerator_;
@@ -498,12 +498,12 @@ namespace Mivoza.Pdf.Render.Pcl
             // A BeginSoftMask node is appended only when a soft mask is set. NavigateTreeNode uses
             // the same test, so begin and end stay paired only if OrderIcon is unchanged between
             // the two calls.
-            if (lastUri.OrderIcon != null)
+            if (lastUri.SoftMask != null)
             {
                 Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.BeginSoftMask);
                 activeGenerator_.RenderingMatrix = new Mivoza.Pdf.Graphics.PdfMatrix();
                 // The item holds the soft mask first and then the bounds array.
-                activeGenerator_.DisplayItem = new object[2] { lastUri.OrderIcon, activeValues };
+                activeGenerator_.DisplayItem = new object[2] { lastUri.SoftMask, activeValues };
                 activeGenerator_.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(lastUri.CTM);
 
                 this.lastUri.Next = activeGenerator_;
@@ -514,11 +514,11 @@ namespace Mivoza.Pdf.Render.Pcl
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
         internal virtual void NavigateTreeNode(Mivoza.Pdf.Rendering.PdfRenderingGraphicsState activeValues)
         {
-            if (activeValues.OrderIcon != null)
+            if (activeValues.SoftMask != null)
             {
                 Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.EndSoftMask);
                 activeGenerator_.RenderingMatrix = new Mivoza.Pdf.Graphics.PdfMatrix();
-                activeGenerator_.DisplayItem = activeValues.OrderIcon;
+                activeGenerator_.DisplayItem = activeValues.SoftMask;
                 activeGenerator_.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(activeValues.CTM);
 
                 this.lastUri.Next = activeGenerator_;
@@ -538,9 +538,9 @@ namespace Mivoza.Pdf.Render.Pcl
 
             // A group is opened only for a soft mask or for a blend mode other than Normal or
             // Compatible. Otherwise nothing is appended.
-            if (lastUri.OrderIcon != null)
+            if (lastUri.SoftMask != null)
             {
-                activeGenerator_.SoftMask = lastUri.OrderIcon;
+                activeGenerator_.SoftMask = lastUri.SoftMask;
                 hasGroup = true;
             }
 
@@ -567,9 +567,9 @@ namespace Mivoza.Pdf.Render.Pcl
             activeGenerator_.RenderingMatrix = new Mivoza.Pdf.Graphics.PdfMatrix();
             activeGenerator_.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(activeValues.CTM);
 
-            if (activeValues.OrderIcon != null)
+            if (activeValues.SoftMask != null)
             {
-                activeGenerator_.SoftMask = activeValues.OrderIcon;
+                activeGenerator_.SoftMask = activeValues.SoftMask;
                 hasGroup = true;
             }
 
@@ -630,7 +630,7 @@ namespace Mivoza.Pdf.Render.Pcl
             activeGenerator_.RenderingMatrix = lastUri;
             activeGenerator_.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(activeValues.CTM);
             // The item holds three values, in this order, taken from the state.
-            activeGenerator_.DisplayItem = new object[3] { activeValues.FreeXmlFile.HideActivity.OrderProcess, activeValues.SavePartition, activeValues.DisableToolbar };
+            activeGenerator_.DisplayItem = new object[3] { activeValues.Font.HideActivity.OrderProcess, activeValues.GlyphDisplayContexts, activeValues.PreviousFontSizeMatrix };
             activeGenerator_.ColorSpace = activeValues.FillColorSpace;
             activeGenerator_.Color = activeValues.FillColor;
             activeGenerator_.Alpha = activeValues.FillAlpha;

@@ -557,7 +557,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			PdfRenderingGraphicsState newState = new PdfRenderingGraphicsState(currentState);
 			// newState starts as a copy of the caller's state. Only its CTM is replaced, with the
 			// form Matrix applied.
-			newState.UnregisterReference = true;
+			newState.ShadingFillAsPattern = true;
 			newState.CTM = CTMMatrix;
 
 			PdfCosArray bboxArray = formXObjectStream[PdfNames.BBox] as PdfCosArray;
@@ -578,7 +578,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 					// This condition must match the one before EndBlendLayer below. Both read
 					// currentState, not newState, so a begin and an end always come as a pair.
-					if (currentState.BlendMode != PdfBlendMode.Normal || currentState.OrderIcon != null)
+					if (currentState.BlendMode != PdfBlendMode.Normal || currentState.SoftMask != null)
 					{
 						MatrixHelper.NavigateClient(CTMMatrix, bbox);
 						this.BeginBlendLayer(bbox, newState);
@@ -591,7 +591,7 @@ namespace Mivoza.Pdf.Render.Pcl
 						// When the blend mode is not Normal or a soft mask is set, the bbox was
 						// already passed through NavigateClient for the blend layer above. This
 						// guard keeps it from being transformed a second time.
-						if (currentState.BlendMode == PdfBlendMode.Normal && currentState.OrderIcon == null)
+						if (currentState.BlendMode == PdfBlendMode.Normal && currentState.SoftMask == null)
 						{
 							MatrixHelper.NavigateClient(CTMMatrix, bbox);
 						}
@@ -632,7 +632,7 @@ namespace Mivoza.Pdf.Render.Pcl
 						this.EndTransparencyGroup();
 					}
 
-					if (currentState.BlendMode != PdfBlendMode.Normal || currentState.OrderIcon != null)
+					if (currentState.BlendMode != PdfBlendMode.Normal || currentState.SoftMask != null)
 					{
 						this.EndBlendLayer(currentState);
 					}
@@ -642,16 +642,16 @@ namespace Mivoza.Pdf.Render.Pcl
 
 		private void RenderSoftMask(PdfRenderingGraphicsState currentState)
 		{
-			if (currentState.OrderIcon != null)
+			if (currentState.SoftMask != null)
 			{
-				PdfCosArray bboxArray = currentState.OrderIcon.Mask.CosDictionary[PdfNames.BBox] as PdfCosArray;
+				PdfCosArray bboxArray = currentState.SoftMask.Mask.CosDictionary[PdfNames.BBox] as PdfCosArray;
 				double[] bbox = CosArrayConverter.SplitPage(bboxArray);
 
 				PdfMatrix ctmMatrix = new PdfMatrix(currentState.CTM);
 
-				if (currentState.OrderIcon.Mask.Matrix != null)
+				if (currentState.SoftMask.Mask.Matrix != null)
 				{
-					ctmMatrix.Multiply(currentState.OrderIcon.Mask.Matrix, false);
+					ctmMatrix.Multiply(currentState.SoftMask.Mask.Matrix, false);
 				}
 
 				// The mask bbox goes first through the mask's CTM (with its Matrix) and then
@@ -665,19 +665,19 @@ namespace Mivoza.Pdf.Render.Pcl
 				// own pixels are what form the mask, and leaving OrderIcon set would make
 				// RenderFormXObject open a blend layer for it again.
 				PdfRenderingGraphicsState renderingState = new PdfRenderingGraphicsState(currentState);
-				renderingState.OrderIcon = null;
+				renderingState.SoftMask = null;
 				renderingState.BlendMode = PdfBlendMode.Normal;
 				renderingState.FillAlpha = 1;
 				renderingState.StrokeAlpha = 1;
 
-				PdfGroupXObject transparencyGroup = currentState.OrderIcon.Mask.TransparencyGroup;
+				PdfGroupXObject transparencyGroup = currentState.SoftMask.Mask.TransparencyGroup;
 
 				// The mask's group is cleared while its form is drawn, so RenderFormXObject does
 				// not open a second transparency group for it. It is put back straight after, so
 				// the mask object is unchanged for later uses.
-				currentState.OrderIcon.Mask.TransparencyGroup = null;
-				this.RenderFormXObject(currentState.OrderIcon.Mask.CosDictionary as PdfCosStream, renderingState);
-				currentState.OrderIcon.Mask.TransparencyGroup = transparencyGroup;
+				currentState.SoftMask.Mask.TransparencyGroup = null;
+				this.RenderFormXObject(currentState.SoftMask.Mask.CosDictionary as PdfCosStream, renderingState);
+				currentState.SoftMask.Mask.TransparencyGroup = transparencyGroup;
 
 				this.m_PclRenderer.NavigateTreeNode(currentState);
 			}
@@ -693,16 +693,16 @@ namespace Mivoza.Pdf.Render.Pcl
 			GraphicPath path = new GraphicPath(item);
 
 			item = new GraphicPathItem { ItemCommand = 2, Points = new double[] { bbox[2], bbox[1] } };
-			path.ReplaceDatabase(item);
+			path.AppendItem(item);
 
 			item = new GraphicPathItem { ItemCommand = 2, Points = new double[] { bbox[2], bbox[3] } };
-			path.ReplaceDatabase(item);
+			path.AppendItem(item);
 
 			item = new GraphicPathItem { ItemCommand = 2, Points = new double[] { bbox[0], bbox[3] } };
-			path.ReplaceDatabase(item);
+			path.AppendItem(item);
 
 			item = new GraphicPathItem { ItemCommand = 6, Points = new double[0] };
-			path.ReplaceDatabase(item);
+			path.AppendItem(item);
 
 			return path;
 		}
@@ -807,7 +807,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			// Fonts of this kind draw each glyph from its own content stream rather than from a
 			// vector outline.
-			if (currentState.FreeXmlFile.HideActivity.OrderProcess.ExtractConfig == FontProgramFormat.activePath)
+			if (currentState.Font.HideActivity.OrderProcess.ExtractConfig == FontProgramFormat.activePath)
 			{
 				this.RenderGlyphProcedures(currentState);
 				this.m_PclRenderer.DisableAssistant(currentState, CTMMatrix);
@@ -818,32 +818,32 @@ namespace Mivoza.Pdf.Render.Pcl
 
 				GraphicPath allGlyphsPaths = new GraphicPath();
 
-				for (int i = 0; i < currentState.SavePartition.Count; i++)
+				for (int i = 0; i < currentState.GlyphDisplayContexts.Count; i++)
 				{
 					// Each glyph reuses the text matrix with its own X and Y position put in as
 					// the translation.
-					textRenderingMatrix = new PdfMatrix(currentState.DisableToolbar);
-					textRenderingMatrix.TX = currentState.SavePartition[i].X;
-					textRenderingMatrix.TY = currentState.SavePartition[i].Y;
+					textRenderingMatrix = new PdfMatrix(currentState.PreviousFontSizeMatrix);
+					textRenderingMatrix.TX = currentState.GlyphDisplayContexts[i].X;
+					textRenderingMatrix.TY = currentState.GlyphDisplayContexts[i].Y;
 
-					if (currentState.SavePartition[i].VectorGlyph != null)
+					if (currentState.GlyphDisplayContexts[i].VectorGlyph != null)
 					{
-						for (int j = 0; j < currentState.SavePartition[i].VectorGlyph.SplitPage.Count; j++)
+						for (int j = 0; j < currentState.GlyphDisplayContexts[i].VectorGlyph.Paths.Count; j++)
 						{
-							GraphicPath glyphPath = new GraphicPath(currentState.SavePartition[i].VectorGlyph.SplitPage[j]);
+							GraphicPath glyphPath = new GraphicPath(currentState.GlyphDisplayContexts[i].VectorGlyph.Paths[j]);
 
-							glyphPath.HideActivity(textRenderingMatrix);
-							glyphPath.HidePage(textRenderingMatrix.TX, textRenderingMatrix.TY);
-							glyphPath.ToggleDrive();
+							glyphPath.Transform(textRenderingMatrix);
+							glyphPath.PrependMoveTo(textRenderingMatrix.TX, textRenderingMatrix.TY);
+							glyphPath.ClosePath();
 
-							allGlyphsPaths.InsertActivity(glyphPath);
+							allGlyphsPaths.AppendPath(glyphPath);
 						}
 					}
 				}
 
 				// All glyph outlines are collected into one path, so a rendering mode fills,
 				// strokes or clips the whole run in one call.
-				allGlyphsPaths.SelectConfig();
+				allGlyphsPaths.RemoveFirstItem();
 
 				switch (currentState.TextRenderingMode)
 				{
@@ -890,7 +890,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			PdfMatrix textRenderingMatrix = null;
 			PdfMatrix lastCTM = null;
-			PaneAttribute font = currentState.FreeXmlFile.HideActivity.OrderProcess as PaneAttribute;
+			PaneAttribute font = currentState.Font.HideActivity.OrderProcess as PaneAttribute;
 			PdfContentStreamContainer container = new PdfContentStreamContainer(currentState.FontDictionary as PdfCosDictionaryContainer);
 
 			// A font dictionary without Resources is given the page's Resources. This change stays
@@ -900,11 +900,11 @@ namespace Mivoza.Pdf.Render.Pcl
 				currentState.FontDictionary[PdfNames.Resources] = this.m_CurrentPage.CosDictionary[PdfNames.Resources];
 			}
 
-			for (int i = 0; i < currentState.SavePartition.Count; i++)
+			for (int i = 0; i < currentState.GlyphDisplayContexts.Count; i++)
 			{
-				textRenderingMatrix = new PdfMatrix(currentState.DisableToolbar);
-				textRenderingMatrix.TX = currentState.SavePartition[i].X;
-				textRenderingMatrix.TY = currentState.SavePartition[i].Y;
+				textRenderingMatrix = new PdfMatrix(currentState.PreviousFontSizeMatrix);
+				textRenderingMatrix.TX = currentState.GlyphDisplayContexts[i].X;
+				textRenderingMatrix.TY = currentState.GlyphDisplayContexts[i].Y;
 				PdfMatrix glyphMatrix = new PdfMatrix(textRenderingMatrix);
 				glyphMatrix.Multiply(CTMMatrix, true);
 
@@ -919,7 +919,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				// The font's glyph matrix is applied after the snapped translation.
 				glyphMatrix.Multiply(font.ToggleMethod);
 
-				PdfStream glyphStream = font.ClearMenuItem(currentState.SavePartition[i].GlyphIndex);
+				PdfStream glyphStream = font.ClearMenuItem(currentState.GlyphDisplayContexts[i].GlyphIndex);
 
 				if (glyphStream != null)
 				{
@@ -949,7 +949,7 @@ namespace Mivoza.Pdf.Render.Pcl
 					// UnregisterEventHandlers and before the next glyph is processed.
 					this.m_PreRenderingCTMReverse = lastCTM;
 
-					this.m_PclRenderer.ChangeDatabase(currentState.SavePartition[i]);
+					this.m_PclRenderer.ChangeDatabase(currentState.GlyphDisplayContexts[i]);
 				}
 			}
 		}

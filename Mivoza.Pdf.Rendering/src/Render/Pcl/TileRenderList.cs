@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			base.OrderDrive(path, state, matrix);
 			// The renderer receives lastUri as it stood before this step, together with the
 			// settings given at construction.
-			renderer.OrderProcess(this.lastUri, this.settings);
+			renderer.RenderNodes(this.lastUri, this.settings);
 			// lastUri moves only after the renderer call, so the next step starts from the value
 			// activeValues holds now.
 			this.lastUri = this.activeValues;
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		internal override void ChangeToolbar(Mivoza.Pdf.Rendering.Core.GraphicPath path, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix, Mivoza.Pdf.Graphics.PdfFillMode fillMode, bool flag)
 		{
 			base.ChangeToolbar(path, state, matrix, fillMode, flag);
-			this.renderer.OrderProcess(this.lastUri, this.settings);
+			this.renderer.RenderNodes(this.lastUri, this.settings);
 			this.lastUri = this.activeValues;
 		}
 
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		internal override void InsertClient(Mivoza.Pdf.Rendering.Core.GraphicPath path, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix, Mivoza.Pdf.Graphics.PdfFillMode fillMode, bool flag)
 		{
 			base.InsertClient(path, state, matrix, fillMode, flag);
-			this.renderer.OrderProcess(this.lastUri, this.settings);
+			this.renderer.RenderNodes(this.lastUri, this.settings);
 			this.lastUri = this.activeValues;
 		}
 
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		internal override void CheckQueue(Mivoza.Pdf.Rendering.Core.GraphicPath path, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix)
 		{
 			base.CheckQueue(path, state, matrix);
-			renderer.OrderProcess(this.lastUri, this.settings);
+			renderer.RenderNodes(this.lastUri, this.settings);
 			this.lastUri = this.activeValues;
 		}
 
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		internal override void OrderProcess()
 		{
 			base.OrderProcess();
-			this.renderer.OrderProcess(this.lastUri, this.settings);
+			this.renderer.RenderNodes(this.lastUri, this.settings);
 			this.lastUri = this.activeValues;
 		}
 
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		internal override void RegisterXmlFile(Mivoza.Pdf.Rendering.Core.GraphicShading shading, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix, bool flag)
 		{
 			base.RegisterXmlFile(shading, state, matrix, flag);
-			this.renderer.OrderProcess(this.lastUri, this.settings);
+			this.renderer.RenderNodes(this.lastUri, this.settings);
 			this.lastUri = this.activeValues;
 		}
 
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		internal override void InsertActivity(Mivoza.Pdf.Rendering.Core.GraphicImage image, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix)
 		{
 			base.InsertActivity(image, state, matrix);
-			renderer.OrderProcess(this.lastUri, this.settings);
+			renderer.RenderNodes(this.lastUri, this.settings);
 			this.lastUri = this.activeValues;
 		}
 
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		internal override void ReplaceDatabase(Mivoza.Pdf.Rendering.Core.GraphicImage image, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix)
 		{
 			base.ReplaceDatabase(image, state, matrix);
-			renderer.OrderProcess(this.lastUri, this.settings);
+			renderer.RenderNodes(this.lastUri, this.settings);
 			this.lastUri = this.activeValues;
 		}
 
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		internal override void SelectConfig(Mivoza.Pdf.Rendering.Core.GraphicImage image, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix)
 		{
 			base.SelectConfig(image, state, matrix);
-			renderer.OrderProcess(this.lastUri, this.settings);
+			renderer.RenderNodes(this.lastUri, this.settings);
 			this.lastUri = this.activeValues;
 		}
 
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		internal override void HidePage(Mivoza.Pdf.Rendering.Core.GraphicImage image, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix)
 		{
 			base.HidePage(image, state, matrix);
-			renderer.OrderProcess(this.lastUri, this.settings);
+			renderer.RenderNodes(this.lastUri, this.settings);
 			this.lastUri = this.activeValues;
 		}
 
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		internal override void ToggleDrive(Mivoza.Pdf.Rendering.Core.GraphicPattern pattern, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix)
 		{
 			base.ToggleDrive(pattern, state, matrix);
-			renderer.OrderProcess(this.lastUri, this.settings);
+			renderer.RenderNodes(this.lastUri, this.settings);
 			this.lastUri = this.activeValues;
 		}
 
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		internal override void OpenDialog(Mivoza.Pdf.Rendering.Core.GraphicPattern pattern)
 		{
 			base.OpenDialog(pattern);
-			renderer.OrderProcess(this.lastUri, this.settings);
+			renderer.RenderNodes(this.lastUri, this.settings);
 			this.lastUri = this.activeValues;
 		}
 
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		internal override void CleanStub(Mivoza.Pdf.Rendering.Core.GraphicPath path, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix, bool flag)
 		{
 			base.CleanStub(path, state, matrix, flag);
-			this.renderer.OrderProcess(this.lastUri, this.settings);
+			this.renderer.RenderNodes(this.lastUri, this.settings);
 			this.lastUri = this.activeValues;
 		}
 
@@ -146,10 +146,10 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			// Without an OrderIcon nothing is recorded, the renderer is not called and lastUri
 			// stays unchanged.
-			if (state.OrderIcon != null)
+			if (state.SoftMask != null)
 			{
 				base.LoadSolution(values, state);
-				this.renderer.OrderProcess(this.lastUri, this.settings);
+				this.renderer.RenderNodes(this.lastUri, this.settings);
 				this.lastUri = this.activeValues;
 			}
 		}
@@ -158,10 +158,10 @@ namespace Mivoza.Pdf.Render.Pcl
 		internal override void NavigateTreeNode(PdfRenderingGraphicsState state)
 
 		{
-			if (state.OrderIcon != null)
+			if (state.SoftMask != null)
 			{
 				base.NavigateTreeNode(state);
-				renderer.OrderProcess(this.lastUri, this.settings);
+				renderer.RenderNodes(this.lastUri, this.settings);
 				this.lastUri = this.activeValues;
 			}
 		}
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			// reference keeps the same value from reaching the renderer twice.
 			if (!ReferenceEquals(this.lastUri, this.activeValues))
 			{
-				renderer.OrderProcess(this.lastUri, this.settings);
+				renderer.RenderNodes(this.lastUri, this.settings);
 				this.lastUri = this.activeValues;
 			}
 		}
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			if (!ReferenceEquals(this.lastUri, this.activeValues))
 			{
-				this.renderer.OrderProcess(this.lastUri, this.settings);
+				this.renderer.RenderNodes(this.lastUri, this.settings);
 				lastUri = this.activeValues;
 			}
 		}
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		internal override void HideOptions(double[] values, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix, Mivoza.Pdf.Graphics.PdfTransparencyGroup group)
 		{
             base.HideOptions(values, state, matrix, group);
-			this.renderer.OrderProcess(this.lastUri, this.settings);
+			this.renderer.RenderNodes(this.lastUri, this.settings);
 			this.lastUri = this.activeValues;
 		}
 
@@ -204,14 +204,14 @@ namespace Mivoza.Pdf.Render.Pcl
 		internal override void ViewConnection()
 		{
 			base.ViewConnection();
-			renderer.OrderProcess(lastUri, settings);
+			renderer.RenderNodes(lastUri, settings);
 			lastUri = this.activeValues;
 		}
 
 		internal override void DisableAssistant(PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix)
 		{
             base.DisableAssistant(state, matrix);
-			renderer.OrderProcess(this.lastUri, this.settings);
+			renderer.RenderNodes(this.lastUri, this.settings);
 			this.lastUri = this.activeValues;
 		}
 
@@ -221,7 +221,7 @@ namespace Mivoza.Pdf.Render.Pcl
             // The base result is kept, the renderer is given the step, and only then is the result
             // returned.
             var result = base.HideActivity(stream, state, matrix, otherMatrix);
-			this.renderer.OrderProcess(this.lastUri, this.settings);
+			this.renderer.RenderNodes(this.lastUri, this.settings);
 			this.lastUri = this.activeValues;
 
 			return result;
@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		internal override void ChangeDatabase(Mivoza.Pdf.Rendering.Core.Fonts.GlyphDisplayContext context)
 		{
 			base.ChangeDatabase(context);
-			renderer.OrderProcess(lastUri, settings);
+			renderer.RenderNodes(lastUri, settings);
 			lastUri = this.activeValues;
 		}
 

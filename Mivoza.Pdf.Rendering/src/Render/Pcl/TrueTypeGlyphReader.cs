@@ -71,9 +71,9 @@ namespace Mivoza.Pdf.Render.Pcl
 
                             // Scaling runs after the outlines are built, so composite offsets,
                             // which are in font units, are applied before the scale.
-                            for (int i = 0; i < glyphDefinition.SplitPage.Count; ++i)
+                            for (int i = 0; i < glyphDefinition.Paths.Count; ++i)
                             {
-                                glyphDefinition.SplitPage[i].HideActivity(transformMatrix);
+                                glyphDefinition.Paths[i].Transform(transformMatrix);
                             }
                         }
                     }
@@ -250,7 +250,7 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 GraphicPath outline = this.ChangeToolbar(contourEnd, points, flags);
 
-                defiition.SplitPage.Add(outline);
+                defiition.Paths.Add(outline);
             }
             catch
             {
@@ -421,7 +421,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     startPosition--;
                 }
 
-                shapes.LoadSolution(currentX, currentY);
+                shapes.MoveTo(currentX, currentY);
                 while (startPosition < endPosition)
                 {
                     startPosition++;
@@ -429,7 +429,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
                     if (type == 1) // line on-curve
                     {
-                        shapes.RegisterBookmark(activities[startPosition].X, activities[startPosition].Y);
+                        shapes.LineTo(activities[startPosition].X, activities[startPosition].Y);
                     }
                     else if (type == 0) // quadratic bezier curve
                     {
@@ -447,7 +447,7 @@ namespace Mivoza.Pdf.Render.Pcl
                             double y = activities[startPosition].Y;
                             if (type == 1) // on-curve
                             {
-                                shapes.DisableAssistant(lastX, lastY, x, y);
+                                shapes.QuadraticCurveTo(lastX, lastY, x, y);
                                 bezierFound = true;
                                 break;
                             }
@@ -456,7 +456,7 @@ namespace Mivoza.Pdf.Render.Pcl
                                 double interpX, interpY;
                                 interpX = (lastX + x) / 2;
                                 interpY = (lastY + y) / 2;
-                                shapes.DisableAssistant(lastX, lastY, interpX, interpY);
+                                shapes.QuadraticCurveTo(lastX, lastY, interpX, interpY);
                                 lastX = x;
                                 lastY = y;
                             }
@@ -474,7 +474,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
                         // The contour ended on an off-curve point, so the curve closes back to the
                         // start point. The straight closing line is then skipped.
-                        shapes.DisableAssistant(lastX, lastY, currentX, currentY);
+                        shapes.QuadraticCurveTo(lastX, lastY, currentX, currentY);
                         deviceTypesEqual = false;
                         break;
                     }
@@ -499,11 +499,11 @@ namespace Mivoza.Pdf.Render.Pcl
                         {
                             double nextOnPointX = activities[startPosition].X;
                             double nextOnPointY = activities[startPosition].Y;
-                            shapes.HideOptions(lastOffPointX, lastOffPointY, offoffPointX, offoffPointY, nextOnPointX, nextOnPointY);
+                            shapes.CurveTo(lastOffPointX, lastOffPointY, offoffPointX, offoffPointY, nextOnPointX, nextOnPointY);
                         }
                         else
                         {
-                            shapes.HideOptions(lastOffPointX, lastOffPointY, offoffPointX, offoffPointY, currentX, currentY);
+                            shapes.CurveTo(lastOffPointX, lastOffPointY, offoffPointX, offoffPointY, currentX, currentY);
                             deviceTypesEqual = false;
                             break;
                         }
@@ -514,7 +514,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 // already closed it.
                 if (deviceTypesEqual)
                 {
-                    shapes.RegisterBookmark(currentX, currentY);
+                    shapes.LineTo(currentX, currentY);
                 }
 
                 // The next contour starts just after this contour's end index, whatever changes
@@ -522,8 +522,8 @@ namespace Mivoza.Pdf.Render.Pcl
                 startPosition = command[i] + 1;
             }
 
-            shapes.ToggleDrive();
-            shapes.SelectConfig();
+            shapes.ClosePath();
+            shapes.RemoveFirstItem();
 
             return shapes;
         }

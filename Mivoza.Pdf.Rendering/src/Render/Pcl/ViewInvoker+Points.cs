@@ -21,21 +21,21 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             PdfRenderingGraphicsState penContext = graphicsState.Peek() as PdfRenderingGraphicsState;
             // With no font set by Tf, nothing can be decoded, so the operator is dropped.
-            if (penContext.FreeXmlFile == null)
+            if (penContext.Font == null)
             {
                 return;
             }
 
             // Each show operation starts a new glyph list. EnableMethod checks for an empty list
             // to know it is placing the first glyph of this run.
-            penContext.SavePartition = new List<GlyphDisplayContext>();
+            penContext.GlyphDisplayContexts = new List<GlyphDisplayContext>();
             // When ViewLine is false, the origin is shifted left by half the font size and down by
             // 0.88 of it before any glyph is placed. For example, font size 10 gives (-5, -8.8).
-            if (!penContext.FreeXmlFile.ViewLine)
+            if (!penContext.Font.ViewLine)
             {
                 double canAscent = 0.5 * penContext.FontSize;
                 double canDescent = 0.88 * penContext.FontSize;
-                penContext.SelectProcess.Translate(-canAscent, -canDescent);
+                penContext.CurrentFontSizeMatrix.Translate(-canAscent, -canDescent);
             }
 
             // Array items that are neither strings nor numbers are skipped without error.
@@ -81,8 +81,8 @@ namespace Mivoza.Pdf.Render.Pcl
             int glyphIndex = -1;
             while (offset < bytes.Length)
             {
-                charCode = activeValues.FreeXmlFile.EnableEmulator.CleanStub(bytes, offset, out bytesDecoded);
-                glyphIndex = activeValues.FreeXmlFile.EnableEmulator.LoadSolution(charCode);
+                charCode = activeValues.Font.EnableEmulator.CleanStub(bytes, offset, out bytesDecoded);
+                glyphIndex = activeValues.Font.EnableEmulator.LoadSolution(charCode);
                 // Codes that map to a negative glyph index are not drawn. Word spacing below still
                 // applies to them.
                 if (glyphIndex >= 0)
@@ -108,13 +108,13 @@ namespace Mivoza.Pdf.Render.Pcl
         private void GenerateToolbar(PdfRenderingGraphicsState activeValues, double lastUri)
         {
 
-            if (activeValues.FreeXmlFile.ViewLine)
+            if (activeValues.Font.ViewLine)
             {
-                activeValues.SelectProcess.Translate(lastUri * activeValues.HorizontalScaling, 0);
+                activeValues.CurrentFontSizeMatrix.Translate(lastUri * activeValues.HorizontalScaling, 0);
                 return;
             }
 
-            activeValues.SelectProcess.Translate(0, -lastUri);
+            activeValues.CurrentFontSizeMatrix.Translate(0, -lastUri);
         }
 
         /// <summary>
@@ -132,20 +132,20 @@ namespace Mivoza.Pdf.Render.Pcl
                                                         0,
                                                         activeValues.TextRise);
 
-            int glyphIndex = activeValues.FreeXmlFile.RemoveComponent(lastUri);
+            int glyphIndex = activeValues.Font.RemoveComponent(lastUri);
 
             // The copy keeps SelectProcess unchanged by the multiply, so the pen advances from its
             // own position.
-            PdfMatrix curTrm = new PdfMatrix(activeValues.SelectProcess);
+            PdfMatrix curTrm = new PdfMatrix(activeValues.CurrentFontSizeMatrix);
             curTrm.Multiply(trm);
 
             // Only the first glyph of a run records the matrix. Its translation is cleared so that
             // only scale, rotation and skew are kept for the whole run.
-            if (activeValues.SavePartition.Count == 0)
+            if (activeValues.GlyphDisplayContexts.Count == 0)
             {
-                activeValues.DisableToolbar = new PdfMatrix(curTrm);
-                activeValues.DisableToolbar.TX = 0;
-                activeValues.DisableToolbar.TY = 0;
+                activeValues.PreviousFontSizeMatrix = new PdfMatrix(curTrm);
+                activeValues.PreviousFontSizeMatrix.TX = 0;
+                activeValues.PreviousFontSizeMatrix.TY = 0;
             }
 
             GlyphDisplayContext contextInformation = new GlyphDisplayContext();
@@ -153,40 +153,40 @@ namespace Mivoza.Pdf.Render.Pcl
             contextInformation.X = curTrm.TX;
             contextInformation.Y = curTrm.TY;
 
-            activeValues.SavePartition.Add(contextInformation);
+            activeValues.GlyphDisplayContexts.Add(contextInformation);
 
-            if (activeValues.FreeXmlFile.HideActivity.OrderProcess.ExtractConfig != FontProgramFormat.activePath)
+            if (activeValues.Font.HideActivity.OrderProcess.ExtractConfig != FontProgramFormat.activePath)
             {
                 // A space in WinAnsiEncoding that maps to glyph 0 gets no vector outline. Its
                 // position is still recorded.
                 bool inf = lastUri == 0x20 &&
                            glyphIndex == 0 &&
-                           activeValues.FreeXmlFile.EnableEmulator.InsertClient == "/WinAnsiEncoding";
+                           activeValues.Font.EnableEmulator.InsertClient == "/WinAnsiEncoding";
 
                 if (!inf)
                 {
-                    GlyphDefinition gd = activeValues.FreeXmlFile.HideActivity.OrderProcess.SplitActivity(glyphIndex, activeValues.FreeXmlFile);
+                    GlyphDefinition gd = activeValues.Font.HideActivity.OrderProcess.SplitActivity(glyphIndex, activeValues.Font);
                     contextInformation.VectorGlyph = gd;
                 }
             }
 
             // ViewDialog fills lockPosition with this code's metrics. Index 2 holds the width in
             // thousandths of text space.
-            activeValues.FreeXmlFile.ViewDialog(lastUri, lockPosition);
+            activeValues.Font.ViewDialog(lastUri, lockPosition);
 
             double dx = lockPosition[2] * 0.001; // character width times 1000.
-            if (activeValues.FreeXmlFile.ViewLine)
+            if (activeValues.Font.ViewLine)
             {
                 // For example, width 500, font size 10, Tc 1 and Tz 100% give (0.5*10+1)*1 = 6.
                 double horWidth = (dx * activeValues.FontSize + activeValues.CharacterSpacing) * activeValues.HorizontalScaling;
-                activeValues.SelectProcess.Translate(horWidth, 0);
+                activeValues.CurrentFontSizeMatrix.Translate(horWidth, 0);
                 return;
             }
 
             // In vertical mode, character spacing is subtracted from the advance and the pen moves
             // down.
             double verWidth = (dx * activeValues.FontSize - activeValues.CharacterSpacing);
-            activeValues.SelectProcess.Translate(0, -verWidth);
+            activeValues.CurrentFontSizeMatrix.Translate(0, -verWidth);
         }
     }
 }

@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             // End parsing pops clips only above this depth.
             previousUrl = activeValues.ClipDepth;
-            lockCount = activeValues.OpenToolbar;
+            lockCount = activeValues.TextRenderingModeChanged;
             variableCount = PdfRenderingErrorHandling.IgnorePageContentErrors;
         }
 
@@ -382,19 +382,19 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 // A MoveTo that directly follows another MoveTo replaces its point, so no empty
                 // subpaths build up.
-                if (messagePosition.CheckQueue.ItemCommand == GraphicPathItemCommand.MoveTo)
+                if (messagePosition.End.ItemCommand == GraphicPathItemCommand.MoveTo)
                 {
-                    messagePosition.CheckQueue.Points = new double[2] { doubleOperands[1], doubleOperands[2] };
+                    messagePosition.End.Points = new double[2] { doubleOperands[1], doubleOperands[2] };
                     return;
                 }
 
                 GraphicPathItem movetoItem = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.MoveTo, Points = new double[2] { doubleOperands[1], doubleOperands[2] } };
-                messagePosition.ReplaceDatabase(movetoItem);
+                messagePosition.AppendItem(movetoItem);
             }
             else if (op == PdfContentStreamOperatorType.l)
             {
                 GraphicPathItem lineItem = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.Line, Points = new double[2] { doubleOperands[1], doubleOperands[2] } };
-                messagePosition.ReplaceDatabase(lineItem);
+                messagePosition.AppendItem(lineItem);
             }
             else if (op == PdfContentStreamOperatorType.re)
             {
@@ -406,54 +406,54 @@ namespace Mivoza.Pdf.Render.Pcl
                 GraphicPathItem item = null;
 
                 // As with m, the leading MoveTo is reused when it is still the last item.
-                if (messagePosition.CheckQueue.ItemCommand == GraphicPathItemCommand.MoveTo)
+                if (messagePosition.End.ItemCommand == GraphicPathItemCommand.MoveTo)
                 {
-                    messagePosition.CheckQueue.Points = new double[2] { x, y };
+                    messagePosition.End.Points = new double[2] { x, y };
                 }
                 else
                 {
                     item = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.MoveTo, Points = new double[2] { x, y } };
-                    messagePosition.ReplaceDatabase(item);
+                    messagePosition.AppendItem(item);
                 }
 
                 item = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.Line, Points = new double[2] { x + width, y } };
-                messagePosition.ReplaceDatabase(item);
+                messagePosition.AppendItem(item);
 
                 item = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.Line, Points = new double[2] { x + width, y + height } };
-                messagePosition.ReplaceDatabase(item);
+                messagePosition.AppendItem(item);
 
                 item = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.Line, Points = new double[2] { x, y + height } };
-                messagePosition.ReplaceDatabase(item);
+                messagePosition.AppendItem(item);
 
                 // The rectangle is closed, and a MoveTo back to the corner follows, so that later
                 // segments start a new subpath from (x, y).
                 item = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.ClosePath, Points = new double[0] };
-                messagePosition.ReplaceDatabase(item);
+                messagePosition.AppendItem(item);
 
                 item = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.MoveTo, Points = new double[2] { x, y } };
-                messagePosition.ReplaceDatabase(item);
+                messagePosition.AppendItem(item);
             }
             else if (op == PdfContentStreamOperatorType.c)
             {
                 GraphicPathItem curveItem = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.BezierCurve, Points = new double[6] { doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4], doubleOperands[5], doubleOperands[6] } };
-                messagePosition.ReplaceDatabase(curveItem);
+                messagePosition.AppendItem(curveItem);
             }
             else if (op == PdfContentStreamOperatorType.v)
             {
                 // v and y use different item kinds because each omits a different control point.
                 // The renderer must supply the missing one.
                 GraphicPathItem curveItem = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.BezierCurve2, Points = new double[4] { doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4] } };
-                messagePosition.ReplaceDatabase(curveItem);
+                messagePosition.AppendItem(curveItem);
             }
             else if (op == PdfContentStreamOperatorType.y)
             {
                 GraphicPathItem curveItem = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.BezierCurve3, Points = new double[4] { doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4] } };
-                messagePosition.ReplaceDatabase(curveItem);
+                messagePosition.AppendItem(curveItem);
             }
             else if (op == PdfContentStreamOperatorType.h)
             {
                 GraphicPathItem curveItem = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.ClosePath, Points = new double[0] };
-                messagePosition.ReplaceDatabase(curveItem);
+                messagePosition.AppendItem(curveItem);
             }
             else if (op == PdfContentStreamOperatorType.n)
             {
@@ -494,7 +494,7 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 // s closes the subpath before stroking.
                 GraphicPathItem item = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.ClosePath, Points = new double[0] };
-                messagePosition.ReplaceDatabase(item);
+                messagePosition.AppendItem(item);
                 colorInitialized(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState));
                 ChangeIcon();
             }
@@ -513,7 +513,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 // b and b* close the path, fill it, and then stroke the same path, so the stroke
                 // is drawn over the fill.
                 GraphicPathItem item = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.ClosePath, Points = new double[0] };
-                messagePosition.ReplaceDatabase(item);
+                messagePosition.AppendItem(item);
 
                 uriCount(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Winding, false);
                 colorInitialized(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState));
@@ -522,7 +522,7 @@ namespace Mivoza.Pdf.Render.Pcl
             else if (op == PdfContentStreamOperatorType.bStar)
             {
                 GraphicPathItem item = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.ClosePath, Points = new double[0] };
-                messagePosition.ReplaceDatabase(item);
+                messagePosition.AppendItem(item);
 
                 uriCount(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Alternate, false);
                 colorInitialized(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState));
@@ -649,10 +649,10 @@ namespace Mivoza.Pdf.Render.Pcl
                 // same instance until Td, TD or T* rebuilds Tm.
                 PdfRenderingGraphicsState activity = (graphicsState.Peek() as PdfRenderingGraphicsState);
                 UncheckToolbox++;
-                activity.OpenToolbar = UncheckToolbox;
+                activity.TextRenderingModeChanged = UncheckToolbox;
                 activity.Tm = new PdfMatrix();
                 activity.Tlm = activity.Tm;
-                activity.SelectProcess = new PdfMatrix();
+                activity.CurrentFontSizeMatrix = new PdfMatrix();
             }
             else if (op == PdfContentStreamOperatorType.Tm)
             {
@@ -661,7 +661,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 activity.Tm = m;
                 activity.Tlm = m;
                 // SelectProcess is a copy, so advancing the pen leaves Tm and Tlm unchanged.
-                activity.SelectProcess = new PdfMatrix(m);
+                activity.CurrentFontSizeMatrix = new PdfMatrix(m);
             }
             else if (op == PdfContentStreamOperatorType.Tr)
             {
@@ -700,7 +700,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 // The line matrix moves, and then Tm and the pen restart from the new line start.
                 activity.Tlm.Translate(doubleOperands[1], doubleOperands[2]);
                 activity.Tm = new PdfMatrix(activity.Tlm);
-                activity.SelectProcess = new PdfMatrix(activity.Tlm);
+                activity.CurrentFontSizeMatrix = new PdfMatrix(activity.Tlm);
             }
             else if (op == PdfContentStreamOperatorType.TD)
             {
@@ -709,14 +709,14 @@ namespace Mivoza.Pdf.Render.Pcl
                 activity.TextLeading = -doubleOperands[2];
                 activity.Tlm.Translate(doubleOperands[1], doubleOperands[2]);
                 activity.Tm = new PdfMatrix(activity.Tlm);
-                activity.SelectProcess = new PdfMatrix(activity.Tlm);
+                activity.CurrentFontSizeMatrix = new PdfMatrix(activity.Tlm);
             }
             else if (op == PdfContentStreamOperatorType.TStar)
             {
                 PdfRenderingGraphicsState activity = (graphicsState.Peek() as PdfRenderingGraphicsState);
                 activity.Tlm.Translate(0, -activity.TextLeading);
                 activity.Tm = new PdfMatrix(activity.Tlm);
-                activity.SelectProcess = new PdfMatrix(activity.Tlm);
+                activity.CurrentFontSizeMatrix = new PdfMatrix(activity.Tlm);
             }
             else if (op == PdfContentStreamOperatorType.Tf)
             {
@@ -725,7 +725,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 PdfCosName fontName = objectOperands[0] as PdfCosName;
                 double fontSize = doubleOperands[1];
                 PdfRenderingGraphicsState activities = (graphicsState.Peek() as PdfRenderingGraphicsState);
-                activities.FreeXmlFile = ChangeBitmap(activities, fontName);
+                activities.Font = ChangeBitmap(activities, fontName);
                 activities.FontSize = fontSize;
             }
             else if (op == PdfContentStreamOperatorType.Tj || op == PdfContentStreamOperatorType.TJ)
@@ -738,7 +738,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 PdfRenderingGraphicsState activity = (graphicsState.Peek() as PdfRenderingGraphicsState);
                 activity.Tlm.Translate(0, -activity.TextLeading);
                 activity.Tm = new PdfMatrix(activity.Tlm);
-                activity.SelectProcess = new PdfMatrix(activity.Tlm);
+                activity.CurrentFontSizeMatrix = new PdfMatrix(activity.Tlm);
 
                 ConnectMethod(objectOperands[0]);
             }
@@ -751,7 +751,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 activity.CharacterSpacing = doubleOperands[2];
                 activity.Tlm.Translate(0, -activity.TextLeading);
                 activity.Tm = new PdfMatrix(activity.Tlm);
-                activity.SelectProcess = new PdfMatrix(activity.Tlm);
+                activity.CurrentFontSizeMatrix = new PdfMatrix(activity.Tlm);
 
                 ConnectMethod(objectOperands[0]);
             }
@@ -794,7 +794,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 PdfCosDictionary mask = graph[PdfNames.SMask] as PdfCosDictionary;
                 if (mask != null)
                 {
-                    (lastUri as PdfRenderingGraphicsState).OrderIcon = GraphicSoftMask.ChangeToolbar(mask);
+                    (lastUri as PdfRenderingGraphicsState).SoftMask = GraphicSoftMask.FromDictionary(mask);
                     cancelAvailable(lastUri as PdfRenderingGraphicsState);
                 }
                 else
@@ -804,7 +804,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     {
                         if (maskName.Value == "/None")
                         {
-                            (lastUri as PdfRenderingGraphicsState).OrderIcon = null;
+                            (lastUri as PdfRenderingGraphicsState).SoftMask = null;
                         }
                     }
                 }
@@ -851,7 +851,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 if (activeValues != null)
                 {
-                    test = GraphicShading.ReplaceDatabase(activeValues);
+                    test = GraphicShading.FromDictionary(activeValues);
                 }
             }
 

@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Rendering.Core
 
             while (item != null)
             {
-                this.ReplaceDatabase(new GraphicPathItem(item));
+                this.AppendItem(new GraphicPathItem(item));
                 item = item.Next;
             }
         }
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Rendering.Core
             }
         }
 
-        internal GraphicPathItem CheckQueue
+        internal GraphicPathItem End
         {
             get
             {
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Rendering.Core
         }
 
         // methods
-        internal void OrderProcess(ref double left, ref double top, ref double right, ref double bottom)
+        internal void GetBounds(ref double left, ref double top, ref double right, ref double bottom)
         {
             left = 999999;
             top = 999999;
@@ -153,14 +153,14 @@ namespace Mivoza.Pdf.Rendering.Core
         /// Links the other path's items in without copying them, so both paths share those nodes
         /// from then on.
         /// </summary>
-        internal void InsertActivity(GraphicPath path)
+        internal void AppendPath(GraphicPath path)
         {
             this.end.Next = path.Start;
-            this.end = path.CheckQueue;
+            this.end = path.End;
             this.pointCount += path.PointCount;
         }
 
-        internal void ReplaceDatabase(GraphicPathItem item)
+        internal void AppendItem(GraphicPathItem item)
         {
             this.end.Next = item;
             this.end = item;
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Rendering.Core
         /// Subtracts 2 from PointCount, which is only correct when the removed item holds one
         /// point. If there is only one item, the path is left unchanged.
         /// </summary>
-        internal void SelectConfig()
+        internal void RemoveFirstItem()
         {
             if (this.start.Next != null)
             {
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Rendering.Core
         /// <summary>
         /// Puts the MoveTo before the current start without changing the current point.
         /// </summary>
-        internal void HidePage(double x, double y)
+        internal void PrependMoveTo(double x, double y)
         {
             GraphicPathItem item = new GraphicPathItem();
             item.ItemCommand = GraphicPathItem.CmdMoveTo;
@@ -193,12 +193,12 @@ namespace Mivoza.Pdf.Rendering.Core
             this.pointCount += 2;
         }
 
-        internal void ToggleDrive()
+        internal void ClosePath()
         {
             GraphicPathItem item = new GraphicPathItem();
             item.ItemCommand = GraphicPathItem.CmdClose;
             item.Points = new double[] { };
-            this.ReplaceDatabase(item);
+            this.AppendItem(item);
         }
 
         private void GetCurrentPoint(out double x, out double y)
@@ -210,18 +210,18 @@ namespace Mivoza.Pdf.Rendering.Core
         /// <summary>
         /// The stored offset is added to the next RelativeMoveTo only, which then clears it.
         /// </summary>
-        internal void CleanStub(double x, double y)
+        internal void SetPendingOffset(double x, double y)
         {
             this.pendingX = x;
             this.pendingY = y;
         }
 
-        internal void LoadSolution(double x, double y)
+        internal void MoveTo(double x, double y)
         {
             GraphicPathItem item = new GraphicPathItem();
             item.ItemCommand = GraphicPathItem.CmdMoveTo;
             item.Points = new double[2] { x, y };
-            this.ReplaceDatabase(item);
+            this.AppendItem(item);
             this.currentX = x;
             this.currentY = y;
         }
@@ -230,37 +230,37 @@ namespace Mivoza.Pdf.Rendering.Core
         /// Target is the pending offset plus the current point plus (x, y). For example, an offset
         /// of (5, 0), a current point of (10, 10) and an argument of (1, 2) move to (16, 12).
         /// </summary>
-        internal void NavigateTreeNode(double x, double y)
+        internal void RelativeMoveTo(double x, double y)
         {
             double currentX, currentY;
             this.GetCurrentPoint(out currentX, out currentY);
-            this.LoadSolution(this.pendingX + currentX + x, this.pendingY + currentY + y);
+            this.MoveTo(this.pendingX + currentX + x, this.pendingY + currentY + y);
             this.pendingX = this.pendingY = 0;
         }
 
-        internal void RegisterBookmark(double x, double y)
+        internal void LineTo(double x, double y)
         {
             GraphicPathItem item = new GraphicPathItem();
             item.ItemCommand = GraphicPathItem.CmdLineTo;
             item.Points = new double[2] { x, y };
-            this.ReplaceDatabase(item);
+            this.AppendItem(item);
             this.currentX = x;
             this.currentY = y;
         }
 
-        internal void PublishNode(double x, double y)
+        internal void RelativeLineTo(double x, double y)
         {
             double currentX, currentY;
             this.GetCurrentPoint(out currentX, out currentY);
-            this.RegisterBookmark(currentX + x, currentY + y);
+            this.LineTo(currentX + x, currentY + y);
         }
 
-        internal void HideOptions(double x1, double y1, double x2, double y2, double x3, double y3)
+        internal void CurveTo(double x1, double y1, double x2, double y2, double x3, double y3)
         {
             GraphicPathItem item = new GraphicPathItem();
             item.ItemCommand = GraphicPathItem.CmdCCurve;
             item.Points = new double[] { x1, y1, x2, y2, x3, y3 };
-            this.ReplaceDatabase(item);
+            this.AppendItem(item);
             this.currentX = x3;
             this.currentY = y3;
         }
@@ -270,11 +270,11 @@ namespace Mivoza.Pdf.Rendering.Core
         /// example, from (0, 0) with pairs (1, 0), (1, 0), (1, 0), the control points are (1, 0),
         /// (2, 0) and the end is (3, 0).
         /// </summary>
-        internal void ViewConnection(double x1, double y1, double x2, double y2, double x3, double y3)
+        internal void RelativeCurveTo(double x1, double y1, double x2, double y2, double x3, double y3)
         {
             double currentX, currentY;
             this.GetCurrentPoint(out currentX, out currentY);
-            this.HideOptions(currentX + x1, currentY + y1, currentX + x1 + x2, currentY + y1 + y2, currentX + x1 + x2 + x3, currentY + y1 + y2 + y3);
+            this.CurveTo(currentX + x1, currentY + y1, currentX + x1 + x2, currentY + y1 + y2, currentX + x1 + x2 + x3, currentY + y1 + y2 + y3);
         }
 
         /// <summary>
@@ -283,7 +283,7 @@ namespace Mivoza.Pdf.Rendering.Core
         /// with control (3, 3) to (6, 0), the controls are (2, 2) and (4, 2). The start point is
         /// taken from the last item, or (0, 0) when that item is a close or another command.
         /// </summary>
-        internal void DisableAssistant(double x1, double y1, double x2, double y2)
+        internal void QuadraticCurveTo(double x1, double y1, double x2, double y2)
         {
             double currX = 0;
             double currY = 0;
@@ -303,14 +303,14 @@ namespace Mivoza.Pdf.Rendering.Core
             double yc1 = (currY + y1 * 2.0) / 3.0;
             double xc2 = (x2 + x1 * 2.0) / 3.0;
             double yc2 = (y2 + y1 * 2.0) / 3.0;
-            this.HideOptions(xc1, yc1, xc2, yc2, x2, y2);
+            this.CurveTo(xc1, yc1, xc2, yc2, x2, y2);
         }
 
         /// <summary>
         /// Transforms every item in place, so paths sharing nodes through AppendPath are changed as
         /// well.
         /// </summary>
-        internal void HideActivity(PdfMatrix m)
+        internal void Transform(PdfMatrix m)
         {
             GraphicPathItem item = this.start;
             while (item != null)

@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.Rendering.Core
         /// count. A ShadingType outside 1 to 7 gives a shading with the default type and an empty
         /// mesh.
         /// </summary>
-        internal static GraphicShading ReplaceDatabase(PdfCosDictionary shadingDictionary)
+        internal static GraphicShading FromDictionary(PdfCosDictionary shadingDictionary)
         {
             List<PdfFunction> functions = new List<PdfFunction>();
             var result = new GraphicShading();

@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Rendering.Core
 		/// <summary>
 		/// Returns null when the G entry is not a stream.
 		/// </summary>
-		internal static GraphicSoftMask ChangeToolbar(PdfCosDictionary cosObject)
+		internal static GraphicSoftMask FromDictionary(PdfCosDictionary cosObject)
 		{
 			GraphicSoftMask softMaskObject = null;
 			PdfCosStream formCosObject = cosObject[PdfNames.G] as PdfCosStream;

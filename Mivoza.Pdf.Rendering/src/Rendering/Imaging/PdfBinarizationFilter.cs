@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Rendering.Imaging
 		/// </summary>
 		/// <param name="grayscaleImage">Input image.</param>
 		/// <param name="blackWhiteImage">Output image.</param>
-		internal virtual void ChangeToolbar(PdfGrayscaleByteRenderingSurface grayscaleImage, PdfBlackWhiteByteRenderingSurface blackWhiteImage)
+		internal virtual void Apply(PdfGrayscaleByteRenderingSurface grayscaleImage, PdfBlackWhiteByteRenderingSurface blackWhiteImage)
 		{}
 	}
 }

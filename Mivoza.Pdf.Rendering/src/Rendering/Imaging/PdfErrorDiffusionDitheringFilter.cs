@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Rendering.Imaging
 		/// </summary>
 		/// <param name="grayscaleImage">Input image.</param>
 		/// <param name="blackWhiteImage">Output image.</param>
-		internal override void ChangeToolbar(PdfGrayscaleByteRenderingSurface grayscaleImage, PdfBlackWhiteByteRenderingSurface blackWhiteImage)
+		internal override void Apply(PdfGrayscaleByteRenderingSurface grayscaleImage, PdfBlackWhiteByteRenderingSurface blackWhiteImage)
 		{
 			int x, y;
 			byte bitPack = 0, nextBits = 0, bitValue = 0;

@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   [ EditorBrowsableAttribute ( EditorBrowsableState.Never ) ]
   public PdfArgbIntRenderingSurface ( int[ ] bitmap , int x , int y , int width , int height ) {
    // The given array becomes the backing buffer; a null array makes the surface allocate its own.
-   this . DisableAssistant ( bitmap , x , y , width , height ) ;
+   this . InitializeBitmap ( bitmap , x , y , width , height ) ;
   }
   /// <summary>
   /// Gets the byte buffer backing rendering surface. Channels are packed sequentially, i.e AAAA RRRR GGGG BBBB ... AAAA RRRR GGGG BBBB.
@@ -48,13 +48,13 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   public int[] Bitmap { get { return this.bitmap ; } }
   private int[ ] bitmap ;
   internal override void Initialize ( int x , int y , int width , int height ) {
-   this . DisableAssistant ( null , x , y , width , height ) ;
+   this . InitializeBitmap ( null , x , y , width , height ) ;
   }
   /// <summary>
   /// Shared setup for all constructors; a supplied array is kept as the buffer, otherwise one int
   /// per pixel is allocated.
   /// </summary>
-  internal void DisableAssistant ( int[] bitmap , int x , int y , int width , int height ) {
+  internal void InitializeBitmap ( int[] bitmap , int x , int y , int width , int height ) {
    this . hasAlphaChannel = true ;
    this . surfaceWidth = width ;
    this . surfaceHeight = height ;

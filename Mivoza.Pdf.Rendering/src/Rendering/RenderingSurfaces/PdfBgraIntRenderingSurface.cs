@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   /// The given array becomes the backing buffer; a null array makes the surface allocate its own.
   /// </summary>
   internal PdfBgraIntRenderingSurface ( int[ ] bitmap , int x , int y , int width , int height ) {
-   this . DisableAssistant ( bitmap , x , y , width , height ) ;
+   this . InitializeBitmap ( bitmap , x , y , width , height ) ;
   }
 
   /// <summary>
@@ -41,9 +41,9 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
   public int[] Bitmap { get { return this.bitmap ; } }
   private int[ ] bitmap ;
   internal override void Initialize ( int x , int y , int width , int height ) {
-   this . DisableAssistant ( null , x , y , width , height ) ;
+   this . InitializeBitmap ( null , x , y , width , height ) ;
   }
-  internal void DisableAssistant ( int[] bitmap , int x , int y , int width , int height ) {
+  internal void InitializeBitmap ( int[] bitmap , int x , int y , int width , int height ) {
    this . hasAlphaChannel = true ;
    this . surfaceWidth = width ;
    this . surfaceHeight = height ;

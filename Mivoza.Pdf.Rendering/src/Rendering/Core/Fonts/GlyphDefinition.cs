@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Rendering.Core.Fonts
     public class GlyphDefinition
     {
         /// <summary>
-        /// Filled by callers through SplitPage; a new definition starts with no paths.
+        /// Filled by callers through Paths; a new definition starts with no paths.
         /// </summary>
         private List<GraphicPath> paths;
 
@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Rendering.Core.Fonts
             paths = new List<GraphicPath>();
         }
 
-        internal List<GraphicPath> SplitPage
+        internal List<GraphicPath> Paths
         {
             get { return paths; }
         }
