@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.Rendering
 			var capabilities = _graphicRenderer != null ? _graphicRenderer.Capabilities : new Dictionary<string, string>();
 
 			//parse graphic to list of preprared tasks
-			var taskList = _renderNdoeList.InsertClient(imageData, settings.DpiX / 72.0, settings.DpiY / 72.0, settings, capabilities);
+			var taskList = _renderNdoeList.Render(imageData, settings.DpiX / 72.0, settings.DpiY / 72.0, settings, capabilities);
 
 			// Must come before the stream is written so that all queued drawing is on the surface
 			// when it is read.
@@ -334,7 +334,7 @@ namespace Mivoza.Pdf.Rendering
 			var capabilities = _graphicRenderer != null ? _graphicRenderer.Capabilities : new Dictionary<string, string>();
 			// No tile renderer and zero scales: the list is built independently of resolution and
 			// is scaled when it is drawn later.
-			var taskList = _renderNdoeList.InsertClient(null, 0, 0, settings, capabilities);
+			var taskList = _renderNdoeList.Render(null, 0, 0, settings, capabilities);
 			_cancelled = false;
 
 			var renderList = new PdfRenderList(taskList);
@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.Rendering
 
 			if (_renderNdoeList != null)
 			{
-				_renderNdoeList.CheckQueue();
+				_renderNdoeList.Stop();
 			}
 		}
 

@@ -25,27 +25,27 @@ namespace Mivoza.Pdf.Render.Pcl
 
 		internal CffFontProgram()
 		{
-			this.RemoveServer = new ToolbarDictionary();
-			this.CheckOptions = new CharsetMap();
-			this.AddOptions = new List<ToolbarDictionary>();
-			this.lastUri = FontProgramFormat.activeGenerator;
+			this.TopDict = new ToolbarDictionary();
+			this.CidToGlyph = new CharsetMap();
+			this.FontDicts = new List<ToolbarDictionary>();
+			this.lastUri = FontProgramFormat.Cff;
 		}
 
 		/// <summary>
 		/// Top DICT of the font: previousMessage holds the registry of a CID-keyed font (65535
 		/// otherwise) and currentUrl the FontMatrix.
 		/// </summary>
-		internal ToolbarDictionary RemoveServer { get; set; }
+		internal ToolbarDictionary TopDict { get; set; }
 
 		/// <summary>
 		/// CID to glyph mapping of a CID-keyed font.
 		/// </summary>
-		internal CharsetMap CheckOptions { get; set; }
+		internal CharsetMap CidToGlyph { get; set; }
 
 		/// <summary>
 		/// Font DICTs of a CID-keyed font; currentUrl is each one's FontMatrix.
 		/// </summary>
-		internal List<ToolbarDictionary> AddOptions { get; set; }
+		internal List<ToolbarDictionary> FontDicts { get; set; }
 
 		/// <summary>
 		/// Reads the font program. isCompact is set for bare CFF data (it is the only form read).
@@ -74,10 +74,10 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			Dictionary<int, double[]> top = ReadDict(topDicts[0], 0, topDicts[0].Length);
 			double[] matrix = Get(top, 1207, new double[] { 0.001, 0, 0, 0.001, 0, 0 });
-			this.RemoveServer.currentUrl = new PdfMatrix(matrix[0], matrix[1], matrix[2], matrix[3], matrix[4], matrix[5]);
+			this.TopDict.currentUrl = new PdfMatrix(matrix[0], matrix[1], matrix[2], matrix[3], matrix[4], matrix[5]);
 			bool isCid = top.ContainsKey(1230);
 			if (isCid)
-				this.RemoveServer.previousMessage = (uint)top[1230][0];
+				this.TopDict.previousMessage = (uint)top[1230][0];
 
 			int charStringsOffset = (int)Get(top, 17, new double[] { 0 })[0];
 			int csPos = charStringsOffset;
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Render.Pcl
 					double[] fdMatrix;
 					if (fontDict.TryGetValue(1207, out fdMatrix) && fdMatrix.Length >= 6)
 						options.currentUrl = new PdfMatrix(fdMatrix[0], fdMatrix[1], fdMatrix[2], fdMatrix[3], fdMatrix[4], fdMatrix[5]);
-					this.AddOptions.Add(options);
+					this.FontDicts.Add(options);
 					this.localSubrs.Add(this.ReadPrivateSubrs(fontDict));
 				}
 				if (top.ContainsKey(1237))
@@ -182,7 +182,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 		protected override GlyphDefinition EditDeployment(int glyphIndex)
 		{
-			return new CharStringInterpreter(this).NavigateClient(glyphIndex);
+			return new CharStringInterpreter(this).ReadGlyph(glyphIndex);
 		}
 
 		private static byte[] Subr(byte[][] subrs, int index, bool biased)
@@ -405,7 +405,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				ushort[] cidToGlyph = new ushort[max + 1];
 				for (int i = 1; i < count; i++)
 					cidToGlyph[sids[i]] = (ushort)i;
-				this.CheckOptions.activeGenerator = cidToGlyph;
+				this.CidToGlyph.activeGenerator = cidToGlyph;
 				this.glyphNames = new string[count];
 				return;
 			}

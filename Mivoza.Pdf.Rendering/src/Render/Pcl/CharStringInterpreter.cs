@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Returns an empty glyph, never null, when the code is unmapped, out of range, has no
 		/// charstring or fails to run.
 		/// </summary>
-		internal GlyphDefinition NavigateClient(int activeValues)
+		internal GlyphDefinition ReadGlyph(int activeValues)
 		{
 			var currentUrl = new GlyphDefinition();
 
@@ -47,19 +47,19 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			// The user-defined mapping applies only when this value is not 65535. When it applies,
 			// the range check below is skipped.
-			if (lastUri.RemoveServer.previousMessage != 65535)
+			if (lastUri.TopDict.previousMessage != 65535)
 			{
 				//
 				// check user-defined symbol sets.
 				//				
-				if (lastUri.CheckOptions.activeGenerator != null)
+				if (lastUri.CidToGlyph.activeGenerator != null)
 				{
 					checkRange = false;
 
 					if (activeValues != 0)
 					{
 						// A mapped result of 0 means the code has no glyph, so nothing is drawn.
-						activeValues = lastUri.CheckOptions.OrderDrive((ushort)activeValues);
+						activeValues = lastUri.CidToGlyph.OrderDrive((ushort)activeValues);
 
 						if (activeValues == 0)
 						{
@@ -94,11 +94,11 @@ namespace Mivoza.Pdf.Render.Pcl
 					// mask bytes from it.
 					Translate(charString, charStringKey, rootStack, ref rootHeader, graphicPath);
 
-					PdfMatrix matrix = lastUri.RemoveServer.currentUrl;
+					PdfMatrix matrix = lastUri.TopDict.currentUrl;
 
-					if (lastUri.AddOptions != null && lastUri.AddOptions.Count > 0)
+					if (lastUri.FontDicts != null && lastUri.FontDicts.Count > 0)
 					{
-						var options = lastUri.AddOptions[0];
+						var options = lastUri.FontDicts[0];
 
 						if (options != null && options.currentUrl != null)
 						{
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				}
 				else if (optionsDisposed >= 247 && optionsDisposed <= 250)
 				{
-					// Reading past the end of a truncated program throws. NavigateClient catches
+					// Reading past the end of a truncated program throws. ReadGlyph catches
 					// that and returns an empty glyph.
 					var myIdx = activeValues[i + 1];
 
@@ -1035,7 +1035,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 		private void TranslateNested(byte[] charString, int key, NumberStack stack, ref int stemCount, GraphicPath path)
 		{
-			// Exceeding the limit throws, and NavigateClient turns that into an empty glyph. This
+			// Exceeding the limit throws, and ReadGlyph turns that into an empty glyph. This
 			// stops a subroutine that calls itself from recursing without end.
 			if (nestingDepth >= MaxNestingDepth)
 			{

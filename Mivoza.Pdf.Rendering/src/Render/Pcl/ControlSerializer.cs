@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Render.Pcl
             currentName = 4;
             activeNode = new Dictionary<int, byte[]>();
             nextUrl = new Dictionary<string, byte[]>();
-            lastUri = FontProgramFormat.lastUri;
+            lastUri = FontProgramFormat.Type1;
             DisposeOptions();
         }
 

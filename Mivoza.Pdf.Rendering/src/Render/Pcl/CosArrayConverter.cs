@@ -6,10 +6,10 @@ namespace Mivoza.Pdf.Render.Pcl
     class CosArrayConverter
     {
         /// <summary>
-        /// Unlike SplitPage, a null array is not handled here; the array and every element must be
+        /// Unlike ToDoubleArray, a null array is not handled here; the array and every element must be
         /// present numbers.
         /// </summary>
-        internal static int[] Build(PdfCosArray activeValues)
+        internal static int[] ToIntArray(PdfCosArray activeValues)
         {
             int[] values = new int[activeValues.Length];
             for (int index = 0; index < values.Length; index++)
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Render.Pcl
             return values;
         }
 
-        internal static double[] SplitPage(PdfCosArray activeValues)
+        internal static double[] ToDoubleArray(PdfCosArray activeValues)
         {
             if (activeValues != null)
             {

@@ -316,7 +316,7 @@ namespace Mivoza.Pdf.Render.Pcl
         internal int RemoveComponent(int code)
         {
             // Throws if no font is set, since the font is dereferenced before any other check.
-            if (this.font.OrderProcess == null)
+            if (this.font.Program == null)
             {
                 return code;
             }
@@ -325,7 +325,7 @@ namespace Mivoza.Pdf.Render.Pcl
             if (this.codeMapper != null)
             {
                 code = this.codeMapper.LoadSolution(code);
-                code = this.font.OrderProcess.ChangeSymbol(code);
+                code = this.font.Program.ChangeSymbol(code);
             }
             // Negative codes or codes past the end of the glyph map pass through as they are
             // instead of throwing.

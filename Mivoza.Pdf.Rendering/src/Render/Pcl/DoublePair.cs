@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 
 
-        internal double PrintServer
+        internal double X
         {
             get { return first; }
 
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 
 
-        internal double NavigateClient
+        internal double Y
         {
             get { return second; }
 

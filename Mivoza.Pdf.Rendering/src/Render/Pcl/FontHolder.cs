@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Render.Pcl
         {
         }
 
-        internal FormSite OrderProcess
+        internal FormSite Program
         {
             get
             {
@@ -133,12 +133,12 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Builds a font holder from a stream; never throws for a bad font program and yields a
         /// holder whose program is null instead.
         /// </summary>
-        internal static FontHolder LoadSolution(Stream stream, string firstName, string secondName, int index, bool pageFlag, bool loadFlag)
+        internal static FontHolder Load(Stream stream, string firstName, string secondName, int index, bool pageFlag, bool loadFlag)
         {
             FontHolder list             = new FontHolder();
             try
             {
-                list.OrderProcess = FormSite.DeployClient(stream, firstName, secondName, index, loadFlag);
+                list.Program = FormSite.DeployClient(stream, firstName, secondName, index, loadFlag);
             }
             catch
             {

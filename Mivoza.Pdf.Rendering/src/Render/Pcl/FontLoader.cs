@@ -11,8 +11,8 @@ using Mivoza.Pdf.Services;
 namespace Mivoza.Pdf.Render.Pcl
 {
     /// <summary>
-    /// Builds render-side font data from a PDF font dictionary: simple fonts via Build, composite
-    /// fonts via SplitPage, procedure-drawn fonts via RegisterXmlFile.
+    /// Builds render-side font data from a PDF font dictionary: simple fonts via LoadSimpleFont, composite
+    /// fonts via LoadCompositeFont, procedure-drawn fonts via LoadType3Font.
     /// </summary>
     internal class FontLoader
     {
@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Returns null when no font program could be resolved, so callers must handle a missing
         /// font rather than a partial one.
         /// </summary>
-        internal static DockingPaneLayout Build(PdfCosDictionary fontDictionary, PdfFontSubstitution fontSubstitution)
+        internal static DockingPaneLayout LoadSimpleFont(PdfCosDictionary fontDictionary, PdfFontSubstitution fontSubstitution)
         {
             string baseFont = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
 
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             // Encoding and widths both read the loaded program, so they must not run when loading
             // produced no program.
-            if (font.HideActivity.OrderProcess == null)
+            if (font.HideActivity.Program == null)
             {
                 return null;
             }
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Only the first descendant is used; a missing array, an empty array, a non-dictionary
         /// entry or a subtype other than CIDFontType0/CIDFontType2 yields null.
         /// </summary>
-        internal static DockingPaneLayout SplitPage(PdfCosDictionary fontDictionary, PdfFontSubstitution fontSubstitution)
+        internal static DockingPaneLayout LoadCompositeFont(PdfCosDictionary fontDictionary, PdfFontSubstitution fontSubstitution)
         {
             var descendantFonts = fontDictionary[PdfNames.DescendantFonts] as PdfCosArray;
 
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 return;
             }
 
-            // PrintServer caches loaded substitutes per key. A cache hit shares the loaded program
+            // Fonts caches loaded substitutes per key. A cache hit shares the loaded program
             // and marks it non-embedded, so each substitute stream is parsed once.
             if (fontSubstitution != null && fontSubstitution.Mappings.ContainsKey(baseFont))
             {
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             // Composite fonts never take the standard-font path, even when the name matches a
             // standard font.
-            if (!isCidFont && StandardFontProgram.SelectSelection(value))
+            if (!isCidFont && StandardFontProgram.IsStandardFont(value))
             {
                 LoadStandardFont(font, baseFont, true);
             }
@@ -171,16 +171,16 @@ namespace Mivoza.Pdf.Render.Pcl
         private static void LoadStandardFont(DockingPaneLayout font, string fontName, bool hasDescriptor)
         {
             font.ChangeDatabase = false;
-            font.HideActivity = FontHolder.LoadSolution(null, "", fontName, 0, true, false);
+            font.HideActivity = FontHolder.Load(null, "", fontName, 0, true, false);
             // A standard font has no descriptor flags of its own, so the program's flags replace
             // whatever the descriptor gave.
-            font.LoadSolution = font.HideActivity.OrderProcess.ClearComponent;
+            font.LoadSolution = font.HideActivity.Program.ClearComponent;
         }
 
         private static void LoadSubstituteFont(DockingPaneLayout font, string fontName, bool hasDescriptor, bool isCidFont)
         {
             font.ChangeDatabase = false;
-            font.HideActivity = FontHolder.LoadSolution(null, "", fontName, 0, true, isCidFont);
+            font.HideActivity = FontHolder.Load(null, "", fontName, 0, true, isCidFont);
         }
 
         private static bool LoadEmbeddedFont(DockingPaneLayout font, string fontName, string fontType, PdfCosStream fontStream, bool isCidFont)
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.Render.Pcl
             long position = fontStream.Position;
 
             font.ChangeDatabase = isEmbedded;
-            font.HideActivity = FontHolder.LoadSolution(fontStream, fontType, fontName, 0, true, isCidFont);
+            font.HideActivity = FontHolder.Load(fontStream, fontType, fontName, 0, true, isCidFont);
             fontStream.Position = position;
             return font.HideActivity != null;
         }
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// </summary>
         private static void BuildEncoding(DockingPaneLayout font, PdfCosDictionary fontDictionary)
         {
-            FormSite type1Font = font.HideActivity.OrderProcess;
+            FormSite type1Font = font.HideActivity.Program;
             int i;
 
             // Flag bit value 4 marks a symbolic font. It decides whether standard-encoding
@@ -233,11 +233,11 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 // Later matches overwrite earlier ones, so the last qualifying record in table
                 // order wins.
-                if (fontFormat == FontProgramFormat.lastUri)
+                if (fontFormat == FontProgramFormat.Type1)
                 {
                     if (rcd.PlatformID == 7) symbolEncodingRecord = rcd;
                 }
-                else if (fontFormat == FontProgramFormat.activeValues)
+                else if (fontFormat == FontProgramFormat.TrueType)
                 {
                     if (rcd.PlatformID == 1 && rcd.EncodingID == 0) symbolEncodingRecord = rcd;
                     else if (rcd.PlatformID == 3 && rcd.EncodingID == 1) symbolEncodingRecord = rcd;
@@ -310,19 +310,19 @@ namespace Mivoza.Pdf.Render.Pcl
                 {
                     // Without an Encoding entry, an embedded program of this format uses its
                     // built-in encoding. A non-embedded, non-symbolic font uses StandardEncoding.
-                    if (font.ChangeDatabase && font.HideActivity.OrderProcess.ExtractConfig == FontProgramFormat.lastUri)
+                    if (font.ChangeDatabase && font.HideActivity.Program.ExtractConfig == FontProgramFormat.Type1)
                     {
-                        charNames = ((ControlSerializer)font.HideActivity.OrderProcess).FreePage;
+                        charNames = ((ControlSerializer)font.HideActivity.Program).FreePage;
                     }
                     else if (!font.ChangeDatabase && !isSymbolicFont)
                     {
                         charNames = ToolboxDictionary.InsertClient(@"/StandardEncoding");
                     }
-                    else if (font.HideActivity.OrderProcess.EnableSolution == "Symbol")
+                    else if (font.HideActivity.Program.EnableSolution == "Symbol")
                     {
                         charNames = ToolboxDictionary.InsertClient(@"/Symbol");
                     }
-                    else if (font.HideActivity.OrderProcess.EnableSolution == "ZapfDingbats")
+                    else if (font.HideActivity.Program.EnableSolution == "ZapfDingbats")
                     {
                         charNames = ToolboxDictionary.InsertClient(@"/ZapfDingbats");
                     }
@@ -347,35 +347,35 @@ namespace Mivoza.Pdf.Render.Pcl
             switch (subtype)
             {
                 case "/Type1":
-                    nm = FontProgramFormat.lastUri;
+                    nm = FontProgramFormat.Type1;
                     if (type1Font is SubstituteFontProgram)
                     {
                         nm = ((SubstituteFontProgram)type1Font).DisconnectSelection;
                     }
                     break;
                 case "/MMType1":
-                    nm = FontProgramFormat.lastUri;
+                    nm = FontProgramFormat.Type1;
                     break;
                 case "/TrueType":
                     if (type1Font is StandardFontProgram || type1Font is CffFontProgram)
                     {
-                        nm = FontProgramFormat.lastUri;
+                        nm = FontProgramFormat.Type1;
                     }
                     else
                     {
-                        nm = FontProgramFormat.activeValues;
+                        nm = FontProgramFormat.TrueType;
                     }
                     break;
                 case "/CIDFontType0":
-                    nm = FontProgramFormat.lastUri;
+                    nm = FontProgramFormat.Type1;
                     break;
                 case "/CIDFontType2":
-                    nm = FontProgramFormat.activeValues;
+                    nm = FontProgramFormat.TrueType;
                     break;
             }
 
 
-            if (nm == FontProgramFormat.lastUri)
+            if (nm == FontProgramFormat.Type1)
             {
                 for (i = 0; i < 256; i++)
                 {
@@ -385,7 +385,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     }
                 }
             }
-            else if (nm == FontProgramFormat.activeValues)
+            else if (nm == FontProgramFormat.TrueType)
             {
                 // With a Windows cmap (platform 3), names go through the glyph list to a Unicode
                 // value. A name with no Unicode value maps to glyph 0.
@@ -506,7 +506,7 @@ namespace Mivoza.Pdf.Render.Pcl
             // widths then come from the base font's metrics for the current names.
             font.ReplaceOptions = new ushort[3] { 0, 0xFFFF, 1000 };
             string lastValue = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
-            font.RemoveMethod = StandardFontProgram.RebuildNetwork(lastValue, font.HideActivity.OrderProcess.FreePage);
+            font.RemoveMethod = StandardFontProgram.RebuildNetwork(lastValue, font.HideActivity.Program.FreePage);
         }
 
         private static DockingPaneLayout BuildCidFont(PdfCosDictionary cidFont, PdfCosObject encodingObject, PdfCosStream toUnicodeStream, PdfFontSubstitution fontSubstitution)
@@ -572,7 +572,7 @@ namespace Mivoza.Pdf.Render.Pcl
             string subType = cidFont.GetKeyValueAsString(PdfNames.Subtype, "");
             LoadFontProgram(ret, fontDescriptor, "", cidFont.GetKeyValueAsString(PdfNames.BaseFont, ""), subType, true, fontSubstitution);
 
-            FormSite type1Font = ret.HideActivity.OrderProcess;
+            FormSite type1Font = ret.HideActivity.Program;
 
             if (type1Font == null)
             {
@@ -638,7 +638,7 @@ namespace Mivoza.Pdf.Render.Pcl
             ret.ViewLine = ret.EnableEmulator.OrderProcess;
 
             // For these formats the map is read a second time and replaces the first result.
-            if (format == FontProgramFormat.activeValues || format == FontProgramFormat.activeGenerator)
+            if (format == FontProgramFormat.TrueType || format == FontProgramFormat.Cff)
             {
                 var cIDToGIDMapStream = cidFont[PdfNames.CIDToGIDMap] as PdfCosStream;
                 if (cIDToGIDMapStream != null)
@@ -737,13 +737,13 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Type3 fonts draw glyphs with CharProcs content. Widths are scaled by the font matrix,
         /// and FontBBox is stored in glyph space.
         /// </summary>
-        internal static DockingPaneLayout RegisterXmlFile(PdfCosDictionary fontDictionary)
+        internal static DockingPaneLayout LoadType3Font(PdfCosDictionary fontDictionary)
         {
             string baseFont = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
 
             DockingPaneLayout typeOptions = new DockingPaneLayout();
-            typeOptions.HideActivity = FontHolder.LoadSolution(null, PdfNames.Type3.Value, "", 0, false, false);
-            PaneAttribute bitmapFont = typeOptions.HideActivity.OrderProcess as PaneAttribute;
+            typeOptions.HideActivity = FontHolder.Load(null, PdfNames.Type3.Value, "", 0, false, false);
+            PaneAttribute bitmapFont = typeOptions.HideActivity.Program as PaneAttribute;
 
 
             var fontMatrix = fontDictionary[PdfNames.FontMatrix] as PdfCosArray;
@@ -754,7 +754,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 // A malformed FontMatrix leaves the program's default matrix unchanged.
                 if (fontMatrix.Length == 6)
                 {
-                    matrix = CosArrayConverter.SplitPage(fontMatrix);
+                    matrix = CosArrayConverter.ToDoubleArray(fontMatrix);
                     bitmapFont.ToggleMethod = new Graphics.PdfMatrix(matrix[0], matrix[1], matrix[2], matrix[3], matrix[4], matrix[5]);
                 }
             }
@@ -765,7 +765,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 // only the first four.
                 if (fontBBox.Length == 4)
                 {
-                    bitmapFont.DisconnectForm = CosArrayConverter.SplitPage(fontBBox);
+                    bitmapFont.DisconnectForm = CosArrayConverter.ToDoubleArray(fontBBox);
                 }
             }
             bitmapFont.DisconnectForm = bitmapFont.ToggleMethod.TransformRectangle(bitmapFont.DisconnectForm[0], bitmapFont.DisconnectForm[1], bitmapFont.DisconnectForm[2], bitmapFont.DisconnectForm[3]);

@@ -1,16 +1,16 @@
 namespace Mivoza.Pdf.Render.Pcl
 {
 	/// <summary>
-	/// Kind of font program held by a FormSite: activeValues is TrueType (TrueTypeFontProgram), lastUri
-	/// is Type 1 or CFF outlines (ControlSerializer), activePath marks fonts whose glyphs are drawn
+	/// Kind of font program held by a FormSite: TrueType (TrueTypeFontProgram), Type1 for
+	/// Type 1 or CFF outlines (ControlSerializer), Type3 for fonts whose glyphs are drawn
 	/// by content streams (PaneAttribute).
 	/// </summary>
 	internal enum FontProgramFormat
 	{
-		activeValues,
-		lastUri,
-		activeGenerator,
+		TrueType,
+		Type1,
+		Cff,
 		nameCollection,
-		activePath
+		Type3
 	}
 }

@@ -235,7 +235,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
             else if (lastUri == "/Type3")
                 result = new PaneAttribute();
-            else if (StandardFontProgram.SelectSelection(activeGenerator) && activePath == false)
+            else if (StandardFontProgram.IsStandardFont(activeGenerator) && activePath == false)
             {
                 StandardFontProgram eventArgs = new StandardFontProgram();
                 eventArgs.DisposeMenu(activeGenerator);

@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Render.Pcl
     {
         private const double MachineEpsilon = 2.220446049250313e-16;
 
-        internal static double Build(PdfMatrix matrix)
+        internal static double MeanScale(PdfMatrix matrix)
         {
             // The square root of the absolute determinant is the mean linear scale, e.g. a uniform
             // scale of 2 gives det 4 and a result of 2.
@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// <summary>
         /// Reads the array in the order a b c d e f; the caller must supply at least six numbers.
         /// </summary>
-        internal static PdfMatrix PrintServer(PdfCosArray array)
+        internal static PdfMatrix FromArray(PdfCosArray array)
         {
             double mXx = array.GetElementAsNumber(0);
             double mXy = array.GetElementAsNumber(1);
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// rect is [x1, y1, x2, y2] and is changed in place. The result is always ordered, with min
         /// before max.
         /// </summary>
-        internal static void NavigateClient(PdfMatrix matrix, double[] rect)
+        internal static void TransformRect(PdfMatrix matrix, double[] rect)
         {
             if (Math.Abs(matrix.M12) < MachineEpsilon && Math.Abs(matrix.M21) < MachineEpsilon)
             {

@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Render.Pcl
             Mivoza.Pdf.Rendering.Core.BoundingBox box = null;
             // flatness scales inversely with zoom. With zoom 2 it is 0.15; with zoom 0.5 it is
             // 0.6.
-            double zoom = MatrixHelper.Build(activeGenerator);
+            double zoom = MatrixHelper.MeanScale(activeGenerator);
             double flatness = 0.3 / zoom;
             EditorToken converter = new EditorToken();
             // The converter is seeded with a box of ±999999 before any path is added to it.
@@ -630,7 +630,7 @@ namespace Mivoza.Pdf.Render.Pcl
             activeGenerator_.RenderingMatrix = lastUri;
             activeGenerator_.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(activeValues.CTM);
             // The item holds three values, in this order, taken from the state.
-            activeGenerator_.DisplayItem = new object[3] { activeValues.Font.HideActivity.OrderProcess, activeValues.GlyphDisplayContexts, activeValues.PreviousFontSizeMatrix };
+            activeGenerator_.DisplayItem = new object[3] { activeValues.Font.HideActivity.Program, activeValues.GlyphDisplayContexts, activeValues.PreviousFontSizeMatrix };
             activeGenerator_.ColorSpace = activeValues.FillColorSpace;
             activeGenerator_.Color = activeValues.FillColor;
             activeGenerator_.Alpha = activeValues.FillAlpha;

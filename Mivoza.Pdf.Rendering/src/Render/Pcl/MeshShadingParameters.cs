@@ -3,37 +3,37 @@ using Mivoza.Pdf.Rendering.Core;
 namespace Mivoza.Pdf.Render.Pcl
 {
 	/// <summary>
-	/// Stream parameters of a mesh shading (types 4 to 7): VerticesPerRow (activeValues),
-	/// BitsPerFlag (lastUri), BitsPerCoordinate (activeGenerator), BitsPerComponent
-	/// (nameCollection), the x range (activePath, optionsDisposed), the y range (nextMessage,
-	/// rootOutput) and the decode range of each colour component (parentUri, currentOutput).
+	/// Stream parameters of a mesh shading (types 4 to 7): VerticesPerRow,
+	/// BitsPerFlag, BitsPerCoordinate, BitsPerComponent,
+	/// the x range (XMin, XMax), the y range (YMin, YMax)
+	/// and the decode range of each colour component (ColorMin, ColorMax).
 	/// </summary>
 	internal class MeshShadingParameters
 	{
-		internal int activeValues { get; set; }
+		internal int VerticesPerRow { get; set; }
 
-		internal int lastUri { get; set; }
+		internal int BitsPerFlag { get; set; }
 
-		internal int activeGenerator { get; set; }
+		internal int BitsPerCoordinate { get; set; }
 
-		internal int nameCollection { get; set; }
+		internal int BitsPerComponent { get; set; }
 
-		internal double activePath { get; set; }
+		internal double XMin { get; set; }
 
-		internal double optionsDisposed { get; set; }
+		internal double XMax { get; set; }
 
-		internal double nextMessage { get; set; }
+		internal double YMin { get; set; }
 
-		internal double rootOutput { get; set; }
+		internal double YMax { get; set; }
 
-		internal double[] parentUri { get; set; }
+		internal double[] ColorMin { get; set; }
 
-		internal double[] currentOutput { get; set; }
+		internal double[] ColorMax { get; set; }
 
 		internal MeshShadingParameters()
 		{
-			this.parentUri = new double[GraphicShading.ValueCount];
-			this.currentOutput = new double[GraphicShading.ValueCount];
+			this.ColorMin = new double[GraphicShading.ValueCount];
+			this.ColorMax = new double[GraphicShading.ValueCount];
 		}
 	}
 }

@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Parses the page content and returns the first node of the list. With a tile renderer
 		/// every node is drawn as soon as it is recorded; without one the list is only built.
 		/// </summary>
-		internal PdfRenderNode InsertClient(PdfTileRenderer tileRenderer, double scaleX, double scaleY, PdfRendererSettings settings, Dictionary<string, string> capabilities)
+		internal PdfRenderNode Render(PdfTileRenderer tileRenderer, double scaleX, double scaleY, PdfRendererSettings settings, Dictionary<string, string> capabilities)
 		{
 			return this.renderer.Render(tileRenderer, scaleX, scaleY, settings, capabilities);
 		}
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <summary>
 		/// Stops the conversion; the nodes built so far are kept.
 		/// </summary>
-		internal void CheckQueue()
+		internal void Stop()
 		{
 			this.renderer.Stop();
 		}

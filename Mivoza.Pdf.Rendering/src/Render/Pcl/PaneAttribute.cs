@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			// The path source is taken from a shared static on FontProgramFormat at construction
 			// time.
-			lastUri = FontProgramFormat.activePath;
+			lastUri = FontProgramFormat.Type3;
 			fontMatrix = new PdfMatrix();
 			// The default bounding box is the unit square, matching a font matrix left at its
 			// default.

@@ -297,9 +297,9 @@ namespace Mivoza.Pdf.Render.Pcl
 						appearanceStreamBBox[3] = appearanceStreamBBoxArray.GetElementAsNumber(3);
 
 						PdfCosArray appearanceStreamMatrixArray = appearanceStream[PdfNames.Matrix] as PdfCosArray;
-						PdfMatrix appearanceStreamMatrix = appearanceStreamMatrixArray != null ? MatrixHelper.PrintServer(appearanceStreamMatrixArray) : new PdfMatrix();
+						PdfMatrix appearanceStreamMatrix = appearanceStreamMatrixArray != null ? MatrixHelper.FromArray(appearanceStreamMatrixArray) : new PdfMatrix();
 
-						MatrixHelper.NavigateClient(appearanceStreamMatrix, appearanceStreamBBox);
+						MatrixHelper.TransformRect(appearanceStreamMatrix, appearanceStreamBBox);
 
 						// The scale maps the transformed appearance bbox onto the Rect. A Rect
 						// from x 100 to 300 with a bbox from 0 to 100 gives scaleX = 2. A bbox
@@ -564,7 +564,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			if (bboxArray != null)
 			{
-				double[] bbox = CosArrayConverter.SplitPage(bboxArray);
+				double[] bbox = CosArrayConverter.ToDoubleArray(bboxArray);
 
 				// A bbox with exactly these four values makes the form draw nothing at all.
 				if (bbox[0] == 32768 && bbox[1] == 32768 && bbox[2] == -32768 && bbox[3] == -32768)
@@ -580,7 +580,7 @@ namespace Mivoza.Pdf.Render.Pcl
 					// currentState, not newState, so a begin and an end always come as a pair.
 					if (currentState.BlendMode != PdfBlendMode.Normal || currentState.SoftMask != null)
 					{
-						MatrixHelper.NavigateClient(CTMMatrix, bbox);
+						MatrixHelper.TransformRect(CTMMatrix, bbox);
 						this.BeginBlendLayer(bbox, newState);
 					}
 
@@ -589,11 +589,11 @@ namespace Mivoza.Pdf.Render.Pcl
 					if (group != null)
 					{
 						// When the blend mode is not Normal or a soft mask is set, the bbox was
-						// already passed through NavigateClient for the blend layer above. This
+						// already passed through TransformRect for the blend layer above. This
 						// guard keeps it from being transformed a second time.
 						if (currentState.BlendMode == PdfBlendMode.Normal && currentState.SoftMask == null)
 						{
-							MatrixHelper.NavigateClient(CTMMatrix, bbox);
+							MatrixHelper.TransformRect(CTMMatrix, bbox);
 						}
 						this.BeginTransparencyGroup(bbox, newState, group);
 					}
@@ -645,7 +645,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			if (currentState.SoftMask != null)
 			{
 				PdfCosArray bboxArray = currentState.SoftMask.Mask.CosDictionary[PdfNames.BBox] as PdfCosArray;
-				double[] bbox = CosArrayConverter.SplitPage(bboxArray);
+				double[] bbox = CosArrayConverter.ToDoubleArray(bboxArray);
 
 				PdfMatrix ctmMatrix = new PdfMatrix(currentState.CTM);
 
@@ -656,8 +656,8 @@ namespace Mivoza.Pdf.Render.Pcl
 
 				// The mask bbox goes first through the mask's CTM (with its Matrix) and then
 				// through the page transform, in that order.
-				MatrixHelper.NavigateClient(ctmMatrix, bbox);
-				MatrixHelper.NavigateClient(this.m_PreRenderingCTMReverse, bbox);
+				MatrixHelper.TransformRect(ctmMatrix, bbox);
+				MatrixHelper.TransformRect(this.m_PreRenderingCTMReverse, bbox);
 
 				this.m_PclRenderer.LoadSolution(bbox, currentState);
 
@@ -755,7 +755,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 				if (transformationMatrix != null)
 				{
-					matrix = CosArrayConverter.SplitPage(transformationMatrix);
+					matrix = CosArrayConverter.ToDoubleArray(transformationMatrix);
 				}
 
 				PdfMatrix PCTM = new PdfMatrix(matrix[0], matrix[1], matrix[2], matrix[3], matrix[4], matrix[5]);
@@ -771,7 +771,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 				if (bboxArray != null)
 				{
-					double[] bbox = CosArrayConverter.SplitPage(bboxArray);
+					double[] bbox = CosArrayConverter.ToDoubleArray(bboxArray);
 					if (bbox.Length >= 4)
 					{
 						pattern.Bbox = bbox;
@@ -807,7 +807,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			// Fonts of this kind draw each glyph from its own content stream rather than from a
 			// vector outline.
-			if (currentState.Font.HideActivity.OrderProcess.ExtractConfig == FontProgramFormat.activePath)
+			if (currentState.Font.HideActivity.Program.ExtractConfig == FontProgramFormat.Type3)
 			{
 				this.RenderGlyphProcedures(currentState);
 				this.m_PclRenderer.DisableAssistant(currentState, CTMMatrix);
@@ -890,7 +890,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			PdfMatrix textRenderingMatrix = null;
 			PdfMatrix lastCTM = null;
-			PaneAttribute font = currentState.Font.HideActivity.OrderProcess as PaneAttribute;
+			PaneAttribute font = currentState.Font.HideActivity.Program as PaneAttribute;
 			PdfContentStreamContainer container = new PdfContentStreamContainer(currentState.FontDictionary as PdfCosDictionaryContainer);
 
 			// A font dictionary without Resources is given the page's Resources. This change stays
@@ -959,12 +959,12 @@ namespace Mivoza.Pdf.Render.Pcl
 			PdfMatrix CTMMatrix = new PdfMatrix(currentState.CTM);
 			CTMMatrix.Multiply(this.m_PreRenderingCTMReverse, true);
 
-			// The bbox is copied so the caller's array is left as it was, whatever NavigateClient
+			// The bbox is copied so the caller's array is left as it was, whatever TransformRect
 			// does with it. RenderFormXObject still uses its own bbox afterwards.
 			double[] bbox = new double[groupBBox.Length];
 			Array.Copy(groupBBox, bbox, groupBBox.Length);
 
-			MatrixHelper.NavigateClient(this.m_PreRenderingCTMReverse, bbox);
+			MatrixHelper.TransformRect(this.m_PreRenderingCTMReverse, bbox);
 
 			this.m_PclRenderer.HideOptions(bbox, currentState, CTMMatrix, group);
 		}
@@ -980,7 +980,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			double[] bbox = new double[layerBBox.Length];
 			Array.Copy(layerBBox, bbox, layerBBox.Length);
 
-			MatrixHelper.NavigateClient(this.m_PreRenderingCTMReverse, bbox);
+			MatrixHelper.TransformRect(this.m_PreRenderingCTMReverse, bbox);
 
 			this.m_PclRenderer.RegisterBookmark(bbox, currentState);
 		}

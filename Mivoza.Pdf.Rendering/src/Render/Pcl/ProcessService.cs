@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Render.Pcl
 					}
 					else
 					{
-						byte v = count >= 4 ? SurfaceColorConverter.InsertActivity(sample, 0) : sample[0];
+						byte v = count >= 4 ? SurfaceColorConverter.RgbToGrayByte(sample, 0) : sample[0];
 						span[o] = (byte)((v * a + span[o] * (255 - a)) / 255);
 						if (surfaceChannels == 2)
 							span[o + 1] = (byte)(a + span[o + 1] * (255 - a) / 255);

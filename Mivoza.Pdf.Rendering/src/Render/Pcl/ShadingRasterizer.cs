@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Allocates a jagged array of rows by columns, each row its own zeroed array, so callers
 		/// can index [row][column] without null checks.
 		/// </summary>
-		internal static T[][] CheckQueue<T>(int rows, int columns)
+		internal static T[][] CreateJaggedArray<T>(int rows, int columns)
 		{
 			T[][] prefill = new T[rows][];
 			for (int p = 0; p < rows; p++)
@@ -46,13 +46,13 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Fills the bounding box of a surface with an axial, radial or triangle-mesh shading.
 		/// Shading.Matrix is applied after the caller's matrix.
 		/// </summary>
-		internal static void OrderProcess(Rendering.Core.GraphicShading shading, Graphics.PdfMatrix matrix, Rendering.RenderingSurfaces.PdfRenderingSurface surface, Rendering.Core.BoundingBox bounds)
+		internal static void FillShading(Rendering.Core.GraphicShading shading, Graphics.PdfMatrix matrix, Rendering.RenderingSurfaces.PdfRenderingSurface surface, Rendering.Core.BoundingBox bounds)
 		{
 			int i, j;
 			Rendering.RenderingSurfaces.PdfRenderingSurface resultSurface = null;
 			Rendering.RenderingSurfaces.PdfRenderingSurface shadingSurface;
 
-			byte[][] lookupColors = CheckQueue<byte>(256, 32);
+			byte[][] lookupColors = CreateJaggedArray<byte>(256, 32);
 			double[] colorv = new double[32];
 			byte[] data = new byte[16384];
 
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				{
 					// Entry i converts Function[i] into the page colour space. The component after
 					// the colour components of Function[i] is that entry's alpha.
-					SurfaceColorConverter.RegisterXmlFile(shading.ColorSpace, shading.Function[i], 0, surface.ColorSpace, colorv, 0);
+					SurfaceColorConverter.ConvertColor(shading.ColorSpace, shading.Function[i], 0, surface.ColorSpace, colorv, 0);
 					for (j = 0; j < surface.ColorSpace.ColorComponentCount; j++)
 					{
 						// The conversion yields 0..1 per component, so 0.5 becomes byte 127 after
@@ -240,7 +240,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		private static void FillTriangleMesh(Rendering.Core.GraphicShading shading, Graphics.PdfMatrix matrix, Rendering.RenderingSurfaces.PdfRenderingSurface surface, Rendering.Core.BoundingBox bounds, byte[] pixel)
 		{
-			double[][] coord = CheckQueue<double>(3, MaxVertexValues);
+			double[][] coord = CreateJaggedArray<double>(3, MaxVertexValues);
 
 			Graphics.PdfPoint point = new Graphics.PdfPoint();
 			int input = 0;
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.Render.Pcl
 					{
 						// Converts this vertex's colour into the page colour space. The result
 						// goes into coord starting at slot 2, after x and y.
-						SurfaceColorConverter.RegisterXmlFile(shading.ColorSpace, data, input, surface.ColorSpace, coord[i], 2);
+						SurfaceColorConverter.ConvertColor(shading.ColorSpace, data, input, surface.ColorSpace, coord[i], 2);
 						for (j = 0; j < surface.ColorSpace.ColorComponentCount; j++)
 						{
 							coord[i][j + 2] *= 255;
@@ -333,7 +333,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		private static void FillQuad(Rendering.RenderingSurfaces.PdfRenderingSurface surface, Graphics.PdfPoint p0, Graphics.PdfPoint p1, Graphics.PdfPoint p2, Graphics.PdfPoint p3, double v0, double v1, double v2, double v3, int valueCount,
 			Rendering.Core.BoundingBox bounds, byte[] pixel)
 		{
-			double[][] tr = CheckQueue<double>(4, 3);
+			double[][] tr = CreateJaggedArray<double>(4, 3);
 
 			tr[0][0] = p0.X;
 			tr[0][1] = p0.Y;
@@ -357,8 +357,8 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		private static void FillTriangle(Rendering.RenderingSurfaces.PdfRenderingSurface surface, double[] point1, double[] point2, double[] point3, int valueCount, Rendering.Core.BoundingBox bounds, byte[] pixel)
 		{
-			double[][] polygon = CheckQueue<double>(MaxPolygonPoints, MaxVertexValues);
-			double[][] clipped = CheckQueue<double>(MaxPolygonPoints, MaxVertexValues);
+			double[][] polygon = CreateJaggedArray<double>(MaxPolygonPoints, MaxVertexValues);
+			double[][] clipped = CreateJaggedArray<double>(MaxPolygonPoints, MaxVertexValues);
 
 			double bminx, bminy, bmaxx, bmaxy;
 
@@ -367,10 +367,10 @@ namespace Mivoza.Pdf.Render.Pcl
 			bmaxx = bounds.X2;
 			bmaxy = bounds.Y2;
 
-			int[][] xx = CheckQueue<int>(MaxPolygonPoints, MaxVertexValues);
+			int[][] xx = CreateJaggedArray<int>(MaxPolygonPoints, MaxVertexValues);
 
-			int[][] edges = CheckQueue<int>(2, MaxVertexValues);
-			int[][] steps = CheckQueue<int>(2, MaxVertexValues);
+			int[][] edges = CreateJaggedArray<int>(2, MaxVertexValues);
+			int[][] steps = CreateJaggedArray<int>(2, MaxVertexValues);
 
 			int y, i, j, minIndex, maxIndex;
 			int leftStart = 0;

@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// True when the name is one of the standard 14 fonts or one of their usual aliases
 		/// (Arial, Times New Roman, Courier New, with style suffixes).
 		/// </summary>
-		internal static bool SelectSelection(string fontName)
+		internal static bool IsStandardFont(string fontName)
 		{
 			return StandardName(fontName) != null;
 		}

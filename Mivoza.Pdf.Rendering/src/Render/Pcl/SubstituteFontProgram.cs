@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		internal FontProgramFormat DisconnectSelection
 		{
-			get { return FontProgramFormat.lastUri; }
+			get { return FontProgramFormat.Type1; }
 		}
 
 		internal new void DisposeMenu(string fontName)

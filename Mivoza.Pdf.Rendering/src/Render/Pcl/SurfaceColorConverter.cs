@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Render.Pcl
 {
     internal class SurfaceColorConverter
     {
-        internal static PdfRenderingSurface Build(PdfRenderingSurface source, int width, int height, PdfColorSpace destColorSpace)
+        internal static PdfRenderingSurface Convert(PdfRenderingSurface source, int width, int height, PdfColorSpace destColorSpace)
         {
             PdfRenderingSurface destImage = null;
 
@@ -226,7 +226,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 for (int x = 0; x < width; x++)
                 {
-                    tmp[2 * x] = InsertActivity(row, 4 * x);
+                    tmp[2 * x] = RgbToGrayByte(row, 4 * x);
                     tmp[2 * x + 1] = row[4*x+3];
                 }
 
@@ -302,7 +302,7 @@ namespace Mivoza.Pdf.Render.Pcl
             return destImage;
         }
 
-        internal static void RegisterXmlFile(PdfColorSpace srcSpace, double[] src, int srcOffset, PdfColorSpace destSpace, double[] dest, int destOffset)
+        internal static void ConvertColor(PdfColorSpace srcSpace, double[] src, int srcOffset, PdfColorSpace destSpace, double[] dest, int destOffset)
         {
             if (destSpace.Type == PdfColorSpaceType.RGB)
             {
@@ -324,7 +324,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 byte[] tmp = new byte[3];
                 srcSpace.ConvertToRgb(src, srcOffset, tmp, 0);
 
-                byte b = InsertActivity(tmp, 0);
+                byte b = RgbToGrayByte(tmp, 0);
 
                 dest[destOffset + 0] = b / 255.0;
             }
@@ -334,7 +334,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        internal static byte InsertActivity(byte[] tmp, int offset)
+        internal static byte RgbToGrayByte(byte[] tmp, int offset)
         {
             byte b = (byte)((((tmp[offset + 0] + 1) * 77) + ((tmp[offset + 1] + 1) * 150) + ((tmp[offset + 2] + 1) * 28) >> 8));
             return b;

@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             BoundingBox result = null;
 
-            double ctmScaleFactor = MatrixHelper.Build(renderingMatrix);
+            double ctmScaleFactor = MatrixHelper.MeanScale(renderingMatrix);
             // Flattening tolerance is 0.3 device pixels expressed in user units. For example, a
             // scale of 2 gives 0.15.
             double flatness = 0.3 / ctmScaleFactor;
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Render.Pcl
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
         public void StrokePath(PdfRenderNode node, PdfMatrix renderingMatrix)
         {
-            double ctmScaleFactor = MatrixHelper.Build(renderingMatrix);
+            double ctmScaleFactor = MatrixHelper.MeanScale(renderingMatrix);
             double flatness = 0.3 / ctmScaleFactor;
             double lineWidth = node.StrokeCtx.LineWidth;
             if (lineWidth * ctmScaleFactor < 0.3)
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 if (m_currentSurface.Type == PdfRenderingSurfaceType.GrayscaleByte ||
                     m_currentSurface.ChannelCount == 2)
                 {
-                    m_argbByteColor[0] = SurfaceColorConverter.InsertActivity(m_argbByteColor, 0);
+                    m_argbByteColor[0] = SurfaceColorConverter.RgbToGrayByte(m_argbByteColor, 0);
                     m_argbByteColor[1] = (byte)(node.Alpha * 255d);
                 }
 
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Render.Pcl
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
         public void ClipStrokePath(PdfRenderNode node, PdfMatrix renderingMatrix)
         {
-            double ctmScaleFactor = MatrixHelper.Build(renderingMatrix);
+            double ctmScaleFactor = MatrixHelper.MeanScale(renderingMatrix);
             double flatness = 0.3 / ctmScaleFactor;
             double lineWidth = node.StrokeCtx.LineWidth;
             if (lineWidth * ctmScaleFactor < 0.3)
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Render.Pcl
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
         public void FillPath(PdfRenderNode node, PdfMatrix renderingMatrix)
         {
-            double ctmScaleFactor = MatrixHelper.Build(renderingMatrix);
+            double ctmScaleFactor = MatrixHelper.MeanScale(renderingMatrix);
             double flatness = 0.3 / ctmScaleFactor;
 
 
@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 if (m_currentSurface.Type == PdfRenderingSurfaceType.GrayscaleByte ||
                     m_currentSurface.ChannelCount == 2)
                 {
-                    m_argbByteColor[0] = SurfaceColorConverter.InsertActivity(m_argbByteColor, 0);
+                    m_argbByteColor[0] = SurfaceColorConverter.RgbToGrayByte(m_argbByteColor, 0);
                     m_argbByteColor[1] = (byte)(node.Alpha * 255d);
                 }
 
@@ -277,7 +277,7 @@ namespace Mivoza.Pdf.Render.Pcl
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
         public void ClipPath(PdfRenderNode node, PdfMatrix renderingMatrix)
         {
-            double ctmScaleFactor = MatrixHelper.Build(renderingMatrix);
+            double ctmScaleFactor = MatrixHelper.MeanScale(renderingMatrix);
             double flatness = 0.3 / ctmScaleFactor;
 
             bool disablePath = ((node.Flags & 1) == 1);
@@ -452,7 +452,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 if (helper.Type == PdfRenderingSurfaceType.GrayscaleByte ||
                     helper.ChannelCount == 2)
                 {
-                    m_argbByteColor[0] = SurfaceColorConverter.InsertActivity(m_argbByteColor, 0);
+                    m_argbByteColor[0] = SurfaceColorConverter.RgbToGrayByte(m_argbByteColor, 0);
                     m_argbByteColor[1] = 255;
                 }
 
@@ -465,7 +465,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 }
             }
 
-            ShadingRasterizer.OrderProcess(shading, renderingMatrix, helper, drawingRegion);
+            ShadingRasterizer.FillShading(shading, renderingMatrix, helper, drawingRegion);
 
             if (node.Alpha < 1)
             {
@@ -695,7 +695,7 @@ namespace Mivoza.Pdf.Render.Pcl
             if (m_currentSurface.Type == PdfRenderingSurfaceType.GrayscaleByte ||
                 m_currentSurface.ColorSpace.Type == PdfColorSpaceType.Indexed)
             {
-                m_argbByteColor[0] = SurfaceColorConverter.InsertActivity(m_argbByteColor, 0);
+                m_argbByteColor[0] = SurfaceColorConverter.RgbToGrayByte(m_argbByteColor, 0);
                 m_argbByteColor[1] = (byte)(node.Alpha * 255d);
             }
 
@@ -743,7 +743,7 @@ namespace Mivoza.Pdf.Render.Pcl
             if (m_currentSurface.Type == PdfRenderingSurfaceType.GrayscaleByte ||
                 m_currentSurface.ColorSpace.Type == PdfColorSpaceType.Indexed)
             {
-                m_argbByteColor[0] = SurfaceColorConverter.InsertActivity(m_argbByteColor, 0);
+                m_argbByteColor[0] = SurfaceColorConverter.RgbToGrayByte(m_argbByteColor, 0);
                 m_argbByteColor[1] = (byte)(node.Alpha * 255d);
             }
 
@@ -908,7 +908,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     colorSpace = new PdfGrayColorSpace();
 
                 double[] golor = new double[1];
-                SurfaceColorConverter.RegisterXmlFile(colorSpace, softMask.BackdropColor, 0, new PdfGrayColorSpace(),
+                SurfaceColorConverter.ConvertColor(colorSpace, softMask.BackdropColor, 0, new PdfGrayColorSpace(),
                     golor, 0);
                 toSurface.Clear((int)(golor[0] * 255d + 0.5));
             }
@@ -1173,7 +1173,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 if (m_currentSurface.Type == PdfRenderingSurfaceType.GrayscaleByte)
                 {
-                    m_argbByteColor[0] = SurfaceColorConverter.InsertActivity(m_argbByteColor, 0);
+                    m_argbByteColor[0] = SurfaceColorConverter.RgbToGrayByte(m_argbByteColor, 0);
                     m_argbByteColor[1] = (byte)(node.Alpha * 255d);
                 }
 

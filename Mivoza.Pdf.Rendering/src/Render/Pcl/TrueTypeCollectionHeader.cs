@@ -6,15 +6,15 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// </summary>
 	internal class TrueTypeCollectionHeader
 	{
-		internal int NavigateClient { get; set; }
+		internal int Tag { get; set; }
 
-		internal int OrderDrive { get; set; }
+		internal int Version { get; set; }
 
-		internal long[] ChangeToolbar { get; set; }
+		internal long[] TableDirectoryOffsets { get; set; }
 
 		internal TrueTypeCollectionHeader()
 		{
-			this.ChangeToolbar = new long[0];
+			this.TableDirectoryOffsets = new long[0];
 		}
 	}
 }

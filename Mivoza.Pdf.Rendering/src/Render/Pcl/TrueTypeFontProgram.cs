@@ -31,20 +31,20 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             buffer = new byte[1024];
             collectionHeader = new TrueTypeCollectionHeader();
-            this.lastUri = FontProgramFormat.activeValues;
+            this.lastUri = FontProgramFormat.TrueType;
         }
 
-        internal TrueType.HmtxTable RebuildRegistry
+        internal TrueType.HmtxTable HmtxTable
         {
             get { return this.hmtxTable; }
         }
 
-        internal int[] ShowSelection
+        internal int[] LocaOffsets
         {
             get { return this.locaOffsets; }
         }
 
-        internal MemoryStream ShowNode
+        internal MemoryStream GlyfData
         {
             get { return this.glyfData; }
         }
@@ -80,10 +80,10 @@ namespace Mivoza.Pdf.Render.Pcl
 
             if (faceIndex < 0) faceIndex = 0;
 
-            if (faceIndex >= collectionHeader.ChangeToolbar.Length)
+            if (faceIndex >= collectionHeader.TableDirectoryOffsets.Length)
                 throw new ArgumentOutOfRangeException("faceIndex");
 
-            stream.Seek(collectionHeader.ChangeToolbar[faceIndex], SeekOrigin.Begin);
+            stream.Seek(collectionHeader.TableDirectoryOffsets[faceIndex], SeekOrigin.Begin);
 
             // table directory
             this.ReadOffsetTable(stream);
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 return cffData;
             }
 
-            this.FreeResource = collectionHeader.ChangeToolbar.Length;
+            this.FreeResource = collectionHeader.TableDirectoryOffsets.Length;
             this.ConnectForm = faceIndex;
 
             // font tables
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
         private void ReadCollectionHeader(Stream stream)
         {
-            this.collectionHeader.NavigateClient = 0x74746366; //ttcf
+            this.collectionHeader.Tag = 0x74746366; //ttcf
 
             long offset = stream.Position;
             long signature = PdfNumberReader.ReadUInt(stream, this.buffer);
@@ -155,17 +155,17 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 PdfNumberReader.ReadUInt(stream, this.buffer);
                 uint numFonts = PdfNumberReader.ReadUInt(stream, this.buffer);
-                this.collectionHeader.ChangeToolbar = new long[numFonts];
+                this.collectionHeader.TableDirectoryOffsets = new long[numFonts];
                 for (uint k = 0; k < numFonts; k++)
                 {
-                    this.collectionHeader.ChangeToolbar[k] = offset + PdfNumberReader.ReadUInt(stream, this.buffer);
+                    this.collectionHeader.TableDirectoryOffsets[k] = offset + PdfNumberReader.ReadUInt(stream, this.buffer);
                 }
                 return;
             }
 
-            this.collectionHeader.OrderDrive = 0x10000;
-            this.collectionHeader.ChangeToolbar = new long[1];
-            this.collectionHeader.ChangeToolbar[0] = offset;
+            this.collectionHeader.Version = 0x10000;
+            this.collectionHeader.TableDirectoryOffsets = new long[1];
+            this.collectionHeader.TableDirectoryOffsets[0] = offset;
         }
 
         private void ReadOffsetTable(Stream stream)
@@ -758,7 +758,7 @@ namespace Mivoza.Pdf.Render.Pcl
         protected override GlyphDefinition EditDeployment(int glyphIndex)
         {
             TrueTypeGlyphReader glyphTable = new TrueTypeGlyphReader(this);
-            GlyphDefinition gd = glyphTable.PrintServer(glyphIndex);
+            GlyphDefinition gd = glyphTable.ReadGlyph(glyphIndex);
 
             return gd;
         }

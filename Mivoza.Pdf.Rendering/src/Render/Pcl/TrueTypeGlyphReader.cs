@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Returns an empty definition, never an error, for a negative index, a missing offset
         /// table, a glyph of 10 bytes or less, or any exception while reading.
         /// </summary>
-        internal GlyphDefinition PrintServer(int glyphIndex)
+        internal GlyphDefinition ReadGlyph(int glyphIndex)
         {
             GlyphDefinition glyphDefinition = new GlyphDefinition();
             
@@ -39,18 +39,18 @@ namespace Mivoza.Pdf.Render.Pcl
                 {
                     // The offset table has one more entry than there are glyphs, so the last valid
                     // index is Length - 2. The end of each glyph is read from the entry after it.
-                    if (this.contextInvoker.ShowSelection != null && glyphIndex < (this.contextInvoker.ShowSelection.Length - 1))
+                    if (this.contextInvoker.LocaOffsets != null && glyphIndex < (this.contextInvoker.LocaOffsets.Length - 1))
                     {
-                        int currentOffset = this.contextInvoker.ShowSelection[glyphIndex];
-                        int nextOffset = this.contextInvoker.ShowSelection[glyphIndex + 1];
+                        int currentOffset = this.contextInvoker.LocaOffsets[glyphIndex];
+                        int nextOffset = this.contextInvoker.LocaOffsets[glyphIndex + 1];
 
                         // A glyph of 10 bytes or less holds only the contour count and the
                         // bounding box and has no outline. For example, offsets 100 and 110 give
                         // an empty glyph.
                         if ((nextOffset - currentOffset) > 10)
                         {
-                            this.contextInvoker.ShowNode.Seek(this.contextInvoker.ShowSelection[glyphIndex], SeekOrigin.Begin);
-                            short numberOfContours = PdfNumberReader.ReadShort(this.contextInvoker.ShowNode, this.buffer);
+                            this.contextInvoker.GlyfData.Seek(this.contextInvoker.LocaOffsets[glyphIndex], SeekOrigin.Begin);
+                            short numberOfContours = PdfNumberReader.ReadShort(this.contextInvoker.GlyfData, this.buffer);
 
                             // Scales font units down by ProcessContext. With a value of 1000, a
                             // point at (500, 700) becomes (0.5, 0.7).
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Render.Pcl
                             // count, which is where OrderDrive expects it to be.
                             if (numberOfContours > 0)
                             {
-                                this.contextInvoker.ShowNode.Seek(-2, SeekOrigin.Current); // back to the position before reading number of contours.
+                                this.contextInvoker.GlyfData.Seek(-2, SeekOrigin.Current); // back to the position before reading number of contours.
                                 this.NavigateClient(glyphIndex, glyphDefinition, null);
                             }
                             else
@@ -92,25 +92,25 @@ namespace Mivoza.Pdf.Render.Pcl
         /// </summary>
         private void NavigateClient(int glyphIndex, GlyphDefinition defiition, PdfMatrix matrix)
         {
-            MemoryStream glyphData = this.contextInvoker.ShowNode;
+            MemoryStream glyphData = this.contextInvoker.GlyfData;
 
-            if ((glyphIndex < 0) || (glyphIndex >= this.contextInvoker.ShowSelection.Length))
+            if ((glyphIndex < 0) || (glyphIndex >= this.contextInvoker.LocaOffsets.Length))
             {
                 return;
             }
 
-            this.contextInvoker.ShowNode.Seek(this.contextInvoker.ShowSelection[glyphIndex], SeekOrigin.Begin);
-            short numberOfContours = PdfNumberReader.ReadShort(this.contextInvoker.ShowNode, this.buffer);
+            this.contextInvoker.GlyfData.Seek(this.contextInvoker.LocaOffsets[glyphIndex], SeekOrigin.Begin);
+            short numberOfContours = PdfNumberReader.ReadShort(this.contextInvoker.GlyfData, this.buffer);
 
             if (numberOfContours <= 0)
             {
                 return;
             }
 
-            PdfNumberReader.ReadShort(this.contextInvoker.ShowNode, this.buffer); // xMin
-            PdfNumberReader.ReadShort(this.contextInvoker.ShowNode, this.buffer); // yMin
-            PdfNumberReader.ReadShort(this.contextInvoker.ShowNode, this.buffer); // xMax
-            PdfNumberReader.ReadShort(this.contextInvoker.ShowNode, this.buffer); // yMax
+            PdfNumberReader.ReadShort(this.contextInvoker.GlyfData, this.buffer); // xMin
+            PdfNumberReader.ReadShort(this.contextInvoker.GlyfData, this.buffer); // yMin
+            PdfNumberReader.ReadShort(this.contextInvoker.GlyfData, this.buffer); // xMax
+            PdfNumberReader.ReadShort(this.contextInvoker.GlyfData, this.buffer); // yMax
 
             // These four points are never filled in and stay at their default values. They are
             // added after the real points, so bounds[0].X never causes a shift unless PdfPoint
@@ -263,17 +263,17 @@ namespace Mivoza.Pdf.Render.Pcl
         /// </summary>
         private void OrderDrive(GlyphDefinition defiition)
         {
-            MemoryStream glyphData = this.contextInvoker.ShowNode;
+            MemoryStream glyphData = this.contextInvoker.GlyfData;
 
             CompositeGlyph action = null;
             ushort flags = 0;
 
             List<CompositeGlyph> setActivity = new List<CompositeGlyph>();
 
-            PdfNumberReader.ReadShort(this.contextInvoker.ShowNode, this.buffer); // xMin
-            PdfNumberReader.ReadShort(this.contextInvoker.ShowNode, this.buffer); // yMin
-            PdfNumberReader.ReadShort(this.contextInvoker.ShowNode, this.buffer); // xMax
-            PdfNumberReader.ReadShort(this.contextInvoker.ShowNode, this.buffer); // yMax
+            PdfNumberReader.ReadShort(this.contextInvoker.GlyfData, this.buffer); // xMin
+            PdfNumberReader.ReadShort(this.contextInvoker.GlyfData, this.buffer); // yMin
+            PdfNumberReader.ReadShort(this.contextInvoker.GlyfData, this.buffer); // xMax
+            PdfNumberReader.ReadShort(this.contextInvoker.GlyfData, this.buffer); // yMax
 
             do
             {
@@ -359,7 +359,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     yScale = action.YScale;
                 }
 
-                // Component points are transformed in font units before PrintServer applies the
+                // Component points are transformed in font units before ReadGlyph applies the
                 // overall scale.
                 PdfMatrix matrix = new PdfMatrix(xScale, scale01, scale10, yScale, xOffset, yOffset);
                 // The composite data has been read in full at this point, so NavigateClient can

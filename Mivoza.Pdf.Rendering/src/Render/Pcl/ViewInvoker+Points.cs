@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             activeValues.GlyphDisplayContexts.Add(contextInformation);
 
-            if (activeValues.Font.HideActivity.OrderProcess.ExtractConfig != FontProgramFormat.activePath)
+            if (activeValues.Font.HideActivity.Program.ExtractConfig != FontProgramFormat.Type3)
             {
                 // A space in WinAnsiEncoding that maps to glyph 0 gets no vector outline. Its
                 // position is still recorded.
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 if (!inf)
                 {
-                    GlyphDefinition gd = activeValues.Font.HideActivity.OrderProcess.SplitActivity(glyphIndex, activeValues.Font);
+                    GlyphDefinition gd = activeValues.Font.HideActivity.Program.SplitActivity(glyphIndex, activeValues.Font);
                     contextInformation.VectorGlyph = gd;
                 }
             }

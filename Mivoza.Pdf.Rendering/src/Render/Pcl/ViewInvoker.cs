@@ -481,7 +481,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 PdfGraphicsState activity = graphicsState.Peek();
                 activity.DashPhase = doubleOperands[1];
                 // The dash array is an object operand, and the phase is a numeric operand.
-                activity.DashPattern = CosArrayConverter.SplitPage(objectOperands[0] as PdfCosArray);
+                activity.DashPattern = CosArrayConverter.ToDoubleArray(objectOperands[0] as PdfCosArray);
             }
             else if (op == PdfContentStreamOperatorType.S)
             {
@@ -842,7 +842,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     var array = activeValues[PdfNames.Matrix] as PdfCosArray;
                     if (array != null)
                     {
-                        double[] m = CosArrayConverter.SplitPage(array);
+                        double[] m = CosArrayConverter.ToDoubleArray(array);
                         patternMatrix = new PdfMatrix(m[0], m[1], m[2], m[3], m[4], m[5]);
                     }
 
@@ -912,41 +912,41 @@ namespace Mivoza.Pdf.Render.Pcl
                 {
                     if (temp.Value == "/Type0")
                     {
-                        env = FontLoader.SplitPage(font, this.childName);
+                        env = FontLoader.LoadCompositeFont(font, this.childName);
                     }
                     else if (temp.Value == "/Type1")
                     {
-                        env = FontLoader.Build(font, this.childName);
+                        env = FontLoader.LoadSimpleFont(font, this.childName);
                     }
                     else if (temp.Value == "/MMType1")
                     {
-                        env = FontLoader.Build(font, this.childName);
+                        env = FontLoader.LoadSimpleFont(font, this.childName);
                     }
                     else if (temp.Value == "/TrueType")
                     {
-                        env = FontLoader.Build(font, this.childName);
+                        env = FontLoader.LoadSimpleFont(font, this.childName);
                     }
                     else if (temp.Value == "/Type3")
                     {
                         // An unrecognised subtype leaves env null. The caller then stores null as
                         // the font, and showing text is skipped.
-                        env = FontLoader.RegisterXmlFile(font);
+                        env = FontLoader.LoadType3Font(font);
                     }
                 }
                 else if (charProcs != null)
                 {
                     //Issue-> Some PDFs don't have font sub type specified according to PDF standard but charProc are also specified in font dictionary.
-                    env = FontLoader.RegisterXmlFile(font);
+                    env = FontLoader.LoadType3Font(font);
                 }
                 else if (descFonts != null)
                 {
-                    env = FontLoader.SplitPage(font, this.childName);
+                    env = FontLoader.LoadCompositeFont(font, this.childName);
                 }
                 else
                 {
                     //Issue here is that some files don't have standard defined font subtype nor descendant font nor charproc objects and
                     //we don't know what is actual font.
-                    env = FontLoader.Build(font, this.childName);
+                    env = FontLoader.LoadSimpleFont(font, this.childName);
                 }
 
                 if (env != null)

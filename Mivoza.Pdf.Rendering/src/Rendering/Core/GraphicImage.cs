@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Rendering.Core
 		{
 			// Replaces the wrapped surface in place, so existing references to this GraphicImage
 			// see the converted pixels.
-			surface = Render.Pcl.SurfaceColorConverter.Build(surface, surface.surfaceWidth, surface.surfaceHeight, colorSpace);
+			surface = Render.Pcl.SurfaceColorConverter.Convert(surface, surface.surfaceWidth, surface.surfaceHeight, colorSpace);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]

@@ -237,13 +237,13 @@ namespace Mivoza.Pdf.Rendering.Core
             if (background != null)
             {
                 result.UseBackground = true;
-                result.Background = CosArrayConverter.SplitPage(background);
+                result.Background = CosArrayConverter.ToDoubleArray(background);
             }
 
             var bBox = shadingDictionary[PdfNames.BBox] as PdfCosArray;
             if (bBox != null)
             {
-                result.Bbox = CosArrayConverter.SplitPage(bBox);
+                result.Bbox = CosArrayConverter.ToDoubleArray(bBox);
             }
 
             // Function may be either a single dictionary or an array with one function per colour
@@ -338,7 +338,7 @@ namespace Mivoza.Pdf.Rendering.Core
             {
                 if (domain.Length == 4)
                 {
-                    var dArray = CosArrayConverter.SplitPage(domain);
+                    var dArray = CosArrayConverter.ToDoubleArray(domain);
                     x0 = dArray[0];
                     x1 = dArray[1];
                     y0 = dArray[2];
@@ -353,7 +353,7 @@ namespace Mivoza.Pdf.Rendering.Core
             {
                 if (matrixArray.Length == 6)
                 {
-                    var matrixValues = CosArrayConverter.SplitPage(matrixArray);
+                    var matrixValues = CosArrayConverter.ToDoubleArray(matrixArray);
                     matrix = new PdfMatrix(matrixValues[0], matrixValues[1], matrixValues[2], matrixValues[3], matrixValues[4],
                         matrixValues[5]);
                 }
@@ -422,7 +422,7 @@ namespace Mivoza.Pdf.Rendering.Core
             {
                 if (coords.Length == 4)
                 {
-                    var coordArray = CosArrayConverter.SplitPage(coords);
+                    var coordArray = CosArrayConverter.ToDoubleArray(coords);
                     x0 = coordArray[0];
                     y0 = coordArray[1];
                     x1 = coordArray[2];
@@ -438,7 +438,7 @@ namespace Mivoza.Pdf.Rendering.Core
             {
                 if (domain.Length == 2)
                 {
-                    var domainArray = CosArrayConverter.SplitPage(domain);
+                    var domainArray = CosArrayConverter.ToDoubleArray(domain);
                     t0 = domainArray[0];
                     t1 = domainArray[1];
                 }
@@ -501,7 +501,7 @@ namespace Mivoza.Pdf.Rendering.Core
             {
                 if (coords.Length == 6)
                 {
-                    var coordArray = CosArrayConverter.SplitPage(coords);
+                    var coordArray = CosArrayConverter.ToDoubleArray(coords);
                     x0 = coordArray[0];
                     y0 = coordArray[1];
                     r0 = coordArray[2];
@@ -518,7 +518,7 @@ namespace Mivoza.Pdf.Rendering.Core
             {
                 if (domain.Length == 2)
                 {
-                    var domainArray = CosArrayConverter.SplitPage(domain);
+                    var domainArray = CosArrayConverter.ToDoubleArray(domain);
                     t0 = domainArray[0];
                     t1 = domainArray[1];
                 }
@@ -575,7 +575,7 @@ namespace Mivoza.Pdf.Rendering.Core
             if (functions.Count > 0)
             {
                 colorValuesCount = 1;
-                SampleFunctions(shading, functions, parameters.parentUri[0], parameters.currentOutput[0]);
+                SampleFunctions(shading, functions, parameters.ColorMin[0], parameters.ColorMax[0]);
             }
             else
             {
@@ -592,15 +592,15 @@ namespace Mivoza.Pdf.Rendering.Core
 
                 // The flag width is BitsPerFlag, which ReadMeshParameters has already limited to
                 // 2, 4 or 8.
-                var edge = reader.ReadBits(parameters.lastUri);
+                var edge = reader.ReadBits(parameters.BitsPerFlag);
 
                 // The new vertex is read into slot 3 first. Which triangle it joins is decided by
                 // the flag.
-                triangle[3].activeValues = ReadScaledValue(reader, parameters.activeGenerator, parameters.activePath, parameters.optionsDisposed);
-                triangle[3].lastUri = ReadScaledValue(reader, parameters.activeGenerator, parameters.nextMessage, parameters.rootOutput);
+                triangle[3].activeValues = ReadScaledValue(reader, parameters.BitsPerCoordinate, parameters.XMin, parameters.XMax);
+                triangle[3].lastUri = ReadScaledValue(reader, parameters.BitsPerCoordinate, parameters.YMin, parameters.YMax);
                 for (i = 0; i < colorValuesCount; ++i)
                 {
-                    triangle[3].activeGenerator[i] = ReadScaledValue(reader, parameters.nameCollection, parameters.parentUri[i], parameters.currentOutput[i]);
+                    triangle[3].activeGenerator[i] = ReadScaledValue(reader, parameters.BitsPerComponent, parameters.ColorMin[i], parameters.ColorMax[i]);
                 }
 
                 switch (edge)
@@ -611,22 +611,22 @@ namespace Mivoza.Pdf.Rendering.Core
                             triangle[0] = triangle[3];
                             triangle[3] = unused;
 
-                            var flags = reader.ReadBits(parameters.lastUri);
+                            var flags = reader.ReadBits(parameters.BitsPerFlag);
 
-                            triangle[1].activeValues = ReadScaledValue(reader, parameters.activeGenerator, parameters.activePath, parameters.optionsDisposed);
-                            triangle[1].lastUri = ReadScaledValue(reader, parameters.activeGenerator, parameters.nextMessage, parameters.rootOutput);
+                            triangle[1].activeValues = ReadScaledValue(reader, parameters.BitsPerCoordinate, parameters.XMin, parameters.XMax);
+                            triangle[1].lastUri = ReadScaledValue(reader, parameters.BitsPerCoordinate, parameters.YMin, parameters.YMax);
                             for (i = 0; i < colorValuesCount; ++i)
                             {
-                                triangle[1].activeGenerator[i] = ReadScaledValue(reader, parameters.nameCollection, parameters.parentUri[i], parameters.currentOutput[i]);
+                                triangle[1].activeGenerator[i] = ReadScaledValue(reader, parameters.BitsPerComponent, parameters.ColorMin[i], parameters.ColorMax[i]);
                             }
 
-                            reader.ReadBits(parameters.lastUri);
+                            reader.ReadBits(parameters.BitsPerFlag);
 
-                            triangle[2].activeValues = ReadScaledValue(reader, parameters.activeGenerator, parameters.activePath, parameters.optionsDisposed);
-                            triangle[2].lastUri = ReadScaledValue(reader, parameters.activeGenerator, parameters.nextMessage, parameters.rootOutput);
+                            triangle[2].activeValues = ReadScaledValue(reader, parameters.BitsPerCoordinate, parameters.XMin, parameters.XMax);
+                            triangle[2].lastUri = ReadScaledValue(reader, parameters.BitsPerCoordinate, parameters.YMin, parameters.YMax);
                             for (i = 0; i < colorValuesCount; ++i)
                             {
-                                triangle[2].activeGenerator[i] = ReadScaledValue(reader, parameters.nameCollection, parameters.parentUri[i], parameters.currentOutput[i]);
+                                triangle[2].activeGenerator[i] = ReadScaledValue(reader, parameters.BitsPerComponent, parameters.ColorMin[i], parameters.ColorMax[i]);
                             }
 
                             GraphicShading.AddTriangle(shading, triangle[0], triangle[1], triangle[2]);
@@ -675,7 +675,7 @@ namespace Mivoza.Pdf.Rendering.Core
             if (functions.Count > 0)
             {
                 colorValuesCount = 1;
-                SampleFunctions(shading, functions, parameters.parentUri[0], parameters.currentOutput[0]);
+                SampleFunctions(shading, functions, parameters.ColorMin[0], parameters.ColorMax[0]);
             }
             else
             {
@@ -683,12 +683,12 @@ namespace Mivoza.Pdf.Rendering.Core
             }
 
             // A row that does not fit into the remaining data can never form a quad.
-            long bitsPerVertex = 2L * parameters.activeGenerator + (long)colorValuesCount * parameters.nameCollection;
+            long bitsPerVertex = 2L * parameters.BitsPerCoordinate + (long)colorValuesCount * parameters.BitsPerComponent;
             // For example, with 8-bit coordinates and three 8-bit components, one vertex takes 2*8
             // + 3*8 = 40 bits. If 100 bytes (800 bits) remain, at most 20 vertices fit, so a row
             // length above 20 returns with no mesh. The check is skipped for streams that cannot
             // seek.
-            if (stream.CanSeek && bitsPerVertex > 0 && parameters.activeValues > (stream.Length - stream.Position) * 8 / bitsPerVertex)
+            if (stream.CanSeek && bitsPerVertex > 0 && parameters.VerticesPerRow > (stream.Length - stream.Position) * 8 / bitsPerVertex)
             {
                 return;
             }
@@ -696,9 +696,9 @@ namespace Mivoza.Pdf.Rendering.Core
             DirectoryType[] currentRow = null;
             // Two row buffers are allocated once and swapped after each row, so no vertices are
             // allocated per row.
-            DirectoryType[] previousRow = new DirectoryType[parameters.activeValues];
-            DirectoryType[] rowBeforePreviousRow = new DirectoryType[parameters.activeValues];
-            for (i = 0; i < parameters.activeValues; ++i)
+            DirectoryType[] previousRow = new DirectoryType[parameters.VerticesPerRow];
+            DirectoryType[] rowBeforePreviousRow = new DirectoryType[parameters.VerticesPerRow];
+            for (i = 0; i < parameters.VerticesPerRow; ++i)
             {
                 previousRow[i] = new DirectoryType();
                 rowBeforePreviousRow[i] = new DirectoryType();
@@ -711,20 +711,20 @@ namespace Mivoza.Pdf.Rendering.Core
             while (reader.MoreData)
             {
                 // Read row
-                for (i = 0; i < parameters.activeValues; ++i)
+                for (i = 0; i < parameters.VerticesPerRow; ++i)
                 {
-                    previousRow[i].activeValues = ReadScaledValue(reader, parameters.activeGenerator, parameters.activePath, parameters.optionsDisposed);
-                    previousRow[i].lastUri = ReadScaledValue(reader, parameters.activeGenerator, parameters.nextMessage, parameters.rootOutput);
+                    previousRow[i].activeValues = ReadScaledValue(reader, parameters.BitsPerCoordinate, parameters.XMin, parameters.XMax);
+                    previousRow[i].lastUri = ReadScaledValue(reader, parameters.BitsPerCoordinate, parameters.YMin, parameters.YMax);
                     for (int j = 0; j < colorValuesCount; ++j)
                     {
-                        previousRow[i].activeGenerator[j] = ReadScaledValue(reader, parameters.nameCollection, parameters.parentUri[j], parameters.currentOutput[j]);
+                        previousRow[i].activeGenerator[j] = ReadScaledValue(reader, parameters.BitsPerComponent, parameters.ColorMin[j], parameters.ColorMax[j]);
                     }
                 }
 
                 // The first row has nothing above it to join with, so it only fills the buffer.
                 if (!firstRow)
                 {
-                    for (i = 0; i < (parameters.activeValues - 1); ++i)
+                    for (i = 0; i < (parameters.VerticesPerRow - 1); ++i)
                     {
                         AddQuad(shading, rowBeforePreviousRow[i], rowBeforePreviousRow[i + 1], previousRow[i + 1], previousRow[i]);
                     }
@@ -745,7 +745,7 @@ namespace Mivoza.Pdf.Rendering.Core
         internal static void ReadCoonsPatchMesh(PdfCosDictionary shadingDictionary, GraphicShading shading, List<PdfFunction> functions, Stream stream)
         {
             bool flagIsDefined;
-            double[][] colorValues = ShadingRasterizer.CheckQueue<double>(4, GraphicShading.ValueCount);
+            double[][] colorValues = ShadingRasterizer.CreateJaggedArray<double>(4, GraphicShading.ValueCount);
             int j, colorValuesCount;
 
             DoublePair[] currentPatch = new DoublePair[12];
@@ -759,7 +759,7 @@ namespace Mivoza.Pdf.Rendering.Core
             if (functions.Count > 0)
             {
                 colorValuesCount = 1;
-                SampleFunctions(shading, functions, parameters.parentUri[0], parameters.currentOutput[0]);
+                SampleFunctions(shading, functions, parameters.ColorMin[0], parameters.ColorMax[0]);
             }
             else
             {
@@ -776,7 +776,7 @@ namespace Mivoza.Pdf.Rendering.Core
                 points[j] = new DoublePair();
             }
 
-            double[][] tempColorValues = ShadingRasterizer.CheckQueue<double>(4, GraphicShading.ValueCount);
+            double[][] tempColorValues = ShadingRasterizer.CreateJaggedArray<double>(4, GraphicShading.ValueCount);
 
             while (reader1.MoreData)
             {
@@ -784,7 +784,7 @@ namespace Mivoza.Pdf.Rendering.Core
                 int flag;
                 // The flag is read before the geometry, because it decides how many points and
                 // colours follow in the stream.
-                flag = reader1.ReadBits(parameters.lastUri);
+                flag = reader1.ReadBits(parameters.BitsPerFlag);
 
                 int pointsToRead;
                 int colorsToRead;
@@ -803,14 +803,14 @@ namespace Mivoza.Pdf.Rendering.Core
                 // colours 0 and 1 are then filled from the previous patch below.
                 for (j = pointsToRead; j < 12; ++j)
                 {
-                    points[j].PrintServer = ReadScaledValue(reader1, parameters.activeGenerator, parameters.activePath, parameters.optionsDisposed);
-                    points[j].NavigateClient = ReadScaledValue(reader1, parameters.activeGenerator, parameters.nextMessage, parameters.rootOutput);
+                    points[j].X = ReadScaledValue(reader1, parameters.BitsPerCoordinate, parameters.XMin, parameters.XMax);
+                    points[j].Y = ReadScaledValue(reader1, parameters.BitsPerCoordinate, parameters.YMin, parameters.YMax);
                 }
                 for (j = colorsToRead; j < 4; ++j)
                 {
                     for (int k = 0; k < colorValuesCount; ++k)
                     {
-                        colorValues[j][k] = ReadScaledValue(reader1, parameters.nameCollection, parameters.parentUri[k], parameters.currentOutput[k]);
+                        colorValues[j][k] = ReadScaledValue(reader1, parameters.BitsPerComponent, parameters.ColorMin[k], parameters.ColorMax[k]);
                     }
                 }
 
@@ -908,7 +908,7 @@ namespace Mivoza.Pdf.Rendering.Core
         internal static void ReadTensorPatchMesh(PdfCosDictionary shadingDictionary, GraphicShading shading, List<PdfFunction> functions, Stream stream)
         {
             bool flagIsDefined;
-            double[][] colorValues = ShadingRasterizer.CheckQueue<double>(4, GraphicShading.ValueCount);
+            double[][] colorValues = ShadingRasterizer.CreateJaggedArray<double>(4, GraphicShading.ValueCount);
             int j, colorValuesCount;
 
             DoublePair[] currentPatch = new DoublePair[16];
@@ -922,7 +922,7 @@ namespace Mivoza.Pdf.Rendering.Core
             if (functions.Count > 0)
             {
                 colorValuesCount = 1;
-                SampleFunctions(shading, functions, parameters.parentUri[0], parameters.currentOutput[0]);
+                SampleFunctions(shading, functions, parameters.ColorMin[0], parameters.ColorMax[0]);
             }
             else
             {
@@ -939,13 +939,13 @@ namespace Mivoza.Pdf.Rendering.Core
                 points[j] = new DoublePair();
             }
 
-            double[][] tempColorValues = ShadingRasterizer.CheckQueue<double>(4, GraphicShading.ValueCount);
+            double[][] tempColorValues = ShadingRasterizer.CreateJaggedArray<double>(4, GraphicShading.ValueCount);
 
             while (reader1.MoreData)
             {
                 //Determine flag
                 int flag;
-                flag = reader1.ReadBits(parameters.lastUri);
+                flag = reader1.ReadBits(parameters.BitsPerFlag);
 
                 int pointsToRead;
                 int colorsToRead;
@@ -962,14 +962,14 @@ namespace Mivoza.Pdf.Rendering.Core
 
                 for (j = pointsToRead; j < 16; ++j)
                 {
-                    points[j].PrintServer = ReadScaledValue(reader1, parameters.activeGenerator, parameters.activePath, parameters.optionsDisposed);
-                    points[j].NavigateClient = ReadScaledValue(reader1, parameters.activeGenerator, parameters.nextMessage, parameters.rootOutput);
+                    points[j].X = ReadScaledValue(reader1, parameters.BitsPerCoordinate, parameters.XMin, parameters.XMax);
+                    points[j].Y = ReadScaledValue(reader1, parameters.BitsPerCoordinate, parameters.YMin, parameters.YMax);
                 }
                 for (j = colorsToRead; j < 4; ++j)
                 {
                     for (int k = 0; k < colorValuesCount; ++k)
                     {
-                        colorValues[j][k] = ReadScaledValue(reader1, parameters.nameCollection, parameters.parentUri[k], parameters.currentOutput[k]);
+                        colorValues[j][k] = ReadScaledValue(reader1, parameters.BitsPerComponent, parameters.ColorMin[k], parameters.ColorMax[k]);
                     }
                 }
 
@@ -1153,63 +1153,63 @@ namespace Mivoza.Pdf.Rendering.Core
             MeshShadingParameters parameters = new MeshShadingParameters();
             // By default coordinates decode to the range 0 to 1, and each colour component decodes
             // to the range 0 to 1.
-            parameters.activePath = parameters.nextMessage = 0;
-            parameters.optionsDisposed = parameters.rootOutput = 1;
-            for (i = 0; i < parameters.parentUri.Length; ++i)
+            parameters.XMin = parameters.YMin = 0;
+            parameters.XMax = parameters.YMax = 1;
+            for (i = 0; i < parameters.ColorMin.Length; ++i)
             {
-                parameters.parentUri[i] = 0;
-                parameters.currentOutput[i] = 1;
+                parameters.ColorMin[i] = 0;
+                parameters.ColorMax[i] = 1;
             }
 
-            parameters.activeValues = (int) shadingDictionary.GetKeyValueAsNumber(PdfNames.VerticesPerRow, 0);
-            parameters.lastUri = (int) shadingDictionary.GetKeyValueAsNumber(PdfNames.BitsPerFlag, 0);
-            parameters.activeGenerator = (int) shadingDictionary.GetKeyValueAsNumber(PdfNames.BitsPerCoordinate, 0);
-            parameters.nameCollection = (int) shadingDictionary.GetKeyValueAsNumber(PdfNames.BitsPerComponent, 0);
+            parameters.VerticesPerRow = (int) shadingDictionary.GetKeyValueAsNumber(PdfNames.VerticesPerRow, 0);
+            parameters.BitsPerFlag = (int) shadingDictionary.GetKeyValueAsNumber(PdfNames.BitsPerFlag, 0);
+            parameters.BitsPerCoordinate = (int) shadingDictionary.GetKeyValueAsNumber(PdfNames.BitsPerCoordinate, 0);
+            parameters.BitsPerComponent = (int) shadingDictionary.GetKeyValueAsNumber(PdfNames.BitsPerComponent, 0);
 
             PdfCosArray decode = shadingDictionary[PdfNames.Decode] as PdfCosArray;
             if (decode != null)
             {
                 if (decode.Length >= 6)
                 {
-                    var decodeArray = CosArrayConverter.SplitPage(decode);
+                    var decodeArray = CosArrayConverter.ToDoubleArray(decode);
                     // The first four Decode entries are the x and y ranges, and each following
                     // pair is one colour range. For example, a 10-entry Decode gives (10 - 4) / 2
-                    // = 3 colour ranges, capped by the capacity of parentUri.
-                    m = Math.Min((decodeArray.Length - 4) / 2, parameters.parentUri.Length);
+                    // = 3 colour ranges, capped by the capacity of ColorMin.
+                    m = Math.Min((decodeArray.Length - 4) / 2, parameters.ColorMin.Length);
 
-                    parameters.activePath = decodeArray[0];
-                    parameters.optionsDisposed = decodeArray[1];
-                    parameters.nextMessage = decodeArray[2];
-                    parameters.rootOutput = decodeArray[3];
+                    parameters.XMin = decodeArray[0];
+                    parameters.XMax = decodeArray[1];
+                    parameters.YMin = decodeArray[2];
+                    parameters.YMax = decodeArray[3];
 
                     for (i = 0; i < m; ++i)
                     {
-                        parameters.parentUri[i] = decodeArray[4 + i * 2];
-                        parameters.currentOutput[i] = decodeArray[5 + i * 2];
+                        parameters.ColorMin[i] = decodeArray[4 + i * 2];
+                        parameters.ColorMax[i] = decodeArray[5 + i * 2];
                     }
                 }
             }
 
             // A lattice row needs at least two vertices to form a quad.
-            if (parameters.activeValues < 2)
+            if (parameters.VerticesPerRow < 2)
             {
-                parameters.activeValues = 2;
+                parameters.VerticesPerRow = 2;
             }
 
-            if (parameters.lastUri != 2 && parameters.lastUri != 4 && parameters.lastUri != 8)
+            if (parameters.BitsPerFlag != 2 && parameters.BitsPerFlag != 4 && parameters.BitsPerFlag != 8)
             {
-                parameters.lastUri = 8;
+                parameters.BitsPerFlag = 8;
             }
 
-            if (parameters.activeGenerator != 1 && parameters.activeGenerator != 2 && parameters.activeGenerator != 4 && parameters.activeGenerator != 8 && parameters.activeGenerator != 12 && parameters.activeGenerator != 16
-                && parameters.activeGenerator != 24 && parameters.activeGenerator != 32)
+            if (parameters.BitsPerCoordinate != 1 && parameters.BitsPerCoordinate != 2 && parameters.BitsPerCoordinate != 4 && parameters.BitsPerCoordinate != 8 && parameters.BitsPerCoordinate != 12 && parameters.BitsPerCoordinate != 16
+                && parameters.BitsPerCoordinate != 24 && parameters.BitsPerCoordinate != 32)
             {
-                parameters.activeGenerator = 8;
+                parameters.BitsPerCoordinate = 8;
             }
 
-            if (parameters.nameCollection != 1 && parameters.nameCollection != 2 && parameters.nameCollection != 4 && parameters.nameCollection != 8 && parameters.nameCollection != 12 && parameters.nameCollection != 16)
+            if (parameters.BitsPerComponent != 1 && parameters.BitsPerComponent != 2 && parameters.BitsPerComponent != 4 && parameters.BitsPerComponent != 8 && parameters.BitsPerComponent != 12 && parameters.BitsPerComponent != 16)
             {
-                parameters.nameCollection = 8;
+                parameters.BitsPerComponent = 8;
             }
 
             return parameters;
@@ -1306,19 +1306,19 @@ namespace Mivoza.Pdf.Rendering.Core
         {
             var result = new DoublePair();
 
-            result.PrintServer = -4 * p0.PrintServer;
-            result.PrintServer += 6 * (p1.PrintServer + p2.PrintServer);
-            result.PrintServer += -2 * (p3.PrintServer + p4.PrintServer);
-            result.PrintServer += 3 * (p5.PrintServer + p6.PrintServer);
-            result.PrintServer += -1 * p7.PrintServer;
-            result.PrintServer /= 9;
+            result.X = -4 * p0.X;
+            result.X += 6 * (p1.X + p2.X);
+            result.X += -2 * (p3.X + p4.X);
+            result.X += 3 * (p5.X + p6.X);
+            result.X += -1 * p7.X;
+            result.X /= 9;
 
-            result.NavigateClient = -4 * p0.NavigateClient;
-            result.NavigateClient += 6 * (p1.NavigateClient + p2.NavigateClient);
-            result.NavigateClient += -2 * (p3.NavigateClient + p4.NavigateClient);
-            result.NavigateClient += 3 * (p5.NavigateClient + p6.NavigateClient);
-            result.NavigateClient += -1 * p7.NavigateClient;
-            result.NavigateClient /= 9;
+            result.Y = -4 * p0.Y;
+            result.Y += 6 * (p1.Y + p2.Y);
+            result.Y += -2 * (p3.Y + p4.Y);
+            result.Y += 3 * (p5.Y + p6.Y);
+            result.Y += -1 * p7.Y;
+            result.Y /= 9;
 
             return result;
         }
@@ -1387,26 +1387,26 @@ namespace Mivoza.Pdf.Rendering.Core
 
             // This is the midpoint of the two inner control points. Both inner points of the two
             // halves are built from it.
-            temporaryPointX = (curve[step].PrintServer + curve[2 * step].PrintServer) * 0.5;
-            temporaryPointY = (curve[step].NavigateClient + curve[2 * step].NavigateClient) * 0.5;
-            first[step].PrintServer = (curve[0].PrintServer + curve[step].PrintServer) * 0.5;
-            first[step].NavigateClient = (curve[0].NavigateClient + curve[step].NavigateClient) * 0.5;
+            temporaryPointX = (curve[step].X + curve[2 * step].X) * 0.5;
+            temporaryPointY = (curve[step].Y + curve[2 * step].Y) * 0.5;
+            first[step].X = (curve[0].X + curve[step].X) * 0.5;
+            first[step].Y = (curve[0].Y + curve[step].Y) * 0.5;
 
-            second[2 * step].PrintServer = (curve[2 * step].PrintServer + curve[3 * step].PrintServer) * 0.5;
-            second[2 * step].NavigateClient = (curve[2 * step].NavigateClient + curve[3 * step].NavigateClient) * 0.5;
-            first[2 * step].PrintServer = (first[step].PrintServer + temporaryPointX) * 0.5;
-            first[2 * step].NavigateClient = (first[step].NavigateClient + temporaryPointY) * 0.5;
-            second[step].PrintServer = (temporaryPointX + second[2 * step].PrintServer) * 0.5;
-            second[step].NavigateClient = (temporaryPointY + second[2 * step].NavigateClient) * 0.5;
+            second[2 * step].X = (curve[2 * step].X + curve[3 * step].X) * 0.5;
+            second[2 * step].Y = (curve[2 * step].Y + curve[3 * step].Y) * 0.5;
+            first[2 * step].X = (first[step].X + temporaryPointX) * 0.5;
+            first[2 * step].Y = (first[step].Y + temporaryPointY) * 0.5;
+            second[step].X = (temporaryPointX + second[2 * step].X) * 0.5;
+            second[step].Y = (temporaryPointY + second[2 * step].Y) * 0.5;
             // The split point itself is written to both halves, so the two curves meet exactly.
-            first[3 * step].PrintServer = (first[2 * step].PrintServer + second[step].PrintServer) * 0.5;
-            first[3 * step].NavigateClient = (first[2 * step].NavigateClient + second[step].NavigateClient) * 0.5;
-            second[0].PrintServer = (first[2 * step].PrintServer + second[step].PrintServer) * 0.5;
-            second[0].NavigateClient = (first[2 * step].NavigateClient + second[step].NavigateClient) * 0.5;
-            first[0].PrintServer = curve[0].PrintServer;
-            first[0].NavigateClient = curve[0].NavigateClient;
-            second[3 * step].PrintServer = curve[3 * step].PrintServer;
-            second[3 * step].NavigateClient = curve[3 * step].NavigateClient;
+            first[3 * step].X = (first[2 * step].X + second[step].X) * 0.5;
+            first[3 * step].Y = (first[2 * step].Y + second[step].Y) * 0.5;
+            second[0].X = (first[2 * step].X + second[step].X) * 0.5;
+            second[0].Y = (first[2 * step].Y + second[step].Y) * 0.5;
+            first[0].X = curve[0].X;
+            first[0].Y = curve[0].Y;
+            second[3 * step].X = curve[3 * step].X;
+            second[3 * step].Y = curve[3 * step].Y;
         }
 
         internal static void SubdividePatchV(ServerService patch, GraphicShading shading, int depth)
@@ -1458,20 +1458,20 @@ namespace Mivoza.Pdf.Rendering.Core
             var v2 = new DirectoryType();
             var v3 = new DirectoryType();
 
-            v0.activeValues = patch.activeValues[0][0].PrintServer;
-            v0.lastUri = patch.activeValues[0][0].NavigateClient;
+            v0.activeValues = patch.activeValues[0][0].X;
+            v0.lastUri = patch.activeValues[0][0].Y;
             Array.Copy(patch.lastUri[0], v0.activeGenerator, v0.activeGenerator.Length);
 
-            v1.activeValues = patch.activeValues[0][3].PrintServer;
-            v1.lastUri = patch.activeValues[0][3].NavigateClient;
+            v1.activeValues = patch.activeValues[0][3].X;
+            v1.lastUri = patch.activeValues[0][3].Y;
             Array.Copy(patch.lastUri[1], v1.activeGenerator, v1.activeGenerator.Length);
 
-            v2.activeValues = patch.activeValues[3][3].PrintServer;
-            v2.lastUri = patch.activeValues[3][3].NavigateClient;
+            v2.activeValues = patch.activeValues[3][3].X;
+            v2.lastUri = patch.activeValues[3][3].Y;
             Array.Copy(patch.lastUri[2], v2.activeGenerator, v2.activeGenerator.Length);
 
-            v3.activeValues = patch.activeValues[3][0].PrintServer;
-            v3.lastUri = patch.activeValues[3][0].NavigateClient;
+            v3.activeValues = patch.activeValues[3][0].X;
+            v3.lastUri = patch.activeValues[3][0].Y;
             Array.Copy(patch.lastUri[3], v3.activeGenerator, v3.activeGenerator.Length);
 
             GraphicShading.AddQuad(shading, v0, v1, v2, v3);

@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Rendering.Core
 				PdfCosArray cosArray = cosObject[PdfNames.BC] as PdfCosArray;
 				if (cosArray != null)
 				{
-					softMaskObject.BackdropColor = CosArrayConverter.SplitPage(cosArray);
+					softMaskObject.BackdropColor = CosArrayConverter.ToDoubleArray(cosArray);
 				}
 				else
 				{
