@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				if (optionsDisposed >= 32 && optionsDisposed <= 246)
 				{
 					parameter = optionsDisposed - 139;
-					activeGenerator.ChangeToolbar(parameter);
+					activeGenerator.Push(parameter);
 				}
 				else if (optionsDisposed >= 247 && optionsDisposed <= 250)
 				{
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Render.Pcl
 					// 250,255 gives 1131.
 					parameter = ((optionsDisposed - 247) * 256) + myIdx + 108;
 
-					activeGenerator.ChangeToolbar(parameter);
+					activeGenerator.Push(parameter);
 					i++;
 				}
 				else if (optionsDisposed >= 251 && optionsDisposed <= 254)
@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Render.Pcl
 					// Negative two-byte operand, from -108 to -1131. For example 251,0 gives -108
 					// and 254,255 gives -1131.
 					parameter = (-(optionsDisposed - 251) * 256) - myIdx - 108;
-					activeGenerator.ChangeToolbar(parameter);
+					activeGenerator.Push(parameter);
 					i++;
 				}
 				else switch (optionsDisposed)
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.Render.Pcl
 							{
 								// Big-endian signed 16-bit value. For example 0xFF,0xFE gives -2.
 								parameter = (short)((activeValues[i + 1] << 8) + activeValues[i + 2]);
-								activeGenerator.ChangeToolbar(parameter);
+								activeGenerator.Push(parameter);
 								i += 2;
 								break;
 							}
@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.Render.Pcl
 								var frac_part = (activeValues[i + 3] << 8) + activeValues[i + 4];
 
 								parameter = int_part + (((float)frac_part) / 65536);
-								activeGenerator.ChangeToolbar(parameter);
+								activeGenerator.Push(parameter);
 								i += 4;
 								break;
 							}
@@ -368,34 +368,34 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			// An odd operand count means a leading width value, which is dropped. Each remaining
 			// pair then counts as one stem.
-			if ((activeGenerator) && ((activeValues.OrderDrive % 2) == 1))
+			if ((activeGenerator) && ((activeValues.Size % 2) == 1))
 			{
-				double b = activeValues.OrderProcess();
+				double b = activeValues.PopBottom();
 				activeGenerator = false;
 			}
 
-			while (activeValues.OrderDrive > 0)
+			while (activeValues.Size > 0)
 			{
 				lastUri += 1;
 
-				double height = activeValues.CheckQueue();
-				double y = activeValues.CheckQueue();
+				double height = activeValues.Pop();
+				double y = activeValues.Pop();
 			}
 		}
 
 		private void InsertClient(NumberStack activeValues, ref int lastUri, ref bool activeGenerator)
 		{
-			if ((activeGenerator) && ((activeValues.OrderDrive % 2) == 1))
+			if ((activeGenerator) && ((activeValues.Size % 2) == 1))
 			{
-				double x = activeValues.OrderProcess();
+				double x = activeValues.PopBottom();
 				activeGenerator = false;
 			}
 
-			while (activeValues.OrderDrive > 0)
+			while (activeValues.Size > 0)
 			{
 				lastUri += 1;
-				double width = activeValues.CheckQueue();
-				double y = activeValues.CheckQueue();
+				double width = activeValues.Pop();
+				double y = activeValues.Pop();
 			}
 		}
 
@@ -407,7 +407,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			var bytes = 0;
 
-			if (activeValues.OrderDrive > 0)
+			if (activeValues.Size > 0)
 			{
 				InsertClient(activeValues, ref lastUri, ref activeGenerator);
 			}
@@ -421,7 +421,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 
 			// we are done with the numbers
-			activeValues.RegisterXmlFile();
+			activeValues.Clear();
 
 			return bytes;
 		}
@@ -430,7 +430,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			var bytes = 0;
 
-			if (activeValues.OrderDrive > 0)
+			if (activeValues.Size > 0)
 			{
 				InsertClient(activeValues, ref lastUri, ref activeGenerator);
 			}
@@ -442,7 +442,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 
 			// we are done with the numbers
-			activeValues.RegisterXmlFile();
+			activeValues.Clear();
 
 			return bytes;
 		}
@@ -453,19 +453,19 @@ namespace Mivoza.Pdf.Render.Pcl
 			// 2.
 			if (activeGenerator)
 			{
-				if ((activeValues.OrderDrive % 2) == 1)
+				if ((activeValues.Size % 2) == 1)
 				{
-					double x1 = activeValues.OrderProcess();
+					double x1 = activeValues.PopBottom();
 
 					activeGenerator = false;
 				}
 			}
-			double dx = activeValues.OrderProcess();
-			double dy = activeValues.OrderProcess();
+			double dx = activeValues.PopBottom();
+			double dy = activeValues.PopBottom();
 
 			lastUri.RelativeMoveTo(dx, dy);
 
-			activeValues.RegisterXmlFile();
+			activeValues.Clear();
 		}
 
 		private void InsertActivity(NumberStack activeValues, GraphicPath lastUri, ref bool activeGenerator)
@@ -474,17 +474,17 @@ namespace Mivoza.Pdf.Render.Pcl
 			{
 				// hmoveto normally takes one operand, so an even count means a width is present
 				// before it.
-				if ((activeValues.OrderDrive % 2) == 0)
+				if ((activeValues.Size % 2) == 0)
 				{
-					double y1 = activeValues.OrderProcess();
+					double y1 = activeValues.PopBottom();
 					activeGenerator = false;
 				}
 			}
-			double dx = activeValues.OrderProcess();
+			double dx = activeValues.PopBottom();
 			lastUri.RelativeMoveTo(dx, 0);
 
 
-			activeValues.RegisterXmlFile();
+			activeValues.Clear();
 		}
 
 		private void ReplaceDatabase(NumberStack activeValues, GraphicPath lastUri, ref bool activeGenerator)
@@ -493,53 +493,53 @@ namespace Mivoza.Pdf.Render.Pcl
 			{
 				// vmoveto normally takes one operand, so an even count means a width is present
 				// before it.
-				if ((activeValues.OrderDrive % 2) == 0)
+				if ((activeValues.Size % 2) == 0)
 				{
-					double x1 = activeValues.OrderProcess();
+					double x1 = activeValues.PopBottom();
 					activeGenerator = false;
 				}
 			}
-			double dy = activeValues.OrderProcess();
+			double dy = activeValues.PopBottom();
 			lastUri.RelativeMoveTo(0, dy);
 
-			activeValues.RegisterXmlFile();
+			activeValues.Clear();
 		}
 
 		private void SelectConfig(NumberStack activeValues, GraphicPath lastUri)
 		{
-			while (activeValues.OrderDrive >= 2)
+			while (activeValues.Size >= 2)
 			{
-				var x = activeValues.OrderProcess();
-				var y = activeValues.OrderProcess();
+				var x = activeValues.PopBottom();
+				var y = activeValues.PopBottom();
 				lastUri.RelativeLineTo(x, y);
 			}
-			activeValues.RegisterXmlFile();
+			activeValues.Clear();
 		}
 
 		private void HidePage(NumberStack activeValues, GraphicPath lastUri)
 		{
 			// Odd count: the segments start horizontal and then alternate. Even count: they come
 			// in horizontal-vertical pairs.
-			if ((activeValues.OrderDrive % 2) == 1)
+			if ((activeValues.Size % 2) == 1)
 			{
-				double dx = activeValues.OrderProcess();
+				double dx = activeValues.PopBottom();
 				lastUri.RelativeLineTo(dx, 0);
 
-				while (activeValues.OrderDrive > 0)
+				while (activeValues.Size > 0)
 				{
-					double dy = activeValues.OrderProcess();
+					double dy = activeValues.PopBottom();
 					lastUri.RelativeLineTo(0, dy);
-					dx = activeValues.OrderProcess();
+					dx = activeValues.PopBottom();
 					lastUri.RelativeLineTo(dx, 0);
 				}
 			}
 			else
 			{
-				while (activeValues.OrderDrive > 0)
+				while (activeValues.Size > 0)
 				{
-					double dx = activeValues.OrderProcess();
+					double dx = activeValues.PopBottom();
 					lastUri.RelativeLineTo(dx, 0);
-					double dy = activeValues.OrderProcess();
+					double dy = activeValues.PopBottom();
 					lastUri.RelativeLineTo(0, dy);
 				}
 			}
@@ -550,25 +550,25 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			// Odd count: the segments start vertical and then alternate. Even count: they come in
 			// vertical-horizontal pairs.
-			if ((activeValues.OrderDrive % 2) == 1)
+			if ((activeValues.Size % 2) == 1)
 			{
-				double dy = activeValues.OrderProcess();
+				double dy = activeValues.PopBottom();
 				lastUri.RelativeLineTo(0, dy);
-				while (activeValues.OrderDrive > 0)
+				while (activeValues.Size > 0)
 				{
-					double dx = activeValues.OrderProcess();
+					double dx = activeValues.PopBottom();
 					lastUri.RelativeLineTo(dx, 0);
-					dy = activeValues.OrderProcess();
+					dy = activeValues.PopBottom();
 					lastUri.RelativeLineTo(0, dy);
 				}
 			}
 			else
 			{
-				while (activeValues.OrderDrive > 0)
+				while (activeValues.Size > 0)
 				{
-					double dy = activeValues.OrderProcess();
+					double dy = activeValues.PopBottom();
 					lastUri.RelativeLineTo(0, dy);
-					double dx = activeValues.OrderProcess();
+					double dx = activeValues.PopBottom();
 					lastUri.RelativeLineTo(dx, 0);
 				}
 			}
@@ -577,21 +577,21 @@ namespace Mivoza.Pdf.Render.Pcl
 		private void OpenDialog(NumberStack activeValues, GraphicPath lastUri)
 		{
 			// Fewer than 6 leftover operands draw nothing and are cleared below.
-			while (activeValues.OrderDrive >= 6)
+			while (activeValues.Size >= 6)
 			{
-				var x1 = activeValues.OrderProcess();
-				var y1 = activeValues.OrderProcess();
+				var x1 = activeValues.PopBottom();
+				var y1 = activeValues.PopBottom();
 
-				var x2 = activeValues.OrderProcess();
-				var y2 = activeValues.OrderProcess();
+				var x2 = activeValues.PopBottom();
+				var y2 = activeValues.PopBottom();
 
-				var x = activeValues.OrderProcess();
-				var y = activeValues.OrderProcess();
+				var x = activeValues.PopBottom();
+				var y = activeValues.PopBottom();
 
 				lastUri.RelativeCurveTo(x1, y1, x2, y2, x, y);
 			}
 
-			activeValues.RegisterXmlFile();
+			activeValues.Clear();
 		}
 
 		private void CleanStub(NumberStack activeValues, GraphicPath lastUri)
@@ -599,26 +599,26 @@ namespace Mivoza.Pdf.Render.Pcl
 			double x1, y1, x2, y2, x, y;
 
 			// Curves are drawn while at least 8 operands remain. The last 2 form the closing line.
-			while (activeValues.OrderDrive >= 8)
+			while (activeValues.Size >= 8)
 			{
-				x1 = activeValues.OrderProcess();
-				y1 = activeValues.OrderProcess();
+				x1 = activeValues.PopBottom();
+				y1 = activeValues.PopBottom();
 
-				x2 = activeValues.OrderProcess();
-				y2 = activeValues.OrderProcess();
+				x2 = activeValues.PopBottom();
+				y2 = activeValues.PopBottom();
 
-				x = activeValues.OrderProcess();
-				y = activeValues.OrderProcess();
+				x = activeValues.PopBottom();
+				y = activeValues.PopBottom();
 
 				lastUri.RelativeCurveTo(x1, y1, x2, y2, x, y);
 			}
 
-			x = activeValues.OrderProcess();
-			y = activeValues.OrderProcess();
+			x = activeValues.PopBottom();
+			y = activeValues.PopBottom();
 
 			lastUri.RelativeLineTo(x, y);
 
-			activeValues.RegisterXmlFile();
+			activeValues.Clear();
 		}
 
 		private void LoadSolution(NumberStack activeValues, GraphicPath lastUri)
@@ -626,25 +626,25 @@ namespace Mivoza.Pdf.Render.Pcl
 			double x1, y1, x2, y2, x, y;
 
 			// Lines are drawn while at least 8 operands remain. The last 6 form the closing curve.
-			while (activeValues.OrderDrive >= 8)
+			while (activeValues.Size >= 8)
 			{
-				x = activeValues.OrderProcess();
-				y = activeValues.OrderProcess();
+				x = activeValues.PopBottom();
+				y = activeValues.PopBottom();
 				lastUri.RelativeLineTo(x, y);
 			}
 
-			x1 = activeValues.OrderProcess();
-			y1 = activeValues.OrderProcess();
+			x1 = activeValues.PopBottom();
+			y1 = activeValues.PopBottom();
 
-			x2 = activeValues.OrderProcess();
-			y2 = activeValues.OrderProcess();
+			x2 = activeValues.PopBottom();
+			y2 = activeValues.PopBottom();
 
-			x = activeValues.OrderProcess();
-			y = activeValues.OrderProcess();
+			x = activeValues.PopBottom();
+			y = activeValues.PopBottom();
 
 			lastUri.RelativeCurveTo(x1, y1, x2, y2, x, y);
 
-			activeValues.RegisterXmlFile();
+			activeValues.Clear();
 		}
 
 		private void NavigateTreeNode(NumberStack activeValues, GraphicPath lastUri)
@@ -653,25 +653,25 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			// An odd count supplies a dx for the first curve only. The reset below makes each
 			// later curve start vertical.
-			if ((activeValues.OrderDrive % 2) == 1)
+			if ((activeValues.Size % 2) == 1)
 			{
-				x = activeValues.OrderProcess();
+				x = activeValues.PopBottom();
 			}
 
-			while (activeValues.OrderDrive >= 4)
+			while (activeValues.Size >= 4)
 			{
-				double y1 = activeValues.OrderProcess();
+				double y1 = activeValues.PopBottom();
 
-				double x2 = activeValues.OrderProcess();
-				double y2 = activeValues.OrderProcess();
+				double x2 = activeValues.PopBottom();
+				double y2 = activeValues.PopBottom();
 
-				double y = activeValues.OrderProcess();
+				double y = activeValues.PopBottom();
 
 				lastUri.RelativeCurveTo(x, y1, x2, y2, 0, y);
 				x = 0;
 			}
 
-			activeValues.RegisterXmlFile();
+			activeValues.Clear();
 		}
 
 		private void RegisterBookmark(NumberStack activeValues, GraphicPath lastUri)
@@ -680,30 +680,30 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			// An odd count supplies a dy for the first curve only. Each later curve starts
 			// horizontal.
-			if ((activeValues.OrderDrive % 2) == 1)
+			if ((activeValues.Size % 2) == 1)
 			{
-				y = activeValues.OrderProcess();
+				y = activeValues.PopBottom();
 			}
 
-			while (activeValues.OrderDrive >= 4)
+			while (activeValues.Size >= 4)
 			{
-				double x1 = activeValues.OrderProcess();
+				double x1 = activeValues.PopBottom();
 
-				double x2 = activeValues.OrderProcess();
-				double y2 = activeValues.OrderProcess();
+				double x2 = activeValues.PopBottom();
+				double y2 = activeValues.PopBottom();
 
-				double x = activeValues.OrderProcess();
+				double x = activeValues.PopBottom();
 
 				lastUri.RelativeCurveTo(x1, y, x2, y2, x, 0);
 				y = 0;
 			}
 
-			activeValues.RegisterXmlFile();
+			activeValues.Clear();
 		}
 
 		private void PublishNode(NumberStack activeValues, GraphicPath lastUri)
 		{
-			int i = activeValues.OrderDrive;
+			int i = activeValues.Size;
 
 			// A count of 4+8k or 5+8k starts with a single curve and then alternates in pairs. A
 			// count of 8k or 8k+1 is pairs only. Any other count draws nothing and only clears the
@@ -714,125 +714,125 @@ namespace Mivoza.Pdf.Render.Pcl
 				// With exactly 5 operands, the extra one is the final delta of the last curve.
 				if (i == 5)
 				{
-					y = activeValues.CheckQueue();
+					y = activeValues.Pop();
 				}
 
 				lastUri.RelativeCurveTo(0,
-						   activeValues.OrderProcess(),
-						   activeValues.OrderProcess(),
-						   activeValues.OrderProcess(),
-						   activeValues.OrderProcess(),
+						   activeValues.PopBottom(),
+						   activeValues.PopBottom(),
+						   activeValues.PopBottom(),
+						   activeValues.PopBottom(),
 						   y);
-				while (activeValues.OrderDrive >= 8)
+				while (activeValues.Size >= 8)
 				{
-					lastUri.RelativeCurveTo(activeValues.OrderProcess(), 0,
-							   activeValues.OrderProcess(),
-							   activeValues.OrderProcess(),
+					lastUri.RelativeCurveTo(activeValues.PopBottom(), 0,
+							   activeValues.PopBottom(),
+							   activeValues.PopBottom(),
 							   0,
-							   activeValues.OrderProcess());
+							   activeValues.PopBottom());
 
 					// In this loop an optional extra operand is picked up only when exactly 5
 					// operands remain, which makes it the trailing delta of the final curve.
-					y = activeValues.OrderDrive == 5 ? activeValues.CheckQueue() : 0;
+					y = activeValues.Size == 5 ? activeValues.Pop() : 0;
 					lastUri.RelativeCurveTo(0,
-							   activeValues.OrderProcess(),
-							   activeValues.OrderProcess(),
-							   activeValues.OrderProcess(),
-							   activeValues.OrderProcess(),
+							   activeValues.PopBottom(),
+							   activeValues.PopBottom(),
+							   activeValues.PopBottom(),
+							   activeValues.PopBottom(),
 							   y);
 				}
 			}
 			else if ((i % 8) == 0 || (i % 8) == 1)
 			{
-				while (activeValues.OrderDrive >= 8)
+				while (activeValues.Size >= 8)
 				{
 					lastUri.RelativeCurveTo(0,
-						   activeValues.OrderProcess(),
-						   activeValues.OrderProcess(),
-						   activeValues.OrderProcess(),
-						   activeValues.OrderProcess(),
+						   activeValues.PopBottom(),
+						   activeValues.PopBottom(),
+						   activeValues.PopBottom(),
+						   activeValues.PopBottom(),
 						   0);
 
 
-					var y = activeValues.OrderDrive == 5 ? activeValues.CheckQueue() : 0;
+					var y = activeValues.Size == 5 ? activeValues.Pop() : 0;
 
-					lastUri.RelativeCurveTo(activeValues.OrderProcess(),
+					lastUri.RelativeCurveTo(activeValues.PopBottom(),
 						   0,
-						   activeValues.OrderProcess(),
-						   activeValues.OrderProcess(),
+						   activeValues.PopBottom(),
+						   activeValues.PopBottom(),
 						   y,
-						   activeValues.OrderProcess());
+						   activeValues.PopBottom());
 				}
 			}
-			activeValues.RegisterXmlFile();
+			activeValues.Clear();
 		}
 
 		private void HideOptions(NumberStack activeValues, GraphicPath lastUri)
 		{
-			int i = activeValues.OrderDrive;
+			int i = activeValues.Size;
 
 			if ((i - 4) % 8 == 0 || (i - 4) % 8 == 1)
 			{
 				var y = 0.0D;
 				if (i == 5)
 				{
-					y = activeValues.CheckQueue();
+					y = activeValues.Pop();
 				}
 
-				lastUri.RelativeCurveTo(activeValues.OrderProcess(),
+				lastUri.RelativeCurveTo(activeValues.PopBottom(),
 						   0,
-						   activeValues.OrderProcess(),
-						   activeValues.OrderProcess(),
+						   activeValues.PopBottom(),
+						   activeValues.PopBottom(),
 						   y,
-						   activeValues.OrderProcess()
+						   activeValues.PopBottom()
 				);
 
-				while (activeValues.OrderDrive >= 8)
+				while (activeValues.Size >= 8)
 				{
 					lastUri.RelativeCurveTo(0,
-							   activeValues.OrderProcess(),
-							   activeValues.OrderProcess(),
-							   activeValues.OrderProcess(),
-							   activeValues.OrderProcess(),
+							   activeValues.PopBottom(),
+							   activeValues.PopBottom(),
+							   activeValues.PopBottom(),
+							   activeValues.PopBottom(),
 							   0);
 
-					y = activeValues.OrderDrive == 5 ? activeValues.CheckQueue() : 0;
+					y = activeValues.Size == 5 ? activeValues.Pop() : 0;
 
-					lastUri.RelativeCurveTo(activeValues.OrderProcess(),
+					lastUri.RelativeCurveTo(activeValues.PopBottom(),
 								0,
-								activeValues.OrderProcess(),
-								activeValues.OrderProcess(),
+								activeValues.PopBottom(),
+								activeValues.PopBottom(),
 								y,
-								activeValues.OrderProcess()
+								activeValues.PopBottom()
 					);
 
 				}
 			}
 			else if ((i % 8) == 0 || (i % 8) == 1)
 			{
-				while (activeValues.OrderDrive >= 8)
+				while (activeValues.Size >= 8)
 				{
-					lastUri.RelativeCurveTo(activeValues.OrderProcess(),
+					lastUri.RelativeCurveTo(activeValues.PopBottom(),
 						   0,
-						   activeValues.OrderProcess(),
-						   activeValues.OrderProcess(),
+						   activeValues.PopBottom(),
+						   activeValues.PopBottom(),
 						   0,
-						   activeValues.OrderProcess()
+						   activeValues.PopBottom()
 					);
 
-					var y = activeValues.OrderDrive == 5 ? activeValues.CheckQueue() : 0;
+					var y = activeValues.Size == 5 ? activeValues.Pop() : 0;
 
 					lastUri.RelativeCurveTo(0,
-						   activeValues.OrderProcess(),
-						   activeValues.OrderProcess(),
-						   activeValues.OrderProcess(),
-						   activeValues.OrderProcess(),
+						   activeValues.PopBottom(),
+						   activeValues.PopBottom(),
+						   activeValues.PopBottom(),
+						   activeValues.PopBottom(),
 						   y);
 
 				}
 			}
 
-			activeValues.RegisterXmlFile();
+			activeValues.Clear();
 		}
 
 		/// <summary>
@@ -842,72 +842,72 @@ namespace Mivoza.Pdf.Render.Pcl
 		private void ViewConnection(NumberStack activeValues, GraphicPath lastUri)
 		{
 
-			var x1 = activeValues.OrderProcess();
-			var y1 = activeValues.OrderProcess();
+			var x1 = activeValues.PopBottom();
+			var y1 = activeValues.PopBottom();
 
-			var x2 = activeValues.OrderProcess();
-			var y2 = activeValues.OrderProcess();
+			var x2 = activeValues.PopBottom();
+			var y2 = activeValues.PopBottom();
 
-			var x = activeValues.OrderProcess();
-			var y = activeValues.OrderProcess();
-
-			lastUri.RelativeCurveTo(x1, y1, x2, y2, x, y);
-
-			x1 = activeValues.OrderProcess();
-			y1 = activeValues.OrderProcess();
-
-			x2 = activeValues.OrderProcess();
-			y2 = activeValues.OrderProcess();
-
-			x = activeValues.OrderProcess();
-			y = activeValues.OrderProcess();
+			var x = activeValues.PopBottom();
+			var y = activeValues.PopBottom();
 
 			lastUri.RelativeCurveTo(x1, y1, x2, y2, x, y);
 
-			activeValues.RegisterXmlFile();
+			x1 = activeValues.PopBottom();
+			y1 = activeValues.PopBottom();
+
+			x2 = activeValues.PopBottom();
+			y2 = activeValues.PopBottom();
+
+			x = activeValues.PopBottom();
+			y = activeValues.PopBottom();
+
+			lastUri.RelativeCurveTo(x1, y1, x2, y2, x, y);
+
+			activeValues.Clear();
 		}
 		private void DisableAssistant(NumberStack activeValues, GraphicPath lastUri)
 		{
-			double dx2 = activeValues.OrderProcess();
-			double dy2 = activeValues.OrderProcess();
+			double dx2 = activeValues.PopBottom();
+			double dy2 = activeValues.PopBottom();
 
-			double dx3 = activeValues.OrderProcess();
-			double dy3 = activeValues.OrderProcess();
+			double dx3 = activeValues.PopBottom();
+			double dy3 = activeValues.PopBottom();
 
-			double dx4 = activeValues.OrderProcess();
-			double dy4 = activeValues.OrderProcess();
+			double dx4 = activeValues.PopBottom();
+			double dy4 = activeValues.PopBottom();
 
-			double dx5 = activeValues.OrderProcess();
+			double dx5 = activeValues.PopBottom();
 
 			lastUri.RelativeCurveTo(dx2, 0, dy2, dx3, dy3, 0);
 
 			lastUri.RelativeCurveTo(dx4, 0, dy4, -dx3, dx5, 0);
 
-			activeValues.RegisterXmlFile();
+			activeValues.Clear();
 		}
 		private void HideActivity(NumberStack activeValues, GraphicPath lastUri)
 		{
-			var dx1 = activeValues.OrderProcess();
-			var dy1 = activeValues.OrderProcess();
+			var dx1 = activeValues.PopBottom();
+			var dy1 = activeValues.PopBottom();
 
-			var dx2 = activeValues.OrderProcess();
-			var dy2 = activeValues.OrderProcess();
+			var dx2 = activeValues.PopBottom();
+			var dy2 = activeValues.PopBottom();
 
-			var dx3 = activeValues.OrderProcess();
-			var dy3 = activeValues.OrderProcess();
+			var dx3 = activeValues.PopBottom();
+			var dy3 = activeValues.PopBottom();
 
-			var dx4 = activeValues.OrderProcess();
-			var dy4 = activeValues.OrderProcess();
+			var dx4 = activeValues.PopBottom();
+			var dy4 = activeValues.PopBottom();
 
-			var dx5 = activeValues.OrderProcess();
-			var dy5 = activeValues.OrderProcess();
+			var dx5 = activeValues.PopBottom();
+			var dy5 = activeValues.PopBottom();
 
 			// The combined offset picks the axis of the last point. For example dx6=10 and dy6=3
 			// make d6 horizontal, and the end y returns to the start.
 			var dx6 = dx1 + dx2 + dx3 + dx4 + dx5;
 			var dy6 = dy1 + dy2 + dy3 + dy4 + dy5;
 
-			var d6 = activeValues.OrderProcess();
+			var d6 = activeValues.PopBottom();
 
 			double dx, dy;
 
@@ -925,31 +925,31 @@ namespace Mivoza.Pdf.Render.Pcl
 			lastUri.RelativeCurveTo(dx1, dy1, dx2, dy2, dx3, dy3);
 			lastUri.RelativeCurveTo(dx4, dy4, dx5, dy5, dx, dy);
 
-			activeValues.RegisterXmlFile();
+			activeValues.Clear();
 		}
 
 		private void ChangeDatabase(NumberStack activeValues, GraphicPath lastUri)
 		{
-			var dx1 = activeValues.OrderProcess();
-			var dy1 = activeValues.OrderProcess();
+			var dx1 = activeValues.PopBottom();
+			var dy1 = activeValues.PopBottom();
 
-			var dx2 = activeValues.OrderProcess();
-			var dy2 = activeValues.OrderProcess();
+			var dx2 = activeValues.PopBottom();
+			var dy2 = activeValues.PopBottom();
 
-			var dx3 = activeValues.OrderProcess();
+			var dx3 = activeValues.PopBottom();
 
-			var dx4 = activeValues.OrderProcess();
+			var dx4 = activeValues.PopBottom();
 
-			var dx5 = activeValues.OrderProcess();
-			var dy5 = activeValues.OrderProcess();
+			var dx5 = activeValues.PopBottom();
+			var dy5 = activeValues.PopBottom();
 
-			var dx6 = activeValues.OrderProcess();
+			var dx6 = activeValues.PopBottom();
 
 			lastUri.RelativeCurveTo(dx1, dy1, dx2, dy2, dx3, 0);
 
 			lastUri.RelativeCurveTo(dx4, 0, dx5, dy5, dx6, -(dy1 + dy2 + dy5));
 
-			activeValues.RegisterXmlFile();
+			activeValues.Clear();
 		}
 
 		private void ViewLine(int activeValues, NumberStack lastUri, ref int activeGenerator, GraphicPath nameCollection)
@@ -988,17 +988,17 @@ namespace Mivoza.Pdf.Render.Pcl
 			lastUri = activeGenerator = null;
 			nameCollection = activePath = 0;
 
-			if (activeValues.OrderDrive >= 4)
+			if (activeValues.Size >= 4)
 			{
-				while (activeValues.OrderDrive >= 5)
+				while (activeValues.Size >= 5)
 				{
-					activeValues.OrderProcess();
+					activeValues.PopBottom();
 				}
 
-				nameCollection = activeValues.OrderProcess();
-				activePath = activeValues.OrderProcess();
-				initializedBuilders = (int)activeValues.OrderProcess();
-				validationResult = (int)activeValues.OrderProcess();
+				nameCollection = activeValues.PopBottom();
+				activePath = activeValues.PopBottom();
+				initializedBuilders = (int)activeValues.PopBottom();
+				validationResult = (int)activeValues.PopBottom();
 
 				// Both codes are mapped before their charstrings are fetched. A missing charstring
 				// leaves the out value null, and then nothing is drawn.
@@ -1012,7 +1012,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 		private void BuildStore(int activeValues, NumberStack lastUri, ref int activeGenerator, GraphicPath nameCollection)
 		{
-			var validationResult = (int)lastUri.CheckQueue();
+			var validationResult = (int)lastUri.Pop();
 
 			var bytes = this.lastUri.ViewAddin(activeValues, validationResult, true);
 
@@ -1024,7 +1024,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 		private void CloseStub(int activeValues, NumberStack lastUri, ref int activeGenerator, GraphicPath nameCollection)
 		{
-			var validationResult = (int)lastUri.CheckQueue();
+			var validationResult = (int)lastUri.Pop();
 
 			var bytes = this.lastUri.UncheckDevice(validationResult, true);
 			if (bytes != null)
@@ -1064,32 +1064,32 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		private void CheckCondition(NumberStack activeValues)
 		{
-			var v2 = activeValues.CheckQueue();
-			var v1 = activeValues.CheckQueue();
+			var v2 = activeValues.Pop();
+			var v1 = activeValues.Pop();
 
 			if (v2 != 0 && v1 != 0)
 			{
-				activeValues.ChangeToolbar(1);
+				activeValues.Push(1);
 			}
 			else
 			{
-				activeValues.ChangeToolbar(0);
+				activeValues.Push(0);
 			}
 		}
 
 		private void BatchBuildFile(NumberStack activeValues)
 		{
-			var v2 = activeValues.CheckQueue();
-			var v1 = activeValues.CheckQueue();
+			var v2 = activeValues.Pop();
+			var v1 = activeValues.Pop();
 
 			if (v1 != 0 || v2 != 0)
 			{
-				activeValues.ChangeToolbar(1);
+				activeValues.Push(1);
 
 				return;
 			}
 
-			activeValues.ChangeToolbar(0);
+			activeValues.Push(0);
 		}
 
 		/// <summary>
@@ -1097,56 +1097,56 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		private void ReplaceOptions(NumberStack activeValues)
 		{
-			var v = activeValues.CheckQueue();
+			var v = activeValues.Pop();
 
 			if (v != 0)
 			{
-				activeValues.ChangeToolbar(0);
+				activeValues.Push(0);
 			}
 			else
 			{
-				activeValues.ChangeToolbar(1);
+				activeValues.Push(1);
 			}
 		}
 
 		private void RemoveMethod(NumberStack activeValues)
 		{
-			var v2 = activeValues.CheckQueue();
-			var v1 = activeValues.CheckQueue();
+			var v2 = activeValues.Pop();
+			var v1 = activeValues.Pop();
 
 			if (v1 == v2)
 			{
-				activeValues.ChangeToolbar(1);
+				activeValues.Push(1);
 			}
 			else
 			{
-				activeValues.ChangeToolbar(0);
+				activeValues.Push(0);
 			}
 		}
 
 		private void ViewDialog(NumberStack activeValues)
 		{
-			var v2 = activeValues.CheckQueue();
-			var v1 = activeValues.CheckQueue();
-			var v3 = activeValues.CheckQueue();
-			var v4 = activeValues.CheckQueue();
+			var v2 = activeValues.Pop();
+			var v1 = activeValues.Pop();
+			var v3 = activeValues.Pop();
+			var v4 = activeValues.Pop();
 
 			// Pushes v3 when v1 is greater than v2, otherwise v4. All four operands are popped
 			// either way.
 			if (v1 > v2)
 			{
-				activeValues.ChangeToolbar(v3);
+				activeValues.Push(v3);
 			}
 			else
 			{
-				activeValues.ChangeToolbar(v4);
+				activeValues.Push(v4);
 			}
 		}
 
 		private void RegisterConnection(NumberStack activeValues)
 		{
-			var index = (int)activeValues.CheckQueue();
-			var value = activeValues.CheckQueue();
+			var index = (int)activeValues.Pop();
+			var value = activeValues.Pop();
 
 			// An out-of-range index is ignored, and the value is still consumed.
 			if (index >= 0 && index < activeGenerator.Length)
@@ -1157,56 +1157,56 @@ namespace Mivoza.Pdf.Render.Pcl
 
 		private void RemoveComponent(NumberStack activeValues)
 		{
-			var index = (int)activeValues.CheckQueue();
+			var index = (int)activeValues.Pop();
 
 			// An out-of-range index pushes nothing, so the stack ends one entry shorter.
 			if (index >= 0 && index < activeGenerator.Length)
 			{
-				activeValues.ChangeToolbar(activeGenerator[index]);
+				activeValues.Push(activeGenerator[index]);
 			}
 		}
 
 		private void DisablePciture(NumberStack activeValues)
 		{
-			var b = activeValues.CheckQueue();
+			var b = activeValues.Pop();
 
-			activeValues.ChangeToolbar(Math.Abs(b));
+			activeValues.Push(Math.Abs(b));
 		}
 
 		private void CopyDeployment(NumberStack activeValues)
 		{
-			var b = activeValues.CheckQueue();
-			var a = activeValues.CheckQueue();
-			activeValues.ChangeToolbar(a + b);
+			var b = activeValues.Pop();
+			var a = activeValues.Pop();
+			activeValues.Push(a + b);
 		}
 
 		private void QuoteConfig(NumberStack activeValues)
 		{
-			var b = activeValues.CheckQueue();
-			var a = activeValues.CheckQueue();
-			activeValues.ChangeToolbar(a - b);
+			var b = activeValues.Pop();
+			var a = activeValues.Pop();
+			activeValues.Push(a - b);
 		}
 
 		private void EnableDockingPane(NumberStack activeValues)
 		{
-			var b = activeValues.CheckQueue();
-			var a = activeValues.CheckQueue();
+			var b = activeValues.Pop();
+			var a = activeValues.Pop();
 
 			// Division by zero pushes 0 instead of failing.
 			if (b == 0)
 			{
-				activeValues.ChangeToolbar(0);
+				activeValues.Push(0);
 				return;
 			}
 
-			activeValues.ChangeToolbar(a / b);
+			activeValues.Push(a / b);
 		}
 
 		private void EditBookmark(NumberStack activeValues)
 		{
-			var a = activeValues.CheckQueue();
+			var a = activeValues.Pop();
 
-			activeValues.ChangeToolbar(-a);
+			activeValues.Push(-a);
 		}
 
 		private void SaveDevice(NumberStack activeValues)
@@ -1219,20 +1219,20 @@ namespace Mivoza.Pdf.Render.Pcl
 			{
 				number = 1;
 			}
-			activeValues.ChangeToolbar(number);
+			activeValues.Push(number);
 		}
 
 		private void TestProcess(NumberStack activeValues)
 		{
-			var b = activeValues.CheckQueue();
-			var a = activeValues.CheckQueue();
+			var b = activeValues.Pop();
+			var a = activeValues.Pop();
 
-			activeValues.ChangeToolbar(b * a);
+			activeValues.Push(b * a);
 		}
 
 		private void ClearEditor(NumberStack activeValues)
 		{
-			var a = activeValues.CheckQueue();
+			var a = activeValues.Pop();
 
 			// A negative operand is clamped to 0, so the result is never NaN.
 			if (a < 0)
@@ -1240,51 +1240,51 @@ namespace Mivoza.Pdf.Render.Pcl
 				a = 0;
 			}
 
-			activeValues.ChangeToolbar((float)Math.Sqrt(a));
+			activeValues.Push((float)Math.Sqrt(a));
 		}
 
 		private void OrderIcon(NumberStack activeValues)
 		{
-			activeValues.CheckQueue();
+			activeValues.Pop();
 		}
 
 		private void UnregisterReference(NumberStack activeValues)
 		{
-			var b = activeValues.CheckQueue();
-			var a = activeValues.CheckQueue();
+			var b = activeValues.Pop();
+			var a = activeValues.Pop();
 
-			activeValues.ChangeToolbar(b);
-			activeValues.ChangeToolbar(a);
+			activeValues.Push(b);
+			activeValues.Push(a);
 		}
 
 		private void OpenToolbar(NumberStack activeValues)
 		{
-			var index = (int)activeValues.CheckQueue();
+			var index = (int)activeValues.Pop();
 
 			// An index outside the stack is treated as 0, which copies the top entry.
-			if (index < 0 || index >= activeValues.OrderDrive)
+			if (index < 0 || index >= activeValues.Size)
 			{
 				index = 0;
 			}
 
-			activeValues.ChangeToolbar(activeValues[activeValues.OrderDrive - index - 1]);
+			activeValues.Push(activeValues[activeValues.Size - index - 1]);
 		}
 
 		private void FreeXmlFile(NumberStack activeValues)
 		{
-			var j = (int)activeValues.CheckQueue();
-			var i = (int)activeValues.CheckQueue();
+			var j = (int)activeValues.Pop();
+			var i = (int)activeValues.Pop();
 
 			// A count of zero or less leaves the stack unchanged.
 			if (i > 0)
 			{
-				activeValues.ReplaceDatabase(i, j);
+				activeValues.Roll(i, j);
 			}
 		}
 
 		private void SavePartition(NumberStack activeValues)
 		{
-			activeValues.ChangeToolbar(activeValues.InsertClient());
+			activeValues.Push(activeValues.Peek());
 		}
 
 		#endregion

@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				if (value1 >= 32 && value1 <= 246)
 				{
 					value = value1 - 139;
-					argumentsStack.ChangeToolbar(value);
+					argumentsStack.Push(value);
 				}
 				else
 				{
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Render.Pcl
 						// stream rather than reading past the end of the buffer.
 						if (i + 1 >= charString.Length)
 						{
-							argumentsStack.RegisterXmlFile();
+							argumentsStack.Clear();
 							break;
 						}
 
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Render.Pcl
 						// Bytes 247 to 250 encode 108 to 1131; for example 248 followed by 10
 						// gives (1 * 256) + 10 + 108 = 374.
 						value = ((value1 - 247) * 256) + value2 + 108;
-						argumentsStack.ChangeToolbar(value);
+						argumentsStack.Push(value);
 						
 						i++;
 					}
@@ -159,12 +159,12 @@ namespace Mivoza.Pdf.Render.Pcl
 								// Bytes 251 to 254 mirror the positive range and encode -108 to
 								// -1131; for example 251 followed by 0 gives -108.
 								value = -((value1 - 251) * 256) - value3 - 108;
-								argumentsStack.ChangeToolbar(value);
+								argumentsStack.Push(value);
 								i++;
 							}
 							else
 							{
-								argumentsStack.RegisterXmlFile();
+								argumentsStack.Clear();
 								break;
 							}
 						}
@@ -182,11 +182,11 @@ namespace Mivoza.Pdf.Render.Pcl
 									}
 									else
 									{
-										argumentsStack.RegisterXmlFile();
+										argumentsStack.Clear();
 										continue;
 									}
 
-									argumentsStack.ChangeToolbar(value);
+									argumentsStack.Push(value);
 									i += 4;
 									break;
 								case 28:
@@ -196,14 +196,14 @@ namespace Mivoza.Pdf.Render.Pcl
 										// short cast keeps the sign, so 0xFF 0xFE gives -2 rather
 										// than 65534.
 										value = (short)((charString[i + 1] << 8) | charString[i + 2]);
-										argumentsStack.ChangeToolbar(value);
+										argumentsStack.Push(value);
 										i += 2;
 									}
 									else
 									{
 										// A truncated 16-bit operand only clears the stack;
 										// decoding then continues with the next byte.
-										argumentsStack.RegisterXmlFile();
+										argumentsStack.Clear();
 									}
 
 									break;
@@ -317,9 +317,9 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			// The two popped operands are discarded and the stack is cleared; no point is added to
 			// the path.
-			argumentsStack.CheckQueue();
-			argumentsStack.CheckQueue();
-			argumentsStack.RegisterXmlFile();
+			argumentsStack.Pop();
+			argumentsStack.Pop();
+			argumentsStack.Clear();
 		}
 
 		/// <summary>
@@ -328,13 +328,13 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="argumentsStack">arguments stack</param>
 		private void ReplaceDatabase(NumberStack argumentsStack)
 		{
-			argumentsStack.CheckQueue();
-			argumentsStack.CheckQueue();
-			argumentsStack.CheckQueue();
-			argumentsStack.CheckQueue();
-			argumentsStack.CheckQueue();
-			argumentsStack.CheckQueue();
-			argumentsStack.RegisterXmlFile();
+			argumentsStack.Pop();
+			argumentsStack.Pop();
+			argumentsStack.Pop();
+			argumentsStack.Pop();
+			argumentsStack.Pop();
+			argumentsStack.Pop();
+			argumentsStack.Clear();
 		}
 
 		/// <summary>
@@ -343,9 +343,9 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="argumentsStack">arguments stack</param>
 		private void SelectConfig(NumberStack argumentsStack)
 		{
-			argumentsStack.CheckQueue();
-			argumentsStack.CheckQueue();
-			argumentsStack.RegisterXmlFile();
+			argumentsStack.Pop();
+			argumentsStack.Pop();
+			argumentsStack.Clear();
 		}
 
 		/// <summary>
@@ -354,13 +354,13 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="argumentsStack">arguments stack</param>
 		private void HidePage(NumberStack argumentsStack)
 		{
-			argumentsStack.CheckQueue();
-			argumentsStack.CheckQueue();
-			argumentsStack.CheckQueue();
-			argumentsStack.CheckQueue();
-			argumentsStack.CheckQueue();
-			argumentsStack.CheckQueue();
-			argumentsStack.RegisterXmlFile();
+			argumentsStack.Pop();
+			argumentsStack.Pop();
+			argumentsStack.Pop();
+			argumentsStack.Pop();
+			argumentsStack.Pop();
+			argumentsStack.Pop();
+			argumentsStack.Clear();
 		}
 
 		/// <summary>
@@ -374,7 +374,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			int hintCount = 0;
 
-			if (argumentsStack.OrderDrive > 0)
+			if (argumentsStack.Size > 0)
 			{
 				SelectConfig(argumentsStack);
 			}
@@ -384,7 +384,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				hintCount = ((dualCompile - 1) / 8) + 1;
 			}
 
-			argumentsStack.RegisterXmlFile();
+			argumentsStack.Clear();
 
 			return hintCount;
 		}
@@ -400,7 +400,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			int hintCount = 0;
 
-			if (argumentsStack.OrderDrive > 0)
+			if (argumentsStack.Size > 0)
 			{
 				SelectConfig(argumentsStack);
 			}
@@ -410,7 +410,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				hintCount = ((dualCompile - 1) / 8) + 1;
 			}
 
-			argumentsStack.RegisterXmlFile();
+			argumentsStack.Clear();
 
 			return hintCount;
 		}
@@ -422,9 +422,9 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="glyphPath">glyph path</param>
 		private void CleanStub(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
-			argumentsStack.CheckQueue();
-			argumentsStack.CheckQueue();
-			argumentsStack.RegisterXmlFile();
+			argumentsStack.Pop();
+			argumentsStack.Pop();
+			argumentsStack.Clear();
 		}
 
 		/// <summary>
@@ -436,12 +436,12 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			// The first popped value is discarded; only the second is used as the x of the point
 			// with y fixed at zero.
-			argumentsStack.CheckQueue();
-			double xFromY = argumentsStack.CheckQueue();
+			argumentsStack.Pop();
+			double xFromY = argumentsStack.Pop();
 
 			glyphPath.SetPendingOffset(xFromY, 0);
 
-			argumentsStack.RegisterXmlFile();
+			argumentsStack.Clear();
 		}
 
 		/// <summary>
@@ -451,13 +451,13 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="glyphPath">glyph path</param>
 		private void NavigateTreeNode(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
-			argumentsStack.CheckQueue();
-			argumentsStack.CheckQueue();
-			double yFromX = argumentsStack.CheckQueue();
-			double x = argumentsStack.CheckQueue();
+			argumentsStack.Pop();
+			argumentsStack.Pop();
+			double yFromX = argumentsStack.Pop();
+			double x = argumentsStack.Pop();
 
 			glyphPath.SetPendingOffset(x, yFromX);
-			argumentsStack.RegisterXmlFile();
+			argumentsStack.Clear();
 		}
 
 		/// <summary>
@@ -467,8 +467,8 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="glyphPath">glyph path</param>
 		private void RegisterBookmark(NumberStack argumentsStack, GraphicPath glyphPath, ref bool width)
 		{
-			double yFromX = argumentsStack.CheckQueue();
-			double x = argumentsStack.CheckQueue();
+			double yFromX = argumentsStack.Pop();
+			double x = argumentsStack.Pop();
 
 			// While flex mode is on, the move is stored as a flex point at the current counter
 			// slot instead of being drawn; once the counter leaves 0 to 6 the move goes to the
@@ -482,7 +482,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				glyphPath.RelativeMoveTo(x, yFromX);
 			}
 			
-			argumentsStack.RegisterXmlFile();
+			argumentsStack.Clear();
 		}
 
 		/// <summary>
@@ -492,7 +492,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="glyphPath">glyph path</param>
 		private void PublishNode(NumberStack argumentsStack, GraphicPath glyphPath, ref bool width)
 		{
-			double xFromY = argumentsStack.CheckQueue();
+			double xFromY = argumentsStack.Pop();
 
 			if (hpPatt == true && alchemyColorCounter >= 0 && alchemyColorCounter < alchemyColorTable.Length)
 			{
@@ -504,7 +504,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				glyphPath.RelativeMoveTo(xFromY, 0);
 			}
 
-			argumentsStack.RegisterXmlFile();
+			argumentsStack.Clear();
 		}
 
 		/// <summary>
@@ -514,7 +514,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="glyphPath">glyph path</param>
 		private void HideOptions(NumberStack argumentsStack, GraphicPath glyphPath, ref bool width)
 		{
-			double x = argumentsStack.CheckQueue();
+			double x = argumentsStack.Pop();
 
 
 			if (hpPatt == true && alchemyColorCounter >= 0 && alchemyColorCounter < alchemyColorTable.Length)
@@ -526,7 +526,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				glyphPath.RelativeMoveTo(0, x);
 			}
 
-			argumentsStack.RegisterXmlFile();
+			argumentsStack.Clear();
 		}
 
 		/// <summary>
@@ -538,11 +538,11 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			// The top of the stack becomes the second coordinate and the value beneath it the
 			// first.
-			double x3 = argumentsStack.CheckQueue();
-			double x2 = argumentsStack.CheckQueue();
+			double x3 = argumentsStack.Pop();
+			double x2 = argumentsStack.Pop();
 
 			glyphPath.RelativeLineTo(x2, x3);
-			argumentsStack.RegisterXmlFile();
+			argumentsStack.Clear();
 		}
 
 		/// <summary>
@@ -552,10 +552,10 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="glyphPath">glyph path</param>
 		private void DisableAssistant(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
-			double xInX = argumentsStack.CheckQueue();
+			double xInX = argumentsStack.Pop();
 
 			glyphPath.RelativeLineTo(xInX, 0);
-			argumentsStack.RegisterXmlFile();
+			argumentsStack.Clear();
 		}
 
 		/// <summary>
@@ -567,7 +567,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			// Unlike the sibling operators, this one leaves the argument stack uncleared, so
 			// remaining operands stay for the next operator.
-			double yInX = argumentsStack.CheckQueue();
+			double yInX = argumentsStack.Pop();
 			glyphPath.RelativeLineTo(0, yInX);
 		}
 
@@ -578,17 +578,17 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="glyphPath">glyph path</param>
 		private void ChangeDatabase(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
-			double y3InX3 = argumentsStack.CheckQueue();
-			double y2InX3 = argumentsStack.CheckQueue();
+			double y3InX3 = argumentsStack.Pop();
+			double y2InX3 = argumentsStack.Pop();
 
-			double x3InX2 = argumentsStack.CheckQueue();
-			double y1InX2 = argumentsStack.CheckQueue();
+			double x3InX2 = argumentsStack.Pop();
+			double y1InX2 = argumentsStack.Pop();
 
-			double x2InX1 = argumentsStack.CheckQueue();
-			double x1InX = argumentsStack.CheckQueue();
+			double x2InX1 = argumentsStack.Pop();
+			double x1InX = argumentsStack.Pop();
 
 			glyphPath.RelativeCurveTo(x1InX, x2InX1, y1InX2, x3InX2, y2InX3, y3InX3);
-			argumentsStack.RegisterXmlFile();
+			argumentsStack.Clear();
 		}
 
 		/// <summary>
@@ -602,26 +602,26 @@ namespace Mivoza.Pdf.Render.Pcl
 			{
 				// Each pass consumes six operands for one curve while at least eight remain; the
 				// last two then form the closing point.
-				if (argumentsStack.OrderDrive < 8)
+				if (argumentsStack.Size < 8)
 				{
 					break;
 				}
 
-				double x = argumentsStack.OrderProcess();
-				double y = argumentsStack.OrderProcess();
-				double x1 = argumentsStack.OrderProcess();
-				double y1 = argumentsStack.OrderProcess();
-				double x2 = argumentsStack.OrderProcess();
-				double y2 = argumentsStack.OrderProcess();
+				double x = argumentsStack.PopBottom();
+				double y = argumentsStack.PopBottom();
+				double x1 = argumentsStack.PopBottom();
+				double y1 = argumentsStack.PopBottom();
+				double x2 = argumentsStack.PopBottom();
+				double y2 = argumentsStack.PopBottom();
 
 				glyphPath.RelativeCurveTo(x, y, x1, y1, x2, y2);
 			}
 
-			double x3 = argumentsStack.OrderProcess();
-			double y3 = argumentsStack.OrderProcess();
+			double x3 = argumentsStack.PopBottom();
+			double y3 = argumentsStack.PopBottom();
 
 			glyphPath.RelativeLineTo(x3, y3);
-			argumentsStack.RegisterXmlFile();
+			argumentsStack.Clear();
 		}
 
 		/// <summary>
@@ -633,25 +633,25 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			for (; ; )
 			{
-				if (argumentsStack.OrderDrive < 8)
+				if (argumentsStack.Size < 8)
 				{
 					break;
 				}
 
-				double x = argumentsStack.OrderProcess();
-				double y = argumentsStack.OrderProcess();
+				double x = argumentsStack.PopBottom();
+				double y = argumentsStack.PopBottom();
 				glyphPath.RelativeLineTo(x, y);
 			}
 
-			double x1 = argumentsStack.OrderProcess();
-			double y1 = argumentsStack.OrderProcess();
-			double x2 = argumentsStack.OrderProcess();
-			double y2 = argumentsStack.OrderProcess();
-			double x3 = argumentsStack.OrderProcess();
-			double y3 = argumentsStack.OrderProcess();
+			double x1 = argumentsStack.PopBottom();
+			double y1 = argumentsStack.PopBottom();
+			double x2 = argumentsStack.PopBottom();
+			double y2 = argumentsStack.PopBottom();
+			double x3 = argumentsStack.PopBottom();
+			double y3 = argumentsStack.PopBottom();
 
 			glyphPath.RelativeCurveTo(x1, y1, x2, y2, x3, y3);
-			argumentsStack.RegisterXmlFile();
+			argumentsStack.Clear();
 		}
 
 		/// <summary>
@@ -665,26 +665,26 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			// With an odd operand count the extra first value is applied only to the first curve,
 			// then reset to zero for the rest.
-			if (argumentsStack.OrderDrive % 2 == 1)
+			if (argumentsStack.Size % 2 == 1)
 			{
-				firstDeltY = argumentsStack.OrderProcess();
+				firstDeltY = argumentsStack.PopBottom();
 			}
 
 			// Operands are taken in groups of four; any remainder smaller than four is dropped
 			// when the stack is cleared.
-			while (argumentsStack.OrderDrive >= 4)
+			while (argumentsStack.Size >= 4)
 			{
-				double dx1 = argumentsStack.OrderProcess();
-				double dx2 = argumentsStack.OrderProcess();
-				double dy2 = argumentsStack.OrderProcess();
-				double dx3 = argumentsStack.OrderProcess();
+				double dx1 = argumentsStack.PopBottom();
+				double dx2 = argumentsStack.PopBottom();
+				double dy2 = argumentsStack.PopBottom();
+				double dx3 = argumentsStack.PopBottom();
 
 				glyphPath.RelativeCurveTo(firstDeltY, dx1, dx2, dy2, 0, dx3);
 
 				firstDeltY = 0;
 			}
 
-			argumentsStack.RegisterXmlFile();
+			argumentsStack.Clear();
 		}
 
 		/// <summary>
@@ -696,24 +696,24 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			double firstdeltX = 0;
 
-			if (argumentsStack.OrderDrive % 2 == 1)
+			if (argumentsStack.Size % 2 == 1)
 			{
-				firstdeltX = argumentsStack.OrderProcess();
+				firstdeltX = argumentsStack.PopBottom();
 			}
 
-			while (argumentsStack.OrderDrive >= 4)
+			while (argumentsStack.Size >= 4)
 			{
-				double dy1 = argumentsStack.OrderProcess();
-				double dx2 = argumentsStack.OrderProcess();
-				double dy2 = argumentsStack.OrderProcess();
-				double dy3 = argumentsStack.OrderProcess();
+				double dy1 = argumentsStack.PopBottom();
+				double dx2 = argumentsStack.PopBottom();
+				double dy2 = argumentsStack.PopBottom();
+				double dy3 = argumentsStack.PopBottom();
 
 				glyphPath.RelativeCurveTo(dy1, firstdeltX, dx2, dy2, dy3, 0);
 
 				firstdeltX = 0;
 			}
 
-			argumentsStack.RegisterXmlFile();
+			argumentsStack.Clear();
 		}
 
 		/// <summary>
@@ -723,13 +723,13 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="glyphPath">glyph path</param>
 		private void CheckCondition(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
-			double dx1 = argumentsStack.CheckQueue();
-			double dx2 = argumentsStack.CheckQueue();
-			double dy2 = argumentsStack.CheckQueue();
-			double dy1 = argumentsStack.CheckQueue();
+			double dx1 = argumentsStack.Pop();
+			double dx2 = argumentsStack.Pop();
+			double dy2 = argumentsStack.Pop();
+			double dy1 = argumentsStack.Pop();
 
 			glyphPath.RelativeCurveTo(0, dy1, dy2, dx2, dx1, 0);
-			argumentsStack.RegisterXmlFile();
+			argumentsStack.Clear();
 		}
 
 		/// <summary>
@@ -739,13 +739,13 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="glyphPath">glyph path</param>
 		private void BatchBuildFile(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
-			double dx1 = argumentsStack.CheckQueue();
-			double dx2 = argumentsStack.CheckQueue();
-			double dy2 = argumentsStack.CheckQueue();
-			double dy3 = argumentsStack.CheckQueue();
+			double dx1 = argumentsStack.Pop();
+			double dx2 = argumentsStack.Pop();
+			double dy2 = argumentsStack.Pop();
+			double dy3 = argumentsStack.Pop();
 
 			glyphPath.RelativeCurveTo(dy3, 0, dy2, dx2, 0, dx1);
-			argumentsStack.RegisterXmlFile();
+			argumentsStack.Clear();
 		}
 
 		/// <summary>
@@ -755,23 +755,23 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="glyphPath">glyph path</param>
 		private void ReplaceOptions(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
-			double dx1 = argumentsStack.OrderProcess();
-			double dy1 = argumentsStack.OrderProcess();
-			double dx2 = argumentsStack.OrderProcess();
-			double dy2 = argumentsStack.OrderProcess();
-			double dx3 = argumentsStack.OrderProcess();
-			double dy3 = argumentsStack.OrderProcess();
+			double dx1 = argumentsStack.PopBottom();
+			double dy1 = argumentsStack.PopBottom();
+			double dx2 = argumentsStack.PopBottom();
+			double dy2 = argumentsStack.PopBottom();
+			double dx3 = argumentsStack.PopBottom();
+			double dy3 = argumentsStack.PopBottom();
 			glyphPath.RelativeCurveTo(dx1, dy1, dx2, dy2, dx3, dy3);
 
-			dx1 = argumentsStack.OrderProcess();
-			dy1 = argumentsStack.OrderProcess();
-			dx2 = argumentsStack.OrderProcess();
-			dy2 = argumentsStack.OrderProcess();
-			dx3 = argumentsStack.OrderProcess();
-			dy3 = argumentsStack.OrderProcess();
+			dx1 = argumentsStack.PopBottom();
+			dy1 = argumentsStack.PopBottom();
+			dx2 = argumentsStack.PopBottom();
+			dy2 = argumentsStack.PopBottom();
+			dx3 = argumentsStack.PopBottom();
+			dy3 = argumentsStack.PopBottom();
 			glyphPath.RelativeCurveTo(dx1, dy1, dx2, dy2, dx3, dy3);
 
-			argumentsStack.RegisterXmlFile();
+			argumentsStack.Clear();
 		}
 
 		/// <summary>
@@ -782,18 +782,18 @@ namespace Mivoza.Pdf.Render.Pcl
 		private void RemoveMethod(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 
-			double dx1 = argumentsStack.OrderProcess();
-			double dx2 = argumentsStack.OrderProcess();
-			double dy2 = argumentsStack.OrderProcess();
-			double dx3 = argumentsStack.OrderProcess();
-			double dx4 = argumentsStack.OrderProcess();
-			double dy4 = argumentsStack.OrderProcess();
-			double dx5 = argumentsStack.OrderProcess();
+			double dx1 = argumentsStack.PopBottom();
+			double dx2 = argumentsStack.PopBottom();
+			double dy2 = argumentsStack.PopBottom();
+			double dx3 = argumentsStack.PopBottom();
+			double dx4 = argumentsStack.PopBottom();
+			double dy4 = argumentsStack.PopBottom();
+			double dx5 = argumentsStack.PopBottom();
 
 			glyphPath.RelativeCurveTo(dx1, 0, dx2, dy2, dx3, 0);
 			glyphPath.RelativeCurveTo(dx4, 0, dy4, 0, dx5, 0);
 
-			argumentsStack.RegisterXmlFile();
+			argumentsStack.Clear();
 		}
 
 		/// <summary>
@@ -803,24 +803,24 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="glyphPath">glyph path</param>
 		private void ViewDialog(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
-			double dx1 = argumentsStack.OrderProcess();
-			double dy1 = argumentsStack.OrderProcess();
-			double dx2 = argumentsStack.OrderProcess();
-			double dy2 = argumentsStack.OrderProcess();
-			double dx3 = argumentsStack.OrderProcess();
-			double dy3 = argumentsStack.OrderProcess();
+			double dx1 = argumentsStack.PopBottom();
+			double dy1 = argumentsStack.PopBottom();
+			double dx2 = argumentsStack.PopBottom();
+			double dy2 = argumentsStack.PopBottom();
+			double dx3 = argumentsStack.PopBottom();
+			double dy3 = argumentsStack.PopBottom();
 
-			double dx4 = argumentsStack.OrderProcess();
-			double dy4 = argumentsStack.OrderProcess();
-			double dx5 = argumentsStack.OrderProcess();
-			double dy5 = argumentsStack.OrderProcess();
+			double dx4 = argumentsStack.PopBottom();
+			double dy4 = argumentsStack.PopBottom();
+			double dx5 = argumentsStack.PopBottom();
+			double dy5 = argumentsStack.PopBottom();
 
 			// The sum of the five deltas decides which axis the final single value moves along;
 			// for deltas summing to (30, 5) the last value is taken as dx.
 			double dx6 = dx1 + dx2 + dx3 + dx4 + dx5;
 			double dy6 = dy1 + dy2 + dy3 + dy4 + dy5;
 
-			double endValue = argumentsStack.OrderProcess();
+			double endValue = argumentsStack.PopBottom();
 
 			double dx = 0;
 			double dy = 0;
@@ -837,7 +837,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			glyphPath.RelativeCurveTo(dx1, dy1, dx2, dy2, dx3, dy3);
 			glyphPath.RelativeCurveTo(dx4, dy4, dx5, dy5, dx, dy);
 
-			argumentsStack.RegisterXmlFile();
+			argumentsStack.Clear();
 		}
 
 		/// <summary>
@@ -847,20 +847,20 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="glyphPath">glyph path</param>
 		private void RegisterConnection(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
-			double dx1 = argumentsStack.OrderProcess();
-			double dy1 = argumentsStack.OrderProcess();
-			double dx2 = argumentsStack.OrderProcess();
-			double dy2 = argumentsStack.OrderProcess();
-			double dx3 = argumentsStack.OrderProcess();
-			double dx4 = argumentsStack.OrderProcess();
-			double dy4 = argumentsStack.OrderProcess();
-			double dx5 = argumentsStack.OrderProcess();
-			double dy5 = argumentsStack.OrderProcess();
+			double dx1 = argumentsStack.PopBottom();
+			double dy1 = argumentsStack.PopBottom();
+			double dx2 = argumentsStack.PopBottom();
+			double dy2 = argumentsStack.PopBottom();
+			double dx3 = argumentsStack.PopBottom();
+			double dx4 = argumentsStack.PopBottom();
+			double dy4 = argumentsStack.PopBottom();
+			double dx5 = argumentsStack.PopBottom();
+			double dy5 = argumentsStack.PopBottom();
 
 			glyphPath.RelativeCurveTo(dx1, dy1, dx2, dy2, dx3, 0);
 			glyphPath.RelativeCurveTo(dx4, 0, dy4, dx5, dy5, 0);
 
-			argumentsStack.RegisterXmlFile();
+			argumentsStack.Clear();
 		}
 
 		/// <summary>
@@ -944,20 +944,20 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			// With fewer than four operands nothing is popped and both streams stay null, so the
 			// caller draws nothing.
-			if (argumentsStack.OrderDrive >= 4)
+			if (argumentsStack.Size >= 4)
 			{
 				// Extra operands beyond the top four are popped and discarded first, so the
 				// positions and indices always come from the last four pushed.
-				while (argumentsStack.OrderDrive >= 5)
+				while (argumentsStack.Size >= 5)
 				{
-					double val = argumentsStack.OrderProcess();
+					double val = argumentsStack.PopBottom();
 				}
 
-				pos = argumentsStack.OrderProcess();
-				bias = argumentsStack.OrderProcess();
+				pos = argumentsStack.PopBottom();
+				bias = argumentsStack.PopBottom();
 
-				globSubrIndex = (int)argumentsStack.OrderProcess();
-				subrIndex = (int)argumentsStack.OrderProcess();
+				globSubrIndex = (int)argumentsStack.PopBottom();
+				subrIndex = (int)argumentsStack.PopBottom();
 
 				subR = hexFont.IncreaseComponent(subrIndex);
 				globSub = hexFont.IncreaseComponent(globSubrIndex);
@@ -984,7 +984,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			// The id is recorded for the duration of the call so a subroutine that calls itself,
 			// directly or through others, is skipped instead of recursing forever.
-			int id = (int)argumentsStack.CheckQueue();
+			int id = (int)argumentsStack.Pop();
 
 			if (sbsw.ContainsKey(id) == true)
 			{
@@ -1013,16 +1013,16 @@ namespace Mivoza.Pdf.Render.Pcl
 		private void SaveDevice(NumberStack argumentsStack, NumberStack transientStack, GraphicPath glyphPath)
 		{
 			// The top value selects the action; the value beneath it is popped and ignored.
-			int eflag = (int)argumentsStack.CheckQueue();
-			argumentsStack.CheckQueue();
+			int eflag = (int)argumentsStack.Pop();
+			argumentsStack.Pop();
 
 			switch (eflag)
 			{
 				case 0: // flex
-					int oldhintCount = (int)argumentsStack.CheckQueue();
-					int hintCount = (int)argumentsStack.CheckQueue();
+					int oldhintCount = (int)argumentsStack.Pop();
+					int hintCount = (int)argumentsStack.Pop();
 
-					argumentsStack.CheckQueue(); // ignore flex depth
+					argumentsStack.Pop(); // ignore flex depth
 
 					// Curves are drawn only when exactly seven flex points were collected; with
 					// any other count the points are dropped and only the state is reset.
@@ -1057,8 +1057,8 @@ namespace Mivoza.Pdf.Render.Pcl
 
 					// The two hint counts are pushed onto the transient stack for a later pop
 					// operator to return.
-					transientStack.ChangeToolbar(oldhintCount);
-					transientStack.ChangeToolbar(hintCount);
+					transientStack.Push(oldhintCount);
+					transientStack.Push(hintCount);
 
 					break;
 
@@ -1073,7 +1073,7 @@ namespace Mivoza.Pdf.Render.Pcl
 					break;
 
 				case 3: // reset to use normal hintmask replacement
-					transientStack.ChangeToolbar(3);
+					transientStack.Push(3);
 					break;
 
 				default:
@@ -1090,15 +1090,15 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			// With an empty transient stack a zero is pushed, so later operators still find an
 			// operand.
-			if (transientStack.OrderDrive > 0)
+			if (transientStack.Size > 0)
 			{
-				double storeValue = transientStack.CheckQueue();
-				argumentsStack.ChangeToolbar(storeValue);
+				double storeValue = transientStack.Pop();
+				argumentsStack.Push(storeValue);
 			}
 			else
 			{
 				// if index not found store zero.
-				argumentsStack.ChangeToolbar(0);
+				argumentsStack.Push(0);
 			}
 		}
 
@@ -1108,16 +1108,16 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="argumentsStack">arguments stack</param>
 		private void ClearEditor(NumberStack argumentsStack)
 		{
-			double v1 = argumentsStack.CheckQueue();
-			double v2 = argumentsStack.CheckQueue();
+			double v1 = argumentsStack.Pop();
+			double v2 = argumentsStack.Pop();
 
 			if (v2 == 0 || v1 == 0)
 			{
-				argumentsStack.ChangeToolbar(0);
+				argumentsStack.Push(0);
 			}
 			else
 			{
-				argumentsStack.ChangeToolbar(1);
+				argumentsStack.Push(1);
 			}
 		}
 
@@ -1127,16 +1127,16 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="argumentsStack">arguments stack</param>
 		private void OrderIcon(NumberStack argumentsStack)
 		{
-			double v1 = argumentsStack.CheckQueue();
-			double v2 = argumentsStack.CheckQueue();
+			double v1 = argumentsStack.Pop();
+			double v2 = argumentsStack.Pop();
 
 			if (v2 != 0 || v1 != 0)
 			{
-				argumentsStack.ChangeToolbar(1);
+				argumentsStack.Push(1);
 			}
 			else
 			{
-				argumentsStack.ChangeToolbar(0);
+				argumentsStack.Push(0);
 			}
 		}
 
@@ -1146,15 +1146,15 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="argumentsStack">arguments stack</param>
 		private void UnregisterReference(NumberStack argumentsStack)
 		{
-			double value = argumentsStack.CheckQueue();
+			double value = argumentsStack.Pop();
 
 			if (value != 0)
 			{
-				argumentsStack.ChangeToolbar(0);
+				argumentsStack.Push(0);
 			}
 			else
 			{
-				argumentsStack.ChangeToolbar(1);
+				argumentsStack.Push(1);
 			}
 		}
 
@@ -1164,16 +1164,16 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="argumentsStack">arguments stack</param>
 		private void OpenToolbar(NumberStack argumentsStack)
 		{
-			double v1 = argumentsStack.CheckQueue();
-			double v2 = argumentsStack.CheckQueue();
+			double v1 = argumentsStack.Pop();
+			double v2 = argumentsStack.Pop();
 
 			if (v2 == v1)
 			{
-				argumentsStack.ChangeToolbar(1);
+				argumentsStack.Push(1);
 			}
 			else
 			{
-				argumentsStack.ChangeToolbar(0);
+				argumentsStack.Push(0);
 			}
 		}
 
@@ -1183,21 +1183,21 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="argumentsStack">arguments stack</param>
 		private void FreeXmlFile(NumberStack argumentsStack)
 		{
-			double v1 = argumentsStack.CheckQueue();
-			double v2 = argumentsStack.CheckQueue();
+			double v1 = argumentsStack.Pop();
+			double v2 = argumentsStack.Pop();
 
-			double thenValue = argumentsStack.CheckQueue();
-			double elseValue = argumentsStack.CheckQueue();
+			double thenValue = argumentsStack.Pop();
+			double elseValue = argumentsStack.Pop();
 
 			// When the second popped value is at most the first, the value popped fourth is
 			// pushed; otherwise the third.
 			if (v2 <= v1)
 			{
-				argumentsStack.ChangeToolbar(elseValue);
+				argumentsStack.Push(elseValue);
 			}
 			else
 			{
-				argumentsStack.ChangeToolbar(thenValue);
+				argumentsStack.Push(thenValue);
 			}
 		}
 
@@ -1207,8 +1207,8 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="argumentsStack">arguments stack</param>
 		private void SavePartition(NumberStack argumentsStack)
 		{
-			int idx = (int)argumentsStack.CheckQueue();
-			double val = argumentsStack.CheckQueue();
+			int idx = (int)argumentsStack.Pop();
+			double val = argumentsStack.Pop();
 
 			// Indices outside 0 to 63 are ignored, so an out-of-range store writes nothing.
 			if (idx >= 0 && idx < transiTable.Length)
@@ -1223,13 +1223,13 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="argumentsStack">arguments stack</param>
 		private void DisableToolbar(NumberStack argumentsStack)
 		{
-			int idx = (int)argumentsStack.CheckQueue();
+			int idx = (int)argumentsStack.Pop();
 
 			// An out-of-range read pushes nothing, which leaves the stack one value shorter than a
 			// successful read.
 			if (idx >= 0 && idx < transiTable.Length)
 			{
-				argumentsStack.ChangeToolbar(transiTable[idx]);
+				argumentsStack.Push(transiTable[idx]);
 			}
 		}
 
@@ -1239,9 +1239,9 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="argumentsStack">arguments stack</param>
 		private void SelectProcess(NumberStack argumentsStack)
 		{
-			double v1 = argumentsStack.CheckQueue();
+			double v1 = argumentsStack.Pop();
 
-			argumentsStack.ChangeToolbar(System.Math.Abs(v1));
+			argumentsStack.Push(System.Math.Abs(v1));
 		}
 
 		/// <summary>
@@ -1250,10 +1250,10 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="argumentsStack">arguments stack</param>
 		private void RebuildTextFile(NumberStack argumentsStack)
 		{
-			double v1 = argumentsStack.CheckQueue();
-			double v2 = argumentsStack.CheckQueue();
+			double v1 = argumentsStack.Pop();
+			double v2 = argumentsStack.Pop();
 
-			argumentsStack.ChangeToolbar(v2 + v1);
+			argumentsStack.Push(v2 + v1);
 		}
 
 		/// <summary>
@@ -1262,10 +1262,10 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="argumentsStack">arguments stack</param>
 		private void OrderRegistry(NumberStack argumentsStack)
 		{
-			double v1 = argumentsStack.CheckQueue();
-			double v2 = argumentsStack.CheckQueue();
+			double v1 = argumentsStack.Pop();
+			double v2 = argumentsStack.Pop();
 
-			argumentsStack.ChangeToolbar(v2 - v1);
+			argumentsStack.Push(v2 - v1);
 		}
 
 		/// <summary>
@@ -1274,17 +1274,17 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="argumentsStack">arguments stack</param>
 		private void DeleteMenu(NumberStack argumentsStack)
 		{
-			double v1 = argumentsStack.CheckQueue();
-			double v2 = argumentsStack.CheckQueue();
+			double v1 = argumentsStack.Pop();
+			double v2 = argumentsStack.Pop();
 
 			// Division by zero pushes 0 instead of an infinity or NaN.
 			if (v1 == 0)
 			{
-				argumentsStack.ChangeToolbar(0);
+				argumentsStack.Push(0);
 			}
 			else
 			{
-				argumentsStack.ChangeToolbar(v2 / v1);
+				argumentsStack.Push(v2 / v1);
 			}
 		}
 
@@ -1294,8 +1294,8 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="argumentsStack">arguments stack</param>
 		private void DeleteDatabase(NumberStack argumentsStack)
 		{
-			double v1 = argumentsStack.CheckQueue();
-			argumentsStack.ChangeToolbar(-v1);
+			double v1 = argumentsStack.Pop();
+			argumentsStack.Push(-v1);
 		}
 
 		/// <summary>
@@ -1313,7 +1313,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				rndVal = 1;
 			}
 
-			argumentsStack.ChangeToolbar(rndVal);
+			argumentsStack.Push(rndVal);
 		}
 
 		/// <summary>
@@ -1322,9 +1322,9 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="argumentsStack">arguments stack</param>
 		private void CloseView(NumberStack argumentsStack)
 		{
-			double v1 = argumentsStack.CheckQueue();
-			double v2 = argumentsStack.CheckQueue();
-			argumentsStack.ChangeToolbar(v2 * v1);
+			double v1 = argumentsStack.Pop();
+			double v2 = argumentsStack.Pop();
+			argumentsStack.Push(v2 * v1);
 		}
 
 		/// <summary>
@@ -1333,7 +1333,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="argumentsStack">arguments stack</param>
 		private void OpenToolbox(NumberStack argumentsStack)
 		{
-			double v1 = argumentsStack.CheckQueue();
+			double v1 = argumentsStack.Pop();
 
 			// Negative input is treated as zero, giving 0 instead of NaN.
 			if (v1 < 0)
@@ -1341,7 +1341,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				v1 = 0;
 			}
 
-			argumentsStack.ChangeToolbar((float)System.Math.Sqrt(v1));
+			argumentsStack.Push((float)System.Math.Sqrt(v1));
 		}
 
 		/// <summary>
@@ -1350,7 +1350,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="argumentsStack">arguments stack</param>
 		private void HidePackage(NumberStack argumentsStack)
 		{
-			argumentsStack.CheckQueue();
+			argumentsStack.Pop();
 		}
 
 		/// <summary>
@@ -1359,11 +1359,11 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="argumentsStack">arguments stack</param>
 		private void RebuildBuilder(NumberStack argumentsStack)
 		{
-			double v1 = argumentsStack.CheckQueue();
-			double v2 = argumentsStack.CheckQueue();
+			double v1 = argumentsStack.Pop();
+			double v2 = argumentsStack.Pop();
 
-			argumentsStack.ChangeToolbar(v1);
-			argumentsStack.ChangeToolbar(v2);
+			argumentsStack.Push(v1);
+			argumentsStack.Push(v2);
 		}
 
 		/// <summary>
@@ -1372,15 +1372,15 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="argumentsStack">arguments stack</param>
 		private void SplitPciture(NumberStack argumentsStack)
 		{
-			int idx = (int)argumentsStack.CheckQueue();
+			int idx = (int)argumentsStack.Pop();
 
 			// An index outside the stack depth falls back to 0, copying the top element.
-			if (idx < 0 || idx >= argumentsStack.OrderDrive)
+			if (idx < 0 || idx >= argumentsStack.Size)
 			{
 				idx = 0;
 			}
 				
-			argumentsStack.ChangeToolbar(argumentsStack[argumentsStack.OrderDrive - idx - 1]);
+			argumentsStack.Push(argumentsStack[argumentsStack.Size - idx - 1]);
 		}
 
 		/// <summary>
@@ -1389,13 +1389,13 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="argumentsStack">arguments stack</param>
 		private void FindDisk(NumberStack argumentsStack)
 		{
-			int N = (int)argumentsStack.CheckQueue();
-			int J = (int)argumentsStack.CheckQueue();
+			int N = (int)argumentsStack.Pop();
+			int J = (int)argumentsStack.Pop();
 
 			// A non-positive shift amount leaves the stack as it is.
 			if (J > 0)
 			{
-				argumentsStack.ReplaceDatabase(J, N);
+				argumentsStack.Roll(J, N);
 			}
 		}
 
@@ -1405,7 +1405,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="argumentsStack">arguments stack</param>
 		private void QuoteVector(NumberStack argumentsStack)
 		{
-			argumentsStack.ChangeToolbar(argumentsStack.InsertClient());
+			argumentsStack.Push(argumentsStack.Peek());
 		}
 
 		#endregion Methods

@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Gets the size of the stack.
         /// </summary>
         /// <value>The size of the stack.</value>
-        internal int OrderDrive
+        internal int Size
         {
             get
             {
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Insert value into the stack.
         /// </summary>
         /// <param name="value">The value to insert into stack.</param>
-        internal void ChangeToolbar(double value)
+        internal void Push(double value)
         {
 
             // Grows by a fixed 128 slots rather than doubling; existing values keep their
@@ -98,10 +98,10 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Checks the top value of the stack.
         /// </summary>
         /// <returns>Top value.</returns>
-        internal double InsertClient()
+        internal double Peek()
         {
             // An empty stack yields 0, which cannot be told apart from a pushed 0.
-            if (OrderDrive == 0)
+            if (Size == 0)
             {
                 return 0;
             }
@@ -112,18 +112,18 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Pops the top value.
         /// </summary>
         /// <returns>The popped value.</returns>
-        internal double CheckQueue()
+        internal double Pop()
         {
-            if (OrderDrive == 0)
+            if (Size == 0)
             {
                 return 0;
             }
             double result = _values[_topIndex];
             _topIndex--;
 
-            if (OrderDrive == 0)
+            if (Size == 0)
             {
-                RegisterXmlFile();
+                Clear();
             }
            return result;
         }
@@ -132,11 +132,11 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Pops the bottom value.
         /// </summary>
         /// <returns>The popped value.</returns>
-        internal double OrderProcess()
+        internal double PopBottom()
         {
             double result = 0;
 
-            if (OrderDrive == 0)
+            if (Size == 0)
             {
                 return 0;
             }
@@ -144,9 +144,9 @@ namespace Mivoza.Pdf.Render.Pcl
             _bottomIndex++;
             // Resetting both indices once empty lets the front of the array be reused; slots below
             // the bottom are otherwise never reclaimed.
-            if (OrderDrive == 0)
+            if (Size == 0)
             {
-                RegisterXmlFile();
+                Clear();
             }
             return result;
         }
@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// <summary>
         /// Clears the stack.
         /// </summary>
-        internal void RegisterXmlFile()
+        internal void Clear()
         {
             _topIndex = -1;
             _bottomIndex = 0;
@@ -180,11 +180,11 @@ namespace Mivoza.Pdf.Render.Pcl
         /// </summary>
         /// <param name="count">The number of elements to rotate.</param>
         /// <param name="amount">The rotate amount.</param>
-        internal void ReplaceDatabase(int count, int amount)
+        internal void Roll(int count, int amount)
         {
             // Rolling more values than the stack holds, or by a multiple of count, leaves the
             // stack as it is.
-            if (count <= 0 || count > OrderDrive || amount == 0 || amount % count == 0)
+            if (count <= 0 || count > Size || amount == 0 || amount % count == 0)
             {
                 return;
             }
