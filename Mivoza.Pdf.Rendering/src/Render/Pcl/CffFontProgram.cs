@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <summary>
 		/// Charstring of a glyph, or null.
 		/// </summary>
-		internal byte[] IncreaseComponent(int glyphIndex)
+		internal byte[] GetCharString(int glyphIndex)
 		{
 			if (glyphIndex < 0 || glyphIndex >= this.charStrings.Length)
 				return null;

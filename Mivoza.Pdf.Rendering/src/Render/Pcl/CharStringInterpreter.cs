@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				return currentUrl;
 			}
 
-			byte[] charString = lastUri.IncreaseComponent(activeValues);
+			byte[] charString = lastUri.GetCharString(activeValues);
 
 			if (charString != null)
 			{
@@ -1003,10 +1003,10 @@ namespace Mivoza.Pdf.Render.Pcl
 				// Both codes are mapped before their charstrings are fetched. A missing charstring
 				// leaves the out value null, and then nothing is drawn.
 				validationResult = this.lastUri.DisableOptions(validationResult);
-				lastUri = this.lastUri.IncreaseComponent(validationResult);
+				lastUri = this.lastUri.GetCharString(validationResult);
 
 				initializedBuilders = this.lastUri.DisableOptions(initializedBuilders);
-				activeGenerator = this.lastUri.IncreaseComponent(initializedBuilders);
+				activeGenerator = this.lastUri.GetCharString(initializedBuilders);
 			}
 		}
 

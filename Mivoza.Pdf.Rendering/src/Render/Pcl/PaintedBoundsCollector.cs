@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// <summary>
         /// Gets or sets the computed bounding box.
         /// </summary>
-        internal Mivoza.Pdf.Rendering.Core.BoundingBox PrintServer
+        internal Mivoza.Pdf.Rendering.Core.BoundingBox Bounds
         {
             get
             {

@@ -1215,7 +1215,7 @@ namespace Mivoza.Pdf.Render.Pcl
             PdfContentStreamContainer container = new PdfContentStreamContainer(fontResources);
             type3GlyphContent.Position = 0;
 
-            BoundingBox glyphBounds = OrderProcess(container, type3GlyphContent.Clone(), glyphMatrix);
+            BoundingBox glyphBounds = ComputeContentBounds(container, type3GlyphContent.Clone(), glyphMatrix);
             // An all-zero box is treated as unknown bounds. In that case a box of ±22 glyph units
             // is mapped through the rendering matrix and used instead.
             if (glyphBounds.X1 == 0 && glyphBounds.Y1 == 0 && glyphBounds.X2 == 0 && glyphBounds.Y2 == 0)
@@ -1301,7 +1301,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        private BoundingBox OrderProcess(PdfContentStreamContainer nextSite, PdfStream site, PdfMatrix initMatrix)
+        private BoundingBox ComputeContentBounds(PdfContentStreamContainer nextSite, PdfStream site, PdfMatrix initMatrix)
         {
             PaintedBoundsCollector maker = new PaintedBoundsCollector(initMatrix);
 
@@ -1359,7 +1359,7 @@ namespace Mivoza.Pdf.Render.Pcl
             invoker.containerEnabled -= maker.HidePage;
 
 
-            return maker.PrintServer;
+            return maker.Bounds;
         }
     }
 }
