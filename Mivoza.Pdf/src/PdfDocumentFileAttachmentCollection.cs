@@ -175,7 +175,7 @@ namespace Mivoza.Pdf
         internal void ChangeToolbar()
         {
             bool needSort = false;
-            ViewDesigner encoder = ViewDesigner.OpenDialog;
+            WinAnsiEncoding encoder = WinAnsiEncoding.OpenDialog;
             for (int i = 0; i < Count; i++)
             {
                 // Every name is re-encoded before sorting so the ordinal comparison below works on

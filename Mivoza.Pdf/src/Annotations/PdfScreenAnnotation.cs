@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Annotations
 
 			// The full chain of rendition objects is built up front so that the movie properties
 			// can walk it without null checks.
-			renditionAction = new MenuStream();
+			renditionAction = new PdfRenditionAction();
 			renditionAction.RegisterXmlFile = this;
 			renditionAction.OrderProcess = new FormConverter();
 			renditionAction.OrderProcess.OrderDrive = new DriveEventArgs();
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Annotations
 			PdfCosDictionary actionDict = activeValues[PdfNames.A] as PdfCosDictionary;
 			if (actionDict != null)
 			{
-				renditionAction = new MenuStream(actionDict);
+				renditionAction = new PdfRenditionAction(actionDict);
 				renditionAction.RegisterXmlFile = this;
 			}
 			PdfCosDictionary mk = activeValues[PdfNames.MK] as PdfCosDictionary;
@@ -324,7 +324,7 @@ namespace Mivoza.Pdf.Annotations
 			}
 		}
 
-		private MenuStream renditionAction;
+		private PdfRenditionAction renditionAction;
 		private PdfFormXObject placeholder;
 	}
 }

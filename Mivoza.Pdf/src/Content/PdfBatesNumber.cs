@@ -114,7 +114,7 @@ namespace  Mivoza.Pdf.Content
             var origin = page.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
             if (origin != null)
             {
-                var hyperlinkvisited = new BookmarkStream();
+                var hyperlinkvisited = new BatesNumberParser();
                 hyperlinkvisited.Context = page.ContentStreamContainer;
                 for (int i = 0; i < origin.Length; ++i)
                 {
@@ -157,7 +157,7 @@ namespace  Mivoza.Pdf.Content
             var contents = page.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
             if (contents != null)
             {
-                var blocksT = new BookmarkStream();
+                var blocksT = new BatesNumberParser();
                 blocksT.Context = page.ContentStreamContainer;
                 blocksT.SplitPciture = true;
                 var dl = new PdfBlockStream();

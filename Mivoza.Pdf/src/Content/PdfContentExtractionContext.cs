@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Content
     /// </summary>
     public class PdfContentExtractionContext
     {
-        private ViewList accountRecord;                         
+        private TextParserContext accountRecord;                         
         private RegistryEventArgs instanceReference;             
 
         /// <summary>
@@ -16,11 +16,11 @@ namespace Mivoza.Pdf.Content
         public PdfContentExtractionContext()
         {
             // Both members are created at construction, so the properties below never return null.
-            accountRecord = new ViewList(null);
+            accountRecord = new TextParserContext(null);
             instanceReference = new RegistryEventArgs(null);
         }
 
-        internal ViewList PrintServer
+        internal TextParserContext PrintServer
         {
             get { return accountRecord; }
         }

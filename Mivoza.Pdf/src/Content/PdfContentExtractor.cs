@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.Content
             PdfCosArray contentArray = m_page.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
             if (contentArray != null)
             {
-                ControlToken tokenParser = new ControlToken();
+                OptionalContentExtractor tokenParser = new OptionalContentExtractor();
                 tokenParser.GenerateProcess = ocgName;
                 tokenParser.Context = m_page.ContentStreamContainer;
 
@@ -336,13 +336,13 @@ namespace Mivoza.Pdf.Content
                 throw new ArgumentNullException("context");
             }
 
-            return InsertClient<ComponentFactory>(context);
+            return InsertClient<StyledTextFragmentParser>(context);
         }
 
         /// <typeparam name="TTokenizer">
         /// Tokenizer to be used for content consumption.
         /// </typeparam>
-        PdfTextFragmentCollection InsertClient<TTokenizer>(PdfContentExtractionContext context) where TTokenizer : FileDictionary, new()
+        PdfTextFragmentCollection InsertClient<TTokenizer>(PdfContentExtractionContext context) where TTokenizer : TextFragmentParser, new()
         {
             PdfTextFragmentCollection results = new PdfTextFragmentCollection(new List<PdfTextFragment>());
 
@@ -449,7 +449,7 @@ namespace Mivoza.Pdf.Content
             }
 
             StringBuilder sb = new StringBuilder();
-            PdfTextFragmentCollection textFragments = this.InsertClient<FileDictionary>(context);
+            PdfTextFragmentCollection textFragments = this.InsertClient<TextFragmentParser>(context);
             for (int fragment = 0; fragment < textFragments.Count; fragment++)
             {
                 if (fragment > 0)
@@ -545,7 +545,7 @@ namespace Mivoza.Pdf.Content
 
         public PdfContentStreamOperatorCollection ExtractContentStreamOperators()
         {
-            ControlDictionary collector = new ControlDictionary();
+            OperatorCollectorTransform collector = new OperatorCollectorTransform();
             PdfPageTransformer transformer = new PdfPageTransformer(m_page);
             transformer.ApplyTransform(collector);
 

@@ -12,7 +12,7 @@ using Mivoza.Pdf.Pcl;
 using Mivoza.Pdf;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Exceptions;
-using static Mivoza.Pdf.Pcl.ViewDesigner;
+using static Mivoza.Pdf.Pcl.WinAnsiEncoding;
 
 #endregion
 
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Content
 
 		#endregion
 
-		internal ImageInfo activeValues;
+		internal PdfObjectParser activeValues;
 
 		private volatile bool lastUri;
 
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Content
 				nameCollection[0] = 0;
 			}
 			PdfCosObject obj1 = null;
-			this.activeValues = new ImageInfo(stream);
+			this.activeValues = new PdfObjectParser(stream);
 			while (flag1 == false)
 			{
 				if (this.lastUri)

@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Core
     public class PdfFile
     {
         private Random random;
-        private ComponentStack catalog;
+        private CatalogDictionary catalog;
         private PdfCosDictionaryContainer info;
         private PdfCosDictionaryContainer encryptDictionary;
         private PdfSecurityHandler securityHandler;
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Core
             pages[PdfNames.Type] = PdfNames.Pages;
             pages[PdfNames.Count] = new PdfCosNumber(0);
 
-            catalog = new ComponentStack();
+            catalog = new CatalogDictionary();
             catalog[PdfNames.Type] = PdfNames.Catalog;
             catalog[PdfNames.Version] = new PdfCosName("/1.4");
             catalog[PdfNames.Pages] = pages;
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.Core
             // object is cached on its stub, so later calls return the same instance.
             if (objectNumber < reader.ClearEditor.Length)
             {
-                ConnectionLayout cosObjectStub = reader.ClearEditor[objectNumber];
+                CrossReferenceEntry cosObjectStub = reader.ClearEditor[objectNumber];
                 if (cosObjectStub != null)
                 {
                     if (cosObjectStub.CheckQueue != null)
@@ -326,7 +326,7 @@ namespace Mivoza.Pdf.Core
 
             if (pageContents != null)
             {
-                ControlToken tokenizer = new ControlToken();
+                OptionalContentExtractor tokenizer = new OptionalContentExtractor();
                 tokenizer.GenerateProcess = ocgName;
                 tokenizer.Context = pageDictionary;
                 for (int i = 0; i < pageContents.Length; i++)
@@ -613,7 +613,7 @@ namespace Mivoza.Pdf.Core
             items.ChangeToolbar = false;
         }
 
-        internal ComponentStack ReplaceDatabase
+        internal CatalogDictionary ReplaceDatabase
         {
             get
             {
@@ -1471,7 +1471,7 @@ namespace Mivoza.Pdf.Core
                 if (objectsInserted > 255 || i == objects.Count - 1)
                 {
                     PdfCosStream stream = new PdfCosStream();
-                    byte[] headerBytes = ViewDesigner.OpenDialog.OrderProcess(objectStreamPairs.ToString());
+                    byte[] headerBytes = WinAnsiEncoding.OpenDialog.OrderProcess(objectStreamPairs.ToString());
                     PdfBlockStream streamData = new PdfBlockStream();
                     SelectionEventArgs tmpObjectStreamWriter = new SelectionEventArgs(streamData);
                     tmpObjectStreamWriter.NavigateClient(new System.IO.MemoryStream(headerBytes));

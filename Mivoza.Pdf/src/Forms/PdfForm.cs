@@ -398,7 +398,7 @@ namespace Mivoza.Pdf.Forms
             }
             if (dataFormat == PdfFormDataFormat.XFDF)
             {
-                ClientService xfdfInfoDictionary = ClientService.CheckQueue(stream);
+                XfdfFormData xfdfInfoDictionary = XfdfFormData.CheckQueue(stream);
                 OpenDialog(xfdfInfoDictionary);
             }
             if (dataFormat == PdfFormDataFormat.XML)
@@ -430,7 +430,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal void OpenDialog(ClientService xfdfInfoDictionary)
+        internal void OpenDialog(XfdfFormData xfdfInfoDictionary)
         {
             var formData = xfdfInfoDictionary.InsertClient;
             if (formData != null)

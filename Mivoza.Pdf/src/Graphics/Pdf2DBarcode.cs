@@ -1,5 +1,5 @@
 using System;
-using static Mivoza.Pdf.Pcl.ViewDesigner;
+using static Mivoza.Pdf.Pcl.WinAnsiEncoding;
 
 namespace Mivoza.Pdf.Graphics
 {

@@ -34,38 +34,38 @@ namespace Mivoza.Pdf.Graphics
         /// DataMatrixBarcodeSize values must line up with these entries. Auto mode scans the
         /// entries top to bottom and takes the first whose CleanStub holds the data.
         /// </summary>
-        private static ActionProvider[] SymbolSizes =
+        private static DataMatrixSymbolSize[] SymbolSizes =
             {
-                new ActionProvider(10, 10, 1, 1, 3, 5, 1, 3),
-                new ActionProvider(12, 12, 1, 1, 5, 7, 1, 5),
-                new ActionProvider(14, 14, 1, 1, 8, 10, 1, 8),
-                new ActionProvider(16, 16, 1, 1, 12, 12, 1, 12),
-                new ActionProvider(18, 18, 1, 1, 18, 14, 1, 18),
-                new ActionProvider(20, 20, 1, 1, 22, 18, 1, 22),
-                new ActionProvider(22, 22, 1, 1, 30, 20, 1, 30),
-                new ActionProvider(24, 24, 1, 1, 36, 24, 1, 32),
-                new ActionProvider(26, 26, 1, 1, 44, 28, 1, 44),
-                new ActionProvider(32, 32, 2, 2, 62, 36, 1, 62),
-                new ActionProvider(36, 36, 2, 2, 86, 42, 1, 86),
-                new ActionProvider(40, 40, 2, 2, 114, 48, 1, 114),
-                new ActionProvider(44, 44, 2, 2, 144, 56, 1, 144),
-                new ActionProvider(48, 48, 2, 2, 174, 68, 1, 174),
-                new ActionProvider(52, 52, 2, 2, 204, 84, 2, 102),
-                new ActionProvider(64, 64, 4, 4, 280, 112, 2, 140),
-                new ActionProvider(72, 72, 4, 4, 368, 144, 4, 92),
-                new ActionProvider(80, 80, 4, 4, 456, 192, 4, 114),
-                new ActionProvider(88, 88, 4, 4, 576, 224, 4, 144),
-                new ActionProvider(96, 96, 4, 4, 696, 272, 4, 174),
-                new ActionProvider(104, 104, 4, 4, 816, 336, 6, 136),
-                new ActionProvider(120, 120, 6, 6, 1050, 408, 6, 175),
-                new ActionProvider(132, 132, 6, 6, 1304, 496, 8, 163),
-                new ActionProvider(144, 144, 6, 6, 1558, 620, 10, 156),
-                new ActionProvider(8, 18, 1, 1, 5, 7, 1, 5),
-                new ActionProvider(8, 32, 2, 1, 10, 11, 1, 10),
-                new ActionProvider(12, 26, 1, 1, 16, 14, 1, 16),
-                new ActionProvider(12, 36, 2, 1, 22, 18, 1, 22),
-                new ActionProvider(16, 36, 2, 1, 32, 24, 1, 32),
-                new ActionProvider(16, 48, 2, 1, 49, 28, 1, 49)
+                new DataMatrixSymbolSize(10, 10, 1, 1, 3, 5, 1, 3),
+                new DataMatrixSymbolSize(12, 12, 1, 1, 5, 7, 1, 5),
+                new DataMatrixSymbolSize(14, 14, 1, 1, 8, 10, 1, 8),
+                new DataMatrixSymbolSize(16, 16, 1, 1, 12, 12, 1, 12),
+                new DataMatrixSymbolSize(18, 18, 1, 1, 18, 14, 1, 18),
+                new DataMatrixSymbolSize(20, 20, 1, 1, 22, 18, 1, 22),
+                new DataMatrixSymbolSize(22, 22, 1, 1, 30, 20, 1, 30),
+                new DataMatrixSymbolSize(24, 24, 1, 1, 36, 24, 1, 32),
+                new DataMatrixSymbolSize(26, 26, 1, 1, 44, 28, 1, 44),
+                new DataMatrixSymbolSize(32, 32, 2, 2, 62, 36, 1, 62),
+                new DataMatrixSymbolSize(36, 36, 2, 2, 86, 42, 1, 86),
+                new DataMatrixSymbolSize(40, 40, 2, 2, 114, 48, 1, 114),
+                new DataMatrixSymbolSize(44, 44, 2, 2, 144, 56, 1, 144),
+                new DataMatrixSymbolSize(48, 48, 2, 2, 174, 68, 1, 174),
+                new DataMatrixSymbolSize(52, 52, 2, 2, 204, 84, 2, 102),
+                new DataMatrixSymbolSize(64, 64, 4, 4, 280, 112, 2, 140),
+                new DataMatrixSymbolSize(72, 72, 4, 4, 368, 144, 4, 92),
+                new DataMatrixSymbolSize(80, 80, 4, 4, 456, 192, 4, 114),
+                new DataMatrixSymbolSize(88, 88, 4, 4, 576, 224, 4, 144),
+                new DataMatrixSymbolSize(96, 96, 4, 4, 696, 272, 4, 174),
+                new DataMatrixSymbolSize(104, 104, 4, 4, 816, 336, 6, 136),
+                new DataMatrixSymbolSize(120, 120, 6, 6, 1050, 408, 6, 175),
+                new DataMatrixSymbolSize(132, 132, 6, 6, 1304, 496, 8, 163),
+                new DataMatrixSymbolSize(144, 144, 6, 6, 1558, 620, 10, 156),
+                new DataMatrixSymbolSize(8, 18, 1, 1, 5, 7, 1, 5),
+                new DataMatrixSymbolSize(8, 32, 2, 1, 10, 11, 1, 10),
+                new DataMatrixSymbolSize(12, 26, 1, 1, 16, 14, 1, 16),
+                new DataMatrixSymbolSize(12, 36, 2, 1, 22, 18, 1, 22),
+                new DataMatrixSymbolSize(16, 36, 2, 1, 32, 24, 1, 32),
+                new DataMatrixSymbolSize(16, 48, 2, 1, 49, 28, 1, 49)
             };
         #region Values
 
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Graphics
         {
             double result = 0;
             byte[] data = EncodeData();
-            ActionProvider symbolSize = FindSymbolSize(data);
+            DataMatrixSymbolSize symbolSize = FindSymbolSize(data);
             if (symbolSize != null)
             {
                 // Width is RegisterXmlFile modules plus the left and right quiet zones, all in
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Graphics
         {
             double result = 0;
             byte[] data = EncodeData();
-            ActionProvider symbolSize = FindSymbolSize(data);
+            DataMatrixSymbolSize symbolSize = FindSymbolSize(data);
             if (symbolSize != null)
             {
                 // Same rule as the width, using OrderProcess and the top and bottom quiet zones.
@@ -189,24 +189,24 @@ namespace Mivoza.Pdf.Graphics
             return EncodingMode;
         }
 
-        private MethodToken CreateEncoder(DataMatrixEncoding encoding)
+        private DataMatrixEncoder CreateEncoder(DataMatrixEncoding encoding)
         {
-            MethodToken encoder = null;
+            DataMatrixEncoder encoder = null;
 
             DataMatrixEncoding mode = encoding;
             switch (mode)
             {
                 case DataMatrixEncoding.Numeric:
-                    encoder = new PageSerializer();
+                    encoder = new DataMatrixNumericEncoder();
                     break;
 
                 case DataMatrixEncoding.Base256:
-                    encoder = new OptionsTable();
+                    encoder = new DataMatrixBase256Encoder();
                     break;
 
-                // Every mode other than Numeric and Base256, ASCII included, gets ContextDesigner.
+                // Every mode other than Numeric and Base256, ASCII included, gets DataMatrixAsciiEncoder.
                 default:
-                    encoder = new ContextDesigner();
+                    encoder = new DataMatrixAsciiEncoder();
                     break;
             }
             return encoder;
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.Graphics
         {
             DataMatrixEncoding encoding = ResolveEncoding();
 
-            MethodToken encoder = CreateEncoder(encoding);
+            DataMatrixEncoder encoder = CreateEncoder(encoding);
 
             byte[] data = encoder.Build(GetData());
             return data;
@@ -226,9 +226,9 @@ namespace Mivoza.Pdf.Graphics
         /// Returns null when a fixed size is too small or, under Auto, when no entry holds the
         /// data, so callers must check.
         /// </summary>
-        private ActionProvider FindSymbolSize(byte[] data)
+        private DataMatrixSymbolSize FindSymbolSize(byte[] data)
         {
-            ActionProvider symbolSize = null;
+            DataMatrixSymbolSize symbolSize = null;
 
             if (m_size != DataMatrixBarcodeSize.Auto)
             {
@@ -261,7 +261,7 @@ namespace Mivoza.Pdf.Graphics
         /// absolute index. If the data already fills the capacity, the same array is returned, not
         /// a copy.
         /// </summary>
-        private byte[] PadData(byte[] encodedData, ActionProvider symbolSize)
+        private byte[] PadData(byte[] encodedData, DataMatrixSymbolSize symbolSize)
         {
             var data = encodedData;
 
@@ -287,7 +287,7 @@ namespace Mivoza.Pdf.Graphics
             return data;
         }
 
-        private byte[] AddErrorCorrection(byte[] encodedData, ActionProvider symbolSize)
+        private byte[] AddErrorCorrection(byte[] encodedData, DataMatrixSymbolSize symbolSize)
         {
             byte[] result = null;
             byte[] input = PadData(encodedData, symbolSize);
@@ -370,7 +370,7 @@ namespace Mivoza.Pdf.Graphics
             // reads single bits from them.
             byte[] bits = AddErrorCorrection(data, symbolSize);
 
-            var placementBuilder = new DeploymentSet();
+            var placementBuilder = new DataMatrixPlacement();
             // placement is row-major: ToggleDrive rows of OpenDialog values, read below at i *
             // OpenDialog + j.
             int[] placement = placementBuilder.RegisterXmlFile(symbolSize.ToggleDrive, symbolSize.OpenDialog);

@@ -179,45 +179,45 @@ namespace Mivoza.Pdf.Graphics
          supplement5Parity[9] = new byte[] { 0, 0, 16, 0, 16 };
 
          // init character to code array table
-         previousUrl['ð'] = new FontInfo('ð', 0, new byte[] { 1, 1, 2 });
-         previousUrl['ñ'] = new FontInfo('ñ', 1, new byte[] { 0, 1, 1 });
-         previousUrl['ý'] = new FontInfo('ý', 0, new byte[] { 1, 1, 1 });
-         previousUrl['þ'] = new FontInfo('þ', 0, new byte[] { 0, 1, 1, 1, 1, 1 });
-         previousUrl['ÿ'] = new FontInfo('ÿ', 0, new byte[] { 1, 1, 1 });
-         previousUrl['0'] = new FontInfo('0', 0, new byte[] { 3, 2, 1, 1 });
-         previousUrl['1'] = new FontInfo('1', 1, new byte[] { 2, 2, 2, 1 });
-         previousUrl['2'] = new FontInfo('2', 2, new byte[] { 2, 1, 2, 2 });
-         previousUrl['3'] = new FontInfo('3', 3, new byte[] { 1, 4, 1, 1 });
-         previousUrl['4'] = new FontInfo('4', 4, new byte[] { 1, 1, 3, 2 });
-         previousUrl['5'] = new FontInfo('5', 5, new byte[] { 1, 2, 3, 1 });
-         previousUrl['6'] = new FontInfo('6', 6, new byte[] { 1, 1, 1, 4 });
-         previousUrl['7'] = new FontInfo('7', 7, new byte[] { 1, 3, 1, 2 });
-         previousUrl['8'] = new FontInfo('8', 8, new byte[] { 1, 2, 1, 3 });
-         previousUrl['9'] = new FontInfo('9', 9, new byte[] { 3, 1, 1, 2 });
+         previousUrl['ð'] = new EanBarcodeSymbol('ð', 0, new byte[] { 1, 1, 2 });
+         previousUrl['ñ'] = new EanBarcodeSymbol('ñ', 1, new byte[] { 0, 1, 1 });
+         previousUrl['ý'] = new EanBarcodeSymbol('ý', 0, new byte[] { 1, 1, 1 });
+         previousUrl['þ'] = new EanBarcodeSymbol('þ', 0, new byte[] { 0, 1, 1, 1, 1, 1 });
+         previousUrl['ÿ'] = new EanBarcodeSymbol('ÿ', 0, new byte[] { 1, 1, 1 });
+         previousUrl['0'] = new EanBarcodeSymbol('0', 0, new byte[] { 3, 2, 1, 1 });
+         previousUrl['1'] = new EanBarcodeSymbol('1', 1, new byte[] { 2, 2, 2, 1 });
+         previousUrl['2'] = new EanBarcodeSymbol('2', 2, new byte[] { 2, 1, 2, 2 });
+         previousUrl['3'] = new EanBarcodeSymbol('3', 3, new byte[] { 1, 4, 1, 1 });
+         previousUrl['4'] = new EanBarcodeSymbol('4', 4, new byte[] { 1, 1, 3, 2 });
+         previousUrl['5'] = new EanBarcodeSymbol('5', 5, new byte[] { 1, 2, 3, 1 });
+         previousUrl['6'] = new EanBarcodeSymbol('6', 6, new byte[] { 1, 1, 1, 4 });
+         previousUrl['7'] = new EanBarcodeSymbol('7', 7, new byte[] { 1, 3, 1, 2 });
+         previousUrl['8'] = new EanBarcodeSymbol('8', 8, new byte[] { 1, 2, 1, 3 });
+         previousUrl['9'] = new EanBarcodeSymbol('9', 9, new byte[] { 3, 1, 1, 2 });
 
          // odd parity character definition
-         previousUrl['\u0000'] = new FontInfo('\u0000', 0, new byte[] { 0, 3, 2, 1, 1 });
-         previousUrl['\u0001'] = new FontInfo('\u0001', 1, new byte[] { 0, 2, 2, 2, 1 });
-         previousUrl['\u0002'] = new FontInfo('\u0002', 2, new byte[] { 0, 2, 1, 2, 2 });
-         previousUrl['\u0003'] = new FontInfo('\u0003', 3, new byte[] { 0, 1, 4, 1, 1 });
-         previousUrl['\u0004'] = new FontInfo('\u0004', 4, new byte[] { 0, 1, 1, 3, 2 });
-         previousUrl['\u0005'] = new FontInfo('\u0005', 5, new byte[] { 0, 1, 2, 3, 1 });
-         previousUrl['\u0006'] = new FontInfo('\u0006', 6, new byte[] { 0, 1, 1, 1, 4 });
-         previousUrl['\u0007'] = new FontInfo('\u0007', 7, new byte[] { 0, 1, 3, 1, 2 });
-         previousUrl['\u0008'] = new FontInfo('\u0008', 8, new byte[] { 0, 1, 2, 1, 3 });
-         previousUrl['\t'] = new FontInfo('\t', 9, new byte[] { 0, 3, 1, 1, 2 });
+         previousUrl['\u0000'] = new EanBarcodeSymbol('\u0000', 0, new byte[] { 0, 3, 2, 1, 1 });
+         previousUrl['\u0001'] = new EanBarcodeSymbol('\u0001', 1, new byte[] { 0, 2, 2, 2, 1 });
+         previousUrl['\u0002'] = new EanBarcodeSymbol('\u0002', 2, new byte[] { 0, 2, 1, 2, 2 });
+         previousUrl['\u0003'] = new EanBarcodeSymbol('\u0003', 3, new byte[] { 0, 1, 4, 1, 1 });
+         previousUrl['\u0004'] = new EanBarcodeSymbol('\u0004', 4, new byte[] { 0, 1, 1, 3, 2 });
+         previousUrl['\u0005'] = new EanBarcodeSymbol('\u0005', 5, new byte[] { 0, 1, 2, 3, 1 });
+         previousUrl['\u0006'] = new EanBarcodeSymbol('\u0006', 6, new byte[] { 0, 1, 1, 1, 4 });
+         previousUrl['\u0007'] = new EanBarcodeSymbol('\u0007', 7, new byte[] { 0, 1, 3, 1, 2 });
+         previousUrl['\u0008'] = new EanBarcodeSymbol('\u0008', 8, new byte[] { 0, 1, 2, 1, 3 });
+         previousUrl['\t'] = new EanBarcodeSymbol('\t', 9, new byte[] { 0, 3, 1, 1, 2 });
 
          // even parity character definition
-         previousUrl['\u0010'] = new FontInfo('\u0010', 0, new byte[] { 0, 1, 1, 2, 3 });
-         previousUrl['\u0011'] = new FontInfo('\u0011', 1, new byte[] { 0, 1, 2, 2, 2 });
-         previousUrl['\u0012'] = new FontInfo('\u0012', 2, new byte[] { 0, 2, 2, 1, 2 });
-         previousUrl['\u0013'] = new FontInfo('\u0013', 3, new byte[] { 0, 1, 1, 4, 1 });
-         previousUrl['\u0014'] = new FontInfo('\u0014', 4, new byte[] { 0, 2, 3, 1, 1 });
-         previousUrl['\u0015'] = new FontInfo('\u0015', 5, new byte[] { 0, 1, 3, 2, 1 });
-         previousUrl['\u0016'] = new FontInfo('\u0016', 6, new byte[] { 0, 4, 1, 1, 1 });
-         previousUrl['\u0017'] = new FontInfo('\u0017', 7, new byte[] { 0, 2, 1, 3, 1 });
-         previousUrl['\u0018'] = new FontInfo('\u0018', 8, new byte[] { 0, 3, 1, 2, 1 });
-         previousUrl['\u0019'] = new FontInfo('\u0019', 9, new byte[] { 0, 2, 1, 1, 3 });
+         previousUrl['\u0010'] = new EanBarcodeSymbol('\u0010', 0, new byte[] { 0, 1, 1, 2, 3 });
+         previousUrl['\u0011'] = new EanBarcodeSymbol('\u0011', 1, new byte[] { 0, 1, 2, 2, 2 });
+         previousUrl['\u0012'] = new EanBarcodeSymbol('\u0012', 2, new byte[] { 0, 2, 2, 1, 2 });
+         previousUrl['\u0013'] = new EanBarcodeSymbol('\u0013', 3, new byte[] { 0, 1, 1, 4, 1 });
+         previousUrl['\u0014'] = new EanBarcodeSymbol('\u0014', 4, new byte[] { 0, 2, 3, 1, 1 });
+         previousUrl['\u0015'] = new EanBarcodeSymbol('\u0015', 5, new byte[] { 0, 1, 3, 2, 1 });
+         previousUrl['\u0016'] = new EanBarcodeSymbol('\u0016', 6, new byte[] { 0, 4, 1, 1, 1 });
+         previousUrl['\u0017'] = new EanBarcodeSymbol('\u0017', 7, new byte[] { 0, 2, 1, 3, 1 });
+         previousUrl['\u0018'] = new EanBarcodeSymbol('\u0018', 8, new byte[] { 0, 3, 1, 2, 1 });
+         previousUrl['\u0019'] = new EanBarcodeSymbol('\u0019', 9, new byte[] { 0, 2, 1, 1, 3 });
       }
 
       /// <summary>
@@ -720,7 +720,7 @@ namespace Mivoza.Pdf.Graphics
       {
          int width = 1;
          double fontWidth = 0;
-         FontInfo fontInfo;
+         EanBarcodeSymbol fontInfo;
          switch (symbol)
          {
             case '\u0001':
@@ -778,7 +778,7 @@ namespace Mivoza.Pdf.Graphics
          }
 
          // get font info
-         fontInfo = (FontInfo)previousUrl[symbol];
+         fontInfo = (EanBarcodeSymbol)previousUrl[symbol];
 
          double offset = left;
 

@@ -179,9 +179,9 @@ namespace Mivoza.Pdf.Graphics
 					capHeight = ascent;
 				}
 
-				Pcl.StreamConverter fontMetrics = new Pcl.StreamConverter(baseFont, ascent, descent, 0, capHeight, 0, 0, 0, 0, 0, new double[] { 0, 0, 0, 0 });
+				Pcl.SingleByteFontMetrics fontMetrics = new Pcl.SingleByteFontMetrics(baseFont, ascent, descent, 0, capHeight, 0, 0, 0, 0, 0, new double[] { 0, 0, 0, 0 });
 				fontMetrics.OpenDialog = new int[256];
-				int[] widths = Pcl.DomainEditor.messageHeader[8];
+				int[] widths = Pcl.StandardFontMetrics.messageHeader[8];
 
 				PdfCosArray dictionaryWidths = fontDictionary[Core.PdfNames.Widths] as PdfCosArray;
 				if (dictionaryWidths != null)
@@ -222,9 +222,9 @@ namespace Mivoza.Pdf.Graphics
 						double ascent = fontDescriptorDictionary.EditBookmark("/Ascent", 750);
 						double descent = fontDescriptorDictionary.EditBookmark("/Descent", -250);
 						double capHeight = fontDescriptorDictionary.EditBookmark("/CapHeight", 750);
-						Pcl.StreamConverter fontMetrics = new Pcl.StreamConverter(baseFont, ascent, descent, 0, capHeight, 0, 0, 0, 0, 0, new double[] { 0, 0, 0, 0 });
+						Pcl.SingleByteFontMetrics fontMetrics = new Pcl.SingleByteFontMetrics(baseFont, ascent, descent, 0, capHeight, 0, 0, 0, 0, 0, new double[] { 0, 0, 0, 0 });
 						fontMetrics.OpenDialog = new int[256];
-						int[] widths = Pcl.DomainEditor.messageHeader[0];
+						int[] widths = Pcl.StandardFontMetrics.messageHeader[0];
 
 						PdfCosArray dictionaryWidths = fontDictionary[Core.PdfNames.Widths] as PdfCosArray;
 						if (dictionaryWidths != null)
@@ -255,7 +255,7 @@ namespace Mivoza.Pdf.Graphics
 					// If no FontDescriptor is present, we try to create metrics from known font names.
 					else
 					{
-						int fontIndex = System.Array.IndexOf(Pcl.DomainEditor.activeValues, baseFont);
+						int fontIndex = System.Array.IndexOf(Pcl.StandardFontMetrics.activeValues, baseFont);
 						if (fontIndex == -1)
 						{
 							switch (baseFont)
@@ -284,9 +284,9 @@ namespace Mivoza.Pdf.Graphics
 						}
 						if (fontIndex != -1)
 						{
-							Pcl.StreamConverter fontMetrics = new Pcl.StreamConverter(baseFont, Pcl.DomainEditor.parentGenerator[fontIndex], Pcl.DomainEditor.activeLine[fontIndex], 0,
-								Pcl.DomainEditor.pathAvailable[fontIndex], Pcl.DomainEditor.reasonInitialized[fontIndex], 0, 0, Pcl.DomainEditor.urlHeader[fontIndex], 0, Pcl.DomainEditor.urlList[fontIndex]);
-							fontMetrics.OpenDialog = Pcl.DomainEditor.messageHeader[fontIndex];
+							Pcl.SingleByteFontMetrics fontMetrics = new Pcl.SingleByteFontMetrics(baseFont, Pcl.StandardFontMetrics.parentGenerator[fontIndex], Pcl.StandardFontMetrics.activeLine[fontIndex], 0,
+								Pcl.StandardFontMetrics.pathAvailable[fontIndex], Pcl.StandardFontMetrics.reasonInitialized[fontIndex], 0, 0, Pcl.StandardFontMetrics.urlHeader[fontIndex], 0, Pcl.StandardFontMetrics.urlList[fontIndex]);
+							fontMetrics.OpenDialog = Pcl.StandardFontMetrics.messageHeader[fontIndex];
 
 							// We use encoding to determine/generate char widths.
 							if ((fontIndex >= 0) && (fontIndex < 8))
@@ -295,7 +295,7 @@ namespace Mivoza.Pdf.Graphics
 								{
 									fontMetrics.OpenDialog = (int[])fontMetrics.OpenDialog.Clone();
 								}
-								Dictionary<char, int> widths = Pcl.DomainEditor.RemoveComponent(fontIndex);
+								Dictionary<char, int> widths = Pcl.StandardFontMetrics.RemoveComponent(fontIndex);
 
 								for (int i = 0; i < 256; i++)
 								{
@@ -321,7 +321,7 @@ namespace Mivoza.Pdf.Graphics
 					double descent = fontDescriptor.EditBookmark("/Descent", -250);
 					double capHeight = fontDescriptor.EditBookmark("/CapHeight", 750);
 
-					Pcl.OutlineService fontMetrics = new Pcl.OutlineService(baseFont, ascent, descent, 0, capHeight, 0, 0, 0, 0, 0, new double[] { 0,0,0,0});
+					Pcl.UnicodeFontMetrics fontMetrics = new Pcl.UnicodeFontMetrics(baseFont, ascent, descent, 0, capHeight, 0, 0, 0, 0, 0, new double[] { 0,0,0,0});
                     fontMetrics.CleanStub = descendantFont.EditBookmark("/DW", 1000);
 
 					PdfCosArray fontWidths = descendantFont[Core.PdfNames.W] as PdfCosArray;

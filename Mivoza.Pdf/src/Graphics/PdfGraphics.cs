@@ -1617,7 +1617,7 @@ namespace Mivoza.Pdf.Graphics
     {
       // The layout is computed for the given width. Content whose total height is zero or less
       // draws nothing.
-      PcitureEditor layout = formattedContent.RegisterXmlFile(width);
+      FormattedContentLayout layout = formattedContent.RegisterXmlFile(width);
       double inititalHeight = layout.Build;
       if (inititalHeight <= 0)
       {
@@ -1679,7 +1679,7 @@ namespace Mivoza.Pdf.Graphics
       AddLinkAnnotations(layout, x, y + yAdjustment, elementCount, formattedContent.ChangeToolbar);
     }
 
-    private void DrawParagraphBackgrounds(PcitureEditor layout, int lineCount, double width)
+    private void DrawParagraphBackgrounds(FormattedContentLayout layout, int lineCount, double width)
     {
       double lastHeight = 0;
       double newHeitght = 0;
@@ -1738,7 +1738,7 @@ namespace Mivoza.Pdf.Graphics
       }
     }
 
-    private void DrawTextBackgrounds(PcitureEditor layout, int lineCount)
+    private void DrawTextBackgrounds(FormattedContentLayout layout, int lineCount)
     {
       PdfFormattedTextBlock textBlock = null;
       PdfFormattedBlockCollection blockLine = null;
@@ -1838,7 +1838,7 @@ namespace Mivoza.Pdf.Graphics
       }
     }
 
-    private void DrawFormattedText(PcitureEditor layout, int lineCount, double contentWidth)
+    private void DrawFormattedText(FormattedContentLayout layout, int lineCount, double contentWidth)
     {
       PdfFormattedTextBlock textBlock = null;
       string separator = "";
@@ -2071,7 +2071,7 @@ namespace Mivoza.Pdf.Graphics
       }
     }
 
-    private void DrawTextDecorations(PcitureEditor layout, int lineCount)
+    private void DrawTextDecorations(FormattedContentLayout layout, int lineCount)
     {
       PdfFormattedTextBlock textBlock = null;
       PdfFormattedBlockCollection blockLine = null;
@@ -2208,7 +2208,7 @@ namespace Mivoza.Pdf.Graphics
       }
     }
 
-    private void AddLinkAnnotations(PcitureEditor layout, double x, double y, int lineCount, double contentWidth)
+    private void AddLinkAnnotations(FormattedContentLayout layout, double x, double y, int lineCount, double contentWidth)
     {
       PdfFormattedTextBlock textBlock = null;
       PdfFormattedBlockCollection blockLine = null;

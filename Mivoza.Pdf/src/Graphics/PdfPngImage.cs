@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Graphics
 
 		void Initialize(Stream stream)
 		{
-			LineContext pngDecoder = new LineContext();
+			PngDecoder pngDecoder = new PngDecoder();
 
 			pngDecoder.CheckQueue(stream);
 

@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Graphics
 				double capHeight = 750;
 				PdfCosDictionary cosFontDescriptor = null;
 				// A simple TrueType font keeps its descriptor at the top level, and a composite
-				// font keeps it in the first descendant. Unlike StubQueue, this checks /Ascent
+				// font keeps it in the first descendant. Unlike LoadedCompositeFont, this checks /Ascent
 				// before /CapHeight.
 				if (RegisterBookmark)
 				{
@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.Graphics
 				outputPosition = true;
 				enableTextCopy = true;
 			
-				encoding = ViewDesigner.OpenDialog;
+				encoding = WinAnsiEncoding.OpenDialog;
 
 				currentUrl.RemoveComponent();
 
@@ -509,7 +509,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 				text.Append(">");
 
-				firstLine = ViewDesigner.OpenDialog.OrderProcess(text.ToString());
+				firstLine = WinAnsiEncoding.OpenDialog.OrderProcess(text.ToString());
 			}
 
 			return firstLine;
@@ -531,7 +531,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 			text.Append(">");
 
-			firstLine = ViewDesigner.OpenDialog.OrderProcess(text.ToString());
+			firstLine = WinAnsiEncoding.OpenDialog.OrderProcess(text.ToString());
 
 			return firstLine;
 		}
@@ -585,7 +585,7 @@ namespace Mivoza.Pdf.Graphics
 
 				text.Append(">");
 
-				firstLine = ViewDesigner.OpenDialog.OrderProcess(text.ToString());
+				firstLine = WinAnsiEncoding.OpenDialog.OrderProcess(text.ToString());
 			}
 
 			return firstLine;

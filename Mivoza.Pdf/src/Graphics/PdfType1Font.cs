@@ -30,14 +30,14 @@ namespace Mivoza.Pdf.Graphics
 			}
 			else
 			{
-				WindowTable pfmFontInfoParser = new WindowTable("");
+				PfmFontReader pfmFontInfoParser = new PfmFontReader("");
 
 				afmFontMetrics = pfmFontInfoParser.SplitPage(metricStream);
 			}
 
 			EnableEmulator = CreateFontDictionary(afmFontMetrics, embed ? fontStream : null);
 
-			encoding = ViewDesigner.OpenDialog;
+			encoding = WinAnsiEncoding.OpenDialog;
 
 			LoadFontMetrics();
 		}

@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Graphics
 			parityTable[18] = new byte[] { 00, 16, 00, 16, 16, 00 };
 			parityTable[19] = new byte[] { 00, 16, 16, 00, 16, 00 };
 
-			previousUrl['\u00FF'] = new FontInfo('\u00FF', 0, new byte[] { 00, 1, 1, 1, 1, 1, 1 });
+			previousUrl['\u00FF'] = new EanBarcodeSymbol('\u00FF', 0, new byte[] { 00, 1, 1, 1, 1, 1, 1 });
 		}
 
 		protected override string GetBarcodeText()

@@ -318,7 +318,7 @@ namespace Mivoza.Pdf.Imaging
                     case "/CCITTFaxDecode":
                     case "/CCF":
                         {
-                            ToolbarSettings decoder = new ToolbarSettings(filterDecodeParms[i] as PdfCosDictionary);
+                            CcittFaxDecodeFilter decoder = new CcittFaxDecodeFilter(filterDecodeParms[i] as PdfCosDictionary);
                             decoder.FreeXmlFile(input, output);
 
                             break;

@@ -1,12 +1,12 @@
 namespace Mivoza.Pdf.Pcl
 {
     /// <summary>
-    /// The content parser of the transform that collects a page's operators (ControlDictionary):
+    /// The content parser of the transform that collects a page's operators (OperatorCollectorTransform):
     /// the page transform parser, which hands every operator to the transform.
     /// </summary>
     internal class AspectCollection : TransformContentParser
     {
-        internal AspectCollection(ControlDictionary transform) : base(transform)
+        internal AspectCollection(OperatorCollectorTransform transform) : base(transform)
         {
         }
     }

@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Pcl
             // Each parser starts with an empty path and object list. The form list is replaced by
             // the parent's list when this parser is used for a form.
             m_visualObjects = new List<PdfVisualObject>();
-            m_textParser = new ComponentFactory(activeValues);
+            m_textParser = new StyledTextFragmentParser(activeValues);
             m_pathItems = new List<PdfPathItem>();
             m_formStack = new List<PdfCosStream>();
         }
@@ -869,7 +869,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Parser that handles the text operators.
         /// </summary>
-        private ComponentFactory m_textParser;
+        private StyledTextFragmentParser m_textParser;
 
         /// <summary>
         /// Items of the path currently being constructed.

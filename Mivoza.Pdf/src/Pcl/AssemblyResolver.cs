@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Pcl
         private const int DEFAULT_SIZE_IN_BYTES = 32;
 
         /// <summary>
-        /// Bits fill each byte from the most significant end, the reverse of SelectionManager. data
+        /// Bits fill each byte from the most significant end, the reverse of BitArray. data
         /// may be longer than the bytes in use.
         /// </summary>
         private int bitCount;

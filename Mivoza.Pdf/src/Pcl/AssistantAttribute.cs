@@ -2,14 +2,14 @@ using System;
 using System.IO;
 namespace Mivoza.Pdf.Pcl {
     internal class AssistantAttribute {
-        private BitmapEventArgs paethDecoder;
+        private PaethPredictorDecoder paethDecoder;
 
         /// <summary>
         /// With differences present they are fed through SplitPage once, priming the encoder state
         /// before real data arrives.
         /// </summary>
         public AssistantAttribute (bool hasDifferences, byte[] data, byte[] differences) {
-            this.paethDecoder = new BitmapEventArgs ();
+            this.paethDecoder = new PaethPredictorDecoder ();
             this.paethDecoder.ChangeToolbar (hasDifferences, differences, data);
 
             if (hasDifferences) {

@@ -125,13 +125,13 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Retrieves one row of the matrix as a bit array.
         /// </summary>
-        internal SelectionManager InsertActivity(int y, SelectionManager row)
+        internal BitArray InsertActivity(int y, BitArray row)
         {
             // A row shorter than width is replaced, not resized, so the caller must use the
             // returned array.
             if (row == null || row.NavigateClient() < width)
             {
-                row = new SelectionManager(width);
+                row = new BitArray(width);
             }
             int offset = y * rowSize;
             for (int i = 0; i < rowSize; i++)

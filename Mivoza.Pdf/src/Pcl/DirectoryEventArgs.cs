@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Pcl
 
         internal void ChangeToolbar(Stream activeValues, PdfStream lastUri, bool activeGenerator)
         {
-            ActivatorSettings metafunctionDecoder = new ActivatorSettings(activeValues);
+            JpegDecoder metafunctionDecoder = new JpegDecoder(activeValues);
             metafunctionDecoder.CloseView(this.lastUri);
 
             metafunctionDecoder.OpenToolbox(lastUri, activeGenerator);

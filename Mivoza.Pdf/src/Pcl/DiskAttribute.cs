@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Pcl
 	/// Re-emits a content stream to outputStream and removes text, image and form content that lies
 	/// under the redaction rectangles. Operators that are not affected are copied byte for byte.
 	/// </summary>
-	class DiskAttribute: ComponentFactory
+	class DiskAttribute: StyledTextFragmentParser
 	{
 		PdfContentStreamOperatorType lastOperator;
 		byte[] copyBuffer;
@@ -61,11 +61,11 @@ namespace Mivoza.Pdf.Pcl
 			{
 				// TJ arrays are rebuilt element by element, so kept strings and spacing numbers
 				// stay in their original order.
-				RedactTextArray (graphicsState.Peek (), context as ViewList, objectOperands[0] as PdfCosArray);
+				RedactTextArray (graphicsState.Peek (), context as TextParserContext, objectOperands[0] as PdfCosArray);
 			}
 			else if (op == PdfContentStreamOperatorType.DisplayXObject)
 			{
-				ViewList viewContext = context as ViewList;
+				TextParserContext viewContext = context as TextParserContext;
 				PdfCosDictionary resources = viewContext.RegisterXmlFile;
 				PdfCosName xObjectName = objectOperands[0] as PdfCosName;
 				PdfCosStream xObject = FindXObjectInResources (resources, xObjectName);
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Pcl
 			lastOperator = op;
 		}
 
-		protected internal override void OpenToolbox (PdfGraphicsState state, ViewList viewContext, PdfCosString text, PdfContentStreamOperatorType operatorType)
+		protected internal override void OpenToolbox (PdfGraphicsState state, TextParserContext viewContext, PdfCosString text, PdfContentStreamOperatorType operatorType)
 		{
 			// A null result means no glyph was covered, so the original operator bytes are copied
 			// unchanged.
@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		private void RedactTextArray (PdfGraphicsState state, ViewList viewContext, PdfCosArray textArray)
+		private void RedactTextArray (PdfGraphicsState state, TextParserContext viewContext, PdfCosArray textArray)
 		{
 			// The leading newline separates the new array from whatever was written before it.
 			FileInfo.NavigateClient (outputStream, "\n");
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Pcl
 			FileInfo.NavigateClient (outputStream, "TJ\n");
 		}
 
-		private PdfCosArray RedactText (PdfGraphicsState state, ViewList viewContext, PdfCosString text, double startX)
+		private PdfCosArray RedactText (PdfGraphicsState state, TextParserContext viewContext, PdfCosString text, double startX)
 		{
 			PdfCosArray result = null;
 

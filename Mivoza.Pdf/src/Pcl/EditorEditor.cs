@@ -11,14 +11,14 @@ namespace Mivoza.Pdf.Pcl
     {
         internal EditorEditor()
         {
-            this.SplitPage = new List<ToolbarHelper>();
+            this.SplitPage = new List<TiffFrame>();
         }
 
         /// <summary>
         /// The directories, in file order. Exif data that cannot be read gives one empty
         /// directory, so a damaged Exif segment does not stop the image from loading.
         /// </summary>
-        internal List<ToolbarHelper> SplitPage { get; set; }
+        internal List<TiffFrame> SplitPage { get; set; }
 
         /// <summary>
         /// Reads the TIFF data that starts at offset in the stream (offsets in it count from
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal void PrintServer(System.IO.MemoryStream stream, long offset, bool firstFrameOnly, bool onDemand)
         {
-            this.SplitPage = new List<ToolbarHelper>();
+            this.SplitPage = new List<TiffFrame>();
             try
             {
                 TiffDecoder decoder = new TiffDecoder();
@@ -38,11 +38,11 @@ namespace Mivoza.Pdf.Pcl
             }
             catch (TiffDecodeException)
             {
-                this.SplitPage.Add(new ToolbarHelper(null, false));
+                this.SplitPage.Add(new TiffFrame(null, false));
             }
             catch (System.IO.EndOfStreamException)
             {
-                this.SplitPage.Add(new ToolbarHelper(null, false));
+                this.SplitPage.Add(new TiffFrame(null, false));
             }
         }
     }

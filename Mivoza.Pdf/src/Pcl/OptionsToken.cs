@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Pcl
                     }
                     else if (filterName == "/CCITTFaxDecode" || filterName == "/CCF")
                     {
-                        ToolbarSettings ccdf = new ToolbarSettings(activeGenerator[index] as PdfCosDictionary);
+                        CcittFaxDecodeFilter ccdf = new CcittFaxDecodeFilter(activeGenerator[index] as PdfCosDictionary);
                         ccdf.FreeXmlFile(source, target);
                         decoded = true;
                     }

@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.Pcl
     /// Plain code-to-text table filled by CreateEncoding. A repeated code overwrites the earlier
     /// entry.
     /// </summary>
-    internal class PcitureTable : OptionsSettings
+    internal class PcitureTable : EmptyEncoding
     {
         // Private fields
         Dictionary<int, string> _mapcode1 = null;

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Pcl
 
         internal static string[] FontNames
         {
-            get { return DomainEditor.activeValues; }
+            get { return StandardFontMetrics.activeValues; }
         }
     }
 }

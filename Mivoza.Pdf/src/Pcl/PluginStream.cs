@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Pcl
 	/// Context for redacting one content stream. Entry i of CleanStub is a rectangle and entry i of
 	/// LoadSolution is the content kinds it removes, so both lists must stay the same length.
 	/// </summary>
-	internal class PluginStream: ViewList
+	internal class PluginStream: TextParserContext
 	{
 		List<PdfStandardRectangle> rectangles;
 		List<PdfContentRedactType> redactTypes;

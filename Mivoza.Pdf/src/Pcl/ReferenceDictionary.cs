@@ -10,17 +10,17 @@ namespace Mivoza.Pdf.Pcl
 {
     internal class ReferenceDictionary
     {
-        private SolutionResolver m_pdfStreamReader;
-        private ImageInfo m_streamScanner;
+        private WindowedInputStream m_pdfStreamReader;
+        private PdfObjectParser m_streamScanner;
         private PdfSecurityHandler m_securityHandler;
         private string m_tailBytes;
         private long m_xreftStmOffset;
         private bool m_xrefStmIsLocated;
         private List<PdfCosStream> m_pdfTrailers;
-        private ComponentStack m_document;
+        private CatalogDictionary m_document;
         private PdfCosDictionary m_catalog;
         private PdfCosDictionaryContainer m_info;
-        private ConnectionLayout[] m_objectDesciptorTable;
+        private CrossReferenceEntry[] m_objectDesciptorTable;
         private List<PdfCosObject> m_cachedFilteredPages;
         private List<long> m_validatedIndirectObjects;
         private int m_pageRootCount;
@@ -29,8 +29,8 @@ namespace Mivoza.Pdf.Pcl
 
         internal ReferenceDictionary(Stream stream)
         {
-            m_pdfStreamReader = new SolutionResolver(stream);
-            m_streamScanner = new ImageInfo(m_pdfStreamReader);
+            m_pdfStreamReader = new WindowedInputStream(stream);
+            m_streamScanner = new PdfObjectParser(m_pdfStreamReader);
             m_pdfTrailers = new List<PdfCosStream>();
             m_cachedFilteredPages = new List<PdfCosObject>();
             m_validatedIndirectObjects = new List<long>();
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Pcl
                 throw new PdfInvalidDataException("Root object is missing in Pdf file.");
             }
 
-            m_document = new ComponentStack(rootDictionary);
+            m_document = new CatalogDictionary(rootDictionary);
             m_document.OrderRegistry = rootDictionary.OrderRegistry;
             m_document.OriginalObjectNumber = rootDictionary.OrderRegistry;
 
@@ -817,11 +817,11 @@ namespace Mivoza.Pdf.Pcl
                 throw new ArgumentOutOfRangeException("pageNumber");
             }
 
-            ConnectionLayout[] savedOTE = m_objectDesciptorTable;
+            CrossReferenceEntry[] savedOTE = m_objectDesciptorTable;
 
             if (includeAnnotations == true && filterResources == false)
             {
-                ConnectionLayout[] changedOTE = new ConnectionLayout[m_objectDesciptorTable.Length];
+                CrossReferenceEntry[] changedOTE = new CrossReferenceEntry[m_objectDesciptorTable.Length];
                 for (int i = 0; i < changedOTE.Length; i++)
                 {
                     if (m_objectDesciptorTable[i] == null)
@@ -829,7 +829,7 @@ namespace Mivoza.Pdf.Pcl
                         continue;
                     }
 
-                    changedOTE[i] = new ConnectionLayout(m_objectDesciptorTable[i]);
+                    changedOTE[i] = new CrossReferenceEntry(m_objectDesciptorTable[i]);
                 }
                 m_objectDesciptorTable = changedOTE;
             }
@@ -867,7 +867,7 @@ namespace Mivoza.Pdf.Pcl
                     ConfigEventArgs parentRef = page[PdfNames.Parent] as ConfigEventArgs;
                     while (parentRef != null)
                     {
-                        ConnectionLayout parentObjectDescriptor = m_objectDesciptorTable[parentRef.RegisterConnection];
+                        CrossReferenceEntry parentObjectDescriptor = m_objectDesciptorTable[parentRef.RegisterConnection];
                         if (parentObjectDescriptor == null)
                         {
                             break;
@@ -897,7 +897,7 @@ namespace Mivoza.Pdf.Pcl
                             ConfigEventArgs boundingBoxArrayRef = parentDictionary[boundingBoxName] as ConfigEventArgs;
                             if (boundingBoxArrayRef != null)
                             {
-                                ConnectionLayout boundingBoxDescriptor = m_objectDesciptorTable[boundingBoxArrayRef.RegisterConnection];
+                                CrossReferenceEntry boundingBoxDescriptor = m_objectDesciptorTable[boundingBoxArrayRef.RegisterConnection];
                                 if (boundingBoxDescriptor == null)
                                 {
                                     break;
@@ -937,7 +937,7 @@ namespace Mivoza.Pdf.Pcl
                     ConfigEventArgs parentRef = page[PdfNames.Parent] as ConfigEventArgs;
                     while (parentRef != null)
                     {
-                        ConnectionLayout parentObjectDescriptor = m_objectDesciptorTable[parentRef.RegisterConnection];
+                        CrossReferenceEntry parentObjectDescriptor = m_objectDesciptorTable[parentRef.RegisterConnection];
                         if (parentObjectDescriptor == null)
                         {
                             break;
@@ -1005,7 +1005,7 @@ namespace Mivoza.Pdf.Pcl
             return pageDictionaryClone;
         }
 
-        internal ImageInfo RemoveComponent
+        internal PdfObjectParser RemoveComponent
         {
             get
             {
@@ -1045,7 +1045,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal ComponentStack EditBookmark
+        internal CatalogDictionary EditBookmark
         {
             get
             {
@@ -1069,7 +1069,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal ConnectionLayout[] ClearEditor
+        internal CrossReferenceEntry[] ClearEditor
         {
             get
             {
@@ -1137,13 +1137,13 @@ namespace Mivoza.Pdf.Pcl
         {
             if (m_objectDesciptorTable == null)
             {
-                m_objectDesciptorTable = new ConnectionLayout[numberOfObjects];
+                m_objectDesciptorTable = new CrossReferenceEntry[numberOfObjects];
             }
             else
             {
                 if (numberOfObjects > m_objectDesciptorTable.Length)
                 {
-                    ConnectionLayout[] changedOTE = new ConnectionLayout[numberOfObjects];
+                    CrossReferenceEntry[] changedOTE = new CrossReferenceEntry[numberOfObjects];
                     Array.Copy(m_objectDesciptorTable, 0, changedOTE, 0, m_objectDesciptorTable.Length);
                     m_objectDesciptorTable = changedOTE;
                 }
@@ -1161,7 +1161,7 @@ namespace Mivoza.Pdf.Pcl
 
             if (headerPart >= 0)
             {
-                m_tailBytes = ViewDesigner.OpenDialog.RegisterXmlFile(m_focusedLinePosition, headerPart + 5, 3);
+                m_tailBytes = WinAnsiEncoding.OpenDialog.RegisterXmlFile(m_focusedLinePosition, headerPart + 5, 3);
             }
 
             return headerPart >= 0;
@@ -1341,7 +1341,7 @@ namespace Mivoza.Pdf.Pcl
 
                     if (m_objectDesciptorTable[i] == null)
                     {
-                        m_objectDesciptorTable[i] = new ConnectionLayout(offset, generation, type);
+                        m_objectDesciptorTable[i] = new CrossReferenceEntry(offset, generation, type);
                     }
                 }
             }
@@ -1490,7 +1490,7 @@ namespace Mivoza.Pdf.Pcl
                     long off = (offset == 0) ? 0 : fieldOffset;
                     int gen = (generation == 0) ? 0 : fieldGeneration;
 
-                    m_objectDesciptorTable[j] = new ConnectionLayout(off, gen, usageState);
+                    m_objectDesciptorTable[j] = new CrossReferenceEntry(off, gen, usageState);
                 }
             }
 
@@ -1503,8 +1503,8 @@ namespace Mivoza.Pdf.Pcl
             ConfigEventArgs rootReference = trailerDictionary[PdfNames.Root] as ConfigEventArgs;
             if (rootReference != null)
             {
-                ConnectionLayout rootObjectDescriptor = ClearEditor[rootReference.RegisterConnection];
-                m_document = new ComponentStack(rootObjectDescriptor.CheckQueue as PdfCosDictionary);
+                CrossReferenceEntry rootObjectDescriptor = ClearEditor[rootReference.RegisterConnection];
+                m_document = new CatalogDictionary(rootObjectDescriptor.CheckQueue as PdfCosDictionary);
             }
         }
 
@@ -1515,7 +1515,7 @@ namespace Mivoza.Pdf.Pcl
             long descriptor = reference.RegisterConnection;
             if (descriptor > 0 && descriptor < m_objectDesciptorTable.Length)
             {
-                ConnectionLayout objDescriptor = m_objectDesciptorTable[descriptor];
+                CrossReferenceEntry objDescriptor = m_objectDesciptorTable[descriptor];
                 if (objDescriptor != null)
                 {
                     obj = objDescriptor.CheckQueue;
@@ -1588,7 +1588,7 @@ namespace Mivoza.Pdf.Pcl
 
             PdfBlockStream decodedStream = objectStream.DecodedStream as PdfBlockStream;
 
-            ImageInfo streamScanner = new ImageInfo(decodedStream);
+            PdfObjectParser streamScanner = new PdfObjectParser(decodedStream);
 
             StubFactory token;
 
@@ -2050,9 +2050,9 @@ namespace Mivoza.Pdf.Pcl
                 tokenPosition = entry[2];
 
 
-                m_objectDesciptorTable[tokenObjectNumber] = new ConnectionLayout(tokenPosition, (int)tokenObjectOffset, 'n');
+                m_objectDesciptorTable[tokenObjectNumber] = new CrossReferenceEntry(tokenPosition, (int)tokenObjectOffset, 'n');
             }
-            m_objectDesciptorTable[0] = new ConnectionLayout(0, 65536, 'f');
+            m_objectDesciptorTable[0] = new CrossReferenceEntry(0, 65536, 'f');
 
             return true;
         }

@@ -1,10 +1,10 @@
 namespace Mivoza.Pdf.Pcl
 {
 	/// <summary>
-	/// Adds two plain boolean flags to ViewList. Neither flag is read or written anywhere in this
+	/// Adds two plain boolean flags to TextParserContext. Neither flag is read or written anywhere in this
 	/// class.
 	/// </summary>
-	internal class RegistryEventArgs : ViewList
+	internal class RegistryEventArgs : TextParserContext
 	{
 		private bool optionsDisposed;
 

@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Pcl
         {
             List<PdfTextGlyph> glyphs = new List<PdfTextGlyph>();
 
-            if (this.encoding is DialogLayout)
+            if (this.encoding is SingleByteTableEncoding)
             {
                 for (int i = 0; i < text.Length; i++)
                 {
@@ -77,9 +77,9 @@ namespace Mivoza.Pdf.Pcl
                 return glyphs;
             }
 
-            if (this.encoding is NetworkCollection)
+            if (this.encoding is CMapEncoding)
             {
-                NetworkCollection cmapEncoding = this.encoding as NetworkCollection;
+                CMapEncoding cmapEncoding = this.encoding as CMapEncoding;
 
                 for (int i = 0; i < text.Length; i++)
                 {
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Pcl
                 return glyphs;
             }
 
-            if (this.encoding is OptionsSettings || this.encoding is TreeNodeType)
+            if (this.encoding is EmptyEncoding || this.encoding is TreeNodeType)
             {
                 for (int i = 0; i < text.Length / 2; i++)
                 {
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Pcl
             PdfCosStream stream = dictionary[PdfNames.ToUnicode] as PdfCosStream;
             if (stream != null)
             {
-                this.encoding = new NetworkCollection();
+                this.encoding = new CMapEncoding();
                 ParseToUnicodeCMap(stream);
             }
 
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Pcl
         {
             if (p.Value == "/StandardEncoding" || p.Value == "/AdobeStandardEncoding" || p.Value == "/WinAnsiEncoding")
             {
-                this.encoding = createNew ? new ViewDesigner() : ViewDesigner.OpenDialog;
+                this.encoding = createNew ? new WinAnsiEncoding() : WinAnsiEncoding.OpenDialog;
                 return;
             }
 
@@ -295,7 +295,7 @@ namespace Mivoza.Pdf.Pcl
             int length = 0;
             int hexStringCount = 0;
             StubFactory tokenType;
-            ImageInfo reader = new ImageInfo(stream);
+            PdfObjectParser reader = new PdfObjectParser(stream);
 
             while (!done)
             {
@@ -409,7 +409,7 @@ namespace Mivoza.Pdf.Pcl
                         entryLength = 0;
                         continue;
                     case StubFactory.outputPosition:
-                        string keyword = ViewDesigner.OpenDialog.RegisterXmlFile(token, 0, length);
+                        string keyword = WinAnsiEncoding.OpenDialog.RegisterXmlFile(token, 0, length);
                         if (keyword == "beginbfchar")
                         {
                             readChar = true;
@@ -523,7 +523,7 @@ namespace Mivoza.Pdf.Pcl
 
                     string s = new string(cStr.ToArray());
                     this.encoding.ChangeToolbar(i, s);
-                    (this.encoding as NetworkCollection).NavigateTreeNode(i, charCodeSize[0]);
+                    (this.encoding as CMapEncoding).NavigateTreeNode(i, charCodeSize[0]);
                     n++;
                     cStr[cStr.Count - 1] = (char)n;
                 }
@@ -538,7 +538,7 @@ namespace Mivoza.Pdf.Pcl
 
                     string s = new string(cStr.ToArray());
                     this.encoding.ChangeToolbar(i, s);
-                    (this.encoding as NetworkCollection).NavigateTreeNode(i, charCodeSize[0]);
+                    (this.encoding as CMapEncoding).NavigateTreeNode(i, charCodeSize[0]);
                 }
             }
         }
@@ -610,7 +610,7 @@ namespace Mivoza.Pdf.Pcl
             {
                 string s = new string(cTableStrings[0].ToArray());
                 this.encoding.ChangeToolbar(charCode[0], s);
-                (this.encoding as NetworkCollection).NavigateTreeNode(charCode[0], charCodeSize[0]);
+                (this.encoding as CMapEncoding).NavigateTreeNode(charCode[0], charCodeSize[0]);
             }
         }
     }

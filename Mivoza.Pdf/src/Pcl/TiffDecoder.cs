@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Pcl
     /// <summary>
     /// Reads the image file directories of a TIFF file ("II*" little endian or "MM*" big
     /// endian): one frame per directory. Each frame turns into a PDF image through
-    /// ToolbarHelper.
+    /// TiffFrame.
     /// </summary>
     internal class TiffDecoder
     {
@@ -75,15 +75,15 @@ namespace Mivoza.Pdf.Pcl
             while (directory != 0 && directory < stream.Length && seen.Add(directory))
             {
                 stream.Position = directory;
-                ToolbarHelper frame = new ToolbarHelper(reader, onDemand);
+                TiffFrame frame = new TiffFrame(reader, onDemand);
                 TiffImageInfo info = new TiffImageInfo(frame, onDemand);
                 int count = reader.OrderDrive();
                 for (int i = 0; i < count; i++)
                 {
                     long at = stream.Position;
-                    AssemblyLoader entry = new AssemblyLoader();
+                    TiffDirectoryEntry entry = new TiffDirectoryEntry();
                     entry.OrderDrive = (ConfigProvider)reader.OrderDrive();
-                    entry.ChangeToolbar = (ActivatorService)reader.OrderDrive();
+                    entry.ChangeToolbar = (TiffFieldType)reader.OrderDrive();
                     entry.CheckQueue = (int)reader.InsertClient();
                     int size = TypeSize(entry.ChangeToolbar) * entry.CheckQueue;
                     if (size > 4)
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Pcl
                         entry.InsertClient = (uint)(at + 8);
                         reader.InsertClient();
                     }
-                    else if (entry.ChangeToolbar == ActivatorService.Short)
+                    else if (entry.ChangeToolbar == TiffFieldType.Short)
                     {
                         entry.InsertClient = reader.OrderDrive();
                         reader.OrderDrive();
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Bytes per value of a TIFF field type.
         /// </summary>
-        private static int TypeSize(ActivatorService type)
+        private static int TypeSize(TiffFieldType type)
         {
             switch ((int)type)
             {
@@ -168,10 +168,10 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal class TiffImageInfo
         {
-            private ToolbarHelper activeValues;
+            private TiffFrame activeValues;
             private bool lastUri;
 
-            internal TiffImageInfo(ToolbarHelper frame, bool onDemand)
+            internal TiffImageInfo(TiffFrame frame, bool onDemand)
             {
                 this.activeValues = frame;
                 this.lastUri = onDemand;
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Pcl
             /// <summary>
             /// The directory with its entries.
             /// </summary>
-            internal ToolbarHelper Frame
+            internal TiffFrame Frame
             {
                 get { return this.activeValues; }
             }

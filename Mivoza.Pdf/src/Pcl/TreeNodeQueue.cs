@@ -4,7 +4,7 @@ namespace Mivoza.Pdf.Pcl
     /// MacRomanEncoding: codes below 128 are the same as Unicode, codes from 128 up follow the
     /// table below.
     /// </summary>
-    internal class TreeNodeQueue : ViewDesigner
+    internal class TreeNodeQueue : WinAnsiEncoding
     {
         private static TreeNodeQueue instance = new TreeNodeQueue();
 

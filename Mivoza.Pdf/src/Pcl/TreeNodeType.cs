@@ -3,7 +3,7 @@ namespace Mivoza.Pdf.Pcl
     /// <summary>
     /// A code is its own UTF-16 unit on decode. Text is encoded as big-endian byte pairs.
     /// </summary>
-    internal class TreeNodeType : OptionsSettings
+    internal class TreeNodeType : EmptyEncoding
     {
         public TreeNodeType()
         {

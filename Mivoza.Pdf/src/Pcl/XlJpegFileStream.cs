@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Pcl
     /// source stream, from where the image starts, when the document is written. The owner is
     /// asked (SeekNeeded) to put the source stream at that address first.
     /// </summary>
-    internal class XlJpegFileStream : XmlFileSettings
+    internal class XlJpegFileStream : CallbackCosStream
     {
         private long activeValues;
 

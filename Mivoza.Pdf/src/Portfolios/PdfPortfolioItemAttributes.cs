@@ -36,10 +36,10 @@ namespace Mivoza.Pdf.Portfolios
                     throw new ArgumentNullException("attributeKey", "Attribute key cannot be null or empty.");
                 }
 
-                // Keys go through Helper.ConvertArabicNumeralToASCII before the slash is added,
+                // Keys go through ArabicDigitConverter.ConvertArabicNumeralToASCII before the slash is added,
                 // and Keys applies the reverse conversion, so callers use the same plain form for
                 // reading and writing.
-                attributeKey = "/" + Helper.ConvertArabicNumeralToASCII(attributeKey);
+                attributeKey = "/" + ArabicDigitConverter.ConvertArabicNumeralToASCII(attributeKey);
 
                 return cosObject[attributeKey];
             }
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Portfolios
                     throw new ArgumentException("'Type' is a reserved key, it cannot be used as an attribute key.", "attributeKey");
                 }
 
-                attributeKey = "/" + Helper.ConvertArabicNumeralToASCII(attributeKey);
+                attributeKey = "/" + ArabicDigitConverter.ConvertArabicNumeralToASCII(attributeKey);
                 // Assigning null removes the key instead of storing a null value.
                 if (value != null)
                 {
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Portfolios
                     // without the leading slash.
                     if (cosKeys[index] != "/Type")
                     {
-                        string cosKey = Helper.ConvertFarsiNumberToEnglishNumber(cosKeys[index].Substring(1));
+                        string cosKey = ArabicDigitConverter.ConvertFarsiNumberToEnglishNumber(cosKeys[index].Substring(1));
                         keys.Add(cosKey);
                     }
                 }

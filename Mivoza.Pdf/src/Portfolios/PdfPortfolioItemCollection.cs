@@ -153,11 +153,11 @@ namespace Mivoza.Pdf.Portfolios
 
 		internal void OrderDrive ()
 		{
-			ViewDesigner viewDesigner = ViewDesigner.OpenDialog;
+			WinAnsiEncoding viewDesigner = WinAnsiEncoding.OpenDialog;
 
 			for (int i = 0; i < Count; i++)
 			{
-				// Each name is rewritten through the ViewDesigner calls before sorting, so the
+				// Each name is rewritten through the WinAnsiEncoding calls before sorting, so the
 				// comparison uses the rewritten values.
 				this[i].ChangeToolbar.Value = viewDesigner.RegisterXmlFile (viewDesigner.OrderProcess (this[i].ChangeToolbar.Value));
 			}

@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Core.Encodings
 
             // The name omits the last byte read before the newline. An empty line gives a
             // zero-length name.
-            encoding.Name = ViewDesigner.OpenDialog.RegisterXmlFile(numArray, 0, num > 0 ? num - 1 : 0);
+            encoding.Name = WinAnsiEncoding.OpenDialog.RegisterXmlFile(numArray, 0, num > 0 ? num - 1 : 0);
             // Each record is a big-endian code followed by a big-endian UTF-16 unit. Bytes 00 41
             // 00 61 map code 65 to "a". Reading stops at the first read that returns fewer than 4
             // bytes.
@@ -79,11 +79,11 @@ namespace Mivoza.Pdf.Core.Encodings
         }
         /// <summary>
         /// Names carry their leading slash. A null name, an unlisted name and "/WinAnsiEncoding"
-        /// all keep the new ViewDesigner.
+        /// all keep the new WinAnsiEncoding.
         /// </summary>
         internal static PdfEncoding ReplaceDatabase(string encodingName)
         {
-            PdfEncoding encoding = new ViewDesigner();
+            PdfEncoding encoding = new WinAnsiEncoding();
             string a;
             if((a = encodingName) != null)
             {
@@ -137,12 +137,12 @@ namespace Mivoza.Pdf.Core.Encodings
         }
         /// <summary>
         /// A name selects the encoding directly. A dictionary takes BaseEncoding, then applies
-        /// Differences on top of it. A new ViewDesigner is used when neither a name nor a
+        /// Differences on top of it. A new WinAnsiEncoding is used when neither a name nor a
         /// BaseEncoding is given.
         /// </summary>
         internal static PdfEncoding SelectConfig(PdfCosObject encoding)
         {
-            PdfEncoding table = new ViewDesigner();
+            PdfEncoding table = new WinAnsiEncoding();
             var name = encoding as PdfCosName;
             if(name != null)
             {
@@ -230,7 +230,7 @@ namespace Mivoza.Pdf.Core.Encodings
             return true;
         }
         /// <summary>
-        /// Returns true as soon as one character has no code in a fresh ViewDesigner. Returns false
+        /// Returns true as soon as one character has no code in a fresh WinAnsiEncoding. Returns false
         /// for null, for empty input, or when every character maps.
         /// </summary>
         internal static bool TryConvert(string value)
@@ -240,7 +240,7 @@ namespace Mivoza.Pdf.Core.Encodings
                 return false;
             }
 
-            var encoder = new ViewDesigner();
+            var encoder = new WinAnsiEncoding();
             for(var i = 0; i < value.Length; i++)
             {
                 if(encoder.InsertClient(value[i]) == -1)

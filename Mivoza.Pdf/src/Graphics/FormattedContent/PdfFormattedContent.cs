@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// <summary>
         /// The last layout.
         /// </summary>
-        internal PcitureEditor OrderDrive { get; set; }
+        internal FormattedContentLayout OrderDrive { get; set; }
 
         /// <summary>
         /// Lays the content out for the width and sets Height.
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// </summary>
         public PdfFormattedContent SplitByBox(double width, double height, bool splitWords)
         {
-            PcitureEditor layout = this.RegisterXmlFile(width);
+            FormattedContentLayout layout = this.RegisterXmlFile(width);
             double usedHeight;
             int count = this.InsertActivity(height, out usedHeight);
             if (count == 0)
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// <summary>
         /// Rebuilds paragraphs from the laid-out lines [start, end).
         /// </summary>
-        private void AddLines(PcitureEditor layout, int start, int end, PdfFormattedParagraphCollection target)
+        private void AddLines(FormattedContentLayout layout, int start, int end, PdfFormattedParagraphCollection target)
         {
             int i = start;
             while (i < end)
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         internal int InsertActivity(double height, out double usedHeight)
         {
             usedHeight = 0;
-            PcitureEditor layout = this.OrderDrive ?? this.RegisterXmlFile(this.ChangeToolbar);
+            FormattedContentLayout layout = this.OrderDrive ?? this.RegisterXmlFile(this.ChangeToolbar);
             double total = 0;
             for (int i = 0; i < layout.Count; i++)
             {
@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// advance for its spacing mode (a last line advances by its own height), and spacing
         /// after a paragraph's last line.
         /// </summary>
-        private static double LineStep(PcitureEditor.LayoutLine line, bool withSpacingAfter)
+        private static double LineStep(FormattedContentLayout.LayoutLine line, bool withSpacingAfter)
         {
             double step = line.SelectConfig ? line.ToggleDrive.SpacingBefore : 0;
             if (line.HidePage)
@@ -230,7 +230,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// Lays the content out for the width. A width of 0 reuses the width of the last layout,
         /// or, with none, breaks lines only at line breaks.
         /// </summary>
-        internal PcitureEditor RegisterXmlFile(double width)
+        internal FormattedContentLayout RegisterXmlFile(double width)
         {
             if (width <= 0)
             {
@@ -238,7 +238,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
             }
             bool noWrap = width <= 0;
 
-            PcitureEditor layout = new PcitureEditor();
+            FormattedContentLayout layout = new FormattedContentLayout();
             double widest = 0;
             for (int p = 0; p < this.paragraphs.Count; p++)
             {
@@ -280,7 +280,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// <summary>
         /// Breaks the paragraph into lines and adds them; returns the widest line's right edge.
         /// </summary>
-        private double LayoutParagraph(PdfFormattedParagraph paragraph, double width, PcitureEditor layout)
+        private double LayoutParagraph(PdfFormattedParagraph paragraph, double width, FormattedContentLayout layout)
         {
             List<FormattedWord> words = paragraph.Words;
             double widest = 0;
@@ -292,7 +292,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
                 double indent = paragraph.LeftIndentation + (first ? paragraph.FirstLineIndent : 0);
                 double available = width - indent - paragraph.RightIndentation;
 
-                PcitureEditor.LayoutLine line = new PcitureEditor.LayoutLine();
+                FormattedContentLayout.LayoutLine line = new FormattedContentLayout.LayoutLine();
                 line.CheckQueue = new PdfFormattedBlockCollection();
                 line.ToggleDrive = paragraph;
                 line.SelectConfig = first;
@@ -411,7 +411,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// <summary>
         /// Moves a centred or right-aligned line within [its indent, right edge].
         /// </summary>
-        private static void Align(PcitureEditor.LayoutLine line, double right, double contentWidth)
+        private static void Align(FormattedContentLayout.LayoutLine line, double right, double contentWidth)
         {
             PdfFormattedParagraph paragraph = line.ToggleDrive;
             double left = paragraph.LeftIndentation + (line.SelectConfig ? paragraph.FirstLineIndent : 0);

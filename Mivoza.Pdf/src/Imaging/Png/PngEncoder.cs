@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Imaging.Png
 			theOutputStream.WriteByte((byte)((length >> 8) & 0xFF));
 			theOutputStream.WriteByte((byte)((length) & 0xFF));
 
-			byte[] typeBytes = ViewDesigner.OpenDialog.OrderProcess(type);
+			byte[] typeBytes = WinAnsiEncoding.OpenDialog.OrderProcess(type);
 			theOutputStream.Write(typeBytes, 0, typeBytes.Length);
 
 			if (body != null)

@@ -1,0 +1,92 @@
+using System;
+using System.Globalization;
+using System.IO;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.Pcl
+{
+	/// <summary>
+	/// A stream whose data comes from a callback as it is written. Its /Length is an indirect
+	/// number that is filled in afterward.
+	/// </summary>
+	internal class CallbackCosStream : PdfCosStream
+	{
+		protected Stream outputPosition;
+
+		private bool filterPosition;
+
+		internal DockingPaneInvoker messageHeader;
+
+		internal bool CloseView
+		{
+			get
+			{
+				return this.filterPosition;
+			}
+			set
+			{
+				this.filterPosition = value;
+			}
+		}
+
+		internal CallbackCosStream(Stream activeValues, bool lastUri)
+		{
+			this.outputPosition = activeValues;
+			this.filterPosition = lastUri;
+			PdfCosNumber pdfCosNumber = new PdfCosNumber();
+			// /Length refers to a separate object, because the data size is unknown while the
+			// dictionary is being written.
+			PartitionInfo pdfCosInteger = new PartitionInfo(pdfCosNumber);
+			this[PdfNames.Length] = pdfCosInteger;
+		}
+
+		public override string ToString()
+		{
+			IFormatProvider invariantCulture = CultureInfo.InvariantCulture;
+			object[] registerConnection = new object[3];
+			registerConnection[0] = this.RegisterConnection;
+			registerConnection[1] = this.RemoveComponent;
+			registerConnection[2] = base.ToString();
+			return string.Format(invariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", registerConnection);
+		}
+
+		internal override void CloseStub(StoreManager activeValues, long lastUri)
+		{
+			if (this.FreeXmlFile || !activeValues.HidePage)
+			{
+				if (activeValues.OrderProcess != this.saveContextID)
+				{
+					this.saveContextID = activeValues.OrderProcess;
+					activeValues.ReplaceDatabase[this.RegisterConnection] = activeValues.RegisterXmlFile.Position;
+					Stream registerXmlFile = activeValues.RegisterXmlFile;
+					long[] registerConnection = new long[1];
+					registerConnection[0] = this.RegisterConnection;
+					FileInfo.CheckQueue(registerXmlFile, registerConnection);
+					FileInfo.NavigateClient(activeValues.RegisterXmlFile, "0 obj\n");
+					this.SelectProcess(activeValues, this.RegisterConnection);
+					FileInfo.NavigateClient(activeValues.RegisterXmlFile, "\nstream\n");
+					// Measures the bytes the callback writes, e.g. start 100 and end 612 give
+					// Length 512. The number object must be written after this method for the
+					// value to reach the file.
+					long position = activeValues.RegisterXmlFile.Position;
+					if (this.messageHeader != null)
+					{
+						this.messageHeader(this.outputPosition, activeValues, this.RegisterConnection);
+					}
+					long num = activeValues.RegisterXmlFile.Position;
+					FileInfo.NavigateClient(activeValues.RegisterXmlFile, "\nendstream");
+					FileInfo.NavigateClient(activeValues.RegisterXmlFile, "\nendobj\n");
+					PartitionInfo item = this[PdfNames.Length] as PartitionInfo;
+					(item.ViewDialog as PdfCosNumber).Value = (double)(num - position);
+					// Closes the source stream only when the object owns it, as set by the
+					// constructor's flag.
+					if (this.filterPosition)
+					{
+						this.outputPosition.Dispose();
+					}
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,18 @@
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Pcl
+{
+    /// <summary>
+    /// Barcode symbol table entry: the symbol, its value and its bar pattern.
+    /// </summary>
+    internal class EanBarcodeSymbol : FileProvider
+    {
+        internal EanBarcodeSymbol()
+        {
+        }
+
+        internal EanBarcodeSymbol(char symbol, int value, byte[] pattern) : base(symbol, value, pattern)
+        {
+        }
+    }
+}

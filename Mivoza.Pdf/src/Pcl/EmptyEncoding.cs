@@ -1,0 +1,36 @@
+namespace Mivoza.Pdf.Pcl
+{
+    /// <summary>
+    /// Every override here returns an empty result, so subclasses override only the directions they
+    /// support. An InsertClient result of -1 means there is no reverse lookup.
+    /// </summary>
+    internal class EmptyEncoding : Mivoza.Pdf.Core.Encodings.PdfEncoding
+    {
+        public EmptyEncoding()
+        {
+        }
+        internal override void ChangeToolbar(int leftBytes, string value)
+        {
+        }
+        internal override int InsertClient(char inChar)
+        {
+            return -1;
+        }
+        internal override char[] CheckQueue(int byteValue)
+        {
+            return null;
+        }
+        internal override byte[] OrderProcess(string unicodeStr)
+        {
+            return null;
+        }
+        internal override int OrderProcess(string unicodeStr, byte[] testBytes)
+        {
+            return 0;
+        }
+        internal override string RegisterXmlFile(byte[] testBytes, int startIndex, int length)
+        {
+            return null;
+        }
+    }
+}

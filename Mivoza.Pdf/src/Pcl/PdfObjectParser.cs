@@ -1,0 +1,633 @@
+using System;
+using System.Collections.Generic;
+
+namespace Mivoza.Pdf.Pcl
+{
+	internal class PdfObjectParser
+	{
+		private Mivoza.Pdf.Core.PdfStream stream;
+
+		private IconContext decryptor;
+
+		private Mivoza.Pdf.Core.Security.PdfSecurityHandler securityHandler;
+
+		internal PdfObjectParser(Mivoza.Pdf.Core.PdfStream stream)
+		{
+			this.stream = stream;
+			decryptor = new IconContext(stream);
+			securityHandler = new RegistryTree();
+		}
+
+		internal Mivoza.Pdf.Core.PdfStream NavigateClient
+		{
+			get
+			{
+				return stream;
+			}
+		}
+
+		internal IconContext OrderDrive
+		{
+			get
+			{
+				return decryptor;
+			}
+		}
+
+		internal Mivoza.Pdf.Core.Security.PdfSecurityHandler ChangeToolbar
+		{
+			get
+			{
+				return securityHandler;
+			}
+			set
+			{
+				securityHandler = value;
+			}
+		}
+
+		internal Mivoza.Pdf.Core.Cos.PdfCosArray InsertClient(byte[] parsingBuffer, long objectNumber, int generationNumber)
+		{
+			int num = 0;
+			int num2 = 0;
+			int num3 = 0;
+			StubFactory token;
+			Mivoza.Pdf.Core.Cos.PdfCosArray pdfCosArray = new Mivoza.Pdf.Core.Cos.PdfCosArray();
+			while (true)
+			{
+				// Integers are held back in a window of up to two (num, num2, count in num3)
+				// because "a b R" is a reference only once the R arrives; until then they cannot
+				// be emitted as plain numbers.
+				int num4 = decryptor.InsertActivity(parsingBuffer, out token);
+				if (num4 < 0)
+				{
+					return null;
+				}
+				switch (token)
+				{
+				case StubFactory.activeValues:
+				case StubFactory.activeGenerator:
+					break;
+				default:
+					// Any token other than another integer or R ends the window, so up to two
+					// pending integers are flushed as numbers in their original order before the
+					// new token is handled.
+					if (num3 > 0)
+					{
+						pdfCosArray.Add(new Mivoza.Pdf.Core.Cos.PdfCosNumber((double)num));
+					}
+					if (num3 > 1)
+					{
+						pdfCosArray.Add(new Mivoza.Pdf.Core.Cos.PdfCosNumber((double)num2));
+					}
+					num3 = 0;
+					break;
+				}
+				// A third integer in a row proves the oldest is not part of a reference: emit it
+				// and slide the window, so "1 2 3 R" yields the number 1 then a reference to 2 3.
+				if (token == StubFactory.activeValues && num3 == 2)
+				{
+					pdfCosArray.Add(new Mivoza.Pdf.Core.Cos.PdfCosNumber((double)num));
+					num = num2;
+					num3--;
+				}
+				switch (token)
+				{
+				case StubFactory.reasonInitialized:
+					pdfCosArray.FreeXmlFile = false;
+					return pdfCosArray;
+				case StubFactory.activeValues:
+					if (num3 == 0)
+					{
+						// Integers are truncated to int here, so values beyond the int range do
+						// not survive as array elements.
+						num = (int)StreamFactory.NavigateClient(parsingBuffer, 0, num4);
+					}
+					if (num3 == 1)
+					{
+						num2 = (int)StreamFactory.NavigateClient(parsingBuffer, 0, num4);
+					}
+					num3++;
+					continue;
+				case StubFactory.activeGenerator:
+					// R without two pending integers is malformed and fails the whole array, not
+					// just the element.
+					if (num3 != 2)
+					{
+						return null;
+					}
+					pdfCosArray.Add(new ConfigEventArgs(num, num2));
+					num3 = 0;
+					continue;
+				case StubFactory.pathAvailable:
+				{
+					// Nested arrays recurse with the same object and generation numbers, so
+					// strings at any depth are decrypted with the enclosing object's key.
+					Mivoza.Pdf.Core.Cos.PdfCosArray pdfCosArray2 = InsertClient(parsingBuffer, objectNumber, generationNumber);
+					if (pdfCosArray2 == null)
+					{
+						return null;
+					}
+					pdfCosArray.Add(pdfCosArray2);
+					continue;
+				}
+				case StubFactory.parentGenerator:
+				{
+					Mivoza.Pdf.Core.Cos.PdfCosDictionary pdfCosDictionary = CheckQueue(parsingBuffer, objectNumber, generationNumber);
+					if (pdfCosDictionary == null)
+					{
+						return null;
+					}
+					pdfCosArray.Add(pdfCosDictionary);
+					continue;
+				}
+				case StubFactory.previousKeywords:
+					pdfCosArray.Add(Mivoza.Pdf.Core.PdfNames.GetMatchingName("/" + WinAnsiEncoding.OpenDialog.RegisterXmlFile(parsingBuffer, 0, num4)));
+					continue;
+				case StubFactory.lastUri:
+					pdfCosArray.Add(new Mivoza.Pdf.Core.Cos.PdfCosNumber(StreamFactory.NavigateClient(parsingBuffer, 0, num4)));
+					continue;
+				case StubFactory.rootSession:
+				{
+					byte[] array = new byte[num4];
+					Array.Copy(parsingBuffer, array, num4);
+					// The string is copied first so decryption never touches the shared parsing
+					// buffer, which the next token read overwrites.
+					array = securityHandler.ViewLine(array, (int)objectNumber, generationNumber);
+					// A failed decryption becomes an empty string rather than aborting the array.
+					if (array == null)
+					{
+						array = new byte[0];
+					}
+					Mivoza.Pdf.Core.Cos.PdfCosString pdfCosString = new Mivoza.Pdf.Core.Cos.PdfCosString(StreamFactory.SplitPage(array, 0, array.Length));
+					pdfCosString.BinaryValue = array;
+					pdfCosArray.Add(pdfCosString);
+					continue;
+				}
+				case StubFactory.nameCollection:
+					pdfCosArray.Add(new Mivoza.Pdf.Core.Cos.PdfCosBoolean(true));
+					continue;
+				case StubFactory.activePath:
+					pdfCosArray.Add(new Mivoza.Pdf.Core.Cos.PdfCosBoolean(false));
+					continue;
+				case StubFactory.parentUri:
+					pdfCosArray.Add(Mivoza.Pdf.Core.Cos.PdfCosNull.GenerateProcess);
+					continue;
+				case StubFactory.optionsDisposed:
+				// Structural keywords such as obj, endobj, stream or a dictionary close are
+				// illegal inside an array and make the array parse fail with null.
+				case StubFactory.nextMessage:
+				case StubFactory.rootOutput:
+				case StubFactory.activeLine:
+				case StubFactory.urlHeader:
+				case StubFactory.urlList:
+				default:
+					return null;
+				}
+			}
+		}
+
+		internal Mivoza.Pdf.Core.Cos.PdfCosDictionary CheckQueue(byte[] parsingBuffer, long objectNumber, int generationNumber)
+		{
+			// The helper returns null on malformed input; that null is passed on to the caller.
+			Dictionary<Mivoza.Pdf.Core.Cos.PdfCosName, Mivoza.Pdf.Core.Cos.PdfCosObject> result = ParseDictionaryHelper(parsingBuffer, objectNumber, generationNumber);
+			if (result == null)
+			{
+				return null;
+			}
+			return new Mivoza.Pdf.Core.Cos.PdfCosDictionary(result);
+		}
+
+		/// <summary>
+		/// Reads key/value pairs until the dictionary close token. Returns null on any malformed
+		/// pair, so callers must treat null as a parse failure.
+		/// </summary>
+		internal Dictionary<Mivoza.Pdf.Core.Cos.PdfCosName, Mivoza.Pdf.Core.Cos.PdfCosObject> ParseDictionaryHelper(byte[] parsingBuffer, long objectNumber, int generationNumber)
+		{
+			StubFactory token;
+			string text = null;
+			bool flag = true;
+			Dictionary<Mivoza.Pdf.Core.Cos.PdfCosName, Mivoza.Pdf.Core.Cos.PdfCosObject> dictionary = new Dictionary<Mivoza.Pdf.Core.Cos.PdfCosName, Mivoza.Pdf.Core.Cos.PdfCosObject>();
+			Mivoza.Pdf.Core.Cos.PdfCosObject pdfCosObject;
+			int num;
+			long num2;
+			long num3;
+			while (true)
+			{
+				num = decryptor.InsertActivity(parsingBuffer, out token);
+				if (num < 0)
+				{
+					return null;
+				}
+				flag = true;
+				// The inner loop re-runs when a lookahead token has already been read, so that
+				// token is processed as the next key without reading another.
+				while (flag)
+				{
+					flag = false;
+					if (token == StubFactory.activeLine)
+					{
+						return dictionary;
+					}
+					// A bare "ID" keyword (bytes 73, 68) also ends the dictionary, as in inline
+					// image parameters where image data follows.
+					if (token == StubFactory.outputPosition && num == 2 && parsingBuffer[0] == 73 && parsingBuffer[1] == 68)
+					{
+						return dictionary;
+					}
+					if (token != StubFactory.previousKeywords)
+					{
+						return null;
+					}
+					// The key is kept without its slash; it is added back when the PdfCosName is
+					// looked up.
+					text = WinAnsiEncoding.OpenDialog.RegisterXmlFile(parsingBuffer, 0, num);
+					num = decryptor.InsertActivity(parsingBuffer, out token);
+					if (num < 0)
+					{
+						return null;
+					}
+					byte[] array;
+					switch (token)
+					{
+					case StubFactory.pathAvailable:
+						pdfCosObject = InsertClient(parsingBuffer, objectNumber, generationNumber);
+						if (pdfCosObject == null)
+						{
+							return null;
+						}
+						break;
+					case StubFactory.parentGenerator:
+						pdfCosObject = CheckQueue(parsingBuffer, objectNumber, generationNumber);
+						if (pdfCosObject == null)
+						{
+							return null;
+						}
+						break;
+					case StubFactory.previousKeywords:
+						pdfCosObject = Mivoza.Pdf.Core.PdfNames.GetMatchingName("/" + WinAnsiEncoding.OpenDialog.RegisterXmlFile(parsingBuffer, 0, num));
+						break;
+					case StubFactory.lastUri:
+						pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosNumber(StreamFactory.NavigateClient(parsingBuffer, 0, num));
+						break;
+					case StubFactory.rootSession:
+						array = new byte[num];
+						Array.Copy(parsingBuffer, array, num);
+						array = securityHandler.ViewLine(array, (int)objectNumber, generationNumber);
+						if (array != null)
+						{
+							pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosString(StreamFactory.SplitPage(array, 0, array.Length));
+							(pdfCosObject as Mivoza.Pdf.Core.Cos.PdfCosString).BinaryValue = array;
+						}
+						else
+						{
+							pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosString();
+						}
+						break;
+					case StubFactory.nameCollection:
+						pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosBoolean(true);
+						break;
+					case StubFactory.activePath:
+						pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosBoolean(false);
+						break;
+					case StubFactory.parentUri:
+						pdfCosObject = Mivoza.Pdf.Core.Cos.PdfCosNull.GenerateProcess;
+						break;
+					case StubFactory.activeValues:
+						num2 = (long)StreamFactory.NavigateClient(parsingBuffer, 0, num);
+						num = decryptor.InsertActivity(parsingBuffer, out token);
+						if (num < 0)
+						{
+							return null;
+						}
+						// An integer followed by a dictionary end, a name, or ID was a plain
+						// number value. The token just read is reprocessed as the next key via
+						// flag, which is why the loop continues instead of reading again.
+						if (token == StubFactory.activeLine || token == StubFactory.previousKeywords || (token == StubFactory.outputPosition && num == 2 && parsingBuffer[0] == 73 && parsingBuffer[1] == 68))
+						{
+							Mivoza.Pdf.Core.Cos.PdfCosName key = Mivoza.Pdf.Core.PdfNames.GetMatchingName("/" + text);
+							dictionary[key] = new Mivoza.Pdf.Core.Cos.PdfCosNumber((double)num2);
+							flag = true;
+							continue;
+						}
+						if (token == StubFactory.activeValues)
+						{
+							num3 = (long)StreamFactory.NavigateClient(parsingBuffer, 0, num);
+							num = decryptor.InsertActivity(parsingBuffer, out token);
+							if (num < 0)
+							{
+								return null;
+							}
+							if (token == StubFactory.activeGenerator)
+							{
+								// Two integers followed by R make an indirect reference value; any
+								// other third token fails the parse.
+								pdfCosObject = new ConfigEventArgs((int)num2, (int)num3);
+								break;
+							}
+						}
+						return null;
+					default:
+						return null;
+					}
+					// Pairs with an empty key are parsed but dropped; a repeated key keeps the
+					// last value.
+					if (text != null && text.Length > 0)
+					{
+						Mivoza.Pdf.Core.Cos.PdfCosName key2 = Mivoza.Pdf.Core.PdfNames.GetMatchingName("/" + text);
+						dictionary[key2] = pdfCosObject;
+					}
+					text = null;
+					pdfCosObject = null;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Parses a single value without an "n g obj" header. Nested content uses object number 0
+		/// and strings are not decrypted, unlike ParseObject.
+		/// </summary>
+		internal Mivoza.Pdf.Core.Cos.PdfCosObject RegisterXmlFile(byte[] parsingBuffer, int generationNumber)
+		{
+			StubFactory token;
+			Mivoza.Pdf.Core.Cos.PdfCosObject result = null;
+			int num = decryptor.InsertActivity(parsingBuffer, out token);
+			if (num < 0)
+			{
+				return null;
+			}
+			switch (token)
+			{
+			case StubFactory.pathAvailable:
+				result = InsertClient(parsingBuffer, 0L, 0);
+				if (result == null)
+				{
+					return null;
+				}
+				break;
+			case StubFactory.parentGenerator:
+			{
+				Dictionary<Mivoza.Pdf.Core.Cos.PdfCosName, Mivoza.Pdf.Core.Cos.PdfCosObject> dictionary = ParseDictionaryHelper(parsingBuffer, 0L, 0);
+				if (dictionary == null)
+				{
+					return null;
+				}
+				result = new Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer(dictionary);
+				(result as Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer).OrderRegistry = generationNumber;
+				(result as Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer).OriginalObjectNumber = generationNumber;
+				break;
+			}
+			case StubFactory.previousKeywords:
+				result = Mivoza.Pdf.Core.PdfNames.GetMatchingName("/" + WinAnsiEncoding.OpenDialog.RegisterXmlFile(parsingBuffer, 0, num));
+				break;
+			case StubFactory.activeValues:
+			case StubFactory.lastUri:
+				result = new Mivoza.Pdf.Core.Cos.PdfCosNumber(StreamFactory.NavigateClient(parsingBuffer, 0, num));
+				break;
+			case StubFactory.rootSession:
+				result = new Mivoza.Pdf.Core.Cos.PdfCosString(StreamFactory.SplitPage(parsingBuffer, 0, num));
+				break;
+			case StubFactory.nameCollection:
+				result = new Mivoza.Pdf.Core.Cos.PdfCosBoolean(true);
+				break;
+			case StubFactory.activePath:
+				result = new Mivoza.Pdf.Core.Cos.PdfCosBoolean(false);
+				break;
+			case StubFactory.parentUri:
+				result = new Mivoza.Pdf.Core.Cos.PdfCosNull();
+				break;
+			default:
+				return null;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Expects "objNum genNum obj" followed by a value, then optionally "stream" data; any
+		/// deviation returns null.
+		/// </summary>
+		internal Mivoza.Pdf.Core.Cos.PdfCosObject InsertActivity(byte[] parsingBuffer)
+		{
+			Mivoza.Pdf.Core.Cos.PdfCosObject pdfCosObject = null;
+			long num = 0L;
+			int num2 = 0;
+			long num3 = 0L;
+			StubFactory token;
+			Mivoza.Pdf.Core.PdfBlockStream blockStream = null;
+			int num4 = decryptor.InsertActivity(parsingBuffer, out token);
+			if (num4 < 0)
+			{
+				return null;
+			}
+			if (token != StubFactory.activeValues)
+			{
+				return null;
+			}
+			num = (int)StreamFactory.NavigateClient(parsingBuffer, 0, num4);
+			num4 = decryptor.InsertActivity(parsingBuffer, out token);
+			if (num4 < 0)
+			{
+				return null;
+			}
+			if (token != StubFactory.activeValues)
+			{
+				return null;
+			}
+			num2 = (int)StreamFactory.NavigateClient(parsingBuffer, 0, num4);
+			num4 = decryptor.InsertActivity(parsingBuffer, out token);
+			if (num4 < 0)
+			{
+				return null;
+			}
+			if (token != StubFactory.nextMessage)
+			{
+				return null;
+			}
+			num4 = decryptor.InsertActivity(parsingBuffer, out token);
+			if (num4 < 0)
+			{
+				return null;
+			}
+			bool flag = false;
+			byte[] array;
+			int num5;
+			Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer pdfCosDictionaryContainer;
+			switch (token)
+			{
+			case StubFactory.pathAvailable:
+				pdfCosObject = InsertClient(parsingBuffer, num, num2);
+				if (pdfCosObject == null)
+				{
+					return null;
+				}
+				break;
+			case StubFactory.parentGenerator:
+				pdfCosObject = CheckQueue(parsingBuffer, num, num2);
+				if (pdfCosObject == null)
+				{
+					return null;
+				}
+				break;
+			case StubFactory.previousKeywords:
+				pdfCosObject = Mivoza.Pdf.Core.PdfNames.GetMatchingName("/" + WinAnsiEncoding.OpenDialog.RegisterXmlFile(parsingBuffer, 0, num4));
+				break;
+			case StubFactory.lastUri:
+				pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosNumber(StreamFactory.NavigateClient(parsingBuffer, 0, num4));
+				break;
+			case StubFactory.rootSession:
+				array = new byte[num4];
+				Array.Copy(parsingBuffer, array, num4);
+				array = securityHandler.ViewLine(array, (int)num, num2);
+				if (array != null)
+				{
+					pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosString(StreamFactory.SplitPage(array, 0, array.Length));
+				}
+				else
+				{
+					pdfCosObject = Mivoza.Pdf.Core.Cos.PdfCosNull.GenerateProcess;
+				}
+				break;
+			case StubFactory.nameCollection:
+				pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosBoolean(true);
+				break;
+			case StubFactory.activePath:
+				pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosBoolean(false);
+				break;
+			case StubFactory.parentUri:
+				pdfCosObject = Mivoza.Pdf.Core.Cos.PdfCosNull.GenerateProcess;
+				break;
+			case StubFactory.activeValues:
+				num5 = (int)StreamFactory.NavigateClient(parsingBuffer, 0, num4);
+				num4 = decryptor.InsertActivity(parsingBuffer, out token);
+				if (num4 < 0)
+				{
+					return null;
+				}
+				// A lone integer may be the whole object body, so the next token decides: stream
+				// or endobj means it was a number, and flag records that the closing token is
+				// already consumed.
+				if (token == StubFactory.currentOutput || token == StubFactory.rootOutput)
+				{
+					pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosNumber((double)num5);
+					flag = true;
+				}
+				else
+				{
+					if (token == StubFactory.activeValues)
+					{
+						int num6 = (int)StreamFactory.NavigateClient(parsingBuffer, 0, num4);
+						num4 = decryptor.InsertActivity(parsingBuffer, out token);
+						if (num4 < 0)
+						{
+							return null;
+						}
+						if (token == StubFactory.activeGenerator)
+						{
+							pdfCosObject = new ConfigEventArgs(num5, num6);
+							break;
+						}
+					}
+					return null;
+				}
+				break;
+			case StubFactory.rootOutput:
+				pdfCosObject = Mivoza.Pdf.Core.Cos.PdfCosNull.GenerateProcess;
+				flag = true;
+				break;
+			default:
+				return null;
+			}
+			// Only read the token after the value when the lookahead above did not already supply
+			// it.
+			if (!flag)
+			{
+				num4 = decryptor.InsertActivity(parsingBuffer, out token);
+				if (num4 < 0)
+				{
+					return null;
+				}
+			}
+			if (token == StubFactory.currentOutput)
+			{
+				// After the stream keyword, spaces are skipped and a CR is taken together with a
+				// following LF, so the data offset lands on the first byte of stream content.
+				int num7 = stream.ReadByte();
+				while (num7 == 32)
+				{
+					num7 = stream.ReadByte();
+				}
+				if (num7 == 13)
+				{
+					num7 = stream.Peek();
+					if (num7 == 10)
+					{
+						num7 = stream.ReadByte();
+					}
+				}
+				// A stream offset of zero doubles as "no stream" when deciding the container type
+				// below.
+				num3 = stream.Position;
+				// A missing or indirect /Length reads as -1 here, so no data is loaded; the offset
+				// is still recorded, leaving the data to be read later.
+				num5 = (pdfCosObject as Mivoza.Pdf.Core.Cos.PdfCosDictionary).SaveDevice("/Length", -1);
+				if (num5 >= 0)
+				{
+					blockStream = ReplaceDatabase(num5, (int)num, num2, securityHandler, parsingBuffer);
+				}
+			}
+			else if (token == StubFactory.rootOutput)
+			{
+				num3 = 0L;
+			}
+			else
+			{
+				num3 = 0L;
+			}
+			if (pdfCosObject.Type == Mivoza.Pdf.Core.Cos.PdfCosObjectType.Dictionary)
+			{
+				pdfCosDictionaryContainer = null;
+				if (num3 > 0)
+				{
+					// Dictionaries with stream data become stream containers carrying the
+					// decrypted data and its file offset; others become plain dictionary
+					// containers.
+					pdfCosDictionaryContainer = (pdfCosObject as Mivoza.Pdf.Core.Cos.PdfCosDictionary).OpenToolbar();
+					(pdfCosDictionaryContainer as Mivoza.Pdf.Core.Cos.PdfCosStream).InternalStream = blockStream;
+					(pdfCosDictionaryContainer as Mivoza.Pdf.Core.Cos.PdfCosStream).ReplaceAddin = num3;
+				}
+				else
+				{
+					pdfCosDictionaryContainer = (pdfCosObject as Mivoza.Pdf.Core.Cos.PdfCosDictionary).UnregisterReference();
+				}
+				pdfCosDictionaryContainer.OrderRegistry = num;
+				pdfCosDictionaryContainer.OriginalObjectNumber = num;
+				pdfCosDictionaryContainer.RemoveComponent = num2;
+				pdfCosObject = pdfCosDictionaryContainer;
+			}
+			return pdfCosObject;
+		}
+
+		/// <summary>
+		/// Reads exactly length bytes in chunks no larger than the parsing buffer, reusing it as
+		/// scratch space, then decrypts the whole stream with the object's key.
+		/// </summary>
+		internal Mivoza.Pdf.Core.PdfBlockStream ReplaceDatabase(int length, int objectNumber, int generationNumber, Mivoza.Pdf.Core.Security.PdfSecurityHandler securityHandler, byte[] parsingBuffer)
+		{
+			int num = 0;
+			int num2 = 0;
+			Mivoza.Pdf.Core.PdfBlockStream pdfBlockStream = new Mivoza.Pdf.Core.PdfBlockStream();
+			do
+			{
+				// Example: length 10000 with a 4096-byte buffer reads 4096, 4096, then 1808.
+				num = ((parsingBuffer.Length >= length) ? length : parsingBuffer.Length);
+				num2 = stream.Read(parsingBuffer, 0, num);
+				pdfBlockStream.Write(parsingBuffer, 0, num2);
+				length -= num2;
+			}
+			while (length > 0 && num == num2);
+			// Rewound so the security handler reads the data from the start.
+			pdfBlockStream.Position = 0L;
+			return securityHandler.ViewLine(pdfBlockStream, objectNumber, generationNumber) as Mivoza.Pdf.Core.PdfBlockStream;
+		}
+	}
+}

@@ -1,0 +1,84 @@
+using System;
+using Mivoza.Pdf.Actions;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Annotations;
+
+namespace Mivoza.Pdf.Pcl
+{
+    /// <summary>
+    /// A Rendition action. It is internal and is not built by CreateAction, so loaded /Rendition
+    /// actions come back as null.
+    /// </summary>
+    class PdfRenditionAction : PdfAction
+    {
+        protected FormConverter nextMessage;
+
+        /// <summary>
+        /// The new dictionary is built, then /Next is cleared explicitly, so a new rendition action
+        /// never has chained actions.
+        /// </summary>
+        internal PdfRenditionAction()
+            : this(new PdfCosDictionaryContainer())
+        {
+            CosAction[PdfNames.Type] = PdfNames.Action;
+            CosAction[PdfNames.S] = PdfNames.Rendition;
+
+            OrderProcess = new FormConverter();
+            // Sets /OP to 0 explicitly, although the getter also treats a missing /OP as 0.
+            InsertActivity = 0;
+
+            CosAction[PdfNames.Next] = null;
+        }
+
+        internal PdfRenditionAction(PdfCosDictionary cosAction)
+            : base(cosAction)
+        {
+            // /R is read only when it is a PdfCosDictionaryContainer. Another dictionary type
+            // leaves OrderProcess null.
+            PdfCosDictionaryContainer mediaClip = cosAction[PdfNames.R] as PdfCosDictionaryContainer;
+            if (mediaClip != null)
+            {
+                nextMessage = new FormConverter(mediaClip);
+            }
+        }
+
+        internal FormConverter OrderProcess
+        {
+            get { return nextMessage; }
+            set
+            {
+                nextMessage = value;
+                if (nextMessage != null)
+                {
+                    CosAction[PdfNames.R] = nextMessage.PrintServer;
+                }
+                else
+                {
+                    CosAction[PdfNames.R] = null;
+                }
+            }
+        }
+
+        internal PdfScreenAnnotation RegisterXmlFile
+        {
+            // The value must not be null, because the setter reads it without a check.
+            set
+            {
+                CosAction[PdfNames.AN] = value.GenerateComponent;
+            }
+        }
+
+        internal int InsertActivity
+        {
+            get
+            {
+                return CosAction.SaveDevice("/OP", 0);
+            }
+            set
+            {
+                CosAction[PdfNames.OP] = new PdfCosNumber(value);
+            }
+        }
+    }
+}

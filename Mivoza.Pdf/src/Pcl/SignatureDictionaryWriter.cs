@@ -1,0 +1,123 @@
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.DigitalSignatures;
+
+namespace Mivoza.Pdf.Pcl
+{
+	/// <summary>
+	/// Signature dictionary that records file offsets while writing, so the signature contents and
+	/// byte range can be patched in place afterwards.
+	/// </summary>
+	internal class SignatureDictionaryWriter : PdfCosDictionaryContainer
+	{
+		private PdfDigitalSignature urlList;
+		private long previousKeywords;
+		private long rootSession;
+		private long filterInitialized;
+
+		internal SignatureDictionaryWriter(PdfDigitalSignature signature)
+		{
+			urlList = signature;
+		}
+
+		internal SignatureDictionaryWriter(PdfCosDictionary dictionary)
+		{
+			string[] arrayOfKeys = dictionary.Keys;
+
+			foreach (string key in arrayOfKeys)
+			{
+				// Every entry is deep-copied, so changes to the source dictionary do not reach
+				// this one.
+				this[key] = dictionary[key].BatchBuildFile(); 
+			}
+			{
+				PdfCosString value = dictionary[PdfNames.Contents] as PdfCosString;
+
+				if (value != null)
+				{
+					string val = StreamFactory.PrintServer(value.BinaryValue);
+					this[PdfNames.Contents] = new AddinInvoker(val);
+				}
+
+				// A blank placeholder wide enough for the byte range values that are written over
+				// it later.
+				this[PdfNames.ByteRange] = new AddinInvoker("[                                ]");
+			}
+		}
+
+		internal long QuoteVector
+		{
+			get { return previousKeywords; }
+			set { previousKeywords = value; }
+		}
+
+		internal long OrderQueue
+		{
+			get { return rootSession; }
+			set { rootSession = value; }
+		}
+
+		internal long ToggleAssembly
+		{
+			get { return filterInitialized; }
+			set { filterInitialized = value; }
+		}
+
+		internal override void CloseStub(StoreManager activeValues, long lastUri)
+		{
+			int size = 4096;
+
+			// Contents is reset to a fixed 4096-byte placeholder on every write, so the reserved
+			// space does not depend on any existing value.
+			string val = StreamFactory.PrintServer(new byte[size]);
+			
+			this[PdfNames.Contents] = new AddinInvoker(val);
+
+			// Records this object's start offset for the cross-reference table before anything is
+			// written.
+			activeValues.ReplaceDatabase[RegisterConnection] = activeValues.RegisterXmlFile.Position;
+
+			FileInfo.CheckQueue(activeValues.RegisterXmlFile, RegisterConnection);
+			FileInfo.NavigateClient(activeValues.RegisterXmlFile, "0 obj\n");
+			FileInfo.NavigateClient(activeValues.RegisterXmlFile, "<<\n");
+
+			foreach (var kvp in SavePartition)
+			{
+				var container = kvp.Value as PdfCosDictionaryContainer;
+				if (container != null)
+				{
+					FileInfo.NavigateClient(activeValues.RegisterXmlFile, kvp.Key.Value + " ");
+					FileInfo.CheckQueue(activeValues.RegisterXmlFile, container.RegisterConnection);
+					FileInfo.NavigateClient(activeValues.RegisterXmlFile, "0 R\n");
+				}
+				else
+				{
+					FileInfo.NavigateClient(activeValues.RegisterXmlFile, kvp.Key.Value + " ");
+
+					if (kvp.Key.Equals(PdfNames.ByteRange))
+					{
+  						// The offset of the ByteRange value, taken after its key, is where the
+  						// byte range is later overwritten.
+  						filterInitialized = activeValues.RegisterXmlFile.Position;
+					}
+
+					if (kvp.Key.Equals(PdfNames.Contents))
+					{
+						// The start and end offsets around Contents mark the region the signature
+						// is later written into; both must enclose exactly the value.
+						previousKeywords = activeValues.RegisterXmlFile.Position;
+					}
+					kvp.Value.CloseStub(activeValues, lastUri);
+
+
+					if (kvp.Key.Equals(PdfNames.Contents))
+					{
+						rootSession = activeValues.RegisterXmlFile.Position;
+					}
+				}
+			}
+			FileInfo.NavigateClient(activeValues.RegisterXmlFile, ">>");
+			FileInfo.NavigateClient(activeValues.RegisterXmlFile, "\nendobj\r\n");
+		}
+	}
+}

@@ -1,0 +1,32 @@
+namespace Mivoza.Pdf.Pcl
+{
+	internal class SingleByteFontMetrics : Mivoza.Pdf.Graphics.PdfFontMetrics
+	{
+		private int[] variableCache;
+
+		internal SingleByteFontMetrics(string name, double ascent, double descent, double leading, double capHeight, 
+			double xHeight, double stemV, double stemH, double averageWidth, double maxWidth, double[] boundingBox)
+			: base(name, ascent, descent, leading, capHeight, xHeight, stemV, stemH, averageWidth, maxWidth, boundingBox)
+		{
+			variableCache = new int[256];
+		}
+
+		internal int[] OpenDialog
+		{
+			get { return variableCache; }
+			set { variableCache = value; }
+		}
+
+		internal override int HidePage(int unicode)
+		{
+			int width = 0;
+
+			if ((unicode >= 0) && (unicode < this.variableCache.Length))
+			{
+				width = this.variableCache[unicode];
+			}
+
+			return width;
+		}
+	}
+}

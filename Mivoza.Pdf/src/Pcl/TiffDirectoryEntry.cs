@@ -1,0 +1,66 @@
+namespace Mivoza.Pdf.Pcl
+{
+	/// <summary>
+	/// Plain holder of four settings; it applies no defaults or checks, so every field starts at
+	/// null or zero until a caller sets it.
+	/// </summary>
+	internal class TiffDirectoryEntry
+	{
+		private ConfigProvider activeValues;
+		private TiffFieldType lastUri;
+		private uint activeGenerator;
+		private int nameCollection;
+
+		internal TiffDirectoryEntry()
+		{
+		}
+
+		internal ConfigProvider OrderDrive
+		{
+			get
+			{
+				return activeValues;
+			}
+			set
+			{
+				activeValues = value;
+			}
+		}
+
+		internal TiffFieldType ChangeToolbar
+		{
+			get
+			{
+				return lastUri;
+			}
+			set
+			{
+				lastUri = value;
+			}
+		}
+
+		internal uint InsertClient
+		{
+			get
+			{
+				return activeGenerator;
+			}
+			set
+			{
+				activeGenerator = value;
+			}
+		}
+
+		internal int CheckQueue
+		{
+			get
+			{
+				return nameCollection;
+			}
+			set
+			{
+				nameCollection = value;
+			}
+		}
+	}
+}

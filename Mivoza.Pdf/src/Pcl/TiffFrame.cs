@@ -1,0 +1,1291 @@
+using System;
+using System.Collections.Generic;
+
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core.Filters;
+
+using Mivoza.Pdf.Imaging.Tiff;
+
+namespace Mivoza.Pdf.Pcl
+{
+	/// <summary>
+	/// Supports conversion of tiff images to pdf image xobject.
+	/// </summary>
+	/// <exclude/>
+	internal class TiffFrame
+	{
+		#region Constructor
+
+		/// <summary>
+		/// Initializes a new instance of the <see cref="TiffFrame"/> with a TIFF file reader.
+		/// </summary>
+		/// <param name="reader">The TIFF file reader.</param>
+		/// <param name="byteReverse">Whether the image data is written on demand from the reader stream.</param>
+		internal TiffFrame(XmlFileDesigner reader, bool byteReverse)
+		{
+			_reader = reader;
+			_byteReverse = byteReverse;
+			_entries = new Dictionary<ConfigProvider, TiffDirectoryEntry>();
+			_data = new List<byte[]>();
+			_data2 = new List<byte[]>();
+		}
+
+		#endregion
+
+		#region Properties
+
+		internal Dictionary<ConfigProvider, TiffDirectoryEntry> HidePage
+		{
+			get
+			{
+				return _entries;
+			}
+		}
+
+		internal List<byte[]> Data
+		{
+			get
+			{
+				return _data;
+			}
+		}
+
+		internal List<byte[]> Data2
+		{
+			get
+			{
+				return _data2;
+			}
+		}
+
+		internal byte[] ColorMapData
+		{
+			get
+			{
+				return _colorMapData;
+			}
+			set
+			{
+				_colorMapData = value;
+			}
+		}
+
+		internal uint[] BitsPerSample
+		{
+			get
+			{
+				return _bitsPerSample;
+			}
+			set
+			{
+				_bitsPerSample = value;
+			}
+		}
+
+		internal uint[] ExtraSamples
+		{
+			get
+			{
+				return _extraSamples;
+			}
+			set
+			{
+				_extraSamples = value;
+			}
+		}
+
+		internal int Width
+		{
+			get
+			{
+				int width = -1;
+
+				if (_entries.ContainsKey(ConfigProvider.ImageWidth))
+				{
+					TiffDirectoryEntry dirEntry = _entries[ConfigProvider.ImageWidth];
+					width = (int)dirEntry.InsertClient;
+				}
+
+				return width;
+			}
+		}
+
+		internal int Height
+		{
+			get
+			{
+				int height = -1;
+
+				if (_entries.ContainsKey(ConfigProvider.ImageLength))
+				{
+					TiffDirectoryEntry dirEntry = _entries[ConfigProvider.ImageLength];
+					height = (int)dirEntry.InsertClient;
+				}
+
+				return height;
+			}
+		}
+
+		internal int RowsPerStrip
+		{
+			get
+			{
+				int rowsPerStrip = -1;
+
+				if (_entries.ContainsKey(ConfigProvider.RowsPerStrip))
+				{
+					TiffDirectoryEntry dirEntry = _entries[ConfigProvider.RowsPerStrip];
+					rowsPerStrip = (int)dirEntry.InsertClient;
+				}
+
+				return rowsPerStrip;
+			}
+		}
+
+		internal int TileWidth
+		{
+			get
+			{
+				int tileWidth = -1;
+
+				if (_entries.ContainsKey(ConfigProvider.TileWidth))
+				{
+					TiffDirectoryEntry dirEntry = _entries[ConfigProvider.TileWidth];
+					tileWidth = (int)dirEntry.InsertClient;
+				}
+
+				return tileWidth;
+			}
+		}
+
+		#endregion
+
+		#region Methods
+
+		internal void ReadData()
+		{
+			if (_entries.ContainsKey(ConfigProvider.TileOffsets) && _entries.ContainsKey(ConfigProvider.TileByteCounts))
+			{
+				GetTileData();
+			}
+			else if (_entries.ContainsKey(ConfigProvider.StripOffsets) && _entries.ContainsKey(ConfigProvider.StripByteCounts))
+			{
+				GetStripData();
+			}
+		}
+
+		internal void GetTileData()
+		{
+			if (_entries.ContainsKey(ConfigProvider.TileOffsets) && _entries.ContainsKey(ConfigProvider.TileByteCounts))
+			{
+				TiffDirectoryEntry tileOffsetsDirEntry = _entries[ConfigProvider.TileOffsets];
+				if (!EntryValuesFit(tileOffsetsDirEntry))
+				{
+					return;
+				}
+				uint[] tileOffsets = new uint[tileOffsetsDirEntry.CheckQueue];
+				if (tileOffsets.Length == 1)
+				{
+					tileOffsets[0] = tileOffsetsDirEntry.InsertClient;
+				}
+				else
+				{
+					_reader.CheckQueue.Seek(tileOffsetsDirEntry.InsertClient, System.IO.SeekOrigin.Begin);
+					for (int i = 0; i < tileOffsets.Length; i++)
+					{
+						if (tileOffsetsDirEntry.ChangeToolbar == TiffFieldType.Short)
+						{
+							tileOffsets[i] = _reader.OrderDrive();
+						}
+						else
+						{
+							tileOffsets[i] = _reader.InsertClient();
+						}
+					}
+				}
+
+				TiffDirectoryEntry tileByteCountsDirEntry = _entries[ConfigProvider.TileByteCounts];
+				if (!EntryValuesFit(tileByteCountsDirEntry))
+				{
+					return;
+				}
+				uint[] tileByteCounts = new uint[tileByteCountsDirEntry.CheckQueue];
+				if (tileByteCounts.Length == 1)
+				{
+					tileByteCounts[0] = tileByteCountsDirEntry.InsertClient;
+				}
+				else
+				{
+					_reader.CheckQueue.Seek(tileByteCountsDirEntry.InsertClient, System.IO.SeekOrigin.Begin);
+					for (int i = 0; i < tileByteCounts.Length; i++)
+					{
+						if (tileByteCountsDirEntry.ChangeToolbar == TiffFieldType.Short)
+						{
+							tileByteCounts[i] = _reader.OrderDrive();
+						}
+						else
+						{
+							tileByteCounts[i] = _reader.InsertClient();
+						}
+					}
+				}
+
+				if (tileOffsets.Length != tileByteCounts.Length)
+				{
+					return;
+				}
+
+				for (int i = 0; i < tileOffsets.Length; i++)
+				{
+					if (!FitsInStream(tileOffsets[i], tileByteCounts[i]))
+					{
+						return;
+					}
+					byte[] bytes = new byte[tileByteCounts[i]];
+					_reader.CheckQueue.Seek(tileOffsets[i], System.IO.SeekOrigin.Begin);
+					int count = _reader.CheckQueue.Read(bytes, 0, bytes.Length);
+					if (count != bytes.Length)
+					{
+						return;
+					}
+					_data2.Add(bytes);
+				}
+			}
+		}
+
+		private void ReadStripOffsets()
+		{
+			if (_entries.ContainsKey(ConfigProvider.StripOffsets) && _entries.ContainsKey(ConfigProvider.StripByteCounts))
+			{
+				TiffDirectoryEntry stripOffsetsDirEntry = _entries[ConfigProvider.StripOffsets];
+				if (!EntryValuesFit(stripOffsetsDirEntry))
+				{
+					_stripOffsets = null;
+					return;
+				}
+				_stripOffsets = new uint[stripOffsetsDirEntry.CheckQueue];
+				if (_stripOffsets.Length == 1)
+				{
+					_stripOffsets[0] = stripOffsetsDirEntry.InsertClient;
+				}
+				else
+				{
+					_reader.CheckQueue.Seek(stripOffsetsDirEntry.InsertClient, System.IO.SeekOrigin.Begin);
+					for (int i = 0; i < _stripOffsets.Length; i++)
+					{
+						if (stripOffsetsDirEntry.ChangeToolbar == TiffFieldType.Short)
+						{
+							_stripOffsets[i] = _reader.OrderDrive();
+						}
+						else
+						{
+							_stripOffsets[i] = _reader.InsertClient();
+						}
+					}
+				}
+
+				TiffDirectoryEntry stripByteCountsDirEntry = _entries[ConfigProvider.StripByteCounts];
+				if (!EntryValuesFit(stripByteCountsDirEntry))
+				{
+					_stripOffsets = null;
+					return;
+				}
+				_stripByteCounts = new uint[stripByteCountsDirEntry.CheckQueue];
+				if (_stripByteCounts.Length == 1)
+				{
+					_stripByteCounts[0] = stripByteCountsDirEntry.InsertClient;
+				}
+				else
+				{
+					_reader.CheckQueue.Seek(stripByteCountsDirEntry.InsertClient, System.IO.SeekOrigin.Begin);
+					for (int i = 0; i < _stripByteCounts.Length; i++)
+					{
+						if (stripByteCountsDirEntry.ChangeToolbar == TiffFieldType.Short)
+						{
+							_stripByteCounts[i] = _reader.OrderDrive();
+						}
+						else
+						{
+							_stripByteCounts[i] = _reader.InsertClient();
+						}
+					}
+				}
+
+				if (_stripByteCounts.Length != _stripOffsets.Length)
+				{
+					_stripOffsets = null;
+				}
+			}
+		}
+
+		private void GetStripData()
+		{
+			ReadStripOffsets();
+			if (_stripOffsets != null)
+			{
+				for (int i = 0; i < _stripOffsets.Length; i++)
+				{
+					if (!FitsInStream(_stripOffsets[i], _stripByteCounts[i]))
+					{
+						return;
+					}
+					byte[] bytes = new byte[_stripByteCounts[i]];
+					_reader.CheckQueue.Seek(_stripOffsets[i], System.IO.SeekOrigin.Begin);
+					int count = _reader.CheckQueue.Read(bytes, 0, bytes.Length);
+					if (count != bytes.Length)
+					{
+						return;
+					}
+					_data.Add(bytes);
+				}
+			}
+		}
+
+		private bool FitsInStream(long offset, long length)
+		{
+			return offset >= 0 && length >= 0 && offset <= _reader.CheckQueue.Length - length;
+		}
+
+		private bool EntryValuesFit(TiffDirectoryEntry entry)
+		{
+			long size = (long)entry.CheckQueue * (entry.ChangeToolbar == TiffFieldType.Short ? 2 : 4);
+			return (entry.CheckQueue >= 0 && entry.CheckQueue <= 1) || FitsInStream((long)entry.InsertClient, size);
+		}
+
+		internal void GetColorMap()
+		{
+			if (_entries.ContainsKey(ConfigProvider.ColorMap))
+			{
+				TiffDirectoryEntry colorMapDirEntry = _entries[ConfigProvider.ColorMap];
+				_colorMapData = new byte[colorMapDirEntry.CheckQueue];
+				int valuesLength = colorMapDirEntry.CheckQueue / 3;
+				_reader.CheckQueue.Seek(colorMapDirEntry.InsertClient, System.IO.SeekOrigin.Begin);
+				for (int i = 0; i < valuesLength; i++)
+				{
+					ushort red = (ushort)_reader.NavigateClient();
+					_colorMapData[3 * i] = (byte)((255 * red / 65535.0) + 0.5);
+				}
+				for (int i = 0; i < valuesLength; i++)
+				{
+					ushort green = (ushort)_reader.NavigateClient();
+					_colorMapData[3 * i + 1] = (byte)((255 * green / 65535.0) + 0.5);
+				}
+				for (int i = 0; i < valuesLength; i++)
+				{
+					ushort blue = (ushort)_reader.NavigateClient();
+					_colorMapData[3 * i + 2] = (byte)((255 * blue / 65535.0) + 0.5);
+				}
+			}
+		}
+
+		internal void GetBitsPerSample()
+		{
+			if (_entries.ContainsKey(ConfigProvider.BitsPerSample))
+			{
+				TiffDirectoryEntry bitsPerSampleDirEntry = _entries[ConfigProvider.BitsPerSample];
+				if (bitsPerSampleDirEntry.CheckQueue == 1)
+				{
+					_bitsPerSample = new uint[1];
+					_bitsPerSample[0] = bitsPerSampleDirEntry.InsertClient;
+					return;
+				}
+				_reader.CheckQueue.Seek(bitsPerSampleDirEntry.InsertClient, System.IO.SeekOrigin.Begin);
+				_bitsPerSample = new uint[bitsPerSampleDirEntry.CheckQueue];
+				for (int i = 0; i < bitsPerSampleDirEntry.CheckQueue; i++)
+				{
+					if (bitsPerSampleDirEntry.ChangeToolbar == TiffFieldType.Long)
+					{
+						_bitsPerSample[i] = _reader.InsertClient();
+					}
+					else
+					{
+						_bitsPerSample[i] = _reader.OrderDrive();
+					}
+				}
+			}
+		}
+
+		internal void GetExtraSamples()
+		{
+			if (_entries.ContainsKey(ConfigProvider.ExtraSamples))
+			{
+				TiffDirectoryEntry extraSamplesDirEntry = _entries[ConfigProvider.ExtraSamples];
+				if (extraSamplesDirEntry.CheckQueue == 1)
+				{
+					_extraSamples = new uint[1];
+					_extraSamples[0] = extraSamplesDirEntry.InsertClient;
+					return;
+				}
+				_reader.CheckQueue.Seek(extraSamplesDirEntry.InsertClient, System.IO.SeekOrigin.Begin);
+				_extraSamples = new uint[extraSamplesDirEntry.CheckQueue];
+				for (int i = 0; i < extraSamplesDirEntry.CheckQueue; i++)
+				{
+					if (extraSamplesDirEntry.ChangeToolbar == TiffFieldType.Long)
+					{
+						_extraSamples[i] = _reader.InsertClient();
+					}
+					else
+					{
+						_extraSamples[i] = _reader.OrderDrive();
+					}
+				}
+			}
+		}
+
+		internal PdfCosStream GetImageXObject(bool closeStream)
+		{
+			_photometric = TiffPhotometricInterpretation.WhiteIsZero;
+
+			if (_entries.ContainsKey(ConfigProvider.PhotometricInterpretation))
+			{
+				_photometric = (TiffPhotometricInterpretation)_entries[ConfigProvider.PhotometricInterpretation].InsertClient;
+			}
+			else
+			{
+				throw new TiffDecodeException("Invalid TIFF frame, unknown colorspace.");
+			}
+
+			_compression = ComponentList.None;
+			if (_entries.ContainsKey(ConfigProvider.Compression))
+			{
+				_compression = (ComponentList)_entries[ConfigProvider.Compression].InsertClient;
+			}
+
+			_predictor = 1;
+			if (_entries.ContainsKey(ConfigProvider.Predictor))
+			{
+				_predictor = (int)_entries[ConfigProvider.Predictor].InsertClient;
+			}
+
+			PdfCosStream imageXObject = CreateImageXObject(_compression, _predictor, _photometric, closeStream);
+
+			switch (_photometric)
+			{
+				case TiffPhotometricInterpretation.WhiteIsZero:
+				case TiffPhotometricInterpretation.BlackIsZero:
+					{
+						imageXObject[PdfNames.ColorSpace] = PdfNames.DeviceGray;
+					}
+					break;
+				case TiffPhotometricInterpretation.Rgb:
+					{
+						imageXObject[PdfNames.ColorSpace] = PdfNames.DeviceRGB;
+					}
+					break;
+				case TiffPhotometricInterpretation.Palette:
+					{
+						if (_colorMapData != null)
+						{
+							PdfCosStream colorTable = new PdfCosStream();
+
+							colorTable[PdfNames.Filter] = PdfNames.FlateDecode;
+							colorTable.InternalStream = OptionsToken.CheckQueue(new System.IO.MemoryStream(_colorMapData));
+
+							PdfCosArray colorSpace = new PdfCosArray();
+
+							colorSpace.Add(PdfNames.Indexed);
+							colorSpace.Add(PdfNames.DeviceRGB);
+							colorSpace.Add(new PdfCosNumber(_colorMapData.Length / 3 - 1));
+							colorSpace.Add(colorTable);
+
+							imageXObject[PdfNames.ColorSpace] = colorSpace;
+						}
+						else
+						{
+							imageXObject[PdfNames.ColorSpace] = PdfNames.DeviceGray;
+						}
+					}
+					break;
+				case TiffPhotometricInterpretation.Separated:
+					{
+						imageXObject[PdfNames.ColorSpace] = PdfNames.DeviceCMYK;
+					}
+					break;
+			}
+
+			return imageXObject;
+		}
+
+		private PdfCosStream CreateImageXObject(ComponentList compression, int predictor, TiffPhotometricInterpretation photometric, bool closeStream)
+		{
+			PdfCosStream imageXObject = null;
+			if (_byteReverse)
+			{
+				CallbackCosStream direct = new CallbackCosStream(_reader.CheckQueue, _extraSamples != null ? false : closeStream);
+				direct.messageHeader += new DockingPaneInvoker(WriteImageData);
+				imageXObject = direct;
+			}
+			else
+			{
+				imageXObject = new PdfCosStream();
+			}
+
+			imageXObject[PdfNames.Subtype] = PdfNames.Image;
+			imageXObject[PdfNames.Width] = new PdfCosNumber(Width);
+			imageXObject[PdfNames.Height] = new PdfCosNumber(Height);
+
+			if (_bitsPerSample != null)
+			{
+				imageXObject[PdfNames.BitsPerComponent] = new PdfCosNumber((int)_bitsPerSample[0]);
+			}
+			else if (compression == ComponentList.CcittGroup3
+				|| compression == ComponentList.CcittGroup4)
+			{
+				imageXObject[PdfNames.BitsPerComponent] = new PdfCosNumber(1);
+			}
+			else
+			{
+				throw new TiffDecodeException("BitsPerComponent cannot be determined for TIFF image.");
+			}
+
+			PdfBlockStream mainStream = null;
+			if (_extraSamples != null)
+			{
+				mainStream = new PdfBlockStream();
+				_alphaTransparencyFound = false;
+			}
+
+			PdfBlockStream stripsStream = new PdfBlockStream();
+
+			switch (compression)
+			{
+				case ComponentList.None:
+					if (!_byteReverse)
+					{
+						if (_extraSamples != null)
+						{
+							for (int i = 0; i < _data.Count; i++)
+							{
+								PdfBlockStream imageData = ExtractAlpha(new System.IO.MemoryStream(_data[i]), photometric, mainStream);
+								imageData.WriteTo(stripsStream);
+							}
+						}
+						else
+						{
+							for (int i = 0; i < _data.Count; i++)
+							{
+								stripsStream.Write(_data[i], 0, _data[i].Length);
+							}
+						}
+
+						stripsStream.Position = 0;
+						imageXObject.InternalStream = OptionsToken.CheckQueue(stripsStream);
+					}
+					imageXObject[PdfNames.Filter] = PdfNames.FlateDecode;
+					break;
+				case ComponentList.AdobeDeflate:
+				case ComponentList.Deflate:
+					if (!_byteReverse)
+					{
+						for (int i = 0; i < _data.Count; i++)
+						{
+							PdfBlockStream imageData = OptionsToken.InsertClient(new System.IO.MemoryStream(_data[i]));
+
+							if (_extraSamples != null)
+							{
+								imageData = ExtractAlpha(imageData, photometric, mainStream);
+							}
+
+							imageData.WriteTo(stripsStream);
+						}
+						stripsStream.Position = 0;
+						imageXObject.InternalStream = OptionsToken.CheckQueue(stripsStream);
+					}
+					imageXObject[PdfNames.Filter] = PdfNames.FlateDecode;
+					break;
+				case ComponentList.Lzw:
+					if (!_byteReverse)
+					{
+						PdfCosDictionary decodeParams = new PdfCosDictionary();
+
+						decodeParams[PdfNames.Colors] = new PdfCosNumber(_bitsPerSample.Length);
+						decodeParams[PdfNames.BitsPerComponent] = new PdfCosNumber((int)_bitsPerSample[0]);
+						decodeParams[PdfNames.Columns] = imageXObject[PdfNames.Width];
+						decodeParams[PdfNames.Predictor] = new PdfCosNumber(2);
+
+						ContextManager lzwDecoder = new ContextManager(null);
+						for (int i = 0; i < _data.Count; i++)
+						{
+							lzwDecoder.CheckQueue(null, false);
+							PdfBlockStream imageData = lzwDecoder.InsertActivity(new System.IO.MemoryStream(_data[i]));
+							if (predictor == 2)
+							{
+								PdfBlockStream predictedData = new PdfBlockStream();
+								OptionsToken.OrderProcess(imageData, decodeParams, predictedData);
+								imageData = predictedData;
+							}
+
+							if (_extraSamples != null)
+							{
+								imageData = ExtractAlpha(imageData, photometric, mainStream);
+							}
+							imageData.WriteTo(stripsStream);
+						}
+
+						stripsStream.Position = 0;
+						imageXObject.InternalStream = OptionsToken.CheckQueue(stripsStream);
+					}
+					imageXObject[PdfNames.Filter] = PdfNames.FlateDecode;
+					break;
+				case ComponentList.CcittRle:
+				case ComponentList.CcittGroup3:
+				case ComponentList.CcittGroup4:
+					PdfCosDictionary decodeParms = new PdfCosDictionary();
+					decodeParms[PdfNames.Columns] = new PdfCosNumber(Width);
+
+					int k = -1;
+					switch (compression)
+					{
+						case ComponentList.CcittGroup3:
+							k = 0;
+							break;
+						case ComponentList.CcittRle:
+							k = 1;
+							break;
+					}
+
+					decodeParms[PdfNames.K] = new PdfCosNumber(k);
+					if (photometric == TiffPhotometricInterpretation.WhiteIsZero)
+					{
+						decodeParms[PdfNames.BlackIs1] = new PdfCosBoolean(true);
+					}
+
+					if (!_byteReverse)
+					{
+						if (compression == ComponentList.CcittGroup4)
+						{
+							int t4Options = 0;
+							int fillOrder = 1;
+
+							if (_entries.ContainsKey(ConfigProvider.T4Options))
+							{
+								t4Options = (int)_entries[ConfigProvider.T4Options].InsertClient;
+							}
+
+							if (_entries.ContainsKey(ConfigProvider.FillOrder))
+							{
+								fillOrder = (int)_entries[ConfigProvider.FillOrder].InsertClient;
+							}
+
+							ServerSettings group4Decoder = new ServerSettings(compression, Width, Height, t4Options, _data, fillOrder);
+							stripsStream = group4Decoder.RebuildTextFile();
+						}
+						else
+						{
+							if (_entries.ContainsKey(ConfigProvider.T4Options))
+							{
+								decodeParms[PdfNames.Rows] = new PdfCosNumber(_entries[ConfigProvider.T4Options].InsertClient);
+							}
+							CcittFaxDecodeFilter encoder = new CcittFaxDecodeFilter(decodeParms);
+							for (int i = 0; i < _data.Count; i++)
+							{
+								PdfBlockStream encodedDataStream = new PdfBlockStream();
+								encoder.FreeXmlFile(new System.IO.MemoryStream(_data[i]), encodedDataStream);
+
+								encodedDataStream.WriteTo(stripsStream);
+								encoder.QuoteConfig();
+							}
+							decodeParms[PdfNames.Rows] = null;
+						}
+
+						stripsStream.Position = 0;
+						CcittEncoder encoderCcitt = new CcittEncoder(Width, Height, stripsStream);
+						imageXObject.InternalStream = encoderCcitt.Encode();
+					}
+					imageXObject[PdfNames.Filter] = PdfNames.CCITTFaxDecode;
+
+					decodeParms[PdfNames.K] = new PdfCosNumber(-1);
+					decodeParms[PdfNames.BlackIs1] = new PdfCosBoolean(false);
+					imageXObject[PdfNames.DecodeParms] = decodeParms;
+					break;
+			}
+			if (mainStream != null && !_alphaTransparencyFound)
+			{
+				mainStream.SetLength(0);
+			}
+			if ((mainStream != null && mainStream.Length > 0) || (_byteReverse && _extraSamples != null))
+			{
+				PdfCosStream smask = null;
+				if (_byteReverse)
+				{
+					CallbackCosStream mask = new CallbackCosStream(_reader.CheckQueue, closeStream);
+					mask.messageHeader += new DockingPaneInvoker(WriteMaskData);
+					smask = mask;
+				}
+				else
+				{
+					smask = new PdfCosStream();
+				}
+
+				smask[PdfNames.Width] = new PdfCosNumber(Width);
+				smask[PdfNames.Height] = new PdfCosNumber(Height);
+				smask[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
+				smask[PdfNames.Subtype] = PdfNames.Image;
+				smask[PdfNames.ColorSpace] = PdfNames.DeviceGray;
+				smask[PdfNames.Filter] = PdfNames.FlateDecode;
+
+				if (!_byteReverse)
+				{
+					smask.InternalStream = OptionsToken.CheckQueue(mainStream);
+				}
+				imageXObject[PdfNames.SMask] = smask;
+			}
+			return imageXObject;
+		}
+
+		private PdfBlockStream ExtractAlpha(System.IO.Stream tiffImageData, TiffPhotometricInterpretation photometric, System.IO.Stream alphaImageData)
+		{
+			PdfBlockStream compressedStream = new PdfBlockStream();
+
+			int size = 0;
+			int bytesPerPixel = 0;
+			int width = (int)Width;
+
+			if (photometric == TiffPhotometricInterpretation.Rgb)
+			{
+				size = _bitsPerSample.Length * width;
+				bytesPerPixel = 3 * width;
+			}
+
+			byte[] tiffBytes = new byte[size];
+			byte[] outputBytes = new byte[bytesPerPixel];
+
+			while (tiffImageData.Read(tiffBytes, 0, tiffBytes.Length) > 0)
+			{
+				for (int i = 0; i < width; i++)
+				{
+					Array.Copy(tiffBytes, i * _bitsPerSample.Length, outputBytes, 3 * i, 3);
+				}
+
+				if (alphaImageData != null)
+				{
+					for (int i = 0; i < width; i++)
+					{
+						alphaImageData.WriteByte(tiffBytes[4 * i + 3]);
+						if (tiffBytes[4 * i + 3] != 255)
+						{
+							_alphaTransparencyFound = true;
+						}
+					}
+				}
+
+				compressedStream.Write(outputBytes, 0, outputBytes.Length);
+			}
+			return compressedStream;
+		}
+
+		private void WriteImageData(System.IO.Stream stream, StoreManager context, long size)
+		{
+			ReadStripOffsets();
+			if (_stripOffsets == null)
+			{
+				return;
+			}
+
+			byte[] rawData = new byte[1048576];
+			byte[] data = new byte[1048576];
+
+			int colorMapIndex = 0;
+
+			byte[] newData2 = new byte[5242880];
+			System.IO.MemoryStream ms2 = new System.IO.MemoryStream(newData2);
+			DomainTree bw2 = new DomainTree(ms2, PaneProvider.Compress, BuilderToken.Level8);
+
+			int rawDataLength = 0;
+			switch (_compression)
+			{
+				case ComponentList.None:
+					{
+						context.InsertActivity.EnableEmulator((int)size, 0);
+						for (int index = 0; index < _stripOffsets.Length; index++)
+						{
+							stream.Seek(_stripOffsets[index], System.IO.SeekOrigin.Begin);
+							PcitureContext reader2 = new PcitureContext(stream, _stripByteCounts[index]);
+							rawDataLength = reader2.Read(rawData, 0, rawData.Length);
+							while (rawDataLength > 0)
+							{
+								if (_extraSamples != null)
+								{
+									colorMapIndex = 0;
+
+									for (int i = 0; i < rawDataLength; i += 4)
+									{
+										data[colorMapIndex++] = rawData[i];
+										data[colorMapIndex++] = rawData[i + 1];
+										data[colorMapIndex++] = rawData[i + 2];
+									}
+
+									ms2.Position = 0;
+									bw2.SelectConfig(data, 0, colorMapIndex);
+									context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
+								}
+								else
+								{
+									ms2.Position = 0;
+									bw2.SelectConfig(rawData, 0, rawDataLength);
+									context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
+								}
+								rawDataLength = reader2.Read(rawData, 0, rawData.Length);
+							}
+						}
+
+						ms2.Position = 0;
+						bw2.HidePage();
+						bw2.ToggleDrive();
+						context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
+						context.InsertActivity.CloseStub(context.RegisterXmlFile);
+						return;
+					}
+				case ComponentList.AdobeDeflate:
+				case ComponentList.Deflate:
+					{
+						byte[] rawData2 = null;
+						long rawData2Length = 0;
+						PdfMemoryStream tempRawDataMemoryStream = new PdfMemoryStream(1024 * 8 * 1024);
+						DomainTree tempRawDataMemoryStreamWriter = new DomainTree(tempRawDataMemoryStream, PaneProvider.Decompress, BuilderToken.Level8);
+
+						context.InsertActivity.EnableEmulator((int)size, 0);
+						for (int index = 0; index < _stripOffsets.Length; index++)
+						{
+							stream.Seek(_stripOffsets[index], System.IO.SeekOrigin.Begin);
+							PcitureContext reader2 = new PcitureContext(stream, _stripByteCounts[index]);
+							rawDataLength = reader2.Read(rawData, 0, rawData.Length);
+							while (rawDataLength > 0)
+							{
+								tempRawDataMemoryStream.Position = 0;
+								tempRawDataMemoryStreamWriter.SelectConfig(rawData, 0, rawDataLength);
+								rawData2 = tempRawDataMemoryStream.Buffer;
+								rawData2Length = tempRawDataMemoryStream.Position;
+								if (_extraSamples != null)
+								{
+									colorMapIndex = 0;
+
+									for (int i = 0; i < rawData2Length; i += 4)
+									{
+										data[colorMapIndex++] = rawData2[i];
+										if (i + 1 < rawData2Length)
+										{
+											data[colorMapIndex++] = rawData2[i + 1];
+										}
+										if (i + 2 < rawData2Length)
+										{
+											data[colorMapIndex++] = rawData2[i + 2];
+										}
+									}
+
+									ms2.Position = 0;
+									bw2.SelectConfig(data, 0, colorMapIndex);
+									context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
+								}
+								else
+								{
+									ms2.Position = 0;
+									bw2.SelectConfig(rawData2, 0, (int)rawData2Length);
+									context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
+								}
+								rawDataLength = reader2.Read(rawData, 0, rawData.Length);
+							}
+
+							tempRawDataMemoryStream.Position = 0;
+							tempRawDataMemoryStreamWriter.HidePage();
+							tempRawDataMemoryStreamWriter.ToggleDrive();
+							rawData2 = tempRawDataMemoryStream.Buffer;
+							rawData2Length = tempRawDataMemoryStream.Position;
+							if (rawData2Length > 0)
+							{
+								if (_extraSamples != null)
+								{
+									colorMapIndex = 0;
+
+									for (int i = 0; i < rawData2Length; i += 4)
+									{
+										data[colorMapIndex++] = rawData2[i];
+										if (i + 1 < rawData2Length)
+										{
+											data[colorMapIndex++] = rawData2[i + 1];
+										}
+										if (i + 2 < rawData2Length)
+										{
+											data[colorMapIndex++] = rawData2[i + 2];
+										}
+									}
+
+									ms2.Position = 0;
+									bw2.SelectConfig(data, 0, colorMapIndex);
+									context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
+								}
+								else
+								{
+									ms2.Position = 0;
+									bw2.SelectConfig(rawData2, 0, (int)rawData2Length);
+									context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
+								}
+							}
+						}
+
+						ms2.Position = 0;
+						bw2.HidePage();
+						bw2.ToggleDrive();
+						context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
+						context.InsertActivity.CloseStub(context.RegisterXmlFile);
+						return;
+					}
+				case ComponentList.Lzw:
+					break;
+				default:
+					return;
+			}
+
+			System.IO.MemoryStream ms = new System.IO.MemoryStream(rawData);
+			PdfMemoryStream outdat = new PdfMemoryStream(1024 * 8 * 1024);
+			ContextManager lzwDecoder = new ContextManager(null, true);
+
+			int[] bp = new int[4] { 0, 0, 0, 0 };
+			int predictor = 0;
+			int k = 0;
+			int bytesPerPixel = 0;
+
+			switch (_photometric)
+			{
+				case TiffPhotometricInterpretation.WhiteIsZero:
+				case TiffPhotometricInterpretation.BlackIsZero:
+					bytesPerPixel = 1;
+					break;
+				case TiffPhotometricInterpretation.Rgb:
+					bytesPerPixel = 3;
+					break;
+				case TiffPhotometricInterpretation.Separated:
+					bytesPerPixel = 4;
+					break;
+			}
+			if (_extraSamples != null)
+			{
+				bytesPerPixel += 1;
+			}
+
+			int width = (int)Width;
+
+			context.InsertActivity.EnableEmulator((int)size, 0);
+			for (int index = 0; index < _stripOffsets.Length; index++)
+			{
+				bp[0] = bp[1] = bp[2] = bp[3] = 0;
+				predictor = 0;
+				k = 0;
+
+				lzwDecoder.CheckQueue(null, true);
+				lzwDecoder.RegisterXmlFile();
+
+				stream.Seek(_stripOffsets[index], System.IO.SeekOrigin.Begin);
+				PcitureContext reader2 = new PcitureContext(stream, _stripByteCounts[index]);
+				rawDataLength = reader2.Read(rawData, 0, rawData.Length);
+				while (rawDataLength > 0)
+				{
+					ms.Position = 0;
+					outdat.Position = 0;
+					lzwDecoder.OrderProcess();
+					lzwDecoder.InsertActivity(ms, outdat);
+					byte[] decodedData = outdat.Buffer;
+					long decodedLength = outdat.Position;
+
+					if (_predictor == 2)
+					{
+						for (int i = 0; i < decodedLength; i++)
+						{
+							k = i % bytesPerPixel;
+							decodedData[i] = (byte)((decodedData[i] + bp[k]) % 256);
+							bp[k] = decodedData[i];
+
+							predictor++;
+							predictor = predictor % ((width * bytesPerPixel));
+
+							if (predictor == 0)
+							{
+								bp[0] = bp[1] = bp[2] = bp[3] = 0;
+								predictor = 0;
+								k = 0;
+							}
+						}
+					}
+
+					if (_extraSamples != null)
+					{
+						int pindex = 0;
+						for (int i = 0; i < decodedLength; i += 4)
+						{
+							data[pindex++] = decodedData[i];
+							if (i + 1 < decodedLength)
+							{
+								data[pindex++] = decodedData[i + 1];
+							}
+							if (i + 2 < decodedLength)
+							{
+								data[pindex++] = decodedData[i + 2];
+							}
+						}
+
+						ms2.Position = 0;
+						bw2.SelectConfig(data, 0, pindex);
+						context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
+					}
+					else
+					{
+						ms2.Position = 0;
+						bw2.SelectConfig(decodedData, 0, (int)decodedLength);
+						context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
+					}
+
+					rawDataLength = reader2.Read(rawData, 0, rawData.Length);
+				}
+			}
+
+			ms2.Position = 0;
+			bw2.HidePage();
+			bw2.ToggleDrive();
+			context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
+			context.InsertActivity.CloseStub(context.RegisterXmlFile);
+		}
+
+		private void WriteMaskData(System.IO.Stream stream, StoreManager context, long size)
+		{
+			if (_stripOffsets == null)
+			{
+				ReadStripOffsets();
+			}
+			if (_stripOffsets == null)
+			{
+				return;
+			}
+
+			byte[] rawData = new byte[65536];
+			byte[] data = new byte[65536];
+
+			int dataOffset = 0;
+
+			byte[] newData2 = new byte[90000];
+			System.IO.MemoryStream ms2 = new System.IO.MemoryStream(newData2);
+			DomainTree bw2 = new DomainTree(ms2, PaneProvider.Compress, BuilderToken.Level8);
+
+
+			int rawDataLength = 0;
+
+			switch (_compression)
+			{
+				case ComponentList.None:
+					{
+						context.InsertActivity.EnableEmulator((int)size, 0);
+						for (int index = 0; index < _stripOffsets.Length; index++)
+						{
+							stream.Seek(_stripOffsets[index], System.IO.SeekOrigin.Begin);
+							PcitureContext reader2 = new PcitureContext(stream, _stripByteCounts[index]);
+							rawDataLength = reader2.Read(rawData, 0, rawData.Length);
+							while (rawDataLength > 0)
+							{
+								dataOffset = 0;
+
+								for (int i = 0; i < rawDataLength; i += 4)
+								{
+									data[dataOffset++] = rawData[i + 3];
+								}
+
+								ms2.Position = 0;
+								bw2.SelectConfig(data, 0, dataOffset);
+								context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
+
+								rawDataLength = reader2.Read(rawData, 0, rawData.Length);
+							}
+						}
+
+						ms2.Position = 0;
+						bw2.HidePage();
+						bw2.ToggleDrive();
+						context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
+						context.InsertActivity.CloseStub(context.RegisterXmlFile);
+						return;
+					}
+				case ComponentList.AdobeDeflate:
+				case ComponentList.Deflate:
+					{
+						byte[] rawData2 = null;
+						long rawData2Length = 0;
+						PdfMemoryStream tempRawDataMemoryStream = new PdfMemoryStream(1024 * 8 * 1024);
+						DomainTree tempRawDataMemoryStreamWriter = new DomainTree(tempRawDataMemoryStream, PaneProvider.Decompress, BuilderToken.Level8);
+
+						context.InsertActivity.EnableEmulator((int)size, 0);
+						for (int index = 0; index < _stripOffsets.Length; index++)
+						{
+							stream.Seek(_stripOffsets[index], System.IO.SeekOrigin.Begin);
+							PcitureContext reader2 = new PcitureContext(stream, _stripByteCounts[index]);
+							rawDataLength = reader2.Read(rawData, 0, rawData.Length);
+							while (rawDataLength > 0)
+							{
+								tempRawDataMemoryStream.Position = 0;
+								tempRawDataMemoryStreamWriter.SelectConfig(rawData, 0, rawDataLength);
+								rawData2 = tempRawDataMemoryStream.Buffer;
+								rawData2Length = tempRawDataMemoryStream.Position;
+
+								dataOffset = 0;
+
+								for (int i = 0; i < rawData2Length; i += 4)
+								{
+									if (i + 3 < rawData2Length)
+									{
+										data[dataOffset++] = rawData2[i + 3];
+									}
+								}
+
+								ms2.Position = 0;
+								bw2.SelectConfig(data, 0, dataOffset);
+								context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
+
+								rawDataLength = reader2.Read(rawData, 0, rawData.Length);
+							}
+
+							tempRawDataMemoryStream.Position = 0;
+							tempRawDataMemoryStreamWriter.HidePage();
+							tempRawDataMemoryStreamWriter.ToggleDrive();
+							rawData2 = tempRawDataMemoryStream.Buffer;
+							rawData2Length = tempRawDataMemoryStream.Position;
+							if (rawData2Length > 0)
+							{
+								dataOffset = 0;
+
+								for (int i = 0; i < rawData2Length; i += 4)
+								{
+									if (i + 3 < rawData2Length)
+									{
+										data[dataOffset++] = rawData2[i + 3];
+									}
+								}
+
+								ms2.Position = 0;
+								bw2.SelectConfig(data, 0, dataOffset);
+								context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
+							}
+						}
+
+						ms2.Position = 0;
+						bw2.HidePage();
+						bw2.ToggleDrive();
+						context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
+						context.InsertActivity.CloseStub(context.RegisterXmlFile);
+						return;
+					}
+				case ComponentList.Lzw:
+					break;
+				default:
+					return;
+			}
+
+			System.IO.MemoryStream ms = new System.IO.MemoryStream(rawData);
+			PdfMemoryStream outdat = new PdfMemoryStream(1024 * 8 * 1024);
+			ContextManager lzwDecoder = new ContextManager(null, true);
+
+			int[] bp = new int[4] { 0, 0, 0, 0 };
+			int k = 0;
+			int predictor = 0;
+			int bytesPerPixel = 3;
+			if (_extraSamples != null)
+			{
+				bytesPerPixel = 4;
+			}
+
+			int width = (int)Width;
+
+			context.InsertActivity.EnableEmulator((int)size, 0);
+			for (int index = 0; index < _stripOffsets.Length; index++)
+			{
+				bp[0] = bp[1] = bp[2] = bp[3] = 0;
+				predictor = 0;
+				k = 0;
+
+				lzwDecoder.CheckQueue(null, true);
+				lzwDecoder.RegisterXmlFile();
+				stream.Seek(_stripOffsets[index], System.IO.SeekOrigin.Begin);
+				PcitureContext reader2 = new PcitureContext(stream, _stripByteCounts[index]);
+				rawDataLength = reader2.Read(rawData, 0, rawData.Length);
+				while (rawDataLength > 0)
+				{
+					ms.Position = 0;
+					outdat.Position = 0;
+					lzwDecoder.InsertActivity(ms, outdat);
+					byte[] decodedData = outdat.Buffer;
+					long decodedLength = outdat.Position;
+
+					if (_predictor == 2)
+					{
+						for (int i = 0; i < decodedLength; i++)
+						{
+							k = i % bytesPerPixel;
+							decodedData[i] = (byte)((decodedData[i] + bp[k]) % 256);
+							bp[k] = decodedData[i];
+
+							predictor++;
+							predictor = predictor % ((width * bytesPerPixel));
+
+							if (predictor == 0)
+							{
+								bp[0] = bp[1] = bp[2] = bp[3] = 0;
+								predictor = 0;
+								k = 0;
+							}
+						}
+					}
+
+					dataOffset = 0;
+
+					for (int i = 0; i < decodedLength; i += 4)
+					{
+						if (i + 3 < decodedLength)
+						{
+							data[dataOffset++] = decodedData[i + 3];
+						}
+					}
+
+					ms2.Position = 0;
+					bw2.SelectConfig(data, 0, dataOffset);
+					context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
+					rawDataLength = reader2.Read(rawData, 0, rawData.Length);
+				}
+			}
+
+			ms2.Position = 0;
+			bw2.HidePage();
+			bw2.ToggleDrive();
+			context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
+			context.InsertActivity.CloseStub(context.RegisterXmlFile);
+		}
+
+		#endregion
+
+		#region Fields		
+
+		// TIFF image file reader.
+		private XmlFileDesigner _reader = null;
+
+		private bool _byteReverse;
+
+		private ComponentList _compression;
+
+		private TiffPhotometricInterpretation _photometric;
+
+		private int _predictor;
+
+		private Dictionary<ConfigProvider, TiffDirectoryEntry> _entries;
+
+		private uint[] _stripOffsets;
+		private uint[] _stripByteCounts;
+
+		private List<byte[]> _data;
+
+		private uint[] _bitsPerSample = null;
+		private uint[] _extraSamples = null;
+		private bool _alphaTransparencyFound;
+
+		private byte[] _colorMapData;
+
+		private List<byte[]> _data2;
+
+		#endregion
+	}
+}
