@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// The stored name keeps its leading slash, which is stripped here.
 				string name = GenerateComponent.TestProcess("/Name", "/").Substring(1);
-				return DiskOptions.ChangeToolbar(name);
+				return PdfSyntaxHelper.UnescapeName(name);
 			}
 			set
 			{
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Annotations
 					}
 					else
 					{
-						GenerateComponent[PdfNames.Name] = PdfNames.GetMatchingName("/" + DiskOptions.OrderDrive(value));
+						GenerateComponent[PdfNames.Name] = PdfNames.GetMatchingName("/" + PdfSyntaxHelper.EscapeName(value));
 					}
 				}
 			}

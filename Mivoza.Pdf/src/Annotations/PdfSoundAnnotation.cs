@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Annotations
                 // Substring(1) drops the leading slash of the stored name, so "/Speaker" becomes
                 // "Speaker".
                 string iconName = GenerateComponent.TestProcess("/Name", "/").Substring(1);
-                return DiskOptions.ChangeToolbar(iconName);
+                return PdfSyntaxHelper.UnescapeName(iconName);
             }
 
             set
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Annotations
                     }
                     else
                     {
-                        string encodedName = DiskOptions.OrderDrive(value);
+                        string encodedName = PdfSyntaxHelper.EscapeName(value);
                         GenerateComponent[PdfNames.Name] = new PdfCosName("/" + encodedName);
                     }
                 }

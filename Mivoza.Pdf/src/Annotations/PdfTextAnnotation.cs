@@ -399,7 +399,7 @@ namespace Mivoza.Pdf.Annotations
 				{
 					// Only names accepted by PdfTextAnnotationName.Build cause the appearance to
 					// be redrawn. Other names are stored after passing through
-					// DiskOptions.OrderDrive, and the existing appearance is kept.
+					// PdfSyntaxHelper.EscapeName, and the existing appearance is kept.
 					if (PdfTextAnnotationName.Build(value))
 					{
 						// The name is stored with a leading slash, and the getter removes it
@@ -410,7 +410,7 @@ namespace Mivoza.Pdf.Annotations
 					}
 					else
 					{
-						this.GenerateComponent[PdfNames.Name] = new PdfCosName("/" + DiskOptions.OrderDrive(value));
+						this.GenerateComponent[PdfNames.Name] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(value));
 					}
 				}
 			}
@@ -419,7 +419,7 @@ namespace Mivoza.Pdf.Annotations
 				// When /Name is absent, the default "/" is used, so Substring(1) gives an empty
 				// string rather than throwing.
 				string iconName = this.GenerateComponent.TestProcess("/Name", "/").Substring(1);
-				return DiskOptions.ChangeToolbar(iconName);
+				return PdfSyntaxHelper.UnescapeName(iconName);
 			}
 		}
 

@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Content
 		public void ParseContent(PdfStream stream, bool clearOperandsList, bool notifyEndParsing)
 		{
 			int num1;
-			StubFactory queueFactory;
+			PdfTokenType queueFactory;
 			bool flag1 = false;
 			this.operatorStartIndex = 0;
 			this.operatorEndIndex = 0;
@@ -142,35 +142,35 @@ namespace Mivoza.Pdf.Content
 				{
 					throw new PdfInvalidPageContentException("Invalid token in page content stream.");
 				}
-				StubFactory queueFactory1 = queueFactory;
+				PdfTokenType queueFactory1 = queueFactory;
 				switch (queueFactory1)
 				{
-					case StubFactory.filterPosition:
-					case StubFactory.valuesCollection:
+					case PdfTokenType.EndOfFile:
+					case PdfTokenType.EndStream:
 						{
 							flag1 = true;
 							break;
 						}
-					case StubFactory.pathAvailable:
+					case PdfTokenType.ArrayStart:
 						{
 							obj1 = this.activeValues.InsertClient(workBuffer, 0, 0);
 							this.activeGenerator.Add(obj1);
 							break;
 						}
-					case StubFactory.parentGenerator:
+					case PdfTokenType.DictionaryStart:
 						{
 							obj1 = this.activeValues.CheckQueue(workBuffer, 0, 0);
 							this.activeGenerator.Add(obj1);
 							break;
 						}
-					case StubFactory.previousKeywords:
+					case PdfTokenType.Name:
 						{
 							obj1 = PdfNames.GetMatchingName("/" + OpenDialog.RegisterXmlFile(workBuffer, 0, num1));
 							this.activeGenerator.Add(obj1);
 							break;
 						}
-					case StubFactory.lastUri:
-					case StubFactory.activeValues:
+					case PdfTokenType.Real:
+					case PdfTokenType.Integer:
 						{
 							nameCollection[0]++;
 							if ((int)nameCollection[0] >= nameCollection.Length)
@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.Content
 							nameCollection[(int)nameCollection[0]] = StreamFactory.NavigateClient(workBuffer, 0, num1);
 							break;
 						}
-					case StubFactory.rootSession:
+					case PdfTokenType.String:
 						{
 							byte[] buffer1 = new byte[num1];
 							Array.Copy(workBuffer, buffer1, num1);
@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Content
 							this.activeGenerator.Add(obj1);
 							break;
 						}
-					case StubFactory.outputPosition:
+					case PdfTokenType.OtherKeyword:
 						{
 							this.operatorStartIndex = this.operatorEndIndex;
 							this.operatorEndIndex = stream.Position;
@@ -1260,7 +1260,7 @@ namespace Mivoza.Pdf.Content
                 if (value == 69)
                 {
                     value = this.activeValues.NavigateClient.ReadByte();
-                    if ((value == 73) && DiskOptions.PrintServer(this.activeValues.NavigateClient.Peek()) && (DiskOptions.PrintServer(num1) || (num1 == 62) || (num1 == 126)))
+                    if ((value == 73) && PdfSyntaxHelper.IsWhiteSpace(this.activeValues.NavigateClient.Peek()) && (PdfSyntaxHelper.IsWhiteSpace(num1) || (num1 == 62) || (num1 == 126)))
                     {
                         break;
                     }

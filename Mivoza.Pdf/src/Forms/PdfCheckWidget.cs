@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Forms
 						{
 							// Only the first normal-appearance key other than /Off is used. Its
 							// leading slash is dropped before the name is converted back to text.
-							exportValue = DiskOptions.ChangeToolbar(key.Substring(1));
+							exportValue = PdfSyntaxHelper.UnescapeName(key.Substring(1));
 
 							PdfCosDictionary fieldDictionary = GenerateComponent[PdfNames.Parent] as PdfCosDictionary;
 							if (fieldDictionary != null)
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Forms
 					// Produces the name of the checked appearance state, with its leading slash.
 					// It is /<encoded export value>, or /<option index> when the field has /Opt,
 					// so both cases must match how the constructor reads the state.
-					value = "/" + DiskOptions.OrderDrive(ExportValue);
+					value = "/" + PdfSyntaxHelper.EscapeName(ExportValue);
 				}
 				else
 				{
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					// The old state name is captured before the export value changes, so the
 					// existing checked appearance can be moved to the new key.
-					string selectedOption = "/" + DiskOptions.OrderDrive(exportValue);
+					string selectedOption = "/" + PdfSyntaxHelper.EscapeName(exportValue);
 					exportValue = value;
 
 					PdfCosDictionary appearanceDictionary = GenerateComponent[PdfNames.AP] as PdfCosDictionary;
@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.Forms
 						{
 							PdfCosObject appearanceObject = normalDictionary[selectedOption];
 							normalDictionary.OrderIcon(selectedOption);
-							normalDictionary["/" + DiskOptions.OrderDrive(exportValue)] = appearanceObject;
+							normalDictionary["/" + PdfSyntaxHelper.EscapeName(exportValue)] = appearanceObject;
 						}
 					}
 
@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.Forms
 						PdfCheckWidget tmp = Field.Widgets[i] as PdfCheckWidget;
 						if (tmp.ExportValue == ExportValue)
 						{
-							tmp.RebuildBookmark = DiskOptions.ChangeToolbar(tmp.UncheckVector);
+							tmp.RebuildBookmark = PdfSyntaxHelper.UnescapeName(tmp.UncheckVector);
 							fieldDictionary[PdfNames.V] = new PdfCosName(tmp.RebuildBookmark);
 						}
 						else
@@ -470,7 +470,7 @@ namespace Mivoza.Pdf.Forms
 			// The state name is decoded and then encoded the same way as UncheckVector, so a name
 			// that UncheckVector has already encoded ends up encoded only once.
 			stateName = stateName.Substring(1);
-			stateName = DiskOptions.OrderDrive(DiskOptions.ChangeToolbar(stateName));
+			stateName = PdfSyntaxHelper.EscapeName(PdfSyntaxHelper.UnescapeName(stateName));
 			stateName = "/" + stateName;
 
 			// A null appearance removes the state entry, and removes the whole /N, /R or /D entry

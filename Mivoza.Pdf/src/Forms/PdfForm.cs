@@ -715,11 +715,11 @@ namespace Mivoza.Pdf.Forms
                 {
                     writer.WriteStartElement("value");
                     // A name-object value such as a checkbox state has its leading slash removed
-                    // and is decoded by DiskOptions before it is written.
+                    // and is decoded by PdfSyntaxHelper before it is written.
                     if (fieldValue.StartsWith("/"))
                     {
                         fieldValue = fieldValue.Substring(1);
-                        fieldValue = DiskOptions.ChangeToolbar(fieldValue);
+                        fieldValue = PdfSyntaxHelper.UnescapeName(fieldValue);
                     }
                     writer.WriteString(fieldValue);
                     writer.WriteEndElement();
@@ -800,7 +800,7 @@ namespace Mivoza.Pdf.Forms
                     if (fieldValue.StartsWith("/"))
                     {
                         fieldValue = fieldValue.Substring(1);
-                        fieldValue = DiskOptions.ChangeToolbar(fieldValue);
+                        fieldValue = PdfSyntaxHelper.UnescapeName(fieldValue);
                     }
                     writer.WriteString(fieldValue);
                 }

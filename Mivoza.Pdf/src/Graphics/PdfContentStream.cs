@@ -206,7 +206,7 @@ namespace Mivoza.Pdf.Graphics
             string name = tag.Value;
             // The tag's value passes through a conversion before being written; the result must be
             // a complete name token, since it is placed directly before the operator.
-            name = DiskOptions.OrderDrive(name, true);
+            name = PdfSyntaxHelper.EscapeName(name, true);
             FileInfo.NavigateClient(graphics.InsertClient.InternalStream, name + " BMC ");
         }
 
@@ -604,7 +604,7 @@ namespace Mivoza.Pdf.Graphics
             string name = tag.Value;
             // Converted the same way as in BeginMarkedContent, so both operators write the tag
             // identically.
-            name = DiskOptions.OrderDrive(name, true);
+            name = PdfSyntaxHelper.EscapeName(name, true);
             FileInfo.NavigateClient(graphics.InsertClient.InternalStream, name + " MP ");
         }
         

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Graphics
 				if (n != null)
 				{
 					// Strips the leading '/' before decoding the stored name.
-					string name = DiskOptions.ChangeToolbar(n.Value.Substring(1));
+					string name = PdfSyntaxHelper.UnescapeName(n.Value.Substring(1));
 					// Calls base directly so that loading does not write the names back into the
 					// array.
 					base.InsertItem(c, name);
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Graphics
 			// Each change is mirrored into the array at the same index, so the two stay in step
 			// only while all entries are names.
 			base.InsertItem(index, newItem);
-			array.Insert(index, new PdfCosName("/" + DiskOptions.OrderDrive(newItem)));
+			array.Insert(index, new PdfCosName("/" + PdfSyntaxHelper.EscapeName(newItem)));
 		}
 
 		/// <summary>
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Graphics
 		protected override void SetItem(int index, string newItem)
 		{
 			base.SetItem(index, newItem);
-			array[index] = new PdfCosName("/" + DiskOptions.OrderDrive(newItem));
+			array[index] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(newItem));
 		}
 
 		/// <summary>

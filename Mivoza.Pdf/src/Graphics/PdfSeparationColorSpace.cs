@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 // Drops the leading slash of the stored name before decoding it.
                 string colorantName = BuildStore.GetElementAsString(1).Substring(1);
-                return DiskOptions.ChangeToolbar(colorantName);
+                return PdfSyntaxHelper.UnescapeName(colorantName);
             }
             set
             {
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Graphics
 
                 // The name is encoded and stored with a leading slash, which the getter strips
                 // again.
-                BuildStore[1] = new PdfCosName("/" + DiskOptions.OrderDrive(value));
+                BuildStore[1] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(value));
             }
         }
 

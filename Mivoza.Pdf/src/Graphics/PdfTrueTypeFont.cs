@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.Graphics
 			
 			if (cosFontDescriptor != null)
 			{
-				string baseFont = DiskOptions.ChangeToolbar(cosFontDescriptor.TestProcess("/FontName", "/").Substring(1));
+				string baseFont = PdfSyntaxHelper.UnescapeName(cosFontDescriptor.TestProcess("/FontName", "/").Substring(1));
 
 				PdfCosArray bBox = cosFontDescriptor[PdfNames.FontBBox] as PdfCosArray;
 				if (bBox == null)

@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Graphics
 
 			PdfCosDictionaryContainer dictionary = new PdfCosDictionaryContainer();
 			dictionary[PdfNames.Type] = PdfNames.FontDescriptor;
-			dictionary[PdfNames.FontName] = new PdfCosName("/" + DiskOptions.OrderDrive(fontMetrics.ViewConnection));
+			dictionary[PdfNames.FontName] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(fontMetrics.ViewConnection));
 			dictionary[PdfNames.CapHeight] = new PdfCosNumber(fontMetrics.RemoveMethod);
 			dictionary[PdfNames.Ascent] = new PdfCosNumber(fontMetrics.RegisterConnection);
 			dictionary[PdfNames.Descent] = new PdfCosNumber(fontMetrics.RemoveComponent);
@@ -130,8 +130,8 @@ namespace Mivoza.Pdf.Graphics
 			PdfCosDictionaryContainer fontDictionary = new PdfCosDictionaryContainer();
 			fontDictionary[PdfNames.Type] = PdfNames.Font;
 			fontDictionary[PdfNames.Subtype] = PdfNames.Type1;
-			fontDictionary[PdfNames.BaseFont] = new PdfCosName("/" + DiskOptions.OrderDrive(fontMetrics.ViewConnection));
-			fontDictionary[PdfNames.Name] = new PdfCosName("/" + DiskOptions.OrderDrive(fontMetrics.ViewConnection));
+			fontDictionary[PdfNames.BaseFont] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(fontMetrics.ViewConnection));
+			fontDictionary[PdfNames.Name] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(fontMetrics.ViewConnection));
 			fontDictionary[PdfNames.Encoding] = PdfNames.WinAnsiEncoding;
 			fontDictionary[PdfNames.FirstChar] = new PdfCosNumber(0);
 			fontDictionary[PdfNames.LastChar] = new PdfCosNumber(255);
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			if (EnableEmulator[PdfNames.FontDescriptor] is PdfCosDictionary fontDescriptor)
 			{
-				string baseFontName = DiskOptions.ChangeToolbar(fontDescriptor.TestProcess("/FontName", "/").Substring(1));
+				string baseFontName = PdfSyntaxHelper.UnescapeName(fontDescriptor.TestProcess("/FontName", "/").Substring(1));
 				var fontBBox = fontDescriptor[PdfNames.FontBBox] as PdfCosArray;
 
 				if (fontBBox == null)

@@ -53,12 +53,12 @@ namespace Mivoza.Pdf.Pcl {
 		    if(subtype.Length > 0) {
 			    // The leading slash of the name is stripped before decoding; the setter adds it
 			    // back.
-			    subtype = DiskOptions.ChangeToolbar(subtype.Substring(1));
+			    subtype = PdfSyntaxHelper.UnescapeName(subtype.Substring(1));
 		    }
 		    return subtype;
 	        }
             set {
-		    DiskOptions.OrderDrive(value);
+		    PdfSyntaxHelper.EscapeName(value);
 		    stream[PdfNames.Subtype] = new PdfCosName("/" + value);
 	        }
         }

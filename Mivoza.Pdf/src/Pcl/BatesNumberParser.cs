@@ -165,9 +165,9 @@ namespace Mivoza.Pdf.Pcl
 					if (b == 69)
 					{
 						b = this.activeValues.NavigateClient.ReadByte();
-						if (b == 73 && DiskOptions.PrintServer(this.activeValues.NavigateClient.Peek()))
+						if (b == 73 && PdfSyntaxHelper.IsWhiteSpace(this.activeValues.NavigateClient.Peek()))
 						{
-							if (DiskOptions.PrintServer(prevB) || prevB == 62) // EI found or '>'
+							if (PdfSyntaxHelper.IsWhiteSpace(prevB) || prevB == 62) // EI found or '>'
 							{
 								break;
 							}

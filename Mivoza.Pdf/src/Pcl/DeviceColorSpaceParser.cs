@@ -125,9 +125,9 @@ namespace Mivoza.Pdf.Pcl
 
                         if (data == 'I')
                         {
-                            if (DiskOptions.PrintServer(this.activeValues.NavigateClient.Peek()))
+                            if (PdfSyntaxHelper.IsWhiteSpace(this.activeValues.NavigateClient.Peek()))
                             {
-                                if (DiskOptions.PrintServer(prev) || prev == '>')
+                                if (PdfSyntaxHelper.IsWhiteSpace(prev) || prev == '>')
                                 {
                                     break; // data found! 
                                 }

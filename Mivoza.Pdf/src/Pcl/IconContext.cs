@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Pcl
         /// any index is read, so the buffer is never read past the word. A length of zero, or any
         /// word not listed, gives the fallback kind.
         /// </summary>
-        internal static StubFactory NavigateClient( byte[] activeValues, int lastUri )
+        internal static PdfTokenType NavigateClient( byte[] activeValues, int lastUri )
         {
             if (lastUri > 0)
             {
@@ -61,73 +61,73 @@ namespace Mivoza.Pdf.Pcl
                     case (byte)'R':
                     if ((lastUri == 1) && (activeValues[0] == (byte)'R'))
                     {
-                        return StubFactory.activeGenerator;
+                        return PdfTokenType.Reference;
                     }
                     break;
 
                     case (byte)'f':
                     if ((lastUri == 5) && (activeValues[0] == (byte)'f') && (activeValues[1] == (byte)'a') && (activeValues[2] == (byte)'l') && (activeValues[3] == (byte)'s') && (activeValues[4] == (byte)'e'))
                     {
-                        return StubFactory.activePath;
+                        return PdfTokenType.False;
                     }
                     break;
 
                     case (byte)'e':
                     if ((lastUri == 6) && (activeValues[0] == (byte)'e') && (activeValues[1] == (byte)'n') && (activeValues[2] == (byte)'d') && (activeValues[3] == (byte)'o') && (activeValues[4] == (byte)'b') && (activeValues[5] == (byte)'j'))
                     {
-                        return StubFactory.rootOutput;
+                        return PdfTokenType.EndObj;
                     }
                     if ((lastUri == 9) && (activeValues[0] == (byte)'e') && (activeValues[1] == (byte)'n') && (activeValues[2] == (byte)'d') && (activeValues[3] == (byte)'s') && (activeValues[4] == (byte)'t') && (activeValues[5] == (byte)'r') && (activeValues[6] == (byte)'e') && (activeValues[7] == (byte)'a') && (activeValues[8] == (byte)'m'))
                     {
-                        return StubFactory.valuesCollection;
+                        return PdfTokenType.EndStream;
                     }
                     break;
 
                     case (byte)'n':
                     if ((lastUri == 4) && (activeValues[0] == (byte)'n') && (activeValues[1] == (byte)'u') && (activeValues[2] == (byte)'l') && (activeValues[3] == (byte)'l'))
                     {
-                        return StubFactory.parentUri;
+                        return PdfTokenType.Null;
                     }
                     break;
 
                     case (byte)'o':
                     if ((lastUri == 3) && (activeValues[0] == (byte)'o') && (activeValues[1] == (byte)'b') && (activeValues[2] == (byte)'j'))
                     {
-                        return StubFactory.nextMessage;
+                        return PdfTokenType.Obj;
                     }
                     break;
 
                     case (byte)'s':
                     if ((lastUri == 6) && (activeValues[0] == (byte)'s') && (activeValues[1] == (byte)'t') && (activeValues[2] == (byte)'r') && (activeValues[3] == (byte)'e') && (activeValues[4] == (byte)'a') && (activeValues[5] == (byte)'m'))
                     {
-                        return StubFactory.currentOutput;
+                        return PdfTokenType.Stream;
                     }
                     if ((lastUri == 9) && (activeValues[0] == (byte)'s') && (activeValues[1] == (byte)'t') && (activeValues[2] == (byte)'a') && (activeValues[3] == (byte)'r') && (activeValues[4] == (byte)'t') && (activeValues[5] == (byte)'x') && (activeValues[6] == (byte)'r') && (activeValues[7] == (byte)'e') && (activeValues[8] == (byte)'f'))
                     {
-                        return StubFactory.variableCache;
+                        return PdfTokenType.StartXref;
                     }
                     break;
 
                     case (byte)'t':
                     if ((lastUri == 4) && (activeValues[0] == (byte)'t') && (activeValues[1] == (byte)'r') && (activeValues[2] == (byte)'u') && (activeValues[3] == (byte)'e'))
                     {
-                        return StubFactory.nameCollection;
+                        return PdfTokenType.True;
                     }
                     if ((lastUri == 7) && (activeValues[0] == (byte)'t') && (activeValues[1] == (byte)'r') && (activeValues[2] == (byte)'a') && (activeValues[3] == (byte)'i') && (activeValues[4] == (byte)'l') && (activeValues[5] == (byte)'e') && (activeValues[6] == (byte)'r'))
                     {
-                        return StubFactory.optionsDisposed;
+                        return PdfTokenType.Trailer;
                     }
                     break;
 
                     case (byte)'x':
                     if ((lastUri == 4) && (activeValues[0] == (byte)'x') && (activeValues[1] == (byte)'r') && (activeValues[2] == (byte)'e') && (activeValues[3] == (byte)'f'))
                     {
-                        return StubFactory.currentUrl;
+                        return PdfTokenType.Xref;
                     }
                     break;
                     }
             }
-            return StubFactory.outputPosition;
+            return PdfTokenType.OtherKeyword;
         }
 
         /// <summary>
@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.Pcl
 
             do {
                 wId = activeValues.ReadByte();
-            } while (DiskOptions.PrintServer(wId));
+            } while (PdfSyntaxHelper.IsWhiteSpace(wId));
 
 
             if (wId != -1)
@@ -164,10 +164,10 @@ namespace Mivoza.Pdf.Pcl
         /// and is switched to the other kind once a '.' is seen. A sign or digit may begin the
         /// number. At most one '.' is accepted, and after it only digits follow.
         /// </summary>
-        internal int InsertClient( byte[] activeValues, out StubFactory lastUri )
+        internal int InsertClient( byte[] activeValues, out PdfTokenType lastUri )
         {
             int wIndex = 0;
-            lastUri = StubFactory.activeValues;
+            lastUri = PdfTokenType.Integer;
             bool wBreak = false;
             bool wIsNumberString= false;
 
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Pcl
                     break;
                 case '.':
                     activeValues[wIndex++]= (byte) wValue;
-                    lastUri = StubFactory.lastUri;
+                    lastUri = PdfTokenType.Real;
                     wBreak= true;
                     break;
                 case '+':
@@ -221,7 +221,7 @@ namespace Mivoza.Pdf.Pcl
                         // digits.
                         case '.':
                             activeValues[wIndex++]= (byte) wValue;
-                            lastUri = StubFactory.lastUri;
+                            lastUri = PdfTokenType.Real;
                             wBreak= true;
                             wBreak2= true;
                             break;
@@ -669,7 +669,7 @@ namespace Mivoza.Pdf.Pcl
         /// and comments are skipped first. Single-character tokens return a length of zero, and so
         /// do some two-character ones.
         /// </summary>
-        internal int InsertActivity( byte[] activeValues, out StubFactory lastUri )
+        internal int InsertActivity( byte[] activeValues, out PdfTokenType lastUri )
         {
             int wLength = 0;
             int wValue = 0;
@@ -681,7 +681,7 @@ namespace Mivoza.Pdf.Pcl
                 switch (wValue)
                 {
                     case -1: // special case
-                        lastUri = StubFactory.filterPosition;
+                        lastUri = PdfTokenType.EndOfFile;
                         return wLength;
                     case 0: // null character.
                     case 9: // HTAB (ht) 
@@ -701,11 +701,11 @@ namespace Mivoza.Pdf.Pcl
                         // Only a literal string or hex string token gives the string kind; the
                         // buffer then holds the decoded bytes.
                         wLength = OrderProcess(activeValues);
-                        lastUri = StubFactory.rootSession;
+                        lastUri = PdfTokenType.String;
                         return wLength;
                     // A stray ')' leaves the loop, so the method returns -1 with this kind.
                     case ')':
-                        lastUri = StubFactory.messageHeader;
+                        lastUri = PdfTokenType.Invalid;
                         wBreak = false;
                         break;
                     // "<<" is a dictionary start. A single '<' begins a hex string, so the byte
@@ -714,11 +714,11 @@ namespace Mivoza.Pdf.Pcl
                         wValue = this.activeValues.ReadByte();
                         if (wValue == '<')
                         {
-                            lastUri = StubFactory.parentGenerator;
+                            lastUri = PdfTokenType.DictionaryStart;
                         } else {
                             this.activeValues.Seek(-1, System.IO.SeekOrigin.Current);
                             wLength = RegisterXmlFile(activeValues);
-                            lastUri = StubFactory.rootSession;
+                            lastUri = PdfTokenType.String;
                         }
                         return wLength;
                     // ">>" is a dictionary end. A lone '>' is given the same kind as ')' and ends
@@ -727,27 +727,27 @@ namespace Mivoza.Pdf.Pcl
                         wValue = this.activeValues.ReadByte();
                         if (wValue == '>')
                         {
-                            lastUri = StubFactory.activeLine;
+                            lastUri = PdfTokenType.DictionaryEnd;
                             return wLength;
                         }
-                        lastUri = StubFactory.messageHeader;
+                        lastUri = PdfTokenType.Invalid;
                         wBreak = false;
                         break;
                     case '[': // LEFT SQUARE BRACKET
-                        lastUri = StubFactory.pathAvailable;
+                        lastUri = PdfTokenType.ArrayStart;
                         return wLength;
                     case ']': // RIGHT SQUARE BRACKET
-                        lastUri = StubFactory.reasonInitialized;
+                        lastUri = PdfTokenType.ArrayEnd;
                         return wLength;
                     case '{': // LEFT CURLY BRACKET
-                        lastUri = StubFactory.urlHeader;
+                        lastUri = PdfTokenType.ProcedureStart;
                         return wLength;
                     case '}': // RIGHT CURLY BRACKET
-                        lastUri = StubFactory.urlList;
+                        lastUri = PdfTokenType.ProcedureEnd;
                         return wLength;
                     case '/':
                         wLength = CheckQueue(activeValues);
-                        lastUri = StubFactory.previousKeywords;
+                        lastUri = PdfTokenType.Name;
                         return wLength;
                     case '+':
                     case '-':
@@ -774,7 +774,7 @@ namespace Mivoza.Pdf.Pcl
                         return wLength;
                 }
             }
-            lastUri = StubFactory.messageHeader;
+            lastUri = PdfTokenType.Invalid;
             return -1;
         }
     }

@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.Pcl
 			{
 				// Drops the leading "/" of the name. A missing /FontName defaults to "/", so this
 				// yields an empty string.
-				string baseFont = DiskOptions.ChangeToolbar(cosFontDescriptor.TestProcess("/FontName", "/").Substring(1));
+				string baseFont = PdfSyntaxHelper.UnescapeName(cosFontDescriptor.TestProcess("/FontName", "/").Substring(1));
 
 				PdfCosArray bBox = cosFontDescriptor[PdfNames.FontBBox] as PdfCosArray;
 				if (bBox == null)

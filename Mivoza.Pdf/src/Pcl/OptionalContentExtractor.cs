@@ -320,9 +320,9 @@ namespace Mivoza.Pdf.Pcl
                         {
                             outputStream.WriteByte((byte)b);
                         }
-                        if (b == (int)'I' && DiskOptions.PrintServer(activeValues.NavigateClient.Peek()))
+                        if (b == (int)'I' && PdfSyntaxHelper.IsWhiteSpace(activeValues.NavigateClient.Peek()))
                         {
-                            if (DiskOptions.PrintServer(tempb) || tempb == (int)'>' || tempb == (int)'~')
+                            if (PdfSyntaxHelper.IsWhiteSpace(tempb) || tempb == (int)'>' || tempb == (int)'~')
                             {
                                 if (outputDepth > 0)
                                 {

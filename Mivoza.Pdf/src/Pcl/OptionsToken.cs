@@ -273,7 +273,7 @@ namespace Mivoza.Pdf.Pcl
 
                     break;
                 }
-                else if (!DiskOptions.PrintServer(data))
+                else if (!PdfSyntaxHelper.IsWhiteSpace(data))
                 {
                     break;
                 }
@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.Pcl
                     // end of encoded data.
                     break;
                 }
-                else if (!DiskOptions.PrintServer(data))
+                else if (!PdfSyntaxHelper.IsWhiteSpace(data))
                 {
                     break;
                 }

@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Pcl
 			int num = 0;
 			int num2 = 0;
 			int num3 = 0;
-			StubFactory token;
+			PdfTokenType token;
 			Mivoza.Pdf.Core.Cos.PdfCosArray pdfCosArray = new Mivoza.Pdf.Core.Cos.PdfCosArray();
 			while (true)
 			{
@@ -65,8 +65,8 @@ namespace Mivoza.Pdf.Pcl
 				}
 				switch (token)
 				{
-				case StubFactory.activeValues:
-				case StubFactory.activeGenerator:
+				case PdfTokenType.Integer:
+				case PdfTokenType.Reference:
 					break;
 				default:
 					// Any token other than another integer or R ends the window, so up to two
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Pcl
 				}
 				// A third integer in a row proves the oldest is not part of a reference: emit it
 				// and slide the window, so "1 2 3 R" yields the number 1 then a reference to 2 3.
-				if (token == StubFactory.activeValues && num3 == 2)
+				if (token == PdfTokenType.Integer && num3 == 2)
 				{
 					pdfCosArray.Add(new Mivoza.Pdf.Core.Cos.PdfCosNumber((double)num));
 					num = num2;
@@ -93,10 +93,10 @@ namespace Mivoza.Pdf.Pcl
 				}
 				switch (token)
 				{
-				case StubFactory.reasonInitialized:
+				case PdfTokenType.ArrayEnd:
 					pdfCosArray.FreeXmlFile = false;
 					return pdfCosArray;
-				case StubFactory.activeValues:
+				case PdfTokenType.Integer:
 					if (num3 == 0)
 					{
 						// Integers are truncated to int here, so values beyond the int range do
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Pcl
 					}
 					num3++;
 					continue;
-				case StubFactory.activeGenerator:
+				case PdfTokenType.Reference:
 					// R without two pending integers is malformed and fails the whole array, not
 					// just the element.
 					if (num3 != 2)
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Pcl
 					pdfCosArray.Add(new ConfigEventArgs(num, num2));
 					num3 = 0;
 					continue;
-				case StubFactory.pathAvailable:
+				case PdfTokenType.ArrayStart:
 				{
 					// Nested arrays recurse with the same object and generation numbers, so
 					// strings at any depth are decrypted with the enclosing object's key.
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Pcl
 					pdfCosArray.Add(pdfCosArray2);
 					continue;
 				}
-				case StubFactory.parentGenerator:
+				case PdfTokenType.DictionaryStart:
 				{
 					Mivoza.Pdf.Core.Cos.PdfCosDictionary pdfCosDictionary = CheckQueue(parsingBuffer, objectNumber, generationNumber);
 					if (pdfCosDictionary == null)
@@ -141,13 +141,13 @@ namespace Mivoza.Pdf.Pcl
 					pdfCosArray.Add(pdfCosDictionary);
 					continue;
 				}
-				case StubFactory.previousKeywords:
+				case PdfTokenType.Name:
 					pdfCosArray.Add(Mivoza.Pdf.Core.PdfNames.GetMatchingName("/" + WinAnsiEncoding.OpenDialog.RegisterXmlFile(parsingBuffer, 0, num4)));
 					continue;
-				case StubFactory.lastUri:
+				case PdfTokenType.Real:
 					pdfCosArray.Add(new Mivoza.Pdf.Core.Cos.PdfCosNumber(StreamFactory.NavigateClient(parsingBuffer, 0, num4)));
 					continue;
-				case StubFactory.rootSession:
+				case PdfTokenType.String:
 				{
 					byte[] array = new byte[num4];
 					Array.Copy(parsingBuffer, array, num4);
@@ -164,23 +164,23 @@ namespace Mivoza.Pdf.Pcl
 					pdfCosArray.Add(pdfCosString);
 					continue;
 				}
-				case StubFactory.nameCollection:
+				case PdfTokenType.True:
 					pdfCosArray.Add(new Mivoza.Pdf.Core.Cos.PdfCosBoolean(true));
 					continue;
-				case StubFactory.activePath:
+				case PdfTokenType.False:
 					pdfCosArray.Add(new Mivoza.Pdf.Core.Cos.PdfCosBoolean(false));
 					continue;
-				case StubFactory.parentUri:
+				case PdfTokenType.Null:
 					pdfCosArray.Add(Mivoza.Pdf.Core.Cos.PdfCosNull.GenerateProcess);
 					continue;
-				case StubFactory.optionsDisposed:
+				case PdfTokenType.Trailer:
 				// Structural keywords such as obj, endobj, stream or a dictionary close are
 				// illegal inside an array and make the array parse fail with null.
-				case StubFactory.nextMessage:
-				case StubFactory.rootOutput:
-				case StubFactory.activeLine:
-				case StubFactory.urlHeader:
-				case StubFactory.urlList:
+				case PdfTokenType.Obj:
+				case PdfTokenType.EndObj:
+				case PdfTokenType.DictionaryEnd:
+				case PdfTokenType.ProcedureStart:
+				case PdfTokenType.ProcedureEnd:
 				default:
 					return null;
 				}
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Pcl
 		/// </summary>
 		internal Dictionary<Mivoza.Pdf.Core.Cos.PdfCosName, Mivoza.Pdf.Core.Cos.PdfCosObject> ParseDictionaryHelper(byte[] parsingBuffer, long objectNumber, int generationNumber)
 		{
-			StubFactory token;
+			PdfTokenType token;
 			string text = null;
 			bool flag = true;
 			Dictionary<Mivoza.Pdf.Core.Cos.PdfCosName, Mivoza.Pdf.Core.Cos.PdfCosObject> dictionary = new Dictionary<Mivoza.Pdf.Core.Cos.PdfCosName, Mivoza.Pdf.Core.Cos.PdfCosObject>();
@@ -225,17 +225,17 @@ namespace Mivoza.Pdf.Pcl
 				while (flag)
 				{
 					flag = false;
-					if (token == StubFactory.activeLine)
+					if (token == PdfTokenType.DictionaryEnd)
 					{
 						return dictionary;
 					}
 					// A bare "ID" keyword (bytes 73, 68) also ends the dictionary, as in inline
 					// image parameters where image data follows.
-					if (token == StubFactory.outputPosition && num == 2 && parsingBuffer[0] == 73 && parsingBuffer[1] == 68)
+					if (token == PdfTokenType.OtherKeyword && num == 2 && parsingBuffer[0] == 73 && parsingBuffer[1] == 68)
 					{
 						return dictionary;
 					}
-					if (token != StubFactory.previousKeywords)
+					if (token != PdfTokenType.Name)
 					{
 						return null;
 					}
@@ -250,27 +250,27 @@ namespace Mivoza.Pdf.Pcl
 					byte[] array;
 					switch (token)
 					{
-					case StubFactory.pathAvailable:
+					case PdfTokenType.ArrayStart:
 						pdfCosObject = InsertClient(parsingBuffer, objectNumber, generationNumber);
 						if (pdfCosObject == null)
 						{
 							return null;
 						}
 						break;
-					case StubFactory.parentGenerator:
+					case PdfTokenType.DictionaryStart:
 						pdfCosObject = CheckQueue(parsingBuffer, objectNumber, generationNumber);
 						if (pdfCosObject == null)
 						{
 							return null;
 						}
 						break;
-					case StubFactory.previousKeywords:
+					case PdfTokenType.Name:
 						pdfCosObject = Mivoza.Pdf.Core.PdfNames.GetMatchingName("/" + WinAnsiEncoding.OpenDialog.RegisterXmlFile(parsingBuffer, 0, num));
 						break;
-					case StubFactory.lastUri:
+					case PdfTokenType.Real:
 						pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosNumber(StreamFactory.NavigateClient(parsingBuffer, 0, num));
 						break;
-					case StubFactory.rootSession:
+					case PdfTokenType.String:
 						array = new byte[num];
 						Array.Copy(parsingBuffer, array, num);
 						array = securityHandler.ViewLine(array, (int)objectNumber, generationNumber);
@@ -284,16 +284,16 @@ namespace Mivoza.Pdf.Pcl
 							pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosString();
 						}
 						break;
-					case StubFactory.nameCollection:
+					case PdfTokenType.True:
 						pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosBoolean(true);
 						break;
-					case StubFactory.activePath:
+					case PdfTokenType.False:
 						pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosBoolean(false);
 						break;
-					case StubFactory.parentUri:
+					case PdfTokenType.Null:
 						pdfCosObject = Mivoza.Pdf.Core.Cos.PdfCosNull.GenerateProcess;
 						break;
-					case StubFactory.activeValues:
+					case PdfTokenType.Integer:
 						num2 = (long)StreamFactory.NavigateClient(parsingBuffer, 0, num);
 						num = decryptor.InsertActivity(parsingBuffer, out token);
 						if (num < 0)
@@ -303,14 +303,14 @@ namespace Mivoza.Pdf.Pcl
 						// An integer followed by a dictionary end, a name, or ID was a plain
 						// number value. The token just read is reprocessed as the next key via
 						// flag, which is why the loop continues instead of reading again.
-						if (token == StubFactory.activeLine || token == StubFactory.previousKeywords || (token == StubFactory.outputPosition && num == 2 && parsingBuffer[0] == 73 && parsingBuffer[1] == 68))
+						if (token == PdfTokenType.DictionaryEnd || token == PdfTokenType.Name || (token == PdfTokenType.OtherKeyword && num == 2 && parsingBuffer[0] == 73 && parsingBuffer[1] == 68))
 						{
 							Mivoza.Pdf.Core.Cos.PdfCosName key = Mivoza.Pdf.Core.PdfNames.GetMatchingName("/" + text);
 							dictionary[key] = new Mivoza.Pdf.Core.Cos.PdfCosNumber((double)num2);
 							flag = true;
 							continue;
 						}
-						if (token == StubFactory.activeValues)
+						if (token == PdfTokenType.Integer)
 						{
 							num3 = (long)StreamFactory.NavigateClient(parsingBuffer, 0, num);
 							num = decryptor.InsertActivity(parsingBuffer, out token);
@@ -318,7 +318,7 @@ namespace Mivoza.Pdf.Pcl
 							{
 								return null;
 							}
-							if (token == StubFactory.activeGenerator)
+							if (token == PdfTokenType.Reference)
 							{
 								// Two integers followed by R make an indirect reference value; any
 								// other third token fails the parse.
@@ -349,7 +349,7 @@ namespace Mivoza.Pdf.Pcl
 		/// </summary>
 		internal Mivoza.Pdf.Core.Cos.PdfCosObject RegisterXmlFile(byte[] parsingBuffer, int generationNumber)
 		{
-			StubFactory token;
+			PdfTokenType token;
 			Mivoza.Pdf.Core.Cos.PdfCosObject result = null;
 			int num = decryptor.InsertActivity(parsingBuffer, out token);
 			if (num < 0)
@@ -358,14 +358,14 @@ namespace Mivoza.Pdf.Pcl
 			}
 			switch (token)
 			{
-			case StubFactory.pathAvailable:
+			case PdfTokenType.ArrayStart:
 				result = InsertClient(parsingBuffer, 0L, 0);
 				if (result == null)
 				{
 					return null;
 				}
 				break;
-			case StubFactory.parentGenerator:
+			case PdfTokenType.DictionaryStart:
 			{
 				Dictionary<Mivoza.Pdf.Core.Cos.PdfCosName, Mivoza.Pdf.Core.Cos.PdfCosObject> dictionary = ParseDictionaryHelper(parsingBuffer, 0L, 0);
 				if (dictionary == null)
@@ -377,23 +377,23 @@ namespace Mivoza.Pdf.Pcl
 				(result as Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer).OriginalObjectNumber = generationNumber;
 				break;
 			}
-			case StubFactory.previousKeywords:
+			case PdfTokenType.Name:
 				result = Mivoza.Pdf.Core.PdfNames.GetMatchingName("/" + WinAnsiEncoding.OpenDialog.RegisterXmlFile(parsingBuffer, 0, num));
 				break;
-			case StubFactory.activeValues:
-			case StubFactory.lastUri:
+			case PdfTokenType.Integer:
+			case PdfTokenType.Real:
 				result = new Mivoza.Pdf.Core.Cos.PdfCosNumber(StreamFactory.NavigateClient(parsingBuffer, 0, num));
 				break;
-			case StubFactory.rootSession:
+			case PdfTokenType.String:
 				result = new Mivoza.Pdf.Core.Cos.PdfCosString(StreamFactory.SplitPage(parsingBuffer, 0, num));
 				break;
-			case StubFactory.nameCollection:
+			case PdfTokenType.True:
 				result = new Mivoza.Pdf.Core.Cos.PdfCosBoolean(true);
 				break;
-			case StubFactory.activePath:
+			case PdfTokenType.False:
 				result = new Mivoza.Pdf.Core.Cos.PdfCosBoolean(false);
 				break;
-			case StubFactory.parentUri:
+			case PdfTokenType.Null:
 				result = new Mivoza.Pdf.Core.Cos.PdfCosNull();
 				break;
 			default:
@@ -412,14 +412,14 @@ namespace Mivoza.Pdf.Pcl
 			long num = 0L;
 			int num2 = 0;
 			long num3 = 0L;
-			StubFactory token;
+			PdfTokenType token;
 			Mivoza.Pdf.Core.PdfBlockStream blockStream = null;
 			int num4 = decryptor.InsertActivity(parsingBuffer, out token);
 			if (num4 < 0)
 			{
 				return null;
 			}
-			if (token != StubFactory.activeValues)
+			if (token != PdfTokenType.Integer)
 			{
 				return null;
 			}
@@ -429,7 +429,7 @@ namespace Mivoza.Pdf.Pcl
 			{
 				return null;
 			}
-			if (token != StubFactory.activeValues)
+			if (token != PdfTokenType.Integer)
 			{
 				return null;
 			}
@@ -439,7 +439,7 @@ namespace Mivoza.Pdf.Pcl
 			{
 				return null;
 			}
-			if (token != StubFactory.nextMessage)
+			if (token != PdfTokenType.Obj)
 			{
 				return null;
 			}
@@ -454,27 +454,27 @@ namespace Mivoza.Pdf.Pcl
 			Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer pdfCosDictionaryContainer;
 			switch (token)
 			{
-			case StubFactory.pathAvailable:
+			case PdfTokenType.ArrayStart:
 				pdfCosObject = InsertClient(parsingBuffer, num, num2);
 				if (pdfCosObject == null)
 				{
 					return null;
 				}
 				break;
-			case StubFactory.parentGenerator:
+			case PdfTokenType.DictionaryStart:
 				pdfCosObject = CheckQueue(parsingBuffer, num, num2);
 				if (pdfCosObject == null)
 				{
 					return null;
 				}
 				break;
-			case StubFactory.previousKeywords:
+			case PdfTokenType.Name:
 				pdfCosObject = Mivoza.Pdf.Core.PdfNames.GetMatchingName("/" + WinAnsiEncoding.OpenDialog.RegisterXmlFile(parsingBuffer, 0, num4));
 				break;
-			case StubFactory.lastUri:
+			case PdfTokenType.Real:
 				pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosNumber(StreamFactory.NavigateClient(parsingBuffer, 0, num4));
 				break;
-			case StubFactory.rootSession:
+			case PdfTokenType.String:
 				array = new byte[num4];
 				Array.Copy(parsingBuffer, array, num4);
 				array = securityHandler.ViewLine(array, (int)num, num2);
@@ -487,16 +487,16 @@ namespace Mivoza.Pdf.Pcl
 					pdfCosObject = Mivoza.Pdf.Core.Cos.PdfCosNull.GenerateProcess;
 				}
 				break;
-			case StubFactory.nameCollection:
+			case PdfTokenType.True:
 				pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosBoolean(true);
 				break;
-			case StubFactory.activePath:
+			case PdfTokenType.False:
 				pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosBoolean(false);
 				break;
-			case StubFactory.parentUri:
+			case PdfTokenType.Null:
 				pdfCosObject = Mivoza.Pdf.Core.Cos.PdfCosNull.GenerateProcess;
 				break;
-			case StubFactory.activeValues:
+			case PdfTokenType.Integer:
 				num5 = (int)StreamFactory.NavigateClient(parsingBuffer, 0, num4);
 				num4 = decryptor.InsertActivity(parsingBuffer, out token);
 				if (num4 < 0)
@@ -506,14 +506,14 @@ namespace Mivoza.Pdf.Pcl
 				// A lone integer may be the whole object body, so the next token decides: stream
 				// or endobj means it was a number, and flag records that the closing token is
 				// already consumed.
-				if (token == StubFactory.currentOutput || token == StubFactory.rootOutput)
+				if (token == PdfTokenType.Stream || token == PdfTokenType.EndObj)
 				{
 					pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosNumber((double)num5);
 					flag = true;
 				}
 				else
 				{
-					if (token == StubFactory.activeValues)
+					if (token == PdfTokenType.Integer)
 					{
 						int num6 = (int)StreamFactory.NavigateClient(parsingBuffer, 0, num4);
 						num4 = decryptor.InsertActivity(parsingBuffer, out token);
@@ -521,7 +521,7 @@ namespace Mivoza.Pdf.Pcl
 						{
 							return null;
 						}
-						if (token == StubFactory.activeGenerator)
+						if (token == PdfTokenType.Reference)
 						{
 							pdfCosObject = new ConfigEventArgs(num5, num6);
 							break;
@@ -530,7 +530,7 @@ namespace Mivoza.Pdf.Pcl
 					return null;
 				}
 				break;
-			case StubFactory.rootOutput:
+			case PdfTokenType.EndObj:
 				pdfCosObject = Mivoza.Pdf.Core.Cos.PdfCosNull.GenerateProcess;
 				flag = true;
 				break;
@@ -547,7 +547,7 @@ namespace Mivoza.Pdf.Pcl
 					return null;
 				}
 			}
-			if (token == StubFactory.currentOutput)
+			if (token == PdfTokenType.Stream)
 			{
 				// After the stream keyword, spaces are skipped and a CR is taken together with a
 				// following LF, so the data offset lands on the first byte of stream content.
@@ -575,7 +575,7 @@ namespace Mivoza.Pdf.Pcl
 					blockStream = ReplaceDatabase(num5, (int)num, num2, securityHandler, parsingBuffer);
 				}
 			}
-			else if (token == StubFactory.rootOutput)
+			else if (token == PdfTokenType.EndObj)
 			{
 				num3 = 0L;
 			}

@@ -1157,7 +1157,7 @@ namespace Mivoza.Pdf.Pcl
 
             byte[] header = new byte[] { (byte)'%', (byte)'P', (byte)'D', (byte)'F', (byte)'-' };
 
-            int headerPart = DiskOptions.Build(m_focusedLinePosition, 0, header);
+            int headerPart = PdfSyntaxHelper.IndexOf(m_focusedLinePosition, 0, header);
 
             if (headerPart >= 0)
             {
@@ -1182,11 +1182,11 @@ namespace Mivoza.Pdf.Pcl
 
                 for (int i = length - signature.Length; i >= 0; i--)
                 {
-                    if (DiskOptions.SplitPage(buffer, i, signature, 0, signature.Length))
+                    if (PdfSyntaxHelper.BytesEqual(buffer, i, signature, 0, signature.Length))
                     {
                         i = i + 9;
 
-                        while (i < length && DiskOptions.PrintServer(buffer[i]) == true)
+                        while (i < length && PdfSyntaxHelper.IsWhiteSpace(buffer[i]) == true)
                         {
                             i++;
                         }
@@ -1247,7 +1247,7 @@ namespace Mivoza.Pdf.Pcl
             m_pdfStreamReader.Seek(offset, SeekOrigin.Begin);
 
             int readbyte = m_pdfStreamReader.ReadByte();
-            while (DiskOptions.PrintServer(readbyte))
+            while (PdfSyntaxHelper.IsWhiteSpace(readbyte))
             {
                 readbyte = m_pdfStreamReader.ReadByte();
             }
@@ -1270,13 +1270,13 @@ namespace Mivoza.Pdf.Pcl
             byte[] xref = new byte[] { (byte)'x', (byte)'r', (byte)'e', (byte)'f' };
 
             m_pdfStreamReader.NavigateTreeNode(programBuffer);
-            if (DiskOptions.Build(programBuffer, 0, xref) == -1)
+            if (PdfSyntaxHelper.IndexOf(programBuffer, 0, xref) == -1)
             {
                 return false;
             }
 
             int tokenDescriptor;
-            StubFactory token;
+            PdfTokenType token;
 
             while (true)
             {
@@ -1290,13 +1290,13 @@ namespace Mivoza.Pdf.Pcl
 
                 // start and length
                 tokenDescriptor = m_streamScanner.OrderDrive.InsertActivity(programBuffer, out token);
-                if (token != StubFactory.Number)
+                if (token != PdfTokenType.Number)
                 {
                     return false;
                 }
                 int start = (int)StreamFactory.NavigateClient(programBuffer, 0, tokenDescriptor);
                 tokenDescriptor = m_streamScanner.OrderDrive.InsertActivity(programBuffer, out token);
-                if (token != StubFactory.Number)
+                if (token != PdfTokenType.Number)
                 {
                     return false;
                 }
@@ -1319,14 +1319,14 @@ namespace Mivoza.Pdf.Pcl
                 {
                     // offset
                     tokenDescriptor = m_streamScanner.OrderDrive.InsertActivity(programBuffer, out token);
-                    if (token != StubFactory.Number)
+                    if (token != PdfTokenType.Number)
                     {
                         return false;
                     }
                     long offset = (long)StreamFactory.NavigateClient(programBuffer, 0, tokenDescriptor);
                     // generation
                     tokenDescriptor = m_streamScanner.OrderDrive.InsertActivity(programBuffer, out token);
-                    if (token != StubFactory.Number)
+                    if (token != PdfTokenType.Number)
                     {
                         return false;
                     }
@@ -1348,14 +1348,14 @@ namespace Mivoza.Pdf.Pcl
 
             // trailer
             tokenDescriptor = m_streamScanner.OrderDrive.InsertActivity(programBuffer, out token);
-            if (token != StubFactory.optionsDisposed)
+            if (token != PdfTokenType.Trailer)
             {
                 return false;
             }
 
             // dictionary
             tokenDescriptor = m_streamScanner.OrderDrive.InsertActivity(programBuffer, out token);
-            if (token != StubFactory.parentGenerator)
+            if (token != PdfTokenType.DictionaryStart)
             {
                 return false;
             }
@@ -1590,18 +1590,18 @@ namespace Mivoza.Pdf.Pcl
 
             PdfObjectParser streamScanner = new PdfObjectParser(decodedStream);
 
-            StubFactory token;
+            PdfTokenType token;
 
             for (int i = 0; i < n; i++)
             {
                 int tokenDescriptor = streamScanner.OrderDrive.InsertActivity(m_focusedLinePosition, out token);
-                if (token == StubFactory.Number)
+                if (token == PdfTokenType.Number)
                 {
                     objectNumber[i] = (int)StreamFactory.NavigateClient(m_focusedLinePosition, 0, tokenDescriptor);
                 }
 
                 tokenDescriptor = streamScanner.OrderDrive.InsertActivity(m_focusedLinePosition, out token);
-                if (token == StubFactory.Number)
+                if (token == PdfTokenType.Number)
                 {
                     objectOffset[i] = (int)StreamFactory.NavigateClient(m_focusedLinePosition, 0, tokenDescriptor);
                 }
@@ -1902,7 +1902,7 @@ namespace Mivoza.Pdf.Pcl
 
             byte[] header = new byte[] { (byte)'%', (byte)'P', (byte)'D', (byte)'F', (byte)'-' };
 
-            int headerPart = DiskOptions.Build(m_focusedLinePosition, 0, header);
+            int headerPart = PdfSyntaxHelper.IndexOf(m_focusedLinePosition, 0, header);
 
             if (headerPart >= 0)
             {
@@ -1924,13 +1924,13 @@ namespace Mivoza.Pdf.Pcl
 
             List<long[]> objectList = new List<long[]>();
 
-            StubFactory scanToken;
+            PdfTokenType scanToken;
             do
             {
                 tokenPosition = m_pdfStreamReader.Position;
 
                 int tokenDescriptor = m_streamScanner.OrderDrive.InsertActivity(m_focusedLinePosition, out scanToken);
-                if (scanToken == StubFactory.Number)
+                if (scanToken == PdfTokenType.Number)
                 {
                     tokenOldOffset = tokenPrevOffset;
                     tokenObjectOffset = tokenObjectNumber;
@@ -1938,7 +1938,7 @@ namespace Mivoza.Pdf.Pcl
                     tokenPrevOffset = tokenPosition;
                     tokenObjectNumber = (int)StreamFactory.NavigateClient(m_focusedLinePosition, 0, tokenDescriptor);
                 }
-                else if (scanToken == StubFactory.nextMessage) // object
+                else if (scanToken == PdfTokenType.Obj) // object
                 {
                     long[] nextEntry = { tokenObjectOffset, tokenObjectNumber, tokenOldOffset };
                     objectList.Add(nextEntry);
@@ -1993,7 +1993,7 @@ namespace Mivoza.Pdf.Pcl
                         }
                     }
                 }
-                else if (scanToken == StubFactory.parentGenerator) // trailer
+                else if (scanToken == PdfTokenType.DictionaryStart) // trailer
                 {
                     PdfCosDictionary trailerDictionary = m_streamScanner.CheckQueue(m_focusedLinePosition, 0, 0) as PdfCosDictionary;
 
@@ -2032,13 +2032,13 @@ namespace Mivoza.Pdf.Pcl
 
                     m_pdfTrailers.Insert(0, trailer);
                 }
-                else if (scanToken == StubFactory.messageHeader)
+                else if (scanToken == PdfTokenType.Invalid)
                 {
                     // read endstream or endobj
                     m_pdfStreamReader.ReadByte();
                 }
             }
-            while (scanToken != StubFactory.filterPosition);
+            while (scanToken != PdfTokenType.EndOfFile);
 
             // build reference table
             EnsureObjectTableSize(maxObjectNumber + 1);
@@ -2059,14 +2059,14 @@ namespace Mivoza.Pdf.Pcl
 
         PdfCosDictionary GatherDictionary(ref PdfCosObject tokenEncrypt, ref PdfCosObject tokenID)
         {
-            StubFactory scanToken;
+            PdfTokenType scanToken;
             long length = 0;
             long position = 0;
 
             PdfCosDictionary dictionary = null;
 
             m_streamScanner.OrderDrive.InsertActivity(m_focusedLinePosition, out scanToken);
-            if (scanToken == StubFactory.parentGenerator)
+            if (scanToken == PdfTokenType.DictionaryStart)
             {
                 dictionary = m_streamScanner.CheckQueue(m_focusedLinePosition, 0, 0) as PdfCosDictionary;
                 if (dictionary == null)
@@ -2096,12 +2096,12 @@ namespace Mivoza.Pdf.Pcl
                 }
             }
 
-            while (scanToken != StubFactory.currentOutput && scanToken != StubFactory.rootOutput && scanToken != StubFactory.messageHeader && scanToken != StubFactory.filterPosition)
+            while (scanToken != PdfTokenType.Stream && scanToken != PdfTokenType.EndObj && scanToken != PdfTokenType.Invalid && scanToken != PdfTokenType.EndOfFile)
             {
                 m_streamScanner.OrderDrive.InsertActivity(m_focusedLinePosition, out scanToken);
             }
 
-            if (scanToken == StubFactory.currentOutput) // stream
+            if (scanToken == PdfTokenType.Stream) // stream
             {
                 int readbyte = m_pdfStreamReader.ReadByte();
                 if (readbyte == 13) // first byte after keyword "stream" should be 10 According to PDF spec
@@ -2121,7 +2121,7 @@ namespace Mivoza.Pdf.Pcl
 
                     m_streamScanner.OrderDrive.InsertActivity(m_focusedLinePosition, out scanToken);
 
-                    if (scanToken != StubFactory.valuesCollection)
+                    if (scanToken != PdfTokenType.EndStream)
                     {
                         int i, lenendstream;
                         byte[] endstream = { (byte)'e', (byte)'n', (byte)'d', (byte)'s', (byte)'t', (byte)'r', (byte)'e', (byte)'a', (byte)'m' };
@@ -2133,12 +2133,12 @@ namespace Mivoza.Pdf.Pcl
                         m_pdfStreamReader.Read(m_focusedLinePosition, 0, lenendstream);
                         while (true)
                         {
-                            if (DiskOptions.SplitPage(m_focusedLinePosition, 0, endstream, 0, lenendstream))       //end of data detected (no Length)
+                            if (PdfSyntaxHelper.BytesEqual(m_focusedLinePosition, 0, endstream, 0, lenendstream))       //end of data detected (no Length)
                             {
                                 break;
                             }
 
-                            if (DiskOptions.SplitPage(m_focusedLinePosition, 0, endobj, 0, lenendstream))       //end of data detected (no Length)
+                            if (PdfSyntaxHelper.BytesEqual(m_focusedLinePosition, 0, endobj, 0, lenendstream))       //end of data detected (no Length)
                             {
                                 break;
                             }

@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.Pcl
             bool done = false;
             int length = 0;
             int hexStringCount = 0;
-            StubFactory tokenType;
+            PdfTokenType tokenType;
             PdfObjectParser reader = new PdfObjectParser(stream);
 
             while (!done)
@@ -307,14 +307,14 @@ namespace Mivoza.Pdf.Pcl
 
                 switch (tokenType)
                 {
-                    case StubFactory.valuesCollection:
-                    case StubFactory.filterPosition:
+                    case PdfTokenType.EndStream:
+                    case PdfTokenType.EndOfFile:
                         done = true;
                         continue;
-                    case StubFactory.pathAvailable:
+                    case PdfTokenType.ArrayStart:
                         do
                         {
-                            if (tokenType == StubFactory.pathAvailable)
+                            if (tokenType == PdfTokenType.ArrayStart)
                             {
                                 if (entryLength + length > entry.Length)
                                 {
@@ -323,7 +323,7 @@ namespace Mivoza.Pdf.Pcl
                                 Array.Copy(token, 0, entry, entryLength, length);
                                 entryLength += length;
                             }
-                            else if (tokenType == StubFactory.rootSession)
+                            else if (tokenType == PdfTokenType.String)
                             {
                                 if (entryLength + 2 * length + 2 > entry.Length)
                                 {
@@ -344,9 +344,9 @@ namespace Mivoza.Pdf.Pcl
                                 return;
                             }
                         }
-                        while (tokenType != StubFactory.reasonInitialized && tokenType != StubFactory.valuesCollection && tokenType != StubFactory.filterPosition);
+                        while (tokenType != PdfTokenType.ArrayEnd && tokenType != PdfTokenType.EndStream && tokenType != PdfTokenType.EndOfFile);
 
-                        if (tokenType == StubFactory.reasonInitialized)
+                        if (tokenType == PdfTokenType.ArrayEnd)
                         {
                             if (entryLength + length > entry.Length)
                             {
@@ -367,7 +367,7 @@ namespace Mivoza.Pdf.Pcl
 
                         done = true;
                         continue;
-                    case StubFactory.rootSession:
+                    case PdfTokenType.String:
                         if (entryLength + 2 * length + 2 > entry.Length)
                         {
                             return;
@@ -408,7 +408,7 @@ namespace Mivoza.Pdf.Pcl
                         hexStringCount = 0;
                         entryLength = 0;
                         continue;
-                    case StubFactory.outputPosition:
+                    case PdfTokenType.OtherKeyword:
                         string keyword = WinAnsiEncoding.OpenDialog.RegisterXmlFile(token, 0, length);
                         if (keyword == "beginbfchar")
                         {

@@ -1547,7 +1547,7 @@ namespace Mivoza.Pdf.Pcl
         internal static void ToggleAssembly(Stream activeValues, string lastUri)
         {
             // The second argument tells whether the role type already starts with a slash.
-            var intoView = DiskOptions.OrderDrive(lastUri, lastUri.StartsWith("/"));
+            var intoView = PdfSyntaxHelper.EscapeName(lastUri, lastUri.StartsWith("/"));
             FileInfo.NavigateClient(activeValues, intoView + " BMC\n");
         }
 
@@ -1559,7 +1559,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueAttributes">The property list.</param>
         internal static void ToggleAssembly(Stream activeValues, string lastUri, PdfCosDictionary activeGenerator)
         {
-            var nameCollection = DiskOptions.OrderDrive(lastUri, lastUri.StartsWith("/"));
+            var nameCollection = PdfSyntaxHelper.EscapeName(lastUri, lastUri.StartsWith("/"));
             FileInfo.NavigateClient(activeValues, nameCollection + " ");
             // The property dictionary is written inline into the same stream, between the tag and
             // BDC, so BDC gets its two operands in order.

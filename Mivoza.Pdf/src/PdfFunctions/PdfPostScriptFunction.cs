@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.PdfFunctions
 		{
 			bool success = true;
 			int tokenLength = 0;
-			Pcl.StubFactory tokenType = Pcl.StubFactory.parentUri;
+			Pcl.PdfTokenType tokenType = Pcl.PdfTokenType.Null;
 			Instruction instruction = null;
 			int conditionalSlot = -1;
 			int firstProcedure = -1;
@@ -153,18 +153,18 @@ namespace Mivoza.Pdf.PdfFunctions
 				}
 				switch (tokenType)
 				{
-				case Pcl.StubFactory.filterPosition:
+				case Pcl.PdfTokenType.EndOfFile:
 					success = false;
 					break;
-				case Pcl.StubFactory.activeValues:
-				case Pcl.StubFactory.lastUri:
+				case Pcl.PdfTokenType.Integer:
+				case Pcl.PdfTokenType.Real:
 				{
 					double number = Pcl.StreamFactory.NavigateClient(tokenBuffer, 0, tokenLength);
 					instruction = new Instruction(InstructionType.Number, number);
 					this.instructions.Add(instruction);
 					break;
 				}
-				case Pcl.StubFactory.urlHeader:
+				case Pcl.PdfTokenType.ProcedureStart:
 				{
 					conditionalSlot = this.instructions.Count;
 					secondProcedure = -1;
@@ -182,7 +182,7 @@ namespace Mivoza.Pdf.PdfFunctions
 							success = false;
 							break;
 						}
-						if (tokenType == Pcl.StubFactory.urlHeader)
+						if (tokenType == Pcl.PdfTokenType.ProcedureStart)
 						{
 							secondProcedure = this.instructions.Count;
 							success = ParseProcedure(reader, tokenBuffer);
@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.PdfFunctions
 								break;
 							}
 						}
-						if (tokenType == Pcl.StubFactory.outputPosition)
+						if (tokenType == Pcl.PdfTokenType.OtherKeyword)
 						{
 							string operatorName = Pcl.WinAnsiEncoding.OpenDialog.RegisterXmlFile(tokenBuffer, 0, tokenLength);
 							if (operatorName == "if")
@@ -246,7 +246,7 @@ namespace Mivoza.Pdf.PdfFunctions
 					}
 					break;
 				}
-				case Pcl.StubFactory.urlList:
+				case Pcl.PdfTokenType.ProcedureEnd:
 				{
 					instruction = new Instruction();
 					instruction.Type = InstructionType.Operator;
@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.PdfFunctions
 					this.instructions.Add(instruction);
 					return true;
 				}
-				case Pcl.StubFactory.outputPosition:
+				case Pcl.PdfTokenType.OtherKeyword:
 				{
 					string operatorName = Pcl.WinAnsiEncoding.OpenDialog.RegisterXmlFile(tokenBuffer, 0, tokenLength);
 					int operatorIndex = Array.IndexOf(PdfPostScriptFunction.Operators, operatorName);

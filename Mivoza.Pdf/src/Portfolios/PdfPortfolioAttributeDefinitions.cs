@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Portfolios
 
                 // Lookups convert the key the same way as the setter, so callers pass names
                 // without "/".
-                key = "/" + DiskOptions.OrderDrive(key);
+                key = "/" + PdfSyntaxHelper.EscapeName(key);
 
                 if (this.definitions.ContainsKey(key))
                 {
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Portfolios
                     throw new ArgumentException("'Type' is a reserved key.", "key");
                 }
 
-                key = "/" + DiskOptions.OrderDrive(key);
+                key = "/" + PdfSyntaxHelper.EscapeName(key);
 
                 if (value != null)
                 {
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Portfolios
                 {
                     // Strips the "/" added on storage and converts back, reversing the conversion
                     // used in the indexer.
-                    keys[i] = DiskOptions.ChangeToolbar(keys[i].Substring(1));
+                    keys[i] = PdfSyntaxHelper.UnescapeName(keys[i].Substring(1));
                 }
 
                 return keys;

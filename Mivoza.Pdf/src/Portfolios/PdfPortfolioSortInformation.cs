@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Portfolios
 						{
 							sortField = sortField.Substring (1);
 						}
-						sortField = DiskOptions.ChangeToolbar (sortField);
+						sortField = PdfSyntaxHelper.UnescapeName (sortField);
 
 						sortFields[i] = sortField;
 					}
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Portfolios
 
 				for (int i = 0; i < value.Length; i++)
 				{
-					string fieldName = "/" + DiskOptions.OrderDrive (value[i]);
+					string fieldName = "/" + PdfSyntaxHelper.EscapeName (value[i]);
 					result.Add (new PdfCosName (fieldName));
 				}
 

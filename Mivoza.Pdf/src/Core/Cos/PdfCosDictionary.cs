@@ -391,7 +391,7 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in this.items)
 			{
-				FileInfo.NavigateClient(activeValues.RegisterXmlFile, DiskOptions.OrderDrive(keyValuePair.Key.Value, true));
+				FileInfo.NavigateClient(activeValues.RegisterXmlFile, PdfSyntaxHelper.EscapeName(keyValuePair.Key.Value, true));
 				activeValues.RegisterXmlFile.WriteByte(32);
 				// Values that carry an object number are written as references, e.g. "/Length 12 0
 				// R". Other values are written inline.

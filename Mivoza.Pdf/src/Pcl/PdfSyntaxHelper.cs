@@ -7,23 +7,23 @@ namespace Mivoza.Pdf.Pcl
     /// PDF name escaping ("#20" for a space), the white-space test of the PDF lexer and byte
     /// search and compare helpers.
     /// </summary>
-    internal class DiskOptions
+    internal class PdfSyntaxHelper
     {
         /// <summary>
         /// Escapes a name without its leading slash. Characters below 33, '#' and the delimiters
         /// become "#" and two hex digits; characters above 126 are written as their UTF-8 bytes,
         /// each escaped the same way.
         /// </summary>
-        internal static string OrderDrive(string activeValues)
+        internal static string EscapeName(string activeValues)
         {
-            return OrderDrive(activeValues, false);
+            return EscapeName(activeValues, false);
         }
 
         /// <summary>
-        /// As OrderDrive(string); when lastUri is true the first character is the name's leading
+        /// As EscapeName(string); when lastUri is true the first character is the name's leading
         /// slash and is kept as it is.
         /// </summary>
-        internal static string OrderDrive(string activeValues, bool lastUri)
+        internal static string EscapeName(string activeValues, bool lastUri)
         {
             StringBuilder name = new StringBuilder(activeValues.Length + 8);
             int start = 0;
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Pcl
         /// Undoes the "#XX" escapes of a name. The bytes are read as UTF-8 when they form valid
         /// UTF-8, otherwise one character per byte.
         /// </summary>
-        internal static string ChangeToolbar(string activeValues)
+        internal static string UnescapeName(string activeValues)
         {
             if (activeValues.IndexOf('#') < 0)
             {
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Pcl
         /// True for the PDF white-space bytes: NUL, tab, line feed, form feed, carriage return
         /// and space.
         /// </summary>
-        internal static bool PrintServer(int activeValues)
+        internal static bool IsWhiteSpace(int activeValues)
         {
             return activeValues == 32 || activeValues == 10 || activeValues == 13 || activeValues == 9 || activeValues == 12 || activeValues == 0;
         }
@@ -110,11 +110,11 @@ namespace Mivoza.Pdf.Pcl
         /// Returns the index of the first occurrence of activeGenerator in activeValues at or
         /// after lastUri, or -1.
         /// </summary>
-        internal static int Build(byte[] activeValues, int lastUri, byte[] activeGenerator)
+        internal static int IndexOf(byte[] activeValues, int lastUri, byte[] activeGenerator)
         {
             for (int i = lastUri; i <= activeValues.Length - activeGenerator.Length; i++)
             {
-                if (SplitPage(activeValues, i, activeGenerator, 0, activeGenerator.Length))
+                if (BytesEqual(activeValues, i, activeGenerator, 0, activeGenerator.Length))
                 {
                     return i;
                 }
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// True when count bytes of both arrays, from their offsets, are equal.
         /// </summary>
-        internal static bool SplitPage(byte[] activeValues, int lastUri, byte[] activeGenerator, int nameCollection, int activePath)
+        internal static bool BytesEqual(byte[] activeValues, int lastUri, byte[] activeGenerator, int nameCollection, int activePath)
         {
             if (lastUri + activePath > activeValues.Length || nameCollection + activePath > activeGenerator.Length)
             {
