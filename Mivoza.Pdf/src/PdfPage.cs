@@ -845,12 +845,12 @@ namespace Mivoza.Pdf
             PdfCosStream q0Stream = new PdfCosStream();
             q0Stream["/MIVOZA.Pdf:Type"] = new PdfCosName("/PageEnvelope");
             q0Stream.InternalStream = new PdfBlockStream();
-            FileInfo.NavigateClient(q0Stream.InternalStream, " q\n");
+            PdfTokenWriter.WriteText(q0Stream.InternalStream, " q\n");
             contentsCosArray.Insert(0, q0Stream);
 
             PdfCosStream q1Stream = new PdfCosStream();
             q1Stream.InternalStream = new PdfBlockStream();
-            FileInfo.NavigateClient(q1Stream.InternalStream, " Q\n");
+            PdfTokenWriter.WriteText(q1Stream.InternalStream, " Q\n");
             contentsCosArray.Add(q1Stream);
 
             contentsCosArray.Insert(0, underlayGraphics.LoadSolution);

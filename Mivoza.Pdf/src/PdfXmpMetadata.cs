@@ -317,7 +317,7 @@ namespace Mivoza.Pdf
                 // The xpacket header and trailer are written around the XML by hand, because the
                 // writer omits any XML declaration. The end="w" trailer marks the packet as
                 // writable.
-                Mivoza.Pdf.Pcl.FileInfo.NavigateClient(metadataStream.InternalStream, "<?xpacket begin=\"\" id=\"W5M0MpCehiHzreSzNTczkc9d\"?>\r\n");
+                Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(metadataStream.InternalStream, "<?xpacket begin=\"\" id=\"W5M0MpCehiHzreSzNTczkc9d\"?>\r\n");
                 var settings = new System.Xml.XmlWriterSettings();
                 settings.Encoding = Encoding.UTF8;
                 settings.Indent = true;
@@ -328,7 +328,7 @@ namespace Mivoza.Pdf
                 var textWriter = System.Xml.XmlWriter.Create(metadataStream.InternalStream, settings);
                 xmpDocument.Root.Save(textWriter);
                 textWriter.Flush();
-                Mivoza.Pdf.Pcl.FileInfo.NavigateClient(metadataStream.InternalStream, "\r\n<?xpacket end=\"w\"?>");
+                Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(metadataStream.InternalStream, "\r\n<?xpacket end=\"w\"?>");
             }
             catch
             {

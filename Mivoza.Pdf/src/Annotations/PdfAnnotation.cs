@@ -963,18 +963,18 @@ namespace Mivoza.Pdf.Annotations
                 contentStream.Seek(0, System.IO.SeekOrigin.End);
 
                 // The q/Q pair isolates the clip and cm, so later page content is not affected.
-                FileInfo.NavigateClient(contentStream, " q\n");
-                FileInfo.InsertClient(contentStream, new double[] { offsetX, offsetY, width, height });
-                FileInfo.NavigateClient(contentStream, " re W n\n");
-                FileInfo.InsertClient(contentStream, new double[] { scaleX, 0, 0, scaleY, translateX, translateY });
-                FileInfo.NavigateClient(contentStream, " cm\n");
+                PdfTokenWriter.WriteText(contentStream, " q\n");
+                PdfTokenWriter.WriteNumbers(contentStream, new double[] { offsetX, offsetY, width, height });
+                PdfTokenWriter.WriteText(contentStream, " re W n\n");
+                PdfTokenWriter.WriteNumbers(contentStream, new double[] { scaleX, 0, 0, scaleY, translateX, translateY });
+                PdfTokenWriter.WriteText(contentStream, " cm\n");
 
                 // A fresh GUID name avoids clashing with existing /XObject resource names on the
                 // page.
                 string name = "/" + Guid.NewGuid().ToString().ToUpper();
-                FileInfo.NavigateClient(contentStream, name + " Do\n");
+                PdfTokenWriter.WriteText(contentStream, name + " Do\n");
 
-                FileInfo.NavigateClient(contentStream, " Q\n");
+                PdfTokenWriter.WriteText(contentStream, " Q\n");
 
                 // Missing /Resources and /XObject dictionaries are created so that the Do operator
                 // resolves.

@@ -259,7 +259,7 @@ namespace Mivoza.Pdf.Annotations
             double[] matrix = TreeNodeSet.PrintServer(boundingbox, rotation);
             appearanceStream[PdfNames.Matrix] = new PdfCosArray(matrix);
             appearanceStream.InternalStream = new PdfBlockStream();
-            FileInfo.NavigateClient(appearanceStream.InternalStream, opacityGsString);
+            PdfTokenWriter.WriteText(appearanceStream.InternalStream, opacityGsString);
 
             double borderWidth = this.BorderWidth;
             // The paint operator index adds 2 for a visible border and 1 for a fill: 0 gives no
@@ -269,21 +269,21 @@ namespace Mivoza.Pdf.Annotations
             if (this.BorderColor != null && borderWidth > 0)
             {
                 int count = this.BorderColor.LoadSolution(this.doubleBuffer, 0);
-                FileInfo.PrintServer(appearanceStream.InternalStream, this.doubleBuffer, 0, count, true);
+                PdfTokenWriter.WriteColor(appearanceStream.InternalStream, this.doubleBuffer, 0, count, true);
                 index = 2;
             }
 
             if (this.InteriorColor != null)
             {
                 int count = this.InteriorColor.LoadSolution(this.doubleBuffer, 0);
-                FileInfo.PrintServer(appearanceStream.InternalStream, this.doubleBuffer, 0, count, false);
+                PdfTokenWriter.WriteColor(appearanceStream.InternalStream, this.doubleBuffer, 0, count, false);
                 index++;
             }
 
             if (borderWidth > 0)
             {
-                FileInfo.InsertClient(appearanceStream.InternalStream, borderWidth);
-                FileInfo.NavigateClient(appearanceStream.InternalStream, "w\n");
+                PdfTokenWriter.WriteNumbers(appearanceStream.InternalStream, borderWidth);
+                PdfTokenWriter.WriteText(appearanceStream.InternalStream, "w\n");
             }
 
             // k is the Bezier control factor for a quarter ellipse, about 4(sqrt 2 - 1)/3.
@@ -297,18 +297,18 @@ namespace Mivoza.Pdf.Annotations
 
             // The path starts at the rightmost point and draws four cubic curves counter-clockwise
             // back to it.
-            FileInfo.InsertClient(appearanceStream.InternalStream, x + a, y);
-            FileInfo.NavigateClient(appearanceStream.InternalStream, "m\n");
-            FileInfo.InsertClient(appearanceStream.InternalStream, x + a, y + b * k, x + a * k, y + b, x, y + b);
-            FileInfo.NavigateClient(appearanceStream.InternalStream, "c\n");
-            FileInfo.InsertClient(appearanceStream.InternalStream, x - a * k, y + b, x - a, y + b * k, x - a, y);
-            FileInfo.NavigateClient(appearanceStream.InternalStream, "c\n");
-            FileInfo.InsertClient(appearanceStream.InternalStream, x - a, y - b * k, x - a * k, y - b, x, y - b);
-            FileInfo.NavigateClient(appearanceStream.InternalStream, "c\n");
-            FileInfo.InsertClient(appearanceStream.InternalStream, x + a * k, y - b, x + a, y - b * k, x + a, y);
-            FileInfo.NavigateClient(appearanceStream.InternalStream, "c\n");
+            PdfTokenWriter.WriteNumbers(appearanceStream.InternalStream, x + a, y);
+            PdfTokenWriter.WriteText(appearanceStream.InternalStream, "m\n");
+            PdfTokenWriter.WriteNumbers(appearanceStream.InternalStream, x + a, y + b * k, x + a * k, y + b, x, y + b);
+            PdfTokenWriter.WriteText(appearanceStream.InternalStream, "c\n");
+            PdfTokenWriter.WriteNumbers(appearanceStream.InternalStream, x - a * k, y + b, x - a, y + b * k, x - a, y);
+            PdfTokenWriter.WriteText(appearanceStream.InternalStream, "c\n");
+            PdfTokenWriter.WriteNumbers(appearanceStream.InternalStream, x - a, y - b * k, x - a * k, y - b, x, y - b);
+            PdfTokenWriter.WriteText(appearanceStream.InternalStream, "c\n");
+            PdfTokenWriter.WriteNumbers(appearanceStream.InternalStream, x + a * k, y - b, x + a, y - b * k, x + a, y);
+            PdfTokenWriter.WriteText(appearanceStream.InternalStream, "c\n");
 
-            FileInfo.NavigateClient(appearanceStream.InternalStream, kind[index] + "\n");
+            PdfTokenWriter.WriteText(appearanceStream.InternalStream, kind[index] + "\n");
 
             // The content is compressed before /Filter is set, so the filter named always matches
             // the stored bytes.

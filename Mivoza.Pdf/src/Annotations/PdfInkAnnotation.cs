@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.Annotations
             apStream[PdfNames.Resources] = resources;
             apStream.InternalStream = new PdfBlockStream();
 
-            FileInfo.NavigateClient(apStream.InternalStream, opacitySetter);
+            PdfTokenWriter.WriteText(apStream.InternalStream, opacitySetter);
             PdfStandardRectangle pageRect = HidePackage;
             double width = pageRect.Width;
             double height = pageRect.Height;
@@ -309,8 +309,8 @@ namespace Mivoza.Pdf.Annotations
 
                 double xrscmx = pageRect.Width / width;
                 double yrscmy = pageRect.Height / height;
-                FileInfo.InsertClient(apStream.InternalStream, yrscmy, 0, 0, xrscmx);
-                FileInfo.NavigateClient(apStream.InternalStream, "0 0 cm\n");
+                PdfTokenWriter.WriteNumbers(apStream.InternalStream, yrscmy, 0, 0, xrscmx);
+                PdfTokenWriter.WriteText(apStream.InternalStream, "0 0 cm\n");
             }
 
             double[] BBox = new double[] { 0, 0, width, height };
@@ -327,9 +327,9 @@ namespace Mivoza.Pdf.Annotations
             if (InkColor != null && weight > 0)
             {
                 int colorLength = InkColor.LoadSolution(doubleBuffer, 0);
-                FileInfo.PrintServer(apStream.InternalStream, this.doubleBuffer, 0, colorLength, true);
-                FileInfo.InsertClient(apStream.InternalStream, weight);
-                FileInfo.NavigateClient(apStream.InternalStream, "w\n");
+                PdfTokenWriter.WriteColor(apStream.InternalStream, this.doubleBuffer, 0, colorLength, true);
+                PdfTokenWriter.WriteNumbers(apStream.InternalStream, weight);
+                PdfTokenWriter.WriteText(apStream.InternalStream, "w\n");
 
                 PdfCosArray items = GenerateComponent[PdfNames.InkList] as PdfCosArray;
                 if (items != null)
@@ -348,8 +348,8 @@ namespace Mivoza.Pdf.Annotations
                                 double x = itemArray[0] - pageRect.LLX;
                                 double y = itemArray[1] - pageRect.LLY;
 
-                                FileInfo.InsertClient(apStream.InternalStream, x, y);
-                                FileInfo.NavigateClient(apStream.InternalStream, "m\n");
+                                PdfTokenWriter.WriteNumbers(apStream.InternalStream, x, y);
+                                PdfTokenWriter.WriteText(apStream.InternalStream, "m\n");
                             }
 
                             for (int j = 2; j + 1 < itemArray.Length; j += 2)
@@ -357,15 +357,15 @@ namespace Mivoza.Pdf.Annotations
                                 double x = itemArray[j] - pageRect.LLX;
                                 double y = itemArray[j + 1] - pageRect.LLY;
 
-                                FileInfo.InsertClient(apStream.InternalStream, x, y);
-                                FileInfo.NavigateClient(apStream.InternalStream, "l\n");
+                                PdfTokenWriter.WriteNumbers(apStream.InternalStream, x, y);
+                                PdfTokenWriter.WriteText(apStream.InternalStream, "l\n");
                             }
 
                             // A stroke is painted only when it has at least two points (four
                             // numbers); a single point produces a moveto with no stroke.
                             if (itemArray.Length > 3)
                             {
-                                FileInfo.NavigateClient(apStream.InternalStream, "S\n");
+                                PdfTokenWriter.WriteText(apStream.InternalStream, "S\n");
                             }
                         }
                     }

@@ -4,7 +4,6 @@ using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Pcl;
-using FileInfo = Mivoza.Pdf.Pcl.FileInfo;
 
 namespace Mivoza.Pdf.Annotations
 {
@@ -523,7 +522,7 @@ namespace Mivoza.Pdf.Annotations
 
             formStream.InternalStream = new PdfBlockStream();
 
-            FileInfo.NavigateClient(formStream.InternalStream, opacityStr);
+            PdfTokenWriter.WriteText(formStream.InternalStream, opacityStr);
 
             PdfStandardRectangle annotationRect = HidePackage;
 
@@ -542,8 +541,8 @@ namespace Mivoza.Pdf.Annotations
                 double sx = annotationRect.Width / annotationRect.Height;
                 double sy = annotationRect.Height / annotationRect.Width;
 
-                FileInfo.InsertClient(formStream.InternalStream, new double[] { sy, 0d, 0d, sx });
-                FileInfo.NavigateClient(formStream.InternalStream, "0 0 cm\n");
+                PdfTokenWriter.WriteNumbers(formStream.InternalStream, new double[] { sy, 0d, 0d, sx });
+                PdfTokenWriter.WriteText(formStream.InternalStream, "0 0 cm\n");
             }
 
             double[] bbox = new double[] { 0d, 0d, width, height };
@@ -565,21 +564,21 @@ namespace Mivoza.Pdf.Annotations
             if (LineColor != null && lineWidth > 0d)
             {
                 int lineIndex = LineColor.LoadSolution(doubleBuffer, 0);
-                FileInfo.PrintServer(formStream.InternalStream, doubleBuffer, 0, lineIndex, true);
+                PdfTokenWriter.WriteColor(formStream.InternalStream, doubleBuffer, 0, lineIndex, true);
                 lineOp = 2;
             }
 
             if (InteriorColor != null)
             {
                 int interiorIndex = InteriorColor.LoadSolution(doubleBuffer, 0);
-                FileInfo.PrintServer(formStream.InternalStream, doubleBuffer, 0, interiorIndex, false);
+                PdfTokenWriter.WriteColor(formStream.InternalStream, doubleBuffer, 0, interiorIndex, false);
                 lineOp++;
             }
 
             if (lineWidth > 0)
             {
-                FileInfo.InsertClient(formStream.InternalStream, new double[] { lineWidth });
-                FileInfo.NavigateClient(formStream.InternalStream, "w\n");
+                PdfTokenWriter.WriteNumbers(formStream.InternalStream, new double[] { lineWidth });
+                PdfTokenWriter.WriteText(formStream.InternalStream, "w\n");
             }
 
             PdfCosArray lArray = GenerateComponent[PdfNames.L] as PdfCosArray;
@@ -601,11 +600,11 @@ namespace Mivoza.Pdf.Annotations
                 PdfPoint lineP2 = DrawEndSymbol(formStream.InternalStream, point1, point2);
 
 
-                FileInfo.InsertClient(formStream.InternalStream, new double[] { lineP1.X, lineP1.Y });
-                FileInfo.NavigateClient(formStream.InternalStream, "m\n");
+                PdfTokenWriter.WriteNumbers(formStream.InternalStream, new double[] { lineP1.X, lineP1.Y });
+                PdfTokenWriter.WriteText(formStream.InternalStream, "m\n");
 
-                FileInfo.InsertClient(formStream.InternalStream, new double[] { lineP2.X, lineP2.Y });
-                FileInfo.NavigateClient(formStream.InternalStream, "l " + lineOps[lineOp] + "\n");
+                PdfTokenWriter.WriteNumbers(formStream.InternalStream, new double[] { lineP2.X, lineP2.Y });
+                PdfTokenWriter.WriteText(formStream.InternalStream, "l " + lineOps[lineOp] + "\n");
             }
 
             formStream.InternalStream = OptionsToken.CheckQueue(formStream.InternalStream);
@@ -694,20 +693,20 @@ namespace Mivoza.Pdf.Annotations
             double x2 = x3 + (r / 2d) * Math.Sin(lAngle);
             double y2 = y3 + (r / 2d) * Math.Cos(lAngle);
 
-            FileInfo.InsertClient(stream, new double[] { x1, y1 });
-            FileInfo.NavigateClient(stream, "m ");
+            PdfTokenWriter.WriteNumbers(stream, new double[] { x1, y1 });
+            PdfTokenWriter.WriteText(stream, "m ");
 
-            FileInfo.InsertClient(stream, new double[] { tip.X, tip.Y });
-            FileInfo.NavigateClient(stream, "l ");
+            PdfTokenWriter.WriteNumbers(stream, new double[] { tip.X, tip.Y });
+            PdfTokenWriter.WriteText(stream, "l ");
 
-            FileInfo.InsertClient(stream, new double[] { x2, y2 });
-            FileInfo.NavigateClient(stream, "l ");
+            PdfTokenWriter.WriteNumbers(stream, new double[] { x2, y2 });
+            PdfTokenWriter.WriteText(stream, "l ");
 
             // A closed arrow closes its triangle so the final paint operator fills it with the
             // interior colour; an open arrow leaves two separate strokes.
             if (!isOpen)
             {
-                FileInfo.NavigateClient(stream, "h ");
+                PdfTokenWriter.WriteText(stream, "h ");
             }
 
             // The line stops at the base of a closed arrow so it does not run through the filled
@@ -738,20 +737,20 @@ namespace Mivoza.Pdf.Annotations
             // center.Y).
             double k = 0.5522999763488770d;
 
-            FileInfo.InsertClient(stream, new double[] { center.X + r, center.Y });
-            FileInfo.NavigateClient(stream, "m\n");
+            PdfTokenWriter.WriteNumbers(stream, new double[] { center.X + r, center.Y });
+            PdfTokenWriter.WriteText(stream, "m\n");
 
-            FileInfo.InsertClient(stream, new double[] { center.X + r, center.Y + r * k, center.X + r * k, center.Y + r, center.X, center.Y + r });
-            FileInfo.NavigateClient(stream, "c\n");
+            PdfTokenWriter.WriteNumbers(stream, new double[] { center.X + r, center.Y + r * k, center.X + r * k, center.Y + r, center.X, center.Y + r });
+            PdfTokenWriter.WriteText(stream, "c\n");
 
-            FileInfo.InsertClient(stream, new double[] { center.X - r * k, center.Y + r, center.X - r, center.Y + r * k, center.X - r, center.Y });
-            FileInfo.NavigateClient(stream, "c\n");
+            PdfTokenWriter.WriteNumbers(stream, new double[] { center.X - r * k, center.Y + r, center.X - r, center.Y + r * k, center.X - r, center.Y });
+            PdfTokenWriter.WriteText(stream, "c\n");
 
-            FileInfo.InsertClient(stream, new double[] { center.X - r, center.Y - r * k, center.X - r * k, center.Y - r, center.X, center.Y - r });
-            FileInfo.NavigateClient(stream, "c\n");
+            PdfTokenWriter.WriteNumbers(stream, new double[] { center.X - r, center.Y - r * k, center.X - r * k, center.Y - r, center.X, center.Y - r });
+            PdfTokenWriter.WriteText(stream, "c\n");
 
-            FileInfo.InsertClient(stream, new double[] { center.X + r * k, center.Y - r, center.X + r, center.Y - r * k, center.X + r, center.Y });
-            FileInfo.NavigateClient(stream, "c\n");
+            PdfTokenWriter.WriteNumbers(stream, new double[] { center.X + r * k, center.Y - r, center.X + r, center.Y - r * k, center.X + r, center.Y });
+            PdfTokenWriter.WriteText(stream, "c\n");
 
             // Returning the edge point rather than the centre keeps the line from being drawn
             // through the inside of the circle.

@@ -381,16 +381,16 @@ namespace Mivoza.Pdf.Annotations
 			{
 				int length = this.BorderColor.LoadSolution(doubleBuffer, 0);
 
-				FileInfo.PrintServer(apearanceStream.InternalStream, doubleBuffer, 0, length, true);
+				PdfTokenWriter.WriteColor(apearanceStream.InternalStream, doubleBuffer, 0, length, true);
 
-				FileInfo.InsertClient(apearanceStream.InternalStream, borderWidth);
-				FileInfo.NavigateClient(apearanceStream.InternalStream, "w\n");
+				PdfTokenWriter.WriteNumbers(apearanceStream.InternalStream, borderWidth);
+				PdfTokenWriter.WriteText(apearanceStream.InternalStream, "w\n");
 
 				// The rectangle is inset by half the border width so a stroke centred on its path
 				// stays inside the bounding box. For example, a width of 2 in a 100x20 box draws
 				// "1 1 98 18 re".
-				FileInfo.InsertClient(apearanceStream.InternalStream, borderWidth / 2, borderWidth / 2, width - borderWidth, height - borderWidth);
-				FileInfo.NavigateClient(apearanceStream.InternalStream, "re S\n");
+				PdfTokenWriter.WriteNumbers(apearanceStream.InternalStream, borderWidth / 2, borderWidth / 2, width - borderWidth, height - borderWidth);
+				PdfTokenWriter.WriteText(apearanceStream.InternalStream, "re S\n");
 			}
 
 			//compress apearance stream

@@ -330,7 +330,7 @@ namespace Mivoza.Pdf.Annotations {
             appearanceStream[PdfNames.Resources] = resourcesDict;
 
             appearanceStream.InternalStream = new PdfBlockStream();
-            FileInfo.NavigateClient(appearanceStream.InternalStream, resourceOperators);
+            PdfTokenWriter.WriteText(appearanceStream.InternalStream, resourceOperators);
 
             PdfStandardRectangle pdfRect = HidePackage;
 
@@ -350,8 +350,8 @@ namespace Mivoza.Pdf.Annotations {
                 // The two scale factors come out as the aspect ratios, so the content keeps its
                 // page-space shape. Example: a 200 x 50 rectangle gives width 50 and height 200,
                 // so scaleX = 4 and scaleY = 0.25.
-                FileInfo.InsertClient(appearanceStream.InternalStream, new double[] { scaleY, 0, 0, scaleX });
-                FileInfo.NavigateClient(appearanceStream.InternalStream, "0 0 cm\n");
+                PdfTokenWriter.WriteNumbers(appearanceStream.InternalStream, new double[] { scaleY, 0, 0, scaleX });
+                PdfTokenWriter.WriteText(appearanceStream.InternalStream, "0 0 cm\n");
             }
 
             double[] redCollection = new double[] { 0, 0, width, height };
@@ -372,19 +372,19 @@ namespace Mivoza.Pdf.Annotations {
             // then painted with an empty operator.
             if (LineColor != null && width2 > 0) {
                 int offset = LineColor.LoadSolution(doubleBuffer, 0);
-                FileInfo.PrintServer(appearanceStream.InternalStream, doubleBuffer, 0, offset, true);
+                PdfTokenWriter.WriteColor(appearanceStream.InternalStream, doubleBuffer, 0, offset, true);
                 fillStrokeState = 2;
             }
 
             if (InteriorColor != null) {
                 int offset = InteriorColor.LoadSolution(doubleBuffer, 0);
-                FileInfo.PrintServer(appearanceStream.InternalStream, doubleBuffer, 0, offset, false);
+                PdfTokenWriter.WriteColor(appearanceStream.InternalStream, doubleBuffer, 0, offset, false);
                 fillStrokeState++;
             }
 
             if (width2 > 0) {
-                FileInfo.InsertClient(appearanceStream.InternalStream, new double[] { width2 });
-                FileInfo.NavigateClient(appearanceStream.InternalStream, "w\n");
+                PdfTokenWriter.WriteNumbers(appearanceStream.InternalStream, new double[] { width2 });
+                PdfTokenWriter.WriteText(appearanceStream.InternalStream, "w\n");
             }
 
             PdfCosArray points = GenerateComponent[PdfNames.Vertices] as PdfCosArray;
@@ -400,16 +400,16 @@ namespace Mivoza.Pdf.Annotations {
                     double pX = polygonPoints[0] - pdfRect.LLX;
                     double pY = polygonPoints[1] - pdfRect.LLY;
 
-                    FileInfo.InsertClient(appearanceStream.InternalStream, new double[] { pX, pY });
-                    FileInfo.NavigateClient(appearanceStream.InternalStream, "m\n");
+                    PdfTokenWriter.WriteNumbers(appearanceStream.InternalStream, new double[] { pX, pY });
+                    PdfTokenWriter.WriteText(appearanceStream.InternalStream, "m\n");
                 }
 
                 for (int i = 2; i + 1 < polygonPoints.Length; i += 2) {
                     double pX = polygonPoints[i] - pdfRect.LLX;
                     double pY = polygonPoints[i + 1] - pdfRect.LLY;
 
-                    FileInfo.InsertClient(appearanceStream.InternalStream, new double[] { pX, pY });
-                    FileInfo.NavigateClient(appearanceStream.InternalStream, "l\n");
+                    PdfTokenWriter.WriteNumbers(appearanceStream.InternalStream, new double[] { pX, pY });
+                    PdfTokenWriter.WriteText(appearanceStream.InternalStream, "l\n");
                 }
 
                 // The path is only painted once it holds at least two vertices. A single point is
@@ -418,10 +418,10 @@ namespace Mivoza.Pdf.Annotations {
                     // This class also draws polygons: only the polygon type closes the path back
                     // to the first vertex.
                     if (annotationType == PdfAnnotationType.Polygon) {
-                        FileInfo.NavigateClient(appearanceStream.InternalStream, "h ");
+                        PdfTokenWriter.WriteText(appearanceStream.InternalStream, "h ");
                     }
 
-                    FileInfo.NavigateClient(appearanceStream.InternalStream, styleOperators[fillStrokeState] + "\n");
+                    PdfTokenWriter.WriteText(appearanceStream.InternalStream, styleOperators[fillStrokeState] + "\n");
                 }
             }
 

@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Annotations
 			stamp[PdfNames.Resources] = resources;
 
 			stamp.InternalStream = new PdfBlockStream();
-			FileInfo.NavigateClient(stamp.InternalStream, opPrefix);
+			PdfTokenWriter.WriteText(stamp.InternalStream, opPrefix);
 
 			double[] size = HidePackage.PrintServer();
 			// The box uses absolute widths, so a rectangle given with corners in either order

@@ -269,7 +269,7 @@ namespace Mivoza.Pdf.Annotations
             double[] matrix = TreeNodeSet.PrintServer(boundingBox, rotation);
             appearanceStream[PdfNames.Matrix] = new PdfCosArray(matrix);
             appearanceStream.InternalStream = new PdfBlockStream();
-            FileInfo.NavigateClient(appearanceStream.InternalStream, graphicsStateOperator);
+            PdfTokenWriter.WriteText(appearanceStream.InternalStream, graphicsStateOperator);
             double borderWidth = BorderWidth;
             // Index is a bit mask: border adds 2 and fill adds 1, giving 0 none, 1 fill "f", 2
             // stroke "S", 3 both "B".
@@ -281,28 +281,28 @@ namespace Mivoza.Pdf.Annotations
             if (BorderColor != null && borderWidth > 0)
             {
                 int borderColorLength = BorderColor.LoadSolution(doubleBuffer, 0);
-                FileInfo.PrintServer(appearanceStream.InternalStream, doubleBuffer, 0, borderColorLength, true);
+                PdfTokenWriter.WriteColor(appearanceStream.InternalStream, doubleBuffer, 0, borderColorLength, true);
                 paintMode = 2;
             }
 
             if (InteriorColor != null)
             {
                 int interiorColorLength = InteriorColor.LoadSolution(doubleBuffer, 0);
-                FileInfo.PrintServer(appearanceStream.InternalStream, doubleBuffer, 0, interiorColorLength, false);
+                PdfTokenWriter.WriteColor(appearanceStream.InternalStream, doubleBuffer, 0, interiorColorLength, false);
                 paintMode++;
             }
 
             if (borderWidth > 0)
             {
-                FileInfo.InsertClient(appearanceStream.InternalStream, new double[] { borderWidth });
-                FileInfo.NavigateClient(appearanceStream.InternalStream, "w\n");
+                PdfTokenWriter.WriteNumbers(appearanceStream.InternalStream, new double[] { borderWidth });
+                PdfTokenWriter.WriteText(appearanceStream.InternalStream, "w\n");
             }
 
             // Insets by half the border width so the stroke stays inside the box; width 2 on a
             // 100x50 box gives 1 1 98 48 re.
-            FileInfo.InsertClient(appearanceStream.InternalStream, new double[] { borderWidth / 2, borderWidth / 2, width - borderWidth, height - borderWidth });
-            FileInfo.NavigateClient(appearanceStream.InternalStream, "re\n");
-            FileInfo.NavigateClient(appearanceStream.InternalStream, paintOperators[paintMode] + "\n");
+            PdfTokenWriter.WriteNumbers(appearanceStream.InternalStream, new double[] { borderWidth / 2, borderWidth / 2, width - borderWidth, height - borderWidth });
+            PdfTokenWriter.WriteText(appearanceStream.InternalStream, "re\n");
+            PdfTokenWriter.WriteText(appearanceStream.InternalStream, paintOperators[paintMode] + "\n");
             appearanceStream.InternalStream = OptionsToken.CheckQueue(appearanceStream.InternalStream);
             appearanceStream[PdfNames.Filter] = PdfNames.FlateDecode;
             PdfCosDictionary appearanceDictionary = new PdfCosDictionary();

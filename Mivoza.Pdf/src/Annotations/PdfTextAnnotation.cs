@@ -203,21 +203,21 @@ namespace Mivoza.Pdf.Annotations
 
 			appearanceStream.InternalStream = new PdfBlockStream();
 
-			FileInfo.NavigateClient(appearanceStream.InternalStream, prefix);
+			PdfTokenWriter.WriteText(appearanceStream.InternalStream, prefix);
 
 			// The outline color is written before the interior color, and the icon is written
 			// after both, so the icon's operators use these colors. The buffer is filled from
 			// index 0, and i is the number of components written.
 			int i = this.OutlineColor.LoadSolution(doubleBuffer, 0);
 
-			FileInfo.PrintServer(appearanceStream.InternalStream, doubleBuffer, 0, i, true);
+			PdfTokenWriter.WriteColor(appearanceStream.InternalStream, doubleBuffer, 0, i, true);
 
 			// With no C entry, no interior color is written and the icon uses whatever the earlier
 			// operators set.
 			if (this.InteriorColor != null)
 			{
 				i = this.InteriorColor.LoadSolution(doubleBuffer, 0);
-				FileInfo.PrintServer(appearanceStream.InternalStream, doubleBuffer, 0, i, false);
+				PdfTokenWriter.WriteColor(appearanceStream.InternalStream, doubleBuffer, 0, i, false);
 			}
 
 			// Names are compared exactly, including case. A name that matches none of these
@@ -227,63 +227,63 @@ namespace Mivoza.Pdf.Annotations
 
 			if (name == "Check")
 			{
-				FileInfo.NavigateClient(appearanceStream.InternalStream, checkIcon);
+				PdfTokenWriter.WriteText(appearanceStream.InternalStream, checkIcon);
 			}
 			else if (name == "Circle")
 			{
-				FileInfo.NavigateClient(appearanceStream.InternalStream, circleIcon);
+				PdfTokenWriter.WriteText(appearanceStream.InternalStream, circleIcon);
 			}
 			else if (name == "Comment")
 			{
-				FileInfo.NavigateClient(appearanceStream.InternalStream, commentIcon);
+				PdfTokenWriter.WriteText(appearanceStream.InternalStream, commentIcon);
 			}
 			else if (name == "Cross")
 			{
-				FileInfo.NavigateClient(appearanceStream.InternalStream, crossIcon);
+				PdfTokenWriter.WriteText(appearanceStream.InternalStream, crossIcon);
 			}
 			else if (name == "Help")
 			{
-				FileInfo.NavigateClient(appearanceStream.InternalStream, helpIcon);
+				PdfTokenWriter.WriteText(appearanceStream.InternalStream, helpIcon);
 			}
 			else if (name == "Insert")
 			{
-				FileInfo.NavigateClient(appearanceStream.InternalStream, insertIcon);
+				PdfTokenWriter.WriteText(appearanceStream.InternalStream, insertIcon);
 			}
 			else if (name == "Key")
 			{
-				FileInfo.NavigateClient(appearanceStream.InternalStream, keyIcon);
+				PdfTokenWriter.WriteText(appearanceStream.InternalStream, keyIcon);
 			}
 			else if (name == "NewParagraph")
 			{
-				FileInfo.NavigateClient(appearanceStream.InternalStream, newParagraphIcon);
+				PdfTokenWriter.WriteText(appearanceStream.InternalStream, newParagraphIcon);
 			}
 			else if (name == "Note")
 			{
-				FileInfo.NavigateClient(appearanceStream.InternalStream, noteIcon);
+				PdfTokenWriter.WriteText(appearanceStream.InternalStream, noteIcon);
 			}
 			else if (name == "Paragraph")
 			{
-				FileInfo.NavigateClient(appearanceStream.InternalStream, paragraphIcon);
+				PdfTokenWriter.WriteText(appearanceStream.InternalStream, paragraphIcon);
 			}
 			else if (name == "RightArrow")
 			{
-				FileInfo.NavigateClient(appearanceStream.InternalStream, rightArrowIcon);
+				PdfTokenWriter.WriteText(appearanceStream.InternalStream, rightArrowIcon);
 			}
 			else if (name == "RightPointer")
 			{
-				FileInfo.NavigateClient(appearanceStream.InternalStream, rightPointerIcon);
+				PdfTokenWriter.WriteText(appearanceStream.InternalStream, rightPointerIcon);
 			}
 			else if (name == "Star")
 			{
-				FileInfo.NavigateClient(appearanceStream.InternalStream, starIcon);
+				PdfTokenWriter.WriteText(appearanceStream.InternalStream, starIcon);
 			}
 			else if (name == "UpArrow")
 			{
-				FileInfo.NavigateClient(appearanceStream.InternalStream, upArrowIcon);
+				PdfTokenWriter.WriteText(appearanceStream.InternalStream, upArrowIcon);
 			}
 			else if (name == "UpLeftArrow")
 			{
-				FileInfo.NavigateClient(appearanceStream.InternalStream, upLeftArrowIcon);
+				PdfTokenWriter.WriteText(appearanceStream.InternalStream, upLeftArrowIcon);
 			}
 
 			// The stream is replaced by the result of CheckQueue and then marked FlateDecode. Keep

@@ -223,7 +223,7 @@ namespace Mivoza.Pdf.Annotations
 			pictureStream.InternalStream = new PdfBlockStream();
 			// The graphics-state operator has to come before any painting so it applies to the
 			// marks drawn below.
-			FileInfo.NavigateClient(pictureStream.InternalStream, veil);
+			PdfTokenWriter.WriteText(pictureStream.InternalStream, veil);
 
 			PdfColor color = TextMarkupColor;
 
@@ -236,31 +236,31 @@ namespace Mivoza.Pdf.Annotations
 				switch (TextMarkupType)
 				{
 					case PdfTextMarkupAnnotationType.Highlight:
-						FileInfo.PrintServer(pictureStream.InternalStream, doubleBuffer, 0, cvalue, false);
-						FileInfo.NavigateClient(pictureStream.InternalStream, "0 0 ");
-						FileInfo.InsertClient(pictureStream.InternalStream, new double[] { pageWidth, pageHeight });
-						FileInfo.NavigateClient(pictureStream.InternalStream, "re f");
+						PdfTokenWriter.WriteColor(pictureStream.InternalStream, doubleBuffer, 0, cvalue, false);
+						PdfTokenWriter.WriteText(pictureStream.InternalStream, "0 0 ");
+						PdfTokenWriter.WriteNumbers(pictureStream.InternalStream, new double[] { pageWidth, pageHeight });
+						PdfTokenWriter.WriteText(pictureStream.InternalStream, "re f");
 						break;
 					case PdfTextMarkupAnnotationType.Underline:
-						FileInfo.NavigateClient(pictureStream.InternalStream, "1 w ");
-						FileInfo.PrintServer(pictureStream.InternalStream, doubleBuffer, 0, cvalue, true);
+						PdfTokenWriter.WriteText(pictureStream.InternalStream, "1 w ");
+						PdfTokenWriter.WriteColor(pictureStream.InternalStream, doubleBuffer, 0, cvalue, true);
 						// The underline is a one-unit line at y = 0.5, which keeps the whole
 						// stroke inside the box.
-						FileInfo.NavigateClient(pictureStream.InternalStream, "0 0.5 m ");
-						FileInfo.InsertClient(pictureStream.InternalStream, new double[] { pageWidth });
-						FileInfo.NavigateClient(pictureStream.InternalStream, "0.5 l S");
+						PdfTokenWriter.WriteText(pictureStream.InternalStream, "0 0.5 m ");
+						PdfTokenWriter.WriteNumbers(pictureStream.InternalStream, new double[] { pageWidth });
+						PdfTokenWriter.WriteText(pictureStream.InternalStream, "0.5 l S");
 						break;
 					case PdfTextMarkupAnnotationType.StrikeOut:
-						FileInfo.PrintServer(pictureStream.InternalStream, doubleBuffer, 0, cvalue, true);
-						FileInfo.NavigateClient(pictureStream.InternalStream, "0 ");
-						FileInfo.InsertClient(pictureStream.InternalStream, new double[] { pageHeight / 2 });
-						FileInfo.NavigateClient(pictureStream.InternalStream, "m ");
-						FileInfo.InsertClient(pictureStream.InternalStream, new double[] { pageWidth, pageHeight / 2 });
-						FileInfo.NavigateClient(pictureStream.InternalStream, " l S");
+						PdfTokenWriter.WriteColor(pictureStream.InternalStream, doubleBuffer, 0, cvalue, true);
+						PdfTokenWriter.WriteText(pictureStream.InternalStream, "0 ");
+						PdfTokenWriter.WriteNumbers(pictureStream.InternalStream, new double[] { pageHeight / 2 });
+						PdfTokenWriter.WriteText(pictureStream.InternalStream, "m ");
+						PdfTokenWriter.WriteNumbers(pictureStream.InternalStream, new double[] { pageWidth, pageHeight / 2 });
+						PdfTokenWriter.WriteText(pictureStream.InternalStream, " l S");
 						break;
 					case PdfTextMarkupAnnotationType.Squiggly:
-						FileInfo.PrintServer(pictureStream.InternalStream, doubleBuffer, 0, cvalue, true);
-						FileInfo.NavigateClient(pictureStream.InternalStream, "0 0 m ");
+						PdfTokenWriter.WriteColor(pictureStream.InternalStream, doubleBuffer, 0, cvalue, true);
+						PdfTokenWriter.WriteText(pictureStream.InternalStream, "0 0 m ");
 
 						bool upValue = true;
 						double step = 2;
@@ -270,12 +270,12 @@ namespace Mivoza.Pdf.Annotations
 						// less draws only the move-to.
 						for (double i = step; i < pageWidth; i += step)
 						{
-							FileInfo.InsertClient(pictureStream.InternalStream, new double[] { i, upValue ? step : 0 });
-							FileInfo.NavigateClient(pictureStream.InternalStream, "l ");
+							PdfTokenWriter.WriteNumbers(pictureStream.InternalStream, new double[] { i, upValue ? step : 0 });
+							PdfTokenWriter.WriteText(pictureStream.InternalStream, "l ");
 							upValue = !upValue;
 						}
 
-						FileInfo.NavigateClient(pictureStream.InternalStream, "S");
+						PdfTokenWriter.WriteText(pictureStream.InternalStream, "S");
 						break;
 				}
 			}

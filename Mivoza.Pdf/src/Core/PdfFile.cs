@@ -871,7 +871,7 @@ namespace Mivoza.Pdf.Core
             string version = catalog.GetKeyValueAsString(PdfNames.Version, "/1.4");
             // Removes the leading slash from the version name, so "/1.4" becomes "1.4".
             version = version.Substring(1);
-            FileInfo.Build(stream, version);
+            PdfTokenWriter.WriteHeader(stream, version);
         }
 
         private StoreManager WriteObjects(System.IO.Stream stream, PdfSecurityHandler handler, bool useObjectStreams)
@@ -983,14 +983,14 @@ namespace Mivoza.Pdf.Core
 
             string xrefLine = string.Format(CultureInfo.InvariantCulture, "xref\r\n{0} {1}\r\n", 0, writer.ReplaceDatabase.Length);
 
-            FileInfo.NavigateClient(writer.RegisterXmlFile, xrefLine);
+            PdfTokenWriter.WriteText(writer.RegisterXmlFile, xrefLine);
 
-            FileInfo.NavigateClient(writer.RegisterXmlFile, "0000000000 65535 f\r\n");
+            PdfTokenWriter.WriteText(writer.RegisterXmlFile, "0000000000 65535 f\r\n");
 
             for (int index = 1; index < writer.ReplaceDatabase.Length; index++)
             {
                 xrefLine = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} {1:00000} n\r\n", writer.ReplaceDatabase[index], 0);
-                FileInfo.NavigateClient(writer.RegisterXmlFile, xrefLine);
+                PdfTokenWriter.WriteText(writer.RegisterXmlFile, xrefLine);
             }
 
             return xrefLocation;
@@ -1010,7 +1010,7 @@ namespace Mivoza.Pdf.Core
             // stream branch instead.
             if (previousXref >= 0 && useXrefStream == false)
             {
-                FileInfo.NavigateClient(writer.RegisterXmlFile, "trailer\r\n");
+                PdfTokenWriter.WriteText(writer.RegisterXmlFile, "trailer\r\n");
                 PdfCosDictionary trailerDictionary = new PdfCosDictionary();
                 trailerDictionary[PdfNames.Size] = new PdfCosNumber(writer.ReplaceDatabase.Length);
                 trailerDictionary[PdfNames.Root] = this.catalog;
@@ -1072,9 +1072,9 @@ namespace Mivoza.Pdf.Core
                 trailerStreamDictionary.CloseStub(writer, 0);
             }
 
-            FileInfo.NavigateClient(writer.RegisterXmlFile, "\r\nstartxref\r\n");
-            FileInfo.InsertClient(writer.RegisterXmlFile, new double[] { xrefLocation });
-            FileInfo.NavigateClient(writer.RegisterXmlFile, "\r\n%%EOF\r\n");
+            PdfTokenWriter.WriteText(writer.RegisterXmlFile, "\r\nstartxref\r\n");
+            PdfTokenWriter.WriteNumbers(writer.RegisterXmlFile, new double[] { xrefLocation });
+            PdfTokenWriter.WriteText(writer.RegisterXmlFile, "\r\n%%EOF\r\n");
         }
 
         internal StoreManager HideActivity(System.IO.Stream stream, PdfSecurityHandler handler, long objectNumber)
@@ -1233,7 +1233,7 @@ namespace Mivoza.Pdf.Core
 
             if (!skipTable)
             {
-                FileInfo.NavigateClient(writer.RegisterXmlFile, "xref\n");
+                PdfTokenWriter.WriteText(writer.RegisterXmlFile, "xref\n");
                 // Groups consecutive non-zero offsets into subsections. For offsets at 3,4,5 and 9
                 // this writes "3 3" followed by three entries, then "9 1" followed by one entry. A
                 // zero offset ends a run.
@@ -1248,12 +1248,12 @@ namespace Mivoza.Pdf.Core
                         }
 
                         string xrefLine = string.Format(CultureInfo.InvariantCulture, "{0} {1}\n", index, count);
-                        FileInfo.NavigateClient(writer.RegisterXmlFile, xrefLine);
+                        PdfTokenWriter.WriteText(writer.RegisterXmlFile, xrefLine);
 
                         for (int tempIndex = index; tempIndex < index + count; tempIndex++)
                         {
                             xrefLine = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", writer.ReplaceDatabase[tempIndex]);
-                            FileInfo.NavigateClient(writer.RegisterXmlFile, xrefLine);
+                            PdfTokenWriter.WriteText(writer.RegisterXmlFile, xrefLine);
                         }
 
                         // Skips past the run just written. The loop's own increment also steps
@@ -1266,7 +1266,7 @@ namespace Mivoza.Pdf.Core
                 // subsection is added so the section is still well-formed.
                 if (writer.RegisterXmlFile.Position - position <= 5)
                 {
-                    FileInfo.NavigateClient(writer.RegisterXmlFile, "0 0\n");
+                    PdfTokenWriter.WriteText(writer.RegisterXmlFile, "0 0\n");
                 }
             }
 

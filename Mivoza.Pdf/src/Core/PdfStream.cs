@@ -4,7 +4,6 @@ using System.Text;
 
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Pcl;
-using FileInfo = Mivoza.Pdf.Pcl.FileInfo;
 
 namespace Mivoza.Pdf.Core
 {
@@ -91,7 +90,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void WriteDoubles(params double[] values)
         {
-            FileInfo.InsertClient(this, values);
+            PdfTokenWriter.WriteNumbers(this, values);
         }
 
         /// <summary>
@@ -100,12 +99,12 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void WriteBufferArray(double[] values, int offset, int length, bool stroke)
         {
-            FileInfo.PrintServer(this, values, offset, length, stroke);
+            PdfTokenWriter.WriteColor(this, values, offset, length, stroke);
         }
 
         internal void InsertClient(double x, double y)
         {
-            FileInfo.InsertClient(this, x, y);
+            PdfTokenWriter.WriteNumbers(this, x, y);
         }
 
         /// <summary>
@@ -113,7 +112,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void OrderIcon(double x, double y, double width, double height, int mode)
         {
-            FileInfo.InsertClient(this, x, y, width, height);
+            PdfTokenWriter.WriteNumbers(this, x, y, width, height);
             this.WriteString("re\n");
         }
 
@@ -130,7 +129,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void QuoteConfig(double x, double y)
         {
-            FileInfo.InsertClient(this, x, y);
+            PdfTokenWriter.WriteNumbers(this, x, y);
             this.WriteString("m\n");
         }
 
@@ -139,7 +138,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void EnableDockingPane(double x, double y)
         {
-            FileInfo.InsertClient(this, x, y);
+            PdfTokenWriter.WriteNumbers(this, x, y);
             this.WriteString("l\n");
         }
 
@@ -172,7 +171,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void EnableEmulator(PdfColorSpace colorSpace, double[] values, int offset, int count)
         {
-            FileInfo.InsertClient(this, values, offset, count);
+            PdfTokenWriter.WriteNumbers(this, values, offset, count);
             this.WriteString(colorSpace.LoadSolution + "\n");
         }
 
@@ -181,7 +180,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void CloseStub(PdfColorSpace colorSpace, double[] values, int offset, int count)
         {
-            FileInfo.InsertClient(this, values, offset, count);
+            PdfTokenWriter.WriteNumbers(this, values, offset, count);
             this.WriteString(colorSpace.NavigateTreeNode + "\n");
         }
 
@@ -190,7 +189,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void ToggleDrive(double width)
         {
-            FileInfo.InsertClient(this, new double[] { width });
+            PdfTokenWriter.WriteNumbers(this, new double[] { width });
             this.WriteString("w\n");
         }
 

@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Forms
 
                 // The text is wrapped in /Tx BMC ... EMC so that viewers treat it as variable
                 // field content.
-                FileInfo.NavigateClient(appearance.Graphics.InsertClient.InternalStream, "/Tx BMC\nBT\n");
+                PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "/Tx BMC\nBT\n");
 
                 string fontData = OrderQueue(Font, TextColor);
 
@@ -123,8 +123,8 @@ namespace Mivoza.Pdf.Forms
                     Font.Size = 0;
                 }
 
-                FileInfo.NavigateClient(appearance.Graphics.InsertClient.InternalStream, fontData);
-                FileInfo.NavigateClient(appearance.Graphics.InsertClient.InternalStream, "\n");
+                PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, fontData);
+                PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "\n");
 
                 // The text is centred vertically. For example, a height of 20 with a line height
                 // of 12 gives textY = 4. If the result is negative it is set to 1.
@@ -138,16 +138,16 @@ namespace Mivoza.Pdf.Forms
                 // The left inset is twice the left margin, with a minimum of 2.
                 double textX = Math.Max(widgetDimensions[0] * 2, 2);
 
-                FileInfo.InsertClient(appearance.Graphics.InsertClient.InternalStream, new double[] { textX, textY });
-                FileInfo.NavigateClient(appearance.Graphics.InsertClient.InternalStream, "Td\n");
+                PdfTokenWriter.WriteNumbers(appearance.Graphics.InsertClient.InternalStream, new double[] { textX, textY });
+                PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "Td\n");
 
                 byte[] textData = Font.PublishNode(TogglePage.SelectedItem.Name);
 
                 appearance.Graphics.InsertClient.InternalStream.Write(textData, 0, textData.Length);
 
-                FileInfo.NavigateClient(appearance.Graphics.InsertClient.InternalStream, " Tj\n");
+                PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, " Tj\n");
 
-                FileInfo.NavigateClient(appearance.Graphics.InsertClient.InternalStream, "ET\nEMC\n");
+                PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "ET\nEMC\n");
 
                 appearance.Graphics.CompressAndClose();
             }

@@ -10,7 +10,6 @@ using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Pcl;
 using System.Collections.Generic;
 using File = Mivoza.Pdf.Pcl.File;
-using FileInfo = Mivoza.Pdf.Pcl.FileInfo;
 using XmlDocument = Mivoza.Pdf.Core.Xml.XmlDocument;
 using XmlNode = Mivoza.Pdf.Core.Xml.XmlNode;
 
@@ -566,7 +565,7 @@ namespace Mivoza.Pdf.Forms
             trailerParameters.ReplaceDatabase = new long[2];
 
             //header: %FDF-1.2 (i.e. - version 1.2)
-            FileInfo.NavigateClient(stream, "%FDF-1.2\n");
+            PdfTokenWriter.WriteText(stream, "%FDF-1.2\n");
 
             //body
             PdfCosDictionaryContainer catalogContainer = new PdfCosDictionaryContainer();
@@ -600,7 +599,7 @@ namespace Mivoza.Pdf.Forms
             catalogContainer.CloseStub(trailerParameters, 1);
 
             //trailer
-            FileInfo.NavigateClient(stream, "trailer\n<</Root 1 0 R>>\n");
+            PdfTokenWriter.WriteText(stream, "trailer\n<</Root 1 0 R>>\n");
             stream.Flush();
         }
 

@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Forms
                     }
                 }
 
-                Mivoza.Pdf.Pcl.FileInfo.NavigateClient(appearance.Graphics.InsertClient.InternalStream, "/Tx BMC\n");
+                Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "/Tx BMC\n");
 
                 int[] indexes = SplitAssembly.SelectedIndexes;
 
@@ -207,13 +207,13 @@ namespace Mivoza.Pdf.Forms
                 }
 
 
-                Mivoza.Pdf.Pcl.FileInfo.NavigateClient(appearance.Graphics.InsertClient.InternalStream, "BT\n");
+                Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "BT\n");
 
                 // Write text...
 
                 string tfc = OrderQueue(Font, TextColor);
-                Mivoza.Pdf.Pcl.FileInfo.NavigateClient(appearance.Graphics.InsertClient.InternalStream, tfc);
-                Mivoza.Pdf.Pcl.FileInfo.NavigateClient(appearance.Graphics.InsertClient.InternalStream, "\n");
+                Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, tfc);
+                Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "\n");
 
                 double off = zero;
                 double first = Math.Max(border[0] * 2, 2);
@@ -221,21 +221,21 @@ namespace Mivoza.Pdf.Forms
                 {
                     // Td moves relative to the previous line start: the first move sets the
                     // absolute inset, and each later one moves down by one pitch.
-                    Mivoza.Pdf.Pcl.FileInfo.InsertClient(appearance.Graphics.InsertClient.InternalStream, new double[] { first, off });
-                    Mivoza.Pdf.Pcl.FileInfo.NavigateClient(appearance.Graphics.InsertClient.InternalStream, "Td\n");
+                    Mivoza.Pdf.Pcl.PdfTokenWriter.WriteNumbers(appearance.Graphics.InsertClient.InternalStream, new double[] { first, off });
+                    Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "Td\n");
                     // PublishNode encodes the item's visible name into content bytes, written
                     // straight between Td and Tj.
                     byte[] lineText = Font.PublishNode(SplitAssembly.Items[i].Name);
 
                     appearance.Graphics.InsertClient.InternalStream.Write(lineText, 0, lineText.Length);
-                    Mivoza.Pdf.Pcl.FileInfo.NavigateClient(appearance.Graphics.InsertClient.InternalStream, " Tj\n");
+                    Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, " Tj\n");
 
                     first = 0;
                     off = -Font.Size * leading;
 
                 }
 
-                Mivoza.Pdf.Pcl.FileInfo.NavigateClient(appearance.Graphics.InsertClient.InternalStream, "ET\nEMC\n");
+                Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "ET\nEMC\n");
 
                 appearance.Graphics.CompressAndClose();
             

@@ -515,7 +515,7 @@ namespace Mivoza.Pdf.Forms
 
             appearanceResources[PdfNames.ProcSet] = procSetArray;
 
-            FileInfo.NavigateClient(appearance.Graphics.InsertClient.InternalStream, "BT\n");
+            PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "BT\n");
 
             string fontCommands = OrderQueue(font, this.TextColor);
 
@@ -527,7 +527,7 @@ namespace Mivoza.Pdf.Forms
                 fontCommands = OrderQueue(font, this.TextColor);
             }
 
-            FileInfo.NavigateClient(appearance.Graphics.InsertClient.InternalStream, fontCommands + "\n");
+            PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, fontCommands + "\n");
 
 
             // Vertically centred. A negative result, meaning the font is taller than the box, is
@@ -632,15 +632,15 @@ namespace Mivoza.Pdf.Forms
             {
                 // Writes the x and y operands followed by Td. The caption bytes come from the
                 // font's own encoding.
-                FileInfo.InsertClient((System.IO.Stream)appearance.Graphics.InsertClient.InternalStream, new double[] { textLocationX, textLocationY });
-                FileInfo.NavigateClient(appearance.Graphics.InsertClient.InternalStream, "Td\n");
+                PdfTokenWriter.WriteNumbers((System.IO.Stream)appearance.Graphics.InsertClient.InternalStream, new double[] { textLocationX, textLocationY });
+                PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "Td\n");
 
                 byte[] contentText = font.PublishNode(strCaption);
                 appearance.Graphics.InsertClient.InternalStream.Write(contentText, 0, contentText.Length);
-                FileInfo.NavigateClient(appearance.Graphics.InsertClient.InternalStream, " Tj\n");
+                PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, " Tj\n");
             }
 
-            FileInfo.NavigateClient(appearance.Graphics.InsertClient.InternalStream, "ET\n");
+            PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "ET\n");
 
             appearance.Graphics.CompressAndClose();
         }

@@ -185,7 +185,7 @@ public class PdfTextBoxWidget : PdfFieldWidget
         pdfCosArray.Add(PdfNames.ImageB);
         pdfCosArray.Add(PdfNames.ImageI);
         pdfCosDictionary[PdfNames.ProcSet] = pdfCosArray;
-        Pcl.FileInfo.NavigateClient(appearance.Graphics.InsertClient.InternalStream, "/Tx BMC\nBT\n");
+        Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "/Tx BMC\nBT\n");
         string text3 = OrderQueue(pdfFont, TextColor);
         // A font size of 0 means auto size; drawing starts at 10 and is scaled from there, and the
         // 0 is restored at the end so later rebuilds auto size again.
@@ -217,8 +217,8 @@ public class PdfTextBoxWidget : PdfFieldWidget
             text3 = OrderQueue(pdfFont, TextColor);
         }
 
-        Pcl.FileInfo.NavigateClient(appearance.Graphics.InsertClient.InternalStream, text3);
-        Pcl.FileInfo.NavigateClient(appearance.Graphics.InsertClient.InternalStream, "\n");
+        Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, text3);
+        Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "\n");
         // The multi-line first baseline uses a different offset when the form carries an XFA
         // entry.
         bool flag3 = Field.Form != null && !(Field.Form.OrderProcess[PdfNames.XFA] == null);
@@ -284,11 +284,11 @@ public class PdfTextBoxWidget : PdfFieldWidget
 
                 // Td moves relative to the last line start, so the previous x (num12) is taken
                 // away to get an absolute x for this line.
-                Pcl.FileInfo.InsertClient(appearance.Graphics.InsertClient.InternalStream, new double[] { num11 - num12, num10 });
-                Pcl.FileInfo.NavigateClient(appearance.Graphics.InsertClient.InternalStream, "Td\n");
+                Pcl.PdfTokenWriter.WriteNumbers(appearance.Graphics.InsertClient.InternalStream, new double[] { num11 - num12, num10 });
+                Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "Td\n");
                 byte[] buffer = pdfFont.PublishNode(activityQueue[k].TrimEnd(new char[] { '\r', '\n' }));
                 appearance.Graphics.InsertClient.InternalStream.Write(buffer, 0, buffer.Length);
-                Pcl.FileInfo.NavigateClient(appearance.Graphics.InsertClient.InternalStream, " Tj\n");
+                Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, " Tj\n");
                 num12 = num11;
                 // After the first line, each Td moves down one line height with no change of start
                 // position.
@@ -323,11 +323,11 @@ public class PdfTextBoxWidget : PdfFieldWidget
                 // character's position, which is why num14 is taken away.
                 var num16 = (num13 + l) * num4 + (num4 - num15) / 2;
                 var num17 = num16 - num14;
-                Pcl.FileInfo.InsertClient(appearance.Graphics.InsertClient.InternalStream, new double[] { num17, num10 });
-                Pcl.FileInfo.NavigateClient(appearance.Graphics.InsertClient.InternalStream, "Td\n");
+                Pcl.PdfTokenWriter.WriteNumbers(appearance.Graphics.InsertClient.InternalStream, new double[] { num17, num10 });
+                Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "Td\n");
                 byte[] buffer2 = pdfFont.PublishNode(text2.Substring(l, 1));
                 appearance.Graphics.InsertClient.InternalStream.Write(buffer2, 0, buffer2.Length);
-                Pcl.FileInfo.NavigateClient(appearance.Graphics.InsertClient.InternalStream, " Tj\n");
+                Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, " Tj\n");
                 num14 = num16;
                 num10 = 0;
             }
@@ -340,7 +340,7 @@ public class PdfTextBoxWidget : PdfFieldWidget
             Font.Size = 0;
         }
 
-        Pcl.FileInfo.NavigateClient(appearance.Graphics.InsertClient.InternalStream, "ET\nEMC\n");
+        Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "ET\nEMC\n");
         appearance.Graphics.CompressAndClose();
     }
 }

@@ -6,7 +6,6 @@ using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Graphics.Text;
 using Mivoza.Pdf.Graphics.Operators;
 using Mivoza.Pdf.Pcl;
-using FileInfo = Mivoza.Pdf.Pcl.FileInfo;
 
 namespace Mivoza.Pdf.Graphics
 {   
@@ -131,7 +130,7 @@ namespace Mivoza.Pdf.Graphics
         public void CloseFillNonZeroStroke(PdfFillMode fillMode)
         {
             // NonZeroWinding selects b; every other fill mode selects the even-odd form b*.
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, (fillMode == PdfFillMode.NonZeroWinding)?"b ":"b* ");            
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, (fillMode == PdfFillMode.NonZeroWinding)?"b ":"b* ");            
         }
 
         /// <summary>
@@ -142,7 +141,7 @@ namespace Mivoza.Pdf.Graphics
         public void FillNonZeroStroke(PdfFillMode fillMode)
         {
             // NonZeroWinding selects B; every other fill mode selects the even-odd form B*.
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, (fillMode == PdfFillMode.NonZeroWinding)?"B ":"B* ");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, (fillMode == PdfFillMode.NonZeroWinding)?"B ":"B* ");
         }
 
         /// <summary>
@@ -177,7 +176,7 @@ namespace Mivoza.Pdf.Graphics
             properties.CloseStub(writer, 0);
             // The leading space separates the last serialised operand from the operator; the
             // operator only takes effect once all its operands precede it.
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, " BDC ");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, " BDC ");
         }
 
         /// <summary>
@@ -188,7 +187,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // Begins the sequence BI, then the entries, then ID, then the data, then EI; the
             // caller writes the entries and data itself, for example with WriteBytes.
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "BI ");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "BI ");
         }
 
         /// <summary>
@@ -207,7 +206,7 @@ namespace Mivoza.Pdf.Graphics
             // The tag's value passes through a conversion before being written; the result must be
             // a complete name token, since it is placed directly before the operator.
             name = PdfSyntaxHelper.EscapeName(name, true);
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, name + " BMC ");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, name + " BMC ");
         }
 
         /// <summary>
@@ -217,7 +216,7 @@ namespace Mivoza.Pdf.Graphics
         public void BeginText()
         {
             // Must be paired with EndText, and text operators belong between the two.
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "BT ");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "BT ");
         }
 
 
@@ -228,7 +227,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public void BeginCompatibilitySection()
         {
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "BX ");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "BX ");
         }
 
         /// <summary>
@@ -245,8 +244,8 @@ namespace Mivoza.Pdf.Graphics
         {
             // The six coordinates are written in the order the c operator reads them: both control
             // points and then the endpoint.
-            FileInfo.InsertClient((Stream)this.graphics.InsertClient.InternalStream, new double[] { x1, y1, x2, y2, x3, y3 });
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "c ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { x1, y1, x2, y2, x3, y3 });
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "c ");
         }
 
         /// <summary>
@@ -263,8 +262,8 @@ namespace Mivoza.Pdf.Graphics
         {
             // The six values are written in the order a, b, c, d, e, f, the order in which cm
             // reads them.
-            FileInfo.InsertClient((Stream)this.graphics.InsertClient.InternalStream, new double[] { a, b, c, d, e, f });
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "cm ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { a, b, c, d, e, f });
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "cm ");
         }
 
         /// <summary>
@@ -281,7 +280,7 @@ namespace Mivoza.Pdf.Graphics
             // The colour space is resolved to a name through the graphics object, and only that
             // name is written as the operand of cs.
             string colorSpaceName = this.graphics.ChangeToolbar.RemoveMethod(colorSpace);
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, colorSpaceName + " cs ");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, colorSpaceName + " cs ");
         }
 
         /// <summary>
@@ -298,7 +297,7 @@ namespace Mivoza.Pdf.Graphics
             // Resolved to a name in the same way as the fill colour space, then used as the
             // operand of CS.
             string colorSpaceName = this.graphics.ChangeToolbar.RemoveMethod(colorSpace);
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, colorSpaceName + " CS ");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, colorSpaceName + " CS ");
         }
 
         /// <summary>
@@ -313,16 +312,16 @@ namespace Mivoza.Pdf.Graphics
             // output is an empty array followed by the phase, which gives a solid line; with a
             // pattern such as 3 and 2 the output is an array of those two lengths and then the
             // phase.
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "[");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "[");
             if(dashPattern != null && dashPattern.Length > 0)
             {
-                FileInfo.InsertClient((Stream)this.graphics.InsertClient.InternalStream, dashPattern);
+                PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, dashPattern);
             }
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "]");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "]");
             // The phase follows the closing bracket because the d operator takes the array first
             // and the phase second.
-            FileInfo.InsertClient((Stream)this.graphics.InsertClient.InternalStream, new double[] { dashPhase });
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "d ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { dashPhase });
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "d ");
         }
         
         /// <summary>
@@ -335,7 +334,7 @@ namespace Mivoza.Pdf.Graphics
             // The image dictionary is resolved to a resource name, and Do refers to the image by
             // that name.
             string imageName = this.graphics.ChangeToolbar.ReplaceOptions(image.CosDictionary);
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, imageName + " Do "); 
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, imageName + " Do "); 
         }
         
         /// <summary>
@@ -348,7 +347,7 @@ namespace Mivoza.Pdf.Graphics
             // The form's dictionary is resolved to a resource name, and Do refers to the form by
             // that name.
             string xObjectName = this.graphics.ChangeToolbar.ReplaceOptions(xObject.CosDictionary);
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, xObjectName + " Do ");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, xObjectName + " Do ");
         }
         
         /// <summary>
@@ -378,7 +377,7 @@ namespace Mivoza.Pdf.Graphics
             StoreManager writer = new StoreManager(0, graphics.InsertClient.InternalStream, new RegistryTree(), false);
             tag.CloseStub(writer,0);
             properties.CloseStub(writer, 0);
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, " DP ");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, " DP ");
         }
 
         /// <summary>
@@ -387,7 +386,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public void EndInlineImage()
         {
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "EI ");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "EI ");
         }
 
         /// <summary>
@@ -396,7 +395,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public void EndMarkedContent()
         {
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "EMC ");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "EMC ");
         }
 
         /// <summary>
@@ -405,7 +404,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public void EndText()
         {
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "ET ");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "ET ");
         }
 
 
@@ -415,7 +414,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public void EndCompatibilitySection()
         {
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "EX ");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "EX ");
         }
 
         /// <summary>
@@ -426,7 +425,7 @@ namespace Mivoza.Pdf.Graphics
         public void FillPath(PdfFillMode fillMode)
         {
             // NonZeroWinding selects f; every other fill mode selects f*.
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, (fillMode == PdfFillMode.NonZeroWinding)? "f ": "f* ");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, (fillMode == PdfFillMode.NonZeroWinding)? "f ": "f* ");
         }
 
         /// <summary>
@@ -439,8 +438,8 @@ namespace Mivoza.Pdf.Graphics
             // Gray is limited to the range 0 to 1; for example -0.2 is written as 0 and 1.5 as 1.
             // Values inside the range, including exactly 0 or 1, pass through unchanged.
             g = (g < 0)? 0:(g > 1)? 1:g;
-            FileInfo.InsertClient((Stream)this.graphics.InsertClient.InternalStream, new double[] { g });
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "g ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { g });
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "g ");
         }
 
         /// <summary>
@@ -452,8 +451,8 @@ namespace Mivoza.Pdf.Graphics
         {
             // Clamped to 0 to 1 in the same way as the fill gray.
             g = (g < 0) ? 0 : (g > 1) ? 1 : g;
-            FileInfo.InsertClient((Stream)this.graphics.InsertClient.InternalStream, new double[] { g });
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "G ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { g });
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "G ");
         }
 
         /// <summary>
@@ -465,7 +464,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // The state object is resolved to a resource name, which is the operand of gs.
             string paramName = this.graphics.ChangeToolbar.RegisterConnection(gs);
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, paramName + " gs ");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, paramName + " gs ");
         }
 
         /// <summary>
@@ -474,7 +473,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public void CloseSubpath()
         {
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "h ");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "h ");
         }
 
         /// <summary>
@@ -486,8 +485,8 @@ namespace Mivoza.Pdf.Graphics
         {
             // Flatness is limited to 0 to 100; for example 250 is written as 100 and -3 as 0.
             flatness = (flatness < 0) ? 0 : (flatness > 100) ? 100 : flatness;
-            FileInfo.InsertClient((Stream)this.graphics.InsertClient.InternalStream, new double[] { flatness });
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "i ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { flatness });
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "i ");
         }
 
         /// <summary>
@@ -498,7 +497,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // The image data starts right after this operator, so the next bytes written are taken
             // as image samples.
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "ID ");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "ID ");
         }
 
         /// <summary>
@@ -509,8 +508,8 @@ namespace Mivoza.Pdf.Graphics
         public void SetLineJoin(PdfLineJoin lineJoin)
         {
             // The enum is cast to its integer value and written as the numeric operand of j.
-            FileInfo.InsertClient((Stream)this.graphics.InsertClient.InternalStream, new double[] { (int)lineJoin });
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "j ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { (int)lineJoin });
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "j ");
         }
 
         /// <summary>
@@ -521,8 +520,8 @@ namespace Mivoza.Pdf.Graphics
         public void SetLineCap(PdfLineCap lineCap)
         {
             // The enum is cast to its integer value and written as the numeric operand of J.
-            FileInfo.InsertClient((Stream)this.graphics.InsertClient.InternalStream, new double[] { (int)lineCap });
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "J ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { (int)lineCap });
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "J ");
         }
 
         /// <summary>
@@ -536,8 +535,8 @@ namespace Mivoza.Pdf.Graphics
         public void SetCmykFillColor(double c, double m, double y, double k)
         {
             // The components are written as given, with no clamping, unlike the gray setters.
-            FileInfo.InsertClient((Stream)this.graphics.InsertClient.InternalStream, new double[] { c, m, y, k });
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "k ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { c, m, y, k });
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "k ");
         }
 
         /// <summary>
@@ -550,8 +549,8 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="k">The black level of stroke color.</param>
         public void SetCmykStrokeColor(double c, double m, double y, double k)
         {
-            FileInfo.InsertClient((Stream)this.graphics.InsertClient.InternalStream, new double[] { c, m, y, k });
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "K ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { c, m, y, k });
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "K ");
         }
 
         /// <summary>
@@ -562,8 +561,8 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="y">The y coordinate of the final endpoint.</param>
         public void LineTo(double x, double y)
         {
-            FileInfo.InsertClient((Stream)this.graphics.InsertClient.InternalStream, new double[] { x, y });
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "l ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { x, y });
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "l ");
         }
 
         /// <summary>
@@ -574,8 +573,8 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="y">The y coordinate of the start point.</param>
         public void MoveTo(double x, double y)
         {
-            FileInfo.InsertClient((Stream)this.graphics.InsertClient.InternalStream, new double[] { x, y });
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "m ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { x, y });
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "m ");
         }
 
         /// <summary>
@@ -585,8 +584,8 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="miterLimit">The miter limit.</param>
         public void SetMiterLimit(double miterLimit)
         {
-            FileInfo.InsertClient((Stream)this.graphics.InsertClient.InternalStream, new double[] { miterLimit });
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "M ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { miterLimit });
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "M ");
         }   
 
         /// <summary>
@@ -605,7 +604,7 @@ namespace Mivoza.Pdf.Graphics
             // Converted the same way as in BeginMarkedContent, so both operators write the tag
             // identically.
             name = PdfSyntaxHelper.EscapeName(name, true);
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, name + " MP ");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, name + " MP ");
         }
         
         /// <summary>
@@ -614,7 +613,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public void EndPath()
         {
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "n ");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "n ");
         }
  
         /// <summary>
@@ -625,7 +624,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // Must be balanced by a later RestoreGraphicsState; nothing here tracks the nesting
             // depth.
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "q ");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "q ");
         }
 
         /// <summary>
@@ -634,7 +633,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public void RestoreGraphicsState()
         {
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "Q ");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "Q ");
         }
 
         /// <summary>
@@ -648,8 +647,8 @@ namespace Mivoza.Pdf.Graphics
         public void Rectangle(double x, double y, double width, double height)
         {
             // The rectangle's corner comes first and its size second, the order re reads them.
-            FileInfo.InsertClient((Stream)this.graphics.InsertClient.InternalStream, new double[] { x, y, width, height });
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "re ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { x, y, width, height });
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "re ");
         }
 
         /// <summary>
@@ -662,8 +661,8 @@ namespace Mivoza.Pdf.Graphics
         public void SetRgbFillColor(double r, double g, double b)
         {
             // The components are written as given, with no clamping.
-            FileInfo.InsertClient((Stream)this.graphics.InsertClient.InternalStream, new double[] { r, g, b });
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "rg ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { r, g, b });
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "rg ");
         }
 
         /// <summary>
@@ -675,8 +674,8 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="b">The blue level of stroke color.</param>
         public void SetRgbStrokeColor(double r, double g, double b)
         {
-            FileInfo.InsertClient((Stream)graphics.InsertClient.InternalStream, new double[] { r, g, b });
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "RG ");
+            PdfTokenWriter.WriteNumbers((Stream)graphics.InsertClient.InternalStream, new double[] { r, g, b });
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "RG ");
         }
         
         /// <summary>
@@ -685,7 +684,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public void CloseAndStrokePath()
         {
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "s ");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "s ");
         }
 
         /// <summary>
@@ -694,7 +693,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public void StrokePath()
         {
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "S ");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "S ");
         }
 
         /// <summary>
@@ -706,8 +705,8 @@ namespace Mivoza.Pdf.Graphics
         {
             // The component count is not checked here, so it has to match the current fill colour
             // space.
-            FileInfo.InsertClient((Stream)this.graphics.InsertClient.InternalStream, color);
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "sc ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, color);
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "sc ");
         }
 
         /// <summary>
@@ -719,8 +718,8 @@ namespace Mivoza.Pdf.Graphics
         {
             // The component count is not checked here, so it has to match the current stroke
             // colour space.
-            FileInfo.InsertClient((Stream)this.graphics.InsertClient.InternalStream, color);
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "SC ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, color);
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "SC ");
         }
 
         /// <summary>
@@ -756,16 +755,16 @@ namespace Mivoza.Pdf.Graphics
             // writes the components before the pattern name, as scn expects.
             if (color != null)
             {
-                FileInfo.InsertClient((Stream)this.graphics.InsertClient.InternalStream, color);
+                PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, color);
             }
             // The pattern is registered through the graphics object, and the returned name is
             // written as the last operand before scn.
             if (pattern != null)
             {
                 string paramName = this.graphics.ChangeToolbar.RemoveComponent(pattern);
-                FileInfo.NavigateClient(graphics.InsertClient.InternalStream, paramName + " ");
+                PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, paramName + " ");
             }
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "scn ");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "scn ");
         }
 
         /// <summary>
@@ -800,15 +799,15 @@ namespace Mivoza.Pdf.Graphics
             // when null.
             if (color != null)
             {
-                FileInfo.InsertClient((Stream)this.graphics.InsertClient.InternalStream, color);
+                PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, color);
             }
             // The returned name becomes the final operand before SCN.
             if (pattern != null)
             {
                 string paramName = this.graphics.ChangeToolbar.RemoveComponent(pattern);
-                FileInfo.NavigateClient(graphics.InsertClient.InternalStream, paramName + " ");
+                PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, paramName + " ");
             }
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "SCN ");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "SCN ");
         }
 
         /// <summary>
@@ -824,7 +823,7 @@ namespace Mivoza.Pdf.Graphics
             }
             // The shading is resolved to a resource name, which is the operand of sh.
             string shadingName = this.graphics.ChangeToolbar.DisablePciture(sh);
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, shadingName + " sh ");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, shadingName + " sh ");
         }
      
         /// <summary>
@@ -834,7 +833,7 @@ namespace Mivoza.Pdf.Graphics
         public void MoveToStartOfNextTextLine()
         {
             // Moves by the current leading, so the leading must already be set through TL or TD.
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "T* ");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "T* ");
         }
 
         /// <summary>
@@ -844,8 +843,8 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="characterSpacing">The value of character spacing parameter, in unscaled text space units.</param>
         public void SetCharacterSpacing(double characterSpacing)
         {
-            FileInfo.InsertClient((Stream)this.graphics.InsertClient.InternalStream, new double[] { characterSpacing });
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "Tc ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { characterSpacing });
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "Tc ");
         }
 
         /// <summary>
@@ -856,8 +855,8 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="ty">The vertical displacement.</param>
         public void MoveTextPosition(double tx, double ty)
         {
-            FileInfo.InsertClient((Stream)this.graphics.InsertClient.InternalStream, new double[] { tx, ty });
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "Td ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { tx, ty });
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "Td ");
         }
 
         /// <summary>
@@ -868,9 +867,9 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="ty">The vertical displacement.</param>
         public void MoveTextPositionAndSetLeading(double tx, double ty)
         {
-            FileInfo.InsertClient((Stream)this.graphics.InsertClient.InternalStream, new double[] { tx, ty });
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { tx, ty });
             // Besides moving the position, TD also sets the leading to minus ty.
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "TD ");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "TD ");
         }
 
         /// <summary>
@@ -889,9 +888,9 @@ namespace Mivoza.Pdf.Graphics
             // The font name must be written before the size, because Tf takes the font first and
             // the size second.
             string fontName = this.graphics.ChangeToolbar.ViewDialog(font);
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, fontName + " ");
-            FileInfo.InsertClient((Stream)this.graphics.InsertClient.InternalStream, new double[] { size });
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "Tf ");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, fontName + " ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { size });
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "Tf ");
         }
 
         /// <summary>
@@ -909,7 +908,7 @@ namespace Mivoza.Pdf.Graphics
             // current font instead of passing them through text conversion.
             StoreManager writer = new StoreManager(0, graphics.InsertClient.InternalStream, new RegistryTree(), false);
             text.CloseStub(writer,0);
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "Tj ");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "Tj ");
         }
 
         /// <summary>
@@ -928,7 +927,7 @@ namespace Mivoza.Pdf.Graphics
             // order, and TJ then consumes the whole array as one operand.
             StoreManager writer = new StoreManager(0, graphics.InsertClient.InternalStream, new RegistryTree(), false);
             textArray.CloseStub(writer,0);
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "TJ ");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "TJ ");
         }
 
         /// <summary>
@@ -938,8 +937,8 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="textLeading">The new value of text leading parameter, in unscaled text space units.</param>
         public void SetTextLeading(double textLeading)
         {
-            FileInfo.InsertClient((Stream)this.graphics.InsertClient.InternalStream, new double[] { textLeading });
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "TL ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { textLeading });
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "TL ");
         }
 
         /// <summary>
@@ -956,8 +955,8 @@ namespace Mivoza.Pdf.Graphics
         {
             // The six values are written in the order a, b, c, d, e, f, the order in which Tm
             // reads them.
-            FileInfo.InsertClient((Stream)this.graphics.InsertClient.InternalStream, new double[] { a, b, c, d, e, f });
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "Tm ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { a, b, c, d, e, f });
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "Tm ");
         }
         
         /// <summary>
@@ -969,8 +968,8 @@ namespace Mivoza.Pdf.Graphics
         {
             // The rendering mode is written as a whole number through the integer writer, so the
             // enum value appears without a fractional part.
-            FileInfo.CheckQueue(this.graphics.InsertClient.InternalStream, new long[] { (int)textRenderingMode });
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "Tr ");
+            PdfTokenWriter.WriteIntegers(this.graphics.InsertClient.InternalStream, new long[] { (int)textRenderingMode });
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "Tr ");
         }
 
         /// <summary>
@@ -980,8 +979,8 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="textRise">, the new value of text rise parameter, in unscaled text space units.</param>
         public void SetTextRise(double textRise)
         {
-            FileInfo.InsertClient((Stream)this.graphics.InsertClient.InternalStream, new double[] { textRise });
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "Ts ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { textRise });
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "Ts ");
         }
 
         /// <summary>
@@ -991,8 +990,8 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="wordSpacing">The new value of word spacing parameter, in unscaled text space units.</param>
         public void SetWordSpacing(double wordSpacing)
         {
-            FileInfo.InsertClient((Stream)this.graphics.InsertClient.InternalStream, new double[] { wordSpacing });
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "Tw ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { wordSpacing });
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "Tw ");
         }
 
         /// <summary>
@@ -1002,8 +1001,8 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="horizontalScaling">The new value of horizontal scaling parameter, as a percentage of the normal width.</param>
         public void SetTextHorizontalScaling(double horizontalScaling)
         {
-            FileInfo.InsertClient((Stream)this.graphics.InsertClient.InternalStream, new double[] { horizontalScaling });
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "Tz ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { horizontalScaling });
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "Tz ");
         }
  
         /// <summary>
@@ -1018,8 +1017,8 @@ namespace Mivoza.Pdf.Graphics
         {
             // Only four numbers are written, because v takes the current point as its first
             // control point.
-            FileInfo.InsertClient((Stream)this.graphics.InsertClient.InternalStream, new double[] { x2, y2, x3, y3 });
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "v ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { x2, y2, x3, y3 });
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "v ");
         }
 
         /// <summary>
@@ -1029,8 +1028,8 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="lineWidth">The line width.</param>
         public void SetLineWidth(double lineWidth)
         {
-            FileInfo.InsertClient((Stream)this.graphics.InsertClient.InternalStream, new double[] { lineWidth });
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "w ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { lineWidth });
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "w ");
         }
  
         /// <summary>
@@ -1042,7 +1041,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // NonZeroWinding selects W, any other mode W*. The clip only takes effect with the
             // next path-painting operator, so a call such as EndPath must follow.
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, (fillMode == PdfFillMode.NonZeroWinding)? "W " : "W* ");
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, (fillMode == PdfFillMode.NonZeroWinding)? "W " : "W* ");
         }
 
         /// <summary>
@@ -1058,8 +1057,8 @@ namespace Mivoza.Pdf.Graphics
         {
             // Only four numbers are written, because y uses the endpoint as its second control
             // point.
-            FileInfo.InsertClient((Stream)this.graphics.InsertClient.InternalStream, new double[] { x1, y1, x3, y3 });
-            FileInfo.NavigateClient(graphics.InsertClient.InternalStream, "y ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { x1, y1, x3, y3 });
+            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "y ");
         }
 		#endregion
 		#endregion

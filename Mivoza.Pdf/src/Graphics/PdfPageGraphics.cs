@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Graphics
             suffixStream.DeleteMenu = true;
 
             // The suffix is written only once, here in the constructor.
-            FileInfo.NavigateClient(suffixStream.InternalStream, " Q\n");
+            PdfTokenWriter.WriteText(suffixStream.InternalStream, " Q\n");
         }
 
         internal PdfCosStream LoadSolution
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Graphics
             // to it.
             prefixStream.InternalStream.Position = 0;
             prefixStream.InternalStream.SetLength(0);
-            FileInfo.NavigateClient(prefixStream.InternalStream, " q\n");
+            PdfTokenWriter.WriteText(prefixStream.InternalStream, " q\n");
             var rotation = ((PdfPage)graphicsContainer).Rotation;
 
             TreeNodeSet.HidePage(prefixStream.InternalStream,

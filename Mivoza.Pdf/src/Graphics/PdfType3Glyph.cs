@@ -39,13 +39,13 @@ namespace Mivoza.Pdf.Graphics
             this.graphics.InsertClient.InternalStream = new PdfBlockStream();
             if (coloredGlyph)
             {
-                FileInfo.InsertClient(this.graphics.InsertClient.InternalStream, new double[] { size.Width });
-                FileInfo.NavigateClient(this.graphics.InsertClient.InternalStream, " 0 d0\n");
+                PdfTokenWriter.WriteNumbers(this.graphics.InsertClient.InternalStream, new double[] { size.Width });
+                PdfTokenWriter.WriteText(this.graphics.InsertClient.InternalStream, " 0 d0\n");
             }
             else
             {
-                FileInfo.InsertClient(this.graphics.InsertClient.InternalStream, new double[] { size.Width, 0, bbox.LLX, bbox.LLY, bbox.URX, bbox.URY });
-                FileInfo.NavigateClient(this.graphics.InsertClient.InternalStream, " d1\n");
+                PdfTokenWriter.WriteNumbers(this.graphics.InsertClient.InternalStream, new double[] { size.Width, 0, bbox.LLX, bbox.LLY, bbox.URX, bbox.URY });
+                PdfTokenWriter.WriteText(this.graphics.InsertClient.InternalStream, " d1\n");
             }
             TreeNodeSet.HidePage(this.graphics.InsertClient.InternalStream, 0, 0, size.Width, size.Height, 0);
         }

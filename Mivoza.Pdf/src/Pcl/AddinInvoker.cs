@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Pcl
 
 		internal override void CloseStub(StoreManager activeValues, long lastUri)
 		{
-			FileInfo.NavigateClient(activeValues.RegisterXmlFile, ToString());
+			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, ToString());
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

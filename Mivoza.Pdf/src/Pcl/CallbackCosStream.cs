@@ -62,10 +62,10 @@ namespace Mivoza.Pdf.Pcl
 					Stream registerXmlFile = activeValues.RegisterXmlFile;
 					long[] registerConnection = new long[1];
 					registerConnection[0] = this.RegisterConnection;
-					FileInfo.CheckQueue(registerXmlFile, registerConnection);
-					FileInfo.NavigateClient(activeValues.RegisterXmlFile, "0 obj\n");
+					PdfTokenWriter.WriteIntegers(registerXmlFile, registerConnection);
+					PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "0 obj\n");
 					this.SelectProcess(activeValues, this.RegisterConnection);
-					FileInfo.NavigateClient(activeValues.RegisterXmlFile, "\nstream\n");
+					PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "\nstream\n");
 					// Measures the bytes the callback writes, e.g. start 100 and end 612 give
 					// Length 512. The number object must be written after this method for the
 					// value to reach the file.
@@ -75,8 +75,8 @@ namespace Mivoza.Pdf.Pcl
 						this.messageHeader(this.outputPosition, activeValues, this.RegisterConnection);
 					}
 					long num = activeValues.RegisterXmlFile.Position;
-					FileInfo.NavigateClient(activeValues.RegisterXmlFile, "\nendstream");
-					FileInfo.NavigateClient(activeValues.RegisterXmlFile, "\nendobj\n");
+					PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "\nendstream");
+					PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "\nendobj\n");
 					PartitionInfo item = this[PdfNames.Length] as PartitionInfo;
 					(item.ViewDialog as PdfCosNumber).Value = (double)(num - position);
 					// Closes the source stream only when the object owns it, as set by the

@@ -64,8 +64,8 @@ namespace Mivoza.Pdf.Pcl
 		internal override void CloseStub(StoreManager activeValues, long lastUri)
 		{
 			// Writes the object number and generation before the "R".
-			FileInfo.CheckQueue(activeValues.RegisterXmlFile, activeGenerator, nameCollection);
-			FileInfo.NavigateClient(activeValues.RegisterXmlFile, "R");
+			PdfTokenWriter.WriteIntegers(activeValues.RegisterXmlFile, activeGenerator, nameCollection);
+			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "R");
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -79,13 +79,13 @@ namespace Mivoza.Pdf.Pcl
 
 						// The Do operator is written again after the XObject has been changed in
 						// place, so the page still draws it.
-						FileInfo.NavigateClient (outputStream, xObjectName.Value + " Do\n");
+						PdfTokenWriter.WriteText (outputStream, xObjectName.Value + " Do\n");
 					}
 					else if (subtype == "/Form")
 					{
 						RedactForm (graphicsState.Peek (), context as PluginStream, xObject);
 
-						FileInfo.NavigateClient (outputStream, xObjectName.Value + " Do\n");
+						PdfTokenWriter.WriteText (outputStream, xObjectName.Value + " Do\n");
 					}
 				}
 			}
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Pcl
 				StoreManager writer = new StoreManager (0, outputStream, new RegistryTree(), false);
 				redactedText.CloseStub (writer, 0);
 
-				FileInfo.NavigateClient (outputStream, "TJ\n");
+				PdfTokenWriter.WriteText (outputStream, "TJ\n");
 			}
 			else
 			{
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Pcl
 		private void RedactTextArray (PdfGraphicsState state, TextParserContext viewContext, PdfCosArray textArray)
 		{
 			// The leading newline separates the new array from whatever was written before it.
-			FileInfo.NavigateClient (outputStream, "\n");
+			PdfTokenWriter.WriteText (outputStream, "\n");
 			PdfCosArray result = new PdfCosArray ();
 
 			double currentX = 0;
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.Pcl
 			StoreManager writer = new StoreManager (0, outputStream, new RegistryTree(), false);
 			result.CloseStub (writer, 0);
 
-			FileInfo.NavigateClient (outputStream, "TJ\n");
+			PdfTokenWriter.WriteText (outputStream, "TJ\n");
 		}
 
 		private PdfCosArray RedactText (PdfGraphicsState state, TextParserContext viewContext, PdfCosString text, double startX)

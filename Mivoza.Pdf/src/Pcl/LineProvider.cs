@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Pcl
 
 		internal override void CloseStub(StoreManager activeValues, long lastUri)
 		{
-			FileInfo.NavigateClient(activeValues.RegisterXmlFile, "null");
+			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "null");
 		}
 	}
 }

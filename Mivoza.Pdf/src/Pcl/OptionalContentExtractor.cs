@@ -226,9 +226,9 @@ namespace Mivoza.Pdf.Pcl
                 PdfCosDictionary dict = activeValues.CheckQueue(workBuffer, 0L, 0);
                 if (outputDepth > 0)
                 {
-                    FileInfo.NavigateClient(outputStream, "\nBI\n");
+                    PdfTokenWriter.WriteText(outputStream, "\nBI\n");
                     dict.RebuildTextFile(cosWriter, 0L);
-                    FileInfo.NavigateClient(outputStream, "\nID");
+                    PdfTokenWriter.WriteText(outputStream, "\nID");
                 }
                 int b = activeValues.NavigateClient.ReadByte();
                 if (outputDepth > 0)
@@ -420,7 +420,7 @@ namespace Mivoza.Pdf.Pcl
                         startOutput = true;
                         if (outputDepth == 0)
                         {
-                            FileInfo.NavigateClient(outputStream, "\n");
+                            PdfTokenWriter.WriteText(outputStream, "\n");
 
                             int stateCount = this.graphicsState.Count;
                             List<PdfGraphicsState> states = new List<PdfGraphicsState>();
@@ -432,7 +432,7 @@ namespace Mivoza.Pdf.Pcl
                             for (int i = 0; i < stateCount - 1; i++)
                             {
                                 WriteGraphicsState(outputStream, states[i]);
-                                FileInfo.NavigateClient(outputStream, "q\n");
+                                PdfTokenWriter.WriteText(outputStream, "q\n");
                             }
 
                             for (int i = 0; i < states.Count; i++)
@@ -445,19 +445,19 @@ namespace Mivoza.Pdf.Pcl
                             if (insideText)
                             {
 
-                                FileInfo.NavigateClient(outputStream, "BT\n");
+                                PdfTokenWriter.WriteText(outputStream, "BT\n");
 
                                 if (!string.IsNullOrEmpty(graphicsState.FontDictionaryID))
                                 {
-                                    FileInfo.NavigateClient(outputStream, graphicsState.FontDictionaryID + " ");
-                                    FileInfo.InsertClient((Stream)outputStream, new[] { graphicsState.FontSize });
-                                    FileInfo.NavigateClient(outputStream, "Tf\n");
+                                    PdfTokenWriter.WriteText(outputStream, graphicsState.FontDictionaryID + " ");
+                                    PdfTokenWriter.WriteNumbers((Stream)outputStream, new[] { graphicsState.FontSize });
+                                    PdfTokenWriter.WriteText(outputStream, "Tf\n");
                                 }
 
-                                FileInfo.CheckQueue(outputStream, new long[] { (int)graphicsState.TextRenderingMode });
-                                FileInfo.NavigateClient(outputStream, "Tr\n");
-                                FileInfo.InsertClient((Stream)outputStream, new[] { graphicsState.Tm.M11, graphicsState.Tm.M12, graphicsState.Tm.M21, graphicsState.Tm.M22, graphicsState.Tm.TX, graphicsState.Tm.TY });
-                                FileInfo.NavigateClient(outputStream, "Tm\n");
+                                PdfTokenWriter.WriteIntegers(outputStream, new long[] { (int)graphicsState.TextRenderingMode });
+                                PdfTokenWriter.WriteText(outputStream, "Tr\n");
+                                PdfTokenWriter.WriteNumbers((Stream)outputStream, new[] { graphicsState.Tm.M11, graphicsState.Tm.M12, graphicsState.Tm.M21, graphicsState.Tm.M22, graphicsState.Tm.TX, graphicsState.Tm.TY });
+                                PdfTokenWriter.WriteText(outputStream, "Tm\n");
                             }
                         }
                     }
@@ -484,14 +484,14 @@ namespace Mivoza.Pdf.Pcl
                 {
                     if (insideText)
                     {
-                        FileInfo.NavigateClient(outputStream, "ET\n");
+                        PdfTokenWriter.WriteText(outputStream, "ET\n");
                     }
 
-                    FileInfo.NavigateClient(outputStream, "\nEMC\n");
+                    PdfTokenWriter.WriteText(outputStream, "\nEMC\n");
 
                     for (int i = 0; i < this.graphicsState.Count - 1; i++)
                     {
-                        FileInfo.NavigateClient(outputStream, "Q\n");
+                        PdfTokenWriter.WriteText(outputStream, "Q\n");
                     }
                 }
                 if (outputDepth > 0)
@@ -506,7 +506,7 @@ namespace Mivoza.Pdf.Pcl
                 {
                     if (doubleOperands[0] > 0)
                     {
-                        FileInfo.InsertClient((Stream)outputStream, doubleOperands, 1, (int)doubleOperands[0]);
+                        PdfTokenWriter.WriteNumbers((Stream)outputStream, doubleOperands, 1, (int)doubleOperands[0]);
                     }
                     for (int i = 0; i < objectOperands.Count; i++)
                     {
@@ -523,12 +523,12 @@ namespace Mivoza.Pdf.Pcl
                     }
                     if (doubleOperands[0] > 0)
                     {
-                        FileInfo.InsertClient((Stream)outputStream, doubleOperands, 1, (int)doubleOperands[0]);
+                        PdfTokenWriter.WriteNumbers((Stream)outputStream, doubleOperands, 1, (int)doubleOperands[0]);
                     }
                 }
 
                 string opName = PdfContentStreamOperator.DetachStream(op);
-                FileInfo.NavigateClient(outputStream, opName + "\n");
+                PdfTokenWriter.WriteText(outputStream, opName + "\n");
             }
         }
 
@@ -560,21 +560,21 @@ namespace Mivoza.Pdf.Pcl
             TreeNodeSet.NavigateTreeNode(stream, state.DashPattern, state.DashPhase);
 
 
-            FileInfo.NavigateClient(stream, "BT\n");
+            PdfTokenWriter.WriteText(stream, "BT\n");
 
             if (!string.IsNullOrEmpty(state.FontDictionaryID))
             {
-                FileInfo.NavigateClient(stream, state.FontDictionaryID + " ");
-                FileInfo.InsertClient(stream, new[] { state.FontSize });
-                FileInfo.NavigateClient(stream, "Tf\n");
+                PdfTokenWriter.WriteText(stream, state.FontDictionaryID + " ");
+                PdfTokenWriter.WriteNumbers(stream, new[] { state.FontSize });
+                PdfTokenWriter.WriteText(stream, "Tf\n");
             }
 
-            FileInfo.CheckQueue(stream, new long[] { (int)state.TextRenderingMode });
-            FileInfo.NavigateClient(stream, "Tr\n");
-            FileInfo.InsertClient(stream, new[] { state.Tm.M11, state.Tm.M12, state.Tm.M21, state.Tm.M22, state.Tm.TX, state.Tm.TY });
-            FileInfo.NavigateClient(stream, "Tm\n");
+            PdfTokenWriter.WriteIntegers(stream, new long[] { (int)state.TextRenderingMode });
+            PdfTokenWriter.WriteText(stream, "Tr\n");
+            PdfTokenWriter.WriteNumbers(stream, new[] { state.Tm.M11, state.Tm.M12, state.Tm.M21, state.Tm.M22, state.Tm.TX, state.Tm.TY });
+            PdfTokenWriter.WriteText(stream, "Tm\n");
 
-            FileInfo.NavigateClient(stream, "ET\n");
+            PdfTokenWriter.WriteText(stream, "ET\n");
         }
     }
 }

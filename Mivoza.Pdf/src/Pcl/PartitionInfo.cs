@@ -98,12 +98,12 @@ namespace Mivoza.Pdf.Pcl
 				Stream registerXmlFile = activeValues.RegisterXmlFile;
 				long[] numArray = new long[1];
 				numArray[0] = this.activeGenerator;
-				FileInfo.CheckQueue(registerXmlFile, numArray);
-				FileInfo.NavigateClient(activeValues.RegisterXmlFile, "0 obj\n");
+				PdfTokenWriter.WriteIntegers(registerXmlFile, numArray);
+				PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "0 obj\n");
 				// The wrapped object is written under this wrapper's number, not the number that
 				// was passed in.
 				this.ViewDialog.CloseStub(activeValues, this.activeGenerator);
-				FileInfo.NavigateClient(activeValues.RegisterXmlFile, "\nendobj\n");
+				PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "\nendobj\n");
 			}
 		}
 

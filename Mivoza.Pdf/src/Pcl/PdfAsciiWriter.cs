@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Pcl
     {
         internal static void Write(Stream stream, string text)
         {
-            FileInfo.NavigateClient(stream, text);
+            PdfTokenWriter.WriteText(stream, text);
             stream.WriteByte((byte)'\n');
         }
     }

@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Pcl
 
         internal override void CloseStub(StoreManager activeValues, long lastUri)
         {
-            FileInfo.NavigateClient(activeValues.RegisterXmlFile, this.Value);
+            PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, this.Value);
         }
     }
 }

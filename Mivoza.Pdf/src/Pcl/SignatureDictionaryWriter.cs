@@ -77,22 +77,22 @@ namespace Mivoza.Pdf.Pcl
 			// written.
 			activeValues.ReplaceDatabase[RegisterConnection] = activeValues.RegisterXmlFile.Position;
 
-			FileInfo.CheckQueue(activeValues.RegisterXmlFile, RegisterConnection);
-			FileInfo.NavigateClient(activeValues.RegisterXmlFile, "0 obj\n");
-			FileInfo.NavigateClient(activeValues.RegisterXmlFile, "<<\n");
+			PdfTokenWriter.WriteIntegers(activeValues.RegisterXmlFile, RegisterConnection);
+			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "0 obj\n");
+			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "<<\n");
 
 			foreach (var kvp in SavePartition)
 			{
 				var container = kvp.Value as PdfCosDictionaryContainer;
 				if (container != null)
 				{
-					FileInfo.NavigateClient(activeValues.RegisterXmlFile, kvp.Key.Value + " ");
-					FileInfo.CheckQueue(activeValues.RegisterXmlFile, container.RegisterConnection);
-					FileInfo.NavigateClient(activeValues.RegisterXmlFile, "0 R\n");
+					PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, kvp.Key.Value + " ");
+					PdfTokenWriter.WriteIntegers(activeValues.RegisterXmlFile, container.RegisterConnection);
+					PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "0 R\n");
 				}
 				else
 				{
-					FileInfo.NavigateClient(activeValues.RegisterXmlFile, kvp.Key.Value + " ");
+					PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, kvp.Key.Value + " ");
 
 					if (kvp.Key.Equals(PdfNames.ByteRange))
 					{
@@ -116,8 +116,8 @@ namespace Mivoza.Pdf.Pcl
 					}
 				}
 			}
-			FileInfo.NavigateClient(activeValues.RegisterXmlFile, ">>");
-			FileInfo.NavigateClient(activeValues.RegisterXmlFile, "\nendobj\r\n");
+			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, ">>");
+			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "\nendobj\r\n");
 		}
 	}
 }

@@ -471,48 +471,48 @@ namespace Mivoza.Pdf.Pcl
             // other than 0, 90, 180, 270 and -90 write nothing.
             if (optionsDisposed == 0)
             {
-                FileInfo.NavigateClient(activeValues, "1 0 0 1 ");
+                PdfTokenWriter.WriteText(activeValues, "1 0 0 1 ");
                 // The origin is moved to (x, y + height). The flip that follows makes the content
                 // run downward from there.
-                FileInfo.InsertClient(activeValues, lastUri, activePath);
-                FileInfo.NavigateClient(activeValues, "cm\n");
-                FileInfo.NavigateClient(activeValues, "1 0 0 -1 0 0 cm\n");
+                PdfTokenWriter.WriteNumbers(activeValues, lastUri, activePath);
+                PdfTokenWriter.WriteText(activeValues, "cm\n");
+                PdfTokenWriter.WriteText(activeValues, "1 0 0 -1 0 0 cm\n");
             }
 
             if (optionsDisposed == 90)
             {
-                FileInfo.NavigateClient(activeValues, "1 0 0 1 ");
+                PdfTokenWriter.WriteText(activeValues, "1 0 0 1 ");
                 // For 90 degrees, the origin is moved to (x, y) before the quarter turn and the
                 // flip.
-                FileInfo.InsertClient(activeValues, lastUri, activeGenerator);
-                FileInfo.NavigateClient(activeValues, "cm\n");
+                PdfTokenWriter.WriteNumbers(activeValues, lastUri, activeGenerator);
+                PdfTokenWriter.WriteText(activeValues, "cm\n");
 
-                FileInfo.NavigateClient(activeValues, "0 1 -1 0 0 0 cm\n");
-                FileInfo.NavigateClient(activeValues, "1 0 0 -1 0 0 cm\n");
+                PdfTokenWriter.WriteText(activeValues, "0 1 -1 0 0 0 cm\n");
+                PdfTokenWriter.WriteText(activeValues, "1 0 0 -1 0 0 cm\n");
             }
 
             if (optionsDisposed == 180)
             {
-                FileInfo.NavigateClient(activeValues, "1 0 0 1 ");
+                PdfTokenWriter.WriteText(activeValues, "1 0 0 1 ");
                 // For 180 degrees, the origin is (x + width, y), and only X is mirrored. No
                 // separate vertical flip is written.
-                FileInfo.InsertClient(activeValues, nameCollection, activeGenerator);
-                FileInfo.NavigateClient(activeValues, "cm\n");
+                PdfTokenWriter.WriteNumbers(activeValues, nameCollection, activeGenerator);
+                PdfTokenWriter.WriteText(activeValues, "cm\n");
 
-                FileInfo.NavigateClient(activeValues, "-1 0 0 1 0 0 cm\n");
+                PdfTokenWriter.WriteText(activeValues, "-1 0 0 1 0 0 cm\n");
             }
 
             // -90 is handled the same way as 270.
             if (optionsDisposed == 270 || optionsDisposed == -90)
             {
-                FileInfo.NavigateClient(activeValues, "1 0 0 1 ");
+                PdfTokenWriter.WriteText(activeValues, "1 0 0 1 ");
                 // The origin is (x + width, y + height) before the three-quarter turn and the
                 // flip.
-                FileInfo.InsertClient(activeValues, nameCollection, activePath);
-                FileInfo.NavigateClient(activeValues, "cm\n");
+                PdfTokenWriter.WriteNumbers(activeValues, nameCollection, activePath);
+                PdfTokenWriter.WriteText(activeValues, "cm\n");
 
-                FileInfo.NavigateClient(activeValues, "0 -1 1 0 0 0 cm\n");
-                FileInfo.NavigateClient(activeValues, "1 0 0 -1 0 0 cm\n");
+                PdfTokenWriter.WriteText(activeValues, "0 -1 1 0 0 0 cm\n");
+                PdfTokenWriter.WriteText(activeValues, "1 0 0 -1 0 0 cm\n");
             }
         }
 
@@ -523,8 +523,8 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueLineWidth"></param>
         internal static void ToggleDrive(Stream activeValues, double lastUri)
         {
-            FileInfo.InsertClient(activeValues, lastUri);
-            FileInfo.NavigateClient(activeValues, "w\n");
+            PdfTokenWriter.WriteNumbers(activeValues, lastUri);
+            PdfTokenWriter.WriteText(activeValues, "w\n");
         }
 
         /// <summary>
@@ -534,8 +534,8 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueArgument"></param>
         internal static void OpenDialog(Stream activeValues, double lastUri)
         {
-            FileInfo.InsertClient(activeValues, lastUri);
-            FileInfo.NavigateClient(activeValues, "M\n");
+            PdfTokenWriter.WriteNumbers(activeValues, lastUri);
+            PdfTokenWriter.WriteText(activeValues, "M\n");
         }
 
         /// <summary>
@@ -545,8 +545,8 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueArgument"></param>
         internal static void CleanStub(Stream activeValues, int lastUri)
         {
-            FileInfo.InsertClient(activeValues, lastUri);
-            FileInfo.NavigateClient(activeValues, "J\n");
+            PdfTokenWriter.WriteNumbers(activeValues, lastUri);
+            PdfTokenWriter.WriteText(activeValues, "J\n");
         }
 
         /// <summary>
@@ -556,8 +556,8 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueLineJoin"></param>
         internal static void LoadSolution(Stream activeValues, int lastUri)
         {
-            FileInfo.InsertClient(activeValues, lastUri);
-            FileInfo.NavigateClient(activeValues, "j\n");
+            PdfTokenWriter.WriteNumbers(activeValues, lastUri);
+            PdfTokenWriter.WriteText(activeValues, "j\n");
         }
 
         /// <summary>
@@ -571,15 +571,15 @@ namespace Mivoza.Pdf.Pcl
             // A null pattern writes an empty dash array with phase 0, which draws a solid line.
             if (lastUri == null)
             {
-                FileInfo.NavigateClient(activeValues, "[] 0 d\n");
+                PdfTokenWriter.WriteText(activeValues, "[] 0 d\n");
             }
             else
             {
-                FileInfo.NavigateClient(activeValues, "[");
-                FileInfo.InsertClient(activeValues, lastUri);
-                FileInfo.NavigateClient(activeValues, "] ");
-                FileInfo.InsertClient(activeValues, activeGenerator);
-                FileInfo.NavigateClient(activeValues, "d\n");
+                PdfTokenWriter.WriteText(activeValues, "[");
+                PdfTokenWriter.WriteNumbers(activeValues, lastUri);
+                PdfTokenWriter.WriteText(activeValues, "] ");
+                PdfTokenWriter.WriteNumbers(activeValues, activeGenerator);
+                PdfTokenWriter.WriteText(activeValues, "d\n");
             }
         }
 
@@ -596,8 +596,8 @@ namespace Mivoza.Pdf.Pcl
         internal static void RegisterBookmark(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed, double nextMessage)
         {
             // The six values follow the cm operand order a b c d e f.
-            FileInfo.InsertClient(activeValues, lastUri, activeGenerator, nameCollection, activePath, optionsDisposed, nextMessage);
-            FileInfo.NavigateClient(activeValues, "cm\n");
+            PdfTokenWriter.WriteNumbers(activeValues, lastUri, activeGenerator, nameCollection, activePath, optionsDisposed, nextMessage);
+            PdfTokenWriter.WriteText(activeValues, "cm\n");
         }
 
         /// <summary>
@@ -607,8 +607,8 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueGsName"></param>
         internal static void PublishNode(Stream activeValues, string lastUri)
         {
-            FileInfo.NavigateClient(activeValues, lastUri);
-            FileInfo.NavigateClient(activeValues, " gs\n");
+            PdfTokenWriter.WriteText(activeValues, lastUri);
+            PdfTokenWriter.WriteText(activeValues, " gs\n");
         }
 
         /// <summary>
@@ -617,7 +617,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueStream"></param>
         internal static void HideOptions(Stream activeValues)
         {
-            FileInfo.NavigateClient(activeValues, "q\n");
+            PdfTokenWriter.WriteText(activeValues, "q\n");
         }
 
         /// <summary>
@@ -626,7 +626,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueStream"></param>
         internal static void ViewConnection(Stream activeValues)
         {
-            FileInfo.NavigateClient(activeValues, "Q\n");
+            PdfTokenWriter.WriteText(activeValues, "Q\n");
         }
 
         /// <summary>
@@ -637,7 +637,7 @@ namespace Mivoza.Pdf.Pcl
         {
             // The clip operator does not end the path by itself, so n follows it. Without n, the
             // clip path would still be open for the next painting operator.
-            FileInfo.NavigateClient(activeValues, "W\nn\n");
+            PdfTokenWriter.WriteText(activeValues, "W\nn\n");
         }
 
         /// <summary>
@@ -647,7 +647,7 @@ namespace Mivoza.Pdf.Pcl
         internal static void HideActivity(Stream activeValues)
         {
             // This is the even-odd version of the same clip-then-end sequence.
-            FileInfo.NavigateClient(activeValues, "W*\nn\n");
+            PdfTokenWriter.WriteText(activeValues, "W*\nn\n");
         }
 
         /// <summary>
@@ -657,8 +657,8 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueColorSpace"></param>
         internal static void ChangeDatabase(Stream activeValues, string lastUri)
         {
-            FileInfo.NavigateClient(activeValues, lastUri);
-            FileInfo.NavigateClient(activeValues, " CS\n");
+            PdfTokenWriter.WriteText(activeValues, lastUri);
+            PdfTokenWriter.WriteText(activeValues, " CS\n");
         }
 
         /// <summary>
@@ -668,8 +668,8 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueColorSpace"></param>
         internal static void ViewLine(Stream activeValues, string lastUri)
         {
-            FileInfo.NavigateClient(activeValues, lastUri);
-            FileInfo.NavigateClient(activeValues, " cs\n");
+            PdfTokenWriter.WriteText(activeValues, lastUri);
+            PdfTokenWriter.WriteText(activeValues, " cs\n");
         }
 
         /// <summary>
@@ -682,10 +682,10 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueArgument3"></param>
         internal static void EnableEmulator(Stream activeValues, PdfColorSpace lastUri, double[] activeGenerator, int nameCollection, int activePath)
         {
-            FileInfo.InsertClient(activeValues, activeGenerator, nameCollection, activePath);
+            PdfTokenWriter.WriteNumbers(activeValues, activeGenerator, nameCollection, activePath);
             // The operator text comes from the colour space, so the same components can be written
             // for any colour space's stroke operator.
-            FileInfo.NavigateClient(activeValues, lastUri.LoadSolution + "\n");
+            PdfTokenWriter.WriteText(activeValues, lastUri.LoadSolution + "\n");
         }
 
         /// <summary>
@@ -703,16 +703,16 @@ namespace Mivoza.Pdf.Pcl
             // both null, only the operator is written.
             if (nameCollection != null)
             {
-                FileInfo.InsertClient(activeValues, nameCollection, activePath, optionsDisposed);
+                PdfTokenWriter.WriteNumbers(activeValues, nameCollection, activePath, optionsDisposed);
             }
 
             // The pattern name is written as given, so it must already carry its leading slash.
             if (activeGenerator != null)
             {
-                FileInfo.NavigateClient(activeValues, activeGenerator + " ");
+                PdfTokenWriter.WriteText(activeValues, activeGenerator + " ");
             }
 
-            FileInfo.NavigateClient(activeValues, "SCN\n");
+            PdfTokenWriter.WriteText(activeValues, "SCN\n");
         }
 
         /// <summary>
@@ -725,10 +725,10 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueArgument3"></param>
         internal static void CloseStub(Stream activeValues, PdfColorSpace lastUri, double[] activeGenerator, int nameCollection, int activePath)
         {
-            FileInfo.InsertClient(activeValues, activeGenerator, nameCollection, activePath);
+            PdfTokenWriter.WriteNumbers(activeValues, activeGenerator, nameCollection, activePath);
             // The fill operator text comes from the colour space, matching EnableEmulator for
             // strokes.
-            FileInfo.NavigateClient(activeValues, lastUri.NavigateTreeNode + "\n");
+            PdfTokenWriter.WriteText(activeValues, lastUri.NavigateTreeNode + "\n");
         }
 
         /// <summary>
@@ -745,15 +745,15 @@ namespace Mivoza.Pdf.Pcl
             // with the fill operator scn.
             if (nameCollection != null)
             {
-                FileInfo.InsertClient(activeValues, nameCollection, activePath, optionsDisposed);
+                PdfTokenWriter.WriteNumbers(activeValues, nameCollection, activePath, optionsDisposed);
             }
 
             if (activeGenerator != null)
             {
-                FileInfo.NavigateClient(activeValues, activeGenerator + " ");
+                PdfTokenWriter.WriteText(activeValues, activeGenerator + " ");
             }
 
-            FileInfo.NavigateClient(activeValues, "scn\n");
+            PdfTokenWriter.WriteText(activeValues, "scn\n");
         }
 
         /// <summary>
@@ -762,7 +762,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueStream"></param>
         internal static void BatchBuildFile(Stream activeValues)
         {
-            FileInfo.NavigateClient(activeValues, "S\n");
+            PdfTokenWriter.WriteText(activeValues, "S\n");
         }
 
         /// <summary>
@@ -771,7 +771,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueStream"></param>
         internal static void ReplaceOptions(Stream activeValues)
         {
-            FileInfo.NavigateClient(activeValues, "f\n");
+            PdfTokenWriter.WriteText(activeValues, "f\n");
         }
 
         /// <summary>
@@ -780,7 +780,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueStream"></param>
         internal static void RemoveMethod(Stream activeValues)
         {
-            FileInfo.NavigateClient(activeValues, "f*\n");
+            PdfTokenWriter.WriteText(activeValues, "f*\n");
         }
 
         /// <summary>
@@ -788,7 +788,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal static void ViewDialog(Stream activeValues)
         {
-            FileInfo.NavigateClient(activeValues, "B\n");
+            PdfTokenWriter.WriteText(activeValues, "B\n");
         }
 
         /// <summary>
@@ -796,7 +796,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal static void RegisterConnection(Stream activeValues)
         {
-            FileInfo.NavigateClient(activeValues, "B*\n");
+            PdfTokenWriter.WriteText(activeValues, "B*\n");
         }
 
         /// <summary>
@@ -804,7 +804,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal static void RemoveComponent(Stream activeValues)
         {
-            FileInfo.NavigateClient(activeValues, "n\n");
+            PdfTokenWriter.WriteText(activeValues, "n\n");
         }
 
         /// <summary>
@@ -814,8 +814,8 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueShadingName"></param>
         internal static void DisablePciture(Stream activeValues, string lastUri)
         {
-            FileInfo.NavigateClient(activeValues, lastUri);
-            FileInfo.NavigateClient(activeValues, " sh\n");
+            PdfTokenWriter.WriteText(activeValues, lastUri);
+            PdfTokenWriter.WriteText(activeValues, " sh\n");
         }
 
         /// <summary>
@@ -824,7 +824,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueStream"></param>
         internal static void CopyDeployment(Stream activeValues)
         {
-            FileInfo.NavigateClient(activeValues, "h\n");
+            PdfTokenWriter.WriteText(activeValues, "h\n");
         }
 
         /// <summary>
@@ -835,8 +835,8 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueY"></param>
         internal static void QuoteConfig(Stream activeValues, double lastUri, double activeGenerator)
         {
-            FileInfo.InsertClient(activeValues, lastUri, activeGenerator);
-            FileInfo.NavigateClient(activeValues, "m\n");
+            PdfTokenWriter.WriteNumbers(activeValues, lastUri, activeGenerator);
+            PdfTokenWriter.WriteText(activeValues, "m\n");
         }
 
         /// <summary>
@@ -847,8 +847,8 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueY"></param>
         internal static void EnableDockingPane(Stream activeValues, double lastUri, double activeGenerator)
         {
-            FileInfo.InsertClient(activeValues, lastUri, activeGenerator);
-            FileInfo.NavigateClient(activeValues, "l\n");
+            PdfTokenWriter.WriteNumbers(activeValues, lastUri, activeGenerator);
+            PdfTokenWriter.WriteText(activeValues, "l\n");
         }
 
         /// <summary>
@@ -863,8 +863,8 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueY3"></param>
         internal static void EditBookmark(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed, double nextMessage)
         {
-            FileInfo.InsertClient(activeValues, lastUri, activeGenerator, nameCollection, activePath, optionsDisposed, nextMessage);
-            FileInfo.NavigateClient(activeValues, "c\n");
+            PdfTokenWriter.WriteNumbers(activeValues, lastUri, activeGenerator, nameCollection, activePath, optionsDisposed, nextMessage);
+            PdfTokenWriter.WriteText(activeValues, "c\n");
         }
 
         /// <summary>
@@ -877,8 +877,8 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueY3"></param>
         internal static void SaveDevice(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath)
         {
-            FileInfo.InsertClient(activeValues, lastUri, activeGenerator, nameCollection, activePath);
-            FileInfo.NavigateClient(activeValues, "v\n");
+            PdfTokenWriter.WriteNumbers(activeValues, lastUri, activeGenerator, nameCollection, activePath);
+            PdfTokenWriter.WriteText(activeValues, "v\n");
         }
 
         /// <summary>
@@ -891,8 +891,8 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueY3"></param>
         internal static void TestProcess(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath)
         {
-            FileInfo.InsertClient(activeValues, lastUri, activeGenerator, nameCollection, activePath);
-            FileInfo.NavigateClient(activeValues, "y\n");
+            PdfTokenWriter.WriteNumbers(activeValues, lastUri, activeGenerator, nameCollection, activePath);
+            PdfTokenWriter.WriteText(activeValues, "y\n");
         }
 
         /// <summary>
@@ -1395,18 +1395,18 @@ namespace Mivoza.Pdf.Pcl
             }
 
             ////  Save graphics state.
-            FileInfo.NavigateClient(activeValues, "q\n");
+            PdfTokenWriter.WriteText(activeValues, "q\n");
 
             ////  Set rotation matrix.
-            FileInfo.InsertClient(activeValues, monitorCustomOption, searchDehaze, -searchDehaze, monitorCustomOption, intoView, changeTrust);
-            FileInfo.NavigateClient(activeValues, "cm\n");
+            PdfTokenWriter.WriteNumbers(activeValues, monitorCustomOption, searchDehaze, -searchDehaze, monitorCustomOption, intoView, changeTrust);
+            PdfTokenWriter.WriteText(activeValues, "cm\n");
 
             ////  Scale and flip the xform.
-            FileInfo.InsertClient(activeValues, rootOutput * valuesCollection, 0, 0, -parentUri * currentOutput, 0, 0);
-            FileInfo.NavigateClient(activeValues, "cm\n");
+            PdfTokenWriter.WriteNumbers(activeValues, rootOutput * valuesCollection, 0, 0, -parentUri * currentOutput, 0, 0);
+            PdfTokenWriter.WriteText(activeValues, "cm\n");
 
             ////  Draw xform and restore graphics state.
-            FileInfo.NavigateClient(activeValues, lastUri + " Do\nQ\n");
+            PdfTokenWriter.WriteText(activeValues, lastUri + " Do\nQ\n");
         }
 
         /// <summary>
@@ -1450,14 +1450,14 @@ namespace Mivoza.Pdf.Pcl
             var monitorCustomOption = Math.Cos(Math.PI * activePath / 180);
 
             //  Begin text.
-            FileInfo.NavigateClient(activeValues, "BT\n");
+            PdfTokenWriter.WriteText(activeValues, "BT\n");
 
             //  Font transformation matrix.
-            FileInfo.InsertClient(activeValues, monitorCustomOption, searchDehaze, searchDehaze, -monitorCustomOption, activeGenerator, nameCollection);
-            FileInfo.NavigateClient(activeValues, "Tm\n");
+            PdfTokenWriter.WriteNumbers(activeValues, monitorCustomOption, searchDehaze, searchDehaze, -monitorCustomOption, activeGenerator, nameCollection);
+            PdfTokenWriter.WriteText(activeValues, "Tm\n");
 
             //  Text rendering mode.
-            FileInfo.NavigateClient(activeValues, lastUri + " Tr\n");
+            PdfTokenWriter.WriteText(activeValues, lastUri + " Tr\n");
         }
 
         /// <summary>
@@ -1467,8 +1467,8 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueRenderingMode"></param>
         internal static void CloseView(Stream activeValues, int lastUri)
         {
-            FileInfo.CheckQueue(activeValues, lastUri);
-            FileInfo.NavigateClient(activeValues, "Tr\n");
+            PdfTokenWriter.WriteIntegers(activeValues, lastUri);
+            PdfTokenWriter.WriteText(activeValues, "Tr\n");
         }
 
         /// <summary>
@@ -1481,7 +1481,7 @@ namespace Mivoza.Pdf.Pcl
             // array contents, already encoded and delimited.
             activeValues.WriteByte((byte)'[');
             activeValues.Write(lastUri, 0, lastUri.Length);
-            FileInfo.NavigateClient(activeValues, "] TJ\n");
+            PdfTokenWriter.WriteText(activeValues, "] TJ\n");
         }
 
         /// <summary>
@@ -1489,8 +1489,8 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal static void HidePackage(Stream activeValues, double lastUri)
         {
-            FileInfo.InsertClient(activeValues, lastUri);
-            FileInfo.NavigateClient(activeValues, "Tw\n");
+            PdfTokenWriter.WriteNumbers(activeValues, lastUri);
+            PdfTokenWriter.WriteText(activeValues, "Tw\n");
         }
 
         /// <summary>
@@ -1498,8 +1498,8 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal static void RebuildBuilder(Stream activeValues, double lastUri, double activeGenerator)
         {
-            FileInfo.InsertClient(activeValues, lastUri, activeGenerator);
-            FileInfo.NavigateClient(activeValues, "Td\n");
+            PdfTokenWriter.WriteNumbers(activeValues, lastUri, activeGenerator);
+            PdfTokenWriter.WriteText(activeValues, "Td\n");
         }
 
         /// <summary>
@@ -1508,9 +1508,9 @@ namespace Mivoza.Pdf.Pcl
         internal static void SplitPciture(Stream activeValues, string lastUri, double activeGenerator)
         {
             // The font name is written as given, so it must already carry its leading slash.
-            FileInfo.NavigateClient(activeValues, lastUri + " ");
-            FileInfo.InsertClient(activeValues, activeGenerator);
-            FileInfo.NavigateClient(activeValues, "Tf\n");
+            PdfTokenWriter.WriteText(activeValues, lastUri + " ");
+            PdfTokenWriter.WriteNumbers(activeValues, activeGenerator);
+            PdfTokenWriter.WriteText(activeValues, "Tf\n");
         }
 
         /// <summary>
@@ -1518,7 +1518,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal static void FindDisk(Stream activeValues)
         {
-            FileInfo.NavigateClient(activeValues, "ET\n");
+            PdfTokenWriter.WriteText(activeValues, "ET\n");
         }
 
         /// <summary>
@@ -1526,8 +1526,8 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal static void QuoteVector(Stream activeValues, double lastUri)
         {
-            FileInfo.InsertClient(activeValues, lastUri);
-            FileInfo.NavigateClient(activeValues, "Tc\n");
+            PdfTokenWriter.WriteNumbers(activeValues, lastUri);
+            PdfTokenWriter.WriteText(activeValues, "Tc\n");
         }
 
         /// <summary>
@@ -1535,8 +1535,8 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal static void OrderQueue(Stream activeValues, double lastUri)
         {
-            FileInfo.InsertClient(activeValues, lastUri);
-            FileInfo.NavigateClient(activeValues, "Tz\n");
+            PdfTokenWriter.WriteNumbers(activeValues, lastUri);
+            PdfTokenWriter.WriteText(activeValues, "Tz\n");
         }
 
         /// <summary>
@@ -1548,7 +1548,7 @@ namespace Mivoza.Pdf.Pcl
         {
             // The second argument tells whether the role type already starts with a slash.
             var intoView = PdfSyntaxHelper.EscapeName(lastUri, lastUri.StartsWith("/"));
-            FileInfo.NavigateClient(activeValues, intoView + " BMC\n");
+            PdfTokenWriter.WriteText(activeValues, intoView + " BMC\n");
         }
 
         /// <summary>
@@ -1560,12 +1560,12 @@ namespace Mivoza.Pdf.Pcl
         internal static void ToggleAssembly(Stream activeValues, string lastUri, PdfCosDictionary activeGenerator)
         {
             var nameCollection = PdfSyntaxHelper.EscapeName(lastUri, lastUri.StartsWith("/"));
-            FileInfo.NavigateClient(activeValues, nameCollection + " ");
+            PdfTokenWriter.WriteText(activeValues, nameCollection + " ");
             // The property dictionary is written inline into the same stream, between the tag and
             // BDC, so BDC gets its two operands in order.
             var activePath = new StoreManager(0, activeValues, new RegistryTree(), false);
             activeGenerator.CloseStub(activePath, 0L);
-            FileInfo.NavigateClient(activeValues, " BDC\n");
+            PdfTokenWriter.WriteText(activeValues, " BDC\n");
         }
 
         /// <summary>
@@ -1576,7 +1576,7 @@ namespace Mivoza.Pdf.Pcl
         internal static void RebuildEmulator(Stream activeValues, string lastUri)
         {
             // The name is written as given after /OC, so it must already carry its leading slash.
-            FileInfo.NavigateClient(activeValues, "/OC " + lastUri + " BDC\n");
+            PdfTokenWriter.WriteText(activeValues, "/OC " + lastUri + " BDC\n");
         }
 
         /// <summary>
@@ -1586,7 +1586,7 @@ namespace Mivoza.Pdf.Pcl
         internal static void GenerateComponent(Stream activeValues)
         {
             // Each BMC or BDC must be matched by one EMC in the same content stream.
-            FileInfo.NavigateClient(activeValues, "EMC\n");
+            PdfTokenWriter.WriteText(activeValues, "EMC\n");
         }
     }
 }

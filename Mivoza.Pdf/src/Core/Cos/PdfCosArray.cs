@@ -338,24 +338,24 @@ namespace Mivoza.Pdf.Core.Cos
 		/// </summary>
 		internal override void CloseStub(StoreManager activeValues, long lastUri)
 		{
-			FileInfo.NavigateClient(activeValues.RegisterXmlFile, "[");
+			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "[");
 
 			for (int i = 0; i < parentGenerator.Count; i++)
 			{
 				PdfCosDictionaryContainer container = parentGenerator[i] as PdfCosDictionaryContainer;
 				if (container != null)
 				{
-					FileInfo.CheckQueue(activeValues.RegisterXmlFile, container.RegisterConnection);
-					FileInfo.NavigateClient(activeValues.RegisterXmlFile, "0 R ");
+					PdfTokenWriter.WriteIntegers(activeValues.RegisterXmlFile, container.RegisterConnection);
+					PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "0 R ");
 				}
 				else
 				{
 					parentGenerator[i].CloseStub(activeValues, lastUri);
-					FileInfo.NavigateClient(activeValues.RegisterXmlFile, " ");
+					PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, " ");
 				}
 			}
 
-			FileInfo.NavigateClient(activeValues.RegisterXmlFile, "]");
+			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "]");
 		}
 
 		/// <summary>

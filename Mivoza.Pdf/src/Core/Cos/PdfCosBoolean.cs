@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void CloseStub(StoreManager activeValues, long lastUri)
 		{
-			FileInfo.NavigateClient(activeValues.RegisterXmlFile, (activeLine) ? "true" : "false");
+			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, (activeLine) ? "true" : "false");
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

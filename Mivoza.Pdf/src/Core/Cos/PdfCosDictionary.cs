@@ -382,16 +382,16 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal void SelectProcess(StoreManager activeValues, long lastUri)
 		{
-			FileInfo.NavigateClient(activeValues.RegisterXmlFile, "<<");
+			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "<<");
 			this.RebuildTextFile(activeValues, lastUri);
-			FileInfo.NavigateClient(activeValues.RegisterXmlFile, ">>");
+			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, ">>");
 		}
 
 		internal void RebuildTextFile(StoreManager activeValues, long lastUri)
 		{
 			foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in this.items)
 			{
-				FileInfo.NavigateClient(activeValues.RegisterXmlFile, PdfSyntaxHelper.EscapeName(keyValuePair.Key.Value, true));
+				PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, PdfSyntaxHelper.EscapeName(keyValuePair.Key.Value, true));
 				activeValues.RegisterXmlFile.WriteByte(32);
 				// Values that carry an object number are written as references, e.g. "/Length 12 0
 				// R". Other values are written inline.
@@ -405,8 +405,8 @@ namespace Mivoza.Pdf.Core.Cos
 					System.IO.Stream registerXmlFile = activeValues.RegisterXmlFile;
 					long[] numArray = new long[1];
 					numArray[0] = pdfCosObject.Number;
-					FileInfo.CheckQueue(registerXmlFile, numArray);
-					FileInfo.NavigateClient(activeValues.RegisterXmlFile, "0 R");
+					PdfTokenWriter.WriteIntegers(registerXmlFile, numArray);
+					PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "0 R");
 				}
 			}
 		}

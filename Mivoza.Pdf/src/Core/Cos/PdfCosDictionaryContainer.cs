@@ -162,10 +162,10 @@ namespace Mivoza.Pdf.Core.Cos
 					System.IO.Stream registerXmlFile = activeValues.RegisterXmlFile;
 					long[] numArray = new long[1];
 					numArray[0] = this.activeGenerator;
-					FileInfo.CheckQueue(registerXmlFile, numArray);
-					FileInfo.NavigateClient(activeValues.RegisterXmlFile, "0 obj\n");
+					PdfTokenWriter.WriteIntegers(registerXmlFile, numArray);
+					PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "0 obj\n");
 					base.CloseStub(activeValues, this.activeGenerator);
-					FileInfo.NavigateClient(activeValues.RegisterXmlFile, "\nendobj\r\n");
+					PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "\nendobj\r\n");
 				}
 			}
 		}

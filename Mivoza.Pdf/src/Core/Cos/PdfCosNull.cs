@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void CloseStub(StoreManager activeValues, long lastUri)
 		{
-			FileInfo.NavigateClient(activeValues.RegisterXmlFile, "null");
+			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "null");
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void CloseStub(StoreManager activeValues, long lastUri)
 		{
-			FileInfo.InsertClient(activeValues.RegisterXmlFile, activeLine);
+			PdfTokenWriter.WriteNumbers(activeValues.RegisterXmlFile, activeLine);
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -206,16 +206,16 @@ namespace Mivoza.Pdf.Core.Cos
 					System.IO.Stream registerXmlFile = activeValues.RegisterXmlFile;
 					long[] registerConnection = new long[1];
 					registerConnection[0] = this.RegisterConnection;
-					FileInfo.CheckQueue(registerXmlFile, registerConnection);
-					FileInfo.NavigateClient(activeValues.RegisterXmlFile, "0 obj\n");
+					PdfTokenWriter.WriteIntegers(registerXmlFile, registerConnection);
+					PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "0 obj\n");
 					this.SelectProcess(activeValues, this.RegisterConnection);
 					if (pdfStream != null)
 					{
-						FileInfo.NavigateClient(activeValues.RegisterXmlFile, "\nstream\n");
+						PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "\nstream\n");
 						pdfStream.WriteTo(activeValues.RegisterXmlFile);
-						FileInfo.NavigateClient(activeValues.RegisterXmlFile, "\nendstream");
+						PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "\nendstream");
 					}
-					FileInfo.NavigateClient(activeValues.RegisterXmlFile, "\nendobj\r\n");
+					PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "\nendobj\r\n");
 				}
 			}
 		}

@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Core.Xml
         {
             // The declaration is written to the stream before the XmlWriter is created, so it
             // comes first in the output.
-            Mivoza.Pdf.Pcl.FileInfo.NavigateClient(stream, "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\r\n");
+            Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(stream, "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\r\n");
              XmlWriterSettings settings = new XmlWriterSettings();
             settings.Encoding = new System.Text.UTF8Encoding(false);
             settings.OmitXmlDeclaration = true;

@@ -77,14 +77,14 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             if (imageDictionary != null)
             {
-                Mivoza.Pdf.Pcl.FileInfo.NavigateClient(stream, "BI\n");
+                Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(stream, "BI\n");
                 // The writer is built over the same stream, so every value it writes lands between
                 // the BI and ID keywords in key order.
                 Mivoza.Pdf.Pcl.StoreManager writer = new Mivoza.Pdf.Pcl.StoreManager(0, stream, new Mivoza.Pdf.Pcl.RegistryTree(), false);
 
                 foreach (System.Collections.Generic.KeyValuePair<PdfCosName, PdfCosObject> pair in imageDictionary.SavePartition)
                 {
-                    Mivoza.Pdf.Pcl.FileInfo.NavigateClient(stream, pair.Key.Value);
+                    Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(stream, pair.Key.Value);
                     stream.WriteByte((byte)32);
 
                     PdfCosDictionaryContainer container = pair.Value as PdfCosDictionaryContainer;
@@ -92,8 +92,8 @@ namespace Mivoza.Pdf.Graphics.Operators
                     // references, "n 0 R", because an inline image dictionary cannot embed them.
                     if (container != null)
                     {
-                        Mivoza.Pdf.Pcl.FileInfo.CheckQueue(stream, new long[] { container.RegisterConnection });
-                        Mivoza.Pdf.Pcl.FileInfo.NavigateClient(stream, "0 R");
+                        Mivoza.Pdf.Pcl.PdfTokenWriter.WriteIntegers(stream, new long[] { container.RegisterConnection });
+                        Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(stream, "0 R");
                     }
                     else
                     {
@@ -103,13 +103,13 @@ namespace Mivoza.Pdf.Graphics.Operators
                     stream.WriteByte((byte)10);
                 }
 
-                Mivoza.Pdf.Pcl.FileInfo.NavigateClient(stream, "ID\n");
+                Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(stream, "ID\n");
                 // The image data must not be null here, because its length is read. Its setter
                 // does not check for null.
                 stream.Write(imageData, 0, imageData.Length);
                 // The newline keeps the last data byte apart from the EI keyword.
                 stream.WriteByte((byte)10);
-                Mivoza.Pdf.Pcl.FileInfo.NavigateClient(stream, "EI\n");
+                Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(stream, "EI\n");
             }
         }
     }

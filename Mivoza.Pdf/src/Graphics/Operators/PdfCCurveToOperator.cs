@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// </summary>
         internal override void AddSelection(Stream stream)
         {
-            Mivoza.Pdf.Pcl.FileInfo.InsertClient(stream, new double[] { x1, y1, x2, y2, x3, y3 });
+            Mivoza.Pdf.Pcl.PdfTokenWriter.WriteNumbers(stream, new double[] { x1, y1, x2, y2, x3, y3 });
             base.AddSelection(stream);
         }
     }

@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// </summary>
         internal override void AddSelection(Stream stream)
         {
-            Mivoza.Pdf.Pcl.FileInfo.InsertClient(stream, new double[] { m11, m12, m21, m22, dx, dy });
+            Mivoza.Pdf.Pcl.PdfTokenWriter.WriteNumbers(stream, new double[] { m11, m12, m21, m22, dx, dy });
             base.AddSelection(stream);
         }
     }

@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             if (tag != null)
             {
-                Mivoza.Pdf.Pcl.FileInfo.NavigateClient(stream, tag.Value);
+                Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(stream, tag.Value);
                 stream.WriteByte((byte)32);
             }
 

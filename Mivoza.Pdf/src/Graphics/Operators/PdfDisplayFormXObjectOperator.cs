@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             if (formXObjectID != null)
             {
-                Mivoza.Pdf.Pcl.FileInfo.NavigateClient(stream, formXObjectID.Value);
+                Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(stream, formXObjectID.Value);
                 stream.WriteByte((byte)32);
                 base.AddSelection(stream);
             }

@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             if (imageID != null)
             {
-                Mivoza.Pdf.Pcl.FileInfo.NavigateClient(stream, imageID.Value);
+                Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(stream, imageID.Value);
                 stream.WriteByte((byte)32);
                 base.AddSelection(stream);
             }

@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// </summary>
         internal override void AddSelection(Stream stream)
         {
-            Mivoza.Pdf.Pcl.FileInfo.InsertClient(stream, new double[] { tx, ty });
+            Mivoza.Pdf.Pcl.PdfTokenWriter.WriteNumbers(stream, new double[] { tx, ty });
             base.AddSelection(stream);
         }
     }

@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// </summary>
         internal override void AddSelection(Stream stream)
         {
-            Mivoza.Pdf.Pcl.FileInfo.InsertClient(stream, new double[] { x, y });
+            Mivoza.Pdf.Pcl.PdfTokenWriter.WriteNumbers(stream, new double[] { x, y });
             base.AddSelection(stream);
         }
     }

@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// </summary>
         internal override void AddSelection(Stream stream)
         {
-            Mivoza.Pdf.Pcl.FileInfo.InsertClient(stream, new double[] { x, y, width, height });
+            Mivoza.Pdf.Pcl.PdfTokenWriter.WriteNumbers(stream, new double[] { x, y, width, height });
             base.AddSelection(stream);
         }
     }

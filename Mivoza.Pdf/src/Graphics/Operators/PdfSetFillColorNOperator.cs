@@ -72,12 +72,12 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             if (colorComponents != null)
             {
-                Mivoza.Pdf.Pcl.FileInfo.InsertClient(stream, colorComponents);
+                Mivoza.Pdf.Pcl.PdfTokenWriter.WriteNumbers(stream, colorComponents);
             }
 
             if (patternID != null)
             {
-                Mivoza.Pdf.Pcl.FileInfo.NavigateClient(stream, patternID.Value);
+                Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(stream, patternID.Value);
                 stream.WriteByte((byte)32);
             }
             base.AddSelection(stream);

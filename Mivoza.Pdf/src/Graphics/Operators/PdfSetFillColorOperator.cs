@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// </summary>
         internal override void AddSelection(Stream stream)
         {
-            Mivoza.Pdf.Pcl.FileInfo.InsertClient(stream, colorComponents);
+            Mivoza.Pdf.Pcl.PdfTokenWriter.WriteNumbers(stream, colorComponents);
             base.AddSelection(stream);
         }
     }

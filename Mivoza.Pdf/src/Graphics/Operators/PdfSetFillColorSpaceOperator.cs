@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             if (colorSpaceID != null)
             {
-                Mivoza.Pdf.Pcl.FileInfo.NavigateClient(stream, colorSpaceID.Value);
+                Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(stream, colorSpaceID.Value);
                 stream.WriteByte((byte)32);
                 base.AddSelection(stream);
 

@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         internal override void AddSelection(Stream stream)
         {
-            Mivoza.Pdf.Pcl.FileInfo.InsertClient(stream, new double[] { flatness });
+            Mivoza.Pdf.Pcl.PdfTokenWriter.WriteNumbers(stream, new double[] { flatness });
             base.AddSelection(stream);
         }
     }

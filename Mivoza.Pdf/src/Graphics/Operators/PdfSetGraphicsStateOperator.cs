@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             {
                 // The name operand goes first and the operator token last, through the base call.
                 // Swapping these would put the operator before its operand.
-                activeValues.NavigateClient(graphicsStateID.Value);
+                activeValues.WriteText(graphicsStateID.Value);
                 activeValues.WriteByte(StreamFactory.ENAVAIL);
                 base.AddSelection(activeValues);
             }

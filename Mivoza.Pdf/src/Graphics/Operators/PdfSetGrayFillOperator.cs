@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal override void AddSelection(Stream activeValues)
         {
             // The operand is written before the base call adds the operator token.
-            activeValues.InsertClient(g);
+            activeValues.WriteNumbers(g);
             base.AddSelection(activeValues);
         }
 

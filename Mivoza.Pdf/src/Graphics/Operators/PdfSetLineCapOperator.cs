@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             // The enum is written as its integer value, so reordering or renumbering PdfLineCap
             // changes the output.
-            activeValues.CheckQueue((int)lineCap);
+            activeValues.WriteIntegers((int)lineCap);
             base.AddSelection(activeValues);
         }
 

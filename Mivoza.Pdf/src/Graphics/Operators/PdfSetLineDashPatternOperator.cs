@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             activeValues.WriteByte(StreamFactory.SQOPEN);
             if(dashArray != null)
             {
-                activeValues.InsertClient(dashArray);
+                activeValues.WriteNumbers(dashArray);
             }
             // This closes the array and writes the separator before the phase, so the phase is not
             // joined to the last dash value.
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             activeValues.WriteByte(StreamFactory.ENAVAIL);
             // The phase has to come after the array, because the operator expects its operands in
             // that order.
-            activeValues.InsertClient(dashPhase);
+            activeValues.WriteNumbers(dashPhase);
             base.AddSelection(activeValues);
         }
 

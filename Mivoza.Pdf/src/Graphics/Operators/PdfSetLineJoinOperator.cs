@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             // The enum is written as its integer value, so reordering or renumbering PdfLineJoin
             // changes the output.
-            activeValues.CheckQueue((int)lineJoin);
+            activeValues.WriteIntegers((int)lineJoin);
             base.AddSelection(activeValues);
         }
         #endregion

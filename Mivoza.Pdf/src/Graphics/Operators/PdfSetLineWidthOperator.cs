@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal override void AddSelection(Stream activeValues)
         {
             // The operand is written before the base call adds the operator token.
-            activeValues.InsertClient(lineWidth);
+            activeValues.WriteNumbers(lineWidth);
             base.AddSelection(activeValues);
         }
         #endregion

@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal override void AddSelection(Stream activeValues)
         {
             // The operand is written before the base call adds the operator token.
-            activeValues.InsertClient(m);
+            activeValues.WriteNumbers(m);
             base.AddSelection(activeValues);
         }
         #endregion

@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             if(renderingIntent != null)
             {
                 // The name operand goes first and the operator token last, through the base call.
-                activeValues.NavigateClient(renderingIntent.Value);
+                activeValues.WriteText(renderingIntent.Value);
                 activeValues.WriteByte(StreamFactory.ENAVAIL);
 
                 base.AddSelection(activeValues);

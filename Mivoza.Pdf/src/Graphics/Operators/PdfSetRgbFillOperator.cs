@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             // The components are written in R, G, B order before the operator token. Changing the
             // argument order changes the colour.
-            activeValues.InsertClient(r,g,b);
+            activeValues.WriteNumbers(r,g,b);
             base.AddSelection(activeValues);
         }
 

@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             if(shadingID != null)
             {
                 // The name operand goes first and the operator token last, through the base call.
-                activeValues.NavigateClient(shadingID.Value);
+                activeValues.WriteText(shadingID.Value);
                 activeValues.WriteByte(StreamFactory.ENAVAIL);
                 base.AddSelection(activeValues);
             }

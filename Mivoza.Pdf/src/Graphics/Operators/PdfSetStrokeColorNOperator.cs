@@ -90,14 +90,14 @@ namespace Mivoza.Pdf.Graphics.Operators
             // expects.
             if(colorComponents != null)
             {
-                activeValues.InsertClient(colorComponents);
+                activeValues.WriteNumbers(colorComponents);
             }
 
             // The pattern name is written only when present, and it gets its own separator after
             // it.
             if(patternID != null)
             {
-                activeValues.NavigateClient(patternID.Value);
+                activeValues.WriteText(patternID.Value);
                 activeValues.WriteByte(StreamFactory.ENAVAIL);
             }
             // The operator token is always written, even if both operands are null, which gives

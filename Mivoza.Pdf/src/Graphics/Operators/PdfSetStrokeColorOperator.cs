@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             // The components are written with no null check, so a null passed to the constructor
             // reaches the write call.
-            activeValues.InsertClient(colorComponents);
+            activeValues.WriteNumbers(colorComponents);
             base.AddSelection(activeValues);
         }
 

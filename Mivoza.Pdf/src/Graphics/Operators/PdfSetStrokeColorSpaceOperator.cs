@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             // Without an ID nothing is written, and nothing is registered either.
             if(colorSpaceID != null)
             {
-                activeValues.NavigateClient(colorSpaceID.Value);
+                activeValues.WriteText(colorSpaceID.Value);
                 activeValues.WriteByte(StreamFactory.ENAVAIL);
    
                 // The operator is written before the resources are updated, so registration

@@ -141,10 +141,10 @@ namespace Mivoza.Pdf.Graphics.Operators
             {
                 // The operands are written as the name, then a separator, then the size, then the
                 // operator token. Changing this order breaks the operator.
-                activeValues.NavigateClient(fontID.Value);
+                activeValues.WriteText(fontID.Value);
                 activeValues.WriteByte(StreamFactory.ENAVAIL);
 
-                activeValues.InsertClient(fontSize);
+                activeValues.WriteNumbers(fontSize);
 
                 base.AddSelection(activeValues);
 

@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal override void AddSelection(Stream activeValues)
         {
             // The operand is written before the base call adds the operator token.
-            activeValues.InsertClient(horizontalScaling);
+            activeValues.WriteNumbers(horizontalScaling);
             base.AddSelection(activeValues);
         }
         #endregion

@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             // The order here is the operand order. For example, (1, 0, 0, 1, 72, 700) gives an
             // unscaled matrix translated to (72, 700), while swapping dx and dy would move the
             // text.
-            activeValues.InsertClient(m11,m12,m21,m22,dx,dy);
+            activeValues.WriteNumbers(m11,m12,m21,m22,dx,dy);
             base.AddSelection(activeValues);
         }
 

@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal override void AddSelection(Stream activeValues)
         {
             // The mode is written as an integer operand before the operator token.
-            activeValues.CheckQueue(textRendering);
+            activeValues.WriteIntegers(textRendering);
             base.AddSelection(activeValues);
         }
         #endregion

@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             // The operand order is fixed as width first, then the box. For example, (500, 0, 0, 0,
             // 450, 700) gives a width of 500 and a box 450 wide and 700 high.
-            activeValues.InsertClient(wx,wy,llx,lly,urx,ury);
+            activeValues.WriteNumbers(wx,wy,llx,lly,urx,ury);
             base.AddSelection(activeValues);
         }
 

@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal override void AddSelection(Stream activeValues)
         {
             // wx comes before wy. This order is the operand order the operator expects.
-            activeValues.InsertClient(wx,wy);
+            activeValues.WriteNumbers(wx,wy);
             base.AddSelection(activeValues);
         }
 

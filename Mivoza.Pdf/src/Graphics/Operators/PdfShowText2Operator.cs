@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                     // without an error.
                     if(text[i].Type == PdfCosObjectType.Number)
                     {
-                        activeValues.InsertClient(((PdfCosNumber)text[i]).Value);
+                        activeValues.WriteNumbers(((PdfCosNumber)text[i]).Value);
                     }
                     else if(text[i].Type == PdfCosObjectType.String)
                     {

@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             {
                 // The spacing values are emitted only when text is present, so a null Text drops
                 // the whole operator rather than leaving dangling numbers.
-                Mivoza.Pdf.Pcl.FileInfo.InsertClient(stream, new double[] { wordSpacing, characterSpacing });
+                Mivoza.Pdf.Pcl.PdfTokenWriter.WriteNumbers(stream, new double[] { wordSpacing, characterSpacing });
                 // Raw bytes take precedence over the string value, so a string that was read as
                 // binary is written back byte for byte.
                 byte[] textBytes = text.BinaryValue != null ? text.BinaryValue : Mivoza.Pdf.Pcl.StreamFactory.Build(text.Value);

@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// </summary>
         internal override void AddSelection(Stream stream)
         {
-            Mivoza.Pdf.Pcl.FileInfo.InsertClient(stream, new double[] { x2, y2, x3, y3 });
+            Mivoza.Pdf.Pcl.PdfTokenWriter.WriteNumbers(stream, new double[] { x2, y2, x3, y3 });
 			// Must follow the operands, because the operator keyword comes after its numbers.
 			base.AddSelection(stream);
         }

@@ -5,15 +5,15 @@ namespace Mivoza.Pdf.Pcl
 {
     /// <summary>
     /// Writes PDF tokens (text, numbers, object numbers, colour operators) as ASCII bytes. Every
-    /// number is followed by one space, so "1 0 0 1 " plus InsertClient(x, y) plus "cm\n" gives a
+    /// number is followed by one space, so "1 0 0 1 " plus WriteNumbers(x, y) plus "cm\n" gives a
     /// complete operator.
     /// </summary>
-    internal static class FileInfo
+    internal static class PdfTokenWriter
     {
         /// <summary>
         /// Writes the text one byte per character (the low 8 bits of each character).
         /// </summary>
-        internal static void NavigateClient(this Stream activeValues, string lastUri)
+        internal static void WriteText(this Stream activeValues, string lastUri)
         {
             if (lastUri == null)
             {
@@ -31,19 +31,19 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Writes each number followed by a space.
         /// </summary>
-        internal static void InsertClient(this Stream activeValues, params double[] lastUri)
+        internal static void WriteNumbers(this Stream activeValues, params double[] lastUri)
         {
-            InsertClient(activeValues, lastUri, 0, lastUri.Length);
+            WriteNumbers(activeValues, lastUri, 0, lastUri.Length);
         }
 
         /// <summary>
         /// Writes count numbers starting at offset, each followed by a space.
         /// </summary>
-        internal static void InsertClient(this Stream activeValues, double[] lastUri, int activeGenerator, int nameCollection)
+        internal static void WriteNumbers(this Stream activeValues, double[] lastUri, int activeGenerator, int nameCollection)
         {
             for (int i = activeGenerator; i < activeGenerator + nameCollection; i++)
             {
-                NavigateClient(activeValues, FormatNumber(lastUri[i]));
+                WriteText(activeValues, FormatNumber(lastUri[i]));
                 activeValues.WriteByte((byte)' ');
             }
         }
@@ -51,11 +51,11 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Writes each integer followed by a space, for example "12 0 " before "obj" or "R".
         /// </summary>
-        internal static void CheckQueue(this Stream activeValues, params long[] lastUri)
+        internal static void WriteIntegers(this Stream activeValues, params long[] lastUri)
         {
             for (int i = 0; i < lastUri.Length; i++)
             {
-                NavigateClient(activeValues, lastUri[i].ToString(CultureInfo.InvariantCulture));
+                WriteText(activeValues, lastUri[i].ToString(CultureInfo.InvariantCulture));
                 activeValues.WriteByte((byte)' ');
             }
         }
@@ -64,11 +64,11 @@ namespace Mivoza.Pdf.Pcl
         /// Writes the file header: "%PDF-" and the version, then a comment line of four bytes above
         /// 127 that marks the file as binary.
         /// </summary>
-        internal static void Build(this Stream activeValues, string lastUri)
+        internal static void WriteHeader(this Stream activeValues, string lastUri)
         {
-            NavigateClient(activeValues, "%PDF-" + lastUri + "\r\n%");
+            WriteText(activeValues, "%PDF-" + lastUri + "\r\n%");
             activeValues.Write(new byte[] { 0xE2, 0xE3, 0xCF, 0xD3 }, 0, 4);
-            NavigateClient(activeValues, "\r\n");
+            WriteText(activeValues, "\r\n");
         }
 
         /// <summary>
@@ -76,9 +76,9 @@ namespace Mivoza.Pdf.Pcl
         /// gray (G/g), 3 is RGB (RG/rg), 4 is CMYK (K/k). The upper-case stroking operator is used
         /// when nextMessage is true.
         /// </summary>
-        internal static void PrintServer(this Stream activeValues, double[] lastUri, int activeGenerator, int nameCollection, bool activePath)
+        internal static void WriteColor(this Stream activeValues, double[] lastUri, int activeGenerator, int nameCollection, bool activePath)
         {
-            InsertClient(activeValues, lastUri, activeGenerator, nameCollection);
+            WriteNumbers(activeValues, lastUri, activeGenerator, nameCollection);
             string op;
             switch (nameCollection)
             {
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Pcl
                     op = "rg";
                     break;
             }
-            NavigateClient(activeValues, (activePath ? op.ToUpperInvariant() : op) + "\n");
+            WriteText(activeValues, (activePath ? op.ToUpperInvariant() : op) + "\n");
         }
 
         /// <summary>
