@@ -175,7 +175,7 @@ namespace Mivoza.Pdf
         internal void ChangeToolbar()
         {
             bool needSort = false;
-            WinAnsiEncoding encoder = WinAnsiEncoding.OpenDialog;
+            WinAnsiEncoding encoder = WinAnsiEncoding.Instance;
             for (int i = 0; i < Count; i++)
             {
                 // Every name is re-encoded before sorting so the ordinal comparison below works on

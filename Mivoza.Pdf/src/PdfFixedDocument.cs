@@ -1538,7 +1538,7 @@ namespace Mivoza.Pdf
                 {
                     if (pdfFile.ToggleDrive.ClearEditor[i] != null)
                     {
-                        messageHeader[i] = pdfFile.ToggleDrive.ClearEditor[i].CheckQueue;
+                        messageHeader[i] = pdfFile.ToggleDrive.ClearEditor[i].ResolvedObject;
                     }
                 }
             }

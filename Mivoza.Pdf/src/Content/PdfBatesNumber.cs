@@ -129,10 +129,10 @@ namespace  Mivoza.Pdf.Content
                     }
                 }
                 hyperlinkvisited.HandleEndParsing();
-                if (hyperlinkvisited.QuoteVector.Count > 0)
+                if (hyperlinkvisited.BatesNumbers.Count > 0)
                 {
                     // When several Bates numbers are found, the last one found is returned.
-                    quote = hyperlinkvisited.QuoteVector[hyperlinkvisited.QuoteVector.Count - 1];
+                    quote = hyperlinkvisited.BatesNumbers[hyperlinkvisited.BatesNumbers.Count - 1];
                 }
             }
 
@@ -159,7 +159,7 @@ namespace  Mivoza.Pdf.Content
             {
                 var blocksT = new BatesNumberParser();
                 blocksT.Context = page.ContentStreamContainer;
-                blocksT.SplitPciture = true;
+                blocksT.FilterBatesContent = true;
                 var dl = new PdfBlockStream();
                 int j = 0;
                 int n = -1;
@@ -184,12 +184,12 @@ namespace  Mivoza.Pdf.Content
                         else if (dl.Position > 0)
                         {
                             dl.Position = 0;
-                            blocksT.FindDisk = new PdfBlockStream();
+                            blocksT.OutputStream = new PdfBlockStream();
                             blocksT.ParseContent(dl, true, true);
-                            blocksT.FindDisk.Position = 0;
+                            blocksT.OutputStream.Position = 0;
                             stream = new PdfCosStream();
                             stream[PdfNames.Filter] = PdfNames.FlateDecode;
-                            stream.InternalStream = OptionsToken.CheckQueue(blocksT.FindDisk);
+                            stream.InternalStream = OptionsToken.CheckQueue(blocksT.OutputStream);
                             for (; nsc > 0; nsc--)
                             {
                                 // Each removal shifts the next stream down to n, so removing at n
@@ -205,17 +205,17 @@ namespace  Mivoza.Pdf.Content
                         {
                             // The stream is parsed and rewritten in place; it is compressed only
                             // if it already had a filter.
-                            blocksT.FindDisk = new PdfBlockStream();
+                            blocksT.OutputStream = new PdfBlockStream();
                             blocksT.ParseContent(stream.DecodedStream, true, true);
-                            blocksT.FindDisk.Position = 0;
+                            blocksT.OutputStream.Position = 0;
 
                             if (stream[PdfNames.Filter] != null)
                             {
-                                stream.InternalStream = OptionsToken.CheckQueue(blocksT.FindDisk);
+                                stream.InternalStream = OptionsToken.CheckQueue(blocksT.OutputStream);
                             }
                             else
                             {
-                                stream.InternalStream = blocksT.FindDisk;
+                                stream.InternalStream = blocksT.OutputStream;
                             }
                         }
                     }
@@ -224,12 +224,12 @@ namespace  Mivoza.Pdf.Content
                 if (dl.Position > 0)
                 {
                     dl.Position = 0;
-                    blocksT.FindDisk = new PdfBlockStream();
+                    blocksT.OutputStream = new PdfBlockStream();
                     blocksT.ParseContent(dl, true, true);
-                    blocksT.FindDisk.Position = 0;
+                    blocksT.OutputStream.Position = 0;
                     var merged = new PdfCosStream();
                     merged[PdfNames.Filter] = PdfNames.FlateDecode;
-                    merged.InternalStream = OptionsToken.CheckQueue(blocksT.FindDisk);
+                    merged.InternalStream = OptionsToken.CheckQueue(blocksT.OutputStream);
                     for (; nsc > 0; nsc--)
                     {
                         contents.RemoveAt(n);

@@ -34,11 +34,11 @@ namespace Mivoza.Pdf.Content
             {
                 // Text options live on the shared list object, so setting them here changes what
                 // the extraction process reads through it.
-                return accountRecord.HidePage;
+                return accountRecord.ExtractionOptions;
             }
             set
             {
-                accountRecord.HidePage = value;
+                accountRecord.ExtractionOptions = value;
             }
         }
 

@@ -95,8 +95,8 @@ namespace Mivoza.Pdf.Content
             if (contentArray != null)
             {
                 AspectLoader tokenParser = new AspectLoader();
-                context.NavigateClient.RegisterXmlFile = m_page.ContentStreamContainer;
-                context.NavigateClient.SelectConfig = m_encodings;
+                context.NavigateClient.Resources = m_page.ContentStreamContainer;
+                context.NavigateClient.Encodings = m_encodings;
                 context.NavigateClient.ToggleDrive = includeImageData;
                 context.NavigateClient.OpenDialog = keepGraphicContainers;
                 tokenParser.Context = context.NavigateClient;
@@ -275,7 +275,7 @@ namespace Mivoza.Pdf.Content
             if (contentArray != null)
             {
                 OptionalContentExtractor tokenParser = new OptionalContentExtractor();
-                tokenParser.GenerateProcess = ocgName;
+                tokenParser.LayerName = ocgName;
                 tokenParser.Context = m_page.ContentStreamContainer;
 
                 for (int index = 0; index < contentArray.Length; index++)
@@ -292,13 +292,13 @@ namespace Mivoza.Pdf.Content
 
                 tokenParser.HandleEndParsing();
 
-                if (tokenParser.FormatDeployment.Length > 0)
+                if (tokenParser.OutputStream.Length > 0)
                 {
                     // The collected content is rewound before it is turned into the new stream.
-                    tokenParser.FormatDeployment.Position = 0;
+                    tokenParser.OutputStream.Position = 0;
 
                     PdfCosStream rawContents = new PdfCosStream();
-                    rawContents.InternalStream = OptionsToken.CheckQueue(tokenParser.FormatDeployment);
+                    rawContents.InternalStream = OptionsToken.CheckQueue(tokenParser.OutputStream);
                     // The Filter entry declares the new stream content as FlateDecode data.
                     rawContents[PdfNames.Filter] = PdfNames.FlateDecode;
 
@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.Content
                     pageDictionary[PdfNames.Contents] = rawContents;
                     // The new page reuses the original page boxes and rotation, so coordinates
                     // match the source page.
-                    pageDictionary[PdfNames.Resources] = tokenParser.OpenProcess;
+                    pageDictionary[PdfNames.Resources] = tokenParser.Resources;
                     pageDictionary[PdfNames.MediaBox] = m_page.ContentStreamContainer[PdfNames.MediaBox];
                     pageDictionary[PdfNames.CropBox] = m_page.ContentStreamContainer[PdfNames.CropBox];
                     pageDictionary[PdfNames.Rotate] = m_page.ContentStreamContainer[PdfNames.Rotate];
@@ -351,14 +351,14 @@ namespace Mivoza.Pdf.Content
             {
                 // Visual bounds are converted to content space before parsing, so fragments can be
                 // clipped while they are tokenized.
-                if (context.PrintServer.HidePage != null && context.PrintServer.HidePage.VisualExtractionBounds != null)
+                if (context.PrintServer.ExtractionOptions != null && context.PrintServer.ExtractionOptions.VisualExtractionBounds != null)
                 {
-                    context.PrintServer.HidePage.NavigateClient = GroupProvider.NavigateClient(context.PrintServer.HidePage.VisualExtractionBounds, m_page);
+                    context.PrintServer.ExtractionOptions.NavigateClient = GroupProvider.NavigateClient(context.PrintServer.ExtractionOptions.VisualExtractionBounds, m_page);
                 }
 
                 TTokenizer tokenParser = new TTokenizer();
-                context.PrintServer.RegisterXmlFile = m_page.ContentStreamContainer;
-                context.PrintServer.SelectConfig = m_encodings;
+                context.PrintServer.Resources = m_page.ContentStreamContainer;
+                context.PrintServer.Encodings = m_encodings;
                 tokenParser.Context = context.PrintServer;
 
                 PdfBlockStream buffer = new PdfBlockStream();
@@ -381,19 +381,19 @@ namespace Mivoza.Pdf.Content
                 buffer.Position = 0;
                 tokenParser.ParseContent(buffer, true, true);
 
-                if (context.PrintServer.HidePage != null && context.PrintServer.HidePage.VisualExtractionBounds != null)
+                if (context.PrintServer.ExtractionOptions != null && context.PrintServer.ExtractionOptions.VisualExtractionBounds != null)
                 {
                     // Remove text fragments that don't have any glyphs. Only if visual extraction context is used.
-                    for (int index = tokenParser.AddSelection.Count - 1; index >= 0; index--)
+                    for (int index = tokenParser.Fragments.Count - 1; index >= 0; index--)
                     {
-                        if (tokenParser.AddSelection[index].Glyphs.Count == 0)
+                        if (tokenParser.Fragments[index].Glyphs.Count == 0)
                         {
-                            tokenParser.AddSelection.RemoveAt(index);
+                            tokenParser.Fragments.RemoveAt(index);
                         }
                     }
                 }
 
-                results = new PdfTextFragmentCollection(tokenParser.AddSelection);
+                results = new PdfTextFragmentCollection(tokenParser.Fragments);
 
                 PdfStandardRectangle cropBox = m_page.CropBox;
                 if (cropBox == null)
@@ -549,7 +549,7 @@ namespace Mivoza.Pdf.Content
             PdfPageTransformer transformer = new PdfPageTransformer(m_page);
             transformer.ApplyTransform(collector);
 
-            return collector.HideOptions;
+            return collector.Operators;
         }
 
         public PdfTextSearchResultCollection SearchText(string text)

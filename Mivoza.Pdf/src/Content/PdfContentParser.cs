@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Content
 				{
 					break;
 				}
-				num1 = this.activeValues.OrderDrive.InsertActivity(workBuffer, out queueFactory);
+				num1 = this.activeValues.Tokenizer.InsertActivity(workBuffer, out queueFactory);
 				if (num1 < 0)
 				{
 					throw new PdfInvalidPageContentException("Invalid token in page content stream.");
@@ -153,19 +153,19 @@ namespace Mivoza.Pdf.Content
 						}
 					case PdfTokenType.ArrayStart:
 						{
-							obj1 = this.activeValues.InsertClient(workBuffer, 0, 0);
+							obj1 = this.activeValues.ParseArray(workBuffer, 0, 0);
 							this.activeGenerator.Add(obj1);
 							break;
 						}
 					case PdfTokenType.DictionaryStart:
 						{
-							obj1 = this.activeValues.CheckQueue(workBuffer, 0, 0);
+							obj1 = this.activeValues.ParseDictionary(workBuffer, 0, 0);
 							this.activeGenerator.Add(obj1);
 							break;
 						}
 					case PdfTokenType.Name:
 						{
-							obj1 = PdfNames.GetMatchingName("/" + OpenDialog.RegisterXmlFile(workBuffer, 0, num1));
+							obj1 = PdfNames.GetMatchingName("/" + Instance.RegisterXmlFile(workBuffer, 0, num1));
 							this.activeGenerator.Add(obj1);
 							break;
 						}
@@ -1141,15 +1141,15 @@ namespace Mivoza.Pdf.Content
 		{
 			if (imageDictionary == null)
 			{
-				imageDictionary = this.activeValues.CheckQueue(this.workBuffer, 0, 0);
+				imageDictionary = this.activeValues.ParseDictionary(this.workBuffer, 0, 0);
 			}
-			int value = this.activeValues.NavigateClient.Peek();
+			int value = this.activeValues.Stream.Peek();
 			if ((value == 13) || (value == 10) || (value == 32))
 			{
-				this.activeValues.NavigateClient.ReadByte();
-				if (this.activeValues.NavigateClient.Peek() == 10)
+				this.activeValues.Stream.ReadByte();
+				if (this.activeValues.Stream.Peek() == 10)
 				{
-					value = this.activeValues.NavigateClient.ReadByte();
+					value = this.activeValues.Stream.ReadByte();
 				}
 			}
 			PdfCosStream stream1 = imageDictionary.OpenToolbar();
@@ -1206,16 +1206,16 @@ namespace Mivoza.Pdf.Content
 			PdfVisualImage image1 = null;
 			if (decodeImageData)
 			{
-				stream1.InternalStream = this.activeValues.NavigateClient;
+				stream1.InternalStream = this.activeValues.Stream;
 				stream1.DeleteDatabase = true;
-				long num2 = this.activeValues.NavigateClient.Position;
+				long num2 = this.activeValues.Stream.Position;
 				image1 = PdfImageDecoder.Decode(stream1, true, true, null);
-				long num3 = this.activeValues.NavigateClient.Position;
+				long num3 = this.activeValues.Stream.Position;
 				if (num2 == num3)
 				{
-					this.activeValues.NavigateClient.Position += image1.ImageStream.Length;
+					this.activeValues.Stream.Position += image1.ImageStream.Length;
 				}
-				value = this.activeValues.NavigateClient.Peek();
+				value = this.activeValues.Stream.Peek();
 				if (value == 73)
 				{
 					value = 69;
@@ -1224,7 +1224,7 @@ namespace Mivoza.Pdf.Content
 				else if (value == 69)
 				{
 					num1 = 32;
-					this.activeValues.NavigateClient.ReadByte();
+					this.activeValues.Stream.ReadByte();
 				}
 			}
 			else if (stream1[PdfNames.Filter] == null)
@@ -1252,22 +1252,22 @@ namespace Mivoza.Pdf.Content
 							break;
 						}
 				}
-				this.activeValues.NavigateClient.Position += num5 * num8;
+				this.activeValues.Stream.Position += num5 * num8;
                 value = 32;
 			}
             while (value != -1)
             {
                 if (value == 69)
                 {
-                    value = this.activeValues.NavigateClient.ReadByte();
-                    if ((value == 73) && PdfSyntaxHelper.IsWhiteSpace(this.activeValues.NavigateClient.Peek()) && (PdfSyntaxHelper.IsWhiteSpace(num1) || (num1 == 62) || (num1 == 126)))
+                    value = this.activeValues.Stream.ReadByte();
+                    if ((value == 73) && PdfSyntaxHelper.IsWhiteSpace(this.activeValues.Stream.Peek()) && (PdfSyntaxHelper.IsWhiteSpace(num1) || (num1 == 62) || (num1 == 126)))
                     {
                         break;
                     }
                 }
 
                 num1 = value;
-                value = this.activeValues.NavigateClient.ReadByte();
+                value = this.activeValues.Stream.ReadByte();
             }
             return image1;
         }

@@ -202,16 +202,16 @@ namespace Mivoza.Pdf.Core
                 CrossReferenceEntry cosObjectStub = reader.ClearEditor[objectNumber];
                 if (cosObjectStub != null)
                 {
-                    if (cosObjectStub.CheckQueue != null)
+                    if (cosObjectStub.ResolvedObject != null)
                     {
-                        result = cosObjectStub.CheckQueue;
+                        result = cosObjectStub.ResolvedObject;
                     }
                     else
                     {
                         // Only generation 0 is requested.
                         ConfigEventArgs stub = new ConfigEventArgs((int)objectNumber, 0);
                         result = reader.CloseView(stub, securityHandler);
-                        cosObjectStub.CheckQueue = result;
+                        cosObjectStub.ResolvedObject = result;
                     }
                 }
             }
@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.Core
             if (pageContents != null)
             {
                 OptionalContentExtractor tokenizer = new OptionalContentExtractor();
-                tokenizer.GenerateProcess = ocgName;
+                tokenizer.LayerName = ocgName;
                 tokenizer.Context = pageDictionary;
                 for (int i = 0; i < pageContents.Length; i++)
                 {
@@ -349,20 +349,20 @@ namespace Mivoza.Pdf.Core
                 tokenizer.HandleEndParsing();
 
                 // No need to work with an empty stream, we can build PdfPageOptionalContent from true stream only
-                if (tokenizer.FormatDeployment.Length > 0)
+                if (tokenizer.OutputStream.Length > 0)
                 {
                     // Clear token stream position
-                    tokenizer.FormatDeployment.Position = 0;
+                    tokenizer.OutputStream.Position = 0;
 
                     // Wrap token stream in a new content stream
                     PdfCosStream pageContent = new PdfCosStream();
-                    pageContent.InternalStream = OptionsToken.CheckQueue(tokenizer.FormatDeployment);
+                    pageContent.InternalStream = OptionsToken.CheckQueue(tokenizer.OutputStream);
                     pageContent[PdfNames.Filter] = PdfNames.FlateDecode;
 
                     // Build custom page dictionary with wrapped content stream and token stream generated resources (if any)
                     PdfCosDictionary tokenizerPageDictionary = new PdfCosDictionary();
                     tokenizerPageDictionary[PdfNames.Contents] = pageContent;
-                    tokenizerPageDictionary[PdfNames.Resources] = tokenizer.OpenProcess;
+                    tokenizerPageDictionary[PdfNames.Resources] = tokenizer.Resources;
                     tokenizerPageDictionary[PdfNames.MediaBox] = pageDictionary[PdfNames.MediaBox];
                     tokenizerPageDictionary[PdfNames.CropBox] = pageDictionary[PdfNames.CropBox];
                     tokenizerPageDictionary[PdfNames.Rotate] = pageDictionary[PdfNames.Rotate];
@@ -899,7 +899,7 @@ namespace Mivoza.Pdf.Core
                 objectNumber = encryptDictionary.ReplaceOptions(indexer, objectNumber);
             }
 
-            Dictionary<ToolboxEditor, bool> objectIds = catalog.RebuildEmulator();
+            Dictionary<ToolboxEditor, bool> objectIds = catalog.CollectObjects();
             foreach (KeyValuePair<ToolboxEditor, bool> objectId in objectIds)
             {
                 objectNumber = objectId.Key.AssignObjectNumber(indexer, objectNumber);
@@ -1119,7 +1119,7 @@ namespace Mivoza.Pdf.Core
                 objectNumber = encryptDictionary.ReplaceOptions(writer, objectNumber);
             }
 
-            Dictionary<ToolboxEditor, bool> objectIds = catalog.RebuildEmulator();
+            Dictionary<ToolboxEditor, bool> objectIds = catalog.CollectObjects();
             foreach (KeyValuePair<ToolboxEditor, bool> objectId in objectIds)
             {
                 objectNumber = objectId.Key.AssignObjectNumber(writer, objectNumber);
@@ -1196,7 +1196,7 @@ namespace Mivoza.Pdf.Core
                 objectNumber = info.ReplaceOptions(indexer, objectNumber);
             }
 
-            Dictionary<ToolboxEditor, bool> objectIds = this.catalog.RebuildEmulator();
+            Dictionary<ToolboxEditor, bool> objectIds = this.catalog.CollectObjects();
 
             foreach (KeyValuePair<ToolboxEditor, bool> objectId in objectIds)
             {
@@ -1471,7 +1471,7 @@ namespace Mivoza.Pdf.Core
                 if (objectsInserted > 255 || i == objects.Count - 1)
                 {
                     PdfCosStream stream = new PdfCosStream();
-                    byte[] headerBytes = WinAnsiEncoding.OpenDialog.OrderProcess(objectStreamPairs.ToString());
+                    byte[] headerBytes = WinAnsiEncoding.Instance.OrderProcess(objectStreamPairs.ToString());
                     PdfBlockStream streamData = new PdfBlockStream();
                     SelectionEventArgs tmpObjectStreamWriter = new SelectionEventArgs(streamData);
                     tmpObjectStreamWriter.NavigateClient(new System.IO.MemoryStream(headerBytes));

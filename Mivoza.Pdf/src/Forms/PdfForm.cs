@@ -397,7 +397,7 @@ namespace Mivoza.Pdf.Forms
             }
             if (dataFormat == PdfFormDataFormat.XFDF)
             {
-                XfdfFormData xfdfInfoDictionary = XfdfFormData.CheckQueue(stream);
+                XfdfFormData xfdfInfoDictionary = XfdfFormData.Load(stream);
                 OpenDialog(xfdfInfoDictionary);
             }
             if (dataFormat == PdfFormDataFormat.XML)
@@ -431,7 +431,7 @@ namespace Mivoza.Pdf.Forms
 
         internal void OpenDialog(XfdfFormData xfdfInfoDictionary)
         {
-            var formData = xfdfInfoDictionary.InsertClient;
+            var formData = xfdfInfoDictionary.Values;
             if (formData != null)
             {
                 for (int i = 0; i < formData.Count; i++)

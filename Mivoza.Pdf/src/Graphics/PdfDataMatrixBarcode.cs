@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Graphics
                 // Width is RegisterXmlFile modules plus the left and right quiet zones, all in
                 // xDimension units. It is 0 when no entry fits, whereas Render throws in that
                 // case. Each call encodes the data again.
-                result = symbolSize.RegisterXmlFile*xDimension + (CloseView + OpenToolbox)*xDimension;
+                result = symbolSize.SymbolColumns*xDimension + (CloseView + OpenToolbox)*xDimension;
             }
             return result;
         }
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Graphics
             if (symbolSize != null)
             {
                 // Same rule as the width, using OrderProcess and the top and bottom quiet zones.
-                result = symbolSize.OrderProcess*xDimension + (HidePackage + RebuildBuilder)*xDimension;
+                result = symbolSize.SymbolRows*xDimension + (HidePackage + RebuildBuilder)*xDimension;
             }
             return result;
         }
@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Graphics
 
             DataMatrixEncoder encoder = CreateEncoder(encoding);
 
-            byte[] data = encoder.Build(GetData());
+            byte[] data = encoder.Encode(GetData());
             return data;
         }
 
@@ -234,7 +234,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 symbolSize = SymbolSizes[(int) m_size];
 
-                if (data.Length > symbolSize.CleanStub)
+                if (data.Length > symbolSize.DataCodewords)
                 {
                     symbolSize = null;
                 }
@@ -245,7 +245,7 @@ namespace Mivoza.Pdf.Graphics
                 // than theirs, so Auto only ever returns a square entry.
                 for (int i = 0; i < SymbolSizes.Length; i++)
                 {
-                    if (data.Length <= SymbolSizes[i].CleanStub)
+                    if (data.Length <= SymbolSizes[i].DataCodewords)
                     {
                         symbolSize = SymbolSizes[i];
                         break;
@@ -265,9 +265,9 @@ namespace Mivoza.Pdf.Graphics
         {
             var data = encodedData;
 
-            if (encodedData.Length < symbolSize.CleanStub)
+            if (encodedData.Length < symbolSize.DataCodewords)
             {
-                data = new byte[symbolSize.CleanStub];
+                data = new byte[symbolSize.DataCodewords];
 
                 Array.Copy(encodedData, 0, data, 0, encodedData.Length);
 
@@ -291,9 +291,9 @@ namespace Mivoza.Pdf.Graphics
         {
             byte[] result = null;
             byte[] input = PadData(encodedData, symbolSize);
-            if (symbolSize.NavigateTreeNode == 1)
+            if (symbolSize.DataBlockSize == 1)
             {
-                byte[] check = StreamSet.SplitPage(input, symbolSize.LoadSolution, 256, FIRST_CONTAINER);
+                byte[] check = StreamSet.SplitPage(input, symbolSize.ErrorCodewords, 256, FIRST_CONTAINER);
                 result = new byte[input.Length + check.Length - 1];
                 Array.Copy(input, 0, result, 0, input.Length);
                 Array.Copy(check, 0, result, input.Length, check.Length - 1);
@@ -302,48 +302,48 @@ namespace Mivoza.Pdf.Graphics
             {
                 // For the 144 x 144 entry, the last two of its 10 blocks carry one data byte
                 // fewer: 8 x 156 + 2 x 155 = 1558, its CleanStub.
-                var useModifierB8 = symbolSize.OrderProcess == 144 && symbolSize.RegisterXmlFile == 144;
-                byte[][] blockData = new byte[symbolSize.NavigateTreeNode][];
-                byte[][] blockErrors = new byte[symbolSize.NavigateTreeNode][];
-                int dataColumns = symbolSize.RegisterBookmark;
+                var useModifierB8 = symbolSize.SymbolRows == 144 && symbolSize.SymbolColumns == 144;
+                byte[][] blockData = new byte[symbolSize.DataBlockSize][];
+                byte[][] blockErrors = new byte[symbolSize.DataBlockSize][];
+                int dataColumns = symbolSize.ErrorBlockSize;
                 // Assumes LoadSolution divides evenly by the block count. For 144 x 144 this is
                 // 620 / 10 = 62 per block.
-                int errorWordsBlock = symbolSize.LoadSolution / symbolSize.NavigateTreeNode;
-                for (int i = 0; i < symbolSize.NavigateTreeNode; ++i)
+                int errorWordsBlock = symbolSize.ErrorCodewords / symbolSize.DataBlockSize;
+                for (int i = 0; i < symbolSize.DataBlockSize; ++i)
                 {
                     blockData[i] = new byte[dataColumns];
                 }
                 for (int j = 0; j < dataColumns; ++j)
                 {
-                    for (int k = 0; k < symbolSize.NavigateTreeNode; ++k)
+                    for (int k = 0; k < symbolSize.DataBlockSize; ++k)
                     {
                         // Bytes are interleaved across blocks. With 2 blocks, input[0], input[2]
                         // and input[4] go to block 0, and input[1] and input[3] go to block 1.
                         // Positions past the end of the input stay 0.
-                        int l = j * symbolSize.NavigateTreeNode + k;
+                        int l = j * symbolSize.DataBlockSize + k;
                         if (l < input.Length)
                         {
                             blockData[k][j] = input[l];
                         }
                     }
                 }
-                for (int m = 0; m < symbolSize.NavigateTreeNode; ++m)
+                for (int m = 0; m < symbolSize.DataBlockSize; ++m)
                 {
                     var n = blockData[m].Length;
-                    if (useModifierB8 && m >= symbolSize.NavigateTreeNode - 2)
+                    if (useModifierB8 && m >= symbolSize.DataBlockSize - 2)
                     {
                         n--;
                     }
                     blockErrors[m] = StreamSet.SplitPage(blockData[m], n, errorWordsBlock, 256, FIRST_CONTAINER);
                 }
-                byte[] errors = new byte[symbolSize.LoadSolution];
+                byte[] errors = new byte[symbolSize.ErrorCodewords];
                 for (int k = 0; k < errorWordsBlock; ++k)
                 {
-                    for (int l = 0; l < symbolSize.NavigateTreeNode; ++l)
+                    for (int l = 0; l < symbolSize.DataBlockSize; ++l)
                     {
                         // Check bytes are interleaved the same way, so check k of block l lands at
                         // k * blocks + l.
-                        errors[k * symbolSize.NavigateTreeNode + l] = blockErrors[l][k];
+                        errors[k * symbolSize.DataBlockSize + l] = blockErrors[l][k];
                     }
                 }
 
@@ -373,7 +373,7 @@ namespace Mivoza.Pdf.Graphics
             var placementBuilder = new DataMatrixPlacement();
             // placement is row-major: ToggleDrive rows of OpenDialog values, read below at i *
             // OpenDialog + j.
-            int[] placement = placementBuilder.RegisterXmlFile(symbolSize.ToggleDrive, symbolSize.OpenDialog);
+            int[] placement = placementBuilder.PlaceModules(symbolSize.DataRows, symbolSize.DataColumns);
             placementBuilder = null;
 
             double moduleWidth = xDimension;
@@ -392,12 +392,12 @@ namespace Mivoza.Pdf.Graphics
             y += HidePackage*xDimension;
 
             // Each region is its data area plus one border module on each side, hence the + 2.
-            var regionWidth = (symbolSize.ReplaceDatabase + 2)*moduleWidth;
-            var regionHeight = (symbolSize.InsertActivity + 2)*moduleHeight;
+            var regionWidth = (symbolSize.RegionDataColumns + 2)*moduleWidth;
+            var regionHeight = (symbolSize.RegionDataRows + 2)*moduleHeight;
 
-            for (int i = 0; i < symbolSize.HidePage; ++i)
+            for (int i = 0; i < symbolSize.VerticalRegions; ++i)
             {
-                for (int j = 0; j < symbolSize.SelectConfig; ++j)
+                for (int j = 0; j < symbolSize.HorizontalRegions; ++j)
                 {
                     // A solid column at the start of each region, spanning the full region height.
                     activeValues.NavigateClient(
@@ -414,7 +414,7 @@ namespace Mivoza.Pdf.Graphics
                         regionWidth,
                         moduleHeight,
                         barColor);
-                    for (int k = 0; k < symbolSize.ReplaceDatabase; ++k)
+                    for (int k = 0; k < symbolSize.RegionDataColumns; ++k)
                     {
                         // Alternating modules along the first row, just after the solid column.
                         // Only odd k is painted.
@@ -428,7 +428,7 @@ namespace Mivoza.Pdf.Graphics
                                 barColor);
                         }
                     }
-                    for (int n = 0; n < symbolSize.InsertActivity; ++n)
+                    for (int n = 0; n < symbolSize.RegionDataRows; ++n)
                     {
                         // Alternating modules down the last column, odd n only. The solid row
                         // covers the corner.
@@ -449,11 +449,11 @@ namespace Mivoza.Pdf.Graphics
             // axis.
             x = left + CloseView*xDimension + moduleWidth;
             y = lastUri + HidePackage*xDimension + moduleHeight;
-            for (int i = 0; i < symbolSize.ToggleDrive; ++i)
+            for (int i = 0; i < symbolSize.DataRows; ++i)
             {
-                for (int j = 0; j < symbolSize.OpenDialog; ++j)
+                for (int j = 0; j < symbolSize.DataColumns; ++j)
                 {
-                    var module = placement[i*symbolSize.OpenDialog + j];
+                    var module = placement[i*symbolSize.DataColumns + j];
                     // 0 leaves the module unpainted and 1 always paints it. Any other value
                     // encodes a codeword index and a bit number.
                     if (module == 0)
@@ -464,8 +464,8 @@ namespace Mivoza.Pdf.Graphics
                     var moduleY = y + i*moduleHeight;
                     // Skips the two border modules between neighbouring regions. Each region
                     // boundary passed moves the module 2 modules further along.
-                    moduleX += (j/symbolSize.ReplaceDatabase)*2*moduleWidth;
-                    moduleY += (i/symbolSize.InsertActivity)*2*moduleHeight;
+                    moduleX += (j/symbolSize.RegionDataColumns)*2*moduleWidth;
+                    moduleY += (i/symbolSize.RegionDataRows)*2*moduleHeight;
                     if (module == 1)
                     {
                         activeValues.NavigateClient(moduleX, moduleY, moduleWidth, moduleHeight, barColor);

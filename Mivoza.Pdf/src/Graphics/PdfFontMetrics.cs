@@ -180,8 +180,8 @@ namespace Mivoza.Pdf.Graphics
 				}
 
 				Pcl.SingleByteFontMetrics fontMetrics = new Pcl.SingleByteFontMetrics(baseFont, ascent, descent, 0, capHeight, 0, 0, 0, 0, 0, new double[] { 0, 0, 0, 0 });
-				fontMetrics.OpenDialog = new int[256];
-				int[] widths = Pcl.StandardFontMetrics.messageHeader[8];
+				fontMetrics.Widths = new int[256];
+				int[] widths = Pcl.StandardFontMetrics.Widths[8];
 
 				PdfCosArray dictionaryWidths = fontDictionary[Core.PdfNames.Widths] as PdfCosArray;
 				if (dictionaryWidths != null)
@@ -192,17 +192,17 @@ namespace Mivoza.Pdf.Graphics
 				int firstChar = fontDictionary.SaveDevice("/FirstChar", 0);
 				int lastChar = fontDictionary.SaveDevice("/LastChar", 255);
 
-				for (int i = 0; i < fontMetrics.OpenDialog.Length; i++)
+				for (int i = 0; i < fontMetrics.Widths.Length; i++)
 				{
 					if ((i < firstChar) || (i > lastChar))
 					{
-						fontMetrics.OpenDialog[i] = 500;
+						fontMetrics.Widths[i] = 500;
 					}
 					else
 					{
 						if (widths.Length > 0)
 						{
-							fontMetrics.OpenDialog[i] = ((i - firstChar) < widths.Length) ? widths[(i - firstChar)] : widths[widths.Length - 1];
+							fontMetrics.Widths[i] = ((i - firstChar) < widths.Length) ? widths[(i - firstChar)] : widths[widths.Length - 1];
 						}
 					}
 				}
@@ -223,8 +223,8 @@ namespace Mivoza.Pdf.Graphics
 						double descent = fontDescriptorDictionary.EditBookmark("/Descent", -250);
 						double capHeight = fontDescriptorDictionary.EditBookmark("/CapHeight", 750);
 						Pcl.SingleByteFontMetrics fontMetrics = new Pcl.SingleByteFontMetrics(baseFont, ascent, descent, 0, capHeight, 0, 0, 0, 0, 0, new double[] { 0, 0, 0, 0 });
-						fontMetrics.OpenDialog = new int[256];
-						int[] widths = Pcl.StandardFontMetrics.messageHeader[0];
+						fontMetrics.Widths = new int[256];
+						int[] widths = Pcl.StandardFontMetrics.Widths[0];
 
 						PdfCosArray dictionaryWidths = fontDictionary[Core.PdfNames.Widths] as PdfCosArray;
 						if (dictionaryWidths != null)
@@ -235,17 +235,17 @@ namespace Mivoza.Pdf.Graphics
 						int firstChar = fontDictionary.SaveDevice("/FirstChar", 0);
 						int lastChar = fontDictionary.SaveDevice("/LastChar", 255);
 
-						for (int i = 0; i < fontMetrics.OpenDialog.Length; i++)
+						for (int i = 0; i < fontMetrics.Widths.Length; i++)
 						{
 							if ((i < firstChar) || (i > lastChar))
 							{
-								fontMetrics.OpenDialog[i] = 500;
+								fontMetrics.Widths[i] = 500;
 							}
 							else
 							{
 								if (widths.Length > 0)
 								{
-									fontMetrics.OpenDialog[i] = ((i - firstChar) < widths.Length) ? widths[(i - firstChar)] : widths[widths.Length - 1];
+									fontMetrics.Widths[i] = ((i - firstChar) < widths.Length) ? widths[(i - firstChar)] : widths[widths.Length - 1];
 								}
 							}
 						}
@@ -255,7 +255,7 @@ namespace Mivoza.Pdf.Graphics
 					// If no FontDescriptor is present, we try to create metrics from known font names.
 					else
 					{
-						int fontIndex = System.Array.IndexOf(Pcl.StandardFontMetrics.activeValues, baseFont);
+						int fontIndex = System.Array.IndexOf(Pcl.StandardFontMetrics.FontNames, baseFont);
 						if (fontIndex == -1)
 						{
 							switch (baseFont)
@@ -284,25 +284,25 @@ namespace Mivoza.Pdf.Graphics
 						}
 						if (fontIndex != -1)
 						{
-							Pcl.SingleByteFontMetrics fontMetrics = new Pcl.SingleByteFontMetrics(baseFont, Pcl.StandardFontMetrics.parentGenerator[fontIndex], Pcl.StandardFontMetrics.activeLine[fontIndex], 0,
-								Pcl.StandardFontMetrics.pathAvailable[fontIndex], Pcl.StandardFontMetrics.reasonInitialized[fontIndex], 0, 0, Pcl.StandardFontMetrics.urlHeader[fontIndex], 0, Pcl.StandardFontMetrics.urlList[fontIndex]);
-							fontMetrics.OpenDialog = Pcl.StandardFontMetrics.messageHeader[fontIndex];
+							Pcl.SingleByteFontMetrics fontMetrics = new Pcl.SingleByteFontMetrics(baseFont, Pcl.StandardFontMetrics.Ascents[fontIndex], Pcl.StandardFontMetrics.Descents[fontIndex], 0,
+								Pcl.StandardFontMetrics.CapHeights[fontIndex], Pcl.StandardFontMetrics.XHeights[fontIndex], 0, 0, Pcl.StandardFontMetrics.AverageWidths[fontIndex], 0, Pcl.StandardFontMetrics.BoundingBoxes[fontIndex]);
+							fontMetrics.Widths = Pcl.StandardFontMetrics.Widths[fontIndex];
 
 							// We use encoding to determine/generate char widths.
 							if ((fontIndex >= 0) && (fontIndex < 8))
 							{
-								if (fontMetrics.OpenDialog != null)
+								if (fontMetrics.Widths != null)
 								{
-									fontMetrics.OpenDialog = (int[])fontMetrics.OpenDialog.Clone();
+									fontMetrics.Widths = (int[])fontMetrics.Widths.Clone();
 								}
-								Dictionary<char, int> widths = Pcl.StandardFontMetrics.RemoveComponent(fontIndex);
+								Dictionary<char, int> widths = Pcl.StandardFontMetrics.GetCharacterWidths(fontIndex);
 
 								for (int i = 0; i < 256; i++)
 								{
 									char[] chars = encoding.CheckQueue(i);
 									if ((chars != null) && (chars.Length > 0) && widths.ContainsKey(chars[0]))
 									{
-										fontMetrics.OpenDialog[i] = widths[chars[0]];
+										fontMetrics.Widths[i] = widths[chars[0]];
 									}							
 								}
 							}
@@ -322,7 +322,7 @@ namespace Mivoza.Pdf.Graphics
 					double capHeight = fontDescriptor.EditBookmark("/CapHeight", 750);
 
 					Pcl.UnicodeFontMetrics fontMetrics = new Pcl.UnicodeFontMetrics(baseFont, ascent, descent, 0, capHeight, 0, 0, 0, 0, 0, new double[] { 0,0,0,0});
-                    fontMetrics.CleanStub = descendantFont.EditBookmark("/DW", 1000);
+                    fontMetrics.DefaultWidth = descendantFont.EditBookmark("/DW", 1000);
 
 					PdfCosArray fontWidths = descendantFont[Core.PdfNames.W] as PdfCosArray;
 					if (fontWidths != null)
@@ -343,7 +343,7 @@ namespace Mivoza.Pdf.Graphics
 										double[] wn = definitionArray.SplitPciture();
 										for (int j = 0; j < wn.Length; j++)
 										{
-											fontMetrics.OpenDialog[startCID + j] = wn[j];
+											fontMetrics.Widths[startCID + j] = wn[j];
 										}
 										i++;
 									}
@@ -367,7 +367,7 @@ namespace Mivoza.Pdf.Graphics
 
 													for (int j = firstCID; j <= lastCID; j++)
 													{
-														fontMetrics.OpenDialog[j] = width;
+														fontMetrics.Widths[j] = width;
 													}
 													i += 2;
 												}

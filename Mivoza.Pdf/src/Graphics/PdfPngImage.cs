@@ -25,9 +25,9 @@ namespace Mivoza.Pdf.Graphics
 		{
 			PngDecoder pngDecoder = new PngDecoder();
 
-			pngDecoder.CheckQueue(stream);
+			pngDecoder.Decode(stream);
 
-			this.m_imageDictionary = pngDecoder.OrderProcess();
+			this.m_imageDictionary = pngDecoder.CreateXObject();
 			// The "N" format gives 32 hex digits with no dashes; upper-casing them yields a name
 			// that is unique for each instance.
 			string imageName = Guid.NewGuid().ToString("N").ToUpper();

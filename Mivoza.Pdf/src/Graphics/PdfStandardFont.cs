@@ -430,8 +430,8 @@ namespace Mivoza.Pdf.Graphics
 		{
             if (standardEncoding == null)
             {
-                byte[] bytes = Mivoza.Pdf.Pcl.WinAnsiEncoding.OpenDialog.OrderProcess("" + unicode);
-                return Mivoza.Pdf.Pcl.StandardFontMetrics.messageHeader[(int)m_fontFace][(int)bytes[0]];
+                byte[] bytes = Mivoza.Pdf.Pcl.WinAnsiEncoding.Instance.OrderProcess("" + unicode);
+                return Mivoza.Pdf.Pcl.StandardFontMetrics.Widths[(int)m_fontFace][(int)bytes[0]];
             }
             else
             {
@@ -446,7 +446,7 @@ namespace Mivoza.Pdf.Graphics
 			{
                 if (standardEncoding == null)
                 {
-                    return this.Size * Mivoza.Pdf.Pcl.StandardFontMetrics.pathAvailable[(int)m_fontFace] / 1000;
+                    return this.Size * Mivoza.Pdf.Pcl.StandardFontMetrics.CapHeights[(int)m_fontFace] / 1000;
                 }
                 else
                 {
@@ -502,7 +502,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     fontDictionary[Core.PdfNames.Encoding] = Core.PdfNames.WinAnsiEncoding;
                 }
-                fontDictionary[Core.PdfNames.BaseFont] = new PdfCosName(Mivoza.Pdf.Pcl.StandardFontMetrics.activeValues[idx]);
+                fontDictionary[Core.PdfNames.BaseFont] = new PdfCosName(Mivoza.Pdf.Pcl.StandardFontMetrics.FontNames[idx]);
                 this.encoding = new Mivoza.Pdf.Pcl.WinAnsiEncoding();
             }
             else
@@ -521,16 +521,16 @@ namespace Mivoza.Pdf.Graphics
             {
                 //standard fonts here
                 int fontIndex = (int)m_fontFace;
-                string name = Mivoza.Pdf.Pcl.StandardFontMetrics.activeValues[fontIndex].Substring(1);
-                double[] boundingBox = Mivoza.Pdf.Pcl.StandardFontMetrics.urlList[fontIndex];
-                double ascent = Mivoza.Pdf.Pcl.StandardFontMetrics.parentGenerator[fontIndex];
-                double descent = Mivoza.Pdf.Pcl.StandardFontMetrics.activeLine[fontIndex];
+                string name = Mivoza.Pdf.Pcl.StandardFontMetrics.FontNames[fontIndex].Substring(1);
+                double[] boundingBox = Mivoza.Pdf.Pcl.StandardFontMetrics.BoundingBoxes[fontIndex];
+                double ascent = Mivoza.Pdf.Pcl.StandardFontMetrics.Ascents[fontIndex];
+                double descent = Mivoza.Pdf.Pcl.StandardFontMetrics.Descents[fontIndex];
                 double leading = 0;
-                double capHeight = Mivoza.Pdf.Pcl.StandardFontMetrics.pathAvailable[fontIndex];
-                double xHeight = Mivoza.Pdf.Pcl.StandardFontMetrics.reasonInitialized[fontIndex];
+                double capHeight = Mivoza.Pdf.Pcl.StandardFontMetrics.CapHeights[fontIndex];
+                double xHeight = Mivoza.Pdf.Pcl.StandardFontMetrics.XHeights[fontIndex];
                 double stemV = 0;
                 double stemH = 0;
-                double averageWidth = Mivoza.Pdf.Pcl.StandardFontMetrics.urlHeader[fontIndex];
+                double averageWidth = Mivoza.Pdf.Pcl.StandardFontMetrics.AverageWidths[fontIndex];
                 double maxWidth = 0;
 
                 this.fontMetrics = new PdfFontMetrics(name, ascent, descent, leading, capHeight, xHeight, stemV, stemH, averageWidth, maxWidth, boundingBox);
@@ -546,7 +546,7 @@ namespace Mivoza.Pdf.Graphics
             if (standardEncoding == null)
             {
                 inputText = "(" + this.ViewConnection(inputText) + ")";
-                return Mivoza.Pdf.Pcl.WinAnsiEncoding.OpenDialog.OrderProcess(inputText);
+                return Mivoza.Pdf.Pcl.WinAnsiEncoding.Instance.OrderProcess(inputText);
             }
             return standardEncoding.PublishNode(inputText);
         }

@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.Graphics
 				outputPosition = true;
 				enableTextCopy = true;
 			
-				encoding = WinAnsiEncoding.OpenDialog;
+				encoding = WinAnsiEncoding.Instance;
 
 				currentUrl.RemoveComponent();
 
@@ -509,7 +509,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 				text.Append(">");
 
-				firstLine = WinAnsiEncoding.OpenDialog.OrderProcess(text.ToString());
+				firstLine = WinAnsiEncoding.Instance.OrderProcess(text.ToString());
 			}
 
 			return firstLine;
@@ -531,7 +531,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 			text.Append(">");
 
-			firstLine = WinAnsiEncoding.OpenDialog.OrderProcess(text.ToString());
+			firstLine = WinAnsiEncoding.Instance.OrderProcess(text.ToString());
 
 			return firstLine;
 		}
@@ -585,7 +585,7 @@ namespace Mivoza.Pdf.Graphics
 
 				text.Append(">");
 
-				firstLine = WinAnsiEncoding.OpenDialog.OrderProcess(text.ToString());
+				firstLine = WinAnsiEncoding.Instance.OrderProcess(text.ToString());
 			}
 
 			return firstLine;

@@ -32,12 +32,12 @@ namespace Mivoza.Pdf.Graphics
 			{
 				PfmFontReader pfmFontInfoParser = new PfmFontReader("");
 
-				afmFontMetrics = pfmFontInfoParser.SplitPage(metricStream);
+				afmFontMetrics = pfmFontInfoParser.Read(metricStream);
 			}
 
 			EnableEmulator = CreateFontDictionary(afmFontMetrics, embed ? fontStream : null);
 
-			encoding = WinAnsiEncoding.OpenDialog;
+			encoding = WinAnsiEncoding.Instance;
 
 			LoadFontMetrics();
 		}

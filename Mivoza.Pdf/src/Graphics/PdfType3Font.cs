@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Graphics
         internal override byte[] PublishNode(string text)
         {
             text = "(" + base.ViewConnection(text) + ")";
-            return WinAnsiEncoding.OpenDialog.OrderProcess(text);
+            return WinAnsiEncoding.Instance.OrderProcess(text);
         }
         internal override double ChangeDatabase(char ch)
         {

@@ -319,7 +319,7 @@ namespace Mivoza.Pdf.Imaging
                     case "/CCF":
                         {
                             CcittFaxDecodeFilter decoder = new CcittFaxDecodeFilter(filterDecodeParms[i] as PdfCosDictionary);
-                            decoder.FreeXmlFile(input, output);
+                            decoder.Decode(input, output);
 
                             break;
                         }

@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Pcl
                 // it.
                 PdfCosName state = objectOperands[0] as PdfCosName;
                 graphicsState.SaveDevice = state.Value;
-                PdfCosDictionary dictionary = FindExtGStateInResources((this.context as RegistryEventArgs).RegisterXmlFile, state);
+                PdfCosDictionary dictionary = FindExtGStateInResources((this.context as RegistryEventArgs).Resources, state);
                 if (dictionary != null)
                 {
                     // A missing ca or CA entry keeps the current alpha, because the current value
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Pcl
                 else if (op == PdfContentStreamOperatorType.DisplayXObject)
                 {
                     PdfCosName name = objectOperands[0] as PdfCosName;
-                    PdfCosStream xObject = FindXObjectInResources(args.RegisterXmlFile, name);
+                    PdfCosStream xObject = FindXObjectInResources(args.Resources, name);
 
                     if (xObject != null)
                     {
@@ -295,10 +295,10 @@ namespace Mivoza.Pdf.Pcl
                             // Parent is set to the resources in use before the form is parsed and
                             // cleared afterwards. RegisterXmlFile is swapped to the form for the
                             // nested parse and put back once it ends.
-                            xObject[PdfNames.Parent] = args.RegisterXmlFile;
-                            PdfCosDictionary oldRegisterXmlFile = args.RegisterXmlFile;
+                            xObject[PdfNames.Parent] = args.Resources;
+                            PdfCosDictionary oldRegisterXmlFile = args.Resources;
 
-                            args.RegisterXmlFile = xObject;
+                            args.Resources = xObject;
 
                             parser.Context = args;
 
@@ -316,7 +316,7 @@ namespace Mivoza.Pdf.Pcl
                             }
                             xObject[PdfNames.Parent] = null;
 
-                            args.RegisterXmlFile = oldRegisterXmlFile;
+                            args.Resources = oldRegisterXmlFile;
 
                             // When OpenDialog is set, the form's objects are wrapped in one form
                             // object. Otherwise they are added flat to this list, carrying the
@@ -393,7 +393,7 @@ namespace Mivoza.Pdf.Pcl
                 else if (op == PdfContentStreamOperatorType.BeginImage)
                 {
                     // The inline image dictionary is read from workBuffer at offset 0.
-                    PdfCosDictionary image = activeValues.CheckQueue(workBuffer, 0, 0);
+                    PdfCosDictionary image = activeValues.ParseDictionary(workBuffer, 0, 0);
 
                     PdfVisualImage imageClass = new PdfVisualImage();
 
@@ -426,7 +426,7 @@ namespace Mivoza.Pdf.Pcl
                         imageClass.DpiY = imageClass.Height * 72 / imageClass.DisplayHeight;
                     }
 
-                    PdfVisualImage xObject = HandleInlineImage(new PdfContentStreamContainer(args.RegisterXmlFile as PdfCosDictionaryContainer), image, args.ToggleDrive);
+                    PdfVisualImage xObject = HandleInlineImage(new PdfContentStreamContainer(args.Resources as PdfCosDictionaryContainer), image, args.ToggleDrive);
 
                     // If HandleInlineImage returns null, the image object is still added, without
                     // stream, colour space or bit depth.
@@ -448,12 +448,12 @@ namespace Mivoza.Pdf.Pcl
                 }
                 else if (op == PdfContentStreamOperatorType.SetStrokeColorSpace)
                 {
-                    HandleSetStrokeColorSpace(graphicsState, args.RegisterXmlFile, objectOperands[0] as PdfCosName);
+                    HandleSetStrokeColorSpace(graphicsState, args.Resources, objectOperands[0] as PdfCosName);
                     return;
                 }
                 else if (op == PdfContentStreamOperatorType.SetFillColorSpace)
                 {
-                    HandleSetFillColorSpace(graphicsState, args.RegisterXmlFile, objectOperands[0] as PdfCosName);
+                    HandleSetFillColorSpace(graphicsState, args.Resources, objectOperands[0] as PdfCosName);
                     return;
                 }
                 else if (op == PdfContentStreamOperatorType.SetStrokeColor)
@@ -531,7 +531,7 @@ namespace Mivoza.Pdf.Pcl
                     if (objectOperands.Count > 0)
                     {
                         PdfCosName name = objectOperands[0] as PdfCosName;
-                        PdfCosDictionaryContainer shadingClass = FindShadingInResources(args.RegisterXmlFile, name) as PdfCosDictionaryContainer;
+                        PdfCosDictionaryContainer shadingClass = FindShadingInResources(args.Resources, name) as PdfCosDictionaryContainer;
                         if (shadingClass != null)
                         {
                             PdfShading shading = PdfShading.InsertClient(shadingClass);
@@ -619,9 +619,9 @@ namespace Mivoza.Pdf.Pcl
                     m_textParser.HandleOperator(op, doubleOperands, objectOperands);
                     // Each text run gets copies of the CTM and text matrix as they stand after the
                     // show operator has run, together with the current spacing and font values.
-                    for (int i = 0; i < m_textParser.AddSelection.Count; i++)
+                    for (int i = 0; i < m_textParser.Fragments.Count; i++)
                     {
-                        PdfTextVisualObject visualObject = new PdfTextVisualObject(m_textParser.AddSelection[i]);
+                        PdfTextVisualObject visualObject = new PdfTextVisualObject(m_textParser.Fragments[i]);
                         visualObject.RenderingMode = graphicsState.TextRenderingMode;
                         visualObject.CTM = new PdfMatrix(graphicsState.CTM);
                         visualObject.TextMatrix = new PdfMatrix(graphicsState.Tm);
@@ -641,7 +641,7 @@ namespace Mivoza.Pdf.Pcl
                     }
                     // The runs are cleared once they are emitted, so the next show operator does
                     // not add them again.
-                    m_textParser.AddSelection.Clear();
+                    m_textParser.Fragments.Clear();
                 }
             }
         }

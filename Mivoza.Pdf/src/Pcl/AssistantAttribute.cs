@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Pcl {
         /// </summary>
         public AssistantAttribute (bool hasDifferences, byte[] data, byte[] differences) {
             this.paethDecoder = new PaethPredictorDecoder ();
-            this.paethDecoder.ChangeToolbar (hasDifferences, differences, data);
+            this.paethDecoder.Start (hasDifferences, differences, data);
 
             if (hasDifferences) {
             this.SplitPage (differences, 0, differences.Length);
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Pcl {
         /// still passed on and returned.
         /// </summary>
         internal byte[] SplitPage (byte[] data, int index, int count) {
-            int length = this.paethDecoder.CheckQueue (count);
+            int length = this.paethDecoder.GetOutputLength (count);
 
             byte[] result = null;
 
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Pcl {
                 length = 0;
             }
 
-            this.paethDecoder.RegisterXmlFile (data, index, count, result, 0);
+            this.paethDecoder.Decode (data, index, count, result, 0);
 
             return result;
         }
@@ -47,11 +47,11 @@ namespace Mivoza.Pdf.Pcl {
         /// written.
         /// </summary>
         internal byte[] PrintServer () {
-            int length = paethDecoder.InsertClient (0);
+            int length = paethDecoder.GetFinalOutputLength (0);
             byte[] encodedData = new byte[length];
 
             int dataLength = 0;
-            dataLength = paethDecoder.InsertActivity (encodedData, 0);
+            dataLength = paethDecoder.Finish (encodedData, 0);
 
             if (dataLength != encodedData.Length) {
                 byte[] resultData = new byte[dataLength];

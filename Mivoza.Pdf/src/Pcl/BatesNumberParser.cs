@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Pcl
 		/// Gets or sets a value indicating whether Bates number content is filtered out.
 		/// </summary>
 		/// 
-		internal bool SplitPciture
+		internal bool FilterBatesContent
 		{
 			get
 			{
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Pcl
 		/// Gets or sets output stream.
 		/// </summary>
 		/// 
-		internal PdfBlockStream FindDisk
+		internal PdfBlockStream OutputStream
 		{
 			get
 			{
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Pcl
 		/// Gets collected Bates numbers.
 		/// </summary>
 		/// 
-		internal List<String> QuoteVector
+		internal List<String> BatesNumbers
 		{
 			get
 			{
@@ -89,8 +89,8 @@ namespace Mivoza.Pdf.Pcl
 
 		/// <summary>
 		/// Routes each operator either to stripping mode, which copies everything except
-		/// Bates-marked content to FindDisk, or to collecting mode, which gathers Bates values
-		/// into QuoteVector.
+		/// Bates-marked content to OutputStream, or to collecting mode, which gathers Bates values
+		/// into BatesNumbers.
 		/// </summary>
 		public override void HandleOperator(PdfContentStreamOperatorType op, double[] doubleOperands, List<PdfCosObject> objectOperands)
 		{
@@ -130,13 +130,13 @@ namespace Mivoza.Pdf.Pcl
 						// is left as it was found.
 						xobjectStream[PdfNames.Parent] = context as PdfCosDictionary;
 						formParser.Context = xobjectStream;
-						formParser.SplitPciture = m_isSelPath;
+						formParser.FilterBatesContent = m_isSelPath;
 						formParser.ParseContent(xobjectStream.DecodedStream, false, true);
 						xobjectStream[PdfNames.Parent] = null;
 
-						for (int i = 0; i < formParser.QuoteVector.Count; i++)
+						for (int i = 0; i < formParser.BatesNumbers.Count; i++)
 						{
-							m_results.Add(formParser.QuoteVector[i]);
+							m_results.Add(formParser.BatesNumbers[i]);
 						}
 					}
 				}
@@ -145,15 +145,15 @@ namespace Mivoza.Pdf.Pcl
 			{
 				// Inline image data is raw bytes, so it is scanned byte by byte for the end marker
 				// instead of being tokenized.
-				this.activeValues.CheckQueue(workBuffer, 0, 0);
+				this.activeValues.ParseDictionary(workBuffer, 0, 0);
 
-				int b = this.activeValues.NavigateClient.ReadByte();
+				int b = this.activeValues.Stream.ReadByte();
 				// A CR LF pair after the begin-data operator is treated as one line break, so the
 				// first data byte is the one after LF.
-				if (b == 13 && this.activeValues.NavigateClient.Peek() == 10)
+				if (b == 13 && this.activeValues.Stream.Peek() == 10)
 				{
 					// ignore leading EOL
-					b = this.activeValues.NavigateClient.ReadByte();
+					b = this.activeValues.Stream.ReadByte();
 				}
 
 				int prevB = 0;
@@ -164,8 +164,8 @@ namespace Mivoza.Pdf.Pcl
 					// same pair inside binary data does not end the scan.
 					if (b == 69)
 					{
-						b = this.activeValues.NavigateClient.ReadByte();
-						if (b == 73 && PdfSyntaxHelper.IsWhiteSpace(this.activeValues.NavigateClient.Peek()))
+						b = this.activeValues.Stream.ReadByte();
+						if (b == 73 && PdfSyntaxHelper.IsWhiteSpace(this.activeValues.Stream.Peek()))
 						{
 							if (PdfSyntaxHelper.IsWhiteSpace(prevB) || prevB == 62) // EI found or '>'
 							{
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Pcl
 					}
 
 					prevB = b;
-					b = this.activeValues.NavigateClient.ReadByte();
+					b = this.activeValues.Stream.ReadByte();
 				}	
 			}
 			else if (op == PdfContentStreamOperatorType.BeginMarkedContentPropertyList)
@@ -263,13 +263,13 @@ namespace Mivoza.Pdf.Pcl
 					base.HandleOperator(op, doubleOperands, objectOperands);
 
 					// copy unmodified data to output stream.
-					this.activeValues.NavigateClient.Position = operatorStartIndex;
+					this.activeValues.Stream.Position = operatorStartIndex;
 					// Copies in chunks of at most m_buffer.Length (16384) bytes and stops on the
 					// bytes actually read.
 					while (length > 0)
 					{
 						int n = (int)Math.Min(length, m_buffer.Length);
-						n = this.activeValues.NavigateClient.Read(m_buffer, 0, n);
+						n = this.activeValues.Stream.Read(m_buffer, 0, n);
 						m_outStream.Write(m_buffer, 0, n);
 						length -= n;
 					}

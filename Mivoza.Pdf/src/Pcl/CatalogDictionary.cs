@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Pcl
 		/// Iterative depth-first walk from this object; it returns every dictionary container and
 		/// partition reached, each only once, even when the graph has cycles.
 		/// </summary>
-		internal Dictionary<ToolboxEditor, bool> RebuildEmulator()
+		internal Dictionary<ToolboxEditor, bool> CollectObjects()
 		{
 			Stack<PdfCosObject> stack = new Stack<PdfCosObject>();
 
@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Pcl
 		/// Same walk as above, but page and page-tree nodes are skipped, so other pages are not
 		/// pulled in; the root's /Type is cleared for the walk so the root itself is not skipped.
 		/// </summary>
-		internal Dictionary<ToolboxEditor, bool> GenerateComponent(PdfCosDictionary root)
+		internal Dictionary<ToolboxEditor, bool> CollectPageObjects(PdfCosDictionary root)
 		{	
 			Stack<PdfCosObject> stack = new Stack<PdfCosObject>();
 

@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Pcl
         {
         }
 
-        internal void FreeXmlFile(System.IO.Stream p0, System.IO.Stream p1)
+        internal void Decode(System.IO.Stream p0, System.IO.Stream p1)
         {
             throw new Mivoza.Pdf.Core.Exceptions.PdfUnsupportedDataException("CCITT fax data is not supported.");
         }

@@ -24,22 +24,22 @@ namespace Mivoza.Pdf.Pcl {
             this.numbers = value.numbers;
             this.generation = value.generation;
             this.usage = value.usage;
-            this.reference = value.CheckQueue;
+            this.reference = value.ResolvedObject;
         }
 
-        internal long OrderDrive {
+        internal long ObjectNumber {
             get { return this.numbers; }
         }
 
-        internal int ChangeToolbar {
+        internal int Generation {
             get { return this.generation; }
         }
 
-        internal char InsertClient {
+        internal char Usage {
             get { return this.usage; }
         }
 
-        internal PdfCosObject CheckQueue {
+        internal PdfCosObject ResolvedObject {
             get { return this.reference; }
             set { this.reference = value; }
         }

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Pcl
         {
         }
 
-        internal virtual byte[] Build(byte[] data)
+        internal virtual byte[] Encode(byte[] data)
         {
             return null;
         }
@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Pcl
 
         }
 
-        internal override byte[] Build(byte[] data)
+        internal override byte[] Encode(byte[] data)
         {
             if (data == null)
             {
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Pcl
             return (byte)(result - 256);
         }
 
-        internal override byte[] Build(byte[] data)
+        internal override byte[] Encode(byte[] data)
         {
             if (data == null)
             {
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.Pcl
             PlaceModule(1, columns - 1, codeword, 8);
         }
 
-        internal int[] RegisterXmlFile(int rowCount, int columnCount)
+        internal int[] PlaceModules(int rowCount, int columnCount)
         {
             rows = rowCount;
             columns = columnCount;
@@ -308,7 +308,7 @@ namespace Mivoza.Pdf.Pcl
             
         }
 
-        internal override byte[] Build(byte[] data)
+        internal override byte[] Encode(byte[] data)
         {
             if (data == null)
             {
@@ -366,7 +366,7 @@ namespace Mivoza.Pdf.Pcl
             this.errorBlockSize = errorBlockSize;
         }
 
-        internal int OrderProcess
+        internal int SymbolRows
         {
             get
             {
@@ -374,7 +374,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal int RegisterXmlFile
+        internal int SymbolColumns
         {
             get
             {
@@ -382,7 +382,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal int InsertActivity
+        internal int RegionDataRows
         {
             get
             {
@@ -392,7 +392,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal int ReplaceDatabase
+        internal int RegionDataColumns
         {
             get
             {
@@ -400,7 +400,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal int SelectConfig
+        internal int HorizontalRegions
         {
             get
             {
@@ -408,7 +408,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal int HidePage
+        internal int VerticalRegions
         {
             get
             {
@@ -416,24 +416,24 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal int ToggleDrive
+        internal int DataRows
         {
             get
             {
                 // Total data rows across all regions, excluding finder rows.
-                return InsertActivity * verticalRegions;
+                return RegionDataRows * verticalRegions;
             }
         }
 
-        internal int OpenDialog
+        internal int DataColumns
         {
             get
             {
-                return ReplaceDatabase * horizontalRegions;
+                return RegionDataColumns * horizontalRegions;
             }
         }
 
-        internal int CleanStub
+        internal int DataCodewords
         {
             get
             {
@@ -441,7 +441,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal int LoadSolution
+        internal int ErrorCodewords
         {
             get
             {
@@ -449,7 +449,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal int NavigateTreeNode
+        internal int DataBlockSize
         {
             get
             {
@@ -457,7 +457,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal int RegisterBookmark
+        internal int ErrorBlockSize
         {
             get
             {

@@ -74,9 +74,9 @@ namespace Mivoza.Pdf.Pcl
         internal void ChangeToolbar(Stream activeValues, PdfStream lastUri, bool activeGenerator)
         {
             JpegDecoder metafunctionDecoder = new JpegDecoder(activeValues);
-            metafunctionDecoder.CloseView(this.lastUri);
+            metafunctionDecoder.Decode(this.lastUri);
 
-            metafunctionDecoder.OpenToolbox(lastUri, activeGenerator);
+            metafunctionDecoder.WritePixels(lastUri, activeGenerator);
         }
     }
 }

@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Pcl
 			else if (op == PdfContentStreamOperatorType.DisplayXObject)
 			{
 				TextParserContext viewContext = context as TextParserContext;
-				PdfCosDictionary resources = viewContext.RegisterXmlFile;
+				PdfCosDictionary resources = viewContext.Resources;
 				PdfCosName xObjectName = objectOperands[0] as PdfCosName;
 				PdfCosStream xObject = FindXObjectInResources (resources, xObjectName);
 
@@ -95,11 +95,11 @@ namespace Mivoza.Pdf.Pcl
 
 				// Copies the operator's source bytes in chunks of up to copyBuffer.Length. Read
 				// may return fewer bytes, and the loop subtracts whatever it actually got.
-				activeValues.NavigateClient.Position = operatorStartIndex;
+				activeValues.Stream.Position = operatorStartIndex;
 				while (remaining > 0)
 				{
 					int chunkLength = (int)Math.Min (remaining, copyBuffer.Length);
-					chunkLength = activeValues.NavigateClient.Read (copyBuffer, 0, chunkLength);
+					chunkLength = activeValues.Stream.Read (copyBuffer, 0, chunkLength);
 					outputStream.Write (copyBuffer, 0, chunkLength);
 					remaining -= chunkLength;
 				}
@@ -122,12 +122,12 @@ namespace Mivoza.Pdf.Pcl
 			}
 			else
 			{
-				this.activeValues.NavigateClient.Position = operatorStartIndex;
+				this.activeValues.Stream.Position = operatorStartIndex;
 				long remaining = operatorEndIndex - operatorStartIndex;
 				while (remaining > 0)
 				{
 					int chunkLength = (int)Math.Min (remaining, copyBuffer.Length);
-					chunkLength = this.activeValues.NavigateClient.Read (copyBuffer, 0, chunkLength);
+					chunkLength = this.activeValues.Stream.Read (copyBuffer, 0, chunkLength);
 					outputStream.Write (copyBuffer, 0, chunkLength);
 					remaining -= chunkLength;
 				}
@@ -186,9 +186,9 @@ namespace Mivoza.Pdf.Pcl
 			byte[] textBytes = text.BinaryValue;
 			PluginStream redactionContext = viewContext as PluginStream;
 
-			if (viewContext.InsertActivity.ContainsKey (state.FontDictionary))
+			if (viewContext.FontSerializers.ContainsKey (state.FontDictionary))
 			{
-				SelectionSerializer fontDecoder = viewContext.InsertActivity[state.FontDictionary];
+				SelectionSerializer fontDecoder = viewContext.FontSerializers[state.FontDictionary];
 				List<PdfTextGlyph> glyphs = fontDecoder.PrintServer (textBytes);
 
 				for (int i = 0; i < glyphs.Count; i++)
@@ -201,9 +201,9 @@ namespace Mivoza.Pdf.Pcl
 				fragment.FontSize = state.FontSize;
 				fragment.Glyphs = new PdfTextGlyphCollection (glyphs);
 
-				if (viewContext.ReplaceDatabase.ContainsKey (state.FontDictionary))
+				if (viewContext.FontMetrics.ContainsKey (state.FontDictionary))
 				{
-					PdfFontMetrics metrics = viewContext.ReplaceDatabase[state.FontDictionary];
+					PdfFontMetrics metrics = viewContext.FontMetrics[state.FontDictionary];
 					DisableControl (fragment, state, metrics, null);
 
 					for (int i = fragment.Glyphs.Count - 1; i >= 0; i--)

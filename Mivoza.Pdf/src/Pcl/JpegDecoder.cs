@@ -59,23 +59,23 @@ namespace Mivoza.Pdf.Pcl {
 		static int[] zigZag = new int[] {0,  1,  8, 16,  9,  2,  3, 10, 17, 24, 32, 25, 18, 11, 4, 5, 12, 19, 26, 33, 40, 48, 41, 34, 27, 20, 13,  6,  7, 14, 21, 28,
 											  35, 42, 49, 56, 57, 50, 43, 36, 29, 22, 15, 23, 30, 37, 44, 51, 58, 59, 52, 45, 38, 31, 39, 46, 53, 60, 61, 54, 47, 55, 62, 63};
 
-		internal int RebuildTextFile {
+		internal int Width {
 			get { return width; }
 		}
 
-		internal int OrderRegistry {
+		internal int Height {
 			get { return height; }
 		}
 
-		internal int DeleteMenu {
+		internal int ComponentCount {
 			get { return componentCount; }
 		}
 
-		internal int DeleteDatabase {
+		internal int Orientation {
 			get { return orientation; }
 		}
 
-		internal bool ReplaceAddin {
+		internal bool HasAdobeMarker {
 			get { return hasAdobe; }
 		}
 
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Pcl {
 		}
 
 
-		internal void CloseView (bool cmyk) {
+		internal void Decode (bool cmyk) {
 			cmykOutput = cmyk;
 			progressive = allComponentsInScan = false;
 			width = height = 0;
@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Pcl {
 			hasAdobe = false;
 			restartInterval = 0;
 
-			if (!DisableControl ()) {
+			if (!ReadMarkers ()) {
 				currentY = height;
 				return;
 			}
@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.Pcl {
 					ResetScanState ();
 					DecodeScan ();
 				}
-				while (DisableControl ());
+				while (ReadMarkers ());
 
 				TransformPlanes ();
 
@@ -206,7 +206,7 @@ namespace Mivoza.Pdf.Pcl {
 			}
 		}
 
-		internal void OpenToolbox (Stream output, bool argb) {
+		internal void WritePixels (Stream output, bool argb) {
 			int _componentCount = componentCount == 3 && cmykOutput ? 4 : componentCount;
 			if (argb) {
 				byte[] buff = new byte[_componentCount];
@@ -221,7 +221,7 @@ namespace Mivoza.Pdf.Pcl {
 					byte gi = 0;
 					byte bi = 0;
 					for (int index = 0; index < width * height; index++) {
-						SplitPciture (buff, 0);
+						ReadPixel (buff, 0);
 						cmyk[0] = buff[0] / 255.0;
 						cmyk[1] = buff[1] / 255.0;
 						cmyk[2] = buff[2] / 255.0;
@@ -235,7 +235,7 @@ namespace Mivoza.Pdf.Pcl {
 				}
 				else {
 					for (int index = 0; index < width * height; index++) {
-						SplitPciture (buff, 0);
+						ReadPixel (buff, 0);
 						pixels[index] = unchecked(((int)-16777216) + (buff[0] << 16) + (buff[_componentCount >= 3 ? 1 : 0] << 8) + buff[_componentCount >= 3 ? 2 : 0]);
 					}
 				}
@@ -244,7 +244,7 @@ namespace Mivoza.Pdf.Pcl {
 				byte[] buff = new byte[_componentCount * width];
 				for (int row = 0; row < height; row++) {
 					for (int inline = 0, i = 0; inline < width; inline++) {
-						SplitPciture (buff, i);
+						ReadPixel (buff, i);
 						i += _componentCount;
 					}
 					output.Write (buff, 0, buff.Length);
@@ -252,14 +252,14 @@ namespace Mivoza.Pdf.Pcl {
 			}
 		}
 
-		internal void HidePackage () {
+		internal void FreeBuffers () {
 			for (int i = 0; i < 4; i++) {
 				for (int j = 0; j < 32; j++) { rowBuffers[i][j] = null; }
 				planes[i] = null;
 			}
 		}
 
-		internal int RebuildBuilder () {
+		internal int ReadSample () {
 			int p;
 
 			if (currentY >= height) {
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.Pcl {
 			return p;
 		}
 
-		internal void SplitPciture (byte[] pixel, int offset) {
+		internal void ReadPixel (byte[] pixel, int offset) {
 			if (currentY >= height) {
 				return;
 			}
@@ -986,7 +986,7 @@ namespace Mivoza.Pdf.Pcl {
 			return result;
 		}
 
-		internal bool DisableControl () {
+		internal bool ReadMarkers () {
 			bool activeEntry = false;
 			int code = 0;
 
@@ -1268,7 +1268,7 @@ namespace Mivoza.Pdf.Pcl {
 			_reader.PrintServer (_stream, _offset, false, false);
 			TiffDirectoryEntry _orientation = null;
 			if (_reader.SplitPage[0].HidePage.TryGetValue (ConfigProvider.parentGenerator, out _orientation)) {
-				orientation = (int)_orientation.InsertClient;
+				orientation = (int)_orientation.ValueOffset;
 			}
 		}
 

@@ -574,7 +574,7 @@ namespace Mivoza.Pdf.Pcl
                 double[] widths = new double[224];
                 for (int code = 32; code < 256; code++)
                 {
-                    char[] chars = WinAnsiEncoding.OpenDialog.CheckQueue(code);
+                    char[] chars = WinAnsiEncoding.Instance.CheckQueue(code);
                     int glyph = chars != null && chars.Length > 0 ? this.ReplaceAddin(chars[0]) : -1;
                     widths[code - 32] = glyph >= 0 ? this.DeleteMenu(glyph) : 0;
                 }

@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Pcl
 		/// <summary>
 		/// Gets list of all content stream operator in transform input.
 		/// </summary>
-		internal PdfContentStreamOperatorCollection HideOptions
+		internal PdfContentStreamOperatorCollection Operators
 		{
 			get { return this.collectedOperators; }
 		}

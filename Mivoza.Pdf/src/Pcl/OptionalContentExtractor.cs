@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Pcl
             resources[PdfNames.Properties] = properties;
         }
 
-        internal string GenerateProcess
+        internal string LayerName
         {
             get
             {
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Pcl
                 layerName = value;
             }
         }
-        internal PdfBlockStream FormatDeployment
+        internal PdfBlockStream OutputStream
         {
             get
             {
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Pcl
                 outputStream = value;
             }
         }
-        internal PdfCosDictionary OpenProcess
+        internal PdfCosDictionary Resources
         {
             get
             {
@@ -223,21 +223,21 @@ namespace Mivoza.Pdf.Pcl
             }
             else if (op == PdfContentStreamOperatorType.BeginImage) // BI
             {
-                PdfCosDictionary dict = activeValues.CheckQueue(workBuffer, 0L, 0);
+                PdfCosDictionary dict = activeValues.ParseDictionary(workBuffer, 0L, 0);
                 if (outputDepth > 0)
                 {
                     PdfTokenWriter.WriteText(outputStream, "\nBI\n");
                     dict.RebuildTextFile(cosWriter, 0L);
                     PdfTokenWriter.WriteText(outputStream, "\nID");
                 }
-                int b = activeValues.NavigateClient.ReadByte();
+                int b = activeValues.Stream.ReadByte();
                 if (outputDepth > 0)
                 {
                     outputStream.WriteByte((byte)b);
                 }
-                if (b == 13 && activeValues.NavigateClient.Peek() == 10)
+                if (b == 13 && activeValues.Stream.Peek() == 10)
                 {
-                    b = activeValues.NavigateClient.ReadByte();
+                    b = activeValues.Stream.ReadByte();
                     if (outputDepth > 0)
                     {
                         outputStream.WriteByte((byte)b);
@@ -289,7 +289,7 @@ namespace Mivoza.Pdf.Pcl
                     long remaining = byteCount;
                     while (remaining > 0)
                     {
-                        int read = activeValues.NavigateClient.Read(bytes, 0, (int)Math.Min(remaining, (long)bytes.Length));
+                        int read = activeValues.Stream.Read(bytes, 0, (int)Math.Min(remaining, (long)bytes.Length));
                         if (read <= 0)
                         {
                             break;
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.Pcl
                 }
                 else
                 {
-                    b = activeValues.NavigateClient.ReadByte();
+                    b = activeValues.Stream.ReadByte();
                     if (outputDepth > 0)
                     {
                         outputStream.WriteByte((byte)b);
@@ -315,12 +315,12 @@ namespace Mivoza.Pdf.Pcl
                 {
                     if (b == (int)'E')
                     {
-                        b = activeValues.NavigateClient.ReadByte();
+                        b = activeValues.Stream.ReadByte();
                         if (outputDepth > 0)
                         {
                             outputStream.WriteByte((byte)b);
                         }
-                        if (b == (int)'I' && PdfSyntaxHelper.IsWhiteSpace(activeValues.NavigateClient.Peek()))
+                        if (b == (int)'I' && PdfSyntaxHelper.IsWhiteSpace(activeValues.Stream.Peek()))
                         {
                             if (PdfSyntaxHelper.IsWhiteSpace(tempb) || tempb == (int)'>' || tempb == (int)'~')
                             {
@@ -333,7 +333,7 @@ namespace Mivoza.Pdf.Pcl
                         }
                     }
                     tempb = b;
-                    b = activeValues.NavigateClient.ReadByte();
+                    b = activeValues.Stream.ReadByte();
                     if (outputDepth > 0)
                     {
                         outputStream.WriteByte((byte)b);

@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Pcl
                     else if (filterName == "/CCITTFaxDecode" || filterName == "/CCF")
                     {
                         CcittFaxDecodeFilter ccdf = new CcittFaxDecodeFilter(activeGenerator[index] as PdfCosDictionary);
-                        ccdf.FreeXmlFile(source, target);
+                        ccdf.Decode(source, target);
                         decoded = true;
                     }
                     else if (filterName == "/JBIG2Decode" || filterName == "/JBIG2")

@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.Pcl
     /// <summary>
     /// Streaming Paeth predictor decoder (PNG filter type 4) over rows of one byte per pixel.
     /// Input is taken in any amount; a row is given out once it is complete, decoded against the
-    /// row above it. The row length is the length of the template row passed to ChangeToolbar.
+    /// row above it. The row length is the length of the template row passed to Start.
     /// </summary>
     internal class PaethPredictorDecoder
     {
@@ -15,9 +15,9 @@ namespace Mivoza.Pdf.Pcl
 
         /// <summary>
         /// Starts a new image. The row above the first row is all zero; when nameCollection is
-        /// true the caller primes it by passing that row through RegisterXmlFile first.
+        /// true the caller primes it by passing that row through Decode first.
         /// </summary>
-        internal void ChangeToolbar(bool nameCollection, byte[] activePath, byte[] optionsDisposed)
+        internal void Start(bool nameCollection, byte[] activePath, byte[] optionsDisposed)
         {
             this.activeValues = new byte[optionsDisposed.Length];
             this.lastUri = new byte[optionsDisposed.Length];
@@ -27,16 +27,16 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Number of bytes given out when count more bytes are passed in: whole rows only.
         /// </summary>
-        internal int CheckQueue(int count)
+        internal int GetOutputLength(int count)
         {
             return ((this.activeGenerator + count) / this.activeValues.Length) * this.activeValues.Length;
         }
 
         /// <summary>
         /// Decodes count bytes; each completed row is written to output at outputOffset and
-        /// onward. A null output takes no rows, as CheckQueue reported none.
+        /// onward. A null output takes no rows, as GetOutputLength reported none.
         /// </summary>
-        internal void RegisterXmlFile(byte[] input, int inputOffset, int count, byte[] output, int outputOffset)
+        internal void Decode(byte[] input, int inputOffset, int count, byte[] output, int outputOffset)
         {
             for (int i = inputOffset; i < inputOffset + count; i++)
             {
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Size needed for the final output: the incomplete last row, if any.
         /// </summary>
-        internal int InsertClient(int count)
+        internal int GetFinalOutputLength(int count)
         {
             return this.activeGenerator + count;
         }
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Pcl
         /// Gives out the incomplete last row as it stands, returns its length and starts over with
         /// an all-zero row above.
         /// </summary>
-        internal int InsertActivity(byte[] output, int outputOffset)
+        internal int Finish(byte[] output, int outputOffset)
         {
             int length = this.activeGenerator;
             Array.Copy(this.activeValues, 0, output, outputOffset, length);

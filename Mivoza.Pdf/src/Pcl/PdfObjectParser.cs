@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Pcl
 			securityHandler = new RegistryTree();
 		}
 
-		internal Mivoza.Pdf.Core.PdfStream NavigateClient
+		internal Mivoza.Pdf.Core.PdfStream Stream
 		{
 			get
 			{
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal IconContext OrderDrive
+		internal IconContext Tokenizer
 		{
 			get
 			{
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal Mivoza.Pdf.Core.Security.PdfSecurityHandler ChangeToolbar
+		internal Mivoza.Pdf.Core.Security.PdfSecurityHandler SecurityHandler
 		{
 			get
 			{
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal Mivoza.Pdf.Core.Cos.PdfCosArray InsertClient(byte[] parsingBuffer, long objectNumber, int generationNumber)
+		internal Mivoza.Pdf.Core.Cos.PdfCosArray ParseArray(byte[] parsingBuffer, long objectNumber, int generationNumber)
 		{
 			int num = 0;
 			int num2 = 0;
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Pcl
 				{
 					// Nested arrays recurse with the same object and generation numbers, so
 					// strings at any depth are decrypted with the enclosing object's key.
-					Mivoza.Pdf.Core.Cos.PdfCosArray pdfCosArray2 = InsertClient(parsingBuffer, objectNumber, generationNumber);
+					Mivoza.Pdf.Core.Cos.PdfCosArray pdfCosArray2 = ParseArray(parsingBuffer, objectNumber, generationNumber);
 					if (pdfCosArray2 == null)
 					{
 						return null;
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.Pcl
 				}
 				case PdfTokenType.DictionaryStart:
 				{
-					Mivoza.Pdf.Core.Cos.PdfCosDictionary pdfCosDictionary = CheckQueue(parsingBuffer, objectNumber, generationNumber);
+					Mivoza.Pdf.Core.Cos.PdfCosDictionary pdfCosDictionary = ParseDictionary(parsingBuffer, objectNumber, generationNumber);
 					if (pdfCosDictionary == null)
 					{
 						return null;
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Pcl
 					continue;
 				}
 				case PdfTokenType.Name:
-					pdfCosArray.Add(Mivoza.Pdf.Core.PdfNames.GetMatchingName("/" + WinAnsiEncoding.OpenDialog.RegisterXmlFile(parsingBuffer, 0, num4)));
+					pdfCosArray.Add(Mivoza.Pdf.Core.PdfNames.GetMatchingName("/" + WinAnsiEncoding.Instance.RegisterXmlFile(parsingBuffer, 0, num4)));
 					continue;
 				case PdfTokenType.Real:
 					pdfCosArray.Add(new Mivoza.Pdf.Core.Cos.PdfCosNumber(StreamFactory.NavigateClient(parsingBuffer, 0, num4)));
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal Mivoza.Pdf.Core.Cos.PdfCosDictionary CheckQueue(byte[] parsingBuffer, long objectNumber, int generationNumber)
+		internal Mivoza.Pdf.Core.Cos.PdfCosDictionary ParseDictionary(byte[] parsingBuffer, long objectNumber, int generationNumber)
 		{
 			// The helper returns null on malformed input; that null is passed on to the caller.
 			Dictionary<Mivoza.Pdf.Core.Cos.PdfCosName, Mivoza.Pdf.Core.Cos.PdfCosObject> result = ParseDictionaryHelper(parsingBuffer, objectNumber, generationNumber);
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Pcl
 					}
 					// The key is kept without its slash; it is added back when the PdfCosName is
 					// looked up.
-					text = WinAnsiEncoding.OpenDialog.RegisterXmlFile(parsingBuffer, 0, num);
+					text = WinAnsiEncoding.Instance.RegisterXmlFile(parsingBuffer, 0, num);
 					num = decryptor.InsertActivity(parsingBuffer, out token);
 					if (num < 0)
 					{
@@ -251,21 +251,21 @@ namespace Mivoza.Pdf.Pcl
 					switch (token)
 					{
 					case PdfTokenType.ArrayStart:
-						pdfCosObject = InsertClient(parsingBuffer, objectNumber, generationNumber);
+						pdfCosObject = ParseArray(parsingBuffer, objectNumber, generationNumber);
 						if (pdfCosObject == null)
 						{
 							return null;
 						}
 						break;
 					case PdfTokenType.DictionaryStart:
-						pdfCosObject = CheckQueue(parsingBuffer, objectNumber, generationNumber);
+						pdfCosObject = ParseDictionary(parsingBuffer, objectNumber, generationNumber);
 						if (pdfCosObject == null)
 						{
 							return null;
 						}
 						break;
 					case PdfTokenType.Name:
-						pdfCosObject = Mivoza.Pdf.Core.PdfNames.GetMatchingName("/" + WinAnsiEncoding.OpenDialog.RegisterXmlFile(parsingBuffer, 0, num));
+						pdfCosObject = Mivoza.Pdf.Core.PdfNames.GetMatchingName("/" + WinAnsiEncoding.Instance.RegisterXmlFile(parsingBuffer, 0, num));
 						break;
 					case PdfTokenType.Real:
 						pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosNumber(StreamFactory.NavigateClient(parsingBuffer, 0, num));
@@ -347,7 +347,7 @@ namespace Mivoza.Pdf.Pcl
 		/// Parses a single value without an "n g obj" header. Nested content uses object number 0
 		/// and strings are not decrypted, unlike ParseObject.
 		/// </summary>
-		internal Mivoza.Pdf.Core.Cos.PdfCosObject RegisterXmlFile(byte[] parsingBuffer, int generationNumber)
+		internal Mivoza.Pdf.Core.Cos.PdfCosObject ParseValue(byte[] parsingBuffer, int generationNumber)
 		{
 			PdfTokenType token;
 			Mivoza.Pdf.Core.Cos.PdfCosObject result = null;
@@ -359,7 +359,7 @@ namespace Mivoza.Pdf.Pcl
 			switch (token)
 			{
 			case PdfTokenType.ArrayStart:
-				result = InsertClient(parsingBuffer, 0L, 0);
+				result = ParseArray(parsingBuffer, 0L, 0);
 				if (result == null)
 				{
 					return null;
@@ -378,7 +378,7 @@ namespace Mivoza.Pdf.Pcl
 				break;
 			}
 			case PdfTokenType.Name:
-				result = Mivoza.Pdf.Core.PdfNames.GetMatchingName("/" + WinAnsiEncoding.OpenDialog.RegisterXmlFile(parsingBuffer, 0, num));
+				result = Mivoza.Pdf.Core.PdfNames.GetMatchingName("/" + WinAnsiEncoding.Instance.RegisterXmlFile(parsingBuffer, 0, num));
 				break;
 			case PdfTokenType.Integer:
 			case PdfTokenType.Real:
@@ -406,7 +406,7 @@ namespace Mivoza.Pdf.Pcl
 		/// Expects "objNum genNum obj" followed by a value, then optionally "stream" data; any
 		/// deviation returns null.
 		/// </summary>
-		internal Mivoza.Pdf.Core.Cos.PdfCosObject InsertActivity(byte[] parsingBuffer)
+		internal Mivoza.Pdf.Core.Cos.PdfCosObject ParseObject(byte[] parsingBuffer)
 		{
 			Mivoza.Pdf.Core.Cos.PdfCosObject pdfCosObject = null;
 			long num = 0L;
@@ -455,21 +455,21 @@ namespace Mivoza.Pdf.Pcl
 			switch (token)
 			{
 			case PdfTokenType.ArrayStart:
-				pdfCosObject = InsertClient(parsingBuffer, num, num2);
+				pdfCosObject = ParseArray(parsingBuffer, num, num2);
 				if (pdfCosObject == null)
 				{
 					return null;
 				}
 				break;
 			case PdfTokenType.DictionaryStart:
-				pdfCosObject = CheckQueue(parsingBuffer, num, num2);
+				pdfCosObject = ParseDictionary(parsingBuffer, num, num2);
 				if (pdfCosObject == null)
 				{
 					return null;
 				}
 				break;
 			case PdfTokenType.Name:
-				pdfCosObject = Mivoza.Pdf.Core.PdfNames.GetMatchingName("/" + WinAnsiEncoding.OpenDialog.RegisterXmlFile(parsingBuffer, 0, num4));
+				pdfCosObject = Mivoza.Pdf.Core.PdfNames.GetMatchingName("/" + WinAnsiEncoding.Instance.RegisterXmlFile(parsingBuffer, 0, num4));
 				break;
 			case PdfTokenType.Real:
 				pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosNumber(StreamFactory.NavigateClient(parsingBuffer, 0, num4));
@@ -572,7 +572,7 @@ namespace Mivoza.Pdf.Pcl
 				num5 = (pdfCosObject as Mivoza.Pdf.Core.Cos.PdfCosDictionary).SaveDevice("/Length", -1);
 				if (num5 >= 0)
 				{
-					blockStream = ReplaceDatabase(num5, (int)num, num2, securityHandler, parsingBuffer);
+					blockStream = ReadStreamData(num5, (int)num, num2, securityHandler, parsingBuffer);
 				}
 			}
 			else if (token == PdfTokenType.EndObj)
@@ -611,7 +611,7 @@ namespace Mivoza.Pdf.Pcl
 		/// Reads exactly length bytes in chunks no larger than the parsing buffer, reusing it as
 		/// scratch space, then decrypts the whole stream with the object's key.
 		/// </summary>
-		internal Mivoza.Pdf.Core.PdfBlockStream ReplaceDatabase(int length, int objectNumber, int generationNumber, Mivoza.Pdf.Core.Security.PdfSecurityHandler securityHandler, byte[] parsingBuffer)
+		internal Mivoza.Pdf.Core.PdfBlockStream ReadStreamData(int length, int objectNumber, int generationNumber, Mivoza.Pdf.Core.Security.PdfSecurityHandler securityHandler, byte[] parsingBuffer)
 		{
 			int num = 0;
 			int num2 = 0;

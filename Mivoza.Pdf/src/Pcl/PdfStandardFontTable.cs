@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Pcl
 
         internal static string[] FontNames
         {
-            get { return StandardFontMetrics.activeValues; }
+            get { return StandardFontMetrics.FontNames; }
         }
     }
 }

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Pcl
         {
             this.fileName = fileName;
         }
-        internal TextFileInfo SplitPage(Stream stream)
+        internal TextFileInfo Read(Stream stream)
         {
             PageEventArgs reader = new PageEventArgs(stream);
             PfmHeader header = ReadHeader(reader);
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Pcl
                     break;
                 }
             }
-            string name = WinAnsiEncoding.OpenDialog.RegisterXmlFile(buffer, 0, length);
+            string name = WinAnsiEncoding.Instance.RegisterXmlFile(buffer, 0, length);
             return name;
         }
         private int[] ReadWidths(XmlFileDesigner reader, long offset, byte firstChar, byte lastChar)

@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Pcl
 			: base (contentDictionary)
 		{
 			rectangles = new List<PdfStandardRectangle> ();
-			SelectConfig = new PdfEncodingCollection ();
+			Encodings = new PdfEncodingCollection ();
 			redactTypes = new List<PdfContentRedactType> ();
 		}
 

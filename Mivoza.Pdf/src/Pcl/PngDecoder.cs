@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Pcl
 		// Summary:
 		//		Reads a PNG image from the stream and decodes its pixel data.
 		//
-		internal void CheckQueue(Stream theOutputStream)
+		internal void Decode(Stream theOutputStream)
 		{
 			// read header
 			byte[] buffer = new byte[1024];
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Pcl
 		// Summary:
 		//		Returns the XObject of this PngDecoder object.
 		//
-		internal PdfCosStream OrderProcess()
+		internal PdfCosStream CreateXObject()
 		{
 			PdfCosStream xObject = new PdfCosStream();
 

@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Pcl
                     }
 
                     m_securityHandler = PdfStandardSecurityHandler.Initialize(encryptDictionary, documentId, password);
-                    m_streamScanner.ChangeToolbar = m_securityHandler;
+                    m_streamScanner.SecurityHandler = m_securityHandler;
                 }
             }
         }
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Pcl
             m_document.OrderRegistry = rootDictionary.OrderRegistry;
             m_document.OriginalObjectNumber = rootDictionary.OrderRegistry;
 
-            m_objectDesciptorTable[rootDictionary.OrderRegistry].CheckQueue = m_document;
+            m_objectDesciptorTable[rootDictionary.OrderRegistry].ResolvedObject = m_document;
         }
 
         internal void NavigateTreeNode()
@@ -461,18 +461,18 @@ namespace Mivoza.Pdf.Pcl
                     continue;
                 }
 
-                if (m_objectDesciptorTable[i].CheckQueue != null)
+                if (m_objectDesciptorTable[i].ResolvedObject != null)
                 {
                     continue;
                 }
 
-                switch (m_objectDesciptorTable[i].InsertClient)
+                switch (m_objectDesciptorTable[i].Usage)
                 {
                     case 'n': // used in file
-                        m_pdfStreamReader.Seek(m_objectDesciptorTable[i].OrderDrive, SeekOrigin.Begin);
-                        m_objectDesciptorTable[i].CheckQueue = m_streamScanner.InsertActivity(m_focusedLinePosition);
+                        m_pdfStreamReader.Seek(m_objectDesciptorTable[i].ObjectNumber, SeekOrigin.Begin);
+                        m_objectDesciptorTable[i].ResolvedObject = m_streamScanner.ParseObject(m_focusedLinePosition);
 
-                        PdfCosStream stream = m_objectDesciptorTable[i].CheckQueue as PdfCosStream;
+                        PdfCosStream stream = m_objectDesciptorTable[i].ResolvedObject as PdfCosStream;
                         if (stream != null && stream.ReplaceAddin > 0 && stream.InternalStream == null)
                         {
                             ConfigEventArgs lenghtReference = stream[PdfNames.Length] as ConfigEventArgs;
@@ -491,18 +491,18 @@ namespace Mivoza.Pdf.Pcl
                             }
 
                             m_pdfStreamReader.Seek(stream.ReplaceAddin, SeekOrigin.Begin);
-                            stream.InternalStream = m_streamScanner.ReplaceDatabase((int)length.Value, (int)stream.OrderRegistry, (int)stream.RemoveComponent, m_securityHandler, m_focusedLinePosition);
+                            stream.InternalStream = m_streamScanner.ReadStreamData((int)length.Value, (int)stream.OrderRegistry, (int)stream.RemoveComponent, m_securityHandler, m_focusedLinePosition);
                         }
                         break;
                     case 'o': // in object stream
                         {
-                            ConfigEventArgs refer = new ConfigEventArgs((int)m_objectDesciptorTable[i].OrderDrive, 0);
+                            ConfigEventArgs refer = new ConfigEventArgs((int)m_objectDesciptorTable[i].ObjectNumber, 0);
                             PdfCosStream objectStream = CloseView(refer, m_securityHandler) as PdfCosStream;
                             LoadObjectStream(objectStream, i);
                         }
                         break;
                     case 'f': // free object
-                        m_objectDesciptorTable[i].CheckQueue = PdfCosNull.GenerateProcess;
+                        m_objectDesciptorTable[i].ResolvedObject = PdfCosNull.GenerateProcess;
                         break;
                 }
             }
@@ -729,7 +729,7 @@ namespace Mivoza.Pdf.Pcl
                             continue;
                         }
 
-                        m_objectDesciptorTable[contentsDescriptor].CheckQueue = null;
+                        m_objectDesciptorTable[contentsDescriptor].ResolvedObject = null;
                         PdfCosArray contentsArray = new PdfCosArray();
                         contentsArray.Add(contentsRef);
                         page[PdfNames.Contents] = contentsArray;
@@ -873,7 +873,7 @@ namespace Mivoza.Pdf.Pcl
                             break;
                         }
 
-                        PdfCosDictionary parent = parentObjectDescriptor.CheckQueue as PdfCosDictionary;
+                        PdfCosDictionary parent = parentObjectDescriptor.ResolvedObject as PdfCosDictionary;
                         if (parent == null)
                         {
                             break;
@@ -903,11 +903,11 @@ namespace Mivoza.Pdf.Pcl
                                     break;
                                 }
 
-                                if (boundingBoxDescriptor.CheckQueue == null)
+                                if (boundingBoxDescriptor.ResolvedObject == null)
                                 {
-                                    boundingBoxDescriptor.CheckQueue = CloseView(boundingBoxArrayRef, m_securityHandler) as PdfCosArray;
+                                    boundingBoxDescriptor.ResolvedObject = CloseView(boundingBoxArrayRef, m_securityHandler) as PdfCosArray;
                                 }
-                                boundingBoxArray = boundingBoxDescriptor.CheckQueue as PdfCosArray;
+                                boundingBoxArray = boundingBoxDescriptor.ResolvedObject as PdfCosArray;
                             }
                         }
 
@@ -943,7 +943,7 @@ namespace Mivoza.Pdf.Pcl
                             break;
                         }
 
-                        PdfCosDictionary parent = parentObjectDescriptor.CheckQueue as PdfCosDictionary;
+                        PdfCosDictionary parent = parentObjectDescriptor.ResolvedObject as PdfCosDictionary;
                         if (parent == null)
                         {
                             break;
@@ -1117,9 +1117,9 @@ namespace Mivoza.Pdf.Pcl
 
                         for (int i = 0; i < m_objectDesciptorTable.Length; i++)
                         {
-                            if (m_objectDesciptorTable[i] != null && m_objectDesciptorTable[i].InsertClient == 'n') // used in file
+                            if (m_objectDesciptorTable[i] != null && m_objectDesciptorTable[i].Usage == 'n') // used in file
                             {
-                                if (m_objectDesciptorTable[i].OrderDrive < 0 || m_objectDesciptorTable[i].OrderDrive >= m_pdfStreamReader.Length)
+                                if (m_objectDesciptorTable[i].ObjectNumber < 0 || m_objectDesciptorTable[i].ObjectNumber >= m_pdfStreamReader.Length)
                                 {
                                     isDocumentValid = false;
                                     break;
@@ -1161,7 +1161,7 @@ namespace Mivoza.Pdf.Pcl
 
             if (headerPart >= 0)
             {
-                m_tailBytes = WinAnsiEncoding.OpenDialog.RegisterXmlFile(m_focusedLinePosition, headerPart + 5, 3);
+                m_tailBytes = WinAnsiEncoding.Instance.RegisterXmlFile(m_focusedLinePosition, headerPart + 5, 3);
             }
 
             return headerPart >= 0;
@@ -1280,7 +1280,7 @@ namespace Mivoza.Pdf.Pcl
 
             while (true)
             {
-                m_streamScanner.OrderDrive.OrderDrive();
+                m_streamScanner.Tokenizer.OrderDrive();
 
                 int nextToken = m_pdfStreamReader.Peek();
                 if (nextToken < '0' || nextToken > '9')
@@ -1289,13 +1289,13 @@ namespace Mivoza.Pdf.Pcl
                 }
 
                 // start and length
-                tokenDescriptor = m_streamScanner.OrderDrive.InsertActivity(programBuffer, out token);
+                tokenDescriptor = m_streamScanner.Tokenizer.InsertActivity(programBuffer, out token);
                 if (token != PdfTokenType.Number)
                 {
                     return false;
                 }
                 int start = (int)StreamFactory.NavigateClient(programBuffer, 0, tokenDescriptor);
-                tokenDescriptor = m_streamScanner.OrderDrive.InsertActivity(programBuffer, out token);
+                tokenDescriptor = m_streamScanner.Tokenizer.InsertActivity(programBuffer, out token);
                 if (token != PdfTokenType.Number)
                 {
                     return false;
@@ -1318,21 +1318,21 @@ namespace Mivoza.Pdf.Pcl
                 for (int i = start; i < start + length; i++)
                 {
                     // offset
-                    tokenDescriptor = m_streamScanner.OrderDrive.InsertActivity(programBuffer, out token);
+                    tokenDescriptor = m_streamScanner.Tokenizer.InsertActivity(programBuffer, out token);
                     if (token != PdfTokenType.Number)
                     {
                         return false;
                     }
                     long offset = (long)StreamFactory.NavigateClient(programBuffer, 0, tokenDescriptor);
                     // generation
-                    tokenDescriptor = m_streamScanner.OrderDrive.InsertActivity(programBuffer, out token);
+                    tokenDescriptor = m_streamScanner.Tokenizer.InsertActivity(programBuffer, out token);
                     if (token != PdfTokenType.Number)
                     {
                         return false;
                     }
                     int generation = (int)StreamFactory.NavigateClient(programBuffer, 0, tokenDescriptor);
                     // free/used
-                    tokenDescriptor = m_streamScanner.OrderDrive.InsertActivity(programBuffer, out token);
+                    tokenDescriptor = m_streamScanner.Tokenizer.InsertActivity(programBuffer, out token);
                     char type = (char)programBuffer[0];
                     if (offset == 0 && generation == 65535 && type == 'f' && i == 1)
                     {
@@ -1347,20 +1347,20 @@ namespace Mivoza.Pdf.Pcl
             }
 
             // trailer
-            tokenDescriptor = m_streamScanner.OrderDrive.InsertActivity(programBuffer, out token);
+            tokenDescriptor = m_streamScanner.Tokenizer.InsertActivity(programBuffer, out token);
             if (token != PdfTokenType.Trailer)
             {
                 return false;
             }
 
             // dictionary
-            tokenDescriptor = m_streamScanner.OrderDrive.InsertActivity(programBuffer, out token);
+            tokenDescriptor = m_streamScanner.Tokenizer.InsertActivity(programBuffer, out token);
             if (token != PdfTokenType.DictionaryStart)
             {
                 return false;
             }
 
-            PdfCosDictionary dictionary = m_streamScanner.CheckQueue(programBuffer, 0, 0) as PdfCosDictionary;
+            PdfCosDictionary dictionary = m_streamScanner.ParseDictionary(programBuffer, 0, 0) as PdfCosDictionary;
             if (dictionary == null)
             {
                 return false;
@@ -1376,7 +1376,7 @@ namespace Mivoza.Pdf.Pcl
         {
             bool hasReferenceBeenRead = false;
 
-            PdfCosStream xrefStream = m_streamScanner.InsertActivity(programBuffer) as PdfCosStream;
+            PdfCosStream xrefStream = m_streamScanner.ParseObject(programBuffer) as PdfCosStream;
             if (xrefStream != null)
             {
                 m_xrefStmIsLocated = true;
@@ -1504,7 +1504,7 @@ namespace Mivoza.Pdf.Pcl
             if (rootReference != null)
             {
                 CrossReferenceEntry rootObjectDescriptor = ClearEditor[rootReference.RegisterConnection];
-                m_document = new CatalogDictionary(rootObjectDescriptor.CheckQueue as PdfCosDictionary);
+                m_document = new CatalogDictionary(rootObjectDescriptor.ResolvedObject as PdfCosDictionary);
             }
         }
 
@@ -1518,15 +1518,15 @@ namespace Mivoza.Pdf.Pcl
                 CrossReferenceEntry objDescriptor = m_objectDesciptorTable[descriptor];
                 if (objDescriptor != null)
                 {
-                    obj = objDescriptor.CheckQueue;
+                    obj = objDescriptor.ResolvedObject;
                     if (obj == null)
                     {
-                        switch (objDescriptor.InsertClient)
+                        switch (objDescriptor.Usage)
                         {
                             case 'n': // is used in file
 
-                                m_pdfStreamReader.Seek(objDescriptor.OrderDrive, SeekOrigin.Begin);
-                                obj = m_streamScanner.InsertActivity(m_focusedLinePosition);
+                                m_pdfStreamReader.Seek(objDescriptor.ObjectNumber, SeekOrigin.Begin);
+                                obj = m_streamScanner.ParseObject(m_focusedLinePosition);
 
                                 PdfCosStream stream = obj as PdfCosStream;
                                 if (stream != null && stream.ReplaceAddin > 0 && stream.InternalStream == null)
@@ -1538,7 +1538,7 @@ namespace Mivoza.Pdf.Pcl
                                         if (length != null)
                                         {
                                             m_pdfStreamReader.Seek(stream.ReplaceAddin, SeekOrigin.Begin);
-                                            stream.InternalStream = m_streamScanner.ReplaceDatabase((int)length.Value, (int)stream.OrderRegistry, (int)stream.RemoveComponent, securityHandler, m_focusedLinePosition);
+                                            stream.InternalStream = m_streamScanner.ReadStreamData((int)length.Value, (int)stream.OrderRegistry, (int)stream.RemoveComponent, securityHandler, m_focusedLinePosition);
                                         }
                                     }
                                 }
@@ -1547,12 +1547,12 @@ namespace Mivoza.Pdf.Pcl
 
                             case 'o': // in object stream
                                 {
-                                    ConfigEventArgs objectStreamReference = new ConfigEventArgs((int)objDescriptor.OrderDrive, 0);
+                                    ConfigEventArgs objectStreamReference = new ConfigEventArgs((int)objDescriptor.ObjectNumber, 0);
                                     PdfCosStream objectStream = CloseView(objectStreamReference, securityHandler) as PdfCosStream;
 
                                     LoadObjectStream(objectStream, (int)descriptor);
 
-                                    obj = m_objectDesciptorTable[descriptor].CheckQueue;
+                                    obj = m_objectDesciptorTable[descriptor].ResolvedObject;
 
                                     PdfCosDictionary dictionary = obj as PdfCosDictionary;
                                     if (dictionary != null)
@@ -1560,7 +1560,7 @@ namespace Mivoza.Pdf.Pcl
                                         PdfCosDictionaryContainer dictionaryContainer = new PdfCosDictionaryContainer(dictionary);
                                         dictionaryContainer.OrderRegistry = descriptor;
                                         dictionaryContainer.OriginalObjectNumber = descriptor;
-                                        m_objectDesciptorTable[descriptor].CheckQueue = dictionaryContainer;
+                                        m_objectDesciptorTable[descriptor].ResolvedObject = dictionaryContainer;
                                         obj = dictionaryContainer;
                                     }
                                 }
@@ -1571,7 +1571,7 @@ namespace Mivoza.Pdf.Pcl
                                 break;
                         }
 
-                        objDescriptor.CheckQueue = obj;
+                        objDescriptor.ResolvedObject = obj;
                     }
                 }
             }
@@ -1594,13 +1594,13 @@ namespace Mivoza.Pdf.Pcl
 
             for (int i = 0; i < n; i++)
             {
-                int tokenDescriptor = streamScanner.OrderDrive.InsertActivity(m_focusedLinePosition, out token);
+                int tokenDescriptor = streamScanner.Tokenizer.InsertActivity(m_focusedLinePosition, out token);
                 if (token == PdfTokenType.Number)
                 {
                     objectNumber[i] = (int)StreamFactory.NavigateClient(m_focusedLinePosition, 0, tokenDescriptor);
                 }
 
-                tokenDescriptor = streamScanner.OrderDrive.InsertActivity(m_focusedLinePosition, out token);
+                tokenDescriptor = streamScanner.Tokenizer.InsertActivity(m_focusedLinePosition, out token);
                 if (token == PdfTokenType.Number)
                 {
                     objectOffset[i] = (int)StreamFactory.NavigateClient(m_focusedLinePosition, 0, tokenDescriptor);
@@ -1615,12 +1615,12 @@ namespace Mivoza.Pdf.Pcl
                 }
 
                 decodedStream.Seek(first + objectOffset[i], SeekOrigin.Begin);
-                PdfCosObject obj = streamScanner.RegisterXmlFile(m_focusedLinePosition, objectNumber[i]);
+                PdfCosObject obj = streamScanner.ParseValue(m_focusedLinePosition, objectNumber[i]);
 
                 // check if object related to reference
-                if (m_objectDesciptorTable[objectNumber[i]].InsertClient == 'o' && m_objectDesciptorTable[objectNumber[i]].OrderDrive == objectStream.OrderRegistry)
+                if (m_objectDesciptorTable[objectNumber[i]].Usage == 'o' && m_objectDesciptorTable[objectNumber[i]].ObjectNumber == objectStream.OrderRegistry)
                 {
-                    m_objectDesciptorTable[objectNumber[i]].CheckQueue = obj;
+                    m_objectDesciptorTable[objectNumber[i]].ResolvedObject = obj;
                 }
             }
         }
@@ -1629,16 +1629,16 @@ namespace Mivoza.Pdf.Pcl
         {
             for (int i = 0; i < m_objectDesciptorTable.Length; i++)
             {
-                if (m_objectDesciptorTable[i] != null && m_objectDesciptorTable[i].CheckQueue != null)
+                if (m_objectDesciptorTable[i] != null && m_objectDesciptorTable[i].ResolvedObject != null)
                 {
-                    switch (m_objectDesciptorTable[i].CheckQueue.Type)
+                    switch (m_objectDesciptorTable[i].ResolvedObject.Type)
                     {
                         case PdfCosObjectType.Cos:
                         case PdfCosObjectType.Dictionary:
-                            ResolveReferenceTable(m_objectDesciptorTable[i].CheckQueue as PdfCosDictionary);
+                            ResolveReferenceTable(m_objectDesciptorTable[i].ResolvedObject as PdfCosDictionary);
                             break;
                         case PdfCosObjectType.Array:
-                            ResolveReferenceTable(m_objectDesciptorTable[i].CheckQueue as PdfCosArray);
+                            ResolveReferenceTable(m_objectDesciptorTable[i].ResolvedObject as PdfCosArray);
                             break;
                     }
                 }
@@ -1929,7 +1929,7 @@ namespace Mivoza.Pdf.Pcl
             {
                 tokenPosition = m_pdfStreamReader.Position;
 
-                int tokenDescriptor = m_streamScanner.OrderDrive.InsertActivity(m_focusedLinePosition, out scanToken);
+                int tokenDescriptor = m_streamScanner.Tokenizer.InsertActivity(m_focusedLinePosition, out scanToken);
                 if (scanToken == PdfTokenType.Number)
                 {
                     tokenOldOffset = tokenPrevOffset;
@@ -1995,7 +1995,7 @@ namespace Mivoza.Pdf.Pcl
                 }
                 else if (scanToken == PdfTokenType.DictionaryStart) // trailer
                 {
-                    PdfCosDictionary trailerDictionary = m_streamScanner.CheckQueue(m_focusedLinePosition, 0, 0) as PdfCosDictionary;
+                    PdfCosDictionary trailerDictionary = m_streamScanner.ParseDictionary(m_focusedLinePosition, 0, 0) as PdfCosDictionary;
 
                     if (trailerDictionary[PdfNames.Encrypt] != null)
                     {
@@ -2065,10 +2065,10 @@ namespace Mivoza.Pdf.Pcl
 
             PdfCosDictionary dictionary = null;
 
-            m_streamScanner.OrderDrive.InsertActivity(m_focusedLinePosition, out scanToken);
+            m_streamScanner.Tokenizer.InsertActivity(m_focusedLinePosition, out scanToken);
             if (scanToken == PdfTokenType.DictionaryStart)
             {
-                dictionary = m_streamScanner.CheckQueue(m_focusedLinePosition, 0, 0) as PdfCosDictionary;
+                dictionary = m_streamScanner.ParseDictionary(m_focusedLinePosition, 0, 0) as PdfCosDictionary;
                 if (dictionary == null)
                 {
                     throw new PdfInvalidDataException("Cannot parse dictionary.");
@@ -2098,7 +2098,7 @@ namespace Mivoza.Pdf.Pcl
 
             while (scanToken != PdfTokenType.Stream && scanToken != PdfTokenType.EndObj && scanToken != PdfTokenType.Invalid && scanToken != PdfTokenType.EndOfFile)
             {
-                m_streamScanner.OrderDrive.InsertActivity(m_focusedLinePosition, out scanToken);
+                m_streamScanner.Tokenizer.InsertActivity(m_focusedLinePosition, out scanToken);
             }
 
             if (scanToken == PdfTokenType.Stream) // stream
@@ -2119,7 +2119,7 @@ namespace Mivoza.Pdf.Pcl
                 {
                     m_pdfStreamReader.Position = position + length;
 
-                    m_streamScanner.OrderDrive.InsertActivity(m_focusedLinePosition, out scanToken);
+                    m_streamScanner.Tokenizer.InsertActivity(m_focusedLinePosition, out scanToken);
 
                     if (scanToken != PdfTokenType.EndStream)
                     {

@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Pcl
         {
             if (p.Value == "/StandardEncoding" || p.Value == "/AdobeStandardEncoding" || p.Value == "/WinAnsiEncoding")
             {
-                this.encoding = createNew ? new WinAnsiEncoding() : WinAnsiEncoding.OpenDialog;
+                this.encoding = createNew ? new WinAnsiEncoding() : WinAnsiEncoding.Instance;
                 return;
             }
 
@@ -299,7 +299,7 @@ namespace Mivoza.Pdf.Pcl
 
             while (!done)
             {
-                length = reader.OrderDrive.InsertActivity(token, out tokenType);
+                length = reader.Tokenizer.InsertActivity(token, out tokenType);
                 if (length < 0)
                 {
                     return;
@@ -338,7 +338,7 @@ namespace Mivoza.Pdf.Pcl
                                 entry[entryLength++] = 0x3e;
                             }
 
-                            length = reader.OrderDrive.InsertActivity(token, out tokenType);
+                            length = reader.Tokenizer.InsertActivity(token, out tokenType);
                             if (length < 0)
                             {
                                 return;
@@ -409,7 +409,7 @@ namespace Mivoza.Pdf.Pcl
                         entryLength = 0;
                         continue;
                     case PdfTokenType.OtherKeyword:
-                        string keyword = WinAnsiEncoding.OpenDialog.RegisterXmlFile(token, 0, length);
+                        string keyword = WinAnsiEncoding.Instance.RegisterXmlFile(token, 0, length);
                         if (keyword == "beginbfchar")
                         {
                             readChar = true;

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Pcl
 			variableCache = new int[256];
 		}
 
-		internal int[] OpenDialog
+		internal int[] Widths
 		{
 			get { return variableCache; }
 			set { variableCache = value; }

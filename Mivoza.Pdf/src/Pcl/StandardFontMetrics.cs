@@ -12,9 +12,9 @@ namespace Mivoza.Pdf.Pcl
     /// </summary>
     internal class StandardFontMetrics
     {
-        internal static readonly string[] activeValues = new string[] { "/Helvetica", "/Helvetica-Bold", "/Helvetica-Oblique", "/Helvetica-BoldOblique", "/Times-Roman", "/Times-Bold", "/Times-Italic", "/Times-BoldItalic", "/Courier", "/Courier-Bold", "/Courier-Oblique", "/Courier-BoldOblique", "/Symbol", "/ZapfDingbats" };
+        internal static readonly string[] FontNames = new string[] { "/Helvetica", "/Helvetica-Bold", "/Helvetica-Oblique", "/Helvetica-BoldOblique", "/Times-Roman", "/Times-Bold", "/Times-Italic", "/Times-BoldItalic", "/Courier", "/Courier-Bold", "/Courier-Oblique", "/Courier-BoldOblique", "/Symbol", "/ZapfDingbats" };
 
-        internal static readonly int[][] messageHeader = new int[][]
+        internal static readonly int[][] Widths = new int[][]
         {
             new int[] { 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 278, 278, 355, 556, 556, 889, 667, 191, 333, 333, 389, 584, 278, 333, 278, 278, 556, 556, 556, 556, 556, 556, 556, 556, 556, 556, 278, 278, 584, 584, 584, 556, 1015, 667, 667, 722, 722, 667, 611, 778, 722, 278, 500, 667, 556, 833, 722, 778, 667, 778, 722, 667, 611, 722, 667, 944, 667, 667, 611, 278, 278, 278, 469, 556, 333, 556, 556, 500, 556, 556, 278, 556, 556, 222, 222, 500, 222, 833, 556, 556, 556, 556, 333, 500, 278, 556, 500, 722, 500, 500, 500, 334, 260, 334, 584, 0, 556, 0, 222, 556, 333, 1000, 556, 556, 333, 1000, 667, 333, 1000, 0, 611, 0, 0, 222, 222, 333, 333, 350, 556, 1000, 333, 1000, 500, 333, 944, 0, 500, 667, 278, 333, 556, 556, 556, 556, 260, 556, 333, 737, 370, 556, 584, 333, 737, 333, 400, 584, 333, 333, 333, 556, 537, 278, 333, 333, 365, 556, 834, 834, 834, 611, 667, 667, 667, 667, 667, 667, 1000, 722, 667, 667, 667, 667, 278, 278, 278, 278, 722, 722, 778, 778, 778, 778, 778, 584, 778, 722, 722, 722, 722, 667, 667, 611, 556, 556, 556, 556, 556, 556, 889, 500, 556, 556, 556, 556, 278, 278, 278, 278, 556, 556, 556, 556, 556, 556, 556, 584, 611, 556, 556, 556, 556, 500, 556, 500 },
             new int[] { 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 278, 333, 474, 556, 556, 889, 722, 238, 333, 333, 389, 584, 278, 333, 278, 278, 556, 556, 556, 556, 556, 556, 556, 556, 556, 556, 333, 333, 584, 584, 584, 611, 975, 722, 722, 722, 722, 667, 611, 778, 722, 278, 556, 722, 611, 833, 722, 778, 667, 778, 722, 667, 611, 722, 667, 944, 667, 667, 611, 333, 278, 333, 584, 556, 333, 556, 611, 556, 611, 556, 333, 611, 611, 278, 278, 556, 278, 889, 611, 611, 611, 611, 389, 556, 333, 611, 556, 778, 556, 556, 500, 389, 280, 389, 584, 0, 556, 0, 278, 556, 500, 1000, 556, 556, 333, 1000, 667, 333, 1000, 0, 611, 0, 0, 278, 278, 500, 500, 350, 556, 1000, 333, 1000, 556, 333, 944, 0, 500, 667, 278, 333, 556, 556, 556, 556, 280, 556, 333, 737, 370, 556, 584, 333, 737, 333, 400, 584, 333, 333, 333, 611, 556, 278, 333, 333, 365, 556, 834, 834, 834, 611, 722, 722, 722, 722, 722, 722, 1000, 722, 667, 667, 667, 667, 278, 278, 278, 278, 722, 722, 778, 778, 778, 778, 778, 584, 778, 722, 722, 722, 722, 667, 667, 611, 556, 556, 556, 556, 556, 556, 889, 556, 556, 556, 556, 556, 278, 278, 278, 278, 611, 611, 611, 611, 611, 611, 611, 584, 611, 611, 611, 611, 611, 556, 611, 556 },
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Pcl
             new int[] { 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 278, 974, 961, 974, 980, 719, 789, 790, 791, 690, 960, 939, 549, 855, 911, 933, 911, 945, 974, 755, 846, 762, 761, 571, 677, 763, 760, 759, 754, 494, 552, 537, 577, 692, 786, 788, 788, 790, 793, 794, 816, 823, 789, 841, 823, 833, 816, 831, 923, 744, 723, 749, 790, 792, 695, 776, 768, 792, 759, 707, 708, 682, 701, 826, 815, 789, 789, 707, 687, 696, 689, 786, 787, 713, 791, 785, 791, 873, 761, 762, 762, 759, 759, 892, 892, 788, 784, 438, 138, 277, 415, 392, 392, 668, 668, 0, 390, 390, 317, 317, 276, 276, 509, 509, 410, 410, 234, 234, 334, 334, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 732, 544, 544, 910, 667, 760, 760, 776, 595, 694, 626, 788, 788, 788, 788, 788, 788, 788, 788, 788, 788, 788, 788, 788, 788, 788, 788, 788, 788, 788, 788, 788, 788, 788, 788, 788, 788, 788, 788, 788, 788, 788, 788, 788, 788, 788, 788, 788, 788, 788, 788, 894, 838, 1016, 458, 748, 924, 748, 918, 927, 928, 928, 834, 873, 828, 924, 924, 917, 930, 931, 463, 883, 836, 836, 867, 867, 696, 696, 874, 0, 874, 760, 946, 771, 865, 771, 888, 967, 888, 831, 873, 927, 970, 918, 0 }
         };
 
-        internal static readonly double[][] urlList = new double[][]
+        internal static readonly double[][] BoundingBoxes = new double[][]
         {
             new double[] { -210, -299, 1032, 1075 },
             new double[] { -188, -307, 1069, 1070 },
@@ -50,27 +50,27 @@ namespace Mivoza.Pdf.Pcl
             new double[] { -1, -144, 981, 819 }
         };
 
-        internal static readonly int[] parentGenerator = new int[] { 729, 729, 729, 729, 683, 676, 683, 699, 603, 603, 603, 603, 1010, 819 };
+        internal static readonly int[] Ascents = new int[] { 729, 729, 729, 729, 683, 676, 683, 699, 603, 603, 603, 603, 1010, 819 };
 
-        internal static readonly int[] activeLine = new int[] { -218, -218, -213, -218, -217, -205, -205, -205, -182, -196, -182, -196, -293, -144 };
+        internal static readonly int[] Descents = new int[] { -218, -218, -213, -218, -217, -205, -205, -205, -182, -196, -182, -196, -293, -144 };
 
-        internal static readonly int[] pathAvailable = new int[] { 729, 729, 729, 729, 662, 676, 653, 669, 563, 583, 563, 583, 673, 691 };
+        internal static readonly int[] CapHeights = new int[] { 729, 729, 729, 729, 662, 676, 653, 669, 563, 583, 563, 583, 673, 691 };
 
-        internal static readonly int[] reasonInitialized = new int[] { 524, 540, 524, 540, 450, 461, 432, 449, 417, 437, 417, 437, 500, 567 };
+        internal static readonly int[] XHeights = new int[] { 524, 540, 524, 540, 450, 461, 432, 449, 417, 437, 417, 437, 500, 567 };
 
-        internal static readonly int[] urlHeader = new int[] { 545, 564, 545, 564, 519, 541, 515, 525, 600, 600, 600, 600, 588, 746 };
+        internal static readonly int[] AverageWidths = new int[] { 545, 564, 545, 564, 519, 541, 515, 525, 600, 600, 600, 600, 588, 746 };
 
         /// <summary>
         /// Widths of the font's characters keyed by character, for fonts whose own encoding
         /// differs from WinAnsiEncoding.
         /// </summary>
-        internal static Dictionary<char, int> RemoveComponent(int activeValues)
+        internal static Dictionary<char, int> GetCharacterWidths(int fontIndex)
         {
             Dictionary<char, int> widths = new Dictionary<char, int>();
-            int[] codeWidths = messageHeader[activeValues];
+            int[] codeWidths = Widths[fontIndex];
             for (int code = 0; code < codeWidths.Length; code++)
             {
-                char[] chars = WinAnsiEncoding.OpenDialog.CheckQueue(code);
+                char[] chars = WinAnsiEncoding.Instance.CheckQueue(code);
                 if (codeWidths[code] > 0 && chars != null && chars.Length == 1 && !widths.ContainsKey(chars[0]))
                 {
                     widths[chars[0]] = codeWidths[code];

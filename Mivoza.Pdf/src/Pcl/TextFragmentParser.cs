@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Gets the extracted text fragments.
         /// </summary>
-        internal List<PdfTextFragment> AddSelection
+        internal List<PdfTextFragment> Fragments
         {
             get
             {
@@ -139,13 +139,13 @@ namespace Mivoza.Pdf.Pcl
             {
                 // Inline image data is consumed with the current resources so parsing continues
                 // after it.
-                HandleInlineImage(new PdfContentStreamContainer(rt.RegisterXmlFile as PdfCosDictionaryContainer), null, false);
+                HandleInlineImage(new PdfContentStreamContainer(rt.Resources as PdfCosDictionaryContainer), null, false);
             }
             else if (op == PdfContentStreamOperatorType.DisplayXObject)
             {
                 rt = context as TextParserContext;
 
-                var res = rt.RegisterXmlFile;
+                var res = rt.Resources;
                 var name = objectOperands[0] as PdfCosName;
                 var xobject = FindXObjectInResources(res, name);
 
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Pcl
                         // parsed, and the context is switched to the form for font and XObject
                         // lookups. Both are restored after parsing.
                         xobject[PdfNames.Parent] = res;
-                        rt.RegisterXmlFile = xobject as PdfCosDictionary;
+                        rt.Resources = xobject as PdfCosDictionary;
                         pdfContentParser.Context = rt;
                         try
                         {
@@ -187,14 +187,14 @@ namespace Mivoza.Pdf.Pcl
                             // leave it marked active and block later uses of the same form.
                             activeForms.RemoveAt(activeForms.Count - 1);
                             xobject[PdfNames.Parent] = null;
-                            rt.RegisterXmlFile = res;
+                            rt.Resources = res;
                         }
 
                         // Fragments from the form are appended after those already collected,
                         // keeping content-stream order.
-                        for (var i = 0; i < pdfContentParser.AddSelection.Count; i++)
+                        for (var i = 0; i < pdfContentParser.Fragments.Count; i++)
                         {
-                            sessionDisposed.Add(pdfContentParser.AddSelection[i]);
+                            sessionDisposed.Add(pdfContentParser.Fragments[i]);
                         }
                     }
                 }
@@ -206,25 +206,25 @@ namespace Mivoza.Pdf.Pcl
                 gs.FontSize = doubleOperands[1];
                 var fontID = objectOperands[0] as PdfCosName;
                 gs.FontDictionaryID = fontID != null ? fontID.Value : "";
-                gs.FontDictionary = FindFontInResources(rt.RegisterXmlFile, fontID);
+                gs.FontDictionary = FindFontInResources(rt.Resources, fontID);
 
                 if (gs.FontDictionary != null)
                 {
                     // Serializers and metrics are cached per font dictionary in the shared
                     // context, so each font is built once per extraction across forms.
-                    if (!rt.InsertActivity.ContainsKey(gs.FontDictionary))
+                    if (!rt.FontSerializers.ContainsKey(gs.FontDictionary))
                     {
-                        rt.InsertActivity[gs.FontDictionary] = new SelectionSerializer((PdfCosDictionary)gs.FontDictionary, rt.SelectConfig);
+                        rt.FontSerializers[gs.FontDictionary] = new SelectionSerializer((PdfCosDictionary)gs.FontDictionary, rt.Encodings);
                     }
 
-                    if (!rt.ReplaceDatabase.ContainsKey(gs.FontDictionary))
+                    if (!rt.FontMetrics.ContainsKey(gs.FontDictionary))
                     {
-                        var font = PdfFontMetrics.ToggleDrive(gs.FontDictionary, rt.InsertActivity[gs.FontDictionary].SplitPage);
+                        var font = PdfFontMetrics.ToggleDrive(gs.FontDictionary, rt.FontSerializers[gs.FontDictionary].SplitPage);
                         // Metrics may be missing, and then fragments get glyphs but no positions
                         // or text.
                         if (font != null)
                         {
-                            rt.ReplaceDatabase[gs.FontDictionary] = font;
+                            rt.FontMetrics[gs.FontDictionary] = font;
                         }
                     }
                 }
@@ -260,11 +260,11 @@ namespace Mivoza.Pdf.Pcl
 
                 rt = context as TextParserContext;
 
-                if (gs.FontDictionary != null && rt.InsertActivity.ContainsKey(gs.FontDictionary))
+                if (gs.FontDictionary != null && rt.FontSerializers.ContainsKey(gs.FontDictionary))
                 {
                     var glyphs = new List<PdfTextGlyph>();
 
-                    var fs = rt.InsertActivity[gs.FontDictionary];
+                    var fs = rt.FontSerializers[gs.FontDictionary];
 
                     double x = 0, xm = 0;
                     for (var i = 0; i < arr.Length; i++)
@@ -317,11 +317,11 @@ namespace Mivoza.Pdf.Pcl
 
                     HidePackage(ti, gs);
 
-                    if (rt.ReplaceDatabase.ContainsKey(gs.FontDictionary))
+                    if (rt.FontMetrics.ContainsKey(gs.FontDictionary))
                     {
-                        var font = rt.ReplaceDatabase[(PdfCosDictionary)gs.FontDictionary];
+                        var font = rt.FontMetrics[(PdfCosDictionary)gs.FontDictionary];
 
-                        DisableControl(ti, gs, font, rt.HidePage);
+                        DisableControl(ti, gs, font, rt.ExtractionOptions);
                     }
 
                     // Trailing kerning is not covered by the glyph advance in DisableControl, so
@@ -348,9 +348,9 @@ namespace Mivoza.Pdf.Pcl
         {
             var arr = text.BinaryValue;
 
-            if (state.FontDictionary != null && parserContext.InsertActivity.ContainsKey(state.FontDictionary))
+            if (state.FontDictionary != null && parserContext.FontSerializers.ContainsKey(state.FontDictionary))
             {
-                var fs = parserContext.InsertActivity[state.FontDictionary];
+                var fs = parserContext.FontSerializers[state.FontDictionary];
 
                 var glyphs = fs.PrintServer(arr);
 
@@ -372,11 +372,11 @@ namespace Mivoza.Pdf.Pcl
 
                 HidePackage(ti, state);
 
-                if (parserContext.ReplaceDatabase.ContainsKey(state.FontDictionary))
+                if (parserContext.FontMetrics.ContainsKey(state.FontDictionary))
                 {
-                    var font = parserContext.ReplaceDatabase[state.FontDictionary];
+                    var font = parserContext.FontMetrics[state.FontDictionary];
 
-                    DisableControl(ti, state, font, parserContext.HidePage);
+                    DisableControl(ti, state, font, parserContext.ExtractionOptions);
                 }
             }
         }
@@ -629,11 +629,11 @@ namespace Mivoza.Pdf.Pcl
 
             if (op == PdfContentStreamOperatorType.SetStrokeColorSpace)
             {
-                HandleSetStrokeColorSpace(gs, rt.RegisterXmlFile, objectOperands[0] as PdfCosName);
+                HandleSetStrokeColorSpace(gs, rt.Resources, objectOperands[0] as PdfCosName);
             }
             else if (op == PdfContentStreamOperatorType.SetFillColorSpace)
             {
-                HandleSetFillColorSpace(gs, rt.RegisterXmlFile, objectOperands[0] as PdfCosName);
+                HandleSetFillColorSpace(gs, rt.Resources, objectOperands[0] as PdfCosName);
             }
             else if (op == PdfContentStreamOperatorType.SetStrokeColor ||
                op == PdfContentStreamOperatorType.SetStrokeColorN)
@@ -758,7 +758,7 @@ namespace Mivoza.Pdf.Pcl
             this.fontMetrics = new Dictionary<PdfCosDictionary, PdfFontMetrics>();
         }
 
-        internal PdfCosDictionary RegisterXmlFile
+        internal PdfCosDictionary Resources
         {
             get
             {
@@ -770,7 +770,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal Dictionary<PdfCosDictionary, SelectionSerializer> InsertActivity
+        internal Dictionary<PdfCosDictionary, SelectionSerializer> FontSerializers
         {
             get
             {
@@ -778,7 +778,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal Dictionary<PdfCosDictionary, PdfFontMetrics> ReplaceDatabase
+        internal Dictionary<PdfCosDictionary, PdfFontMetrics> FontMetrics
         {
             get
             {
@@ -786,7 +786,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal PdfEncodingCollection SelectConfig
+        internal PdfEncodingCollection Encodings
         {
             get
             {
@@ -798,7 +798,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal PdfTextExtractionOptions HidePage
+        internal PdfTextExtractionOptions ExtractionOptions
         {
             get
             {

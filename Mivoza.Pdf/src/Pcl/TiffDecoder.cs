@@ -82,36 +82,36 @@ namespace Mivoza.Pdf.Pcl
                 {
                     long at = stream.Position;
                     TiffDirectoryEntry entry = new TiffDirectoryEntry();
-                    entry.OrderDrive = (ConfigProvider)reader.OrderDrive();
-                    entry.ChangeToolbar = (TiffFieldType)reader.OrderDrive();
-                    entry.CheckQueue = (int)reader.InsertClient();
-                    int size = TypeSize(entry.ChangeToolbar) * entry.CheckQueue;
+                    entry.Tag = (ConfigProvider)reader.OrderDrive();
+                    entry.FieldType = (TiffFieldType)reader.OrderDrive();
+                    entry.Count = (int)reader.InsertClient();
+                    int size = TypeSize(entry.FieldType) * entry.Count;
                     if (size > 4)
                     {
-                        entry.InsertClient = reader.InsertClient();
+                        entry.ValueOffset = reader.InsertClient();
                     }
-                    else if (entry.CheckQueue > 1)
+                    else if (entry.Count > 1)
                     {
                         // Several small values sit in the entry itself; readers seek to them.
-                        entry.InsertClient = (uint)(at + 8);
+                        entry.ValueOffset = (uint)(at + 8);
                         reader.InsertClient();
                     }
-                    else if (entry.ChangeToolbar == TiffFieldType.Short)
+                    else if (entry.FieldType == TiffFieldType.Short)
                     {
-                        entry.InsertClient = reader.OrderDrive();
+                        entry.ValueOffset = reader.OrderDrive();
                         reader.OrderDrive();
                     }
-                    else if (TypeSize(entry.ChangeToolbar) == 1)
+                    else if (TypeSize(entry.FieldType) == 1)
                     {
-                        entry.InsertClient = (uint)reader.PrintServer();
+                        entry.ValueOffset = (uint)reader.PrintServer();
                         reader.OrderProcess(3);
                     }
                     else
                     {
-                        entry.InsertClient = reader.InsertClient();
+                        entry.ValueOffset = reader.InsertClient();
                     }
-                    frame.HidePage[entry.OrderDrive] = entry;
-                    info.TiffTags[entry.OrderDrive] = new TiffTag(entry.InsertClient);
+                    frame.HidePage[entry.Tag] = entry;
+                    info.TiffTags[entry.Tag] = new TiffTag(entry.ValueOffset);
                 }
                 this.activeValues.Add(info);
                 directory = reader.InsertClient();

@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Pcl
 		{
 		}
 
-		internal ConfigProvider OrderDrive
+		internal ConfigProvider Tag
 		{
 			get
 			{
@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal TiffFieldType ChangeToolbar
+		internal TiffFieldType FieldType
 		{
 			get
 			{
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal uint InsertClient
+		internal uint ValueOffset
 		{
 			get
 			{
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal int CheckQueue
+		internal int Count
 		{
 			get
 			{

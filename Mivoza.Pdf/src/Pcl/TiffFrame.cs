@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Pcl
 				if (_entries.ContainsKey(ConfigProvider.ImageWidth))
 				{
 					TiffDirectoryEntry dirEntry = _entries[ConfigProvider.ImageWidth];
-					width = (int)dirEntry.InsertClient;
+					width = (int)dirEntry.ValueOffset;
 				}
 
 				return width;
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Pcl
 				if (_entries.ContainsKey(ConfigProvider.ImageLength))
 				{
 					TiffDirectoryEntry dirEntry = _entries[ConfigProvider.ImageLength];
-					height = (int)dirEntry.InsertClient;
+					height = (int)dirEntry.ValueOffset;
 				}
 
 				return height;
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Pcl
 				if (_entries.ContainsKey(ConfigProvider.RowsPerStrip))
 				{
 					TiffDirectoryEntry dirEntry = _entries[ConfigProvider.RowsPerStrip];
-					rowsPerStrip = (int)dirEntry.InsertClient;
+					rowsPerStrip = (int)dirEntry.ValueOffset;
 				}
 
 				return rowsPerStrip;
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Pcl
 				if (_entries.ContainsKey(ConfigProvider.TileWidth))
 				{
 					TiffDirectoryEntry dirEntry = _entries[ConfigProvider.TileWidth];
-					tileWidth = (int)dirEntry.InsertClient;
+					tileWidth = (int)dirEntry.ValueOffset;
 				}
 
 				return tileWidth;
@@ -184,17 +184,17 @@ namespace Mivoza.Pdf.Pcl
 				{
 					return;
 				}
-				uint[] tileOffsets = new uint[tileOffsetsDirEntry.CheckQueue];
+				uint[] tileOffsets = new uint[tileOffsetsDirEntry.Count];
 				if (tileOffsets.Length == 1)
 				{
-					tileOffsets[0] = tileOffsetsDirEntry.InsertClient;
+					tileOffsets[0] = tileOffsetsDirEntry.ValueOffset;
 				}
 				else
 				{
-					_reader.CheckQueue.Seek(tileOffsetsDirEntry.InsertClient, System.IO.SeekOrigin.Begin);
+					_reader.CheckQueue.Seek(tileOffsetsDirEntry.ValueOffset, System.IO.SeekOrigin.Begin);
 					for (int i = 0; i < tileOffsets.Length; i++)
 					{
-						if (tileOffsetsDirEntry.ChangeToolbar == TiffFieldType.Short)
+						if (tileOffsetsDirEntry.FieldType == TiffFieldType.Short)
 						{
 							tileOffsets[i] = _reader.OrderDrive();
 						}
@@ -210,17 +210,17 @@ namespace Mivoza.Pdf.Pcl
 				{
 					return;
 				}
-				uint[] tileByteCounts = new uint[tileByteCountsDirEntry.CheckQueue];
+				uint[] tileByteCounts = new uint[tileByteCountsDirEntry.Count];
 				if (tileByteCounts.Length == 1)
 				{
-					tileByteCounts[0] = tileByteCountsDirEntry.InsertClient;
+					tileByteCounts[0] = tileByteCountsDirEntry.ValueOffset;
 				}
 				else
 				{
-					_reader.CheckQueue.Seek(tileByteCountsDirEntry.InsertClient, System.IO.SeekOrigin.Begin);
+					_reader.CheckQueue.Seek(tileByteCountsDirEntry.ValueOffset, System.IO.SeekOrigin.Begin);
 					for (int i = 0; i < tileByteCounts.Length; i++)
 					{
-						if (tileByteCountsDirEntry.ChangeToolbar == TiffFieldType.Short)
+						if (tileByteCountsDirEntry.FieldType == TiffFieldType.Short)
 						{
 							tileByteCounts[i] = _reader.OrderDrive();
 						}
@@ -264,17 +264,17 @@ namespace Mivoza.Pdf.Pcl
 					_stripOffsets = null;
 					return;
 				}
-				_stripOffsets = new uint[stripOffsetsDirEntry.CheckQueue];
+				_stripOffsets = new uint[stripOffsetsDirEntry.Count];
 				if (_stripOffsets.Length == 1)
 				{
-					_stripOffsets[0] = stripOffsetsDirEntry.InsertClient;
+					_stripOffsets[0] = stripOffsetsDirEntry.ValueOffset;
 				}
 				else
 				{
-					_reader.CheckQueue.Seek(stripOffsetsDirEntry.InsertClient, System.IO.SeekOrigin.Begin);
+					_reader.CheckQueue.Seek(stripOffsetsDirEntry.ValueOffset, System.IO.SeekOrigin.Begin);
 					for (int i = 0; i < _stripOffsets.Length; i++)
 					{
-						if (stripOffsetsDirEntry.ChangeToolbar == TiffFieldType.Short)
+						if (stripOffsetsDirEntry.FieldType == TiffFieldType.Short)
 						{
 							_stripOffsets[i] = _reader.OrderDrive();
 						}
@@ -291,17 +291,17 @@ namespace Mivoza.Pdf.Pcl
 					_stripOffsets = null;
 					return;
 				}
-				_stripByteCounts = new uint[stripByteCountsDirEntry.CheckQueue];
+				_stripByteCounts = new uint[stripByteCountsDirEntry.Count];
 				if (_stripByteCounts.Length == 1)
 				{
-					_stripByteCounts[0] = stripByteCountsDirEntry.InsertClient;
+					_stripByteCounts[0] = stripByteCountsDirEntry.ValueOffset;
 				}
 				else
 				{
-					_reader.CheckQueue.Seek(stripByteCountsDirEntry.InsertClient, System.IO.SeekOrigin.Begin);
+					_reader.CheckQueue.Seek(stripByteCountsDirEntry.ValueOffset, System.IO.SeekOrigin.Begin);
 					for (int i = 0; i < _stripByteCounts.Length; i++)
 					{
-						if (stripByteCountsDirEntry.ChangeToolbar == TiffFieldType.Short)
+						if (stripByteCountsDirEntry.FieldType == TiffFieldType.Short)
 						{
 							_stripByteCounts[i] = _reader.OrderDrive();
 						}
@@ -349,8 +349,8 @@ namespace Mivoza.Pdf.Pcl
 
 		private bool EntryValuesFit(TiffDirectoryEntry entry)
 		{
-			long size = (long)entry.CheckQueue * (entry.ChangeToolbar == TiffFieldType.Short ? 2 : 4);
-			return (entry.CheckQueue >= 0 && entry.CheckQueue <= 1) || FitsInStream((long)entry.InsertClient, size);
+			long size = (long)entry.Count * (entry.FieldType == TiffFieldType.Short ? 2 : 4);
+			return (entry.Count >= 0 && entry.Count <= 1) || FitsInStream((long)entry.ValueOffset, size);
 		}
 
 		internal void GetColorMap()
@@ -358,9 +358,9 @@ namespace Mivoza.Pdf.Pcl
 			if (_entries.ContainsKey(ConfigProvider.ColorMap))
 			{
 				TiffDirectoryEntry colorMapDirEntry = _entries[ConfigProvider.ColorMap];
-				_colorMapData = new byte[colorMapDirEntry.CheckQueue];
-				int valuesLength = colorMapDirEntry.CheckQueue / 3;
-				_reader.CheckQueue.Seek(colorMapDirEntry.InsertClient, System.IO.SeekOrigin.Begin);
+				_colorMapData = new byte[colorMapDirEntry.Count];
+				int valuesLength = colorMapDirEntry.Count / 3;
+				_reader.CheckQueue.Seek(colorMapDirEntry.ValueOffset, System.IO.SeekOrigin.Begin);
 				for (int i = 0; i < valuesLength; i++)
 				{
 					ushort red = (ushort)_reader.NavigateClient();
@@ -384,17 +384,17 @@ namespace Mivoza.Pdf.Pcl
 			if (_entries.ContainsKey(ConfigProvider.BitsPerSample))
 			{
 				TiffDirectoryEntry bitsPerSampleDirEntry = _entries[ConfigProvider.BitsPerSample];
-				if (bitsPerSampleDirEntry.CheckQueue == 1)
+				if (bitsPerSampleDirEntry.Count == 1)
 				{
 					_bitsPerSample = new uint[1];
-					_bitsPerSample[0] = bitsPerSampleDirEntry.InsertClient;
+					_bitsPerSample[0] = bitsPerSampleDirEntry.ValueOffset;
 					return;
 				}
-				_reader.CheckQueue.Seek(bitsPerSampleDirEntry.InsertClient, System.IO.SeekOrigin.Begin);
-				_bitsPerSample = new uint[bitsPerSampleDirEntry.CheckQueue];
-				for (int i = 0; i < bitsPerSampleDirEntry.CheckQueue; i++)
+				_reader.CheckQueue.Seek(bitsPerSampleDirEntry.ValueOffset, System.IO.SeekOrigin.Begin);
+				_bitsPerSample = new uint[bitsPerSampleDirEntry.Count];
+				for (int i = 0; i < bitsPerSampleDirEntry.Count; i++)
 				{
-					if (bitsPerSampleDirEntry.ChangeToolbar == TiffFieldType.Long)
+					if (bitsPerSampleDirEntry.FieldType == TiffFieldType.Long)
 					{
 						_bitsPerSample[i] = _reader.InsertClient();
 					}
@@ -411,17 +411,17 @@ namespace Mivoza.Pdf.Pcl
 			if (_entries.ContainsKey(ConfigProvider.ExtraSamples))
 			{
 				TiffDirectoryEntry extraSamplesDirEntry = _entries[ConfigProvider.ExtraSamples];
-				if (extraSamplesDirEntry.CheckQueue == 1)
+				if (extraSamplesDirEntry.Count == 1)
 				{
 					_extraSamples = new uint[1];
-					_extraSamples[0] = extraSamplesDirEntry.InsertClient;
+					_extraSamples[0] = extraSamplesDirEntry.ValueOffset;
 					return;
 				}
-				_reader.CheckQueue.Seek(extraSamplesDirEntry.InsertClient, System.IO.SeekOrigin.Begin);
-				_extraSamples = new uint[extraSamplesDirEntry.CheckQueue];
-				for (int i = 0; i < extraSamplesDirEntry.CheckQueue; i++)
+				_reader.CheckQueue.Seek(extraSamplesDirEntry.ValueOffset, System.IO.SeekOrigin.Begin);
+				_extraSamples = new uint[extraSamplesDirEntry.Count];
+				for (int i = 0; i < extraSamplesDirEntry.Count; i++)
 				{
-					if (extraSamplesDirEntry.ChangeToolbar == TiffFieldType.Long)
+					if (extraSamplesDirEntry.FieldType == TiffFieldType.Long)
 					{
 						_extraSamples[i] = _reader.InsertClient();
 					}
@@ -439,7 +439,7 @@ namespace Mivoza.Pdf.Pcl
 
 			if (_entries.ContainsKey(ConfigProvider.PhotometricInterpretation))
 			{
-				_photometric = (TiffPhotometricInterpretation)_entries[ConfigProvider.PhotometricInterpretation].InsertClient;
+				_photometric = (TiffPhotometricInterpretation)_entries[ConfigProvider.PhotometricInterpretation].ValueOffset;
 			}
 			else
 			{
@@ -449,13 +449,13 @@ namespace Mivoza.Pdf.Pcl
 			_compression = ComponentList.None;
 			if (_entries.ContainsKey(ConfigProvider.Compression))
 			{
-				_compression = (ComponentList)_entries[ConfigProvider.Compression].InsertClient;
+				_compression = (ComponentList)_entries[ConfigProvider.Compression].ValueOffset;
 			}
 
 			_predictor = 1;
 			if (_entries.ContainsKey(ConfigProvider.Predictor))
 			{
-				_predictor = (int)_entries[ConfigProvider.Predictor].InsertClient;
+				_predictor = (int)_entries[ConfigProvider.Predictor].ValueOffset;
 			}
 
 			PdfCosStream imageXObject = CreateImageXObject(_compression, _predictor, _photometric, closeStream);
@@ -660,12 +660,12 @@ namespace Mivoza.Pdf.Pcl
 
 							if (_entries.ContainsKey(ConfigProvider.T4Options))
 							{
-								t4Options = (int)_entries[ConfigProvider.T4Options].InsertClient;
+								t4Options = (int)_entries[ConfigProvider.T4Options].ValueOffset;
 							}
 
 							if (_entries.ContainsKey(ConfigProvider.FillOrder))
 							{
-								fillOrder = (int)_entries[ConfigProvider.FillOrder].InsertClient;
+								fillOrder = (int)_entries[ConfigProvider.FillOrder].ValueOffset;
 							}
 
 							ServerSettings group4Decoder = new ServerSettings(compression, Width, Height, t4Options, _data, fillOrder);
@@ -675,13 +675,13 @@ namespace Mivoza.Pdf.Pcl
 						{
 							if (_entries.ContainsKey(ConfigProvider.T4Options))
 							{
-								decodeParms[PdfNames.Rows] = new PdfCosNumber(_entries[ConfigProvider.T4Options].InsertClient);
+								decodeParms[PdfNames.Rows] = new PdfCosNumber(_entries[ConfigProvider.T4Options].ValueOffset);
 							}
 							CcittFaxDecodeFilter encoder = new CcittFaxDecodeFilter(decodeParms);
 							for (int i = 0; i < _data.Count; i++)
 							{
 								PdfBlockStream encodedDataStream = new PdfBlockStream();
-								encoder.FreeXmlFile(new System.IO.MemoryStream(_data[i]), encodedDataStream);
+								encoder.Decode(new System.IO.MemoryStream(_data[i]), encodedDataStream);
 
 								encodedDataStream.WriteTo(stripsStream);
 								encoder.QuoteConfig();

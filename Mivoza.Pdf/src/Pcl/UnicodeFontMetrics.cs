@@ -13,14 +13,14 @@ namespace Mivoza.Pdf.Pcl
             this.variableCache = new Dictionary<int, double>();
 		}
 
-		internal Dictionary<int, double> OpenDialog
+		internal Dictionary<int, double> Widths
 		{
 			get { return variableCache; }
 			set { variableCache = value; }
 		}
 
 		private double currentUrl;
-		internal double CleanStub
+		internal double DefaultWidth
 		{
 			get { return currentUrl; }
 			set {currentUrl = value; }

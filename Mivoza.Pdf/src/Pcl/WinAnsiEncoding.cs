@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Shared instance. Differences are applied to new instances only.
         /// </summary>
-        internal static WinAnsiEncoding OpenDialog
+        internal static WinAnsiEncoding Instance
         {
             get
             {

@@ -13,20 +13,20 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// The field values in document order.
         /// </summary>
-        internal List<NodeTree> InsertClient { get; set; }
+        internal List<NodeTree> Values { get; set; }
 
-        internal static XfdfFormData CheckQueue(Stream stream)
+        internal static XfdfFormData Load(Stream stream)
         {
             XmlDocument document = new XmlDocument();
             document.Load(stream);
 
             XfdfFormData data = new XfdfFormData();
-            data.InsertClient = new List<NodeTree>();
+            data.Values = new List<NodeTree>();
             foreach (XmlNode node in document.DocumentElement.ChildNodes)
             {
                 if (node.LocalName == "fields")
                 {
-                    ReadFields(node, null, data.InsertClient);
+                    ReadFields(node, null, data.Values);
                 }
             }
             return data;

@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Portfolios
 
 		internal void OrderDrive ()
 		{
-			WinAnsiEncoding viewDesigner = WinAnsiEncoding.OpenDialog;
+			WinAnsiEncoding viewDesigner = WinAnsiEncoding.Instance;
 
 			for (int i = 0; i < Count; i++)
 			{

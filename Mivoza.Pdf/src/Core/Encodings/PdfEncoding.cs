@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Core.Encodings
 
             // The name omits the last byte read before the newline. An empty line gives a
             // zero-length name.
-            encoding.Name = WinAnsiEncoding.OpenDialog.RegisterXmlFile(numArray, 0, num > 0 ? num - 1 : 0);
+            encoding.Name = WinAnsiEncoding.Instance.RegisterXmlFile(numArray, 0, num > 0 ? num - 1 : 0);
             // Each record is a big-endian code followed by a big-endian UTF-16 unit. Bytes 00 41
             // 00 61 map code 65 to "a". Reading stops at the first read that returns fewer than 4
             // bytes.
