@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Returns the number of bits.
         /// </summary>
-        internal int NavigateClient()
+        internal int GetSize()
         {
             return size;
         }
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Gets the requested bit, where true means black.
         /// </summary>
-        internal bool OrderDrive(int i)
+        internal bool Get(int i)
         {
             return (bits[i >> 5] & (1 << (i & 0x1F))) != 0;
         }
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Sets the given bit.
         /// </summary>
-        internal void ChangeToolbar(int i)
+        internal void Set(int i)
         {
             bits[i >> 5] |= 1 << (i & 0x1F);
         }
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Flips the given bit.
         /// </summary>
-        internal void InsertClient(int i)
+        internal void Flip(int i)
         {
             bits[i >> 5] ^= 1 << (i & 0x1F);
         }
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Sets a block of 32 bits, starting at bit i.
         /// </summary>
-        internal void CheckQueue(int i, int newBits)
+        internal void SetBulk(int i, int newBits)
         {
             // Overwrites the whole word that holds bit i, so i should be a multiple of 32 or the
             // neighbouring bits are replaced.
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Clears all bits (sets to false).
         /// </summary>
-        internal void OrderProcess()
+        internal void Clear()
         {
             int max = bits.Length;
             for (int i = 0; i < max; i++)
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="start">start of range, inclusive.</param>
         /// <param name="end">end of range, exclusive</param>
         /// <param name="value">if true, checks that bits in range are set, otherwise checks that they are not set</param>
-        internal bool RegisterXmlFile(int start, int end, bool value)
+        internal bool IsRange(int start, int end, bool value)
         {
             if (end < start)
             {
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Returns the underlying array of ints.
         /// </summary>
-        internal int[] InsertActivity()
+        internal int[] GetBitArray()
         {
             return bits;
         }
@@ -139,13 +139,13 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Reverses all bits in the array.
         /// </summary>
-        internal void ReplaceDatabase()
+        internal void Reverse()
         {
             // Builds into a fresh array, so bits past size in the last word end up 0.
             int[] newBits = new int[bits.Length];
             for (int i = 0; i < size; i++)
             {
-                if (OrderDrive(size - i - 1))
+                if (Get(size - i - 1))
                 {
                     newBits[i >> 5] |= 1 << (i & 0x1F);
                 }
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Pcl
                 {
                     result.Append(' ');
                 }
-                result.Append(OrderDrive(i) ? 'X' : '.');
+                result.Append(Get(i) ? 'X' : '.');
             }
             return result.ToString();
         }

@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Pcl
         {
             // A row shorter than width is replaced, not resized, so the caller must use the
             // returned array.
-            if (row == null || row.NavigateClient() < width)
+            if (row == null || row.GetSize() < width)
             {
                 row = new BitArray(width);
             }
@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Pcl
             {
                 // Copies whole words, so padding bits past width come along. In a longer row,
                 // words after the first rowSize keep their old contents.
-                row.CheckQueue(i << 5, bits[offset + i]);
+                row.SetBulk(i << 5, bits[offset + i]);
             }
             return row;
         }

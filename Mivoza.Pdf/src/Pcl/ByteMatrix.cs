@@ -26,40 +26,40 @@ namespace Mivoza.Pdf.Pcl
         }
 
         /// <summary>
-        /// OrderDrive returns the height and ChangeToolbar returns the width.
+        /// GetHeight returns the height and GetWidth returns the width.
         /// </summary>
-        internal int OrderDrive()
+        internal int GetHeight()
         {
             return height;
         }
 
-        internal int ChangeToolbar()
+        internal int GetWidth()
         {
             return width;
         }
 
-        internal sbyte InsertClient(int x, int y)
+        internal sbyte Get(int x, int y)
         {
             return bytes[y][x];
         }
 
-        internal sbyte[][] CheckQueue()
+        internal sbyte[][] GetArray()
         {
             return bytes;
         }
 
-        internal void OrderProcess(int x, int y, sbyte value)
+        internal void Set(int x, int y, sbyte value)
         {
             bytes[y][x] = value;
         }
 
-        internal void OrderProcess(int x, int y, int value)
+        internal void Set(int x, int y, int value)
         {
             // The int overload keeps the low 8 bits, so 255 is stored as -1.
             bytes[y][x] = (sbyte) value;
         }
 
-        internal void RegisterXmlFile(sbyte value)
+        internal void Clear(sbyte value)
         {
             for (int y = 0; y < height; y++)
             {
