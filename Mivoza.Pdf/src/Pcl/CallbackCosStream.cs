@@ -16,9 +16,9 @@ namespace Mivoza.Pdf.Pcl
 
 		private bool filterPosition;
 
-		internal DockingPaneInvoker messageHeader;
+		internal DockingPaneInvoker WriteCallback;
 
-		internal bool CloseView
+		internal bool ClosesSource
 		{
 			get
 			{
@@ -70,9 +70,9 @@ namespace Mivoza.Pdf.Pcl
 					// Length 512. The number object must be written after this method for the
 					// value to reach the file.
 					long position = activeValues.RegisterXmlFile.Position;
-					if (this.messageHeader != null)
+					if (this.WriteCallback != null)
 					{
-						this.messageHeader(this.outputPosition, activeValues, this.RegisterConnection);
+						this.WriteCallback(this.outputPosition, activeValues, this.RegisterConnection);
 					}
 					long num = activeValues.RegisterXmlFile.Position;
 					PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "\nendstream");

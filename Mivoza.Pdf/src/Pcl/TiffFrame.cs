@@ -513,7 +513,7 @@ namespace Mivoza.Pdf.Pcl
 			if (_byteReverse)
 			{
 				CallbackCosStream direct = new CallbackCosStream(_reader.CheckQueue, _extraSamples != null ? false : closeStream);
-				direct.messageHeader += new DockingPaneInvoker(WriteImageData);
+				direct.WriteCallback += new DockingPaneInvoker(WriteImageData);
 				imageXObject = direct;
 			}
 			else
@@ -710,7 +710,7 @@ namespace Mivoza.Pdf.Pcl
 				if (_byteReverse)
 				{
 					CallbackCosStream mask = new CallbackCosStream(_reader.CheckQueue, closeStream);
-					mask.messageHeader += new DockingPaneInvoker(WriteMaskData);
+					mask.WriteCallback += new DockingPaneInvoker(WriteMaskData);
 					smask = mask;
 				}
 				else

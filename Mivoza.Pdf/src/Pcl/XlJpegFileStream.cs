@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Pcl
         internal XlJpegFileStream(Stream stream, bool disposeStream) : base(stream, disposeStream)
         {
             this.activeValues = stream.Position;
-            this.messageHeader += new DockingPaneInvoker(this.WriteJpeg);
+            this.WriteCallback += new DockingPaneInvoker(this.WriteJpeg);
         }
 
         internal event SeekNeededEventHandler SeekNeeded;
