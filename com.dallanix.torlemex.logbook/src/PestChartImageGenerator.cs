@@ -46,7 +46,7 @@ namespace com.dallanix.torlemex.logbook
                 }
                 else
                 {
-                    ((View)chart).LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.FillParent, ViewGroup.LayoutParams.FillParent);
+                    chart.LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.FillParent, ViewGroup.LayoutParams.FillParent);
                 }
 
 				// The "d" pattern follows the current culture's short date format.

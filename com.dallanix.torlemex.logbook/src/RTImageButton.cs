@@ -109,14 +109,14 @@ namespace com.dallanix.torlemex.logbook
 
 			if(_textPos == 0) {
 				// A _textPos of 0 picks one layout; any other value picks the other.
-				v = mInflater.Inflate (2131361940, this, false);
+				v = mInflater.Inflate (Resource.Layout.RTImageButton_Vert, this, false);
 
 			} else {
 
-				v = mInflater.Inflate (2131361939, this, false);
+				v = mInflater.Inflate (Resource.Layout.RTImageButton_Horiz, this, false);
 			}
 
-			tv = v.FindViewById<TextView> (2131230772);
+			tv = v.FindViewById<TextView> (Resource.Id.buttonLabel);
 			if(!_showText)
 			{
 				tv.Visibility = ViewStates.Gone;
@@ -133,7 +133,7 @@ namespace com.dallanix.torlemex.logbook
 			sl.AddState(new int[]{global::Android.Resource.Attribute.DisableDependentsState, -global::Android.Resource.Attribute.StateFocused, -global::Android.Resource.Attribute.StatePressed, -global::Android.Resource.Attribute.StateFocused}, _srcDisabled);
 
 			// set source
-			i = v.FindViewById<ImageView>(2131230833);
+			i = v.FindViewById<ImageView>(Resource.Id.imageButton);
 			i.SetImageDrawable (sl);
    
 			// The image starts in the not-enabled state until the next DrawableStateChanged passes

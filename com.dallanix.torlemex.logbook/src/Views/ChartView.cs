@@ -49,17 +49,17 @@ namespace com.dallanix.torlemex.logbook.Views
 		{
 			LinearLayout mainLayout = FindViewById<LinearLayout>(Resource.Id.linearMyChart);
 
-			var months = new List<string>();
+			var deviceTypes = new List<string>();
 
-			// Months are gathered from both years and de-duplicated, but the series below are
+			// Device types are gathered from both years and de-duplicated, but the series below are
 			// filled from the rows whose DataGroup equals the device type.
-			months.AddRange(ChartViewModel.LogbookViewModel.ChartData.PestFindPrevious.Select(d => d.DataGroup).Distinct());
-			months.AddRange(ChartViewModel.LogbookViewModel.ChartData.PestFindCurrent.Select(d => d.DataGroup).Distinct());
+			deviceTypes.AddRange(ChartViewModel.LogbookViewModel.ChartData.PestFindPrevious.Select(d => d.DataGroup).Distinct());
+			deviceTypes.AddRange(ChartViewModel.LogbookViewModel.ChartData.PestFindCurrent.Select(d => d.DataGroup).Distinct());
 
-			var localMonths = months.Distinct().ToList();
+			var distinctDeviceTypes = deviceTypes.Distinct().ToList();
 
-			var currentDeviceTypeSales = ChartViewModel.LogbookViewModel.ChartData.PestFindCurrent.Where(d => d.DataGroup == ChartViewModel.DeviceType).ToList();
-			var previousDeviceTypeSales = ChartViewModel.LogbookViewModel.ChartData.PestFindPrevious.Where(d => d.DataGroup == ChartViewModel.DeviceType).ToList();
+			var currentDeviceTypeFinds = ChartViewModel.LogbookViewModel.ChartData.PestFindCurrent.Where(d => d.DataGroup == ChartViewModel.DeviceType).ToList();
+			var previousDeviceTypeFinds = ChartViewModel.LogbookViewModel.ChartData.PestFindPrevious.Where(d => d.DataGroup == ChartViewModel.DeviceType).ToList();
 
 			var chart = new TChart(this);
 
@@ -99,12 +99,12 @@ namespace com.dallanix.torlemex.logbook.Views
 
 			chart.Series.Add(series1);
 
-			if (previousDeviceTypeSales.Count > 0)
+			if (previousDeviceTypeFinds.Count > 0)
 			{
 				// The axis top is taken from the largest bar, each bar being the sum of its
 				// row's values.
-				previousMax = (previousDeviceTypeSales.Select(t => t.Values.Sum()).Max());
-				foreach (var z in previousDeviceTypeSales)
+				previousMax = (previousDeviceTypeFinds.Select(t => t.Values.Sum()).Max());
+				foreach (var z in previousDeviceTypeFinds)
 				{
 					var gsum = z.Values.Sum();
 					// One bar per row, labelled by its month; rows are added in list order, so the
@@ -121,10 +121,10 @@ namespace com.dallanix.torlemex.logbook.Views
 
 			chart.Series.Add(series2);
 
-			if (currentDeviceTypeSales.Count > 0)
+			if (currentDeviceTypeFinds.Count > 0)
 			{
-				currentMax = (currentDeviceTypeSales.Select(t => t.Values.Sum()).Max());
-				foreach (var z in currentDeviceTypeSales)
+				currentMax = (currentDeviceTypeFinds.Select(t => t.Values.Sum()).Max());
+				foreach (var z in currentDeviceTypeFinds)
 				{
 					var gsum = z.Values.Sum();
 					series2.Add(gsum, z.Month);

@@ -118,8 +118,8 @@ namespace com.dallanix.torlemex.logbook.Views
 
 			foreach (var p in points)
 			{
-				var newX = (float) p.X * width / src.Width;
-				var newY = (float) p.Y * height / src.Height;
+				var newX = p.X * width / src.Width;
+				var newY = p.Y * height / src.Height;
 				newPoints.Add(new PointF(newX, newY));
 			}
 

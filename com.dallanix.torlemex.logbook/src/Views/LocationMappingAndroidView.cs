@@ -55,7 +55,7 @@ namespace com.dallanix.torlemex.logbook.Views
 	[Activity(Label = "LocationMappingAndroidView", ScreenOrientation = Android.Content.PM.ScreenOrientation.Landscape )]	
     public class LocationMappingAndroidView : NotificationMvxActivity, GoogleMap.IInfoWindowAdapter, GoogleMap.IOnMarkerClickListener, GoogleMap.IOnInfoWindowClickListener, View.IOnClickListener, GoogleMap.ISnapshotReadyCallback // 1. Inherit GoogleMap.IInfoWindowAdapter and overide the methods.. Also inherit GoogleMap.IOnInfoWindowClickListener and override its method 'void OnInfoWindowClick (Marker marker)'
 	{
-        bool mapMakerClickAdded = false;
+        bool mapMarkerClickAdded = false;
         private List<Guid> unMappedDeviceTypes = new List<Guid>();
         private List<Guid> unMappedAreas = new List<Guid>();
         private List<CheckBox> deviceTypeChecks = new List<CheckBox>();
@@ -96,7 +96,7 @@ namespace com.dallanix.torlemex.logbook.Views
             {
                 map = googleMap;
                 // Map detail that came (from the cache) before the map was ready is processed now.
-                if (!mapMakerClickAdded)
+                if (!mapMarkerClickAdded)
                     await ProcessMapDetail((LocationMappingAndroidViewModel)ViewModel);
             };
             mapFragment.GetMapAsync(mapReadyCallback);
@@ -178,10 +178,8 @@ namespace com.dallanix.torlemex.logbook.Views
                 bitmapdata = bitmapstream.ToArray();
             }
            
-            // Width is passed as height and height as width, matching the order DeviceMap.Generate
-            // receives them in its last two arguments; keep both sides in step if either changes.
-            int MapHeight = snapshot.Width;
-            int MapWidth = snapshot.Height;
+            int mapWidth = snapshot.Width;
+            int mapHeight = snapshot.Height;
 
             var bitmap = Resources.GetDrawable(Resource.Drawable.logo) as BitmapDrawable;
             var streamRTImage = new MemoryStream();
@@ -225,13 +223,13 @@ namespace com.dallanix.torlemex.logbook.Views
             string report = "";
             var utils = new Utilities(this);
 
-            var _pdfLib = new DeviceMap(streamDallanixImage.ToArray(), streamRTImage.ToArray());
+            var deviceMap = new DeviceMap(streamDallanixImage.ToArray(), streamRTImage.ToArray());
             using (var pdfstream = new MemoryStream())
             {
                 // The title is "Catches" or "Thresholds" only while activity is shown, otherwise
                 // empty; the legend uses the same "#70" alpha trick as the map circles so the PDF
                 // colours match what is drawn.
-                _pdfLib.Generate(vm.ShowActivity ? vm.SelectedActivity == "Catch" ? "Catches" : "Thresholds" : string.Empty,
+                deviceMap.Generate(vm.ShowActivity ? vm.SelectedActivity == "Catch" ? "Catches" : "Thresholds" : string.Empty,
                                  vm.SelectedMapDevice,
                                  latestReview,
                                  reviewerSignature,
@@ -249,8 +247,8 @@ namespace com.dallanix.torlemex.logbook.Views
                                  })
                                  .ToList(), 
                                  pdfstream,
-                                 MapHeight,
-                                 MapWidth);
+                                 mapWidth,
+                                 mapHeight);
 
                 report = utils.SaveFile("DeviceMap.pdf", pdfstream.ToArray());
             }
@@ -472,9 +470,9 @@ namespace com.dallanix.torlemex.logbook.Views
                 // The listeners are attached once only, because ProcessMapDetail runs again on
                 // every MapDetail change and each run would otherwise add another MarkerClick
                 // handler.
-                if (!mapMakerClickAdded)
+                if (!mapMarkerClickAdded)
                 {
-                    mapMakerClickAdded = true;
+                    mapMarkerClickAdded = true;
                     map.MarkerClick += MarkerClicked;
                     map.SetOnMarkerClickListener(this);
                     map.SetInfoWindowAdapter(this);
@@ -515,9 +513,9 @@ namespace com.dallanix.torlemex.logbook.Views
                 container.RemoveAllViews();
                 areas.Clear();
 
-                foreach (AreaItem river in vm.MapDetail.Hierarchy)
+                foreach (AreaItem parentArea in vm.MapDetail.Hierarchy)
                 {
-                    foreach (AreaItem area in river.Children)
+                    foreach (AreaItem area in parentArea.Children)
                     {
                         // A 3-pixel black divider goes before every entry except the first, so
                         // dividers only appear between entries.

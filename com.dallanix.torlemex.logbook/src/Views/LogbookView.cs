@@ -151,8 +151,8 @@ namespace com.dallanix.torlemex.logbook.Views
 				//Loop through Device Types
 				foreach (var deviceType in deviceTypesList)
 				{
+					Spinner dropDownPrevious = null;
 					Spinner dropDownCurrent = null;
-					Spinner dropDownPrev = null;
 					var selectedCurrent = LogbookViewModel.ChartData.PestFindCurrent.Where(d => d.DataGroup == deviceType).ToList();
 					var selectedPrevious = LogbookViewModel.ChartData.PestFindPrevious.Where(d => d.DataGroup == deviceType).ToList();
 
@@ -209,9 +209,7 @@ namespace com.dallanix.torlemex.logbook.Views
 					{
 						//Build Spinner for previous year
 						var previousMonths = selectedPrevious.Where(w => w.Values.Sum() > 0).Select(s => s.Month).Distinct().ToList();
-						// This picker is for the previous year even though the variable holding it
-						// is named for the current one; the label below matches the year.
-						dropDownCurrent = CreateSpinner(DateTime.Now.AddYears(-1).Year, deviceType, selectedPrevious[0].DeviceTypeId, previousMonths);
+						dropDownPrevious = CreateSpinner(DateTime.Now.AddYears(-1).Year, deviceType, selectedPrevious[0].DeviceTypeId, previousMonths);
 					}
 
 					//Series for Current year
@@ -232,7 +230,7 @@ namespace com.dallanix.torlemex.logbook.Views
 					{
 						//Build Spinner for current year
 						var currentMonths = selectedCurrent.Where(w => w.Values.Sum() > 0).Select(s => s.Month).Distinct().ToList();
-						dropDownPrev = CreateSpinner(DateTime.Now.Year, deviceType, selectedCurrent[0].DeviceTypeId, currentMonths);
+						dropDownCurrent = CreateSpinner(DateTime.Now.Year, deviceType, selectedCurrent[0].DeviceTypeId, currentMonths);
 					}
 
                     chart.Aspect.View3D = false;
@@ -260,7 +258,7 @@ namespace com.dallanix.torlemex.logbook.Views
 					layout.LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
 					layout.Orientation = Orientation.Vertical;
 					layout.SetBackgroundColor(Color.White);
-					if (dropDownCurrent != null)
+					if (dropDownPrevious != null)
 					{
 						var textview = new TextView(this);
 						textview.SetTextAppearance(this, Android.Resource.Style.TextAppearanceLarge);
@@ -272,10 +270,10 @@ namespace com.dallanix.torlemex.logbook.Views
 						spinnerLayout.Orientation = Orientation.Horizontal;
 						spinnerLayout.SetGravity(GravityFlags.CenterHorizontal);
 						spinnerLayout.AddView(textview);
-						spinnerLayout.AddView(dropDownCurrent);
+						spinnerLayout.AddView(dropDownPrevious);
 						layout.AddView(spinnerLayout);
 					}
-					if (dropDownPrev != null)
+					if (dropDownCurrent != null)
 					{
 						var textview = new TextView(this);
 						textview.SetTextAppearance(this, Android.Resource.Style.TextAppearanceLarge);
@@ -287,7 +285,7 @@ namespace com.dallanix.torlemex.logbook.Views
 						spinnerLayout.Orientation = Orientation.Horizontal;
 						spinnerLayout.SetGravity(GravityFlags.CenterHorizontal);
 						spinnerLayout.AddView(textview);
-						spinnerLayout.AddView(dropDownPrev);
+						spinnerLayout.AddView(dropDownCurrent);
 						layout.AddView(spinnerLayout);
 					}
 					parentLayout.AddView(layout);

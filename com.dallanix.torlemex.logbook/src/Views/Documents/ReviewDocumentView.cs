@@ -54,12 +54,12 @@ namespace com.dallanix.torlemex.logbook.Views.Documents
             // The view model raises this event to get signature image bytes; this activity handles
             // it using the on-screen signature pad.
             vm.SignatureBytesRequest += SignatureRequest;
-            var drawable = (BitmapDrawable)(this as Activity).Resources.GetDrawable(Resource.Drawable.TorleMex);
+            var drawable = (BitmapDrawable)Resources.GetDrawable(Resource.Drawable.TorleMex);
             var ms = new MemoryStream();
             // PNG ignores the quality value, so 100 changes nothing and the encoding is lossless.
             drawable.Bitmap.Compress(Bitmap.CompressFormat.Png, 100, ms);
             vm.RTImage = ms.ToArray();
-            var drawable2 = (BitmapDrawable)(this as Activity).Resources.GetDrawable(Resource.Drawable.TorleMex);
+            var drawable2 = (BitmapDrawable)Resources.GetDrawable(Resource.Drawable.TorleMex);
             var ms2 = new MemoryStream();
             drawable2.Bitmap.Compress(Bitmap.CompressFormat.Png, 100, ms2);
             vm.DallanixImage = ms2.ToArray();
