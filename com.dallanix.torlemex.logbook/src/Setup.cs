@@ -54,8 +54,7 @@ namespace com.dallanix.torlemex.logbook
             Mvx.RegisterType<IStorage, SqlStorage>();
             Mvx.RegisterType<IRepository, TorleMex.Mobile.Shared.StorageRepository>();
             Mvx.RegisterType<IUpdatingRepository, TorleMex.Mobile.Shared.Data.Repository.UpdatingRepository>();
-            var app = new App();
-            return app;
+            return new App();
         }
 
         /// <summary>

@@ -153,8 +153,7 @@ namespace com.dallanix.torlemex.logbook.Platform
             }
             catch (Exception e)
             {
-                Toast toast = Toast.MakeText((context as Context), "No Application Available to View PDF", ToastLength.Short);
-                toast.Show();
+                Toast.MakeText((context as Context), "No Application Available to View PDF", ToastLength.Short).Show();
             }
             // The public copy's path is returned so the caller can delete it later.
             return outfile;

@@ -28,8 +28,7 @@ namespace com.dallanix.torlemex.logbook.Views
             // Layouts that have no listViewList skip the custom adapter.
             if (listView != null)
             {
-                var adapter = new MyMvxAdapter(listView, this, (IMvxAndroidBindingContext)BindingContext);
-                listView.Adapter = adapter;
+                listView.Adapter = new MyMvxAdapter(listView, this, (IMvxAndroidBindingContext)BindingContext);
             }
         }
 

@@ -29,8 +29,7 @@ namespace com.dallanix.torlemex.logbook.Views
             var listView = FindViewById(Resource.Id.listViewList) as MvxListView;
             if (listView != null)
             {
-                var adapter = new MyMvxAdapter(listView, this, (IMvxAndroidBindingContext)BindingContext);
-                listView.Adapter = adapter;
+                listView.Adapter = new MyMvxAdapter(listView, this, (IMvxAndroidBindingContext)BindingContext);
             }
         }
 

@@ -23,8 +23,7 @@ namespace com.dallanix.torlemex.logbook.Views
 
             if (FindViewById(Resource.Id.main_changelist) is MvxListView lv)
             {
-                var tla = new Platform.Controls.MyMvxAdapter(lv, this, (MvvmCross.Binding.Droid.BindingContext.IMvxAndroidBindingContext)BindingContext);
-                lv.Adapter = tla;
+                lv.Adapter = new Platform.Controls.MyMvxAdapter(lv, this, (MvvmCross.Binding.Droid.BindingContext.IMvxAndroidBindingContext)BindingContext);
             }
         }
 

@@ -25,14 +25,12 @@ namespace com.dallanix.torlemex.logbook.Views
 			// Each list is given its own MyMvxAdapter only if its view is present in the layout.
 			if (FindViewById(Resource.Id.status_list) is MvvmCross.Binding.Droid.Views.MvxListView listView)
 			{
-				var adapter = new MyMvxAdapter(listView, this, (MvvmCross.Binding.Droid.BindingContext.IMvxAndroidBindingContext)BindingContext);
-				listView.Adapter = adapter;
+				listView.Adapter = new MyMvxAdapter(listView, this, (MvvmCross.Binding.Droid.BindingContext.IMvxAndroidBindingContext)BindingContext);
 			}
 
 			if (FindViewById(Resource.Id.LocationConditionsList) is MvvmCross.Binding.Droid.Views.MvxListView listView2)
 			{
-				var adapter = new MyMvxAdapter(listView2, this, (MvvmCross.Binding.Droid.BindingContext.IMvxAndroidBindingContext)BindingContext);
-				listView2.Adapter = adapter;
+				listView2.Adapter = new MyMvxAdapter(listView2, this, (MvvmCross.Binding.Droid.BindingContext.IMvxAndroidBindingContext)BindingContext);
 			}
 			
 			var conditionsVm = ViewModel as LocationConditionsViewModel;

@@ -131,15 +131,13 @@ namespace com.dallanix.torlemex.logbook.Views
             MvxListView listView = this.FindViewById(Resource.Id.devicetypefilter) as MvxListView;
             if (listView != null)
             {
-                var adapter = new MyMvxAdapter(listView, this, (IMvxAndroidBindingContext)this.BindingContext);
-                listView.Adapter = adapter;
+                listView.Adapter = new MyMvxAdapter(listView, this, (IMvxAndroidBindingContext)this.BindingContext);
             }
 
             MvxListView areaListView = this.FindViewById(Resource.Id.areafilter) as MvxListView;
             if (areaListView != null)
             {
-                var adapter = new MyMvxAdapter(areaListView, this, (IMvxAndroidBindingContext)this.BindingContext);
-                areaListView.Adapter = adapter;
+                areaListView.Adapter = new MyMvxAdapter(areaListView, this, (IMvxAndroidBindingContext)this.BindingContext);
             }
 
             {

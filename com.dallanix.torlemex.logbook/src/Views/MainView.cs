@@ -68,8 +68,7 @@ namespace com.dallanix.torlemex.logbook.Views
             if (FindViewById(Resource.Id.main_changelist) is MvxListView lv)
             {
 
-                var tla = new Platform.Controls.MyMvxAdapter(lv, this, (IMvxAndroidBindingContext)BindingContext);
-                lv.Adapter = tla;
+                lv.Adapter = new Platform.Controls.MyMvxAdapter(lv, this, (IMvxAndroidBindingContext)BindingContext);
             }
         }
 
@@ -117,14 +116,12 @@ namespace com.dallanix.torlemex.logbook.Views
         /// </summary>
         private int ConvertPixelsToDp(float pixelValue)
         {
-            var dp = (int)(pixelValue / Resources.DisplayMetrics.Density);
-            return dp;
+            return (int)(pixelValue / Resources.DisplayMetrics.Density);
         }
 
         private int ConvertDpToPixels(float dpValue)
         {
-            var px = (int)(dpValue * Resources.DisplayMetrics.Density);
-            return px;
+            return (int)(dpValue * Resources.DisplayMetrics.Density);
         }
 
         /// <summary>

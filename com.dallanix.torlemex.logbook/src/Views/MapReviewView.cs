@@ -46,14 +46,12 @@ namespace com.dallanix.torlemex.logbook.Views
 
         private int ConvertPixelsToDp(float pixelValue)
         {
-            var dp = (int)(pixelValue / this.Resources.DisplayMetrics.Density);
-            return dp;
+            return (int)(pixelValue / this.Resources.DisplayMetrics.Density);
         }
 
         private int ConvertDpToPixels(float dpValue)
         {
-            var px = (int)(dpValue * this.Resources.DisplayMetrics.Density);
-            return px;
+            return (int)(dpValue * this.Resources.DisplayMetrics.Density);
         }
 
         protected override void OnStart()

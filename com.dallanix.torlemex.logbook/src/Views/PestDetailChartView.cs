@@ -90,8 +90,7 @@ namespace com.dallanix.torlemex.logbook.Views
 
         private int ConvertPixelsToDp(float pixelValue)
         {
-            var dp = (int)(pixelValue / this.Resources.DisplayMetrics.Density);
-            return dp;
+            return (int)(pixelValue / this.Resources.DisplayMetrics.Density);
         }
 
         private void BuildChart(LinearLayout parent, PestDetailChartViewModel pc, Canvas c)
