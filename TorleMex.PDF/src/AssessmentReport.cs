@@ -89,7 +89,7 @@ namespace TorleMex.PDF
                         }
                         else
                         {
-                            DrawCharViewTitle(ref page, "No Pest Captures: " + g, ref currentLine);
+                            DrawChartViewTitle(ref page, "No Pest Captures: " + g, ref currentLine);
                         }
                         if (bytesa[1] != null)
                         {
@@ -98,7 +98,7 @@ namespace TorleMex.PDF
                         }
                         else
                         {
-                            DrawCharViewTitle(ref page, "No Pest Sightings: " + g, ref currentLine);
+                            DrawChartViewTitle(ref page, "No Pest Sightings: " + g, ref currentLine);
                         }
 
                         if (bytesa[2] != null)
@@ -108,7 +108,7 @@ namespace TorleMex.PDF
                         }
                         else
                         {
-                            DrawCharViewTitle(ref page, "No Pest Evidence: " + g, ref currentLine);
+                            DrawChartViewTitle(ref page, "No Pest Evidence: " + g, ref currentLine);
                         }
 
                         // The tables go on a fresh page after the charts. Another page is added
@@ -128,7 +128,7 @@ namespace TorleMex.PDF
             // lacked charts.
             if (activityPestGroups == null || activityPestGroups.Count == 0)
             {
-                DrawCharViewTitle(ref page, "No Pest Activity in Current Date Range", ref currentLine);
+                DrawChartViewTitle(ref page, "No Pest Activity in Current Date Range", ref currentLine);
             }
             // With no output stream the document is neither numbered nor saved. That lets a caller
             // pass its own document and keep adding to it.
@@ -414,7 +414,7 @@ namespace TorleMex.PDF
         /// When a chart is missing, the cursor still moves the full 245 points, so the following
         /// charts stay in the same positions on the page.
         /// </summary>
-        public void DrawCharViewTitle(ref PdfPage page, string title, ref int currentline)
+        public void DrawChartViewTitle(ref PdfPage page, string title, ref int currentline)
         {
             page.Graphics.DrawString(title, this.fontTitle, this.brush, 15, currentline);
             currentline = currentline + 20;

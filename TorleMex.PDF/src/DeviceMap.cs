@@ -66,8 +66,8 @@ namespace TorleMex.PDF
             // high. A zero width would divide by zero, so a fixed 439 height is used instead.
             if (width != 0)
             {
-                int exampleHeight = (int)(580 * (height / (1.0 * width)));
-                page.Graphics.DrawImage(jpgImage, 10, 55, 580, exampleHeight);
+                int scaledHeight = (int)(580 * (height / (1.0 * width)));
+                page.Graphics.DrawImage(jpgImage, 10, 55, 580, scaledHeight);
             }
             else
             {

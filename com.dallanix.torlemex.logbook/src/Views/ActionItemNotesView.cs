@@ -28,7 +28,7 @@ namespace com.dallanix.torlemex.logbook.Views
             // Layouts that have no listViewList skip the custom adapter.
             if (listView != null)
             {
-                listView.Adapter = new MyMvxAdapter(listView, this, (IMvxAndroidBindingContext)BindingContext);
+                listView.Adapter = new CheckableMvxAdapter(listView, this, (IMvxAndroidBindingContext)BindingContext);
             }
         }
 

@@ -27,7 +27,7 @@ namespace com.dallanix.torlemex.logbook.Views
             var listView = FindViewById(Resource.Id.listViewList) as MvxListView;
             if (listView != null)
             {
-                listView.Adapter = new MyMvxAdapter(listView, this, (IMvxAndroidBindingContext)BindingContext);
+                listView.Adapter = new CheckableMvxAdapter(listView, this, (IMvxAndroidBindingContext)BindingContext);
             }
         }
 

@@ -19,11 +19,11 @@ namespace com.dallanix.torlemex.logbook.Views
 			base.OnViewModelSet();
 			RequestWindowFeature(WindowFeatures.NoTitle);
 			SetContentView(Resource.Layout.ConditionComments);
-			// MyMvxAdapter replaces the default adapter only when the layout has an MvxListView
+			// CheckableMvxAdapter replaces the default adapter only when the layout has an MvxListView
 			// with this id.
 			if (FindViewById(Resource.Id.list_view) is MvvmCross.Binding.Droid.Views.MvxListView listView)
 			{
-				listView.Adapter = new MyMvxAdapter(listView, this, (MvvmCross.Binding.Droid.BindingContext.IMvxAndroidBindingContext)BindingContext);
+				listView.Adapter = new CheckableMvxAdapter(listView, this, (MvvmCross.Binding.Droid.BindingContext.IMvxAndroidBindingContext)BindingContext);
 			}
 		}
 

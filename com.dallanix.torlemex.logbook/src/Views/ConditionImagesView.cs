@@ -39,7 +39,7 @@ namespace com.dallanix.torlemex.logbook.Views
             var list = FindViewById<MvvmCross.Binding.Droid.Views.MvxListView>(Resource.Id.list);
             if (list != null)
             {
-                list.Adapter = new MyMvxAdapter(list,this,(MvvmCross.Binding.Droid.BindingContext.IMvxAndroidBindingContext)BindingContext);
+                list.Adapter = new CheckableMvxAdapter(list,this,(MvvmCross.Binding.Droid.BindingContext.IMvxAndroidBindingContext)BindingContext);
             }       
         }
         public override void OnWindowFocusChanged(bool hasFocus)

@@ -8,7 +8,7 @@ using TorleMex.Mobile.Model.V3.Mobile;
 namespace com.dallanix.torlemex.logbook.Views
 {
     /// <summary>
-    /// Lists device activity; the layout reuses the main_changelist id so MyMvxAdapter is attached
+    /// Lists device activity; the layout reuses the main_changelist id so CheckableMvxAdapter is attached
     /// the same way as on the main screen.
     /// </summary>
     [Activity(Label = "DeviceActivityView")]
@@ -23,7 +23,7 @@ namespace com.dallanix.torlemex.logbook.Views
 
             if (FindViewById(Resource.Id.main_changelist) is MvxListView lv)
             {
-                lv.Adapter = new Platform.Controls.MyMvxAdapter(lv, this, (MvvmCross.Binding.Droid.BindingContext.IMvxAndroidBindingContext)BindingContext);
+                lv.Adapter = new Platform.Controls.CheckableMvxAdapter(lv, this, (MvvmCross.Binding.Droid.BindingContext.IMvxAndroidBindingContext)BindingContext);
             }
         }
 

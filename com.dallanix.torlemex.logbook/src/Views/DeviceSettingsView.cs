@@ -9,7 +9,7 @@ using TorleMex.Mobile.Shared.Utilities;
 namespace com.dallanix.torlemex.logbook.Views
 {
     /// <summary>
-    /// Device settings list, locked to landscape; it uses the same MyMvxAdapter setup as the other
+    /// Device settings list, locked to landscape; it uses the same CheckableMvxAdapter setup as the other
     /// list screens.
     /// </summary>
     [Activity(Label = "DeviceSettingsView", ScreenOrientation = ScreenOrientation.Landscape)]
@@ -24,7 +24,7 @@ namespace com.dallanix.torlemex.logbook.Views
 
             if (FindViewById(Resource.Id.main_changelist) is MvxListView lv)
             {
-                lv.Adapter = new MyMvxAdapter(lv, this, (MvvmCross.Binding.Droid.BindingContext.IMvxAndroidBindingContext)BindingContext);
+                lv.Adapter = new CheckableMvxAdapter(lv, this, (MvvmCross.Binding.Droid.BindingContext.IMvxAndroidBindingContext)BindingContext);
             }
         }
 

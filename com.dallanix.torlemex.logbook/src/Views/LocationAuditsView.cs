@@ -37,7 +37,7 @@ namespace com.dallanix.torlemex.logbook.Views
 			_sp.BackgroundColor = Color.White;
 			if (FindViewById(Resource.Id.list_view) is MvvmCross.Binding.Droid.Views.MvxListView listView)
 			{
-				listView.Adapter = new MyMvxAdapter(listView, this, (MvvmCross.Binding.Droid.BindingContext.IMvxAndroidBindingContext)BindingContext);
+				listView.Adapter = new CheckableMvxAdapter(listView, this, (MvvmCross.Binding.Droid.BindingContext.IMvxAndroidBindingContext)BindingContext);
 			}
 
 			var auditsVm

@@ -22,15 +22,15 @@ namespace com.dallanix.torlemex.logbook.Views
 			base.OnViewModelSet();
 			RequestWindowFeature(WindowFeatures.NoTitle);
 			SetContentView(Resource.Layout.LocationConditions);
-			// Each list is given its own MyMvxAdapter only if its view is present in the layout.
+			// Each list is given its own CheckableMvxAdapter only if its view is present in the layout.
 			if (FindViewById(Resource.Id.status_list) is MvvmCross.Binding.Droid.Views.MvxListView listView)
 			{
-				listView.Adapter = new MyMvxAdapter(listView, this, (MvvmCross.Binding.Droid.BindingContext.IMvxAndroidBindingContext)BindingContext);
+				listView.Adapter = new CheckableMvxAdapter(listView, this, (MvvmCross.Binding.Droid.BindingContext.IMvxAndroidBindingContext)BindingContext);
 			}
 
 			if (FindViewById(Resource.Id.LocationConditionsList) is MvvmCross.Binding.Droid.Views.MvxListView listView2)
 			{
-				listView2.Adapter = new MyMvxAdapter(listView2, this, (MvvmCross.Binding.Droid.BindingContext.IMvxAndroidBindingContext)BindingContext);
+				listView2.Adapter = new CheckableMvxAdapter(listView2, this, (MvvmCross.Binding.Droid.BindingContext.IMvxAndroidBindingContext)BindingContext);
 			}
 			
 			var conditionsVm = ViewModel as LocationConditionsViewModel;

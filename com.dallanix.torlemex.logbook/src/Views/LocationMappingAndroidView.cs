@@ -80,7 +80,7 @@ namespace com.dallanix.torlemex.logbook.Views
             }
         } 
 
-        private RTImageButton imgb;
+        private RTImageButton createPdfButton;
         private SignaturePad.SignaturePadView _sp;
         private bool firstRun = true;      
 
@@ -91,7 +91,7 @@ namespace com.dallanix.torlemex.logbook.Views
 
             var mapFragment = (MapFragment)FragmentManager.FindFragmentById(Resource.Id.map);
 
-            var mapReadyCallback = new OnMapReadyClass();
+            var mapReadyCallback = new MapReadyCallback();
             mapReadyCallback.MapReadyAction += async (googleMap) =>
             {
                 map = googleMap;
@@ -123,21 +123,21 @@ namespace com.dallanix.torlemex.logbook.Views
 
             FindViewById<RTTarget>(Resource.Id.targetbutton).SetOnClickListener(this);
            
-            imgb = FindViewById<RTImageButton>(Resource.Id.createpdf);
-            imgb.Click += OnCreatePDF;
+            createPdfButton = FindViewById<RTImageButton>(Resource.Id.createpdf);
+            createPdfButton.Click += OnCreatePDF;
 
             FindViewById<Button>(Resource.Id.locateButton).Click += Locate;
 
             MvxListView listView = this.FindViewById(Resource.Id.devicetypefilter) as MvxListView;
             if (listView != null)
             {
-                listView.Adapter = new MyMvxAdapter(listView, this, (IMvxAndroidBindingContext)this.BindingContext);
+                listView.Adapter = new CheckableMvxAdapter(listView, this, (IMvxAndroidBindingContext)this.BindingContext);
             }
 
             MvxListView areaListView = this.FindViewById(Resource.Id.areafilter) as MvxListView;
             if (areaListView != null)
             {
-                areaListView.Adapter = new MyMvxAdapter(areaListView, this, (IMvxAndroidBindingContext)this.BindingContext);
+                areaListView.Adapter = new CheckableMvxAdapter(areaListView, this, (IMvxAndroidBindingContext)this.BindingContext);
             }
 
             {

@@ -22,7 +22,7 @@ namespace com.dallanix.torlemex.logbook.Views
 			// The custom adapter is set only when the layout holds an MvxListView with this id.
 			if (FindViewById(Resource.Id.list_view) is MvvmCross.Binding.Droid.Views.MvxListView listView)
 			{
-				listView.Adapter = new MyMvxAdapter(listView, this, (MvvmCross.Binding.Droid.BindingContext.IMvxAndroidBindingContext)BindingContext);
+				listView.Adapter = new CheckableMvxAdapter(listView, this, (MvvmCross.Binding.Droid.BindingContext.IMvxAndroidBindingContext)BindingContext);
 			}
 		}
 

@@ -22,7 +22,7 @@ namespace com.dallanix.torlemex.logbook.Views
 			// The cast gives null if the view is missing, and then setting the adapter throws.
 			var listView =
 				this.FindViewById(Resource.Id.list_view) as MvvmCross.Binding.Droid.Views.MvxListView; // get the MvxListView control on your view
-			listView.Adapter = new MyMvxAdapter(listView, this, (MvvmCross.Binding.Droid.BindingContext.IMvxAndroidBindingContext)BindingContext); // set the adapter on the MvxListView control
+			listView.Adapter = new CheckableMvxAdapter(listView, this, (MvvmCross.Binding.Droid.BindingContext.IMvxAndroidBindingContext)BindingContext); // set the adapter on the MvxListView control
 		}
 	}
 }

@@ -55,7 +55,7 @@ namespace com.dallanix.torlemex.logbook.Views
         }
 
         /// <summary>
-        /// The list gets MyMvxAdapter in place of the default adapter, created with this activity's
+        /// The list gets CheckableMvxAdapter in place of the default adapter, created with this activity's
         /// binding context.
         /// </summary>
         protected override void OnViewModelSet()
@@ -68,7 +68,7 @@ namespace com.dallanix.torlemex.logbook.Views
             if (FindViewById(Resource.Id.main_changelist) is MvxListView lv)
             {
 
-                lv.Adapter = new Platform.Controls.MyMvxAdapter(lv, this, (IMvxAndroidBindingContext)BindingContext);
+                lv.Adapter = new Platform.Controls.CheckableMvxAdapter(lv, this, (IMvxAndroidBindingContext)BindingContext);
             }
         }
 

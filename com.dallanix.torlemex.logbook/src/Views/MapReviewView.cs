@@ -17,7 +17,7 @@ namespace com.dallanix.torlemex.logbook.Views
     {
         private SignaturePad.SignaturePadView _auditorSignature;
 
-        public MapReviewViewModel SignaturesViewModel
+        public MapReviewViewModel MapReviewViewModel
         {
             get
             {
@@ -39,8 +39,8 @@ namespace com.dallanix.torlemex.logbook.Views
             // does not depend on a change notification.
             ProcessSignatures();
 
-            this.SignaturesViewModel.SaveSignature += SaveSignatures;
-            this.SignaturesViewModel.PropertyChanged += PropertyChanged;
+            this.MapReviewViewModel.SaveSignature += SaveSignatures;
+            this.MapReviewViewModel.PropertyChanged += PropertyChanged;
         }
 
 
@@ -79,9 +79,9 @@ namespace com.dallanix.torlemex.logbook.Views
         {
             // A null, empty or whitespace signature leaves the pad blank rather than failing in
             // deserialisation.
-            if (!string.IsNullOrWhiteSpace(this.SignaturesViewModel.ReviewerSignature))
+            if (!string.IsNullOrWhiteSpace(this.MapReviewViewModel.ReviewerSignature))
             {
-                this._auditorSignature.LoadPoints(JsonConvert.DeserializeObject<System.Drawing.PointF[]>(this.SignaturesViewModel.ReviewerSignature));
+                this._auditorSignature.LoadPoints(JsonConvert.DeserializeObject<System.Drawing.PointF[]>(this.MapReviewViewModel.ReviewerSignature));
             }
         }
 
@@ -90,7 +90,7 @@ namespace com.dallanix.torlemex.logbook.Views
         {
             // SaveSignature is not detached here, so the view model keeps a reference to this
             // activity after destroy.
-            this.SignaturesViewModel.PropertyChanged -= PropertyChanged;
+            this.MapReviewViewModel.PropertyChanged -= PropertyChanged;
             base.OnDestroy();
         }
 

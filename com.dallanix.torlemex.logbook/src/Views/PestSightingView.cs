@@ -25,7 +25,7 @@ namespace com.dallanix.torlemex.logbook.Views
             // If the layout has no pestTable list view, no adapter is set.
             if (_pestTable != null)
             {
-                _pestTable.Adapter = new MyMvxAdapter(_pestTable, this, (IMvxAndroidBindingContext)this.BindingContext);
+                _pestTable.Adapter = new CheckableMvxAdapter(_pestTable, this, (IMvxAndroidBindingContext)this.BindingContext);
             }
         }
 

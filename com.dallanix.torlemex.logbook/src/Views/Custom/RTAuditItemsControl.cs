@@ -33,7 +33,7 @@ namespace com.dallanix.torlemex.logbook.Views.Custom
         /// Each child's binding context is kept so it can be disposed when the control is rebuilt
         /// or disposed.
         /// </summary>
-        List<MvxAndroidBindingContext> _bcs = new List<MvxAndroidBindingContext>();
+        List<MvxAndroidBindingContext> _bindingContexts = new List<MvxAndroidBindingContext>();
 
         public RTAuditItemsControl(Context context)
             : base(context)
@@ -50,14 +50,14 @@ namespace com.dallanix.torlemex.logbook.Views.Custom
 
         protected override void Dispose(bool disposing)
         {
-            if (_bcs != null)
+            if (_bindingContexts != null)
             {
-                foreach (var b in _bcs)
+                foreach (var b in _bindingContexts)
                 {
                     b.Dispose();
                 }
 
-                _bcs.Clear();
+                _bindingContexts.Clear();
             }
 
             base.Dispose(disposing);
@@ -92,13 +92,13 @@ namespace com.dallanix.torlemex.logbook.Views.Custom
             // not keep updating removed views.
             RemoveAllViews();
  
-            foreach (var b in _bcs)
+            foreach (var b in _bindingContexts)
             {
 
                 b.Dispose();
             }
 
-            _bcs.Clear();
+            _bindingContexts.Clear();
 
             if (_itemsSource == null)
                 return;
@@ -120,21 +120,21 @@ namespace com.dallanix.torlemex.logbook.Views.Custom
                     if (question.TypeName == "Numeric")
                     { 
                         var itemBindingContext = new MvxAndroidBindingContext(Context, activity, item);
-                        _bcs.Add(itemBindingContext);
+                        _bindingContexts.Add(itemBindingContext);
                         var itemView = itemBindingContext.BindingInflate(Resource.Layout.CtrlAuditItemNumeric, this, false);
                         AddView(itemView);
                     }
                     if(question.TypeName == "Yes/No")
                     {
                         var itemBindingContext = new MvxAndroidBindingContext(Context, activity, item);
-                        _bcs.Add(itemBindingContext);
+                        _bindingContexts.Add(itemBindingContext);
                         var itemView = itemBindingContext.BindingInflate(Resource.Layout.CtrlAuditItemYesNo, this, false);
                         AddView(itemView);
                     }
                     if (question.TypeName == "Free Form Text")
                     {
                         var itemBindingContext = new MvxAndroidBindingContext(Context, activity, item);
-                        _bcs.Add(itemBindingContext);
+                        _bindingContexts.Add(itemBindingContext);
                         var itemView = itemBindingContext.BindingInflate(Resource.Layout.CtrlAuditItemFreeForm, this, false);
                         AddView(itemView);
                     }

@@ -33,7 +33,7 @@ namespace com.dallanix.torlemex.logbook.Views.Documents
             var list = FindViewById<MvvmCross.Binding.Droid.Views.MvxListView>(Resource.Id.list);
             if (list != null)
             {
-                list.Adapter = new MyMvxAdapter(list, this, (MvvmCross.Binding.Droid.BindingContext.IMvxAndroidBindingContext)BindingContext);
+                list.Adapter = new CheckableMvxAdapter(list, this, (MvvmCross.Binding.Droid.BindingContext.IMvxAndroidBindingContext)BindingContext);
             }
 
         }

@@ -11,12 +11,12 @@ namespace com.dallanix.torlemex.logbook.Platform.Controls
 	/// Row view that only stores its checked flag; CHECKED_STATE_SET is declared but nothing here
 	/// applies it to drawable state.
 	/// </summary>
-	internal class MyMvxListItemView : MvxListItemView, ICheckable
+	internal class CheckableMvxListItemView : MvxListItemView, ICheckable
 	{
 		bool mChecked;
 		private static readonly int[] CHECKED_STATE_SET = { Android.Resource.Attribute.StateChecked };
 
-		public MyMvxListItemView(Context context, IMvxLayoutInflaterHolder layoutInflater, object dataContext, ViewGroup parent, int templateId)
+		public CheckableMvxListItemView(Context context, IMvxLayoutInflaterHolder layoutInflater, object dataContext, ViewGroup parent, int templateId)
 			: base(context, layoutInflater, dataContext, parent, templateId)
 		{
 		}

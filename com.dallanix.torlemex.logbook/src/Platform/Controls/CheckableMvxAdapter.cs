@@ -12,13 +12,13 @@ namespace com.dallanix.torlemex.logbook.Platform.Controls
 	/// <summary>
 	/// Adapter whose item views implement ICheckable so the list's choice mode can mark rows.
 	/// </summary>
-	internal class MyMvxAdapter : MvxAdapter
+	internal class CheckableMvxAdapter : MvxAdapter
 	{
 		private readonly Context _context;
 		private readonly IMvxAndroidBindingContext _bindingContext;
 		private MvxListView _list;
 
-		public MyMvxAdapter(MvxListView list, Context context, IMvxAndroidBindingContext bindingContext)
+		public CheckableMvxAdapter(MvxListView list, Context context, IMvxAndroidBindingContext bindingContext)
 			: base(context, bindingContext)
 		{
 			_list = list;
@@ -29,7 +29,7 @@ namespace com.dallanix.torlemex.logbook.Platform.Controls
 		protected override IMvxListItemView CreateBindableView(object dataContext, ViewGroup parent, int templateId)
 		{
 			// Builds checkable rows instead of the default item view.
-			return new MyMvxListItemView(_context, _bindingContext.LayoutInflaterHolder, dataContext, parent, templateId);
+			return new CheckableMvxListItemView(_context, _bindingContext.LayoutInflaterHolder, dataContext, parent, templateId);
 		}
 
 		protected override View GetView(int position, View convertView, ViewGroup parent, int templateId)

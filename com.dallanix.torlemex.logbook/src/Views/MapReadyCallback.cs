@@ -5,7 +5,7 @@ using System;
 
 namespace com.dallanix.torlemex.logbook.Views
 {
-	public class OnMapReadyClass : Java.Lang.Object, IOnMapReadyCallback
+	public class MapReadyCallback : Java.Lang.Object, IOnMapReadyCallback
 	{
 
 
