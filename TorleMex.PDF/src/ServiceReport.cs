@@ -1159,22 +1159,22 @@ namespace TorleMex.PDF
         {
             // "~````" marks "no group yet". The first application therefore always prints both
             // headers, and resetting to it forces them to be printed again.
-            string matricalGroup1Header = "~````";
-            string matricalGroup2Header = "~````";
+            string sortGroup1Header = "~````";
+            string sortGroup2Header = "~````";
 
             foreach (PesticideApplication app in apps.OrderBy(o1 => o1.SortGroup1).ThenBy(o2 => o2.SortGroup2).ThenBy(o3 => o3.SortGroup3))
             {
-                if (matricalGroup1Header != app.SortGroup1)
+                if (sortGroup1Header != app.SortGroup1)
                 {
-                    if (matricalGroup1Header != "~````")
+                    if (sortGroup1Header != "~````")
                     {
                         // A 20-unit gap separates material groups, but none is added before the
                         // first group on a page.
                         currentLine += 20;
                     }
 
-                    matricalGroup1Header = app.SortGroup1;
-                    matricalGroup2Header = "~````";
+                    sortGroup1Header = app.SortGroup1;
+                    sortGroup2Header = "~````";
 
                     double epaHeight = GetTextHeight((app.EPANumber != null ? app.EPANumber : ""), fontBold, 90);
                     double materialHeight = GetTextHeight(app.Material, fontBold, 125);
@@ -1198,9 +1198,9 @@ namespace TorleMex.PDF
                     currentLine += (int)Math.Max(lotHeight, 10);
                 }
 
-                if (matricalGroup2Header != app.SortGroup2)
+                if (sortGroup2Header != app.SortGroup2)
                 {
-                    matricalGroup2Header = app.SortGroup2;
+                    sortGroup2Header = app.SortGroup2;
                     if (app.TargetPests == null || app.TargetPests.Count < 1)
                     {
                         page.Graphics.DrawString("Target Pest:   -", font, brush, 55, currentLine);
@@ -1249,8 +1249,8 @@ namespace TorleMex.PDF
                 // target-pest headers under the new page's column header.
                 if (currentLine >= 690)
                 {
-                    matricalGroup1Header = "~````";
-                    matricalGroup2Header = "~````";
+                    sortGroup1Header = "~````";
+                    sortGroup2Header = "~````";
                     page = doc.Pages.Add();
                     DrawHeaderAndFooter(ref page, serviceRequestDetail.ServiceCharge, serviceRequestDetail.Tax, forInvoice);
                     currentLine = 55;

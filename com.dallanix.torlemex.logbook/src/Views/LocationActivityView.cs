@@ -36,7 +36,7 @@ namespace com.dallanix.torlemex.logbook.Views
 			// The view model calls back into this activity's PestChartImageGenerator to render a
 			// chart as an image.
 			activityVm.ChartCreator =
-				new BuildChartHandler(pc.BuildChart); //This will call the event handler in PestChartImageGenerator.BuildChart(...) to convert the control to a graphic
+				new BuildChartHandler(chartGenerator.BuildChart); //This will call the event handler in PestChartImageGenerator.BuildChart(...) to convert the control to a graphic
 
 			// The logo is PNG-encoded at quality 100; PNG is lossless, so the quality value has no
 			// effect.
@@ -81,6 +81,6 @@ namespace com.dallanix.torlemex.logbook.Views
 			}
 		}
 
-		private PestChartImageGenerator pc = new PestChartImageGenerator();
+		private PestChartImageGenerator chartGenerator = new PestChartImageGenerator();
 	}
 }

@@ -44,7 +44,7 @@ namespace com.dallanix.torlemex.logbook.Views
 				= ViewModel as LocationAuditsViewModel;
 
 			auditsVm.ChartCreator =
-				new BuildChartHandler(pc.BuildChart); //This will call the event handler in PestChartImageGenerator.BuildChart(...) to convert the control to a graphic
+				new BuildChartHandler(chartGenerator.BuildChart); //This will call the event handler in PestChartImageGenerator.BuildChart(...) to convert the control to a graphic
 
 			auditsVm.Context = this;
 
@@ -149,6 +149,6 @@ namespace com.dallanix.torlemex.logbook.Views
 			base.OnDestroy();
 		}
 
-		private PestChartImageGenerator pc = new PestChartImageGenerator();
+		private PestChartImageGenerator chartGenerator = new PestChartImageGenerator();
 	}
 }

@@ -21,11 +21,11 @@ namespace com.dallanix.torlemex.logbook.Views
 
             this.SetContentView(Resource.Layout.PestSightingsList);
 
-            var _pestTable = FindViewById(Resource.Id.pestTable) as MvxListView;
+            var pestTable = FindViewById(Resource.Id.pestTable) as MvxListView;
             // If the layout has no pestTable list view, no adapter is set.
-            if (_pestTable != null)
+            if (pestTable != null)
             {
-                _pestTable.Adapter = new CheckableMvxAdapter(_pestTable, this, (IMvxAndroidBindingContext)this.BindingContext);
+                pestTable.Adapter = new CheckableMvxAdapter(pestTable, this, (IMvxAndroidBindingContext)this.BindingContext);
             }
         }
 

@@ -30,7 +30,7 @@ namespace com.dallanix.torlemex.logbook.Views.Documents
     public class ReviewDocumentView : NotificationMvxActivity
     {
         private SignaturePadView _sp;
-        PestChartImageGenerator pc = new PestChartImageGenerator();
+        PestChartImageGenerator chartGenerator = new PestChartImageGenerator();
         protected override void OnViewModelSet()
         {
             base.OnViewModelSet();
@@ -47,7 +47,7 @@ namespace com.dallanix.torlemex.logbook.Views.Documents
 
             // The view model calls back into the Android chart generator when it needs chart
             // images for the document.
-            vm.ChartCreator = pc.BuildChart;
+            vm.ChartCreator = chartGenerator.BuildChart;
 
             vm.Context = this;
             // The view model raises this event to get signature image bytes; this activity handles
