@@ -53,7 +53,7 @@ using System.Threading;
 namespace com.dallanix.torlemex.logbook.Views 
 {
 	[Activity(Label = "LocationMappingAndroidView", ScreenOrientation = Android.Content.PM.ScreenOrientation.Landscape )]	
-    public class LocationMappingAndroidView : NotificationMvxActivity, GoogleMap.IInfoWindowAdapter, GoogleMap.IOnMarkerClickListener, GoogleMap.IOnInfoWindowClickListener, View.IOnClickListener, GoogleMap.ISnapshotReadyCallback // 1. Inherit GoogleMap.IInfoWindowAdapter and overide the methods.. Also inherit GoogleMap.IOnInfoWindowClickListener and override its method 'void OnInfoWindowClick (Marker marker)'
+    public class LocationMappingAndroidView : NotificationMvxActivity, GoogleMap.IInfoWindowAdapter, GoogleMap.IOnMarkerClickListener, GoogleMap.IOnInfoWindowClickListener, View.IOnClickListener, GoogleMap.ISnapshotReadyCallback
 	{
         bool mapMarkerClickAdded = false;
         private List<Guid> unMappedDeviceTypes = new List<Guid>();
