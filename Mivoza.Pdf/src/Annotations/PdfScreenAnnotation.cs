@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Annotations
 			renditionAction = new PdfRenditionAction();
 			renditionAction.RegisterXmlFile = this;
 			renditionAction.OrderProcess = new FormConverter();
-			renditionAction.OrderProcess.OrderDrive = new DriveEventArgs();
+			renditionAction.OrderProcess.OrderDrive = new MediaClipData();
 			renditionAction.OrderProcess.OrderDrive.ChangeToolbar = new TreeNodeOptions();
 			renditionAction.OrderProcess.OrderDrive.ChangeToolbar.ChangeToolbar = new SolutionList();
 			renditionAction.OrderProcess.OrderDrive.ChangeToolbar.ChangeToolbar.NavigateClient = new AssemblyHelper();

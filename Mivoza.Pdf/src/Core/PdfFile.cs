@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Core
 
             if (file.DisablePciture != null)
             {
-                if (file.DisablePciture is RegistryTree)
+                if (file.DisablePciture is NullSecurityHandler)
                 {
                     encryptionAlgorithm = PdfEncryptionAlgorithm.None;
                 }
@@ -876,9 +876,9 @@ namespace Mivoza.Pdf.Core
 
         private StoreManager WriteObjects(System.IO.Stream stream, PdfSecurityHandler handler, bool useObjectStreams)
         {
-            // RegistryTree is used as the handler when none is given. The encryption dictionary is
+            // NullSecurityHandler is used as the handler when none is given. The encryption dictionary is
             // still created only when a real handler is passed.
-            PdfSecurityHandler effectiveHandler = handler ?? new RegistryTree();
+            PdfSecurityHandler effectiveHandler = handler ?? new NullSecurityHandler();
             StoreManager indexer = new StoreManager(random.Next(), stream, effectiveHandler, false);
 
             long objectNumber = 1;
@@ -919,10 +919,10 @@ namespace Mivoza.Pdf.Core
             if (encryptDictionary != null)
             {
                 // The encryption dictionary itself must not be encrypted. The handler is swapped
-                // for RegistryTree and then restored so that later objects are still encrypted.
+                // for NullSecurityHandler and then restored so that later objects are still encrypted.
                 PdfSecurityHandler securityHandlerBackup = indexer.InsertActivity;
 
-                indexer.InsertActivity = new RegistryTree();
+                indexer.InsertActivity = new NullSecurityHandler();
 
                 encryptDictionary.CloseStub(indexer, encryptDictionary.RegisterConnection);
 
@@ -1067,7 +1067,7 @@ namespace Mivoza.Pdf.Core
 
                 // The xref stream dictionary must be written without encryption, so the handler is
                 // replaced before CloseStub.
-                writer.InsertActivity = new RegistryTree();
+                writer.InsertActivity = new NullSecurityHandler();
 
                 trailerStreamDictionary.CloseStub(writer, 0);
             }
@@ -1095,7 +1095,7 @@ namespace Mivoza.Pdf.Core
             }
 
             Random random = new Random();
-            handler = handler ?? new RegistryTree();
+            handler = handler ?? new NullSecurityHandler();
             StoreManager indexer = new StoreManager(random.Next(), stream, handler, writePdfHeader);
 
             PdfCosDictionaryContainer rootPages = this.catalog[PdfNames.Pages] as PdfCosDictionaryContainer;
@@ -1139,7 +1139,7 @@ namespace Mivoza.Pdf.Core
                 {
                     PdfSecurityHandler securityHandlerBackup = writer.InsertActivity;
 
-                    writer.InsertActivity = new RegistryTree();
+                    writer.InsertActivity = new NullSecurityHandler();
 
                     encryptDictionary.CloseStub(writer, encryptDictionary.RegisterConnection);
 
@@ -1186,7 +1186,7 @@ namespace Mivoza.Pdf.Core
         private StoreManager WriteIncrementalObjects(System.IO.Stream stream, PdfSecurityHandler handler, long objectNumber)
         {
             Random random = new Random();
-            handler = handler ?? new RegistryTree();
+            handler = handler ?? new NullSecurityHandler();
             StoreManager indexer = new StoreManager(random.Next(), stream, handler, true);
 
             indexer.SelectConfig = objectNumber;
@@ -1437,7 +1437,7 @@ namespace Mivoza.Pdf.Core
             PdfBlockStream objectStreamData = new PdfBlockStream();
 
             // Initialize Object stream wrapper writer
-            StoreManager objectStreamWriter = new StoreManager(this.random.Next(), objectStreamData, new RegistryTree(), false);
+            StoreManager objectStreamWriter = new StoreManager(this.random.Next(), objectStreamData, new NullSecurityHandler(), false);
 
             // StringBuilder used to store object indexes in the object stream
             // Object indexes are the first set of encoded value in the internal stream
@@ -1473,7 +1473,7 @@ namespace Mivoza.Pdf.Core
                     PdfCosStream stream = new PdfCosStream();
                     byte[] headerBytes = WinAnsiEncoding.Instance.OrderProcess(objectStreamPairs.ToString());
                     PdfBlockStream streamData = new PdfBlockStream();
-                    SelectionEventArgs tmpObjectStreamWriter = new SelectionEventArgs(streamData);
+                    ZlibCompressor tmpObjectStreamWriter = new ZlibCompressor(streamData);
                     tmpObjectStreamWriter.NavigateClient(new System.IO.MemoryStream(headerBytes));
                     objectStreamData.Position = 0;
                     tmpObjectStreamWriter.NavigateClient(objectStreamData);

@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Forms
 		/// <summary>
 		/// As above, ReadOnly is cleared while the value is set and restored afterwards.
 		/// </summary>
-		internal override void HidePage(NodeTree processor)
+		internal override void HidePage(XfdfFieldValue processor)
 		{
 			bool readOnly = ReadOnly;
 			ReadOnly = false;

@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal virtual void HidePage(NodeTree processor)
+        internal virtual void HidePage(XfdfFieldValue processor)
         {
             Value = processor.ChangeToolbar;
         }

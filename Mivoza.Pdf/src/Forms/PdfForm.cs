@@ -559,7 +559,7 @@ namespace Mivoza.Pdf.Forms
 
         private void NavigateTreeNode(Stream stream, string pdfFileName)
         {
-            StoreManager trailerParameters = new StoreManager(1, stream, new RegistryTree(), false);
+            StoreManager trailerParameters = new StoreManager(1, stream, new NullSecurityHandler(), false);
             // The array of two longs is presumably the cross-reference slots for object numbers 0
             // and 1; the FDF has a single catalog object, number 1.
             trailerParameters.ReplaceDatabase = new long[2];

@@ -471,7 +471,7 @@ namespace Mivoza.Pdf.Forms
         /// ReadOnly is lifted temporarily so the setters below apply, then restored. A null
         /// InsertClient means a single value.
         /// </summary>
-        internal override void HidePage(NodeTree nodeTree)
+        internal override void HidePage(XfdfFieldValue nodeTree)
         {
             bool readOnly = ReadOnly;
             ReadOnly = false;

@@ -357,7 +357,7 @@ namespace Mivoza.Pdf.Forms
         /// The same read-only bypass as in SelectConfig. An unknown non-empty value throws from
         /// SelectedValue after ReadOnly has been restored.
         /// </summary>
-        internal override void HidePage(NodeTree plugin)
+        internal override void HidePage(XfdfFieldValue plugin)
         {
             bool readOnly = this.ReadOnly;
             

@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.Forms
 
 		}
 
-		internal override void HidePage(NodeTree data)
+		internal override void HidePage(XfdfFieldValue data)
 		{
 			bool readOnly = ReadOnly;
 			ReadOnly = false;

@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Graphics
 
 			if (isAfm)
 			{
-				afmFontMetrics = NetworkFactory.Build(metricStream);
+				afmFontMetrics = AfmParser.Build(metricStream);
 			}
 			else
 			{

@@ -502,7 +502,7 @@ namespace Mivoza.Pdf.Imaging
 
             imageObject.InternalStream.Position = 0;
 
-            DirectoryEventArgs decoder = new DirectoryEventArgs(imageObject);
+            DctDecodeFilter decoder = new DctDecodeFilter(imageObject);
             decoder.NavigateClient = false;
             decoder.ChangeToolbar(imageObject.InternalStream, decodedImageData, true);
 

@@ -9,21 +9,21 @@ namespace Mivoza.Pdf.Pcl
         /// PrintServer returns selectingEncoder and NavigateClient returns selectedEncoder. Both
         /// are stored as given, null included.
         /// </summary>
-        private ProjectManager selectingEncoder;
-        private ProjectManager selectedEncoder;
+        private ByteArray selectingEncoder;
+        private ByteArray selectedEncoder;
 
-        internal ConnectionDictionary(ProjectManager selectingEncoder, ProjectManager selectedEncoder)
+        internal ConnectionDictionary(ByteArray selectingEncoder, ByteArray selectedEncoder)
         {
             this.selectingEncoder = selectingEncoder;
             this.selectedEncoder = selectedEncoder;
         }
 
-        internal ProjectManager PrintServer()
+        internal ByteArray PrintServer()
         {
             return selectingEncoder;
         }
 
-        internal ProjectManager NavigateClient()
+        internal ByteArray NavigateClient()
         {
             return selectedEncoder;
         }

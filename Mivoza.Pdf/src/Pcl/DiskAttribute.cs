@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Pcl
 			PdfCosArray redactedText = RedactText (state, viewContext, text, 0);
 			if (redactedText != null)
 			{
-				StoreManager writer = new StoreManager (0, outputStream, new RegistryTree(), false);
+				StoreManager writer = new StoreManager (0, outputStream, new NullSecurityHandler(), false);
 				redactedText.CloseStub (writer, 0);
 
 				PdfTokenWriter.WriteText (outputStream, "TJ\n");
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Pcl
 				}
 			}
 
-			StoreManager writer = new StoreManager (0, outputStream, new RegistryTree(), false);
+			StoreManager writer = new StoreManager (0, outputStream, new NullSecurityHandler(), false);
 			result.CloseStub (writer, 0);
 
 			PdfTokenWriter.WriteText (outputStream, "TJ\n");

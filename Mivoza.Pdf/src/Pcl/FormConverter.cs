@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Pcl
     internal class FormConverter
     {
         private PdfCosDictionaryContainer activeValues;
-        private DriveEventArgs            lastUri;
+        private MediaClipData            lastUri;
 
         internal FormConverter()
             : this(new PdfCosDictionaryContainer())
@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Pcl
             this.activeValues[PdfNames.Type] = PdfNames.Rendition;
             this.activeValues[PdfNames.S]    = PdfNames.MR;
             // Goes through the setter so C is written into the dictionary together with the field.
-            this.OrderDrive                       = new DriveEventArgs();
+            this.OrderDrive                       = new MediaClipData();
             // The getter already reads false with no P entry, so this assignment writes nothing.
             this.ChangeToolbar                     = false;
         }
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal DriveEventArgs OrderDrive
+        internal MediaClipData OrderDrive
         {
             get
             {

@@ -9,9 +9,9 @@ namespace Mivoza.Pdf.Pcl
     /// Handler for unencrypted documents: every call hands the data back unchanged, or copies it
     /// straight across.
     /// </summary>
-    internal class RegistryTree : PdfSecurityHandler
+    internal class NullSecurityHandler : PdfSecurityHandler
     {
-        public RegistryTree()
+        public NullSecurityHandler()
         {
         }
 

@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Pcl
             : base(initialState)
         {
             outputStream = new PdfBlockStream();
-            cosWriter = new StoreManager(0, outputStream, new RegistryTree(), false);
+            cosWriter = new StoreManager(0, outputStream, new NullSecurityHandler(), false);
             outputDepth = 0;
             insideText = false;
             xObjects = new PdfCosDictionary();

@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Pcl
                     }
                     else if (filterName == "/DCTDecode" || filterName == "/DCT")
                     {
-                        DirectoryEventArgs dctdecode = new DirectoryEventArgs(activeGenerator[index] as PdfCosDictionary);
+                        DctDecodeFilter dctdecode = new DctDecodeFilter(activeGenerator[index] as PdfCosDictionary);
                         dctdecode.NavigateClient = nameCollection;
                         dctdecode.ChangeToolbar(source, target, false);
                         decoded = true;
@@ -364,7 +364,7 @@ namespace Mivoza.Pdf.Pcl
         {
             int length = 4096;
             byte[] bytes = new byte[length];
-            DomainTree encoderStream = new DomainTree(lastUri, activeGenerator, BuilderToken.parentUri);
+            ZlibCodec encoderStream = new ZlibCodec(lastUri, activeGenerator, BuilderToken.parentUri);
 
             try
             {
@@ -390,7 +390,7 @@ namespace Mivoza.Pdf.Pcl
             int length = 4096;
             int count = 0;
             byte[] bytes = new byte[length];
-            DomainTree encoderStream = new DomainTree(lastUri, PaneProvider.lastUri, BuilderToken.parentUri);
+            ZlibCodec encoderStream = new ZlibCodec(lastUri, PaneProvider.lastUri, BuilderToken.parentUri);
 
             int readCount = activeValues.Read(bytes, 0, length);
             while (readCount > 0)

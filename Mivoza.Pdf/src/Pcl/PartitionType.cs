@@ -2,7 +2,7 @@
 namespace Mivoza.Pdf.Pcl
 {
     /// <summary>
-    /// Pairs of (character, index of its decomposition in PluginManager), sorted by character
+    /// Pairs of (character, index of its decomposition in UnicodeDecompositions), sorted by character
     /// for a binary search.
     /// </summary>
     internal static class PartitionType

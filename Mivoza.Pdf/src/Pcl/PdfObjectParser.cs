@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Pcl
 		{
 			this.stream = stream;
 			decryptor = new IconContext(stream);
-			securityHandler = new RegistryTree();
+			securityHandler = new NullSecurityHandler();
 		}
 
 		internal Mivoza.Pdf.Core.PdfStream Stream

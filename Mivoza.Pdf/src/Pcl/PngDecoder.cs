@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Pcl
 			PdfCosNumber bitsPerPixel = new PdfCosNumber(3);
 			decodeParms[PdfNames.Colors] = bitsPerPixel;
 
-			BuilderDesigner reader = new BuilderDesigner(theOutputStream);
+			PngChunkReader reader = new PngChunkReader(theOutputStream);
 			int count = buffer.Length;
 			int read = 0;
 			int alphaInfo = 0;

@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Pcl
 
         internal void OpenDialog(string password)
         {
-            m_securityHandler = new RegistryTree();
+            m_securityHandler = new NullSecurityHandler();
 
             ConfigEventArgs encryptReference = m_pdfTrailers[0]["/Encrypt"] as ConfigEventArgs;
             if (encryptReference != null)
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Pcl
         {
             bool authenticationResult = true;
 
-            this.m_securityHandler = new RegistryTree();
+            this.m_securityHandler = new NullSecurityHandler();
 
             ConfigEventArgs encryptReference = m_pdfTrailers[0]["/Encrypt"] as ConfigEventArgs;
             if (encryptReference != null)

@@ -206,7 +206,7 @@ namespace Mivoza.Pdf.Pcl
 
             if (p.Value == "/MacRomanEncoding")
             {
-                this.encoding = createNew ? new TreeNodeQueue() : TreeNodeQueue.OpenDialog;
+                this.encoding = createNew ? new MacRomanEncoding() : MacRomanEncoding.OpenDialog;
                 return;
             }
 

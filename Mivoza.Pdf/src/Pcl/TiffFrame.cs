@@ -790,7 +790,7 @@ namespace Mivoza.Pdf.Pcl
 
 			byte[] newData2 = new byte[5242880];
 			System.IO.MemoryStream ms2 = new System.IO.MemoryStream(newData2);
-			DomainTree bw2 = new DomainTree(ms2, PaneProvider.Compress, BuilderToken.Level8);
+			ZlibCodec bw2 = new ZlibCodec(ms2, PaneProvider.Compress, BuilderToken.Level8);
 
 			int rawDataLength = 0;
 			switch (_compression)
@@ -843,7 +843,7 @@ namespace Mivoza.Pdf.Pcl
 						byte[] rawData2 = null;
 						long rawData2Length = 0;
 						PdfMemoryStream tempRawDataMemoryStream = new PdfMemoryStream(1024 * 8 * 1024);
-						DomainTree tempRawDataMemoryStreamWriter = new DomainTree(tempRawDataMemoryStream, PaneProvider.Decompress, BuilderToken.Level8);
+						ZlibCodec tempRawDataMemoryStreamWriter = new ZlibCodec(tempRawDataMemoryStream, PaneProvider.Decompress, BuilderToken.Level8);
 
 						context.InsertActivity.EnableEmulator((int)size, 0);
 						for (int index = 0; index < _stripOffsets.Length; index++)
@@ -1064,7 +1064,7 @@ namespace Mivoza.Pdf.Pcl
 
 			byte[] newData2 = new byte[90000];
 			System.IO.MemoryStream ms2 = new System.IO.MemoryStream(newData2);
-			DomainTree bw2 = new DomainTree(ms2, PaneProvider.Compress, BuilderToken.Level8);
+			ZlibCodec bw2 = new ZlibCodec(ms2, PaneProvider.Compress, BuilderToken.Level8);
 
 
 			int rawDataLength = 0;
@@ -1109,7 +1109,7 @@ namespace Mivoza.Pdf.Pcl
 						byte[] rawData2 = null;
 						long rawData2Length = 0;
 						PdfMemoryStream tempRawDataMemoryStream = new PdfMemoryStream(1024 * 8 * 1024);
-						DomainTree tempRawDataMemoryStreamWriter = new DomainTree(tempRawDataMemoryStream, PaneProvider.Decompress, BuilderToken.Level8);
+						ZlibCodec tempRawDataMemoryStreamWriter = new ZlibCodec(tempRawDataMemoryStream, PaneProvider.Decompress, BuilderToken.Level8);
 
 						context.InsertActivity.EnableEmulator((int)size, 0);
 						for (int index = 0; index < _stripOffsets.Length; index++)

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// The field values in document order.
         /// </summary>
-        internal List<NodeTree> Values { get; set; }
+        internal List<XfdfFieldValue> Values { get; set; }
 
         internal static XfdfFormData Load(Stream stream)
         {
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Pcl
             document.Load(stream);
 
             XfdfFormData data = new XfdfFormData();
-            data.Values = new List<NodeTree>();
+            data.Values = new List<XfdfFieldValue>();
             foreach (XmlNode node in document.DocumentElement.ChildNodes)
             {
                 if (node.LocalName == "fields")
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Pcl
             return data;
         }
 
-        private static void ReadFields(XmlNode parent, string parentName, List<NodeTree> values)
+        private static void ReadFields(XmlNode parent, string parentName, List<XfdfFieldValue> values)
         {
             foreach (XmlNode node in parent.ChildNodes)
             {
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Pcl
                 }
                 if (fieldValues.Count > 0)
                 {
-                    NodeTree value = new NodeTree();
+                    XfdfFieldValue value = new XfdfFieldValue();
                     value.OrderDrive = fullName;
                     value.ChangeToolbar = fieldValues[0];
                     value.InsertClient = fieldValues.Count > 1 ? fieldValues.ToArray() : null;

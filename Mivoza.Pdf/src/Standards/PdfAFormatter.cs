@@ -362,7 +362,7 @@ namespace Mivoza.Pdf.Standards
 			bool foundRgbAndCmykColorsOnPage = false;
 			// One parser is used for all content streams of the page, so state that runs across
 			// stream boundaries is kept until HandleEndParsing.
-			FunctionSite pageParser = new FunctionSite(); // parser used for identification of colors!
+			DeviceColorFinder pageParser = new DeviceColorFinder(); // parser used for identification of colors!
 			pageParser.Context = pageDictionary;
 			for (int i = 0; i < contents.Length; i++)
 			{

@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Core.Encodings
                         case 0:
                             break;
                         case 1:
-                            encoding = new TreeNodeQueue();
+                            encoding = new MacRomanEncoding();
                             break;
                         // Identity-H and every listed Uni*-H name use the two-byte TreeNodeType.
                         case 2:

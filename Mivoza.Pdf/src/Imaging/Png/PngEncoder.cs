@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Imaging.Png
 			{
                 theOutputStream.Write(body, 0, body.Length);
             }
-			DomainScope crc = new DomainScope();
+			Crc32 crc = new Crc32();
 			crc.InsertActivity(typeBytes, 0, typeBytes.Length);
 			
 			if (body != null)
@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.Imaging.Png
 			theOutputStream.Write(typeBytes, 0, typeBytes.Length);
 			data.WriteTo(theOutputStream);
 
-			DomainScope crc = new DomainScope();
+			Crc32 crc = new Crc32();
 			crc.InsertActivity(typeBytes, 0, typeBytes.Length);
 			data.Position = 0;
 

@@ -6,11 +6,11 @@ namespace Mivoza.Pdf.Pcl
     /// Reads the big-endian fields of PNG chunks: four-byte lengths, types and sizes, and single
     /// bytes. Missing bytes at the end of the stream read as 0.
     /// </summary>
-    internal class BuilderDesigner
+    internal class PngChunkReader
     {
         private Stream activeValues;
 
-        internal BuilderDesigner(Stream activeValues)
+        internal PngChunkReader(Stream activeValues)
         {
             this.activeValues = activeValues;
         }

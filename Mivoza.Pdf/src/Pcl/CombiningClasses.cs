@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.Pcl
     /// activeValues (or -1 when every character of that block has class 0), the low byte picks
     /// the class in the row.
     /// </summary>
-    internal static class ActivityOptions
+    internal static class CombiningClasses
     {
         internal static readonly int[] lastUri = new int[]
         {

@@ -7,12 +7,12 @@ namespace Mivoza.Pdf.Pcl
 	/// Media clip entry wrapping a dictionary whose S is MCD; the data source stays in step with
 	/// the D entry whenever set through ChangeToolbar.
 	/// </summary>
-	internal class DriveEventArgs
+	internal class MediaClipData
 	{
 		private PdfCosDictionaryContainer activeValues;
 		private TreeNodeOptions            lastUri;
 
-		internal DriveEventArgs()
+		internal MediaClipData()
 		{
 			this.activeValues = new PdfCosDictionaryContainer();
 			this.activeValues[PdfNames.S] = PdfNames.MCD;

@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Pcl
     /// Represents a 2D matrix of bits. x is the column position and y is the row position.
     /// The origin is at the top-left.
     /// </summary>
-    internal sealed class BookmarkSet
+    internal sealed class BitMatrix
     {
         /// <summary>
         /// Each row starts on its own int and is rowSize ints long, so bit (x, y) is in bits[y *
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Creates an empty square matrix.
         /// </summary>
-        internal BookmarkSet(int size)
+        internal BitMatrix(int size)
             : this(size, size)
         {
         }
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Creates an empty matrix.
         /// </summary>
-        internal BookmarkSet(int width, int height)
+        internal BitMatrix(int width, int height)
         {
             if (width < 1 || height < 1)
             {

@@ -4,7 +4,7 @@ namespace Mivoza.Pdf.Pcl
     /// One field value read from XFDF: the field's full name, its value, and for fields with
     /// several values (list boxes) all of them; InsertClient is null for a single value.
     /// </summary>
-    internal class NodeTree
+    internal class XfdfFieldValue
     {
         /// <summary>Full field name, parent names joined by dots.</summary>
         internal string OrderDrive { get; set; }

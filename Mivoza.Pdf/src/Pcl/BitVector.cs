@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.Pcl
     /// <summary>
     /// A growable vector of bits.
     /// </summary>
-    internal sealed class AssemblyResolver
+    internal sealed class BitVector
     {
         private const int DEFAULT_SIZE_IN_BYTES = 32;
 
@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Pcl
         private int bitCount;
         private byte[] data;
 
-        internal AssemblyResolver()
+        internal BitVector()
         {
             bitCount = 0;
             data = new byte[DEFAULT_SIZE_IN_BYTES];
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal void RegisterXmlFile(AssemblyResolver other)
+        internal void RegisterXmlFile(BitVector other)
         {
             int otherSize = other.ChangeToolbar();
             for (int i = 0; i < otherSize; i++)
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal void InsertActivity(AssemblyResolver other)
+        internal void InsertActivity(BitVector other)
         {
             // Covers only this vector's bytes in use, so other must have at least as many bytes.
             for (int i = 0, length = (bitCount + 7) >> 3; i < length; i++)

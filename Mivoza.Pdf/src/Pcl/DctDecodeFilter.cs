@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Pcl
     /// <summary>
     /// DCT filter utility.
     /// </summary>
-    internal class DirectoryEventArgs
+    internal class DctDecodeFilter
     {
         PdfCosDictionary activeValues;
 
@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Pcl
         /// Initializes new instance of the filter.
         /// </summary>
         /// <param name="activeValues">Filter parameters.</param>
-        internal DirectoryEventArgs(PdfCosDictionary activeValues)
+        internal DctDecodeFilter(PdfCosDictionary activeValues)
         {
             this.activeValues = activeValues;
 

@@ -2,7 +2,7 @@ using System;
 
 namespace Mivoza.Pdf.Pcl
 {
-    internal class DomainScope
+    internal class Crc32
     {
         private const int BufferSize = 8192;
         private uint polynomial;
@@ -11,15 +11,15 @@ namespace Mivoza.Pdf.Pcl
         private uint[] table;
         private uint crc = 0xFFFFFFFF;
 
-        internal DomainScope() : this(false)
+        internal Crc32() : this(false)
         {
         }
 
-        internal DomainScope(bool reverted) : this(unchecked((int)0xEDB88320), reverted)
+        internal Crc32(bool reverted) : this(unchecked((int)0xEDB88320), reverted)
         {
         }
 
-        internal DomainScope(int seed, bool reverted)
+        internal Crc32(int seed, bool reverted)
         {
             reversed = reverted;
             polynomial = (uint)seed;

@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.Pcl
     /// Full canonical decompositions of the BMP characters that have one (Hangul syllables
     /// excepted), in code order; PartitionType maps a character to its entry.
     /// </summary>
-    internal static class PluginManager
+    internal static class UnicodeDecompositions
     {
         internal static readonly string[] activeValues = new string[]
         {

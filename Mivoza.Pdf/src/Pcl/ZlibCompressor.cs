@@ -6,23 +6,23 @@ namespace Mivoza.Pdf.Pcl
     /// <summary>
     /// Streams data through a transform into a target stream.
     /// </summary>
-    internal class SelectionEventArgs
+    internal class ZlibCompressor
     {
         private Stream activeValues;
 
         private byte[] activeGenerator = new byte[16384];
 
-        private DomainTree lastUri;
+        private ZlibCodec lastUri;
 
         /// <summary>
         /// Initializes a new instance of the transform.
         /// </summary>
         /// <param name="activeValues">Target stream.</param>
-        internal SelectionEventArgs(Stream activeValues)
+        internal ZlibCompressor(Stream activeValues)
         {
             this.activeValues = activeValues;
             PaneProvider activeValue = PaneProvider.activeValues;
-            lastUri = new DomainTree(activeValues, activeValue, BuilderToken.parentUri);
+            lastUri = new ZlibCodec(activeValues, activeValue, BuilderToken.parentUri);
         }
 
         /// <summary>

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Pcl
     /// deflate data and the Adler-32 checksum of the uncompressed data. Data is pushed in with
     /// SelectConfig and the result goes to the target stream.
     /// </summary>
-    internal class DomainTree
+    internal class ZlibCodec
     {
         /// <summary>
         /// Target stream, mode (activeValues compresses, lastUri decompresses) and deflate stream.
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Pcl
         private InputQueue input;
         private byte[] buffer;
 
-        internal DomainTree(Stream activeValues, PaneProvider lastUri, BuilderToken nameCollection)
+        internal ZlibCodec(Stream activeValues, PaneProvider lastUri, BuilderToken nameCollection)
         {
             this.activeValues = activeValues;
             this.lastUri = lastUri;

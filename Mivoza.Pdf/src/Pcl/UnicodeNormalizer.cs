@@ -2,7 +2,7 @@ using System;
 
 namespace Mivoza.Pdf.Pcl
 {
-	internal class PathService
+	internal class UnicodeNormalizer
 	{
 
 		private static readonly int ServiceValue = 588;
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Pcl
 					}
 					else
 					{
-						OutputString.Append(PluginManager.activeValues[Pos]);
+						OutputString.Append(UnicodeDecompositions.activeValues[Pos]);
 					}
 				}
 			}
@@ -140,11 +140,11 @@ namespace Mivoza.Pdf.Pcl
 			int Parent = InputByte >> 8;
 			int LastParent = InputByte & 255;
 
-			int Value = ActivityOptions.lastUri[Parent];
+			int Value = CombiningClasses.lastUri[Parent];
 
 			if (Value > -1)
 			{
-				return ActivityOptions.activeValues[Value, LastParent];
+				return CombiningClasses.activeValues[Value, LastParent];
 			}
 
 			return 0;
@@ -320,7 +320,7 @@ namespace Mivoza.Pdf.Pcl
 			return -1;
 		}
 
-        public PathService()
+        public UnicodeNormalizer()
         {
         }
     }

@@ -6,9 +6,9 @@ using System.Text;
 
 namespace Mivoza.Pdf.Pcl
 {
-	internal class NetworkFactory
+	internal class AfmParser
 	{
-		public NetworkFactory()
+		public AfmParser()
 		{
 		}
 

@@ -5,20 +5,20 @@ namespace Mivoza.Pdf.Pcl
     /// <summary>
     /// A growable array of bytes.
     /// </summary>
-    internal sealed class ProjectManager
+    internal sealed class ByteArray
     {
         private const int CHUNK_SIZE = 32;
 
         private byte[] bytes;
         private int count;
 
-        internal ProjectManager()
+        internal ByteArray()
         {
             bytes = null;
             count = 0;
         }
 
-        internal ProjectManager(int size)
+        internal ByteArray(int size)
         {
             bytes = new byte[size];
             // count equals size, so the zeroed bytes count as content and CheckQueue appends after
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Pcl
             count = size;
         }
 
-        internal ProjectManager(byte[] bytes)
+        internal ByteArray(byte[] bytes)
         {
             // Keeps the caller's array itself, so OrderDrive writes show up there until CheckQueue
             // grows the storage.

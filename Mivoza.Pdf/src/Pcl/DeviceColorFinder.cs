@@ -9,9 +9,9 @@ namespace Mivoza.Pdf.Pcl
     /// Content parser of the PDF/A check that finds the device colours a page uses: RGB (rg, RG
     /// or the DeviceRGB colour space) and CMYK (k, K or DeviceCMYK).
     /// </summary>
-    internal class FunctionSite : PdfContentParser
+    internal class DeviceColorFinder : PdfContentParser
     {
-        internal FunctionSite()
+        internal DeviceColorFinder()
         {
         }
 
