@@ -227,7 +227,7 @@ namespace Mivoza.Pdf
 
             for (int i = 0; i < lastUri.Length; i++)
             {
-                ConfigEventArgs reference = lastUri[i] as ConfigEventArgs;
+                PdfCosIndirectReference reference = lastUri[i] as PdfCosIndirectReference;
 
                 if (reference != null)
                 {

@@ -747,7 +747,7 @@ namespace Mivoza.Pdf
                                 {
                                     for (int onIndex = 0; onIndex < onArray.Length; onIndex++)
                                     {
-                                        ConfigEventArgs ind = onArray[onIndex] as ConfigEventArgs;
+                                        PdfCosIndirectReference ind = onArray[onIndex] as PdfCosIndirectReference;
                                         if (ind != null)
                                         {
                                             if (ind.RegisterConnection == propertyDictionary.OriginalObjectNumber)
@@ -765,7 +765,7 @@ namespace Mivoza.Pdf
                                 {
                                     for (int offIndex = 0; offIndex < offArray.Length; offIndex++)
                                     {
-                                        ConfigEventArgs ind = offArray[offIndex] as ConfigEventArgs;
+                                        PdfCosIndirectReference ind = offArray[offIndex] as PdfCosIndirectReference;
                                         if (ind != null)
                                         {
                                             if (ind.RegisterConnection == propertyDictionary.OriginalObjectNumber)
@@ -779,7 +779,7 @@ namespace Mivoza.Pdf
                                 {
                                     for (int lockedIndex = 0; lockedIndex < lockedArray.Length; lockedIndex++)
                                     {
-                                        ConfigEventArgs ind = lockedArray[lockedIndex] as ConfigEventArgs;
+                                        PdfCosIndirectReference ind = lockedArray[lockedIndex] as PdfCosIndirectReference;
                                         if (ind != null)
                                         {
                                             if (ind.RegisterConnection == propertyDictionary.OriginalObjectNumber)
@@ -823,7 +823,7 @@ namespace Mivoza.Pdf
                 }
                 else
                 {
-                    ConfigEventArgs contentsIndirectObject = ContentStreamContainer[PdfNames.Contents] as ConfigEventArgs;
+                    PdfCosIndirectReference contentsIndirectObject = ContentStreamContainer[PdfNames.Contents] as PdfCosIndirectReference;
                     if (contentsIndirectObject != null)
                     {
                         contentsCosArray.Add(contentsIndirectObject);
@@ -906,10 +906,10 @@ namespace Mivoza.Pdf
                     // Each widget that belongs to a field is replaced in the annotation list by
                     // the field's first widget, so the list and the field collection hold the same
                     // object.
-                    PdfCosDictionary widgetDictionary = PageType.OrderDrive(annotations[annotationIndex].GenerateComponent);
+                    PdfCosDictionary widgetDictionary = FormFieldHelper.FlattenField(annotations[annotationIndex].GenerateComponent);
                     if (widgetDictionary != null)
                     {
-                        PdfField field = PageType.CheckQueue(widgetDictionary, true);
+                        PdfField field = FormFieldHelper.CreateField(widgetDictionary, true);
                         annotations[annotationIndex] = (PdfAnnotation)field.Widgets[0];
                         fields.Add(field);
                     }

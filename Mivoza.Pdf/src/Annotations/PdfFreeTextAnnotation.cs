@@ -528,7 +528,7 @@ namespace Mivoza.Pdf.Annotations
                 // May substitute a different font able to show the text. The font actually chosen
                 // must be the one named in both the stream resources and the Tf operator written
                 // below.
-                PdfFont font = PageType.RegisterXmlFile(this.Font, text, null);
+                PdfFont font = FormFieldHelper.GetFontForText(this.Font, text, null);
                 if (font != this.Font)
                 {
                     font.DisableAssistant(text);

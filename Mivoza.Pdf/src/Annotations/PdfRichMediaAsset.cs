@@ -22,8 +22,8 @@ namespace Mivoza.Pdf.Annotations
             // The nested containers are created up front so that the data and MimeType setters can
             // write into them without null checks.
             specification = new TreeNodeOptions();
-            specification.ChangeToolbar = new SolutionList();
-            specification.ChangeToolbar.NavigateClient = new AssemblyHelper();
+            specification.ChangeToolbar = new EmbeddedFilesWrapper();
+            specification.ChangeToolbar.NavigateClient = new EmbeddedFileStreamWrapper();
         }
 
         #endregion public PdfRichMediaAsset()

@@ -25,8 +25,8 @@ namespace Mivoza.Pdf.Annotations
 			renditionAction.OrderProcess = new FormConverter();
 			renditionAction.OrderProcess.OrderDrive = new MediaClipData();
 			renditionAction.OrderProcess.OrderDrive.ChangeToolbar = new TreeNodeOptions();
-			renditionAction.OrderProcess.OrderDrive.ChangeToolbar.ChangeToolbar = new SolutionList();
-			renditionAction.OrderProcess.OrderDrive.ChangeToolbar.ChangeToolbar.NavigateClient = new AssemblyHelper();
+			renditionAction.OrderProcess.OrderDrive.ChangeToolbar.ChangeToolbar = new EmbeddedFilesWrapper();
+			renditionAction.OrderProcess.OrderDrive.ChangeToolbar.ChangeToolbar.NavigateClient = new EmbeddedFileStreamWrapper();
 
 			GenerateComponent[PdfNames.A] = renditionAction.CosAction;
 		}

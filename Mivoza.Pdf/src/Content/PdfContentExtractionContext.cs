@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Content
     public class PdfContentExtractionContext
     {
         private TextParserContext accountRecord;                         
-        private RegistryEventArgs instanceReference;             
+        private VisualObjectParserContext instanceReference;             
 
         /// <summary>
         /// Initializes a new instance of PdfContentExtractionContext class.
@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Content
         {
             // Both members are created at construction, so the properties below never return null.
             accountRecord = new TextParserContext(null);
-            instanceReference = new RegistryEventArgs(null);
+            instanceReference = new VisualObjectParserContext(null);
         }
 
         internal TextParserContext PrintServer
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Content
             }
         }
 
-        internal RegistryEventArgs NavigateClient
+        internal VisualObjectParserContext NavigateClient
         {
             get { return instanceReference; }
         }

@@ -94,11 +94,11 @@ namespace Mivoza.Pdf.Content
             PdfCosArray contentArray = m_page.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
             if (contentArray != null)
             {
-                AspectLoader tokenParser = new AspectLoader();
+                VisualObjectParser tokenParser = new VisualObjectParser();
                 context.NavigateClient.Resources = m_page.ContentStreamContainer;
                 context.NavigateClient.Encodings = m_encodings;
-                context.NavigateClient.ToggleDrive = includeImageData;
-                context.NavigateClient.OpenDialog = keepGraphicContainers;
+                context.NavigateClient.IncludeImageData = includeImageData;
+                context.NavigateClient.KeepGraphicContainers = keepGraphicContainers;
                 tokenParser.Context = context.NavigateClient;
 
                 PdfBlockStream buffer = new PdfBlockStream();

@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Core
                     else
                     {
                         // Only generation 0 is requested.
-                        ConfigEventArgs stub = new ConfigEventArgs((int)objectNumber, 0);
+                        PdfCosIndirectReference stub = new PdfCosIndirectReference((int)objectNumber, 0);
                         result = reader.CloseView(stub, securityHandler);
                         cosObjectStub.ResolvedObject = result;
                     }
@@ -436,7 +436,7 @@ namespace Mivoza.Pdf.Core
                     PdfPageDirectDestination pageDestination = link.Destination as PdfPageDirectDestination;
                     if (pageDestination != null)
                     {
-                        ConfigEventArgs pageStub = pageDestination.ChangeToolbar[0] as ConfigEventArgs;
+                        PdfCosIndirectReference pageStub = pageDestination.ChangeToolbar[0] as PdfCosIndirectReference;
                         if (pageStub != null)
                         {
                             int pageIndex = reader.FindDisk(pageStub.RegisterConnection);
@@ -458,7 +458,7 @@ namespace Mivoza.Pdf.Core
                             pageDestination = action.Destination as PdfPageDirectDestination;
                             if (pageDestination != null)
                             {
-                                ConfigEventArgs pageStub = pageDestination.ChangeToolbar[0] as ConfigEventArgs;
+                                PdfCosIndirectReference pageStub = pageDestination.ChangeToolbar[0] as PdfCosIndirectReference;
                                 if (pageStub != null)
                                 {
                                     int pageIndex = reader.FindDisk(pageStub.RegisterConnection);
@@ -507,7 +507,7 @@ namespace Mivoza.Pdf.Core
                 PdfPageDirectDestination pageDestination = result[i].Destination as PdfPageDirectDestination;
                 if (pageDestination != null)
                 {
-                    ConfigEventArgs pageStub = pageDestination.ChangeToolbar[0] as ConfigEventArgs;
+                    PdfCosIndirectReference pageStub = pageDestination.ChangeToolbar[0] as PdfCosIndirectReference;
                     if (pageStub != null)
                     {
                         int pageIndex = reader.FindDisk(pageStub.RegisterConnection);
@@ -569,7 +569,7 @@ namespace Mivoza.Pdf.Core
                 PdfPageDirectDestination pageDestination = outlineItem.Destination as PdfPageDirectDestination;
                 if (pageDestination != null)
                 {
-                    ConfigEventArgs pageStub = pageDestination.ChangeToolbar[0] as ConfigEventArgs;
+                    PdfCosIndirectReference pageStub = pageDestination.ChangeToolbar[0] as PdfCosIndirectReference;
                     if (pageStub != null)
                     {
                         int pageIndex = reader.FindDisk(pageStub.RegisterConnection);
@@ -590,7 +590,7 @@ namespace Mivoza.Pdf.Core
                         pageDestination = goToAction.Destination as PdfPageDirectDestination;
                         if (pageDestination != null)
                         {
-                            ConfigEventArgs pageStub = pageDestination.ChangeToolbar[0] as ConfigEventArgs;
+                            PdfCosIndirectReference pageStub = pageDestination.ChangeToolbar[0] as PdfCosIndirectReference;
                             if (pageStub != null)
                             {
                                 int pageIndex = reader.FindDisk(pageStub.RegisterConnection);

@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Forms
             appearanceDictionary[PdfNames.N] = stateToAppearance;
             OpenDialog[PdfNames.AP] = appearanceDictionary;
 
-            CleanStub = Mivoza.Pdf.Pcl.PageType.InsertClient(OpenDialog);
+            CleanStub = Mivoza.Pdf.Pcl.FormFieldHelper.BuildParentHierarchy(OpenDialog);
 
             // The widget is built from the finished dictionary, so every entry above must be in
             // place before this call.
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Forms
             if (dictionaryCreator)
             {
                 this.name = name;
-                CleanStub = Mivoza.Pdf.Pcl.PageType.InsertClient(OpenDialog);
+                CleanStub = Mivoza.Pdf.Pcl.FormFieldHelper.BuildParentHierarchy(OpenDialog);
             }
 
             ViewConnection();

@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Forms
             OpenDialog[PdfNames.BS] = borderStyle;
 
             // Instantiate empty widget annotation.
-            CleanStub = PageType.InsertClient(OpenDialog);
+            CleanStub = FormFieldHelper.BuildParentHierarchy(OpenDialog);
 
             // Establish connection to field widgets.
             ViewConnection();
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Forms
                 // The name is assigned directly, before CleanStub is created, instead of going
                 // through a setter.
                 this.name = name;
-                CleanStub = PageType.InsertClient(OpenDialog);
+                CleanStub = FormFieldHelper.BuildParentHierarchy(OpenDialog);
             }
 
             ViewConnection();

@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.Forms
                 OpenDialog[PdfNames.T] = new PdfCosString(value);
                 // /T has just been changed, so this result is taken again from the updated
                 // dictionary.
-                lastUri=Mivoza.Pdf.Pcl.PageType.InsertClient(activeValues);
+                lastUri=Mivoza.Pdf.Pcl.FormFieldHelper.BuildParentHierarchy(activeValues);
                 
 				if (Form != null)
                 {
@@ -398,7 +398,7 @@ namespace Mivoza.Pdf.Forms
                     fieldIndex = nameCollection[0].Page.Annotations.IndexOf(nameCollection[0]);
                 }
 
-                PdfCosDictionary newField = Mivoza.Pdf.Pcl.PageType.Build(activeValues);
+                PdfCosDictionary newField = Mivoza.Pdf.Pcl.FormFieldHelper.SeparateWidget(activeValues);
                 if (newField != null)
                 {
                     nameCollection[0].GenerateComponent = newField;

@@ -275,7 +275,7 @@ namespace Mivoza.Pdf.Forms
             {
                 PdfColor value = null;
                 // An empty appearance string gives a null colour.
-                string daString = PageType.PrintServer(GenerateComponent);
+                string daString = FormFieldHelper.GetDefaultAppearance(GenerateComponent);
 
                 if (daString != "")
                 {
@@ -588,7 +588,7 @@ namespace Mivoza.Pdf.Forms
 
             string fontName = "";
             double fontSize = 0;
-            string daString = PageType.PrintServer(GenerateComponent);
+            string daString = FormFieldHelper.GetDefaultAppearance(GenerateComponent);
             if (daString != "")
             {
                 // Only spaces separate tokens here. There is no break in the loop, so when several
@@ -611,7 +611,7 @@ namespace Mivoza.Pdf.Forms
             {
                 // The font is looked up by its resource name in the default resources. If it is
                 // not found, the font field keeps its previous value.
-                PdfCosDictionary drDictionary = PageType.NavigateClient(GenerateComponent, fontName);
+                PdfCosDictionary drDictionary = FormFieldHelper.FindFontDictionary(GenerateComponent, fontName);
                 if (drDictionary != null)
                 {
                     font = PdfFont.CheckCondition(drDictionary);

@@ -195,8 +195,8 @@ namespace Mivoza.Pdf.Forms
                             if (i + 1 == nameList.Count)
                             {
                                 //merge widgets
-                                PageType.Build(existingDictFields);
-                                PageType.Build(nameList[i]);
+                                FormFieldHelper.SeparateWidget(existingDictFields);
+                                FormFieldHelper.SeparateWidget(nameList[i]);
                                 PdfCosArray kidsGroup = existingDictFields[PdfNames.Kids] as PdfCosArray;
                                 PdfCosArray param = nameList[i][PdfNames.Kids] as PdfCosArray;
                                 for (int w = 0; w < param.Length; w++)
@@ -301,7 +301,7 @@ namespace Mivoza.Pdf.Forms
             // Fields array fails earlier than this check.
             if (formFields != null)
             {
-                PageType.ChangeToolbar(formFields, activeProcess);
+                FormFieldHelper.CollectTerminalFields(formFields, activeProcess);
             }
 
             for (int fieldIndex = 0; fieldIndex < activeProcess.Count; fieldIndex++)

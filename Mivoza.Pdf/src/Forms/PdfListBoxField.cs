@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Forms
 
             // The entry order matters: the dictionary must be complete before it is passed to
             // InsertClient and before ViewConnection builds the widgets.
-            CleanStub =Mivoza.Pdf.Pcl.PageType.InsertClient(OpenDialog);
+            CleanStub =Mivoza.Pdf.Pcl.FormFieldHelper.BuildParentHierarchy(OpenDialog);
             ViewConnection();
 
             // Widgets[0] exists only after ViewConnection; a 10pt black Helvetica is the default
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Forms
             if (addOpt)
             {
                 name = fieldName;
-                CleanStub = Mivoza.Pdf.Pcl.PageType.InsertClient(OpenDialog);
+                CleanStub = Mivoza.Pdf.Pcl.FormFieldHelper.BuildParentHierarchy(OpenDialog);
             }
 
             ViewConnection();

@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Forms
             border[PdfNames.W] = new PdfCosNumber(1.0);
             OpenDialog[PdfNames.BS] = border;
 
-            CleanStub = Pcl.PageType.InsertClient(OpenDialog);
+            CleanStub = Pcl.FormFieldHelper.BuildParentHierarchy(OpenDialog);
             ViewConnection();
 
             Widgets[0].Font = new Mivoza.Pdf.Graphics.PdfStandardFont(Mivoza.Pdf.Graphics.PdfStandardFontFace.Helvetica, 10f);
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Forms
             if (addFlags)
             {
                 name = fieldName;
-                CleanStub = Pcl.PageType.InsertClient(OpenDialog);
+                CleanStub = Pcl.FormFieldHelper.BuildParentHierarchy(OpenDialog);
             }
 
             ViewConnection();

@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Forms
             this.OpenDialog[PdfNames.Kids] = new PdfCosArray();
             this.OpenDialog[PdfNames.Ff] = new PdfCosNumber(RadioButtonFieldFlag);
 
-            CleanStub = PageType.InsertClient(this.OpenDialog);
+            CleanStub = FormFieldHelper.BuildParentHierarchy(this.OpenDialog);
         }
 
         internal PdfRadioButtonField(string name, PdfCosDictionary cosDictionary, bool createName) : base(name)
@@ -52,14 +52,14 @@ namespace Mivoza.Pdf.Forms
 
             this.Type = PdfFieldType.RadioButton;
 
-            // The dictionary is used as it is. It is registered with PageType only when createName
+            // The dictionary is used as it is. It is registered with FormFieldHelper only when createName
             // is true.
             this.OpenDialog = cosDictionary;
 
             if (createName == true)
             {
                 this.name = name;
-                this.CleanStub = PageType.InsertClient(this.OpenDialog);
+                this.CleanStub = FormFieldHelper.BuildParentHierarchy(this.OpenDialog);
             }
 
             ViewConnection();

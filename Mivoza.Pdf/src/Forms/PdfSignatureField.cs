@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Forms
 
 			// The widget must exist before ViewConnection runs, because CreateAppearance reads
 			// Widgets[0].
-			CleanStub = PageType.InsertClient(OpenDialog);
+			CleanStub = FormFieldHelper.BuildParentHierarchy(OpenDialog);
 
 			ViewConnection();
 		}
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Forms
 			// When initializeWidget is false, the widget comes from elsewhere and is not built
 			// here.
 			if (initializeWidget)
-				CleanStub = PageType.InsertClient(OpenDialog);
+				CleanStub = FormFieldHelper.BuildParentHierarchy(OpenDialog);
 
 			PdfCosDictionary valueDictionary = OpenDialog[PdfNames.V] as PdfCosDictionary;
 			if (valueDictionary != null)

@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Forms
 			Scroll = true;
 			ReadOnly = false;
 
-			CleanStub = PageType.InsertClient(OpenDialog);
+			CleanStub = FormFieldHelper.BuildParentHierarchy(OpenDialog);
 
 			ViewConnection();
 
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Forms
 			if(initializeWidget)
 			{
 				name = fieldName;
-				CleanStub = PageType.InsertClient(OpenDialog);
+				CleanStub = FormFieldHelper.BuildParentHierarchy(OpenDialog);
 			}
 
 			ViewConnection();

@@ -360,7 +360,7 @@ namespace Mivoza.Pdf.Graphics
                     // 0.
                     if (Array.IndexOf(PdfConstants.StandardFontsStandardEncodingNames, sBaseFont) > 0)
                     {
-                        font = new XmlFileResolver(fontCosDict);
+                        font = new PdfEncodedFont(fontCosDict);
                     }
                     else
                     {

@@ -1294,7 +1294,7 @@ namespace Mivoza.Pdf.Graphics
       {
         // For TrueType fonts, the provider stored under this key is attached before the text is
         // passed on, so the glyphs used by the string are recorded for the font.
-        LineProvider lineProvider = font.EnableEmulator["/XFPDF:P"] as LineProvider;
+        PdfCosObjectHolder lineProvider = font.EnableEmulator["/XFPDF:P"] as PdfCosObjectHolder;
         if (lineProvider != null)
         {
           trueTypeFont.RegisterConnection = lineProvider.FindDisk as MenuItemEditor;
@@ -1400,7 +1400,7 @@ namespace Mivoza.Pdf.Graphics
       PdfTrueTypeFont trueTypeFont = appearanceOptions.Font as PdfTrueTypeFont;
       if (trueTypeFont != null)
       {
-        LineProvider lineProvider = appearanceOptions.Font.EnableEmulator["/XFPDF:P"] as LineProvider;
+        PdfCosObjectHolder lineProvider = appearanceOptions.Font.EnableEmulator["/XFPDF:P"] as PdfCosObjectHolder;
         if (lineProvider != null)
         {
           trueTypeFont.RegisterConnection = lineProvider.FindDisk as MenuItemEditor;
@@ -1892,7 +1892,7 @@ namespace Mivoza.Pdf.Graphics
           PdfTrueTypeFont trueTypeFont = textBlock.Font as PdfTrueTypeFont;
           if (trueTypeFont != null)
           {
-            LineProvider lineProvider = textBlock.Font.EnableEmulator["/XFPDF:P"] as LineProvider;
+            PdfCosObjectHolder lineProvider = textBlock.Font.EnableEmulator["/XFPDF:P"] as PdfCosObjectHolder;
             if (lineProvider != null)
             {
               trueTypeFont.RegisterConnection = lineProvider.FindDisk as MenuItemEditor;
@@ -2042,7 +2042,7 @@ namespace Mivoza.Pdf.Graphics
           PdfTrueTypeFont trueTypeFont = textBlock.Font as PdfTrueTypeFont;
           if (trueTypeFont != null)
           {
-            LineProvider lineProvider = textBlock.Font.EnableEmulator["/XFPDF:P"] as LineProvider;
+            PdfCosObjectHolder lineProvider = textBlock.Font.EnableEmulator["/XFPDF:P"] as PdfCosObjectHolder;
             if (lineProvider != null)
             {
               trueTypeFont.RegisterConnection = lineProvider.FindDisk as MenuItemEditor;

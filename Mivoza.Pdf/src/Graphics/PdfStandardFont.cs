@@ -485,7 +485,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-        private Mivoza.Pdf.Pcl.XmlFileResolver standardEncoding;
+        private Mivoza.Pdf.Pcl.PdfEncodedFont standardEncoding;
         private PdfStandardFontFace m_fontFace;
 
         private PdfCosDictionaryContainer CreateFontDictionary()
@@ -507,7 +507,7 @@ namespace Mivoza.Pdf.Graphics
             }
             else
             {
-                this.standardEncoding = new Mivoza.Pdf.Pcl.XmlFileResolver(this.m_fontFace, this.Size);
+                this.standardEncoding = new Mivoza.Pdf.Pcl.PdfEncodedFont(this.m_fontFace, this.Size);
                 fontDictionary = this.standardEncoding.EnableEmulator as Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer;
                 this.encoding = new Mivoza.Pdf.Pcl.TreeNodeType();
             }

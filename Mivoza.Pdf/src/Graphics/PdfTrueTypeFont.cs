@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosStream cosFontFile = cosFontDescriptor[PdfNames.FontFile2] as PdfCosStream;
 				if (cosFontFile != null && lastUri != false)
 				{
-					currentUrl = new ActionToken(cosFontFile.DecodedStream);
+					currentUrl = new TrueTypeFontFile(cosFontFile.DecodedStream);
 					filterPosition = currentUrl.HideActivity;
 				}
 				else
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Graphics
 		internal PdfTrueTypeFont(Stream activeValues, double lastUri, bool activeGenerator, bool nameCollection)
 		{
 			Size = lastUri;
-			currentUrl = new ActionToken(activeValues);
+			currentUrl = new TrueTypeFontFile(activeValues);
 
 
 			DisablePciture(activeGenerator, nameCollection);
@@ -114,8 +114,8 @@ namespace Mivoza.Pdf.Graphics
 		internal PdfTrueTypeFont(Stream activeValues, int lastUri, double activeGenerator, bool nameCollection, bool activePath)
 		{
 			Size = activeGenerator;
-			currentUrl = new ActionToken(activeValues);
-			(currentUrl as ActionToken).GenerateComponent = lastUri;
+			currentUrl = new TrueTypeFontFile(activeValues);
+			(currentUrl as TrueTypeFontFile).FontIndex = lastUri;
 
 			DisablePciture(nameCollection, activePath);
 		}
@@ -407,7 +407,7 @@ namespace Mivoza.Pdf.Graphics
 					PdfCosStream cosFontFile = cosFontDescriptor[PdfNames.FontFile2] as PdfCosStream;
 					if (cosFontFile != null)
 					{
-						currentUrl = new ActionToken(cosFontFile.DecodedStream);
+						currentUrl = new TrueTypeFontFile(cosFontFile.DecodedStream);
 						currentUrl.RemoveComponent();
 					}
 					else
@@ -415,7 +415,7 @@ namespace Mivoza.Pdf.Graphics
 						Stream stream = MenuItemEditor.RebuildEmulator(BuildStore, 0);
 						if (stream != null)
 						{
-							currentUrl = new ActionToken(stream);
+							currentUrl = new TrueTypeFontFile(stream);
 							currentUrl.RemoveComponent();
 							stream = null;
 						}

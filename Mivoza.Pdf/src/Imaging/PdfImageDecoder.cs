@@ -327,8 +327,8 @@ namespace Mivoza.Pdf.Imaging
                     case "/JBIG2Decode":
                     case "/JBIG2":
                         {
-                            ConfigTree decoder = new ConfigTree(filterDecodeParms[i] as PdfCosDictionary);
-                            decoder.SplitPage(input, output);
+                            Jbig2Decoder decoder = new Jbig2Decoder(filterDecodeParms[i] as PdfCosDictionary);
+                            decoder.Decode(input, output);
 
                             break;
                         }

@@ -51,14 +51,14 @@ namespace Mivoza.Pdf.Pcl
                     if (activeDictionary != null)
                     {
                         // Direct annotation dictionaries are shallow-copied; entries of type
-                        // ConfigEventArgs are kept as the same object, and entries of any other
+                        // PdfCosIndirectReference are kept as the same object, and entries of any other
                         // type are dropped.
                         activeDictionary = SplitPage(activeDictionary);
                         activeStream.Add(activeDictionary);
                     }
                     else
                     {
-                        ConfigEventArgs activeObject = annotations[i] as ConfigEventArgs;
+                        PdfCosIndirectReference activeObject = annotations[i] as PdfCosIndirectReference;
                         if (activeObject != null)
                         {
                             activeStream.Add(activeObject);

@@ -4,10 +4,10 @@ using Mivoza.Pdf.Core.Cos;
 namespace Mivoza.Pdf.Pcl
 {
     /// <summary>
-    /// The document attachments' names for the /EF dictionary (SolutionList): its embedded file
+    /// The document attachments' names for the /EF dictionary (EmbeddedFilesWrapper): its embedded file
     /// stream.
     /// </summary>
-    internal class EmbeddedFileDictionary : SolutionList
+    internal class EmbeddedFileDictionary : EmbeddedFilesWrapper
     {
         internal EmbeddedFileDictionary()
         {

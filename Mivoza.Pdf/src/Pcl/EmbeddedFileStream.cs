@@ -4,10 +4,10 @@ using Mivoza.Pdf.Core.Cos;
 namespace Mivoza.Pdf.Pcl
 {
     /// <summary>
-    /// The document attachments' names for the embedded file stream (AssemblyHelper): data,
+    /// The document attachments' names for the embedded file stream (EmbeddedFileStreamWrapper): data,
     /// dates and MIME type.
     /// </summary>
-    internal class EmbeddedFileStream : AssemblyHelper
+    internal class EmbeddedFileStream : EmbeddedFileStreamWrapper
     {
         internal EmbeddedFileStream()
         {

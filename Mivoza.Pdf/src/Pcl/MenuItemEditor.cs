@@ -584,7 +584,7 @@ namespace Mivoza.Pdf.Pcl
 
             if (embed)
             {
-                font["/XFPDF:P"] = new LineProvider(this);
+                font["/XFPDF:P"] = new PdfCosObjectHolder(this);
             }
 
             return font;

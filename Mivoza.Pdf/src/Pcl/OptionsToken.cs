@@ -111,8 +111,8 @@ namespace Mivoza.Pdf.Pcl
                     {
                         try
                         {
-                            ConfigTree jbig2decode = new ConfigTree(activeGenerator[index] as PdfCosDictionary);
-                            jbig2decode.SplitPage(source, target);
+                            Jbig2Decoder jbig2decode = new Jbig2Decoder(activeGenerator[index] as PdfCosDictionary);
+                            jbig2decode.Decode(source, target);
                         }
                         catch
                         {
@@ -132,8 +132,8 @@ namespace Mivoza.Pdf.Pcl
                     {
                         try
                         {
-                            ProcessContext jpxDecode = new ProcessContext();
-                            jpxDecode.NavigateClient(source, target);
+                            Jpeg2000Decoder jpxDecode = new Jpeg2000Decoder();
+                            jpxDecode.Decode(source, target);
                         }
                         catch (Exception)
                         {

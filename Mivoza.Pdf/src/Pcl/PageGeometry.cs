@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Pcl
                     PdfCosDictionary font = fonts[matchingName] as PdfCosDictionary;
                     if (font != null)
                     {
-                        LineProvider lineProvider = font["/XFPDF:P"] as LineProvider;
+                        PdfCosObjectHolder lineProvider = font["/XFPDF:P"] as PdfCosObjectHolder;
                         if (lineProvider != null)
                         {
                             MenuItemEditor fontEditor = lineProvider.FindDisk as MenuItemEditor;

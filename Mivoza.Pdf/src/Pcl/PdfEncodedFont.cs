@@ -10,17 +10,17 @@ namespace Mivoza.Pdf.Pcl
     /// <summary>
     /// Represents a standard font without embedded font data.
     /// </summary>
-    internal class XmlFileResolver : PdfFont
+    internal class PdfEncodedFont : PdfFont
     {
-        private PathTable fontFace;
+        private CjkFontFace fontFace;
 
         /// <summary>
         /// Standard face values are assumed to sit 100 above the matching CID face values.
         /// </summary>
-        internal XmlFileResolver(PdfStandardFontFace fontFace, double size)
+        internal PdfEncodedFont(PdfStandardFontFace fontFace, double size)
         {
             int fontNameIndex = (int)fontFace;
-            this.fontFace = (PathTable)(fontNameIndex - 100);
+            this.fontFace = (CjkFontFace)(fontNameIndex - 100);
             this.Size = size;
             // The dictionary must exist before LoadFontMetrics, which reads it.
             this.EnableEmulator = BuildFontProgram();
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Pcl
 
 
 
-        internal XmlFileResolver(PathTable fontFace, double size)
+        internal PdfEncodedFont(CjkFontFace fontFace, double size)
         {
             this.fontFace = fontFace;
             this.Size = size;            
@@ -41,13 +41,13 @@ namespace Mivoza.Pdf.Pcl
         /// fontFace stays at its default here, so LoadSolution uses table row 0 no matter what the
         /// dictionary describes.
         /// </summary>
-        internal XmlFileResolver(PdfCosDictionary fontDictionary)
+        internal PdfEncodedFont(PdfCosDictionary fontDictionary)
         {
             this.EnableEmulator = fontDictionary;
             LoadFontMetrics();
         }
 
-        internal PathTable FontFace
+        internal CjkFontFace FontFace
         {
             get { return this.fontFace; }
             // Rebuilds the dictionary, but fontMetrics keeps the values of the previous face.

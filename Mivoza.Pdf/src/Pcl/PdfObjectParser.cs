@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Pcl
 					{
 						return null;
 					}
-					pdfCosArray.Add(new ConfigEventArgs(num, num2));
+					pdfCosArray.Add(new PdfCosIndirectReference(num, num2));
 					num3 = 0;
 					continue;
 				case PdfTokenType.ArrayStart:
@@ -322,7 +322,7 @@ namespace Mivoza.Pdf.Pcl
 							{
 								// Two integers followed by R make an indirect reference value; any
 								// other third token fails the parse.
-								pdfCosObject = new ConfigEventArgs((int)num2, (int)num3);
+								pdfCosObject = new PdfCosIndirectReference((int)num2, (int)num3);
 								break;
 							}
 						}
@@ -523,7 +523,7 @@ namespace Mivoza.Pdf.Pcl
 						}
 						if (token == PdfTokenType.Reference)
 						{
-							pdfCosObject = new ConfigEventArgs(num5, num6);
+							pdfCosObject = new PdfCosIndirectReference(num5, num6);
 							break;
 						}
 					}

@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Pcl
         {
             m_securityHandler = new NullSecurityHandler();
 
-            ConfigEventArgs encryptReference = m_pdfTrailers[0]["/Encrypt"] as ConfigEventArgs;
+            PdfCosIndirectReference encryptReference = m_pdfTrailers[0]["/Encrypt"] as PdfCosIndirectReference;
             if (encryptReference != null)
             {
                 PdfCosDictionaryContainer encryptDictionary = CloseView(encryptReference, m_securityHandler) as PdfCosDictionaryContainer;
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Pcl
 
             this.m_securityHandler = new NullSecurityHandler();
 
-            ConfigEventArgs encryptReference = m_pdfTrailers[0]["/Encrypt"] as ConfigEventArgs;
+            PdfCosIndirectReference encryptReference = m_pdfTrailers[0]["/Encrypt"] as PdfCosIndirectReference;
             if (encryptReference != null)
             {
                 PdfCosDictionaryContainer encryptDictionary = CloseView(encryptReference, m_securityHandler) as PdfCosDictionaryContainer;
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Pcl
 
         internal void LoadSolution()
         {
-            ConfigEventArgs rootReference = m_pdfTrailers[0][PdfNames.Root] as ConfigEventArgs;
+            PdfCosIndirectReference rootReference = m_pdfTrailers[0][PdfNames.Root] as PdfCosIndirectReference;
             if (rootReference == null)
             {
                 throw new PdfInvalidDataException("Root entry is missing in file trailer.");
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Pcl
             m_catalog = m_document[PdfNames.OCProperties] as PdfCosDictionary;
             if (m_catalog == null)
             {
-                ConfigEventArgs catalogReference = m_document[PdfNames.OCProperties] as ConfigEventArgs;
+                PdfCosIndirectReference catalogReference = m_document[PdfNames.OCProperties] as PdfCosIndirectReference;
                 if (catalogReference != null)
                 {
                     m_catalog = CloseView(catalogReference, m_securityHandler) as PdfCosDictionary;
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Pcl
                 PdfCosDictionary optionalContentConfigurationDictionary = m_catalog[PdfNames.D] as PdfCosDictionary;
                 if (optionalContentConfigurationDictionary == null)
                 {
-                    ConfigEventArgs optionalContentConfigurationDictionaryReference = m_catalog[PdfNames.D] as ConfigEventArgs;
+                    PdfCosIndirectReference optionalContentConfigurationDictionaryReference = m_catalog[PdfNames.D] as PdfCosIndirectReference;
                     if (optionalContentConfigurationDictionaryReference != null)
                     {
                         optionalContentConfigurationDictionary = CloseView(optionalContentConfigurationDictionaryReference, m_securityHandler) as PdfCosDictionary;
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Pcl
                     PdfCosArray onArray = optionalContentConfigurationDictionary[PdfNames.ON] as PdfCosArray;
                     if (onArray == null)
                     {
-                        ConfigEventArgs onArrayReference = optionalContentConfigurationDictionary[PdfNames.ON] as ConfigEventArgs;
+                        PdfCosIndirectReference onArrayReference = optionalContentConfigurationDictionary[PdfNames.ON] as PdfCosIndirectReference;
                         if (onArrayReference != null)
                         {
                             onArray = CloseView(onArrayReference, m_securityHandler) as PdfCosArray;
@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Pcl
                     PdfCosArray offArray = optionalContentConfigurationDictionary[PdfNames.OFF] as PdfCosArray;
                     if (offArray == null)
                     {
-                        ConfigEventArgs offArrayReference = optionalContentConfigurationDictionary[PdfNames.OFF] as ConfigEventArgs;
+                        PdfCosIndirectReference offArrayReference = optionalContentConfigurationDictionary[PdfNames.OFF] as PdfCosIndirectReference;
                         if (offArrayReference != null)
                         {
                             offArray = CloseView(offArrayReference, m_securityHandler) as PdfCosArray;
@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.Pcl
                     PdfCosArray lockedArray = optionalContentConfigurationDictionary[PdfNames.Locked] as PdfCosArray;
                     if (lockedArray == null)
                     {
-                        ConfigEventArgs lockedArrayReference = optionalContentConfigurationDictionary[PdfNames.Locked] as ConfigEventArgs;
+                        PdfCosIndirectReference lockedArrayReference = optionalContentConfigurationDictionary[PdfNames.Locked] as PdfCosIndirectReference;
                         if (lockedArrayReference != null)
                         {
                             lockedArray = CloseView(lockedArrayReference, m_securityHandler) as PdfCosArray;
@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.Pcl
 
         internal void RegisterBookmark()
         {
-            ConfigEventArgs infoRef = m_pdfTrailers[0][PdfNames.Info] as ConfigEventArgs;
+            PdfCosIndirectReference infoRef = m_pdfTrailers[0][PdfNames.Info] as PdfCosIndirectReference;
             if (infoRef != null)
             {
                 m_info = CloseView(infoRef, m_securityHandler) as PdfCosDictionaryContainer;
@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.Pcl
 
         internal PdfCosDictionary HideOptions()
         {
-            ConfigEventArgs pagesRef = m_document[PdfNames.Pages] as ConfigEventArgs;
+            PdfCosIndirectReference pagesRef = m_document[PdfNames.Pages] as PdfCosIndirectReference;
             if (pagesRef == null)
             {
                 throw new PdfInvalidDataException("Pages entry is missing in document catalog.");
@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.Pcl
 
             if (pageRootDictionary[PdfNames.Count] != null && pageRootDictionary[PdfNames.Count].Type == PdfCosObjectType.IndirectReference)
             {
-                pageRootDictionary[PdfNames.Count] = CloseView(pageRootDictionary[PdfNames.Count] as ConfigEventArgs, m_securityHandler);
+                pageRootDictionary[PdfNames.Count] = CloseView(pageRootDictionary[PdfNames.Count] as PdfCosIndirectReference, m_securityHandler);
             }
 
             m_pageRootCount = pageRootDictionary.SaveDevice("/Count", 0);
@@ -264,7 +264,7 @@ namespace Mivoza.Pdf.Pcl
             PdfCosArray kidsArray = pageNode[PdfNames.Kids] as PdfCosArray;
             if (kidsArray == null)
             {
-                ConfigEventArgs kidsArrayReference = pageNode[PdfNames.Kids] as ConfigEventArgs;
+                PdfCosIndirectReference kidsArrayReference = pageNode[PdfNames.Kids] as PdfCosIndirectReference;
                 if (kidsArrayReference != null)
                 {
                     kidsArray = CloseView(kidsArrayReference, m_securityHandler) as PdfCosArray;
@@ -279,7 +279,7 @@ namespace Mivoza.Pdf.Pcl
                 {
                     for (int i = 0; i < kidsArray.Length; i++)
                     {
-                        ConfigEventArgs pageRef = kidsArray[i] as ConfigEventArgs;
+                        PdfCosIndirectReference pageRef = kidsArray[i] as PdfCosIndirectReference;
                         if (pageRef != null)
                         {
                             PdfCosObject pageObj = CloseView(pageRef, m_securityHandler);
@@ -319,14 +319,14 @@ namespace Mivoza.Pdf.Pcl
             PdfCosArray kidsArray = pageNode[PdfNames.Kids] as PdfCosArray;
             if (kidsArray == null)
             {
-                ConfigEventArgs kidsArrayReference = pageNode[PdfNames.Kids] as ConfigEventArgs;
+                PdfCosIndirectReference kidsArrayReference = pageNode[PdfNames.Kids] as PdfCosIndirectReference;
                 if (kidsArrayReference != null)
                 {
                     kidsArray = CloseView(kidsArrayReference, m_securityHandler) as PdfCosArray;
                 }
             }
 
-            ConfigEventArgs parentRef = pageNode[PdfNames.Parent] as ConfigEventArgs;
+            PdfCosIndirectReference parentRef = pageNode[PdfNames.Parent] as PdfCosIndirectReference;
             if (parentRef != null)
             {
                 pageNode[PdfNames.Parent] = CloseView(parentRef, m_securityHandler);
@@ -340,7 +340,7 @@ namespace Mivoza.Pdf.Pcl
 
                     if (page == null)
                     {
-                        ConfigEventArgs pageRef = kidsArray[i] as ConfigEventArgs;
+                        PdfCosIndirectReference pageRef = kidsArray[i] as PdfCosIndirectReference;
                         if (pageRef != null)
                         {
                             page = CloseView(pageRef, m_securityHandler) as PdfCosDictionary;
@@ -372,7 +372,7 @@ namespace Mivoza.Pdf.Pcl
 
                             if (nextAncestor == null)
                             {
-                                ConfigEventArgs ancestorRef = ancestor[PdfNames.Parent] as ConfigEventArgs;
+                                PdfCosIndirectReference ancestorRef = ancestor[PdfNames.Parent] as PdfCosIndirectReference;
                                 if (ancestorRef != null)
                                 {
                                     nextAncestor = CloseView(ancestorRef, m_securityHandler) as PdfCosDictionary;
@@ -414,7 +414,7 @@ namespace Mivoza.Pdf.Pcl
             PdfCosArray kidsArray = pageNode[PdfNames.Kids] as PdfCosArray;
             if (kidsArray == null)
             {
-                ConfigEventArgs kidsArrayReference = pageNode[PdfNames.Kids] as ConfigEventArgs;
+                PdfCosIndirectReference kidsArrayReference = pageNode[PdfNames.Kids] as PdfCosIndirectReference;
                 if (kidsArrayReference != null)
                 {
                     kidsArray = CloseView(kidsArrayReference, m_securityHandler) as PdfCosArray;
@@ -429,7 +429,7 @@ namespace Mivoza.Pdf.Pcl
 
                     if (page == null)
                     {
-                        ConfigEventArgs pageRef = kidsArray[i] as ConfigEventArgs;
+                        PdfCosIndirectReference pageRef = kidsArray[i] as PdfCosIndirectReference;
                         if (pageRef != null)
                         {
                             page = CloseView(pageRef, m_securityHandler) as PdfCosDictionary;
@@ -475,7 +475,7 @@ namespace Mivoza.Pdf.Pcl
                         PdfCosStream stream = m_objectDesciptorTable[i].ResolvedObject as PdfCosStream;
                         if (stream != null && stream.ReplaceAddin > 0 && stream.InternalStream == null)
                         {
-                            ConfigEventArgs lenghtReference = stream[PdfNames.Length] as ConfigEventArgs;
+                            PdfCosIndirectReference lenghtReference = stream[PdfNames.Length] as PdfCosIndirectReference;
                             if (lenghtReference == null)
                             {
                                 continue;
@@ -496,7 +496,7 @@ namespace Mivoza.Pdf.Pcl
                         break;
                     case 'o': // in object stream
                         {
-                            ConfigEventArgs refer = new ConfigEventArgs((int)m_objectDesciptorTable[i].ObjectNumber, 0);
+                            PdfCosIndirectReference refer = new PdfCosIndirectReference((int)m_objectDesciptorTable[i].ObjectNumber, 0);
                             PdfCosStream objectStream = CloseView(refer, m_securityHandler) as PdfCosStream;
                             LoadObjectStream(objectStream, i);
                         }
@@ -518,7 +518,7 @@ namespace Mivoza.Pdf.Pcl
                 PdfCosDictionary namesDictionary = root[PdfNames.Names] as PdfCosDictionary;
                 if (namesDictionary == null)
                 {
-                    ConfigEventArgs namesDictionaryReference = m_document[PdfNames.Names] as ConfigEventArgs;
+                    PdfCosIndirectReference namesDictionaryReference = m_document[PdfNames.Names] as PdfCosIndirectReference;
                     if (namesDictionaryReference != null)
                     {
                         namesDictionary = CloseView(namesDictionaryReference, m_securityHandler) as PdfCosDictionary;
@@ -538,7 +538,7 @@ namespace Mivoza.Pdf.Pcl
 
             if (obj != null && obj.Type == PdfCosObjectType.IndirectReference)
             {
-                obj = CloseView(obj as ConfigEventArgs, m_securityHandler);
+                obj = CloseView(obj as PdfCosIndirectReference, m_securityHandler);
             }
 
             if (obj != null)
@@ -559,7 +559,7 @@ namespace Mivoza.Pdf.Pcl
             PdfCosDictionary outlinesDictionary = m_document[PdfNames.Outlines] as PdfCosDictionary;
             if (outlinesDictionary == null)
             {
-                ConfigEventArgs outlinesDictionaryReference = m_document[PdfNames.Outlines] as ConfigEventArgs;
+                PdfCosIndirectReference outlinesDictionaryReference = m_document[PdfNames.Outlines] as PdfCosIndirectReference;
                 if (outlinesDictionaryReference != null)
                 {
                     outlinesDictionary = CloseView(outlinesDictionaryReference, m_securityHandler) as PdfCosDictionary;
@@ -579,7 +579,7 @@ namespace Mivoza.Pdf.Pcl
             PdfCosDictionary namesRoot = m_document[PdfNames.Names] as PdfCosDictionary;
             if (namesRoot == null)
             {
-                ConfigEventArgs namesRootReference = m_document[PdfNames.Names] as ConfigEventArgs;
+                PdfCosIndirectReference namesRootReference = m_document[PdfNames.Names] as PdfCosIndirectReference;
                 if (namesRootReference != null)
                 {
                     namesRoot = CloseView(namesRootReference, m_securityHandler) as PdfCosDictionary;
@@ -595,7 +595,7 @@ namespace Mivoza.Pdf.Pcl
                 PdfCosDictionary javaScriptNameTree = namesRoot[PdfNames.JavaScript] as PdfCosDictionary;
                 if (javaScriptNameTree == null)
                 {
-                    ConfigEventArgs javaScriptNameTreeReference = namesRoot[PdfNames.JavaScript] as ConfigEventArgs;
+                    PdfCosIndirectReference javaScriptNameTreeReference = namesRoot[PdfNames.JavaScript] as PdfCosIndirectReference;
                     if (javaScriptNameTreeReference != null)
                     {
                         javaScriptNameTree = CloseView(javaScriptNameTreeReference, m_securityHandler) as PdfCosDictionary;
@@ -615,7 +615,7 @@ namespace Mivoza.Pdf.Pcl
             PdfCosDictionary namesRoot = m_document[PdfNames.Names] as PdfCosDictionary;
             if (namesRoot == null)
             {
-                ConfigEventArgs namesRootReference = m_document[PdfNames.Names] as ConfigEventArgs;
+                PdfCosIndirectReference namesRootReference = m_document[PdfNames.Names] as PdfCosIndirectReference;
                 if (namesRootReference != null)
                 {
                     namesRoot = CloseView(namesRootReference, m_securityHandler) as PdfCosDictionary;
@@ -631,7 +631,7 @@ namespace Mivoza.Pdf.Pcl
                 PdfCosDictionary embeddedFilesNameTree = namesRoot[PdfNames.EmbeddedFiles] as PdfCosDictionary;
                 if (embeddedFilesNameTree == null)
                 {
-                    ConfigEventArgs embeddedFilesNameTreeReference = namesRoot[PdfNames.EmbeddedFiles] as ConfigEventArgs;
+                    PdfCosIndirectReference embeddedFilesNameTreeReference = namesRoot[PdfNames.EmbeddedFiles] as PdfCosIndirectReference;
                     if (embeddedFilesNameTreeReference != null)
                     {
                         embeddedFilesNameTree = CloseView(embeddedFilesNameTreeReference, m_securityHandler) as PdfCosDictionary;
@@ -651,7 +651,7 @@ namespace Mivoza.Pdf.Pcl
             PdfCosDictionary namesRoot = m_document[PdfNames.Names] as PdfCosDictionary;
             if (namesRoot == null)
             {
-                ConfigEventArgs namesRootReference = m_document[PdfNames.Names] as ConfigEventArgs;
+                PdfCosIndirectReference namesRootReference = m_document[PdfNames.Names] as PdfCosIndirectReference;
                 if (namesRootReference != null)
                 {
                     namesRoot = CloseView(namesRootReference, m_securityHandler) as PdfCosDictionary;
@@ -667,7 +667,7 @@ namespace Mivoza.Pdf.Pcl
                 PdfCosDictionary destsNameTree = namesRoot[PdfNames.Dests] as PdfCosDictionary;
                 if (destsNameTree == null)
                 {
-                    ConfigEventArgs destsNameTreeReference = namesRoot[PdfNames.Dests] as ConfigEventArgs;
+                    PdfCosIndirectReference destsNameTreeReference = namesRoot[PdfNames.Dests] as PdfCosIndirectReference;
                     if (destsNameTreeReference != null)
                     {
                         destsNameTree = CloseView(destsNameTreeReference, m_securityHandler) as PdfCosDictionary;
@@ -718,7 +718,7 @@ namespace Mivoza.Pdf.Pcl
                             continue;
                         }
 
-                        ConfigEventArgs contentsRef = contentsObj as ConfigEventArgs;
+                        PdfCosIndirectReference contentsRef = contentsObj as PdfCosIndirectReference;
 
                         long contentsDescriptor = contentsRef.RegisterConnection;
 
@@ -740,7 +740,7 @@ namespace Mivoza.Pdf.Pcl
 
                         if (resources.Type == PdfCosObjectType.IndirectReference)
                         {
-                            resources = CloseView(resources as ConfigEventArgs, m_securityHandler);
+                            resources = CloseView(resources as PdfCosIndirectReference, m_securityHandler);
                         }
 
                         if (resources == null)
@@ -752,37 +752,37 @@ namespace Mivoza.Pdf.Pcl
 
                         PdfCosDictionary resourcesDictionary = resources as PdfCosDictionary;
 
-                        ConfigEventArgs fontReference = resourcesDictionary[PdfNames.Font] as ConfigEventArgs;
+                        PdfCosIndirectReference fontReference = resourcesDictionary[PdfNames.Font] as PdfCosIndirectReference;
                         if (fontReference != null)
                         {
                             resourcesDictionary[PdfNames.Font] = CloseView(fontReference, m_securityHandler);
                         }
 
-                        ConfigEventArgs xobjectReference = resourcesDictionary[PdfNames.XObject] as ConfigEventArgs;
+                        PdfCosIndirectReference xobjectReference = resourcesDictionary[PdfNames.XObject] as PdfCosIndirectReference;
                         if (xobjectReference != null)
                         {
                             resourcesDictionary[PdfNames.XObject] = CloseView(xobjectReference, m_securityHandler);
                         }
 
-                        ConfigEventArgs colorSpaceReference = resourcesDictionary[PdfNames.ColorSpace] as ConfigEventArgs;
+                        PdfCosIndirectReference colorSpaceReference = resourcesDictionary[PdfNames.ColorSpace] as PdfCosIndirectReference;
                         if (colorSpaceReference != null)
                         {
                             resourcesDictionary[PdfNames.ColorSpace] = CloseView(colorSpaceReference, m_securityHandler);
                         }
 
-                        ConfigEventArgs patternReference = resourcesDictionary[PdfNames.Pattern] as ConfigEventArgs;
+                        PdfCosIndirectReference patternReference = resourcesDictionary[PdfNames.Pattern] as PdfCosIndirectReference;
                         if (patternReference != null)
                         {
                             resourcesDictionary[PdfNames.Pattern] = CloseView(patternReference, m_securityHandler);
                         }
 
-                        ConfigEventArgs shadingReference = resourcesDictionary[PdfNames.Shading] as ConfigEventArgs;
+                        PdfCosIndirectReference shadingReference = resourcesDictionary[PdfNames.Shading] as PdfCosIndirectReference;
                         if (shadingReference != null)
                         {
                             resourcesDictionary[PdfNames.Shading] = CloseView(shadingReference, m_securityHandler);
                         }
 
-                        ConfigEventArgs propertiesReference = resourcesDictionary[PdfNames.Properties] as ConfigEventArgs;
+                        PdfCosIndirectReference propertiesReference = resourcesDictionary[PdfNames.Properties] as PdfCosIndirectReference;
                         if (propertiesReference != null)
                         {
                             resourcesDictionary[PdfNames.Properties] = CloseView(propertiesReference, m_securityHandler);
@@ -797,7 +797,7 @@ namespace Mivoza.Pdf.Pcl
                         PdfCosObject pageEntryObj = page[key];
                         if (pageEntryObj.Type == PdfCosObjectType.IndirectReference)
                         {
-                            pageEntryObj = CloseView(pageEntryObj as ConfigEventArgs, m_securityHandler);
+                            pageEntryObj = CloseView(pageEntryObj as PdfCosIndirectReference, m_securityHandler);
                             page[key] = pageEntryObj;
                         }
 
@@ -864,7 +864,7 @@ namespace Mivoza.Pdf.Pcl
                 PdfCosArray boundingBoxArray = null;
                 if (page[PdfNames.Parent] != null)
                 {
-                    ConfigEventArgs parentRef = page[PdfNames.Parent] as ConfigEventArgs;
+                    PdfCosIndirectReference parentRef = page[PdfNames.Parent] as PdfCosIndirectReference;
                     while (parentRef != null)
                     {
                         CrossReferenceEntry parentObjectDescriptor = m_objectDesciptorTable[parentRef.RegisterConnection];
@@ -885,7 +885,7 @@ namespace Mivoza.Pdf.Pcl
                             break;
                         }
 
-                        parentRef = parent[PdfNames.Parent] as ConfigEventArgs;
+                        parentRef = parent[PdfNames.Parent] as PdfCosIndirectReference;
                     }
 
                     PdfCosDictionary parentDictionary = page[PdfNames.Parent] as PdfCosDictionary;
@@ -894,7 +894,7 @@ namespace Mivoza.Pdf.Pcl
                         boundingBoxArray = parentDictionary[boundingBoxName] as PdfCosArray;
                         if (boundingBoxArray == null)
                         {
-                            ConfigEventArgs boundingBoxArrayRef = parentDictionary[boundingBoxName] as ConfigEventArgs;
+                            PdfCosIndirectReference boundingBoxArrayRef = parentDictionary[boundingBoxName] as PdfCosIndirectReference;
                             if (boundingBoxArrayRef != null)
                             {
                                 CrossReferenceEntry boundingBoxDescriptor = m_objectDesciptorTable[boundingBoxArrayRef.RegisterConnection];
@@ -934,7 +934,7 @@ namespace Mivoza.Pdf.Pcl
                 PdfCosDictionary resources = null;
                 if (page[PdfNames.Parent] != null)
                 {
-                    ConfigEventArgs parentRef = page[PdfNames.Parent] as ConfigEventArgs;
+                    PdfCosIndirectReference parentRef = page[PdfNames.Parent] as PdfCosIndirectReference;
                     while (parentRef != null)
                     {
                         CrossReferenceEntry parentObjectDescriptor = m_objectDesciptorTable[parentRef.RegisterConnection];
@@ -955,7 +955,7 @@ namespace Mivoza.Pdf.Pcl
                             break;
                         }
 
-                        parentRef = parent[PdfNames.Parent] as ConfigEventArgs;
+                        parentRef = parent[PdfNames.Parent] as PdfCosIndirectReference;
                     }
 
                     PdfCosDictionary parentDictionary = page[PdfNames.Parent] as PdfCosDictionary;
@@ -1500,7 +1500,7 @@ namespace Mivoza.Pdf.Pcl
         internal void GenerateComponent()
         {
             PdfCosDictionary trailerDictionary = m_pdfTrailers[0];
-            ConfigEventArgs rootReference = trailerDictionary[PdfNames.Root] as ConfigEventArgs;
+            PdfCosIndirectReference rootReference = trailerDictionary[PdfNames.Root] as PdfCosIndirectReference;
             if (rootReference != null)
             {
                 CrossReferenceEntry rootObjectDescriptor = ClearEditor[rootReference.RegisterConnection];
@@ -1508,7 +1508,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal PdfCosObject CloseView(ConfigEventArgs reference, PdfSecurityHandler securityHandler)
+        internal PdfCosObject CloseView(PdfCosIndirectReference reference, PdfSecurityHandler securityHandler)
         {
             PdfCosObject obj = null;
 
@@ -1531,7 +1531,7 @@ namespace Mivoza.Pdf.Pcl
                                 PdfCosStream stream = obj as PdfCosStream;
                                 if (stream != null && stream.ReplaceAddin > 0 && stream.InternalStream == null)
                                 {
-                                    ConfigEventArgs lenghtReference = stream[PdfNames.Length] as ConfigEventArgs;
+                                    PdfCosIndirectReference lenghtReference = stream[PdfNames.Length] as PdfCosIndirectReference;
                                     if (lenghtReference != null)
                                     {
                                         PdfCosNumber length = CloseView(lenghtReference, securityHandler) as PdfCosNumber;
@@ -1547,7 +1547,7 @@ namespace Mivoza.Pdf.Pcl
 
                             case 'o': // in object stream
                                 {
-                                    ConfigEventArgs objectStreamReference = new ConfigEventArgs((int)objDescriptor.ObjectNumber, 0);
+                                    PdfCosIndirectReference objectStreamReference = new PdfCosIndirectReference((int)objDescriptor.ObjectNumber, 0);
                                     PdfCosStream objectStream = CloseView(objectStreamReference, securityHandler) as PdfCosStream;
 
                                     LoadObjectStream(objectStream, (int)descriptor);
@@ -1654,7 +1654,7 @@ namespace Mivoza.Pdf.Pcl
                 {
                     case PdfCosObjectType.IndirectReference:
 
-                        PdfCosObject obj = CloseView(dictionary[key] as ConfigEventArgs, m_securityHandler);
+                        PdfCosObject obj = CloseView(dictionary[key] as PdfCosIndirectReference, m_securityHandler);
                         if (obj == null)
                         {
                             obj = PdfCosNull.GenerateProcess;
@@ -1680,7 +1680,7 @@ namespace Mivoza.Pdf.Pcl
                 switch (array[i].Type)
                 {
                     case PdfCosObjectType.IndirectReference:
-                        PdfCosObject obj = CloseView(array[i] as ConfigEventArgs, m_securityHandler);
+                        PdfCosObject obj = CloseView(array[i] as PdfCosIndirectReference, m_securityHandler);
                         if (obj == null)
                         {
                             obj = PdfCosNull.GenerateProcess;
@@ -1738,7 +1738,7 @@ namespace Mivoza.Pdf.Pcl
                 PdfCosArray kidsArray = pageNode[PdfNames.Kids] as PdfCosArray;
                 if (kidsArray == null)
                 {
-                    ConfigEventArgs kidsArrayReference = pageNode[PdfNames.Kids] as ConfigEventArgs;
+                    PdfCosIndirectReference kidsArrayReference = pageNode[PdfNames.Kids] as PdfCosIndirectReference;
                     if (kidsArrayReference != null)
                     {
                         kidsArray = CloseView(kidsArrayReference, m_securityHandler) as PdfCosArray;
@@ -1757,7 +1757,7 @@ namespace Mivoza.Pdf.Pcl
                     kid = kidsArray[i] as PdfCosDictionary;
                     if (kid == null)
                     {
-                        ConfigEventArgs kidRef = kidsArray[i] as ConfigEventArgs;
+                        PdfCosIndirectReference kidRef = kidsArray[i] as PdfCosIndirectReference;
                         if (kidRef != null)
                         {
                             kid = CloseView(kidRef, m_securityHandler) as PdfCosDictionary;
@@ -1812,7 +1812,7 @@ namespace Mivoza.Pdf.Pcl
 
                             if (type == PdfCosObjectType.IndirectReference)
                             {
-                                obj = CloseView(obj as ConfigEventArgs, m_securityHandler);
+                                obj = CloseView(obj as PdfCosIndirectReference, m_securityHandler);
 
                                 if (obj != null)
                                 {
@@ -1859,7 +1859,7 @@ namespace Mivoza.Pdf.Pcl
 
                             if (type == PdfCosObjectType.IndirectReference)
                             {
-                                obj = CloseView(obj as ConfigEventArgs, m_securityHandler);
+                                obj = CloseView(obj as PdfCosIndirectReference, m_securityHandler);
 
                                 if (obj != null)
                                 {
@@ -2090,7 +2090,7 @@ namespace Mivoza.Pdf.Pcl
 
                 // we have to find stream contents
                 length = dictionary.SaveDevice("/Length", 0);
-                if (length == 0 && dictionary[PdfNames.Length] is ConfigEventArgs)
+                if (length == 0 && dictionary[PdfNames.Length] is PdfCosIndirectReference)
                 {
                     length++; // in order to enter "if" below
                 }

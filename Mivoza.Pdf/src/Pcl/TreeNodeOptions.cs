@@ -6,7 +6,7 @@ using Mivoza.Pdf.Core.Cos;
 namespace Mivoza.Pdf.Pcl {
     internal class TreeNodeOptions {
         PdfCosDictionary fileSpec;
-        SolutionList embeddedFile;
+        EmbeddedFilesWrapper embeddedFile;
 
         /// <summary>
         /// A new file spec is tagged with /Type /Filespec; a wrapped one is left as it is.
@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Pcl {
             this.fileSpec = fileSpec;
             PdfCosDictionary embeddedFiles = fileSpec[PdfNames.EF] as PdfCosDictionary;
             if (embeddedFiles != null) {
-                embeddedFile = new SolutionList(embeddedFiles);
+                embeddedFile = new EmbeddedFilesWrapper(embeddedFiles);
             }
         }
 
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Pcl {
             }
         }
 
-        internal SolutionList ChangeToolbar {
+        internal EmbeddedFilesWrapper ChangeToolbar {
             get {
                 return embeddedFile;
             }

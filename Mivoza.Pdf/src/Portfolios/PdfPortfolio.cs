@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Portfolios
     /// </summary>
     public class PdfPortfolio : PdfDocument
     {
-        private TemplateResolver collectionSettings;
+        private PortfolioCollection collectionSettings;
         private PdfVersionExtension extension;
         private PdfPortfolioItemCollection items;
 
@@ -413,7 +413,7 @@ namespace Mivoza.Pdf.Portfolios
 
             if (collection != null)
             {
-                this.collectionSettings = new TemplateResolver(collection);
+                this.collectionSettings = new PortfolioCollection(collection);
                 string startupName = this.collectionSettings.ChangeToolbar.TestProcess("/D", string.Empty);
 
                 // When several names match /D, the last match becomes the startup document.
@@ -464,7 +464,7 @@ namespace Mivoza.Pdf.Portfolios
             {
                 // Files with no /Collection dictionary get a new one in Details mode, written into
                 // the catalog at once.
-                this.collectionSettings = new TemplateResolver();
+                this.collectionSettings = new PortfolioCollection();
                 this.collectionSettings.InsertClient = PdfPortfolioDisplayMode.Details;
                 this.pdfFile.ReplaceDatabase[PdfNames.Collection] = this.collectionSettings.ChangeToolbar;
             }

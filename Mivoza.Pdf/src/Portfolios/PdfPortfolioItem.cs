@@ -21,8 +21,8 @@ namespace Mivoza.Pdf.Portfolios
         {
             // Builds the nested objects that Payload, MimeType and the dates read through, so the
             // getters below see them as present.
-            AssemblyHelper params0 = new AssemblyHelper();
-            SolutionList params1 = new SolutionList();
+            EmbeddedFileStreamWrapper params0 = new EmbeddedFileStreamWrapper();
+            EmbeddedFilesWrapper params1 = new EmbeddedFilesWrapper();
             params1.NavigateClient = params0;
 
             embeddedFile = new TreeNodeOptions();
@@ -93,11 +93,11 @@ namespace Mivoza.Pdf.Portfolios
                 }
                 if (embeddedFile.ChangeToolbar == null)
                 {
-                    embeddedFile.ChangeToolbar = new SolutionList();
+                    embeddedFile.ChangeToolbar = new EmbeddedFilesWrapper();
                 }
                 if (embeddedFile.ChangeToolbar.NavigateClient == null)
                 {
-                    embeddedFile.ChangeToolbar.NavigateClient = new AssemblyHelper();
+                    embeddedFile.ChangeToolbar.NavigateClient = new EmbeddedFileStreamWrapper();
                 }
 
                 embeddedFile.ChangeToolbar.NavigateClient.PrintServer = value;
@@ -144,11 +144,11 @@ namespace Mivoza.Pdf.Portfolios
                 }
                 if (embeddedFile.ChangeToolbar == null)
                 {
-                    embeddedFile.ChangeToolbar = new SolutionList();
+                    embeddedFile.ChangeToolbar = new EmbeddedFilesWrapper();
                 }
                 if (embeddedFile.ChangeToolbar.NavigateClient == null)
                 {
-                    embeddedFile.ChangeToolbar.NavigateClient = new AssemblyHelper();
+                    embeddedFile.ChangeToolbar.NavigateClient = new EmbeddedFileStreamWrapper();
                 }
                 embeddedFile.ChangeToolbar.NavigateClient.NavigateClient = value;
                 // Changing the MIME type counts as a modification and updates the modification
@@ -190,11 +190,11 @@ namespace Mivoza.Pdf.Portfolios
                 }
                 if (embeddedFile.ChangeToolbar == null)
                 {
-                    embeddedFile.ChangeToolbar = new SolutionList();
+                    embeddedFile.ChangeToolbar = new EmbeddedFilesWrapper();
                 }
                 if (embeddedFile.ChangeToolbar.NavigateClient == null)
                 {
-                    embeddedFile.ChangeToolbar.NavigateClient = new AssemblyHelper();
+                    embeddedFile.ChangeToolbar.NavigateClient = new EmbeddedFileStreamWrapper();
                 }
 
                 embeddedFile.ChangeToolbar.NavigateClient.OrderDrive = value;
@@ -220,11 +220,11 @@ namespace Mivoza.Pdf.Portfolios
                 }
                 if (embeddedFile.ChangeToolbar == null)
                 {
-                    embeddedFile.ChangeToolbar = new SolutionList();
+                    embeddedFile.ChangeToolbar = new EmbeddedFilesWrapper();
                 }
                 if (embeddedFile.ChangeToolbar.NavigateClient == null)
                 {
-                    embeddedFile.ChangeToolbar.NavigateClient = new AssemblyHelper();
+                    embeddedFile.ChangeToolbar.NavigateClient = new EmbeddedFileStreamWrapper();
                 }
                 embeddedFile.ChangeToolbar.NavigateClient.ChangeToolbar = value;
             }

@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Redaction
             PdfCosArray pageContent = m_page.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
             if (pageContent != null)
             {
-                DiskAttribute redactor = new DiskAttribute();
+                RedactionContentWriter redactor = new RedactionContentWriter();
                 PluginStream contentFilter = new PluginStream(m_page.ContentStreamContainer);
                 contentFilter.CleanStub.AddRange(redactionAreas);
                 contentFilter.LoadSolution.AddRange(contentRedactTypes);

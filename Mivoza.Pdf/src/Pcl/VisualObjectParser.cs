@@ -9,14 +9,14 @@ using Mivoza.Pdf.Imaging;
 
 namespace Mivoza.Pdf.Pcl
 {
-    internal class AspectLoader : PdfContentParser
+    internal class VisualObjectParser : PdfContentParser
     {
         #region Constructors
 
         /// <summary>
         /// Starts from a fresh graphics state, as for a page.
         /// </summary>
-        internal AspectLoader()
+        internal VisualObjectParser()
             : this(new PdfGraphicsState())
         {
         }
@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Used directly for forms, where the state passed in already holds the form's CTM.
         /// </summary>
-        internal AspectLoader(PdfGraphicsState activeValues)
+        internal VisualObjectParser(PdfGraphicsState activeValues)
             : base(activeValues)
         {
             // Each parser starts with an empty path and object list. The form list is replaced by
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Pcl
         #endregion Constructors
         public override void HandleOperator(PdfContentStreamOperatorType op, double[] doubleOperands, List<PdfCosObject> objectOperands)
         {
-            RegistryEventArgs args = (context as RegistryEventArgs);
+            VisualObjectParserContext args = (context as VisualObjectParserContext);
 
             // The text parser shares this parser's context, so lookups during text operators use
             // the same resources, including those of a form being parsed.
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Pcl
                 // it.
                 PdfCosName state = objectOperands[0] as PdfCosName;
                 graphicsState.SaveDevice = state.Value;
-                PdfCosDictionary dictionary = FindExtGStateInResources((this.context as RegistryEventArgs).Resources, state);
+                PdfCosDictionary dictionary = FindExtGStateInResources((this.context as VisualObjectParserContext).Resources, state);
                 if (dictionary != null)
                 {
                     // A missing ca or CA entry keeps the current alpha, because the current value
@@ -221,7 +221,7 @@ namespace Mivoza.Pdf.Pcl
                         {
                             // Pixel data is decoded only when ToggleDrive is set. Otherwise the
                             // image has an empty body but still gets its corners, size and DPI.
-                            PdfVisualImage image = args.ToggleDrive ? PdfImageDecoder.Decode(xObject, false, true, null) : new PdfVisualImage();
+                            PdfVisualImage image = args.IncludeImageData ? PdfImageDecoder.Decode(xObject, false, true, null) : new PdfVisualImage();
                             image.ImageID = name.Value;
                             // The unit square is mapped through the CTM, because an image fills
                             // the unit square of its user space.
@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.Pcl
                                 graphicsState.CTM.Multiply(newMatrix);
                             }
 
-                            AspectLoader parser = new AspectLoader(graphicsState);
+                            VisualObjectParser parser = new VisualObjectParser(graphicsState);
                             // The child parser gets this same list rather than a copy, so forms
                             // entered at any depth are seen by the check above.
                             parser.m_formStack = m_formStack;
@@ -321,7 +321,7 @@ namespace Mivoza.Pdf.Pcl
                             // When OpenDialog is set, the form's objects are wrapped in one form
                             // object. Otherwise they are added flat to this list, carrying the
                             // transforms and clipping they got during the nested parse.
-                            if (args.OpenDialog)
+                            if (args.KeepGraphicContainers)
                             {
                                 PdfPoint[] formCorners = null;
 
@@ -426,7 +426,7 @@ namespace Mivoza.Pdf.Pcl
                         imageClass.DpiY = imageClass.Height * 72 / imageClass.DisplayHeight;
                     }
 
-                    PdfVisualImage xObject = HandleInlineImage(new PdfContentStreamContainer(args.Resources as PdfCosDictionaryContainer), image, args.ToggleDrive);
+                    PdfVisualImage xObject = HandleInlineImage(new PdfContentStreamContainer(args.Resources as PdfCosDictionaryContainer), image, args.IncludeImageData);
 
                     // If HandleInlineImage returns null, the image object is still added, without
                     // stream, colour space or bit depth.

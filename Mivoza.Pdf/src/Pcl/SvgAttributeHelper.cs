@@ -8,7 +8,7 @@ using Mivoza.Pdf.Core.Xml;
 
 namespace Mivoza.Pdf.Pcl
 {
-    internal class BitmapOptions
+    internal class SvgAttributeHelper
     {
         /// <summary>
         /// Resolves the reference held in attribute lastUri to an element with a matching id. Only

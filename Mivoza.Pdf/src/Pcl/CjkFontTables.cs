@@ -1,6 +1,6 @@
 namespace Mivoza.Pdf.Pcl
 {
-	internal class ToolbarContext
+	internal class CjkFontTables
 	{
 		#region Constants
 

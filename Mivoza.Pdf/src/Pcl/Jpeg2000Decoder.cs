@@ -1,13 +1,13 @@
 namespace Mivoza.Pdf.Pcl
 {
     // Stand-in: JPEG 2000 (JPX) decoding is not supported; every call throws PdfUnsupportedDataException (listed in the README).
-    internal class ProcessContext
+    internal class Jpeg2000Decoder
     {
-        internal ProcessContext()
+        internal Jpeg2000Decoder()
         {
         }
 
-        internal void NavigateClient(Mivoza.Pdf.Core.PdfBlockStream p0, Mivoza.Pdf.Core.PdfBlockStream p1)
+        internal void Decode(Mivoza.Pdf.Core.PdfBlockStream p0, Mivoza.Pdf.Core.PdfBlockStream p1)
         {
             throw new Mivoza.Pdf.Core.Exceptions.PdfUnsupportedDataException("JPEG 2000 data is not supported.");
         }

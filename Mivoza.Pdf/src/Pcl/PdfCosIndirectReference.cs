@@ -8,17 +8,17 @@ namespace Mivoza.Pdf.Pcl
 	/// <summary>
 	/// Indirect reference "N G R" that points at an object number and generation.
 	/// </summary>
-	internal class ConfigEventArgs : PdfCosObject
+	internal class PdfCosIndirectReference : PdfCosObject
 	{
 
 	#region Constructors
 
-		public ConfigEventArgs()
+		public PdfCosIndirectReference()
 		{
 			activeValues = PdfCosObjectType.IndirectReference;
 		}
 
-		public ConfigEventArgs(int objectId, int generation) : this()
+		public PdfCosIndirectReference(int objectId, int generation) : this()
 		{
 			activeGenerator = objectId;
 			nameCollection = generation;
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Pcl
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
 		{
-			ConfigEventArgs reference = objectToMatch as ConfigEventArgs;
+			PdfCosIndirectReference reference = objectToMatch as PdfCosIndirectReference;
 			if (reference == null)
 			{
 				return false;

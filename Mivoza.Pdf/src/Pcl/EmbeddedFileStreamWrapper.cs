@@ -3,14 +3,14 @@ using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 
 namespace Mivoza.Pdf.Pcl {
-    internal class AssemblyHelper {
+    internal class EmbeddedFileStreamWrapper {
         PdfCosStream stream;
 
-        internal AssemblyHelper() {
+        internal EmbeddedFileStreamWrapper() {
             this.stream = new PdfCosStream();
         }
 
-        internal AssemblyHelper(PdfCosStream stream) {
+        internal EmbeddedFileStreamWrapper(PdfCosStream stream) {
             this.stream = stream;
         }
         internal PdfCosStream SplitPage {

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Pcl
     /// Wraps the portfolio's collection dictionary: sort order, attribute schema, root folder and
     /// view mode.
     /// </summary>
-    internal class TemplateResolver
+    internal class PortfolioCollection
     {
         private PdfCosDictionary cosObject;
         private PdfPortfolioItem item;
@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Pcl
         private PdfPortfolioAttributeDefinitions portfolioAttributeDefinitions;
         private PdfPortfolioFolder folders;
 
-        internal TemplateResolver()
+        internal PortfolioCollection()
         {
             cosObject = new PdfCosDictionary();
             cosObject[PdfNames.Type] = PdfNames.Collection;
@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Pcl
             InsertActivity = new PdfPortfolioFolder();
         }
 
-        internal TemplateResolver(PdfCosDictionary cosObject)
+        internal PortfolioCollection(PdfCosDictionary cosObject)
         {
             this.cosObject = cosObject;
 

@@ -17,19 +17,19 @@ namespace Mivoza.Pdf.Pcl
 	/// Re-emits a content stream to outputStream and removes text, image and form content that lies
 	/// under the redaction rectangles. Operators that are not affected are copied byte for byte.
 	/// </summary>
-	class DiskAttribute: StyledTextFragmentParser
+	class RedactionContentWriter: StyledTextFragmentParser
 	{
 		PdfContentStreamOperatorType lastOperator;
 		byte[] copyBuffer;
 		PdfBlockStream outputStream;
 
-		internal DiskAttribute ()
+		internal RedactionContentWriter ()
 		{
 			outputStream = new PdfBlockStream ();
 			copyBuffer = new byte[16384];
 		}
 
-		internal DiskAttribute (PdfGraphicsState initialState)
+		internal RedactionContentWriter (PdfGraphicsState initialState)
 			: base (initialState)
 		{
 			outputStream = new PdfBlockStream ();
@@ -631,7 +631,7 @@ namespace Mivoza.Pdf.Pcl
 				state.CTM.Multiply (matrix);
 			}
 
-			DiskAttribute contentFilter = new DiskAttribute (state);
+			RedactionContentWriter contentFilter = new RedactionContentWriter (state);
 			PluginStream newpagecontext = new PluginStream (form);
 			// The form is filtered with the same rectangles and types as the page, using its own
 			// resources.

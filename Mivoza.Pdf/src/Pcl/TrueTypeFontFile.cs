@@ -5,16 +5,16 @@ using Mivoza.Pdf.Graphics.Fonts.TrueType;
 
 namespace Mivoza.Pdf.Pcl
 {
-	internal class ActionToken : MenuItemEditor
+	internal class TrueTypeFontFile : MenuItemEditor
 	{
 		private int fontIndex;
 
-		internal ActionToken(Stream stream)
+		internal TrueTypeFontFile(Stream stream)
 		{
 			lastUri = stream;
 		}
 
-		internal int GenerateComponent
+		internal int FontIndex
 		{
 			get { return fontIndex; }
 			set { fontIndex = value; }

@@ -6,15 +6,15 @@ namespace Mivoza.Pdf.Pcl
 	/// <summary>
 	/// Wraps an arbitrary object but always writes "null", whatever it holds.
 	/// </summary>
-	internal class LineProvider : PdfCosObject
+	internal class PdfCosObjectHolder : PdfCosObject
 	{
 		private object urlHeader;
 
-		internal LineProvider()
+		internal PdfCosObjectHolder()
 		{
 		}
 
-		internal LineProvider(object activeValues)
+		internal PdfCosObjectHolder(object activeValues)
 		{
 			urlHeader = activeValues;
 		}

@@ -5,20 +5,20 @@ namespace Mivoza.Pdf.Pcl {
     /// <summary>
     /// Wraps an embedded-files dictionary and its /F stream.
     /// </summary>
-    internal class SolutionList {
+    internal class EmbeddedFilesWrapper {
         PdfCosDictionary dictionary;
-        AssemblyHelper fileStream;
+        EmbeddedFileStreamWrapper fileStream;
 
-        internal SolutionList() {
+        internal EmbeddedFilesWrapper() {
             dictionary = new PdfCosDictionary();
         }
 
-        internal SolutionList(PdfCosDictionary dictionary) {
+        internal EmbeddedFilesWrapper(PdfCosDictionary dictionary) {
             this.dictionary = dictionary;
             // The helper exists only when /F is a stream; otherwise NavigateClient stays null.
             PdfCosStream stream = dictionary[PdfNames.F] as PdfCosStream;
             if (stream != null) {
-                fileStream = new AssemblyHelper(stream);
+                fileStream = new EmbeddedFileStreamWrapper(stream);
             }
         }
 
@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Pcl {
             }
         }
 
-        internal AssemblyHelper NavigateClient {
+        internal EmbeddedFileStreamWrapper NavigateClient {
             get {
                 return fileStream;
             }

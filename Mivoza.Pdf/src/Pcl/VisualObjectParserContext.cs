@@ -4,13 +4,13 @@ namespace Mivoza.Pdf.Pcl
 	/// Adds two plain boolean flags to TextParserContext. Neither flag is read or written anywhere in this
 	/// class.
 	/// </summary>
-	internal class RegistryEventArgs : TextParserContext
+	internal class VisualObjectParserContext : TextParserContext
 	{
 		private bool optionsDisposed;
 
 		private bool nextMessage;
 
-		internal bool ToggleDrive
+		internal bool IncludeImageData
 		{
 			get
 			{
@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal bool OpenDialog
+		internal bool KeepGraphicContainers
 		{
 			get
 			{
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal RegistryEventArgs(Mivoza.Pdf.Core.Cos.PdfCosDictionary activeValues) : base(activeValues)
+		internal VisualObjectParserContext(Mivoza.Pdf.Core.Cos.PdfCosDictionary activeValues) : base(activeValues)
 		{
 		}
 	}

@@ -7,12 +7,12 @@ using Mivoza.Pdf.Graphics;
 
 namespace Mivoza.Pdf.Pcl
 {
-    class PageType
+    class FormFieldHelper
     {
         /// <summary>
         /// Class constructor.
         /// </summary>
-        public PageType()
+        public FormFieldHelper()
         {
         }
 
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="dictionary">dictionary.</param>
         /// <returns>result dictionary.</returns>
-        internal static PdfCosDictionary Build(PdfCosDictionary dictionary)
+        internal static PdfCosDictionary SeparateWidget(PdfCosDictionary dictionary)
         {
             string subtype = dictionary.TestProcess("/Subtype", "");
             string fieldType = dictionary.TestProcess("/FT", "");
@@ -50,16 +50,16 @@ namespace Mivoza.Pdf.Pcl
                 kids.Add(rDictionary);
                 // Annotation keys are moved, not copied: each is removed from the field so that it
                 // lives only on the widget.
-                SplitPage("/Type", dictionary, rDictionary);
-                SplitPage("/Subtype", dictionary, rDictionary);
-                SplitPage("/Rect", dictionary, rDictionary);
-                SplitPage("/AP", dictionary, rDictionary);
-                SplitPage("/AA", dictionary, rDictionary);
-                SplitPage("/AS", dictionary, rDictionary);
-                SplitPage("/F", dictionary, rDictionary);
-                SplitPage("/MK", dictionary, rDictionary);
-                SplitPage("/BS", dictionary, rDictionary);
-                SplitPage("/P", dictionary, rDictionary);
+                MoveKey("/Type", dictionary, rDictionary);
+                MoveKey("/Subtype", dictionary, rDictionary);
+                MoveKey("/Rect", dictionary, rDictionary);
+                MoveKey("/AP", dictionary, rDictionary);
+                MoveKey("/AA", dictionary, rDictionary);
+                MoveKey("/AS", dictionary, rDictionary);
+                MoveKey("/F", dictionary, rDictionary);
+                MoveKey("/MK", dictionary, rDictionary);
+                MoveKey("/BS", dictionary, rDictionary);
+                MoveKey("/P", dictionary, rDictionary);
             }
             return rDictionary;
         }
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Moves one key from source to result; a missing key leaves both dictionaries untouched.
         /// </summary>
-        private static void SplitPage(string path, PdfCosDictionary source, PdfCosDictionary result)
+        private static void MoveKey(string path, PdfCosDictionary source, PdfCosDictionary result)
         {
             PdfCosObject item = source[path];
 
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="dictionary">dictionary.</param>
         /// <returns>The default appearance string.</returns>
-        internal static string PrintServer(PdfCosDictionary dictionary)
+        internal static string GetDefaultAppearance(PdfCosDictionary dictionary)
         {
             PdfCosDictionary parent = dictionary[PdfNames.Parent] as PdfCosDictionary;
 
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="dictionary">dictionary.</param>
         /// <param name="fontName">font name.</param>
         /// <returns>a font dictionary.</returns>
-        internal static PdfCosDictionary NavigateClient(PdfCosDictionary dictionary, string fontName)
+        internal static PdfCosDictionary FindFontDictionary(PdfCosDictionary dictionary, string fontName)
         {
             PdfCosDictionary result = null;
 
@@ -210,7 +210,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="dictionary">dictionary.</param>
         /// <returns>The flattened field dictionary.</returns>
-        internal static PdfCosDictionary OrderDrive(PdfCosDictionary dictionary)
+        internal static PdfCosDictionary FlattenField(PdfCosDictionary dictionary)
         {
             // Returns null for a null input or when no field type is found on the field or its
             // ancestors.
@@ -308,7 +308,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="childs">childs.</param>
         /// <param name="formDictionary">form dictionary.</param>
-        internal static void ChangeToolbar(PdfCosArray childs, PdfFieldCollection formDictionary)
+        internal static void CollectTerminalFields(PdfCosArray childs, PdfFieldCollection formDictionary)
         {
             for (int i = 0; i < childs.Length; i++)
             {
@@ -339,13 +339,13 @@ namespace Mivoza.Pdf.Pcl
 
                     if (hasChild)
                     {
-                        ChangeToolbar(kids, formDictionary);
+                        CollectTerminalFields(kids, formDictionary);
                     }
                     else
                     {
                         // Each terminal field is created with value false and added to the
                         // collection in tree order.
-                        PdfField field = CheckQueue(child, false);
+                        PdfField field = CreateField(child, false);
                         formDictionary.CheckQueue(field);
                     }
                 }
@@ -357,7 +357,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="dictionary">dictionary.</param>
         /// <returns>The root dictionary.</returns>
-        internal static PdfCosDictionary InsertClient(PdfCosDictionary dictionary)
+        internal static PdfCosDictionary BuildParentHierarchy(PdfCosDictionary dictionary)
         {
             // A name without dots gives a single element, so the dictionary is returned as its own
             // root with no parents added.
@@ -389,12 +389,12 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="dictionary">dictionary.</param>
         /// <param name="value">value.</param>
         /// <returns>A form field.</returns>
-        internal static PdfField CheckQueue(PdfCosDictionary dictionary, bool value)
+        internal static PdfField CreateField(PdfCosDictionary dictionary, bool value)
         {
             string ft = dictionary.TestProcess("/FT", "");
             // /Ff defaults to 0, so missing flags give a checkbox for /Btn and a list box for /Ch.
             int ff = dictionary.SaveDevice("/Ff", 0);
-            PdfFieldType type = OrderProcess(ft, ff);
+            PdfFieldType type = GetFieldType(ft, ff);
 
             string name = dictionary.TestProcess("/T", "");
 
@@ -436,7 +436,7 @@ namespace Mivoza.Pdf.Pcl
         /// Maps /FT and the /Ff flags to a field kind; the push button flag takes precedence over
         /// the radio flag for buttons.
         /// </summary>
-        private static PdfFieldType OrderProcess(string type, int ff)
+        private static PdfFieldType GetFieldType(string type, int ff)
         {
             PdfFieldType result = PdfFieldType.Unknown;
 
@@ -484,7 +484,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="name">text.</param>
         /// <param name="fonttd">font cache.</param>
         /// <returns>A font.</returns>
-        internal static PdfFont RegisterXmlFile(PdfFont font, string name, Dictionary<string, object> fonttd)
+        internal static PdfFont GetFontForText(PdfFont font, string name, Dictionary<string, object> fonttd)
         {
             PdfFont result = font;
 
@@ -571,11 +571,11 @@ namespace Mivoza.Pdf.Pcl
                         {
                             if (fonttd.ContainsKey("Font:SinoTypeSongLight"))
                             {
-                                result = fonttd["Font:SinoTypeSongLight"] as XmlFileResolver;
+                                result = fonttd["Font:SinoTypeSongLight"] as PdfEncodedFont;
                             }
                             else
                             {
-                                result = new XmlFileResolver(PathTable.namesID, font.Size);
+                                result = new PdfEncodedFont(CjkFontFace.SinoTypeSongLight, font.Size);
                                 fonttd["Font:SinoTypeSongLight"] = result;
                             }
                         }
@@ -589,11 +589,11 @@ namespace Mivoza.Pdf.Pcl
                         {
                             if (fonttd.ContainsKey("Font:KozMinProVIRegular"))
                             {
-                                result = fonttd["Font:KozMinProVIRegular"] as XmlFileResolver;
+                                result = fonttd["Font:KozMinProVIRegular"] as PdfEncodedFont;
                             }
                             else
                             {
-                                result = new XmlFileResolver(PathTable.parentUri, font.Size);
+                                result = new PdfEncodedFont(CjkFontFace.KozMinProVIRegular, font.Size);
                                 fonttd["Font:KozMinProVIRegular"] = result;
                             }
                         }
@@ -607,11 +607,11 @@ namespace Mivoza.Pdf.Pcl
                         {
                             if (fonttd.ContainsKey("Font:HanyangSystemsGothicMedium"))
                             {
-                                result = fonttd["Font:HanyangSystemsGothicMedium"] as XmlFileResolver;
+                                result = fonttd["Font:HanyangSystemsGothicMedium"] as PdfEncodedFont;
                             }
                             else
                             {
-                                result = new XmlFileResolver(PathTable.currentUrl, font.Size);
+                                result = new PdfEncodedFont(CjkFontFace.HanyangSystemsGothicMedium, font.Size);
                                 fonttd["Font:HanyangSystemsGothicMedium"] = result;
                             }
                         }
