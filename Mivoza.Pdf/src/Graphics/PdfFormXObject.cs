@@ -109,37 +109,37 @@ namespace Mivoza.Pdf.Graphics
             var RotationMode = image.InsertActivity;
             // The image's InsertActivity is cleared while it is drawn, so that its orientation is
             // applied only once, here. The stored value is put back afterwards.
-            image.InsertActivity = PluginTree.activeValues;
+            image.InsertActivity = ImageOrientation.TopLeft;
 
             // Each case sets the origin and angle so that the turned image still fits in the box
             // from (0, 0) to (width, height). For example, at 180 degrees it is drawn from (width,
             // height).
             switch (RotationMode)
             {
-                // Unknown values are drawn unrotated, the same as activeValues.
+                // Unknown values are drawn unrotated, the same as TopLeft.
                 default:
-                case PluginTree.activeValues:
+                case ImageOrientation.TopLeft:
                     this.graphics.DrawImage(image, 0, 0, width, height);
                     break;
-                case PluginTree.lastUri:
+                case ImageOrientation.TopRight:
                     this.graphics.DrawImage(image, 0, 0, width, height, 0, PdfFlipDirection.HorizontalFlip);
                     break;
-                case PluginTree.activeGenerator:
+                case ImageOrientation.BottomRight:
                     this.graphics.DrawImage(image, width, height, width, height, 180);
                     break;
-                case PluginTree.nameCollection:
+                case ImageOrientation.BottomLeft:
                     this.graphics.DrawImage(image, width, height, width, height, 180, PdfFlipDirection.HorizontalFlip);
                     break;
-                case PluginTree.activePath:
+                case ImageOrientation.LeftTop:
                     this.graphics.DrawImage(image, width, 0, width, height, -90, PdfFlipDirection.HorizontalFlip);
                     break;
-                case PluginTree.optionsDisposed:
+                case ImageOrientation.RightTop:
                     this.graphics.DrawImage(image, width, 0, height, width, -90);
                     break;
-                case PluginTree.nextMessage:
+                case ImageOrientation.RightBottom:
                     this.graphics.DrawImage(image, 0, height, width, height, 90, PdfFlipDirection.HorizontalFlip);
                     break;
-                case PluginTree.rootOutput:
+                case ImageOrientation.LeftBottom:
                     this.graphics.DrawImage(image, 0, height, width, height, 90);
                     break;
             }

@@ -69,9 +69,9 @@ namespace Mivoza.Pdf.Graphics
         }
 
         /// <summary>
-        /// Orientation of the image; activeValues draws it as stored.
+        /// Orientation of the image; TopLeft draws it as stored.
         /// </summary>
-        internal PluginTree InsertActivity { get; set; } = PluginTree.activeValues;
+        internal ImageOrientation InsertActivity { get; set; } = ImageOrientation.TopLeft;
 
         internal ImageSourceType SourceType
         {

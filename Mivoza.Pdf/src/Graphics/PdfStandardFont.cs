@@ -509,7 +509,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 this.standardEncoding = new Mivoza.Pdf.Pcl.PdfEncodedFont(this.m_fontFace, this.Size);
                 fontDictionary = this.standardEncoding.EnableEmulator as Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer;
-                this.encoding = new Mivoza.Pdf.Pcl.TreeNodeType();
+                this.encoding = new Mivoza.Pdf.Pcl.IdentityHEncoding();
             }
             InitFontMetrics();
             return fontDictionary;

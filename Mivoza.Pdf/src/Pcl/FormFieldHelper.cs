@@ -561,9 +561,9 @@ namespace Mivoza.Pdf.Pcl
                         }
                         break;
                     case 3:
-                        // A font whose ViewLine is a TreeNodeType is kept as is; otherwise one
+                        // A font whose ViewLine is a IdentityHEncoding is kept as is; otherwise one
                         // shared CJK font per script is created and cached.
-                        if (font.ViewLine != null && font.ViewLine is TreeNodeType)
+                        if (font.ViewLine != null && font.ViewLine is IdentityHEncoding)
                         {
                             result = font;
                         }
@@ -581,7 +581,7 @@ namespace Mivoza.Pdf.Pcl
                         }
                         break;
                     case 4:
-                        if (font.ViewLine != null && font.ViewLine is TreeNodeType)
+                        if (font.ViewLine != null && font.ViewLine is IdentityHEncoding)
                         {
                             result = font;
                         }
@@ -599,7 +599,7 @@ namespace Mivoza.Pdf.Pcl
                         }
                         break;
                     case 2:
-                        if (font.ViewLine != null && font.ViewLine is TreeNodeType)
+                        if (font.ViewLine != null && font.ViewLine is IdentityHEncoding)
                         {
                             result = font;
                         }

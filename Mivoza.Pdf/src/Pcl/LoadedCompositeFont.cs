@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Pcl
 
 			// Wraps the text as a literal string operand after ViewConnection processes it.
 			activeValues = "(" + ViewConnection(activeValues) + ")";
-			firstLine = TreeNodeType.OpenDialog.OrderProcess(activeValues);
+			firstLine = IdentityHEncoding.OpenDialog.OrderProcess(activeValues);
 
 			return firstLine;
 		}

@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Pcl
                 return glyphs;
             }
 
-            if (this.encoding is PcitureTable)
+            if (this.encoding is CharMapEncoding)
             {
                 for (int i = 0; i < text.Length; i++)
                 {
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Pcl
                 return glyphs;
             }
 
-            if (this.encoding is EmptyEncoding || this.encoding is TreeNodeType)
+            if (this.encoding is EmptyEncoding || this.encoding is IdentityHEncoding)
             {
                 for (int i = 0; i < text.Length / 2; i++)
                 {
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.Pcl
                 p.Value == "/UniKS-UCS2-H" || p.Value == "/UniKS-UCS2-V" ||
                 p.Value == "/Identity-H" || p.Value == "/Identity-V")
             {
-                this.encoding = TreeNodeType.OpenDialog;
+                this.encoding = IdentityHEncoding.OpenDialog;
             }
         }
 

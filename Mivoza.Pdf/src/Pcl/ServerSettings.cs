@@ -88,9 +88,9 @@ namespace Mivoza.Pdf.Pcl
 
         private int previousUrl;
 
-        private ComponentList lockCount;
+        private TiffCompressionType lockCount;
 
-        private ComponentList lineLength;
+        private TiffCompressionType lineLength;
 
         private int variableCount;
 
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Pcl
         /// Stores the given list and counts as they are, with no checks, so a null list or a
         /// negative count is only found when decoding uses them.
         /// </summary>
-        internal ServerSettings(ComponentList activeValues, int lastUri, int activeGenerator, int nameCollection, List<byte[]> activePath, int optionsDisposed)
+        internal ServerSettings(TiffCompressionType activeValues, int lastUri, int activeGenerator, int nameCollection, List<byte[]> activePath, int optionsDisposed)
         {
             this.lineLength = activeValues;
             this.filterPosition = lastUri;

@@ -446,10 +446,10 @@ namespace Mivoza.Pdf.Pcl
 				throw new TiffDecodeException("Invalid TIFF frame, unknown colorspace.");
 			}
 
-			_compression = ComponentList.None;
+			_compression = TiffCompressionType.None;
 			if (_entries.ContainsKey(ConfigProvider.Compression))
 			{
-				_compression = (ComponentList)_entries[ConfigProvider.Compression].ValueOffset;
+				_compression = (TiffCompressionType)_entries[ConfigProvider.Compression].ValueOffset;
 			}
 
 			_predictor = 1;
@@ -507,7 +507,7 @@ namespace Mivoza.Pdf.Pcl
 			return imageXObject;
 		}
 
-		private PdfCosStream CreateImageXObject(ComponentList compression, int predictor, TiffPhotometricInterpretation photometric, bool closeStream)
+		private PdfCosStream CreateImageXObject(TiffCompressionType compression, int predictor, TiffPhotometricInterpretation photometric, bool closeStream)
 		{
 			PdfCosStream imageXObject = null;
 			if (_byteReverse)
@@ -529,8 +529,8 @@ namespace Mivoza.Pdf.Pcl
 			{
 				imageXObject[PdfNames.BitsPerComponent] = new PdfCosNumber((int)_bitsPerSample[0]);
 			}
-			else if (compression == ComponentList.CcittGroup3
-				|| compression == ComponentList.CcittGroup4)
+			else if (compression == TiffCompressionType.CcittGroup3
+				|| compression == TiffCompressionType.CcittGroup4)
 			{
 				imageXObject[PdfNames.BitsPerComponent] = new PdfCosNumber(1);
 			}
@@ -550,7 +550,7 @@ namespace Mivoza.Pdf.Pcl
 
 			switch (compression)
 			{
-				case ComponentList.None:
+				case TiffCompressionType.None:
 					if (!_byteReverse)
 					{
 						if (_extraSamples != null)
@@ -574,8 +574,8 @@ namespace Mivoza.Pdf.Pcl
 					}
 					imageXObject[PdfNames.Filter] = PdfNames.FlateDecode;
 					break;
-				case ComponentList.AdobeDeflate:
-				case ComponentList.Deflate:
+				case TiffCompressionType.AdobeDeflate:
+				case TiffCompressionType.Deflate:
 					if (!_byteReverse)
 					{
 						for (int i = 0; i < _data.Count; i++)
@@ -594,7 +594,7 @@ namespace Mivoza.Pdf.Pcl
 					}
 					imageXObject[PdfNames.Filter] = PdfNames.FlateDecode;
 					break;
-				case ComponentList.Lzw:
+				case TiffCompressionType.Lzw:
 					if (!_byteReverse)
 					{
 						PdfCosDictionary decodeParams = new PdfCosDictionary();
@@ -628,19 +628,19 @@ namespace Mivoza.Pdf.Pcl
 					}
 					imageXObject[PdfNames.Filter] = PdfNames.FlateDecode;
 					break;
-				case ComponentList.CcittRle:
-				case ComponentList.CcittGroup3:
-				case ComponentList.CcittGroup4:
+				case TiffCompressionType.CcittRle:
+				case TiffCompressionType.CcittGroup3:
+				case TiffCompressionType.CcittGroup4:
 					PdfCosDictionary decodeParms = new PdfCosDictionary();
 					decodeParms[PdfNames.Columns] = new PdfCosNumber(Width);
 
 					int k = -1;
 					switch (compression)
 					{
-						case ComponentList.CcittGroup3:
+						case TiffCompressionType.CcittGroup3:
 							k = 0;
 							break;
-						case ComponentList.CcittRle:
+						case TiffCompressionType.CcittRle:
 							k = 1;
 							break;
 					}
@@ -653,7 +653,7 @@ namespace Mivoza.Pdf.Pcl
 
 					if (!_byteReverse)
 					{
-						if (compression == ComponentList.CcittGroup4)
+						if (compression == TiffCompressionType.CcittGroup4)
 						{
 							int t4Options = 0;
 							int fillOrder = 1;
@@ -795,7 +795,7 @@ namespace Mivoza.Pdf.Pcl
 			int rawDataLength = 0;
 			switch (_compression)
 			{
-				case ComponentList.None:
+				case TiffCompressionType.None:
 					{
 						context.InsertActivity.EnableEmulator((int)size, 0);
 						for (int index = 0; index < _stripOffsets.Length; index++)
@@ -837,8 +837,8 @@ namespace Mivoza.Pdf.Pcl
 						context.InsertActivity.CloseStub(context.RegisterXmlFile);
 						return;
 					}
-				case ComponentList.AdobeDeflate:
-				case ComponentList.Deflate:
+				case TiffCompressionType.AdobeDeflate:
+				case TiffCompressionType.Deflate:
 					{
 						byte[] rawData2 = null;
 						long rawData2Length = 0;
@@ -931,7 +931,7 @@ namespace Mivoza.Pdf.Pcl
 						context.InsertActivity.CloseStub(context.RegisterXmlFile);
 						return;
 					}
-				case ComponentList.Lzw:
+				case TiffCompressionType.Lzw:
 					break;
 				default:
 					return;
@@ -1071,7 +1071,7 @@ namespace Mivoza.Pdf.Pcl
 
 			switch (_compression)
 			{
-				case ComponentList.None:
+				case TiffCompressionType.None:
 					{
 						context.InsertActivity.EnableEmulator((int)size, 0);
 						for (int index = 0; index < _stripOffsets.Length; index++)
@@ -1103,8 +1103,8 @@ namespace Mivoza.Pdf.Pcl
 						context.InsertActivity.CloseStub(context.RegisterXmlFile);
 						return;
 					}
-				case ComponentList.AdobeDeflate:
-				case ComponentList.Deflate:
+				case TiffCompressionType.AdobeDeflate:
+				case TiffCompressionType.Deflate:
 					{
 						byte[] rawData2 = null;
 						long rawData2Length = 0;
@@ -1171,7 +1171,7 @@ namespace Mivoza.Pdf.Pcl
 						context.InsertActivity.CloseStub(context.RegisterXmlFile);
 						return;
 					}
-				case ComponentList.Lzw:
+				case TiffCompressionType.Lzw:
 					break;
 				default:
 					return;
@@ -1265,7 +1265,7 @@ namespace Mivoza.Pdf.Pcl
 
 		private bool _byteReverse;
 
-		private ComponentList _compression;
+		private TiffCompressionType _compression;
 
 		private TiffPhotometricInterpretation _photometric;
 

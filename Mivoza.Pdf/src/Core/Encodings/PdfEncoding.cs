@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Core.Encodings
         {
             // The stream holds one name line, followed by 4-byte records that map a code to a
             // character.
-            var encoding = new PcitureTable();
+            var encoding = new CharMapEncoding();
             var numArray = new byte[32];
             var num = 0;
             int num2;
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Core.Encodings
                         case 1:
                             encoding = new MacRomanEncoding();
                             break;
-                        // Identity-H and every listed Uni*-H name use the two-byte TreeNodeType.
+                        // Identity-H and every listed Uni*-H name use the two-byte IdentityHEncoding.
                         case 2:
                         case 3:
                         case 4:
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Core.Encodings
                         case 8:
                         case 9:
                         case 10:
-                            encoding = new TreeNodeType();
+                            encoding = new IdentityHEncoding();
                             break;
                         default:
                             break;

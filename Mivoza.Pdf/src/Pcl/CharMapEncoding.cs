@@ -5,12 +5,12 @@ namespace Mivoza.Pdf.Pcl
     /// Plain code-to-text table filled by CreateEncoding. A repeated code overwrites the earlier
     /// entry.
     /// </summary>
-    internal class PcitureTable : EmptyEncoding
+    internal class CharMapEncoding : EmptyEncoding
     {
         // Private fields
         Dictionary<int, string> _mapcode1 = null;
         // Constructors
-        internal PcitureTable()
+        internal CharMapEncoding()
         {
             this._mapcode1 = new Dictionary<int, string>();
         }

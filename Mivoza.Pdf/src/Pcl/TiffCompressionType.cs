@@ -1,9 +1,9 @@
 namespace Mivoza.Pdf.Pcl
 {
-	internal enum ComponentList
+	internal enum TiffCompressionType
 	{
 		/// <summary>
-		/// Starts at 1, so default(ComponentList) is 0 and matches no member.
+		/// Starts at 1, so default(TiffCompressionType) is 0 and matches no member.
 		/// </summary>
 		activeValues = 1,
 		lastUri,

@@ -3,13 +3,13 @@ namespace Mivoza.Pdf.Pcl
     /// <summary>
     /// A code is its own UTF-16 unit on decode. Text is encoded as big-endian byte pairs.
     /// </summary>
-    internal class TreeNodeType : EmptyEncoding
+    internal class IdentityHEncoding : EmptyEncoding
     {
-        public TreeNodeType()
+        public IdentityHEncoding()
         {
         }
         // Private fields
-        static TreeNodeType instance = new TreeNodeType();
+        static IdentityHEncoding instance = new IdentityHEncoding();
         // Methods
         internal override int InsertClient(char inChar)
         {
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Shared instance. ReplaceDatabase creates separate instances.
         /// </summary>
-        internal static TreeNodeType OpenDialog
+        internal static IdentityHEncoding OpenDialog
         {
             get
             {
