@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			bool readOnly = ReadOnly;
 			ReadOnly = false;
-			Value = processor.ChangeToolbar;
+			Value = processor.Value;
 			ReadOnly = readOnly;
 		}
     }

@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Forms
 
         internal virtual void HidePage(XfdfFieldValue processor)
         {
-            Value = processor.ChangeToolbar;
+            Value = processor.Value;
         }
 
         internal virtual void ToggleDrive(string[] value)

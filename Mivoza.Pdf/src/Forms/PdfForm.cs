@@ -436,7 +436,7 @@ namespace Mivoza.Pdf.Forms
             {
                 for (int i = 0; i < formData.Count; i++)
                 {
-                    PdfField field = activeProcess[formData[i].OrderDrive];
+                    PdfField field = activeProcess[formData[i].FullName];
                     if (field != null)
                     {
                         try

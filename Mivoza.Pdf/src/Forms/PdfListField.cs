@@ -476,18 +476,18 @@ namespace Mivoza.Pdf.Forms
             bool readOnly = ReadOnly;
             ReadOnly = false;
 
-            if (nodeTree.InsertClient == null)
+            if (nodeTree.Values == null)
             {
-                EnableEmulator = nodeTree.ChangeToolbar;
+                EnableEmulator = nodeTree.Value;
             }
             else
             {
                 List<int> indexes = new List<int>();
                 int navIndex = -1;
 
-                for (int i = 0; i < nodeTree.InsertClient.Length; i++)
+                for (int i = 0; i < nodeTree.Values.Length; i++)
                 {
-                    navIndex = currentOutput.NavigateClient(nodeTree.InsertClient[i]);
+                    navIndex = currentOutput.NavigateClient(nodeTree.Values[i]);
 
                     if (navIndex != -1)
                     {

@@ -365,7 +365,7 @@ namespace Mivoza.Pdf.Forms
 
             try
             {
-                this.SelectedValue = plugin.ChangeToolbar;
+                this.SelectedValue = plugin.Value;
             }
             finally
             {

@@ -332,9 +332,9 @@ namespace Mivoza.Pdf.Forms
 			bool readOnly = ReadOnly;
 			ReadOnly = false;
 
-			Value = data.ChangeToolbar;
+			Value = data.Value;
 			// As in SelectConfig, the value is written while ReadOnly is temporarily cleared.
-			Text = data.ChangeToolbar;
+			Text = data.Value;
 
 			ReadOnly = readOnly;
 		}

@@ -55,9 +55,9 @@ namespace Mivoza.Pdf.Pcl
                 if (fieldValues.Count > 0)
                 {
                     XfdfFieldValue value = new XfdfFieldValue();
-                    value.OrderDrive = fullName;
-                    value.ChangeToolbar = fieldValues[0];
-                    value.InsertClient = fieldValues.Count > 1 ? fieldValues.ToArray() : null;
+                    value.FullName = fullName;
+                    value.Value = fieldValues[0];
+                    value.Values = fieldValues.Count > 1 ? fieldValues.ToArray() : null;
                     values.Add(value);
                 }
 
