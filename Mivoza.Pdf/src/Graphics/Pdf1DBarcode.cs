@@ -319,14 +319,14 @@ namespace Mivoza.Pdf.Graphics
 
             if (patternDefinition != null)
             {
-                for (int i = 0; i < patternDefinition.InsertClient.Length; i++)
+                for (int i = 0; i < patternDefinition.Pattern.Length; i++)
                 {
-                    if (i % 2 == 0 && patternDefinition.InsertClient[i] * moduleWidth - barWidthReduction > 0)
+                    if (i % 2 == 0 && patternDefinition.Pattern[i] * moduleWidth - barWidthReduction > 0)
                     {
-                        this.activeValues.NavigateClient(x + (barWidthReduction / 2), y, patternDefinition.InsertClient[i] * moduleWidth - barWidthReduction, height, barColor);
+                        this.activeValues.NavigateClient(x + (barWidthReduction / 2), y, patternDefinition.Pattern[i] * moduleWidth - barWidthReduction, height, barColor);
                     }
 
-                    x = x + (patternDefinition.InsertClient[i] * moduleWidth);
+                    x = x + (patternDefinition.Pattern[i] * moduleWidth);
                 }
             }
 
@@ -342,7 +342,7 @@ namespace Mivoza.Pdf.Graphics
                 return 0;
             }
 
-            return patternDefinition.NavigateClient(1);
+            return patternDefinition.GetWidth(1);
         }
 
         /// <summary>
@@ -375,9 +375,9 @@ namespace Mivoza.Pdf.Graphics
         {
             foreach (KeyValuePair<char, FileProvider> pair in previousUrl)
             {
-                if (pair.Value.ChangeToolbar == checkValue)
+                if (pair.Value.Value == checkValue)
                 {
-                    return pair.Value.OrderDrive;
+                    return pair.Value.Symbol;
                 }
             }
 

@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Graphics
                     FileProvider p = previousUrl[valueToCheck[i]];
                     if (p != null)
                     {
-                        checkValue = checkValue + p.ChangeToolbar * weighting;
+                        checkValue = checkValue + p.Value * weighting;
                     }
                 }
 
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Graphics
                         FileProvider p = previousUrl[valueToCheck[i]];
                         if (p != null)
                         {
-                            checkValue = checkValue + p.ChangeToolbar * weighting;
+                            checkValue = checkValue + p.Value * weighting;
                         }
                     }
 

@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Graphics
                 // Reads the start value from the mapping just rebuilt, so the weighted sum starts
                 // from whichever start code was chosen.
                 FileProvider charInfo = previousUrl[startSymbol];
-                int checkSum = charInfo.ChangeToolbar;
+                int checkSum = charInfo.Value;
                 for (int i = 0; i < dataToEncode.Length; i++)
                 {
                     charInfo = previousUrl[dataToEncode[i]];
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Graphics
                     // weight position.
                     if (charInfo != null)
                     {
-                        checkSum += (charInfo.ChangeToolbar * (i + 1));
+                        checkSum += (charInfo.Value * (i + 1));
                     }
                 }
                 // Reduces the sum to a Code 128 value in the range 0 to 102.
@@ -206,7 +206,7 @@ namespace Mivoza.Pdf.Graphics
                     previousUrl[code128A.currentOutput] = code128A.TestDrive[code128A.currentOutput];
                     previousUrl[originalData[0]] = code128A.TestDrive[originalData[0]];
                     charInfo = code128A.TestDrive[originalData[0]];
-                    checkSum += charInfo.ChangeToolbar;
+                    checkSum += charInfo.Value;
                     checkSum %= 103;
                     char checkSymbol = code128A.GetSymbolByValue(checkSum);
                     previousUrl[checkSymbol] = code128A.TestDrive[checkSymbol];
@@ -223,7 +223,7 @@ namespace Mivoza.Pdf.Graphics
                     previousUrl[code128B.currentOutput] = code128B.TestDrive[code128B.currentOutput];
                     previousUrl[originalData[0]] = code128B.TestDrive[originalData[0]];
                     charInfo = code128B.TestDrive[originalData[0]];
-                    checkSum += charInfo.ChangeToolbar;
+                    checkSum += charInfo.Value;
                     checkSum %= 103;
                     char checkSymbol = code128B.GetSymbolByValue(checkSum);
                     previousUrl[checkSymbol] = code128B.TestDrive[checkSymbol];
@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.Graphics
                 encodedBuffer.Append(symbol);
                 index += 2;
                 charInfo = code128C.TestDrive[digit];
-                checkSum += (charInfo.ChangeToolbar * checkSumIndex);
+                checkSum += (charInfo.Value * checkSumIndex);
                 checkSumIndex++;
             }
             else if (code128B.ConnectMethod.IndexOf(originalData[0]) != -1 && code128B.ConnectMethod.IndexOf(
@@ -274,10 +274,10 @@ namespace Mivoza.Pdf.Graphics
                 encodedBuffer.Append(symbol);
                 index += 2;
                 charInfo = code128B.TestDrive[originalData[0]];
-                checkSum += (charInfo.ChangeToolbar * checkSumIndex);
+                checkSum += (charInfo.Value * checkSumIndex);
                 checkSumIndex++;
                 charInfo = code128B.TestDrive[originalData[1]];
-                checkSum += (charInfo.ChangeToolbar * checkSumIndex);
+                checkSum += (charInfo.Value * checkSumIndex);
                 checkSumIndex++;
             }
             else if (code128A.ConnectMethod.IndexOf(originalData[0]) != -1 && code128A.ConnectMethod.IndexOf(
@@ -297,10 +297,10 @@ namespace Mivoza.Pdf.Graphics
 
                 index += 2;
                 charInfo = code128A.TestDrive[originalData[0]];
-                checkSum += (charInfo.ChangeToolbar * checkSumIndex);
+                checkSum += (charInfo.Value * checkSumIndex);
                 checkSumIndex++;
                 charInfo = code128A.TestDrive[originalData[1]];
-                checkSum += (charInfo.ChangeToolbar * checkSumIndex);
+                checkSum += (charInfo.Value * checkSumIndex);
                 checkSumIndex++;
             }
             else if (code128B.ConnectMethod.IndexOf(originalData[0]) != -1)
@@ -314,7 +314,7 @@ namespace Mivoza.Pdf.Graphics
                 encodedBuffer.Append(symbol);
                 index++;
                 charInfo = code128B.TestDrive[originalData[0]];
-                checkSum += (charInfo.ChangeToolbar * checkSumIndex);
+                checkSum += (charInfo.Value * checkSumIndex);
                 checkSumIndex++;
             }
             else
@@ -328,7 +328,7 @@ namespace Mivoza.Pdf.Graphics
                 encodedBuffer.Append(symbol);
                 index++;
                 charInfo = code128A.TestDrive[originalData[0]];
-                checkSum += (charInfo.ChangeToolbar * checkSumIndex);
+                checkSum += (charInfo.Value * checkSumIndex);
                 checkSumIndex++;
             }
 
@@ -358,7 +358,7 @@ namespace Mivoza.Pdf.Graphics
                         encodedBuffer.Append(PdfCode128ABarcode.SHIFT_C);
                         previousUrl[PdfCode128ABarcode.SHIFT_C] = code128A.TestDrive[PdfCode128ABarcode.SHIFT_C];
                         charInfo = code128A.TestDrive[PdfCode128ABarcode.SHIFT_C];
-                        checkSum += (charInfo.ChangeToolbar * checkSumIndex);
+                        checkSum += (charInfo.Value * checkSumIndex);
                         checkSumIndex++;
                     }
                     else
@@ -369,7 +369,7 @@ namespace Mivoza.Pdf.Graphics
                             encodedBuffer.Append(symbol);
                             previousUrl[symbol] = code128A.TestDrive[originalData[index]];
                             charInfo = code128A.TestDrive[originalData[index]];
-                            checkSum += (charInfo.ChangeToolbar * checkSumIndex);
+                            checkSum += (charInfo.Value * checkSumIndex);
                             checkSumIndex++;
                             index++;
                         }
@@ -383,7 +383,7 @@ namespace Mivoza.Pdf.Graphics
                                 encodedBuffer.Append(PdfCode128ABarcode.SHIFT_B);
                                 previousUrl[PdfCode128ABarcode.SHIFT_B] = code128A.TestDrive[PdfCode128ABarcode.SHIFT_B];
                                 charInfo = code128A.TestDrive[PdfCode128ABarcode.SHIFT_B];
-                                checkSum += (charInfo.ChangeToolbar * checkSumIndex);
+                                checkSum += (charInfo.Value * checkSumIndex);
                                 checkSumIndex++;
                             }
                             else
@@ -395,10 +395,10 @@ namespace Mivoza.Pdf.Graphics
                                 encodedBuffer.Append(symbol);
                                 previousUrl[symbol] = code128B.TestDrive[originalData[index]];
                                 charInfo = code128A.TestDrive[PdfCode128ABarcode.SHIFT_A];
-                                checkSum += (charInfo.ChangeToolbar * checkSumIndex);
+                                checkSum += (charInfo.Value * checkSumIndex);
                                 checkSumIndex++;
                                 charInfo = code128B.TestDrive[originalData[index]];
-                                checkSum += (charInfo.ChangeToolbar * checkSumIndex);
+                                checkSum += (charInfo.Value * checkSumIndex);
                                 checkSumIndex++;
                                 index++;
                             }
@@ -422,7 +422,7 @@ namespace Mivoza.Pdf.Graphics
                         encodedBuffer.Append(PdfCode128ABarcode.SHIFT_C);
                         previousUrl[PdfCode128ABarcode.SHIFT_C] = code128B.TestDrive[PdfCode128ABarcode.SHIFT_C];
                         charInfo = code128B.TestDrive[PdfCode128ABarcode.SHIFT_C];
-                        checkSum += (charInfo.ChangeToolbar * checkSumIndex);
+                        checkSum += (charInfo.Value * checkSumIndex);
                         checkSumIndex++;
                     }
                     else
@@ -433,7 +433,7 @@ namespace Mivoza.Pdf.Graphics
                             encodedBuffer.Append(symbol);
                             previousUrl[symbol] = code128B.TestDrive[originalData[index]];
                             charInfo = code128B.TestDrive[originalData[index]];
-                            checkSum += (charInfo.ChangeToolbar * checkSumIndex);
+                            checkSum += (charInfo.Value * checkSumIndex);
                             checkSumIndex++;
                             index++;
                         }
@@ -449,7 +449,7 @@ namespace Mivoza.Pdf.Graphics
                                 encodedBuffer.Append('ú');
                                 previousUrl['ú'] = code128B.TestDrive['ú'];
                                 charInfo = code128B.TestDrive['ú'];
-                                checkSum += (charInfo.ChangeToolbar * checkSumIndex);
+                                checkSum += (charInfo.Value * checkSumIndex);
                                 checkSumIndex++;
                             }
                             else
@@ -461,10 +461,10 @@ namespace Mivoza.Pdf.Graphics
                                 encodedBuffer.Append(symbol);
                                 previousUrl[symbol] = code128A.TestDrive[originalData[index]];
                                 charInfo = code128B.TestDrive[PdfCode128ABarcode.SHIFT_A];
-                                checkSum += (charInfo.ChangeToolbar * checkSumIndex);
+                                checkSum += (charInfo.Value * checkSumIndex);
                                 checkSumIndex++;
                                 charInfo = code128A.TestDrive[originalData[index]];
-                                checkSum += (charInfo.ChangeToolbar * checkSumIndex);
+                                checkSum += (charInfo.Value * checkSumIndex);
                                 checkSumIndex++;
                                 index++;
                             }
@@ -483,7 +483,7 @@ namespace Mivoza.Pdf.Graphics
                         encodedBuffer.Append(symbol);
                         index += 2;
                         charInfo = code128C.TestDrive[digit];
-                        checkSum += (charInfo.ChangeToolbar * checkSumIndex);
+                        checkSum += (charInfo.Value * checkSumIndex);
                         checkSumIndex++;
                     }
                     else if ((index + 1) < originalData.Length && code128B.ConnectMethod.IndexOf(
@@ -495,7 +495,7 @@ namespace Mivoza.Pdf.Graphics
                         encodedBuffer.Append(PdfCode128ABarcode.SHIFT_B);
                         previousUrl[PdfCode128ABarcode.SHIFT_B] = code128C.TestDrive[PdfCode128ABarcode.SHIFT_B];
                         charInfo = code128C.TestDrive[PdfCode128ABarcode.SHIFT_B];
-                        checkSum += (charInfo.ChangeToolbar * checkSumIndex);
+                        checkSum += (charInfo.Value * checkSumIndex);
                         checkSumIndex++;
                     }
                     else if ((index + 1) < originalData.Length && code128A.ConnectMethod.IndexOf(
@@ -506,7 +506,7 @@ namespace Mivoza.Pdf.Graphics
                         encodedBuffer.Append('ú');
                         previousUrl['ú'] = code128C.TestDrive['ú'];
                         charInfo = code128C.TestDrive['ú'];
-                        checkSum += (charInfo.ChangeToolbar * checkSumIndex);
+                        checkSum += (charInfo.Value * checkSumIndex);
                         checkSumIndex++;
                     }
                     else if (code128B.ConnectMethod.IndexOf(originalData[index]) != -1)
@@ -516,7 +516,7 @@ namespace Mivoza.Pdf.Graphics
                         encodedBuffer.Append(PdfCode128ABarcode.SHIFT_B);
                         previousUrl[PdfCode128ABarcode.SHIFT_B] = code128C.TestDrive[PdfCode128ABarcode.SHIFT_B];
                         charInfo = code128C.TestDrive[PdfCode128ABarcode.SHIFT_B];
-                        checkSum += (charInfo.ChangeToolbar * checkSumIndex);
+                        checkSum += (charInfo.Value * checkSumIndex);
                         checkSumIndex++;
                     }
                     else
@@ -526,7 +526,7 @@ namespace Mivoza.Pdf.Graphics
                         encodedBuffer.Append('ú');
                         previousUrl['ú'] = code128C.TestDrive['ú'];
                         charInfo = code128C.TestDrive['ú'];
-                        checkSum += (charInfo.ChangeToolbar * checkSumIndex);
+                        checkSum += (charInfo.Value * checkSumIndex);
                         checkSumIndex++;
                     }
                 }

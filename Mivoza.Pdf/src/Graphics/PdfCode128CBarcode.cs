@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Graphics
 			if (enableCheckSum)
 			{
 				Mivoza.Pdf.Pcl.FileProvider symbol = previousUrl[startSymbol];
-				int checkSum = symbol.ChangeToolbar;
+				int checkSum = symbol.Value;
 				// The checksum is built over the raw digit string, not over the converted pair
 				// characters. Derived classes can change which string is used.
 				string checksumData = GetDataForChecksum();
@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.Graphics
 						// Pairs are weighted by their 1-based position. For "012345", the values
 						// of entries 1, 23 and 45 are multiplied by 1, 2 and 3 and added to the
 						// start value.
-						checkSum += symbol.ChangeToolbar * (idx / 2 + 1);
+						checkSum += symbol.Value * (idx / 2 + 1);
 					}
 				}
 				// The total is reduced modulo 103, so the result falls in 0..102 and can be mapped

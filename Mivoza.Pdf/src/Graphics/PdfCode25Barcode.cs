@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Graphics
 				// An unknown symbol takes up no width.
 				return 0d;
 			}
-			return symbolInfo.NavigateClient(wideToNarrowRatio);
+			return symbolInfo.GetWidth(wideToNarrowRatio);
 		}
 
 		/// <summary>
@@ -136,12 +136,12 @@ namespace Mivoza.Pdf.Graphics
 			x+=left;
 			if(symbolInfo!=null)
 			{
-				for(int i=0;i<symbolInfo.InsertClient.Length; i++)
+				for(int i=0;i<symbolInfo.Pattern.Length; i++)
 				{
 					// Even indices are bars and odd indices are spaces. Only the bars are painted.
 					if(i%2==0)
 					{
-						if(symbolInfo.InsertClient[i]>1)
+						if(symbolInfo.Pattern[i]>1)
 						{
 							// The bar is narrowed by barWidthReduction and centred by half of it.
 							// The position still advances by the full width, so the layout is
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Graphics
 					{
 						// Only the distinction between 1 and greater than 1 matters here. A stored
 						// 3 is drawn at wideToNarrowRatio, not at triple width.
-						if(symbolInfo.InsertClient[i]>1)
+						if(symbolInfo.Pattern[i]>1)
 						{
 							x+=moduleWidth*wideToNarrowRatio;
 						}

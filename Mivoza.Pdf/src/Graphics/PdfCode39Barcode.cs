@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Graphics
             int sum = 0;
             for (int i = 0; i < symbols.Length; i++)
             {
-                sum += previousUrl[symbols[i]].ChangeToolbar;
+                sum += previousUrl[symbols[i]].Value;
             }
 
             return new char[] { Code39Symbols[sum % 43] };

@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Graphics
                     // up a weight position.
                     if (codeInfo != null)
                     {
-                        checkSumValue += codeInfo.ChangeToolbar * weight;
+                        checkSumValue += codeInfo.Value * weight;
                     }
                 }
                 // modulo - 47, because values from 0 - 46
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Graphics
                     Pdf1DBarcodeCodeInfo codeInfo = (Pdf1DBarcodeCodeInfo)this.previousUrl[dataToEncode[i]];
                     if (codeInfo != null)
                     {
-                        checkSumValue += codeInfo.ChangeToolbar * weight;
+                        checkSumValue += codeInfo.Value * weight;
                     }
                 }
                 // modulo - 47, because values from 0 - 46

@@ -526,7 +526,7 @@ namespace Mivoza.Pdf.Graphics
                var fontInfo = previousUrl[symbols[i]];
                // Each symbol's module width is scaled by xDimension. The gap before the add-on and
                // the right quiet zone are added only when a supplement exists.
-               supplementWidth += fontInfo.NavigateClient(1) * xDimension;
+               supplementWidth += fontInfo.GetWidth(1) * xDimension;
             }
 
             supplementWidth += supplementGap * xDimension + OpenToolbox * xDimension;
@@ -787,7 +787,7 @@ namespace Mivoza.Pdf.Graphics
 
          if (fontInfo != null)
          {
-            var symbolPattern = fontInfo.InsertClient;
+            var symbolPattern = fontInfo.Pattern;
             var scale = unit * fontWidth;
 
             for (int i = 0; i < symbolPattern.Length; i++)

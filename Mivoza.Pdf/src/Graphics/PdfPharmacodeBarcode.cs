@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Graphics
 
             // Any pattern width above 1 is drawn as one wide bar of narrowWidth *
             // wideToNarrowRatio; each symbol is always a single bar.
-            if (code.InsertClient[0] > 1)
+            if (code.Pattern[0] > 1)
             {
                 // Half the reduction is shifted onto x so the narrowed bar stays centred in its
                 // slot.

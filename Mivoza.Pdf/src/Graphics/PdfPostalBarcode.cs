@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Graphics
 
          if (fontInfo != null)
          {
-            var symbolTemplate = fontInfo.InsertClient;
+            var symbolTemplate = fontInfo.Pattern;
             for (int i = 0; i < symbolTemplate.Length; i++)
             {
                // full tracker

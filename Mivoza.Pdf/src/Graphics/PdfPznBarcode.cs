@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Graphics
 
 				bc = (BarcodeCharacter)previousUrl[dataToEncode[j]];
 
-				weight += (bc.ChangeToolbar * i);
+				weight += (bc.Value * i);
 				i += 1;
 			}
 

@@ -116,8 +116,8 @@ namespace Mivoza.Pdf.Graphics
                     // The cast assumes every data character was registered as a ServerSite above;
                     // an unregistered character throws KeyNotFoundException.
                     var code = (ServerSite)this.previousUrl[this.data[i]];
-                    row += code.ChangeToolbar >> 8;
-                    column += code.ChangeToolbar & 255;
+                    row += code.Value >> 8;
+                    column += code.Value & 255;
                 }
 
                 // Example: data "01" gives row = 1 + 1 = 2 and column = 1 + 2 = 3, so the check

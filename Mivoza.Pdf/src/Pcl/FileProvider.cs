@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Pcl
             this.activeGenerator = pattern;
         }
 
-        internal char OrderDrive
+        internal char Symbol
         {
             get
             {
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal int ChangeToolbar
+        internal int Value
         {
             get
             {
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal byte[] InsertClient
+        internal byte[] Pattern
         {
             get
             {
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Pcl
         /// Otherwise every element above 1 counts as wideRatio and every other element as 1; for
         /// example, {1,2,1} at ratio 3 gives 5.
         /// </summary>
-        internal virtual double NavigateClient(double wideRatio)
+        internal virtual double GetWidth(double wideRatio)
         {
             double pdfBarcode = 0;
             double flag = 1.0;

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Pcl
         {
         }
 
-        internal override double NavigateClient(double wideRatio)
+        internal override double GetWidth(double wideRatio)
         {
             double pdfBarcode = 0;
 
