@@ -993,16 +993,16 @@ namespace Mivoza.Pdf
 
         internal override void BuildStore()
         {
-            TreeNodeSet.ViewConnection(graphics.InsertClient.InternalStream);
+            ContentStreamWriter.RestoreGraphicsState(graphics.InsertClient.InternalStream);
         }
 
         internal override void CloseStub()
         {
-            TreeNodeSet.HideOptions(graphics.InsertClient.InternalStream);
+            ContentStreamWriter.SaveGraphicsState(graphics.InsertClient.InternalStream);
             PdfStandardRectangle crop = cropBox != null ? cropBox : mediaBox;
             // The visible box, the crop box or else the media box, and the rotation are passed
             // together when the page stream is closed.
-            TreeNodeSet.HidePage(graphics.InsertClient.InternalStream, crop.LLX, crop.LLY, crop.URX, crop.URY, Rotation);
+            ContentStreamWriter.WriteRotation(graphics.InsertClient.InternalStream, crop.LLX, crop.LLY, crop.URX, crop.URY, Rotation);
         }
 
         /// <summary>

@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.Annotations
 
             double[] boundingbox = new double[] { 0, 0, width, height };
             appearanceStream[PdfNames.BBox] = new PdfCosArray(boundingbox);
-            double[] matrix = TreeNodeSet.PrintServer(boundingbox, rotation);
+            double[] matrix = ContentStreamWriter.GetNormalizationMatrix(boundingbox, rotation);
             appearanceStream[PdfNames.Matrix] = new PdfCosArray(matrix);
             appearanceStream.InternalStream = new PdfBlockStream();
             PdfTokenWriter.WriteText(appearanceStream.InternalStream, opacityGsString);

@@ -318,7 +318,7 @@ namespace Mivoza.Pdf.Annotations
 
             // The form Matrix is derived from the BBox and the rotation so the appearance turns
             // with the page.
-            double[] Matrix = TreeNodeSet.PrintServer(BBox, angle);
+            double[] Matrix = ContentStreamWriter.GetNormalizationMatrix(BBox, angle);
             apStream[PdfNames.Matrix] = new PdfCosArray(Matrix);
 
             double weight = InkWidth;

@@ -548,7 +548,7 @@ namespace Mivoza.Pdf.Annotations
             double[] bbox = new double[] { 0d, 0d, width, height };
             formStream[PdfNames.BBox] = new PdfCosArray(bbox);
 
-            double[] matrix = TreeNodeSet.PrintServer(bbox, rotation);
+            double[] matrix = ContentStreamWriter.GetNormalizationMatrix(bbox, rotation);
             formStream[PdfNames.Matrix] = new PdfCosArray(matrix);
 
             double lineWidth = LineWidth;

@@ -366,7 +366,7 @@ namespace Mivoza.Pdf.Annotations
 
 
 			//set matrix
-			double[] matrix = TreeNodeSet.PrintServer(bounds, rotation);
+			double[] matrix = ContentStreamWriter.GetNormalizationMatrix(bounds, rotation);
 
 			apearanceStream[PdfNames.Matrix] = new PdfCosArray(matrix);
 

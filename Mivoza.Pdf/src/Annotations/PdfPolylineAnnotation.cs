@@ -357,7 +357,7 @@ namespace Mivoza.Pdf.Annotations {
             double[] redCollection = new double[] { 0, 0, width, height };
             appearanceStream[PdfNames.BBox] = new PdfCosArray(redCollection);
 
-            double[] collection = TreeNodeSet.PrintServer(redCollection, rotateValue);
+            double[] collection = ContentStreamWriter.GetNormalizationMatrix(redCollection, rotateValue);
             appearanceStream[PdfNames.Matrix] = new PdfCosArray(collection);
 
             double width2 = LineWidth;

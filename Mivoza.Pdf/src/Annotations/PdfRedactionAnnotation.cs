@@ -331,7 +331,7 @@ namespace Mivoza.Pdf.Annotations
             double[] stdRect = new double[] { 0, 0, width, height };
             stream[PdfNames.BBox] = new PdfCosArray(stdRect);
 
-            double[] stdMatrix = TreeNodeSet.PrintServer(stdRect, angle);
+            double[] stdMatrix = ContentStreamWriter.GetNormalizationMatrix(stdRect, angle);
             stream[PdfNames.Matrix] = new PdfCosArray(stdMatrix);
 
             stream.InternalStream = new PdfBlockStream();
@@ -417,7 +417,7 @@ namespace Mivoza.Pdf.Annotations
             double[] stdRect = new double[] { 0, 0, width, height };
             stream[PdfNames.BBox] = new PdfCosArray(stdRect);
 
-            double[] stdMatrix = TreeNodeSet.PrintServer(stdRect, angle);
+            double[] stdMatrix = ContentStreamWriter.GetNormalizationMatrix(stdRect, angle);
             stream[PdfNames.Matrix] = new PdfCosArray(stdMatrix);
 
             stream.InternalStream = new PdfBlockStream();

@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Annotations
 			}
 			stamp[PdfNames.BBox] = new PdfCosArray(bb);
 
-			double[] matrix = TreeNodeSet.PrintServer(bb, Rotation);
+			double[] matrix = ContentStreamWriter.GetNormalizationMatrix(bb, Rotation);
 			stamp[PdfNames.Matrix] = new PdfCosArray(matrix);
 
 			// With no colour only the optional opacity prefix is written, so the stamp has no
@@ -116,19 +116,19 @@ namespace Mivoza.Pdf.Annotations
 			if (Color != null)
 			{
 				int offset = Color.LoadSolution(doubleBuffer, 0);
-				TreeNodeSet.ChangeDatabase(stamp.InternalStream, Color.ColorSpace.SelectConfig);
-				TreeNodeSet.EnableEmulator(stamp.InternalStream, Color.ColorSpace, doubleBuffer, 0, offset);
-				TreeNodeSet.ViewLine(stamp.InternalStream, Color.ColorSpace.SelectConfig);
-				TreeNodeSet.CloseStub(stamp.InternalStream, Color.ColorSpace, doubleBuffer, 0, offset);
-				TreeNodeSet.ToggleDrive(stamp.InternalStream, 1.0);
+				ContentStreamWriter.SetStrokeColorSpace(stamp.InternalStream, Color.ColorSpace.SelectConfig);
+				ContentStreamWriter.SetStrokeColor(stamp.InternalStream, Color.ColorSpace, doubleBuffer, 0, offset);
+				ContentStreamWriter.SetFillColorSpace(stamp.InternalStream, Color.ColorSpace.SelectConfig);
+				ContentStreamWriter.SetFillColor(stamp.InternalStream, Color.ColorSpace, doubleBuffer, 0, offset);
+				ContentStreamWriter.SetLineWidth(stamp.InternalStream, 1.0);
 				// The border is inset by 1 on each side, which is why 2 is taken from each
 				// dimension.
-				TreeNodeSet.UnregisterReference(stamp.InternalStream, 1.0, 1.0, bb[2] - 2.0, bb[3] - 2.0, 5.0, 5.0, 0.0);
-				TreeNodeSet.BatchBuildFile(stamp.InternalStream);
-				TreeNodeSet.RegisterBookmark(stamp.InternalStream, 1.0, 0.0, 0.0, -1.0, 0.0, 10.0);
+				ContentStreamWriter.UnregisterReference(stamp.InternalStream, 1.0, 1.0, bb[2] - 2.0, bb[3] - 2.0, 5.0, 5.0, 0.0);
+				ContentStreamWriter.StrokePath(stamp.InternalStream);
+				ContentStreamWriter.ConcatenateMatrix(stamp.InternalStream, 1.0, 0.0, 0.0, -1.0, 0.0, 10.0);
 				// The text form is scaled to the box width less 8 and the full height, offset 4
 				// from the left.
-				TreeNodeSet.DeleteMenu(stamp.InternalStream, "/StampText", 4.0, 0.0, fo.Width, fo.Height, 0.0, (bb[2] - 8.0)/fo.Width, bb[3]/fo.Height, 1, 1);
+				ContentStreamWriter.DrawFormXObject(stamp.InternalStream, "/StampText", 4.0, 0.0, fo.Width, fo.Height, 0.0, (bb[2] - 8.0)/fo.Width, bb[3]/fo.Height, 1, 1);
 				// The filter entry must follow the compression of the stream, or readers would
 				// misread the content.
 				stamp.InternalStream = OptionsToken.CheckQueue(stamp.InternalStream);

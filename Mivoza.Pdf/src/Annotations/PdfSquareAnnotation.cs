@@ -266,7 +266,7 @@ namespace Mivoza.Pdf.Annotations
 
             double[] boundingBox = new double[] { 0, 0, width, height };
             appearanceStream[PdfNames.BBox] = new PdfCosArray(boundingBox);
-            double[] matrix = TreeNodeSet.PrintServer(boundingBox, rotation);
+            double[] matrix = ContentStreamWriter.GetNormalizationMatrix(boundingBox, rotation);
             appearanceStream[PdfNames.Matrix] = new PdfCosArray(matrix);
             appearanceStream.InternalStream = new PdfBlockStream();
             PdfTokenWriter.WriteText(appearanceStream.InternalStream, graphicsStateOperator);

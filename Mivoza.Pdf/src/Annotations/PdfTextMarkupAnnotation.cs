@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.Annotations
 			pictureStream[PdfNames.BBox] = new PdfCosArray(pictureBRectangle);
 			// The matrix maps the unrotated bounding box into the annotation's rotated
 			// orientation.
-			double[] matrix = TreeNodeSet.PrintServer(pictureBRectangle, rotation);
+			double[] matrix = ContentStreamWriter.GetNormalizationMatrix(pictureBRectangle, rotation);
 			pictureStream[PdfNames.Matrix] = new PdfCosArray(matrix);
 
 			pictureStream.InternalStream = new PdfBlockStream();

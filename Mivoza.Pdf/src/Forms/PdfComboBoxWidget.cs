@@ -57,9 +57,9 @@ namespace Mivoza.Pdf.Forms
 
             // The box is inset by the four margins. For example, margins of 1 on every side inside
             // 100x20 give an area of 98x18.
-            TreeNodeSet.OrderIcon(appearance.Graphics.InsertClient.InternalStream, widgetDimensions[0], widgetDimensions[1], width - widgetDimensions[0] - widgetDimensions[2], height - widgetDimensions[1] - widgetDimensions[3], 0);
+            ContentStreamWriter.DrawRectangle(appearance.Graphics.InsertClient.InternalStream, widgetDimensions[0], widgetDimensions[1], width - widgetDimensions[0] - widgetDimensions[2], height - widgetDimensions[1] - widgetDimensions[3], 0);
 
-            TreeNodeSet.DisableAssistant(appearance.Graphics.InsertClient.InternalStream);
+            ContentStreamWriter.ClipPath(appearance.Graphics.InsertClient.InternalStream);
 
             // Text is drawn only when there is a font and a selected item, so a typed unlisted
             // value never appears in the appearance.

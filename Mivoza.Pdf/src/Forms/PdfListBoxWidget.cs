@@ -80,10 +80,10 @@ namespace Mivoza.Pdf.Forms
                 double[] border = RebuildEmulator(appearance, false);
                 // Drawing is clipped to the area inside the border; border holds the left, bottom,
                 // right and top insets.
-                Mivoza.Pdf.Pcl.TreeNodeSet.OrderIcon(appearance.Graphics.InsertClient.InternalStream, border[0], border[1], w - border[0] - border[2], h - border[1] - border[3], 0);
+                Mivoza.Pdf.Pcl.ContentStreamWriter.DrawRectangle(appearance.Graphics.InsertClient.InternalStream, border[0], border[1], w - border[0] - border[2], h - border[1] - border[3], 0);
 
                
-                Mivoza.Pdf.Pcl.TreeNodeSet.DisableAssistant(appearance.Graphics.InsertClient.InternalStream);
+                Mivoza.Pdf.Pcl.ContentStreamWriter.ClipPath(appearance.Graphics.InsertClient.InternalStream);
 
                 // Without a font only the border and background are kept; no /DA, resources or
                 // text are written.

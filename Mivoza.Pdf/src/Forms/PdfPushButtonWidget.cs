@@ -463,8 +463,8 @@ namespace Mivoza.Pdf.Forms
 
             // Indices 0 to 3 of borderWidth are used as left, bottom, right and top insets. The
             // inner box is the appearance minus those insets.
-            TreeNodeSet.OrderIcon(appearance.Graphics.InsertClient.InternalStream, borderWidth[0], borderWidth[1], width - borderWidth[0] - borderWidth[2], height - borderWidth[1] - borderWidth[3], 0d);
-            TreeNodeSet.DisableAssistant(appearance.Graphics.InsertClient.InternalStream);
+            ContentStreamWriter.DrawRectangle(appearance.Graphics.InsertClient.InternalStream, borderWidth[0], borderWidth[1], width - borderWidth[0] - borderWidth[2], height - borderWidth[1] - borderWidth[3], 0d);
+            ContentStreamWriter.ClipPath(appearance.Graphics.InsertClient.InternalStream);
 
             string strCaption = this.Caption;
 

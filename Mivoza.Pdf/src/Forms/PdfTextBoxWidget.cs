@@ -91,9 +91,9 @@ public class PdfTextBoxWidget : PdfFieldWidget
         double[] array = RebuildEmulator(appearance, false);
         // The clip rectangle is the box inset by the four values from RebuildEmulator, taken as
         // left, bottom, right and top.
-        Pcl.TreeNodeSet.OrderIcon(appearance.Graphics.InsertClient.InternalStream, array[0], array[1],
+        Pcl.ContentStreamWriter.DrawRectangle(appearance.Graphics.InsertClient.InternalStream, array[0], array[1],
             num - array[0] - array[2], num2 - array[1] - array[3], 0);
-        Pcl.TreeNodeSet.DisableAssistant(appearance.Graphics.InsertClient.InternalStream);
+        Pcl.ContentStreamWriter.ClipPath(appearance.Graphics.InsertClient.InternalStream);
         double num4 = 0;
         if (TextBoxField.Comb && TextBoxField.MaxLength > 0)
         {

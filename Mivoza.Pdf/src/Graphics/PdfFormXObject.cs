@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Graphics
             graphics.InsertClient = contentStreamContainer as PdfCosStream;
             graphics.InsertClient.InternalStream = new PdfBlockStream();
             // Sets up the stream for the full width by height area.
-            TreeNodeSet.HidePage(graphics.InsertClient.InternalStream, 0, 0, width, height, 0);
+            ContentStreamWriter.WriteRotation(graphics.InsertClient.InternalStream, 0, 0, width, height, 0);
         }
 
         /// <summary>
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Graphics
             this.graphics = new PdfGraphics(this);
             this.graphics.InsertClient = contentStreamContainer as PdfCosStream;
             this.graphics.InsertClient.InternalStream = new PdfBlockStream();
-            TreeNodeSet.HidePage(this.graphics.InsertClient.InternalStream, 0, 0, width, height, 0);
+            ContentStreamWriter.WriteRotation(this.graphics.InsertClient.InternalStream, 0, 0, width, height, 0);
 
             var RotationMode = image.InsertActivity;
             // The image's InsertActivity is cleared while it is drawn, so that its orientation is
@@ -150,8 +150,8 @@ namespace Mivoza.Pdf.Graphics
         internal override void BuildStore()
         {
             // The second transform adds a vertical flip on top of the move by Height.
-            TreeNodeSet.RegisterBookmark(graphics.InsertClient.InternalStream, 1, 0, 0, 1, 0, Height);
-            TreeNodeSet.RegisterBookmark(graphics.InsertClient.InternalStream, 1, 0, 0, -1, 0, 0);
+            ContentStreamWriter.ConcatenateMatrix(graphics.InsertClient.InternalStream, 1, 0, 0, 1, 0, Height);
+            ContentStreamWriter.ConcatenateMatrix(graphics.InsertClient.InternalStream, 1, 0, 0, -1, 0, 0);
         }
 
         internal override void CloseStub()
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Graphics
             double w = bbox.GetElementAsNumber(2);
             double h = bbox.GetElementAsNumber(3);
 
-            TreeNodeSet.HidePage(graphics.InsertClient.InternalStream, x, y, w, h, 0);
+            ContentStreamWriter.WriteRotation(graphics.InsertClient.InternalStream, x, y, w, h, 0);
         }
 
         /// <summary>

@@ -140,8 +140,8 @@ namespace Mivoza.Pdf.Graphics
         // The pen's color, width and dash are written before the path, because the stroke operator
         // uses the state that is current when it runs.
         CheckQueue.TestProcess(contentStream.InternalStream, pen, graphicsContainer);
-        TreeNodeSet.ClearEditor(contentStream.InternalStream, x1, y1, x2, y2);
-        TreeNodeSet.BatchBuildFile(contentStream.InternalStream);
+        ContentStreamWriter.DrawLine(contentStream.InternalStream, x1, y1, x2, y2);
+        ContentStreamWriter.StrokePath(contentStream.InternalStream);
       }
     }
 
@@ -244,20 +244,20 @@ namespace Mivoza.Pdf.Graphics
         // non-null style takes effect.
         CheckQueue.TestProcess(contentStream.InternalStream, pen, graphicsContainer);
         CheckQueue.TestProcess(contentStream.InternalStream, brush, graphicsContainer);
-        TreeNodeSet.OrderIcon(contentStream.InternalStream, x, y, width, height, rotation);
+        ContentStreamWriter.DrawRectangle(contentStream.InternalStream, x, y, width, height, rotation);
         // Pen and brush together use one combined fill-and-stroke operator, so the outline is
         // drawn over the fill in a single paint.
         if (pen != null && brush != null)
         {
-          TreeNodeSet.ViewDialog(contentStream.InternalStream);
+          ContentStreamWriter.FillAndStrokePath(contentStream.InternalStream);
         }
         else if (pen != null)
         {
-          TreeNodeSet.BatchBuildFile(contentStream.InternalStream);
+          ContentStreamWriter.StrokePath(contentStream.InternalStream);
         }
         else
         {
-          TreeNodeSet.ReplaceOptions(contentStream.InternalStream);
+          ContentStreamWriter.FillPath(contentStream.InternalStream);
         }
       }
     }
@@ -360,18 +360,18 @@ namespace Mivoza.Pdf.Graphics
       {
         CheckQueue.TestProcess(contentStream.InternalStream, pen, graphicsContainer);
         CheckQueue.TestProcess(contentStream.InternalStream, brush, graphicsContainer);
-        TreeNodeSet.OpenToolbar(contentStream.InternalStream, x, y, width, height, ellipseWidth, ellipseHeight, rotation);
+        ContentStreamWriter.DrawRoundRectangle(contentStream.InternalStream, x, y, width, height, ellipseWidth, ellipseHeight, rotation);
         if (pen != null && brush != null)
         {
-          TreeNodeSet.ViewDialog(contentStream.InternalStream);
+          ContentStreamWriter.FillAndStrokePath(contentStream.InternalStream);
         }
         else if (pen != null)
         {
-          TreeNodeSet.BatchBuildFile(contentStream.InternalStream);
+          ContentStreamWriter.StrokePath(contentStream.InternalStream);
         }
         else
         {
-          TreeNodeSet.ReplaceOptions(contentStream.InternalStream);
+          ContentStreamWriter.FillPath(contentStream.InternalStream);
         }
       }
     }
@@ -445,26 +445,26 @@ namespace Mivoza.Pdf.Graphics
           // The fill mode matters only when a brush is present. A stroke-only path ignores it.
           if (fillMode == PdfFillMode.NonZeroWinding)
           {
-            TreeNodeSet.ViewDialog(contentStream.InternalStream);
+            ContentStreamWriter.FillAndStrokePath(contentStream.InternalStream);
           }
           else
           {
-            TreeNodeSet.RegisterConnection(contentStream.InternalStream);
+            ContentStreamWriter.FillAndStrokePathEvenOdd(contentStream.InternalStream);
           }
         }
         else if (pen != null)
         {
-          TreeNodeSet.BatchBuildFile(contentStream.InternalStream);
+          ContentStreamWriter.StrokePath(contentStream.InternalStream);
         }
         else
         {
           if (fillMode == PdfFillMode.NonZeroWinding)
           {
-            TreeNodeSet.ReplaceOptions(contentStream.InternalStream);
+            ContentStreamWriter.FillPath(contentStream.InternalStream);
           }
           else
           {
-            TreeNodeSet.RemoveMethod(contentStream.InternalStream);
+            ContentStreamWriter.FillPathEvenOdd(contentStream.InternalStream);
           }
         }
       }
@@ -555,18 +555,18 @@ namespace Mivoza.Pdf.Graphics
       {
         CheckQueue.TestProcess(contentStream.InternalStream, pen, graphicsContainer);
         CheckQueue.TestProcess(contentStream.InternalStream, brush, graphicsContainer);
-        TreeNodeSet.DisableToolbar(contentStream.InternalStream, x, y, width, height, rotation);
+        ContentStreamWriter.DrawEllipse(contentStream.InternalStream, x, y, width, height, rotation);
         if (pen != null && brush != null)
         {
-          TreeNodeSet.ViewDialog(contentStream.InternalStream);
+          ContentStreamWriter.FillAndStrokePath(contentStream.InternalStream);
         }
         else if (pen != null)
         {
-          TreeNodeSet.BatchBuildFile(contentStream.InternalStream);
+          ContentStreamWriter.StrokePath(contentStream.InternalStream);
         }
         else
         {
-          TreeNodeSet.ReplaceOptions(contentStream.InternalStream);
+          ContentStreamWriter.FillPath(contentStream.InternalStream);
         }
       }
     }
@@ -669,18 +669,18 @@ namespace Mivoza.Pdf.Graphics
       {
         CheckQueue.TestProcess(contentStream.InternalStream, pen, graphicsContainer);
         CheckQueue.TestProcess(contentStream.InternalStream, brush, graphicsContainer);
-        TreeNodeSet.SelectProcess(contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 0);
+        ContentStreamWriter.DrawArc(contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 0);
         if (pen != null && brush != null)
         {
-          TreeNodeSet.ViewDialog(contentStream.InternalStream);
+          ContentStreamWriter.FillAndStrokePath(contentStream.InternalStream);
         }
         else if (pen != null)
         {
-          TreeNodeSet.BatchBuildFile(contentStream.InternalStream);
+          ContentStreamWriter.StrokePath(contentStream.InternalStream);
         }
         else
         {
-          TreeNodeSet.ReplaceOptions(contentStream.InternalStream);
+          ContentStreamWriter.FillPath(contentStream.InternalStream);
         }
       }
     }
@@ -784,18 +784,18 @@ namespace Mivoza.Pdf.Graphics
       {
         CheckQueue.TestProcess(contentStream.InternalStream, pen, graphicsContainer);
         CheckQueue.TestProcess(contentStream.InternalStream, brush, graphicsContainer);
-        TreeNodeSet.SelectProcess(contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 1);
+        ContentStreamWriter.DrawArc(contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 1);
         if (pen != null && brush != null)
         {
-          TreeNodeSet.ViewDialog(contentStream.InternalStream);
+          ContentStreamWriter.FillAndStrokePath(contentStream.InternalStream);
         }
         else if (pen != null)
         {
-          TreeNodeSet.BatchBuildFile(contentStream.InternalStream);
+          ContentStreamWriter.StrokePath(contentStream.InternalStream);
         }
         else
         {
-          TreeNodeSet.ReplaceOptions(contentStream.InternalStream);
+          ContentStreamWriter.FillPath(contentStream.InternalStream);
         }
       }
     }
@@ -898,18 +898,18 @@ namespace Mivoza.Pdf.Graphics
       {
         CheckQueue.TestProcess(contentStream.InternalStream, pen, graphicsContainer);
         CheckQueue.TestProcess(contentStream.InternalStream, brush, graphicsContainer);
-        TreeNodeSet.SelectProcess(contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 2);
+        ContentStreamWriter.DrawArc(contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 2);
         if (pen != null && brush != null)
         {
-          TreeNodeSet.ViewDialog(contentStream.InternalStream);
+          ContentStreamWriter.FillAndStrokePath(contentStream.InternalStream);
         }
         else if (pen != null)
         {
-          TreeNodeSet.BatchBuildFile(contentStream.InternalStream);
+          ContentStreamWriter.StrokePath(contentStream.InternalStream);
         }
         else
         {
-          TreeNodeSet.ReplaceOptions(contentStream.InternalStream);
+          ContentStreamWriter.FillPath(contentStream.InternalStream);
         }
       }
     }
@@ -945,8 +945,8 @@ namespace Mivoza.Pdf.Graphics
       if (pen != null)
       {
         CheckQueue.TestProcess(contentStream.InternalStream, pen, graphicsContainer);
-        TreeNodeSet.RebuildTextFile(contentStream.InternalStream, x1, y1, x2, y2, x3, y3, x4, y4);
-        TreeNodeSet.BatchBuildFile(contentStream.InternalStream);
+        ContentStreamWriter.RebuildTextFile(contentStream.InternalStream, x1, y1, x2, y2, x3, y3, x4, y4);
+        ContentStreamWriter.StrokePath(contentStream.InternalStream);
       }
     }
 
@@ -1050,7 +1050,7 @@ namespace Mivoza.Pdf.Graphics
         int horizontalFlipping = (flipDirection & PdfFlipDirection.HorizontalFlip) == PdfFlipDirection.HorizontalFlip ? -1 : 1;
         // The image is passed width and height as its scale factors, because an image occupies a
         // unit square before scaling.
-        TreeNodeSet.DeleteMenu(contentStream.InternalStream, imageResName, x, y, width, height, rotation, width, height, verticalFipping, horizontalFlipping);
+        ContentStreamWriter.DrawFormXObject(contentStream.InternalStream, imageResName, x, y, width, height, rotation, width, height, verticalFipping, horizontalFlipping);
       }
       else
       {
@@ -1164,7 +1164,7 @@ namespace Mivoza.Pdf.Graphics
       // The brush is applied before the mask is placed, because a stencil mask is painted with the
       // current fill color.
       CheckQueue.TestProcess(contentStream.InternalStream, brush, graphicsContainer);
-      TreeNodeSet.DeleteMenu(contentStream.InternalStream, imageResName, x, y, width, height, rotation, width, height, verticalFipping, horizontalFlipping);
+      ContentStreamWriter.DrawFormXObject(contentStream.InternalStream, imageResName, x, y, width, height, rotation, width, height, verticalFipping, horizontalFlipping);
 
       return actualSize;
     }
@@ -1318,7 +1318,7 @@ namespace Mivoza.Pdf.Graphics
       // rotation. The decorations below use the moved point.
       ActivityQueue.PrintServer(s, font, horizontalAlign, verticalAlign, ref x, ref y, rotation);
 
-      TreeNodeSet.DeleteDatabase(contentStream.InternalStream, textHex, fontResName, font.Size, textRenderingMode, x, y, rotation);
+      ContentStreamWriter.DeleteDatabase(contentStream.InternalStream, textHex, fontResName, font.Size, textRenderingMode, x, y, rotation);
 
       if (font.Underline || font.Strikethrough)
       {
@@ -1340,8 +1340,8 @@ namespace Mivoza.Pdf.Graphics
           double x2 = x1 + font.HideActivity(s);
           double y2 = y + lineWidth;
           // Each end point is rotated about the text origin, so the line follows rotated text.
-          TreeNodeSet.Build(x, y, x1, y1, rotation, out x1, out y1);
-          TreeNodeSet.Build(x, y, x2, y2, rotation, out x2, out y2);
+          ContentStreamWriter.RotatePoint(x, y, x1, y1, rotation, out x1, out y1);
+          ContentStreamWriter.RotatePoint(x, y, x2, y2, rotation, out x2, out y2);
 
           DrawLine(decorationPen, x1, y1, x2, y2);
         }
@@ -1364,8 +1364,8 @@ namespace Mivoza.Pdf.Graphics
             y2 -= font.StrikethroughOffset;
           }
 
-          TreeNodeSet.Build(x, y, x1, y1, rotation, out x1, out y1);
-          TreeNodeSet.Build(x, y, x2, y2, rotation, out x2, out y2);
+          ContentStreamWriter.RotatePoint(x, y, x1, y1, rotation, out x1, out y1);
+          ContentStreamWriter.RotatePoint(x, y, x2, y2, rotation, out x2, out y2);
           DrawLine(decorationPen, x1, y1, x2, y2);
         }
       }
@@ -1444,8 +1444,8 @@ namespace Mivoza.Pdf.Graphics
 
         // Opens a single text object, with one rendering mode and one font, for all lines. Each
         // line below then moves relative to the previous one.
-        TreeNodeSet.ReplaceAddin(contentStream.InternalStream, textRenderingMode, startX, startY, layoutOptions.Rotation);
-        TreeNodeSet.SplitPciture(contentStream.InternalStream, fontResName, appearanceOptions.Font.Size);
+        ContentStreamWriter.BeginText(contentStream.InternalStream, textRenderingMode, startX, startY, layoutOptions.Rotation);
+        ContentStreamWriter.SetFont(contentStream.InternalStream, fontResName, appearanceOptions.Font.Size);
 
         for (int lineIndex = 0; lineIndex < lines.Count; lineIndex++)
         {
@@ -1472,7 +1472,7 @@ namespace Mivoza.Pdf.Graphics
 
           // Moves are relative. The x step undoes the previous indent (indent minus lastIndent),
           // and the y step is the previous line's advance. Both are 0 on the first line.
-          TreeNodeSet.RebuildBuilder(contentStream.InternalStream, indent - lastIndent, lastHeight);
+          ContentStreamWriter.MoveTextPosition(contentStream.InternalStream, indent - lastIndent, lastHeight);
 
           byte[] hexLine = null;
           if (layoutOptions.HorizontalAlign == PdfStringHorizontalAlign.Justified && !shouldNotJustify && lineIndex != (lines.Count - 1))
@@ -1485,7 +1485,7 @@ namespace Mivoza.Pdf.Graphics
             hexLine = appearanceOptions.Font.PublishNode(line);
           }
 
-          TreeNodeSet.OpenToolbox(contentStream.InternalStream, hexLine);
+          ContentStreamWriter.ShowText(contentStream.InternalStream, hexLine);
           // Records the x, y and width of each line as consecutive triples for the decoration pass
           // after the text object is closed.
           underlineStrikethrough.Add(x + indent);
@@ -1501,7 +1501,7 @@ namespace Mivoza.Pdf.Graphics
 
         // The text object is closed before the decorations, because line drawing is not allowed
         // inside a text object.
-        TreeNodeSet.FindDisk(contentStream.InternalStream);
+        ContentStreamWriter.EndText(contentStream.InternalStream);
 
         if (appearanceOptions.Font.Underline || appearanceOptions.Font.Strikethrough)
         {
@@ -1523,8 +1523,8 @@ namespace Mivoza.Pdf.Graphics
               double y2 = underlineStrikethrough[i + 1] + lineWidth;
               // Ends are rotated about the layout origin (x, y), not about each line's start, so
               // the whole block rotates as one.
-              TreeNodeSet.Build(x, y, x1, y1, layoutOptions.Rotation, out x1, out y1);
-              TreeNodeSet.Build(x, y, x2, y2, layoutOptions.Rotation, out x2, out y2);
+              ContentStreamWriter.RotatePoint(x, y, x1, y1, layoutOptions.Rotation, out x1, out y1);
+              ContentStreamWriter.RotatePoint(x, y, x2, y2, layoutOptions.Rotation, out x2, out y2);
               DrawLine(pen, x1, y1, x2, y2);
             }
 
@@ -1534,8 +1534,8 @@ namespace Mivoza.Pdf.Graphics
               double y1 = underlineStrikethrough[i + 1] - (appearanceOptions.Font.LoadSolution / 2);
               double x2 = x1 + underlineStrikethrough[i + 2];
               double y2 = underlineStrikethrough[i + 1] - (appearanceOptions.Font.LoadSolution / 2);
-              TreeNodeSet.Build(x, y, x1, y1, layoutOptions.Rotation, out x1, out y1);
-              TreeNodeSet.Build(x, y, x2, y2, layoutOptions.Rotation, out x2, out y2);
+              ContentStreamWriter.RotatePoint(x, y, x1, y1, layoutOptions.Rotation, out x1, out y1);
+              ContentStreamWriter.RotatePoint(x, y, x2, y2, layoutOptions.Rotation, out x2, out y2);
               DrawLine(pen, x1, y1, x2, y2);
             }
           }
@@ -1647,14 +1647,14 @@ namespace Mivoza.Pdf.Graphics
       PdfGraphicsState graphicsState = new PdfGraphicsState(CheckQueue);
       graphicsStates.Push(graphicsState);
 
-      TreeNodeSet.HideOptions(contentStream.InternalStream); //q
+      ContentStreamWriter.SaveGraphicsState(contentStream.InternalStream); //q
 
       PdfMatrix pdfMatrix = new PdfMatrix(1, 0, 0, 1, x, y);
       pdfMatrix.Rotate(rotation);
       // Translates to (x, y) and rotates there, so all later coordinates are relative to the
       // content's corner.
-      TreeNodeSet.RegisterBookmark(contentStream.InternalStream, pdfMatrix.M11, pdfMatrix.M12, pdfMatrix.M21, pdfMatrix.M22, pdfMatrix.TX, pdfMatrix.TY);
-      TreeNodeSet.RegisterBookmark(contentStream.InternalStream, 1, 0, 0, 1, 0, yAdjustment); //y adjustment
+      ContentStreamWriter.ConcatenateMatrix(contentStream.InternalStream, pdfMatrix.M11, pdfMatrix.M12, pdfMatrix.M21, pdfMatrix.M22, pdfMatrix.TX, pdfMatrix.TY);
+      ContentStreamWriter.ConcatenateMatrix(contentStream.InternalStream, 1, 0, 0, 1, 0, yAdjustment); //y adjustment
 
       // Returns how many layout lines fit in the height. All passes below draw only that many
       // lines.
@@ -1671,7 +1671,7 @@ namespace Mivoza.Pdf.Graphics
 
       DrawTextDecorations(layout, elementCount);
 
-      TreeNodeSet.ViewConnection(contentStream.InternalStream); //Q
+      ContentStreamWriter.RestoreGraphicsState(contentStream.InternalStream); //Q
       graphicsStates.Pop();
 
       // Link annotations are page objects, not stream content. They are added after Q and need
@@ -1706,8 +1706,8 @@ namespace Mivoza.Pdf.Graphics
             CheckQueue.TestProcess(contentStream.InternalStream, layout[index].ToggleDrive.BackgroundColor, graphicsContainer);
             // One rectangle covers the whole paragraph, from the last painted height to the
             // current one, across the full content width.
-            TreeNodeSet.OrderIcon(contentStream.InternalStream, 0, newHeitght - layout[index].ToggleDrive.BackgroundBaselineOffset, width, -(newHeitght - lastHeight + indent), 0);
-            TreeNodeSet.ReplaceOptions(contentStream.InternalStream);
+            ContentStreamWriter.DrawRectangle(contentStream.InternalStream, 0, newHeitght - layout[index].ToggleDrive.BackgroundBaselineOffset, width, -(newHeitght - lastHeight + indent), 0);
+            ContentStreamWriter.FillPath(contentStream.InternalStream);
           }
 
           lastHeight = newHeitght;
@@ -1768,8 +1768,8 @@ namespace Mivoza.Pdf.Graphics
           if (textBlock.BackgroundColor != null && textBlock.BackgroundColor.Color != null)
           {
             CheckQueue.TestProcess(contentStream.InternalStream, textBlock.BackgroundColor, graphicsContainer);
-            TreeNodeSet.OrderIcon(contentStream.InternalStream, lastIndent, newHeitght - textBlock.BackgroundBaselineOffset, lineWidth, -layout[i].OrderProcess, 0);
-            TreeNodeSet.ReplaceOptions(contentStream.InternalStream);
+            ContentStreamWriter.DrawRectangle(contentStream.InternalStream, lastIndent, newHeitght - textBlock.BackgroundBaselineOffset, lineWidth, -layout[i].OrderProcess, 0);
+            ContentStreamWriter.FillPath(contentStream.InternalStream);
           }
 
           lastIndent += lineWidth;
@@ -1799,8 +1799,8 @@ namespace Mivoza.Pdf.Graphics
               if (scriptTextBlock.BackgroundColor != null && scriptTextBlock.BackgroundColor.Color != null)
               {
                 CheckQueue.TestProcess(contentStream.InternalStream, scriptTextBlock.BackgroundColor, graphicsContainer);
-                TreeNodeSet.OrderIcon(contentStream.InternalStream, lastScriptIndent, -baselineOffset + newHeitght, scriptLineWidth, -scriptTextBlock.ReplaceDatabase, 0);
-                TreeNodeSet.ReplaceOptions(contentStream.InternalStream);
+                ContentStreamWriter.DrawRectangle(contentStream.InternalStream, lastScriptIndent, -baselineOffset + newHeitght, scriptLineWidth, -scriptTextBlock.ReplaceDatabase, 0);
+                ContentStreamWriter.FillPath(contentStream.InternalStream);
               }
 
               lastScriptIndent += scriptLineWidth;
@@ -1848,20 +1848,20 @@ namespace Mivoza.Pdf.Graphics
       // The text object opens with rendering mode 2. Each block then sets its own mode before it
       // is shown.
       int tr = 2;
-      TreeNodeSet.ReplaceAddin(contentStream.InternalStream, 2, 0, 0, 0);
+      ContentStreamWriter.BeginText(contentStream.InternalStream, 2, 0, 0, 0);
       for (int i = 0; i < lineCount; i++)
       {
         if (layout[i].SelectConfig)
         {
           // The spacing before a paragraph is a pure vertical move before the line's indent.
-          TreeNodeSet.RebuildBuilder(contentStream.InternalStream, 0, -layout[i].ToggleDrive.SpacingBefore);
+          ContentStreamWriter.MoveTextPosition(contentStream.InternalStream, 0, -layout[i].ToggleDrive.SpacingBefore);
         }
 
         blockLine = layout[i].CheckQueue;
         lineMove = layout[i].OpenDialog;
         if (lineMove != 0)
         {
-          TreeNodeSet.RebuildBuilder(contentStream.InternalStream, lineMove, 0);
+          ContentStreamWriter.MoveTextPosition(contentStream.InternalStream, lineMove, 0);
         }
 
         for (int j = 0; j < blockLine.Count; j++)
@@ -1886,7 +1886,7 @@ namespace Mivoza.Pdf.Graphics
             tr = ActivityQueue.SplitPage(null, textBlock.TextColor);
           }
 
-          TreeNodeSet.CloseView(contentStream.InternalStream, tr);
+          ContentStreamWriter.SetTextRenderingMode(contentStream.InternalStream, tr);
 
           string fontResName = graphicsContainer.ViewDialog(textBlock.Font);
           PdfTrueTypeFont trueTypeFont = textBlock.Font as PdfTrueTypeFont;
@@ -1900,7 +1900,7 @@ namespace Mivoza.Pdf.Graphics
             trueTypeFont.DisableAssistant(separator);
           }
 
-          TreeNodeSet.SplitPciture(contentStream.InternalStream, fontResName, textBlock.Font.Size);
+          ContentStreamWriter.SetFont(contentStream.InternalStream, fontResName, textBlock.Font.Size);
 
           byte[] line = null;
           double lineWidth = 0.0;
@@ -1937,29 +1937,29 @@ namespace Mivoza.Pdf.Graphics
 
               if (m_chCount > 0)
               {
-                TreeNodeSet.RebuildBuilder(contentStream.InternalStream, ex - (m_chCount * ch), 0);
+                ContentStreamWriter.MoveTextPosition(contentStream.InternalStream, ex - (m_chCount * ch), 0);
                 string tabLine = "".PadLeft(m_chCount, tabCommand.HideActivity);
                 byte[] tabHex = tabCommand.Font.PublishNode(tabLine);
-                TreeNodeSet.OpenToolbox(contentStream.InternalStream, tabHex);
+                ContentStreamWriter.ShowText(contentStream.InternalStream, tabHex);
                 ex = m_chCount * ch;
               }
             }
 
-            TreeNodeSet.RebuildBuilder(contentStream.InternalStream, ex, 0);
+            ContentStreamWriter.MoveTextPosition(contentStream.InternalStream, ex, 0);
             // After a tab, the running x is set so the block ends at the content width.
             lineMove = contentWidth - lineWidth;
           }
 
-          TreeNodeSet.OpenToolbox(contentStream.InternalStream, line);
+          ContentStreamWriter.ShowText(contentStream.InternalStream, line);
           // Moves are explicit after each block, because the next line's x move subtracts
           // lineMove, and that value must equal the total distance moved.
-          TreeNodeSet.RebuildBuilder(contentStream.InternalStream, lineWidth, 0);
+          ContentStreamWriter.MoveTextPosition(contentStream.InternalStream, lineWidth, 0);
           
           // Scripts are drawn right after their parent text, starting where that text ends. The
           // trailing-space move comes after them.
           DrawScriptBlocks(textBlock);
           
-          TreeNodeSet.RebuildBuilder(contentStream.InternalStream, backgroundFillArea, 0);
+          ContentStreamWriter.MoveTextPosition(contentStream.InternalStream, backgroundFillArea, 0);
           
           lineMove += lineWidth + backgroundFillArea;
         }
@@ -1971,28 +1971,28 @@ namespace Mivoza.Pdf.Graphics
         {
           if (layout[i].HidePage)
           {
-            TreeNodeSet.RebuildBuilder(contentStream.InternalStream, 0, -layout[i].ToggleDrive.SpacingAfter);
+            ContentStreamWriter.MoveTextPosition(contentStream.InternalStream, 0, -layout[i].ToggleDrive.SpacingAfter);
             // Returns x to the line start by subtracting everything moved on this line.
-            TreeNodeSet.RebuildBuilder(contentStream.InternalStream, -lineMove, -layout[i + 1].OrderProcess);
+            ContentStreamWriter.MoveTextPosition(contentStream.InternalStream, -lineMove, -layout[i + 1].OrderProcess);
           }
           else
           {
             switch (layout[i + 1].ToggleDrive.LineSpacingMode)
             {
               case PdfFormattedParagraphLineSpacing.Single:
-                TreeNodeSet.RebuildBuilder(contentStream.InternalStream, -lineMove, -layout[i + 1].OrderProcess);
+                ContentStreamWriter.MoveTextPosition(contentStream.InternalStream, -lineMove, -layout[i + 1].OrderProcess);
                 break;
               case PdfFormattedParagraphLineSpacing.Exact:
-                TreeNodeSet.RebuildBuilder(contentStream.InternalStream, -lineMove, -layout[i + 1].ToggleDrive.LineSpacing);
+                ContentStreamWriter.MoveTextPosition(contentStream.InternalStream, -lineMove, -layout[i + 1].ToggleDrive.LineSpacing);
                 break;
               case PdfFormattedParagraphLineSpacing.Multiple:
-                TreeNodeSet.RebuildBuilder(contentStream.InternalStream, -lineMove, -layout[i + 1].OrderProcess * layout[i + 1].ToggleDrive.LineSpacing);
+                ContentStreamWriter.MoveTextPosition(contentStream.InternalStream, -lineMove, -layout[i + 1].OrderProcess * layout[i + 1].ToggleDrive.LineSpacing);
                 break;
             }
           }
         }
       }
-      TreeNodeSet.FindDisk(contentStream.InternalStream);
+      ContentStreamWriter.EndText(contentStream.InternalStream);
     }
 
     private void DrawScriptBlocks(PdfFormattedTextBlock parentBlock)
@@ -2019,7 +2019,7 @@ namespace Mivoza.Pdf.Graphics
         headLength = 0;
         // Shifts to the script baseline. The move at the end undoes both the shift and the script
         // widths, so the caller's position is unchanged.
-        TreeNodeSet.RebuildBuilder(contentStream.InternalStream, headLength, baselineOffset);
+        ContentStreamWriter.MoveTextPosition(contentStream.InternalStream, headLength, baselineOffset);
 
         for (int j = 0; j < scriptBlockCollection.Count; j++)
         {
@@ -2036,7 +2036,7 @@ namespace Mivoza.Pdf.Graphics
             tr = ActivityQueue.SplitPage(null, textBlock.TextColor);
           }
 
-          TreeNodeSet.CloseView(contentStream.InternalStream, tr);
+          ContentStreamWriter.SetTextRenderingMode(contentStream.InternalStream, tr);
 
           string fontResName = graphicsContainer.ViewDialog(textBlock.Font);
           PdfTrueTypeFont trueTypeFont = textBlock.Font as PdfTrueTypeFont;
@@ -2050,7 +2050,7 @@ namespace Mivoza.Pdf.Graphics
             trueTypeFont.DisableAssistant(textBlock.Text);
           }
 
-          TreeNodeSet.SplitPciture(contentStream.InternalStream, fontResName, textBlock.Font.Size);
+          ContentStreamWriter.SetFont(contentStream.InternalStream, fontResName, textBlock.Font.Size);
 
           byte[] line = null;
           double lineWidth = 0.0;
@@ -2061,13 +2061,13 @@ namespace Mivoza.Pdf.Graphics
 
           lineWidth -= backgroundFillArea;
 
-          TreeNodeSet.OpenToolbox(contentStream.InternalStream, line);
-          TreeNodeSet.RebuildBuilder(contentStream.InternalStream, lineWidth, 0);
+          ContentStreamWriter.ShowText(contentStream.InternalStream, line);
+          ContentStreamWriter.MoveTextPosition(contentStream.InternalStream, lineWidth, 0);
 
           headLength = headLength + lineWidth + backgroundFillArea;
         }
 
-        TreeNodeSet.RebuildBuilder(contentStream.InternalStream, -headLength, -baselineOffset);
+        ContentStreamWriter.MoveTextPosition(contentStream.InternalStream, -headLength, -baselineOffset);
       }
     }
 
@@ -2113,18 +2113,18 @@ namespace Mivoza.Pdf.Graphics
               {
                 // The underline lies 1.5 thicknesses below the baseline. Here y grows downward,
                 // because the content matrix was not flipped.
-                TreeNodeSet.QuoteConfig(contentStream.InternalStream, lastIndent, newHeitght + (lineWidth2 * 1.5));
-                TreeNodeSet.EnableDockingPane(contentStream.InternalStream, lastIndent + lineWidth, newHeitght + (lineWidth2 * 1.5));
+                ContentStreamWriter.MoveTo(contentStream.InternalStream, lastIndent, newHeitght + (lineWidth2 * 1.5));
+                ContentStreamWriter.LineTo(contentStream.InternalStream, lastIndent + lineWidth, newHeitght + (lineWidth2 * 1.5));
               }
               if (textBlock.Font.Strikethrough)
               {
                 double y = (textBlock.Font.StrikethroughOffset == 0) ? (textBlock.Font.LoadSolution / 2) : textBlock.Font.StrikethroughOffset;
-                TreeNodeSet.QuoteConfig(contentStream.InternalStream, lastIndent, newHeitght - y);
-                TreeNodeSet.EnableDockingPane(contentStream.InternalStream, lastIndent + lineWidth, newHeitght - y);
+                ContentStreamWriter.MoveTo(contentStream.InternalStream, lastIndent, newHeitght - y);
+                ContentStreamWriter.LineTo(contentStream.InternalStream, lastIndent + lineWidth, newHeitght - y);
               }
 
               // Underline and strikethrough share one path and one stroke.
-              TreeNodeSet.BatchBuildFile(contentStream.InternalStream);
+              ContentStreamWriter.StrokePath(contentStream.InternalStream);
             }
           }
           lastIndent += lineWidth;
@@ -2160,18 +2160,18 @@ namespace Mivoza.Pdf.Graphics
                   CheckQueue.TestProcess(contentStream.InternalStream, pen, graphicsContainer);
                   if (scriptTextBlock.Font.Underline)
                   {
-                    TreeNodeSet.QuoteConfig(contentStream.InternalStream, lastScriptIndent, -baselineOffset + newHeitght + (lineWidth2 * 1.5));
-                    TreeNodeSet.EnableDockingPane(contentStream.InternalStream, lastScriptIndent + scriptLineWidth, -baselineOffset + newHeitght + (lineWidth2 * 1.5));
+                    ContentStreamWriter.MoveTo(contentStream.InternalStream, lastScriptIndent, -baselineOffset + newHeitght + (lineWidth2 * 1.5));
+                    ContentStreamWriter.LineTo(contentStream.InternalStream, lastScriptIndent + scriptLineWidth, -baselineOffset + newHeitght + (lineWidth2 * 1.5));
                   }
                   if (scriptTextBlock.Font.Strikethrough)
                   {
                     // Scripts always strike at half of LoadSolution and ignore
                     // StrikethroughOffset, unlike parent blocks.
-                    TreeNodeSet.QuoteConfig(contentStream.InternalStream, lastScriptIndent, -baselineOffset + newHeitght - (scriptTextBlock.Font.LoadSolution / 2));
-                    TreeNodeSet.EnableDockingPane(contentStream.InternalStream, lastScriptIndent + scriptLineWidth, -baselineOffset + newHeitght - (scriptTextBlock.Font.LoadSolution / 2));
+                    ContentStreamWriter.MoveTo(contentStream.InternalStream, lastScriptIndent, -baselineOffset + newHeitght - (scriptTextBlock.Font.LoadSolution / 2));
+                    ContentStreamWriter.LineTo(contentStream.InternalStream, lastScriptIndent + scriptLineWidth, -baselineOffset + newHeitght - (scriptTextBlock.Font.LoadSolution / 2));
                   }
 
-                  TreeNodeSet.BatchBuildFile(contentStream.InternalStream);
+                  ContentStreamWriter.StrokePath(contentStream.InternalStream);
                 }
               }
 
@@ -2341,7 +2341,7 @@ namespace Mivoza.Pdf.Graphics
       }
       // The shading fills the current clip area, so set a clip first to limit it.
       string shadingResName = graphicsContainer.DisablePciture(shading);
-      TreeNodeSet.DisablePciture(contentStream.InternalStream, shadingResName);
+      ContentStreamWriter.PaintShading(contentStream.InternalStream, shadingResName);
     }
 
     /// <summary>
@@ -2371,11 +2371,11 @@ namespace Mivoza.Pdf.Graphics
 
       if (fillMode == PdfFillMode.NonZeroWinding)
       {
-        TreeNodeSet.DisableAssistant(contentStream.InternalStream);
+        ContentStreamWriter.ClipPath(contentStream.InternalStream);
       }
       else
       {
-        TreeNodeSet.HideActivity(contentStream.InternalStream);
+        ContentStreamWriter.ClipPathEvenOdd(contentStream.InternalStream);
       }
     }
 
@@ -2389,7 +2389,7 @@ namespace Mivoza.Pdf.Graphics
       PdfGraphicsState graphicsState = new PdfGraphicsState(CheckQueue);
       graphicsStates.Push(graphicsState);
 
-      TreeNodeSet.HideOptions(contentStream.InternalStream); //q
+      ContentStreamWriter.SaveGraphicsState(contentStream.InternalStream); //q
     }
 
     /// <summary>
@@ -2403,7 +2403,7 @@ namespace Mivoza.Pdf.Graphics
         throw new InvalidOperationException("Invalid graphics state restore.");
       }
 
-      TreeNodeSet.ViewConnection(contentStream.InternalStream); //Q
+      ContentStreamWriter.RestoreGraphicsState(contentStream.InternalStream); //Q
       graphicsStates.Pop();
     }
 
@@ -2427,7 +2427,7 @@ namespace Mivoza.Pdf.Graphics
     public void SetExtendedGraphicState(PdfExtendedGraphicState extendedGraphicState)
     {
       string extendedGraphicsStateName = graphicsContainer.RegisterConnection(extendedGraphicState);
-      TreeNodeSet.PublishNode(contentStream.InternalStream, extendedGraphicsStateName);
+      ContentStreamWriter.SetGraphicsState(contentStream.InternalStream, extendedGraphicsStateName);
     }
 
     /// <summary>
@@ -2441,7 +2441,7 @@ namespace Mivoza.Pdf.Graphics
     /// <param name="ty">The translation factor by which to translate the object.</param>
     public void MultiplyTransform(double m11, double m12, double m21, double m22, double tx, double ty)
     {
-      TreeNodeSet.RegisterBookmark(contentStream.InternalStream, m11, m12, m21, m22, tx, ty);
+      ContentStreamWriter.ConcatenateMatrix(contentStream.InternalStream, m11, m12, m21, m22, tx, ty);
     }
 
     /// <summary>
@@ -2572,7 +2572,7 @@ namespace Mivoza.Pdf.Graphics
       int horizontalFlipping = (flipDirection & PdfFlipDirection.HorizontalFlip) == PdfFlipDirection.HorizontalFlip ? -1 : 1;
       // The scale factors are the target size over the form's own size. A form 100 wide drawn at
       // 50 scales by 0.5.
-      TreeNodeSet.DeleteMenu(contentStream.InternalStream, formXObjectName, x, y, width, height, rotation, (width / formXObject.Width), (height / formXObject.Height), verticalFipping, horizontalFlipping);
+      ContentStreamWriter.DrawFormXObject(contentStream.InternalStream, formXObjectName, x, y, width, height, rotation, (width / formXObject.Width), (height / formXObject.Height), verticalFipping, horizontalFlipping);
     }
 
     /// <summary>
@@ -2582,7 +2582,7 @@ namespace Mivoza.Pdf.Graphics
     public void BeginMarkedContent(string tag)
     {
       // Each begin needs a matching EndMarkedContent. Nothing here checks the pairing.
-      TreeNodeSet.ToggleAssembly(contentStream.InternalStream, tag);
+      ContentStreamWriter.BeginMarkedContent(contentStream.InternalStream, tag);
     }
 
     /// <summary>
@@ -2592,7 +2592,7 @@ namespace Mivoza.Pdf.Graphics
     /// <param name="inlineDictionary">PdfCosDictionary object containing the properties for marked content.</param>
     public void BeginMarkedContent(string tag, PdfCosDictionary inlineDictionary)
     {
-      TreeNodeSet.ToggleAssembly(contentStream.InternalStream, tag, inlineDictionary);
+      ContentStreamWriter.BeginMarkedContent(contentStream.InternalStream, tag, inlineDictionary);
     }
 
     /// <summary>
@@ -2600,7 +2600,7 @@ namespace Mivoza.Pdf.Graphics
     /// </summary>
     public void EndMarkedContent()
     {
-      TreeNodeSet.GenerateComponent(contentStream.InternalStream);
+      ContentStreamWriter.EndMarkedContent(contentStream.InternalStream);
     }
   }
 }

@@ -606,7 +606,7 @@ namespace Mivoza.Pdf.Graphics
                     //To compare - new color space key with current color space key.
                     if (!activePenBase.Color.ColorSpace.Equals(this._strokeColorSpace))
                     {
-                        TreeNodeSet.ChangeDatabase(stream, csName);
+                        ContentStreamWriter.SetStrokeColorSpace(stream, csName);
                     }
 
                     // The state keeps the pen's own component array and does not copy it, unlike
@@ -617,11 +617,11 @@ namespace Mivoza.Pdf.Graphics
                     // When pn is null this is a plain color; pn without pc is a colored pattern;
                     // when both are set this is an uncolored pattern with its paint components.
                     if (pn == null)
-                        TreeNodeSet.EnableEmulator(stream, this._strokeColorSpace, this._strokeColor, 0, this._strokeColor.Length);
+                        ContentStreamWriter.SetStrokeColor(stream, this._strokeColorSpace, this._strokeColor, 0, this._strokeColor.Length);
                     else if (pc == null)
-                        TreeNodeSet.BuildStore(stream, this._strokeColorSpace, pn, null, 0, 0);
+                        ContentStreamWriter.BuildStore(stream, this._strokeColorSpace, pn, null, 0, 0);
                     else
-                        TreeNodeSet.BuildStore(stream, this._strokeColorSpace, pn, pc, 0, pc.Length);
+                        ContentStreamWriter.BuildStore(stream, this._strokeColorSpace, pn, pc, 0, pc.Length);
                 }
             }
             #endregion
@@ -630,17 +630,17 @@ namespace Mivoza.Pdf.Graphics
             if (activePenBase.Width != this._lineWidth)
             {
                 this._lineWidth = activePenBase.Width;
-                TreeNodeSet.ToggleDrive(stream, this._lineWidth);
+                ContentStreamWriter.SetLineWidth(stream, this._lineWidth);
             }
             if (activePenBase.LineCap != this._lineCap)
             {
                 this._lineCap = activePenBase.LineCap;
-                TreeNodeSet.CleanStub(stream, (int)this._lineCap);
+                ContentStreamWriter.SetLineCap(stream, (int)this._lineCap);
             }
             if (activePenBase.LineJoin != this._lineJoin)
             {
                 this._lineJoin = activePenBase.LineJoin;
-                TreeNodeSet.LoadSolution(stream, (int)this._lineJoin);
+                ContentStreamWriter.SetLineJoin(stream, (int)this._lineJoin);
             }
             // The dash arrays are compared by reference, so an equal but separate array still
             // causes the dash operator to be written again.
@@ -650,7 +650,7 @@ namespace Mivoza.Pdf.Graphics
                 // The dash pattern is cloned so that later edits to the pen's array cannot
                 // silently change the recorded state.
                 this._dashPattern = activePenBase.DashPattern != null ? (double[])activePenBase.DashPattern.Clone() : null;
-                TreeNodeSet.NavigateTreeNode(stream, this._dashPattern, this._dashPhase);
+                ContentStreamWriter.SetDashPattern(stream, this._dashPattern, this._dashPhase);
             }
             #endregion
         }
@@ -709,18 +709,18 @@ namespace Mivoza.Pdf.Graphics
                 //To compare - new color space key with current color space key.
                 if (!activeBrush.Color.ColorSpace.Equals(this._fillColorSpace))
                 {
-                    TreeNodeSet.ViewLine(stream, csName);
+                    ContentStreamWriter.SetFillColorSpace(stream, csName);
                 }
 
                 this._fillColor = activeBrush.Color.NavigateTreeNode;
                 this._fillColorSpace = activeBrush.Color.ColorSpace;
 
                 if (pn == null)
-                    TreeNodeSet.CloseStub(stream, this._fillColorSpace, this._fillColor, 0, this._fillColor.Length);
+                    ContentStreamWriter.SetFillColor(stream, this._fillColorSpace, this._fillColor, 0, this._fillColor.Length);
                 else if (pc == null)
-                    TreeNodeSet.CheckCondition(stream, this._fillColorSpace, pn, null, 0, 0);
+                    ContentStreamWriter.CheckCondition(stream, this._fillColorSpace, pn, null, 0, 0);
                 else
-                    TreeNodeSet.CheckCondition(stream, this._fillColorSpace, pn, pc, 0, pc.Length);
+                    ContentStreamWriter.CheckCondition(stream, this._fillColorSpace, pn, pc, 0, pc.Length);
             }
         }
 

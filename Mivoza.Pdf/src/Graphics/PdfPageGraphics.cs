@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Graphics
             PdfTokenWriter.WriteText(prefixStream.InternalStream, " q\n");
             var rotation = ((PdfPage)graphicsContainer).Rotation;
 
-            TreeNodeSet.HidePage(prefixStream.InternalStream,
+            ContentStreamWriter.WriteRotation(prefixStream.InternalStream,
                                     cropBox.LLX, cropBox.LLY, cropBox.URX,
                                     cropBox.URY, rotation);
         }
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.Graphics
             }
 
             // Initialize OCG section.
-            TreeNodeSet.RebuildEmulator(InsertClient.InternalStream, ocg.ChangeToolbar);
+            ContentStreamWriter.BeginOptionalContent(InsertClient.InternalStream, ocg.ChangeToolbar);
         }
 
         /// <summary>
@@ -166,7 +166,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // This closes the section opened by BeginOptionalContentGroup, so the calls must be
             // paired. Nesting is not tracked here.
-            TreeNodeSet.GenerateComponent(InsertClient.InternalStream);
+            ContentStreamWriter.EndMarkedContent(InsertClient.InternalStream);
         }
     }
 }

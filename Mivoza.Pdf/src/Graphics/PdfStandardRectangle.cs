@@ -388,7 +388,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // Only the lower-left and upper-right corners are passed along with the points.
             var corners = new[] { new PdfPoint(LLX, LLY), new PdfPoint(URX, URY) };
-            return TreeNodeSet.OrderDrive(corners, points);
+            return ContentStreamWriter.IntersectRectangle(corners, points);
         }
 
         #endregion Internal

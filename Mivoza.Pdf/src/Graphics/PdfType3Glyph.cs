@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Graphics
                 PdfTokenWriter.WriteNumbers(this.graphics.InsertClient.InternalStream, new double[] { size.Width, 0, bbox.LLX, bbox.LLY, bbox.URX, bbox.URY });
                 PdfTokenWriter.WriteText(this.graphics.InsertClient.InternalStream, " d1\n");
             }
-            TreeNodeSet.HidePage(this.graphics.InsertClient.InternalStream, 0, 0, size.Width, size.Height, 0);
+            ContentStreamWriter.WriteRotation(this.graphics.InsertClient.InternalStream, 0, 0, size.Width, size.Height, 0);
         }
         internal byte EnableDockingPane
         {

@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Pcl
                 dy = 0;
             }
 
-            TreeNodeSet.Build(activePath, optionsDisposed, activePath + dx, optionsDisposed + dy, nextMessage, out activePath, out optionsDisposed);
+            ContentStreamWriter.RotatePoint(activePath, optionsDisposed, activePath + dx, optionsDisposed + dy, nextMessage, out activePath, out optionsDisposed);
         }
 
         /// <summary>
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal static void NavigateClient(ref double activeValues, ref double lastUri, int activeGenerator, double nameCollection, double activePath)
         {
-            TreeNodeSet.Build(activeValues, lastUri, activeValues + activeGenerator, lastUri + nameCollection, activePath, out activeValues, out lastUri);
+            ContentStreamWriter.RotatePoint(activeValues, lastUri, activeValues + activeGenerator, lastUri + nameCollection, activePath, out activeValues, out lastUri);
         }
 
         /// <summary>

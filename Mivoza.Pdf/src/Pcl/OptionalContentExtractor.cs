@@ -534,30 +534,30 @@ namespace Mivoza.Pdf.Pcl
 
         void WriteGraphicsState(Stream stream, PdfGraphicsState state)
         {
-            TreeNodeSet.RegisterBookmark(stream, state.CTM.M11, state.CTM.M12, state.CTM.M21, state.CTM.M22, state.CTM.TX, state.CTM.TY);
-            TreeNodeSet.CleanStub(stream, (int)state.LineCap);
-            TreeNodeSet.LoadSolution(stream, (int)state.LineJoin);
-            TreeNodeSet.ToggleDrive(stream, state.LineWidth);
-            TreeNodeSet.OpenDialog(stream, state.MiterLimit);
-            TreeNodeSet.ChangeDatabase(stream, state.StrokeColorSpaceID);
+            ContentStreamWriter.ConcatenateMatrix(stream, state.CTM.M11, state.CTM.M12, state.CTM.M21, state.CTM.M22, state.CTM.TX, state.CTM.TY);
+            ContentStreamWriter.SetLineCap(stream, (int)state.LineCap);
+            ContentStreamWriter.SetLineJoin(stream, (int)state.LineJoin);
+            ContentStreamWriter.SetLineWidth(stream, state.LineWidth);
+            ContentStreamWriter.SetMiterLimit(stream, state.MiterLimit);
+            ContentStreamWriter.SetStrokeColorSpace(stream, state.StrokeColorSpaceID);
             if (state.StrokeColorSpaceID == "/Pattern" || (state.StrokeColorSpace != null && state.StrokeColorSpace.Type== PdfColorSpaceType.Pattern))
             {
-                TreeNodeSet.BuildStore(stream, state.StrokeColorSpace, state.StrokePatternColorID, state.StrokeColor, 0, state.StrokeColor.Length);
+                ContentStreamWriter.BuildStore(stream, state.StrokeColorSpace, state.StrokePatternColorID, state.StrokeColor, 0, state.StrokeColor.Length);
             }
             else
             {
-                TreeNodeSet.EnableEmulator(stream, state.StrokeColorSpace, state.StrokeColor, 0, state.StrokeColor.Length);
+                ContentStreamWriter.SetStrokeColor(stream, state.StrokeColorSpace, state.StrokeColor, 0, state.StrokeColor.Length);
             }
-            TreeNodeSet.ViewLine(stream, state.FillColorSpaceID);
+            ContentStreamWriter.SetFillColorSpace(stream, state.FillColorSpaceID);
             if (state.FillColorSpaceID == "/Pattern" || (state.FillColorSpace != null && state.FillColorSpace.Type == PdfColorSpaceType.Pattern))
             {
-                TreeNodeSet.CheckCondition(stream, state.FillColorSpace, state.FillPatternColorID, state.FillColor, 0, state.FillColor.Length);
+                ContentStreamWriter.CheckCondition(stream, state.FillColorSpace, state.FillPatternColorID, state.FillColor, 0, state.FillColor.Length);
             }
             else
             {
-                TreeNodeSet.CloseStub(stream, state.FillColorSpace, state.FillColor, 0, state.FillColor.Length);
+                ContentStreamWriter.SetFillColor(stream, state.FillColorSpace, state.FillColor, 0, state.FillColor.Length);
             }
-            TreeNodeSet.NavigateTreeNode(stream, state.DashPattern, state.DashPhase);
+            ContentStreamWriter.SetDashPattern(stream, state.DashPattern, state.DashPhase);
 
 
             PdfTokenWriter.WriteText(stream, "BT\n");

@@ -224,7 +224,7 @@ namespace Mivoza.Pdf.Pcl
 					{
 						for (int j = 0; j < redactionContext.CleanStub.Count; j++)
 						{
-							if ((redactionContext.LoadSolution[j] & PdfContentRedactType.Text) != 0 && TreeNodeSet.NavigateClient (redactionContext.CleanStub[j], glyphs[i].GlyphCorners))
+							if ((redactionContext.LoadSolution[j] & PdfContentRedactType.Text) != 0 && ContentStreamWriter.IsRectangleVisible (redactionContext.CleanStub[j], glyphs[i].GlyphCorners))
 							{
 								if (ranges.Count == 0)
 								{

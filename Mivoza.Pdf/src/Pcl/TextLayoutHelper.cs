@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Pcl
         {
             double shiftedX = x - offsetX;
             double shiftedY = y + offsetY;
-            TreeNodeSet.Build(x, y, shiftedX, shiftedY, angle, out x, out y);
+            ContentStreamWriter.RotatePoint(x, y, shiftedX, shiftedY, angle, out x, out y);
         }
 
         internal static List<string> SplitIntoLines(string text, PdfFont font, PdfStringLayoutOptions layoutOptions)

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Pcl
     /// <summary>
     /// Writes content stream operators and computes path geometry.
     /// </summary>
-    internal class TreeNodeSet
+    internal class ContentStreamWriter
     {
         /// <summary>
         /// Rotates the point <c>(C,D)</c> around the center <c>(A,B)</c> by the specified angle.
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="activePath">The rotation angle in degrees.</param>
         /// <param name="optionsDisposed">The X coordinate of the rotated point.</param>
         /// <param name="nextMessage">The Y coordinate of the rotated point.</param>
-        internal static void Build(double activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, out double optionsDisposed, out double nextMessage)
+        internal static void RotatePoint(double activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, out double optionsDisposed, out double nextMessage)
         {
             // These values are overwritten below.
             optionsDisposed = activeGenerator;
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="activeValues">The bounding box of the virtual page.</param>
         /// <param name="lastUri">The rotation angle of virtual page in degrees.</param>
         /// <returns>Normalization matrix cm.</returns>
-        internal static double[] PrintServer(double[] activeValues, int lastUri)
+        internal static double[] GetNormalizationMatrix(double[] activeValues, int lastUri)
         {
             // Only rotations of 0, 90, 180 and 270 build a matrix. Any other value, including -90
             // or 360, returns null, so callers must handle a null result.
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="activeValues">The bounding rectangle.</param>
         /// <param name="lastUri">The path.</param>
         /// <returns><c>true</c> if rectangle has some visible part; otherwise <c>false</c>.</returns>
-        internal static bool NavigateClient(PdfStandardRectangle activeValues, PdfPoint[] lastUri)
+        internal static bool IsRectangleVisible(PdfStandardRectangle activeValues, PdfPoint[] lastUri)
         {
             // The result is true when clipping the path to the rectangle leaves at least one
             // vertex. A path lying entirely outside gives false.
@@ -116,16 +116,16 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="activeValues">The bounding rectangle.</param>
         /// <param name="lastUri">The path.</param>
         /// <returns>Path polygon.</returns>
-        internal static PdfPoint[] OrderDrive(PdfPoint[] activeValues, PdfPoint[] lastUri)
+        internal static PdfPoint[] IntersectRectangle(PdfPoint[] activeValues, PdfPoint[] lastUri)
         {
             // The four passes clip one edge each. Each pass takes the previous pass's output, so
             // the order only decides which boundary is applied first. Point [1] is used as the
             // upper bound in Y and X, and point [0] as the lower bound. An empty path stays empty
             // through every pass and gives an empty array.
-            var nextMessage = TreeNodeSet.ChangeToolbar(activeValues[1].Y, new List<PdfPoint>(lastUri));
-            nextMessage = TreeNodeSet.InsertClient(activeValues[1].X, nextMessage);
-            nextMessage = TreeNodeSet.CheckQueue(activeValues[0].Y, nextMessage);
-            nextMessage = TreeNodeSet.OrderProcess(activeValues[0].X, nextMessage);
+            var nextMessage = ContentStreamWriter.ChangeToolbar(activeValues[1].Y, new List<PdfPoint>(lastUri));
+            nextMessage = ContentStreamWriter.InsertClient(activeValues[1].X, nextMessage);
+            nextMessage = ContentStreamWriter.CheckQueue(activeValues[0].Y, nextMessage);
+            nextMessage = ContentStreamWriter.OrderProcess(activeValues[0].X, nextMessage);
             return nextMessage.ToArray();
         }
 
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Pcl
                     }
                     else
                     {
-                        var nextMessage = TreeNodeSet.InsertActivity(activeValues, activePath, optionsDisposed);
+                        var nextMessage = ContentStreamWriter.InsertActivity(activeValues, activePath, optionsDisposed);
                         activeGenerator.Add(nextMessage);
                     }
                 }
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Pcl
                     }
                     else
                     {
-                        var nextMessage = TreeNodeSet.RegisterXmlFile(activeValues, activePath, optionsDisposed);
+                        var nextMessage = ContentStreamWriter.RegisterXmlFile(activeValues, activePath, optionsDisposed);
                         activeGenerator.Add(nextMessage);
                     }
                 }
@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.Pcl
                     }
                     else
                     {
-                        var nextMessage = TreeNodeSet.InsertActivity(activeValues, activePath, optionsDisposed);
+                        var nextMessage = ContentStreamWriter.InsertActivity(activeValues, activePath, optionsDisposed);
                         activeGenerator.Add(nextMessage);
                     }
                 }
@@ -282,7 +282,7 @@ namespace Mivoza.Pdf.Pcl
                     }
                     else
                     {
-                        var nextMessage = TreeNodeSet.RegisterXmlFile(activeValues, activePath, optionsDisposed);
+                        var nextMessage = ContentStreamWriter.RegisterXmlFile(activeValues, activePath, optionsDisposed);
                         activeGenerator.Add(nextMessage);
                     }
                 }
@@ -406,7 +406,7 @@ namespace Mivoza.Pdf.Pcl
                 // Ellisse center.
                 var monitorCustomOption = activeValues + activeGenerator / 2;
                 // Y values below are subtracted from the center, so the angles increase toward
-                // smaller Y, matching Build.
+                // smaller Y, matching RotatePoint.
                 var hand = lastUri + nameCollection / 2;
 
                 // Start angle.
@@ -464,7 +464,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueWidth">The width.</param>
         /// <param name="valueHeight">The height.</param>
         /// <param name="valueRotation">The rotation angle in degrees.</param>
-        internal static void HidePage(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, int optionsDisposed)
+        internal static void WriteRotation(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, int optionsDisposed)
         {
             // Each cm is concatenated onto the current matrix, so the order of the writes matters.
             // The translation comes first, then the rotation, then the vertical flip. Rotations
@@ -521,7 +521,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="valueStream"></param>
         /// <param name="valueLineWidth"></param>
-        internal static void ToggleDrive(Stream activeValues, double lastUri)
+        internal static void SetLineWidth(Stream activeValues, double lastUri)
         {
             PdfTokenWriter.WriteNumbers(activeValues, lastUri);
             PdfTokenWriter.WriteText(activeValues, "w\n");
@@ -532,7 +532,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="valueStream"></param>
         /// <param name="valueArgument"></param>
-        internal static void OpenDialog(Stream activeValues, double lastUri)
+        internal static void SetMiterLimit(Stream activeValues, double lastUri)
         {
             PdfTokenWriter.WriteNumbers(activeValues, lastUri);
             PdfTokenWriter.WriteText(activeValues, "M\n");
@@ -543,7 +543,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="valueStream"></param>
         /// <param name="valueArgument"></param>
-        internal static void CleanStub(Stream activeValues, int lastUri)
+        internal static void SetLineCap(Stream activeValues, int lastUri)
         {
             PdfTokenWriter.WriteNumbers(activeValues, lastUri);
             PdfTokenWriter.WriteText(activeValues, "J\n");
@@ -554,7 +554,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="valueStream"></param>
         /// <param name="valueLineJoin"></param>
-        internal static void LoadSolution(Stream activeValues, int lastUri)
+        internal static void SetLineJoin(Stream activeValues, int lastUri)
         {
             PdfTokenWriter.WriteNumbers(activeValues, lastUri);
             PdfTokenWriter.WriteText(activeValues, "j\n");
@@ -566,7 +566,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueStream"></param>
         /// <param name="valueDashPattern"></param>
         /// <param name="valueDashPatternPhase"></param>
-        internal static void NavigateTreeNode(Stream activeValues, double[] lastUri, double activeGenerator)
+        internal static void SetDashPattern(Stream activeValues, double[] lastUri, double activeGenerator)
         {
             // A null pattern writes an empty dash array with phase 0, which draws a solid line.
             if (lastUri == null)
@@ -593,7 +593,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueD"></param>
         /// <param name="valueE"></param>
         /// <param name="valueF"></param>
-        internal static void RegisterBookmark(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed, double nextMessage)
+        internal static void ConcatenateMatrix(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed, double nextMessage)
         {
             // The six values follow the cm operand order a b c d e f.
             PdfTokenWriter.WriteNumbers(activeValues, lastUri, activeGenerator, nameCollection, activePath, optionsDisposed, nextMessage);
@@ -605,7 +605,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="valueStream"></param>
         /// <param name="valueGsName"></param>
-        internal static void PublishNode(Stream activeValues, string lastUri)
+        internal static void SetGraphicsState(Stream activeValues, string lastUri)
         {
             PdfTokenWriter.WriteText(activeValues, lastUri);
             PdfTokenWriter.WriteText(activeValues, " gs\n");
@@ -615,7 +615,7 @@ namespace Mivoza.Pdf.Pcl
         /// Saves graphics state including the clip.
         /// </summary>
         /// <param name="valueStream"></param>
-        internal static void HideOptions(Stream activeValues)
+        internal static void SaveGraphicsState(Stream activeValues)
         {
             PdfTokenWriter.WriteText(activeValues, "q\n");
         }
@@ -624,7 +624,7 @@ namespace Mivoza.Pdf.Pcl
         /// Restores graphics state including the clip.
         /// </summary>
         /// <param name="valueStream"></param>
-        internal static void ViewConnection(Stream activeValues)
+        internal static void RestoreGraphicsState(Stream activeValues)
         {
             PdfTokenWriter.WriteText(activeValues, "Q\n");
         }
@@ -633,7 +633,7 @@ namespace Mivoza.Pdf.Pcl
         /// Sets content clip to the path and ends the path.
         /// </summary>
         /// <param name="valueStream"></param>
-        internal static void DisableAssistant(Stream activeValues)
+        internal static void ClipPath(Stream activeValues)
         {
             // The clip operator does not end the path by itself, so n follows it. Without n, the
             // clip path would still be open for the next painting operator.
@@ -644,7 +644,7 @@ namespace Mivoza.Pdf.Pcl
         /// Sets content clip to the path using even-odd rule and ends the path.
         /// </summary>
         /// <param name="valueStream"></param>
-        internal static void HideActivity(Stream activeValues)
+        internal static void ClipPathEvenOdd(Stream activeValues)
         {
             // This is the even-odd version of the same clip-then-end sequence.
             PdfTokenWriter.WriteText(activeValues, "W*\nn\n");
@@ -655,7 +655,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="valueStream"></param>
         /// <param name="valueColorSpace"></param>
-        internal static void ChangeDatabase(Stream activeValues, string lastUri)
+        internal static void SetStrokeColorSpace(Stream activeValues, string lastUri)
         {
             PdfTokenWriter.WriteText(activeValues, lastUri);
             PdfTokenWriter.WriteText(activeValues, " CS\n");
@@ -666,7 +666,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="valueStream"></param>
         /// <param name="valueColorSpace"></param>
-        internal static void ViewLine(Stream activeValues, string lastUri)
+        internal static void SetFillColorSpace(Stream activeValues, string lastUri)
         {
             PdfTokenWriter.WriteText(activeValues, lastUri);
             PdfTokenWriter.WriteText(activeValues, " cs\n");
@@ -680,7 +680,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueArgument1"></param>
         /// <param name="valueArgument2"></param>
         /// <param name="valueArgument3"></param>
-        internal static void EnableEmulator(Stream activeValues, PdfColorSpace lastUri, double[] activeGenerator, int nameCollection, int activePath)
+        internal static void SetStrokeColor(Stream activeValues, PdfColorSpace lastUri, double[] activeGenerator, int nameCollection, int activePath)
         {
             PdfTokenWriter.WriteNumbers(activeValues, activeGenerator, nameCollection, activePath);
             // The operator text comes from the colour space, so the same components can be written
@@ -723,10 +723,10 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueArgument1"></param>
         /// <param name="valueArgument2"></param>
         /// <param name="valueArgument3"></param>
-        internal static void CloseStub(Stream activeValues, PdfColorSpace lastUri, double[] activeGenerator, int nameCollection, int activePath)
+        internal static void SetFillColor(Stream activeValues, PdfColorSpace lastUri, double[] activeGenerator, int nameCollection, int activePath)
         {
             PdfTokenWriter.WriteNumbers(activeValues, activeGenerator, nameCollection, activePath);
-            // The fill operator text comes from the colour space, matching EnableEmulator for
+            // The fill operator text comes from the colour space, matching SetStrokeColor for
             // strokes.
             PdfTokenWriter.WriteText(activeValues, lastUri.NavigateTreeNode + "\n");
         }
@@ -760,7 +760,7 @@ namespace Mivoza.Pdf.Pcl
         /// Strokes path.
         /// </summary>
         /// <param name="valueStream"></param>
-        internal static void BatchBuildFile(Stream activeValues)
+        internal static void StrokePath(Stream activeValues)
         {
             PdfTokenWriter.WriteText(activeValues, "S\n");
         }
@@ -769,7 +769,7 @@ namespace Mivoza.Pdf.Pcl
         /// Fill path using nonzero winding number rule.
         /// </summary>
         /// <param name="valueStream"></param>
-        internal static void ReplaceOptions(Stream activeValues)
+        internal static void FillPath(Stream activeValues)
         {
             PdfTokenWriter.WriteText(activeValues, "f\n");
         }
@@ -778,7 +778,7 @@ namespace Mivoza.Pdf.Pcl
         /// Fill path using even-odd rule.
         /// </summary>
         /// <param name="valueStream"></param>
-        internal static void RemoveMethod(Stream activeValues)
+        internal static void FillPathEvenOdd(Stream activeValues)
         {
             PdfTokenWriter.WriteText(activeValues, "f*\n");
         }
@@ -786,7 +786,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Fill and stroke path using non-zero winding number rule.
         /// </summary>
-        internal static void ViewDialog(Stream activeValues)
+        internal static void FillAndStrokePath(Stream activeValues)
         {
             PdfTokenWriter.WriteText(activeValues, "B\n");
         }
@@ -794,7 +794,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Fill and stroke path using even-odd rule.
         /// </summary>
-        internal static void RegisterConnection(Stream activeValues)
+        internal static void FillAndStrokePathEvenOdd(Stream activeValues)
         {
             PdfTokenWriter.WriteText(activeValues, "B*\n");
         }
@@ -802,7 +802,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Ends path without filling or stroking.
         /// </summary>
-        internal static void RemoveComponent(Stream activeValues)
+        internal static void EndPath(Stream activeValues)
         {
             PdfTokenWriter.WriteText(activeValues, "n\n");
         }
@@ -812,7 +812,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="valueStream"></param>
         /// <param name="valueShadingName"></param>
-        internal static void DisablePciture(Stream activeValues, string lastUri)
+        internal static void PaintShading(Stream activeValues, string lastUri)
         {
             PdfTokenWriter.WriteText(activeValues, lastUri);
             PdfTokenWriter.WriteText(activeValues, " sh\n");
@@ -822,7 +822,7 @@ namespace Mivoza.Pdf.Pcl
         /// Closes path.
         /// </summary>
         /// <param name="valueStream"></param>
-        internal static void CopyDeployment(Stream activeValues)
+        internal static void ClosePath(Stream activeValues)
         {
             PdfTokenWriter.WriteText(activeValues, "h\n");
         }
@@ -833,7 +833,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueStream"></param>
         /// <param name="valueX"></param>
         /// <param name="valueY"></param>
-        internal static void QuoteConfig(Stream activeValues, double lastUri, double activeGenerator)
+        internal static void MoveTo(Stream activeValues, double lastUri, double activeGenerator)
         {
             PdfTokenWriter.WriteNumbers(activeValues, lastUri, activeGenerator);
             PdfTokenWriter.WriteText(activeValues, "m\n");
@@ -845,7 +845,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueStream"></param>
         /// <param name="valueX"></param>
         /// <param name="valueY"></param>
-        internal static void EnableDockingPane(Stream activeValues, double lastUri, double activeGenerator)
+        internal static void LineTo(Stream activeValues, double lastUri, double activeGenerator)
         {
             PdfTokenWriter.WriteNumbers(activeValues, lastUri, activeGenerator);
             PdfTokenWriter.WriteText(activeValues, "l\n");
@@ -861,7 +861,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueY2"></param>
         /// <param name="valueX3"></param>
         /// <param name="valueY3"></param>
-        internal static void EditBookmark(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed, double nextMessage)
+        internal static void CurveTo(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed, double nextMessage)
         {
             PdfTokenWriter.WriteNumbers(activeValues, lastUri, activeGenerator, nameCollection, activePath, optionsDisposed, nextMessage);
             PdfTokenWriter.WriteText(activeValues, "c\n");
@@ -903,12 +903,12 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueY1"></param>
         /// <param name="valueX2"></param>
         /// <param name="valueY2"></param>
-        internal static void ClearEditor(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath)
+        internal static void DrawLine(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath)
         {
             // This writes only the path segment. No painting operator is added, so the caller must
             // stroke it.
-            TreeNodeSet.QuoteConfig(activeValues, lastUri, activeGenerator);
-            TreeNodeSet.EnableDockingPane(activeValues, nameCollection, activePath);
+            ContentStreamWriter.MoveTo(activeValues, lastUri, activeGenerator);
+            ContentStreamWriter.LineTo(activeValues, nameCollection, activePath);
         }
 
         /// <summary>
@@ -920,24 +920,24 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueWidth"></param>
         /// <param name="valueHeight"></param>
         /// <param name="valueRotation"></param>
-        internal static void OrderIcon(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed)
+        internal static void DrawRectangle(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed)
         {
             double rootOutput, currentOutput;
             // All corners are rotated around (x, y), so that corner stays fixed and only the other
-            // three are computed. Build uses the downward-Y angle convention.
-            TreeNodeSet.Build(lastUri, activeGenerator, lastUri + nameCollection, activeGenerator, optionsDisposed, out rootOutput, out currentOutput);
+            // three are computed. RotatePoint uses the downward-Y angle convention.
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, lastUri + nameCollection, activeGenerator, optionsDisposed, out rootOutput, out currentOutput);
             double valuesCollection, parentUri;
-            TreeNodeSet.Build(lastUri, activeGenerator, lastUri + nameCollection, activeGenerator + activePath, optionsDisposed, out valuesCollection, out parentUri);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, lastUri + nameCollection, activeGenerator + activePath, optionsDisposed, out valuesCollection, out parentUri);
             double searchDehaze, monitorCustomOption;
-            TreeNodeSet.Build(lastUri, activeGenerator, lastUri, activeGenerator + activePath, optionsDisposed, out searchDehaze, out monitorCustomOption);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, lastUri, activeGenerator + activePath, optionsDisposed, out searchDehaze, out monitorCustomOption);
 
-            TreeNodeSet.QuoteConfig(activeValues, lastUri, activeGenerator);
-            TreeNodeSet.EnableDockingPane(activeValues, rootOutput, currentOutput);
-            TreeNodeSet.EnableDockingPane(activeValues, valuesCollection, parentUri);
-            TreeNodeSet.EnableDockingPane(activeValues, searchDehaze, monitorCustomOption);
+            ContentStreamWriter.MoveTo(activeValues, lastUri, activeGenerator);
+            ContentStreamWriter.LineTo(activeValues, rootOutput, currentOutput);
+            ContentStreamWriter.LineTo(activeValues, valuesCollection, parentUri);
+            ContentStreamWriter.LineTo(activeValues, searchDehaze, monitorCustomOption);
             // The path is closed with h, so the last edge back to (x, y) is drawn without a fourth
             // line.
-            TreeNodeSet.CopyDeployment(activeValues);
+            ContentStreamWriter.ClosePath(activeValues);
         }
 
         /// <summary>
@@ -987,38 +987,38 @@ namespace Mivoza.Pdf.Pcl
             // The first call reuses parentUri and searchDehaze for input and output, so their
             // unrotated values are gone afterwards. All later uses expect the rotated values.
             // Every point is rotated around (x, y).
-            TreeNodeSet.Build(lastUri, activeGenerator, parentUri, searchDehaze, rootOutput, out parentUri, out searchDehaze);
-            TreeNodeSet.Build(lastUri, activeGenerator, monitorCustomOption, intoView, rootOutput, out monitorCustomOption, out intoView);
-            TreeNodeSet.Build(lastUri, activeGenerator, intoMargin, infoBoxWidth, rootOutput, out intoMargin, out infoBoxWidth);
-            TreeNodeSet.Build(lastUri, activeGenerator, changeTrust, editApplication, rootOutput, out changeTrust, out editApplication);
-            TreeNodeSet.Build(lastUri, activeGenerator, baseSettings, deviceDebugStub, rootOutput, out baseSettings, out deviceDebugStub);
-            TreeNodeSet.Build(lastUri, activeGenerator, transientModel, productId, rootOutput, out transientModel, out productId);
-            TreeNodeSet.Build(lastUri, activeGenerator, resource, normalizedPath, rootOutput, out resource, out normalizedPath);
-            TreeNodeSet.Build(lastUri, activeGenerator, cookieConsentDlg, monitorScriptPath, rootOutput, out cookieConsentDlg, out monitorScriptPath);
-            TreeNodeSet.Build(lastUri, activeGenerator, connection, configFile, rootOutput, out connection, out configFile);
-            TreeNodeSet.Build(lastUri, activeGenerator, diskPath, databaseDebugPath, rootOutput, out diskPath, out databaseDebugPath);
-            TreeNodeSet.Build(lastUri, activeGenerator, stubPath, assetEditor, rootOutput, out stubPath, out assetEditor);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, parentUri, searchDehaze, rootOutput, out parentUri, out searchDehaze);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, monitorCustomOption, intoView, rootOutput, out monitorCustomOption, out intoView);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, intoMargin, infoBoxWidth, rootOutput, out intoMargin, out infoBoxWidth);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, changeTrust, editApplication, rootOutput, out changeTrust, out editApplication);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, baseSettings, deviceDebugStub, rootOutput, out baseSettings, out deviceDebugStub);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, transientModel, productId, rootOutput, out transientModel, out productId);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, resource, normalizedPath, rootOutput, out resource, out normalizedPath);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, cookieConsentDlg, monitorScriptPath, rootOutput, out cookieConsentDlg, out monitorScriptPath);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, connection, configFile, rootOutput, out connection, out configFile);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, diskPath, databaseDebugPath, rootOutput, out diskPath, out databaseDebugPath);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, stubPath, assetEditor, rootOutput, out stubPath, out assetEditor);
 
-            TreeNodeSet.QuoteConfig(activeValues, changeTrust, editApplication);
-            TreeNodeSet.EnableDockingPane(activeValues, baseSettings, deviceDebugStub);
+            ContentStreamWriter.MoveTo(activeValues, changeTrust, editApplication);
+            ContentStreamWriter.LineTo(activeValues, baseSettings, deviceDebugStub);
             // Each corner is drawn with y, which takes a first control point and an end point and
             // reuses the end as the second control point. The sharp corner acts as the control
             // point.
-            TreeNodeSet.TestProcess(activeValues, parentUri, searchDehaze, transientModel, productId);
-            TreeNodeSet.EnableDockingPane(activeValues, resource, normalizedPath);
-            TreeNodeSet.TestProcess(activeValues, monitorCustomOption, intoView, cookieConsentDlg, monitorScriptPath);
-            TreeNodeSet.EnableDockingPane(activeValues, connection, configFile);
-            TreeNodeSet.TestProcess(activeValues, intoMargin, infoBoxWidth, diskPath, databaseDebugPath);
-            TreeNodeSet.EnableDockingPane(activeValues, stubPath, assetEditor);
+            ContentStreamWriter.TestProcess(activeValues, parentUri, searchDehaze, transientModel, productId);
+            ContentStreamWriter.LineTo(activeValues, resource, normalizedPath);
+            ContentStreamWriter.TestProcess(activeValues, monitorCustomOption, intoView, cookieConsentDlg, monitorScriptPath);
+            ContentStreamWriter.LineTo(activeValues, connection, configFile);
+            ContentStreamWriter.TestProcess(activeValues, intoMargin, infoBoxWidth, diskPath, databaseDebugPath);
+            ContentStreamWriter.LineTo(activeValues, stubPath, assetEditor);
             // The last curve ends at the start point written by QuoteConfig, so the outline closes
             // without h.
-            TreeNodeSet.TestProcess(activeValues, currentOutput, valuesCollection, changeTrust, editApplication);
+            ContentStreamWriter.TestProcess(activeValues, currentOutput, valuesCollection, changeTrust, editApplication);
         }
 
         /// <summary>
         /// Draws the rotated rectangle with elliptic rounded corners.
         /// </summary>
-        internal static void OpenToolbar(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed, double nextMessage, double rootOutput)
+        internal static void DrawRoundRectangle(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed, double nextMessage, double rootOutput)
         {
             // 0.55 approximates 4/3 * (sqrt(2) - 1), about 0.5523. That is the handle length, as a
             // fraction of the radius, for a quarter ellipse drawn as one cubic curve.
@@ -1074,43 +1074,43 @@ namespace Mivoza.Pdf.Pcl
 
             // Every point is rotated around (x, y) with the same angle, so the shape turns as a
             // whole.
-            TreeNodeSet.Build(lastUri, activeGenerator, intoView, changeTrust, rootOutput, out intoView, out changeTrust);
-            TreeNodeSet.Build(lastUri, activeGenerator, editApplication, baseSettings, rootOutput, out editApplication, out baseSettings);
-            TreeNodeSet.Build(lastUri, activeGenerator, deviceDebugStub, parentUri, rootOutput, out deviceDebugStub, out parentUri);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, intoView, changeTrust, rootOutput, out intoView, out changeTrust);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, editApplication, baseSettings, rootOutput, out editApplication, out baseSettings);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, deviceDebugStub, parentUri, rootOutput, out deviceDebugStub, out parentUri);
 
-            TreeNodeSet.Build(lastUri, activeGenerator, productId, diskPath, rootOutput, out productId, out diskPath);
-            TreeNodeSet.Build(lastUri, activeGenerator, databaseDebugPath, stubPath, rootOutput, out databaseDebugPath, out stubPath);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, productId, diskPath, rootOutput, out productId, out diskPath);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, databaseDebugPath, stubPath, rootOutput, out databaseDebugPath, out stubPath);
 
-            TreeNodeSet.Build(lastUri, activeGenerator, resource, normalizedPath, rootOutput, out resource, out normalizedPath);
-            TreeNodeSet.Build(lastUri, activeGenerator, cookieConsentDlg, connection, rootOutput, out cookieConsentDlg, out connection);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, resource, normalizedPath, rootOutput, out resource, out normalizedPath);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, cookieConsentDlg, connection, rootOutput, out cookieConsentDlg, out connection);
 
-            TreeNodeSet.Build(lastUri, activeGenerator, monitorScriptPath, diskDriver, rootOutput, out monitorScriptPath, out diskDriver);
-            TreeNodeSet.Build(lastUri, activeGenerator, expirationDate, cdnResource, rootOutput, out expirationDate, out cdnResource);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, monitorScriptPath, diskDriver, rootOutput, out monitorScriptPath, out diskDriver);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, expirationDate, cdnResource, rootOutput, out expirationDate, out cdnResource);
 
-            TreeNodeSet.Build(lastUri, activeGenerator, copyConfiguration, debugState, rootOutput, out copyConfiguration, out debugState);
-            TreeNodeSet.Build(lastUri, activeGenerator, assetEditor, intoMargin, rootOutput, out assetEditor, out intoMargin);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, copyConfiguration, debugState, rootOutput, out copyConfiguration, out debugState);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, assetEditor, intoMargin, rootOutput, out assetEditor, out intoMargin);
 
-            TreeNodeSet.Build(lastUri, activeGenerator, infoBoxWidth, ellisWidth, rootOutput, out infoBoxWidth, out ellisWidth);
-            TreeNodeSet.Build(lastUri, activeGenerator, canAccessRoot, changeTrustState, rootOutput, out canAccessRoot, out changeTrustState);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, infoBoxWidth, ellisWidth, rootOutput, out infoBoxWidth, out ellisWidth);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, canAccessRoot, changeTrustState, rootOutput, out canAccessRoot, out changeTrustState);
 
-            TreeNodeSet.Build(lastUri, activeGenerator, defaultSettings, isDisposed, rootOutput, out defaultSettings, out isDisposed);
-            TreeNodeSet.Build(lastUri, activeGenerator, newConstraints, transientModel, rootOutput, out newConstraints, out transientModel);
-            TreeNodeSet.Build(lastUri, activeGenerator, databaseId, debugger, rootOutput, out databaseId, out debugger);
-            TreeNodeSet.Build(lastUri, activeGenerator, closeX, closeY, rootOutput, out closeX, out closeY);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, defaultSettings, isDisposed, rootOutput, out defaultSettings, out isDisposed);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, newConstraints, transientModel, rootOutput, out newConstraints, out transientModel);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, databaseId, debugger, rootOutput, out databaseId, out debugger);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, closeX, closeY, rootOutput, out closeX, out closeY);
 
-            TreeNodeSet.QuoteConfig(activeValues, intoView, changeTrust);
-            TreeNodeSet.EnableDockingPane(activeValues, editApplication, baseSettings);
+            ContentStreamWriter.MoveTo(activeValues, intoView, changeTrust);
+            ContentStreamWriter.LineTo(activeValues, editApplication, baseSettings);
             // Each corner is one cubic curve, with its two handles pulled from the adjoining edge
             // points toward the sharp corner.
-            TreeNodeSet.EditBookmark(activeValues, deviceDebugStub, parentUri, productId, diskPath, databaseDebugPath, stubPath);
-            TreeNodeSet.EnableDockingPane(activeValues, resource, normalizedPath);
-            TreeNodeSet.EditBookmark(activeValues, cookieConsentDlg, connection, monitorScriptPath, diskDriver, expirationDate, cdnResource);
-            TreeNodeSet.EnableDockingPane(activeValues, copyConfiguration, debugState);
-            TreeNodeSet.EditBookmark(activeValues, assetEditor, intoMargin, infoBoxWidth, ellisWidth, canAccessRoot, changeTrustState);
-            TreeNodeSet.EnableDockingPane(activeValues, defaultSettings, isDisposed);
+            ContentStreamWriter.CurveTo(activeValues, deviceDebugStub, parentUri, productId, diskPath, databaseDebugPath, stubPath);
+            ContentStreamWriter.LineTo(activeValues, resource, normalizedPath);
+            ContentStreamWriter.CurveTo(activeValues, cookieConsentDlg, connection, monitorScriptPath, diskDriver, expirationDate, cdnResource);
+            ContentStreamWriter.LineTo(activeValues, copyConfiguration, debugState);
+            ContentStreamWriter.CurveTo(activeValues, assetEditor, intoMargin, infoBoxWidth, ellisWidth, canAccessRoot, changeTrustState);
+            ContentStreamWriter.LineTo(activeValues, defaultSettings, isDisposed);
             // The last curve returns to the start point. No h is written, so the caller decides
             // how to paint.
-            TreeNodeSet.EditBookmark(activeValues, newConstraints, transientModel, databaseId, debugger, closeX, closeY);
+            ContentStreamWriter.CurveTo(activeValues, newConstraints, transientModel, databaseId, debugger, closeX, closeY);
         }
 
         /// <summary>
@@ -1121,15 +1121,15 @@ namespace Mivoza.Pdf.Pcl
         {
             // The array holds X,Y pairs and must have an even length of at least 2. An odd length
             // makes the loop read past the end.
-            TreeNodeSet.QuoteConfig(activeValues, lastUri[0], lastUri[1]);
+            ContentStreamWriter.MoveTo(activeValues, lastUri[0], lastUri[1]);
 
             for (var activePath = 2; activePath < lastUri.Length; activePath += 2)
             {
-                TreeNodeSet.EnableDockingPane(activeValues, lastUri[activePath], lastUri[activePath + 1]);
+                ContentStreamWriter.LineTo(activeValues, lastUri[activePath], lastUri[activePath + 1]);
             }
 
             // The path is closed, so the last point connects back to the first.
-            TreeNodeSet.CopyDeployment(activeValues);
+            ContentStreamWriter.ClosePath(activeValues);
         }
 
         /// <summary>
@@ -1141,14 +1141,14 @@ namespace Mivoza.Pdf.Pcl
             // Each inner array becomes its own closed subpath, all within the same path.
             for (var activeGenerator = 0; activeGenerator < lastUri.Length; activeGenerator++)
             {
-                TreeNodeSet.FreeXmlFile(activeValues, lastUri[activeGenerator]);
+                ContentStreamWriter.FreeXmlFile(activeValues, lastUri[activeGenerator]);
             }
         }
 
         /// <summary>
         /// Draws the rotated ellipse.
         /// </summary>
-        internal static void DisableToolbar(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed)
+        internal static void DrawEllipse(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed)
         {
             // This is the same approximate handle length as in OpenToolbar.
             const double epsilon = 0.55;
@@ -1192,37 +1192,37 @@ namespace Mivoza.Pdf.Pcl
             var changeTrustState = activeGenerator + monitorCustomOption;
 
             // All points are rotated around (x, y), the box corner, not around the ellipse center.
-            TreeNodeSet.Build(lastUri, activeGenerator, intoView, changeTrust, optionsDisposed, out intoView, out changeTrust);
-            TreeNodeSet.Build(lastUri, activeGenerator, editApplication, baseSettings, optionsDisposed, out editApplication, out baseSettings);
-            TreeNodeSet.Build(lastUri, activeGenerator, deviceDebugStub, parentUri, optionsDisposed, out deviceDebugStub, out parentUri);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, intoView, changeTrust, optionsDisposed, out intoView, out changeTrust);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, editApplication, baseSettings, optionsDisposed, out editApplication, out baseSettings);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, deviceDebugStub, parentUri, optionsDisposed, out deviceDebugStub, out parentUri);
 
-            TreeNodeSet.Build(lastUri, activeGenerator, productId, diskPath, optionsDisposed, out productId, out diskPath);
-            TreeNodeSet.Build(lastUri, activeGenerator, databaseDebugPath, stubPath, optionsDisposed, out databaseDebugPath, out stubPath);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, productId, diskPath, optionsDisposed, out productId, out diskPath);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, databaseDebugPath, stubPath, optionsDisposed, out databaseDebugPath, out stubPath);
 
-            TreeNodeSet.Build(lastUri, activeGenerator, resource, normalizedPath, optionsDisposed, out resource, out normalizedPath);
-            TreeNodeSet.Build(lastUri, activeGenerator, cookieConsentDlg, connection, optionsDisposed, out cookieConsentDlg, out connection);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, resource, normalizedPath, optionsDisposed, out resource, out normalizedPath);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, cookieConsentDlg, connection, optionsDisposed, out cookieConsentDlg, out connection);
 
-            TreeNodeSet.Build(lastUri, activeGenerator, monitorScriptPath, diskDriver, optionsDisposed, out monitorScriptPath, out diskDriver);
-            TreeNodeSet.Build(lastUri, activeGenerator, expirationDate, cdnResource, optionsDisposed, out expirationDate, out cdnResource);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, monitorScriptPath, diskDriver, optionsDisposed, out monitorScriptPath, out diskDriver);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, expirationDate, cdnResource, optionsDisposed, out expirationDate, out cdnResource);
 
-            TreeNodeSet.Build(lastUri, activeGenerator, copyConfiguration, debugState, optionsDisposed, out copyConfiguration, out debugState);
-            TreeNodeSet.Build(lastUri, activeGenerator, assetEditor, intoMargin, optionsDisposed, out assetEditor, out intoMargin);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, copyConfiguration, debugState, optionsDisposed, out copyConfiguration, out debugState);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, assetEditor, intoMargin, optionsDisposed, out assetEditor, out intoMargin);
 
-            TreeNodeSet.Build(lastUri, activeGenerator, infoBoxWidth, ellisWidth, optionsDisposed, out infoBoxWidth, out ellisWidth);
-            TreeNodeSet.Build(lastUri, activeGenerator, canAccessRoot, changeTrustState, optionsDisposed, out canAccessRoot, out changeTrustState);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, infoBoxWidth, ellisWidth, optionsDisposed, out infoBoxWidth, out ellisWidth);
+            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, canAccessRoot, changeTrustState, optionsDisposed, out canAccessRoot, out changeTrustState);
 
-            TreeNodeSet.QuoteConfig(activeValues, intoView, changeTrust);
-            TreeNodeSet.EditBookmark(activeValues, editApplication, baseSettings, deviceDebugStub, parentUri, productId, diskPath);
-            TreeNodeSet.EditBookmark(activeValues, databaseDebugPath, stubPath, resource, normalizedPath, cookieConsentDlg, connection);
-            TreeNodeSet.EditBookmark(activeValues, monitorScriptPath, diskDriver, expirationDate, cdnResource, copyConfiguration, debugState);
+            ContentStreamWriter.MoveTo(activeValues, intoView, changeTrust);
+            ContentStreamWriter.CurveTo(activeValues, editApplication, baseSettings, deviceDebugStub, parentUri, productId, diskPath);
+            ContentStreamWriter.CurveTo(activeValues, databaseDebugPath, stubPath, resource, normalizedPath, cookieConsentDlg, connection);
+            ContentStreamWriter.CurveTo(activeValues, monitorScriptPath, diskDriver, expirationDate, cdnResource, copyConfiguration, debugState);
             // The fourth curve ends at the start point, so the ellipse closes without h.
-            TreeNodeSet.EditBookmark(activeValues, assetEditor, intoMargin, infoBoxWidth, ellisWidth, canAccessRoot, changeTrustState);
+            ContentStreamWriter.CurveTo(activeValues, assetEditor, intoMargin, infoBoxWidth, ellisWidth, canAccessRoot, changeTrustState);
         }
 
         /// <summary>
         /// Draws the swept arc.
         /// </summary>
-        internal static void SelectProcess(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed, double nextMessage, double rootOutput, int parentUri)
+        internal static void DrawArc(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed, double nextMessage, double rootOutput, int parentUri)
         {
             double currentOutput;
             int valuesCollection;
@@ -1291,13 +1291,13 @@ namespace Mivoza.Pdf.Pcl
                 }
 
                 //  Transforming back to the coordinate system with the center at (valueX,valueY)
-                TreeNodeSet.Build(lastUri, activeGenerator, ellisHeight1, ellisHeight2, rootOutput, out ellisHeight1, out ellisHeight2);
+                ContentStreamWriter.RotatePoint(lastUri, activeGenerator, ellisHeight1, ellisHeight2, rootOutput, out ellisHeight1, out ellisHeight2);
                 // The center and every control point are rotated around (x, y) with the same
                 // angle, so the arc turns as a whole.
-                TreeNodeSet.Build(lastUri, activeGenerator, values[0], values[1], rootOutput, out values[0], out values[1]);
-                TreeNodeSet.Build(lastUri, activeGenerator, values[2], values[3], rootOutput, out values[2], out values[3]);
-                TreeNodeSet.Build(lastUri, activeGenerator, values[4], values[5], rootOutput, out values[4], out values[5]);
-                TreeNodeSet.Build(lastUri, activeGenerator, values[6], values[7], rootOutput, out values[6], out values[7]);
+                ContentStreamWriter.RotatePoint(lastUri, activeGenerator, values[0], values[1], rootOutput, out values[0], out values[1]);
+                ContentStreamWriter.RotatePoint(lastUri, activeGenerator, values[2], values[3], rootOutput, out values[2], out values[3]);
+                ContentStreamWriter.RotatePoint(lastUri, activeGenerator, values[4], values[5], rootOutput, out values[4], out values[5]);
+                ContentStreamWriter.RotatePoint(lastUri, activeGenerator, values[6], values[7], rootOutput, out values[6], out values[7]);
 
                 if (hand)
                 {
@@ -1308,12 +1308,12 @@ namespace Mivoza.Pdf.Pcl
                     {
                         case 0:
                         case 2:
-                            TreeNodeSet.QuoteConfig(activeValues, values[0], values[1]);
+                            ContentStreamWriter.MoveTo(activeValues, values[0], values[1]);
                             break;
 
                         case 1:
-                            TreeNodeSet.QuoteConfig(activeValues, ellisHeight1, ellisHeight2);
-                            TreeNodeSet.EnableDockingPane(activeValues, values[0], values[1]);
+                            ContentStreamWriter.MoveTo(activeValues, ellisHeight1, ellisHeight2);
+                            ContentStreamWriter.LineTo(activeValues, values[0], values[1]);
                             break;
                     }
                     hand = false;
@@ -1321,14 +1321,14 @@ namespace Mivoza.Pdf.Pcl
 
                 // Only the two handles and the end are written. The start is the current point,
                 // either from the move above or from the previous curve.
-                TreeNodeSet.EditBookmark(activeValues, values[2], values[3], values[4], values[5], values[6], values[7]);
+                ContentStreamWriter.CurveTo(activeValues, values[2], values[3], values[4], values[5], values[6], values[7]);
             }
 
             // Modes 1 and 2 close the path. Mode 2 joins the arc's ends with a chord, and mode 1
             // closes back to the center. Mode 0 leaves the arc open.
             if (parentUri == 1 || parentUri == 2)
             {
-                TreeNodeSet.CopyDeployment(activeValues);
+                ContentStreamWriter.ClosePath(activeValues);
             }
         }
 
@@ -1337,9 +1337,9 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal static void RebuildTextFile(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed, double nextMessage, double rootOutput, double parentUri)
         {
-            TreeNodeSet.QuoteConfig(activeValues, lastUri, activeGenerator); //   First go to the starting point.
+            ContentStreamWriter.MoveTo(activeValues, lastUri, activeGenerator); //   First go to the starting point.
             // This writes one cubic curve from the start point, with no close and no painting.
-            TreeNodeSet.EditBookmark(activeValues, nameCollection, activePath, optionsDisposed, nextMessage, rootOutput, parentUri); //   Add arc.
+            ContentStreamWriter.CurveTo(activeValues, nameCollection, activePath, optionsDisposed, nextMessage, rootOutput, parentUri); //   Add arc.
         }
 
         /// <summary>
@@ -1348,24 +1348,24 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valuePoints"></param>
         internal static void OrderRegistry(Stream activeValues, double[] lastUri)
         {
-            TreeNodeSet.QuoteConfig(activeValues, lastUri[0], lastUri[1]); //   First go to the starting point.
+            ContentStreamWriter.MoveTo(activeValues, lastUri[0], lastUri[1]); //   First go to the starting point.
             // After the start pair, the array must hold groups of six values. Any other length
             // reads past the end.
             for (var activeGenerator = 2; activeGenerator < lastUri.Length; activeGenerator += 6) //   Run through each 6 elements and add curves.
             {
-                TreeNodeSet.EditBookmark(activeValues, lastUri[activeGenerator], lastUri[activeGenerator + 1], lastUri[activeGenerator + 2],
+                ContentStreamWriter.CurveTo(activeValues, lastUri[activeGenerator], lastUri[activeGenerator + 1], lastUri[activeGenerator + 2],
                     lastUri[activeGenerator + 3], lastUri[activeGenerator + 4], lastUri[activeGenerator + 5]);
             }
 
-            TreeNodeSet.CopyDeployment(activeValues);
+            ContentStreamWriter.ClosePath(activeValues);
         }
 
         /// <summary>
         /// Writes xform.
         /// </summary>
-        internal static void DeleteMenu(Stream activeValues, string lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed, double nextMessage, double rootOutput, double parentUri, int currentOutput, int valuesCollection)
+        internal static void DrawFormXObject(Stream activeValues, string lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed, double nextMessage, double rootOutput, double parentUri, int currentOutput, int valuesCollection)
         {
-            // The angle is negated so the cm below rotates in the same direction as Build's
+            // The angle is negated so the cm below rotates in the same direction as RotatePoint's
             // downward-Y convention.
             nextMessage = -nextMessage;
             var searchDehaze = Math.Sin(Math.PI * nextMessage / 180);
@@ -1380,7 +1380,7 @@ namespace Mivoza.Pdf.Pcl
             // then place the content back inside the same box.
             if (currentOutput == -1 && valuesCollection == -1)
             {
-                TreeNodeSet.Build(activeGenerator, nameCollection, activeGenerator + activePath, nameCollection, -nextMessage, out intoView, out changeTrust);
+                ContentStreamWriter.RotatePoint(activeGenerator, nameCollection, activeGenerator + activePath, nameCollection, -nextMessage, out intoView, out changeTrust);
             }
             else if (currentOutput == -1)
             {
@@ -1391,7 +1391,7 @@ namespace Mivoza.Pdf.Pcl
             else if (valuesCollection == -1)
             {
                 // With only the X factor at -1, the origin is the rotated (x + width, y + height).
-                TreeNodeSet.Build(activeGenerator, nameCollection, activeGenerator + activePath, nameCollection + optionsDisposed, -nextMessage, out intoView, out changeTrust);
+                ContentStreamWriter.RotatePoint(activeGenerator, nameCollection, activeGenerator + activePath, nameCollection + optionsDisposed, -nextMessage, out intoView, out changeTrust);
             }
 
             ////  Save graphics state.
@@ -1423,13 +1423,13 @@ namespace Mivoza.Pdf.Pcl
         internal static void DeleteDatabase(Stream activeValues, byte[] lastUri, string activeGenerator, double nameCollection, int activePath, double optionsDisposed, double nextMessage, double rootOutput)
         {
             ////  Begins text and sets the text matrix.
-            TreeNodeSet.ReplaceAddin(activeValues, activePath, optionsDisposed, nextMessage, rootOutput);
+            ContentStreamWriter.BeginText(activeValues, activePath, optionsDisposed, nextMessage, rootOutput);
             ////  Sets text font.
-            TreeNodeSet.SplitPciture(activeValues, activeGenerator, nameCollection);
+            ContentStreamWriter.SetFont(activeValues, activeGenerator, nameCollection);
             //  Outputs text.
-            TreeNodeSet.OpenToolbox(activeValues, lastUri);
+            ContentStreamWriter.ShowText(activeValues, lastUri);
             ////  Ends text.
-            TreeNodeSet.FindDisk(activeValues);
+            ContentStreamWriter.EndText(activeValues);
         }
 
         /// <summary>
@@ -1440,7 +1440,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueX"></param>
         /// <param name="valueY"></param>
         /// <param name="valueRotation"></param>
-        internal static void ReplaceAddin(Stream activeValues, int lastUri, double activeGenerator, double nameCollection, double activePath)
+        internal static void BeginText(Stream activeValues, int lastUri, double activeGenerator, double nameCollection, double activePath)
         {
             // The angle is negated to match the downward-Y rotation direction used by the other
             // drawing methods.
@@ -1465,7 +1465,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="valueStream"></param>
         /// <param name="valueRenderingMode"></param>
-        internal static void CloseView(Stream activeValues, int lastUri)
+        internal static void SetTextRenderingMode(Stream activeValues, int lastUri)
         {
             PdfTokenWriter.WriteIntegers(activeValues, lastUri);
             PdfTokenWriter.WriteText(activeValues, "Tr\n");
@@ -1475,7 +1475,7 @@ namespace Mivoza.Pdf.Pcl
         /// Show text.
         /// </summary>
         /// <param name="valueStream"></param>
-        internal static void OpenToolbox(Stream activeValues, byte[] lastUri)
+        internal static void ShowText(Stream activeValues, byte[] lastUri)
         {
             // The bytes are written raw between the brackets. The caller must pass complete TJ
             // array contents, already encoded and delimited.
@@ -1487,7 +1487,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Sets word spacing.
         /// </summary>
-        internal static void HidePackage(Stream activeValues, double lastUri)
+        internal static void SetWordSpacing(Stream activeValues, double lastUri)
         {
             PdfTokenWriter.WriteNumbers(activeValues, lastUri);
             PdfTokenWriter.WriteText(activeValues, "Tw\n");
@@ -1496,7 +1496,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Moves to next line with specified offsets.
         /// </summary>
-        internal static void RebuildBuilder(Stream activeValues, double lastUri, double activeGenerator)
+        internal static void MoveTextPosition(Stream activeValues, double lastUri, double activeGenerator)
         {
             PdfTokenWriter.WriteNumbers(activeValues, lastUri, activeGenerator);
             PdfTokenWriter.WriteText(activeValues, "Td\n");
@@ -1505,7 +1505,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Sets font.
         /// </summary>
-        internal static void SplitPciture(Stream activeValues, string lastUri, double activeGenerator)
+        internal static void SetFont(Stream activeValues, string lastUri, double activeGenerator)
         {
             // The font name is written as given, so it must already carry its leading slash.
             PdfTokenWriter.WriteText(activeValues, lastUri + " ");
@@ -1516,7 +1516,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Ends text object.
         /// </summary>
-        internal static void FindDisk(Stream activeValues)
+        internal static void EndText(Stream activeValues)
         {
             PdfTokenWriter.WriteText(activeValues, "ET\n");
         }
@@ -1524,7 +1524,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Change horizontal spacing between caracters.
         /// </summary>
-        internal static void QuoteVector(Stream activeValues, double lastUri)
+        internal static void SetCharacterSpacing(Stream activeValues, double lastUri)
         {
             PdfTokenWriter.WriteNumbers(activeValues, lastUri);
             PdfTokenWriter.WriteText(activeValues, "Tc\n");
@@ -1533,7 +1533,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Scales text horizontally.
         /// </summary>
-        internal static void OrderQueue(Stream activeValues, double lastUri)
+        internal static void SetHorizontalScaling(Stream activeValues, double lastUri)
         {
             PdfTokenWriter.WriteNumbers(activeValues, lastUri);
             PdfTokenWriter.WriteText(activeValues, "Tz\n");
@@ -1544,7 +1544,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="valueStream"></param>
         /// <param name="valueRoleType"></param>
-        internal static void ToggleAssembly(Stream activeValues, string lastUri)
+        internal static void BeginMarkedContent(Stream activeValues, string lastUri)
         {
             // The second argument tells whether the role type already starts with a slash.
             var intoView = PdfSyntaxHelper.EscapeName(lastUri, lastUri.StartsWith("/"));
@@ -1557,7 +1557,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueStream">The stream to write to.</param>
         /// <param name="valueRoleType">The role type.</param>
         /// <param name="valueAttributes">The property list.</param>
-        internal static void ToggleAssembly(Stream activeValues, string lastUri, PdfCosDictionary activeGenerator)
+        internal static void BeginMarkedContent(Stream activeValues, string lastUri, PdfCosDictionary activeGenerator)
         {
             var nameCollection = PdfSyntaxHelper.EscapeName(lastUri, lastUri.StartsWith("/"));
             PdfTokenWriter.WriteText(activeValues, nameCollection + " ");
@@ -1573,7 +1573,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="valueStream"></param>
         /// <param name="valueName"></param>
-        internal static void RebuildEmulator(Stream activeValues, string lastUri)
+        internal static void BeginOptionalContent(Stream activeValues, string lastUri)
         {
             // The name is written as given after /OC, so it must already carry its leading slash.
             PdfTokenWriter.WriteText(activeValues, "/OC " + lastUri + " BDC\n");
@@ -1583,7 +1583,7 @@ namespace Mivoza.Pdf.Pcl
         /// Ends marked content sequence.
         /// </summary>
         /// <param name="valueStream"></param>
-        internal static void GenerateComponent(Stream activeValues)
+        internal static void EndMarkedContent(Stream activeValues)
         {
             // Each BMC or BDC must be matched by one EMC in the same content stream.
             PdfTokenWriter.WriteText(activeValues, "EMC\n");
