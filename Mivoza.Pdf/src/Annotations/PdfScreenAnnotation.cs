@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Annotations
 				else if (renditionAction != null)
 				{
 					// The media type is written to two places so both entries stay the same.
-					renditionAction.OrderProcess.OrderDrive.OrderDrive = value;
+					renditionAction.OrderProcess.OrderDrive.ContentType = value;
 					renditionAction.OrderProcess.OrderDrive.ChangeToolbar.ChangeToolbar.NavigateClient.NavigateClient = value;
 				}
 			}
@@ -319,7 +319,7 @@ namespace Mivoza.Pdf.Annotations
 					string u = value;
 					renditionAction.OrderProcess.OrderDrive.ChangeToolbar.NavigateClient = u;
 					renditionAction.OrderProcess.NavigateClient = u;
-					renditionAction.OrderProcess.OrderDrive.NavigateClient = u;
+					renditionAction.OrderProcess.OrderDrive.Name = u;
 				}
 			}
 		}

@@ -126,8 +126,8 @@ namespace Mivoza.Pdf.Content
                 // state carries across stream boundaries.
                 tokenParser.ParseContent(buffer, true, true);
 
-                ChangeToolbar(tokenParser.QuoteOutline);
-                results = new PdfVisualObjectCollection(tokenParser.QuoteOutline);
+                ChangeToolbar(tokenParser.VisualObjects);
+                results = new PdfVisualObjectCollection(tokenParser.VisualObjects);
             }
 
             return results;

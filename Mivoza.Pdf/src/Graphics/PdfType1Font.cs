@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Graphics
 
 			if (isAfm)
 			{
-				afmFontMetrics = AfmParser.Build(metricStream);
+				afmFontMetrics = AfmParser.Parse(metricStream);
 			}
 			else
 			{

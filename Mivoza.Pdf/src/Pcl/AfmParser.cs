@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Pcl
 		{
 		}
 
-		internal static TextFileInfo Build(Stream stream)
+		internal static TextFileInfo Parse(Stream stream)
 		{
 			var reader = new StreamReader(stream, Encoding.UTF8);
 

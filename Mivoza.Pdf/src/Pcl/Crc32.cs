@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Pcl
             get { return totalLength; }
         }
 
-        internal int CheckQueue
+        internal int Value
         {
             get { return ~(int)crc; }
         }
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Pcl
             return (int)table[(checkSum ^ input) & 0xFF] ^ (int)(checkSum >> 8);
         }
 
-        internal void InsertActivity(byte[] input, int offset, int length)
+        internal void Update(byte[] input, int offset, int length)
         {
             if (input == null)
             {

@@ -18,17 +18,17 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// An RGB device colour was used.
         /// </summary>
-        internal bool SplitAssembly { get; set; }
+        internal bool UsesRgb { get; set; }
 
         /// <summary>
         /// A CMYK device colour was used.
         /// </summary>
-        internal bool ReduceBookmark { get; set; }
+        internal bool UsesCmyk { get; set; }
 
         /// <summary>
         /// Both RGB and CMYK device colours were used.
         /// </summary>
-        internal bool CloneAssistant { get; set; }
+        internal bool UsesRgbAndCmyk { get; set; }
 
         public override void HandleOperator(PdfContentStreamOperatorType op, double[] doubleOperands, List<PdfCosObject> objectOperands)
         {
@@ -36,26 +36,26 @@ namespace Mivoza.Pdf.Pcl
             {
                 case PdfContentStreamOperatorType.SetRgbFill:
                 case PdfContentStreamOperatorType.SetRgbStroke:
-                    this.SplitAssembly = true;
+                    this.UsesRgb = true;
                     break;
                 case PdfContentStreamOperatorType.SetCmykFill:
                 case PdfContentStreamOperatorType.SetCmykStroke:
-                    this.ReduceBookmark = true;
+                    this.UsesCmyk = true;
                     break;
                 case PdfContentStreamOperatorType.SetFillColorSpace:
                 case PdfContentStreamOperatorType.SetStrokeColorSpace:
                     string space = objectOperands != null && objectOperands.Count > 0 ? objectOperands[0].ToString() : "";
                     if (space == "/DeviceRGB")
                     {
-                        this.SplitAssembly = true;
+                        this.UsesRgb = true;
                     }
                     else if (space == "/DeviceCMYK")
                     {
-                        this.ReduceBookmark = true;
+                        this.UsesCmyk = true;
                     }
                     break;
             }
-            this.CloneAssistant = this.SplitAssembly && this.ReduceBookmark;
+            this.UsesRgbAndCmyk = this.UsesRgb && this.UsesCmyk;
         }
     }
 }

@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal string NavigateClient
+		internal string Name
 		{
 			get
 			{
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		public string OrderDrive
+		public string ContentType
 		{
 			get
 			{

@@ -371,12 +371,12 @@ namespace Mivoza.Pdf.Pcl
                 int readCount = activeValues.Read(bytes, 0, length);
                 while (readCount > 0)
                 {
-                    encoderStream.SelectConfig(bytes, 0, readCount);
+                    encoderStream.Write(bytes, 0, readCount);
                     readCount = activeValues.Read(bytes, 0, length);
                 }
 
-                encoderStream.HidePage();
-                encoderStream.ToggleDrive();
+                encoderStream.Finish();
+                encoderStream.Close();
             }
             catch
             {
@@ -395,7 +395,7 @@ namespace Mivoza.Pdf.Pcl
             int readCount = activeValues.Read(bytes, 0, length);
             while (readCount > 0)
             {
-                count = encoderStream.SelectConfig(bytes, 0, readCount);
+                count = encoderStream.Write(bytes, 0, readCount);
                 if (count > 0)
                 {
                     activeValues.Position = activeValues.Position - count;
@@ -406,8 +406,8 @@ namespace Mivoza.Pdf.Pcl
             }
                
 
-            encoderStream.HidePage();
-            encoderStream.ToggleDrive();
+            encoderStream.Finish();
+            encoderStream.Close();
             lastUri.Position = 0L;
         }
 

@@ -18,12 +18,12 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Reads a big-endian 32-bit integer.
         /// </summary>
-        internal int ChangeToolbar()
+        internal int ReadInt32()
         {
             int value = 0;
             for (int i = 0; i < 4; i++)
             {
-                value = (value << 8) | this.PrintServer();
+                value = (value << 8) | this.ReadByte();
             }
             return value;
         }
@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Reads one byte.
         /// </summary>
-        internal int PrintServer()
+        internal int ReadByte()
         {
             int value = this.activeValues.ReadByte();
             return value == -1 ? 0 : value;

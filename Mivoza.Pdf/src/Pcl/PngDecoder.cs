@@ -54,8 +54,8 @@ namespace Mivoza.Pdf.Pcl
 			
 			while (loop)
 			{
-				length = reader.ChangeToolbar();
-				type = reader.ChangeToolbar();
+				length = reader.ReadInt32();
+				type = reader.ReadInt32();
 				
 				if (length < 0)
 				{
@@ -78,8 +78,8 @@ namespace Mivoza.Pdf.Pcl
 						case 1229472850:
 						{
 							// IHDR chunk
-							_width = reader.ChangeToolbar(); // width
-							_height = reader.ChangeToolbar(); // height
+							_width = reader.ReadInt32(); // width
+							_height = reader.ReadInt32(); // height
 
 							if (_width <= 0 || _height <= 0)
 							{
@@ -88,10 +88,10 @@ namespace Mivoza.Pdf.Pcl
 
 							decodeParms[PdfNames.Columns] = new PdfCosNumber(_width);
 							
-							_bitsPerComponent = reader.PrintServer(); // bit depth
+							_bitsPerComponent = reader.ReadByte(); // bit depth
 							decodeParms[PdfNames.BitsPerComponent] = new PdfCosNumber(_bitsPerComponent);
 
-							_colorType = reader.PrintServer(); // color type
+							_colorType = reader.ReadByte(); // color type
 							switch (_colorType)
 							{
 									// gray
@@ -113,9 +113,9 @@ namespace Mivoza.Pdf.Pcl
 									break;
 							}
 
-							reader.PrintServer(); // compessin method
-							reader.PrintServer(); // filter method
-							alphaInfo = reader.PrintServer();
+							reader.ReadByte(); // compessin method
+							reader.ReadByte(); // filter method
+							alphaInfo = reader.ReadByte();
 							break;
 						}
 						case 1347179589:

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Pcl
 			copyBuffer = new byte[16384];
 		}
 
-		internal PdfBlockStream UncheckVector
+		internal PdfBlockStream OutputStream
 		{
 			get
 			{
@@ -638,15 +638,15 @@ namespace Mivoza.Pdf.Pcl
 			newpagecontext.CleanStub.AddRange (redactionContext.CleanStub);
 			newpagecontext.LoadSolution.AddRange (redactionContext.LoadSolution);
 			contentFilter.Context = newpagecontext;
-			contentFilter.UncheckVector = new PdfBlockStream ();
+			contentFilter.OutputStream = new PdfBlockStream ();
 			contentFilter.ParseContent (form.DecodedStream, true, true);
-			contentFilter.UncheckVector.Position = 0;
+			contentFilter.OutputStream.Position = 0;
 
 			// The rewritten content is always stored with Flate, whatever filter the form had
 			// before.
 			form[PdfNames.Filter] = PdfNames.FlateDecode;
 			form[PdfNames.DecodeParms] = null;
-			form.InternalStream = OptionsToken.CheckQueue (contentFilter.UncheckVector);
+			form.InternalStream = OptionsToken.CheckQueue (contentFilter.OutputStream);
 		}
 	}
 }

@@ -817,13 +817,13 @@ namespace Mivoza.Pdf.Pcl
 									}
 
 									ms2.Position = 0;
-									bw2.SelectConfig(data, 0, colorMapIndex);
+									bw2.Write(data, 0, colorMapIndex);
 									context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
 								}
 								else
 								{
 									ms2.Position = 0;
-									bw2.SelectConfig(rawData, 0, rawDataLength);
+									bw2.Write(rawData, 0, rawDataLength);
 									context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
 								}
 								rawDataLength = reader2.Read(rawData, 0, rawData.Length);
@@ -831,8 +831,8 @@ namespace Mivoza.Pdf.Pcl
 						}
 
 						ms2.Position = 0;
-						bw2.HidePage();
-						bw2.ToggleDrive();
+						bw2.Finish();
+						bw2.Close();
 						context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
 						context.InsertActivity.CloseStub(context.RegisterXmlFile);
 						return;
@@ -854,7 +854,7 @@ namespace Mivoza.Pdf.Pcl
 							while (rawDataLength > 0)
 							{
 								tempRawDataMemoryStream.Position = 0;
-								tempRawDataMemoryStreamWriter.SelectConfig(rawData, 0, rawDataLength);
+								tempRawDataMemoryStreamWriter.Write(rawData, 0, rawDataLength);
 								rawData2 = tempRawDataMemoryStream.Buffer;
 								rawData2Length = tempRawDataMemoryStream.Position;
 								if (_extraSamples != null)
@@ -875,21 +875,21 @@ namespace Mivoza.Pdf.Pcl
 									}
 
 									ms2.Position = 0;
-									bw2.SelectConfig(data, 0, colorMapIndex);
+									bw2.Write(data, 0, colorMapIndex);
 									context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
 								}
 								else
 								{
 									ms2.Position = 0;
-									bw2.SelectConfig(rawData2, 0, (int)rawData2Length);
+									bw2.Write(rawData2, 0, (int)rawData2Length);
 									context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
 								}
 								rawDataLength = reader2.Read(rawData, 0, rawData.Length);
 							}
 
 							tempRawDataMemoryStream.Position = 0;
-							tempRawDataMemoryStreamWriter.HidePage();
-							tempRawDataMemoryStreamWriter.ToggleDrive();
+							tempRawDataMemoryStreamWriter.Finish();
+							tempRawDataMemoryStreamWriter.Close();
 							rawData2 = tempRawDataMemoryStream.Buffer;
 							rawData2Length = tempRawDataMemoryStream.Position;
 							if (rawData2Length > 0)
@@ -912,21 +912,21 @@ namespace Mivoza.Pdf.Pcl
 									}
 
 									ms2.Position = 0;
-									bw2.SelectConfig(data, 0, colorMapIndex);
+									bw2.Write(data, 0, colorMapIndex);
 									context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
 								}
 								else
 								{
 									ms2.Position = 0;
-									bw2.SelectConfig(rawData2, 0, (int)rawData2Length);
+									bw2.Write(rawData2, 0, (int)rawData2Length);
 									context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
 								}
 							}
 						}
 
 						ms2.Position = 0;
-						bw2.HidePage();
-						bw2.ToggleDrive();
+						bw2.Finish();
+						bw2.Close();
 						context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
 						context.InsertActivity.CloseStub(context.RegisterXmlFile);
 						return;
@@ -1025,13 +1025,13 @@ namespace Mivoza.Pdf.Pcl
 						}
 
 						ms2.Position = 0;
-						bw2.SelectConfig(data, 0, pindex);
+						bw2.Write(data, 0, pindex);
 						context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
 					}
 					else
 					{
 						ms2.Position = 0;
-						bw2.SelectConfig(decodedData, 0, (int)decodedLength);
+						bw2.Write(decodedData, 0, (int)decodedLength);
 						context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
 					}
 
@@ -1040,8 +1040,8 @@ namespace Mivoza.Pdf.Pcl
 			}
 
 			ms2.Position = 0;
-			bw2.HidePage();
-			bw2.ToggleDrive();
+			bw2.Finish();
+			bw2.Close();
 			context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
 			context.InsertActivity.CloseStub(context.RegisterXmlFile);
 		}
@@ -1089,7 +1089,7 @@ namespace Mivoza.Pdf.Pcl
 								}
 
 								ms2.Position = 0;
-								bw2.SelectConfig(data, 0, dataOffset);
+								bw2.Write(data, 0, dataOffset);
 								context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
 
 								rawDataLength = reader2.Read(rawData, 0, rawData.Length);
@@ -1097,8 +1097,8 @@ namespace Mivoza.Pdf.Pcl
 						}
 
 						ms2.Position = 0;
-						bw2.HidePage();
-						bw2.ToggleDrive();
+						bw2.Finish();
+						bw2.Close();
 						context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
 						context.InsertActivity.CloseStub(context.RegisterXmlFile);
 						return;
@@ -1120,7 +1120,7 @@ namespace Mivoza.Pdf.Pcl
 							while (rawDataLength > 0)
 							{
 								tempRawDataMemoryStream.Position = 0;
-								tempRawDataMemoryStreamWriter.SelectConfig(rawData, 0, rawDataLength);
+								tempRawDataMemoryStreamWriter.Write(rawData, 0, rawDataLength);
 								rawData2 = tempRawDataMemoryStream.Buffer;
 								rawData2Length = tempRawDataMemoryStream.Position;
 
@@ -1135,15 +1135,15 @@ namespace Mivoza.Pdf.Pcl
 								}
 
 								ms2.Position = 0;
-								bw2.SelectConfig(data, 0, dataOffset);
+								bw2.Write(data, 0, dataOffset);
 								context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
 
 								rawDataLength = reader2.Read(rawData, 0, rawData.Length);
 							}
 
 							tempRawDataMemoryStream.Position = 0;
-							tempRawDataMemoryStreamWriter.HidePage();
-							tempRawDataMemoryStreamWriter.ToggleDrive();
+							tempRawDataMemoryStreamWriter.Finish();
+							tempRawDataMemoryStreamWriter.Close();
 							rawData2 = tempRawDataMemoryStream.Buffer;
 							rawData2Length = tempRawDataMemoryStream.Position;
 							if (rawData2Length > 0)
@@ -1159,14 +1159,14 @@ namespace Mivoza.Pdf.Pcl
 								}
 
 								ms2.Position = 0;
-								bw2.SelectConfig(data, 0, dataOffset);
+								bw2.Write(data, 0, dataOffset);
 								context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
 							}
 						}
 
 						ms2.Position = 0;
-						bw2.HidePage();
-						bw2.ToggleDrive();
+						bw2.Finish();
+						bw2.Close();
 						context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
 						context.InsertActivity.CloseStub(context.RegisterXmlFile);
 						return;
@@ -1243,15 +1243,15 @@ namespace Mivoza.Pdf.Pcl
 					}
 
 					ms2.Position = 0;
-					bw2.SelectConfig(data, 0, dataOffset);
+					bw2.Write(data, 0, dataOffset);
 					context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
 					rawDataLength = reader2.Read(rawData, 0, rawData.Length);
 				}
 			}
 
 			ms2.Position = 0;
-			bw2.HidePage();
-			bw2.ToggleDrive();
+			bw2.Finish();
+			bw2.Close();
 			context.InsertActivity.BuildStore(newData2, 0, (int)ms2.Position, context.RegisterXmlFile);
 			context.InsertActivity.CloseStub(context.RegisterXmlFile);
 		}

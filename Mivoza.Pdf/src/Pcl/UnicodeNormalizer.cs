@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Pcl
 
 		private static readonly int ServiceValue = 588;
 		private const int LocalizationRange = 44032;
-		internal static string RegisterXmlFile(string InputString)
+		internal static string Normalize(string InputString)
 		{
 			// Korean syllables split arithmetically; other characters use the decomposition table.
 			// Output is then reordered and recomposed, so the sequence matters.

@@ -891,7 +891,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// This returns the list itself, not a copy, so objects added later are seen through it.
         /// </summary>
-        internal List<PdfVisualObject> QuoteOutline
+        internal List<PdfVisualObject> VisualObjects
         {
             get
             {

@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Pcl
     /// <summary>
     /// Flate codec with zlib framing (RFC 1950) over DeflateStream: a two-byte header, the
     /// deflate data and the Adler-32 checksum of the uncompressed data. Data is pushed in with
-    /// SelectConfig and the result goes to the target stream.
+    /// Write and the result goes to the target stream.
     /// </summary>
     internal class ZlibCodec
     {
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Pcl
         /// bytes lie after the end of the compressed data (checksum excluded), so the caller can
         /// step back over them; otherwise returns 0.
         /// </summary>
-        internal int SelectConfig(byte[] data, int offset, int count)
+        internal int Write(byte[] data, int offset, int count)
         {
             if (this.lastUri == PaneProvider.activeValues)
             {
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Ends the data: a compressed stream gets its final block and checksum.
         /// </summary>
-        internal void HidePage()
+        internal void Finish()
         {
             if (this.lastUri == PaneProvider.activeValues)
             {
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Releases the deflate stream; the target stream stays open.
         /// </summary>
-        internal void ToggleDrive()
+        internal void Close()
         {
             if (this.activeGenerator != null)
             {

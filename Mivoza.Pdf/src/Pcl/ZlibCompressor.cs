@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Pcl
             int current = activeValues.Read(activeGenerator, 0, activeGenerator.Length);
             while (current > 0)
             {
-                lastUri.SelectConfig(activeGenerator, 0, current);
+                lastUri.Write(activeGenerator, 0, current);
                 current = activeValues.Read(activeGenerator, 0, activeGenerator.Length);
             }
         }
@@ -44,8 +44,8 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal void OrderDrive()
         {
-            lastUri.HidePage();
-            lastUri.ToggleDrive();
+            lastUri.Finish();
+            lastUri.Close();
             activeValues.Position = 0L;
         }
     }

@@ -262,16 +262,16 @@ namespace Mivoza.Pdf.Redaction
                             if (mergedContentStream.Position > 0)
                             {
                                 mergedContentStream.Position = 0;
-                                redactor.UncheckVector = new PdfBlockStream();
+                                redactor.OutputStream = new PdfBlockStream();
 
                                 // Redact content in merged stream.
                                 redactor.ParseContent(mergedContentStream, true, true);
-                                redactor.UncheckVector.Position = 0;
+                                redactor.OutputStream.Position = 0;
 
                                 // Create new content stream that will replace the merged content streams.
                                 activeStream = new PdfCosStream();
                                 activeStream[PdfNames.Filter] = PdfNames.FlateDecode;
-                                activeStream.InternalStream = OptionsToken.CheckQueue(redactor.UncheckVector);
+                                activeStream.InternalStream = OptionsToken.CheckQueue(redactor.OutputStream);
 
                                 // Removing at the same index repeatedly drops the whole run, e.g.
                                 // start 1 and length 3 removes the original entries 1, 2 and 3.
@@ -294,21 +294,21 @@ namespace Mivoza.Pdf.Redaction
                             }
 
                             {
-                                redactor.UncheckVector = new PdfBlockStream();
+                                redactor.OutputStream = new PdfBlockStream();
 
                                 // Redact content in content stream.
                                 redactor.ParseContent(activeStream.DecodedStream, true, true);
-                                redactor.UncheckVector.Position = 0;
+                                redactor.OutputStream.Position = 0;
 
                                 // The rewritten data is compressed only if the stream already
                                 // named a filter; otherwise it is stored as produced.
                                 if (activeStream[PdfNames.Filter] != null)
                                 {
-                                    activeStream.InternalStream = OptionsToken.CheckQueue(redactor.UncheckVector);
+                                    activeStream.InternalStream = OptionsToken.CheckQueue(redactor.OutputStream);
                                 }
                                 else
                                 {
-                                    activeStream.InternalStream = redactor.UncheckVector;
+                                    activeStream.InternalStream = redactor.OutputStream;
                                 }
                             }
                         }
@@ -320,13 +320,13 @@ namespace Mivoza.Pdf.Redaction
                 if (mergedContentStream.Position > 0)
                 {
                     mergedContentStream.Position = 0;
-                    redactor.UncheckVector = new PdfBlockStream();
+                    redactor.OutputStream = new PdfBlockStream();
                     redactor.ParseContent(mergedContentStream, true, true);
-                    redactor.UncheckVector.Position = 0;
+                    redactor.OutputStream.Position = 0;
 
                     PdfCosStream mergedStream = new PdfCosStream();
                     mergedStream[PdfNames.Filter] = PdfNames.FlateDecode;
-                    mergedStream.InternalStream = OptionsToken.CheckQueue(redactor.UncheckVector);
+                    mergedStream.InternalStream = OptionsToken.CheckQueue(redactor.OutputStream);
 
                     while (emptyStreamLength > 0)
                     {

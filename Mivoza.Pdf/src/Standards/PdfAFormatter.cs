@@ -378,9 +378,9 @@ namespace Mivoza.Pdf.Standards
 
 				// Once a colour kind is found in any stream of the page, it stays found for the
 				// rest of the loop.
-				foundRgbColorsOnPage = foundRgbColorsOnPage || pageParser.SplitAssembly;
-				foundCmykColorsOnPage = foundCmykColorsOnPage || pageParser.ReduceBookmark;
-				foundRgbAndCmykColorsOnPage = foundRgbAndCmykColorsOnPage || pageParser.CloneAssistant;
+				foundRgbColorsOnPage = foundRgbColorsOnPage || pageParser.UsesRgb;
+				foundCmykColorsOnPage = foundCmykColorsOnPage || pageParser.UsesCmyk;
+				foundRgbAndCmykColorsOnPage = foundRgbAndCmykColorsOnPage || pageParser.UsesRgbAndCmyk;
 			}
 			pageParser.HandleEndParsing();
 

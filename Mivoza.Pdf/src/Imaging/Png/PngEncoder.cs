@@ -92,14 +92,14 @@ namespace Mivoza.Pdf.Imaging.Png
                 theOutputStream.Write(body, 0, body.Length);
             }
 			Crc32 crc = new Crc32();
-			crc.InsertActivity(typeBytes, 0, typeBytes.Length);
+			crc.Update(typeBytes, 0, typeBytes.Length);
 			
 			if (body != null)
 			{
-				crc.InsertActivity(body, 0, body.Length);
+				crc.Update(body, 0, body.Length);
 			}
 
-			int checksum = crc.CheckQueue;
+			int checksum = crc.Value;
 
 			theOutputStream.WriteByte((byte)((checksum >> 24) & 0xFF));
 			theOutputStream.WriteByte((byte)((checksum >> 16) & 0xFF));
@@ -135,17 +135,17 @@ namespace Mivoza.Pdf.Imaging.Png
 			data.WriteTo(theOutputStream);
 
 			Crc32 crc = new Crc32();
-			crc.InsertActivity(typeBytes, 0, typeBytes.Length);
+			crc.Update(typeBytes, 0, typeBytes.Length);
 			data.Position = 0;
 
 			int read;
 
 			while ((read = data.Read(buffer, 0, buffer.Length)) > 0)
 			{
-				crc.InsertActivity(buffer, 0, read);
+				crc.Update(buffer, 0, read);
 			}
 
-			int checksum = crc.CheckQueue;
+			int checksum = crc.Value;
 
 			theOutputStream.WriteByte((byte)((checksum >> 24) & 0xFF));
 			theOutputStream.WriteByte((byte)((checksum >> 16) & 0xFF));
