@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Pcl {
         internal EmbeddedFileStreamWrapper(PdfCosStream stream) {
             this.stream = stream;
         }
-        internal PdfCosStream SplitPage {
+        internal PdfCosStream Stream {
             get {
                 return stream;
             }

@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Pcl {
             }
         }
 
-        internal PdfCosDictionary PrintServer {
+        internal PdfCosDictionary Dictionary {
             get {
                 return dictionary;
             }
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Pcl {
                 fileStream = value;
                 // Setting null also clears /F so the dictionary matches the wrapper.
                 if (fileStream != null) {
-                    dictionary[PdfNames.F] = fileStream.SplitPage;
+                    dictionary[PdfNames.F] = fileStream.Stream;
                 } else {
                     dictionary[PdfNames.F] = null;
                 }

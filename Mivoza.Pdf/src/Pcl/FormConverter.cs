@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Pcl
                 this.lastUri = value;
                 if (this.lastUri != null)
                 {
-                    this.activeValues[PdfNames.C] = (PdfCosObject)this.lastUri.PrintServer;
+                    this.activeValues[PdfNames.C] = (PdfCosObject)this.lastUri.Dictionary;
                 }
                 else
                 {

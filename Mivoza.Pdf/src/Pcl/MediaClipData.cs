@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Pcl
 			this.activeValues[PdfNames.P] = asset;
 		}
 
-		internal PdfCosDictionaryContainer PrintServer
+		internal PdfCosDictionaryContainer Dictionary
 		{
 			get
 			{

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Pcl
             cosObject[PdfNames.Type] = PdfNames.Collection;
             // The property setter is used rather than the field, so the root folder also gets
             // written under /Folders.
-            InsertActivity = new PdfPortfolioFolder();
+            RootFolder = new PdfPortfolioFolder();
         }
 
         internal PortfolioCollection(PdfCosDictionary cosObject)
@@ -52,13 +52,13 @@ namespace Mivoza.Pdf.Pcl
             {
                 // A dictionary with no /Folders gets an empty root folder added, which changes the
                 // dictionary being read.
-                InsertActivity = new PdfPortfolioFolder();
+                RootFolder = new PdfPortfolioFolder();
             }
         }
 
-        internal PdfCosDictionary ChangeToolbar { get { return cosObject; } }
+        internal PdfCosDictionary Dictionary { get { return cosObject; } }
 
-        internal PdfPortfolioDisplayMode InsertClient
+        internal PdfPortfolioDisplayMode DisplayMode
         {
             get
             {
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal PdfPortfolioItem CheckQueue
+        internal PdfPortfolioItem StartupDocument
         {
             get
             {
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal PdfPortfolioSortInformation OrderProcess
+        internal PdfPortfolioSortInformation SortInformation
         {
             get
             {
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal PdfPortfolioAttributeDefinitions RegisterXmlFile
+        internal PdfPortfolioAttributeDefinitions AttributeDefinitions
         {
             get
             {
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal PdfPortfolioFolder InsertActivity
+        internal PdfPortfolioFolder RootFolder
         {
             get
             {

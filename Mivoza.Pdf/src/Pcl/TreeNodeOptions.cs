@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Pcl {
             set {
                 embeddedFile = value;
                 if (embeddedFile != null) {
-                    fileSpec[PdfNames.EF] = embeddedFile.PrintServer;
+                    fileSpec[PdfNames.EF] = embeddedFile.Dictionary;
                 } else {
                     fileSpec[PdfNames.EF] = null;
                 }

@@ -210,11 +210,11 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return this.collectionSettings.InsertClient;
+                return this.collectionSettings.DisplayMode;
             }
             set
             {
-                this.collectionSettings.InsertClient = value;
+                this.collectionSettings.DisplayMode = value;
             }
         }
 
@@ -225,11 +225,11 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return this.collectionSettings.CheckQueue;
+                return this.collectionSettings.StartupDocument;
             }
             set
             {
-                this.collectionSettings.CheckQueue = value;
+                this.collectionSettings.StartupDocument = value;
             }
         }
 
@@ -240,11 +240,11 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return this.collectionSettings.OrderProcess;
+                return this.collectionSettings.SortInformation;
             }
             set
             {
-                this.collectionSettings.OrderProcess = value;
+                this.collectionSettings.SortInformation = value;
             }
         }
 
@@ -255,11 +255,11 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return this.collectionSettings.RegisterXmlFile;
+                return this.collectionSettings.AttributeDefinitions;
             }
             set
             {
-                this.collectionSettings.RegisterXmlFile = value;
+                this.collectionSettings.AttributeDefinitions = value;
             }
         }
 
@@ -270,9 +270,9 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                // Throws when the collection has no folder tree, since InsertActivity is
+                // Throws when the collection has no folder tree, since RootFolder is
                 // dereferenced unchecked.
-                return this.collectionSettings.InsertActivity.Folders;
+                return this.collectionSettings.RootFolder.Folders;
             }
         }
 
@@ -283,10 +283,10 @@ namespace Mivoza.Pdf.Portfolios
         {
             // Folder numbering is refreshed first because file names below embed each folder's
             // number.
-            if (this.collectionSettings.InsertActivity != null)
+            if (this.collectionSettings.RootFolder != null)
             {
                 int index = 0;
-                this.collectionSettings.InsertActivity.OrderProcess(ref index);
+                this.collectionSettings.RootFolder.OrderProcess(ref index);
             }
 
             if (this.items != null && this.items.Count > 0)
@@ -326,10 +326,10 @@ namespace Mivoza.Pdf.Portfolios
 
                     // The startup document is matched by its file-spec object, then /D is
                     // rewritten with the new, possibly prefixed, name.
-                    if (this.collectionSettings != null && this.collectionSettings.CheckQueue != null && this.items.SplitPage[i + 1] == 
-                        this.collectionSettings.CheckQueue.OrderDrive.PrintServer)
+                    if (this.collectionSettings != null && this.collectionSettings.StartupDocument != null && this.items.SplitPage[i + 1] == 
+                        this.collectionSettings.StartupDocument.OrderDrive.PrintServer)
                     {
-                        this.collectionSettings.ChangeToolbar[PdfNames.D] = fileName;
+                        this.collectionSettings.Dictionary[PdfNames.D] = fileName;
                     }
                 }
 
@@ -414,7 +414,7 @@ namespace Mivoza.Pdf.Portfolios
             if (collection != null)
             {
                 this.collectionSettings = new PortfolioCollection(collection);
-                string startupName = this.collectionSettings.ChangeToolbar.TestProcess("/D", string.Empty);
+                string startupName = this.collectionSettings.Dictionary.TestProcess("/D", string.Empty);
 
                 // When several names match /D, the last match becomes the startup document.
                 if (startupName != string.Empty)
@@ -425,12 +425,12 @@ namespace Mivoza.Pdf.Portfolios
 
                         if (name != null && name.Value == startupName)
                         {
-                            this.collectionSettings.CheckQueue = this.items[i / 2];
+                            this.collectionSettings.StartupDocument = this.items[i / 2];
                         }
                     }
                 }
 
-                if (this.collectionSettings.InsertActivity != null)
+                if (this.collectionSettings.RootFolder != null)
                 {
                     for (int i = 0; i < this.items.SplitPage.Length; i += 2)
                     {
@@ -453,7 +453,7 @@ namespace Mivoza.Pdf.Portfolios
                                 // Folder.
                                 if (int.TryParse(folderName, NumberStyles.Integer, CultureInfo.InvariantCulture, out folderIndex))
                                 {
-                                    this.items[i / 2].Folder = this.collectionSettings.InsertActivity.RegisterXmlFile(folderIndex);
+                                    this.items[i / 2].Folder = this.collectionSettings.RootFolder.RegisterXmlFile(folderIndex);
                                 }
                             }
                         }
@@ -465,8 +465,8 @@ namespace Mivoza.Pdf.Portfolios
                 // Files with no /Collection dictionary get a new one in Details mode, written into
                 // the catalog at once.
                 this.collectionSettings = new PortfolioCollection();
-                this.collectionSettings.InsertClient = PdfPortfolioDisplayMode.Details;
-                this.pdfFile.ReplaceDatabase[PdfNames.Collection] = this.collectionSettings.ChangeToolbar;
+                this.collectionSettings.DisplayMode = PdfPortfolioDisplayMode.Details;
+                this.pdfFile.ReplaceDatabase[PdfNames.Collection] = this.collectionSettings.Dictionary;
             }
         }
     }
