@@ -24,9 +24,9 @@ namespace Mivoza.Pdf.Annotations
 			renditionAction.RegisterXmlFile = this;
 			renditionAction.OrderProcess = new FormConverter();
 			renditionAction.OrderProcess.OrderDrive = new MediaClipData();
-			renditionAction.OrderProcess.OrderDrive.ChangeToolbar = new TreeNodeOptions();
-			renditionAction.OrderProcess.OrderDrive.ChangeToolbar.ChangeToolbar = new EmbeddedFilesWrapper();
-			renditionAction.OrderProcess.OrderDrive.ChangeToolbar.ChangeToolbar.NavigateClient = new EmbeddedFileStreamWrapper();
+			renditionAction.OrderProcess.OrderDrive.DataSource = new TreeNodeOptions();
+			renditionAction.OrderProcess.OrderDrive.DataSource.ChangeToolbar = new EmbeddedFilesWrapper();
+			renditionAction.OrderProcess.OrderDrive.DataSource.ChangeToolbar.NavigateClient = new EmbeddedFileStreamWrapper();
 
 			GenerateComponent[PdfNames.A] = renditionAction.CosAction;
 		}
@@ -97,13 +97,13 @@ namespace Mivoza.Pdf.Annotations
 				byte[] m_MoviePayload = null;
 				if (renditionAction != null && renditionAction.OrderProcess != null
 					&& renditionAction.OrderProcess.OrderDrive != null
-					&& renditionAction.OrderProcess.OrderDrive.ChangeToolbar != null
-					&& renditionAction.OrderProcess.OrderDrive.ChangeToolbar.ChangeToolbar != null
-					&& renditionAction.OrderProcess.OrderDrive.ChangeToolbar.ChangeToolbar.NavigateClient != null)
+					&& renditionAction.OrderProcess.OrderDrive.DataSource != null
+					&& renditionAction.OrderProcess.OrderDrive.DataSource.ChangeToolbar != null
+					&& renditionAction.OrderProcess.OrderDrive.DataSource.ChangeToolbar.NavigateClient != null)
 				{
 					// This chain is only built by the public constructor; a loaded action may
 					// leave parts of it unset.
-					m_MoviePayload = renditionAction.OrderProcess.OrderDrive.ChangeToolbar.ChangeToolbar.NavigateClient.PrintServer;
+					m_MoviePayload = renditionAction.OrderProcess.OrderDrive.DataSource.ChangeToolbar.NavigateClient.PrintServer;
 				}
 				return m_MoviePayload;
 			}
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 				else if (renditionAction != null)
 				{
-					renditionAction.OrderProcess.OrderDrive.ChangeToolbar.ChangeToolbar.NavigateClient.PrintServer = value;
+					renditionAction.OrderProcess.OrderDrive.DataSource.ChangeToolbar.NavigateClient.PrintServer = value;
 				}
 			}
 		}
@@ -130,11 +130,11 @@ namespace Mivoza.Pdf.Annotations
 				string mimeType = null;
 				if (renditionAction != null && renditionAction.OrderProcess != null
 					&& renditionAction.OrderProcess.OrderDrive != null
-					&& renditionAction.OrderProcess.OrderDrive.ChangeToolbar != null
-					&& renditionAction.OrderProcess.OrderDrive.ChangeToolbar.ChangeToolbar != null
-					&& renditionAction.OrderProcess.OrderDrive.ChangeToolbar.ChangeToolbar.NavigateClient != null)
+					&& renditionAction.OrderProcess.OrderDrive.DataSource != null
+					&& renditionAction.OrderProcess.OrderDrive.DataSource.ChangeToolbar != null
+					&& renditionAction.OrderProcess.OrderDrive.DataSource.ChangeToolbar.NavigateClient != null)
 				{
-					mimeType = renditionAction.OrderProcess.OrderDrive.ChangeToolbar.ChangeToolbar.NavigateClient.NavigateClient;
+					mimeType = renditionAction.OrderProcess.OrderDrive.DataSource.ChangeToolbar.NavigateClient.NavigateClient;
 				}
 				return mimeType;
 			}
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Annotations
 				{
 					// The media type is written to two places so both entries stay the same.
 					renditionAction.OrderProcess.OrderDrive.ContentType = value;
-					renditionAction.OrderProcess.OrderDrive.ChangeToolbar.ChangeToolbar.NavigateClient.NavigateClient = value;
+					renditionAction.OrderProcess.OrderDrive.DataSource.ChangeToolbar.NavigateClient.NavigateClient = value;
 				}
 			}
 		}
@@ -299,9 +299,9 @@ namespace Mivoza.Pdf.Annotations
 				string url = "";
 				if (renditionAction != null && renditionAction.OrderProcess != null
 					&& renditionAction.OrderProcess.OrderDrive != null
-					&& renditionAction.OrderProcess.OrderDrive.ChangeToolbar != null)
+					&& renditionAction.OrderProcess.OrderDrive.DataSource != null)
 				{
-					url = renditionAction.OrderProcess.OrderDrive.ChangeToolbar.NavigateClient;
+					url = renditionAction.OrderProcess.OrderDrive.DataSource.NavigateClient;
 				}
 
 				return url;
@@ -317,7 +317,7 @@ namespace Mivoza.Pdf.Annotations
 					// The file name is written to three places in the rendition chain so they all
 					// stay the same.
 					string u = value;
-					renditionAction.OrderProcess.OrderDrive.ChangeToolbar.NavigateClient = u;
+					renditionAction.OrderProcess.OrderDrive.DataSource.NavigateClient = u;
 					renditionAction.OrderProcess.NavigateClient = u;
 					renditionAction.OrderProcess.OrderDrive.Name = u;
 				}

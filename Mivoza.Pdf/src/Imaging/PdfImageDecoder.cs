@@ -504,7 +504,7 @@ namespace Mivoza.Pdf.Imaging
 
             DctDecodeFilter decoder = new DctDecodeFilter(imageObject);
             decoder.NavigateClient = false;
-            decoder.ChangeToolbar(imageObject.InternalStream, decodedImageData, true);
+            decoder.Decode(imageObject.InternalStream, decodedImageData, true);
 
             return decodedImageData;
         }

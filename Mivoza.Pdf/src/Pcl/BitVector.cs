@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Pcl
             data = new byte[DEFAULT_SIZE_IN_BYTES];
         }
 
-        internal int OrderDrive(int index)
+        internal int At(int index)
         {
             if (index < 0 || index >= bitCount)
             {
@@ -34,18 +34,18 @@ namespace Mivoza.Pdf.Pcl
             return (value >> (7 - (index & 0x07))) & 0x01;
         }
 
-        internal int ChangeToolbar()
+        internal int Size()
         {
             return bitCount;
         }
 
-        internal int InsertClient()
+        internal int SizeInBytes()
         {
             // Bytes in use, rounded up, so 9 bits give 2.
             return (bitCount + 7) >> 3;
         }
 
-        internal void CheckQueue(int bit)
+        internal void AppendBit(int bit)
         {
             if (bit != 0 && bit != 1)
             {
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Pcl
             bitCount++;
         }
 
-        internal void OrderProcess(int value, int numBits)
+        internal void AppendBits(int value, int numBits)
         {
             if (numBits < 0 || numBits > 32)
             {
@@ -83,22 +83,22 @@ namespace Mivoza.Pdf.Pcl
                 else
                 {
                     int bit = (value >> (numBitsLeft - 1)) & 0x01;
-                    CheckQueue(bit);
+                    AppendBit(bit);
                     numBitsLeft--;
                 }
             }
         }
 
-        internal void RegisterXmlFile(BitVector other)
+        internal void AppendBitVector(BitVector other)
         {
-            int otherSize = other.ChangeToolbar();
+            int otherSize = other.Size();
             for (int i = 0; i < otherSize; i++)
             {
-                CheckQueue(other.OrderDrive(i));
+                AppendBit(other.At(i));
             }
         }
 
-        internal void InsertActivity(BitVector other)
+        internal void Xor(BitVector other)
         {
             // Covers only this vector's bytes in use, so other must have at least as many bytes.
             for (int i = 0, length = (bitCount + 7) >> 3; i < length; i++)
@@ -115,11 +115,11 @@ namespace Mivoza.Pdf.Pcl
             StringBuilder result = new StringBuilder(bitCount);
             for (int i = 0; i < bitCount; i++)
             {
-                if (OrderDrive(i) == 0)
+                if (At(i) == 0)
                 {
                     result.Append('0');
                 }
-                else if (OrderDrive(i) == 1)
+                else if (At(i) == 1)
                 {
                     result.Append('1');
                 }
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Pcl
             return result.ToString();
         }
 
-        internal byte[] ReplaceDatabase()
+        internal byte[] GetArray()
         {
             return data;
         }

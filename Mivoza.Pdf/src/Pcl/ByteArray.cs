@@ -21,54 +21,54 @@ namespace Mivoza.Pdf.Pcl
         internal ByteArray(int size)
         {
             bytes = new byte[size];
-            // count equals size, so the zeroed bytes count as content and CheckQueue appends after
+            // count equals size, so the zeroed bytes count as content and AppendByte appends after
             // them.
             count = size;
         }
 
         internal ByteArray(byte[] bytes)
         {
-            // Keeps the caller's array itself, so OrderDrive writes show up there until CheckQueue
+            // Keeps the caller's array itself, so Set writes show up there until AppendByte
             // grows the storage.
             this.bytes = bytes;
             count = this.bytes.Length;
         }
 
-        internal int NavigateClient(int index)
+        internal int At(int index)
         {
             // Reads the byte as unsigned, so the result is 0..255.
             return bytes[index] & 0xff;
         }
 
-        internal void OrderDrive(int index, int value)
+        internal void Set(int index, int value)
         {
             bytes[index] = (byte) value;
         }
 
-        internal int ChangeToolbar()
+        internal int Size()
         {
             return count;
         }
 
-        internal bool InsertClient()
+        internal bool IsEmpty()
         {
             return count == 0;
         }
 
-        internal void CheckQueue(int value)
+        internal void AppendByte(int value)
         {
             if (count == 0 || count >= bytes.Length)
             {
                 // An empty manager gets at least CHUNK_SIZE bytes. After that, capacity doubles:
                 // 32, then 64.
                 int newSize = Math.Max(CHUNK_SIZE, count << 1);
-                OrderProcess(newSize);
+                Reserve(newSize);
             }
             bytes[count] = (byte) value;
             count++;
         }
 
-        internal void OrderProcess(int desiredCapacity)
+        internal void Reserve(int desiredCapacity)
         {
             if (bytes == null || bytes.Length < desiredCapacity)
             {
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal void OrderDrive(byte[] source, int offset, int length)
+        internal void Set(byte[] source, int offset, int length)
         {
             // Replaces the contents with a copy of length bytes taken from source at offset.
             bytes = new byte[length];

@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Pcl
             return value;
         }
 
-        internal void ChangeToolbar(Stream activeValues, PdfStream lastUri, bool activeGenerator)
+        internal void Decode(Stream activeValues, PdfStream lastUri, bool activeGenerator)
         {
             JpegDecoder metafunctionDecoder = new JpegDecoder(activeValues);
             metafunctionDecoder.Decode(this.lastUri);

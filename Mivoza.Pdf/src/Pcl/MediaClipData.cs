@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.Pcl
 {
 	/// <summary>
 	/// Media clip entry wrapping a dictionary whose S is MCD; the data source stays in step with
-	/// the D entry whenever set through ChangeToolbar.
+	/// the D entry whenever set through DataSource.
 	/// </summary>
 	internal class MediaClipData
 	{
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal TreeNodeOptions ChangeToolbar
+		internal TreeNodeOptions DataSource
 		{
 			get
 			{

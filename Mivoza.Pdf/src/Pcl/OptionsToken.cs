@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Pcl
                     {
                         DctDecodeFilter dctdecode = new DctDecodeFilter(activeGenerator[index] as PdfCosDictionary);
                         dctdecode.NavigateClient = nameCollection;
-                        dctdecode.ChangeToolbar(source, target, false);
+                        dctdecode.Decode(source, target, false);
                         decoded = true;
                     }
                     else if (filterName == "/JPXDecode" || filterName == "/JPX")
