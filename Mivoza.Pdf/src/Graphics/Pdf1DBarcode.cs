@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Graphics
         protected char stopSymbol;
         protected double intercharacterGapSize;
         protected string allowedSymbols;
-        internal Dictionary<char, FileProvider> previousUrl;
+        internal Dictionary<char, BarcodeSymbolInfo> previousUrl;
 
         public Pdf1DBarcode()
         {
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Graphics
             startSymbol = '\0';
             stopSymbol = '\0';
             allowedSymbols = string.Empty;
-            previousUrl = new Dictionary<char, FileProvider>();
+            previousUrl = new Dictionary<char, BarcodeSymbolInfo>();
             barWidthReduction = 0;
             // Called last, so a subclass's Initialize can override the defaults above and fill the
             // pattern table.
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal Dictionary<char, FileProvider> TestDrive
+        internal Dictionary<char, BarcodeSymbolInfo> TestDrive
         {
             get
             {
@@ -313,7 +313,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // The indexer throws KeyNotFoundException for a symbol that has no entry, so the null
             // check below only covers entries stored as null.
-            FileProvider patternDefinition = previousUrl[symbol];
+            BarcodeSymbolInfo patternDefinition = previousUrl[symbol];
             double startX = x;
             x = left + x;
 
@@ -335,7 +335,7 @@ namespace Mivoza.Pdf.Graphics
 
         internal virtual double DeleteDatabase(char symbol)
         {
-            FileProvider patternDefinition = previousUrl[symbol];
+            BarcodeSymbolInfo patternDefinition = previousUrl[symbol];
 
             if (patternDefinition == null)
             {
@@ -373,7 +373,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         protected char GetSymbolByValue(int checkValue)
         {
-            foreach (KeyValuePair<char, FileProvider> pair in previousUrl)
+            foreach (KeyValuePair<char, BarcodeSymbolInfo> pair in previousUrl)
             {
                 if (pair.Value.Value == checkValue)
                 {

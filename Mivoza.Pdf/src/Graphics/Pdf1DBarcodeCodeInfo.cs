@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.Graphics
     /// <summary>
     /// Barcode symbol table entry: the symbol, its value and its bar pattern.
     /// </summary>
-    internal class Pdf1DBarcodeCodeInfo : FileProvider
+    internal class Pdf1DBarcodeCodeInfo : BarcodeSymbolInfo
     {
         internal Pdf1DBarcodeCodeInfo()
         {

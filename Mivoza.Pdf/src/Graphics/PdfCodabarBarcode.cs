@@ -29,24 +29,24 @@ namespace Mivoza.Pdf.Graphics
             allowedSymbols = "0123456789-$:/.+";
             // Every value is 0 because Codabar defines no check digit here; GetCheckSumSymbols
             // still returns null.
-            previousUrl['0'] = new FileProvider('0', 0, new byte[] { 1, 1, 1, 1, 1, 2, 2 });
-            previousUrl['1'] = new FileProvider('1', 0, new byte[] { 1, 1, 1, 1, 2, 2, 1 });
-            previousUrl['2'] = new FileProvider('2', 0, new byte[] { 1, 1, 1, 2, 1, 1, 2 });
-            previousUrl['3'] = new FileProvider('3', 0, new byte[] { 2, 2, 1, 1, 1, 1, 1 });
-            previousUrl['4'] = new FileProvider('4', 0, new byte[] { 1, 1, 2, 1, 1, 2, 1 });
-            previousUrl['5'] = new FileProvider('5', 0, new byte[] { 2, 1, 1, 1, 1, 2, 1 });
-            previousUrl['6'] = new FileProvider('6', 0, new byte[] { 1, 2, 1, 1, 1, 1, 2 });
-            previousUrl['7'] = new FileProvider('7', 0, new byte[] { 1, 2, 1, 1, 2, 1, 1 });
-            previousUrl['8'] = new FileProvider('8', 0, new byte[] { 1, 2, 2, 1, 1, 1, 1 });
-            previousUrl['9'] = new FileProvider('9', 0, new byte[] { 2, 1, 1, 2, 1, 1, 1 });
-            previousUrl['-'] = new FileProvider('-', 0, new byte[] { 1, 1, 1, 2, 2, 1, 1 });
-            previousUrl['$'] = new FileProvider('$', 0, new byte[] { 1, 1, 2, 2, 1, 1, 1 });
-            previousUrl[':'] = new FileProvider(':', 0, new byte[] { 2, 1, 1, 1, 2, 1, 2 });
-            previousUrl['/'] = new FileProvider('/', 0, new byte[] { 2, 1, 2, 1, 1, 1, 2 });
-            previousUrl['.'] = new FileProvider('.', 0, new byte[] { 2, 1, 2, 1, 2, 1, 1 });
-            previousUrl['+'] = new FileProvider('+', 0, new byte[] { 1, 1, 2, 1, 2, 1, 2 });
-            previousUrl['A'] = new FileProvider('A', 0, new byte[] { 1, 1, 2, 2, 1, 2, 1 });
-            previousUrl['B'] = new FileProvider('B', 0, new byte[] { 1, 2, 1, 2, 1, 1, 2 });
+            previousUrl['0'] = new BarcodeSymbolInfo('0', 0, new byte[] { 1, 1, 1, 1, 1, 2, 2 });
+            previousUrl['1'] = new BarcodeSymbolInfo('1', 0, new byte[] { 1, 1, 1, 1, 2, 2, 1 });
+            previousUrl['2'] = new BarcodeSymbolInfo('2', 0, new byte[] { 1, 1, 1, 2, 1, 1, 2 });
+            previousUrl['3'] = new BarcodeSymbolInfo('3', 0, new byte[] { 2, 2, 1, 1, 1, 1, 1 });
+            previousUrl['4'] = new BarcodeSymbolInfo('4', 0, new byte[] { 1, 1, 2, 1, 1, 2, 1 });
+            previousUrl['5'] = new BarcodeSymbolInfo('5', 0, new byte[] { 2, 1, 1, 1, 1, 2, 1 });
+            previousUrl['6'] = new BarcodeSymbolInfo('6', 0, new byte[] { 1, 2, 1, 1, 1, 1, 2 });
+            previousUrl['7'] = new BarcodeSymbolInfo('7', 0, new byte[] { 1, 2, 1, 1, 2, 1, 1 });
+            previousUrl['8'] = new BarcodeSymbolInfo('8', 0, new byte[] { 1, 2, 2, 1, 1, 1, 1 });
+            previousUrl['9'] = new BarcodeSymbolInfo('9', 0, new byte[] { 2, 1, 1, 2, 1, 1, 1 });
+            previousUrl['-'] = new BarcodeSymbolInfo('-', 0, new byte[] { 1, 1, 1, 2, 2, 1, 1 });
+            previousUrl['$'] = new BarcodeSymbolInfo('$', 0, new byte[] { 1, 1, 2, 2, 1, 1, 1 });
+            previousUrl[':'] = new BarcodeSymbolInfo(':', 0, new byte[] { 2, 1, 1, 1, 2, 1, 2 });
+            previousUrl['/'] = new BarcodeSymbolInfo('/', 0, new byte[] { 2, 1, 2, 1, 1, 1, 2 });
+            previousUrl['.'] = new BarcodeSymbolInfo('.', 0, new byte[] { 2, 1, 2, 1, 2, 1, 1 });
+            previousUrl['+'] = new BarcodeSymbolInfo('+', 0, new byte[] { 1, 1, 2, 1, 2, 1, 2 });
+            previousUrl['A'] = new BarcodeSymbolInfo('A', 0, new byte[] { 1, 1, 2, 2, 1, 2, 1 });
+            previousUrl['B'] = new BarcodeSymbolInfo('B', 0, new byte[] { 1, 2, 1, 2, 1, 1, 2 });
         }
     }
 }

@@ -21,20 +21,20 @@ namespace Mivoza.Pdf.Graphics
             stopSymbol = '*';
             allowedSymbols = "0123456789-";
             enableCheckSum = true;
-            previousUrl['0'] = new FileProvider('0', 0, new byte[] { 1, 1, 1, 1, 2 });
+            previousUrl['0'] = new BarcodeSymbolInfo('0', 0, new byte[] { 1, 1, 1, 1, 2 });
             // The second argument is the check-digit value. '-' is 10, and * is 0 but is never
             // part of the data.
-            previousUrl['1'] = new FileProvider('1', 1, new byte[] { 2, 1, 1, 1, 2 });
-            previousUrl['2'] = new FileProvider('2', 2, new byte[] { 1, 2, 1, 1, 2 });
-            previousUrl['3'] = new FileProvider('3', 3, new byte[] { 2, 2, 1, 1, 1 });
-            previousUrl['4'] = new FileProvider('4', 4, new byte[] { 1, 1, 2, 1, 2 });
-            previousUrl['5'] = new FileProvider('5', 5, new byte[] { 2, 1, 2, 1, 1 });
-            previousUrl['6'] = new FileProvider('6', 6, new byte[] { 1, 2, 2, 1, 1 });
-            previousUrl['7'] = new FileProvider('7', 7, new byte[] { 1, 1, 1, 2, 2 });
-            previousUrl['8'] = new FileProvider('8', 8, new byte[] { 2, 1, 1, 2, 1 });
-            previousUrl['9'] = new FileProvider('9', 9, new byte[] { 2, 1, 1, 1, 1 });
-            previousUrl['-'] = new FileProvider('-', 10, new byte[] { 1, 1, 2, 1, 1 });
-            previousUrl['*'] = new FileProvider('*', 0, new byte[] { 1, 1, 2, 2, 1 });
+            previousUrl['1'] = new BarcodeSymbolInfo('1', 1, new byte[] { 2, 1, 1, 1, 2 });
+            previousUrl['2'] = new BarcodeSymbolInfo('2', 2, new byte[] { 1, 2, 1, 1, 2 });
+            previousUrl['3'] = new BarcodeSymbolInfo('3', 3, new byte[] { 2, 2, 1, 1, 1 });
+            previousUrl['4'] = new BarcodeSymbolInfo('4', 4, new byte[] { 1, 1, 2, 1, 2 });
+            previousUrl['5'] = new BarcodeSymbolInfo('5', 5, new byte[] { 2, 1, 2, 1, 1 });
+            previousUrl['6'] = new BarcodeSymbolInfo('6', 6, new byte[] { 1, 2, 2, 1, 1 });
+            previousUrl['7'] = new BarcodeSymbolInfo('7', 7, new byte[] { 1, 1, 1, 2, 2 });
+            previousUrl['8'] = new BarcodeSymbolInfo('8', 8, new byte[] { 2, 1, 1, 2, 1 });
+            previousUrl['9'] = new BarcodeSymbolInfo('9', 9, new byte[] { 2, 1, 1, 1, 1 });
+            previousUrl['-'] = new BarcodeSymbolInfo('-', 10, new byte[] { 1, 1, 2, 1, 1 });
+            previousUrl['*'] = new BarcodeSymbolInfo('*', 0, new byte[] { 1, 1, 2, 2, 1 });
         }
 
         /// <summary>
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Graphics
                         weighting = 10;
                     }
 
-                    FileProvider p = previousUrl[valueToCheck[i]];
+                    BarcodeSymbolInfo p = previousUrl[valueToCheck[i]];
                     if (p != null)
                     {
                         checkValue = checkValue + p.Value * weighting;
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Graphics
                             weighting = 9;
                         }
 
-                        FileProvider p = previousUrl[valueToCheck[i]];
+                        BarcodeSymbolInfo p = previousUrl[valueToCheck[i]];
                         if (p != null)
                         {
                             checkValue = checkValue + p.Value * weighting;

@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Graphics
                 string dataToEncode = GetDataToEncode(data);
                 // Reads the start value from the mapping just rebuilt, so the weighted sum starts
                 // from whichever start code was chosen.
-                FileProvider charInfo = previousUrl[startSymbol];
+                BarcodeSymbolInfo charInfo = previousUrl[startSymbol];
                 int checkSum = charInfo.Value;
                 for (int i = 0; i < dataToEncode.Length; i++)
                 {
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Graphics
             // available in CODE-128C or CODE-128B tables will be encoded using the CODE-128A table.
 
             int checkSum = 0;
-            FileProvider charInfo = null;
+            BarcodeSymbolInfo charInfo = null;
             // New instances of each table subclass are built only to borrow their TestDrive
             // mappings and special symbols; their own data is never set.
             PdfCode128ABarcode code128A = new PdfCode128ABarcode();

@@ -48,21 +48,21 @@ namespace Mivoza.Pdf.Graphics
 			wideToNarrowRatio=3d;
 			// Each digit pattern has nine elements alternating bar, space, bar. A 3 marks a wide
 			// element and a 1 a narrow one.
-			previousUrl['0']=new Mivoza.Pdf.Pcl.FileProvider('0', 0,new byte[]{1,1,1,1,3,1,3,1,1});
-			previousUrl['1']=new Mivoza.Pdf.Pcl.FileProvider('1', 1,new byte[]{3,1,1,1,1,1,1,1,3});
-			previousUrl['2']=new Mivoza.Pdf.Pcl.FileProvider('2', 2,new byte[]{1,1,3,1,1,1,1,1,3});
-			previousUrl['3']=new Mivoza.Pdf.Pcl.FileProvider('3', 3,new byte[]{3,1,3,1,1,1,1,1,1});
-			previousUrl['4']=new Mivoza.Pdf.Pcl.FileProvider('4', 4,new byte[]{1,1,1,1,3,1,1,1,3});
-			previousUrl['5']=new Mivoza.Pdf.Pcl.FileProvider('5', 5,new byte[]{3,1,1,1,3,1,1,1,1});
-			previousUrl['6']=new Mivoza.Pdf.Pcl.FileProvider('6', 6,new byte[]{1,1,3,1,3,1,1,1,1});
-			previousUrl['7']=new Mivoza.Pdf.Pcl.FileProvider('7', 7,new byte[]{1,1,1,1,1,1,3,1,3});
-			previousUrl['8']=new Mivoza.Pdf.Pcl.FileProvider('8', 8,new byte[]{3,1,1,1,1,1,3,1,1});
-			previousUrl['9']=new Mivoza.Pdf.Pcl.FileProvider('9', 9,new byte[]{1,1,3,1,1,1,3,1,1});
+			previousUrl['0']=new Mivoza.Pdf.Pcl.BarcodeSymbolInfo('0', 0,new byte[]{1,1,1,1,3,1,3,1,1});
+			previousUrl['1']=new Mivoza.Pdf.Pcl.BarcodeSymbolInfo('1', 1,new byte[]{3,1,1,1,1,1,1,1,3});
+			previousUrl['2']=new Mivoza.Pdf.Pcl.BarcodeSymbolInfo('2', 2,new byte[]{1,1,3,1,1,1,1,1,3});
+			previousUrl['3']=new Mivoza.Pdf.Pcl.BarcodeSymbolInfo('3', 3,new byte[]{3,1,3,1,1,1,1,1,1});
+			previousUrl['4']=new Mivoza.Pdf.Pcl.BarcodeSymbolInfo('4', 4,new byte[]{1,1,1,1,3,1,1,1,3});
+			previousUrl['5']=new Mivoza.Pdf.Pcl.BarcodeSymbolInfo('5', 5,new byte[]{3,1,1,1,3,1,1,1,1});
+			previousUrl['6']=new Mivoza.Pdf.Pcl.BarcodeSymbolInfo('6', 6,new byte[]{1,1,3,1,3,1,1,1,1});
+			previousUrl['7']=new Mivoza.Pdf.Pcl.BarcodeSymbolInfo('7', 7,new byte[]{1,1,1,1,1,1,3,1,3});
+			previousUrl['8']=new Mivoza.Pdf.Pcl.BarcodeSymbolInfo('8', 8,new byte[]{3,1,1,1,1,1,3,1,1});
+			previousUrl['9']=new Mivoza.Pdf.Pcl.BarcodeSymbolInfo('9', 9,new byte[]{1,1,3,1,1,1,3,1,1});
 			//start
-			previousUrl['\u00fe']=new Mivoza.Pdf.Pcl.FileProvider('\u00fe', 0,new byte[]{3,1,3,1,1});
+			previousUrl['\u00fe']=new Mivoza.Pdf.Pcl.BarcodeSymbolInfo('\u00fe', 0,new byte[]{3,1,3,1,1});
 			// The stop pattern has five elements, like the start pattern. Both are stored with the
 			// value 0.
-			previousUrl['\u00ff']=new Mivoza.Pdf.Pcl.FileProvider('\u00ff', 0,new byte[]{3,1,1,1,3});
+			previousUrl['\u00ff']=new Mivoza.Pdf.Pcl.BarcodeSymbolInfo('\u00ff', 0,new byte[]{3,1,1,1,3});
 		}
 
 		/// <summary>
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <returns>The widtd in pixels.</returns>
 		internal override double DeleteDatabase(char symbol)
 		{
-			Mivoza.Pdf.Pcl.FileProvider symbolInfo=previousUrl[symbol];
+			Mivoza.Pdf.Pcl.BarcodeSymbolInfo symbolInfo=previousUrl[symbol];
 			if(symbolInfo==null)
 			{
 				// An unknown symbol takes up no width.
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <returns>Returns a width of the drawn barcode element.</returns>
 		internal override double DeleteMenu(char symbol, double x, double y, double height, double moduleWidth)
 		{
-			Mivoza.Pdf.Pcl.FileProvider symbolInfo=previousUrl[symbol];
+			Mivoza.Pdf.Pcl.BarcodeSymbolInfo symbolInfo=previousUrl[symbol];
 			double start=x;
 			// The left offset shifts the drawing and is subtracted again in the result. The
 			// returned width therefore excludes it.

@@ -37,18 +37,18 @@ namespace Mivoza.Pdf.Graphics
             this.intercharacterGapSize = 0;
             // Each digit is four bits, most significant first, and each bit is a bar/space pair:
             // 1,2 stands for a 0 bit and 2,1 for a 1 bit. Example: '5' = 0101.
-            this.previousUrl['0'] = new FileProvider('0', 0, new byte[] { 1, 2, 1, 2, 1, 2, 1, 2 });
-            this.previousUrl['1'] = new FileProvider('1', 1, new byte[] { 1, 2, 1, 2, 1, 2, 2, 1 });
-            this.previousUrl['2'] = new FileProvider('2', 2, new byte[] { 1, 2, 1, 2, 2, 1, 1, 2 });
-            this.previousUrl['3'] = new FileProvider('3', 3, new byte[] { 1, 2, 1, 2, 2, 1, 2, 1 });
-            this.previousUrl['4'] = new FileProvider('4', 4, new byte[] { 1, 2, 2, 1, 1, 2, 1, 2 });
-            this.previousUrl['5'] = new FileProvider('5', 5, new byte[] { 1, 2, 2, 1, 1, 2, 2, 1 });
-            this.previousUrl['6'] = new FileProvider('6', 6, new byte[] { 1, 2, 2, 1, 2, 1, 1, 2 });
-            this.previousUrl['7'] = new FileProvider('7', 7, new byte[] { 1, 2, 2, 1, 2, 1, 2, 1 });
-            this.previousUrl['8'] = new FileProvider('8', 8, new byte[] { 2, 1, 1, 2, 1, 2, 1, 2 });
-            this.previousUrl['9'] = new FileProvider('9', 9, new byte[] { 2, 1, 1, 2, 1, 2, 2, 1 });
-            this.previousUrl['þ'] = new FileProvider('þ', 0, new byte[] { 2, 1 });
-            this.previousUrl['ÿ'] = new FileProvider('ÿ', 0, new byte[] { 1, 2, 1 });
+            this.previousUrl['0'] = new BarcodeSymbolInfo('0', 0, new byte[] { 1, 2, 1, 2, 1, 2, 1, 2 });
+            this.previousUrl['1'] = new BarcodeSymbolInfo('1', 1, new byte[] { 1, 2, 1, 2, 1, 2, 2, 1 });
+            this.previousUrl['2'] = new BarcodeSymbolInfo('2', 2, new byte[] { 1, 2, 1, 2, 2, 1, 1, 2 });
+            this.previousUrl['3'] = new BarcodeSymbolInfo('3', 3, new byte[] { 1, 2, 1, 2, 2, 1, 2, 1 });
+            this.previousUrl['4'] = new BarcodeSymbolInfo('4', 4, new byte[] { 1, 2, 2, 1, 1, 2, 1, 2 });
+            this.previousUrl['5'] = new BarcodeSymbolInfo('5', 5, new byte[] { 1, 2, 2, 1, 1, 2, 2, 1 });
+            this.previousUrl['6'] = new BarcodeSymbolInfo('6', 6, new byte[] { 1, 2, 2, 1, 2, 1, 1, 2 });
+            this.previousUrl['7'] = new BarcodeSymbolInfo('7', 7, new byte[] { 1, 2, 2, 1, 2, 1, 2, 1 });
+            this.previousUrl['8'] = new BarcodeSymbolInfo('8', 8, new byte[] { 2, 1, 1, 2, 1, 2, 1, 2 });
+            this.previousUrl['9'] = new BarcodeSymbolInfo('9', 9, new byte[] { 2, 1, 1, 2, 1, 2, 2, 1 });
+            this.previousUrl['þ'] = new BarcodeSymbolInfo('þ', 0, new byte[] { 2, 1 });
+            this.previousUrl['ÿ'] = new BarcodeSymbolInfo('ÿ', 0, new byte[] { 1, 2, 1 });
         }
 
         /// <summary>

@@ -74,8 +74,8 @@ namespace Mivoza.Pdf.Graphics
             this.allowedSymbols = "0123456789";
             // Only '0' (wide) and '1' (narrow) are registered, because GetDataToEncode converts
             // the number into just these two characters.
-            this.previousUrl['0'] = new FileProvider('0', 0, new byte[] { 3 });
-            this.previousUrl['1'] = new FileProvider('1', 1, new byte[] { 1 });
+            this.previousUrl['0'] = new BarcodeSymbolInfo('0', 0, new byte[] { 3 });
+            this.previousUrl['1'] = new BarcodeSymbolInfo('1', 1, new byte[] { 1 });
         }
 
         /// <summary>

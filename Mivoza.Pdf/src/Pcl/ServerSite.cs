@@ -3,7 +3,7 @@ namespace Mivoza.Pdf.Pcl
     /// <summary>
     /// Symbol whose elements are all one module wide, with a one-module space between them.
     /// </summary>
-    internal class ServerSite : FileProvider
+    internal class ServerSite : BarcodeSymbolInfo
     {
         internal ServerSite()
         {

@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.Pcl
     /// <summary>
     /// Barcode symbol table entry: the symbol, its value and its bar pattern.
     /// </summary>
-    internal class SymbolDescription : FileProvider
+    internal class SymbolDescription : BarcodeSymbolInfo
     {
         internal SymbolDescription()
         {

@@ -5,17 +5,17 @@ namespace Mivoza.Pdf.Pcl
     /// element widths in modules. The widths alternate bar, space, bar, and so on, starting with a
     /// bar.
     /// </summary>
-    internal class FileProvider
+    internal class BarcodeSymbolInfo
     {
         protected char activeValues;
         protected int lastUri;
         protected byte[] activeGenerator;
 
-        internal FileProvider()
+        internal BarcodeSymbolInfo()
         {
         }
 
-        internal FileProvider(char symbol, int value, byte[] pattern)
+        internal BarcodeSymbolInfo(char symbol, int value, byte[] pattern)
         {
             this.activeValues = symbol;
             this.lastUri = value;
