@@ -628,7 +628,7 @@ namespace Mivoza.Pdf.Graphics
         void xljpegStream_SeekNeeded(System.IO.Stream stream, StreamController controller, long address)
         {
             // The address is cast to int, so positions beyond int.MaxValue wrap around.
-            controller.PdlPageNumber.MoveToPosition(stream, controller.PageStream, (int)address, 0);
+            controller.Locator.MoveToPosition(stream, controller.PageStream, (int)address, 0);
         }
     }
 }

@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Gets the requested bit, where true means black.
         /// </summary>
-        internal bool ChangeToolbar(int x, int y)
+        internal bool Get(int x, int y)
         {
             // There is no bounds check against width. An x up to rowSize * 32 - 1 falls in the
             // row's padding; beyond that it reads the next row.
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Sets the given bit.
         /// </summary>
-        internal void InsertClient(int x, int y)
+        internal void Set(int x, int y)
         {
             int offset = y * rowSize + (x >> 5);
             bits[offset] |= 1 << (x & 0x1F);
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Flips the given bit.
         /// </summary>
-        internal void CheckQueue(int x, int y)
+        internal void Flip(int x, int y)
         {
             int offset = y * rowSize + (x >> 5);
             bits[offset] ^= 1 << (x & 0x1F);
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Clears all bits (sets to false).
         /// </summary>
-        internal void OrderProcess()
+        internal void Clear()
         {
             int max = bits.Length;
             for (int i = 0; i < max; i++)
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Sets a rectangular region of the matrix to true.
         /// </summary>
-        internal void RegisterXmlFile(int left, int top, int regionWidth, int regionHeight)
+        internal void SetRegion(int left, int top, int regionWidth, int regionHeight)
         {
             if (top < 0 || left < 0)
             {
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Retrieves one row of the matrix as a bit array.
         /// </summary>
-        internal BitArray InsertActivity(int y, BitArray row)
+        internal BitArray GetRow(int y, BitArray row)
         {
             // A row shorter than width is replaced, not resized, so the caller must use the
             // returned array.
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Returns the width of the matrix.
         /// </summary>
-        internal int ReplaceDatabase()
+        internal int GetWidth()
         {
             return width;
         }
@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Returns the height of the matrix.
         /// </summary>
-        internal int SelectConfig()
+        internal int GetHeight()
         {
             return height;
         }
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Pcl
             {
                 for (int col = 0; col < width; col++)
                 {
-                    result.Append(ChangeToolbar(col, row) ? "X " : "  ");
+                    result.Append(Get(col, row) ? "X " : "  ");
                 }
                 result.Append('\n');
             }

@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Pcl
             BuildTable();
         }
 
-        internal long InsertClient
+        internal long TotalLength
         {
             get { return totalLength; }
         }

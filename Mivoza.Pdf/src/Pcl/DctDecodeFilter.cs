@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Pcl
             if (this.activeValues != null)
             {
                 this.activeValues.TestProcess("/ColorSpace", string.Empty);
-                lastUri = OrderDrive(this.activeValues);
+                lastUri = IsCmyk(this.activeValues);
             }
         }
 
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        bool OrderDrive(PdfCosDictionary activeValues)
+        bool IsCmyk(PdfCosDictionary activeValues)
         {
             bool value = false;
 

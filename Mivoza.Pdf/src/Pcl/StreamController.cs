@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Pcl
     /// </summary>
     internal class StreamController
     {
-        internal StreamController.PageLocator PdlPageNumber { get; set; }
+        internal StreamController.PageLocator Locator { get; set; }
 
         internal Stream PageStream { get; set; }
 

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Pcl
         {
             StreamController controller = new StreamController();
             controller.PageStream = source;
-            controller.PdlPageNumber = new StreamController.PageLocator();
+            controller.Locator = new StreamController.PageLocator();
             if (this.SeekNeeded != null)
             {
                 this.SeekNeeded(source, controller, this.activeValues);
