@@ -3,7 +3,7 @@ namespace Mivoza.Pdf.Pcl
     /// <summary>
     /// Barcode symbol table entry whose pattern lists bar heights.
     /// </summary>
-    internal class BarHeightSymbol : FileProvider
+    internal class BarHeightSymbol : BarcodeSymbolInfo
     {
         internal BarHeightSymbol()
         {
