@@ -12,16 +12,16 @@ namespace Mivoza.Pdf.Rendering
 		/// Keys are font names; Fonts exposes this map internally and Mappings exposes the
 		/// stream map publicly, and neither is copied.
 		/// </summary>
-		private Dictionary<string, DockingPaneLayout> fonts;
+		private Dictionary<string, RenderingFont> fonts;
 		private Dictionary<string, Stream> mappings;
 
 		public PdfFontSubstitution()
 		{
 			this.mappings = new Dictionary<string, Stream>();
-			this.fonts = new Dictionary<string, DockingPaneLayout>();
+			this.fonts = new Dictionary<string, RenderingFont>();
 		}
 
-		internal Dictionary<string, DockingPaneLayout> Fonts
+		internal Dictionary<string, RenderingFont> Fonts
 		{
 			get { return this.fonts; }
 		}

@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Rendering
 		/// <summary>
 		/// Font.
 		/// </summary>
-		private DockingPaneLayout _font;
+		private RenderingFont _font;
 
 		/// <summary>
 		/// Glyph display context.
@@ -222,7 +222,7 @@ namespace Mivoza.Pdf.Rendering
 		/// <summary>
 		/// Gets or sets font.
 		/// </summary>
-		internal DockingPaneLayout Font
+		internal RenderingFont Font
 		{
 			get
 			{

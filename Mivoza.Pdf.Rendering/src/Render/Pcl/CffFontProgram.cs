@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// charset, the built-in encoding and, for CID-keyed fonts, the font DICTs and FDSelect. The
 	/// charstrings are drawn by CharStringInterpreter.
 	/// </summary>
-	internal class CffFontProgram : FormSite
+	internal class CffFontProgram : FontProgram
 	{
 		private byte[] data;
 		private byte[][] charStrings = new byte[0][];
@@ -25,9 +25,9 @@ namespace Mivoza.Pdf.Render.Pcl
 
 		internal CffFontProgram()
 		{
-			this.TopDict = new ToolbarDictionary();
+			this.TopDict = new CffFontDictionary();
 			this.CidToGlyph = new CharsetMap();
-			this.FontDicts = new List<ToolbarDictionary>();
+			this.FontDicts = new List<CffFontDictionary>();
 			this.lastUri = FontProgramFormat.Cff;
 		}
 
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Top DICT of the font: previousMessage holds the registry of a CID-keyed font (65535
 		/// otherwise) and currentUrl the FontMatrix.
 		/// </summary>
-		internal ToolbarDictionary TopDict { get; set; }
+		internal CffFontDictionary TopDict { get; set; }
 
 		/// <summary>
 		/// CID to glyph mapping of a CID-keyed font.
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <summary>
 		/// Font DICTs of a CID-keyed font; currentUrl is each one's FontMatrix.
 		/// </summary>
-		internal List<ToolbarDictionary> FontDicts { get; set; }
+		internal List<CffFontDictionary> FontDicts { get; set; }
 
 		/// <summary>
 		/// Reads the font program. isCompact is set for bare CFF data (it is the only form read).
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				foreach (byte[] fd in this.ReadIndex(ref fdArrayPos))
 				{
 					Dictionary<int, double[]> fontDict = ReadDict(fd, 0, fd.Length);
-					ToolbarDictionary options = new ToolbarDictionary();
+					CffFontDictionary options = new CffFontDictionary();
 					double[] fdMatrix;
 					if (fontDict.TryGetValue(1207, out fdMatrix) && fdMatrix.Length >= 6)
 						options.currentUrl = new PdfMatrix(fdMatrix[0], fdMatrix[1], fdMatrix[2], fdMatrix[3], fdMatrix[4], fdMatrix[5]);
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			if (standardCode < 0 || standardCode > 255)
 				return 0;
-			string name = ToolboxDictionary.InsertClient("/StandardEncoding")[standardCode];
+			string name = EncodingGlyphNames.InsertClient("/StandardEncoding")[standardCode];
 			return name == null ? 0 : this.DisposePage(name);
 		}
 
@@ -425,7 +425,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			this.codeToGlyph = new ushort[256];
 			if (offset == 0)
 			{
-				string[] standard = ToolboxDictionary.InsertClient("/StandardEncoding");
+				string[] standard = EncodingGlyphNames.InsertClient("/StandardEncoding");
 				for (int code = 0; code < 256; code++)
 				{
 					if (standard[code] != null)

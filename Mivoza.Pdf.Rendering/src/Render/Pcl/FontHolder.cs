@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Render.Pcl
     /// </summary>
     internal class FontHolder
     {
-        private FormSite                                        fontProgram;
+        private FontProgram                                        fontProgram;
         private bool                                              firstFlag;
         private bool                                              secondFlag;
         private bool                                              thirdFlag;
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Render.Pcl
         {
         }
 
-        internal FormSite Program
+        internal FontProgram Program
         {
             get
             {
@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Render.Pcl
             FontHolder list             = new FontHolder();
             try
             {
-                list.Program = FormSite.DeployClient(stream, firstName, secondName, index, loadFlag);
+                list.Program = FontProgram.DeployClient(stream, firstName, secondName, index, loadFlag);
             }
             catch
             {

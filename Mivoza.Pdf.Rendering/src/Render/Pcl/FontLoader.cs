@@ -20,11 +20,11 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Returns null when no font program could be resolved, so callers must handle a missing
         /// font rather than a partial one.
         /// </summary>
-        internal static DockingPaneLayout LoadSimpleFont(PdfCosDictionary fontDictionary, PdfFontSubstitution fontSubstitution)
+        internal static RenderingFont LoadSimpleFont(PdfCosDictionary fontDictionary, PdfFontSubstitution fontSubstitution)
         {
             string baseFont = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
 
-            DockingPaneLayout font = new DockingPaneLayout();
+            RenderingFont font = new RenderingFont();
 
             var fontDescriptor = fontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Only the first descendant is used; a missing array, an empty array, a non-dictionary
         /// entry or a subtype other than CIDFontType0/CIDFontType2 yields null.
         /// </summary>
-        internal static DockingPaneLayout LoadCompositeFont(PdfCosDictionary fontDictionary, PdfFontSubstitution fontSubstitution)
+        internal static RenderingFont LoadCompositeFont(PdfCosDictionary fontDictionary, PdfFontSubstitution fontSubstitution)
         {
             var descendantFonts = fontDictionary[PdfNames.DescendantFonts] as PdfCosArray;
 
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// name, then the "/Default" substitution entry, then a standard or substitute font. Each
         /// step returns as soon as it applies.
         /// </summary>
-        private static void LoadFontProgram(DockingPaneLayout font, PdfCosDictionary fontDescriptor, string reservedName, string baseFont, string fontType, bool isCidFont, PdfFontSubstitution fontSubstitution)
+        private static void LoadFontProgram(RenderingFont font, PdfCosDictionary fontDescriptor, string reservedName, string baseFont, string fontType, bool isCidFont, PdfFontSubstitution fontSubstitution)
         {
             // An empty BaseFont falls back to the descriptor's FontName for loading. The
             // substitution lookups below still use baseFont unchanged.
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        private static void LoadStandardFont(DockingPaneLayout font, string fontName, bool hasDescriptor)
+        private static void LoadStandardFont(RenderingFont font, string fontName, bool hasDescriptor)
         {
             font.ChangeDatabase = false;
             font.HideActivity = FontHolder.Load(null, "", fontName, 0, true, false);
@@ -177,13 +177,13 @@ namespace Mivoza.Pdf.Render.Pcl
             font.LoadSolution = font.HideActivity.Program.ClearComponent;
         }
 
-        private static void LoadSubstituteFont(DockingPaneLayout font, string fontName, bool hasDescriptor, bool isCidFont)
+        private static void LoadSubstituteFont(RenderingFont font, string fontName, bool hasDescriptor, bool isCidFont)
         {
             font.ChangeDatabase = false;
             font.HideActivity = FontHolder.Load(null, "", fontName, 0, true, isCidFont);
         }
 
-        private static bool LoadEmbeddedFont(DockingPaneLayout font, string fontName, string fontType, PdfCosStream fontStream, bool isCidFont)
+        private static bool LoadEmbeddedFont(RenderingFont font, string fontName, string fontType, PdfCosStream fontStream, bool isCidFont)
         {
             // The stream's own Subtype overrides the caller's type; the caller's value is only the
             // fallback.
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Render.Pcl
             return LoadEmbeddedFont(font, fontName, fontType, stream, true, isCidFont);
         }
 
-        private static bool LoadEmbeddedFont(DockingPaneLayout font, string fontName, string fontType, Stream fontStream, bool isEmbedded, bool isCidFont)
+        private static bool LoadEmbeddedFont(RenderingFont font, string fontName, string fontType, Stream fontStream, bool isEmbedded, bool isCidFont)
         {
             // The stream position is restored after loading so that a shared substitute stream can
             // be read again from the same place.
@@ -207,9 +207,9 @@ namespace Mivoza.Pdf.Render.Pcl
         /// <summary>
         /// Добавляет кодировку. Стр. 258 PDF 32000-1:2008
         /// </summary>
-        private static void BuildEncoding(DockingPaneLayout font, PdfCosDictionary fontDictionary)
+        private static void BuildEncoding(RenderingFont font, PdfCosDictionary fontDictionary)
         {
-            FormSite type1Font = font.HideActivity.Program;
+            FontProgram type1Font = font.HideActivity.Program;
             int i;
 
             // Flag bit value 4 marks a symbolic font. It decides whether standard-encoding
@@ -259,7 +259,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             if (encodingName != null)
             {
-                charNames = ToolboxDictionary.InsertClient(encodingName.Value);
+                charNames = EncodingGlyphNames.InsertClient(encodingName.Value);
             }
             else
             {
@@ -269,11 +269,11 @@ namespace Mivoza.Pdf.Render.Pcl
                     PdfCosName baseEncoding = encoding[PdfNames.BaseEncoding] as PdfCosName;
                     if (baseEncoding != null)
                     {
-                        charNames = ToolboxDictionary.InsertClient(baseEncoding.Value);
+                        charNames = EncodingGlyphNames.InsertClient(baseEncoding.Value);
                     }
                     else if (!font.ChangeDatabase && !isSymbolicFont)
                     {
-                        charNames = ToolboxDictionary.InsertClient(@"/StandardEncoding");
+                        charNames = EncodingGlyphNames.InsertClient(@"/StandardEncoding");
                     }
 
                     PdfCosArray differences = encoding[PdfNames.Differences] as PdfCosArray;
@@ -312,19 +312,19 @@ namespace Mivoza.Pdf.Render.Pcl
                     // built-in encoding. A non-embedded, non-symbolic font uses StandardEncoding.
                     if (font.ChangeDatabase && font.HideActivity.Program.ExtractConfig == FontProgramFormat.Type1)
                     {
-                        charNames = ((ControlSerializer)font.HideActivity.Program).FreePage;
+                        charNames = ((Type1FontProgram)font.HideActivity.Program).FreePage;
                     }
                     else if (!font.ChangeDatabase && !isSymbolicFont)
                     {
-                        charNames = ToolboxDictionary.InsertClient(@"/StandardEncoding");
+                        charNames = EncodingGlyphNames.InsertClient(@"/StandardEncoding");
                     }
                     else if (font.HideActivity.Program.EnableSolution == "Symbol")
                     {
-                        charNames = ToolboxDictionary.InsertClient(@"/Symbol");
+                        charNames = EncodingGlyphNames.InsertClient(@"/Symbol");
                     }
                     else if (font.HideActivity.Program.EnableSolution == "ZapfDingbats")
                     {
-                        charNames = ToolboxDictionary.InsertClient(@"/ZapfDingbats");
+                        charNames = EncodingGlyphNames.InsertClient(@"/ZapfDingbats");
                     }
                 }
             }
@@ -412,7 +412,7 @@ namespace Mivoza.Pdf.Render.Pcl
                             // With a Mac cmap (platform 1), a name's position in the lastUri table
                             // is used as the code. A name that is not found, or found at index 0,
                             // falls back to lookup by name.
-                            j = Array.IndexOf(ToolboxDictionary.lastUri, charNames[i]);
+                            j = Array.IndexOf(EncodingGlyphNames.lastUri, charNames[i]);
                             if (j <= 0)
                                 codes[i] = (ushort)type1Font.DisposePage(charNames[i]);
                             else codes[i] = (ushort)type1Font.ChangeSymbol(j);
@@ -439,7 +439,7 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 if (codes[i] != 0 && charNames[i] == null)
                 {
-                    charNames[i] = ToolboxDictionary.nameCollection[i];
+                    charNames[i] = EncodingGlyphNames.nameCollection[i];
                 }
             }
 
@@ -447,17 +447,17 @@ namespace Mivoza.Pdf.Render.Pcl
 
             font.CheckCondition = codes;
 
-            font.EnableEmulator = AssistantInvoker.RegisterBookmark(true, 1);
+            font.EnableEmulator = CMap.RegisterBookmark(true, 1);
             if (encodingName != null)
                 font.EnableEmulator.InsertClient = encodingName.Value;
         }
 
-        private static void BuildWidths(DockingPaneLayout font, PdfCosDictionary fontDictionary)
+        private static void BuildWidths(RenderingFont font, PdfCosDictionary fontDictionary)
         {
             BuildWidths(font, fontDictionary, 1);
         }
 
-        private static void BuildWidths(DockingPaneLayout font, PdfCosDictionary fontDictionary, double scale)
+        private static void BuildWidths(RenderingFont font, PdfCosDictionary fontDictionary, double scale)
         {
             // MissingWidth is the default width for codes that have no entry.
             font.ReplaceOptions[2] = (ushort)font.DisableAssistant;
@@ -509,9 +509,9 @@ namespace Mivoza.Pdf.Render.Pcl
             font.RemoveMethod = StandardFontProgram.RebuildNetwork(lastValue, font.HideActivity.Program.FreePage);
         }
 
-        private static DockingPaneLayout BuildCidFont(PdfCosDictionary cidFont, PdfCosObject encodingObject, PdfCosStream toUnicodeStream, PdfFontSubstitution fontSubstitution)
+        private static RenderingFont BuildCidFont(PdfCosDictionary cidFont, PdfCosObject encodingObject, PdfCosStream toUnicodeStream, PdfFontSubstitution fontSubstitution)
         {
-            DockingPaneLayout ret = new DockingPaneLayout();
+            RenderingFont ret = new RenderingFont();
 
             var fontDescriptor = cidFont[PdfNames.FontDescriptor] as PdfCosDictionary;
 
@@ -537,15 +537,15 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 if (tempName.Value == "/Identity-H")
                 {
-                    ret.EnableEmulator = AssistantInvoker.RegisterBookmark(true, 2);
+                    ret.EnableEmulator = CMap.RegisterBookmark(true, 2);
                 }
                 else if (tempName.Value == "/Identity-V")
                 {
-                    ret.EnableEmulator = AssistantInvoker.RegisterBookmark(false, 2);
+                    ret.EnableEmulator = CMap.RegisterBookmark(false, 2);
                 }
                 else
                 {
-                    ret.EnableEmulator = AssistantInvoker.HideActivity(tempName.Value);
+                    ret.EnableEmulator = CMap.HideActivity(tempName.Value);
                 }
             }
             else if (encodingObject is PdfCosStream)
@@ -556,15 +556,15 @@ namespace Mivoza.Pdf.Render.Pcl
                     if (cmapName.Value == "/GB-EUC-H")
                     {
                         // GB-EUC-H is served by the GBK-EUC-H map.
-                        ret.EnableEmulator = AssistantInvoker.HideActivity("/GBK-EUC-H");
+                        ret.EnableEmulator = CMap.HideActivity("/GBK-EUC-H");
                     }
                     else if (cmapName.Value == "/DLIdent-H")
                     {
-                        ret.EnableEmulator = AssistantInvoker.RegisterBookmark(true, 2);
+                        ret.EnableEmulator = CMap.RegisterBookmark(true, 2);
                     }
                     else
                     {
-                        ret.EnableEmulator = AssistantInvoker.PublishNode(encodingObject as PdfCosStream);
+                        ret.EnableEmulator = CMap.PublishNode(encodingObject as PdfCosStream);
                     }
                 }
             }
@@ -572,7 +572,7 @@ namespace Mivoza.Pdf.Render.Pcl
             string subType = cidFont.GetKeyValueAsString(PdfNames.Subtype, "");
             LoadFontProgram(ret, fontDescriptor, "", cidFont.GetKeyValueAsString(PdfNames.BaseFont, ""), subType, true, fontSubstitution);
 
-            FormSite type1Font = ret.HideActivity.Program;
+            FontProgram type1Font = ret.HideActivity.Program;
 
             if (type1Font == null)
             {
@@ -604,27 +604,27 @@ namespace Mivoza.Pdf.Render.Pcl
                 {
                     case "Adobe-CNS1":
                         {
-                            ret.CloseStub = AssistantInvoker.HideActivity("/Adobe-CNS1-UCS2");
+                            ret.CloseStub = CMap.HideActivity("/Adobe-CNS1-UCS2");
                             break;
                         }
                     case "Adobe-GB1":
                         {
-                            ret.CloseStub = AssistantInvoker.HideActivity("/Adobe-GB1-UCS2");
+                            ret.CloseStub = CMap.HideActivity("/Adobe-GB1-UCS2");
                             break;
                         }
                     case "Adobe-Japan1":
                         {
-                            ret.CloseStub = AssistantInvoker.HideActivity("/Adobe-Japan1-UCS2");
+                            ret.CloseStub = CMap.HideActivity("/Adobe-Japan1-UCS2");
                             break;
                         }
                     case "Adobe-Japan2":
                         {
-                            ret.CloseStub = AssistantInvoker.HideActivity("/Adobe-Japan2-UCS2");
+                            ret.CloseStub = CMap.HideActivity("/Adobe-Japan2-UCS2");
                             break;
                         }
                     case "Adobe-Korea1":
                         {
-                            ret.CloseStub = AssistantInvoker.HideActivity("/Adobe-Korea1-UCS2");
+                            ret.CloseStub = CMap.HideActivity("/Adobe-Korea1-UCS2");
                             break;
                         }
                     default:
@@ -737,13 +737,13 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Type3 fonts draw glyphs with CharProcs content. Widths are scaled by the font matrix,
         /// and FontBBox is stored in glyph space.
         /// </summary>
-        internal static DockingPaneLayout LoadType3Font(PdfCosDictionary fontDictionary)
+        internal static RenderingFont LoadType3Font(PdfCosDictionary fontDictionary)
         {
             string baseFont = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
 
-            DockingPaneLayout typeOptions = new DockingPaneLayout();
+            RenderingFont typeOptions = new RenderingFont();
             typeOptions.HideActivity = FontHolder.Load(null, PdfNames.Type3.Value, "", 0, false, false);
-            PaneAttribute bitmapFont = typeOptions.HideActivity.Program as PaneAttribute;
+            Type3FontProgram bitmapFont = typeOptions.HideActivity.Program as Type3FontProgram;
 
 
             var fontMatrix = fontDictionary[PdfNames.FontMatrix] as PdfCosArray;

@@ -3,7 +3,7 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// <summary>
 	/// Surfaces that store one packed int per pixel.
 	/// </summary>
-	internal interface TemplateManager
+	internal interface IIntBitmapSurface
 	{
 		int[] Bitmap { get; }
 	}

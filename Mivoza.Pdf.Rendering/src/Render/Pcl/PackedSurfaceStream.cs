@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// <summary>
 	/// Streams whose output is packed tightly by format, with no fixed per-row size.
 	/// </summary>
-	internal abstract class PackedSurfaceStream : PackageTree
+	internal abstract class PackedSurfaceStream : SurfaceStream
 	{
 		internal PackedSurfaceStream(PdfRenderingSurface surface) : base(surface)
 		{

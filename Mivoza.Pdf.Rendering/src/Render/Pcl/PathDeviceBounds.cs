@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			List<double[]> subpaths = new List<double[]>();
 			List<bool> closed = new List<bool>();
 			double scale = MatrixHelper.MeanScale(matrix);
-			EditorToken.Flatten(start, scale > 0 ? 0.3 / scale : 0.3, subpaths, closed);
+			EdgeList.Flatten(start, scale > 0 ? 0.3 / scale : 0.3, subpaths, closed);
 			double x1 = double.MaxValue, y1 = double.MaxValue, x2 = double.MinValue, y2 = double.MinValue;
 			for (int i = 0; i < subpaths.Count; i++)
 			{

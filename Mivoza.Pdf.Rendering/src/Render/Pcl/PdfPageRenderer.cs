@@ -18,15 +18,15 @@ namespace Mivoza.Pdf.Render.Pcl
 	{
 		private PdfPage m_CurrentPage;
 		private PdfMatrix m_PreRenderingCTMReverse;
-		private MenuDictionary m_PclRenderer;
-		private List<ViewInvoker> m_ActiveContentStreamRenderers;
+		private RenderCommandList m_PclRenderer;
+		private List<RenderingContentParser> m_ActiveContentStreamRenderers;
 		private PdfFontSubstitution m_FontSubstitutions;
 		private bool m_OperationsDisposed;
 
 		internal PdfPageRenderer(PdfPage page)
 		{
 			this.m_CurrentPage = page;
-			this.m_ActiveContentStreamRenderers = new List<ViewInvoker>();
+			this.m_ActiveContentStreamRenderers = new List<RenderingContentParser>();
 			this.m_OperationsDisposed = false;
 		}
 
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 			else
 			{
-				this.m_PclRenderer = new MenuDictionary();
+				this.m_PclRenderer = new RenderCommandList();
 			}
 
 			PdfStream contentStream = null;
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.Render.Pcl
 					// The joined stream is rewound after writing. A single stream is also read
 					// from its start.
 					contentStream.Position = 0;
-					ViewInvoker contentRenderer = new ViewInvoker();
+					RenderingContentParser contentRenderer = new RenderingContentParser();
 					contentRenderer.childName = this.m_FontSubstitutions;
 					contentRenderer.ClearAspect = imageDecoderContext;
 					contentRenderer.Context = this.m_CurrentPage;
@@ -320,36 +320,36 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		private void RegisterEventHandlers(ViewInvoker renderer)
+		private void RegisterEventHandlers(RenderingContentParser renderer)
 		{
-			renderer.colorInitialized += new FunctionAttribute(this.OnStrokePath);
-			renderer.uriCount += new IconCollection(this.OnFillPath);
+			renderer.colorInitialized += new StrokePathHandler(this.OnStrokePath);
+			renderer.uriCount += new FillPathHandler(this.OnFillPath);
 			renderer.outputLength += new PathHandler(this.OnClipPath);
 			renderer.linePosition += new SimpleHandler(this.OnRestoreClip);
-			renderer.rootFilter += new Deployment(this.OnShading);
+			renderer.rootFilter += new ShadingHandler(this.OnShading);
 			renderer.cancelAvailable += new GraphicsStateHandler(this.RenderSoftMask);
 			renderer.timerLength += new ImageHandler(this.OnImage);
 			renderer.wrapperCount += new ImageHandler(this.OnColorSpaceImage);
 			renderer.childUri += new ImageHandler(this.OnEmbeddedImage);
 			renderer.userDataAvailable += new FormXObjectHandler(this.RenderFormXObject);
 			renderer.versionMap += new PatternHandler(this.OnTilingPattern);
-			renderer.containerEnabled += new WindowEventArgs(this.OnText);
+			renderer.containerEnabled += new TextHandler(this.OnText);
 		}
 
-		private void UnregisterEventHandlers(ViewInvoker renderer)
+		private void UnregisterEventHandlers(RenderingContentParser renderer)
 		{
-			renderer.colorInitialized -= new FunctionAttribute(this.OnStrokePath);
-			renderer.uriCount -= new IconCollection(this.OnFillPath);
+			renderer.colorInitialized -= new StrokePathHandler(this.OnStrokePath);
+			renderer.uriCount -= new FillPathHandler(this.OnFillPath);
 			renderer.outputLength -= new PathHandler(this.OnClipPath);
 			renderer.linePosition -= new SimpleHandler(this.OnRestoreClip);
-			renderer.rootFilter -= new Deployment(this.OnShading);
+			renderer.rootFilter -= new ShadingHandler(this.OnShading);
 			renderer.cancelAvailable -= new GraphicsStateHandler(this.RenderSoftMask);
 			renderer.timerLength -= new ImageHandler(this.OnImage);
 			renderer.wrapperCount -= new ImageHandler(this.OnColorSpaceImage);
 			renderer.childUri -= new ImageHandler(this.OnEmbeddedImage);
 			renderer.userDataAvailable -= new FormXObjectHandler(this.RenderFormXObject);
 			renderer.versionMap -= new PatternHandler(this.OnTilingPattern);
-			renderer.containerEnabled -= new WindowEventArgs(this.OnText);
+			renderer.containerEnabled -= new TextHandler(this.OnText);
 		}
 
 		private void OnStrokePath(GraphicPath path, PdfRenderingGraphicsState currentState)
@@ -601,7 +601,7 @@ namespace Mivoza.Pdf.Render.Pcl
 					// The clip to the form bbox is undone by the OnRestoreClip call after parsing.
 					// The two must stay paired around the content.
 					this.OnClipPath(clip, newState, PdfFillMode.AltenateMode, false);
-					ViewInvoker contentRenderer = new ViewInvoker(newState);
+					RenderingContentParser contentRenderer = new RenderingContentParser(newState);
 					contentRenderer.childName = this.m_FontSubstitutions;
 					contentRenderer.Context = new PdfFormXObject(formXObjectStream);
 
@@ -777,7 +777,7 @@ namespace Mivoza.Pdf.Render.Pcl
 						pattern.Bbox = bbox;
 
 						this.BeginTilingPattern(pattern, renderingState);
-						ViewInvoker contentRenderer = new ViewInvoker(renderingState);
+						RenderingContentParser contentRenderer = new RenderingContentParser(renderingState);
 						contentRenderer.Context = tilingPattern.PatternContainer;
 						this.RegisterEventHandlers(contentRenderer);
 						contentRenderer.ParseContent((cosDictionary as PdfCosStream).DecodedStream, true, true);
@@ -890,7 +890,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			PdfMatrix textRenderingMatrix = null;
 			PdfMatrix lastCTM = null;
-			PaneAttribute font = currentState.Font.HideActivity.Program as PaneAttribute;
+			Type3FontProgram font = currentState.Font.HideActivity.Program as Type3FontProgram;
 			PdfContentStreamContainer container = new PdfContentStreamContainer(currentState.FontDictionary as PdfCosDictionaryContainer);
 
 			// A font dictionary without Resources is given the page's Resources. This change stays
@@ -936,7 +936,7 @@ namespace Mivoza.Pdf.Render.Pcl
 					lastCTM = this.m_PreRenderingCTMReverse;
 					this.m_PreRenderingCTMReverse = glyphMatrix;
 
-					ViewInvoker contentRenderer = new ViewInvoker();
+					RenderingContentParser contentRenderer = new RenderingContentParser();
 					contentRenderer.Context = container;
 					this.RegisterEventHandlers(contentRenderer);
 

@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// <summary>
 	/// RGBA output is 4 bytes per pixel; for example a 100 by 50 surface gives length 20000.
 	/// </summary>
-	internal abstract class RgbaSurfaceStream : PackageTree
+	internal abstract class RgbaSurfaceStream : SurfaceStream
 	{
 		internal RgbaSurfaceStream(PdfRenderingSurface surface) : base(surface)
 		{

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// folders, and are read by the Type 1 reader this class extends. Widths come from the AFM
 	/// files installed beside them.
 	/// </summary>
-	internal class StandardFontProgram : ControlSerializer
+	internal class StandardFontProgram : Type1FontProgram
 	{
 		private static readonly Dictionary<string, string> standardFiles = new Dictionary<string, string>
 		{

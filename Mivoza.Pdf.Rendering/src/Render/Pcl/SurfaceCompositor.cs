@@ -269,12 +269,12 @@ namespace Mivoza.Pdf.Render.Pcl
 			{
 				// The weight is taken from the current byte, the only channel of a one-byte pixel,
 				// which therefore also serves as its alpha.
-				covers = ClientHelper.Build(255 - nameCollection[activePath]);
+				covers = BlendMath.Build(255 - nameCollection[activePath]);
 
 				// Premultiplied source-over: the result is src + dest * (255 - srcAlpha). This is
 				// only right if the source is premultiplied; otherwise the sum can exceed 255 and
 				// wrap in the byte cast.
-				nextMessage[index] = (byte) (nameCollection[activePath++] + ClientHelper.SplitPage(nextMessage[index], covers));
+				nextMessage[index] = (byte) (nameCollection[activePath++] + BlendMath.SplitPage(nextMessage[index], covers));
 			}
 
 			// Set destination buffer
@@ -293,10 +293,10 @@ namespace Mivoza.Pdf.Render.Pcl
 			{
 				// The source alpha is the second byte of each two-byte pixel. It is read before
 				// activePath advances, so it still points at this pixel.
-				covers = ClientHelper.Build(255 - nameCollection[activePath + 1]);
+				covers = BlendMath.Build(255 - nameCollection[activePath + 1]);
 
-				nextMessage[2 * index] = (byte) (nameCollection[activePath++] + ClientHelper.SplitPage(nextMessage[2 * index], covers));
-				nextMessage[2 * index + 1] = (byte) (nameCollection[activePath++] + ClientHelper.SplitPage(nextMessage[2 * index + 1], covers));
+				nextMessage[2 * index] = (byte) (nameCollection[activePath++] + BlendMath.SplitPage(nextMessage[2 * index], covers));
+				nextMessage[2 * index + 1] = (byte) (nameCollection[activePath++] + BlendMath.SplitPage(nextMessage[2 * index + 1], covers));
 			}
 
 			// Set destination buffer
@@ -315,12 +315,12 @@ namespace Mivoza.Pdf.Render.Pcl
 			{
 				// For four-byte pixels, alpha is the last byte of the source pixel. It is read
 				// ahead of the four increments of activePath.
-				covers = ClientHelper.Build(255 - nameCollection[activePath + 3]);
+				covers = BlendMath.Build(255 - nameCollection[activePath + 3]);
 
-				nextMessage[4 * index] = (byte) (nameCollection[activePath++] + ClientHelper.SplitPage(nextMessage[4 * index], covers));
-				nextMessage[4 * index + 1] = (byte) (nameCollection[activePath++] + ClientHelper.SplitPage(nextMessage[4 * index + 1], covers));
-				nextMessage[4 * index + 2] = (byte) (nameCollection[activePath++] + ClientHelper.SplitPage(nextMessage[4 * index + 2], covers));
-				nextMessage[4 * index + 3] = (byte) (nameCollection[activePath++] + ClientHelper.SplitPage(nextMessage[4 * index + 3], covers));
+				nextMessage[4 * index] = (byte) (nameCollection[activePath++] + BlendMath.SplitPage(nextMessage[4 * index], covers));
+				nextMessage[4 * index + 1] = (byte) (nameCollection[activePath++] + BlendMath.SplitPage(nextMessage[4 * index + 1], covers));
+				nextMessage[4 * index + 2] = (byte) (nameCollection[activePath++] + BlendMath.SplitPage(nextMessage[4 * index + 2], covers));
+				nextMessage[4 * index + 3] = (byte) (nameCollection[activePath++] + BlendMath.SplitPage(nextMessage[4 * index + 3], covers));
 			}
 
 			// Set destination buffer
@@ -337,7 +337,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			{ 
 				// Alpha is taken as the last channel of a pixel of optionsDisposed bytes. This
 				// generic path serves any channel count other than 1, 2 or 4.
-				covers = ClientHelper.Build(255 - nameCollection[activePath + optionsDisposed - 1]);
+				covers = BlendMath.Build(255 - nameCollection[activePath + optionsDisposed - 1]);
 
 				index = 0;														
 				// The destination pixel is read into offset 128 of the scratch buffer, and the
@@ -346,7 +346,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				activeValues.GetPixel(lastUri, activeGenerator, rootOutput, 128);
 				for (; index < optionsDisposed; index++)
 				{
-					rootOutput[index] = (byte) (nameCollection[activePath++] + ClientHelper.SplitPage(rootOutput[128 + index], covers));
+					rootOutput[index] = (byte) (nameCollection[activePath++] + BlendMath.SplitPage(rootOutput[128 + index], covers));
 				}
 
 				// Set destination pixel
@@ -361,19 +361,19 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			// The constant opacity is widened once, outside the loop, so every pixel uses the same
 			// 0..256 scale.
-			nextMessage = ClientHelper.Build(nextMessage);
+			nextMessage = BlendMath.Build(nextMessage);
 			int maskAlpha = 0;
 
 			while (optionsDisposed-- > 0)
 			{
 				// The effective weight is the source alpha scaled by the constant opacity. Each
 				// channel is then interpolated toward the source by that weight.
-				maskAlpha = ClientHelper.SplitPage(nameCollection[activePath + 1], nextMessage);
+				maskAlpha = BlendMath.SplitPage(nameCollection[activePath + 1], nextMessage);
 
 				activeValues.GetPixel(lastUri - activeValues.X, activeGenerator - activeValues.Y, rootOutput, 0);
 
-				rootOutput[0] = (byte) ClientHelper.ChangeToolbar(nameCollection[activePath++], rootOutput[0], maskAlpha);
-				rootOutput[1] = (byte) ClientHelper.ChangeToolbar(nameCollection[activePath++], rootOutput[1], maskAlpha);
+				rootOutput[0] = (byte) BlendMath.ChangeToolbar(nameCollection[activePath++], rootOutput[0], maskAlpha);
+				rootOutput[1] = (byte) BlendMath.ChangeToolbar(nameCollection[activePath++], rootOutput[1], maskAlpha);
 
 				// Set destination pixel
 				activeValues.SetPixel(lastUri - activeValues.X, activeGenerator - activeValues.Y, rootOutput, 0);
@@ -385,19 +385,19 @@ namespace Mivoza.Pdf.Render.Pcl
 
 		internal static void SelectConfig(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, int nextMessage, byte[] rootOutput)
 		{
-			nextMessage = ClientHelper.Build(nextMessage);
+			nextMessage = BlendMath.Build(nextMessage);
 			int maskAlpha = 0;
 
 			while (optionsDisposed-- > 0)
 			{
-				maskAlpha = ClientHelper.SplitPage(nameCollection[activePath + 3], nextMessage);
+				maskAlpha = BlendMath.SplitPage(nameCollection[activePath + 3], nextMessage);
 
 				activeValues.GetPixel(lastUri - activeValues.X, activeGenerator - activeValues.Y, rootOutput, 0);
 
-				rootOutput[0] = (byte) ClientHelper.ChangeToolbar(nameCollection[activePath++], rootOutput[0], maskAlpha);
-				rootOutput[1] = (byte) ClientHelper.ChangeToolbar(nameCollection[activePath++], rootOutput[1], maskAlpha);
-				rootOutput[2] = (byte) ClientHelper.ChangeToolbar(nameCollection[activePath++], rootOutput[2], maskAlpha);
-				rootOutput[3] = (byte) ClientHelper.ChangeToolbar(nameCollection[activePath++], rootOutput[3], maskAlpha);
+				rootOutput[0] = (byte) BlendMath.ChangeToolbar(nameCollection[activePath++], rootOutput[0], maskAlpha);
+				rootOutput[1] = (byte) BlendMath.ChangeToolbar(nameCollection[activePath++], rootOutput[1], maskAlpha);
+				rootOutput[2] = (byte) BlendMath.ChangeToolbar(nameCollection[activePath++], rootOutput[2], maskAlpha);
+				rootOutput[3] = (byte) BlendMath.ChangeToolbar(nameCollection[activePath++], rootOutput[3], maskAlpha);
 
 				// Set destination pixel
 				activeValues.SetPixel(lastUri - activeValues.X, activeGenerator - activeValues.Y, rootOutput, 0);
@@ -410,7 +410,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		internal static void HidePage(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, int nextMessage, int rootOutput, byte[] parentUri)
 		{
 			int index = 0;
-			rootOutput = ClientHelper.Build(rootOutput);
+			rootOutput = BlendMath.Build(rootOutput);
 
 			int helperMask = 0;
 
@@ -419,14 +419,14 @@ namespace Mivoza.Pdf.Render.Pcl
 				// Generic-channel version of the opacity blend. It uses the same split scratch
 				// buffer as InsertActivity: the input is read at offset 128 and the output written
 				// at offset 0.
-				helperMask = ClientHelper.SplitPage(nameCollection[activePath + optionsDisposed - 1], rootOutput);
+				helperMask = BlendMath.SplitPage(nameCollection[activePath + optionsDisposed - 1], rootOutput);
 				index = 0;
 				// Retrieve destination pixel
 				int rez  = activeValues.GetPixel(lastUri, activeGenerator, parentUri, 128);
 
 				for (; index < optionsDisposed; index++)
 				{
-					parentUri[index] = (byte) ClientHelper.ChangeToolbar(nameCollection[activePath++], parentUri[128 + index], helperMask);
+					parentUri[index] = (byte) BlendMath.ChangeToolbar(nameCollection[activePath++], parentUri[128 + index], helperMask);
 				}
 
 				// Set destination pixel
@@ -495,16 +495,16 @@ namespace Mivoza.Pdf.Render.Pcl
 
 				// The mask value is widened before it scales the source alpha. The remainder 255 -
 				// scaled alpha is the weight the existing destination keeps.
-				color = ClientHelper.Build(color);
-				int covers = ClientHelper.SplitPage(bytesSource[1], color);
+				color = BlendMath.Build(color);
+				int covers = BlendMath.SplitPage(bytesSource[1], color);
 
 				covers = 255 - covers;
-				covers = ClientHelper.Build(covers);
+				covers = BlendMath.Build(covers);
 
 				// Alpha (index 1) and the value channel go through the same formula. Together they
 				// give src * mask + dest * (1 - src alpha * mask).
-				bytesTarget[1] = (byte) ClientHelper.PrintServer(bytesSource[1], color, bytesTarget[1], covers);
-				bytesTarget[0] = (byte) ClientHelper.PrintServer(bytesSource[0], color, bytesTarget[0], covers);
+				bytesTarget[1] = (byte) BlendMath.PrintServer(bytesSource[1], color, bytesTarget[1], covers);
+				bytesTarget[0] = (byte) BlendMath.PrintServer(bytesSource[0], color, bytesTarget[0], covers);
 
 				// Set destination pixel
 				activeValues.SetPixel(nameCollection - activeValues.X, activePath - activeValues.Y, bytesTarget, 0);
@@ -551,15 +551,15 @@ namespace Mivoza.Pdf.Render.Pcl
 					else
 					{
 
-						color = ClientHelper.Build(color);
-						covers = ClientHelper.SplitPage(sourcePixels[sourcePosition + 3], color);
+						color = BlendMath.Build(color);
+						covers = BlendMath.SplitPage(sourcePixels[sourcePosition + 3], color);
 						covers = 255 - covers;
-						covers = ClientHelper.Build(covers);
+						covers = BlendMath.Build(covers);
 
-						targetPixel[targetPosition + 3] = (byte) ClientHelper.PrintServer(sourcePixels[sourcePosition + 3], color, targetPixel[targetPosition + 3], covers);
-						targetPixel[targetPosition] = (byte) ClientHelper.PrintServer(sourcePixels[sourcePosition], color, targetPixel[targetPosition], covers);
-						targetPixel[targetPosition + 1] = (byte) ClientHelper.PrintServer(sourcePixels[sourcePosition + 1], color, targetPixel[targetPosition + 1], covers);
-						targetPixel[targetPosition + 2] = (byte) ClientHelper.PrintServer(sourcePixels[sourcePosition + 2], color, targetPixel[targetPosition + 2], covers);
+						targetPixel[targetPosition + 3] = (byte) BlendMath.PrintServer(sourcePixels[sourcePosition + 3], color, targetPixel[targetPosition + 3], covers);
+						targetPixel[targetPosition] = (byte) BlendMath.PrintServer(sourcePixels[sourcePosition], color, targetPixel[targetPosition], covers);
+						targetPixel[targetPosition + 1] = (byte) BlendMath.PrintServer(sourcePixels[sourcePosition + 1], color, targetPixel[targetPosition + 1], covers);
+						targetPixel[targetPosition + 2] = (byte) BlendMath.PrintServer(sourcePixels[sourcePosition + 2], color, targetPixel[targetPosition + 2], covers);
 					}
 				}
 				maskPosition++;
@@ -591,16 +591,16 @@ namespace Mivoza.Pdf.Render.Pcl
 				int rez2 = activeGenerator.GetPixel(nameCollection, activePath, maskBuffer, 0);
 				color = maskBuffer[0];
 
-				color = ClientHelper.Build(color);
+				color = BlendMath.Build(color);
 				// Alpha is taken as the last byte of the source pixel. Because the loop below runs
 				// over every channel including alpha, the alpha channel is blended with the same
 				// formula.
-				covers = ClientHelper.SplitPage(sourceBuffer[sourceBuffer.Length - 1], color);
+				covers = BlendMath.SplitPage(sourceBuffer[sourceBuffer.Length - 1], color);
 				covers = 255 - covers;
-				covers = ClientHelper.Build(covers);
+				covers = BlendMath.Build(covers);
 				for (; color_index < optionsDisposed; color_index++)
 				{
-					destinationBuffer[color_index] = (byte) ClientHelper.PrintServer(sourceBuffer[color_index],
+					destinationBuffer[color_index] = (byte) BlendMath.PrintServer(sourceBuffer[color_index],
 																	   color,
 																	   destinationBuffer[color_index],
 																	   covers);
@@ -673,7 +673,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				int backdropAlpha = rootOutput[arrayDest + alphaIndex];
 				// This is the product of the two alphas, as a 0..255 value. It is the share of the
 				// pixel where source and backdrop overlap and the blend result counts.
-				int coverMaskingAlpha = ClientHelper.InsertClient(sourceAlpha, backdropAlpha);
+				int coverMaskingAlpha = BlendMath.InsertClient(sourceAlpha, backdropAlpha);
 
 				// 0xFF00 / alpha is a fixed-point 255/alpha, used to un-premultiply. For example,
 				// alpha 128 gives 510, and a component of 64 becomes (64 * 510) >> 8 = 127. A zero
@@ -696,15 +696,15 @@ namespace Mivoza.Pdf.Render.Pcl
 						break;
 
 					case PdfBlendMode.Multiply:
-						colorM = ClientHelper.InsertClient(backdropComponent, sourceComponent);
+						colorM = BlendMath.InsertClient(backdropComponent, sourceComponent);
 						break;
 
 					case PdfBlendMode.Screen:
-						colorM = ClientHelper.CheckQueue(backdropComponent, sourceComponent);
+						colorM = BlendMath.CheckQueue(backdropComponent, sourceComponent);
 						break;
 
 					case PdfBlendMode.Overlay:
-						colorM = ClientHelper.OrderProcess(sourceComponent, backdropComponent);
+						colorM = BlendMath.OrderProcess(sourceComponent, backdropComponent);
 						break;
 
 					case PdfBlendMode.Darken:
@@ -716,19 +716,19 @@ namespace Mivoza.Pdf.Render.Pcl
 						break;
 
 					case PdfBlendMode.ColorDodge:
-						colorM = ClientHelper.RegisterXmlFile(backdropComponent, sourceComponent);
+						colorM = BlendMath.RegisterXmlFile(backdropComponent, sourceComponent);
 						break;
 
 					case PdfBlendMode.ColorBurn:
-						colorM = ClientHelper.InsertActivity(backdropComponent, sourceComponent);
+						colorM = BlendMath.InsertActivity(backdropComponent, sourceComponent);
 						break;
 
 					case PdfBlendMode.HardLight:
-						colorM = ClientHelper.OrderProcess(backdropComponent, sourceComponent);
+						colorM = BlendMath.OrderProcess(backdropComponent, sourceComponent);
 						break;
 
 					case PdfBlendMode.SoftLight:
-						colorM = ClientHelper.ReplaceDatabase(backdropComponent, sourceComponent);
+						colorM = BlendMath.ReplaceDatabase(backdropComponent, sourceComponent);
 						break;
 
 					case PdfBlendMode.Difference:
@@ -736,7 +736,7 @@ namespace Mivoza.Pdf.Render.Pcl
 						break;
 
 					case PdfBlendMode.Exclusion:
-						colorM = backdropComponent + sourceComponent - ((ClientHelper.InsertClient(backdropComponent, sourceComponent)) << 1);
+						colorM = backdropComponent + sourceComponent - ((BlendMath.InsertClient(backdropComponent, sourceComponent)) << 1);
 						break;
 			 
 					default:
@@ -748,9 +748,9 @@ namespace Mivoza.Pdf.Render.Pcl
 					// as·ab·B(cb, cs). The first two terms use the stored premultiplied values;
 					// only the blend term uses the un-premultiplied ones.
 					rootOutput[arrayDest + index] = (byte)(
-					(ClientHelper.InsertClient(255 - sourceAlpha, rootOutput[arrayDest + index])) +
-					(ClientHelper.InsertClient(255 - backdropAlpha, nameCollection[activePath + index])) +
-					(ClientHelper.InsertClient(coverMaskingAlpha, colorM)));
+					(BlendMath.InsertClient(255 - sourceAlpha, rootOutput[arrayDest + index])) +
+					(BlendMath.InsertClient(255 - backdropAlpha, nameCollection[activePath + index])) +
+					(BlendMath.InsertClient(coverMaskingAlpha, colorM)));
 				}
 
 				// When the channel loop finishes, index equals alphaIndex, so this writes the
@@ -781,7 +781,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			{
 				int sourceAlpha = nameCollection[activePath + 3];
 				int backdropAlpha = rootOutput[arrayDest + 3];
-				int convergeAlpha = ClientHelper.InsertClient(sourceAlpha, backdropAlpha);
+				int convergeAlpha = BlendMath.InsertClient(sourceAlpha, backdropAlpha);
 
 				int convertedSource = sourceAlpha != 0 ? 0xFF00 / sourceAlpha : 0;
 				int convertedBackdrop = backdropAlpha != 0 ? 0xFF00 / backdropAlpha : 0;
@@ -800,34 +800,34 @@ namespace Mivoza.Pdf.Render.Pcl
 				switch (nextMessage)
 				{
 					case PdfBlendMode.Saturation:
-						ClientHelper.OpenDialog(backdropRed, backdropGreen, backdropBlue, sourceRed, sourceGreen, sourceBlue, out tempRed, out tempGreen, out tempBlue);
+						BlendMath.OpenDialog(backdropRed, backdropGreen, backdropBlue, sourceRed, sourceGreen, sourceBlue, out tempRed, out tempGreen, out tempBlue);
 						break;
 
 					case PdfBlendMode.Color:
-						ClientHelper.SelectConfig(backdropRed, backdropGreen, backdropBlue, sourceRed, sourceGreen, sourceBlue, out tempRed, out tempGreen, out tempBlue);
+						BlendMath.SelectConfig(backdropRed, backdropGreen, backdropBlue, sourceRed, sourceGreen, sourceBlue, out tempRed, out tempGreen, out tempBlue);
 						break;
 
 					case PdfBlendMode.Luminosity:
-						ClientHelper.ToggleDrive(backdropRed, backdropGreen, backdropBlue, sourceRed, sourceGreen, sourceBlue, out tempRed, out tempGreen, out tempBlue);
+						BlendMath.ToggleDrive(backdropRed, backdropGreen, backdropBlue, sourceRed, sourceGreen, sourceBlue, out tempRed, out tempGreen, out tempBlue);
 						break;
 
 					case PdfBlendMode.Hue:
 					default:
-						ClientHelper.HidePage(backdropRed, backdropGreen, backdropBlue, sourceRed, sourceGreen, sourceBlue, out tempRed, out tempGreen, out tempBlue);
+						BlendMath.HidePage(backdropRed, backdropGreen, backdropBlue, sourceRed, sourceGreen, sourceBlue, out tempRed, out tempGreen, out tempBlue);
 						break;
 				}
 
-				rootOutput[arrayDest + 2] = (byte) ((ClientHelper.InsertClient(255 - sourceAlpha, rootOutput[arrayDest + 2]) +
-										(ClientHelper.InsertClient(255 - backdropAlpha, nameCollection[activePath + 2])) +
-										(ClientHelper.InsertClient(convergeAlpha, tempBlue))));
+				rootOutput[arrayDest + 2] = (byte) ((BlendMath.InsertClient(255 - sourceAlpha, rootOutput[arrayDest + 2]) +
+										(BlendMath.InsertClient(255 - backdropAlpha, nameCollection[activePath + 2])) +
+										(BlendMath.InsertClient(convergeAlpha, tempBlue))));
 
-				rootOutput[arrayDest + 1] = (byte) ((ClientHelper.InsertClient(255 - sourceAlpha, rootOutput[arrayDest + 1]) +
-										(ClientHelper.InsertClient(255 - backdropAlpha, nameCollection[activePath + 1])) +
-										(ClientHelper.InsertClient(convergeAlpha, tempGreen))));
+				rootOutput[arrayDest + 1] = (byte) ((BlendMath.InsertClient(255 - sourceAlpha, rootOutput[arrayDest + 1]) +
+										(BlendMath.InsertClient(255 - backdropAlpha, nameCollection[activePath + 1])) +
+										(BlendMath.InsertClient(convergeAlpha, tempGreen))));
 
-				rootOutput[arrayDest] = (byte) ((ClientHelper.InsertClient(255 - sourceAlpha, rootOutput[arrayDest]) +
-									(ClientHelper.InsertClient(255 - backdropAlpha, nameCollection[activePath])) +
-									(ClientHelper.InsertClient(convergeAlpha, tempRed))));
+				rootOutput[arrayDest] = (byte) ((BlendMath.InsertClient(255 - sourceAlpha, rootOutput[arrayDest]) +
+									(BlendMath.InsertClient(255 - backdropAlpha, nameCollection[activePath])) +
+									(BlendMath.InsertClient(convergeAlpha, tempRed))));
 
 				// The union alpha is written last, because each colour line above still reads the
 				// old backdrop alpha through backdropAlpha, which was captured earlier.

@@ -17,11 +17,11 @@ namespace Mivoza.Pdf.Render.Pcl
     internal class SurfaceGraphicRenderer : IGraphicRenderer
     {
         private BoundingBox m_nextFrame;
-        private EditorToken m_lastToken;
+        private EdgeList m_lastToken;
 
         private PdfRenderingSurface m_currentSurface;
 
-        private Stack<IconLoader> m_renderingSurfaceStack;
+        private Stack<SurfaceStackLevel> m_renderingSurfaceStack;
 
         private byte[] m_argbByteColor;
 
@@ -31,10 +31,10 @@ namespace Mivoza.Pdf.Render.Pcl
 
         internal SurfaceGraphicRenderer(PdfRenderingSurface renderingSurface, BoundingBox pageImageBox)
         {
-            m_lastToken = new EditorToken();
+            m_lastToken = new EdgeList();
             m_currentSurface = renderingSurface;
             m_nextFrame = new BoundingBox(pageImageBox.X1, pageImageBox.Y1, pageImageBox.X2, pageImageBox.Y2);
-            m_renderingSurfaceStack = new Stack<IconLoader>();
+            m_renderingSurfaceStack = new Stack<SurfaceStackLevel>();
             m_argbByteColor = new byte[65536];
             m_externalCapabilities = new Dictionary<string, string>();
         }
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     m_argbByteColor[1] = (byte)(node.Alpha * 255d);
                 }
 
-                QueueService.Build(m_lastToken, PdfFillMode.NotZero, devRegion, m_currentSurface,
+                ScanConverter.Build(m_lastToken, PdfFillMode.NotZero, devRegion, m_currentSurface,
                     m_argbByteColor, false);
             }
 
@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             m_lastToken.RegisterXmlFile();
 
-            IconLoader newState = new IconLoader();
+            SurfaceStackLevel newState = new SurfaceStackLevel();
             m_renderingSurfaceStack.Push(newState);
             BoundingBox drawingRegion = m_lastToken.InsertClient;
 
@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.Render.Pcl
             PdfRenderingSurface nextSurface = m_currentSurface.CreateCompatibleSurface(drawingRegion.X1, drawingRegion.Y1,
                 drawingRegion.X2 - drawingRegion.X1, drawingRegion.Y2 - drawingRegion.Y1);
 
-            QueueService.Build(m_lastToken, PdfFillMode.NotZero,
+            ScanConverter.Build(m_lastToken, PdfFillMode.NotZero,
                 drawingRegion, newState.HidePage, null, false);
 
             newState.ReplaceDatabase = m_nextFrame;
@@ -266,7 +266,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 PdfFillMode fillMode = ((node.Flags & 2) == 2)
 ? PdfFillMode.NotZero : PdfFillMode.EvenOdd;
 
-                QueueService.Build(m_lastToken, fillMode, devRegion, m_currentSurface,
+                ScanConverter.Build(m_lastToken, fillMode, devRegion, m_currentSurface,
                     m_argbByteColor, useAntialiasing);
             }
 
@@ -297,7 +297,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             BoundingBox drawingRegion = m_lastToken.InsertClient;
 
-            IconLoader newState = null;
+            SurfaceStackLevel newState = null;
 
             // A clip with flag bit 1 set can merge into the clip level on top of the stack instead
             // of opening its own. This is only allowed when that level was itself opened as a
@@ -317,7 +317,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             if (!disablePath || newState == null)
             {
-                newState = new IconLoader();
+                newState = new SurfaceStackLevel();
 
                 m_renderingSurfaceStack.Push(newState);
 
@@ -352,7 +352,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 // later restores.
                 if (newState == null || newState.PublishNode != parentId + 1)
                 {
-                    newState = new IconLoader();
+                    newState = new SurfaceStackLevel();
                     m_renderingSurfaceStack.Push(newState);
 
                     newState.PublishNode = parentId + 1;
@@ -388,7 +388,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             PdfFillMode fillMode = ((node.Flags & 2) == 2) ? PdfFillMode.NotZero : PdfFillMode.EvenOdd;
 
-            QueueService.Build(m_lastToken, fillMode, drawingRegion, newState.HidePage, null, false);
+            ScanConverter.Build(m_lastToken, fillMode, drawingRegion, newState.HidePage, null, false);
         }
 
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
@@ -396,7 +396,7 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             if (m_renderingSurfaceStack.Count > 0)
             {
-                IconLoader state = m_renderingSurfaceStack.Pop();
+                SurfaceStackLevel state = m_renderingSurfaceStack.Pop();
                 if (state.ReplaceDatabase != null)
                 {
                     m_nextFrame = state.ReplaceDatabase;
@@ -546,7 +546,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             BeginGroup(box, node.SoftMask, node.BlendMode);
 
-            ProcessService.RegisterBookmark(img, m_currentSurface, m_nextFrame, imageMatrix, null, 0, (int)(node.Alpha * 255d));
+            ImageDrawer.RegisterBookmark(img, m_currentSurface, m_nextFrame, imageMatrix, null, 0, (int)(node.Alpha * 255d));
 
             EndGroup(node.SoftMask, node.BlendMode);
         }
@@ -589,7 +589,7 @@ namespace Mivoza.Pdf.Render.Pcl
         public void RenderClipImageMask(PdfRenderNode node, GraphicImage imgMask, PdfMatrix renderingMatrix,
             PdfMatrix imageMatrix)
         {
-            IconLoader newState = new IconLoader();
+            SurfaceStackLevel newState = new SurfaceStackLevel();
 
             m_renderingSurfaceStack.Push(newState);
 
@@ -611,7 +611,7 @@ namespace Mivoza.Pdf.Render.Pcl
             newState.HidePage = new SingleChannelRenderingSurface(bounds.X1, bounds.Y1, bounds.X2 - bounds.X1, bounds.Y2 - bounds.Y1);
             PdfRenderingSurface toSurface = m_currentSurface.CreateCompatibleSurface(bounds.X1, bounds.Y1, bounds.X2 - bounds.X1, bounds.Y2 - bounds.Y1);
 
-            ProcessService.RegisterBookmark(imgMask, newState.HidePage,
+            ImageDrawer.RegisterBookmark(imgMask, newState.HidePage,
                 newState.HidePage.Bounds, imageMatrix, null, 0, 255);
 
             newState.ReplaceDatabase = m_nextFrame;
@@ -699,7 +699,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 m_argbByteColor[1] = (byte)(node.Alpha * 255d);
             }
 
-            ProcessService.RegisterBookmark(img, m_currentSurface, m_currentSurface.Bounds, imageMatrix, m_argbByteColor, 0, (int)(node.Alpha * 255d));
+            ImageDrawer.RegisterBookmark(img, m_currentSurface, m_currentSurface.Bounds, imageMatrix, m_argbByteColor, 0, (int)(node.Alpha * 255d));
 
             EndGroup(node.SoftMask, node.BlendMode);
         }
@@ -749,7 +749,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 
 
-            ProcessService.RegisterBookmark(img, m_currentSurface, m_currentSurface.Bounds, invM, m_argbByteColor, 0, (int)(node.Alpha * 255d));
+            ImageDrawer.RegisterBookmark(img, m_currentSurface, m_currentSurface.Bounds, invM, m_argbByteColor, 0, (int)(node.Alpha * 255d));
 
             EndGroup(node.SoftMask, node.BlendMode);
 
@@ -764,7 +764,7 @@ namespace Mivoza.Pdf.Render.Pcl
             bounds = renderingMatrix.TransformRectangle(bounds[0], bounds[1],
                 bounds[2], bounds[3]);
 
-            IconLoader newState = new IconLoader();
+            SurfaceStackLevel newState = new SurfaceStackLevel();
 
             m_renderingSurfaceStack.Push(newState);
 
@@ -788,7 +788,7 @@ namespace Mivoza.Pdf.Render.Pcl
             PdfRenderingSurface surface = null;
             if (m_renderingSurfaceStack.Count > 0)
             {
-                IconLoader newState = m_renderingSurfaceStack.Pop();
+                SurfaceStackLevel newState = m_renderingSurfaceStack.Pop();
                 m_nextFrame = newState.ReplaceDatabase;
                 surface = m_currentSurface;
                 if (newState.SelectConfig != null)
@@ -913,7 +913,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 toSurface.Clear((int)(golor[0] * 255d + 0.5));
             }
 
-            IconLoader newState = new IconLoader();
+            SurfaceStackLevel newState = new SurfaceStackLevel();
 
             m_renderingSurfaceStack.Push(newState);
 
@@ -934,7 +934,7 @@ namespace Mivoza.Pdf.Render.Pcl
             if (m_renderingSurfaceStack.Count > 0)
             {
 
-                IconLoader newState = m_renderingSurfaceStack.Pop();
+                SurfaceStackLevel newState = m_renderingSurfaceStack.Pop();
 
 
                 softMaskSurface = m_currentSurface as NChannelRenderingSurface;
@@ -1003,7 +1003,7 @@ namespace Mivoza.Pdf.Render.Pcl
             if (softMask != null)
             {
 
-                IconLoader newState = new IconLoader();
+                SurfaceStackLevel newState = new SurfaceStackLevel();
 
                 m_renderingSurfaceStack.Push(newState);
 
@@ -1033,7 +1033,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 BoundingBox drawingRegion = new BoundingBox(bbox[0], bbox[1], bbox[2], bbox[3]);
 
-                IconLoader newState = new IconLoader();
+                SurfaceStackLevel newState = new SurfaceStackLevel();
 
                 m_renderingSurfaceStack.Push(newState);
 
@@ -1060,7 +1060,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     PdfRenderingSurface child = null;
                     if (m_renderingSurfaceStack.Count > 0)
                     {
-                        IconLoader newState = m_renderingSurfaceStack.Pop();
+                        SurfaceStackLevel newState = m_renderingSurfaceStack.Pop();
 
                         child = m_currentSurface;
                         if (newState.SelectConfig != null)
@@ -1103,7 +1103,7 @@ namespace Mivoza.Pdf.Render.Pcl
             };
             type3Bounds = newBounds;
 
-            IconLoader newState = new IconLoader();
+            SurfaceStackLevel newState = new SurfaceStackLevel();
             m_renderingSurfaceStack.Push(newState);
             BoundingBox drawingRegion = new BoundingBox(type3Bounds[0], type3Bounds[1], type3Bounds[2], type3Bounds[3]);
 
@@ -1141,7 +1141,7 @@ namespace Mivoza.Pdf.Render.Pcl
             PdfRenderingSurface child = null;
             if (m_renderingSurfaceStack.Count > 0)
             {
-                IconLoader newState = m_renderingSurfaceStack.Pop();
+                SurfaceStackLevel newState = m_renderingSurfaceStack.Pop();
 
                 child = m_currentSurface;
                 if (newState.SelectConfig != null)
@@ -1253,7 +1253,7 @@ namespace Mivoza.Pdf.Render.Pcl
             glyphBounds.X2 += 1;
             glyphBounds.Y2 += 1;
 
-            IconLoader newState = new IconLoader();
+            SurfaceStackLevel newState = new SurfaceStackLevel();
 
             m_renderingSurfaceStack.Push(newState);
 
@@ -1279,7 +1279,7 @@ namespace Mivoza.Pdf.Render.Pcl
             NChannelRenderingSurface gliphSurface = null;
             if (m_renderingSurfaceStack.Count > 0)
             {
-                IconLoader newState = m_renderingSurfaceStack.Pop();
+                SurfaceStackLevel newState = m_renderingSurfaceStack.Pop();
                 m_nextFrame = newState.ReplaceDatabase;
 
                 gliphSurface = m_currentSurface as NChannelRenderingSurface;
@@ -1305,7 +1305,7 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             PaintedBoundsCollector maker = new PaintedBoundsCollector(initMatrix);
 
-            ViewInvoker invoker = new ViewInvoker();
+            RenderingContentParser invoker = new RenderingContentParser();
 
             invoker.Context = nextSite;
 

@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// Read-only stream over a rendering surface; subclasses set length and do the pixel conversion
 	/// in Read. Writes are ignored.
 	/// </summary>
-	internal abstract class PackageTree : PdfStream
+	internal abstract class SurfaceStream : PdfStream
 	{
 		protected PdfRenderingSurface surface;
 
@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 		protected long position = 0L;
 
-		internal PackageTree(PdfRenderingSurface surface)
+		internal SurfaceStream(PdfRenderingSurface surface)
 		{
 			this.surface = surface;
 			this.position = 0L;

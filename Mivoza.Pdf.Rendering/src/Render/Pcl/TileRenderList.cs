@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// recorded it. Every override below follows the same three steps, and they must stay in that
 	/// order.
 	/// </summary>
-	internal class TileRenderList : MenuDictionary
+	internal class TileRenderList : RenderCommandList
 
 	{
 

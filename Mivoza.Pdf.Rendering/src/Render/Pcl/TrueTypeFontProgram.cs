@@ -11,7 +11,7 @@ using PdfTrueTypeTags = Mivoza.Pdf.Graphics.Fonts.TrueType.PdfTrueTypeTags;
 
 namespace Mivoza.Pdf.Render.Pcl
 {
-    internal class TrueTypeFontProgram : FormSite
+    internal class TrueTypeFontProgram : FontProgram
     {
         private byte[] buffer;
         private TrueTypeCollectionHeader collectionHeader;

@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.Rendering.Core
             double x0, y0,
                 x1, y1;
 
-            DirectoryType[] vertexes = { new DirectoryType(), new DirectoryType(), new DirectoryType(), new DirectoryType() };
+            MeshVertex[] vertexes = { new MeshVertex(), new MeshVertex(), new MeshVertex(), new MeshVertex() };
 
             // When Domain is missing or does not have exactly four entries, the unit square [0,1]
             // x [0,1] is used.
@@ -468,14 +468,14 @@ namespace Mivoza.Pdf.Rendering.Core
             shading.Extend[0] = e0;
             shading.Extend[1] = e1;
 
-            var vertex = new DirectoryType();
+            var vertex = new MeshVertex();
             vertex.activeValues = x0;
             vertex.lastUri = y0;
             vertex.activeGenerator[0] = 0;
 
             GraphicShading.AddVertex(shading, vertex);
 
-            var vertex_1 = new DirectoryType();
+            var vertex_1 = new MeshVertex();
             vertex_1.activeValues = x1;
             vertex_1.lastUri = y1;
             vertex_1.activeGenerator[0] = 0;
@@ -544,14 +544,14 @@ namespace Mivoza.Pdf.Rendering.Core
             shading.Extend[0] = e0;
             shading.Extend[1] = e1;
 
-            var vertex = new DirectoryType();
+            var vertex = new MeshVertex();
             vertex.activeValues = x0;
             vertex.lastUri = y0;
             vertex.activeGenerator[0] = r0;
 
             GraphicShading.AddVertex(shading, vertex);
 
-            var vertex_1 = new DirectoryType();
+            var vertex_1 = new MeshVertex();
             vertex_1.activeValues = x1;
             vertex_1.lastUri = y1;
             vertex_1.activeGenerator[0] = r1;
@@ -582,7 +582,7 @@ namespace Mivoza.Pdf.Rendering.Core
                 colorValuesCount = shading.ColorSpace.ColorComponentCount;
             }
 
-            DirectoryType[] triangle = { new DirectoryType(), new DirectoryType(), new DirectoryType(), new DirectoryType() };
+            MeshVertex[] triangle = { new MeshVertex(), new MeshVertex(), new MeshVertex(), new MeshVertex() };
 
             BitStreamReader reader = new BitStreamReader(stream);
 
@@ -607,7 +607,7 @@ namespace Mivoza.Pdf.Rendering.Core
                 {
                     case 0:
                         {
-                            DirectoryType unused = triangle[0];
+                            MeshVertex unused = triangle[0];
                             triangle[0] = triangle[3];
                             triangle[3] = unused;
 
@@ -637,7 +637,7 @@ namespace Mivoza.Pdf.Rendering.Core
                     // vertices.
                     case 1:
                         {
-                            DirectoryType unused = triangle[0];
+                            MeshVertex unused = triangle[0];
                             triangle[0] = triangle[1];
                             triangle[1] = triangle[2];
                             triangle[2] = triangle[3];
@@ -651,7 +651,7 @@ namespace Mivoza.Pdf.Rendering.Core
                     // between its first and third vertices.
                     case 2:
                         {
-                            DirectoryType unused = triangle[1];
+                            MeshVertex unused = triangle[1];
                             triangle[1] = triangle[2];
                             triangle[2] = triangle[3];
                             triangle[3] = unused;
@@ -693,15 +693,15 @@ namespace Mivoza.Pdf.Rendering.Core
                 return;
             }
 
-            DirectoryType[] currentRow = null;
+            MeshVertex[] currentRow = null;
             // Two row buffers are allocated once and swapped after each row, so no vertices are
             // allocated per row.
-            DirectoryType[] previousRow = new DirectoryType[parameters.VerticesPerRow];
-            DirectoryType[] rowBeforePreviousRow = new DirectoryType[parameters.VerticesPerRow];
+            MeshVertex[] previousRow = new MeshVertex[parameters.VerticesPerRow];
+            MeshVertex[] rowBeforePreviousRow = new MeshVertex[parameters.VerticesPerRow];
             for (i = 0; i < parameters.VerticesPerRow; ++i)
             {
-                previousRow[i] = new DirectoryType();
-                rowBeforePreviousRow[i] = new DirectoryType();
+                previousRow[i] = new MeshVertex();
+                rowBeforePreviousRow[i] = new MeshVertex();
             }
 
             bool firstRow = true;
@@ -1055,13 +1055,13 @@ namespace Mivoza.Pdf.Rendering.Core
         /// Splits the quad v0 v1 v2 v3 into the triangles (v0, v1, v3) and (v1, v3, v2). Both
         /// triangles share the diagonal v1 to v3.
         /// </summary>
-        private static void AddQuad(GraphicShading shading, DirectoryType v0, DirectoryType v1, DirectoryType v2, DirectoryType v3)
+        private static void AddQuad(GraphicShading shading, MeshVertex v0, MeshVertex v1, MeshVertex v2, MeshVertex v3)
         {
             GraphicShading.AddTriangle(shading, v0, v1, v3);
             GraphicShading.AddTriangle(shading, v1, v3, v2);
         }
 
-        private static void AddTriangle(GraphicShading shading, DirectoryType v0, DirectoryType v1, DirectoryType v2)
+        private static void AddTriangle(GraphicShading shading, MeshVertex v0, MeshVertex v1, MeshVertex v2)
         {
             GraphicShading.AddVertex(shading, v0);
             GraphicShading.AddVertex(shading, v1);
@@ -1072,7 +1072,7 @@ namespace Mivoza.Pdf.Rendering.Core
         /// Appends one vertex to the flat mesh. The number of colour values written depends on
         /// UseFunction, so that flag must be final before any vertex is added.
         /// </summary>
-        private static void AddVertex(GraphicShading shading, DirectoryType vertex)
+        private static void AddVertex(GraphicShading shading, MeshVertex vertex)
         {
             int colorComponentsPerValue = (shading.UseFunction ? 1 : shading.ColorSpace.ColorComponentCount);
 
@@ -1233,9 +1233,9 @@ namespace Mivoza.Pdf.Rendering.Core
         /// points 12 to 15 fill the inner cells in the order [1][1], [1][2], [2][2], [2][1]. Any
         /// other code leaves the grid as it was created.
         /// </summary>
-        internal static ServerService CreatePatch(int shadingType, DoublePair[] points)
+        internal static MeshPatch CreatePatch(int shadingType, DoublePair[] points)
         {
-            var result = new ServerService();
+            var result = new MeshPatch();
             if (shadingType == 6)
             {
                 result.activeValues[0][0] = points[0];
@@ -1327,10 +1327,10 @@ namespace Mivoza.Pdf.Rendering.Core
         /// Halves the patch depthU times along u. Each leaf is then handed to SubdividePatchV, so
         /// depths 3 and 3 give 2^3 * 2^3 = 64 pieces.
         /// </summary>
-        internal static void SubdividePatchU(GraphicShading shading, ServerService patch, int depthU, int depthV)
+        internal static void SubdividePatchU(GraphicShading shading, MeshPatch patch, int depthU, int depthV)
         {
-            var lower = new ServerService();
-            var upper = new ServerService();
+            var lower = new MeshPatch();
+            var upper = new MeshPatch();
             GraphicShading.SplitPatchU(patch, lower, upper);
             --depthU;
             if (depthU == 0)
@@ -1350,7 +1350,7 @@ namespace Mivoza.Pdf.Rendering.Core
         /// are the averages of the two corners they lie between, and both halves share those
         /// averaged colours.
         /// </summary>
-        internal static void SplitPatchU(ServerService patch, ServerService lower, ServerService upper)
+        internal static void SplitPatchU(MeshPatch patch, MeshPatch lower, MeshPatch upper)
         {
             GraphicShading.SplitCurve(patch.activeValues[0], lower.activeValues[0], upper.activeValues[0], 1);
             GraphicShading.SplitCurve(patch.activeValues[1], lower.activeValues[1], upper.activeValues[1], 1);
@@ -1409,10 +1409,10 @@ namespace Mivoza.Pdf.Rendering.Core
             second[3 * step].Y = curve[3 * step].Y;
         }
 
-        internal static void SubdividePatchV(ServerService patch, GraphicShading shading, int depth)
+        internal static void SubdividePatchV(MeshPatch patch, GraphicShading shading, int depth)
         {
-            var lower = new ServerService();
-            var upper = new ServerService();
+            var lower = new MeshPatch();
+            var upper = new MeshPatch();
             GraphicShading.SplitPatchV(patch, lower, upper);
             --depth;
             if (depth == 0)
@@ -1427,7 +1427,7 @@ namespace Mivoza.Pdf.Rendering.Core
             }
         }
 
-        internal static void SplitPatchV(ServerService patch, ServerService lower, ServerService upper)
+        internal static void SplitPatchV(MeshPatch patch, MeshPatch lower, MeshPatch upper)
         {
             GraphicShading.SplitCurve(patch.Column(0), lower.Column(0), upper.Column(0), 4);
             GraphicShading.SplitCurve(patch.Column(1), lower.Column(1), upper.Column(1), 4);
@@ -1451,12 +1451,12 @@ namespace Mivoza.Pdf.Rendering.Core
         /// Keeps only the four corners of a fully subdivided patch and adds them as a flat-sided
         /// quad. The inner control points no longer affect the output at this stage.
         /// </summary>
-        internal static void AddPatch(ServerService patch, GraphicShading shading)
+        internal static void AddPatch(MeshPatch patch, GraphicShading shading)
         {
-            var v0 = new DirectoryType();
-            var v1 = new DirectoryType();
-            var v2 = new DirectoryType();
-            var v3 = new DirectoryType();
+            var v0 = new MeshVertex();
+            var v1 = new MeshVertex();
+            var v2 = new MeshVertex();
+            var v3 = new MeshVertex();
 
             v0.activeValues = patch.activeValues[0][0].X;
             v0.lastUri = patch.activeValues[0][0].Y;

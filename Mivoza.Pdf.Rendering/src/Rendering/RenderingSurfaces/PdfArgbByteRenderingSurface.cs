@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
    return new Render . Pcl . ArgbByteToRgbaStream ( this ) ;
   }
 
-  internal override Render . Pcl . PackageTree OpenImageStream () {
+  internal override Render . Pcl . SurfaceStream OpenImageStream () {
    return new Render . Pcl . ArgbByteToRgbaStream ( this ) ;
   }
 

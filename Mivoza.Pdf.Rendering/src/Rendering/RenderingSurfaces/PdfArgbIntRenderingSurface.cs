@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
  /// <summary>
  /// Represents rendering surface backed by array of integer, organized as packed 32bpp bits: alpha, red, green, blue, i.e AAAA RRRR GGGG BBBB ... AAAA RRRR GGGG BBBB.
  /// </summary>
- public class PdfArgbIntRenderingSurface : PdfRenderingSurface , Render . Pcl . TemplateManager {
+ public class PdfArgbIntRenderingSurface : PdfRenderingSurface , Render . Pcl . IIntBitmapSurface {
   /// <summary>
   /// Initializes a new instance of the <see cref="PdfArgbIntRenderingSurface"/> class.
   /// </summary>
@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
    return new Render . Pcl . ArgbIntToRgbaStream ( this ) ;
   }
 
-  internal override Render . Pcl . PackageTree OpenImageStream () {
+  internal override Render . Pcl . SurfaceStream OpenImageStream () {
    return new Render . Pcl . ArgbIntToRgbaStream ( this ) ;
   }
 

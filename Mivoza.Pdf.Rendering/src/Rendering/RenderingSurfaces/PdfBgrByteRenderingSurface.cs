@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             return new BgrByteToRgbaStream(this);
         }
 
-        internal override PackageTree OpenImageStream()
+        internal override SurfaceStream OpenImageStream()
         {
             return new BgrByteToRgbStream(this);
         }

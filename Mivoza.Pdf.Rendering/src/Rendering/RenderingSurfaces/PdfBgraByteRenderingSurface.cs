@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
    return new Render . Pcl . BgraByteToRgbaStream ( this ) ;
   }
 
-  internal override Render . Pcl . PackageTree OpenImageStream () {
+  internal override Render . Pcl . SurfaceStream OpenImageStream () {
    return new Render . Pcl . BgraByteToRgbaStream ( this ) ;
   }
 

@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
  /// <summary>
  /// Represents rendering surface backed by array of integer, organized as packed 32bpp bits: blue, green, red, alpha, i.e BBBB GGGG RRRR AAAA ... BBBB GGGG RRRR AAAA.
  /// </summary>
- public class PdfBgraIntRenderingSurface : PdfRenderingSurface , Render . Pcl . TemplateManager {
+ public class PdfBgraIntRenderingSurface : PdfRenderingSurface , Render . Pcl . IIntBitmapSurface {
   /// <summary>
   /// Bgras the int rendering surface.
   /// </summary>
@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
    return new Render . Pcl . BgraIntToRgbaStream ( this ) ;
   }
 
-  internal override Render . Pcl . PackageTree OpenImageStream () {
+  internal override Render . Pcl . SurfaceStream OpenImageStream () {
    return new Render . Pcl . BgraIntToRgbaStream ( this ) ;
   }
 

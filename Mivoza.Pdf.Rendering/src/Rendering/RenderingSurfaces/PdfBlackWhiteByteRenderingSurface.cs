@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             return null;
         }
 
-        internal override PackageTree OpenImageStream()
+        internal override SurfaceStream OpenImageStream()
         {
             return new BlackWhiteStream(this);
         }

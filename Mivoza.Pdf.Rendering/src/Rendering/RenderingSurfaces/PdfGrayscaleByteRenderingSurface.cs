@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             return new GrayscaleToRgbaStream(this);
         }
 
-        internal override PackageTree OpenImageStream()
+        internal override SurfaceStream OpenImageStream()
         {
             return new GrayscaleStream(this);
         }

@@ -62,31 +62,31 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// Groups the surface types by pixel layout: four-channel int, four-channel byte, and byte
         /// layouts with fewer channels; any other type throws.
         /// </summary>
-        internal MenuItemHelper PixelLayout
+        internal SurfacePixelLayout PixelLayout
         {
             get
             {
-                MenuItemHelper result = MenuItemHelper.activeGenerator;
+                SurfacePixelLayout result = SurfacePixelLayout.activeGenerator;
 
                 switch (type)
                 {
                     case PdfRenderingSurfaceType.ArgbInt:
                     case PdfRenderingSurfaceType.RgbaInt:
                     case PdfRenderingSurfaceType.BgraInt:
-                        result = MenuItemHelper.activeValues;
+                        result = SurfacePixelLayout.activeValues;
                         break;
 
                     case PdfRenderingSurfaceType.ArgbByte:
                     case PdfRenderingSurfaceType.RgbaByte:
                     case PdfRenderingSurfaceType.BgraByte:
-                        result = MenuItemHelper.lastUri;
+                        result = SurfacePixelLayout.lastUri;
                         break;
 
                     case PdfRenderingSurfaceType.RgbByte:
                     case PdfRenderingSurfaceType.BgrByte:
                     case PdfRenderingSurfaceType.GrayscaleByte:
                     case PdfRenderingSurfaceType.BlackWhiteByte:
-                        result = MenuItemHelper.activeGenerator;
+                        result = SurfacePixelLayout.activeGenerator;
                         break;
 
                     default:
@@ -333,7 +333,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             return null;
         }
 
-        internal virtual PackageTree OpenImageStream()
+        internal virtual SurfaceStream OpenImageStream()
         {
             return null;
         }
@@ -368,7 +368,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
                 }
                 else
                 {
-                    TemplateManager argbInt = this as TemplateManager;
+                    IIntBitmapSurface argbInt = this as IIntBitmapSurface;
                     int[] rawBitmap = new int[a.Width * a.Height];
                     this.CopyBitmap(rawBitmap, a, argbInt.Bitmap, this.Bounds);
                     this.SetBitmap(rawBitmap);

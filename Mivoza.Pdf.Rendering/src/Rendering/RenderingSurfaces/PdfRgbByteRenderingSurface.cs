@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             return new RgbToRgbaStream(this);
         }
 
-        internal override PackageTree OpenImageStream()
+        internal override SurfaceStream OpenImageStream()
         {
             return new RgbStream(this);
         }

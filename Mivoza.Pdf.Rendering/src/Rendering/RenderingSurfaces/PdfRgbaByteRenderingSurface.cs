@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             return new RgbaByteStream(this);
         }
 
-        internal override PackageTree OpenImageStream()
+        internal override SurfaceStream OpenImageStream()
         {
             return new RgbaByteStream(this);
         }

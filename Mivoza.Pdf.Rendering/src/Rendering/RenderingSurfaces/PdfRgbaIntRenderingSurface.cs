@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
     /// <summary>
     /// Stores each pixel as one int, with byte 0 in the low bits and byte 3 in the high bits.
     /// </summary>
-    public class PdfRgbaIntRenderingSurface : PdfRenderingSurface, TemplateManager
+    public class PdfRgbaIntRenderingSurface : PdfRenderingSurface, IIntBitmapSurface
     {
         public PdfRgbaIntRenderingSurface(int width, int height)
             : this(0, 0, width, height)
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             return new RgbaIntStream(this);
         }
 
-        internal override PackageTree OpenImageStream()
+        internal override SurfaceStream OpenImageStream()
         {
             return new RgbaIntStream(this);
         }

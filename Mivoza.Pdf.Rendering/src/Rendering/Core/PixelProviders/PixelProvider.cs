@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Rendering.Core.PixelProviders
                     break;
                     
                 case PdfColorSpaceType.LabColorSpace:
-                    result = new Mivoza.Pdf.Render.Pcl.DiskProvider(image);
+                    result = new Mivoza.Pdf.Render.Pcl.LabPixelProvider(image);
                     break;
                     
                 case PdfColorSpaceType.CalGrayColorSpace:

@@ -1,0 +1,361 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Mivoza.Pdf.Core.Encodings;
+using Mivoza.Pdf.Rendering.Core;
+using Mivoza.Pdf.Rendering.Core.Fonts;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.Fonts.TrueType;
+
+namespace Mivoza.Pdf.Render.Pcl
+{
+    internal partial class FontProgram
+    {
+        private RenderingFont activeValues;
+        protected FontProgramFormat lastUri;
+        private int activeGenerator;
+        private int nameCollection;
+        private int activePath;
+        private int optionsDisposed;
+        private int nextMessage;
+        private string rootOutput;
+        private string parentUri;
+        private int currentOutput;
+        protected EncodingRecord valuesCollection;
+        protected string[] variableCache;
+        protected BoundingBox currentUrl;
+        protected ushort outputPosition;
+        protected short filterPosition;
+        protected short messageHeader;
+        protected short parentGenerator;
+        protected short activeLine;
+        protected short pathAvailable;
+        protected short reasonInitialized;
+        protected short urlHeader;
+        protected PdfMatrix urlList;
+        private Dictionary<int, GlyphDefinition> previousKeywords;
+
+        internal FontProgram()
+        {
+            // The glyph cache starts empty and is filled lazily by SplitActivity.
+            this.previousKeywords = new Dictionary<int, GlyphDefinition>();
+        }
+
+        internal RenderingFont JoinProject
+        {
+            get { return this.activeValues; }
+        }
+
+        internal FontProgramFormat ExtractConfig
+        {
+            get { return this.lastUri; }
+        }
+
+        internal int FreeResource
+        {
+            get { return activeGenerator; }
+            set { activeGenerator = value; }
+        }
+
+        internal int ConnectForm
+        {
+            get { return nameCollection; }
+            set { nameCollection = value; }
+        }
+
+        internal int ClearComponent
+        {
+            get { return activePath; }
+            set { activePath = value; }
+        }
+
+        internal int FreeDrive
+        {
+            get { return optionsDisposed; }
+            set { optionsDisposed = value; }
+        }
+
+        internal int Delete
+        {
+            get { return nextMessage; }
+            set { nextMessage = value; }
+        }
+
+        internal string EnableSolution
+        {
+            get { return rootOutput; }
+            set { rootOutput = value; }
+        }
+
+        internal string ToggleDevice
+        {
+            get { return parentUri; }
+            set { parentUri = value; }
+        }
+
+        internal int PublishAction
+        {
+            get { return currentOutput; }
+            set { currentOutput = value; }
+        }
+
+        internal virtual EncodingRecord PrintDomain
+        {
+            get { return this.valuesCollection; }
+            set { this.valuesCollection = value; }
+        }
+
+        internal virtual string[] FreePage
+        {
+            get { return this.variableCache; }
+            set { this.variableCache = value; }
+        }
+
+        internal BoundingBox SaveVector
+        {
+            get { return this.currentUrl; }
+            set { this.currentUrl = value; }
+        }
+
+        internal ushort ProcessContext
+        {
+            get { return this.outputPosition; }
+            set { this.outputPosition = value; }
+        }
+
+        internal short SaveGroup
+        {
+            get { return this.filterPosition; }
+            set { this.filterPosition = value; }
+        }
+
+        internal short CopyActivator
+        {
+            get { return this.messageHeader; }
+            set { this.messageHeader = value; }
+        }
+
+        internal short TestControl
+        {
+            get { return this.parentGenerator; }
+            set { this.parentGenerator = value; }
+        }
+
+        internal short FormatMemory
+        {
+            get { return this.activeLine; }
+            set { this.activeLine = value; }
+        }
+
+        internal short DisposeMenuItem
+        {
+            get { return this.pathAvailable; }
+            set { this.pathAvailable = value; }
+        }
+
+        internal short DeployAssistant
+        {
+            get { return this.reasonInitialized; }
+            set { this.reasonInitialized = value; }
+        }
+
+        internal short FormatDisk
+        {
+            get { return this.urlHeader; }
+            set { this.urlHeader = value; }
+        }
+
+        internal PdfMatrix SaveBitmap
+        {
+            get { return this.urlList; }
+            set { this.urlList = value; }
+        }
+
+        /// <summary>
+        /// Picks a parser from the font bytes first and only then from the subtype name, so an
+        /// embedded font whose data says otherwise is still read by its content. Returns null when
+        /// a stream is given but no probe or subtype matches. A null stream means no embedded
+        /// program: Type3 gets its own font, and everything else is resolved from the font name
+        /// passed in activeGenerator.
+        /// </summary>
+        internal static FontProgram DeployClient(Stream activeValues, string lastUri, string activeGenerator, int nameCollection, bool activePath)
+        {
+            FontProgram result = null;
+            if (activeValues != null)
+            {
+                // Each probe reads from the stream, so the start position is saved and restored
+                // before every probe and every parse; without that the next reader would begin
+                // mid-file.
+                long position = activeValues.Position;
+                if (TrueTypeFontProgram.ResolveTreeNode(activeValues) == true)
+                {
+                    activeValues.Position = position;
+
+                    TrueTypeFontProgram invoker = new TrueTypeFontProgram();
+                    // A null result means the data parsed as this type directly; otherwise the
+                    // returned bytes hold a compact font program that is parsed again below.
+                    byte[] bytes = invoker.DisposeMenu(activeValues, nameCollection);
+                    if (bytes == null)
+                        result = invoker;
+                    else
+                    {
+                        MemoryStream activeLine = new MemoryStream(bytes);
+                        CffFontProgram registry = new CffFontProgram();
+                        // Same parser call and flag as the Type1C and CIDFontType0C branch, since
+                        // the extracted bytes are handled as that compact form.
+                        registry.DisposeMenu(activeLine, true);
+                        result = registry;
+                    }
+                }
+                else
+                {
+                    activeValues.Position = position;
+                    if (Type1FontProgram.SaveConfig(activeValues) == true)
+                    {
+                        activeValues.Position = position;
+                        Type1FontProgram serializer = new Type1FontProgram();
+                        serializer.DisposeMenu(activeValues);
+                        result = serializer;
+                    }
+                    else if (lastUri == "/CIDFontType0C" || lastUri == "/Type1C")
+                    {
+                        activeValues.Position = position;
+                        CffFontProgram compactRegistry = new CffFontProgram();
+                        compactRegistry.DisposeMenu(activeValues, true);
+                        result = compactRegistry;
+                    }
+                    else if (lastUri == "/CIDFontType0")
+                    {
+                        activeValues.Position = position;
+                        Type1FontProgram cidSerializer = new Type1FontProgram();
+                        cidSerializer.DisposeMenu(activeValues);
+                        result = cidSerializer;
+                    }
+                }
+            }
+            else if (lastUri == "/Type3")
+                result = new Type3FontProgram();
+            else if (StandardFontProgram.IsStandardFont(activeGenerator) && activePath == false)
+            {
+                StandardFontProgram eventArgs = new StandardFontProgram();
+                eventArgs.DisposeMenu(activeGenerator);
+                result = eventArgs;
+            }
+            else
+            {
+                SubstituteFontProgram converter = new SubstituteFontProgram();
+                converter.DisposeMenu(activeGenerator);
+                result = converter;
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The base class maps no glyph names and returns 0 for any name. Subclasses override it.
+        /// </summary>
+        internal virtual int DisposePage(string activeValues)
+        {
+            return 0;
+        }
+
+        /// <summary>
+        /// Three lookups in order, each only when the previous one gave 0. First the code itself.
+        /// Then the code shifted into the 0xF000 private-use range, where symbolic character maps
+        /// often place their glyphs: code 0x41 is tried as 0xF041. Last, 0x22EF falls back to the
+        /// plain ellipsis glyph. A result of 0 means no glyph was found.
+        /// </summary>
+        internal int ChangeSymbol(int activeValues)
+        {
+            int glyphIndex = this.TestNode(activeValues);
+
+            if (glyphIndex == 0)
+                glyphIndex = this.TestNode(0xF000 + activeValues);
+
+            if (glyphIndex == 0 && activeValues == 0x22EF)//midline horizontal ellipsis 
+                glyphIndex = this.TestNode(0x2026);//horizontal ellipsis 
+
+            return glyphIndex;
+        }
+
+        /// <summary>
+        /// Returns 0 when no character map is selected or the code is absent. The cast to char
+        /// keeps only the low 16 bits, so codes above 0xFFFF look up a truncated key.
+        /// </summary>
+        internal virtual int TestNode(int activeValues)
+        {
+            if (this.valuesCollection != null)
+            {
+                if (this.valuesCollection.EncodingMap.ContainsKey((char)activeValues) == true)
+                    return this.valuesCollection.EncodingMap[(char)activeValues];
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// Glyphs are cached per glyph index for the life of this object, and the first result,
+        /// including a null one, is reused. The layout passed in is stored on every call, even on a
+        /// cache hit, so JoinProject always reflects the most recent caller.
+        /// </summary>
+        internal GlyphDefinition SplitActivity(int activeValues, RenderingFont lastUri)
+        {
+            this.activeValues = lastUri;
+
+            if (this.previousKeywords.ContainsKey(activeValues) == true)
+                return this.previousKeywords[activeValues];
+
+            GlyphDefinition glyph = this.EditDeployment(activeValues);
+            this.previousKeywords[activeValues] = glyph;
+
+            return glyph;
+        }
+
+        /// <summary>
+        /// Selects the symbolic character map used by TestNode. Leaves the current map unchanged
+        /// when nothing qualifies.
+        /// </summary>
+        internal void DetachServer()
+        {
+            if (this.UnregisterBuilder != null)
+            {
+                // Scans from the last table backwards, so a later table wins a tie.
+                for (int index = this.UnregisterBuilder.Length - 1; index >= 0; index--)
+                {
+                    if (this.UnregisterBuilder[index] != null)
+                    {
+                        if (this.UnregisterBuilder[index].Encoding == PdfFontEncoding.MSSymbolic)
+                        {
+                            // The first pass prefers symbolic tables with platform 3 encoding 10
+                            // or platform 0 encoding 4, which are the full-range Unicode character
+                            // maps in TrueType. It skips empty ones so that a present but empty
+                            // table is never chosen.
+                            if ((this.UnregisterBuilder[index].PlatformID == 3 && this.UnregisterBuilder[index].EncodingID == 10) || (this.UnregisterBuilder[index].PlatformID == 0 && this.UnregisterBuilder[index].EncodingID == 4))
+                            {
+                                if (this.UnregisterBuilder[index].EncodingMap.Count > 0)
+                                {
+                                    this.valuesCollection = this.UnregisterBuilder[index];
+                                    return;
+                                }
+                            }
+                        }
+                    }
+                }
+
+                // The second pass accepts any non-empty symbolic table.
+                for (int activeValues = this.UnregisterBuilder.Length - 1; activeValues >= 0; activeValues--)
+                {
+                    if (this.UnregisterBuilder[activeValues] != null)
+                    {
+                        if (this.UnregisterBuilder[activeValues].Encoding == PdfFontEncoding.MSSymbolic)
+                        {
+                            if (this.UnregisterBuilder[activeValues].EncodingMap.Count > 0)
+                            {
+                                this.valuesCollection = this.UnregisterBuilder[activeValues];
+                                return;
+                            }
+                        }
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,672 @@
+namespace Mivoza.Pdf.Render.Pcl
+{
+	/// <summary>
+	/// Class for building list of rendering commands for Pdf rendering.
+	/// </summary>
+	internal class RenderCommandList
+	{
+		/// <summary>
+		/// First Pdf render command.
+		/// </summary>
+		protected Mivoza.Pdf.Rendering.Core.PdfRenderNode activeValues;
+
+		/// <summary>
+		/// Last Pdf render command.
+		/// </summary>
+		protected Mivoza.Pdf.Rendering.Core.PdfRenderNode lastUri;
+
+		/// <summary>
+		/// Init render commands.
+		/// </summary>
+		internal RenderCommandList()
+		{
+			// The list starts with a sentinel node of command None, so the head is never null and
+			// every append has a predecessor to link from.
+			this.activeValues = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.None);
+			this.activeValues.RenderingMatrix = new Mivoza.Pdf.Graphics.PdfMatrix();
+			// Head and tail start as the same node. The list is never empty, and the first real
+			// command is always ViewLine.Next.
+			this.lastUri = this.activeValues;
+		}
+
+		/// <summary>
+		/// First Pdf render command.
+		/// </summary>
+		internal Mivoza.Pdf.Rendering.Core.PdfRenderNode ViewLine
+		{
+            get
+            {
+                return this.activeValues;
+            }
+		}
+
+		/// <summary>
+		/// Last Pdf render command.
+		/// </summary>
+		internal Mivoza.Pdf.Rendering.Core.PdfRenderNode EnableEmulator
+		{
+            get
+            {
+                return this.lastUri;
+            }
+		}
+
+		/// <summary>
+        /// Computes the bounding box of a filled or stroked path.
+		/// </summary>
+        /// <param name="activeValues">Current pdf render path.</param>
+		/// <param name="lastUri">Current Pdf rendering GraphicsState.</param>
+		/// <param name="activeGenerator">Current rendering matrix.</param>
+        /// <param name="nameCollection">True to stroke path, false to fill path.</param>
+        /// <returns>Path bounding box with respect to line width and transformation matrix.</returns>
+		[System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+        internal double[] BuildStore(Mivoza.Pdf.Rendering.Core.GraphicPath activeValues, Mivoza.Pdf.Graphics.PdfGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator, bool nameCollection)
+		{
+            Mivoza.Pdf.Rendering.Core.BoundingBox box = null;
+            // flatness scales inversely with zoom. With zoom 2 it is 0.15; with zoom 0.5 it is
+            // 0.6.
+            double zoom = MatrixHelper.MeanScale(activeGenerator);
+            double flatness = 0.3 / zoom;
+            EdgeList converter = new EdgeList();
+            // The converter is seeded with a box of ±999999 before any path is added to it.
+            converter.OrderProcess(new Mivoza.Pdf.Rendering.Core.BoundingBox(-999999, -999999, 999999, 999999));
+
+            if (nameCollection)
+            {
+                double width = lastUri.LineWidth;
+
+                // Very thin lines, including zero width, are widened to 1/zoom. For example, with
+                // zoom 4 and width 0.05 the product is 0.2, which is below 0.3, so width becomes
+                // 0.25.
+                if (width * zoom < 0.3)
+                {
+                    width = 1 / zoom;
+                }
+
+                // Only a non-null, non-empty dash array takes the dashed route. A null or empty
+                // array is measured like a solid stroke.
+                if (lastUri.DashPattern != null)
+                {
+                    if (lastUri.DashPattern.Length > 0)
+                    {
+                        converter.OpenDialog(activeValues.Start, lastUri, activeGenerator, flatness, width);
+                    }
+                    else
+                    {
+                        converter.ToggleDrive(activeValues.Start, lastUri, activeGenerator, flatness, width);
+                    }
+                }
+                else
+                {
+                    converter.ToggleDrive(activeValues.Start, lastUri, activeGenerator, flatness, width);
+                }
+            }
+            else
+            {
+                // A fill is measured without any line width.
+                converter.HidePage(activeValues.Start, activeGenerator, flatness);
+            }
+
+            // The box is read only after this call, so keep this order.
+            converter.RegisterXmlFile();
+            box = converter.InsertClient;
+            return box.ToArray();
+		}
+
+		/// <summary>
+		/// Prepares Pdf rendering command with path stroke and adds it to a list of Pdf rendering commands.
+		/// </summary>
+        /// <param name="activeValues">Current Pdf render path.</param>
+		/// <param name="lastUri">Current Pdf rendering GraphicsState.</param>
+		/// <param name="activeGenerator">Current rendering matrix.</param>
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+        internal virtual void OrderDrive(Mivoza.Pdf.Rendering.Core.GraphicPath activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator)
+		{
+            Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.StrokePath);
+
+            // The path bounds come back in path space, before any transformation.
+            activeValues.GetBounds(ref activeGenerator_.LLX, ref activeGenerator_.LLY, ref activeGenerator_.URX, ref activeGenerator_.URY);
+
+            // The box is grown by half the line width on each side while still in path space. For
+            // example, a path spanning 0..10 with width 2 becomes -1..11.
+            double num2 = lastUri.LineWidth / 2;
+            activeGenerator_.LLX -= num2;
+            activeGenerator_.LLY -= num2;
+            activeGenerator_.URX += num2;
+            activeGenerator_.URY += num2;
+            // Only the lower-left and upper-right corners are transformed.
+            Mivoza.Pdf.Graphics.PdfPoint point = lastUri.CTM.TransformPoint(activeGenerator_.LLX, activeGenerator_.LLY);
+            Mivoza.Pdf.Graphics.PdfPoint point2 = lastUri.CTM.TransformPoint(activeGenerator_.URX, activeGenerator_.URY);
+            // Min and max keep LLX <= URX and LLY <= URY even when the matrix flips an axis, such
+            // as a negated y scale.
+            activeGenerator_.LLX = System.Math.Min(point.X, point2.X);
+            activeGenerator_.LLY = System.Math.Min(point.Y, point2.Y);
+            activeGenerator_.URX = System.Math.Max(point.X, point2.X);
+            activeGenerator_.URY = System.Math.Max(point.Y, point2.Y);
+
+            activeGenerator_.DisplayItem = activeValues;
+            // A new matrix is built from the state's CTM, so the node does not share the state's
+            // instance. RenderingMatrix, by contrast, is stored as the reference it was passed.
+            activeGenerator_.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(lastUri.CTM);
+            activeGenerator_.RenderingMatrix = activeGenerator;
+            activeGenerator_.ColorSpace = lastUri.StrokeColorSpace;
+            activeGenerator_.Color = lastUri.StrokeColor;
+            activeGenerator_.Alpha = lastUri.StrokeAlpha;
+            activeGenerator_.Pattern = lastUri.StrokePattern;
+
+            activeGenerator_.StrokeCtx = new Mivoza.Pdf.Rendering.Core.StrokeContext();
+            activeGenerator_.StrokeCtx.Ctm = activeGenerator;
+            activeGenerator_.StrokeCtx.LineJoin = lastUri.LineJoin;
+            activeGenerator_.StrokeCtx.LineCap = lastUri.LineCap;
+            activeGenerator_.StrokeCtx.LineWidth = lastUri.LineWidth;
+            activeGenerator_.StrokeCtx.MiterLimit = lastUri.MiterLimit;
+            // The per-node stroke counters (Sn, Bn, Toggle, Offset, Phase) always start at zero
+            // and false for a new stroke.
+            activeGenerator_.StrokeCtx.Sn = 0;
+            activeGenerator_.StrokeCtx.Bn = 0;
+            activeGenerator_.StrokeCtx.IsDot = false;
+            activeGenerator_.StrokeCtx.DashPattern = lastUri.DashPattern;
+            activeGenerator_.StrokeCtx.DashPhase = lastUri.DashPhase;
+            activeGenerator_.StrokeCtx.Toggle = false;
+            activeGenerator_.StrokeCtx.Offset = 0;
+            activeGenerator_.StrokeCtx.Phase = 0;
+
+            activeGenerator_.BlendMode = lastUri.BlendMode;
+            // The soft mask and blend mode are captured at append time. Later changes to the
+            // graphics state do not reach this node.
+            activeGenerator_.SoftMask = lastUri.SoftMask;
+
+            // Appending means linking from the current tail and then advancing the tail. Every
+            // builder below follows this two-step order.
+            this.lastUri.Next = activeGenerator_;
+            this.lastUri = activeGenerator_;
+		}
+
+        /// <summary>
+        /// Prepares Pdf rendering command with path fill and adds it to a list of Pdf rendering commands.
+        /// </summary>
+        /// <param name="activeValues">Current Pdf render path.</param>
+        /// <param name="lastUri">Current Pdf rendering GraphicsState.</param>
+        /// <param name="activeGenerator">Current rendering matrix.</param>
+        /// <param name="nameCollection">Current path fill mode.</param>
+        /// <param name="activePath">True is Pdf render command should support overprint, false otherwise.</param>
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+        internal virtual void ChangeToolbar(Mivoza.Pdf.Rendering.Core.GraphicPath activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator, Mivoza.Pdf.Graphics.PdfFillMode nameCollection, bool activePath)
+		{
+            Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.FillPath);
+            // A fill is not padded by line width, unlike a stroke.
+            activeValues.GetBounds(ref activeGenerator_.LLX, ref activeGenerator_.LLY, ref activeGenerator_.URX, ref activeGenerator_.URY);
+            Mivoza.Pdf.Graphics.PdfPoint point = lastUri.CTM.TransformPoint(activeGenerator_.LLX, activeGenerator_.LLY);
+            Mivoza.Pdf.Graphics.PdfPoint point2 = lastUri.CTM.TransformPoint(activeGenerator_.URX, activeGenerator_.URY);
+            activeGenerator_.LLX = System.Math.Min(point.X, point2.X);
+            activeGenerator_.LLY = System.Math.Min(point.Y, point2.Y);
+            activeGenerator_.URX = System.Math.Max(point.X, point2.X);
+            activeGenerator_.URY = System.Math.Max(point.Y, point2.Y);
+
+            activeGenerator_.DisplayItem = activeValues;
+            activeGenerator_.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(lastUri.CTM);
+            activeGenerator_.RenderingMatrix = activeGenerator;
+            activeGenerator_.ColorSpace = lastUri.FillColorSpace;
+            activeGenerator_.Color = lastUri.FillColor;
+            activeGenerator_.Alpha = lastUri.FillAlpha;
+            activeGenerator_.Pattern = lastUri.FillPattern;
+            activeGenerator_.BlendMode = lastUri.BlendMode;
+            activeGenerator_.SoftMask = lastUri.SoftMask;
+
+            // The flags are bit fields. 0x1 marks overprint and 0x2 marks the Winding fill mode,
+            // while any other fill mode leaves 0x2 clear. Both set gives 3. Because the bits are
+            // distinct and start from 0, += acts like a bitwise OR.
+            activeGenerator_.Flags = 0;
+            if (activePath)
+            {
+                activeGenerator_.Flags += 0x1;
+            }
+
+            if (nameCollection == Mivoza.Pdf.Graphics.PdfFillMode.Winding)
+            {
+                activeGenerator_.Flags += 0x00000002;
+            }
+
+            this.lastUri.Next = activeGenerator_;
+            this.lastUri = activeGenerator_;
+		}
+
+        /// <summary>
+        /// Prepares Pdf rendering command with path clipping and adds it to a list of Pdf rendering commands.
+        /// </summary>
+        /// <param name="activeValues">Current Pdf render path.</param>
+        /// <param name="lastUri">Current Pdf rendering GraphicsState.</param>
+        /// <param name="activeGenerator">Current rendering matrix.</param>
+        /// <param name="nameCollection">Current path fill mode.</param>
+        /// <param name="activePath">True is Pdf render command should support overprint, false otherwise.</param>
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+        internal virtual void InsertClient(Mivoza.Pdf.Rendering.Core.GraphicPath activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator, Mivoza.Pdf.Graphics.PdfFillMode nameCollection, bool activePath)
+		{
+            // ClipDepth is raised for every clip node. The EndClip builder does not lower it.
+            lastUri.ClipDepth += 1;
+
+            // Clip nodes carry no bounds; LLX..URY are left as the node constructor sets them.
+            Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.ClipPath);
+            activeGenerator_.DisplayItem = activeValues;
+            activeGenerator_.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(lastUri.CTM);
+            activeGenerator_.RenderingMatrix = activeGenerator;
+            activeGenerator_.ColorSpace = lastUri.FillColorSpace;
+            activeGenerator_.Color = lastUri.FillColor;
+            activeGenerator_.Alpha = lastUri.FillAlpha;
+            activeGenerator_.BlendMode = lastUri.BlendMode;
+            activeGenerator_.SoftMask = lastUri.SoftMask;
+
+            // This uses the same bit layout as fill nodes: 0x1 marks overprint and 0x2 marks
+            // Winding.
+            activeGenerator_.Flags = 0;
+
+            if (nameCollection == Mivoza.Pdf.Graphics.PdfFillMode.Winding)
+            {
+                activeGenerator_.Flags += 0x00000002;
+            }
+
+            if (activePath)
+            {
+                activeGenerator_.Flags += 0x1;
+
+                // With overprint, the low 8 bits of OpenToolbar go into bits 24..31. For example,
+                // a value of 1 with Winding and overprint gives 0x01000003.
+                uint num3 = (uint)lastUri.TextRenderingModeChanged & 0xff;
+                activeGenerator_.Flags += num3 << 24;
+            }
+
+            this.lastUri.Next = activeGenerator_;
+            this.lastUri = activeGenerator_;
+		}
+
+        /// <summary>
+        /// Prepares Pdf rendering command with stroked path clipping and adds it to a list of Pdf rendering commands.
+        /// </summary>
+        /// <param name="activeValues">Current Pdf render path.</param>
+        /// <param name="lastUri">Current Pdf rendering GraphicsState.</param>
+        /// <param name="activeGenerator">Current rendering matrix.</param>
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+        internal virtual void CheckQueue(Mivoza.Pdf.Rendering.Core.GraphicPath activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator)
+		{
+            // This clip node also raises ClipDepth.
+            lastUri.ClipDepth += 1;
+
+            Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.ClipStrokePath);
+
+            activeGenerator_.DisplayItem = activeValues;
+            activeGenerator_.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(lastUri.CTM);
+            activeGenerator_.RenderingMatrix = activeGenerator;
+            activeGenerator_.ColorSpace = lastUri.StrokeColorSpace;
+            activeGenerator_.Color = lastUri.StrokeColor;
+            activeGenerator_.Alpha = lastUri.StrokeAlpha;
+
+            // The stroke context mirrors the one built for StrokePath, so the clip follows the
+            // same outline as a stroke would.
+            activeGenerator_.StrokeCtx = new Mivoza.Pdf.Rendering.Core.StrokeContext();
+            activeGenerator_.StrokeCtx.Ctm = activeGenerator;
+            activeGenerator_.StrokeCtx.LineJoin = lastUri.LineJoin;
+            activeGenerator_.StrokeCtx.LineCap = lastUri.LineCap;
+            activeGenerator_.StrokeCtx.LineWidth = lastUri.LineWidth;
+            activeGenerator_.StrokeCtx.MiterLimit = lastUri.MiterLimit;
+            activeGenerator_.StrokeCtx.Sn = 0;
+            activeGenerator_.StrokeCtx.Bn = 0;
+            activeGenerator_.StrokeCtx.IsDot = false;
+            activeGenerator_.StrokeCtx.DashPattern = lastUri.DashPattern;
+            activeGenerator_.StrokeCtx.DashPhase = lastUri.DashPhase;
+            activeGenerator_.StrokeCtx.Toggle = false;
+            activeGenerator_.StrokeCtx.Offset = 0;
+            activeGenerator_.StrokeCtx.Phase = 0;
+
+            activeGenerator_.BlendMode = lastUri.BlendMode;
+            activeGenerator_.SoftMask = lastUri.SoftMask;
+
+            this.lastUri.Next = activeGenerator_;
+            this.lastUri = activeGenerator_;
+		}
+
+		[System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+        internal virtual void OrderProcess()
+		{
+            // EndClip carries only an identity matrix and no path or state.
+            Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.EndClip);
+            activeGenerator_.RenderingMatrix = new Mivoza.Pdf.Graphics.PdfMatrix();
+
+            lastUri.Next = activeGenerator_;
+            lastUri = activeGenerator_;
+		}
+
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+        internal virtual void RegisterXmlFile(Mivoza.Pdf.Rendering.Core.GraphicShading activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator, bool nameCollection)
+        {
+            Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.FillShading);
+            activeGenerator_.DisplayItem = activeValues;
+            activeGenerator_.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(lastUri.CTM);
+            activeGenerator_.RenderingMatrix = activeGenerator;
+            activeGenerator_.Alpha = lastUri.FillAlpha;
+            activeGenerator_.BlendMode = lastUri.BlendMode;
+            activeGenerator_.SoftMask = lastUri.SoftMask;
+
+            // Bit 0x4 is added to whatever Flags holds after construction; it is not cleared to 0
+            // first.
+            if (nameCollection)
+            {
+                activeGenerator_.Flags += 0x0004;
+            }
+
+            this.lastUri.Next = activeGenerator_;
+            this.lastUri = activeGenerator_;
+        }
+
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+        internal virtual void InsertActivity(Mivoza.Pdf.Rendering.Core.GraphicImage activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator)
+        {
+            Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.FillImage);
+
+            activeGenerator_.DisplayItem = activeValues;
+            // For images, CTM holds the image matrix passed in, and RenderingMatrix holds the
+            // state's CTM. This is the reverse of the path nodes.
+            activeGenerator_.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(activeGenerator);
+
+            // These are the corners of the unit square the image occupies before its matrix is
+            // applied.
+            double[] pointsArray = new double[] { 0, 0, 1, 0, 1, 1, 0, 1 };
+            activeGenerator.TransformPoints(pointsArray);
+
+            // All four corners are used, so a rotated or skewed image still gets a box that
+            // encloses it. For example, scale 100 by 50 with translation (10,20) gives
+            // 10,20,110,70.
+            activeGenerator_.LLX = System.Math.Min(System.Math.Min(pointsArray[0], pointsArray[2]), System.Math.Min(pointsArray[4], pointsArray[6]));
+            activeGenerator_.LLY = System.Math.Min(System.Math.Min(pointsArray[1], pointsArray[3]), System.Math.Min(pointsArray[5], pointsArray[7]));
+            activeGenerator_.URX = System.Math.Max(System.Math.Max(pointsArray[0], pointsArray[2]), System.Math.Max(pointsArray[4], pointsArray[6]));
+            activeGenerator_.URY = System.Math.Max(System.Math.Max(pointsArray[1], pointsArray[3]), System.Math.Max(pointsArray[5], pointsArray[7]));
+
+            activeGenerator_.RenderingMatrix = new Mivoza.Pdf.Graphics.PdfMatrix(lastUri.CTM);
+            activeGenerator_.Alpha = lastUri.FillAlpha;
+            activeGenerator_.BlendMode = lastUri.BlendMode;
+            activeGenerator_.SoftMask = lastUri.SoftMask;
+
+            this.lastUri.Next = activeGenerator_;
+            this.lastUri = activeGenerator_;
+        }
+
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+        internal virtual void ReplaceDatabase(Mivoza.Pdf.Rendering.Core.GraphicImage activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator)
+        {
+            Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.ClipImageMask);
+            activeGenerator_.DisplayItem = activeValues;
+            activeGenerator_.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(activeGenerator);
+            activeGenerator_.RenderingMatrix = new Mivoza.Pdf.Graphics.PdfMatrix(lastUri.CTM);
+            activeGenerator_.Alpha = lastUri.FillAlpha;
+            activeGenerator_.BlendMode = lastUri.BlendMode;
+            activeGenerator_.SoftMask = lastUri.SoftMask;
+
+            this.lastUri.Next = activeGenerator_;
+            this.lastUri = activeGenerator_;
+        }
+
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+        internal virtual void SelectConfig(Mivoza.Pdf.Rendering.Core.GraphicImage activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator)
+        {
+            // Precondition: activeValues.Image must be an ImageRenderingSurface. The as-cast gives
+            // null otherwise, and the member access then throws.
+            Mivoza.Pdf.Rendering.Core.GraphicImage image = new Mivoza.Pdf.Rendering.Core.GraphicImage(new Mivoza.Pdf.Rendering.RenderingSurfaces.ImageRenderingSurface((activeValues.Image as Mivoza.Pdf.Rendering.RenderingSurfaces.ImageRenderingSurface).PixelProvider.Image.Mask, true));
+            Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.FillImageWithMask);
+            // The order is fixed as the image first, then the mask image.
+            activeGenerator_.DisplayItem = new object[2] { activeValues, image };
+            activeGenerator_.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(activeGenerator);
+            activeGenerator_.RenderingMatrix = new Mivoza.Pdf.Graphics.PdfMatrix(lastUri.CTM);
+            activeGenerator_.Alpha = lastUri.FillAlpha;
+            activeGenerator_.BlendMode = lastUri.BlendMode;
+            activeGenerator_.SoftMask = lastUri.SoftMask;
+
+            this.lastUri.Next = activeGenerator_;
+            this.lastUri = activeGenerator_;
+        }
+
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+        internal virtual void HidePage(Mivoza.Pdf.Rendering.Core.GraphicImage activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator)
+        {
+            // An image mask is painted with the fill colour, colour space and pattern, which the
+            // plain image node does not carry.
+            Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.FillImageMask);
+            activeGenerator_.DisplayItem = activeValues;
+            activeGenerator_.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(activeGenerator);
+            activeGenerator_.RenderingMatrix = new Mivoza.Pdf.Graphics.PdfMatrix(lastUri.CTM);
+
+            activeGenerator_.ColorSpace = lastUri.FillColorSpace;
+            activeGenerator_.Color = lastUri.FillColor;
+            activeGenerator_.Alpha = lastUri.FillAlpha;
+            activeGenerator_.Pattern = lastUri.FillPattern;
+            activeGenerator_.BlendMode = lastUri.BlendMode;
+            activeGenerator_.SoftMask = lastUri.SoftMask;
+
+            this.lastUri.Next = activeGenerator_;
+            this.lastUri = activeGenerator_;
+        }
+
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+        internal virtual void ToggleDrive(Mivoza.Pdf.Rendering.Core.GraphicPattern activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator)
+        {
+            Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.BeginPatternTile);
+
+            activeGenerator_.DisplayItem = activeValues;
+            // A pattern tile begins with the state CTM copied and the rendering matrix passed by
+            // reference. The matching end node uses identity matrices.
+            activeGenerator_.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(lastUri.CTM);
+            activeGenerator_.RenderingMatrix = activeGenerator;
+
+            this.lastUri.Next = activeGenerator_;
+            this.lastUri = activeGenerator_;
+        }
+
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+        internal virtual void OpenDialog(Mivoza.Pdf.Rendering.Core.GraphicPattern activeValues)
+        {
+            Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.EndPatternTile);
+
+            activeGenerator_.RenderingMatrix = new Mivoza.Pdf.Graphics.PdfMatrix();
+            activeGenerator_.DisplayItem = activeValues;
+            activeGenerator_.CTM = new Mivoza.Pdf.Graphics.PdfMatrix();
+
+            lastUri.Next = activeGenerator_;
+            lastUri = activeGenerator_;
+        }
+
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+        internal virtual void CleanStub(Mivoza.Pdf.Rendering.Core.GraphicPath activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator, bool nameCollection)
+        {
+            Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.RenderPattern);
+            // The pattern is taken from the stroke or fill side to match the flag. Flag 0x8 marks
+            // the stroke case.
+            activeGenerator_.DisplayItem = new object[2] { activeValues, (nameCollection ? (lastUri.StrokePattern) : (lastUri.FillPattern)) };
+            activeGenerator_.RenderingMatrix = activeGenerator;
+            activeGenerator_.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(lastUri.CTM);
+            activeGenerator_.Flags = (uint)(nameCollection ? 0x8 : 0);
+            // Only width and miter limit are set on this stroke context; the other fields keep
+            // their defaults.
+            activeGenerator_.StrokeCtx = new Mivoza.Pdf.Rendering.Core.StrokeContext();
+            activeGenerator_.StrokeCtx.LineWidth = lastUri.LineWidth;
+            activeGenerator_.StrokeCtx.MiterLimit = lastUri.MiterLimit;
+
+            this.lastUri.Next = activeGenerator_;
+            this.lastUri = activeGenerator_;
+        }
+
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+        internal virtual void LoadSolution(double[] activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri)
+        {
+            // A BeginSoftMask node is appended only when a soft mask is set. NavigateTreeNode uses
+            // the same test, so begin and end stay paired only if OrderIcon is unchanged between
+            // the two calls.
+            if (lastUri.SoftMask != null)
+            {
+                Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.BeginSoftMask);
+                activeGenerator_.RenderingMatrix = new Mivoza.Pdf.Graphics.PdfMatrix();
+                // The item holds the soft mask first and then the bounds array.
+                activeGenerator_.DisplayItem = new object[2] { lastUri.SoftMask, activeValues };
+                activeGenerator_.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(lastUri.CTM);
+
+                this.lastUri.Next = activeGenerator_;
+                this.lastUri = activeGenerator_;
+            }
+        }
+
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+        internal virtual void NavigateTreeNode(Mivoza.Pdf.Rendering.PdfRenderingGraphicsState activeValues)
+        {
+            if (activeValues.SoftMask != null)
+            {
+                Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.EndSoftMask);
+                activeGenerator_.RenderingMatrix = new Mivoza.Pdf.Graphics.PdfMatrix();
+                activeGenerator_.DisplayItem = activeValues.SoftMask;
+                activeGenerator_.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(activeValues.CTM);
+
+                this.lastUri.Next = activeGenerator_;
+                this.lastUri = activeGenerator_;
+            }
+        }
+
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+        internal virtual void RegisterBookmark(double[] activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri)
+        {
+            bool hasGroup = false;
+
+            Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.BeginGroup);
+            activeGenerator_.RenderingMatrix = new Mivoza.Pdf.Graphics.PdfMatrix();
+            activeGenerator_.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(lastUri.CTM);
+            activeGenerator_.DisplayItem = activeValues;
+
+            // A group is opened only for a soft mask or for a blend mode other than Normal or
+            // Compatible. Otherwise nothing is appended.
+            if (lastUri.SoftMask != null)
+            {
+                activeGenerator_.SoftMask = lastUri.SoftMask;
+                hasGroup = true;
+            }
+
+            // Normal and Compatible are both treated as needing no group.
+            if (lastUri.BlendMode != Mivoza.Pdf.Graphics.PdfBlendMode.Normal && lastUri.BlendMode != Mivoza.Pdf.Graphics.PdfBlendMode.Compatible)
+            {
+                activeGenerator_.BlendMode = lastUri.BlendMode;
+                hasGroup = true;
+            }
+
+            if (hasGroup)
+            {
+                this.lastUri.Next = activeGenerator_;
+                this.lastUri = activeGenerator_;
+            }
+        }
+
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+        internal virtual void PublishNode(Mivoza.Pdf.Rendering.PdfRenderingGraphicsState activeValues)
+        {
+            bool hasGroup = false;
+
+            Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.EndGroup);
+            activeGenerator_.RenderingMatrix = new Mivoza.Pdf.Graphics.PdfMatrix();
+            activeGenerator_.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(activeValues.CTM);
+
+            if (activeValues.SoftMask != null)
+            {
+                activeGenerator_.SoftMask = activeValues.SoftMask;
+                hasGroup = true;
+            }
+
+            // This repeats the test in RegisterBookmark, so an EndGroup is appended exactly when
+            // the matching BeginGroup was appended, provided the state has not changed between
+            // them.
+            if (activeValues.BlendMode != Mivoza.Pdf.Graphics.PdfBlendMode.Normal && activeValues.BlendMode != Mivoza.Pdf.Graphics.PdfBlendMode.Compatible)
+            {
+                activeGenerator_.BlendMode = activeValues.BlendMode;
+                hasGroup = true;
+            }
+
+            if (hasGroup)
+            {
+                lastUri.Next = activeGenerator_;
+                lastUri = activeGenerator_;
+            }
+        }
+
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+        internal virtual void HideOptions(double[] activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator, Mivoza.Pdf.Graphics.PdfTransparencyGroup nameCollection)
+        {
+            Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.BeginTransparencyGroup);
+            // The item holds the transparency group first and then the bounds array.
+            activeGenerator_.DisplayItem = new object[2] { nameCollection, activeValues };
+            activeGenerator_.RenderingMatrix = activeGenerator;
+            activeGenerator_.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(lastUri.CTM);
+            // The group's fill alpha is read into the node before the state is reset below. Moving
+            // the reset above this line would lose it.
+            activeGenerator_.Alpha = lastUri.FillAlpha;
+
+            this.lastUri.Next = activeGenerator_;
+            this.lastUri = activeGenerator_;
+
+            // Content inside the group is then drawn at full alpha with Normal blend; the group's
+            // own alpha stays on the begin node. These state changes are not undone by
+            // ViewConnection.
+            lastUri.FillAlpha = 1;
+            lastUri.StrokeAlpha = 1;
+            lastUri.BlendMode = Mivoza.Pdf.Graphics.PdfBlendMode.Normal;
+        }
+
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+        internal virtual void ViewConnection()
+        {
+            Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.EndTransparencyGroup);
+            activeGenerator_.RenderingMatrix = new Mivoza.Pdf.Graphics.PdfMatrix();
+            // End markers for groups, glyphs and pattern tiles carry identity matrices and no
+            // state.
+            activeGenerator_.CTM = new Mivoza.Pdf.Graphics.PdfMatrix();
+            lastUri.Next = activeGenerator_;
+            lastUri = activeGenerator_;
+        }
+
+        internal virtual void DisableAssistant(Mivoza.Pdf.Rendering.PdfRenderingGraphicsState activeValues, Mivoza.Pdf.Graphics.PdfMatrix lastUri)
+        {
+            Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.RenderType3Text);
+            activeGenerator_.RenderingMatrix = lastUri;
+            activeGenerator_.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(activeValues.CTM);
+            // The item holds three values, in this order, taken from the state.
+            activeGenerator_.DisplayItem = new object[3] { activeValues.Font.HideActivity.Program, activeValues.GlyphDisplayContexts, activeValues.PreviousFontSizeMatrix };
+            activeGenerator_.ColorSpace = activeValues.FillColorSpace;
+            activeGenerator_.Color = activeValues.FillColor;
+            activeGenerator_.Alpha = activeValues.FillAlpha;
+
+            this.lastUri.Next = activeGenerator_;
+            this.lastUri = activeGenerator_;
+        }
+
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+        internal virtual int HideActivity(Mivoza.Pdf.Core.PdfStream activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator, Mivoza.Pdf.Graphics.PdfMatrix nameCollection)
+        {
+            Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.BeginType3Glyph);
+            activeGenerator_.RenderingMatrix = activeGenerator;
+            activeGenerator_.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(lastUri.CTM);
+            activeGenerator_.DisplayItem = new object[3] { activeValues, lastUri.FontDictionary, nameCollection };
+            activeGenerator_.ColorSpace = lastUri.FillColorSpace;
+            activeGenerator_.Color = lastUri.FillColor;
+            activeGenerator_.Alpha = lastUri.FillAlpha;
+
+            this.lastUri.Next = activeGenerator_;
+            this.lastUri = activeGenerator_;
+
+            // This always returns 0.
+            return 0;
+        }
+
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+        internal virtual void ChangeDatabase(Mivoza.Pdf.Rendering.Core.Fonts.GlyphDisplayContext activeValues)
+        {
+            Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.EndType3Glyph);
+            activeGenerator_.RenderingMatrix = new Mivoza.Pdf.Graphics.PdfMatrix();
+            activeGenerator_.CTM = new Mivoza.Pdf.Graphics.PdfMatrix();
+            activeGenerator_.DisplayItem = activeValues;
+
+            lastUri.Next = activeGenerator_;
+            lastUri = activeGenerator_;
+        }
+    }
+}

@@ -1,0 +1,192 @@
+namespace Mivoza.Pdf.Render.Pcl
+{
+    using System;
+    using System.Collections.Generic;
+    using Mivoza.Pdf.Core;
+    using Mivoza.Pdf.Core.Cos;
+    using Mivoza.Pdf.Core.Exceptions;
+    using Mivoza.Pdf.Graphics;
+    using Mivoza.Pdf.Rendering;
+    using Mivoza.Pdf.Rendering.Core;
+    using Mivoza.Pdf.Rendering.Core.Fonts;
+
+    internal partial class RenderingContentParser
+    {
+        /// <summary>
+        /// Shows a Tj or TJ operand with the current text state. A string operand is shown
+        /// directly. An array operand mixes strings and numeric adjustments. The glyphs collected
+        /// are passed to containerEnabled in a single call.
+        /// </summary>
+        private void ConnectMethod(PdfCosObject activeValues)
+        {
+            PdfRenderingGraphicsState penContext = graphicsState.Peek() as PdfRenderingGraphicsState;
+            // With no font set by Tf, nothing can be decoded, so the operator is dropped.
+            if (penContext.Font == null)
+            {
+                return;
+            }
+
+            // Each show operation starts a new glyph list. EnableMethod checks for an empty list
+            // to know it is placing the first glyph of this run.
+            penContext.GlyphDisplayContexts = new List<GlyphDisplayContext>();
+            // When ViewLine is false, the origin is shifted left by half the font size and down by
+            // 0.88 of it before any glyph is placed. For example, font size 10 gives (-5, -8.8).
+            if (!penContext.Font.ViewLine)
+            {
+                double canAscent = 0.5 * penContext.FontSize;
+                double canDescent = 0.88 * penContext.FontSize;
+                penContext.CurrentFontSizeMatrix.Translate(-canAscent, -canDescent);
+            }
+
+            // Array items that are neither strings nor numbers are skipped without error.
+            if (activeValues.Type == PdfCosObjectType.Array)
+            {
+                PdfCosArray array = activeValues as PdfCosArray;
+
+                for (int i = 0; i < array.Length; i++)
+                {
+                    if (array[i].Type == PdfCosObjectType.String)
+                    {
+                        TestDrive(penContext, (PdfCosString)array[i]);
+                    }
+                    else if (array[i].Type == PdfCosObjectType.Number)
+                    {
+                        // TJ numbers are in thousandths of text space and move against the
+                        // advance. For example, 250 at font size 12 gives -3, which moves the pen
+                        // back 3 units.
+                        GenerateToolbar(penContext, -((PdfCosNumber)array[i]).Value * penContext.FontSize * 0.001);
+                    }
+                }
+            }
+            else if (activeValues.Type == PdfCosObjectType.String)
+            {
+                PdfCosString cmd = activeValues as PdfCosString;
+                TestDrive(penContext, cmd);
+            }
+
+            containerEnabled.Invoke(penContext);
+        }
+
+        /// <summary>
+        /// Walks the string bytes with the font's decoder. Each step consumes bytesDecoded bytes,
+        /// so single-byte and multi-byte encodings advance correctly.
+        /// </summary>
+        private void TestDrive(PdfRenderingGraphicsState activeValues, PdfCosString lastUri)
+        {
+            byte[] bytes = lastUri.BinaryValue;
+
+            int offset = 0;
+            int charCode = 0;
+            int bytesDecoded = 0;
+            int glyphIndex = -1;
+            while (offset < bytes.Length)
+            {
+                charCode = activeValues.Font.EnableEmulator.CleanStub(bytes, offset, out bytesDecoded);
+                glyphIndex = activeValues.Font.EnableEmulator.LoadSolution(charCode);
+                // Codes that map to a negative glyph index are not drawn. Word spacing below still
+                // applies to them.
+                if (glyphIndex >= 0)
+                {
+                    EnableMethod(activeValues, glyphIndex);
+                }
+
+                // Word spacing applies only to a single-byte code 0x20. A two-byte code whose
+                // value is 0x20 gets no extra spacing.
+                if (charCode == 0x20 && bytesDecoded == 1)
+                {
+                    GenerateToolbar(activeValues, activeValues.WordSpacing);
+                }
+
+                offset += bytesDecoded;
+            }
+        }
+
+        /// <summary>
+        /// Moves the pen by an offset in text space. In horizontal mode the offset is scaled by
+        /// horizontal scaling and moves along x. Otherwise it moves down along y, without scaling.
+        /// </summary>
+        private void GenerateToolbar(PdfRenderingGraphicsState activeValues, double lastUri)
+        {
+
+            if (activeValues.Font.ViewLine)
+            {
+                activeValues.CurrentFontSizeMatrix.Translate(lastUri * activeValues.HorizontalScaling, 0);
+                return;
+            }
+
+            activeValues.CurrentFontSizeMatrix.Translate(0, -lastUri);
+        }
+
+        /// <summary>
+        /// Places one glyph at the current pen position and then advances the pen by the glyph
+        /// width plus character spacing.
+        /// </summary>
+        private void EnableMethod(PdfRenderingGraphicsState activeValues, int lastUri)
+        {
+            // Text rendering matrix before the pen position is applied. Font size is scaled
+            // horizontally by Tz, and the rise is put in the vertical translation.
+            PdfMatrix trm = new PdfMatrix(activeValues.FontSize * activeValues.HorizontalScaling,
+                                                        0,
+                                                        0,
+                                                        activeValues.FontSize,
+                                                        0,
+                                                        activeValues.TextRise);
+
+            int glyphIndex = activeValues.Font.RemoveComponent(lastUri);
+
+            // The copy keeps SelectProcess unchanged by the multiply, so the pen advances from its
+            // own position.
+            PdfMatrix curTrm = new PdfMatrix(activeValues.CurrentFontSizeMatrix);
+            curTrm.Multiply(trm);
+
+            // Only the first glyph of a run records the matrix. Its translation is cleared so that
+            // only scale, rotation and skew are kept for the whole run.
+            if (activeValues.GlyphDisplayContexts.Count == 0)
+            {
+                activeValues.PreviousFontSizeMatrix = new PdfMatrix(curTrm);
+                activeValues.PreviousFontSizeMatrix.TX = 0;
+                activeValues.PreviousFontSizeMatrix.TY = 0;
+            }
+
+            GlyphDisplayContext contextInformation = new GlyphDisplayContext();
+            contextInformation.GlyphIndex = glyphIndex;
+            contextInformation.X = curTrm.TX;
+            contextInformation.Y = curTrm.TY;
+
+            activeValues.GlyphDisplayContexts.Add(contextInformation);
+
+            if (activeValues.Font.HideActivity.Program.ExtractConfig != FontProgramFormat.Type3)
+            {
+                // A space in WinAnsiEncoding that maps to glyph 0 gets no vector outline. Its
+                // position is still recorded.
+                bool inf = lastUri == 0x20 &&
+                           glyphIndex == 0 &&
+                           activeValues.Font.EnableEmulator.InsertClient == "/WinAnsiEncoding";
+
+                if (!inf)
+                {
+                    GlyphDefinition gd = activeValues.Font.HideActivity.Program.SplitActivity(glyphIndex, activeValues.Font);
+                    contextInformation.VectorGlyph = gd;
+                }
+            }
+
+            // ViewDialog fills lockPosition with this code's metrics. Index 2 holds the width in
+            // thousandths of text space.
+            activeValues.Font.ViewDialog(lastUri, lockPosition);
+
+            double dx = lockPosition[2] * 0.001; // character width times 1000.
+            if (activeValues.Font.ViewLine)
+            {
+                // For example, width 500, font size 10, Tc 1 and Tz 100% give (0.5*10+1)*1 = 6.
+                double horWidth = (dx * activeValues.FontSize + activeValues.CharacterSpacing) * activeValues.HorizontalScaling;
+                activeValues.CurrentFontSizeMatrix.Translate(horWidth, 0);
+                return;
+            }
+
+            // In vertical mode, character spacing is subtracted from the advance and the pen moves
+            // down.
+            double verWidth = (dx * activeValues.FontSize - activeValues.CharacterSpacing);
+            activeValues.CurrentFontSizeMatrix.Translate(0, -verWidth);
+        }
+    }
+}

@@ -1,0 +1,961 @@
+namespace Mivoza.Pdf.Render.Pcl
+{
+    using System;
+    using System.Collections.Generic;
+    using Mivoza.Pdf.Content;
+    using Mivoza.Pdf.Core;
+    using Mivoza.Pdf.Core.Cos;
+    using Mivoza.Pdf.Core.Exceptions;
+    using Mivoza.Pdf.Graphics;
+    using Mivoza.Pdf.Graphics.Operators;
+    using Mivoza.Pdf.Graphics.Text;
+    using Mivoza.Pdf.Imaging;
+    using Mivoza.Pdf.Rendering;
+    using Mivoza.Pdf.Rendering.Core;
+    using Mivoza.Pdf.Rendering.RenderingSurfaces;
+
+    internal partial class RenderingContentParser : PdfContentParser
+    {
+        /// <summary>
+        /// Content-stream interpreter for rendering. Path, text, colour and state operators update
+        /// the graphics state stack. Painting, clipping, images, shadings, forms and glyph runs are
+        /// handed to the delegate fields.
+        /// </summary>
+        private string versionList;
+        /// <summary>
+        /// Scratch buffer reused for glyph metrics so that each glyph avoids an allocation. Index 2
+        /// holds the width.
+        /// </summary>
+        private double[] lockPosition;
+        /// <summary>
+        /// Path under construction. It always begins with a MoveTo item, and is reset after every
+        /// painting operator and after n.
+        /// </summary>
+        private GraphicPath messagePosition;
+        /// <summary>
+        /// Clip depth at which this interpreter started. Clips at or below this depth belong to the
+        /// caller and are never popped here.
+        /// </summary>
+        private int previousUrl;
+        /// <summary>
+        /// Counter of BT operators, copied into the state so that text objects can be told apart.
+        /// </summary>
+        private int lockCount;
+        private PdfImageDecoderContext lineLength;
+        private PdfRenderingErrorHandling variableCount;
+
+        internal PdfFontSubstitution childName;
+        internal StrokePathHandler colorInitialized;
+        internal FillPathHandler uriCount;
+        internal PathHandler outputLength;
+        internal SimpleHandler linePosition;
+        internal ShadingHandler rootFilter;
+        internal GraphicsStateHandler cancelAvailable;
+        internal ImageHandler timerLength;
+        internal ImageHandler wrapperCount;
+        internal ImageHandler childUri;
+        internal FormXObjectHandler userDataAvailable;
+        internal PatternHandler versionMap;
+        internal TextHandler containerEnabled;
+
+        /// <summary>
+        /// Fonts already built, cached per resource container and then per font name. The same name
+        /// can refer to different fonts in different containers.
+        /// </summary>
+        private Dictionary<PdfContentStreamContainer, Dictionary<PdfCosName, object>> pathToken;
+        internal RenderingContentParser()
+        {
+            versionList = Guid.NewGuid().ToString();
+
+            // The base parser's initial state is swapped for the rendering subclass, because every
+            // later Peek is cast to PdfRenderingGraphicsState.
+            PdfGraphicsState defActivity = graphicsState.Pop();
+            graphicsState.Push(new PdfRenderingGraphicsState());
+            ChangeIcon();
+
+            pathToken = new Dictionary<PdfContentStreamContainer, Dictionary<PdfCosName, object>>();
+
+            lockPosition = new double[64];
+
+            previousUrl = 0;
+            lockCount = 0;
+            variableCount = PdfRenderingErrorHandling.IgnorePageContentErrors;
+        }
+
+        /// <summary>
+        /// Used for nested content such as forms. The caller's clip depth and text object count are
+        /// inherited, so that End parsing pops only the clips added inside.
+        /// </summary>
+        internal RenderingContentParser(PdfRenderingGraphicsState activeValues)
+            : base(activeValues)
+        {
+            versionList = Guid.NewGuid().ToString();
+
+            PdfGraphicsState defActivity = graphicsState.Pop();
+            graphicsState.Push(new PdfRenderingGraphicsState(activeValues));
+            ChangeIcon();
+
+            pathToken = new Dictionary<PdfContentStreamContainer, Dictionary<PdfCosName, object>>();
+
+            lockPosition = new double[64];
+
+            // End parsing pops clips only above this depth.
+            previousUrl = activeValues.ClipDepth;
+            lockCount = activeValues.TextRenderingModeChanged;
+            variableCount = PdfRenderingErrorHandling.IgnorePageContentErrors;
+        }
+
+        internal int DisposeSolution
+        {
+            get
+            {
+                return previousUrl;
+            }
+
+            set
+            {
+                previousUrl = value;
+            }
+        }
+
+        internal int UncheckToolbox
+        {
+            get
+            {
+                return lockCount;
+            }
+
+            set
+            {
+                lockCount = value;
+            }
+        }
+
+        internal PdfImageDecoderContext ClearAspect
+        {
+            get
+            {
+                return lineLength;
+            }
+
+            set
+            {
+                lineLength = value;
+            }
+        }
+
+        internal PdfRenderingErrorHandling ConnectClient
+        {
+            get
+            {
+                return variableCount;
+            }
+
+            set
+            {
+                variableCount = value;
+            }
+        }
+
+        /// <summary>
+        /// Resets the current path to a single MoveTo at the origin. An m or re that follows
+        /// overwrites that point instead of adding a second MoveTo.
+        /// </summary>
+        private void ChangeIcon()
+        {
+            GraphicPathItem movetoItem = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.MoveTo, Points = new double[2] };
+            messagePosition = new GraphicPath(movetoItem);
+        }
+
+        /// <summary>
+        /// Applies one content-stream operator. Operand values are read starting at index 1.
+        /// </summary>
+        public override void HandleOperator(PdfContentStreamOperatorType op, double[] doubleOperands, List<PdfCosObject> objectOperands)
+        {
+            // With IgnorePageContentErrors, an invalid operator is skipped and parsing continues.
+            if (!IsValidOperator(op, doubleOperands, objectOperands))
+            {
+                if (ConnectClient == PdfRenderingErrorHandling.ThrowOnPageContentErrors)
+                {
+                    string message = String.Format("Invalid page content. Incorrect operator definition. Op: {0}; Double operands: {1}; Object operands: {2}", op, doubleOperands[0], objectOperands.Count);
+                    throw new PdfInvalidPageContentException(message);
+                }
+
+                return;
+            }
+
+            if (op == PdfContentStreamOperatorType.q)
+            {
+                PdfGraphicsState activity = graphicsState.Peek();
+                // q pushes a copy of the current state, so that changes made until the matching Q
+                // are discarded.
+                graphicsState.Push(new PdfRenderingGraphicsState(activity as PdfRenderingGraphicsState));
+            }
+            else if (op == PdfContentStreamOperatorType.Q)
+            {
+                // The bottom state is never popped. An extra Q either throws or is ignored,
+                // depending on ConnectClient.
+                if (graphicsState.Count > 1)
+                {
+                    PdfGraphicsState activity = graphicsState.Peek();
+                    int clipDepth = activity.ClipDepth;
+                    graphicsState.Pop();
+                    activity = graphicsState.Peek();
+
+                    // Each clip level added after the matching q is undone through linePosition,
+                    // one call per level.
+                    while (clipDepth > activity.ClipDepth)
+                    {
+                        linePosition();
+                        clipDepth--;
+                    }
+                }
+                else if (ConnectClient == PdfRenderingErrorHandling.ThrowOnPageContentErrors)
+                {
+                    throw new PdfInvalidPageContentException("Invalid page content. Too many restore graphics state operations.");
+                }
+            }
+            else if (op == PdfContentStreamOperatorType.gs)
+            {
+                PdfCosName gs = objectOperands[0] as PdfCosName;
+                InsertSolution(gs, graphicsState.Peek());
+            }
+            else if (op == PdfContentStreamOperatorType.CS)
+            {
+                PdfCosName cs = objectOperands[0] as PdfCosName;
+                GenerateDatabase(cs);
+            }
+            else if (op == PdfContentStreamOperatorType.cs)
+            {
+                PdfCosName cs = objectOperands[0] as PdfCosName;
+                DeleteStore(cs);
+            }
+            else if (op == PdfContentStreamOperatorType.SC)
+            {
+                PdfGraphicsState activity = graphicsState.Peek();
+                // The number of components comes from the current space, so surplus operands are
+                // ignored. Too few operands would make the copy fail.
+                double[] color = new double[activity.StrokeColorSpace.ColorComponentCount];
+                Array.Copy(doubleOperands, 1, color, 0, color.Length);
+                activity.StrokeColor = color;
+            }
+            else if (op == PdfContentStreamOperatorType.SCN)
+            {
+                PdfGraphicsState activity = graphicsState.Peek();
+
+                // Without a stroke colour space, SCN is ignored.
+                if (activity.StrokeColorSpace != null)
+                {
+                    if (activity.StrokeColorSpace.Type == PdfColorSpaceType.Pattern)
+                    {
+                        activity.StrokeColorSpaceID = objectOperands[0].ToString();
+                        // For pattern spaces, the first object operand names the pattern. Type 1
+                        // is handed to versionMap, type 2 becomes a shading pattern, and other
+                        // types are ignored.
+                        PdfCosDictionary info = (context as PdfContentStreamContainer).GetPatternResource(objectOperands[0] as PdfCosName);
+
+                        if (info != null)
+                        {
+                            int type = (int)info.GetKeyValueAsNumber(PdfNames.PatternType, 0);
+                            if (type == 1)
+                            {
+                                // The last argument tells stroke (true) from fill (false).
+                                versionMap(info, activity as PdfRenderingGraphicsState, true);
+                            }
+                            else if (type == 2)
+                            {
+                                (activity as PdfRenderingGraphicsState).StrokePattern = new GraphicPattern();
+                                (activity as PdfRenderingGraphicsState).StrokePattern.Shading = ResolveDevice(info);
+                            }
+                        }
+                    }
+                    else
+                    {
+                        double[] color = new double[activity.StrokeColorSpace.ColorComponentCount];
+                        Array.Copy(doubleOperands, 1, color, 0, color.Length);
+                        activity.StrokeColor = color;
+                    }
+                }
+            }
+            else if (op == PdfContentStreamOperatorType.sc)
+            {
+                PdfGraphicsState activity = graphicsState.Peek();
+                double[] color = new double[activity.FillColorSpace.ColorComponentCount];
+                Array.Copy(doubleOperands, 1, color, 0, color.Length);
+                activity.FillColor = color;
+            }
+            else if (op == PdfContentStreamOperatorType.scn)
+            {
+                PdfGraphicsState activity = graphicsState.Peek();
+
+                if (activity.FillColorSpace != null)
+                {
+                    if (activity.FillColorSpace.Type == PdfColorSpaceType.Pattern)
+                    {
+                        activity.FillColorSpaceID = objectOperands[0].ToString();
+                        PdfCosDictionary info = (context as PdfContentStreamContainer).GetPatternResource(objectOperands[0] as PdfCosName);
+
+                        if (info != null)
+                        {
+                            int type = (int)info.GetKeyValueAsNumber(PdfNames.PatternType, 0);
+                            if (type == 1)
+                            {
+                                versionMap(info, activity as PdfRenderingGraphicsState, false);
+                            }
+                            else if (type == 2)
+                            {
+                                (activity as PdfRenderingGraphicsState).FillPattern = new GraphicPattern();
+                                (activity as PdfRenderingGraphicsState).FillPattern.Shading = ResolveDevice(info);
+                            }
+                        }
+                    }
+                    else
+                    {
+                        double[] color = new double[activity.FillColorSpace.ColorComponentCount];
+                        Array.Copy(doubleOperands, 1, color, 0, color.Length);
+                        activity.FillColor = color;
+                    }
+                }
+            }
+            else if (op == PdfContentStreamOperatorType.RG)
+            {
+                // The colour space must be set first, because its component count sizes the colour
+                // array that follows.
+                GenerateDatabase(PdfNames.DeviceRGB);
+                PdfGraphicsState activity = graphicsState.Peek();
+                double[] color = new double[activity.StrokeColorSpace.ColorComponentCount];
+                Array.Copy(doubleOperands, 1, color, 0, color.Length);
+                activity.StrokeColor = color;
+            }
+            else if (op == PdfContentStreamOperatorType.rg)
+            {
+                DeleteStore(PdfNames.DeviceRGB);
+
+                PdfGraphicsState activity = graphicsState.Peek();
+                double[] color = new double[activity.FillColorSpace.ColorComponentCount];
+                Array.Copy(doubleOperands, 1, color, 0, color.Length);
+                activity.FillColor = color;
+            }
+            else if (op == PdfContentStreamOperatorType.K)
+            {
+                GenerateDatabase(PdfNames.DeviceCMYK);
+                PdfGraphicsState activity = graphicsState.Peek();
+                double[] color = new double[activity.StrokeColorSpace.ColorComponentCount];
+                Array.Copy(doubleOperands, 1, color, 0, color.Length);
+                activity.StrokeColor = color;
+            }
+            else if (op == PdfContentStreamOperatorType.k)
+            {
+                DeleteStore(PdfNames.DeviceCMYK);
+
+                PdfGraphicsState activity = graphicsState.Peek();
+                double[] color = new double[activity.FillColorSpace.ColorComponentCount];
+                Array.Copy(doubleOperands, 1, color, 0, color.Length);
+                activity.FillColor = color;
+            }
+            else if (op == PdfContentStreamOperatorType.G)
+            {
+                GenerateDatabase(PdfNames.DeviceGray);
+                PdfGraphicsState activity = graphicsState.Peek();
+                double[] color = new double[activity.StrokeColorSpace.ColorComponentCount];
+                Array.Copy(doubleOperands, 1, color, 0, color.Length);
+                activity.StrokeColor = color;
+            }
+            else if (op == PdfContentStreamOperatorType.g)
+            {
+                DeleteStore(PdfNames.DeviceGray);
+
+                PdfGraphicsState activity = graphicsState.Peek();
+                double[] color = new double[activity.FillColorSpace.ColorComponentCount];
+                Array.Copy(doubleOperands, 1, color, 0, color.Length);
+                activity.FillColor = color;
+            }
+            else if (op == PdfContentStreamOperatorType.cm)
+            {
+                PdfMatrix m = new PdfMatrix(doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4], doubleOperands[5], doubleOperands[6]);
+                PdfGraphicsState activity = graphicsState.Peek();
+                // Concatenates the operand matrix with the CTM. The false flag selects the operand
+                // order in Multiply.
+                activity.CTM.Multiply(m, false);
+            }
+            else if (op == PdfContentStreamOperatorType.m)
+            {
+                // A MoveTo that directly follows another MoveTo replaces its point, so no empty
+                // subpaths build up.
+                if (messagePosition.End.ItemCommand == GraphicPathItemCommand.MoveTo)
+                {
+                    messagePosition.End.Points = new double[2] { doubleOperands[1], doubleOperands[2] };
+                    return;
+                }
+
+                GraphicPathItem movetoItem = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.MoveTo, Points = new double[2] { doubleOperands[1], doubleOperands[2] } };
+                messagePosition.AppendItem(movetoItem);
+            }
+            else if (op == PdfContentStreamOperatorType.l)
+            {
+                GraphicPathItem lineItem = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.Line, Points = new double[2] { doubleOperands[1], doubleOperands[2] } };
+                messagePosition.AppendItem(lineItem);
+            }
+            else if (op == PdfContentStreamOperatorType.re)
+            {
+                double x = doubleOperands[1];
+                double y = doubleOperands[2];
+                double width = doubleOperands[3];
+                double height = doubleOperands[4];
+
+                GraphicPathItem item = null;
+
+                // As with m, the leading MoveTo is reused when it is still the last item.
+                if (messagePosition.End.ItemCommand == GraphicPathItemCommand.MoveTo)
+                {
+                    messagePosition.End.Points = new double[2] { x, y };
+                }
+                else
+                {
+                    item = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.MoveTo, Points = new double[2] { x, y } };
+                    messagePosition.AppendItem(item);
+                }
+
+                item = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.Line, Points = new double[2] { x + width, y } };
+                messagePosition.AppendItem(item);
+
+                item = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.Line, Points = new double[2] { x + width, y + height } };
+                messagePosition.AppendItem(item);
+
+                item = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.Line, Points = new double[2] { x, y + height } };
+                messagePosition.AppendItem(item);
+
+                // The rectangle is closed, and a MoveTo back to the corner follows, so that later
+                // segments start a new subpath from (x, y).
+                item = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.ClosePath, Points = new double[0] };
+                messagePosition.AppendItem(item);
+
+                item = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.MoveTo, Points = new double[2] { x, y } };
+                messagePosition.AppendItem(item);
+            }
+            else if (op == PdfContentStreamOperatorType.c)
+            {
+                GraphicPathItem curveItem = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.BezierCurve, Points = new double[6] { doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4], doubleOperands[5], doubleOperands[6] } };
+                messagePosition.AppendItem(curveItem);
+            }
+            else if (op == PdfContentStreamOperatorType.v)
+            {
+                // v and y use different item kinds because each omits a different control point.
+                // The renderer must supply the missing one.
+                GraphicPathItem curveItem = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.BezierCurve2, Points = new double[4] { doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4] } };
+                messagePosition.AppendItem(curveItem);
+            }
+            else if (op == PdfContentStreamOperatorType.y)
+            {
+                GraphicPathItem curveItem = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.BezierCurve3, Points = new double[4] { doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4] } };
+                messagePosition.AppendItem(curveItem);
+            }
+            else if (op == PdfContentStreamOperatorType.h)
+            {
+                GraphicPathItem curveItem = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.ClosePath, Points = new double[0] };
+                messagePosition.AppendItem(curveItem);
+            }
+            else if (op == PdfContentStreamOperatorType.n)
+            {
+                // n ends the path without painting. A pending clip has already been applied at W
+                // or W*.
+                ChangeIcon();
+            }
+            else if (op == PdfContentStreamOperatorType.w)
+            {
+                PdfGraphicsState activity = graphicsState.Peek();
+                activity.LineWidth = doubleOperands[1];
+            }
+            else if (op == PdfContentStreamOperatorType.j)
+            {
+                PdfGraphicsState activity = graphicsState.Peek();
+                activity.LineJoin = (PdfLineJoin)((int)doubleOperands[1]);
+            }
+            else if (op == PdfContentStreamOperatorType.J)
+            {
+                PdfGraphicsState activity = graphicsState.Peek();
+                activity.LineCap = (PdfLineCap)((int)doubleOperands[1]);
+            }
+            else if (op == PdfContentStreamOperatorType.d)
+            {
+                PdfGraphicsState activity = graphicsState.Peek();
+                activity.DashPhase = doubleOperands[1];
+                // The dash array is an object operand, and the phase is a numeric operand.
+                activity.DashPattern = CosArrayConverter.ToDoubleArray(objectOperands[0] as PdfCosArray);
+            }
+            else if (op == PdfContentStreamOperatorType.S)
+            {
+                // Every painting operator resets the path afterwards, so the next path starts
+                // fresh.
+                colorInitialized(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState));
+                ChangeIcon();
+            }
+            else if (op == PdfContentStreamOperatorType.s)
+            {
+                // s closes the subpath before stroking.
+                GraphicPathItem item = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.ClosePath, Points = new double[0] };
+                messagePosition.AppendItem(item);
+                colorInitialized(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState));
+                ChangeIcon();
+            }
+            else if (op == PdfContentStreamOperatorType.f || op == PdfContentStreamOperatorType.F)
+            {
+                uriCount(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Winding, false);
+                ChangeIcon();
+            }
+            else if (op == PdfContentStreamOperatorType.fStar)
+            {
+                uriCount(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Alternate, false);
+                ChangeIcon();
+            }
+            else if (op == PdfContentStreamOperatorType.b)
+            {
+                // b and b* close the path, fill it, and then stroke the same path, so the stroke
+                // is drawn over the fill.
+                GraphicPathItem item = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.ClosePath, Points = new double[0] };
+                messagePosition.AppendItem(item);
+
+                uriCount(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Winding, false);
+                colorInitialized(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState));
+                ChangeIcon();
+            }
+            else if (op == PdfContentStreamOperatorType.bStar)
+            {
+                GraphicPathItem item = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.ClosePath, Points = new double[0] };
+                messagePosition.AppendItem(item);
+
+                uriCount(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Alternate, false);
+                colorInitialized(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState));
+                ChangeIcon();
+            }
+            else if (op == PdfContentStreamOperatorType.B)
+            {
+                uriCount(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Winding, false);
+                colorInitialized(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState));
+                ChangeIcon();
+            }
+            else if (op == PdfContentStreamOperatorType.BStar)
+            {
+                uriCount(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Alternate, false);
+                colorInitialized(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState));
+                ChangeIcon();
+            }
+            else if (op == PdfContentStreamOperatorType.W)
+            {
+                // A path that holds only the initial MoveTo has nothing to clip with, so the clip
+                // is skipped.
+                if (messagePosition.PointCount == 2)
+                {
+                    if (messagePosition.Start.ItemCommand == GraphicPathItemCommand.MoveTo)
+                    {
+                        return;
+                    }
+                }
+
+                // The path is kept after W. The painting operator that follows, usually n, resets
+                // it.
+                outputLength(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Winding, false);
+            }
+            else if (op == PdfContentStreamOperatorType.WStar)
+            {
+                if (messagePosition.PointCount == 2)
+                {
+                    if (messagePosition.Start.ItemCommand == GraphicPathItemCommand.MoveTo)
+                    {
+                        return;
+                    }
+                }
+
+                outputLength(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Alternate, false);
+            }
+            else if (op == PdfContentStreamOperatorType.sh)
+            {
+                PdfCosName shadingName = objectOperands[0] as PdfCosName;
+                GraphicShading shading = this.ResolveDevice(shadingName);
+                rootFilter(shading, graphicsState.Peek() as PdfRenderingGraphicsState);
+            }
+            else if (op == PdfContentStreamOperatorType.Do)
+            {
+                PdfCosName cosName = objectOperands[0] as PdfCosName;
+                // An unknown XObject name is ignored.
+                var xobject = (context as PdfContentStreamContainer).GetXObjectResource(cosName);
+
+                if (xobject != null)
+                {
+                    PdfCosName subtype = (xobject[PdfNames.Subtype] as PdfCosName);
+                    if (subtype != null)
+                    {
+                        if (subtype.Value == "/Image")
+                        {
+                            // Images that fail to decode, or that have no data, are skipped.
+                            // Stencil masks, plain images and images with a usable mask each go to
+                            // their own callback.
+                            PdfVisualImage image = PdfImageDecoder.Decode(xobject, true, true, ClearAspect);
+                            if (image != null && image.ImageStream != null)
+                            {
+                                if (image.IsImageMask)
+                                {
+                                    childUri(new GraphicImage(new ImageRenderingSurface(image, true)), graphicsState.Peek() as PdfRenderingGraphicsState);
+                                }
+                                else
+                                {
+                                    if (image.Mask == null)
+                                    {
+                                        timerLength(new GraphicImage(new ImageRenderingSurface(image, false)), graphicsState.Peek() as PdfRenderingGraphicsState);
+                                    }
+                                    else if (image.Mask.ImageStream != null)
+                                    {
+                                        wrapperCount(new GraphicImage(new ImageRenderingSurface(image, false)), graphicsState.Peek() as PdfRenderingGraphicsState);
+                                    }
+                                }
+                            }
+                        }
+                        else if (subtype.Value == "/Form")
+                        {
+                            (xobject as PdfCosDictionary)[PdfNames.Parent] = (context as PdfContentStreamContainer).ContentStreamContainer;
+                            userDataAvailable(xobject, graphicsState.Peek() as PdfRenderingGraphicsState);
+                            (xobject as PdfCosDictionary)[PdfNames.Parent] = null;
+                        }
+                    }
+                }
+            }
+            else if (op == PdfContentStreamOperatorType.BI)
+            {
+                // Inline images follow the same routing as image XObjects, except that a mask is
+                // not checked for data.
+                PdfVisualImage image = HandleInlineImage(context as PdfContentStreamContainer, null, true);
+                if (image != null)
+                {
+                    if (image.IsImageMask)
+                    {
+                        childUri(new GraphicImage(new ImageRenderingSurface(image, true)), graphicsState.Peek() as PdfRenderingGraphicsState);
+                    }
+                    else
+                    {
+                        if (image.Mask == null)
+                        {
+                            timerLength(new GraphicImage(new ImageRenderingSurface(image, false)), graphicsState.Peek() as PdfRenderingGraphicsState);
+                        }
+                        else
+                        {
+                            wrapperCount(new GraphicImage(new ImageRenderingSurface(image, false)), graphicsState.Peek() as PdfRenderingGraphicsState);
+                        }
+                    }
+                }
+            }
+            else if (op == PdfContentStreamOperatorType.BT)
+            {
+                // BT resets both text matrices and the pen to identity. Tlm and Tm point to the
+                // same instance until Td, TD or T* rebuilds Tm.
+                PdfRenderingGraphicsState activity = (graphicsState.Peek() as PdfRenderingGraphicsState);
+                UncheckToolbox++;
+                activity.TextRenderingModeChanged = UncheckToolbox;
+                activity.Tm = new PdfMatrix();
+                activity.Tlm = activity.Tm;
+                activity.CurrentFontSizeMatrix = new PdfMatrix();
+            }
+            else if (op == PdfContentStreamOperatorType.Tm)
+            {
+                PdfMatrix m = new PdfMatrix(doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4], doubleOperands[5], doubleOperands[6]);
+                PdfRenderingGraphicsState activity = (graphicsState.Peek() as PdfRenderingGraphicsState);
+                activity.Tm = m;
+                activity.Tlm = m;
+                // SelectProcess is a copy, so advancing the pen leaves Tm and Tlm unchanged.
+                activity.CurrentFontSizeMatrix = new PdfMatrix(m);
+            }
+            else if (op == PdfContentStreamOperatorType.Tr)
+            {
+                PdfGraphicsState activity = (graphicsState.Peek() as PdfRenderingGraphicsState);
+                activity.TextRenderingMode = (PdfTextRenderingMode)((int)doubleOperands[1]);
+            }
+            else if (op == PdfContentStreamOperatorType.Tz)
+            {
+                PdfGraphicsState activity = (graphicsState.Peek() as PdfRenderingGraphicsState);
+                // Tz is given as a percentage. For example, 150 is stored as 1.5.
+                activity.HorizontalScaling = doubleOperands[1] / 100;
+            }
+            else if (op == PdfContentStreamOperatorType.Ts)
+            {
+                PdfGraphicsState activity = (graphicsState.Peek() as PdfRenderingGraphicsState);
+                activity.TextRise = doubleOperands[1];
+            }
+            else if (op == PdfContentStreamOperatorType.Tc)
+            {
+                PdfGraphicsState activity = (graphicsState.Peek() as PdfRenderingGraphicsState);
+                activity.CharacterSpacing = doubleOperands[1];
+            }
+            else if (op == PdfContentStreamOperatorType.Tw)
+            {
+                PdfGraphicsState activity = (graphicsState.Peek() as PdfRenderingGraphicsState);
+                activity.WordSpacing = doubleOperands[1];
+            }
+            else if (op == PdfContentStreamOperatorType.TL)
+            {
+                PdfGraphicsState activity = (graphicsState.Peek() as PdfRenderingGraphicsState);
+                activity.TextLeading = doubleOperands[1];
+            }
+            else if (op == PdfContentStreamOperatorType.Td)
+            {
+                PdfRenderingGraphicsState activity = (graphicsState.Peek() as PdfRenderingGraphicsState);
+                // The line matrix moves, and then Tm and the pen restart from the new line start.
+                activity.Tlm.Translate(doubleOperands[1], doubleOperands[2]);
+                activity.Tm = new PdfMatrix(activity.Tlm);
+                activity.CurrentFontSizeMatrix = new PdfMatrix(activity.Tlm);
+            }
+            else if (op == PdfContentStreamOperatorType.TD)
+            {
+                PdfRenderingGraphicsState activity = (graphicsState.Peek() as PdfRenderingGraphicsState);
+                // TD also sets the leading to minus ty. For example, ty -14 gives a leading of 14.
+                activity.TextLeading = -doubleOperands[2];
+                activity.Tlm.Translate(doubleOperands[1], doubleOperands[2]);
+                activity.Tm = new PdfMatrix(activity.Tlm);
+                activity.CurrentFontSizeMatrix = new PdfMatrix(activity.Tlm);
+            }
+            else if (op == PdfContentStreamOperatorType.TStar)
+            {
+                PdfRenderingGraphicsState activity = (graphicsState.Peek() as PdfRenderingGraphicsState);
+                activity.Tlm.Translate(0, -activity.TextLeading);
+                activity.Tm = new PdfMatrix(activity.Tlm);
+                activity.CurrentFontSizeMatrix = new PdfMatrix(activity.Tlm);
+            }
+            else if (op == PdfContentStreamOperatorType.Tf)
+            {
+                // The font is resolved and cached before the size is stored. A missing resource
+                // falls back to a built-in default dictionary.
+                PdfCosName fontName = objectOperands[0] as PdfCosName;
+                double fontSize = doubleOperands[1];
+                PdfRenderingGraphicsState activities = (graphicsState.Peek() as PdfRenderingGraphicsState);
+                activities.Font = ChangeBitmap(activities, fontName);
+                activities.FontSize = fontSize;
+            }
+            else if (op == PdfContentStreamOperatorType.Tj || op == PdfContentStreamOperatorType.TJ)
+            {
+                ConnectMethod(objectOperands[0]);
+            }
+            else if (op == PdfContentStreamOperatorType.Quote)
+            {
+                // ' moves to the next line before showing the string.
+                PdfRenderingGraphicsState activity = (graphicsState.Peek() as PdfRenderingGraphicsState);
+                activity.Tlm.Translate(0, -activity.TextLeading);
+                activity.Tm = new PdfMatrix(activity.Tlm);
+                activity.CurrentFontSizeMatrix = new PdfMatrix(activity.Tlm);
+
+                ConnectMethod(objectOperands[0]);
+            }
+            else if (op == PdfContentStreamOperatorType.DoubleQuote)
+            {
+                PdfRenderingGraphicsState activity = (graphicsState.Peek() as PdfRenderingGraphicsState);
+                // " sets word and character spacing first, because they affect the glyphs shown on
+                // the new line.
+                activity.WordSpacing = doubleOperands[1];
+                activity.CharacterSpacing = doubleOperands[2];
+                activity.Tlm.Translate(0, -activity.TextLeading);
+                activity.Tm = new PdfMatrix(activity.Tlm);
+                activity.CurrentFontSizeMatrix = new PdfMatrix(activity.Tlm);
+
+                ConnectMethod(objectOperands[0]);
+            }
+
+            else if (!Enum.IsDefined(typeof(PdfContentStreamOperatorType), op))
+            {
+                // Operators that are known but not handled are ignored. Only undefined values
+                // throw, whatever the error mode.
+                throw new PdfInvalidPageContentException("Invalid token in page content stream.");
+            }
+        }
+
+        /// <summary>
+        /// At the end of the stream, clips left open are undone, down to the depth this interpreter
+        /// started with.
+        /// </summary>
+        public override void HandleEndParsing()
+        {
+            PdfGraphicsState activities = graphicsState.Peek();
+            int clipDepth = activities.ClipDepth;
+
+            for (int i = clipDepth; i > previousUrl; i--)
+            {
+                linePosition();
+            }
+        }
+
+        /// <summary>
+        /// Applies an ExtGState resource. Missing keys keep the current alpha, and an unknown name
+        /// changes nothing.
+        /// </summary>
+        private void InsertSolution(PdfCosName activeValues, PdfGraphicsState lastUri)
+        {
+            var graph = (context as PdfContentStreamContainer).GetGraphicsStateResource(activeValues);
+            if (graph != null)
+            {
+                lastUri.FillAlpha = graph.GetKeyValueAsNumber(PdfNames.ca, lastUri.FillAlpha);
+                lastUri.StrokeAlpha = graph.GetKeyValueAsNumber(PdfNames.CA, lastUri.StrokeAlpha);
+
+                PdfCosDictionary mask = graph[PdfNames.SMask] as PdfCosDictionary;
+                if (mask != null)
+                {
+                    (lastUri as PdfRenderingGraphicsState).SoftMask = GraphicSoftMask.FromDictionary(mask);
+                    cancelAvailable(lastUri as PdfRenderingGraphicsState);
+                }
+                else
+                {
+                    PdfCosName maskName = graph[PdfNames.SMask] as PdfCosName;
+                    if (maskName != null)
+                    {
+                        if (maskName.Value == "/None")
+                        {
+                            (lastUri as PdfRenderingGraphicsState).SoftMask = null;
+                        }
+                    }
+                }
+
+                // The blend mode name without its slash is parsed case-insensitively. Names that
+                // are not in PdfBlendMode, or arrays, leave the mode unchanged.
+                try
+                {
+                    string bm = graph.GetKeyValueAsString(PdfNames.BM, "/Normal");
+                    lastUri.BlendMode = (PdfBlendMode)Enum.Parse(typeof(PdfBlendMode), bm.Substring(1), true);
+                }
+                catch { }
+            }
+        }
+
+        private GraphicShading ResolveDevice(PdfCosName activeValues)
+        {
+            PdfCosDictionary dict = (context as PdfContentStreamContainer).GetShadingResource(activeValues);
+            return ResolveDevice(dict);
+        }
+
+        /// <summary>
+        /// Accepts either a shading dictionary or a type 2 pattern dictionary. For a pattern, its
+        /// Matrix is used, and the shading is read from its Shading entry.
+        /// </summary>
+        private GraphicShading ResolveDevice(PdfCosDictionary activeValues)
+        {
+            GraphicShading test = null;
+            PdfMatrix patternMatrix = new PdfMatrix();
+
+            if (activeValues != null)
+            {
+                if (activeValues[PdfNames.PatternType] != null)
+                {
+                    var array = activeValues[PdfNames.Matrix] as PdfCosArray;
+                    if (array != null)
+                    {
+                        double[] m = CosArrayConverter.ToDoubleArray(array);
+                        patternMatrix = new PdfMatrix(m[0], m[1], m[2], m[3], m[4], m[5]);
+                    }
+
+                    activeValues = activeValues[PdfNames.Shading] as PdfCosDictionary;
+                }
+
+                if (activeValues != null)
+                {
+                    test = GraphicShading.FromDictionary(activeValues);
+                }
+            }
+
+            // A plain shading gets the identity matrix.
+            if (test != null)
+            {
+                test.Matrix = patternMatrix;
+            }
+
+            return test;
+        }
+
+        /// <summary>
+        /// Returns the font for a name, building it on first use. Failed builds are not cached, so
+        /// they are retried on each Tf.
+        /// </summary>
+        private RenderingFont ChangeBitmap(PdfGraphicsState activeValues, PdfCosName lastUri)
+        {
+            RenderingFont env = null;
+
+            PdfContentStreamContainer container = context as PdfContentStreamContainer;
+            // The cache is keyed by container, because equal font names in different resource sets
+            // can refer to different fonts.
+            if (!pathToken.ContainsKey(container))
+            {
+                pathToken[container] = new Dictionary<PdfCosName, object>();
+            }
+
+            Dictionary<PdfCosName, object> measure = pathToken[container];
+            PdfCosDictionary font = (context as PdfContentStreamContainer).GetFontResource(lastUri);
+
+            if (font == null)
+            {
+                // A missing font resource is replaced by a default Type1 font with
+                // WinAnsiEncoding. The default is not cached separately from the name.
+                font = new PdfCosDictionaryContainer();
+                font[PdfNames.Type] = PdfNames.Font;
+                font[PdfNames.Subtype] = PdfNames.Type1;
+                font[PdfNames.Encoding] = PdfNames.WinAnsiEncoding;
+                font[PdfNames.BaseFont] = new PdfCosName("/Helvetica");
+            }
+
+            activeValues.FontDictionary = font;
+
+            if (measure.ContainsKey(lastUri))
+            {
+                env = (RenderingFont)measure[lastUri];
+            }
+            else
+            {
+                PdfCosName temp = font[PdfNames.Subtype] as PdfCosName;
+                PdfCosObject descFonts = font[PdfNames.DescendantFonts];
+                PdfCosObject charProcs = font[PdfNames.CharProcs];
+
+                // The subtype chooses the builder. Without a subtype, CharProcs indicates a Type3
+                // font, and DescendantFonts indicates a composite font.
+                if (temp != null)
+                {
+                    if (temp.Value == "/Type0")
+                    {
+                        env = FontLoader.LoadCompositeFont(font, this.childName);
+                    }
+                    else if (temp.Value == "/Type1")
+                    {
+                        env = FontLoader.LoadSimpleFont(font, this.childName);
+                    }
+                    else if (temp.Value == "/MMType1")
+                    {
+                        env = FontLoader.LoadSimpleFont(font, this.childName);
+                    }
+                    else if (temp.Value == "/TrueType")
+                    {
+                        env = FontLoader.LoadSimpleFont(font, this.childName);
+                    }
+                    else if (temp.Value == "/Type3")
+                    {
+                        // An unrecognised subtype leaves env null. The caller then stores null as
+                        // the font, and showing text is skipped.
+                        env = FontLoader.LoadType3Font(font);
+                    }
+                }
+                else if (charProcs != null)
+                {
+                    //Issue-> Some PDFs don't have font sub type specified according to PDF standard but charProc are also specified in font dictionary.
+                    env = FontLoader.LoadType3Font(font);
+                }
+                else if (descFonts != null)
+                {
+                    env = FontLoader.LoadCompositeFont(font, this.childName);
+                }
+                else
+                {
+                    //Issue here is that some files don't have standard defined font subtype nor descendant font nor charproc objects and
+                    //we don't know what is actual font.
+                    env = FontLoader.LoadSimpleFont(font, this.childName);
+                }
+
+                if (env != null)
+                {
+                    measure[lastUri] = env;
+                }
+            }
+
+            return env;
+        }
+    }
+}

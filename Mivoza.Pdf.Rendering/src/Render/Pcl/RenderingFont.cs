@@ -1,0 +1,339 @@
+namespace Mivoza.Pdf.Render.Pcl
+{
+    /// <summary>
+    /// Holds the text and font state read while drawing text: six numeric values, the current font,
+    /// flags, code mappers, a glyph map and the width range tables.
+    /// </summary>
+    internal class RenderingFont
+    {
+        private int         index;
+        private double      firstNumber;
+        private double      secondNumber;
+        private double      thirdNumber;
+        private double      fourthNumber;
+        private double      fifthNumber;
+        private double      sixthNumber;
+        private FontHolder font;
+        private bool          firstFlag;
+        private bool          secondFlag;
+        private CMap  firstMapper;
+        private CMap   secondMapper;
+        private CMap   codeMapper;
+        private ushort[] glyphMap;
+        private ushort[] extraValues;
+        private ushort[] defaultWidthRange;
+        private ushort[] widthRanges;
+        internal RenderingFont()
+        {
+            // The default entry covers every code from 0 to 65535 with value 1000, so a lookup
+            // always has a result even when no range matches.
+            ushort[] range = new ushort[3];
+            range[1]       = ushort.MaxValue;
+            range[2]       = 1000;
+            this.defaultWidthRange = range;
+            this.extraValues     = new ushort[0];
+            // The second flag starts true while the first starts false; a fresh instance begins
+            // with that pairing.
+            this.secondFlag      = true;
+        }
+        internal int LoadSolution
+        {
+            get
+            {
+                return this.index;
+            }
+            set
+            {
+                this.index = value;
+            }
+        }
+        internal double NavigateTreeNode
+        {
+            get
+            {
+                return this.firstNumber;
+            }
+            set
+            {
+                this.firstNumber = value;
+            }
+        }
+        internal double RegisterBookmark
+        {
+            get
+            {
+                return this.secondNumber;
+            }
+            set
+            {
+                this.secondNumber = value;
+            }
+        }
+        internal double PublishNode
+        {
+            get
+            {
+                return this.thirdNumber;
+            }
+            set
+            {
+                this.thirdNumber = value;
+            }
+        }
+        internal double HideOptions
+        {
+            get
+            {
+                return this.fourthNumber;
+            }
+            set
+            {
+                this.fourthNumber = value;
+            }
+        }
+        internal double ViewConnection
+        {
+            get
+            {
+                return this.fifthNumber;
+            }
+            set
+            {
+                this.fifthNumber = value;
+            }
+        }
+        internal double DisableAssistant
+        {
+            get
+            {
+                return this.sixthNumber;
+            }
+            set
+            {
+                this.sixthNumber = value;
+            }
+        }
+        internal FontHolder HideActivity
+        {
+            get
+            {
+                return this.font;
+            }
+            set
+            {
+                this.font = value;
+            }
+        }
+        internal bool ChangeDatabase
+        {
+            get
+            {
+                return this.firstFlag;
+            }
+            set
+            {
+                this.firstFlag = value;
+            }
+        }
+        internal bool ViewLine
+        {
+            get
+            {
+                return this.secondFlag;
+            }
+            set
+            {
+                this.secondFlag = value;
+            }
+        }
+        internal CMap EnableEmulator
+        {
+            get
+            {
+                return this.firstMapper;
+            }
+            set
+            {
+                this.firstMapper = value;
+            }
+        }
+        internal CMap BuildStore
+        {
+            get
+            {
+                return this.secondMapper;
+            }
+            set
+            {
+                this.secondMapper = value;
+            }
+        }
+        internal CMap CloseStub
+        {
+            get
+            {
+                return this.codeMapper;
+            }
+            set
+            {
+                this.codeMapper = value;
+            }
+        }
+        internal ushort[] CheckCondition
+        {
+            get
+            {
+                return this.glyphMap;
+            }
+            set
+            {
+                this.glyphMap = value;
+            }
+        }
+        internal ushort[] BatchBuildFile
+        {
+            get
+            {
+                return this.extraValues;
+            }
+            set
+            {
+                this.extraValues = value;
+            }
+        }
+        internal ushort[] ReplaceOptions
+        {
+            get
+            {
+                return this.defaultWidthRange;
+            }
+            set
+            {
+                this.defaultWidthRange = value;
+            }
+        }
+        internal ushort[] RemoveMethod
+        {
+            get
+            {
+                return this.widthRanges;
+            }
+            set
+            {
+                this.widthRanges = value;
+            }
+        }
+
+        /// <summary>
+        /// Looks up the triple (first code, last code, value) whose inclusive range holds the code
+        /// and copies it into result, which must hold at least three items.
+        /// </summary>
+        internal void ViewDialog(int code, double[] result)
+        {
+            // With no range table, every code gets the default triple.
+            if (this.widthRanges == null)
+            {
+                System.Array.Copy(defaultWidthRange, result, 3);
+                return;
+            }
+            bool found = false;
+            int low = 0;
+            // The table is read as packed triples sorted by first code with no overlaps; binary
+            // search relies on that order. Example: 6 entries give 2 triples, so high starts at 1.
+            int high = widthRanges.Length / 3 - 1;
+            while (low <= high)
+            {
+                // Shift halves the sum; low and high stay small, so the sum cannot overflow.
+                int middle = (low + high) >> 1;
+                if (code < widthRanges[3 * middle])
+                {
+                    high = middle - 1;
+                    continue;
+                }
+                // A code above this range's last code can only lie in a later triple.
+                if (code > widthRanges[3 * middle + 1])
+                {
+                    low = middle + 1;
+                    continue;
+                }
+                System.Array.Copy(widthRanges, 3 * middle, result, 0, 3);
+                found = true;
+                break;
+            }
+
+            // A code in a gap between ranges, or outside them all, falls back to the default
+            // triple.
+            if (!found)
+            {
+                System.Array.Copy(defaultWidthRange, result, 3);
+                return;
+            }
+        }
+
+        /// <summary>
+        /// Same lookup as ViewDialog: copies the matching (first, last, value) triple or the
+        /// default triple into result.
+        /// </summary>
+        internal void RegisterConnection(int code, double[] result)
+        {
+            if (this.widthRanges == null)
+            {
+                System.Array.Copy(defaultWidthRange, result, 3);
+                return;
+            }
+            bool found = false;
+            int low = 0;
+            int high = widthRanges.Length / 3 - 1;
+            while (low <= high)
+            {
+                int middle = (low + high) >> 1;
+                if (code < widthRanges[3 * middle])
+                {
+                    high = middle - 1;
+                    continue;
+                }
+                if (code > widthRanges[3 * middle + 1])
+                {
+                    low = middle + 1;
+                    continue;
+                }
+                System.Array.Copy(widthRanges, 3 * middle, result, 0, 3);
+                found = true;
+                break;
+            }
+
+            if (!found)
+            {
+                System.Array.Copy(defaultWidthRange, result, 3);
+                return;
+            }
+        }
+
+        /// <summary>
+        /// Turns a character code into a glyph index; when the font has no program the code is
+        /// returned unchanged.
+        /// </summary>
+        internal int RemoveComponent(int code)
+        {
+            // Throws if no font is set, since the font is dereferenced before any other check.
+            if (this.font.Program == null)
+            {
+                return code;
+            }
+            // Both remapping steps run only when a code mapper is present, and in this order: the
+            // mapper result feeds the font program.
+            if (this.codeMapper != null)
+            {
+                code = this.codeMapper.LoadSolution(code);
+                code = this.font.Program.ChangeSymbol(code);
+            }
+            // Negative codes or codes past the end of the glyph map pass through as they are
+            // instead of throwing.
+            if (this.glyphMap != null && code < this.glyphMap.Length && code >= 0)
+            {
+                return this.glyphMap[code];
+            }
+            return code;
+        }
+    }
+}

@@ -1,0 +1,799 @@
+using Mivoza.Pdf.Rendering.Core;
+using Mivoza.Pdf.Graphics.Fonts.TrueType;
+using Mivoza.Pdf.Graphics.Fonts;
+using Mivoza.Pdf.Graphics;
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using System.IO;
+using Mivoza.Pdf.Core.Encodings;
+using Mivoza.Pdf.Rendering.Core.Fonts;
+
+
+
+
+namespace Mivoza.Pdf.Render.Pcl
+{
+    internal class Type1FontProgram : FontProgram
+    {
+        private bool lastVariable;
+        private PdfMatrix pathSet;
+        private byte[] rootSession;
+        private string[] messagePosition;
+        private int currentName;
+        private int[] previousColor;
+        private Dictionary<int, byte[]> activeNode;
+        private Dictionary<string, byte[]> nextUrl;
+        private EncodingRecord[] previousUrl;
+
+        internal Type1FontProgram()
+        {
+            pathSet = new PdfMatrix();
+            rootSession = new byte[1024];
+            previousColor = new int[256];
+            currentName = 4;
+            activeNode = new Dictionary<int, byte[]>();
+            nextUrl = new Dictionary<string, byte[]>();
+            lastUri = FontProgramFormat.Type1;
+            DisposeOptions();
+        }
+
+        internal bool InsertServer
+        {
+            get
+            {
+                return lastVariable;
+            }
+        }
+
+
+        internal string[] FreePage
+        {
+            get
+            {
+                return messagePosition;
+            }
+        }
+        internal override EncodingRecord[] UnregisterBuilder
+        {
+            get
+            {
+                return previousUrl;
+            }
+        }
+
+        internal static bool SaveConfig(Stream activeValues)
+        {
+            byte[] bytes = new byte[24];
+            activeValues.Read(bytes, 0, bytes.Length);
+            string text = System.Text.Encoding.UTF8.GetString(bytes, 0, bytes.Length);
+            if (text.IndexOf("%!FontType") != -1 || (text.IndexOf("%!PS-AdobeFont") != -1))
+            {
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+        private void DisposeOptions()
+        {
+            messagePosition = new string[256];
+            for (int i = 0; i < messagePosition.Length; i++)
+            {
+                messagePosition[i] = ".notdef";
+            }
+            messagePosition[32] = "space";
+            messagePosition[33] = "exclam";
+            messagePosition[34] = "quotedbl";
+            messagePosition[35] = "numbersign";
+            messagePosition[36] = "dollar";
+            messagePosition[37] = "percent";
+            messagePosition[38] = "ampersand";
+            messagePosition[39] = "quoteright";
+            messagePosition[40] = "parenleft";
+            messagePosition[41] = "parenright";
+            messagePosition[42] = "asterisk";
+            messagePosition[43] = "plus";
+            messagePosition[44] = "comma";
+            messagePosition[45] = "hyphen";
+            messagePosition[46] = "period";
+            messagePosition[47] = "slash";
+            messagePosition[48] = "zero";
+            messagePosition[49] = "one";
+            messagePosition[50] = "two";
+            messagePosition[51] = "three";
+            messagePosition[52] = "four";
+            messagePosition[53] = "five";
+            messagePosition[54] = "six";
+            messagePosition[55] = "seven";
+            messagePosition[56] = "eight";
+            messagePosition[57] = "nine";
+            messagePosition[58] = "colon";
+            messagePosition[59] = "semicolon";
+            messagePosition[60] = "less";
+            messagePosition[61] = "equal";
+            messagePosition[62] = "greater";
+            messagePosition[63] = "question";
+            messagePosition[64] = "at";
+            messagePosition[65] = "A";
+            messagePosition[66] = "B";
+            messagePosition[67] = "C";
+            messagePosition[68] = "D";
+            messagePosition[69] = "E";
+            messagePosition[70] = "F";
+            messagePosition[71] = "G";
+            messagePosition[72] = "H";
+            messagePosition[73] = "I";
+            messagePosition[74] = "J";
+            messagePosition[75] = "K";
+            messagePosition[76] = "L";
+            messagePosition[77] = "M";
+            messagePosition[78] = "N";
+            messagePosition[79] = "O";
+            messagePosition[80] = "P";
+            messagePosition[81] = "Q";
+            messagePosition[82] = "R";
+            messagePosition[83] = "S";
+            messagePosition[84] = "T";
+            messagePosition[85] = "U";
+            messagePosition[86] = "V";
+            messagePosition[87] = "W";
+            messagePosition[88] = "X";
+            messagePosition[89] = "Y";
+            messagePosition[90] = "Z";
+            messagePosition[91] = "bracketleft";
+            messagePosition[92] = "backslash";
+            messagePosition[93] = "bracketright";
+            messagePosition[94] = "asciicircum";
+            messagePosition[95] = "underscore";
+            messagePosition[96] = "quoteleft";
+            messagePosition[97] = "a";
+            messagePosition[98] = "b";
+            messagePosition[99] = "c";
+            messagePosition[100] = "d";
+            messagePosition[101] = "e";
+            messagePosition[102] = "f";
+            messagePosition[103] = "g";
+            messagePosition[104] = "h";
+            messagePosition[105] = "i";
+            messagePosition[106] = "j";
+            messagePosition[107] = "k";
+            messagePosition[108] = "l";
+            messagePosition[109] = "m";
+            messagePosition[110] = "n";
+            messagePosition[111] = "o";
+            messagePosition[112] = "p";
+            messagePosition[113] = "q";
+            messagePosition[114] = "r";
+            messagePosition[115] = "s";
+            messagePosition[116] = "t";
+            messagePosition[117] = "u";
+            messagePosition[118] = "v";
+            messagePosition[119] = "w";
+            messagePosition[120] = "x";
+            messagePosition[121] = "y";
+            messagePosition[122] = "z";
+            messagePosition[123] = "braceleft";
+            messagePosition[124] = "bar";
+            messagePosition[125] = "braceright";
+            messagePosition[126] = "asciitilde";
+            messagePosition[161] = "exclamdown";
+            messagePosition[162] = "cent";
+            messagePosition[163] = "sterling";
+            messagePosition[164] = "fraction";
+            messagePosition[165] = "yen";
+            messagePosition[166] = "florin";
+            messagePosition[167] = "section";
+            messagePosition[168] = "currency1";
+            messagePosition[169] = "quotesingle";
+            messagePosition[170] = "quotedblleft";
+            messagePosition[171] = "guillemotleft";
+            messagePosition[172] = "guilsinglleft";
+            messagePosition[173] = "guilsinglright";
+            messagePosition[174] = "fi";
+            messagePosition[175] = "fl";
+            messagePosition[177] = "endash";
+            messagePosition[178] = "dagger";
+            messagePosition[179] = "daggerdbl";
+            messagePosition[180] = "periodcentered";
+            messagePosition[182] = "paragraph";
+            messagePosition[183] = "bullet";
+            messagePosition[184] = "quotesinglbase";
+            messagePosition[185] = "quotedblbase";
+            messagePosition[186] = "quotedblright";
+            messagePosition[187] = "guillemotright";
+            messagePosition[188] = "ellipsis";
+            messagePosition[189] = "perthousand";
+            messagePosition[191] = "questiondown";
+            messagePosition[193] = "grave";
+            messagePosition[194] = "acute";
+            messagePosition[195] = "circumflex";
+            messagePosition[196] = "tilde";
+            messagePosition[197] = "macron";
+            messagePosition[198] = "breve";
+            messagePosition[199] = "dotaccent";
+            messagePosition[200] = "dieresis";
+            messagePosition[202] = "ring";
+            messagePosition[203] = "cedilla";
+            messagePosition[205] = "hungarumlaut";
+            messagePosition[206] = "ogonek";
+            messagePosition[207] = "caron";
+            messagePosition[208] = "emdash";
+            messagePosition[225] = "AE";
+            messagePosition[227] = "ordfeminine";
+            messagePosition[232] = "Lslash";
+            messagePosition[233] = "Oslash";
+            messagePosition[234] = "OE";
+            messagePosition[235] = "ordmasculine";
+            messagePosition[241] = "ae";
+            messagePosition[245] = "dotlessi";
+            messagePosition[248] = "lslash";
+            messagePosition[249] = "oslash";
+            messagePosition[250] = "oe";
+            messagePosition[251] = "germandbls";
+        }
+        internal override int TestNode(int activeValues)
+        {
+            return activeValues;
+        }
+        protected override GlyphDefinition EditDeployment(int activeValues)
+        {
+            Type1GlyphBuilder glyphDataGenerator = new Type1GlyphBuilder(this);
+            GlyphDefinition glyph = glyphDataGenerator.OrderProcess(activeValues);
+            return glyph;
+        }
+        internal override int DisposePage(string activeValues)
+        {
+            int retValue = 0;
+            for (int i = 0; i < variableCache.Length; i++)
+            {
+                if (variableCache[i] == activeValues)
+                {
+                    retValue = i;
+                    break;
+                }
+            }
+            return retValue;
+        }
+        internal byte[] IncreaseComponent(int activeValues)
+        {
+            byte[] bytes = null;
+            if (activeValues >= 0 && activeValues < 256)
+            {
+                string s = variableCache[activeValues];
+                if (s != null)
+                {
+                    nextUrl.TryGetValue(s, out bytes);
+                }
+            }
+            return bytes;
+        }
+        internal byte[] NavigateBitmap(int activeValues)
+        {
+            byte[] bytes = null;
+            activeNode.TryGetValue(activeValues, out bytes);
+            return bytes;
+        }
+
+        internal void DisposeMenu(Stream activeValues)
+        {
+            byte[] buffer = new byte[16384];
+            int count = SaveFunction(activeValues, buffer);
+            byte[] compressedBytes = new byte[256000];
+            int countCompressed = AllocateEmulator(activeValues, compressedBytes);
+            int position = 0;
+            if (compressedBytes[0] == 128)
+            {
+                if (compressedBytes[1] == 2 || compressedBytes[1] == 1)
+                {
+                    position = 6;
+                }
+            }
+            compressedBytes = DisconnectAssembly(compressedBytes, position, countCompressed, 55665, 4);
+            countCompressed -= 4;
+            IncreasePartition(buffer, count);
+            FindMenu(compressedBytes, countCompressed);
+            DisposeFile(compressedBytes, countCompressed);
+            HideContext(compressedBytes, countCompressed);
+            Delete = nextUrl.Count;
+            if (pathSet == null)
+            {
+                outputPosition = 1000;
+            }
+            else
+            {
+                outputPosition = (ushort)(1.0 / pathSet.M11 + 0.5);
+            }
+            previousUrl = new EncodingRecord[1];
+            EncodingRecord rec = new EncodingRecord();
+            rec.PlatformID = 3;
+            rec.EncodingID = 1;
+            rec.Encoding = PdfFontEncoding.MicrosoftUnicode;
+            previousUrl[0] = rec;
+            valuesCollection = rec;
+        }
+        int SaveFunction(Stream activeValues, byte[] lastUri)
+        {
+            int counter = 0;
+            while (counter < lastUri.Length)
+            {
+                int nextByte = activeValues.ReadByte();
+                if (nextByte == -1)
+                {
+                    break;
+                }
+                lastUri[counter] = (byte)nextByte;
+                if (lastUri[counter] == 'c')
+                {
+                    string exec = "eexec";
+                    int execCounter = 4;
+                    int checkPosition = counter;
+                    bool found = true;
+                    while (checkPosition >= 0 && execCounter >= 0)
+                    {
+                        if (lastUri[checkPosition] != exec[execCounter])
+                        {
+                            found = false;
+                            break;
+                        }
+                        checkPosition -= 1;
+                        execCounter -= 1;
+                    }
+                    if (execCounter > 0)
+                    {
+                        found = false;
+                    }
+                    if (found)
+                    {
+                        break;
+                    }
+                }
+                counter++;
+            }
+            return counter;
+        }
+        int AllocateEmulator(Stream activeValues, byte[] lastUri)
+        {
+            //skip whitespace
+            int bv = activeValues.ReadByte();
+            while (bv == 32 || bv == 10 || bv == 13)
+            {
+                bv = activeValues.ReadByte();
+            }
+            //go back one
+            activeValues.Position -= 1;
+            int remaining = (int)(activeValues.Length - activeValues.Position);
+            int countCompressed = activeValues.Read(lastUri, 0, Math.Min(remaining, lastUri.Length));
+            return countCompressed;
+        }
+        byte[] DisconnectAssembly(byte[] activeValues, int lastUri, int activeGenerator, int nameCollection, int activePath)
+        {
+            byte[] assignment = new byte[Math.Max(activeGenerator - activePath, 0)];
+            int c1 = 52845;
+            int c2 = 22719;
+            long er = nameCollection;
+            int j = 0;
+            int end = Math.Min(lastUri + activeGenerator, activeValues.Length);
+            for (int i = lastUri; i < end; i++)
+            {
+                if (i - lastUri >= activePath && j < assignment.Length)
+                {
+                    assignment[j] = (byte)((byte)activeValues[i] ^ (er >> 8));
+                    j++;
+                }
+                er = ((activeValues[i] + er) * c1 + c2);
+            }
+
+            return (assignment);
+        }
+        int ConnectVector(byte[] activeValues, int lastUri, int activeGenerator, string nameCollection)
+        {
+            int delay = 0;
+
+            //this preprocessing is used for speedup searching in
+            //the table. if there isn't character, then max flag is used
+            //otherwise we have generated information how many characters
+            //are from the end to the character until that character occurs.
+            //So, we actually know how we progress in search process 
+            for (delay = 0; delay < 256; delay++)
+            {
+                previousColor[delay] = nameCollection.Length;
+            }
+            delay = 1;
+            while (delay <= nameCollection.Length)
+            {
+                previousColor[nameCollection[delay - 1]] = nameCollection.Length - delay;
+                delay += 1;
+            }
+
+            int i = nameCollection.Length;
+            int maxLenght = activeValues.Length;
+            int j = i;
+            do
+            {
+                if (activeValues[i - 1] == nameCollection[j - 1])
+                {
+                    i -= 1;
+                    j -= 1;
+                }
+                else
+                {
+                    if (nameCollection.Length - j + 1 > previousColor[activeValues[i - 1]])
+                    {
+                        i += (nameCollection.Length - j + 1);
+                    }
+                    else
+                    {
+                        i += previousColor[activeValues[i - 1]];
+                    }
+                    j = nameCollection.Length;
+                }
+            } while (j >= 1 && i <= maxLenght);
+            if (i >= maxLenght)
+            {
+                return -1;
+            }
+            return (i);
+        }
+        int ProcessReference(byte[] activeValues, int lastUri, int activeGenerator, byte[] nameCollection, out int activePath)
+        {
+            int i = 0;
+            while (lastUri < activeGenerator && (activeValues[lastUri] == 32 || activeValues[lastUri] == 13 || activeValues[lastUri] == 10))
+            {
+                lastUri += 1;
+            }
+            while (lastUri < activeGenerator && (activeValues[lastUri] != 32 && (activeValues[lastUri] != 13 && activeValues[lastUri] != 10)))
+            {
+                if (i < nameCollection.Length)
+                {
+                    nameCollection[i] = activeValues[lastUri];
+                    i += 1;
+                }
+                lastUri += 1;
+            }
+            activePath = i;
+            return lastUri;
+        }
+        int CopyRegistry(byte[] activeValues, int lastUri, int activeGenerator, byte[] nameCollection, out int activePath)
+        {
+            int k = 0;
+            while (lastUri < activeGenerator && (activeValues[lastUri] == 32 || activeValues[lastUri] == 13 || activeValues[lastUri] == 10))
+            {
+                lastUri += 1;
+            }
+            while (lastUri < activeGenerator && (activeValues[lastUri] != 32 && (activeValues[lastUri] != 13 && activeValues[lastUri] != 10)))
+            {
+                if (k < nameCollection.Length)
+                {
+                    nameCollection[k] = activeValues[lastUri];
+                    k += 1;
+                }
+                lastUri += 1;
+            }
+            activePath = 0;
+            k -= 1;
+            int th = 1;
+            while (k >= 0)
+            {
+                activePath += (nameCollection[k] - (byte)'0') * th;
+                th *= 10;
+                k -= 1;
+            }
+            return lastUri;
+        }
+        double[] FindImage(byte[] activeValues, int lastUri, int activeGenerator, char nameCollection, char activePath)
+        {
+            List<double> values = new List<double>();
+            int position = 0;
+            double value = 0;
+            bool end_found = false;
+
+            while (lastUri < activeGenerator && (activeValues[lastUri] == 32 || activeValues[lastUri] == 13 || activeValues[lastUri] == 10))
+            {
+                lastUri += 1;
+            }
+
+            if (lastUri < activeGenerator)
+            {
+                if (nameCollection == '[' && activeValues[lastUri] == '{')
+                {
+                    nameCollection = '{';
+                    activePath = '}';
+                }
+                if (activeValues[lastUri] == nameCollection)
+                {
+                    lastUri += 1;
+                }
+
+                do
+                {
+                    lastUri = ProcessReference(activeValues, lastUri, activeGenerator, rootSession, out position);
+                    if (position == 0 || lastUri >= activeGenerator)
+                    {
+                        break;
+                    }
+                    int endIndex = Array.IndexOf(rootSession, (byte)activePath, 0, position);
+                    if (endIndex >= 0)
+                    {
+                        position = endIndex;
+                        if (position == 0)
+                        {
+                            break;
+                        }
+                        end_found = true;
+                    }
+                    bool ret = double.TryParse(System.Text.Encoding.UTF8.GetString(rootSession, 0, position), NumberStyles.Float, CultureInfo.InvariantCulture, out value);
+                    values.Add(value);
+                } while (!end_found);
+            }
+
+            return values.ToArray();
+        }
+        bool UpdatePage(byte[] activeValues, int lastUri, string activeGenerator)
+        {
+            if (lastUri != activeGenerator.Length)
+            {
+                return false;
+            }
+
+            for (int i = 0; i < lastUri; i++)
+            {
+                if (activeValues[i] != activeGenerator[i])
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+        void IncreasePartition(byte[] activeValues, int lastUri)
+        {
+            int position = 0;
+            int position2 = 0;
+            int res = ConnectVector(activeValues, 0, lastUri, "/FontMatrix");
+            if (res != -1)
+            {
+                double[] lValues = FindImage(activeValues, res + "/FontMatrix".Length, lastUri, '[', ']');
+
+                if (lValues.Length >= 6)
+                {
+                    pathSet = new PdfMatrix(lValues[0], lValues[1], lValues[2], lValues[3], lValues[4], lValues[5]);
+                }
+            }
+            res = ConnectVector(activeValues, 0, lastUri, "/FontBBox");
+            if (res != -1)
+            {
+                double[] lValues = FindImage(activeValues, res + "/FontBBox".Length, lastUri, '[', ']');
+                if (lValues.Length >= 4)
+                {
+                    currentUrl = new BoundingBox(lValues[0], lValues[1], lValues[2], lValues[3]);
+                }
+            }
+            res = ConnectVector(activeValues, 0, lastUri, "/Encoding");
+            if (res != -1)
+            {
+                position2 = ProcessReference(activeValues, res + "/Encoding".Length, lastUri, rootSession, out position);
+                bool foundDup = false;
+                int status = -1;
+                bool ret = false;
+                int newPos = 0;
+                lastVariable = UpdatePage(rootSession, position, "StandardEncoding");
+                if (!lastVariable)
+                {
+
+                    int nu = 0;
+                    bool temp = int.TryParse(Encoding.UTF8.GetString(rootSession, 0, position), NumberStyles.Float, CultureInfo.InvariantCulture, out nu);
+
+                    if (nu > 0)
+                    {
+                        while (true)
+                        {
+                            position2 = ProcessReference(activeValues, position2, lastUri, rootSession, out position);
+                            if (position == 0)
+                            {
+                                break;
+                            }
+                            if (position2 >= lastUri)
+                            {
+                                return;
+                            }
+
+                            foundDup = UpdatePage(rootSession, position, "dup");
+                            if (foundDup)
+                            {
+                                status = 1;
+                            }
+                            else if (status == 1)
+                            {
+
+                                ret = int.TryParse(Encoding.UTF8.GetString(rootSession, 0, position), NumberStyles.Float, CultureInfo.InvariantCulture, out newPos);
+                                if (ret)
+                                {
+                                    status = 2;
+                                }
+                            }
+                            else if (status == 2)
+                            {
+                                string ss = Encoding.UTF8.GetString(rootSession, 0, position);
+                                if (newPos >= 0 && newPos < messagePosition.Length)
+                                {
+                                    messagePosition[newPos] = ss.Substring(1);
+                                }
+                                status = -1;
+                            }
+                            else
+                            {
+                                if (UpdatePage(rootSession, position, "readonly"))
+                                {
+                                    break;
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+        void FindMenu(byte[] activeValues, int lastUri)
+        {
+            int res = ConnectVector(activeValues, 0, lastUri, "/lenIV");
+            if (res == -1)
+            {
+                return;
+            }
+
+            res += 6;
+            int position = 0;
+            ProcessReference(activeValues, res, lastUri, rootSession, out position);
+
+            if (position > 0)
+            {
+                int.TryParse(Encoding.UTF8.GetString(rootSession, 0, position), NumberStyles.Float, CultureInfo.InvariantCulture, out currentName);
+            }
+        }
+        void DisposeFile(byte[] activeValues, int lastUri)
+        {
+            int res = ConnectVector(activeValues, 0, lastUri, "/Subrs");
+            if (res == -1)
+            {
+                return;
+            }
+
+            res += 6;
+            int nextSubsCount = 0;
+            res = CopyRegistry(activeValues, res, lastUri, rootSession, out nextSubsCount);
+            int position;
+            bool foundToken = false;
+            do
+            {
+                res = ProcessReference(activeValues, res, lastUri, rootSession, out position);
+                if (position == 0 || res >= lastUri)
+                {
+                    break;
+                }
+                foundToken = UpdatePage(rootSession, position, "dup");
+            } while (!foundToken);
+
+            if (foundToken)
+            {
+                res -= 3;
+                for (int i = 0; i < nextSubsCount && res < lastUri; i++)
+                {
+                    ReduceComponent(activeValues, lastUri, ref res);
+                }
+            }
+        }
+        void ReduceComponent(byte[] activeValues, int lastUri, ref int activeGenerator)
+        {
+            int position;
+            activeGenerator = ProcessReference(activeValues, activeGenerator, lastUri, rootSession, out position);
+            if (position == 0 || activeGenerator >= lastUri)
+            {
+                return;
+            }
+
+            bool isDup = UpdatePage(rootSession, position, "dup");
+            if (!isDup)
+            {
+                return;
+            }
+
+            int segmentNr = 0;
+            activeGenerator = CopyRegistry(activeValues, activeGenerator, lastUri, rootSession, out segmentNr);
+
+            if (segmentNr >= 0)
+            {
+                int charstringLength = 0;
+                activeGenerator = CopyRegistry(activeValues, activeGenerator, lastUri, rootSession, out charstringLength);
+
+                if (charstringLength > 0)
+                {
+                    activeGenerator = ProcessReference(activeValues, activeGenerator, lastUri, rootSession, out position);
+
+                    activeGenerator += 1;
+
+                    if (charstringLength > lastUri - activeGenerator)
+                    {
+                        activeGenerator = lastUri;
+                        return;
+                    }
+
+                    byte[] sData = DisconnectAssembly(activeValues, activeGenerator, charstringLength, 4330, currentName);
+                    activeNode[segmentNr] = sData;
+                    activeGenerator += charstringLength;
+
+                    while (activeGenerator < lastUri && activeValues[activeGenerator] != 10 && activeValues[activeGenerator] != 13)
+                    {
+                        activeGenerator += 1;
+                    }
+                }
+            }
+        }
+        void HideContext(byte[] activeValues, int lastUri)
+        {
+            int res = ConnectVector(activeValues, 0, lastUri, "/CharStrings");
+            if (res == -1)
+            {
+                return;
+            }
+
+            res += 12;
+            int noOfCharString = 0;
+            res = CopyRegistry(activeValues, res, lastUri, rootSession, out noOfCharString);
+
+            while (res < lastUri && activeValues[res] != '/')
+            {
+                res++;
+            }
+
+            for (int i = 0; i < noOfCharString && res < lastUri; i++)
+            {
+                PrintEditor(activeValues, lastUri, ref res);
+            }
+        }
+
+        void PrintEditor(byte[] activeValues, int lastUri, ref int activeGenerator)
+        {
+            if (activeGenerator >= activeValues.Length || activeGenerator >= lastUri)
+            {
+                return;
+            }
+
+            if (activeValues[activeGenerator] != '/')
+            {
+                return;
+            }
+
+
+            int position;
+            activeGenerator = ProcessReference(activeValues, activeGenerator, lastUri, rootSession, out position);
+            if (position == 0)
+            {
+                return;
+            }
+            string tokenName = System.Text.Encoding.UTF8.GetString(rootSession, 0, position);
+            tokenName = tokenName.Substring(1);
+
+            int nextCharstringLength = 0;
+            activeGenerator = CopyRegistry(activeValues, activeGenerator, lastUri, rootSession, out nextCharstringLength);
+            activeGenerator = ProcessReference(activeValues, activeGenerator, lastUri, rootSession, out position);
+            activeGenerator++;
+
+            if (nextCharstringLength < 0 || nextCharstringLength > lastUri - activeGenerator)
+            {
+                activeGenerator = lastUri;
+                return;
+            }
+
+            byte[] cData = DisconnectAssembly(activeValues, activeGenerator, nextCharstringLength, 4330, currentName);
+            nextUrl[tokenName] = cData;
+
+            activeGenerator += nextCharstringLength;
+            activeGenerator = ProcessReference(activeValues, activeGenerator, lastUri, rootSession, out position);
+            while (activeGenerator < lastUri && ((activeValues[activeGenerator] == 32) || (activeValues[activeGenerator] == 13) || (activeValues[activeGenerator] == 10)))
+            {
+                activeGenerator++;
+            }
+        }
+    }
+}

@@ -1,9 +1,0 @@
-using Mivoza.Pdf.Rendering;
-
-namespace Mivoza.Pdf.Render.Pcl
-{
-	/// <summary>
-	/// Callback that takes the graphics state.
-	/// </summary>
-	internal delegate void WindowEventArgs(PdfRenderingGraphicsState gs);
-}
