@@ -123,11 +123,11 @@ namespace Mivoza.Pdf.Render.Pcl
             CodeRangeKind kind;
             if (lastUri - activeValues == 0)
             {
-                kind = CodeRangeKind.activeValues;
+                kind = CodeRangeKind.SingleCode;
             }
             else
             {
-                kind = CodeRangeKind.lastUri;
+                kind = CodeRangeKind.ConsecutiveRange;
             }
             this.HidePage(activeValues, lastUri, kind, activeGenerator);
         }
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Render.Pcl
             CodeRange candidate = this.activePath[j];
             while (j < this.activePath.Count)
             {
-                if (this.activePath[j].CheckQueue == CodeRangeKind.nameCollection)
+                if (this.activePath[j].CheckQueue == CodeRangeKind.UnmergedRange)
                 {
                     this.activePath[++i] = this.activePath[j];
                 }
@@ -152,14 +152,14 @@ namespace Mivoza.Pdf.Render.Pcl
                 {
                     if ((int)(this.activePath[i].InsertClient - this.activePath[i].OrderDrive + this.activePath[i].OrderProcess + 1) == (int)this.activePath[j].OrderProcess)
                     {
-                        if ((this.activePath[i].CheckQueue == CodeRangeKind.activeValues || this.activePath[i].CheckQueue == CodeRangeKind.lastUri)
+                        if ((this.activePath[i].CheckQueue == CodeRangeKind.SingleCode || this.activePath[i].CheckQueue == CodeRangeKind.ConsecutiveRange)
                             && this.activePath[j].InsertClient - this.activePath[i].OrderDrive <= 16383)
                         {
-                            this.activePath[i].CheckQueue = CodeRangeKind.lastUri;
+                            this.activePath[i].CheckQueue = CodeRangeKind.ConsecutiveRange;
                             this.activePath[i].ChangeToolbar = (ushort)(this.activePath[j].InsertClient - this.activePath[i].OrderDrive);
                         }
-                        else if (this.activePath[i].CheckQueue == CodeRangeKind.activeGenerator
-                            && this.activePath[j].CheckQueue == CodeRangeKind.activeValues
+                        else if (this.activePath[i].CheckQueue == CodeRangeKind.ValueListRange
+                            && this.activePath[j].CheckQueue == CodeRangeKind.SingleCode
                             && this.activePath[j].InsertClient - this.activePath[i].OrderDrive <= 16383)
                         {
                             if (this.SelectConfig(this.activePath[j].OrderProcess))
@@ -178,14 +178,14 @@ namespace Mivoza.Pdf.Render.Pcl
                     }
                     else
                     {
-                        if (this.activePath[i].CheckQueue == CodeRangeKind.activeValues
-                            && this.activePath[j].CheckQueue == CodeRangeKind.activeValues)
+                        if (this.activePath[i].CheckQueue == CodeRangeKind.SingleCode
+                            && this.activePath[j].CheckQueue == CodeRangeKind.SingleCode)
                         {
                             bool flag = this.SelectConfig(this.activePath[i].OrderProcess);
                             flag &= this.SelectConfig(this.activePath[j].OrderProcess);
                             if (flag)
                             {
-                                this.activePath[i].CheckQueue = CodeRangeKind.activeGenerator;
+                                this.activePath[i].CheckQueue = CodeRangeKind.ValueListRange;
                                 this.activePath[i].ChangeToolbar = (ushort)(this.activePath[j].InsertClient - this.activePath[i].OrderDrive);
                                 this.activePath[i].OrderProcess = (ushort)(this.optionsDisposed.Count - 2);
                             }
@@ -194,8 +194,8 @@ namespace Mivoza.Pdf.Render.Pcl
                                 this.activePath[++i] = this.activePath[j];
                             }
                         }
-                        else if (this.activePath[i].CheckQueue == CodeRangeKind.activeGenerator
-                            && this.activePath[j].CheckQueue == CodeRangeKind.activeValues
+                        else if (this.activePath[i].CheckQueue == CodeRangeKind.ValueListRange
+                            && this.activePath[j].CheckQueue == CodeRangeKind.SingleCode
                             && this.activePath[j].InsertClient - this.activePath[i].OrderDrive <= 16383)
                         {
                             if (this.SelectConfig(this.activePath[j].OrderProcess))
@@ -265,11 +265,11 @@ namespace Mivoza.Pdf.Render.Pcl
                     if (activeValues <= (int)this.activePath[mid].InsertClient)
                     {
                         int index = activeValues - (int)this.activePath[mid].OrderDrive + (int)this.activePath[mid].OrderProcess;
-                        if (this.activePath[mid].CheckQueue == CodeRangeKind.activeGenerator)
+                        if (this.activePath[mid].CheckQueue == CodeRangeKind.ValueListRange)
                         {
                             return (int)this.optionsDisposed[index];
                         }
-                        if (this.activePath[mid].CheckQueue == CodeRangeKind.nameCollection)
+                        if (this.activePath[mid].CheckQueue == CodeRangeKind.UnmergedRange)
                         {
                             return -1;
                         }
@@ -301,12 +301,12 @@ namespace Mivoza.Pdf.Render.Pcl
                     if (activeValues <= (int)this.activePath[mid].InsertClient)
                     {
                         int index = activeValues - (int)this.activePath[mid].OrderDrive + (int)this.activePath[mid].OrderProcess;
-                        if (this.activePath[mid].CheckQueue == CodeRangeKind.activeGenerator)
+                        if (this.activePath[mid].CheckQueue == CodeRangeKind.ValueListRange)
                         {
                             lastUri[0] = (int)this.optionsDisposed[index];
                             return 1;
                         }
-                        if (this.activePath[mid].CheckQueue == CodeRangeKind.nameCollection)
+                        if (this.activePath[mid].CheckQueue == CodeRangeKind.UnmergedRange)
                         {
                             int start = (int)this.activePath[mid].OrderProcess;
                             for (int j = 0; j < (int)this.optionsDisposed[start]; j++)
@@ -362,11 +362,11 @@ namespace Mivoza.Pdf.Render.Pcl
             int count = 0;
             ushort[] values = new ushort[128];
             PdfLexer dockingPaneCollection = new PdfLexer(pdfBlockStream);
-            PdfTokenType symbolContext = PdfTokenType.filterPosition;
+            PdfTokenType symbolContext = PdfTokenType.EndOfStream;
             while (!done)
             {
                 length = dockingPaneCollection.InsertActivity(token, out symbolContext);
-                if (length < 0 || symbolContext == PdfTokenType.filterPosition)
+                if (length < 0 || symbolContext == PdfTokenType.EndOfStream)
                 {
                     done = true;
                     break;
@@ -411,7 +411,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 }
                 else if (inCidChar || inCidRange)
                 {
-                    if (symbolContext == PdfTokenType.rootSession)
+                    if (symbolContext == PdfTokenType.String)
                     {
                         values[count++] = CMap.ViewConnection(token, length);
                     }
@@ -424,7 +424,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     {
                         if (inCidChar)
                         {
-                            assistantInvoker.HidePage(values[0], values[0], CodeRangeKind.activeValues, values[2]);
+                            assistantInvoker.HidePage(values[0], values[0], CodeRangeKind.SingleCode, values[2]);
                             count = 0;
                         }
                         else if (!inCidRange)
@@ -436,7 +436,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     {
                         if (inCidRange)
                         {
-                            assistantInvoker.HidePage(values[0], values[2], CodeRangeKind.lastUri, values[4]);
+                            assistantInvoker.HidePage(values[0], values[2], CodeRangeKind.ConsecutiveRange, values[4]);
                         }
                         count = 0;
                     }

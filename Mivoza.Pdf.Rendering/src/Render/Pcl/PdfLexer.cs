@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
         /// <summary>
         /// Compares whole tokens, so length must match too: "nulls" or "ob" are not keywords. Empty
-        /// or unknown input gives outputPosition.
+        /// or unknown input gives OtherKeyword.
         /// </summary>
         internal static PdfTokenType GetKeyword(byte[] buffer, int length) // scan for known tokens and return its identifier
         {
@@ -56,43 +56,43 @@ namespace Mivoza.Pdf.Render.Pcl
                 switch ((char)buffer[0])
                 {
                     case 'R': // R
-                        if (length == 1 && buffer[0] == 'R') return PdfTokenType.activeGenerator;
+                        if (length == 1 && buffer[0] == 'R') return PdfTokenType.Reference;
                         break;
 
                     case 'f': // false
-                        if (length == 5 && buffer[0] == 'f' && buffer[1] == 'a' && buffer[2] == 'l' && buffer[3] == 's' && buffer[4] == 'e') return PdfTokenType.activePath;
+                        if (length == 5 && buffer[0] == 'f' && buffer[1] == 'a' && buffer[2] == 'l' && buffer[3] == 's' && buffer[4] == 'e') return PdfTokenType.False;
                         break;
 
                     case 'e': // endobj, endstream
-                        if (length == 6 && buffer[0] == 'e' && buffer[1] == 'n' && buffer[2] == 'd' && buffer[3] == 'o' && buffer[4] == 'b' && buffer[5] == 'j') return PdfTokenType.rootOutput;
-                        if (length == 9 && buffer[0] == 'e' && buffer[1] == 'n' && buffer[2] == 'd' && buffer[3] == 's' && buffer[4] == 't' && buffer[5] == 'r' && buffer[6] == 'e' && buffer[7] == 'a' && buffer[8] == 'm') return PdfTokenType.valuesCollection;
+                        if (length == 6 && buffer[0] == 'e' && buffer[1] == 'n' && buffer[2] == 'd' && buffer[3] == 'o' && buffer[4] == 'b' && buffer[5] == 'j') return PdfTokenType.EndObj;
+                        if (length == 9 && buffer[0] == 'e' && buffer[1] == 'n' && buffer[2] == 'd' && buffer[3] == 's' && buffer[4] == 't' && buffer[5] == 'r' && buffer[6] == 'e' && buffer[7] == 'a' && buffer[8] == 'm') return PdfTokenType.EndStream;
                         break;
 
                     case 'n':
-                        if (length == 4 && buffer[0] == 'n' && buffer[1] == 'u' && buffer[2] == 'l' && buffer[3] == 'l') return PdfTokenType.parentUri;
+                        if (length == 4 && buffer[0] == 'n' && buffer[1] == 'u' && buffer[2] == 'l' && buffer[3] == 'l') return PdfTokenType.Null;
                         break;
 
                     case 'o':
-                        if (length == 3 && buffer[0] == 'o' && buffer[1] == 'b' && buffer[2] == 'j') return PdfTokenType.nextMessage;
+                        if (length == 3 && buffer[0] == 'o' && buffer[1] == 'b' && buffer[2] == 'j') return PdfTokenType.Obj;
                         break;
 
                     case 's': // stream, startxref
-                        if (length == 6 && buffer[0] == 's' && buffer[1] == 't' && buffer[2] == 'r' && buffer[3] == 'e' && buffer[4] == 'a' && buffer[5] == 'm') return PdfTokenType.currentOutput;
-                        if (length == 9 && buffer[0] == 's' && buffer[1] == 't' && buffer[2] == 'a' && buffer[3] == 'r' && buffer[4] == 't' && buffer[5] == 'x' && buffer[6] == 'r' && buffer[7] == 'e' && buffer[8] == 'f') return PdfTokenType.variableCache;
+                        if (length == 6 && buffer[0] == 's' && buffer[1] == 't' && buffer[2] == 'r' && buffer[3] == 'e' && buffer[4] == 'a' && buffer[5] == 'm') return PdfTokenType.Stream;
+                        if (length == 9 && buffer[0] == 's' && buffer[1] == 't' && buffer[2] == 'a' && buffer[3] == 'r' && buffer[4] == 't' && buffer[5] == 'x' && buffer[6] == 'r' && buffer[7] == 'e' && buffer[8] == 'f') return PdfTokenType.StartXref;
                         break;
 
                     case 't': // true, trailer
-                        if (length == 4 && buffer[0] == 't' && buffer[1] == 'r' && buffer[2] == 'u' && buffer[3] == 'e') return PdfTokenType.nameCollection;
-                        if (length == 7 && buffer[0] == 't' && buffer[1] == 'r' && buffer[2] == 'a' && buffer[3] == 'i' && buffer[4] == 'l' && buffer[5] == 'e' && buffer[6] == 'r') return PdfTokenType.optionsDisposed;
+                        if (length == 4 && buffer[0] == 't' && buffer[1] == 'r' && buffer[2] == 'u' && buffer[3] == 'e') return PdfTokenType.True;
+                        if (length == 7 && buffer[0] == 't' && buffer[1] == 'r' && buffer[2] == 'a' && buffer[3] == 'i' && buffer[4] == 'l' && buffer[5] == 'e' && buffer[6] == 'r') return PdfTokenType.Trailer;
                         break;
 
                     case 'x':
-                        if (length == 4 && buffer[0] == 'x' && buffer[1] == 'r' && buffer[2] == 'e' && buffer[3] == 'f') return PdfTokenType.currentUrl;
+                        if (length == 4 && buffer[0] == 'x' && buffer[1] == 'r' && buffer[2] == 'e' && buffer[3] == 'f') return PdfTokenType.Xref;
                         break;
                 }
             }
 
-            return PdfTokenType.outputPosition;
+            return PdfTokenType.OtherKeyword;
         }
 
         /// <summary>
@@ -132,12 +132,12 @@ namespace Mivoza.Pdf.Render.Pcl
 
         /// <summary>
         /// Reads an optional sign, digits, and an optional fraction, e.g. "-12.5" gives 5 bytes
-        /// typed lastUri, and "7" gives 1 byte left as activeValues.
+        /// typed Real, and "7" gives 1 byte left as Integer.
         /// </summary>
         internal int ReadNumber(byte[] buffer, out PdfTokenType tokenType)
         {
             int tokenSize = 0;
-            tokenType = PdfTokenType.activeValues;
+            tokenType = PdfTokenType.Integer;
             bool isFloatingPoint = false;
             bool isNumber = false;
 
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 // so ".5" is read as a float.
                 case '.':
                     buffer[tokenSize++] = (byte)c;
-                    tokenType = PdfTokenType.lastUri;
+                    tokenType = PdfTokenType.Real;
                     isFloatingPoint = true;
                     break;
                 case '-':
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Render.Pcl
                         // after it.
                         case '.':
                             buffer[tokenSize++] = (byte)c;
-                            tokenType = PdfTokenType.lastUri;
+                            tokenType = PdfTokenType.Real;
                             isFloatingPoint = true;
                             terminate = true;
                             break;
@@ -633,7 +633,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
         /// <summary>
         /// Returns the payload size and sets tokenType. Delimiters give 0, and a ')' or a single
-        /// '&gt;' gives -1 with messageHeader.
+        /// '&gt;' gives -1 with Invalid.
         /// </summary>
         internal int InsertActivity(byte[] buffer, out PdfTokenType tokenType)
         {
@@ -647,7 +647,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 switch (c)
                 {
                     case -1:
-                        tokenType = PdfTokenType.filterPosition;
+                        tokenType = PdfTokenType.EndOfStream;
                         return valueSize;
                     case 0:
                     case 9:
@@ -664,14 +664,14 @@ namespace Mivoza.Pdf.Render.Pcl
                         continue;
                     case 47: // name
                         valueSize = ReadName(buffer);
-                        tokenType = PdfTokenType.previousKeywords;
+                        tokenType = PdfTokenType.Name;
                         return valueSize;
                     case 40: // parenthesized string
                         valueSize = ReadLiteralString(buffer);
-                        tokenType = PdfTokenType.rootSession;
+                        tokenType = PdfTokenType.String;
                         return valueSize;
                     case 41:
-                        tokenType = PdfTokenType.messageHeader;
+                        tokenType = PdfTokenType.Invalid;
                         done = true;
                         continue;
                     // "<<" starts a dictionary. Otherwise the byte after '<' is pushed back and a
@@ -680,13 +680,13 @@ namespace Mivoza.Pdf.Render.Pcl
                         c = stream.ReadByte();
                         if (c == 60)
                         {
-                            tokenType = PdfTokenType.parentGenerator;
+                            tokenType = PdfTokenType.DictionaryStart;
                         }
                         else
                         {
                             stream.Seek(-1, SeekOrigin.Current);
                             valueSize = ReadHexString(buffer);
-                            tokenType = PdfTokenType.rootSession;
+                            tokenType = PdfTokenType.String;
                         }
 
                         return valueSize;
@@ -695,23 +695,23 @@ namespace Mivoza.Pdf.Render.Pcl
                         // Only ">>" is a token. A single '>' falls out of the loop and returns -1.
                         if (c == 62)
                         {
-                            tokenType = PdfTokenType.activeLine;
+                            tokenType = PdfTokenType.DictionaryEnd;
                             return valueSize;
                         }
-                        tokenType = PdfTokenType.messageHeader;
+                        tokenType = PdfTokenType.Invalid;
                         done = true;
                         continue;
                     case 91:
-                        tokenType = PdfTokenType.pathAvailable;
+                        tokenType = PdfTokenType.ArrayStart;
                         return valueSize;
                     case 93:
-                        tokenType = PdfTokenType.reasonInitialized;
+                        tokenType = PdfTokenType.ArrayEnd;
                         return valueSize;
                     case 123:
-                        tokenType = PdfTokenType.urlHeader;
+                        tokenType = PdfTokenType.ProcedureStart;
                         return valueSize;
                     case 125: 
-                        tokenType = PdfTokenType.urlList;
+                        tokenType = PdfTokenType.ProcedureEnd;
                         return valueSize;
                     case 43:
                     case 45:
@@ -742,7 +742,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 return valueSize;
             }
 
-            tokenType = PdfTokenType.messageHeader;
+            tokenType = PdfTokenType.Invalid;
             return -1;
         }
     }

@@ -66,27 +66,27 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         {
             get
             {
-                SurfacePixelLayout result = SurfacePixelLayout.activeGenerator;
+                SurfacePixelLayout result = SurfacePixelLayout.FewChannelBytes;
 
                 switch (type)
                 {
                     case PdfRenderingSurfaceType.ArgbInt:
                     case PdfRenderingSurfaceType.RgbaInt:
                     case PdfRenderingSurfaceType.BgraInt:
-                        result = SurfacePixelLayout.activeValues;
+                        result = SurfacePixelLayout.IntPerPixel;
                         break;
 
                     case PdfRenderingSurfaceType.ArgbByte:
                     case PdfRenderingSurfaceType.RgbaByte:
                     case PdfRenderingSurfaceType.BgraByte:
-                        result = SurfacePixelLayout.lastUri;
+                        result = SurfacePixelLayout.FourBytesPerPixel;
                         break;
 
                     case PdfRenderingSurfaceType.RgbByte:
                     case PdfRenderingSurfaceType.BgrByte:
                     case PdfRenderingSurfaceType.GrayscaleByte:
                     case PdfRenderingSurfaceType.BlackWhiteByte:
-                        result = SurfacePixelLayout.activeGenerator;
+                        result = SurfacePixelLayout.FewChannelBytes;
                         break;
 
                     default:
