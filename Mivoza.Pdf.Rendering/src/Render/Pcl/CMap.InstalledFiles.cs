@@ -6,7 +6,7 @@ using Mivoza.Pdf.Core.Cos;
 namespace Mivoza.Pdf.Render.Pcl
 {
     /// <summary>
-    /// Predefined CJK CMaps listed in HideActivity whose tables are not compiled in: they are read
+    /// Predefined CJK CMaps listed in GetPredefined whose tables are not compiled in: they are read
     /// from the CMap files installed on the machine (Debian package poppler-data, folder
     /// /usr/share/poppler/cMap/&lt;collection&gt;/&lt;name&gt;) and parsed like an embedded CMap stream.
     /// A missing file throws NotSupportedException.
@@ -53,8 +53,8 @@ namespace Mivoza.Pdf.Render.Pcl
                 {
                     PdfCosStream stream = new PdfCosStream();
                     stream.InternalStream = new PdfBlockStream(File.ReadAllBytes(path));
-                    CMap result = CMap.PublishNode(stream);
-                    result.InsertClient = name;
+                    CMap result = CMap.Parse(stream);
+                    result.Name = name;
                     return result;
                 }
             }

@@ -9,19 +9,19 @@ namespace Mivoza.Pdf.Render.Pcl
         private static CMap CloseStub()
         {
             CMap glyphResource = new CMap();
-            glyphResource.InsertClient = "83pv-RKSJ-H";
-            glyphResource.OrderProcess = true;
+            glyphResource.Name = "83pv-RKSJ-H";
+            glyphResource.IsHorizontal = true;
 
             // Code-space ranges, in the form (bytes per code, low, high). The one-byte ranges
             // leave out 0x81–0x9f and 0xe0–0xfc. Those bytes are the lead bytes of the two
             // two-byte ranges below.
-            glyphResource.RegisterXmlFile.Add(new CodespaceRange(1, 0x00, 0x80));
-            glyphResource.RegisterXmlFile.Add(new CodespaceRange(2, 0x8140, 0x9ffc));
-            glyphResource.RegisterXmlFile.Add(new CodespaceRange(1, 0xa0, 0xdf));
-            glyphResource.RegisterXmlFile.Add(new CodespaceRange(2, 0xe040, 0xfcfc));
+            glyphResource.CodespaceRanges.Add(new CodespaceRange(1, 0x00, 0x80));
+            glyphResource.CodespaceRanges.Add(new CodespaceRange(2, 0x8140, 0x9ffc));
+            glyphResource.CodespaceRanges.Add(new CodespaceRange(1, 0xa0, 0xdf));
+            glyphResource.CodespaceRanges.Add(new CodespaceRange(2, 0xe040, 0xfcfc));
             // Only this table covers 0xfd–0xff as single bytes. The 0xfd row in the data table
             // maps them through entries 0–2 of r.
-            glyphResource.RegisterXmlFile.Add(new CodespaceRange(1, 0xfd, 0xff));
+            glyphResource.CodespaceRanges.Add(new CodespaceRange(1, 0xfd, 0xff));
 
             // Each row holds { first code, (span << 2) | kind, value }, kept in ascending
             // first-code order. When the kind is 1, codes first..first+span take consecutive glyph
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 // Because >> binds tighter than &, this reads (x >> 2) & 0xffff for the span, and
                 // x & 3 for the kind. Only 14 bits remain for the span.
-                glyphResource.InsertActivity.Add(new CodeRange(data[i, 0], (ushort)(data[i, 1] >> 2 & 0xffff), (CodeRangeKind)(data[i, 1] & 3), data[i, 2]));
+                glyphResource.CodeRanges.Add(new CodeRange(data[i, 0], (ushort)(data[i, 1] >> 2 & 0xffff), (CodeRangeKind)(data[i, 1] & 3), data[i, 2]));
             }
 
             // Entries are used by position. The kind-2 rows point at offsets 0, 3, 35, 38, 40, 49,
@@ -283,7 +283,7 @@ namespace Mivoza.Pdf.Render.Pcl
             };
             // The entries are appended, so the offsets in the data table count from the first
             // value of r.
-            glyphResource.ReplaceDatabase.AddRange(r);
+            glyphResource.MappedValues.AddRange(r);
 
             return glyphResource;
         }
@@ -294,15 +294,15 @@ namespace Mivoza.Pdf.Render.Pcl
         private static CMap CheckCondition()
         {
             CMap canonicalBox = new CMap();
-            canonicalBox.InsertClient = "90ms-RKSJ-H";
-            canonicalBox.OrderProcess = true;
+            canonicalBox.Name = "90ms-RKSJ-H";
+            canonicalBox.IsHorizontal = true;
 
             // Same two-byte and 0xa0–0xdf ranges as the 83pv table, but there is no 0xfd–0xff
             // range. Those bytes fall in no range here.
-            canonicalBox.RegisterXmlFile.Add(new CodespaceRange(1, 0x00, 0x80));
-            canonicalBox.RegisterXmlFile.Add(new CodespaceRange(2, 0x8140, 0x9ffc));
-            canonicalBox.RegisterXmlFile.Add(new CodespaceRange(1, 0xa0, 0xdf));
-            canonicalBox.RegisterXmlFile.Add(new CodespaceRange(2, 0xe040, 0xfcfc));
+            canonicalBox.CodespaceRanges.Add(new CodespaceRange(1, 0x00, 0x80));
+            canonicalBox.CodespaceRanges.Add(new CodespaceRange(2, 0x8140, 0x9ffc));
+            canonicalBox.CodespaceRanges.Add(new CodespaceRange(1, 0xa0, 0xdf));
+            canonicalBox.CodespaceRanges.Add(new CodespaceRange(2, 0xe040, 0xfcfc));
 
             // The rows use the same layout as the 83pv table. Here the 0x20 row stops at 0x7d (373
             // = 93 << 2 | 1), and 0x7e maps on its own to 631. There are no 0x80 or 0xfd rows. The
@@ -492,7 +492,7 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 // The unpacking matches the 83pv table. The 0xfa58 row (14 = 3 << 2 | 2) reads
                 // four entries from offset 40.
-                canonicalBox.InsertActivity.Add(new CodeRange(data[i, 0], (ushort)(data[i, 1] >> 2 & 0xffff), (CodeRangeKind)(data[i, 1] & 3), data[i, 2]));
+                canonicalBox.CodeRanges.Add(new CodeRange(data[i, 0], (ushort)(data[i, 1] >> 2 & 0xffff), (CodeRangeKind)(data[i, 1] & 3), data[i, 2]));
             }
 
             // The kind-2 rows here point at offsets 0, 32, 37 and 40, with 32, 5, 3 and 4 entries,
@@ -507,7 +507,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 7618, 7610, 8055, 768,
             };
             // The offsets count from the first value of r, so the order of r must stay as written.
-            canonicalBox.ReplaceDatabase.AddRange(r);
+            canonicalBox.MappedValues.AddRange(r);
 
             return canonicalBox;
         }

@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Render.Pcl
             this.optionsDisposed = new List<ushort>();
         }
 
-        internal string InsertClient
+        internal string Name
         {
             get
             {
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        internal CMap CheckQueue
+        internal CMap BaseCMap
         {
             get
             {
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        internal bool OrderProcess
+        internal bool IsHorizontal
         {
             get
             {
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        internal List<CodespaceRange> RegisterXmlFile
+        internal List<CodespaceRange> CodespaceRanges
         {
             get
             {
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        internal List<CodeRange> InsertActivity
+        internal List<CodeRange> CodeRanges
         {
             get
             {
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        internal List<ushort> ReplaceDatabase
+        internal List<ushort> MappedValues
         {
             get
             {
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        private bool SelectConfig(ushort activeValues)
+        private bool AddMappedValue(ushort activeValues)
         {
             if (this.optionsDisposed.Count >= 65536)
             {
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Render.Pcl
             return true;
         }
 
-        internal void HidePage(ushort activeValues, ushort lastUri, CodeRangeKind activeGenerator, ushort nameCollection)
+        internal void AddRange(ushort activeValues, ushort lastUri, CodeRangeKind activeGenerator, ushort nameCollection)
         {
             if (activeValues > lastUri)
             {
@@ -106,19 +106,19 @@ namespace Mivoza.Pdf.Render.Pcl
             }
             if (lastUri - activeValues > 16383)
             {
-                this.HidePage(activeValues, (ushort)((int)activeValues + 16383), activeGenerator, nameCollection);
-                this.HidePage((ushort)((int)activeValues + 16383), lastUri, activeGenerator, (ushort)((int)nameCollection + 16383));
+                this.AddRange(activeValues, (ushort)((int)activeValues + 16383), activeGenerator, nameCollection);
+                this.AddRange((ushort)((int)activeValues + 16383), lastUri, activeGenerator, (ushort)((int)nameCollection + 16383));
                 return;
             }
             CodeRange stubLayout = new CodeRange();
-            stubLayout.OrderDrive = activeValues;
-            stubLayout.ChangeToolbar = (ushort)((int)lastUri - (int)activeValues);
-            stubLayout.CheckQueue = activeGenerator;
-            stubLayout.OrderProcess = nameCollection;
+            stubLayout.Start = activeValues;
+            stubLayout.Length = (ushort)((int)lastUri - (int)activeValues);
+            stubLayout.Kind = activeGenerator;
+            stubLayout.Index = nameCollection;
             this.activePath.Add(stubLayout);
         }
 
-        internal void ToggleDrive(ushort activeValues, ushort lastUri, ushort activeGenerator)
+        internal void AddMapping(ushort activeValues, ushort lastUri, ushort activeGenerator)
         {
             CodeRangeKind kind;
             if (lastUri - activeValues == 0)
@@ -129,42 +129,42 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 kind = CodeRangeKind.ConsecutiveRange;
             }
-            this.HidePage(activeValues, lastUri, kind, activeGenerator);
+            this.AddRange(activeValues, lastUri, kind, activeGenerator);
         }
 
-        internal void OpenDialog()
+        internal void SortAndMerge()
         {
             if (this.activePath.Count <= 1)
             {
                 return;
             }
-            this.activePath.Sort(new Comparison<CodeRange>(CodeRange.RegisterXmlFile));
+            this.activePath.Sort(new Comparison<CodeRange>(CodeRange.CompareByStart));
             int i = 0;
             int j = 1;
             CodeRange candidate = this.activePath[j];
             while (j < this.activePath.Count)
             {
-                if (this.activePath[j].CheckQueue == CodeRangeKind.UnmergedRange)
+                if (this.activePath[j].Kind == CodeRangeKind.UnmergedRange)
                 {
                     this.activePath[++i] = this.activePath[j];
                 }
-                else if ((int)(this.activePath[i].InsertClient + 1) == (int)this.activePath[j].OrderDrive)
+                else if ((int)(this.activePath[i].End + 1) == (int)this.activePath[j].Start)
                 {
-                    if ((int)(this.activePath[i].InsertClient - this.activePath[i].OrderDrive + this.activePath[i].OrderProcess + 1) == (int)this.activePath[j].OrderProcess)
+                    if ((int)(this.activePath[i].End - this.activePath[i].Start + this.activePath[i].Index + 1) == (int)this.activePath[j].Index)
                     {
-                        if ((this.activePath[i].CheckQueue == CodeRangeKind.SingleCode || this.activePath[i].CheckQueue == CodeRangeKind.ConsecutiveRange)
-                            && this.activePath[j].InsertClient - this.activePath[i].OrderDrive <= 16383)
+                        if ((this.activePath[i].Kind == CodeRangeKind.SingleCode || this.activePath[i].Kind == CodeRangeKind.ConsecutiveRange)
+                            && this.activePath[j].End - this.activePath[i].Start <= 16383)
                         {
-                            this.activePath[i].CheckQueue = CodeRangeKind.ConsecutiveRange;
-                            this.activePath[i].ChangeToolbar = (ushort)(this.activePath[j].InsertClient - this.activePath[i].OrderDrive);
+                            this.activePath[i].Kind = CodeRangeKind.ConsecutiveRange;
+                            this.activePath[i].Length = (ushort)(this.activePath[j].End - this.activePath[i].Start);
                         }
-                        else if (this.activePath[i].CheckQueue == CodeRangeKind.ValueListRange
-                            && this.activePath[j].CheckQueue == CodeRangeKind.SingleCode
-                            && this.activePath[j].InsertClient - this.activePath[i].OrderDrive <= 16383)
+                        else if (this.activePath[i].Kind == CodeRangeKind.ValueListRange
+                            && this.activePath[j].Kind == CodeRangeKind.SingleCode
+                            && this.activePath[j].End - this.activePath[i].Start <= 16383)
                         {
-                            if (this.SelectConfig(this.activePath[j].OrderProcess))
+                            if (this.AddMappedValue(this.activePath[j].Index))
                             {
-                                this.activePath[i].ChangeToolbar = (ushort)(this.activePath[j].InsertClient - this.activePath[i].OrderDrive);
+                                this.activePath[i].Length = (ushort)(this.activePath[j].End - this.activePath[i].Start);
                             }
                             else
                             {
@@ -178,29 +178,29 @@ namespace Mivoza.Pdf.Render.Pcl
                     }
                     else
                     {
-                        if (this.activePath[i].CheckQueue == CodeRangeKind.SingleCode
-                            && this.activePath[j].CheckQueue == CodeRangeKind.SingleCode)
+                        if (this.activePath[i].Kind == CodeRangeKind.SingleCode
+                            && this.activePath[j].Kind == CodeRangeKind.SingleCode)
                         {
-                            bool flag = this.SelectConfig(this.activePath[i].OrderProcess);
-                            flag &= this.SelectConfig(this.activePath[j].OrderProcess);
+                            bool flag = this.AddMappedValue(this.activePath[i].Index);
+                            flag &= this.AddMappedValue(this.activePath[j].Index);
                             if (flag)
                             {
-                                this.activePath[i].CheckQueue = CodeRangeKind.ValueListRange;
-                                this.activePath[i].ChangeToolbar = (ushort)(this.activePath[j].InsertClient - this.activePath[i].OrderDrive);
-                                this.activePath[i].OrderProcess = (ushort)(this.optionsDisposed.Count - 2);
+                                this.activePath[i].Kind = CodeRangeKind.ValueListRange;
+                                this.activePath[i].Length = (ushort)(this.activePath[j].End - this.activePath[i].Start);
+                                this.activePath[i].Index = (ushort)(this.optionsDisposed.Count - 2);
                             }
                             else
                             {
                                 this.activePath[++i] = this.activePath[j];
                             }
                         }
-                        else if (this.activePath[i].CheckQueue == CodeRangeKind.ValueListRange
-                            && this.activePath[j].CheckQueue == CodeRangeKind.SingleCode
-                            && this.activePath[j].InsertClient - this.activePath[i].OrderDrive <= 16383)
+                        else if (this.activePath[i].Kind == CodeRangeKind.ValueListRange
+                            && this.activePath[j].Kind == CodeRangeKind.SingleCode
+                            && this.activePath[j].End - this.activePath[i].Start <= 16383)
                         {
-                            if (this.SelectConfig(this.activePath[j].OrderProcess))
+                            if (this.AddMappedValue(this.activePath[j].Index))
                             {
-                                this.activePath[i].ChangeToolbar = (ushort)(this.activePath[j].InsertClient - this.activePath[i].OrderDrive);
+                                this.activePath[i].Length = (ushort)(this.activePath[j].End - this.activePath[i].Start);
                             }
                             else
                             {
@@ -222,7 +222,7 @@ namespace Mivoza.Pdf.Render.Pcl
             this.activePath.RemoveRange(i + 1, this.activePath.Count - i - 1);
         }
 
-        internal int CleanStub(byte[] activeValues, int lastUri, out int activeGenerator)
+        internal int ReadCode(byte[] activeValues, int lastUri, out int activeGenerator)
         {
             int code = 0;
             int maxLength = Math.Min(activeValues.Length - lastUri, 4);
@@ -232,11 +232,11 @@ namespace Mivoza.Pdf.Render.Pcl
                 for (int j = 0; j < this.nameCollection.Count; j++)
                 {
                     CodespaceRange pluginLoader = this.nameCollection[j];
-                    if ((int)pluginLoader.NavigateClient == i + 1)
+                    if ((int)pluginLoader.ByteCount == i + 1)
                     {
-                        if (code >= (int)pluginLoader.OrderDrive)
+                        if (code >= (int)pluginLoader.Low)
                         {
-                            if (code <= (int)pluginLoader.ChangeToolbar)
+                            if (code <= (int)pluginLoader.High)
                             {
                                 activeGenerator = i + 1;
                                 return code;
@@ -249,27 +249,27 @@ namespace Mivoza.Pdf.Render.Pcl
             return 0;
         }
 
-        internal int LoadSolution(int activeValues)
+        internal int Lookup(int activeValues)
         {
             int low = 0;
             int high = this.activePath.Count - 1;
             while (low <= high)
             {
                 int mid = low + high >> 1;
-                if (activeValues < (int)this.activePath[mid].OrderDrive)
+                if (activeValues < (int)this.activePath[mid].Start)
                 {
                     high = mid - 1;
                 }
                 else
                 {
-                    if (activeValues <= (int)this.activePath[mid].InsertClient)
+                    if (activeValues <= (int)this.activePath[mid].End)
                     {
-                        int index = activeValues - (int)this.activePath[mid].OrderDrive + (int)this.activePath[mid].OrderProcess;
-                        if (this.activePath[mid].CheckQueue == CodeRangeKind.ValueListRange)
+                        int index = activeValues - (int)this.activePath[mid].Start + (int)this.activePath[mid].Index;
+                        if (this.activePath[mid].Kind == CodeRangeKind.ValueListRange)
                         {
                             return (int)this.optionsDisposed[index];
                         }
-                        if (this.activePath[mid].CheckQueue == CodeRangeKind.UnmergedRange)
+                        if (this.activePath[mid].Kind == CodeRangeKind.UnmergedRange)
                         {
                             return -1;
                         }
@@ -280,35 +280,35 @@ namespace Mivoza.Pdf.Render.Pcl
             }
             if (this.lastUri != null)
             {
-                return this.lastUri.LoadSolution(activeValues);
+                return this.lastUri.Lookup(activeValues);
             }
             return -1;
         }
 
-        internal int NavigateTreeNode(int activeValues, int[] lastUri)
+        internal int LookupValues(int activeValues, int[] lastUri)
         {
             int low = 0;
             int high = this.activePath.Count - 1;
             while (low <= high)
             {
                 int mid = low + high >> 1;
-                if (activeValues < (int)this.activePath[mid].OrderDrive)
+                if (activeValues < (int)this.activePath[mid].Start)
                 {
                     high = mid - 1;
                 }
                 else
                 {
-                    if (activeValues <= (int)this.activePath[mid].InsertClient)
+                    if (activeValues <= (int)this.activePath[mid].End)
                     {
-                        int index = activeValues - (int)this.activePath[mid].OrderDrive + (int)this.activePath[mid].OrderProcess;
-                        if (this.activePath[mid].CheckQueue == CodeRangeKind.ValueListRange)
+                        int index = activeValues - (int)this.activePath[mid].Start + (int)this.activePath[mid].Index;
+                        if (this.activePath[mid].Kind == CodeRangeKind.ValueListRange)
                         {
                             lastUri[0] = (int)this.optionsDisposed[index];
                             return 1;
                         }
-                        if (this.activePath[mid].CheckQueue == CodeRangeKind.UnmergedRange)
+                        if (this.activePath[mid].Kind == CodeRangeKind.UnmergedRange)
                         {
-                            int start = (int)this.activePath[mid].OrderProcess;
+                            int start = (int)this.activePath[mid].Index;
                             for (int j = 0; j < (int)this.optionsDisposed[start]; j++)
                             {
                                 lastUri[j] = (int)this.optionsDisposed[start + j + 1];
@@ -323,12 +323,12 @@ namespace Mivoza.Pdf.Render.Pcl
             }
             if (this.lastUri != null)
             {
-                return this.lastUri.NavigateTreeNode(activeValues, lastUri);
+                return this.lastUri.LookupValues(activeValues, lastUri);
             }
             return 0;
         }
 
-        internal static CMap RegisterBookmark(bool activeValues, int lastUri)
+        internal static CMap CreateIdentity(bool activeValues, int lastUri)
         {
             CMap assistantInvoker = new CMap();
             string suffix;
@@ -340,18 +340,18 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 suffix = "V";
             }
-            assistantInvoker.InsertClient = "Identity-" + suffix;
-            assistantInvoker.OrderProcess = activeValues;
-            assistantInvoker.RegisterXmlFile.Add(new CodespaceRange((ushort)lastUri, 0, 65535));
-            assistantInvoker.ToggleDrive(0, 65535, 0);
-            assistantInvoker.OpenDialog();
+            assistantInvoker.Name = "Identity-" + suffix;
+            assistantInvoker.IsHorizontal = activeValues;
+            assistantInvoker.CodespaceRanges.Add(new CodespaceRange((ushort)lastUri, 0, 65535));
+            assistantInvoker.AddMapping(0, 65535, 0);
+            assistantInvoker.SortAndMerge();
             return assistantInvoker;
         }
 
-        internal static CMap PublishNode(PdfCosStream activeValues)
+        internal static CMap Parse(PdfCosStream activeValues)
         {
             CMap assistantInvoker = new CMap();
-            assistantInvoker.OrderProcess = true;
+            assistantInvoker.IsHorizontal = true;
             byte[] token = new byte[16384];
             bool inCidChar = false;
             bool inCidRange = false;
@@ -401,11 +401,11 @@ namespace Mivoza.Pdf.Render.Pcl
                 }
                 else if (inCodeSpace)
                 {
-                    values[count++] = CMap.ViewConnection(token, length);
+                    values[count++] = CMap.ReadBigEndianCode(token, length);
                     values[count++] = (ushort)length;
                     if (count == 4)
                     {
-                        assistantInvoker.RegisterXmlFile.Add(new CodespaceRange(values[1], values[0], values[2]));
+                        assistantInvoker.CodespaceRanges.Add(new CodespaceRange(values[1], values[0], values[2]));
                         count = 0;
                     }
                 }
@@ -413,18 +413,18 @@ namespace Mivoza.Pdf.Render.Pcl
                 {
                     if (symbolContext == PdfTokenType.String)
                     {
-                        values[count++] = CMap.ViewConnection(token, length);
+                        values[count++] = CMap.ReadBigEndianCode(token, length);
                     }
                     else
                     {
-                        values[count++] = (ushort)CMap.DisableAssistant(token, length);
+                        values[count++] = (ushort)CMap.ParseDecimal(token, length);
                     }
                     values[count++] = (ushort)length;
                     if (count == 4)
                     {
                         if (inCidChar)
                         {
-                            assistantInvoker.HidePage(values[0], values[0], CodeRangeKind.SingleCode, values[2]);
+                            assistantInvoker.AddRange(values[0], values[0], CodeRangeKind.SingleCode, values[2]);
                             count = 0;
                         }
                         else if (!inCidRange)
@@ -436,17 +436,17 @@ namespace Mivoza.Pdf.Render.Pcl
                     {
                         if (inCidRange)
                         {
-                            assistantInvoker.HidePage(values[0], values[2], CodeRangeKind.ConsecutiveRange, values[4]);
+                            assistantInvoker.AddRange(values[0], values[2], CodeRangeKind.ConsecutiveRange, values[4]);
                         }
                         count = 0;
                     }
                 }
             }
-            assistantInvoker.OpenDialog();
+            assistantInvoker.SortAndMerge();
             return assistantInvoker;
         }
 
-        private static int HideOptions(Stream activeValues, byte[] lastUri)
+        private static int ReadWord(Stream activeValues, byte[] lastUri)
         {
             int count = 0;
             bool started = false;
@@ -473,7 +473,7 @@ namespace Mivoza.Pdf.Render.Pcl
             return count;
         }
 
-        private static ushort ViewConnection(byte[] activeValues, int lastUri)
+        private static ushort ReadBigEndianCode(byte[] activeValues, int lastUri)
         {
             ushort result = 0;
             if (lastUri == 1)
@@ -487,7 +487,7 @@ namespace Mivoza.Pdf.Render.Pcl
             return result;
         }
 
-        private static int DisableAssistant(byte[] activeValues, int lastUri)
+        private static int ParseDecimal(byte[] activeValues, int lastUri)
         {
             int value = 0;
             int factor = 1;
@@ -499,7 +499,7 @@ namespace Mivoza.Pdf.Render.Pcl
             return value;
         }
 
-        internal static CMap HideActivity(string activeValues)
+        internal static CMap GetPredefined(string activeValues)
         {
             if (activeValues != null)
             {

@@ -24,13 +24,13 @@ namespace Mivoza.Pdf.Render.Pcl
             this.index = index;
         }
 
-        internal ushort OrderDrive
+        internal ushort Start
         {
             get => offset;
             set => offset = value;
         }
 
-        internal ushort ChangeToolbar
+        internal ushort Length
         {
             get => length;
             set => length = value;
@@ -39,15 +39,15 @@ namespace Mivoza.Pdf.Render.Pcl
         /// <summary>
         /// Computed in ushort, so a sum past 65535 wraps, e.g. 65530 + 10 gives 4.
         /// </summary>
-        internal ushort InsertClient => (ushort)(offset + length);
+        internal ushort End => (ushort)(offset + length);
 
-        internal CodeRangeKind CheckQueue
+        internal CodeRangeKind Kind
         {
             get => data;
             set => data = value;
         }
 
-        internal ushort OrderProcess
+        internal ushort Index
         {
             get => index;
             set => index = value;
@@ -57,9 +57,9 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Both offsets widen to int before subtracting, so the result cannot overflow and its sign
         /// gives the order.
         /// </summary>
-        internal static int RegisterXmlFile(CodeRange x, CodeRange y)
+        internal static int CompareByStart(CodeRange x, CodeRange y)
         {
-            return x.OrderDrive - y.OrderDrive;
+            return x.Start - y.Start;
         }
     }
 }

@@ -1,7 +1,7 @@
 namespace Mivoza.Pdf.Render.Pcl
 {
     /// <summary>
-    /// Plain holder of three ushort values, reached through First, Second and Third.
+    /// Plain holder of three ushort values, reached through ByteCount, Low and High.
     /// </summary>
     internal class CodespaceRange
     {
@@ -16,19 +16,19 @@ namespace Mivoza.Pdf.Render.Pcl
             this.third = third;
         }
 
-        internal ushort NavigateClient
+        internal ushort ByteCount
         {
             get => first;
             set => first = value;
         }
 
-        internal ushort OrderDrive
+        internal ushort Low
         {
             get => second;
             set => second = value;
         }
 
-        internal ushort ChangeToolbar
+        internal ushort High
         {
             get => third;
             set => third = value;

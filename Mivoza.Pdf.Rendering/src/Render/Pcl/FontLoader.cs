@@ -447,9 +447,9 @@ namespace Mivoza.Pdf.Render.Pcl
 
             font.CheckCondition = codes;
 
-            font.EnableEmulator = CMap.RegisterBookmark(true, 1);
+            font.EnableEmulator = CMap.CreateIdentity(true, 1);
             if (encodingName != null)
-                font.EnableEmulator.InsertClient = encodingName.Value;
+                font.EnableEmulator.Name = encodingName.Value;
         }
 
         private static void BuildWidths(RenderingFont font, PdfCosDictionary fontDictionary)
@@ -537,15 +537,15 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 if (tempName.Value == "/Identity-H")
                 {
-                    ret.EnableEmulator = CMap.RegisterBookmark(true, 2);
+                    ret.EnableEmulator = CMap.CreateIdentity(true, 2);
                 }
                 else if (tempName.Value == "/Identity-V")
                 {
-                    ret.EnableEmulator = CMap.RegisterBookmark(false, 2);
+                    ret.EnableEmulator = CMap.CreateIdentity(false, 2);
                 }
                 else
                 {
-                    ret.EnableEmulator = CMap.HideActivity(tempName.Value);
+                    ret.EnableEmulator = CMap.GetPredefined(tempName.Value);
                 }
             }
             else if (encodingObject is PdfCosStream)
@@ -556,15 +556,15 @@ namespace Mivoza.Pdf.Render.Pcl
                     if (cmapName.Value == "/GB-EUC-H")
                     {
                         // GB-EUC-H is served by the GBK-EUC-H map.
-                        ret.EnableEmulator = CMap.HideActivity("/GBK-EUC-H");
+                        ret.EnableEmulator = CMap.GetPredefined("/GBK-EUC-H");
                     }
                     else if (cmapName.Value == "/DLIdent-H")
                     {
-                        ret.EnableEmulator = CMap.RegisterBookmark(true, 2);
+                        ret.EnableEmulator = CMap.CreateIdentity(true, 2);
                     }
                     else
                     {
-                        ret.EnableEmulator = CMap.PublishNode(encodingObject as PdfCosStream);
+                        ret.EnableEmulator = CMap.Parse(encodingObject as PdfCosStream);
                     }
                 }
             }
@@ -604,27 +604,27 @@ namespace Mivoza.Pdf.Render.Pcl
                 {
                     case "Adobe-CNS1":
                         {
-                            ret.CloseStub = CMap.HideActivity("/Adobe-CNS1-UCS2");
+                            ret.CloseStub = CMap.GetPredefined("/Adobe-CNS1-UCS2");
                             break;
                         }
                     case "Adobe-GB1":
                         {
-                            ret.CloseStub = CMap.HideActivity("/Adobe-GB1-UCS2");
+                            ret.CloseStub = CMap.GetPredefined("/Adobe-GB1-UCS2");
                             break;
                         }
                     case "Adobe-Japan1":
                         {
-                            ret.CloseStub = CMap.HideActivity("/Adobe-Japan1-UCS2");
+                            ret.CloseStub = CMap.GetPredefined("/Adobe-Japan1-UCS2");
                             break;
                         }
                     case "Adobe-Japan2":
                         {
-                            ret.CloseStub = CMap.HideActivity("/Adobe-Japan2-UCS2");
+                            ret.CloseStub = CMap.GetPredefined("/Adobe-Japan2-UCS2");
                             break;
                         }
                     case "Adobe-Korea1":
                         {
-                            ret.CloseStub = CMap.HideActivity("/Adobe-Korea1-UCS2");
+                            ret.CloseStub = CMap.GetPredefined("/Adobe-Korea1-UCS2");
                             break;
                         }
                     default:
@@ -635,7 +635,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             // This dereferences EnableEmulator, so an Encoding that is neither a name nor a stream
             // carrying CMapName reaches here with no map set.
-            ret.ViewLine = ret.EnableEmulator.OrderProcess;
+            ret.ViewLine = ret.EnableEmulator.IsHorizontal;
 
             // For these formats the map is read a second time and replaces the first result.
             if (format == FontProgramFormat.TrueType || format == FontProgramFormat.Cff)

@@ -81,8 +81,8 @@ namespace Mivoza.Pdf.Render.Pcl
             int glyphIndex = -1;
             while (offset < bytes.Length)
             {
-                charCode = activeValues.Font.EnableEmulator.CleanStub(bytes, offset, out bytesDecoded);
-                glyphIndex = activeValues.Font.EnableEmulator.LoadSolution(charCode);
+                charCode = activeValues.Font.EnableEmulator.ReadCode(bytes, offset, out bytesDecoded);
+                glyphIndex = activeValues.Font.EnableEmulator.Lookup(charCode);
                 // Codes that map to a negative glyph index are not drawn. Word spacing below still
                 // applies to them.
                 if (glyphIndex >= 0)
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 // position is still recorded.
                 bool inf = lastUri == 0x20 &&
                            glyphIndex == 0 &&
-                           activeValues.Font.EnableEmulator.InsertClient == "/WinAnsiEncoding";
+                           activeValues.Font.EnableEmulator.Name == "/WinAnsiEncoding";
 
                 if (!inf)
                 {

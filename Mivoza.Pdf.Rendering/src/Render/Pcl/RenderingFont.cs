@@ -324,7 +324,7 @@ namespace Mivoza.Pdf.Render.Pcl
             // mapper result feeds the font program.
             if (this.codeMapper != null)
             {
-                code = this.codeMapper.LoadSolution(code);
+                code = this.codeMapper.Lookup(code);
                 code = this.font.Program.ChangeSymbol(code);
             }
             // Negative codes or codes past the end of the glyph map pass through as they are
