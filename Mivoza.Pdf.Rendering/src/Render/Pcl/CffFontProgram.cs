@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				this.strings[i] = System.Text.Encoding.ASCII.GetString(stringIndex[i]);
 			this.globalSubrs = globals.ToArray();
 			if (names.Count > 0)
-				this.EnableSolution = System.Text.Encoding.ASCII.GetString(names[0]);
+				this.FontName = System.Text.Encoding.ASCII.GetString(names[0]);
 			if (topDicts.Count == 0)
 				throw new InvalidDataException("CFF font without a Top DICT.");
 
@@ -82,8 +82,8 @@ namespace Mivoza.Pdf.Render.Pcl
 			int charStringsOffset = (int)Get(top, 17, new double[] { 0 })[0];
 			int csPos = charStringsOffset;
 			this.charStrings = this.ReadIndex(ref csPos).ToArray();
-			this.Delete = this.charStrings.Length;
-			this.FreeResource = 1;
+			this.GlyphCount = this.charStrings.Length;
+			this.FaceCount = 1;
 
 			if (isCid)
 			{
@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			if (standardCode < 0 || standardCode > 255)
 				return 0;
 			string name = EncodingGlyphNames.InsertClient("/StandardEncoding")[standardCode];
-			return name == null ? 0 : this.DisposePage(name);
+			return name == null ? 0 : this.GetGlyphIndexByName(name);
 		}
 
 		/// <summary>
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			return Subr(this.globalSubrs, index, biased);
 		}
 
-		internal override int DisposePage(string name)
+		internal override int GetGlyphIndexByName(string name)
 		{
 			for (int i = 0; i < this.glyphNames.Length; i++)
 			{
@@ -173,14 +173,14 @@ namespace Mivoza.Pdf.Render.Pcl
 			return 0;
 		}
 
-		internal override int TestNode(int code)
+		internal override int GetGlyphIndexFromEncoding(int code)
 		{
 			if (code >= 0 && code < this.codeToGlyph.Length)
 				return this.codeToGlyph[code];
 			return 0;
 		}
 
-		protected override GlyphDefinition EditDeployment(int glyphIndex)
+		protected override GlyphDefinition BuildGlyph(int glyphIndex)
 		{
 			return new CharStringInterpreter(this).ReadGlyph(glyphIndex);
 		}
@@ -429,7 +429,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				for (int code = 0; code < 256; code++)
 				{
 					if (standard[code] != null)
-						this.codeToGlyph[code] = (ushort)this.DisposePage(standard[code]);
+						this.codeToGlyph[code] = (ushort)this.GetGlyphIndexByName(standard[code]);
 				}
 				return;
 			}
@@ -463,7 +463,7 @@ namespace Mivoza.Pdf.Render.Pcl
 					int code = this.data[pos];
 					int sid = (this.data[pos + 1] << 8) | this.data[pos + 2];
 					pos += 3;
-					this.codeToGlyph[code] = (ushort)this.DisposePage(this.StringOf(sid));
+					this.codeToGlyph[code] = (ushort)this.GetGlyphIndexByName(this.StringOf(sid));
 				}
 			}
 		}

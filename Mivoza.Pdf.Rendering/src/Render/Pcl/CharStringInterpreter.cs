@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 
 			// check for range
-			if (checkRange && activeValues >= lastUri.Delete)
+			if (checkRange && activeValues >= lastUri.GlyphCount)
 			{
 				return currentUrl;
 			}

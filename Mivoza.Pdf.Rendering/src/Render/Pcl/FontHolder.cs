@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Render.Pcl
             FontHolder list             = new FontHolder();
             try
             {
-                list.Program = FontProgram.DeployClient(stream, firstName, secondName, index, loadFlag);
+                list.Program = FontProgram.Create(stream, firstName, secondName, index, loadFlag);
             }
             catch
             {

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             // Encoding and widths both read the loaded program, so they must not run when loading
             // produced no program.
-            if (font.HideActivity.Program == null)
+            if (font.Font.Program == null)
             {
                 return null;
             }
@@ -100,13 +100,13 @@ namespace Mivoza.Pdf.Render.Pcl
 
             // Descriptor metrics are copied before any program loads. LoadStandardFont overwrites
             // the flags with the standard font's own value.
-            font.LoadSolution = (int)fontDescriptor.GetKeyValueAsNumber(PdfNames.Flags, 0);
-            font.NavigateTreeNode = fontDescriptor.GetKeyValueAsNumber(PdfNames.ItalicAngle, 0);
-            font.RegisterBookmark = fontDescriptor.GetKeyValueAsNumber(PdfNames.Ascent, 0);
-            font.PublishNode = fontDescriptor.GetKeyValueAsNumber(PdfNames.Descent, 0);
-            font.HideOptions = fontDescriptor.GetKeyValueAsNumber(PdfNames.CapHeight, 0);
-            font.ViewConnection = fontDescriptor.GetKeyValueAsNumber(PdfNames.XHeight, 0);
-            font.DisableAssistant = fontDescriptor.GetKeyValueAsNumber(PdfNames.MissingWidth, 0);
+            font.Flags = (int)fontDescriptor.GetKeyValueAsNumber(PdfNames.Flags, 0);
+            font.ItalicAngle = fontDescriptor.GetKeyValueAsNumber(PdfNames.ItalicAngle, 0);
+            font.Ascent = fontDescriptor.GetKeyValueAsNumber(PdfNames.Ascent, 0);
+            font.Descent = fontDescriptor.GetKeyValueAsNumber(PdfNames.Descent, 0);
+            font.CapHeight = fontDescriptor.GetKeyValueAsNumber(PdfNames.CapHeight, 0);
+            font.XHeight = fontDescriptor.GetKeyValueAsNumber(PdfNames.XHeight, 0);
+            font.MissingWidth = fontDescriptor.GetKeyValueAsNumber(PdfNames.MissingWidth, 0);
 
             var fontFile = fontDescriptor[PdfNames.FontFile] as PdfCosStream;
             var fontFile2 = fontDescriptor[PdfNames.FontFile2] as PdfCosStream;
@@ -128,8 +128,8 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 if (fontSubstitution.Fonts.ContainsKey(baseFont))
                 {
-                    font.HideActivity = fontSubstitution.Fonts[baseFont].HideActivity;
-                    font.ChangeDatabase = false;
+                    font.Font = fontSubstitution.Fonts[baseFont].Font;
+                    font.IsEmbedded = false;
                 }
                 else
                 {
@@ -145,8 +145,8 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 if (fontSubstitution.Fonts.ContainsKey("/Default"))
                 {
-                    font.HideActivity = fontSubstitution.Fonts["/Default"].HideActivity;
-                    font.ChangeDatabase = false;
+                    font.Font = fontSubstitution.Fonts["/Default"].Font;
+                    font.IsEmbedded = false;
                 }
                 else
                 {
@@ -170,17 +170,17 @@ namespace Mivoza.Pdf.Render.Pcl
 
         private static void LoadStandardFont(RenderingFont font, string fontName, bool hasDescriptor)
         {
-            font.ChangeDatabase = false;
-            font.HideActivity = FontHolder.Load(null, "", fontName, 0, true, false);
+            font.IsEmbedded = false;
+            font.Font = FontHolder.Load(null, "", fontName, 0, true, false);
             // A standard font has no descriptor flags of its own, so the program's flags replace
             // whatever the descriptor gave.
-            font.LoadSolution = font.HideActivity.Program.ClearComponent;
+            font.Flags = font.Font.Program.FontFlags;
         }
 
         private static void LoadSubstituteFont(RenderingFont font, string fontName, bool hasDescriptor, bool isCidFont)
         {
-            font.ChangeDatabase = false;
-            font.HideActivity = FontHolder.Load(null, "", fontName, 0, true, isCidFont);
+            font.IsEmbedded = false;
+            font.Font = FontHolder.Load(null, "", fontName, 0, true, isCidFont);
         }
 
         private static bool LoadEmbeddedFont(RenderingFont font, string fontName, string fontType, PdfCosStream fontStream, bool isCidFont)
@@ -198,10 +198,10 @@ namespace Mivoza.Pdf.Render.Pcl
             // be read again from the same place.
             long position = fontStream.Position;
 
-            font.ChangeDatabase = isEmbedded;
-            font.HideActivity = FontHolder.Load(fontStream, fontType, fontName, 0, true, isCidFont);
+            font.IsEmbedded = isEmbedded;
+            font.Font = FontHolder.Load(fontStream, fontType, fontName, 0, true, isCidFont);
             fontStream.Position = position;
-            return font.HideActivity != null;
+            return font.Font != null;
         }
 
         /// <summary>
@@ -209,27 +209,27 @@ namespace Mivoza.Pdf.Render.Pcl
         /// </summary>
         private static void BuildEncoding(RenderingFont font, PdfCosDictionary fontDictionary)
         {
-            FontProgram type1Font = font.HideActivity.Program;
+            FontProgram type1Font = font.Font.Program;
             int i;
 
             // Flag bit value 4 marks a symbolic font. It decides whether standard-encoding
             // defaults and Unicode cmap lookups apply.
-            bool isSymbolicFont = (font.LoadSolution & 4) == 4;
+            bool isSymbolicFont = (font.Flags & 4) == 4;
 
             EncodingRecord symbolEncodingRecord = null;
 
-            // This loop reads UnregisterBuilder.Length without a null check, so the program must
+            // This loop reads EncodingRecords.Length without a null check, so the program must
             // always supply the array, possibly empty. When no record matches, the first record
             // stays the default.
-            if (type1Font.UnregisterBuilder != null)
-                if (type1Font.UnregisterBuilder.Length > 0)
-                    symbolEncodingRecord = type1Font.UnregisterBuilder[0];
+            if (type1Font.EncodingRecords != null)
+                if (type1Font.EncodingRecords.Length > 0)
+                    symbolEncodingRecord = type1Font.EncodingRecords[0];
 
-            FontProgramFormat fontFormat = type1Font.ExtractConfig;
+            FontProgramFormat fontFormat = type1Font.FontFormat;
 
-            for (i = 0; i < type1Font.UnregisterBuilder.Length; i++)
+            for (i = 0; i < type1Font.EncodingRecords.Length; i++)
             {
-                var rcd = type1Font.UnregisterBuilder[i];
+                var rcd = type1Font.EncodingRecords[i];
 
                 // Later matches overwrite earlier ones, so the last qualifying record in table
                 // order wins.
@@ -246,7 +246,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
 
             if (symbolEncodingRecord != null)
-                type1Font.PrintDomain = symbolEncodingRecord;
+                type1Font.SelectedEncodingRecord = symbolEncodingRecord;
 
             // j holds the current code inside Differences. A number resets it and each name
             // advances it. Example: [32 /a /b] assigns codes 32 and 33.
@@ -271,7 +271,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     {
                         charNames = EncodingGlyphNames.InsertClient(baseEncoding.Value);
                     }
-                    else if (!font.ChangeDatabase && !isSymbolicFont)
+                    else if (!font.IsEmbedded && !isSymbolicFont)
                     {
                         charNames = EncodingGlyphNames.InsertClient(@"/StandardEncoding");
                     }
@@ -310,32 +310,32 @@ namespace Mivoza.Pdf.Render.Pcl
                 {
                     // Without an Encoding entry, an embedded program of this format uses its
                     // built-in encoding. A non-embedded, non-symbolic font uses StandardEncoding.
-                    if (font.ChangeDatabase && font.HideActivity.Program.ExtractConfig == FontProgramFormat.Type1)
+                    if (font.IsEmbedded && font.Font.Program.FontFormat == FontProgramFormat.Type1)
                     {
-                        charNames = ((Type1FontProgram)font.HideActivity.Program).FreePage;
+                        charNames = ((Type1FontProgram)font.Font.Program).EncodingNames;
                     }
-                    else if (!font.ChangeDatabase && !isSymbolicFont)
+                    else if (!font.IsEmbedded && !isSymbolicFont)
                     {
                         charNames = EncodingGlyphNames.InsertClient(@"/StandardEncoding");
                     }
-                    else if (font.HideActivity.Program.EnableSolution == "Symbol")
+                    else if (font.Font.Program.FontName == "Symbol")
                     {
                         charNames = EncodingGlyphNames.InsertClient(@"/Symbol");
                     }
-                    else if (font.HideActivity.Program.EnableSolution == "ZapfDingbats")
+                    else if (font.Font.Program.FontName == "ZapfDingbats")
                     {
                         charNames = EncodingGlyphNames.InsertClient(@"/ZapfDingbats");
                     }
                 }
             }
 
-            // Names are assigned before the code pass so that ChangeSymbol sees the current
+            // Names are assigned before the code pass so that GetGlyphIndex sees the current
             // encoding.
-            type1Font.FreePage = charNames;
+            type1Font.EncodingNames = charNames;
 
             for (i = 0; i < 256; i++)
             {
-                codes[i] = (ushort)type1Font.ChangeSymbol(i);
+                codes[i] = (ushort)type1Font.GetGlyphIndex(i);
             }
 
             string subtype = fontDictionary.GetKeyValueAsString(PdfNames.Subtype, "");
@@ -381,7 +381,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 {
                     if (charNames[i] != null)
                     {
-                        codes[i] = (ushort)type1Font.DisposePage(charNames[i]);
+                        codes[i] = (ushort)type1Font.GetGlyphIndexByName(charNames[i]);
                     }
                 }
             }
@@ -389,7 +389,7 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 // With a Windows cmap (platform 3), names go through the glyph list to a Unicode
                 // value. A name with no Unicode value maps to glyph 0.
-                if (!isSymbolicFont && type1Font.PrintDomain != null && type1Font.PrintDomain.PlatformID == 3)
+                if (!isSymbolicFont && type1Font.SelectedEncodingRecord != null && type1Font.SelectedEncodingRecord.PlatformID == 3)
                 {
                     for (i = 0; i < 256; i++)
                     {
@@ -398,12 +398,12 @@ namespace Mivoza.Pdf.Render.Pcl
                             int nc = PdfAdobeGlyphList.LookupGlyphCode(charNames[i]);
                             if (nc == 0)
                                 codes[i] = 0;
-                            else codes[i] = (ushort)type1Font.ChangeSymbol(nc);
+                            else codes[i] = (ushort)type1Font.GetGlyphIndex(nc);
                         }
 
                     }
                 }
-                else if (!isSymbolicFont && type1Font.PrintDomain != null && type1Font.PrintDomain.PlatformID == 1)
+                else if (!isSymbolicFont && type1Font.SelectedEncodingRecord != null && type1Font.SelectedEncodingRecord.PlatformID == 1)
                 {
                     for (i = 0; i < 256; i++)
                     {
@@ -414,20 +414,20 @@ namespace Mivoza.Pdf.Render.Pcl
                             // falls back to lookup by name.
                             j = Array.IndexOf(EncodingGlyphNames.lastUri, charNames[i]);
                             if (j <= 0)
-                                codes[i] = (ushort)type1Font.DisposePage(charNames[i]);
-                            else codes[i] = (ushort)type1Font.ChangeSymbol(j);
+                                codes[i] = (ushort)type1Font.GetGlyphIndexByName(charNames[i]);
+                            else codes[i] = (ushort)type1Font.GetGlyphIndex(j);
                         }
                     }
                 }
-                else if (type1Font.PrintDomain == null || type1Font.PrintDomain.Encoding != PdfFontEncoding.lastUri)
+                else if (type1Font.SelectedEncodingRecord == null || type1Font.SelectedEncodingRecord.Encoding != PdfFontEncoding.lastUri)
                 {
                     for (i = 0; i < 256; i++)
                     {
                         if (charNames[i] != null)
                         {
-                            codes[i] = (ushort)type1Font.DisposePage(charNames[i]);
+                            codes[i] = (ushort)type1Font.GetGlyphIndexByName(charNames[i]);
                             if (codes[i] == 0)
-                                codes[i] = (ushort)type1Font.ChangeSymbol(i); // use TrueType supplied encoding (some times is ASCII)
+                                codes[i] = (ushort)type1Font.GetGlyphIndex(i); // use TrueType supplied encoding (some times is ASCII)
                         }
                     }
                 }
@@ -443,13 +443,13 @@ namespace Mivoza.Pdf.Render.Pcl
                 }
             }
 
-            type1Font.FreePage = charNames;
+            type1Font.EncodingNames = charNames;
 
-            font.CheckCondition = codes;
+            font.GlyphMap = codes;
 
-            font.EnableEmulator = CMap.CreateIdentity(true, 1);
+            font.EncodingCMap = CMap.CreateIdentity(true, 1);
             if (encodingName != null)
-                font.EnableEmulator.Name = encodingName.Value;
+                font.EncodingCMap.Name = encodingName.Value;
         }
 
         private static void BuildWidths(RenderingFont font, PdfCosDictionary fontDictionary)
@@ -460,7 +460,7 @@ namespace Mivoza.Pdf.Render.Pcl
         private static void BuildWidths(RenderingFont font, PdfCosDictionary fontDictionary, double scale)
         {
             // MissingWidth is the default width for codes that have no entry.
-            font.ReplaceOptions[2] = (ushort)font.DisableAssistant;
+            font.DefaultWidthRange[2] = (ushort)font.MissingWidth;
 
             PdfCosArray widthArray = fontDictionary[PdfNames.Widths] as PdfCosArray;
 
@@ -480,7 +480,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 // Width entries are triples of first code, last code and width. Example: FirstChar
                 // 32 with widths [250 333] gives {32,32,250, 33,33,333}.
-                font.RemoveMethod = new ushort[3 * (lastChar - firstChar + 1)];
+                font.WidthRanges = new ushort[3 * (lastChar - firstChar + 1)];
 
                 int len = lastChar - firstChar + 1;
                 // A short Widths array leaves the remaining triples as zeros.
@@ -494,9 +494,9 @@ namespace Mivoza.Pdf.Render.Pcl
                     // Example: a Type3 font matrix with M11 0.001 gives a scale of 1. A width of
                     // 500 becomes 500 in 1000-unit text space.
                     diffWidth = (ushort)(widthArray.GetElementAsNumber(i) * scale);
-                    font.RemoveMethod[3 * i] = (ushort)(i + firstChar);
-                    font.RemoveMethod[3 * i + 1] = (ushort)(i + firstChar);
-                    font.RemoveMethod[3 * i + 2] = diffWidth;
+                    font.WidthRanges[3 * i] = (ushort)(i + firstChar);
+                    font.WidthRanges[3 * i + 1] = (ushort)(i + firstChar);
+                    font.WidthRanges[3 * i + 2] = diffWidth;
                 }
 
                 return;
@@ -504,9 +504,9 @@ namespace Mivoza.Pdf.Render.Pcl
 
             // Without a Widths array, the default range covers all codes with width 1000. The
             // widths then come from the base font's metrics for the current names.
-            font.ReplaceOptions = new ushort[3] { 0, 0xFFFF, 1000 };
+            font.DefaultWidthRange = new ushort[3] { 0, 0xFFFF, 1000 };
             string lastValue = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
-            font.RemoveMethod = StandardFontProgram.RebuildNetwork(lastValue, font.HideActivity.Program.FreePage);
+            font.WidthRanges = StandardFontProgram.RebuildNetwork(lastValue, font.Font.Program.EncodingNames);
         }
 
         private static RenderingFont BuildCidFont(PdfCosDictionary cidFont, PdfCosObject encodingObject, PdfCosStream toUnicodeStream, PdfFontSubstitution fontSubstitution)
@@ -537,15 +537,15 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 if (tempName.Value == "/Identity-H")
                 {
-                    ret.EnableEmulator = CMap.CreateIdentity(true, 2);
+                    ret.EncodingCMap = CMap.CreateIdentity(true, 2);
                 }
                 else if (tempName.Value == "/Identity-V")
                 {
-                    ret.EnableEmulator = CMap.CreateIdentity(false, 2);
+                    ret.EncodingCMap = CMap.CreateIdentity(false, 2);
                 }
                 else
                 {
-                    ret.EnableEmulator = CMap.GetPredefined(tempName.Value);
+                    ret.EncodingCMap = CMap.GetPredefined(tempName.Value);
                 }
             }
             else if (encodingObject is PdfCosStream)
@@ -556,15 +556,15 @@ namespace Mivoza.Pdf.Render.Pcl
                     if (cmapName.Value == "/GB-EUC-H")
                     {
                         // GB-EUC-H is served by the GBK-EUC-H map.
-                        ret.EnableEmulator = CMap.GetPredefined("/GBK-EUC-H");
+                        ret.EncodingCMap = CMap.GetPredefined("/GBK-EUC-H");
                     }
                     else if (cmapName.Value == "/DLIdent-H")
                     {
-                        ret.EnableEmulator = CMap.CreateIdentity(true, 2);
+                        ret.EncodingCMap = CMap.CreateIdentity(true, 2);
                     }
                     else
                     {
-                        ret.EnableEmulator = CMap.Parse(encodingObject as PdfCosStream);
+                        ret.EncodingCMap = CMap.Parse(encodingObject as PdfCosStream);
                     }
                 }
             }
@@ -572,14 +572,14 @@ namespace Mivoza.Pdf.Render.Pcl
             string subType = cidFont.GetKeyValueAsString(PdfNames.Subtype, "");
             LoadFontProgram(ret, fontDescriptor, "", cidFont.GetKeyValueAsString(PdfNames.BaseFont, ""), subType, true, fontSubstitution);
 
-            FontProgram type1Font = ret.HideActivity.Program;
+            FontProgram type1Font = ret.Font.Program;
 
             if (type1Font == null)
             {
                 return null;
             }
 
-            FontProgramFormat format = type1Font.ExtractConfig;
+            FontProgramFormat format = type1Font.FontFormat;
 
             var cIDToGIDMap = cidFont[PdfNames.CIDToGIDMap] as PdfCosStream;
 
@@ -588,43 +588,43 @@ namespace Mivoza.Pdf.Render.Pcl
                 Stream decodedStream = cIDToGIDMap.DecodedStream;
                 // A CIDToGIDMap holds big-endian 16-bit glyph ids indexed by CID. At most 65536
                 // entries are read, so an odd trailing byte is ignored.
-                ret.CheckCondition = new ushort[Math.Min(decodedStream.Length / 2, 0x10000L)];
-                for (int i = 0; i < ret.CheckCondition.Length; i++)
+                ret.GlyphMap = new ushort[Math.Min(decodedStream.Length / 2, 0x10000L)];
+                for (int i = 0; i < ret.GlyphMap.Length; i++)
                 {
-                    ret.CheckCondition[i] = (ushort)((decodedStream.ReadByte() << 8) + decodedStream.ReadByte());
+                    ret.GlyphMap[i] = (ushort)((decodedStream.ReadByte() << 8) + decodedStream.ReadByte());
                 }
             }
-            else if (!ret.ChangeDatabase)
+            else if (!ret.IsEmbedded)
             {
                 // Only non-embedded fonts without a CIDToGIDMap take a CID-to-Unicode map chosen
                 // from the character collection. Unknown orderings get none.
-                type1Font.DetachServer();
+                type1Font.SelectSymbolicEncodingRecord();
 
                 switch (ordering)
                 {
                     case "Adobe-CNS1":
                         {
-                            ret.CloseStub = CMap.GetPredefined("/Adobe-CNS1-UCS2");
+                            ret.UnicodeCMap = CMap.GetPredefined("/Adobe-CNS1-UCS2");
                             break;
                         }
                     case "Adobe-GB1":
                         {
-                            ret.CloseStub = CMap.GetPredefined("/Adobe-GB1-UCS2");
+                            ret.UnicodeCMap = CMap.GetPredefined("/Adobe-GB1-UCS2");
                             break;
                         }
                     case "Adobe-Japan1":
                         {
-                            ret.CloseStub = CMap.GetPredefined("/Adobe-Japan1-UCS2");
+                            ret.UnicodeCMap = CMap.GetPredefined("/Adobe-Japan1-UCS2");
                             break;
                         }
                     case "Adobe-Japan2":
                         {
-                            ret.CloseStub = CMap.GetPredefined("/Adobe-Japan2-UCS2");
+                            ret.UnicodeCMap = CMap.GetPredefined("/Adobe-Japan2-UCS2");
                             break;
                         }
                     case "Adobe-Korea1":
                         {
-                            ret.CloseStub = CMap.GetPredefined("/Adobe-Korea1-UCS2");
+                            ret.UnicodeCMap = CMap.GetPredefined("/Adobe-Korea1-UCS2");
                             break;
                         }
                     default:
@@ -635,7 +635,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             // This dereferences EnableEmulator, so an Encoding that is neither a name nor a stream
             // carrying CMapName reaches here with no map set.
-            ret.ViewLine = ret.EnableEmulator.IsHorizontal;
+            ret.IsHorizontal = ret.EncodingCMap.IsHorizontal;
 
             // For these formats the map is read a second time and replaces the first result.
             if (format == FontProgramFormat.TrueType || format == FontProgramFormat.Cff)
@@ -645,17 +645,17 @@ namespace Mivoza.Pdf.Render.Pcl
                 {
                     byte[] tmp = new byte[64];
                     Stream decodedStream = cIDToGIDMapStream.DecodedStream;
-                    ret.CheckCondition = new ushort[Math.Min(decodedStream.Length / 2, 0x10000L)];
-                    for (int i = 0; i < ret.CheckCondition.Length; i++)
+                    ret.GlyphMap = new ushort[Math.Min(decodedStream.Length / 2, 0x10000L)];
+                    for (int i = 0; i < ret.GlyphMap.Length; i++)
                     {
-                        ret.CheckCondition[i] = PdfNumberReader.ReadUShort(decodedStream, tmp);
+                        ret.GlyphMap[i] = PdfNumberReader.ReadUShort(decodedStream, tmp);
                     }
                 }
             }
 
             // DW defaults to 1000 when absent, and it applies to every CID not covered by W.
             ushort DW = (ushort)cidFont.GetKeyValueAsNumber(PdfNames.DW, 1000);
-            ret.ReplaceOptions = new ushort[3] { 0, 0xFFFF, DW };
+            ret.DefaultWidthRange = new ushort[3] { 0, 0xFFFF, DW };
 
             var wArray = cidFont[PdfNames.W] as PdfCosArray;
 
@@ -726,7 +726,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     extObject.InsertRange(0, new[] { (ushort)0, (ushort)0, (ushort)0 });
                 }
 
-                ret.RemoveMethod = extObject.ToArray();
+                ret.WidthRanges = extObject.ToArray();
             }
 
             return ret;
@@ -742,8 +742,8 @@ namespace Mivoza.Pdf.Render.Pcl
             string baseFont = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
 
             RenderingFont typeOptions = new RenderingFont();
-            typeOptions.HideActivity = FontHolder.Load(null, PdfNames.Type3.Value, "", 0, false, false);
-            Type3FontProgram bitmapFont = typeOptions.HideActivity.Program as Type3FontProgram;
+            typeOptions.Font = FontHolder.Load(null, PdfNames.Type3.Value, "", 0, false, false);
+            Type3FontProgram bitmapFont = typeOptions.Font.Program as Type3FontProgram;
 
 
             var fontMatrix = fontDictionary[PdfNames.FontMatrix] as PdfCosArray;

@@ -9,16 +9,16 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Character map records of the font program. The base program has none, and returns an
         /// empty array so that callers can always read its length.
         /// </summary>
-        internal virtual EncodingRecord[] UnregisterBuilder
+        internal virtual EncodingRecord[] EncodingRecords
         {
             get { return new EncodingRecord[0]; }
         }
 
         /// <summary>
-        /// Builds the outline of one glyph; SplitActivity caches the result. The base program has
+        /// Builds the outline of one glyph; GetGlyph caches the result. The base program has
         /// no outlines.
         /// </summary>
-        protected virtual GlyphDefinition EditDeployment(int glyphIndex)
+        protected virtual GlyphDefinition BuildGlyph(int glyphIndex)
         {
             return null;
         }

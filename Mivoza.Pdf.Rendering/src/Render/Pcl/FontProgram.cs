@@ -37,33 +37,33 @@ namespace Mivoza.Pdf.Render.Pcl
 
         internal FontProgram()
         {
-            // The glyph cache starts empty and is filled lazily by SplitActivity.
+            // The glyph cache starts empty and is filled lazily by GetGlyph.
             this.previousKeywords = new Dictionary<int, GlyphDefinition>();
         }
 
-        internal RenderingFont JoinProject
+        internal RenderingFont CurrentFont
         {
             get { return this.activeValues; }
         }
 
-        internal FontProgramFormat ExtractConfig
+        internal FontProgramFormat FontFormat
         {
             get { return this.lastUri; }
         }
 
-        internal int FreeResource
+        internal int FaceCount
         {
             get { return activeGenerator; }
             set { activeGenerator = value; }
         }
 
-        internal int ConnectForm
+        internal int FaceIndex
         {
             get { return nameCollection; }
             set { nameCollection = value; }
         }
 
-        internal int ClearComponent
+        internal int FontFlags
         {
             get { return activePath; }
             set { activePath = value; }
@@ -75,13 +75,13 @@ namespace Mivoza.Pdf.Render.Pcl
             set { optionsDisposed = value; }
         }
 
-        internal int Delete
+        internal int GlyphCount
         {
             get { return nextMessage; }
             set { nextMessage = value; }
         }
 
-        internal string EnableSolution
+        internal string FontName
         {
             get { return rootOutput; }
             set { rootOutput = value; }
@@ -99,43 +99,43 @@ namespace Mivoza.Pdf.Render.Pcl
             set { currentOutput = value; }
         }
 
-        internal virtual EncodingRecord PrintDomain
+        internal virtual EncodingRecord SelectedEncodingRecord
         {
             get { return this.valuesCollection; }
             set { this.valuesCollection = value; }
         }
 
-        internal virtual string[] FreePage
+        internal virtual string[] EncodingNames
         {
             get { return this.variableCache; }
             set { this.variableCache = value; }
         }
 
-        internal BoundingBox SaveVector
+        internal BoundingBox FontBoundingBox
         {
             get { return this.currentUrl; }
             set { this.currentUrl = value; }
         }
 
-        internal ushort ProcessContext
+        internal ushort UnitsPerEm
         {
             get { return this.outputPosition; }
             set { this.outputPosition = value; }
         }
 
-        internal short SaveGroup
+        internal short Ascender
         {
             get { return this.filterPosition; }
             set { this.filterPosition = value; }
         }
 
-        internal short CopyActivator
+        internal short Descender
         {
             get { return this.messageHeader; }
             set { this.messageHeader = value; }
         }
 
-        internal short TestControl
+        internal short LineHeight
         {
             get { return this.parentGenerator; }
             set { this.parentGenerator = value; }
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Render.Pcl
             set { this.urlHeader = value; }
         }
 
-        internal PdfMatrix SaveBitmap
+        internal PdfMatrix FontMatrix
         {
             get { return this.urlList; }
             set { this.urlList = value; }
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// program: Type3 gets its own font, and everything else is resolved from the font name
         /// passed in activeGenerator.
         /// </summary>
-        internal static FontProgram DeployClient(Stream activeValues, string lastUri, string activeGenerator, int nameCollection, bool activePath)
+        internal static FontProgram Create(Stream activeValues, string lastUri, string activeGenerator, int nameCollection, bool activePath)
         {
             FontProgram result = null;
             if (activeValues != null)
@@ -253,7 +253,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// <summary>
         /// The base class maps no glyph names and returns 0 for any name. Subclasses override it.
         /// </summary>
-        internal virtual int DisposePage(string activeValues)
+        internal virtual int GetGlyphIndexByName(string activeValues)
         {
             return 0;
         }
@@ -264,15 +264,15 @@ namespace Mivoza.Pdf.Render.Pcl
         /// often place their glyphs: code 0x41 is tried as 0xF041. Last, 0x22EF falls back to the
         /// plain ellipsis glyph. A result of 0 means no glyph was found.
         /// </summary>
-        internal int ChangeSymbol(int activeValues)
+        internal int GetGlyphIndex(int activeValues)
         {
-            int glyphIndex = this.TestNode(activeValues);
+            int glyphIndex = this.GetGlyphIndexFromEncoding(activeValues);
 
             if (glyphIndex == 0)
-                glyphIndex = this.TestNode(0xF000 + activeValues);
+                glyphIndex = this.GetGlyphIndexFromEncoding(0xF000 + activeValues);
 
             if (glyphIndex == 0 && activeValues == 0x22EF)//midline horizontal ellipsis 
-                glyphIndex = this.TestNode(0x2026);//horizontal ellipsis 
+                glyphIndex = this.GetGlyphIndexFromEncoding(0x2026);//horizontal ellipsis 
 
             return glyphIndex;
         }
@@ -281,7 +281,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Returns 0 when no character map is selected or the code is absent. The cast to char
         /// keeps only the low 16 bits, so codes above 0xFFFF look up a truncated key.
         /// </summary>
-        internal virtual int TestNode(int activeValues)
+        internal virtual int GetGlyphIndexFromEncoding(int activeValues)
         {
             if (this.valuesCollection != null)
             {
@@ -294,45 +294,45 @@ namespace Mivoza.Pdf.Render.Pcl
         /// <summary>
         /// Glyphs are cached per glyph index for the life of this object, and the first result,
         /// including a null one, is reused. The layout passed in is stored on every call, even on a
-        /// cache hit, so JoinProject always reflects the most recent caller.
+        /// cache hit, so CurrentFont always reflects the most recent caller.
         /// </summary>
-        internal GlyphDefinition SplitActivity(int activeValues, RenderingFont lastUri)
+        internal GlyphDefinition GetGlyph(int activeValues, RenderingFont lastUri)
         {
             this.activeValues = lastUri;
 
             if (this.previousKeywords.ContainsKey(activeValues) == true)
                 return this.previousKeywords[activeValues];
 
-            GlyphDefinition glyph = this.EditDeployment(activeValues);
+            GlyphDefinition glyph = this.BuildGlyph(activeValues);
             this.previousKeywords[activeValues] = glyph;
 
             return glyph;
         }
 
         /// <summary>
-        /// Selects the symbolic character map used by TestNode. Leaves the current map unchanged
+        /// Selects the symbolic character map used by GetGlyphIndexFromEncoding. Leaves the current map unchanged
         /// when nothing qualifies.
         /// </summary>
-        internal void DetachServer()
+        internal void SelectSymbolicEncodingRecord()
         {
-            if (this.UnregisterBuilder != null)
+            if (this.EncodingRecords != null)
             {
                 // Scans from the last table backwards, so a later table wins a tie.
-                for (int index = this.UnregisterBuilder.Length - 1; index >= 0; index--)
+                for (int index = this.EncodingRecords.Length - 1; index >= 0; index--)
                 {
-                    if (this.UnregisterBuilder[index] != null)
+                    if (this.EncodingRecords[index] != null)
                     {
-                        if (this.UnregisterBuilder[index].Encoding == PdfFontEncoding.MSSymbolic)
+                        if (this.EncodingRecords[index].Encoding == PdfFontEncoding.MSSymbolic)
                         {
                             // The first pass prefers symbolic tables with platform 3 encoding 10
                             // or platform 0 encoding 4, which are the full-range Unicode character
                             // maps in TrueType. It skips empty ones so that a present but empty
                             // table is never chosen.
-                            if ((this.UnregisterBuilder[index].PlatformID == 3 && this.UnregisterBuilder[index].EncodingID == 10) || (this.UnregisterBuilder[index].PlatformID == 0 && this.UnregisterBuilder[index].EncodingID == 4))
+                            if ((this.EncodingRecords[index].PlatformID == 3 && this.EncodingRecords[index].EncodingID == 10) || (this.EncodingRecords[index].PlatformID == 0 && this.EncodingRecords[index].EncodingID == 4))
                             {
-                                if (this.UnregisterBuilder[index].EncodingMap.Count > 0)
+                                if (this.EncodingRecords[index].EncodingMap.Count > 0)
                                 {
-                                    this.valuesCollection = this.UnregisterBuilder[index];
+                                    this.valuesCollection = this.EncodingRecords[index];
                                     return;
                                 }
                             }
@@ -341,15 +341,15 @@ namespace Mivoza.Pdf.Render.Pcl
                 }
 
                 // The second pass accepts any non-empty symbolic table.
-                for (int activeValues = this.UnregisterBuilder.Length - 1; activeValues >= 0; activeValues--)
+                for (int activeValues = this.EncodingRecords.Length - 1; activeValues >= 0; activeValues--)
                 {
-                    if (this.UnregisterBuilder[activeValues] != null)
+                    if (this.EncodingRecords[activeValues] != null)
                     {
-                        if (this.UnregisterBuilder[activeValues].Encoding == PdfFontEncoding.MSSymbolic)
+                        if (this.EncodingRecords[activeValues].Encoding == PdfFontEncoding.MSSymbolic)
                         {
-                            if (this.UnregisterBuilder[activeValues].EncodingMap.Count > 0)
+                            if (this.EncodingRecords[activeValues].EncodingMap.Count > 0)
                             {
-                                this.valuesCollection = this.UnregisterBuilder[activeValues];
+                                this.valuesCollection = this.EncodingRecords[activeValues];
                                 return;
                             }
                         }

@@ -807,7 +807,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			// Fonts of this kind draw each glyph from its own content stream rather than from a
 			// vector outline.
-			if (currentState.Font.HideActivity.Program.ExtractConfig == FontProgramFormat.Type3)
+			if (currentState.Font.Font.Program.FontFormat == FontProgramFormat.Type3)
 			{
 				this.RenderGlyphProcedures(currentState);
 				this.m_PclRenderer.DisableAssistant(currentState, CTMMatrix);
@@ -890,7 +890,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			PdfMatrix textRenderingMatrix = null;
 			PdfMatrix lastCTM = null;
-			Type3FontProgram font = currentState.Font.HideActivity.Program as Type3FontProgram;
+			Type3FontProgram font = currentState.Font.Font.Program as Type3FontProgram;
 			PdfContentStreamContainer container = new PdfContentStreamContainer(currentState.FontDictionary as PdfCosDictionaryContainer);
 
 			// A font dictionary without Resources is given the page's Resources. This change stays

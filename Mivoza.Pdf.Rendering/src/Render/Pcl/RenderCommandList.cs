@@ -630,7 +630,7 @@ namespace Mivoza.Pdf.Render.Pcl
             activeGenerator_.RenderingMatrix = lastUri;
             activeGenerator_.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(activeValues.CTM);
             // The item holds three values, in this order, taken from the state.
-            activeGenerator_.DisplayItem = new object[3] { activeValues.Font.HideActivity.Program, activeValues.GlyphDisplayContexts, activeValues.PreviousFontSizeMatrix };
+            activeGenerator_.DisplayItem = new object[3] { activeValues.Font.Font.Program, activeValues.GlyphDisplayContexts, activeValues.PreviousFontSizeMatrix };
             activeGenerator_.ColorSpace = activeValues.FillColorSpace;
             activeGenerator_.Color = activeValues.FillColor;
             activeGenerator_.Alpha = activeValues.FillAlpha;

@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Render.Pcl
             penContext.GlyphDisplayContexts = new List<GlyphDisplayContext>();
             // When ViewLine is false, the origin is shifted left by half the font size and down by
             // 0.88 of it before any glyph is placed. For example, font size 10 gives (-5, -8.8).
-            if (!penContext.Font.ViewLine)
+            if (!penContext.Font.IsHorizontal)
             {
                 double canAscent = 0.5 * penContext.FontSize;
                 double canDescent = 0.88 * penContext.FontSize;
@@ -81,8 +81,8 @@ namespace Mivoza.Pdf.Render.Pcl
             int glyphIndex = -1;
             while (offset < bytes.Length)
             {
-                charCode = activeValues.Font.EnableEmulator.ReadCode(bytes, offset, out bytesDecoded);
-                glyphIndex = activeValues.Font.EnableEmulator.Lookup(charCode);
+                charCode = activeValues.Font.EncodingCMap.ReadCode(bytes, offset, out bytesDecoded);
+                glyphIndex = activeValues.Font.EncodingCMap.Lookup(charCode);
                 // Codes that map to a negative glyph index are not drawn. Word spacing below still
                 // applies to them.
                 if (glyphIndex >= 0)
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Render.Pcl
         private void GenerateToolbar(PdfRenderingGraphicsState activeValues, double lastUri)
         {
 
-            if (activeValues.Font.ViewLine)
+            if (activeValues.Font.IsHorizontal)
             {
                 activeValues.CurrentFontSizeMatrix.Translate(lastUri * activeValues.HorizontalScaling, 0);
                 return;
@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Render.Pcl
                                                         0,
                                                         activeValues.TextRise);
 
-            int glyphIndex = activeValues.Font.RemoveComponent(lastUri);
+            int glyphIndex = activeValues.Font.GetGlyphIndex(lastUri);
 
             // The copy keeps SelectProcess unchanged by the multiply, so the pen advances from its
             // own position.
@@ -155,27 +155,27 @@ namespace Mivoza.Pdf.Render.Pcl
 
             activeValues.GlyphDisplayContexts.Add(contextInformation);
 
-            if (activeValues.Font.HideActivity.Program.ExtractConfig != FontProgramFormat.Type3)
+            if (activeValues.Font.Font.Program.FontFormat != FontProgramFormat.Type3)
             {
                 // A space in WinAnsiEncoding that maps to glyph 0 gets no vector outline. Its
                 // position is still recorded.
                 bool inf = lastUri == 0x20 &&
                            glyphIndex == 0 &&
-                           activeValues.Font.EnableEmulator.Name == "/WinAnsiEncoding";
+                           activeValues.Font.EncodingCMap.Name == "/WinAnsiEncoding";
 
                 if (!inf)
                 {
-                    GlyphDefinition gd = activeValues.Font.HideActivity.Program.SplitActivity(glyphIndex, activeValues.Font);
+                    GlyphDefinition gd = activeValues.Font.Font.Program.GetGlyph(glyphIndex, activeValues.Font);
                     contextInformation.VectorGlyph = gd;
                 }
             }
 
             // ViewDialog fills lockPosition with this code's metrics. Index 2 holds the width in
             // thousandths of text space.
-            activeValues.Font.ViewDialog(lastUri, lockPosition);
+            activeValues.Font.GetWidthRange(lastUri, lockPosition);
 
             double dx = lockPosition[2] * 0.001; // character width times 1000.
-            if (activeValues.Font.ViewLine)
+            if (activeValues.Font.IsHorizontal)
             {
                 // For example, width 500, font size 10, Tc 1 and Tz 100% give (0.5*10+1)*1 = 6.
                 double horWidth = (dx * activeValues.FontSize + activeValues.CharacterSpacing) * activeValues.HorizontalScaling;

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Render.Pcl
             // with that pairing.
             this.secondFlag      = true;
         }
-        internal int LoadSolution
+        internal int Flags
         {
             get
             {
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 this.index = value;
             }
         }
-        internal double NavigateTreeNode
+        internal double ItalicAngle
         {
             get
             {
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 this.firstNumber = value;
             }
         }
-        internal double RegisterBookmark
+        internal double Ascent
         {
             get
             {
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 this.secondNumber = value;
             }
         }
-        internal double PublishNode
+        internal double Descent
         {
             get
             {
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 this.thirdNumber = value;
             }
         }
-        internal double HideOptions
+        internal double CapHeight
         {
             get
             {
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 this.fourthNumber = value;
             }
         }
-        internal double ViewConnection
+        internal double XHeight
         {
             get
             {
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 this.fifthNumber = value;
             }
         }
-        internal double DisableAssistant
+        internal double MissingWidth
         {
             get
             {
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 this.sixthNumber = value;
             }
         }
-        internal FontHolder HideActivity
+        internal FontHolder Font
         {
             get
             {
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 this.font = value;
             }
         }
-        internal bool ChangeDatabase
+        internal bool IsEmbedded
         {
             get
             {
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 this.firstFlag = value;
             }
         }
-        internal bool ViewLine
+        internal bool IsHorizontal
         {
             get
             {
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 this.secondFlag = value;
             }
         }
-        internal CMap EnableEmulator
+        internal CMap EncodingCMap
         {
             get
             {
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 this.secondMapper = value;
             }
         }
-        internal CMap CloseStub
+        internal CMap UnicodeCMap
         {
             get
             {
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 this.codeMapper = value;
             }
         }
-        internal ushort[] CheckCondition
+        internal ushort[] GlyphMap
         {
             get
             {
@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 this.extraValues = value;
             }
         }
-        internal ushort[] ReplaceOptions
+        internal ushort[] DefaultWidthRange
         {
             get
             {
@@ -212,7 +212,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 this.defaultWidthRange = value;
             }
         }
-        internal ushort[] RemoveMethod
+        internal ushort[] WidthRanges
         {
             get
             {
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Looks up the triple (first code, last code, value) whose inclusive range holds the code
         /// and copies it into result, which must hold at least three items.
         /// </summary>
-        internal void ViewDialog(int code, double[] result)
+        internal void GetWidthRange(int code, double[] result)
         {
             // With no range table, every code gets the default triple.
             if (this.widthRanges == null)
@@ -271,7 +271,7 @@ namespace Mivoza.Pdf.Render.Pcl
         }
 
         /// <summary>
-        /// Same lookup as ViewDialog: copies the matching (first, last, value) triple or the
+        /// Same lookup as GetWidthRange: copies the matching (first, last, value) triple or the
         /// default triple into result.
         /// </summary>
         internal void RegisterConnection(int code, double[] result)
@@ -313,7 +313,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Turns a character code into a glyph index; when the font has no program the code is
         /// returned unchanged.
         /// </summary>
-        internal int RemoveComponent(int code)
+        internal int GetGlyphIndex(int code)
         {
             // Throws if no font is set, since the font is dereferenced before any other check.
             if (this.font.Program == null)
@@ -325,7 +325,7 @@ namespace Mivoza.Pdf.Render.Pcl
             if (this.codeMapper != null)
             {
                 code = this.codeMapper.Lookup(code);
-                code = this.font.Program.ChangeSymbol(code);
+                code = this.font.Program.GetGlyphIndex(code);
             }
             // Negative codes or codes past the end of the glyph map pass through as they are
             // instead of throwing.

@@ -75,8 +75,8 @@ namespace Mivoza.Pdf.Render.Pcl
 			{
 				this.DisposeMenu(stream);
 			}
-			this.EnableSolution = standard;
-			this.ClearComponent = Flags(standard);
+			this.FontName = standard;
+			this.FontFlags = Flags(standard);
 		}
 
 		/// <summary>

@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Render.Pcl
             get { return this.glyfData; }
         }
 
-        internal override TrueType.EncodingRecord[] UnregisterBuilder
+        internal override TrueType.EncodingRecord[] EncodingRecords
         {
             get
             {
@@ -97,19 +97,19 @@ namespace Mivoza.Pdf.Render.Pcl
                 return cffData;
             }
 
-            this.FreeResource = collectionHeader.TableDirectoryOffsets.Length;
-            this.ConnectForm = faceIndex;
+            this.FaceCount = collectionHeader.TableDirectoryOffsets.Length;
+            this.FaceIndex = faceIndex;
 
             // font tables
             this.ReadTables(stream);
 
-            this.Delete = (int)maxpTable.NumGlyphs;
+            this.GlyphCount = (int)maxpTable.NumGlyphs;
             this.currentUrl = new BoundingBox(headTable.Bounds[0], headTable.Bounds[1], headTable.Bounds[2], headTable.Bounds[3]);
             this.outputPosition = headTable.UnitsPerEm;
 
             this.filterPosition = (short)hheaTable.Ascender;
             this.messageHeader = (short)hheaTable.Descender;
-            this.TestControl = (short)(this.filterPosition - this.messageHeader + hheaTable.LineGap);
+            this.LineHeight = (short)(this.filterPosition - this.messageHeader + hheaTable.LineGap);
 
             if (filterPosition == 0 && messageHeader == 0 && os2Table != null)
             {
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
 
             this.urlList = new PdfMatrix();
-            this.DetachServer();
+            this.SelectSymbolicEncodingRecord();
 
             return null;
         }
@@ -755,7 +755,7 @@ namespace Mivoza.Pdf.Render.Pcl
             return PdfFontEncoding.Undefined;
         }
 
-        protected override GlyphDefinition EditDeployment(int glyphIndex)
+        protected override GlyphDefinition BuildGlyph(int glyphIndex)
         {
             TrueTypeGlyphReader glyphTable = new TrueTypeGlyphReader(this);
             GlyphDefinition gd = glyphTable.ReadGlyph(glyphIndex);

@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
                             // Scales font units down by ProcessContext. With a value of 1000, a
                             // point at (500, 700) becomes (0.5, 0.7).
-                            PdfMatrix transformMatrix = new PdfMatrix(1.0 / this.contextInvoker.ProcessContext, 0, 0, 1.0 / this.contextInvoker.ProcessContext, 0, 0);
+                            PdfMatrix transformMatrix = new PdfMatrix(1.0 / this.contextInvoker.UnitsPerEm, 0, 0, 1.0 / this.contextInvoker.UnitsPerEm, 0, 0);
 
                             // A positive count means a simple glyph, and zero or a negative count
                             // goes to the composite reader. The stream is left just after the

@@ -48,14 +48,14 @@ namespace Mivoza.Pdf.Render.Pcl
         }
 
 
-        internal string[] FreePage
+        internal string[] EncodingNames
         {
             get
             {
                 return messagePosition;
             }
         }
-        internal override EncodingRecord[] UnregisterBuilder
+        internal override EncodingRecord[] EncodingRecords
         {
             get
             {
@@ -234,17 +234,17 @@ namespace Mivoza.Pdf.Render.Pcl
             messagePosition[250] = "oe";
             messagePosition[251] = "germandbls";
         }
-        internal override int TestNode(int activeValues)
+        internal override int GetGlyphIndexFromEncoding(int activeValues)
         {
             return activeValues;
         }
-        protected override GlyphDefinition EditDeployment(int activeValues)
+        protected override GlyphDefinition BuildGlyph(int activeValues)
         {
             Type1GlyphBuilder glyphDataGenerator = new Type1GlyphBuilder(this);
             GlyphDefinition glyph = glyphDataGenerator.OrderProcess(activeValues);
             return glyph;
         }
-        internal override int DisposePage(string activeValues)
+        internal override int GetGlyphIndexByName(string activeValues)
         {
             int retValue = 0;
             for (int i = 0; i < variableCache.Length; i++)
@@ -297,7 +297,7 @@ namespace Mivoza.Pdf.Render.Pcl
             FindMenu(compressedBytes, countCompressed);
             DisposeFile(compressedBytes, countCompressed);
             HideContext(compressedBytes, countCompressed);
-            Delete = nextUrl.Count;
+            GlyphCount = nextUrl.Count;
             if (pathSet == null)
             {
                 outputPosition = 1000;

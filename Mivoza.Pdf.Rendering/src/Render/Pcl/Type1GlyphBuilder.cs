@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				RegisterXmlFile(byteGlyph, 0, argumentStack, transientStack, glyphPath, hpExemplar);
 
 				// create scale matrix to scale glyph from 1 x 1 to 1 x height size
-				PdfMatrix scaleMatrix = new PdfMatrix(1.0 / hexFont.ProcessContext, 0, 0, 1.0 / hexFont.ProcessContext, 0, 0);
+				PdfMatrix scaleMatrix = new PdfMatrix(1.0 / hexFont.UnitsPerEm, 0, 0, 1.0 / hexFont.UnitsPerEm, 0, 0);
 
 				glyphPath.Transform(scaleMatrix);
 

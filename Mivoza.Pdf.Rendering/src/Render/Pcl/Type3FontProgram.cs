@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <summary>
 		/// Gets font unicode encoding table.
 		/// </summary>
-		internal override EncodingRecord[] UnregisterBuilder
+		internal override EncodingRecord[] EncodingRecords
 		{
 			get
 			{
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="glyphKey">character key</param>
 		/// <returns>CFF font index</returns>
-		internal override int TestNode(int glyphKey)
+		internal override int GetGlyphIndexFromEncoding(int glyphKey)
 		{
 			return glyphKey;
 		}
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="glyphKey">char key</param>
 		/// <returns>CFF glyph definition</returns>
-		protected override GlyphDefinition EditDeployment(int glyphKey)
+		protected override GlyphDefinition BuildGlyph(int glyphKey)
 		{
 			// This font holds raw glyph streams and builds no definitions itself, so null is
 			// always returned.
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="glyphName">glyph name</param>
 		/// <returns>glyph character key index</returns>
-		internal override int DisposePage(string glyphName)
+		internal override int GetGlyphIndexByName(string glyphName)
 		{
 			// Lookup by glyph name is not supported; -1 is always returned.
 			int code = -1;
