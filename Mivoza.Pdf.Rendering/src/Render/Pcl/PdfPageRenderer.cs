@@ -157,10 +157,10 @@ namespace Mivoza.Pdf.Render.Pcl
 					// from its start.
 					contentStream.Position = 0;
 					RenderingContentParser contentRenderer = new RenderingContentParser();
-					contentRenderer.childName = this.m_FontSubstitutions;
-					contentRenderer.ClearAspect = imageDecoderContext;
+					contentRenderer.fontSubstitution = this.m_FontSubstitutions;
+					contentRenderer.ImageDecoderContext = imageDecoderContext;
 					contentRenderer.Context = this.m_CurrentPage;
-					contentRenderer.ConnectClient = settings.ErrorHandling;
+					contentRenderer.ErrorHandling = settings.ErrorHandling;
 
 					// The renderer is registered while it parses, so Stop can reach it from
 					// another call. It is removed once parsing is done.
@@ -322,34 +322,34 @@ namespace Mivoza.Pdf.Render.Pcl
 
 		private void RegisterEventHandlers(RenderingContentParser renderer)
 		{
-			renderer.colorInitialized += new StrokePathHandler(this.OnStrokePath);
-			renderer.uriCount += new FillPathHandler(this.OnFillPath);
-			renderer.outputLength += new PathHandler(this.OnClipPath);
-			renderer.linePosition += new SimpleHandler(this.OnRestoreClip);
-			renderer.rootFilter += new ShadingHandler(this.OnShading);
-			renderer.cancelAvailable += new GraphicsStateHandler(this.RenderSoftMask);
-			renderer.timerLength += new ImageHandler(this.OnImage);
-			renderer.wrapperCount += new ImageHandler(this.OnColorSpaceImage);
-			renderer.childUri += new ImageHandler(this.OnEmbeddedImage);
-			renderer.userDataAvailable += new FormXObjectHandler(this.RenderFormXObject);
-			renderer.versionMap += new PatternHandler(this.OnTilingPattern);
-			renderer.containerEnabled += new TextHandler(this.OnText);
+			renderer.strokePathHandler += new StrokePathHandler(this.OnStrokePath);
+			renderer.fillPathHandler += new FillPathHandler(this.OnFillPath);
+			renderer.clipPathHandler += new PathHandler(this.OnClipPath);
+			renderer.restoreClipHandler += new SimpleHandler(this.OnRestoreClip);
+			renderer.shadingHandler += new ShadingHandler(this.OnShading);
+			renderer.softMaskHandler += new GraphicsStateHandler(this.RenderSoftMask);
+			renderer.imageHandler += new ImageHandler(this.OnImage);
+			renderer.colorSpaceImageHandler += new ImageHandler(this.OnColorSpaceImage);
+			renderer.embeddedImageHandler += new ImageHandler(this.OnEmbeddedImage);
+			renderer.formHandler += new FormXObjectHandler(this.RenderFormXObject);
+			renderer.tilingPatternHandler += new PatternHandler(this.OnTilingPattern);
+			renderer.textHandler += new TextHandler(this.OnText);
 		}
 
 		private void UnregisterEventHandlers(RenderingContentParser renderer)
 		{
-			renderer.colorInitialized -= new StrokePathHandler(this.OnStrokePath);
-			renderer.uriCount -= new FillPathHandler(this.OnFillPath);
-			renderer.outputLength -= new PathHandler(this.OnClipPath);
-			renderer.linePosition -= new SimpleHandler(this.OnRestoreClip);
-			renderer.rootFilter -= new ShadingHandler(this.OnShading);
-			renderer.cancelAvailable -= new GraphicsStateHandler(this.RenderSoftMask);
-			renderer.timerLength -= new ImageHandler(this.OnImage);
-			renderer.wrapperCount -= new ImageHandler(this.OnColorSpaceImage);
-			renderer.childUri -= new ImageHandler(this.OnEmbeddedImage);
-			renderer.userDataAvailable -= new FormXObjectHandler(this.RenderFormXObject);
-			renderer.versionMap -= new PatternHandler(this.OnTilingPattern);
-			renderer.containerEnabled -= new TextHandler(this.OnText);
+			renderer.strokePathHandler -= new StrokePathHandler(this.OnStrokePath);
+			renderer.fillPathHandler -= new FillPathHandler(this.OnFillPath);
+			renderer.clipPathHandler -= new PathHandler(this.OnClipPath);
+			renderer.restoreClipHandler -= new SimpleHandler(this.OnRestoreClip);
+			renderer.shadingHandler -= new ShadingHandler(this.OnShading);
+			renderer.softMaskHandler -= new GraphicsStateHandler(this.RenderSoftMask);
+			renderer.imageHandler -= new ImageHandler(this.OnImage);
+			renderer.colorSpaceImageHandler -= new ImageHandler(this.OnColorSpaceImage);
+			renderer.embeddedImageHandler -= new ImageHandler(this.OnEmbeddedImage);
+			renderer.formHandler -= new FormXObjectHandler(this.RenderFormXObject);
+			renderer.tilingPatternHandler -= new PatternHandler(this.OnTilingPattern);
+			renderer.textHandler -= new TextHandler(this.OnText);
 		}
 
 		private void OnStrokePath(GraphicPath path, PdfRenderingGraphicsState currentState)
@@ -602,7 +602,7 @@ namespace Mivoza.Pdf.Render.Pcl
 					// The two must stay paired around the content.
 					this.OnClipPath(clip, newState, PdfFillMode.AltenateMode, false);
 					RenderingContentParser contentRenderer = new RenderingContentParser(newState);
-					contentRenderer.childName = this.m_FontSubstitutions;
+					contentRenderer.fontSubstitution = this.m_FontSubstitutions;
 					contentRenderer.Context = new PdfFormXObject(formXObjectStream);
 
 					this.m_ActiveContentStreamRenderers.Add(contentRenderer);

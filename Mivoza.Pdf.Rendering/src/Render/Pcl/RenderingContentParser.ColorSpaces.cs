@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// CS and the colour operators that imply a space (RG, K, G): sets the stroke colour space,
         /// looked up in the resources of the current content container.
         /// </summary>
-        internal void GenerateDatabase(PdfCosName colorSpaceID)
+        internal void SetStrokeColorSpace(PdfCosName colorSpaceID)
         {
             if (colorSpaceID == null)
                 return;
@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// <summary>
         /// cs and the colour operators that imply a space (rg, k, g): sets the fill colour space.
         /// </summary>
-        internal void DeleteStore(PdfCosName colorSpaceID)
+        internal void SetFillColorSpace(PdfCosName colorSpaceID)
         {
             if (colorSpaceID == null)
                 return;

@@ -15,9 +15,9 @@ namespace Mivoza.Pdf.Render.Pcl
         /// <summary>
         /// Shows a Tj or TJ operand with the current text state. A string operand is shown
         /// directly. An array operand mixes strings and numeric adjustments. The glyphs collected
-        /// are passed to containerEnabled in a single call.
+        /// are passed to textHandler in a single call.
         /// </summary>
-        private void ConnectMethod(PdfCosObject activeValues)
+        private void ShowText(PdfCosObject activeValues)
         {
             PdfRenderingGraphicsState penContext = graphicsState.Peek() as PdfRenderingGraphicsState;
             // With no font set by Tf, nothing can be decoded, so the operator is dropped.
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 return;
             }
 
-            // Each show operation starts a new glyph list. EnableMethod checks for an empty list
+            // Each show operation starts a new glyph list. ShowGlyph checks for an empty list
             // to know it is placing the first glyph of this run.
             penContext.GlyphDisplayContexts = new List<GlyphDisplayContext>();
             // When ViewLine is false, the origin is shifted left by half the font size and down by
@@ -47,31 +47,31 @@ namespace Mivoza.Pdf.Render.Pcl
                 {
                     if (array[i].Type == PdfCosObjectType.String)
                     {
-                        TestDrive(penContext, (PdfCosString)array[i]);
+                        ShowString(penContext, (PdfCosString)array[i]);
                     }
                     else if (array[i].Type == PdfCosObjectType.Number)
                     {
                         // TJ numbers are in thousandths of text space and move against the
                         // advance. For example, 250 at font size 12 gives -3, which moves the pen
                         // back 3 units.
-                        GenerateToolbar(penContext, -((PdfCosNumber)array[i]).Value * penContext.FontSize * 0.001);
+                        MovePen(penContext, -((PdfCosNumber)array[i]).Value * penContext.FontSize * 0.001);
                     }
                 }
             }
             else if (activeValues.Type == PdfCosObjectType.String)
             {
                 PdfCosString cmd = activeValues as PdfCosString;
-                TestDrive(penContext, cmd);
+                ShowString(penContext, cmd);
             }
 
-            containerEnabled.Invoke(penContext);
+            textHandler.Invoke(penContext);
         }
 
         /// <summary>
         /// Walks the string bytes with the font's decoder. Each step consumes bytesDecoded bytes,
         /// so single-byte and multi-byte encodings advance correctly.
         /// </summary>
-        private void TestDrive(PdfRenderingGraphicsState activeValues, PdfCosString lastUri)
+        private void ShowString(PdfRenderingGraphicsState activeValues, PdfCosString lastUri)
         {
             byte[] bytes = lastUri.BinaryValue;
 
@@ -87,14 +87,14 @@ namespace Mivoza.Pdf.Render.Pcl
                 // applies to them.
                 if (glyphIndex >= 0)
                 {
-                    EnableMethod(activeValues, glyphIndex);
+                    ShowGlyph(activeValues, glyphIndex);
                 }
 
                 // Word spacing applies only to a single-byte code 0x20. A two-byte code whose
                 // value is 0x20 gets no extra spacing.
                 if (charCode == 0x20 && bytesDecoded == 1)
                 {
-                    GenerateToolbar(activeValues, activeValues.WordSpacing);
+                    MovePen(activeValues, activeValues.WordSpacing);
                 }
 
                 offset += bytesDecoded;
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Moves the pen by an offset in text space. In horizontal mode the offset is scaled by
         /// horizontal scaling and moves along x. Otherwise it moves down along y, without scaling.
         /// </summary>
-        private void GenerateToolbar(PdfRenderingGraphicsState activeValues, double lastUri)
+        private void MovePen(PdfRenderingGraphicsState activeValues, double lastUri)
         {
 
             if (activeValues.Font.IsHorizontal)
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Places one glyph at the current pen position and then advances the pen by the glyph
         /// width plus character spacing.
         /// </summary>
-        private void EnableMethod(PdfRenderingGraphicsState activeValues, int lastUri)
+        private void ShowGlyph(PdfRenderingGraphicsState activeValues, int lastUri)
         {
             // Text rendering matrix before the pen position is applied. Font size is scaled
             // horizontally by Tz, and the rise is put in the vertical translation.

@@ -44,19 +44,19 @@ namespace Mivoza.Pdf.Render.Pcl
         private PdfImageDecoderContext lineLength;
         private PdfRenderingErrorHandling variableCount;
 
-        internal PdfFontSubstitution childName;
-        internal StrokePathHandler colorInitialized;
-        internal FillPathHandler uriCount;
-        internal PathHandler outputLength;
-        internal SimpleHandler linePosition;
-        internal ShadingHandler rootFilter;
-        internal GraphicsStateHandler cancelAvailable;
-        internal ImageHandler timerLength;
-        internal ImageHandler wrapperCount;
-        internal ImageHandler childUri;
-        internal FormXObjectHandler userDataAvailable;
-        internal PatternHandler versionMap;
-        internal TextHandler containerEnabled;
+        internal PdfFontSubstitution fontSubstitution;
+        internal StrokePathHandler strokePathHandler;
+        internal FillPathHandler fillPathHandler;
+        internal PathHandler clipPathHandler;
+        internal SimpleHandler restoreClipHandler;
+        internal ShadingHandler shadingHandler;
+        internal GraphicsStateHandler softMaskHandler;
+        internal ImageHandler imageHandler;
+        internal ImageHandler colorSpaceImageHandler;
+        internal ImageHandler embeddedImageHandler;
+        internal FormXObjectHandler formHandler;
+        internal PatternHandler tilingPatternHandler;
+        internal TextHandler textHandler;
 
         /// <summary>
         /// Fonts already built, cached per resource container and then per font name. The same name
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Render.Pcl
             // later Peek is cast to PdfRenderingGraphicsState.
             PdfGraphicsState defActivity = graphicsState.Pop();
             graphicsState.Push(new PdfRenderingGraphicsState());
-            ChangeIcon();
+            ResetPath();
 
             pathToken = new Dictionary<PdfContentStreamContainer, Dictionary<PdfCosName, object>>();
 
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             PdfGraphicsState defActivity = graphicsState.Pop();
             graphicsState.Push(new PdfRenderingGraphicsState(activeValues));
-            ChangeIcon();
+            ResetPath();
 
             pathToken = new Dictionary<PdfContentStreamContainer, Dictionary<PdfCosName, object>>();
 
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Render.Pcl
             variableCount = PdfRenderingErrorHandling.IgnorePageContentErrors;
         }
 
-        internal int DisposeSolution
+        internal int ClipDepth
         {
             get
             {
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        internal int UncheckToolbox
+        internal int TextObjectCount
         {
             get
             {
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        internal PdfImageDecoderContext ClearAspect
+        internal PdfImageDecoderContext ImageDecoderContext
         {
             get
             {
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        internal PdfRenderingErrorHandling ConnectClient
+        internal PdfRenderingErrorHandling ErrorHandling
         {
             get
             {
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Resets the current path to a single MoveTo at the origin. An m or re that follows
         /// overwrites that point instead of adding a second MoveTo.
         /// </summary>
-        private void ChangeIcon()
+        private void ResetPath()
         {
             GraphicPathItem movetoItem = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.MoveTo, Points = new double[2] };
             messagePosition = new GraphicPath(movetoItem);
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Render.Pcl
             // With IgnorePageContentErrors, an invalid operator is skipped and parsing continues.
             if (!IsValidOperator(op, doubleOperands, objectOperands))
             {
-                if (ConnectClient == PdfRenderingErrorHandling.ThrowOnPageContentErrors)
+                if (ErrorHandling == PdfRenderingErrorHandling.ThrowOnPageContentErrors)
                 {
                     string message = String.Format("Invalid page content. Incorrect operator definition. Op: {0}; Double operands: {1}; Object operands: {2}", op, doubleOperands[0], objectOperands.Count);
                     throw new PdfInvalidPageContentException(message);
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Render.Pcl
             else if (op == PdfContentStreamOperatorType.Q)
             {
                 // The bottom state is never popped. An extra Q either throws or is ignored,
-                // depending on ConnectClient.
+                // depending on ErrorHandling.
                 if (graphicsState.Count > 1)
                 {
                     PdfGraphicsState activity = graphicsState.Peek();
@@ -202,15 +202,15 @@ namespace Mivoza.Pdf.Render.Pcl
                     graphicsState.Pop();
                     activity = graphicsState.Peek();
 
-                    // Each clip level added after the matching q is undone through linePosition,
+                    // Each clip level added after the matching q is undone through restoreClipHandler,
                     // one call per level.
                     while (clipDepth > activity.ClipDepth)
                     {
-                        linePosition();
+                        restoreClipHandler();
                         clipDepth--;
                     }
                 }
-                else if (ConnectClient == PdfRenderingErrorHandling.ThrowOnPageContentErrors)
+                else if (ErrorHandling == PdfRenderingErrorHandling.ThrowOnPageContentErrors)
                 {
                     throw new PdfInvalidPageContentException("Invalid page content. Too many restore graphics state operations.");
                 }
@@ -218,17 +218,17 @@ namespace Mivoza.Pdf.Render.Pcl
             else if (op == PdfContentStreamOperatorType.gs)
             {
                 PdfCosName gs = objectOperands[0] as PdfCosName;
-                InsertSolution(gs, graphicsState.Peek());
+                ApplyExtGState(gs, graphicsState.Peek());
             }
             else if (op == PdfContentStreamOperatorType.CS)
             {
                 PdfCosName cs = objectOperands[0] as PdfCosName;
-                GenerateDatabase(cs);
+                SetStrokeColorSpace(cs);
             }
             else if (op == PdfContentStreamOperatorType.cs)
             {
                 PdfCosName cs = objectOperands[0] as PdfCosName;
-                DeleteStore(cs);
+                SetFillColorSpace(cs);
             }
             else if (op == PdfContentStreamOperatorType.SC)
             {
@@ -250,7 +250,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     {
                         activity.StrokeColorSpaceID = objectOperands[0].ToString();
                         // For pattern spaces, the first object operand names the pattern. Type 1
-                        // is handed to versionMap, type 2 becomes a shading pattern, and other
+                        // is handed to tilingPatternHandler, type 2 becomes a shading pattern, and other
                         // types are ignored.
                         PdfCosDictionary info = (context as PdfContentStreamContainer).GetPatternResource(objectOperands[0] as PdfCosName);
 
@@ -260,12 +260,12 @@ namespace Mivoza.Pdf.Render.Pcl
                             if (type == 1)
                             {
                                 // The last argument tells stroke (true) from fill (false).
-                                versionMap(info, activity as PdfRenderingGraphicsState, true);
+                                tilingPatternHandler(info, activity as PdfRenderingGraphicsState, true);
                             }
                             else if (type == 2)
                             {
                                 (activity as PdfRenderingGraphicsState).StrokePattern = new GraphicPattern();
-                                (activity as PdfRenderingGraphicsState).StrokePattern.Shading = ResolveDevice(info);
+                                (activity as PdfRenderingGraphicsState).StrokePattern.Shading = ResolveShading(info);
                             }
                         }
                     }
@@ -300,12 +300,12 @@ namespace Mivoza.Pdf.Render.Pcl
                             int type = (int)info.GetKeyValueAsNumber(PdfNames.PatternType, 0);
                             if (type == 1)
                             {
-                                versionMap(info, activity as PdfRenderingGraphicsState, false);
+                                tilingPatternHandler(info, activity as PdfRenderingGraphicsState, false);
                             }
                             else if (type == 2)
                             {
                                 (activity as PdfRenderingGraphicsState).FillPattern = new GraphicPattern();
-                                (activity as PdfRenderingGraphicsState).FillPattern.Shading = ResolveDevice(info);
+                                (activity as PdfRenderingGraphicsState).FillPattern.Shading = ResolveShading(info);
                             }
                         }
                     }
@@ -321,7 +321,7 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 // The colour space must be set first, because its component count sizes the colour
                 // array that follows.
-                GenerateDatabase(PdfNames.DeviceRGB);
+                SetStrokeColorSpace(PdfNames.DeviceRGB);
                 PdfGraphicsState activity = graphicsState.Peek();
                 double[] color = new double[activity.StrokeColorSpace.ColorComponentCount];
                 Array.Copy(doubleOperands, 1, color, 0, color.Length);
@@ -329,7 +329,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
             else if (op == PdfContentStreamOperatorType.rg)
             {
-                DeleteStore(PdfNames.DeviceRGB);
+                SetFillColorSpace(PdfNames.DeviceRGB);
 
                 PdfGraphicsState activity = graphicsState.Peek();
                 double[] color = new double[activity.FillColorSpace.ColorComponentCount];
@@ -338,7 +338,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
             else if (op == PdfContentStreamOperatorType.K)
             {
-                GenerateDatabase(PdfNames.DeviceCMYK);
+                SetStrokeColorSpace(PdfNames.DeviceCMYK);
                 PdfGraphicsState activity = graphicsState.Peek();
                 double[] color = new double[activity.StrokeColorSpace.ColorComponentCount];
                 Array.Copy(doubleOperands, 1, color, 0, color.Length);
@@ -346,7 +346,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
             else if (op == PdfContentStreamOperatorType.k)
             {
-                DeleteStore(PdfNames.DeviceCMYK);
+                SetFillColorSpace(PdfNames.DeviceCMYK);
 
                 PdfGraphicsState activity = graphicsState.Peek();
                 double[] color = new double[activity.FillColorSpace.ColorComponentCount];
@@ -355,7 +355,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
             else if (op == PdfContentStreamOperatorType.G)
             {
-                GenerateDatabase(PdfNames.DeviceGray);
+                SetStrokeColorSpace(PdfNames.DeviceGray);
                 PdfGraphicsState activity = graphicsState.Peek();
                 double[] color = new double[activity.StrokeColorSpace.ColorComponentCount];
                 Array.Copy(doubleOperands, 1, color, 0, color.Length);
@@ -363,7 +363,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
             else if (op == PdfContentStreamOperatorType.g)
             {
-                DeleteStore(PdfNames.DeviceGray);
+                SetFillColorSpace(PdfNames.DeviceGray);
 
                 PdfGraphicsState activity = graphicsState.Peek();
                 double[] color = new double[activity.FillColorSpace.ColorComponentCount];
@@ -459,7 +459,7 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 // n ends the path without painting. A pending clip has already been applied at W
                 // or W*.
-                ChangeIcon();
+                ResetPath();
             }
             else if (op == PdfContentStreamOperatorType.w)
             {
@@ -487,26 +487,26 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 // Every painting operator resets the path afterwards, so the next path starts
                 // fresh.
-                colorInitialized(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState));
-                ChangeIcon();
+                strokePathHandler(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState));
+                ResetPath();
             }
             else if (op == PdfContentStreamOperatorType.s)
             {
                 // s closes the subpath before stroking.
                 GraphicPathItem item = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.ClosePath, Points = new double[0] };
                 messagePosition.AppendItem(item);
-                colorInitialized(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState));
-                ChangeIcon();
+                strokePathHandler(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState));
+                ResetPath();
             }
             else if (op == PdfContentStreamOperatorType.f || op == PdfContentStreamOperatorType.F)
             {
-                uriCount(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Winding, false);
-                ChangeIcon();
+                fillPathHandler(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Winding, false);
+                ResetPath();
             }
             else if (op == PdfContentStreamOperatorType.fStar)
             {
-                uriCount(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Alternate, false);
-                ChangeIcon();
+                fillPathHandler(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Alternate, false);
+                ResetPath();
             }
             else if (op == PdfContentStreamOperatorType.b)
             {
@@ -515,30 +515,30 @@ namespace Mivoza.Pdf.Render.Pcl
                 GraphicPathItem item = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.ClosePath, Points = new double[0] };
                 messagePosition.AppendItem(item);
 
-                uriCount(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Winding, false);
-                colorInitialized(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState));
-                ChangeIcon();
+                fillPathHandler(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Winding, false);
+                strokePathHandler(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState));
+                ResetPath();
             }
             else if (op == PdfContentStreamOperatorType.bStar)
             {
                 GraphicPathItem item = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.ClosePath, Points = new double[0] };
                 messagePosition.AppendItem(item);
 
-                uriCount(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Alternate, false);
-                colorInitialized(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState));
-                ChangeIcon();
+                fillPathHandler(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Alternate, false);
+                strokePathHandler(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState));
+                ResetPath();
             }
             else if (op == PdfContentStreamOperatorType.B)
             {
-                uriCount(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Winding, false);
-                colorInitialized(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState));
-                ChangeIcon();
+                fillPathHandler(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Winding, false);
+                strokePathHandler(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState));
+                ResetPath();
             }
             else if (op == PdfContentStreamOperatorType.BStar)
             {
-                uriCount(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Alternate, false);
-                colorInitialized(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState));
-                ChangeIcon();
+                fillPathHandler(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Alternate, false);
+                strokePathHandler(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState));
+                ResetPath();
             }
             else if (op == PdfContentStreamOperatorType.W)
             {
@@ -554,7 +554,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 // The path is kept after W. The painting operator that follows, usually n, resets
                 // it.
-                outputLength(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Winding, false);
+                clipPathHandler(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Winding, false);
             }
             else if (op == PdfContentStreamOperatorType.WStar)
             {
@@ -566,13 +566,13 @@ namespace Mivoza.Pdf.Render.Pcl
                     }
                 }
 
-                outputLength(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Alternate, false);
+                clipPathHandler(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Alternate, false);
             }
             else if (op == PdfContentStreamOperatorType.sh)
             {
                 PdfCosName shadingName = objectOperands[0] as PdfCosName;
-                GraphicShading shading = this.ResolveDevice(shadingName);
-                rootFilter(shading, graphicsState.Peek() as PdfRenderingGraphicsState);
+                GraphicShading shading = this.ResolveShading(shadingName);
+                shadingHandler(shading, graphicsState.Peek() as PdfRenderingGraphicsState);
             }
             else if (op == PdfContentStreamOperatorType.Do)
             {
@@ -590,22 +590,22 @@ namespace Mivoza.Pdf.Render.Pcl
                             // Images that fail to decode, or that have no data, are skipped.
                             // Stencil masks, plain images and images with a usable mask each go to
                             // their own callback.
-                            PdfVisualImage image = PdfImageDecoder.Decode(xobject, true, true, ClearAspect);
+                            PdfVisualImage image = PdfImageDecoder.Decode(xobject, true, true, ImageDecoderContext);
                             if (image != null && image.ImageStream != null)
                             {
                                 if (image.IsImageMask)
                                 {
-                                    childUri(new GraphicImage(new ImageRenderingSurface(image, true)), graphicsState.Peek() as PdfRenderingGraphicsState);
+                                    embeddedImageHandler(new GraphicImage(new ImageRenderingSurface(image, true)), graphicsState.Peek() as PdfRenderingGraphicsState);
                                 }
                                 else
                                 {
                                     if (image.Mask == null)
                                     {
-                                        timerLength(new GraphicImage(new ImageRenderingSurface(image, false)), graphicsState.Peek() as PdfRenderingGraphicsState);
+                                        imageHandler(new GraphicImage(new ImageRenderingSurface(image, false)), graphicsState.Peek() as PdfRenderingGraphicsState);
                                     }
                                     else if (image.Mask.ImageStream != null)
                                     {
-                                        wrapperCount(new GraphicImage(new ImageRenderingSurface(image, false)), graphicsState.Peek() as PdfRenderingGraphicsState);
+                                        colorSpaceImageHandler(new GraphicImage(new ImageRenderingSurface(image, false)), graphicsState.Peek() as PdfRenderingGraphicsState);
                                     }
                                 }
                             }
@@ -613,7 +613,7 @@ namespace Mivoza.Pdf.Render.Pcl
                         else if (subtype.Value == "/Form")
                         {
                             (xobject as PdfCosDictionary)[PdfNames.Parent] = (context as PdfContentStreamContainer).ContentStreamContainer;
-                            userDataAvailable(xobject, graphicsState.Peek() as PdfRenderingGraphicsState);
+                            formHandler(xobject, graphicsState.Peek() as PdfRenderingGraphicsState);
                             (xobject as PdfCosDictionary)[PdfNames.Parent] = null;
                         }
                     }
@@ -628,17 +628,17 @@ namespace Mivoza.Pdf.Render.Pcl
                 {
                     if (image.IsImageMask)
                     {
-                        childUri(new GraphicImage(new ImageRenderingSurface(image, true)), graphicsState.Peek() as PdfRenderingGraphicsState);
+                        embeddedImageHandler(new GraphicImage(new ImageRenderingSurface(image, true)), graphicsState.Peek() as PdfRenderingGraphicsState);
                     }
                     else
                     {
                         if (image.Mask == null)
                         {
-                            timerLength(new GraphicImage(new ImageRenderingSurface(image, false)), graphicsState.Peek() as PdfRenderingGraphicsState);
+                            imageHandler(new GraphicImage(new ImageRenderingSurface(image, false)), graphicsState.Peek() as PdfRenderingGraphicsState);
                         }
                         else
                         {
-                            wrapperCount(new GraphicImage(new ImageRenderingSurface(image, false)), graphicsState.Peek() as PdfRenderingGraphicsState);
+                            colorSpaceImageHandler(new GraphicImage(new ImageRenderingSurface(image, false)), graphicsState.Peek() as PdfRenderingGraphicsState);
                         }
                     }
                 }
@@ -648,8 +648,8 @@ namespace Mivoza.Pdf.Render.Pcl
                 // BT resets both text matrices and the pen to identity. Tlm and Tm point to the
                 // same instance until Td, TD or T* rebuilds Tm.
                 PdfRenderingGraphicsState activity = (graphicsState.Peek() as PdfRenderingGraphicsState);
-                UncheckToolbox++;
-                activity.TextRenderingModeChanged = UncheckToolbox;
+                TextObjectCount++;
+                activity.TextRenderingModeChanged = TextObjectCount;
                 activity.Tm = new PdfMatrix();
                 activity.Tlm = activity.Tm;
                 activity.CurrentFontSizeMatrix = new PdfMatrix();
@@ -725,12 +725,12 @@ namespace Mivoza.Pdf.Render.Pcl
                 PdfCosName fontName = objectOperands[0] as PdfCosName;
                 double fontSize = doubleOperands[1];
                 PdfRenderingGraphicsState activities = (graphicsState.Peek() as PdfRenderingGraphicsState);
-                activities.Font = ChangeBitmap(activities, fontName);
+                activities.Font = GetFont(activities, fontName);
                 activities.FontSize = fontSize;
             }
             else if (op == PdfContentStreamOperatorType.Tj || op == PdfContentStreamOperatorType.TJ)
             {
-                ConnectMethod(objectOperands[0]);
+                ShowText(objectOperands[0]);
             }
             else if (op == PdfContentStreamOperatorType.Quote)
             {
@@ -740,7 +740,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 activity.Tm = new PdfMatrix(activity.Tlm);
                 activity.CurrentFontSizeMatrix = new PdfMatrix(activity.Tlm);
 
-                ConnectMethod(objectOperands[0]);
+                ShowText(objectOperands[0]);
             }
             else if (op == PdfContentStreamOperatorType.DoubleQuote)
             {
@@ -753,7 +753,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 activity.Tm = new PdfMatrix(activity.Tlm);
                 activity.CurrentFontSizeMatrix = new PdfMatrix(activity.Tlm);
 
-                ConnectMethod(objectOperands[0]);
+                ShowText(objectOperands[0]);
             }
 
             else if (!Enum.IsDefined(typeof(PdfContentStreamOperatorType), op))
@@ -775,7 +775,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             for (int i = clipDepth; i > previousUrl; i--)
             {
-                linePosition();
+                restoreClipHandler();
             }
         }
 
@@ -783,7 +783,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Applies an ExtGState resource. Missing keys keep the current alpha, and an unknown name
         /// changes nothing.
         /// </summary>
-        private void InsertSolution(PdfCosName activeValues, PdfGraphicsState lastUri)
+        private void ApplyExtGState(PdfCosName activeValues, PdfGraphicsState lastUri)
         {
             var graph = (context as PdfContentStreamContainer).GetGraphicsStateResource(activeValues);
             if (graph != null)
@@ -795,7 +795,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 if (mask != null)
                 {
                     (lastUri as PdfRenderingGraphicsState).SoftMask = GraphicSoftMask.FromDictionary(mask);
-                    cancelAvailable(lastUri as PdfRenderingGraphicsState);
+                    softMaskHandler(lastUri as PdfRenderingGraphicsState);
                 }
                 else
                 {
@@ -820,17 +820,17 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        private GraphicShading ResolveDevice(PdfCosName activeValues)
+        private GraphicShading ResolveShading(PdfCosName activeValues)
         {
             PdfCosDictionary dict = (context as PdfContentStreamContainer).GetShadingResource(activeValues);
-            return ResolveDevice(dict);
+            return ResolveShading(dict);
         }
 
         /// <summary>
         /// Accepts either a shading dictionary or a type 2 pattern dictionary. For a pattern, its
         /// Matrix is used, and the shading is read from its Shading entry.
         /// </summary>
-        private GraphicShading ResolveDevice(PdfCosDictionary activeValues)
+        private GraphicShading ResolveShading(PdfCosDictionary activeValues)
         {
             GraphicShading test = null;
             PdfMatrix patternMatrix = new PdfMatrix();
@@ -868,7 +868,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Returns the font for a name, building it on first use. Failed builds are not cached, so
         /// they are retried on each Tf.
         /// </summary>
-        private RenderingFont ChangeBitmap(PdfGraphicsState activeValues, PdfCosName lastUri)
+        private RenderingFont GetFont(PdfGraphicsState activeValues, PdfCosName lastUri)
         {
             RenderingFont env = null;
 
@@ -912,19 +912,19 @@ namespace Mivoza.Pdf.Render.Pcl
                 {
                     if (temp.Value == "/Type0")
                     {
-                        env = FontLoader.LoadCompositeFont(font, this.childName);
+                        env = FontLoader.LoadCompositeFont(font, this.fontSubstitution);
                     }
                     else if (temp.Value == "/Type1")
                     {
-                        env = FontLoader.LoadSimpleFont(font, this.childName);
+                        env = FontLoader.LoadSimpleFont(font, this.fontSubstitution);
                     }
                     else if (temp.Value == "/MMType1")
                     {
-                        env = FontLoader.LoadSimpleFont(font, this.childName);
+                        env = FontLoader.LoadSimpleFont(font, this.fontSubstitution);
                     }
                     else if (temp.Value == "/TrueType")
                     {
-                        env = FontLoader.LoadSimpleFont(font, this.childName);
+                        env = FontLoader.LoadSimpleFont(font, this.fontSubstitution);
                     }
                     else if (temp.Value == "/Type3")
                     {
@@ -940,13 +940,13 @@ namespace Mivoza.Pdf.Render.Pcl
                 }
                 else if (descFonts != null)
                 {
-                    env = FontLoader.LoadCompositeFont(font, this.childName);
+                    env = FontLoader.LoadCompositeFont(font, this.fontSubstitution);
                 }
                 else
                 {
                     //Issue here is that some files don't have standard defined font subtype nor descendant font nor charproc objects and
                     //we don't know what is actual font.
-                    env = FontLoader.LoadSimpleFont(font, this.childName);
+                    env = FontLoader.LoadSimpleFont(font, this.fontSubstitution);
                 }
 
                 if (env != null)

@@ -1309,54 +1309,54 @@ namespace Mivoza.Pdf.Render.Pcl
 
             invoker.Context = nextSite;
 
-            invoker.colorInitialized += maker.NavigateClient;
+            invoker.strokePathHandler += maker.NavigateClient;
 
 
-            invoker.uriCount += maker.OrderDrive;
-            invoker.outputLength += maker.ChangeToolbar;
-            invoker.linePosition += maker.InsertClient;
-
-
-
-            invoker.rootFilter += maker.CheckQueue;
+            invoker.fillPathHandler += maker.OrderDrive;
+            invoker.clipPathHandler += maker.ChangeToolbar;
+            invoker.restoreClipHandler += maker.InsertClient;
 
 
 
+            invoker.shadingHandler += maker.CheckQueue;
 
 
 
-            invoker.timerLength += maker.OrderProcess;
-            invoker.wrapperCount += maker.RegisterXmlFile;
 
-            invoker.childUri += maker.InsertActivity;
-            invoker.userDataAvailable += maker.ReplaceDatabase;
-            invoker.versionMap += maker.SelectConfig;
-            invoker.containerEnabled += maker.HidePage;
+
+
+            invoker.imageHandler += maker.OrderProcess;
+            invoker.colorSpaceImageHandler += maker.RegisterXmlFile;
+
+            invoker.embeddedImageHandler += maker.InsertActivity;
+            invoker.formHandler += maker.ReplaceDatabase;
+            invoker.tilingPatternHandler += maker.SelectConfig;
+            invoker.textHandler += maker.HidePage;
             invoker.ParseContent(site, true, true);
 
-            invoker.colorInitialized -= maker.NavigateClient;
+            invoker.strokePathHandler -= maker.NavigateClient;
 
 
-            invoker.uriCount -= maker.OrderDrive;
-            invoker.outputLength -= maker.ChangeToolbar;
-            invoker.linePosition -= maker.InsertClient;
-
-
-
-            invoker.rootFilter -= maker.CheckQueue;
+            invoker.fillPathHandler -= maker.OrderDrive;
+            invoker.clipPathHandler -= maker.ChangeToolbar;
+            invoker.restoreClipHandler -= maker.InsertClient;
 
 
 
+            invoker.shadingHandler -= maker.CheckQueue;
 
 
 
-            invoker.timerLength -= maker.OrderProcess;
-            invoker.wrapperCount -= maker.RegisterXmlFile;
 
-            invoker.childUri -= maker.InsertActivity;
-            invoker.userDataAvailable -= maker.ReplaceDatabase;
-            invoker.versionMap -= maker.SelectConfig;
-            invoker.containerEnabled -= maker.HidePage;
+
+
+            invoker.imageHandler -= maker.OrderProcess;
+            invoker.colorSpaceImageHandler -= maker.RegisterXmlFile;
+
+            invoker.embeddedImageHandler -= maker.InsertActivity;
+            invoker.formHandler -= maker.ReplaceDatabase;
+            invoker.tilingPatternHandler -= maker.SelectConfig;
+            invoker.textHandler -= maker.HidePage;
 
 
             return maker.Bounds;
