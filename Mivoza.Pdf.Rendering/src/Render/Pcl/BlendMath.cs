@@ -17,19 +17,19 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Widens an 8-bit alpha so that 255 maps to 256, making the later shift by 8 exact: 255 +
         /// 1 = 256, while 127 stays 127.
         /// </summary>
-        internal static int Build(int alpha)
+        internal static int WidenAlpha(int alpha)
         {
             return alpha + (alpha >> 7);
         }
 
-        internal static int SplitPage(int value, int alpha)
+        internal static int ScaleByAlpha(int value, int alpha)
         {
             // Scales a channel by an alpha in 0..256; with alpha 256 the value comes back
             // unchanged, e.g. (200 * 256) >> 8 = 200.
             return (value * alpha) >> 8;
         }
 
-        internal static int PrintServer(int first, int firstAlpha, int second, int secondAlpha)
+        internal static int MixChannels(int first, int firstAlpha, int second, int secondAlpha)
         {
             // Each term is rounded down separately, so the sum can fall short of the exact
             // weighted mix by up to 2.
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Mixes two packed 32-bit colors channel by channel. The casts to byte wrap any channel
         /// sum above 255, so the two alphas should add to at most 256.
         /// </summary>
-        internal static int NavigateClient(int firstColor, int firstAlpha, int secondColor, int secondAlpha)
+        internal static int MixColors(int firstColor, int firstAlpha, int secondColor, int secondAlpha)
         {
             byte redALt = (byte) ((((firstColor >> 24) & 0xFF) * firstAlpha >> 8) + (((secondColor >> 24) & 0xFF) * secondAlpha >> 8));
             byte greenRed = (byte) ((((firstColor >> 16) & 0xFF) * firstAlpha >> 8) + (((secondColor >> 16) & 0xFF) * secondAlpha >> 8));
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Linear interpolation from destination toward source: alpha 0 gives destination and alpha
         /// 256 gives source, e.g. source 200, destination 100, alpha 128 gives 150.
         /// </summary>
-        internal static int ChangeToolbar(int source, int destination, int alpha)
+        internal static int Interpolate(int source, int destination, int alpha)
         {
             return ((source - destination) * alpha + (destination << 8)) >> 8; 
         }
@@ -75,36 +75,36 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Rounded product of two 0..255 values divided by 255, computed without division: 255 *
         /// 255 gives 255 and 128 * 128 gives 64.
         /// </summary>
-        internal static int InsertClient(int first, int second)
+        internal static int Multiply(int first, int second)
         {
             int t = first * second + 0x80;
             t += t >> 8;
             return t >> 8;
         }
 
-        internal static int CheckQueue(int first, int second)
+        internal static int Screen(int first, int second)
         {
             // Screen blend: a + b - a*b/255, which is never below either input while both stay in
             // 0..255.
-            return first + second - InsertClient(first, second);
+            return first + second - Multiply(first, second);
         }
 
         /// <summary>
         /// Hard light: a source up to 127 multiplies with twice the source, and a brighter source
         /// screens; at 128 the doubled value reaches 256.
         /// </summary>
-        internal static int OrderProcess(int backdrop, int source)
+        internal static int HardLight(int backdrop, int source)
         {
             int temp = source << 1;
-            if (source <= 0x7F) return InsertClient(backdrop, temp);
-            else return CheckQueue(backdrop, temp - 255);
+            if (source <= 0x7F) return Multiply(backdrop, temp);
+            else return Screen(backdrop, temp - 255);
         }
 
         /// <summary>
         /// Color dodge with the source inverted first; a black backdrop stays 0, and any backdrop
         /// at or above the inverted source saturates to 255, which also keeps the divisor nonzero.
         /// </summary>
-        internal static int RegisterXmlFile(int backdrop, int source)
+        internal static int ColorDodge(int backdrop, int source)
         {
             source = 255 - source;
             if (backdrop == 0)
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Color burn, the mirror of dodge: a white backdrop stays 255, and an inverted backdrop at
         /// or above the source gives 0, which keeps source nonzero for the division.
         /// </summary>
-        internal static int InsertActivity(int backdrop, int source)
+        internal static int ColorBurn(int backdrop, int source)
         {
             backdrop = 255 - backdrop;
             if (backdrop == 0)
@@ -135,11 +135,11 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Soft light. A dark source (under 128) darkens the backdrop toward black, and a light
         /// source moves it toward a lightened backdrop value.
         /// </summary>
-        internal static int ReplaceDatabase(int backdrop, int source)
+        internal static int SoftLight(int backdrop, int source)
         {
             if (source < 0x80)
             {
-                return backdrop - InsertClient(InsertClient(255 - (source << 1), backdrop), 255 - backdrop);
+                return backdrop - Multiply(Multiply(255 - (source << 1), backdrop), 255 - backdrop);
             }
             else
             {
@@ -147,36 +147,36 @@ namespace Mivoza.Pdf.Render.Pcl
                 // Below 64 a cubic-style polynomial stands in for the square root, and from 64
                 // upward sqrt(255 * backdrop) is used; at 64 the square root is about 127.
                 if (backdrop < 64)
-                    t = InsertClient(InsertClient((backdrop << 4) - 12 * 255, backdrop) + 4 * 255, backdrop);
+                    t = Multiply(Multiply((backdrop << 4) - 12 * 255, backdrop) + 4 * 255, backdrop);
                 else
                     t = (int)Math.Sqrt(255 * backdrop);
-                return backdrop + InsertClient((source << 1) - 255, t - backdrop);
+                return backdrop + Multiply((source << 1) - 255, t - backdrop);
             }
         }
 
         /// <summary>
         /// Luminosity blend: the source color takes on the backdrop's luminosity.
         /// </summary>
-        internal static void SelectConfig(int backdropRed, int backdropGreen, int backdropBlue, int sourceRed, int sourceGreen, int sourceBlue,
+        internal static void Luminosity(int backdropRed, int backdropGreen, int backdropBlue, int sourceRed, int sourceGreen, int sourceBlue,
             out int resultRed, out int resultGreen, out int resultBlue)
         {
-            ToggleDrive(sourceRed, sourceGreen, sourceBlue, backdropRed, backdropGreen, backdropBlue, out resultRed, out resultGreen, out resultBlue);
+            SetLuminosity(sourceRed, sourceGreen, sourceBlue, backdropRed, backdropGreen, backdropBlue, out resultRed, out resultGreen, out resultBlue);
         }
 
         /// <summary>
         /// Color blend: the source hue and saturation are kept and given the backdrop's luminosity.
         /// </summary>
-        internal static void HidePage(int backdropRed, int backdropGreen, int backdropBlue, int sourceRed, int sourceGreen, int sourceBlue,
+        internal static void Color(int backdropRed, int backdropGreen, int backdropBlue, int sourceRed, int sourceGreen, int sourceBlue,
             out int resultRed, out int resultGreen, out int resultBlue)
         {
             // The order matters: the luminosity shift first, then the saturation is scaled back
             // toward the backdrop's.
             int A, B, C;
-            ToggleDrive(sourceRed, sourceGreen, sourceBlue, backdropRed, backdropGreen, backdropBlue, out A, out B, out C);
-            OpenDialog(A, B, C, backdropRed, backdropGreen, backdropBlue, out resultRed, out resultGreen, out resultBlue);
+            SetLuminosity(sourceRed, sourceGreen, sourceBlue, backdropRed, backdropGreen, backdropBlue, out A, out B, out C);
+            SetSaturation(A, B, C, backdropRed, backdropGreen, backdropBlue, out resultRed, out resultGreen, out resultBlue);
         }
 
-        internal static void ToggleDrive(int red, int green, int blue, int lumRed, int lumGreen, int lumBlue,
+        internal static void SetLuminosity(int red, int green, int blue, int lumRed, int lumGreen, int lumBlue,
             out int resultRed, out int resultGreen, out int resultBlue)
         {
             // Luminosity difference with 77/151/28 weights that add to 256, rounded by adding 0x80
@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Gives the first color the saturation (max minus min) of the second and keeps the first
         /// color's luminosity.
         /// </summary>
-        internal static void OpenDialog(int red, int green, int blue, int satRed, int satGreen, int satBlue,
+        internal static void SetSaturation(int red, int green, int blue, int satRed, int satGreen, int satBlue,
             out int resultRed, out int resultGreen, out int resultBlue)
         {
             int mn = Math.Min(red, Math.Min(green, blue));

@@ -365,7 +365,7 @@ namespace Mivoza.Pdf.Render.Pcl
             PdfTokenType symbolContext = PdfTokenType.EndOfStream;
             while (!done)
             {
-                length = dockingPaneCollection.InsertActivity(token, out symbolContext);
+                length = dockingPaneCollection.NextToken(token, out symbolContext);
                 if (length < 0 || symbolContext == PdfTokenType.EndOfStream)
                 {
                     done = true;
@@ -503,9 +503,9 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             if (activeValues != null)
             {
-                if (PredefinedCMapNames.activeValues == null)
+                if (PredefinedCMapNames.Indexes == null)
                 {
-                    PredefinedCMapNames.activeValues = new Dictionary<string, int>(16)
+                    PredefinedCMapNames.Indexes = new Dictionary<string, int>(16)
                     {
                         { "/Adobe-CNS1-UCS2", 0 },
                         { "/Adobe-GB1-UCS2", 1 },
@@ -526,7 +526,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     };
                 }
                 int index;
-                if (PredefinedCMapNames.activeValues.TryGetValue(activeValues, out index))
+                if (PredefinedCMapNames.Indexes.TryGetValue(activeValues, out index))
                 {
                     switch (index)
                     {

@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			if (standardCode < 0 || standardCode > 255)
 				return 0;
-			string name = EncodingGlyphNames.InsertClient("/StandardEncoding")[standardCode];
+			string name = EncodingGlyphNames.GetNames("/StandardEncoding")[standardCode];
 			return name == null ? 0 : this.GetGlyphIndexByName(name);
 		}
 
@@ -425,7 +425,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			this.codeToGlyph = new ushort[256];
 			if (offset == 0)
 			{
-				string[] standard = EncodingGlyphNames.InsertClient("/StandardEncoding");
+				string[] standard = EncodingGlyphNames.GetNames("/StandardEncoding");
 				for (int code = 0; code < 256; code++)
 				{
 					if (standard[code] != null)

@@ -20,19 +20,19 @@ namespace Mivoza.Pdf.Render.Pcl
 
 		internal EdgeList()
 		{
-			this.OrderProcess(new BoundingBox(0, 0, 0, 0));
+			this.Begin(new BoundingBox(0, 0, 0, 0));
 		}
 
 		/// <summary>
-		/// Device bounds of the edges, rounded outwards and cut to the frame; set by RegisterXmlFile.
+		/// Device bounds of the edges, rounded outwards and cut to the frame; set by Finish.
 		/// </summary>
-		internal BoundingBox InsertClient { get; set; }
+		internal BoundingBox Bounds { get; set; }
 
 		/// <summary>
 		/// True when the last fill was a single axis-aligned rectangle in device space, which a
 		/// frame alone can clip and which can be snapped to the pixel grid.
 		/// </summary>
-		internal bool CheckQueue { get; set; }
+		internal bool IsRectangle { get; set; }
 
 		internal int EdgeCount
 		{
@@ -47,20 +47,20 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <summary>
 		/// Starts a new edge list limited to the given frame.
 		/// </summary>
-		internal void OrderProcess(BoundingBox frame)
+		internal void Begin(BoundingBox frame)
 		{
 			this.frame = frame;
 			this.edgeCount = 0;
 			this.minX = this.minY = double.MaxValue;
 			this.maxX = this.maxY = double.MinValue;
-			this.CheckQueue = false;
-			this.InsertClient = new BoundingBox(0, 0, 0, 0);
+			this.IsRectangle = false;
+			this.Bounds = new BoundingBox(0, 0, 0, 0);
 		}
 
 		/// <summary>
 		/// Adds the outline of a path for filling.
 		/// </summary>
-		internal void HidePage(GraphicPathItem start, PdfMatrix matrix, double flatness)
+		internal void AddFill(GraphicPathItem start, PdfMatrix matrix, double flatness)
 		{
 			List<double[]> subpaths = new List<double[]>();
 			List<bool> closed = new List<bool>();
@@ -72,13 +72,13 @@ namespace Mivoza.Pdf.Render.Pcl
 				this.AddPolygon(pts, pts.Length / 2);
 			}
 			// A rectangle is one subpath of four corners, or five with the first repeated.
-			this.CheckQueue = subpaths.Count == 1 && IsAxisAlignedRectangle(subpaths[0]);
+			this.IsRectangle = subpaths.Count == 1 && IsAxisAlignedRectangle(subpaths[0]);
 		}
 
 		/// <summary>
 		/// Adds a solid stroke with the join, cap and miter limit of the graphics state.
 		/// </summary>
-		internal void ToggleDrive(GraphicPathItem start, PdfGraphicsState gs, PdfMatrix matrix, double flatness, double lineWidth)
+		internal void AddStroke(GraphicPathItem start, PdfGraphicsState gs, PdfMatrix matrix, double flatness, double lineWidth)
 		{
 			this.Stroke(start, matrix, flatness, lineWidth, gs.LineJoin, gs.LineCap, gs.MiterLimit, null, 0);
 		}
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <summary>
 		/// Adds a dashed stroke with the dash pattern of the graphics state.
 		/// </summary>
-		internal void OpenDialog(GraphicPathItem start, PdfGraphicsState gs, PdfMatrix matrix, double flatness, double lineWidth)
+		internal void AddDashedStroke(GraphicPathItem start, PdfGraphicsState gs, PdfMatrix matrix, double flatness, double lineWidth)
 		{
 			this.Stroke(start, matrix, flatness, lineWidth, gs.LineJoin, gs.LineCap, gs.MiterLimit, gs.DashPattern, gs.DashPhase);
 		}
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <summary>
 		/// Adds a solid stroke described by a stroke context.
 		/// </summary>
-		internal void CleanStub(GraphicPathItem start, StrokeContext stroke, PdfMatrix matrix, double flatness, double lineWidth)
+		internal void AddContextStroke(GraphicPathItem start, StrokeContext stroke, PdfMatrix matrix, double flatness, double lineWidth)
 		{
 			this.Stroke(start, matrix, flatness, lineWidth, stroke.LineJoin, stroke.LineCap, stroke.MiterLimit, null, 0);
 		}
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <summary>
 		/// Adds a dashed stroke described by a stroke context.
 		/// </summary>
-		internal void LoadSolution(GraphicPathItem start, StrokeContext stroke, PdfMatrix matrix, double flatness, double lineWidth)
+		internal void AddContextDashedStroke(GraphicPathItem start, StrokeContext stroke, PdfMatrix matrix, double flatness, double lineWidth)
 		{
 			this.Stroke(start, matrix, flatness, lineWidth, stroke.LineJoin, stroke.LineCap, stroke.MiterLimit, stroke.DashPattern, stroke.DashPhase);
 		}
@@ -110,11 +110,11 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <summary>
 		/// Ends the edge list and computes its device bounds.
 		/// </summary>
-		internal void RegisterXmlFile()
+		internal void Finish()
 		{
 			if (this.edgeCount == 0 || this.minX > this.maxX)
 			{
-				this.InsertClient = new BoundingBox(0, 0, 0, 0);
+				this.Bounds = new BoundingBox(0, 0, 0, 0);
 				return;
 			}
 			int x1 = (int)Math.Floor(this.minX);
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			{
 				box = BoundingBox.Intersect(box, this.frame);
 			}
-			this.InsertClient = box;
+			this.Bounds = box;
 		}
 
 		#region Flattening

@@ -54,12 +54,12 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <summary>
 		/// MacRomanEncoding, used with Macintosh character maps: a name's index is its code.
 		/// </summary>
-		internal static string[] lastUri
+		internal static string[] MacRoman
 		{
 			get
 			{
 				if (macRoman == null)
-					macRoman = InsertClient("/MacRomanEncoding");
+					macRoman = GetNames("/MacRomanEncoding");
 				return macRoman;
 			}
 		}
@@ -68,13 +68,13 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// A name for every code, given to codes that reach a glyph without an encoding name:
 		/// the WinAnsi name where there is one, otherwise "g" and the code.
 		/// </summary>
-		internal static string[] nameCollection
+		internal static string[] DefaultNames
 		{
 			get
 			{
 				if (defaultNames == null)
 				{
-					string[] names = (string[])InsertClient("/WinAnsiEncoding").Clone();
+					string[] names = (string[])GetNames("/WinAnsiEncoding").Clone();
 					for (int i = 0; i < names.Length; i++)
 					{
 						if (names[i] == null)
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// slash). Unknown names give StandardEncoding. The Symbol and ZapfDingbats built-in
 		/// encodings are read from the metrics files of the standard font substitutes.
 		/// </summary>
-		internal static string[] InsertClient(string encodingName)
+		internal static string[] GetNames(string encodingName)
 		{
 			string key = encodingName == null ? "" : encodingName.TrimStart('/');
 			string[] names;

@@ -259,7 +259,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             if (encodingName != null)
             {
-                charNames = EncodingGlyphNames.InsertClient(encodingName.Value);
+                charNames = EncodingGlyphNames.GetNames(encodingName.Value);
             }
             else
             {
@@ -269,11 +269,11 @@ namespace Mivoza.Pdf.Render.Pcl
                     PdfCosName baseEncoding = encoding[PdfNames.BaseEncoding] as PdfCosName;
                     if (baseEncoding != null)
                     {
-                        charNames = EncodingGlyphNames.InsertClient(baseEncoding.Value);
+                        charNames = EncodingGlyphNames.GetNames(baseEncoding.Value);
                     }
                     else if (!font.IsEmbedded && !isSymbolicFont)
                     {
-                        charNames = EncodingGlyphNames.InsertClient(@"/StandardEncoding");
+                        charNames = EncodingGlyphNames.GetNames(@"/StandardEncoding");
                     }
 
                     PdfCosArray differences = encoding[PdfNames.Differences] as PdfCosArray;
@@ -316,15 +316,15 @@ namespace Mivoza.Pdf.Render.Pcl
                     }
                     else if (!font.IsEmbedded && !isSymbolicFont)
                     {
-                        charNames = EncodingGlyphNames.InsertClient(@"/StandardEncoding");
+                        charNames = EncodingGlyphNames.GetNames(@"/StandardEncoding");
                     }
                     else if (font.Font.Program.FontName == "Symbol")
                     {
-                        charNames = EncodingGlyphNames.InsertClient(@"/Symbol");
+                        charNames = EncodingGlyphNames.GetNames(@"/Symbol");
                     }
                     else if (font.Font.Program.FontName == "ZapfDingbats")
                     {
-                        charNames = EncodingGlyphNames.InsertClient(@"/ZapfDingbats");
+                        charNames = EncodingGlyphNames.GetNames(@"/ZapfDingbats");
                     }
                 }
             }
@@ -412,7 +412,7 @@ namespace Mivoza.Pdf.Render.Pcl
                             // With a Mac cmap (platform 1), a name's position in the lastUri table
                             // is used as the code. A name that is not found, or found at index 0,
                             // falls back to lookup by name.
-                            j = Array.IndexOf(EncodingGlyphNames.lastUri, charNames[i]);
+                            j = Array.IndexOf(EncodingGlyphNames.MacRoman, charNames[i]);
                             if (j <= 0)
                                 codes[i] = (ushort)type1Font.GetGlyphIndexByName(charNames[i]);
                             else codes[i] = (ushort)type1Font.GetGlyphIndex(j);
@@ -439,7 +439,7 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 if (codes[i] != 0 && charNames[i] == null)
                 {
-                    charNames[i] = EncodingGlyphNames.nameCollection[i];
+                    charNames[i] = EncodingGlyphNames.DefaultNames[i];
                 }
             }
 

@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// written as mask coverage); with a colour the image is a stencil whose samples are the
 		/// coverage of that colour. alpha scales the result.
 		/// </summary>
-		internal static void RegisterBookmark(GraphicImage img, PdfRenderingSurface surface, BoundingBox frame, PdfMatrix imageMatrix, byte[] color, int colorOffset, int alpha)
+		internal static void Draw(GraphicImage img, PdfRenderingSurface surface, BoundingBox frame, PdfMatrix imageMatrix, byte[] color, int colorOffset, int alpha)
 		{
 			if (img == null || surface == null || alpha <= 0)
 				return;

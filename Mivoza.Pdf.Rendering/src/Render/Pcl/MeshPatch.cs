@@ -8,25 +8,25 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// </summary>
 	internal class MeshPatch
 	{
-		internal DoublePair[][] activeValues { get; set; }
+		internal DoublePair[][] ControlPoints { get; set; }
 
-		internal double[][] lastUri { get; set; }
+		internal double[][] CornerColors { get; set; }
 
 		internal MeshPatch()
 		{
-			this.activeValues = new DoublePair[4][];
+			this.ControlPoints = new DoublePair[4][];
 			for (int i = 0; i < 4; i++)
 			{
-				this.activeValues[i] = new DoublePair[4];
+				this.ControlPoints[i] = new DoublePair[4];
 				for (int j = 0; j < 4; j++)
 				{
-					this.activeValues[i][j] = new DoublePair();
+					this.ControlPoints[i][j] = new DoublePair();
 				}
 			}
-			this.lastUri = new double[4][];
+			this.CornerColors = new double[4][];
 			for (int i = 0; i < 4; i++)
 			{
-				this.lastUri[i] = new double[GraphicShading.ValueCount];
+				this.CornerColors[i] = new double[GraphicShading.ValueCount];
 			}
 		}
 
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			DoublePair[] result = new DoublePair[13];
 			for (int row = 0; row < 4; row++)
 			{
-				result[4 * row] = this.activeValues[row][column];
+				result[4 * row] = this.ControlPoints[row][column];
 			}
 			return result;
 		}

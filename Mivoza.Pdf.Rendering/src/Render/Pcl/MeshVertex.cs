@@ -8,15 +8,15 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// </summary>
 	internal class MeshVertex
 	{
-		internal double activeValues { get; set; }
+		internal double X { get; set; }
 
-		internal double lastUri { get; set; }
+		internal double Y { get; set; }
 
-		internal double[] activeGenerator { get; set; }
+		internal double[] Values { get; set; }
 
 		internal MeshVertex()
 		{
-			this.activeGenerator = new double[GraphicShading.ValueCount];
+			this.Values = new double[GraphicShading.ValueCount];
 		}
 	}
 }

@@ -635,7 +635,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Returns the payload size and sets tokenType. Delimiters give 0, and a ')' or a single
         /// '&gt;' gives -1 with Invalid.
         /// </summary>
-        internal int InsertActivity(byte[] buffer, out PdfTokenType tokenType)
+        internal int NextToken(byte[] buffer, out PdfTokenType tokenType)
         {
             int valueSize = 0;
             int c = 0;

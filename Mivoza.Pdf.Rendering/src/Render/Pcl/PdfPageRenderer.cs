@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Render.Pcl
 					// cancelled run returns whatever output was produced so far.
 					if (this.m_OperationsDisposed)
 					{
-						return this.m_PclRenderer.ViewLine;
+						return this.m_PclRenderer.First;
 					}
 
 					PdfCosStream stream = contentArray[i] as PdfCosStream;
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			if (this.m_OperationsDisposed)
 			{
-				return this.m_PclRenderer.ViewLine;
+				return this.m_PclRenderer.First;
 			}
 
 			try
@@ -190,7 +190,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				{
 					if (this.m_OperationsDisposed)
 					{
-						return this.m_PclRenderer.ViewLine;
+						return this.m_PclRenderer.First;
 					}
 
 					if (this.m_CurrentPage.Annotations[i].Type == PdfAnnotationType.Widget)
@@ -230,7 +230,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				}
 			}
 
-			return this.m_PclRenderer.ViewLine;
+			return this.m_PclRenderer.First;
 		}
 
 		private void RenderAnnotation(PdfAnnotation annotation)
@@ -363,34 +363,34 @@ namespace Mivoza.Pdf.Render.Pcl
 				{
 					if (currentState.StrokePattern.Shading != null)
 					{
-						double[] clip = this.m_PclRenderer.BuildStore(path, currentState, CTMMatrix, true);
+						double[] clip = this.m_PclRenderer.GetPathBounds(path, currentState, CTMMatrix, true);
 
 						// A shading stroke whose clip area has no width or height is skipped
 						// entirely.
 						if (clip[2] - clip[0] > 0 && clip[3] - clip[1] > 0)
 						{
-							// Clip, shading paint, OrderProcess and the ClipDepth decrement run as
+							// Clip, shading paint, AddEndClip and the ClipDepth decrement run as
 							// one sequence here. Keep them together so the clip depth stays
 							// balanced.
-							this.m_PclRenderer.RegisterBookmark(clip, currentState);
-							this.m_PclRenderer.CheckQueue(path, currentState, CTMMatrix);
-							this.m_PclRenderer.RegisterXmlFile(currentState.StrokePattern.Shading, currentState, this.m_PreRenderingCTMReverse, false);
-							this.m_PclRenderer.OrderProcess();
+							this.m_PclRenderer.AddBeginGroup(clip, currentState);
+							this.m_PclRenderer.AddClipStrokePath(path, currentState, CTMMatrix);
+							this.m_PclRenderer.AddFillShading(currentState.StrokePattern.Shading, currentState, this.m_PreRenderingCTMReverse, false);
+							this.m_PclRenderer.AddEndClip();
 							currentState.ClipDepth -= 1;
-							this.m_PclRenderer.PublishNode(currentState);
+							this.m_PclRenderer.AddEndGroup(currentState);
 						}
 					}
 					else
 					{
-						this.m_PclRenderer.CheckQueue(path, currentState, CTMMatrix);
-						this.m_PclRenderer.CleanStub(path, currentState, this.m_PreRenderingCTMReverse, true);
-						this.m_PclRenderer.OrderProcess();
+						this.m_PclRenderer.AddClipStrokePath(path, currentState, CTMMatrix);
+						this.m_PclRenderer.AddRenderPattern(path, currentState, this.m_PreRenderingCTMReverse, true);
+						this.m_PclRenderer.AddEndClip();
 						currentState.ClipDepth -= 1;
 					}
 				}
 				else
 				{
-					this.m_PclRenderer.OrderDrive(path, currentState, CTMMatrix);
+					this.m_PclRenderer.AddStrokePath(path, currentState, CTMMatrix);
 				}
 			}
 		}
@@ -408,27 +408,27 @@ namespace Mivoza.Pdf.Render.Pcl
 					{
 						// Unlike stroking, a shading fill is drawn without checking the clip area
 						// for emptiness.
-						double[] clip = this.m_PclRenderer.BuildStore(path, currentState, CTMMatrix, isText);
-						this.m_PclRenderer.RegisterBookmark(clip, currentState);
-						this.m_PclRenderer.InsertClient(path, currentState, CTMMatrix, fillMode, isText);
-						this.m_PclRenderer.RegisterXmlFile(currentState.FillPattern.Shading, currentState, this.m_PreRenderingCTMReverse, isText);
-						this.m_PclRenderer.OrderProcess();
+						double[] clip = this.m_PclRenderer.GetPathBounds(path, currentState, CTMMatrix, isText);
+						this.m_PclRenderer.AddBeginGroup(clip, currentState);
+						this.m_PclRenderer.AddClipPath(path, currentState, CTMMatrix, fillMode, isText);
+						this.m_PclRenderer.AddFillShading(currentState.FillPattern.Shading, currentState, this.m_PreRenderingCTMReverse, isText);
+						this.m_PclRenderer.AddEndClip();
 						currentState.ClipDepth = currentState.ClipDepth - 1;
-						this.m_PclRenderer.PublishNode(currentState);
+						this.m_PclRenderer.AddEndGroup(currentState);
 					}
 					else
 					{
-						this.m_PclRenderer.InsertClient(path, currentState, CTMMatrix, fillMode, isText);
-						this.m_PclRenderer.CleanStub(path, currentState, this.m_PreRenderingCTMReverse, isText);
-						// OrderProcess and the ClipDepth decrement close the clip opened by
-						// InsertClient above. They must stay paired.
-						this.m_PclRenderer.OrderProcess();
+						this.m_PclRenderer.AddClipPath(path, currentState, CTMMatrix, fillMode, isText);
+						this.m_PclRenderer.AddRenderPattern(path, currentState, this.m_PreRenderingCTMReverse, isText);
+						// AddEndClip and the ClipDepth decrement close the clip opened by
+						// AddClipPath above. They must stay paired.
+						this.m_PclRenderer.AddEndClip();
 						currentState.ClipDepth = currentState.ClipDepth - 1;
 					}
 				}
 				else
 				{
-					this.m_PclRenderer.ChangeToolbar(path, currentState, CTMMatrix, fillMode, isText);
+					this.m_PclRenderer.AddFillPath(path, currentState, CTMMatrix, fillMode, isText);
 				}
 			}
 		}
@@ -438,12 +438,12 @@ namespace Mivoza.Pdf.Render.Pcl
 			PdfMatrix CTMMatrix = new PdfMatrix(currentState.CTM);
 			CTMMatrix.Multiply(this.m_PreRenderingCTMReverse, true);
 
-			this.m_PclRenderer.InsertClient(path, currentState, CTMMatrix, fillMode, isText);
+			this.m_PclRenderer.AddClipPath(path, currentState, CTMMatrix, fillMode, isText);
 		}
 
 		private void OnRestoreClip()
 		{
-			this.m_PclRenderer.OrderProcess();
+			this.m_PclRenderer.AddEndClip();
 		}
 
 		private void OnShading(GraphicShading shading, PdfRenderingGraphicsState currentState)
@@ -451,7 +451,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			PdfMatrix CTMMatrix = new PdfMatrix(currentState.CTM);
 			CTMMatrix.Multiply(this.m_PreRenderingCTMReverse, true);
 
-			this.m_PclRenderer.RegisterXmlFile(shading, currentState, CTMMatrix, true);
+			this.m_PclRenderer.AddFillShading(shading, currentState, CTMMatrix, true);
 		}
 
 		private void OnImage(GraphicImage image, PdfRenderingGraphicsState currentState)
@@ -476,7 +476,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			// the restore below possible.
 			CTM.Multiply(this.m_PreRenderingCTMReverse, true);
 
-			this.m_PclRenderer.InsertActivity(image, currentState, CTMMatrix);
+			this.m_PclRenderer.AddFillImage(image, currentState, CTMMatrix);
 
 			// restore CTM
 			CTM.M11 = m11;
@@ -503,7 +503,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			CTM.Multiply(this.m_PreRenderingCTMReverse, true);
 
-			this.m_PclRenderer.SelectConfig(image, currentState, CTMMatrix);
+			this.m_PclRenderer.AddFillImageWithMask(image, currentState, CTMMatrix);
 
 			// restore CTM
 			CTM.M11 = m11;
@@ -530,7 +530,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			CTM.Multiply(this.m_PreRenderingCTMReverse, true);
 
-			this.m_PclRenderer.HidePage(image, currentState, CTMMatrix);
+			this.m_PclRenderer.AddFillImageMask(image, currentState, CTMMatrix);
 
 			// restore CTM
 			CTM.M11 = m11;
@@ -659,7 +659,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				MatrixHelper.TransformRect(ctmMatrix, bbox);
 				MatrixHelper.TransformRect(this.m_PreRenderingCTMReverse, bbox);
 
-				this.m_PclRenderer.LoadSolution(bbox, currentState);
+				this.m_PclRenderer.AddBeginSoftMask(bbox, currentState);
 
 				// The mask content is drawn with no soft mask, Normal blending and full alpha. Its
 				// own pixels are what form the mask, and leaving OrderIcon set would make
@@ -679,7 +679,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				this.RenderFormXObject(currentState.SoftMask.Mask.CosDictionary as PdfCosStream, renderingState);
 				currentState.SoftMask.Mask.TransparencyGroup = transparencyGroup;
 
-				this.m_PclRenderer.NavigateTreeNode(currentState);
+				this.m_PclRenderer.AddEndSoftMask(currentState);
 			}
 		}
 
@@ -712,12 +712,12 @@ namespace Mivoza.Pdf.Render.Pcl
 			PdfMatrix CTMMatrix = new PdfMatrix(currentState.CTM);
 			CTMMatrix.Multiply(this.m_PreRenderingCTMReverse, true);
 
-			this.m_PclRenderer.ToggleDrive(pattern, currentState, CTMMatrix);
+			this.m_PclRenderer.AddBeginPatternTile(pattern, currentState, CTMMatrix);
 		}
 
 		private void EndTilingPattern(GraphicPattern pattern)
 		{
-			this.m_PclRenderer.OpenDialog(pattern);
+			this.m_PclRenderer.AddEndPatternTile(pattern);
 		}
 
 		private void OnTilingPattern(PdfCosDictionary cosDictionary, PdfRenderingGraphicsState currentState, bool isStroke)
@@ -810,7 +810,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			if (currentState.Font.Font.Program.FontFormat == FontProgramFormat.Type3)
 			{
 				this.RenderGlyphProcedures(currentState);
-				this.m_PclRenderer.DisableAssistant(currentState, CTMMatrix);
+				this.m_PclRenderer.AddRenderType3Text(currentState, CTMMatrix);
 			}
 			else
 			{
@@ -923,11 +923,11 @@ namespace Mivoza.Pdf.Render.Pcl
 
 				if (glyphStream != null)
 				{
-					// The glyph stream is rewound before HideActivity and again before parsing, so
+					// The glyph stream is rewound before AddBeginType3Glyph and again before parsing, so
 					// each reader starts at offset 0.
 					glyphStream.Position = 0;
 
-					this.m_PclRenderer.HideActivity(glyphStream, currentState, this.m_PreRenderingCTMReverse, glyphMatrix);
+					this.m_PclRenderer.AddBeginType3Glyph(glyphStream, currentState, this.m_PreRenderingCTMReverse, glyphMatrix);
 
 					// For the duration of the glyph's content, the field is swapped for the glyph
 					// matrix. Every handler reached from this parse then composes its CTM with
@@ -949,7 +949,7 @@ namespace Mivoza.Pdf.Render.Pcl
 					// UnregisterEventHandlers and before the next glyph is processed.
 					this.m_PreRenderingCTMReverse = lastCTM;
 
-					this.m_PclRenderer.ChangeDatabase(currentState.GlyphDisplayContexts[i]);
+					this.m_PclRenderer.AddEndType3Glyph(currentState.GlyphDisplayContexts[i]);
 				}
 			}
 		}
@@ -966,12 +966,12 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			MatrixHelper.TransformRect(this.m_PreRenderingCTMReverse, bbox);
 
-			this.m_PclRenderer.HideOptions(bbox, currentState, CTMMatrix, group);
+			this.m_PclRenderer.AddBeginTransparencyGroup(bbox, currentState, CTMMatrix, group);
 		}
 
 		private void EndTransparencyGroup()
 		{
-			this.m_PclRenderer.ViewConnection();
+			this.m_PclRenderer.AddEndTransparencyGroup();
 		}
 
 		private void BeginBlendLayer(double[] layerBBox, PdfRenderingGraphicsState currentState)
@@ -982,12 +982,12 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			MatrixHelper.TransformRect(this.m_PreRenderingCTMReverse, bbox);
 
-			this.m_PclRenderer.RegisterBookmark(bbox, currentState);
+			this.m_PclRenderer.AddBeginGroup(bbox, currentState);
 		}
 
 		private void EndBlendLayer(PdfRenderingGraphicsState currentState)
 		{
-			this.m_PclRenderer.PublishNode(currentState);
+			this.m_PclRenderer.AddEndGroup(currentState);
 		}
 	}
 }

@@ -7,6 +7,6 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// </summary>
 	internal static class PredefinedCMapNames
 	{
-		internal static Dictionary<string, int> activeValues;
+		internal static Dictionary<string, int> Indexes;
 	}
 }

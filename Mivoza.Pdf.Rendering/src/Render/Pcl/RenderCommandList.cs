@@ -25,14 +25,14 @@ namespace Mivoza.Pdf.Render.Pcl
 			this.activeValues = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.None);
 			this.activeValues.RenderingMatrix = new Mivoza.Pdf.Graphics.PdfMatrix();
 			// Head and tail start as the same node. The list is never empty, and the first real
-			// command is always ViewLine.Next.
+			// command is always First.Next.
 			this.lastUri = this.activeValues;
 		}
 
 		/// <summary>
 		/// First Pdf render command.
 		/// </summary>
-		internal Mivoza.Pdf.Rendering.Core.PdfRenderNode ViewLine
+		internal Mivoza.Pdf.Rendering.Core.PdfRenderNode First
 		{
             get
             {
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <summary>
 		/// Last Pdf render command.
 		/// </summary>
-		internal Mivoza.Pdf.Rendering.Core.PdfRenderNode EnableEmulator
+		internal Mivoza.Pdf.Rendering.Core.PdfRenderNode Last
 		{
             get
             {
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// <param name="nameCollection">True to stroke path, false to fill path.</param>
         /// <returns>Path bounding box with respect to line width and transformation matrix.</returns>
 		[System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        internal double[] BuildStore(Mivoza.Pdf.Rendering.Core.GraphicPath activeValues, Mivoza.Pdf.Graphics.PdfGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator, bool nameCollection)
+        internal double[] GetPathBounds(Mivoza.Pdf.Rendering.Core.GraphicPath activeValues, Mivoza.Pdf.Graphics.PdfGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator, bool nameCollection)
 		{
             Mivoza.Pdf.Rendering.Core.BoundingBox box = null;
             // flatness scales inversely with zoom. With zoom 2 it is 0.15; with zoom 0.5 it is
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Render.Pcl
             double flatness = 0.3 / zoom;
             EdgeList converter = new EdgeList();
             // The converter is seeded with a box of ±999999 before any path is added to it.
-            converter.OrderProcess(new Mivoza.Pdf.Rendering.Core.BoundingBox(-999999, -999999, 999999, 999999));
+            converter.Begin(new Mivoza.Pdf.Rendering.Core.BoundingBox(-999999, -999999, 999999, 999999));
 
             if (nameCollection)
             {
@@ -89,27 +89,27 @@ namespace Mivoza.Pdf.Render.Pcl
                 {
                     if (lastUri.DashPattern.Length > 0)
                     {
-                        converter.OpenDialog(activeValues.Start, lastUri, activeGenerator, flatness, width);
+                        converter.AddDashedStroke(activeValues.Start, lastUri, activeGenerator, flatness, width);
                     }
                     else
                     {
-                        converter.ToggleDrive(activeValues.Start, lastUri, activeGenerator, flatness, width);
+                        converter.AddStroke(activeValues.Start, lastUri, activeGenerator, flatness, width);
                     }
                 }
                 else
                 {
-                    converter.ToggleDrive(activeValues.Start, lastUri, activeGenerator, flatness, width);
+                    converter.AddStroke(activeValues.Start, lastUri, activeGenerator, flatness, width);
                 }
             }
             else
             {
                 // A fill is measured without any line width.
-                converter.HidePage(activeValues.Start, activeGenerator, flatness);
+                converter.AddFill(activeValues.Start, activeGenerator, flatness);
             }
 
             // The box is read only after this call, so keep this order.
-            converter.RegisterXmlFile();
-            box = converter.InsertClient;
+            converter.Finish();
+            box = converter.Bounds;
             return box.ToArray();
 		}
 
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="lastUri">Current Pdf rendering GraphicsState.</param>
 		/// <param name="activeGenerator">Current rendering matrix.</param>
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        internal virtual void OrderDrive(Mivoza.Pdf.Rendering.Core.GraphicPath activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator)
+        internal virtual void AddStrokePath(Mivoza.Pdf.Rendering.Core.GraphicPath activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator)
 		{
             Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.StrokePath);
 
@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// <param name="nameCollection">Current path fill mode.</param>
         /// <param name="activePath">True is Pdf render command should support overprint, false otherwise.</param>
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        internal virtual void ChangeToolbar(Mivoza.Pdf.Rendering.Core.GraphicPath activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator, Mivoza.Pdf.Graphics.PdfFillMode nameCollection, bool activePath)
+        internal virtual void AddFillPath(Mivoza.Pdf.Rendering.Core.GraphicPath activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator, Mivoza.Pdf.Graphics.PdfFillMode nameCollection, bool activePath)
 		{
             Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.FillPath);
             // A fill is not padded by line width, unlike a stroke.
@@ -240,7 +240,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// <param name="nameCollection">Current path fill mode.</param>
         /// <param name="activePath">True is Pdf render command should support overprint, false otherwise.</param>
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        internal virtual void InsertClient(Mivoza.Pdf.Rendering.Core.GraphicPath activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator, Mivoza.Pdf.Graphics.PdfFillMode nameCollection, bool activePath)
+        internal virtual void AddClipPath(Mivoza.Pdf.Rendering.Core.GraphicPath activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator, Mivoza.Pdf.Graphics.PdfFillMode nameCollection, bool activePath)
 		{
             // ClipDepth is raised for every clip node. The EndClip builder does not lower it.
             lastUri.ClipDepth += 1;
@@ -286,7 +286,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// <param name="lastUri">Current Pdf rendering GraphicsState.</param>
         /// <param name="activeGenerator">Current rendering matrix.</param>
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        internal virtual void CheckQueue(Mivoza.Pdf.Rendering.Core.GraphicPath activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator)
+        internal virtual void AddClipStrokePath(Mivoza.Pdf.Rendering.Core.GraphicPath activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator)
 		{
             // This clip node also raises ClipDepth.
             lastUri.ClipDepth += 1;
@@ -325,7 +325,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		}
 
 		[System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        internal virtual void OrderProcess()
+        internal virtual void AddEndClip()
 		{
             // EndClip carries only an identity matrix and no path or state.
             Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.EndClip);
@@ -336,7 +336,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		}
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        internal virtual void RegisterXmlFile(Mivoza.Pdf.Rendering.Core.GraphicShading activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator, bool nameCollection)
+        internal virtual void AddFillShading(Mivoza.Pdf.Rendering.Core.GraphicShading activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator, bool nameCollection)
         {
             Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.FillShading);
             activeGenerator_.DisplayItem = activeValues;
@@ -358,7 +358,7 @@ namespace Mivoza.Pdf.Render.Pcl
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        internal virtual void InsertActivity(Mivoza.Pdf.Rendering.Core.GraphicImage activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator)
+        internal virtual void AddFillImage(Mivoza.Pdf.Rendering.Core.GraphicImage activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator)
         {
             Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.FillImage);
 
@@ -390,7 +390,7 @@ namespace Mivoza.Pdf.Render.Pcl
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        internal virtual void ReplaceDatabase(Mivoza.Pdf.Rendering.Core.GraphicImage activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator)
+        internal virtual void AddClipImageMask(Mivoza.Pdf.Rendering.Core.GraphicImage activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator)
         {
             Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.ClipImageMask);
             activeGenerator_.DisplayItem = activeValues;
@@ -405,7 +405,7 @@ namespace Mivoza.Pdf.Render.Pcl
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        internal virtual void SelectConfig(Mivoza.Pdf.Rendering.Core.GraphicImage activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator)
+        internal virtual void AddFillImageWithMask(Mivoza.Pdf.Rendering.Core.GraphicImage activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator)
         {
             // Precondition: activeValues.Image must be an ImageRenderingSurface. The as-cast gives
             // null otherwise, and the member access then throws.
@@ -424,7 +424,7 @@ namespace Mivoza.Pdf.Render.Pcl
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        internal virtual void HidePage(Mivoza.Pdf.Rendering.Core.GraphicImage activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator)
+        internal virtual void AddFillImageMask(Mivoza.Pdf.Rendering.Core.GraphicImage activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator)
         {
             // An image mask is painted with the fill colour, colour space and pattern, which the
             // plain image node does not carry.
@@ -445,7 +445,7 @@ namespace Mivoza.Pdf.Render.Pcl
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        internal virtual void ToggleDrive(Mivoza.Pdf.Rendering.Core.GraphicPattern activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator)
+        internal virtual void AddBeginPatternTile(Mivoza.Pdf.Rendering.Core.GraphicPattern activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator)
         {
             Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.BeginPatternTile);
 
@@ -460,7 +460,7 @@ namespace Mivoza.Pdf.Render.Pcl
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        internal virtual void OpenDialog(Mivoza.Pdf.Rendering.Core.GraphicPattern activeValues)
+        internal virtual void AddEndPatternTile(Mivoza.Pdf.Rendering.Core.GraphicPattern activeValues)
         {
             Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.EndPatternTile);
 
@@ -473,7 +473,7 @@ namespace Mivoza.Pdf.Render.Pcl
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        internal virtual void CleanStub(Mivoza.Pdf.Rendering.Core.GraphicPath activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator, bool nameCollection)
+        internal virtual void AddRenderPattern(Mivoza.Pdf.Rendering.Core.GraphicPath activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator, bool nameCollection)
         {
             Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.RenderPattern);
             // The pattern is taken from the stroke or fill side to match the flag. Flag 0x8 marks
@@ -493,9 +493,9 @@ namespace Mivoza.Pdf.Render.Pcl
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        internal virtual void LoadSolution(double[] activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri)
+        internal virtual void AddBeginSoftMask(double[] activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri)
         {
-            // A BeginSoftMask node is appended only when a soft mask is set. NavigateTreeNode uses
+            // A BeginSoftMask node is appended only when a soft mask is set. AddEndSoftMask uses
             // the same test, so begin and end stay paired only if OrderIcon is unchanged between
             // the two calls.
             if (lastUri.SoftMask != null)
@@ -512,7 +512,7 @@ namespace Mivoza.Pdf.Render.Pcl
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        internal virtual void NavigateTreeNode(Mivoza.Pdf.Rendering.PdfRenderingGraphicsState activeValues)
+        internal virtual void AddEndSoftMask(Mivoza.Pdf.Rendering.PdfRenderingGraphicsState activeValues)
         {
             if (activeValues.SoftMask != null)
             {
@@ -527,7 +527,7 @@ namespace Mivoza.Pdf.Render.Pcl
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        internal virtual void RegisterBookmark(double[] activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri)
+        internal virtual void AddBeginGroup(double[] activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri)
         {
             bool hasGroup = false;
 
@@ -559,7 +559,7 @@ namespace Mivoza.Pdf.Render.Pcl
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        internal virtual void PublishNode(Mivoza.Pdf.Rendering.PdfRenderingGraphicsState activeValues)
+        internal virtual void AddEndGroup(Mivoza.Pdf.Rendering.PdfRenderingGraphicsState activeValues)
         {
             bool hasGroup = false;
 
@@ -573,7 +573,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 hasGroup = true;
             }
 
-            // This repeats the test in RegisterBookmark, so an EndGroup is appended exactly when
+            // This repeats the test in AddBeginGroup, so an EndGroup is appended exactly when
             // the matching BeginGroup was appended, provided the state has not changed between
             // them.
             if (activeValues.BlendMode != Mivoza.Pdf.Graphics.PdfBlendMode.Normal && activeValues.BlendMode != Mivoza.Pdf.Graphics.PdfBlendMode.Compatible)
@@ -590,7 +590,7 @@ namespace Mivoza.Pdf.Render.Pcl
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        internal virtual void HideOptions(double[] activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator, Mivoza.Pdf.Graphics.PdfTransparencyGroup nameCollection)
+        internal virtual void AddBeginTransparencyGroup(double[] activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator, Mivoza.Pdf.Graphics.PdfTransparencyGroup nameCollection)
         {
             Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.BeginTransparencyGroup);
             // The item holds the transparency group first and then the bounds array.
@@ -606,14 +606,14 @@ namespace Mivoza.Pdf.Render.Pcl
 
             // Content inside the group is then drawn at full alpha with Normal blend; the group's
             // own alpha stays on the begin node. These state changes are not undone by
-            // ViewConnection.
+            // AddEndTransparencyGroup.
             lastUri.FillAlpha = 1;
             lastUri.StrokeAlpha = 1;
             lastUri.BlendMode = Mivoza.Pdf.Graphics.PdfBlendMode.Normal;
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        internal virtual void ViewConnection()
+        internal virtual void AddEndTransparencyGroup()
         {
             Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.EndTransparencyGroup);
             activeGenerator_.RenderingMatrix = new Mivoza.Pdf.Graphics.PdfMatrix();
@@ -624,7 +624,7 @@ namespace Mivoza.Pdf.Render.Pcl
             lastUri = activeGenerator_;
         }
 
-        internal virtual void DisableAssistant(Mivoza.Pdf.Rendering.PdfRenderingGraphicsState activeValues, Mivoza.Pdf.Graphics.PdfMatrix lastUri)
+        internal virtual void AddRenderType3Text(Mivoza.Pdf.Rendering.PdfRenderingGraphicsState activeValues, Mivoza.Pdf.Graphics.PdfMatrix lastUri)
         {
             Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.RenderType3Text);
             activeGenerator_.RenderingMatrix = lastUri;
@@ -640,7 +640,7 @@ namespace Mivoza.Pdf.Render.Pcl
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        internal virtual int HideActivity(Mivoza.Pdf.Core.PdfStream activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator, Mivoza.Pdf.Graphics.PdfMatrix nameCollection)
+        internal virtual int AddBeginType3Glyph(Mivoza.Pdf.Core.PdfStream activeValues, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState lastUri, Mivoza.Pdf.Graphics.PdfMatrix activeGenerator, Mivoza.Pdf.Graphics.PdfMatrix nameCollection)
         {
             Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.BeginType3Glyph);
             activeGenerator_.RenderingMatrix = activeGenerator;
@@ -658,7 +658,7 @@ namespace Mivoza.Pdf.Render.Pcl
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        internal virtual void ChangeDatabase(Mivoza.Pdf.Rendering.Core.Fonts.GlyphDisplayContext activeValues)
+        internal virtual void AddEndType3Glyph(Mivoza.Pdf.Rendering.Core.Fonts.GlyphDisplayContext activeValues)
         {
             Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.EndType3Glyph);
             activeGenerator_.RenderingMatrix = new Mivoza.Pdf.Graphics.PdfMatrix();

@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// snapToGrid fills pixels whose centres are inside the path, with no partial coverage;
 		/// otherwise each pixel gets its covered area from four sub-scan lines.
 		/// </summary>
-		internal static void Build(EdgeList token, PdfFillMode fillMode, BoundingBox region, PdfRenderingSurface surface, byte[] color, bool snapToGrid)
+		internal static void Fill(EdgeList token, PdfFillMode fillMode, BoundingBox region, PdfRenderingSurface surface, byte[] color, bool snapToGrid)
 		{
 			if (token.EdgeCount == 0 || surface == null || region == null)
 				return;

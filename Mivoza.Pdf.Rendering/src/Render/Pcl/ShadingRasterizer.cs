@@ -122,10 +122,10 @@ namespace Mivoza.Pdf.Render.Pcl
 						// Coverage is combined with the table's alpha to give the pixel's final
 						// alpha. Colours are then combined with the same alpha before the pixel is
 						// stored.
-						int alpha = BlendMath.InsertClient(sourcePixel[1], lookupColors[colorIndex][resultSurface.ChannelCount - 1]);
+						int alpha = BlendMath.Multiply(sourcePixel[1], lookupColors[colorIndex][resultSurface.ChannelCount - 1]);
 						for (j = 0; j < resultSurface.ChannelCount - 1; j++)
 						{
-							targetPixel[i++] = (byte)BlendMath.InsertClient(lookupColors[colorIndex][j], alpha);
+							targetPixel[i++] = (byte)BlendMath.Multiply(lookupColors[colorIndex][j], alpha);
 						}
 						targetPixel[i] = (byte)alpha;
 						resultSurface.SetPixel(x - resultSurface.Bounds.X1, y - resultSurface.Bounds.Y1, targetPixel, 0);

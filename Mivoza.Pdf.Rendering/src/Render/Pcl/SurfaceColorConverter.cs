@@ -250,9 +250,9 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 for (int x = 0; x < width; x++)
                 {
-                    int r = BlendMath.InsertClient(row[5*x], 77);
-                    int g = BlendMath.InsertClient(row[5 * x + 1], 150);
-                    int b = BlendMath.InsertClient(row[5 * x + 2], 28);
+                    int r = BlendMath.Multiply(row[5*x], 77);
+                    int g = BlendMath.Multiply(row[5 * x + 1], 150);
+                    int b = BlendMath.Multiply(row[5 * x + 2], 28);
 
                     tmp[2 * x] = (byte)(255 - Math.Min(r + g + b + row[5 * x + 3], 255));
                     tmp[2 * x + 1] = row[5*x+4];

@@ -269,12 +269,12 @@ namespace Mivoza.Pdf.Render.Pcl
 			{
 				// The weight is taken from the current byte, the only channel of a one-byte pixel,
 				// which therefore also serves as its alpha.
-				covers = BlendMath.Build(255 - nameCollection[activePath]);
+				covers = BlendMath.WidenAlpha(255 - nameCollection[activePath]);
 
 				// Premultiplied source-over: the result is src + dest * (255 - srcAlpha). This is
 				// only right if the source is premultiplied; otherwise the sum can exceed 255 and
 				// wrap in the byte cast.
-				nextMessage[index] = (byte) (nameCollection[activePath++] + BlendMath.SplitPage(nextMessage[index], covers));
+				nextMessage[index] = (byte) (nameCollection[activePath++] + BlendMath.ScaleByAlpha(nextMessage[index], covers));
 			}
 
 			// Set destination buffer
@@ -293,10 +293,10 @@ namespace Mivoza.Pdf.Render.Pcl
 			{
 				// The source alpha is the second byte of each two-byte pixel. It is read before
 				// activePath advances, so it still points at this pixel.
-				covers = BlendMath.Build(255 - nameCollection[activePath + 1]);
+				covers = BlendMath.WidenAlpha(255 - nameCollection[activePath + 1]);
 
-				nextMessage[2 * index] = (byte) (nameCollection[activePath++] + BlendMath.SplitPage(nextMessage[2 * index], covers));
-				nextMessage[2 * index + 1] = (byte) (nameCollection[activePath++] + BlendMath.SplitPage(nextMessage[2 * index + 1], covers));
+				nextMessage[2 * index] = (byte) (nameCollection[activePath++] + BlendMath.ScaleByAlpha(nextMessage[2 * index], covers));
+				nextMessage[2 * index + 1] = (byte) (nameCollection[activePath++] + BlendMath.ScaleByAlpha(nextMessage[2 * index + 1], covers));
 			}
 
 			// Set destination buffer
@@ -315,12 +315,12 @@ namespace Mivoza.Pdf.Render.Pcl
 			{
 				// For four-byte pixels, alpha is the last byte of the source pixel. It is read
 				// ahead of the four increments of activePath.
-				covers = BlendMath.Build(255 - nameCollection[activePath + 3]);
+				covers = BlendMath.WidenAlpha(255 - nameCollection[activePath + 3]);
 
-				nextMessage[4 * index] = (byte) (nameCollection[activePath++] + BlendMath.SplitPage(nextMessage[4 * index], covers));
-				nextMessage[4 * index + 1] = (byte) (nameCollection[activePath++] + BlendMath.SplitPage(nextMessage[4 * index + 1], covers));
-				nextMessage[4 * index + 2] = (byte) (nameCollection[activePath++] + BlendMath.SplitPage(nextMessage[4 * index + 2], covers));
-				nextMessage[4 * index + 3] = (byte) (nameCollection[activePath++] + BlendMath.SplitPage(nextMessage[4 * index + 3], covers));
+				nextMessage[4 * index] = (byte) (nameCollection[activePath++] + BlendMath.ScaleByAlpha(nextMessage[4 * index], covers));
+				nextMessage[4 * index + 1] = (byte) (nameCollection[activePath++] + BlendMath.ScaleByAlpha(nextMessage[4 * index + 1], covers));
+				nextMessage[4 * index + 2] = (byte) (nameCollection[activePath++] + BlendMath.ScaleByAlpha(nextMessage[4 * index + 2], covers));
+				nextMessage[4 * index + 3] = (byte) (nameCollection[activePath++] + BlendMath.ScaleByAlpha(nextMessage[4 * index + 3], covers));
 			}
 
 			// Set destination buffer
@@ -337,7 +337,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			{ 
 				// Alpha is taken as the last channel of a pixel of optionsDisposed bytes. This
 				// generic path serves any channel count other than 1, 2 or 4.
-				covers = BlendMath.Build(255 - nameCollection[activePath + optionsDisposed - 1]);
+				covers = BlendMath.WidenAlpha(255 - nameCollection[activePath + optionsDisposed - 1]);
 
 				index = 0;														
 				// The destination pixel is read into offset 128 of the scratch buffer, and the
@@ -346,7 +346,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				activeValues.GetPixel(lastUri, activeGenerator, rootOutput, 128);
 				for (; index < optionsDisposed; index++)
 				{
-					rootOutput[index] = (byte) (nameCollection[activePath++] + BlendMath.SplitPage(rootOutput[128 + index], covers));
+					rootOutput[index] = (byte) (nameCollection[activePath++] + BlendMath.ScaleByAlpha(rootOutput[128 + index], covers));
 				}
 
 				// Set destination pixel
@@ -361,19 +361,19 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			// The constant opacity is widened once, outside the loop, so every pixel uses the same
 			// 0..256 scale.
-			nextMessage = BlendMath.Build(nextMessage);
+			nextMessage = BlendMath.WidenAlpha(nextMessage);
 			int maskAlpha = 0;
 
 			while (optionsDisposed-- > 0)
 			{
 				// The effective weight is the source alpha scaled by the constant opacity. Each
 				// channel is then interpolated toward the source by that weight.
-				maskAlpha = BlendMath.SplitPage(nameCollection[activePath + 1], nextMessage);
+				maskAlpha = BlendMath.ScaleByAlpha(nameCollection[activePath + 1], nextMessage);
 
 				activeValues.GetPixel(lastUri - activeValues.X, activeGenerator - activeValues.Y, rootOutput, 0);
 
-				rootOutput[0] = (byte) BlendMath.ChangeToolbar(nameCollection[activePath++], rootOutput[0], maskAlpha);
-				rootOutput[1] = (byte) BlendMath.ChangeToolbar(nameCollection[activePath++], rootOutput[1], maskAlpha);
+				rootOutput[0] = (byte) BlendMath.Interpolate(nameCollection[activePath++], rootOutput[0], maskAlpha);
+				rootOutput[1] = (byte) BlendMath.Interpolate(nameCollection[activePath++], rootOutput[1], maskAlpha);
 
 				// Set destination pixel
 				activeValues.SetPixel(lastUri - activeValues.X, activeGenerator - activeValues.Y, rootOutput, 0);
@@ -385,19 +385,19 @@ namespace Mivoza.Pdf.Render.Pcl
 
 		internal static void SelectConfig(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, int nextMessage, byte[] rootOutput)
 		{
-			nextMessage = BlendMath.Build(nextMessage);
+			nextMessage = BlendMath.WidenAlpha(nextMessage);
 			int maskAlpha = 0;
 
 			while (optionsDisposed-- > 0)
 			{
-				maskAlpha = BlendMath.SplitPage(nameCollection[activePath + 3], nextMessage);
+				maskAlpha = BlendMath.ScaleByAlpha(nameCollection[activePath + 3], nextMessage);
 
 				activeValues.GetPixel(lastUri - activeValues.X, activeGenerator - activeValues.Y, rootOutput, 0);
 
-				rootOutput[0] = (byte) BlendMath.ChangeToolbar(nameCollection[activePath++], rootOutput[0], maskAlpha);
-				rootOutput[1] = (byte) BlendMath.ChangeToolbar(nameCollection[activePath++], rootOutput[1], maskAlpha);
-				rootOutput[2] = (byte) BlendMath.ChangeToolbar(nameCollection[activePath++], rootOutput[2], maskAlpha);
-				rootOutput[3] = (byte) BlendMath.ChangeToolbar(nameCollection[activePath++], rootOutput[3], maskAlpha);
+				rootOutput[0] = (byte) BlendMath.Interpolate(nameCollection[activePath++], rootOutput[0], maskAlpha);
+				rootOutput[1] = (byte) BlendMath.Interpolate(nameCollection[activePath++], rootOutput[1], maskAlpha);
+				rootOutput[2] = (byte) BlendMath.Interpolate(nameCollection[activePath++], rootOutput[2], maskAlpha);
+				rootOutput[3] = (byte) BlendMath.Interpolate(nameCollection[activePath++], rootOutput[3], maskAlpha);
 
 				// Set destination pixel
 				activeValues.SetPixel(lastUri - activeValues.X, activeGenerator - activeValues.Y, rootOutput, 0);
@@ -410,7 +410,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		internal static void HidePage(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, int nextMessage, int rootOutput, byte[] parentUri)
 		{
 			int index = 0;
-			rootOutput = BlendMath.Build(rootOutput);
+			rootOutput = BlendMath.WidenAlpha(rootOutput);
 
 			int helperMask = 0;
 
@@ -419,14 +419,14 @@ namespace Mivoza.Pdf.Render.Pcl
 				// Generic-channel version of the opacity blend. It uses the same split scratch
 				// buffer as InsertActivity: the input is read at offset 128 and the output written
 				// at offset 0.
-				helperMask = BlendMath.SplitPage(nameCollection[activePath + optionsDisposed - 1], rootOutput);
+				helperMask = BlendMath.ScaleByAlpha(nameCollection[activePath + optionsDisposed - 1], rootOutput);
 				index = 0;
 				// Retrieve destination pixel
 				int rez  = activeValues.GetPixel(lastUri, activeGenerator, parentUri, 128);
 
 				for (; index < optionsDisposed; index++)
 				{
-					parentUri[index] = (byte) BlendMath.ChangeToolbar(nameCollection[activePath++], parentUri[128 + index], helperMask);
+					parentUri[index] = (byte) BlendMath.Interpolate(nameCollection[activePath++], parentUri[128 + index], helperMask);
 				}
 
 				// Set destination pixel
@@ -495,16 +495,16 @@ namespace Mivoza.Pdf.Render.Pcl
 
 				// The mask value is widened before it scales the source alpha. The remainder 255 -
 				// scaled alpha is the weight the existing destination keeps.
-				color = BlendMath.Build(color);
-				int covers = BlendMath.SplitPage(bytesSource[1], color);
+				color = BlendMath.WidenAlpha(color);
+				int covers = BlendMath.ScaleByAlpha(bytesSource[1], color);
 
 				covers = 255 - covers;
-				covers = BlendMath.Build(covers);
+				covers = BlendMath.WidenAlpha(covers);
 
 				// Alpha (index 1) and the value channel go through the same formula. Together they
 				// give src * mask + dest * (1 - src alpha * mask).
-				bytesTarget[1] = (byte) BlendMath.PrintServer(bytesSource[1], color, bytesTarget[1], covers);
-				bytesTarget[0] = (byte) BlendMath.PrintServer(bytesSource[0], color, bytesTarget[0], covers);
+				bytesTarget[1] = (byte) BlendMath.MixChannels(bytesSource[1], color, bytesTarget[1], covers);
+				bytesTarget[0] = (byte) BlendMath.MixChannels(bytesSource[0], color, bytesTarget[0], covers);
 
 				// Set destination pixel
 				activeValues.SetPixel(nameCollection - activeValues.X, activePath - activeValues.Y, bytesTarget, 0);
@@ -551,15 +551,15 @@ namespace Mivoza.Pdf.Render.Pcl
 					else
 					{
 
-						color = BlendMath.Build(color);
-						covers = BlendMath.SplitPage(sourcePixels[sourcePosition + 3], color);
+						color = BlendMath.WidenAlpha(color);
+						covers = BlendMath.ScaleByAlpha(sourcePixels[sourcePosition + 3], color);
 						covers = 255 - covers;
-						covers = BlendMath.Build(covers);
+						covers = BlendMath.WidenAlpha(covers);
 
-						targetPixel[targetPosition + 3] = (byte) BlendMath.PrintServer(sourcePixels[sourcePosition + 3], color, targetPixel[targetPosition + 3], covers);
-						targetPixel[targetPosition] = (byte) BlendMath.PrintServer(sourcePixels[sourcePosition], color, targetPixel[targetPosition], covers);
-						targetPixel[targetPosition + 1] = (byte) BlendMath.PrintServer(sourcePixels[sourcePosition + 1], color, targetPixel[targetPosition + 1], covers);
-						targetPixel[targetPosition + 2] = (byte) BlendMath.PrintServer(sourcePixels[sourcePosition + 2], color, targetPixel[targetPosition + 2], covers);
+						targetPixel[targetPosition + 3] = (byte) BlendMath.MixChannels(sourcePixels[sourcePosition + 3], color, targetPixel[targetPosition + 3], covers);
+						targetPixel[targetPosition] = (byte) BlendMath.MixChannels(sourcePixels[sourcePosition], color, targetPixel[targetPosition], covers);
+						targetPixel[targetPosition + 1] = (byte) BlendMath.MixChannels(sourcePixels[sourcePosition + 1], color, targetPixel[targetPosition + 1], covers);
+						targetPixel[targetPosition + 2] = (byte) BlendMath.MixChannels(sourcePixels[sourcePosition + 2], color, targetPixel[targetPosition + 2], covers);
 					}
 				}
 				maskPosition++;
@@ -591,16 +591,16 @@ namespace Mivoza.Pdf.Render.Pcl
 				int rez2 = activeGenerator.GetPixel(nameCollection, activePath, maskBuffer, 0);
 				color = maskBuffer[0];
 
-				color = BlendMath.Build(color);
+				color = BlendMath.WidenAlpha(color);
 				// Alpha is taken as the last byte of the source pixel. Because the loop below runs
 				// over every channel including alpha, the alpha channel is blended with the same
 				// formula.
-				covers = BlendMath.SplitPage(sourceBuffer[sourceBuffer.Length - 1], color);
+				covers = BlendMath.ScaleByAlpha(sourceBuffer[sourceBuffer.Length - 1], color);
 				covers = 255 - covers;
-				covers = BlendMath.Build(covers);
+				covers = BlendMath.WidenAlpha(covers);
 				for (; color_index < optionsDisposed; color_index++)
 				{
-					destinationBuffer[color_index] = (byte) BlendMath.PrintServer(sourceBuffer[color_index],
+					destinationBuffer[color_index] = (byte) BlendMath.MixChannels(sourceBuffer[color_index],
 																	   color,
 																	   destinationBuffer[color_index],
 																	   covers);
@@ -673,7 +673,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				int backdropAlpha = rootOutput[arrayDest + alphaIndex];
 				// This is the product of the two alphas, as a 0..255 value. It is the share of the
 				// pixel where source and backdrop overlap and the blend result counts.
-				int coverMaskingAlpha = BlendMath.InsertClient(sourceAlpha, backdropAlpha);
+				int coverMaskingAlpha = BlendMath.Multiply(sourceAlpha, backdropAlpha);
 
 				// 0xFF00 / alpha is a fixed-point 255/alpha, used to un-premultiply. For example,
 				// alpha 128 gives 510, and a component of 64 becomes (64 * 510) >> 8 = 127. A zero
@@ -696,15 +696,15 @@ namespace Mivoza.Pdf.Render.Pcl
 						break;
 
 					case PdfBlendMode.Multiply:
-						colorM = BlendMath.InsertClient(backdropComponent, sourceComponent);
+						colorM = BlendMath.Multiply(backdropComponent, sourceComponent);
 						break;
 
 					case PdfBlendMode.Screen:
-						colorM = BlendMath.CheckQueue(backdropComponent, sourceComponent);
+						colorM = BlendMath.Screen(backdropComponent, sourceComponent);
 						break;
 
 					case PdfBlendMode.Overlay:
-						colorM = BlendMath.OrderProcess(sourceComponent, backdropComponent);
+						colorM = BlendMath.HardLight(sourceComponent, backdropComponent);
 						break;
 
 					case PdfBlendMode.Darken:
@@ -716,19 +716,19 @@ namespace Mivoza.Pdf.Render.Pcl
 						break;
 
 					case PdfBlendMode.ColorDodge:
-						colorM = BlendMath.RegisterXmlFile(backdropComponent, sourceComponent);
+						colorM = BlendMath.ColorDodge(backdropComponent, sourceComponent);
 						break;
 
 					case PdfBlendMode.ColorBurn:
-						colorM = BlendMath.InsertActivity(backdropComponent, sourceComponent);
+						colorM = BlendMath.ColorBurn(backdropComponent, sourceComponent);
 						break;
 
 					case PdfBlendMode.HardLight:
-						colorM = BlendMath.OrderProcess(backdropComponent, sourceComponent);
+						colorM = BlendMath.HardLight(backdropComponent, sourceComponent);
 						break;
 
 					case PdfBlendMode.SoftLight:
-						colorM = BlendMath.ReplaceDatabase(backdropComponent, sourceComponent);
+						colorM = BlendMath.SoftLight(backdropComponent, sourceComponent);
 						break;
 
 					case PdfBlendMode.Difference:
@@ -736,7 +736,7 @@ namespace Mivoza.Pdf.Render.Pcl
 						break;
 
 					case PdfBlendMode.Exclusion:
-						colorM = backdropComponent + sourceComponent - ((BlendMath.InsertClient(backdropComponent, sourceComponent)) << 1);
+						colorM = backdropComponent + sourceComponent - ((BlendMath.Multiply(backdropComponent, sourceComponent)) << 1);
 						break;
 			 
 					default:
@@ -748,9 +748,9 @@ namespace Mivoza.Pdf.Render.Pcl
 					// as·ab·B(cb, cs). The first two terms use the stored premultiplied values;
 					// only the blend term uses the un-premultiplied ones.
 					rootOutput[arrayDest + index] = (byte)(
-					(BlendMath.InsertClient(255 - sourceAlpha, rootOutput[arrayDest + index])) +
-					(BlendMath.InsertClient(255 - backdropAlpha, nameCollection[activePath + index])) +
-					(BlendMath.InsertClient(coverMaskingAlpha, colorM)));
+					(BlendMath.Multiply(255 - sourceAlpha, rootOutput[arrayDest + index])) +
+					(BlendMath.Multiply(255 - backdropAlpha, nameCollection[activePath + index])) +
+					(BlendMath.Multiply(coverMaskingAlpha, colorM)));
 				}
 
 				// When the channel loop finishes, index equals alphaIndex, so this writes the
@@ -781,7 +781,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			{
 				int sourceAlpha = nameCollection[activePath + 3];
 				int backdropAlpha = rootOutput[arrayDest + 3];
-				int convergeAlpha = BlendMath.InsertClient(sourceAlpha, backdropAlpha);
+				int convergeAlpha = BlendMath.Multiply(sourceAlpha, backdropAlpha);
 
 				int convertedSource = sourceAlpha != 0 ? 0xFF00 / sourceAlpha : 0;
 				int convertedBackdrop = backdropAlpha != 0 ? 0xFF00 / backdropAlpha : 0;
@@ -800,34 +800,34 @@ namespace Mivoza.Pdf.Render.Pcl
 				switch (nextMessage)
 				{
 					case PdfBlendMode.Saturation:
-						BlendMath.OpenDialog(backdropRed, backdropGreen, backdropBlue, sourceRed, sourceGreen, sourceBlue, out tempRed, out tempGreen, out tempBlue);
+						BlendMath.SetSaturation(backdropRed, backdropGreen, backdropBlue, sourceRed, sourceGreen, sourceBlue, out tempRed, out tempGreen, out tempBlue);
 						break;
 
 					case PdfBlendMode.Color:
-						BlendMath.SelectConfig(backdropRed, backdropGreen, backdropBlue, sourceRed, sourceGreen, sourceBlue, out tempRed, out tempGreen, out tempBlue);
+						BlendMath.Luminosity(backdropRed, backdropGreen, backdropBlue, sourceRed, sourceGreen, sourceBlue, out tempRed, out tempGreen, out tempBlue);
 						break;
 
 					case PdfBlendMode.Luminosity:
-						BlendMath.ToggleDrive(backdropRed, backdropGreen, backdropBlue, sourceRed, sourceGreen, sourceBlue, out tempRed, out tempGreen, out tempBlue);
+						BlendMath.SetLuminosity(backdropRed, backdropGreen, backdropBlue, sourceRed, sourceGreen, sourceBlue, out tempRed, out tempGreen, out tempBlue);
 						break;
 
 					case PdfBlendMode.Hue:
 					default:
-						BlendMath.HidePage(backdropRed, backdropGreen, backdropBlue, sourceRed, sourceGreen, sourceBlue, out tempRed, out tempGreen, out tempBlue);
+						BlendMath.Color(backdropRed, backdropGreen, backdropBlue, sourceRed, sourceGreen, sourceBlue, out tempRed, out tempGreen, out tempBlue);
 						break;
 				}
 
-				rootOutput[arrayDest + 2] = (byte) ((BlendMath.InsertClient(255 - sourceAlpha, rootOutput[arrayDest + 2]) +
-										(BlendMath.InsertClient(255 - backdropAlpha, nameCollection[activePath + 2])) +
-										(BlendMath.InsertClient(convergeAlpha, tempBlue))));
+				rootOutput[arrayDest + 2] = (byte) ((BlendMath.Multiply(255 - sourceAlpha, rootOutput[arrayDest + 2]) +
+										(BlendMath.Multiply(255 - backdropAlpha, nameCollection[activePath + 2])) +
+										(BlendMath.Multiply(convergeAlpha, tempBlue))));
 
-				rootOutput[arrayDest + 1] = (byte) ((BlendMath.InsertClient(255 - sourceAlpha, rootOutput[arrayDest + 1]) +
-										(BlendMath.InsertClient(255 - backdropAlpha, nameCollection[activePath + 1])) +
-										(BlendMath.InsertClient(convergeAlpha, tempGreen))));
+				rootOutput[arrayDest + 1] = (byte) ((BlendMath.Multiply(255 - sourceAlpha, rootOutput[arrayDest + 1]) +
+										(BlendMath.Multiply(255 - backdropAlpha, nameCollection[activePath + 1])) +
+										(BlendMath.Multiply(convergeAlpha, tempGreen))));
 
-				rootOutput[arrayDest] = (byte) ((BlendMath.InsertClient(255 - sourceAlpha, rootOutput[arrayDest]) +
-									(BlendMath.InsertClient(255 - backdropAlpha, nameCollection[activePath])) +
-									(BlendMath.InsertClient(convergeAlpha, tempRed))));
+				rootOutput[arrayDest] = (byte) ((BlendMath.Multiply(255 - sourceAlpha, rootOutput[arrayDest]) +
+									(BlendMath.Multiply(255 - backdropAlpha, nameCollection[activePath])) +
+									(BlendMath.Multiply(convergeAlpha, tempRed))));
 
 				// The union alpha is written last, because each colour line above still reads the
 				// old backdrop alpha through backdropAlpha, which was captured earlier.

@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Render.Pcl
             // scale of 2 gives 0.15.
             double flatness = 0.3 / ctmScaleFactor;
 
-            m_lastToken.OrderProcess(m_nextFrame);
+            m_lastToken.Begin(m_nextFrame);
 
             if (isStroke)
             {
@@ -96,18 +96,18 @@ namespace Mivoza.Pdf.Render.Pcl
                     lineWidth = 1 / ctmScaleFactor;
 
                 if (gs.DashPattern != null && gs.DashPattern.Length > 0)
-                    m_lastToken.OpenDialog(path.Start, gs, renderingMatrix, flatness, lineWidth);
+                    m_lastToken.AddDashedStroke(path.Start, gs, renderingMatrix, flatness, lineWidth);
                 else
-                    m_lastToken.ToggleDrive(path.Start, gs, renderingMatrix, flatness, lineWidth);
+                    m_lastToken.AddStroke(path.Start, gs, renderingMatrix, flatness, lineWidth);
             }
             else
             {
-                m_lastToken.HidePage(path.Start, renderingMatrix, flatness);
+                m_lastToken.AddFill(path.Start, renderingMatrix, flatness);
             }
 
-            m_lastToken.RegisterXmlFile();
+            m_lastToken.Finish();
 
-            result = m_lastToken.InsertClient;
+            result = m_lastToken.Bounds;
 
             return result.ToArray();
         }
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             node.StrokeCtx.Flatness = flatness;
 
-            m_lastToken.OrderProcess(m_nextFrame);
+            m_lastToken.Begin(m_nextFrame);
 
             node.StrokeCtx.Ctm = renderingMatrix;
 
@@ -131,18 +131,18 @@ namespace Mivoza.Pdf.Render.Pcl
 
             if (node.StrokeCtx.DashPattern != null && node.StrokeCtx.DashPattern.Length > 0)
             {
-                m_lastToken.LoadSolution(((GraphicPath)node.DisplayItem).Start, stroke,
+                m_lastToken.AddContextDashedStroke(((GraphicPath)node.DisplayItem).Start, stroke,
                     renderingMatrix, flatness, lineWidth);
             }
             else
             {
-                m_lastToken.CleanStub(((GraphicPath)node.DisplayItem).Start, stroke,
+                m_lastToken.AddContextStroke(((GraphicPath)node.DisplayItem).Start, stroke,
                     renderingMatrix, flatness, lineWidth);
             }
 
 
-            m_lastToken.RegisterXmlFile();
-            BoundingBox drawingRegion = m_lastToken.InsertClient;
+            m_lastToken.Finish();
+            BoundingBox drawingRegion = m_lastToken.Bounds;
 
             BeginGroup(drawingRegion.ToArray(), node.SoftMask, node.BlendMode);
 
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     m_argbByteColor[1] = (byte)(node.Alpha * 255d);
                 }
 
-                ScanConverter.Build(m_lastToken, PdfFillMode.NotZero, devRegion, m_currentSurface,
+                ScanConverter.Fill(m_lastToken, PdfFillMode.NotZero, devRegion, m_currentSurface,
                     m_argbByteColor, false);
             }
 
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             node.StrokeCtx.Flatness = flatness;
 
-            m_lastToken.OrderProcess(m_nextFrame);
+            m_lastToken.Begin(m_nextFrame);
 
             node.StrokeCtx.Ctm = renderingMatrix;
 
@@ -191,34 +191,34 @@ namespace Mivoza.Pdf.Render.Pcl
 
             if (node.StrokeCtx.DashPattern != null && node.StrokeCtx.DashPattern.Length > 0)
             {
-                m_lastToken.LoadSolution(((GraphicPath)node.DisplayItem).Start, stroke,
+                m_lastToken.AddContextDashedStroke(((GraphicPath)node.DisplayItem).Start, stroke,
                     renderingMatrix, flatness, lineWidth);
             }
             else
             {
-                m_lastToken.CleanStub(((GraphicPath)node.DisplayItem).Start, stroke,
+                m_lastToken.AddContextStroke(((GraphicPath)node.DisplayItem).Start, stroke,
                     renderingMatrix, flatness, lineWidth);
             }
 
 
-            m_lastToken.RegisterXmlFile();
+            m_lastToken.Finish();
 
             SurfaceStackLevel newState = new SurfaceStackLevel();
             m_renderingSurfaceStack.Push(newState);
-            BoundingBox drawingRegion = m_lastToken.InsertClient;
+            BoundingBox drawingRegion = m_lastToken.Bounds;
 
             drawingRegion = BoundingBox.Intersect(drawingRegion, m_nextFrame);
 
-            newState.HidePage = new SingleChannelRenderingSurface(drawingRegion.X1, drawingRegion.Y1, drawingRegion.X2 - drawingRegion.X1, drawingRegion.Y2 - drawingRegion.Y1);
+            newState.MaskSurface = new SingleChannelRenderingSurface(drawingRegion.X1, drawingRegion.Y1, drawingRegion.X2 - drawingRegion.X1, drawingRegion.Y2 - drawingRegion.Y1);
 
             PdfRenderingSurface nextSurface = m_currentSurface.CreateCompatibleSurface(drawingRegion.X1, drawingRegion.Y1,
                 drawingRegion.X2 - drawingRegion.X1, drawingRegion.Y2 - drawingRegion.Y1);
 
-            ScanConverter.Build(m_lastToken, PdfFillMode.NotZero,
-                drawingRegion, newState.HidePage, null, false);
+            ScanConverter.Fill(m_lastToken, PdfFillMode.NotZero,
+                drawingRegion, newState.MaskSurface, null, false);
 
-            newState.ReplaceDatabase = m_nextFrame;
-            newState.SelectConfig = m_currentSurface;
+            newState.RestoreFrame = m_nextFrame;
+            newState.RestoreSurface = m_currentSurface;
 
             m_nextFrame = drawingRegion;
 
@@ -232,13 +232,13 @@ namespace Mivoza.Pdf.Render.Pcl
             double flatness = 0.3 / ctmScaleFactor;
 
 
-            m_lastToken.OrderProcess(m_nextFrame);
+            m_lastToken.Begin(m_nextFrame);
 
-            m_lastToken.HidePage(((GraphicPath)node.DisplayItem).Start,
+            m_lastToken.AddFill(((GraphicPath)node.DisplayItem).Start,
                 renderingMatrix, flatness);
 
-            m_lastToken.RegisterXmlFile();
-            BoundingBox drawingRegion = m_lastToken.InsertClient;
+            m_lastToken.Finish();
+            BoundingBox drawingRegion = m_lastToken.Bounds;
 
             BeginGroup(drawingRegion.ToArray(), node.SoftMask, node.BlendMode);
 
@@ -249,8 +249,8 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 bool disablePath = ((node.Flags & 1) == 1);
                 // Flag bit 1 marks a shared clip path. Anti-aliasing is used only when grid
-                // snapping is on and the token reports CheckQueue.
-                bool useAntialiasing = m_lastToken.CheckQueue && m_snapToGrid && !disablePath;
+                // snapping is on and the token reports IsRectangle.
+                bool useAntialiasing = m_lastToken.IsRectangle && m_snapToGrid && !disablePath;
 
                 node.ColorSpace.ConvertToRgb(node.Color, 0, m_argbByteColor, 0);
                 m_argbByteColor[3] = (byte)(node.Alpha * 255d);
@@ -266,7 +266,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 PdfFillMode fillMode = ((node.Flags & 2) == 2)
 ? PdfFillMode.NotZero : PdfFillMode.EvenOdd;
 
-                ScanConverter.Build(m_lastToken, fillMode, devRegion, m_currentSurface,
+                ScanConverter.Fill(m_lastToken, fillMode, devRegion, m_currentSurface,
                     m_argbByteColor, useAntialiasing);
             }
 
@@ -286,28 +286,28 @@ namespace Mivoza.Pdf.Render.Pcl
             // coverage is later unioned into the frame, so it must not be cut to the frame before
             // that.
             if (disablePath)
-                m_lastToken.OrderProcess(new BoundingBox(-65536, -65536, 65536, 65536));
+                m_lastToken.Begin(new BoundingBox(-65536, -65536, 65536, 65536));
             else
-                m_lastToken.OrderProcess(m_nextFrame);
+                m_lastToken.Begin(m_nextFrame);
 
-            m_lastToken.HidePage(((GraphicPath)node.DisplayItem).Start,
+            m_lastToken.AddFill(((GraphicPath)node.DisplayItem).Start,
                 renderingMatrix, flatness);
 
-            m_lastToken.RegisterXmlFile();
+            m_lastToken.Finish();
 
-            BoundingBox drawingRegion = m_lastToken.InsertClient;
+            BoundingBox drawingRegion = m_lastToken.Bounds;
 
             SurfaceStackLevel newState = null;
 
             // A clip with flag bit 1 set can merge into the clip level on top of the stack instead
             // of opening its own. This is only allowed when that level was itself opened as a
-            // shared clip, that is, its PublishNode is non-zero.
+            // shared clip, that is, its ClipLevel is non-zero.
             if (disablePath)
             {
                 if (m_renderingSurfaceStack.Count > 0)
                 {
                     newState = m_renderingSurfaceStack.Peek();
-                    if (newState.PublishNode == 0)
+                    if (newState.ClipLevel == 0)
                         newState = null;
                 }
             }
@@ -321,25 +321,25 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 m_renderingSurfaceStack.Push(newState);
 
-                newState.PublishNode = disablePath ? parentId + 1 : 0;
+                newState.ClipLevel = disablePath ? parentId + 1 : 0;
 
-                newState.ReplaceDatabase = m_nextFrame;
+                newState.RestoreFrame = m_nextFrame;
 
                 drawingRegion = BoundingBox.Intersect(drawingRegion, m_nextFrame);
                 m_nextFrame = drawingRegion;
 
-                // An empty or degenerate private clip still pushed its level, with SelectConfig
-                // and HidePage left null. ApplyClipPath will then only restore the frame and will
+                // An empty or degenerate private clip still pushed its level, with RestoreSurface
+                // and MaskSurface left null. ApplyClipPath will then only restore the frame and will
                 // not composite anything.
-                if (drawingRegion.X1 == drawingRegion.X2 || m_lastToken.CheckQueue)
+                if (drawingRegion.X1 == drawingRegion.X2 || m_lastToken.IsRectangle)
                 {
                     if (!disablePath)
                         return;
                 }
 
-                newState.SelectConfig = m_currentSurface;
+                newState.RestoreSurface = m_currentSurface;
 
-                newState.HidePage = new SingleChannelRenderingSurface(drawingRegion.X1, drawingRegion.Y1,
+                newState.MaskSurface = new SingleChannelRenderingSurface(drawingRegion.X1, drawingRegion.Y1,
                     drawingRegion.X2 - drawingRegion.X1, drawingRegion.Y2 - drawingRegion.Y1);
 
                 m_currentSurface = m_currentSurface.CreateCompatibleSurface(drawingRegion.X1, drawingRegion.Y1,
@@ -350,16 +350,16 @@ namespace Mivoza.Pdf.Render.Pcl
                 // A new shared level is opened when the top of the stack belongs to a different
                 // parent id. The frame and surface saved at that point are what ApplyClipPath
                 // later restores.
-                if (newState == null || newState.PublishNode != parentId + 1)
+                if (newState == null || newState.ClipLevel != parentId + 1)
                 {
                     newState = new SurfaceStackLevel();
                     m_renderingSurfaceStack.Push(newState);
 
-                    newState.PublishNode = parentId + 1;
+                    newState.ClipLevel = parentId + 1;
 
-                    newState.SelectConfig = m_currentSurface;
+                    newState.RestoreSurface = m_currentSurface;
 
-                    newState.ReplaceDatabase = m_nextFrame;
+                    newState.RestoreFrame = m_nextFrame;
                 }
 
                 // Shared clips grow the frame by union, so several paths under the same parent add
@@ -368,27 +368,27 @@ namespace Mivoza.Pdf.Render.Pcl
                 drawingRegion = BoundingBox.Union(drawingRegion, m_nextFrame);
                 m_nextFrame = drawingRegion;
 
-                if (newState.HidePage == null)
+                if (newState.MaskSurface == null)
                 {
-                    newState.HidePage = new SingleChannelRenderingSurface(drawingRegion.X1, drawingRegion.Y1, drawingRegion.X2 - drawingRegion.X1, drawingRegion.Y2 - drawingRegion.Y1);
+                    newState.MaskSurface = new SingleChannelRenderingSurface(drawingRegion.X1, drawingRegion.Y1, drawingRegion.X2 - drawingRegion.X1, drawingRegion.Y2 - drawingRegion.Y1);
                     m_currentSurface = m_currentSurface.CreateCompatibleSurface(drawingRegion.X1, drawingRegion.Y1,
                         drawingRegion.X2 - drawingRegion.X1, drawingRegion.Y2 - drawingRegion.Y1, true);
                 }
                 else
                 {
-                    newState.HidePage.GrowToInclude(drawingRegion);
+                    newState.MaskSurface.GrowToInclude(drawingRegion);
                     m_currentSurface.GrowToInclude(drawingRegion);
                 }
 
                 // The coverage is rasterised only inside the frame that was saved when the shared
                 // level was opened, so a union can never paint mask pixels outside the original
                 // clip.
-                drawingRegion = BoundingBox.Intersect(m_lastToken.InsertClient, newState.ReplaceDatabase);
+                drawingRegion = BoundingBox.Intersect(m_lastToken.Bounds, newState.RestoreFrame);
             }
 
             PdfFillMode fillMode = ((node.Flags & 2) == 2) ? PdfFillMode.NotZero : PdfFillMode.EvenOdd;
 
-            ScanConverter.Build(m_lastToken, fillMode, drawingRegion, newState.HidePage, null, false);
+            ScanConverter.Fill(m_lastToken, fillMode, drawingRegion, newState.MaskSurface, null, false);
         }
 
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
@@ -397,11 +397,11 @@ namespace Mivoza.Pdf.Render.Pcl
             if (m_renderingSurfaceStack.Count > 0)
             {
                 SurfaceStackLevel state = m_renderingSurfaceStack.Pop();
-                if (state.ReplaceDatabase != null)
+                if (state.RestoreFrame != null)
                 {
-                    m_nextFrame = state.ReplaceDatabase;
-                    PdfRenderingSurface childSurface = state.HidePage;
-                    PdfRenderingSurface mainSurface = state.SelectConfig;
+                    m_nextFrame = state.RestoreFrame;
+                    PdfRenderingSurface childSurface = state.MaskSurface;
+                    PdfRenderingSurface mainSurface = state.RestoreSurface;
 
                     if (childSurface != null && mainSurface != null)
                     {
@@ -546,7 +546,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             BeginGroup(box, node.SoftMask, node.BlendMode);
 
-            ImageDrawer.RegisterBookmark(img, m_currentSurface, m_nextFrame, imageMatrix, null, 0, (int)(node.Alpha * 255d));
+            ImageDrawer.Draw(img, m_currentSurface, m_nextFrame, imageMatrix, null, 0, (int)(node.Alpha * 255d));
 
             EndGroup(node.SoftMask, node.BlendMode);
         }
@@ -595,9 +595,9 @@ namespace Mivoza.Pdf.Render.Pcl
 
             if (imgMask == null)
             {
-                newState.ReplaceDatabase = m_nextFrame;
-                newState.HidePage = null;
-                newState.SelectConfig = null;
+                newState.RestoreFrame = m_nextFrame;
+                newState.MaskSurface = null;
+                newState.RestoreSurface = null;
                 m_nextFrame = new BoundingBox(0, 0, 0, 0);
                 return;
             }
@@ -608,14 +608,14 @@ namespace Mivoza.Pdf.Render.Pcl
             BoundingBox bounds = new BoundingBox(bounds3[0], bounds3[1], bounds3[2], bounds3[3]);
             bounds = BoundingBox.Intersect(bounds, m_nextFrame);
 
-            newState.HidePage = new SingleChannelRenderingSurface(bounds.X1, bounds.Y1, bounds.X2 - bounds.X1, bounds.Y2 - bounds.Y1);
+            newState.MaskSurface = new SingleChannelRenderingSurface(bounds.X1, bounds.Y1, bounds.X2 - bounds.X1, bounds.Y2 - bounds.Y1);
             PdfRenderingSurface toSurface = m_currentSurface.CreateCompatibleSurface(bounds.X1, bounds.Y1, bounds.X2 - bounds.X1, bounds.Y2 - bounds.Y1);
 
-            ImageDrawer.RegisterBookmark(imgMask, newState.HidePage,
-                newState.HidePage.Bounds, imageMatrix, null, 0, 255);
+            ImageDrawer.Draw(imgMask, newState.MaskSurface,
+                newState.MaskSurface.Bounds, imageMatrix, null, 0, 255);
 
-            newState.ReplaceDatabase = m_nextFrame;
-            newState.SelectConfig = m_currentSurface;
+            newState.RestoreFrame = m_nextFrame;
+            newState.RestoreSurface = m_currentSurface;
 
             m_nextFrame = bounds;
 
@@ -699,7 +699,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 m_argbByteColor[1] = (byte)(node.Alpha * 255d);
             }
 
-            ImageDrawer.RegisterBookmark(img, m_currentSurface, m_currentSurface.Bounds, imageMatrix, m_argbByteColor, 0, (int)(node.Alpha * 255d));
+            ImageDrawer.Draw(img, m_currentSurface, m_currentSurface.Bounds, imageMatrix, m_argbByteColor, 0, (int)(node.Alpha * 255d));
 
             EndGroup(node.SoftMask, node.BlendMode);
         }
@@ -749,7 +749,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 
 
-            ImageDrawer.RegisterBookmark(img, m_currentSurface, m_currentSurface.Bounds, invM, m_argbByteColor, 0, (int)(node.Alpha * 255d));
+            ImageDrawer.Draw(img, m_currentSurface, m_currentSurface.Bounds, invM, m_argbByteColor, 0, (int)(node.Alpha * 255d));
 
             EndGroup(node.SoftMask, node.BlendMode);
 
@@ -774,8 +774,8 @@ namespace Mivoza.Pdf.Render.Pcl
             PdfRenderingSurface imageSurface = m_currentSurface.CreateCompatibleSurface(tileArea.X1,
                 tileArea.Y1, tileArea.X2 - tileArea.X1, tileArea.Y2 - tileArea.Y1);
 
-            newState.ReplaceDatabase = m_nextFrame;
-            newState.SelectConfig = m_currentSurface;
+            newState.RestoreFrame = m_nextFrame;
+            newState.RestoreSurface = m_currentSurface;
 
             m_nextFrame = tileArea;
             m_currentSurface = imageSurface;
@@ -789,10 +789,10 @@ namespace Mivoza.Pdf.Render.Pcl
             if (m_renderingSurfaceStack.Count > 0)
             {
                 SurfaceStackLevel newState = m_renderingSurfaceStack.Pop();
-                m_nextFrame = newState.ReplaceDatabase;
+                m_nextFrame = newState.RestoreFrame;
                 surface = m_currentSurface;
-                if (newState.SelectConfig != null)
-                    m_currentSurface = newState.SelectConfig;
+                if (newState.RestoreSurface != null)
+                    m_currentSurface = newState.RestoreSurface;
             }
 
             // If the stack was empty, the tile and the cache entry are set to null, and
@@ -917,8 +917,8 @@ namespace Mivoza.Pdf.Render.Pcl
 
             m_renderingSurfaceStack.Push(newState);
 
-            newState.ReplaceDatabase = m_nextFrame;
-            newState.SelectConfig = m_currentSurface;
+            newState.RestoreFrame = m_nextFrame;
+            newState.RestoreSurface = m_currentSurface;
 
             m_nextFrame = drawingRegion;
             m_currentSurface = toSurface;
@@ -978,8 +978,8 @@ namespace Mivoza.Pdf.Render.Pcl
                 }
 
                 softMask.SoftMaskSurface = resSoftMaskSurface;
-                m_nextFrame = newState.ReplaceDatabase;
-                m_currentSurface = newState.SelectConfig;
+                m_nextFrame = newState.RestoreFrame;
+                m_currentSurface = newState.RestoreSurface;
             }
         }
 
@@ -1007,9 +1007,9 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 m_renderingSurfaceStack.Push(newState);
 
-                newState.ReplaceDatabase = m_nextFrame;
-                newState.HidePage = softMask.SoftMaskSurface;
-                newState.SelectConfig = m_currentSurface;
+                newState.RestoreFrame = m_nextFrame;
+                newState.MaskSurface = softMask.SoftMaskSurface;
+                newState.RestoreSurface = m_currentSurface;
 
                 BoundingBox toNewSurface = softMask.SoftMaskSurface.Bounds;
 
@@ -1042,8 +1042,8 @@ namespace Mivoza.Pdf.Render.Pcl
                 PdfRenderingSurface toSurface = m_currentSurface.CreateCompatibleSurface(drawingRegion.X1,
                     drawingRegion.Y1, drawingRegion.X2 - drawingRegion.X1, drawingRegion.Y2 - drawingRegion.Y1);
 
-                newState.ReplaceDatabase = m_nextFrame;
-                newState.SelectConfig = m_currentSurface;
+                newState.RestoreFrame = m_nextFrame;
+                newState.RestoreSurface = m_currentSurface;
                 m_nextFrame = drawingRegion;
                 m_currentSurface = toSurface;
 
@@ -1063,10 +1063,10 @@ namespace Mivoza.Pdf.Render.Pcl
                         SurfaceStackLevel newState = m_renderingSurfaceStack.Pop();
 
                         child = m_currentSurface;
-                        if (newState.SelectConfig != null)
+                        if (newState.RestoreSurface != null)
                         {
-                            m_nextFrame = newState.ReplaceDatabase;
-                            m_currentSurface = newState.SelectConfig;
+                            m_nextFrame = newState.RestoreFrame;
+                            m_currentSurface = newState.RestoreSurface;
 
                             SurfaceCompositor.RegisterBookmark(m_currentSurface, child,
                                 (int)(child.Alpha * 255d + 0.5),
@@ -1126,8 +1126,8 @@ namespace Mivoza.Pdf.Render.Pcl
             toSurface.IsKnockout = transGroup.Knockout;
             toSurface.Alpha = node.Alpha;
 
-            newState.ReplaceDatabase = m_nextFrame;
-            newState.SelectConfig = m_currentSurface;
+            newState.RestoreFrame = m_nextFrame;
+            newState.RestoreSurface = m_currentSurface;
 
             m_nextFrame = drawingRegion;
 
@@ -1144,10 +1144,10 @@ namespace Mivoza.Pdf.Render.Pcl
                 SurfaceStackLevel newState = m_renderingSurfaceStack.Pop();
 
                 child = m_currentSurface;
-                if (newState.SelectConfig != null)
+                if (newState.RestoreSurface != null)
                 {
-                    m_nextFrame = newState.ReplaceDatabase;
-                    m_currentSurface = newState.SelectConfig;
+                    m_nextFrame = newState.RestoreFrame;
+                    m_currentSurface = newState.RestoreSurface;
 
                     SurfaceCompositor.Build(m_currentSurface, child,
                         (int)(child.Alpha * 255d + 0.5),
@@ -1261,8 +1261,8 @@ namespace Mivoza.Pdf.Render.Pcl
             PdfRenderingSurface gliphSurface = new NChannelRenderingSurface(glyphBounds.X1,
                 glyphBounds.Y1, glyphBounds.X2 - glyphBounds.X1, glyphBounds.Y2 - glyphBounds.Y1, 2);
 
-            newState.ReplaceDatabase = m_nextFrame;
-            newState.SelectConfig = m_currentSurface;
+            newState.RestoreFrame = m_nextFrame;
+            newState.RestoreSurface = m_currentSurface;
 
             m_nextFrame = glyphBounds;
             m_currentSurface = gliphSurface;
@@ -1280,12 +1280,12 @@ namespace Mivoza.Pdf.Render.Pcl
             if (m_renderingSurfaceStack.Count > 0)
             {
                 SurfaceStackLevel newState = m_renderingSurfaceStack.Pop();
-                m_nextFrame = newState.ReplaceDatabase;
+                m_nextFrame = newState.RestoreFrame;
 
                 gliphSurface = m_currentSurface as NChannelRenderingSurface;
-                if (newState.SelectConfig != null)
+                if (newState.RestoreSurface != null)
                 {
-                    m_currentSurface = newState.SelectConfig;
+                    m_currentSurface = newState.RestoreSurface;
                 }
 
                 SingleChannelRenderingSurface resGliphSurface = new SingleChannelRenderingSurface(gliphSurface.X, gliphSurface.Y, gliphSurface.Width, gliphSurface.Height);

@@ -10,12 +10,12 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// </summary>
 	internal class SurfaceStackLevel
 	{
-		internal PdfRenderingSurface HidePage { get; set; }
+		internal PdfRenderingSurface MaskSurface { get; set; }
 
-		internal BoundingBox ReplaceDatabase { get; set; }
+		internal BoundingBox RestoreFrame { get; set; }
 
-		internal PdfRenderingSurface SelectConfig { get; set; }
+		internal PdfRenderingSurface RestoreSurface { get; set; }
 
-		internal int PublishNode { get; set; }
+		internal int ClipLevel { get; set; }
 	}
 }

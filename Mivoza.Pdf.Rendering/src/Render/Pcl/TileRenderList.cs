@@ -31,11 +31,11 @@ namespace Mivoza.Pdf.Render.Pcl
 
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal override void OrderDrive(Mivoza.Pdf.Rendering.Core.GraphicPath path, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix)
+		internal override void AddStrokePath(Mivoza.Pdf.Rendering.Core.GraphicPath path, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix)
 		{
 			// The base call runs first so the step is already recorded when the renderer is
 			// called.
-			base.OrderDrive(path, state, matrix);
+			base.AddStrokePath(path, state, matrix);
 			// The renderer receives lastUri as it stood before this step, together with the
 			// settings given at construction.
 			renderer.RenderNodes(this.lastUri, this.settings);
@@ -45,131 +45,131 @@ namespace Mivoza.Pdf.Render.Pcl
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal override void ChangeToolbar(Mivoza.Pdf.Rendering.Core.GraphicPath path, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix, Mivoza.Pdf.Graphics.PdfFillMode fillMode, bool flag)
+		internal override void AddFillPath(Mivoza.Pdf.Rendering.Core.GraphicPath path, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix, Mivoza.Pdf.Graphics.PdfFillMode fillMode, bool flag)
 		{
-			base.ChangeToolbar(path, state, matrix, fillMode, flag);
+			base.AddFillPath(path, state, matrix, fillMode, flag);
 			this.renderer.RenderNodes(this.lastUri, this.settings);
 			this.lastUri = this.activeValues;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal override void InsertClient(Mivoza.Pdf.Rendering.Core.GraphicPath path, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix, Mivoza.Pdf.Graphics.PdfFillMode fillMode, bool flag)
+		internal override void AddClipPath(Mivoza.Pdf.Rendering.Core.GraphicPath path, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix, Mivoza.Pdf.Graphics.PdfFillMode fillMode, bool flag)
 		{
-			base.InsertClient(path, state, matrix, fillMode, flag);
+			base.AddClipPath(path, state, matrix, fillMode, flag);
 			this.renderer.RenderNodes(this.lastUri, this.settings);
 			this.lastUri = this.activeValues;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal override void CheckQueue(Mivoza.Pdf.Rendering.Core.GraphicPath path, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix)
+		internal override void AddClipStrokePath(Mivoza.Pdf.Rendering.Core.GraphicPath path, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix)
 		{
-			base.CheckQueue(path, state, matrix);
+			base.AddClipStrokePath(path, state, matrix);
 			renderer.RenderNodes(this.lastUri, this.settings);
 			this.lastUri = this.activeValues;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal override void OrderProcess()
+		internal override void AddEndClip()
 		{
-			base.OrderProcess();
+			base.AddEndClip();
 			this.renderer.RenderNodes(this.lastUri, this.settings);
 			this.lastUri = this.activeValues;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal override void RegisterXmlFile(Mivoza.Pdf.Rendering.Core.GraphicShading shading, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix, bool flag)
+		internal override void AddFillShading(Mivoza.Pdf.Rendering.Core.GraphicShading shading, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix, bool flag)
 		{
-			base.RegisterXmlFile(shading, state, matrix, flag);
+			base.AddFillShading(shading, state, matrix, flag);
 			this.renderer.RenderNodes(this.lastUri, this.settings);
 			this.lastUri = this.activeValues;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal override void InsertActivity(Mivoza.Pdf.Rendering.Core.GraphicImage image, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix)
+		internal override void AddFillImage(Mivoza.Pdf.Rendering.Core.GraphicImage image, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix)
 		{
-			base.InsertActivity(image, state, matrix);
+			base.AddFillImage(image, state, matrix);
 			renderer.RenderNodes(this.lastUri, this.settings);
 			this.lastUri = this.activeValues;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal override void ReplaceDatabase(Mivoza.Pdf.Rendering.Core.GraphicImage image, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix)
+		internal override void AddClipImageMask(Mivoza.Pdf.Rendering.Core.GraphicImage image, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix)
 		{
-			base.ReplaceDatabase(image, state, matrix);
+			base.AddClipImageMask(image, state, matrix);
 			renderer.RenderNodes(this.lastUri, this.settings);
 			this.lastUri = this.activeValues;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal override void SelectConfig(Mivoza.Pdf.Rendering.Core.GraphicImage image, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix)
+		internal override void AddFillImageWithMask(Mivoza.Pdf.Rendering.Core.GraphicImage image, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix)
 		{
-			base.SelectConfig(image, state, matrix);
+			base.AddFillImageWithMask(image, state, matrix);
 			renderer.RenderNodes(this.lastUri, this.settings);
 			this.lastUri = this.activeValues;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal override void HidePage(Mivoza.Pdf.Rendering.Core.GraphicImage image, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix)
+		internal override void AddFillImageMask(Mivoza.Pdf.Rendering.Core.GraphicImage image, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix)
 		{
-			base.HidePage(image, state, matrix);
+			base.AddFillImageMask(image, state, matrix);
 			renderer.RenderNodes(this.lastUri, this.settings);
 			this.lastUri = this.activeValues;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal override void ToggleDrive(Mivoza.Pdf.Rendering.Core.GraphicPattern pattern, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix)
+		internal override void AddBeginPatternTile(Mivoza.Pdf.Rendering.Core.GraphicPattern pattern, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix)
 		{
-			base.ToggleDrive(pattern, state, matrix);
+			base.AddBeginPatternTile(pattern, state, matrix);
 			renderer.RenderNodes(this.lastUri, this.settings);
 			this.lastUri = this.activeValues;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal override void OpenDialog(Mivoza.Pdf.Rendering.Core.GraphicPattern pattern)
+		internal override void AddEndPatternTile(Mivoza.Pdf.Rendering.Core.GraphicPattern pattern)
 		{
-			base.OpenDialog(pattern);
+			base.AddEndPatternTile(pattern);
 			renderer.RenderNodes(this.lastUri, this.settings);
 			this.lastUri = this.activeValues;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal override void CleanStub(Mivoza.Pdf.Rendering.Core.GraphicPath path, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix, bool flag)
+		internal override void AddRenderPattern(Mivoza.Pdf.Rendering.Core.GraphicPath path, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix, bool flag)
 		{
-			base.CleanStub(path, state, matrix, flag);
+			base.AddRenderPattern(path, state, matrix, flag);
 			this.renderer.RenderNodes(this.lastUri, this.settings);
 			this.lastUri = this.activeValues;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal override void LoadSolution(double[] values, PdfRenderingGraphicsState state)
+		internal override void AddBeginSoftMask(double[] values, PdfRenderingGraphicsState state)
 		{
 
 			// Without an OrderIcon nothing is recorded, the renderer is not called and lastUri
 			// stays unchanged.
 			if (state.SoftMask != null)
 			{
-				base.LoadSolution(values, state);
+				base.AddBeginSoftMask(values, state);
 				this.renderer.RenderNodes(this.lastUri, this.settings);
 				this.lastUri = this.activeValues;
 			}
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal override void NavigateTreeNode(PdfRenderingGraphicsState state)
+		internal override void AddEndSoftMask(PdfRenderingGraphicsState state)
 
 		{
 			if (state.SoftMask != null)
 			{
-				base.NavigateTreeNode(state);
+				base.AddEndSoftMask(state);
 				renderer.RenderNodes(this.lastUri, this.settings);
 				this.lastUri = this.activeValues;
 			}
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal override void RegisterBookmark(double[] values, PdfRenderingGraphicsState state)
+		internal override void AddBeginGroup(double[] values, PdfRenderingGraphicsState state)
 		{
-			base.RegisterBookmark(values, state);
+			base.AddBeginGroup(values, state);
 
 			// The base call does not always change activeValues. Forwarding only on a new
 			// reference keeps the same value from reaching the renderer twice.
@@ -181,9 +181,9 @@ namespace Mivoza.Pdf.Render.Pcl
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal override void PublishNode(PdfRenderingGraphicsState state)
+		internal override void AddEndGroup(PdfRenderingGraphicsState state)
 		{
-			base.PublishNode(state);
+			base.AddEndGroup(state);
 
 			if (!ReferenceEquals(this.lastUri, this.activeValues))
 			{
@@ -193,34 +193,34 @@ namespace Mivoza.Pdf.Render.Pcl
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal override void HideOptions(double[] values, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix, Mivoza.Pdf.Graphics.PdfTransparencyGroup group)
+		internal override void AddBeginTransparencyGroup(double[] values, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix, Mivoza.Pdf.Graphics.PdfTransparencyGroup group)
 		{
-            base.HideOptions(values, state, matrix, group);
+            base.AddBeginTransparencyGroup(values, state, matrix, group);
 			this.renderer.RenderNodes(this.lastUri, this.settings);
 			this.lastUri = this.activeValues;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal override void ViewConnection()
+		internal override void AddEndTransparencyGroup()
 		{
-			base.ViewConnection();
+			base.AddEndTransparencyGroup();
 			renderer.RenderNodes(lastUri, settings);
 			lastUri = this.activeValues;
 		}
 
-		internal override void DisableAssistant(PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix)
+		internal override void AddRenderType3Text(PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix)
 		{
-            base.DisableAssistant(state, matrix);
+            base.AddRenderType3Text(state, matrix);
 			renderer.RenderNodes(this.lastUri, this.settings);
 			this.lastUri = this.activeValues;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal override int HideActivity(Mivoza.Pdf.Core.PdfStream stream, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix, Mivoza.Pdf.Graphics.PdfMatrix otherMatrix)
+		internal override int AddBeginType3Glyph(Mivoza.Pdf.Core.PdfStream stream, PdfRenderingGraphicsState state, Mivoza.Pdf.Graphics.PdfMatrix matrix, Mivoza.Pdf.Graphics.PdfMatrix otherMatrix)
 		{
             // The base result is kept, the renderer is given the step, and only then is the result
             // returned.
-            var result = base.HideActivity(stream, state, matrix, otherMatrix);
+            var result = base.AddBeginType3Glyph(stream, state, matrix, otherMatrix);
 			this.renderer.RenderNodes(this.lastUri, this.settings);
 			this.lastUri = this.activeValues;
 
@@ -228,9 +228,9 @@ namespace Mivoza.Pdf.Render.Pcl
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal override void ChangeDatabase(Mivoza.Pdf.Rendering.Core.Fonts.GlyphDisplayContext context)
+		internal override void AddEndType3Glyph(Mivoza.Pdf.Rendering.Core.Fonts.GlyphDisplayContext context)
 		{
-			base.ChangeDatabase(context);
+			base.AddEndType3Glyph(context);
 			renderer.RenderNodes(lastUri, settings);
 			lastUri = this.activeValues;
 		}

@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Render.Pcl
         protected override GlyphDefinition BuildGlyph(int activeValues)
         {
             Type1GlyphBuilder glyphDataGenerator = new Type1GlyphBuilder(this);
-            GlyphDefinition glyph = glyphDataGenerator.OrderProcess(activeValues);
+            GlyphDefinition glyph = glyphDataGenerator.GetGlyph(activeValues);
             return glyph;
         }
         internal override int GetGlyphIndexByName(string activeValues)

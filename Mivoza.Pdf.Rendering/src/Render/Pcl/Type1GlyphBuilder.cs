@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="glyphKey">character code for which glyph need to be found</param>
 		/// <returns>glyph definition</returns>
-		internal GlyphDefinition OrderProcess(int glyphKey)
+		internal GlyphDefinition GetGlyph(int glyphKey)
 		{
 			// A key of 256 or more yields an empty definition with no outline, so callers always
 			// receive a non-null result.

@@ -373,32 +373,32 @@ namespace Mivoza.Pdf.Rendering.Core
                     var x = x0 + (x1 - x0) * i / (double)(GraphicShading.ValueCount);
                     var x_1 = x0 + (x1 - x0) * (i + 1) / (double)(GraphicShading.ValueCount);
 
-                    vertexes[0].activeValues = x;
-                    vertexes[0].lastUri = y;
+                    vertexes[0].X = x;
+                    vertexes[0].Y = y;
 
-                    vertexes[1].activeValues = x_1;
-                    vertexes[1].lastUri = y;
+                    vertexes[1].X = x_1;
+                    vertexes[1].Y = y;
 
-                    vertexes[2].activeValues = x_1;
-                    vertexes[2].lastUri = y_1;
+                    vertexes[2].X = x_1;
+                    vertexes[2].Y = y_1;
 
-                    vertexes[3].activeValues = x;
-                    vertexes[3].lastUri = y_1;
+                    vertexes[3].X = x;
+                    vertexes[3].Y = y_1;
 
                     // The function must be evaluated at the untransformed domain coordinates. This
                     // has to happen before the vertex position is overwritten with its transformed
                     // value.
                     for (int m = 0; m < 4; ++m)
                     {
-                        point[0] = vertexes[m].activeValues;
-                        point[1] = vertexes[m].lastUri;
-                        vertexes[m].activeGenerator = function.Calculate(point);
+                        point[0] = vertexes[m].X;
+                        point[1] = vertexes[m].Y;
+                        vertexes[m].Values = function.Calculate(point);
 
-                        transformedPoint.X = vertexes[m].activeValues;
-                        transformedPoint.Y = vertexes[m].lastUri;
+                        transformedPoint.X = vertexes[m].X;
+                        transformedPoint.Y = vertexes[m].Y;
                         transformedPoint = matrix.TransformPoint(transformedPoint.X, transformedPoint.Y);
-                        vertexes[m].activeValues = transformedPoint.X;
-                        vertexes[m].lastUri = transformedPoint.Y;
+                        vertexes[m].X = transformedPoint.X;
+                        vertexes[m].Y = transformedPoint.Y;
                     }
 
                     GraphicShading.AddQuad(shading, vertexes[0], vertexes[1], vertexes[2], vertexes[3]);
@@ -469,16 +469,16 @@ namespace Mivoza.Pdf.Rendering.Core
             shading.Extend[1] = e1;
 
             var vertex = new MeshVertex();
-            vertex.activeValues = x0;
-            vertex.lastUri = y0;
-            vertex.activeGenerator[0] = 0;
+            vertex.X = x0;
+            vertex.Y = y0;
+            vertex.Values[0] = 0;
 
             GraphicShading.AddVertex(shading, vertex);
 
             var vertex_1 = new MeshVertex();
-            vertex_1.activeValues = x1;
-            vertex_1.lastUri = y1;
-            vertex_1.activeGenerator[0] = 0;
+            vertex_1.X = x1;
+            vertex_1.Y = y1;
+            vertex_1.Values[0] = 0;
 
             GraphicShading.AddVertex(shading, vertex_1);
         }
@@ -545,16 +545,16 @@ namespace Mivoza.Pdf.Rendering.Core
             shading.Extend[1] = e1;
 
             var vertex = new MeshVertex();
-            vertex.activeValues = x0;
-            vertex.lastUri = y0;
-            vertex.activeGenerator[0] = r0;
+            vertex.X = x0;
+            vertex.Y = y0;
+            vertex.Values[0] = r0;
 
             GraphicShading.AddVertex(shading, vertex);
 
             var vertex_1 = new MeshVertex();
-            vertex_1.activeValues = x1;
-            vertex_1.lastUri = y1;
-            vertex_1.activeGenerator[0] = r1;
+            vertex_1.X = x1;
+            vertex_1.Y = y1;
+            vertex_1.Values[0] = r1;
 
             GraphicShading.AddVertex(shading, vertex_1);
         }
@@ -596,11 +596,11 @@ namespace Mivoza.Pdf.Rendering.Core
 
                 // The new vertex is read into slot 3 first. Which triangle it joins is decided by
                 // the flag.
-                triangle[3].activeValues = ReadScaledValue(reader, parameters.BitsPerCoordinate, parameters.XMin, parameters.XMax);
-                triangle[3].lastUri = ReadScaledValue(reader, parameters.BitsPerCoordinate, parameters.YMin, parameters.YMax);
+                triangle[3].X = ReadScaledValue(reader, parameters.BitsPerCoordinate, parameters.XMin, parameters.XMax);
+                triangle[3].Y = ReadScaledValue(reader, parameters.BitsPerCoordinate, parameters.YMin, parameters.YMax);
                 for (i = 0; i < colorValuesCount; ++i)
                 {
-                    triangle[3].activeGenerator[i] = ReadScaledValue(reader, parameters.BitsPerComponent, parameters.ColorMin[i], parameters.ColorMax[i]);
+                    triangle[3].Values[i] = ReadScaledValue(reader, parameters.BitsPerComponent, parameters.ColorMin[i], parameters.ColorMax[i]);
                 }
 
                 switch (edge)
@@ -613,20 +613,20 @@ namespace Mivoza.Pdf.Rendering.Core
 
                             var flags = reader.ReadBits(parameters.BitsPerFlag);
 
-                            triangle[1].activeValues = ReadScaledValue(reader, parameters.BitsPerCoordinate, parameters.XMin, parameters.XMax);
-                            triangle[1].lastUri = ReadScaledValue(reader, parameters.BitsPerCoordinate, parameters.YMin, parameters.YMax);
+                            triangle[1].X = ReadScaledValue(reader, parameters.BitsPerCoordinate, parameters.XMin, parameters.XMax);
+                            triangle[1].Y = ReadScaledValue(reader, parameters.BitsPerCoordinate, parameters.YMin, parameters.YMax);
                             for (i = 0; i < colorValuesCount; ++i)
                             {
-                                triangle[1].activeGenerator[i] = ReadScaledValue(reader, parameters.BitsPerComponent, parameters.ColorMin[i], parameters.ColorMax[i]);
+                                triangle[1].Values[i] = ReadScaledValue(reader, parameters.BitsPerComponent, parameters.ColorMin[i], parameters.ColorMax[i]);
                             }
 
                             reader.ReadBits(parameters.BitsPerFlag);
 
-                            triangle[2].activeValues = ReadScaledValue(reader, parameters.BitsPerCoordinate, parameters.XMin, parameters.XMax);
-                            triangle[2].lastUri = ReadScaledValue(reader, parameters.BitsPerCoordinate, parameters.YMin, parameters.YMax);
+                            triangle[2].X = ReadScaledValue(reader, parameters.BitsPerCoordinate, parameters.XMin, parameters.XMax);
+                            triangle[2].Y = ReadScaledValue(reader, parameters.BitsPerCoordinate, parameters.YMin, parameters.YMax);
                             for (i = 0; i < colorValuesCount; ++i)
                             {
-                                triangle[2].activeGenerator[i] = ReadScaledValue(reader, parameters.BitsPerComponent, parameters.ColorMin[i], parameters.ColorMax[i]);
+                                triangle[2].Values[i] = ReadScaledValue(reader, parameters.BitsPerComponent, parameters.ColorMin[i], parameters.ColorMax[i]);
                             }
 
                             GraphicShading.AddTriangle(shading, triangle[0], triangle[1], triangle[2]);
@@ -713,11 +713,11 @@ namespace Mivoza.Pdf.Rendering.Core
                 // Read row
                 for (i = 0; i < parameters.VerticesPerRow; ++i)
                 {
-                    previousRow[i].activeValues = ReadScaledValue(reader, parameters.BitsPerCoordinate, parameters.XMin, parameters.XMax);
-                    previousRow[i].lastUri = ReadScaledValue(reader, parameters.BitsPerCoordinate, parameters.YMin, parameters.YMax);
+                    previousRow[i].X = ReadScaledValue(reader, parameters.BitsPerCoordinate, parameters.XMin, parameters.XMax);
+                    previousRow[i].Y = ReadScaledValue(reader, parameters.BitsPerCoordinate, parameters.YMin, parameters.YMax);
                     for (int j = 0; j < colorValuesCount; ++j)
                     {
-                        previousRow[i].activeGenerator[j] = ReadScaledValue(reader, parameters.BitsPerComponent, parameters.ColorMin[j], parameters.ColorMax[j]);
+                        previousRow[i].Values[j] = ReadScaledValue(reader, parameters.BitsPerComponent, parameters.ColorMin[j], parameters.ColorMax[j]);
                     }
                 }
 
@@ -876,7 +876,7 @@ namespace Mivoza.Pdf.Rendering.Core
 
                     for (j = 0; j < 4; ++j)
                     {
-                        Array.Copy(colorValues[j], map.lastUri[j], colorValuesCount);
+                        Array.Copy(colorValues[j], map.CornerColors[j], colorValuesCount);
                     }
 
                     // With depths 3 and 3 the patch is cut into 8 strips in u, and each strip into
@@ -1029,7 +1029,7 @@ namespace Mivoza.Pdf.Rendering.Core
 
                     for (j = 0; j < 4; ++j)
                     {                        
-                        Array.Copy(colorValues[j], map.lastUri[j], colorValuesCount);
+                        Array.Copy(colorValues[j], map.CornerColors[j], colorValuesCount);
                     }
 
                     SubdividePatchU(shading, map, 3, 3);
@@ -1076,11 +1076,11 @@ namespace Mivoza.Pdf.Rendering.Core
         {
             int colorComponentsPerValue = (shading.UseFunction ? 1 : shading.ColorSpace.ColorComponentCount);
 
-            shading.Mesh.Add(vertex.activeValues);
-            shading.Mesh.Add(vertex.lastUri);
+            shading.Mesh.Add(vertex.X);
+            shading.Mesh.Add(vertex.Y);
             for (int i = 0; i < colorComponentsPerValue; ++i)
             {
-                shading.Mesh.Add(vertex.activeGenerator[i]);
+                shading.Mesh.Add(vertex.Values[i]);
             }
         }
 
@@ -1238,59 +1238,59 @@ namespace Mivoza.Pdf.Rendering.Core
             var result = new MeshPatch();
             if (shadingType == 6)
             {
-                result.activeValues[0][0] = points[0];
-                result.activeValues[0][1] = points[1];
-                result.activeValues[0][2] = points[2];
-                result.activeValues[0][3] = points[3];
+                result.ControlPoints[0][0] = points[0];
+                result.ControlPoints[0][1] = points[1];
+                result.ControlPoints[0][2] = points[2];
+                result.ControlPoints[0][3] = points[3];
 
-                result.activeValues[1][3] = points[4];
+                result.ControlPoints[1][3] = points[4];
 
-                result.activeValues[2][3] = points[5];
+                result.ControlPoints[2][3] = points[5];
 
-                result.activeValues[3][3] = points[6];
-                result.activeValues[3][2] = points[7];
-                result.activeValues[3][1] = points[8];
-                result.activeValues[3][0] = points[9];
+                result.ControlPoints[3][3] = points[6];
+                result.ControlPoints[3][2] = points[7];
+                result.ControlPoints[3][1] = points[8];
+                result.ControlPoints[3][0] = points[9];
 
-                result.activeValues[2][0] = points[10];
+                result.ControlPoints[2][0] = points[10];
 
-                result.activeValues[1][0] = points[11];
+                result.ControlPoints[1][0] = points[11];
 
                 // For Coons patches the inner points are derived from the boundary. Each call
                 // passes the nearest corner first, then its two neighbours on the border.
-                result.activeValues[1][1] = GraphicShading.ComputeInnerControlPoint(result.activeValues[0][0], result.activeValues[0][1], result.activeValues[1][0], result.activeValues[0][3],
-                    result.activeValues[3][0], result.activeValues[3][1], result.activeValues[1][3], result.activeValues[3][3]);
-                result.activeValues[1][2] = GraphicShading.ComputeInnerControlPoint(result.activeValues[0][3], result.activeValues[0][2], result.activeValues[1][3], result.activeValues[0][0],
-                    result.activeValues[3][3], result.activeValues[3][2], result.activeValues[1][0], result.activeValues[3][0]);
-                result.activeValues[2][1] = GraphicShading.ComputeInnerControlPoint(result.activeValues[3][0], result.activeValues[3][1], result.activeValues[2][0], result.activeValues[3][3],
-                    result.activeValues[0][0], result.activeValues[0][1], result.activeValues[2][3], result.activeValues[0][3]);
-                result.activeValues[2][2] = GraphicShading.ComputeInnerControlPoint(result.activeValues[3][3], result.activeValues[3][2], result.activeValues[2][3], result.activeValues[3][0],
-                    result.activeValues[0][3], result.activeValues[0][2], result.activeValues[2][0], result.activeValues[0][0]);
+                result.ControlPoints[1][1] = GraphicShading.ComputeInnerControlPoint(result.ControlPoints[0][0], result.ControlPoints[0][1], result.ControlPoints[1][0], result.ControlPoints[0][3],
+                    result.ControlPoints[3][0], result.ControlPoints[3][1], result.ControlPoints[1][3], result.ControlPoints[3][3]);
+                result.ControlPoints[1][2] = GraphicShading.ComputeInnerControlPoint(result.ControlPoints[0][3], result.ControlPoints[0][2], result.ControlPoints[1][3], result.ControlPoints[0][0],
+                    result.ControlPoints[3][3], result.ControlPoints[3][2], result.ControlPoints[1][0], result.ControlPoints[3][0]);
+                result.ControlPoints[2][1] = GraphicShading.ComputeInnerControlPoint(result.ControlPoints[3][0], result.ControlPoints[3][1], result.ControlPoints[2][0], result.ControlPoints[3][3],
+                    result.ControlPoints[0][0], result.ControlPoints[0][1], result.ControlPoints[2][3], result.ControlPoints[0][3]);
+                result.ControlPoints[2][2] = GraphicShading.ComputeInnerControlPoint(result.ControlPoints[3][3], result.ControlPoints[3][2], result.ControlPoints[2][3], result.ControlPoints[3][0],
+                    result.ControlPoints[0][3], result.ControlPoints[0][2], result.ControlPoints[2][0], result.ControlPoints[0][0]);
             }
             else if (shadingType == 7)
             {
-                result.activeValues[0][0] = points[0];
-                result.activeValues[0][1] = points[1];
-                result.activeValues[0][2] = points[2];
-                result.activeValues[0][3] = points[3];
+                result.ControlPoints[0][0] = points[0];
+                result.ControlPoints[0][1] = points[1];
+                result.ControlPoints[0][2] = points[2];
+                result.ControlPoints[0][3] = points[3];
 
-                result.activeValues[1][3] = points[4];
+                result.ControlPoints[1][3] = points[4];
 
-                result.activeValues[2][3] = points[5];
+                result.ControlPoints[2][3] = points[5];
 
-                result.activeValues[3][3] = points[6];
-                result.activeValues[3][2] = points[7];
-                result.activeValues[3][1] = points[8];
-                result.activeValues[3][0] = points[9];
+                result.ControlPoints[3][3] = points[6];
+                result.ControlPoints[3][2] = points[7];
+                result.ControlPoints[3][1] = points[8];
+                result.ControlPoints[3][0] = points[9];
 
-                result.activeValues[2][0] = points[10];
+                result.ControlPoints[2][0] = points[10];
 
-                result.activeValues[1][0] = points[11];
+                result.ControlPoints[1][0] = points[11];
 
-                result.activeValues[1][1] = points[12];
-                result.activeValues[1][2] = points[13];
-                result.activeValues[2][2] = points[14];
-                result.activeValues[2][1] = points[15];
+                result.ControlPoints[1][1] = points[12];
+                result.ControlPoints[1][2] = points[13];
+                result.ControlPoints[2][2] = points[14];
+                result.ControlPoints[2][1] = points[15];
             }
 
             return result;
@@ -1352,20 +1352,20 @@ namespace Mivoza.Pdf.Rendering.Core
         /// </summary>
         internal static void SplitPatchU(MeshPatch patch, MeshPatch lower, MeshPatch upper)
         {
-            GraphicShading.SplitCurve(patch.activeValues[0], lower.activeValues[0], upper.activeValues[0], 1);
-            GraphicShading.SplitCurve(patch.activeValues[1], lower.activeValues[1], upper.activeValues[1], 1);
-            GraphicShading.SplitCurve(patch.activeValues[2], lower.activeValues[2], upper.activeValues[2], 1);
-            GraphicShading.SplitCurve(patch.activeValues[3], lower.activeValues[3], upper.activeValues[3], 1);
+            GraphicShading.SplitCurve(patch.ControlPoints[0], lower.ControlPoints[0], upper.ControlPoints[0], 1);
+            GraphicShading.SplitCurve(patch.ControlPoints[1], lower.ControlPoints[1], upper.ControlPoints[1], 1);
+            GraphicShading.SplitCurve(patch.ControlPoints[2], lower.ControlPoints[2], upper.ControlPoints[2], 1);
+            GraphicShading.SplitCurve(patch.ControlPoints[3], lower.ControlPoints[3], upper.ControlPoints[3], 1);
 
-            Array.Copy(patch.lastUri[0], lower.lastUri[0], patch.lastUri[0].Length);
-            GraphicShading.AverageColors(lower.lastUri[1], patch.lastUri[0], patch.lastUri[1]);
-            GraphicShading.AverageColors(lower.lastUri[2], patch.lastUri[2], patch.lastUri[3]);
-            Array.Copy(patch.lastUri[3], lower.lastUri[3], patch.lastUri[3].Length);
+            Array.Copy(patch.CornerColors[0], lower.CornerColors[0], patch.CornerColors[0].Length);
+            GraphicShading.AverageColors(lower.CornerColors[1], patch.CornerColors[0], patch.CornerColors[1]);
+            GraphicShading.AverageColors(lower.CornerColors[2], patch.CornerColors[2], patch.CornerColors[3]);
+            Array.Copy(patch.CornerColors[3], lower.CornerColors[3], patch.CornerColors[3].Length);
 
-            Array.Copy(lower.lastUri[1], upper.lastUri[0], lower.lastUri[1].Length);
-            Array.Copy(patch.lastUri[1], upper.lastUri[1], patch.lastUri[1].Length);
-            Array.Copy(patch.lastUri[2], upper.lastUri[2], patch.lastUri[2].Length);
-            Array.Copy(lower.lastUri[2], upper.lastUri[3], lower.lastUri[2].Length);
+            Array.Copy(lower.CornerColors[1], upper.CornerColors[0], lower.CornerColors[1].Length);
+            Array.Copy(patch.CornerColors[1], upper.CornerColors[1], patch.CornerColors[1].Length);
+            Array.Copy(patch.CornerColors[2], upper.CornerColors[2], patch.CornerColors[2].Length);
+            Array.Copy(lower.CornerColors[2], upper.CornerColors[3], lower.CornerColors[2].Length);
         }
 
         internal static void AverageColors(double[] result, double[] first, double[] second)
@@ -1434,17 +1434,17 @@ namespace Mivoza.Pdf.Rendering.Core
             GraphicShading.SplitCurve(patch.Column(2), lower.Column(2), upper.Column(2), 4);
             GraphicShading.SplitCurve(patch.Column(3), lower.Column(3), upper.Column(3), 4);
 
-            Array.Copy(patch.lastUri[0], lower.lastUri[0], patch.lastUri[0].Length);
-            Array.Copy(patch.lastUri[1], lower.lastUri[1], patch.lastUri[1].Length);
+            Array.Copy(patch.CornerColors[0], lower.CornerColors[0], patch.CornerColors[0].Length);
+            Array.Copy(patch.CornerColors[1], lower.CornerColors[1], patch.CornerColors[1].Length);
             // The v split averages along the other pair of edges: the new corners 2 and 3 are
             // halfway between corners 1 and 2 and between corners 0 and 3.
-            GraphicShading.AverageColors(lower.lastUri[2], patch.lastUri[1], patch.lastUri[2]);
-            GraphicShading.AverageColors(lower.lastUri[3], patch.lastUri[0], patch.lastUri[3]);
+            GraphicShading.AverageColors(lower.CornerColors[2], patch.CornerColors[1], patch.CornerColors[2]);
+            GraphicShading.AverageColors(lower.CornerColors[3], patch.CornerColors[0], patch.CornerColors[3]);
 
-            Array.Copy(lower.lastUri[3], upper.lastUri[0], lower.lastUri[3].Length);
-            Array.Copy(lower.lastUri[2], upper.lastUri[1], lower.lastUri[2].Length);
-            Array.Copy(patch.lastUri[2], upper.lastUri[2], patch.lastUri[2].Length);
-            Array.Copy(patch.lastUri[3], upper.lastUri[3], patch.lastUri[3].Length);
+            Array.Copy(lower.CornerColors[3], upper.CornerColors[0], lower.CornerColors[3].Length);
+            Array.Copy(lower.CornerColors[2], upper.CornerColors[1], lower.CornerColors[2].Length);
+            Array.Copy(patch.CornerColors[2], upper.CornerColors[2], patch.CornerColors[2].Length);
+            Array.Copy(patch.CornerColors[3], upper.CornerColors[3], patch.CornerColors[3].Length);
         }
 
         /// <summary>
@@ -1458,21 +1458,21 @@ namespace Mivoza.Pdf.Rendering.Core
             var v2 = new MeshVertex();
             var v3 = new MeshVertex();
 
-            v0.activeValues = patch.activeValues[0][0].X;
-            v0.lastUri = patch.activeValues[0][0].Y;
-            Array.Copy(patch.lastUri[0], v0.activeGenerator, v0.activeGenerator.Length);
+            v0.X = patch.ControlPoints[0][0].X;
+            v0.Y = patch.ControlPoints[0][0].Y;
+            Array.Copy(patch.CornerColors[0], v0.Values, v0.Values.Length);
 
-            v1.activeValues = patch.activeValues[0][3].X;
-            v1.lastUri = patch.activeValues[0][3].Y;
-            Array.Copy(patch.lastUri[1], v1.activeGenerator, v1.activeGenerator.Length);
+            v1.X = patch.ControlPoints[0][3].X;
+            v1.Y = patch.ControlPoints[0][3].Y;
+            Array.Copy(patch.CornerColors[1], v1.Values, v1.Values.Length);
 
-            v2.activeValues = patch.activeValues[3][3].X;
-            v2.lastUri = patch.activeValues[3][3].Y;
-            Array.Copy(patch.lastUri[2], v2.activeGenerator, v2.activeGenerator.Length);
+            v2.X = patch.ControlPoints[3][3].X;
+            v2.Y = patch.ControlPoints[3][3].Y;
+            Array.Copy(patch.CornerColors[2], v2.Values, v2.Values.Length);
 
-            v3.activeValues = patch.activeValues[3][0].X;
-            v3.lastUri = patch.activeValues[3][0].Y;
-            Array.Copy(patch.lastUri[3], v3.activeGenerator, v3.activeGenerator.Length);
+            v3.X = patch.ControlPoints[3][0].X;
+            v3.Y = patch.ControlPoints[3][0].Y;
+            Array.Copy(patch.CornerColors[3], v3.Values, v3.Values.Length);
 
             GraphicShading.AddQuad(shading, v0, v1, v2, v3);
         }
