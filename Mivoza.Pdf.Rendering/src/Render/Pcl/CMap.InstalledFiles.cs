@@ -20,27 +20,27 @@ namespace Mivoza.Pdf.Render.Pcl
             "/usr/local/share/poppler/cMap",
         };
 
-        private static CMap ChangeDatabase() { return LoadInstalled("Adobe-CNS1", "Adobe-CNS1-UCS2"); }
+        private static CMap CreateAdobeCns1Ucs2() { return LoadInstalled("Adobe-CNS1", "Adobe-CNS1-UCS2"); }
 
-        private static CMap ViewLine() { return LoadInstalled("Adobe-GB1", "Adobe-GB1-UCS2"); }
+        private static CMap CreateAdobeGb1Ucs2() { return LoadInstalled("Adobe-GB1", "Adobe-GB1-UCS2"); }
 
-        private static CMap EnableEmulator() { return LoadInstalled("Adobe-Japan1", "Adobe-Japan1-UCS2"); }
+        private static CMap CreateAdobeJapan1Ucs2() { return LoadInstalled("Adobe-Japan1", "Adobe-Japan1-UCS2"); }
 
-        private static CMap BuildStore() { return LoadInstalled("Adobe-Korea1", "Adobe-Korea1-UCS2"); }
+        private static CMap CreateAdobeKorea1Ucs2() { return LoadInstalled("Adobe-Korea1", "Adobe-Korea1-UCS2"); }
 
-        private static CMap BatchBuildFile() { return LoadInstalled("Adobe-GB1", "UniGB-UCS2-H"); }
+        private static CMap CreateUniGbUcs2H() { return LoadInstalled("Adobe-GB1", "UniGB-UCS2-H"); }
 
-        private static CMap ReplaceOptions() { return LoadInstalled("Adobe-GB1", "UniGB-UTF16-H"); }
+        private static CMap CreateUniGbUtf16H() { return LoadInstalled("Adobe-GB1", "UniGB-UTF16-H"); }
 
-        private static CMap RemoveMethod() { return LoadInstalled("Adobe-GB1", "GBK-EUC-H"); }
+        private static CMap CreateGbkEucH() { return LoadInstalled("Adobe-GB1", "GBK-EUC-H"); }
 
-        private static CMap ViewDialog() { return LoadInstalled("Adobe-Japan1", "UniJIS-UCS2-H"); }
+        private static CMap CreateUniJisUcs2H() { return LoadInstalled("Adobe-Japan1", "UniJIS-UCS2-H"); }
 
-        private static CMap RemoveComponent() { return LoadInstalled("Adobe-Korea1", "KSCpc-EUC-H"); }
+        private static CMap CreateKscpcEucH() { return LoadInstalled("Adobe-Korea1", "KSCpc-EUC-H"); }
 
-        private static CMap DisablePciture() { return LoadInstalled("Adobe-Korea1", "KSCms-UHC-H"); }
+        private static CMap CreateKscmsUhcH() { return LoadInstalled("Adobe-Korea1", "KSCms-UHC-H"); }
 
-        private static CMap CopyDeployment() { return LoadInstalled("Adobe-Korea1", "UniKS-UTF16-H"); }
+        private static CMap CreateUniKsUtf16H() { return LoadInstalled("Adobe-Korea1", "UniKS-UTF16-H"); }
 
         private static CMap LoadInstalled(string collection, string name)
         {

@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Builds the table named "83pv-RKSJ-H". It returns a new object on every call, so a caller
         /// that keeps one must cache it.
         /// </summary>
-        private static CMap CloseStub()
+        private static CMap Create83pvRksjH()
         {
             CMap glyphResource = new CMap();
             glyphResource.Name = "83pv-RKSJ-H";
@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// <summary>
         /// Builds the table named "90ms-RKSJ-H". It returns a new object on every call.
         /// </summary>
-        private static CMap CheckCondition()
+        private static CMap Create90msRksjH()
         {
             CMap canonicalBox = new CMap();
             canonicalBox.Name = "90ms-RKSJ-H";

@@ -531,34 +531,34 @@ namespace Mivoza.Pdf.Render.Pcl
                     switch (index)
                     {
                         case 0:
-                            return CMap.ChangeDatabase();
+                            return CMap.CreateAdobeCns1Ucs2();
                         case 1:
-                            return CMap.ViewLine();
+                            return CMap.CreateAdobeGb1Ucs2();
                         case 2:
                         case 3:
-                            return CMap.EnableEmulator();
+                            return CMap.CreateAdobeJapan1Ucs2();
                         case 4:
-                            return CMap.BuildStore();
+                            return CMap.CreateAdobeKorea1Ucs2();
                         case 5:
-                            return CMap.CloseStub();
+                            return CMap.Create83pvRksjH();
                         case 6:
                         case 7:
-                            return CMap.CheckCondition();
+                            return CMap.Create90msRksjH();
                         case 8:
-                            return CMap.BatchBuildFile();
+                            return CMap.CreateUniGbUcs2H();
                         case 9:
-                            return CMap.ReplaceOptions();
+                            return CMap.CreateUniGbUtf16H();
                         case 10:
-                            return CMap.RemoveMethod();
+                            return CMap.CreateGbkEucH();
                         case 11:
                         case 12:
-                            return CMap.ViewDialog();
+                            return CMap.CreateUniJisUcs2H();
                         case 13:
-                            return CMap.RemoveComponent();
+                            return CMap.CreateKscpcEucH();
                         case 14:
-                            return CMap.DisablePciture();
+                            return CMap.CreateKscmsUhcH();
                         case 15:
-                            return CMap.CopyDeployment();
+                            return CMap.CreateUniKsUtf16H();
                     }
                 }
             }
