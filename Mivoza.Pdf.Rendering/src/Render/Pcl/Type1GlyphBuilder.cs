@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 				// The same dictionary instance is handed down through every nested subroutine
 				// call, so recursion guards see the whole call chain rather than one level.
-				RegisterXmlFile(byteGlyph, 0, argumentStack, transientStack, glyphPath, hpExemplar);
+				DrawCharString(byteGlyph, 0, argumentStack, transientStack, glyphPath, hpExemplar);
 
 				// create scale matrix to scale glyph from 1 x 1 to 1 x height size
 				PdfMatrix scaleMatrix = new PdfMatrix(1.0 / hexFont.UnitsPerEm, 0, 0, 1.0 / hexFont.UnitsPerEm, 0, 0);
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="transientStack">transient stack</param>
 		/// <param name="currentPath">current glyph graphic path</param>
 		/// <param name="sbsw">set side bearing in x direction</param>
-		private void RegisterXmlFile(byte[] charString, int startIndex, NumberStack argumentsStack, NumberStack transientStack, GraphicPath currentPath, Dictionary<int, int> sbsw)
+		private void DrawCharString(byte[] charString, int startIndex, NumberStack argumentsStack, NumberStack transientStack, GraphicPath currentPath, Dictionary<int, int> sbsw)
 		{
 			// The flag is passed by reference to the move operators but is never read or changed
 			// in the shown code.
@@ -208,37 +208,37 @@ namespace Mivoza.Pdf.Render.Pcl
 
 									break;
 								case 1:
-									InsertActivity(argumentsStack);
+									HStem(argumentsStack);
 									break;
 								case 3:
-									SelectConfig(argumentsStack);
+									VStem(argumentsStack);
 									break;
 								case 4:
-									HideOptions(argumentsStack, currentPath, ref width);
+									VMoveTo(argumentsStack, currentPath, ref width);
 									break;
 								case 5:
-									ViewConnection(argumentsStack, currentPath);
+									RLineTo(argumentsStack, currentPath);
 									break;
 								case 6:
-									DisableAssistant(argumentsStack, currentPath);
+									HLineTo(argumentsStack, currentPath);
 									break;
 								case 7:
-									HideActivity(argumentsStack, currentPath);
+									VLineTo(argumentsStack, currentPath);
 									break;
 								case 8:
-									ChangeDatabase(argumentsStack, currentPath);
+									RRCurveTo(argumentsStack, currentPath);
 									break;
 								case 9:
-									RemoveComponent(argumentsStack, currentPath);
+									ClosePath(argumentsStack, currentPath);
 									break;
 								case 10:
 									// The subroutine call gets the original start index, not the
 									// current position; the called stream is always decoded from
 									// its own first byte.
-									EditBookmark(startIndex, argumentsStack, transientStack, currentPath, sbsw);
+									CallSubr(startIndex, argumentsStack, transientStack, currentPath, sbsw);
 									break;
 								case 11: 
-									EnableDockingPane();
+									Return();
 									break;
 								case 12:
 									// Byte 12 is an escape whose operator is in the next byte; at
@@ -248,28 +248,28 @@ namespace Mivoza.Pdf.Render.Pcl
 									switch (value12)
 									{
 										case 1:
-											HidePage(argumentsStack);
+											DotSection(argumentsStack);
 											break;
 										case 2:
-											ReplaceDatabase(argumentsStack);
+											VStem3(argumentsStack);
 											break;
 										case 6:
-											CopyDeployment(argumentsStack, transientStack, currentPath, sbsw);
+											Seac(argumentsStack, transientStack, currentPath, sbsw);
 											break;
 										case 7:
-											NavigateTreeNode(argumentsStack, currentPath);
+											Sbw(argumentsStack, currentPath);
 											break;
 										case 12:
-											DeleteMenu(argumentsStack);
+											Div(argumentsStack);
 											break;
 										case 16:
-											SaveDevice(argumentsStack, transientStack, currentPath);
+											CallOtherSubr(argumentsStack, transientStack, currentPath);
 											break;
 										case 17:
-											TestProcess(argumentsStack, transientStack);
+											Pop(argumentsStack, transientStack);
 											break;
 										case 33:
-											CleanStub(argumentsStack, currentPath);
+											SetCurrentPoint(argumentsStack, currentPath);
 											break;
 										default:
 											break;
@@ -280,25 +280,25 @@ namespace Mivoza.Pdf.Render.Pcl
 									i++;
 									break;
 								case 13:
-									LoadSolution(argumentsStack, currentPath);
+									Hsbw(argumentsStack, currentPath);
 									break;
 								case 14:
-									DisablePciture(argumentsStack, currentPath);
+									EndChar(argumentsStack, currentPath);
 									break;
 								case 18:
-									InsertActivity(argumentsStack);
+									HStem(argumentsStack);
 									break;
 								case 21:
-									RegisterBookmark(argumentsStack, currentPath, ref width);
+									RMoveTo(argumentsStack, currentPath, ref width);
 									break;
 								case 22:
-									PublishNode(argumentsStack, currentPath, ref width);
+									HMoveTo(argumentsStack, currentPath, ref width);
 									break;
 								case 30:
-									CheckCondition(argumentsStack, currentPath);
+									VHCurveTo(argumentsStack, currentPath);
 									break;
 								case 31:
-									BatchBuildFile(argumentsStack, currentPath);
+									HVCurveTo(argumentsStack, currentPath);
 									break;
 								default:
 									break;
@@ -313,7 +313,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Moves into a new location in the Type 2 charstring dictionary without first closing the current subpath.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void InsertActivity(NumberStack argumentsStack)
+		private void HStem(NumberStack argumentsStack)
 		{
 			// The two popped operands are discarded and the stack is cleared; no point is added to
 			// the path.
@@ -326,7 +326,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Draws a Bezier curve when the curve is non-vertical.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void ReplaceDatabase(NumberStack argumentsStack)
+		private void VStem3(NumberStack argumentsStack)
 		{
 			argumentsStack.Pop();
 			argumentsStack.Pop();
@@ -341,7 +341,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Reserves storage for flex hints not previously reserved in the font dictionary.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void SelectConfig(NumberStack argumentsStack)
+		private void VStem(NumberStack argumentsStack)
 		{
 			argumentsStack.Pop();
 			argumentsStack.Pop();
@@ -352,7 +352,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Performs a hint-replacement operation.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void HidePage(NumberStack argumentsStack)
+		private void DotSection(NumberStack argumentsStack)
 		{
 			argumentsStack.Pop();
 			argumentsStack.Pop();
@@ -376,7 +376,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			if (argumentsStack.Size > 0)
 			{
-				SelectConfig(argumentsStack);
+				VStem(argumentsStack);
 			}
 
 			if (dualCompile > 0)
@@ -402,7 +402,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			if (argumentsStack.Size > 0)
 			{
-				SelectConfig(argumentsStack);
+				VStem(argumentsStack);
 			}
 
 			if (dualCompile > 0)
@@ -420,7 +420,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void CleanStub(NumberStack argumentsStack, GraphicPath glyphPath)
+		private void SetCurrentPoint(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			argumentsStack.Pop();
 			argumentsStack.Pop();
@@ -432,7 +432,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void LoadSolution(NumberStack argumentsStack, GraphicPath glyphPath)
+		private void Hsbw(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			// The first popped value is discarded; only the second is used as the x of the point
 			// with y fixed at zero.
@@ -449,7 +449,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void NavigateTreeNode(NumberStack argumentsStack, GraphicPath glyphPath)
+		private void Sbw(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			argumentsStack.Pop();
 			argumentsStack.Pop();
@@ -465,7 +465,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void RegisterBookmark(NumberStack argumentsStack, GraphicPath glyphPath, ref bool width)
+		private void RMoveTo(NumberStack argumentsStack, GraphicPath glyphPath, ref bool width)
 		{
 			double yFromX = argumentsStack.Pop();
 			double x = argumentsStack.Pop();
@@ -490,7 +490,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void PublishNode(NumberStack argumentsStack, GraphicPath glyphPath, ref bool width)
+		private void HMoveTo(NumberStack argumentsStack, GraphicPath glyphPath, ref bool width)
 		{
 			double xFromY = argumentsStack.Pop();
 
@@ -512,7 +512,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void HideOptions(NumberStack argumentsStack, GraphicPath glyphPath, ref bool width)
+		private void VMoveTo(NumberStack argumentsStack, GraphicPath glyphPath, ref bool width)
 		{
 			double x = argumentsStack.Pop();
 
@@ -534,7 +534,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void ViewConnection(NumberStack argumentsStack, GraphicPath glyphPath)
+		private void RLineTo(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			// The top of the stack becomes the second coordinate and the value beneath it the
 			// first.
@@ -550,7 +550,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void DisableAssistant(NumberStack argumentsStack, GraphicPath glyphPath)
+		private void HLineTo(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			double xInX = argumentsStack.Pop();
 
@@ -563,7 +563,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void HideActivity(NumberStack argumentsStack, GraphicPath glyphPath)
+		private void VLineTo(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			// Unlike the sibling operators, this one leaves the argument stack uncleared, so
 			// remaining operands stay for the next operator.
@@ -576,7 +576,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void ChangeDatabase(NumberStack argumentsStack, GraphicPath glyphPath)
+		private void RRCurveTo(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			double y3InX3 = argumentsStack.Pop();
 			double y2InX3 = argumentsStack.Pop();
@@ -721,7 +721,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void CheckCondition(NumberStack argumentsStack, GraphicPath glyphPath)
+		private void VHCurveTo(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			double dx1 = argumentsStack.Pop();
 			double dx2 = argumentsStack.Pop();
@@ -737,7 +737,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void BatchBuildFile(NumberStack argumentsStack, GraphicPath glyphPath)
+		private void HVCurveTo(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			double dx1 = argumentsStack.Pop();
 			double dx2 = argumentsStack.Pop();
@@ -868,7 +868,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void RemoveComponent(NumberStack argumentsStack, GraphicPath glyphPath)
+		private void ClosePath(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			glyphPath.ClosePath();
 		}
@@ -878,7 +878,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void DisablePciture(NumberStack argumentsStack, GraphicPath glyphPath)
+		private void EndChar(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			glyphPath.ClosePath();
 		}
@@ -890,7 +890,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="transientStack">transient stack</param>
 		/// <param name="glyphPath">glyph path</param>
 		/// <param name="sbsw">set side bearing in x direction</param>
-		private void CopyDeployment(NumberStack argumentsStack, NumberStack transientStack, GraphicPath glyphPath, Dictionary<int, int> sbsw)
+		private void Seac(NumberStack argumentsStack, NumberStack transientStack, GraphicPath glyphPath, Dictionary<int, int> sbsw)
 		{
 			// Nesting deeper than seven calls is cut off; the counter is decremented only on paths
 			// that pass this check, so a refused call leaves it raised.
@@ -914,12 +914,12 @@ namespace Mivoza.Pdf.Render.Pcl
 			{
 				if (globalSubrBytes != null)
 				{
-					RegisterXmlFile(globalSubrBytes, 0, argumentsStack, transientStack, glyphPath, sbsw);
+					DrawCharString(globalSubrBytes, 0, argumentsStack, transientStack, glyphPath, sbsw);
 					// The two positional values popped with the indices are applied between the
 					// global and the local stream.
 					glyphPath.MoveTo(pos, bias);
 
-					RegisterXmlFile(subrBytes, 0, argumentsStack, transientStack, glyphPath, sbsw);
+					DrawCharString(subrBytes, 0, argumentsStack, transientStack, glyphPath, sbsw);
 				}
 			}
 
@@ -967,7 +967,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <summary>
 		/// Handles the return operator; nothing needs to be done.
 		/// </summary>
-		private void EnableDockingPane()
+		private void Return()
 		{
 			return;
 		}
@@ -980,7 +980,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="transientStack">transient stack</param>
 		/// <param name="glyphPath">glyph path</param>
 		/// <param name="sbsw">set side bearing in x direction</param>
-		private void EditBookmark(int subrCount, NumberStack argumentsStack, NumberStack transientStack, GraphicPath glyphPath, Dictionary<int, int> sbsw)
+		private void CallSubr(int subrCount, NumberStack argumentsStack, NumberStack transientStack, GraphicPath glyphPath, Dictionary<int, int> sbsw)
 		{
 			// The id is recorded for the duration of the call so a subroutine that calls itself,
 			// directly or through others, is skipped instead of recursing forever.
@@ -996,7 +996,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			if (subrBytes != null)
 			{
-				RegisterXmlFile(subrBytes, subrCount, argumentsStack, transientStack, glyphPath, sbsw);
+				DrawCharString(subrBytes, subrCount, argumentsStack, transientStack, glyphPath, sbsw);
 			}
 
 			// The id is removed afterwards, so the same subroutine may be called again later in
@@ -1010,7 +1010,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="transientStack">transient stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void SaveDevice(NumberStack argumentsStack, NumberStack transientStack, GraphicPath glyphPath)
+		private void CallOtherSubr(NumberStack argumentsStack, NumberStack transientStack, GraphicPath glyphPath)
 		{
 			// The top value selects the action; the value beneath it is popped and ignored.
 			int eflag = (int)argumentsStack.Pop();
@@ -1086,7 +1086,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="transientStack">transient stack</param>
-		private void TestProcess(NumberStack argumentsStack, NumberStack transientStack)
+		private void Pop(NumberStack argumentsStack, NumberStack transientStack)
 		{
 			// With an empty transient stack a zero is pushed, so later operators still find an
 			// operand.
@@ -1272,7 +1272,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on div operator.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void DeleteMenu(NumberStack argumentsStack)
+		private void Div(NumberStack argumentsStack)
 		{
 			double v1 = argumentsStack.Pop();
 			double v2 = argumentsStack.Pop();
