@@ -765,10 +765,10 @@ namespace Mivoza.Pdf.Render.Pcl
                 // only the first four.
                 if (fontBBox.Length == 4)
                 {
-                    bitmapFont.DisconnectForm = CosArrayConverter.ToDoubleArray(fontBBox);
+                    bitmapFont.FontBBox = CosArrayConverter.ToDoubleArray(fontBBox);
                 }
             }
-            bitmapFont.DisconnectForm = bitmapFont.ToggleMethod.TransformRectangle(bitmapFont.DisconnectForm[0], bitmapFont.DisconnectForm[1], bitmapFont.DisconnectForm[2], bitmapFont.DisconnectForm[3]);
+            bitmapFont.FontBBox = bitmapFont.ToggleMethod.TransformRectangle(bitmapFont.FontBBox[0], bitmapFont.FontBBox[1], bitmapFont.FontBBox[2], bitmapFont.FontBBox[3]);
 
             BuildEncoding(typeOptions, fontDictionary);
             BuildWidths(typeOptions, fontDictionary, bitmapFont.ToggleMethod.M11 * 1000);
@@ -776,7 +776,7 @@ namespace Mivoza.Pdf.Render.Pcl
             var charProcs = fontDictionary[PdfNames.CharProcs] as PdfCosDictionary;
             if (charProcs != null)
             {
-                bitmapFont.InsertAddin(charProcs);
+                bitmapFont.LoadCharProcs(charProcs);
             }
 
             return typeOptions;

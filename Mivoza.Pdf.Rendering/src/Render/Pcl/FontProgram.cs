@@ -210,7 +210,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 else
                 {
                     activeValues.Position = position;
-                    if (Type1FontProgram.SaveConfig(activeValues) == true)
+                    if (Type1FontProgram.IsType1Font(activeValues) == true)
                     {
                         activeValues.Position = position;
                         Type1FontProgram serializer = new Type1FontProgram();

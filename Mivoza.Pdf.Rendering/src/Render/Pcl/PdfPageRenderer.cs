@@ -919,7 +919,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				// The font's glyph matrix is applied after the snapped translation.
 				glyphMatrix.Multiply(font.ToggleMethod);
 
-				PdfStream glyphStream = font.ClearMenuItem(currentState.GlyphDisplayContexts[i].GlyphIndex);
+				PdfStream glyphStream = font.GetGlyphStream(currentState.GlyphDisplayContexts[i].GlyphIndex);
 
 				if (glyphStream != null)
 				{

@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        internal static bool SaveConfig(Stream activeValues)
+        internal static bool IsType1Font(Stream activeValues)
         {
             byte[] bytes = new byte[24];
             activeValues.Read(bytes, 0, bytes.Length);
@@ -257,7 +257,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
             return retValue;
         }
-        internal byte[] IncreaseComponent(int activeValues)
+        internal byte[] GetCharString(int activeValues)
         {
             byte[] bytes = null;
             if (activeValues >= 0 && activeValues < 256)
@@ -270,7 +270,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
             return bytes;
         }
-        internal byte[] NavigateBitmap(int activeValues)
+        internal byte[] GetSubroutine(int activeValues)
         {
             byte[] bytes = null;
             activeNode.TryGetValue(activeValues, out bytes);

@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 
 			// get binary glyph data
-			byte[] byteGlyph = hexFont.IncreaseComponent(glyphKey);
+			byte[] byteGlyph = hexFont.GetCharString(glyphKey);
 			if (byteGlyph != null)
 			{
 				// Per-glyph state is reset here because the same factory is reused across glyphs;
@@ -959,8 +959,8 @@ namespace Mivoza.Pdf.Render.Pcl
 				globSubrIndex = (int)argumentsStack.PopBottom();
 				subrIndex = (int)argumentsStack.PopBottom();
 
-				subR = hexFont.IncreaseComponent(subrIndex);
-				globSub = hexFont.IncreaseComponent(globSubrIndex);
+				subR = hexFont.GetCharString(subrIndex);
+				globSub = hexFont.GetCharString(globSubrIndex);
 			}
 		}
 
@@ -992,7 +992,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 
 			sbsw[id] = id;
-			byte[] subrBytes = hexFont.NavigateBitmap(id);
+			byte[] subrBytes = hexFont.GetSubroutine(id);
 
 			if (subrBytes != null)
 			{

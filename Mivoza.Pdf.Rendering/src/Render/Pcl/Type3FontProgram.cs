@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <summary>
 		/// Gets or sets bounding box.
 		/// </summary>
-		internal double[] DisconnectForm
+		internal double[] FontBBox
 		{
 			get
 			{
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="glyphKey">character code</param>
 		/// <returns>decoded file stream</returns>
-		internal PdfStream ClearMenuItem(int glyphKey)
+		internal PdfStream GetGlyphStream(int glyphKey)
 		{
 			PdfStream fileStream = null;
 
@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Each non-null name in variableCache is looked up as "/name" in the dictionary; a found
 		/// stream is stored decoded under the name's index, and other entries are skipped.
 		/// </summary>
-		internal void InsertAddin(PdfCosDictionary cosDict)
+		internal void LoadCharProcs(PdfCosDictionary cosDict)
 		{
 			for (int i = 0; i < variableCache.Length; i++)
 			{
