@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Render.Pcl
         internal double currentOutput;
         internal int valuesCollection;
         internal int variableCache;
-        internal PdfMatrix currentUrl;
+        internal PdfMatrix fontMatrix;
         internal bool outputPosition;
         internal PdfPoint messageHeader;
         internal uint parentGenerator;
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// </summary>
         internal CffFontDictionary()
         {
-            this.currentUrl = null;
+            this.fontMatrix = null;
             this.variableCache = 2;
 
             // The 0xFFFF assignments below act as unset markers, so a real value is told apart

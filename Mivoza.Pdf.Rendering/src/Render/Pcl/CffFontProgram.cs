@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 		/// <summary>
 		/// Top DICT of the font: previousMessage holds the registry of a CID-keyed font (65535
-		/// otherwise) and currentUrl the FontMatrix.
+		/// otherwise) and fontMatrix the FontMatrix.
 		/// </summary>
 		internal CffFontDictionary TopDict { get; set; }
 
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		internal CharsetMap CidToGlyph { get; set; }
 
 		/// <summary>
-		/// Font DICTs of a CID-keyed font; currentUrl is each one's FontMatrix.
+		/// Font DICTs of a CID-keyed font; fontMatrix is each one's FontMatrix.
 		/// </summary>
 		internal List<CffFontDictionary> FontDicts { get; set; }
 
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			Dictionary<int, double[]> top = ReadDict(topDicts[0], 0, topDicts[0].Length);
 			double[] matrix = Get(top, 1207, new double[] { 0.001, 0, 0, 0.001, 0, 0 });
-			this.TopDict.currentUrl = new PdfMatrix(matrix[0], matrix[1], matrix[2], matrix[3], matrix[4], matrix[5]);
+			this.TopDict.fontMatrix = new PdfMatrix(matrix[0], matrix[1], matrix[2], matrix[3], matrix[4], matrix[5]);
 			bool isCid = top.ContainsKey(1230);
 			if (isCid)
 				this.TopDict.previousMessage = (uint)top[1230][0];
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Render.Pcl
 					CffFontDictionary options = new CffFontDictionary();
 					double[] fdMatrix;
 					if (fontDict.TryGetValue(1207, out fdMatrix) && fdMatrix.Length >= 6)
-						options.currentUrl = new PdfMatrix(fdMatrix[0], fdMatrix[1], fdMatrix[2], fdMatrix[3], fdMatrix[4], fdMatrix[5]);
+						options.fontMatrix = new PdfMatrix(fdMatrix[0], fdMatrix[1], fdMatrix[2], fdMatrix[3], fdMatrix[4], fdMatrix[5]);
 					this.FontDicts.Add(options);
 					this.localSubrs.Add(this.ReadPrivateSubrs(fontDict));
 				}

@@ -94,19 +94,19 @@ namespace Mivoza.Pdf.Render.Pcl
 					// mask bytes from it.
 					Translate(charString, charStringKey, rootStack, ref rootHeader, graphicPath);
 
-					PdfMatrix matrix = lastUri.TopDict.currentUrl;
+					PdfMatrix matrix = lastUri.TopDict.fontMatrix;
 
 					if (lastUri.FontDicts != null && lastUri.FontDicts.Count > 0)
 					{
 						var options = lastUri.FontDicts[0];
 
-						if (options != null && options.currentUrl != null)
+						if (options != null && options.fontMatrix != null)
 						{
 							// A matrix that keeps unit scale on both diagonal entries is ignored,
 							// and the default matrix stays in force.
-							if (options.currentUrl.M11 != 1 || options.currentUrl.M22 != 1)
+							if (options.fontMatrix.M11 != 1 || options.fontMatrix.M22 != 1)
 							{
-								matrix = options.currentUrl;
+								matrix = options.fontMatrix;
 							}
 						}
 					}
