@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     position = 6;
                 }
             }
-            compressedBytes = DisconnectAssembly(compressedBytes, position, countCompressed, 55665, 4);
+            compressedBytes = Decrypt(compressedBytes, position, countCompressed, 55665, 4);
             countCompressed -= 4;
             IncreasePartition(buffer, count);
             FindMenu(compressedBytes, countCompressed);
@@ -368,7 +368,7 @@ namespace Mivoza.Pdf.Render.Pcl
             int countCompressed = activeValues.Read(lastUri, 0, Math.Min(remaining, lastUri.Length));
             return countCompressed;
         }
-        byte[] DisconnectAssembly(byte[] activeValues, int lastUri, int activeGenerator, int nameCollection, int activePath)
+        byte[] Decrypt(byte[] activeValues, int lastUri, int activeGenerator, int nameCollection, int activePath)
         {
             byte[] assignment = new byte[Math.Max(activeGenerator - activePath, 0)];
             int c1 = 52845;
@@ -380,7 +380,7 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 if (i - lastUri >= activePath && j < assignment.Length)
                 {
-                    assignment[j] = (byte)((byte)activeValues[i] ^ (er >> 8));
+                    assignment[j] = (byte)(activeValues[i] ^ (er >> 8));
                     j++;
                 }
                 er = ((activeValues[i] + er) * c1 + c2);
@@ -718,7 +718,7 @@ namespace Mivoza.Pdf.Render.Pcl
                         return;
                     }
 
-                    byte[] sData = DisconnectAssembly(activeValues, activeGenerator, charstringLength, 4330, currentName);
+                    byte[] sData = Decrypt(activeValues, activeGenerator, charstringLength, 4330, currentName);
                     activeNode[segmentNr] = sData;
                     activeGenerator += charstringLength;
 
@@ -785,7 +785,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 return;
             }
 
-            byte[] cData = DisconnectAssembly(activeValues, activeGenerator, nextCharstringLength, 4330, currentName);
+            byte[] cData = Decrypt(activeValues, activeGenerator, nextCharstringLength, 4330, currentName);
             nextUrl[tokenName] = cData;
 
             activeGenerator += nextCharstringLength;
