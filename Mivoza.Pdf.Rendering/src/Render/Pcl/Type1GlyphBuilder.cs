@@ -16,11 +16,11 @@ namespace Mivoza.Pdf.Render.Pcl
 		private Dictionary<int, int> hpExemplar;
 		private int subrCount;
 		private byte[] hexGlyph;
-		private Type1FontProgram hexFont;
+		private Type1FontProgram font;
 		private double[] transiTable;
-		private bool hpPatt;
-		private PdfPoint[] alchemyColorTable;
-		private int alchemyColorCounter;
+		private bool flexMode;
+		private PdfPoint[] flexPoints;
+		private int flexPointCount;
 
 		#endregion Fields
 
@@ -32,10 +32,10 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="dgcFont">font where glyph is defined</param>
 		internal Type1GlyphBuilder(Type1FontProgram dgcFont)
 		{
-			hexFont = dgcFont;
+			font = dgcFont;
 			hexGlyph = new byte[32];
 			transiTable = new double[64];
-			alchemyColorTable = new PdfPoint[7];
+			flexPoints = new PdfPoint[7];
 			hpExemplar = new Dictionary<int, int>();
 		}
 
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 
 			// get binary glyph data
-			byte[] byteGlyph = hexFont.GetCharString(glyphKey);
+			byte[] byteGlyph = font.GetCharString(glyphKey);
 			if (byteGlyph != null)
 			{
 				// Per-glyph state is reset here because the same factory is reused across glyphs;
@@ -68,8 +68,8 @@ namespace Mivoza.Pdf.Render.Pcl
 				// would corrupt this one.
 				hpExemplar.Clear();
 				subrCount = 0;
-				hpPatt = false;
-				alchemyColorCounter = 0;
+				flexMode = false;
+				flexPointCount = 0;
 
 				// set current point to zero
 				GraphicPathItem hmnt = new GraphicPathItem();
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				DrawCharString(byteGlyph, 0, argumentStack, transientStack, glyphPath, hpExemplar);
 
 				// create scale matrix to scale glyph from 1 x 1 to 1 x height size
-				PdfMatrix scaleMatrix = new PdfMatrix(1.0 / hexFont.UnitsPerEm, 0, 0, 1.0 / hexFont.UnitsPerEm, 0, 0);
+				PdfMatrix scaleMatrix = new PdfMatrix(1.0 / font.UnitsPerEm, 0, 0, 1.0 / font.UnitsPerEm, 0, 0);
 
 				glyphPath.Transform(scaleMatrix);
 
@@ -368,9 +368,9 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="dualCompile">dual compile</param>
-		/// <param name="hpPatt">hp patt</param>
+		/// <param name="flexMode">hp patt</param>
 		/// <returns>number of hint pairs</returns>
-		private int ToggleDrive(NumberStack argumentsStack, ref int dualCompile, ref bool hpPatt)
+		private int ToggleDrive(NumberStack argumentsStack, ref int dualCompile, ref bool flexMode)
 		{
 			int hintCount = 0;
 
@@ -394,9 +394,9 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="dualCompile">dual compile</param>
-		/// <param name="hpPatt">hp patt</param>
+		/// <param name="flexMode">hp patt</param>
 		/// <returns>number of hint pairs</returns>
-		private int OpenDialog(NumberStack argumentsStack, ref int dualCompile, ref bool hpPatt)
+		private int OpenDialog(NumberStack argumentsStack, ref int dualCompile, ref bool flexMode)
 		{
 			int hintCount = 0;
 
@@ -473,9 +473,9 @@ namespace Mivoza.Pdf.Render.Pcl
 			// While flex mode is on, the move is stored as a flex point at the current counter
 			// slot instead of being drawn; once the counter leaves 0 to 6 the move goes to the
 			// path again.
-			if (hpPatt == true && alchemyColorCounter >= 0 && alchemyColorCounter < alchemyColorTable.Length)
+			if (flexMode == true && flexPointCount >= 0 && flexPointCount < flexPoints.Length)
 			{
-				alchemyColorTable[alchemyColorCounter] = new PdfPoint(x, yFromX);
+				flexPoints[flexPointCount] = new PdfPoint(x, yFromX);
 			}
 			else
 			{
@@ -494,10 +494,10 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			double xFromY = argumentsStack.Pop();
 
-			if (hpPatt == true && alchemyColorCounter >= 0 && alchemyColorCounter < alchemyColorTable.Length)
+			if (flexMode == true && flexPointCount >= 0 && flexPointCount < flexPoints.Length)
 			{
 				// The float cast drops precision compared with the direct path call below.
-				alchemyColorTable[alchemyColorCounter] = new PdfPoint((float)xFromY, 0);
+				flexPoints[flexPointCount] = new PdfPoint((float)xFromY, 0);
 			}
 			else
 			{
@@ -517,9 +517,9 @@ namespace Mivoza.Pdf.Render.Pcl
 			double x = argumentsStack.Pop();
 
 
-			if (hpPatt == true && alchemyColorCounter >= 0 && alchemyColorCounter < alchemyColorTable.Length)
+			if (flexMode == true && flexPointCount >= 0 && flexPointCount < flexPoints.Length)
 			{
-				alchemyColorTable[alchemyColorCounter] = new PdfPoint(0, x);
+				flexPoints[flexPointCount] = new PdfPoint(0, x);
 			}
 			else
 			{
@@ -959,8 +959,8 @@ namespace Mivoza.Pdf.Render.Pcl
 				globSubrIndex = (int)argumentsStack.PopBottom();
 				subrIndex = (int)argumentsStack.PopBottom();
 
-				subR = hexFont.GetCharString(subrIndex);
-				globSub = hexFont.GetCharString(globSubrIndex);
+				subR = font.GetCharString(subrIndex);
+				globSub = font.GetCharString(globSubrIndex);
 			}
 		}
 
@@ -992,7 +992,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 
 			sbsw[id] = id;
-			byte[] subrBytes = hexFont.GetSubroutine(id);
+			byte[] subrBytes = font.GetSubroutine(id);
 
 			if (subrBytes != null)
 			{
@@ -1026,34 +1026,34 @@ namespace Mivoza.Pdf.Render.Pcl
 
 					// Curves are drawn only when exactly seven flex points were collected; with
 					// any other count the points are dropped and only the state is reset.
-					if (alchemyColorCounter == 7)
+					if (flexPointCount == 7)
 					{
-						double dx1 = alchemyColorTable[0].X;
-						double dy1 = alchemyColorTable[0].Y;
+						double dx1 = flexPoints[0].X;
+						double dy1 = flexPoints[0].Y;
 						// The second control point is offset by the first stored point, folding
 						// the reference move into the first curve.
-						double dx2 = dx1 + alchemyColorTable[1].X;
-						double dy2 = dy1 + alchemyColorTable[1].Y;
-						double dx3 = alchemyColorTable[2].X;
-						double dy3 = alchemyColorTable[2].Y;
-						double dx4 = alchemyColorTable[3].X;
-						double dy4 = alchemyColorTable[3].Y;
+						double dx2 = dx1 + flexPoints[1].X;
+						double dy2 = dy1 + flexPoints[1].Y;
+						double dx3 = flexPoints[2].X;
+						double dy3 = flexPoints[2].Y;
+						double dx4 = flexPoints[3].X;
+						double dy4 = flexPoints[3].Y;
 
 						glyphPath.RelativeCurveTo(dx2, dy2, dx3, dy3, dx4, dy4);
 
-						dx2 = alchemyColorTable[4].X;
-						dy2 = alchemyColorTable[4].Y;
-						dx3 = alchemyColorTable[5].X;
-						dy3 = alchemyColorTable[5].Y;
+						dx2 = flexPoints[4].X;
+						dy2 = flexPoints[4].Y;
+						dx3 = flexPoints[5].X;
+						dy3 = flexPoints[5].Y;
 
-						dx4 = alchemyColorTable[6].X;
-						dy4 = alchemyColorTable[6].Y;
+						dx4 = flexPoints[6].X;
+						dy4 = flexPoints[6].Y;
 
 						glyphPath.RelativeCurveTo(dx2, dy2, dx3, dy3, dx4, dy4);
 					}
 
-					hpPatt = false;
-					alchemyColorCounter = 0;
+					flexMode = false;
+					flexPointCount = 0;
 
 					// The two hint counts are pushed onto the transient stack for a later pop
 					// operator to return.
@@ -1063,13 +1063,13 @@ namespace Mivoza.Pdf.Render.Pcl
 					break;
 
 				case 1:
-					hpPatt = true;
-					alchemyColorCounter = 0;
+					flexMode = true;
+					flexPointCount = 0;
 
 					break;
 
 				case 2: // get next value
-					alchemyColorCounter++;
+					flexPointCount++;
 					break;
 
 				case 3: // reset to use normal hintmask replacement
