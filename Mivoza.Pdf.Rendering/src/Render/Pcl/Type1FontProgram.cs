@@ -18,23 +18,23 @@ namespace Mivoza.Pdf.Render.Pcl
     internal class Type1FontProgram : FontProgram
     {
         private bool lastVariable;
-        private PdfMatrix pathSet;
+        private PdfMatrix fontMatrix;
         private byte[] rootSession;
         private string[] messagePosition;
-        private int currentName;
+        private int lenIV;
         private int[] previousColor;
-        private Dictionary<int, byte[]> activeNode;
-        private Dictionary<string, byte[]> nextUrl;
-        private EncodingRecord[] previousUrl;
+        private Dictionary<int, byte[]> subroutines;
+        private Dictionary<string, byte[]> charStrings;
+        private EncodingRecord[] encodingRecords;
 
         internal Type1FontProgram()
         {
-            pathSet = new PdfMatrix();
+            fontMatrix = new PdfMatrix();
             rootSession = new byte[1024];
             previousColor = new int[256];
-            currentName = 4;
-            activeNode = new Dictionary<int, byte[]>();
-            nextUrl = new Dictionary<string, byte[]>();
+            lenIV = 4;
+            subroutines = new Dictionary<int, byte[]>();
+            charStrings = new Dictionary<string, byte[]>();
             lastUri = FontProgramFormat.Type1;
             DisposeOptions();
         }
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             get
             {
-                return previousUrl;
+                return encodingRecords;
             }
         }
 
@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 string s = variableCache[activeValues];
                 if (s != null)
                 {
-                    nextUrl.TryGetValue(s, out bytes);
+                    charStrings.TryGetValue(s, out bytes);
                 }
             }
             return bytes;
@@ -273,7 +273,7 @@ namespace Mivoza.Pdf.Render.Pcl
         internal byte[] GetSubroutine(int activeValues)
         {
             byte[] bytes = null;
-            activeNode.TryGetValue(activeValues, out bytes);
+            subroutines.TryGetValue(activeValues, out bytes);
             return bytes;
         }
 
@@ -297,21 +297,21 @@ namespace Mivoza.Pdf.Render.Pcl
             FindMenu(compressedBytes, countCompressed);
             DisposeFile(compressedBytes, countCompressed);
             HideContext(compressedBytes, countCompressed);
-            GlyphCount = nextUrl.Count;
-            if (pathSet == null)
+            GlyphCount = charStrings.Count;
+            if (fontMatrix == null)
             {
                 outputPosition = 1000;
             }
             else
             {
-                outputPosition = (ushort)(1.0 / pathSet.M11 + 0.5);
+                outputPosition = (ushort)(1.0 / fontMatrix.M11 + 0.5);
             }
-            previousUrl = new EncodingRecord[1];
+            encodingRecords = new EncodingRecord[1];
             EncodingRecord rec = new EncodingRecord();
             rec.PlatformID = 3;
             rec.EncodingID = 1;
             rec.Encoding = PdfFontEncoding.MicrosoftUnicode;
-            previousUrl[0] = rec;
+            encodingRecords[0] = rec;
             valuesCollection = rec;
         }
         int SaveFunction(Stream activeValues, byte[] lastUri)
@@ -558,7 +558,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 if (lValues.Length >= 6)
                 {
-                    pathSet = new PdfMatrix(lValues[0], lValues[1], lValues[2], lValues[3], lValues[4], lValues[5]);
+                    fontMatrix = new PdfMatrix(lValues[0], lValues[1], lValues[2], lValues[3], lValues[4], lValues[5]);
                 }
             }
             res = ConnectVector(activeValues, 0, lastUri, "/FontBBox");
@@ -648,7 +648,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             if (position > 0)
             {
-                int.TryParse(Encoding.UTF8.GetString(rootSession, 0, position), NumberStyles.Float, CultureInfo.InvariantCulture, out currentName);
+                int.TryParse(Encoding.UTF8.GetString(rootSession, 0, position), NumberStyles.Float, CultureInfo.InvariantCulture, out lenIV);
             }
         }
         void DisposeFile(byte[] activeValues, int lastUri)
@@ -718,8 +718,8 @@ namespace Mivoza.Pdf.Render.Pcl
                         return;
                     }
 
-                    byte[] sData = Decrypt(activeValues, activeGenerator, charstringLength, 4330, currentName);
-                    activeNode[segmentNr] = sData;
+                    byte[] sData = Decrypt(activeValues, activeGenerator, charstringLength, 4330, lenIV);
+                    subroutines[segmentNr] = sData;
                     activeGenerator += charstringLength;
 
                     while (activeGenerator < lastUri && activeValues[activeGenerator] != 10 && activeValues[activeGenerator] != 13)
@@ -785,8 +785,8 @@ namespace Mivoza.Pdf.Render.Pcl
                 return;
             }
 
-            byte[] cData = Decrypt(activeValues, activeGenerator, nextCharstringLength, 4330, currentName);
-            nextUrl[tokenName] = cData;
+            byte[] cData = Decrypt(activeValues, activeGenerator, nextCharstringLength, 4330, lenIV);
+            charStrings[tokenName] = cData;
 
             activeGenerator += nextCharstringLength;
             activeGenerator = ProcessReference(activeValues, activeGenerator, lastUri, rootSession, out position);
