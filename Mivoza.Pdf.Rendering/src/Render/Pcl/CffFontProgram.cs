@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			this.TopDict = new CffFontDictionary();
 			this.CidToGlyph = new CharsetMap();
 			this.FontDicts = new List<CffFontDictionary>();
-			this.lastUri = FontProgramFormat.Cff;
+			this.fontFormat = FontProgramFormat.Cff;
 		}
 
 		/// <summary>

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Render.Pcl
     internal partial class FontProgram
     {
         private RenderingFont activeValues;
-        protected FontProgramFormat lastUri;
+        protected FontProgramFormat fontFormat;
         private int activeGenerator;
         private int nameCollection;
         private int activePath;
@@ -21,13 +21,13 @@ namespace Mivoza.Pdf.Render.Pcl
         private string rootOutput;
         private string parentUri;
         private int currentOutput;
-        protected EncodingRecord valuesCollection;
-        protected string[] variableCache;
-        protected BoundingBox currentUrl;
-        protected ushort outputPosition;
-        protected short filterPosition;
-        protected short messageHeader;
-        protected short parentGenerator;
+        protected EncodingRecord selectedEncodingRecord;
+        protected string[] encodingNames;
+        protected BoundingBox fontBoundingBox;
+        protected ushort unitsPerEm;
+        protected short ascender;
+        protected short descender;
+        protected short lineHeight;
         protected short activeLine;
         protected short pathAvailable;
         protected short reasonInitialized;
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
         internal FontProgramFormat FontFormat
         {
-            get { return this.lastUri; }
+            get { return this.fontFormat; }
         }
 
         internal int FaceCount
@@ -101,44 +101,44 @@ namespace Mivoza.Pdf.Render.Pcl
 
         internal virtual EncodingRecord SelectedEncodingRecord
         {
-            get { return this.valuesCollection; }
-            set { this.valuesCollection = value; }
+            get { return this.selectedEncodingRecord; }
+            set { this.selectedEncodingRecord = value; }
         }
 
         internal virtual string[] EncodingNames
         {
-            get { return this.variableCache; }
-            set { this.variableCache = value; }
+            get { return this.encodingNames; }
+            set { this.encodingNames = value; }
         }
 
         internal BoundingBox FontBoundingBox
         {
-            get { return this.currentUrl; }
-            set { this.currentUrl = value; }
+            get { return this.fontBoundingBox; }
+            set { this.fontBoundingBox = value; }
         }
 
         internal ushort UnitsPerEm
         {
-            get { return this.outputPosition; }
-            set { this.outputPosition = value; }
+            get { return this.unitsPerEm; }
+            set { this.unitsPerEm = value; }
         }
 
         internal short Ascender
         {
-            get { return this.filterPosition; }
-            set { this.filterPosition = value; }
+            get { return this.ascender; }
+            set { this.ascender = value; }
         }
 
         internal short Descender
         {
-            get { return this.messageHeader; }
-            set { this.messageHeader = value; }
+            get { return this.descender; }
+            set { this.descender = value; }
         }
 
         internal short LineHeight
         {
-            get { return this.parentGenerator; }
-            set { this.parentGenerator = value; }
+            get { return this.lineHeight; }
+            set { this.lineHeight = value; }
         }
 
         internal short FormatMemory
@@ -283,10 +283,10 @@ namespace Mivoza.Pdf.Render.Pcl
         /// </summary>
         internal virtual int GetGlyphIndexFromEncoding(int activeValues)
         {
-            if (this.valuesCollection != null)
+            if (this.selectedEncodingRecord != null)
             {
-                if (this.valuesCollection.EncodingMap.ContainsKey((char)activeValues) == true)
-                    return this.valuesCollection.EncodingMap[(char)activeValues];
+                if (this.selectedEncodingRecord.EncodingMap.ContainsKey((char)activeValues) == true)
+                    return this.selectedEncodingRecord.EncodingMap[(char)activeValues];
             }
             return 0;
         }
@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.Render.Pcl
                             {
                                 if (this.EncodingRecords[index].EncodingMap.Count > 0)
                                 {
-                                    this.valuesCollection = this.EncodingRecords[index];
+                                    this.selectedEncodingRecord = this.EncodingRecords[index];
                                     return;
                                 }
                             }
@@ -349,7 +349,7 @@ namespace Mivoza.Pdf.Render.Pcl
                         {
                             if (this.EncodingRecords[activeValues].EncodingMap.Count > 0)
                             {
-                                this.valuesCollection = this.EncodingRecords[activeValues];
+                                this.selectedEncodingRecord = this.EncodingRecords[activeValues];
                                 return;
                             }
                         }

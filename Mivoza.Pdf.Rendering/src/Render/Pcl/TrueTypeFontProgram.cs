@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             buffer = new byte[1024];
             collectionHeader = new TrueTypeCollectionHeader();
-            this.lastUri = FontProgramFormat.TrueType;
+            this.fontFormat = FontProgramFormat.TrueType;
         }
 
         internal TrueType.HmtxTable HmtxTable
@@ -104,32 +104,32 @@ namespace Mivoza.Pdf.Render.Pcl
             this.ReadTables(stream);
 
             this.GlyphCount = (int)maxpTable.NumGlyphs;
-            this.currentUrl = new BoundingBox(headTable.Bounds[0], headTable.Bounds[1], headTable.Bounds[2], headTable.Bounds[3]);
-            this.outputPosition = headTable.UnitsPerEm;
+            this.fontBoundingBox = new BoundingBox(headTable.Bounds[0], headTable.Bounds[1], headTable.Bounds[2], headTable.Bounds[3]);
+            this.unitsPerEm = headTable.UnitsPerEm;
 
-            this.filterPosition = (short)hheaTable.Ascender;
-            this.messageHeader = (short)hheaTable.Descender;
-            this.LineHeight = (short)(this.filterPosition - this.messageHeader + hheaTable.LineGap);
+            this.ascender = (short)hheaTable.Ascender;
+            this.descender = (short)hheaTable.Descender;
+            this.LineHeight = (short)(this.ascender - this.descender + hheaTable.LineGap);
 
-            if (filterPosition == 0 && messageHeader == 0 && os2Table != null)
+            if (ascender == 0 && descender == 0 && os2Table != null)
             {
                 if (os2Table.TypoAscender != 0 || os2Table.TypoDescender != 0)
                 {
-                    this.filterPosition = os2Table.TypoAscender;
-                    this.messageHeader = os2Table.TypoDescender;
-                    this.parentGenerator = (short)(this.filterPosition - this.messageHeader + os2Table.TypoLineGap);
+                    this.ascender = os2Table.TypoAscender;
+                    this.descender = os2Table.TypoDescender;
+                    this.lineHeight = (short)(this.ascender - this.descender + os2Table.TypoLineGap);
                 }
                 else
                 {
-                    this.filterPosition = (short)os2Table.WinAscent;
-                    this.messageHeader = (short)(-os2Table.WinDescent);
-                    this.parentGenerator = (short)(this.filterPosition - this.messageHeader);
+                    this.ascender = (short)os2Table.WinAscent;
+                    this.descender = (short)(-os2Table.WinDescent);
+                    this.lineHeight = (short)(this.ascender - this.descender);
                 }
             }
 
             this.activeLine = (short)hheaTable.AdvanceWidthMax;
 
-            this.pathAvailable = this.parentGenerator;
+            this.pathAvailable = this.lineHeight;
 
             if (postTable != null)
             {

@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Render.Pcl
             lenIV = 4;
             subroutines = new Dictionary<int, byte[]>();
             charStrings = new Dictionary<string, byte[]>();
-            lastUri = FontProgramFormat.Type1;
+            fontFormat = FontProgramFormat.Type1;
             DisposeOptions();
         }
 
@@ -247,9 +247,9 @@ namespace Mivoza.Pdf.Render.Pcl
         internal override int GetGlyphIndexByName(string activeValues)
         {
             int retValue = 0;
-            for (int i = 0; i < variableCache.Length; i++)
+            for (int i = 0; i < encodingNames.Length; i++)
             {
-                if (variableCache[i] == activeValues)
+                if (encodingNames[i] == activeValues)
                 {
                     retValue = i;
                     break;
@@ -262,7 +262,7 @@ namespace Mivoza.Pdf.Render.Pcl
             byte[] bytes = null;
             if (activeValues >= 0 && activeValues < 256)
             {
-                string s = variableCache[activeValues];
+                string s = encodingNames[activeValues];
                 if (s != null)
                 {
                     charStrings.TryGetValue(s, out bytes);
@@ -300,11 +300,11 @@ namespace Mivoza.Pdf.Render.Pcl
             GlyphCount = charStrings.Count;
             if (fontMatrix == null)
             {
-                outputPosition = 1000;
+                unitsPerEm = 1000;
             }
             else
             {
-                outputPosition = (ushort)(1.0 / fontMatrix.M11 + 0.5);
+                unitsPerEm = (ushort)(1.0 / fontMatrix.M11 + 0.5);
             }
             encodingRecords = new EncodingRecord[1];
             EncodingRecord rec = new EncodingRecord();
@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.Render.Pcl
             rec.EncodingID = 1;
             rec.Encoding = PdfFontEncoding.MicrosoftUnicode;
             encodingRecords[0] = rec;
-            valuesCollection = rec;
+            selectedEncodingRecord = rec;
         }
         int SaveFunction(Stream activeValues, byte[] lastUri)
         {
@@ -567,7 +567,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 double[] lValues = FindImage(activeValues, res + "/FontBBox".Length, lastUri, '[', ']');
                 if (lValues.Length >= 4)
                 {
-                    currentUrl = new BoundingBox(lValues[0], lValues[1], lValues[2], lValues[3]);
+                    fontBoundingBox = new BoundingBox(lValues[0], lValues[1], lValues[2], lValues[3]);
                 }
             }
             res = ConnectVector(activeValues, 0, lastUri, "/Encoding");

@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			// The path source is taken from a shared static on FontProgramFormat at construction
 			// time.
-			lastUri = FontProgramFormat.Type3;
+			fontFormat = FontProgramFormat.Type3;
 			fontMatrix = new PdfMatrix();
 			// The default bounding box is the unit square, matching a font matrix left at its
 			// default.
@@ -140,16 +140,16 @@ namespace Mivoza.Pdf.Render.Pcl
 		}
 
 		/// <summary>
-		/// Each non-null name in variableCache is looked up as "/name" in the dictionary; a found
+		/// Each non-null name in encodingNames is looked up as "/name" in the dictionary; a found
 		/// stream is stored decoded under the name's index, and other entries are skipped.
 		/// </summary>
 		internal void LoadCharProcs(PdfCosDictionary cosDict)
 		{
-			for (int i = 0; i < variableCache.Length; i++)
+			for (int i = 0; i < encodingNames.Length; i++)
 			{
-				if (variableCache[i] != null)
+				if (encodingNames[i] != null)
 				{
-					var stream = cosDict["/" + variableCache[i]] as PdfCosStream;
+					var stream = cosDict["/" + encodingNames[i]] as PdfCosStream;
 					if (stream != null)
 					{
 						glyphStreams[i] = stream.DecodedStream;
