@@ -11,14 +11,14 @@ namespace Mivoza.Pdf.Render.Pcl
 {
     internal partial class FontProgram
     {
-        private RenderingFont activeValues;
+        private RenderingFont currentFont;
         protected FontProgramFormat fontFormat;
-        private int activeGenerator;
-        private int nameCollection;
-        private int activePath;
+        private int faceCount;
+        private int faceIndex;
+        private int fontFlags;
         private int optionsDisposed;
-        private int nextMessage;
-        private string rootOutput;
+        private int glyphCount;
+        private string fontName;
         private string parentUri;
         private int currentOutput;
         protected EncodingRecord selectedEncodingRecord;
@@ -33,17 +33,17 @@ namespace Mivoza.Pdf.Render.Pcl
         protected short reasonInitialized;
         protected short urlHeader;
         protected PdfMatrix urlList;
-        private Dictionary<int, GlyphDefinition> previousKeywords;
+        private Dictionary<int, GlyphDefinition> glyphCache;
 
         internal FontProgram()
         {
             // The glyph cache starts empty and is filled lazily by GetGlyph.
-            this.previousKeywords = new Dictionary<int, GlyphDefinition>();
+            this.glyphCache = new Dictionary<int, GlyphDefinition>();
         }
 
         internal RenderingFont CurrentFont
         {
-            get { return this.activeValues; }
+            get { return this.currentFont; }
         }
 
         internal FontProgramFormat FontFormat
@@ -53,20 +53,20 @@ namespace Mivoza.Pdf.Render.Pcl
 
         internal int FaceCount
         {
-            get { return activeGenerator; }
-            set { activeGenerator = value; }
+            get { return faceCount; }
+            set { faceCount = value; }
         }
 
         internal int FaceIndex
         {
-            get { return nameCollection; }
-            set { nameCollection = value; }
+            get { return faceIndex; }
+            set { faceIndex = value; }
         }
 
         internal int FontFlags
         {
-            get { return activePath; }
-            set { activePath = value; }
+            get { return fontFlags; }
+            set { fontFlags = value; }
         }
 
         internal int FreeDrive
@@ -77,14 +77,14 @@ namespace Mivoza.Pdf.Render.Pcl
 
         internal int GlyphCount
         {
-            get { return nextMessage; }
-            set { nextMessage = value; }
+            get { return glyphCount; }
+            set { glyphCount = value; }
         }
 
         internal string FontName
         {
-            get { return rootOutput; }
-            set { rootOutput = value; }
+            get { return fontName; }
+            set { fontName = value; }
         }
 
         internal string ToggleDevice
@@ -298,13 +298,13 @@ namespace Mivoza.Pdf.Render.Pcl
         /// </summary>
         internal GlyphDefinition GetGlyph(int activeValues, RenderingFont lastUri)
         {
-            this.activeValues = lastUri;
+            this.currentFont = lastUri;
 
-            if (this.previousKeywords.ContainsKey(activeValues) == true)
-                return this.previousKeywords[activeValues];
+            if (this.glyphCache.ContainsKey(activeValues) == true)
+                return this.glyphCache[activeValues];
 
             GlyphDefinition glyph = this.BuildGlyph(activeValues);
-            this.previousKeywords[activeValues] = glyph;
+            this.glyphCache[activeValues] = glyph;
 
             return glyph;
         }
