@@ -9,34 +9,34 @@ namespace Mivoza.Pdf.Render.Pcl
 {
     internal partial class CMap
     {
-        private string activeValues;
+        private string name;
 
-        private CMap lastUri;
+        private CMap baseCMap;
 
-        private bool activeGenerator;
+        private bool isHorizontal;
 
-        private List<CodespaceRange> nameCollection;
+        private List<CodespaceRange> codespaceRanges;
 
-        private List<CodeRange> activePath;
+        private List<CodeRange> codeRanges;
 
-        private List<ushort> optionsDisposed;
+        private List<ushort> mappedValues;
 
         internal CMap()
         {
-            this.nameCollection = new List<CodespaceRange>();
-            this.activePath = new List<CodeRange>();
-            this.optionsDisposed = new List<ushort>();
+            this.codespaceRanges = new List<CodespaceRange>();
+            this.codeRanges = new List<CodeRange>();
+            this.mappedValues = new List<ushort>();
         }
 
         internal string Name
         {
             get
             {
-                return this.activeValues;
+                return this.name;
             }
             set
             {
-                this.activeValues = value;
+                this.name = value;
             }
         }
 
@@ -44,11 +44,11 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             get
             {
-                return this.lastUri;
+                return this.baseCMap;
             }
             set
             {
-                this.lastUri = value;
+                this.baseCMap = value;
             }
         }
 
@@ -56,11 +56,11 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             get
             {
-                return this.activeGenerator;
+                return this.isHorizontal;
             }
             set
             {
-                this.activeGenerator = value;
+                this.isHorizontal = value;
             }
         }
 
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             get
             {
-                return this.nameCollection;
+                return this.codespaceRanges;
             }
         }
 
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             get
             {
-                return this.activePath;
+                return this.codeRanges;
             }
         }
 
@@ -84,17 +84,17 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             get
             {
-                return this.optionsDisposed;
+                return this.mappedValues;
             }
         }
 
         private bool AddMappedValue(ushort activeValues)
         {
-            if (this.optionsDisposed.Count >= 65536)
+            if (this.mappedValues.Count >= 65536)
             {
                 return false;
             }
-            this.optionsDisposed.Add(activeValues);
+            this.mappedValues.Add(activeValues);
             return true;
         }
 
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Render.Pcl
             stubLayout.Length = (ushort)((int)lastUri - (int)activeValues);
             stubLayout.Kind = activeGenerator;
             stubLayout.Index = nameCollection;
-            this.activePath.Add(stubLayout);
+            this.codeRanges.Add(stubLayout);
         }
 
         internal void AddMapping(ushort activeValues, ushort lastUri, ushort activeGenerator)
@@ -134,92 +134,92 @@ namespace Mivoza.Pdf.Render.Pcl
 
         internal void SortAndMerge()
         {
-            if (this.activePath.Count <= 1)
+            if (this.codeRanges.Count <= 1)
             {
                 return;
             }
-            this.activePath.Sort(new Comparison<CodeRange>(CodeRange.CompareByStart));
+            this.codeRanges.Sort(new Comparison<CodeRange>(CodeRange.CompareByStart));
             int i = 0;
             int j = 1;
-            CodeRange candidate = this.activePath[j];
-            while (j < this.activePath.Count)
+            CodeRange candidate = this.codeRanges[j];
+            while (j < this.codeRanges.Count)
             {
-                if (this.activePath[j].Kind == CodeRangeKind.UnmergedRange)
+                if (this.codeRanges[j].Kind == CodeRangeKind.UnmergedRange)
                 {
-                    this.activePath[++i] = this.activePath[j];
+                    this.codeRanges[++i] = this.codeRanges[j];
                 }
-                else if ((int)(this.activePath[i].End + 1) == (int)this.activePath[j].Start)
+                else if ((int)(this.codeRanges[i].End + 1) == (int)this.codeRanges[j].Start)
                 {
-                    if ((int)(this.activePath[i].End - this.activePath[i].Start + this.activePath[i].Index + 1) == (int)this.activePath[j].Index)
+                    if ((int)(this.codeRanges[i].End - this.codeRanges[i].Start + this.codeRanges[i].Index + 1) == (int)this.codeRanges[j].Index)
                     {
-                        if ((this.activePath[i].Kind == CodeRangeKind.SingleCode || this.activePath[i].Kind == CodeRangeKind.ConsecutiveRange)
-                            && this.activePath[j].End - this.activePath[i].Start <= 16383)
+                        if ((this.codeRanges[i].Kind == CodeRangeKind.SingleCode || this.codeRanges[i].Kind == CodeRangeKind.ConsecutiveRange)
+                            && this.codeRanges[j].End - this.codeRanges[i].Start <= 16383)
                         {
-                            this.activePath[i].Kind = CodeRangeKind.ConsecutiveRange;
-                            this.activePath[i].Length = (ushort)(this.activePath[j].End - this.activePath[i].Start);
+                            this.codeRanges[i].Kind = CodeRangeKind.ConsecutiveRange;
+                            this.codeRanges[i].Length = (ushort)(this.codeRanges[j].End - this.codeRanges[i].Start);
                         }
-                        else if (this.activePath[i].Kind == CodeRangeKind.ValueListRange
-                            && this.activePath[j].Kind == CodeRangeKind.SingleCode
-                            && this.activePath[j].End - this.activePath[i].Start <= 16383)
+                        else if (this.codeRanges[i].Kind == CodeRangeKind.ValueListRange
+                            && this.codeRanges[j].Kind == CodeRangeKind.SingleCode
+                            && this.codeRanges[j].End - this.codeRanges[i].Start <= 16383)
                         {
-                            if (this.AddMappedValue(this.activePath[j].Index))
+                            if (this.AddMappedValue(this.codeRanges[j].Index))
                             {
-                                this.activePath[i].Length = (ushort)(this.activePath[j].End - this.activePath[i].Start);
+                                this.codeRanges[i].Length = (ushort)(this.codeRanges[j].End - this.codeRanges[i].Start);
                             }
                             else
                             {
-                                this.activePath[++i] = this.activePath[j];
+                                this.codeRanges[++i] = this.codeRanges[j];
                             }
                         }
                         else
                         {
-                            this.activePath[++i] = this.activePath[j];
+                            this.codeRanges[++i] = this.codeRanges[j];
                         }
                     }
                     else
                     {
-                        if (this.activePath[i].Kind == CodeRangeKind.SingleCode
-                            && this.activePath[j].Kind == CodeRangeKind.SingleCode)
+                        if (this.codeRanges[i].Kind == CodeRangeKind.SingleCode
+                            && this.codeRanges[j].Kind == CodeRangeKind.SingleCode)
                         {
-                            bool flag = this.AddMappedValue(this.activePath[i].Index);
-                            flag &= this.AddMappedValue(this.activePath[j].Index);
+                            bool flag = this.AddMappedValue(this.codeRanges[i].Index);
+                            flag &= this.AddMappedValue(this.codeRanges[j].Index);
                             if (flag)
                             {
-                                this.activePath[i].Kind = CodeRangeKind.ValueListRange;
-                                this.activePath[i].Length = (ushort)(this.activePath[j].End - this.activePath[i].Start);
-                                this.activePath[i].Index = (ushort)(this.optionsDisposed.Count - 2);
+                                this.codeRanges[i].Kind = CodeRangeKind.ValueListRange;
+                                this.codeRanges[i].Length = (ushort)(this.codeRanges[j].End - this.codeRanges[i].Start);
+                                this.codeRanges[i].Index = (ushort)(this.mappedValues.Count - 2);
                             }
                             else
                             {
-                                this.activePath[++i] = this.activePath[j];
+                                this.codeRanges[++i] = this.codeRanges[j];
                             }
                         }
-                        else if (this.activePath[i].Kind == CodeRangeKind.ValueListRange
-                            && this.activePath[j].Kind == CodeRangeKind.SingleCode
-                            && this.activePath[j].End - this.activePath[i].Start <= 16383)
+                        else if (this.codeRanges[i].Kind == CodeRangeKind.ValueListRange
+                            && this.codeRanges[j].Kind == CodeRangeKind.SingleCode
+                            && this.codeRanges[j].End - this.codeRanges[i].Start <= 16383)
                         {
-                            if (this.AddMappedValue(this.activePath[j].Index))
+                            if (this.AddMappedValue(this.codeRanges[j].Index))
                             {
-                                this.activePath[i].Length = (ushort)(this.activePath[j].End - this.activePath[i].Start);
+                                this.codeRanges[i].Length = (ushort)(this.codeRanges[j].End - this.codeRanges[i].Start);
                             }
                             else
                             {
-                                this.activePath[++i] = this.activePath[j];
+                                this.codeRanges[++i] = this.codeRanges[j];
                             }
                         }
                         else
                         {
-                            this.activePath[++i] = this.activePath[j];
+                            this.codeRanges[++i] = this.codeRanges[j];
                         }
                     }
                 }
                 else
                 {
-                    this.activePath[++i] = this.activePath[j];
+                    this.codeRanges[++i] = this.codeRanges[j];
                 }
                 j++;
             }
-            this.activePath.RemoveRange(i + 1, this.activePath.Count - i - 1);
+            this.codeRanges.RemoveRange(i + 1, this.codeRanges.Count - i - 1);
         }
 
         internal int ReadCode(byte[] activeValues, int lastUri, out int activeGenerator)
@@ -229,9 +229,9 @@ namespace Mivoza.Pdf.Render.Pcl
             for (int i = 0; i < maxLength; i++)
             {
                 code = (code << 8 | (int)activeValues[i + lastUri]);
-                for (int j = 0; j < this.nameCollection.Count; j++)
+                for (int j = 0; j < this.codespaceRanges.Count; j++)
                 {
-                    CodespaceRange pluginLoader = this.nameCollection[j];
+                    CodespaceRange pluginLoader = this.codespaceRanges[j];
                     if ((int)pluginLoader.ByteCount == i + 1)
                     {
                         if (code >= (int)pluginLoader.Low)
@@ -252,24 +252,24 @@ namespace Mivoza.Pdf.Render.Pcl
         internal int Lookup(int activeValues)
         {
             int low = 0;
-            int high = this.activePath.Count - 1;
+            int high = this.codeRanges.Count - 1;
             while (low <= high)
             {
                 int mid = low + high >> 1;
-                if (activeValues < (int)this.activePath[mid].Start)
+                if (activeValues < (int)this.codeRanges[mid].Start)
                 {
                     high = mid - 1;
                 }
                 else
                 {
-                    if (activeValues <= (int)this.activePath[mid].End)
+                    if (activeValues <= (int)this.codeRanges[mid].End)
                     {
-                        int index = activeValues - (int)this.activePath[mid].Start + (int)this.activePath[mid].Index;
-                        if (this.activePath[mid].Kind == CodeRangeKind.ValueListRange)
+                        int index = activeValues - (int)this.codeRanges[mid].Start + (int)this.codeRanges[mid].Index;
+                        if (this.codeRanges[mid].Kind == CodeRangeKind.ValueListRange)
                         {
-                            return (int)this.optionsDisposed[index];
+                            return (int)this.mappedValues[index];
                         }
-                        if (this.activePath[mid].Kind == CodeRangeKind.UnmergedRange)
+                        if (this.codeRanges[mid].Kind == CodeRangeKind.UnmergedRange)
                         {
                             return -1;
                         }
@@ -278,9 +278,9 @@ namespace Mivoza.Pdf.Render.Pcl
                     low = mid + 1;
                 }
             }
-            if (this.lastUri != null)
+            if (this.baseCMap != null)
             {
-                return this.lastUri.Lookup(activeValues);
+                return this.baseCMap.Lookup(activeValues);
             }
             return -1;
         }
@@ -288,32 +288,32 @@ namespace Mivoza.Pdf.Render.Pcl
         internal int LookupValues(int activeValues, int[] lastUri)
         {
             int low = 0;
-            int high = this.activePath.Count - 1;
+            int high = this.codeRanges.Count - 1;
             while (low <= high)
             {
                 int mid = low + high >> 1;
-                if (activeValues < (int)this.activePath[mid].Start)
+                if (activeValues < (int)this.codeRanges[mid].Start)
                 {
                     high = mid - 1;
                 }
                 else
                 {
-                    if (activeValues <= (int)this.activePath[mid].End)
+                    if (activeValues <= (int)this.codeRanges[mid].End)
                     {
-                        int index = activeValues - (int)this.activePath[mid].Start + (int)this.activePath[mid].Index;
-                        if (this.activePath[mid].Kind == CodeRangeKind.ValueListRange)
+                        int index = activeValues - (int)this.codeRanges[mid].Start + (int)this.codeRanges[mid].Index;
+                        if (this.codeRanges[mid].Kind == CodeRangeKind.ValueListRange)
                         {
-                            lastUri[0] = (int)this.optionsDisposed[index];
+                            lastUri[0] = (int)this.mappedValues[index];
                             return 1;
                         }
-                        if (this.activePath[mid].Kind == CodeRangeKind.UnmergedRange)
+                        if (this.codeRanges[mid].Kind == CodeRangeKind.UnmergedRange)
                         {
-                            int start = (int)this.activePath[mid].Index;
-                            for (int j = 0; j < (int)this.optionsDisposed[start]; j++)
+                            int start = (int)this.codeRanges[mid].Index;
+                            for (int j = 0; j < (int)this.mappedValues[start]; j++)
                             {
-                                lastUri[j] = (int)this.optionsDisposed[start + j + 1];
+                                lastUri[j] = (int)this.mappedValues[start + j + 1];
                             }
-                            return (int)this.optionsDisposed[start];
+                            return (int)this.mappedValues[start];
                         }
                         lastUri[0] = index;
                         return 1;
@@ -321,9 +321,9 @@ namespace Mivoza.Pdf.Render.Pcl
                     low = mid + 1;
                 }
             }
-            if (this.lastUri != null)
+            if (this.baseCMap != null)
             {
-                return this.lastUri.LookupValues(activeValues, lastUri);
+                return this.baseCMap.LookupValues(activeValues, lastUri);
             }
             return 0;
         }
