@@ -110,12 +110,12 @@ namespace Mivoza.Pdf.Render.Pcl
                 this.AddRange((ushort)((int)activeValues + 16383), lastUri, activeGenerator, (ushort)((int)nameCollection + 16383));
                 return;
             }
-            CodeRange stubLayout = new CodeRange();
-            stubLayout.Start = activeValues;
-            stubLayout.Length = (ushort)((int)lastUri - (int)activeValues);
-            stubLayout.Kind = activeGenerator;
-            stubLayout.Index = nameCollection;
-            this.codeRanges.Add(stubLayout);
+            CodeRange codeRange = new CodeRange();
+            codeRange.Start = activeValues;
+            codeRange.Length = (ushort)((int)lastUri - (int)activeValues);
+            codeRange.Kind = activeGenerator;
+            codeRange.Index = nameCollection;
+            this.codeRanges.Add(codeRange);
         }
 
         internal void AddMapping(ushort activeValues, ushort lastUri, ushort activeGenerator)
@@ -231,12 +231,12 @@ namespace Mivoza.Pdf.Render.Pcl
                 code = (code << 8 | (int)activeValues[i + lastUri]);
                 for (int j = 0; j < this.codespaceRanges.Count; j++)
                 {
-                    CodespaceRange pluginLoader = this.codespaceRanges[j];
-                    if ((int)pluginLoader.ByteCount == i + 1)
+                    CodespaceRange codespaceRange = this.codespaceRanges[j];
+                    if ((int)codespaceRange.ByteCount == i + 1)
                     {
-                        if (code >= (int)pluginLoader.Low)
+                        if (code >= (int)codespaceRange.Low)
                         {
-                            if (code <= (int)pluginLoader.High)
+                            if (code <= (int)codespaceRange.High)
                             {
                                 activeGenerator = i + 1;
                                 return code;
@@ -330,7 +330,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
         internal static CMap CreateIdentity(bool activeValues, int lastUri)
         {
-            CMap assistantInvoker = new CMap();
+            CMap cmap = new CMap();
             string suffix;
             if (activeValues)
             {
@@ -340,18 +340,18 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 suffix = "V";
             }
-            assistantInvoker.Name = "Identity-" + suffix;
-            assistantInvoker.IsHorizontal = activeValues;
-            assistantInvoker.CodespaceRanges.Add(new CodespaceRange((ushort)lastUri, 0, 65535));
-            assistantInvoker.AddMapping(0, 65535, 0);
-            assistantInvoker.SortAndMerge();
-            return assistantInvoker;
+            cmap.Name = "Identity-" + suffix;
+            cmap.IsHorizontal = activeValues;
+            cmap.CodespaceRanges.Add(new CodespaceRange((ushort)lastUri, 0, 65535));
+            cmap.AddMapping(0, 65535, 0);
+            cmap.SortAndMerge();
+            return cmap;
         }
 
         internal static CMap Parse(PdfCosStream activeValues)
         {
-            CMap assistantInvoker = new CMap();
-            assistantInvoker.IsHorizontal = true;
+            CMap cmap = new CMap();
+            cmap.IsHorizontal = true;
             byte[] token = new byte[16384];
             bool inCidChar = false;
             bool inCidRange = false;
@@ -361,12 +361,12 @@ namespace Mivoza.Pdf.Render.Pcl
             int length = 0;
             int count = 0;
             ushort[] values = new ushort[128];
-            PdfLexer dockingPaneCollection = new PdfLexer(pdfBlockStream);
-            PdfTokenType symbolContext = PdfTokenType.EndOfStream;
+            PdfLexer lexer = new PdfLexer(pdfBlockStream);
+            PdfTokenType tokenType = PdfTokenType.EndOfStream;
             while (!done)
             {
-                length = dockingPaneCollection.NextToken(token, out symbolContext);
-                if (length < 0 || symbolContext == PdfTokenType.EndOfStream)
+                length = lexer.NextToken(token, out tokenType);
+                if (length < 0 || tokenType == PdfTokenType.EndOfStream)
                 {
                     done = true;
                     break;
@@ -405,13 +405,13 @@ namespace Mivoza.Pdf.Render.Pcl
                     values[count++] = (ushort)length;
                     if (count == 4)
                     {
-                        assistantInvoker.CodespaceRanges.Add(new CodespaceRange(values[1], values[0], values[2]));
+                        cmap.CodespaceRanges.Add(new CodespaceRange(values[1], values[0], values[2]));
                         count = 0;
                     }
                 }
                 else if (inCidChar || inCidRange)
                 {
-                    if (symbolContext == PdfTokenType.String)
+                    if (tokenType == PdfTokenType.String)
                     {
                         values[count++] = CMap.ReadBigEndianCode(token, length);
                     }
@@ -424,7 +424,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     {
                         if (inCidChar)
                         {
-                            assistantInvoker.AddRange(values[0], values[0], CodeRangeKind.SingleCode, values[2]);
+                            cmap.AddRange(values[0], values[0], CodeRangeKind.SingleCode, values[2]);
                             count = 0;
                         }
                         else if (!inCidRange)
@@ -436,14 +436,14 @@ namespace Mivoza.Pdf.Render.Pcl
                     {
                         if (inCidRange)
                         {
-                            assistantInvoker.AddRange(values[0], values[2], CodeRangeKind.ConsecutiveRange, values[4]);
+                            cmap.AddRange(values[0], values[2], CodeRangeKind.ConsecutiveRange, values[4]);
                         }
                         count = 0;
                     }
                 }
             }
-            assistantInvoker.SortAndMerge();
-            return assistantInvoker;
+            cmap.SortAndMerge();
+            return cmap;
         }
 
         private static int ReadWord(Stream activeValues, byte[] lastUri)
