@@ -170,11 +170,11 @@ namespace Mivoza.Pdf.Render.Pcl
                 }
             }
 
-            // ViewDialog fills lockPosition with this code's metrics. Index 2 holds the width in
+            // GetWidthRange fills glyphMetrics with this code's metrics. Index 2 holds the width in
             // thousandths of text space.
-            activeValues.Font.GetWidthRange(lastUri, lockPosition);
+            activeValues.Font.GetWidthRange(lastUri, glyphMetrics);
 
-            double dx = lockPosition[2] * 0.001; // character width times 1000.
+            double dx = glyphMetrics[2] * 0.001; // character width times 1000.
             if (activeValues.Font.IsHorizontal)
             {
                 // For example, width 500, font size 10, Tc 1 and Tz 100% give (0.5*10+1)*1 = 6.

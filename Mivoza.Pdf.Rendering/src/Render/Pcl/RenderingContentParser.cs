@@ -21,28 +21,28 @@ namespace Mivoza.Pdf.Render.Pcl
         /// the graphics state stack. Painting, clipping, images, shadings, forms and glyph runs are
         /// handed to the delegate fields.
         /// </summary>
-        private string versionList;
+        private string instanceId;
         /// <summary>
         /// Scratch buffer reused for glyph metrics so that each glyph avoids an allocation. Index 2
         /// holds the width.
         /// </summary>
-        private double[] lockPosition;
+        private double[] glyphMetrics;
         /// <summary>
         /// Path under construction. It always begins with a MoveTo item, and is reset after every
         /// painting operator and after n.
         /// </summary>
-        private GraphicPath messagePosition;
+        private GraphicPath currentPath;
         /// <summary>
         /// Clip depth at which this interpreter started. Clips at or below this depth belong to the
         /// caller and are never popped here.
         /// </summary>
-        private int previousUrl;
+        private int baseClipDepth;
         /// <summary>
         /// Counter of BT operators, copied into the state so that text objects can be told apart.
         /// </summary>
-        private int lockCount;
-        private PdfImageDecoderContext lineLength;
-        private PdfRenderingErrorHandling variableCount;
+        private int textObjectCount;
+        private PdfImageDecoderContext imageDecoderContext;
+        private PdfRenderingErrorHandling errorHandling;
 
         internal PdfFontSubstitution fontSubstitution;
         internal StrokePathHandler strokePathHandler;
@@ -62,10 +62,10 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Fonts already built, cached per resource container and then per font name. The same name
         /// can refer to different fonts in different containers.
         /// </summary>
-        private Dictionary<PdfContentStreamContainer, Dictionary<PdfCosName, object>> pathToken;
+        private Dictionary<PdfContentStreamContainer, Dictionary<PdfCosName, object>> fontCache;
         internal RenderingContentParser()
         {
-            versionList = Guid.NewGuid().ToString();
+            instanceId = Guid.NewGuid().ToString();
 
             // The base parser's initial state is swapped for the rendering subclass, because every
             // later Peek is cast to PdfRenderingGraphicsState.
@@ -73,13 +73,13 @@ namespace Mivoza.Pdf.Render.Pcl
             graphicsState.Push(new PdfRenderingGraphicsState());
             ResetPath();
 
-            pathToken = new Dictionary<PdfContentStreamContainer, Dictionary<PdfCosName, object>>();
+            fontCache = new Dictionary<PdfContentStreamContainer, Dictionary<PdfCosName, object>>();
 
-            lockPosition = new double[64];
+            glyphMetrics = new double[64];
 
-            previousUrl = 0;
-            lockCount = 0;
-            variableCount = PdfRenderingErrorHandling.IgnorePageContentErrors;
+            baseClipDepth = 0;
+            textObjectCount = 0;
+            errorHandling = PdfRenderingErrorHandling.IgnorePageContentErrors;
         }
 
         /// <summary>
@@ -89,32 +89,32 @@ namespace Mivoza.Pdf.Render.Pcl
         internal RenderingContentParser(PdfRenderingGraphicsState activeValues)
             : base(activeValues)
         {
-            versionList = Guid.NewGuid().ToString();
+            instanceId = Guid.NewGuid().ToString();
 
             PdfGraphicsState defActivity = graphicsState.Pop();
             graphicsState.Push(new PdfRenderingGraphicsState(activeValues));
             ResetPath();
 
-            pathToken = new Dictionary<PdfContentStreamContainer, Dictionary<PdfCosName, object>>();
+            fontCache = new Dictionary<PdfContentStreamContainer, Dictionary<PdfCosName, object>>();
 
-            lockPosition = new double[64];
+            glyphMetrics = new double[64];
 
             // End parsing pops clips only above this depth.
-            previousUrl = activeValues.ClipDepth;
-            lockCount = activeValues.TextRenderingModeChanged;
-            variableCount = PdfRenderingErrorHandling.IgnorePageContentErrors;
+            baseClipDepth = activeValues.ClipDepth;
+            textObjectCount = activeValues.TextRenderingModeChanged;
+            errorHandling = PdfRenderingErrorHandling.IgnorePageContentErrors;
         }
 
         internal int ClipDepth
         {
             get
             {
-                return previousUrl;
+                return baseClipDepth;
             }
 
             set
             {
-                previousUrl = value;
+                baseClipDepth = value;
             }
         }
 
@@ -122,12 +122,12 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             get
             {
-                return lockCount;
+                return textObjectCount;
             }
 
             set
             {
-                lockCount = value;
+                textObjectCount = value;
             }
         }
 
@@ -135,12 +135,12 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             get
             {
-                return lineLength;
+                return imageDecoderContext;
             }
 
             set
             {
-                lineLength = value;
+                imageDecoderContext = value;
             }
         }
 
@@ -148,12 +148,12 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             get
             {
-                return variableCount;
+                return errorHandling;
             }
 
             set
             {
-                variableCount = value;
+                errorHandling = value;
             }
         }
 
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.Render.Pcl
         private void ResetPath()
         {
             GraphicPathItem movetoItem = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.MoveTo, Points = new double[2] };
-            messagePosition = new GraphicPath(movetoItem);
+            currentPath = new GraphicPath(movetoItem);
         }
 
         /// <summary>
@@ -382,19 +382,19 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 // A MoveTo that directly follows another MoveTo replaces its point, so no empty
                 // subpaths build up.
-                if (messagePosition.End.ItemCommand == GraphicPathItemCommand.MoveTo)
+                if (currentPath.End.ItemCommand == GraphicPathItemCommand.MoveTo)
                 {
-                    messagePosition.End.Points = new double[2] { doubleOperands[1], doubleOperands[2] };
+                    currentPath.End.Points = new double[2] { doubleOperands[1], doubleOperands[2] };
                     return;
                 }
 
                 GraphicPathItem movetoItem = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.MoveTo, Points = new double[2] { doubleOperands[1], doubleOperands[2] } };
-                messagePosition.AppendItem(movetoItem);
+                currentPath.AppendItem(movetoItem);
             }
             else if (op == PdfContentStreamOperatorType.l)
             {
                 GraphicPathItem lineItem = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.Line, Points = new double[2] { doubleOperands[1], doubleOperands[2] } };
-                messagePosition.AppendItem(lineItem);
+                currentPath.AppendItem(lineItem);
             }
             else if (op == PdfContentStreamOperatorType.re)
             {
@@ -406,54 +406,54 @@ namespace Mivoza.Pdf.Render.Pcl
                 GraphicPathItem item = null;
 
                 // As with m, the leading MoveTo is reused when it is still the last item.
-                if (messagePosition.End.ItemCommand == GraphicPathItemCommand.MoveTo)
+                if (currentPath.End.ItemCommand == GraphicPathItemCommand.MoveTo)
                 {
-                    messagePosition.End.Points = new double[2] { x, y };
+                    currentPath.End.Points = new double[2] { x, y };
                 }
                 else
                 {
                     item = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.MoveTo, Points = new double[2] { x, y } };
-                    messagePosition.AppendItem(item);
+                    currentPath.AppendItem(item);
                 }
 
                 item = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.Line, Points = new double[2] { x + width, y } };
-                messagePosition.AppendItem(item);
+                currentPath.AppendItem(item);
 
                 item = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.Line, Points = new double[2] { x + width, y + height } };
-                messagePosition.AppendItem(item);
+                currentPath.AppendItem(item);
 
                 item = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.Line, Points = new double[2] { x, y + height } };
-                messagePosition.AppendItem(item);
+                currentPath.AppendItem(item);
 
                 // The rectangle is closed, and a MoveTo back to the corner follows, so that later
                 // segments start a new subpath from (x, y).
                 item = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.ClosePath, Points = new double[0] };
-                messagePosition.AppendItem(item);
+                currentPath.AppendItem(item);
 
                 item = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.MoveTo, Points = new double[2] { x, y } };
-                messagePosition.AppendItem(item);
+                currentPath.AppendItem(item);
             }
             else if (op == PdfContentStreamOperatorType.c)
             {
                 GraphicPathItem curveItem = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.BezierCurve, Points = new double[6] { doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4], doubleOperands[5], doubleOperands[6] } };
-                messagePosition.AppendItem(curveItem);
+                currentPath.AppendItem(curveItem);
             }
             else if (op == PdfContentStreamOperatorType.v)
             {
                 // v and y use different item kinds because each omits a different control point.
                 // The renderer must supply the missing one.
                 GraphicPathItem curveItem = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.BezierCurve2, Points = new double[4] { doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4] } };
-                messagePosition.AppendItem(curveItem);
+                currentPath.AppendItem(curveItem);
             }
             else if (op == PdfContentStreamOperatorType.y)
             {
                 GraphicPathItem curveItem = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.BezierCurve3, Points = new double[4] { doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4] } };
-                messagePosition.AppendItem(curveItem);
+                currentPath.AppendItem(curveItem);
             }
             else if (op == PdfContentStreamOperatorType.h)
             {
                 GraphicPathItem curveItem = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.ClosePath, Points = new double[0] };
-                messagePosition.AppendItem(curveItem);
+                currentPath.AppendItem(curveItem);
             }
             else if (op == PdfContentStreamOperatorType.n)
             {
@@ -487,25 +487,25 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 // Every painting operator resets the path afterwards, so the next path starts
                 // fresh.
-                strokePathHandler(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState));
+                strokePathHandler(currentPath, (graphicsState.Peek() as PdfRenderingGraphicsState));
                 ResetPath();
             }
             else if (op == PdfContentStreamOperatorType.s)
             {
                 // s closes the subpath before stroking.
                 GraphicPathItem item = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.ClosePath, Points = new double[0] };
-                messagePosition.AppendItem(item);
-                strokePathHandler(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState));
+                currentPath.AppendItem(item);
+                strokePathHandler(currentPath, (graphicsState.Peek() as PdfRenderingGraphicsState));
                 ResetPath();
             }
             else if (op == PdfContentStreamOperatorType.f || op == PdfContentStreamOperatorType.F)
             {
-                fillPathHandler(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Winding, false);
+                fillPathHandler(currentPath, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Winding, false);
                 ResetPath();
             }
             else if (op == PdfContentStreamOperatorType.fStar)
             {
-                fillPathHandler(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Alternate, false);
+                fillPathHandler(currentPath, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Alternate, false);
                 ResetPath();
             }
             else if (op == PdfContentStreamOperatorType.b)
@@ -513,40 +513,40 @@ namespace Mivoza.Pdf.Render.Pcl
                 // b and b* close the path, fill it, and then stroke the same path, so the stroke
                 // is drawn over the fill.
                 GraphicPathItem item = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.ClosePath, Points = new double[0] };
-                messagePosition.AppendItem(item);
+                currentPath.AppendItem(item);
 
-                fillPathHandler(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Winding, false);
-                strokePathHandler(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState));
+                fillPathHandler(currentPath, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Winding, false);
+                strokePathHandler(currentPath, (graphicsState.Peek() as PdfRenderingGraphicsState));
                 ResetPath();
             }
             else if (op == PdfContentStreamOperatorType.bStar)
             {
                 GraphicPathItem item = new GraphicPathItem() { ItemCommand = GraphicPathItemCommand.ClosePath, Points = new double[0] };
-                messagePosition.AppendItem(item);
+                currentPath.AppendItem(item);
 
-                fillPathHandler(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Alternate, false);
-                strokePathHandler(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState));
+                fillPathHandler(currentPath, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Alternate, false);
+                strokePathHandler(currentPath, (graphicsState.Peek() as PdfRenderingGraphicsState));
                 ResetPath();
             }
             else if (op == PdfContentStreamOperatorType.B)
             {
-                fillPathHandler(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Winding, false);
-                strokePathHandler(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState));
+                fillPathHandler(currentPath, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Winding, false);
+                strokePathHandler(currentPath, (graphicsState.Peek() as PdfRenderingGraphicsState));
                 ResetPath();
             }
             else if (op == PdfContentStreamOperatorType.BStar)
             {
-                fillPathHandler(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Alternate, false);
-                strokePathHandler(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState));
+                fillPathHandler(currentPath, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Alternate, false);
+                strokePathHandler(currentPath, (graphicsState.Peek() as PdfRenderingGraphicsState));
                 ResetPath();
             }
             else if (op == PdfContentStreamOperatorType.W)
             {
                 // A path that holds only the initial MoveTo has nothing to clip with, so the clip
                 // is skipped.
-                if (messagePosition.PointCount == 2)
+                if (currentPath.PointCount == 2)
                 {
-                    if (messagePosition.Start.ItemCommand == GraphicPathItemCommand.MoveTo)
+                    if (currentPath.Start.ItemCommand == GraphicPathItemCommand.MoveTo)
                     {
                         return;
                     }
@@ -554,19 +554,19 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 // The path is kept after W. The painting operator that follows, usually n, resets
                 // it.
-                clipPathHandler(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Winding, false);
+                clipPathHandler(currentPath, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Winding, false);
             }
             else if (op == PdfContentStreamOperatorType.WStar)
             {
-                if (messagePosition.PointCount == 2)
+                if (currentPath.PointCount == 2)
                 {
-                    if (messagePosition.Start.ItemCommand == GraphicPathItemCommand.MoveTo)
+                    if (currentPath.Start.ItemCommand == GraphicPathItemCommand.MoveTo)
                     {
                         return;
                     }
                 }
 
-                clipPathHandler(messagePosition, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Alternate, false);
+                clipPathHandler(currentPath, (graphicsState.Peek() as PdfRenderingGraphicsState), PdfFillMode.Alternate, false);
             }
             else if (op == PdfContentStreamOperatorType.sh)
             {
@@ -773,7 +773,7 @@ namespace Mivoza.Pdf.Render.Pcl
             PdfGraphicsState activities = graphicsState.Peek();
             int clipDepth = activities.ClipDepth;
 
-            for (int i = clipDepth; i > previousUrl; i--)
+            for (int i = clipDepth; i > baseClipDepth; i--)
             {
                 restoreClipHandler();
             }
@@ -875,12 +875,12 @@ namespace Mivoza.Pdf.Render.Pcl
             PdfContentStreamContainer container = context as PdfContentStreamContainer;
             // The cache is keyed by container, because equal font names in different resource sets
             // can refer to different fonts.
-            if (!pathToken.ContainsKey(container))
+            if (!fontCache.ContainsKey(container))
             {
-                pathToken[container] = new Dictionary<PdfCosName, object>();
+                fontCache[container] = new Dictionary<PdfCosName, object>();
             }
 
-            Dictionary<PdfCosName, object> measure = pathToken[container];
+            Dictionary<PdfCosName, object> measure = fontCache[container];
             PdfCosDictionary font = (context as PdfContentStreamContainer).GetFontResource(lastUri);
 
             if (font == null)
