@@ -10,12 +10,12 @@ namespace Mivoza.Pdf.Render.Pcl
 	/// </summary>
 	internal static class ImageDownsampler
 	{
-		internal static PdfRenderingSurface Build(PdfRenderingSurface source, PdfMatrix matrix, int x, int y, int width, int height, bool average)
+		internal static PdfRenderingSurface Downsample(PdfRenderingSurface source, PdfMatrix matrix, int x, int y, int width, int height, bool average)
 		{
 			return Reduce(source, width, height);
 		}
 
-		internal static PdfRenderingSurface SplitPage(PdfRenderingSurface source, double x, double y, double width, double height, bool average)
+		internal static PdfRenderingSurface Downsample(PdfRenderingSurface source, double x, double y, double width, double height, bool average)
 		{
 			return Reduce(source, Math.Max(1, (int)Math.Round(width)), Math.Max(1, (int)Math.Round(height)));
 		}

@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 // The manifest resource has the same name as the assembly it holds, so one string
                 // both matches the request and finds the stream.
                 Stream manifestResourceStream = renderAssembly.GetManifestResourceStream(manifestResourceAssemblyName);
-                byte[] data = ResourceDecompressor.RegisterXmlFile(97L, manifestResourceStream);
+                byte[] data = ResourceDecompressor.DecompressOrRead(97L, manifestResourceStream);
                 return Assembly.Load(data);
             }
 

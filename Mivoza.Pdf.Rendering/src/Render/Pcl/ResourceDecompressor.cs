@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Render.Pcl
             return result;
         }
 
-        internal static byte[] RegisterXmlFile(long lenIfKnown, System.IO.Stream stm)
+        internal static byte[] DecompressOrRead(long lenIfKnown, System.IO.Stream stm)
         {
             try
             {

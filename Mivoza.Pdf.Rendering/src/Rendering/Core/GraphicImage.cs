@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			// Returns a new wrapper and leaves this one unchanged; only the interpolation flag is
 			// copied, while the chroma-key mask comes from the new surface if it is an image
 			// surface.
-			PdfRenderingSurface image = Render.Pcl.ImageDownsampler.Build(surface, m, x, y, dx, dy, true);
+			PdfRenderingSurface image = Render.Pcl.ImageDownsampler.Downsample(surface, m, x, y, dx, dy, true);
 			GraphicImage transformed = new GraphicImage(image) { Interpolate = interpolate, };
 			return transformed;
 		}
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Rendering.Core
 		{
 			// As with TransformImage, the result is a separate wrapper that inherits this one's
 			// interpolation flag.
-			PdfRenderingSurface image = Render.Pcl.ImageDownsampler.SplitPage(surface, x, y, w, h, true);
+			PdfRenderingSurface image = Render.Pcl.ImageDownsampler.Downsample(surface, x, y, w, h, true);
 			GraphicImage scaled = new GraphicImage(image) { Interpolate = interpolate, };
 			return scaled;
 		}
