@@ -7,18 +7,18 @@ namespace Mivoza.Pdf.Render.Pcl
     internal class RenderingFont
     {
         private int         index;
-        private double      firstNumber;
-        private double      secondNumber;
-        private double      thirdNumber;
-        private double      fourthNumber;
-        private double      fifthNumber;
-        private double      sixthNumber;
+        private double      italicAngle;
+        private double      ascent;
+        private double      descent;
+        private double      capHeight;
+        private double      xHeight;
+        private double      missingWidth;
         private FontHolder font;
-        private bool          firstFlag;
-        private bool          secondFlag;
-        private CMap  firstMapper;
+        private bool          isEmbedded;
+        private bool          isHorizontal;
+        private CMap  encodingCMap;
         private CMap   secondMapper;
-        private CMap   codeMapper;
+        private CMap   unicodeCMap;
         private ushort[] glyphMap;
         private ushort[] extraValues;
         private ushort[] defaultWidthRange;
@@ -32,9 +32,9 @@ namespace Mivoza.Pdf.Render.Pcl
             range[2]       = 1000;
             this.defaultWidthRange = range;
             this.extraValues     = new ushort[0];
-            // The second flag starts true while the first starts false; a fresh instance begins
+            // isHorizontal starts true while isEmbedded starts false; a fresh instance begins
             // with that pairing.
-            this.secondFlag      = true;
+            this.isHorizontal      = true;
         }
         internal int Flags
         {
@@ -51,66 +51,66 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             get
             {
-                return this.firstNumber;
+                return this.italicAngle;
             }
             set
             {
-                this.firstNumber = value;
+                this.italicAngle = value;
             }
         }
         internal double Ascent
         {
             get
             {
-                return this.secondNumber;
+                return this.ascent;
             }
             set
             {
-                this.secondNumber = value;
+                this.ascent = value;
             }
         }
         internal double Descent
         {
             get
             {
-                return this.thirdNumber;
+                return this.descent;
             }
             set
             {
-                this.thirdNumber = value;
+                this.descent = value;
             }
         }
         internal double CapHeight
         {
             get
             {
-                return this.fourthNumber;
+                return this.capHeight;
             }
             set
             {
-                this.fourthNumber = value;
+                this.capHeight = value;
             }
         }
         internal double XHeight
         {
             get
             {
-                return this.fifthNumber;
+                return this.xHeight;
             }
             set
             {
-                this.fifthNumber = value;
+                this.xHeight = value;
             }
         }
         internal double MissingWidth
         {
             get
             {
-                return this.sixthNumber;
+                return this.missingWidth;
             }
             set
             {
-                this.sixthNumber = value;
+                this.missingWidth = value;
             }
         }
         internal FontHolder Font
@@ -128,33 +128,33 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             get
             {
-                return this.firstFlag;
+                return this.isEmbedded;
             }
             set
             {
-                this.firstFlag = value;
+                this.isEmbedded = value;
             }
         }
         internal bool IsHorizontal
         {
             get
             {
-                return this.secondFlag;
+                return this.isHorizontal;
             }
             set
             {
-                this.secondFlag = value;
+                this.isHorizontal = value;
             }
         }
         internal CMap EncodingCMap
         {
             get
             {
-                return this.firstMapper;
+                return this.encodingCMap;
             }
             set
             {
-                this.firstMapper = value;
+                this.encodingCMap = value;
             }
         }
         internal CMap BuildStore
@@ -172,11 +172,11 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             get
             {
-                return this.codeMapper;
+                return this.unicodeCMap;
             }
             set
             {
-                this.codeMapper = value;
+                this.unicodeCMap = value;
             }
         }
         internal ushort[] GlyphMap
@@ -322,9 +322,9 @@ namespace Mivoza.Pdf.Render.Pcl
             }
             // Both remapping steps run only when a code mapper is present, and in this order: the
             // mapper result feeds the font program.
-            if (this.codeMapper != null)
+            if (this.unicodeCMap != null)
             {
-                code = this.codeMapper.Lookup(code);
+                code = this.unicodeCMap.Lookup(code);
                 code = this.font.Program.GetGlyphIndex(code);
             }
             // Negative codes or codes past the end of the glyph map pass through as they are
