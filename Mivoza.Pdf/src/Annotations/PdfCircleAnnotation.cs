@@ -268,14 +268,14 @@ namespace Mivoza.Pdf.Annotations
             int index = 0;
             if (this.BorderColor != null && borderWidth > 0)
             {
-                int count = this.BorderColor.LoadSolution(this.doubleBuffer, 0);
+                int count = this.BorderColor.WriteComponents(this.doubleBuffer, 0);
                 PdfTokenWriter.WriteColor(appearanceStream.InternalStream, this.doubleBuffer, 0, count, true);
                 index = 2;
             }
 
             if (this.InteriorColor != null)
             {
-                int count = this.InteriorColor.LoadSolution(this.doubleBuffer, 0);
+                int count = this.InteriorColor.WriteComponents(this.doubleBuffer, 0);
                 PdfTokenWriter.WriteColor(appearanceStream.InternalStream, this.doubleBuffer, 0, count, false);
                 index++;
             }

@@ -615,7 +615,7 @@ namespace Mivoza.Pdf.Annotations
                 activeValues.Graphics.InsertClient.InternalStream.CopyDeployment();
 
                 activeValues.Graphics.InsertClient.InternalStream.ChangeDatabase(borderColor.ColorSpace.SelectConfig);
-                int numberCount = borderColor.LoadSolution(this.doubleBuffer, 0);
+                int numberCount = borderColor.WriteComponents(this.doubleBuffer, 0);
                 activeValues.Graphics.InsertClient.InternalStream.EnableEmulator(borderColor.ColorSpace, this.doubleBuffer, 0, numberCount);
                 activeValues.Graphics.InsertClient.InternalStream.ToggleDrive(borderWidth);
                 activeValues.Graphics.InsertClient.InternalStream.BatchBuildFile();
@@ -641,7 +641,7 @@ namespace Mivoza.Pdf.Annotations
             activeValues.Graphics.InsertClient.InternalStream.EnableDockingPane(0, height);
             activeValues.Graphics.InsertClient.InternalStream.CopyDeployment();
             activeValues.Graphics.InsertClient.InternalStream.ViewLine(lastUri.ColorSpace.SelectConfig);
-            int numberCount = lastUri.LoadSolution(this.doubleBuffer, 0);
+            int numberCount = lastUri.WriteComponents(this.doubleBuffer, 0);
             activeValues.Graphics.InsertClient.InternalStream.CloseStub(lastUri.ColorSpace, this.doubleBuffer, 0, numberCount);
             activeValues.Graphics.InsertClient.InternalStream.ReplaceOptions();
         }

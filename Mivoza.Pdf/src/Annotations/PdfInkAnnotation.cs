@@ -326,7 +326,7 @@ namespace Mivoza.Pdf.Annotations
             // with only the opacity and rotation setup.
             if (InkColor != null && weight > 0)
             {
-                int colorLength = InkColor.LoadSolution(doubleBuffer, 0);
+                int colorLength = InkColor.WriteComponents(doubleBuffer, 0);
                 PdfTokenWriter.WriteColor(apStream.InternalStream, this.doubleBuffer, 0, colorLength, true);
                 PdfTokenWriter.WriteNumbers(apStream.InternalStream, weight);
                 PdfTokenWriter.WriteText(apStream.InternalStream, "w\n");

@@ -563,14 +563,14 @@ namespace Mivoza.Pdf.Annotations
             // stroked.
             if (LineColor != null && lineWidth > 0d)
             {
-                int lineIndex = LineColor.LoadSolution(doubleBuffer, 0);
+                int lineIndex = LineColor.WriteComponents(doubleBuffer, 0);
                 PdfTokenWriter.WriteColor(formStream.InternalStream, doubleBuffer, 0, lineIndex, true);
                 lineOp = 2;
             }
 
             if (InteriorColor != null)
             {
-                int interiorIndex = InteriorColor.LoadSolution(doubleBuffer, 0);
+                int interiorIndex = InteriorColor.WriteComponents(doubleBuffer, 0);
                 PdfTokenWriter.WriteColor(formStream.InternalStream, doubleBuffer, 0, interiorIndex, false);
                 lineOp++;
             }

@@ -379,7 +379,7 @@ namespace Mivoza.Pdf.Annotations
 			// The border colour getter is called twice here, so the colour array is parsed twice.
 			if (this.BorderColor != null && borderWidth > 0)
 			{
-				int length = this.BorderColor.LoadSolution(doubleBuffer, 0);
+				int length = this.BorderColor.WriteComponents(doubleBuffer, 0);
 
 				PdfTokenWriter.WriteColor(apearanceStream.InternalStream, doubleBuffer, 0, length, true);
 

@@ -371,13 +371,13 @@ namespace Mivoza.Pdf.Annotations {
             // A zero-width line adds no stroke operator, so a polyline with no interior colour is
             // then painted with an empty operator.
             if (LineColor != null && width2 > 0) {
-                int offset = LineColor.LoadSolution(doubleBuffer, 0);
+                int offset = LineColor.WriteComponents(doubleBuffer, 0);
                 PdfTokenWriter.WriteColor(appearanceStream.InternalStream, doubleBuffer, 0, offset, true);
                 fillStrokeState = 2;
             }
 
             if (InteriorColor != null) {
-                int offset = InteriorColor.LoadSolution(doubleBuffer, 0);
+                int offset = InteriorColor.WriteComponents(doubleBuffer, 0);
                 PdfTokenWriter.WriteColor(appearanceStream.InternalStream, doubleBuffer, 0, offset, false);
                 fillStrokeState++;
             }

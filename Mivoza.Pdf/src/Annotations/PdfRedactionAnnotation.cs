@@ -349,7 +349,7 @@ namespace Mivoza.Pdf.Annotations
             // opType 0 and the rectangle is not painted.
             if (BorderColor != null && borderWidth > 0)
             {
-                int length = BorderColor.LoadSolution(doubleBuffer, 0);
+                int length = BorderColor.WriteComponents(doubleBuffer, 0);
                 stream.InternalStream.WriteBufferArray(doubleBuffer, 0, length, true);
                 opType = 2;
             }
@@ -445,7 +445,7 @@ namespace Mivoza.Pdf.Annotations
                 // the overlay is blank.
                 if (OverlayInteriorColor != null)
                 {
-                    int length = OverlayInteriorColor.LoadSolution(doubleBuffer, 0);
+                    int length = OverlayInteriorColor.WriteComponents(doubleBuffer, 0);
                     stream.InternalStream.WriteBufferArray(doubleBuffer, 0, length, false);
                     opType += 1;
                 }

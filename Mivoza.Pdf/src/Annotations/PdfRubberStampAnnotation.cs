@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Annotations
 			// border or text.
 			if (Color != null)
 			{
-				int offset = Color.LoadSolution(doubleBuffer, 0);
+				int offset = Color.WriteComponents(doubleBuffer, 0);
 				ContentStreamWriter.SetStrokeColorSpace(stamp.InternalStream, Color.ColorSpace.SelectConfig);
 				ContentStreamWriter.SetStrokeColor(stamp.InternalStream, Color.ColorSpace, doubleBuffer, 0, offset);
 				ContentStreamWriter.SetFillColorSpace(stamp.InternalStream, Color.ColorSpace.SelectConfig);

@@ -280,14 +280,14 @@ namespace Mivoza.Pdf.Annotations
             // inset by half the width.
             if (BorderColor != null && borderWidth > 0)
             {
-                int borderColorLength = BorderColor.LoadSolution(doubleBuffer, 0);
+                int borderColorLength = BorderColor.WriteComponents(doubleBuffer, 0);
                 PdfTokenWriter.WriteColor(appearanceStream.InternalStream, doubleBuffer, 0, borderColorLength, true);
                 paintMode = 2;
             }
 
             if (InteriorColor != null)
             {
-                int interiorColorLength = InteriorColor.LoadSolution(doubleBuffer, 0);
+                int interiorColorLength = InteriorColor.WriteComponents(doubleBuffer, 0);
                 PdfTokenWriter.WriteColor(appearanceStream.InternalStream, doubleBuffer, 0, interiorColorLength, false);
                 paintMode++;
             }

@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.Annotations
 			// The outline color is written before the interior color, and the icon is written
 			// after both, so the icon's operators use these colors. The buffer is filled from
 			// index 0, and i is the number of components written.
-			int i = this.OutlineColor.LoadSolution(doubleBuffer, 0);
+			int i = this.OutlineColor.WriteComponents(doubleBuffer, 0);
 
 			PdfTokenWriter.WriteColor(appearanceStream.InternalStream, doubleBuffer, 0, i, true);
 
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.Annotations
 			// operators set.
 			if (this.InteriorColor != null)
 			{
-				i = this.InteriorColor.LoadSolution(doubleBuffer, 0);
+				i = this.InteriorColor.WriteComponents(doubleBuffer, 0);
 				PdfTokenWriter.WriteColor(appearanceStream.InternalStream, doubleBuffer, 0, i, false);
 			}
 

@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// The color components are written into the shared buffer, and the returned count
 				// tells the writers how many to use.
-				int cvalue = color.LoadSolution(doubleBuffer, 0);
+				int cvalue = color.WriteComponents(doubleBuffer, 0);
 
 				switch (TextMarkupType)
 				{

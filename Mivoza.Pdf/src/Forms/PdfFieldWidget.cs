@@ -651,9 +651,9 @@ namespace Mivoza.Pdf.Forms
             string colorString = "";
             if (color != null)
             {
-                // The component count returned by LoadSolution picks the operator. Other counts
+                // The component count returned by WriteComponents picks the operator. Other counts
                 // add no colour part.
-                switch (color.LoadSolution(doubleBuffer, 0))
+                switch (color.WriteComponents(doubleBuffer, 0))
                 {
                     case 1: colorString = string.Format(CultureInfo.InvariantCulture, "{0:0.######} g ", doubleBuffer[0]); break;
                     case 3: colorString = string.Format(CultureInfo.InvariantCulture, "{0:0.######} {1:0.######} {2:0.######} rg ", doubleBuffer[0], doubleBuffer[1], doubleBuffer[2]); break;
@@ -712,7 +712,7 @@ namespace Mivoza.Pdf.Forms
 
                 ContentStreamWriter.SetFillColorSpace(activeValues.Graphics.InsertClient.InternalStream, color.ColorSpace.SelectConfig);
 
-                int tokenCount = color.LoadSolution(doubleBuffer, 0);
+                int tokenCount = color.WriteComponents(doubleBuffer, 0);
                 ContentStreamWriter.SetFillColor(activeValues.Graphics.InsertClient.InternalStream, color.ColorSpace, doubleBuffer, 0, tokenCount);
 
                 ContentStreamWriter.FillPath(activeValues.Graphics.InsertClient.InternalStream);
@@ -748,7 +748,7 @@ namespace Mivoza.Pdf.Forms
 
                 ContentStreamWriter.SetStrokeColorSpace(activeValues.Graphics.InsertClient.InternalStream, color.ColorSpace.SelectConfig);
 
-                int tokenCount = color.LoadSolution(doubleBuffer, 0);
+                int tokenCount = color.WriteComponents(doubleBuffer, 0);
                 ContentStreamWriter.SetStrokeColor(activeValues.Graphics.InsertClient.InternalStream, color.ColorSpace, doubleBuffer, 0, tokenCount);
 
                 ContentStreamWriter.SetLineWidth(activeValues.Graphics.InsertClient.InternalStream, borderWidth);

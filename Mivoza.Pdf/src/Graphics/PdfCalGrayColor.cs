@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Writes one component at offset and returns the count written, which is 1.
 		/// </summary>
-		internal override int LoadSolution(double[] components, int offset)
+		internal override int WriteComponents(double[] components, int offset)
 		{
 			components[offset] = gray;
 			return 1;

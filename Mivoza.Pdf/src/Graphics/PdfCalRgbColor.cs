@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Writes R, G and B at offset and returns 3, the number of slots used.
 		/// </summary>
-		internal override int LoadSolution(double[] values, int offset)
+		internal override int WriteComponents(double[] values, int offset)
 		{
 			values[offset] = _R;
 			values[offset + 1] = _G;

@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Graphics
 			return new PdfCmykColor(_C, _M, _Y, _K);
 		}
 
-		internal override int LoadSolution(double[] values, int offset)
+		internal override int WriteComponents(double[] values, int offset)
 		{
 			values[offset] = _C;
 			values[offset + 1] = _M;

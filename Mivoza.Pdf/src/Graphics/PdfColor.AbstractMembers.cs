@@ -10,6 +10,6 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Writes the colour components into components starting at offset and returns how many were written.
 		/// </summary>
-		internal abstract int LoadSolution(double[] components, int offset);
+		internal abstract int WriteComponents(double[] components, int offset);
 	}
 }

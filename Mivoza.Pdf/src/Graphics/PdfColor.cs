@@ -33,10 +33,10 @@ namespace Mivoza.Pdf.Graphics
 			get
 			{
 				double[] components;
-				// The array is sized from the colour space's component count, so LoadSolution
+				// The array is sized from the colour space's component count, so WriteComponents
 				// must not write more values than that.
 				components = new double[this.colorSpace.ColorComponentCount];
-				LoadSolution(components, 0);
+				WriteComponents(components, 0);
 
 				return components;
 			}

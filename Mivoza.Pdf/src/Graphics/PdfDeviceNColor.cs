@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Graphics
 			return n.GetHashCode();
 		}
 
-		internal override int LoadSolution(double[] values, int offset)
+		internal override int WriteComponents(double[] values, int offset)
 		{
 			int colorComponentCount = _c.Length;
 			Array.Copy(_c, 0, values, offset, colorComponentCount);

@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Graphics
 			}
         }
 
-		internal override int LoadSolution(double[] activeValues, int lastUri)
+		internal override int WriteComponents(double[] activeValues, int lastUri)
 		{
 			// Gray writes one component and returns 1 so the caller advances by that count.
 			activeValues[lastUri] = this.gray;

@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Graphics
 			return sumThemesPage.GetHashCode();
 		}
 
-		internal override int LoadSolution(double[] activeValues, int lastUri)
+		internal override int WriteComponents(double[] activeValues, int lastUri)
 		{
 			int count = this.ccGroup.Length;
 			// Copies every component and returns the count so the caller can move past them.

@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Graphics
 			}
         }
 
-		internal override int LoadSolution(double[] activeValues, int lastUri)
+		internal override int WriteComponents(double[] activeValues, int lastUri)
 		{
 			// The index is written as a double; the space turns it back into a table entry.
 			activeValues[lastUri] = this.colorIndex;

@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override int LoadSolution(double[] activeValues, int lastUri)
+		internal override int WriteComponents(double[] activeValues, int lastUri)
 		{
 			// Components are written in the order L, a, b, and the method returns 3.
 			activeValues[lastUri] = this.luminance;

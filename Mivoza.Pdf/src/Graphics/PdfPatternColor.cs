@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Graphics
             return new PdfPatternColor(this.ColorSpace as PdfPatternColorSpace);
         }
 
-        internal override int LoadSolution(double[] components, int offset)
+        internal override int WriteComponents(double[] components, int offset)
         {
             return 0;
         }

@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Graphics
         /// Writes the components as doubles in 0..1 into values starting at offset, e.g. red 128
         /// becomes 128 / 255 = 0.50196.
         /// </summary>
-        internal override int LoadSolution(double[] values, int offset)
+        internal override int WriteComponents(double[] values, int offset)
         {
             values[offset] = red / 255.0;
             values[offset + 1] = green / 255.0;

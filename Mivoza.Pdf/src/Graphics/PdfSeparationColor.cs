@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Writes one component, the tint, and returns the number of slots used.
         /// </summary>
-        internal override int LoadSolution(double[] values, int offset)
+        internal override int WriteComponents(double[] values, int offset)
         {
             values[offset] = this.tint;
             return 1;
