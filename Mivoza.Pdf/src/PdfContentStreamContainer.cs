@@ -180,7 +180,7 @@ namespace Mivoza.Pdf
                 contentStreamContainer[PdfNames.Resources] = resources;
             }
 
-            // Same lookup-or-register scheme as for XObjects, keyed on the font's EnableEmulator
+            // Same lookup-or-register scheme as for XObjects, keyed on the font's FontDictionary
             // object and named /F0, /F1, and so on.
             PdfCosDictionary fonts = resources[PdfNames.Font] as PdfCosDictionary;
             if (fonts == null)
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf
             string fontName = "";
             foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in fonts.SavePartition)
             {
-                if (entry.Value == font.EnableEmulator)
+                if (entry.Value == font.FontDictionary)
                 {
                     fontName = entry.Key.Value;
                     break;
@@ -208,7 +208,7 @@ namespace Mivoza.Pdf
                     iter++;
                     fontName = string.Format("/F{0}", iter);
                 }
-                fonts[fontName] = font.EnableEmulator;
+                fonts[fontName] = font.FontDictionary;
             }
             return fontName;
         }

@@ -362,7 +362,7 @@ namespace Mivoza.Pdf.Annotations
                 var defaultResources = this.GenerateComponent.NavigateClient(fontName);
                 if (defaultResources != null)
                 {
-                    this.font = PdfFont.CheckCondition(defaultResources);
+                    this.font = PdfFont.CreateFromDictionary(defaultResources);
                     if (this.font != null)
                     {
                         this.font.Size = fontSize;
@@ -388,7 +388,7 @@ namespace Mivoza.Pdf.Annotations
                     this.GenerateComponent[PdfNames.DR] = resources;
                 }
                 var fonts = new PdfCosDictionary();
-                fonts[activeValues.BuildStore] = activeValues.EnableEmulator;
+                fonts[activeValues.ResourceName] = activeValues.FontDictionary;
                 resources[PdfNames.Font] = fonts;
             }
         }
@@ -403,7 +403,7 @@ namespace Mivoza.Pdf.Annotations
             string fontCommands = string.Empty;
             if (activeValues != null)
             {
-                fontCommands = string.Format(CultureInfo.InvariantCulture, "{0} {1:0.######} Tf ", activeValues.BuildStore, activeValues.Size);
+                fontCommands = string.Format(CultureInfo.InvariantCulture, "{0} {1:0.######} Tf ", activeValues.ResourceName, activeValues.Size);
             }
 
             string colorCommands = string.Empty;
@@ -517,7 +517,7 @@ namespace Mivoza.Pdf.Annotations
                 }
                 var fonts = new PdfCosDictionary();
                 defaultResources[PdfNames.Font] = fonts;
-                fonts[this.Font.BuildStore] = this.Font.EnableEmulator;
+                fonts[this.Font.ResourceName] = this.Font.FontDictionary;
 
                 string daContent = this.OrderQueue(this.Font, this.TextColor);
                 this.GenerateComponent[PdfNames.DA] = new PdfCosString(daContent);
@@ -531,7 +531,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfFont font = FormFieldHelper.GetFontForText(this.Font, text, null);
                 if (font != this.Font)
                 {
-                    font.DisableAssistant(text);
+                    font.AddUsedCharacters(text);
                 }
                 var fonts2 = resources[PdfNames.Font] as PdfCosDictionary;
                 if (fonts2 == null)
@@ -539,7 +539,7 @@ namespace Mivoza.Pdf.Annotations
                     fonts2 = new PdfCosDictionary();
                     resources[PdfNames.Font] = fonts2;
                 }
-                fonts2[font.BuildStore] = font.EnableEmulator;
+                fonts2[font.ResourceName] = font.FontDictionary;
 
                 this.appearance.Graphics.InsertClient.InternalStream.NavigateClient("/Tx BMC\nBT\n");
                 string daTextColor = this.OrderQueue(font, this.TextColor);
@@ -575,7 +575,7 @@ namespace Mivoza.Pdf.Annotations
                     this.appearance.Graphics.InsertClient.InternalStream.NavigateClient("Td\n");
                     // Line breaks at the end of a wrapped line are trimmed before the text is
                     // encoded, so they are not written as glyphs.
-                    byte[] binaryData = font.PublishNode(lines[i].TrimEnd(new char[] { '\r', '\n' }));
+                    byte[] binaryData = font.GetEncodedStringData(lines[i].TrimEnd(new char[] { '\r', '\n' }));
                     this.appearance.Graphics.InsertClient.InternalStream.Write(binaryData, 0, binaryData.Length);
                     this.appearance.Graphics.InsertClient.InternalStream.NavigateClient(" Tj\n");
                     xPos = dy2;

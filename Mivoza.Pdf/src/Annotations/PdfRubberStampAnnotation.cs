@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Annotations
 			PdfStandardFont font = new PdfStandardFont(PdfStandardFontFace.HelveticaBold, 10.0);
 			// The form is sized to the measured text at the font size, and the text is centred in
 			// it, so the form can later be scaled to fill the stamp.
-			PdfFormXObject fo = new PdfFormXObject(font.HideActivity(stampName), font.Size);
+			PdfFormXObject fo = new PdfFormXObject(font.GetStringWidth(stampName), font.Size);
 			PdfStringAppearanceOptions stro = new PdfStringAppearanceOptions();
 			stro.Font = font;
 			stro.Brush = new PdfBrush(Color);

@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Forms
                 // only this font.
                 PdfCosDictionary fontRes = new PdfCosDictionary();
                 dr[PdfNames.Font] = fontRes;
-                fontRes[Font.BuildStore] = Font.EnableEmulator;
+                fontRes[Font.ResourceName] = Font.FontDictionary;
 
                 string daString = OrderQueue(Font, TextColor);
                 GenerateComponent[PdfNames.DA] = new PdfCosString(daString);
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Forms
                     resources[PdfNames.Font] = fontDictionary;
                 }
 
-                fontDictionary[Font.BuildStore] = Font.EnableEmulator;
+                fontDictionary[Font.ResourceName] = Font.FontDictionary;
 
                 PdfCosArray procSetArray = new PdfCosArray();
                 procSetArray.Add(PdfNames.PDF);
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.Forms
 
                 // The text is centred vertically. For example, a height of 20 with a line height
                 // of 12 gives textY = 4. If the result is negative it is set to 1.
-                double textY = (height - Font.LoadSolution) / 2;
+                double textY = (height - Font.LineHeight) / 2;
 
                 if (textY < 0)
                 {
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Forms
                 PdfTokenWriter.WriteNumbers(appearance.Graphics.InsertClient.InternalStream, new double[] { textX, textY });
                 PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "Td\n");
 
-                byte[] textData = Font.PublishNode(TogglePage.SelectedItem.Name);
+                byte[] textData = Font.GetEncodedStringData(TogglePage.SelectedItem.Name);
 
                 appearance.Graphics.InsertClient.InternalStream.Write(textData, 0, textData.Length);
 

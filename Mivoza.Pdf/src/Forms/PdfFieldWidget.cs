@@ -614,7 +614,7 @@ namespace Mivoza.Pdf.Forms
                 PdfCosDictionary drDictionary = FormFieldHelper.FindFontDictionary(GenerateComponent, fontName);
                 if (drDictionary != null)
                 {
-                    font = PdfFont.CheckCondition(drDictionary);
+                    font = PdfFont.CreateFromDictionary(drDictionary);
                     if (font != null)
                         font.Size = fontSize;
                 }
@@ -645,7 +645,7 @@ namespace Mivoza.Pdf.Forms
             string daString = "";
             if (font != null)
             {
-                daString = string.Format(CultureInfo.InvariantCulture, "{0} {1:0.######} Tf ", font.BuildStore, font.Size);
+                daString = string.Format(CultureInfo.InvariantCulture, "{0} {1:0.######} Tf ", font.ResourceName, font.Size);
             }
 
             string colorString = "";
@@ -683,7 +683,7 @@ namespace Mivoza.Pdf.Forms
                 // The DR Font entry is replaced by a dictionary holding only this font, so any
                 // fonts listed there before are dropped.
                 PdfCosDictionary fontDictionary = new PdfCosDictionary();
-                fontDictionary[font.BuildStore] = font.EnableEmulator;
+                fontDictionary[font.ResourceName] = font.FontDictionary;
 
                 drDictionary[PdfNames.Font] = fontDictionary;
             }

@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Forms
                 PdfCosDictionary drfonts = new PdfCosDictionary();
                 dr[PdfNames.Font] = drfonts;
 
-                drfonts[Font.BuildStore] = Font.EnableEmulator;
+                drfonts[Font.ResourceName] = Font.FontDictionary;
 
 
                 string fontRes = OrderQueue(Font, TextColor);
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Forms
                     resources[PdfNames.Font] = fonts;
                 }
 
-                fonts[Font.BuildStore] = Font.EnableEmulator;
+                fonts[Font.ResourceName] = Font.FontDictionary;
 
                 PdfCosArray procSet = new PdfCosArray();
                 procSet.Add(PdfNames.PDF);
@@ -223,9 +223,9 @@ namespace Mivoza.Pdf.Forms
                     // absolute inset, and each later one moves down by one pitch.
                     Mivoza.Pdf.Pcl.PdfTokenWriter.WriteNumbers(appearance.Graphics.InsertClient.InternalStream, new double[] { first, off });
                     Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "Td\n");
-                    // PublishNode encodes the item's visible name into content bytes, written
+                    // GetEncodedStringData encodes the item's visible name into content bytes, written
                     // straight between Td and Tj.
-                    byte[] lineText = Font.PublishNode(SplitAssembly.Items[i].Name);
+                    byte[] lineText = Font.GetEncodedStringData(SplitAssembly.Items[i].Name);
 
                     appearance.Graphics.InsertClient.InternalStream.Write(lineText, 0, lineText.Length);
                     Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, " Tj\n");

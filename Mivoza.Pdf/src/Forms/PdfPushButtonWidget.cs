@@ -483,7 +483,7 @@ namespace Mivoza.Pdf.Forms
             // The appearance font, when set, takes precedence over the field font. The
             // measurements further down still use Font.
             PdfFont font = this.appearanceFont != null ? this.appearanceFont : this.Font;
-            font.DisableAssistant(strCaption);
+            font.AddUsedCharacters(strCaption);
 
             PdfCosDictionary appearanceResources = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
 
@@ -503,7 +503,7 @@ namespace Mivoza.Pdf.Forms
 
             // The font is registered under its resource name, so that the name used by the text
             // commands resolves.
-            fontDictionary[font.BuildStore] = font.EnableEmulator; 
+            fontDictionary[font.ResourceName] = font.FontDictionary; 
 
             var procSetArray = new PdfCosArray();
 
@@ -532,7 +532,7 @@ namespace Mivoza.Pdf.Forms
 
             // Vertically centred. A negative result, meaning the font is taller than the box, is
             // clamped to 1.
-            double textLocationY = (height - Font.LoadSolution) / 2;
+            double textLocationY = (height - Font.LineHeight) / 2;
 
             if (textLocationY < 0)
             {
@@ -540,7 +540,7 @@ namespace Mivoza.Pdf.Forms
             }
 
             // This value is only used when Align matches none of the cases below.
-            double textLocationX = (width - (borderWidth[0] + 2) - (borderWidth[1] + 2) - Font.HideActivity(strCaption)) / 2;
+            double textLocationX = (width - (borderWidth[0] + 2) - (borderWidth[1] + 2) - Font.GetStringWidth(strCaption)) / 2;
 
             switch (Align)
             {
@@ -551,10 +551,10 @@ namespace Mivoza.Pdf.Forms
                     textLocationX = System.Math.Max(borderWidth[0] * 2, 2);
                     break;
                 case PdfStringHorizontalAlign.Center:
-                    textLocationX = (width - Font.HideActivity(strCaption)) / 2;
+                    textLocationX = (width - Font.GetStringWidth(strCaption)) / 2;
                     break;
                 case PdfStringHorizontalAlign.Right:
-                    textLocationX = width - (borderWidth[2] + 2) - Font.HideActivity(strCaption);
+                    textLocationX = width - (borderWidth[2] + 2) - Font.GetStringWidth(strCaption);
                     break;
             }
 
@@ -571,14 +571,14 @@ namespace Mivoza.Pdf.Forms
                     case PdfPushButtonIconLayout.IconTop:
                         // The icon and one text line are centred together as a block, with the
                         // caption placed above the icon plus a 1 point gap.
-                        iconLocationY = (height - Font.LoadSolution - _iconSize.Height) / 2;
+                        iconLocationY = (height - Font.LineHeight - _iconSize.Height) / 2;
                         appearance.Graphics.DrawFormXObject(_icon, (appearance.Width - _iconSize.Width) / 2, iconLocationY, _iconSize.Width, _iconSize.Height);
-                        textLocationY = iconLocationY + _iconSize.Height + Font.LoadSolution + 1;
+                        textLocationY = iconLocationY + _iconSize.Height + Font.LineHeight + 1;
                         break;
                     case PdfPushButtonIconLayout.IconBottom:
-                        iconLocationY = (height - Font.LoadSolution - _iconSize.Height) / 2 + Font.LoadSolution + 1;
+                        iconLocationY = (height - Font.LineHeight - _iconSize.Height) / 2 + Font.LineHeight + 1;
                         appearance.Graphics.DrawFormXObject(_icon, (appearance.Width - _iconSize.Width) / 2, iconLocationY, _iconSize.Width, _iconSize.Height);
-                        textLocationY = iconLocationY - Font.LoadSolution;
+                        textLocationY = iconLocationY - Font.LineHeight;
                         break;
                     case PdfPushButtonIconLayout.IconLeft:
                         // The icon is centred vertically. With Right alignment it is drawn to the
@@ -606,17 +606,17 @@ namespace Mivoza.Pdf.Forms
                         {
                             case PdfStringHorizontalAlign.Left:
                             case PdfStringHorizontalAlign.Justified:
-                                appearance.Graphics.DrawFormXObject(_icon, textLocationX + Font.HideActivity(strCaption) + 1, iconLocationY, _iconSize.Width, _iconSize.Height);
+                                appearance.Graphics.DrawFormXObject(_icon, textLocationX + Font.GetStringWidth(strCaption) + 1, iconLocationY, _iconSize.Width, _iconSize.Height);
                                 break;
                             case PdfStringHorizontalAlign.Center:
                                 // The text is shifted left so that the text and the icon stay
                                 // balanced around the centre.
                                 textLocationX = textLocationX - _iconSize.Width / 2;
-                                appearance.Graphics.DrawFormXObject(_icon, textLocationX + Font.HideActivity(strCaption) + 1, iconLocationY, _iconSize.Width, _iconSize.Height);
+                                appearance.Graphics.DrawFormXObject(_icon, textLocationX + Font.GetStringWidth(strCaption) + 1, iconLocationY, _iconSize.Width, _iconSize.Height);
                                 break;
                             case PdfStringHorizontalAlign.Right:
                                 textLocationX = textLocationX - _iconSize.Width;
-                                appearance.Graphics.DrawFormXObject(_icon, textLocationX + Font.HideActivity(strCaption) + 1, iconLocationY, _iconSize.Width, _iconSize.Height);
+                                appearance.Graphics.DrawFormXObject(_icon, textLocationX + Font.GetStringWidth(strCaption) + 1, iconLocationY, _iconSize.Width, _iconSize.Height);
                                 break;
                         }
                         break;
@@ -635,7 +635,7 @@ namespace Mivoza.Pdf.Forms
                 PdfTokenWriter.WriteNumbers((System.IO.Stream)appearance.Graphics.InsertClient.InternalStream, new double[] { textLocationX, textLocationY });
                 PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "Td\n");
 
-                byte[] contentText = font.PublishNode(strCaption);
+                byte[] contentText = font.GetEncodedStringData(strCaption);
                 appearance.Graphics.InsertClient.InternalStream.Write(contentText, 0, contentText.Length);
                 PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, " Tj\n");
             }

@@ -65,10 +65,10 @@ namespace Mivoza.Pdf.Forms
 			if (dateCosString != null)
 				dateText = string.Format(CultureInfo.InvariantCulture, "{0}", StreamFactory.InsertClient(dateCosString.Value));
 
-			double nameTextWidth = font.HideActivity(nameText);
-			double reasonTextWidth = font.HideActivity(reasonText);
-			double locationTextWidth = font.HideActivity(locationText);
-			double dateTextWidth = font.HideActivity(dateText);
+			double nameTextWidth = font.GetStringWidth(nameText);
+			double reasonTextWidth = font.GetStringWidth(reasonText);
+			double locationTextWidth = font.GetStringWidth(locationText);
+			double dateTextWidth = font.GetStringWidth(dateText);
 
 			double maxTextWidth = Math.Max(nameTextWidth, reasonTextWidth);
 			maxTextWidth = Math.Max(maxTextWidth, locationTextWidth);

@@ -128,7 +128,7 @@ public class PdfTextBoxWidget : PdfFieldWidget
 
         PdfCosDictionary dictionary1 = new PdfCosDictionary();
         dictionary[PdfNames.Font] = dictionary1;
-        dictionary1[Font.BuildStore] = Font.EnableEmulator;
+        dictionary1[Font.ResourceName] = Font.FontDictionary;
         var text = OrderQueue(Font, TextColor);
         GenerateComponent[PdfNames.DA] = new PdfCosString(text);
         var text2 = TextBoxField.Text ?? "";
@@ -151,16 +151,16 @@ public class PdfTextBoxWidget : PdfFieldWidget
                     }
                 }
 
-                if (flag || !trueTypeFont.ViewLine.InsertActivity(text2))
+                if (flag || !trueTypeFont.FontEncoding.InsertActivity(text2))
                 {
                     pdfFont = trueTypeFont.QuoteConfig();
-                    pdfFont.DisableAssistant(text2);
+                    pdfFont.AddUsedCharacters(text2);
                 }
             }
         }
         else
         {
-            pdfFont.DisableAssistant(text2);
+            pdfFont.AddUsedCharacters(text2);
         }
 
         PdfCosDictionary pdfCosDictionary = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
@@ -177,7 +177,7 @@ public class PdfTextBoxWidget : PdfFieldWidget
             pdfCosDictionary[PdfNames.Font] = pdfCosDictionary2;
         }
 
-        pdfCosDictionary2[pdfFont.BuildStore] = pdfFont.EnableEmulator;
+        pdfCosDictionary2[pdfFont.ResourceName] = pdfFont.FontDictionary;
         PdfCosArray pdfCosArray = new PdfCosArray();
         pdfCosArray.Add(PdfNames.PDF);
         pdfCosArray.Add(PdfNames.Text);
@@ -195,7 +195,7 @@ public class PdfTextBoxWidget : PdfFieldWidget
             pdfFont.Size = 10;
             if (!TextBoxField.Multiline && text2 != "")
             {
-                var num5 = pdfFont.HideActivity(text2);
+                var num5 = pdfFont.GetStringWidth(text2);
                 // The size is scaled so the text fills the width less 2 points of padding each
                 // side: text 50 wide at size 10 in a box 104 wide gives a factor of 2 and size 20.
                 var num6 = (num - 4) / num5;
@@ -239,15 +239,15 @@ public class PdfTextBoxWidget : PdfFieldWidget
             }
             else
             {
-                num8 = num2 - 1 - pdfFont.LoadSolution;
+                num8 = num2 - 1 - pdfFont.LineHeight;
             }
         }
         else
         {
             activityQueue = new List<string>();
             activityQueue.Add(text2);
-            // A single line is centred vertically by the value LoadSolution returns.
-            num8 = (num2 - pdfFont.LoadSolution) / 2;
+            // A single line is centred vertically by the value LineHeight returns.
+            num8 = (num2 - pdfFont.LineHeight) / 2;
         }
 
         if (num8 < 0)
@@ -272,12 +272,12 @@ public class PdfTextBoxWidget : PdfFieldWidget
                         }
                     case PdfStringHorizontalAlign.Center:
                         {
-                            num11 = (num - pdfFont.HideActivity(activityQueue[k])) / 2;
+                            num11 = (num - pdfFont.GetStringWidth(activityQueue[k])) / 2;
                             break;
                         }
                     case PdfStringHorizontalAlign.Right:
                         {
-                            num11 = num - (array[2] + 2) - pdfFont.HideActivity(activityQueue[k]);
+                            num11 = num - (array[2] + 2) - pdfFont.GetStringWidth(activityQueue[k]);
                             break;
                         }
                 }
@@ -286,7 +286,7 @@ public class PdfTextBoxWidget : PdfFieldWidget
                 // away to get an absolute x for this line.
                 Pcl.PdfTokenWriter.WriteNumbers(appearance.Graphics.InsertClient.InternalStream, new double[] { num11 - num12, num10 });
                 Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "Td\n");
-                byte[] buffer = pdfFont.PublishNode(activityQueue[k].TrimEnd(new char[] { '\r', '\n' }));
+                byte[] buffer = pdfFont.GetEncodedStringData(activityQueue[k].TrimEnd(new char[] { '\r', '\n' }));
                 appearance.Graphics.InsertClient.InternalStream.Write(buffer, 0, buffer.Length);
                 Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, " Tj\n");
                 num12 = num11;
@@ -318,14 +318,14 @@ public class PdfTextBoxWidget : PdfFieldWidget
             for (int l = 0; l < text2.Length; l++)
             {
                 string text4 = TextBoxField.Text.Substring(l, 1);
-                double num15 = pdfFont.HideActivity(text4);
+                double num15 = pdfFont.GetStringWidth(text4);
                 // Each character is centred in its own cell; the Td offset is relative to the last
                 // character's position, which is why num14 is taken away.
                 var num16 = (num13 + l) * num4 + (num4 - num15) / 2;
                 var num17 = num16 - num14;
                 Pcl.PdfTokenWriter.WriteNumbers(appearance.Graphics.InsertClient.InternalStream, new double[] { num17, num10 });
                 Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "Td\n");
-                byte[] buffer2 = pdfFont.PublishNode(text2.Substring(l, 1));
+                byte[] buffer2 = pdfFont.GetEncodedStringData(text2.Substring(l, 1));
                 appearance.Graphics.InsertClient.InternalStream.Write(buffer2, 0, buffer2.Length);
                 Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, " Tj\n");
                 num14 = num16;

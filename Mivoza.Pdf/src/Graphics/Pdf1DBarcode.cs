@@ -259,7 +259,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 // font is used here without a null check, so it must be set whenever the text
                 // position is not None.
-                textHeight = font.HideActivity(barcodeText);
+                textHeight = font.GetStringWidth(barcodeText);
                 fontSize = font.Size;
             }
 

@@ -248,19 +248,19 @@ namespace Mivoza.Pdf.Graphics
             var overhang = GetFirstDigit();
             if (overhang.Length > 0)
             {
-               barcodeWidth += font.HideActivity(overhang);
+               barcodeWidth += font.GetStringWidth(overhang);
             }
 
             if (separateCheckDigit)
             {
                var checkSymbols = GetCheckSumSymbols();
-               barcodeWidth += font.HideActivity(new string(checkSymbols));
+               barcodeWidth += font.GetStringWidth(new string(checkSymbols));
             }
             else
             {
                if (overhang.Length > 0)
                {
-                  barcodeWidth += font.HideActivity(overhang);
+                  barcodeWidth += font.GetStringWidth(overhang);
                }
             }
          }
@@ -552,7 +552,7 @@ namespace Mivoza.Pdf.Graphics
 
          // These two variables are reused with other meanings: from here on supplementWidth holds
          // the font size used for vertical text offsets.
-         supplementHeight = font.HideActivity(barcodeText);
+         supplementHeight = font.GetStringWidth(barcodeText);
          supplementWidth = font.Size;
 
          if (barcodeTextPosition != PdfBarcodeTextPosition.TopEmbedded && barcodeTextPosition != PdfBarcodeTextPosition.BottomEmbedded)
@@ -584,7 +584,7 @@ namespace Mivoza.Pdf.Graphics
             // From here on barcodeHeight covers only the bar area, which text placement relies on.
             barcodeHeight -= (RebuildBuilder + HidePackage) * barStrokeValue;
 
-            double firstDigit = font.HideActivity(GetFirstDigit());
+            double firstDigit = font.GetStringWidth(GetFirstDigit());
 
             // get checksum width
             double lastDigit = 0;
@@ -592,7 +592,7 @@ namespace Mivoza.Pdf.Graphics
             if (separateCheckDigit)
             {
                checkSymbols = GetCheckSumSymbols();
-               lastDigit = font.HideActivity(new string(checkSymbols));
+               lastDigit = font.GetStringWidth(new string(checkSymbols));
             }
 
             // Bars begin after the left quiet zone plus the overhang-digit width; characterLeft is
@@ -650,7 +650,7 @@ namespace Mivoza.Pdf.Graphics
                var barcodeInfoWidth = digitModuleCount * barStrokeValue * groupEncodeCount;
                var barcodeInfo = barcodeText.Substring(startIndex, groupDisplayCount);
 
-               supplementHeight = font.HideActivity(barcodeInfo);
+               supplementHeight = font.GetStringWidth(barcodeInfo);
                activeValues.OrderDrive(barcodeInfo, font, left + CloseView * barStrokeValue + firstDigit + digitAdjustment, barcodeTop, barcodeInfoWidth, barcodeHeight, supplementHeight, verticalAlign, textColor, null);
 
                barcodeInfo = barcodeText.Substring(groupDisplayCount + startIndex);
@@ -661,7 +661,7 @@ namespace Mivoza.Pdf.Graphics
                   barcodeInfo = barcodeInfo.Substring(0, barcodeInfo.Length - 1);
                }
 
-               supplementHeight = font.HideActivity(barcodeInfo);
+               supplementHeight = font.GetStringWidth(barcodeInfo);
 
                // The second group starts after the first group plus the 5-module middle guard (3 +
                // 1 + 1).
@@ -869,7 +869,7 @@ namespace Mivoza.Pdf.Graphics
             {
                PdfStringVerticalAlign verticalAlign = supplementTextPosition == PdfBarcodeTextPosition.TopEmbedded || supplementTextPosition == PdfBarcodeTextPosition.Top ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom;
 
-               var supplementValueWidth = font.HideActivity(supplement);
+               var supplementValueWidth = font.GetStringWidth(supplement);
 
                activeValues.OrderDrive(supplement, font, this.left + Width - cancelSymbolWidth, cancelY, cancelSymbolWidth, roundY, supplementValueWidth, verticalAlign, textColor, null);
             }

@@ -57,19 +57,19 @@ namespace Mivoza.Pdf.Graphics
 
         protected string label;
 
-        internal PdfEncoding ViewLine { get { return this.encoding; } set { this.encoding = value; } }
+        internal PdfEncoding FontEncoding { get { return this.encoding; } set { this.encoding = value; } }
         protected PdfEncoding encoding;
 
         public PdfFontMetrics Metrics { get { return fontMetrics; } }
         protected PdfFontMetrics fontMetrics;
 
-        internal PdfCosDictionary EnableEmulator { get { return fontDictionary; } set { fontDictionary = value; } }
+        internal PdfCosDictionary FontDictionary { get { return fontDictionary; } set { fontDictionary = value; } }
 
         private PdfCosDictionary fontDictionary;
 
 
         /// <summary>
-        /// Throws if EnableEmulator has not been assigned yet. Returns "" when /BaseFont is absent.
+        /// Throws if FontDictionary has not been assigned yet. Returns "" when /BaseFont is absent.
         /// </summary>
         internal string Name { get { return this.fontDictionary.TestProcess("/BaseFont", ""); } }
 
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Graphics
             if (text == null)
                 throw new ArgumentNullException("text");
 
-            var encodedStringData = PublishNode(text);
+            var encodedStringData = GetEncodedStringData(text);
             var encodedStringValue = new byte[encodedStringData.Length - 2];
             // exclude '<' and '>'
             Array.Copy(encodedStringData, 1, encodedStringValue, 0, encodedStringValue.Length);
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Graphics
         /// wordSpacing points. The extra space is spread evenly over the spaces as negative
         /// kerning, in thousandths of text space.
         /// </summary>
-        internal virtual byte[] HideOptions(string str, double wordSpacing)
+        internal virtual byte[] EncodeJustifiedString(string str, double wordSpacing)
         {
             // Spaces are counted before escaping, and escaping never adds or removes spaces.
             var numSpaces = 0;
@@ -124,14 +124,14 @@ namespace Mivoza.Pdf.Graphics
                     ++numSpaces;
             }
 
-            str = ViewConnection(str);
+            str = EscapeString(str);
             var stringWidth = 0.0;
             if (numSpaces > 0)
             {
                 // Example: wordSpacing 100, width 80, 4 spaces, Size 10 gives 1000*20/4/10 = 500.
                 // Each space then becomes ")-500( ", which widens the gap by 5 points. The width
                 // is measured on the escaped text, so backslashes count toward it.
-                stringWidth = ((1000.0 * (wordSpacing - HideActivity(str))) / (double)numSpaces) / Size;
+                stringWidth = ((1000.0 * (wordSpacing - GetStringWidth(str))) / (double)numSpaces) / Size;
                 var justifyString = String.Format(System.Globalization.CultureInfo.InvariantCulture, ")-{0:0.######}( ", stringWidth);
                 str = str.Replace(" ", justifyString);
 
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Graphics
         /// Backslash must be escaped first. Otherwise the backslashes added for the other
         /// characters would be doubled.
         /// </summary>
-        internal virtual string ViewConnection(string str)
+        internal virtual string EscapeString(string str)
         {
             var sb = new StringBuilder(str);
             sb.Replace("\\", "\\\\");
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Graphics
             return sb.ToString();
         }
 
-        internal virtual void DisableAssistant(string text)
+        internal virtual void AddUsedCharacters(string text)
         {
             // do nothing
         }
@@ -224,7 +224,7 @@ namespace Mivoza.Pdf.Graphics
                     isWord = true;
                 }
 
-                var tokenWidth = HideActivity(token);
+                var tokenWidth = GetStringWidth(token);
                 // Only words can overflow; whitespace tokens are always added. The first word is
                 // always accepted so that every line makes progress.
                 if (isWord && totalWidth + tokenWidth > width && !isFirstWord)
@@ -245,7 +245,7 @@ namespace Mivoza.Pdf.Graphics
                             // one character is wider than width.
                             for (fittedLength = 0; fittedLength < token.Length; fittedLength++)
                             {
-                                var charWidth = HideActivity(token.Substring(fittedLength, 1));
+                                var charWidth = GetStringWidth(token.Substring(fittedLength, 1));
                                 if (partWidth + charWidth > width)
                                     break;
                                 partWidth += charWidth;
@@ -290,14 +290,14 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal virtual double HideActivity(string text)
+        internal virtual double GetStringWidth(string text)
         {
             double totalWidth = 0;
             if (text != null)
             {
                 for (var index = 0; index < text.Length; index++)
                 {
-                    totalWidth += ChangeDatabase(text[index]);
+                    totalWidth += GetCharWidth(text[index]);
                 }
             }
             // When both flags are set, adds a fixed 0.039 em for the whole string. Example: Size
@@ -313,7 +313,7 @@ namespace Mivoza.Pdf.Graphics
         /// Picks the PdfFont subclass from /Subtype. Returns null for any other subtype, and for
         /// Type0 fonts without /DescendantFonts.
         /// </summary>
-        internal static PdfFont CheckCondition(PdfCosDictionary fontCosDict)
+        internal static PdfFont CreateFromDictionary(PdfCosDictionary fontCosDict)
         {
             PdfFont font = null;
             var fontType = fontCosDict.TestProcess("/Subtype", "");

@@ -1294,12 +1294,12 @@ namespace Mivoza.Pdf.Graphics
       {
         // For TrueType fonts, the provider stored under this key is attached before the text is
         // passed on, so the glyphs used by the string are recorded for the font.
-        PdfCosObjectHolder lineProvider = font.EnableEmulator["/XFPDF:P"] as PdfCosObjectHolder;
+        PdfCosObjectHolder lineProvider = font.FontDictionary["/XFPDF:P"] as PdfCosObjectHolder;
         if (lineProvider != null)
         {
           trueTypeFont.RegisterConnection = lineProvider.FindDisk as MenuItemEditor;
         }
-        trueTypeFont.DisableAssistant(s);
+        trueTypeFont.AddUsedCharacters(s);
       }
 
       // A rendering mode of -1 means the mode is not fixed by the font and is chosen from which of
@@ -1312,7 +1312,7 @@ namespace Mivoza.Pdf.Graphics
 
       // The text is encoded before the position is adjusted, because alignment needs only the
       // string and the font, not the encoded bytes.
-      byte[] textHex = font.PublishNode(s);
+      byte[] textHex = font.GetEncodedStringData(s);
 
       // Moves x and y from the requested anchor to the text origin for the given alignment and
       // rotation. The decorations below use the moved point.
@@ -1322,8 +1322,8 @@ namespace Mivoza.Pdf.Graphics
 
       if (font.Underline || font.Strikethrough)
       {
-        double m_widthOf_i = font.HideActivity("i");
-        double m_widthOf_m = font.HideActivity("m");
+        double m_widthOf_i = font.GetStringWidth("i");
+        double m_widthOf_m = font.GetStringWidth("m");
         // When "i" and "m" have the same width, the font is taken as fixed-pitch and the thickness
         // is a tenth of the "i" width. Otherwise it is a third. An "i" width of 3 gives a
         // thickness of 1 and a pen width of 0.75.
@@ -1337,7 +1337,7 @@ namespace Mivoza.Pdf.Graphics
           // The underline sits one thickness below the baseline and spans the measured width of
           // the whole string.
           double y1 = y + lineWidth;
-          double x2 = x1 + font.HideActivity(s);
+          double x2 = x1 + font.GetStringWidth(s);
           double y2 = y + lineWidth;
           // Each end point is rotated about the text origin, so the line follows rotated text.
           ContentStreamWriter.RotatePoint(x, y, x1, y1, rotation, out x1, out y1);
@@ -1348,15 +1348,15 @@ namespace Mivoza.Pdf.Graphics
         if (font.Strikethrough)
         {
           double x1 = x;
-          double x2 = x1 + font.HideActivity(s);
+          double x2 = x1 + font.GetStringWidth(s);
           double y1 = y;
           double y2 = y;
-          // A zero StrikethroughOffset falls back to half of LoadSolution, adjusted by one
+          // A zero StrikethroughOffset falls back to half of LineHeight, adjusted by one
           // thickness. Any other value is used as the offset itself.
           if (font.StrikethroughOffset == 0)
           {
-            y1 = y1 - (font.LoadSolution / 2) + lineWidth;
-            y2 = y2 - (font.LoadSolution / 2) + lineWidth;
+            y1 = y1 - (font.LineHeight / 2) + lineWidth;
+            y2 = y2 - (font.LineHeight / 2) + lineWidth;
           }
           else
           {
@@ -1400,12 +1400,12 @@ namespace Mivoza.Pdf.Graphics
       PdfTrueTypeFont trueTypeFont = appearanceOptions.Font as PdfTrueTypeFont;
       if (trueTypeFont != null)
       {
-        PdfCosObjectHolder lineProvider = appearanceOptions.Font.EnableEmulator["/XFPDF:P"] as PdfCosObjectHolder;
+        PdfCosObjectHolder lineProvider = appearanceOptions.Font.FontDictionary["/XFPDF:P"] as PdfCosObjectHolder;
         if (lineProvider != null)
         {
           trueTypeFont.RegisterConnection = lineProvider.FindDisk as MenuItemEditor;
         }
-        trueTypeFont.DisableAssistant(s);
+        trueTypeFont.AddUsedCharacters(s);
       }
 
       int textRenderingMode = (int)appearanceOptions.Font.TextRenderingMode;
@@ -1454,7 +1454,7 @@ namespace Mivoza.Pdf.Graphics
 
           string line = lines[lineIndex].TrimEnd('\r', '\n', ' ');
           double indent = 0;
-          double lineWidth = appearanceOptions.Font.HideActivity(line);
+          double lineWidth = appearanceOptions.Font.GetStringWidth(line);
           if (layoutOptions.HorizontalAlign == PdfStringHorizontalAlign.Left)
           {
             indent = 0; //already left alignned
@@ -1478,11 +1478,11 @@ namespace Mivoza.Pdf.Graphics
           if (layoutOptions.HorizontalAlign == PdfStringHorizontalAlign.Justified && !shouldNotJustify && lineIndex != (lines.Count - 1))
           {
             // A justified line is encoded so that it fills the layout width.
-            hexLine = appearanceOptions.Font.HideOptions(line, layoutOptions.Width);
+            hexLine = appearanceOptions.Font.EncodeJustifiedString(line, layoutOptions.Width);
           }
           else
           {
-            hexLine = appearanceOptions.Font.PublishNode(line);
+            hexLine = appearanceOptions.Font.GetEncodedStringData(line);
           }
 
           ContentStreamWriter.ShowText(contentStream.InternalStream, hexLine);
@@ -1494,7 +1494,7 @@ namespace Mivoza.Pdf.Graphics
 
           // The next line moves down by the font's line advance plus the spacing adjustment. This
           // makes lastHeight negative, and tmpLineHeight grows by the same amount.
-          lastHeight = -(appearanceOptions.Font.NavigateTreeNode + layoutOptions.LineSpacingAdjustment);
+          lastHeight = -(appearanceOptions.Font.TextHeight + layoutOptions.LineSpacingAdjustment);
           lastIndent = indent;
           tmpLineHeight = tmpLineHeight - lastHeight;
         }
@@ -1505,8 +1505,8 @@ namespace Mivoza.Pdf.Graphics
 
         if (appearanceOptions.Font.Underline || appearanceOptions.Font.Strikethrough)
         {
-          double m_widthOf_i = appearanceOptions.Font.HideActivity("i");
-          double m_widthOf_m = appearanceOptions.Font.HideActivity("m");
+          double m_widthOf_i = appearanceOptions.Font.GetStringWidth("i");
+          double m_widthOf_m = appearanceOptions.Font.GetStringWidth("m");
           double lineWidth = m_widthOf_i == m_widthOf_m ? m_widthOf_i / 10 : m_widthOf_i / 3;
           // This pen uses the full thickness, unlike the 0.75 factor used at a point, and it takes
           // the brush color, or the pen color when there is no brush.
@@ -1531,9 +1531,9 @@ namespace Mivoza.Pdf.Graphics
             if (appearanceOptions.Font.Strikethrough)
             {
               double x1 = underlineStrikethrough[i];
-              double y1 = underlineStrikethrough[i + 1] - (appearanceOptions.Font.LoadSolution / 2);
+              double y1 = underlineStrikethrough[i + 1] - (appearanceOptions.Font.LineHeight / 2);
               double x2 = x1 + underlineStrikethrough[i + 2];
-              double y2 = underlineStrikethrough[i + 1] - (appearanceOptions.Font.LoadSolution / 2);
+              double y2 = underlineStrikethrough[i + 1] - (appearanceOptions.Font.LineHeight / 2);
               ContentStreamWriter.RotatePoint(x, y, x1, y1, layoutOptions.Rotation, out x1, out y1);
               ContentStreamWriter.RotatePoint(x, y, x2, y2, layoutOptions.Rotation, out x2, out y2);
               DrawLine(pen, x1, y1, x2, y2);
@@ -1892,12 +1892,12 @@ namespace Mivoza.Pdf.Graphics
           PdfTrueTypeFont trueTypeFont = textBlock.Font as PdfTrueTypeFont;
           if (trueTypeFont != null)
           {
-            PdfCosObjectHolder lineProvider = textBlock.Font.EnableEmulator["/XFPDF:P"] as PdfCosObjectHolder;
+            PdfCosObjectHolder lineProvider = textBlock.Font.FontDictionary["/XFPDF:P"] as PdfCosObjectHolder;
             if (lineProvider != null)
             {
               trueTypeFont.RegisterConnection = lineProvider.FindDisk as MenuItemEditor;
             }
-            trueTypeFont.DisableAssistant(separator);
+            trueTypeFont.AddUsedCharacters(separator);
           }
 
           ContentStreamWriter.SetFont(contentStream.InternalStream, fontResName, textBlock.Font.Size);
@@ -1911,12 +1911,12 @@ namespace Mivoza.Pdf.Graphics
           if (layout[i].ToggleDrive.HorizontalAlign == PdfStringHorizontalAlign.Justified && !layout[i].HidePage && !layout[i].ReplaceDatabase)
           {
             lineWidth = textBlock.HidePage;
-            line = textBlock.Font.HideOptions(separator, lineWidth);
+            line = textBlock.Font.EncodeJustifiedString(separator, lineWidth);
           }
           else
           {
             lineWidth = textBlock.SelectConfig;
-            line = textBlock.Font.PublishNode(separator);
+            line = textBlock.Font.GetEncodedStringData(separator);
           }
 
           lineWidth -= backgroundFillArea;
@@ -1930,7 +1930,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (tabCommand.HideActivity != 0)
             {
-              double ch = textBlock.Font.HideActivity(tabCommand.HideActivity.ToString());
+              double ch = textBlock.Font.GetStringWidth(tabCommand.HideActivity.ToString());
               // Only whole leader characters fit in the gap, and the remainder is skipped first.
               // With a gap of 250 and a leader 6 wide, 41 characters take 246 after a skip of 4.
               int m_chCount = (int)(ex / ch);
@@ -1939,7 +1939,7 @@ namespace Mivoza.Pdf.Graphics
               {
                 ContentStreamWriter.MoveTextPosition(contentStream.InternalStream, ex - (m_chCount * ch), 0);
                 string tabLine = "".PadLeft(m_chCount, tabCommand.HideActivity);
-                byte[] tabHex = tabCommand.Font.PublishNode(tabLine);
+                byte[] tabHex = tabCommand.Font.GetEncodedStringData(tabLine);
                 ContentStreamWriter.ShowText(contentStream.InternalStream, tabHex);
                 ex = m_chCount * ch;
               }
@@ -2042,12 +2042,12 @@ namespace Mivoza.Pdf.Graphics
           PdfTrueTypeFont trueTypeFont = textBlock.Font as PdfTrueTypeFont;
           if (trueTypeFont != null)
           {
-            PdfCosObjectHolder lineProvider = textBlock.Font.EnableEmulator["/XFPDF:P"] as PdfCosObjectHolder;
+            PdfCosObjectHolder lineProvider = textBlock.Font.FontDictionary["/XFPDF:P"] as PdfCosObjectHolder;
             if (lineProvider != null)
             {
               trueTypeFont.RegisterConnection = lineProvider.FindDisk as MenuItemEditor;
             }
-            trueTypeFont.DisableAssistant(textBlock.Text);
+            trueTypeFont.AddUsedCharacters(textBlock.Text);
           }
 
           ContentStreamWriter.SetFont(contentStream.InternalStream, fontResName, textBlock.Font.Size);
@@ -2057,7 +2057,7 @@ namespace Mivoza.Pdf.Graphics
           double backgroundFillArea = Math.Max(textBlock.HideOptions, textBlock.RegisterBookmark);
 
           lineWidth = textBlock.SelectConfig;
-          line = textBlock.Font.PublishNode(textBlock.Text);
+          line = textBlock.Font.GetEncodedStringData(textBlock.Text);
 
           lineWidth -= backgroundFillArea;
 
@@ -2104,8 +2104,8 @@ namespace Mivoza.Pdf.Graphics
           {
             if (textBlock.Font.Underline || textBlock.Font.Strikethrough)
             {
-              double m_widthOf_i = textBlock.Font.HideActivity("i");
-              double m_widthOf_m = textBlock.Font.HideActivity("m");
+              double m_widthOf_i = textBlock.Font.GetStringWidth("i");
+              double m_widthOf_m = textBlock.Font.GetStringWidth("m");
               double lineWidth2 = m_widthOf_i == m_widthOf_m ? m_widthOf_i / 10 : m_widthOf_i / 3;
               PdfPen pen = new PdfPen(textBlock.TextColor.Color, lineWidth2 * 0.75);
               CheckQueue.TestProcess(contentStream.InternalStream, pen, graphicsContainer);
@@ -2118,7 +2118,7 @@ namespace Mivoza.Pdf.Graphics
               }
               if (textBlock.Font.Strikethrough)
               {
-                double y = (textBlock.Font.StrikethroughOffset == 0) ? (textBlock.Font.LoadSolution / 2) : textBlock.Font.StrikethroughOffset;
+                double y = (textBlock.Font.StrikethroughOffset == 0) ? (textBlock.Font.LineHeight / 2) : textBlock.Font.StrikethroughOffset;
                 ContentStreamWriter.MoveTo(contentStream.InternalStream, lastIndent, newHeitght - y);
                 ContentStreamWriter.LineTo(contentStream.InternalStream, lastIndent + lineWidth, newHeitght - y);
               }
@@ -2153,8 +2153,8 @@ namespace Mivoza.Pdf.Graphics
               {
                 if (scriptTextBlock.Font.Underline || scriptTextBlock.Font.Strikethrough)
                 {
-                  double m_widthOf_i = scriptTextBlock.Font.HideActivity("i");
-                  double m_widthOf_m = scriptTextBlock.Font.HideActivity("m");
+                  double m_widthOf_i = scriptTextBlock.Font.GetStringWidth("i");
+                  double m_widthOf_m = scriptTextBlock.Font.GetStringWidth("m");
                   double lineWidth2 = m_widthOf_i == m_widthOf_m ? m_widthOf_i / 10 : m_widthOf_i / 3;
                   PdfPen pen = new PdfPen(scriptTextBlock.TextColor.Color, lineWidth2 * 0.75);
                   CheckQueue.TestProcess(contentStream.InternalStream, pen, graphicsContainer);
@@ -2165,10 +2165,10 @@ namespace Mivoza.Pdf.Graphics
                   }
                   if (scriptTextBlock.Font.Strikethrough)
                   {
-                    // Scripts always strike at half of LoadSolution and ignore
+                    // Scripts always strike at half of LineHeight and ignore
                     // StrikethroughOffset, unlike parent blocks.
-                    ContentStreamWriter.MoveTo(contentStream.InternalStream, lastScriptIndent, -baselineOffset + newHeitght - (scriptTextBlock.Font.LoadSolution / 2));
-                    ContentStreamWriter.LineTo(contentStream.InternalStream, lastScriptIndent + scriptLineWidth, -baselineOffset + newHeitght - (scriptTextBlock.Font.LoadSolution / 2));
+                    ContentStreamWriter.MoveTo(contentStream.InternalStream, lastScriptIndent, -baselineOffset + newHeitght - (scriptTextBlock.Font.LineHeight / 2));
+                    ContentStreamWriter.LineTo(contentStream.InternalStream, lastScriptIndent + scriptLineWidth, -baselineOffset + newHeitght - (scriptTextBlock.Font.LineHeight / 2));
                   }
 
                   ContentStreamWriter.StrokePath(contentStream.InternalStream);

@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Graphics
          // adjust variables if TEXT and BARCODE it's top printed
          if (barcodeTextPosition != PdfBarcodeTextPosition.None)
          {
-            textWidth = font.HideActivity(barcodeText);
+            textWidth = font.GetStringWidth(barcodeText);
             textHeight = font.Size;
             // One extra unit separates the text from the bars, whether the text is placed above or
             // below.

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Graphics
 	{
 		internal PdfStandardFont(PdfCosDictionary fontDictionary)
 		{
-            EnableEmulator = fontDictionary;
+            FontDictionary = fontDictionary;
             string baseFont = fontDictionary.TestProcess("/BaseFont", null);
             switch (baseFont)
             {
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Graphics
 			this.m_fontFace = fontFace;
             Underline = false;
             Strikethrough = false;
-            EnableEmulator = CreateFontDictionary();
+            FontDictionary = CreateFontDictionary();
       }
 
 		/// <summary>
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Graphics
             Bold = font.Bold;
             Underline = font.Underline;
             Strikethrough = font.Strikethrough;
-            EnableEmulator = CreateFontDictionary();
+            FontDictionary = CreateFontDictionary();
       }
 
 		/// <summary>
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Graphics
 				if (this.m_fontFace != value)
 				{
 					this.m_fontFace = value;
-                    EnableEmulator = CreateFontDictionary();
+                    FontDictionary = CreateFontDictionary();
 				}
 			}
 		}
@@ -426,7 +426,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override double ChangeDatabase(char unicode)
+		internal override double GetCharWidth(char unicode)
 		{
             if (standardEncoding == null)
             {
@@ -440,7 +440,7 @@ namespace Mivoza.Pdf.Graphics
 
         }
 
-		internal override double LoadSolution
+		internal override double LineHeight
 		{
 			get
 			{
@@ -450,12 +450,12 @@ namespace Mivoza.Pdf.Graphics
                 }
                 else
                 {
-                    return standardEncoding.LoadSolution;
+                    return standardEncoding.LineHeight;
                 }
 			}
 		}
 
-		internal override double NavigateTreeNode
+		internal override double TextHeight
 		{
 			get
 			{
@@ -465,12 +465,12 @@ namespace Mivoza.Pdf.Graphics
                 }
                 else
                 {
-                    return standardEncoding.NavigateTreeNode;
+                    return standardEncoding.TextHeight;
                 }
 			}
 		}
 
-		internal override bool RegisterBookmark
+		internal override bool IsPlainText
 		{
 			get
 			{
@@ -480,7 +480,7 @@ namespace Mivoza.Pdf.Graphics
                 }
                 else
                 {
-                    return standardEncoding.RegisterBookmark;
+                    return standardEncoding.IsPlainText;
                 }
 			}
 		}
@@ -508,7 +508,7 @@ namespace Mivoza.Pdf.Graphics
             else
             {
                 this.standardEncoding = new Mivoza.Pdf.Pcl.PdfEncodedFont(this.m_fontFace, this.Size);
-                fontDictionary = this.standardEncoding.EnableEmulator as Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer;
+                fontDictionary = this.standardEncoding.FontDictionary as Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer;
                 this.encoding = new Mivoza.Pdf.Pcl.IdentityHEncoding();
             }
             InitFontMetrics();
@@ -541,14 +541,14 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override byte[] PublishNode(string inputText)
+        internal override byte[] GetEncodedStringData(string inputText)
         {
             if (standardEncoding == null)
             {
-                inputText = "(" + this.ViewConnection(inputText) + ")";
+                inputText = "(" + this.EscapeString(inputText) + ")";
                 return Mivoza.Pdf.Pcl.WinAnsiEncoding.Instance.OrderProcess(inputText);
             }
-            return standardEncoding.PublishNode(inputText);
+            return standardEncoding.GetEncodedStringData(inputText);
         }
     }
 }

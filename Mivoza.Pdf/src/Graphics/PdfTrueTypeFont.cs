@@ -33,9 +33,9 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		internal PdfTrueTypeFont(PdfCosDictionary activeValues, bool lastUri)
 		{
-			EnableEmulator = activeValues;
+			FontDictionary = activeValues;
 
-			PdfCosDictionary cosFontDescriptor = EnableEmulator[PdfNames.FontDescriptor] as PdfCosDictionary;
+			PdfCosDictionary cosFontDescriptor = FontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 			if (cosFontDescriptor != null)
 			{
 				PdfCosStream cosFontFile = cosFontDescriptor[PdfNames.FontFile2] as PdfCosStream;
@@ -103,9 +103,9 @@ namespace Mivoza.Pdf.Graphics
 		{
 			Size = activeValues.Size;
 			currentUrl = activeValues.RegisterConnection;
-			EnableEmulator = activeValues.EnableEmulator;
+			FontDictionary = activeValues.FontDictionary;
 			fontMetrics = activeValues.fontMetrics;
-			encoding = activeValues.ViewLine;
+			encoding = activeValues.FontEncoding;
 			filterPosition = activeValues.filterPosition;
 			enableTextCopy = activeValues.enableTextCopy;
 			outputPosition = activeValues.outputPosition;
@@ -153,20 +153,20 @@ namespace Mivoza.Pdf.Graphics
 					currentUrl.ChangeDatabase = outputPosition;
 					if (!outputPosition)
 					{
-						string baseFont = EnableEmulator.TestProcess("/BaseFont", "");
+						string baseFont = FontDictionary.TestProcess("/BaseFont", "");
 						int plusIndex = baseFont.IndexOf("+");
 						if (plusIndex >= 0)
 						{
 							baseFont = "/" + baseFont.Substring(plusIndex + 1);
 						}
-						EnableEmulator[PdfNames.BaseFont] = new PdfCosName(baseFont);
-						EnableEmulator[PdfNames.Name] = new PdfCosName(baseFont);
+						FontDictionary[PdfNames.BaseFont] = new PdfCosName(baseFont);
+						FontDictionary[PdfNames.Name] = new PdfCosName(baseFont);
 					}
 				}
 			}
 		}
 
-		internal override double LoadSolution
+		internal override double LineHeight
 		{
 			get
 			{
@@ -175,13 +175,13 @@ namespace Mivoza.Pdf.Graphics
 				// A simple TrueType font keeps its descriptor at the top level, and a composite
 				// font keeps it in the first descendant. Unlike LoadedCompositeFont, this checks /Ascent
 				// before /CapHeight.
-				if (RegisterBookmark)
+				if (IsPlainText)
 				{
-					cosFontDescriptor = EnableEmulator[PdfNames.FontDescriptor] as PdfCosDictionary;
+					cosFontDescriptor = FontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 				}
 				else
 				{
-					PdfCosArray cosDescendantFonts = EnableEmulator[PdfNames.DescendantFonts] as PdfCosArray;
+					PdfCosArray cosDescendantFonts = FontDictionary[PdfNames.DescendantFonts] as PdfCosArray;
 					PdfCosDictionary cosCidFont = cosDescendantFonts[0] as PdfCosDictionary;
 					cosFontDescriptor = cosCidFont[PdfNames.FontDescriptor] as PdfCosDictionary;
 				}
@@ -198,7 +198,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override double NavigateTreeNode
+		internal override double TextHeight
 		{
 			get
 			{
@@ -214,11 +214,11 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override bool RegisterBookmark
+		internal override bool IsPlainText
 		{
 			get
 			{
-				return EnableEmulator.TestProcess("/Subtype", "") == "/TrueType";
+				return FontDictionary.TestProcess("/Subtype", "") == "/TrueType";
 			}
 		}
 
@@ -235,7 +235,7 @@ namespace Mivoza.Pdf.Graphics
 		#region private methods
 
 		/// <summary>
-		/// CopyDeployment and the metrics read in ViewDialog need EnableEmulator. Because of that,
+		/// CopyDeployment and the metrics read in ViewDialog need FontDictionary. Because of that,
 		/// the dictionary must be built before ViewDialog runs.
 		/// </summary>
 		private void DisablePciture(bool activeValues, bool lastUri)
@@ -249,7 +249,7 @@ namespace Mivoza.Pdf.Graphics
 
 				filterPosition = currentUrl.HideActivity;
 
-				EnableEmulator = currentUrl.RegisterConnection(activeValues, lastUri);
+				FontDictionary = currentUrl.RegisterConnection(activeValues, lastUri);
 
 				ViewDialog();
 		}
@@ -258,10 +258,10 @@ namespace Mivoza.Pdf.Graphics
 		{
 			CopyDeployment();
 			
-			PdfCosDictionary cosFontDescriptor = EnableEmulator[PdfNames.FontDescriptor] as PdfCosDictionary;
+			PdfCosDictionary cosFontDescriptor = FontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 			if (cosFontDescriptor == null)
 			{
-				PdfCosArray cosDescendantFonts = EnableEmulator[PdfNames.DescendantFonts] as PdfCosArray;
+				PdfCosArray cosDescendantFonts = FontDictionary[PdfNames.DescendantFonts] as PdfCosArray;
 				if (cosDescendantFonts != null)
 				{
 					PdfCosDictionary cosCidFont = cosDescendantFonts[0] as PdfCosDictionary;
@@ -305,10 +305,10 @@ namespace Mivoza.Pdf.Graphics
 			PdfCosArray cosWidthsArray = null;
 			PdfCosNumber cosWidthValue = null;
 
-			PdfCosArray cosFonstWidths = EnableEmulator[PdfNames.Widths] as PdfCosArray;
+			PdfCosArray cosFonstWidths = FontDictionary[PdfNames.Widths] as PdfCosArray;
 			if (cosFonstWidths == null)
 			{
-                PdfCosArray cosDescendantFonts = EnableEmulator[PdfNames.DescendantFonts] as PdfCosArray;
+                PdfCosArray cosDescendantFonts = FontDictionary[PdfNames.DescendantFonts] as PdfCosArray;
 				if (cosDescendantFonts != null)
 				{
 					PdfCosDictionary cosCidFont = cosDescendantFonts[0] as PdfCosDictionary;
@@ -322,7 +322,7 @@ namespace Mivoza.Pdf.Graphics
 
 			if (cosFonstWidths != null)
 			{
-				int firstChar = EnableEmulator.SaveDevice("/FirstChar", 0);
+				int firstChar = FontDictionary.SaveDevice("/FirstChar", 0);
 				for (int i = 0; i < cosFonstWidths.Length; i++)
 				{
 					double width = cosFonstWidths.GetElementAsNumber(i);
@@ -401,7 +401,7 @@ namespace Mivoza.Pdf.Graphics
 
 			if (currentUrl == null)
 			{
-				PdfCosDictionary cosFontDescriptor = EnableEmulator[PdfNames.FontDescriptor] as PdfCosDictionary;
+				PdfCosDictionary cosFontDescriptor = FontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 				if (cosFontDescriptor != null)
 				{
 					PdfCosStream cosFontFile = cosFontDescriptor[PdfNames.FontFile2] as PdfCosStream;
@@ -412,7 +412,7 @@ namespace Mivoza.Pdf.Graphics
 					}
 					else
 					{
-						Stream stream = MenuItemEditor.RebuildEmulator(BuildStore, 0);
+						Stream stream = MenuItemEditor.RebuildEmulator(ResourceName, 0);
 						if (stream != null)
 						{
 							currentUrl = new TrueTypeFontFile(stream);
@@ -425,9 +425,9 @@ namespace Mivoza.Pdf.Graphics
 
 			if (currentUrl != null)
 			{
-				retVal = new PdfTrueTypeFont(EnableEmulator, false);
+				retVal = new PdfTrueTypeFont(FontDictionary, false);
 				retVal.RegisterConnection = currentUrl;
-				retVal.EnableEmulator = currentUrl.RegisterConnection(true, true);
+				retVal.FontDictionary = currentUrl.RegisterConnection(true, true);
 				retVal.Size = Size;
 
 				retVal.ViewDialog();
@@ -443,9 +443,9 @@ namespace Mivoza.Pdf.Graphics
 
 			byte[] firstLine = null;
 
-			if (RegisterBookmark)
+			if (IsPlainText)
 			{
-				text = ViewConnection(text);
+				text = EscapeString(text);
 				firstLine = encoding.OrderProcess(text);
 			}
 			else if (currentUrl != null)
@@ -471,13 +471,13 @@ namespace Mivoza.Pdf.Graphics
 			return firstLine;
 		}
 
-		internal override byte[] PublishNode(string activeValues)
+		internal override byte[] GetEncodedStringData(string activeValues)
 		{
 			byte[] firstLine = null;
 
-			if (RegisterBookmark)
+			if (IsPlainText)
 			{
-				activeValues = "(" + ViewConnection(activeValues) + ")";
+				activeValues = "(" + EscapeString(activeValues) + ")";
 
 				firstLine = encoding.OrderProcess(activeValues);
 			}
@@ -536,12 +536,12 @@ namespace Mivoza.Pdf.Graphics
 			return firstLine;
 		}
 
-		internal override byte[] HideOptions(string activeValues, double lastUri)
+		internal override byte[] EncodeJustifiedString(string activeValues, double lastUri)
 		{
 			byte[] firstLine = null;
-			if (RegisterBookmark)
+			if (IsPlainText)
 			{
-				firstLine = base.HideOptions(activeValues, lastUri);
+				firstLine = base.EncodeJustifiedString(activeValues, lastUri);
 			}
 			else
 			{
@@ -560,7 +560,7 @@ namespace Mivoza.Pdf.Graphics
 					// example, 6 pt of slack over 3 spaces at Size 12 gives 1000 * 6 / 3 / 12 ≈
 					// 166.67. This is emitted as a negative TJ adjustment before each space, which
 					// widens the gap.
-					double diff = 1000 * (lastUri - HideActivity(activeValues)) / count / Size;
+					double diff = 1000 * (lastUri - GetStringWidth(activeValues)) / count / Size;
 					adjust = string.Format(CultureInfo.InvariantCulture, ">-{0:0.######}<", diff);
 				}
 				System.Text.StringBuilder text = new System.Text.StringBuilder("<");
@@ -597,9 +597,9 @@ namespace Mivoza.Pdf.Graphics
 			// entry to /W for each glyph not yet covered.
 			currentUrl.DisablePciture(activeValues);
 
-			if (!RegisterBookmark)
+			if (!IsPlainText)
 			{
-                PdfCosArray cosDescendantFonts = EnableEmulator[PdfNames.DescendantFonts] as PdfCosArray;
+                PdfCosArray cosDescendantFonts = FontDictionary[PdfNames.DescendantFonts] as PdfCosArray;
 				PdfCosDictionary cosCidFont = cosDescendantFonts[0] as PdfCosDictionary;
 				PdfCosArray cosWidths = cosCidFont[PdfNames.W] as PdfCosArray;
 
@@ -651,7 +651,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override void DisableAssistant(string activeValues)
+		internal override void AddUsedCharacters(string activeValues)
 		{
 			if (currentUrl != null)
 			{
@@ -712,7 +712,7 @@ namespace Mivoza.Pdf.Graphics
 		public void UpdateCharsSubset(char[] chars)
 		{
 			string text = new string(chars);
-			DisableAssistant(text);
+			AddUsedCharacters(text);
 		}
 
 		public void UpdateGlyphsSubset(int[] glyphs)
@@ -725,7 +725,7 @@ namespace Mivoza.Pdf.Graphics
 		#endregion
 		#region internal methods
 
-		internal override double ChangeDatabase(char activeValues)
+		internal override double GetCharWidth(char activeValues)
 		{
 			double retVal = 0.0; 
 			if (currentUrl != null)

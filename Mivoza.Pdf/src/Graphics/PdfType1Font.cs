@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Graphics
 				afmFontMetrics = pfmFontInfoParser.Read(metricStream);
 			}
 
-			EnableEmulator = CreateFontDictionary(afmFontMetrics, embed ? fontStream : null);
+			FontDictionary = CreateFontDictionary(afmFontMetrics, embed ? fontStream : null);
 
 			encoding = WinAnsiEncoding.Instance;
 
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Graphics
 
 		internal PdfType1Font(PdfCosDictionary dictionary)
 		{
-			EnableEmulator = dictionary;
+			FontDictionary = dictionary;
 
 			var glyphsWidthsArray = dictionary[PdfNames.Widths] as PdfCosArray;
 
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Graphics
 
 		private void LoadFontMetrics()
 		{
-			if (EnableEmulator[PdfNames.FontDescriptor] is PdfCosDictionary fontDescriptor)
+			if (FontDictionary[PdfNames.FontDescriptor] is PdfCosDictionary fontDescriptor)
 			{
 				string baseFontName = PdfSyntaxHelper.UnescapeName(fontDescriptor.TestProcess("/FontName", "/").Substring(1));
 				var fontBBox = fontDescriptor[PdfNames.FontBBox] as PdfCosArray;
@@ -174,13 +174,13 @@ namespace Mivoza.Pdf.Graphics
 
 		#region Internal Properties
 
-		internal override double LoadSolution
+		internal override double LineHeight
 		{
 			get
 			{
 				double ascent = 750;
 
-				PdfCosDictionary fontDescriptor = EnableEmulator[PdfNames.FontDescriptor] as PdfCosDictionary;
+				PdfCosDictionary fontDescriptor = FontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 				ascent = fontDescriptor != null ? fontDescriptor.EditBookmark("/CapHeight", -1) : -1;
 
 				if (ascent < 0)
@@ -199,12 +199,12 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override double NavigateTreeNode
+		internal override double TextHeight
 		{
 			get { return Size; }
 		}
 
-		internal override bool RegisterBookmark
+		internal override bool IsPlainText
 		{
 			get { return true; }
 		}
@@ -213,15 +213,15 @@ namespace Mivoza.Pdf.Graphics
 
 		#region Internal Methods
 
-		internal override byte[] PublishNode(string text)
+		internal override byte[] GetEncodedStringData(string text)
 		{
-			text = "(" + ViewConnection(text) + ")";
+			text = "(" + EscapeString(text) + ")";
 			byte[] bytes = encoding.OrderProcess(text);
 
 			return bytes;
 		}
 
-		internal override double ChangeDatabase(char c)
+		internal override double GetCharWidth(char c)
 		{
 			byte[] bytes = encoding.OrderProcess(c.ToString());
 

@@ -18,17 +18,17 @@ namespace Mivoza.Pdf.Graphics
             {
                 name = "Unknown";
             }
-            base.EnableEmulator = new PdfCosDictionaryContainer();
-            base.EnableEmulator[PdfNames.Name] = new PdfCosName("/" + name);
-            base.EnableEmulator[PdfNames.Type] = PdfNames.Font;
-            base.EnableEmulator[PdfNames.Subtype] = PdfNames.Type3;
-            base.EnableEmulator[PdfNames.FirstChar] = new PdfCosNumber(0);
-            base.EnableEmulator[PdfNames.LastChar] = new PdfCosNumber(255);
-            base.EnableEmulator[PdfNames.Widths] = new PdfCosArray(new double[256]);
+            base.FontDictionary = new PdfCosDictionaryContainer();
+            base.FontDictionary[PdfNames.Name] = new PdfCosName("/" + name);
+            base.FontDictionary[PdfNames.Type] = PdfNames.Font;
+            base.FontDictionary[PdfNames.Subtype] = PdfNames.Type3;
+            base.FontDictionary[PdfNames.FirstChar] = new PdfCosNumber(0);
+            base.FontDictionary[PdfNames.LastChar] = new PdfCosNumber(255);
+            base.FontDictionary[PdfNames.Widths] = new PdfCosArray(new double[256]);
             this.FontBBox = new PdfStandardRectangle(0, 0, 0, 0);
             this.FontMatrix = new PdfMatrix(1, 0, 0, 1, 0, 0);
-            base.EnableEmulator[PdfNames.Encoding] = this.CreateEncoding();
-            base.EnableEmulator[PdfNames.CharProcs] = new PdfCosDictionaryContainer();
+            base.FontDictionary[PdfNames.Encoding] = this.CreateEncoding();
+            base.FontDictionary[PdfNames.CharProcs] = new PdfCosDictionaryContainer();
             this.glyphs = new PdfType3GlyphCollection(this);
         }
         public PdfType3GlyphCollection Glyphs
@@ -42,22 +42,22 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return (byte)base.EnableEmulator.SaveDevice(PdfNames.FirstChar, 0);
+                return (byte)base.FontDictionary.SaveDevice(PdfNames.FirstChar, 0);
             }
             set
             {
-                base.EnableEmulator[PdfNames.FirstChar] = new PdfCosNumber(value);
+                base.FontDictionary[PdfNames.FirstChar] = new PdfCosNumber(value);
             }
         }
         public byte LastChar
         {
             get
             {
-                return (byte)base.EnableEmulator.SaveDevice(PdfNames.LastChar, 255);
+                return (byte)base.FontDictionary.SaveDevice(PdfNames.LastChar, 255);
             }
             set
             {
-                base.EnableEmulator[PdfNames.LastChar] = new PdfCosNumber(value);
+                base.FontDictionary[PdfNames.LastChar] = new PdfCosNumber(value);
             }
         }
         public double[] Widths
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 double[] widths = null;
-                PdfCosArray array = base.EnableEmulator[PdfNames.Widths] as PdfCosArray;
+                PdfCosArray array = base.FontDictionary[PdfNames.Widths] as PdfCosArray;
                 if (array != null)
                 {
                     widths = array.SplitPciture();
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     throw new ArgumentNullException("Widths");
                 }
-                base.EnableEmulator[PdfNames.Widths] = new PdfCosArray(value);
+                base.FontDictionary[PdfNames.Widths] = new PdfCosArray(value);
             }
         }
         public PdfStandardRectangle FontBBox
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 PdfStandardRectangle bbox = null;
-                PdfCosArray array = base.EnableEmulator[PdfNames.FontBBox] as PdfCosArray;
+                PdfCosArray array = base.FontDictionary[PdfNames.FontBBox] as PdfCosArray;
                 if (array != null && array.Length >= 4)
                 {
                     bbox = new PdfStandardRectangle(array);
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     throw new ArgumentNullException("FontBBox");
                 }
-                base.EnableEmulator[PdfNames.FontBBox] = value.SplitPage;
+                base.FontDictionary[PdfNames.FontBBox] = value.SplitPage;
             }
         }
         public PdfMatrix FontMatrix
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 PdfMatrix matrix = null;
-                PdfCosArray array = base.EnableEmulator[PdfNames.FontMatrix] as PdfCosArray;
+                PdfCosArray array = base.FontDictionary[PdfNames.FontMatrix] as PdfCosArray;
                 if (array != null && array.Length >= 6)
                 {
                     matrix = new PdfMatrix(array.SplitPciture());
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     throw new ArgumentNullException("FontMatrix");
                 }
-                base.EnableEmulator[PdfNames.FontMatrix] = new PdfCosArray(new double[] { value.M11, value.M12, value.M21, value.M22, value.TX, value.TY });
+                base.FontDictionary[PdfNames.FontMatrix] = new PdfCosArray(new double[] { value.M11, value.M12, value.M21, value.M22, value.TX, value.TY });
             }
         }
         private PdfCosDictionaryContainer CreateEncoding()
@@ -137,33 +137,33 @@ namespace Mivoza.Pdf.Graphics
             encoding[PdfNames.Differences] = differences;
             return encoding;
         }
-        internal override bool RegisterBookmark
+        internal override bool IsPlainText
         {
             get
             {
                 return true;
             }
         }
-        internal override double LoadSolution
+        internal override double LineHeight
         {
             get
             {
                 return base.Size;
             }
         }
-        internal override double NavigateTreeNode
+        internal override double TextHeight
         {
             get
             {
                 return base.Size;
             }
         }
-        internal override byte[] PublishNode(string text)
+        internal override byte[] GetEncodedStringData(string text)
         {
-            text = "(" + base.ViewConnection(text) + ")";
+            text = "(" + base.EscapeString(text) + ")";
             return WinAnsiEncoding.Instance.OrderProcess(text);
         }
-        internal override double ChangeDatabase(char ch)
+        internal override double GetCharWidth(char ch)
         {
             double width = 0;
             int index = (byte)ch - this.FirstChar;

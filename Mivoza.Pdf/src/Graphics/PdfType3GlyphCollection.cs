@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Graphics
         internal PdfType3GlyphCollection(PdfType3Font font)
         {
             this.font = font;
-            this.charProcs = font.EnableEmulator[PdfNames.CharProcs] as PdfCosDictionary;
+            this.charProcs = font.FontDictionary[PdfNames.CharProcs] as PdfCosDictionary;
         }
         protected override void InsertItem(int index, PdfType3Glyph newItem)
         {

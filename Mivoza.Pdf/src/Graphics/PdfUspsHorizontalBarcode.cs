@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Graphics
 
 			if (barcodeTextPosition != PdfBarcodeTextPosition.None)
 			{
-				textWidth = font.HideActivity(barcodeText);
+				textWidth = font.GetStringWidth(barcodeText);
 				textFontSize = font.Size;
 			}
 

@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Pcl
         internal static List<string> ChangeToolbar(List<string> activeValues, PdfStringAppearanceOptions lastUri, PdfStringLayoutOptions activeGenerator, out double nameCollection)
         {
             PdfFont font = lastUri.Font;
-            double lineHeight = font.NavigateTreeNode;
+            double lineHeight = font.TextHeight;
             double spacing = activeGenerator.LineSpacingAdjustment;
 
             List<string> lines = activeValues;
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Pcl
             }
 
             double textHeight = lines.Count * lineHeight + (lines.Count > 0 ? (lines.Count - 1) * spacing : 0);
-            nameCollection = font.LoadSolution;
+            nameCollection = font.LineHeight;
             if (activeGenerator.VerticalAlign == PdfStringVerticalAlign.Middle)
             {
                 nameCollection += (activeGenerator.Height - textHeight) / 2;
@@ -87,14 +87,14 @@ namespace Mivoza.Pdf.Pcl
             double dx = 0;
             if (activeGenerator == PdfStringHorizontalAlign.Center)
             {
-                dx = -lastUri.HideActivity(activeValues) / 2;
+                dx = -lastUri.GetStringWidth(activeValues) / 2;
             }
             else if (activeGenerator == PdfStringHorizontalAlign.Right)
             {
-                dx = -lastUri.HideActivity(activeValues);
+                dx = -lastUri.GetStringWidth(activeValues);
             }
 
-            double dy = lastUri.LoadSolution;
+            double dy = lastUri.LineHeight;
             if (nameCollection == PdfStringVerticalAlign.Middle)
             {
                 dy = dy / 2;

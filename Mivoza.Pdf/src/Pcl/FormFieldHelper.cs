@@ -547,23 +547,23 @@ namespace Mivoza.Pdf.Pcl
 
                             // Only TrueType fonts with this flag set are replaced; others are
                             // returned as they are.
-                            if (ttfFont != null && ttfFont.RegisterBookmark)
+                            if (ttfFont != null && ttfFont.IsPlainText)
                             {
-                                if (fonttd.ContainsKey("Font:" + ttfFont.BuildStore))
+                                if (fonttd.ContainsKey("Font:" + ttfFont.ResourceName))
                                 {
-                                    result = fonttd["Font:" + ttfFont.BuildStore] as PdfTrueTypeFont;
+                                    result = fonttd["Font:" + ttfFont.ResourceName] as PdfTrueTypeFont;
                                     break;
                                 }
                                 result = ttfFont.QuoteConfig();
 
-                                fonttd["Font:" + ttfFont.BuildStore] = result;
+                                fonttd["Font:" + ttfFont.ResourceName] = result;
                             }
                         }
                         break;
                     case 3:
                         // A font whose ViewLine is a IdentityHEncoding is kept as is; otherwise one
                         // shared CJK font per script is created and cached.
-                        if (font.ViewLine != null && font.ViewLine is IdentityHEncoding)
+                        if (font.FontEncoding != null && font.FontEncoding is IdentityHEncoding)
                         {
                             result = font;
                         }
@@ -581,7 +581,7 @@ namespace Mivoza.Pdf.Pcl
                         }
                         break;
                     case 4:
-                        if (font.ViewLine != null && font.ViewLine is IdentityHEncoding)
+                        if (font.FontEncoding != null && font.FontEncoding is IdentityHEncoding)
                         {
                             result = font;
                         }
@@ -599,7 +599,7 @@ namespace Mivoza.Pdf.Pcl
                         }
                         break;
                     case 2:
-                        if (font.ViewLine != null && font.ViewLine is IdentityHEncoding)
+                        if (font.FontEncoding != null && font.FontEncoding is IdentityHEncoding)
                         {
                             result = font;
                         }

@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Pcl
 
 		internal LoadedCompositeFont(PdfCosDictionary activeValues)
 		{
-			EnableEmulator = activeValues;
+			FontDictionary = activeValues;
 			valuesCollection = new Dictionary<int, int>();
 			rangeCollection = new List<int>();
 			variableCache = 1000;
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Pcl
 
 		#region internal properties
 
-		internal override double LoadSolution
+		internal override double LineHeight
 		{
 			get
 			{
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Pcl
 
 				// Assumes /DescendantFonts, its first element and /FontDescriptor are all present.
 				// A missing one throws here rather than falling back.
-				PdfCosArray cosDescendantFonts = EnableEmulator[PdfNames.DescendantFonts] as PdfCosArray;
+				PdfCosArray cosDescendantFonts = FontDictionary[PdfNames.DescendantFonts] as PdfCosArray;
 				PdfCosDictionary cosCidFont = cosDescendantFonts[0] as PdfCosDictionary;
 				cosFontDescriptor = cosCidFont[PdfNames.FontDescriptor] as PdfCosDictionary;
 
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Pcl
 			}                                                             
 		}
 
-		internal override double NavigateTreeNode
+		internal override double TextHeight
 		{
 			get
 			{
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal override bool RegisterBookmark
+		internal override bool IsPlainText
 		{
 			get
 			{
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Pcl
 		{
 			PdfCosDictionary cosFontDescriptor = null;
 
-			PdfCosArray cosDescendantFonts = EnableEmulator[PdfNames.DescendantFonts] as PdfCosArray;
+			PdfCosArray cosDescendantFonts = FontDictionary[PdfNames.DescendantFonts] as PdfCosArray;
 			if (cosDescendantFonts != null)
 			{
 				PdfCosDictionary cosCidFont = cosDescendantFonts[0] as PdfCosDictionary;
@@ -188,12 +188,12 @@ namespace Mivoza.Pdf.Pcl
 
 		#region internal methods
 
-		internal override byte[] PublishNode(string activeValues)
+		internal override byte[] GetEncodedStringData(string activeValues)
 		{
 			byte[] firstLine = null;
 
 			// Wraps the text as a literal string operand after ViewConnection processes it.
-			activeValues = "(" + ViewConnection(activeValues) + ")";
+			activeValues = "(" + EscapeString(activeValues) + ")";
 			firstLine = IdentityHEncoding.OpenDialog.OrderProcess(activeValues);
 
 			return firstLine;
@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.Pcl
 		/// Returns the width of a character in 1/1000 text space units. It checks the single-code
 		/// map first.
 		/// </summary>
-		internal override double ChangeDatabase(char activeValues)
+		internal override double GetCharWidth(char activeValues)
 		{
 			int output = variableCache;
             if (!valuesCollection.TryGetValue((int)activeValues, out output))

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Pcl
 
         internal PdfCIDFont(PdfCosDictionary fontDictionary)
         {
-            this.EnableEmulator = fontDictionary;
+            this.FontDictionary = fontDictionary;
 
             PdfCosArray descendants = fontDictionary[PdfNames.DescendantFonts] as PdfCosArray;
             PdfCosDictionary cidFont = descendants != null && descendants.Length > 0 ? descendants[0] as PdfCosDictionary : null;
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal override double ChangeDatabase(char c)
+        internal override double GetCharWidth(char c)
         {
             double width;
             return this.widths.TryGetValue(c, out width) ? width : this.defaultWidth;
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Cap height (or ascent) at the font size; 750 units without a descriptor.
         /// </summary>
-        internal override double LoadSolution
+        internal override double LineHeight
         {
             get
             {
@@ -101,17 +101,17 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal override double NavigateTreeNode
+        internal override double TextHeight
         {
             get { return this.Size; }
         }
 
-        internal override bool RegisterBookmark
+        internal override bool IsPlainText
         {
             get { return false; }
         }
 
-        internal override byte[] PublishNode(string text)
+        internal override byte[] GetEncodedStringData(string text)
         {
             StringBuilder hex = new StringBuilder("<");
             for (int i = 0; i < text.Length; i++)

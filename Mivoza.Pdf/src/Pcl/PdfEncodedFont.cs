@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Pcl
             this.fontFace = (CjkFontFace)(fontNameIndex - 100);
             this.Size = size;
             // The dictionary must exist before LoadFontMetrics, which reads it.
-            this.EnableEmulator = BuildFontProgram();
+            this.FontDictionary = BuildFontProgram();
             LoadFontMetrics();
         }
 
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Pcl
         {
             this.fontFace = fontFace;
             this.Size = size;            
-            this.EnableEmulator = BuildFontProgram();
+            this.FontDictionary = BuildFontProgram();
             LoadFontMetrics();
         }
 
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal PdfEncodedFont(PdfCosDictionary fontDictionary)
         {
-            this.EnableEmulator = fontDictionary;
+            this.FontDictionary = fontDictionary;
             LoadFontMetrics();
         }
 
@@ -56,13 +56,13 @@ namespace Mivoza.Pdf.Pcl
                 if (value != this.fontFace)
                 {
                     this.fontFace = value;
-                    EnableEmulator = BuildFontProgram();
+                    FontDictionary = BuildFontProgram();
                     
                 }
             }
         }
 
-        internal override double ChangeDatabase(char ch)
+        internal override double GetCharWidth(char ch)
         {
             return ReplaceOptions(ch);
         }
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Pcl
         {
             // Throws if /DescendantFonts or its first entry or /FontDescriptor is missing. The
             // chain assumes a valid Type0 CID font.
-            PdfCosArray descendantFonts = this.EnableEmulator[PdfNames.DescendantFonts] as PdfCosArray;
+            PdfCosArray descendantFonts = this.FontDictionary[PdfNames.DescendantFonts] as PdfCosArray;
             PdfCosDictionary descendantFontDict = descendantFonts[0] as PdfCosDictionary;
             PdfCosDictionary fontDesriptor = descendantFontDict[PdfNames.FontDescriptor] as PdfCosDictionary;
             // The default "/" makes a missing name an empty string once the slash is removed.
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Pcl
             this.fontMetrics = new PdfFontMetrics(fontName, fontAscent, fontDescent, fontLeading, fontCapHeight, fontXHeight, fontStemV, fontStemH, fontAvgWidth, fontMaxWidth, fontBBox.SplitPciture());
         }
 
-        internal override double LoadSolution
+        internal override double LineHeight
         {
             get
             {
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal override double NavigateTreeNode
+        internal override double TextHeight
         {
             get
             {
@@ -212,7 +212,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal override bool RegisterBookmark
+        internal override bool IsPlainText
         {
             get
             {
@@ -251,7 +251,7 @@ namespace Mivoza.Pdf.Pcl
                 }
 
                 // Bold or italic extra width is not applied here, unlike HideActivity.
-                double currentCharWidth = ChangeDatabase(text[index]) * this.Size / 1000.0;
+                double currentCharWidth = GetCharWidth(text[index]) * this.Size / 1000.0;
                 if (totalWidth + currentCharWidth > width)
                     break;
 
@@ -298,7 +298,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="text">String to encode.</param>
         /// <returns>Encoded bytes.</returns>
-        internal override byte[] PublishNode(string text)
+        internal override byte[] GetEncodedStringData(string text)
         {
             StringBuilder str = new StringBuilder("<");
             for (int i = 0; i < text.Length; i++)
@@ -313,7 +313,7 @@ namespace Mivoza.Pdf.Pcl
             return data;
         }
 
-        internal override byte[] HideOptions(string str, double wordSpacing)
+        internal override byte[] EncodeJustifiedString(string str, double wordSpacing)
         {
             byte[] data = null;
             var numSpaces = 0;
@@ -329,7 +329,7 @@ namespace Mivoza.Pdf.Pcl
             {
                 // Same spreading rule as the base class, but written as hex strings split with
                 // ">-n<" inside the TJ array.
-                var jSize = (1000.0 * (wordSpacing - HideActivity(str))) / (double)numSpaces / this.Size;
+                var jSize = (1000.0 * (wordSpacing - GetStringWidth(str))) / (double)numSpaces / this.Size;
                 justifyString = String.Format(System.Globalization.CultureInfo.InvariantCulture, ">-{0:0.######}<", jSize);
             }
 

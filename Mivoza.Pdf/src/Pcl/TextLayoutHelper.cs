@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Pcl
 
         internal static void AlignPoint(string text, PdfFont font, PdfStringHorizontalAlign horizontalAlign, PdfStringVerticalAlign verticalAlign, ref double x, ref double y, double angle)
         {
-            double textWidth = font.HideActivity(text);
+            double textWidth = font.GetStringWidth(text);
             AlignPoint(textWidth, font, horizontalAlign, verticalAlign, ref x, ref y, angle);
         }
 
@@ -77,11 +77,11 @@ namespace Mivoza.Pdf.Pcl
             double offsetY = 0.0;
             if (verticalAlign == PdfStringVerticalAlign.Top)
             {
-                offsetY = font.LoadSolution;
+                offsetY = font.LineHeight;
             }
             if (verticalAlign == PdfStringVerticalAlign.Middle)
             {
-                offsetY = font.LoadSolution / 2.0;
+                offsetY = font.LineHeight / 2.0;
             }
             if (verticalAlign == PdfStringVerticalAlign.Bottom)
             {
@@ -155,12 +155,12 @@ namespace Mivoza.Pdf.Pcl
         internal static List<string> FitLinesVertically(List<string> lines, PdfStringAppearanceOptions appearanceOptions, PdfStringLayoutOptions layoutOptions, out double firstBaseline)
         {
             firstBaseline = double.NaN;
-            double lineHeight = appearanceOptions.Font.NavigateTreeNode;
+            double lineHeight = appearanceOptions.Font.TextHeight;
             bool unlimitedHeight = layoutOptions.Height <= 0.0;
             List<string> list = new List<string>();
             if (layoutOptions.VerticalAlign == PdfStringVerticalAlign.Top)
             {
-                firstBaseline = appearanceOptions.Font.LoadSolution;
+                firstBaseline = appearanceOptions.Font.LineHeight;
                 double usedHeight = 0.0;
                 for (int i = 0; i < lines.Count; i++)
                 {
@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.Pcl
                     {
                         // Line spacing adjustment applies only from the second gap onward, since
                         // the first line height was the bare font height.
-                        lineHeight = appearanceOptions.Font.NavigateTreeNode + layoutOptions.LineSpacingAdjustment;
+                        lineHeight = appearanceOptions.Font.TextHeight + layoutOptions.LineSpacingAdjustment;
                     }
                 }
             }
@@ -189,27 +189,27 @@ namespace Mivoza.Pdf.Pcl
             {
                 // The first line counts only its ascent height, and each following line adds a
                 // full line height plus the adjustment.
-                double textHeight = appearanceOptions.Font.LoadSolution + (lines.Count - 1) * (lineHeight + layoutOptions.LineSpacingAdjustment);
+                double textHeight = appearanceOptions.Font.LineHeight + (lines.Count - 1) * (lineHeight + layoutOptions.LineSpacingAdjustment);
                 double y = (layoutOptions.Height - textHeight) / 2.0;
                 double step = lineHeight;
                 for (int j = 0; j < lines.Count; j++)
                 {
-                    step = ((j == 0) ? appearanceOptions.Font.LoadSolution : lineHeight);
+                    step = ((j == 0) ? appearanceOptions.Font.LineHeight : lineHeight);
                     if (unlimitedHeight)
                     {
                         if (double.IsNaN(firstBaseline))
                         {
-                            firstBaseline = y + appearanceOptions.Font.LoadSolution;
+                            firstBaseline = y + appearanceOptions.Font.LineHeight;
                         }
                         list.Add(lines[j]);
                         continue;
                     }
                     // Lines that start above the top of the box are skipped rather than counted.
-                    if (y + lineHeight > appearanceOptions.Font.LoadSolution)
+                    if (y + lineHeight > appearanceOptions.Font.LineHeight)
                     {
                         if (double.IsNaN(firstBaseline))
                         {
-                            firstBaseline = y + appearanceOptions.Font.LoadSolution;
+                            firstBaseline = y + appearanceOptions.Font.LineHeight;
                         }
                         if (y + step > layoutOptions.Height)
                         {
@@ -221,7 +221,7 @@ namespace Mivoza.Pdf.Pcl
                     y += step;
                     if (j > 0)
                     {
-                        lineHeight = appearanceOptions.Font.NavigateTreeNode + layoutOptions.LineSpacingAdjustment;
+                        lineHeight = appearanceOptions.Font.TextHeight + layoutOptions.LineSpacingAdjustment;
                     }
                 }
             }
@@ -242,7 +242,7 @@ namespace Mivoza.Pdf.Pcl
                         bottomY -= lineHeight;
                         continue;
                     }
-                    if (bottomY - appearanceOptions.Font.LoadSolution > 0.0)
+                    if (bottomY - appearanceOptions.Font.LineHeight > 0.0)
                     {
                         list.Insert(0, lines[k]);
                         bottomY -= lineHeight;
@@ -260,7 +260,7 @@ namespace Mivoza.Pdf.Pcl
                     }
                     if (k > 0)
                     {
-                        lineHeight = appearanceOptions.Font.NavigateTreeNode + layoutOptions.LineSpacingAdjustment;
+                        lineHeight = appearanceOptions.Font.TextHeight + layoutOptions.LineSpacingAdjustment;
                     }
                 }
             }

@@ -430,7 +430,7 @@ namespace Mivoza.Pdf.Pcl
 						PdfCosDictionary fontResource = pdfContentStreamContainer.GetFontResource(font);
 						if (fontResource != null)
 						{
-							pdfFont = PdfFont.CheckCondition(fontResource);
+							pdfFont = PdfFont.CreateFromDictionary(fontResource);
 						}
 					}
 
@@ -439,7 +439,7 @@ namespace Mivoza.Pdf.Pcl
 					fontAndSizeOperator.Context = this.context as PdfContentStreamContainer;
 					if (pdfFont != null)
 					{
-						this.fontSerializer = new SelectionSerializer(pdfFont.EnableEmulator, null);
+						this.fontSerializer = new SelectionSerializer(pdfFont.FontDictionary, null);
 					}
 					else
 					{

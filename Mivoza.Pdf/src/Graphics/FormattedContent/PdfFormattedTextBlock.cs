@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// </summary>
         internal override double InsertActivity
         {
-            get { return this.Font == null ? 0 : this.Font.NavigateTreeNode; }
+            get { return this.Font == null ? 0 : this.Font.TextHeight; }
         }
 
         /// <summary>
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 
         internal override double MeasuredWidth
         {
-            get { return this.Font == null || this.Text == null ? 0 : this.Font.HideActivity(this.Text); }
+            get { return this.Font == null || this.Text == null ? 0 : this.Font.GetStringWidth(this.Text); }
         }
 
         /// <summary>
@@ -123,8 +123,8 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         {
             string text = this.Text ?? string.Empty;
             string visible = text.TrimEnd(' ');
-            double visibleWidth = this.Font.HideActivity(visible);
-            this.RegisterBookmark = text.Length > visible.Length ? this.Font.HideActivity(text.Substring(visible.Length)) : 0;
+            double visibleWidth = this.Font.GetStringWidth(visible);
+            this.RegisterBookmark = text.Length > visible.Length ? this.Font.GetStringWidth(text.Substring(visible.Length)) : 0;
 
             double superscript = 0;
             for (int i = 0; i < this.Superscript.Count; i++)

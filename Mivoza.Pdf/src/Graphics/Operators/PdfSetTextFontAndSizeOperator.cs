@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                     }
                     // This overwrites any existing entry under the same ID, so a duplicate ID
                     // points at the last font written.
-                    dictionary2[fontID] = fontEmulator.EnableEmulator;
+                    dictionary2[fontID] = fontEmulator.FontDictionary;
                 }
             }
         }

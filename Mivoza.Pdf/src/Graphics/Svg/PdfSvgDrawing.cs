@@ -1266,7 +1266,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				// pen and brush
 				PdfPen pen = null;
 				PdfBrush brush = null;
-				SvgRenderer.CreatePenBrush(node, m_xmlNc.GetName("stroke"), m_xmlNc.GetName("fill"), new PdfVisualRectangle(x, y, curFont.HideActivity(node.Content), fontsize), out pen, out brush);
+				SvgRenderer.CreatePenBrush(node, m_xmlNc.GetName("stroke"), m_xmlNc.GetName("fill"), new PdfVisualRectangle(x, y, curFont.GetStringWidth(node.Content), fontsize), out pen, out brush);
 
 				// draw string
 				PdfStringLayoutOptions layoutOptions = new PdfStringLayoutOptions();
@@ -1281,7 +1281,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				graphics.DrawString(node.Content + " ", appOptions, layoutOptions);
 
 				// detect used area
-				double renderedWidth = curFont.HideActivity(node.Content + " ");
+				double renderedWidth = curFont.GetStringWidth(node.Content + " ");
 
 				renderedSize.Width = dx + renderedWidth;
 				renderedSize.Height = dy;

@@ -25,8 +25,8 @@ namespace Mivoza.Pdf.Graphics.Text
 
             PdfSize stringSize = new PdfSize();
 
-            stringSize.Width = font.HideActivity(s);
-            stringSize.Height = font.NavigateTreeNode;
+            stringSize.Width = font.GetStringWidth(s);
+            stringSize.Height = font.TextHeight;
 
             return stringSize;
         }
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Graphics.Text
             {
                 string lineText = lines[i];
                 string text = lineText.TrimEnd(new[] { ' ', '\r', '\n', '\t' });
-                PdfTextLine line = new PdfTextLine(text, new PdfVisualRectangle(0, 0, font.HideActivity(text), font.NavigateTreeNode));
+                PdfTextLine line = new PdfTextLine(text, new PdfVisualRectangle(0, 0, font.GetStringWidth(text), font.TextHeight));
                 stringLines.Add(line);
             }
 
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Graphics.Text
         {
             PdfTextLineCollection lines = WrapString(s, font, width, forceLongWordsWrap);
 
-            return lines.Count * font.NavigateTreeNode;
+            return lines.Count * font.TextHeight;
         }
 
 
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Graphics.Text
             layoutOptions.ForceLongWordsWrap = forceLongWordsWrap;
 
             List<string> lines = ActivityQueue.OrderDrive(s, font, layoutOptions);
-            int fitLineCount = Math.Min((int)(height / font.NavigateTreeNode), lines.Count);
+            int fitLineCount = Math.Min((int)(height / font.TextHeight), lines.Count);
 
             System.Text.StringBuilder resultText = new System.Text.StringBuilder();
 
