@@ -136,11 +136,11 @@ namespace Mivoza.Pdf.FlowDocument
                 double height = 0;
                 PdfVisualRectangle[] r = new PdfVisualRectangle[] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
 
-                SaveDevice();
+                ResetLayoutState();
 
                 // A very large height stands in for unlimited space, so only the width can make
                 // the content fail to fit while measuring.
-                TestProcess(0, 0, width, 999999999, r, ref height);
+                TestLayoutCore(0, 0, width, 999999999, r, ref height);
 
                 _section = 0;
 
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.FlowDocument
             return contentHeight;
         }
 
-        internal override PdfFlowContent[] OrderIcon(double width, double height)
+        internal override PdfFlowContent[] Split(double width, double height)
         {
             PdfFlowContent[] p = new PdfFlowContent[2];
 
@@ -163,10 +163,10 @@ namespace Mivoza.Pdf.FlowDocument
 
             contentHeight = 0;
 
-            SaveDevice();
+            ResetLayoutState();
             // A result of 1 means the content fits and goes to the first slot; -1 sends the whole
             // content to the second slot, because an annotation is never split.
-            result = TestProcess(0, 0, width, height, r, ref contentHeight);
+            result = TestLayoutCore(0, 0, width, height, r, ref contentHeight);
 
             _section = 0;
 
@@ -184,12 +184,12 @@ namespace Mivoza.Pdf.FlowDocument
             return p;
         }
 
-        internal override void SaveDevice()
+        internal override void ResetLayoutState()
         {
             _section = 0;
         }
 
-        internal override int TestProcess(double left, double top, double width, double height, PdfVisualRectangle[] p, ref double contentHeight)
+        internal override int TestLayoutCore(double left, double top, double width, double height, PdfVisualRectangle[] p, ref double contentHeight)
         {
             PdfPoint pc = new PdfPoint();
             PdfSize sc = new PdfSize();
@@ -350,7 +350,7 @@ namespace Mivoza.Pdf.FlowDocument
             return _fitResult;
         }
 
-        internal override void ClearEditor(PdfGraphics g, double left, double top, double width, double height, PdfVisualRectangle[] r)
+        internal override void Draw(PdfGraphics g, double left, double top, double width, double height, PdfVisualRectangle[] r)
         {
             if (Background != null)
             {

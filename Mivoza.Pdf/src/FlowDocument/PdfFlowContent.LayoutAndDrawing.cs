@@ -12,29 +12,29 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// Splits the content so that the first part fits in the given width and height.
         /// </summary>
-        internal abstract PdfFlowContent[] OrderIcon(double width, double height);
+        internal abstract PdfFlowContent[] Split(double width, double height);
 
         /// <summary>
         /// Draws the content in the given area; the whole height is visible.
         /// </summary>
-        internal virtual void ClearEditor(PdfGraphics graphics, double left, double top, double width, double height, PdfVisualRectangle[] rects)
+        internal virtual void Draw(PdfGraphics graphics, double left, double top, double width, double height, PdfVisualRectangle[] rects)
         {
-            this.ClearEditor(graphics, left, top, width, height, height, rects);
+            this.Draw(graphics, left, top, width, height, height, rects);
         }
 
-        internal void SetupMetaData()
+        internal void ResetLayout()
         {
-            this.SaveDevice();
+            this.ResetLayoutState();
         }
 
         internal int TestLayout(double left, double top, double width, double height, PdfVisualRectangle[] rects, ref double usedHeight)
         {
-            return this.TestProcess(left, top, width, height, rects, ref usedHeight);
+            return this.TestLayoutCore(left, top, width, height, rects, ref usedHeight);
         }
 
         internal void DrawContent(PdfGraphics graphics, double left, double top, double width, double height, PdfVisualRectangle[] rects)
         {
-            this.ClearEditor(graphics, left, top, width, height, rects);
+            this.Draw(graphics, left, top, width, height, rects);
         }
     }
 }

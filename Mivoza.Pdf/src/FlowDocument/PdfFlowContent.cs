@@ -91,24 +91,24 @@ namespace Mivoza.Pdf.FlowDocument
             }
         }
 
-        internal virtual PdfGraphicAlign EditBookmark()
+        internal virtual PdfGraphicAlign GetHorizontalAlign()
         {
             return PdfGraphicAlign.Near;
         }
 
-        internal virtual void SaveDevice()
+        internal virtual void ResetLayoutState()
         {
         }
 
         /// <summary>
         /// The base implementation returns 1 and leaves nextClipByX unchanged.
         /// </summary>
-        internal virtual int TestProcess(double X, double Y, double scaleX, double scaleY, PdfVisualRectangle[] clipRect, ref double nextClipByX)
+        internal virtual int TestLayoutCore(double X, double Y, double scaleX, double scaleY, PdfVisualRectangle[] clipRect, ref double nextClipByX)
         {
             return 1;
         }
 
-        internal virtual void ClearEditor(PdfGraphics graphics, double X, double Y, double scaleX, double scaleY, double scaleWidthHeight, PdfVisualRectangle[] clipRect)
+        internal virtual void Draw(PdfGraphics graphics, double X, double Y, double scaleX, double scaleY, double scaleWidthHeight, PdfVisualRectangle[] clipRect)
         {
         }
 

@@ -913,7 +913,7 @@ namespace Mivoza.Pdf.FlowDocument
 
 			PdfVisualRectangle[] contentMetaData = new PdfVisualRectangle[3] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
 
-			flowContent.SetupMetaData();
+			flowContent.ResetLayout();
 
 			do
 			{

@@ -136,11 +136,11 @@ namespace Mivoza.Pdf.FlowDocument
                 double height = 0;
                 PdfVisualRectangle[] r = new PdfVisualRectangle[] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
 
-                SaveDevice();
+                ResetLayoutState();
 
                 // A very large height stands in for unlimited space, so only the width decides
                 // whether the content fits while measuring.
-                TestProcess(0, 0, width, 999999999, r, ref height);
+                TestLayoutCore(0, 0, width, 999999999, r, ref height);
 
                 _section = 0;
 
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.FlowDocument
             return contentHeight;
         }
 
-        internal override PdfFlowContent[] OrderIcon(double width, double height)
+        internal override PdfFlowContent[] Split(double width, double height)
         {
             PdfFlowContent[] p = new PdfFlowContent[2];
 
@@ -162,10 +162,10 @@ namespace Mivoza.Pdf.FlowDocument
 
             contentHeight = 0;
 
-            SaveDevice();
+            ResetLayoutState();
             // A form XObject is never split: either all of it fits and goes to the first slot, or
             // all of it moves to the second slot.
-            result = TestProcess(0, 0, width, height, r, ref contentHeight);
+            result = TestLayoutCore(0, 0, width, height, r, ref contentHeight);
 
             _section = 0;
 
@@ -183,12 +183,12 @@ namespace Mivoza.Pdf.FlowDocument
             return p;
         }
 
-        internal override void SaveDevice()
+        internal override void ResetLayoutState()
         {
             _section = 0;
         }
 
-        internal override int TestProcess(double left, double top, double width, double height, PdfVisualRectangle[] p, ref double contentHeight)
+        internal override int TestLayoutCore(double left, double top, double width, double height, PdfVisualRectangle[] p, ref double contentHeight)
         {
             PdfPoint pc = new PdfPoint();
             PdfSize sc = new PdfSize();
@@ -198,7 +198,7 @@ namespace Mivoza.Pdf.FlowDocument
 
             contentHeight = 0;
 
-            // Only the first call after SaveDevice (_section equal to 1) can report that the
+            // Only the first call after ResetLayoutState (_section equal to 1) can report that the
             // content does not fit.
             _section += 1;
 
@@ -336,7 +336,7 @@ namespace Mivoza.Pdf.FlowDocument
             return _fitResult;
         }
 
-        internal override void ClearEditor(PdfGraphics g, double left, double top, double width, double height, PdfVisualRectangle[] r)
+        internal override void Draw(PdfGraphics g, double left, double top, double width, double height, PdfVisualRectangle[] r)
         {
             if (Background != null)
             {

@@ -142,9 +142,9 @@ namespace Mivoza.Pdf.FlowDocument
 
 				PdfVisualRectangle[] rects = new PdfVisualRectangle[3] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
 
-				this.SaveDevice();
+				this.ResetLayoutState();
 
-				this.TestProcess(0, 0, width, 999999999, rects, ref y);
+				this.TestLayoutCore(0, 0, width, 999999999, rects, ref y);
 
 				_ActualPass = 0;
 
@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.FlowDocument
 			return contentHeight;
 		}
 
-		internal override PdfGraphicAlign EditBookmark()
+		internal override PdfGraphicAlign GetHorizontalAlign()
 		{
 			return _HorizontalAlign;
 		}
@@ -162,15 +162,15 @@ namespace Mivoza.Pdf.FlowDocument
 		/// <summary>
 		/// Images are never split: they fit whole as [this, null] or move on as [null, this].
 		/// </summary>
-		internal override PdfFlowContent[] OrderIcon(double availableWidth, double availableHeight)
+		internal override PdfFlowContent[] Split(double availableWidth, double availableHeight)
 		{
 			PdfFlowContent[] content = new PdfFlowContent[2];
 
 			double content_height = 0;
 			var rects = new PdfVisualRectangle[3] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
-			this.SaveDevice();
+			this.ResetLayoutState();
 
-			int process = this.TestProcess(0, 0, availableWidth, availableHeight, rects, ref content_height);
+			int process = this.TestLayoutCore(0, 0, availableWidth, availableHeight, rects, ref content_height);
 			_ActualPass = 0;
 
 			if (process == 1)
@@ -186,12 +186,12 @@ namespace Mivoza.Pdf.FlowDocument
 				return content;
 		}
 
-		internal override void SaveDevice()
+		internal override void ResetLayoutState()
 		{
 			_ActualPass = 0;
 		}
 
-		internal override int TestProcess(double x, double y, double width, double height, PdfVisualRectangle[] rects, ref double usedHeight)
+		internal override int TestLayoutCore(double x, double y, double width, double height, PdfVisualRectangle[] rects, ref double usedHeight)
 		{
 			PdfPoint imagelocationpoint = new PdfPoint();
 			PdfSize imageSize = new PdfSize();
@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.FlowDocument
 			return _ActualRectIndex;
 		}
 
-		internal override void ClearEditor(PdfGraphics graphics, double x, double y, double availableWidth, double availableHeight, double availableViewHeight, PdfVisualRectangle[] rects)
+		internal override void Draw(PdfGraphics graphics, double x, double y, double availableWidth, double availableHeight, double availableViewHeight, PdfVisualRectangle[] rects)
 		{
 			if (this.Background != null)
 			{

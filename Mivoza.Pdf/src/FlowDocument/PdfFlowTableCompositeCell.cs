@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.FlowDocument
                 {
                     // Called on each item before it is measured, in the same way as before
                     // drawing.
-                    this.content[i].SaveDevice();
+                    this.content[i].ResetLayoutState();
                     this.cellHeight += this.content[i].GetContentHeight(innerWidth);
                 }
             }
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.FlowDocument
             }
             else if (contentIndex < this.content.Count)
             {
-                PdfFlowContent[] contentSplitted = content[contentIndex].OrderIcon(cellInnerWidth, cellContentHeight - heightToUse);
+                PdfFlowContent[] contentSplitted = content[contentIndex].Split(cellInnerWidth, cellContentHeight - heightToUse);
 
                 // If the very first item cannot place even part of itself, nothing is placed on
                 // this page.
@@ -317,12 +317,12 @@ namespace Mivoza.Pdf.FlowDocument
                 // Reset each time, because alignment may move it for the previous item.
                 contentX = x + this.InnerMargins.Left + leftBorderBoundsAdjustment;
 
-                this.content[i].SaveDevice();
+                this.content[i].ResetLayoutState();
 
-                this.content[i].TestProcess(contentX, contentY, cellInnerWidth, cellInnerHeight, bounds, ref heightUsed);
+                this.content[i].TestLayoutCore(contentX, contentY, cellInnerWidth, cellInnerHeight, bounds, ref heightUsed);
 
                 // Horizontal alignment is applied only to items whose own vertical align is Top.
-                if (this.content[i].EditBookmark() == PdfFlowVerticalAlign.Top)
+                if (this.content[i].GetHorizontalAlign() == PdfFlowVerticalAlign.Top)
                 {
                     switch (this.HorizontalAlign)
                     {
@@ -338,7 +338,7 @@ namespace Mivoza.Pdf.FlowDocument
                     bounds[2].Left = contentX;
                 }
 
-                this.content[i].ClearEditor(graphics, contentX, contentY, cellInnerWidth, cellInnerHeight, bounds);
+                this.content[i].Draw(graphics, contentX, contentY, cellInnerWidth, cellInnerHeight, bounds);
                 // heightUsed is set by the item's layout call and moves the next item down.
                 contentY += heightUsed;
             }

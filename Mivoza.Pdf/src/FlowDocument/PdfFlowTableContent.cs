@@ -281,8 +281,8 @@ namespace Mivoza.Pdf.FlowDocument
                 widthForContentHeight = width;
                 double nextColumnLeft = 0;
                 PdfVisualRectangle[] sizeAndCutExtents = new PdfVisualRectangle[3] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
-                SaveDevice();
-                TestProcess(0, 0, width, 999999999, sizeAndCutExtents, ref nextColumnLeft);
+                ResetLayoutState();
+                TestLayoutCore(0, 0, width, 999999999, sizeAndCutExtents, ref nextColumnLeft);
                 contentHeight = sizeAndCutExtents[2].Height;
             }
             return contentHeight;
@@ -292,14 +292,14 @@ namespace Mivoza.Pdf.FlowDocument
         /// Returns { null, this } if nothing fits, { this, null } if everything fits, or two new
         /// tables holding the rows before and after the break.
         /// </summary>
-        internal override PdfFlowContent[] OrderIcon(double availableWidth, double availableHeight)
+        internal override PdfFlowContent[] Split(double availableWidth, double availableHeight)
         {
             PdfFlowContent[] splitPackageParts = new PdfFlowContent[2];
 
             double nextColumnLeft = 0;
             PdfVisualRectangle[] sizeAndCutExtents = new PdfVisualRectangle[3] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
-            SaveDevice();
-            int fitStatus = TestProcess(0, 0, availableWidth, availableHeight, sizeAndCutExtents, ref nextColumnLeft);
+            ResetLayoutState();
+            int fitStatus = TestLayoutCore(0, 0, availableWidth, availableHeight, sizeAndCutExtents, ref nextColumnLeft);
             if (fitStatus == -1)
             {
                 splitPackageParts[0] = null;
@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.FlowDocument
                     tableContent1.InnerMargins.Bottom = 0;
                 }
                 // _calculatedRows may already contain the rows created by splitting a row in
-                // TestProcess, so the two parts divide at _lastProcessedRow.
+                // TestLayoutCore, so the two parts divide at _lastProcessedRow.
                 for (int i = 0; i <= _lastProcessedRow; i++)
                 {
                     tableContent1.Rows.Add(_calculatedRows[i].ChangeToolbar());
@@ -378,16 +378,16 @@ namespace Mivoza.Pdf.FlowDocument
 
         /// <summary>
         /// Resets all progress and restores the calculated rows from Rows. This must run before
-        /// each TestProcess pass from the top, because a pass changes _calculatedRows, _rowHeights
+        /// each TestLayoutCore pass from the top, because a pass changes _calculatedRows, _rowHeights
         /// and _cellMap.
         /// </summary>
-        internal override void SaveDevice()
+        internal override void ResetLayoutState()
         {
             if (_headerRows != null && _headerRows.Rows.Count > 0)
             {
                 _headerRows.Background = Background;
                 _headerRows.Border = _tableBorder;
-                _headerRows.SaveDevice();
+                _headerRows.ResetLayoutState();
             }
 
             _currentRow = 0;
@@ -413,7 +413,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// call), and 1 when all rows fit. _lastProcessedRow and _currentRow carry progress from
         /// one call to the next.
         /// </summary>
-        internal override int TestProcess(double columnLeft, double columnTop, double columnWidth, double columnHeight, PdfVisualRectangle[] sizeAndCutExtents, ref double columnContentBottom)
+        internal override int TestLayoutCore(double columnLeft, double columnTop, double columnWidth, double columnHeight, PdfVisualRectangle[] sizeAndCutExtents, ref double columnContentBottom)
         {
             double headerRowsHeight = 0;
             double contentHeight = columnHeight;
@@ -423,7 +423,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 // The header rows are recalculated on every call because they are repeated on each
                 // page or column the table continues into.
-                _headerRows.SaveDevice();
+                _headerRows.ResetLayoutState();
                 _headerRows.OuterMargins = new PdfFlowContentMargins(OuterMargins);
                 _headerRows.OuterMargins.Bottom = 0;
                 _headerRows.InnerMargins = new PdfFlowContentMargins(InnerMargins);
@@ -434,7 +434,7 @@ namespace Mivoza.Pdf.FlowDocument
                     _headerRows.OuterMargins.Top = 0;
                     _headerRows.InnerMargins.Top = 0;
                 }
-                _headerRows.TestProcess(columnLeft, columnTop, columnWidth, columnHeight, sizeAndCutExtents, ref columnContentBottom);
+                _headerRows.TestLayoutCore(columnLeft, columnTop, columnWidth, columnHeight, sizeAndCutExtents, ref columnContentBottom);
 
                 contentHeight -= sizeAndCutExtents[2].Height;
                 headerRowsHeight = sizeAndCutExtents[2].Height;
@@ -580,7 +580,7 @@ namespace Mivoza.Pdf.FlowDocument
             return 1;
         }
 
-        internal override void ClearEditor(PdfGraphics graphics, double columnLeft, double columnTop, double columnWidth, double columnHeight, double beginningY, PdfVisualRectangle[] sizeAndCutExtents)
+        internal override void Draw(PdfGraphics graphics, double columnLeft, double columnTop, double columnWidth, double columnHeight, double beginningY, PdfVisualRectangle[] sizeAndCutExtents)
         {
             if (Background != null)
             {
@@ -590,7 +590,7 @@ namespace Mivoza.Pdf.FlowDocument
             var headerRowsHeight = 0d;
             if (_headerRows != null && _headerRows.Rows.Count > 0)
             {
-                _headerRows.ClearEditor(graphics, columnLeft, columnTop, columnWidth, columnHeight, beginningY, sizeAndCutExtents);
+                _headerRows.Draw(graphics, columnLeft, columnTop, columnWidth, columnHeight, beginningY, sizeAndCutExtents);
                 headerRowsHeight = _headerRows.UnregisterReference(columnWidth);
                 headerRowsHeight -= _headerRows.OuterMargins.Top + _headerRows.OuterMargins.Bottom;
                 headerRowsHeight -= _headerRows.InnerMargins.Top + _headerRows.InnerMargins.Bottom;

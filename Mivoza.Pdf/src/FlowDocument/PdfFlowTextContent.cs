@@ -57,11 +57,11 @@ namespace Mivoza.Pdf.FlowDocument
 
 				PdfVisualRectangle[] rects = new PdfVisualRectangle[3] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
 
-				this.SaveDevice();
+				this.ResetLayoutState();
 
 				// The very large height stands in for unlimited space, so the whole block fits and
 				// rects[2] holds its full height.
-				this.TestProcess(0, 0, width, 999999999, rects, ref y);
+				this.TestLayoutCore(0, 0, width, 999999999, rects, ref y);
 
 				// The pass counter is reset so the next real layout counts as a first pass again.
 				_ActualPass = 0;
@@ -76,15 +76,15 @@ namespace Mivoza.Pdf.FlowDocument
 		/// Returns a pair: [0] is the part placed in the given space and [1] is the rest. [this,
 		/// null] means everything fits, [null, this] means nothing fits.
 		/// </summary>
-		internal override PdfFlowContent[] OrderIcon(double availableWidth, double availableHeight)
+		internal override PdfFlowContent[] Split(double availableWidth, double availableHeight)
 		{
 			PdfFlowContent[] content = new PdfFlowContent[2];
 
 			double content_height = 0;
 			var rects = new PdfVisualRectangle[3] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
-			this.SaveDevice();
+			this.ResetLayoutState();
 
-			int process = this.TestProcess(0, 0, availableWidth, availableHeight, rects, ref content_height);
+			int process = this.TestLayoutCore(0, 0, availableWidth, availableHeight, rects, ref content_height);
 			_ActualPass = 0;
 
 			if (process == 1)
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.FlowDocument
 			return content;
 		}
 
-		internal override void SaveDevice()
+		internal override void ResetLayoutState()
 		{
 			_ActualPass = 0;
 		}
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.FlowDocument
 		/// text box inside the inner margins. Returns 1 if all fits, 0 if split, -1 if nothing
 		/// fits.
 		/// </summary>
-		internal override int TestProcess(double x, double y, double width, double height, PdfVisualRectangle[] rects, ref double usedHeight)
+		internal override int TestLayoutCore(double x, double y, double width, double height, PdfVisualRectangle[] rects, ref double usedHeight)
 		{
 			_ActualPass++;
 
@@ -249,7 +249,7 @@ namespace Mivoza.Pdf.FlowDocument
 			return _ActualRectIndex;
 		}
 
-		internal override void ClearEditor(PdfGraphics graphics, double x, double y, double availableWidth, double availableHeight, double availableViewHeight, PdfVisualRectangle[] rects)
+		internal override void Draw(PdfGraphics graphics, double x, double y, double availableWidth, double availableHeight, double availableViewHeight, PdfVisualRectangle[] rects)
 		{
 			PdfFormattedContent source = null;
 
