@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// Exposes the draw flag for the top border.
         /// </summary>
-        internal bool OrderProcess
+        internal bool DrawTop
         {
             get { return _drawTop; }
             set { _drawTop = value; }
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// Exposes the draw flag for the right border.
         /// </summary>
-        internal bool RegisterXmlFile
+        internal bool DrawRight
         {
             get { return _drawRight; }
             set { _drawRight = value; }
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// Exposes the draw flag for the bottom border.
         /// </summary>
-        internal bool InsertActivity
+        internal bool DrawBottom
         {
             get { return _drawBottom; }
             set { _drawBottom = value; }
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// Exposes the draw flag for the left border.
         /// </summary>
-        internal bool ReplaceDatabase
+        internal bool DrawLeft
         {
             get { return _drawLeft; }
             set { _drawLeft = value; }

@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <returns>
         /// Table cell instance.
         /// </returns>
-        internal override PdfFlowTableCell BuildStore()
+        internal override PdfFlowTableCell Clone()
         {
             // A full copy including content, despite the summary.
             return new PdfFlowTableCompositeCell(this);
@@ -79,9 +79,9 @@ namespace Mivoza.Pdf.FlowDocument
         /// <returns>
         /// Table cell instance.
         /// </returns>
-        internal override PdfFlowTableCell CloseStub()
+        internal override PdfFlowTableCell CloneEmpty()
         {
-            PdfFlowTableCompositeCell tableCell = this.BuildStore() as PdfFlowTableCompositeCell;
+            PdfFlowTableCompositeCell tableCell = this.Clone() as PdfFlowTableCompositeCell;
             tableCell.content.Clear();
             return tableCell;
         }
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <returns>
         /// Calculated height value.
         /// </returns>
-        internal override double CheckCondition(double cellWidth)
+        internal override double GetCellHeight(double cellWidth)
         {
             // The height is recomputed only for a new width; later changes to content or margins
             // at the same width are not seen.
@@ -104,18 +104,18 @@ namespace Mivoza.Pdf.FlowDocument
                 this.widthForCellHeight = cellWidth;
                 this.cellHeight = 0.0;
 
-                Graphics.PdfPen preferredTopBorder = this.EnableDockingPane();
+                Graphics.PdfPen preferredTopBorder = this.GetTopBorder();
                 // Each border adds half its pen width inside the cell, since a stroke is centered
                 // on the cell edge.
                 double topBorderBoundsAdjustment = preferredTopBorder != null ? preferredTopBorder.Width / 2.0 : 0.0;
 
-                Graphics.PdfPen preferredRightBorder = this.EditBookmark();
+                Graphics.PdfPen preferredRightBorder = this.GetRightBorder();
                 double tightBorderBoundsAdjustment = preferredRightBorder != null ? preferredRightBorder.Width / 2.0 : 0.0;
 
-                Graphics.PdfPen preferredBottomBorder = this.SaveDevice();
+                Graphics.PdfPen preferredBottomBorder = this.GetBottomBorder();
                 double bottomBorderBoundsAdjustment = preferredBottomBorder != null ? preferredBottomBorder.Width / 2.0 : 0.0;
 
-                Graphics.PdfPen preferredLeftBorder = this.TestProcess();
+                Graphics.PdfPen preferredLeftBorder = this.GetLeftBorder();
                 double leftBorderBoundsAdjustment = preferredLeftBorder != null ? preferredLeftBorder.Width / 2.0 : 0.0;
 
                 // Example: margins 2 and 2 and a 1-wide pen on top and bottom give 2 + 2 + 0.5 +
@@ -147,18 +147,18 @@ namespace Mivoza.Pdf.FlowDocument
         /// <returns>
         /// One or two (if the row needs to be splitted) cell objects.
         /// </returns>
-        internal override PdfFlowTableCell[] BatchBuildFile(double cellWidth, double cellHeight)
+        internal override PdfFlowTableCell[] Split(double cellWidth, double cellHeight)
         {
             PdfFlowTableCompositeCell firstCell = null;
             PdfFlowTableCompositeCell secondCell = this;
 
-            Graphics.PdfPen topOuterPen = EnableDockingPane();
+            Graphics.PdfPen topOuterPen = GetTopBorder();
             double topAdjustment = topOuterPen != null ? topOuterPen.Width / 2.0 : 0.0;
-            Graphics.PdfPen bottomOuterPen = SaveDevice();
+            Graphics.PdfPen bottomOuterPen = GetBottomBorder();
             double bottomAdjustment = bottomOuterPen != null ? bottomOuterPen.Width / 2.0 : 0.0;
-            Graphics.PdfPen leftOuterPen = TestProcess();
+            Graphics.PdfPen leftOuterPen = GetLeftBorder();
             double leftAdjustment = leftOuterPen != null ? leftOuterPen.Width / 2.0 : 0.0;
-            Graphics.PdfPen rightOuterPen = EditBookmark();
+            Graphics.PdfPen rightOuterPen = GetRightBorder();
             double rightAdjustment = rightOuterPen != null ? rightOuterPen.Width / 2.0 : 0.0;
 
             double cellInnerWidth = cellWidth - this.InnerMargins.Left - this.InnerMargins.Right - leftAdjustment - rightAdjustment;
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.FlowDocument
             // placeholder and everything moves on.
             if (cellContentHeight < 0.0)
             {
-                firstCell = (PdfFlowTableCompositeCell)this.CloseStub();
+                firstCell = (PdfFlowTableCompositeCell)this.CloneEmpty();
                 firstCell.RemoveComponent = true;
                 secondCell = this;
             }
@@ -198,18 +198,18 @@ namespace Mivoza.Pdf.FlowDocument
                 // this page.
                 if ((contentIndex == 0) && (contentSplitted[0] == null))
                 {
-                    firstCell = (PdfFlowTableCompositeCell)this.CloseStub();
+                    firstCell = (PdfFlowTableCompositeCell)this.CloneEmpty();
                     firstCell.RemoveComponent = true;
                     secondCell = this;
                 }
                 else
                 {
-                    firstCell = (PdfFlowTableCompositeCell)this.CloseStub();
+                    firstCell = (PdfFlowTableCompositeCell)this.CloneEmpty();
                     // The margins on the split edge are removed so the two halves join without
                     // added space.
                     firstCell.InnerMargins.Bottom = 0.0;
 
-                    secondCell = (PdfFlowTableCompositeCell)this.CloseStub();
+                    secondCell = (PdfFlowTableCompositeCell)this.CloneEmpty();
                     secondCell.InnerMargins.Top = 0.0;
 
                     for (int i = 0; i < contentIndex; i++)
@@ -237,10 +237,10 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 // Everything fits: the first half carries all content, and the second is an empty
                 // stub.
-                firstCell = (PdfFlowTableCompositeCell)this.BuildStore();
+                firstCell = (PdfFlowTableCompositeCell)this.Clone();
                 firstCell.InnerMargins.Bottom = 0.0;
 
-                secondCell = (PdfFlowTableCompositeCell)this.CloseStub();
+                secondCell = (PdfFlowTableCompositeCell)this.CloneEmpty();
             }
 
             PdfFlowTableCell[] resultCells = new PdfFlowTableCell[2];
@@ -271,26 +271,26 @@ namespace Mivoza.Pdf.FlowDocument
         /// <param name="cellHeight">
         /// Cell height to use.
         /// </param>
-        internal override void ReplaceOptions(Graphics.PdfGraphics graphics, int columnIndex, double x, double y, double cellWidth, double cellHeight)
+        internal override void Draw(Graphics.PdfGraphics graphics, int columnIndex, double x, double y, double cellWidth, double cellHeight)
         {
-            this.DisablePciture(graphics, columnIndex, x, y, cellWidth, cellHeight);
+            this.DrawBackground(graphics, columnIndex, x, y, cellWidth, cellHeight);
 
-            Graphics.PdfPen preferredTopBorder = this.EnableDockingPane();
+            Graphics.PdfPen preferredTopBorder = this.GetTopBorder();
             double topBorderBoundsAdjustment = preferredTopBorder != null ? preferredTopBorder.Width / 2.0 : 0.0;
 
-            Graphics.PdfPen preferredRightBorder = this.EditBookmark();
+            Graphics.PdfPen preferredRightBorder = this.GetRightBorder();
             double tightBorderBoundsAdjustment = preferredRightBorder != null ? preferredRightBorder.Width / 2.0 : 0.0;
 
-            Graphics.PdfPen preferredBottomBorder = this.SaveDevice();
+            Graphics.PdfPen preferredBottomBorder = this.GetBottomBorder();
             double bottomBorderBoundsAdjustment = preferredBottomBorder != null ? preferredBottomBorder.Width / 2.0 : 0.0;
 
-            Graphics.PdfPen preferredLeftBorder = this.TestProcess();
+            Graphics.PdfPen preferredLeftBorder = this.GetLeftBorder();
             double leftBorderBoundsAdjustment = preferredLeftBorder != null ? preferredLeftBorder.Width / 2.0 : 0.0;
 
             double cellInnerWidth = cellWidth - this.InnerMargins.Left - this.InnerMargins.Right - leftBorderBoundsAdjustment - tightBorderBoundsAdjustment;
             double cellInnerHeight = cellHeight - this.InnerMargins.Top - this.InnerMargins.Bottom - topBorderBoundsAdjustment - bottomBorderBoundsAdjustment;
 
-            this.CopyDeployment(graphics, preferredTopBorder, preferredRightBorder, preferredBottomBorder, preferredLeftBorder, x, y, cellWidth, cellHeight);
+            this.DrawBorders(graphics, preferredTopBorder, preferredRightBorder, preferredBottomBorder, preferredLeftBorder, x, y, cellWidth, cellHeight);
 
             double contentX = x + this.InnerMargins.Left + leftBorderBoundsAdjustment;
             double contentY = y + this.InnerMargins.Top + topBorderBoundsAdjustment;
@@ -300,10 +300,10 @@ namespace Mivoza.Pdf.FlowDocument
                 case Graphics.PdfGraphicAlign.Center:
                     // Centering uses the measured height, which already includes margins and
                     // borders, so the margin is added back on top of the centered offset.
-                    contentY = y + (cellHeight - this.CheckCondition(cellWidth)) / 2.0 + this.InnerMargins.Top + topBorderBoundsAdjustment;
+                    contentY = y + (cellHeight - this.GetCellHeight(cellWidth)) / 2.0 + this.InnerMargins.Top + topBorderBoundsAdjustment;
                     break;
                 case Graphics.PdfGraphicAlign.Far:
-                    contentY = y + cellHeight - this.CheckCondition(cellWidth) + this.InnerMargins.Top + topBorderBoundsAdjustment;
+                    contentY = y + cellHeight - this.GetCellHeight(cellWidth) + this.InnerMargins.Top + topBorderBoundsAdjustment;
                     break;
             }
 

@@ -255,13 +255,13 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 cell.Borders = new PdfFlowContentBorders();
                 cell.Borders.Top = _cell.Borders.Top;
-                cell.Borders.OrderProcess = _cell.Borders.OrderProcess;
+                cell.Borders.DrawTop = _cell.Borders.DrawTop;
                 cell.Borders.Bottom = _cell.Borders.Bottom;
-                cell.Borders.InsertActivity = _cell.Borders.InsertActivity;
+                cell.Borders.DrawBottom = _cell.Borders.DrawBottom;
                 cell.Borders.Left = _cell.Borders.Left;
-                cell.Borders.ReplaceDatabase = _cell.Borders.ReplaceDatabase;
+                cell.Borders.DrawLeft = _cell.Borders.DrawLeft;
                 cell.Borders.Right = _cell.Borders.Right;
-                cell.Borders.RegisterXmlFile = _cell.Borders.RegisterXmlFile;
+                cell.Borders.DrawRight = _cell.Borders.DrawRight;
             }
 
             return cell;
@@ -619,7 +619,7 @@ namespace Mivoza.Pdf.FlowDocument
                             height = site.height;
                         }
 
-                        cell.ReplaceOptions(graphics, j, left, top, width, height);
+                        cell.Draw(graphics, j, left, top, width, height);
                     }
 
                     left += ColumnWidths[j];
@@ -711,7 +711,7 @@ namespace Mivoza.Pdf.FlowDocument
                                     }
                                     // The starting position is overwritten with 2 after the whole
                                     // area is filled with 1, so that GetCellAtPosition and
-                                    // FindDisk still count it as a cell index.
+                                    // GetColumnIndex still count it as a cell index.
                                     _cellMap[i][n] = 2;
 
                                     var site = new LineSite();
@@ -821,7 +821,7 @@ namespace Mivoza.Pdf.FlowDocument
                             width += _columnWidths[k];
                         }
 
-                        potentialHeight = cell.CheckCondition(width);
+                        potentialHeight = cell.GetCellHeight(width);
                         if (_spanCells.ContainsKey(cell))
                         {
                             LineSite site = _spanCells[cell];
@@ -983,11 +983,11 @@ namespace Mivoza.Pdf.FlowDocument
                     {
                         height += _rowHeights[i];
                     }
-                    var newCells = site.cell.BatchBuildFile(site.width, height);
+                    var newCells = site.cell.Split(site.width, height);
 
                     // If the cell content cannot be split, an empty stub takes the upper part.
                     if (newCells[0] == null)
-                        newCells[0] = site.cell.CloseStub();
+                        newCells[0] = site.cell.CloneEmpty();
 
                     var site1 = new LineSite();
                     site1.cell = newCells[0];
@@ -1117,7 +1117,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// </summary>
         /// <param name="cell"></param>
         /// <returns></returns>
-        internal int FindDisk(PdfFlowTableCell cell)
+        internal int GetColumnIndex(PdfFlowTableCell cell)
         {
             int newCellIndex = -1;
             int rowIndex = _calculatedRows.IndexOf(cell.Row);
@@ -1170,7 +1170,7 @@ namespace Mivoza.Pdf.FlowDocument
                     var j = _calculatedRows[rowIndex].Cells.IndexOf(cell);
                     if (row.Cells[j] != null && site == null)
                     {
-                        newCells = row.Cells[j].BatchBuildFile(widthUntilThisCell, splitPosition);
+                        newCells = row.Cells[j].Split(widthUntilThisCell, splitPosition);
                     }
                     else
                     {
@@ -1182,13 +1182,13 @@ namespace Mivoza.Pdf.FlowDocument
                     if (newCells[0] != null && newCells[0].Borders != null && newCells[0].Borders.Bottom != null)
                     {
                         newCells[0].Borders.Bottom = null;
-                        newCells[0].Borders.InsertActivity = false;
+                        newCells[0].Borders.DrawBottom = false;
                     }
 
                     if (newCells[1] != null && newCells[1].Borders != null && newCells[1].Borders.Top != null)
                     {
                         newCells[1].Borders.Top = null;
-                        newCells[1].Borders.OrderProcess = false;
+                        newCells[1].Borders.DrawTop = false;
                     }
 
                     if (newCells[0] != null)

@@ -210,14 +210,14 @@ namespace Mivoza.Pdf.FlowDocument
 
         #region internal methods
 
-        internal override PdfFlowTableCell BuildStore()
+        internal override PdfFlowTableCell Clone()
         {
             return new PdfFlowTableImageCell(this);
         }
 
-        internal override PdfFlowTableCell CloseStub()
+        internal override PdfFlowTableCell CloneEmpty()
         {
-            PdfFlowTableImageCell cell = BuildStore() as PdfFlowTableImageCell;
+            PdfFlowTableImageCell cell = Clone() as PdfFlowTableImageCell;
             cell._content = null;
             return cell;
         }
@@ -225,19 +225,19 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// Returns the cell height for the given column width, cached until the width changes.
         /// </summary>
-        internal override double CheckCondition(double size)
+        internal override double GetCellHeight(double size)
         {
             if (widthForCellHeight != size)
             {
                 widthForCellHeight = size;
                 cellHeight = 0d;
-                PdfPen borderLeft = EnableDockingPane();
+                PdfPen borderLeft = GetTopBorder();
                 double borderLeftLineWidth = borderLeft != null ? borderLeft.Width / 2d : 0d;
-                PdfPen borderTop = EditBookmark();
+                PdfPen borderTop = GetRightBorder();
                 double borderTopLineWidth = borderTop != null ? borderTop.Width / 2d : 0d;
-                PdfPen borderRight = SaveDevice();
+                PdfPen borderRight = GetBottomBorder();
                 double borderRightLineWidth = borderRight != null ? borderRight.Width / 2d : 0d;
-                PdfPen borderBottom = TestProcess();
+                PdfPen borderBottom = GetLeftBorder();
                 double borderBottomLineWidth = borderBottom != null ? borderBottom.Width / 2d : 0d;
                 // The bottom and top half-widths reduce the width and the left and right ones add
                 // to the height; drawing uses the same pairing.
@@ -251,11 +251,11 @@ namespace Mivoza.Pdf.FlowDocument
         /// Splits at a page break: the image goes whole to the first part if it fits, otherwise
         /// whole to the second, with the other part empty.
         /// </summary>
-        internal override PdfFlowTableCell[] BatchBuildFile(double size, double height)
+        internal override PdfFlowTableCell[] Split(double size, double height)
         {
             PdfFlowTableImageCell firstCell = null;
             PdfFlowTableImageCell secondCell = this;
-            double cellHeight = CheckCondition(size);
+            double cellHeight = GetCellHeight(size);
             if (cellHeight < height)
             {
                 firstCell = new PdfFlowTableImageCell(this);
@@ -289,23 +289,23 @@ namespace Mivoza.Pdf.FlowDocument
             return cells;
         }
 
-        internal override void ReplaceOptions(PdfGraphics graphics, int columnIndex, double x, double y, double columnWidth, double rowHeight)
+        internal override void Draw(PdfGraphics graphics, int columnIndex, double x, double y, double columnWidth, double rowHeight)
         {
-            DisablePciture(graphics, columnIndex, x, y, columnWidth, rowHeight);
-            PdfPen borderLeft = EnableDockingPane();
+            DrawBackground(graphics, columnIndex, x, y, columnWidth, rowHeight);
+            PdfPen borderLeft = GetTopBorder();
             double borderLeftLineWidth = borderLeft != null ? borderLeft.Width / 2d : 0d;
-            PdfPen borderTop = EditBookmark();
+            PdfPen borderTop = GetRightBorder();
             double borderTopLineWidth = borderTop != null ? borderTop.Width / 2d : 0d;
-            PdfPen borderRight = SaveDevice();
+            PdfPen borderRight = GetBottomBorder();
             double borderRightLineWidth = borderRight != null ? borderRight.Width / 2d : 0d;
-            PdfPen borderBottom = TestProcess();
+            PdfPen borderBottom = GetLeftBorder();
             double borderBottomLineWidth = borderBottom != null ? borderBottom.Width / 2d : 0d;
-            CopyDeployment(graphics, borderLeft, borderTop, borderRight, borderBottom, x, y, columnWidth, rowHeight);
+            DrawBorders(graphics, borderLeft, borderTop, borderRight, borderBottom, x, y, columnWidth, rowHeight);
             if (_content != null)
             {
                 double contentX = x + InnerMargins.Left + borderBottomLineWidth;
                 double contentY = y + InnerMargins.Top + borderLeftLineWidth;
-                PdfGraphicAlign horizontalAlign = OrderIcon(columnIndex);
+                PdfGraphicAlign horizontalAlign = GetHorizontalAlign(columnIndex);
                 switch (horizontalAlign)
                 {
                     case PdfGraphicAlign.Center:
@@ -316,7 +316,7 @@ namespace Mivoza.Pdf.FlowDocument
                         contentX = x + columnWidth - InnerMargins.Right - borderTopLineWidth - _imageSize.Width;
                         break;
                 }
-                PdfGraphicAlign verticalAlign = UnregisterReference(columnIndex);
+                PdfGraphicAlign verticalAlign = GetVerticalAlign(columnIndex);
                 switch (verticalAlign)
                 {
                     case PdfGraphicAlign.Center:
@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.FlowDocument
                         contentY = y + rowHeight - InnerMargins.Bottom - borderRightLineWidth - _imageSize.Height;
                         break;
                 }
-                // Uses the size from the last measurement, so CheckCondition must run before
+                // Uses the size from the last measurement, so GetCellHeight must run before
                 // drawing.
                 graphics.DrawImage(_content, contentX, contentY, _imageSize.Width, _imageSize.Height);
             }

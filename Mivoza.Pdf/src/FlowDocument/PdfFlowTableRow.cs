@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 if (_cells[i] != null)
                 {
-                    row.Cells.Add(_cells[i].BuildStore());
+                    row.Cells.Add(_cells[i].Clone());
                 }
                 else
                 {

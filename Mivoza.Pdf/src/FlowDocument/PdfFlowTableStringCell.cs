@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.FlowDocument
 		///	Clones flow element.
 		/// </summary> 
 		/// <returns>Cloned flow element object.</returns>
-		internal override PdfFlowTableCell BuildStore()
+		internal override PdfFlowTableCell Clone()
 		{
 			return new PdfFlowTableStringCell(this);
 		}
@@ -168,9 +168,9 @@ namespace Mivoza.Pdf.FlowDocument
 		/// <summary>
 		/// Returns a copy with the same styling, margins, borders and spans but no text.
 		/// </summary>
-		internal override PdfFlowTableCell CloseStub()
+		internal override PdfFlowTableCell CloneEmpty()
 		{
-			PdfFlowTableStringCell store = BuildStore() as PdfFlowTableStringCell;
+			PdfFlowTableStringCell store = Clone() as PdfFlowTableStringCell;
 
 			store.content = "";
 
@@ -181,25 +181,25 @@ namespace Mivoza.Pdf.FlowDocument
 		/// Results are cached per width: the height is recomputed only when the width differs from
 		/// the last call, and otherwise the stored value is returned.
 		/// </summary>
-		internal override double CheckCondition(double width)
+		internal override double GetCellHeight(double width)
 		{
 			if (this.widthForCellHeight != width)
 			{
 				this.widthForCellHeight = width;
 				this.cellHeight = 0;
 
-				Mivoza.Pdf.Graphics.PdfPen topBorder = this.EnableDockingPane();
+				Mivoza.Pdf.Graphics.PdfPen topBorder = this.GetTopBorder();
 				// Borders are centred on the cell edge, so only half of each pen width falls
 				// inside the cell.
 				double topBorderWidthHalf = topBorder != null ? topBorder.Width / 2 : 0;
 
-				Mivoza.Pdf.Graphics.PdfPen rightBorder = this.EditBookmark();
+				Mivoza.Pdf.Graphics.PdfPen rightBorder = this.GetRightBorder();
 				double rightBorderWidthHalf = rightBorder != null ? rightBorder.Width / 2 : 0;
 
-				Mivoza.Pdf.Graphics.PdfPen bottomBorder = this.SaveDevice();
+				Mivoza.Pdf.Graphics.PdfPen bottomBorder = this.GetBottomBorder();
 				double bottomBorderWidthHalf = bottomBorder != null ? bottomBorder.Width / 2 : 0;
 
-				Mivoza.Pdf.Graphics.PdfPen leftBorder = this.TestProcess();
+				Mivoza.Pdf.Graphics.PdfPen leftBorder = this.GetLeftBorder();
 				double leftBorderWidthHalf = leftBorder != null ? leftBorder.Width / 2 : 0;
 
 				if (!string.IsNullOrEmpty(this.content) && this.font != null)
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.FlowDocument
 				else
 				{
 					// Empty text or a missing font falls back to the base cell's height.
-					this.cellHeight = base.CheckCondition(width);
+					this.cellHeight = base.GetCellHeight(width);
 				}
 			}
 
@@ -236,20 +236,20 @@ namespace Mivoza.Pdf.FlowDocument
 		/// Splits the cell at the given height into a piece for the current page and a piece
 		/// carrying the remainder, always returned in that order as a two-element array.
 		/// </summary>
-		internal override PdfFlowTableCell[] BatchBuildFile(double width, double height)
+		internal override PdfFlowTableCell[] Split(double width, double height)
 		{
 			PdfFlowTableStringCell cell1 = null;
 			PdfFlowTableStringCell cell2 = this;
 
 			if (this.multiline)
 			{
-				Mivoza.Pdf.Graphics.PdfPen topBorder = this.EnableDockingPane();
+				Mivoza.Pdf.Graphics.PdfPen topBorder = this.GetTopBorder();
 				double topBorderWidthHalf = topBorder != null ? topBorder.Width / 2 : 0;
 
-				Mivoza.Pdf.Graphics.PdfPen leftBorder = this.TestProcess();
+				Mivoza.Pdf.Graphics.PdfPen leftBorder = this.GetLeftBorder();
 				double leftBorderWidthHalf = leftBorder != null ? leftBorder.Width / 2 : 0;
 
-				Mivoza.Pdf.Graphics.PdfPen rightBorder = this.EditBookmark();
+				Mivoza.Pdf.Graphics.PdfPen rightBorder = this.GetRightBorder();
 				double rightBorderWidthHalf = rightBorder != null ? rightBorder.Width / 2 : 0;
 
 				// Only the top margin and top border are taken from the height here, because the
@@ -299,7 +299,7 @@ namespace Mivoza.Pdf.FlowDocument
 			{
 				// A single-line cell cannot be divided: it either fits whole on this page or moves
 				// whole to the next.
-				double calculatedHeight = this.CheckCondition(width);
+				double calculatedHeight = this.GetCellHeight(width);
 
 				// Strictly less than: a cell exactly as tall as the space left is moved to the
 				// next page.
@@ -336,25 +336,25 @@ namespace Mivoza.Pdf.FlowDocument
 			return new PdfFlowTableCell[] { cell1, cell2 };
 		}
 
-		internal override void ReplaceOptions(Mivoza.Pdf.Graphics.PdfGraphics graphics, int index, 
+		internal override void Draw(Mivoza.Pdf.Graphics.PdfGraphics graphics, int index, 
 			double x, double y, double width, double height)
 		{
 			// Background and borders are drawn before the text so the text sits on top.
-			this.DisablePciture(graphics, index, x, y, width, height);
+			this.DrawBackground(graphics, index, x, y, width, height);
 
-			Mivoza.Pdf.Graphics.PdfPen topBorder = this.EnableDockingPane();
+			Mivoza.Pdf.Graphics.PdfPen topBorder = this.GetTopBorder();
 			double topBorderWidthHalf = topBorder != null ? topBorder.Width / 2 : 0;
 
-			Mivoza.Pdf.Graphics.PdfPen rightBorder = this.EditBookmark();
+			Mivoza.Pdf.Graphics.PdfPen rightBorder = this.GetRightBorder();
 			double rightBorderWidthHalf = rightBorder != null ? rightBorder.Width / 2 : 0;
 
-			Mivoza.Pdf.Graphics.PdfPen bottomBorder = this.SaveDevice();
+			Mivoza.Pdf.Graphics.PdfPen bottomBorder = this.GetBottomBorder();
 			double bottomBorderWidthHalf = bottomBorder != null ? bottomBorder.Width / 2 : 0;
 
-			Mivoza.Pdf.Graphics.PdfPen leftBorder = this.TestProcess();
+			Mivoza.Pdf.Graphics.PdfPen leftBorder = this.GetLeftBorder();
 			double leftBorderWidthHalf = leftBorder != null ? leftBorder.Width / 2 : 0;
 
-			this.CopyDeployment(graphics, topBorder, rightBorder, bottomBorder, leftBorder, x, y, width, height);
+			this.DrawBorders(graphics, topBorder, rightBorder, bottomBorder, leftBorder, x, y, width, height);
 
 			if (this.content != null && this.font != null && this.color != null)
 			{
@@ -367,7 +367,7 @@ namespace Mivoza.Pdf.FlowDocument
 				drawStringLayout.Y = y + this.InnerMargins.Top + topBorderWidthHalf;
 
 				// The alignment is looked up per index rather than read from the property.
-				Mivoza.Pdf.Graphics.PdfGraphicAlign horizontalAlign = this.OrderIcon(index);
+				Mivoza.Pdf.Graphics.PdfGraphicAlign horizontalAlign = this.GetHorizontalAlign(index);
 				switch (horizontalAlign)
 				{
 					case Mivoza.Pdf.Graphics.PdfGraphicAlign.Near:
@@ -394,7 +394,7 @@ namespace Mivoza.Pdf.FlowDocument
 						break;
 				}
 
-				Mivoza.Pdf.Graphics.PdfGraphicAlign verticalAlign = this.UnregisterReference(index);
+				Mivoza.Pdf.Graphics.PdfGraphicAlign verticalAlign = this.GetVerticalAlign(index);
 				switch (verticalAlign)
 				{
 					case Mivoza.Pdf.Graphics.PdfGraphicAlign.Near:

@@ -274,13 +274,13 @@ namespace Mivoza.Pdf.FlowDocument
         #endregion
 
         #region Protected or Internal Methods
-        internal abstract PdfFlowTableCell BuildStore();
-        internal abstract PdfFlowTableCell CloseStub();
+        internal abstract PdfFlowTableCell Clone();
+        internal abstract PdfFlowTableCell CloneEmpty();
         /// <summary>
         /// The base version returns the cached height without measuring; derived cells recompute it
         /// when the width changes.
         /// </summary>
-        internal virtual double CheckCondition(double width)
+        internal virtual double GetCellHeight(double width)
         {
             return this.cellHeight;
         }
@@ -288,17 +288,17 @@ namespace Mivoza.Pdf.FlowDocument
         /// Returns a pair: the part that fits in the given height and the remainder for the next
         /// page.
         /// </summary>
-        internal abstract PdfFlowTableCell[] BatchBuildFile(double cellWidth, double cellHeight);
-        internal virtual void ReplaceOptions(Graphics.PdfGraphics graphics, int columnIndex, double x, double y, double cellWidth, double cellHeight)
+        internal abstract PdfFlowTableCell[] Split(double cellWidth, double cellHeight);
+        internal virtual void Draw(Graphics.PdfGraphics graphics, int columnIndex, double x, double y, double cellWidth, double cellHeight)
         {
         }
         /// <summary>
         /// Fills the full cell rectangle with the inherited background, before borders and content
         /// are drawn over it.
         /// </summary>
-        internal void DisablePciture(Graphics.PdfGraphics graphics, int columnIndex, double x, double y, double cellWidth, double cellHeight)
+        internal void DrawBackground(Graphics.PdfGraphics graphics, int columnIndex, double x, double y, double cellWidth, double cellHeight)
         {
-            Graphics.PdfBrush backgroundBrush = ClearEditor(columnIndex);
+            Graphics.PdfBrush backgroundBrush = GetBackground(columnIndex);
 
             if (backgroundBrush != null)
             {
@@ -309,7 +309,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// The pens are used in the caller's order (top, right, bottom, left), so the first two
         /// lines are horizontal and the last two vertical despite the parameter names.
         /// </summary>
-        internal void CopyDeployment(Graphics.PdfGraphics graphics, Graphics.PdfPen leftOuterPen, Graphics.PdfPen topOuterPen, Graphics.PdfPen rightOuterPen, Graphics.PdfPen bottomOuterPen, double left, double top, double width, double height)
+        internal void DrawBorders(Graphics.PdfGraphics graphics, Graphics.PdfPen leftOuterPen, Graphics.PdfPen topOuterPen, Graphics.PdfPen rightOuterPen, Graphics.PdfPen bottomOuterPen, double left, double top, double width, double height)
         {
             // One rectangle is drawn only when all four sides share the same pen instance; equal
             // but separate pens still take the per-side path.
@@ -372,16 +372,16 @@ namespace Mivoza.Pdf.FlowDocument
                 }
             }
         }
-        internal int QuoteConfig()
+        internal int GetColumnIndex()
         {
             // Requires the cell to belong to a row that belongs to a table; otherwise this throws.
-            return this.Row.Table.FindDisk(this);
+            return this.Row.Table.GetColumnIndex(this);
         }
         /// <summary>
         /// Top border: the cell's own pen wins; the table border is used only if borders were never
         /// assigned, or a Borders object leaves this side null and its side flag is off.
         /// </summary>
-        internal Graphics.PdfPen EnableDockingPane()
+        internal Graphics.PdfPen GetTopBorder()
         {
             Graphics.PdfPen resultPen = null;
 
@@ -389,7 +389,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 resultPen = this.Borders.Top;
             }
-            else if (((this.Borders == null) && (!this.BordersIsSet)) || ((this.Borders != null) && (this.Borders.Top == null) && (!this.Borders.OrderProcess)))
+            else if (((this.Borders == null) && (!this.BordersIsSet)) || ((this.Borders != null) && (this.Borders.Top == null) && (!this.Borders.DrawTop)))
             {
                 if ((this.Row != null) && (this.Row.Table != null))
                 {
@@ -402,7 +402,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// Right border, resolved by the same rule as the top border.
         /// </summary>
-        internal Graphics.PdfPen EditBookmark()
+        internal Graphics.PdfPen GetRightBorder()
         {
             Graphics.PdfPen resultPen = null;
 
@@ -410,7 +410,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 resultPen = this.Borders.Right;
             }
-            else if (((this.Borders == null) && (!this.BordersIsSet)) || ((this.Borders != null) && (this.Borders.Right == null) && (!this.Borders.RegisterXmlFile)))
+            else if (((this.Borders == null) && (!this.BordersIsSet)) || ((this.Borders != null) && (this.Borders.Right == null) && (!this.Borders.DrawRight)))
             {
                 if ((this.Row != null) && (this.Row.Table != null))
                 {
@@ -423,7 +423,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// Bottom border, resolved by the same rule as the top border.
         /// </summary>
-        internal Graphics.PdfPen SaveDevice()
+        internal Graphics.PdfPen GetBottomBorder()
         {
             Graphics.PdfPen resultPen = null;
 
@@ -431,7 +431,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 resultPen = this.Borders.Bottom;
             }
-            else if (((this.Borders == null) && (!this.BordersIsSet)) || ((this.Borders != null) && (this.Borders.Bottom == null) && (!this.Borders.InsertActivity)))
+            else if (((this.Borders == null) && (!this.BordersIsSet)) || ((this.Borders != null) && (this.Borders.Bottom == null) && (!this.Borders.DrawBottom)))
             {
                 if ((this.Row != null) && (this.Row.Table != null))
                 {
@@ -444,7 +444,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// Left border, resolved by the same rule as the top border.
         /// </summary>
-        internal Graphics.PdfPen TestProcess()
+        internal Graphics.PdfPen GetLeftBorder()
         {
             Graphics.PdfPen resultPen = null;
 
@@ -452,7 +452,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 resultPen = this.Borders.Left;
             }
-            else if (((this.Borders == null) && (!this.BordersIsSet)) || ((this.Borders != null) && (this.Borders.Left == null) && (!this.Borders.ReplaceDatabase)))
+            else if (((this.Borders == null) && (!this.BordersIsSet)) || ((this.Borders != null) && (this.Borders.Left == null) && (!this.Borders.DrawLeft)))
             {
                 if ((this.Row != null) && (this.Row.Table != null))
                 {
@@ -466,7 +466,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// Background precedence is cell, then row, then column; the column lookup assumes the row
         /// has a table and the index is valid.
         /// </summary>
-        internal Graphics.PdfBrush ClearEditor(int columnIndex)
+        internal Graphics.PdfBrush GetBackground(int columnIndex)
         {
             Graphics.PdfBrush cellBackground = this.Background;
 
@@ -489,7 +489,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// Uses the column alignment only when none was set on the cell; with no row or table the
         /// result is Near.
         /// </summary>
-        internal Graphics.PdfGraphicAlign OrderIcon(int columnIndex)
+        internal Graphics.PdfGraphicAlign GetHorizontalAlign(int columnIndex)
         {
             Graphics.PdfGraphicAlign columnHorizontalAlign = Graphics.PdfGraphicAlign.Near;
 
@@ -507,7 +507,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// Same precedence as horizontal alignment, for the vertical axis.
         /// </summary>
-        internal Graphics.PdfGraphicAlign UnregisterReference(int columnIndex)
+        internal Graphics.PdfGraphicAlign GetVerticalAlign(int columnIndex)
         {
             Graphics.PdfGraphicAlign columnVerticalAlign = Graphics.PdfGraphicAlign.Near;
 
