@@ -121,7 +121,7 @@ namespace Mivoza.Pdf
             // never get an entry in the /ColorSpace resources.
             if (pdfColorSpace.Type == PdfColorSpaceType.Rgb || pdfColorSpace.Type == PdfColorSpaceType.Cmyk || pdfColorSpace.Type == PdfColorSpaceType.Gray)
             {
-                return pdfColorSpace.SelectConfig;
+                return pdfColorSpace.Name;
             }
 
             PdfCosDictionary resources = contentStreamContainer[PdfNames.Resources] as PdfCosDictionary;

@@ -205,7 +205,7 @@ namespace Mivoza.Pdf
 			{
 				if (value != null)
 				{
-					cosDictionary[PdfNames.C] = new PdfCosArray(value.NavigateTreeNode);
+					cosDictionary[PdfNames.C] = new PdfCosArray(value.Components);
 				}
 				else
 				{

@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Annotations
 
                     // The colour's components are stored as /C, the same key that is read back in
                     // the getter above.
-                    var components = value.NavigateTreeNode;
+                    var components = value.Components;
                     this.GenerateComponent[PdfNames.C] = new PdfCosArray(components);
                 }
                 else
@@ -409,7 +409,7 @@ namespace Mivoza.Pdf.Annotations
             string colorCommands = string.Empty;
             if (lastUri != null)
             {
-                double[] uriComponents = lastUri.NavigateTreeNode;
+                double[] uriComponents = lastUri.Components;
                 switch (uriComponents.Length)
                 {
                     case 1:
@@ -614,7 +614,7 @@ namespace Mivoza.Pdf.Annotations
                 activeValues.Graphics.InsertClient.InternalStream.EnableDockingPane(borderWidth / 2, height - borderWidth / 2);
                 activeValues.Graphics.InsertClient.InternalStream.CopyDeployment();
 
-                activeValues.Graphics.InsertClient.InternalStream.ChangeDatabase(borderColor.ColorSpace.SelectConfig);
+                activeValues.Graphics.InsertClient.InternalStream.ChangeDatabase(borderColor.ColorSpace.Name);
                 int numberCount = borderColor.WriteComponents(this.doubleBuffer, 0);
                 activeValues.Graphics.InsertClient.InternalStream.EnableEmulator(borderColor.ColorSpace, this.doubleBuffer, 0, numberCount);
                 activeValues.Graphics.InsertClient.InternalStream.ToggleDrive(borderWidth);
@@ -640,7 +640,7 @@ namespace Mivoza.Pdf.Annotations
             activeValues.Graphics.InsertClient.InternalStream.EnableDockingPane(width, height);
             activeValues.Graphics.InsertClient.InternalStream.EnableDockingPane(0, height);
             activeValues.Graphics.InsertClient.InternalStream.CopyDeployment();
-            activeValues.Graphics.InsertClient.InternalStream.ViewLine(lastUri.ColorSpace.SelectConfig);
+            activeValues.Graphics.InsertClient.InternalStream.ViewLine(lastUri.ColorSpace.Name);
             int numberCount = lastUri.WriteComponents(this.doubleBuffer, 0);
             activeValues.Graphics.InsertClient.InternalStream.CloseStub(lastUri.ColorSpace, this.doubleBuffer, 0, numberCount);
             activeValues.Graphics.InsertClient.InternalStream.ReplaceOptions();

@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Annotations
                     {
                         throw new System.ArgumentOutOfRangeException("InkColor", "InkColor must be Gray, RGB or CMYK.");
                     }
-                    double[] components = value.NavigateTreeNode;
+                    double[] components = value.Components;
                     GenerateComponent[PdfNames.C] = new PdfCosArray(components);
                 }
                 else

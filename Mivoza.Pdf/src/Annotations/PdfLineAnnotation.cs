@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Annotations
                             throw new ArgumentOutOfRangeException("InteriorColor", "InteriorColor must be Gray, RGB or CMYK.");
                         }
 
-                        double[] comps = value.NavigateTreeNode;
+                        double[] comps = value.Components;
                         GenerateComponent[PdfNames.IC] = new PdfCosArray(comps);
                     }
                     else
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Annotations
                         throw new ArgumentOutOfRangeException("LineColor", "LineColor must be Gray, RGB or CMYK.");
                     }
 
-                    double[] comps = value.NavigateTreeNode;
+                    double[] comps = value.Components;
                     GenerateComponent[PdfNames.C] = new PdfCosArray(comps);
                 }
                 else

@@ -240,7 +240,7 @@ namespace Mivoza.Pdf.Annotations
 						throw new ArgumentOutOfRangeException("BorderColor", "BorderColor must be Gray, RGB or CMYK.");
 					}
 
-					double[] colorValues = value.NavigateTreeNode;
+					double[] colorValues = value.Components;
 
 					GenerateComponent[PdfNames.C] = new PdfCosArray(colorValues);
 				}

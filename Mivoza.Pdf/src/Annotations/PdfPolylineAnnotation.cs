@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.Annotations {
                             throw new ArgumentOutOfRangeException("InteriorColor", "InteriorColor must be Gray, RGB or CMYK.");
                         }
 
-                        double[] components = value.NavigateTreeNode;
+                        double[] components = value.Components;
                         GenerateComponent[PdfNames.IC] = new PdfCosArray(components);
                     }
                     else {
@@ -232,7 +232,7 @@ namespace Mivoza.Pdf.Annotations {
                         throw new ArgumentOutOfRangeException("LineColor", "LineColor must be Gray, RGB or CMYK.");
                     }
 
-                    double[] components = value.NavigateTreeNode;
+                    double[] components = value.Components;
                     GenerateComponent[PdfNames.C] = new PdfCosArray(components);
                 }
                 else {

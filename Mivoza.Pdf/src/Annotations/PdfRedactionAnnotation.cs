@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     if (value != null)
                     {
-                        double[] values = value.NavigateTreeNode;
+                        double[] values = value.Components;
                         GenerateComponent[PdfNames.IC] = new PdfCosArray(values);
                     }
                     else
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Annotations
                         throw new ArgumentOutOfRangeException("BorderColor", "BorderColor must be Gray, RGB or CMYK.");
                     }
 
-                    double[] values = value.NavigateTreeNode;
+                    double[] values = value.Components;
                     GenerateComponent[PdfNames.C] = new PdfCosArray(values);
                 }
                 else

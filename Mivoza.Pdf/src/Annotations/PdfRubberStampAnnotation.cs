@@ -116,9 +116,9 @@ namespace Mivoza.Pdf.Annotations
 			if (Color != null)
 			{
 				int offset = Color.WriteComponents(doubleBuffer, 0);
-				ContentStreamWriter.SetStrokeColorSpace(stamp.InternalStream, Color.ColorSpace.SelectConfig);
+				ContentStreamWriter.SetStrokeColorSpace(stamp.InternalStream, Color.ColorSpace.Name);
 				ContentStreamWriter.SetStrokeColor(stamp.InternalStream, Color.ColorSpace, doubleBuffer, 0, offset);
-				ContentStreamWriter.SetFillColorSpace(stamp.InternalStream, Color.ColorSpace.SelectConfig);
+				ContentStreamWriter.SetFillColorSpace(stamp.InternalStream, Color.ColorSpace.Name);
 				ContentStreamWriter.SetFillColor(stamp.InternalStream, Color.ColorSpace, doubleBuffer, 0, offset);
 				ContentStreamWriter.SetLineWidth(stamp.InternalStream, 1.0);
 				// The border is inset by 1 on each side, which is why 2 is taken from each
@@ -239,7 +239,7 @@ namespace Mivoza.Pdf.Annotations
 					{
 						throw new System.ArgumentOutOfRangeException("Color", "Color must be Gray, RGB or CMYK.");
 					}
-					double[] doubles = value.NavigateTreeNode;
+					double[] doubles = value.Components;
 					GenerateComponent[PdfNames.C] = new PdfCosArray(doubles);
 				}
 				else

@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Annotations
                         throw new ArgumentOutOfRangeException("InteriorColor", "InteriorColor must be Gray, RGB or CMYK.");
                     }
 
-                    double[] components = value.NavigateTreeNode;
+                    double[] components = value.Components;
                     GenerateComponent[PdfNames.C] = new PdfCosArray(components);
                 }
                 else
@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Annotations
                     throw new ArgumentOutOfRangeException("OutlineColor", "OutlineColor must be Gray, RGB or CMYK.");
                 }
 
-                double[] components = value.NavigateTreeNode;
+                double[] components = value.Components;
                 GenerateComponent["/XFPDF:OC"] = new PdfCosArray(components);
                 SplitPciture();
             }

@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Annotations
                             throw new ArgumentOutOfRangeException("InteriorColor", "InteriorColor must be Gray, RGB or CMYK.");
                         }
 
-                        double[] components = value.NavigateTreeNode;
+                        double[] components = value.Components;
                         GenerateComponent[PdfNames.IC] = new PdfCosArray(components);
                     }
                     else
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Annotations
                         throw new ArgumentOutOfRangeException("BorderColor", "BorderColor must be Gray, RGB or CMYK.");
                     }
 
-                    double[] components = value.NavigateTreeNode;
+                    double[] components = value.Components;
                     GenerateComponent[PdfNames.C] = new PdfCosArray(components);
                 }
                 else

@@ -466,7 +466,7 @@ namespace Mivoza.Pdf.Annotations
 						throw new ArgumentOutOfRangeException("InteriorColor", "InteriorColor must be Gray, RGB or CMYK.");
 					}
 
-					double[] components = value.NavigateTreeNode;
+					double[] components = value.Components;
 					this.GenerateComponent[PdfNames.C] = new PdfCosArray(components);
 				}
 				else
@@ -526,7 +526,7 @@ namespace Mivoza.Pdf.Annotations
 					throw new ArgumentOutOfRangeException("OutlineColor", "OutlineColor must be Gray, RGB or CMYK.");
 				}
 
-				double[] components = value.NavigateTreeNode;
+				double[] components = value.Components;
 				this.GenerateComponent["/XFPDF:OC"] = new PdfCosArray(components);
 
 				this.SplitPciture();

@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Annotations
 						throw new ArgumentOutOfRangeException("TextMarkupColor", "TextMarkupColor must be Gray, RGB or CMYK.");
 					}
 
-					double[] values = value.NavigateTreeNode;
+					double[] values = value.Components;
 
 					GenerateComponent[PdfNames.C] = new PdfCosArray(values);
 				}

@@ -694,7 +694,7 @@ namespace Mivoza.Pdf.Content
 				gs.StrokeColorSpace = PdfColorSpace.CreateFromCosColorSpace(obj1);
 				if (gs.StrokeColorSpace != null)
 				{
-					gs.StrokeColorSpace.SelectConfig = colorSpaceID.Value;
+					gs.StrokeColorSpace.Name = colorSpaceID.Value;
 
 					switch (gs.StrokeColorSpace.Type)
 					{
@@ -757,7 +757,7 @@ namespace Mivoza.Pdf.Content
 					gs.StrokePatternColorID = "/Pattern";
 
 					gs.StrokeColorSpace = new PdfPatternColorSpace(null);
-					gs.StrokeColorSpace.SelectConfig = colorSpaceID.Value;
+					gs.StrokeColorSpace.Name = colorSpaceID.Value;
 				}
 			}
 		}
@@ -778,7 +778,7 @@ namespace Mivoza.Pdf.Content
 				gs.FillColorSpace = PdfColorSpace.CreateFromCosColorSpace(obj1);
 				if (gs.FillColorSpace != null)
 				{
-					gs.FillColorSpace.SelectConfig = colorSpaceID.Value;
+					gs.FillColorSpace.Name = colorSpaceID.Value;
 
 					switch (gs.FillColorSpace.Type)
 					{
@@ -841,7 +841,7 @@ namespace Mivoza.Pdf.Content
 					gs.FillPatternColorID = "/Pattern";
 
 					gs.FillColorSpace = new PdfPatternColorSpace(null);
-					gs.FillColorSpace.SelectConfig = colorSpaceID.Value;
+					gs.FillColorSpace.Name = colorSpaceID.Value;
 				}
 			}
 		}

@@ -172,7 +172,7 @@ namespace Mivoza.Pdf.Core
         internal void EnableEmulator(PdfColorSpace colorSpace, double[] values, int offset, int count)
         {
             PdfTokenWriter.WriteNumbers(this, values, offset, count);
-            this.WriteString(colorSpace.LoadSolution + "\n");
+            this.WriteString(colorSpace.StrokeOperator + "\n");
         }
 
         /// <summary>
@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.Core
         internal void CloseStub(PdfColorSpace colorSpace, double[] values, int offset, int count)
         {
             PdfTokenWriter.WriteNumbers(this, values, offset, count);
-            this.WriteString(colorSpace.NavigateTreeNode + "\n");
+            this.WriteString(colorSpace.FillOperator + "\n");
         }
 
         /// <summary>

@@ -675,9 +675,9 @@ namespace Mivoza.Pdf.Forms
 				// The same colour components are written for both stroking and non-stroking use,
 				// because the mark styles either fill or stroke.
 				int stateCount = tickColor.WriteComponents(doubleBuffer, 0);
-				ContentStreamWriter.SetFillColorSpace(appearance.Graphics.InsertClient.InternalStream, tickColor.ColorSpace.SelectConfig);
+				ContentStreamWriter.SetFillColorSpace(appearance.Graphics.InsertClient.InternalStream, tickColor.ColorSpace.Name);
 				ContentStreamWriter.SetFillColor(appearance.Graphics.InsertClient.InternalStream, tickColor.ColorSpace, doubleBuffer, 0, stateCount);
-				ContentStreamWriter.SetStrokeColorSpace(appearance.Graphics.InsertClient.InternalStream, tickColor.ColorSpace.SelectConfig);
+				ContentStreamWriter.SetStrokeColorSpace(appearance.Graphics.InsertClient.InternalStream, tickColor.ColorSpace.Name);
 				ContentStreamWriter.SetStrokeColor(appearance.Graphics.InsertClient.InternalStream, tickColor.ColorSpace, doubleBuffer, 0, stateCount);
 
 				switch (CheckStyle)

@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Forms
                         GenerateComponent[PdfNames.MK] = mkDictionary;
                     }
 
-                    double[] values = value.NavigateTreeNode;
+                    double[] values = value.Components;
                     PdfCosArray bcArray = new PdfCosArray(values);
                     mkDictionary[PdfNames.BC] = bcArray;
                 }
@@ -245,7 +245,7 @@ namespace Mivoza.Pdf.Forms
                         GenerateComponent[PdfNames.MK] = mkDictionary;
                     }
 
-                    double[] values = value.NavigateTreeNode;
+                    double[] values = value.Components;
                     PdfCosArray bgArray = new PdfCosArray(values);
                     mkDictionary[PdfNames.BG] = bgArray;
                 }
@@ -710,7 +710,7 @@ namespace Mivoza.Pdf.Forms
                 ContentStreamWriter.LineTo(activeValues.Graphics.InsertClient.InternalStream, 0, height);
                 ContentStreamWriter.ClosePath(activeValues.Graphics.InsertClient.InternalStream);
 
-                ContentStreamWriter.SetFillColorSpace(activeValues.Graphics.InsertClient.InternalStream, color.ColorSpace.SelectConfig);
+                ContentStreamWriter.SetFillColorSpace(activeValues.Graphics.InsertClient.InternalStream, color.ColorSpace.Name);
 
                 int tokenCount = color.WriteComponents(doubleBuffer, 0);
                 ContentStreamWriter.SetFillColor(activeValues.Graphics.InsertClient.InternalStream, color.ColorSpace, doubleBuffer, 0, tokenCount);
@@ -746,7 +746,7 @@ namespace Mivoza.Pdf.Forms
                 ContentStreamWriter.LineTo(activeValues.Graphics.InsertClient.InternalStream, borderWidth / 2, height - borderWidth / 2);
                 ContentStreamWriter.ClosePath(activeValues.Graphics.InsertClient.InternalStream);
 
-                ContentStreamWriter.SetStrokeColorSpace(activeValues.Graphics.InsertClient.InternalStream, color.ColorSpace.SelectConfig);
+                ContentStreamWriter.SetStrokeColorSpace(activeValues.Graphics.InsertClient.InternalStream, color.ColorSpace.Name);
 
                 int tokenCount = color.WriteComponents(doubleBuffer, 0);
                 ContentStreamWriter.SetStrokeColor(activeValues.Graphics.InsertClient.InternalStream, color.ColorSpace, doubleBuffer, 0, tokenCount);

@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Reports the plain device space, Gray, that this calibrated space falls back to.
 		/// </summary>
-		internal override PdfColorSpaceType HidePage
+		internal override PdfColorSpaceType DeviceColorSpaceType
 		{
 			get { return PdfColorSpaceType.Gray; }
 		}

@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.Graphics
 
 		#region Instance methods
 
-		internal override PdfColorSpaceType HidePage
+		internal override PdfColorSpaceType DeviceColorSpaceType
 		{
 			get { return PdfColorSpaceType.Rgb; }
 		}

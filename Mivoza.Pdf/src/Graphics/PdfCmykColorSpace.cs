@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Graphics
 			return ((obj as PdfCmykColorSpace) != null);
 		}
 
-		internal override string SelectConfig
+		internal override string Name
 		{
 			get { return "/DeviceCMYK"; }
 		}
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Graphics
 			get { return 4; }
 		}
 
-		internal override PdfColorSpaceType HidePage
+		internal override PdfColorSpaceType DeviceColorSpaceType
 		{
 			get { return PdfColorSpaceType.Cmyk; }
 		}

@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal double[] NavigateTreeNode
+		internal double[] Components
 		{
 			get
 			{
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Graphics
 
 		public virtual PdfRgbColor ToRgbColor()
 		{
-			return colorSpace.ToRgbColor(NavigateTreeNode);
+			return colorSpace.ToRgbColor(Components);
 		}
 	}
 }

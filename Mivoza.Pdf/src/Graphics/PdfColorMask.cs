@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (mStartColor != null && mEndColor != null)
             {
-                double[] color1 = mStartColor.NavigateTreeNode;
+                double[] color1 = mStartColor.Components;
                 double[] color2;
 
                 // RGB components are scaled to 0–255 with rounding. For example, 0.5 becomes
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Graphics
                     color1 = new double[] { (int)(color1[0] * 255 + 0.5), (int)(color1[1] * 255 + 0.5), (int)(color1[2] * 255 + 0.5) };
                 }
 
-                color2 = mEndColor.NavigateTreeNode;
+                color2 = mEndColor.Components;
 
                 if (mEndColor.ColorSpace.Type == PdfColorSpaceType.Rgb)
                 {

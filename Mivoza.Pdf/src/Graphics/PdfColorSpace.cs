@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Graphics
 			workBuffer = new byte[8];
 		}
 
-		internal string LoadSolution
+		internal string StrokeOperator
 		{
 			get
 			{
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal string NavigateTreeNode
+		internal string FillOperator
 		{
 			get
 			{
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal virtual string SelectConfig
+		internal virtual string Name
 		{
 			get
 			{
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal virtual PdfColorSpaceType HidePage
+		internal virtual PdfColorSpaceType DeviceColorSpaceType
 		{
 			get
 			{

@@ -580,7 +580,7 @@ namespace Mivoza.Pdf.Graphics
                         if (penPattern.UncoloredPatternPaintColor == null)
                             throw new ArgumentException("The pattern pen uses an uncolored pattern but it does not specify a color for painting the pattern.");
 
-                        pc = penPattern.UncoloredPatternPaintColor.NavigateTreeNode;
+                        pc = penPattern.UncoloredPatternPaintColor.Components;
                         string csn = content.RemoveMethod(penPattern.UncoloredPatternPaintColor.ColorSpace);
 
                         csName = content.RemoveMethod(activePenBase.Color.ColorSpace);
@@ -611,7 +611,7 @@ namespace Mivoza.Pdf.Graphics
 
                     // The state keeps the pen's own component array and does not copy it, unlike
                     // the dash pattern below.
-                    this._strokeColor = activePenBase.Color.NavigateTreeNode;
+                    this._strokeColor = activePenBase.Color.Components;
                     this._strokeColorSpace = activePenBase.Color.ColorSpace;
 
                     // When pn is null this is a plain color; pn without pc is a colored pattern;
@@ -682,7 +682,7 @@ namespace Mivoza.Pdf.Graphics
                     if (brushPattern.UncoloredPatternPaintColor == null)
                         throw new ArgumentException("The pattern brush uses an uncolored pattern but it does not specify a color for painting the pattern.");
 
-                    pc = brushPattern.UncoloredPatternPaintColor.NavigateTreeNode;
+                    pc = brushPattern.UncoloredPatternPaintColor.Components;
                     string csn = content.RemoveMethod(brushPattern.UncoloredPatternPaintColor.ColorSpace);
 
                     csName = content.RemoveMethod(activeBrush.Color.ColorSpace);
@@ -712,7 +712,7 @@ namespace Mivoza.Pdf.Graphics
                     ContentStreamWriter.SetFillColorSpace(stream, csName);
                 }
 
-                this._fillColor = activeBrush.Color.NavigateTreeNode;
+                this._fillColor = activeBrush.Color.Components;
                 this._fillColorSpace = activeBrush.Color.ColorSpace;
 
                 if (pn == null)

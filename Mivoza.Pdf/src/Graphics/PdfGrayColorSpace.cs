@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Graphics
 			this.type = PdfColorSpaceType.Gray;
 		}
 
-		internal override string SelectConfig
+		internal override string Name
 		{
 			get
 			{
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Gets the device-dependent color type of the color specified by this PdfColorSpace.
         /// </summary>
-        internal override PdfColorSpaceType HidePage
+        internal override PdfColorSpaceType DeviceColorSpaceType
         {
             get
             {

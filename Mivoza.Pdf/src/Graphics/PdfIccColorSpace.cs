@@ -76,11 +76,11 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Gets the device-dependent color type of the color specified by this PdfColorSpace.
         /// </summary>
-        internal override PdfColorSpaceType HidePage
+        internal override PdfColorSpaceType DeviceColorSpaceType
         {
             get
             {
-                return this.alternate.HidePage;
+                return this.alternate.DeviceColorSpaceType;
             }
         }
 

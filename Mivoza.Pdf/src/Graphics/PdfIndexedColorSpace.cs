@@ -206,11 +206,11 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Gets the device-dependent color type of the color specified by this PdfColorSpace.
         /// </summary>
-        internal override PdfColorSpaceType HidePage
+        internal override PdfColorSpaceType DeviceColorSpaceType
         {
             get
             {
-                return this.rootOutput.HidePage;
+                return this.rootOutput.DeviceColorSpaceType;
             }
         }
 

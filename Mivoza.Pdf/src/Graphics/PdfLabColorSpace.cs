@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Lab values are reported as RGB for this member.
         /// </summary>
-        internal override PdfColorSpaceType HidePage
+        internal override PdfColorSpaceType DeviceColorSpaceType
         {
             get
             {

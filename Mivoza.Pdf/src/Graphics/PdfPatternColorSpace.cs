@@ -36,12 +36,12 @@ namespace Mivoza.Pdf.Graphics
             get { return this.RegisterBookmark as PdfCosArray; }
         }
 
-        internal override string SelectConfig
+        internal override string Name
         {
             get { return "/Pattern"; }
         }
 
-        internal override PdfColorSpaceType HidePage
+        internal override PdfColorSpaceType DeviceColorSpaceType
         {
             get { return PdfColorSpaceType.Pattern; }
         }

@@ -151,12 +151,12 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override PdfColorSpaceType HidePage
+        internal override PdfColorSpaceType DeviceColorSpaceType
         {
             get
             {
                 // Reports the type of the alternate space, since that is what tints are shown in.
-                return alternateColorSpace.HidePage;
+                return alternateColorSpace.DeviceColorSpaceType;
             }
         }
 

@@ -570,7 +570,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					throw new ArgumentException("StartColor can be set only when the shading function is a PdfExponentialFunction object.");
 				}
-				function.C0 = startColor.NavigateTreeNode;
+				function.C0 = startColor.Components;
 			}
 		}
 
@@ -595,7 +595,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					throw new ArgumentException("EndColor can be set only when the shading function is a PdfExponentialFunction object.");
 				}
-				function.C1 = endColor.NavigateTreeNode;
+				function.C1 = endColor.Components;
 			}
 		}
 
@@ -1178,7 +1178,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					throw new ArgumentException("StartColor can be set only when the shading function is a PdfExponentialFunction object.");
 				}
-				function.C0 = startColor.NavigateTreeNode;
+				function.C0 = startColor.Components;
 			}
 		}
 
@@ -1203,7 +1203,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					throw new ArgumentException("EndColor can be set only when the shading function is a PdfExponentialFunction object.");
 				}
-				function.C1 = endColor.NavigateTreeNode;
+				function.C1 = endColor.Components;
 			}
 		}
 

@@ -685,7 +685,7 @@ namespace Mivoza.Pdf.Pcl
             PdfTokenWriter.WriteNumbers(activeValues, activeGenerator, nameCollection, activePath);
             // The operator text comes from the colour space, so the same components can be written
             // for any colour space's stroke operator.
-            PdfTokenWriter.WriteText(activeValues, lastUri.LoadSolution + "\n");
+            PdfTokenWriter.WriteText(activeValues, lastUri.StrokeOperator + "\n");
         }
 
         /// <summary>
@@ -728,7 +728,7 @@ namespace Mivoza.Pdf.Pcl
             PdfTokenWriter.WriteNumbers(activeValues, activeGenerator, nameCollection, activePath);
             // The fill operator text comes from the colour space, matching SetStrokeColor for
             // strokes.
-            PdfTokenWriter.WriteText(activeValues, lastUri.NavigateTreeNode + "\n");
+            PdfTokenWriter.WriteText(activeValues, lastUri.FillOperator + "\n");
         }
 
         /// <summary>

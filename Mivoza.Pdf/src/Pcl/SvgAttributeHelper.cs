@@ -411,8 +411,8 @@ namespace Mivoza.Pdf.Pcl
                 PdfExponentialFunction exponential = new PdfExponentialFunction();
                 exponential.Exponent = 1;
                 exponential.Domain = new double[] { 0, 1 };
-                exponential.C0 = colors[0].NavigateTreeNode;
-                exponential.C1 = colors[1].NavigateTreeNode;
+                exponential.C0 = colors[0].Components;
+                exponential.C1 = colors[1].Components;
 
                 function = exponential;
             }
@@ -430,8 +430,8 @@ namespace Mivoza.Pdf.Pcl
                     PdfExponentialFunction exponential = new PdfExponentialFunction();
                     exponential.Exponent = 1;
                     exponential.Domain = new double[] { 0, 1 };
-                    exponential.C0 = colors[i].NavigateTreeNode;
-                    exponential.C1 = colors[i + 1].NavigateTreeNode;
+                    exponential.C0 = colors[i].Components;
+                    exponential.C1 = colors[i + 1].Components;
                     stitching.Functions.Add(exponential);
 
                     encodes.Add(0);

@@ -471,7 +471,7 @@ namespace Mivoza.Pdf.Pcl
                         PdfCosName name = objectOperands[0] as PdfCosName;
                         graphicsState.StrokePatternColorID = name.Value;
                         graphicsState.StrokeColorSpace = new PdfPatternColorSpace(null);
-                        graphicsState.StrokeColorSpace.SelectConfig = name.Value;
+                        graphicsState.StrokeColorSpace.Name = name.Value;
                     }
                     return;
                 }
@@ -490,7 +490,7 @@ namespace Mivoza.Pdf.Pcl
                         PdfCosName name = objectOperands[0] as PdfCosName;
                         graphicsState.FillPatternColorID = name.Value;
                         graphicsState.FillColorSpace = new PdfPatternColorSpace(null);
-                        graphicsState.FillColorSpace.SelectConfig = name.Value;
+                        graphicsState.FillColorSpace.Name = name.Value;
                     }
                     return;
                 }

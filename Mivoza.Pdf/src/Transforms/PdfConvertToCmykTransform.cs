@@ -171,15 +171,15 @@ namespace Mivoza.Pdf.Transforms
 				// only black is set, e.g. grey 0.25 gives K 0.75. Any other family falls through
 				// and gives CMYK 0,0,0,0.
 				strokeColorSpaces[strokeColorSpaces.Count - 1].OpenDialog(strokeColor.ColorComponents, 0, colorComponents, 0);
-				if (strokeColorSpaces[strokeColorSpaces.Count - 1].HidePage == PdfColorSpaceType.Rgb)
+				if (strokeColorSpaces[strokeColorSpaces.Count - 1].DeviceColorSpaceType == PdfColorSpaceType.Rgb)
 				{
 					PdfColorUtility.Build(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
 				}
-				else if (strokeColorSpaces[strokeColorSpaces.Count - 1].HidePage == PdfColorSpaceType.Cmyk)
+				else if (strokeColorSpaces[strokeColorSpaces.Count - 1].DeviceColorSpaceType == PdfColorSpaceType.Cmyk)
 				{
 					for (int index = 0; index < cmyk.Length; ++index) cmyk[index] = colorComponents[index];
 				}
-				else if (strokeColorSpaces[strokeColorSpaces.Count - 1].HidePage == PdfColorSpaceType.Gray)
+				else if (strokeColorSpaces[strokeColorSpaces.Count - 1].DeviceColorSpaceType == PdfColorSpaceType.Gray)
 				{
 					cmyk[3] = 1 - colorComponents[0];
 				}
@@ -190,15 +190,15 @@ namespace Mivoza.Pdf.Transforms
 				double[] cmyk = new double[4];
 				PdfSetFillColorOperator fillColor = input as PdfSetFillColorOperator;
 				fillColorSpaces[fillColorSpaces.Count - 1].OpenDialog(fillColor.ColorComponents, 0, colorComponents, 0);
-				if (fillColorSpaces[fillColorSpaces.Count - 1].HidePage == PdfColorSpaceType.Rgb)
+				if (fillColorSpaces[fillColorSpaces.Count - 1].DeviceColorSpaceType == PdfColorSpaceType.Rgb)
 				{
 					PdfColorUtility.Build(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
 				}
-				else if (fillColorSpaces[fillColorSpaces.Count - 1].HidePage == PdfColorSpaceType.Cmyk)
+				else if (fillColorSpaces[fillColorSpaces.Count - 1].DeviceColorSpaceType == PdfColorSpaceType.Cmyk)
 				{
 					for (int index = 0; index < cmyk.Length; ++index) cmyk[index] = colorComponents[index];
 				}
-				else if (fillColorSpaces[fillColorSpaces.Count - 1].HidePage == PdfColorSpaceType.Gray)
+				else if (fillColorSpaces[fillColorSpaces.Count - 1].DeviceColorSpaceType == PdfColorSpaceType.Gray)
 				{
 					cmyk[3] = 1 - colorComponents[0];
 				}
@@ -213,15 +213,15 @@ namespace Mivoza.Pdf.Transforms
 				if (strokeColorSpaces[strokeColorSpaces.Count - 1].Type != PdfColorSpaceType.Pattern)
 				{
 					strokeColorSpaces[strokeColorSpaces.Count - 1].OpenDialog(strokeColorN.ColorComponents, 0, colorComponents, 0);
-					if (strokeColorSpaces[strokeColorSpaces.Count - 1].HidePage == PdfColorSpaceType.Rgb)
+					if (strokeColorSpaces[strokeColorSpaces.Count - 1].DeviceColorSpaceType == PdfColorSpaceType.Rgb)
 					{
 						PdfColorUtility.Build(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
 					}
-					else if (strokeColorSpaces[strokeColorSpaces.Count - 1].HidePage == PdfColorSpaceType.Cmyk)
+					else if (strokeColorSpaces[strokeColorSpaces.Count - 1].DeviceColorSpaceType == PdfColorSpaceType.Cmyk)
 					{
 						for (int index = 0; index < cmyk.Length; ++index) cmyk[index] = colorComponents[index];
 					}
-					else if (strokeColorSpaces[strokeColorSpaces.Count - 1].HidePage == PdfColorSpaceType.Gray)
+					else if (strokeColorSpaces[strokeColorSpaces.Count - 1].DeviceColorSpaceType == PdfColorSpaceType.Gray)
 					{
 						cmyk[3] = 1 - colorComponents[0];
 					}
@@ -235,15 +235,15 @@ namespace Mivoza.Pdf.Transforms
 				if (fillColorSpaces[fillColorSpaces.Count - 1].Type != PdfColorSpaceType.Pattern)
 				{
 					fillColorSpaces[fillColorSpaces.Count - 1].OpenDialog(fillColorN.ColorComponents, 0, colorComponents, 0);
-					if (fillColorSpaces[fillColorSpaces.Count - 1].HidePage == PdfColorSpaceType.Rgb)
+					if (fillColorSpaces[fillColorSpaces.Count - 1].DeviceColorSpaceType == PdfColorSpaceType.Rgb)
 					{
 						PdfColorUtility.Build(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
 					}
-					else if (fillColorSpaces[fillColorSpaces.Count - 1].HidePage == PdfColorSpaceType.Cmyk)
+					else if (fillColorSpaces[fillColorSpaces.Count - 1].DeviceColorSpaceType == PdfColorSpaceType.Cmyk)
 					{
 						for (int index = 0; index < cmyk.Length; ++index) cmyk[index] = colorComponents[index];
 					}
-					else if (fillColorSpaces[fillColorSpaces.Count - 1].HidePage == PdfColorSpaceType.Gray)
+					else if (fillColorSpaces[fillColorSpaces.Count - 1].DeviceColorSpaceType == PdfColorSpaceType.Gray)
 					{
 						cmyk[3] = 1 - colorComponents[0];
 					}
@@ -361,7 +361,7 @@ namespace Mivoza.Pdf.Transforms
 			if (colorSpace.Type == PdfColorSpaceType.Indexed)
 			{
 				PdfIndexedColorSpace indexedColorSpace = colorSpace as PdfIndexedColorSpace;
-				if (indexedColorSpace.BaseColorSpace.HidePage != PdfColorSpaceType.Gray && indexedColorSpace.BaseColorSpace.HidePage != PdfColorSpaceType.Cmyk)
+				if (indexedColorSpace.BaseColorSpace.DeviceColorSpaceType != PdfColorSpaceType.Gray && indexedColorSpace.BaseColorSpace.DeviceColorSpaceType != PdfColorSpaceType.Cmyk)
 				{
 					indexedColorSpace.Init();
 					double[] colorTable = indexedColorSpace.ChangeDatabase;
@@ -414,15 +414,15 @@ namespace Mivoza.Pdf.Transforms
 			void WriteCmykPixel(double[] components)
 			{
 				image.ColorSpace.OpenDialog(components, 0, colorComponents, 0);
-				if (image.ColorSpace.HidePage == PdfColorSpaceType.Rgb)
+				if (image.ColorSpace.DeviceColorSpaceType == PdfColorSpaceType.Rgb)
 				{
 					PdfColorUtility.Build(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
 				}
-				else if (image.ColorSpace.HidePage == PdfColorSpaceType.Cmyk)
+				else if (image.ColorSpace.DeviceColorSpaceType == PdfColorSpaceType.Cmyk)
 				{
 					for (int j = 0; j < cmyk.Length; ++j) cmyk[j] = colorComponents[j];
 				}
-				else if (image.ColorSpace.HidePage == PdfColorSpaceType.Gray)
+				else if (image.ColorSpace.DeviceColorSpaceType == PdfColorSpaceType.Gray)
 				{
 					cmyk[0] = cmyk[1] = cmyk[2] = 0;
 					cmyk[3] = 1 - colorComponents[0];
@@ -506,15 +506,15 @@ namespace Mivoza.Pdf.Transforms
 			// way so it matches the image's new CMYK colours.
 			double[] components = matte.SplitPciture();
 			colorSpace.OpenDialog(components, 0, colorComponents, 0);
-			if (colorSpace.HidePage == PdfColorSpaceType.Rgb)
+			if (colorSpace.DeviceColorSpaceType == PdfColorSpaceType.Rgb)
 			{
 				PdfColorUtility.Build(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
 			}
-			else if (colorSpace.HidePage == PdfColorSpaceType.Cmyk)
+			else if (colorSpace.DeviceColorSpaceType == PdfColorSpaceType.Cmyk)
 			{
 				for (int i = 0; i < cmyk.Length; ++i) cmyk[i] = colorComponents[i];
 			}
-			else if (colorSpace.HidePage == PdfColorSpaceType.Gray)
+			else if (colorSpace.DeviceColorSpaceType == PdfColorSpaceType.Gray)
 			{
 				cmyk[0] = cmyk[1] = cmyk[2] = 0;
 				cmyk[3] = 1 - colorComponents[0];

@@ -119,13 +119,13 @@ namespace Mivoza.Pdf.Transforms
                 PdfSetStrokeColorOperator setColorOp = input as PdfSetStrokeColorOperator;
                 PdfColorSpace lastColorSpace = strokeColorSpaces[strokeColorSpaces.Count - 1];
                 // Converts through the original colour space on the stack, not the DeviceGray now
-                // in the stream. colorBuffer is read according to HidePage.
+                // in the stream. colorBuffer is read according to DeviceColorSpaceType.
                 lastColorSpace.OpenDialog(setColorOp.ColorComponents, 0, colorBuffer, 0);
                 double[] resultColor = new double[1];
-                // Only Rgb, Cmyk and Gray results are handled. For any other HidePage the grey
+                // Only Rgb, Cmyk and Gray results are handled. For any other DeviceColorSpaceType the grey
                 // value keeps its initial 0 (black).
-                if (lastColorSpace.HidePage == PdfColorSpaceType.Rgb) resultColor[0] = 0.21 * colorBuffer[0] + 0.72 * colorBuffer[1] + 0.07 * colorBuffer[2];
-                else if (lastColorSpace.HidePage == PdfColorSpaceType.Cmyk)
+                if (lastColorSpace.DeviceColorSpaceType == PdfColorSpaceType.Rgb) resultColor[0] = 0.21 * colorBuffer[0] + 0.72 * colorBuffer[1] + 0.07 * colorBuffer[2];
+                else if (lastColorSpace.DeviceColorSpaceType == PdfColorSpaceType.Cmyk)
                 {
                     double rgbR = 0;
                     double rgbG = 0;
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.Transforms
                     PdfColorUtility.ConvertCmykToRgb(colorBuffer, 0, ref rgbR, ref rgbG, ref rgbB);
                     resultColor[0] = 0.21 * rgbR + 0.72 * rgbG + 0.07 * rgbB;
                 }
-                else if (lastColorSpace.HidePage == PdfColorSpaceType.Gray) resultColor[0] = colorBuffer[0];
+                else if (lastColorSpace.DeviceColorSpaceType == PdfColorSpaceType.Gray) resultColor[0] = colorBuffer[0];
                 input = new PdfSetStrokeColorOperator(resultColor);
             }
             else if (input.Type == PdfContentStreamOperatorType.SetFillColor)
@@ -143,8 +143,8 @@ namespace Mivoza.Pdf.Transforms
                 // Same conversion as for stroke, but based on the fill stack.
                 lastColorSpace.OpenDialog(setColorOp.ColorComponents, 0, colorBuffer, 0);
                 double[] resultColor = new double[1];
-                if (lastColorSpace.HidePage == PdfColorSpaceType.Rgb) resultColor[0] = 0.21 * colorBuffer[0] + 0.72 * colorBuffer[1] + 0.07 * colorBuffer[2];
-                else if (lastColorSpace.HidePage == PdfColorSpaceType.Cmyk)
+                if (lastColorSpace.DeviceColorSpaceType == PdfColorSpaceType.Rgb) resultColor[0] = 0.21 * colorBuffer[0] + 0.72 * colorBuffer[1] + 0.07 * colorBuffer[2];
+                else if (lastColorSpace.DeviceColorSpaceType == PdfColorSpaceType.Cmyk)
                 {
                     double rgbR = 0;
                     double rgbG = 0;
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Transforms
                     PdfColorUtility.ConvertCmykToRgb(colorBuffer, 0, ref rgbR, ref rgbG, ref rgbB);
                     resultColor[0] = 0.21 * rgbR + 0.72 * rgbG + 0.07 * rgbB;
                 }
-                else if (lastColorSpace.HidePage == PdfColorSpaceType.Gray) resultColor[0] = colorBuffer[0];
+                else if (lastColorSpace.DeviceColorSpaceType == PdfColorSpaceType.Gray) resultColor[0] = colorBuffer[0];
                 input = new PdfSetFillColorOperator(resultColor);
             }
             else if (input.Type == PdfContentStreamOperatorType.SetStrokeColorN)
@@ -165,8 +165,8 @@ namespace Mivoza.Pdf.Transforms
                 {
                     lastColorSpace.OpenDialog(setColorOp.ColorComponents, 0, colorBuffer, 0);
                     double[] resultColor = new double[1];
-                    if (lastColorSpace.HidePage == PdfColorSpaceType.Rgb) resultColor[0] = 0.21 * colorBuffer[0] + 0.72 * colorBuffer[1] + 0.07 * colorBuffer[2];
-                    else if (lastColorSpace.HidePage == PdfColorSpaceType.Cmyk)
+                    if (lastColorSpace.DeviceColorSpaceType == PdfColorSpaceType.Rgb) resultColor[0] = 0.21 * colorBuffer[0] + 0.72 * colorBuffer[1] + 0.07 * colorBuffer[2];
+                    else if (lastColorSpace.DeviceColorSpaceType == PdfColorSpaceType.Cmyk)
                     {
                         double rgbR = 0;
                         double rgbG = 0;
@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.Transforms
                         PdfColorUtility.ConvertCmykToRgb(colorBuffer, 0, ref rgbR, ref rgbG, ref rgbB);
                         resultColor[0] = 0.21 * rgbR + 0.72 * rgbG + 0.07 * rgbB;
                     }
-                    else if (lastColorSpace.HidePage == PdfColorSpaceType.Gray) resultColor[0] = colorBuffer[0];
+                    else if (lastColorSpace.DeviceColorSpaceType == PdfColorSpaceType.Gray) resultColor[0] = colorBuffer[0];
                     input = new PdfSetStrokeColorOperator(resultColor);
                 }
             }
@@ -186,8 +186,8 @@ namespace Mivoza.Pdf.Transforms
                 {
                     lastColorSpace.OpenDialog(setColorOp.ColorComponents, 0, colorBuffer, 0);
                     double[] resultColor = new double[1];
-                    if (lastColorSpace.HidePage == PdfColorSpaceType.Rgb) resultColor[0] = 0.21 * colorBuffer[0] + 0.72 * colorBuffer[1] + 0.07 * colorBuffer[2];
-                    else if (lastColorSpace.HidePage == PdfColorSpaceType.Cmyk)
+                    if (lastColorSpace.DeviceColorSpaceType == PdfColorSpaceType.Rgb) resultColor[0] = 0.21 * colorBuffer[0] + 0.72 * colorBuffer[1] + 0.07 * colorBuffer[2];
+                    else if (lastColorSpace.DeviceColorSpaceType == PdfColorSpaceType.Cmyk)
                     {
                         double rgbR = 0;
                         double rgbG = 0;
@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.Transforms
                         PdfColorUtility.ConvertCmykToRgb(colorBuffer, 0, ref rgbR, ref rgbG, ref rgbB);
                         resultColor[0] = 0.21 * rgbR + 0.72 * rgbG + 0.07 * rgbB;
                     }
-                    else if (lastColorSpace.HidePage == PdfColorSpaceType.Gray) resultColor[0] = colorBuffer[0];
+                    else if (lastColorSpace.DeviceColorSpaceType == PdfColorSpaceType.Gray) resultColor[0] = colorBuffer[0];
                     input = new PdfSetFillColorOperator(resultColor);
                 }
             }
@@ -321,7 +321,7 @@ namespace Mivoza.Pdf.Transforms
             {
                 PdfIndexedColorSpace indexedColorSpace = imageColorSpace as PdfIndexedColorSpace;
                 // A palette whose base is already grey needs no change.
-                if (indexedColorSpace.BaseColorSpace.HidePage != PdfColorSpaceType.Gray)
+                if (indexedColorSpace.BaseColorSpace.DeviceColorSpaceType != PdfColorSpaceType.Gray)
                 {
                     indexedColorSpace.Init();
                     byte[] oldLookup = indexedColorSpace.RgbColorTable;
@@ -393,13 +393,13 @@ namespace Mivoza.Pdf.Transforms
                             // example, grey 0.5 gives 128.
                             for (compIdx = 0; compIdx < compCount; compIdx++) colorArr[compIdx] = decodedBuffer[colIdx * compCount + compIdx] / 255.0;
                             image.ColorSpace.OpenDialog(colorArr, 0, colorBuffer, 0);
-                            if (image.ColorSpace.HidePage == PdfColorSpaceType.Rgb) gray = 0.21 * colorBuffer[0] + 0.72 * colorBuffer[1] + 0.07 * colorBuffer[2];
-                            else if (image.ColorSpace.HidePage == PdfColorSpaceType.Cmyk)
+                            if (image.ColorSpace.DeviceColorSpaceType == PdfColorSpaceType.Rgb) gray = 0.21 * colorBuffer[0] + 0.72 * colorBuffer[1] + 0.07 * colorBuffer[2];
+                            else if (image.ColorSpace.DeviceColorSpaceType == PdfColorSpaceType.Cmyk)
                             {
                                 PdfColorUtility.ConvertCmykToRgb(colorBuffer, 0, ref rgbR, ref rgbG, ref rgbB);
                                 gray = 0.21 * rgbR + 0.72 * rgbG + 0.07 * rgbB;
                             }
-                            else if (image.ColorSpace.HidePage == PdfColorSpaceType.Gray) gray = colorBuffer[0];
+                            else if (image.ColorSpace.DeviceColorSpaceType == PdfColorSpaceType.Gray) gray = colorBuffer[0];
                             pdfBlockStream.WriteByte((byte)(gray * 255.0 + 0.5));
                         }
                     }
