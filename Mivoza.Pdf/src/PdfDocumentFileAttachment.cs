@@ -119,7 +119,7 @@ namespace Mivoza.Pdf
 				PdfFileAttachmentRelationship relationship = PdfFileAttachmentRelationship.Unspecified;
 
 				// A missing key reads as Unspecified, and so does an unknown name.
-				string relationshipValue = this.fileSpecification.CosDictionary.TestProcess("/AFRelationship", "/Unspecified");
+				string relationshipValue = this.fileSpecification.CosDictionary.GetStringValue("/AFRelationship", "/Unspecified");
 
 				if (relationshipValue == "/Source")
 				{

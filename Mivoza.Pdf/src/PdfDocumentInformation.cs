@@ -56,7 +56,7 @@ namespace Mivoza.Pdf
             get
             {
                 // Missing keys read as an empty string rather than null.
-                return information.TestProcess("/Title", "");
+                return information.GetStringValue("/Title", "");
             }
             set
             {
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return information.TestProcess("/Author", "");
+                return information.GetStringValue("/Author", "");
             }
             set
             {
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return information.TestProcess("/Subject", "");
+                return information.GetStringValue("/Subject", "");
             }
             set
             {
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return information.TestProcess("/Keywords", "");
+                return information.GetStringValue("/Keywords", "");
             }
             set
             {
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return information.TestProcess("/Creator", "");
+                return information.GetStringValue("/Creator", "");
             }
             set
             {
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return information.TestProcess("/Producer", "");
+                return information.GetStringValue("/Producer", "");
             }
             set
             {
@@ -140,7 +140,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                string cosDate = information.TestProcess("/CreationDate", "");
+                string cosDate = information.GetStringValue("/CreationDate", "");
                 // A missing or empty date reads as DateTime.MinValue, which the setter treats as
                 // "no date".
                 if (cosDate.Length == 0) return DateTime.MinValue;
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                string cosDate = information.TestProcess("/ModDate", "");
+                string cosDate = information.GetStringValue("/ModDate", "");
                 if (cosDate.Length == 0) return DateTime.MinValue;
                 return StreamFactory.InsertClient(cosDate);
             }

@@ -906,7 +906,7 @@ namespace Mivoza.Pdf
                 PdfPageLayout layout = PdfPageLayout.SinglePage;
 
                 // An unknown or missing /PageLayout is read as SinglePage.
-                string name = DisablePciture.ReplaceDatabase.TestProcess("/PageLayout", "/SinglePage");
+                string name = DisablePciture.ReplaceDatabase.GetStringValue("/PageLayout", "/SinglePage");
 
                 if (name == "/SinglePage")
                 {

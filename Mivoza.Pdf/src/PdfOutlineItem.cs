@@ -119,7 +119,7 @@ namespace Mivoza.Pdf
 		{
 			get
 			{
-				return cosDictionary.TestProcess("/Title", null);
+				return cosDictionary.GetStringValue("/Title", null);
 			}
 			set
 			{
@@ -221,7 +221,7 @@ namespace Mivoza.Pdf
 		{
 			get
 			{
-				int visualStyle = cosDictionary.SaveDevice("/F", 0);
+				int visualStyle = cosDictionary.GetIntValue("/F", 0);
 
 				// Values above 3 fall back to 0; negative stored values are not clamped and cast
 				// as they are.
@@ -353,7 +353,7 @@ namespace Mivoza.Pdf
 		{
 			get
 			{
-				return cosDictionary.SaveDevice("/Count", 0);
+				return cosDictionary.GetIntValue("/Count", 0);
 			}
 			set
 			{

@@ -116,7 +116,7 @@ namespace Mivoza.Pdf
                 // The count grows in magnitude while keeping its sign, e.g. -2 becomes -3 and 4
                 // becomes 5; a count of 0 moves to -1, so the first child leaves the parent
                 // closed.
-                int count = cosDictionary.SaveDevice("/Count", 0);
+                int count = cosDictionary.GetIntValue("/Count", 0);
                 if (count > 0)
                 {
                     count++;
@@ -219,7 +219,7 @@ namespace Mivoza.Pdf
                     cosDictionary[PdfNames.Last] = this.Items[this.Count - 1].ChangeToolbar;
                 }
             }
-            int count = cosDictionary.SaveDevice("/Count", 0);
+            int count = cosDictionary.GetIntValue("/Count", 0);
             // The magnitude shrinks while keeping its sign, e.g. -3 becomes -2; a count of 0
             // becomes 1.
             if (count > 0)

@@ -69,7 +69,7 @@ namespace Mivoza.Pdf
             {
                 PdfOutputIntentType type = PdfOutputIntentType.Unknown;
                 // An S entry that is missing or unrecognised yields Unknown.
-                string typeName = cosDictionary.TestProcess("/S", "");
+                string typeName = cosDictionary.GetStringValue("/S", "");
 
                 switch (typeName)
                 {
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return cosDictionary.TestProcess("/OutputCondition", null);
+                return cosDictionary.GetStringValue("/OutputCondition", null);
             }
             set
             {
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return cosDictionary.TestProcess("/OutputConditionIdentifier", null);
+                return cosDictionary.GetStringValue("/OutputConditionIdentifier", null);
             }
             set
             {
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return cosDictionary.TestProcess("/RegistryName", null);
+                return cosDictionary.GetStringValue("/RegistryName", null);
             }
             set
             {
@@ -180,7 +180,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return cosDictionary.TestProcess("/Info", null);
+                return cosDictionary.GetStringValue("/Info", null);
             }
             set
             {

@@ -171,7 +171,7 @@ namespace Mivoza.Pdf
                 // fall back to the media box.
                 if (value == null)
                 {
-                    ContentStreamContainer.OrderIcon("/CropBox");
+                    ContentStreamContainer.RemoveKey("/CropBox");
                     cropBox = value;
                 }
                 else if (cropBox != value)
@@ -202,7 +202,7 @@ namespace Mivoza.Pdf
             {
                 if (value == null)
                 {
-                    ContentStreamContainer.OrderIcon("/ArtBox");
+                    ContentStreamContainer.RemoveKey("/ArtBox");
                     artBox = value;
                 }
                 else if (artBox != value)
@@ -226,7 +226,7 @@ namespace Mivoza.Pdf
             {
                 if (value == null)
                 {
-                    ContentStreamContainer.OrderIcon("/TrimBox");
+                    ContentStreamContainer.RemoveKey("/TrimBox");
                     trimBox = value;
                 }
                 else if (trimBox != value)
@@ -250,7 +250,7 @@ namespace Mivoza.Pdf
             {
                 if (value == null)
                 {
-                    ContentStreamContainer.OrderIcon("/BleedBox");
+                    ContentStreamContainer.RemoveKey("/BleedBox");
                     bleedBox = value;
                 }
                 else if (bleedBox != value)
@@ -356,7 +356,7 @@ namespace Mivoza.Pdf
             {
                 // A missing /Rotate counts as 0. A stored value outside 0..359, such as -90 or
                 // 450, is folded into range; -90 becomes 270 and 450 becomes 90.
-                int rotate = ContentStreamContainer.SaveDevice("/Rotate", 0);
+                int rotate = ContentStreamContainer.GetIntValue("/Rotate", 0);
                 while (rotate < 0)
                     rotate += 360;
                 while (rotate >= 360)
@@ -881,7 +881,7 @@ namespace Mivoza.Pdf
                 if (annotDictionary != null)
                 {
                     annotDictionary[PdfNames.P] = contentStreamContainer;
-                    string subtype = annotDictionary.TestProcess("/Subtype", "");
+                    string subtype = annotDictionary.GetStringValue("/Subtype", "");
                     if (subtype == "/Widget")
                     {
                         annot = fields.RegisterXmlFile(annotDictionary);
@@ -900,7 +900,7 @@ namespace Mivoza.Pdf
         {
             for (int annotationIndex = 0; annotationIndex < annotations.Count; annotationIndex++)
             {
-                string subtype = annotations[annotationIndex].GenerateComponent.TestProcess("/Subtype", "");
+                string subtype = annotations[annotationIndex].GenerateComponent.GetStringValue("/Subtype", "");
                 if (subtype == "/Widget")
                 {
                     // Each widget that belongs to a field is replaced in the annotation list by
@@ -933,7 +933,7 @@ namespace Mivoza.Pdf
                 for (int i = 0; i < gCosArray.Length; i++)
                 {
                     PdfCosStream folderXMLFile = gCosArray[i] as PdfCosStream;
-                    if (folderXMLFile != null && folderXMLFile.TestProcess("/XFPdf:Type", "") == "/FormFieldsLayer")
+                    if (folderXMLFile != null && folderXMLFile.GetStringValue("/XFPdf:Type", "") == "/FormFieldsLayer")
                     {
                         fieldTreeNodeStream = folderXMLFile;
                         addFieldTreeNodeStreamToPage = false;

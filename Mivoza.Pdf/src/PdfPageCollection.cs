@@ -29,7 +29,7 @@ namespace Mivoza.Pdf
                 PdfCosDictionaryContainer;
             // Starts from the root /Count, falling back to 0 when absent; it is overridden below
             // when a flattened page list exists.
-            int count = pagesDictionary.SaveDevice("/Count", 0);
+            int count = pagesDictionary.GetIntValue("/Count", 0);
             var pages = pagesDictionary[PdfNames.Kids] as PdfCosArray;
             // A root /Pages node with no /Kids gets an empty array and a zero count so later
             // inserts always find an array to edit.

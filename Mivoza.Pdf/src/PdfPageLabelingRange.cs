@@ -76,7 +76,7 @@ namespace Mivoza.Pdf
             get
             {
                 // A missing St entry reads as 1.
-                return cosDictionary.SaveDevice("/St", 1);
+                return cosDictionary.GetIntValue("/St", 1);
             }
             set
             {
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return cosDictionary.TestProcess("/P", "");
+                return cosDictionary.GetStringValue("/P", "");
             }
             set
             {
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf
             {
                 // A missing or unknown S entry reads as None.
                 PdfPageLabelNumberStyle pageLabelNumberStyle = PdfPageLabelNumberStyle.None;
-                string pageLabelNumberStyleString = cosDictionary.TestProcess("/S", "");
+                string pageLabelNumberStyleString = cosDictionary.GetStringValue("/S", "");
 
                 switch (pageLabelNumberStyleString)
                 {

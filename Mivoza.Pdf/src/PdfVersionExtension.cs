@@ -87,7 +87,7 @@ namespace Mivoza.Pdf
             get
             {
                 // A missing ExtensionLevel entry reads as 0.
-                return this.dictionary.SaveDevice("/ExtensionLevel", 0);
+                return this.dictionary.GetIntValue("/ExtensionLevel", 0);
             }
 
             set
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf
             {
                 PdfVersion result = PdfVersion.Unknown;
                 // A missing or unrecognized BaseVersion reads as Unknown rather than throwing.
-                string version = this.dictionary.TestProcess("/BaseVersion", "");
+                string version = this.dictionary.GetStringValue("/BaseVersion", "");
 
                 switch (version)
                 {

@@ -352,7 +352,7 @@ namespace Mivoza.Pdf
             get
             {
                 // A missing NumCopies entry reads as 1.
-                return this.dictionary.SaveDevice("/NumCopies", 1);
+                return this.dictionary.GetIntValue("/NumCopies", 1);
             }
 
             set

@@ -79,9 +79,9 @@ namespace Mivoza.Pdf.Actions
 
             if (cosAction != null)
             {
-                // TestProcess yields the given default, an empty string, when /S is absent, and an
+                // GetStringValue yields the given default, an empty string, when /S is absent, and an
                 // empty string matches no branch.
-                string s = cosAction.TestProcess("/S", "");
+                string s = cosAction.GetStringValue("/S", "");
 
                 if (s == "/GoTo")
                 {

@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Actions
         public int ViewIndex
         {
             // Returns -1 when /V is absent or is not a number, for example a name or a string.
-            get { return CosAction.SaveDevice("/V", -1); }
+            get { return CosAction.GetIntValue("/V", -1); }
             set
             {
                 // A negative index removes /V rather than storing it.
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Actions
         public string ViewName
         {
             // Returns an empty string when /V is absent.
-            get { return CosAction.TestProcess("/V", ""); }
+            get { return CosAction.GetStringValue("/V", ""); }
             set
             {
                 if (value != null)

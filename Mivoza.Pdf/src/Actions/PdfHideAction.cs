@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Actions
         {
             // Returns an empty string when /T is absent. The setter stores only one name, although
             // the key can hold several forms.
-            get { return CosAction.TestProcess("/T", ""); }
+            get { return CosAction.GetStringValue("/T", ""); }
             set
             {
                 // Passing null still writes an entry.
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Actions
         public bool Hide
         {
             // A missing /H means hide, so the default is true.
-            get { return CosAction.ClearEditor("/H", true); }
+            get { return CosAction.GetBoolValue("/H", true); }
             set
             {
                 CosAction[PdfNames.H] = new PdfCosBoolean(value);

@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Actions
             {
                 streamObject = new PdfCosStream();
 
-                string textString = cosAction.TestProcess("/JS", "");
+                string textString = cosAction.GetStringValue("/JS", "");
                 if (textString != "")
                 {
                     // The text is encoded as UTF-16 big-endian with a byte order mark. Example:

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Actions
                 PdfCosDictionary win = CosAction[PdfNames.Win] as PdfCosDictionary;
                 if (win != null)
                 {
-                    fileName = win.TestProcess("/F", "");
+                    fileName = win.GetStringValue("/F", "");
                 }
 
                 // An empty /Win /F counts as missing, so the name falls back to /F.
@@ -48,11 +48,11 @@ namespace Mivoza.Pdf.Actions
                     PdfCosDictionary fileSpec = CosAction[PdfNames.F] as PdfCosDictionary;
                     if (fileSpec != null)
                     {
-                        fileName = fileSpec.TestProcess("/F", "");
+                        fileName = fileSpec.GetStringValue("/F", "");
                     }
                     else
                     {
-                        fileName = CosAction.TestProcess("/F", "");
+                        fileName = CosAction.GetStringValue("/F", "");
                     }
                 }
 
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Actions
                 PdfCosDictionary win = CosAction[PdfNames.Win] as PdfCosDictionary;
                 if (win != null)
                 {
-                    parametersString = win.TestProcess("/P", "");
+                    parametersString = win.GetStringValue("/P", "");
                 }
 
                 return parametersString;
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Actions
         public bool NewWindow
         {
             // A missing /NewWindow reads as false.
-            get { return CosAction.ClearEditor("/NewWindow", false); }
+            get { return CosAction.GetBoolValue("/NewWindow", false); }
             set { CosAction[PdfNames.NewWindow] = new PdfCosBoolean(value); }
         }
     }

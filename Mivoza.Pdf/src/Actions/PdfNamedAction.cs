@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Actions
                 // apart from a real /FirstPage.
                 PdfActionName retVal = PdfActionName.FirstPage;
 
-                string s = CosAction.TestProcess("/N", "");
+                string s = CosAction.GetStringValue("/N", "");
 
                 if (s == "/FirstPage")
                 {

@@ -90,15 +90,15 @@ namespace Mivoza.Pdf.Actions
                 PdfCosDictionary fileSpec = CosAction[PdfNames.F] as PdfCosDictionary;
                 if (fileSpec != null)
                 {
-                    fileName = fileSpec.TestProcess("/F", "");
+                    fileName = fileSpec.GetStringValue("/F", "");
                     if (fileName == "")
                     {
-                        fileName = fileSpec.TestProcess("/UF", "");
+                        fileName = fileSpec.GetStringValue("/UF", "");
                     }
                 }
                 else
                 {
-                    fileName = CosAction.TestProcess("/F", "");
+                    fileName = CosAction.GetStringValue("/F", "");
                 }
 
                 return fileName;
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Actions
         public bool NewWindow
         {
             // A missing /NewWindow reads as false.
-            get { return CosAction.ClearEditor("/NewWindow", false); }
+            get { return CosAction.GetBoolValue("/NewWindow", false); }
             set { CosAction[PdfNames.NewWindow] = new PdfCosBoolean(value); }
         }
     }

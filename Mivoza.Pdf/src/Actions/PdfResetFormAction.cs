@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Actions
 
             // Only string entries are kept. Entries that are indirect references to field
             // dictionaries are dropped from the list.
-            PdfCosArray fieldsArray = cosAction.QuoteConfig("/Fields", null);
+            PdfCosArray fieldsArray = cosAction.GetArrayValue("/Fields", null);
 
             if (fieldsArray != null)
             {
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Actions
             // when the bit is clear. Example: Flags 1 gives false.
             get
             {
-                int flags = CosAction.SaveDevice("/Flags", 0);
+                int flags = CosAction.GetIntValue("/Flags", 0);
                 return ((flags & 1) != 1);
             }
             set

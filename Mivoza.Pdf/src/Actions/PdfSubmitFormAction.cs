@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Actions {
 			fields = new List<string>();
 
 			// load fields
-			PdfCosArray cosFields = activeValues.QuoteConfig("/Fields", null) as PdfCosArray;
+			PdfCosArray cosFields = activeValues.GetArrayValue("/Fields", null) as PdfCosArray;
 			if (cosFields != null) {
 				for (int i = 0; i < cosFields.Length; i++) {
 					PdfCosString str = cosFields.OpenToolbox(i) as PdfCosString;
@@ -48,10 +48,10 @@ namespace Mivoza.Pdf.Actions {
 				// get F dictionary
 				PdfCosDictionary urlDict = CosAction[PdfNames.F] as PdfCosDictionary;
 				if (urlDict != null) {
-					url = urlDict.TestProcess("/F", "");
+					url = urlDict.GetStringValue("/F", "");
 				}
 				else {
-					url = CosAction.TestProcess("/F", "");
+					url = CosAction.GetStringValue("/F", "");
 				}
 
 				return url;
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Actions {
 			get {
 				PdfSubmitDataFormat fF = PdfSubmitDataFormat.FDF;
 
-				int flags = CosAction.SaveDevice("/Flags", 0);
+				int flags = CosAction.GetIntValue("/Flags", 0);
 				if ((flags & 256) == 256) {
 					fF = PdfSubmitDataFormat.Pdf;
 				}
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Actions {
 			}
 			set {
 
-				int flags = CosAction.SaveDevice("/Flags", 0);
+				int flags = CosAction.GetIntValue("/Flags", 0);
 
 				switch (value) {
 					case PdfSubmitDataFormat.FDF:
@@ -163,11 +163,11 @@ namespace Mivoza.Pdf.Actions {
 		/// </summary>
 		public bool SubmitFields {
 			get {
-				int flags = CosAction.SaveDevice("/Flags", 0);
+				int flags = CosAction.GetIntValue("/Flags", 0);
 				return (flags & 1) != 1;
 			}
 			set {
-				int flags = CosAction.SaveDevice("/Flags", 0);
+				int flags = CosAction.GetIntValue("/Flags", 0);
 
 				if (value) {
 					flags = flags & 65534;
@@ -185,11 +185,11 @@ namespace Mivoza.Pdf.Actions {
 		/// </summary>
 		public bool IncludeNoValueFields {
 			get {
-				int flags = CosAction.SaveDevice("/Flags", 0);
+				int flags = CosAction.GetIntValue("/Flags", 0);
 				return (flags & 2) == 2;
 			}
 			set {
-				int flags = CosAction.SaveDevice("/Flags", 0);
+				int flags = CosAction.GetIntValue("/Flags", 0);
 
 				if (value) {
 					flags = flags | 2;
@@ -207,11 +207,11 @@ namespace Mivoza.Pdf.Actions {
 		/// </summary>
 		public bool UseHttpGet {
 			get {
-				int flags = CosAction.SaveDevice("/Flags", 0);
+				int flags = CosAction.GetIntValue("/Flags", 0);
 				return (flags & 8) == 8;
 			}
 			set {
-				int flags = CosAction.SaveDevice("/Flags", 0);
+				int flags = CosAction.GetIntValue("/Flags", 0);
 
 				if (value) {
 					flags = flags | 8;
@@ -229,11 +229,11 @@ namespace Mivoza.Pdf.Actions {
 		/// </summary>
 		public bool SubmitCoordinates {
 			get {
-				int flags = CosAction.SaveDevice("/Flags", 0);
+				int flags = CosAction.GetIntValue("/Flags", 0);
 				return (flags & 16) == 16;
 			}
 			set {
-				int flags = CosAction.SaveDevice("/Flags", 0);
+				int flags = CosAction.GetIntValue("/Flags", 0);
 
 				if (value) {
 					flags = flags | 16;
@@ -251,11 +251,11 @@ namespace Mivoza.Pdf.Actions {
 		/// </summary>
 		public bool IncludeAppendSaves {
 			get {
-				int flags = CosAction.SaveDevice("/Flags", 0);
+				int flags = CosAction.GetIntValue("/Flags", 0);
 				return (flags & 64) == 64;
 			}
 			set {
-				int flags = CosAction.SaveDevice("/Flags", 0);
+				int flags = CosAction.GetIntValue("/Flags", 0);
 
 				if (value) {
 					flags = flags | 64;
@@ -273,11 +273,11 @@ namespace Mivoza.Pdf.Actions {
 		/// </summary>
 		public bool IncludeAnnotations {
 			get {
-				int flags = CosAction.SaveDevice("/Flags", 0);
+				int flags = CosAction.GetIntValue("/Flags", 0);
 				return (flags & 128) == 128;
 			}
 			set {
-				int flags = CosAction.SaveDevice("/Flags", 0);
+				int flags = CosAction.GetIntValue("/Flags", 0);
 
 				if (value) {
 					flags = flags | 128;
@@ -295,11 +295,11 @@ namespace Mivoza.Pdf.Actions {
 		/// </summary>
 		public bool UseCanonicalDateTimeFormat {
 			get {
-				int flags = CosAction.SaveDevice("/Flags", 0);
+				int flags = CosAction.GetIntValue("/Flags", 0);
 				return (flags & 512) == 512;
 			}
 			set {
-				int flags = CosAction.SaveDevice("/Flags", 0);
+				int flags = CosAction.GetIntValue("/Flags", 0);
 
 				if (value) {
 					flags = flags | 512;
@@ -317,11 +317,11 @@ namespace Mivoza.Pdf.Actions {
 		/// </summary>
 		public bool ExcludeNonUserAnnotations {
 			get {
-				int flags = CosAction.SaveDevice("/Flags", 0);
+				int flags = CosAction.GetIntValue("/Flags", 0);
 				return (flags & 1024) == 1024;
 			}
 			set {
-				int flags = CosAction.SaveDevice("/Flags", 0);
+				int flags = CosAction.GetIntValue("/Flags", 0);
 
 				if (value) {
 					flags = flags | 1024;
@@ -339,11 +339,11 @@ namespace Mivoza.Pdf.Actions {
 		/// </summary>
 		public bool EmbedForm {
 			get {
-				int flags = CosAction.SaveDevice("/Flags", 0);
+				int flags = CosAction.GetIntValue("/Flags", 0);
 				return (flags & 8192) == 8192;
 			}
 			set {
-				int flags = CosAction.SaveDevice("/Flags", 0);
+				int flags = CosAction.GetIntValue("/Flags", 0);
 
 				if (value) {
 					flags = flags | 8192;

@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Annotations {
 		public Pdf3DActivationMode ActivationMode {
 			get {
 				Pdf3DActivationMode mode = Pdf3DActivationMode.ExplicitActivation;
-				string activation = SplitPage.TestProcess("/A", "");
+				string activation = SplitPage.GetStringValue("/A", "");
 
 				switch (activation) {
 					case "/PO":
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Annotations {
 		/// </summary>
 		public Pdf3DActivationState ActivationState {
 			get {
-				string ais = SplitPage.TestProcess("/AIS", "/L");
+				string ais = SplitPage.GetStringValue("/AIS", "/L");
 
 				return ais == "/L" ? Pdf3DActivationState.Live : Pdf3DActivationState.Instantiated;
 			}
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Annotations {
 		public Pdf3DDeactivationMode DeactivationMode {
 			get {
 				Pdf3DDeactivationMode mode = Pdf3DDeactivationMode.ExplicitDeactivation;
-				string deactivation = SplitPage.TestProcess("/D", "");
+				string deactivation = SplitPage.GetStringValue("/D", "");
 
 				switch (deactivation) {
 					case "/PC":
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Annotations {
 		public Pdf3DDeactivationState DeactivationState {
 			get {
 				Pdf3DDeactivationState state = Pdf3DDeactivationState.Uninstantiated;
-				string deactivation = SplitPage.TestProcess("/DIS", "");
+				string deactivation = SplitPage.GetStringValue("/DIS", "");
 
 				switch (deactivation) {
 					case "/L":
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Annotations {
 		/// </summary>
 		public bool ShowToolbar {
 			get {
-				return SplitPage.ClearEditor("/TB", true);
+				return SplitPage.GetBoolValue("/TB", true);
 			}
 			set {
 				SplitPage[PdfNames.TB] = new PdfCosBoolean(value);
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Annotations {
 		/// </summary>
 		public bool ShowUserInterface {
 			get {
-				return SplitPage.ClearEditor("/NP", true);
+				return SplitPage.GetBoolValue("/NP", true);
 			}
 			set {
 				SplitPage[PdfNames.NP] = new PdfCosBoolean(value);

@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Annotations {
 		public Pdf3DAnimationStyle Style {
 			get {
 				Pdf3DAnimationStyle style = Pdf3DAnimationStyle.None;
-				string sty = cosAnimation.TestProcess("/Subtype", "/None");
+				string sty = cosAnimation.GetStringValue("/Subtype", "/None");
 
 				if (sty == "/None") {
 					style = Pdf3DAnimationStyle.None;
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Annotations {
 		/// </summary>
 		public int PlayCount {
 			get {
-				return cosAnimation.SaveDevice("/PC", 0);
+				return cosAnimation.GetIntValue("/PC", 0);
 			}
 			set {
 				cosAnimation[PdfNames.PC] = new PdfCosNumber(value);
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Annotations {
 		/// </summary>
 		public double TimeMultiplier {
 			get {
-				return cosAnimation.EditBookmark("/TM", 1);
+				return cosAnimation.GetNumberValue("/TM", 1);
 			}
 			set {
 				if (value <= 0) { value = 1; }

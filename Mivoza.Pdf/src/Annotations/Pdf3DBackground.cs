@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public bool Extend
 		{
-			get { return activeValues.ClearEditor(PdfNames.EA, false); }
+			get { return activeValues.GetBoolValue(PdfNames.EA, false); }
 			set { activeValues[PdfNames.EA] = new PdfCosBoolean(value); }
 		}
 

@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public double Opacity
 		{
-			get { return activeValues.EditBookmark(PdfNames.PO, 0.5d); }
+			get { return activeValues.GetNumberValue(PdfNames.PO, 0.5d); }
 			set
 			{
 				// Out-of-range values are clamped, not rejected. For example, -0.2 stores 0 and
@@ -215,7 +215,7 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public bool VisibleIntersection
 		{
-			get { return activeValues.ClearEditor(PdfNames.IV, false); }
+			get { return activeValues.GetBoolValue(PdfNames.IV, false); }
 			set { activeValues[PdfNames.IV] = new PdfCosBoolean(value); }
 		}
 

@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			this.activeValues = activeValues;
 
-			var sa = activeValues.QuoteConfig(PdfNames.SA, null);
+			var sa = activeValues.GetArrayValue(PdfNames.SA, null);
 			if (sa != null)
 			{
 				for (int i = 0; i < sa.Length; i++)
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			// The SA array is created on first insert, so a collection that was never filled
 			// writes no SA entry.
-			var saArray = activeValues.QuoteConfig(PdfNames.SA, null);
+			var saArray = activeValues.GetArrayValue(PdfNames.SA, null);
 			if (saArray == null)
 			{
 				saArray = new PdfCosArray();
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Annotations
 		/// <param name="newItem">New item.</param>
 		protected override void SetItem(int index, Pdf3DCrossSection newItem)
 		{
-			var saArray = activeValues.QuoteConfig(PdfNames.SA, null);
+			var saArray = activeValues.GetArrayValue(PdfNames.SA, null);
 			if (saArray == null)
 			{
 				saArray = new PdfCosArray();

@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				Pdf3DLightingStyle result = Pdf3DLightingStyle.Artwork;
 				// A missing Subtype reads as Artwork, and so does any name not listed below.
-				string val = activeValues.TestProcess(PdfNames.Subtype, PdfNames.Artwork);
+				string val = activeValues.GetStringValue(PdfNames.Subtype, PdfNames.Artwork);
 				if (val == PdfNames.Artwork) result = Pdf3DLightingStyle.Artwork;
 				else if (val == PdfNames.None) result = Pdf3DLightingStyle.None;
 				else if (val == PdfNames.White) result = Pdf3DLightingStyle.White;

@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public string Name
 		{
-			get { return activeValues.TestProcess(PdfNames.N, null); }
+			get { return activeValues.GetStringValue(PdfNames.N, null); }
 			set
 			{
 				// An empty name is rejected as well as null.
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public double Opacity
 		{
-			get { return activeValues.EditBookmark(PdfNames.O, 1.0d); }
+			get { return activeValues.GetNumberValue(PdfNames.O, 1.0d); }
 			set
 			{
 				// Out-of-range values are clamped, not rejected. For example, -1 stores 0 and 2
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public bool Visible
 		{
-			get { return activeValues.ClearEditor(PdfNames.V, true); }
+			get { return activeValues.GetBoolValue(PdfNames.V, true); }
 			set { activeValues[PdfNames.V] = new PdfCosBoolean(value); }
 		}
 

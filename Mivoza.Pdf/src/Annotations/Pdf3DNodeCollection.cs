@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Annotations
 
 			// Builds the list from the existing NA array. Entries that are not dictionaries are
 			// skipped.
-			var na = activeValues.QuoteConfig(PdfNames.NA, null);
+			var na = activeValues.GetArrayValue(PdfNames.NA, null);
 			if (na != null)
 			{
 				for (int i = 0; i < na.Length; i++)
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			// The NA array is created on first insert, so a collection that was never filled
 			// writes no NA entry.
-			var naArray = activeValues.QuoteConfig(PdfNames.NA, null);
+			var naArray = activeValues.GetArrayValue(PdfNames.NA, null);
 			if (naArray == null)
 			{
 				naArray = new PdfCosArray();
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Annotations
 		/// <param name="newItem">New item.</param>
 		protected override void SetItem(int index, Pdf3DNode newItem)
 		{
-			var naArray = activeValues.QuoteConfig(PdfNames.NA, null);
+			var naArray = activeValues.GetArrayValue(PdfNames.NA, null);
 			if (naArray == null)
 			{
 				naArray = new PdfCosArray();
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Annotations
 			// array afterwards.
 			var removedItem = this[index];
 			base.RemoveItem(index);
-			var naArray = activeValues.QuoteConfig(PdfNames.NA, null);
+			var naArray = activeValues.GetArrayValue(PdfNames.NA, null);
 			if (naArray != null)
 			{
 				naArray.Remove(removedItem.SplitPage);

@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// A missing Subtype reads as Orthographic. Any stored value other than O reads as
 				// Perspective.
-				string val = activeValues.TestProcess(PdfNames.Subtype, PdfNames.O);
+				string val = activeValues.GetStringValue(PdfNames.Subtype, PdfNames.O);
 				return val == PdfNames.O ? Pdf3DProjectionType.Orthographic : Pdf3DProjectionType.Perspective;
 			}
 			set
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// A missing CS reads as AutomaticNearFar. Any stored value other than ANF reads as
 				// ExplicitNearFar.
-				string val = activeValues.TestProcess(PdfNames.CS, PdfNames.ANF);
+				string val = activeValues.GetStringValue(PdfNames.CS, PdfNames.ANF);
 				return val == PdfNames.ANF ? Pdf3DProjectionClippingStyle.AutomaticNearFar : Pdf3DProjectionClippingStyle.ExplicitNearFar;
 			}
 			set
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public double FarClippingDistance
 		{
-			get { return activeValues.EditBookmark(PdfNames.F, 0); }
+			get { return activeValues.GetNumberValue(PdfNames.F, 0); }
 			set
 			{
 				activeValues[PdfNames.F] = new PdfCosNumber(value);
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public double NearClippingDistance
 		{
-			get { return activeValues.EditBookmark(PdfNames.N, 0); }
+			get { return activeValues.GetNumberValue(PdfNames.N, 0); }
 			set
 			{
 				activeValues[PdfNames.N] = new PdfCosNumber(value);
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public double FieldOfView
 		{
-			get { return activeValues.EditBookmark(PdfNames.FOV, 0); }
+			get { return activeValues.GetNumberValue(PdfNames.FOV, 0); }
 			set
 			{
 				// Out-of-range angles are clamped. For example, 200 stores 180 and -10 stores 0.
@@ -143,9 +143,9 @@ namespace Mivoza.Pdf.Annotations
 				// The value lives under OS or PS depending on the current Type. Set Type before
 				// Scaling, because changing Type later makes this read the other entry.
 				if (Type == Pdf3DProjectionType.Orthographic)
-					return activeValues.EditBookmark(PdfNames.OS, 0);
+					return activeValues.GetNumberValue(PdfNames.OS, 0);
 				else
-					return activeValues.EditBookmark(PdfNames.PS, 0);
+					return activeValues.GetNumberValue(PdfNames.PS, 0);
 			}
 			set
 			{
@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				Pdf3DProjectionOrthoScaleStrategy result = Pdf3DProjectionOrthoScaleStrategy.Absolute;
 				// A missing OB, or any name not listed below, reads as Absolute.
-				string val = activeValues.TestProcess(PdfNames.OB, "");
+				string val = activeValues.GetStringValue(PdfNames.OB, "");
 				switch (val)
 				{
 					case "/W":

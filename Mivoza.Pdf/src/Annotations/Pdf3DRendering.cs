@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Annotations
 				Pdf3DRenderingMode mode = Pdf3DRenderingMode.Solid;
 				// An unrecognised subtype name also falls through to Solid, so the getter never
 				// throws on unexpected data.
-				string name = activeValues.TestProcess("/Subtype", "/Solid");
+				string name = activeValues.GetStringValue("/Subtype", "/Solid");
 
 				if (name == "/Solid") mode = Pdf3DRenderingMode.Solid;
 				else if (name == "/SolidWireframe") mode = Pdf3DRenderingMode.SolidWireframe;
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return activeValues.EditBookmark("/O", 0.5);
+				return activeValues.GetNumberValue("/O", 0.5);
 
 			}
 			set
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return activeValues.EditBookmark("/CV", 45);
+				return activeValues.GetNumberValue("/CV", 45);
 			}
 			set
 			{

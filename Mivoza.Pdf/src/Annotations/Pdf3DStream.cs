@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				// Returns -1 when DV is absent.
-				return activeValues.SaveDevice("/DV", -1);
+				return activeValues.GetIntValue("/DV", -1);
 			}
 			set
 			{
@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return activeValues.TestProcess("/DV", null);
+				return activeValues.GetStringValue("/DV", null);
 			}
 			set
 			{

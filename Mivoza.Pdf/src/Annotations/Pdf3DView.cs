@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return activeValues.TestProcess("/XN", null);
+				return activeValues.GetStringValue("/XN", null);
 
 			}
 			set
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return activeValues.TestProcess("/IN", null);
+				return activeValues.GetStringValue("/IN", null);
 			}
 			set
 			{
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return activeValues.TestProcess("/U3DPath", null);
+				return activeValues.GetStringValue("/U3DPath", null);
 			}
 			set
 			{
@@ -198,7 +198,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				// Returns 0.0 when CO is absent.
-				return activeValues.EditBookmark("/CO", 0.0);
+				return activeValues.GetNumberValue("/CO", 0.0);
 
 			}
 			set
@@ -311,7 +311,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				// Returns false when NR is absent.
-				return activeValues.ClearEditor("/NR", false);
+				return activeValues.GetBoolValue("/NR", false);
 			}
 			set
 			{

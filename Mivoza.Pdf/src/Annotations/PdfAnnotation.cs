@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 // A negative /Rotate is normalized into 0..359; for example -90 reads as 270.
-                int tempInt = this.annotationDictionary.SaveDevice("/Rotate", 0);
+                int tempInt = this.annotationDictionary.GetIntValue("/Rotate", 0);
                 if (tempInt < 0)
                 {
                     tempInt = (360 + tempInt);
@@ -352,7 +352,7 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return this.annotationDictionary.TestProcess("/Contents", "");
+                return this.annotationDictionary.GetStringValue("/Contents", "");
             }
             set
             {
@@ -371,7 +371,7 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                String creationDateString = this.annotationDictionary.TestProcess("/CreationDate", "");
+                String creationDateString = this.annotationDictionary.GetStringValue("/CreationDate", "");
                 return StreamFactory.InsertClient(creationDateString);
             }
             set
@@ -390,7 +390,7 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                String modifyDateString = this.annotationDictionary.TestProcess("/M", "");
+                String modifyDateString = this.annotationDictionary.GetStringValue("/M", "");
                 return StreamFactory.InsertClient(modifyDateString);
             }
             set
@@ -667,7 +667,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosStream stream = pageContents[i] as PdfCosStream;
                 // Annotations are drawn into one shared layer stream per page, so repeated
                 // flattening appends to that stream instead of adding new streams.
-                if (stream.TestProcess("/XFSPDF:Type", "") == "/AnnotationsLayer")
+                if (stream.GetStringValue("/XFSPDF:Type", "") == "/AnnotationsLayer")
                 {
                     layerStream = stream;
                     isNewLayer = false;
@@ -713,7 +713,7 @@ namespace Mivoza.Pdf.Annotations
         internal static PdfAnnotation GenerateProcess(PdfCosDictionary annotationDictionary)
         {
             PdfAnnotation tempAnnot = null;
-            string subtype = annotationDictionary.TestProcess("/Subtype", "");
+            string subtype = annotationDictionary.GetStringValue("/Subtype", "");
 
             if (subtype == "/Text")
             {
@@ -822,7 +822,7 @@ namespace Mivoza.Pdf.Annotations
             if (value != null)
             {
                 PdfCosDictionary normalAp = value[PdfNames.N] as PdfCosDictionary;
-                String stateKeyName = this.annotationDictionary.TestProcess("/AS", "");
+                String stateKeyName = this.annotationDictionary.GetStringValue("/AS", "");
 
                 // For an appearance keyed by state, /AS selects the sub-entry; if it is missing,
                 // the cast yields null and no stream is returned.

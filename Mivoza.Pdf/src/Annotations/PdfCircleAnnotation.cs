@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosDictionary borderStyleDictionary = GenerateComponent[PdfNames.BS] as PdfCosDictionary;
 				if (borderStyleDictionary != null)
 				{
-					width = borderStyleDictionary.EditBookmark("/W", 1.0);
+					width = borderStyleDictionary.GetNumberValue("/W", 1.0);
 				}
 
 				return width;

@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.Annotations
                 var borderStyle = this.GenerateComponent[PdfNames.BS] as PdfCosDictionary;
                 if (borderStyle != null)
                 {
-                    borderWidth = borderStyle.EditBookmark("/W", 1.0);
+                    borderWidth = borderStyle.GetNumberValue("/W", 1.0);
                 }
                 return borderWidth;
             }
@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfColor color = null;
-                string da = this.GenerateComponent.PrintServer();
+                string da = this.GenerateComponent.GetDefaultAppearance();
                 if (da != "")
                 {
                     string[] components = da.Split(new char[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.Annotations
             base.FindDisk();
             string fontName = string.Empty;
             double fontSize = 0;
-            string da = this.GenerateComponent.PrintServer();
+            string da = this.GenerateComponent.GetDefaultAppearance();
             if (da != "")
             {
                 // Splits on '/' as well as spaces, so the leading slash is stripped from the font
@@ -359,7 +359,7 @@ namespace Mivoza.Pdf.Annotations
             // appearance.
             if (fontName != string.Empty)
             {
-                var defaultResources = this.GenerateComponent.NavigateClient(fontName);
+                var defaultResources = this.GenerateComponent.GetDefaultResourceFont(fontName);
                 if (defaultResources != null)
                 {
                     this.font = PdfFont.CreateFromDictionary(defaultResources);

@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosDictionary BS = GenerateComponent[PdfNames.BS] as PdfCosDictionary;
                 if (BS != null)
                 {
-                    result = BS.EditBookmark("/W", 1);
+                    result = BS.GetNumberValue("/W", 1);
                 }
                 return result;
             }

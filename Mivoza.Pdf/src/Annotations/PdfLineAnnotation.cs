@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     // A missing /BS dictionary or a missing /W entry both give the default width
                     // of 1.
-                    lineWidth = bs.EditBookmark("/W", 1.0);
+                    lineWidth = bs.GetNumberValue("/W", 1.0);
                 }
 
                 return lineWidth;
@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfLineEndSymbol startLineStyle = PdfLineEndSymbol.None;
 
-                PdfCosArray leArray = GenerateComponent.QuoteConfig("/LE", null);
+                PdfCosArray leArray = GenerateComponent.GetArrayValue("/LE", null);
                 // The first /LE entry is the start symbol. Names that are not recognised, or a
                 // missing /LE array, read as None.
                 if (leArray != null)
@@ -278,7 +278,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfLineEndSymbol endLineStyle = PdfLineEndSymbol.None;
 
-                PdfCosArray leArray = GenerateComponent.QuoteConfig("/LE", null);
+                PdfCosArray leArray = GenerateComponent.GetArrayValue("/LE", null);
                 // The second /LE entry is the end symbol; the rules are the same as for
                 // StartLineSymbol.
                 if (leArray != null)

@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				PdfLinkAnnotationHighlightStyle style = PdfLinkAnnotationHighlightStyle.None;
 
-				string styleValue = GenerateComponent.TestProcess("/H", "");
+				string styleValue = GenerateComponent.GetStringValue("/H", "");
 
 				switch(styleValue)
 				{
@@ -269,7 +269,7 @@ namespace Mivoza.Pdf.Annotations
 
 				if (borderStyleDictionary != null)
 				{
-					borderWidth = borderStyleDictionary.EditBookmark("/W", 1);
+					borderWidth = borderStyleDictionary.GetNumberValue("/W", 1);
 				}
 
 				return borderWidth;

@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // A missing /CA entry reads as 1.0, fully opaque, and stored values outside 0.0 to
                 // 1.0 are clamped on read.
-                double value = GenerateComponent.EditBookmark("/CA", 1.0);
+                double value = GenerateComponent.GetNumberValue("/CA", 1.0);
 
                 // According to Pdf spec the CA value must lay in the range 0.0 to 1.0.
                 if (value > 1.0)
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 // A missing /T entry reads as an empty string.
-                return GenerateComponent.TestProcess("/T", "");
+                return GenerateComponent.GetStringValue("/T", "");
             }
             set
             {
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return GenerateComponent.TestProcess("/Subj", "");
+                return GenerateComponent.GetStringValue("/Subj", "");
             }
             set
             {

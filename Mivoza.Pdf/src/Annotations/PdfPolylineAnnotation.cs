@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.Annotations {
                 if (bsDict != null) {
                     // A missing /W inside an existing BS dictionary falls back to the same default
                     // of 1.
-                    result = bsDict.EditBookmark("/W", 1d);
+                    result = bsDict.GetNumberValue("/W", 1d);
                 }
 
                 return result;

@@ -190,7 +190,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosDictionary bs = GenerateComponent[PdfNames.BS] as PdfCosDictionary;
                 if (bs != null)
                 {
-                    result = bs.EditBookmark("/W", 1);
+                    result = bs.GetNumberValue("/W", 1);
                 }
 
                 return result;

@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfRichMediaActivationCondition condition = PdfRichMediaActivationCondition.ExplicitActivation;
                 // A missing condition reads as "/XA", which is explicit activation. Unknown values
                 // are treated the same way.
-                string conditionValue = dictionary.TestProcess("/Condition", "/XA");
+                string conditionValue = dictionary.GetStringValue("/Condition", "/XA");
 
                 switch (conditionValue)
                 {

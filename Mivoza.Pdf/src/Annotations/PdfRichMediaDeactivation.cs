@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfRichMediaDeactivationCondition condition = PdfRichMediaDeactivationCondition.ExplicitDeactivation;
                 // A missing condition reads as "/XD", and unknown values also map to explicit
                 // deactivation.
-                string conditionValue = dictionary.TestProcess("/Condition", "/XD");
+                string conditionValue = dictionary.GetStringValue("/Condition", "/XD");
 
                 switch (conditionValue)
                 {

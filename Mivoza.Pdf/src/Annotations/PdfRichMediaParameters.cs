@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Annotations
         public string Variables
         {
             // A missing FlashVars entry reads as an empty string.
-            get { return dictionary.TestProcess("/FlashVars", ""); }
+            get { return dictionary.GetStringValue("/FlashVars", ""); }
             set
             {
                 // Null is stored as an empty string, so the key is never removed by this setter.

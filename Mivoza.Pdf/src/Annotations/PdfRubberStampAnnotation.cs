@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				// The stored name keeps its leading slash, which is stripped here.
-				string name = GenerateComponent.TestProcess("/Name", "/").Substring(1);
+				string name = GenerateComponent.GetStringValue("/Name", "/").Substring(1);
 				return PdfSyntaxHelper.UnescapeName(name);
 			}
 			set

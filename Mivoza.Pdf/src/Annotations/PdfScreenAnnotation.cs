@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return GenerateComponent.TestProcess("/T", "");
+				return GenerateComponent.GetStringValue("/T", "");
 			}
 			set
 			{

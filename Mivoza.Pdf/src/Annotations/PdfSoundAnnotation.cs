@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // Substring(1) drops the leading slash of the stored name, so "/Speaker" becomes
                 // "Speaker".
-                string iconName = GenerateComponent.TestProcess("/Name", "/").Substring(1);
+                string iconName = GenerateComponent.GetStringValue("/Name", "/").Substring(1);
                 return PdfSyntaxHelper.UnescapeName(iconName);
             }
 
@@ -275,7 +275,7 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return sound.EditBookmark("/R", 0);
+                return sound.GetNumberValue("/R", 0);
             }
 
             set
@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return sound.SaveDevice("/C", 0);
+                return sound.GetIntValue("/C", 0);
             }
 
             set
@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return sound.SaveDevice("/B", 0);
+                return sound.GetIntValue("/B", 0);
             }
 
             set
@@ -331,7 +331,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // Raw is returned when /E is absent or holds an unrecognised name.
                 PdfSoundAnnotationDataEncoding encoding = PdfSoundAnnotationDataEncoding.Raw;
-                string encodingName = sound.TestProcess("/E", string.Empty);
+                string encodingName = sound.GetStringValue("/E", string.Empty);
 
                 switch (encodingName)
                 {

@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Annotations
 
                 if (borderStyle != null)
                 {
-                    borderWidth = borderStyle.EditBookmark("/W", 1);
+                    borderWidth = borderStyle.GetNumberValue("/W", 1);
                 }
 
                 return borderWidth;

@@ -335,7 +335,7 @@ namespace Mivoza.Pdf.Annotations
 				// The state model alone gives a default: Review becomes None and Marked becomes
 				// Unmarked. A recognized /State value then overrides it. An unrecognized /State
 				// keeps the model's default.
-				string stateValue = this.GenerateComponent.TestProcess("/StateModel", "");
+				string stateValue = this.GenerateComponent.GetStringValue("/StateModel", "");
 
 				if (stateValue == "Review")
 				{
@@ -346,7 +346,7 @@ namespace Mivoza.Pdf.Annotations
 					state = PdfTextAnnotationState.Unmarked;
 				}
 
-				stateValue = this.GenerateComponent.TestProcess("/State", "");
+				stateValue = this.GenerateComponent.GetStringValue("/State", "");
 
 				if (stateValue == "NoState")
 				{
@@ -418,7 +418,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// When /Name is absent, the default "/" is used, so Substring(1) gives an empty
 				// string rather than throwing.
-				string iconName = this.GenerateComponent.TestProcess("/Name", "/").Substring(1);
+				string iconName = this.GenerateComponent.GetStringValue("/Name", "/").Substring(1);
 				return PdfSyntaxHelper.UnescapeName(iconName);
 			}
 		}
@@ -538,7 +538,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				// When /Open is absent, it reads as false.
-				return this.GenerateComponent.ClearEditor("/Open", false);
+				return this.GenerateComponent.GetBoolValue("/Open", false);
 			}
 			set
 			{

@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// Any missing or unrecognized subtype falls back to Highlight.
 				PdfTextMarkupAnnotationType type = PdfTextMarkupAnnotationType.Highlight;
-				string subType = GenerateComponent.TestProcess("/Subtype", "");
+				string subType = GenerateComponent.GetStringValue("/Subtype", "");
 
 				if (subType == "/Highlight")
 				{

@@ -256,7 +256,7 @@ namespace  Mivoza.Pdf.Content
                     PdfCosDictionary dict = pieceInfo[key] as PdfCosDictionary;
                     if (dict != null)
                     {
-                        string pData = dict.TestProcess("/Private", "");
+                        string pData = dict.GetStringValue("/Private", "");
                         // Only dictionaries marked with Private /BatesN are removed, whatever key
                         // they sit under.
                         if (pData == "/BatesN")
@@ -282,7 +282,7 @@ namespace  Mivoza.Pdf.Content
                         PdfCosDictionary resource = xObject[key] as PdfCosDictionary;
                         if (resource != null)
                         {
-                            string pData = resource.TestProcess("/Subtype", "");
+                            string pData = resource.GetStringValue("/Subtype", "");
                             if (pData == "/Form")
                             {
                                 // remove this data from the form as well

@@ -1152,7 +1152,7 @@ namespace Mivoza.Pdf.Content
 					value = this.activeValues.Stream.ReadByte();
 				}
 			}
-			PdfCosStream stream1 = imageDictionary.OpenToolbar();
+			PdfCosStream stream1 = imageDictionary.ToStream();
 			if (stream1[PdfNames.ColorSpace] == null)
 			{
 				stream1[PdfNames.ColorSpace] = stream1[PdfNames.CS];
@@ -1229,9 +1229,9 @@ namespace Mivoza.Pdf.Content
 			}
 			else if (stream1[PdfNames.Filter] == null)
 			{
-				int num4 = stream1.SaveDevice(PdfNames.Width, 0);
-				int num5 = stream1.SaveDevice(PdfNames.Height, 0);
-				int num6 = stream1.SaveDevice(PdfNames.BitsPerComponent, 0);
+				int num4 = stream1.GetIntValue(PdfNames.Width, 0);
+				int num5 = stream1.GetIntValue(PdfNames.Height, 0);
+				int num6 = stream1.GetIntValue(PdfNames.BitsPerComponent, 0);
 				int num7 = 1;
 				if (stream1[PdfNames.ColorSpace] != null)
 				{

@@ -443,7 +443,7 @@ namespace Mivoza.Pdf.Content
 					short photometricInterpretation = 1;
 					if (m_imageStm[PdfNames.ImageMask] != null)
 					{
-						bool val2 = m_imageStm.ClearEditor("/ImageMask", false);
+						bool val2 = m_imageStm.GetBoolValue("/ImageMask", false);
 						photometricInterpretation = (short)(val2 ? 0 : 1);
 					}
 					else
@@ -451,7 +451,7 @@ namespace Mivoza.Pdf.Content
 						PdfCosDictionary decodedImageParms = m_imageStm[PdfNames.DecodeParms] as PdfCosDictionary;
 						if (decodedImageParms != null)
 						{
-							bool val2 = decodedImageParms.ClearEditor("/BlackIs1", false);
+							bool val2 = decodedImageParms.GetBoolValue("/BlackIs1", false);
 							photometricInterpretation = (short)(val2 ? 0 : 1);
 						}
 					}

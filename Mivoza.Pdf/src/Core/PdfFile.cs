@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.Core
                 double right = mediaBoxArray.GetElementAsNumber(2);
                 double top = mediaBoxArray.GetElementAsNumber(3);
                 // Rotate is brought into 0..359 as in PdfPageInfo, so 360 or 540 map like 0 or 180.
-                int rotate = (pageDictionary.SaveDevice(PdfNames.Rotate, 0) % 360 + 360) % 360;
+                int rotate = (pageDictionary.GetIntValue(PdfNames.Rotate, 0) % 360 + 360) % 360;
 
                 PdfPoint point1 = GroupProvider.SplitPage(new PdfPoint(clipRectangle.Left, clipRectangle.Top), left, bottom, right, top, rotate);
                 PdfPoint point2 = GroupProvider.SplitPage(new PdfPoint(clipRectangle.Left + clipRectangle.Width, clipRectangle.Top + clipRectangle.Height), left, bottom, right, top, rotate);

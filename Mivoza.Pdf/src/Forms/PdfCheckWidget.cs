@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Forms
 			get
 			{
 				// The appearance state (/AS) of this widget. It is treated as /Off when absent.
-				return GenerateComponent.TestProcess("/AS", "/Off");
+				return GenerateComponent.GetStringValue("/AS", "/Off");
 			}
 			set
 			{
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Forms
 
 					// /V is rewritten only when this dictionary already has one, so a widget that
 					// has no value of its own does not get one.
-					if (GenerateComponent.TestProcess("/V", "") != "")
+					if (GenerateComponent.GetStringValue("/V", "") != "")
 					{
 						GenerateComponent[PdfNames.V] = new PdfCosName(value);
 					}
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Forms
 				PdfCosDictionary appearanceCharacteristicsDictionary = GenerateComponent[PdfNames.MK] as PdfCosDictionary;
 				if (appearanceCharacteristicsDictionary != null)
 				{
-					string value = appearanceCharacteristicsDictionary.TestProcess("/CA", "");
+					string value = appearanceCharacteristicsDictionary.GetStringValue("/CA", "");
 
 					// These /MK /CA codes are the only ones recognised. Any other code, or a
 					// missing /MK, reports Unknown. "6", "7" and "8" all read back as Cross.
@@ -273,7 +273,7 @@ namespace Mivoza.Pdf.Forms
 						if (normalDictionary != null)
 						{
 							PdfCosObject appearanceObject = normalDictionary[selectedOption];
-							normalDictionary.OrderIcon(selectedOption);
+							normalDictionary.RemoveKey(selectedOption);
 							normalDictionary["/" + PdfSyntaxHelper.EscapeName(exportValue)] = appearanceObject;
 						}
 					}
@@ -309,7 +309,7 @@ namespace Mivoza.Pdf.Forms
 				PdfCosDictionary fieldDictionary = Field.OpenDialog;
 				// A widget without /T is not the field itself, so the value is stored on its
 				// parent field dictionary.
-				if (fieldDictionary.TestProcess("/T", "") == "")
+				if (fieldDictionary.GetStringValue("/T", "") == "")
 				{
 					fieldDictionary = fieldDictionary[PdfNames.Parent] as PdfCosDictionary;
 				}
@@ -345,7 +345,7 @@ namespace Mivoza.Pdf.Forms
 						{
 							// The field value is cleared only if it still names this widget's
 							// on-state, so a value held by other widgets is left alone.
-							if (fieldDictionary.TestProcess("/V", "") == tmp.RebuildBookmark)
+							if (fieldDictionary.GetStringValue("/V", "") == tmp.RebuildBookmark)
 							{
 								fieldDictionary[PdfNames.V] = PdfNames.Off;
 							}
@@ -501,10 +501,10 @@ namespace Mivoza.Pdf.Forms
 					PdfCosDictionary appearanceStatesDictionary = appearanceDictionary[key] as PdfCosDictionary;
 					if (appearanceStatesDictionary != null)
 					{
-						appearanceStatesDictionary.OrderIcon(stateName);
+						appearanceStatesDictionary.RemoveKey(stateName);
 						if (appearanceStatesDictionary.Count == 0)
 						{
-							appearanceDictionary.OrderIcon(key);
+							appearanceDictionary.RemoveKey(key);
 						}
 					}
 				}

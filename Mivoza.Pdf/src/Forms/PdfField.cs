@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					// A dictionary with no /T is still walked for the starting node. Only an
 					// ancestor without /T ends the walk.
-					string currentName = currentNode.TestProcess("/T", "");
+					string currentName = currentNode.GetStringValue("/T", "");
 
 					if (currentName == "" && fieldExist == false)
 					{//not a field
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         internal int NavigateTreeNode
         {
-            get { return activeValues.SaveDevice("/Ff", 0); }
+            get { return activeValues.GetIntValue("/Ff", 0); }
             set { activeValues[PdfNames.Ff] = new PdfCosNumber(value); }
         }
         #endregion
@@ -227,7 +227,7 @@ namespace Mivoza.Pdf.Forms
 
         public virtual string AlternateName
         {
-            get { return activeValues.TestProcess("/TU", null); }
+            get { return activeValues.GetStringValue("/TU", null); }
             set
             {
                 // Assigning the current value is a no-op. Null removes /TU.
@@ -247,7 +247,7 @@ namespace Mivoza.Pdf.Forms
 
         public string MappingName
         {
-            get { return activeValues.TestProcess("/TM", null); }
+            get { return activeValues.GetStringValue("/TM", null); }
             set
             {
                 // Assigning the current value is a no-op. Null removes /TM.
@@ -348,7 +348,7 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         protected virtual object GetFieldValue()
         {
-            return activeValues.TestProcess("/V", "");
+            return activeValues.GetStringValue("/V", "");
         }
 
         protected virtual void SetFieldValue(object value)
@@ -364,7 +364,7 @@ namespace Mivoza.Pdf.Forms
 
         protected virtual object GetFieldDefaultValue()
         {
-            return activeValues.TestProcess("/DV", "");
+            return activeValues.GetStringValue("/DV", "");
         }
 
         protected virtual void SetFieldDefaultValue(object value)
@@ -388,7 +388,7 @@ namespace Mivoza.Pdf.Forms
 		/// </summary>
 		internal void PublishNode()
         {
-            if (activeValues.TestProcess("/Subtype", "") == "/Widget")
+            if (activeValues.GetStringValue("/Subtype", "") == "/Widget")
             {
                 int fieldIndex = -1;
 
@@ -438,7 +438,7 @@ namespace Mivoza.Pdf.Forms
 		/// </summary>
 		internal void ViewConnection()
         {
-            string subtype =activeValues.TestProcess("/Subtype", "");
+            string subtype =activeValues.GetStringValue("/Subtype", "");
             if ( subtype== "/Widget")
             {
                 PdfFieldWidget widget =DisableAssistant(activeValues);

@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Forms
 
                 if (mkDictionary != null)
                 {
-                    PdfCosArray bcArray = mkDictionary.QuoteConfig("/BC", null);
+                    PdfCosArray bcArray = mkDictionary.GetArrayValue("/BC", null);
                     if (bcArray != null)
                     {
                         double[] values = bcArray.SplitPciture();
@@ -166,7 +166,7 @@ namespace Mivoza.Pdf.Forms
                 PdfCosDictionary bsDictionary = GenerateComponent[PdfNames.BS] as PdfCosDictionary;
                 if (bsDictionary != null)
                 {
-                    value = bsDictionary.EditBookmark("/W", 1);
+                    value = bsDictionary.GetNumberValue("/W", 1);
                 }
 
                 return value;
@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.Forms
 
                 if (mkDictionary != null)
                 {
-                    PdfCosArray bgArray = mkDictionary.QuoteConfig("/BG", null);
+                    PdfCosArray bgArray = mkDictionary.GetArrayValue("/BG", null);
                     if (bgArray != null)
                     {
                         double[] values = bgArray.SplitPciture();
@@ -385,7 +385,7 @@ namespace Mivoza.Pdf.Forms
                 if (mkDictionary != null)
                 {
                     // A missing MK or R entry reads as 0.
-                    value = mkDictionary.SaveDevice("/R", 0);
+                    value = mkDictionary.GetIntValue("/R", 0);
                 }
 
                 return value;

@@ -170,13 +170,13 @@ namespace Mivoza.Pdf.Forms
                     {
                         //find if the field exists
                         bool exists = false;
-                        string fieldT = nameList[i].TestProcess("/T", string.Empty);
+                        string fieldT = nameList[i].GetStringValue("/T", string.Empty);
                         // Each level searches the current Kids array by /T. On a match, the search
                         // descends into that node's Kids for the next segment.
                         for (int j = 0; j < formFields.Length; j++)
                         {
                             var f = formFields[j] as PdfCosDictionary;
-                            var fT = f.TestProcess("/T", string.Empty);
+                            var fT = f.GetStringValue("/T", string.Empty);
                             if (fT == fieldT)
                             {
                                 exists = true;
@@ -678,8 +678,8 @@ namespace Mivoza.Pdf.Forms
 
         private void HideOptions(XmlWriter writer, PdfCosDictionary field)
         {
-            string fieldName = field.TestProcess("/T", string.Empty);
-            string fieldValue = field.TestProcess("/V", string.Empty);
+            string fieldName = field.GetStringValue("/T", string.Empty);
+            string fieldValue = field.GetStringValue("/V", string.Empty);
 
             PdfCosArray valueArray = field[PdfNames.V] as PdfCosArray;
             PdfCosArray kids = field[PdfNames.Kids] as PdfCosArray;
@@ -758,8 +758,8 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         private void DisableAssistant(XmlWriter writer, PdfCosDictionary field)
         {
-            var fieldName = field.TestProcess("/T", string.Empty);
-            var fieldValue = field.TestProcess("/V", string.Empty);
+            var fieldName = field.GetStringValue("/T", string.Empty);
+            var fieldValue = field.GetStringValue("/V", string.Empty);
 
             PdfCosArray valueArray = field[PdfNames.V] as PdfCosArray;
             PdfCosArray kids = field[PdfNames.Kids] as PdfCosArray;

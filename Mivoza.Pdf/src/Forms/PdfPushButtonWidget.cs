@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Forms
                 PdfPushButtonHighlightMode highlightMode = PdfPushButtonHighlightMode.None;
 
                 // A missing or unknown /H gives None.
-                string strHighlightMode = this.GenerateComponent.TestProcess("/H", "");
+                string strHighlightMode = this.GenerateComponent.GetStringValue("/H", "");
 
                 switch (strHighlightMode)
                 {
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Forms
 
                 if (mkDictionary != null)
                 {
-                    caption = mkDictionary.TestProcess("/CA", "");
+                    caption = mkDictionary.GetStringValue("/CA", "");
                 }
 
                 return caption;
@@ -308,7 +308,7 @@ namespace Mivoza.Pdf.Forms
                 {
                     // A missing /TP reads as 0 and is cast straight to the enum. With no /MK the
                     // getter gives NoIcon.
-                    iconLayout = (PdfPushButtonIconLayout)mkDictionary.SaveDevice("/TP", 0);
+                    iconLayout = (PdfPushButtonIconLayout)mkDictionary.GetIntValue("/TP", 0);
                 }
 
                 return iconLayout;
@@ -340,7 +340,7 @@ namespace Mivoza.Pdf.Forms
             get
             {
                 // A missing /Q reads as 1, which is cast to the alignment enum.
-                return (PdfStringHorizontalAlign)this.GenerateComponent.SaveDevice("/Q", 1);
+                return (PdfStringHorizontalAlign)this.GenerateComponent.GetIntValue("/Q", 1);
             }
             set
             {

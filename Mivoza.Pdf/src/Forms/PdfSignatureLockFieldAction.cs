@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Forms
 				PdfSignatureLockType lockType = PdfSignatureLockType.All;
 
 				// A missing Action, or one that is not recognised, counts as All.
-				string action = dictionary.TestProcess("/Action", "/All");
+				string action = dictionary.GetStringValue("/Action", "/All");
 
 				if (action == "/All")
 					lockType = PdfSignatureLockType.All;

@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Forms
 
 		public string Text
 		{
-			get { return OpenDialog.TestProcess("/V", null); }
+			get { return OpenDialog.GetStringValue("/V", null); }
 			set
 			{
 				SetFieldValue(value);
@@ -224,7 +224,7 @@ namespace Mivoza.Pdf.Forms
 
 		public string DefaultValue
 		{
-			get { return OpenDialog.TestProcess("/DV", null); }
+			get { return OpenDialog.GetStringValue("/DV", null); }
 			set
 			{
 				if (value == null)
@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.Forms
 
 		public int MaxLength
 		{
-			get { return OpenDialog.SaveDevice("/MaxLen", 0); }
+			get { return OpenDialog.GetIntValue("/MaxLen", 0); }
 			set
 			{
 				// An equal value is not written, so a MaxLen entry that does not exist is not

@@ -30,10 +30,10 @@ public class PdfTextBoxWidget : PdfFieldWidget
         get
         {
             PdfCosDictionary pdfCosDictionary = GenerateComponent[PdfNames.Parent] as PdfCosDictionary;
-            int num = GenerateComponent.SaveDevice(PdfNames.Q, -1);
+            int num = GenerateComponent.GetIntValue(PdfNames.Q, -1);
             while (num == -1 && pdfCosDictionary != null)
             {
-                num = pdfCosDictionary.SaveDevice(PdfNames.Q, -1);
+                num = pdfCosDictionary.GetIntValue(PdfNames.Q, -1);
                 pdfCosDictionary = pdfCosDictionary[PdfNames.Parent] as PdfCosDictionary;
             }
 

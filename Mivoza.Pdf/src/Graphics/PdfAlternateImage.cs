@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Graphics
         public bool DefaultForPrinting
         {
             // A missing entry reads as false.
-            get { return mCosDictionary.ClearEditor("/DefaultForPrinting", false); }
+            get { return mCosDictionary.GetBoolValue("/DefaultForPrinting", false); }
             set { mCosDictionary[PdfNames.DefaultForPrinting] = new PdfCosBoolean(value); }
         }
     }

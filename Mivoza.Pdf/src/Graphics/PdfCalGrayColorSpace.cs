@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosDictionary dict = this.PublishNode[1] as PdfCosDictionary;
 
 				// A missing Gamma entry reads as 1.0, that is, a linear response.
-				retVal = dict.EditBookmark("/Gamma", 1.0);
+				retVal = dict.GetNumberValue("/Gamma", 1.0);
 
 				return retVal;
 			}

@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // Keys are case-sensitive: /OP controls stroking and /op filling. An absent entry
             // reads as false.
-            get { return this.activeValues.ClearEditor("/OP", false); }
+            get { return this.activeValues.GetBoolValue("/OP", false); }
             set { this.activeValues[PdfNames.OP] = new PdfCosBoolean(value); }
         }
 
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics
         public bool FillOverprint
         {
             // Lower-case /op is the fill counterpart of /OP; the default when absent is false.
-            get { return this.activeValues.ClearEditor("/op", false); }
+            get { return this.activeValues.GetBoolValue("/op", false); }
             set { this.activeValues[PdfNames.op] = new PdfCosBoolean(value); }
         }
 
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Graphics
         public int OverprintMode
         {
             // Absent /OPM reads as 0. The setter stores any integer without range checks.
-            get { return this.activeValues.SaveDevice("/OPM", 0); }
+            get { return this.activeValues.GetIntValue("/OPM", 0); }
             set { this.activeValues[PdfNames.OPM] = new PdfCosNumber(value); }
         }
 
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Graphics
                 // A missing /BM yields "/None". Any name not listed below, or a value that is not
                 // matched here, also ends as None, so the setter and getter only round-trip for
                 // listed modes.
-                string s = this.activeValues.TestProcess("/BM", "/None");
+                string s = this.activeValues.GetStringValue("/BM", "/None");
 
                 if (s == "/Normal")
                 {
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.Graphics
         public double StrokeAlpha
         {
             // An absent /CA reads as 1, fully opaque.
-            get { return this.activeValues.EditBookmark("/CA", 1); }
+            get { return this.activeValues.GetNumberValue("/CA", 1); }
             set
             {
                 // -1 is a sentinel, not a transparency: it removes /CA so the getter falls back to
@@ -232,7 +232,7 @@ namespace Mivoza.Pdf.Graphics
         public double FillAlpha
         {
             // An absent /ca reads as 1, matching the stroke default.
-            get { return this.activeValues.EditBookmark("/ca", 1); }
+            get { return this.activeValues.GetNumberValue("/ca", 1); }
             set
             {
                 // -1 removes /ca rather than storing a value; the getter then reports 1. Other

@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Throws if FontDictionary has not been assigned yet. Returns "" when /BaseFont is absent.
         /// </summary>
-        internal string Name { get { return this.fontDictionary.TestProcess("/BaseFont", ""); } }
+        internal string Name { get { return this.fontDictionary.GetStringValue("/BaseFont", ""); } }
 
         /// <summary>
         /// Strips a subset tag, for example "/ABCDEF+Arial" becomes "/Arial". Names without '+' are
@@ -316,8 +316,8 @@ namespace Mivoza.Pdf.Graphics
         internal static PdfFont CreateFromDictionary(PdfCosDictionary fontCosDict)
         {
             PdfFont font = null;
-            var fontType = fontCosDict.TestProcess("/Subtype", "");
-            var sBaseFont = fontCosDict.TestProcess("/BaseFont", "");
+            var fontType = fontCosDict.GetStringValue("/Subtype", "");
+            var sBaseFont = fontCosDict.GetStringValue("/BaseFont", "");
 
             switch (fontType)
             {
@@ -364,13 +364,13 @@ namespace Mivoza.Pdf.Graphics
                     }
                     else
                     {
-                        var descendantFonts = fontCosDict.QuoteConfig("/DescendantFonts", null);
+                        var descendantFonts = fontCosDict.GetArrayValue("/DescendantFonts", null);
                         if (descendantFonts != null)
                         {
                             // Only the first descendant is examined. A non-dictionary entry makes
                             // descendantFontDictionary null and the next call throws.
                             var descendantFontDictionary = descendantFonts[0] as PdfCosDictionary;
-                            fontType = descendantFontDictionary.TestProcess("/Subtype", "");
+                            fontType = descendantFontDictionary.GetStringValue("/Subtype", "");
                             if(fontType == "/CIDFontType2")
                             {
                                 font = new PdfTrueTypeFont(fontCosDict,false);

@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			PdfFontMetrics metrics = null;
 			// Type3 font.
-			string baseFont = fontDictionary.TestProcess("/BaseFont", "");
+			string baseFont = fontDictionary.GetStringValue("/BaseFont", "");
 			string subtype = fontDictionary.GetKeyValueAsString(Core.PdfNames.Subtype, "");
 			if (subtype == "/Type3")
 			{
@@ -189,8 +189,8 @@ namespace Mivoza.Pdf.Graphics
 					widths = dictionaryWidths.RebuildBuilder();
 				}
 
-				int firstChar = fontDictionary.SaveDevice("/FirstChar", 0);
-				int lastChar = fontDictionary.SaveDevice("/LastChar", 255);
+				int firstChar = fontDictionary.GetIntValue("/FirstChar", 0);
+				int lastChar = fontDictionary.GetIntValue("/LastChar", 255);
 
 				for (int i = 0; i < fontMetrics.Widths.Length; i++)
 				{
@@ -219,9 +219,9 @@ namespace Mivoza.Pdf.Graphics
 					
 					if (fontDescriptorDictionary != null)
 					{
-						double ascent = fontDescriptorDictionary.EditBookmark("/Ascent", 750);
-						double descent = fontDescriptorDictionary.EditBookmark("/Descent", -250);
-						double capHeight = fontDescriptorDictionary.EditBookmark("/CapHeight", 750);
+						double ascent = fontDescriptorDictionary.GetNumberValue("/Ascent", 750);
+						double descent = fontDescriptorDictionary.GetNumberValue("/Descent", -250);
+						double capHeight = fontDescriptorDictionary.GetNumberValue("/CapHeight", 750);
 						Pcl.SingleByteFontMetrics fontMetrics = new Pcl.SingleByteFontMetrics(baseFont, ascent, descent, 0, capHeight, 0, 0, 0, 0, 0, new double[] { 0, 0, 0, 0 });
 						fontMetrics.Widths = new int[256];
 						int[] widths = Pcl.StandardFontMetrics.Widths[0];
@@ -232,8 +232,8 @@ namespace Mivoza.Pdf.Graphics
 							widths = dictionaryWidths.RebuildBuilder();
 						}
 
-						int firstChar = fontDictionary.SaveDevice("/FirstChar", 0);
-						int lastChar = fontDictionary.SaveDevice("/LastChar", 255);
+						int firstChar = fontDictionary.GetIntValue("/FirstChar", 0);
+						int lastChar = fontDictionary.GetIntValue("/LastChar", 255);
 
 						for (int i = 0; i < fontMetrics.Widths.Length; i++)
 						{
@@ -317,12 +317,12 @@ namespace Mivoza.Pdf.Graphics
 					PdfCosDictionary descendantFont = descendantFonts[0] as PdfCosDictionary;
 					PdfCosDictionary fontDescriptor = descendantFont[Core.PdfNames.FontDescriptor] as PdfCosDictionary;
 
-					double ascent = fontDescriptor.EditBookmark("/Ascent", 750);
-					double descent = fontDescriptor.EditBookmark("/Descent", -250);
-					double capHeight = fontDescriptor.EditBookmark("/CapHeight", 750);
+					double ascent = fontDescriptor.GetNumberValue("/Ascent", 750);
+					double descent = fontDescriptor.GetNumberValue("/Descent", -250);
+					double capHeight = fontDescriptor.GetNumberValue("/CapHeight", 750);
 
 					Pcl.UnicodeFontMetrics fontMetrics = new Pcl.UnicodeFontMetrics(baseFont, ascent, descent, 0, capHeight, 0, 0, 0, 0, 0, new double[] { 0,0,0,0});
-                    fontMetrics.DefaultWidth = descendantFont.EditBookmark("/DW", 1000);
+                    fontMetrics.DefaultWidth = descendantFont.GetNumberValue("/DW", 1000);
 
 					PdfCosArray fontWidths = descendantFont[Core.PdfNames.W] as PdfCosArray;
 					if (fontWidths != null)

@@ -1121,8 +1121,8 @@ namespace Mivoza.Pdf.Graphics
       // from the stream dictionary, defaulting to 0 when absent.
       PdfCosStream pdfCosStream = stencilMask.GetMaskObject() as PdfCosStream;
       string imageResName = graphicsContainer.ReplaceOptions(pdfCosStream);
-      double intialWidth = pdfCosStream.EditBookmark("/Width", 0);
-      double intialHeight = pdfCosStream.EditBookmark("/Height", 0);
+      double intialWidth = pdfCosStream.GetNumberValue("/Width", 0);
+      double intialHeight = pdfCosStream.GetNumberValue("/Height", 0);
 
       PdfSize actualSize = new PdfSize(width, height);
 

@@ -734,7 +734,7 @@ namespace Mivoza.Pdf.Graphics
             string result = "";
             if (this._fontDictionary != null)
             {
-                result = this._fontDictionary.TestProcess("/BaseFont", "");
+                result = this._fontDictionary.GetStringValue("/BaseFont", "");
                 // check sub-type prefix
                 int ind = result.IndexOf("+");
                 if (ind >= 0)

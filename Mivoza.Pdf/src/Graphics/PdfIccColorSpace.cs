@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				// When /N is missing it reads as 0, and any count other than 1, 3 or 4 leaves the
 				// alternate null.
-				int componentCount = profileStream.SaveDevice("/N", 0);
+				int componentCount = profileStream.GetIntValue("/N", 0);
 				switch (componentCount)
 				{
 					case 1: // DeviceGray																	
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 PdfCosStream stream = this.DisableAssistant[1] as PdfCosStream;
                 // A missing /N reads as 0.
-                return stream.SaveDevice("/N", 0);
+                return stream.GetIntValue("/N", 0);
             }
             set
             {

@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public virtual int Width
         {
-            get { return mCosStream.SaveDevice("/Width", 0); }
+            get { return mCosStream.GetIntValue("/Width", 0); }
             // On the base class the setters do nothing; only the subclasses write Width and
             // Height, so the getters return 0 until one of them does.
             set { }
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public virtual int Height
         {
-            get { return mCosStream.SaveDevice("/Height", 0); }
+            get { return mCosStream.GetIntValue("/Height", 0); }
             set { }
         }
 
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public bool Interpolate
         {
-            get { return mCosStream.ClearEditor("/Interpolate", false); }
+            get { return mCosStream.GetBoolValue("/Interpolate", false); }
             set { mCosStream[PdfNames.Interpolate] = new PdfCosBoolean(value); }
         }
         /// <summary>
@@ -182,7 +182,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public int BitsPerComponent
         {
-            get { return CosStream.SaveDevice("/BitsPerComponent", 0); }
+            get { return CosStream.GetIntValue("/BitsPerComponent", 0); }
             set
             {
                 // Only the bit depths 1, 2, 4, 8 and 16 are allowed; any other value throws before
@@ -346,7 +346,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public override int Width
         {
-            get { return CosStream.SaveDevice("/Width", 0); }
+            get { return CosStream.GetIntValue("/Width", 0); }
             set 
             {
                 if (value <= 0)
@@ -363,7 +363,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public override int Height
         {
-            get { return CosStream.SaveDevice("/Height", 0); }
+            get { return CosStream.GetIntValue("/Height", 0); }
             set
             {
                 if (value <= 0)
@@ -476,7 +476,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public override int Width
         {
-            get { return CosStream.SaveDevice("/Width", 0); }
+            get { return CosStream.GetIntValue("/Width", 0); }
             set
             {
                 if (value <= 0)
@@ -493,7 +493,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public override int Height
         {
-            get { return CosStream.SaveDevice("/Height", 0); }
+            get { return CosStream.GetIntValue("/Height", 0); }
             set
             {
                 if (value <= 0)
@@ -596,7 +596,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public override int Width
         {
-            get { return CosStream.SaveDevice("/Width", 0); }
+            get { return CosStream.GetIntValue("/Width", 0); }
             set
             {
                 if (value <= 0)
@@ -613,7 +613,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public override int Height
         {
-            get { return CosStream.SaveDevice("/Height", 0); }
+            get { return CosStream.GetIntValue("/Height", 0); }
             set
             {
                 if (value <= 0)

@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.Graphics
 
             // Rotate is brought into the range 0 to 359; values that are not a multiple of 90 match
             // no case, which leaves the matrix null and the source size entries unset.
-            int settingsRotate = activeValues.SaveDevice("/Rotate", 0);
+            int settingsRotate = activeValues.GetIntValue("/Rotate", 0);
             settingsRotate = ((settingsRotate % 360) + 360) % 360;
 
             switch (settingsRotate)
@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 // Returns the crop box width stored during configuration, already swapped for
                 // quarter turns, or 0 if it was never set.
-                return this.contentStreamContainer.EditBookmark("/XFSPDF:SourceWidth", 0);
+                return this.contentStreamContainer.GetNumberValue("/XFSPDF:SourceWidth", 0);
             }
         }
 
@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 // Returns the crop box height stored during configuration, already swapped for
                 // quarter turns, or 0 if it was never set.
-                return this.contentStreamContainer.EditBookmark("/XFSPDF:SourceHeight", 0);
+                return this.contentStreamContainer.GetNumberValue("/XFSPDF:SourceHeight", 0);
             }
         }
     }

@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Graphics
             PdfPattern pattern = null;
 
             // A missing PatternType reads as 0 and matches no case, so the result is null.
-            switch (patternDictionary.SaveDevice(PdfNames.PatternType, 0))
+            switch (patternDictionary.GetIntValue(PdfNames.PatternType, 0))
             {
                 case 1: // tiling pattern
 
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Graphics
                     // 1.
                     PdfFormXObject patternObject = new PdfFormXObject(patternDictionary as PdfCosStream);
 
-                    switch (patternDictionary.SaveDevice(PdfNames.PaintType, 0))
+                    switch (patternDictionary.GetIntValue(PdfNames.PaintType, 0))
                     {
                         case 1: // colored tiling pattern
 

@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return this.m_imageDictionary.SaveDevice("/Width", 0);
+				return this.m_imageDictionary.GetIntValue("/Width", 0);
 			}
 			set
 			{
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return this.m_imageDictionary.SaveDevice("/Height", 0);
+				return this.m_imageDictionary.GetIntValue("/Height", 0);
 			}
 			set
 			{

@@ -283,7 +283,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return shadingDictionary.ClearEditor("/AntiAlias", false);
+				return shadingDictionary.GetBoolValue("/AntiAlias", false);
 			}
 			set
 			{
@@ -610,7 +610,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				bool extendStart = false;
 
-				PdfCosArray extend = this.ShadingDictionary.QuoteConfig("/Extend", null);
+				PdfCosArray extend = this.ShadingDictionary.GetArrayValue("/Extend", null);
 				// Extend is honoured only when it has both entries; a one-element array reads as
 				// false for both ends.
 				if (extend != null && extend.Length >= 2)

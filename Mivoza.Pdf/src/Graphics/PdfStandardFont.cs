@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Graphics
 		internal PdfStandardFont(PdfCosDictionary fontDictionary)
 		{
             FontDictionary = fontDictionary;
-            string baseFont = fontDictionary.TestProcess("/BaseFont", null);
+            string baseFont = fontDictionary.GetStringValue("/BaseFont", null);
             switch (baseFont)
             {
                 case "/Helvetica":

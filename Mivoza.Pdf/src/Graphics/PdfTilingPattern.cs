@@ -74,14 +74,14 @@ namespace Mivoza.Pdf.Graphics
         public double XStep
         {
             // A missing XStep reads as 0.
-            get { return patternContainer.ContentStreamContainer.EditBookmark("/XStep", 0); }
+            get { return patternContainer.ContentStreamContainer.GetNumberValue("/XStep", 0); }
             set { patternContainer.ContentStreamContainer[PdfNames.XStep] = new PdfCosNumber(value); }
         }
 
         // Gets or sets vertical spacing in tiling pattern.
         public double YStep
         {
-            get { return patternContainer.ContentStreamContainer.EditBookmark("/YStep", 0); }
+            get { return patternContainer.ContentStreamContainer.GetNumberValue("/YStep", 0); }
             set { patternContainer.ContentStreamContainer[PdfNames.YStep] = new PdfCosNumber(value); }
         }
 

@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 				else
 				{
-					filterPosition = activeValues.TestProcess("/BaseFont", "/").Substring(1);
+					filterPosition = activeValues.GetStringValue("/BaseFont", "/").Substring(1);
 					int plusIndex = filterPosition.IndexOf("+");
 					if(plusIndex != -1)
 						filterPosition = filterPosition.Substring(plusIndex + 1);
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Graphics
 					currentUrl.ChangeDatabase = outputPosition;
 					if (!outputPosition)
 					{
-						string baseFont = FontDictionary.TestProcess("/BaseFont", "");
+						string baseFont = FontDictionary.GetStringValue("/BaseFont", "");
 						int plusIndex = baseFont.IndexOf("+");
 						if (plusIndex >= 0)
 						{
@@ -186,10 +186,10 @@ namespace Mivoza.Pdf.Graphics
 					cosFontDescriptor = cosCidFont[PdfNames.FontDescriptor] as PdfCosDictionary;
 				}
 
-				capHeight = cosFontDescriptor.EditBookmark("/Ascent", -1);
+				capHeight = cosFontDescriptor.GetNumberValue("/Ascent", -1);
 				if (capHeight < 0)
 				{
-					capHeight = cosFontDescriptor.EditBookmark("/CapHeight", -1);
+					capHeight = cosFontDescriptor.GetNumberValue("/CapHeight", -1);
 					if (capHeight < 0)
 						capHeight = 750;
 				}
@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return FontDictionary.TestProcess("/Subtype", "") == "/TrueType";
+				return FontDictionary.GetStringValue("/Subtype", "") == "/TrueType";
 			}
 		}
 
@@ -274,21 +274,21 @@ namespace Mivoza.Pdf.Graphics
 			
 			if (cosFontDescriptor != null)
 			{
-				string baseFont = PdfSyntaxHelper.UnescapeName(cosFontDescriptor.TestProcess("/FontName", "/").Substring(1));
+				string baseFont = PdfSyntaxHelper.UnescapeName(cosFontDescriptor.GetStringValue("/FontName", "/").Substring(1));
 
 				PdfCosArray bBox = cosFontDescriptor[PdfNames.FontBBox] as PdfCosArray;
 				if (bBox == null)
 					bBox = new PdfCosArray(new double[4]);
 
-				double ascent = cosFontDescriptor.EditBookmark("/Ascent", 0);
-				double descent = cosFontDescriptor.EditBookmark("/Descent", 0);
-				double leading = cosFontDescriptor.EditBookmark("/Leading", 0);
-				double capHeight = cosFontDescriptor.EditBookmark("/CapHeight", 0);
-				double xHeight = cosFontDescriptor.EditBookmark("/XHeight", 0);
-				double stemV = cosFontDescriptor.EditBookmark("/StemV", 0);
-				double stemH = cosFontDescriptor.EditBookmark("/StemH", 0);
-				double avgWidth = cosFontDescriptor.EditBookmark("/AvgWidth", 0);
-				double maxWidth = cosFontDescriptor.EditBookmark("/MaxWidth", 0);
+				double ascent = cosFontDescriptor.GetNumberValue("/Ascent", 0);
+				double descent = cosFontDescriptor.GetNumberValue("/Descent", 0);
+				double leading = cosFontDescriptor.GetNumberValue("/Leading", 0);
+				double capHeight = cosFontDescriptor.GetNumberValue("/CapHeight", 0);
+				double xHeight = cosFontDescriptor.GetNumberValue("/XHeight", 0);
+				double stemV = cosFontDescriptor.GetNumberValue("/StemV", 0);
+				double stemH = cosFontDescriptor.GetNumberValue("/StemH", 0);
+				double avgWidth = cosFontDescriptor.GetNumberValue("/AvgWidth", 0);
+				double maxWidth = cosFontDescriptor.GetNumberValue("/MaxWidth", 0);
 
 				fontMetrics = new PdfFontMetrics(baseFont, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, bBox.SplitPciture());
 			}
@@ -322,7 +322,7 @@ namespace Mivoza.Pdf.Graphics
 
 			if (cosFonstWidths != null)
 			{
-				int firstChar = FontDictionary.SaveDevice("/FirstChar", 0);
+				int firstChar = FontDictionary.GetIntValue("/FirstChar", 0);
 				for (int i = 0; i < cosFonstWidths.Length; i++)
 				{
 					double width = cosFonstWidths.GetElementAsNumber(i);

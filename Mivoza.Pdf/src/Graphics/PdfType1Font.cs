@@ -51,8 +51,8 @@ namespace Mivoza.Pdf.Graphics
 			if (glyphsWidthsArray != null)
 			{
 				var glyphsWidths = glyphsWidthsArray.SplitPciture();
-				var firstChar = dictionary.SaveDevice("/FirstChar", 0);
-				var lastChar = dictionary.SaveDevice("/LastChar", 255);
+				var firstChar = dictionary.GetIntValue("/FirstChar", 0);
+				var lastChar = dictionary.GetIntValue("/LastChar", 255);
 
 				widths = new double[256];
 
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			if (FontDictionary[PdfNames.FontDescriptor] is PdfCosDictionary fontDescriptor)
 			{
-				string baseFontName = PdfSyntaxHelper.UnescapeName(fontDescriptor.TestProcess("/FontName", "/").Substring(1));
+				string baseFontName = PdfSyntaxHelper.UnescapeName(fontDescriptor.GetStringValue("/FontName", "/").Substring(1));
 				var fontBBox = fontDescriptor[PdfNames.FontBBox] as PdfCosArray;
 
 				if (fontBBox == null)
@@ -156,15 +156,15 @@ namespace Mivoza.Pdf.Graphics
 					fontBBox = new PdfCosArray(new double[4]);
 				}
 
-				double ascent = fontDescriptor.EditBookmark("/Ascent", 0);
-				double descent = fontDescriptor.EditBookmark("/Descent", 0);
-				double leading = fontDescriptor.EditBookmark("/Leading", 0);
-				double capHeight = fontDescriptor.EditBookmark("/CapHeight", 0);
-				double xHeight = fontDescriptor.EditBookmark("/XHeight", 0);
-				double stemV = fontDescriptor.EditBookmark("/StemV", 0);
-				double stemH = fontDescriptor.EditBookmark("/StemH", 0);
-				double avgWidth = fontDescriptor.EditBookmark("/AvgWidth", 0);
-				double maxWidth = fontDescriptor.EditBookmark("/MaxWidth", 0);
+				double ascent = fontDescriptor.GetNumberValue("/Ascent", 0);
+				double descent = fontDescriptor.GetNumberValue("/Descent", 0);
+				double leading = fontDescriptor.GetNumberValue("/Leading", 0);
+				double capHeight = fontDescriptor.GetNumberValue("/CapHeight", 0);
+				double xHeight = fontDescriptor.GetNumberValue("/XHeight", 0);
+				double stemV = fontDescriptor.GetNumberValue("/StemV", 0);
+				double stemH = fontDescriptor.GetNumberValue("/StemH", 0);
+				double avgWidth = fontDescriptor.GetNumberValue("/AvgWidth", 0);
+				double maxWidth = fontDescriptor.GetNumberValue("/MaxWidth", 0);
 
 				fontMetrics = new PdfFontMetrics(baseFontName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, fontBBox.SplitPciture());
 			}
@@ -181,11 +181,11 @@ namespace Mivoza.Pdf.Graphics
 				double ascent = 750;
 
 				PdfCosDictionary fontDescriptor = FontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
-				ascent = fontDescriptor != null ? fontDescriptor.EditBookmark("/CapHeight", -1) : -1;
+				ascent = fontDescriptor != null ? fontDescriptor.GetNumberValue("/CapHeight", -1) : -1;
 
 				if (ascent < 0)
 				{
-					ascent = fontDescriptor != null ? fontDescriptor.EditBookmark("/Ascent", -1) : -1;
+					ascent = fontDescriptor != null ? fontDescriptor.GetNumberValue("/Ascent", -1) : -1;
 
 					if (ascent < 0)
 					{

@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return (byte)base.FontDictionary.SaveDevice(PdfNames.FirstChar, 0);
+                return (byte)base.FontDictionary.GetIntValue(PdfNames.FirstChar, 0);
             }
             set
             {
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return (byte)base.FontDictionary.SaveDevice(PdfNames.LastChar, 255);
+                return (byte)base.FontDictionary.GetIntValue(PdfNames.LastChar, 255);
             }
             set
             {

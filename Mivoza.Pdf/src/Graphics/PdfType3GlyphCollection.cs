@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Graphics
             PdfType3Glyph glyph = base[index];
             base.RemoveItem(index);
             string glyphName = string.Format("/{0:x02}", glyph.EnableDockingPane);
-            this.charProcs.OrderIcon(glyphName);
+            this.charProcs.RemoveKey(glyphName);
         }
         protected override void ClearItems()
         {

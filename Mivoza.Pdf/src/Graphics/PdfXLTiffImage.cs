@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Graphics
 			get
 			{
 				// A missing /Width reads as 0, never as an exception.
-				return this.m_imageDictionary.SaveDevice("/Width", 0);
+				return this.m_imageDictionary.GetIntValue("/Width", 0);
 			}
 			set
 			{
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return this.m_imageDictionary.SaveDevice("/Height", 0);
+				return this.m_imageDictionary.GetIntValue("/Height", 0);
 			}
 			set
 			{

@@ -23,9 +23,9 @@ namespace Mivoza.Pdf.Imaging
         public static PdfVisualImage Decode(PdfCosStream imageObject, bool forceJpegDecoding,
             bool decodeMask, PdfImageDecoderContext context)
         {
-            int width = imageObject.SaveDevice(PdfNames.Width, 0);
-            int height = imageObject.SaveDevice(PdfNames.Height, 0);
-            int bitsPerComponent = imageObject.SaveDevice(PdfNames.BitsPerComponent, 8);
+            int width = imageObject.GetIntValue(PdfNames.Width, 0);
+            int height = imageObject.GetIntValue(PdfNames.Height, 0);
+            int bitsPerComponent = imageObject.GetIntValue(PdfNames.BitsPerComponent, 8);
             int colorComponentCount = 1;
 
             if (width < 0 || height < 0 || bitsPerComponent < 0)
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Imaging
                 }
 
                 // Check if image data is encoded as JPEG2000.
-                if (imageObject.TestProcess("/Filter", "").IndexOf("/JPX") != -1)
+                if (imageObject.GetStringValue("/Filter", "").IndexOf("/JPX") != -1)
                 {
                     if (decodedImageData != null && (colorSpace == null || colorSpace.Type == PdfColorSpaceType.Indexed))
                     {
@@ -511,7 +511,7 @@ namespace Mivoza.Pdf.Imaging
 
         private static bool CanDecodeDctForRendering(PdfCosStream imageObject)
         {
-            int bitsPerComponent = imageObject.SaveDevice(PdfNames.BitsPerComponent, 0);
+            int bitsPerComponent = imageObject.GetIntValue(PdfNames.BitsPerComponent, 0);
             string colorSpaceName = imageObject.GetKeyValueAsString(PdfNames.ColorSpace, "");
 
             PdfCosArray filters = imageObject[PdfNames.Filter] as PdfCosArray;

@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Pcl
 				PdfCosStream xobjectStream = FindXObjectInResources(context as PdfCosDictionary, xobjectName);
 				if (xobjectStream != null)
 				{
-					String subtype = xobjectStream.TestProcess("/Subtype", "");
+					String subtype = xobjectStream.GetStringValue("/Subtype", "");
 
 					if (subtype == "/Form")
 					{
@@ -191,10 +191,10 @@ namespace Mivoza.Pdf.Pcl
 					PdfCosDictionary d = objectOperands[1] as PdfCosDictionary;
 					if (d != null)
 					{
-						String p = d.TestProcess("/Subtype", "");
+						String p = d.GetStringValue("/Subtype", "");
 						if (p == "/BatesN")
 						{
-							String val = d.TestProcess("/Contents", "");
+							String val = d.GetStringValue("/Contents", "");
 							if (val != "")
 							{
 								m_results.Add(val);
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.Pcl
 					PdfCosDictionary d = objectOperands[1] as PdfCosDictionary;
 					if (d != null)
 					{
-						String p = d.TestProcess("/Subtype", "");
+						String p = d.GetStringValue("/Subtype", "");
 						if (p == "/BatesN")
 						{
 							m_repDepth++;

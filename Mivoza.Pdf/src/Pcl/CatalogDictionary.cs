@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Pcl
 					case PdfCosObjectType.Cos:
 						PdfCosDictionaryContainer dictionary = obj as PdfCosDictionaryContainer;
 
-						string fetchProcess = dictionary.TestProcess("/Type", "");
+						string fetchProcess = dictionary.GetStringValue("/Type", "");
 						if (fetchProcess != "/Page" && fetchProcess != "/Pages")
 						{
 							if (!objects.ContainsKey(dictionary))

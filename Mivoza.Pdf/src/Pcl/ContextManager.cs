@@ -67,8 +67,8 @@ namespace Mivoza.Pdf.Pcl
             this.nameCollection = 1;
             if (this.activeValues != null)
             {
-                this.activeGenerator = this.activeValues.SaveDevice("/EarlyChange", 1);
-                this.nameCollection = this.activeValues.SaveDevice("/Predictor", 1);
+                this.activeGenerator = this.activeValues.GetIntValue("/EarlyChange", 1);
+                this.nameCollection = this.activeValues.GetIntValue("/Predictor", 1);
             }
             this.OrderProcess();
         }

@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Pcl
 
             if (this.activeValues != null)
             {
-                this.activeValues.TestProcess("/ColorSpace", string.Empty);
+                this.activeValues.GetStringValue("/ColorSpace", string.Empty);
                 lastUri = IsCmyk(this.activeValues);
             }
         }
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Pcl
                         PdfCosStream iccStmObj = colorSpaceCosArray[1] as PdfCosStream;
                         if (iccStmObj != null)
                         {
-                            value = (iccStmObj.SaveDevice(PdfNames.N, 0) == 4);
+                            value = (iccStmObj.GetIntValue(PdfNames.N, 0) == 4);
                         }
                     }
                 }

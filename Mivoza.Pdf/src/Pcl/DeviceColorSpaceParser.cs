@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Pcl
                 {
                     // Only form XObjects carry their own content stream; images and other subtypes
                     // are not scanned for color operators.
-                    string subtype = xobj.TestProcess("/Subtype", "");
+                    string subtype = xobj.GetStringValue("/Subtype", "");
                     if (subtype == "/Form" && this.activeForms.Add(xobj))
                     {
                         // A fresh parser keeps the form's flags apart until they are merged below,

@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Pcl {
         }
         internal string NavigateClient {
             get {
-		    string subtype = stream.TestProcess("/Subtype", "");
+		    string subtype = stream.GetStringValue("/Subtype", "");
 		    if(subtype.Length > 0) {
 			    // The leading slash of the name is stripped before decoding; the setter adds it
 			    // back.
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Pcl {
                 DateTime result = DateTime.MinValue;
                 PdfCosDictionary parameters = stream[PdfNames.Params] as PdfCosDictionary;
                 if (parameters != null) {
-                    string date = parameters.TestProcess("/CreationDate", "");
+                    string date = parameters.GetStringValue("/CreationDate", "");
                     // A missing /Params or date reads as DateTime.MinValue.
                     if (date != "") {
                         result = StreamFactory.InsertClient(date);
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Pcl {
                 DateTime result = DateTime.MinValue;
                 PdfCosDictionary parameters = stream[PdfNames.Params] as PdfCosDictionary;
                 if (parameters != null) {
-                    string date = parameters.TestProcess("/ModDate", "");
+                    string date = parameters.GetStringValue("/ModDate", "");
                     if (date != "") {
                         result = StreamFactory.InsertClient(date);
                     }

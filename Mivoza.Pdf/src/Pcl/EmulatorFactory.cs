@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Pcl
                 if (xobject != null)
                 {
                     PdfGraphicsState state = graphicsState.Peek();
-                    string xobjectSubType = xobject.TestProcess("/Subtype", "");
+                    string xobjectSubType = xobject.GetStringValue("/Subtype", "");
 
                     // Any other subtype, and a form already open further up the chain, adds
                     // nothing.
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Pcl
                         else
                         {
                             image = new PdfVisualImage();
-                            image.BitsPerComponent = xobject.SaveDevice(PdfNames.BitsPerComponent, 0);
+                            image.BitsPerComponent = xobject.GetIntValue(PdfNames.BitsPerComponent, 0);
                             PdfCosObject cs = xobject[PdfNames.ColorSpace];
                             if (cs != null)
                                 image.ColorSpace = PdfColorSpace.CreateFromCosColorSpace(cs);
@@ -105,8 +105,8 @@ namespace Mivoza.Pdf.Pcl
                         PdfPoint[] points = new PdfPoint[] { new PdfPoint(0, 0), new PdfPoint(1, 0), new PdfPoint(1, 1), new PdfPoint(0, 1) };
                         state.CTM.TransformPoints(points);
                         image.ImageCorners = points;
-                        image.Width = xobject.SaveDevice("/Width", 0);
-                        image.Height = xobject.SaveDevice("/Height", 0);
+                        image.Width = xobject.GetIntValue("/Width", 0);
+                        image.Height = xobject.GetIntValue("/Height", 0);
                         // 72 points make an inch. For example, 600 pixels shown 144 points wide
                         // gives 600 * 72 / 144 = 300 dpi. If the display size is zero, the DPI is
                         // left unset, which avoids dividing by zero.
@@ -167,14 +167,14 @@ namespace Mivoza.Pdf.Pcl
                 PdfGraphicsState gState = graphicsState.Peek();
                 gState.CTM.TransformPoints(points);
                 image.ImageCorners = points;
-                image.Width = imageParameters.SaveDevice("/Width", 0);
+                image.Width = imageParameters.GetIntValue("/Width", 0);
                 // Inline image dictionaries may use the short keys /W, /H, /CS and /BPC. The full
                 // key is tried first.
                 if (image.Width == 0)
-                    image.Width = imageParameters.SaveDevice("/W", 0);
-                image.Height = imageParameters.SaveDevice("/Height", 0);
+                    image.Width = imageParameters.GetIntValue("/W", 0);
+                image.Height = imageParameters.GetIntValue("/Height", 0);
                 if (image.Height == 0)
-                    image.Height = imageParameters.SaveDevice("/H", 0);
+                    image.Height = imageParameters.GetIntValue("/H", 0);
                 if (image.DisplayWidth != 0)
                     image.DpiX = image.Width * 72 / image.DisplayWidth;
                 if (image.DisplayHeight != 0)
@@ -202,9 +202,9 @@ namespace Mivoza.Pdf.Pcl
                         cs = imageParameters["/CS"];
                     if (cs != null)
                         image.ColorSpace = PdfColorSpace.CreateFromCosColorSpace(cs);
-                    image.BitsPerComponent = imageParameters.SaveDevice(PdfNames.BitsPerComponent, 0);
+                    image.BitsPerComponent = imageParameters.GetIntValue(PdfNames.BitsPerComponent, 0);
                     if (image.BitsPerComponent == 0)
-                        image.BitsPerComponent = imageParameters.SaveDevice("/BPC", 0);
+                        image.BitsPerComponent = imageParameters.GetIntValue("/BPC", 0);
                 }
                 this.variableCache.Add(image);
             }

@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Pcl
         {
             get
             {
-                return this.activeValues.TestProcess("/N", "");
+                return this.activeValues.GetStringValue("/N", "");
             }
             set
             {
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Pcl
                     PdfCosDictionary be = asset[PdfNames.BE] as PdfCosDictionary;
                     if (be != null)
                     {
-                        retval = be.ClearEditor("/C", false);
+                        retval = be.GetBoolValue("/C", false);
                     }
                 }
 
@@ -146,14 +146,14 @@ namespace Mivoza.Pdf.Pcl
                         PdfCosDictionary d = be[PdfNames.D] as PdfCosDictionary;
                         if (d != null)
                         {
-                            string s = d.TestProcess("/S", "");
+                            string s = d.GetStringValue("/S", "");
                             if (s == "/T")
                             {
                                 PdfCosDictionary t = d[PdfNames.T] as PdfCosDictionary;
                                 if (t != null)
                                 {
                                     // A timed entry without V also reads as -1.
-                                    retval = t.EditBookmark("/V", -1d);
+                                    retval = t.GetNumberValue("/V", -1d);
                                 }
                             }
                             else if (s == "/F")
@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.Pcl
                         if (value == -1)
                         {
                             d = null;
-                            be.OrderIcon("/D");
+                            be.RemoveKey("/D");
                         }
                     }
 

@@ -23,8 +23,8 @@ namespace Mivoza.Pdf.Pcl
         /// <returns>result dictionary.</returns>
         internal static PdfCosDictionary SeparateWidget(PdfCosDictionary dictionary)
         {
-            string subtype = dictionary.TestProcess("/Subtype", "");
-            string fieldType = dictionary.TestProcess("/FT", "");
+            string subtype = dictionary.GetStringValue("/Subtype", "");
+            string fieldType = dictionary.GetStringValue("/FT", "");
 
             PdfCosDictionaryContainer rDictionary = null;
 
@@ -87,13 +87,13 @@ namespace Mivoza.Pdf.Pcl
         {
             PdfCosDictionary parent = dictionary[PdfNames.Parent] as PdfCosDictionary;
 
-            string result = dictionary.TestProcess("/DA", "");
+            string result = dictionary.GetStringValue("/DA", "");
 
             // Walks up /Parent until a non-empty /DA is found; returns an empty string when no
             // ancestor has one.
             while (result == "" && parent != null)
             {
-                result = parent.TestProcess("/DA", "");
+                result = parent.GetStringValue("/DA", "");
                 parent = parent[PdfNames.Parent] as PdfCosDictionary;
             }
             return result;
@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Pcl
 
                             if (dictioFont != null)
                             {
-                                result = dictioFont.EnableDockingPane(fontNames[i], null);
+                                result = dictioFont.GetDictionaryValue(fontNames[i], null);
                             }
                         }
 
@@ -224,8 +224,8 @@ namespace Mivoza.Pdf.Pcl
             // The copy is detached from the tree; inherited values are merged in below instead.
             result[PdfNames.Parent] = null;
 
-            string t = dictionary.TestProcess("/T", "");
-            string type = dictionary.TestProcess("/FT", "");
+            string t = dictionary.GetStringValue("/T", "");
+            string type = dictionary.GetStringValue("/FT", "");
 
             PdfCosDictionary parent = dictionary[PdfNames.Parent] as PdfCosDictionary;
 
@@ -233,9 +233,9 @@ namespace Mivoza.Pdf.Pcl
             {
                 if (type == "")
                 {
-                    type = parent.TestProcess("/FT", "");
+                    type = parent.GetStringValue("/FT", "");
                 }
-                string name = parent.TestProcess("/T", "");
+                string name = parent.GetStringValue("/T", "");
 
                 // The climb stops at the first ancestor without /T, so properties from above an
                 // unnamed node are not inherited.
@@ -246,7 +246,7 @@ namespace Mivoza.Pdf.Pcl
 
                 if (type == "")
                 {
-                    type = parent.TestProcess("/FT", "");
+                    type = parent.GetStringValue("/FT", "");
                 }
                 // Builds the full dotted name from the leaf upwards, e.g. "b" under "a" becomes
                 // "a.b".
@@ -326,8 +326,8 @@ namespace Mivoza.Pdf.Pcl
                     {
                         PdfCosDictionary grandChild = kids[0] as PdfCosDictionary;
 
-                        string subtype = grandChild.TestProcess("/Subtype", "");
-                        string t = grandChild.TestProcess("/T", "");
+                        string subtype = grandChild.GetStringValue("/Subtype", "");
+                        string t = grandChild.GetStringValue("/T", "");
                         // When the first kid is an unnamed widget, the kids are widgets of this
                         // field, not subfields, so this node is the terminal field; only the first
                         // kid is checked.
@@ -361,7 +361,7 @@ namespace Mivoza.Pdf.Pcl
         {
             // A name without dots gives a single element, so the dictionary is returned as its own
             // root with no parents added.
-            string t = dictionary.TestProcess("/T", "");
+            string t = dictionary.GetStringValue("/T", "");
             string[] elements = t.Split(new char[] { '.' });
 
             PdfCosDictionary parent = dictionary;
@@ -391,12 +391,12 @@ namespace Mivoza.Pdf.Pcl
         /// <returns>A form field.</returns>
         internal static PdfField CreateField(PdfCosDictionary dictionary, bool value)
         {
-            string ft = dictionary.TestProcess("/FT", "");
+            string ft = dictionary.GetStringValue("/FT", "");
             // /Ff defaults to 0, so missing flags give a checkbox for /Btn and a list box for /Ch.
-            int ff = dictionary.SaveDevice("/Ff", 0);
+            int ff = dictionary.GetIntValue("/Ff", 0);
             PdfFieldType type = GetFieldType(ft, ff);
 
-            string name = dictionary.TestProcess("/T", "");
+            string name = dictionary.GetStringValue("/T", "");
 
             PdfField result = null;
 

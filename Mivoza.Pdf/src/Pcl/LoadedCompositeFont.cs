@@ -63,10 +63,10 @@ namespace Mivoza.Pdf.Pcl
 
 				// Prefers /CapHeight, then /Ascent, then 750. For example, at Size 12 with no
 				// CapHeight and an Ascent of 900, this gives 12 * 900 / 1000 = 10.8.
-				capHeight = cosFontDescriptor.EditBookmark("/CapHeight", -1);
+				capHeight = cosFontDescriptor.GetNumberValue("/CapHeight", -1);
 				if (capHeight < 0)
 				{
-					capHeight = cosFontDescriptor.EditBookmark("/Ascent", -1);                                                                 
+					capHeight = cosFontDescriptor.GetNumberValue("/Ascent", -1);                                                                 
 					if (capHeight < 0)
 						capHeight = 750;
 				}
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Pcl
 				PdfCosDictionary cosCidFont = cosDescendantFonts[0] as PdfCosDictionary;
 				if (cosCidFont != null)
 				{
-					variableCache = cosCidFont.SaveDevice(PdfNames.DW, 1000);
+					variableCache = cosCidFont.GetIntValue(PdfNames.DW, 1000);
 					PdfCosArray cosWidths = cosCidFont[PdfNames.W] as PdfCosArray;
 					if (cosWidths != null)
 					{
@@ -164,21 +164,21 @@ namespace Mivoza.Pdf.Pcl
 			{
 				// Drops the leading "/" of the name. A missing /FontName defaults to "/", so this
 				// yields an empty string.
-				string baseFont = PdfSyntaxHelper.UnescapeName(cosFontDescriptor.TestProcess("/FontName", "/").Substring(1));
+				string baseFont = PdfSyntaxHelper.UnescapeName(cosFontDescriptor.GetStringValue("/FontName", "/").Substring(1));
 
 				PdfCosArray bBox = cosFontDescriptor[PdfNames.FontBBox] as PdfCosArray;
 				if (bBox == null)
 					bBox = new PdfCosArray(new double[4]);
 
-				double ascent = cosFontDescriptor.EditBookmark("/Ascent", 0);
-				double descent = cosFontDescriptor.EditBookmark("/Descent", 0);
-				double leading = cosFontDescriptor.EditBookmark("/Leading", 0);
-				double capHeight = cosFontDescriptor.EditBookmark("/CapHeight", 0);
-				double xHeight = cosFontDescriptor.EditBookmark("/XHeight", 0);
-				double stemV = cosFontDescriptor.EditBookmark("/StemV", 0);
-				double stemH = cosFontDescriptor.EditBookmark("/StemH", 0);
-				double avgWidth = cosFontDescriptor.EditBookmark("/AvgWidth", 0);
-				double maxWidth = cosFontDescriptor.EditBookmark("/MaxWidth", 0);
+				double ascent = cosFontDescriptor.GetNumberValue("/Ascent", 0);
+				double descent = cosFontDescriptor.GetNumberValue("/Descent", 0);
+				double leading = cosFontDescriptor.GetNumberValue("/Leading", 0);
+				double capHeight = cosFontDescriptor.GetNumberValue("/CapHeight", 0);
+				double xHeight = cosFontDescriptor.GetNumberValue("/XHeight", 0);
+				double stemV = cosFontDescriptor.GetNumberValue("/StemV", 0);
+				double stemH = cosFontDescriptor.GetNumberValue("/StemH", 0);
+				double avgWidth = cosFontDescriptor.GetNumberValue("/AvgWidth", 0);
+				double maxWidth = cosFontDescriptor.GetNumberValue("/MaxWidth", 0);
 
 				fontMetrics = new Mivoza.Pdf.Graphics.PdfFontMetrics(baseFont, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, bBox.SplitPciture());
 			}

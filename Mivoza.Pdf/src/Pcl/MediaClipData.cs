@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Pcl
 			get
 			{
 				// A missing name reads back as an empty string rather than null.
-				return this.activeValues.TestProcess("/N", "");
+				return this.activeValues.GetStringValue("/N", "");
 			}
 			set
 			{
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Pcl
 		{
 			get
 			{
-				return this.activeValues.TestProcess("/CT", "");
+				return this.activeValues.GetStringValue("/CT", "");
 			}
 			set
 			{

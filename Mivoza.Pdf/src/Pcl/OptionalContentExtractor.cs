@@ -246,12 +246,12 @@ namespace Mivoza.Pdf.Pcl
 
                 long byteCount = 0;
                 long rowBytes = 0;
-                int width = dict.SaveDevice(PdfNames.W, 0);
-                int height = dict.SaveDevice(PdfNames.H, 0);
-                int bpc = dict.SaveDevice("/BPC", 0);
-                string cm = dict.TestProcess("/CS", "/Mask");
+                int width = dict.GetIntValue(PdfNames.W, 0);
+                int height = dict.GetIntValue(PdfNames.H, 0);
+                int bpc = dict.GetIntValue("/BPC", 0);
+                string cm = dict.GetStringValue("/CS", "/Mask");
 
-                bool hasFilter = dict.TestProcess("/F", "") != "" || dict.TestProcess("/Filter", "") != "";
+                bool hasFilter = dict.GetStringValue("/F", "") != "" || dict.GetStringValue("/Filter", "") != "";
 
                 if (width > 0 && height > 0 && bpc > 0 && !hasFilter)
                 {
@@ -413,7 +413,7 @@ namespace Mivoza.Pdf.Pcl
                 }
                 if (tag.Value == "/OC" && propertyList != null)
                 {
-                    string name = propertyList.TestProcess("/Name", "");
+                    string name = propertyList.GetStringValue("/Name", "");
                     if (name == layerName)
                     {
 

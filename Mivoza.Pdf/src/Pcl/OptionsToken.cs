@@ -447,11 +447,11 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="activeGenerator">Output data stream.</param>
         internal static void OrderProcess(Stream activeValues, PdfCosDictionary lastUri, PdfBlockStream activeGenerator)
         {
-            int predictor = lastUri.SaveDevice("/Predictor", 0);
+            int predictor = lastUri.GetIntValue("/Predictor", 0);
 
-            int bitsPerComponent = lastUri.SaveDevice("/BitsPerComponent", 8);
-            int colors = lastUri.SaveDevice("/Colors", 1);
-            int colums = lastUri.SaveDevice("/Columns", 1);
+            int bitsPerComponent = lastUri.GetIntValue("/BitsPerComponent", 8);
+            int colors = lastUri.GetIntValue("/Colors", 1);
+            int colums = lastUri.GetIntValue("/Columns", 1);
 
             // parameters that do not describe a row leave the data as it is.
             if (predictor > 1 && (bitsPerComponent < 1 || colors < 1 || colums < 1 || (long)bitsPerComponent * colors * colums + 7 > int.MaxValue))

@@ -169,7 +169,7 @@ namespace Mivoza.Pdf.Pcl
                         if (lineProvider != null)
                         {
                             MenuItemEditor fontEditor = lineProvider.FindDisk as MenuItemEditor;
-                            string encoding = font.TestProcess("/Encoding", "");
+                            string encoding = font.GetStringValue("/Encoding", "");
                             if (encoding == "/Identity-H")
                             {
                                 // Identity-H fonts get a regenerated /ToUnicode map that matches
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Pcl
                             PdfBlockStream fontData = fontEditor.RemoveMethod();
                             bool isSubset = fontEditor.ChangeDatabase;
                             PdfBlockStream cidSetData = fontEditor.BatchBuildFile;
-                            string baseFont = font.TestProcess("/BaseFont", "");
+                            string baseFont = font.GetStringValue("/BaseFont", "");
                             // A name with a subset tag is reduced to its plain form when the font
                             // is not subset. The code assumes the six-letter tag, the plus sign
                             // and the leading slash make up the first 8 characters.
@@ -238,7 +238,7 @@ namespace Mivoza.Pdf.Pcl
                     PdfCosDictionary xObject = xObjects[xObjectName] as PdfCosDictionary;
                     if (xObject != null)
                     {
-                        string subtype = xObject.TestProcess("/Subtype", "");
+                        string subtype = xObject.GetStringValue("/Subtype", "");
                         if (subtype == "/Form")
                         {
                             PdfCosDictionary formResources = xObject[PdfNames.Resources] as PdfCosDictionary;
@@ -251,7 +251,7 @@ namespace Mivoza.Pdf.Pcl
                 }
             }
             // The marker is removed only after the nested forms have been processed.
-            resources.OrderIcon("/SubsetInProgress");
+            resources.RemoveKey("/SubsetInProgress");
             resources.FreeXmlFile = false;
         }
 

@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Pcl
                 return;
             }
 
-            this.defaultWidth = cidFont.EditBookmark("/DW", 1000);
+            this.defaultWidth = cidFont.GetNumberValue("/DW", 1000);
             PdfCosArray w = cidFont[PdfNames.W] as PdfCosArray;
             if (w != null)
             {
@@ -69,9 +69,9 @@ namespace Mivoza.Pdf.Pcl
             this.descriptor = cidFont[PdfNames.FontDescriptor] as PdfCosDictionary;
             if (this.descriptor != null)
             {
-                string name = FontNameHelper.NormalizeName(this.descriptor.TestProcess("/FontName", "/").Substring(1));
+                string name = FontNameHelper.NormalizeName(this.descriptor.GetStringValue("/FontName", "/").Substring(1));
                 PdfCosArray box = this.descriptor[PdfNames.FontBBox] as PdfCosArray ?? new PdfCosArray(new double[4]);
-                this.fontMetrics = new PdfFontMetrics(name, this.descriptor.EditBookmark("/Ascent", 0), this.descriptor.EditBookmark("/Descent", 0), this.descriptor.EditBookmark("/Leading", 0), this.descriptor.EditBookmark("/CapHeight", 0), this.descriptor.EditBookmark("/XHeight", 0), this.descriptor.EditBookmark("/StemV", 0), this.descriptor.EditBookmark("/StemH", 0), this.descriptor.EditBookmark("/AvgWidth", 0), this.descriptor.EditBookmark("/MaxWidth", 0), box.SplitPciture());
+                this.fontMetrics = new PdfFontMetrics(name, this.descriptor.GetNumberValue("/Ascent", 0), this.descriptor.GetNumberValue("/Descent", 0), this.descriptor.GetNumberValue("/Leading", 0), this.descriptor.GetNumberValue("/CapHeight", 0), this.descriptor.GetNumberValue("/XHeight", 0), this.descriptor.GetNumberValue("/StemV", 0), this.descriptor.GetNumberValue("/StemH", 0), this.descriptor.GetNumberValue("/AvgWidth", 0), this.descriptor.GetNumberValue("/MaxWidth", 0), box.SplitPciture());
             }
         }
 
@@ -88,10 +88,10 @@ namespace Mivoza.Pdf.Pcl
         {
             get
             {
-                double height = this.descriptor == null ? -1 : this.descriptor.EditBookmark("/CapHeight", -1);
+                double height = this.descriptor == null ? -1 : this.descriptor.GetNumberValue("/CapHeight", -1);
                 if (height < 0 && this.descriptor != null)
                 {
-                    height = this.descriptor.EditBookmark("/Ascent", -1);
+                    height = this.descriptor.GetNumberValue("/Ascent", -1);
                 }
                 if (height < 0)
                 {

@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Pcl
             PdfCosDictionary descendantFontDict = descendantFonts[0] as PdfCosDictionary;
             PdfCosDictionary fontDesriptor = descendantFontDict[PdfNames.FontDescriptor] as PdfCosDictionary;
             // The default "/" makes a missing name an empty string once the slash is removed.
-            string fontName = fontDesriptor.TestProcess("/FontName", "/").Substring(1);
+            string fontName = fontDesriptor.GetStringValue("/FontName", "/").Substring(1);
             fontName = FontNameHelper.NormalizeName(fontName);
             PdfCosArray fontBBox = fontDesriptor[PdfNames.FontBBox] as PdfCosArray;
 
@@ -180,15 +180,15 @@ namespace Mivoza.Pdf.Pcl
             }
 
 
-            double fontAscent = fontDesriptor.EditBookmark("/Ascent", 0.0);
-            double fontDescent = fontDesriptor.EditBookmark("/Descent", 0.0);
-            double fontLeading = fontDesriptor.EditBookmark("/Leading", 0.0);
-            double fontCapHeight = fontDesriptor.EditBookmark("/CapHeight", 0.0);
-            double fontXHeight = fontDesriptor.EditBookmark("/XHeight", 0.0);
-            double fontStemV = fontDesriptor.EditBookmark("/StemV", 0.0);
-            double fontStemH = fontDesriptor.EditBookmark("/StemH", 0.0);
-            double fontAvgWidth = fontDesriptor.EditBookmark("/AvgWidth", 0.0);
-            double fontMaxWidth = fontDesriptor.EditBookmark("/MaxWidth", 0.0);
+            double fontAscent = fontDesriptor.GetNumberValue("/Ascent", 0.0);
+            double fontDescent = fontDesriptor.GetNumberValue("/Descent", 0.0);
+            double fontLeading = fontDesriptor.GetNumberValue("/Leading", 0.0);
+            double fontCapHeight = fontDesriptor.GetNumberValue("/CapHeight", 0.0);
+            double fontXHeight = fontDesriptor.GetNumberValue("/XHeight", 0.0);
+            double fontStemV = fontDesriptor.GetNumberValue("/StemV", 0.0);
+            double fontStemH = fontDesriptor.GetNumberValue("/StemH", 0.0);
+            double fontAvgWidth = fontDesriptor.GetNumberValue("/AvgWidth", 0.0);
+            double fontMaxWidth = fontDesriptor.GetNumberValue("/MaxWidth", 0.0);
             this.fontMetrics = new PdfFontMetrics(fontName, fontAscent, fontDescent, fontLeading, fontCapHeight, fontXHeight, fontStemV, fontStemH, fontAvgWidth, fontMaxWidth, fontBBox.SplitPciture());
         }
 

@@ -569,7 +569,7 @@ namespace Mivoza.Pdf.Pcl
 				num3 = stream.Position;
 				// A missing or indirect /Length reads as -1 here, so no data is loaded; the offset
 				// is still recorded, leaving the data to be read later.
-				num5 = (pdfCosObject as Mivoza.Pdf.Core.Cos.PdfCosDictionary).SaveDevice("/Length", -1);
+				num5 = (pdfCosObject as Mivoza.Pdf.Core.Cos.PdfCosDictionary).GetIntValue("/Length", -1);
 				if (num5 >= 0)
 				{
 					blockStream = ReadStreamData(num5, (int)num, num2, securityHandler, parsingBuffer);
@@ -591,13 +591,13 @@ namespace Mivoza.Pdf.Pcl
 					// Dictionaries with stream data become stream containers carrying the
 					// decrypted data and its file offset; others become plain dictionary
 					// containers.
-					pdfCosDictionaryContainer = (pdfCosObject as Mivoza.Pdf.Core.Cos.PdfCosDictionary).OpenToolbar();
+					pdfCosDictionaryContainer = (pdfCosObject as Mivoza.Pdf.Core.Cos.PdfCosDictionary).ToStream();
 					(pdfCosDictionaryContainer as Mivoza.Pdf.Core.Cos.PdfCosStream).InternalStream = blockStream;
 					(pdfCosDictionaryContainer as Mivoza.Pdf.Core.Cos.PdfCosStream).ReplaceAddin = num3;
 				}
 				else
 				{
-					pdfCosDictionaryContainer = (pdfCosObject as Mivoza.Pdf.Core.Cos.PdfCosDictionary).UnregisterReference();
+					pdfCosDictionaryContainer = (pdfCosObject as Mivoza.Pdf.Core.Cos.PdfCosDictionary).ToDictionaryContainer();
 				}
 				pdfCosDictionaryContainer.OrderRegistry = num;
 				pdfCosDictionaryContainer.OriginalObjectNumber = num;

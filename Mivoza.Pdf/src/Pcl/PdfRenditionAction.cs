@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Pcl
         {
             get
             {
-                return CosAction.SaveDevice("/OP", 0);
+                return CosAction.GetIntValue("/OP", 0);
             }
             set
             {

@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Pcl
                 PdfPortfolioDisplayMode display = PdfPortfolioDisplayMode.Details;
 
                 // A missing /View is treated as /D, the details view.
-                string strDisplay = cosObject.TestProcess("/View", "/D");
+                string strDisplay = cosObject.GetStringValue("/View", "/D");
 
                 switch (strDisplay)
                 {

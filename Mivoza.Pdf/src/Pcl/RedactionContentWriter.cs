@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Pcl
 
 				if (xObject != null)
 				{
-					string subtype = xObject.TestProcess ("/Subtype", "");
+					string subtype = xObject.GetStringValue ("/Subtype", "");
 					if (subtype == "/Image")
 					{
 						RedactImage (graphicsState.Peek (), context as PluginStream, xObject);
@@ -430,7 +430,7 @@ namespace Mivoza.Pdf.Pcl
 				// cases are re-encoded with Flate and have their DecodeParms removed.
 				if (imageData.BitsPerComponent * imageData.ColorSpace.ColorComponentCount == 1)
 				{
-					string filter = image.TestProcess ("/Filter", "");
+					string filter = image.GetStringValue ("/Filter", "");
 
 					if (filter.IndexOf ("CCITT") != -1 || filter.IndexOf ("CCF") != -1)
 					{

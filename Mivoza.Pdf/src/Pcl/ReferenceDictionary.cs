@@ -246,7 +246,7 @@ namespace Mivoza.Pdf.Pcl
                 pageRootDictionary[PdfNames.Count] = CloseView(pageRootDictionary[PdfNames.Count] as PdfCosIndirectReference, m_securityHandler);
             }
 
-            m_pageRootCount = pageRootDictionary.SaveDevice("/Count", 0);
+            m_pageRootCount = pageRootDictionary.GetIntValue("/Count", 0);
 
             return pageRootDictionary;
         }
@@ -271,7 +271,7 @@ namespace Mivoza.Pdf.Pcl
                 }
             }
 
-            int count = pageNode.SaveDevice("/Count", 0);
+            int count = pageNode.GetIntValue("/Count", 0);
 
             if (kidsArray != null)
             {
@@ -302,7 +302,7 @@ namespace Mivoza.Pdf.Pcl
                     }
                 }
             }
-            pageNode.OrderIcon("/Visited");
+            pageNode.RemoveKey("/Visited");
             pageNode.FreeXmlFile = false;
         }
 
@@ -361,7 +361,7 @@ namespace Mivoza.Pdf.Pcl
 
                         do
                         {
-                            int ancestorCount = ancestor.SaveDevice(PdfNames.Count, 0);
+                            int ancestorCount = ancestor.GetIntValue(PdfNames.Count, 0);
                             if (ancestorCount != 0)
                             {
                                 ancestorCount--;
@@ -391,7 +391,7 @@ namespace Mivoza.Pdf.Pcl
                 m_cachedFilteredPages.Add(pageNode);
                 m_validatedIndirectObjects.Add((pageNode as PdfCosDictionaryContainer).OriginalObjectNumber);
             }
-            pageNode.OrderIcon("/Visited");
+            pageNode.RemoveKey("/Visited");
             pageNode.FreeXmlFile = false;
         }
 
@@ -448,7 +448,7 @@ namespace Mivoza.Pdf.Pcl
             {
                 m_validatedIndirectObjects.Add((pageNode as PdfCosDictionaryContainer).OriginalObjectNumber);
             }
-            pageNode.OrderIcon("/Visited");
+            pageNode.RemoveKey("/Visited");
             pageNode.FreeXmlFile = false;
         }
 
@@ -485,8 +485,8 @@ namespace Mivoza.Pdf.Pcl
 
                             if (length == null)
                             {
-                                int width = stream.SaveDevice(PdfNames.Width, 0);
-                                int height = stream.SaveDevice(PdfNames.Height, 0);
+                                int width = stream.GetIntValue(PdfNames.Width, 0);
+                                int height = stream.GetIntValue(PdfNames.Height, 0);
                                 length = new PdfCosNumber((double)(width * height * 3));
                             }
 
@@ -1220,7 +1220,7 @@ namespace Mivoza.Pdf.Pcl
 
             PdfCosStream trailer = m_pdfTrailers[m_pdfTrailers.Count - 1];
 
-            long xrefStm = (long)trailer.EditBookmark("/XRefStm", -1);
+            long xrefStm = (long)trailer.GetNumberValue("/XRefStm", -1);
             if (xrefStm > 0)
             {
                 if (RebuildTextFile(programBuffer, xrefStm) == false)
@@ -1229,7 +1229,7 @@ namespace Mivoza.Pdf.Pcl
                 }
             }
 
-            long prev = (long)trailer.EditBookmark("/Prev", -1);
+            long prev = (long)trailer.GetNumberValue("/Prev", -1);
             if (prev > 0)
             {
                 if (RebuildTextFile(programBuffer, prev) == false)
@@ -1366,7 +1366,7 @@ namespace Mivoza.Pdf.Pcl
                 return false;
             }
 
-            PdfCosStream stream = dictionary.OpenToolbar();
+            PdfCosStream stream = dictionary.ToStream();
             m_pdfTrailers.Add(stream);
 
             return true;
@@ -1382,7 +1382,7 @@ namespace Mivoza.Pdf.Pcl
                 m_xrefStmIsLocated = true;
                 m_pdfTrailers.Add(xrefStream);
 
-                int size = xrefStream.SaveDevice("/Size", 0);
+                int size = xrefStream.GetIntValue("/Size", 0);
                 if (size < 0)
                 {
                     return false;
@@ -1581,8 +1581,8 @@ namespace Mivoza.Pdf.Pcl
 
         void LoadObjectStream(PdfCosStream objectStream, int descriptor)
         {
-            int n = objectStream.SaveDevice("/N", 0);
-            int first = objectStream.SaveDevice("/First", 0);
+            int n = objectStream.GetIntValue("/N", 0);
+            int first = objectStream.GetIntValue("/First", 0);
             int[] objectNumber = new int[n];
             int[] objectOffset = new int[n];
 
@@ -1724,7 +1724,7 @@ namespace Mivoza.Pdf.Pcl
 
         PdfCosDictionary RemoveUnwantedPages(PdfCosDictionary pageNode, int pageNumber, ref int pageCounter)
         {
-            if ((pageNode.TestProcess("/Type", "") == "/Page") || (pageNode[PdfNames.Kids] == null))
+            if ((pageNode.GetStringValue("/Type", "") == "/Page") || (pageNode[PdfNames.Kids] == null))
             {
                 if (pageCounter == pageNumber)
                 {
@@ -1732,7 +1732,7 @@ namespace Mivoza.Pdf.Pcl
                 }
             }
 
-            int count = pageNode.SaveDevice("/Count", 1);
+            int count = pageNode.GetIntValue("/Count", 1);
             if (pageNumber >= pageCounter && pageNumber < pageCounter + count)
             {
                 PdfCosArray kidsArray = pageNode[PdfNames.Kids] as PdfCosArray;
@@ -1827,7 +1827,7 @@ namespace Mivoza.Pdf.Pcl
                                         obj = obj as PdfCosDictionaryContainer;
                                         type = PdfCosObjectType.Dictionary;
                                         PdfCosDictionary objDict = obj as PdfCosDictionary;
-                                        string objType = objDict.TestProcess("/Type", "");
+                                        string objType = objDict.GetStringValue("/Type", "");
 
                                         if (objType == "/Page" || objType == "/Pages")
                                         {
@@ -1865,7 +1865,7 @@ namespace Mivoza.Pdf.Pcl
                                 {
                                     if (obj.Type == PdfCosObjectType.Cos) // dictionary
                                     {
-                                        if ((obj as PdfCosDictionary).TestProcess("/Type", "") != "/Page")
+                                        if ((obj as PdfCosDictionary).GetStringValue("/Type", "") != "/Page")
                                         {
                                             array[i] = obj as PdfCosObject;
                                             type = PdfCosObjectType.Dictionary;
@@ -2074,7 +2074,7 @@ namespace Mivoza.Pdf.Pcl
                     throw new PdfInvalidDataException("Cannot parse dictionary.");
                 }
 
-                string objType = dictionary.TestProcess("/Type", "");
+                string objType = dictionary.GetStringValue("/Type", "");
                 if (objType == "/XRef")
                 {
                     if (dictionary[PdfNames.Encrypt] != null)
@@ -2089,7 +2089,7 @@ namespace Mivoza.Pdf.Pcl
                 }
 
                 // we have to find stream contents
-                length = dictionary.SaveDevice("/Length", 0);
+                length = dictionary.GetIntValue("/Length", 0);
                 if (length == 0 && dictionary[PdfNames.Length] is PdfCosIndirectReference)
                 {
                     length++; // in order to enter "if" below

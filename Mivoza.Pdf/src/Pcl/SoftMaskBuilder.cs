@@ -13,8 +13,8 @@ namespace Mivoza.Pdf.Pcl
     {
         internal static void ApplyConstantAlpha(PdfCosStream image, double alpha)
         {
-            int width = image.SaveDevice("/Width", 0);
-            int height = image.SaveDevice("/Height", 0);
+            int width = image.GetIntValue("/Width", 0);
+            int height = image.GetIntValue("/Height", 0);
             // An existing mask is rewritten in place, so its dimensions and filters stay as they
             // were.
             if (!(image[PdfNames.SMask] is PdfCosStream softMask))

@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.Pcl
 
                 if (xobject != null)
                 {
-                    var subtype = xobject.TestProcess("/Subtype", "");
+                    var subtype = xobject.GetStringValue("/Subtype", "");
 
                     // A form already on the active chain is skipped, so a form that draws itself,
                     // directly or through others, does not recurse without end.

@@ -403,7 +403,7 @@ namespace Mivoza.Pdf.Pcl
 					PdfCosStream formXObject = pdfContentStreamContainer.GetXObjectResource(xObjectName);
 					if (formXObject != null)
 					{
-						subType = formXObject.TestProcess("/Subtype", null);
+						subType = formXObject.GetStringValue("/Subtype", null);
 					}
 
 					if (subType == "/Image")

@@ -32,10 +32,10 @@ namespace Mivoza.Pdf.Pcl {
             get {
                 // /UF is preferred; /F is the fallback, and the result is empty when both are
                 // missing.
-                string name = fileSpec.TestProcess("/UF", null);
+                string name = fileSpec.GetStringValue("/UF", null);
                 if (name == null)
                 {
-                    name = fileSpec.TestProcess("/F", "");
+                    name = fileSpec.GetStringValue("/F", "");
                 }
                 return name;
             }
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Pcl {
 
         internal string OrderDrive {
             get {
-                return fileSpec.TestProcess("/Desc", "");
+                return fileSpec.GetStringValue("/Desc", "");
             }
             set {
                 if (value != null)

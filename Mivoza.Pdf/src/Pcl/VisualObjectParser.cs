@@ -215,7 +215,7 @@ namespace Mivoza.Pdf.Pcl
                     {
                         // Any subtype other than Image or Form, or an XObject that cannot be
                         // found, adds nothing.
-                        string subtype = xObject.TestProcess("/Subtype", "");
+                        string subtype = xObject.GetStringValue("/Subtype", "");
 
                         if (subtype == "/Image")
                         {
@@ -232,8 +232,8 @@ namespace Mivoza.Pdf.Pcl
                             imageCorners[3] = new PdfPoint(0, 1);
                             graphicsState.CTM.TransformPoints(imageCorners);
                             image.ImageCorners = imageCorners;
-                            image.Width = xObject.SaveDevice(PdfNames.Width, 0);
-                            image.Height = xObject.SaveDevice(PdfNames.Height, 0);
+                            image.Width = xObject.GetIntValue(PdfNames.Width, 0);
+                            image.Height = xObject.GetIntValue(PdfNames.Height, 0);
                             if (image.DisplayWidth != 0)
                             {
                                 // DPI is pixels per 72 units of display size. For example, 300
@@ -245,7 +245,7 @@ namespace Mivoza.Pdf.Pcl
                             {
                                 image.DpiY = image.Height * 72 / image.DisplayHeight;
                             }
-                            image.BitsPerComponent = xObject.SaveDevice(PdfNames.BitsPerComponent, 0);
+                            image.BitsPerComponent = xObject.GetIntValue(PdfNames.BitsPerComponent, 0);
                             if (xObject[PdfNames.ColorSpace] != null)
                             {
                                 image.ColorSpace = PdfColorSpace.CreateFromCosColorSpace(xObject[PdfNames.ColorSpace]);
@@ -407,15 +407,15 @@ namespace Mivoza.Pdf.Pcl
                     imageClass.ImageCorners = imageCorners;
                     // Inline images may use the short keys W and H. The long key is tried first,
                     // and the short one is used only when the long one gives 0.
-                    imageClass.Width = image.SaveDevice("/Width", 0);
+                    imageClass.Width = image.GetIntValue("/Width", 0);
                     if (imageClass.Width == 0)
                     {
-                        imageClass.Width = image.SaveDevice("/W", 0);
+                        imageClass.Width = image.GetIntValue("/W", 0);
                     }
-                    imageClass.Height = image.SaveDevice("/Height", 0);
+                    imageClass.Height = image.GetIntValue("/Height", 0);
                     if (imageClass.Height == 0)
                     {
-                        imageClass.Height = image.SaveDevice("/H", 0);
+                        imageClass.Height = image.GetIntValue("/H", 0);
                     }
                     if (imageClass.DisplayWidth != 0)
                     {

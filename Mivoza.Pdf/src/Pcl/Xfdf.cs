@@ -277,7 +277,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 
 			// This reads the /F entry of the FDF dictionary when that dictionary is present.
-			this.targetFile = fdf != null ? fdf.TestProcess("/F", "") : "";
+			this.targetFile = fdf != null ? fdf.GetStringValue("/F", "") : "";
 
 			// The stream is closed only when a file name was given; a caller passing an empty name
 			// keeps ownership of its stream.
@@ -289,7 +289,7 @@ namespace Mivoza.Pdf.Pcl
 
 		private static long ReadFlag(Mivoza.Pdf.Core.Cos.PdfCosDictionary field, string key)
 		{
-			double flag = field.EditBookmark(key, (double)long.MaxValue);
+			double flag = field.GetNumberValue(key, (double)long.MaxValue);
 			return flag >= (double)long.MaxValue ? long.MaxValue : (long)flag;
 		}
 
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.Pcl
 			{
 				Mivoza.Pdf.Core.Cos.PdfCosDictionary field = kids[i] as Mivoza.Pdf.Core.Cos.PdfCosDictionary;
 
-				string fieldName = field.TestProcess("/T", "");
+				string fieldName = field.GetStringValue("/T", "");
 
 				if (parentFieldName != "")
 				{

@@ -95,7 +95,7 @@ public class PdfExponentialFunction : PdfFunction
     public double Exponent
     {
         // N defaults to 0 when missing, and with x to the power 0 equal to 1 every output is C1.
-        get => ChangeToolbar.EditBookmark("/N", 0);
+        get => ChangeToolbar.GetNumberValue("/N", 0);
         set => ChangeToolbar[PdfNames.N] = new PdfCosNumber(value);
     }
 

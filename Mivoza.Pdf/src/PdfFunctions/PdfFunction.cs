@@ -114,7 +114,7 @@ public abstract class PdfFunction
         PdfFunction result = null;
         // FunctionType picks the subclass: 0 sampled, 2 exponential, 3 stitching, 4 PostScript;
         // any other value, or no value, returns null.
-        int num = cosFunction.SaveDevice("/FunctionType", -1);
+        int num = cosFunction.GetIntValue("/FunctionType", -1);
         switch (num)
         {
             case 0:

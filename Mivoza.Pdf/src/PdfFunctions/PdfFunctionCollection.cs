@@ -26,7 +26,7 @@ public class PdfFunctionCollection : Collection<PdfFunction>
                 PdfCosDictionary pdfCosDictionary = functions.OpenToolbox(i) as PdfCosDictionary;
                 if (pdfCosDictionary != null)
                 {
-                    pdfCosDictionaryContainer = pdfCosDictionary.UnregisterReference();
+                    pdfCosDictionaryContainer = pdfCosDictionary.ToDictionaryContainer();
                 }
             }
 

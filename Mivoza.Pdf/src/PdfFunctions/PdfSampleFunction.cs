@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.PdfFunctions
         {
             // A missing BitsPerSample reads as 0, which matches no case in ReadSamples, so every
             // sample would come out as 0.
-            get { return ChangeToolbar.SaveDevice("/BitsPerSample", 0); }
+            get { return ChangeToolbar.GetIntValue("/BitsPerSample", 0); }
             set
             {
                 ChangeToolbar[PdfNames.BitsPerSample] = new PdfCosNumber(value);
@@ -190,7 +190,7 @@ namespace Mivoza.Pdf.PdfFunctions
         {
             // Order defaults to 1 when absent; Calculate always interpolates linearly whatever the
             // value.
-            get { return (PdfFunctionInterpolationMode)ChangeToolbar.SaveDevice("/Order", 1); } 
+            get { return (PdfFunctionInterpolationMode)ChangeToolbar.GetIntValue("/Order", 1); } 
             set
             {
                 ChangeToolbar[PdfNames.Order] = new PdfCosNumber((int)value);

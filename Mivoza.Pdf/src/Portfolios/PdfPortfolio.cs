@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Portfolios
                 PdfVersion pdfVersion = PdfVersion.Unknown;
                 // Only /Version values from /1.0 to /1.7 are recognised; anything else, or a
                 // missing key, reads as Unknown.
-                string versionName = DisablePciture.ReplaceDatabase.TestProcess("/Version", string.Empty);
+                string versionName = DisablePciture.ReplaceDatabase.GetStringValue("/Version", string.Empty);
 
                 switch (versionName)
                 {
@@ -388,7 +388,7 @@ namespace Mivoza.Pdf.Portfolios
                 this.pdfFile.ReplaceDatabase[PdfNames.Pages] = pages;
             }
 
-            int count = pages.SaveDevice("/Count", 0);
+            int count = pages.GetIntValue("/Count", 0);
 
             // A portfolio needs at least one page, so an empty tree gets one blank 612 x 792 point
             // page.
@@ -414,7 +414,7 @@ namespace Mivoza.Pdf.Portfolios
             if (collection != null)
             {
                 this.collectionSettings = new PortfolioCollection(collection);
-                string startupName = this.collectionSettings.Dictionary.TestProcess("/D", string.Empty);
+                string startupName = this.collectionSettings.Dictionary.GetStringValue("/D", string.Empty);
 
                 // When several names match /D, the last match becomes the startup document.
                 if (startupName != string.Empty)

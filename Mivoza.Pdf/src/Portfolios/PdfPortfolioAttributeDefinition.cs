@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Portfolios
             get
             {
                 PdfPortfolioAttributeDefinitionType value = PdfPortfolioAttributeDefinitionType.NoType;
-                string subtype = this.dictionary.TestProcess("/Subtype", null);
+                string subtype = this.dictionary.GetStringValue("/Subtype", null);
                 if (subtype != null)
                 {
                     // An unlisted subtype gives index -1, read back as a negative enum value
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return this.dictionary.TestProcess("/N", null);
+                return this.dictionary.GetStringValue("/N", null);
             }
             set
             {
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Portfolios
             get
             {
                 // Absent /O reads as 0, and absent /V and /E read as true.
-                return this.dictionary.SaveDevice("/O", 0);
+                return this.dictionary.GetIntValue("/O", 0);
             }
             set
             {
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return this.dictionary.ClearEditor("/V", true);
+                return this.dictionary.GetBoolValue("/V", true);
             }
             set
             {
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return this.dictionary.ClearEditor("/E", true);
+                return this.dictionary.GetBoolValue("/E", true);
             }
             set
             {

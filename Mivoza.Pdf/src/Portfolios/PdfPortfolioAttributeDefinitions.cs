@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Portfolios
                         this.definitions.Remove(key);
                     }
 
-                    this.dictionary.OrderIcon(key);
+                    this.dictionary.RemoveKey(key);
                 }
             }
         }

@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return cosObject.SaveDevice("/ID", -1);
+                return cosObject.GetIntValue("/ID", -1);
             }
             set
             {
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return cosObject.TestProcess("/Name", "");
+                return cosObject.GetStringValue("/Name", "");
             }
             set
             {
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return cosObject.TestProcess("/Desc", ""); 
+                return cosObject.GetStringValue("/Desc", ""); 
             }
             set
             {
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Portfolios
             {
                 // A missing date reads as DateTime.MinValue rather than throwing.
                 DateTime dt = DateTime.MinValue;
-                string str = cosObject.TestProcess("/CreationDate", "");
+                string str = cosObject.GetStringValue("/CreationDate", "");
                 if (str != "")
                 {
                     dt = PdfDate.ParseDate(str);
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Portfolios
             get
             {
                 DateTime dt = DateTime.MinValue;
-                string str = cosObject.TestProcess("/ModDate", "");
+                string str = cosObject.GetStringValue("/ModDate", "");
                 if (str != "")
                 {
                     dt = PdfDate.ParseDate(str);

@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Portfolios
                 }
                 else
                 {
-                    cosObject.OrderIcon(attributeKey);
+                    cosObject.RemoveKey(attributeKey);
                 }
             }
         }

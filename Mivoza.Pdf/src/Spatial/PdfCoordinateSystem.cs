@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Spatial
             get
             {
                 // A missing /EPSG entry reads as 0.
-                return this.cosCoodinateSystem.SaveDevice("/EPSG", 0);
+                return this.cosCoodinateSystem.GetIntValue("/EPSG", 0);
             }
             set
             {
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Spatial
         /// </summary>
         public string WellKnownText
         {
-            get { return this.cosCoodinateSystem.TestProcess("/WKT", null); }
+            get { return this.cosCoodinateSystem.GetStringValue("/WKT", null); }
             set
             {
                 // Assigning null removes the /WKT entry.

@@ -615,7 +615,7 @@ namespace Mivoza.Pdf.Spatial
 		{
 			get
 			{
-				return cosNumberFormat.TestProcess(PdfNames.U.Value, null);
+				return cosNumberFormat.GetStringValue(PdfNames.U.Value, null);
 			}
 			set
 			{
@@ -632,7 +632,7 @@ namespace Mivoza.Pdf.Spatial
 		{
 			get
 			{
-				return cosNumberFormat.EditBookmark(PdfNames.C.Value, 0);
+				return cosNumberFormat.GetNumberValue(PdfNames.C.Value, 0);
 			}
 			set
 			{
@@ -648,7 +648,7 @@ namespace Mivoza.Pdf.Spatial
 
 				// A missing F entry defaults to the D name, which gives Decimal. An unrecognised
 				// name also falls back to Decimal.
-				string name = cosNumberFormat.TestProcess(PdfNames.F.Value, PdfNames.D.Value);
+				string name = cosNumberFormat.GetStringValue(PdfNames.F.Value, PdfNames.D.Value);
 
 				switch (name)
 				{
@@ -691,7 +691,7 @@ namespace Mivoza.Pdf.Spatial
 			{
 				// Precision and Denominator read and write the same D key, so setting one
 				// overwrites the other. A missing entry reads as -1.
-				return cosNumberFormat.SaveDevice(PdfNames.D.Value, -1);
+				return cosNumberFormat.GetIntValue(PdfNames.D.Value, -1);
 			}
 			set
 			{
@@ -710,7 +710,7 @@ namespace Mivoza.Pdf.Spatial
 		{
 			get
 			{
-				return cosNumberFormat.SaveDevice(PdfNames.D.Value, -1);
+				return cosNumberFormat.GetIntValue(PdfNames.D.Value, -1);
 			}
 			set
 			{
@@ -728,7 +728,7 @@ namespace Mivoza.Pdf.Spatial
 		{
 			get
 			{
-				return cosNumberFormat.ClearEditor(PdfNames.FD.Value, false);
+				return cosNumberFormat.GetBoolValue(PdfNames.FD.Value, false);
 			}
 			set
 			{
@@ -740,7 +740,7 @@ namespace Mivoza.Pdf.Spatial
 		{
 			get
 			{
-				return cosNumberFormat.TestProcess(PdfNames.RT.Value, null);
+				return cosNumberFormat.GetStringValue(PdfNames.RT.Value, null);
 			}
 			set
 			{
@@ -759,7 +759,7 @@ namespace Mivoza.Pdf.Spatial
 		{
 			get
 			{
-				return cosNumberFormat.TestProcess(PdfNames.RD.Value, null);
+				return cosNumberFormat.GetStringValue(PdfNames.RD.Value, null);
 			}
 			set
 			{
@@ -778,7 +778,7 @@ namespace Mivoza.Pdf.Spatial
 		{
 			get
 			{
-				return cosNumberFormat.TestProcess(PdfNames.PS.Value, null);
+				return cosNumberFormat.GetStringValue(PdfNames.PS.Value, null);
 			}
 			set
 			{
@@ -797,7 +797,7 @@ namespace Mivoza.Pdf.Spatial
 		{
 			get
 			{
-				return cosNumberFormat.TestProcess(PdfNames.SS.Value, null);
+				return cosNumberFormat.GetStringValue(PdfNames.SS.Value, null);
 			}
 			set
 			{
@@ -816,7 +816,7 @@ namespace Mivoza.Pdf.Spatial
 		{
 			get
 			{
-				return cosNumberFormat.TestProcess(PdfNames.O.Value, PdfNames.S.Value) == PdfNames.P.Value;
+				return cosNumberFormat.GetStringValue(PdfNames.O.Value, PdfNames.S.Value) == PdfNames.P.Value;
 			}
 			set
 			{

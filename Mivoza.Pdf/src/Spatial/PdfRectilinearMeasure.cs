@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Spatial
             get
             {
                 // Returns null when the R entry is missing.
-                return cosMeasure.TestProcess("/R", null);
+                return cosMeasure.GetStringValue("/R", null);
             }
             set
             {
@@ -245,7 +245,7 @@ namespace Mivoza.Pdf.Spatial
             get
             {
                 // Defaults to 0 when CXY is absent.
-                return cosMeasure.EditBookmark("/CXY", 0);
+                return cosMeasure.GetNumberValue("/CXY", 0);
             }
             set
             {
@@ -344,7 +344,7 @@ namespace Mivoza.Pdf.Spatial
         {
             get
             {
-                return dict.TestProcess("/Name", null);
+                return dict.GetStringValue("/Name", null);
             }
             set
             {

@@ -238,7 +238,7 @@ namespace Mivoza.Pdf.Standards
 			PdfCosDictionary openActionDictionary = cosDocumentDictionary[PdfNames.OpenAction] as PdfCosDictionary;
 			if (openActionDictionary != null)
 			{
-				string type = openActionDictionary.TestProcess("/S", "");
+				string type = openActionDictionary.GetStringValue("/S", "");
 				if (RemoveMethod(type))
 				{
 					m_currentExceptions.Add(new PdfAException(PdfAError.DocumentOpenActionTypeIsNotAllowed, "Document: The type of the document's open action is not allowed in a " + m_formatText + " document."));
@@ -264,7 +264,7 @@ namespace Mivoza.Pdf.Standards
 			{
 				// A missing /NeedAppearances key counts as false, so only an explicit true is
 				// reported.
-				bool needAppearances = acroFormDict.ClearEditor("/NeedAppearances", false);
+				bool needAppearances = acroFormDict.GetBoolValue("/NeedAppearances", false);
 				if (needAppearances)
 				{
 					m_currentExceptions.Add(new PdfAException(PdfAError.DocumentAcroFormNeedAppearancesKeyIsNotAllowed, "Document: The /NeedAppearances key in document's AcroForm cannot be set to true in a " + m_formatText + " document."));
@@ -284,13 +284,13 @@ namespace Mivoza.Pdf.Standards
 					PdfCosDictionary outputIntentDictionary = outputIntentsArray[j] as PdfCosDictionary;
 					if (outputIntentDictionary != null)
 					{
-						string intentSubtype = outputIntentDictionary.TestProcess("/S", "");
+						string intentSubtype = outputIntentDictionary.GetStringValue("/S", "");
 						if (intentSubtype == "/GTS_PDFA1")
 						{
 							PdfCosStream destinationOutputProfile = outputIntentDictionary[PdfNames.DestOutputProfile] as PdfCosStream;
 							if (destinationOutputProfile != null)
 							{
-								int N = destinationOutputProfile.SaveDevice("/N", 0);
+								int N = destinationOutputProfile.GetIntValue("/N", 0);
 								if (N == 3)
 								{
 									m_outputIntentKindRgb = true;
@@ -398,13 +398,13 @@ namespace Mivoza.Pdf.Standards
 		private void LoadSolution(PdfCosDictionary pageDictionary, int pageNumber, bool execute, PdfAFormat activeFormat, string formatText)
 		{
 			// A page without /Annots, or with a non-array value, skips all annotation checks.
-			PdfCosArray annots = pageDictionary.QuoteConfig("/Annots", null);
+			PdfCosArray annots = pageDictionary.GetArrayValue("/Annots", null);
 			if (annots != null)
 			{
 				for (int j = 0; j < annots.Length; j++)
 				{
 					PdfCosDictionary annotationDictionary = annots[j] as PdfCosDictionary;
-					string annotationType = annotationDictionary.TestProcess("/Subtype", "");
+					string annotationType = annotationDictionary.GetStringValue("/Subtype", "");
 					// Every annotation gets the general checks. Widgets also get the form-field
 					// checks in RegisterBookmark.
 					NavigateTreeNode(annotationDictionary, pageNumber, j, execute, activeFormat, formatText);
@@ -418,7 +418,7 @@ namespace Mivoza.Pdf.Standards
 
 		private void NavigateTreeNode(PdfCosDictionary annotationDictionary, int pageNumber, int annotationIndex, bool execute, PdfAFormat activeFormat, string formatText)
 		{
-			string annotationType = annotationDictionary.TestProcess("/Subtype", "");
+			string annotationType = annotationDictionary.GetStringValue("/Subtype", "");
 			// Allow-list of annotation subtypes. Any subtype not named here is reported, including
 			// a missing /Subtype, which reads as an empty string.
 			bool valid = annotationType == "/Text" || annotationType == "/Link" || annotationType == "/FreeText" ||
@@ -439,7 +439,7 @@ namespace Mivoza.Pdf.Standards
 			PdfCosDictionary actionDictionary = annotationDictionary[PdfNames.A] as PdfCosDictionary;
 			if (actionDictionary != null)
 			{
-				string actionType = actionDictionary.TestProcess("/S", "");
+				string actionType = actionDictionary.GetStringValue("/S", "");
 				if (RemoveMethod(actionType))
 				{
 					m_currentExceptions.Add(new PdfAException(PdfAError.AnnotationActionTypeIsNotAllowed, "Page " + pageNumber + " Annotation " + annotationIndex + ": Annotation action type \"" + actionType + "\" is not allowed in a " + formatText + " document."));
@@ -450,7 +450,7 @@ namespace Mivoza.Pdf.Standards
 			{
 				// A missing /CA reads as 1, so only an explicit opacity below 1 is reported, and
 				// only for PdfA1b.
-				double opacity = annotationDictionary.EditBookmark("/CA", 1);
+				double opacity = annotationDictionary.GetNumberValue("/CA", 1);
 				if (opacity < 1)
 				{
 					m_currentExceptions.Add(new PdfAException(PdfAError.AnnotationOpacityIsNotAllowed, "Page " + pageNumber + " Annotation " + annotationIndex + ": Annotation opacity cannot be less than 1 in a " + formatText + " document."));
@@ -467,7 +467,7 @@ namespace Mivoza.Pdf.Standards
 				// Annotation flag bits: 1 is Invisible, 2 is Hidden, 4 is Print, 8 is NoZoom and
 				// 16 is NoRotate. For example, /F 4 passes for a link, but a text annotation needs
 				// 4 + 8 + 16 = 28.
-				int flags = annotationDictionary.SaveDevice("/F", 0);
+				int flags = annotationDictionary.GetIntValue("/F", 0);
 				if ((flags & 1) == 1)
 				{
 					m_currentExceptions.Add(new PdfAException(PdfAError.AnnotationInvisibleFlagIsNotAllowed, "Page " + pageNumber + " Annotation " + annotationIndex + ": Invisible annotation is not allowed in a " + formatText + " document."));
@@ -674,7 +674,7 @@ namespace Mivoza.Pdf.Standards
 				{
 					ViewConnection(xObjectStream, location + " " + key, documentType);
 				}
-				string xObjectType = xObjectStream.TestProcess("/Subtype", "");
+				string xObjectType = xObjectStream.GetStringValue("/Subtype", "");
 				if (xObjectType == "/Image")
 				{
 					DisableAssistant(xObjectStream, location + " " + key, documentType);
@@ -703,7 +703,7 @@ namespace Mivoza.Pdf.Standards
 		{
 			// A missing /SMask reads as /None and passes. Any other value, including a stream, is
 			// reported.
-			string columns = xObjectStream.TestProcess("/SMask", "/None");
+			string columns = xObjectStream.GetStringValue("/SMask", "/None");
 			if (columns != "/None")
 			{
 				m_currentExceptions.Add(new PdfAException(PdfAError.XObjectSoftMaskIsNotAllowed, location + " XObject Resource: XObject softmask is not allowed in a " + documentType + " document."));
@@ -711,7 +711,7 @@ namespace Mivoza.Pdf.Standards
 			PdfCosDictionary groupDict = xObjectStream[PdfNames.Group] as PdfCosDictionary;
 			if (groupDict != null)
 			{
-				string groupType = groupDict.TestProcess("/S", "");
+				string groupType = groupDict.GetStringValue("/S", "");
 				if (groupType == "/Transparency")
 				{
 					m_currentExceptions.Add(new PdfAException(PdfAError.XObjectTransparencyGroupIsNotAllowed, location + " XObject Resource: XObject transparency group is not allowed in a " + documentType + " document."));
@@ -729,14 +729,14 @@ namespace Mivoza.Pdf.Standards
 			{
 				m_currentExceptions.Add(new PdfAException(PdfAError.ImageOPIKeyIsNotAllowed, location + " XObject Resource: /OPI key in image XObject is not allowed in a " + documentType + " document."));
 			}
-			bool interpolate = xObjectStream.ClearEditor("/Interpolate", false);
+			bool interpolate = xObjectStream.GetBoolValue("/Interpolate", false);
 			if (interpolate)
 			{
 				m_currentExceptions.Add(new PdfAException(PdfAError.ImageInterpolateKeyIsNotAllowed, location + " XObject Resource: /Interpolate key in image XObject is not allowed in a " + documentType + " document."));
 			}
 			// A missing /Intent reads as /RelativeColorimetric. Only the four standard rendering
 			// intents are accepted.
-			string rendering = xObjectStream.TestProcess("/Intent", "/RelativeColorimetric");
+			string rendering = xObjectStream.GetStringValue("/Intent", "/RelativeColorimetric");
 			if (rendering != "/RelativeColorimetric" && rendering != "/AbsoluteColorimetric" && rendering != "/Perceptual" && rendering != "/Saturation")
 			{
 				m_currentExceptions.Add(new PdfAException(PdfAError.ImageRenderingIntentIsNotAllowed, location + " XObject Resource: /Intent key in image XObject has a value that is not allowed in a " + documentType + " document."));
@@ -803,7 +803,7 @@ namespace Mivoza.Pdf.Standards
 			bool fontFile = fontDescriptorDictionary[PdfNames.FontFile] as PdfCosStream != null;
 			bool fontFile2 = fontDescriptorDictionary[PdfNames.FontFile2] as PdfCosStream != null;
 			bool fontFile3 = fontDescriptorDictionary[PdfNames.FontFile3] as PdfCosStream != null;
-			string fontType = resourceFontDictionary.TestProcess("/Subtype", "");
+			string fontType = resourceFontDictionary.GetStringValue("/Subtype", "");
 			if (fontType == "/Type1")
 			{
 				// A Type1 font passes if it is embedded either as /FontFile or as /FontFile3.
@@ -850,14 +850,14 @@ namespace Mivoza.Pdf.Standards
 				m_currentExceptions.Add(new PdfAException(PdfAError.ExtendedGraphicStateTRKeyIsNotAllowed, location + " Extended Graphic State Resource: /TR key is not allowed in an extended graphic state in a " + documentType + " document."));
 			}
 			// A missing /TR2 reads as /Default and passes.
-			string keyValue = graphicsStateResourceDictionary.TestProcess("/TR2", "/Default");
+			string keyValue = graphicsStateResourceDictionary.GetStringValue("/TR2", "/Default");
 			if (keyValue != "/Default")
 			{
 				m_currentExceptions.Add(new PdfAException(PdfAError.ExtendedGraphicStateTR2KeyIsNotAllowed, location + " Extended Graphic State Resource: /TR2 key with a value other than \"Default\" is not allowed in an extended graphic state in a " + documentType + " document."));
 			}
 			// A missing /RI reads as /RelativeColorimetric. Only the four standard rendering
 			// intents are accepted.
-			string rendering = graphicsStateResourceDictionary.TestProcess("/RI", "/RelativeColorimetric");
+			string rendering = graphicsStateResourceDictionary.GetStringValue("/RI", "/RelativeColorimetric");
 			if (rendering != "/RelativeColorimetric" && rendering != "/AbsoluteColorimetric" && rendering != "/Perceptual" && rendering != "/Saturation")
 			{
 				m_currentExceptions.Add(new PdfAException(PdfAError.ExtendedGraphicStateRenderingIntentIsNotAllowed, location + " Extended Graphic State Resource: Rendering intent \"" + rendering + "\" is not allowed in an extended graphic state in a " + documentType + " document."));
@@ -865,24 +865,24 @@ namespace Mivoza.Pdf.Standards
 			// Soft mask, blend mode and alpha restrictions apply only to PdfA1b.
 			if (activeFormat == PdfAFormat.PdfA1b)
 			{
-				string columns = graphicsStateResourceDictionary.TestProcess("/SMask", "/None");
+				string columns = graphicsStateResourceDictionary.GetStringValue("/SMask", "/None");
 				if (columns != "/None")
 				{
 					m_currentExceptions.Add(new PdfAException(PdfAError.ExtendedGraphicStateSoftMaskIsNotAllowed, location + " Extended Graphic State Resource: Softmask is not allowed in an extended graphic state in a " + documentType + " document."));
 				}
-				string blendMode = graphicsStateResourceDictionary.TestProcess("/BM", "/Normal");
+				string blendMode = graphicsStateResourceDictionary.GetStringValue("/BM", "/Normal");
 				if (blendMode != "/Normal" && blendMode != "/Compatible")
 				{
 					m_currentExceptions.Add(new PdfAException(PdfAError.ExtendedGraphicStateBlendModeIsNotAllowed, location + " Extended Graphic State Resource: Blend mode \"" + blendMode + "\" is not allowed in an extended graphic state in a " + documentType + " document."));
 				}
-				double alpha = graphicsStateResourceDictionary.EditBookmark("/CA", 1);
+				double alpha = graphicsStateResourceDictionary.GetNumberValue("/CA", 1);
 				// The alpha value must equal 1 exactly. A value above 1 is reported as well as a
 				// value below 1, and a missing key reads as 1.
 				if (alpha < 1 || alpha > 1)
 				{
 					m_currentExceptions.Add(new PdfAException(PdfAError.ExtendedGraphicStateAlphaChannelIsNotAllowed, location + " Extended Graphic State Resource: Stroke alpha with a value less than 1 is not allowed in an extended graphic state in a " + documentType + " document."));
 				}
-				alpha = graphicsStateResourceDictionary.EditBookmark("/ca", 1);
+				alpha = graphicsStateResourceDictionary.GetNumberValue("/ca", 1);
 				if (alpha < 1 || alpha > 1)
 				{
 					m_currentExceptions.Add(new PdfAException(PdfAError.ExtendedGraphicStateAlphaChannelIsNotAllowed, location + " Extended Graphic State Resource: Fill alpha with a value less than 1 is not allowed in an extended graphic state in a " + documentType + " document."));
@@ -900,7 +900,7 @@ namespace Mivoza.Pdf.Standards
 			{
 				// Only colour spaces defined as arrays are inspected. A colour space given
 				// directly as a name, such as /DeviceRGB, is skipped here.
-				PdfCosArray colorSpaceDefinition = colorSpaceDictionary.QuoteConfig(key, null);
+				PdfCosArray colorSpaceDefinition = colorSpaceDictionary.GetArrayValue(key, null);
 				if (colorSpaceDefinition != null)
 				{
 					PdfCosName colorSpaceType = colorSpaceDefinition[0] as PdfCosName;
@@ -979,7 +979,7 @@ namespace Mivoza.Pdf.Standards
 				// A missing /PatternType reads as 1. Type 1 (tiling) patterns have their own
 				// resources checked recursively. Type 2 (shading) patterns have their graphics
 				// state and shading checked. Any other type is ignored.
-				int patternType = pattern.SaveDevice("/PatternType", 1);
+				int patternType = pattern.GetIntValue("/PatternType", 1);
 				switch (patternType)
 				{
 					case 1:

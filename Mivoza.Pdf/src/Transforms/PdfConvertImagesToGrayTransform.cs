@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Transforms
                         if (iObject != null)
                         {
                             string colorSpace = "";
-                             colorSpace = iObject.TestProcess("/ColorSpace", "");
+                             colorSpace = iObject.GetStringValue("/ColorSpace", "");
 
                             // Images without a /ColorSpace entry, such as stencil masks, fall
                             // through and keep their original resource.

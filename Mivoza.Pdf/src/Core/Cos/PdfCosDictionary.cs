@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Core.Cos
 				// throws before anything is stored.
 				if (this[key] == null)
 				{
-					this.DisablePciture(key);
+					this.ValidateKey(key);
 				}
 				PdfCosName matchingName = PdfNames.GetMatchingName(key);
 				this[matchingName] = value;
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Core.Cos
 			this.activeValues = PdfCosObjectType.Dictionary;
 		}
 
-		internal byte[] CopyDeployment(string activeValues, byte[] lastUri)
+		internal byte[] GetBytesValue(string activeValues, byte[] lastUri)
 		{
 			PdfCosString item = this[activeValues] as PdfCosString;
 			if (item != null)
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return lastUri;
 		}
 
-		internal int SaveDevice(string activeValues, int lastUri)
+		internal int GetIntValue(string activeValues, int lastUri)
 		{
 			PdfCosNumber item = this[activeValues] as PdfCosNumber;
 			if (item != null)
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return lastUri;
 		}
 
-		internal int SaveDevice(PdfCosName activeValues, int lastUri)
+		internal int GetIntValue(PdfCosName activeValues, int lastUri)
 		{
 			PdfCosNumber item = this[activeValues] as PdfCosNumber;
 			if (item != null)
@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return lastUri;
 		}
 
-		internal double EditBookmark(string activeValues, double lastUri)
+		internal double GetNumberValue(string activeValues, double lastUri)
 		{
 			PdfCosNumber item = this[activeValues] as PdfCosNumber;
 			if (item != null)
@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return lastUri;
 		}
 
-		internal string TestProcess(string activeValues, string lastUri)
+		internal string GetStringValue(string activeValues, string lastUri)
 		{
 			PdfCosObject item = this[activeValues];
 			if (item != null)
@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return lastUri;
 		}
 
-		internal bool ClearEditor(string activeValues, bool lastUri)
+		internal bool GetBoolValue(string activeValues, bool lastUri)
 		{
 			PdfCosBoolean item = this[activeValues] as PdfCosBoolean;
 			if (item != null)
@@ -214,22 +214,22 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <summary>
 		/// The default appearance string (/DA), or "" when there is none.
 		/// </summary>
-		internal string PrintServer()
+		internal string GetDefaultAppearance()
 		{
-			return this.TestProcess("/DA", "");
+			return this.GetStringValue("/DA", "");
 		}
 
 		/// <summary>
 		/// The font dictionary named fontName in the default resources (/DR /Font), or null.
 		/// </summary>
-		internal PdfCosDictionary NavigateClient(string fontName)
+		internal PdfCosDictionary GetDefaultResourceFont(string fontName)
 		{
 			PdfCosDictionary resources = this["/DR"] as PdfCosDictionary;
 			PdfCosDictionary fonts = resources != null ? resources["/Font"] as PdfCosDictionary : null;
 			return fonts != null ? fonts[fontName] as PdfCosDictionary : null;
 		}
 
-		internal PdfCosArray QuoteConfig(string activeValues, PdfCosArray lastUri)
+		internal PdfCosArray GetArrayValue(string activeValues, PdfCosArray lastUri)
 		{
 			PdfCosArray item = this[activeValues] as PdfCosArray;
 			if (item != null)
@@ -239,7 +239,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return lastUri;
 		}
 
-		internal PdfCosDictionaryContainer EnableDockingPane(string activeValues, PdfCosDictionaryContainer lastUri)
+		internal PdfCosDictionaryContainer GetDictionaryValue(string activeValues, PdfCosDictionaryContainer lastUri)
 		{
 			PdfCosDictionaryContainer item = this[activeValues] as PdfCosDictionaryContainer;
 			if (item != null)
@@ -253,9 +253,9 @@ namespace Mivoza.Pdf.Core.Cos
 		/// Throws on an invalid key. Otherwise removes the key and marks the dictionary changed
 		/// even if the key was absent.
 		/// </summary>
-		internal void OrderIcon(string activeValues)
+		internal void RemoveKey(string activeValues)
 		{
-			this.DisablePciture(activeValues);
+			this.ValidateKey(activeValues);
 			PdfCosName matchingName = PdfNames.GetMatchingName(activeValues);
 			this[matchingName] = null;
 			this.nextMessage = true;
@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return defaultValue;
 		}
 
-		private void DisablePciture(string activeValues)
+		private void ValidateKey(string activeValues)
 		{
 			// Null or empty keys throw ArgumentNullException. The message is passed as the
 			// parameter name.
@@ -309,12 +309,12 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <summary>
 		/// The new object shares this item map, so changes in either are visible in both.
 		/// </summary>
-		internal PdfCosDictionaryContainer UnregisterReference()
+		internal PdfCosDictionaryContainer ToDictionaryContainer()
 		{
 			return new PdfCosDictionaryContainer(this.items);
 		}
 
-		internal PdfCosStream OpenToolbar()
+		internal PdfCosStream ToStream()
 		{
 			return new PdfCosStream(this.items);
 		}

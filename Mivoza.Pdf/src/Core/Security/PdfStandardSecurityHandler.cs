@@ -885,15 +885,15 @@ namespace Mivoza.Pdf.Core.Security
 
     internal static PdfStandardSecurityHandler InitailzeStandardSecurityHandler(PdfCosDictionaryContainer encryptionDictionaryContainer, byte[] fileUniqueId, string password, out byte[] userValue, out byte[] ownerValue, out byte[] userKeyEnhanced, out byte[] ownerKeyEnhanced, out byte[] perms)
     {
-      string filter = encryptionDictionaryContainer.TestProcess("/Filter", "");
+      string filter = encryptionDictionaryContainer.GetStringValue("/Filter", "");
 
       if (filter != "/Standard")
       {
         throw new PdfEncryptionException("Unknown encryption filter.");
       }
 
-      int version = encryptionDictionaryContainer.SaveDevice("/V", -1);
-      int revision = encryptionDictionaryContainer.SaveDevice("/R", -1);
+      int version = encryptionDictionaryContainer.GetIntValue("/V", -1);
+      int revision = encryptionDictionaryContainer.GetIntValue("/R", -1);
 
       if (version != 1 || revision != 2)
       {
@@ -918,33 +918,33 @@ namespace Mivoza.Pdf.Core.Security
         }
       }
 
-      long permission = (long)encryptionDictionaryContainer.EditBookmark("/P", -1d);
-      int length = encryptionDictionaryContainer.SaveDevice("/Length", -1);
+      long permission = (long)encryptionDictionaryContainer.GetNumberValue("/P", -1d);
+      int length = encryptionDictionaryContainer.GetIntValue("/Length", -1);
 
-      userValue = encryptionDictionaryContainer.CopyDeployment("/U", null);
+      userValue = encryptionDictionaryContainer.GetBytesValue("/U", null);
 
       if (userValue == null)
       {
         throw new PdfEncryptionException("/U key is mising.");
       }
 
-      ownerValue = encryptionDictionaryContainer.CopyDeployment("/O", null);
+      ownerValue = encryptionDictionaryContainer.GetBytesValue("/O", null);
 
       if (ownerValue == null)
       {
         throw new PdfEncryptionException("/O key is mising.");
       }
 
-      userKeyEnhanced = encryptionDictionaryContainer.CopyDeployment("/UE", null);
-      ownerKeyEnhanced = encryptionDictionaryContainer.CopyDeployment("/OE", null);
+      userKeyEnhanced = encryptionDictionaryContainer.GetBytesValue("/UE", null);
+      ownerKeyEnhanced = encryptionDictionaryContainer.GetBytesValue("/OE", null);
 
-      perms = encryptionDictionaryContainer.CopyDeployment("/Perms", null);
+      perms = encryptionDictionaryContainer.GetBytesValue("/Perms", null);
 
       PdfStandardSecurityHandler securityHandler = null;
 
       if (version == 4 && revision == 4 || version == 5 && revision == 6 || version == 5 && revision == 5)
       {
-        string streamFilter = encryptionDictionaryContainer.TestProcess("/StmF", "");
+        string streamFilter = encryptionDictionaryContainer.GetStringValue("/StmF", "");
         PdfCosDictionary cryptFilters = encryptionDictionaryContainer[PdfNames.CF] as PdfCosDictionary;
 
         if (cryptFilters != null)
@@ -953,7 +953,7 @@ namespace Mivoza.Pdf.Core.Security
 
           if (objectCryptFilter != null)
           {
-            string cryptFilterMethod = objectCryptFilter.TestProcess("/CFM", "");
+            string cryptFilterMethod = objectCryptFilter.GetStringValue("/CFM", "");
 
             if (cryptFilterMethod == "/AESV2" || cryptFilterMethod == "/AESV3")
             {
@@ -976,7 +976,7 @@ namespace Mivoza.Pdf.Core.Security
           throw new PdfEncryptionException("Unknown encryption filter.");
         }
 
-        securityHandler.EncryptMetadata = encryptionDictionaryContainer.ClearEditor("/EncryptMetadata", true);
+        securityHandler.EncryptMetadata = encryptionDictionaryContainer.GetBoolValue("/EncryptMetadata", true);
       }
       else
       {

@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
 			get
 			{
                 // Returns null when the dictionary has no /Name entry.
-                return ocg.TestProcess("/Name", null);
+                return ocg.GetStringValue("/Name", null);
             }
 			set
 			{
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
                     PdfCosDictionary view = usage[PdfNames.View] as PdfCosDictionary;
 					if (view != null)
 					{
-                        string viewState = view.TestProcess("/ViewState", "");
+                        string viewState = view.GetStringValue("/ViewState", "");
 						if (viewState == "/ON")
 						{
 							state = PdfOptionalContentGroupVisibilityState.AlwaysVisible;
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
                     PdfCosDictionary print = usage[PdfNames.Print] as PdfCosDictionary;
 					if (print != null)
 					{
-                        string printState = print.TestProcess("/PrintState", "");
+                        string printState = print.GetStringValue("/PrintState", "");
                         if(printState == "/ON")
 						{
 							state = PdfOptionalContentGroupPrintState.AlwaysPrint;
@@ -255,7 +255,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
                     PdfCosDictionary export = usage[PdfNames.Export] as PdfCosDictionary;
 					if (export != null)
 					{
-                        string exportState = export.TestProcess("/ExportState", "");
+                        string exportState = export.GetStringValue("/ExportState", "");
                         if (exportState == "/ON")
 						{
 							state = PdfOptionalContentGroupExportState.AlwaysExport;
