@@ -1564,7 +1564,7 @@ namespace Mivoza.Pdf
             for (int i = 0; i < activeLine.Count; i++)
             {
                 // Each page is prepared before its annotations are read.
-                activeLine[i].UncheckVector();
+                activeLine[i].LoadAnnotations();
 
                 PdfAnnotationCollection annots = activeLine[i].Annotations;
 

@@ -18,7 +18,7 @@ namespace Mivoza.Pdf
     public class PdfPage : PdfContentStreamContainer
     {
         /// <summary>
-        /// The page boxes are loaded before ConnectPath, because the graphics layers are registered
+        /// The page boxes are loaded before CreateLayerGraphics, because the graphics layers are registered
         /// with the crop box or media box.
         /// </summary>
         internal PdfPage(PdfCosDictionaryContainer nodeDictionary, bool initGraphics, bool initAnnotations, bool initFields)
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf
         {
             LoadPageBoxes(ContentStreamContainer);
             if (initGraphics)
-                ConnectPath();
+                CreateLayerGraphics();
             if (initAnnotations)
                 annotations = new PdfAnnotationCollection(this);
             if (initFields)
@@ -584,7 +584,7 @@ namespace Mivoza.Pdf
             // Only content streams that have a /Filter entry are numbered and written here.
             // Streams without a filter are left for the normal save path.
             long nextObjectNumber = document.SavePartition.SelectConfig;
-            // Contents is assumed to be an array here; both constructors and ConnectPath make it
+            // Contents is assumed to be an array here; both constructors and CreateLayerGraphics make it
             // one. If it is missing or is a single stream, graphicsArray is null and the loop
             // throws.
             PdfCosArray graphicsArray = cosDictionary[PdfNames.Contents] as PdfCosArray;
@@ -707,7 +707,7 @@ namespace Mivoza.Pdf
         /// /ON is absent or lists it. A later match in /OFF overrides that and sets it Off. A match
         /// in /Locked locks it. Groups are matched by their original object number.
         /// </summary>
-        internal void SaveNode(PdfCosDictionary optionalContentConfiguration)
+        internal void LoadOptionalContentGroups(PdfCosDictionary optionalContentConfiguration)
         {
             PdfCosArray onArray = null;
             PdfCosArray offArray = null;
@@ -801,7 +801,7 @@ namespace Mivoza.Pdf
         /// Contents can be missing, a single stream, a single reference or an array. It is always
         /// turned into an array before the layers are added.
         /// </summary>
-        internal void ConnectPath()
+        internal void CreateLayerGraphics()
         {
             PdfCosArray contentsCosArray = null;
             if (ContentStreamContainer[PdfNames.Contents] == null)
@@ -869,7 +869,7 @@ namespace Mivoza.Pdf
         /// offered to the field collection, and any annotation it does not claim is built as an
         /// ordinary annotation.
         /// </summary>
-        internal void UncheckVector()
+        internal void LoadAnnotations()
         {
             PdfCosArray annotsArray = contentStreamContainer[PdfNames.Annots] as PdfCosArray;
             if (annotsArray == null)
@@ -896,7 +896,7 @@ namespace Mivoza.Pdf
             }
         }
 
-        internal void RebuildBookmark()
+        internal void LoadFields()
         {
             for (int annotationIndex = 0; annotationIndex < annotations.Count; annotationIndex++)
             {
@@ -922,7 +922,7 @@ namespace Mivoza.Pdf
         /// stream, and every widget is removed from the annotations. The index moves forward only
         /// when nothing is removed, because a removal shifts the next item into the current slot.
         /// </summary>
-        internal void DisconnectDrive()
+        internal void FlattenFormFields()
         {
             PdfCosStream fieldTreeNodeStream = null;
             bool addFieldTreeNodeStreamToPage = true;

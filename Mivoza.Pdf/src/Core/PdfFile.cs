@@ -406,13 +406,13 @@ namespace Mivoza.Pdf.Core
             PdfCosDictionary pageDictionary = reader.ReplaceOptions(pageNumber, true, flag);
             PdfPage result = new PdfPage(pageDictionary as PdfCosDictionaryContainer, true, true, true);
 
-            result.UncheckVector();
+            result.LoadAnnotations();
 
             FixLinkDestinations(result);
 
-            result.RebuildBookmark();
+            result.LoadFields();
 
-            result.SaveNode(reader.SaveDevice);
+            result.LoadOptionalContentGroups(reader.SaveDevice);
 
             return result;
         }

@@ -816,7 +816,7 @@ namespace Mivoza.Pdf.Forms
         {
             for (int p = 0; p < processor.Pages.Count; p++)
             {
-                processor.Pages[p].DisconnectDrive();
+                processor.Pages[p].FlattenFormFields();
             }
             this.HidePage();
         }

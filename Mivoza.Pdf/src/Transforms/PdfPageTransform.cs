@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Transforms
                 contentsStream.InternalStream = blockStream;
                 this.context.ContentStreamContainer[PdfNames.Contents] = contentsStream;
 
-                (this.context as PdfPage).ConnectPath();
+                (this.context as PdfPage).CreateLayerGraphics();
             }
             else
             {
