@@ -835,8 +835,8 @@ namespace Mivoza.Pdf
             overlayGraphics = new PdfPageGraphics(this);
             // The overlay's stroke and fill color spaces start unset because the state set by
             // earlier content is not known here.
-            overlayGraphics.CheckQueue.StrokeColorSpace = null;
-            overlayGraphics.CheckQueue.FillColorSpace = null;
+            overlayGraphics.CurrentState.StrokeColorSpace = null;
+            overlayGraphics.CurrentState.FillColorSpace = null;
 
             // The existing content is wrapped in q ... Q so that the graphics state it leaves
             // behind cannot reach the overlay. The underlay streams go before the opening q and

@@ -457,7 +457,7 @@ namespace Mivoza.Pdf.Annotations
             }
 
             this.NormalAppearance = new PdfAnnotationAppearance(width, height);
-            this.NormalAppearance.Graphics.OrderDrive();
+            this.NormalAppearance.Graphics.Clear();
             PdfCosArray matrix = this.AddSelection();
             this.appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 

@@ -359,7 +359,7 @@ namespace Mivoza.Pdf.FlowDocument
 
             // The annotation is attached only when the drawing target is a PdfPage. Otherwise,
             // only the background is drawn.
-            PdfPage page = g.ChangeToolbar as PdfPage;
+            PdfPage page = g.Container as PdfPage;
 
             if (page != null)
             {

@@ -634,14 +634,14 @@ namespace Mivoza.Pdf.Forms
 			// Assigning through the property both stores the appearance and writes it into /AP /N
 			// under the checked state name.
 			CheckedStateNormalAppearance = new PdfAnnotationAppearance(width, height);
-			CheckedStateNormalAppearance.Graphics.OrderDrive();
+			CheckedStateNormalAppearance.Graphics.Clear();
 			PdfCosArray matrix = AddSelection();
 			// One matrix object is shared by both the checked and unchecked forms.
 			this.appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 			UpdateAppearance(this.appearance, "/N", true);
 
 			UncheckedStateNormalAppearance = new PdfAnnotationAppearance(width, height);
-			UncheckedStateNormalAppearance.Graphics.OrderDrive();
+			UncheckedStateNormalAppearance.Graphics.Clear();
 			this._uncheckedAppearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 			// The unchecked form gets the same background and border but no mark.
 			UpdateAppearance(this._uncheckedAppearance, "/N", false);

@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Forms
             }
 
             NormalAppearance = new PdfAnnotationAppearance(width, height);
-            NormalAppearance.Graphics.OrderDrive();
+            NormalAppearance.Graphics.Clear();
 
             PdfCosArray matrix = AddSelection();
             appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;

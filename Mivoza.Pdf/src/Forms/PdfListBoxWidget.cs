@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Forms
                 NormalAppearance = new PdfAnnotationAppearance(w, h);
 
          
-                NormalAppearance.Graphics.OrderDrive();
+                NormalAppearance.Graphics.Clear();
               
 
                 // The matrix from AddSelection is stored on the appearance stream so that the

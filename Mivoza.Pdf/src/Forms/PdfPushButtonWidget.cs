@@ -438,7 +438,7 @@ namespace Mivoza.Pdf.Forms
             }
 
             this.NormalAppearance = new PdfAnnotationAppearance(width, height);
-            this.NormalAppearance.Graphics.OrderDrive();
+            this.NormalAppearance.Graphics.Clear();
 
             // The matrix from AddSelection is written to /Matrix of the new normal stream.
             var matrix = this.AddSelection();

@@ -84,7 +84,7 @@ public class PdfTextBoxWidget : PdfFieldWidget
         }
 
         NormalAppearance = new Annotations.PdfAnnotationAppearance(num, num2);
-        NormalAppearance.Graphics.OrderDrive();
+        NormalAppearance.Graphics.Clear();
         PdfCosArray matrix = AddSelection();
         appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
         ToggleAssembly(appearance);

@@ -131,8 +131,8 @@ namespace Mivoza.Pdf.Graphics
             double height = this.Height;
 
             PdfGraphics g = ((this.color.ColorSpace as PdfPatternColorSpace).Pattern as PdfColoredTilingPattern).Graphics;
-            g.OrderDrive();
-            g.ChangeToolbar.CloseStub();
+            g.Clear();
+            g.Container.CloseStub();
 
             // With no background brush the tile has no fill, and whatever lies beneath shows
             // through between the hatch lines.

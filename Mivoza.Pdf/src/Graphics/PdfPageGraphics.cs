@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Graphics
         /// Drops all existing content streams and installs one empty stream as the current drawing
         /// target.
         /// </summary>
-        internal override void OrderDrive()
+        internal override void Clear()
         {
             // Clear page content
             ((PdfPage)graphicsContainer).CloseResource = false;
