@@ -52,10 +52,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		internal bool RegisterBookmark(double[] components)
 		{
-			bool registered;
-			registered = false;
-
-			return registered;
+			return false;
 		}
 
 		public virtual PdfRgbColor ToRgbColor()

@@ -295,12 +295,12 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			// Null or empty keys throw ArgumentNullException. The message is passed as the
 			// parameter name.
-			if (activeValues == null || (int)activeValues.Length == 0)
+			if (activeValues == null || activeValues.Length == 0)
 			{
 				throw new ArgumentNullException("Dictionary key cannot be null or empty.");
 			}
 			// A bare "/" is also rejected.
-			if (!activeValues.StartsWith("/") || (int)activeValues.Length == 1)
+			if (!activeValues.StartsWith("/") || activeValues.Length == 1)
 			{
 				throw new ArgumentException("Dictionary key must start with /.");
 			}
@@ -341,7 +341,7 @@ namespace Mivoza.Pdf.Core.Cos
 					IFormatProvider formatProvider = CultureInfo.InvariantCulture;
 					object[] objArray1 = new object[2];
 					objArray1[0] = key.Key;
-					objArray1[1] = (value.RegisterConnection != (long)0 ? value.RegisterConnection : value.OrderRegistry);
+					objArray1[1] = (value.RegisterConnection != 0L ? value.RegisterConnection : value.OrderRegistry);
 					stringBuilder2.AppendFormat(formatProvider, "{0} {1} 0 R\n", objArray1);
 				}
 			}

@@ -84,13 +84,13 @@ namespace Mivoza.Pdf.Core.Cos
 
 		public PdfCosDictionaryContainer()
 		{
-			this.rootOutput = (long)0;
+			this.rootOutput = 0L;
 			this.activeValues = PdfCosObjectType.Cos;
 		}
 
 		internal PdfCosDictionaryContainer(Dictionary<PdfCosName, PdfCosObject> activeValues) : base(activeValues)
 		{
-			this.rootOutput = (long)0;
+			this.rootOutput = 0L;
 			this.activeValues = PdfCosObjectType.Cos;
 		}
 
@@ -100,11 +100,11 @@ namespace Mivoza.Pdf.Core.Cos
 		/// </summary>
 		public PdfCosDictionaryContainer(PdfCosDictionary dictionary)
 		{
-			this.rootOutput = (long)0;
+			this.rootOutput = 0L;
 			this.activeValues = PdfCosObjectType.Cos;
 			string[] keys = dictionary.Keys;
 			int num = 0;
-			while (num < (int)keys.Length)
+			while (num < keys.Length)
 			{
 				string str = keys[num];
 				this[str] = dictionary[str];
@@ -128,16 +128,16 @@ namespace Mivoza.Pdf.Core.Cos
 				if (!activeValues.HidePage)
 				{
 					this.activeGenerator = lastUri;
-					lastUri += (long)1;
+					lastUri += 1L;
 				}
-				else if (this.rootOutput != (long)0)
+				else if (this.rootOutput != 0L)
 				{
 					this.activeGenerator = this.rootOutput;
 				}
 				else
 				{
 					this.activeGenerator = lastUri;
-					lastUri += (long)1;
+					lastUri += 1L;
 				}
 			}
 			return lastUri;

@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Core.Cos
 				PdfStream pdfStream = this.currentUrl.Clone();
 				if (!this.valuesCollection)
 				{
-					pdfStream.Position = (long)0;
+					pdfStream.Position = 0L;
 				}
 				PdfCosArray item = this[PdfNames.Filter] as PdfCosArray;
 				if (item == null)
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Core.Cos
 				if (value != null)
 				{
 					this.currentUrl = new PdfBlockStream();
-					this.currentUrl.Write(value, 0, (int)value.Length);
+					this.currentUrl.Write(value, 0, value.Length);
 					return;
 				}
 				this.currentUrl = null;
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.Core.Cos
 					PdfStream pdfStream = this.currentUrl;
 					if (pdfStream != null)
 					{
-						pdfStream.Position = (long)0;
+						pdfStream.Position = 0L;
 						// The stream is transformed using its object number, and /Length is set to
 						// the length of the result before the dictionary is written.
 						pdfStream = activeValues.InsertActivity.ChangeDatabase(pdfStream, (int)this.RegisterConnection, 0) as PdfStream;
