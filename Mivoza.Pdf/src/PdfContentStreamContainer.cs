@@ -53,19 +53,19 @@ namespace Mivoza.Pdf
 
         //--------------------------------------------------------------------
 
-        internal virtual void BuildStore()
+        internal virtual void ResetPdfCoordinateSystem()
         {
         }
 
         //--------------------------------------------------------------------
 
-        internal virtual void CloseStub()
+        internal virtual void RestoreVisualCoordinateSystem()
         {
         }
 
         //--------------------------------------------------------------------
 
-        internal string ReplaceOptions(PdfCosDictionary formXObject)
+        internal string AddXObjectResource(PdfCosDictionary formXObject)
         {
             // Creates the /Resources dictionary on first use, so callers never have to set it up
             // before registering a resource.
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf
 
         //--------------------------------------------------------------------
 
-        internal string RemoveMethod(PdfColorSpace pdfColorSpace)
+        internal string AddColorSpaceResource(PdfColorSpace pdfColorSpace)
         {
             // Device RGB, CMYK and gray spaces are referred to directly by their own name and
             // never get an entry in the /ColorSpace resources.
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf
 
         //--------------------------------------------------------------------
 
-        internal string ViewDialog(PdfFont font)
+        internal string AddFontResource(PdfFont font)
         {
             PdfCosDictionary resources = contentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
             if (resources == null)
@@ -215,7 +215,7 @@ namespace Mivoza.Pdf
 
         //--------------------------------------------------------------------
 
-        internal string RegisterConnection(PdfExtendedGraphicState graphicState)
+        internal string AddGraphicsStateResource(PdfExtendedGraphicState graphicState)
         {
             PdfCosDictionary resources = contentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
             if (resources == null)
@@ -259,7 +259,7 @@ namespace Mivoza.Pdf
 
         //--------------------------------------------------------------------
 
-        internal string RemoveComponent(PdfPattern pattern)
+        internal string AddPatternResource(PdfPattern pattern)
         {
             PdfCosDictionary resources = contentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
             if (resources == null)
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf
 
         //--------------------------------------------------------------------
 
-        internal string DisablePciture(PdfShading shading)
+        internal string AddShadingResource(PdfShading shading)
         {
             PdfCosDictionary resources = contentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
             if (resources == null)

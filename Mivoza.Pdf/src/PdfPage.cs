@@ -991,12 +991,12 @@ namespace Mivoza.Pdf
             }
         }
 
-        internal override void BuildStore()
+        internal override void ResetPdfCoordinateSystem()
         {
             ContentStreamWriter.RestoreGraphicsState(graphics.InsertClient.InternalStream);
         }
 
-        internal override void CloseStub()
+        internal override void RestoreVisualCoordinateSystem()
         {
             ContentStreamWriter.SaveGraphicsState(graphics.InsertClient.InternalStream);
             PdfStandardRectangle crop = cropBox != null ? cropBox : mediaBox;

@@ -31,8 +31,8 @@ namespace Mivoza.Pdf.Graphics
 		/// Key of a table entry further down. Its value differs from the neighbouring key below, so
 		/// keep the two constants and the entries under them in step.
 		/// </summary>
-		internal const char urlList = '\u00fa';
-		internal const char urlHeader = '\u00fb';
+		internal const char CodeASymbol = '\u00fa';
+		internal const char CodeBSymbol = '\u00fb';
 		/// <summary>
 		/// The base setup runs first, so everything assigned here overrides it. This includes the
 		/// start symbol and the pattern table.

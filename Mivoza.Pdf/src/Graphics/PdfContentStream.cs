@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Graphics
         {      
             // The matrix change is delegated to the graphics object rather than written here as
             // cm.
-            graphics.Container.BuildStore();
+            graphics.Container.ResetPdfCoordinateSystem();
         }
 
 
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Graphics
         public void RestoreVisualCoordinateSystem()
         {            
            // Paired with ResetPdfCoordinateSystem, and also delegated to the graphics object.
-           graphics.Container.CloseStub(); 
+           graphics.Container.RestoreVisualCoordinateSystem(); 
         }
 
         /// <summary>
@@ -279,7 +279,7 @@ namespace Mivoza.Pdf.Graphics
             }
             // The colour space is resolved to a name through the graphics object, and only that
             // name is written as the operand of cs.
-            string colorSpaceName = this.graphics.Container.RemoveMethod(colorSpace);
+            string colorSpaceName = this.graphics.Container.AddColorSpaceResource(colorSpace);
             PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, colorSpaceName + " cs ");
         }
 
@@ -296,7 +296,7 @@ namespace Mivoza.Pdf.Graphics
             }
             // Resolved to a name in the same way as the fill colour space, then used as the
             // operand of CS.
-            string colorSpaceName = this.graphics.Container.RemoveMethod(colorSpace);
+            string colorSpaceName = this.graphics.Container.AddColorSpaceResource(colorSpace);
             PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, colorSpaceName + " CS ");
         }
 
@@ -333,7 +333,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // The image dictionary is resolved to a resource name, and Do refers to the image by
             // that name.
-            string imageName = this.graphics.Container.ReplaceOptions(image.CosDictionary);
+            string imageName = this.graphics.Container.AddXObjectResource(image.CosDictionary);
             PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, imageName + " Do "); 
         }
         
@@ -346,7 +346,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // The form's dictionary is resolved to a resource name, and Do refers to the form by
             // that name.
-            string xObjectName = this.graphics.Container.ReplaceOptions(xObject.CosDictionary);
+            string xObjectName = this.graphics.Container.AddXObjectResource(xObject.CosDictionary);
             PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, xObjectName + " Do ");
         }
         
@@ -463,7 +463,7 @@ namespace Mivoza.Pdf.Graphics
         public void SetExtendedGraphicsState(PdfExtendedGraphicState gs)
         {
             // The state object is resolved to a resource name, which is the operand of gs.
-            string paramName = this.graphics.Container.RegisterConnection(gs);
+            string paramName = this.graphics.Container.AddGraphicsStateResource(gs);
             PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, paramName + " gs ");
         }
 
@@ -761,7 +761,7 @@ namespace Mivoza.Pdf.Graphics
             // written as the last operand before scn.
             if (pattern != null)
             {
-                string paramName = this.graphics.Container.RemoveComponent(pattern);
+                string paramName = this.graphics.Container.AddPatternResource(pattern);
                 PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, paramName + " ");
             }
             PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "scn ");
@@ -804,7 +804,7 @@ namespace Mivoza.Pdf.Graphics
             // The returned name becomes the final operand before SCN.
             if (pattern != null)
             {
-                string paramName = this.graphics.Container.RemoveComponent(pattern);
+                string paramName = this.graphics.Container.AddPatternResource(pattern);
                 PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, paramName + " ");
             }
             PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "SCN ");
@@ -822,7 +822,7 @@ namespace Mivoza.Pdf.Graphics
                 throw new ArgumentNullException("sh");
             }
             // The shading is resolved to a resource name, which is the operand of sh.
-            string shadingName = this.graphics.Container.DisablePciture(sh);
+            string shadingName = this.graphics.Container.AddShadingResource(sh);
             PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, shadingName + " sh ");
         }
      
@@ -887,7 +887,7 @@ namespace Mivoza.Pdf.Graphics
 
             // The font name must be written before the size, because Tf takes the font first and
             // the size second.
-            string fontName = this.graphics.Container.ViewDialog(font);
+            string fontName = this.graphics.Container.AddFontResource(font);
             PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, fontName + " ");
             PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { size });
             PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "Tf ");

@@ -147,14 +147,14 @@ namespace Mivoza.Pdf.Graphics
             image.InsertActivity = RotationMode;
         }
 
-        internal override void BuildStore()
+        internal override void ResetPdfCoordinateSystem()
         {
             // The second transform adds a vertical flip on top of the move by Height.
             ContentStreamWriter.ConcatenateMatrix(graphics.InsertClient.InternalStream, 1, 0, 0, 1, 0, Height);
             ContentStreamWriter.ConcatenateMatrix(graphics.InsertClient.InternalStream, 1, 0, 0, -1, 0, 0);
         }
 
-        internal override void CloseStub()
+        internal override void RestoreVisualCoordinateSystem()
         {
             // Assumes that /BBox holds an array of at least four numbers. If it is missing, a null
             // reference exception is thrown.

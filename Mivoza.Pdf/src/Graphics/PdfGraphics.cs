@@ -1043,7 +1043,7 @@ namespace Mivoza.Pdf.Graphics
       // form XObject and drawn through DrawFormXObject, which applies its own zero-size checks.
       if (image.InsertActivity == ImageOrientation.TopLeft)
       {
-        string imageResName = graphicsContainer.ReplaceOptions(image.RegisterXmlFile);
+        string imageResName = graphicsContainer.AddXObjectResource(image.RegisterXmlFile);
         // Each flip becomes a sign (-1 or 1). Both flags may be set together, mirroring the image
         // on both axes.
         int verticalFipping = (flipDirection & PdfFlipDirection.VerticalFlip) == PdfFlipDirection.VerticalFlip ? -1 : 1;
@@ -1120,7 +1120,7 @@ namespace Mivoza.Pdf.Graphics
       // The mask is registered as a resource up front, and its pixel Width and Height are read
       // from the stream dictionary, defaulting to 0 when absent.
       PdfCosStream pdfCosStream = stencilMask.GetMaskObject() as PdfCosStream;
-      string imageResName = graphicsContainer.ReplaceOptions(pdfCosStream);
+      string imageResName = graphicsContainer.AddXObjectResource(pdfCosStream);
       double intialWidth = pdfCosStream.GetNumberValue("/Width", 0);
       double intialHeight = pdfCosStream.GetNumberValue("/Height", 0);
 
@@ -1287,7 +1287,7 @@ namespace Mivoza.Pdf.Graphics
         CurrentState.TestProcess(contentStream.InternalStream, brush, graphicsContainer);
       }
 
-      string fontResName = graphicsContainer.ViewDialog(font);
+      string fontResName = graphicsContainer.AddFontResource(font);
 
       PdfTrueTypeFont trueTypeFont = font as PdfTrueTypeFont;
       if (trueTypeFont != null)
@@ -1395,7 +1395,7 @@ namespace Mivoza.Pdf.Graphics
         CurrentState.TestProcess(contentStream.InternalStream, appearanceOptions.Brush, graphicsContainer);
       }
 
-      string fontResName = graphicsContainer.ViewDialog(appearanceOptions.Font);
+      string fontResName = graphicsContainer.AddFontResource(appearanceOptions.Font);
 
       PdfTrueTypeFont trueTypeFont = appearanceOptions.Font as PdfTrueTypeFont;
       if (trueTypeFont != null)
@@ -1888,7 +1888,7 @@ namespace Mivoza.Pdf.Graphics
 
           ContentStreamWriter.SetTextRenderingMode(contentStream.InternalStream, tr);
 
-          string fontResName = graphicsContainer.ViewDialog(textBlock.Font);
+          string fontResName = graphicsContainer.AddFontResource(textBlock.Font);
           PdfTrueTypeFont trueTypeFont = textBlock.Font as PdfTrueTypeFont;
           if (trueTypeFont != null)
           {
@@ -2038,7 +2038,7 @@ namespace Mivoza.Pdf.Graphics
 
           ContentStreamWriter.SetTextRenderingMode(contentStream.InternalStream, tr);
 
-          string fontResName = graphicsContainer.ViewDialog(textBlock.Font);
+          string fontResName = graphicsContainer.AddFontResource(textBlock.Font);
           PdfTrueTypeFont trueTypeFont = textBlock.Font as PdfTrueTypeFont;
           if (trueTypeFont != null)
           {
@@ -2340,7 +2340,7 @@ namespace Mivoza.Pdf.Graphics
         throw new ArgumentNullException("shading", "shading cannot be null.");
       }
       // The shading fills the current clip area, so set a clip first to limit it.
-      string shadingResName = graphicsContainer.DisablePciture(shading);
+      string shadingResName = graphicsContainer.AddShadingResource(shading);
       ContentStreamWriter.PaintShading(contentStream.InternalStream, shadingResName);
     }
 
@@ -2426,7 +2426,7 @@ namespace Mivoza.Pdf.Graphics
     /// <param name="extendedGraphicState">PdfExtendedGraphicState object that is to be applied.</param>
     public void SetExtendedGraphicState(PdfExtendedGraphicState extendedGraphicState)
     {
-      string extendedGraphicsStateName = graphicsContainer.RegisterConnection(extendedGraphicState);
+      string extendedGraphicsStateName = graphicsContainer.AddGraphicsStateResource(extendedGraphicState);
       ContentStreamWriter.SetGraphicsState(contentStream.InternalStream, extendedGraphicsStateName);
     }
 
@@ -2567,7 +2567,7 @@ namespace Mivoza.Pdf.Graphics
         svg.RenderSvgDrawing();
       }
 
-      string formXObjectName = graphicsContainer.ReplaceOptions(formXObject.ContentStreamContainer);
+      string formXObjectName = graphicsContainer.AddXObjectResource(formXObject.ContentStreamContainer);
       int verticalFipping = (flipDirection & PdfFlipDirection.VerticalFlip) == PdfFlipDirection.VerticalFlip ? -1 : 1;
       int horizontalFlipping = (flipDirection & PdfFlipDirection.HorizontalFlip) == PdfFlipDirection.HorizontalFlip ? -1 : 1;
       // The scale factors are the target size over the form's own size. A form 100 wide drawn at

@@ -581,9 +581,9 @@ namespace Mivoza.Pdf.Graphics
                             throw new ArgumentException("The pattern pen uses an uncolored pattern but it does not specify a color for painting the pattern.");
 
                         pc = penPattern.UncoloredPatternPaintColor.Components;
-                        string csn = content.RemoveMethod(penPattern.UncoloredPatternPaintColor.ColorSpace);
+                        string csn = content.AddColorSpaceResource(penPattern.UncoloredPatternPaintColor.ColorSpace);
 
-                        csName = content.RemoveMethod(activePenBase.Color.ColorSpace);
+                        csName = content.AddColorSpaceResource(activePenBase.Color.ColorSpace);
 
                         var patternColorSpace = activePenBase.Color.ColorSpace as PdfPatternColorSpace;
                         // The pattern color space's second entry is set to the name of the paint
@@ -594,10 +594,10 @@ namespace Mivoza.Pdf.Graphics
                     else
                         csName = "/Pattern";
 
-                    pn = content.RemoveComponent(pt);
+                    pn = content.AddPatternResource(pt);
                 }
                 else
-                    csName = content.RemoveMethod(activePenBase.Color.ColorSpace);
+                    csName = content.AddColorSpaceResource(activePenBase.Color.ColorSpace);
 
                 // The operators are written only when the pen color differs from the stroke color
                 // already in effect, which keeps the content stream free of repeated settings.
@@ -683,9 +683,9 @@ namespace Mivoza.Pdf.Graphics
                         throw new ArgumentException("The pattern brush uses an uncolored pattern but it does not specify a color for painting the pattern.");
 
                     pc = brushPattern.UncoloredPatternPaintColor.Components;
-                    string csn = content.RemoveMethod(brushPattern.UncoloredPatternPaintColor.ColorSpace);
+                    string csn = content.AddColorSpaceResource(brushPattern.UncoloredPatternPaintColor.ColorSpace);
 
-                    csName = content.RemoveMethod(activeBrush.Color.ColorSpace);
+                    csName = content.AddColorSpaceResource(activeBrush.Color.ColorSpace);
 
                     var patternColorSpace = activeBrush.Color.ColorSpace as PdfPatternColorSpace;
                     patternColorSpace.EnableEmulator[1] = new PdfCosName(csn);
@@ -693,10 +693,10 @@ namespace Mivoza.Pdf.Graphics
                 else
                     csName = "/Pattern";
 
-                pn = content.RemoveComponent(pt);
+                pn = content.AddPatternResource(pt);
             }
             else
-                csName = content.RemoveMethod(activeBrush.Color.ColorSpace);
+                csName = content.AddColorSpaceResource(activeBrush.Color.ColorSpace);
 
 
 

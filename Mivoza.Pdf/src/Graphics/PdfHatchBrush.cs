@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Graphics
 
             PdfGraphics g = ((this.color.ColorSpace as PdfPatternColorSpace).Pattern as PdfColoredTilingPattern).Graphics;
             g.Clear();
-            g.Container.CloseStub();
+            g.Container.RestoreVisualCoordinateSystem();
 
             // With no background brush the tile has no fill, and whatever lies beneath shows
             // through between the hatch lines.
