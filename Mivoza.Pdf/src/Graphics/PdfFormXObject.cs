@@ -83,9 +83,9 @@ namespace Mivoza.Pdf.Graphics
             contentStreamContainer[PdfNames.Type] = PdfNames.XObject;
             contentStreamContainer[PdfNames.Subtype] = PdfNames.Form;
 
-            // Width and height come from the image's own ReplaceDatabase and SelectConfig values.
-            double width = image.ReplaceDatabase;
-            double height = image.SelectConfig;
+            // Width and height come from the image's own DrawnWidth and DrawnHeight values.
+            double width = image.DrawnWidth;
+            double height = image.DrawnHeight;
 
             var BBox = new PdfCosArray(new double[] { 0, 0, width, height });
             contentStreamContainer[PdfNames.BBox] = BBox;

@@ -1004,9 +1004,9 @@ namespace Mivoza.Pdf.Graphics
       // requested one.
       PdfSize actualSize = new PdfSize(width, height);
 
-      // The aspect ratio is ReplaceDatabase / SelectConfig. The cast forces floating-point
+      // The aspect ratio is DrawnWidth / DrawnHeight. The cast forces floating-point
       // division. For an image of 200 by 100 the ratio is 2.
-      double initialAspect = (double)image.ReplaceDatabase / image.SelectConfig;
+      double initialAspect = (double)image.DrawnWidth / image.DrawnHeight;
       // When both sizes are negative, their absolute values form a box, and the image is fitted
       // inside that box keeping its aspect ratio. For a ratio of 2 with -300 and -100, 300 / 2 =
       // 150 exceeds 100, so the width becomes 100 * 2 = 200 and the size is 200 by 100.
@@ -1043,7 +1043,7 @@ namespace Mivoza.Pdf.Graphics
       // form XObject and drawn through DrawFormXObject, which applies its own zero-size checks.
       if (image.InsertActivity == ImageOrientation.TopLeft)
       {
-        string imageResName = graphicsContainer.AddXObjectResource(image.RegisterXmlFile);
+        string imageResName = graphicsContainer.AddXObjectResource(image.ImageXObject);
         // Each flip becomes a sign (-1 or 1). Both flags may be set together, mirroring the image
         // on both axes.
         int verticalFipping = (flipDirection & PdfFlipDirection.VerticalFlip) == PdfFlipDirection.VerticalFlip ? -1 : 1;

@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// The image XObject that is put in the page resources.
         /// </summary>
-        internal PdfCosStream RegisterXmlFile
+        internal PdfCosStream ImageXObject
         {
             get { return mCosStream; }
         }
@@ -58,12 +58,12 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Width and height in pixels as drawn, used for the aspect ratio.
         /// </summary>
-        internal double ReplaceDatabase
+        internal double DrawnWidth
         {
             get { return ActualWidth; }
         }
 
-        internal double SelectConfig
+        internal double DrawnHeight
         {
             get { return ActualHeigth; }
         }

@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.Portfolios
                     {
                         // The thumbnail is referenced through the dictionary that RegisterXmlFile
                         // returns; clearing the thumbnail removes /Thumb.
-                        cosObject[PdfNames.Thumb] = thumbnail.RegisterXmlFile;
+                        cosObject[PdfNames.Thumb] = thumbnail.ImageXObject;
                     }
                     else
                     {

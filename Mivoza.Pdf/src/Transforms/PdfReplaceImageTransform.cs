@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Transforms
 							{
 								if (args.NewImage != null)
 								{
-									xObjects[args.NewImageID] = args.NewImage.RegisterXmlFile;
+									xObjects[args.NewImageID] = args.NewImage.ImageXObject;
 
 									input = new PdfDisplayImageXObjectOperator(args.NewImageID);
 
