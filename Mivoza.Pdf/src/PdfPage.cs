@@ -888,7 +888,7 @@ namespace Mivoza.Pdf
                     }
                     if (annot == null)
                     {
-                        annot = PdfAnnotation.GenerateProcess(annotDictionary);
+                        annot = PdfAnnotation.CreateFromDictionary(annotDictionary);
                     }
                     annotations.Add(annot);
                     annotDictionary.FreeXmlFile = false;
@@ -955,7 +955,7 @@ namespace Mivoza.Pdf
                         if (widget.Visibility == PdfFieldWidgetVisibility.Visible ||
                             widget.Visibility == PdfFieldWidgetVisibility.Nonprintable)
                         {
-                            widget.OpenProcess(fieldTreeNodeStream.InternalStream);
+                            widget.DrawAppearance(fieldTreeNodeStream.InternalStream);
                             loaded = true;
                         }
 

@@ -412,7 +412,7 @@ namespace Mivoza.Pdf.Annotations
             }
             set
             {
-                this.CopyNetwork(0x00000001, value);
+                this.SetFlag(0x00000001, value);
             }
         }
         /// <summary>
@@ -426,7 +426,7 @@ namespace Mivoza.Pdf.Annotations
             }
             set
             {
-                this.CopyNetwork(0x00000002, value);
+                this.SetFlag(0x00000002, value);
             }
         }
         /// <summary>
@@ -440,7 +440,7 @@ namespace Mivoza.Pdf.Annotations
             }
             set
             {
-                this.CopyNetwork(0x00000004, value);
+                this.SetFlag(0x00000004, value);
             }
         }
         /// <summary>
@@ -454,7 +454,7 @@ namespace Mivoza.Pdf.Annotations
             }
             set
             {
-                this.CopyNetwork(0x00000008, value);
+                this.SetFlag(0x00000008, value);
             }
         }
         /// <summary>
@@ -468,7 +468,7 @@ namespace Mivoza.Pdf.Annotations
             }
             set
             {
-                this.CopyNetwork(0x00000010, value);
+                this.SetFlag(0x00000010, value);
             }
         }
         /// <summary>
@@ -482,7 +482,7 @@ namespace Mivoza.Pdf.Annotations
             }
             set
             {
-                this.CopyNetwork(0x00000020, value);
+                this.SetFlag(0x00000020, value);
             }
         }
         /// <summary>
@@ -496,7 +496,7 @@ namespace Mivoza.Pdf.Annotations
             }
             set
             {
-                this.CopyNetwork(0x00000040, value);
+                this.SetFlag(0x00000040, value);
             }
         }
         /// <summary>
@@ -510,7 +510,7 @@ namespace Mivoza.Pdf.Annotations
             }
             set
             {
-                this.CopyNetwork(0x00000080, value);
+                this.SetFlag(0x00000080, value);
             }
         }
         /// <summary>
@@ -524,7 +524,7 @@ namespace Mivoza.Pdf.Annotations
             }
             set
             {
-                this.CopyNetwork(0x00000100, value);
+                this.SetFlag(0x00000100, value);
             }
         }
         /// <summary>
@@ -538,7 +538,7 @@ namespace Mivoza.Pdf.Annotations
             }
             set
             {
-                this.CopyNetwork(0x00000200, value);
+                this.SetFlag(0x00000200, value);
             }
         }
 
@@ -680,7 +680,7 @@ namespace Mivoza.Pdf.Annotations
                 layerStream.InternalStream = new PdfBlockStream();
             }
 
-            this.OpenProcess(layerStream.InternalStream);
+            this.DrawAppearance(layerStream.InternalStream);
             
             // The annotation is removed from the page after it is drawn into the content, so it is
             // not shown twice.
@@ -703,14 +703,14 @@ namespace Mivoza.Pdf.Annotations
             // overrideExisting is set.
             if (this.annotationDictionary[PdfNames.AP] as PdfCosDictionary == null || overrideExisting)
             {
-                this.SplitPciture();
+                this.CreateAppearanceStream();
             }
         }
 
         /// <summary>
         /// Factory method that creates a PdfAnnotation of the matching type for the given annotation dictionary.
         /// </summary>
-        internal static PdfAnnotation GenerateProcess(PdfCosDictionary annotationDictionary)
+        internal static PdfAnnotation CreateFromDictionary(PdfCosDictionary annotationDictionary)
         {
             PdfAnnotation tempAnnot = null;
             string subtype = annotationDictionary.GetStringValue("/Subtype", "");
@@ -807,15 +807,15 @@ namespace Mivoza.Pdf.Annotations
         /// <summary>
         /// Gets the normal appearance stream of the annotation, creating the appearance if none exists.
         /// </summary>
-        internal virtual PdfCosStream RebuildBuilder()
+        internal virtual PdfCosStream GetNormalAppearance()
         {
             PdfCosStream typeWriter = null;
             PdfCosDictionary value = this.annotationDictionary[PdfNames.AP] as PdfCosDictionary;
             // If no appearance exists, one is generated and /AP is read again; the base
-            // SplitPciture does nothing, so the result may still be null.
+            // CreateAppearanceStream does nothing, so the result may still be null.
             if (value == null)
             {
-                this.SplitPciture();
+                this.CreateAppearanceStream();
                 value = this.annotationDictionary[PdfNames.AP] as PdfCosDictionary;
             }
 
@@ -838,7 +838,7 @@ namespace Mivoza.Pdf.Annotations
         /// <summary>
         /// Creates appearance stream for the annotation if none exist.
         /// </summary>
-        internal virtual void SplitPciture()
+        internal virtual void CreateAppearanceStream()
         {
         }
 
@@ -917,7 +917,7 @@ namespace Mivoza.Pdf.Annotations
             }
         }
 
-        internal void OpenProcess(System.IO.Stream contentStream)
+        internal void DrawAppearance(System.IO.Stream contentStream)
         {
             // The appearance XObject is fitted into the /Rect box. Zero width or height, or no
             // appearance stream, writes nothing.
@@ -926,7 +926,7 @@ namespace Mivoza.Pdf.Annotations
             double offsetY = System.Math.Min(activeRect.LLY, activeRect.URY);
             double width = activeRect.Width;
             double height = activeRect.Height;
-            PdfCosStream tempStream = this.RebuildBuilder();
+            PdfCosStream tempStream = this.GetNormalAppearance();
             if (tempStream != null && width > 0 && height > 0)
             {
                 double[] matrixArray = null;
@@ -1018,7 +1018,7 @@ namespace Mivoza.Pdf.Annotations
         /// <summary>
         /// Get the flip translate transform matrix.
         /// </summary>
-        internal PdfCosArray AddSelection()
+        internal PdfCosArray GetFlipTransformMatrix()
         {
             // With rotation 0 or any other value, the identity matrix is returned. The negative
             // cases cannot come from Rotation, which never returns a negative value.
@@ -1089,7 +1089,7 @@ namespace Mivoza.Pdf.Annotations
             return (flags & flag) == flag;
         }
 
-        internal void CopyNetwork(int flag, bool value)
+        internal void SetFlag(int flag, bool value)
         {
             PdfCosNumber valueNumber = this.annotationDictionary[PdfNames.F] as PdfCosNumber;
             if (valueNumber == null)

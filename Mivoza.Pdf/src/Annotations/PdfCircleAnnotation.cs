@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Annotations
             GenerateComponent[PdfNames.Rect] = new PdfCosArray(new double[4] { 0, 0, 1, 1 });
 			GenerateComponent[PdfNames.C] = new PdfCosArray(new double[3] { 1, 0, 0 });
 			annotationType = PdfAnnotationType.Circle;
-			this.SplitPciture();
+			this.CreateAppearanceStream();
 
 		}
 
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Annotations
 						GenerateComponent[PdfNames.IC] = null;
 					}
 
-					this.SplitPciture();
+					this.CreateAppearanceStream();
 				}
 			}
 		}
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.Annotations
 					GenerateComponent[PdfNames.C] = null;
 				}
 
-				this.SplitPciture();
+				this.CreateAppearanceStream();
 			}
 		}
 
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Annotations
 					}
 
 					borderStyleDictionary[PdfNames.W] = new PdfCosNumber(value); 
-					this.SplitPciture();
+					this.CreateAppearanceStream();
 				}
 			}
 		}
@@ -208,14 +208,14 @@ namespace Mivoza.Pdf.Annotations
 				// Moving or resizing the annotation changes the bounding box, so the appearance is
 				// rebuilt.
 				base.HidePackage = value;
-				this.SplitPciture();
+				this.CreateAppearanceStream();
 			}
 		}
 
 		/// <summary>
 		/// Called with new appearance is needed.
 		/// </summary>
-		internal override void SplitPciture()
+		internal override void CreateAppearanceStream()
 		{
             PdfCosStream appearanceStream = new PdfCosStream();
             appearanceStream[PdfNames.Type] = PdfNames.XObject;

@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Annotations
                     {
                         this.GenerateComponent[PdfNames.Contents] = null;
                     }
-                    this.SplitPciture();
+                    this.CreateAppearanceStream();
                 }
             }
         }
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     this.GenerateComponent[PdfNames.C] = null;
                 }
-                this.SplitPciture();
+                this.CreateAppearanceStream();
             }
         }
 
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Annotations
                     }
 
                     borderStyle[PdfNames.W] = new PdfCosNumber(value);
-                    this.SplitPciture();
+                    this.CreateAppearanceStream();
                 }
             }
         }
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Annotations
                 // the appearance is rebuilt.
                 this.font = value;
                 this.QuoteOutline(this.font, this.TextColor);
-                this.SplitPciture();
+                this.CreateAppearanceStream();
             }
         }
 
@@ -310,7 +310,7 @@ namespace Mivoza.Pdf.Annotations
 
                 // Only DA stores the colour; the getter parses it back out of that string.
                 this.QuoteOutline(this.font, value);
-                this.SplitPciture();
+                this.CreateAppearanceStream();
             }
         }
 
@@ -323,7 +323,7 @@ namespace Mivoza.Pdf.Annotations
             set
             {
                 base.HidePackage = value;
-                this.SplitPciture();
+                this.CreateAppearanceStream();
             }
         }
 
@@ -433,7 +433,7 @@ namespace Mivoza.Pdf.Annotations
         /// Rebuilds the normal appearance from the current rectangle, border, fill, opacity, font
         /// and text, discarding the previous one.
         /// </summary>
-        internal override void SplitPciture()
+        internal override void CreateAppearanceStream()
         {
             // An empty rectangle gets no appearance.
             if (this.HidePackage.NavigateClient)
@@ -458,7 +458,7 @@ namespace Mivoza.Pdf.Annotations
 
             this.NormalAppearance = new PdfAnnotationAppearance(width, height);
             this.NormalAppearance.Graphics.Clear();
-            PdfCosArray matrix = this.AddSelection();
+            PdfCosArray matrix = this.GetFlipTransformMatrix();
             this.appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 
             var resources = this.appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;

@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Annotations
                     // A null value removes InkList, leaving Rect untouched, and rebuilds the
                     // appearance so that no strokes are drawn.
                     GenerateComponent[PdfNames.InkList] = null;
-                    SplitPciture();
+                    CreateAppearanceStream();
                     return;
                 }
                 else
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Annotations
                         GenerateComponent[PdfNames.Rect] = new PdfCosArray(xmin - 25, ymin - 25, xmax + 25, ymax + 25);
                     }
                 }
-                SplitPciture();
+                CreateAppearanceStream();
             }
         }
 
@@ -202,7 +202,7 @@ namespace Mivoza.Pdf.Annotations
                     // Removing C leaves InkColor null, so the rebuilt appearance draws no strokes.
                     GenerateComponent[PdfNames.C] = null;
                 }
-                SplitPciture();
+                CreateAppearanceStream();
             }
         }
 
@@ -239,7 +239,7 @@ namespace Mivoza.Pdf.Annotations
                         BS[PdfNames.S] = PdfNames.S;
                     }
                     BS[PdfNames.W] = new PdfCosNumber(value);
-                    SplitPciture();
+                    CreateAppearanceStream();
                 }
             }
         }
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.Annotations
         }
 
         /// @exclude
-        internal override void SplitPciture()
+        internal override void CreateAppearanceStream()
         {
             PdfCosStream apStream = new PdfCosStream();
             apStream[PdfNames.Type] = PdfNames.XObject;

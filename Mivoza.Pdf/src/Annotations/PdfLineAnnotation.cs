@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Annotations
             GenerateComponent[PdfNames.L] = new PdfCosArray(new double[] { 0d, 0d, 1d, 1d });
 
             annotationType = PdfAnnotationType.Line;
-            SplitPciture();
+            CreateAppearanceStream();
         }
 
         /// <summary>
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Annotations
                         GenerateComponent[PdfNames.IC] = null;
                     }
 
-                    SplitPciture();
+                    CreateAppearanceStream();
                 }
             }
         }
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Annotations
                     GenerateComponent[PdfNames.C] = null;
                 }
 
-                SplitPciture();
+                CreateAppearanceStream();
             }
         }
 
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Annotations
                                                                          });
                     }
 
-                    SplitPciture();
+                    CreateAppearanceStream();
                 }
             }
         }
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.Annotations
                     // match the names the getter recognises.
                     leArray[0] = new PdfCosName("/" + value.ToString());
 
-                    SplitPciture();
+                    CreateAppearanceStream();
                 }
             }
         }
@@ -322,7 +322,7 @@ namespace Mivoza.Pdf.Annotations
                     // Writes only the end slot; same enum-name rule as StartLineSymbol.
                     leArray[1] = new PdfCosName("/" + value.ToString());
 
-                    SplitPciture();
+                    CreateAppearanceStream();
                 }
             }
         }
@@ -410,7 +410,7 @@ namespace Mivoza.Pdf.Annotations
                                                                              Math.Max(value.Y, ry) + (5d * lw)
                                                                          });
 
-                SplitPciture();
+                CreateAppearanceStream();
             }
         }
 
@@ -478,7 +478,7 @@ namespace Mivoza.Pdf.Annotations
                                                                              Math.Max(value.Y, ty) + (5d * lw)
                                                                          });
 
-                SplitPciture();
+                CreateAppearanceStream();
             }
         }
 
@@ -487,7 +487,7 @@ namespace Mivoza.Pdf.Annotations
         /// replaces both the /AP entry and the cached appearance. Every property setter calls this,
         /// so a setter's dictionary writes must come before it.
         /// </summary>
-        internal override void SplitPciture()
+        internal override void CreateAppearanceStream()
         {
             PdfCosStream formStream = new PdfCosStream();
 

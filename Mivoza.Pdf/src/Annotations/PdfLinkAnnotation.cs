@@ -251,7 +251,7 @@ namespace Mivoza.Pdf.Annotations
 
 				// The appearance is rebuilt after every colour change, including when the colour
 				// is set to null, so the drawn border stays in sync.
-				SplitPciture();
+				CreateAppearanceStream();
 			}
 		}
 
@@ -299,7 +299,7 @@ namespace Mivoza.Pdf.Annotations
 				
 					dictionary[PdfNames.W] = new PdfCosNumber(value);
 
-					SplitPciture();
+					CreateAppearanceStream();
 				}
 			}
 		}
@@ -315,7 +315,7 @@ namespace Mivoza.Pdf.Annotations
 				base.HidePackage = value;
 
 				// Changing the rectangle resizes the bounding box, so the appearance is redrawn.
-				SplitPciture();
+				CreateAppearanceStream();
 			}
 		}
 
@@ -323,7 +323,7 @@ namespace Mivoza.Pdf.Annotations
 		/// Rebuilds the normal appearance (/AP /N) as a compressed form XObject. The border is
 		/// stroked only when a colour is set and the width is greater than 0.
 		/// </summary>
-		internal override void SplitPciture()
+		internal override void CreateAppearanceStream()
 		{
 			PdfCosStream apearanceStream = new PdfCosStream();
 

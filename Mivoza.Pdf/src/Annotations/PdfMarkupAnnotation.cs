@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Annotations
                     GenerateComponent[PdfNames.CA] = new PdfCosNumber(value);
                     // The appearance stream is rebuilt because the stored opacity decides whether
                     // a graphics state is emitted.
-                    SplitPciture(); 
+                    CreateAppearanceStream(); 
                 }
             }
         }

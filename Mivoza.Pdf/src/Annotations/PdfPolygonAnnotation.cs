@@ -15,10 +15,10 @@ namespace Mivoza.Pdf.Annotations {
             GenerateComponent[PdfNames.Subtype] = PdfNames.Polygon;
             GenerateComponent[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
             GenerateComponent[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
-            // The type must be Polygon before SplitPciture runs, because only that type closes the
+            // The type must be Polygon before CreateAppearanceStream runs, because only that type closes the
             // path.
             annotationType = PdfAnnotationType.Polygon;
-            SplitPciture();
+            CreateAppearanceStream();
         }
 
         #endregion

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Annotations {
             GenerateComponent[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
             annotationType = PdfAnnotationType.Polyline;
             // Builds the first appearance at once, so a new annotation always carries an AP entry.
-            SplitPciture();
+            CreateAppearanceStream();
         }
 
         #endregion
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Annotations {
                     }
                 }
 
-                SplitPciture();
+                CreateAppearanceStream();
             }
         }
 
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Annotations {
                         GenerateComponent[PdfNames.IC] = null;
                     }
 
-                    SplitPciture();
+                    CreateAppearanceStream();
                 }
             }
         }
@@ -239,7 +239,7 @@ namespace Mivoza.Pdf.Annotations {
                     GenerateComponent[PdfNames.C] = null;
                 }
 
-                SplitPciture();
+                CreateAppearanceStream();
             }
         }
 
@@ -284,7 +284,7 @@ namespace Mivoza.Pdf.Annotations {
                     }
 
                     bsDict[PdfNames.W] = new PdfCosNumber(value);
-                    SplitPciture();
+                    CreateAppearanceStream();
                 }
             }
         }
@@ -298,7 +298,7 @@ namespace Mivoza.Pdf.Annotations {
         /// <summary>
         /// Updates the annotation’s appearance stream.
         /// </summary>
-        internal override void SplitPciture() {
+        internal override void CreateAppearanceStream() {
             // create form dictionary for static field
             PdfCosStream appearanceStream = new PdfCosStream();
             appearanceStream[PdfNames.Type] = PdfNames.XObject;

@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Annotations
 
             annotationType = PdfAnnotationType.Redaction;
 
-            SplitPciture();
+            CreateAppearanceStream();
         }
 
         internal PdfRedactionAnnotation(PdfCosDictionary activeValues)
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Annotations
                         GenerateComponent[PdfNames.IC] = null;
                     }
 
-                    SplitPciture();
+                    CreateAppearanceStream();
                 }
             }
         }
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Annotations
 
                 // Unlike the other setters, this always rebuilds the appearance, even when the
                 // color has not changed.
-                SplitPciture();
+                CreateAppearanceStream();
             }
         }
 
@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.Annotations
 
                     bs[PdfNames.W] = new PdfCosNumber(value);
 
-                    SplitPciture();
+                    CreateAppearanceStream();
                 }
             }
         }
@@ -268,7 +268,7 @@ namespace Mivoza.Pdf.Annotations
 
                 // The appearance BBox and matrix depend on the rectangle size, so every move or
                 // resize must rebuild them.
-                SplitPciture();
+                CreateAppearanceStream();
             }
         }
 
@@ -280,7 +280,7 @@ namespace Mivoza.Pdf.Annotations
         /// Builds the normal appearance as the border and uses SaveNode for both the rollover and
         /// down appearances, so the overlay shows on hover and press.
         /// </summary>
-        internal override void SplitPciture()
+        internal override void CreateAppearanceStream()
         {
             PdfCosStream stream = new PdfCosStream();
             stream[PdfNames.Type] = PdfNames.XObject;

@@ -308,7 +308,7 @@ namespace Mivoza.Pdf.Annotations
                     // A new placeholder switches to the generated appearance, discarding any
                     // appearance loaded from the file.
                     this.isStandardAppearance = true;
-                    this.SplitPciture();
+                    this.CreateAppearanceStream();
                 }
             }
         }
@@ -317,7 +317,7 @@ namespace Mivoza.Pdf.Annotations
 
         #region Protected Methods
 
-        internal override void SplitPciture()
+        internal override void CreateAppearanceStream()
         {
             if (this.isStandardAppearance)
             {
@@ -355,7 +355,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // A loaded appearance keeps its content and only gets a matrix matching the
                 // current rotation.
-                PdfCosArray matrix = this.AddSelection();
+                PdfCosArray matrix = this.GetFlipTransformMatrix();
                 this.appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
             }
         }

@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Annotations
 			annotationType = PdfAnnotationType.RubberStamp;
 		}
 
-		override internal void SplitPciture()
+		override internal void CreateAppearanceStream()
 		{
 			// A null name falls back to a single space so the text measurement and drawing still
 			// get a string; the label is always upper case.
@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Annotations
 					if (PdfRubberStampAnnotationName.Build(value))
 					{
 						GenerateComponent[PdfNames.Name] = PdfNames.GetMatchingName("/" + value);
-						SplitPciture();
+						CreateAppearanceStream();
 					}
 					else
 					{
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Annotations
 					// Opacity changes redraw only standard stamps, matching the StampName setter.
 					if (PdfRubberStampAnnotationName.Build(StampName))
 					{
-						SplitPciture();
+						CreateAppearanceStream();
 					}
 				}
 			}
@@ -249,7 +249,7 @@ namespace Mivoza.Pdf.Annotations
 					GenerateComponent[PdfNames.C] = null;
 				}
 
-				SplitPciture();
+				CreateAppearanceStream();
 			}
 		}
 
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.Annotations
 				// The appearance size depends on the rectangle, so it is redrawn after each
 				// change.
 				base.HidePackage = value;
-				SplitPciture();
+				CreateAppearanceStream();
 			}
 		}
 	}

@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Annotations
 					// Setting a placeholder, even null, switches back to the generated appearance
 					// and replaces any loaded one.
 					isStandardAppearance = true;
-					SplitPciture();
+					CreateAppearanceStream();
 				}
 			}
 		}
@@ -248,7 +248,7 @@ namespace Mivoza.Pdf.Annotations
 			}
 		}
 
-		override internal void SplitPciture()
+		override internal void CreateAppearanceStream()
 		{
 			if (isStandardAppearance)
 			{
@@ -284,7 +284,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// For a loaded appearance only the matrix is recomputed, leaving its content
 				// unchanged.
-				PdfCosArray matrix = AddSelection();
+				PdfCosArray matrix = GetFlipTransformMatrix();
 				appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 			}
 		}

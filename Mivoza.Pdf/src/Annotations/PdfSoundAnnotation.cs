@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Annotations
             Print = true;
             // Builds the initial appearance only after subtype, name, rectangle and colour are in
             // place, since it reads them.
-            SplitPciture();
+            CreateAppearanceStream();
         }
 
         /// <summary>
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Annotations
                     if (PdfTextAnnotationName.Build(value))
                     {
                         GenerateComponent[PdfNames.Name] = new PdfCosName("/" + value);
-                        SplitPciture();
+                        CreateAppearanceStream();
                     }
                     else
                     {
@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Annotations
                     GenerateComponent[PdfNames.C] = null;
                 }
 
-                SplitPciture();
+                CreateAppearanceStream();
             }
         }
         /// <summary>
@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Annotations
 
                 double[] components = value.Components;
                 GenerateComponent["/XFPDF:OC"] = new PdfCosArray(components);
-                SplitPciture();
+                CreateAppearanceStream();
             }
         }
         /// <summary>

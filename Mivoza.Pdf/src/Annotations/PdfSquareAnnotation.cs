@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Annotations
             // Default border colour is red in RGB.
             GenerateComponent[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
             annotationType = PdfAnnotationType.Square;
-            SplitPciture();
+            CreateAppearanceStream();
         }
 
         /// <summary>
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Annotations
                         GenerateComponent[PdfNames.IC] = null;
                     }
 
-                    SplitPciture();
+                    CreateAppearanceStream();
                 }
             }
         }
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Annotations
                     GenerateComponent[PdfNames.C] = null;
                 }
 
-                SplitPciture();
+                CreateAppearanceStream();
             }
         }
 
@@ -198,7 +198,7 @@ namespace Mivoza.Pdf.Annotations
                     }
 
                     borderStyle[PdfNames.W] = new PdfCosNumber(value);
-                    SplitPciture();
+                    CreateAppearanceStream();
                 }
             }
         }
@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 base.HidePackage = value;
                 // Moving or resizing the rectangle rebuilds the appearance to match the new size.
-                SplitPciture();
+                CreateAppearanceStream();
             }
         }
 
@@ -224,7 +224,7 @@ namespace Mivoza.Pdf.Annotations
         /// Rebuilds the normal appearance stream from the current rectangle, colours, border width,
         /// opacity and rotation, replacing any existing /AP.
         /// </summary>
-        internal override void SplitPciture()
+        internal override void CreateAppearanceStream()
         {
             PdfCosStream appearanceStream = new PdfCosStream();
             appearanceStream[PdfNames.Type] = PdfNames.XObject;

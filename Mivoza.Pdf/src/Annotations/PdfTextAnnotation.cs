@@ -14,11 +14,11 @@ namespace Mivoza.Pdf.Annotations
 	{
 		public PdfTextAnnotation()
 		{
-			// Dictionary entries are set before SplitPciture runs, because it reads the icon name
+			// Dictionary entries are set before CreateAppearanceStream runs, because it reads the icon name
 			// and the C color to build the appearance.
 			this.GenerateComponent[PdfNames.Subtype] = (PdfCosObject)PdfNames.Text;
 			this.GenerateComponent[PdfNames.Name] = (PdfCosObject)PdfNames.Note;
-			// The 20 by 20 Rect matches the BBox that SplitPciture gives the appearance stream, so
+			// The 20 by 20 Rect matches the BBox that CreateAppearanceStream gives the appearance stream, so
 			// the icon is drawn at its natural size.
 			this.GenerateComponent[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 20, 20 });
 			this.GenerateComponent[PdfNames.C] = new PdfCosArray(new double[] { 1, 1, 1 });
@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Annotations
 			this.NoZoom = true;
 			this.NoRotate = true;
 			this.Print = true;
-			this.SplitPciture();
+			this.CreateAppearanceStream();
 		}
 
 		/// <summary>
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Annotations
 		/// replaces the whole AP entry. A custom appearance set through NormalAppearance is
 		/// overwritten the next time any property calls this.
 		/// </summary>
-		internal override void SplitPciture()
+		internal override void CreateAppearanceStream()
 		{
 			PdfCosStream appearanceStream = new PdfCosStream();
 
@@ -406,7 +406,7 @@ namespace Mivoza.Pdf.Annotations
 						// again.
 						this.GenerateComponent[PdfNames.Name] = new PdfCosName("/" + value);
 
-						this.SplitPciture();
+						this.CreateAppearanceStream();
 					}
 					else
 					{
@@ -477,7 +477,7 @@ namespace Mivoza.Pdf.Annotations
 
 				// The redraw runs in both branches, so the appearance always follows the new
 				// value.
-				this.SplitPciture();
+				this.CreateAppearanceStream();
 			}
 		}
 
@@ -529,7 +529,7 @@ namespace Mivoza.Pdf.Annotations
 				double[] components = value.Components;
 				this.GenerateComponent["/XFPDF:OC"] = new PdfCosArray(components);
 
-				this.SplitPciture();
+				this.CreateAppearanceStream();
 			}
 		}
 
@@ -589,7 +589,7 @@ namespace Mivoza.Pdf.Annotations
 					else
 					{
 						// Null removes AP entirely, so the annotation has no normal appearance
-						// until SplitPciture runs again.
+						// until CreateAppearanceStream runs again.
 						this.GenerateComponent[PdfNames.AP] = null;
 					}
 				}

@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Annotations
 			annotationType = PdfAnnotationType.TextMarkup;
 			// The appearance is built last because it reads the subtype, rectangle and color set
 			// just above.
-			SplitPciture();
+			CreateAppearanceStream();
 		}
 
 		internal PdfTextMarkupAnnotation(PdfCosDictionary dictionary) : base(dictionary) { }
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Annotations
 					// The enum member name becomes the PDF name, so enum names must stay spelled
 					// exactly as the subtypes, for example "/StrikeOut".
 					GenerateComponent[PdfNames.Subtype] = new PdfCosName("/" + value.ToString());
-					SplitPciture();
+					CreateAppearanceStream();
 				}
 			}
 		}
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Annotations
 				GenerateComponent[PdfNames.QuadPoints] = new PdfCosArray(new double[] { value.LLX, value.URY, value.URX, value.URY, value.LLX, value.LLY, value.URX, value.LLY });
 				// The rectangle changes the size of the drawing, so the appearance must be
 				// regenerated.
-				SplitPciture();
+				CreateAppearanceStream();
 			}
 		}
 
@@ -152,11 +152,11 @@ namespace Mivoza.Pdf.Annotations
 					GenerateComponent[PdfNames.C] = null;
 				}
 
-				SplitPciture();
+				CreateAppearanceStream();
 			}
 		}
 
-		internal override void SplitPciture()
+		internal override void CreateAppearanceStream()
 		{
 			PdfCosStream pictureStream = new PdfCosStream();
 			pictureStream[PdfNames.Type] = PdfNames.XObject;

@@ -240,7 +240,7 @@ namespace Mivoza.Pdf.Forms
 				
 				// The default appearances are redrawn on every style change, so the mark always
 				// follows the style.
-				SplitPciture();
+				CreateAppearanceStream();
 			}
 		}
 		/// <summary>
@@ -608,7 +608,7 @@ namespace Mivoza.Pdf.Forms
 		/// <summary>
 		/// Creates the default checked and unchecked normal appearances of the widget.
 		/// </summary>
-		internal override void SplitPciture()
+		internal override void CreateAppearanceStream()
 		{
 			// Nothing is drawn when the widget rectangle reports the NavigateClient condition.
 			if (HidePackage.NavigateClient)
@@ -635,7 +635,7 @@ namespace Mivoza.Pdf.Forms
 			// under the checked state name.
 			CheckedStateNormalAppearance = new PdfAnnotationAppearance(width, height);
 			CheckedStateNormalAppearance.Graphics.Clear();
-			PdfCosArray matrix = AddSelection();
+			PdfCosArray matrix = GetFlipTransformMatrix();
 			// One matrix object is shared by both the checked and unchecked forms.
 			this.appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 			UpdateAppearance(this.appearance, "/N", true);

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Forms
             get { return Field as PdfComboBoxField; }
         }
 
-        internal override void SplitPciture()
+        internal override void CreateAppearanceStream()
         {
             // Nothing is drawn when the rectangle check is true.
             if (HidePackage.NavigateClient)
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Forms
             NormalAppearance = new PdfAnnotationAppearance(width, height);
             NormalAppearance.Graphics.Clear();
 
-            PdfCosArray matrix = AddSelection();
+            PdfCosArray matrix = GetFlipTransformMatrix();
             appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 
             ToggleAssembly(appearance);

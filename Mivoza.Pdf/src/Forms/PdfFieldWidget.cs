@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Forms
                     }
                 }
 
-                SplitPciture();
+                CreateAppearanceStream();
             }
         }
 
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Forms
                 if (value < 0)
                     throw new ArgumentOutOfRangeException("BorderWidth");
 
-                // An unchanged width writes nothing and does not call SplitPciture.
+                // An unchanged width writes nothing and does not call CreateAppearanceStream.
                 if (value != BorderWidth)
                 {
                     PdfCosDictionary bsDictionary = GenerateComponent[PdfNames.BS] as PdfCosDictionary;
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Forms
 
                     bsDictionary[PdfNames.W] = new PdfCosNumber(value);
 
-                    SplitPciture();
+                    CreateAppearanceStream();
                 }
             }
         }
@@ -262,7 +262,7 @@ namespace Mivoza.Pdf.Forms
                     }
                 }
 
-                SplitPciture();
+                CreateAppearanceStream();
             }
         }
 
@@ -372,7 +372,7 @@ namespace Mivoza.Pdf.Forms
                 // The current font is passed along so rewriting DA keeps the font part.
                 QuoteOutline(font, value);
 
-                SplitPciture();
+                CreateAppearanceStream();
             }
         }
 
@@ -415,7 +415,7 @@ namespace Mivoza.Pdf.Forms
 
                                 mkDictionary[PdfNames.R] = new PdfCosNumber(value);
 
-                                SplitPciture();
+                                CreateAppearanceStream();
                             }
                         }
                         break;
@@ -443,7 +443,7 @@ namespace Mivoza.Pdf.Forms
                 // colour survives a font change.
                 QuoteOutline(font, TextColor);
 
-                SplitPciture();
+                CreateAppearanceStream();
             }
         }
 

@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Forms
             ViewConnection();
 
             // Widgets[0] exists only after ViewConnection; a 10pt black Helvetica is the default
-            // look that SplitPciture draws with.
+            // look that CreateAppearanceStream draws with.
             Widgets[0].Font = new Mivoza.Pdf.Graphics.PdfStandardFont(Mivoza.Pdf.Graphics.PdfStandardFontFace.Helvetica, 10f);
             Widgets[0].TextColor = new Mivoza.Pdf.Graphics.PdfRgbColor(0, 0, 0);
         }

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Forms
         /// <summary>
         /// Updates widget's annotation appearance.
         /// </summary>
-        internal override void SplitPciture()
+        internal override void CreateAppearanceStream()
         {
                 PdfStandardRectangle rect = HidePackage;
                 // Nothing is drawn for a rectangle for which NavigateClient is true.
@@ -67,9 +67,9 @@ namespace Mivoza.Pdf.Forms
                 NormalAppearance.Graphics.Clear();
               
 
-                // The matrix from AddSelection is stored on the appearance stream so that the
+                // The matrix from GetFlipTransformMatrix is stored on the appearance stream so that the
                 // drawing follows the widget's rotation.
-                PdfCosArray matrix = AddSelection();
+                PdfCosArray matrix = GetFlipTransformMatrix();
 
                 appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 

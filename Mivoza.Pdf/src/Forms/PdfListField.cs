@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Forms
                     // value.
                     for (int i = 0; i < Widgets.Count; i++)
                     {
-                        Widgets[i].SplitPciture();
+                        Widgets[i].CreateAppearanceStream();
                     }
                 }
             }
@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.Forms
 
                 for (int i = 0; i < Widgets.Count; i++)
                 {
-                    Widgets[i].SplitPciture();
+                    Widgets[i].CreateAppearanceStream();
                 }
             }
         }

@@ -222,7 +222,7 @@ namespace Mivoza.Pdf.Forms
 
                 // The normal appearance is redrawn on every set, even when the caption did not
                 // change.
-                SplitPciture();
+                CreateAppearanceStream();
             }
         }
 
@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.Forms
                     }
 
                     // Only redrawn when the icon reference changes.
-                    SplitPciture();
+                    CreateAppearanceStream();
                 }
             }
         }
@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.Forms
                 {
                     _iconSize = value;
 
-                    SplitPciture();
+                    CreateAppearanceStream();
                 }
             }
         }
@@ -330,7 +330,7 @@ namespace Mivoza.Pdf.Forms
 
                     mkDictionary[PdfNames.TP] = new PdfCosNumber((int)value);
 
-                    SplitPciture();
+                    CreateAppearanceStream();
                 }
             }
         }
@@ -348,7 +348,7 @@ namespace Mivoza.Pdf.Forms
                 {
                     this.GenerateComponent[PdfNames.Q] = new PdfCosNumber((int)value);
 
-                    SplitPciture();
+                    CreateAppearanceStream();
                 }
             }
         }
@@ -409,7 +409,7 @@ namespace Mivoza.Pdf.Forms
         /// Regenerates only the normal (/N) appearance. The rollover and down looks are left as
         /// they are.
         /// </summary>
-        internal override void SplitPciture()
+        internal override void CreateAppearanceStream()
         {
             // Nothing is drawn when the widget rectangle reports NavigateClient.
             if (this.HidePackage.NavigateClient)
@@ -440,8 +440,8 @@ namespace Mivoza.Pdf.Forms
             this.NormalAppearance = new PdfAnnotationAppearance(width, height);
             this.NormalAppearance.Graphics.Clear();
 
-            // The matrix from AddSelection is written to /Matrix of the new normal stream.
-            var matrix = this.AddSelection();
+            // The matrix from GetFlipTransformMatrix is written to /Matrix of the new normal stream.
+            var matrix = this.GetFlipTransformMatrix();
 
             this.appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 

@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Forms
 			if (signature == null)
 				widget.NormalAppearance = null;
 			else
-				widget.SplitPciture();
+				widget.CreateAppearanceStream();
 		}
 	}
 }

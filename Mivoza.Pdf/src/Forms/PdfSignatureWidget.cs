@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Forms
 		/// Builds the visible stamp: signer, reason, location and date in Helvetica 10, one line
 		/// for each non-empty value.
 		/// </summary>
-		internal override void SplitPciture()
+		internal override void CreateAppearanceStream()
 		{
 			if (CloneAssistant.Signature == null)
 				return;
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Forms
 
 			NormalAppearance = new PdfAnnotationAppearance(width, height);
 
-			PdfCosArray toggleDrive = AddSelection();
+			PdfCosArray toggleDrive = GetFlipTransformMatrix();
 			// The matrix turns the appearance to match the page rotation.
 			appearance.ContentStreamContainer[PdfNames.Matrix] = toggleDrive;
 

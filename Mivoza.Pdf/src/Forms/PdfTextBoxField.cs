@@ -278,7 +278,7 @@ namespace Mivoza.Pdf.Forms
 					OpenDialog[PdfNames.V] = null;
 
 				for (int i = 0; i < Widgets.Count; i++)
-					Widgets[i].SplitPciture();
+					Widgets[i].CreateAppearanceStream();
 			}
 		}
 

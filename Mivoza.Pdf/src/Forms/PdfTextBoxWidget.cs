@@ -51,12 +51,12 @@ public class PdfTextBoxWidget : PdfFieldWidget
             if (value != Align)
             {
                 GenerateComponent[PdfNames.Q] = new PdfCosNumber((int)value);
-                SplitPciture();
+                CreateAppearanceStream();
             }
         }
     }
 
-    internal override void SplitPciture()
+    internal override void CreateAppearanceStream()
     {
         if (HidePackage.NavigateClient)
         {
@@ -85,7 +85,7 @@ public class PdfTextBoxWidget : PdfFieldWidget
 
         NormalAppearance = new Annotations.PdfAnnotationAppearance(num, num2);
         NormalAppearance.Graphics.Clear();
-        PdfCosArray matrix = AddSelection();
+        PdfCosArray matrix = GetFlipTransformMatrix();
         appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
         ToggleAssembly(appearance);
         double[] array = RebuildEmulator(appearance, false);
