@@ -103,7 +103,7 @@ namespace Mivoza.Pdf
 
             for (int i = 0; i < insertingFile.PageCount; i++)
             {
-                page = insertingFile.OrderProcess(i, true);
+                page = insertingFile.ExtractPage(i, true);
 
                 Pages.Insert(pageIndex + i, page);
             }

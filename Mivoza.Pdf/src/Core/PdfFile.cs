@@ -391,7 +391,7 @@ namespace Mivoza.Pdf.Core
 
         public PdfPage ExtractPage(int pageNumber)
         {
-            return OrderProcess(pageNumber, false);
+            return ExtractPage(pageNumber, false);
         }
 
         public PdfPageInfo ExtractPageInfo(int pageNumber)
@@ -401,7 +401,7 @@ namespace Mivoza.Pdf.Core
             return result;
         }
 
-        internal PdfPage OrderProcess(int pageNumber, bool flag)
+        internal PdfPage ExtractPage(int pageNumber, bool flag)
         {
             PdfCosDictionary pageDictionary = reader.ReplaceOptions(pageNumber, true, flag);
             PdfPage result = new PdfPage(pageDictionary as PdfCosDictionaryContainer, true, true, true);

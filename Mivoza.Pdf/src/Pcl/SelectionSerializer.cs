@@ -245,7 +245,7 @@ namespace Mivoza.Pdf.Pcl
                     {
                         char c;
                         string n = glyphName.Value.Substring(1);
-                        if (PdfAdobeGlyphList.SplitPage.TryGetValue(n, out c))
+                        if (PdfAdobeGlyphList.GlyphNameMap.TryGetValue(n, out c))
                         {
                             this.encoding.ChangeToolbar(index, c.ToString());
                         }

@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Core.Encodings
         /// <summary>
         /// The glyph name to Unicode map filled by the static constructor.
         /// </summary>
-        internal static Dictionary<string, char> SplitPage
+        internal static Dictionary<string, char> GlyphNameMap
         {
             get { return activeValues; }
         }
