@@ -88,13 +88,13 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                int flags = NavigateTreeNode;
+                int flags = Flags;
 
                 return (flags & 0x40000) == 0x40000;
             }
             set
             {
-                int flags = NavigateTreeNode;
+                int flags = Flags;
 
                 if (value)
                 {
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Forms
                     flags &= ~0x40000;
                 }
 
-                NavigateTreeNode = flags;
+                Flags = flags;
                 // The cached edit flag is kept in step with flag bit 0x40000.
                 edit = Editable;
             }
@@ -115,14 +115,14 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                int flags = NavigateTreeNode;
+                int flags = Flags;
 
                 // Bit 0x400000 is DoNotSpellCheck, so the property is the inverse of the bit.
                 return (flags & 0x400000) != 0x400000;
             }
             set
             {
-                int flags = NavigateTreeNode;
+                int flags = Flags;
 
                 if (value)
                 {
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.Forms
                     flags |= 0x400000;
                 }
 
-                NavigateTreeNode = flags;
+                Flags = flags;
             }
         }
 

@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Forms
         /// Returns this field's dictionary and its ancestors, root first. The walk stops below the
         /// first ancestor that holds a /Fields array, and that ancestor is left out.
         /// </summary>
-        internal List<PdfCosDictionary> LoadSolution
+        internal List<PdfCosDictionary> FieldPath
         {
             get
             {
@@ -169,14 +169,14 @@ namespace Mivoza.Pdf.Forms
         /// The raw /Ff flag word, 0 when absent. ReadOnly, Required and Export all read and write
         /// through it.
         /// </summary>
-        internal int NavigateTreeNode
+        internal int Flags
         {
             get { return activeValues.GetIntValue("/Ff", 0); }
             set { activeValues[PdfNames.Ff] = new PdfCosNumber(value); }
         }
         #endregion
 
-        internal bool RegisterBookmark { get { return updateInProgress; } set { updateInProgress = value; } }
+        internal bool UpdateInProgress { get { return updateInProgress; } set { updateInProgress = value; } }
         
         public PdfForm Form { get { return activeGenerator; } internal set { activeGenerator = value; } }
         public PdfFieldWidgetCollection Widgets { get { return nameCollection; } }
@@ -269,12 +269,12 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                int ff = NavigateTreeNode;
+                int ff = Flags;
                 return (ff & (int)PdfFieldFlags.ReadOnly) == (int)PdfFieldFlags.ReadOnly;
             }
             set
             {
-                int ff = NavigateTreeNode;
+                int ff = Flags;
                 if (value)
                 {
                     ff |= (int)PdfFieldFlags.ReadOnly;
@@ -283,7 +283,7 @@ namespace Mivoza.Pdf.Forms
                 {
                     ff &= ~((int)PdfFieldFlags.ReadOnly);
                 }
-                NavigateTreeNode = ff;
+                Flags = ff;
             }
         }
 
@@ -291,12 +291,12 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                int ff = NavigateTreeNode;
+                int ff = Flags;
                 return (ff & (int)PdfFieldFlags.Required) == (int)PdfFieldFlags.Required;
             }
             set
             {
-                int ff = NavigateTreeNode;
+                int ff = Flags;
                 if (value)
                 {
                     ff |= (int)PdfFieldFlags.Required;
@@ -305,7 +305,7 @@ namespace Mivoza.Pdf.Forms
                 {
                     ff &= ~((int)PdfFieldFlags.Required);
                 }
-                NavigateTreeNode = ff;
+                Flags = ff;
             }
         }
 
@@ -316,12 +316,12 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                int ff = NavigateTreeNode;
+                int ff = Flags;
                 return !((ff & (int)PdfFieldFlags.NoExport) == (int)PdfFieldFlags.NoExport);
             }
             set
             {
-                int ff = NavigateTreeNode;
+                int ff = Flags;
                 if (value)
                 {
                     ff &= ~((int)PdfFieldFlags.NoExport);
@@ -330,7 +330,7 @@ namespace Mivoza.Pdf.Forms
                 {
                     ff |= (int)PdfFieldFlags.NoExport;
                 }
-                NavigateTreeNode = ff;
+                Flags = ff;
             }
         }
 

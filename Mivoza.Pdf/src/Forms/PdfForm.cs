@@ -160,10 +160,10 @@ namespace Mivoza.Pdf.Forms
                 PdfCosDictionary existingDictFields = null;
                 PdfCosArray formFields = this.assetData[PdfNames.Fields] as PdfCosArray;
 
-                // LoadSolution appears to hold the field's ancestor chain, root first, with one
+                // FieldPath appears to hold the field's ancestor chain, root first, with one
                 // dictionary per name segment. nameList[0] already present in Fields means the
                 // tree is already linked.
-                List<PdfCosDictionary> nameList = field.LoadSolution;
+                List<PdfCosDictionary> nameList = field.FieldPath;
                 if (formFields.IndexOf(nameList[0]) == -1)
                 {
                     for (int i = 0; i < nameList.Count; i++)

@@ -90,14 +90,14 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                // NavigateTreeNode holds the field flags; only the MultiSelect bit is read or
+                // Flags holds the field flags; only the MultiSelect bit is read or
                 // changed, and the other bits are kept.
-                int flags = NavigateTreeNode;
+                int flags = Flags;
                 return (flags & (int)PdfChoiceFieldFlags.MultiSelect) == (int)PdfChoiceFieldFlags.MultiSelect;
             }
             set
             {
-                int flags = NavigateTreeNode;
+                int flags = Flags;
 
                 if (value == true)
                 {
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Forms
                     flags &= ~(int)PdfChoiceFieldFlags.MultiSelect;
                 }
 
-                NavigateTreeNode = flags;
+                Flags = flags;
             }
         }
 

@@ -43,13 +43,13 @@ namespace Mivoza.Pdf.Forms
             get
             {
                 // Bit 0x80000 of the field flags; the other bits are left as they are.
-                int flags = NavigateTreeNode;
+                int flags = Flags;
 
                 return (flags & 0x80000) == 0x80000;
             }
             set
             {
-                int flags = NavigateTreeNode;
+                int flags = Flags;
 
                 if (value)
                 {
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Forms
                     flags &= ~0x80000;
                 }
 
-                NavigateTreeNode = flags;
+                Flags = flags;
             }
         }
 
@@ -68,13 +68,13 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                int flags = NavigateTreeNode;
+                int flags = Flags;
 
                 return (flags & 0x4000000) == 0x4000000;
             }
             set
             {
-                int flags = NavigateTreeNode;
+                int flags = Flags;
 
                 if (value)
                 {
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Forms
                     flags &= ~0x4000000;
                 }
 
-                NavigateTreeNode = flags;
+                Flags = flags;
             }
         }
 
@@ -346,7 +346,7 @@ namespace Mivoza.Pdf.Forms
                 selectedIndexes1.Clear();
             }
 
-            edit = (NavigateTreeNode & 0x40000) == 0x40000;
+            edit = (Flags & 0x40000) == 0x40000;
 
             // PrintServer stays on while the items are loaded and is turned off again at the end.
             currentOutput.PrintServer = true;

@@ -73,12 +73,12 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                int fieldFlags = this.NavigateTreeNode;
+                int fieldFlags = this.Flags;
                 return (fieldFlags & NoToggleToOffFlag) == NoToggleToOffFlag;
             }
             set
             {
-                int fieldFlags = this.NavigateTreeNode;
+                int fieldFlags = this.Flags;
                 if (value)
                 {
                     fieldFlags |= NoToggleToOffFlag;
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Forms
                 {
                     fieldFlags &= ~NoToggleToOffFlag;
                 }
-                this.NavigateTreeNode = fieldFlags;
+                this.Flags = fieldFlags;
             }
         }
 
@@ -101,12 +101,12 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                int fieldFlags = this.NavigateTreeNode;
+                int fieldFlags = this.Flags;
                 return ((fieldFlags & RadiosInUnisonFlag) == RadiosInUnisonFlag);
             }
             set
             {
-                int fieldFlags = this.NavigateTreeNode;
+                int fieldFlags = this.Flags;
                 if (value)
                 {
                     fieldFlags |= RadiosInUnisonFlag;
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Forms
                 {
                     fieldFlags &= ~RadiosInUnisonFlag;
                 }
-                this.NavigateTreeNode = fieldFlags;
+                this.Flags = fieldFlags;
             }
         }
 

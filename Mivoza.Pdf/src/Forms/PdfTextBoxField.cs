@@ -71,19 +71,19 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				int value = NavigateTreeNode;
+				int value = Flags;
 				return (value & 0x1000) == 0x1000;
 			}
 			set
 			{
-				int flags = NavigateTreeNode;
+				int flags = Flags;
 
 				if (value)
 					flags |= 0x1000;
 				else
 					flags &= ~0x1000;
 
-				NavigateTreeNode = flags;
+				Flags = flags;
 
 				// Multiline cannot be combined with Password or Comb, so turning it on clears
 				// both.
@@ -99,19 +99,19 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				int value = NavigateTreeNode;
+				int value = Flags;
 				return !((value & 0x800000) == 0x800000);
 			}
 			set
 			{
-				int flags = NavigateTreeNode;
+				int flags = Flags;
 
 				if (value)
 					flags &= ~0x800000;
 				else
 					flags |= 0x800000;
 
-				NavigateTreeNode = flags;
+				Flags = flags;
 			}
 		}
 
@@ -119,19 +119,19 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				int value = NavigateTreeNode;
+				int value = Flags;
 				return !((value & 0x400000) == 0x400000);
 			}
 			set
 			{
-				int flags = NavigateTreeNode;
+				int flags = Flags;
 
 				if (value)
 					flags &= ~0x400000;
 				else
 					flags |= 0x400000;
 
-				NavigateTreeNode = flags;
+				Flags = flags;
 			}
 		}
 
@@ -139,19 +139,19 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				int value = NavigateTreeNode;
+				int value = Flags;
 				return (value & 0x2000) == 0x2000;
 			}
 			set
 			{
-				int flags = NavigateTreeNode;
+				int flags = Flags;
 
 				if (value)
 					flags |= 0x2000;
 				else
 					flags &= ~0x2000;
 
-				NavigateTreeNode = flags;
+				Flags = flags;
 
 				// Turning Password on clears Multiline and Comb. Because these setters call each
 				// other, a conflicting flag that is already set is simply cleared.
@@ -167,19 +167,19 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				int value = NavigateTreeNode;
+				int value = Flags;
 				return (value & 0x1000000) == 0x1000000;
 			}
 			set
 			{
-				int flags = NavigateTreeNode;
+				int flags = Flags;
 
 				if (value)
 					flags |= 0x1000000;
 				else
 					flags &= ~0x1000000;
 
-				NavigateTreeNode = flags;
+				Flags = flags;
 
 				// Turning Comb on clears Multiline and Password, which in turn clear Comb only
 				// while they are true, so the calls do not loop.
@@ -195,19 +195,19 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				int value = NavigateTreeNode;
+				int value = Flags;
 				return (value & 0x100000) == 0x100000;
 			}
 			set
 			{
-				int flags = NavigateTreeNode;
+				int flags = Flags;
 
 				if (value)
 					flags |= 0x100000;
 				else
 					flags &= ~0x100000;
 
-				NavigateTreeNode = flags;
+				Flags = flags;
 
 				// A file select field cannot spell check, be a password or be multiline, and it
 				// must scroll.
@@ -238,19 +238,19 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				int value = NavigateTreeNode;
+				int value = Flags;
 				return (value & 0x2000000) == 0x2000000;
 			}
 			set
 			{
-				int flags = NavigateTreeNode;
+				int flags = Flags;
 
 				if (value)
 					flags |= 0x2000000;
 				else
 					flags &= ~0x2000000;
 
-				NavigateTreeNode = flags;
+				Flags = flags;
 			}
 		}
 
