@@ -995,7 +995,7 @@ namespace Mivoza.Pdf
         /// Detaches every top-level form field from its /Parent and merges each field's /DR
         /// resources into the form's /DR.
         /// </summary>
-        private void RebuildTextFile()
+        private void UpdateFormResources()
         {
             if (Form != null)
             {
@@ -1038,7 +1038,7 @@ namespace Mivoza.Pdf
             }
         }
 
-        private void OrderRegistry()
+        private void UpdateJavaScript()
         {
             if (urlList != null && urlList.Count > 0)
             {
@@ -1068,7 +1068,7 @@ namespace Mivoza.Pdf
             }
         }
 
-        private void DeleteMenu()
+        private void UpdateNamedDestinations()
         {
             if (urlHeader != null && urlHeader.Count > 0)
             {
@@ -1130,7 +1130,7 @@ namespace Mivoza.Pdf
             }
         }
 
-        private void DeleteDatabase()
+        private void UpdateOutlines()
         {
             PdfCosDictionary cosDic = pdfFile.ReplaceDatabase[PdfNames.Outlines] as PdfCosDictionary;
 
@@ -1154,7 +1154,7 @@ namespace Mivoza.Pdf
             }
         }
 
-        private void ReplaceAddin()
+        private void UpdatePageLabels()
         {
             // An empty labeling collection removes /PageLabels. The catalog flag is restored
             // afterward so this removal leaves it unchanged.
@@ -1182,7 +1182,7 @@ namespace Mivoza.Pdf
         /// View, Print and Export that has at least one group with a defined state. Without groups,
         /// /OCProperties is removed.
         /// </summary>
-        private void OpenToolbox()
+        private void UpdateOptionalContentProperties()
         {
             bool value = pdfFile.ReplaceDatabase.FreeXmlFile;
 
@@ -1304,19 +1304,19 @@ namespace Mivoza.Pdf
 
         public override void Save(Stream stream, PdfSecurityHandler securityHandler, bool enableObjectCompression)
         {
-            RebuildTextFile();
+            UpdateFormResources();
 
-            DeleteDatabase();
+            UpdateOutlines();
 
-            ReplaceAddin();
+            UpdatePageLabels();
 
-            OrderRegistry();
+            UpdateJavaScript();
 
-            DeleteMenu();
+            UpdateNamedDestinations();
 
             UpdateFileAttachments();
 
-            OpenToolbox();
+            UpdateOptionalContentProperties();
 
             CloseView();
 
@@ -1381,19 +1381,19 @@ namespace Mivoza.Pdf
         /// </summary>
         public void EndSave()
         {
-            RebuildTextFile();
+            UpdateFormResources();
 
-            DeleteDatabase();
+            UpdateOutlines();
 
-            ReplaceAddin();
+            UpdatePageLabels();
 
-            OrderRegistry();
+            UpdateJavaScript();
 
-            DeleteMenu();
+            UpdateNamedDestinations();
 
             UpdateFileAttachments();
 
-            OpenToolbox();
+            UpdateOptionalContentProperties();
 
             if (currentUrl.CheckQueue != null)
             {
