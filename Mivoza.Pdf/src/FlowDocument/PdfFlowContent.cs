@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// The width cached for the content height is reset first, so GetContentHeight has to
         /// measure again at the given width instead of reusing a value from an earlier width.
         /// </summary>
-        internal double UnregisterReference(double width)
+        internal double MeasureContentHeight(double width)
         {
             this.widthForContentHeight = 0;
             return this.GetContentHeight(width);

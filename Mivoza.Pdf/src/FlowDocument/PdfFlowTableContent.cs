@@ -591,7 +591,7 @@ namespace Mivoza.Pdf.FlowDocument
             if (_headerRows != null && _headerRows.Rows.Count > 0)
             {
                 _headerRows.Draw(graphics, columnLeft, columnTop, columnWidth, columnHeight, beginningY, sizeAndCutExtents);
-                headerRowsHeight = _headerRows.UnregisterReference(columnWidth);
+                headerRowsHeight = _headerRows.MeasureContentHeight(columnWidth);
                 headerRowsHeight -= _headerRows.OuterMargins.Top + _headerRows.OuterMargins.Bottom;
                 headerRowsHeight -= _headerRows.InnerMargins.Top + _headerRows.InnerMargins.Bottom;
             }

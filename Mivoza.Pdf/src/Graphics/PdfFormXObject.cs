@@ -106,10 +106,10 @@ namespace Mivoza.Pdf.Graphics
             this.graphics.InsertClient.InternalStream = new PdfBlockStream();
             ContentStreamWriter.WriteRotation(this.graphics.InsertClient.InternalStream, 0, 0, width, height, 0);
 
-            var RotationMode = image.InsertActivity;
+            var RotationMode = image.RotationMode;
             // The image's InsertActivity is cleared while it is drawn, so that its orientation is
             // applied only once, here. The stored value is put back afterwards.
-            image.InsertActivity = ImageOrientation.TopLeft;
+            image.RotationMode = ImageOrientation.TopLeft;
 
             // Each case sets the origin and angle so that the turned image still fits in the box
             // from (0, 0) to (width, height). For example, at 180 degrees it is drawn from (width,
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Graphics
                     break;
             }
 
-            image.InsertActivity = RotationMode;
+            image.RotationMode = RotationMode;
         }
 
         internal override void ResetPdfCoordinateSystem()

@@ -1041,7 +1041,7 @@ namespace Mivoza.Pdf.Graphics
 
       // Images of this kind are placed directly as an image resource. All others are wrapped in a
       // form XObject and drawn through DrawFormXObject, which applies its own zero-size checks.
-      if (image.InsertActivity == ImageOrientation.TopLeft)
+      if (image.RotationMode == ImageOrientation.TopLeft)
       {
         string imageResName = graphicsContainer.AddXObjectResource(image.ImageXObject);
         // Each flip becomes a sign (-1 or 1). Both flags may be set together, mirroring the image

@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Orientation of the image; TopLeft draws it as stored.
         /// </summary>
-        internal ImageOrientation InsertActivity { get; set; } = ImageOrientation.TopLeft;
+        internal ImageOrientation RotationMode { get; set; } = ImageOrientation.TopLeft;
 
         internal ImageSourceType SourceType
         {
