@@ -63,16 +63,16 @@ namespace Mivoza.Pdf
             ContentStreamContainer[PdfNames.Resources] = new PdfCosDictionary();
             PdfCosArray contentsCosArray = new PdfCosArray();
             ContentStreamContainer[PdfNames.Contents] = contentsCosArray;
-            contentsCosArray.Add(overlayGraphics.LoadSolution);
+            contentsCosArray.Add(overlayGraphics.PrefixStream);
             contentsCosArray.Add(overlayGraphics.InsertClient);
-            contentsCosArray.Add(overlayGraphics.NavigateTreeNode);
+            contentsCosArray.Add(overlayGraphics.SuffixStream);
 
             // 8.5x11 inch page
             MediaBox = new PdfStandardRectangle(0.0, 0.0, 612.0, 792.0);
 
             // CropBox is still null at this point, so the overlay is registered with the 612x792
             // media box.
-            overlayGraphics.RegisterBookmark(cropBox != null ? cropBox : mediaBox);
+            overlayGraphics.WritePrefix(cropBox != null ? cropBox : mediaBox);
             graphics = overlayGraphics;
 
             annotations = new PdfAnnotationCollection(this);
@@ -149,9 +149,9 @@ namespace Mivoza.Pdf
                 if (CropBox == null)
                 {
                     if (underlayGraphics != null)
-                        underlayGraphics.RegisterBookmark(mediaBox);
+                        underlayGraphics.WritePrefix(mediaBox);
                     if (overlayGraphics != null)
-                        overlayGraphics.RegisterBookmark(mediaBox);
+                        overlayGraphics.WritePrefix(mediaBox);
                 }
             }
         }
@@ -183,9 +183,9 @@ namespace Mivoza.Pdf
                 // This runs even when the value did not change, so the layers always match the
                 // current visible box.
                 if (underlayGraphics != null)
-                    underlayGraphics.RegisterBookmark(cropBox != null ? cropBox : mediaBox);
+                    underlayGraphics.WritePrefix(cropBox != null ? cropBox : mediaBox);
                 if (overlayGraphics != null)
-                    overlayGraphics.RegisterBookmark(cropBox != null ? cropBox : mediaBox);
+                    overlayGraphics.WritePrefix(cropBox != null ? cropBox : mediaBox);
             }
         }
 
@@ -379,9 +379,9 @@ namespace Mivoza.Pdf
                             ContentStreamContainer["/Rotate"] = new PdfCosNumber(value);
 
                             if (underlayGraphics != null)
-                                underlayGraphics.RegisterBookmark(cropBox != null ? cropBox : mediaBox);
+                                underlayGraphics.WritePrefix(cropBox != null ? cropBox : mediaBox);
                             if (overlayGraphics != null)
-                                overlayGraphics.RegisterBookmark(cropBox != null ? cropBox : mediaBox);
+                                overlayGraphics.WritePrefix(cropBox != null ? cropBox : mediaBox);
                         }
                         return;
                 }
@@ -853,14 +853,14 @@ namespace Mivoza.Pdf
             PdfTokenWriter.WriteText(q1Stream.InternalStream, " Q\n");
             contentsCosArray.Add(q1Stream);
 
-            contentsCosArray.Insert(0, underlayGraphics.LoadSolution);
+            contentsCosArray.Insert(0, underlayGraphics.PrefixStream);
             contentsCosArray.Insert(1, underlayGraphics.InsertClient);
-            contentsCosArray.Insert(2, underlayGraphics.NavigateTreeNode);
-            contentsCosArray.Add(overlayGraphics.LoadSolution);
+            contentsCosArray.Insert(2, underlayGraphics.SuffixStream);
+            contentsCosArray.Add(overlayGraphics.PrefixStream);
             contentsCosArray.Add(overlayGraphics.InsertClient);
-            contentsCosArray.Add(overlayGraphics.NavigateTreeNode);
-            underlayGraphics.RegisterBookmark(cropBox != null ? cropBox : mediaBox);
-            overlayGraphics.RegisterBookmark(cropBox != null ? cropBox : mediaBox);
+            contentsCosArray.Add(overlayGraphics.SuffixStream);
+            underlayGraphics.WritePrefix(cropBox != null ? cropBox : mediaBox);
+            overlayGraphics.WritePrefix(cropBox != null ? cropBox : mediaBox);
             graphics = overlayGraphics;
         }
 

@@ -33,19 +33,19 @@ namespace Mivoza.Pdf.Graphics
             PdfTokenWriter.WriteText(suffixStream.InternalStream, " Q\n");
         }
 
-        internal PdfCosStream LoadSolution
+        internal PdfCosStream PrefixStream
         {
             get { return prefixStream; }
             set { prefixStream = value; }
         }
 
-        internal PdfCosStream NavigateTreeNode
+        internal PdfCosStream SuffixStream
         {
             get { return suffixStream; }
             set { suffixStream = value; }
         }
 
-        internal void RegisterBookmark(PdfStandardRectangle cropBox)
+        internal void WritePrefix(PdfStandardRectangle cropBox)
         {
             // The stream is reset so that repeated calls rewrite the prefix instead of appending
             // to it.
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Graphics
                                     cropBox.URY, rotation);
         }
 
-        #region OrderDrive()
+        #region Clear()
 
         /// <summary>
         /// Drops all existing content streams and installs one empty stream as the current drawing
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Graphics
             cosContent.Add(InsertClient);
         }
 
-        #endregion OrderDrive()
+        #endregion Clear()
 
         /// <summary>
         /// Compresses all content from this graphics.
