@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.FlowDocument
         double[] _columnWidths;
         double[] _rowHeights;
         List<byte[]> _cellMap;
-        Dictionary<PdfFlowTableCell, LineSite> _spanCells;
+        Dictionary<PdfFlowTableCell, CellSpan> _spanCells;
         PdfFlowTableContent _headerRows;
         PdfFlowTableRowCollection _rows;
         double _minRowHeight;
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.FlowDocument
         protected PdfFlowTableContent()
         {
             _rows = new PdfFlowTableRowCollection(this);
-            _spanCells = new Dictionary<PdfFlowTableCell, LineSite>();
+            _spanCells = new Dictionary<PdfFlowTableCell, CellSpan>();
             _cell = new PdfFlowTableStringCell();
             _cell.InnerMargins = new PdfFlowContentMargins(1);
             _currentRow = 0;
@@ -614,7 +614,7 @@ namespace Mivoza.Pdf.FlowDocument
 
                         if (_spanCells.ContainsKey(cell))
                         {
-                            LineSite site = _spanCells[cell];
+                            CellSpan site = _spanCells[cell];
                             width = site.width;
                             height = site.height;
                         }
@@ -714,7 +714,7 @@ namespace Mivoza.Pdf.FlowDocument
                                     // GetColumnIndex still count it as a cell index.
                                     _cellMap[i][n] = 2;
 
-                                    var site = new LineSite();
+                                    var site = new CellSpan();
                                     site.cell = cell;
                                     site.row = i;
                                     site.column = n;
@@ -824,7 +824,7 @@ namespace Mivoza.Pdf.FlowDocument
                         potentialHeight = cell.GetCellHeight(width);
                         if (_spanCells.ContainsKey(cell))
                         {
-                            LineSite site = _spanCells[cell];
+                            CellSpan site = _spanCells[cell];
                             site.width = width;
                             site.height = 0;
 
@@ -864,7 +864,7 @@ namespace Mivoza.Pdf.FlowDocument
             var spanCellHeight = 0d;
             foreach (var pair in _spanCells)
             {
-                LineSite site = pair.Value;
+                CellSpan site = pair.Value;
                 spanCellHeight = 0;
                 for (int i = site.row; i < site.row + site.rowSpan; i++)
                 {
@@ -937,8 +937,8 @@ namespace Mivoza.Pdf.FlowDocument
         /// </summary>
         void RevisingSpanCells(int lastRow, bool rowSplitted)
         {
-            var newSpanCells = new Dictionary<PdfFlowTableCell, LineSite>();
-            var processedSpanCells = new List<LineSite>();
+            var newSpanCells = new Dictionary<PdfFlowTableCell, CellSpan>();
+            var processedSpanCells = new List<CellSpan>();
 
             foreach (var pair in _spanCells)
             {
@@ -975,7 +975,7 @@ namespace Mivoza.Pdf.FlowDocument
 
             for (int s = 0; s < processedSpanCells.Count; s++)
             {
-                LineSite site = processedSpanCells[s];
+                CellSpan site = processedSpanCells[s];
                 if (site.row <= lastRow && lastRow < site.row + site.rowSpan)
                 {
                     double height = 0d;
@@ -989,7 +989,7 @@ namespace Mivoza.Pdf.FlowDocument
                     if (newCells[0] == null)
                         newCells[0] = site.cell.CloneEmpty();
 
-                    var site1 = new LineSite();
+                    var site1 = new CellSpan();
                     site1.cell = newCells[0];
                     site1.column = site.column;
                     site1.columnSpan = site.columnSpan;
@@ -1000,7 +1000,7 @@ namespace Mivoza.Pdf.FlowDocument
                     site1.cell.ColSpan = (uint)site1.columnSpan;
                     site1.cell.RowSpan = (uint)site1.rowSpan;
 
-                    var site2 = new LineSite();
+                    var site2 = new CellSpan();
                     site2.cell = newCells[1];
                     site2.column = site.column;
                     site2.columnSpan = site.columnSpan;
@@ -1159,7 +1159,7 @@ namespace Mivoza.Pdf.FlowDocument
                 var cell = GetCellAtPosition(rowIndex, i);
                 if (cell != null)
                 {
-                    LineSite site = null;
+                    CellSpan site = null;
                     double widthUntilThisCell = _columnWidths[i];
                     if (_spanCells.ContainsKey(cell))
                     {
@@ -1234,7 +1234,7 @@ namespace Mivoza.Pdf.FlowDocument
             return result;
         }
 
-        class LineSite
+        class CellSpan
         {
             internal PdfFlowTableCell cell;
             internal int row;
@@ -1245,9 +1245,9 @@ namespace Mivoza.Pdf.FlowDocument
             internal double height;
         }
 
-        class CellSpanColumnComparer : IComparer<LineSite>
+        class CellSpanColumnComparer : IComparer<CellSpan>
         {
-            public int Compare(LineSite x, LineSite y)
+            public int Compare(CellSpan x, CellSpan y)
             {
                 if (x.column < y.column) return -1;
                 if (x.column > y.column) return 1;
