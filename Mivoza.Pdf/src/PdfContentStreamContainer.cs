@@ -86,7 +86,7 @@ namespace Mivoza.Pdf
             string XObjectName = "";
             // Reuses the existing name when this exact object is already registered. The check
             // compares references, so an equal but separate dictionary gets a new name.
-            foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in xObject.SavePartition)
+            foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in xObject.Items)
             {
                 if (entry.Value == formXObject)
                 {
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf
             string colorSpaceName = "";
             // Matches on the color space's RegisterBookmark object by reference, so registering
             // the same PdfColorSpace twice gives back the same name.
-            foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in colorSpace.SavePartition)
+            foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in colorSpace.Items)
             {
                 // if color space is already registered
 
@@ -190,7 +190,7 @@ namespace Mivoza.Pdf
             }
 
             string fontName = "";
-            foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in fonts.SavePartition)
+            foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in fonts.Items)
             {
                 if (entry.Value == font.FontDictionary)
                 {
@@ -234,7 +234,7 @@ namespace Mivoza.Pdf
             }
 
             string extGStateName = "";
-            foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in extGStates.SavePartition)
+            foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in extGStates.Items)
             {
                 if (entry.Value == graphicState.SplitPage)
                 {
@@ -278,7 +278,7 @@ namespace Mivoza.Pdf
             }
 
             string patternName = "";
-            foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in patterns.SavePartition)
+            foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in patterns.Items)
             {
                 if (entry.Value == pattern.PrintServer)
                 {
@@ -322,7 +322,7 @@ namespace Mivoza.Pdf
             }
 
             string shadingName = "";
-            foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in shadings.SavePartition)
+            foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in shadings.Items)
             {
                 if (entry.Value == shading.ShadingDictionary)
                 {

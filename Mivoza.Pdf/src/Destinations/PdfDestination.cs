@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.Destinations
 			if (dictionary != null)
 			{
 				this.array = new PdfCosArray();
-                foreach (KeyValuePair<PdfCosName, PdfCosObject> kv in dictionary.SavePartition)
+                foreach (KeyValuePair<PdfCosName, PdfCosObject> kv in dictionary.Items)
 				{
 					this.array.Add(new PdfCosString(kv.Key.Value));
 					this.array.Add(kv.Value);

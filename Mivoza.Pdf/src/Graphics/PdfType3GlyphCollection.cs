@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Graphics
         protected override void ClearItems()
         {
             base.ClearItems();
-            this.charProcs.SavePartition.Clear();
+            this.charProcs.Items.Clear();
         }
     }
 }

@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Pcl
             // entries are copied and values are shared.
             PdfCosDictionary duplicateStub = source is PdfCosDictionaryContainer ? new PdfCosDictionaryContainer() : new PdfCosDictionary();
 
-            foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in source.SavePartition)
+            foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in source.Items)
             {
                 duplicateStub[entry.Key] = entry.Value;
             }

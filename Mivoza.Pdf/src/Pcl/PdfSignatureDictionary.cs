@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Pcl
     /// </summary>
     internal class PdfSignatureDictionary : PdfCosDictionary
     {
-        internal PdfSignatureDictionary(PdfCosDictionary dictionary) : base(dictionary.SavePartition)
+        internal PdfSignatureDictionary(PdfCosDictionary dictionary) : base(dictionary.Items)
         {
             this.IsNew = true;
         }

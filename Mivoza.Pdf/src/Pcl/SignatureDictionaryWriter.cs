@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Pcl
 			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "0 obj\n");
 			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "<<\n");
 
-			foreach (var kvp in SavePartition)
+			foreach (var kvp in Items)
 			{
 				var container = kvp.Value as PdfCosDictionaryContainer;
 				if (container != null)

@@ -287,7 +287,7 @@ namespace Mivoza.Pdf.Transforms
 				// because the data stays inline.
 				if (imageColorSpace != null && imageColorSpace.Type != PdfColorSpaceType.Gray && imageDataOperator.ImageData != null)
 				{
-					PdfCosStream imageStream = new PdfCosStream(imageDataOperator.ImageDictionary.SavePartition);
+					PdfCosStream imageStream = new PdfCosStream(imageDataOperator.ImageDictionary.Items);
 					imageStream.InternalStream = new PdfBlockStream();
 					imageStream.InternalStream.Write(imageDataOperator.ImageData, 0, imageDataOperator.ImageData.Length);
 					PdfCosStream cmykImage = ConvertImageToCmyk(imageStream, imageColorSpace, false);

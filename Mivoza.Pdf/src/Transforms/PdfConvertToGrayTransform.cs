@@ -247,7 +247,7 @@ namespace Mivoza.Pdf.Transforms
                     // Inline data is wrapped in a temporary stream so the shared image conversion
                     // can read it. It is written back uncompressed (compress = false) because it
                     // stays inline in the content stream.
-                    cosXObject = new PdfCosStream(beginImageDataOp.ImageDictionary.SavePartition);
+                    cosXObject = new PdfCosStream(beginImageDataOp.ImageDictionary.Items);
                     cosXObject.InternalStream = new PdfBlockStream();
                     cosXObject.InternalStream.Write(beginImageDataOp.ImageData, 0, beginImageDataOp.ImageData.Length);
                     newStream = ConvertImageToGray(cosXObject, colorSpace, false);

@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.Transforms
 				// stream so the shared image conversion can be reused.
 				if ((colorSpace != null) && (colorSpace.Type != PdfColorSpaceType.Gray) &&  (op.ImageData != null))
 				{
-					PdfCosStream imageStream = new PdfCosStream(op.ImageDictionary.SavePartition);
+					PdfCosStream imageStream = new PdfCosStream(op.ImageDictionary.Items);
 
 					imageStream.InternalStream = new PdfBlockStream();
 					imageStream.InternalStream.Write(op.ImageData, 0, op.ImageData.Length);

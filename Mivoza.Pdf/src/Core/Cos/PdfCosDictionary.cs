@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Core.Cos
 			}
 		}
 
-		internal Dictionary<PdfCosName, PdfCosObject> SavePartition
+		internal Dictionary<PdfCosName, PdfCosObject> Items
 		{
 			get
 			{

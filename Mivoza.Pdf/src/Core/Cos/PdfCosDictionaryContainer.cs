@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void CheckCondition()
 		{
-			base.SavePartition.Clear();
+			base.Items.Clear();
 		}
 
 		internal virtual long ReplaceOptions(StoreManager activeValues, long lastUri)

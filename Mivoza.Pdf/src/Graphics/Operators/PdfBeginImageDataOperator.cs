@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 // the BI and ID keywords in key order.
                 Mivoza.Pdf.Pcl.StoreManager writer = new Mivoza.Pdf.Pcl.StoreManager(0, stream, new Mivoza.Pdf.Pcl.NullSecurityHandler(), false);
 
-                foreach (System.Collections.Generic.KeyValuePair<PdfCosName, PdfCosObject> pair in imageDictionary.SavePartition)
+                foreach (System.Collections.Generic.KeyValuePair<PdfCosName, PdfCosObject> pair in imageDictionary.Items)
                 {
                     Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(stream, pair.Key.Value);
                     stream.WriteByte((byte)32);
