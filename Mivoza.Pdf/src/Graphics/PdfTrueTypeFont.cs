@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosStream cosFontFile = cosFontDescriptor[PdfNames.FontFile2] as PdfCosStream;
 				if (cosFontFile != null && lastUri != false)
 				{
-					currentUrl = new TrueTypeFontFile(cosFontFile.DecodedStream);
+					currentUrl = new TrueTypeStreamFontFile(cosFontFile.DecodedStream);
 					filterPosition = currentUrl.HideActivity;
 				}
 				else
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Graphics
 		internal PdfTrueTypeFont(Stream activeValues, double lastUri, bool activeGenerator, bool nameCollection)
 		{
 			Size = lastUri;
-			currentUrl = new TrueTypeFontFile(activeValues);
+			currentUrl = new TrueTypeStreamFontFile(activeValues);
 
 
 			DisablePciture(activeGenerator, nameCollection);
@@ -114,8 +114,8 @@ namespace Mivoza.Pdf.Graphics
 		internal PdfTrueTypeFont(Stream activeValues, int lastUri, double activeGenerator, bool nameCollection, bool activePath)
 		{
 			Size = activeGenerator;
-			currentUrl = new TrueTypeFontFile(activeValues);
-			(currentUrl as TrueTypeFontFile).FontIndex = lastUri;
+			currentUrl = new TrueTypeStreamFontFile(activeValues);
+			(currentUrl as TrueTypeStreamFontFile).FontIndex = lastUri;
 
 			DisablePciture(nameCollection, activePath);
 		}
@@ -407,7 +407,7 @@ namespace Mivoza.Pdf.Graphics
 					PdfCosStream cosFontFile = cosFontDescriptor[PdfNames.FontFile2] as PdfCosStream;
 					if (cosFontFile != null)
 					{
-						currentUrl = new TrueTypeFontFile(cosFontFile.DecodedStream);
+						currentUrl = new TrueTypeStreamFontFile(cosFontFile.DecodedStream);
 						currentUrl.RemoveComponent();
 					}
 					else
@@ -415,7 +415,7 @@ namespace Mivoza.Pdf.Graphics
 						Stream stream = MenuItemEditor.RebuildEmulator(ResourceName, 0);
 						if (stream != null)
 						{
-							currentUrl = new TrueTypeFontFile(stream);
+							currentUrl = new TrueTypeStreamFontFile(stream);
 							currentUrl.RemoveComponent();
 							stream = null;
 						}

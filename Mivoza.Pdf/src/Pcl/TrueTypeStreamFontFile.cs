@@ -5,11 +5,11 @@ using Mivoza.Pdf.Graphics.Fonts.TrueType;
 
 namespace Mivoza.Pdf.Pcl
 {
-	internal class TrueTypeFontFile : MenuItemEditor
+	internal class TrueTypeStreamFontFile : MenuItemEditor
 	{
 		private int fontIndex;
 
-		internal TrueTypeFontFile(Stream stream)
+		internal TrueTypeStreamFontFile(Stream stream)
 		{
 			lastUri = stream;
 		}
