@@ -17,7 +17,7 @@ namespace Mivoza.Pdf
     public class PdfFixedDocument : PdfDocument
     {
 
-        private StoreManager currentUrl;
+        private SaveContext currentUrl;
 
         private PdfPageCollection activeLine;
 
@@ -449,7 +449,7 @@ namespace Mivoza.Pdf
             }
         }
 
-        internal StoreManager SavePartition
+        internal SaveContext SavePartition
         {
             get { return currentUrl; }
         }
@@ -1027,7 +1027,7 @@ namespace Mivoza.Pdf
                                 {
                                     // Resources are merged one field at a time, so the result
                                     // accumulates every field's resources.
-                                    docResourcesCosDic = GroupProvider.ChangeToolbar(docResourcesCosDic, fieldResourcesCosDic);
+                                    docResourcesCosDic = PageGeometry.ChangeToolbar(docResourcesCosDic, fieldResourcesCosDic);
                                 }
                             }
                         }
@@ -1350,7 +1350,7 @@ namespace Mivoza.Pdf
 
         public void BeginSave(Stream stream)
         {
-            // Must be followed by EndSave, which uses the StoreManager created here.
+            // Must be followed by EndSave, which uses the SaveContext created here.
             BeginSave(stream, (PdfSecurityHandler)null);
         }
 

@@ -451,12 +451,12 @@ namespace Mivoza.Pdf
 
             // The returned keys are the objects reachable from this page's dictionary; each key is
             // numbered in the first loop and written in the second.
-            Dictionary<ToolboxEditor, bool> objects = document.DisablePciture.ReplaceDatabase.CollectPageObjects(cosDictionary);
+            Dictionary<IIndirectObject, bool> objects = document.DisablePciture.ReplaceDatabase.CollectPageObjects(cosDictionary);
             // SelectConfig holds the next free object number. Each AssignObjectNumber call returns
             // the number after the last one it used, so the loop chains through all objects. For
             // example, starting at 10 with three single-number objects, the loop returns 13.
             long nextObjectNumber = document.SavePartition.SelectConfig;
-            foreach (KeyValuePair<ToolboxEditor, bool> objectInfo in objects)
+            foreach (KeyValuePair<IIndirectObject, bool> objectInfo in objects)
             {
                 nextObjectNumber = objectInfo.Key.AssignObjectNumber(document.SavePartition, nextObjectNumber);
             }
@@ -465,7 +465,7 @@ namespace Mivoza.Pdf
             document.SavePartition.ToggleDrive(nextObjectNumber - 1);
 
             PdfCosName typeName = null;
-            foreach (KeyValuePair<ToolboxEditor, bool> objectInfo in objects)
+            foreach (KeyValuePair<IIndirectObject, bool> objectInfo in objects)
             {
                 PdfCosDictionaryContainer cosDict = objectInfo.Key as PdfCosDictionaryContainer;
                 if (cosDict != null)
@@ -520,7 +520,7 @@ namespace Mivoza.Pdf
 
             // Only streams that sit directly in the page's XObject resource dictionary are
             // gathered here, together with the objects reachable from each one.
-            List<ToolboxEditor> orphanObjects = new List<ToolboxEditor>();
+            List<IIndirectObject> orphanObjects = new List<IIndirectObject>();
             PdfCosDictionary resources = cosDictionary[PdfNames.Resources] as PdfCosDictionary;
             if (resources != null)
             {
@@ -533,8 +533,8 @@ namespace Mivoza.Pdf
                         PdfCosStream cosStream = resourcesXObject[name] as PdfCosStream;
                         if (cosStream != null)
                         {
-                            Dictionary<ToolboxEditor, bool> imageObjects = document.DisablePciture.ReplaceDatabase.CollectPageObjects(cosStream);
-                            foreach (KeyValuePair<ToolboxEditor, bool> objectInfo in imageObjects)
+                            Dictionary<IIndirectObject, bool> imageObjects = document.DisablePciture.ReplaceDatabase.CollectPageObjects(cosStream);
+                            foreach (KeyValuePair<IIndirectObject, bool> objectInfo in imageObjects)
                             {
                                 orphanObjects.Add(objectInfo.Key);
                             }
@@ -617,7 +617,7 @@ namespace Mivoza.Pdf
         /// <returns>A PdfPoint.</returns>
         public PdfPoint ConvertVisualPointToStandardPoint(PdfPoint point)
         {
-            return GroupProvider.SplitPage(point, this);
+            return PageGeometry.SplitPage(point, this);
         }
 
         /// <summary>
@@ -627,7 +627,7 @@ namespace Mivoza.Pdf
         /// <returns>A PdfPoint.</returns>
         public PdfPoint ConvertStandardPointToVisualPoint(PdfPoint point)
         {
-            return GroupProvider.Build(point, this);
+            return PageGeometry.Build(point, this);
         }
 
         /// <summary>
@@ -667,7 +667,7 @@ namespace Mivoza.Pdf
             // Art, trim and bleed boxes of the wrong length are quietly ignored. A missing
             // MediaBox falls back to the 612x792 default through the setter, which also writes it
             // into the dictionary.
-            PdfCosArray mediaBoxCosArray = GroupProvider.InsertClient(nodeDictionary, PdfNames.MediaBox) as PdfCosArray;
+            PdfCosArray mediaBoxCosArray = PageGeometry.InsertClient(nodeDictionary, PdfNames.MediaBox) as PdfCosArray;
             if (mediaBoxCosArray != null)
             {
                 if (mediaBoxCosArray.Length == 4)
@@ -680,7 +680,7 @@ namespace Mivoza.Pdf
                 MediaBox = new PdfStandardRectangle(0.0, 0.0, 612.0, 792.0);
             }
 
-            PdfCosArray cropBoxCosArray = GroupProvider.InsertClient(nodeDictionary, PdfNames.CropBox) as PdfCosArray;
+            PdfCosArray cropBoxCosArray = PageGeometry.InsertClient(nodeDictionary, PdfNames.CropBox) as PdfCosArray;
             if (cropBoxCosArray != null)
             {
                 if (cropBoxCosArray.Length == 4)
@@ -689,15 +689,15 @@ namespace Mivoza.Pdf
                     throw new PdfInvalidDataException("Invalid page definition. CropBox array has not 4 elements.");
             }
 
-            PdfCosArray artBoxCosArray = GroupProvider.InsertClient(nodeDictionary, PdfNames.ArtBox) as PdfCosArray;
+            PdfCosArray artBoxCosArray = PageGeometry.InsertClient(nodeDictionary, PdfNames.ArtBox) as PdfCosArray;
             if (artBoxCosArray != null && artBoxCosArray.Length == 4)
                 artBox = new PdfStandardRectangle(artBoxCosArray);
 
-            PdfCosArray trimBoxCosArray = GroupProvider.InsertClient(nodeDictionary, PdfNames.TrimBox) as PdfCosArray;
+            PdfCosArray trimBoxCosArray = PageGeometry.InsertClient(nodeDictionary, PdfNames.TrimBox) as PdfCosArray;
             if (trimBoxCosArray != null && trimBoxCosArray.Length == 4)
                 trimBox = new PdfStandardRectangle(trimBoxCosArray);
 
-            PdfCosArray bleedBoxCosArray = GroupProvider.InsertClient(nodeDictionary, PdfNames.BleedBox) as PdfCosArray;
+            PdfCosArray bleedBoxCosArray = PageGeometry.InsertClient(nodeDictionary, PdfNames.BleedBox) as PdfCosArray;
             if (bleedBoxCosArray != null && bleedBoxCosArray.Length == 4)
                 bleedBox = new PdfStandardRectangle(bleedBoxCosArray);
         }
@@ -982,7 +982,7 @@ namespace Mivoza.Pdf
             PdfCosDictionary resources = ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
             if (resources != null)
             {
-                GroupProvider.OrderDrive(resources);
+                PageGeometry.OrderDrive(resources);
             }
             if (annotations != null)
             {

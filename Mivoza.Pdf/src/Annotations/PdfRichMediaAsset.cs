@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Annotations
         /// <summary>
         /// This holds the asset's name and its data.
         /// </summary>
-        private TreeNodeOptions specification;
+        private FileSpecification specification;
 
         #region public PdfRichMediaAsset()
 
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Annotations
         {
             // The nested containers are created up front so that the data and MimeType setters can
             // write into them without null checks.
-            specification = new TreeNodeOptions();
+            specification = new FileSpecification();
             specification.ChangeToolbar = new EmbeddedFilesWrapper();
             specification.ChangeToolbar.NavigateClient = new EmbeddedFileStreamWrapper();
         }
@@ -52,15 +52,15 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         internal PdfRichMediaAsset(string name, Core.Cos.PdfCosDictionary dictionary)
         {
-            this.specification = new TreeNodeOptions(dictionary);
+            this.specification = new FileSpecification(dictionary);
             AssetName = name;
         }
 
         #endregion internal PdfRichMediaAsset(string name, PdfCosDictionary dictionary)
 
-        #region internal TreeNodeOptions SplitPage
+        #region internal FileSpecification SplitPage
 
-        internal TreeNodeOptions SplitPage
+        internal FileSpecification SplitPage
         {
             get
             {
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Annotations
             }
         }
 
-        #endregion internal TreeNodeOptions SplitPage
+        #endregion internal FileSpecification SplitPage
 
         #region public string AssetName
 

@@ -22,9 +22,9 @@ namespace Mivoza.Pdf.Annotations
 			// can walk it without null checks.
 			renditionAction = new PdfRenditionAction();
 			renditionAction.RegisterXmlFile = this;
-			renditionAction.OrderProcess = new FormConverter();
+			renditionAction.OrderProcess = new MediaRendition();
 			renditionAction.OrderProcess.OrderDrive = new MediaClipData();
-			renditionAction.OrderProcess.OrderDrive.DataSource = new TreeNodeOptions();
+			renditionAction.OrderProcess.OrderDrive.DataSource = new FileSpecification();
 			renditionAction.OrderProcess.OrderDrive.DataSource.ChangeToolbar = new EmbeddedFilesWrapper();
 			renditionAction.OrderProcess.OrderDrive.DataSource.ChangeToolbar.NavigateClient = new EmbeddedFileStreamWrapper();
 

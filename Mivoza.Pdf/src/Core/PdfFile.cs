@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Core
         private PdfCosDictionaryContainer encryptDictionary;
         private PdfSecurityHandler securityHandler;
         private long previousXrefOffset;
-        private ReferenceDictionary reader;
+        private PdfDocumentParser reader;
 
         public PdfFile(System.IO.Stream stream)
             : this(stream, null)
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Core
             // The stream position is saved and restored, so probing for encryption leaves the
             // caller's stream where it was.
             long position = stream.Position;
-            ReferenceDictionary file = new ReferenceDictionary(stream);
+            PdfDocumentParser file = new PdfDocumentParser(stream);
 
             // If the normal parse fails, a second parse is tried from the original position.
             bool success = file.FreeXmlFile();
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Core
             bool result = false;
 
             long position = stream.Position;
-            ReferenceDictionary file = new ReferenceDictionary(stream);
+            PdfDocumentParser file = new PdfDocumentParser(stream);
 
             bool success = file.FreeXmlFile();
             if (!success)
@@ -256,8 +256,8 @@ namespace Mivoza.Pdf.Core
                 // Rotate is brought into 0..359 as in PdfPageInfo, so 360 or 540 map like 0 or 180.
                 int rotate = (pageDictionary.GetIntValue(PdfNames.Rotate, 0) % 360 + 360) % 360;
 
-                PdfPoint point1 = GroupProvider.SplitPage(new PdfPoint(clipRectangle.Left, clipRectangle.Top), left, bottom, right, top, rotate);
-                PdfPoint point2 = GroupProvider.SplitPage(new PdfPoint(clipRectangle.Left + clipRectangle.Width, clipRectangle.Top + clipRectangle.Height), left, bottom, right, top, rotate);
+                PdfPoint point1 = PageGeometry.SplitPage(new PdfPoint(clipRectangle.Left, clipRectangle.Top), left, bottom, right, top, rotate);
+                PdfPoint point2 = PageGeometry.SplitPage(new PdfPoint(clipRectangle.Left + clipRectangle.Width, clipRectangle.Top + clipRectangle.Height), left, bottom, right, top, rotate);
 
                 PdfStandardRectangle cropRect = new PdfStandardRectangle(point1.X, point1.Y, point2.X, point2.Y);
 
@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.Core
 
                     // Wrap token stream in a new content stream
                     PdfCosStream pageContent = new PdfCosStream();
-                    pageContent.InternalStream = OptionsToken.CheckQueue(tokenizer.OutputStream);
+                    pageContent.InternalStream = StreamFilters.CheckQueue(tokenizer.OutputStream);
                     pageContent[PdfNames.Filter] = PdfNames.FlateDecode;
 
                     // Build custom page dictionary with wrapped content stream and token stream generated resources (if any)
@@ -653,7 +653,7 @@ namespace Mivoza.Pdf.Core
             }
         }
 
-        internal ReferenceDictionary ToggleDrive
+        internal PdfDocumentParser ToggleDrive
         {
             get
             {
@@ -710,7 +710,7 @@ namespace Mivoza.Pdf.Core
         private void LoadCore(System.IO.Stream stream, string password)
         {
             long position = stream.Position;
-            reader = new ReferenceDictionary(stream);
+            reader = new PdfDocumentParser(stream);
 
             bool success = reader.FreeXmlFile();
             if (!success)
@@ -733,7 +733,7 @@ namespace Mivoza.Pdf.Core
         private long LoadWithFeatures(System.IO.Stream stream, string password, PdfDocumentFeatures features)
         {
             long position = stream.Position;
-            reader = new ReferenceDictionary(stream);
+            reader = new PdfDocumentParser(stream);
             long offset = 0;
 
             bool success = reader.FreeXmlFile();
@@ -854,7 +854,7 @@ namespace Mivoza.Pdf.Core
         {
             WriteHeader(stream);
 
-            StoreManager indexer = WriteObjects(stream, handler, useXrefStream);
+            SaveContext indexer = WriteObjects(stream, handler, useXrefStream);
 
             long xrefLocation = 0;
 
@@ -874,12 +874,12 @@ namespace Mivoza.Pdf.Core
             PdfTokenWriter.WriteHeader(stream, version);
         }
 
-        private StoreManager WriteObjects(System.IO.Stream stream, PdfSecurityHandler handler, bool useObjectStreams)
+        private SaveContext WriteObjects(System.IO.Stream stream, PdfSecurityHandler handler, bool useObjectStreams)
         {
             // NullSecurityHandler is used as the handler when none is given. The encryption dictionary is
             // still created only when a real handler is passed.
             PdfSecurityHandler effectiveHandler = handler ?? new NullSecurityHandler();
-            StoreManager indexer = new StoreManager(random.Next(), stream, effectiveHandler, false);
+            SaveContext indexer = new SaveContext(random.Next(), stream, effectiveHandler, false);
 
             long objectNumber = 1;
             indexer.SelectConfig = objectNumber;
@@ -899,8 +899,8 @@ namespace Mivoza.Pdf.Core
                 objectNumber = encryptDictionary.ReplaceOptions(indexer, objectNumber);
             }
 
-            Dictionary<ToolboxEditor, bool> objectIds = catalog.CollectObjects();
-            foreach (KeyValuePair<ToolboxEditor, bool> objectId in objectIds)
+            Dictionary<IIndirectObject, bool> objectIds = catalog.CollectObjects();
+            foreach (KeyValuePair<IIndirectObject, bool> objectId in objectIds)
             {
                 objectNumber = objectId.Key.AssignObjectNumber(indexer, objectNumber);
             }
@@ -933,16 +933,16 @@ namespace Mivoza.Pdf.Core
 
             if (useObjectStreams == false)
             {
-                foreach (KeyValuePair<ToolboxEditor, bool> objectId in objectIds)
+                foreach (KeyValuePair<IIndirectObject, bool> objectId in objectIds)
                 {
                     objectId.Key.Write(indexer, objectId.Key.Number);
                 }
             }
             else
             {
-                List<ToolboxEditor> regularObjects = new List<ToolboxEditor>();
-                List<ToolboxEditor> streamObjects = new List<ToolboxEditor>();
-                foreach (KeyValuePair<ToolboxEditor, bool> objectId in objectIds)
+                List<IIndirectObject> regularObjects = new List<IIndirectObject>();
+                List<IIndirectObject> streamObjects = new List<IIndirectObject>();
+                foreach (KeyValuePair<IIndirectObject, bool> objectId in objectIds)
                 {
                     PdfCosStream cosStream = objectId.Key as PdfCosStream;
                     if (cosStream != null)
@@ -977,7 +977,7 @@ namespace Mivoza.Pdf.Core
             return indexer;
         }
 
-        private long WriteXrefTable(StoreManager writer)
+        private long WriteXrefTable(SaveContext writer)
         {
             long xrefLocation = writer.RegisterXmlFile.Position;
 
@@ -996,14 +996,14 @@ namespace Mivoza.Pdf.Core
             return xrefLocation;
         }
 
-        private void WriteTrailer(StoreManager writer, long xrefLocation, long previousXref, byte[] fileId, bool useXrefStream)
+        private void WriteTrailer(SaveContext writer, long xrefLocation, long previousXref, byte[] fileId, bool useXrefStream)
         {
             // Assumes fileId holds at least 16 bytes. The same hex string is used for both ID
             // entries.
             string fileIdString = string.Format(CultureInfo.InvariantCulture, "<{0:X02}{1:X02}{2:X02}{3:X02}{4:X02}{5:X02}{6:X02}{7:X02}{8:X02}{9:X02}{10:X02}{11:X02}{12:X02}{13:X02}{14:X02}{15:X02}>", fileId[0], fileId[1], fileId[2], fileId[3], fileId[4], fileId[5], fileId[6], fileId[7], fileId[8], fileId[9], fileId[10], fileId[11], fileId[12], fileId[13], fileId[14], fileId[15]);
             PdfCosArray fileIds = new PdfCosArray();
-            fileIds.Add(new AddinInvoker(fileIdString));
-            fileIds.Add(new AddinInvoker(fileIdString));
+            fileIds.Add(new PdfCosRawString(fileIdString));
+            fileIds.Add(new PdfCosRawString(fileIdString));
 
             // A classic trailer is written only for table-based output. A negative previousXref,
             // which means the source used xref streams, or useXrefStream sends output to the
@@ -1077,7 +1077,7 @@ namespace Mivoza.Pdf.Core
             PdfTokenWriter.WriteText(writer.RegisterXmlFile, "\r\n%%EOF\r\n");
         }
 
-        internal StoreManager HideActivity(System.IO.Stream stream, PdfSecurityHandler handler, long objectNumber)
+        internal SaveContext HideActivity(System.IO.Stream stream, PdfSecurityHandler handler, long objectNumber)
         {
             bool writePdfHeader = true;
             // The PDF header is written only when numbering starts at 1, meaning a new file.
@@ -1096,7 +1096,7 @@ namespace Mivoza.Pdf.Core
 
             Random random = new Random();
             handler = handler ?? new NullSecurityHandler();
-            StoreManager indexer = new StoreManager(random.Next(), stream, handler, writePdfHeader);
+            SaveContext indexer = new SaveContext(random.Next(), stream, handler, writePdfHeader);
 
             PdfCosDictionaryContainer rootPages = this.catalog[PdfNames.Pages] as PdfCosDictionaryContainer;
             objectNumber = rootPages.ReplaceOptions(indexer, objectNumber);
@@ -1105,7 +1105,7 @@ namespace Mivoza.Pdf.Core
             return indexer;
         }
 
-        internal void ChangeDatabase(StoreManager writer, byte[] fileId)
+        internal void ChangeDatabase(SaveContext writer, byte[] fileId)
         {
             long objectNumber = writer.SelectConfig;
 
@@ -1119,8 +1119,8 @@ namespace Mivoza.Pdf.Core
                 objectNumber = encryptDictionary.ReplaceOptions(writer, objectNumber);
             }
 
-            Dictionary<ToolboxEditor, bool> objectIds = catalog.CollectObjects();
-            foreach (KeyValuePair<ToolboxEditor, bool> objectId in objectIds)
+            Dictionary<IIndirectObject, bool> objectIds = catalog.CollectObjects();
+            foreach (KeyValuePair<IIndirectObject, bool> objectId in objectIds)
             {
                 objectNumber = objectId.Key.AssignObjectNumber(writer, objectNumber);
             }
@@ -1146,7 +1146,7 @@ namespace Mivoza.Pdf.Core
                     writer.InsertActivity = securityHandlerBackup;
                 }
 
-                foreach (KeyValuePair<ToolboxEditor, bool> objectId in objectIds)
+                foreach (KeyValuePair<IIndirectObject, bool> objectId in objectIds)
                 {
                     objectId.Key.Write(writer, objectId.Key.Number);
                 }
@@ -1178,16 +1178,16 @@ namespace Mivoza.Pdf.Core
             stream.Seek(0, System.IO.SeekOrigin.End);
             stream.WriteByte(10);
 
-            StoreManager indexer = WriteIncrementalObjects(stream, handler, objectNumber);
+            SaveContext indexer = WriteIncrementalObjects(stream, handler, objectNumber);
             long xrefLocation = WriteIncrementalXrefTable(indexer, this.previousXrefOffset < 0);
             WriteTrailer(indexer, xrefLocation, this.previousXrefOffset, fileId, false);
         }
 
-        private StoreManager WriteIncrementalObjects(System.IO.Stream stream, PdfSecurityHandler handler, long objectNumber)
+        private SaveContext WriteIncrementalObjects(System.IO.Stream stream, PdfSecurityHandler handler, long objectNumber)
         {
             Random random = new Random();
             handler = handler ?? new NullSecurityHandler();
-            StoreManager indexer = new StoreManager(random.Next(), stream, handler, true);
+            SaveContext indexer = new SaveContext(random.Next(), stream, handler, true);
 
             indexer.SelectConfig = objectNumber;
 
@@ -1196,9 +1196,9 @@ namespace Mivoza.Pdf.Core
                 objectNumber = info.ReplaceOptions(indexer, objectNumber);
             }
 
-            Dictionary<ToolboxEditor, bool> objectIds = this.catalog.CollectObjects();
+            Dictionary<IIndirectObject, bool> objectIds = this.catalog.CollectObjects();
 
-            foreach (KeyValuePair<ToolboxEditor, bool> objectId in objectIds)
+            foreach (KeyValuePair<IIndirectObject, bool> objectId in objectIds)
             {
                 objectNumber = objectId.Key.AssignObjectNumber(indexer, objectNumber);
             }
@@ -1219,7 +1219,7 @@ namespace Mivoza.Pdf.Core
                 info.CloseStub(indexer, info.RegisterConnection);
             }
 
-            foreach (KeyValuePair<ToolboxEditor, bool> objectId in objectIds)
+            foreach (KeyValuePair<IIndirectObject, bool> objectId in objectIds)
             {
                 objectId.Key.Write(indexer, objectId.Key.Number);
             }
@@ -1227,7 +1227,7 @@ namespace Mivoza.Pdf.Core
             return indexer;
         }
 
-        private long WriteIncrementalXrefTable(StoreManager writer, bool skipTable)
+        private long WriteIncrementalXrefTable(SaveContext writer, bool skipTable)
         {
             long position = writer.RegisterXmlFile.Position;
 
@@ -1287,7 +1287,7 @@ namespace Mivoza.Pdf.Core
             }
         }
 
-        private PdfCosStream CreateXrefStream(StoreManager writer, long xrefLocation)
+        private PdfCosStream CreateXrefStream(SaveContext writer, long xrefLocation)
         {
             // The last slot is reserved for the cross-reference stream itself, and its own offset
             // is stored there before sizing. This assumes that offset is the largest value in the
@@ -1347,7 +1347,7 @@ namespace Mivoza.Pdf.Core
             PdfCosStream streamObject = new PdfCosStream();
 
             writer.SelectConfig = streamObject.ReplaceOptions(writer, writer.SelectConfig);
-            streamObject.InternalStream = OptionsToken.CheckQueue(streamData);
+            streamObject.InternalStream = StreamFilters.CheckQueue(streamData);
             streamObject[PdfNames.Filter] = PdfNames.FlateDecode;
             streamObject[PdfNames.Type] = PdfNames.XRef;
             streamObject[PdfNames.W] = new PdfCosArray(new double[] { 1, streamEntryLength, 1 });
@@ -1366,7 +1366,7 @@ namespace Mivoza.Pdf.Core
             return streamObject;
         }
 
-        private PdfCosStream CreateIncrementalXrefStream(StoreManager writer)
+        private PdfCosStream CreateIncrementalXrefStream(SaveContext writer)
         {
             // The width comes from the second-to-last entry only. The final slot is the extra one
             // added in WriteIncrementalObjects when the source used cross-reference streams.
@@ -1413,7 +1413,7 @@ namespace Mivoza.Pdf.Core
             PdfCosStream streamObject = new PdfCosStream();
 
             writer.SelectConfig = streamObject.ReplaceOptions(writer, writer.SelectConfig);
-            streamObject.InternalStream = OptionsToken.CheckQueue(streamData);
+            streamObject.InternalStream = StreamFilters.CheckQueue(streamData);
             streamObject[PdfNames.Filter] = PdfNames.FlateDecode;
             streamObject[PdfNames.Type] = PdfNames.XRef;
             streamObject[PdfNames.W] = new PdfCosArray(new double[] { 1, length, 1 });
@@ -1427,7 +1427,7 @@ namespace Mivoza.Pdf.Core
             return streamObject;
         }
 
-        private List<PdfCosStream> CreateObjectStreams(StoreManager writer, List<ToolboxEditor> objects, ref long objectNumber)
+        private List<PdfCosStream> CreateObjectStreams(SaveContext writer, List<IIndirectObject> objects, ref long objectNumber)
         {
             List<PdfCosStream> objectStreams = new List<PdfCosStream>();
 
@@ -1437,7 +1437,7 @@ namespace Mivoza.Pdf.Core
             PdfBlockStream objectStreamData = new PdfBlockStream();
 
             // Initialize Object stream wrapper writer
-            StoreManager objectStreamWriter = new StoreManager(this.random.Next(), objectStreamData, new NullSecurityHandler(), false);
+            SaveContext objectStreamWriter = new SaveContext(this.random.Next(), objectStreamData, new NullSecurityHandler(), false);
 
             // StringBuilder used to store object indexes in the object stream
             // Object indexes are the first set of encoded value in the internal stream

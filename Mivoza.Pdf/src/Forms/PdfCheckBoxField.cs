@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Forms
         /// ReadOnly is cleared around the value update and then restored. A leading "/" is
         /// stripped, so "/Yes" becomes "Yes" before it is matched against export values.
         /// </summary>
-        internal override void SelectConfig(Mivoza.Pdf.Pcl.MemoryHelper processor)
+        internal override void SelectConfig(Mivoza.Pdf.Pcl.FdfField processor)
         {
             bool readOnly = ReadOnly;
 

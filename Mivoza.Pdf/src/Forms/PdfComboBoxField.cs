@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal override void SelectConfig(MemoryHelper fieldModel)
+        internal override void SelectConfig(FdfField fieldModel)
         {
             bool readOnly = ReadOnly;
             ReadOnly = false;

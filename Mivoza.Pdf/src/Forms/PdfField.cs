@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Forms
 		/// and the rest are skipped. Otherwise the second mask sets the flags and the third, read
 		/// inverted, overrides them.
 		/// </summary>
-		internal virtual void SelectConfig(MemoryHelper memoryHelper)
+		internal virtual void SelectConfig(FdfField memoryHelper)
         {
             if (memoryHelper.HidePage != long.MaxValue)
             {

@@ -9,7 +9,6 @@ using Mivoza.Pdf.Annotations;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Pcl;
 using System.Collections.Generic;
-using File = Mivoza.Pdf.Pcl.File;
 using XmlDocument = Mivoza.Pdf.Core.Xml.XmlDocument;
 using XmlNode = Mivoza.Pdf.Core.Xml.XmlNode;
 
@@ -392,7 +391,7 @@ namespace Mivoza.Pdf.Forms
         {
             if (dataFormat == PdfFormDataFormat.FDF)
             {
-                File fdfInfoDictionary = File.InsertClient(stream);
+                FdfDocument fdfInfoDictionary = FdfDocument.InsertClient(stream);
                 OpenDialog(fdfInfoDictionary);
             }
             if (dataFormat == PdfFormDataFormat.XFDF)
@@ -406,7 +405,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal void OpenDialog(File fdfInfoDictionary)
+        internal void OpenDialog(FdfDocument fdfInfoDictionary)
         {
             var formData = fdfInfoDictionary.OrderDrive;
             for (int i = 0; i < formData.Count; i++)
@@ -559,7 +558,7 @@ namespace Mivoza.Pdf.Forms
 
         private void NavigateTreeNode(Stream stream, string pdfFileName)
         {
-            StoreManager trailerParameters = new StoreManager(1, stream, new NullSecurityHandler(), false);
+            SaveContext trailerParameters = new SaveContext(1, stream, new NullSecurityHandler(), false);
             // The array of two longs is presumably the cross-reference slots for object numbers 0
             // and 1; the FDF has a single catalog object, number 1.
             trailerParameters.ReplaceDatabase = new long[2];
@@ -577,7 +576,7 @@ namespace Mivoza.Pdf.Forms
             PdfCosArray idArray = new PdfCosArray();
             // The document ID is written twice, as both the original and the modified ID, because
             // only one ID is known.
-            var statement = new AddinInvoker(StreamFactory.PrintServer(processor.ID));
+            var statement = new PdfCosRawString(PdfStrings.PrintServer(processor.ID));
             idArray.Add(statement);
             idArray.Add(statement);
             fdf[PdfNames.ID] = idArray;
@@ -650,7 +649,7 @@ namespace Mivoza.Pdf.Forms
             xfdf.WriteEndElement();
 
             xfdf.WriteStartElement("ids");
-            string fileId = StreamFactory.PrintServer(processor.ID);
+            string fileId = PdfStrings.PrintServer(processor.ID);
             // Strips the first and last characters of the ID string, presumably the delimiters,
             // leaving only the hex text in the attributes.
             fileId = fileId.Substring(1, fileId.Length - 2);

@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Forms
         }
 
 
-        internal override void SelectConfig(Pcl.MemoryHelper config)
+        internal override void SelectConfig(Pcl.FdfField config)
         {
             bool ro = ReadOnly;
             // ReadOnly is cleared for the length of the import so that the selection can be

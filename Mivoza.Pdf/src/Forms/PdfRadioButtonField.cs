@@ -307,7 +307,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal override void SelectConfig(MemoryHelper specification)
+        internal override void SelectConfig(FdfField specification)
         {
             // ReadOnly is cleared for a moment, so imported values can be applied to read-only
             // fields. It is then restored before the base settings run.

@@ -282,7 +282,7 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal override void SelectConfig(MemoryHelper data)
+		internal override void SelectConfig(FdfField data)
 		{
 			// ReadOnly is turned off for the import and then restored, so read-only fields still
 			// receive the imported value.

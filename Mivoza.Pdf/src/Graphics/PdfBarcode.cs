@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.Graphics
 {
     public abstract class PdfBarcode
     {
-        internal AspectProvider activeValues;
+        internal BarcodeRenderer activeValues;
         protected double left;
         internal double lastUri;
         protected PdfColor backgroundColor;
@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Graphics
             this.barColor = new PdfRgbColor(0, 0, 0);
             this.textColor = new PdfRgbColor(0, 0, 0);
 
-            this.activeValues = new AspectProvider();
+            this.activeValues = new BarcodeRenderer();
 
             // The default module width is 0.864 points, and each bar width is a whole multiple of
             // it.

@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Graphics
             // property list are serialised in place as PDF objects rather than as raw text; the
             // tag must be written before the properties, because the operator takes its operands
             // in that order.
-            StoreManager writer = new StoreManager(0, graphics.InsertClient.InternalStream, new NullSecurityHandler(), false);
+            SaveContext writer = new SaveContext(0, graphics.InsertClient.InternalStream, new NullSecurityHandler(), false);
             tag.CloseStub(writer,0);
             properties.CloseStub(writer, 0);
             // The leading space separates the last serialised operand from the operator; the
@@ -374,7 +374,7 @@ namespace Mivoza.Pdf.Graphics
             }
             // Same serialisation as for BDC: tag first, then properties, then the operator, all on
             // the one stream.
-            StoreManager writer = new StoreManager(0, graphics.InsertClient.InternalStream, new NullSecurityHandler(), false);
+            SaveContext writer = new SaveContext(0, graphics.InsertClient.InternalStream, new NullSecurityHandler(), false);
             tag.CloseStub(writer,0);
             properties.CloseStub(writer, 0);
             PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, " DP ");
@@ -906,7 +906,7 @@ namespace Mivoza.Pdf.Graphics
             }
             // The binary string serialises itself, which keeps the char codes as bytes for the
             // current font instead of passing them through text conversion.
-            StoreManager writer = new StoreManager(0, graphics.InsertClient.InternalStream, new NullSecurityHandler(), false);
+            SaveContext writer = new SaveContext(0, graphics.InsertClient.InternalStream, new NullSecurityHandler(), false);
             text.CloseStub(writer,0);
             PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "Tj ");
         }
@@ -925,7 +925,7 @@ namespace Mivoza.Pdf.Graphics
 
             // The array's own serialisation writes the strings and numeric adjustments in their
             // order, and TJ then consumes the whole array as one operand.
-            StoreManager writer = new StoreManager(0, graphics.InsertClient.InternalStream, new NullSecurityHandler(), false);
+            SaveContext writer = new SaveContext(0, graphics.InsertClient.InternalStream, new NullSecurityHandler(), false);
             textArray.CloseStub(writer,0);
             PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "TJ ");
         }

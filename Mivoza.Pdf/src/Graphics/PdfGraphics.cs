@@ -1297,7 +1297,7 @@ namespace Mivoza.Pdf.Graphics
         PdfCosObjectHolder lineProvider = font.FontDictionary["/XFPDF:P"] as PdfCosObjectHolder;
         if (lineProvider != null)
         {
-          trueTypeFont.RegisterConnection = lineProvider.FindDisk as MenuItemEditor;
+          trueTypeFont.RegisterConnection = lineProvider.FindDisk as TrueTypeFontFile;
         }
         trueTypeFont.AddUsedCharacters(s);
       }
@@ -1307,7 +1307,7 @@ namespace Mivoza.Pdf.Graphics
       int textRenderingMode = (int)font.TextRenderingMode;
       if (textRenderingMode == -1)
       {
-        textRenderingMode = ActivityQueue.SplitPage(pen, brush);
+        textRenderingMode = StringLayout.SplitPage(pen, brush);
       }
 
       // The text is encoded before the position is adjusted, because alignment needs only the
@@ -1316,7 +1316,7 @@ namespace Mivoza.Pdf.Graphics
 
       // Moves x and y from the requested anchor to the text origin for the given alignment and
       // rotation. The decorations below use the moved point.
-      ActivityQueue.PrintServer(s, font, horizontalAlign, verticalAlign, ref x, ref y, rotation);
+      StringLayout.PrintServer(s, font, horizontalAlign, verticalAlign, ref x, ref y, rotation);
 
       ContentStreamWriter.DeleteDatabase(contentStream.InternalStream, textHex, fontResName, font.Size, textRenderingMode, x, y, rotation);
 
@@ -1403,7 +1403,7 @@ namespace Mivoza.Pdf.Graphics
         PdfCosObjectHolder lineProvider = appearanceOptions.Font.FontDictionary["/XFPDF:P"] as PdfCosObjectHolder;
         if (lineProvider != null)
         {
-          trueTypeFont.RegisterConnection = lineProvider.FindDisk as MenuItemEditor;
+          trueTypeFont.RegisterConnection = lineProvider.FindDisk as TrueTypeFontFile;
         }
         trueTypeFont.AddUsedCharacters(s);
       }
@@ -1411,17 +1411,17 @@ namespace Mivoza.Pdf.Graphics
       int textRenderingMode = (int)appearanceOptions.Font.TextRenderingMode;
       if (textRenderingMode == -1)
       {
-        textRenderingMode = ActivityQueue.SplitPage(appearanceOptions.Pen, appearanceOptions.Brush);
+        textRenderingMode = StringLayout.SplitPage(appearanceOptions.Pen, appearanceOptions.Brush);
       }
 
       List<string> lines;
 
       // Splits the string into lines for the layout width. ChangeToolbar then adjusts that list
       // and reports the line height.
-      lines = ActivityQueue.OrderDrive(s, appearanceOptions.Font, layoutOptions);
+      lines = StringLayout.OrderDrive(s, appearanceOptions.Font, layoutOptions);
 
       double lineHeight = 0;
-      lines = ActivityQueue.ChangeToolbar(lines, appearanceOptions, layoutOptions, out lineHeight);
+      lines = StringLayout.ChangeToolbar(lines, appearanceOptions, layoutOptions, out lineHeight);
 
       // When no lines remain, nothing is written, not even the text object.
       if (lines.Count > 0)
@@ -1435,7 +1435,7 @@ namespace Mivoza.Pdf.Graphics
         double startY = layoutOptions.Y;
         // The starting point is moved down by one line height, so the first baseline lies inside
         // the rectangle. Rotation is taken into account.
-        ActivityQueue.NavigateClient(ref startX, ref startY, 0, lineHeight, layoutOptions.Rotation);
+        StringLayout.NavigateClient(ref startX, ref startY, 0, lineHeight, layoutOptions.Rotation);
 
         double lastIndent = 0;
         double lastHeight = 0;
@@ -1883,7 +1883,7 @@ namespace Mivoza.Pdf.Graphics
           tr = (int)textBlock.Font.TextRenderingMode;
           if (tr == -1)
           {
-            tr = ActivityQueue.SplitPage(null, textBlock.TextColor);
+            tr = StringLayout.SplitPage(null, textBlock.TextColor);
           }
 
           ContentStreamWriter.SetTextRenderingMode(contentStream.InternalStream, tr);
@@ -1895,7 +1895,7 @@ namespace Mivoza.Pdf.Graphics
             PdfCosObjectHolder lineProvider = textBlock.Font.FontDictionary["/XFPDF:P"] as PdfCosObjectHolder;
             if (lineProvider != null)
             {
-              trueTypeFont.RegisterConnection = lineProvider.FindDisk as MenuItemEditor;
+              trueTypeFont.RegisterConnection = lineProvider.FindDisk as TrueTypeFontFile;
             }
             trueTypeFont.AddUsedCharacters(separator);
           }
@@ -1923,7 +1923,7 @@ namespace Mivoza.Pdf.Graphics
 
           // A tab block first jumps to the right edge minus its own width, filling the gap with
           // its leader character when it has one.
-          FunctionTable tabCommand = textBlock as FunctionTable;
+          FormattedTabBlock tabCommand = textBlock as FormattedTabBlock;
           if (tabCommand != null)
           {
             double ex = contentWidth - lineMove - lineWidth;
@@ -2033,7 +2033,7 @@ namespace Mivoza.Pdf.Graphics
           tr = (int)textBlock.Font.TextRenderingMode;
           if (tr == -1)
           {
-            tr = ActivityQueue.SplitPage(null, textBlock.TextColor);
+            tr = StringLayout.SplitPage(null, textBlock.TextColor);
           }
 
           ContentStreamWriter.SetTextRenderingMode(contentStream.InternalStream, tr);
@@ -2045,7 +2045,7 @@ namespace Mivoza.Pdf.Graphics
             PdfCosObjectHolder lineProvider = textBlock.Font.FontDictionary["/XFPDF:P"] as PdfCosObjectHolder;
             if (lineProvider != null)
             {
-              trueTypeFont.RegisterConnection = lineProvider.FindDisk as MenuItemEditor;
+              trueTypeFont.RegisterConnection = lineProvider.FindDisk as TrueTypeFontFile;
             }
             trueTypeFont.AddUsedCharacters(textBlock.Text);
           }
@@ -2235,7 +2235,7 @@ namespace Mivoza.Pdf.Graphics
 
           if (textBlock.Action != null)
           {
-            FunctionTable tabCommand = textBlock as FunctionTable;
+            FormattedTabBlock tabCommand = textBlock as FormattedTabBlock;
             if (tabCommand != null)
             {
               // A tab link covers the rest of the line, up to the content width.
@@ -2417,7 +2417,7 @@ namespace Mivoza.Pdf.Graphics
       contentStream[PdfNames.Filter] = PdfNames.FlateDecode;
       // The Filter entry is set before the stream is replaced, so the dictionary and the data
       // agree. Later drawing would write plain bytes into the compressed stream.
-      contentStream.InternalStream = OptionsToken.CheckQueue(contentStream.InternalStream);
+      contentStream.InternalStream = StreamFilters.CheckQueue(contentStream.InternalStream);
     }
 
     /// <summary>

@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Graphics
 	{
 		#region private fields
 
-		private MenuItemEditor currentUrl;
+		private TrueTypeFontFile currentUrl;
 		private ushort[] valuesCollection;
 		protected bool enableTextCopy;
 		private bool outputPosition;
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Graphics
 
 		#region internal properties
 
-		internal MenuItemEditor RegisterConnection
+		internal TrueTypeFontFile RegisterConnection
 		{
 			get
 			{
@@ -412,7 +412,7 @@ namespace Mivoza.Pdf.Graphics
 					}
 					else
 					{
-						Stream stream = MenuItemEditor.RebuildEmulator(ResourceName, 0);
+						Stream stream = TrueTypeFontFile.RebuildEmulator(ResourceName, 0);
 						if (stream != null)
 						{
 							currentUrl = new TrueTypeStreamFontFile(stream);

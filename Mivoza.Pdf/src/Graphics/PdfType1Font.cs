@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			Size = size;
 
-			TextFileInfo afmFontMetrics;
+			FontMetrics afmFontMetrics;
 
 			if (isAfm)
 			{
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Graphics
 
 		#region Private Methods
 
-		private PdfCosDictionaryContainer CreateFontDictionary(TextFileInfo fontMetrics, Stream fontStream)
+		private PdfCosDictionaryContainer CreateFontDictionary(FontMetrics fontMetrics, Stream fontStream)
 		{
 			widths = new double[256];
 
@@ -115,9 +115,9 @@ namespace Mivoza.Pdf.Graphics
 			if (fontStream != null)
 			{
 				int[] length = new int[3];
-				var typeFontStream = FileDesigner.Build(fontStream, out length);
+				var typeFontStream = PfbReader.Build(fontStream, out length);
 				var fontFileStream = new PdfCosStream();
-				fontFileStream.InternalStream = OptionsToken.CheckQueue(typeFontStream);
+				fontFileStream.InternalStream = StreamFilters.CheckQueue(typeFontStream);
 				typeFontStream.Dispose();
 				typeFontStream = null;
 				fontFileStream[PdfNames.Filter] = PdfNames.FlateDecode;

@@ -270,7 +270,7 @@ namespace Mivoza.Pdf.Imaging
                     case "/ASCIIHexDecode":
                     case "/AHx":
                         {
-                            OptionsToken.PrintServer(input, output);
+                            StreamFilters.PrintServer(input, output);
 
                             break;
                         }
@@ -278,7 +278,7 @@ namespace Mivoza.Pdf.Imaging
                     case "/ASCII85Decode":
                     case "/A85":
                         {
-                            OptionsToken.NavigateClient(input, output);
+                            StreamFilters.NavigateClient(input, output);
 
                             break;
                         }
@@ -286,7 +286,7 @@ namespace Mivoza.Pdf.Imaging
                     case "/RunLengthDecode":
                     case "/RL":
                         {
-                            OptionsToken.SplitPage(input, output);
+                            StreamFilters.SplitPage(input, output);
 
                             break;
                         }
@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.Imaging
                     case "/FlateDecode":
                     case "/Fl":
                         {
-                            OptionsToken.InsertClient(input, output);
+                            StreamFilters.InsertClient(input, output);
                             PdfCosDictionary decodeParms = filterDecodeParms[i] as PdfCosDictionary;
 
                             if (decodeParms != null)
@@ -309,7 +309,7 @@ namespace Mivoza.Pdf.Imaging
                                 output = temp;
                                 output.SetLength(0, false);
 
-                                OptionsToken.OrderProcess(input, decodeParms, output);
+                                StreamFilters.OrderProcess(input, decodeParms, output);
                             }
 
                             break;
@@ -352,7 +352,7 @@ namespace Mivoza.Pdf.Imaging
                     case "/LZWDecode":
                     case "/LZW":
                         {
-                            ContextManager decoder = new ContextManager(filterDecodeParms[i] as PdfCosDictionary);
+                            LzwDecoder decoder = new LzwDecoder(filterDecodeParms[i] as PdfCosDictionary);
                             decoder.RegisterXmlFile();
                             decoder.InsertActivity(input, output);
 
@@ -482,7 +482,7 @@ namespace Mivoza.Pdf.Imaging
                     for (int i = 0; i < colorComponentCount; i++)
                     {
                         temp = imageStream.Peek();
-                        temp = min[i] + DomainAttribute.Build(temp, lengths[i]);
+                        temp = min[i] + LinearMapping.Build(temp, lengths[i]);
                         if (temp > 255)
                         {
                             temp = 255;

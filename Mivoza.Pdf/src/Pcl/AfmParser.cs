@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Pcl
 		{
 		}
 
-		internal static TextFileInfo Parse(Stream stream)
+		internal static FontMetrics Parse(Stream stream)
 		{
 			var reader = new StreamReader(stream, Encoding.UTF8);
 
@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Pcl
 				throw new Exception("The AFM Stream is not valid because it does not starts with StartFontMetrics tag.");
 			}
 
-			TextFileInfo metrics = new TextFileInfo();
+			FontMetrics metrics = new FontMetrics();
 
 			bool charMetricsFound = false;
 

@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Pcl
 
 		private bool filterPosition;
 
-		internal DockingPaneInvoker WriteCallback;
+		internal StreamDataWriter WriteCallback;
 
 		internal bool ClosesSource
 		{
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Pcl
 			PdfCosNumber pdfCosNumber = new PdfCosNumber();
 			// /Length refers to a separate object, because the data size is unknown while the
 			// dictionary is being written.
-			PartitionInfo pdfCosInteger = new PartitionInfo(pdfCosNumber);
+			IndirectObject pdfCosInteger = new IndirectObject(pdfCosNumber);
 			this[PdfNames.Length] = pdfCosInteger;
 		}
 
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Pcl
 			return string.Format(invariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", registerConnection);
 		}
 
-		internal override void CloseStub(StoreManager activeValues, long lastUri)
+		internal override void CloseStub(SaveContext activeValues, long lastUri)
 		{
 			if (this.FreeXmlFile || !activeValues.HidePage)
 			{
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Pcl
 					long num = activeValues.RegisterXmlFile.Position;
 					PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "\nendstream");
 					PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "\nendobj\n");
-					PartitionInfo item = this[PdfNames.Length] as PartitionInfo;
+					IndirectObject item = this[PdfNames.Length] as IndirectObject;
 					(item.ViewDialog as PdfCosNumber).Value = (double)(num - position);
 					// Closes the source stream only when the object owns it, as set by the
 					// constructor's flag.

@@ -20,13 +20,13 @@ namespace Mivoza.Pdf.Pcl
 		/// Iterative depth-first walk from this object; it returns every dictionary container and
 		/// partition reached, each only once, even when the graph has cycles.
 		/// </summary>
-		internal Dictionary<ToolboxEditor, bool> CollectObjects()
+		internal Dictionary<IIndirectObject, bool> CollectObjects()
 		{
 			Stack<PdfCosObject> stack = new Stack<PdfCosObject>();
 
 			stack.Push(this);
 
-			Dictionary<ToolboxEditor, bool> objects = new Dictionary<ToolboxEditor, bool>();
+			Dictionary<IIndirectObject, bool> objects = new Dictionary<IIndirectObject, bool>();
 
 			while (stack.Count > 0)
 			{
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Pcl
 				switch (obj.Type)
 				{
 					case PdfCosObjectType.CosContainer:
-						PartitionInfo info = obj as PartitionInfo;
+						IndirectObject info = obj as IndirectObject;
 						// A partition is only recorded; it is not walked further.
 						if (!objects.ContainsKey(info))
 						{
@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Pcl
 		/// Same walk as above, but page and page-tree nodes are skipped, so other pages are not
 		/// pulled in; the root's /Type is cleared for the walk so the root itself is not skipped.
 		/// </summary>
-		internal Dictionary<ToolboxEditor, bool> CollectPageObjects(PdfCosDictionary root)
+		internal Dictionary<IIndirectObject, bool> CollectPageObjects(PdfCosDictionary root)
 		{	
 			Stack<PdfCosObject> stack = new Stack<PdfCosObject>();
 
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Pcl
 			// Setting the entry to null clears it; this relies on the dictionary indexer treating
 			// null as removal.
 			root[PdfNames.Type] = null;
-			Dictionary<ToolboxEditor, bool> objects = new Dictionary<ToolboxEditor, bool>();
+			Dictionary<IIndirectObject, bool> objects = new Dictionary<IIndirectObject, bool>();
 
 			while (stack.Count > 0)
 			{
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Pcl
 				switch (obj.Type)
 				{
 					case PdfCosObjectType.CosContainer:
-						PartitionInfo info = obj as PartitionInfo;
+						IndirectObject info = obj as IndirectObject;
 						if (!objects.ContainsKey(info))
 						{
 							objects[info] = true;

@@ -1563,7 +1563,7 @@ namespace Mivoza.Pdf.Pcl
             PdfTokenWriter.WriteText(activeValues, nameCollection + " ");
             // The property dictionary is written inline into the same stream, between the tag and
             // BDC, so BDC gets its two operands in order.
-            var activePath = new StoreManager(0, activeValues, new NullSecurityHandler(), false);
+            var activePath = new SaveContext(0, activeValues, new NullSecurityHandler(), false);
             activeGenerator.CloseStub(activePath, 0L);
             PdfTokenWriter.WriteText(activeValues, " BDC\n");
         }

@@ -4,10 +4,10 @@ using Mivoza.Pdf.Core.Cos;
 namespace Mivoza.Pdf.Pcl
 {
     /// <summary>
-    /// The document attachments' names for the file specification (TreeNodeOptions): file name,
+    /// The document attachments' names for the file specification (FileSpecification): file name,
     /// description and the /EF dictionary.
     /// </summary>
-    internal class FileSpecificationDictionary : TreeNodeOptions
+    internal class FileSpecificationDictionary : FileSpecification
     {
         internal FileSpecificationDictionary()
         {

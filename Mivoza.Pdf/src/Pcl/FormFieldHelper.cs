@@ -493,7 +493,7 @@ namespace Mivoza.Pdf.Pcl
             {
                 // The script code picks the substitute: 0 keeps the font, 1 needs a TrueType font,
                 // 2 to 4 each need their own CJK font.
-                int fontOrder = ActivityQueue.Build(name);
+                int fontOrder = StringLayout.Build(name);
 
                 switch (fontOrder)
                 {
@@ -528,7 +528,7 @@ namespace Mivoza.Pdf.Pcl
                                 break;
                             }
 
-                            System.IO.Stream ms = MenuItemEditor.RebuildEmulator(fontName, 0);
+                            System.IO.Stream ms = TrueTypeFontFile.RebuildEmulator(fontName, 0);
 
                             // When no font stream is found for the family, the original standard
                             // font is returned.

@@ -23,11 +23,11 @@ namespace Mivoza.Pdf.Pcl {
 		int dcTableCount;
 		int acTableCount;
 		int currentComponent;
-		CommandScope[] components = new CommandScope[4];
-		GroupInfo scan = new GroupInfo();
+		JpegComponent[] components = new JpegComponent[4];
+		JpegScan scan = new JpegScan();
 		short[][] quantTables = new short[4][];
-		Options[] dcTables = new Options[4];
-		Options[] acTables = new Options[4];
+		JpegHuffmanTable[] dcTables = new JpegHuffmanTable[4];
+		JpegHuffmanTable[] acTables = new JpegHuffmanTable[4];
 		const int sin3 = 2276;
 		int[][][] rowBuffers = new int[4][][];
 		int[][] planes = new int[4][];
@@ -101,14 +101,14 @@ namespace Mivoza.Pdf.Pcl {
 			quantTables[1] = new short[64];
 			quantTables[2] = new short[64];
 			quantTables[3] = new short[64];
-			dcTables[0] = new Options();
-			dcTables[1] = new Options();
-			dcTables[2] = new Options();
-			dcTables[3] = new Options();
-			acTables[0] = new Options();
-			acTables[1] = new Options();
-			acTables[2] = new Options();
-			acTables[3] = new Options();
+			dcTables[0] = new JpegHuffmanTable();
+			dcTables[1] = new JpegHuffmanTable();
+			dcTables[2] = new JpegHuffmanTable();
+			dcTables[3] = new JpegHuffmanTable();
+			acTables[0] = new JpegHuffmanTable();
+			acTables[1] = new JpegHuffmanTable();
+			acTables[2] = new JpegHuffmanTable();
+			acTables[3] = new JpegHuffmanTable();
 
 			for (i = 0; i < 4; i++) {
 				int j;
@@ -559,7 +559,7 @@ namespace Mivoza.Pdf.Pcl {
 			}
 		}
 
-		bool DecodeBlock (Options dcTable, Options acTable, ref int predictor, int[] block) {
+		bool DecodeBlock (JpegHuffmanTable dcTable, JpegHuffmanTable acTable, ref int predictor, int[] block) {
 			int a;
 			int m = DecodeHuffman (dcTable);
 			if (m == 9999) { return false; }
@@ -595,7 +595,7 @@ namespace Mivoza.Pdf.Pcl {
 			return true;
 		}
 
-		bool DecodeProgressiveBlock (Options dcTable, Options acTable, ref int predictor, int[] block) {
+		bool DecodeProgressiveBlock (JpegHuffmanTable dcTable, JpegHuffmanTable acTable, ref int predictor, int[] block) {
 			int dcValue;
 			int m, k, i;
 			int a = scan.activePath;
@@ -930,7 +930,7 @@ namespace Mivoza.Pdf.Pcl {
 			}
 		}
 
-		int DecodeHuffman (Options table) {
+		int DecodeHuffman (JpegHuffmanTable table) {
 			short bits = 0;
 			int i;
 			int code = 0;
@@ -1051,7 +1051,7 @@ namespace Mivoza.Pdf.Pcl {
 			if (height < 0 || width < 0) { return false; }
 
 			for (int k = 0; k < componentCount; k++) {
-				components[k] = new CommandScope();
+				components[k] = new JpegComponent();
 				components[k].activeValues = ReadByte ();
 				int b = ReadByte ();
 				components[k].lastUri = (b >> 4) & 15;
@@ -1077,7 +1077,7 @@ namespace Mivoza.Pdf.Pcl {
 			if (height < 0 || width < 0) { return false; }
 
 			for (int l = 0; l < componentCount; l++) {
-				components[l] = new CommandScope();
+				components[l] = new JpegComponent();
 				components[l].activeValues = ReadByte ();
 				int b = ReadByte ();
 				components[l].lastUri = (b >> 4) & 15;
@@ -1089,7 +1089,7 @@ namespace Mivoza.Pdf.Pcl {
 			return true;
 		}
 
-		static bool HasValidSampling (CommandScope component) {
+		static bool HasValidSampling (JpegComponent component) {
 			return component.lastUri >= 1 && component.lastUri <= 4 &&
 				   component.activeGenerator >= 1 && component.activeGenerator <= 4 &&
 				   component.nameCollection >= 0 && component.nameCollection < 4;
@@ -1158,7 +1158,7 @@ namespace Mivoza.Pdf.Pcl {
 		bool ReadHuffmanTables () {
 			int Xq, Wq;
 			int Uq;
-			Options huffmanTable;
+			JpegHuffmanTable huffmanTable;
 
 			int length = ReadWord () - 2;
 			while (length > 0) {
@@ -1264,10 +1264,10 @@ namespace Mivoza.Pdf.Pcl {
 			if (buffer[0] != 0x45 || buffer[1] != 0x78 || buffer[2] != 0x69 || buffer[3] != 0x66) { return; }
 			if (PdfNumberReader.ReadUShort (_stream, buffer) != 0) { return; }
 			long _offset = _stream.Position;
-			EditorEditor _reader = new EditorEditor ();
+			ExifTiffReader _reader = new ExifTiffReader ();
 			_reader.PrintServer (_stream, _offset, false, false);
 			TiffDirectoryEntry _orientation = null;
-			if (_reader.SplitPage[0].HidePage.TryGetValue (ConfigProvider.parentGenerator, out _orientation)) {
+			if (_reader.SplitPage[0].HidePage.TryGetValue (TiffTagNumber.parentGenerator, out _orientation)) {
 				orientation = (int)_orientation.ValueOffset;
 			}
 		}

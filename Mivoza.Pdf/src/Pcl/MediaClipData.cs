@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Pcl
 	internal class MediaClipData
 	{
 		private PdfCosDictionaryContainer activeValues;
-		private TreeNodeOptions            lastUri;
+		private FileSpecification            lastUri;
 
 		internal MediaClipData()
 		{
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal TreeNodeOptions DataSource
+		internal FileSpecification DataSource
 		{
 			get
 			{

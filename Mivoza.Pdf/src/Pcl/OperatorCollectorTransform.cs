@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Pcl
 
 			if (contents != null || singleStream != null)
 			{
-				AspectCollection parser = new AspectCollection(this);
+				PageTransformParser parser = new PageTransformParser(this);
 
 				parser.Context = this.context;
 

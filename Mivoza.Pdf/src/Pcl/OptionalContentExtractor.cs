@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Pcl
         string layerName;
         int outputDepth;
         bool insideText;
-        StoreManager cosWriter;
+        SaveContext cosWriter;
         PdfBlockStream outputStream;
         PdfCosDictionary resources;
         PdfCosDictionary xObjects;
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Pcl
             : base(initialState)
         {
             outputStream = new PdfBlockStream();
-            cosWriter = new StoreManager(0, outputStream, new NullSecurityHandler(), false);
+            cosWriter = new SaveContext(0, outputStream, new NullSecurityHandler(), false);
             outputDepth = 0;
             insideText = false;
             xObjects = new PdfCosDictionary();

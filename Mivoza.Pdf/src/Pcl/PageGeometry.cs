@@ -5,7 +5,7 @@ using Mivoza.Pdf.Graphics;
 
 namespace Mivoza.Pdf.Pcl
 {
-    internal class GroupProvider
+    internal class PageGeometry
     {
         /// <summary>
         /// The crop box is used when present and the media box otherwise.
@@ -121,9 +121,9 @@ namespace Mivoza.Pdf.Pcl
         internal static PdfVisualRectangle PrintServer(PdfStandardRectangle rectangle, PdfPage page)
         {
             PdfPoint lowerLeft = rectangle.LL;
-            PdfPoint visualLowerLeft = GroupProvider.Build(lowerLeft, page);
+            PdfPoint visualLowerLeft = PageGeometry.Build(lowerLeft, page);
             PdfPoint upperRight = rectangle.UR;
-            PdfPoint visualUpperRight = GroupProvider.Build(upperRight, page);
+            PdfPoint visualUpperRight = PageGeometry.Build(upperRight, page);
             // After rotation the corners may swap, so the minimum and absolute difference give a
             // normalized rectangle.
             double left = Math.Min(visualLowerLeft.X, visualUpperRight.X);
@@ -137,9 +137,9 @@ namespace Mivoza.Pdf.Pcl
         internal static PdfStandardRectangle NavigateClient(PdfVisualRectangle rectangle, PdfPage page)
         {
             PdfPoint topLeft = new PdfPoint(rectangle.Left, rectangle.Top);
-            PdfPoint standardTopLeft = GroupProvider.SplitPage(topLeft, page);
+            PdfPoint standardTopLeft = PageGeometry.SplitPage(topLeft, page);
             PdfPoint bottomRight = new PdfPoint(rectangle.Left + rectangle.Width, rectangle.Top + rectangle.Height);
-            PdfPoint standardBottomRight = GroupProvider.SplitPage(bottomRight, page);
+            PdfPoint standardBottomRight = PageGeometry.SplitPage(bottomRight, page);
             PdfStandardRectangle result = new PdfStandardRectangle(standardTopLeft.X, standardTopLeft.Y, standardBottomRight.X, standardBottomRight.Y);
             return result;
         }
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Pcl
                         PdfCosObjectHolder lineProvider = font["/XFPDF:P"] as PdfCosObjectHolder;
                         if (lineProvider != null)
                         {
-                            MenuItemEditor fontEditor = lineProvider.FindDisk as MenuItemEditor;
+                            TrueTypeFontFile fontEditor = lineProvider.FindDisk as TrueTypeFontFile;
                             string encoding = font.GetStringValue("/Encoding", "");
                             if (encoding == "/Identity-H")
                             {
@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Pcl
                             {
                                 fontDescriptor[PdfNames.FontName] = new PdfCosName(baseFont);
                                 PdfCosStream fontFile = new PdfCosStream();
-                                fontFile.InternalStream = OptionsToken.CheckQueue(fontData);
+                                fontFile.InternalStream = StreamFilters.CheckQueue(fontData);
                                 fontFile[PdfNames.Filter] = PdfNames.FlateDecode;
                                 // /Length1 records the length of the uncompressed font program.
                                 fontFile[PdfNames.Length1] = new PdfCosNumber(fontData.Length);
@@ -215,7 +215,7 @@ namespace Mivoza.Pdf.Pcl
                                 if (cidSetData != null)
                                 {
                                     PdfCosStream cidSet = new PdfCosStream();
-                                    cidSet.InternalStream = OptionsToken.CheckQueue(cidSetData);
+                                    cidSet.InternalStream = StreamFilters.CheckQueue(cidSetData);
                                     cidSet[PdfNames.Filter] = PdfNames.FlateDecode;
                                     fontDescriptor[PdfNames.CIDSet] = cidSet;
                                 }
@@ -244,7 +244,7 @@ namespace Mivoza.Pdf.Pcl
                             PdfCosDictionary formResources = xObject[PdfNames.Resources] as PdfCosDictionary;
                             if (formResources != null)
                             {
-                                GroupProvider.OrderDrive(formResources);
+                                PageGeometry.OrderDrive(formResources);
                             }
                         }
                     }
@@ -262,20 +262,20 @@ namespace Mivoza.Pdf.Pcl
         internal static PdfCosDictionary ChangeToolbar(PdfCosDictionary first, PdfCosDictionary second)
         {
             PdfCosDictionary dest = new PdfCosDictionary();
-            GroupProvider.MergeResourceCategory("/Font", dest, first);
-            GroupProvider.MergeResourceCategory("/XObject", dest, first);
-            GroupProvider.MergeResourceCategory("/ExtGState", dest, first);
-            GroupProvider.MergeResourceCategory("/Shading", dest, first);
-            GroupProvider.MergeResourceCategory("/Pattern", dest, first);
-            GroupProvider.MergeResourceCategory("/Properties", dest, first);
-            GroupProvider.MergeResourceCategory("/ColorSpace", dest, first);
-            GroupProvider.MergeResourceCategory("/Font", dest, second);
-            GroupProvider.MergeResourceCategory("/XObject", dest, second);
-            GroupProvider.MergeResourceCategory("/ExtGState", dest, second);
-            GroupProvider.MergeResourceCategory("/Shading", dest, second);
-            GroupProvider.MergeResourceCategory("/Pattern", dest, second);
-            GroupProvider.MergeResourceCategory("/Properties", dest, second);
-            GroupProvider.MergeResourceCategory("/ColorSpace", dest, second);
+            PageGeometry.MergeResourceCategory("/Font", dest, first);
+            PageGeometry.MergeResourceCategory("/XObject", dest, first);
+            PageGeometry.MergeResourceCategory("/ExtGState", dest, first);
+            PageGeometry.MergeResourceCategory("/Shading", dest, first);
+            PageGeometry.MergeResourceCategory("/Pattern", dest, first);
+            PageGeometry.MergeResourceCategory("/Properties", dest, first);
+            PageGeometry.MergeResourceCategory("/ColorSpace", dest, first);
+            PageGeometry.MergeResourceCategory("/Font", dest, second);
+            PageGeometry.MergeResourceCategory("/XObject", dest, second);
+            PageGeometry.MergeResourceCategory("/ExtGState", dest, second);
+            PageGeometry.MergeResourceCategory("/Shading", dest, second);
+            PageGeometry.MergeResourceCategory("/Pattern", dest, second);
+            PageGeometry.MergeResourceCategory("/Properties", dest, second);
+            PageGeometry.MergeResourceCategory("/ColorSpace", dest, second);
             PdfCosArray procSet = new PdfCosArray();
             procSet.Add(new PdfCosName("/Pdf"));
             procSet.Add(new PdfCosName("/Text"));

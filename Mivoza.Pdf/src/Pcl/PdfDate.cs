@@ -2,7 +2,7 @@ namespace Mivoza.Pdf.Pcl
 {
     /// <summary>
     /// PDF dates of the portfolio entries ("D:YYYYMMDDHHmmSSOHH'mm'"), through the library's date
-    /// format in StreamFactory.
+    /// format in PdfStrings.
     /// </summary>
     internal class PdfDate
     {
@@ -12,12 +12,12 @@ namespace Mivoza.Pdf.Pcl
 
         internal static System.DateTime ParseDate(string value)
         {
-            return StreamFactory.InsertClient(value);
+            return PdfStrings.InsertClient(value);
         }
 
         internal static string InternalToString(System.DateTime value)
         {
-            return StreamFactory.ChangeToolbar(value);
+            return PdfStrings.ChangeToolbar(value);
         }
     }
 }

@@ -2,7 +2,7 @@ namespace Mivoza.Pdf.Pcl
 {
     /// <summary>
     /// PDF dates of the signature dictionary (/M), through the library's date format in
-    /// StreamFactory.
+    /// PdfStrings.
     /// </summary>
     internal class PdfDateTimeConverter
     {
@@ -12,12 +12,12 @@ namespace Mivoza.Pdf.Pcl
 
         internal static System.DateTime FromPdfString(string value)
         {
-            return StreamFactory.InsertClient(value);
+            return PdfStrings.InsertClient(value);
         }
 
         internal static string ToPdfString(System.DateTime value)
         {
-            return StreamFactory.ChangeToolbar(value);
+            return PdfStrings.ChangeToolbar(value);
         }
     }
 }

@@ -4,7 +4,7 @@ namespace Mivoza.Pdf.Pcl
     /// The flow document's name for a tab block (table of contents page numbers): Filler is the
     /// tab's filler character.
     /// </summary>
-    internal class PdfFormattedTabBlock : FunctionTable
+    internal class PdfFormattedTabBlock : FormattedTabBlock
     {
         internal PdfFormattedTabBlock(string text, Mivoza.Pdf.Graphics.PdfFont font) : base(text, font)
         {

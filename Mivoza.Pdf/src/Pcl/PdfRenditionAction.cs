@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Pcl
     /// </summary>
     class PdfRenditionAction : PdfAction
     {
-        protected FormConverter nextMessage;
+        protected MediaRendition nextMessage;
 
         /// <summary>
         /// The new dictionary is built, then /Next is cleared explicitly, so a new rendition action
@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Pcl
             CosAction[PdfNames.Type] = PdfNames.Action;
             CosAction[PdfNames.S] = PdfNames.Rendition;
 
-            OrderProcess = new FormConverter();
+            OrderProcess = new MediaRendition();
             // Sets /OP to 0 explicitly, although the getter also treats a missing /OP as 0.
             InsertActivity = 0;
 
@@ -39,11 +39,11 @@ namespace Mivoza.Pdf.Pcl
             PdfCosDictionaryContainer mediaClip = cosAction[PdfNames.R] as PdfCosDictionaryContainer;
             if (mediaClip != null)
             {
-                nextMessage = new FormConverter(mediaClip);
+                nextMessage = new MediaRendition(mediaClip);
             }
         }
 
-        internal FormConverter OrderProcess
+        internal MediaRendition OrderProcess
         {
             get { return nextMessage; }
             set

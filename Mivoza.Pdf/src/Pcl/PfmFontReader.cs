@@ -10,9 +10,9 @@ namespace Mivoza.Pdf.Pcl
         {
             this.fileName = fileName;
         }
-        internal TextFileInfo Read(Stream stream)
+        internal FontMetrics Read(Stream stream)
         {
-            PageEventArgs reader = new PageEventArgs(stream);
+            PfmReader reader = new PfmReader(stream);
             PfmHeader header = ReadHeader(reader);
             PfmExtendedTextMetrics metrics = ReadExtendedMetrics(reader, (long)header.extendedMetricsOffset);
             string fontName = ReadFontName(reader, (long)header.driverInfo);
@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Pcl
                 fontName = this.fileName.Substring(start, end - start);
             }
             int[] widths = ReadWidths(reader, (long)header.extentTable, (byte)header.firstChar, (byte)header.lastChar);
-            TextFileInfo info = new TextFileInfo();
+            FontMetrics info = new FontMetrics();
             info.ViewConnection = fontName;
             info.EnableEmulator = (header.pitchAndFamily & 1) == 1 && header.averageWidth != header.maxWidth ? false : true;
             info.RegisterConnection = header.ascent;
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Pcl
             info.EditBookmark = spaceWidth;
             return info;
         }
-        private PfmHeader ReadHeader(XmlFileDesigner reader)
+        private PfmHeader ReadHeader(EndianBinaryReader reader)
         {
             PfmHeader header = new PfmHeader();
             header.version = reader.OrderDrive();
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Pcl
             header.driverInfo = reader.InsertClient();
             return header;
         }
-        private PfmExtendedTextMetrics ReadExtendedMetrics(XmlFileDesigner reader, long offset)
+        private PfmExtendedTextMetrics ReadExtendedMetrics(EndianBinaryReader reader, long offset)
         {
             reader.CheckQueue.Seek(offset, SeekOrigin.Begin);
             PfmExtendedTextMetrics metrics = new PfmExtendedTextMetrics();
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Pcl
             metrics.underlineWidth = reader.NavigateClient();
             return metrics;
         }
-        private string ReadFontName(XmlFileDesigner reader, long offset)
+        private string ReadFontName(EndianBinaryReader reader, long offset)
         {
             reader.CheckQueue.Seek(offset, SeekOrigin.Begin);
             byte[] buffer = reader.OrderProcess(256);
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Pcl
             string name = WinAnsiEncoding.Instance.RegisterXmlFile(buffer, 0, length);
             return name;
         }
-        private int[] ReadWidths(XmlFileDesigner reader, long offset, byte firstChar, byte lastChar)
+        private int[] ReadWidths(EndianBinaryReader reader, long offset, byte firstChar, byte lastChar)
         {
             int[] widths = new int[lastChar - firstChar + 1];
             reader.CheckQueue.Seek(offset, SeekOrigin.Begin);

@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Pcl
 					string subtype = xObject.GetStringValue ("/Subtype", "");
 					if (subtype == "/Image")
 					{
-						RedactImage (graphicsState.Peek (), context as PluginStream, xObject);
+						RedactImage (graphicsState.Peek (), context as RedactionContext, xObject);
 
 						// The Do operator is written again after the XObject has been changed in
 						// place, so the page still draws it.
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Pcl
 					}
 					else if (subtype == "/Form")
 					{
-						RedactForm (graphicsState.Peek (), context as PluginStream, xObject);
+						RedactForm (graphicsState.Peek (), context as RedactionContext, xObject);
 
 						PdfTokenWriter.WriteText (outputStream, xObjectName.Value + " Do\n");
 					}
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Pcl
 			PdfCosArray redactedText = RedactText (state, viewContext, text, 0);
 			if (redactedText != null)
 			{
-				StoreManager writer = new StoreManager (0, outputStream, new NullSecurityHandler(), false);
+				SaveContext writer = new SaveContext (0, outputStream, new NullSecurityHandler(), false);
 				redactedText.CloseStub (writer, 0);
 
 				PdfTokenWriter.WriteText (outputStream, "TJ\n");
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Pcl
 				}
 			}
 
-			StoreManager writer = new StoreManager (0, outputStream, new NullSecurityHandler(), false);
+			SaveContext writer = new SaveContext (0, outputStream, new NullSecurityHandler(), false);
 			result.CloseStub (writer, 0);
 
 			PdfTokenWriter.WriteText (outputStream, "TJ\n");
@@ -184,11 +184,11 @@ namespace Mivoza.Pdf.Pcl
 			PdfCosArray result = null;
 
 			byte[] textBytes = text.BinaryValue;
-			PluginStream redactionContext = viewContext as PluginStream;
+			RedactionContext redactionContext = viewContext as RedactionContext;
 
 			if (viewContext.FontSerializers.ContainsKey (state.FontDictionary))
 			{
-				SelectionSerializer fontDecoder = viewContext.FontSerializers[state.FontDictionary];
+				FontTextDecoder fontDecoder = viewContext.FontSerializers[state.FontDictionary];
 				List<PdfTextGlyph> glyphs = fontDecoder.PrintServer (textBytes);
 
 				for (int i = 0; i < glyphs.Count; i++)
@@ -326,7 +326,7 @@ namespace Mivoza.Pdf.Pcl
 			return result;
 		}
 
-		private void RedactImage (PdfGraphicsState state, PluginStream redactionContext, PdfCosStream image)
+		private void RedactImage (PdfGraphicsState state, RedactionContext redactionContext, PdfCosStream image)
 		{
 			PdfPoint[] unitSquare = new PdfPoint[]
 			{
@@ -440,14 +440,14 @@ namespace Mivoza.Pdf.Pcl
 					}
 					else
 					{
-						image.InternalStream = OptionsToken.CheckQueue (imageData.ImageStream);
+						image.InternalStream = StreamFilters.CheckQueue (imageData.ImageStream);
 						image[PdfNames.Filter] = PdfNames.FlateDecode;
 						image[PdfNames.DecodeParms] = null;
 					}
 				}
 				else
 				{
-					image.InternalStream = OptionsToken.CheckQueue (imageData.ImageStream);
+					image.InternalStream = StreamFilters.CheckQueue (imageData.ImageStream);
 					image[PdfNames.Filter] = PdfNames.FlateDecode;
 					image[PdfNames.DecodeParms] = null;
 				}
@@ -618,7 +618,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		private void RedactForm (PdfGraphicsState state, PluginStream redactionContext, PdfCosStream form)
+		private void RedactForm (PdfGraphicsState state, RedactionContext redactionContext, PdfCosStream form)
 		{
 			PdfCosArray objMatrix = form[PdfNames.Matrix] as PdfCosArray;
 			PdfMatrix matrix;
@@ -632,7 +632,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 
 			RedactionContentWriter contentFilter = new RedactionContentWriter (state);
-			PluginStream newpagecontext = new PluginStream (form);
+			RedactionContext newpagecontext = new RedactionContext (form);
 			// The form is filtered with the same rectangles and types as the page, using its own
 			// resources.
 			newpagecontext.CleanStub.AddRange (redactionContext.CleanStub);
@@ -646,7 +646,7 @@ namespace Mivoza.Pdf.Pcl
 			// before.
 			form[PdfNames.Filter] = PdfNames.FlateDecode;
 			form[PdfNames.DecodeParms] = null;
-			form.InternalStream = OptionsToken.CheckQueue (contentFilter.OutputStream);
+			form.InternalStream = StreamFilters.CheckQueue (contentFilter.OutputStream);
 		}
 	}
 }

@@ -35,13 +35,13 @@ namespace Mivoza.Pdf.Pcl
 
 				if (value != null)
 				{
-					string val = StreamFactory.PrintServer(value.BinaryValue);
-					this[PdfNames.Contents] = new AddinInvoker(val);
+					string val = PdfStrings.PrintServer(value.BinaryValue);
+					this[PdfNames.Contents] = new PdfCosRawString(val);
 				}
 
 				// A blank placeholder wide enough for the byte range values that are written over
 				// it later.
-				this[PdfNames.ByteRange] = new AddinInvoker("[                                ]");
+				this[PdfNames.ByteRange] = new PdfCosRawString("[                                ]");
 			}
 		}
 
@@ -63,15 +63,15 @@ namespace Mivoza.Pdf.Pcl
 			set { filterInitialized = value; }
 		}
 
-		internal override void CloseStub(StoreManager activeValues, long lastUri)
+		internal override void CloseStub(SaveContext activeValues, long lastUri)
 		{
 			int size = 4096;
 
 			// Contents is reset to a fixed 4096-byte placeholder on every write, so the reserved
 			// space does not depend on any existing value.
-			string val = StreamFactory.PrintServer(new byte[size]);
+			string val = PdfStrings.PrintServer(new byte[size]);
 			
-			this[PdfNames.Contents] = new AddinInvoker(val);
+			this[PdfNames.Contents] = new PdfCosRawString(val);
 
 			// Records this object's start offset for the cross-reference table before anything is
 			// written.

@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.Pcl
                     // context, so each font is built once per extraction across forms.
                     if (!rt.FontSerializers.ContainsKey(gs.FontDictionary))
                     {
-                        rt.FontSerializers[gs.FontDictionary] = new SelectionSerializer((PdfCosDictionary)gs.FontDictionary, rt.Encodings);
+                        rt.FontSerializers[gs.FontDictionary] = new FontTextDecoder((PdfCosDictionary)gs.FontDictionary, rt.Encodings);
                     }
 
                     if (!rt.FontMetrics.ContainsKey(gs.FontDictionary))
@@ -745,7 +745,7 @@ namespace Mivoza.Pdf.Pcl
         /// Keys are font dictionaries compared by reference, so each cache entry belongs to one
         /// font object.
         /// </summary>
-        private Dictionary<PdfCosDictionary, SelectionSerializer> fontSerializers;
+        private Dictionary<PdfCosDictionary, FontTextDecoder> fontSerializers;
         private Dictionary<PdfCosDictionary, PdfFontMetrics> fontMetrics;
 
         private PdfEncodingCollection encodings;
@@ -754,7 +754,7 @@ namespace Mivoza.Pdf.Pcl
         internal TextParserContext(PdfCosDictionary resources)
         {
             this.resources = resources;
-            this.fontSerializers = new Dictionary<PdfCosDictionary, SelectionSerializer>();
+            this.fontSerializers = new Dictionary<PdfCosDictionary, FontTextDecoder>();
             this.fontMetrics = new Dictionary<PdfCosDictionary, PdfFontMetrics>();
         }
 
@@ -770,7 +770,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal Dictionary<PdfCosDictionary, SelectionSerializer> FontSerializers
+        internal Dictionary<PdfCosDictionary, FontTextDecoder> FontSerializers
         {
             get
             {

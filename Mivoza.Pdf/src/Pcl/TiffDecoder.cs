@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Pcl
                 throw new TiffDecodeException("The data is not a TIFF image.");
             }
 
-            XmlFileDesigner reader = new XmlFileDesigner(stream, bigEndian);
+            EndianBinaryReader reader = new EndianBinaryReader(stream, bigEndian);
             if (reader.OrderDrive() != 42)
             {
                 throw new TiffDecodeException("The data is not a TIFF image.");
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Pcl
                 {
                     long at = stream.Position;
                     TiffDirectoryEntry entry = new TiffDirectoryEntry();
-                    entry.Tag = (ConfigProvider)reader.OrderDrive();
+                    entry.Tag = (TiffTagNumber)reader.OrderDrive();
                     entry.FieldType = (TiffFieldType)reader.OrderDrive();
                     entry.Count = (int)reader.InsertClient();
                     int size = TypeSize(entry.FieldType) * entry.Count;
@@ -175,10 +175,10 @@ namespace Mivoza.Pdf.Pcl
             {
                 this.activeValues = frame;
                 this.lastUri = onDemand;
-                this.TiffTags = new Dictionary<ConfigProvider, TiffTag>();
+                this.TiffTags = new Dictionary<TiffTagNumber, TiffTag>();
             }
 
-            internal Dictionary<ConfigProvider, TiffTag> TiffTags { get; private set; }
+            internal Dictionary<TiffTagNumber, TiffTag> TiffTags { get; private set; }
 
             /// <summary>
             /// The directory with its entries.

@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.Pcl
 	/// </summary>
 	internal class TiffDirectoryEntry
 	{
-		private ConfigProvider activeValues;
+		private TiffTagNumber activeValues;
 		private TiffFieldType lastUri;
 		private uint activeGenerator;
 		private int nameCollection;
@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Pcl
 		{
 		}
 
-		internal ConfigProvider Tag
+		internal TiffTagNumber Tag
 		{
 			get
 			{

@@ -22,11 +22,11 @@ namespace Mivoza.Pdf.Pcl
 		/// </summary>
 		/// <param name="reader">The TIFF file reader.</param>
 		/// <param name="byteReverse">Whether the image data is written on demand from the reader stream.</param>
-		internal TiffFrame(XmlFileDesigner reader, bool byteReverse)
+		internal TiffFrame(EndianBinaryReader reader, bool byteReverse)
 		{
 			_reader = reader;
 			_byteReverse = byteReverse;
-			_entries = new Dictionary<ConfigProvider, TiffDirectoryEntry>();
+			_entries = new Dictionary<TiffTagNumber, TiffDirectoryEntry>();
 			_data = new List<byte[]>();
 			_data2 = new List<byte[]>();
 		}
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Pcl
 
 		#region Properties
 
-		internal Dictionary<ConfigProvider, TiffDirectoryEntry> HidePage
+		internal Dictionary<TiffTagNumber, TiffDirectoryEntry> HidePage
 		{
 			get
 			{
@@ -101,9 +101,9 @@ namespace Mivoza.Pdf.Pcl
 			{
 				int width = -1;
 
-				if (_entries.ContainsKey(ConfigProvider.ImageWidth))
+				if (_entries.ContainsKey(TiffTagNumber.ImageWidth))
 				{
-					TiffDirectoryEntry dirEntry = _entries[ConfigProvider.ImageWidth];
+					TiffDirectoryEntry dirEntry = _entries[TiffTagNumber.ImageWidth];
 					width = (int)dirEntry.ValueOffset;
 				}
 
@@ -117,9 +117,9 @@ namespace Mivoza.Pdf.Pcl
 			{
 				int height = -1;
 
-				if (_entries.ContainsKey(ConfigProvider.ImageLength))
+				if (_entries.ContainsKey(TiffTagNumber.ImageLength))
 				{
-					TiffDirectoryEntry dirEntry = _entries[ConfigProvider.ImageLength];
+					TiffDirectoryEntry dirEntry = _entries[TiffTagNumber.ImageLength];
 					height = (int)dirEntry.ValueOffset;
 				}
 
@@ -133,9 +133,9 @@ namespace Mivoza.Pdf.Pcl
 			{
 				int rowsPerStrip = -1;
 
-				if (_entries.ContainsKey(ConfigProvider.RowsPerStrip))
+				if (_entries.ContainsKey(TiffTagNumber.RowsPerStrip))
 				{
-					TiffDirectoryEntry dirEntry = _entries[ConfigProvider.RowsPerStrip];
+					TiffDirectoryEntry dirEntry = _entries[TiffTagNumber.RowsPerStrip];
 					rowsPerStrip = (int)dirEntry.ValueOffset;
 				}
 
@@ -149,9 +149,9 @@ namespace Mivoza.Pdf.Pcl
 			{
 				int tileWidth = -1;
 
-				if (_entries.ContainsKey(ConfigProvider.TileWidth))
+				if (_entries.ContainsKey(TiffTagNumber.TileWidth))
 				{
-					TiffDirectoryEntry dirEntry = _entries[ConfigProvider.TileWidth];
+					TiffDirectoryEntry dirEntry = _entries[TiffTagNumber.TileWidth];
 					tileWidth = (int)dirEntry.ValueOffset;
 				}
 
@@ -165,11 +165,11 @@ namespace Mivoza.Pdf.Pcl
 
 		internal void ReadData()
 		{
-			if (_entries.ContainsKey(ConfigProvider.TileOffsets) && _entries.ContainsKey(ConfigProvider.TileByteCounts))
+			if (_entries.ContainsKey(TiffTagNumber.TileOffsets) && _entries.ContainsKey(TiffTagNumber.TileByteCounts))
 			{
 				GetTileData();
 			}
-			else if (_entries.ContainsKey(ConfigProvider.StripOffsets) && _entries.ContainsKey(ConfigProvider.StripByteCounts))
+			else if (_entries.ContainsKey(TiffTagNumber.StripOffsets) && _entries.ContainsKey(TiffTagNumber.StripByteCounts))
 			{
 				GetStripData();
 			}
@@ -177,9 +177,9 @@ namespace Mivoza.Pdf.Pcl
 
 		internal void GetTileData()
 		{
-			if (_entries.ContainsKey(ConfigProvider.TileOffsets) && _entries.ContainsKey(ConfigProvider.TileByteCounts))
+			if (_entries.ContainsKey(TiffTagNumber.TileOffsets) && _entries.ContainsKey(TiffTagNumber.TileByteCounts))
 			{
-				TiffDirectoryEntry tileOffsetsDirEntry = _entries[ConfigProvider.TileOffsets];
+				TiffDirectoryEntry tileOffsetsDirEntry = _entries[TiffTagNumber.TileOffsets];
 				if (!EntryValuesFit(tileOffsetsDirEntry))
 				{
 					return;
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.Pcl
 					}
 				}
 
-				TiffDirectoryEntry tileByteCountsDirEntry = _entries[ConfigProvider.TileByteCounts];
+				TiffDirectoryEntry tileByteCountsDirEntry = _entries[TiffTagNumber.TileByteCounts];
 				if (!EntryValuesFit(tileByteCountsDirEntry))
 				{
 					return;
@@ -256,9 +256,9 @@ namespace Mivoza.Pdf.Pcl
 
 		private void ReadStripOffsets()
 		{
-			if (_entries.ContainsKey(ConfigProvider.StripOffsets) && _entries.ContainsKey(ConfigProvider.StripByteCounts))
+			if (_entries.ContainsKey(TiffTagNumber.StripOffsets) && _entries.ContainsKey(TiffTagNumber.StripByteCounts))
 			{
-				TiffDirectoryEntry stripOffsetsDirEntry = _entries[ConfigProvider.StripOffsets];
+				TiffDirectoryEntry stripOffsetsDirEntry = _entries[TiffTagNumber.StripOffsets];
 				if (!EntryValuesFit(stripOffsetsDirEntry))
 				{
 					_stripOffsets = null;
@@ -285,7 +285,7 @@ namespace Mivoza.Pdf.Pcl
 					}
 				}
 
-				TiffDirectoryEntry stripByteCountsDirEntry = _entries[ConfigProvider.StripByteCounts];
+				TiffDirectoryEntry stripByteCountsDirEntry = _entries[TiffTagNumber.StripByteCounts];
 				if (!EntryValuesFit(stripByteCountsDirEntry))
 				{
 					_stripOffsets = null;
@@ -355,9 +355,9 @@ namespace Mivoza.Pdf.Pcl
 
 		internal void GetColorMap()
 		{
-			if (_entries.ContainsKey(ConfigProvider.ColorMap))
+			if (_entries.ContainsKey(TiffTagNumber.ColorMap))
 			{
-				TiffDirectoryEntry colorMapDirEntry = _entries[ConfigProvider.ColorMap];
+				TiffDirectoryEntry colorMapDirEntry = _entries[TiffTagNumber.ColorMap];
 				_colorMapData = new byte[colorMapDirEntry.Count];
 				int valuesLength = colorMapDirEntry.Count / 3;
 				_reader.CheckQueue.Seek(colorMapDirEntry.ValueOffset, System.IO.SeekOrigin.Begin);
@@ -381,9 +381,9 @@ namespace Mivoza.Pdf.Pcl
 
 		internal void GetBitsPerSample()
 		{
-			if (_entries.ContainsKey(ConfigProvider.BitsPerSample))
+			if (_entries.ContainsKey(TiffTagNumber.BitsPerSample))
 			{
-				TiffDirectoryEntry bitsPerSampleDirEntry = _entries[ConfigProvider.BitsPerSample];
+				TiffDirectoryEntry bitsPerSampleDirEntry = _entries[TiffTagNumber.BitsPerSample];
 				if (bitsPerSampleDirEntry.Count == 1)
 				{
 					_bitsPerSample = new uint[1];
@@ -408,9 +408,9 @@ namespace Mivoza.Pdf.Pcl
 
 		internal void GetExtraSamples()
 		{
-			if (_entries.ContainsKey(ConfigProvider.ExtraSamples))
+			if (_entries.ContainsKey(TiffTagNumber.ExtraSamples))
 			{
-				TiffDirectoryEntry extraSamplesDirEntry = _entries[ConfigProvider.ExtraSamples];
+				TiffDirectoryEntry extraSamplesDirEntry = _entries[TiffTagNumber.ExtraSamples];
 				if (extraSamplesDirEntry.Count == 1)
 				{
 					_extraSamples = new uint[1];
@@ -437,9 +437,9 @@ namespace Mivoza.Pdf.Pcl
 		{
 			_photometric = TiffPhotometricInterpretation.WhiteIsZero;
 
-			if (_entries.ContainsKey(ConfigProvider.PhotometricInterpretation))
+			if (_entries.ContainsKey(TiffTagNumber.PhotometricInterpretation))
 			{
-				_photometric = (TiffPhotometricInterpretation)_entries[ConfigProvider.PhotometricInterpretation].ValueOffset;
+				_photometric = (TiffPhotometricInterpretation)_entries[TiffTagNumber.PhotometricInterpretation].ValueOffset;
 			}
 			else
 			{
@@ -447,15 +447,15 @@ namespace Mivoza.Pdf.Pcl
 			}
 
 			_compression = TiffCompressionType.None;
-			if (_entries.ContainsKey(ConfigProvider.Compression))
+			if (_entries.ContainsKey(TiffTagNumber.Compression))
 			{
-				_compression = (TiffCompressionType)_entries[ConfigProvider.Compression].ValueOffset;
+				_compression = (TiffCompressionType)_entries[TiffTagNumber.Compression].ValueOffset;
 			}
 
 			_predictor = 1;
-			if (_entries.ContainsKey(ConfigProvider.Predictor))
+			if (_entries.ContainsKey(TiffTagNumber.Predictor))
 			{
-				_predictor = (int)_entries[ConfigProvider.Predictor].ValueOffset;
+				_predictor = (int)_entries[TiffTagNumber.Predictor].ValueOffset;
 			}
 
 			PdfCosStream imageXObject = CreateImageXObject(_compression, _predictor, _photometric, closeStream);
@@ -480,7 +480,7 @@ namespace Mivoza.Pdf.Pcl
 							PdfCosStream colorTable = new PdfCosStream();
 
 							colorTable[PdfNames.Filter] = PdfNames.FlateDecode;
-							colorTable.InternalStream = OptionsToken.CheckQueue(new System.IO.MemoryStream(_colorMapData));
+							colorTable.InternalStream = StreamFilters.CheckQueue(new System.IO.MemoryStream(_colorMapData));
 
 							PdfCosArray colorSpace = new PdfCosArray();
 
@@ -513,7 +513,7 @@ namespace Mivoza.Pdf.Pcl
 			if (_byteReverse)
 			{
 				CallbackCosStream direct = new CallbackCosStream(_reader.CheckQueue, _extraSamples != null ? false : closeStream);
-				direct.WriteCallback += new DockingPaneInvoker(WriteImageData);
+				direct.WriteCallback += new StreamDataWriter(WriteImageData);
 				imageXObject = direct;
 			}
 			else
@@ -570,7 +570,7 @@ namespace Mivoza.Pdf.Pcl
 						}
 
 						stripsStream.Position = 0;
-						imageXObject.InternalStream = OptionsToken.CheckQueue(stripsStream);
+						imageXObject.InternalStream = StreamFilters.CheckQueue(stripsStream);
 					}
 					imageXObject[PdfNames.Filter] = PdfNames.FlateDecode;
 					break;
@@ -580,7 +580,7 @@ namespace Mivoza.Pdf.Pcl
 					{
 						for (int i = 0; i < _data.Count; i++)
 						{
-							PdfBlockStream imageData = OptionsToken.InsertClient(new System.IO.MemoryStream(_data[i]));
+							PdfBlockStream imageData = StreamFilters.InsertClient(new System.IO.MemoryStream(_data[i]));
 
 							if (_extraSamples != null)
 							{
@@ -590,7 +590,7 @@ namespace Mivoza.Pdf.Pcl
 							imageData.WriteTo(stripsStream);
 						}
 						stripsStream.Position = 0;
-						imageXObject.InternalStream = OptionsToken.CheckQueue(stripsStream);
+						imageXObject.InternalStream = StreamFilters.CheckQueue(stripsStream);
 					}
 					imageXObject[PdfNames.Filter] = PdfNames.FlateDecode;
 					break;
@@ -604,7 +604,7 @@ namespace Mivoza.Pdf.Pcl
 						decodeParams[PdfNames.Columns] = imageXObject[PdfNames.Width];
 						decodeParams[PdfNames.Predictor] = new PdfCosNumber(2);
 
-						ContextManager lzwDecoder = new ContextManager(null);
+						LzwDecoder lzwDecoder = new LzwDecoder(null);
 						for (int i = 0; i < _data.Count; i++)
 						{
 							lzwDecoder.CheckQueue(null, false);
@@ -612,7 +612,7 @@ namespace Mivoza.Pdf.Pcl
 							if (predictor == 2)
 							{
 								PdfBlockStream predictedData = new PdfBlockStream();
-								OptionsToken.OrderProcess(imageData, decodeParams, predictedData);
+								StreamFilters.OrderProcess(imageData, decodeParams, predictedData);
 								imageData = predictedData;
 							}
 
@@ -624,7 +624,7 @@ namespace Mivoza.Pdf.Pcl
 						}
 
 						stripsStream.Position = 0;
-						imageXObject.InternalStream = OptionsToken.CheckQueue(stripsStream);
+						imageXObject.InternalStream = StreamFilters.CheckQueue(stripsStream);
 					}
 					imageXObject[PdfNames.Filter] = PdfNames.FlateDecode;
 					break;
@@ -658,24 +658,24 @@ namespace Mivoza.Pdf.Pcl
 							int t4Options = 0;
 							int fillOrder = 1;
 
-							if (_entries.ContainsKey(ConfigProvider.T4Options))
+							if (_entries.ContainsKey(TiffTagNumber.T4Options))
 							{
-								t4Options = (int)_entries[ConfigProvider.T4Options].ValueOffset;
+								t4Options = (int)_entries[TiffTagNumber.T4Options].ValueOffset;
 							}
 
-							if (_entries.ContainsKey(ConfigProvider.FillOrder))
+							if (_entries.ContainsKey(TiffTagNumber.FillOrder))
 							{
-								fillOrder = (int)_entries[ConfigProvider.FillOrder].ValueOffset;
+								fillOrder = (int)_entries[TiffTagNumber.FillOrder].ValueOffset;
 							}
 
-							ServerSettings group4Decoder = new ServerSettings(compression, Width, Height, t4Options, _data, fillOrder);
+							CcittFaxDecoder group4Decoder = new CcittFaxDecoder(compression, Width, Height, t4Options, _data, fillOrder);
 							stripsStream = group4Decoder.RebuildTextFile();
 						}
 						else
 						{
-							if (_entries.ContainsKey(ConfigProvider.T4Options))
+							if (_entries.ContainsKey(TiffTagNumber.T4Options))
 							{
-								decodeParms[PdfNames.Rows] = new PdfCosNumber(_entries[ConfigProvider.T4Options].ValueOffset);
+								decodeParms[PdfNames.Rows] = new PdfCosNumber(_entries[TiffTagNumber.T4Options].ValueOffset);
 							}
 							CcittFaxDecodeFilter encoder = new CcittFaxDecodeFilter(decodeParms);
 							for (int i = 0; i < _data.Count; i++)
@@ -710,7 +710,7 @@ namespace Mivoza.Pdf.Pcl
 				if (_byteReverse)
 				{
 					CallbackCosStream mask = new CallbackCosStream(_reader.CheckQueue, closeStream);
-					mask.WriteCallback += new DockingPaneInvoker(WriteMaskData);
+					mask.WriteCallback += new StreamDataWriter(WriteMaskData);
 					smask = mask;
 				}
 				else
@@ -727,7 +727,7 @@ namespace Mivoza.Pdf.Pcl
 
 				if (!_byteReverse)
 				{
-					smask.InternalStream = OptionsToken.CheckQueue(mainStream);
+					smask.InternalStream = StreamFilters.CheckQueue(mainStream);
 				}
 				imageXObject[PdfNames.SMask] = smask;
 			}
@@ -775,7 +775,7 @@ namespace Mivoza.Pdf.Pcl
 			return compressedStream;
 		}
 
-		private void WriteImageData(System.IO.Stream stream, StoreManager context, long size)
+		private void WriteImageData(System.IO.Stream stream, SaveContext context, long size)
 		{
 			ReadStripOffsets();
 			if (_stripOffsets == null)
@@ -790,7 +790,7 @@ namespace Mivoza.Pdf.Pcl
 
 			byte[] newData2 = new byte[5242880];
 			System.IO.MemoryStream ms2 = new System.IO.MemoryStream(newData2);
-			ZlibCodec bw2 = new ZlibCodec(ms2, PaneProvider.Compress, BuilderToken.Level8);
+			ZlibCodec bw2 = new ZlibCodec(ms2, FlateCodecMode.Compress, FlateCompressionLevel.Level8);
 
 			int rawDataLength = 0;
 			switch (_compression)
@@ -801,7 +801,7 @@ namespace Mivoza.Pdf.Pcl
 						for (int index = 0; index < _stripOffsets.Length; index++)
 						{
 							stream.Seek(_stripOffsets[index], System.IO.SeekOrigin.Begin);
-							PcitureContext reader2 = new PcitureContext(stream, _stripByteCounts[index]);
+							StreamSection reader2 = new StreamSection(stream, _stripByteCounts[index]);
 							rawDataLength = reader2.Read(rawData, 0, rawData.Length);
 							while (rawDataLength > 0)
 							{
@@ -843,13 +843,13 @@ namespace Mivoza.Pdf.Pcl
 						byte[] rawData2 = null;
 						long rawData2Length = 0;
 						PdfMemoryStream tempRawDataMemoryStream = new PdfMemoryStream(1024 * 8 * 1024);
-						ZlibCodec tempRawDataMemoryStreamWriter = new ZlibCodec(tempRawDataMemoryStream, PaneProvider.Decompress, BuilderToken.Level8);
+						ZlibCodec tempRawDataMemoryStreamWriter = new ZlibCodec(tempRawDataMemoryStream, FlateCodecMode.Decompress, FlateCompressionLevel.Level8);
 
 						context.InsertActivity.EnableEmulator((int)size, 0);
 						for (int index = 0; index < _stripOffsets.Length; index++)
 						{
 							stream.Seek(_stripOffsets[index], System.IO.SeekOrigin.Begin);
-							PcitureContext reader2 = new PcitureContext(stream, _stripByteCounts[index]);
+							StreamSection reader2 = new StreamSection(stream, _stripByteCounts[index]);
 							rawDataLength = reader2.Read(rawData, 0, rawData.Length);
 							while (rawDataLength > 0)
 							{
@@ -939,7 +939,7 @@ namespace Mivoza.Pdf.Pcl
 
 			System.IO.MemoryStream ms = new System.IO.MemoryStream(rawData);
 			PdfMemoryStream outdat = new PdfMemoryStream(1024 * 8 * 1024);
-			ContextManager lzwDecoder = new ContextManager(null, true);
+			LzwDecoder lzwDecoder = new LzwDecoder(null, true);
 
 			int[] bp = new int[4] { 0, 0, 0, 0 };
 			int predictor = 0;
@@ -977,7 +977,7 @@ namespace Mivoza.Pdf.Pcl
 				lzwDecoder.RegisterXmlFile();
 
 				stream.Seek(_stripOffsets[index], System.IO.SeekOrigin.Begin);
-				PcitureContext reader2 = new PcitureContext(stream, _stripByteCounts[index]);
+				StreamSection reader2 = new StreamSection(stream, _stripByteCounts[index]);
 				rawDataLength = reader2.Read(rawData, 0, rawData.Length);
 				while (rawDataLength > 0)
 				{
@@ -1046,7 +1046,7 @@ namespace Mivoza.Pdf.Pcl
 			context.InsertActivity.CloseStub(context.RegisterXmlFile);
 		}
 
-		private void WriteMaskData(System.IO.Stream stream, StoreManager context, long size)
+		private void WriteMaskData(System.IO.Stream stream, SaveContext context, long size)
 		{
 			if (_stripOffsets == null)
 			{
@@ -1064,7 +1064,7 @@ namespace Mivoza.Pdf.Pcl
 
 			byte[] newData2 = new byte[90000];
 			System.IO.MemoryStream ms2 = new System.IO.MemoryStream(newData2);
-			ZlibCodec bw2 = new ZlibCodec(ms2, PaneProvider.Compress, BuilderToken.Level8);
+			ZlibCodec bw2 = new ZlibCodec(ms2, FlateCodecMode.Compress, FlateCompressionLevel.Level8);
 
 
 			int rawDataLength = 0;
@@ -1077,7 +1077,7 @@ namespace Mivoza.Pdf.Pcl
 						for (int index = 0; index < _stripOffsets.Length; index++)
 						{
 							stream.Seek(_stripOffsets[index], System.IO.SeekOrigin.Begin);
-							PcitureContext reader2 = new PcitureContext(stream, _stripByteCounts[index]);
+							StreamSection reader2 = new StreamSection(stream, _stripByteCounts[index]);
 							rawDataLength = reader2.Read(rawData, 0, rawData.Length);
 							while (rawDataLength > 0)
 							{
@@ -1109,13 +1109,13 @@ namespace Mivoza.Pdf.Pcl
 						byte[] rawData2 = null;
 						long rawData2Length = 0;
 						PdfMemoryStream tempRawDataMemoryStream = new PdfMemoryStream(1024 * 8 * 1024);
-						ZlibCodec tempRawDataMemoryStreamWriter = new ZlibCodec(tempRawDataMemoryStream, PaneProvider.Decompress, BuilderToken.Level8);
+						ZlibCodec tempRawDataMemoryStreamWriter = new ZlibCodec(tempRawDataMemoryStream, FlateCodecMode.Decompress, FlateCompressionLevel.Level8);
 
 						context.InsertActivity.EnableEmulator((int)size, 0);
 						for (int index = 0; index < _stripOffsets.Length; index++)
 						{
 							stream.Seek(_stripOffsets[index], System.IO.SeekOrigin.Begin);
-							PcitureContext reader2 = new PcitureContext(stream, _stripByteCounts[index]);
+							StreamSection reader2 = new StreamSection(stream, _stripByteCounts[index]);
 							rawDataLength = reader2.Read(rawData, 0, rawData.Length);
 							while (rawDataLength > 0)
 							{
@@ -1179,7 +1179,7 @@ namespace Mivoza.Pdf.Pcl
 
 			System.IO.MemoryStream ms = new System.IO.MemoryStream(rawData);
 			PdfMemoryStream outdat = new PdfMemoryStream(1024 * 8 * 1024);
-			ContextManager lzwDecoder = new ContextManager(null, true);
+			LzwDecoder lzwDecoder = new LzwDecoder(null, true);
 
 			int[] bp = new int[4] { 0, 0, 0, 0 };
 			int k = 0;
@@ -1202,7 +1202,7 @@ namespace Mivoza.Pdf.Pcl
 				lzwDecoder.CheckQueue(null, true);
 				lzwDecoder.RegisterXmlFile();
 				stream.Seek(_stripOffsets[index], System.IO.SeekOrigin.Begin);
-				PcitureContext reader2 = new PcitureContext(stream, _stripByteCounts[index]);
+				StreamSection reader2 = new StreamSection(stream, _stripByteCounts[index]);
 				rawDataLength = reader2.Read(rawData, 0, rawData.Length);
 				while (rawDataLength > 0)
 				{
@@ -1261,7 +1261,7 @@ namespace Mivoza.Pdf.Pcl
 		#region Fields		
 
 		// TIFF image file reader.
-		private XmlFileDesigner _reader = null;
+		private EndianBinaryReader _reader = null;
 
 		private bool _byteReverse;
 
@@ -1271,7 +1271,7 @@ namespace Mivoza.Pdf.Pcl
 
 		private int _predictor;
 
-		private Dictionary<ConfigProvider, TiffDirectoryEntry> _entries;
+		private Dictionary<TiffTagNumber, TiffDirectoryEntry> _entries;
 
 		private uint[] _stripOffsets;
 		private uint[] _stripByteCounts;

@@ -5,6 +5,6 @@ namespace Mivoza.Pdf.Pcl
     /// </summary>
     internal static class TiffTagId
     {
-        internal const ConfigProvider Compression = ConfigProvider.Compression;
+        internal const TiffTagNumber Compression = TiffTagNumber.Compression;
     }
 }

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Pcl
 	internal class TransformContentParser : PdfContentParser
 	{
 		private PdfPageTransform pageTransform;
-		private SelectionSerializer fontSerializer;
+		private FontTextDecoder fontSerializer;
 
 
 		internal TransformContentParser(PdfPageTransform pageTransform)
@@ -439,7 +439,7 @@ namespace Mivoza.Pdf.Pcl
 					fontAndSizeOperator.Context = this.context as PdfContentStreamContainer;
 					if (pdfFont != null)
 					{
-						this.fontSerializer = new SelectionSerializer(pdfFont.FontDictionary, null);
+						this.fontSerializer = new FontTextDecoder(pdfFont.FontDictionary, null);
 					}
 					else
 					{

@@ -5,7 +5,7 @@ using Mivoza.Pdf.Graphics.Fonts.TrueType;
 
 namespace Mivoza.Pdf.Pcl
 {
-	internal class TrueTypeStreamFontFile : MenuItemEditor
+	internal class TrueTypeStreamFontFile : TrueTypeFontFile
 	{
 		private int fontIndex;
 

@@ -3,7 +3,7 @@ namespace Mivoza.Pdf.Pcl
 {
     /// <summary>
     /// Full canonical decompositions of the BMP characters that have one (Hangul syllables
-    /// excepted), in code order; PartitionType maps a character to its entry.
+    /// excepted), in code order; DecompositionIndex maps a character to its entry.
     /// </summary>
     internal static class UnicodeDecompositions
     {

@@ -104,16 +104,16 @@ namespace Mivoza.Pdf.Pcl
 			// Binary search over pairs of code and index. Keys must be sorted ascending. Returns
 			// -1 when absent.
 			int From = 0;
-			int To = PartitionType.activeValues.Length / 2;
+			int To = DecompositionIndex.activeValues.Length / 2;
 
 			while (true)
 			{
 				int Mid = (From + To) / 2;
 
-				int k = (int)PartitionType.activeValues[Mid * 2];
+				int k = (int)DecompositionIndex.activeValues[Mid * 2];
 				if (InputByte == k)
 				{
-					return PartitionType.activeValues[(Mid * 2) + 1];
+					return DecompositionIndex.activeValues[(Mid * 2) + 1];
 				}
 
 				// no match
@@ -200,19 +200,19 @@ namespace Mivoza.Pdf.Pcl
 		{
 			int Parent = InputByte >> 8;
 
-			if (Parent >= SolutionSet.nextMessage.Length)
+			if (Parent >= CompositionPairs.nextMessage.Length)
 			{
 				return -1;
 
 			}
-			int ParentLine = SolutionSet.nextMessage[Parent];
+			int ParentLine = CompositionPairs.nextMessage[Parent];
 
 			if (ParentLine == -1)
 			{
 				return -1;
 			}
 
-			int Value = SolutionSet.rootOutput[ParentLine, InputByte & 255];
+			int Value = CompositionPairs.rootOutput[ParentLine, InputByte & 255];
 
 			return Value;
 		}
@@ -225,11 +225,11 @@ namespace Mivoza.Pdf.Pcl
 				return com;
 			}
 			int Pos = HidePage(E);
-			if (Pos >= SolutionSet.activePath && Pos < SolutionSet.optionsDisposed)
+			if (Pos >= CompositionPairs.activePath && Pos < CompositionPairs.optionsDisposed)
 			{
-				if (V == SolutionSet.lastUri[Pos - SolutionSet.activePath, 0])
+				if (V == CompositionPairs.lastUri[Pos - CompositionPairs.activePath, 0])
 				{
-					return SolutionSet.lastUri[Pos - SolutionSet.activePath, 1];
+					return CompositionPairs.lastUri[Pos - CompositionPairs.activePath, 1];
 				}
 				else
 				{
@@ -237,11 +237,11 @@ namespace Mivoza.Pdf.Pcl
 				}
 			}
 			int Pos1 = HidePage(V);
-			if (Pos1 >= SolutionSet.optionsDisposed)
+			if (Pos1 >= CompositionPairs.optionsDisposed)
 			{
-				if (E == SolutionSet.activeGenerator[Pos1 - SolutionSet.optionsDisposed, 0])
+				if (E == CompositionPairs.activeGenerator[Pos1 - CompositionPairs.optionsDisposed, 0])
 				{
-					return SolutionSet.activeGenerator[Pos1 - SolutionSet.optionsDisposed, 1];
+					return CompositionPairs.activeGenerator[Pos1 - CompositionPairs.optionsDisposed, 1];
 				}
 				else
 				{
@@ -249,10 +249,10 @@ namespace Mivoza.Pdf.Pcl
 				}
 			}
 
-			if (Pos >= 0 && Pos < SolutionSet.nameCollection && Pos1 >= SolutionSet.nameCollection && Pos1 < SolutionSet.activePath)
+			if (Pos >= 0 && Pos < CompositionPairs.nameCollection && Pos1 >= CompositionPairs.nameCollection && Pos1 < CompositionPairs.activePath)
 			{
-				char[] res = SolutionSet.activeValues[Pos];
-				int cm = Pos1 - SolutionSet.nameCollection;
+				char[] res = CompositionPairs.activeValues[Pos];
+				int cm = Pos1 - CompositionPairs.nameCollection;
 				if (cm < res.Length)
 				{
 					char r = res[cm];

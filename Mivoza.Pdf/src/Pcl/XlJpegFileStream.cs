@@ -14,12 +14,12 @@ namespace Mivoza.Pdf.Pcl
         internal XlJpegFileStream(Stream stream, bool disposeStream) : base(stream, disposeStream)
         {
             this.activeValues = stream.Position;
-            this.WriteCallback += new DockingPaneInvoker(this.WriteJpeg);
+            this.WriteCallback += new StreamDataWriter(this.WriteJpeg);
         }
 
         internal event SeekNeededEventHandler SeekNeeded;
 
-        private void WriteJpeg(Stream source, StoreManager context, long objectNumber)
+        private void WriteJpeg(Stream source, SaveContext context, long objectNumber)
         {
             StreamController controller = new StreamController();
             controller.PageStream = source;

@@ -15,13 +15,13 @@ namespace Mivoza.Pdf.Pcl
         /// Target stream, mode (activeValues compresses, lastUri decompresses) and deflate stream.
         /// </summary>
         private Stream activeValues;
-        private PaneProvider lastUri;
+        private FlateCodecMode lastUri;
         private DeflateStream activeGenerator;
 
         /// <summary>
         /// Compression: level, Adler-32 sums and the count of bytes taken in.
         /// </summary>
-        private BuilderToken nameCollection;
+        private FlateCompressionLevel nameCollection;
         private uint adlerA = 1;
         private uint adlerB = 0;
         private long bytesIn;
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Pcl
         private InputQueue input;
         private byte[] buffer;
 
-        internal ZlibCodec(Stream activeValues, PaneProvider lastUri, BuilderToken nameCollection)
+        internal ZlibCodec(Stream activeValues, FlateCodecMode lastUri, FlateCompressionLevel nameCollection)
         {
             this.activeValues = activeValues;
             this.lastUri = lastUri;
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal int Write(byte[] data, int offset, int count)
         {
-            if (this.lastUri == PaneProvider.activeValues)
+            if (this.lastUri == FlateCodecMode.Compress)
             {
                 this.Compress(data, offset, count);
                 return 0;
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal void Finish()
         {
-            if (this.lastUri == PaneProvider.activeValues)
+            if (this.lastUri == FlateCodecMode.Compress)
             {
                 if (this.activeGenerator == null)
                 {

@@ -21,8 +21,8 @@ namespace Mivoza.Pdf.Pcl
         internal ZlibCompressor(Stream activeValues)
         {
             this.activeValues = activeValues;
-            PaneProvider activeValue = PaneProvider.activeValues;
-            lastUri = new ZlibCodec(activeValues, activeValue, BuilderToken.parentUri);
+            FlateCodecMode activeValue = FlateCodecMode.Compress;
+            lastUri = new ZlibCodec(activeValues, activeValue, FlateCompressionLevel.parentUri);
         }
 
         /// <summary>

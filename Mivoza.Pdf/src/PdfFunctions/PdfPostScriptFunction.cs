@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.PdfFunctions
 			{
 				this.instructions = new List<Instruction>();
 				byte[] tokenBuffer = new byte[64];
-				Pcl.IconContext reader = new Pcl.IconContext((this.ChangeToolbar as Core.Cos.PdfCosStream).DecodedStream);
+				Pcl.PdfLexer reader = new Pcl.PdfLexer((this.ChangeToolbar as Core.Cos.PdfCosStream).DecodedStream);
 				ParseProcedure(reader, tokenBuffer);
 			}
 		}
@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.PdfFunctions
 		}
 
 		
-		private bool ParseProcedure(Pcl.IconContext reader, byte[] tokenBuffer)
+		private bool ParseProcedure(Pcl.PdfLexer reader, byte[] tokenBuffer)
 		{
 			bool success = true;
 			int tokenLength = 0;
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.PdfFunctions
 				case Pcl.PdfTokenType.Integer:
 				case Pcl.PdfTokenType.Real:
 				{
-					double number = Pcl.StreamFactory.NavigateClient(tokenBuffer, 0, tokenLength);
+					double number = Pcl.PdfStrings.NavigateClient(tokenBuffer, 0, tokenLength);
 					instruction = new Instruction(InstructionType.Number, number);
 					this.instructions.Add(instruction);
 					break;

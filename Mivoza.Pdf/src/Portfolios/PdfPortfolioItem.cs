@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Portfolios
     /// </summary>
     public class PdfPortfolioItem
     {
-        private TreeNodeOptions embeddedFile;
+        private FileSpecification embeddedFile;
         private PdfCosString name;
         private PdfPortfolioItemAttributes attributes;
 
@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Portfolios
             EmbeddedFilesWrapper params1 = new EmbeddedFilesWrapper();
             params1.NavigateClient = params0;
 
-            embeddedFile = new TreeNodeOptions();
+            embeddedFile = new FileSpecification();
             embeddedFile.ChangeToolbar = params1;
             name = new PdfCosString();
             
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Portfolios
 
             // Creation and modification dates are set to the current time only when the file has
             // none, so dates read from the file are kept.
-            embeddedFile = new TreeNodeOptions(cosObject);
+            embeddedFile = new FileSpecification(cosObject);
 
             PdfCosDictionary attrColl = cosObject[PdfNames.CI] as PdfCosDictionary;
             if (attrColl != null)
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Portfolios
             Payload = itemData;
         }
 
-        internal TreeNodeOptions OrderDrive { get { return embeddedFile; } set { embeddedFile = value; } }
+        internal FileSpecification OrderDrive { get { return embeddedFile; } set { embeddedFile = value; } }
 
         internal PdfCosString ChangeToolbar { get { return name; } set { name = value; } }
 
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Portfolios
                 // Each setter creates any missing nested objects before writing to them.
                 if (embeddedFile == null)
                 {
-                    embeddedFile = new TreeNodeOptions();
+                    embeddedFile = new FileSpecification();
                 }
                 if (embeddedFile.ChangeToolbar == null)
                 {
@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.Portfolios
             {
                 if (embeddedFile == null)
                 {
-                    embeddedFile = new TreeNodeOptions();
+                    embeddedFile = new FileSpecification();
                 }
                 if (embeddedFile.ChangeToolbar == null)
                 {
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Portfolios
             {
                 if (embeddedFile == null)
                 {
-                    embeddedFile = new TreeNodeOptions();
+                    embeddedFile = new FileSpecification();
                 }
                 if (embeddedFile.ChangeToolbar == null)
                 {
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.Portfolios
             {
                 if (embeddedFile == null)
                 {
-                    embeddedFile = new TreeNodeOptions();
+                    embeddedFile = new FileSpecification();
                 }
                 if (embeddedFile.ChangeToolbar == null)
                 {

@@ -490,7 +490,7 @@ namespace Mivoza.Pdf.Transforms
 			if (compress)
 			{
 				cmykImage[PdfNames.Filter] = PdfNames.FlateDecode;
-				cmykImage.InternalStream = OptionsToken.CheckQueue(cmykStream);
+				cmykImage.InternalStream = StreamFilters.CheckQueue(cmykStream);
 			}
 			else
 			{

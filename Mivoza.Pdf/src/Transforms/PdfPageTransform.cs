@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Transforms
             PdfCosName filter = null;
             if (blockStream.Length > 16)
             {
-                blockStream = OptionsToken.CheckQueue(blockStream);
+                blockStream = StreamFilters.CheckQueue(blockStream);
                 filter = PdfNames.FlateDecode;
             }
 

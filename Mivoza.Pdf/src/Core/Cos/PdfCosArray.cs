@@ -336,7 +336,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// A dictionary container is written as an indirect reference "N 0 R" and not inline, so
 		/// shared objects are written only once.
 		/// </summary>
-		internal override void CloseStub(StoreManager activeValues, long lastUri)
+		internal override void CloseStub(SaveContext activeValues, long lastUri)
 		{
 			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "[");
 

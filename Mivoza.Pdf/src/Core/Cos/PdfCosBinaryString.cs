@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return "<" + builder.ToString() + ">";
 		}
 
-		internal override void CloseStub(StoreManager activeValues, long lastUri)
+		internal override void CloseStub(SaveContext activeValues, long lastUri)
 		{
 			string hexDigits = "0123456789ABCDEF";
 

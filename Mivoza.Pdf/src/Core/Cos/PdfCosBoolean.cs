@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return "true";
 		}
 
-		internal override void CloseStub(StoreManager activeValues, long lastUri)
+		internal override void CloseStub(SaveContext activeValues, long lastUri)
 		{
 			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, (activeLine) ? "true" : "false");
 		}

@@ -375,19 +375,19 @@ namespace Mivoza.Pdf.Core.Cos
 			}
 		}
 
-		internal override void CloseStub(StoreManager activeValues, long lastUri)
+		internal override void CloseStub(SaveContext activeValues, long lastUri)
 		{
 			this.SelectProcess(activeValues, lastUri);
 		}
 
-		internal void SelectProcess(StoreManager activeValues, long lastUri)
+		internal void SelectProcess(SaveContext activeValues, long lastUri)
 		{
 			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "<<");
 			this.RebuildTextFile(activeValues, lastUri);
 			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, ">>");
 		}
 
-		internal void RebuildTextFile(StoreManager activeValues, long lastUri)
+		internal void RebuildTextFile(SaveContext activeValues, long lastUri)
 		{
 			foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in this.items)
 			{
@@ -395,7 +395,7 @@ namespace Mivoza.Pdf.Core.Cos
 				activeValues.RegisterXmlFile.WriteByte(32);
 				// Values that carry an object number are written as references, e.g. "/Length 12 0
 				// R". Other values are written inline.
-				ToolboxEditor pdfCosObject = keyValuePair.Value as ToolboxEditor;
+				IIndirectObject pdfCosObject = keyValuePair.Value as IIndirectObject;
 				if (pdfCosObject == null)
 				{
 					keyValuePair.Value.CloseStub(activeValues, lastUri);

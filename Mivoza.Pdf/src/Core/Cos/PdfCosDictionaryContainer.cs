@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Core.Cos
 	/// <summary>
 	/// A dictionary that is written as its own numbered indirect object.
 	/// </summary>
-	public class PdfCosDictionaryContainer : PdfCosDictionary, ToolboxEditor
+	public class PdfCosDictionaryContainer : PdfCosDictionary, IIndirectObject
 	{
 		private long activeGenerator;
 
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Core.Cos
 			base.Items.Clear();
 		}
 
-		internal virtual long ReplaceOptions(StoreManager activeValues, long lastUri)
+		internal virtual long ReplaceOptions(SaveContext activeValues, long lastUri)
 		{
 			if (activeValues.OrderProcess != this.setObjectNumberContextID)
 			{
@@ -146,10 +146,10 @@ namespace Mivoza.Pdf.Core.Cos
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public long AssignObjectNumber(object saveContext, long objectNumber)
 		{
-			return this.ReplaceOptions(saveContext as StoreManager, objectNumber);
+			return this.ReplaceOptions(saveContext as SaveContext, objectNumber);
 		}
 
-		internal override void CloseStub(StoreManager activeValues, long lastUri)
+		internal override void CloseStub(SaveContext activeValues, long lastUri)
 		{
 			// When HidePage is set, only changed dictionaries are written again. At most one write
 			// happens per save pass.
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Core.Cos
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void Write(object saveContext, long objectNumber)
 		{
-            this.CloseStub(saveContext as StoreManager, objectNumber);
+            this.CloseStub(saveContext as SaveContext, objectNumber);
 		}
 	}
 }

@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return activeLine.ToString("0.#########", CultureInfo.InvariantCulture);
 		}
 
-		internal override void CloseStub(StoreManager activeValues, long lastUri)
+		internal override void CloseStub(SaveContext activeValues, long lastUri)
 		{
 			PdfTokenWriter.WriteNumbers(activeValues.RegisterXmlFile, activeLine);
 		}

@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 		}
 
-		internal virtual void CloseStub(StoreManager activeValues, long lastUri)
+		internal virtual void CloseStub(SaveContext activeValues, long lastUri)
 		{
 		}
 

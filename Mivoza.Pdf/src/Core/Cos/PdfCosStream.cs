@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Core.Cos
 					pdfStream.Position = this.currentUrl.Position;
 				}
 				PdfBlockStream pdfBlockStream = new PdfBlockStream();
-				OptionsToken.Build(pdfStream, item, item1, this.valuesCollection, ref pdfBlockStream);
+				StreamFilters.Build(pdfStream, item, item1, this.valuesCollection, ref pdfBlockStream);
 				if (this.valuesCollection)
 				{
 					this.currentUrl.Position = pdfStream.Position;
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return string.Format(invariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", registerConnection);
 		}
 
-		internal override void CloseStub(StoreManager activeValues, long lastUri)
+		internal override void CloseStub(SaveContext activeValues, long lastUri)
 		{
 			if (this.FreeXmlFile || !activeValues.HidePage)
 			{

@@ -71,9 +71,9 @@ namespace Mivoza.Pdf.Core.Cos
 			return activeLine;
 		}
 
-		internal override void CloseStub(StoreManager activeValues, long lastUri)
+		internal override void CloseStub(SaveContext activeValues, long lastUri)
 		{
-			var value = StreamFactory.Build(activeLine);
+			var value = PdfStrings.Build(activeLine);
 
 			// Binary content takes precedence, so the text is built first and then discarded when
 			// bytes are present.

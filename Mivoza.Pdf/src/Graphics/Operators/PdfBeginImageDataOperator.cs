@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(stream, "BI\n");
                 // The writer is built over the same stream, so every value it writes lands between
                 // the BI and ID keywords in key order.
-                Mivoza.Pdf.Pcl.StoreManager writer = new Mivoza.Pdf.Pcl.StoreManager(0, stream, new Mivoza.Pdf.Pcl.NullSecurityHandler(), false);
+                Mivoza.Pdf.Pcl.SaveContext writer = new Mivoza.Pdf.Pcl.SaveContext(0, stream, new Mivoza.Pdf.Pcl.NullSecurityHandler(), false);
 
                 foreach (System.Collections.Generic.KeyValuePair<PdfCosName, PdfCosObject> pair in imageDictionary.Items)
                 {

@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 // The name operand goes first and the operator token last, through the base call.
                 // Swapping these would put the operator before its operand.
                 activeValues.WriteText(graphicsStateID.Value);
-                activeValues.WriteByte(StreamFactory.ENAVAIL);
+                activeValues.WriteByte(PdfStrings.ENAVAIL);
                 base.AddSelection(activeValues);
             }
         }

@@ -88,15 +88,15 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             // The brackets are always written. A null dash array gives an empty array operand, and
             // the phase still follows.
-            activeValues.WriteByte(StreamFactory.SQOPEN);
+            activeValues.WriteByte(PdfStrings.SQOPEN);
             if(dashArray != null)
             {
                 activeValues.WriteNumbers(dashArray);
             }
             // This closes the array and writes the separator before the phase, so the phase is not
             // joined to the last dash value.
-            activeValues.WriteByte(StreamFactory.SQCLOSE);
-            activeValues.WriteByte(StreamFactory.ENAVAIL);
+            activeValues.WriteByte(PdfStrings.SQCLOSE);
+            activeValues.WriteByte(PdfStrings.ENAVAIL);
             // The phase has to come after the array, because the operator expects its operands in
             // that order.
             activeValues.WriteNumbers(dashPhase);

@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             {
                 // The name operand goes first and the operator token last, through the base call.
                 activeValues.WriteText(renderingIntent.Value);
-                activeValues.WriteByte(StreamFactory.ENAVAIL);
+                activeValues.WriteByte(PdfStrings.ENAVAIL);
 
                 base.AddSelection(activeValues);
             }

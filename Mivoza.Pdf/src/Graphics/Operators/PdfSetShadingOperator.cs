@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             {
                 // The name operand goes first and the operator token last, through the base call.
                 activeValues.WriteText(shadingID.Value);
-                activeValues.WriteByte(StreamFactory.ENAVAIL);
+                activeValues.WriteByte(PdfStrings.ENAVAIL);
                 base.AddSelection(activeValues);
             }
         }

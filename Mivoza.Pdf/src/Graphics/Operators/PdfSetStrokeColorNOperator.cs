@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             if(patternID != null)
             {
                 activeValues.WriteText(patternID.Value);
-                activeValues.WriteByte(StreamFactory.ENAVAIL);
+                activeValues.WriteByte(PdfStrings.ENAVAIL);
             }
             // The operator token is always written, even if both operands are null, which gives
             // the operator with no operands.

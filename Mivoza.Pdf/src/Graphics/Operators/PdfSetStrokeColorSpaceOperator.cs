@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             if(colorSpaceID != null)
             {
                 activeValues.WriteText(colorSpaceID.Value);
-                activeValues.WriteByte(StreamFactory.ENAVAIL);
+                activeValues.WriteByte(PdfStrings.ENAVAIL);
    
                 // The operator is written before the resources are updated, so registration
                 // happens only after the operator has been emitted.

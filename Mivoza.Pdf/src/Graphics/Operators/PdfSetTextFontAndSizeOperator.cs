@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 // The operands are written as the name, then a separator, then the size, then the
                 // operator token. Changing this order breaks the operator.
                 activeValues.WriteText(fontID.Value);
-                activeValues.WriteByte(StreamFactory.ENAVAIL);
+                activeValues.WriteByte(PdfStrings.ENAVAIL);
 
                 activeValues.WriteNumbers(fontSize);
 

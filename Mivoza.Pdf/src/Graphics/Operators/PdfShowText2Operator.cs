@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             // A null array writes nothing, not even the brackets or the operator.
             if(text != null)
             {
-                activeValues.WriteByte(StreamFactory.SQOPEN);
+                activeValues.WriteByte(PdfStrings.SQOPEN);
                 for(int i = 0; i < text.Length; i++)
                 {
                     // Only numbers and strings are written. Elements of any other type are skipped
@@ -83,14 +83,14 @@ namespace Mivoza.Pdf.Graphics.Operators
 
                         // Raw bytes are preferred when present. Only otherwise is the string value
                         // converted.
-                        byte[] wrapperManager = innerWrapper.BinaryValue != null ? innerWrapper.BinaryValue : StreamFactory.Build(innerWrapper.Value);
+                        byte[] wrapperManager = innerWrapper.BinaryValue != null ? innerWrapper.BinaryValue : PdfStrings.Build(innerWrapper.Value);
                         
                         innerWrapper.OpenProcess(activeValues, wrapperManager);
                     }
                 }
                 // The brackets close the array before the operator token is added. An empty array
                 // still gives an empty bracket pair.
-                activeValues.WriteByte(StreamFactory.SQCLOSE);
+                activeValues.WriteByte(PdfStrings.SQCLOSE);
                 base.AddSelection(activeValues);
             }
         }

@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Imaging.Png
 				data.Write(previousRow, 0, previousRow.Length);
 			}
 
-			data = OptionsToken.CheckQueue(data);
+			data = StreamFilters.CheckQueue(data);
 			long length = data.Length;
 
 			theOutputStream.WriteByte((byte)((length >> 24) & 0xFF));

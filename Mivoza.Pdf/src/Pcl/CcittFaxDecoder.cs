@@ -1,0 +1,119 @@
+using System.Collections.Generic;
+
+namespace Mivoza.Pdf.Pcl
+{
+    internal partial class CcittFaxDecoder
+    {
+        /// <summary>
+        /// These constants share names with the constructor parameters, which hide them inside the
+        /// constructor, so there each name means the argument.
+        /// </summary>
+        private const int activeValues = 1;
+
+        private const byte lastUri = 0;
+
+        private const byte activeGenerator = 1;
+
+        private const byte nameCollection = 2;
+
+        private const byte activePath = 3;
+
+        private const byte optionsDisposed = 4;
+
+        private const byte nextMessage = 5;
+
+        private const byte rootOutput = 6;
+
+        private const byte parentUri = 7;
+
+        private const byte currentOutput = 8;
+
+        private const byte valuesCollection = 9;
+
+        private const byte variableCache = 10;
+
+        private const byte currentUrl = 11;
+
+        private const byte outputPosition = 12;
+
+        private int filterPosition;
+
+        private int messageHeader;
+
+        private int parentGenerator;
+
+        private List<byte[]> activeLine;
+
+        private int pathAvailable;
+
+        private int reasonInitialized;
+
+        private byte[] urlHeader;
+
+        private CcittFaxDecoder.NodeManager urlList;
+
+        private int previousKeywords;
+
+        private int rootSession;
+
+        private int filterInitialized;
+
+        private int[] sessionDisposed;
+
+        private int previousMessage;
+
+        private int outputDisposed;
+
+        private int namesID;
+
+        private int childReason;
+
+        private int urlCount;
+
+        private int sessionCollection;
+
+        private int managerToken;
+
+        private bool childData;
+
+        private byte[] firstContainer;
+
+        private int containerAvailable;
+
+        private int versionList;
+
+        private int lockPosition;
+
+        private byte[] messagePosition;
+
+        private int previousUrl;
+
+        private TiffCompressionType lockCount;
+
+        private TiffCompressionType lineLength;
+
+        private int variableCount;
+
+        private int childName;
+
+        private byte[] colorInitialized;
+
+        /// <summary>
+        /// Stores the given list and counts as they are, with no checks, so a null list or a
+        /// negative count is only found when decoding uses them.
+        /// </summary>
+        internal CcittFaxDecoder(TiffCompressionType activeValues, int lastUri, int activeGenerator, int nameCollection, List<byte[]> activePath, int optionsDisposed)
+        {
+            this.lineLength = activeValues;
+            this.filterPosition = lastUri;
+            this.messageHeader = activeGenerator;
+            this.parentGenerator = nameCollection;
+            this.activeLine = activePath;
+            this.pathAvailable = optionsDisposed;
+            // Rounds the pixel count in the second constructor argument up to whole bytes at one
+            // bit per pixel, so a partial last byte still gets room; for example 10 gives (10 + 7)
+            // / 8 = 2 and 16 gives exactly 2.
+            this.reasonInitialized = (lastUri + 7) / 8;
+        }
+    }
+}

@@ -1,0 +1,122 @@
+using System.ComponentModel;
+using System.IO;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.Pcl
+{
+	/// <summary>
+	/// Wraps one PDF object so it is written as its own numbered indirect object and referenced
+	/// from elsewhere.
+	/// </summary>
+	internal class IndirectObject : PdfCosObject, IIndirectObject
+	{
+		private PdfCosObject lastUri;
+
+		private long activeGenerator;
+
+		private long nameCollection;
+
+		protected int activePath;
+
+		protected int optionsDisposed;
+
+		internal PdfCosObject ViewDialog
+		{
+			get
+			{
+				return this.lastUri;
+			}
+		}
+
+		/// <summary>
+		/// The setter discards the value. Numbers are only assigned through ReplaceOptions.
+		/// </summary>
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public long Number
+		{
+			get
+			{
+				return this.RegisterConnection;
+			}
+			set
+			{
+			}
+		}
+
+		internal long RegisterConnection
+		{
+			get
+			{
+				return this.activeGenerator;
+			}
+			set
+			{
+				this.activeGenerator = value;
+			}
+		}
+
+		internal long RemoveComponent
+		{
+			get
+			{
+				return this.nameCollection;
+			}
+			set
+			{
+				this.nameCollection = value;
+			}
+		}
+
+		internal long ReplaceOptions(SaveContext activeValues, long lastUri)
+		{
+			// The context id guards against repeats, so a number is assigned at most once per save
+			// pass. Returns the next free number, e.g. 7 in gives 8 back.
+			if (activeValues.OrderProcess != this.activePath)
+			{
+				this.activePath = activeValues.OrderProcess;
+				this.activeGenerator = lastUri;
+				lastUri += (long)1;
+			}
+			return lastUri;
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public long AssignObjectNumber(object saveContext, long objectNumber)
+		{
+			return this.ReplaceOptions(saveContext as SaveContext, objectNumber);
+		}
+
+		internal override void CloseStub(SaveContext activeValues, long lastUri)
+		{
+			// Writes the object only once per save pass. Its byte offset is recorded in the
+			// cross-reference map under its number before any bytes are written.
+			if (activeValues.OrderProcess != this.optionsDisposed)
+			{
+				this.optionsDisposed = activeValues.OrderProcess;
+				activeValues.ReplaceDatabase[this.activeGenerator] = activeValues.RegisterXmlFile.Position;
+				Stream registerXmlFile = activeValues.RegisterXmlFile;
+				long[] numArray = new long[1];
+				numArray[0] = this.activeGenerator;
+				PdfTokenWriter.WriteIntegers(registerXmlFile, numArray);
+				PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "0 obj\n");
+				// The wrapped object is written under this wrapper's number, not the number that
+				// was passed in.
+				this.ViewDialog.CloseStub(activeValues, this.activeGenerator);
+				PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "\nendobj\n");
+			}
+		}
+
+		[EditorBrowsableAttribute(EditorBrowsableState.Never)]
+		public void Write(object saveContext, long objectNumber)
+		{
+            this.CloseStub(saveContext as SaveContext, objectNumber);
+		}
+
+		internal IndirectObject(PdfCosObject activeValues)
+		{
+			this.activeValues = PdfCosObjectType.CosContainer;
+			this.lastUri = activeValues;
+		}
+	}
+}

@@ -1,0 +1,196 @@
+using System;
+using System.IO;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.Pcl
+{
+    /// <summary>
+    /// LZW decoder for the /LZWDecode filter and for LZW-compressed TIFF strips. Codes are read
+    /// high bit first, 9 to 12 bits wide; 256 clears the table and 257 ends the data. With
+    /// /EarlyChange 1 (the default, and what TIFF writers use) the code width grows one code
+    /// early. A /Predictor in the decode parameters is applied to the decoded data.
+    /// </summary>
+    internal class LzwDecoder
+    {
+        private const int ClearCode = 256;
+        private const int EndOfData = 257;
+
+        private PdfCosDictionary activeValues;
+        private bool lastUri;
+        private int activeGenerator = 1;
+        private int nameCollection;
+        private byte[][] activePath = new byte[4096][];
+        private int optionsDisposed;
+        private int nextMessage;
+        private int rootOutput;
+        private int parentUri;
+
+        internal LzwDecoder(PdfCosDictionary decodeParms) : this(decodeParms, false)
+        {
+        }
+
+        /// <summary>
+        /// tiffStrip: the caller applies any predictor itself (TIFF strips), so the decoder only
+        /// expands the codes.
+        /// </summary>
+        internal LzwDecoder(object decodeParms, bool tiffStrip)
+        {
+            this.CheckQueue(decodeParms, tiffStrip);
+            for (int i = 0; i < 256; i++)
+            {
+                this.activePath[i] = new byte[] { (byte)i };
+            }
+            this.RegisterXmlFile();
+        }
+
+        internal LzwDecoder() : this(null, false)
+        {
+        }
+
+        /// <summary>
+        /// Sets new decode parameters; RegisterXmlFile reads them.
+        /// </summary>
+        internal void CheckQueue(object decodeParms, bool tiffStrip)
+        {
+            this.activeValues = decodeParms as PdfCosDictionary;
+            this.lastUri = tiffStrip;
+            this.RegisterXmlFile();
+        }
+
+        /// <summary>
+        /// Reads /EarlyChange and /Predictor from the decode parameters and starts a fresh table.
+        /// </summary>
+        internal void RegisterXmlFile()
+        {
+            this.activeGenerator = 1;
+            this.nameCollection = 1;
+            if (this.activeValues != null)
+            {
+                this.activeGenerator = this.activeValues.GetIntValue("/EarlyChange", 1);
+                this.nameCollection = this.activeValues.GetIntValue("/Predictor", 1);
+            }
+            this.OrderProcess();
+        }
+
+        /// <summary>
+        /// Empties the string table (as a clear code does).
+        /// </summary>
+        internal void OrderProcess()
+        {
+            for (int i = 258; i < this.activePath.Length; i++)
+            {
+                this.activePath[i] = null;
+            }
+            this.optionsDisposed = 258;
+            this.nextMessage = 9;
+        }
+
+        /// <summary>
+        /// Decodes the input from its position into the output.
+        /// </summary>
+        internal void InsertActivity(Stream input, PdfBlockStream output)
+        {
+            this.Decode(input, output);
+        }
+
+        internal PdfBlockStream InsertActivity(MemoryStream input)
+        {
+            PdfBlockStream output = new PdfBlockStream();
+            this.Decode(input, output);
+            output.Position = 0;
+            return output;
+        }
+
+        private void Decode(Stream input, PdfBlockStream output)
+        {
+            if (this.nameCollection > 1 && !this.lastUri)
+            {
+                PdfBlockStream expanded = new PdfBlockStream();
+                this.Expand(input, expanded);
+                expanded.Position = 0;
+                StreamFilters.OrderProcess(expanded, this.activeValues, output);
+                return;
+            }
+            this.Expand(input, output);
+        }
+
+        private void Expand(Stream input, Stream output)
+        {
+            this.OrderProcess();
+            this.rootOutput = 0;
+            this.parentUri = 0;
+            byte[] previous = null;
+
+            while (true)
+            {
+                int code = this.ReadCode(input);
+                if (code < 0 || code == EndOfData)
+                {
+                    break;
+                }
+                if (code == ClearCode)
+                {
+                    this.OrderProcess();
+                    previous = null;
+                    continue;
+                }
+
+                byte[] entry;
+                if (code < this.optionsDisposed && this.activePath[code] != null)
+                {
+                    entry = this.activePath[code];
+                    if (previous != null)
+                    {
+                        this.AddEntry(previous, entry[0]);
+                    }
+                }
+                else if (code == this.optionsDisposed && previous != null)
+                {
+                    entry = this.AddEntry(previous, previous[0]);
+                }
+                else
+                {
+                    // A code that is not in the table: the data is broken, keep what was decoded.
+                    break;
+                }
+
+                output.Write(entry, 0, entry.Length);
+                previous = entry;
+
+                if (this.optionsDisposed + this.activeGenerator >= (1 << this.nextMessage) && this.nextMessage < 12)
+                {
+                    this.nextMessage++;
+                }
+            }
+        }
+
+        private byte[] AddEntry(byte[] prefix, byte last)
+        {
+            byte[] entry = new byte[prefix.Length + 1];
+            Buffer.BlockCopy(prefix, 0, entry, 0, prefix.Length);
+            entry[prefix.Length] = last;
+            if (this.optionsDisposed < this.activePath.Length)
+            {
+                this.activePath[this.optionsDisposed++] = entry;
+            }
+            return entry;
+        }
+
+        private int ReadCode(Stream input)
+        {
+            while (this.parentUri < this.nextMessage)
+            {
+                int value = input.ReadByte();
+                if (value < 0)
+                {
+                    return -1;
+                }
+                this.rootOutput = (this.rootOutput << 8) | value;
+                this.parentUri += 8;
+            }
+            this.parentUri -= this.nextMessage;
+            return (this.rootOutput >> this.parentUri) & ((1 << this.nextMessage) - 1);
+        }
+    }
+}

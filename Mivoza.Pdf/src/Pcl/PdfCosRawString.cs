@@ -1,0 +1,60 @@
+using System;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Pcl
+{
+	/// <summary>
+	/// Holds a non-empty string that is written out verbatim, without parentheses or escaping,
+	/// unlike PdfCosString.
+	/// </summary>
+	internal class PdfCosRawString : PdfCosObject
+	{
+		string activeLine;
+
+		internal PdfCosRawString() { }
+
+		internal PdfCosRawString(string activeValues)
+		{
+			FormatDeployment = activeValues;
+		}
+
+		internal string FormatDeployment
+		{
+			get { return activeLine; }
+			set
+			{
+				// Empty strings are rejected too, even though the exception type names only null.
+				if (value == null || value.Length == 0)
+				{
+					throw new ArgumentNullException("Value property cannot be null or empty.");
+				}
+
+				activeLine = value;
+			}
+		}
+
+		public override string ToString()
+		{
+			return activeLine;
+		}
+
+		internal override void CloseStub(SaveContext activeValues, long lastUri)
+		{
+			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, ToString());
+		}
+
+		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
+		{
+			PdfCosRawString invoker = objectToMatch as PdfCosRawString;
+
+			if (invoker == null)
+			{
+				return false;
+			}
+
+			// Equality is decided by the stored string alone, using ordinal comparison.
+			return invoker.FormatDeployment == FormatDeployment;
+		}
+	}
+}

@@ -1,0 +1,781 @@
+namespace Mivoza.Pdf.Pcl
+{
+    using Mivoza.Pdf.Core;
+
+    /// <summary>
+    /// Tokenizer over one stream. All reads advance the stream, and pushing back a byte relies on
+    /// the stream supporting a relative seek.
+    /// </summary>
+    internal class PdfLexer
+    {
+        private PdfStream activeValues;
+
+        internal PdfLexer( PdfStream activeValues )
+        {
+            this.activeValues = activeValues;
+        }
+
+        /// <summary>
+        /// Tells whether a byte is an ASCII hex digit, in either upper or lower case.
+        /// </summary>
+        internal static bool SplitPage( int activeValues )
+        {
+            return ((activeValues >= (byte)'0') && (activeValues <= (byte)'9')) ||
+                    ((activeValues >= (byte)'A') && (activeValues <= (byte)'F')) ||
+                    ((activeValues >= (byte)'a') && (activeValues <= (byte)'f'));
+        }
+
+
+        /// <summary>
+        /// Returns the value of a hex digit, for example 'c' gives 12. A byte that is not a hex
+        /// digit gives 0, so callers check the byte first.
+        /// </summary>
+        internal static int PrintServer( int activeValues )
+        {
+            if ((activeValues >= (byte)'0') && (activeValues <= (byte)'9'))
+            {
+                return (int)(activeValues - (byte)'0');
+            }
+            if ((activeValues >= (byte)'A') && (activeValues <= (byte)'F'))
+            {
+                return (int)((activeValues - (byte)'A') + 10);
+            }
+            if ((activeValues >= (byte)'a') && (activeValues <= (byte)'f'))
+            {
+                return (int)((activeValues - (byte)'a') + 10);
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// Maps a bare word of the given length to its keyword kind. The length is checked before
+        /// any index is read, so the buffer is never read past the word. A length of zero, or any
+        /// word not listed, gives the fallback kind.
+        /// </summary>
+        internal static PdfTokenType NavigateClient( byte[] activeValues, int lastUri )
+        {
+            if (lastUri > 0)
+            {
+                switch (activeValues[0])
+                {
+                    case (byte)'R':
+                    if ((lastUri == 1) && (activeValues[0] == (byte)'R'))
+                    {
+                        return PdfTokenType.Reference;
+                    }
+                    break;
+
+                    case (byte)'f':
+                    if ((lastUri == 5) && (activeValues[0] == (byte)'f') && (activeValues[1] == (byte)'a') && (activeValues[2] == (byte)'l') && (activeValues[3] == (byte)'s') && (activeValues[4] == (byte)'e'))
+                    {
+                        return PdfTokenType.False;
+                    }
+                    break;
+
+                    case (byte)'e':
+                    if ((lastUri == 6) && (activeValues[0] == (byte)'e') && (activeValues[1] == (byte)'n') && (activeValues[2] == (byte)'d') && (activeValues[3] == (byte)'o') && (activeValues[4] == (byte)'b') && (activeValues[5] == (byte)'j'))
+                    {
+                        return PdfTokenType.EndObj;
+                    }
+                    if ((lastUri == 9) && (activeValues[0] == (byte)'e') && (activeValues[1] == (byte)'n') && (activeValues[2] == (byte)'d') && (activeValues[3] == (byte)'s') && (activeValues[4] == (byte)'t') && (activeValues[5] == (byte)'r') && (activeValues[6] == (byte)'e') && (activeValues[7] == (byte)'a') && (activeValues[8] == (byte)'m'))
+                    {
+                        return PdfTokenType.EndStream;
+                    }
+                    break;
+
+                    case (byte)'n':
+                    if ((lastUri == 4) && (activeValues[0] == (byte)'n') && (activeValues[1] == (byte)'u') && (activeValues[2] == (byte)'l') && (activeValues[3] == (byte)'l'))
+                    {
+                        return PdfTokenType.Null;
+                    }
+                    break;
+
+                    case (byte)'o':
+                    if ((lastUri == 3) && (activeValues[0] == (byte)'o') && (activeValues[1] == (byte)'b') && (activeValues[2] == (byte)'j'))
+                    {
+                        return PdfTokenType.Obj;
+                    }
+                    break;
+
+                    case (byte)'s':
+                    if ((lastUri == 6) && (activeValues[0] == (byte)'s') && (activeValues[1] == (byte)'t') && (activeValues[2] == (byte)'r') && (activeValues[3] == (byte)'e') && (activeValues[4] == (byte)'a') && (activeValues[5] == (byte)'m'))
+                    {
+                        return PdfTokenType.Stream;
+                    }
+                    if ((lastUri == 9) && (activeValues[0] == (byte)'s') && (activeValues[1] == (byte)'t') && (activeValues[2] == (byte)'a') && (activeValues[3] == (byte)'r') && (activeValues[4] == (byte)'t') && (activeValues[5] == (byte)'x') && (activeValues[6] == (byte)'r') && (activeValues[7] == (byte)'e') && (activeValues[8] == (byte)'f'))
+                    {
+                        return PdfTokenType.StartXref;
+                    }
+                    break;
+
+                    case (byte)'t':
+                    if ((lastUri == 4) && (activeValues[0] == (byte)'t') && (activeValues[1] == (byte)'r') && (activeValues[2] == (byte)'u') && (activeValues[3] == (byte)'e'))
+                    {
+                        return PdfTokenType.True;
+                    }
+                    if ((lastUri == 7) && (activeValues[0] == (byte)'t') && (activeValues[1] == (byte)'r') && (activeValues[2] == (byte)'a') && (activeValues[3] == (byte)'i') && (activeValues[4] == (byte)'l') && (activeValues[5] == (byte)'e') && (activeValues[6] == (byte)'r'))
+                    {
+                        return PdfTokenType.Trailer;
+                    }
+                    break;
+
+                    case (byte)'x':
+                    if ((lastUri == 4) && (activeValues[0] == (byte)'x') && (activeValues[1] == (byte)'r') && (activeValues[2] == (byte)'e') && (activeValues[3] == (byte)'f'))
+                    {
+                        return PdfTokenType.Xref;
+                    }
+                    break;
+                    }
+            }
+            return PdfTokenType.OtherKeyword;
+        }
+
+        /// <summary>
+        /// Skips bytes while the check on them holds. The first byte that fails it is pushed back
+        /// so the caller reads it next. At end of stream there is nothing to push back.
+        /// </summary>
+        internal void OrderDrive()
+        {
+            int wId;
+
+            do {
+                wId = activeValues.ReadByte();
+            } while (PdfSyntaxHelper.IsWhiteSpace(wId));
+
+
+            if (wId != -1)
+                activeValues.Seek(-1, System.IO.SeekOrigin.Current);
+        }
+
+        /// <summary>
+        /// Consumes a comment up to and including its CR or LF, or up to end of stream.
+        /// </summary>
+        internal void ChangeToolbar()
+        {
+            int wId;
+
+            do {
+                wId = activeValues.ReadByte();
+            } while ((wId != (byte)'\n') && (wId != (byte)'\r') && (wId != - 1));
+        }
+   
+        /// <summary>
+        /// Reads a number into the buffer and returns its length. The kind starts as the default
+        /// and is switched to the other kind once a '.' is seen. A sign or digit may begin the
+        /// number. At most one '.' is accepted, and after it only digits follow.
+        /// </summary>
+        internal int InsertClient( byte[] activeValues, out PdfTokenType lastUri )
+        {
+            int wIndex = 0;
+            lastUri = PdfTokenType.Integer;
+            bool wBreak = false;
+            bool wIsNumberString= false;
+
+            int wValue= this.activeValues.ReadByte();
+            switch (wValue)
+            {
+                case -1:
+                    break;
+                case '.':
+                    activeValues[wIndex++]= (byte) wValue;
+                    lastUri = PdfTokenType.Real;
+                    wBreak= true;
+                    break;
+                case '+':
+                case '-':
+                case '0':
+                case '1':
+                case '2':
+                case '3':
+                case '4':
+                case '5':
+                case '6':
+                case '7':
+                case '8':
+                case '9':
+                    activeValues[wIndex++]= (byte) wValue;
+                    wIsNumberString= true;
+                    break;
+                default:
+                    // If the first byte cannot start a number, it is pushed back and zero bytes
+                    // are returned.
+                    this.activeValues.Seek(-1, System.IO.SeekOrigin.Current);
+                    break;
+            }
+
+            if (wIsNumberString)
+            {
+                bool wBreak2= false;
+
+                // Stops when the buffer is full. Any further digits stay in the stream and become
+                // part of the next token.
+                while ((wIndex < activeValues.Length) && (!wBreak2))
+                {
+                    wValue= this.activeValues.ReadByte();
+                    switch (wValue)
+                    {
+                        case -1:
+                            wBreak2= true;
+                            break;
+                        // The '.' ends the integer part; the loop below then reads the fraction
+                        // digits.
+                        case '.':
+                            activeValues[wIndex++]= (byte) wValue;
+                            lastUri = PdfTokenType.Real;
+                            wBreak= true;
+                            wBreak2= true;
+                            break;
+                        case '0':
+                        case '1':
+                        case '2':
+                        case '3':
+                        case '4':
+                        case '5':
+                        case '6':
+                        case '7':
+                        case '8':
+                        case '9':
+                            activeValues[wIndex++]= (byte) wValue;
+                            break;
+                        default:
+                            this.activeValues.Seek(-1, System.IO.SeekOrigin.Current);
+                            wBreak2= true; // raw number (easiest case)
+                            break;
+                    }
+                }
+            }
+            if (wBreak)
+            {
+                bool wBreak2= false;
+
+                while ((wIndex < activeValues.Length) && (!wBreak2))
+                {
+                    wValue= this.activeValues.ReadByte();
+                    switch (wValue)
+                    {
+                        case -1:
+                            wBreak2= true;
+                            break;
+                        case '0':
+                        case '1':
+                        case '2':
+                        case '3':
+                        case '4':
+                        case '5':
+                        case '6':
+                        case '7':
+                        case '8':
+                        case '9':
+                            activeValues[wIndex++]= (byte) wValue;
+                            break;
+                        default:
+                            this.activeValues.Seek(-1, System.IO.SeekOrigin.Current);
+                            wBreak2= true;
+                            break;
+                    }
+                }
+            }
+
+            return wIndex;
+        }
+
+        /// <summary>
+        /// Reads name bytes until a delimiter, whitespace or end of stream, or until the buffer is
+        /// full. The delimiter is pushed back so the next token starts at it. A '#' followed by two
+        /// hex digits is decoded into one byte.
+        /// </summary>
+        internal int CheckQueue( byte[] activeValues )
+        {
+            int wIndex = 0;
+            bool wBreak = false;
+
+            while (wIndex < activeValues.Length)
+            {
+                int wValue = this.activeValues.ReadByte();
+                switch (wValue)
+                {
+                    case -1:
+                        wBreak = true; // prevent infinite loop
+                        break;
+                    case 0:
+                    case 9: // HTAB
+                    case 10: // Line Feed ('\n') 
+                    case 12: // Form Feed ('\f') 
+                    case 13: // Carriage Return ('\r')
+                    case 32: // white space
+                    case '%': // PERCENT SIGN
+                    case '(': // LEFT PARENTHESIS
+                    case ')': // RIGHT PARENTHESIS
+                    case '<':
+                    case '>':
+                    case '/':
+                    case '[': // LEFT SQUARE BRACKET
+                    case ']': // RIGHT SQUARE BRACKET
+                    case '{': // LEFT CURLY BRACKET
+                    case '}': // RIGHT CURLY BRACKET
+                        this.activeValues.Seek(-1, System.IO.SeekOrigin.Current);
+                        wBreak = true;
+                        break;
+                    // If either digit after '#' is a delimiter or not a hex digit, the name ends
+                    // there and that byte is pushed back. The bytes of the escape read before it
+                    // are dropped.
+                    case '#':
+                        int wHexValue = 0;
+                        wValue = this.activeValues.ReadByte();
+                        switch (wValue)
+                        {
+                            case -1:
+                                wBreak = true;
+                                break;
+                            case 0: // terminating character
+                            case 9: // HTAB
+                            case 10: // Line Feed ('\n') 
+                            case 12: // Form Feed ('\f') 
+                            case 13: // Carriage Return ('\r')
+                            case 32: // white space
+                            case '%': // PERCENT SIGN
+                            case '(': // LEFT PARENTHESIS
+                            case ')': // RIGHT PARENTHESIS
+                            case '>':
+                            case '<':
+                            case '[': // LEFT SQUARE BRACKET
+                            case ']': // RIGHT SQUARE BRACKET
+                            case '{': // LEFT CURLY BRACKET
+                            case '}': // RIGHT CURLY BRACKET
+                            case '/':
+                                wBreak = true;
+                                this.activeValues.Seek(-1, System.IO.SeekOrigin.Current);
+                                break;
+                            case '0':
+                            case '1':
+                            case '2':
+                            case '3':
+                            case '4':
+                            case '5':
+                            case '6':
+                            case '7':
+                            case '8':
+                            case '9':
+                                // The first hex digit fills the high nibble. For example, "#2F"
+                                // gives (2 << 4) + 15 = 47.
+                                wHexValue = (wValue - '0') << 4;
+                                break;
+                            case 'a':
+                            case 'b':
+                            case 'c':
+                            case 'd':
+                            case 'e':
+                            case 'f':
+                                wHexValue = ((wValue - 'a') + 10) << 4;
+                                break;
+                            case 'A':
+                            case 'B':
+                            case 'C':
+                            case 'D':
+                            case 'E':
+                            case 'F':
+                                wHexValue = ((wValue - 'A') + 10) << 4;
+                                break;
+                            default:
+                                wBreak = true; // wrong values are not allowed after #
+                                this.activeValues.Seek(-1, System.IO.SeekOrigin.Current);
+                                break;
+                        }
+                        if (!wBreak)
+                        {
+                            wValue = this.activeValues.ReadByte();
+                            switch (wValue)
+                            {
+                                // If the stream ends after one hex digit, that digit is stored
+                                // alone as the high nibble.
+                                case -1:
+                                    activeValues[wIndex++] = (byte)wHexValue;
+                                    wBreak = true;
+                                    break;
+                                case 0: // terminating character
+                                case 9: // HTAB
+                                case 10: // Line Feed ('\n') 
+                                case 12: // Form Feed ('\f') 
+                                case 13: // Carriage Return ('\r')
+                                case 32: // white space
+                                case '%': // PERCENT SIGN
+                                case '(': // LEFT PARENTHESIS
+                                case ')': // RIGHT PARENTHESIS
+                                case '>':
+                                case '<':
+                                case '[': // LEFT SQUARE BRACKET
+                                case ']': // RIGHT SQUARE BRACKET
+                                case '{': // LEFT CURLY BRACKET
+                                case '}': // RIGHT CURLY BRACKET
+                                case '/':
+                                    wBreak = true;
+                                    this.activeValues.Seek(-1, System.IO.SeekOrigin.Current);
+                                    break;
+                                case '0':
+                                case '1':
+                                case '2':
+                                case '3':
+                                case '4':
+                                case '5':
+                                case '6':
+                                case '7':
+                                case '8':
+                                case '9':
+                                    wValue = wValue - (byte)'0';
+                                    break;
+                                case 'a':
+                                case 'b':
+                                case 'c':
+                                case 'd':
+                                case 'e':
+                                case 'f':
+                                    wValue = wValue - (byte)'a' + 10;
+                                    break;
+                                case 'A':
+                                case 'B':
+                                case 'C':
+                                case 'D':
+                                case 'E':
+                                case 'F':
+                                    wValue = wValue - 'A' + 10;
+                                    break;
+                                default:
+                                    wBreak = true;
+                                    this.activeValues.Seek(-1, System.IO.SeekOrigin.Current);
+                                    break;
+                            }
+                            if (!wBreak)
+                            {
+                                activeValues[wIndex++] = (byte)(wHexValue + wValue);
+                            }
+                        }
+                        break;
+                    default:
+                        activeValues[wIndex++] = (byte)wValue;
+                        break;
+                }
+                if (wBreak)
+                    break;
+            }
+            return wIndex;
+        }
+
+        /// <summary>
+        /// Reads a literal string body after its opening '(' has been consumed, so the nesting
+        /// count starts at 1. Unescaped '(' and ')' pairs are copied into the buffer. Only the ')'
+        /// that brings the count back to zero ends the string, and that ')' is not stored. Returns
+        /// the number of bytes written, or the buffer length if the buffer fills before the closing
+        /// parenthesis.
+        /// </summary>
+        internal int OrderProcess( byte[] activeValues )
+        {
+            int wIndex = 0;
+            int wResult = activeValues.Length;
+            int wBraceCount = 1;
+            int wOctalValue;
+            int wValue = 0;
+
+            while (wIndex < activeValues.Length)
+            {
+                wValue = this.activeValues.ReadByte();
+                switch (wValue)
+                {
+                    case -1:
+                        wResult = wIndex;
+                        wIndex = activeValues.Length;
+                        break;
+                    case '(':
+                        wBraceCount++;
+                        activeValues[wIndex++] = (byte)wValue;
+                        break;
+                    case ')':
+                        wBraceCount--;
+                        if (wBraceCount == 0)
+                        {
+                            wResult = wIndex;
+                            wIndex = activeValues.Length;
+                        }
+                        else
+                            activeValues[wIndex++] = (byte)wValue;
+                        break;
+                    case '\\':
+                        wValue = this.activeValues.ReadByte();
+                        switch (wValue)
+                        {
+                            case -1:
+                                wResult = wIndex;
+                                wIndex = activeValues.Length;
+                                break;
+                            // A backslash before LF is also a line continuation and stores
+                            // nothing.
+                            case (byte)'\n':
+                                break;
+                            case (byte)'b':
+                                activeValues[wIndex++] = (byte)'\b';
+                                break;
+                            case (byte)'(':
+                                activeValues[wIndex++] = (byte)'(';
+                                break;
+                            case (byte)')':
+                                activeValues[wIndex++] = (byte)')';
+                                break;
+                            case (byte)'n':
+                                activeValues[wIndex++] = (byte)'\n';
+                                break;
+                            case (byte)'r':
+                                activeValues[wIndex++] = (byte)'\r';
+                                break;
+                            case (byte)'t':
+                                activeValues[wIndex++] = (byte)'\t';
+                                break;
+                            case (byte)'f':
+                                activeValues[wIndex++] = (byte)'\f';
+                                break;
+                            case (byte)'\\':
+                                activeValues[wIndex++] = (byte)'\\';
+                                break;
+                            case (byte)'0':
+                            case (byte)'1':
+                            case (byte)'2':
+                            case (byte)'3':
+                            case (byte)'4':
+                            case (byte)'5':
+                            case (byte)'6':
+                            case (byte)'7':
+                            case (byte)'8':
+                            case (byte)'9':
+                                // Up to three digits after the backslash are combined in base 8.
+                                // For example, "\101" gives 1*64 + 0*8 + 1 = 65. The value is cast
+                                // to byte, so larger results keep only their low 8 bits.
+                                wOctalValue = (wValue - 48);
+
+                                wValue = this.activeValues.ReadByte();
+
+                                if ((wValue >= (byte)'0') && (wValue <= (byte)'9'))
+                                {
+                                    wOctalValue = wOctalValue * 8 + (wValue - 48);
+
+                                    wValue = this.activeValues.ReadByte();
+
+                                    if ((wValue >= (byte)'0') && (wValue <= (byte)'9'))
+                                    {
+                                        wOctalValue = wOctalValue * 8 + (wValue - 48);
+                                    } else if (wValue != -1)
+                                        this.activeValues.Seek(-1, System.IO.SeekOrigin.Current);
+                                } else if (wValue != -1)
+                                    this.activeValues.Seek(-1, System.IO.SeekOrigin.Current);
+
+                                activeValues[wIndex++] = (byte)wOctalValue;
+                                break;
+                            // A backslash followed by CR, or by CR LF, is a line continuation and
+                            // adds nothing to the string. A byte after the CR that is not LF is
+                            // pushed back.
+                            case (byte)'\r':
+                                wValue = this.activeValues.ReadByte();
+                                if ((wValue == (byte)'\n') || (wValue == -1)) 
+                                {
+                                    break;
+                                }
+                                else
+                                {
+                                    this.activeValues.Seek(-1, System.IO.SeekOrigin.Current);
+                                }
+                                break;
+                            // For any other escaped byte the backslash is dropped and the byte is
+                            // kept as it is.
+                            default:
+                                activeValues[wIndex++] = (byte)wValue;
+                                break;
+                        }
+                        break;
+                    default:
+                        activeValues[wIndex++] = (byte)wValue;
+                        break;
+                }
+            }
+
+            return wResult;
+        }
+
+        /// <summary>
+        /// Reads a hex string body after its opening '&lt;'. Pairs of hex digits become one byte
+        /// each, other bytes are skipped, and '&gt;' ends the string. For example, "4 8&gt;" yields
+        /// 0x48. If the digit count is odd, the last digit is held in the stored value and is never
+        /// written.
+        /// </summary>
+        internal int RegisterXmlFile( byte[] activeValues )
+        {
+            int wIndex = 0;
+            int wResult = activeValues.Length;
+            bool wDigit = false;
+            int wStoredValue = 0;
+            int wValue;
+
+            while (wIndex < activeValues.Length)
+            {
+                wValue = this.activeValues.ReadByte();
+                switch (wValue)
+                {
+                    case -1: // special case
+                        wResult = wIndex;
+                        wIndex = activeValues.Length;
+                        break;
+                    case (byte)'0':
+                    case (byte)'1':
+                    case (byte)'2':
+                    case (byte)'3':
+                    case (byte)'4':
+                    case (byte)'5':
+                    case (byte)'6':
+                    case (byte)'7':
+                    case (byte)'8':
+                    case (byte)'9':
+                    case (byte)'A':
+                    case (byte)'B':
+                    case (byte)'C':
+                    case (byte)'D':
+                    case (byte)'E':
+                    case (byte)'F':
+                    case (byte)'a':
+                    case (byte)'b':
+                    case (byte)'c':
+                    case (byte)'d':
+                    case (byte)'e':
+                    case (byte)'f':
+                        if (wDigit)
+                        {
+                            activeValues[wIndex] = (byte)(wStoredValue * 16 + PrintServer(wValue));
+                            wIndex++;
+                        }
+                        else
+                            wStoredValue = PrintServer(wValue);
+                        // Flips between the high nibble and the low nibble. A byte is written only
+                        // when the low nibble arrives.
+                        wDigit = !wDigit;
+                        break;
+                    case (byte)'>':
+                        wResult = wIndex;
+                        wIndex = activeValues.Length;
+                        break;
+                    default: // ignore it
+                        break;
+                }
+            }
+            return wResult;
+        }
+
+        /// <summary>
+        /// Returns the next token's bytes in the buffer, with its kind in the out value. Whitespace
+        /// and comments are skipped first. Single-character tokens return a length of zero, and so
+        /// do some two-character ones.
+        /// </summary>
+        internal int InsertActivity( byte[] activeValues, out PdfTokenType lastUri )
+        {
+            int wLength = 0;
+            int wValue = 0;
+            bool wBreak = true;
+
+            while (wBreak)
+            {
+                wValue = this.activeValues.ReadByte();
+                switch (wValue)
+                {
+                    case -1: // special case
+                        lastUri = PdfTokenType.EndOfFile;
+                        return wLength;
+                    case 0: // null character.
+                    case 9: // HTAB (ht) 
+                    case 10: // Line Feed ('\n') 
+                    case 12: // Form Feed ('\f') 
+                    case 13: // Carriage Return ('\r') 
+                    case 32: // White space
+                        // Whitespace is skipped as a run, and scanning then resumes with the byte
+                        // that follows.
+                        OrderDrive();
+                        continue;
+                    // A comment runs to the end of the line and produces no token.
+                    case '%': // PERCENT SIGN
+                        ChangeToolbar();
+                        continue;
+                    case '(':
+                        // Only a literal string or hex string token gives the string kind; the
+                        // buffer then holds the decoded bytes.
+                        wLength = OrderProcess(activeValues);
+                        lastUri = PdfTokenType.String;
+                        return wLength;
+                    // A stray ')' leaves the loop, so the method returns -1 with this kind.
+                    case ')':
+                        lastUri = PdfTokenType.Invalid;
+                        wBreak = false;
+                        break;
+                    // "<<" is a dictionary start. A single '<' begins a hex string, so the byte
+                    // after it is pushed back before decoding.
+                    case '<':
+                        wValue = this.activeValues.ReadByte();
+                        if (wValue == '<')
+                        {
+                            lastUri = PdfTokenType.DictionaryStart;
+                        } else {
+                            this.activeValues.Seek(-1, System.IO.SeekOrigin.Current);
+                            wLength = RegisterXmlFile(activeValues);
+                            lastUri = PdfTokenType.String;
+                        }
+                        return wLength;
+                    // ">>" is a dictionary end. A lone '>' is given the same kind as ')' and ends
+                    // the loop. The byte read after it is not pushed back.
+                    case '>':
+                        wValue = this.activeValues.ReadByte();
+                        if (wValue == '>')
+                        {
+                            lastUri = PdfTokenType.DictionaryEnd;
+                            return wLength;
+                        }
+                        lastUri = PdfTokenType.Invalid;
+                        wBreak = false;
+                        break;
+                    case '[': // LEFT SQUARE BRACKET
+                        lastUri = PdfTokenType.ArrayStart;
+                        return wLength;
+                    case ']': // RIGHT SQUARE BRACKET
+                        lastUri = PdfTokenType.ArrayEnd;
+                        return wLength;
+                    case '{': // LEFT CURLY BRACKET
+                        lastUri = PdfTokenType.ProcedureStart;
+                        return wLength;
+                    case '}': // RIGHT CURLY BRACKET
+                        lastUri = PdfTokenType.ProcedureEnd;
+                        return wLength;
+                    case '/':
+                        wLength = CheckQueue(activeValues);
+                        lastUri = PdfTokenType.Name;
+                        return wLength;
+                    case '+':
+                    case '-':
+                    case '.':
+                    case '0':
+                    case '1':
+                    case '2':
+                    case '3':
+                    case '4':
+                    case '5':
+                    case '6':
+                    case '7':
+                    case '8':
+                    case '9':
+                        this.activeValues.Seek(-1, System.IO.SeekOrigin.Current);
+                        wLength = InsertClient(activeValues, out lastUri);
+                        return wLength;
+                    // Any other byte begins a bare word. It is read like a name and then matched
+                    // against the keyword table. Words not in the table get the fallback kind.
+                    default:
+                        this.activeValues.Seek(-1, System.IO.SeekOrigin.Current);
+                        wLength = CheckQueue(activeValues);
+                        lastUri = NavigateClient(activeValues, wLength);
+                        return wLength;
+                }
+            }
+            lastUri = PdfTokenType.Invalid;
+            return -1;
+        }
+    }
+}

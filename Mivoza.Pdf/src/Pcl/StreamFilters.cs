@@ -1,0 +1,914 @@
+namespace Mivoza.Pdf.Pcl
+{
+    using Mivoza.Pdf.Core;
+    using Mivoza.Pdf.Core.Cos;
+    using System;
+    using System.IO;
+
+    /// <summary>
+    /// PDF stream filters processor.
+    /// </summary>
+    internal class StreamFilters
+    {
+        /// <summary>
+        /// Decodes data using the specified filters.
+        /// </summary>
+        /// <param name="activeValues">Encoded data stream.</param>
+        /// <param name="lastUri">Filter names.</param>
+        /// <param name="activeGenerator">Original filters parameters.</param>
+        internal static PdfBlockStream Build(Stream activeValues, PdfCosArray lastUri, PdfCosArray activeGenerator)
+        {
+            PdfBlockStream value = new PdfBlockStream();
+            Build(activeValues, lastUri, activeGenerator, false, ref value);
+            return value;
+        }
+
+        /// <summary>
+        /// Decodes data using the specified filters.
+        /// </summary>
+        /// <param name="activeValues">Original Pdf stream content.</param>
+        /// <param name="lastUri">Original Pdf stream filters.</param>
+        /// <param name="activeGenerator">Original Pdf stream filters parameters.</param>
+        /// <param name="nameCollection">Flag passed to the flate and DCT decoders.</param>
+        /// <param name="activePath">A result of stream filtering, e.g. decoding.</param>
+        internal static void Build(Stream activeValues, PdfCosArray lastUri, PdfCosArray activeGenerator, bool nameCollection, ref PdfBlockStream activePath)
+        {
+            Stream result = activeValues;
+            if (lastUri != null && lastUri.Length > 0)
+            {
+                PdfBlockStream source = activeValues as PdfBlockStream;
+                PdfBlockStream target = new PdfBlockStream();
+                PdfBlockStream swap = null;
+                bool filterKnown = true;
+                bool decoded = false;
+                for (int index = 0; index < lastUri.Length; index++)
+                {
+                    if (index > 0)
+                    {
+                        if (filterKnown)
+                        {
+                            if (object.ReferenceEquals(source, activeValues))
+                            {
+                                source = new PdfBlockStream();
+                            }
+                            swap = source;
+                            source = target;
+                            target = swap;
+                            target.SetLength(0L, false);
+                        }
+                    }
+                    filterKnown = true;
+                    string filterName = lastUri[index].ToString();
+                    if (filterName == "/ASCIIHexDecode" || filterName == "/AHx")
+                    {
+                        PrintServer(source, target);
+                        decoded = true;
+                    }
+                    else if (filterName == "/ASCII85Decode" || filterName == "/A85")
+                    {
+                        NavigateClient(source, target);
+                        decoded = true;
+                    }
+                    else if (filterName == "/RunLengthDecode" || filterName == "/RL")
+                    {
+                        SplitPage(source, target);
+                        decoded = true;
+                    }
+                    else if (filterName == "/FlateDecode" || filterName == "/Fl")
+                    {
+                        if (nameCollection)
+                        {
+                            ChangeToolbar(source, target);
+                        }
+                        else
+                        {
+                            InsertClient(source, target);
+                        }
+
+                        PdfCosDictionary flateParms = activeGenerator[index] as PdfCosDictionary;
+                        if (flateParms != null)
+                        {
+                            if (object.ReferenceEquals(source, activeValues))
+                            {
+                                source = new PdfBlockStream();
+                            }
+                            swap = source;
+                            source = target;
+                            target = swap;
+
+                            target.SetLength(0L, false);
+                            OrderProcess(source, flateParms, target);
+                        }
+                        decoded = true;
+                    }
+                    else if (filterName == "/CCITTFaxDecode" || filterName == "/CCF")
+                    {
+                        CcittFaxDecodeFilter ccdf = new CcittFaxDecodeFilter(activeGenerator[index] as PdfCosDictionary);
+                        ccdf.Decode(source, target);
+                        decoded = true;
+                    }
+                    else if (filterName == "/JBIG2Decode" || filterName == "/JBIG2")
+                    {
+                        try
+                        {
+                            Jbig2Decoder jbig2decode = new Jbig2Decoder(activeGenerator[index] as PdfCosDictionary);
+                            jbig2decode.Decode(source, target);
+                        }
+                        catch
+                        {
+                            target.SetLength(0L, false);
+                        }
+
+                        decoded = true;
+                    }
+                    else if (filterName == "/DCTDecode" || filterName == "/DCT")
+                    {
+                        DctDecodeFilter dctdecode = new DctDecodeFilter(activeGenerator[index] as PdfCosDictionary);
+                        dctdecode.NavigateClient = nameCollection;
+                        dctdecode.Decode(source, target, false);
+                        decoded = true;
+                    }
+                    else if (filterName == "/JPXDecode" || filterName == "/JPX")
+                    {
+                        try
+                        {
+                            Jpeg2000Decoder jpxDecode = new Jpeg2000Decoder();
+                            jpxDecode.Decode(source, target);
+                        }
+                        catch (Exception)
+                        {
+                            target.SetLength(0L, false);
+                        }
+
+                        decoded = true;
+                    }
+                    else if (filterName == "/LZWDecode" || filterName == "/LZW")
+                    {
+                        LzwDecoder lzwdecode = new LzwDecoder(activeGenerator[index] as PdfCosDictionary);
+                        lzwdecode.RegisterXmlFile();
+                        try
+                        {
+                            lzwdecode.InsertActivity(source, target);
+                        }
+                        catch
+                        {
+                            // we are not interested in these kind of exceptions.    
+                        }
+
+                        decoded = true;
+                    }
+                    else
+                    {
+                        filterKnown = false;
+                    }
+                }
+
+                if (object.ReferenceEquals(source, activeValues) && !decoded)
+                {
+                    result = source;
+                }
+                else
+                {
+                    result = target;
+                }
+            }
+            else
+            {
+                result = activeValues as PdfBlockStream;
+            }
+
+            if (result != null && lastUri != null && lastUri.Length > 0)
+            {
+                result.Position = 0L;
+            }
+
+            activePath = result as PdfBlockStream;
+        }
+
+        /// <summary>
+        /// Decodes data encoded with a run length encoding scheme.
+        /// </summary>
+        /// <param name="activeValues">Encoded data stream.</param>
+        /// <param name="lastUri">Decoded data stream.</param>
+        internal static void SplitPage(Stream activeValues, PdfBlockStream lastUri)
+        {
+            byte[] buf = new byte[128];
+
+            int length = 0;
+            int data = 0;
+            while (true)
+            {
+                length = activeValues.ReadByte();
+                if (length == 128 || length == -1)
+                {
+                    break;
+                }
+                else if (length < 128)
+                {
+                    data = activeValues.Read(buf, 0, length + 1);
+                    lastUri.Write(buf, 0, data);
+                    if (data != length + 1)
+                    {
+                        break;
+                    }
+                }
+                else
+                {
+                    data = activeValues.ReadByte();
+                    if (data == -1)
+                    {
+                        break;
+                    }
+                    for (int i = 0; i < 257 - length; i++)
+                    {
+                        lastUri.WriteByte((byte)data);
+                    }
+                }
+            }
+            lastUri.Position = 0;
+        }
+
+        /// <summary>
+        /// Decodes data encoded in an ASCII hexadecimal representation.
+        /// </summary>
+        /// <param name="activeValues">Encoded data stream.</param>
+        /// <param name="lastUri">Decoded data stream.</param>
+        internal static void PrintServer(Stream activeValues, PdfBlockStream lastUri)
+        {
+            int first = 0;
+            int second = 0;
+
+            int data = 0;
+            bool outerLoopBreak = false;
+            while (true)
+            {
+                data = activeValues.ReadByte();
+                if (data < 0)
+                {
+                    break;
+                }
+
+                if (PdfLexer.SplitPage(data))
+                {
+                    if (!outerLoopBreak)
+                    {
+                        first = PdfLexer.PrintServer(data);
+                        outerLoopBreak = true;
+                    }
+                    else
+                    {
+                        second = PdfLexer.PrintServer(data);
+                        second = (first << 4) | second;
+                        lastUri.WriteByte((byte)second);
+                        outerLoopBreak = false;
+                    }
+                }
+                else if (data == 62)//'>'
+                {
+                    if (outerLoopBreak)
+                    {
+                        second = first << 4;
+                        lastUri.WriteByte((byte)second);
+                    }
+
+                    break;
+                }
+                else if (!PdfSyntaxHelper.IsWhiteSpace(data))
+                {
+                    break;
+                }
+            }
+            
+            lastUri.Position = 0;
+        }
+
+        /// <summary>
+        /// Decodes data encoded in an ASCII base-85 representation.
+        /// </summary>
+        /// <param name="activeValues">Encoded data stream.</param>
+        /// <param name="lastUri">Decoded data stream.</param>
+        internal static void NavigateClient(Stream activeValues, PdfBlockStream lastUri)
+        {
+            int count = 0;
+            int tuple = 0;
+
+            while (true)
+            {
+                int data = activeValues.ReadByte();
+                if (data < 0)
+                {
+                    break;
+                }
+
+                if (data >= '!' && data <= 'u')
+                {
+                    if (count == 4)
+                    {
+                        tuple = tuple * 85 + (data - '!');
+                        lastUri.WriteByte((byte)((tuple >> 24) & 0xff));
+                        lastUri.WriteByte((byte)((tuple >> 16) & 0xff));
+                        lastUri.WriteByte((byte)((tuple >> 8) & 0xff));
+                        lastUri.WriteByte((byte)((tuple) & 0xff));
+                        tuple = 0;
+                        count = 0;
+                    }
+                    else
+                    {
+                        tuple = tuple * 85 + (data - '!');
+                        count++;
+                    }
+                }
+                else if (data == 'z' && count == 0)
+                {
+                    lastUri.WriteByte((byte)0);
+                    lastUri.WriteByte((byte)0);
+                    lastUri.WriteByte((byte)0);
+                    lastUri.WriteByte((byte)0);
+                }
+                else if (data == '~')
+                {
+                    data = activeValues.ReadByte();
+
+                    switch (count)
+                    {
+                        case 2:
+                            tuple = tuple * (85 * 85 * 85) + 0xffffff;
+                            lastUri.WriteByte((byte)((tuple >> 24) & 0xff));
+                            break;
+                        case 3:
+                            tuple = tuple * (85 * 85) + 0xffff;
+                            lastUri.WriteByte((byte)((tuple >> 24) & 0xff));
+                            lastUri.WriteByte((byte)((tuple >> 16) & 0xff));
+                            break;
+                        case 4:
+                            tuple = tuple * (85) + 0xff;
+                            lastUri.WriteByte((byte)((tuple >> 24) & 0xff));
+                            lastUri.WriteByte((byte)((tuple >> 16) & 0xff));
+                            lastUri.WriteByte((byte)((tuple >> 8) & 0xff));
+                            break;
+                    }
+
+                    // end of encoded data.
+                    break;
+                }
+                else if (!PdfSyntaxHelper.IsWhiteSpace(data))
+                {
+                    break;
+                }
+            }
+
+            lastUri.Position = 0L;
+        }
+
+        private static void OrderDrive(Stream activeValues, PdfBlockStream lastUri, FlateCodecMode activeGenerator)
+        {
+            int length = 4096;
+            byte[] bytes = new byte[length];
+            ZlibCodec encoderStream = new ZlibCodec(lastUri, activeGenerator, FlateCompressionLevel.parentUri);
+
+            try
+            {
+                int readCount = activeValues.Read(bytes, 0, length);
+                while (readCount > 0)
+                {
+                    encoderStream.Write(bytes, 0, readCount);
+                    readCount = activeValues.Read(bytes, 0, length);
+                }
+
+                encoderStream.Finish();
+                encoderStream.Close();
+            }
+            catch
+            {
+            }
+
+            lastUri.Position = 0L;
+        }
+
+        private static void ChangeToolbar(Stream activeValues, PdfBlockStream lastUri)
+        {
+            int length = 4096;
+            int count = 0;
+            byte[] bytes = new byte[length];
+            ZlibCodec encoderStream = new ZlibCodec(lastUri, FlateCodecMode.Decompress, FlateCompressionLevel.parentUri);
+
+            int readCount = activeValues.Read(bytes, 0, length);
+            while (readCount > 0)
+            {
+                count = encoderStream.Write(bytes, 0, readCount);
+                if (count > 0)
+                {
+                    activeValues.Position = activeValues.Position - count;
+                    break;
+                }
+
+                readCount = activeValues.Read(bytes, 0, length);
+            }
+               
+
+            encoderStream.Finish();
+            encoderStream.Close();
+            lastUri.Position = 0L;
+        }
+
+        internal static PdfBlockStream InsertClient(Stream activeValues)
+        {
+            PdfBlockStream activeValue = new PdfBlockStream();
+            OrderDrive(activeValues, activeValue, FlateCodecMode.Decompress);
+            return activeValue;
+        }
+
+        internal static void InsertClient(Stream activeValues, PdfBlockStream lastUri)
+        {
+            OrderDrive(activeValues, lastUri, FlateCodecMode.Decompress);
+        }
+
+        internal static PdfBlockStream CheckQueue(Stream activeValues)
+        {
+            activeValues.Position = 0L;
+
+            PdfBlockStream activeValue = new PdfBlockStream();
+            OrderDrive(activeValues, activeValue, FlateCodecMode.Compress);
+            return activeValue;
+        }
+
+        internal static void CheckQueue(Stream activeValues, PdfBlockStream lastUri)
+        {
+            activeValues.Position = 0L;
+            OrderDrive(activeValues, lastUri, FlateCodecMode.Compress);
+        }
+
+
+        /// <summary>
+        /// Reverses the predictor applied to the decoded data.
+        /// </summary>
+        /// <param name="activeValues">Decoded data stream.</param>
+        /// <param name="lastUri">Filter parameters.</param>
+        /// <param name="activeGenerator">Output data stream.</param>
+        internal static void OrderProcess(Stream activeValues, PdfCosDictionary lastUri, PdfBlockStream activeGenerator)
+        {
+            int predictor = lastUri.GetIntValue("/Predictor", 0);
+
+            int bitsPerComponent = lastUri.GetIntValue("/BitsPerComponent", 8);
+            int colors = lastUri.GetIntValue("/Colors", 1);
+            int colums = lastUri.GetIntValue("/Columns", 1);
+
+            // parameters that do not describe a row leave the data as it is.
+            if (predictor > 1 && (bitsPerComponent < 1 || colors < 1 || colums < 1 || (long)bitsPerComponent * colors * colums + 7 > int.MaxValue))
+            {
+                predictor = 1;
+            }
+
+            // bytes per tuple.
+            int bpt = (bitsPerComponent * colors * colums + 7) / 8;
+            int bptNonInterlaced = (bitsPerComponent * colors + 7) / 8;
+
+            switch (predictor)
+            {
+                case 0: // tiff or png None
+                    {
+                        (activeValues as PdfBlockStream).WriteTo(activeGenerator);
+                    }
+
+                    break;
+                case 1: // no prediction
+                    {
+                        byte[] buffer = new byte[0x10000];
+                        while (true)
+                        {
+                            int count = activeValues.Read(buffer, 0, buffer.Length);
+                            if (count <= 0)
+                            {
+                                break;
+                            }
+                            activeGenerator.Write(buffer, 0, count);
+                        }
+                    }
+
+                    break;
+                case 2: // tiff
+                    {
+                        RegisterXmlFile(activeValues, bpt, colums, colors, bitsPerComponent, activeGenerator);
+                    }
+
+                    break;
+                case 10: // PNG None
+                case 11: // PNG Sub
+                case 12: // PNG Up
+                case 13: // PNG Average
+                case 14: // PNG Paeth
+                case 15: // PNG Optimum
+                    {
+                        InsertActivity(activeValues, bpt, bptNonInterlaced, activeGenerator);
+                    }
+
+                    break;
+            }
+
+            activeGenerator.Position = 0L;
+        }
+
+
+        /// <summary>
+        /// Reverses the TIFF predictor.
+        /// </summary>
+        /// <param name="activeValues">Encoded data stream.</param>
+        ///<param name="lastUri">Bytes per row.</param>
+        ///<param name="activeGenerator">Number of columns.</param>
+        ///<param name="nameCollection">Number of color components.</param>
+        ///<param name="activePath">Number of bits per color component.</param>
+        /// <param name="optionsDisposed">Decoded data stream.</param>
+        private static void RegisterXmlFile(Stream activeValues, int lastUri, int activeGenerator, int nameCollection, int activePath, PdfBlockStream optionsDisposed)
+        {
+            byte[] bufLast = new byte[lastUri];
+            byte[] bufCurrent = new byte[lastUri];
+
+            int off = 0;
+            int[] pix = new int[Math.Max(nameCollection, 16)]; // table of pixel value for previous row.
+
+            int row;
+            int col;
+            for (col = 0; col < nameCollection; col++)
+            {
+                pix[col] = 0;
+            }
+
+            while (true)
+            {
+                off = activeValues.Read(bufLast, 0, bufLast.Length);
+                if (off < bufLast.Length)
+                {
+                    break;
+                }
+
+                for (row = 0; row < activeGenerator; row++)
+                {
+                    col = 0;
+                    for (; col < nameCollection; col++)
+                    {
+                        int pixOffset = 0;
+                        int curOffset = row * nameCollection + col;
+                        int bitOffset;
+                        int pixOrig;
+                        switch (activePath)
+                        {
+                            case 1:
+                                pixOffset = (bufLast[curOffset / 8] >> (7 - (curOffset & 7)) & 1);
+                                break;
+                            case 2:
+                                pixOffset = (bufLast[curOffset / 4] >> ((3 - (curOffset & 3)) << 1)) & 3;
+                                break;
+                            case 4:
+                                pixOffset = (bufLast[curOffset / 2] >> ((1 - (curOffset & 1)) << 2)) & 15;
+                                break;
+                            case 8:
+                                pixOffset = bufLast[curOffset];
+                                break;
+                            case 3:
+                            case 5:
+                            case 6:
+                            case 7:
+                                break;
+                            default:
+                                break;
+                        }
+
+                        pixOrig = pixOffset + pix[col];
+                        bitOffset = pixOrig % (1 << activePath);
+
+                        switch (activePath)
+                        {
+                            case 1:
+                                bufCurrent[curOffset / 8] |= (byte)((bitOffset << (7 - (curOffset & 7))));
+                                break;
+                            case 2:
+                                bufCurrent[curOffset / 4] |= (byte)(bitOffset << ((3 - (curOffset & 3)) << 1));
+                                break;
+                            case 4:
+                                bufCurrent[curOffset / 2] |= (byte)(bitOffset << ((1 - (curOffset & 1)) << 2));
+                                break;
+                            case 8:
+                                bufCurrent[curOffset] = (byte)bitOffset;
+                                break;
+                            case 3:
+                            case 5:
+                            case 6:
+                            case 7:
+                                break;
+                            default:
+                                break;
+                        }
+
+                        pix[col] = bitOffset;
+                    }
+                }
+                optionsDisposed.Write(bufCurrent, 0, (int)bufCurrent.Length);
+                Array.Clear(bufCurrent, 0, bufCurrent.Length);
+                Array.Clear(pix, 0, pix.Length);
+            }
+        }
+
+        private static void InsertActivity(Stream activeValues, int lastUri, int activeGenerator, PdfBlockStream nameCollection)
+        {
+            byte[] prev = new byte[lastUri];
+            byte[] curr = new byte[lastUri];
+            byte[] decoded = new byte[lastUri];
+
+            activeValues.Position = 0;
+
+            int filterMethod = 0;
+
+            bool doLoop = true;
+            while (doLoop)
+            {
+                filterMethod = activeValues.ReadByte();
+
+                int readCount = activeValues.Read(prev, 0, lastUri);
+                switch (filterMethod)
+                {
+                    case 0: // None
+                        {
+                            System.Buffer.BlockCopy(prev, 0, curr, 0, lastUri);
+                            System.Buffer.BlockCopy(curr, 0, decoded, 0, lastUri);
+                        }
+
+                        break;
+                    case 1: // Sub
+                        {
+                            for (int index = 0; index < activeGenerator; index++)
+                            {
+                                curr[index] = prev[index];
+                            }
+
+                            for (int index = activeGenerator; index < lastUri; index++)
+                            {
+                                curr[index] = (byte)(prev[index] + curr[index - activeGenerator]);
+                            }
+
+                            System.Array.Copy(curr, decoded, lastUri);
+                        }
+
+                        break;
+                    case 2: // Up
+                        {
+                            for (int index = 0; index < lastUri; index++)
+                            {
+                                curr[index] = (byte)(prev[index] + decoded[index]);
+                            }
+
+                            System.Array.Copy(curr, decoded, lastUri);
+                        }
+
+                        break;
+                    case 3: // Average
+                        {
+                            for (int index = 0; index < activeGenerator; index++)
+                            {
+                                curr[index] = (byte)(prev[index] + decoded[index] / 2);
+                            }
+
+                            for (int index = activeGenerator; index < lastUri; index++)
+                            {
+                                curr[index] = (byte)(prev[index] + (curr[index - activeGenerator] + decoded[index]) / 2);
+                            }
+
+                            System.Array.Copy(curr, decoded, lastUri);
+                        }
+
+                        break;
+                    case 4: // Paeth
+                        {
+                            for (int index = 0; index < activeGenerator; index++)
+                            {
+                                curr[index] = (byte)(prev[index] + SelectConfig(0, decoded[index], 0));
+                            }
+
+                            for (int index = activeGenerator; index < lastUri; index++)
+                            {
+                                curr[index] = (byte)(prev[index] + SelectConfig(curr[index - activeGenerator], decoded[index], decoded[index - activeGenerator]));
+                            }
+
+                            System.Array.Copy(curr, decoded, lastUri);
+                        }
+
+                        break;
+                    default:
+                        {
+                            doLoop = false;
+                        }
+
+                        break;
+                }
+
+                if (doLoop)
+                {
+                    nameCollection.Write(decoded, 0, lastUri);
+                }
+                if (readCount < lastUri)
+                {
+                    doLoop = false;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Decodes interlaced PNG predicted data.
+        /// </summary>
+        /// <param name="activeValues">Original data stream.</param>
+        /// <param name="lastUri">Number of pixels per line.</param>
+        /// <param name="activeGenerator">Number of rows.</param>
+        /// <param name="nameCollection">Number of bytes per pixel.</param>
+        /// <param name="activePath">Output data stream.</param>
+        /// <returns>Decoded data.</returns>
+        internal static PdfBlockStream ReplaceDatabase(Stream activeValues, int lastUri, int activeGenerator, int nameCollection, PdfBlockStream activePath)
+        {
+            int[] width = new int[7];
+            int[] height = new int[7];
+
+            width[0] = ((lastUri - 1) / 8) + 1;
+            height[0] = ((activeGenerator - 1) / 8) + 1;
+
+            width[1] = ((lastUri - 5) / 8) + 1;
+            height[1] = ((activeGenerator - 1) / 8) + 1;
+
+            width[2] = ((lastUri - 1) / 4) + 1;
+            height[2] = ((activeGenerator - 5) / 8) + 1;
+
+            width[3] = ((lastUri - 3) / 4) + 1;
+            height[3] = ((activeGenerator - 1) / 4) + 1;
+
+            width[4] = ((lastUri - 1) / 2) + 1;
+            height[4] = ((activeGenerator - 3) / 4) + 1;
+
+            width[5] = ((lastUri - 2) / 2) + 1;
+            height[5] = ((activeGenerator - 1) / 2) + 1;
+
+            width[6] = lastUri;
+            height[6] = ((activeGenerator - 2) / 2) + 1;
+
+            PdfBlockStream decoded = new PdfBlockStream();
+            for (int pass = 0; pass < 7; pass++)
+            {
+                int len = width[pass] * nameCollection;
+                byte[] prev = new byte[len];
+                byte[] curr = new byte[len];
+                byte[] buff = new byte[len];
+
+                int i = 0;
+                int filter = 0;
+                while (i < height[pass])
+                {
+                    filter = (int)activeValues.ReadByte();
+                    activeValues.Read(prev, 0, len);
+
+                    i++;
+
+                    switch (filter)
+                    {
+                        case 0:
+                            System.Buffer.BlockCopy(prev, 0, buff, 0, len);
+                            System.Buffer.BlockCopy(buff, 0, curr, 0, len);
+                            break;
+                        case 1:
+                            for (int k = 0; k < nameCollection; k++)
+                            {
+                                buff[k] = prev[k];
+                            }
+                            for (int k = nameCollection; k < len; k++)
+                            {
+                                buff[k] = (byte)(prev[k] + (buff[k - nameCollection]));
+                            }
+
+                            System.Array.Copy(buff, curr, len);
+                            break;
+                        case 2:
+                            for (int k = 0; k < len; k++)
+                            {
+                                buff[k] = (byte)(prev[k] + curr[k]);
+                            }
+
+                            System.Array.Copy(buff, curr, len);
+                            break;
+                        case 3:
+                            for (int k = 0; k < nameCollection; k++)
+                            {
+                                buff[k] = (byte)(prev[k] + (curr[k] / 2));
+                            }
+
+                            for (int k = nameCollection; k < len; k++)
+                            {
+                                buff[k] = (byte)(prev[k] + (buff[k - nameCollection] + curr[k]) / 2);
+                            }
+
+                            System.Array.Copy(buff, curr, len);
+                            break;
+                        case 4:
+                            for (int k = 0; k < nameCollection; k++)
+                            {
+                                buff[k] = (byte)(prev[k] + SelectConfig(0, curr[k], 0));
+                            }
+
+                            for (int k = nameCollection; k < len; k++)
+                            {
+                                buff[k] = (byte)(prev[k] + SelectConfig(buff[k - nameCollection], curr[k], curr[k - nameCollection]));
+                            }
+
+                            System.Array.Copy(buff, curr, len);
+                            break;
+                        default:
+                            break;
+                    }
+
+                    decoded.Write(buff, 0, len);
+                }
+            }
+
+            // decode
+            decoded.Position = 0;
+            activePath.SetLength(lastUri * activeGenerator * nameCollection);
+
+            byte[] bit = new byte[nameCollection];
+            int xPos = 0;
+            int yPos = 0;
+
+            for (int pass = 0; pass < 7; pass++)
+            {
+                for (int column = 0; column < height[pass]; column++)
+                {
+                    for (int row = 0; row < width[pass]; row++)
+                    {
+                        decoded.Read(bit, 0, bit.Length);
+                        switch (pass)
+                        {
+                            case 0:
+                                xPos = 8 * row;
+                                yPos = 8 * column;
+                                break;
+                            case 1:
+                                xPos = 8 * row + 4;
+                                yPos = 8 * column;
+                                break;
+                            case 2:
+                                xPos = 4 * row;
+                                yPos = 8 * column + 4;
+                                break;
+                            case 3:
+                                xPos = 4 * row + 2;
+                                yPos = 4 * column;
+                                break;
+                            case 4:
+                                xPos = 2 * row;
+                                yPos = 4 * column + 2;
+                                break;
+                            case 5:
+                                xPos = 2 * row + 1;
+                                yPos = 2 * column;
+                                break;
+                            case 6:
+                                xPos = row;
+                                yPos = 2 * column + 1;
+                                break;
+                            default:
+                                break;
+                        }
+
+                        activePath.Position = ((yPos * lastUri + xPos) * nameCollection);
+                        activePath.Write(bit, 0, bit.Length);
+                    }
+                }
+            }
+
+            return activePath;
+        }
+
+
+        /// <summary>
+        /// Paeth predictor: returns the neighboring value closest to left + above - upper left.
+        /// </summary>
+        /// <param name="activeValues">Left value.</param>
+        /// <param name="lastUri">Above value.</param>
+        /// <param name="activeGenerator">Upper left value.</param>
+        /// <returns>Determined value.</returns>
+        private static int SelectConfig(int activeValues, int lastUri, int activeGenerator)
+        {
+            int p = (lastUri - activeGenerator);
+            int pa = (activeValues - activeGenerator);
+            int pb = p + pa;
+
+            int lab = (p < 0 ? -p : p);
+            int lab2 = (pa < 0 ? -pa : pa);
+            int lab3 = (pb < 0 ? -pb : pb);
+            if (lab > lab2 || lab > lab3)
+            {
+                if (lab2 > lab3)
+                {
+                    return activeGenerator;
+                }
+
+                return lastUri;
+            }
+
+            return activeValues;
+        }
+    }
+}
