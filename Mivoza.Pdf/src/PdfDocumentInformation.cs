@@ -144,13 +144,13 @@ namespace Mivoza.Pdf
                 // A missing or empty date reads as DateTime.MinValue, which the setter treats as
                 // "no date".
                 if (cosDate.Length == 0) return DateTime.MinValue;
-                return PdfStrings.InsertClient(cosDate);
+                return PdfStrings.ParseDate(cosDate);
             }
             set
             {
                 // Setting DateTime.MinValue removes the key, so a read straight after gives
                 // MinValue again.
-                string date = value == DateTime.MinValue ? null : PdfStrings.ChangeToolbar(value);
+                string date = value == DateTime.MinValue ? null : PdfStrings.FormatDate(value);
                 SetString(PdfNames.CreationDate, date);
             }
         }
@@ -164,11 +164,11 @@ namespace Mivoza.Pdf
             {
                 string cosDate = information.GetStringValue("/ModDate", "");
                 if (cosDate.Length == 0) return DateTime.MinValue;
-                return PdfStrings.InsertClient(cosDate);
+                return PdfStrings.ParseDate(cosDate);
             }
             set
             {
-                string date = value == DateTime.MinValue ? null : PdfStrings.ChangeToolbar(value);
+                string date = value == DateTime.MinValue ? null : PdfStrings.FormatDate(value);
                 SetString(PdfNames.ModDate, date);
             }
         }

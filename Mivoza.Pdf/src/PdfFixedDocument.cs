@@ -1027,7 +1027,7 @@ namespace Mivoza.Pdf
                                 {
                                     // Resources are merged one field at a time, so the result
                                     // accumulates every field's resources.
-                                    docResourcesCosDic = PageGeometry.ChangeToolbar(docResourcesCosDic, fieldResourcesCosDic);
+                                    docResourcesCosDic = PageGeometry.MergeResources(docResourcesCosDic, fieldResourcesCosDic);
                                 }
                             }
                         }

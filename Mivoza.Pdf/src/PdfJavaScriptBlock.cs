@@ -90,7 +90,7 @@ namespace Mivoza.Pdf
                 string sourceCode = "";
                 PdfCosStream cosStream = actionDictionary[PdfNames.JS] as PdfCosStream;
                 byte[] fileData = (cosStream.DecodedStream as PdfBlockStream).CleanStub();
-                sourceCode = PdfStrings.SplitPage(fileData, 0, fileData.Length);
+                sourceCode = PdfStrings.DecodeTextString(fileData, 0, fileData.Length);
                 return sourceCode;
             }
             set {
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf
                 // and marked FlateDecode.
                 if(ms.Length > 32)
                 {
-                    ms = StreamFilters.CheckQueue(ms);
+                    ms = StreamFilters.FlateEncode(ms);
                     cosStream[PdfNames.Filter] = PdfNames.FlateDecode;
                 }
                 else

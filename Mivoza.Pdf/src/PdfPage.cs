@@ -617,7 +617,7 @@ namespace Mivoza.Pdf
         /// <returns>A PdfPoint.</returns>
         public PdfPoint ConvertVisualPointToStandardPoint(PdfPoint point)
         {
-            return PageGeometry.SplitPage(point, this);
+            return PageGeometry.ToStandardPoint(point, this);
         }
 
         /// <summary>
@@ -627,7 +627,7 @@ namespace Mivoza.Pdf
         /// <returns>A PdfPoint.</returns>
         public PdfPoint ConvertStandardPointToVisualPoint(PdfPoint point)
         {
-            return PageGeometry.Build(point, this);
+            return PageGeometry.ToVisualPoint(point, this);
         }
 
         /// <summary>
@@ -667,7 +667,7 @@ namespace Mivoza.Pdf
             // Art, trim and bleed boxes of the wrong length are quietly ignored. A missing
             // MediaBox falls back to the 612x792 default through the setter, which also writes it
             // into the dictionary.
-            PdfCosArray mediaBoxCosArray = PageGeometry.InsertClient(nodeDictionary, PdfNames.MediaBox) as PdfCosArray;
+            PdfCosArray mediaBoxCosArray = PageGeometry.FindInheritedValue(nodeDictionary, PdfNames.MediaBox) as PdfCosArray;
             if (mediaBoxCosArray != null)
             {
                 if (mediaBoxCosArray.Length == 4)
@@ -680,7 +680,7 @@ namespace Mivoza.Pdf
                 MediaBox = new PdfStandardRectangle(0.0, 0.0, 612.0, 792.0);
             }
 
-            PdfCosArray cropBoxCosArray = PageGeometry.InsertClient(nodeDictionary, PdfNames.CropBox) as PdfCosArray;
+            PdfCosArray cropBoxCosArray = PageGeometry.FindInheritedValue(nodeDictionary, PdfNames.CropBox) as PdfCosArray;
             if (cropBoxCosArray != null)
             {
                 if (cropBoxCosArray.Length == 4)
@@ -689,15 +689,15 @@ namespace Mivoza.Pdf
                     throw new PdfInvalidDataException("Invalid page definition. CropBox array has not 4 elements.");
             }
 
-            PdfCosArray artBoxCosArray = PageGeometry.InsertClient(nodeDictionary, PdfNames.ArtBox) as PdfCosArray;
+            PdfCosArray artBoxCosArray = PageGeometry.FindInheritedValue(nodeDictionary, PdfNames.ArtBox) as PdfCosArray;
             if (artBoxCosArray != null && artBoxCosArray.Length == 4)
                 artBox = new PdfStandardRectangle(artBoxCosArray);
 
-            PdfCosArray trimBoxCosArray = PageGeometry.InsertClient(nodeDictionary, PdfNames.TrimBox) as PdfCosArray;
+            PdfCosArray trimBoxCosArray = PageGeometry.FindInheritedValue(nodeDictionary, PdfNames.TrimBox) as PdfCosArray;
             if (trimBoxCosArray != null && trimBoxCosArray.Length == 4)
                 trimBox = new PdfStandardRectangle(trimBoxCosArray);
 
-            PdfCosArray bleedBoxCosArray = PageGeometry.InsertClient(nodeDictionary, PdfNames.BleedBox) as PdfCosArray;
+            PdfCosArray bleedBoxCosArray = PageGeometry.FindInheritedValue(nodeDictionary, PdfNames.BleedBox) as PdfCosArray;
             if (bleedBoxCosArray != null && bleedBoxCosArray.Length == 4)
                 bleedBox = new PdfStandardRectangle(bleedBoxCosArray);
         }
@@ -982,7 +982,7 @@ namespace Mivoza.Pdf
             PdfCosDictionary resources = ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
             if (resources != null)
             {
-                PageGeometry.OrderDrive(resources);
+                PageGeometry.EmbedPendingFonts(resources);
             }
             if (annotations != null)
             {

@@ -460,9 +460,9 @@ namespace Mivoza.Pdf
                 descriptionNode.ChildNodes.Add(xmlnode);
                 xmlnode.ParentNode = descriptionNode;
             }
-            // Dates are converted with PdfStrings.OrderDrive before being stored in the XMP
+            // Dates are converted with PdfStrings.FormatXmpDate before being stored in the XMP
             // date fields.
-            xmlnode.Content = Mivoza.Pdf.Pcl.PdfStrings.OrderDrive(info.CreationDate);
+            xmlnode.Content = Mivoza.Pdf.Pcl.PdfStrings.FormatXmpDate(info.CreationDate);
             xmlnode = owner.SelectSingleNode("xmp:ModifyDate");
             if (xmlnode == null)
             {
@@ -470,7 +470,7 @@ namespace Mivoza.Pdf
                 descriptionNode.ChildNodes.Add(xmlnode);
                 xmlnode.ParentNode = descriptionNode;
             }
-            xmlnode.Content = Mivoza.Pdf.Pcl.PdfStrings.OrderDrive(info.ModifyDate);
+            xmlnode.Content = Mivoza.Pdf.Pcl.PdfStrings.FormatXmpDate(info.ModifyDate);
         }
 
         /// <summary>

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Actions
                     // /FlateDecode. Shorter ones are stored raw.
                     if (textBytes.Length > 64)
                     {
-                        streamObject.InternalStream = StreamFilters.CheckQueue(new MemoryStream(textBytes));
+                        streamObject.InternalStream = StreamFilters.FlateEncode(new MemoryStream(textBytes));
                         streamObject[PdfNames.Filter] = PdfNames.FlateDecode;
                     }
                     else
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Actions
                 // The getter assumes the decoded stream is a PdfBlockStream. Another stream type
                 // would make the cast throw.
                 byte[] streamBytes = ((PdfBlockStream)streamObject.DecodedStream).CleanStub();
-                return PdfStrings.SplitPage(streamBytes, 0, streamBytes.Length);
+                return PdfStrings.DecodeTextString(streamBytes, 0, streamBytes.Length);
             }
             set
             {
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Actions
                 if (stringBytes.Length > 64)
                 {
                     // use flate compression.
-                    streamObject.InternalStream = StreamFilters.CheckQueue(new MemoryStream(stringBytes));
+                    streamObject.InternalStream = StreamFilters.FlateEncode(new MemoryStream(stringBytes));
                     streamObject[PdfNames.Filter] = PdfNames.FlateDecode;
                 }
                 else

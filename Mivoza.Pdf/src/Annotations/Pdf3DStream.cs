@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Annotations
 				// An empty array is accepted; only null is rejected.
 				if(value == null) throw new ArgumentNullException("Content", "Content canot be null.");
 
-				(activeValues as PdfCosStream).InternalStream = StreamFilters.CheckQueue(new MemoryStream(value));
+				(activeValues as PdfCosStream).InternalStream = StreamFilters.FlateEncode(new MemoryStream(value));
 				// The filter is declared FlateDecode, which must agree with how CheckQueue encodes
 				// the data.
 				activeValues[PdfNames.Filter] = PdfNames.FlateDecode;

@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Annotations
             this.annotationDictionary = new PdfCosDictionaryContainer();
             this.annotationDictionary[PdfNames.Type] = PdfNames.Annot;
             this.annotationDictionary[PdfNames.F] = new PdfCosNumber(4);
-            this.annotationDictionary[PdfNames.M] = new PdfCosString(PdfStrings.ChangeToolbar(System.DateTime.Now));
+            this.annotationDictionary[PdfNames.M] = new PdfCosString(PdfStrings.FormatDate(System.DateTime.Now));
             this.annotationDictionary[PdfNames.NM] = new PdfCosString(System.Guid.NewGuid().ToString("D"));
             this.annotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
 
@@ -269,7 +269,7 @@ namespace Mivoza.Pdf.Annotations
                     {
                         // The dictionary /Rect is recomputed from the visual rectangle whenever
                         // the page is attached, because the mapping depends on the page.
-                        this.HidePackage = PageGeometry.NavigateClient(this.visualRectangle, this.page);
+                        this.HidePackage = PageGeometry.ToStandardRectangle(this.visualRectangle, this.page);
                     }
                     // Page rotation is copied only when the annotation has no rotation of its own
                     // and the dictionary has no "/P" entry.
@@ -372,14 +372,14 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 String creationDateString = this.annotationDictionary.GetStringValue("/CreationDate", "");
-                return PdfStrings.InsertClient(creationDateString);
+                return PdfStrings.ParseDate(creationDateString);
             }
             set
             {
                 // Nothing is written when the value equals what is read back from /CreationDate.
                 if (value != this.CreationDate)
                 {
-                    this.annotationDictionary[PdfNames.CreationDate] = new PdfCosString(PdfStrings.ChangeToolbar(value));
+                    this.annotationDictionary[PdfNames.CreationDate] = new PdfCosString(PdfStrings.FormatDate(value));
                 }
             }
         }
@@ -391,13 +391,13 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 String modifyDateString = this.annotationDictionary.GetStringValue("/M", "");
-                return PdfStrings.InsertClient(modifyDateString);
+                return PdfStrings.ParseDate(modifyDateString);
             }
             set
             {
                 if (value != this.ModifiedDate)
                 {
-                    this.annotationDictionary[PdfNames.M] = new PdfCosString(PdfStrings.ChangeToolbar(value));
+                    this.annotationDictionary[PdfNames.M] = new PdfCosString(PdfStrings.FormatDate(value));
                 }
             }
         }
@@ -601,14 +601,14 @@ namespace Mivoza.Pdf.Annotations
                     return this.visualRectangle;
                 }
 
-                return PageGeometry.PrintServer(this.HidePackage, this.Page);
+                return PageGeometry.ToVisualRectangle(this.HidePackage, this.Page);
             }
             set
             {
                 this.visualRectangle = value;
                 if (this.page != null)
                 {
-                    this.HidePackage = PageGeometry.NavigateClient(value, this.page);
+                    this.HidePackage = PageGeometry.ToStandardRectangle(value, this.page);
                 }
             }
         }
@@ -1052,7 +1052,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosDictionary resources = appearanceEntry[PdfNames.Resources] as PdfCosDictionary;
                 if (resources != null)
                 {
-                    PageGeometry.OrderDrive(resources);
+                    PageGeometry.EmbedPendingFonts(resources);
                 }
                 return;
             }
@@ -1069,7 +1069,7 @@ namespace Mivoza.Pdf.Annotations
                         PdfCosDictionary resources = formXobj[PdfNames.Resources] as PdfCosDictionary;
                         if (resources != null)
                         {
-                            PageGeometry.OrderDrive(resources);
+                            PageGeometry.EmbedPendingFonts(resources);
                         }
                     }
                 }

@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.Annotations
 
             // The content is compressed before /Filter is set, so the filter named always matches
             // the stored bytes.
-            appearanceStream.InternalStream = StreamFilters.CheckQueue(appearanceStream.InternalStream);
+            appearanceStream.InternalStream = StreamFilters.FlateEncode(appearanceStream.InternalStream);
             appearanceStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
             PdfCosDictionary appearanceDictionary = new PdfCosDictionary();

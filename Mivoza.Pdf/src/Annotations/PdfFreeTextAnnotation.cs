@@ -553,7 +553,7 @@ namespace Mivoza.Pdf.Annotations
                 double lineSpacingFactor = 1.2f;
                 PdfStringLayoutOptions options = new PdfStringLayoutOptions();
                 options.Width = width - Math.Max(padding[0] * 2, 2) - padding[2];
-                lines = StringLayout.OrderDrive(text, font, options);
+                lines = StringLayout.WrapLines(text, font, options);
                 // The first baseline sits one line height below the top minus 2. For a height of
                 // 50 and 12pt text that gives 48 - 14.4 = 33.6.
                 lineOffset = (height - 2) - font.Size * lineSpacingFactor;

@@ -58,11 +58,11 @@ namespace Mivoza.Pdf.Annotations
                                 double x = inkItem.GetElementAsNumber(2 * j);
                                 double y = inkItem.GetElementAsNumber(2 * j + 1);
                                 // Stored coordinates are converted back through the page with
-                                // PageGeometry.Build, so Points returns the same form that the
+                                // PageGeometry.ToVisualPoint, so Points returns the same form that the
                                 // setter accepted.
                                 if (Page != null)
                                 {
-                                    result[i][j] = PageGeometry.Build(new PdfPoint(x, y), Page);
+                                    result[i][j] = PageGeometry.ToVisualPoint(new PdfPoint(x, y), Page);
                                 }
                                 else
                                 {
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Annotations
             }
             set
             {
-                // The setter converts each point with PageGeometry.SplitPage against the page, so
+                // The setter converts each point with PageGeometry.ToStandardPoint against the page, so
                 // the annotation must already belong to a page; otherwise it throws before
                 // anything is changed.
                 if (Page == null)
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Annotations
                             {
                                 if (value[i][j] != null)
                                 {
-                                    PdfPoint splitPoint = PageGeometry.SplitPage(value[i][j], Page);
+                                    PdfPoint splitPoint = PageGeometry.ToStandardPoint(value[i][j], Page);
                                     points.Add(new PdfCosNumber(splitPoint.X));
                                     points.Add(new PdfCosNumber(splitPoint.Y));
                                     if (splitPoint.X < xmin)
@@ -374,7 +374,7 @@ namespace Mivoza.Pdf.Annotations
 
             // The Filter entry below declares FlateDecode for the stream returned here, so these
             // two lines must stay together.
-            apStream.InternalStream = StreamFilters.CheckQueue(apStream.InternalStream);
+            apStream.InternalStream = StreamFilters.FlateEncode(apStream.InternalStream);
             apStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
             PdfCosDictionary ap = new PdfCosDictionary();

@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.Annotations
 
                     if (Page != null)
                     {
-                        point = PageGeometry.Build(point, Page);
+                        point = PageGeometry.ToVisualPoint(point, Page);
                     }
                 }
 
@@ -391,7 +391,7 @@ namespace Mivoza.Pdf.Annotations
                 // Converted from the caller's coordinates into stored page coordinates through the
                 // page, which is why a page is required before setting; the getter applies the
                 // reverse conversion.
-                value = PageGeometry.SplitPage(value, Page);
+                value = PageGeometry.ToStandardPoint(value, Page);
 
                 lArray[0] = new PdfCosNumber(value.X);
                 lArray[1] = new PdfCosNumber(value.Y);
@@ -429,7 +429,7 @@ namespace Mivoza.Pdf.Annotations
 
                     if (Page != null)
                     {
-                        point = PageGeometry.Build(point, Page);
+                        point = PageGeometry.ToVisualPoint(point, Page);
                     }
                 }
 
@@ -460,7 +460,7 @@ namespace Mivoza.Pdf.Annotations
                     GenerateComponent[PdfNames.L] = lArray;
                 }
 
-                value = PageGeometry.SplitPage(value, Page);
+                value = PageGeometry.ToStandardPoint(value, Page);
 
                 lArray[2] = new PdfCosNumber(value.X);
                 lArray[3] = new PdfCosNumber(value.Y);
@@ -607,7 +607,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfTokenWriter.WriteText(formStream.InternalStream, "l " + lineOps[lineOp] + "\n");
             }
 
-            formStream.InternalStream = StreamFilters.CheckQueue(formStream.InternalStream);
+            formStream.InternalStream = StreamFilters.FlateEncode(formStream.InternalStream);
 
             formStream[PdfNames.Filter] = PdfNames.FlateDecode;
 

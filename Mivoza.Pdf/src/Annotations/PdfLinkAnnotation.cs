@@ -394,7 +394,7 @@ namespace Mivoza.Pdf.Annotations
 			}
 
 			//compress apearance stream
-			apearanceStream.InternalStream = StreamFilters.CheckQueue(apearanceStream.InternalStream);
+			apearanceStream.InternalStream = StreamFilters.FlateEncode(apearanceStream.InternalStream);
 
 			// /FlateDecode must match the compression applied just above, or readers will
 			// misdecode the stream.

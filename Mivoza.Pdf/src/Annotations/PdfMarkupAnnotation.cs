@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Annotations
         protected PdfMarkupAnnotation()
         {
             // A new markup annotation is stamped with the creation time.
-            GenerateComponent[PdfNames.CreationDate] = new PdfCosString(PdfStrings.ChangeToolbar(System.DateTime.Now));
+            GenerateComponent[PdfNames.CreationDate] = new PdfCosString(PdfStrings.FormatDate(System.DateTime.Now));
             // The default subject is the runtime type name, for example "PdfCircleAnnotation" for
             // a circle.
             Subject = base.GetType().Name;

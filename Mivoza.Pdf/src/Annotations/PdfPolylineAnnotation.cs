@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Annotations {
                         // A detached annotation returns the stored page-space values without any
                         // mapping.
                         if (Page != null) {
-                            result[i] = PageGeometry.Build(new PdfPoint(x, y), Page);
+                            result[i] = PageGeometry.ToVisualPoint(new PdfPoint(x, y), Page);
                         }
                         else {
                             result[i] = new PdfPoint(x, y);
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Annotations {
                         if (value[i] != null) {
                             // Points given in the caller's view are mapped to page space through
                             // the page. This is why a page is required before setting.
-                            PdfPoint p = PageGeometry.SplitPage(value[i], Page);
+                            PdfPoint p = PageGeometry.ToStandardPoint(value[i], Page);
                             points.Add(new PdfCosNumber(p.X));
                             points.Add(new PdfCosNumber(p.Y));
 
@@ -427,7 +427,7 @@ namespace Mivoza.Pdf.Annotations {
 
             // The stream is compressed here, after all operators are written. Filter must name
             // FlateDecode to match.
-            appearanceStream.InternalStream = StreamFilters.CheckQueue(appearanceStream.InternalStream); //create filter
+            appearanceStream.InternalStream = StreamFilters.FlateEncode(appearanceStream.InternalStream); //create filter
             appearanceStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
             // create dictionary for N entry

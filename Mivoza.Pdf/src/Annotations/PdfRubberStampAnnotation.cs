@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Annotations
 				ContentStreamWriter.DrawFormXObject(stamp.InternalStream, "/StampText", 4.0, 0.0, fo.Width, fo.Height, 0.0, (bb[2] - 8.0)/fo.Width, bb[3]/fo.Height, 1, 1);
 				// The filter entry must follow the compression of the stream, or readers would
 				// misread the content.
-				stamp.InternalStream = StreamFilters.CheckQueue(stamp.InternalStream);
+				stamp.InternalStream = StreamFilters.FlateEncode(stamp.InternalStream);
 				stamp[PdfNames.Filter] = PdfNames.FlateDecode;
 			}
 

@@ -259,7 +259,7 @@ namespace Mivoza.Pdf.Annotations
 
                             if (page != null)
                             {
-                                PdfStandardRectangle standardRectangle = PageGeometry.NavigateClient(visualRectangle, page);
+                                PdfStandardRectangle standardRectangle = PageGeometry.ToStandardRectangle(visualRectangle, page);
                                 GenerateComponent[PdfNames.Rect] = standardRectangle.SplitPage;
                             }
                         }
@@ -397,7 +397,7 @@ namespace Mivoza.Pdf.Annotations
                 // Payload bytes are compressed and marked FlateDecode so the filter matches the
                 // stored data.
                 MemoryStream memoryStream = new MemoryStream(value);
-                sound.InternalStream = StreamFilters.CheckQueue(memoryStream);
+                sound.InternalStream = StreamFilters.FlateEncode(memoryStream);
                 sound[PdfNames.Filter] = PdfNames.FlateDecode;
                 memoryStream.Dispose();
                 memoryStream = null;

@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.Annotations
             PdfTokenWriter.WriteNumbers(appearanceStream.InternalStream, new double[] { borderWidth / 2, borderWidth / 2, width - borderWidth, height - borderWidth });
             PdfTokenWriter.WriteText(appearanceStream.InternalStream, "re\n");
             PdfTokenWriter.WriteText(appearanceStream.InternalStream, paintOperators[paintMode] + "\n");
-            appearanceStream.InternalStream = StreamFilters.CheckQueue(appearanceStream.InternalStream);
+            appearanceStream.InternalStream = StreamFilters.FlateEncode(appearanceStream.InternalStream);
             appearanceStream[PdfNames.Filter] = PdfNames.FlateDecode;
             PdfCosDictionary appearanceDictionary = new PdfCosDictionary();
             appearanceDictionary[PdfNames.N] = appearanceStream;

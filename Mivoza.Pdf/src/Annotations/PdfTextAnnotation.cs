@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.Annotations
 
 			// The stream is replaced by the result of CheckQueue and then marked FlateDecode. Keep
 			// these two steps together and in this order.
-			appearanceStream.InternalStream = StreamFilters.CheckQueue(appearanceStream.InternalStream);
+			appearanceStream.InternalStream = StreamFilters.FlateEncode(appearanceStream.InternalStream);
 			appearanceStream[PdfNames.Filter] = (PdfCosObject)PdfNames.FlateDecode;
 
 			PdfCosDictionary appearances = new PdfCosDictionary();
@@ -580,7 +580,7 @@ namespace Mivoza.Pdf.Annotations
 							// attached to a page. Otherwise Rect keeps its earlier value.
 							if (page != null)
 							{
-								PdfStandardRectangle pageRect = PageGeometry.NavigateClient(rect, page);
+								PdfStandardRectangle pageRect = PageGeometry.ToStandardRectangle(rect, page);
 
 								this.GenerateComponent[PdfNames.Rect] = pageRect.SplitPage;
 							}

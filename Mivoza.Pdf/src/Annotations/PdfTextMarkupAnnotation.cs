@@ -282,7 +282,7 @@ namespace Mivoza.Pdf.Annotations
 
 			// The stream is compressed, so the FlateDecode filter entry must match what the stream
 			// contains.
-			pictureStream.InternalStream = StreamFilters.CheckQueue(pictureStream.InternalStream);
+			pictureStream.InternalStream = StreamFilters.FlateEncode(pictureStream.InternalStream);
 			pictureStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
 			PdfCosDictionary picturenL = new PdfCosDictionary();

@@ -88,7 +88,7 @@ namespace  Mivoza.Pdf.Content
                 pictureDictionary["/MIVOZAPDF:BatesNumber"] = mivozaInfoDictionary;
 
                 mivozaInfoDictionary["/LastModified"] =
-                    new PdfCosString(PdfStrings.ChangeToolbar(System.DateTime.Now));
+                    new PdfCosString(PdfStrings.FormatDate(System.DateTime.Now));
                 // RemoveBatesNumberInternal looks for this Private value to find entries to
                 // delete.
                 mivozaInfoDictionary["/Private"] =
@@ -189,7 +189,7 @@ namespace  Mivoza.Pdf.Content
                             blocksT.OutputStream.Position = 0;
                             stream = new PdfCosStream();
                             stream[PdfNames.Filter] = PdfNames.FlateDecode;
-                            stream.InternalStream = StreamFilters.CheckQueue(blocksT.OutputStream);
+                            stream.InternalStream = StreamFilters.FlateEncode(blocksT.OutputStream);
                             for (; nsc > 0; nsc--)
                             {
                                 // Each removal shifts the next stream down to n, so removing at n
@@ -211,7 +211,7 @@ namespace  Mivoza.Pdf.Content
 
                             if (stream[PdfNames.Filter] != null)
                             {
-                                stream.InternalStream = StreamFilters.CheckQueue(blocksT.OutputStream);
+                                stream.InternalStream = StreamFilters.FlateEncode(blocksT.OutputStream);
                             }
                             else
                             {
@@ -229,7 +229,7 @@ namespace  Mivoza.Pdf.Content
                     blocksT.OutputStream.Position = 0;
                     var merged = new PdfCosStream();
                     merged[PdfNames.Filter] = PdfNames.FlateDecode;
-                    merged.InternalStream = StreamFilters.CheckQueue(blocksT.OutputStream);
+                    merged.InternalStream = StreamFilters.FlateEncode(blocksT.OutputStream);
                     for (; nsc > 0; nsc--)
                     {
                         contents.RemoveAt(n);

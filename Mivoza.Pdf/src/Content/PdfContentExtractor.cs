@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Content
 
                     for (int cornerIndex = 0; cornerIndex < visualObject.Image.ImageCorners.Length; cornerIndex++)
                     {
-                        visualObject.Image.ImageCorners[cornerIndex] = PageGeometry.Build(visualObject.Image.ImageCorners[cornerIndex], m_page);
+                        visualObject.Image.ImageCorners[cornerIndex] = PageGeometry.ToVisualPoint(visualObject.Image.ImageCorners[cornerIndex], m_page);
                     }
                 }
                 // Transform form XObject constructs coordinates.
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Content
 
                     for (int cornerIndex = 0; cornerIndex < visualObject.FormXObjectCorners.Length; cornerIndex++)
                     {
-                        visualObject.FormXObjectCorners[cornerIndex] = PageGeometry.Build(visualObject.FormXObjectCorners[cornerIndex], m_page);
+                        visualObject.FormXObjectCorners[cornerIndex] = PageGeometry.ToVisualPoint(visualObject.FormXObjectCorners[cornerIndex], m_page);
                     }
 
                     // Transform form XObject visual objects recursively.
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Content
                         // Transform glyph corners.
                         for (int cornerIndex = 0; cornerIndex < glyph.GlyphCorners.Length; cornerIndex++)
                         {
-                            glyph.GlyphCorners[cornerIndex] = PageGeometry.Build(glyph.GlyphCorners[cornerIndex], m_page);
+                            glyph.GlyphCorners[cornerIndex] = PageGeometry.ToVisualPoint(glyph.GlyphCorners[cornerIndex], m_page);
                         }
                     }
 
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.Content
                         {
                             for (int pointIndex = 0; pointIndex < visualObject.PathItems[pathIndex].Points.Length; pointIndex++)
                             {
-                                visualObject.PathItems[pathIndex].Points[pointIndex] = PageGeometry.Build(visualObject.PathItems[pathIndex].Points[pointIndex], m_page);
+                                visualObject.PathItems[pathIndex].Points[pointIndex] = PageGeometry.ToVisualPoint(visualObject.PathItems[pathIndex].Points[pointIndex], m_page);
                             }
                         }
 
@@ -257,7 +257,7 @@ namespace Mivoza.Pdf.Content
                 {
                     for (int cornerIndex = 0; cornerIndex < tokenParser.GenerateComponent[imageIndex].ImageCorners.Length; cornerIndex++)
                     {
-                        tokenParser.GenerateComponent[imageIndex].ImageCorners[cornerIndex] = PageGeometry.Build(tokenParser.GenerateComponent[imageIndex].ImageCorners[cornerIndex], m_page);
+                        tokenParser.GenerateComponent[imageIndex].ImageCorners[cornerIndex] = PageGeometry.ToVisualPoint(tokenParser.GenerateComponent[imageIndex].ImageCorners[cornerIndex], m_page);
                     }
                 }
 
@@ -298,7 +298,7 @@ namespace Mivoza.Pdf.Content
                     tokenParser.OutputStream.Position = 0;
 
                     PdfCosStream rawContents = new PdfCosStream();
-                    rawContents.InternalStream = StreamFilters.CheckQueue(tokenParser.OutputStream);
+                    rawContents.InternalStream = StreamFilters.FlateEncode(tokenParser.OutputStream);
                     // The Filter entry declares the new stream content as FlateDecode data.
                     rawContents[PdfNames.Filter] = PdfNames.FlateDecode;
 
@@ -353,7 +353,7 @@ namespace Mivoza.Pdf.Content
                 // clipped while they are tokenized.
                 if (context.PrintServer.ExtractionOptions != null && context.PrintServer.ExtractionOptions.VisualExtractionBounds != null)
                 {
-                    context.PrintServer.ExtractionOptions.NavigateClient = PageGeometry.NavigateClient(context.PrintServer.ExtractionOptions.VisualExtractionBounds, m_page);
+                    context.PrintServer.ExtractionOptions.NavigateClient = PageGeometry.ToStandardRectangle(context.PrintServer.ExtractionOptions.VisualExtractionBounds, m_page);
                 }
 
                 TTokenizer tokenParser = new TTokenizer();
@@ -420,7 +420,7 @@ namespace Mivoza.Pdf.Content
                         // Transform glyph corners.
                         for (int cornerIndex = 0; cornerIndex < glyph.GlyphCorners.Length; cornerIndex++)
                         {
-                            PageGeometry.Build(glyph.GlyphCorners[cornerIndex], pageLLX, pageLLY, pageURX, pageURY, pageRotation);
+                            PageGeometry.ToVisualPoint(glyph.GlyphCorners[cornerIndex], pageLLX, pageLLY, pageURX, pageURY, pageRotation);
                         }
                     }
 

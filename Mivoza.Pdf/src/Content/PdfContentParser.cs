@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Content
 							{
 								Array.Resize(ref nameCollection, nameCollection.Length * 2);
 							}
-							nameCollection[(int)nameCollection[0]] = PdfStrings.NavigateClient(workBuffer, 0, num1);
+							nameCollection[(int)nameCollection[0]] = PdfStrings.ParseNumber(workBuffer, 0, num1);
 							break;
 						}
 					case PdfTokenType.String:

@@ -256,8 +256,8 @@ namespace Mivoza.Pdf.Core
                 // Rotate is brought into 0..359 as in PdfPageInfo, so 360 or 540 map like 0 or 180.
                 int rotate = (pageDictionary.GetIntValue(PdfNames.Rotate, 0) % 360 + 360) % 360;
 
-                PdfPoint point1 = PageGeometry.SplitPage(new PdfPoint(clipRectangle.Left, clipRectangle.Top), left, bottom, right, top, rotate);
-                PdfPoint point2 = PageGeometry.SplitPage(new PdfPoint(clipRectangle.Left + clipRectangle.Width, clipRectangle.Top + clipRectangle.Height), left, bottom, right, top, rotate);
+                PdfPoint point1 = PageGeometry.ToStandardPoint(new PdfPoint(clipRectangle.Left, clipRectangle.Top), left, bottom, right, top, rotate);
+                PdfPoint point2 = PageGeometry.ToStandardPoint(new PdfPoint(clipRectangle.Left + clipRectangle.Width, clipRectangle.Top + clipRectangle.Height), left, bottom, right, top, rotate);
 
                 PdfStandardRectangle cropRect = new PdfStandardRectangle(point1.X, point1.Y, point2.X, point2.Y);
 
@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.Core
 
                     // Wrap token stream in a new content stream
                     PdfCosStream pageContent = new PdfCosStream();
-                    pageContent.InternalStream = StreamFilters.CheckQueue(tokenizer.OutputStream);
+                    pageContent.InternalStream = StreamFilters.FlateEncode(tokenizer.OutputStream);
                     pageContent[PdfNames.Filter] = PdfNames.FlateDecode;
 
                     // Build custom page dictionary with wrapped content stream and token stream generated resources (if any)
@@ -1347,7 +1347,7 @@ namespace Mivoza.Pdf.Core
             PdfCosStream streamObject = new PdfCosStream();
 
             writer.SelectConfig = streamObject.ReplaceOptions(writer, writer.SelectConfig);
-            streamObject.InternalStream = StreamFilters.CheckQueue(streamData);
+            streamObject.InternalStream = StreamFilters.FlateEncode(streamData);
             streamObject[PdfNames.Filter] = PdfNames.FlateDecode;
             streamObject[PdfNames.Type] = PdfNames.XRef;
             streamObject[PdfNames.W] = new PdfCosArray(new double[] { 1, streamEntryLength, 1 });
@@ -1413,7 +1413,7 @@ namespace Mivoza.Pdf.Core
             PdfCosStream streamObject = new PdfCosStream();
 
             writer.SelectConfig = streamObject.ReplaceOptions(writer, writer.SelectConfig);
-            streamObject.InternalStream = StreamFilters.CheckQueue(streamData);
+            streamObject.InternalStream = StreamFilters.FlateEncode(streamData);
             streamObject[PdfNames.Filter] = PdfNames.FlateDecode;
             streamObject[PdfNames.Type] = PdfNames.XRef;
             streamObject[PdfNames.W] = new PdfCosArray(new double[] { 1, length, 1 });

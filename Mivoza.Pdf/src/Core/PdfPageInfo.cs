@@ -18,31 +18,31 @@ namespace Mivoza.Pdf.Core {
         /// callers of the box properties must allow for null.
         /// </summary>
         internal PdfPageInfo (PdfCosDictionary dict) {
-            PdfCosArray mediaBoxArray = PageGeometry.InsertClient (dict, PdfNames.MediaBox) as PdfCosArray;
+            PdfCosArray mediaBoxArray = PageGeometry.FindInheritedValue (dict, PdfNames.MediaBox) as PdfCosArray;
 
             if (mediaBoxArray != null) {
             this.mediaBox = new PdfStandardRectangle (mediaBoxArray);
             }
 
-            PdfCosArray cropBoxArray = PageGeometry.InsertClient (dict, PdfNames.CropBox) as PdfCosArray;
+            PdfCosArray cropBoxArray = PageGeometry.FindInheritedValue (dict, PdfNames.CropBox) as PdfCosArray;
 
             if (cropBoxArray != null) {
             this.cropBox = new PdfStandardRectangle (cropBoxArray);
             }
 
-            PdfCosArray artBoxArray = PageGeometry.InsertClient (dict, PdfNames.ArtBox) as PdfCosArray;
+            PdfCosArray artBoxArray = PageGeometry.FindInheritedValue (dict, PdfNames.ArtBox) as PdfCosArray;
 
             if (artBoxArray != null) {
             this.artBox = new PdfStandardRectangle (artBoxArray);
             }
 
-            PdfCosArray trimBoxArray = PageGeometry.InsertClient (dict, PdfNames.TrimBox) as PdfCosArray;
+            PdfCosArray trimBoxArray = PageGeometry.FindInheritedValue (dict, PdfNames.TrimBox) as PdfCosArray;
 
             if (trimBoxArray != null) {
             this.trimBox = new PdfStandardRectangle (trimBoxArray);
             }
 
-            PdfCosArray bleedBoxArray = PageGeometry.InsertClient (dict, PdfNames.BleedBox) as PdfCosArray;
+            PdfCosArray bleedBoxArray = PageGeometry.FindInheritedValue (dict, PdfNames.BleedBox) as PdfCosArray;
 
             if (bleedBoxArray != null) {
             this.bleedBox = new PdfStandardRectangle (bleedBoxArray);
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Core {
 
             // Rotate is truncated to int and passed through the Rotation setter, which brings
             // the stored value into 0..359.
-            PdfCosNumber rotationNumber = PageGeometry.InsertClient (dict, PdfNames.Rotate) as PdfCosNumber;
+            PdfCosNumber rotationNumber = PageGeometry.FindInheritedValue (dict, PdfNames.Rotate) as PdfCosNumber;
 
             if (rotationNumber != null) {
             this.Rotation = (int) rotationNumber.Value;

@@ -576,7 +576,7 @@ namespace Mivoza.Pdf.Forms
             PdfCosArray idArray = new PdfCosArray();
             // The document ID is written twice, as both the original and the modified ID, because
             // only one ID is known.
-            var statement = new PdfCosRawString(PdfStrings.PrintServer(processor.ID));
+            var statement = new PdfCosRawString(PdfStrings.ToHexString(processor.ID));
             idArray.Add(statement);
             idArray.Add(statement);
             fdf[PdfNames.ID] = idArray;
@@ -649,7 +649,7 @@ namespace Mivoza.Pdf.Forms
             xfdf.WriteEndElement();
 
             xfdf.WriteStartElement("ids");
-            string fileId = PdfStrings.PrintServer(processor.ID);
+            string fileId = PdfStrings.ToHexString(processor.ID);
             // Strips the first and last characters of the ID string, presumably the delimiters,
             // leaving only the hex text in the attributes.
             fileId = fileId.Substring(1, fileId.Length - 2);

@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Forms
 
 			PdfCosString dateCosString = CloneAssistant.Signature.SearchDatabase[PdfNames.M] as PdfCosString;
 			if (dateCosString != null)
-				dateText = string.Format(CultureInfo.InvariantCulture, "{0}", PdfStrings.InsertClient(dateCosString.Value));
+				dateText = string.Format(CultureInfo.InvariantCulture, "{0}", PdfStrings.ParseDate(dateCosString.Value));
 
 			double nameTextWidth = font.GetStringWidth(nameText);
 			double reasonTextWidth = font.GetStringWidth(reasonText);

@@ -230,7 +230,7 @@ public class PdfTextBoxWidget : PdfFieldWidget
             PdfStringLayoutOptions pdfStringLayoutOptions = new PdfStringLayoutOptions();
             pdfStringLayoutOptions.Width = num - 4;
             pdfStringLayoutOptions.ForceLongWordsWrap = true;
-            activityQueue = Pcl.StringLayout.OrderDrive(text2, pdfFont, pdfStringLayoutOptions);
+            activityQueue = Pcl.StringLayout.WrapLines(text2, pdfFont, pdfStringLayoutOptions);
             if (!flag3)
             {
                 // The first baseline sits one line height (1.2 times the size) below a 2 point top

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Graphics
     public class PdfDataMatrixBarcode : Pdf2DBarcode
     {
         /// <summary>
-        /// Passed with 256 to ReedSolomon.SplitPage for every error-correction block, so changing it
+        /// Passed with 256 to ReedSolomon.ComputeEcc for every error-correction block, so changing it
         /// changes every check byte that is drawn.
         /// </summary>
         private const int FIRST_CONTAINER = 301;
@@ -293,7 +293,7 @@ namespace Mivoza.Pdf.Graphics
             byte[] input = PadData(encodedData, symbolSize);
             if (symbolSize.DataBlockSize == 1)
             {
-                byte[] check = ReedSolomon.SplitPage(input, symbolSize.ErrorCodewords, 256, FIRST_CONTAINER);
+                byte[] check = ReedSolomon.ComputeEcc(input, symbolSize.ErrorCodewords, 256, FIRST_CONTAINER);
                 result = new byte[input.Length + check.Length - 1];
                 Array.Copy(input, 0, result, 0, input.Length);
                 Array.Copy(check, 0, result, input.Length, check.Length - 1);
@@ -334,7 +334,7 @@ namespace Mivoza.Pdf.Graphics
                     {
                         n--;
                     }
-                    blockErrors[m] = ReedSolomon.SplitPage(blockData[m], n, errorWordsBlock, 256, FIRST_CONTAINER);
+                    blockErrors[m] = ReedSolomon.ComputeEcc(blockData[m], n, errorWordsBlock, 256, FIRST_CONTAINER);
                 }
                 byte[] errors = new byte[symbolSize.ErrorCodewords];
                 for (int k = 0; k < errorWordsBlock; ++k)

@@ -1307,7 +1307,7 @@ namespace Mivoza.Pdf.Graphics
       int textRenderingMode = (int)font.TextRenderingMode;
       if (textRenderingMode == -1)
       {
-        textRenderingMode = StringLayout.SplitPage(pen, brush);
+        textRenderingMode = StringLayout.GetTextRenderingMode(pen, brush);
       }
 
       // The text is encoded before the position is adjusted, because alignment needs only the
@@ -1316,7 +1316,7 @@ namespace Mivoza.Pdf.Graphics
 
       // Moves x and y from the requested anchor to the text origin for the given alignment and
       // rotation. The decorations below use the moved point.
-      StringLayout.PrintServer(s, font, horizontalAlign, verticalAlign, ref x, ref y, rotation);
+      StringLayout.AlignLine(s, font, horizontalAlign, verticalAlign, ref x, ref y, rotation);
 
       ContentStreamWriter.DeleteDatabase(contentStream.InternalStream, textHex, fontResName, font.Size, textRenderingMode, x, y, rotation);
 
@@ -1411,17 +1411,17 @@ namespace Mivoza.Pdf.Graphics
       int textRenderingMode = (int)appearanceOptions.Font.TextRenderingMode;
       if (textRenderingMode == -1)
       {
-        textRenderingMode = StringLayout.SplitPage(appearanceOptions.Pen, appearanceOptions.Brush);
+        textRenderingMode = StringLayout.GetTextRenderingMode(appearanceOptions.Pen, appearanceOptions.Brush);
       }
 
       List<string> lines;
 
       // Splits the string into lines for the layout width. ChangeToolbar then adjusts that list
       // and reports the line height.
-      lines = StringLayout.OrderDrive(s, appearanceOptions.Font, layoutOptions);
+      lines = StringLayout.WrapLines(s, appearanceOptions.Font, layoutOptions);
 
       double lineHeight = 0;
-      lines = StringLayout.ChangeToolbar(lines, appearanceOptions, layoutOptions, out lineHeight);
+      lines = StringLayout.FitLinesToHeight(lines, appearanceOptions, layoutOptions, out lineHeight);
 
       // When no lines remain, nothing is written, not even the text object.
       if (lines.Count > 0)
@@ -1435,7 +1435,7 @@ namespace Mivoza.Pdf.Graphics
         double startY = layoutOptions.Y;
         // The starting point is moved down by one line height, so the first baseline lies inside
         // the rectangle. Rotation is taken into account.
-        StringLayout.NavigateClient(ref startX, ref startY, 0, lineHeight, layoutOptions.Rotation);
+        StringLayout.MoveAlongBaseline(ref startX, ref startY, 0, lineHeight, layoutOptions.Rotation);
 
         double lastIndent = 0;
         double lastHeight = 0;
@@ -1883,7 +1883,7 @@ namespace Mivoza.Pdf.Graphics
           tr = (int)textBlock.Font.TextRenderingMode;
           if (tr == -1)
           {
-            tr = StringLayout.SplitPage(null, textBlock.TextColor);
+            tr = StringLayout.GetTextRenderingMode(null, textBlock.TextColor);
           }
 
           ContentStreamWriter.SetTextRenderingMode(contentStream.InternalStream, tr);
@@ -2033,7 +2033,7 @@ namespace Mivoza.Pdf.Graphics
           tr = (int)textBlock.Font.TextRenderingMode;
           if (tr == -1)
           {
-            tr = StringLayout.SplitPage(null, textBlock.TextColor);
+            tr = StringLayout.GetTextRenderingMode(null, textBlock.TextColor);
           }
 
           ContentStreamWriter.SetTextRenderingMode(contentStream.InternalStream, tr);
@@ -2417,7 +2417,7 @@ namespace Mivoza.Pdf.Graphics
       contentStream[PdfNames.Filter] = PdfNames.FlateDecode;
       // The Filter entry is set before the stream is replaced, so the dictionary and the data
       // agree. Later drawing would write plain bytes into the compressed stream.
-      contentStream.InternalStream = StreamFilters.CheckQueue(contentStream.InternalStream);
+      contentStream.InternalStream = StreamFilters.FlateEncode(contentStream.InternalStream);
     }
 
     /// <summary>

@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Graphics
                 }
 
                 //encode the stream by appling the Flate filter
-                internalContentStreamContainer.InternalStream = StreamFilters.CheckQueue(internalContentStreamContainer.InternalStream);
+                internalContentStreamContainer.InternalStream = StreamFilters.FlateEncode(internalContentStreamContainer.InternalStream);
                 internalContentStreamContainer[PdfNames.Filter] = PdfNames.FlateDecode;
             }
             else if (quoteText.Length == 1)

@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // Marks the current stream as Flate-encoded and converts its data.
             InsertClient[PdfNames.Filter] = PdfNames.FlateDecode;
-            InsertClient.InternalStream = StreamFilters.CheckQueue(InsertClient.InternalStream);
+            InsertClient.InternalStream = StreamFilters.FlateEncode(InsertClient.InternalStream);
 
             // Add additional stream.
             var cosContent = (PdfCosArray)graphicsContainer.ContentStreamContainer[PdfNames.Contents];

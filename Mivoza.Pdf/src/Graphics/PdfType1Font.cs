@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Graphics
 				int[] length = new int[3];
 				var typeFontStream = PfbReader.Build(fontStream, out length);
 				var fontFileStream = new PdfCosStream();
-				fontFileStream.InternalStream = StreamFilters.CheckQueue(typeFontStream);
+				fontFileStream.InternalStream = StreamFilters.FlateEncode(typeFontStream);
 				typeFontStream.Dispose();
 				typeFontStream = null;
 				fontFileStream[PdfNames.Filter] = PdfNames.FlateDecode;

@@ -270,7 +270,7 @@ namespace Mivoza.Pdf.Imaging
                     case "/ASCIIHexDecode":
                     case "/AHx":
                         {
-                            StreamFilters.PrintServer(input, output);
+                            StreamFilters.AsciiHexDecode(input, output);
 
                             break;
                         }
@@ -278,7 +278,7 @@ namespace Mivoza.Pdf.Imaging
                     case "/ASCII85Decode":
                     case "/A85":
                         {
-                            StreamFilters.NavigateClient(input, output);
+                            StreamFilters.Ascii85Decode(input, output);
 
                             break;
                         }
@@ -286,7 +286,7 @@ namespace Mivoza.Pdf.Imaging
                     case "/RunLengthDecode":
                     case "/RL":
                         {
-                            StreamFilters.SplitPage(input, output);
+                            StreamFilters.RunLengthDecode(input, output);
 
                             break;
                         }
@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.Imaging
                     case "/FlateDecode":
                     case "/Fl":
                         {
-                            StreamFilters.InsertClient(input, output);
+                            StreamFilters.FlateDecode(input, output);
                             PdfCosDictionary decodeParms = filterDecodeParms[i] as PdfCosDictionary;
 
                             if (decodeParms != null)
@@ -309,7 +309,7 @@ namespace Mivoza.Pdf.Imaging
                                 output = temp;
                                 output.SetLength(0, false);
 
-                                StreamFilters.OrderProcess(input, decodeParms, output);
+                                StreamFilters.RemovePredictor(input, decodeParms, output);
                             }
 
                             break;
@@ -482,7 +482,7 @@ namespace Mivoza.Pdf.Imaging
                     for (int i = 0; i < colorComponentCount; i++)
                     {
                         temp = imageStream.Peek();
-                        temp = min[i] + LinearMapping.Build(temp, lengths[i]);
+                        temp = min[i] + LinearMapping.ScaleSample(temp, lengths[i]);
                         if (temp > 255)
                         {
                             temp = 255;

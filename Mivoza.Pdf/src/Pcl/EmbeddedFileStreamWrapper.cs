@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Pcl {
             set {
                 if(value == null) throw new ArgumentNullException("fileData", "fileData cannot be null.");
                 // Data is always stored compressed and marked FlateDecode.
-                stream.InternalStream = StreamFilters.CheckQueue(new System.IO.MemoryStream(value));
+                stream.InternalStream = StreamFilters.FlateEncode(new System.IO.MemoryStream(value));
                 stream[PdfNames.Filter] = PdfNames.FlateDecode;
                 // /DL and /Params /Size both record the uncompressed length, e.g. 1000 bytes stays
                 // 1000 whatever the compressed size.
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Pcl {
                     string date = parameters.GetStringValue("/CreationDate", "");
                     // A missing /Params or date reads as DateTime.MinValue.
                     if (date != "") {
-                        result = PdfStrings.InsertClient(date);
+                        result = PdfStrings.ParseDate(date);
                     }
                 }
                 return result;
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Pcl {
                     parameters = new PdfCosDictionary();
                     stream[PdfNames.Params] = parameters;
                 }
-                parameters[PdfNames.CreationDate] = new PdfCosString(PdfStrings.ChangeToolbar(value));
+                parameters[PdfNames.CreationDate] = new PdfCosString(PdfStrings.FormatDate(value));
             }
         }
 
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Pcl {
                 if (parameters != null) {
                     string date = parameters.GetStringValue("/ModDate", "");
                     if (date != "") {
-                        result = PdfStrings.InsertClient(date);
+                        result = PdfStrings.ParseDate(date);
                     }
                 }
                 return result;
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Pcl {
                     parameters = new PdfCosDictionary();
                     stream[PdfNames.Params] = parameters;
                 }
-                parameters[PdfNames.ModDate] = new PdfCosString(PdfStrings.ChangeToolbar(value));
+                parameters[PdfNames.ModDate] = new PdfCosString(PdfStrings.FormatDate(value));
             }
         }
 

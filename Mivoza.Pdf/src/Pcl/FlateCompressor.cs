@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Pcl
 
         internal static Mivoza.Pdf.Core.PdfStream Compress(Mivoza.Pdf.Core.PdfStream data)
         {
-            return StreamFilters.CheckQueue(data);
+            return StreamFilters.FlateEncode(data);
         }
     }
 }

@@ -493,7 +493,7 @@ namespace Mivoza.Pdf.Pcl
             {
                 // The script code picks the substitute: 0 keeps the font, 1 needs a TrueType font,
                 // 2 to 4 each need their own CJK font.
-                int fontOrder = StringLayout.Build(name);
+                int fontOrder = StringLayout.DetectScript(name);
 
                 switch (fontOrder)
                 {

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Maps x from [xmin, xmax] onto [ymin, ymax]. An empty input range gives ymin.
         /// </summary>
-        internal static double SplitPage(double x, double xmin, double xmax, double ymin, double ymax)
+        internal static double Map(double x, double xmin, double xmax, double ymin, double ymax)
         {
             if (xmax == xmin)
             {
@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Scales a sample (0 to 255) onto a decode range of the given length in 255ths.
         /// </summary>
-        internal static int Build(int sample, int length)
+        internal static int ScaleSample(int sample, int length)
         {
             return sample * length / 255;
         }

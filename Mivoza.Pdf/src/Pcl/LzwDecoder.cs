@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Pcl
                 PdfBlockStream expanded = new PdfBlockStream();
                 this.Expand(input, expanded);
                 expanded.Position = 0;
-                StreamFilters.OrderProcess(expanded, this.activeValues, output);
+                StreamFilters.RemovePredictor(expanded, this.activeValues, output);
                 return;
             }
             this.Expand(input, output);

@@ -14,16 +14,16 @@ namespace Mivoza.Pdf.Pcl
 
 
         // Internal methods.
-        internal static PdfCosDictionary Build(PdfCosDictionary source)
+        internal static PdfCosDictionary CopyPage(PdfCosDictionary source)
         {
-            source = SplitPage(source);
-            PrintServer(source);
-            NavigateClient(source);
+            source = CopyDictionary(source);
+            CopyAnnotations(source);
+            CopyContents(source);
 
             return source;
         }
 
-        internal static PdfCosDictionary SplitPage(PdfCosDictionary source)
+        internal static PdfCosDictionary CopyDictionary(PdfCosDictionary source)
         {
             // Keeps the container subtype so the copy behaves like the source; only the top-level
             // entries are copied and values are shared.
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Pcl
         }
 
         // Internal methods - Annotations.
-        internal static void PrintServer(PdfCosDictionary source)
+        internal static void CopyAnnotations(PdfCosDictionary source)
         {
             PdfCosArray annotations = source[PdfNames.Annots] as PdfCosArray;
             if (annotations != null)
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Pcl
                         // Direct annotation dictionaries are shallow-copied; entries of type
                         // PdfCosIndirectReference are kept as the same object, and entries of any other
                         // type are dropped.
-                        activeDictionary = SplitPage(activeDictionary);
+                        activeDictionary = CopyDictionary(activeDictionary);
                         activeStream.Add(activeDictionary);
                     }
                     else
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Pcl
 
 
         // Internal methods - Contents.
-        internal static void NavigateClient(PdfCosDictionary source)
+        internal static void CopyContents(PdfCosDictionary source)
         {
            // Only a Contents array is replaced with a fresh array holding the same stream entries;
            // a single stream value stays shared.

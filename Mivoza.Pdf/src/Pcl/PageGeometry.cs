@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// The crop box is used when present and the media box otherwise.
         /// </summary>
-        internal static PdfPoint Build(PdfPoint point, PdfPage page)
+        internal static PdfPoint ToVisualPoint(PdfPoint point, PdfPage page)
         {
             PdfStandardRectangle pageBox = page.CropBox;
 
@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Pcl
             }
             PdfPoint visualPoint = new PdfPoint(point.X, point.Y);
             // The copy is converted in place, which leaves the caller's point unchanged.
-            Build(visualPoint, pageBox.LLX, pageBox.LLY, pageBox.URX, pageBox.URY, page.Rotation);
+            ToVisualPoint(visualPoint, pageBox.LLX, pageBox.LLY, pageBox.URX, pageBox.URY, page.Rotation);
             return visualPoint;
         }
 
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Pcl
         /// (top-left origin after page rotation), overwriting the point. Rotations other than the
         /// listed multiples of 90 yield (0, 0).
         /// </summary>
-        internal static void Build(PdfPoint point, double llx, double lly, double urx, double ury, int rotation)
+        internal static void ToVisualPoint(PdfPoint point, double llx, double lly, double urx, double ury, int rotation)
         {
             double x = 0.0;
             double y = 0.0;
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Pcl
             point.Y = y;
         }
 
-        internal static PdfPoint SplitPage(PdfPoint point, PdfPage page)
+        internal static PdfPoint ToStandardPoint(PdfPoint point, PdfPage page)
         {
             PdfStandardRectangle pageBox = page.CropBox;
 
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Pcl
             double urx = pageBox.URX;
             double ury = pageBox.URY;
             int rotation = page.Rotation;
-            PdfPoint result = SplitPage(point, llx, lly, urx, ury, rotation);
+            PdfPoint result = ToStandardPoint(point, llx, lly, urx, ury, rotation);
             return result;
         }
 
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Pcl
         /// This is the inverse of ToVisualPoint for the same box and rotation. Unlisted rotations
         /// yield (0, 0).
         /// </summary>
-        internal static PdfPoint SplitPage(PdfPoint point, double llx, double lly, double urx, double ury, int rotation)
+        internal static PdfPoint ToStandardPoint(PdfPoint point, double llx, double lly, double urx, double ury, int rotation)
         {
             double x = 0.0;
             double y = 0.0;
@@ -118,12 +118,12 @@ namespace Mivoza.Pdf.Pcl
             return result;
         }
 
-        internal static PdfVisualRectangle PrintServer(PdfStandardRectangle rectangle, PdfPage page)
+        internal static PdfVisualRectangle ToVisualRectangle(PdfStandardRectangle rectangle, PdfPage page)
         {
             PdfPoint lowerLeft = rectangle.LL;
-            PdfPoint visualLowerLeft = PageGeometry.Build(lowerLeft, page);
+            PdfPoint visualLowerLeft = PageGeometry.ToVisualPoint(lowerLeft, page);
             PdfPoint upperRight = rectangle.UR;
-            PdfPoint visualUpperRight = PageGeometry.Build(upperRight, page);
+            PdfPoint visualUpperRight = PageGeometry.ToVisualPoint(upperRight, page);
             // After rotation the corners may swap, so the minimum and absolute difference give a
             // normalized rectangle.
             double left = Math.Min(visualLowerLeft.X, visualUpperRight.X);
@@ -134,12 +134,12 @@ namespace Mivoza.Pdf.Pcl
             return result;
         }
 
-        internal static PdfStandardRectangle NavigateClient(PdfVisualRectangle rectangle, PdfPage page)
+        internal static PdfStandardRectangle ToStandardRectangle(PdfVisualRectangle rectangle, PdfPage page)
         {
             PdfPoint topLeft = new PdfPoint(rectangle.Left, rectangle.Top);
-            PdfPoint standardTopLeft = PageGeometry.SplitPage(topLeft, page);
+            PdfPoint standardTopLeft = PageGeometry.ToStandardPoint(topLeft, page);
             PdfPoint bottomRight = new PdfPoint(rectangle.Left + rectangle.Width, rectangle.Top + rectangle.Height);
-            PdfPoint standardBottomRight = PageGeometry.SplitPage(bottomRight, page);
+            PdfPoint standardBottomRight = PageGeometry.ToStandardPoint(bottomRight, page);
             PdfStandardRectangle result = new PdfStandardRectangle(standardTopLeft.X, standardTopLeft.Y, standardBottomRight.X, standardBottomRight.Y);
             return result;
         }
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Pcl
         /// XObjects. The /SubsetInProgress marker stops endless recursion when forms share or cycle
         /// back to the same resources.
         /// </summary>
-        internal static void OrderDrive(PdfCosDictionary resources)
+        internal static void EmbedPendingFonts(PdfCosDictionary resources)
         {
             if (resources["/SubsetInProgress"] != null)
             {
@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Pcl
                             {
                                 fontDescriptor[PdfNames.FontName] = new PdfCosName(baseFont);
                                 PdfCosStream fontFile = new PdfCosStream();
-                                fontFile.InternalStream = StreamFilters.CheckQueue(fontData);
+                                fontFile.InternalStream = StreamFilters.FlateEncode(fontData);
                                 fontFile[PdfNames.Filter] = PdfNames.FlateDecode;
                                 // /Length1 records the length of the uncompressed font program.
                                 fontFile[PdfNames.Length1] = new PdfCosNumber(fontData.Length);
@@ -215,7 +215,7 @@ namespace Mivoza.Pdf.Pcl
                                 if (cidSetData != null)
                                 {
                                     PdfCosStream cidSet = new PdfCosStream();
-                                    cidSet.InternalStream = StreamFilters.CheckQueue(cidSetData);
+                                    cidSet.InternalStream = StreamFilters.FlateEncode(cidSetData);
                                     cidSet[PdfNames.Filter] = PdfNames.FlateDecode;
                                     fontDescriptor[PdfNames.CIDSet] = cidSet;
                                 }
@@ -244,7 +244,7 @@ namespace Mivoza.Pdf.Pcl
                             PdfCosDictionary formResources = xObject[PdfNames.Resources] as PdfCosDictionary;
                             if (formResources != null)
                             {
-                                PageGeometry.OrderDrive(formResources);
+                                PageGeometry.EmbedPendingFonts(formResources);
                             }
                         }
                     }
@@ -259,7 +259,7 @@ namespace Mivoza.Pdf.Pcl
         /// Builds a new resource dictionary with entries from first and then second. On a name
         /// clash the entry from second wins.
         /// </summary>
-        internal static PdfCosDictionary ChangeToolbar(PdfCosDictionary first, PdfCosDictionary second)
+        internal static PdfCosDictionary MergeResources(PdfCosDictionary first, PdfCosDictionary second)
         {
             PdfCosDictionary dest = new PdfCosDictionary();
             PageGeometry.MergeResourceCategory("/Font", dest, first);
@@ -317,7 +317,7 @@ namespace Mivoza.Pdf.Pcl
         /// Looks up a key on a page tree node and then up its /Parent chain. A node that is its own
         /// parent ends the search with null, but longer cycles are not detected.
         /// </summary>
-        internal static PdfCosObject InsertClient(PdfCosDictionary node, PdfCosName key)
+        internal static PdfCosObject FindInheritedValue(PdfCosDictionary node, PdfCosName key)
         {
             PdfCosDictionary parent = null;
             PdfCosObject value = node[key];

@@ -12,12 +12,12 @@ namespace Mivoza.Pdf.Pcl
 
         internal static System.DateTime ParseDate(string value)
         {
-            return PdfStrings.InsertClient(value);
+            return PdfStrings.ParseDate(value);
         }
 
         internal static string InternalToString(System.DateTime value)
         {
-            return PdfStrings.ChangeToolbar(value);
+            return PdfStrings.FormatDate(value);
         }
     }
 }

@@ -841,7 +841,7 @@ namespace Mivoza.Pdf.Pcl
             if (includeAnnotations == true)
             {
                 long originalObjectNumber = (page as PdfCosDictionaryContainer).OriginalObjectNumber;
-                page = PageCopier.Build(page);
+                page = PageCopier.CopyPage(page);
                 (page as PdfCosDictionaryContainer).OriginalObjectNumber = originalObjectNumber;
                 ContainerizeNestedDictionaries(page, true);
             }
@@ -1197,7 +1197,7 @@ namespace Mivoza.Pdf.Pcl
                             i++;
                         }
 
-                        startxrefPos = (long)PdfStrings.NavigateClient(buffer, startxrefPosStart, i - startxrefPosStart);
+                        startxrefPos = (long)PdfStrings.ParseNumber(buffer, startxrefPosStart, i - startxrefPosStart);
                         break;
                     }
                 }
@@ -1294,14 +1294,14 @@ namespace Mivoza.Pdf.Pcl
                 {
                     return false;
                 }
-                int start = (int)PdfStrings.NavigateClient(programBuffer, 0, tokenDescriptor);
+                int start = (int)PdfStrings.ParseNumber(programBuffer, 0, tokenDescriptor);
                 tokenDescriptor = m_streamScanner.Tokenizer.InsertActivity(programBuffer, out token);
                 if (token != PdfTokenType.Number)
                 {
                     return false;
                 }
 
-                int length = (int)PdfStrings.NavigateClient(programBuffer, 0, tokenDescriptor);
+                int length = (int)PdfStrings.ParseNumber(programBuffer, 0, tokenDescriptor);
 
                 if (start < 0 || length < 0 || start > int.MaxValue - length)
                 {
@@ -1323,14 +1323,14 @@ namespace Mivoza.Pdf.Pcl
                     {
                         return false;
                     }
-                    long offset = (long)PdfStrings.NavigateClient(programBuffer, 0, tokenDescriptor);
+                    long offset = (long)PdfStrings.ParseNumber(programBuffer, 0, tokenDescriptor);
                     // generation
                     tokenDescriptor = m_streamScanner.Tokenizer.InsertActivity(programBuffer, out token);
                     if (token != PdfTokenType.Number)
                     {
                         return false;
                     }
-                    int generation = (int)PdfStrings.NavigateClient(programBuffer, 0, tokenDescriptor);
+                    int generation = (int)PdfStrings.ParseNumber(programBuffer, 0, tokenDescriptor);
                     // free/used
                     tokenDescriptor = m_streamScanner.Tokenizer.InsertActivity(programBuffer, out token);
                     char type = (char)programBuffer[0];
@@ -1597,13 +1597,13 @@ namespace Mivoza.Pdf.Pcl
                 int tokenDescriptor = streamScanner.Tokenizer.InsertActivity(m_focusedLinePosition, out token);
                 if (token == PdfTokenType.Number)
                 {
-                    objectNumber[i] = (int)PdfStrings.NavigateClient(m_focusedLinePosition, 0, tokenDescriptor);
+                    objectNumber[i] = (int)PdfStrings.ParseNumber(m_focusedLinePosition, 0, tokenDescriptor);
                 }
 
                 tokenDescriptor = streamScanner.Tokenizer.InsertActivity(m_focusedLinePosition, out token);
                 if (token == PdfTokenType.Number)
                 {
-                    objectOffset[i] = (int)PdfStrings.NavigateClient(m_focusedLinePosition, 0, tokenDescriptor);
+                    objectOffset[i] = (int)PdfStrings.ParseNumber(m_focusedLinePosition, 0, tokenDescriptor);
                 }
             }
 
@@ -1936,7 +1936,7 @@ namespace Mivoza.Pdf.Pcl
                     tokenObjectOffset = tokenObjectNumber;
 
                     tokenPrevOffset = tokenPosition;
-                    tokenObjectNumber = (int)PdfStrings.NavigateClient(m_focusedLinePosition, 0, tokenDescriptor);
+                    tokenObjectNumber = (int)PdfStrings.ParseNumber(m_focusedLinePosition, 0, tokenDescriptor);
                 }
                 else if (scanToken == PdfTokenType.Obj) // object
                 {

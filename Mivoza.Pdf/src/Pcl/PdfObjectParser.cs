@@ -101,11 +101,11 @@ namespace Mivoza.Pdf.Pcl
 					{
 						// Integers are truncated to int here, so values beyond the int range do
 						// not survive as array elements.
-						num = (int)PdfStrings.NavigateClient(parsingBuffer, 0, num4);
+						num = (int)PdfStrings.ParseNumber(parsingBuffer, 0, num4);
 					}
 					if (num3 == 1)
 					{
-						num2 = (int)PdfStrings.NavigateClient(parsingBuffer, 0, num4);
+						num2 = (int)PdfStrings.ParseNumber(parsingBuffer, 0, num4);
 					}
 					num3++;
 					continue;
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Pcl
 					pdfCosArray.Add(Mivoza.Pdf.Core.PdfNames.GetMatchingName("/" + WinAnsiEncoding.Instance.RegisterXmlFile(parsingBuffer, 0, num4)));
 					continue;
 				case PdfTokenType.Real:
-					pdfCosArray.Add(new Mivoza.Pdf.Core.Cos.PdfCosNumber(PdfStrings.NavigateClient(parsingBuffer, 0, num4)));
+					pdfCosArray.Add(new Mivoza.Pdf.Core.Cos.PdfCosNumber(PdfStrings.ParseNumber(parsingBuffer, 0, num4)));
 					continue;
 				case PdfTokenType.String:
 				{
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Pcl
 					{
 						array = new byte[0];
 					}
-					Mivoza.Pdf.Core.Cos.PdfCosString pdfCosString = new Mivoza.Pdf.Core.Cos.PdfCosString(PdfStrings.SplitPage(array, 0, array.Length));
+					Mivoza.Pdf.Core.Cos.PdfCosString pdfCosString = new Mivoza.Pdf.Core.Cos.PdfCosString(PdfStrings.DecodeTextString(array, 0, array.Length));
 					pdfCosString.BinaryValue = array;
 					pdfCosArray.Add(pdfCosString);
 					continue;
@@ -268,7 +268,7 @@ namespace Mivoza.Pdf.Pcl
 						pdfCosObject = Mivoza.Pdf.Core.PdfNames.GetMatchingName("/" + WinAnsiEncoding.Instance.RegisterXmlFile(parsingBuffer, 0, num));
 						break;
 					case PdfTokenType.Real:
-						pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosNumber(PdfStrings.NavigateClient(parsingBuffer, 0, num));
+						pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosNumber(PdfStrings.ParseNumber(parsingBuffer, 0, num));
 						break;
 					case PdfTokenType.String:
 						array = new byte[num];
@@ -276,7 +276,7 @@ namespace Mivoza.Pdf.Pcl
 						array = securityHandler.ViewLine(array, (int)objectNumber, generationNumber);
 						if (array != null)
 						{
-							pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosString(PdfStrings.SplitPage(array, 0, array.Length));
+							pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosString(PdfStrings.DecodeTextString(array, 0, array.Length));
 							(pdfCosObject as Mivoza.Pdf.Core.Cos.PdfCosString).BinaryValue = array;
 						}
 						else
@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.Pcl
 						pdfCosObject = Mivoza.Pdf.Core.Cos.PdfCosNull.GenerateProcess;
 						break;
 					case PdfTokenType.Integer:
-						num2 = (long)PdfStrings.NavigateClient(parsingBuffer, 0, num);
+						num2 = (long)PdfStrings.ParseNumber(parsingBuffer, 0, num);
 						num = decryptor.InsertActivity(parsingBuffer, out token);
 						if (num < 0)
 						{
@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.Pcl
 						}
 						if (token == PdfTokenType.Integer)
 						{
-							num3 = (long)PdfStrings.NavigateClient(parsingBuffer, 0, num);
+							num3 = (long)PdfStrings.ParseNumber(parsingBuffer, 0, num);
 							num = decryptor.InsertActivity(parsingBuffer, out token);
 							if (num < 0)
 							{
@@ -382,10 +382,10 @@ namespace Mivoza.Pdf.Pcl
 				break;
 			case PdfTokenType.Integer:
 			case PdfTokenType.Real:
-				result = new Mivoza.Pdf.Core.Cos.PdfCosNumber(PdfStrings.NavigateClient(parsingBuffer, 0, num));
+				result = new Mivoza.Pdf.Core.Cos.PdfCosNumber(PdfStrings.ParseNumber(parsingBuffer, 0, num));
 				break;
 			case PdfTokenType.String:
-				result = new Mivoza.Pdf.Core.Cos.PdfCosString(PdfStrings.SplitPage(parsingBuffer, 0, num));
+				result = new Mivoza.Pdf.Core.Cos.PdfCosString(PdfStrings.DecodeTextString(parsingBuffer, 0, num));
 				break;
 			case PdfTokenType.True:
 				result = new Mivoza.Pdf.Core.Cos.PdfCosBoolean(true);
@@ -423,7 +423,7 @@ namespace Mivoza.Pdf.Pcl
 			{
 				return null;
 			}
-			num = (int)PdfStrings.NavigateClient(parsingBuffer, 0, num4);
+			num = (int)PdfStrings.ParseNumber(parsingBuffer, 0, num4);
 			num4 = decryptor.InsertActivity(parsingBuffer, out token);
 			if (num4 < 0)
 			{
@@ -433,7 +433,7 @@ namespace Mivoza.Pdf.Pcl
 			{
 				return null;
 			}
-			num2 = (int)PdfStrings.NavigateClient(parsingBuffer, 0, num4);
+			num2 = (int)PdfStrings.ParseNumber(parsingBuffer, 0, num4);
 			num4 = decryptor.InsertActivity(parsingBuffer, out token);
 			if (num4 < 0)
 			{
@@ -472,7 +472,7 @@ namespace Mivoza.Pdf.Pcl
 				pdfCosObject = Mivoza.Pdf.Core.PdfNames.GetMatchingName("/" + WinAnsiEncoding.Instance.RegisterXmlFile(parsingBuffer, 0, num4));
 				break;
 			case PdfTokenType.Real:
-				pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosNumber(PdfStrings.NavigateClient(parsingBuffer, 0, num4));
+				pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosNumber(PdfStrings.ParseNumber(parsingBuffer, 0, num4));
 				break;
 			case PdfTokenType.String:
 				array = new byte[num4];
@@ -480,7 +480,7 @@ namespace Mivoza.Pdf.Pcl
 				array = securityHandler.ViewLine(array, (int)num, num2);
 				if (array != null)
 				{
-					pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosString(PdfStrings.SplitPage(array, 0, array.Length));
+					pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosString(PdfStrings.DecodeTextString(array, 0, array.Length));
 				}
 				else
 				{
@@ -497,7 +497,7 @@ namespace Mivoza.Pdf.Pcl
 				pdfCosObject = Mivoza.Pdf.Core.Cos.PdfCosNull.GenerateProcess;
 				break;
 			case PdfTokenType.Integer:
-				num5 = (int)PdfStrings.NavigateClient(parsingBuffer, 0, num4);
+				num5 = (int)PdfStrings.ParseNumber(parsingBuffer, 0, num4);
 				num4 = decryptor.InsertActivity(parsingBuffer, out token);
 				if (num4 < 0)
 				{
@@ -515,7 +515,7 @@ namespace Mivoza.Pdf.Pcl
 				{
 					if (token == PdfTokenType.Integer)
 					{
-						int num6 = (int)PdfStrings.NavigateClient(parsingBuffer, 0, num4);
+						int num6 = (int)PdfStrings.ParseNumber(parsingBuffer, 0, num4);
 						num4 = decryptor.InsertActivity(parsingBuffer, out token);
 						if (num4 < 0)
 						{

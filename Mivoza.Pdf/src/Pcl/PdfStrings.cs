@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Pcl
         /// Encodes a text string: PDFDocEncoding when every character has a code there, otherwise
         /// UTF-16BE after the bytes FE FF. A null string gives null.
         /// </summary>
-        internal static byte[] Build(string activeValues)
+        internal static byte[] EncodeTextString(string activeValues)
         {
             if (activeValues == null)
             {
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Decodes a text string: UTF-16BE when it starts with FE FF, otherwise PDFDocEncoding.
         /// </summary>
-        internal static string SplitPage(byte[] activeValues, int lastUri, int activeGenerator)
+        internal static string DecodeTextString(byte[] activeValues, int lastUri, int activeGenerator)
         {
             if (activeGenerator >= 2 && activeValues[lastUri] == 0xFE && activeValues[lastUri + 1] == 0xFF)
             {
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Pcl
         /// Parses a PDF number ("12", "-3.5", ".25", "+7.") from count bytes at offset. Parsing
         /// stops at the first byte that is not part of a number.
         /// </summary>
-        internal static double NavigateClient(byte[] activeValues, int lastUri, int activeGenerator)
+        internal static double ParseNumber(byte[] activeValues, int lastUri, int activeGenerator)
         {
             int i = lastUri;
             int end = lastUri + activeGenerator;
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Writes bytes as a hexadecimal string with its angle brackets, for example "&lt;0AFF&gt;".
         /// </summary>
-        internal static string PrintServer(byte[] activeValues)
+        internal static string ToHexString(byte[] activeValues)
         {
             StringBuilder text = new StringBuilder(activeValues.Length * 2 + 2);
             text.Append('<');
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Pcl
         /// Formats a date as a PDF date, for example "D:20240131142500+01'00'". UTC dates end
         /// with "Z"; other dates carry the local offset.
         /// </summary>
-        internal static string ChangeToolbar(DateTime activeValues)
+        internal static string FormatDate(DateTime activeValues)
         {
             string date = "D:" + activeValues.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture);
             if (activeValues.Kind == DateTimeKind.Utc)
@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Formats a date for XMP metadata, for example "2024-01-31T14:25:00+01:00".
         /// </summary>
-        internal static string OrderDrive(DateTime activeValues)
+        internal static string FormatXmpDate(DateTime activeValues)
         {
             string date = activeValues.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture);
             if (activeValues.Kind == DateTimeKind.Utc)
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.Pcl
         /// to local time; one without is returned as given. Parsing stops at the first field that
         /// is not made of digits.
         /// </summary>
-        internal static DateTime InsertClient(string activeValues)
+        internal static DateTime ParseDate(string activeValues)
         {
             string text = activeValues.Trim();
             if (text.StartsWith("D:"))

@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Pcl
             byte[] result = new byte[text.Length];
             for (int i = 0; i < text.Length; i++)
             {
-                byte[] code = PdfStrings.Build(text[i].ToString());
+                byte[] code = PdfStrings.EncodeTextString(text[i].ToString());
                 result[i] = code.Length == 1 ? code[0] : (byte)'?';
             }
             return result;

@@ -166,7 +166,7 @@ namespace Mivoza.Pdf.Pcl
 			_dataStream.Position = 0;
 
 			// inflate
-			PdfBlockStream deflatedStream = StreamFilters.InsertClient(_dataStream);
+			PdfBlockStream deflatedStream = StreamFilters.FlateDecode(_dataStream);
 
 			// truncate
 			_dataStream.SetLength(0, false);
@@ -174,14 +174,14 @@ namespace Mivoza.Pdf.Pcl
 			if (alphaInfo == 0)
 			{
 				// reconstruct and write
-				StreamFilters.OrderProcess(deflatedStream, decodeParms, _dataStream);
+				StreamFilters.RemovePredictor(deflatedStream, decodeParms, _dataStream);
 			}
 			else
 			{
 				// unfilter
 				int bytesPerRow = ((_bitsPerComponent * (int)bitsPerPixel.Value) + 7) / 8;
 
-				StreamFilters.ReplaceDatabase(
+				StreamFilters.DecodeInterlacedPng(
 					deflatedStream, _width, _height, bytesPerRow, _dataStream);
 			}
 		}
@@ -235,7 +235,7 @@ namespace Mivoza.Pdf.Pcl
 				{
 					PdfCosStream paletteStream = new PdfCosStream();
 					
-					paletteStream.InternalStream = StreamFilters.CheckQueue(_palette);
+					paletteStream.InternalStream = StreamFilters.FlateEncode(_palette);
 					paletteStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
 					PdfCosArray paletteArray = new PdfCosArray();
@@ -304,7 +304,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 
 			xObject[PdfNames.Filter] = PdfNames.FlateDecode;
-			xObject.InternalStream = StreamFilters.CheckQueue(_dataStream);
+			xObject.InternalStream = StreamFilters.FlateEncode(_dataStream);
 
 			if ((alpha != null) && (alpha.Length > 0))
 			{
@@ -316,7 +316,7 @@ namespace Mivoza.Pdf.Pcl
 				mask[PdfNames.Filter] = PdfNames.FlateDecode;
 				mask[PdfNames.Subtype] = PdfNames.Image;
 				mask[PdfNames.ColorSpace] = PdfNames.DeviceGray;
-				mask.InternalStream = StreamFilters.CheckQueue(alpha);
+				mask.InternalStream = StreamFilters.FlateEncode(alpha);
 				xObject[PdfNames.SMask] = mask;
 			}
 

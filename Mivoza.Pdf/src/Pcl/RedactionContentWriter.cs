@@ -440,14 +440,14 @@ namespace Mivoza.Pdf.Pcl
 					}
 					else
 					{
-						image.InternalStream = StreamFilters.CheckQueue (imageData.ImageStream);
+						image.InternalStream = StreamFilters.FlateEncode (imageData.ImageStream);
 						image[PdfNames.Filter] = PdfNames.FlateDecode;
 						image[PdfNames.DecodeParms] = null;
 					}
 				}
 				else
 				{
-					image.InternalStream = StreamFilters.CheckQueue (imageData.ImageStream);
+					image.InternalStream = StreamFilters.FlateEncode (imageData.ImageStream);
 					image[PdfNames.Filter] = PdfNames.FlateDecode;
 					image[PdfNames.DecodeParms] = null;
 				}
@@ -646,7 +646,7 @@ namespace Mivoza.Pdf.Pcl
 			// before.
 			form[PdfNames.Filter] = PdfNames.FlateDecode;
 			form[PdfNames.DecodeParms] = null;
-			form.InternalStream = StreamFilters.CheckQueue (contentFilter.OutputStream);
+			form.InternalStream = StreamFilters.FlateEncode (contentFilter.OutputStream);
 		}
 	}
 }

@@ -23,16 +23,16 @@ namespace Mivoza.Pdf.Pcl
 
             return exp[(log[x] + log[y]) % (fieldSize - 1)];
         }
-        public static byte[] SplitPage(byte[] data, int eccCount, int fieldSize, int primitive)
+        public static byte[] ComputeEcc(byte[] data, int eccCount, int fieldSize, int primitive)
         {
-            return SplitPage(data, data.Length, eccCount, fieldSize, primitive);
+            return ComputeEcc(data, data.Length, eccCount, fieldSize, primitive);
         }
         /// <summary>
         /// Returns eccCount error-correction words for the first length entries of data. The array
         /// has eccCount + 1 entries and the last is left zero. Values must be below fieldSize,
         /// since they index the log table.
         /// </summary>
-        public static byte[] SplitPage(byte[] data, int length, int eccCount, int fieldSize, int primitive)
+        public static byte[] ComputeEcc(byte[] data, int length, int eccCount, int fieldSize, int primitive)
         {
             int i, j, feedback;
             int[] log = new int[fieldSize];
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Pcl
         /// Same computation for fields wider than a byte, such as symbols up to 16 bits; the
         /// results are stored as short.
         /// </summary>
-        public static short[] SplitPage(short[] data, int length, int eccCount, int fieldSize, int primitive)
+        public static short[] ComputeEcc(short[] data, int length, int eccCount, int fieldSize, int primitive)
         {
             int i, j, feedback;
             int[] log = new int[fieldSize];

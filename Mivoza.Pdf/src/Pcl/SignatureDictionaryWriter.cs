@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Pcl
 
 				if (value != null)
 				{
-					string val = PdfStrings.PrintServer(value.BinaryValue);
+					string val = PdfStrings.ToHexString(value.BinaryValue);
 					this[PdfNames.Contents] = new PdfCosRawString(val);
 				}
 
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Pcl
 
 			// Contents is reset to a fixed 4096-byte placeholder on every write, so the reserved
 			// space does not depend on any existing value.
-			string val = PdfStrings.PrintServer(new byte[size]);
+			string val = PdfStrings.ToHexString(new byte[size]);
 			
 			this[PdfNames.Contents] = new PdfCosRawString(val);
 

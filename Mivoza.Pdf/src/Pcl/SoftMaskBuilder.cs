@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Pcl
                 softMask[PdfNames.Filter] = PdfNames.FlateDecode;
                 softMask[PdfNames.Subtype] = PdfNames.Image;
                 softMask[PdfNames.ColorSpace] = PdfNames.DeviceGray;
-                softMask.InternalStream = StreamFilters.CheckQueue(maskData);
+                softMask.InternalStream = StreamFilters.FlateEncode(maskData);
                 // The length is taken after encoding, because the stored stream is the compressed
                 // form.
                 softMask[PdfNames.Length] = new PdfCosNumber(softMask.Stream.Length);
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Pcl
                 }
             }
             // Re-encoding replaces the data, so /Length must be refreshed on the next line.
-            softMask.InternalStream = StreamFilters.CheckQueue(decodedStream);
+            softMask.InternalStream = StreamFilters.FlateEncode(decodedStream);
             softMask[PdfNames.Length] = new PdfCosNumber(softMask.Stream.Length);
         }
     }

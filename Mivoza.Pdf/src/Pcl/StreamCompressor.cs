@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Pcl
 
         internal static Mivoza.Pdf.Core.PdfBlockStream Compress(System.IO.Stream data)
         {
-            return StreamFilters.CheckQueue(data);
+            return StreamFilters.FlateEncode(data);
         }
     }
 }

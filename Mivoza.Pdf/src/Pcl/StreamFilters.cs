@@ -16,10 +16,10 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="activeValues">Encoded data stream.</param>
         /// <param name="lastUri">Filter names.</param>
         /// <param name="activeGenerator">Original filters parameters.</param>
-        internal static PdfBlockStream Build(Stream activeValues, PdfCosArray lastUri, PdfCosArray activeGenerator)
+        internal static PdfBlockStream Decode(Stream activeValues, PdfCosArray lastUri, PdfCosArray activeGenerator)
         {
             PdfBlockStream value = new PdfBlockStream();
-            Build(activeValues, lastUri, activeGenerator, false, ref value);
+            Decode(activeValues, lastUri, activeGenerator, false, ref value);
             return value;
         }
 
@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="activeGenerator">Original Pdf stream filters parameters.</param>
         /// <param name="nameCollection">Flag passed to the flate and DCT decoders.</param>
         /// <param name="activePath">A result of stream filtering, e.g. decoding.</param>
-        internal static void Build(Stream activeValues, PdfCosArray lastUri, PdfCosArray activeGenerator, bool nameCollection, ref PdfBlockStream activePath)
+        internal static void Decode(Stream activeValues, PdfCosArray lastUri, PdfCosArray activeGenerator, bool nameCollection, ref PdfBlockStream activePath)
         {
             Stream result = activeValues;
             if (lastUri != null && lastUri.Length > 0)
@@ -61,28 +61,28 @@ namespace Mivoza.Pdf.Pcl
                     string filterName = lastUri[index].ToString();
                     if (filterName == "/ASCIIHexDecode" || filterName == "/AHx")
                     {
-                        PrintServer(source, target);
+                        AsciiHexDecode(source, target);
                         decoded = true;
                     }
                     else if (filterName == "/ASCII85Decode" || filterName == "/A85")
                     {
-                        NavigateClient(source, target);
+                        Ascii85Decode(source, target);
                         decoded = true;
                     }
                     else if (filterName == "/RunLengthDecode" || filterName == "/RL")
                     {
-                        SplitPage(source, target);
+                        RunLengthDecode(source, target);
                         decoded = true;
                     }
                     else if (filterName == "/FlateDecode" || filterName == "/Fl")
                     {
                         if (nameCollection)
                         {
-                            ChangeToolbar(source, target);
+                            FlateDecodeToEnd(source, target);
                         }
                         else
                         {
-                            InsertClient(source, target);
+                            FlateDecode(source, target);
                         }
 
                         PdfCosDictionary flateParms = activeGenerator[index] as PdfCosDictionary;
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Pcl
                             target = swap;
 
                             target.SetLength(0L, false);
-                            OrderProcess(source, flateParms, target);
+                            RemovePredictor(source, flateParms, target);
                         }
                         decoded = true;
                     }
@@ -190,7 +190,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="activeValues">Encoded data stream.</param>
         /// <param name="lastUri">Decoded data stream.</param>
-        internal static void SplitPage(Stream activeValues, PdfBlockStream lastUri)
+        internal static void RunLengthDecode(Stream activeValues, PdfBlockStream lastUri)
         {
             byte[] buf = new byte[128];
 
@@ -233,7 +233,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="activeValues">Encoded data stream.</param>
         /// <param name="lastUri">Decoded data stream.</param>
-        internal static void PrintServer(Stream activeValues, PdfBlockStream lastUri)
+        internal static void AsciiHexDecode(Stream activeValues, PdfBlockStream lastUri)
         {
             int first = 0;
             int second = 0;
@@ -287,7 +287,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="activeValues">Encoded data stream.</param>
         /// <param name="lastUri">Decoded data stream.</param>
-        internal static void NavigateClient(Stream activeValues, PdfBlockStream lastUri)
+        internal static void Ascii85Decode(Stream activeValues, PdfBlockStream lastUri)
         {
             int count = 0;
             int tuple = 0;
@@ -360,7 +360,7 @@ namespace Mivoza.Pdf.Pcl
             lastUri.Position = 0L;
         }
 
-        private static void OrderDrive(Stream activeValues, PdfBlockStream lastUri, FlateCodecMode activeGenerator)
+        private static void Flate(Stream activeValues, PdfBlockStream lastUri, FlateCodecMode activeGenerator)
         {
             int length = 4096;
             byte[] bytes = new byte[length];
@@ -385,7 +385,7 @@ namespace Mivoza.Pdf.Pcl
             lastUri.Position = 0L;
         }
 
-        private static void ChangeToolbar(Stream activeValues, PdfBlockStream lastUri)
+        private static void FlateDecodeToEnd(Stream activeValues, PdfBlockStream lastUri)
         {
             int length = 4096;
             int count = 0;
@@ -411,31 +411,31 @@ namespace Mivoza.Pdf.Pcl
             lastUri.Position = 0L;
         }
 
-        internal static PdfBlockStream InsertClient(Stream activeValues)
+        internal static PdfBlockStream FlateDecode(Stream activeValues)
         {
             PdfBlockStream activeValue = new PdfBlockStream();
-            OrderDrive(activeValues, activeValue, FlateCodecMode.Decompress);
+            Flate(activeValues, activeValue, FlateCodecMode.Decompress);
             return activeValue;
         }
 
-        internal static void InsertClient(Stream activeValues, PdfBlockStream lastUri)
+        internal static void FlateDecode(Stream activeValues, PdfBlockStream lastUri)
         {
-            OrderDrive(activeValues, lastUri, FlateCodecMode.Decompress);
+            Flate(activeValues, lastUri, FlateCodecMode.Decompress);
         }
 
-        internal static PdfBlockStream CheckQueue(Stream activeValues)
+        internal static PdfBlockStream FlateEncode(Stream activeValues)
         {
             activeValues.Position = 0L;
 
             PdfBlockStream activeValue = new PdfBlockStream();
-            OrderDrive(activeValues, activeValue, FlateCodecMode.Compress);
+            Flate(activeValues, activeValue, FlateCodecMode.Compress);
             return activeValue;
         }
 
-        internal static void CheckQueue(Stream activeValues, PdfBlockStream lastUri)
+        internal static void FlateEncode(Stream activeValues, PdfBlockStream lastUri)
         {
             activeValues.Position = 0L;
-            OrderDrive(activeValues, lastUri, FlateCodecMode.Compress);
+            Flate(activeValues, lastUri, FlateCodecMode.Compress);
         }
 
 
@@ -445,7 +445,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="activeValues">Decoded data stream.</param>
         /// <param name="lastUri">Filter parameters.</param>
         /// <param name="activeGenerator">Output data stream.</param>
-        internal static void OrderProcess(Stream activeValues, PdfCosDictionary lastUri, PdfBlockStream activeGenerator)
+        internal static void RemovePredictor(Stream activeValues, PdfCosDictionary lastUri, PdfBlockStream activeGenerator)
         {
             int predictor = lastUri.GetIntValue("/Predictor", 0);
 
@@ -488,7 +488,7 @@ namespace Mivoza.Pdf.Pcl
                     break;
                 case 2: // tiff
                     {
-                        RegisterXmlFile(activeValues, bpt, colums, colors, bitsPerComponent, activeGenerator);
+                        RemoveTiffPredictor(activeValues, bpt, colums, colors, bitsPerComponent, activeGenerator);
                     }
 
                     break;
@@ -499,7 +499,7 @@ namespace Mivoza.Pdf.Pcl
                 case 14: // PNG Paeth
                 case 15: // PNG Optimum
                     {
-                        InsertActivity(activeValues, bpt, bptNonInterlaced, activeGenerator);
+                        RemovePngPredictor(activeValues, bpt, bptNonInterlaced, activeGenerator);
                     }
 
                     break;
@@ -518,7 +518,7 @@ namespace Mivoza.Pdf.Pcl
         ///<param name="nameCollection">Number of color components.</param>
         ///<param name="activePath">Number of bits per color component.</param>
         /// <param name="optionsDisposed">Decoded data stream.</param>
-        private static void RegisterXmlFile(Stream activeValues, int lastUri, int activeGenerator, int nameCollection, int activePath, PdfBlockStream optionsDisposed)
+        private static void RemoveTiffPredictor(Stream activeValues, int lastUri, int activeGenerator, int nameCollection, int activePath, PdfBlockStream optionsDisposed)
         {
             byte[] bufLast = new byte[lastUri];
             byte[] bufCurrent = new byte[lastUri];
@@ -608,7 +608,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        private static void InsertActivity(Stream activeValues, int lastUri, int activeGenerator, PdfBlockStream nameCollection)
+        private static void RemovePngPredictor(Stream activeValues, int lastUri, int activeGenerator, PdfBlockStream nameCollection)
         {
             byte[] prev = new byte[lastUri];
             byte[] curr = new byte[lastUri];
@@ -680,12 +680,12 @@ namespace Mivoza.Pdf.Pcl
                         {
                             for (int index = 0; index < activeGenerator; index++)
                             {
-                                curr[index] = (byte)(prev[index] + SelectConfig(0, decoded[index], 0));
+                                curr[index] = (byte)(prev[index] + PaethPredictor(0, decoded[index], 0));
                             }
 
                             for (int index = activeGenerator; index < lastUri; index++)
                             {
-                                curr[index] = (byte)(prev[index] + SelectConfig(curr[index - activeGenerator], decoded[index], decoded[index - activeGenerator]));
+                                curr[index] = (byte)(prev[index] + PaethPredictor(curr[index - activeGenerator], decoded[index], decoded[index - activeGenerator]));
                             }
 
                             System.Array.Copy(curr, decoded, lastUri);
@@ -720,7 +720,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="nameCollection">Number of bytes per pixel.</param>
         /// <param name="activePath">Output data stream.</param>
         /// <returns>Decoded data.</returns>
-        internal static PdfBlockStream ReplaceDatabase(Stream activeValues, int lastUri, int activeGenerator, int nameCollection, PdfBlockStream activePath)
+        internal static PdfBlockStream DecodeInterlacedPng(Stream activeValues, int lastUri, int activeGenerator, int nameCollection, PdfBlockStream activePath)
         {
             int[] width = new int[7];
             int[] height = new int[7];
@@ -805,12 +805,12 @@ namespace Mivoza.Pdf.Pcl
                         case 4:
                             for (int k = 0; k < nameCollection; k++)
                             {
-                                buff[k] = (byte)(prev[k] + SelectConfig(0, curr[k], 0));
+                                buff[k] = (byte)(prev[k] + PaethPredictor(0, curr[k], 0));
                             }
 
                             for (int k = nameCollection; k < len; k++)
                             {
-                                buff[k] = (byte)(prev[k] + SelectConfig(buff[k - nameCollection], curr[k], curr[k - nameCollection]));
+                                buff[k] = (byte)(prev[k] + PaethPredictor(buff[k - nameCollection], curr[k], curr[k - nameCollection]));
                             }
 
                             System.Array.Copy(buff, curr, len);
@@ -889,7 +889,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="lastUri">Above value.</param>
         /// <param name="activeGenerator">Upper left value.</param>
         /// <returns>Determined value.</returns>
-        private static int SelectConfig(int activeValues, int lastUri, int activeGenerator)
+        private static int PaethPredictor(int activeValues, int lastUri, int activeGenerator)
         {
             int p = (lastUri - activeGenerator);
             int pa = (activeValues - activeGenerator);

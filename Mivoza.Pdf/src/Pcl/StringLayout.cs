@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Pcl
         /// and line break; a word wider than the line stands alone on its line unless long words
         /// are wrapped.
         /// </summary>
-        internal static List<string> OrderDrive(string activeValues, PdfFont lastUri, PdfStringLayoutOptions activeGenerator)
+        internal static List<string> WrapLines(string activeValues, PdfFont lastUri, PdfStringLayoutOptions activeGenerator)
         {
             List<string> lines = new List<string>();
             string text = activeValues;
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Pcl
         /// returns in nameCollection the distance from the layout's top to the first baseline,
         /// which includes the vertical alignment.
         /// </summary>
-        internal static List<string> ChangeToolbar(List<string> activeValues, PdfStringAppearanceOptions lastUri, PdfStringLayoutOptions activeGenerator, out double nameCollection)
+        internal static List<string> FitLinesToHeight(List<string> activeValues, PdfStringAppearanceOptions lastUri, PdfStringLayoutOptions activeGenerator, out double nameCollection)
         {
             PdfFont font = lastUri.Font;
             double lineHeight = font.TextHeight;
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Pcl
         /// for the horizontal alignment; top, middle or bottom of the cap height for the vertical
         /// one. The offset turns with the text's rotation.
         /// </summary>
-        internal static void PrintServer(string activeValues, PdfFont lastUri, PdfStringHorizontalAlign activeGenerator, PdfStringVerticalAlign nameCollection, ref double activePath, ref double optionsDisposed, double nextMessage)
+        internal static void AlignLine(string activeValues, PdfFont lastUri, PdfStringHorizontalAlign activeGenerator, PdfStringVerticalAlign nameCollection, ref double activePath, ref double optionsDisposed, double nextMessage)
         {
             double dx = 0;
             if (activeGenerator == PdfStringHorizontalAlign.Center)
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Moves (x, y) by (dx, dy) measured along the text rotated by the given angle.
         /// </summary>
-        internal static void NavigateClient(ref double activeValues, ref double lastUri, int activeGenerator, double nameCollection, double activePath)
+        internal static void MoveAlongBaseline(ref double activeValues, ref double lastUri, int activeGenerator, double nameCollection, double activePath)
         {
             ContentStreamWriter.RotatePoint(activeValues, lastUri, activeValues + activeGenerator, lastUri + nameCollection, activePath, out activeValues, out lastUri);
         }
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Pcl
         /// Text rendering mode for a pen and a brush: fill (0) with a brush, stroke (1) with a pen,
         /// fill and stroke (2) with both, invisible (3) with neither.
         /// </summary>
-        internal static int SplitPage(PdfPen activeValues, PdfBrush lastUri)
+        internal static int GetTextRenderingMode(PdfPen activeValues, PdfBrush lastUri)
         {
             if (activeValues != null)
             {
@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Pcl
         /// Script a text needs: 0 when every character has a WinAnsiEncoding code, 2 for Korean
         /// (Hangul), 4 for Japanese (kana), 3 for other CJK ideographs, 1 for anything else.
         /// </summary>
-        internal static int Build(string activeValues)
+        internal static int DetectScript(string activeValues)
         {
             bool ideographs = false;
             bool other = false;

@@ -480,7 +480,7 @@ namespace Mivoza.Pdf.Pcl
 							PdfCosStream colorTable = new PdfCosStream();
 
 							colorTable[PdfNames.Filter] = PdfNames.FlateDecode;
-							colorTable.InternalStream = StreamFilters.CheckQueue(new System.IO.MemoryStream(_colorMapData));
+							colorTable.InternalStream = StreamFilters.FlateEncode(new System.IO.MemoryStream(_colorMapData));
 
 							PdfCosArray colorSpace = new PdfCosArray();
 
@@ -570,7 +570,7 @@ namespace Mivoza.Pdf.Pcl
 						}
 
 						stripsStream.Position = 0;
-						imageXObject.InternalStream = StreamFilters.CheckQueue(stripsStream);
+						imageXObject.InternalStream = StreamFilters.FlateEncode(stripsStream);
 					}
 					imageXObject[PdfNames.Filter] = PdfNames.FlateDecode;
 					break;
@@ -580,7 +580,7 @@ namespace Mivoza.Pdf.Pcl
 					{
 						for (int i = 0; i < _data.Count; i++)
 						{
-							PdfBlockStream imageData = StreamFilters.InsertClient(new System.IO.MemoryStream(_data[i]));
+							PdfBlockStream imageData = StreamFilters.FlateDecode(new System.IO.MemoryStream(_data[i]));
 
 							if (_extraSamples != null)
 							{
@@ -590,7 +590,7 @@ namespace Mivoza.Pdf.Pcl
 							imageData.WriteTo(stripsStream);
 						}
 						stripsStream.Position = 0;
-						imageXObject.InternalStream = StreamFilters.CheckQueue(stripsStream);
+						imageXObject.InternalStream = StreamFilters.FlateEncode(stripsStream);
 					}
 					imageXObject[PdfNames.Filter] = PdfNames.FlateDecode;
 					break;
@@ -612,7 +612,7 @@ namespace Mivoza.Pdf.Pcl
 							if (predictor == 2)
 							{
 								PdfBlockStream predictedData = new PdfBlockStream();
-								StreamFilters.OrderProcess(imageData, decodeParams, predictedData);
+								StreamFilters.RemovePredictor(imageData, decodeParams, predictedData);
 								imageData = predictedData;
 							}
 
@@ -624,7 +624,7 @@ namespace Mivoza.Pdf.Pcl
 						}
 
 						stripsStream.Position = 0;
-						imageXObject.InternalStream = StreamFilters.CheckQueue(stripsStream);
+						imageXObject.InternalStream = StreamFilters.FlateEncode(stripsStream);
 					}
 					imageXObject[PdfNames.Filter] = PdfNames.FlateDecode;
 					break;
@@ -727,7 +727,7 @@ namespace Mivoza.Pdf.Pcl
 
 				if (!_byteReverse)
 				{
-					smask.InternalStream = StreamFilters.CheckQueue(mainStream);
+					smask.InternalStream = StreamFilters.FlateEncode(mainStream);
 				}
 				imageXObject[PdfNames.SMask] = smask;
 			}

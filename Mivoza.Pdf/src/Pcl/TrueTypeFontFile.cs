@@ -650,7 +650,7 @@ namespace Mivoza.Pdf.Pcl
 
             byte[] data = Encoding.ASCII.GetBytes(cmap.ToString());
             PdfCosStream stream = new PdfCosStream();
-            stream.InternalStream = StreamFilters.CheckQueue(new PdfBlockStream(data));
+            stream.InternalStream = StreamFilters.FlateEncode(new PdfBlockStream(data));
             stream[PdfNames.Filter] = PdfNames.FlateDecode;
             return stream;
         }

@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.PdfFunctions
 				case Pcl.PdfTokenType.Integer:
 				case Pcl.PdfTokenType.Real:
 				{
-					double number = Pcl.PdfStrings.NavigateClient(tokenBuffer, 0, tokenLength);
+					double number = Pcl.PdfStrings.ParseNumber(tokenBuffer, 0, tokenLength);
 					instruction = new Instruction(InstructionType.Number, number);
 					this.instructions.Add(instruction);
 					break;

@@ -262,7 +262,7 @@ namespace Mivoza.Pdf.PdfFunctions
                 x = input[i];
                 // Clamp to the domain first so the encode mapping cannot land outside the table.
                 x = (x > domain[2 * i + 1]) ? domain[2 * i + 1] : ((x < domain[2 * i]) ? domain[2 * i] : x);
-                x = LinearMapping.SplitPage(x, domain[2 * i], domain[2 * i + 1], encode[2 * i], encode[2 * i + 1]);
+                x = LinearMapping.Map(x, domain[2 * i], domain[2 * i + 1], encode[2 * i], encode[2 * i + 1]);
                 // Clamp again after encoding, because a custom Encode can map past the ends of the
                 // table.
                 x = x > (size[i] - 1) ? (size[i] - 1) : ((x < 0) ? 0 : x);
@@ -292,7 +292,7 @@ namespace Mivoza.Pdf.PdfFunctions
                     double n2 = n0 + (n1 - n0) * e[0];
                     // Samples are normalised to 0..1, so decoding maps from [0 1] rather than from
                     // the raw integer range.
-                    outputvalue[i] = LinearMapping.SplitPage(n2, 0, 1, decode[2 * i], decode[2 * i + 1]);
+                    outputvalue[i] = LinearMapping.Map(n2, 0, 1, decode[2 * i], decode[2 * i + 1]);
                     outputvalue[i] = (outputvalue[i] > range[2 * i + 1])
                                          ? range[2 * i + 1]
                                          : ((outputvalue[i] < range[2 * i]) ? range[2 * i] : outputvalue[i]);
@@ -315,7 +315,7 @@ namespace Mivoza.Pdf.PdfFunctions
                     // rows along the second input.
                     double n6 = n4 + (n5 - n4) * e[1];
 
-                    outputvalue[i] = LinearMapping.SplitPage(n6, 0, 1, decode[2 * i], decode[2 * i + 1]);
+                    outputvalue[i] = LinearMapping.Map(n6, 0, 1, decode[2 * i], decode[2 * i + 1]);
                     outputvalue[i] = (outputvalue[i] > range[2 * i + 1])
                                          ? range[2 * i + 1]
                                          : ((outputvalue[i] < range[2 * i]) ? range[2 * i] : outputvalue[i]);
@@ -325,7 +325,7 @@ namespace Mivoza.Pdf.PdfFunctions
                     // Recursion starts at the last dimension with offset i to pick output
                     // component i.
                     x = InterpolateSamples(sampleValues, prods, index1, index2, e, m - 1, i);
-                    outputvalue[i] = LinearMapping.SplitPage(x, 0, 1, decode[2 * i], decode[2 * i + 1]);
+                    outputvalue[i] = LinearMapping.Map(x, 0, 1, decode[2 * i], decode[2 * i + 1]);
                     outputvalue[i] = (outputvalue[i] > range[2 * i + 1])
                                          ? range[2 * i + 1]
                                          : ((outputvalue[i] < range[2 * i]) ? range[2 * i] : outputvalue[i]);

@@ -182,7 +182,7 @@ namespace Mivoza.Pdf.PdfFunctions
             }
             // Maps the subinterval [n0 n1] onto that function's Encode pair. For example, domain
             // [0 1], bounds [0.5] and input 0.75 give 0.5 for the second function.
-            input[0] = LinearMapping.SplitPage(input[0], n0, n1, encode[2 * i], encode[2 * i + 1]);
+            input[0] = LinearMapping.Map(input[0], n0, n1, encode[2 * i], encode[2 * i + 1]);
             return functions[i].Calculate(input);
         }
 

@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Redaction
 
             // The visual rectangle is converted against this page before it is queued, so queued
             // areas stay in the page's own coordinates.
-            PdfStandardRectangle redactionRectangle = PageGeometry.NavigateClient(redactionArea, m_page);
+            PdfStandardRectangle redactionRectangle = PageGeometry.ToStandardRectangle(redactionArea, m_page);
             m_redactionAreas.Add(redactionRectangle);
             m_redactionColors.Add(redactionColor);
             m_redactionTypes.Add(contentRedactType);
@@ -271,7 +271,7 @@ namespace Mivoza.Pdf.Redaction
                                 // Create new content stream that will replace the merged content streams.
                                 activeStream = new PdfCosStream();
                                 activeStream[PdfNames.Filter] = PdfNames.FlateDecode;
-                                activeStream.InternalStream = StreamFilters.CheckQueue(redactor.OutputStream);
+                                activeStream.InternalStream = StreamFilters.FlateEncode(redactor.OutputStream);
 
                                 // Removing at the same index repeatedly drops the whole run, e.g.
                                 // start 1 and length 3 removes the original entries 1, 2 and 3.
@@ -304,7 +304,7 @@ namespace Mivoza.Pdf.Redaction
                                 // named a filter; otherwise it is stored as produced.
                                 if (activeStream[PdfNames.Filter] != null)
                                 {
-                                    activeStream.InternalStream = StreamFilters.CheckQueue(redactor.OutputStream);
+                                    activeStream.InternalStream = StreamFilters.FlateEncode(redactor.OutputStream);
                                 }
                                 else
                                 {
@@ -326,7 +326,7 @@ namespace Mivoza.Pdf.Redaction
 
                     PdfCosStream mergedStream = new PdfCosStream();
                     mergedStream[PdfNames.Filter] = PdfNames.FlateDecode;
-                    mergedStream.InternalStream = StreamFilters.CheckQueue(redactor.OutputStream);
+                    mergedStream.InternalStream = StreamFilters.FlateEncode(redactor.OutputStream);
 
                     while (emptyStreamLength > 0)
                     {
@@ -346,7 +346,7 @@ namespace Mivoza.Pdf.Redaction
             {
                 if (redactionColors[i] != null)
                 {
-                    PdfVisualRectangle visualRectangle = PageGeometry.PrintServer(redactionAreas[i], m_page);
+                    PdfVisualRectangle visualRectangle = PageGeometry.ToVisualRectangle(redactionAreas[i], m_page);
                     redactionBrush.Color = redactionColors[i];
                     m_page.Graphics.DrawRectangle(redactionBrush, visualRectangle.Left, visualRectangle.Top, visualRectangle.Width, visualRectangle.Height);
                 }

@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Transforms
 
                 // The decoded samples are stored as they are, so one gray component per pixel is
                 // assumed with no recalculation.
-                pdfCosObject.InternalStream = StreamFilters.CheckQueue(activeValues.ImageStream);
+                pdfCosObject.InternalStream = StreamFilters.FlateEncode(activeValues.ImageStream);
             }else if(activeValues.ColorSpace.Type == PdfColorSpaceType.Indexed)
             {
                 pdfCosObject = SelectConfig(activeValues);
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.Transforms
             // Output is always 8 bits per sample, even when the source used 4.
             grayObject[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
 
-            grayObject.InternalStream = StreamFilters.CheckQueue(encodethis);
+            grayObject.InternalStream = StreamFilters.FlateEncode(encodethis);
 
             return grayObject;
         }
@@ -234,7 +234,7 @@ namespace Mivoza.Pdf.Transforms
             
             // The index samples are copied unchanged, which is valid only because the palette
             // keeps its entry count and order.
-            pdfObjet.InternalStream = StreamFilters.CheckQueue(activeValues.ImageStream);
+            pdfObjet.InternalStream = StreamFilters.FlateEncode(activeValues.ImageStream);
 
             return pdfObjet;
         }
@@ -280,7 +280,7 @@ namespace Mivoza.Pdf.Transforms
             grayObject[PdfNames.ColorSpace] = PdfNames.DeviceGray;
             grayObject[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
 
-            grayObject.InternalStream = StreamFilters.CheckQueue(encodethis);
+            grayObject.InternalStream = StreamFilters.FlateEncode(encodethis);
 
             return grayObject;
         }

@@ -490,7 +490,7 @@ namespace Mivoza.Pdf.Transforms
 			if (compress)
 			{
 				cmykImage[PdfNames.Filter] = PdfNames.FlateDecode;
-				cmykImage.InternalStream = StreamFilters.CheckQueue(cmykStream);
+				cmykImage.InternalStream = StreamFilters.FlateEncode(cmykStream);
 			}
 			else
 			{

@@ -420,7 +420,7 @@ namespace Mivoza.Pdf.Transforms
                 colorStream[PdfNames.Filter] = PdfNames.FlateDecode;
                 // With compress set, the Filter entry is FlateDecode and the internal stream comes
                 // from CheckQueue instead of the raw bytes.
-                colorStream.InternalStream = Pcl.StreamFilters.CheckQueue(pdfBlockStream);
+                colorStream.InternalStream = Pcl.StreamFilters.FlateEncode(pdfBlockStream);
             }
             else colorStream.InternalStream = pdfBlockStream;
             return colorStream;

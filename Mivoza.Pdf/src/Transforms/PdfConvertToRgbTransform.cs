@@ -467,12 +467,12 @@ namespace Mivoza.Pdf.Transforms
 			imageXObject[PdfNames.ColorSpace] = PdfNames.DeviceRGB;
 			imageXObject[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
 
-			// Only when this flag is set is the data passed through StreamFilters.CheckQueue and
+			// Only when this flag is set is the data passed through StreamFilters.FlateEncode and
 			// tagged FlateDecode; otherwise the raw RGB bytes are stored.
 			if (nonMonochromeAsRGB)
 			{
 				imageXObject[PdfNames.Filter] = PdfNames.FlateDecode;
-				imageXObject.InternalStream = Mivoza.Pdf.Pcl.StreamFilters.CheckQueue(destination);
+				imageXObject.InternalStream = Mivoza.Pdf.Pcl.StreamFilters.FlateEncode(destination);
 			}
 			else
 			{

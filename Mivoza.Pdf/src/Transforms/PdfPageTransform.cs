@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Transforms
             PdfCosName filter = null;
             if (blockStream.Length > 16)
             {
-                blockStream = StreamFilters.CheckQueue(blockStream);
+                blockStream = StreamFilters.FlateEncode(blockStream);
                 filter = PdfNames.FlateDecode;
             }
 

@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Core.Cos
 					pdfStream.Position = this.currentUrl.Position;
 				}
 				PdfBlockStream pdfBlockStream = new PdfBlockStream();
-				StreamFilters.Build(pdfStream, item, item1, this.valuesCollection, ref pdfBlockStream);
+				StreamFilters.Decode(pdfStream, item, item1, this.valuesCollection, ref pdfBlockStream);
 				if (this.valuesCollection)
 				{
 					this.currentUrl.Position = pdfStream.Position;

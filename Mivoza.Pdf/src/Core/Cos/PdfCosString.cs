@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void CloseStub(SaveContext activeValues, long lastUri)
 		{
-			var value = PdfStrings.Build(activeLine);
+			var value = PdfStrings.EncodeTextString(activeLine);
 
 			// Binary content takes precedence, so the text is built first and then discarded when
 			// bytes are present.

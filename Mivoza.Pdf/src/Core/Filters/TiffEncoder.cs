@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Core.Filters
             byte[] data = this.ReadInput();
             if (!ccitt)
             {
-                PdfBlockStream compressed = StreamFilters.CheckQueue(new MemoryStream(data));
+                PdfBlockStream compressed = StreamFilters.FlateEncode(new MemoryStream(data));
                 MemoryStream copy = new MemoryStream();
                 compressed.Position = 0;
                 compressed.CopyTo(copy);

@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
                         // Raw bytes are preferred when present. Only otherwise is the string value
                         // converted.
-                        byte[] wrapperManager = innerWrapper.BinaryValue != null ? innerWrapper.BinaryValue : PdfStrings.Build(innerWrapper.Value);
+                        byte[] wrapperManager = innerWrapper.BinaryValue != null ? innerWrapper.BinaryValue : PdfStrings.EncodeTextString(innerWrapper.Value);
                         
                         innerWrapper.OpenProcess(activeValues, wrapperManager);
                     }

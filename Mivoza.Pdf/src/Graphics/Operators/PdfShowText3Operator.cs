@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             {
                 // Raw bytes are preferred when present. Only otherwise is the string value
                 // converted.
-                byte[] wrapperManager = text.BinaryValue != null ? text.BinaryValue : PdfStrings.Build(text.Value);
+                byte[] wrapperManager = text.BinaryValue != null ? text.BinaryValue : PdfStrings.EncodeTextString(text.Value);
 
                 text.OpenProcess(activeValues, wrapperManager);
 

@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 Mivoza.Pdf.Pcl.PdfTokenWriter.WriteNumbers(stream, new double[] { wordSpacing, characterSpacing });
                 // Raw bytes take precedence over the string value, so a string that was read as
                 // binary is written back byte for byte.
-                byte[] textBytes = text.BinaryValue != null ? text.BinaryValue : Mivoza.Pdf.Pcl.PdfStrings.Build(text.Value);
+                byte[] textBytes = text.BinaryValue != null ? text.BinaryValue : Mivoza.Pdf.Pcl.PdfStrings.EncodeTextString(text.Value);
                 text.OpenProcess(stream, textBytes);
                 // Called last so the operator keyword follows its operands.
                 base.AddSelection(stream);

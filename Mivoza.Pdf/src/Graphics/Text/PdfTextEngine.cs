@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Graphics.Text
             layoutOptions.Width = width;
             layoutOptions.ForceLongWordsWrap = forceLongWordsWrap;
 
-            List<string> lines = StringLayout.OrderDrive(s, font, layoutOptions);
+            List<string> lines = StringLayout.WrapLines(s, font, layoutOptions);
 
             for (int i = 0; i < lines.Count; i++)
             {
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Graphics.Text
             layoutOptions.Width = width;
             layoutOptions.ForceLongWordsWrap = forceLongWordsWrap;
 
-            List<string> lines = StringLayout.OrderDrive(s, font, layoutOptions);
+            List<string> lines = StringLayout.WrapLines(s, font, layoutOptions);
             int fitLineCount = Math.Min((int)(height / font.TextHeight), lines.Count);
 
             System.Text.StringBuilder resultText = new System.Text.StringBuilder();

@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Imaging.Png
 				data.Write(previousRow, 0, previousRow.Length);
 			}
 
-			data = StreamFilters.CheckQueue(data);
+			data = StreamFilters.FlateEncode(data);
 			long length = data.Length;
 
 			theOutputStream.WriteByte((byte)((length >> 24) & 0xFF));
