@@ -1372,7 +1372,7 @@ namespace Mivoza.Pdf
             currentUrl = pdfFile.HideActivity(stream, null, filterPosition);
 
             // The formatter is kept on the store so EndSave can call it.
-            currentUrl.CheckQueue = standardFormatter;
+            currentUrl.StandardFormatter = standardFormatter;
         }
 
         /// <summary>
@@ -1395,12 +1395,12 @@ namespace Mivoza.Pdf
 
             UpdateOptionalContentProperties();
 
-            if (currentUrl.CheckQueue != null)
+            if (currentUrl.StandardFormatter != null)
             {
                 // The formatter is called once after optional content is rebuilt. It is called
                 // again, through ChangeToolbar and InsertClient, after metadata and pages are
                 // updated, so it sees the final state.
-                currentUrl.CheckQueue.InsertClient(this);
+                currentUrl.StandardFormatter.InsertClient(this);
             }
 
             CloseView();
@@ -1409,14 +1409,14 @@ namespace Mivoza.Pdf
 
             SearchDatabase();
 
-            if (currentUrl.CheckQueue != null)
+            if (currentUrl.StandardFormatter != null)
             {
-                currentUrl.CheckQueue.ChangeToolbar(this, true);
-                currentUrl.CheckQueue.InsertClient(this);
+                currentUrl.StandardFormatter.ChangeToolbar(this, true);
+                currentUrl.StandardFormatter.InsertClient(this);
             }
             pdfFile.ChangeDatabase(currentUrl, id);
 
-            AddSelection(currentUrl.RegisterXmlFile);
+            AddSelection(currentUrl.OutputStream);
         }
 
         public int GetCosObjectCount()

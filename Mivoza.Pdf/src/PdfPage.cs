@@ -446,8 +446,8 @@ namespace Mivoza.Pdf
             if (document.SavePartition == null)
                 throw new InvalidOperationException("Save procedure must be initiated using PdfDocument.BeginSave before saving the page.");
 
-            if (document.SavePartition.CheckQueue != null)
-                document.SavePartition.CheckQueue.ChangeToolbar(document, false);
+            if (document.SavePartition.StandardFormatter != null)
+                document.SavePartition.StandardFormatter.ChangeToolbar(document, false);
 
             // The returned keys are the objects reachable from this page's dictionary; each key is
             // numbered in the first loop and written in the second.
@@ -462,7 +462,7 @@ namespace Mivoza.Pdf
             }
             // After the loop, nextObjectNumber - 1 is the highest number just reserved, as in 12
             // for the example above.
-            document.SavePartition.ToggleDrive(nextObjectNumber - 1);
+            document.SavePartition.ResizeObjectOffsets(nextObjectNumber - 1);
 
             PdfCosName typeName = null;
             foreach (KeyValuePair<IIndirectObject, bool> objectInfo in objects)
@@ -551,7 +551,7 @@ namespace Mivoza.Pdf
             {
                 nextObjectNumber = orphanObjects[i].AssignObjectNumber(document.SavePartition, nextObjectNumber);
             }
-            document.SavePartition.ToggleDrive(nextObjectNumber - 1);
+            document.SavePartition.ResizeObjectOffsets(nextObjectNumber - 1);
 
             for (i = 0; i < orphanObjects.Count; i++)
             {
@@ -594,7 +594,7 @@ namespace Mivoza.Pdf
                 if (cosStream != null && cosStream[PdfNames.Filter] != null)
                     nextObjectNumber = cosStream.ReplaceOptions(document.SavePartition, nextObjectNumber);
             }
-            document.SavePartition.ToggleDrive(nextObjectNumber - 1);
+            document.SavePartition.ResizeObjectOffsets(nextObjectNumber - 1);
 
             for (int graphicsIndex = 0; graphicsIndex < graphicsArray.Length; graphicsIndex++)
             {

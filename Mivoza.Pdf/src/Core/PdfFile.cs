@@ -908,7 +908,7 @@ namespace Mivoza.Pdf.Core
             // One offset slot is kept per object number from SelectConfig through objectNumber
             // inclusive. In the object-stream path the last slot later holds the xref stream
             // offset.
-            indexer.ReplaceDatabase = new long[objectNumber - indexer.SelectConfig + 1];
+            indexer.ObjectOffsets = new long[objectNumber - indexer.SelectConfig + 1];
 
 
             if (info != null)
@@ -920,13 +920,13 @@ namespace Mivoza.Pdf.Core
             {
                 // The encryption dictionary itself must not be encrypted. The handler is swapped
                 // for NullSecurityHandler and then restored so that later objects are still encrypted.
-                PdfSecurityHandler securityHandlerBackup = indexer.InsertActivity;
+                PdfSecurityHandler securityHandlerBackup = indexer.SecurityHandler;
 
-                indexer.InsertActivity = new NullSecurityHandler();
+                indexer.SecurityHandler = new NullSecurityHandler();
 
                 encryptDictionary.CloseStub(indexer, encryptDictionary.RegisterConnection);
 
-                indexer.InsertActivity = securityHandlerBackup;
+                indexer.SecurityHandler = securityHandlerBackup;
             }
 
 
@@ -959,7 +959,7 @@ namespace Mivoza.Pdf.Core
 
                 // Object numbers used by object streams were consumed by CreateObjectStreams, so
                 // the writer's counter is moved forward before the xref stream takes its number.
-                indexer.ToggleDrive(objectNumber);
+                indexer.ResizeObjectOffsets(objectNumber);
                 indexer.SelectConfig = objectNumber;
 
                 // Write all stream objects
@@ -979,18 +979,18 @@ namespace Mivoza.Pdf.Core
 
         private long WriteXrefTable(SaveContext writer)
         {
-            long xrefLocation = writer.RegisterXmlFile.Position;
+            long xrefLocation = writer.OutputStream.Position;
 
-            string xrefLine = string.Format(CultureInfo.InvariantCulture, "xref\r\n{0} {1}\r\n", 0, writer.ReplaceDatabase.Length);
+            string xrefLine = string.Format(CultureInfo.InvariantCulture, "xref\r\n{0} {1}\r\n", 0, writer.ObjectOffsets.Length);
 
-            PdfTokenWriter.WriteText(writer.RegisterXmlFile, xrefLine);
+            PdfTokenWriter.WriteText(writer.OutputStream, xrefLine);
 
-            PdfTokenWriter.WriteText(writer.RegisterXmlFile, "0000000000 65535 f\r\n");
+            PdfTokenWriter.WriteText(writer.OutputStream, "0000000000 65535 f\r\n");
 
-            for (int index = 1; index < writer.ReplaceDatabase.Length; index++)
+            for (int index = 1; index < writer.ObjectOffsets.Length; index++)
             {
-                xrefLine = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} {1:00000} n\r\n", writer.ReplaceDatabase[index], 0);
-                PdfTokenWriter.WriteText(writer.RegisterXmlFile, xrefLine);
+                xrefLine = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} {1:00000} n\r\n", writer.ObjectOffsets[index], 0);
+                PdfTokenWriter.WriteText(writer.OutputStream, xrefLine);
             }
 
             return xrefLocation;
@@ -1010,9 +1010,9 @@ namespace Mivoza.Pdf.Core
             // stream branch instead.
             if (previousXref >= 0 && useXrefStream == false)
             {
-                PdfTokenWriter.WriteText(writer.RegisterXmlFile, "trailer\r\n");
+                PdfTokenWriter.WriteText(writer.OutputStream, "trailer\r\n");
                 PdfCosDictionary trailerDictionary = new PdfCosDictionary();
-                trailerDictionary[PdfNames.Size] = new PdfCosNumber(writer.ReplaceDatabase.Length);
+                trailerDictionary[PdfNames.Size] = new PdfCosNumber(writer.ObjectOffsets.Length);
                 trailerDictionary[PdfNames.Root] = this.catalog;
 
                 if (this.info != null)
@@ -1042,7 +1042,7 @@ namespace Mivoza.Pdf.Core
 
                 if (useXrefStream)
                 {
-                    xrefLocation = writer.RegisterXmlFile.Position;
+                    xrefLocation = writer.OutputStream.Position;
                     trailerStreamDictionary = CreateXrefStream(writer, xrefLocation);
 
                     if (this.encryptDictionary != null)
@@ -1056,7 +1056,7 @@ namespace Mivoza.Pdf.Core
                 }
 
                 trailerStreamDictionary[PdfNames.Root] = this.catalog;
-                trailerStreamDictionary[PdfNames.Size] = new PdfCosNumber(writer.ReplaceDatabase.Length);
+                trailerStreamDictionary[PdfNames.Size] = new PdfCosNumber(writer.ObjectOffsets.Length);
 
                 if (previousXref != 0)
                 {
@@ -1067,14 +1067,14 @@ namespace Mivoza.Pdf.Core
 
                 // The xref stream dictionary must be written without encryption, so the handler is
                 // replaced before CloseStub.
-                writer.InsertActivity = new NullSecurityHandler();
+                writer.SecurityHandler = new NullSecurityHandler();
 
                 trailerStreamDictionary.CloseStub(writer, 0);
             }
 
-            PdfTokenWriter.WriteText(writer.RegisterXmlFile, "\r\nstartxref\r\n");
-            PdfTokenWriter.WriteNumbers(writer.RegisterXmlFile, new double[] { xrefLocation });
-            PdfTokenWriter.WriteText(writer.RegisterXmlFile, "\r\n%%EOF\r\n");
+            PdfTokenWriter.WriteText(writer.OutputStream, "\r\nstartxref\r\n");
+            PdfTokenWriter.WriteNumbers(writer.OutputStream, new double[] { xrefLocation });
+            PdfTokenWriter.WriteText(writer.OutputStream, "\r\n%%EOF\r\n");
         }
 
         internal SaveContext HideActivity(System.IO.Stream stream, PdfSecurityHandler handler, long objectNumber)
@@ -1127,7 +1127,7 @@ namespace Mivoza.Pdf.Core
 
             // Reserves numbers up to the last one assigned. objectNumber is the next free number,
             // hence the minus one.
-            writer.ToggleDrive(objectNumber - 1);
+            writer.ResizeObjectOffsets(objectNumber - 1);
 
             if (info != null)
             {
@@ -1137,13 +1137,13 @@ namespace Mivoza.Pdf.Core
             {
                 if (encryptDictionary != null)
                 {
-                    PdfSecurityHandler securityHandlerBackup = writer.InsertActivity;
+                    PdfSecurityHandler securityHandlerBackup = writer.SecurityHandler;
 
-                    writer.InsertActivity = new NullSecurityHandler();
+                    writer.SecurityHandler = new NullSecurityHandler();
 
                     encryptDictionary.CloseStub(writer, encryptDictionary.RegisterConnection);
 
-                    writer.InsertActivity = securityHandlerBackup;
+                    writer.SecurityHandler = securityHandlerBackup;
                 }
 
                 foreach (KeyValuePair<IIndirectObject, bool> objectId in objectIds)
@@ -1155,7 +1155,7 @@ namespace Mivoza.Pdf.Core
 
                 // HidePage selects the subsection-style incremental table. The table is skipped
                 // when the source used xref streams.
-                if (writer.HidePage)
+                if (writer.NewlineAfterContent)
                 {
                     xrefLocation = WriteIncrementalXrefTable(writer, this.previousXrefOffset < 0);
                 }
@@ -1164,7 +1164,7 @@ namespace Mivoza.Pdf.Core
                     // We only need to write xref table
                     // when the source pdf does not utilize cross-reference streams
                     // and we have not written out new cross-reference stream(s)
-                    xrefLocation = this.previousXrefOffset < 0 ? writer.RegisterXmlFile.Position : WriteXrefTable(writer);
+                    xrefLocation = this.previousXrefOffset < 0 ? writer.OutputStream.Position : WriteXrefTable(writer);
                 }
 
                 WriteTrailer(writer, xrefLocation, this.previousXrefOffset, fileId, false);
@@ -1212,7 +1212,7 @@ namespace Mivoza.Pdf.Core
                 objectNumber++;
             }
 
-            indexer.ReplaceDatabase = new long[objectNumber];
+            indexer.ObjectOffsets = new long[objectNumber];
 
             if (info != null)
             {
@@ -1229,31 +1229,31 @@ namespace Mivoza.Pdf.Core
 
         private long WriteIncrementalXrefTable(SaveContext writer, bool skipTable)
         {
-            long position = writer.RegisterXmlFile.Position;
+            long position = writer.OutputStream.Position;
 
             if (!skipTable)
             {
-                PdfTokenWriter.WriteText(writer.RegisterXmlFile, "xref\n");
+                PdfTokenWriter.WriteText(writer.OutputStream, "xref\n");
                 // Groups consecutive non-zero offsets into subsections. For offsets at 3,4,5 and 9
                 // this writes "3 3" followed by three entries, then "9 1" followed by one entry. A
                 // zero offset ends a run.
-                for (int index = 1; index < writer.ReplaceDatabase.Length; index++)
+                for (int index = 1; index < writer.ObjectOffsets.Length; index++)
                 {
-                    if (writer.ReplaceDatabase[index] != 0)
+                    if (writer.ObjectOffsets[index] != 0)
                     {
                         int count = 0;
-                        for (int tempIndex = index; tempIndex < writer.ReplaceDatabase.Length && writer.ReplaceDatabase[tempIndex] != 0; tempIndex++)
+                        for (int tempIndex = index; tempIndex < writer.ObjectOffsets.Length && writer.ObjectOffsets[tempIndex] != 0; tempIndex++)
                         {
                             count++;
                         }
 
                         string xrefLine = string.Format(CultureInfo.InvariantCulture, "{0} {1}\n", index, count);
-                        PdfTokenWriter.WriteText(writer.RegisterXmlFile, xrefLine);
+                        PdfTokenWriter.WriteText(writer.OutputStream, xrefLine);
 
                         for (int tempIndex = index; tempIndex < index + count; tempIndex++)
                         {
-                            xrefLine = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", writer.ReplaceDatabase[tempIndex]);
-                            PdfTokenWriter.WriteText(writer.RegisterXmlFile, xrefLine);
+                            xrefLine = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", writer.ObjectOffsets[tempIndex]);
+                            PdfTokenWriter.WriteText(writer.OutputStream, xrefLine);
                         }
 
                         // Skips past the run just written. The loop's own increment also steps
@@ -1264,9 +1264,9 @@ namespace Mivoza.Pdf.Core
 
                 // If nothing follows "xref\n" (5 bytes), no entries were written. An empty "0 0"
                 // subsection is added so the section is still well-formed.
-                if (writer.RegisterXmlFile.Position - position <= 5)
+                if (writer.OutputStream.Position - position <= 5)
                 {
-                    PdfTokenWriter.WriteText(writer.RegisterXmlFile, "0 0\n");
+                    PdfTokenWriter.WriteText(writer.OutputStream, "0 0\n");
                 }
             }
 
@@ -1292,9 +1292,9 @@ namespace Mivoza.Pdf.Core
             // The last slot is reserved for the cross-reference stream itself, and its own offset
             // is stored there before sizing. This assumes that offset is the largest value in the
             // table, because its byte count sets the width of every entry.
-            writer.ReplaceDatabase[writer.ReplaceDatabase.Length - 1] = xrefLocation;
+            writer.ObjectOffsets[writer.ObjectOffsets.Length - 1] = xrefLocation;
 
-            long high_int64 = writer.ReplaceDatabase[writer.ReplaceDatabase.Length - 1];
+            long high_int64 = writer.ObjectOffsets[writer.ObjectOffsets.Length - 1];
             int streamEntryLength = 0;
             // Counts the bytes needed for the largest offset. For example, 70000 (0x011170) needs
             // 3 bytes, which gives W = [1 3 1]. An offset of 0 would give a width of zero.
@@ -1320,11 +1320,11 @@ namespace Mivoza.Pdf.Core
             byte objectType = 0;
             byte lastValue = 0;
 
-            for (int i = 1; i < writer.ReplaceDatabase.Length; i++)
+            for (int i = 1; i < writer.ObjectOffsets.Length; i++)
             {
                 objectType = 1;
                 lastValue = 0;
-                long objectStreamId = writer.ReplaceDatabase[i];
+                long objectStreamId = writer.ObjectOffsets[i];
                 // Check if uncompressed object is part of Object Stream dictionary
                 if (objectStreamId < 0)
                 {
@@ -1354,7 +1354,7 @@ namespace Mivoza.Pdf.Core
 
             PdfCosArray indexArray = new PdfCosArray();
             indexArray.Add(new PdfCosNumber(0));
-            indexArray.Add(new PdfCosNumber(writer.ReplaceDatabase.Length));
+            indexArray.Add(new PdfCosNumber(writer.ObjectOffsets.Length));
 
             streamObject[PdfNames.Index] = indexArray;
 
@@ -1370,7 +1370,7 @@ namespace Mivoza.Pdf.Core
         {
             // The width comes from the second-to-last entry only. The final slot is the extra one
             // added in WriteIncrementalObjects when the source used cross-reference streams.
-            long high_int64 = writer.ReplaceDatabase[writer.ReplaceDatabase.Length - 2];
+            long high_int64 = writer.ObjectOffsets[writer.ObjectOffsets.Length - 2];
             int length = 0;
             while (high_int64 > 0)
             {
@@ -1384,12 +1384,12 @@ namespace Mivoza.Pdf.Core
 
             PdfBlockStream streamData = new PdfBlockStream();
 
-            for (int index = 1; index < writer.ReplaceDatabase.Length; index++)
+            for (int index = 1; index < writer.ObjectOffsets.Length; index++)
             {
-                if (writer.ReplaceDatabase[index] != 0)
+                if (writer.ObjectOffsets[index] != 0)
                 {
                     int count = 0;
-                    for (int tempIndex = index; tempIndex < writer.ReplaceDatabase.Length && writer.ReplaceDatabase[tempIndex] != 0; tempIndex++)
+                    for (int tempIndex = index; tempIndex < writer.ObjectOffsets.Length && writer.ObjectOffsets[tempIndex] != 0; tempIndex++)
                     {
                         count++;
                     }
@@ -1400,7 +1400,7 @@ namespace Mivoza.Pdf.Core
                     for (int tempIndex = index; tempIndex < index + count; tempIndex++)
                     {
                         streamData.WriteByte(1);
-                        long high_int64_tmp = writer.ReplaceDatabase[tempIndex];
+                        long high_int64_tmp = writer.ObjectOffsets[tempIndex];
                         WriteBigEndian(high_int64_tmp, xrefBlockLocation);
                         streamData.Write(xrefBlockLocation, 0, length);
                         streamData.WriteByte(0);
@@ -1462,7 +1462,7 @@ namespace Mivoza.Pdf.Core
                 // << 8) + index inside that stream. For example, stream 12 and index 3 give
                 // -(12*256+3) = -3075. The index must stay below 256 to fit in the low byte, which
                 // is why a stream is closed after 256 objects.
-                writer.ReplaceDatabase[objects[i].Number] = -((objectNumber << 8) + objectsInserted);
+                writer.ObjectOffsets[objects[i].Number] = -((objectNumber << 8) + objectsInserted);
 
                 objectsInserted++;
 

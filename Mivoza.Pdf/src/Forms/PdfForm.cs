@@ -561,7 +561,7 @@ namespace Mivoza.Pdf.Forms
             SaveContext trailerParameters = new SaveContext(1, stream, new NullSecurityHandler(), false);
             // The array of two longs is presumably the cross-reference slots for object numbers 0
             // and 1; the FDF has a single catalog object, number 1.
-            trailerParameters.ReplaceDatabase = new long[2];
+            trailerParameters.ObjectOffsets = new long[2];
 
             //header: %FDF-1.2 (i.e. - version 1.2)
             PdfTokenWriter.WriteText(stream, "%FDF-1.2\n");

@@ -53,30 +53,30 @@ namespace Mivoza.Pdf.Pcl
 
 		internal override void CloseStub(SaveContext activeValues, long lastUri)
 		{
-			if (this.FreeXmlFile || !activeValues.HidePage)
+			if (this.FreeXmlFile || !activeValues.NewlineAfterContent)
 			{
-				if (activeValues.OrderProcess != this.saveContextID)
+				if (activeValues.SaveId != this.saveContextID)
 				{
-					this.saveContextID = activeValues.OrderProcess;
-					activeValues.ReplaceDatabase[this.RegisterConnection] = activeValues.RegisterXmlFile.Position;
-					Stream registerXmlFile = activeValues.RegisterXmlFile;
+					this.saveContextID = activeValues.SaveId;
+					activeValues.ObjectOffsets[this.RegisterConnection] = activeValues.OutputStream.Position;
+					Stream registerXmlFile = activeValues.OutputStream;
 					long[] registerConnection = new long[1];
 					registerConnection[0] = this.RegisterConnection;
 					PdfTokenWriter.WriteIntegers(registerXmlFile, registerConnection);
-					PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "0 obj\n");
+					PdfTokenWriter.WriteText(activeValues.OutputStream, "0 obj\n");
 					this.SelectProcess(activeValues, this.RegisterConnection);
-					PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "\nstream\n");
+					PdfTokenWriter.WriteText(activeValues.OutputStream, "\nstream\n");
 					// Measures the bytes the callback writes, e.g. start 100 and end 612 give
 					// Length 512. The number object must be written after this method for the
 					// value to reach the file.
-					long position = activeValues.RegisterXmlFile.Position;
+					long position = activeValues.OutputStream.Position;
 					if (this.WriteCallback != null)
 					{
 						this.WriteCallback(this.outputPosition, activeValues, this.RegisterConnection);
 					}
-					long num = activeValues.RegisterXmlFile.Position;
-					PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "\nendstream");
-					PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "\nendobj\n");
+					long num = activeValues.OutputStream.Position;
+					PdfTokenWriter.WriteText(activeValues.OutputStream, "\nendstream");
+					PdfTokenWriter.WriteText(activeValues.OutputStream, "\nendobj\n");
 					IndirectObject item = this[PdfNames.Length] as IndirectObject;
 					(item.ViewDialog as PdfCosNumber).Value = (double)(num - position);
 					// Closes the source stream only when the object owns it, as set by the

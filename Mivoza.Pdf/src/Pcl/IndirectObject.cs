@@ -72,9 +72,9 @@ namespace Mivoza.Pdf.Pcl
 		{
 			// The context id guards against repeats, so a number is assigned at most once per save
 			// pass. Returns the next free number, e.g. 7 in gives 8 back.
-			if (activeValues.OrderProcess != this.activePath)
+			if (activeValues.SaveId != this.activePath)
 			{
-				this.activePath = activeValues.OrderProcess;
+				this.activePath = activeValues.SaveId;
 				this.activeGenerator = lastUri;
 				lastUri += (long)1;
 			}
@@ -91,19 +91,19 @@ namespace Mivoza.Pdf.Pcl
 		{
 			// Writes the object only once per save pass. Its byte offset is recorded in the
 			// cross-reference map under its number before any bytes are written.
-			if (activeValues.OrderProcess != this.optionsDisposed)
+			if (activeValues.SaveId != this.optionsDisposed)
 			{
-				this.optionsDisposed = activeValues.OrderProcess;
-				activeValues.ReplaceDatabase[this.activeGenerator] = activeValues.RegisterXmlFile.Position;
-				Stream registerXmlFile = activeValues.RegisterXmlFile;
+				this.optionsDisposed = activeValues.SaveId;
+				activeValues.ObjectOffsets[this.activeGenerator] = activeValues.OutputStream.Position;
+				Stream registerXmlFile = activeValues.OutputStream;
 				long[] numArray = new long[1];
 				numArray[0] = this.activeGenerator;
 				PdfTokenWriter.WriteIntegers(registerXmlFile, numArray);
-				PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "0 obj\n");
+				PdfTokenWriter.WriteText(activeValues.OutputStream, "0 obj\n");
 				// The wrapped object is written under this wrapper's number, not the number that
 				// was passed in.
 				this.ViewDialog.CloseStub(activeValues, this.activeGenerator);
-				PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "\nendobj\n");
+				PdfTokenWriter.WriteText(activeValues.OutputStream, "\nendobj\n");
 			}
 		}
 

@@ -64,8 +64,8 @@ namespace Mivoza.Pdf.Pcl
 		internal override void CloseStub(SaveContext activeValues, long lastUri)
 		{
 			// Writes the object number and generation before the "R".
-			PdfTokenWriter.WriteIntegers(activeValues.RegisterXmlFile, activeGenerator, nameCollection);
-			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "R");
+			PdfTokenWriter.WriteIntegers(activeValues.OutputStream, activeGenerator, nameCollection);
+			PdfTokenWriter.WriteText(activeValues.OutputStream, "R");
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

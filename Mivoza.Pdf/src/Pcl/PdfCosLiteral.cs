@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Pcl
 
         internal override void CloseStub(SaveContext activeValues, long lastUri)
         {
-            PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, this.Value);
+            PdfTokenWriter.WriteText(activeValues.OutputStream, this.Value);
         }
     }
 }

@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Pcl
 
 		internal override void CloseStub(SaveContext activeValues, long lastUri)
 		{
-			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "null");
+			PdfTokenWriter.WriteText(activeValues.OutputStream, "null");
 		}
 	}
 }

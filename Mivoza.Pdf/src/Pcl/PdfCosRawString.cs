@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Pcl
 
 		internal override void CloseStub(SaveContext activeValues, long lastUri)
 		{
-			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, ToString());
+			PdfTokenWriter.WriteText(activeValues.OutputStream, ToString());
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -75,49 +75,49 @@ namespace Mivoza.Pdf.Pcl
 
 			// Records this object's start offset for the cross-reference table before anything is
 			// written.
-			activeValues.ReplaceDatabase[RegisterConnection] = activeValues.RegisterXmlFile.Position;
+			activeValues.ObjectOffsets[RegisterConnection] = activeValues.OutputStream.Position;
 
-			PdfTokenWriter.WriteIntegers(activeValues.RegisterXmlFile, RegisterConnection);
-			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "0 obj\n");
-			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "<<\n");
+			PdfTokenWriter.WriteIntegers(activeValues.OutputStream, RegisterConnection);
+			PdfTokenWriter.WriteText(activeValues.OutputStream, "0 obj\n");
+			PdfTokenWriter.WriteText(activeValues.OutputStream, "<<\n");
 
 			foreach (var kvp in Items)
 			{
 				var container = kvp.Value as PdfCosDictionaryContainer;
 				if (container != null)
 				{
-					PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, kvp.Key.Value + " ");
-					PdfTokenWriter.WriteIntegers(activeValues.RegisterXmlFile, container.RegisterConnection);
-					PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "0 R\n");
+					PdfTokenWriter.WriteText(activeValues.OutputStream, kvp.Key.Value + " ");
+					PdfTokenWriter.WriteIntegers(activeValues.OutputStream, container.RegisterConnection);
+					PdfTokenWriter.WriteText(activeValues.OutputStream, "0 R\n");
 				}
 				else
 				{
-					PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, kvp.Key.Value + " ");
+					PdfTokenWriter.WriteText(activeValues.OutputStream, kvp.Key.Value + " ");
 
 					if (kvp.Key.Equals(PdfNames.ByteRange))
 					{
   						// The offset of the ByteRange value, taken after its key, is where the
   						// byte range is later overwritten.
-  						filterInitialized = activeValues.RegisterXmlFile.Position;
+  						filterInitialized = activeValues.OutputStream.Position;
 					}
 
 					if (kvp.Key.Equals(PdfNames.Contents))
 					{
 						// The start and end offsets around Contents mark the region the signature
 						// is later written into; both must enclose exactly the value.
-						previousKeywords = activeValues.RegisterXmlFile.Position;
+						previousKeywords = activeValues.OutputStream.Position;
 					}
 					kvp.Value.CloseStub(activeValues, lastUri);
 
 
 					if (kvp.Key.Equals(PdfNames.Contents))
 					{
-						rootSession = activeValues.RegisterXmlFile.Position;
+						rootSession = activeValues.OutputStream.Position;
 					}
 				}
 			}
-			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, ">>");
-			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "\nendobj\r\n");
+			PdfTokenWriter.WriteText(activeValues.OutputStream, ">>");
+			PdfTokenWriter.WriteText(activeValues.OutputStream, "\nendobj\r\n");
 		}
 	}
 }

@@ -33,16 +33,16 @@ namespace Mivoza.Pdf.Pcl
                 source.Position = this.activeValues;
             }
 
-            Stream output = context.RegisterXmlFile;
-            context.InsertActivity.EnableEmulator((int)objectNumber, 0);
+            Stream output = context.OutputStream;
+            context.SecurityHandler.EnableEmulator((int)objectNumber, 0);
             byte[] buffer = new byte[65536];
             int read = source.Read(buffer, 0, buffer.Length);
             while (read > 0)
             {
-                context.InsertActivity.BuildStore(buffer, 0, read, output);
+                context.SecurityHandler.BuildStore(buffer, 0, read, output);
                 read = source.Read(buffer, 0, buffer.Length);
             }
-            context.InsertActivity.CloseStub(output);
+            context.SecurityHandler.CloseStub(output);
         }
     }
 }

@@ -338,24 +338,24 @@ namespace Mivoza.Pdf.Core.Cos
 		/// </summary>
 		internal override void CloseStub(SaveContext activeValues, long lastUri)
 		{
-			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "[");
+			PdfTokenWriter.WriteText(activeValues.OutputStream, "[");
 
 			for (int i = 0; i < parentGenerator.Count; i++)
 			{
 				PdfCosDictionaryContainer container = parentGenerator[i] as PdfCosDictionaryContainer;
 				if (container != null)
 				{
-					PdfTokenWriter.WriteIntegers(activeValues.RegisterXmlFile, container.RegisterConnection);
-					PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "0 R ");
+					PdfTokenWriter.WriteIntegers(activeValues.OutputStream, container.RegisterConnection);
+					PdfTokenWriter.WriteText(activeValues.OutputStream, "0 R ");
 				}
 				else
 				{
 					parentGenerator[i].CloseStub(activeValues, lastUri);
-					PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, " ");
+					PdfTokenWriter.WriteText(activeValues.OutputStream, " ");
 				}
 			}
 
-			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "]");
+			PdfTokenWriter.WriteText(activeValues.OutputStream, "]");
 		}
 
 		/// <summary>

@@ -62,21 +62,21 @@ namespace Mivoza.Pdf.Core.Cos
 
 			// The bytes pass through the writer's transform with the object number first, so the
 			// file can hold different bytes than ToString shows.
-			byte[] output = activeValues.InsertActivity.ChangeDatabase(activeLine, (int)lastUri, 0);
+			byte[] output = activeValues.SecurityHandler.ChangeDatabase(activeLine, (int)lastUri, 0);
 
-			activeValues.RegisterXmlFile.WriteByte((byte)'<');
+			activeValues.OutputStream.WriteByte((byte)'<');
 			if (output != null)
 			{
 				for (int i = 0; i < output.Length; i++)
 				{
 					valueStart = (output[i] >> 4) & 0xF;
-					activeValues.RegisterXmlFile.WriteByte((byte)hexDigits[valueStart]);
+					activeValues.OutputStream.WriteByte((byte)hexDigits[valueStart]);
 
 					valueStart = output[i] & 0xF;
-					activeValues.RegisterXmlFile.WriteByte((byte)hexDigits[valueStart]);
+					activeValues.OutputStream.WriteByte((byte)hexDigits[valueStart]);
 				}
 			}
-			activeValues.RegisterXmlFile.WriteByte((byte)'>');
+			activeValues.OutputStream.WriteByte((byte)'>');
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void CloseStub(SaveContext activeValues, long lastUri)
 		{
-			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, (activeLine) ? "true" : "false");
+			PdfTokenWriter.WriteText(activeValues.OutputStream, (activeLine) ? "true" : "false");
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -382,17 +382,17 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal void SelectProcess(SaveContext activeValues, long lastUri)
 		{
-			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "<<");
+			PdfTokenWriter.WriteText(activeValues.OutputStream, "<<");
 			this.RebuildTextFile(activeValues, lastUri);
-			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, ">>");
+			PdfTokenWriter.WriteText(activeValues.OutputStream, ">>");
 		}
 
 		internal void RebuildTextFile(SaveContext activeValues, long lastUri)
 		{
 			foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in this.items)
 			{
-				PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, PdfSyntaxHelper.EscapeName(keyValuePair.Key.Value, true));
-				activeValues.RegisterXmlFile.WriteByte(32);
+				PdfTokenWriter.WriteText(activeValues.OutputStream, PdfSyntaxHelper.EscapeName(keyValuePair.Key.Value, true));
+				activeValues.OutputStream.WriteByte(32);
 				// Values that carry an object number are written as references, e.g. "/Length 12 0
 				// R". Other values are written inline.
 				IIndirectObject pdfCosObject = keyValuePair.Value as IIndirectObject;
@@ -402,11 +402,11 @@ namespace Mivoza.Pdf.Core.Cos
 				}
 				else
 				{
-					System.IO.Stream registerXmlFile = activeValues.RegisterXmlFile;
+					System.IO.Stream registerXmlFile = activeValues.OutputStream;
 					long[] numArray = new long[1];
 					numArray[0] = pdfCosObject.Number;
 					PdfTokenWriter.WriteIntegers(registerXmlFile, numArray);
-					PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "0 R");
+					PdfTokenWriter.WriteText(activeValues.OutputStream, "0 R");
 				}
 			}
 		}

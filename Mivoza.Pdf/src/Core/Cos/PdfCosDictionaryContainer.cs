@@ -120,12 +120,12 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal virtual long ReplaceOptions(SaveContext activeValues, long lastUri)
 		{
-			if (activeValues.OrderProcess != this.setObjectNumberContextID)
+			if (activeValues.SaveId != this.setObjectNumberContextID)
 			{
-				this.setObjectNumberContextID = activeValues.OrderProcess;
+				this.setObjectNumberContextID = activeValues.SaveId;
 				// When HidePage is set and OrderRegistry is nonzero, that number is reused and no
 				// new number is consumed. Otherwise the next number is taken.
-				if (!activeValues.HidePage)
+				if (!activeValues.NewlineAfterContent)
 				{
 					this.activeGenerator = lastUri;
 					lastUri += 1L;
@@ -153,19 +153,19 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			// When HidePage is set, only changed dictionaries are written again. At most one write
 			// happens per save pass.
-			if (this.FreeXmlFile || !activeValues.HidePage)
+			if (this.FreeXmlFile || !activeValues.NewlineAfterContent)
 			{
-				if (activeValues.OrderProcess != this.saveContextID)
+				if (activeValues.SaveId != this.saveContextID)
 				{
-					this.saveContextID = activeValues.OrderProcess;
-					activeValues.ReplaceDatabase[this.activeGenerator] = activeValues.RegisterXmlFile.Position;
-					System.IO.Stream registerXmlFile = activeValues.RegisterXmlFile;
+					this.saveContextID = activeValues.SaveId;
+					activeValues.ObjectOffsets[this.activeGenerator] = activeValues.OutputStream.Position;
+					System.IO.Stream registerXmlFile = activeValues.OutputStream;
 					long[] numArray = new long[1];
 					numArray[0] = this.activeGenerator;
 					PdfTokenWriter.WriteIntegers(registerXmlFile, numArray);
-					PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "0 obj\n");
+					PdfTokenWriter.WriteText(activeValues.OutputStream, "0 obj\n");
 					base.CloseStub(activeValues, this.activeGenerator);
-					PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "\nendobj\r\n");
+					PdfTokenWriter.WriteText(activeValues.OutputStream, "\nendobj\r\n");
 				}
 			}
 		}

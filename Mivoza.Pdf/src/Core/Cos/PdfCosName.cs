@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			// The written form passes through an escaping step, so the bytes in the file can
 			// differ from ToString, which returns the raw text.
-			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, PdfSyntaxHelper.EscapeName(activeLine, true));
+			PdfTokenWriter.WriteText(activeValues.OutputStream, PdfSyntaxHelper.EscapeName(activeLine, true));
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

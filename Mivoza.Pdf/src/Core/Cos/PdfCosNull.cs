@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void CloseStub(SaveContext activeValues, long lastUri)
 		{
-			PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "null");
+			PdfTokenWriter.WriteText(activeValues.OutputStream, "null");
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void CloseStub(SaveContext activeValues, long lastUri)
 		{
-			PdfTokenWriter.WriteNumbers(activeValues.RegisterXmlFile, activeLine);
+			PdfTokenWriter.WriteNumbers(activeValues.OutputStream, activeLine);
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -188,34 +188,34 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void CloseStub(SaveContext activeValues, long lastUri)
 		{
-			if (this.FreeXmlFile || !activeValues.HidePage)
+			if (this.FreeXmlFile || !activeValues.NewlineAfterContent)
 			{
-				if (activeValues.OrderProcess != this.saveContextID)
+				if (activeValues.SaveId != this.saveContextID)
 				{
-					this.saveContextID = activeValues.OrderProcess;
+					this.saveContextID = activeValues.SaveId;
 					PdfStream pdfStream = this.currentUrl;
 					if (pdfStream != null)
 					{
 						pdfStream.Position = 0L;
 						// The stream is transformed using its object number, and /Length is set to
 						// the length of the result before the dictionary is written.
-						pdfStream = activeValues.InsertActivity.ChangeDatabase(pdfStream, (int)this.RegisterConnection, 0) as PdfStream;
+						pdfStream = activeValues.SecurityHandler.ChangeDatabase(pdfStream, (int)this.RegisterConnection, 0) as PdfStream;
 						this["/Length"] = new PdfCosNumber((double)pdfStream.Length);
 					}
-					activeValues.ReplaceDatabase[this.RegisterConnection] = activeValues.RegisterXmlFile.Position;
-					System.IO.Stream registerXmlFile = activeValues.RegisterXmlFile;
+					activeValues.ObjectOffsets[this.RegisterConnection] = activeValues.OutputStream.Position;
+					System.IO.Stream registerXmlFile = activeValues.OutputStream;
 					long[] registerConnection = new long[1];
 					registerConnection[0] = this.RegisterConnection;
 					PdfTokenWriter.WriteIntegers(registerXmlFile, registerConnection);
-					PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "0 obj\n");
+					PdfTokenWriter.WriteText(activeValues.OutputStream, "0 obj\n");
 					this.SelectProcess(activeValues, this.RegisterConnection);
 					if (pdfStream != null)
 					{
-						PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "\nstream\n");
-						pdfStream.WriteTo(activeValues.RegisterXmlFile);
-						PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "\nendstream");
+						PdfTokenWriter.WriteText(activeValues.OutputStream, "\nstream\n");
+						pdfStream.WriteTo(activeValues.OutputStream);
+						PdfTokenWriter.WriteText(activeValues.OutputStream, "\nendstream");
 					}
-					PdfTokenWriter.WriteText(activeValues.RegisterXmlFile, "\nendobj\r\n");
+					PdfTokenWriter.WriteText(activeValues.OutputStream, "\nendobj\r\n");
 				}
 			}
 		}

@@ -86,10 +86,10 @@ namespace Mivoza.Pdf.Core.Cos
 			{
 				// The object number is narrowed to int before the bytes are transformed, so values
 				// above int.MaxValue wrap.
-				value = activeValues.InsertActivity.ChangeDatabase(value, (int)lastUri, 0);
+				value = activeValues.SecurityHandler.ChangeDatabase(value, (int)lastUri, 0);
 			}
 
-			OpenProcess(activeValues.RegisterXmlFile, value);
+			OpenProcess(activeValues.OutputStream, value);
 		}
 
 		/// <summary>
