@@ -23,10 +23,10 @@ namespace Mivoza.Pdf.Annotations
 			renditionAction = new PdfRenditionAction();
 			renditionAction.RegisterXmlFile = this;
 			renditionAction.OrderProcess = new MediaRendition();
-			renditionAction.OrderProcess.OrderDrive = new MediaClipData();
-			renditionAction.OrderProcess.OrderDrive.DataSource = new FileSpecification();
-			renditionAction.OrderProcess.OrderDrive.DataSource.ChangeToolbar = new EmbeddedFilesWrapper();
-			renditionAction.OrderProcess.OrderDrive.DataSource.ChangeToolbar.NavigateClient = new EmbeddedFileStreamWrapper();
+			renditionAction.OrderProcess.MediaClip = new MediaClipData();
+			renditionAction.OrderProcess.MediaClip.DataSource = new FileSpecification();
+			renditionAction.OrderProcess.MediaClip.DataSource.ChangeToolbar = new EmbeddedFilesWrapper();
+			renditionAction.OrderProcess.MediaClip.DataSource.ChangeToolbar.NavigateClient = new EmbeddedFileStreamWrapper();
 
 			GenerateComponent[PdfNames.A] = renditionAction.CosAction;
 		}
@@ -96,14 +96,14 @@ namespace Mivoza.Pdf.Annotations
 			{
 				byte[] m_MoviePayload = null;
 				if (renditionAction != null && renditionAction.OrderProcess != null
-					&& renditionAction.OrderProcess.OrderDrive != null
-					&& renditionAction.OrderProcess.OrderDrive.DataSource != null
-					&& renditionAction.OrderProcess.OrderDrive.DataSource.ChangeToolbar != null
-					&& renditionAction.OrderProcess.OrderDrive.DataSource.ChangeToolbar.NavigateClient != null)
+					&& renditionAction.OrderProcess.MediaClip != null
+					&& renditionAction.OrderProcess.MediaClip.DataSource != null
+					&& renditionAction.OrderProcess.MediaClip.DataSource.ChangeToolbar != null
+					&& renditionAction.OrderProcess.MediaClip.DataSource.ChangeToolbar.NavigateClient != null)
 				{
 					// This chain is only built by the public constructor; a loaded action may
 					// leave parts of it unset.
-					m_MoviePayload = renditionAction.OrderProcess.OrderDrive.DataSource.ChangeToolbar.NavigateClient.PrintServer;
+					m_MoviePayload = renditionAction.OrderProcess.MediaClip.DataSource.ChangeToolbar.NavigateClient.PrintServer;
 				}
 				return m_MoviePayload;
 			}
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 				else if (renditionAction != null)
 				{
-					renditionAction.OrderProcess.OrderDrive.DataSource.ChangeToolbar.NavigateClient.PrintServer = value;
+					renditionAction.OrderProcess.MediaClip.DataSource.ChangeToolbar.NavigateClient.PrintServer = value;
 				}
 			}
 		}
@@ -129,12 +129,12 @@ namespace Mivoza.Pdf.Annotations
 			{
 				string mimeType = null;
 				if (renditionAction != null && renditionAction.OrderProcess != null
-					&& renditionAction.OrderProcess.OrderDrive != null
-					&& renditionAction.OrderProcess.OrderDrive.DataSource != null
-					&& renditionAction.OrderProcess.OrderDrive.DataSource.ChangeToolbar != null
-					&& renditionAction.OrderProcess.OrderDrive.DataSource.ChangeToolbar.NavigateClient != null)
+					&& renditionAction.OrderProcess.MediaClip != null
+					&& renditionAction.OrderProcess.MediaClip.DataSource != null
+					&& renditionAction.OrderProcess.MediaClip.DataSource.ChangeToolbar != null
+					&& renditionAction.OrderProcess.MediaClip.DataSource.ChangeToolbar.NavigateClient != null)
 				{
-					mimeType = renditionAction.OrderProcess.OrderDrive.DataSource.ChangeToolbar.NavigateClient.NavigateClient;
+					mimeType = renditionAction.OrderProcess.MediaClip.DataSource.ChangeToolbar.NavigateClient.NavigateClient;
 				}
 				return mimeType;
 			}
@@ -147,8 +147,8 @@ namespace Mivoza.Pdf.Annotations
 				else if (renditionAction != null)
 				{
 					// The media type is written to two places so both entries stay the same.
-					renditionAction.OrderProcess.OrderDrive.ContentType = value;
-					renditionAction.OrderProcess.OrderDrive.DataSource.ChangeToolbar.NavigateClient.NavigateClient = value;
+					renditionAction.OrderProcess.MediaClip.ContentType = value;
+					renditionAction.OrderProcess.MediaClip.DataSource.ChangeToolbar.NavigateClient.NavigateClient = value;
 				}
 			}
 		}
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Annotations
 				bool showUserInterface = false;
 				if (renditionAction != null && renditionAction.OrderProcess != null)
 				{
-					showUserInterface = renditionAction.OrderProcess.ChangeToolbar;
+					showUserInterface = renditionAction.OrderProcess.ShowControls;
 				}
 
 				return showUserInterface;
@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				if (renditionAction != null)
 				{
-					renditionAction.OrderProcess.ChangeToolbar = value;
+					renditionAction.OrderProcess.ShowControls = value;
 				}
 			}
 		}
@@ -234,7 +234,7 @@ namespace Mivoza.Pdf.Annotations
 				double duration = -1.0;
 				if (renditionAction != null && renditionAction.OrderProcess != null)
 				{
-					duration = renditionAction.OrderProcess.InsertClient;
+					duration = renditionAction.OrderProcess.Duration;
 				}
 
 				return duration;
@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				if (renditionAction != null)
 				{
-					renditionAction.OrderProcess.InsertClient = value;
+					renditionAction.OrderProcess.Duration = value;
 				}
 			}
 		}
@@ -298,10 +298,10 @@ namespace Mivoza.Pdf.Annotations
 			{
 				string url = "";
 				if (renditionAction != null && renditionAction.OrderProcess != null
-					&& renditionAction.OrderProcess.OrderDrive != null
-					&& renditionAction.OrderProcess.OrderDrive.DataSource != null)
+					&& renditionAction.OrderProcess.MediaClip != null
+					&& renditionAction.OrderProcess.MediaClip.DataSource != null)
 				{
-					url = renditionAction.OrderProcess.OrderDrive.DataSource.NavigateClient;
+					url = renditionAction.OrderProcess.MediaClip.DataSource.NavigateClient;
 				}
 
 				return url;
@@ -317,9 +317,9 @@ namespace Mivoza.Pdf.Annotations
 					// The file name is written to three places in the rendition chain so they all
 					// stay the same.
 					string u = value;
-					renditionAction.OrderProcess.OrderDrive.DataSource.NavigateClient = u;
-					renditionAction.OrderProcess.NavigateClient = u;
-					renditionAction.OrderProcess.OrderDrive.Name = u;
+					renditionAction.OrderProcess.MediaClip.DataSource.NavigateClient = u;
+					renditionAction.OrderProcess.Name = u;
+					renditionAction.OrderProcess.MediaClip.Name = u;
 				}
 			}
 		}

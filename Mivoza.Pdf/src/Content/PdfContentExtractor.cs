@@ -234,7 +234,7 @@ namespace Mivoza.Pdf.Content
             if (contentArray != null)
             {
                 ImageExtractionParser tokenParser = new ImageExtractionParser();
-                tokenParser.RebuildEmulator = includeImageData;
+                tokenParser.DecodeImageData = includeImageData;
                 tokenParser.Context = m_page.ContentStreamContainer;
 
                 for (int index = 0; index < contentArray.Length; index++)
@@ -253,15 +253,15 @@ namespace Mivoza.Pdf.Content
 
                 // Image corners are moved from content space into page space before the images are
                 // returned.
-                for (int imageIndex = 0; imageIndex < tokenParser.GenerateComponent.Count; imageIndex++)
+                for (int imageIndex = 0; imageIndex < tokenParser.Images.Count; imageIndex++)
                 {
-                    for (int cornerIndex = 0; cornerIndex < tokenParser.GenerateComponent[imageIndex].ImageCorners.Length; cornerIndex++)
+                    for (int cornerIndex = 0; cornerIndex < tokenParser.Images[imageIndex].ImageCorners.Length; cornerIndex++)
                     {
-                        tokenParser.GenerateComponent[imageIndex].ImageCorners[cornerIndex] = PageGeometry.ToVisualPoint(tokenParser.GenerateComponent[imageIndex].ImageCorners[cornerIndex], m_page);
+                        tokenParser.Images[imageIndex].ImageCorners[cornerIndex] = PageGeometry.ToVisualPoint(tokenParser.Images[imageIndex].ImageCorners[cornerIndex], m_page);
                     }
                 }
 
-                results = new PdfVisualImageCollection(tokenParser.GenerateComponent);
+                results = new PdfVisualImageCollection(tokenParser.Images);
             }
 
             return results;

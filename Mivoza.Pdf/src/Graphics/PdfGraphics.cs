@@ -1928,9 +1928,9 @@ namespace Mivoza.Pdf.Graphics
           {
             double ex = contentWidth - lineMove - lineWidth;
 
-            if (tabCommand.HideActivity != 0)
+            if (tabCommand.FillerCharacter != 0)
             {
-              double ch = textBlock.Font.GetStringWidth(tabCommand.HideActivity.ToString());
+              double ch = textBlock.Font.GetStringWidth(tabCommand.FillerCharacter.ToString());
               // Only whole leader characters fit in the gap, and the remainder is skipped first.
               // With a gap of 250 and a leader 6 wide, 41 characters take 246 after a skip of 4.
               int m_chCount = (int)(ex / ch);
@@ -1938,7 +1938,7 @@ namespace Mivoza.Pdf.Graphics
               if (m_chCount > 0)
               {
                 ContentStreamWriter.MoveTextPosition(contentStream.InternalStream, ex - (m_chCount * ch), 0);
-                string tabLine = "".PadLeft(m_chCount, tabCommand.HideActivity);
+                string tabLine = "".PadLeft(m_chCount, tabCommand.FillerCharacter);
                 byte[] tabHex = tabCommand.Font.GetEncodedStringData(tabLine);
                 ContentStreamWriter.ShowText(contentStream.InternalStream, tabHex);
                 ex = m_chCount * ch;

@@ -353,7 +353,7 @@ namespace Mivoza.Pdf.Imaging
                     case "/LZW":
                         {
                             LzwDecoder decoder = new LzwDecoder(filterDecodeParms[i] as PdfCosDictionary);
-                            decoder.RegisterXmlFile();
+                            decoder.Reset();
                             decoder.InsertActivity(input, output);
 
                             break;

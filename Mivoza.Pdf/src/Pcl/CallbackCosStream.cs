@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Pcl
 					PdfTokenWriter.WriteText(activeValues.OutputStream, "\nendstream");
 					PdfTokenWriter.WriteText(activeValues.OutputStream, "\nendobj\n");
 					IndirectObject item = this[PdfNames.Length] as IndirectObject;
-					(item.ViewDialog as PdfCosNumber).Value = (double)(num - position);
+					(item.WrappedObject as PdfCosNumber).Value = (double)(num - position);
 					// Closes the source stream only when the object owns it, as set by the
 					// constructor's flag.
 					if (this.filterPosition)

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Pcl
         {
         }
 
-        internal Mivoza.Pdf.Core.PdfBlockStream RebuildTextFile()
+        internal Mivoza.Pdf.Core.PdfBlockStream Decode()
         {
             // Stand-in: CCITT fax decoding is not supported (listed in the README).
             throw new Mivoza.Pdf.Core.Exceptions.PdfUnsupportedDataException("CCITT fax data is not supported.");

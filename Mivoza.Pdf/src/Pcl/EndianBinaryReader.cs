@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// The stream being read.
         /// </summary>
-        internal Stream CheckQueue
+        internal Stream BaseStream
         {
             get { return this.stream; }
         }
@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Reads one byte; -1 at the end of the stream.
         /// </summary>
-        internal int PrintServer()
+        internal int ReadByte()
         {
             return this.stream.ReadByte();
         }
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Reads an unsigned 16-bit value.
         /// </summary>
-        internal ushort OrderDrive()
+        internal ushort ReadUInt16()
         {
             return (ushort)this.ReadValue(2);
         }
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Reads a signed 16-bit value.
         /// </summary>
-        internal short NavigateClient()
+        internal short ReadInt16()
         {
             return (short)this.ReadValue(2);
         }
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Reads an unsigned 32-bit value.
         /// </summary>
-        internal uint InsertClient()
+        internal uint ReadUInt32()
         {
             return (uint)this.ReadValue(4);
         }
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Reads count bytes.
         /// </summary>
-        internal byte[] OrderProcess(int count)
+        internal byte[] ReadBytes(int count)
         {
             byte[] data = new byte[count];
             int read = 0;
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Pcl
 
         private ulong ReadValue(int size)
         {
-            byte[] data = this.OrderProcess(size);
+            byte[] data = this.ReadBytes(size);
             ulong value = 0;
             for (int i = 0; i < size; i++)
             {

@@ -11,38 +11,38 @@ namespace Mivoza.Pdf.Pcl
     {
         internal ExifTiffReader()
         {
-            this.SplitPage = new List<TiffFrame>();
+            this.Directories = new List<TiffFrame>();
         }
 
         /// <summary>
         /// The directories, in file order. Exif data that cannot be read gives one empty
         /// directory, so a damaged Exif segment does not stop the image from loading.
         /// </summary>
-        internal List<TiffFrame> SplitPage { get; set; }
+        internal List<TiffFrame> Directories { get; set; }
 
         /// <summary>
         /// Reads the TIFF data that starts at offset in the stream (offsets in it count from
         /// there).
         /// </summary>
-        internal void PrintServer(System.IO.MemoryStream stream, long offset, bool firstFrameOnly, bool onDemand)
+        internal void Read(System.IO.MemoryStream stream, long offset, bool firstFrameOnly, bool onDemand)
         {
-            this.SplitPage = new List<TiffFrame>();
+            this.Directories = new List<TiffFrame>();
             try
             {
                 TiffDecoder decoder = new TiffDecoder();
                 decoder.Initialize(stream, (int)offset, firstFrameOnly, onDemand);
                 foreach (TiffDecoder.TiffImageInfo frame in decoder.TiffImageInfos)
                 {
-                    this.SplitPage.Add(frame.Frame);
+                    this.Directories.Add(frame.Frame);
                 }
             }
             catch (TiffDecodeException)
             {
-                this.SplitPage.Add(new TiffFrame(null, false));
+                this.Directories.Add(new TiffFrame(null, false));
             }
             catch (System.IO.EndOfStreamException)
             {
-                this.SplitPage.Add(new TiffFrame(null, false));
+                this.Directories.Add(new TiffFrame(null, false));
             }
         }
     }

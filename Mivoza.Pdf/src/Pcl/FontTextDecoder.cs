@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Pcl
             this.encoding = ProcessFontDictionary(fontDictionary, encodings);
         }
 
-        internal PdfEncoding SplitPage
+        internal PdfEncoding FontEncoding
         {
             get { return encoding; }
         }
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="text">Sequence of bytes.</param>
         /// <returns>Sequence of Unicode text characters.</returns>
-        internal List<PdfTextGlyph> PrintServer(byte[] text)
+        internal List<PdfTextGlyph> Decode(byte[] text)
         {
             List<PdfTextGlyph> glyphs = new List<PdfTextGlyph>();
 

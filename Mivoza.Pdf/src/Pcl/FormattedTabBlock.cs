@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Filler character of the tab; 0 when the tab is left empty.
         /// </summary>
-        internal char HideActivity { get; set; }
+        internal char FillerCharacter { get; set; }
 
         internal override List<PdfFormattedTextBlock> SplitIntoWords()
         {
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Pcl
             copy.BackgroundColor = this.BackgroundColor;
             copy.BackgroundBaselineOffset = this.BackgroundBaselineOffset;
             copy.Action = this.Action;
-            copy.HideActivity = this.HideActivity;
+            copy.FillerCharacter = this.FillerCharacter;
             return new List<PdfFormattedTextBlock>() { copy };
         }
     }

@@ -34,13 +34,13 @@ namespace Mivoza.Pdf.Pcl
         /// When true, image pixel data is decoded. When false, only metadata and a reference to the
         /// stream are kept.
         /// </summary>
-        internal bool RebuildEmulator
+        internal bool DecodeImageData
         {
             get { return valuesCollection; }
             set { valuesCollection = value; }
         }
 
-        internal List<PdfVisualImage> GenerateComponent
+        internal List<PdfVisualImage> Images
         {
             get { return variableCache; }
         }
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Pcl
                         // afterwards.
                         xobject[PdfNames.Parent] = context as PdfCosDictionary;
                         factory.Context = xobject;
-                        factory.RebuildEmulator = valuesCollection;
+                        factory.DecodeImageData = valuesCollection;
                         // Passing the same list lets the child see every form already open above
                         // it.
                         factory.openForms = openForms;
@@ -151,8 +151,8 @@ namespace Mivoza.Pdf.Pcl
                             openForms.RemoveAt(openForms.Count - 1);
                         }
                         xobject[PdfNames.Parent] = null;
-                        for (int i = 0; i < factory.GenerateComponent.Count; i++)
-                            variableCache.Add(factory.GenerateComponent[i]);
+                        for (int i = 0; i < factory.Images.Count; i++)
+                            variableCache.Add(factory.Images[i]);
                     }
                 }
             }

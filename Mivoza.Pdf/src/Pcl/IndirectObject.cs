@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Pcl
 
 		protected int optionsDisposed;
 
-		internal PdfCosObject ViewDialog
+		internal PdfCosObject WrappedObject
 		{
 			get
 			{
@@ -30,21 +30,21 @@ namespace Mivoza.Pdf.Pcl
 		}
 
 		/// <summary>
-		/// The setter discards the value. Numbers are only assigned through ReplaceOptions.
+		/// The setter discards the value. Numbers are only assigned through AssignNumber.
 		/// </summary>
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public long Number
 		{
 			get
 			{
-				return this.RegisterConnection;
+				return this.ObjectNumber;
 			}
 			set
 			{
 			}
 		}
 
-		internal long RegisterConnection
+		internal long ObjectNumber
 		{
 			get
 			{
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal long ReplaceOptions(SaveContext activeValues, long lastUri)
+		internal long AssignNumber(SaveContext activeValues, long lastUri)
 		{
 			// The context id guards against repeats, so a number is assigned at most once per save
 			// pass. Returns the next free number, e.g. 7 in gives 8 back.
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Pcl
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public long AssignObjectNumber(object saveContext, long objectNumber)
 		{
-			return this.ReplaceOptions(saveContext as SaveContext, objectNumber);
+			return this.AssignNumber(saveContext as SaveContext, objectNumber);
 		}
 
 		internal override void CloseStub(SaveContext activeValues, long lastUri)
@@ -95,14 +95,14 @@ namespace Mivoza.Pdf.Pcl
 			{
 				this.optionsDisposed = activeValues.SaveId;
 				activeValues.ObjectOffsets[this.activeGenerator] = activeValues.OutputStream.Position;
-				Stream registerXmlFile = activeValues.OutputStream;
+				Stream outputStream = activeValues.OutputStream;
 				long[] numArray = new long[1];
 				numArray[0] = this.activeGenerator;
-				PdfTokenWriter.WriteIntegers(registerXmlFile, numArray);
+				PdfTokenWriter.WriteIntegers(outputStream, numArray);
 				PdfTokenWriter.WriteText(activeValues.OutputStream, "0 obj\n");
 				// The wrapped object is written under this wrapper's number, not the number that
 				// was passed in.
-				this.ViewDialog.CloseStub(activeValues, this.activeGenerator);
+				this.WrappedObject.CloseStub(activeValues, this.activeGenerator);
 				PdfTokenWriter.WriteText(activeValues.OutputStream, "\nendobj\n");
 			}
 		}

@@ -1265,9 +1265,9 @@ namespace Mivoza.Pdf.Pcl {
 			if (PdfNumberReader.ReadUShort (_stream, buffer) != 0) { return; }
 			long _offset = _stream.Position;
 			ExifTiffReader _reader = new ExifTiffReader ();
-			_reader.PrintServer (_stream, _offset, false, false);
+			_reader.Read (_stream, _offset, false, false);
 			TiffDirectoryEntry _orientation = null;
-			if (_reader.SplitPage[0].HidePage.TryGetValue (TiffTagNumber.parentGenerator, out _orientation)) {
+			if (_reader.Directories[0].HidePage.TryGetValue (TiffTagNumber.Orientation, out _orientation)) {
 				orientation = (int)_orientation.ValueOffset;
 			}
 		}

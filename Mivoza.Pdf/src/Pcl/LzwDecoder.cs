@@ -36,12 +36,12 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal LzwDecoder(object decodeParms, bool tiffStrip)
         {
-            this.CheckQueue(decodeParms, tiffStrip);
+            this.SetParameters(decodeParms, tiffStrip);
             for (int i = 0; i < 256; i++)
             {
                 this.activePath[i] = new byte[] { (byte)i };
             }
-            this.RegisterXmlFile();
+            this.Reset();
         }
 
         internal LzwDecoder() : this(null, false)
@@ -49,19 +49,19 @@ namespace Mivoza.Pdf.Pcl
         }
 
         /// <summary>
-        /// Sets new decode parameters; RegisterXmlFile reads them.
+        /// Sets new decode parameters; Reset reads them.
         /// </summary>
-        internal void CheckQueue(object decodeParms, bool tiffStrip)
+        internal void SetParameters(object decodeParms, bool tiffStrip)
         {
             this.activeValues = decodeParms as PdfCosDictionary;
             this.lastUri = tiffStrip;
-            this.RegisterXmlFile();
+            this.Reset();
         }
 
         /// <summary>
         /// Reads /EarlyChange and /Predictor from the decode parameters and starts a fresh table.
         /// </summary>
-        internal void RegisterXmlFile()
+        internal void Reset()
         {
             this.activeGenerator = 1;
             this.nameCollection = 1;
@@ -70,13 +70,13 @@ namespace Mivoza.Pdf.Pcl
                 this.activeGenerator = this.activeValues.GetIntValue("/EarlyChange", 1);
                 this.nameCollection = this.activeValues.GetIntValue("/Predictor", 1);
             }
-            this.OrderProcess();
+            this.ClearTable();
         }
 
         /// <summary>
         /// Empties the string table (as a clear code does).
         /// </summary>
-        internal void OrderProcess()
+        internal void ClearTable()
         {
             for (int i = 258; i < this.activePath.Length; i++)
             {
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Pcl
 
         private void Expand(Stream input, Stream output)
         {
-            this.OrderProcess();
+            this.ClearTable();
             this.rootOutput = 0;
             this.parentUri = 0;
             byte[] previous = null;
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Pcl
                 }
                 if (code == ClearCode)
                 {
-                    this.OrderProcess();
+                    this.ClearTable();
                     previous = null;
                     continue;
                 }

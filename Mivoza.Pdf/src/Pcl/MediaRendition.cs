@@ -18,13 +18,13 @@ namespace Mivoza.Pdf.Pcl
             this.activeValues[PdfNames.Type] = PdfNames.Rendition;
             this.activeValues[PdfNames.S]    = PdfNames.MR;
             // Goes through the setter so C is written into the dictionary together with the field.
-            this.OrderDrive                       = new MediaClipData();
+            this.MediaClip                       = new MediaClipData();
             // The getter already reads false with no P entry, so this assignment writes nothing.
-            this.ChangeToolbar                     = false;
+            this.ShowControls                     = false;
         }
 
         /// <summary>
-        /// Wrapped dictionaries keep whatever entries they have; OrderDrive stays null even if a C
+        /// Wrapped dictionaries keep whatever entries they have; MediaClip stays null even if a C
         /// entry exists.
         /// </summary>
         internal MediaRendition(PdfCosDictionaryContainer activeValues)
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Pcl
             this.activeValues = activeValues;
         }
 
-        internal PdfCosDictionaryContainer PrintServer
+        internal PdfCosDictionaryContainer Dictionary
         {
             get
             {
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal string NavigateClient
+        internal string Name
         {
             get
             {
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal MediaClipData OrderDrive
+        internal MediaClipData MediaClip
         {
             get
             {
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Controls flag lives at P/BE/C; any missing level reads as false.
         /// </summary>
-        internal bool ChangeToolbar
+        internal bool ShowControls
         {
             get
             {
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Pcl
             {
                 // Writing only on change keeps P and BE from being created just to store the value
                 // already reported.
-                if (value != this.ChangeToolbar)
+                if (value != this.ShowControls)
                 {
                     PdfCosDictionary asset = this.activeValues[PdfNames.P] as PdfCosDictionary;
                     if (asset == null)
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Pcl
         /// positive value as S=T with T/V, e.g. 12.5 gives D &lt;&lt; /S /T /T &lt;&lt; /S /S /V
         /// 12.5 &gt;&gt; &gt;&gt;.
         /// </summary>
-        internal double InsertClient
+        internal double Duration
         {
             get
             {
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.Pcl
 
                 // Unchanged values return early, so setting -1 on a clip with no duration creates
                 // no P or BE.
-                if (value != this.InsertClient)
+                if (value != this.Duration)
                 {
                     PdfCosDictionary asset = this.activeValues[PdfNames.P] as PdfCosDictionary;
                     if (asset == null)

@@ -16,10 +16,10 @@ namespace Mivoza.Pdf.Pcl
 
 		internal PdfCosRawString(string activeValues)
 		{
-			FormatDeployment = activeValues;
+			Value = activeValues;
 		}
 
-		internal string FormatDeployment
+		internal string Value
 		{
 			get { return activeLine; }
 			set
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 
 			// Equality is decided by the stored string alone, using ordinal comparison.
-			return invoker.FormatDeployment == FormatDeployment;
+			return invoker.Value == Value;
 		}
 	}
 }

@@ -16,8 +16,8 @@ namespace Mivoza.Pdf.Pcl
 
         internal char Filler
         {
-            get { return this.HideActivity; }
-            set { this.HideActivity = value; }
+            get { return this.FillerCharacter; }
+            set { this.FillerCharacter = value; }
         }
     }
 }

@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Pcl
                 nextMessage = value;
                 if (nextMessage != null)
                 {
-                    CosAction[PdfNames.R] = nextMessage.PrintServer;
+                    CosAction[PdfNames.R] = nextMessage.Dictionary;
                 }
                 else
                 {

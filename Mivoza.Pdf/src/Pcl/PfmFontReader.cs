@@ -58,67 +58,67 @@ namespace Mivoza.Pdf.Pcl
         private PfmHeader ReadHeader(EndianBinaryReader reader)
         {
             PfmHeader header = new PfmHeader();
-            header.version = reader.OrderDrive();
-            header.size = reader.InsertClient();
-            header.copyright = reader.OrderProcess(60);
-            header.type = reader.OrderDrive();
-            header.points = reader.OrderDrive();
-            header.verticalResolution = reader.OrderDrive();
-            header.horizontalResolution = reader.OrderDrive();
-            header.ascent = reader.OrderDrive();
-            header.internalLeading = reader.OrderDrive();
-            header.externalLeading = reader.OrderDrive();
-            header.italic = (byte)reader.PrintServer();
-            header.underline = (byte)reader.PrintServer();
-            header.strikeOut = (byte)reader.PrintServer();
-            header.weight = reader.OrderDrive();
-            header.charSet = (byte)reader.PrintServer();
-            header.pixelWidth = reader.OrderDrive();
-            header.pixelHeight = reader.OrderDrive();
-            header.pitchAndFamily = (byte)reader.PrintServer();
-            header.averageWidth = reader.OrderDrive();
-            header.maxWidth = reader.OrderDrive();
-            header.firstChar = (byte)reader.PrintServer();
-            header.lastChar = (byte)reader.PrintServer();
-            header.defaultChar = (byte)reader.PrintServer();
-            header.breakChar = (byte)reader.PrintServer();
-            header.widthBytes = reader.OrderDrive();
-            header.device = reader.InsertClient();
-            header.face = reader.InsertClient();
-            header.bitsPointer = reader.InsertClient();
-            header.bitsOffset = reader.InsertClient();
-            header.sizeFields = reader.OrderDrive();
-            header.extendedMetricsOffset = reader.InsertClient();
-            header.extentTable = reader.InsertClient();
-            header.originTable = reader.InsertClient();
-            header.pairKernTable = reader.InsertClient();
-            header.trackKernTable = reader.InsertClient();
-            header.driverInfo = reader.InsertClient();
+            header.version = reader.ReadUInt16();
+            header.size = reader.ReadUInt32();
+            header.copyright = reader.ReadBytes(60);
+            header.type = reader.ReadUInt16();
+            header.points = reader.ReadUInt16();
+            header.verticalResolution = reader.ReadUInt16();
+            header.horizontalResolution = reader.ReadUInt16();
+            header.ascent = reader.ReadUInt16();
+            header.internalLeading = reader.ReadUInt16();
+            header.externalLeading = reader.ReadUInt16();
+            header.italic = (byte)reader.ReadByte();
+            header.underline = (byte)reader.ReadByte();
+            header.strikeOut = (byte)reader.ReadByte();
+            header.weight = reader.ReadUInt16();
+            header.charSet = (byte)reader.ReadByte();
+            header.pixelWidth = reader.ReadUInt16();
+            header.pixelHeight = reader.ReadUInt16();
+            header.pitchAndFamily = (byte)reader.ReadByte();
+            header.averageWidth = reader.ReadUInt16();
+            header.maxWidth = reader.ReadUInt16();
+            header.firstChar = (byte)reader.ReadByte();
+            header.lastChar = (byte)reader.ReadByte();
+            header.defaultChar = (byte)reader.ReadByte();
+            header.breakChar = (byte)reader.ReadByte();
+            header.widthBytes = reader.ReadUInt16();
+            header.device = reader.ReadUInt32();
+            header.face = reader.ReadUInt32();
+            header.bitsPointer = reader.ReadUInt32();
+            header.bitsOffset = reader.ReadUInt32();
+            header.sizeFields = reader.ReadUInt16();
+            header.extendedMetricsOffset = reader.ReadUInt32();
+            header.extentTable = reader.ReadUInt32();
+            header.originTable = reader.ReadUInt32();
+            header.pairKernTable = reader.ReadUInt32();
+            header.trackKernTable = reader.ReadUInt32();
+            header.driverInfo = reader.ReadUInt32();
             return header;
         }
         private PfmExtendedTextMetrics ReadExtendedMetrics(EndianBinaryReader reader, long offset)
         {
-            reader.CheckQueue.Seek(offset, SeekOrigin.Begin);
+            reader.BaseStream.Seek(offset, SeekOrigin.Begin);
             PfmExtendedTextMetrics metrics = new PfmExtendedTextMetrics();
-            metrics.size = reader.OrderDrive();
-            metrics.reserved = reader.OrderProcess(12);
-            metrics.capHeight = reader.OrderDrive();
-            metrics.xHeight = reader.OrderDrive();
-            metrics.lowerCaseAscent = reader.OrderDrive();
-            metrics.lowerCaseDescent = reader.OrderDrive();
-            metrics.slant = reader.NavigateClient();
-            metrics.superScript = reader.NavigateClient();
-            metrics.subScript = reader.NavigateClient();
-            metrics.superScriptSize = reader.NavigateClient();
-            metrics.subScriptSize = reader.NavigateClient();
-            metrics.underlineOffset = reader.NavigateClient();
-            metrics.underlineWidth = reader.NavigateClient();
+            metrics.size = reader.ReadUInt16();
+            metrics.reserved = reader.ReadBytes(12);
+            metrics.capHeight = reader.ReadUInt16();
+            metrics.xHeight = reader.ReadUInt16();
+            metrics.lowerCaseAscent = reader.ReadUInt16();
+            metrics.lowerCaseDescent = reader.ReadUInt16();
+            metrics.slant = reader.ReadInt16();
+            metrics.superScript = reader.ReadInt16();
+            metrics.subScript = reader.ReadInt16();
+            metrics.superScriptSize = reader.ReadInt16();
+            metrics.subScriptSize = reader.ReadInt16();
+            metrics.underlineOffset = reader.ReadInt16();
+            metrics.underlineWidth = reader.ReadInt16();
             return metrics;
         }
         private string ReadFontName(EndianBinaryReader reader, long offset)
         {
-            reader.CheckQueue.Seek(offset, SeekOrigin.Begin);
-            byte[] buffer = reader.OrderProcess(256);
+            reader.BaseStream.Seek(offset, SeekOrigin.Begin);
+            byte[] buffer = reader.ReadBytes(256);
             int length = 0;
             for (; length < 256; length++)
             {
@@ -133,10 +133,10 @@ namespace Mivoza.Pdf.Pcl
         private int[] ReadWidths(EndianBinaryReader reader, long offset, byte firstChar, byte lastChar)
         {
             int[] widths = new int[lastChar - firstChar + 1];
-            reader.CheckQueue.Seek(offset, SeekOrigin.Begin);
+            reader.BaseStream.Seek(offset, SeekOrigin.Begin);
             for (int i = 0; i < widths.Length; i++)
             {
-                widths[i] = reader.OrderDrive();
+                widths[i] = reader.ReadUInt16();
             }
             return widths;
         }

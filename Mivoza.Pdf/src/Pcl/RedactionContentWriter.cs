@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Pcl
 			if (viewContext.FontSerializers.ContainsKey (state.FontDictionary))
 			{
 				FontTextDecoder fontDecoder = viewContext.FontSerializers[state.FontDictionary];
-				List<PdfTextGlyph> glyphs = fontDecoder.PrintServer (textBytes);
+				List<PdfTextGlyph> glyphs = fontDecoder.Decode (textBytes);
 
 				for (int i = 0; i < glyphs.Count; i++)
 				{

@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Pcl
                     else if (filterName == "/LZWDecode" || filterName == "/LZW")
                     {
                         LzwDecoder lzwdecode = new LzwDecoder(activeGenerator[index] as PdfCosDictionary);
-                        lzwdecode.RegisterXmlFile();
+                        lzwdecode.Reset();
                         try
                         {
                             lzwdecode.InsertActivity(source, target);

@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.Pcl
 
                     if (!rt.FontMetrics.ContainsKey(gs.FontDictionary))
                     {
-                        var font = PdfFontMetrics.ToggleDrive(gs.FontDictionary, rt.FontSerializers[gs.FontDictionary].SplitPage);
+                        var font = PdfFontMetrics.ToggleDrive(gs.FontDictionary, rt.FontSerializers[gs.FontDictionary].FontEncoding);
                         // Metrics may be missing, and then fragments get glyphs but no positions
                         // or text.
                         if (font != null)
@@ -273,7 +273,7 @@ namespace Mivoza.Pdf.Pcl
 
                         if (str != null)
                         {
-                            var probe = fs.PrintServer(str.BinaryValue);
+                            var probe = fs.Decode(str.BinaryValue);
                             for (var j = 0; j < probe.Count; j++)
                             {
                                 // GlyphCorners[0].X temporarily carries the summed TJ kerning
@@ -352,7 +352,7 @@ namespace Mivoza.Pdf.Pcl
             {
                 var fs = parserContext.FontSerializers[state.FontDictionary];
 
-                var glyphs = fs.PrintServer(arr);
+                var glyphs = fs.Decode(arr);
 
                 var m = new PdfMatrix(state.CTM);
 

@@ -64,57 +64,57 @@ namespace Mivoza.Pdf.Pcl
             }
 
             EndianBinaryReader reader = new EndianBinaryReader(stream, bigEndian);
-            if (reader.OrderDrive() != 42)
+            if (reader.ReadUInt16() != 42)
             {
                 throw new TiffDecodeException("The data is not a TIFF image.");
             }
 
             this.activeValues.Clear();
-            uint directory = reader.InsertClient();
+            uint directory = reader.ReadUInt32();
             HashSet<uint> seen = new HashSet<uint>();
             while (directory != 0 && directory < stream.Length && seen.Add(directory))
             {
                 stream.Position = directory;
                 TiffFrame frame = new TiffFrame(reader, onDemand);
                 TiffImageInfo info = new TiffImageInfo(frame, onDemand);
-                int count = reader.OrderDrive();
+                int count = reader.ReadUInt16();
                 for (int i = 0; i < count; i++)
                 {
                     long at = stream.Position;
                     TiffDirectoryEntry entry = new TiffDirectoryEntry();
-                    entry.Tag = (TiffTagNumber)reader.OrderDrive();
-                    entry.FieldType = (TiffFieldType)reader.OrderDrive();
-                    entry.Count = (int)reader.InsertClient();
+                    entry.Tag = (TiffTagNumber)reader.ReadUInt16();
+                    entry.FieldType = (TiffFieldType)reader.ReadUInt16();
+                    entry.Count = (int)reader.ReadUInt32();
                     int size = TypeSize(entry.FieldType) * entry.Count;
                     if (size > 4)
                     {
-                        entry.ValueOffset = reader.InsertClient();
+                        entry.ValueOffset = reader.ReadUInt32();
                     }
                     else if (entry.Count > 1)
                     {
                         // Several small values sit in the entry itself; readers seek to them.
                         entry.ValueOffset = (uint)(at + 8);
-                        reader.InsertClient();
+                        reader.ReadUInt32();
                     }
                     else if (entry.FieldType == TiffFieldType.Short)
                     {
-                        entry.ValueOffset = reader.OrderDrive();
-                        reader.OrderDrive();
+                        entry.ValueOffset = reader.ReadUInt16();
+                        reader.ReadUInt16();
                     }
                     else if (TypeSize(entry.FieldType) == 1)
                     {
-                        entry.ValueOffset = (uint)reader.PrintServer();
-                        reader.OrderProcess(3);
+                        entry.ValueOffset = (uint)reader.ReadByte();
+                        reader.ReadBytes(3);
                     }
                     else
                     {
-                        entry.ValueOffset = reader.InsertClient();
+                        entry.ValueOffset = reader.ReadUInt32();
                     }
                     frame.HidePage[entry.Tag] = entry;
                     info.TiffTags[entry.Tag] = new TiffTag(entry.ValueOffset);
                 }
                 this.activeValues.Add(info);
-                directory = reader.InsertClient();
+                directory = reader.ReadUInt32();
                 if (firstFrameOnly)
                 {
                     break;

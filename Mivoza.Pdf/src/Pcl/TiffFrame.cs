@@ -191,16 +191,16 @@ namespace Mivoza.Pdf.Pcl
 				}
 				else
 				{
-					_reader.CheckQueue.Seek(tileOffsetsDirEntry.ValueOffset, System.IO.SeekOrigin.Begin);
+					_reader.BaseStream.Seek(tileOffsetsDirEntry.ValueOffset, System.IO.SeekOrigin.Begin);
 					for (int i = 0; i < tileOffsets.Length; i++)
 					{
 						if (tileOffsetsDirEntry.FieldType == TiffFieldType.Short)
 						{
-							tileOffsets[i] = _reader.OrderDrive();
+							tileOffsets[i] = _reader.ReadUInt16();
 						}
 						else
 						{
-							tileOffsets[i] = _reader.InsertClient();
+							tileOffsets[i] = _reader.ReadUInt32();
 						}
 					}
 				}
@@ -217,16 +217,16 @@ namespace Mivoza.Pdf.Pcl
 				}
 				else
 				{
-					_reader.CheckQueue.Seek(tileByteCountsDirEntry.ValueOffset, System.IO.SeekOrigin.Begin);
+					_reader.BaseStream.Seek(tileByteCountsDirEntry.ValueOffset, System.IO.SeekOrigin.Begin);
 					for (int i = 0; i < tileByteCounts.Length; i++)
 					{
 						if (tileByteCountsDirEntry.FieldType == TiffFieldType.Short)
 						{
-							tileByteCounts[i] = _reader.OrderDrive();
+							tileByteCounts[i] = _reader.ReadUInt16();
 						}
 						else
 						{
-							tileByteCounts[i] = _reader.InsertClient();
+							tileByteCounts[i] = _reader.ReadUInt32();
 						}
 					}
 				}
@@ -243,8 +243,8 @@ namespace Mivoza.Pdf.Pcl
 						return;
 					}
 					byte[] bytes = new byte[tileByteCounts[i]];
-					_reader.CheckQueue.Seek(tileOffsets[i], System.IO.SeekOrigin.Begin);
-					int count = _reader.CheckQueue.Read(bytes, 0, bytes.Length);
+					_reader.BaseStream.Seek(tileOffsets[i], System.IO.SeekOrigin.Begin);
+					int count = _reader.BaseStream.Read(bytes, 0, bytes.Length);
 					if (count != bytes.Length)
 					{
 						return;
@@ -271,16 +271,16 @@ namespace Mivoza.Pdf.Pcl
 				}
 				else
 				{
-					_reader.CheckQueue.Seek(stripOffsetsDirEntry.ValueOffset, System.IO.SeekOrigin.Begin);
+					_reader.BaseStream.Seek(stripOffsetsDirEntry.ValueOffset, System.IO.SeekOrigin.Begin);
 					for (int i = 0; i < _stripOffsets.Length; i++)
 					{
 						if (stripOffsetsDirEntry.FieldType == TiffFieldType.Short)
 						{
-							_stripOffsets[i] = _reader.OrderDrive();
+							_stripOffsets[i] = _reader.ReadUInt16();
 						}
 						else
 						{
-							_stripOffsets[i] = _reader.InsertClient();
+							_stripOffsets[i] = _reader.ReadUInt32();
 						}
 					}
 				}
@@ -298,16 +298,16 @@ namespace Mivoza.Pdf.Pcl
 				}
 				else
 				{
-					_reader.CheckQueue.Seek(stripByteCountsDirEntry.ValueOffset, System.IO.SeekOrigin.Begin);
+					_reader.BaseStream.Seek(stripByteCountsDirEntry.ValueOffset, System.IO.SeekOrigin.Begin);
 					for (int i = 0; i < _stripByteCounts.Length; i++)
 					{
 						if (stripByteCountsDirEntry.FieldType == TiffFieldType.Short)
 						{
-							_stripByteCounts[i] = _reader.OrderDrive();
+							_stripByteCounts[i] = _reader.ReadUInt16();
 						}
 						else
 						{
-							_stripByteCounts[i] = _reader.InsertClient();
+							_stripByteCounts[i] = _reader.ReadUInt32();
 						}
 					}
 				}
@@ -331,8 +331,8 @@ namespace Mivoza.Pdf.Pcl
 						return;
 					}
 					byte[] bytes = new byte[_stripByteCounts[i]];
-					_reader.CheckQueue.Seek(_stripOffsets[i], System.IO.SeekOrigin.Begin);
-					int count = _reader.CheckQueue.Read(bytes, 0, bytes.Length);
+					_reader.BaseStream.Seek(_stripOffsets[i], System.IO.SeekOrigin.Begin);
+					int count = _reader.BaseStream.Read(bytes, 0, bytes.Length);
 					if (count != bytes.Length)
 					{
 						return;
@@ -344,7 +344,7 @@ namespace Mivoza.Pdf.Pcl
 
 		private bool FitsInStream(long offset, long length)
 		{
-			return offset >= 0 && length >= 0 && offset <= _reader.CheckQueue.Length - length;
+			return offset >= 0 && length >= 0 && offset <= _reader.BaseStream.Length - length;
 		}
 
 		private bool EntryValuesFit(TiffDirectoryEntry entry)
@@ -360,20 +360,20 @@ namespace Mivoza.Pdf.Pcl
 				TiffDirectoryEntry colorMapDirEntry = _entries[TiffTagNumber.ColorMap];
 				_colorMapData = new byte[colorMapDirEntry.Count];
 				int valuesLength = colorMapDirEntry.Count / 3;
-				_reader.CheckQueue.Seek(colorMapDirEntry.ValueOffset, System.IO.SeekOrigin.Begin);
+				_reader.BaseStream.Seek(colorMapDirEntry.ValueOffset, System.IO.SeekOrigin.Begin);
 				for (int i = 0; i < valuesLength; i++)
 				{
-					ushort red = (ushort)_reader.NavigateClient();
+					ushort red = (ushort)_reader.ReadInt16();
 					_colorMapData[3 * i] = (byte)((255 * red / 65535.0) + 0.5);
 				}
 				for (int i = 0; i < valuesLength; i++)
 				{
-					ushort green = (ushort)_reader.NavigateClient();
+					ushort green = (ushort)_reader.ReadInt16();
 					_colorMapData[3 * i + 1] = (byte)((255 * green / 65535.0) + 0.5);
 				}
 				for (int i = 0; i < valuesLength; i++)
 				{
-					ushort blue = (ushort)_reader.NavigateClient();
+					ushort blue = (ushort)_reader.ReadInt16();
 					_colorMapData[3 * i + 2] = (byte)((255 * blue / 65535.0) + 0.5);
 				}
 			}
@@ -390,17 +390,17 @@ namespace Mivoza.Pdf.Pcl
 					_bitsPerSample[0] = bitsPerSampleDirEntry.ValueOffset;
 					return;
 				}
-				_reader.CheckQueue.Seek(bitsPerSampleDirEntry.ValueOffset, System.IO.SeekOrigin.Begin);
+				_reader.BaseStream.Seek(bitsPerSampleDirEntry.ValueOffset, System.IO.SeekOrigin.Begin);
 				_bitsPerSample = new uint[bitsPerSampleDirEntry.Count];
 				for (int i = 0; i < bitsPerSampleDirEntry.Count; i++)
 				{
 					if (bitsPerSampleDirEntry.FieldType == TiffFieldType.Long)
 					{
-						_bitsPerSample[i] = _reader.InsertClient();
+						_bitsPerSample[i] = _reader.ReadUInt32();
 					}
 					else
 					{
-						_bitsPerSample[i] = _reader.OrderDrive();
+						_bitsPerSample[i] = _reader.ReadUInt16();
 					}
 				}
 			}
@@ -417,17 +417,17 @@ namespace Mivoza.Pdf.Pcl
 					_extraSamples[0] = extraSamplesDirEntry.ValueOffset;
 					return;
 				}
-				_reader.CheckQueue.Seek(extraSamplesDirEntry.ValueOffset, System.IO.SeekOrigin.Begin);
+				_reader.BaseStream.Seek(extraSamplesDirEntry.ValueOffset, System.IO.SeekOrigin.Begin);
 				_extraSamples = new uint[extraSamplesDirEntry.Count];
 				for (int i = 0; i < extraSamplesDirEntry.Count; i++)
 				{
 					if (extraSamplesDirEntry.FieldType == TiffFieldType.Long)
 					{
-						_extraSamples[i] = _reader.InsertClient();
+						_extraSamples[i] = _reader.ReadUInt32();
 					}
 					else
 					{
-						_extraSamples[i] = _reader.OrderDrive();
+						_extraSamples[i] = _reader.ReadUInt16();
 					}
 				}
 			}
@@ -512,7 +512,7 @@ namespace Mivoza.Pdf.Pcl
 			PdfCosStream imageXObject = null;
 			if (_byteReverse)
 			{
-				CallbackCosStream direct = new CallbackCosStream(_reader.CheckQueue, _extraSamples != null ? false : closeStream);
+				CallbackCosStream direct = new CallbackCosStream(_reader.BaseStream, _extraSamples != null ? false : closeStream);
 				direct.WriteCallback += new StreamDataWriter(WriteImageData);
 				imageXObject = direct;
 			}
@@ -607,7 +607,7 @@ namespace Mivoza.Pdf.Pcl
 						LzwDecoder lzwDecoder = new LzwDecoder(null);
 						for (int i = 0; i < _data.Count; i++)
 						{
-							lzwDecoder.CheckQueue(null, false);
+							lzwDecoder.SetParameters(null, false);
 							PdfBlockStream imageData = lzwDecoder.InsertActivity(new System.IO.MemoryStream(_data[i]));
 							if (predictor == 2)
 							{
@@ -669,7 +669,7 @@ namespace Mivoza.Pdf.Pcl
 							}
 
 							CcittFaxDecoder group4Decoder = new CcittFaxDecoder(compression, Width, Height, t4Options, _data, fillOrder);
-							stripsStream = group4Decoder.RebuildTextFile();
+							stripsStream = group4Decoder.Decode();
 						}
 						else
 						{
@@ -709,7 +709,7 @@ namespace Mivoza.Pdf.Pcl
 				PdfCosStream smask = null;
 				if (_byteReverse)
 				{
-					CallbackCosStream mask = new CallbackCosStream(_reader.CheckQueue, closeStream);
+					CallbackCosStream mask = new CallbackCosStream(_reader.BaseStream, closeStream);
 					mask.WriteCallback += new StreamDataWriter(WriteMaskData);
 					smask = mask;
 				}
@@ -973,8 +973,8 @@ namespace Mivoza.Pdf.Pcl
 				predictor = 0;
 				k = 0;
 
-				lzwDecoder.CheckQueue(null, true);
-				lzwDecoder.RegisterXmlFile();
+				lzwDecoder.SetParameters(null, true);
+				lzwDecoder.Reset();
 
 				stream.Seek(_stripOffsets[index], System.IO.SeekOrigin.Begin);
 				StreamSection reader2 = new StreamSection(stream, _stripByteCounts[index]);
@@ -983,7 +983,7 @@ namespace Mivoza.Pdf.Pcl
 				{
 					ms.Position = 0;
 					outdat.Position = 0;
-					lzwDecoder.OrderProcess();
+					lzwDecoder.ClearTable();
 					lzwDecoder.InsertActivity(ms, outdat);
 					byte[] decodedData = outdat.Buffer;
 					long decodedLength = outdat.Position;
@@ -1199,8 +1199,8 @@ namespace Mivoza.Pdf.Pcl
 				predictor = 0;
 				k = 0;
 
-				lzwDecoder.CheckQueue(null, true);
-				lzwDecoder.RegisterXmlFile();
+				lzwDecoder.SetParameters(null, true);
+				lzwDecoder.Reset();
 				stream.Seek(_stripOffsets[index], System.IO.SeekOrigin.Begin);
 				StreamSection reader2 = new StreamSection(stream, _stripByteCounts[index]);
 				rawDataLength = reader2.Read(rawData, 0, rawData.Length);

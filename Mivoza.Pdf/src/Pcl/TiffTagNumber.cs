@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Pcl
 		outputPosition = 0x10F,
 		filterPosition = 0x110,
 		messageHeader = 0x111,
-		parentGenerator = 0x112,
+		Orientation = 0x112,
 		activeLine = 0x115,
 		pathAvailable = 0x116,
 		reasonInitialized = 0x117,
