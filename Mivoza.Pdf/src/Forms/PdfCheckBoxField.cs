@@ -176,10 +176,10 @@ namespace Mivoza.Pdf.Forms
 
             ReadOnly = false;
 
-            if (processor.ReplaceDatabase.Length > 0)
+            if (processor.Value.Length > 0)
             {
-                int startIndex = processor.ReplaceDatabase.StartsWith("/") ? 1 : 0;
-                Value = processor.ReplaceDatabase.Substring(startIndex);
+                int startIndex = processor.Value.StartsWith("/") ? 1 : 0;
+                Value = processor.Value.Substring(startIndex);
             }
 
             ReadOnly = readOnly;

@@ -143,36 +143,36 @@ namespace Mivoza.Pdf.Forms
             ReadOnly = false;
             // The value is applied while ReadOnly is temporarily off, because the EnableEmulator
             // setter ignores writes on read-only fields.
-            EnableEmulator = fieldModel.ReplaceDatabase;
+            EnableEmulator = fieldModel.Value;
             ReadOnly = readOnly;
 
             base.SelectConfig(fieldModel);
 
             // long.MaxValue marks an unset model entry. Every branch below reads the entry
             // that its test selected.
-            if (fieldModel.HidePage != long.MaxValue)
+            if (fieldModel.FieldFlags != long.MaxValue)
             {
-                Editable = (fieldModel.HidePage & 0x40000) == 0x40000;
-                Sort = (fieldModel.HidePage & 0x80000) == 0x80000;
-                EnableSpellCheck = (fieldModel.HidePage & 0x400000) != 0x400000;
-                CommitOnSelectionChange = (fieldModel.HidePage & 0x4000000) == 0x4000000;
+                Editable = (fieldModel.FieldFlags & 0x40000) == 0x40000;
+                Sort = (fieldModel.FieldFlags & 0x80000) == 0x80000;
+                EnableSpellCheck = (fieldModel.FieldFlags & 0x400000) != 0x400000;
+                CommitOnSelectionChange = (fieldModel.FieldFlags & 0x4000000) == 0x4000000;
                 return;
             }
-            else if (fieldModel.ToggleDrive != long.MaxValue)
+            else if (fieldModel.SetFieldFlags != long.MaxValue)
             {
-                Editable = (fieldModel.ToggleDrive & 0x40000) == 0x40000;
-                Sort = (fieldModel.ToggleDrive & 0x80000) == 0x80000;
-                EnableSpellCheck = (fieldModel.ToggleDrive & 0x400000) != 0x400000;
-                CommitOnSelectionChange = (fieldModel.ToggleDrive & 0x4000000) == 0x4000000;
+                Editable = (fieldModel.SetFieldFlags & 0x40000) == 0x40000;
+                Sort = (fieldModel.SetFieldFlags & 0x80000) == 0x80000;
+                EnableSpellCheck = (fieldModel.SetFieldFlags & 0x400000) != 0x400000;
+                CommitOnSelectionChange = (fieldModel.SetFieldFlags & 0x4000000) == 0x4000000;
             }
 
-            if (fieldModel.OpenDialog != long.MaxValue)
+            if (fieldModel.ClearFieldFlags != long.MaxValue)
             {
                 // A set bit here clears its flag; a clear bit leaves the flag as it is.
-                Editable = Editable && (fieldModel.OpenDialog & 0x40000) != 0x40000;
-                Sort = Sort && (fieldModel.OpenDialog & 0x80000) != 0x80000;
-                EnableSpellCheck = EnableSpellCheck || (fieldModel.OpenDialog & 0x400000) == 0x400000;
-                CommitOnSelectionChange = CommitOnSelectionChange && (fieldModel.OpenDialog & 0x4000000) != 0x4000000;
+                Editable = Editable && (fieldModel.ClearFieldFlags & 0x40000) != 0x40000;
+                Sort = Sort && (fieldModel.ClearFieldFlags & 0x80000) != 0x80000;
+                EnableSpellCheck = EnableSpellCheck || (fieldModel.ClearFieldFlags & 0x400000) == 0x400000;
+                CommitOnSelectionChange = CommitOnSelectionChange && (fieldModel.ClearFieldFlags & 0x4000000) != 0x4000000;
             }
         }
     }

@@ -30,28 +30,28 @@ namespace Mivoza.Pdf.Forms
 		/// </summary>
 		internal virtual void SelectConfig(FdfField memoryHelper)
         {
-            if (memoryHelper.HidePage != long.MaxValue)
+            if (memoryHelper.FieldFlags != long.MaxValue)
             {
-                ReadOnly = (memoryHelper.HidePage & 1) == 1;
-                Required = (memoryHelper.HidePage & 2) == 2;
-                Export = (memoryHelper.HidePage & 4) == 4;
+                ReadOnly = (memoryHelper.FieldFlags & 1) == 1;
+                Required = (memoryHelper.FieldFlags & 2) == 2;
+                Export = (memoryHelper.FieldFlags & 4) == 4;
                 return;
             }
 
-            if (memoryHelper.ToggleDrive != long.MaxValue)
+            if (memoryHelper.SetFieldFlags != long.MaxValue)
             {
-                ReadOnly = (memoryHelper.ToggleDrive & 1) == 1;
-                Required = (memoryHelper.ToggleDrive & 2) == 2;
-                Export = (memoryHelper.ToggleDrive & 4) == 4;
+                ReadOnly = (memoryHelper.SetFieldFlags & 1) == 1;
+                Required = (memoryHelper.SetFieldFlags & 2) == 2;
+                Export = (memoryHelper.SetFieldFlags & 4) == 4;
             }
 
-            if (memoryHelper.OpenDialog != long.MaxValue)
+            if (memoryHelper.ClearFieldFlags != long.MaxValue)
             {
                 // A set bit here clears the flag, and a clear bit leaves it: a mask of 5 gives
                 // ReadOnly false and Export true (bit 3 is NoExport) and keeps Required.
-                ReadOnly = ReadOnly && !((memoryHelper.OpenDialog & 1) == 1);
-                Required = Required && !((memoryHelper.OpenDialog & 2) == 2);
-                Export = Export || (memoryHelper.OpenDialog & 4) == 4;
+                ReadOnly = ReadOnly && !((memoryHelper.ClearFieldFlags & 1) == 1);
+                Required = Required && !((memoryHelper.ClearFieldFlags & 2) == 2);
+                Export = Export || (memoryHelper.ClearFieldFlags & 4) == 4;
             }
         }
 

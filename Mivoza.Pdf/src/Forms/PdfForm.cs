@@ -391,7 +391,7 @@ namespace Mivoza.Pdf.Forms
         {
             if (dataFormat == PdfFormDataFormat.FDF)
             {
-                FdfDocument fdfInfoDictionary = FdfDocument.InsertClient(stream);
+                FdfDocument fdfInfoDictionary = FdfDocument.Load(stream);
                 OpenDialog(fdfInfoDictionary);
             }
             if (dataFormat == PdfFormDataFormat.XFDF)
@@ -407,12 +407,12 @@ namespace Mivoza.Pdf.Forms
 
         internal void OpenDialog(FdfDocument fdfInfoDictionary)
         {
-            var formData = fdfInfoDictionary.OrderDrive;
+            var formData = fdfInfoDictionary.Fields;
             for (int i = 0; i < formData.Count; i++)
             {
                 //get the field
                 var fieldProperties = formData[i];
-                PdfField field = activeProcess[fieldProperties.InsertActivity];
+                PdfField field = activeProcess[fieldProperties.FieldName];
                 if (field != null)
                 {
                     // Errors while applying one field's value are swallowed so the rest of the

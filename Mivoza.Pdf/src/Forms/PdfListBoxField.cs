@@ -119,9 +119,9 @@ namespace Mivoza.Pdf.Forms
             // ReadOnly is cleared for the length of the import so that the selection can be
             // written, then the saved value is put back.
             ReadOnly = false;
-            if (config.SelectConfig == null)
+            if (config.Values == null)
             {
-                EnableEmulator = config.ReplaceDatabase;
+                EnableEmulator = config.Value;
             }
             else
             {
@@ -129,9 +129,9 @@ namespace Mivoza.Pdf.Forms
                 int index = -1;
                 // Values that match no item's export value are skipped; if none match, the current
                 // selection is left unchanged.
-                for (int i = 0; i < config.SelectConfig.Length; i++)
+                for (int i = 0; i < config.Values.Length; i++)
                 {
-                    index = currentOutput.NavigateClient(config.SelectConfig[i]);
+                    index = currentOutput.NavigateClient(config.Values[i]);
                     if (index != -1)
                     {
                         temp.Add(index);
@@ -149,24 +149,24 @@ namespace Mivoza.Pdf.Forms
 
             // long.MaxValue marks "not supplied". The first supplied mask wins and returns; the
             // later branches test their own mask bits.
-            if (config.HidePage != long.MaxValue)
+            if (config.FieldFlags != long.MaxValue)
             {
-                Sort = (config.HidePage & (long)PdfFieldFormat.Sort) == (long)PdfFieldFormat.Sort;
-                CommitOnSelectionChange = (config.HidePage & (long)PdfFieldFormat.CommitOnSelChange) == (long)PdfFieldFormat.CommitOnSelChange;
+                Sort = (config.FieldFlags & (long)PdfFieldFormat.Sort) == (long)PdfFieldFormat.Sort;
+                CommitOnSelectionChange = (config.FieldFlags & (long)PdfFieldFormat.CommitOnSelChange) == (long)PdfFieldFormat.CommitOnSelChange;
                 return;
             }
-            else if (config.ToggleDrive != long.MaxValue)
+            else if (config.SetFieldFlags != long.MaxValue)
             {
-                Sort = (config.ToggleDrive & (long)PdfFieldFormat.Sort) == (long)PdfFieldFormat.Sort;
-                CommitOnSelectionChange = (config.ToggleDrive & (long)PdfFieldFormat.CommitOnSelChange) == (long)PdfFieldFormat.CommitOnSelChange;
+                Sort = (config.SetFieldFlags & (long)PdfFieldFormat.Sort) == (long)PdfFieldFormat.Sort;
+                CommitOnSelectionChange = (config.SetFieldFlags & (long)PdfFieldFormat.CommitOnSelChange) == (long)PdfFieldFormat.CommitOnSelChange;
             }
 
-            if (config.OpenDialog != long.MaxValue)
+            if (config.ClearFieldFlags != long.MaxValue)
             {
-                // Here each flag is cleared when its bit is present in OpenDialog, the reverse of the
+                // Here each flag is cleared when its bit is present in ClearFieldFlags, the reverse of the
                 // branches above.
-                Sort = Sort && (config.OpenDialog & (long)PdfFieldFormat.Sort) != (long)PdfFieldFormat.Sort;
-                CommitOnSelectionChange = CommitOnSelectionChange && (config.OpenDialog & (long)PdfFieldFormat.CommitOnSelChange) != (long)PdfFieldFormat.CommitOnSelChange;
+                Sort = Sort && (config.ClearFieldFlags & (long)PdfFieldFormat.Sort) != (long)PdfFieldFormat.Sort;
+                CommitOnSelectionChange = CommitOnSelectionChange && (config.ClearFieldFlags & (long)PdfFieldFormat.CommitOnSelChange) != (long)PdfFieldFormat.CommitOnSelChange;
             }
         }
     }

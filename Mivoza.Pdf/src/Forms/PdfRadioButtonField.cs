@@ -317,12 +317,12 @@ namespace Mivoza.Pdf.Forms
 
             try
             {
-                if (specification.ReplaceDatabase.Length > 0)
+                if (specification.Value.Length > 0)
                 {
                     // A leading slash is dropped, for example "/Yes" becomes "Yes".
-                    int nameStartIndex = specification.ReplaceDatabase.StartsWith("/") ? 1 : 0;
+                    int nameStartIndex = specification.Value.StartsWith("/") ? 1 : 0;
 
-                    this.SelectedValue = specification.ReplaceDatabase.Substring(nameStartIndex);
+                    this.SelectedValue = specification.Value.Substring(nameStartIndex);
                 }
             }
             finally
@@ -332,21 +332,21 @@ namespace Mivoza.Pdf.Forms
 
             base.SelectConfig(specification);
 
-            // Int64.MaxValue means the setting was not given. When HidePage is set it wins and the
+            // Int64.MaxValue means the setting was not given. When FieldFlags is set it wins and the
             // other two are ignored.
-            if (specification.HidePage != Int64.MaxValue)
+            if (specification.FieldFlags != Int64.MaxValue)
             {
-                this.NoToggleToOff = (specification.HidePage & NoToggleToOffFlag) == NoToggleToOffFlag;
+                this.NoToggleToOff = (specification.FieldFlags & NoToggleToOffFlag) == NoToggleToOffFlag;
                 return;
             }
-            if (specification.ToggleDrive != Int64.MaxValue)
+            if (specification.SetFieldFlags != Int64.MaxValue)
             {
-                this.NoToggleToOff = (specification.ToggleDrive & NoToggleToOffFlag) == NoToggleToOffFlag;
+                this.NoToggleToOff = (specification.SetFieldFlags & NoToggleToOffFlag) == NoToggleToOffFlag;
             }
-            if (specification.OpenDialog != Int64.MaxValue)
+            if (specification.ClearFieldFlags != Int64.MaxValue)
             {
                 // Unlike the two checks above, a set bit here turns NoToggleToOff off.
-                if ((specification.OpenDialog & NoToggleToOffFlag) == NoToggleToOffFlag)
+                if ((specification.ClearFieldFlags & NoToggleToOffFlag) == NoToggleToOffFlag)
                 {
                     this.NoToggleToOff = false;
                 }

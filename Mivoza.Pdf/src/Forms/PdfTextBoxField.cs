@@ -289,40 +289,40 @@ namespace Mivoza.Pdf.Forms
 			bool readOnly = ReadOnly;
 			ReadOnly = false;
 
-			Value = data.ReplaceDatabase;
-			Text = data.ReplaceDatabase;
+			Value = data.Value;
+			Text = data.Value;
 
 			ReadOnly = readOnly;
 
 			base.SelectConfig(data);
 
-			// long.MaxValue means "not supplied". HidePage wins over ToggleDrive, and when it is
+			// long.MaxValue means "not supplied". FieldFlags wins over SetFieldFlags, and when it is
 			// present the method returns early.
-			if (data.HidePage != long.MaxValue)
+			if (data.FieldFlags != long.MaxValue)
 			{
-				Multiline = (data.HidePage & 0x1000) == 0x1000;
-				Password = (data.HidePage & 0x2000) == 0x2000;
-				SpellCheck = !((data.HidePage & 0x400000) == 0x400000);
-				Scroll = !((data.HidePage & 0x800000) == 0x800000);
-				Comb = (data.HidePage & 0x1000000) == 0x1000000;
+				Multiline = (data.FieldFlags & 0x1000) == 0x1000;
+				Password = (data.FieldFlags & 0x2000) == 0x2000;
+				SpellCheck = !((data.FieldFlags & 0x400000) == 0x400000);
+				Scroll = !((data.FieldFlags & 0x800000) == 0x800000);
+				Comb = (data.FieldFlags & 0x1000000) == 0x1000000;
 				return;
 			}
-			else if(data.ToggleDrive != long.MaxValue)
+			else if(data.SetFieldFlags != long.MaxValue)
 			{
-				Multiline = (data.ToggleDrive & 0x1000) == 0x1000;
-				Password = (data.ToggleDrive & 0x2000) == 0x2000;
-				SpellCheck = !((data.ToggleDrive & 0x400000) == 0x400000);
-				Scroll = !((data.ToggleDrive & 0x800000) == 0x800000);
-				Comb = (data.ToggleDrive & 0x1000000) == 0x1000000;
+				Multiline = (data.SetFieldFlags & 0x1000) == 0x1000;
+				Password = (data.SetFieldFlags & 0x2000) == 0x2000;
+				SpellCheck = !((data.SetFieldFlags & 0x400000) == 0x400000);
+				Scroll = !((data.SetFieldFlags & 0x800000) == 0x800000);
+				Comb = (data.SetFieldFlags & 0x1000000) == 0x1000000;
 			}
 
-			if (data.OpenDialog != long.MaxValue)
+			if (data.ClearFieldFlags != long.MaxValue)
 			{
-				Multiline = Multiline && !((data.OpenDialog & 0x1000) == 0x1000);
-				Password = Password && !((data.OpenDialog & 0x2000) == 0x2000);
-				SpellCheck = SpellCheck || (data.OpenDialog & 0x400000) == 0x400000;
-				Scroll = Scroll || (data.OpenDialog & 0x800000) == 0x800000;
-				Comb = Comb && !((data.OpenDialog & 0x1000000) == 0x1000000);
+				Multiline = Multiline && !((data.ClearFieldFlags & 0x1000) == 0x1000);
+				Password = Password && !((data.ClearFieldFlags & 0x2000) == 0x2000);
+				SpellCheck = SpellCheck || (data.ClearFieldFlags & 0x400000) == 0x400000;
+				Scroll = Scroll || (data.ClearFieldFlags & 0x800000) == 0x800000;
+				Comb = Comb && !((data.ClearFieldFlags & 0x1000000) == 0x1000000);
 			}
 
 		}

@@ -91,26 +91,26 @@ namespace Mivoza.Pdf.Graphics
 
 			for (var i = 0; i < 256; i++)
 			{
-				if (fontMetrics.QuoteConfig.ContainsKey(i))
+				if (fontMetrics.CharWidths.ContainsKey(i))
 				{
-					widths[i] = fontMetrics.QuoteConfig[i];
+					widths[i] = fontMetrics.CharWidths[i];
 				}
 				else
 				{
-					widths[i] = fontMetrics.EditBookmark;
+					widths[i] = fontMetrics.SpaceWidth;
 				}
 			}
 
 			PdfCosDictionaryContainer dictionary = new PdfCosDictionaryContainer();
 			dictionary[PdfNames.Type] = PdfNames.FontDescriptor;
-			dictionary[PdfNames.FontName] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(fontMetrics.ViewConnection));
-			dictionary[PdfNames.CapHeight] = new PdfCosNumber(fontMetrics.RemoveMethod);
-			dictionary[PdfNames.Ascent] = new PdfCosNumber(fontMetrics.RegisterConnection);
-			dictionary[PdfNames.Descent] = new PdfCosNumber(fontMetrics.RemoveComponent);
-			dictionary[PdfNames.ItalicAngle] = new PdfCosNumber(fontMetrics.ViewLine);
-			dictionary[PdfNames.StemV] = new PdfCosNumber(fontMetrics.CopyDeployment);
-			dictionary[PdfNames.FontBBox] = new PdfCosArray(fontMetrics.CloseStub);
-			dictionary[PdfNames.Flags] = new PdfCosNumber(fontMetrics.EnableDockingPane);
+			dictionary[PdfNames.FontName] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(fontMetrics.FontName));
+			dictionary[PdfNames.CapHeight] = new PdfCosNumber(fontMetrics.CapHeight);
+			dictionary[PdfNames.Ascent] = new PdfCosNumber(fontMetrics.Ascender);
+			dictionary[PdfNames.Descent] = new PdfCosNumber(fontMetrics.Descender);
+			dictionary[PdfNames.ItalicAngle] = new PdfCosNumber(fontMetrics.ItalicAngle);
+			dictionary[PdfNames.StemV] = new PdfCosNumber(fontMetrics.StdVW);
+			dictionary[PdfNames.FontBBox] = new PdfCosArray(fontMetrics.FontBBox);
+			dictionary[PdfNames.Flags] = new PdfCosNumber(fontMetrics.Flags);
 
 			if (fontStream != null)
 			{
@@ -130,8 +130,8 @@ namespace Mivoza.Pdf.Graphics
 			PdfCosDictionaryContainer fontDictionary = new PdfCosDictionaryContainer();
 			fontDictionary[PdfNames.Type] = PdfNames.Font;
 			fontDictionary[PdfNames.Subtype] = PdfNames.Type1;
-			fontDictionary[PdfNames.BaseFont] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(fontMetrics.ViewConnection));
-			fontDictionary[PdfNames.Name] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(fontMetrics.ViewConnection));
+			fontDictionary[PdfNames.BaseFont] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(fontMetrics.FontName));
+			fontDictionary[PdfNames.Name] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(fontMetrics.FontName));
 			fontDictionary[PdfNames.Encoding] = PdfNames.WinAnsiEncoding;
 			fontDictionary[PdfNames.FirstChar] = new PdfCosNumber(0);
 			fontDictionary[PdfNames.LastChar] = new PdfCosNumber(255);

@@ -48,71 +48,71 @@ namespace Mivoza.Pdf.Pcl
 					switch (tokens[0])
 					{
 						case "FontName":
-							metrics.ViewConnection = tokens[1];
+							metrics.FontName = tokens[1];
 							break;
 
 						case "FullName":
-							metrics.DisableAssistant = tokens[1];
+							metrics.FullName = tokens[1];
 							break;
 
 						case "FamilyName":
-							metrics.HideActivity = tokens[1];
+							metrics.FamilyName = tokens[1];
 							break;
 
 						case "Weight":
-							metrics.ChangeDatabase = tokens[1];
+							metrics.Weight = tokens[1];
 							break;
 
 						case "FontBBox":
-							metrics.CloseStub = [double.Parse(tokens[1], CultureInfo.InvariantCulture), double.Parse(tokens[2], CultureInfo.InvariantCulture), double.Parse(tokens[3], CultureInfo.InvariantCulture), double.Parse(tokens[4], CultureInfo.InvariantCulture)];
+							metrics.FontBBox = [double.Parse(tokens[1], CultureInfo.InvariantCulture), double.Parse(tokens[2], CultureInfo.InvariantCulture), double.Parse(tokens[3], CultureInfo.InvariantCulture), double.Parse(tokens[4], CultureInfo.InvariantCulture)];
 							break;
 
 						case "EncodingScheme":
-							metrics.ReplaceOptions = tokens[1];
+							metrics.EncodingScheme = tokens[1];
 							break;
 
 						case "CharacterSet":
-							metrics.BuildStore = tokens[1];
+							metrics.CharacterSet = tokens[1];
 							break;
 
 						case "CapHeight":
-							metrics.RemoveMethod = double.Parse(tokens[1], CultureInfo.InvariantCulture);
+							metrics.CapHeight = double.Parse(tokens[1], CultureInfo.InvariantCulture);
 							break;
 
 						case "XHeight":
-							metrics.ViewDialog = double.Parse(tokens[1], CultureInfo.InvariantCulture);
+							metrics.XHeight = double.Parse(tokens[1], CultureInfo.InvariantCulture);
 							break;
 
 						case "Ascender":
-							metrics.RegisterConnection = double.Parse(tokens[1], CultureInfo.InvariantCulture);
+							metrics.Ascender = double.Parse(tokens[1], CultureInfo.InvariantCulture);
 							break;
 
 						case "Descender":
-							metrics.RemoveComponent = double.Parse(tokens[1], CultureInfo.InvariantCulture);
+							metrics.Descender = double.Parse(tokens[1], CultureInfo.InvariantCulture);
 							break;
 
 						case "StdHW":
-							metrics.DisablePciture = double.Parse(tokens[1], CultureInfo.InvariantCulture);
+							metrics.StdHW = double.Parse(tokens[1], CultureInfo.InvariantCulture);
 							break;
 
 						case "StdVW":
-							metrics.CopyDeployment = double.Parse(tokens[1], CultureInfo.InvariantCulture);
+							metrics.StdVW = double.Parse(tokens[1], CultureInfo.InvariantCulture);
 							break;
 
 						case "UnderlinePosition":
-							metrics.CheckCondition = double.Parse(tokens[1], CultureInfo.InvariantCulture);
+							metrics.UnderlinePosition = double.Parse(tokens[1], CultureInfo.InvariantCulture);
 							break;
 
 						case "UnderlineThickness":
-							metrics.BatchBuildFile = double.Parse(tokens[1], CultureInfo.InvariantCulture);
+							metrics.UnderlineThickness = double.Parse(tokens[1], CultureInfo.InvariantCulture);
 							break;
 
 						case "ItalicAngle":
-							metrics.ViewLine = double.Parse(tokens[1], CultureInfo.InvariantCulture);
+							metrics.ItalicAngle = double.Parse(tokens[1], CultureInfo.InvariantCulture);
 							break;
 
 						case "IsFixedPitch":
-							metrics.EnableEmulator = tokens[1] == "true";
+							metrics.IsFixedPitch = tokens[1] == "true";
 							break;
 
 						case "StartCharMetrics":
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Pcl
 							break;
 
 						case "WX":
-							metrics.QuoteConfig[charCode] = double.Parse(charTokens[tokenIndex + 1], CultureInfo.InvariantCulture);
+							metrics.CharWidths[charCode] = double.Parse(charTokens[tokenIndex + 1], CultureInfo.InvariantCulture);
 
 							widthFound = true;
 
@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.Pcl
 				{
 					if (charCode == 32)
 					{
-						spaceWidth = metrics.QuoteConfig[charCode];
+						spaceWidth = metrics.CharWidths[charCode];
 					}
 
 					if (charCode < firstChar)
@@ -201,17 +201,17 @@ namespace Mivoza.Pdf.Pcl
 						lastChar = charCode;
 					}
 
-					if (metrics.QuoteConfig[charCode] > maxWidth)
+					if (metrics.CharWidths[charCode] > maxWidth)
 					{
-						maxWidth = metrics.QuoteConfig[charCode];
+						maxWidth = metrics.CharWidths[charCode];
 					}
 				}
 			}
 
-			metrics.EditBookmark = spaceWidth;
-			metrics.TestProcess = firstChar;
-			metrics.ClearEditor = lastChar;
-			metrics.SaveDevice = maxWidth;
+			metrics.SpaceWidth = spaceWidth;
+			metrics.FirstChar = firstChar;
+			metrics.LastChar = lastChar;
+			metrics.MaxWidth = maxWidth;
 
 			if (!charMetricsEnded)
 			{

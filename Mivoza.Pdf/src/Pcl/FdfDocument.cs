@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Pcl
 		{
 		}
 
-		internal string InsertActivity
+		internal string FieldName
 		{
 			get
 			{
@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 		
-		internal string ReplaceDatabase
+		internal string Value
 		{
 			get 
 			{
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal string[] SelectConfig
+		internal string[] Values
 		{
 			get
 			{
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 		
-		internal long HidePage
+		internal long FieldFlags
 		{
 			get
 			{
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 		
-		internal long ToggleDrive
+		internal long SetFieldFlags
 		{
 			get
 			{
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 		
-		internal long OpenDialog
+		internal long ClearFieldFlags
 		{
 			get
 			{
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 		
-		internal long CleanStub
+		internal long AnnotationFlags
 		{
 			get
 			{
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 		
-		internal long LoadSolution
+		internal long SetAnnotationFlags
 		{
 			get
 			{
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 	
-		internal long NavigateTreeNode
+		internal long ClearAnnotationFlags
 		{
 			get
 			{
@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 		
-		internal Mivoza.Pdf.Core.Cos.PdfCosArray RegisterBookmark
+		internal Mivoza.Pdf.Core.Cos.PdfCosArray ArrayValue
 		{
 			get
 			{
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Pcl
 			this.fieldValues = new FdfFieldCollection();
 		}
 
-		internal string NavigateClient
+		internal string FileName
 		{
 			get
 			{
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		public FdfFieldCollection OrderDrive
+		public FdfFieldCollection Fields
 		{ 
 			get
 			{
@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal string ChangeToolbar
+		internal string TargetFileName
 		{
 			get
 			{
@@ -218,20 +218,20 @@ namespace Mivoza.Pdf.Pcl
 		/// <summary>
 		/// Called without a file name, so the stream is left open for the caller.
 		/// </summary>
-		internal static FdfDocument InsertClient(System.IO.Stream stream)
+		internal static FdfDocument Load(System.IO.Stream stream)
 		{
-			return FdfDocument.InsertClient("", stream);
+			return FdfDocument.Load("", stream);
 		}
 
-		internal static FdfDocument InsertClient(string file, System.IO.Stream stream)
+		internal static FdfDocument Load(string file, System.IO.Stream stream)
 		{
 			FdfDocument file1 = new FdfDocument();
 
-			file1.NavigateClient = file;
+			file1.FileName = file;
 
 			try
 			{
-				file1.OrderProcess(stream);
+				file1.Parse(stream);
 			}
 			catch
 			{
@@ -241,18 +241,18 @@ namespace Mivoza.Pdf.Pcl
 			{
 				if (file != null)
 				{
-					file1.CheckQueue();
+					file1.Close();
 				}
 			}
 
 			return file1;
 		}
 
-		internal void CheckQueue()
+		internal void Close()
 		{
 		}
 
-		private void OrderProcess(System.IO.Stream stream)
+		private void Parse(System.IO.Stream stream)
 		{
 			// The parser is started at the stream's current position rather than at its beginning.
 			long streamPosition = stream.Position;
@@ -272,7 +272,7 @@ namespace Mivoza.Pdf.Pcl
 
 				if (fields != null)
 				{
-					RegisterXmlFile(fields, "", this.fieldValues);
+					CollectFields(fields, "", this.fieldValues);
 				}
 			}
 
@@ -297,7 +297,7 @@ namespace Mivoza.Pdf.Pcl
 		/// Walks the field tree depth first and adds one entry per leaf, with the name built by
 		/// joining ancestor names with dots, for example "a.b.c".
 		/// </summary>
-		internal void RegisterXmlFile(Mivoza.Pdf.Core.Cos.PdfCosArray kids, string parentFieldName, FdfFieldCollection fieldCollection)
+		internal void CollectFields(Mivoza.Pdf.Core.Cos.PdfCosArray kids, string parentFieldName, FdfFieldCollection fieldCollection)
 		{
 			for (int i = 0; i < kids.Length; i++)
 			{
@@ -320,7 +320,7 @@ namespace Mivoza.Pdf.Pcl
 				{
 					FdfField form = new FdfField();
 
-					form.InsertActivity = fieldName;
+					form.FieldName = fieldName;
 
 					// An array value, such as several selected choices, is kept as a list of
 					// strings; anything else is read as a single string.
@@ -328,32 +328,32 @@ namespace Mivoza.Pdf.Pcl
 
 					if (Vs != null)
 					{
-						form.SelectConfig = new string[Vs.Length];
+						form.Values = new string[Vs.Length];
 
 						for (int j = 0; j < Vs.Length; j++)
 						{
-							form.SelectConfig[j] = Vs[j].ToString();
+							form.Values[j] = Vs[j].ToString();
 						}
 					}
 					else
 					{
-						form.ReplaceDatabase = field.GetKeyValueAsString(Mivoza.Pdf.Core.PdfNames.V, "");
+						form.Value = field.GetKeyValueAsString(Mivoza.Pdf.Core.PdfNames.V, "");
 					}
 
 					// The defaults pass through double, and a value at or above long.MaxValue is
 					// mapped back to the sentinel, marking the flag as absent.
-					form.HidePage = ReadFlag(field, "/Ff");
-					form.ToggleDrive = ReadFlag(field, "/SetFf");
-					form.OpenDialog = ReadFlag(field, "/ClrFf");
-					form.CleanStub = ReadFlag(field, "/F");
-					form.LoadSolution = ReadFlag(field, "/SetF");
-					form.NavigateTreeNode = ReadFlag(field, "/ClrF");
+					form.FieldFlags = ReadFlag(field, "/Ff");
+					form.SetFieldFlags = ReadFlag(field, "/SetFf");
+					form.ClearFieldFlags = ReadFlag(field, "/ClrFf");
+					form.AnnotationFlags = ReadFlag(field, "/F");
+					form.SetAnnotationFlags = ReadFlag(field, "/SetF");
+					form.ClearAnnotationFlags = ReadFlag(field, "/ClrF");
 
 					fieldCollection.Add(form);
 				}
 				else
 				{
-					RegisterXmlFile(derivedKids, fieldName, fieldCollection);
+					CollectFields(derivedKids, fieldName, fieldCollection);
 				}
 			}
 		}

@@ -36,31 +36,31 @@ namespace Mivoza.Pdf.Pcl
 		/// <summary>
 		/// Gets or sets the font name
 		/// </summary>
-		internal string ViewConnection
+		internal string FontName
 		{
 			get { return fontName; }
 			set { fontName = value; }
 		}
 
-		internal string DisableAssistant
+		internal string FullName
 		{
 			get { return fullName; }
 			set { fullName = value; }
 		}
 
-		internal string HideActivity
+		internal string FamilyName
 		{
 			get { return familyName; }
 			set { familyName = value; }
 		}
 
-		internal string ChangeDatabase
+		internal string Weight
 		{
 			get { return weight; }
 			set { weight = value; }
 		}
 
-		internal double ViewLine
+		internal double ItalicAngle
 		{
 			get { return italicAngle; }
 			set { italicAngle = value; }
@@ -69,79 +69,79 @@ namespace Mivoza.Pdf.Pcl
 		/// <summary>
 		/// Gets or sets a value indicating whether is fixed pitch
 		/// </summary>
-		internal bool EnableEmulator
+		internal bool IsFixedPitch
 		{
 			get { return isFixedPitch; }
 			set { isFixedPitch = value; }
 		}
 
-		internal string BuildStore
+		internal string CharacterSet
 		{
 			get { return characterSet; }
 			set { characterSet = value; }
 		}
 
-		internal double[] CloseStub
+		internal double[] FontBBox
 		{
 			get { return fontBBox; }
 			set { fontBBox = value; }
 		}
 
-		internal double CheckCondition
+		internal double UnderlinePosition
 		{
 			get { return underlinePosition; }
 			set { underlinePosition = value; }
 		}
 
-		internal double BatchBuildFile
+		internal double UnderlineThickness
 		{
 			get { return underlineThickness; }
 			set { underlineThickness = value; }
 		}
 
-		internal string ReplaceOptions
+		internal string EncodingScheme
 		{
 			get { return encodingScheme; }
 			set { encodingScheme = value; }
 		}
 
-		internal double RemoveMethod
+		internal double CapHeight
 		{
 			get { return capHeight; }
 			set { capHeight = value; }
 		}
 
-		internal double ViewDialog
+		internal double XHeight
 		{
 			get { return xHeight; }
 			set { xHeight = value; }
 		}
 
-		internal double RegisterConnection
+		internal double Ascender
 		{
 			get { return ascender; }
 			set { ascender = value; }
 		}
 
-		internal double RemoveComponent
+		internal double Descender
 		{
 			get { return descender; }
 			set { descender = value; }
 		}
 
-		internal double DisablePciture
+		internal double StdHW
 		{
 			get { return stdHW; }
 			set { stdHW = value; }
 		}
 
-		internal double CopyDeployment
+		internal double StdVW
 		{
 			get { return stdVW; }
 			set { stdVW = value; }
 		}
 
-		internal Dictionary<int, double> QuoteConfig
+		internal Dictionary<int, double> CharWidths
 		{
 			get { return charWidths; }
 		}
@@ -149,14 +149,14 @@ namespace Mivoza.Pdf.Pcl
 		/// <summary>
 		/// Gets the font descriptor flags
 		/// </summary>
-		internal int EnableDockingPane
+		internal int Flags
 		{
 			get
 			{
 				var flags = 0;
 
 				// Fixed pitch.
-				if (EnableEmulator)
+				if (IsFixedPitch)
 				{
 					flags |= 1;
 				}
@@ -166,7 +166,7 @@ namespace Mivoza.Pdf.Pcl
 				// Does the font contain more than one encoding?
 				// Do the glyphs in the font not have names drawn from the Adobe standard Latin character set?
 				// Is the font highly oriented to symbol sets?				
-				if (ReplaceOptions == "AdobeStandardEncoding" || ReplaceOptions == "StandardEncoding")
+				if (EncodingScheme == "AdobeStandardEncoding" || EncodingScheme == "StandardEncoding")
 				{
 					flags |= 32;
 				}
@@ -176,19 +176,19 @@ namespace Mivoza.Pdf.Pcl
 				}
 
 				// Italic.
-				if (ViewLine < 0)
+				if (ItalicAngle < 0)
 				{
 					flags |= 64;
 				}
 
 				// Small cap.
-				if (ViewConnection.IndexOf("Caps", StringComparison.Ordinal) >= 0 || ViewConnection.EndsWith("SC", StringComparison.Ordinal))
+				if (FontName.IndexOf("Caps", StringComparison.Ordinal) >= 0 || FontName.EndsWith("SC", StringComparison.Ordinal))
 				{
 					flags |= 131072;
 				}
 
 				// Bold.
-				if (ChangeDatabase == "Bold")
+				if (Weight == "Bold")
 				{
 					flags |= 262144;
 				}
@@ -197,25 +197,25 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal double EditBookmark
+		internal double SpaceWidth
 		{
 			get { return spaceWidth; }
 			set { spaceWidth = value; }
 		}
 
-		internal double SaveDevice
+		internal double MaxWidth
 		{
 			get { return maxWidth; }
 			set { maxWidth = value; }
 		}
 
-		internal int TestProcess
+		internal int FirstChar
 		{
 			get { return firstChar; }
 			set { firstChar = value; }
 		}
 
-		internal int ClearEditor
+		internal int LastChar
 		{
 			get { return lastChar; }
 			set { lastChar = value; }

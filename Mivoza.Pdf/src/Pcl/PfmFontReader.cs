@@ -26,33 +26,33 @@ namespace Mivoza.Pdf.Pcl
             }
             int[] widths = ReadWidths(reader, (long)header.extentTable, (byte)header.firstChar, (byte)header.lastChar);
             FontMetrics info = new FontMetrics();
-            info.ViewConnection = fontName;
-            info.EnableEmulator = (header.pitchAndFamily & 1) == 1 && header.averageWidth != header.maxWidth ? false : true;
-            info.RegisterConnection = header.ascent;
-            info.RemoveMethod = metrics.capHeight;
-            info.RemoveComponent = -metrics.lowerCaseDescent;
-            info.CloseStub = new double[]
+            info.FontName = fontName;
+            info.IsFixedPitch = (header.pitchAndFamily & 1) == 1 && header.averageWidth != header.maxWidth ? false : true;
+            info.Ascender = header.ascent;
+            info.CapHeight = metrics.capHeight;
+            info.Descender = -metrics.lowerCaseDescent;
+            info.FontBBox = new double[]
             {
-                info.EnableEmulator ? -20 : -100,
+                info.IsFixedPitch ? -20 : -100,
                 -(metrics.lowerCaseDescent + 5),
                 header.maxWidth + 10,
                 header.ascent + 5
             };
-            info.ViewLine = metrics.slant / 10f;
-            info.CopyDeployment = 80;
-            info.ViewDialog = metrics.xHeight;
-            info.TestProcess = (byte)header.firstChar;
-            info.ClearEditor = (byte)header.lastChar;
+            info.ItalicAngle = metrics.slant / 10f;
+            info.StdVW = 80;
+            info.XHeight = metrics.xHeight;
+            info.FirstChar = (byte)header.firstChar;
+            info.LastChar = (byte)header.lastChar;
             double spaceWidth = 0;
             for (int ch = header.firstChar; ch <= header.lastChar; ch++)
             {
-                info.QuoteConfig[ch] = widths[ch - header.firstChar];
+                info.CharWidths[ch] = widths[ch - header.firstChar];
                 if (ch == ' ')
                 {
                     spaceWidth = widths[ch - header.firstChar];
                 }
             }
-            info.EditBookmark = spaceWidth;
+            info.SpaceWidth = spaceWidth;
             return info;
         }
         private PfmHeader ReadHeader(EndianBinaryReader reader)
