@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Content
 				{
 					break;
 				}
-				num1 = this.activeValues.Tokenizer.InsertActivity(workBuffer, out queueFactory);
+				num1 = this.activeValues.Tokenizer.ReadToken(workBuffer, out queueFactory);
 				if (num1 < 0)
 				{
 					throw new PdfInvalidPageContentException("Invalid token in page content stream.");

@@ -266,7 +266,7 @@ namespace Mivoza.Pdf.Graphics
             // The background is filled before the bars so the bars are painted on top of it.
             if (backgroundColor != null)
             {
-                activeValues.NavigateClient(left, lastUri, actualWidth, actualHeight, backgroundColor);
+                activeValues.DrawBar(left, lastUri, actualWidth, actualHeight, backgroundColor);
             }
 
             // The bar area excludes the top and bottom quiet zones. Outside text takes a further
@@ -300,7 +300,7 @@ namespace Mivoza.Pdf.Graphics
             if (barcodeTextPosition != PdfBarcodeTextPosition.None)
             {
                 PdfStringVerticalAlign barcodeTextVerticalAlign = (barcodeTextPosition == PdfBarcodeTextPosition.Top || barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded) ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom;
-                activeValues.OrderDrive(barcodeText, font, left, lastUri + (HidePackage * xDimension), barcodeWidth, actualHeight, textHeight, barcodeTextVerticalAlign, textColor, backgroundColor);
+                activeValues.DrawText(barcodeText, font, left, lastUri + (HidePackage * xDimension), barcodeWidth, actualHeight, textHeight, barcodeTextVerticalAlign, textColor, backgroundColor);
             }
         }
 
@@ -323,7 +323,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     if (i % 2 == 0 && patternDefinition.Pattern[i] * moduleWidth - barWidthReduction > 0)
                     {
-                        this.activeValues.NavigateClient(x + (barWidthReduction / 2), y, patternDefinition.Pattern[i] * moduleWidth - barWidthReduction, height, barColor);
+                        this.activeValues.DrawBar(x + (barWidthReduction / 2), y, patternDefinition.Pattern[i] * moduleWidth - barWidthReduction, height, barColor);
                     }
 
                     x = x + (patternDefinition.Pattern[i] * moduleWidth);

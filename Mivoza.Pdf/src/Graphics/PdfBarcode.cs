@@ -40,11 +40,11 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return this.activeValues.SplitPage;
+                return this.activeValues.Graphics;
             }
             set
             {
-                this.activeValues.SplitPage = value;
+                this.activeValues.Graphics = value;
             }
         }
 
@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 if (isBarLocal)
                 {
-                    this.activeValues.NavigateClient(left, top, bars[i] * barWidth, barHeight, this.barColor);
+                    this.activeValues.DrawBar(left, top, bars[i] * barWidth, barHeight, this.barColor);
                 }
 
                 left += bars[i] * barWidth;

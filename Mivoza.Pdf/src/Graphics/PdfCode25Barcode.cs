@@ -146,12 +146,12 @@ namespace Mivoza.Pdf.Graphics
 							// The bar is narrowed by barWidthReduction and centred by half of it.
 							// The position still advances by the full width, so the layout is
 							// unchanged.
-							this.activeValues.NavigateClient(x+barWidthReduction/2d, y, moduleWidth*wideToNarrowRatio-barWidthReduction, height, barColor);
+							this.activeValues.DrawBar(x+barWidthReduction/2d, y, moduleWidth*wideToNarrowRatio-barWidthReduction, height, barColor);
 							x+=moduleWidth*wideToNarrowRatio;
 						}
 						else
 						{
-							this.activeValues.NavigateClient(x+barWidthReduction/2d, y, moduleWidth-barWidthReduction, height, barColor);
+							this.activeValues.DrawBar(x+barWidthReduction/2d, y, moduleWidth-barWidthReduction, height, barColor);
 							x+=moduleWidth;
 						}
 					}

@@ -385,7 +385,7 @@ namespace Mivoza.Pdf.Graphics
             // drawn on top.
             if (backgroundColor != null)
             {
-                activeValues.NavigateClient(x, y, Width, Height, backgroundColor);
+                activeValues.DrawBar(x, y, Width, Height, backgroundColor);
             }
 
             x += CloseView*xDimension;
@@ -400,7 +400,7 @@ namespace Mivoza.Pdf.Graphics
                 for (int j = 0; j < symbolSize.HorizontalRegions; ++j)
                 {
                     // A solid column at the start of each region, spanning the full region height.
-                    activeValues.NavigateClient(
+                    activeValues.DrawBar(
                         x + j*regionWidth,
                         y + i*regionHeight,
                         moduleWidth,
@@ -408,7 +408,7 @@ namespace Mivoza.Pdf.Graphics
                         barColor);
                     // A solid row along the opposite edge at y + regionHeight - moduleHeight,
                     // spanning the full region width.
-                    activeValues.NavigateClient(
+                    activeValues.DrawBar(
                         x + j*regionWidth,
                         y + i*regionHeight + regionHeight - moduleHeight,
                         regionWidth,
@@ -420,7 +420,7 @@ namespace Mivoza.Pdf.Graphics
                         // Only odd k is painted.
                         if (k%2 == 1)
                         {
-                            activeValues.NavigateClient(
+                            activeValues.DrawBar(
                                 x + j*regionWidth + moduleWidth + k*moduleWidth,
                                 y + i*regionHeight,
                                 moduleWidth,
@@ -434,7 +434,7 @@ namespace Mivoza.Pdf.Graphics
                         // covers the corner.
                         if (n%2 == 1)
                         {
-                            activeValues.NavigateClient(
+                            activeValues.DrawBar(
                                 x + j*regionWidth + regionWidth - moduleWidth,
                                 y + i*regionHeight + n*moduleHeight,
                                 moduleWidth,
@@ -468,7 +468,7 @@ namespace Mivoza.Pdf.Graphics
                     moduleY += (i/symbolSize.RegionDataRows)*2*moduleHeight;
                     if (module == 1)
                     {
-                        activeValues.NavigateClient(moduleX, moduleY, moduleWidth, moduleHeight, barColor);
+                        activeValues.DrawBar(moduleX, moduleY, moduleWidth, moduleHeight, barColor);
                     }
                     else
                     {
@@ -482,7 +482,7 @@ namespace Mivoza.Pdf.Graphics
                         var bit = ((codeword & 1) == 1);
                         if (bit)
                         {
-                            activeValues.NavigateClient(moduleX, moduleY, moduleWidth, moduleHeight, barColor);
+                            activeValues.DrawBar(moduleX, moduleY, moduleWidth, moduleHeight, barColor);
                         }
                     }
                 }

@@ -578,7 +578,7 @@ namespace Mivoza.Pdf.Graphics
             // paint the background
             if (backgroundColor != null)
             {
-               activeValues.NavigateClient(left, lastUri, barcodeWidth, barcodeHeight, backgroundColor);
+               activeValues.DrawBar(left, lastUri, barcodeWidth, barcodeHeight, backgroundColor);
             }
 
             // From here on barcodeHeight covers only the bar area, which text placement relies on.
@@ -634,7 +634,7 @@ namespace Mivoza.Pdf.Graphics
             {
                var textTop = firstDigitOnSameBaseline ? barcodeTop : barcodeTop + supplementWidth / 2;
                var textHeight = firstDigitOnSameBaseline ? barcodeHeight : barcodeHeight - supplementWidth;
-               activeValues.OrderDrive(GetFirstDigit(), font, left + CloseView * barStrokeValue, textTop, firstDigit, textHeight, firstDigit, PdfStringHorizontalAlign.Left, verticalAlign, textColor, null);
+               activeValues.DrawText(GetFirstDigit(), font, left + CloseView * barStrokeValue, textTop, firstDigit, textHeight, firstDigit, PdfStringHorizontalAlign.Left, verticalAlign, textColor, null);
             }
 
             // adjust rightmost position
@@ -651,7 +651,7 @@ namespace Mivoza.Pdf.Graphics
                var barcodeInfo = barcodeText.Substring(startIndex, groupDisplayCount);
 
                supplementHeight = font.GetStringWidth(barcodeInfo);
-               activeValues.OrderDrive(barcodeInfo, font, left + CloseView * barStrokeValue + firstDigit + digitAdjustment, barcodeTop, barcodeInfoWidth, barcodeHeight, supplementHeight, verticalAlign, textColor, null);
+               activeValues.DrawText(barcodeInfo, font, left + CloseView * barStrokeValue + firstDigit + digitAdjustment, barcodeTop, barcodeInfoWidth, barcodeHeight, supplementHeight, verticalAlign, textColor, null);
 
                barcodeInfo = barcodeText.Substring(groupDisplayCount + startIndex);
 
@@ -665,7 +665,7 @@ namespace Mivoza.Pdf.Graphics
 
                // The second group starts after the first group plus the 5-module middle guard (3 +
                // 1 + 1).
-               activeValues.OrderDrive(barcodeInfo, font, left + CloseView * barStrokeValue + firstDigit + digitAdjustment + barcodeInfoWidth + digitAdjustment + barStrokeValue, barcodeTop, barcodeInfoWidth, barcodeHeight, supplementHeight, verticalAlign, textColor, null);
+               activeValues.DrawText(barcodeInfo, font, left + CloseView * barStrokeValue + firstDigit + digitAdjustment + barcodeInfoWidth + digitAdjustment + barStrokeValue, barcodeTop, barcodeInfoWidth, barcodeHeight, supplementHeight, verticalAlign, textColor, null);
             }
             else
             {
@@ -685,7 +685,7 @@ namespace Mivoza.Pdf.Graphics
                   barcodeInfo = barcodeInfo.Substring(0, barcodeInfo.Length - 1);
                }
 
-               activeValues.OrderDrive(barcodeInfo, font, left + CloseView * barStrokeValue + firstDigit + 1 + digitAdjustment, barcodeTop, supplementHeight, barcodeHeight, supplementHeight, verticalAlign, textColor, null);
+               activeValues.DrawText(barcodeInfo, font, left + CloseView * barStrokeValue + firstDigit + 1 + digitAdjustment, barcodeTop, supplementHeight, barcodeHeight, supplementHeight, verticalAlign, textColor, null);
             }
 
             // draw check digit
@@ -699,7 +699,7 @@ namespace Mivoza.Pdf.Graphics
 
                var barcodeInfo = barcodeText.Substring(barcodeText.Length - 1);
 
-               activeValues.OrderDrive(barcodeInfo, font, left + CloseView * barStrokeValue + firstDigit + alignX, barcodeTop + supplementWidth / 2, lastDigit, barcodeHeight - supplementWidth, lastDigit, PdfStringHorizontalAlign.Right, verticalAlign, textColor, null);
+               activeValues.DrawText(barcodeInfo, font, left + CloseView * barStrokeValue + firstDigit + alignX, barcodeTop + supplementWidth / 2, lastDigit, barcodeHeight - supplementWidth, lastDigit, PdfStringHorizontalAlign.Right, verticalAlign, textColor, null);
             }
 
             // print supplement
@@ -799,7 +799,7 @@ namespace Mivoza.Pdf.Graphics
                   // stop paint for negative or empty symbol width
                   if (symbolPattern[i] * unit - barWidthReduction > 0)
                   {
-                     activeValues.NavigateClient(left + barWidthReduction / 2, top, symbolPattern[i] * unit - barWidthReduction - scale, height, barColor);
+                     activeValues.DrawBar(left + barWidthReduction / 2, top, symbolPattern[i] * unit - barWidthReduction - scale, height, barColor);
                   }
                }
 
@@ -871,7 +871,7 @@ namespace Mivoza.Pdf.Graphics
 
                var supplementValueWidth = font.GetStringWidth(supplement);
 
-               activeValues.OrderDrive(supplement, font, this.left + Width - cancelSymbolWidth, cancelY, cancelSymbolWidth, roundY, supplementValueWidth, verticalAlign, textColor, null);
+               activeValues.DrawText(supplement, font, this.left + Width - cancelSymbolWidth, cancelY, cancelSymbolWidth, roundY, supplementValueWidth, verticalAlign, textColor, null);
             }
          }
       }

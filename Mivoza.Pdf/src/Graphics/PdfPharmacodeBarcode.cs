@@ -101,12 +101,12 @@ namespace Mivoza.Pdf.Graphics
             {
                 // Half the reduction is shifted onto x so the narrowed bar stays centred in its
                 // slot.
-                this.activeValues.NavigateClient(x + (this.barWidthReduction / 2), y, (narrowWidth * this.wideToNarrowRatio) - this.barWidthReduction, height, this.barColor);
+                this.activeValues.DrawBar(x + (this.barWidthReduction / 2), y, (narrowWidth * this.wideToNarrowRatio) - this.barWidthReduction, height, this.barColor);
                 x += narrowWidth * this.wideToNarrowRatio;
             }
             else
             {
-                this.activeValues.NavigateClient(x + (this.barWidthReduction / 2), y, narrowWidth - this.barWidthReduction, height, this.barColor);
+                this.activeValues.DrawBar(x + (this.barWidthReduction / 2), y, narrowWidth - this.barWidthReduction, height, this.barColor);
 
                 x += narrowWidth;
             }

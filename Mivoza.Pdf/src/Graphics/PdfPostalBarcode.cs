@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Graphics
          // paint the background
          if (backgroundColor != null)
          {
-            activeValues.NavigateClient(left, lastUri, barcodeWidth2, Height, backgroundColor);
+            activeValues.DrawBar(left, lastUri, barcodeWidth2, Height, backgroundColor);
          }
 
          // This position is relative to this.left, because RenderCharacter adds this.left itself.
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Graphics
             var alignment = (barcodeTextPosition == PdfBarcodeTextPosition.Top ||
                 barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded) ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom;
 
-            activeValues.OrderDrive(barcodeText, font, this.left, this.lastUri + HidePackage * xDimension, Width, Height - (RebuildBuilder + HidePackage) * xDimension, textWidth, alignment, textColor, backgroundColor);
+            activeValues.DrawText(barcodeText, font, this.left, this.lastUri + HidePackage * xDimension, Width, Height - (RebuildBuilder + HidePackage) * xDimension, textWidth, alignment, textColor, backgroundColor);
          }
       }
 
@@ -117,31 +117,31 @@ namespace Mivoza.Pdf.Graphics
                // full tracker
                if (symbolTemplate[i] == 1)
                {
-                  activeValues.NavigateClient(left + barWidthReduction / 2, top + height / 2, unit - barWidthReduction, height / 2, barColor);
+                  activeValues.DrawBar(left + barWidthReduction / 2, top + height / 2, unit - barWidthReduction, height / 2, barColor);
                }
 
                // full bar
                if (symbolTemplate[i] == 2)
                {
-                  activeValues.NavigateClient(left + barWidthReduction / 2, top, unit - barWidthReduction, height, barColor);
+                  activeValues.DrawBar(left + barWidthReduction / 2, top, unit - barWidthReduction, height, barColor);
                }
 
                // high bar
                if (symbolTemplate[i] == 3)
                {
-                  activeValues.NavigateClient(left + barWidthReduction / 2, top, unit - barWidthReduction, 0.625 * height, barColor);
+                  activeValues.DrawBar(left + barWidthReduction / 2, top, unit - barWidthReduction, 0.625 * height, barColor);
                }
 
                // low bar
                if (symbolTemplate[i] == 0)
                {
-                  activeValues.NavigateClient(left + barWidthReduction / 2, top + 0.375 * height, unit - barWidthReduction, 0.25 * height, barColor);
+                  activeValues.DrawBar(left + barWidthReduction / 2, top + 0.375 * height, unit - barWidthReduction, 0.25 * height, barColor);
                }
 
                // medium size bar
                if (symbolTemplate[i] == 6)
                {
-                  activeValues.NavigateClient(left + barWidthReduction / 2, top + 0.375 * height, unit - barWidthReduction, 0.625 * height, barColor);
+                  activeValues.DrawBar(left + barWidthReduction / 2, top + 0.375 * height, unit - barWidthReduction, 0.625 * height, barColor);
                }
 
                // Each bar takes one unit, followed by a one-unit space. A pattern of n bars

@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Graphics
 
 			if (backgroundColor != null)
 			{
-				activeValues.NavigateClient(left, lastUri, actualWidth, actualHeight, backgroundColor);
+				activeValues.DrawBar(left, lastUri, actualWidth, actualHeight, backgroundColor);
 			}
 
 			// The quiet zones are removed here, after the background fill, so the background still
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Graphics
 			// 2 * xDimension.
 			for (int i = 0; i < bars.Length; i += 1)
 			{
-				activeValues.NavigateClient(barsOffsetX, barsOffsetY, yDimension, xDimension, barColor);
+				activeValues.DrawBar(barsOffsetX, barsOffsetY, yDimension, xDimension, barColor);
 				barsOffsetY += 2 * xDimension;
 			}
 
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				PdfStringVerticalAlign vAlign;
 				vAlign = barcodeTextPosition == PdfBarcodeTextPosition.Top || barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom;
-				activeValues.OrderDrive(barcodeText, font, left, lastUri + quietZones.Bottom * xDimension, barcodeWidth, actualHeight, textWidth, vAlign, textColor, backgroundColor);
+				activeValues.DrawText(barcodeText, font, left, lastUri + quietZones.Bottom * xDimension, barcodeWidth, actualHeight, textWidth, vAlign, textColor, backgroundColor);
 			}
 		}
 

@@ -10,13 +10,13 @@ namespace Mivoza.Pdf.Pcl
         {
         }
 
-        internal PdfGraphics SplitPage
+        internal PdfGraphics Graphics
         {
             get { return graphics; }
             set { graphics = value; }
         }
 
-        internal void PrintServer(double x1, double y1, double x2,
+        internal void DrawLine(double x1, double y1, double x2,
                                                    double y2, PdfColor color)
         {
             // Lines are always drawn 0.3 units wide.
@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Pcl
             graphics.DrawLine(pen, x1, y1, x2, y2);
         }
 
-        internal void NavigateClient(double x, double y,
+        internal void DrawBar(double x, double y,
                                                      double width, double height,
                                                      PdfColor color)
         {
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Pcl
             graphics.DrawRectangle(null, brush, x, y, width, height, 0);
         }
 
-        internal void OrderDrive(string text, PdfFont font,
+        internal void DrawText(string text, PdfFont font,
                                                           double x, double y,
                                                           double width, double height,
                                                           double backgroundWidth,
@@ -45,12 +45,12 @@ namespace Mivoza.Pdf.Pcl
                                                           PdfColor textColor, PdfColor backgroundColor)
         {
             // Overload that centres the text horizontally.
-            OrderDrive(text, font, x, y, width, height, backgroundWidth,
+            DrawText(text, font, x, y, width, height, backgroundWidth,
                                      PdfStringHorizontalAlign.Center,
                                      verticalAlign, textColor, backgroundColor);
         }
 
-        internal void OrderDrive(string text, PdfFont font,
+        internal void DrawText(string text, PdfFont font,
                                                        double x, double y,
                                                        double width, double height, double backgroundWidth,
                                                        PdfStringHorizontalAlign horizontalAlign,

@@ -299,7 +299,7 @@ namespace Mivoza.Pdf.Pcl
 
             while (!done)
             {
-                length = reader.Tokenizer.InsertActivity(token, out tokenType);
+                length = reader.Tokenizer.ReadToken(token, out tokenType);
                 if (length < 0)
                 {
                     return;
@@ -338,7 +338,7 @@ namespace Mivoza.Pdf.Pcl
                                 entry[entryLength++] = 0x3e;
                             }
 
-                            length = reader.Tokenizer.InsertActivity(token, out tokenType);
+                            length = reader.Tokenizer.ReadToken(token, out tokenType);
                             if (length < 0)
                             {
                                 return;
@@ -493,7 +493,7 @@ namespace Mivoza.Pdf.Pcl
 
                 if (isHexa)
                 {
-                    nChar = (nChar << 4) + PdfLexer.PrintServer(chars[i]);
+                    nChar = (nChar << 4) + PdfLexer.HexDigitValue(chars[i]);
                     digitCount++;
                     if (digitCount == 4)
                     {
@@ -590,7 +590,7 @@ namespace Mivoza.Pdf.Pcl
 
                 if (isHexa)
                 {
-                    nChar = (nChar << 4) + PdfLexer.PrintServer(chars[i]);
+                    nChar = (nChar << 4) + PdfLexer.HexDigitValue(chars[i]);
                     digitCount++;
                     if (digitCount == 4)
                     {

@@ -1280,7 +1280,7 @@ namespace Mivoza.Pdf.Pcl
 
             while (true)
             {
-                m_streamScanner.Tokenizer.OrderDrive();
+                m_streamScanner.Tokenizer.SkipWhitespace();
 
                 int nextToken = m_pdfStreamReader.Peek();
                 if (nextToken < '0' || nextToken > '9')
@@ -1289,13 +1289,13 @@ namespace Mivoza.Pdf.Pcl
                 }
 
                 // start and length
-                tokenDescriptor = m_streamScanner.Tokenizer.InsertActivity(programBuffer, out token);
+                tokenDescriptor = m_streamScanner.Tokenizer.ReadToken(programBuffer, out token);
                 if (token != PdfTokenType.Number)
                 {
                     return false;
                 }
                 int start = (int)PdfStrings.ParseNumber(programBuffer, 0, tokenDescriptor);
-                tokenDescriptor = m_streamScanner.Tokenizer.InsertActivity(programBuffer, out token);
+                tokenDescriptor = m_streamScanner.Tokenizer.ReadToken(programBuffer, out token);
                 if (token != PdfTokenType.Number)
                 {
                     return false;
@@ -1318,21 +1318,21 @@ namespace Mivoza.Pdf.Pcl
                 for (int i = start; i < start + length; i++)
                 {
                     // offset
-                    tokenDescriptor = m_streamScanner.Tokenizer.InsertActivity(programBuffer, out token);
+                    tokenDescriptor = m_streamScanner.Tokenizer.ReadToken(programBuffer, out token);
                     if (token != PdfTokenType.Number)
                     {
                         return false;
                     }
                     long offset = (long)PdfStrings.ParseNumber(programBuffer, 0, tokenDescriptor);
                     // generation
-                    tokenDescriptor = m_streamScanner.Tokenizer.InsertActivity(programBuffer, out token);
+                    tokenDescriptor = m_streamScanner.Tokenizer.ReadToken(programBuffer, out token);
                     if (token != PdfTokenType.Number)
                     {
                         return false;
                     }
                     int generation = (int)PdfStrings.ParseNumber(programBuffer, 0, tokenDescriptor);
                     // free/used
-                    tokenDescriptor = m_streamScanner.Tokenizer.InsertActivity(programBuffer, out token);
+                    tokenDescriptor = m_streamScanner.Tokenizer.ReadToken(programBuffer, out token);
                     char type = (char)programBuffer[0];
                     if (offset == 0 && generation == 65535 && type == 'f' && i == 1)
                     {
@@ -1347,14 +1347,14 @@ namespace Mivoza.Pdf.Pcl
             }
 
             // trailer
-            tokenDescriptor = m_streamScanner.Tokenizer.InsertActivity(programBuffer, out token);
+            tokenDescriptor = m_streamScanner.Tokenizer.ReadToken(programBuffer, out token);
             if (token != PdfTokenType.Trailer)
             {
                 return false;
             }
 
             // dictionary
-            tokenDescriptor = m_streamScanner.Tokenizer.InsertActivity(programBuffer, out token);
+            tokenDescriptor = m_streamScanner.Tokenizer.ReadToken(programBuffer, out token);
             if (token != PdfTokenType.DictionaryStart)
             {
                 return false;
@@ -1594,13 +1594,13 @@ namespace Mivoza.Pdf.Pcl
 
             for (int i = 0; i < n; i++)
             {
-                int tokenDescriptor = streamScanner.Tokenizer.InsertActivity(m_focusedLinePosition, out token);
+                int tokenDescriptor = streamScanner.Tokenizer.ReadToken(m_focusedLinePosition, out token);
                 if (token == PdfTokenType.Number)
                 {
                     objectNumber[i] = (int)PdfStrings.ParseNumber(m_focusedLinePosition, 0, tokenDescriptor);
                 }
 
-                tokenDescriptor = streamScanner.Tokenizer.InsertActivity(m_focusedLinePosition, out token);
+                tokenDescriptor = streamScanner.Tokenizer.ReadToken(m_focusedLinePosition, out token);
                 if (token == PdfTokenType.Number)
                 {
                     objectOffset[i] = (int)PdfStrings.ParseNumber(m_focusedLinePosition, 0, tokenDescriptor);
@@ -1929,7 +1929,7 @@ namespace Mivoza.Pdf.Pcl
             {
                 tokenPosition = m_pdfStreamReader.Position;
 
-                int tokenDescriptor = m_streamScanner.Tokenizer.InsertActivity(m_focusedLinePosition, out scanToken);
+                int tokenDescriptor = m_streamScanner.Tokenizer.ReadToken(m_focusedLinePosition, out scanToken);
                 if (scanToken == PdfTokenType.Number)
                 {
                     tokenOldOffset = tokenPrevOffset;
@@ -2065,7 +2065,7 @@ namespace Mivoza.Pdf.Pcl
 
             PdfCosDictionary dictionary = null;
 
-            m_streamScanner.Tokenizer.InsertActivity(m_focusedLinePosition, out scanToken);
+            m_streamScanner.Tokenizer.ReadToken(m_focusedLinePosition, out scanToken);
             if (scanToken == PdfTokenType.DictionaryStart)
             {
                 dictionary = m_streamScanner.ParseDictionary(m_focusedLinePosition, 0, 0) as PdfCosDictionary;
@@ -2098,7 +2098,7 @@ namespace Mivoza.Pdf.Pcl
 
             while (scanToken != PdfTokenType.Stream && scanToken != PdfTokenType.EndObj && scanToken != PdfTokenType.Invalid && scanToken != PdfTokenType.EndOfFile)
             {
-                m_streamScanner.Tokenizer.InsertActivity(m_focusedLinePosition, out scanToken);
+                m_streamScanner.Tokenizer.ReadToken(m_focusedLinePosition, out scanToken);
             }
 
             if (scanToken == PdfTokenType.Stream) // stream
@@ -2119,7 +2119,7 @@ namespace Mivoza.Pdf.Pcl
                 {
                     m_pdfStreamReader.Position = position + length;
 
-                    m_streamScanner.Tokenizer.InsertActivity(m_focusedLinePosition, out scanToken);
+                    m_streamScanner.Tokenizer.ReadToken(m_focusedLinePosition, out scanToken);
 
                     if (scanToken != PdfTokenType.EndStream)
                     {

@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Tells whether a byte is an ASCII hex digit, in either upper or lower case.
         /// </summary>
-        internal static bool SplitPage( int activeValues )
+        internal static bool IsHexDigit( int activeValues )
         {
             return ((activeValues >= (byte)'0') && (activeValues <= (byte)'9')) ||
                     ((activeValues >= (byte)'A') && (activeValues <= (byte)'F')) ||
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Pcl
         /// Returns the value of a hex digit, for example 'c' gives 12. A byte that is not a hex
         /// digit gives 0, so callers check the byte first.
         /// </summary>
-        internal static int PrintServer( int activeValues )
+        internal static int HexDigitValue( int activeValues )
         {
             if ((activeValues >= (byte)'0') && (activeValues <= (byte)'9'))
             {
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Pcl
         /// any index is read, so the buffer is never read past the word. A length of zero, or any
         /// word not listed, gives the fallback kind.
         /// </summary>
-        internal static PdfTokenType NavigateClient( byte[] activeValues, int lastUri )
+        internal static PdfTokenType GetKeywordKind( byte[] activeValues, int lastUri )
         {
             if (lastUri > 0)
             {
@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.Pcl
         /// Skips bytes while the check on them holds. The first byte that fails it is pushed back
         /// so the caller reads it next. At end of stream there is nothing to push back.
         /// </summary>
-        internal void OrderDrive()
+        internal void SkipWhitespace()
         {
             int wId;
 
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Consumes a comment up to and including its CR or LF, or up to end of stream.
         /// </summary>
-        internal void ChangeToolbar()
+        internal void SkipComment()
         {
             int wId;
 
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.Pcl
         /// and is switched to the other kind once a '.' is seen. A sign or digit may begin the
         /// number. At most one '.' is accepted, and after it only digits follow.
         /// </summary>
-        internal int InsertClient( byte[] activeValues, out PdfTokenType lastUri )
+        internal int ReadNumber( byte[] activeValues, out PdfTokenType lastUri )
         {
             int wIndex = 0;
             lastUri = PdfTokenType.Integer;
@@ -284,7 +284,7 @@ namespace Mivoza.Pdf.Pcl
         /// full. The delimiter is pushed back so the next token starts at it. A '#' followed by two
         /// hex digits is decoded into one byte.
         /// </summary>
-        internal int CheckQueue( byte[] activeValues )
+        internal int ReadName( byte[] activeValues )
         {
             int wIndex = 0;
             bool wBreak = false;
@@ -467,7 +467,7 @@ namespace Mivoza.Pdf.Pcl
         /// the number of bytes written, or the buffer length if the buffer fills before the closing
         /// parenthesis.
         /// </summary>
-        internal int OrderProcess( byte[] activeValues )
+        internal int ReadLiteralString( byte[] activeValues )
         {
             int wIndex = 0;
             int wResult = activeValues.Length;
@@ -603,7 +603,7 @@ namespace Mivoza.Pdf.Pcl
         /// 0x48. If the digit count is odd, the last digit is held in the stored value and is never
         /// written.
         /// </summary>
-        internal int RegisterXmlFile( byte[] activeValues )
+        internal int ReadHexString( byte[] activeValues )
         {
             int wIndex = 0;
             int wResult = activeValues.Length;
@@ -644,11 +644,11 @@ namespace Mivoza.Pdf.Pcl
                     case (byte)'f':
                         if (wDigit)
                         {
-                            activeValues[wIndex] = (byte)(wStoredValue * 16 + PrintServer(wValue));
+                            activeValues[wIndex] = (byte)(wStoredValue * 16 + HexDigitValue(wValue));
                             wIndex++;
                         }
                         else
-                            wStoredValue = PrintServer(wValue);
+                            wStoredValue = HexDigitValue(wValue);
                         // Flips between the high nibble and the low nibble. A byte is written only
                         // when the low nibble arrives.
                         wDigit = !wDigit;
@@ -669,7 +669,7 @@ namespace Mivoza.Pdf.Pcl
         /// and comments are skipped first. Single-character tokens return a length of zero, and so
         /// do some two-character ones.
         /// </summary>
-        internal int InsertActivity( byte[] activeValues, out PdfTokenType lastUri )
+        internal int ReadToken( byte[] activeValues, out PdfTokenType lastUri )
         {
             int wLength = 0;
             int wValue = 0;
@@ -691,16 +691,16 @@ namespace Mivoza.Pdf.Pcl
                     case 32: // White space
                         // Whitespace is skipped as a run, and scanning then resumes with the byte
                         // that follows.
-                        OrderDrive();
+                        SkipWhitespace();
                         continue;
                     // A comment runs to the end of the line and produces no token.
                     case '%': // PERCENT SIGN
-                        ChangeToolbar();
+                        SkipComment();
                         continue;
                     case '(':
                         // Only a literal string or hex string token gives the string kind; the
                         // buffer then holds the decoded bytes.
-                        wLength = OrderProcess(activeValues);
+                        wLength = ReadLiteralString(activeValues);
                         lastUri = PdfTokenType.String;
                         return wLength;
                     // A stray ')' leaves the loop, so the method returns -1 with this kind.
@@ -717,7 +717,7 @@ namespace Mivoza.Pdf.Pcl
                             lastUri = PdfTokenType.DictionaryStart;
                         } else {
                             this.activeValues.Seek(-1, System.IO.SeekOrigin.Current);
-                            wLength = RegisterXmlFile(activeValues);
+                            wLength = ReadHexString(activeValues);
                             lastUri = PdfTokenType.String;
                         }
                         return wLength;
@@ -746,7 +746,7 @@ namespace Mivoza.Pdf.Pcl
                         lastUri = PdfTokenType.ProcedureEnd;
                         return wLength;
                     case '/':
-                        wLength = CheckQueue(activeValues);
+                        wLength = ReadName(activeValues);
                         lastUri = PdfTokenType.Name;
                         return wLength;
                     case '+':
@@ -763,14 +763,14 @@ namespace Mivoza.Pdf.Pcl
                     case '8':
                     case '9':
                         this.activeValues.Seek(-1, System.IO.SeekOrigin.Current);
-                        wLength = InsertClient(activeValues, out lastUri);
+                        wLength = ReadNumber(activeValues, out lastUri);
                         return wLength;
                     // Any other byte begins a bare word. It is read like a name and then matched
                     // against the keyword table. Words not in the table get the fallback kind.
                     default:
                         this.activeValues.Seek(-1, System.IO.SeekOrigin.Current);
-                        wLength = CheckQueue(activeValues);
-                        lastUri = NavigateClient(activeValues, wLength);
+                        wLength = ReadName(activeValues);
+                        lastUri = GetKeywordKind(activeValues, wLength);
                         return wLength;
                 }
             }

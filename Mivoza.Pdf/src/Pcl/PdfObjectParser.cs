@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Pcl
 				// Integers are held back in a window of up to two (num, num2, count in num3)
 				// because "a b R" is a reference only once the R arrives; until then they cannot
 				// be emitted as plain numbers.
-				int num4 = decryptor.InsertActivity(parsingBuffer, out token);
+				int num4 = decryptor.ReadToken(parsingBuffer, out token);
 				if (num4 < 0)
 				{
 					return null;
@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.Pcl
 			long num3;
 			while (true)
 			{
-				num = decryptor.InsertActivity(parsingBuffer, out token);
+				num = decryptor.ReadToken(parsingBuffer, out token);
 				if (num < 0)
 				{
 					return null;
@@ -242,7 +242,7 @@ namespace Mivoza.Pdf.Pcl
 					// The key is kept without its slash; it is added back when the PdfCosName is
 					// looked up.
 					text = WinAnsiEncoding.Instance.RegisterXmlFile(parsingBuffer, 0, num);
-					num = decryptor.InsertActivity(parsingBuffer, out token);
+					num = decryptor.ReadToken(parsingBuffer, out token);
 					if (num < 0)
 					{
 						return null;
@@ -295,7 +295,7 @@ namespace Mivoza.Pdf.Pcl
 						break;
 					case PdfTokenType.Integer:
 						num2 = (long)PdfStrings.ParseNumber(parsingBuffer, 0, num);
-						num = decryptor.InsertActivity(parsingBuffer, out token);
+						num = decryptor.ReadToken(parsingBuffer, out token);
 						if (num < 0)
 						{
 							return null;
@@ -313,7 +313,7 @@ namespace Mivoza.Pdf.Pcl
 						if (token == PdfTokenType.Integer)
 						{
 							num3 = (long)PdfStrings.ParseNumber(parsingBuffer, 0, num);
-							num = decryptor.InsertActivity(parsingBuffer, out token);
+							num = decryptor.ReadToken(parsingBuffer, out token);
 							if (num < 0)
 							{
 								return null;
@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.Pcl
 		{
 			PdfTokenType token;
 			Mivoza.Pdf.Core.Cos.PdfCosObject result = null;
-			int num = decryptor.InsertActivity(parsingBuffer, out token);
+			int num = decryptor.ReadToken(parsingBuffer, out token);
 			if (num < 0)
 			{
 				return null;
@@ -414,7 +414,7 @@ namespace Mivoza.Pdf.Pcl
 			long num3 = 0L;
 			PdfTokenType token;
 			Mivoza.Pdf.Core.PdfBlockStream blockStream = null;
-			int num4 = decryptor.InsertActivity(parsingBuffer, out token);
+			int num4 = decryptor.ReadToken(parsingBuffer, out token);
 			if (num4 < 0)
 			{
 				return null;
@@ -424,7 +424,7 @@ namespace Mivoza.Pdf.Pcl
 				return null;
 			}
 			num = (int)PdfStrings.ParseNumber(parsingBuffer, 0, num4);
-			num4 = decryptor.InsertActivity(parsingBuffer, out token);
+			num4 = decryptor.ReadToken(parsingBuffer, out token);
 			if (num4 < 0)
 			{
 				return null;
@@ -434,7 +434,7 @@ namespace Mivoza.Pdf.Pcl
 				return null;
 			}
 			num2 = (int)PdfStrings.ParseNumber(parsingBuffer, 0, num4);
-			num4 = decryptor.InsertActivity(parsingBuffer, out token);
+			num4 = decryptor.ReadToken(parsingBuffer, out token);
 			if (num4 < 0)
 			{
 				return null;
@@ -443,7 +443,7 @@ namespace Mivoza.Pdf.Pcl
 			{
 				return null;
 			}
-			num4 = decryptor.InsertActivity(parsingBuffer, out token);
+			num4 = decryptor.ReadToken(parsingBuffer, out token);
 			if (num4 < 0)
 			{
 				return null;
@@ -498,7 +498,7 @@ namespace Mivoza.Pdf.Pcl
 				break;
 			case PdfTokenType.Integer:
 				num5 = (int)PdfStrings.ParseNumber(parsingBuffer, 0, num4);
-				num4 = decryptor.InsertActivity(parsingBuffer, out token);
+				num4 = decryptor.ReadToken(parsingBuffer, out token);
 				if (num4 < 0)
 				{
 					return null;
@@ -516,7 +516,7 @@ namespace Mivoza.Pdf.Pcl
 					if (token == PdfTokenType.Integer)
 					{
 						int num6 = (int)PdfStrings.ParseNumber(parsingBuffer, 0, num4);
-						num4 = decryptor.InsertActivity(parsingBuffer, out token);
+						num4 = decryptor.ReadToken(parsingBuffer, out token);
 						if (num4 < 0)
 						{
 							return null;
@@ -541,7 +541,7 @@ namespace Mivoza.Pdf.Pcl
 			// it.
 			if (!flag)
 			{
-				num4 = decryptor.InsertActivity(parsingBuffer, out token);
+				num4 = decryptor.ReadToken(parsingBuffer, out token);
 				if (num4 < 0)
 				{
 					return null;

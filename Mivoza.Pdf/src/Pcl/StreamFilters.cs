@@ -248,16 +248,16 @@ namespace Mivoza.Pdf.Pcl
                     break;
                 }
 
-                if (PdfLexer.SplitPage(data))
+                if (PdfLexer.IsHexDigit(data))
                 {
                     if (!outerLoopBreak)
                     {
-                        first = PdfLexer.PrintServer(data);
+                        first = PdfLexer.HexDigitValue(data);
                         outerLoopBreak = true;
                     }
                     else
                     {
-                        second = PdfLexer.PrintServer(data);
+                        second = PdfLexer.HexDigitValue(data);
                         second = (first << 4) | second;
                         lastUri.WriteByte((byte)second);
                         outerLoopBreak = false;

@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.PdfFunctions
 			int secondProcedure = -1;
 			while (success)
 			{
-				tokenLength = reader.InsertActivity(tokenBuffer, out tokenType);
+				tokenLength = reader.ReadToken(tokenBuffer, out tokenType);
 				if (tokenLength < 0)
 				{
 					success = false;
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.PdfFunctions
 					success = ParseProcedure(reader, tokenBuffer);
 					if (success)
 					{
-						tokenLength = reader.InsertActivity(tokenBuffer, out tokenType);
+						tokenLength = reader.ReadToken(tokenBuffer, out tokenType);
 						if (tokenLength < 0)
 						{
 							success = false;
@@ -190,7 +190,7 @@ namespace Mivoza.Pdf.PdfFunctions
 							{
 								break;
 							}
-							tokenLength = reader.InsertActivity(tokenBuffer, out tokenType);
+							tokenLength = reader.ReadToken(tokenBuffer, out tokenType);
 							if (tokenLength < 0)
 							{
 								success = false;
