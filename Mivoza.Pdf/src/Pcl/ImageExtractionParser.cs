@@ -10,8 +10,8 @@ namespace Mivoza.Pdf.Pcl
 {
     internal class ImageExtractionParser: PdfContentParser
     {
-        private bool valuesCollection;
-        private List<PdfVisualImage> variableCache;
+        private bool decodeImageData;
+        private List<PdfVisualImage> images;
         /// <summary>
         /// Shared by reference with every nested factory, so it holds the chain of forms being
         /// parsed right now. A form that draws itself, directly or through others, is skipped
@@ -21,13 +21,13 @@ namespace Mivoza.Pdf.Pcl
         internal ImageExtractionParser()
             : base()
         {
-            variableCache = new List<PdfVisualImage>();
+            images = new List<PdfVisualImage>();
         }
 
         internal ImageExtractionParser(PdfGraphicsState activeValues):
             base(activeValues)
         {
-            variableCache = new List<PdfVisualImage>();
+            images = new List<PdfVisualImage>();
         }
 
         /// <summary>
@@ -36,13 +36,13 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal bool DecodeImageData
         {
-            get { return valuesCollection; }
-            set { valuesCollection = value; }
+            get { return decodeImageData; }
+            set { decodeImageData = value; }
         }
 
         internal List<PdfVisualImage> Images
         {
-            get { return variableCache; }
+            get { return images; }
         }
 
         public override void HandleOperator(PdfContentStreamOperatorType op, double[] doubleOperands, List<PdfCosObject> objectOperands)
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Pcl
                     if (xobjectSubType == "/Image")
                     {
                         PdfVisualImage image;
-                        if (this.valuesCollection)
+                        if (this.decodeImageData)
                             image = PdfImageDecoder.Decode(xobject, false, true, null);
                         else
                         {
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Pcl
                             image.DpiX = image.Width * 72 / image.DisplayWidth;
                         if (image.DisplayHeight != 0)
                             image.DpiY = image.Height * 72 / image.DisplayHeight;
-                        variableCache.Add(image);
+                        images.Add(image);
                     }
                     else if (xobjectSubType == "/Form" && !openForms.Contains(xobject))
                     {
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Pcl
                         // afterwards.
                         xobject[PdfNames.Parent] = context as PdfCosDictionary;
                         factory.Context = xobject;
-                        factory.DecodeImageData = valuesCollection;
+                        factory.DecodeImageData = decodeImageData;
                         // Passing the same list lets the child see every form already open above
                         // it.
                         factory.openForms = openForms;
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Pcl
                         }
                         xobject[PdfNames.Parent] = null;
                         for (int i = 0; i < factory.Images.Count; i++)
-                            variableCache.Add(factory.Images[i]);
+                            images.Add(factory.Images[i]);
                     }
                 }
             }
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Pcl
                 int stopByte = this.activeValues.Stream.ReadByte();
                 if (stopByte == 0x0D && this.activeValues.Stream.Peek() == 0x0A)
                     stopByte = this.activeValues.Stream.ReadByte();
-                PdfVisualImage imageStub = HandleInlineImage(new PdfContentStreamContainer(context as PdfCosDictionaryContainer), imageParameters, valuesCollection);
+                PdfVisualImage imageStub = HandleInlineImage(new PdfContentStreamContainer(context as PdfCosDictionaryContainer), imageParameters, decodeImageData);
                 // If the handler returns no stub, colour space and bit depth are read straight
                 // from the inline dictionary. In that case no image stream is attached.
                 if (imageStub != null)
@@ -206,7 +206,7 @@ namespace Mivoza.Pdf.Pcl
                     if (image.BitsPerComponent == 0)
                         image.BitsPerComponent = imageParameters.GetIntValue("/BPC", 0);
                 }
-                this.variableCache.Add(image);
+                this.images.Add(image);
             }
         }    
     }

@@ -16,15 +16,15 @@ namespace Mivoza.Pdf.Pcl
         private const int ClearCode = 256;
         private const int EndOfData = 257;
 
-        private PdfCosDictionary activeValues;
-        private bool lastUri;
-        private int activeGenerator = 1;
-        private int nameCollection;
-        private byte[][] activePath = new byte[4096][];
-        private int optionsDisposed;
-        private int nextMessage;
-        private int rootOutput;
-        private int parentUri;
+        private PdfCosDictionary decodeParms;
+        private bool tiffStrip;
+        private int earlyChange = 1;
+        private int predictor;
+        private byte[][] table = new byte[4096][];
+        private int nextCode;
+        private int codeWidth;
+        private int bitBuffer;
+        private int bitCount;
 
         internal LzwDecoder(PdfCosDictionary decodeParms) : this(decodeParms, false)
         {
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Pcl
             this.SetParameters(decodeParms, tiffStrip);
             for (int i = 0; i < 256; i++)
             {
-                this.activePath[i] = new byte[] { (byte)i };
+                this.table[i] = new byte[] { (byte)i };
             }
             this.Reset();
         }
@@ -53,8 +53,8 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal void SetParameters(object decodeParms, bool tiffStrip)
         {
-            this.activeValues = decodeParms as PdfCosDictionary;
-            this.lastUri = tiffStrip;
+            this.decodeParms = decodeParms as PdfCosDictionary;
+            this.tiffStrip = tiffStrip;
             this.Reset();
         }
 
@@ -63,12 +63,12 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal void Reset()
         {
-            this.activeGenerator = 1;
-            this.nameCollection = 1;
-            if (this.activeValues != null)
+            this.earlyChange = 1;
+            this.predictor = 1;
+            if (this.decodeParms != null)
             {
-                this.activeGenerator = this.activeValues.GetIntValue("/EarlyChange", 1);
-                this.nameCollection = this.activeValues.GetIntValue("/Predictor", 1);
+                this.earlyChange = this.decodeParms.GetIntValue("/EarlyChange", 1);
+                this.predictor = this.decodeParms.GetIntValue("/Predictor", 1);
             }
             this.ClearTable();
         }
@@ -78,12 +78,12 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal void ClearTable()
         {
-            for (int i = 258; i < this.activePath.Length; i++)
+            for (int i = 258; i < this.table.Length; i++)
             {
-                this.activePath[i] = null;
+                this.table[i] = null;
             }
-            this.optionsDisposed = 258;
-            this.nextMessage = 9;
+            this.nextCode = 258;
+            this.codeWidth = 9;
         }
 
         /// <summary>
@@ -104,12 +104,12 @@ namespace Mivoza.Pdf.Pcl
 
         private void Decode(Stream input, PdfBlockStream output)
         {
-            if (this.nameCollection > 1 && !this.lastUri)
+            if (this.predictor > 1 && !this.tiffStrip)
             {
                 PdfBlockStream expanded = new PdfBlockStream();
                 this.Expand(input, expanded);
                 expanded.Position = 0;
-                StreamFilters.RemovePredictor(expanded, this.activeValues, output);
+                StreamFilters.RemovePredictor(expanded, this.decodeParms, output);
                 return;
             }
             this.Expand(input, output);
@@ -118,8 +118,8 @@ namespace Mivoza.Pdf.Pcl
         private void Expand(Stream input, Stream output)
         {
             this.ClearTable();
-            this.rootOutput = 0;
-            this.parentUri = 0;
+            this.bitBuffer = 0;
+            this.bitCount = 0;
             byte[] previous = null;
 
             while (true)
@@ -137,15 +137,15 @@ namespace Mivoza.Pdf.Pcl
                 }
 
                 byte[] entry;
-                if (code < this.optionsDisposed && this.activePath[code] != null)
+                if (code < this.nextCode && this.table[code] != null)
                 {
-                    entry = this.activePath[code];
+                    entry = this.table[code];
                     if (previous != null)
                     {
                         this.AddEntry(previous, entry[0]);
                     }
                 }
-                else if (code == this.optionsDisposed && previous != null)
+                else if (code == this.nextCode && previous != null)
                 {
                     entry = this.AddEntry(previous, previous[0]);
                 }
@@ -158,9 +158,9 @@ namespace Mivoza.Pdf.Pcl
                 output.Write(entry, 0, entry.Length);
                 previous = entry;
 
-                if (this.optionsDisposed + this.activeGenerator >= (1 << this.nextMessage) && this.nextMessage < 12)
+                if (this.nextCode + this.earlyChange >= (1 << this.codeWidth) && this.codeWidth < 12)
                 {
-                    this.nextMessage++;
+                    this.codeWidth++;
                 }
             }
         }
@@ -170,27 +170,27 @@ namespace Mivoza.Pdf.Pcl
             byte[] entry = new byte[prefix.Length + 1];
             Buffer.BlockCopy(prefix, 0, entry, 0, prefix.Length);
             entry[prefix.Length] = last;
-            if (this.optionsDisposed < this.activePath.Length)
+            if (this.nextCode < this.table.Length)
             {
-                this.activePath[this.optionsDisposed++] = entry;
+                this.table[this.nextCode++] = entry;
             }
             return entry;
         }
 
         private int ReadCode(Stream input)
         {
-            while (this.parentUri < this.nextMessage)
+            while (this.bitCount < this.codeWidth)
             {
                 int value = input.ReadByte();
                 if (value < 0)
                 {
                     return -1;
                 }
-                this.rootOutput = (this.rootOutput << 8) | value;
-                this.parentUri += 8;
+                this.bitBuffer = (this.bitBuffer << 8) | value;
+                this.bitCount += 8;
             }
-            this.parentUri -= this.nextMessage;
-            return (this.rootOutput >> this.parentUri) & ((1 << this.nextMessage) - 1);
+            this.bitCount -= this.codeWidth;
+            return (this.bitBuffer >> this.bitCount) & ((1 << this.codeWidth) - 1);
         }
     }
 }

@@ -2,92 +2,92 @@ using System.IO;
 namespace Mivoza.Pdf.Pcl
 {
     /// <summary>
-    /// Window onto a section of activeValues that starts where that stream stood at construction
-    /// and is lastUri bytes long; positions here are relative to that start.
+    /// Window onto a section of baseStream that starts where that stream stood at construction
+    /// and is length bytes long; positions here are relative to that start.
     /// </summary>
     internal class StreamSection : Stream
     {
-        private Stream activeValues;
-        private long lastUri;
-        private long activeGenerator;
-        private long nameCollection;
-        internal StreamSection(Stream activeValues, long lastUri)
+        private Stream baseStream;
+        private long position;
+        private long start;
+        private long length;
+        internal StreamSection(Stream baseStream, long length)
         {
-            this.activeValues = activeValues;
-            this.nameCollection = lastUri;
-            this.lastUri = 0;
+            this.baseStream = baseStream;
+            this.length = length;
+            this.position = 0;
             // Captured once; the underlying stream must already sit at the section start when this
             // is built.
-            this.activeGenerator = activeValues.Position;
+            this.start = baseStream.Position;
         }
         public override long Length
         {
-            get { return this.nameCollection; }
+            get { return this.length; }
         }
         public override long Position
         {
-            get { return this.lastUri; }
+            get { return this.position; }
             set
             {
                 // Moves to the section end or beyond are ignored, as are moves to the current
                 // position, so no seek is issued then.
-                if ((value != this.Position) && (value < this.nameCollection))
+                if ((value != this.Position) && (value < this.length))
                 {
-                    this.lastUri = value;
+                    this.position = value;
                     // Example: a section starting at 500 with Position set to 20 seeks the
                     // underlying stream to 520.
-                    this.activeValues.Seek(this.activeGenerator + this.lastUri, SeekOrigin.Begin);
+                    this.baseStream.Seek(this.start + this.position, SeekOrigin.Begin);
                 }
             }
         }
         public override bool CanRead
         {
-            get { return this.activeValues.CanRead; }
+            get { return this.baseStream.CanRead; }
         }
         public override bool CanWrite
         {
-            get { return this.activeValues.CanWrite; }
+            get { return this.baseStream.CanWrite; }
         }
         public override bool CanSeek
         {
-            get { return this.activeValues.CanSeek; }
+            get { return this.baseStream.CanSeek; }
         }
         public override int Read(byte[] buffer, int offset, int count)
         {
-            if ((this.lastUri + count) > this.nameCollection)
+            if ((this.position + count) > this.length)
             {
                 // Clamps the read so it never passes the section end; at the end count becomes 0.
-                count = (int)(this.nameCollection - this.lastUri);
+                count = (int)(this.length - this.position);
             }
-            int bytesRead = this.activeValues.Read(buffer, offset, count);
-            this.lastUri += bytesRead;
+            int bytesRead = this.baseStream.Read(buffer, offset, count);
+            this.position += bytesRead;
             return bytesRead;
         }
         public override int ReadByte()
         {
-            if (this.lastUri < this.nameCollection)
+            if (this.position < this.length)
             {
-                this.lastUri++;
-                return this.activeValues.ReadByte();
+                this.position++;
+                return this.baseStream.ReadByte();
             }
             return -1;
         }
         public override void Write(byte[] buffer, int offset, int count)
         {
-            this.activeValues.Write(buffer, offset, count);
+            this.baseStream.Write(buffer, offset, count);
         }
         public override void WriteByte(byte value)
         {
-            this.activeValues.WriteByte(value);
+            this.baseStream.WriteByte(value);
         }
         public override void SetLength(long value)
         {
             // Only changes the reported length; the underlying stream is untouched.
-            this.nameCollection = value;
+            this.length = value;
         }
         public override void Flush()
         {
-            this.activeValues.Flush();
+            this.baseStream.Flush();
         }
         public override long Seek(long offset, SeekOrigin origin)
         {
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Pcl
                     {
                         // This adds offset to the length, so a negative offset moves back
                         // from the end.
-                        this.Position = this.nameCollection + offset;
+                        this.Position = this.length + offset;
                         break;
                     }
             }

@@ -9,11 +9,11 @@ namespace Mivoza.Pdf.Pcl
     /// </summary>
     internal class XlJpegFileStream : CallbackCosStream
     {
-        private long activeValues;
+        private long imageStart;
 
         internal XlJpegFileStream(Stream stream, bool disposeStream) : base(stream, disposeStream)
         {
-            this.activeValues = stream.Position;
+            this.imageStart = stream.Position;
             this.WriteCallback += new StreamDataWriter(this.WriteJpeg);
         }
 
@@ -26,11 +26,11 @@ namespace Mivoza.Pdf.Pcl
             controller.Locator = new StreamController.PageLocator();
             if (this.SeekNeeded != null)
             {
-                this.SeekNeeded(source, controller, this.activeValues);
+                this.SeekNeeded(source, controller, this.imageStart);
             }
             else
             {
-                source.Position = this.activeValues;
+                source.Position = this.imageStart;
             }
 
             Stream output = context.OutputStream;
