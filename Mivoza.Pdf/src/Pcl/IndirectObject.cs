@@ -11,21 +11,21 @@ namespace Mivoza.Pdf.Pcl
 	/// </summary>
 	internal class IndirectObject : PdfCosObject, IIndirectObject
 	{
-		private PdfCosObject lastUri;
+		private PdfCosObject wrappedObject;
 
-		private long activeGenerator;
+		private long objectNumber;
 
 		private long nameCollection;
 
-		protected int activePath;
+		protected int numberedSaveId;
 
-		protected int optionsDisposed;
+		protected int writtenSaveId;
 
 		internal PdfCosObject WrappedObject
 		{
 			get
 			{
-				return this.lastUri;
+				return this.wrappedObject;
 			}
 		}
 
@@ -48,11 +48,11 @@ namespace Mivoza.Pdf.Pcl
 		{
 			get
 			{
-				return this.activeGenerator;
+				return this.objectNumber;
 			}
 			set
 			{
-				this.activeGenerator = value;
+				this.objectNumber = value;
 			}
 		}
 
@@ -72,11 +72,11 @@ namespace Mivoza.Pdf.Pcl
 		{
 			// The context id guards against repeats, so a number is assigned at most once per save
 			// pass. Returns the next free number, e.g. 7 in gives 8 back.
-			if (activeValues.SaveId != this.activePath)
+			if (activeValues.SaveId != this.numberedSaveId)
 			{
-				this.activePath = activeValues.SaveId;
-				this.activeGenerator = lastUri;
-				lastUri += (long)1;
+				this.numberedSaveId = activeValues.SaveId;
+				this.objectNumber = lastUri;
+				lastUri += 1;
 			}
 			return lastUri;
 		}
@@ -91,18 +91,18 @@ namespace Mivoza.Pdf.Pcl
 		{
 			// Writes the object only once per save pass. Its byte offset is recorded in the
 			// cross-reference map under its number before any bytes are written.
-			if (activeValues.SaveId != this.optionsDisposed)
+			if (activeValues.SaveId != this.writtenSaveId)
 			{
-				this.optionsDisposed = activeValues.SaveId;
-				activeValues.ObjectOffsets[this.activeGenerator] = activeValues.OutputStream.Position;
+				this.writtenSaveId = activeValues.SaveId;
+				activeValues.ObjectOffsets[this.objectNumber] = activeValues.OutputStream.Position;
 				Stream outputStream = activeValues.OutputStream;
 				long[] numArray = new long[1];
-				numArray[0] = this.activeGenerator;
+				numArray[0] = this.objectNumber;
 				PdfTokenWriter.WriteIntegers(outputStream, numArray);
 				PdfTokenWriter.WriteText(activeValues.OutputStream, "0 obj\n");
 				// The wrapped object is written under this wrapper's number, not the number that
 				// was passed in.
-				this.WrappedObject.CloseStub(activeValues, this.activeGenerator);
+				this.WrappedObject.CloseStub(activeValues, this.objectNumber);
 				PdfTokenWriter.WriteText(activeValues.OutputStream, "\nendobj\n");
 			}
 		}
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Pcl
 		internal IndirectObject(PdfCosObject activeValues)
 		{
 			this.activeValues = PdfCosObjectType.CosContainer;
-			this.lastUri = activeValues;
+			this.wrappedObject = activeValues;
 		}
 	}
 }

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Pcl
 	/// </summary>
 	internal class PdfCosRawString : PdfCosObject
 	{
-		string activeLine;
+		string text;
 
 		internal PdfCosRawString() { }
 
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Pcl
 
 		internal string Value
 		{
-			get { return activeLine; }
+			get { return text; }
 			set
 			{
 				// Empty strings are rejected too, even though the exception type names only null.
@@ -30,13 +30,13 @@ namespace Mivoza.Pdf.Pcl
 					throw new ArgumentNullException("Value property cannot be null or empty.");
 				}
 
-				activeLine = value;
+				text = value;
 			}
 		}
 
 		public override string ToString()
 		{
-			return activeLine;
+			return text;
 		}
 
 		internal override void CloseStub(SaveContext activeValues, long lastUri)
