@@ -528,7 +528,7 @@ namespace Mivoza.Pdf.Pcl
                                 break;
                             }
 
-                            System.IO.Stream ms = TrueTypeFontFile.RebuildEmulator(fontName, 0);
+                            System.IO.Stream ms = TrueTypeFontFile.FindInstalledFont(fontName, 0);
 
                             // When no font stream is found for the family, the original standard
                             // font is returned.

@@ -174,11 +174,11 @@ namespace Mivoza.Pdf.Pcl
                             {
                                 // Identity-H fonts get a regenerated /ToUnicode map that matches
                                 // the subset.
-                                font["/ToUnicode"] = fontEditor.ViewDialog();
+                                font["/ToUnicode"] = fontEditor.CreateToUnicodeMap();
                             }
-                            PdfBlockStream fontData = fontEditor.RemoveMethod();
-                            bool isSubset = fontEditor.ChangeDatabase;
-                            PdfBlockStream cidSetData = fontEditor.BatchBuildFile;
+                            PdfBlockStream fontData = fontEditor.BuildFontProgram();
+                            bool isSubset = fontEditor.IsSubset;
+                            PdfBlockStream cidSetData = fontEditor.CidSet;
                             string baseFont = font.GetStringValue("/BaseFont", "");
                             // A name with a subset tag is reduced to its plain form when the font
                             // is not subset. The code assumes the six-letter tag, the plus sign

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Pcl
     /// hhea, maxp, hmtx, loca, cmap, name, post, OS/2), maps characters to glyphs, gives glyph
     /// widths, builds the PDF font dictionary and, at save time, the embedded font program
     /// (subset to the glyphs used), its /ToUnicode map and /CIDSet.
-    /// Subclasses open the file (HideOptions) and find tables (ViewConnection).
+    /// Subclasses open the file (Open) and find tables (GetTableEntry).
     /// </summary>
     internal abstract class TrueTypeFontFile
     {
@@ -56,19 +56,19 @@ namespace Mivoza.Pdf.Pcl
         private bool unicode;
         private PdfBlockStream cidSet;
 
-        protected Dictionary<string, DirectoryEntry> ViewLine
+        protected Dictionary<string, DirectoryEntry> Tables
         {
             get { return this.parentUri; }
         }
 
         /// <summary>
-        /// Opens the font file and reads its table directory, then calls EditBookmark.
+        /// Opens the font file and reads its table directory, then calls ReadTables.
         /// </summary>
-        protected virtual void HideOptions()
+        protected virtual void Open()
         {
         }
 
-        protected virtual DirectoryEntry ViewConnection(string tag)
+        protected virtual DirectoryEntry GetTableEntry(string tag)
         {
             return null;
         }
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Unsigned 32-bit big-endian value.
         /// </summary>
-        protected static uint SplitPciture(BinaryReader reader)
+        protected static uint ReadUInt32(BinaryReader reader)
         {
             byte[] b = reader.ReadBytes(4);
             if (b.Length < 4)
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Unsigned 16-bit big-endian value.
         /// </summary>
-        protected static ushort OrderQueue(BinaryReader reader)
+        protected static ushort ReadUInt16(BinaryReader reader)
         {
             byte[] b = reader.ReadBytes(2);
             if (b.Length < 2)
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Reads the data of every table in the directory and parses the ones the PDF font uses.
         /// </summary>
-        protected void EditBookmark()
+        protected void ReadTables()
         {
             foreach (DirectoryEntry entry in this.parentUri.Values)
             {
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Pcl
 
         private byte[] Table(string tag)
         {
-            DirectoryEntry entry = this.ViewConnection(tag);
+            DirectoryEntry entry = this.GetTableEntry(tag);
             return entry == null ? null : entry.TableData;
         }
 
@@ -392,7 +392,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Parses the font once.
         /// </summary>
-        internal void RemoveComponent()
+        internal void Parse()
         {
             if (this.nextMessage)
             {
@@ -400,7 +400,7 @@ namespace Mivoza.Pdf.Pcl
             }
             this.nextMessage = true;
             this.lastUri.Position = 0;
-            this.HideOptions();
+            this.Open();
             if (this.advances == null)
             {
                 throw new Core.Exceptions.PdfInvalidDataException("The stream does not hold a TrueType font.");
@@ -410,7 +410,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// The font's PostScript name.
         /// </summary>
-        internal string HideActivity
+        internal string PostScriptName
         {
             get { return this.rootOutput; }
             set { this.rootOutput = value; }
@@ -419,7 +419,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// True when the embedded font program is subset to the glyphs used.
         /// </summary>
-        internal bool ChangeDatabase
+        internal bool IsSubset
         {
             get { return this.subset; }
             set { this.subset = value; }
@@ -429,7 +429,7 @@ namespace Mivoza.Pdf.Pcl
         /// The /CIDSet data of the last font program built (composite fonts that are subset), or
         /// null.
         /// </summary>
-        internal PdfBlockStream BatchBuildFile
+        internal PdfBlockStream CidSet
         {
             get { return this.cidSet; }
             set { this.cidSet = value; }
@@ -439,7 +439,7 @@ namespace Mivoza.Pdf.Pcl
         /// Glyph index of the character, or -1 when the font has none. A symbol font's cmap is
         /// also searched at 0xF000 plus the code.
         /// </summary>
-        internal int ReplaceAddin(char c)
+        internal int GetGlyphIndex(char c)
         {
             int glyph;
             if (this.characterMap.TryGetValue(c, out glyph))
@@ -456,7 +456,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Advance width of the glyph in font units.
         /// </summary>
-        internal ushort DeleteDatabase(int glyph)
+        internal ushort GetAdvanceWidth(int glyph)
         {
             if (glyph < 0 || this.advances == null || this.advances.Length == 0)
             {
@@ -468,9 +468,9 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Advance width of the glyph in thousandths of the text size.
         /// </summary>
-        internal double DeleteMenu(int glyph)
+        internal double GetGlyphWidth(int glyph)
         {
-            return this.DeleteDatabase(glyph) * 1000.0 / this.unitsPerEm;
+            return this.GetAdvanceWidth(glyph) * 1000.0 / this.unitsPerEm;
         }
 
         /// <summary>
@@ -494,7 +494,7 @@ namespace Mivoza.Pdf.Pcl
         {
             for (int i = 0; i < text.Length; i++)
             {
-                int glyph = this.ReplaceAddin(text[i]);
+                int glyph = this.GetGlyphIndex(text[i]);
                 if (glyph >= 0 && !this.glyphText.ContainsKey(glyph))
                 {
                     this.glyphText[glyph] = text[i].ToString();
@@ -508,7 +508,7 @@ namespace Mivoza.Pdf.Pcl
         /// embedded font carries its program in /XFPDF:P until the document is saved, where
         /// the program is built from the glyphs used.
         /// </summary>
-        internal PdfCosDictionary RegisterConnection(bool embed, bool unicode)
+        internal PdfCosDictionary CreateFontDictionary(bool embed, bool unicode)
         {
             this.unicode = unicode;
             string baseFont = "/" + (embed && this.subset ? SubsetTag() + "+" : "") + this.rootOutput;
@@ -557,7 +557,7 @@ namespace Mivoza.Pdf.Pcl
                 cidFont[PdfNames.BaseFont] = new PdfCosName(baseFont);
                 cidFont[PdfNames.CIDSystemInfo] = systemInfo;
                 cidFont[PdfNames.FontDescriptor] = descriptor;
-                cidFont[PdfNames.DW] = new PdfCosNumber(this.DeleteMenu(0));
+                cidFont[PdfNames.DW] = new PdfCosNumber(this.GetGlyphWidth(0));
                 cidFont[PdfNames.W] = new PdfCosArray();
                 cidFont[PdfNames.CIDToGIDMap] = new PdfCosName("/Identity");
 
@@ -575,8 +575,8 @@ namespace Mivoza.Pdf.Pcl
                 for (int code = 32; code < 256; code++)
                 {
                     char[] chars = WinAnsiEncoding.Instance.CheckQueue(code);
-                    int glyph = chars != null && chars.Length > 0 ? this.ReplaceAddin(chars[0]) : -1;
-                    widths[code - 32] = glyph >= 0 ? this.DeleteMenu(glyph) : 0;
+                    int glyph = chars != null && chars.Length > 0 ? this.GetGlyphIndex(chars[0]) : -1;
+                    widths[code - 32] = glyph >= 0 ? this.GetGlyphWidth(glyph) : 0;
                 }
                 font[PdfNames.Widths] = new PdfCosArray(widths);
                 font[PdfNames.FontDescriptor] = descriptor;
@@ -622,7 +622,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// The /ToUnicode CMap of the glyphs shown (composite fonts).
         /// </summary>
-        internal PdfCosObject ViewDialog()
+        internal PdfCosObject CreateToUnicodeMap()
         {
             StringBuilder cmap = new StringBuilder();
             cmap.Append("/CIDInit /ProcSet findresource begin\n12 dict begin\nbegincmap\n");
@@ -660,7 +660,7 @@ namespace Mivoza.Pdf.Pcl
         /// by index) but empties the outlines of glyphs not used; glyph 0 and the parts of used
         /// composite glyphs are kept. Only the tables a PDF reader needs are written.
         /// </summary>
-        internal PdfBlockStream RemoveMethod()
+        internal PdfBlockStream BuildFontProgram()
         {
             if (!this.subset)
             {
@@ -885,7 +885,7 @@ namespace Mivoza.Pdf.Pcl
         /// Finds an installed TrueType font by family, full or PostScript name (the system font
         /// folder, /usr/share/fonts, /system/fonts) and returns its file, or null.
         /// </summary>
-        internal static Stream RebuildEmulator(string fontName, int index)
+        internal static Stream FindInstalledFont(string fontName, int index)
         {
             lock (typeof(TrueTypeFontFile))
             {
@@ -942,15 +942,15 @@ namespace Mivoza.Pdf.Pcl
         {
             List<string> names = new List<string>();
             BinaryReader reader = new BinaryReader(stream);
-            SplitPciture(reader);
-            int numTables = OrderQueue(reader);
+            ReadUInt32(reader);
+            int numTables = ReadUInt16(reader);
             reader.ReadBytes(6);
             for (int i = 0; i < numTables; i++)
             {
-                uint tag = SplitPciture(reader);
-                SplitPciture(reader);
-                uint offset = SplitPciture(reader);
-                uint length = SplitPciture(reader);
+                uint tag = ReadUInt32(reader);
+                ReadUInt32(reader);
+                uint offset = ReadUInt32(reader);
+                uint length = ReadUInt32(reader);
                 if (tag != 0x6E616D65)
                 {
                     continue;

@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Pcl
 			set { fontIndex = value; }
 		}
 
-		protected override void HideOptions()
+		protected override void Open()
 		{
 			var isValid = true;
 
@@ -36,14 +36,14 @@ namespace Mivoza.Pdf.Pcl
 
 				// read the offset table
 
-				var fileVersionRaw = SplitPciture(activeGenerator);
+				var fileVersionRaw = ReadUInt32(activeGenerator);
 
 				// font collection: jump to the selected font
 
 				if (fileVersionRaw == ttc)
 				{
-					SplitPciture(activeGenerator);
-					var subfonts = SplitPciture(activeGenerator);
+					ReadUInt32(activeGenerator);
+					var subfonts = ReadUInt32(activeGenerator);
 
 					if (fontIndex < 0 || fontIndex >= subfonts)
 					{
@@ -54,12 +54,12 @@ namespace Mivoza.Pdf.Pcl
 
 					for (var i = 0; i < subfonts; i++)
 					{
-						subfontsOffsets[i] = SplitPciture(activeGenerator);
+						subfontsOffsets[i] = ReadUInt32(activeGenerator);
 					}
 
 					activeGenerator.BaseStream.Seek(subfontsOffsets[fontIndex], SeekOrigin.Begin);
 
-					fileVersionRaw = SplitPciture(activeGenerator);
+					fileVersionRaw = ReadUInt32(activeGenerator);
 				}
 
 				optionsDisposed = new OffsetTable();
@@ -68,10 +68,10 @@ namespace Mivoza.Pdf.Pcl
 
 				if (optionsDisposed.SfntVersion == 1.0 || fileVersionRaw == ttfmac || fileVersionRaw == otf)
 				{
-					optionsDisposed.NumTables = OrderQueue(activeGenerator);
-					optionsDisposed.SearchRange = OrderQueue(activeGenerator);
-					optionsDisposed.EntryRange = OrderQueue(activeGenerator);
-					optionsDisposed.RangeShift = OrderQueue(activeGenerator);
+					optionsDisposed.NumTables = ReadUInt16(activeGenerator);
+					optionsDisposed.SearchRange = ReadUInt16(activeGenerator);
+					optionsDisposed.EntryRange = ReadUInt16(activeGenerator);
+					optionsDisposed.RangeShift = ReadUInt16(activeGenerator);
 
 					parentUri = new Dictionary<string, DirectoryEntry>();
 
@@ -81,12 +81,12 @@ namespace Mivoza.Pdf.Pcl
 					{
 						var entry = new DirectoryEntry();
 
-						entry.Tag = SplitPciture(activeGenerator);
-						entry.CheckSum = SplitPciture(activeGenerator);
-						entry.Offset = SplitPciture(activeGenerator);
-						entry.Length = SplitPciture(activeGenerator);
+						entry.Tag = ReadUInt32(activeGenerator);
+						entry.CheckSum = ReadUInt32(activeGenerator);
+						entry.Offset = ReadUInt32(activeGenerator);
+						entry.Length = ReadUInt32(activeGenerator);
 
-						ViewLine[entry.TagName] = entry;
+						Tables[entry.TagName] = entry;
 					}
 				}
 				else
@@ -97,19 +97,19 @@ namespace Mivoza.Pdf.Pcl
 
 			if (isValid)
 			{
-				EditBookmark();
+				ReadTables();
 
 				activeGenerator = null;
 			}
 		}
 
-		protected override DirectoryEntry ViewConnection(string tag)
+		protected override DirectoryEntry GetTableEntry(string tag)
 		{
 			DirectoryEntry entry = null;
 
-			if (ViewLine.ContainsKey(tag))
+			if (Tables.ContainsKey(tag))
 			{
-				entry = ViewLine[tag];
+				entry = Tables[tag];
 			}
 
 			return entry;
