@@ -466,7 +466,7 @@ namespace Mivoza.Pdf
 
                 if (name == "")
                 {
-                    name = "/" + pdfFile.ToggleDrive.CopyDeployment;
+                    name = "/" + pdfFile.ToggleDrive.TailBytes;
                 }
 
                 // Any value other than "/1.0" through "/1.7" is reported as Unknown.
@@ -1526,19 +1526,19 @@ namespace Mivoza.Pdf
 
             if (outputPosition != null)
             {
-                filterPosition = pdfFile.ToggleDrive.OpenToolbar;
+                filterPosition = pdfFile.ToggleDrive.ObjectCount;
             }
 
             if (pdfFile.ToggleDrive != null)
             {
                 // The table is indexed by object number. Entries with no object stay null.
-                messageHeader = new PdfCosObject[pdfFile.ToggleDrive.ClearEditor.Length];
+                messageHeader = new PdfCosObject[pdfFile.ToggleDrive.ObjectDescriptorTable.Length];
 
                 for (int i = 0; i < messageHeader.Length; i++)
                 {
-                    if (pdfFile.ToggleDrive.ClearEditor[i] != null)
+                    if (pdfFile.ToggleDrive.ObjectDescriptorTable[i] != null)
                     {
-                        messageHeader[i] = pdfFile.ToggleDrive.ClearEditor[i].ResolvedObject;
+                        messageHeader[i] = pdfFile.ToggleDrive.ObjectDescriptorTable[i].ResolvedObject;
                     }
                 }
             }

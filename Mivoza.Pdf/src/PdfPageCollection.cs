@@ -44,12 +44,12 @@ namespace Mivoza.Pdf
             {
                 // The flattened list is the authority for how many pages are loaded; when it is
                 // null the loop dereferences it whenever count is above 0.
-                count = document.DisablePciture.ToggleDrive.OrderIcon.Count;
+                count = document.DisablePciture.ToggleDrive.CachedFilteredPages.Count;
             }
 
             for (int i = 0; i < count; i++)
             {
-                PdfPage page = new PdfPage(document.DisablePciture.ToggleDrive.OrderIcon[i] as PdfCosDictionaryContainer,
+                PdfPage page = new PdfPage(document.DisablePciture.ToggleDrive.CachedFilteredPages[i] as PdfCosDictionaryContainer,
                                    loading, firstOption, secondOption);
                 page.Document = document;
                 // Pages built while loading are marked with FreeXmlFile = false, unlike pages

@@ -34,9 +34,9 @@ namespace Mivoza.Pdf.Core
         public PdfFile(System.IO.Stream stream, string password)
         {
             LoadCore(stream, password);
-            catalog = reader.EditBookmark;
-            info = reader.TestProcess;
-            securityHandler = reader.DisablePciture;
+            catalog = reader.Document;
+            info = reader.Info;
+            securityHandler = reader.SecurityHandler;
             random = CreateRandom();
         }
 
@@ -86,9 +86,9 @@ namespace Mivoza.Pdf.Core
             // Only retrieve Root catalog. Other structural elements will just be references with no objects assigned to them
             // Objects are retrieved on-demand through GetCosObjectByNumber method.
 
-            catalog = reader.EditBookmark;
-            info = reader.TestProcess;
-            securityHandler = reader.DisablePciture;
+            catalog = reader.Document;
+            info = reader.Info;
+            securityHandler = reader.SecurityHandler;
             this.random = CreateRandom();
         }
 
@@ -118,21 +118,21 @@ namespace Mivoza.Pdf.Core
 
             stream.Position = position;
 
-            if (file.DisablePciture != null)
+            if (file.SecurityHandler != null)
             {
-                if (file.DisablePciture is NullSecurityHandler)
+                if (file.SecurityHandler is NullSecurityHandler)
                 {
                     encryptionAlgorithm = PdfEncryptionAlgorithm.None;
                 }
-                else if (file.DisablePciture is PdfRc4SecurityHandler)
+                else if (file.SecurityHandler is PdfRc4SecurityHandler)
                 {
                     encryptionAlgorithm = PdfEncryptionAlgorithm.RC4;
-                    keySize = ((PdfRc4SecurityHandler)(file.DisablePciture)).KeySize;
+                    keySize = ((PdfRc4SecurityHandler)(file.SecurityHandler)).KeySize;
                 }
-                else if (file.DisablePciture is PdfAesSecurityHandler)
+                else if (file.SecurityHandler is PdfAesSecurityHandler)
                 {
                     encryptionAlgorithm = PdfEncryptionAlgorithm.AES;
-                    keySize = ((PdfAesSecurityHandler)(file.DisablePciture)).KeySize;
+                    keySize = ((PdfAesSecurityHandler)(file.SecurityHandler)).KeySize;
                 }
                 else
                 {
@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.Core
 
         public int GetCosObjectCount()
         {
-            return reader.ClearEditor.Length;
+            return reader.ObjectDescriptorTable.Length;
         }
 
         public PdfCosObject GetCosObjectByNumber(uint objectNumber)
@@ -197,9 +197,9 @@ namespace Mivoza.Pdf.Core
 
             // Object numbers past the table, free slots and failed loads all return null. A loaded
             // object is cached on its stub, so later calls return the same instance.
-            if (objectNumber < reader.ClearEditor.Length)
+            if (objectNumber < reader.ObjectDescriptorTable.Length)
             {
-                CrossReferenceEntry cosObjectStub = reader.ClearEditor[objectNumber];
+                CrossReferenceEntry cosObjectStub = reader.ObjectDescriptorTable[objectNumber];
                 if (cosObjectStub != null)
                 {
                     if (cosObjectStub.ResolvedObject != null)
@@ -669,7 +669,7 @@ namespace Mivoza.Pdf.Core
         {
             get
             {
-                return reader.UnregisterReference;
+                return reader.PageRootCount;
             }
         }
 
@@ -747,8 +747,8 @@ namespace Mivoza.Pdf.Core
                 // A negative offset signals that the source file uses cross-reference streams.
                 // Later saves check the sign: previousXrefOffset < 0 skips the classic xref table,
                 // and Math.Abs restores the value for /Prev.
-                offset = reader.QuoteConfig;
-                if (reader.EnableDockingPane)
+                offset = reader.XrefStmOffset;
+                if (reader.XrefStmIsLocated)
                 {
                     offset = -offset;
                 }
@@ -767,7 +767,7 @@ namespace Mivoza.Pdf.Core
 
                 // Only the root keys the caller asked for are loaded, and any key not listed below
                 // is always loaded. /Names sub-trees are requested separately.
-                string[] rootKeys = reader.EditBookmark.Keys;
+                string[] rootKeys = reader.Document.Keys;
                 foreach (string key in rootKeys)
                 {
                     switch (key)
@@ -838,13 +838,13 @@ namespace Mivoza.Pdf.Core
                 {
                     // Pages are built only when EnablePages is set. Without it, PageCount-based
                     // access is not prepared.
-                    for (int pageIndex = 0; pageIndex < reader.UnregisterReference; pageIndex++)
+                    for (int pageIndex = 0; pageIndex < reader.PageRootCount; pageIndex++)
                     {
                         reader.BatchBuildFile(pageIndex, features.EnablePageAnnotations, features.EnablePageGraphics);
                     }
                 }
 
-                reader.EditBookmark.FreeXmlFile = false;
+                reader.Document.FreeXmlFile = false;
             }
 
             return offset;

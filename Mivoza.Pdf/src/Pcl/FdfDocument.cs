@@ -264,7 +264,7 @@ namespace Mivoza.Pdf.Pcl
 			lexer.HidePackage();
 			lexer.GenerateComponent();
 
-			Mivoza.Pdf.Core.Cos.PdfCosDictionary fdf = lexer.EditBookmark[Mivoza.Pdf.Core.PdfNames.FDF] as Mivoza.Pdf.Core.Cos.PdfCosDictionary;
+			Mivoza.Pdf.Core.Cos.PdfCosDictionary fdf = lexer.Document[Mivoza.Pdf.Core.PdfNames.FDF] as Mivoza.Pdf.Core.Cos.PdfCosDictionary;
 
 			if (fdf != null)
 			{

@@ -1005,7 +1005,7 @@ namespace Mivoza.Pdf.Pcl
             return pageDictionaryClone;
         }
 
-        internal PdfObjectParser RemoveComponent
+        internal PdfObjectParser StreamScanner
         {
             get
             {
@@ -1013,7 +1013,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal PdfSecurityHandler DisablePciture
+        internal PdfSecurityHandler SecurityHandler
         {
             get
             {
@@ -1021,7 +1021,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal string CopyDeployment
+        internal string TailBytes
         {
             get
             {
@@ -1029,7 +1029,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal long QuoteConfig
+        internal long XrefStmOffset
         {
             get
             {
@@ -1037,7 +1037,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal bool EnableDockingPane
+        internal bool XrefStmIsLocated
         {
             get
             {
@@ -1045,7 +1045,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal CatalogDictionary EditBookmark
+        internal CatalogDictionary Document
         {
             get
             {
@@ -1061,7 +1061,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal PdfCosDictionaryContainer TestProcess
+        internal PdfCosDictionaryContainer Info
         {
             get
             {
@@ -1069,7 +1069,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal CrossReferenceEntry[] ClearEditor
+        internal CrossReferenceEntry[] ObjectDescriptorTable
         {
             get
             {
@@ -1077,7 +1077,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal List<PdfCosObject> OrderIcon
+        internal List<PdfCosObject> CachedFilteredPages
         {
             get
             {
@@ -1085,7 +1085,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal int UnregisterReference
+        internal int PageRootCount
         {
             get
             {
@@ -1093,7 +1093,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal long OpenToolbar
+        internal long ObjectCount
         {
             get
             {
@@ -1503,7 +1503,7 @@ namespace Mivoza.Pdf.Pcl
             PdfCosIndirectReference rootReference = trailerDictionary[PdfNames.Root] as PdfCosIndirectReference;
             if (rootReference != null)
             {
-                CrossReferenceEntry rootObjectDescriptor = ClearEditor[rootReference.RegisterConnection];
+                CrossReferenceEntry rootObjectDescriptor = ObjectDescriptorTable[rootReference.RegisterConnection];
                 m_document = new CatalogDictionary(rootObjectDescriptor.ResolvedObject as PdfCosDictionary);
             }
         }
