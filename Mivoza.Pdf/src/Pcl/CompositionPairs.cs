@@ -3,28 +3,28 @@ namespace Mivoza.Pdf.Pcl
 {
     /// <summary>
     /// Canonical composition pairs (primary composites only). Every character that starts or
-    /// ends a pair has an index (nextMessage maps its high byte to a row of rootOutput, -1 for
-    /// none): below nameCollection it starts several pairs (activeValues[index] lists the
-    /// composite per second character, indexed from nameCollection); up to activePath it ends
-    /// several pairs; up to optionsDisposed it starts one pair (lastUri: second character,
-    /// composite); from optionsDisposed it ends one pair (activeGenerator: first character,
+    /// ends a pair has an index (IndexRows maps its high byte to a row of Index, -1 for
+    /// none): below FirstMultiEnder it starts several pairs (MultiStarterComposites[index] lists the
+    /// composite per second character, indexed from FirstMultiEnder); up to FirstSingleStarter it ends
+    /// several pairs; up to FirstSingleEnder it starts one pair (SingleStarterPairs: second character,
+    /// composite); from FirstSingleEnder it ends one pair (SingleEnderPairs: first character,
     /// composite).
     /// </summary>
     internal static class CompositionPairs
     {
-        internal const int nameCollection = 146;
+        internal const int FirstMultiEnder = 146;
 
-        internal const int activePath = 186;
+        internal const int FirstSingleStarter = 186;
 
-        internal const int optionsDisposed = 407;
+        internal const int FirstSingleEnder = 407;
 
-        internal static readonly int[] nextMessage = new int[]
+        internal static readonly int[] IndexRows = new int[]
         {
             0, 1, 2, 3, 4, -1, 5, -1, -1, 6, -1, 7, 8, 9, -1, -1, 10, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, 11, -1, -1, 12, 13,
             -1, 14, 15, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, 16,
         };
 
-        internal static readonly int[,] rootOutput = new int[,]
+        internal static readonly int[,] Index = new int[,]
         {
             { -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, 186, 187, 188, -1, -1, 0, 1, 2, 3, 4, 189, 5, 6, 7, 190, 8, 9, 10, 11, 12, 13, -1, 14, 15, 16, 17, 18, 19, 20, 21, 22, -1, -1, -1, -1, -1, -1, 23, 24, 25, 26, 27, 191, 28, 29, 30, 31, 32, 33, 34, 35, 36, 37, -1, 38, 39, 40, 41, 42, 43, 44, 45, 46, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, 47, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, 48, -1, 192, 193, 49, 194, -1, -1, 50, -1, -1, -1, -1, 195, -1, -1, -1, -1, 51, 52, 196, -1, 197, -1, -1, -1, 53, -1, -1, -1, -1, -1, 54, -1, 198, 199, 55, 200, -1, -1, 56, -1, -1, -1, -1, 201, -1, -1, -1, -1, 57, 58, 202, -1, 203, -1, -1, -1, 59, -1, -1, -1 },
             { -1, -1, 60, 61, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, 62, 63, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, 64, 65, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, 204, 205, -1, -1, -1, -1, 206, 207, -1, -1, -1, -1, -1, -1, 208, 209, 210, 211, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, 212, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, 66, 67, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, 68, 69, -1, -1, -1, -1, -1, -1, 213, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, 214, 215, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Pcl
             { -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, 369, -1, -1, -1, -1, 370, -1, 371, -1, 372, -1, 373, -1, 374, -1, 375, -1, 376, -1, 377, -1, 378, -1, 379, -1, 380, -1, 381, -1, -1, 382, -1, 383, -1, 384, -1, -1, -1, -1, -1, -1, 136, -1, -1, 137, -1, -1, 138, -1, -1, 139, -1, -1, 140, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, 184, 185, -1, -1, 385, -1, -1, -1, -1, -1, -1, -1, -1, 386, -1, -1, -1, -1, 387, -1, 388, -1, 389, -1, 390, -1, 391, -1, 392, -1, 393, -1, 394, -1, 395, -1, 396, -1, 397, -1, 398, -1, -1, 399, -1, 400, -1, 401, -1, -1, -1, -1, -1, -1, 141, -1, -1, 142, -1, -1, 143, -1, -1, 144, -1, -1, 145, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, 402, 403, 404, 405, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, 406, -1, -1 },
         };
 
-        internal static readonly int[,] lastUri = new int[,]
+        internal static readonly int[,] SingleStarterPairs = new int[,]
         {
             { 824, 8814 },
             { 824, 8800 },
@@ -270,7 +270,7 @@ namespace Mivoza.Pdf.Pcl
             { 12441, 12542 },
         };
 
-        internal static readonly int[,] activeGenerator = new int[,]
+        internal static readonly int[,] SingleEnderPairs = new int[,]
         {
             { 1575, 1570 },
             { 1575, 1573 },
@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.Pcl
             { 4133, 4134 },
         };
 
-        internal static readonly char[][] activeValues = new char[][]
+        internal static readonly char[][] MultiStarterComposites = new char[][]
         {
             new char[] { '\u00C0', '\u00C1', '\u00C2', '\u00C3', '\u0100', '\u0102', '\u0226', '\u00C4', '\u1EA2', '\u00C5', '\u0000', '\u01CD', '\u0200', '\u0202', '\u0000', '\u0000', '\u0000', '\u1EA0', '\u0000', '\u1E00', '\u0000', '\u0000', '\u0104', '\u0000', '\u0000', '\u0000', '\u0000', '\u0000', '\u0000', '\u0000', '\u0000', '\u0000', '\u0000', '\u0000', '\u0000', '\u0000', '\u0000', '\u0000', '\u0000', '\u0000' },
             new char[] { '\u0000', '\u0000', '\u0000', '\u0000', '\u0000', '\u0000', '\u1E02', '\u0000', '\u0000', '\u0000', '\u0000', '\u0000', '\u0000', '\u0000', '\u0000', '\u0000', '\u0000', '\u1E04', '\u0000', '\u0000', '\u0000', '\u0000', '\u0000', '\u0000', '\u0000', '\u0000', '\u1E06', '\u0000', '\u0000', '\u0000', '\u0000', '\u0000', '\u0000', '\u0000', '\u0000', '\u0000', '\u0000', '\u0000', '\u0000', '\u0000' },

@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Pcl
     /// </summary>
     internal static class DecompositionIndex
     {
-        internal static readonly int[] activeValues = new int[]
+        internal static readonly int[] CharacterIndexPairs = new int[]
         {
             192, 0, 193, 1, 194, 2, 195, 3, 196, 4, 197, 5, 199, 6, 200, 7,
             201, 8, 202, 9, 203, 10, 204, 11, 205, 12, 206, 13, 207, 14, 209, 15,

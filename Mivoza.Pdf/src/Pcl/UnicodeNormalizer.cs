@@ -104,16 +104,16 @@ namespace Mivoza.Pdf.Pcl
 			// Binary search over pairs of code and index. Keys must be sorted ascending. Returns
 			// -1 when absent.
 			int From = 0;
-			int To = DecompositionIndex.activeValues.Length / 2;
+			int To = DecompositionIndex.CharacterIndexPairs.Length / 2;
 
 			while (true)
 			{
 				int Mid = (From + To) / 2;
 
-				int k = (int)DecompositionIndex.activeValues[Mid * 2];
+				int k = (int)DecompositionIndex.CharacterIndexPairs[Mid * 2];
 				if (InputByte == k)
 				{
-					return DecompositionIndex.activeValues[(Mid * 2) + 1];
+					return DecompositionIndex.CharacterIndexPairs[(Mid * 2) + 1];
 				}
 
 				// no match
@@ -200,19 +200,19 @@ namespace Mivoza.Pdf.Pcl
 		{
 			int Parent = InputByte >> 8;
 
-			if (Parent >= CompositionPairs.nextMessage.Length)
+			if (Parent >= CompositionPairs.IndexRows.Length)
 			{
 				return -1;
 
 			}
-			int ParentLine = CompositionPairs.nextMessage[Parent];
+			int ParentLine = CompositionPairs.IndexRows[Parent];
 
 			if (ParentLine == -1)
 			{
 				return -1;
 			}
 
-			int Value = CompositionPairs.rootOutput[ParentLine, InputByte & 255];
+			int Value = CompositionPairs.Index[ParentLine, InputByte & 255];
 
 			return Value;
 		}
@@ -225,11 +225,11 @@ namespace Mivoza.Pdf.Pcl
 				return com;
 			}
 			int Pos = HidePage(E);
-			if (Pos >= CompositionPairs.activePath && Pos < CompositionPairs.optionsDisposed)
+			if (Pos >= CompositionPairs.FirstSingleStarter && Pos < CompositionPairs.FirstSingleEnder)
 			{
-				if (V == CompositionPairs.lastUri[Pos - CompositionPairs.activePath, 0])
+				if (V == CompositionPairs.SingleStarterPairs[Pos - CompositionPairs.FirstSingleStarter, 0])
 				{
-					return CompositionPairs.lastUri[Pos - CompositionPairs.activePath, 1];
+					return CompositionPairs.SingleStarterPairs[Pos - CompositionPairs.FirstSingleStarter, 1];
 				}
 				else
 				{
@@ -237,11 +237,11 @@ namespace Mivoza.Pdf.Pcl
 				}
 			}
 			int Pos1 = HidePage(V);
-			if (Pos1 >= CompositionPairs.optionsDisposed)
+			if (Pos1 >= CompositionPairs.FirstSingleEnder)
 			{
-				if (E == CompositionPairs.activeGenerator[Pos1 - CompositionPairs.optionsDisposed, 0])
+				if (E == CompositionPairs.SingleEnderPairs[Pos1 - CompositionPairs.FirstSingleEnder, 0])
 				{
-					return CompositionPairs.activeGenerator[Pos1 - CompositionPairs.optionsDisposed, 1];
+					return CompositionPairs.SingleEnderPairs[Pos1 - CompositionPairs.FirstSingleEnder, 1];
 				}
 				else
 				{
@@ -249,10 +249,10 @@ namespace Mivoza.Pdf.Pcl
 				}
 			}
 
-			if (Pos >= 0 && Pos < CompositionPairs.nameCollection && Pos1 >= CompositionPairs.nameCollection && Pos1 < CompositionPairs.activePath)
+			if (Pos >= 0 && Pos < CompositionPairs.FirstMultiEnder && Pos1 >= CompositionPairs.FirstMultiEnder && Pos1 < CompositionPairs.FirstSingleStarter)
 			{
-				char[] res = CompositionPairs.activeValues[Pos];
-				int cm = Pos1 - CompositionPairs.nameCollection;
+				char[] res = CompositionPairs.MultiStarterComposites[Pos];
+				int cm = Pos1 - CompositionPairs.FirstMultiEnder;
 				if (cm < res.Length)
 				{
 					char r = res[cm];
