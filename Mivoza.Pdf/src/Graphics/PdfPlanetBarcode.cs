@@ -38,17 +38,17 @@ namespace Mivoza.Pdf.Graphics
             this.requiredLength = new int[] { 12, 14 };
             // Each digit has five bars, where 2 is a full bar and 1 a half bar. Every digit has
             // exactly two half bars here, so PLANET is the inverse of POSTNET.
-            this.previousUrl['0'] = new ServerSite('0', 0, new byte[] { 1, 1, 2, 2, 2 });
-            this.previousUrl['1'] = new ServerSite('1', 1, new byte[] { 2, 2, 2, 1, 1 });
-            this.previousUrl['2'] = new ServerSite('2', 2, new byte[] { 2, 2, 1, 2, 1 });
-            this.previousUrl['3'] = new ServerSite('3', 3, new byte[] { 2, 2, 1, 1, 2 });
-            this.previousUrl['4'] = new ServerSite('4', 4, new byte[] { 2, 1, 2, 2, 1 });
-            this.previousUrl['5'] = new ServerSite('5', 5, new byte[] { 2, 1, 2, 1, 2 });
-            this.previousUrl['6'] = new ServerSite('6', 6, new byte[] { 2, 1, 1, 2, 2 });
-            this.previousUrl['7'] = new ServerSite('7', 7, new byte[] { 1, 2, 2, 2, 1 });
-            this.previousUrl['8'] = new ServerSite('8', 8, new byte[] { 1, 2, 2, 1, 2 });
-            this.previousUrl['9'] = new ServerSite('9', 9, new byte[] { 1, 2, 1, 2, 2 });
-            this.previousUrl[(char)42] = new ServerSite((char)42, 0, new byte[] { 2 });
+            this.previousUrl['0'] = new FixedWidthBarSymbol('0', 0, new byte[] { 1, 1, 2, 2, 2 });
+            this.previousUrl['1'] = new FixedWidthBarSymbol('1', 1, new byte[] { 2, 2, 2, 1, 1 });
+            this.previousUrl['2'] = new FixedWidthBarSymbol('2', 2, new byte[] { 2, 2, 1, 2, 1 });
+            this.previousUrl['3'] = new FixedWidthBarSymbol('3', 3, new byte[] { 2, 2, 1, 1, 2 });
+            this.previousUrl['4'] = new FixedWidthBarSymbol('4', 4, new byte[] { 2, 1, 2, 2, 1 });
+            this.previousUrl['5'] = new FixedWidthBarSymbol('5', 5, new byte[] { 2, 1, 2, 1, 2 });
+            this.previousUrl['6'] = new FixedWidthBarSymbol('6', 6, new byte[] { 2, 1, 1, 2, 2 });
+            this.previousUrl['7'] = new FixedWidthBarSymbol('7', 7, new byte[] { 1, 2, 2, 2, 1 });
+            this.previousUrl['8'] = new FixedWidthBarSymbol('8', 8, new byte[] { 1, 2, 2, 1, 2 });
+            this.previousUrl['9'] = new FixedWidthBarSymbol('9', 9, new byte[] { 1, 2, 1, 2, 2 });
+            this.previousUrl[(char)42] = new FixedWidthBarSymbol((char)42, 0, new byte[] { 2 });
         }
 
         /// <summary>

@@ -9,14 +9,14 @@ namespace Mivoza.Pdf.Pcl
     /// </summary>
     internal class MediaRendition
     {
-        private PdfCosDictionaryContainer activeValues;
-        private MediaClipData            lastUri;
+        private PdfCosDictionaryContainer dictionary;
+        private MediaClipData            mediaClip;
 
         internal MediaRendition()
             : this(new PdfCosDictionaryContainer())
         {
-            this.activeValues[PdfNames.Type] = PdfNames.Rendition;
-            this.activeValues[PdfNames.S]    = PdfNames.MR;
+            this.dictionary[PdfNames.Type] = PdfNames.Rendition;
+            this.dictionary[PdfNames.S]    = PdfNames.MR;
             // Goes through the setter so C is written into the dictionary together with the field.
             this.MediaClip                       = new MediaClipData();
             // The getter already reads false with no P entry, so this assignment writes nothing.
@@ -27,16 +27,16 @@ namespace Mivoza.Pdf.Pcl
         /// Wrapped dictionaries keep whatever entries they have; MediaClip stays null even if a C
         /// entry exists.
         /// </summary>
-        internal MediaRendition(PdfCosDictionaryContainer activeValues)
+        internal MediaRendition(PdfCosDictionaryContainer dictionary)
         {
-            this.activeValues = activeValues;
+            this.dictionary = dictionary;
         }
 
         internal PdfCosDictionaryContainer Dictionary
         {
             get
             {
-                return this.activeValues;
+                return this.dictionary;
             }
         }
 
@@ -44,18 +44,18 @@ namespace Mivoza.Pdf.Pcl
         {
             get
             {
-                return this.activeValues.GetStringValue("/N", "");
+                return this.dictionary.GetStringValue("/N", "");
             }
             set
             {
                 // Null removes N instead of storing an empty string.
                 if (value != null)
                 {
-                    this.activeValues[PdfNames.N] = new PdfCosString(value);
+                    this.dictionary[PdfNames.N] = new PdfCosString(value);
                 }
                 else
                 {
-                    this.activeValues[PdfNames.N] = null;
+                    this.dictionary[PdfNames.N] = null;
                 }
             }
         }
@@ -64,18 +64,18 @@ namespace Mivoza.Pdf.Pcl
         {
             get
             {
-                return this.lastUri;
+                return this.mediaClip;
             }
             set
             {
-                this.lastUri = value;
-                if (this.lastUri != null)
+                this.mediaClip = value;
+                if (this.mediaClip != null)
                 {
-                    this.activeValues[PdfNames.C] = (PdfCosObject)this.lastUri.Dictionary;
+                    this.dictionary[PdfNames.C] = (PdfCosObject)this.mediaClip.Dictionary;
                 }
                 else
                 {
-                    this.activeValues[PdfNames.C] = null;
+                    this.dictionary[PdfNames.C] = null;
                 }
             }
         }
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Pcl
             {
                 bool retval = false;
 
-                PdfCosDictionary asset = this.activeValues[PdfNames.P] as PdfCosDictionary;
+                PdfCosDictionary asset = this.dictionary[PdfNames.P] as PdfCosDictionary;
                 if (asset != null)
                 {
                     PdfCosDictionary be = asset[PdfNames.BE] as PdfCosDictionary;
@@ -107,11 +107,11 @@ namespace Mivoza.Pdf.Pcl
                 // already reported.
                 if (value != this.ShowControls)
                 {
-                    PdfCosDictionary asset = this.activeValues[PdfNames.P] as PdfCosDictionary;
+                    PdfCosDictionary asset = this.dictionary[PdfNames.P] as PdfCosDictionary;
                     if (asset == null)
                     {
                         asset = new PdfCosDictionary();
-                        this.activeValues[PdfNames.P] = asset;
+                        this.dictionary[PdfNames.P] = asset;
                     }
 
                     PdfCosDictionary be = asset[PdfNames.BE] as PdfCosDictionary;
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Pcl
             {
                 double retval = -1d;
 
-                PdfCosDictionary asset = this.activeValues[PdfNames.P] as PdfCosDictionary;
+                PdfCosDictionary asset = this.dictionary[PdfNames.P] as PdfCosDictionary;
                 if (asset != null)
                 {
                     PdfCosDictionary be = asset[PdfNames.BE] as PdfCosDictionary;
@@ -178,11 +178,11 @@ namespace Mivoza.Pdf.Pcl
                 // no P or BE.
                 if (value != this.Duration)
                 {
-                    PdfCosDictionary asset = this.activeValues[PdfNames.P] as PdfCosDictionary;
+                    PdfCosDictionary asset = this.dictionary[PdfNames.P] as PdfCosDictionary;
                     if (asset == null)
                     {
                         asset = new PdfCosDictionary();
-                        this.activeValues[PdfNames.P] = asset;
+                        this.dictionary[PdfNames.P] = asset;
                     }
 
                     PdfCosDictionary be = asset[PdfNames.BE] as PdfCosDictionary;

@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.Pcl
     /// <summary>
     /// Barcode symbol table entry: the symbol, its value and its bar pattern.
     /// </summary>
-    internal class PostalBarcodeCharacter : ServerSite
+    internal class PostalBarcodeCharacter : FixedWidthBarSymbol
     {
         internal PostalBarcodeCharacter()
         {

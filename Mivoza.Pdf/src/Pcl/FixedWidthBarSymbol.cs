@@ -3,13 +3,13 @@ namespace Mivoza.Pdf.Pcl
     /// <summary>
     /// Symbol whose elements are all one module wide, with a one-module space between them.
     /// </summary>
-    internal class ServerSite : BarcodeSymbolInfo
+    internal class FixedWidthBarSymbol : BarcodeSymbolInfo
     {
-        internal ServerSite()
+        internal FixedWidthBarSymbol()
         {
         }
 
-        internal ServerSite(char symbol, int value, byte[] pattern)
+        internal FixedWidthBarSymbol(char symbol, int value, byte[] pattern)
             : base(symbol, value, pattern)
         {
         }
