@@ -15,10 +15,10 @@ namespace Mivoza.Pdf.Pcl
 		nextMessage,
 		rootOutput,
 		/// <summary>
-		/// parentUri and currentOutput are both 6, and currentUrl and outputPosition are both 9, so
+		/// Level6 and currentOutput are both 6, and currentUrl and outputPosition are both 9, so
 		/// ToString cannot tell them apart.
 		/// </summary>
-		parentUri = 6,
+		Level6 = 6,
 		currentOutput = 6,
 		valuesCollection,
 		variableCache = 8,

@@ -6,11 +6,11 @@ namespace Mivoza.Pdf.Pcl
     /// </summary>
     internal class PdfTextEncoding
     {
-        private static PdfTextEncoding activeValues = new PdfTextEncoding();
+        private static PdfTextEncoding pdfDocEncoding = new PdfTextEncoding();
 
         internal static PdfTextEncoding PdfDocEncoding
         {
-            get { return activeValues; }
+            get { return pdfDocEncoding; }
         }
 
         internal PdfTextEncoding()

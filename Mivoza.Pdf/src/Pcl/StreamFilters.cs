@@ -364,7 +364,7 @@ namespace Mivoza.Pdf.Pcl
         {
             int length = 4096;
             byte[] bytes = new byte[length];
-            ZlibCodec encoderStream = new ZlibCodec(lastUri, activeGenerator, FlateCompressionLevel.parentUri);
+            ZlibCodec encoderStream = new ZlibCodec(lastUri, activeGenerator, FlateCompressionLevel.Level6);
 
             try
             {
@@ -390,7 +390,7 @@ namespace Mivoza.Pdf.Pcl
             int length = 4096;
             int count = 0;
             byte[] bytes = new byte[length];
-            ZlibCodec encoderStream = new ZlibCodec(lastUri, FlateCodecMode.Decompress, FlateCompressionLevel.parentUri);
+            ZlibCodec encoderStream = new ZlibCodec(lastUri, FlateCodecMode.Decompress, FlateCompressionLevel.Level6);
 
             int readCount = activeValues.Read(bytes, 0, length);
             while (readCount > 0)

@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Pcl
         {
             this.activeValues = activeValues;
             FlateCodecMode activeValue = FlateCodecMode.Compress;
-            lastUri = new ZlibCodec(activeValues, activeValue, FlateCompressionLevel.parentUri);
+            lastUri = new ZlibCodec(activeValues, activeValue, FlateCompressionLevel.Level6);
         }
 
         /// <summary>
