@@ -8,11 +8,11 @@ namespace Mivoza.Pdf.Pcl
     /// </summary>
     internal class PdfLexer
     {
-        private PdfStream activeValues;
+        private PdfStream stream;
 
-        internal PdfLexer( PdfStream activeValues )
+        internal PdfLexer( PdfStream stream )
         {
-            this.activeValues = activeValues;
+            this.stream = stream;
         }
 
         /// <summary>
@@ -139,12 +139,12 @@ namespace Mivoza.Pdf.Pcl
             int wId;
 
             do {
-                wId = activeValues.ReadByte();
+                wId = stream.ReadByte();
             } while (PdfSyntaxHelper.IsWhiteSpace(wId));
 
 
             if (wId != -1)
-                activeValues.Seek(-1, System.IO.SeekOrigin.Current);
+                stream.Seek(-1, System.IO.SeekOrigin.Current);
         }
 
         /// <summary>
@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Pcl
             int wId;
 
             do {
-                wId = activeValues.ReadByte();
+                wId = stream.ReadByte();
             } while ((wId != (byte)'\n') && (wId != (byte)'\r') && (wId != - 1));
         }
    
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Pcl
             bool wBreak = false;
             bool wIsNumberString= false;
 
-            int wValue= this.activeValues.ReadByte();
+            int wValue= this.stream.ReadByte();
             switch (wValue)
             {
                 case -1:
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.Pcl
                 default:
                     // If the first byte cannot start a number, it is pushed back and zero bytes
                     // are returned.
-                    this.activeValues.Seek(-1, System.IO.SeekOrigin.Current);
+                    this.stream.Seek(-1, System.IO.SeekOrigin.Current);
                     break;
             }
 
@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.Pcl
                 // part of the next token.
                 while ((wIndex < activeValues.Length) && (!wBreak2))
                 {
-                    wValue= this.activeValues.ReadByte();
+                    wValue= this.stream.ReadByte();
                     switch (wValue)
                     {
                         case -1:
@@ -238,7 +238,7 @@ namespace Mivoza.Pdf.Pcl
                             activeValues[wIndex++]= (byte) wValue;
                             break;
                         default:
-                            this.activeValues.Seek(-1, System.IO.SeekOrigin.Current);
+                            this.stream.Seek(-1, System.IO.SeekOrigin.Current);
                             wBreak2= true; // raw number (easiest case)
                             break;
                     }
@@ -250,7 +250,7 @@ namespace Mivoza.Pdf.Pcl
 
                 while ((wIndex < activeValues.Length) && (!wBreak2))
                 {
-                    wValue= this.activeValues.ReadByte();
+                    wValue= this.stream.ReadByte();
                     switch (wValue)
                     {
                         case -1:
@@ -269,7 +269,7 @@ namespace Mivoza.Pdf.Pcl
                             activeValues[wIndex++]= (byte) wValue;
                             break;
                         default:
-                            this.activeValues.Seek(-1, System.IO.SeekOrigin.Current);
+                            this.stream.Seek(-1, System.IO.SeekOrigin.Current);
                             wBreak2= true;
                             break;
                     }
@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.Pcl
 
             while (wIndex < activeValues.Length)
             {
-                int wValue = this.activeValues.ReadByte();
+                int wValue = this.stream.ReadByte();
                 switch (wValue)
                 {
                     case -1:
@@ -313,7 +313,7 @@ namespace Mivoza.Pdf.Pcl
                     case ']': // RIGHT SQUARE BRACKET
                     case '{': // LEFT CURLY BRACKET
                     case '}': // RIGHT CURLY BRACKET
-                        this.activeValues.Seek(-1, System.IO.SeekOrigin.Current);
+                        this.stream.Seek(-1, System.IO.SeekOrigin.Current);
                         wBreak = true;
                         break;
                     // If either digit after '#' is a delimiter or not a hex digit, the name ends
@@ -321,7 +321,7 @@ namespace Mivoza.Pdf.Pcl
                     // are dropped.
                     case '#':
                         int wHexValue = 0;
-                        wValue = this.activeValues.ReadByte();
+                        wValue = this.stream.ReadByte();
                         switch (wValue)
                         {
                             case -1:
@@ -344,7 +344,7 @@ namespace Mivoza.Pdf.Pcl
                             case '}': // RIGHT CURLY BRACKET
                             case '/':
                                 wBreak = true;
-                                this.activeValues.Seek(-1, System.IO.SeekOrigin.Current);
+                                this.stream.Seek(-1, System.IO.SeekOrigin.Current);
                                 break;
                             case '0':
                             case '1':
@@ -378,12 +378,12 @@ namespace Mivoza.Pdf.Pcl
                                 break;
                             default:
                                 wBreak = true; // wrong values are not allowed after #
-                                this.activeValues.Seek(-1, System.IO.SeekOrigin.Current);
+                                this.stream.Seek(-1, System.IO.SeekOrigin.Current);
                                 break;
                         }
                         if (!wBreak)
                         {
-                            wValue = this.activeValues.ReadByte();
+                            wValue = this.stream.ReadByte();
                             switch (wValue)
                             {
                                 // If the stream ends after one hex digit, that digit is stored
@@ -409,7 +409,7 @@ namespace Mivoza.Pdf.Pcl
                                 case '}': // RIGHT CURLY BRACKET
                                 case '/':
                                     wBreak = true;
-                                    this.activeValues.Seek(-1, System.IO.SeekOrigin.Current);
+                                    this.stream.Seek(-1, System.IO.SeekOrigin.Current);
                                     break;
                                 case '0':
                                 case '1':
@@ -441,7 +441,7 @@ namespace Mivoza.Pdf.Pcl
                                     break;
                                 default:
                                     wBreak = true;
-                                    this.activeValues.Seek(-1, System.IO.SeekOrigin.Current);
+                                    this.stream.Seek(-1, System.IO.SeekOrigin.Current);
                                     break;
                             }
                             if (!wBreak)
@@ -477,7 +477,7 @@ namespace Mivoza.Pdf.Pcl
 
             while (wIndex < activeValues.Length)
             {
-                wValue = this.activeValues.ReadByte();
+                wValue = this.stream.ReadByte();
                 switch (wValue)
                 {
                     case -1:
@@ -499,7 +499,7 @@ namespace Mivoza.Pdf.Pcl
                             activeValues[wIndex++] = (byte)wValue;
                         break;
                     case '\\':
-                        wValue = this.activeValues.ReadByte();
+                        wValue = this.stream.ReadByte();
                         switch (wValue)
                         {
                             case -1:
@@ -549,21 +549,21 @@ namespace Mivoza.Pdf.Pcl
                                 // to byte, so larger results keep only their low 8 bits.
                                 wOctalValue = (wValue - 48);
 
-                                wValue = this.activeValues.ReadByte();
+                                wValue = this.stream.ReadByte();
 
                                 if ((wValue >= (byte)'0') && (wValue <= (byte)'9'))
                                 {
                                     wOctalValue = wOctalValue * 8 + (wValue - 48);
 
-                                    wValue = this.activeValues.ReadByte();
+                                    wValue = this.stream.ReadByte();
 
                                     if ((wValue >= (byte)'0') && (wValue <= (byte)'9'))
                                     {
                                         wOctalValue = wOctalValue * 8 + (wValue - 48);
                                     } else if (wValue != -1)
-                                        this.activeValues.Seek(-1, System.IO.SeekOrigin.Current);
+                                        this.stream.Seek(-1, System.IO.SeekOrigin.Current);
                                 } else if (wValue != -1)
-                                    this.activeValues.Seek(-1, System.IO.SeekOrigin.Current);
+                                    this.stream.Seek(-1, System.IO.SeekOrigin.Current);
 
                                 activeValues[wIndex++] = (byte)wOctalValue;
                                 break;
@@ -571,14 +571,14 @@ namespace Mivoza.Pdf.Pcl
                             // adds nothing to the string. A byte after the CR that is not LF is
                             // pushed back.
                             case (byte)'\r':
-                                wValue = this.activeValues.ReadByte();
+                                wValue = this.stream.ReadByte();
                                 if ((wValue == (byte)'\n') || (wValue == -1)) 
                                 {
                                     break;
                                 }
                                 else
                                 {
-                                    this.activeValues.Seek(-1, System.IO.SeekOrigin.Current);
+                                    this.stream.Seek(-1, System.IO.SeekOrigin.Current);
                                 }
                                 break;
                             // For any other escaped byte the backslash is dropped and the byte is
@@ -613,7 +613,7 @@ namespace Mivoza.Pdf.Pcl
 
             while (wIndex < activeValues.Length)
             {
-                wValue = this.activeValues.ReadByte();
+                wValue = this.stream.ReadByte();
                 switch (wValue)
                 {
                     case -1: // special case
@@ -677,7 +677,7 @@ namespace Mivoza.Pdf.Pcl
 
             while (wBreak)
             {
-                wValue = this.activeValues.ReadByte();
+                wValue = this.stream.ReadByte();
                 switch (wValue)
                 {
                     case -1: // special case
@@ -711,12 +711,12 @@ namespace Mivoza.Pdf.Pcl
                     // "<<" is a dictionary start. A single '<' begins a hex string, so the byte
                     // after it is pushed back before decoding.
                     case '<':
-                        wValue = this.activeValues.ReadByte();
+                        wValue = this.stream.ReadByte();
                         if (wValue == '<')
                         {
                             lastUri = PdfTokenType.DictionaryStart;
                         } else {
-                            this.activeValues.Seek(-1, System.IO.SeekOrigin.Current);
+                            this.stream.Seek(-1, System.IO.SeekOrigin.Current);
                             wLength = ReadHexString(activeValues);
                             lastUri = PdfTokenType.String;
                         }
@@ -724,7 +724,7 @@ namespace Mivoza.Pdf.Pcl
                     // ">>" is a dictionary end. A lone '>' is given the same kind as ')' and ends
                     // the loop. The byte read after it is not pushed back.
                     case '>':
-                        wValue = this.activeValues.ReadByte();
+                        wValue = this.stream.ReadByte();
                         if (wValue == '>')
                         {
                             lastUri = PdfTokenType.DictionaryEnd;
@@ -762,13 +762,13 @@ namespace Mivoza.Pdf.Pcl
                     case '7':
                     case '8':
                     case '9':
-                        this.activeValues.Seek(-1, System.IO.SeekOrigin.Current);
+                        this.stream.Seek(-1, System.IO.SeekOrigin.Current);
                         wLength = ReadNumber(activeValues, out lastUri);
                         return wLength;
                     // Any other byte begins a bare word. It is read like a name and then matched
                     // against the keyword table. Words not in the table get the fallback kind.
                     default:
-                        this.activeValues.Seek(-1, System.IO.SeekOrigin.Current);
+                        this.stream.Seek(-1, System.IO.SeekOrigin.Current);
                         wLength = ReadName(activeValues);
                         lastUri = GetKeywordKind(activeValues, wLength);
                         return wLength;
