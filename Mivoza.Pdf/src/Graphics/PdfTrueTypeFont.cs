@@ -595,7 +595,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// Records the glyphs for subsetting. For composite fonts it also appends a "g [width]"
 			// entry to /W for each glyph not yet covered.
-			currentUrl.DisablePciture(activeValues);
+			currentUrl.MarkGlyphsUsed(activeValues);
 
 			if (!IsPlainText)
 			{
@@ -667,7 +667,7 @@ namespace Mivoza.Pdf.Graphics
 
 				if (enableTextCopy)
 				{
-					currentUrl.DisablePciture(activeValues);
+					currentUrl.RecordGlyphText(activeValues);
 				}
 			}
 		}

@@ -476,7 +476,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Marks the glyphs as used, for the subset.
         /// </summary>
-        internal void DisablePciture(int[] glyphs)
+        internal void MarkGlyphsUsed(int[] glyphs)
         {
             for (int i = 0; i < glyphs.Length; i++)
             {
@@ -490,7 +490,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Records which text each glyph of the string shows, for the /ToUnicode map.
         /// </summary>
-        internal void DisablePciture(string text)
+        internal void RecordGlyphText(string text)
         {
             for (int i = 0; i < text.Length; i++)
             {
