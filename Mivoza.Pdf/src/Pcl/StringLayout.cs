@@ -17,14 +17,14 @@ namespace Mivoza.Pdf.Pcl
         /// and line break; a word wider than the line stands alone on its line unless long words
         /// are wrapped.
         /// </summary>
-        internal static List<string> WrapLines(string activeValues, PdfFont lastUri, PdfStringLayoutOptions activeGenerator)
+        internal static List<string> WrapLines(string input, PdfFont font, PdfStringLayoutOptions options)
         {
             List<string> lines = new List<string>();
-            string text = activeValues;
+            string text = input;
             while (text.Length > 0)
             {
-                int trimmed = activeGenerator.HorizontalAlign == PdfStringHorizontalAlign.Justified ? text.Length - text.TrimStart(' ').Length : 0;
-                int length = lastUri.GetFittedTextLength(text, activeGenerator.Width, activeGenerator) - trimmed;
+                int trimmed = options.HorizontalAlign == PdfStringHorizontalAlign.Justified ? text.Length - text.TrimStart(' ').Length : 0;
+                int length = font.GetFittedTextLength(text, options.Width, options) - trimmed;
                 // A negative count is the length of a first word that overflows the line.
                 length = (length < 0 ? -length : length) + trimmed;
                 if (length <= 0)
@@ -44,35 +44,35 @@ namespace Mivoza.Pdf.Pcl
 
         /// <summary>
         /// Keeps the lines that fit the layout height (all of them when no height is set) and
-        /// returns in nameCollection the distance from the layout's top to the first baseline,
+        /// returns in baselineOffset the distance from the layout's top to the first baseline,
         /// which includes the vertical alignment.
         /// </summary>
-        internal static List<string> FitLinesToHeight(List<string> activeValues, PdfStringAppearanceOptions lastUri, PdfStringLayoutOptions activeGenerator, out double nameCollection)
+        internal static List<string> FitLinesToHeight(List<string> allLines, PdfStringAppearanceOptions appearance, PdfStringLayoutOptions layout, out double baselineOffset)
         {
-            PdfFont font = lastUri.Font;
+            PdfFont font = appearance.Font;
             double lineHeight = font.TextHeight;
-            double spacing = activeGenerator.LineSpacingAdjustment;
+            double spacing = layout.LineSpacingAdjustment;
 
-            List<string> lines = activeValues;
-            if (activeGenerator.Height > 0)
+            List<string> lines = allLines;
+            if (layout.Height > 0)
             {
                 int count = 0;
-                while (count < activeValues.Count && (count + 1) * lineHeight + count * spacing <= activeGenerator.Height + 0.0001)
+                while (count < allLines.Count && (count + 1) * lineHeight + count * spacing <= layout.Height + 0.0001)
                 {
                     count++;
                 }
-                lines = activeValues.GetRange(0, count);
+                lines = allLines.GetRange(0, count);
             }
 
             double textHeight = lines.Count * lineHeight + (lines.Count > 0 ? (lines.Count - 1) * spacing : 0);
-            nameCollection = font.LineHeight;
-            if (activeGenerator.VerticalAlign == PdfStringVerticalAlign.Middle)
+            baselineOffset = font.LineHeight;
+            if (layout.VerticalAlign == PdfStringVerticalAlign.Middle)
             {
-                nameCollection += (activeGenerator.Height - textHeight) / 2;
+                baselineOffset += (layout.Height - textHeight) / 2;
             }
-            else if (activeGenerator.VerticalAlign == PdfStringVerticalAlign.Bottom)
+            else if (layout.VerticalAlign == PdfStringVerticalAlign.Bottom)
             {
-                nameCollection += activeGenerator.Height - textHeight;
+                baselineOffset += layout.Height - textHeight;
             }
             return lines;
         }
@@ -82,63 +82,63 @@ namespace Mivoza.Pdf.Pcl
         /// for the horizontal alignment; top, middle or bottom of the cap height for the vertical
         /// one. The offset turns with the text's rotation.
         /// </summary>
-        internal static void AlignLine(string activeValues, PdfFont lastUri, PdfStringHorizontalAlign activeGenerator, PdfStringVerticalAlign nameCollection, ref double activePath, ref double optionsDisposed, double nextMessage)
+        internal static void AlignLine(string text, PdfFont font, PdfStringHorizontalAlign horizontalAlign, PdfStringVerticalAlign verticalAlign, ref double x, ref double y, double rotation)
         {
             double dx = 0;
-            if (activeGenerator == PdfStringHorizontalAlign.Center)
+            if (horizontalAlign == PdfStringHorizontalAlign.Center)
             {
-                dx = -lastUri.GetStringWidth(activeValues) / 2;
+                dx = -font.GetStringWidth(text) / 2;
             }
-            else if (activeGenerator == PdfStringHorizontalAlign.Right)
+            else if (horizontalAlign == PdfStringHorizontalAlign.Right)
             {
-                dx = -lastUri.GetStringWidth(activeValues);
+                dx = -font.GetStringWidth(text);
             }
 
-            double dy = lastUri.LineHeight;
-            if (nameCollection == PdfStringVerticalAlign.Middle)
+            double dy = font.LineHeight;
+            if (verticalAlign == PdfStringVerticalAlign.Middle)
             {
                 dy = dy / 2;
             }
-            else if (nameCollection == PdfStringVerticalAlign.Bottom)
+            else if (verticalAlign == PdfStringVerticalAlign.Bottom)
             {
                 dy = 0;
             }
 
-            ContentStreamWriter.RotatePoint(activePath, optionsDisposed, activePath + dx, optionsDisposed + dy, nextMessage, out activePath, out optionsDisposed);
+            ContentStreamWriter.RotatePoint(x, y, x + dx, y + dy, rotation, out x, out y);
         }
 
         /// <summary>
         /// Moves (x, y) by (dx, dy) measured along the text rotated by the given angle.
         /// </summary>
-        internal static void MoveAlongBaseline(ref double activeValues, ref double lastUri, int activeGenerator, double nameCollection, double activePath)
+        internal static void MoveAlongBaseline(ref double x, ref double y, int dx, double dy, double rotation)
         {
-            ContentStreamWriter.RotatePoint(activeValues, lastUri, activeValues + activeGenerator, lastUri + nameCollection, activePath, out activeValues, out lastUri);
+            ContentStreamWriter.RotatePoint(x, y, x + dx, y + dy, rotation, out x, out y);
         }
 
         /// <summary>
         /// Text rendering mode for a pen and a brush: fill (0) with a brush, stroke (1) with a pen,
         /// fill and stroke (2) with both, invisible (3) with neither.
         /// </summary>
-        internal static int GetTextRenderingMode(PdfPen activeValues, PdfBrush lastUri)
+        internal static int GetTextRenderingMode(PdfPen pen, PdfBrush brush)
         {
-            if (activeValues != null)
+            if (pen != null)
             {
-                return lastUri != null ? 2 : 1;
+                return brush != null ? 2 : 1;
             }
-            return lastUri != null ? 0 : 3;
+            return brush != null ? 0 : 3;
         }
 
         /// <summary>
         /// Script a text needs: 0 when every character has a WinAnsiEncoding code, 2 for Korean
         /// (Hangul), 4 for Japanese (kana), 3 for other CJK ideographs, 1 for anything else.
         /// </summary>
-        internal static int DetectScript(string activeValues)
+        internal static int DetectScript(string text)
         {
             bool ideographs = false;
             bool other = false;
-            for (int i = 0; i < activeValues.Length; i++)
+            for (int i = 0; i < text.Length; i++)
             {
-                char c = activeValues[i];
+                char c = text[i];
                 if ((c >= '\uAC00' && c <= '\uD7AF') || (c >= '\u1100' && c <= '\u11FF') || (c >= '\u3130' && c <= '\u318F'))
                 {
                     return 2;
