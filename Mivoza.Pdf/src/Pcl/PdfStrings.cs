@@ -37,20 +37,20 @@ namespace Mivoza.Pdf.Pcl
         /// Encodes a text string: PDFDocEncoding when every character has a code there, otherwise
         /// UTF-16BE after the bytes FE FF. A null string gives null.
         /// </summary>
-        internal static byte[] EncodeTextString(string activeValues)
+        internal static byte[] EncodeTextString(string text)
         {
-            if (activeValues == null)
+            if (text == null)
             {
                 return null;
             }
 
-            byte[] result = new byte[activeValues.Length];
-            for (int i = 0; i < activeValues.Length; i++)
+            byte[] result = new byte[text.Length];
+            for (int i = 0; i < text.Length; i++)
             {
-                int code = ToDocCode(activeValues[i]);
+                int code = ToDocCode(text[i]);
                 if (code < 0)
                 {
-                    byte[] unicode = Encoding.BigEndianUnicode.GetBytes(activeValues);
+                    byte[] unicode = Encoding.BigEndianUnicode.GetBytes(text);
                     result = new byte[unicode.Length + 2];
                     result[0] = 0xFE;
                     result[1] = 0xFF;
@@ -65,17 +65,17 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Decodes a text string: UTF-16BE when it starts with FE FF, otherwise PDFDocEncoding.
         /// </summary>
-        internal static string DecodeTextString(byte[] activeValues, int lastUri, int activeGenerator)
+        internal static string DecodeTextString(byte[] data, int offset, int count)
         {
-            if (activeGenerator >= 2 && activeValues[lastUri] == 0xFE && activeValues[lastUri + 1] == 0xFF)
+            if (count >= 2 && data[offset] == 0xFE && data[offset + 1] == 0xFF)
             {
-                return Encoding.BigEndianUnicode.GetString(activeValues, lastUri + 2, activeGenerator - 2);
+                return Encoding.BigEndianUnicode.GetString(data, offset + 2, count - 2);
             }
 
-            StringBuilder text = new StringBuilder(activeGenerator);
-            for (int i = lastUri; i < lastUri + activeGenerator; i++)
+            StringBuilder text = new StringBuilder(count);
+            for (int i = offset; i < offset + count; i++)
             {
-                int code = activeValues[i];
+                int code = data[i];
                 if (code >= 0x18 && code <= 0x1F)
                 {
                     text.Append(DocLow[code - 0x18]);
@@ -117,31 +117,31 @@ namespace Mivoza.Pdf.Pcl
         /// Parses a PDF number ("12", "-3.5", ".25", "+7.") from count bytes at offset. Parsing
         /// stops at the first byte that is not part of a number.
         /// </summary>
-        internal static double ParseNumber(byte[] activeValues, int lastUri, int activeGenerator)
+        internal static double ParseNumber(byte[] data, int offset, int count)
         {
-            int i = lastUri;
-            int end = lastUri + activeGenerator;
+            int i = offset;
+            int end = offset + count;
             bool negative = false;
-            if (i < end && (activeValues[i] == '-' || activeValues[i] == '+'))
+            if (i < end && (data[i] == '-' || data[i] == '+'))
             {
-                negative = activeValues[i] == '-';
+                negative = data[i] == '-';
                 i++;
             }
 
             double value = 0;
-            while (i < end && activeValues[i] >= '0' && activeValues[i] <= '9')
+            while (i < end && data[i] >= '0' && data[i] <= '9')
             {
-                value = value * 10 + (activeValues[i] - '0');
+                value = value * 10 + (data[i] - '0');
                 i++;
             }
 
-            if (i < end && activeValues[i] == '.')
+            if (i < end && data[i] == '.')
             {
                 i++;
                 double scale = 0.1;
-                while (i < end && activeValues[i] >= '0' && activeValues[i] <= '9')
+                while (i < end && data[i] >= '0' && data[i] <= '9')
                 {
-                    value += (activeValues[i] - '0') * scale;
+                    value += (data[i] - '0') * scale;
                     scale /= 10;
                     i++;
                 }
@@ -152,13 +152,13 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Writes bytes as a hexadecimal string with its angle brackets, for example "&lt;0AFF&gt;".
         /// </summary>
-        internal static string ToHexString(byte[] activeValues)
+        internal static string ToHexString(byte[] data)
         {
-            StringBuilder text = new StringBuilder(activeValues.Length * 2 + 2);
+            StringBuilder text = new StringBuilder(data.Length * 2 + 2);
             text.Append('<');
-            for (int i = 0; i < activeValues.Length; i++)
+            for (int i = 0; i < data.Length; i++)
             {
-                text.Append(activeValues[i].ToString("X2", CultureInfo.InvariantCulture));
+                text.Append(data[i].ToString("X2", CultureInfo.InvariantCulture));
             }
             text.Append('>');
             return text.ToString();
@@ -168,15 +168,15 @@ namespace Mivoza.Pdf.Pcl
         /// Formats a date as a PDF date, for example "D:20240131142500+01'00'". UTC dates end
         /// with "Z"; other dates carry the local offset.
         /// </summary>
-        internal static string FormatDate(DateTime activeValues)
+        internal static string FormatDate(DateTime value)
         {
-            string date = "D:" + activeValues.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture);
-            if (activeValues.Kind == DateTimeKind.Utc)
+            string date = "D:" + value.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture);
+            if (value.Kind == DateTimeKind.Utc)
             {
                 return date + "Z";
             }
 
-            TimeSpan offset = TimeZoneInfo.Local.GetUtcOffset(activeValues);
+            TimeSpan offset = TimeZoneInfo.Local.GetUtcOffset(value);
             string sign = offset < TimeSpan.Zero ? "-" : "+";
             offset = offset.Duration();
             return date + sign + offset.Hours.ToString("00", CultureInfo.InvariantCulture) + "'" + offset.Minutes.ToString("00", CultureInfo.InvariantCulture) + "'";
@@ -185,15 +185,15 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Formats a date for XMP metadata, for example "2024-01-31T14:25:00+01:00".
         /// </summary>
-        internal static string FormatXmpDate(DateTime activeValues)
+        internal static string FormatXmpDate(DateTime value)
         {
-            string date = activeValues.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture);
-            if (activeValues.Kind == DateTimeKind.Utc)
+            string date = value.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture);
+            if (value.Kind == DateTimeKind.Utc)
             {
                 return date + "Z";
             }
 
-            TimeSpan offset = TimeZoneInfo.Local.GetUtcOffset(activeValues);
+            TimeSpan offset = TimeZoneInfo.Local.GetUtcOffset(value);
             string sign = offset < TimeSpan.Zero ? "-" : "+";
             offset = offset.Duration();
             return date + sign + offset.Hours.ToString("00", CultureInfo.InvariantCulture) + ":" + offset.Minutes.ToString("00", CultureInfo.InvariantCulture);
@@ -205,9 +205,9 @@ namespace Mivoza.Pdf.Pcl
         /// to local time; one without is returned as given. Parsing stops at the first field that
         /// is not made of digits.
         /// </summary>
-        internal static DateTime ParseDate(string activeValues)
+        internal static DateTime ParseDate(string dateString)
         {
-            string text = activeValues.Trim();
+            string text = dateString.Trim();
             if (text.StartsWith("D:"))
             {
                 text = text.Substring(2);
