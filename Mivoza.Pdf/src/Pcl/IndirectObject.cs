@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Pcl
 
 		private long objectNumber;
 
-		private long nameCollection;
+		private long generation;
 
 		protected int numberedSaveId;
 
@@ -56,15 +56,15 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal long RemoveComponent
+		internal long Generation
 		{
 			get
 			{
-				return this.nameCollection;
+				return this.generation;
 			}
 			set
 			{
-				this.nameCollection = value;
+				this.generation = value;
 			}
 		}
 
