@@ -188,9 +188,9 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Decodes data encoded with a run length encoding scheme.
         /// </summary>
-        /// <param name="activeValues">Encoded data stream.</param>
-        /// <param name="lastUri">Decoded data stream.</param>
-        internal static void RunLengthDecode(Stream activeValues, PdfBlockStream lastUri)
+        /// <param name="input">Encoded data stream.</param>
+        /// <param name="output">Decoded data stream.</param>
+        internal static void RunLengthDecode(Stream input, PdfBlockStream output)
         {
             byte[] buf = new byte[128];
 
@@ -198,15 +198,15 @@ namespace Mivoza.Pdf.Pcl
             int data = 0;
             while (true)
             {
-                length = activeValues.ReadByte();
+                length = input.ReadByte();
                 if (length == 128 || length == -1)
                 {
                     break;
                 }
                 else if (length < 128)
                 {
-                    data = activeValues.Read(buf, 0, length + 1);
-                    lastUri.Write(buf, 0, data);
+                    data = input.Read(buf, 0, length + 1);
+                    output.Write(buf, 0, data);
                     if (data != length + 1)
                     {
                         break;
@@ -214,26 +214,26 @@ namespace Mivoza.Pdf.Pcl
                 }
                 else
                 {
-                    data = activeValues.ReadByte();
+                    data = input.ReadByte();
                     if (data == -1)
                     {
                         break;
                     }
                     for (int i = 0; i < 257 - length; i++)
                     {
-                        lastUri.WriteByte((byte)data);
+                        output.WriteByte((byte)data);
                     }
                 }
             }
-            lastUri.Position = 0;
+            output.Position = 0;
         }
 
         /// <summary>
         /// Decodes data encoded in an ASCII hexadecimal representation.
         /// </summary>
-        /// <param name="activeValues">Encoded data stream.</param>
-        /// <param name="lastUri">Decoded data stream.</param>
-        internal static void AsciiHexDecode(Stream activeValues, PdfBlockStream lastUri)
+        /// <param name="input">Encoded data stream.</param>
+        /// <param name="output">Decoded data stream.</param>
+        internal static void AsciiHexDecode(Stream input, PdfBlockStream output)
         {
             int first = 0;
             int second = 0;
@@ -242,7 +242,7 @@ namespace Mivoza.Pdf.Pcl
             bool outerLoopBreak = false;
             while (true)
             {
-                data = activeValues.ReadByte();
+                data = input.ReadByte();
                 if (data < 0)
                 {
                     break;
@@ -259,7 +259,7 @@ namespace Mivoza.Pdf.Pcl
                     {
                         second = PdfLexer.HexDigitValue(data);
                         second = (first << 4) | second;
-                        lastUri.WriteByte((byte)second);
+                        output.WriteByte((byte)second);
                         outerLoopBreak = false;
                     }
                 }
@@ -268,7 +268,7 @@ namespace Mivoza.Pdf.Pcl
                     if (outerLoopBreak)
                     {
                         second = first << 4;
-                        lastUri.WriteByte((byte)second);
+                        output.WriteByte((byte)second);
                     }
 
                     break;
@@ -279,22 +279,22 @@ namespace Mivoza.Pdf.Pcl
                 }
             }
             
-            lastUri.Position = 0;
+            output.Position = 0;
         }
 
         /// <summary>
         /// Decodes data encoded in an ASCII base-85 representation.
         /// </summary>
-        /// <param name="activeValues">Encoded data stream.</param>
-        /// <param name="lastUri">Decoded data stream.</param>
-        internal static void Ascii85Decode(Stream activeValues, PdfBlockStream lastUri)
+        /// <param name="input">Encoded data stream.</param>
+        /// <param name="output">Decoded data stream.</param>
+        internal static void Ascii85Decode(Stream input, PdfBlockStream output)
         {
             int count = 0;
             int tuple = 0;
 
             while (true)
             {
-                int data = activeValues.ReadByte();
+                int data = input.ReadByte();
                 if (data < 0)
                 {
                     break;
@@ -305,10 +305,10 @@ namespace Mivoza.Pdf.Pcl
                     if (count == 4)
                     {
                         tuple = tuple * 85 + (data - '!');
-                        lastUri.WriteByte((byte)((tuple >> 24) & 0xff));
-                        lastUri.WriteByte((byte)((tuple >> 16) & 0xff));
-                        lastUri.WriteByte((byte)((tuple >> 8) & 0xff));
-                        lastUri.WriteByte((byte)((tuple) & 0xff));
+                        output.WriteByte((byte)((tuple >> 24) & 0xff));
+                        output.WriteByte((byte)((tuple >> 16) & 0xff));
+                        output.WriteByte((byte)((tuple >> 8) & 0xff));
+                        output.WriteByte((byte)((tuple) & 0xff));
                         tuple = 0;
                         count = 0;
                     }
@@ -320,31 +320,31 @@ namespace Mivoza.Pdf.Pcl
                 }
                 else if (data == 'z' && count == 0)
                 {
-                    lastUri.WriteByte((byte)0);
-                    lastUri.WriteByte((byte)0);
-                    lastUri.WriteByte((byte)0);
-                    lastUri.WriteByte((byte)0);
+                    output.WriteByte((byte)0);
+                    output.WriteByte((byte)0);
+                    output.WriteByte((byte)0);
+                    output.WriteByte((byte)0);
                 }
                 else if (data == '~')
                 {
-                    data = activeValues.ReadByte();
+                    data = input.ReadByte();
 
                     switch (count)
                     {
                         case 2:
                             tuple = tuple * (85 * 85 * 85) + 0xffffff;
-                            lastUri.WriteByte((byte)((tuple >> 24) & 0xff));
+                            output.WriteByte((byte)((tuple >> 24) & 0xff));
                             break;
                         case 3:
                             tuple = tuple * (85 * 85) + 0xffff;
-                            lastUri.WriteByte((byte)((tuple >> 24) & 0xff));
-                            lastUri.WriteByte((byte)((tuple >> 16) & 0xff));
+                            output.WriteByte((byte)((tuple >> 24) & 0xff));
+                            output.WriteByte((byte)((tuple >> 16) & 0xff));
                             break;
                         case 4:
                             tuple = tuple * (85) + 0xff;
-                            lastUri.WriteByte((byte)((tuple >> 24) & 0xff));
-                            lastUri.WriteByte((byte)((tuple >> 16) & 0xff));
-                            lastUri.WriteByte((byte)((tuple >> 8) & 0xff));
+                            output.WriteByte((byte)((tuple >> 24) & 0xff));
+                            output.WriteByte((byte)((tuple >> 16) & 0xff));
+                            output.WriteByte((byte)((tuple >> 8) & 0xff));
                             break;
                     }
 
@@ -357,22 +357,22 @@ namespace Mivoza.Pdf.Pcl
                 }
             }
 
-            lastUri.Position = 0L;
+            output.Position = 0L;
         }
 
-        private static void Flate(Stream activeValues, PdfBlockStream lastUri, FlateCodecMode activeGenerator)
+        private static void Flate(Stream input, PdfBlockStream output, FlateCodecMode mode)
         {
             int length = 4096;
             byte[] bytes = new byte[length];
-            ZlibCodec encoderStream = new ZlibCodec(lastUri, activeGenerator, FlateCompressionLevel.Level6);
+            ZlibCodec encoderStream = new ZlibCodec(output, mode, FlateCompressionLevel.Level6);
 
             try
             {
-                int readCount = activeValues.Read(bytes, 0, length);
+                int readCount = input.Read(bytes, 0, length);
                 while (readCount > 0)
                 {
                     encoderStream.Write(bytes, 0, readCount);
-                    readCount = activeValues.Read(bytes, 0, length);
+                    readCount = input.Read(bytes, 0, length);
                 }
 
                 encoderStream.Finish();
@@ -382,60 +382,60 @@ namespace Mivoza.Pdf.Pcl
             {
             }
 
-            lastUri.Position = 0L;
+            output.Position = 0L;
         }
 
-        private static void FlateDecodeToEnd(Stream activeValues, PdfBlockStream lastUri)
+        private static void FlateDecodeToEnd(Stream input, PdfBlockStream output)
         {
             int length = 4096;
             int count = 0;
             byte[] bytes = new byte[length];
-            ZlibCodec encoderStream = new ZlibCodec(lastUri, FlateCodecMode.Decompress, FlateCompressionLevel.Level6);
+            ZlibCodec encoderStream = new ZlibCodec(output, FlateCodecMode.Decompress, FlateCompressionLevel.Level6);
 
-            int readCount = activeValues.Read(bytes, 0, length);
+            int readCount = input.Read(bytes, 0, length);
             while (readCount > 0)
             {
                 count = encoderStream.Write(bytes, 0, readCount);
                 if (count > 0)
                 {
-                    activeValues.Position = activeValues.Position - count;
+                    input.Position = input.Position - count;
                     break;
                 }
 
-                readCount = activeValues.Read(bytes, 0, length);
+                readCount = input.Read(bytes, 0, length);
             }
                
 
             encoderStream.Finish();
             encoderStream.Close();
-            lastUri.Position = 0L;
+            output.Position = 0L;
         }
 
-        internal static PdfBlockStream FlateDecode(Stream activeValues)
+        internal static PdfBlockStream FlateDecode(Stream input)
         {
             PdfBlockStream activeValue = new PdfBlockStream();
-            Flate(activeValues, activeValue, FlateCodecMode.Decompress);
+            Flate(input, activeValue, FlateCodecMode.Decompress);
             return activeValue;
         }
 
-        internal static void FlateDecode(Stream activeValues, PdfBlockStream lastUri)
+        internal static void FlateDecode(Stream input, PdfBlockStream output)
         {
-            Flate(activeValues, lastUri, FlateCodecMode.Decompress);
+            Flate(input, output, FlateCodecMode.Decompress);
         }
 
-        internal static PdfBlockStream FlateEncode(Stream activeValues)
+        internal static PdfBlockStream FlateEncode(Stream input)
         {
-            activeValues.Position = 0L;
+            input.Position = 0L;
 
             PdfBlockStream activeValue = new PdfBlockStream();
-            Flate(activeValues, activeValue, FlateCodecMode.Compress);
+            Flate(input, activeValue, FlateCodecMode.Compress);
             return activeValue;
         }
 
-        internal static void FlateEncode(Stream activeValues, PdfBlockStream lastUri)
+        internal static void FlateEncode(Stream input, PdfBlockStream output)
         {
-            activeValues.Position = 0L;
-            Flate(activeValues, lastUri, FlateCodecMode.Compress);
+            input.Position = 0L;
+            Flate(input, output, FlateCodecMode.Compress);
         }
 
 
@@ -885,14 +885,14 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Paeth predictor: returns the neighboring value closest to left + above - upper left.
         /// </summary>
-        /// <param name="activeValues">Left value.</param>
-        /// <param name="lastUri">Above value.</param>
-        /// <param name="activeGenerator">Upper left value.</param>
+        /// <param name="left">Left value.</param>
+        /// <param name="above">Above value.</param>
+        /// <param name="upperLeft">Upper left value.</param>
         /// <returns>Determined value.</returns>
-        private static int PaethPredictor(int activeValues, int lastUri, int activeGenerator)
+        private static int PaethPredictor(int left, int above, int upperLeft)
         {
-            int p = (lastUri - activeGenerator);
-            int pa = (activeValues - activeGenerator);
+            int p = (above - upperLeft);
+            int pa = (left - upperLeft);
             int pb = p + pa;
 
             int lab = (p < 0 ? -p : p);
@@ -902,13 +902,13 @@ namespace Mivoza.Pdf.Pcl
             {
                 if (lab2 > lab3)
                 {
-                    return activeGenerator;
+                    return upperLeft;
                 }
 
-                return lastUri;
+                return above;
             }
 
-            return activeValues;
+            return left;
         }
     }
 }
