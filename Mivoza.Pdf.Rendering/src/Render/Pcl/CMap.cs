@@ -361,12 +361,12 @@ namespace Mivoza.Pdf.Render.Pcl
             int length = 0;
             int count = 0;
             ushort[] values = new ushort[128];
-            PdfLexer lexer = new PdfLexer(pdfBlockStream);
-            PdfTokenType tokenType = PdfTokenType.EndOfStream;
+            RenderStreamLexer lexer = new RenderStreamLexer(pdfBlockStream);
+            RenderStreamTokenType tokenType = RenderStreamTokenType.EndOfStream;
             while (!done)
             {
                 length = lexer.NextToken(token, out tokenType);
-                if (length < 0 || tokenType == PdfTokenType.EndOfStream)
+                if (length < 0 || tokenType == RenderStreamTokenType.EndOfStream)
                 {
                     done = true;
                     break;
@@ -411,7 +411,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 }
                 else if (inCidChar || inCidRange)
                 {
-                    if (tokenType == PdfTokenType.String)
+                    if (tokenType == RenderStreamTokenType.String)
                     {
                         values[count++] = CMap.ReadBigEndianCode(token, length);
                     }

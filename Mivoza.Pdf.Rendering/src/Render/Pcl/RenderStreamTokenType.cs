@@ -1,10 +1,10 @@
 namespace Mivoza.Pdf.Render.Pcl
 {
 	/// <summary>
-	/// Token kinds returned by the PdfLexer lexer (numbers, keywords such as R, true,
+	/// Token kinds returned by the RenderStreamLexer lexer (numbers, keywords such as R, true,
 	/// false, obj, endobj, stream, endstream, null, trailer, xref and startxref, and delimiters).
 	/// </summary>
-	internal enum PdfTokenType
+	internal enum RenderStreamTokenType
 	{
 		Integer,
 		Real,

@@ -4,11 +4,11 @@ using Mivoza.Pdf.Core.Cos;
 
 namespace Mivoza.Pdf.Render.Pcl
 {
-    internal class PdfLexer
+    internal class RenderStreamLexer
     {
         private PdfStream stream;
 
-        internal PdfLexer(PdfStream stream)
+        internal RenderStreamLexer(PdfStream stream)
         {
             this.stream = stream;
         }
@@ -49,50 +49,50 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Compares whole tokens, so length must match too: "nulls" or "ob" are not keywords. Empty
         /// or unknown input gives OtherKeyword.
         /// </summary>
-        internal static PdfTokenType GetKeyword(byte[] buffer, int length) // scan for known tokens and return its identifier
+        internal static RenderStreamTokenType GetKeyword(byte[] buffer, int length) // scan for known tokens and return its identifier
         {
             if (length > 0)
             {
                 switch ((char)buffer[0])
                 {
                     case 'R': // R
-                        if (length == 1 && buffer[0] == 'R') return PdfTokenType.Reference;
+                        if (length == 1 && buffer[0] == 'R') return RenderStreamTokenType.Reference;
                         break;
 
                     case 'f': // false
-                        if (length == 5 && buffer[0] == 'f' && buffer[1] == 'a' && buffer[2] == 'l' && buffer[3] == 's' && buffer[4] == 'e') return PdfTokenType.False;
+                        if (length == 5 && buffer[0] == 'f' && buffer[1] == 'a' && buffer[2] == 'l' && buffer[3] == 's' && buffer[4] == 'e') return RenderStreamTokenType.False;
                         break;
 
                     case 'e': // endobj, endstream
-                        if (length == 6 && buffer[0] == 'e' && buffer[1] == 'n' && buffer[2] == 'd' && buffer[3] == 'o' && buffer[4] == 'b' && buffer[5] == 'j') return PdfTokenType.EndObj;
-                        if (length == 9 && buffer[0] == 'e' && buffer[1] == 'n' && buffer[2] == 'd' && buffer[3] == 's' && buffer[4] == 't' && buffer[5] == 'r' && buffer[6] == 'e' && buffer[7] == 'a' && buffer[8] == 'm') return PdfTokenType.EndStream;
+                        if (length == 6 && buffer[0] == 'e' && buffer[1] == 'n' && buffer[2] == 'd' && buffer[3] == 'o' && buffer[4] == 'b' && buffer[5] == 'j') return RenderStreamTokenType.EndObj;
+                        if (length == 9 && buffer[0] == 'e' && buffer[1] == 'n' && buffer[2] == 'd' && buffer[3] == 's' && buffer[4] == 't' && buffer[5] == 'r' && buffer[6] == 'e' && buffer[7] == 'a' && buffer[8] == 'm') return RenderStreamTokenType.EndStream;
                         break;
 
                     case 'n':
-                        if (length == 4 && buffer[0] == 'n' && buffer[1] == 'u' && buffer[2] == 'l' && buffer[3] == 'l') return PdfTokenType.Null;
+                        if (length == 4 && buffer[0] == 'n' && buffer[1] == 'u' && buffer[2] == 'l' && buffer[3] == 'l') return RenderStreamTokenType.Null;
                         break;
 
                     case 'o':
-                        if (length == 3 && buffer[0] == 'o' && buffer[1] == 'b' && buffer[2] == 'j') return PdfTokenType.Obj;
+                        if (length == 3 && buffer[0] == 'o' && buffer[1] == 'b' && buffer[2] == 'j') return RenderStreamTokenType.Obj;
                         break;
 
                     case 's': // stream, startxref
-                        if (length == 6 && buffer[0] == 's' && buffer[1] == 't' && buffer[2] == 'r' && buffer[3] == 'e' && buffer[4] == 'a' && buffer[5] == 'm') return PdfTokenType.Stream;
-                        if (length == 9 && buffer[0] == 's' && buffer[1] == 't' && buffer[2] == 'a' && buffer[3] == 'r' && buffer[4] == 't' && buffer[5] == 'x' && buffer[6] == 'r' && buffer[7] == 'e' && buffer[8] == 'f') return PdfTokenType.StartXref;
+                        if (length == 6 && buffer[0] == 's' && buffer[1] == 't' && buffer[2] == 'r' && buffer[3] == 'e' && buffer[4] == 'a' && buffer[5] == 'm') return RenderStreamTokenType.Stream;
+                        if (length == 9 && buffer[0] == 's' && buffer[1] == 't' && buffer[2] == 'a' && buffer[3] == 'r' && buffer[4] == 't' && buffer[5] == 'x' && buffer[6] == 'r' && buffer[7] == 'e' && buffer[8] == 'f') return RenderStreamTokenType.StartXref;
                         break;
 
                     case 't': // true, trailer
-                        if (length == 4 && buffer[0] == 't' && buffer[1] == 'r' && buffer[2] == 'u' && buffer[3] == 'e') return PdfTokenType.True;
-                        if (length == 7 && buffer[0] == 't' && buffer[1] == 'r' && buffer[2] == 'a' && buffer[3] == 'i' && buffer[4] == 'l' && buffer[5] == 'e' && buffer[6] == 'r') return PdfTokenType.Trailer;
+                        if (length == 4 && buffer[0] == 't' && buffer[1] == 'r' && buffer[2] == 'u' && buffer[3] == 'e') return RenderStreamTokenType.True;
+                        if (length == 7 && buffer[0] == 't' && buffer[1] == 'r' && buffer[2] == 'a' && buffer[3] == 'i' && buffer[4] == 'l' && buffer[5] == 'e' && buffer[6] == 'r') return RenderStreamTokenType.Trailer;
                         break;
 
                     case 'x':
-                        if (length == 4 && buffer[0] == 'x' && buffer[1] == 'r' && buffer[2] == 'e' && buffer[3] == 'f') return PdfTokenType.Xref;
+                        if (length == 4 && buffer[0] == 'x' && buffer[1] == 'r' && buffer[2] == 'e' && buffer[3] == 'f') return RenderStreamTokenType.Xref;
                         break;
                 }
             }
 
-            return PdfTokenType.OtherKeyword;
+            return RenderStreamTokenType.OtherKeyword;
         }
 
         /// <summary>
@@ -134,10 +134,10 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Reads an optional sign, digits, and an optional fraction, e.g. "-12.5" gives 5 bytes
         /// typed Real, and "7" gives 1 byte left as Integer.
         /// </summary>
-        internal int ReadNumber(byte[] buffer, out PdfTokenType tokenType)
+        internal int ReadNumber(byte[] buffer, out RenderStreamTokenType tokenType)
         {
             int tokenSize = 0;
-            tokenType = PdfTokenType.Integer;
+            tokenType = RenderStreamTokenType.Integer;
             bool isFloatingPoint = false;
             bool isNumber = false;
 
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 // so ".5" is read as a float.
                 case '.':
                     buffer[tokenSize++] = (byte)c;
-                    tokenType = PdfTokenType.Real;
+                    tokenType = RenderStreamTokenType.Real;
                     isFloatingPoint = true;
                     break;
                 case '-':
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Render.Pcl
                         // after it.
                         case '.':
                             buffer[tokenSize++] = (byte)c;
-                            tokenType = PdfTokenType.Real;
+                            tokenType = RenderStreamTokenType.Real;
                             isFloatingPoint = true;
                             terminate = true;
                             break;
@@ -635,7 +635,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Returns the payload size and sets tokenType. Delimiters give 0, and a ')' or a single
         /// '&gt;' gives -1 with Invalid.
         /// </summary>
-        internal int NextToken(byte[] buffer, out PdfTokenType tokenType)
+        internal int NextToken(byte[] buffer, out RenderStreamTokenType tokenType)
         {
             int valueSize = 0;
             int c = 0;
@@ -647,7 +647,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 switch (c)
                 {
                     case -1:
-                        tokenType = PdfTokenType.EndOfStream;
+                        tokenType = RenderStreamTokenType.EndOfStream;
                         return valueSize;
                     case 0:
                     case 9:
@@ -664,14 +664,14 @@ namespace Mivoza.Pdf.Render.Pcl
                         continue;
                     case 47: // name
                         valueSize = ReadName(buffer);
-                        tokenType = PdfTokenType.Name;
+                        tokenType = RenderStreamTokenType.Name;
                         return valueSize;
                     case 40: // parenthesized string
                         valueSize = ReadLiteralString(buffer);
-                        tokenType = PdfTokenType.String;
+                        tokenType = RenderStreamTokenType.String;
                         return valueSize;
                     case 41:
-                        tokenType = PdfTokenType.Invalid;
+                        tokenType = RenderStreamTokenType.Invalid;
                         done = true;
                         continue;
                     // "<<" starts a dictionary. Otherwise the byte after '<' is pushed back and a
@@ -680,13 +680,13 @@ namespace Mivoza.Pdf.Render.Pcl
                         c = stream.ReadByte();
                         if (c == 60)
                         {
-                            tokenType = PdfTokenType.DictionaryStart;
+                            tokenType = RenderStreamTokenType.DictionaryStart;
                         }
                         else
                         {
                             stream.Seek(-1, SeekOrigin.Current);
                             valueSize = ReadHexString(buffer);
-                            tokenType = PdfTokenType.String;
+                            tokenType = RenderStreamTokenType.String;
                         }
 
                         return valueSize;
@@ -695,23 +695,23 @@ namespace Mivoza.Pdf.Render.Pcl
                         // Only ">>" is a token. A single '>' falls out of the loop and returns -1.
                         if (c == 62)
                         {
-                            tokenType = PdfTokenType.DictionaryEnd;
+                            tokenType = RenderStreamTokenType.DictionaryEnd;
                             return valueSize;
                         }
-                        tokenType = PdfTokenType.Invalid;
+                        tokenType = RenderStreamTokenType.Invalid;
                         done = true;
                         continue;
                     case 91:
-                        tokenType = PdfTokenType.ArrayStart;
+                        tokenType = RenderStreamTokenType.ArrayStart;
                         return valueSize;
                     case 93:
-                        tokenType = PdfTokenType.ArrayEnd;
+                        tokenType = RenderStreamTokenType.ArrayEnd;
                         return valueSize;
                     case 123:
-                        tokenType = PdfTokenType.ProcedureStart;
+                        tokenType = RenderStreamTokenType.ProcedureStart;
                         return valueSize;
                     case 125: 
-                        tokenType = PdfTokenType.ProcedureEnd;
+                        tokenType = RenderStreamTokenType.ProcedureEnd;
                         return valueSize;
                     case 43:
                     case 45:
@@ -742,7 +742,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 return valueSize;
             }
 
-            tokenType = PdfTokenType.Invalid;
+            tokenType = RenderStreamTokenType.Invalid;
             return -1;
         }
     }
