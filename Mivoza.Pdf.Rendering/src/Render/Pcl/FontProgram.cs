@@ -28,11 +28,11 @@ namespace Mivoza.Pdf.Render.Pcl
         protected short ascender;
         protected short descender;
         protected short lineHeight;
-        protected short activeLine;
+        protected short maxAdvanceWidth;
         protected short pathAvailable;
-        protected short reasonInitialized;
-        protected short urlHeader;
-        protected PdfMatrix urlList;
+        protected short underlinePosition;
+        protected short underlineThickness;
+        protected PdfMatrix fontMatrix;
         private Dictionary<int, GlyphDefinition> glyphCache;
 
         internal FontProgram()
@@ -141,10 +141,10 @@ namespace Mivoza.Pdf.Render.Pcl
             set { this.lineHeight = value; }
         }
 
-        internal short FormatMemory
+        internal short MaxAdvanceWidth
         {
-            get { return this.activeLine; }
-            set { this.activeLine = value; }
+            get { return this.maxAdvanceWidth; }
+            set { this.maxAdvanceWidth = value; }
         }
 
         internal short DisposeMenuItem
@@ -153,22 +153,22 @@ namespace Mivoza.Pdf.Render.Pcl
             set { this.pathAvailable = value; }
         }
 
-        internal short DeployAssistant
+        internal short UnderlinePosition
         {
-            get { return this.reasonInitialized; }
-            set { this.reasonInitialized = value; }
+            get { return this.underlinePosition; }
+            set { this.underlinePosition = value; }
         }
 
-        internal short FormatDisk
+        internal short UnderlineThickness
         {
-            get { return this.urlHeader; }
-            set { this.urlHeader = value; }
+            get { return this.underlineThickness; }
+            set { this.underlineThickness = value; }
         }
 
         internal PdfMatrix FontMatrix
         {
-            get { return this.urlList; }
-            set { this.urlList = value; }
+            get { return this.fontMatrix; }
+            set { this.fontMatrix = value; }
         }
 
         /// <summary>

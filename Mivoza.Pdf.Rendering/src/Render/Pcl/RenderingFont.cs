@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Same lookup as GetWidthRange: copies the matching (first, last, value) triple or the
         /// default triple into result.
         /// </summary>
-        internal void RegisterConnection(int code, double[] result)
+        internal void FindWidthRange(int code, double[] result)
         {
             if (this.widthRanges == null)
             {

@@ -127,18 +127,18 @@ namespace Mivoza.Pdf.Render.Pcl
                 }
             }
 
-            this.activeLine = (short)hheaTable.AdvanceWidthMax;
+            this.maxAdvanceWidth = (short)hheaTable.AdvanceWidthMax;
 
             this.pathAvailable = this.lineHeight;
 
             if (postTable != null)
             {
-                this.reasonInitialized = (short)(postTable.UnderlinePosition - postTable.UnderlineThickness / 2);
+                this.underlinePosition = (short)(postTable.UnderlinePosition - postTable.UnderlineThickness / 2);
 
-                this.urlHeader = (short)(this.postTable.UnderlineThickness);
+                this.underlineThickness = (short)(this.postTable.UnderlineThickness);
             }
 
-            this.urlList = new PdfMatrix();
+            this.fontMatrix = new PdfMatrix();
             this.SelectSymbolicEncodingRecord();
 
             return null;
