@@ -194,28 +194,28 @@ namespace Mivoza.Pdf.Render.Pcl
 							}
 
 						case 1:
-							ChangeToolbar(activeGenerator, ref nameCollection, ref hasRegistered);
+							HStem(activeGenerator, ref nameCollection, ref hasRegistered);
 							break; // hstem
 						case 3:
-							InsertClient(activeGenerator, ref nameCollection, ref hasRegistered);
+							VStem(activeGenerator, ref nameCollection, ref hasRegistered);
 							break; // vstem
 						case 4:
-							ReplaceDatabase(activeGenerator, activePath, ref hasRegistered);
+							VMoveTo(activeGenerator, activePath, ref hasRegistered);
 							break; // vmoveto
 						case 5:
-							SelectConfig(activeGenerator, activePath);
+							RLineTo(activeGenerator, activePath);
 							break; // rlineto
 						case 6:
-							HidePage(activeGenerator, activePath);
+							HLineTo(activeGenerator, activePath);
 							break; // hlineto
 						case 7:
-							ToggleDrive(activeGenerator, activePath);
+							VLineTo(activeGenerator, activePath);
 							break; // vlineto
 						case 8:
-							OpenDialog(activeGenerator, activePath);
+							RRCurveTo(activeGenerator, activePath);
 							break; // rrcurveto
 						case 10:
-							BuildStore(lastUri, activeGenerator, ref nameCollection, activePath);
+							CallSubr(lastUri, activeGenerator, ref nameCollection, activePath);
 							break; // callsubr
 
 						case 12: // escape
@@ -225,76 +225,76 @@ namespace Mivoza.Pdf.Render.Pcl
 								switch (activeValues[i + 1])
 								{
 									case 3:
-										CheckCondition(activeGenerator);
+										And(activeGenerator);
 										break; // and
 									case 4:
-										BatchBuildFile(activeGenerator);
+										Or(activeGenerator);
 										break; // or
 									case 5:
-										ReplaceOptions(activeGenerator);
+										Not(activeGenerator);
 										break; // not
 									case 9:
-										DisablePciture(activeGenerator);
+										Abs(activeGenerator);
 										break; // abs
 									case 10:
-										CopyDeployment(activeGenerator);
+										Add(activeGenerator);
 										break; // add
 									case 11:
-										QuoteConfig(activeGenerator);
+										Sub(activeGenerator);
 										break; // sub
 									case 12:
-										EnableDockingPane(activeGenerator);
+										Div(activeGenerator);
 										break; // div
 									case 14:
-										EditBookmark(activeGenerator);
+										Neg(activeGenerator);
 										break; // neg
 									case 15:
-										RemoveMethod(activeGenerator);
+										Eq(activeGenerator);
 										break; // eq
 									case 18:
-										OrderIcon(activeGenerator);
+										Drop(activeGenerator);
 										break; // drop
 									case 20:
-										RegisterConnection(activeGenerator);
+										Put(activeGenerator);
 										break; // put
 									case 21:
-										RemoveComponent(activeGenerator);
+										Get(activeGenerator);
 										break; // get
 									case 22:
-										ViewDialog(activeGenerator);
+										IfElse(activeGenerator);
 										break; // ifelse
 									case 23:
-										SaveDevice(activeGenerator);
+										RandomValue(activeGenerator);
 										break; // random
 									case 24:
-										TestProcess(activeGenerator);
+										Mul(activeGenerator);
 										break; // mul
 									case 26:
-										ClearEditor(activeGenerator);
+										Sqrt(activeGenerator);
 										break; // sqrt
 									case 27:
-										SavePartition(activeGenerator);
+										Dup(activeGenerator);
 										break; // dup
 									case 28:
-										UnregisterReference(activeGenerator);
+										Exch(activeGenerator);
 										break; // exch
 									case 29:
-										OpenToolbar(activeGenerator);
+										Index(activeGenerator);
 										break; // index
 									case 30:
-										FreeXmlFile(activeGenerator);
+										Roll(activeGenerator);
 										break; // roll
 									case 34:
-										DisableAssistant(activeGenerator, activePath);
+										HFlex(activeGenerator, activePath);
 										break; // hflex
 									case 35:
-										ViewConnection(activeGenerator, activePath);
+										Flex(activeGenerator, activePath);
 										break; // flex
 									case 36:
-										ChangeDatabase(activeGenerator, activePath);
+										HFlex1(activeGenerator, activePath);
 										break; // hflex1
 									case 37:
-										HideActivity(activeGenerator, activePath);
+										Flex1(activeGenerator, activePath);
 										break; // flex1
 								}
 
@@ -309,62 +309,62 @@ namespace Mivoza.Pdf.Render.Pcl
 							break; // return
 
 						case 14:
-							ViewLine(lastUri, activeGenerator, ref nameCollection, activePath);
+							EndChar(lastUri, activeGenerator, ref nameCollection, activePath);
 							break; // endchar
 						case 18:
-							ChangeToolbar(activeGenerator, ref nameCollection, ref hasRegistered);
+							HStem(activeGenerator, ref nameCollection, ref hasRegistered);
 							break; // hstemhm
 						case 19: // hintmask
 							// The mask bytes that follow the operator are skipped here. They are
 							// not interpreted as operands.
-							i += CheckQueue(activeGenerator, ref nameCollection, ref hasRegistered);
+							i += HintMask(activeGenerator, ref nameCollection, ref hasRegistered);
 							break;
 						case 20: // cntrmask
-							i += OrderProcess(activeGenerator, ref nameCollection, ref hasRegistered);
+							i += CntrMask(activeGenerator, ref nameCollection, ref hasRegistered);
 							break;
 						case 21:
-							RegisterXmlFile(activeGenerator, activePath, ref hasRegistered);
+							RMoveTo(activeGenerator, activePath, ref hasRegistered);
 							break; // rmoveto
 						case 22:
-							InsertActivity(activeGenerator, activePath, ref hasRegistered);
+							HMoveTo(activeGenerator, activePath, ref hasRegistered);
 							break; // hmoveto
 
 						case 23: // vstemhm
-							InsertClient(activeGenerator, ref nameCollection, ref hasRegistered);
+							VStem(activeGenerator, ref nameCollection, ref hasRegistered);
 							break;
 
 						case 24: // rcurveline
-							CleanStub(activeGenerator, activePath);
+							RCurveLine(activeGenerator, activePath);
 							break;
 
 						case 25: // rlinecurve
-							LoadSolution(activeGenerator, activePath);
+							RLineCurve(activeGenerator, activePath);
 							break;
 
 						case 26: // vvcurveto
-							NavigateTreeNode(activeGenerator, activePath);
+							VVCurveTo(activeGenerator, activePath);
 							break;
 
 						case 27: // hhcurveto
-							RegisterBookmark(activeGenerator, activePath);
+							HHCurveTo(activeGenerator, activePath);
 							break;
 
 						case 29:
-							CloseStub(lastUri, activeGenerator, ref nameCollection, activePath);
+							CallGSubr(lastUri, activeGenerator, ref nameCollection, activePath);
 							break; // callgsubr
 
 						case 30: // vhcurveto
-							PublishNode(activeGenerator, activePath);
+							VHCurveTo(activeGenerator, activePath);
 							break;
 
 						case 31: // hvcurveto
-							HideOptions(activeGenerator, activePath);
+							HVCurveTo(activeGenerator, activePath);
 							break;
 					}
 			}
 		}
 
-		private void ChangeToolbar(NumberStack activeValues, ref int lastUri, ref bool activeGenerator)
+		private void HStem(NumberStack activeValues, ref int lastUri, ref bool activeGenerator)
 		{
 			// An odd operand count means a leading width value, which is dropped. Each remaining
 			// pair then counts as one stem.
@@ -383,7 +383,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		private void InsertClient(NumberStack activeValues, ref int lastUri, ref bool activeGenerator)
+		private void VStem(NumberStack activeValues, ref int lastUri, ref bool activeGenerator)
 		{
 			if ((activeGenerator) && ((activeValues.Size % 2) == 1))
 			{
@@ -403,13 +403,13 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Operands still on the stack are implicit vertical stems. They are counted before the
 		/// mask length is worked out.
 		/// </summary>
-		private int CheckQueue(NumberStack activeValues, ref int lastUri, ref bool activeGenerator)
+		private int HintMask(NumberStack activeValues, ref int lastUri, ref bool activeGenerator)
 		{
 			var bytes = 0;
 
 			if (activeValues.Size > 0)
 			{
-				InsertClient(activeValues, ref lastUri, ref activeGenerator);
+				VStem(activeValues, ref lastUri, ref activeGenerator);
 			}
 
 			// Calculate how many bytes the mask takes up, one bit per stem.
@@ -426,13 +426,13 @@ namespace Mivoza.Pdf.Render.Pcl
 			return bytes;
 		}
 
-		private int OrderProcess(NumberStack activeValues, ref int lastUri, ref bool activeGenerator)
+		private int CntrMask(NumberStack activeValues, ref int lastUri, ref bool activeGenerator)
 		{
 			var bytes = 0;
 
 			if (activeValues.Size > 0)
 			{
-				InsertClient(activeValues, ref lastUri, ref activeGenerator);
+				VStem(activeValues, ref lastUri, ref activeGenerator);
 			}
 
 			// Calculate how many bytes the mask takes up, one bit per stem.
@@ -447,7 +447,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			return bytes;
 		}
 
-		private void RegisterXmlFile(NumberStack activeValues, GraphicPath lastUri, ref bool activeGenerator)
+		private void RMoveTo(NumberStack activeValues, GraphicPath lastUri, ref bool activeGenerator)
 		{
 			// For rmoveto, a width is present when the operand count is odd, such as 3 instead of
 			// 2.
@@ -468,7 +468,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.Clear();
 		}
 
-		private void InsertActivity(NumberStack activeValues, GraphicPath lastUri, ref bool activeGenerator)
+		private void HMoveTo(NumberStack activeValues, GraphicPath lastUri, ref bool activeGenerator)
 		{
 			if (activeGenerator)
 			{
@@ -487,7 +487,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.Clear();
 		}
 
-		private void ReplaceDatabase(NumberStack activeValues, GraphicPath lastUri, ref bool activeGenerator)
+		private void VMoveTo(NumberStack activeValues, GraphicPath lastUri, ref bool activeGenerator)
 		{
 			if (activeGenerator)
 			{
@@ -505,7 +505,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.Clear();
 		}
 
-		private void SelectConfig(NumberStack activeValues, GraphicPath lastUri)
+		private void RLineTo(NumberStack activeValues, GraphicPath lastUri)
 		{
 			while (activeValues.Size >= 2)
 			{
@@ -516,7 +516,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.Clear();
 		}
 
-		private void HidePage(NumberStack activeValues, GraphicPath lastUri)
+		private void HLineTo(NumberStack activeValues, GraphicPath lastUri)
 		{
 			// Odd count: the segments start horizontal and then alternate. Even count: they come
 			// in horizontal-vertical pairs.
@@ -546,7 +546,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		}
 
 
-		private void ToggleDrive(NumberStack activeValues, GraphicPath lastUri)
+		private void VLineTo(NumberStack activeValues, GraphicPath lastUri)
 		{
 			// Odd count: the segments start vertical and then alternate. Even count: they come in
 			// vertical-horizontal pairs.
@@ -574,7 +574,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		private void OpenDialog(NumberStack activeValues, GraphicPath lastUri)
+		private void RRCurveTo(NumberStack activeValues, GraphicPath lastUri)
 		{
 			// Fewer than 6 leftover operands draw nothing and are cleared below.
 			while (activeValues.Size >= 6)
@@ -594,7 +594,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.Clear();
 		}
 
-		private void CleanStub(NumberStack activeValues, GraphicPath lastUri)
+		private void RCurveLine(NumberStack activeValues, GraphicPath lastUri)
 		{
 			double x1, y1, x2, y2, x, y;
 
@@ -621,7 +621,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.Clear();
 		}
 
-		private void LoadSolution(NumberStack activeValues, GraphicPath lastUri)
+		private void RLineCurve(NumberStack activeValues, GraphicPath lastUri)
 		{
 			double x1, y1, x2, y2, x, y;
 
@@ -647,7 +647,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.Clear();
 		}
 
-		private void NavigateTreeNode(NumberStack activeValues, GraphicPath lastUri)
+		private void VVCurveTo(NumberStack activeValues, GraphicPath lastUri)
 		{
 			double x = 0;
 
@@ -674,7 +674,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.Clear();
 		}
 
-		private void RegisterBookmark(NumberStack activeValues, GraphicPath lastUri)
+		private void HHCurveTo(NumberStack activeValues, GraphicPath lastUri)
 		{
 			double y = 0;
 
@@ -701,7 +701,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.Clear();
 		}
 
-		private void PublishNode(NumberStack activeValues, GraphicPath lastUri)
+		private void VHCurveTo(NumberStack activeValues, GraphicPath lastUri)
 		{
 			int i = activeValues.Size;
 
@@ -767,7 +767,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.Clear();
 		}
 
-		private void HideOptions(NumberStack activeValues, GraphicPath lastUri)
+		private void HVCurveTo(NumberStack activeValues, GraphicPath lastUri)
 		{
 			int i = activeValues.Size;
 
@@ -839,7 +839,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Flex is drawn as its two curves. The flex depth operand is left on the stack and
 		/// discarded by the clear.
 		/// </summary>
-		private void ViewConnection(NumberStack activeValues, GraphicPath lastUri)
+		private void Flex(NumberStack activeValues, GraphicPath lastUri)
 		{
 
 			var x1 = activeValues.PopBottom();
@@ -866,7 +866,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			activeValues.Clear();
 		}
-		private void DisableAssistant(NumberStack activeValues, GraphicPath lastUri)
+		private void HFlex(NumberStack activeValues, GraphicPath lastUri)
 		{
 			double dx2 = activeValues.PopBottom();
 			double dy2 = activeValues.PopBottom();
@@ -885,7 +885,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			activeValues.Clear();
 		}
-		private void HideActivity(NumberStack activeValues, GraphicPath lastUri)
+		private void Flex1(NumberStack activeValues, GraphicPath lastUri)
 		{
 			var dx1 = activeValues.PopBottom();
 			var dy1 = activeValues.PopBottom();
@@ -928,7 +928,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.Clear();
 		}
 
-		private void ChangeDatabase(NumberStack activeValues, GraphicPath lastUri)
+		private void HFlex1(NumberStack activeValues, GraphicPath lastUri)
 		{
 			var dx1 = activeValues.PopBottom();
 			var dy1 = activeValues.PopBottom();
@@ -952,7 +952,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.Clear();
 		}
 
-		private void ViewLine(int activeValues, NumberStack lastUri, ref int activeGenerator, GraphicPath nameCollection)
+		private void EndChar(int activeValues, NumberStack lastUri, ref int activeGenerator, GraphicPath nameCollection)
 		{
 			byte[] blendCalls;
 			byte[] activeLine;
@@ -961,7 +961,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			// Only the last four operands are used: x and y offsets, then the base and accent
 			// codes. Any extra leading values are popped and discarded.
-			EnableEmulator(lastUri, out blendCalls, out activeLine, out validationResult, out offsetY);
+			ReadSeacOperands(lastUri, out blendCalls, out activeLine, out validationResult, out offsetY);
 
 			if (blendCalls != null && activeLine != null)
 			{
@@ -980,7 +980,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		private void EnableEmulator(NumberStack activeValues, out byte[] lastUri, out byte[] activeGenerator, out double nameCollection, out double activePath)
+		private void ReadSeacOperands(NumberStack activeValues, out byte[] lastUri, out byte[] activeGenerator, out double nameCollection, out double activePath)
 		{
 			var validationResult = 0;
 			var initializedBuilders = 0;
@@ -1010,7 +1010,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		private void BuildStore(int activeValues, NumberStack lastUri, ref int activeGenerator, GraphicPath nameCollection)
+		private void CallSubr(int activeValues, NumberStack lastUri, ref int activeGenerator, GraphicPath nameCollection)
 		{
 			var validationResult = (int)lastUri.Pop();
 
@@ -1022,7 +1022,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		private void CloseStub(int activeValues, NumberStack lastUri, ref int activeGenerator, GraphicPath nameCollection)
+		private void CallGSubr(int activeValues, NumberStack lastUri, ref int activeGenerator, GraphicPath nameCollection)
 		{
 			var validationResult = (int)lastUri.Pop();
 
@@ -1062,7 +1062,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <summary>
 		/// Logical and.
 		/// </summary>
-		private void CheckCondition(NumberStack activeValues)
+		private void And(NumberStack activeValues)
 		{
 			var v2 = activeValues.Pop();
 			var v1 = activeValues.Pop();
@@ -1077,7 +1077,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		private void BatchBuildFile(NumberStack activeValues)
+		private void Or(NumberStack activeValues)
 		{
 			var v2 = activeValues.Pop();
 			var v1 = activeValues.Pop();
@@ -1095,7 +1095,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <summary>
 		/// Logical not.
 		/// </summary>
-		private void ReplaceOptions(NumberStack activeValues)
+		private void Not(NumberStack activeValues)
 		{
 			var v = activeValues.Pop();
 
@@ -1109,7 +1109,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		private void RemoveMethod(NumberStack activeValues)
+		private void Eq(NumberStack activeValues)
 		{
 			var v2 = activeValues.Pop();
 			var v1 = activeValues.Pop();
@@ -1124,7 +1124,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		private void ViewDialog(NumberStack activeValues)
+		private void IfElse(NumberStack activeValues)
 		{
 			var v2 = activeValues.Pop();
 			var v1 = activeValues.Pop();
@@ -1143,7 +1143,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		private void RegisterConnection(NumberStack activeValues)
+		private void Put(NumberStack activeValues)
 		{
 			var index = (int)activeValues.Pop();
 			var value = activeValues.Pop();
@@ -1155,7 +1155,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		private void RemoveComponent(NumberStack activeValues)
+		private void Get(NumberStack activeValues)
 		{
 			var index = (int)activeValues.Pop();
 
@@ -1166,28 +1166,28 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		private void DisablePciture(NumberStack activeValues)
+		private void Abs(NumberStack activeValues)
 		{
 			var b = activeValues.Pop();
 
 			activeValues.Push(Math.Abs(b));
 		}
 
-		private void CopyDeployment(NumberStack activeValues)
+		private void Add(NumberStack activeValues)
 		{
 			var b = activeValues.Pop();
 			var a = activeValues.Pop();
 			activeValues.Push(a + b);
 		}
 
-		private void QuoteConfig(NumberStack activeValues)
+		private void Sub(NumberStack activeValues)
 		{
 			var b = activeValues.Pop();
 			var a = activeValues.Pop();
 			activeValues.Push(a - b);
 		}
 
-		private void EnableDockingPane(NumberStack activeValues)
+		private void Div(NumberStack activeValues)
 		{
 			var b = activeValues.Pop();
 			var a = activeValues.Pop();
@@ -1202,14 +1202,14 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.Push(a / b);
 		}
 
-		private void EditBookmark(NumberStack activeValues)
+		private void Neg(NumberStack activeValues)
 		{
 			var a = activeValues.Pop();
 
 			activeValues.Push(-a);
 		}
 
-		private void SaveDevice(NumberStack activeValues)
+		private void RandomValue(NumberStack activeValues)
 		{
 			// use System.Random local for thread safety
 			var random = new Random();
@@ -1222,7 +1222,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.Push(number);
 		}
 
-		private void TestProcess(NumberStack activeValues)
+		private void Mul(NumberStack activeValues)
 		{
 			var b = activeValues.Pop();
 			var a = activeValues.Pop();
@@ -1230,7 +1230,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.Push(b * a);
 		}
 
-		private void ClearEditor(NumberStack activeValues)
+		private void Sqrt(NumberStack activeValues)
 		{
 			var a = activeValues.Pop();
 
@@ -1243,12 +1243,12 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.Push((float)Math.Sqrt(a));
 		}
 
-		private void OrderIcon(NumberStack activeValues)
+		private void Drop(NumberStack activeValues)
 		{
 			activeValues.Pop();
 		}
 
-		private void UnregisterReference(NumberStack activeValues)
+		private void Exch(NumberStack activeValues)
 		{
 			var b = activeValues.Pop();
 			var a = activeValues.Pop();
@@ -1257,7 +1257,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.Push(a);
 		}
 
-		private void OpenToolbar(NumberStack activeValues)
+		private void Index(NumberStack activeValues)
 		{
 			var index = (int)activeValues.Pop();
 
@@ -1270,7 +1270,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.Push(activeValues[activeValues.Size - index - 1]);
 		}
 
-		private void FreeXmlFile(NumberStack activeValues)
+		private void Roll(NumberStack activeValues)
 		{
 			var j = (int)activeValues.Pop();
 			var i = (int)activeValues.Pop();
@@ -1282,7 +1282,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		private void SavePartition(NumberStack activeValues)
+		private void Dup(NumberStack activeValues)
 		{
 			activeValues.Push(activeValues.Peek());
 		}
