@@ -370,7 +370,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="dualCompile">dual compile</param>
 		/// <param name="flexMode">hp patt</param>
 		/// <returns>number of hint pairs</returns>
-		private int ToggleDrive(NumberStack argumentsStack, ref int dualCompile, ref bool flexMode)
+		private int HintMask(NumberStack argumentsStack, ref int dualCompile, ref bool flexMode)
 		{
 			int hintCount = 0;
 
@@ -396,7 +396,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="dualCompile">dual compile</param>
 		/// <param name="flexMode">hp patt</param>
 		/// <returns>number of hint pairs</returns>
-		private int OpenDialog(NumberStack argumentsStack, ref int dualCompile, ref bool flexMode)
+		private int CntrMask(NumberStack argumentsStack, ref int dualCompile, ref bool flexMode)
 		{
 			int hintCount = 0;
 
@@ -596,7 +596,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void ViewLine(NumberStack argumentsStack, GraphicPath glyphPath)
+		private void RCurveLine(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			for (; ; )
 			{
@@ -629,7 +629,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void EnableEmulator(NumberStack argumentsStack, GraphicPath glyphPath)
+		private void RLineCurve(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			for (; ; )
 			{
@@ -659,7 +659,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void BuildStore(NumberStack argumentsStack, GraphicPath glyphPath)
+		private void HHCurveTo(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			double firstDeltY = 0;
 
@@ -692,7 +692,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void CloseStub(NumberStack argumentsStack, GraphicPath glyphPath)
+		private void VVCurveTo(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			double firstdeltX = 0;
 
@@ -753,7 +753,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void ReplaceOptions(NumberStack argumentsStack, GraphicPath glyphPath)
+		private void Flex(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			double dx1 = argumentsStack.PopBottom();
 			double dy1 = argumentsStack.PopBottom();
@@ -779,7 +779,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void RemoveMethod(NumberStack argumentsStack, GraphicPath glyphPath)
+		private void HFlex(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 
 			double dx1 = argumentsStack.PopBottom();
@@ -801,7 +801,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void ViewDialog(NumberStack argumentsStack, GraphicPath glyphPath)
+		private void Flex1(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			double dx1 = argumentsStack.PopBottom();
 			double dy1 = argumentsStack.PopBottom();
@@ -845,7 +845,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
 		/// <param name="glyphPath">glyph path</param>
-		private void RegisterConnection(NumberStack argumentsStack, GraphicPath glyphPath)
+		private void HFlex1(NumberStack argumentsStack, GraphicPath glyphPath)
 		{
 			double dx1 = argumentsStack.PopBottom();
 			double dy1 = argumentsStack.PopBottom();
@@ -907,7 +907,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			double pos;
 			double bias;
 
-			QuoteConfig(argumentsStack, out subrBytes, out globalSubrBytes, out pos, out bias);
+			ReadSeacOperands(argumentsStack, out subrBytes, out globalSubrBytes, out pos, out bias);
 
 			// The call draws nothing unless both the local and global streams exist.
 			if (subrBytes != null)
@@ -934,7 +934,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <param name="globSub">global subroutine</param>
 		/// <param name="pos">position in local subroutines dt</param>
 		/// <param name="bias">position in global subroutines dt</param>
-		private void QuoteConfig(NumberStack argumentsStack, out byte[] subR, out byte[] globSub, out double pos, out double bias)
+		private void ReadSeacOperands(NumberStack argumentsStack, out byte[] subR, out byte[] globSub, out double pos, out double bias)
 		{
 			int subrIndex = 0;
 			int globSubrIndex = 0;
@@ -1106,7 +1106,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on AND conditional test.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void ClearEditor(NumberStack argumentsStack)
+		private void And(NumberStack argumentsStack)
 		{
 			double v1 = argumentsStack.Pop();
 			double v2 = argumentsStack.Pop();
@@ -1125,7 +1125,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on inclusive OR conditional test.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void OrderIcon(NumberStack argumentsStack)
+		private void Or(NumberStack argumentsStack)
 		{
 			double v1 = argumentsStack.Pop();
 			double v2 = argumentsStack.Pop();
@@ -1144,7 +1144,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on NOT conditional test.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void UnregisterReference(NumberStack argumentsStack)
+		private void Not(NumberStack argumentsStack)
 		{
 			double value = argumentsStack.Pop();
 
@@ -1162,7 +1162,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on equals conditional test dataset.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void OpenToolbar(NumberStack argumentsStack)
+		private void Eq(NumberStack argumentsStack)
 		{
 			double v1 = argumentsStack.Pop();
 			double v2 = argumentsStack.Pop();
@@ -1181,7 +1181,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on less then or equal conditional test..
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void FreeXmlFile(NumberStack argumentsStack)
+		private void IfElse(NumberStack argumentsStack)
 		{
 			double v1 = argumentsStack.Pop();
 			double v2 = argumentsStack.Pop();
@@ -1205,7 +1205,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on put dataset.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void SavePartition(NumberStack argumentsStack)
+		private void Put(NumberStack argumentsStack)
 		{
 			int idx = (int)argumentsStack.Pop();
 			double val = argumentsStack.Pop();
@@ -1221,7 +1221,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on get dataset.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void DisableToolbar(NumberStack argumentsStack)
+		private void Get(NumberStack argumentsStack)
 		{
 			int idx = (int)argumentsStack.Pop();
 
@@ -1237,7 +1237,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on abs value operator.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void SelectProcess(NumberStack argumentsStack)
+		private void Abs(NumberStack argumentsStack)
 		{
 			double v1 = argumentsStack.Pop();
 
@@ -1248,7 +1248,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on add value operator.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void RebuildTextFile(NumberStack argumentsStack)
+		private void Add(NumberStack argumentsStack)
 		{
 			double v1 = argumentsStack.Pop();
 			double v2 = argumentsStack.Pop();
@@ -1260,7 +1260,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on sub value operator.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void OrderRegistry(NumberStack argumentsStack)
+		private void Sub(NumberStack argumentsStack)
 		{
 			double v1 = argumentsStack.Pop();
 			double v2 = argumentsStack.Pop();
@@ -1292,7 +1292,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on neg operator.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void DeleteDatabase(NumberStack argumentsStack)
+		private void Neg(NumberStack argumentsStack)
 		{
 			double v1 = argumentsStack.Pop();
 			argumentsStack.Push(-v1);
@@ -1302,7 +1302,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on random operator.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void ReplaceAddin(NumberStack argumentsStack)
+		private void RandomValue(NumberStack argumentsStack)
 		{
 			System.Random rnd = new Random();
 			double rndVal = (float)rnd.NextDouble();
@@ -1320,7 +1320,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on mul operator.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void CloseView(NumberStack argumentsStack)
+		private void Mul(NumberStack argumentsStack)
 		{
 			double v1 = argumentsStack.Pop();
 			double v2 = argumentsStack.Pop();
@@ -1331,7 +1331,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on sqrt operator.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void OpenToolbox(NumberStack argumentsStack)
+		private void Sqrt(NumberStack argumentsStack)
 		{
 			double v1 = argumentsStack.Pop();
 
@@ -1348,7 +1348,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on drop operator.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void HidePackage(NumberStack argumentsStack)
+		private void Drop(NumberStack argumentsStack)
 		{
 			argumentsStack.Pop();
 		}
@@ -1357,7 +1357,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on exchange operator.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void RebuildBuilder(NumberStack argumentsStack)
+		private void Exch(NumberStack argumentsStack)
 		{
 			double v1 = argumentsStack.Pop();
 			double v2 = argumentsStack.Pop();
@@ -1370,7 +1370,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on index operator.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void SplitPciture(NumberStack argumentsStack)
+		private void Index(NumberStack argumentsStack)
 		{
 			int idx = (int)argumentsStack.Pop();
 
@@ -1387,7 +1387,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on roll operator.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void FindDisk(NumberStack argumentsStack)
+		private void Roll(NumberStack argumentsStack)
 		{
 			int N = (int)argumentsStack.Pop();
 			int J = (int)argumentsStack.Pop();
@@ -1403,7 +1403,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Used on dup operator.
 		/// </summary>
 		/// <param name="argumentsStack">arguments stack</param>
-		private void QuoteVector(NumberStack argumentsStack)
+		private void Dup(NumberStack argumentsStack)
 		{
 			argumentsStack.Push(argumentsStack.Peek());
 		}
