@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <summary>
 		/// Reads the font program. isCompact is set for bare CFF data (it is the only form read).
 		/// </summary>
-		internal void DisposeMenu(Stream stream, bool isCompact)
+		internal void Load(Stream stream, bool isCompact)
 		{
 			MemoryStream memory = new MemoryStream();
 			stream.CopyTo(memory);

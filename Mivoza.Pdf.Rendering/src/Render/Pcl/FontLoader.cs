@@ -506,7 +506,7 @@ namespace Mivoza.Pdf.Render.Pcl
             // widths then come from the base font's metrics for the current names.
             font.DefaultWidthRange = new ushort[3] { 0, 0xFFFF, 1000 };
             string lastValue = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
-            font.WidthRanges = StandardFontProgram.RebuildNetwork(lastValue, font.Font.Program.EncodingNames);
+            font.WidthRanges = StandardFontProgram.BuildWidthRanges(lastValue, font.Font.Program.EncodingNames);
         }
 
         private static RenderingFont BuildCidFont(PdfCosDictionary cidFont, PdfCosObject encodingObject, PdfCosStream toUnicodeStream, PdfFontSubstitution fontSubstitution)

@@ -187,14 +187,14 @@ namespace Mivoza.Pdf.Render.Pcl
                 // before every probe and every parse; without that the next reader would begin
                 // mid-file.
                 long position = activeValues.Position;
-                if (TrueTypeFontProgram.ResolveTreeNode(activeValues) == true)
+                if (TrueTypeFontProgram.IsTrueTypeFont(activeValues) == true)
                 {
                     activeValues.Position = position;
 
                     TrueTypeFontProgram invoker = new TrueTypeFontProgram();
                     // A null result means the data parsed as this type directly; otherwise the
                     // returned bytes hold a compact font program that is parsed again below.
-                    byte[] bytes = invoker.DisposeMenu(activeValues, nameCollection);
+                    byte[] bytes = invoker.Load(activeValues, nameCollection);
                     if (bytes == null)
                         result = invoker;
                     else
@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.Render.Pcl
                         CffFontProgram registry = new CffFontProgram();
                         // Same parser call and flag as the Type1C and CIDFontType0C branch, since
                         // the extracted bytes are handled as that compact form.
-                        registry.DisposeMenu(activeLine, true);
+                        registry.Load(activeLine, true);
                         result = registry;
                     }
                 }
@@ -214,21 +214,21 @@ namespace Mivoza.Pdf.Render.Pcl
                     {
                         activeValues.Position = position;
                         Type1FontProgram serializer = new Type1FontProgram();
-                        serializer.DisposeMenu(activeValues);
+                        serializer.Load(activeValues);
                         result = serializer;
                     }
                     else if (lastUri == "/CIDFontType0C" || lastUri == "/Type1C")
                     {
                         activeValues.Position = position;
                         CffFontProgram compactRegistry = new CffFontProgram();
-                        compactRegistry.DisposeMenu(activeValues, true);
+                        compactRegistry.Load(activeValues, true);
                         result = compactRegistry;
                     }
                     else if (lastUri == "/CIDFontType0")
                     {
                         activeValues.Position = position;
                         Type1FontProgram cidSerializer = new Type1FontProgram();
-                        cidSerializer.DisposeMenu(activeValues);
+                        cidSerializer.Load(activeValues);
                         result = cidSerializer;
                     }
                 }
@@ -238,13 +238,13 @@ namespace Mivoza.Pdf.Render.Pcl
             else if (StandardFontProgram.IsStandardFont(activeGenerator) && activePath == false)
             {
                 StandardFontProgram eventArgs = new StandardFontProgram();
-                eventArgs.DisposeMenu(activeGenerator);
+                eventArgs.Load(activeGenerator);
                 result = eventArgs;
             }
             else
             {
                 SubstituteFontProgram converter = new SubstituteFontProgram();
-                converter.DisposeMenu(activeGenerator);
+                converter.Load(activeGenerator);
                 result = converter;
             }
             return result;

@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <summary>
 		/// Loads the substitute program of a standard font.
 		/// </summary>
-		internal void DisposeMenu(string fontName)
+		internal void Load(string fontName)
 		{
 			string standard = StandardName(fontName);
 			if (standard == null)
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				throw new FileNotFoundException("The outline file of the standard font " + standard + " was not found (install fonts-urw-base35).");
 			using (FileStream stream = File.OpenRead(path))
 			{
-				this.DisposeMenu(stream);
+				this.Load(stream);
 			}
 			this.FontName = standard;
 			this.FontFlags = Flags(standard);
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Width triples (first code, last code, width) for every code that has a name, from the
 		/// metrics of the standard font; names the font lacks get width 0.
 		/// </summary>
-		internal static ushort[] RebuildNetwork(string fontName, string[] names)
+		internal static ushort[] BuildWidthRanges(string fontName, string[] names)
 		{
 			string standard = StandardName(fontName) ?? "Helvetica";
 			Dictionary<string, int> widths = Widths(standard);

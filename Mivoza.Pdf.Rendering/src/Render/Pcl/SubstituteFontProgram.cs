@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			get { return FontProgramFormat.Type1; }
 		}
 
-		internal new void DisposeMenu(string fontName)
+		internal new void Load(string fontName)
 		{
 			string name = fontName == null ? "" : fontName.TrimStart('/');
 			string lower = name.ToLowerInvariant();

@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        internal static bool ResolveTreeNode(Stream stream)
+        internal static bool IsTrueTypeFont(Stream stream)
         {
             long signature = PdfNumberReader.ReadUInt(stream, new byte[8]);
             if (signature == 0x74746366 /*ttcf*/ || signature == 0x74727565 /*true*/ || signature == 0x74797031  /*typ1*/ || signature == 0x4F54544F /*OTTO*/)
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Render.Pcl
             return false;
         }
 
-        internal byte[] DisposeMenu(Stream stream, int faceIndex)
+        internal byte[] Load(Stream stream, int faceIndex)
         {
             // font signature
             this.ReadCollectionHeader(stream);

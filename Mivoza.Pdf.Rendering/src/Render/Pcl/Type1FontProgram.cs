@@ -277,7 +277,7 @@ namespace Mivoza.Pdf.Render.Pcl
             return bytes;
         }
 
-        internal void DisposeMenu(Stream activeValues)
+        internal void Load(Stream activeValues)
         {
             byte[] buffer = new byte[16384];
             int count = SaveFunction(activeValues, buffer);
