@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Render.Pcl
 						Array.Copy(color, colorOffset, paint, 0, paint.Length);
 					}
 					if (surfaceChannels == 2 || surfaceChannels == 4)
-						SurfaceCompositor.NavigateClient(surface, bounds.X1, y, coverage, 0, surfaceChannels, width, paint);
+						SurfaceCompositor.FillSpanWithCoverage(surface, bounds.X1, y, coverage, 0, surfaceChannels, width, paint);
 				}
 				else
 				{

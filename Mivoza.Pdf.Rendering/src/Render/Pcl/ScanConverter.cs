@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				}
 				else if (channels == 2 || channels == 4)
 				{
-					SurfaceCompositor.NavigateClient(surface, area.X1 + first, y, coverage, first, channels, count, color);
+					SurfaceCompositor.FillSpanWithCoverage(surface, area.X1 + first, y, coverage, first, channels, count, color);
 				}
 				else
 				{

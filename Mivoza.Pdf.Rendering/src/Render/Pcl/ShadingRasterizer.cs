@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Render.Pcl
 						resultSurface.SetPixel(x - resultSurface.Bounds.X1, y - resultSurface.Bounds.Y1, targetPixel, 0);
 					}
 				}
-				SurfaceCompositor.Build(surface, resultSurface, 255, data);
+				SurfaceCompositor.CompositeSurface(surface, resultSurface, 255, data);
 			}
 		}
 

@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Render.Pcl
 {
 	internal class SurfaceCompositor
 	{
-		internal static void Build(PdfRenderingSurface activeValues, PdfRenderingSurface lastUri, int activeGenerator,  byte[] nameCollection) 
+		internal static void CompositeSurface(PdfRenderingSurface activeValues, PdfRenderingSurface lastUri, int activeGenerator,  byte[] nameCollection) 
 		{
 
 			// Find destination rectangle
@@ -29,12 +29,12 @@ namespace Mivoza.Pdf.Render.Pcl
 			while (nrows-- > 0) 
 			{
 				lastUri.GetSpan(x - lastUri.X, y - lastUri.Y, ncols, scanlineMem, 0);
-				InsertClient(activeValues, x, y, scanlineMem, 0, activeValues.ChannelCount, ncols, activeGenerator, nameCollection);
+				BlendSpan(activeValues, x, y, scanlineMem, 0, activeValues.ChannelCount, ncols, activeGenerator, nameCollection);
 				y++;
 			}
 		}
 
-		internal static void SplitPage(PdfRenderingSurface activeValues, PdfRenderingSurface lastUri, int activeGenerator, int nameCollection, byte[] activePath) 
+		internal static void CompositeSurfaceAt(PdfRenderingSurface activeValues, PdfRenderingSurface lastUri, int activeGenerator, int nameCollection, byte[] activePath) 
 		{
 			// Find destination rectangle
 			int x, y, nrows, ncols;
@@ -63,17 +63,17 @@ namespace Mivoza.Pdf.Render.Pcl
 				lastUri.GetSpan(x - lastUri.X - activeGenerator, y - lastUri.Y - nameCollection, ncols, scanlineMem, 0);
 				if (activeValues.ColorSpace != null)
 				{
-					NavigateClient(activeValues, x, y, scanlineMem, 0, activeValues.ChannelCount, ncols, activePath);
+					FillSpanWithCoverage(activeValues, x, y, scanlineMem, 0, activeValues.ChannelCount, ncols, activePath);
 				}
 				else
 				{
-					InsertClient(activeValues, x, y, scanlineMem, 0, activeValues.ChannelCount, ncols, 255, activePath);
+					BlendSpan(activeValues, x, y, scanlineMem, 0, activeValues.ChannelCount, ncols, 255, activePath);
 				}
 				y++;
 			}
 		}
 
-		internal static void PrintServer(PdfRenderingSurface activeValues, PdfRenderingSurface lastUri, int activeGenerator, BoundingBox nameCollection, byte[] activePath) 
+		internal static void CompositeSurfaceInRect(PdfRenderingSurface activeValues, PdfRenderingSurface lastUri, int activeGenerator, BoundingBox nameCollection, byte[] activePath) 
 		{
 			// Find destination rectangle
 			BoundingBox.Intersect(nameCollection, activeValues.Bounds, ref nameCollection);
@@ -95,13 +95,13 @@ namespace Mivoza.Pdf.Render.Pcl
 			while (nrows-- > 0) 
 			{
 				lastUri.GetSpan(x - lastUri.X, y - lastUri.Y, ncols, scanlineMem, 0);
-				InsertClient(activeValues, x, y, scanlineMem, 0, activeValues.ChannelCount, ncols, activeGenerator, activePath);
+				BlendSpan(activeValues, x, y, scanlineMem, 0, activeValues.ChannelCount, ncols, activeGenerator, activePath);
 				y++;
 			}
 
 		}
 
-		internal static void NavigateClient(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, int nextMessage, byte[] rootOutput) 
+		internal static void FillSpanWithCoverage(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, int nextMessage, byte[] rootOutput) 
 		{
 			switch (optionsDisposed) 
 			{
@@ -109,11 +109,11 @@ namespace Mivoza.Pdf.Render.Pcl
 					throw new NotImplementedException();
 
 				case 2:
-					OrderDrive(activeValues, lastUri, activeGenerator, nameCollection, activePath, nextMessage, rootOutput);
+					FillSpanWithCoverage2(activeValues, lastUri, activeGenerator, nameCollection, activePath, nextMessage, rootOutput);
 					break;
 
 				case 4:
-					ChangeToolbar(activeValues, lastUri, activeGenerator, nameCollection, activePath, nextMessage, rootOutput);
+					FillSpanWithCoverage4(activeValues, lastUri, activeGenerator, nameCollection, activePath, nextMessage, rootOutput);
 					break;
 
                 default:
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		internal static void OrderDrive(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, byte[] nextMessage)
+		internal static void FillSpanWithCoverage2(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, byte[] nextMessage)
 		{
 			// Coverage is widened from 0..255 to 0..256 by adding the top bit, so 255 becomes 256
 			// and a later shift by 8 acts as an exact divide. For example, 255 + (255 >> 7) = 256
@@ -164,10 +164,10 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.SetSpan(lastUri - activeValues.X, activeGenerator - activeValues.Y, optionsDisposed, desBuffer, 0);
 		}
 
-		internal static void ChangeToolbar(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, byte[] nextMessage)
+		internal static void FillSpanWithCoverage4(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, byte[] nextMessage)
 		{
-			// ChangeToolbar reads the colour as three components plus a coverage byte at index 3.
-			// The same widening to 0..256 is used as in OrderDrive.
+			// FillSpanWithCoverage4 reads the colour as three components plus a coverage byte at index 3.
+			// The same widening to 0..256 is used as in FillSpanWithCoverage2.
 			int covers = nextMessage[3] + (nextMessage[3] >> 7);
 			int sourceFirst = nextMessage[0];
 			int sourceSecond = nextMessage[1];
@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				maskAlpha = ((maskAlpha + (maskAlpha >> 7)) * covers) >> 8;
 				if (maskAlpha > 0)
 				{
-					// The test uses < 256 where OrderDrive uses != 256. Both reach the copy branch
+					// The test uses < 256 where FillSpanWithCoverage2 uses != 256. Both reach the copy branch
 					// only when maskAlpha is exactly 256, because the product cannot go higher.
 					if (maskAlpha < 256)
 					{
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.SetSpan(lastUri - activeValues.X, activeGenerator - activeValues.Y, optionsDisposed, desBuffer, 0);
 		}
 
-		internal static void InsertClient(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, int nextMessage, int rootOutput, byte[] parentUri)
+		internal static void BlendSpan(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, int nextMessage, int rootOutput, byte[] parentUri)
 		{
 
 			// Exactly 255 opacity takes the premultiplied source-over path. Zero or negative
@@ -219,19 +219,19 @@ namespace Mivoza.Pdf.Render.Pcl
 				switch (optionsDisposed)
 				{
 					case 1:
-						CheckQueue(activeValues, lastUri, activeGenerator, nameCollection, activePath, nextMessage, parentUri);
+						SourceOverSpan1(activeValues, lastUri, activeGenerator, nameCollection, activePath, nextMessage, parentUri);
 						break;
 
 					case 2:
-						OrderProcess(activeValues, lastUri, activeGenerator, nameCollection, activePath, nextMessage, parentUri);
+						SourceOverSpan2(activeValues, lastUri, activeGenerator, nameCollection, activePath, nextMessage, parentUri);
 						break;
 
 					case 4:
-						RegisterXmlFile(activeValues, lastUri, activeGenerator, nameCollection, activePath, nextMessage, parentUri);
+						SourceOverSpan4(activeValues, lastUri, activeGenerator, nameCollection, activePath, nextMessage, parentUri);
 						break;
 
 					default:
-						InsertActivity(activeValues, lastUri, activeGenerator, nameCollection, activePath, optionsDisposed, nextMessage, parentUri);
+						SourceOverSpanN(activeValues, lastUri, activeGenerator, nameCollection, activePath, optionsDisposed, nextMessage, parentUri);
 						break;
 				}
 			}
@@ -242,22 +242,22 @@ namespace Mivoza.Pdf.Render.Pcl
 					switch (optionsDisposed)
 					{
 						case 2:
-							ReplaceDatabase(activeValues, lastUri, activeGenerator, nameCollection, activePath, nextMessage, rootOutput, parentUri);
+							SourceOverSpanWithOpacity2(activeValues, lastUri, activeGenerator, nameCollection, activePath, nextMessage, rootOutput, parentUri);
 							break;
 
 						case 4:
-							SelectConfig(activeValues, lastUri, activeGenerator, nameCollection, activePath, nextMessage, rootOutput, parentUri);
+							SourceOverSpanWithOpacity4(activeValues, lastUri, activeGenerator, nameCollection, activePath, nextMessage, rootOutput, parentUri);
 							break;
 
 						default:
-							HidePage(activeValues, lastUri, activeGenerator, nameCollection, activePath, optionsDisposed, nextMessage, rootOutput, parentUri);
+							SourceOverSpanWithOpacityN(activeValues, lastUri, activeGenerator, nameCollection, activePath, optionsDisposed, nextMessage, rootOutput, parentUri);
 							break;
 					}
 				}
 			}
 		}
 
-		internal static void CheckQueue(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, byte[] nextMessage)
+		internal static void SourceOverSpan1(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, byte[] nextMessage)
 		{
 			int covers = 0;
 			int index = 0;
@@ -281,7 +281,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.SetSpan(lastUri - activeValues.X, activeGenerator - activeValues.Y, optionsDisposed, nextMessage, 0);
 		}
 
-		internal static void OrderProcess(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, byte[] nextMessage)
+		internal static void SourceOverSpan2(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, byte[] nextMessage)
 		{
 			int covers = 0;
 			int index = 0;
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.SetSpan(lastUri - activeValues.X, activeGenerator - activeValues.Y, optionsDisposed, nextMessage, 0);
 		}
 
-		internal static void RegisterXmlFile(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, byte[] nextMessage)
+		internal static void SourceOverSpan4(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, byte[] nextMessage)
 		{
 			int covers = 0;
 			int index = 0;
@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			activeValues.SetSpan(lastUri - activeValues.X, activeGenerator - activeValues.Y, optionsDisposed, nextMessage, 0);
 		}
 
-		internal static void InsertActivity(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, int nextMessage, byte[] rootOutput)
+		internal static void SourceOverSpanN(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, int nextMessage, byte[] rootOutput)
 		{
 			int covers = 0;
 			int index = 0;
@@ -357,7 +357,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		internal static void ReplaceDatabase(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, int nextMessage, byte[] rootOutput)
+		internal static void SourceOverSpanWithOpacity2(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, int nextMessage, byte[] rootOutput)
 		{
 			// The constant opacity is widened once, outside the loop, so every pixel uses the same
 			// 0..256 scale.
@@ -383,7 +383,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		internal static void SelectConfig(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, int nextMessage, byte[] rootOutput)
+		internal static void SourceOverSpanWithOpacity4(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, int nextMessage, byte[] rootOutput)
 		{
 			nextMessage = BlendMath.WidenAlpha(nextMessage);
 			int maskAlpha = 0;
@@ -407,7 +407,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		internal static void HidePage(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, int nextMessage, int rootOutput, byte[] parentUri)
+		internal static void SourceOverSpanWithOpacityN(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, int nextMessage, int rootOutput, byte[] parentUri)
 		{
 			int index = 0;
 			rootOutput = BlendMath.WidenAlpha(rootOutput);
@@ -417,7 +417,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			while (nextMessage-- > 0)
 			{
 				// Generic-channel version of the opacity blend. It uses the same split scratch
-				// buffer as InsertActivity: the input is read at offset 128 and the output written
+				// buffer as SourceOverSpanN: the input is read at offset 128 and the output written
 				// at offset 0.
 				helperMask = BlendMath.ScaleByAlpha(nameCollection[activePath + optionsDisposed - 1], rootOutput);
 				index = 0;
@@ -437,7 +437,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		internal static void ToggleDrive(PdfRenderingSurface activeValues, PdfRenderingSurface lastUri, PdfRenderingSurface activeGenerator)
+		internal static void CompositeSurfaceWithMask(PdfRenderingSurface activeValues, PdfRenderingSurface lastUri, PdfRenderingSurface activeGenerator)
 		{
             // Find destination rectangle
             BoundingBox rect = BoundingBox.Intersect(activeValues.Bounds, lastUri.Bounds);
@@ -457,30 +457,30 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			while (nrows-- > 0)
 			{
-				OpenDialog(activeValues, lastUri, activeGenerator, x, y, destStride, ncols);
+				CompositeMaskedSpan(activeValues, lastUri, activeGenerator, x, y, destStride, ncols);
 				y++;
 			}
 		}
 
-		static internal void OpenDialog(PdfRenderingSurface activeValues, PdfRenderingSurface lastUri, PdfRenderingSurface activeGenerator, int nameCollection, int activePath, int optionsDisposed, int nextMessage)
+		static internal void CompositeMaskedSpan(PdfRenderingSurface activeValues, PdfRenderingSurface lastUri, PdfRenderingSurface activeGenerator, int nameCollection, int activePath, int optionsDisposed, int nextMessage)
 		{
 			switch (optionsDisposed)
 			{
 				case 2:
-					CleanStub(activeValues, lastUri, activeGenerator, nameCollection, activePath, nextMessage);
+					CompositeMaskedSpan2(activeValues, lastUri, activeGenerator, nameCollection, activePath, nextMessage);
 					break;
 
 				case 4:
-					LoadSolution(activeValues, lastUri, activeGenerator, nameCollection, activePath, nextMessage);
+					CompositeMaskedSpan4(activeValues, lastUri, activeGenerator, nameCollection, activePath, nextMessage);
 					break;
 
 				default:
-					NavigateTreeNode(activeValues, lastUri, activeGenerator, nameCollection, activePath, optionsDisposed, nextMessage);
+					CompositeMaskedSpanN(activeValues, lastUri, activeGenerator, nameCollection, activePath, optionsDisposed, nextMessage);
 					break;
 			}
 		}
 
-		static internal void CleanStub(PdfRenderingSurface activeValues, PdfRenderingSurface lastUri, PdfRenderingSurface activeGenerator, int nameCollection, int activePath, int optionsDisposed)
+		static internal void CompositeMaskedSpan2(PdfRenderingSurface activeValues, PdfRenderingSurface lastUri, PdfRenderingSurface activeGenerator, int nameCollection, int activePath, int optionsDisposed)
 		{
 			byte[] bytesSource = new byte[2];
 			byte[] bytesTarget = new byte[2];
@@ -514,7 +514,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		static internal void LoadSolution(PdfRenderingSurface activeValues, PdfRenderingSurface lastUri, PdfRenderingSurface activeGenerator, int nameCollection, int activePath, int optionsDisposed)
+		static internal void CompositeMaskedSpan4(PdfRenderingSurface activeValues, PdfRenderingSurface lastUri, PdfRenderingSurface activeGenerator, int nameCollection, int activePath, int optionsDisposed)
 		{
 			int color;
 			int covers;
@@ -563,8 +563,8 @@ namespace Mivoza.Pdf.Render.Pcl
 					}
 				}
 				maskPosition++;
-				// The positions step by 4 whatever InsertActivity reports. This routine is reached
-				// only through OpenDialog's case 4.
+				// The positions step by 4 whatever ChannelCount reports. This routine is reached
+				// only through CompositeMaskedSpan's case 4.
 				sourcePosition += 4;
 				targetPosition += 4;
 			}
@@ -572,7 +572,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			// Set destination pixel
 			activeValues.SetSpan(nameCollection - activeValues.X, activePath - activeValues.Y, optionsDisposed, targetPixel, 0);
 		}
-		static internal void NavigateTreeNode(PdfRenderingSurface activeValues, PdfRenderingSurface lastUri, PdfRenderingSurface activeGenerator, int nameCollection, int activePath, int optionsDisposed, int nextMessage)
+		static internal void CompositeMaskedSpanN(PdfRenderingSurface activeValues, PdfRenderingSurface lastUri, PdfRenderingSurface activeGenerator, int nameCollection, int activePath, int optionsDisposed, int nextMessage)
 		{
 			int color;
 			int covers;
@@ -585,7 +585,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			{
 				color_index = 0;
 				// These coordinates are passed without subtracting the surface origin, unlike
-				// CleanStub and LoadSolution.
+				// CompositeMaskedSpan2 and CompositeMaskedSpan4.
 				int rez = lastUri.GetPixel(nameCollection, activePath, sourceBuffer, 0);
 				activeValues.GetPixel(nameCollection, activePath, destinationBuffer, 0);
 				int rez2 = activeGenerator.GetPixel(nameCollection, activePath, maskBuffer, 0);
@@ -614,7 +614,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		internal static void RegisterBookmark(PdfRenderingSurface activeValues, PdfRenderingSurface lastUri, int activeGenerator, byte[] nameCollection, PdfBlendMode activePath)
+		internal static void CompositeSurfaceWithBlendMode(PdfRenderingSurface activeValues, PdfRenderingSurface lastUri, int activeGenerator, byte[] nameCollection, PdfBlendMode activePath)
 		{
 			// Find destination rectangle
 			int x, y, nrows, ncols;
@@ -639,7 +639,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				while (nrows-- > 0)
 				{
 					lastUri.GetSpan(x - lastUri.X, y - lastUri.Y, ncols, scanlineMem, 0);
-					HideOptions(activeValues, x, y, scanlineMem, 0, ncols, activePath, nameCollection);
+					BlendNonSeparableSpan(activeValues, x, y, scanlineMem, 0, ncols, activePath, nameCollection);
 					y++;
 				}
 			}
@@ -648,7 +648,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				while (nrows-- > 0)
 				{
 					lastUri.GetSpan(x - lastUri.X, y - lastUri.Y, ncols, scanlineMem, 0);
-					PublishNode(activeValues, x, y, scanlineMem, 0, ncols, activePath, nameCollection);
+					BlendSeparableSpan(activeValues, x, y, scanlineMem, 0, ncols, activePath, nameCollection);
 					y++;
 				}
 			}
@@ -658,7 +658,7 @@ namespace Mivoza.Pdf.Render.Pcl
         // and at http://www.w3.org/TR/2006/WD-SVGCompositing-20060918/ - W3C 
         // The data format is premultiplied Alpha (i.e. color components are premultiplied with Alpha) 
 
-		internal static void PublishNode(PdfRenderingSurface activeValues, int lastUri, int activeGenerator,  byte[] nameCollection, int activePath, int optionsDisposed, PdfBlendMode nextMessage, byte[] rootOutput)
+		internal static void BlendSeparableSpan(PdfRenderingSurface activeValues, int lastUri, int activeGenerator,  byte[] nameCollection, int activePath, int optionsDisposed, PdfBlendMode nextMessage, byte[] rootOutput)
 		{
 			// Here layerAlpha holds bytes per pixel, not an alpha value. Alpha is taken as the
 			// last byte of each pixel.
@@ -764,7 +764,7 @@ namespace Mivoza.Pdf.Render.Pcl
         // This function handles the non-separable blend modes for 4 byte per pixel surfaces.
         // The data format is premultiplied Alpha (i.e. color components are premultiplied with Alpha) 
 
-		internal static void HideOptions(PdfRenderingSurface activeValues, int lastUri, int activeGenerator,  byte[] nameCollection, int activePath, int optionsDisposed, PdfBlendMode nextMessage, byte[] rootOutput)
+		internal static void BlendNonSeparableSpan(PdfRenderingSurface activeValues, int lastUri, int activeGenerator,  byte[] nameCollection, int activePath, int optionsDisposed, PdfBlendMode nextMessage, byte[] rootOutput)
 		{
 			// Get destination buffer containing span of pixels
 			activeValues.GetSpan(lastUri - activeValues.X, activeGenerator - activeValues.Y, optionsDisposed, rootOutput, 0);

@@ -406,7 +406,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     if (childSurface != null && mainSurface != null)
                     {
                         PdfRenderingSurface memSurface = m_currentSurface;
-                        SurfaceCompositor.ToggleDrive(mainSurface, memSurface, childSurface);
+                        SurfaceCompositor.CompositeSurfaceWithMask(mainSurface, memSurface, childSurface);
                         m_currentSurface = mainSurface;
                     }
                 }
@@ -469,7 +469,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             if (node.Alpha < 1)
             {
-                SurfaceCompositor.Build(m_currentSurface, helper, (int)(node.Alpha * 255d), m_argbByteColor);
+                SurfaceCompositor.CompositeSurface(m_currentSurface, helper, (int)(node.Alpha * 255d), m_argbByteColor);
             }
 
             if (disableNode)
@@ -867,7 +867,7 @@ namespace Mivoza.Pdf.Render.Pcl
                         shallow.Bounds.X2 < bounds.X1 || shallow.Bounds.X1 > bounds.X2)
                         continue;
 
-                    SurfaceCompositor.PrintServer(m_currentSurface, shallow,
+                    SurfaceCompositor.CompositeSurfaceInRect(m_currentSurface, shallow,
                         255, bounds, m_argbByteColor);
                 }
             }
@@ -1068,7 +1068,7 @@ namespace Mivoza.Pdf.Render.Pcl
                             m_nextFrame = newState.RestoreFrame;
                             m_currentSurface = newState.RestoreSurface;
 
-                            SurfaceCompositor.RegisterBookmark(m_currentSurface, child,
+                            SurfaceCompositor.CompositeSurfaceWithBlendMode(m_currentSurface, child,
                                 (int)(child.Alpha * 255d + 0.5),
                         m_argbByteColor, blendMode);
                         }
@@ -1149,7 +1149,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     m_nextFrame = newState.RestoreFrame;
                     m_currentSurface = newState.RestoreSurface;
 
-                    SurfaceCompositor.Build(m_currentSurface, child,
+                    SurfaceCompositor.CompositeSurface(m_currentSurface, child,
                         (int)(child.Alpha * 255d + 0.5),
             m_argbByteColor);
                 }
@@ -1196,7 +1196,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
                     if (glyphQueue[j].BitmapGlyph != null)
                     {
-                        SurfaceCompositor.SplitPage(m_currentSurface, glyphQueue[j].BitmapGlyph,
+                        SurfaceCompositor.CompositeSurfaceAt(m_currentSurface, glyphQueue[j].BitmapGlyph,
                             valx, valy, m_argbByteColor);
                     }
                 }
