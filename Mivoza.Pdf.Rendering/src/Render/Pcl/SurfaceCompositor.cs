@@ -8,12 +8,12 @@ namespace Mivoza.Pdf.Render.Pcl
 {
 	internal class SurfaceCompositor
 	{
-		internal static void CompositeSurface(PdfRenderingSurface activeValues, PdfRenderingSurface lastUri, int activeGenerator,  byte[] nameCollection) 
+		internal static void CompositeSurface(PdfRenderingSurface destination, PdfRenderingSurface source, int opacity,  byte[] buffer) 
 		{
 
 			// Find destination rectangle
 			int x, y, nrows, ncols;
-			BoundingBox rect = BoundingBox.Intersect(activeValues.Bounds, lastUri.Bounds);
+			BoundingBox rect = BoundingBox.Intersect(destination.Bounds, source.Bounds);
 			x = rect.X1;
 			y = rect.Y1;
 			ncols = rect.X2 - rect.X1;
@@ -21,29 +21,29 @@ namespace Mivoza.Pdf.Render.Pcl
 			if ((ncols | nrows) == 0)
 				return;
 
-			int destStride = lastUri.ChannelCount * ncols;
+			int destStride = source.ChannelCount * ncols;
 
 			// Allocate memory for certain rows (optimal for performance)
 			byte[] scanlineMem = new byte[destStride];
 
 			while (nrows-- > 0) 
 			{
-				lastUri.GetSpan(x - lastUri.X, y - lastUri.Y, ncols, scanlineMem, 0);
-				BlendSpan(activeValues, x, y, scanlineMem, 0, activeValues.ChannelCount, ncols, activeGenerator, nameCollection);
+				source.GetSpan(x - source.X, y - source.Y, ncols, scanlineMem, 0);
+				BlendSpan(destination, x, y, scanlineMem, 0, destination.ChannelCount, ncols, opacity, buffer);
 				y++;
 			}
 		}
 
-		internal static void CompositeSurfaceAt(PdfRenderingSurface activeValues, PdfRenderingSurface lastUri, int activeGenerator, int nameCollection, byte[] activePath) 
+		internal static void CompositeSurfaceAt(PdfRenderingSurface destination, PdfRenderingSurface source, int offsetX, int offsetY, byte[] color) 
 		{
 			// Find destination rectangle
 			int x, y, nrows, ncols;
-			BoundingBox rect = new BoundingBox(lastUri.Bounds);
-			rect.X1 += activeGenerator;
-			rect.Y1 += nameCollection;
-			rect.X2 += activeGenerator;
-			rect.Y2 += nameCollection;
-			rect = BoundingBox.Intersect(rect, activeValues.Bounds);
+			BoundingBox rect = new BoundingBox(source.Bounds);
+			rect.X1 += offsetX;
+			rect.Y1 += offsetY;
+			rect.X2 += offsetX;
+			rect.Y2 += offsetY;
+			rect = BoundingBox.Intersect(rect, destination.Bounds);
 
 			x = rect.X1;
 			y = rect.Y1;
@@ -53,67 +53,67 @@ namespace Mivoza.Pdf.Render.Pcl
 			if (ncols == 0 || nrows == 0)
 				return;
 
-			int destStride = lastUri.ChannelCount * ncols;
+			int destStride = source.ChannelCount * ncols;
 
 			// Allocate memory for certain rows (optimal for performance)
 			byte[] scanlineMem = new byte[destStride];
 
 			while (nrows-- > 0) 
 			{
-				lastUri.GetSpan(x - lastUri.X - activeGenerator, y - lastUri.Y - nameCollection, ncols, scanlineMem, 0);
-				if (activeValues.ColorSpace != null)
+				source.GetSpan(x - source.X - offsetX, y - source.Y - offsetY, ncols, scanlineMem, 0);
+				if (destination.ColorSpace != null)
 				{
-					FillSpanWithCoverage(activeValues, x, y, scanlineMem, 0, activeValues.ChannelCount, ncols, activePath);
+					FillSpanWithCoverage(destination, x, y, scanlineMem, 0, destination.ChannelCount, ncols, color);
 				}
 				else
 				{
-					BlendSpan(activeValues, x, y, scanlineMem, 0, activeValues.ChannelCount, ncols, 255, activePath);
+					BlendSpan(destination, x, y, scanlineMem, 0, destination.ChannelCount, ncols, 255, color);
 				}
 				y++;
 			}
 		}
 
-		internal static void CompositeSurfaceInRect(PdfRenderingSurface activeValues, PdfRenderingSurface lastUri, int activeGenerator, BoundingBox nameCollection, byte[] activePath) 
+		internal static void CompositeSurfaceInRect(PdfRenderingSurface destination, PdfRenderingSurface source, int opacity, BoundingBox rect, byte[] buffer) 
 		{
 			// Find destination rectangle
-			BoundingBox.Intersect(nameCollection, activeValues.Bounds, ref nameCollection);
-			BoundingBox.Intersect(nameCollection, lastUri.Bounds, ref nameCollection);
+			BoundingBox.Intersect(rect, destination.Bounds, ref rect);
+			BoundingBox.Intersect(rect, source.Bounds, ref rect);
 
-			int x = nameCollection.X1;
-			int y = nameCollection.Y1;
-			int ncols = nameCollection.X2 - nameCollection.X1;
-			int nrows = nameCollection.Y2 - nameCollection.Y1;
+			int x = rect.X1;
+			int y = rect.Y1;
+			int ncols = rect.X2 - rect.X1;
+			int nrows = rect.Y2 - rect.Y1;
 
 			if (ncols == 0 || nrows == 0)
 				return; 
 
-			int destStride = lastUri.ChannelCount * ncols;
+			int destStride = source.ChannelCount * ncols;
 
 			// Allocate memory for certain rows (optimal for performance)
 			byte[] scanlineMem = new byte[destStride];
 
 			while (nrows-- > 0) 
 			{
-				lastUri.GetSpan(x - lastUri.X, y - lastUri.Y, ncols, scanlineMem, 0);
-				BlendSpan(activeValues, x, y, scanlineMem, 0, activeValues.ChannelCount, ncols, activeGenerator, activePath);
+				source.GetSpan(x - source.X, y - source.Y, ncols, scanlineMem, 0);
+				BlendSpan(destination, x, y, scanlineMem, 0, destination.ChannelCount, ncols, opacity, buffer);
 				y++;
 			}
 
 		}
 
-		internal static void FillSpanWithCoverage(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, int nextMessage, byte[] rootOutput) 
+		internal static void FillSpanWithCoverage(PdfRenderingSurface destination, int x, int y, byte[] coverage, int coverageOffset, int channelCount, int count, byte[] color) 
 		{
-			switch (optionsDisposed) 
+			switch (channelCount) 
 			{
 				case 1:
 					throw new NotImplementedException();
 
 				case 2:
-					FillSpanWithCoverage2(activeValues, lastUri, activeGenerator, nameCollection, activePath, nextMessage, rootOutput);
+					FillSpanWithCoverage2(destination, x, y, coverage, coverageOffset, count, color);
 					break;
 
 				case 4:
-					FillSpanWithCoverage4(activeValues, lastUri, activeGenerator, nameCollection, activePath, nextMessage, rootOutput);
+					FillSpanWithCoverage4(destination, x, y, coverage, coverageOffset, count, color);
 					break;
 
                 default:
@@ -121,22 +121,22 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		internal static void FillSpanWithCoverage2(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, byte[] nextMessage)
+		internal static void FillSpanWithCoverage2(PdfRenderingSurface destination, int x, int y, byte[] coverage, int coverageOffset, int count, byte[] color)
 		{
 			// Coverage is widened from 0..255 to 0..256 by adding the top bit, so 255 becomes 256
 			// and a later shift by 8 acts as an exact divide. For example, 255 + (255 >> 7) = 256
 			// and 128 + 1 = 129.
-			int covers = nextMessage[1] + (nextMessage[1] >> 7);
-			int sourceAlpha = nextMessage[0];
+			int covers = color[1] + (color[1] >> 7);
+			int sourceAlpha = color[0];
 			int maskAlpha = 0;
-			byte[] desBuffer = new byte[optionsDisposed * 2];
+			byte[] desBuffer = new byte[count * 2];
 
 			// Get destination buffer containing span of pixels
-			activeValues.GetSpan(lastUri - activeValues.X, activeGenerator - activeValues.Y, optionsDisposed, desBuffer, 0);
+			destination.GetSpan(x - destination.X, y - destination.Y, count, desBuffer, 0);
 
-			for (int index = 0; index < optionsDisposed; index++)
+			for (int index = 0; index < count; index++)
 			{
-				maskAlpha = nameCollection[activePath++];
+				maskAlpha = coverage[coverageOffset++];
 
 				// Mask and coverage are both widened and then multiplied, so full mask with full
 				// coverage gives (256 * 256) >> 8 = 256. This exact 256 is what selects the
@@ -161,26 +161,26 @@ namespace Mivoza.Pdf.Render.Pcl
 				}
 			}
 			// Set destination buffer containing span of pixels
-			activeValues.SetSpan(lastUri - activeValues.X, activeGenerator - activeValues.Y, optionsDisposed, desBuffer, 0);
+			destination.SetSpan(x - destination.X, y - destination.Y, count, desBuffer, 0);
 		}
 
-		internal static void FillSpanWithCoverage4(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, byte[] nextMessage)
+		internal static void FillSpanWithCoverage4(PdfRenderingSurface destination, int x, int y, byte[] coverage, int coverageOffset, int count, byte[] color)
 		{
 			// FillSpanWithCoverage4 reads the colour as three components plus a coverage byte at index 3.
 			// The same widening to 0..256 is used as in FillSpanWithCoverage2.
-			int covers = nextMessage[3] + (nextMessage[3] >> 7);
-			int sourceFirst = nextMessage[0];
-			int sourceSecond = nextMessage[1];
-			int sourceThird = nextMessage[2];
+			int covers = color[3] + (color[3] >> 7);
+			int sourceFirst = color[0];
+			int sourceSecond = color[1];
+			int sourceThird = color[2];
 			int maskAlpha = 0;
-			byte[] desBuffer = new byte[optionsDisposed * 4];
+			byte[] desBuffer = new byte[count * 4];
 
 			// Get destination buffer containing span of pixels
-			activeValues.GetSpan(lastUri - activeValues.X, activeGenerator - activeValues.Y, optionsDisposed, desBuffer, 0);
+			destination.GetSpan(x - destination.X, y - destination.Y, count, desBuffer, 0);
 
-			for (int index = 0; index < optionsDisposed; index++)
+			for (int index = 0; index < count; index++)
 			{
-				maskAlpha = nameCollection[activePath++];
+				maskAlpha = coverage[coverageOffset++];
 
 				maskAlpha = ((maskAlpha + (maskAlpha >> 7)) * covers) >> 8;
 				if (maskAlpha > 0)
@@ -198,250 +198,250 @@ namespace Mivoza.Pdf.Render.Pcl
 					{
 						// At full weight the colour bytes are copied straight from the colour
 						// array and alpha is forced to 255, skipping the rounding of the lerp.
-						desBuffer[4 * index] = nextMessage[0];
-						desBuffer[4 * index + 1] = nextMessage[1];
-						desBuffer[4 * index + 2] = nextMessage[2];
+						desBuffer[4 * index] = color[0];
+						desBuffer[4 * index + 1] = color[1];
+						desBuffer[4 * index + 2] = color[2];
 						desBuffer[4 * index + 3] = 255;
 					}
 				}
 			}
 			// Set destination buffer containing span of pixels
-			activeValues.SetSpan(lastUri - activeValues.X, activeGenerator - activeValues.Y, optionsDisposed, desBuffer, 0);
+			destination.SetSpan(x - destination.X, y - destination.Y, count, desBuffer, 0);
 		}
 
-		internal static void BlendSpan(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, int nextMessage, int rootOutput, byte[] parentUri)
+		internal static void BlendSpan(PdfRenderingSurface destination, int x, int y, byte[] source, int sourceOffset, int channelCount, int count, int opacity, byte[] buffer)
 		{
 
 			// Exactly 255 opacity takes the premultiplied source-over path. Zero or negative
 			// opacity draws nothing, because the else branch acts only when the value is above 0.
-			if (rootOutput == 255)
+			if (opacity == 255)
 			{
-				switch (optionsDisposed)
+				switch (channelCount)
 				{
 					case 1:
-						SourceOverSpan1(activeValues, lastUri, activeGenerator, nameCollection, activePath, nextMessage, parentUri);
+						SourceOverSpan1(destination, x, y, source, sourceOffset, count, buffer);
 						break;
 
 					case 2:
-						SourceOverSpan2(activeValues, lastUri, activeGenerator, nameCollection, activePath, nextMessage, parentUri);
+						SourceOverSpan2(destination, x, y, source, sourceOffset, count, buffer);
 						break;
 
 					case 4:
-						SourceOverSpan4(activeValues, lastUri, activeGenerator, nameCollection, activePath, nextMessage, parentUri);
+						SourceOverSpan4(destination, x, y, source, sourceOffset, count, buffer);
 						break;
 
 					default:
-						SourceOverSpanN(activeValues, lastUri, activeGenerator, nameCollection, activePath, optionsDisposed, nextMessage, parentUri);
+						SourceOverSpanN(destination, x, y, source, sourceOffset, channelCount, count, buffer);
 						break;
 				}
 			}
 			else
 			{
-				if (rootOutput > 0)
+				if (opacity > 0)
 				{
-					switch (optionsDisposed)
+					switch (channelCount)
 					{
 						case 2:
-							SourceOverSpanWithOpacity2(activeValues, lastUri, activeGenerator, nameCollection, activePath, nextMessage, rootOutput, parentUri);
+							SourceOverSpanWithOpacity2(destination, x, y, source, sourceOffset, count, opacity, buffer);
 							break;
 
 						case 4:
-							SourceOverSpanWithOpacity4(activeValues, lastUri, activeGenerator, nameCollection, activePath, nextMessage, rootOutput, parentUri);
+							SourceOverSpanWithOpacity4(destination, x, y, source, sourceOffset, count, opacity, buffer);
 							break;
 
 						default:
-							SourceOverSpanWithOpacityN(activeValues, lastUri, activeGenerator, nameCollection, activePath, optionsDisposed, nextMessage, rootOutput, parentUri);
+							SourceOverSpanWithOpacityN(destination, x, y, source, sourceOffset, channelCount, count, opacity, buffer);
 							break;
 					}
 				}
 			}
 		}
 
-		internal static void SourceOverSpan1(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, byte[] nextMessage)
+		internal static void SourceOverSpan1(PdfRenderingSurface destination, int x, int y, byte[] source, int sourceOffset, int count, byte[] buffer)
 		{
 			int covers = 0;
 			int index = 0;
 
 			// Retrieve destination buffer
-			activeValues.GetSpan(lastUri - activeValues.X, activeGenerator - activeValues.Y, optionsDisposed, nextMessage, 0);
+			destination.GetSpan(x - destination.X, y - destination.Y, count, buffer, 0);
 
-			for (; index < optionsDisposed; index++)
+			for (; index < count; index++)
 			{
 				// The weight is taken from the current byte, the only channel of a one-byte pixel,
 				// which therefore also serves as its alpha.
-				covers = BlendMath.WidenAlpha(255 - nameCollection[activePath]);
+				covers = BlendMath.WidenAlpha(255 - source[sourceOffset]);
 
 				// Premultiplied source-over: the result is src + dest * (255 - srcAlpha). This is
 				// only right if the source is premultiplied; otherwise the sum can exceed 255 and
 				// wrap in the byte cast.
-				nextMessage[index] = (byte) (nameCollection[activePath++] + BlendMath.ScaleByAlpha(nextMessage[index], covers));
+				buffer[index] = (byte) (source[sourceOffset++] + BlendMath.ScaleByAlpha(buffer[index], covers));
 			}
 
 			// Set destination buffer
-			activeValues.SetSpan(lastUri - activeValues.X, activeGenerator - activeValues.Y, optionsDisposed, nextMessage, 0);
+			destination.SetSpan(x - destination.X, y - destination.Y, count, buffer, 0);
 		}
 
-		internal static void SourceOverSpan2(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, byte[] nextMessage)
+		internal static void SourceOverSpan2(PdfRenderingSurface destination, int x, int y, byte[] source, int sourceOffset, int count, byte[] buffer)
 		{
 			int covers = 0;
 			int index = 0;
 
 			// Retrieve destination buffer
-			activeValues.GetSpan(lastUri - activeValues.X, activeGenerator - activeValues.Y, optionsDisposed, nextMessage, 0);
+			destination.GetSpan(x - destination.X, y - destination.Y, count, buffer, 0);
 
-			for (; index < optionsDisposed; index++)
+			for (; index < count; index++)
 			{
 				// The source alpha is the second byte of each two-byte pixel. It is read before
-				// activePath advances, so it still points at this pixel.
-				covers = BlendMath.WidenAlpha(255 - nameCollection[activePath + 1]);
+				// sourceOffset advances, so it still points at this pixel.
+				covers = BlendMath.WidenAlpha(255 - source[sourceOffset + 1]);
 
-				nextMessage[2 * index] = (byte) (nameCollection[activePath++] + BlendMath.ScaleByAlpha(nextMessage[2 * index], covers));
-				nextMessage[2 * index + 1] = (byte) (nameCollection[activePath++] + BlendMath.ScaleByAlpha(nextMessage[2 * index + 1], covers));
+				buffer[2 * index] = (byte) (source[sourceOffset++] + BlendMath.ScaleByAlpha(buffer[2 * index], covers));
+				buffer[2 * index + 1] = (byte) (source[sourceOffset++] + BlendMath.ScaleByAlpha(buffer[2 * index + 1], covers));
 			}
 
 			// Set destination buffer
-			activeValues.SetSpan(lastUri - activeValues.X, activeGenerator - activeValues.Y, optionsDisposed, nextMessage, 0);
+			destination.SetSpan(x - destination.X, y - destination.Y, count, buffer, 0);
 		}
 
-		internal static void SourceOverSpan4(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, byte[] nextMessage)
+		internal static void SourceOverSpan4(PdfRenderingSurface destination, int x, int y, byte[] source, int sourceOffset, int count, byte[] buffer)
 		{
 			int covers = 0;
 			int index = 0;
 
 			// Retrieve destination buffer
-			activeValues.GetSpan(lastUri - activeValues.X, activeGenerator - activeValues.Y, optionsDisposed, nextMessage, 0);
+			destination.GetSpan(x - destination.X, y - destination.Y, count, buffer, 0);
 
-			for (; index < optionsDisposed; index++)
+			for (; index < count; index++)
 			{
 				// For four-byte pixels, alpha is the last byte of the source pixel. It is read
-				// ahead of the four increments of activePath.
-				covers = BlendMath.WidenAlpha(255 - nameCollection[activePath + 3]);
+				// ahead of the four increments of sourceOffset.
+				covers = BlendMath.WidenAlpha(255 - source[sourceOffset + 3]);
 
-				nextMessage[4 * index] = (byte) (nameCollection[activePath++] + BlendMath.ScaleByAlpha(nextMessage[4 * index], covers));
-				nextMessage[4 * index + 1] = (byte) (nameCollection[activePath++] + BlendMath.ScaleByAlpha(nextMessage[4 * index + 1], covers));
-				nextMessage[4 * index + 2] = (byte) (nameCollection[activePath++] + BlendMath.ScaleByAlpha(nextMessage[4 * index + 2], covers));
-				nextMessage[4 * index + 3] = (byte) (nameCollection[activePath++] + BlendMath.ScaleByAlpha(nextMessage[4 * index + 3], covers));
+				buffer[4 * index] = (byte) (source[sourceOffset++] + BlendMath.ScaleByAlpha(buffer[4 * index], covers));
+				buffer[4 * index + 1] = (byte) (source[sourceOffset++] + BlendMath.ScaleByAlpha(buffer[4 * index + 1], covers));
+				buffer[4 * index + 2] = (byte) (source[sourceOffset++] + BlendMath.ScaleByAlpha(buffer[4 * index + 2], covers));
+				buffer[4 * index + 3] = (byte) (source[sourceOffset++] + BlendMath.ScaleByAlpha(buffer[4 * index + 3], covers));
 			}
 
 			// Set destination buffer
-			activeValues.SetSpan(lastUri - activeValues.X, activeGenerator - activeValues.Y, optionsDisposed, nextMessage, 0);
+			destination.SetSpan(x - destination.X, y - destination.Y, count, buffer, 0);
 		}
 
-		internal static void SourceOverSpanN(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, int nextMessage, byte[] rootOutput)
+		internal static void SourceOverSpanN(PdfRenderingSurface destination, int x, int y, byte[] source, int sourceOffset, int channelCount, int count, byte[] buffer)
 		{
 			int covers = 0;
 			int index = 0;
 
 			// Source blending loop (byte color components)
-			while (nextMessage-- > 0)
+			while (count-- > 0)
 			{ 
-				// Alpha is taken as the last channel of a pixel of optionsDisposed bytes. This
+				// Alpha is taken as the last channel of a pixel of channelCount bytes. This
 				// generic path serves any channel count other than 1, 2 or 4.
-				covers = BlendMath.WidenAlpha(255 - nameCollection[activePath + optionsDisposed - 1]);
+				covers = BlendMath.WidenAlpha(255 - source[sourceOffset + channelCount - 1]);
 
 				index = 0;														
 				// The destination pixel is read into offset 128 of the scratch buffer, and the
 				// result is built at offset 0. The buffer must be at least 128 + channel bytes, so
 				// pixels are capped at 128 channels.
-				activeValues.GetPixel(lastUri, activeGenerator, rootOutput, 128);
-				for (; index < optionsDisposed; index++)
+				destination.GetPixel(x, y, buffer, 128);
+				for (; index < channelCount; index++)
 				{
-					rootOutput[index] = (byte) (nameCollection[activePath++] + BlendMath.ScaleByAlpha(rootOutput[128 + index], covers));
+					buffer[index] = (byte) (source[sourceOffset++] + BlendMath.ScaleByAlpha(buffer[128 + index], covers));
 				}
 
 				// Set destination pixel
-				activeValues.SetPixel(lastUri, activeGenerator, rootOutput, 0);
+				destination.SetPixel(x, y, buffer, 0);
 
 				// Advance destination pointers
-				lastUri++;
+				x++;
 			}
 		}
 
-		internal static void SourceOverSpanWithOpacity2(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, int nextMessage, byte[] rootOutput)
+		internal static void SourceOverSpanWithOpacity2(PdfRenderingSurface destination, int x, int y, byte[] source, int sourceOffset, int count, int opacity, byte[] buffer)
 		{
 			// The constant opacity is widened once, outside the loop, so every pixel uses the same
 			// 0..256 scale.
-			nextMessage = BlendMath.WidenAlpha(nextMessage);
+			opacity = BlendMath.WidenAlpha(opacity);
 			int maskAlpha = 0;
 
-			while (optionsDisposed-- > 0)
+			while (count-- > 0)
 			{
 				// The effective weight is the source alpha scaled by the constant opacity. Each
 				// channel is then interpolated toward the source by that weight.
-				maskAlpha = BlendMath.ScaleByAlpha(nameCollection[activePath + 1], nextMessage);
+				maskAlpha = BlendMath.ScaleByAlpha(source[sourceOffset + 1], opacity);
 
-				activeValues.GetPixel(lastUri - activeValues.X, activeGenerator - activeValues.Y, rootOutput, 0);
+				destination.GetPixel(x - destination.X, y - destination.Y, buffer, 0);
 
-				rootOutput[0] = (byte) BlendMath.Interpolate(nameCollection[activePath++], rootOutput[0], maskAlpha);
-				rootOutput[1] = (byte) BlendMath.Interpolate(nameCollection[activePath++], rootOutput[1], maskAlpha);
+				buffer[0] = (byte) BlendMath.Interpolate(source[sourceOffset++], buffer[0], maskAlpha);
+				buffer[1] = (byte) BlendMath.Interpolate(source[sourceOffset++], buffer[1], maskAlpha);
 
 				// Set destination pixel
-				activeValues.SetPixel(lastUri - activeValues.X, activeGenerator - activeValues.Y, rootOutput, 0);
+				destination.SetPixel(x - destination.X, y - destination.Y, buffer, 0);
 
 				// Advance destination pointer
-				lastUri++;
+				x++;
 			}
 		}
 
-		internal static void SourceOverSpanWithOpacity4(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, int nextMessage, byte[] rootOutput)
+		internal static void SourceOverSpanWithOpacity4(PdfRenderingSurface destination, int x, int y, byte[] source, int sourceOffset, int count, int opacity, byte[] buffer)
 		{
-			nextMessage = BlendMath.WidenAlpha(nextMessage);
+			opacity = BlendMath.WidenAlpha(opacity);
 			int maskAlpha = 0;
 
-			while (optionsDisposed-- > 0)
+			while (count-- > 0)
 			{
-				maskAlpha = BlendMath.ScaleByAlpha(nameCollection[activePath + 3], nextMessage);
+				maskAlpha = BlendMath.ScaleByAlpha(source[sourceOffset + 3], opacity);
 
-				activeValues.GetPixel(lastUri - activeValues.X, activeGenerator - activeValues.Y, rootOutput, 0);
+				destination.GetPixel(x - destination.X, y - destination.Y, buffer, 0);
 
-				rootOutput[0] = (byte) BlendMath.Interpolate(nameCollection[activePath++], rootOutput[0], maskAlpha);
-				rootOutput[1] = (byte) BlendMath.Interpolate(nameCollection[activePath++], rootOutput[1], maskAlpha);
-				rootOutput[2] = (byte) BlendMath.Interpolate(nameCollection[activePath++], rootOutput[2], maskAlpha);
-				rootOutput[3] = (byte) BlendMath.Interpolate(nameCollection[activePath++], rootOutput[3], maskAlpha);
+				buffer[0] = (byte) BlendMath.Interpolate(source[sourceOffset++], buffer[0], maskAlpha);
+				buffer[1] = (byte) BlendMath.Interpolate(source[sourceOffset++], buffer[1], maskAlpha);
+				buffer[2] = (byte) BlendMath.Interpolate(source[sourceOffset++], buffer[2], maskAlpha);
+				buffer[3] = (byte) BlendMath.Interpolate(source[sourceOffset++], buffer[3], maskAlpha);
 
 				// Set destination pixel
-				activeValues.SetPixel(lastUri - activeValues.X, activeGenerator - activeValues.Y, rootOutput, 0);
+				destination.SetPixel(x - destination.X, y - destination.Y, buffer, 0);
 
 				// Advance destination pointer
-				lastUri++;
+				x++;
 			}
 		}
 
-		internal static void SourceOverSpanWithOpacityN(PdfRenderingSurface activeValues, int lastUri, int activeGenerator, byte[] nameCollection, int activePath, int optionsDisposed, int nextMessage, int rootOutput, byte[] parentUri)
+		internal static void SourceOverSpanWithOpacityN(PdfRenderingSurface destination, int x, int y, byte[] source, int sourceOffset, int channelCount, int count, int opacity, byte[] buffer)
 		{
 			int index = 0;
-			rootOutput = BlendMath.WidenAlpha(rootOutput);
+			opacity = BlendMath.WidenAlpha(opacity);
 
 			int helperMask = 0;
 
-			while (nextMessage-- > 0)
+			while (count-- > 0)
 			{
 				// Generic-channel version of the opacity blend. It uses the same split scratch
 				// buffer as SourceOverSpanN: the input is read at offset 128 and the output written
 				// at offset 0.
-				helperMask = BlendMath.ScaleByAlpha(nameCollection[activePath + optionsDisposed - 1], rootOutput);
+				helperMask = BlendMath.ScaleByAlpha(source[sourceOffset + channelCount - 1], opacity);
 				index = 0;
 				// Retrieve destination pixel
-				int rez  = activeValues.GetPixel(lastUri, activeGenerator, parentUri, 128);
+				int rez  = destination.GetPixel(x, y, buffer, 128);
 
-				for (; index < optionsDisposed; index++)
+				for (; index < channelCount; index++)
 				{
-					parentUri[index] = (byte) BlendMath.Interpolate(nameCollection[activePath++], parentUri[128 + index], helperMask);
+					buffer[index] = (byte) BlendMath.Interpolate(source[sourceOffset++], buffer[128 + index], helperMask);
 				}
 
 				// Set destination pixel
-				activeValues.SetPixel(lastUri, activeGenerator, parentUri, 0);
+				destination.SetPixel(x, y, buffer, 0);
 
 				// Advance destination pointers
-				lastUri++;
+				x++;
 			}
 		}
 
-		internal static void CompositeSurfaceWithMask(PdfRenderingSurface activeValues, PdfRenderingSurface lastUri, PdfRenderingSurface activeGenerator)
+		internal static void CompositeSurfaceWithMask(PdfRenderingSurface destination, PdfRenderingSurface source, PdfRenderingSurface mask)
 		{
             // Find destination rectangle
-            BoundingBox rect = BoundingBox.Intersect(activeValues.Bounds, lastUri.Bounds);
-            rect = BoundingBox.Intersect(rect, activeGenerator.Bounds);
+            BoundingBox rect = BoundingBox.Intersect(destination.Bounds, source.Bounds);
+            rect = BoundingBox.Intersect(rect, mask.Bounds);
 
             int x = rect.X1;
 			int y = rect.Y1;
@@ -453,44 +453,44 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			// This is bytes per pixel of the source, not a row stride. It only chooses the
 			// per-pixel routine, so the three surfaces are assumed to share one layout.
-			int destStride = lastUri.ChannelCount; // bytes per pixel
+			int destStride = source.ChannelCount; // bytes per pixel
 
 			while (nrows-- > 0)
 			{
-				CompositeMaskedSpan(activeValues, lastUri, activeGenerator, x, y, destStride, ncols);
+				CompositeMaskedSpan(destination, source, mask, x, y, destStride, ncols);
 				y++;
 			}
 		}
 
-		static internal void CompositeMaskedSpan(PdfRenderingSurface activeValues, PdfRenderingSurface lastUri, PdfRenderingSurface activeGenerator, int nameCollection, int activePath, int optionsDisposed, int nextMessage)
+		static internal void CompositeMaskedSpan(PdfRenderingSurface destination, PdfRenderingSurface source, PdfRenderingSurface mask, int x, int y, int channelCount, int count)
 		{
-			switch (optionsDisposed)
+			switch (channelCount)
 			{
 				case 2:
-					CompositeMaskedSpan2(activeValues, lastUri, activeGenerator, nameCollection, activePath, nextMessage);
+					CompositeMaskedSpan2(destination, source, mask, x, y, count);
 					break;
 
 				case 4:
-					CompositeMaskedSpan4(activeValues, lastUri, activeGenerator, nameCollection, activePath, nextMessage);
+					CompositeMaskedSpan4(destination, source, mask, x, y, count);
 					break;
 
 				default:
-					CompositeMaskedSpanN(activeValues, lastUri, activeGenerator, nameCollection, activePath, optionsDisposed, nextMessage);
+					CompositeMaskedSpanN(destination, source, mask, x, y, channelCount, count);
 					break;
 			}
 		}
 
-		static internal void CompositeMaskedSpan2(PdfRenderingSurface activeValues, PdfRenderingSurface lastUri, PdfRenderingSurface activeGenerator, int nameCollection, int activePath, int optionsDisposed)
+		static internal void CompositeMaskedSpan2(PdfRenderingSurface destination, PdfRenderingSurface source, PdfRenderingSurface mask, int x, int y, int count)
 		{
 			byte[] bytesSource = new byte[2];
 			byte[] bytesTarget = new byte[2];
 			byte[] bytesMask = new byte[1];
 
-			while (optionsDisposed-- > 0)
+			while (count-- > 0)
 			{
-				lastUri.GetPixel(nameCollection - lastUri.X, activePath - lastUri.Y, bytesSource, 0);
-				int rez = activeValues.GetPixel(nameCollection - activeValues.X, activePath - activeValues.Y, bytesTarget, 0);
-				int rez2 = activeGenerator.GetPixel(nameCollection - activeGenerator.X, activePath - activeGenerator.Y, bytesMask, 0);
+				source.GetPixel(x - source.X, y - source.Y, bytesSource, 0);
+				int rez = destination.GetPixel(x - destination.X, y - destination.Y, bytesTarget, 0);
+				int rez2 = mask.GetPixel(x - mask.X, y - mask.Y, bytesMask, 0);
 				int color = bytesMask[0];
 
 				// The mask value is widened before it scales the source alpha. The remainder 255 -
@@ -507,33 +507,33 @@ namespace Mivoza.Pdf.Render.Pcl
 				bytesTarget[0] = (byte) BlendMath.MixChannels(bytesSource[0], color, bytesTarget[0], covers);
 
 				// Set destination pixel
-				activeValues.SetPixel(nameCollection - activeValues.X, activePath - activeValues.Y, bytesTarget, 0);
+				destination.SetPixel(x - destination.X, y - destination.Y, bytesTarget, 0);
 
 				// Advance destination pointer
-				nameCollection++;
+				x++;
 			}
 		}
 
-		static internal void CompositeMaskedSpan4(PdfRenderingSurface activeValues, PdfRenderingSurface lastUri, PdfRenderingSurface activeGenerator, int nameCollection, int activePath, int optionsDisposed)
+		static internal void CompositeMaskedSpan4(PdfRenderingSurface destination, PdfRenderingSurface source, PdfRenderingSurface mask, int x, int y, int count)
 		{
 			int color;
 			int covers;
 
-			byte[] sourcePixels = new byte[optionsDisposed * lastUri.ChannelCount];
-			byte[] targetPixel = new byte[optionsDisposed * activeValues.ChannelCount];
-			byte[] maskPixels = new byte[optionsDisposed];
+			byte[] sourcePixels = new byte[count * source.ChannelCount];
+			byte[] targetPixel = new byte[count * destination.ChannelCount];
+			byte[] maskPixels = new byte[count];
 
-			lastUri.GetSpan(nameCollection - lastUri.X, activePath - lastUri.Y, optionsDisposed, sourcePixels, 0);
+			source.GetSpan(x - source.X, y - source.Y, count, sourcePixels, 0);
 			int sourcePosition = 0;
 
-			activeValues.GetSpan(nameCollection - activeValues.X, activePath - activeValues.Y, optionsDisposed, targetPixel, 0);
+			destination.GetSpan(x - destination.X, y - destination.Y, count, targetPixel, 0);
 			int targetPosition = 0;
 
 
-			activeGenerator.GetSpan(nameCollection - activeGenerator.X, activePath - activeGenerator.Y, optionsDisposed, maskPixels, 0);
+			mask.GetSpan(x - mask.X, y - mask.Y, count, maskPixels, 0);
 			int maskPosition = 0;
 
-			int indexPos = optionsDisposed;
+			int indexPos = count;
 			while (indexPos-- > 0)
 			{
 				color = maskPixels[maskPosition];
@@ -570,25 +570,25 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 
 			// Set destination pixel
-			activeValues.SetSpan(nameCollection - activeValues.X, activePath - activeValues.Y, optionsDisposed, targetPixel, 0);
+			destination.SetSpan(x - destination.X, y - destination.Y, count, targetPixel, 0);
 		}
-		static internal void CompositeMaskedSpanN(PdfRenderingSurface activeValues, PdfRenderingSurface lastUri, PdfRenderingSurface activeGenerator, int nameCollection, int activePath, int optionsDisposed, int nextMessage)
+		static internal void CompositeMaskedSpanN(PdfRenderingSurface destination, PdfRenderingSurface source, PdfRenderingSurface mask, int x, int y, int channelCount, int count)
 		{
 			int color;
 			int covers;
-			byte[] sourceBuffer = new byte[lastUri.ChannelCount];
-			byte[] destinationBuffer = new byte[activeValues.ChannelCount];
+			byte[] sourceBuffer = new byte[source.ChannelCount];
+			byte[] destinationBuffer = new byte[destination.ChannelCount];
 			byte[] maskBuffer = new byte[1];
 			int color_index = 0;
 
-			while (nextMessage-- > 0)
+			while (count-- > 0)
 			{
 				color_index = 0;
 				// These coordinates are passed without subtracting the surface origin, unlike
 				// CompositeMaskedSpan2 and CompositeMaskedSpan4.
-				int rez = lastUri.GetPixel(nameCollection, activePath, sourceBuffer, 0);
-				activeValues.GetPixel(nameCollection, activePath, destinationBuffer, 0);
-				int rez2 = activeGenerator.GetPixel(nameCollection, activePath, maskBuffer, 0);
+				int rez = source.GetPixel(x, y, sourceBuffer, 0);
+				destination.GetPixel(x, y, destinationBuffer, 0);
+				int rez2 = mask.GetPixel(x, y, maskBuffer, 0);
 				color = maskBuffer[0];
 
 				color = BlendMath.WidenAlpha(color);
@@ -598,7 +598,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				covers = BlendMath.ScaleByAlpha(sourceBuffer[sourceBuffer.Length - 1], color);
 				covers = 255 - covers;
 				covers = BlendMath.WidenAlpha(covers);
-				for (; color_index < optionsDisposed; color_index++)
+				for (; color_index < channelCount; color_index++)
 				{
 					destinationBuffer[color_index] = (byte) BlendMath.MixChannels(sourceBuffer[color_index],
 																	   color,
@@ -607,18 +607,18 @@ namespace Mivoza.Pdf.Render.Pcl
 				}
 
 				// Set destination pixel
-				activeValues.SetPixel(nameCollection, activePath, destinationBuffer, 0);
+				destination.SetPixel(x, y, destinationBuffer, 0);
 
 				// Advance destination pointer
-				nameCollection++;
+				x++;
 			}
 		}
 
-		internal static void CompositeSurfaceWithBlendMode(PdfRenderingSurface activeValues, PdfRenderingSurface lastUri, int activeGenerator, byte[] nameCollection, PdfBlendMode activePath)
+		internal static void CompositeSurfaceWithBlendMode(PdfRenderingSurface destination, PdfRenderingSurface source, int opacity, byte[] buffer, PdfBlendMode blendMode)
 		{
 			// Find destination rectangle
 			int x, y, nrows, ncols;
-			BoundingBox rect = BoundingBox.Intersect(activeValues.Bounds, lastUri.Bounds);
+			BoundingBox rect = BoundingBox.Intersect(destination.Bounds, source.Bounds);
 			x = rect.X1;
 			y = rect.Y1;
 			ncols = rect.X2 - rect.X1;
@@ -626,7 +626,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			if ((ncols | nrows) == 0)
 				return;
 
-			int destStride = lastUri.ChannelCount * ncols;
+			int destStride = source.ChannelCount * ncols;
 
 			// Allocate memory for certain rows (optimal for performance)
 			byte[] scanlineMem = new byte[destStride];
@@ -634,12 +634,12 @@ namespace Mivoza.Pdf.Render.Pcl
 			// The non-separable modes (Hue and the modes after it in the enum) need three colour
 			// channels and an alpha, so they apply only to four-byte surfaces. Anything else goes
 			// to the per-channel path.
-			if (lastUri.ChannelCount == 4 && activePath >= PdfBlendMode.Hue)
+			if (source.ChannelCount == 4 && blendMode >= PdfBlendMode.Hue)
 			{
 				while (nrows-- > 0)
 				{
-					lastUri.GetSpan(x - lastUri.X, y - lastUri.Y, ncols, scanlineMem, 0);
-					BlendNonSeparableSpan(activeValues, x, y, scanlineMem, 0, ncols, activePath, nameCollection);
+					source.GetSpan(x - source.X, y - source.Y, ncols, scanlineMem, 0);
+					BlendNonSeparableSpan(destination, x, y, scanlineMem, 0, ncols, blendMode, buffer);
 					y++;
 				}
 			}
@@ -647,8 +647,8 @@ namespace Mivoza.Pdf.Render.Pcl
 			{
 				while (nrows-- > 0)
 				{
-					lastUri.GetSpan(x - lastUri.X, y - lastUri.Y, ncols, scanlineMem, 0);
-					BlendSeparableSpan(activeValues, x, y, scanlineMem, 0, ncols, activePath, nameCollection);
+					source.GetSpan(x - source.X, y - source.Y, ncols, scanlineMem, 0);
+					BlendSeparableSpan(destination, x, y, scanlineMem, 0, ncols, blendMode, buffer);
 					y++;
 				}
 			}
@@ -658,19 +658,19 @@ namespace Mivoza.Pdf.Render.Pcl
         // and at http://www.w3.org/TR/2006/WD-SVGCompositing-20060918/ - W3C 
         // The data format is premultiplied Alpha (i.e. color components are premultiplied with Alpha) 
 
-		internal static void BlendSeparableSpan(PdfRenderingSurface activeValues, int lastUri, int activeGenerator,  byte[] nameCollection, int activePath, int optionsDisposed, PdfBlendMode nextMessage, byte[] rootOutput)
+		internal static void BlendSeparableSpan(PdfRenderingSurface destination, int x, int y,  byte[] source, int sourceOffset, int count, PdfBlendMode blendMode, byte[] buffer)
 		{
 			// Here layerAlpha holds bytes per pixel, not an alpha value. Alpha is taken as the
 			// last byte of each pixel.
-			int layerAlpha = activeValues.ChannelCount;
-			activeValues.GetSpan(lastUri - activeValues.X, activeGenerator - activeValues.Y, optionsDisposed, rootOutput, 0);
+			int layerAlpha = destination.ChannelCount;
+			destination.GetSpan(x - destination.X, y - destination.Y, count, buffer, 0);
 			int arrayDest = 0;
 			int index;
 
-			for (int indexH = optionsDisposed, alphaIndex = layerAlpha - 1; indexH-- > 0; activePath += layerAlpha, arrayDest += layerAlpha)
+			for (int indexH = count, alphaIndex = layerAlpha - 1; indexH-- > 0; sourceOffset += layerAlpha, arrayDest += layerAlpha)
 			{
-				int sourceAlpha = nameCollection[activePath + alphaIndex];
-				int backdropAlpha = rootOutput[arrayDest + alphaIndex];
+				int sourceAlpha = source[sourceOffset + alphaIndex];
+				int backdropAlpha = buffer[arrayDest + alphaIndex];
 				// This is the product of the two alphas, as a 0..255 value. It is the share of the
 				// pixel where source and backdrop overlap and the blend result counts.
 				int coverMaskingAlpha = BlendMath.Multiply(sourceAlpha, backdropAlpha);
@@ -684,12 +684,12 @@ namespace Mivoza.Pdf.Render.Pcl
 				index = 0;
 				for (; index < alphaIndex; index++)
 				{
-					int sourceComponent = (nameCollection[activePath + index]*convertedSource) >> 8;
-					int backdropComponent = (rootOutput[arrayDest + index]*convertedBackdrop) >> 8;
+					int sourceComponent = (source[sourceOffset + index]*convertedSource) >> 8;
+					int backdropComponent = (buffer[arrayDest + index]*convertedBackdrop) >> 8;
 					int colorM = 255;
 
 					#region Color Blend modes
-					switch (nextMessage)
+					switch (blendMode)
 					{
 					case PdfBlendMode.Normal:
 						colorM = sourceComponent;
@@ -747,27 +747,27 @@ namespace Mivoza.Pdf.Render.Pcl
 					// PDF compositing with premultiplied data: (1 - as)·Cb + (1 - ab)·Cs +
 					// as·ab·B(cb, cs). The first two terms use the stored premultiplied values;
 					// only the blend term uses the un-premultiplied ones.
-					rootOutput[arrayDest + index] = (byte)(
-					(BlendMath.Multiply(255 - sourceAlpha, rootOutput[arrayDest + index])) +
-					(BlendMath.Multiply(255 - backdropAlpha, nameCollection[activePath + index])) +
+					buffer[arrayDest + index] = (byte)(
+					(BlendMath.Multiply(255 - sourceAlpha, buffer[arrayDest + index])) +
+					(BlendMath.Multiply(255 - backdropAlpha, source[sourceOffset + index])) +
 					(BlendMath.Multiply(coverMaskingAlpha, colorM)));
 				}
 
 				// When the channel loop finishes, index equals alphaIndex, so this writes the
 				// union alpha ab + as - ab·as.
-				rootOutput[arrayDest + index] = (byte) (backdropAlpha + sourceAlpha - coverMaskingAlpha);
+				buffer[arrayDest + index] = (byte) (backdropAlpha + sourceAlpha - coverMaskingAlpha);
 			}
 			// Set destination buffer
-			activeValues.SetSpan(lastUri - activeValues.X, activeGenerator - activeValues.Y, optionsDisposed, rootOutput, 0);
+			destination.SetSpan(x - destination.X, y - destination.Y, count, buffer, 0);
 		}
 
         // This function handles the non-separable blend modes for 4 byte per pixel surfaces.
         // The data format is premultiplied Alpha (i.e. color components are premultiplied with Alpha) 
 
-		internal static void BlendNonSeparableSpan(PdfRenderingSurface activeValues, int lastUri, int activeGenerator,  byte[] nameCollection, int activePath, int optionsDisposed, PdfBlendMode nextMessage, byte[] rootOutput)
+		internal static void BlendNonSeparableSpan(PdfRenderingSurface destination, int x, int y,  byte[] source, int sourceOffset, int count, PdfBlendMode blendMode, byte[] buffer)
 		{
 			// Get destination buffer containing span of pixels
-			activeValues.GetSpan(lastUri - activeValues.X, activeGenerator - activeValues.Y, optionsDisposed, rootOutput, 0);
+			destination.GetSpan(x - destination.X, y - destination.Y, count, buffer, 0);
 			int arrayDest = 0;
 			// These default to white. They are always overwritten, because the Hue case also
 			// covers any unlisted mode.
@@ -776,28 +776,28 @@ namespace Mivoza.Pdf.Render.Pcl
 			int tempBlue = 255;
 
 			// Source blending loop
-			int index = optionsDisposed;
+			int index = count;
 			while (index-- > 0)
 			{
-				int sourceAlpha = nameCollection[activePath + 3];
-				int backdropAlpha = rootOutput[arrayDest + 3];
+				int sourceAlpha = source[sourceOffset + 3];
+				int backdropAlpha = buffer[arrayDest + 3];
 				int convergeAlpha = BlendMath.Multiply(sourceAlpha, backdropAlpha);
 
 				int convertedSource = sourceAlpha != 0 ? 0xFF00 / sourceAlpha : 0;
 				int convertedBackdrop = backdropAlpha != 0 ? 0xFF00 / backdropAlpha : 0;
 
 				// Adjust pixel value! Pixels are pre multiplied with ALPHA-channels 
-				int sourceRed = (nameCollection[activePath]*convertedSource) >> 8;
-				int sourceGreen = (nameCollection[activePath + 1]*convertedSource) >> 8;
-				int sourceBlue = (nameCollection[activePath + 2]*convertedSource) >> 8;
+				int sourceRed = (source[sourceOffset]*convertedSource) >> 8;
+				int sourceGreen = (source[sourceOffset + 1]*convertedSource) >> 8;
+				int sourceBlue = (source[sourceOffset + 2]*convertedSource) >> 8;
 
-				int backdropRed = (rootOutput[arrayDest]*convertedBackdrop) >> 8;
-				int backdropGreen = (rootOutput[arrayDest + 1]*convertedBackdrop) >> 8;
-				int backdropBlue = (rootOutput[arrayDest + 2]*convertedBackdrop) >> 8;
+				int backdropRed = (buffer[arrayDest]*convertedBackdrop) >> 8;
+				int backdropGreen = (buffer[arrayDest + 1]*convertedBackdrop) >> 8;
+				int backdropBlue = (buffer[arrayDest + 2]*convertedBackdrop) >> 8;
 
 				#region Color Blend modes
 
-				switch (nextMessage)
+				switch (blendMode)
 				{
 					case PdfBlendMode.Saturation:
 						BlendMath.SetSaturation(backdropRed, backdropGreen, backdropBlue, sourceRed, sourceGreen, sourceBlue, out tempRed, out tempGreen, out tempBlue);
@@ -817,30 +817,30 @@ namespace Mivoza.Pdf.Render.Pcl
 						break;
 				}
 
-				rootOutput[arrayDest + 2] = (byte) ((BlendMath.Multiply(255 - sourceAlpha, rootOutput[arrayDest + 2]) +
-										(BlendMath.Multiply(255 - backdropAlpha, nameCollection[activePath + 2])) +
+				buffer[arrayDest + 2] = (byte) ((BlendMath.Multiply(255 - sourceAlpha, buffer[arrayDest + 2]) +
+										(BlendMath.Multiply(255 - backdropAlpha, source[sourceOffset + 2])) +
 										(BlendMath.Multiply(convergeAlpha, tempBlue))));
 
-				rootOutput[arrayDest + 1] = (byte) ((BlendMath.Multiply(255 - sourceAlpha, rootOutput[arrayDest + 1]) +
-										(BlendMath.Multiply(255 - backdropAlpha, nameCollection[activePath + 1])) +
+				buffer[arrayDest + 1] = (byte) ((BlendMath.Multiply(255 - sourceAlpha, buffer[arrayDest + 1]) +
+										(BlendMath.Multiply(255 - backdropAlpha, source[sourceOffset + 1])) +
 										(BlendMath.Multiply(convergeAlpha, tempGreen))));
 
-				rootOutput[arrayDest] = (byte) ((BlendMath.Multiply(255 - sourceAlpha, rootOutput[arrayDest]) +
-									(BlendMath.Multiply(255 - backdropAlpha, nameCollection[activePath])) +
+				buffer[arrayDest] = (byte) ((BlendMath.Multiply(255 - sourceAlpha, buffer[arrayDest]) +
+									(BlendMath.Multiply(255 - backdropAlpha, source[sourceOffset])) +
 									(BlendMath.Multiply(convergeAlpha, tempRed))));
 
 				// The union alpha is written last, because each colour line above still reads the
 				// old backdrop alpha through backdropAlpha, which was captured earlier.
-				rootOutput[arrayDest + 3] = (byte) (backdropAlpha + sourceAlpha - convergeAlpha);
+				buffer[arrayDest + 3] = (byte) (backdropAlpha + sourceAlpha - convergeAlpha);
 				#endregion
 
 				// Advance source and destination pointers
-				activePath += 4;
+				sourceOffset += 4;
 				arrayDest += 4;
 			}
 
 			// Set destination buffer containing span of pixels
-			activeValues.SetSpan(lastUri - activeValues.X, activeGenerator - activeValues.Y, optionsDisposed, rootOutput, 0);
+			destination.SetSpan(x - destination.X, y - destination.Y, count, buffer, 0);
 		}
 	}
 }
