@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        internal void NavigateClient(Mivoza.Pdf.Rendering.Core.GraphicPath path, Mivoza.Pdf.Graphics.PdfGraphicsState state)
+        internal void OnStrokePath(Mivoza.Pdf.Rendering.Core.GraphicPath path, Mivoza.Pdf.Graphics.PdfGraphicsState state)
         {
             // The state's matrix is copied first so that combining it with the extra matrix leaves
             // the graphics state unchanged.
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Render.Pcl
             bounds = Rendering.Core.BoundingBox.Union(bounds, bd);
         }
 
-        internal void OrderDrive(Mivoza.Pdf.Rendering.Core.GraphicPath path, Mivoza.Pdf.Graphics.PdfGraphicsState state, 
+        internal void OnFillPath(Mivoza.Pdf.Rendering.Core.GraphicPath path, Mivoza.Pdf.Graphics.PdfGraphicsState state, 
             Mivoza.Pdf.Graphics.PdfFillMode fillMode, bool flag)
         {
             Graphics.PdfMatrix CTM = new Graphics.PdfMatrix(state.CTM);
@@ -59,23 +59,23 @@ namespace Mivoza.Pdf.Render.Pcl
             bounds = Rendering.Core.BoundingBox.Union(bounds, bd);
         }
 
-        internal void ChangeToolbar(Mivoza.Pdf.Rendering.Core.GraphicPath path, Mivoza.Pdf.Graphics.PdfGraphicsState state, 
+        internal void OnClipPath(Mivoza.Pdf.Rendering.Core.GraphicPath path, Mivoza.Pdf.Graphics.PdfGraphicsState state, 
             Mivoza.Pdf.Graphics.PdfFillMode fillMode, bool flag)
         {
 
         }
 
-        internal void InsertClient()
+        internal void OnRestoreClip()
         {
 
         }
 
-        internal void CheckQueue(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Graphics.PdfGraphicsState state)
+        internal void OnShading(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Graphics.PdfGraphicsState state)
         {
 
         }
 
-        internal void OrderProcess(Mivoza.Pdf.Rendering.Core.GraphicImage image, Mivoza.Pdf.Graphics.PdfGraphicsState state)
+        internal void OnImage(Mivoza.Pdf.Rendering.Core.GraphicImage image, Mivoza.Pdf.Graphics.PdfGraphicsState state)
         {
             Graphics.PdfMatrix CTM = new Graphics.PdfMatrix(state.CTM);
             CTM.Multiply(mat, true);
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Render.Pcl
             bounds = Rendering.Core.BoundingBox.Union(bounds, bd);
         }
 
-        internal void RegisterXmlFile(Mivoza.Pdf.Rendering.Core.GraphicImage image, Mivoza.Pdf.Graphics.PdfGraphicsState state)
+        internal void OnColorSpaceImage(Mivoza.Pdf.Rendering.Core.GraphicImage image, Mivoza.Pdf.Graphics.PdfGraphicsState state)
         {
             Graphics.PdfMatrix CTM = new Graphics.PdfMatrix(state.CTM);
             CTM.Multiply(mat, true);
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Render.Pcl
             bounds = Rendering.Core.BoundingBox.Union(bounds, bd);
         }
 
-        internal void InsertActivity(Mivoza.Pdf.Rendering.Core.GraphicImage image, Mivoza.Pdf.Graphics.PdfGraphicsState state)
+        internal void OnEmbeddedImage(Mivoza.Pdf.Rendering.Core.GraphicImage image, Mivoza.Pdf.Graphics.PdfGraphicsState state)
         {
             Graphics.PdfMatrix CTM = new Graphics.PdfMatrix(state.CTM);
             CTM.Multiply(mat, true);
@@ -104,17 +104,17 @@ namespace Mivoza.Pdf.Render.Pcl
             bounds = Rendering.Core.BoundingBox.Union(bounds, bd);
         }
 
-        internal void ReplaceDatabase(Mivoza.Pdf.Core.Cos.PdfCosStream stream, Mivoza.Pdf.Graphics.PdfGraphicsState state)
+        internal void OnFormXObject(Mivoza.Pdf.Core.Cos.PdfCosStream stream, Mivoza.Pdf.Graphics.PdfGraphicsState state)
         {
 
         }
 
-        internal void SelectConfig(Mivoza.Pdf.Core.Cos.PdfCosDictionary dictionary, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState state, bool flag)
+        internal void OnTilingPattern(Mivoza.Pdf.Core.Cos.PdfCosDictionary dictionary, Mivoza.Pdf.Rendering.PdfRenderingGraphicsState state, bool flag)
         {
 
         }
 
-        internal void HidePage(Mivoza.Pdf.Rendering.PdfRenderingGraphicsState state)
+        internal void OnText(Mivoza.Pdf.Rendering.PdfRenderingGraphicsState state)
         {
 
         }

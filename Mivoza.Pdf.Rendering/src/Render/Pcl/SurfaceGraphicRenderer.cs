@@ -1309,54 +1309,54 @@ namespace Mivoza.Pdf.Render.Pcl
 
             invoker.Context = nextSite;
 
-            invoker.strokePathHandler += maker.NavigateClient;
+            invoker.strokePathHandler += maker.OnStrokePath;
 
 
-            invoker.fillPathHandler += maker.OrderDrive;
-            invoker.clipPathHandler += maker.ChangeToolbar;
-            invoker.restoreClipHandler += maker.InsertClient;
-
-
-
-            invoker.shadingHandler += maker.CheckQueue;
+            invoker.fillPathHandler += maker.OnFillPath;
+            invoker.clipPathHandler += maker.OnClipPath;
+            invoker.restoreClipHandler += maker.OnRestoreClip;
 
 
 
+            invoker.shadingHandler += maker.OnShading;
 
 
 
-            invoker.imageHandler += maker.OrderProcess;
-            invoker.colorSpaceImageHandler += maker.RegisterXmlFile;
 
-            invoker.embeddedImageHandler += maker.InsertActivity;
-            invoker.formHandler += maker.ReplaceDatabase;
-            invoker.tilingPatternHandler += maker.SelectConfig;
-            invoker.textHandler += maker.HidePage;
+
+
+            invoker.imageHandler += maker.OnImage;
+            invoker.colorSpaceImageHandler += maker.OnColorSpaceImage;
+
+            invoker.embeddedImageHandler += maker.OnEmbeddedImage;
+            invoker.formHandler += maker.OnFormXObject;
+            invoker.tilingPatternHandler += maker.OnTilingPattern;
+            invoker.textHandler += maker.OnText;
             invoker.ParseContent(site, true, true);
 
-            invoker.strokePathHandler -= maker.NavigateClient;
+            invoker.strokePathHandler -= maker.OnStrokePath;
 
 
-            invoker.fillPathHandler -= maker.OrderDrive;
-            invoker.clipPathHandler -= maker.ChangeToolbar;
-            invoker.restoreClipHandler -= maker.InsertClient;
-
-
-
-            invoker.shadingHandler -= maker.CheckQueue;
+            invoker.fillPathHandler -= maker.OnFillPath;
+            invoker.clipPathHandler -= maker.OnClipPath;
+            invoker.restoreClipHandler -= maker.OnRestoreClip;
 
 
 
+            invoker.shadingHandler -= maker.OnShading;
 
 
 
-            invoker.imageHandler -= maker.OrderProcess;
-            invoker.colorSpaceImageHandler -= maker.RegisterXmlFile;
 
-            invoker.embeddedImageHandler -= maker.InsertActivity;
-            invoker.formHandler -= maker.ReplaceDatabase;
-            invoker.tilingPatternHandler -= maker.SelectConfig;
-            invoker.textHandler -= maker.HidePage;
+
+
+            invoker.imageHandler -= maker.OnImage;
+            invoker.colorSpaceImageHandler -= maker.OnColorSpaceImage;
+
+            invoker.embeddedImageHandler -= maker.OnEmbeddedImage;
+            invoker.formHandler -= maker.OnFormXObject;
+            invoker.tilingPatternHandler -= maker.OnTilingPattern;
+            invoker.textHandler -= maker.OnText;
 
 
             return maker.Bounds;
