@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Render.Pcl
         internal uint rootSession;
         internal int filterInitialized;
         internal uint sessionDisposed;
-        internal uint previousMessage;
+        internal uint registry;
         internal uint outputDisposed;
         internal int namesID;
         internal int childReason;
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Render.Pcl
             activePath =
             optionsDisposed =
             sessionDisposed =
-            previousMessage =
+            registry =
             outputDisposed =
             versionList = 0xFFFF;
         }

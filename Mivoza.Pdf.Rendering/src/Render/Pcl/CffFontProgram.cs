@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		}
 
 		/// <summary>
-		/// Top DICT of the font: previousMessage holds the registry of a CID-keyed font (65535
+		/// Top DICT of the font: registry holds the registry of a CID-keyed font (65535
 		/// otherwise) and fontMatrix the FontMatrix.
 		/// </summary>
 		internal CffFontDictionary TopDict { get; set; }
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			this.TopDict.fontMatrix = new PdfMatrix(matrix[0], matrix[1], matrix[2], matrix[3], matrix[4], matrix[5]);
 			bool isCid = top.ContainsKey(1230);
 			if (isCid)
-				this.TopDict.previousMessage = (uint)top[1230][0];
+				this.TopDict.registry = (uint)top[1230][0];
 
 			int charStringsOffset = (int)Get(top, 17, new double[] { 0 })[0];
 			int csPos = charStringsOffset;

@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			// The user-defined mapping applies only when this value is not 65535. When it applies,
 			// the range check below is skipped.
-			if (lastUri.TopDict.previousMessage != 65535)
+			if (lastUri.TopDict.registry != 65535)
 			{
 				//
 				// check user-defined symbol sets.
