@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Index of the font DICT whose local subroutines the glyph uses (0 for a font that is
 		/// not CID-keyed).
 		/// </summary>
-		internal int AddToolbox(int glyphIndex)
+		internal int GetFontDictIndex(int glyphIndex)
 		{
 			if (this.fdSelect == null || glyphIndex < 0 || glyphIndex >= this.fdSelect.Length)
 				return 0;
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <summary>
 		/// Glyph of a StandardEncoding code (accented characters built with seac).
 		/// </summary>
-		internal int DisableOptions(int standardCode)
+		internal int GetStandardEncodingGlyph(int standardCode)
 		{
 			if (standardCode < 0 || standardCode > 255)
 				return 0;
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <summary>
 		/// Local subroutine of the given font DICT; biased adds the subroutine bias to the index.
 		/// </summary>
-		internal byte[] ViewAddin(int key, int index, bool biased)
+		internal byte[] GetLocalSubroutine(int key, int index, bool biased)
 		{
 			if (key < 0 || key >= this.localSubrs.Count)
 				key = 0;
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <summary>
 		/// Global subroutine; biased adds the subroutine bias to the index.
 		/// </summary>
-		internal byte[] UncheckDevice(int index, bool biased)
+		internal byte[] GetGlobalSubroutine(int index, bool biased)
 		{
 			return Subr(this.globalSubrs, index, biased);
 		}
@@ -486,7 +486,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			internal ushort[] activeGenerator;
 
-			internal int OrderDrive(ushort cid)
+			internal int GetGlyphIndex(ushort cid)
 			{
 				if (this.activeGenerator == null || cid >= this.activeGenerator.Length)
 					return 0;

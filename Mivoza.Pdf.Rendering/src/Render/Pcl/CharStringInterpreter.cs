@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Render.Pcl
 					if (activeValues != 0)
 					{
 						// A mapped result of 0 means the code has no glyph, so nothing is drawn.
-						activeValues = lastUri.CidToGlyph.OrderDrive((ushort)activeValues);
+						activeValues = lastUri.CidToGlyph.GetGlyphIndex((ushort)activeValues);
 
 						if (activeValues == 0)
 						{
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			if (charString != null)
 			{
-				var charStringKey = lastUri.AddToolbox(activeValues);
+				var charStringKey = lastUri.GetFontDictIndex(activeValues);
 
 				var rootHeader = 0;
 
@@ -1002,10 +1002,10 @@ namespace Mivoza.Pdf.Render.Pcl
 
 				// Both codes are mapped before their charstrings are fetched. A missing charstring
 				// leaves the out value null, and then nothing is drawn.
-				validationResult = this.lastUri.DisableOptions(validationResult);
+				validationResult = this.lastUri.GetStandardEncodingGlyph(validationResult);
 				lastUri = this.lastUri.GetCharString(validationResult);
 
-				initializedBuilders = this.lastUri.DisableOptions(initializedBuilders);
+				initializedBuilders = this.lastUri.GetStandardEncodingGlyph(initializedBuilders);
 				activeGenerator = this.lastUri.GetCharString(initializedBuilders);
 			}
 		}
@@ -1014,7 +1014,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			var validationResult = (int)lastUri.Pop();
 
-			var bytes = this.lastUri.ViewAddin(activeValues, validationResult, true);
+			var bytes = this.lastUri.GetLocalSubroutine(activeValues, validationResult, true);
 
 			if (bytes != null)
 			{
@@ -1026,7 +1026,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			var validationResult = (int)lastUri.Pop();
 
-			var bytes = this.lastUri.UncheckDevice(validationResult, true);
+			var bytes = this.lastUri.GetGlobalSubroutine(validationResult, true);
 			if (bytes != null)
 			{
 				TranslateNested(bytes, activeValues, lastUri, ref activeGenerator, nameCollection);

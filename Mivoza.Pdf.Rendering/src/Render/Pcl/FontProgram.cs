@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Render.Pcl
         protected short pathAvailable;
         protected short underlinePosition;
         protected short underlineThickness;
-        protected PdfMatrix fontMatrix;
+        protected PdfMatrix fontProgramMatrix;
         private Dictionary<int, GlyphDefinition> glyphCache;
 
         internal FontProgram()
@@ -167,8 +167,8 @@ namespace Mivoza.Pdf.Render.Pcl
 
         internal PdfMatrix FontMatrix
         {
-            get { return this.fontMatrix; }
-            set { this.fontMatrix = value; }
+            get { return this.fontProgramMatrix; }
+            set { this.fontProgramMatrix = value; }
         }
 
         /// <summary>

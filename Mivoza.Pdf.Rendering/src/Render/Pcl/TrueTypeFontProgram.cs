@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 this.underlineThickness = (short)(this.postTable.UnderlineThickness);
             }
 
-            this.fontMatrix = new PdfMatrix();
+            this.fontProgramMatrix = new PdfMatrix();
             this.SelectSymbolicEncodingRecord();
 
             return null;
@@ -293,7 +293,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     cmapTable.EncodingRecords[i].PlatformID = PdfNumberReader.ReadUShort(stream, this.buffer);
                     cmapTable.EncodingRecords[i].EncodingID = PdfNumberReader.ReadUShort(stream, this.buffer);
                     cmapTable.EncodingRecords[i].Offset = PdfNumberReader.ReadInt(stream, this.buffer);
-                    cmapTable.EncodingRecords[i].Encoding = TrueTypeFontProgram.CleanConnection(cmapTable.EncodingRecords[i].PlatformID, cmapTable.EncodingRecords[i].EncodingID);
+                    cmapTable.EncodingRecords[i].Encoding = TrueTypeFontProgram.GetPlatformEncoding(cmapTable.EncodingRecords[i].PlatformID, cmapTable.EncodingRecords[i].EncodingID);
                 }
 
                 for (int i = 0; i < cmapTable.NumTables; i++)
@@ -681,7 +681,7 @@ namespace Mivoza.Pdf.Render.Pcl
             return charSet;
         }
 
-        internal static PdfFontEncoding CleanConnection(int platformID, int encodingId)
+        internal static PdfFontEncoding GetPlatformEncoding(int platformID, int encodingId)
         {
             // platform 2: ISO
             if (platformID == 2)

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Render.Pcl
             subroutines = new Dictionary<int, byte[]>();
             charStrings = new Dictionary<string, byte[]>();
             fontFormat = FontProgramFormat.Type1;
-            DisposeOptions();
+            InitializeStandardEncoding();
         }
 
         internal bool InsertServer
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 return false;
             }
         }
-        private void DisposeOptions()
+        private void InitializeStandardEncoding()
         {
             messagePosition = new string[256];
             for (int i = 0; i < messagePosition.Length; i++)
