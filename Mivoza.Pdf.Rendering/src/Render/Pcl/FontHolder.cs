@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        internal double[] SelectConfig
+        internal double[] Points
         {
             get
             {
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Returns a transformed copy of the stored points; the index argument is not used, and the
         /// passed-in result array is replaced rather than filled.
         /// </summary>
-        internal double[] CleanStub(int index, Mivoza.Pdf.Graphics.PdfMatrix matrix, double[] result)
+        internal double[] GetTransformedPoints(int index, Mivoza.Pdf.Graphics.PdfMatrix matrix, double[] result)
         {
             // Cloning keeps the stored points untouched by the transform, which may work in place.
             // Throws if no points have been set.

@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			// but the composite below still runs.
 			if (shading.Type == 0)
 			{
-				RegisterXmlFile(shading, matrix, shadingSurface, bounds, data);
+				FillAxial(shading, matrix, shadingSurface, bounds, data);
 			}
 			else if (shading.Type == 1)
 			{
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// Axial shading. A strip 2*Extent pixels wide, perpendicular to the axis, is drawn with
 		/// the value running from 0 at the start point to 255 at the end point.
 		/// </summary>
-		internal static void RegisterXmlFile(Rendering.Core.GraphicShading shading, Graphics.PdfMatrix matrix, Rendering.RenderingSurfaces.PdfRenderingSurface surface, Rendering.Core.BoundingBox bounds,
+		internal static void FillAxial(Rendering.Core.GraphicShading shading, Graphics.PdfMatrix matrix, Rendering.RenderingSurfaces.PdfRenderingSurface surface, Rendering.Core.BoundingBox bounds,
 			byte[] pixel)
 		{
 			Graphics.PdfPoint e11 = new Graphics.PdfPoint();

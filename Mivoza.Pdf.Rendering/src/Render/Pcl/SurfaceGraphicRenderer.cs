@@ -705,7 +705,7 @@ namespace Mivoza.Pdf.Render.Pcl
         }
 
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
-        public void CheckQueue(PdfRenderNode node, PdfMatrix parentRendering)
+        public void ScaleAndRenderImageMask(PdfRenderNode node, PdfMatrix parentRendering)
         {
             GraphicImage img = node.DisplayItem as GraphicImage;
             if (img.Image.Width == 0 || img.Image.Height == 0)

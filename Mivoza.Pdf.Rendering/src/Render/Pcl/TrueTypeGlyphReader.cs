@@ -58,15 +58,15 @@ namespace Mivoza.Pdf.Render.Pcl
 
                             // A positive count means a simple glyph, and zero or a negative count
                             // goes to the composite reader. The stream is left just after the
-                            // count, which is where OrderDrive expects it to be.
+                            // count, which is where ReadCompositeGlyph expects it to be.
                             if (numberOfContours > 0)
                             {
                                 this.contextInvoker.GlyfData.Seek(-2, SeekOrigin.Current); // back to the position before reading number of contours.
-                                this.NavigateClient(glyphIndex, glyphDefinition, null);
+                                this.ReadSimpleGlyph(glyphIndex, glyphDefinition, null);
                             }
                             else
                             {
-                                this.OrderDrive(glyphDefinition);
+                                this.ReadCompositeGlyph(glyphDefinition);
                             }
 
                             // Scaling runs after the outlines are built, so composite offsets,
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// The matrix is null for a top-level simple glyph. For a component of a composite glyph it
         /// holds the placement. An outline that fails to build is skipped without an error.
         /// </summary>
-        private void NavigateClient(int glyphIndex, GlyphDefinition defiition, PdfMatrix matrix)
+        private void ReadSimpleGlyph(int glyphIndex, GlyphDefinition defiition, PdfMatrix matrix)
         {
             MemoryStream glyphData = this.contextInvoker.GlyfData;
 
@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 // 10, -3, 5 give x = 10, 7, 12.
                 coordinate += pointCoordinate;
                 points[i].X = coordinate;
-                // Clearing these bits leaves bits 0 and 1 for ChangeToolbar to read as the point
+                // Clearing these bits leaves bits 0 and 1 for BuildContourPath to read as the point
                 // type. Bit 0 is on-curve. Bit 1 would be read as type 2, and it has to be cleared
                 // once x has been decoded.
                 flags[i] = (byte)(flags[i] & ~0x12); // clear x short and x is negative flags.
@@ -248,7 +248,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             try
             {
-                GraphicPath outline = this.ChangeToolbar(contourEnd, points, flags);
+                GraphicPath outline = this.BuildContourPath(contourEnd, points, flags);
 
                 defiition.Paths.Add(outline);
             }
@@ -261,7 +261,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Reads component records until a flags word without bit 32, which means more components
         /// follow. Each component is then drawn as a simple glyph at its own position.
         /// </summary>
-        private void OrderDrive(GlyphDefinition defiition)
+        private void ReadCompositeGlyph(GlyphDefinition defiition)
         {
             MemoryStream glyphData = this.contextInvoker.GlyfData;
 
@@ -362,9 +362,9 @@ namespace Mivoza.Pdf.Render.Pcl
                 // Component points are transformed in font units before ReadGlyph applies the
                 // overall scale.
                 PdfMatrix matrix = new PdfMatrix(xScale, scale01, scale10, yScale, xOffset, yOffset);
-                // The composite data has been read in full at this point, so NavigateClient can
+                // The composite data has been read in full at this point, so ReadSimpleGlyph can
                 // move the shared stream to each component without losing its place.
-                this.NavigateClient(action.GlyphIndex, defiition, matrix);
+                this.ReadSimpleGlyph(action.GlyphIndex, defiition, matrix);
             }
         }
 
@@ -373,7 +373,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// quadratic off-curve point, 1 is on-curve and 2 is a cubic control point. Returns null on
         /// a type sequence it does not accept.
         /// </summary>
-        private GraphicPath ChangeToolbar(ushort[] command, PdfPoint[] activities, byte[] config)
+        private GraphicPath BuildContourPath(ushort[] command, PdfPoint[] activities, byte[] config)
         {
             var share = new GraphicPathItem();
             share.ItemCommand = GraphicPathItemCommand.Closed;
