@@ -350,7 +350,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     nm = FontProgramFormat.Type1;
                     if (type1Font is SubstituteFontProgram)
                     {
-                        nm = ((SubstituteFontProgram)type1Font).DisconnectSelection;
+                        nm = ((SubstituteFontProgram)type1Font).Type1SubtypeFormat;
                     }
                     break;
                 case "/MMType1":
@@ -755,7 +755,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 if (fontMatrix.Length == 6)
                 {
                     matrix = CosArrayConverter.ToDoubleArray(fontMatrix);
-                    bitmapFont.ToggleMethod = new Graphics.PdfMatrix(matrix[0], matrix[1], matrix[2], matrix[3], matrix[4], matrix[5]);
+                    bitmapFont.Type3FontMatrix = new Graphics.PdfMatrix(matrix[0], matrix[1], matrix[2], matrix[3], matrix[4], matrix[5]);
                 }
             }
             var fontBBox = fontDictionary[PdfNames.FontBBox] as PdfCosArray;
@@ -768,10 +768,10 @@ namespace Mivoza.Pdf.Render.Pcl
                     bitmapFont.FontBBox = CosArrayConverter.ToDoubleArray(fontBBox);
                 }
             }
-            bitmapFont.FontBBox = bitmapFont.ToggleMethod.TransformRectangle(bitmapFont.FontBBox[0], bitmapFont.FontBBox[1], bitmapFont.FontBBox[2], bitmapFont.FontBBox[3]);
+            bitmapFont.FontBBox = bitmapFont.Type3FontMatrix.TransformRectangle(bitmapFont.FontBBox[0], bitmapFont.FontBBox[1], bitmapFont.FontBBox[2], bitmapFont.FontBBox[3]);
 
             BuildEncoding(typeOptions, fontDictionary);
-            BuildWidths(typeOptions, fontDictionary, bitmapFont.ToggleMethod.M11 * 1000);
+            BuildWidths(typeOptions, fontDictionary, bitmapFont.Type3FontMatrix.M11 * 1000);
 
             var charProcs = fontDictionary[PdfNames.CharProcs] as PdfCosDictionary;
             if (charProcs != null)

@@ -917,7 +917,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				glyphMatrix.TY = (int)((glyphMatrix.TY - Math.Floor(glyphMatrix.TY) + 0.001) * 5) / 5.0;
 
 				// The font's glyph matrix is applied after the snapped translation.
-				glyphMatrix.Multiply(font.ToggleMethod);
+				glyphMatrix.Multiply(font.Type3FontMatrix);
 
 				PdfStream glyphStream = font.GetGlyphStream(currentState.GlyphDisplayContexts[i].GlyphIndex);
 

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <summary>
 		/// How codes reach glyphs for a Type1 subtype: by glyph name, as in the standard fonts.
 		/// </summary>
-		internal FontProgramFormat DisconnectSelection
+		internal FontProgramFormat Type1SubtypeFormat
 		{
 			get { return FontProgramFormat.Type1; }
 		}

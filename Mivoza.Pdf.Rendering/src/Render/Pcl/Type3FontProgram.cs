@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <summary>
 		/// Gets or sets font matrix.
 		/// </summary>
-		internal PdfMatrix ToggleMethod
+		internal PdfMatrix Type3FontMatrix
 		{
 			get
 			{
