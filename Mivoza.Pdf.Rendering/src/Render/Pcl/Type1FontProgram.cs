@@ -17,12 +17,12 @@ namespace Mivoza.Pdf.Render.Pcl
 {
     internal class Type1FontProgram : FontProgram
     {
-        private bool lastVariable;
+        private bool usesStandardEncoding;
         private PdfMatrix fontMatrix;
-        private byte[] rootSession;
+        private byte[] token;
         private string[] messagePosition;
         private int lenIV;
-        private int[] previousColor;
+        private int[] skipTable;
         private Dictionary<int, byte[]> subroutines;
         private Dictionary<string, byte[]> charStrings;
         private EncodingRecord[] encodingRecords;
@@ -30,8 +30,8 @@ namespace Mivoza.Pdf.Render.Pcl
         internal Type1FontProgram()
         {
             fontMatrix = new PdfMatrix();
-            rootSession = new byte[1024];
-            previousColor = new int[256];
+            token = new byte[1024];
+            skipTable = new int[256];
             lenIV = 4;
             subroutines = new Dictionary<int, byte[]>();
             charStrings = new Dictionary<string, byte[]>();
@@ -39,11 +39,11 @@ namespace Mivoza.Pdf.Render.Pcl
             InitializeStandardEncoding();
         }
 
-        internal bool InsertServer
+        internal bool UsesStandardEncoding
         {
             get
             {
-                return lastVariable;
+                return usesStandardEncoding;
             }
         }
 
@@ -280,9 +280,9 @@ namespace Mivoza.Pdf.Render.Pcl
         internal void Load(Stream activeValues)
         {
             byte[] buffer = new byte[16384];
-            int count = SaveFunction(activeValues, buffer);
+            int count = ReadClearPart(activeValues, buffer);
             byte[] compressedBytes = new byte[256000];
-            int countCompressed = AllocateEmulator(activeValues, compressedBytes);
+            int countCompressed = ReadEncryptedPart(activeValues, compressedBytes);
             int position = 0;
             if (compressedBytes[0] == 128)
             {
@@ -293,10 +293,10 @@ namespace Mivoza.Pdf.Render.Pcl
             }
             compressedBytes = Decrypt(compressedBytes, position, countCompressed, 55665, 4);
             countCompressed -= 4;
-            IncreasePartition(buffer, count);
-            FindMenu(compressedBytes, countCompressed);
-            DisposeFile(compressedBytes, countCompressed);
-            HideContext(compressedBytes, countCompressed);
+            ParseFontDictionary(buffer, count);
+            ReadLenIV(compressedBytes, countCompressed);
+            ReadSubrs(compressedBytes, countCompressed);
+            ReadCharStrings(compressedBytes, countCompressed);
             GlyphCount = charStrings.Count;
             if (fontMatrix == null)
             {
@@ -314,7 +314,7 @@ namespace Mivoza.Pdf.Render.Pcl
             encodingRecords[0] = rec;
             selectedEncodingRecord = rec;
         }
-        int SaveFunction(Stream activeValues, byte[] lastUri)
+        int ReadClearPart(Stream activeValues, byte[] lastUri)
         {
             int counter = 0;
             while (counter < lastUri.Length)
@@ -354,7 +354,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
             return counter;
         }
-        int AllocateEmulator(Stream activeValues, byte[] lastUri)
+        int ReadEncryptedPart(Stream activeValues, byte[] lastUri)
         {
             //skip whitespace
             int bv = activeValues.ReadByte();
@@ -388,7 +388,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             return (assignment);
         }
-        int ConnectVector(byte[] activeValues, int lastUri, int activeGenerator, string nameCollection)
+        int FindString(byte[] activeValues, int lastUri, int activeGenerator, string nameCollection)
         {
             int delay = 0;
 
@@ -399,12 +399,12 @@ namespace Mivoza.Pdf.Render.Pcl
             //So, we actually know how we progress in search process 
             for (delay = 0; delay < 256; delay++)
             {
-                previousColor[delay] = nameCollection.Length;
+                skipTable[delay] = nameCollection.Length;
             }
             delay = 1;
             while (delay <= nameCollection.Length)
             {
-                previousColor[nameCollection[delay - 1]] = nameCollection.Length - delay;
+                skipTable[nameCollection[delay - 1]] = nameCollection.Length - delay;
                 delay += 1;
             }
 
@@ -420,13 +420,13 @@ namespace Mivoza.Pdf.Render.Pcl
                 }
                 else
                 {
-                    if (nameCollection.Length - j + 1 > previousColor[activeValues[i - 1]])
+                    if (nameCollection.Length - j + 1 > skipTable[activeValues[i - 1]])
                     {
                         i += (nameCollection.Length - j + 1);
                     }
                     else
                     {
-                        i += previousColor[activeValues[i - 1]];
+                        i += skipTable[activeValues[i - 1]];
                     }
                     j = nameCollection.Length;
                 }
@@ -437,7 +437,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
             return (i);
         }
-        int ProcessReference(byte[] activeValues, int lastUri, int activeGenerator, byte[] nameCollection, out int activePath)
+        int ReadToken(byte[] activeValues, int lastUri, int activeGenerator, byte[] nameCollection, out int activePath)
         {
             int i = 0;
             while (lastUri < activeGenerator && (activeValues[lastUri] == 32 || activeValues[lastUri] == 13 || activeValues[lastUri] == 10))
@@ -456,7 +456,7 @@ namespace Mivoza.Pdf.Render.Pcl
             activePath = i;
             return lastUri;
         }
-        int CopyRegistry(byte[] activeValues, int lastUri, int activeGenerator, byte[] nameCollection, out int activePath)
+        int ReadIntegerToken(byte[] activeValues, int lastUri, int activeGenerator, byte[] nameCollection, out int activePath)
         {
             int k = 0;
             while (lastUri < activeGenerator && (activeValues[lastUri] == 32 || activeValues[lastUri] == 13 || activeValues[lastUri] == 10))
@@ -483,7 +483,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
             return lastUri;
         }
-        double[] FindImage(byte[] activeValues, int lastUri, int activeGenerator, char nameCollection, char activePath)
+        double[] ReadNumberArray(byte[] activeValues, int lastUri, int activeGenerator, char nameCollection, char activePath)
         {
             List<double> values = new List<double>();
             int position = 0;
@@ -509,12 +509,12 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 do
                 {
-                    lastUri = ProcessReference(activeValues, lastUri, activeGenerator, rootSession, out position);
+                    lastUri = ReadToken(activeValues, lastUri, activeGenerator, token, out position);
                     if (position == 0 || lastUri >= activeGenerator)
                     {
                         break;
                     }
-                    int endIndex = Array.IndexOf(rootSession, (byte)activePath, 0, position);
+                    int endIndex = Array.IndexOf(token, (byte)activePath, 0, position);
                     if (endIndex >= 0)
                     {
                         position = endIndex;
@@ -524,14 +524,14 @@ namespace Mivoza.Pdf.Render.Pcl
                         }
                         end_found = true;
                     }
-                    bool ret = double.TryParse(System.Text.Encoding.UTF8.GetString(rootSession, 0, position), NumberStyles.Float, CultureInfo.InvariantCulture, out value);
+                    bool ret = double.TryParse(System.Text.Encoding.UTF8.GetString(token, 0, position), NumberStyles.Float, CultureInfo.InvariantCulture, out value);
                     values.Add(value);
                 } while (!end_found);
             }
 
             return values.ToArray();
         }
-        bool UpdatePage(byte[] activeValues, int lastUri, string activeGenerator)
+        bool TokenEquals(byte[] activeValues, int lastUri, string activeGenerator)
         {
             if (lastUri != activeGenerator.Length)
             {
@@ -547,49 +547,49 @@ namespace Mivoza.Pdf.Render.Pcl
             }
             return true;
         }
-        void IncreasePartition(byte[] activeValues, int lastUri)
+        void ParseFontDictionary(byte[] activeValues, int lastUri)
         {
             int position = 0;
             int position2 = 0;
-            int res = ConnectVector(activeValues, 0, lastUri, "/FontMatrix");
+            int res = FindString(activeValues, 0, lastUri, "/FontMatrix");
             if (res != -1)
             {
-                double[] lValues = FindImage(activeValues, res + "/FontMatrix".Length, lastUri, '[', ']');
+                double[] lValues = ReadNumberArray(activeValues, res + "/FontMatrix".Length, lastUri, '[', ']');
 
                 if (lValues.Length >= 6)
                 {
                     fontMatrix = new PdfMatrix(lValues[0], lValues[1], lValues[2], lValues[3], lValues[4], lValues[5]);
                 }
             }
-            res = ConnectVector(activeValues, 0, lastUri, "/FontBBox");
+            res = FindString(activeValues, 0, lastUri, "/FontBBox");
             if (res != -1)
             {
-                double[] lValues = FindImage(activeValues, res + "/FontBBox".Length, lastUri, '[', ']');
+                double[] lValues = ReadNumberArray(activeValues, res + "/FontBBox".Length, lastUri, '[', ']');
                 if (lValues.Length >= 4)
                 {
                     fontBoundingBox = new BoundingBox(lValues[0], lValues[1], lValues[2], lValues[3]);
                 }
             }
-            res = ConnectVector(activeValues, 0, lastUri, "/Encoding");
+            res = FindString(activeValues, 0, lastUri, "/Encoding");
             if (res != -1)
             {
-                position2 = ProcessReference(activeValues, res + "/Encoding".Length, lastUri, rootSession, out position);
+                position2 = ReadToken(activeValues, res + "/Encoding".Length, lastUri, token, out position);
                 bool foundDup = false;
                 int status = -1;
                 bool ret = false;
                 int newPos = 0;
-                lastVariable = UpdatePage(rootSession, position, "StandardEncoding");
-                if (!lastVariable)
+                usesStandardEncoding = TokenEquals(token, position, "StandardEncoding");
+                if (!usesStandardEncoding)
                 {
 
                     int nu = 0;
-                    bool temp = int.TryParse(Encoding.UTF8.GetString(rootSession, 0, position), NumberStyles.Float, CultureInfo.InvariantCulture, out nu);
+                    bool temp = int.TryParse(Encoding.UTF8.GetString(token, 0, position), NumberStyles.Float, CultureInfo.InvariantCulture, out nu);
 
                     if (nu > 0)
                     {
                         while (true)
                         {
-                            position2 = ProcessReference(activeValues, position2, lastUri, rootSession, out position);
+                            position2 = ReadToken(activeValues, position2, lastUri, token, out position);
                             if (position == 0)
                             {
                                 break;
@@ -599,7 +599,7 @@ namespace Mivoza.Pdf.Render.Pcl
                                 return;
                             }
 
-                            foundDup = UpdatePage(rootSession, position, "dup");
+                            foundDup = TokenEquals(token, position, "dup");
                             if (foundDup)
                             {
                                 status = 1;
@@ -607,7 +607,7 @@ namespace Mivoza.Pdf.Render.Pcl
                             else if (status == 1)
                             {
 
-                                ret = int.TryParse(Encoding.UTF8.GetString(rootSession, 0, position), NumberStyles.Float, CultureInfo.InvariantCulture, out newPos);
+                                ret = int.TryParse(Encoding.UTF8.GetString(token, 0, position), NumberStyles.Float, CultureInfo.InvariantCulture, out newPos);
                                 if (ret)
                                 {
                                     status = 2;
@@ -615,7 +615,7 @@ namespace Mivoza.Pdf.Render.Pcl
                             }
                             else if (status == 2)
                             {
-                                string ss = Encoding.UTF8.GetString(rootSession, 0, position);
+                                string ss = Encoding.UTF8.GetString(token, 0, position);
                                 if (newPos >= 0 && newPos < messagePosition.Length)
                                 {
                                     messagePosition[newPos] = ss.Substring(1);
@@ -624,7 +624,7 @@ namespace Mivoza.Pdf.Render.Pcl
                             }
                             else
                             {
-                                if (UpdatePage(rootSession, position, "readonly"))
+                                if (TokenEquals(token, position, "readonly"))
                                 {
                                     break;
                                 }
@@ -634,9 +634,9 @@ namespace Mivoza.Pdf.Render.Pcl
                 }
             }
         }
-        void FindMenu(byte[] activeValues, int lastUri)
+        void ReadLenIV(byte[] activeValues, int lastUri)
         {
-            int res = ConnectVector(activeValues, 0, lastUri, "/lenIV");
+            int res = FindString(activeValues, 0, lastUri, "/lenIV");
             if (res == -1)
             {
                 return;
@@ -644,16 +644,16 @@ namespace Mivoza.Pdf.Render.Pcl
 
             res += 6;
             int position = 0;
-            ProcessReference(activeValues, res, lastUri, rootSession, out position);
+            ReadToken(activeValues, res, lastUri, token, out position);
 
             if (position > 0)
             {
-                int.TryParse(Encoding.UTF8.GetString(rootSession, 0, position), NumberStyles.Float, CultureInfo.InvariantCulture, out lenIV);
+                int.TryParse(Encoding.UTF8.GetString(token, 0, position), NumberStyles.Float, CultureInfo.InvariantCulture, out lenIV);
             }
         }
-        void DisposeFile(byte[] activeValues, int lastUri)
+        void ReadSubrs(byte[] activeValues, int lastUri)
         {
-            int res = ConnectVector(activeValues, 0, lastUri, "/Subrs");
+            int res = FindString(activeValues, 0, lastUri, "/Subrs");
             if (res == -1)
             {
                 return;
@@ -661,17 +661,17 @@ namespace Mivoza.Pdf.Render.Pcl
 
             res += 6;
             int nextSubsCount = 0;
-            res = CopyRegistry(activeValues, res, lastUri, rootSession, out nextSubsCount);
+            res = ReadIntegerToken(activeValues, res, lastUri, token, out nextSubsCount);
             int position;
             bool foundToken = false;
             do
             {
-                res = ProcessReference(activeValues, res, lastUri, rootSession, out position);
+                res = ReadToken(activeValues, res, lastUri, token, out position);
                 if (position == 0 || res >= lastUri)
                 {
                     break;
                 }
-                foundToken = UpdatePage(rootSession, position, "dup");
+                foundToken = TokenEquals(token, position, "dup");
             } while (!foundToken);
 
             if (foundToken)
@@ -679,36 +679,36 @@ namespace Mivoza.Pdf.Render.Pcl
                 res -= 3;
                 for (int i = 0; i < nextSubsCount && res < lastUri; i++)
                 {
-                    ReduceComponent(activeValues, lastUri, ref res);
+                    ReadSubr(activeValues, lastUri, ref res);
                 }
             }
         }
-        void ReduceComponent(byte[] activeValues, int lastUri, ref int activeGenerator)
+        void ReadSubr(byte[] activeValues, int lastUri, ref int activeGenerator)
         {
             int position;
-            activeGenerator = ProcessReference(activeValues, activeGenerator, lastUri, rootSession, out position);
+            activeGenerator = ReadToken(activeValues, activeGenerator, lastUri, token, out position);
             if (position == 0 || activeGenerator >= lastUri)
             {
                 return;
             }
 
-            bool isDup = UpdatePage(rootSession, position, "dup");
+            bool isDup = TokenEquals(token, position, "dup");
             if (!isDup)
             {
                 return;
             }
 
             int segmentNr = 0;
-            activeGenerator = CopyRegistry(activeValues, activeGenerator, lastUri, rootSession, out segmentNr);
+            activeGenerator = ReadIntegerToken(activeValues, activeGenerator, lastUri, token, out segmentNr);
 
             if (segmentNr >= 0)
             {
                 int charstringLength = 0;
-                activeGenerator = CopyRegistry(activeValues, activeGenerator, lastUri, rootSession, out charstringLength);
+                activeGenerator = ReadIntegerToken(activeValues, activeGenerator, lastUri, token, out charstringLength);
 
                 if (charstringLength > 0)
                 {
-                    activeGenerator = ProcessReference(activeValues, activeGenerator, lastUri, rootSession, out position);
+                    activeGenerator = ReadToken(activeValues, activeGenerator, lastUri, token, out position);
 
                     activeGenerator += 1;
 
@@ -729,9 +729,9 @@ namespace Mivoza.Pdf.Render.Pcl
                 }
             }
         }
-        void HideContext(byte[] activeValues, int lastUri)
+        void ReadCharStrings(byte[] activeValues, int lastUri)
         {
-            int res = ConnectVector(activeValues, 0, lastUri, "/CharStrings");
+            int res = FindString(activeValues, 0, lastUri, "/CharStrings");
             if (res == -1)
             {
                 return;
@@ -739,7 +739,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             res += 12;
             int noOfCharString = 0;
-            res = CopyRegistry(activeValues, res, lastUri, rootSession, out noOfCharString);
+            res = ReadIntegerToken(activeValues, res, lastUri, token, out noOfCharString);
 
             while (res < lastUri && activeValues[res] != '/')
             {
@@ -748,11 +748,11 @@ namespace Mivoza.Pdf.Render.Pcl
 
             for (int i = 0; i < noOfCharString && res < lastUri; i++)
             {
-                PrintEditor(activeValues, lastUri, ref res);
+                ReadCharString(activeValues, lastUri, ref res);
             }
         }
 
-        void PrintEditor(byte[] activeValues, int lastUri, ref int activeGenerator)
+        void ReadCharString(byte[] activeValues, int lastUri, ref int activeGenerator)
         {
             if (activeGenerator >= activeValues.Length || activeGenerator >= lastUri)
             {
@@ -766,17 +766,17 @@ namespace Mivoza.Pdf.Render.Pcl
 
 
             int position;
-            activeGenerator = ProcessReference(activeValues, activeGenerator, lastUri, rootSession, out position);
+            activeGenerator = ReadToken(activeValues, activeGenerator, lastUri, token, out position);
             if (position == 0)
             {
                 return;
             }
-            string tokenName = System.Text.Encoding.UTF8.GetString(rootSession, 0, position);
+            string tokenName = System.Text.Encoding.UTF8.GetString(token, 0, position);
             tokenName = tokenName.Substring(1);
 
             int nextCharstringLength = 0;
-            activeGenerator = CopyRegistry(activeValues, activeGenerator, lastUri, rootSession, out nextCharstringLength);
-            activeGenerator = ProcessReference(activeValues, activeGenerator, lastUri, rootSession, out position);
+            activeGenerator = ReadIntegerToken(activeValues, activeGenerator, lastUri, token, out nextCharstringLength);
+            activeGenerator = ReadToken(activeValues, activeGenerator, lastUri, token, out position);
             activeGenerator++;
 
             if (nextCharstringLength < 0 || nextCharstringLength > lastUri - activeGenerator)
@@ -789,7 +789,7 @@ namespace Mivoza.Pdf.Render.Pcl
             charStrings[tokenName] = cData;
 
             activeGenerator += nextCharstringLength;
-            activeGenerator = ProcessReference(activeValues, activeGenerator, lastUri, rootSession, out position);
+            activeGenerator = ReadToken(activeValues, activeGenerator, lastUri, token, out position);
             while (activeGenerator < lastUri && ((activeValues[activeGenerator] == 32) || (activeValues[activeGenerator] == 13) || (activeValues[activeGenerator] == 10)))
             {
                 activeGenerator++;
