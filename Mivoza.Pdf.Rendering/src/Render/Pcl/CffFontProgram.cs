@@ -405,7 +405,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				ushort[] cidToGlyph = new ushort[max + 1];
 				for (int i = 1; i < count; i++)
 					cidToGlyph[sids[i]] = (ushort)i;
-				this.CidToGlyph.activeGenerator = cidToGlyph;
+				this.CidToGlyph.glyphs = cidToGlyph;
 				this.glyphNames = new string[count];
 				return;
 			}
@@ -479,18 +479,18 @@ namespace Mivoza.Pdf.Render.Pcl
 		#endregion
 
 		/// <summary>
-		/// CID to glyph index table of a CID-keyed font (activeGenerator holds the glyph of each
+		/// CID to glyph index table of a CID-keyed font (glyphs holds the glyph of each
 		/// CID; 0 means none).
 		/// </summary>
 		internal class CharsetMap
 		{
-			internal ushort[] activeGenerator;
+			internal ushort[] glyphs;
 
 			internal int GetGlyphIndex(ushort cid)
 			{
-				if (this.activeGenerator == null || cid >= this.activeGenerator.Length)
+				if (this.glyphs == null || cid >= this.glyphs.Length)
 					return 0;
-				return this.activeGenerator[cid];
+				return this.glyphs[cid];
 			}
 		}
 	}

@@ -13,19 +13,19 @@ namespace Mivoza.Pdf.Render.Pcl
 	internal class CharStringInterpreter
 	{
 		private byte[] activeValues = new byte[32];
-		private CffFontProgram lastUri;
+		private CffFontProgram font;
 		/// <summary>
 		/// Scratch storage for put and get. It has 64 slots and is shared by every glyph this
 		/// instance translates.
 		/// </summary>
-		private double[] activeGenerator = new double[64];
+		private double[] transientArray = new double[64];
 		// ten nested subroutine levels plus one accent component level
 		private const int MaxNestingDepth = 11;
 		private int nestingDepth;
 		#region Constructor
 		internal CharStringInterpreter(CffFontProgram activeValues)
 		{
-			lastUri = activeValues;
+			font = activeValues;
 		}
 
 		#endregion
@@ -47,19 +47,19 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			// The user-defined mapping applies only when this value is not 65535. When it applies,
 			// the range check below is skipped.
-			if (lastUri.TopDict.registry != 65535)
+			if (font.TopDict.registry != 65535)
 			{
 				//
 				// check user-defined symbol sets.
 				//				
-				if (lastUri.CidToGlyph.activeGenerator != null)
+				if (font.CidToGlyph.glyphs != null)
 				{
 					checkRange = false;
 
 					if (activeValues != 0)
 					{
 						// A mapped result of 0 means the code has no glyph, so nothing is drawn.
-						activeValues = lastUri.CidToGlyph.GetGlyphIndex((ushort)activeValues);
+						activeValues = font.CidToGlyph.GetGlyphIndex((ushort)activeValues);
 
 						if (activeValues == 0)
 						{
@@ -70,16 +70,16 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 
 			// check for range
-			if (checkRange && activeValues >= lastUri.GlyphCount)
+			if (checkRange && activeValues >= font.GlyphCount)
 			{
 				return currentUrl;
 			}
 
-			byte[] charString = lastUri.GetCharString(activeValues);
+			byte[] charString = font.GetCharString(activeValues);
 
 			if (charString != null)
 			{
-				var charStringKey = lastUri.GetFontDictIndex(activeValues);
+				var charStringKey = font.GetFontDictIndex(activeValues);
 
 				var rootHeader = 0;
 
@@ -94,11 +94,11 @@ namespace Mivoza.Pdf.Render.Pcl
 					// mask bytes from it.
 					Translate(charString, charStringKey, rootStack, ref rootHeader, graphicPath);
 
-					PdfMatrix matrix = lastUri.TopDict.fontMatrix;
+					PdfMatrix matrix = font.TopDict.fontMatrix;
 
-					if (lastUri.FontDicts != null && lastUri.FontDicts.Count > 0)
+					if (font.FontDicts != null && font.FontDicts.Count > 0)
 					{
-						var options = lastUri.FontDicts[0];
+						var options = font.FontDicts[0];
 
 						if (options != null && options.fontMatrix != null)
 						{
@@ -1002,11 +1002,11 @@ namespace Mivoza.Pdf.Render.Pcl
 
 				// Both codes are mapped before their charstrings are fetched. A missing charstring
 				// leaves the out value null, and then nothing is drawn.
-				validationResult = this.lastUri.GetStandardEncodingGlyph(validationResult);
-				lastUri = this.lastUri.GetCharString(validationResult);
+				validationResult = this.font.GetStandardEncodingGlyph(validationResult);
+				lastUri = this.font.GetCharString(validationResult);
 
-				initializedBuilders = this.lastUri.GetStandardEncodingGlyph(initializedBuilders);
-				activeGenerator = this.lastUri.GetCharString(initializedBuilders);
+				initializedBuilders = this.font.GetStandardEncodingGlyph(initializedBuilders);
+				activeGenerator = this.font.GetCharString(initializedBuilders);
 			}
 		}
 
@@ -1014,7 +1014,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			var validationResult = (int)lastUri.Pop();
 
-			var bytes = this.lastUri.GetLocalSubroutine(activeValues, validationResult, true);
+			var bytes = this.font.GetLocalSubroutine(activeValues, validationResult, true);
 
 			if (bytes != null)
 			{
@@ -1026,7 +1026,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			var validationResult = (int)lastUri.Pop();
 
-			var bytes = this.lastUri.GetGlobalSubroutine(validationResult, true);
+			var bytes = this.font.GetGlobalSubroutine(validationResult, true);
 			if (bytes != null)
 			{
 				TranslateNested(bytes, activeValues, lastUri, ref activeGenerator, nameCollection);
@@ -1149,9 +1149,9 @@ namespace Mivoza.Pdf.Render.Pcl
 			var value = activeValues.Pop();
 
 			// An out-of-range index is ignored, and the value is still consumed.
-			if (index >= 0 && index < activeGenerator.Length)
+			if (index >= 0 && index < transientArray.Length)
 			{
-				activeGenerator[index] = value;
+				transientArray[index] = value;
 			}
 		}
 
@@ -1160,9 +1160,9 @@ namespace Mivoza.Pdf.Render.Pcl
 			var index = (int)activeValues.Pop();
 
 			// An out-of-range index pushes nothing, so the stack ends one entry shorter.
-			if (index >= 0 && index < activeGenerator.Length)
+			if (index >= 0 && index < transientArray.Length)
 			{
-				activeValues.Push(activeGenerator[index]);
+				activeValues.Push(transientArray[index]);
 			}
 		}
 
