@@ -8,12 +8,12 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <summary>
 		/// First Pdf render command.
 		/// </summary>
-		protected Mivoza.Pdf.Rendering.Core.PdfRenderNode activeValues;
+		protected Mivoza.Pdf.Rendering.Core.PdfRenderNode firstNode;
 
 		/// <summary>
 		/// Last Pdf render command.
 		/// </summary>
-		protected Mivoza.Pdf.Rendering.Core.PdfRenderNode lastUri;
+		protected Mivoza.Pdf.Rendering.Core.PdfRenderNode lastNode;
 
 		/// <summary>
 		/// Init render commands.
@@ -22,11 +22,11 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			// The list starts with a sentinel node of command None, so the head is never null and
 			// every append has a predecessor to link from.
-			this.activeValues = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.None);
-			this.activeValues.RenderingMatrix = new Mivoza.Pdf.Graphics.PdfMatrix();
+			this.firstNode = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.None);
+			this.firstNode.RenderingMatrix = new Mivoza.Pdf.Graphics.PdfMatrix();
 			// Head and tail start as the same node. The list is never empty, and the first real
 			// command is always First.Next.
-			this.lastUri = this.activeValues;
+			this.lastNode = this.firstNode;
 		}
 
 		/// <summary>
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
             get
             {
-                return this.activeValues;
+                return this.firstNode;
             }
 		}
 
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
             get
             {
-                return this.lastUri;
+                return this.lastNode;
             }
 		}
 
@@ -178,8 +178,8 @@ namespace Mivoza.Pdf.Render.Pcl
 
             // Appending means linking from the current tail and then advancing the tail. Every
             // builder below follows this two-step order.
-            this.lastUri.Next = activeGenerator_;
-            this.lastUri = activeGenerator_;
+            this.lastNode.Next = activeGenerator_;
+            this.lastNode = activeGenerator_;
 		}
 
         /// <summary>
@@ -227,8 +227,8 @@ namespace Mivoza.Pdf.Render.Pcl
                 activeGenerator_.Flags += 0x00000002;
             }
 
-            this.lastUri.Next = activeGenerator_;
-            this.lastUri = activeGenerator_;
+            this.lastNode.Next = activeGenerator_;
+            this.lastNode = activeGenerator_;
 		}
 
         /// <summary>
@@ -275,8 +275,8 @@ namespace Mivoza.Pdf.Render.Pcl
                 activeGenerator_.Flags += num3 << 24;
             }
 
-            this.lastUri.Next = activeGenerator_;
-            this.lastUri = activeGenerator_;
+            this.lastNode.Next = activeGenerator_;
+            this.lastNode = activeGenerator_;
 		}
 
         /// <summary>
@@ -320,8 +320,8 @@ namespace Mivoza.Pdf.Render.Pcl
             activeGenerator_.BlendMode = lastUri.BlendMode;
             activeGenerator_.SoftMask = lastUri.SoftMask;
 
-            this.lastUri.Next = activeGenerator_;
-            this.lastUri = activeGenerator_;
+            this.lastNode.Next = activeGenerator_;
+            this.lastNode = activeGenerator_;
 		}
 
 		[System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
@@ -331,8 +331,8 @@ namespace Mivoza.Pdf.Render.Pcl
             Mivoza.Pdf.Rendering.Core.PdfRenderNode activeGenerator_ = new Mivoza.Pdf.Rendering.Core.PdfRenderNode(Mivoza.Pdf.Rendering.Core.PdfRenderCommand.EndClip);
             activeGenerator_.RenderingMatrix = new Mivoza.Pdf.Graphics.PdfMatrix();
 
-            lastUri.Next = activeGenerator_;
-            lastUri = activeGenerator_;
+            lastNode.Next = activeGenerator_;
+            lastNode = activeGenerator_;
 		}
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
@@ -353,8 +353,8 @@ namespace Mivoza.Pdf.Render.Pcl
                 activeGenerator_.Flags += 0x0004;
             }
 
-            this.lastUri.Next = activeGenerator_;
-            this.lastUri = activeGenerator_;
+            this.lastNode.Next = activeGenerator_;
+            this.lastNode = activeGenerator_;
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
@@ -385,8 +385,8 @@ namespace Mivoza.Pdf.Render.Pcl
             activeGenerator_.BlendMode = lastUri.BlendMode;
             activeGenerator_.SoftMask = lastUri.SoftMask;
 
-            this.lastUri.Next = activeGenerator_;
-            this.lastUri = activeGenerator_;
+            this.lastNode.Next = activeGenerator_;
+            this.lastNode = activeGenerator_;
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
@@ -400,8 +400,8 @@ namespace Mivoza.Pdf.Render.Pcl
             activeGenerator_.BlendMode = lastUri.BlendMode;
             activeGenerator_.SoftMask = lastUri.SoftMask;
 
-            this.lastUri.Next = activeGenerator_;
-            this.lastUri = activeGenerator_;
+            this.lastNode.Next = activeGenerator_;
+            this.lastNode = activeGenerator_;
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
@@ -419,8 +419,8 @@ namespace Mivoza.Pdf.Render.Pcl
             activeGenerator_.BlendMode = lastUri.BlendMode;
             activeGenerator_.SoftMask = lastUri.SoftMask;
 
-            this.lastUri.Next = activeGenerator_;
-            this.lastUri = activeGenerator_;
+            this.lastNode.Next = activeGenerator_;
+            this.lastNode = activeGenerator_;
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
@@ -440,8 +440,8 @@ namespace Mivoza.Pdf.Render.Pcl
             activeGenerator_.BlendMode = lastUri.BlendMode;
             activeGenerator_.SoftMask = lastUri.SoftMask;
 
-            this.lastUri.Next = activeGenerator_;
-            this.lastUri = activeGenerator_;
+            this.lastNode.Next = activeGenerator_;
+            this.lastNode = activeGenerator_;
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
@@ -455,8 +455,8 @@ namespace Mivoza.Pdf.Render.Pcl
             activeGenerator_.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(lastUri.CTM);
             activeGenerator_.RenderingMatrix = activeGenerator;
 
-            this.lastUri.Next = activeGenerator_;
-            this.lastUri = activeGenerator_;
+            this.lastNode.Next = activeGenerator_;
+            this.lastNode = activeGenerator_;
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
@@ -468,8 +468,8 @@ namespace Mivoza.Pdf.Render.Pcl
             activeGenerator_.DisplayItem = activeValues;
             activeGenerator_.CTM = new Mivoza.Pdf.Graphics.PdfMatrix();
 
-            lastUri.Next = activeGenerator_;
-            lastUri = activeGenerator_;
+            lastNode.Next = activeGenerator_;
+            lastNode = activeGenerator_;
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
@@ -488,8 +488,8 @@ namespace Mivoza.Pdf.Render.Pcl
             activeGenerator_.StrokeCtx.LineWidth = lastUri.LineWidth;
             activeGenerator_.StrokeCtx.MiterLimit = lastUri.MiterLimit;
 
-            this.lastUri.Next = activeGenerator_;
-            this.lastUri = activeGenerator_;
+            this.lastNode.Next = activeGenerator_;
+            this.lastNode = activeGenerator_;
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
@@ -506,8 +506,8 @@ namespace Mivoza.Pdf.Render.Pcl
                 activeGenerator_.DisplayItem = new object[2] { lastUri.SoftMask, activeValues };
                 activeGenerator_.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(lastUri.CTM);
 
-                this.lastUri.Next = activeGenerator_;
-                this.lastUri = activeGenerator_;
+                this.lastNode.Next = activeGenerator_;
+                this.lastNode = activeGenerator_;
             }
         }
 
@@ -521,8 +521,8 @@ namespace Mivoza.Pdf.Render.Pcl
                 activeGenerator_.DisplayItem = activeValues.SoftMask;
                 activeGenerator_.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(activeValues.CTM);
 
-                this.lastUri.Next = activeGenerator_;
-                this.lastUri = activeGenerator_;
+                this.lastNode.Next = activeGenerator_;
+                this.lastNode = activeGenerator_;
             }
         }
 
@@ -553,8 +553,8 @@ namespace Mivoza.Pdf.Render.Pcl
 
             if (hasGroup)
             {
-                this.lastUri.Next = activeGenerator_;
-                this.lastUri = activeGenerator_;
+                this.lastNode.Next = activeGenerator_;
+                this.lastNode = activeGenerator_;
             }
         }
 
@@ -584,8 +584,8 @@ namespace Mivoza.Pdf.Render.Pcl
 
             if (hasGroup)
             {
-                lastUri.Next = activeGenerator_;
-                lastUri = activeGenerator_;
+                lastNode.Next = activeGenerator_;
+                lastNode = activeGenerator_;
             }
         }
 
@@ -601,8 +601,8 @@ namespace Mivoza.Pdf.Render.Pcl
             // the reset above this line would lose it.
             activeGenerator_.Alpha = lastUri.FillAlpha;
 
-            this.lastUri.Next = activeGenerator_;
-            this.lastUri = activeGenerator_;
+            this.lastNode.Next = activeGenerator_;
+            this.lastNode = activeGenerator_;
 
             // Content inside the group is then drawn at full alpha with Normal blend; the group's
             // own alpha stays on the begin node. These state changes are not undone by
@@ -620,8 +620,8 @@ namespace Mivoza.Pdf.Render.Pcl
             // End markers for groups, glyphs and pattern tiles carry identity matrices and no
             // state.
             activeGenerator_.CTM = new Mivoza.Pdf.Graphics.PdfMatrix();
-            lastUri.Next = activeGenerator_;
-            lastUri = activeGenerator_;
+            lastNode.Next = activeGenerator_;
+            lastNode = activeGenerator_;
         }
 
         internal virtual void AddRenderType3Text(Mivoza.Pdf.Rendering.PdfRenderingGraphicsState activeValues, Mivoza.Pdf.Graphics.PdfMatrix lastUri)
@@ -635,8 +635,8 @@ namespace Mivoza.Pdf.Render.Pcl
             activeGenerator_.Color = activeValues.FillColor;
             activeGenerator_.Alpha = activeValues.FillAlpha;
 
-            this.lastUri.Next = activeGenerator_;
-            this.lastUri = activeGenerator_;
+            this.lastNode.Next = activeGenerator_;
+            this.lastNode = activeGenerator_;
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
@@ -650,8 +650,8 @@ namespace Mivoza.Pdf.Render.Pcl
             activeGenerator_.Color = lastUri.FillColor;
             activeGenerator_.Alpha = lastUri.FillAlpha;
 
-            this.lastUri.Next = activeGenerator_;
-            this.lastUri = activeGenerator_;
+            this.lastNode.Next = activeGenerator_;
+            this.lastNode = activeGenerator_;
 
             // This always returns 0.
             return 0;
@@ -665,8 +665,8 @@ namespace Mivoza.Pdf.Render.Pcl
             activeGenerator_.CTM = new Mivoza.Pdf.Graphics.PdfMatrix();
             activeGenerator_.DisplayItem = activeValues;
 
-            lastUri.Next = activeGenerator_;
-            lastUri = activeGenerator_;
+            lastNode.Next = activeGenerator_;
+            lastNode = activeGenerator_;
         }
     }
 }
