@@ -88,40 +88,40 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        private bool AddMappedValue(ushort activeValues)
+        private bool AddMappedValue(ushort value)
         {
             if (this.mappedValues.Count >= 65536)
             {
                 return false;
             }
-            this.mappedValues.Add(activeValues);
+            this.mappedValues.Add(value);
             return true;
         }
 
-        internal void AddRange(ushort activeValues, ushort lastUri, CodeRangeKind activeGenerator, ushort nameCollection)
+        internal void AddRange(ushort first, ushort last, CodeRangeKind kind, ushort index)
         {
-            if (activeValues > lastUri)
+            if (first > last)
             {
                 return;
             }
-            if (lastUri - activeValues > 16383)
+            if (last - first > 16383)
             {
-                this.AddRange(activeValues, (ushort)((int)activeValues + 16383), activeGenerator, nameCollection);
-                this.AddRange((ushort)((int)activeValues + 16383), lastUri, activeGenerator, (ushort)((int)nameCollection + 16383));
+                this.AddRange(first, (ushort)((int)first + 16383), kind, index);
+                this.AddRange((ushort)((int)first + 16383), last, kind, (ushort)((int)index + 16383));
                 return;
             }
             CodeRange codeRange = new CodeRange();
-            codeRange.Start = activeValues;
-            codeRange.Length = (ushort)((int)lastUri - (int)activeValues);
-            codeRange.Kind = activeGenerator;
-            codeRange.Index = nameCollection;
+            codeRange.Start = first;
+            codeRange.Length = (ushort)((int)last - (int)first);
+            codeRange.Kind = kind;
+            codeRange.Index = index;
             this.codeRanges.Add(codeRange);
         }
 
-        internal void AddMapping(ushort activeValues, ushort lastUri, ushort activeGenerator)
+        internal void AddMapping(ushort first, ushort last, ushort value)
         {
             CodeRangeKind kind;
-            if (lastUri - activeValues == 0)
+            if (last - first == 0)
             {
                 kind = CodeRangeKind.SingleCode;
             }
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 kind = CodeRangeKind.ConsecutiveRange;
             }
-            this.AddRange(activeValues, lastUri, kind, activeGenerator);
+            this.AddRange(first, last, kind, value);
         }
 
         internal void SortAndMerge()
@@ -222,13 +222,13 @@ namespace Mivoza.Pdf.Render.Pcl
             this.codeRanges.RemoveRange(i + 1, this.codeRanges.Count - i - 1);
         }
 
-        internal int ReadCode(byte[] activeValues, int lastUri, out int activeGenerator)
+        internal int ReadCode(byte[] bytes, int offset, out int length)
         {
             int code = 0;
-            int maxLength = Math.Min(activeValues.Length - lastUri, 4);
+            int maxLength = Math.Min(bytes.Length - offset, 4);
             for (int i = 0; i < maxLength; i++)
             {
-                code = (code << 8 | (int)activeValues[i + lastUri]);
+                code = (code << 8 | (int)bytes[i + offset]);
                 for (int j = 0; j < this.codespaceRanges.Count; j++)
                 {
                     CodespaceRange codespaceRange = this.codespaceRanges[j];
@@ -238,33 +238,33 @@ namespace Mivoza.Pdf.Render.Pcl
                         {
                             if (code <= (int)codespaceRange.High)
                             {
-                                activeGenerator = i + 1;
+                                length = i + 1;
                                 return code;
                             }
                         }
                     }
                 }
             }
-            activeGenerator = 1;
+            length = 1;
             return 0;
         }
 
-        internal int Lookup(int activeValues)
+        internal int Lookup(int code)
         {
             int low = 0;
             int high = this.codeRanges.Count - 1;
             while (low <= high)
             {
                 int mid = low + high >> 1;
-                if (activeValues < (int)this.codeRanges[mid].Start)
+                if (code < (int)this.codeRanges[mid].Start)
                 {
                     high = mid - 1;
                 }
                 else
                 {
-                    if (activeValues <= (int)this.codeRanges[mid].End)
+                    if (code <= (int)this.codeRanges[mid].End)
                     {
-                        int index = activeValues - (int)this.codeRanges[mid].Start + (int)this.codeRanges[mid].Index;
+                        int index = code - (int)this.codeRanges[mid].Start + (int)this.codeRanges[mid].Index;
                         if (this.codeRanges[mid].Kind == CodeRangeKind.ValueListRange)
                         {
                             return (int)this.mappedValues[index];
@@ -280,30 +280,30 @@ namespace Mivoza.Pdf.Render.Pcl
             }
             if (this.baseCMap != null)
             {
-                return this.baseCMap.Lookup(activeValues);
+                return this.baseCMap.Lookup(code);
             }
             return -1;
         }
 
-        internal int LookupValues(int activeValues, int[] lastUri)
+        internal int LookupValues(int code, int[] values)
         {
             int low = 0;
             int high = this.codeRanges.Count - 1;
             while (low <= high)
             {
                 int mid = low + high >> 1;
-                if (activeValues < (int)this.codeRanges[mid].Start)
+                if (code < (int)this.codeRanges[mid].Start)
                 {
                     high = mid - 1;
                 }
                 else
                 {
-                    if (activeValues <= (int)this.codeRanges[mid].End)
+                    if (code <= (int)this.codeRanges[mid].End)
                     {
-                        int index = activeValues - (int)this.codeRanges[mid].Start + (int)this.codeRanges[mid].Index;
+                        int index = code - (int)this.codeRanges[mid].Start + (int)this.codeRanges[mid].Index;
                         if (this.codeRanges[mid].Kind == CodeRangeKind.ValueListRange)
                         {
-                            lastUri[0] = (int)this.mappedValues[index];
+                            values[0] = (int)this.mappedValues[index];
                             return 1;
                         }
                         if (this.codeRanges[mid].Kind == CodeRangeKind.UnmergedRange)
@@ -311,11 +311,11 @@ namespace Mivoza.Pdf.Render.Pcl
                             int start = (int)this.codeRanges[mid].Index;
                             for (int j = 0; j < (int)this.mappedValues[start]; j++)
                             {
-                                lastUri[j] = (int)this.mappedValues[start + j + 1];
+                                values[j] = (int)this.mappedValues[start + j + 1];
                             }
                             return (int)this.mappedValues[start];
                         }
-                        lastUri[0] = index;
+                        values[0] = index;
                         return 1;
                     }
                     low = mid + 1;
@@ -323,16 +323,16 @@ namespace Mivoza.Pdf.Render.Pcl
             }
             if (this.baseCMap != null)
             {
-                return this.baseCMap.LookupValues(activeValues, lastUri);
+                return this.baseCMap.LookupValues(code, values);
             }
             return 0;
         }
 
-        internal static CMap CreateIdentity(bool activeValues, int lastUri)
+        internal static CMap CreateIdentity(bool isHorizontal, int byteCount)
         {
             CMap cmap = new CMap();
             string suffix;
-            if (activeValues)
+            if (isHorizontal)
             {
                 suffix = "H";
             }
@@ -341,14 +341,14 @@ namespace Mivoza.Pdf.Render.Pcl
                 suffix = "V";
             }
             cmap.Name = "Identity-" + suffix;
-            cmap.IsHorizontal = activeValues;
-            cmap.CodespaceRanges.Add(new CodespaceRange((ushort)lastUri, 0, 65535));
+            cmap.IsHorizontal = isHorizontal;
+            cmap.CodespaceRanges.Add(new CodespaceRange((ushort)byteCount, 0, 65535));
             cmap.AddMapping(0, 65535, 0);
             cmap.SortAndMerge();
             return cmap;
         }
 
-        internal static CMap Parse(PdfCosStream activeValues)
+        internal static CMap Parse(PdfCosStream stream)
         {
             CMap cmap = new CMap();
             cmap.IsHorizontal = true;
@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.Render.Pcl
             bool inCidChar = false;
             bool inCidRange = false;
             bool inCodeSpace = false;
-            PdfBlockStream pdfBlockStream = activeValues.DecodedStream as PdfBlockStream;
+            PdfBlockStream pdfBlockStream = stream.DecodedStream as PdfBlockStream;
             bool done = false;
             int length = 0;
             int count = 0;
@@ -446,13 +446,13 @@ namespace Mivoza.Pdf.Render.Pcl
             return cmap;
         }
 
-        private static int ReadWord(Stream activeValues, byte[] lastUri)
+        private static int ReadWord(Stream stream, byte[] buffer)
         {
             int count = 0;
             bool started = false;
-            while (count < lastUri.Length)
+            while (count < buffer.Length)
             {
-                int value = activeValues.ReadByte();
+                int value = stream.ReadByte();
                 if (value == -1)
                 {
                     break;
@@ -466,42 +466,42 @@ namespace Mivoza.Pdf.Render.Pcl
                 }
                 else
                 {
-                    lastUri[count++] = (byte)value;
+                    buffer[count++] = (byte)value;
                     started = true;
                 }
             }
             return count;
         }
 
-        private static ushort ReadBigEndianCode(byte[] activeValues, int lastUri)
+        private static ushort ReadBigEndianCode(byte[] bytes, int length)
         {
             ushort result = 0;
-            if (lastUri == 1)
+            if (length == 1)
             {
-                result = (ushort)activeValues[0];
+                result = (ushort)bytes[0];
             }
-            else if (lastUri == 2)
+            else if (length == 2)
             {
-                result = (ushort)(256 * (int)activeValues[0] + (int)activeValues[1]);
+                result = (ushort)(256 * (int)bytes[0] + (int)bytes[1]);
             }
             return result;
         }
 
-        private static int ParseDecimal(byte[] activeValues, int lastUri)
+        private static int ParseDecimal(byte[] bytes, int length)
         {
             int value = 0;
             int factor = 1;
-            for (int i = lastUri - 1; i >= 0; i--)
+            for (int i = length - 1; i >= 0; i--)
             {
-                value += ((int)activeValues[i] - 48) * factor;
+                value += ((int)bytes[i] - 48) * factor;
                 factor *= 10;
             }
             return value;
         }
 
-        internal static CMap GetPredefined(string activeValues)
+        internal static CMap GetPredefined(string name)
         {
-            if (activeValues != null)
+            if (name != null)
             {
                 if (PredefinedCMapNames.Indexes == null)
                 {
@@ -526,7 +526,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     };
                 }
                 int index;
-                if (PredefinedCMapNames.Indexes.TryGetValue(activeValues, out index))
+                if (PredefinedCMapNames.Indexes.TryGetValue(name, out index))
                 {
                     switch (index)
                     {

@@ -176,25 +176,25 @@ namespace Mivoza.Pdf.Render.Pcl
         /// embedded font whose data says otherwise is still read by its content. Returns null when
         /// a stream is given but no probe or subtype matches. A null stream means no embedded
         /// program: Type3 gets its own font, and everything else is resolved from the font name
-        /// passed in activeGenerator.
+        /// passed in fontName.
         /// </summary>
-        internal static FontProgram Create(Stream activeValues, string lastUri, string activeGenerator, int nameCollection, bool activePath)
+        internal static FontProgram Create(Stream stream, string subtype, string fontName, int faceIndex, bool isCidFont)
         {
             FontProgram result = null;
-            if (activeValues != null)
+            if (stream != null)
             {
                 // Each probe reads from the stream, so the start position is saved and restored
                 // before every probe and every parse; without that the next reader would begin
                 // mid-file.
-                long position = activeValues.Position;
-                if (TrueTypeFontProgram.IsTrueTypeFont(activeValues) == true)
+                long position = stream.Position;
+                if (TrueTypeFontProgram.IsTrueTypeFont(stream) == true)
                 {
-                    activeValues.Position = position;
+                    stream.Position = position;
 
                     TrueTypeFontProgram invoker = new TrueTypeFontProgram();
                     // A null result means the data parsed as this type directly; otherwise the
                     // returned bytes hold a compact font program that is parsed again below.
-                    byte[] bytes = invoker.Load(activeValues, nameCollection);
+                    byte[] bytes = invoker.Load(stream, faceIndex);
                     if (bytes == null)
                         result = invoker;
                     else
@@ -209,42 +209,42 @@ namespace Mivoza.Pdf.Render.Pcl
                 }
                 else
                 {
-                    activeValues.Position = position;
-                    if (Type1FontProgram.IsType1Font(activeValues) == true)
+                    stream.Position = position;
+                    if (Type1FontProgram.IsType1Font(stream) == true)
                     {
-                        activeValues.Position = position;
+                        stream.Position = position;
                         Type1FontProgram serializer = new Type1FontProgram();
-                        serializer.Load(activeValues);
+                        serializer.Load(stream);
                         result = serializer;
                     }
-                    else if (lastUri == "/CIDFontType0C" || lastUri == "/Type1C")
+                    else if (subtype == "/CIDFontType0C" || subtype == "/Type1C")
                     {
-                        activeValues.Position = position;
+                        stream.Position = position;
                         CffFontProgram compactRegistry = new CffFontProgram();
-                        compactRegistry.Load(activeValues, true);
+                        compactRegistry.Load(stream, true);
                         result = compactRegistry;
                     }
-                    else if (lastUri == "/CIDFontType0")
+                    else if (subtype == "/CIDFontType0")
                     {
-                        activeValues.Position = position;
+                        stream.Position = position;
                         Type1FontProgram cidSerializer = new Type1FontProgram();
-                        cidSerializer.Load(activeValues);
+                        cidSerializer.Load(stream);
                         result = cidSerializer;
                     }
                 }
             }
-            else if (lastUri == "/Type3")
+            else if (subtype == "/Type3")
                 result = new Type3FontProgram();
-            else if (StandardFontProgram.IsStandardFont(activeGenerator) && activePath == false)
+            else if (StandardFontProgram.IsStandardFont(fontName) && isCidFont == false)
             {
                 StandardFontProgram eventArgs = new StandardFontProgram();
-                eventArgs.Load(activeGenerator);
+                eventArgs.Load(fontName);
                 result = eventArgs;
             }
             else
             {
                 SubstituteFontProgram converter = new SubstituteFontProgram();
-                converter.Load(activeGenerator);
+                converter.Load(fontName);
                 result = converter;
             }
             return result;
@@ -253,7 +253,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// <summary>
         /// The base class maps no glyph names and returns 0 for any name. Subclasses override it.
         /// </summary>
-        internal virtual int GetGlyphIndexByName(string activeValues)
+        internal virtual int GetGlyphIndexByName(string stream)
         {
             return 0;
         }
@@ -264,14 +264,14 @@ namespace Mivoza.Pdf.Render.Pcl
         /// often place their glyphs: code 0x41 is tried as 0xF041. Last, 0x22EF falls back to the
         /// plain ellipsis glyph. A result of 0 means no glyph was found.
         /// </summary>
-        internal int GetGlyphIndex(int activeValues)
+        internal int GetGlyphIndex(int code)
         {
-            int glyphIndex = this.GetGlyphIndexFromEncoding(activeValues);
+            int glyphIndex = this.GetGlyphIndexFromEncoding(code);
 
             if (glyphIndex == 0)
-                glyphIndex = this.GetGlyphIndexFromEncoding(0xF000 + activeValues);
+                glyphIndex = this.GetGlyphIndexFromEncoding(0xF000 + code);
 
-            if (glyphIndex == 0 && activeValues == 0x22EF)//midline horizontal ellipsis 
+            if (glyphIndex == 0 && code == 0x22EF)//midline horizontal ellipsis 
                 glyphIndex = this.GetGlyphIndexFromEncoding(0x2026);//horizontal ellipsis 
 
             return glyphIndex;
@@ -281,12 +281,12 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Returns 0 when no character map is selected or the code is absent. The cast to char
         /// keeps only the low 16 bits, so codes above 0xFFFF look up a truncated key.
         /// </summary>
-        internal virtual int GetGlyphIndexFromEncoding(int activeValues)
+        internal virtual int GetGlyphIndexFromEncoding(int code)
         {
             if (this.selectedEncodingRecord != null)
             {
-                if (this.selectedEncodingRecord.EncodingMap.ContainsKey((char)activeValues) == true)
-                    return this.selectedEncodingRecord.EncodingMap[(char)activeValues];
+                if (this.selectedEncodingRecord.EncodingMap.ContainsKey((char)code) == true)
+                    return this.selectedEncodingRecord.EncodingMap[(char)code];
             }
             return 0;
         }
@@ -296,15 +296,15 @@ namespace Mivoza.Pdf.Render.Pcl
         /// including a null one, is reused. The layout passed in is stored on every call, even on a
         /// cache hit, so CurrentFont always reflects the most recent caller.
         /// </summary>
-        internal GlyphDefinition GetGlyph(int activeValues, RenderingFont lastUri)
+        internal GlyphDefinition GetGlyph(int glyphIndex, RenderingFont font)
         {
-            this.currentFont = lastUri;
+            this.currentFont = font;
 
-            if (this.glyphCache.ContainsKey(activeValues) == true)
-                return this.glyphCache[activeValues];
+            if (this.glyphCache.ContainsKey(glyphIndex) == true)
+                return this.glyphCache[glyphIndex];
 
-            GlyphDefinition glyph = this.BuildGlyph(activeValues);
-            this.glyphCache[activeValues] = glyph;
+            GlyphDefinition glyph = this.BuildGlyph(glyphIndex);
+            this.glyphCache[glyphIndex] = glyph;
 
             return glyph;
         }
