@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// directly. An array operand mixes strings and numeric adjustments. The glyphs collected
         /// are passed to textHandler in a single call.
         /// </summary>
-        private void ShowText(PdfCosObject activeValues)
+        private void ShowText(PdfCosObject operand)
         {
             PdfRenderingGraphicsState penContext = graphicsState.Peek() as PdfRenderingGraphicsState;
             // With no font set by Tf, nothing can be decoded, so the operator is dropped.
@@ -39,9 +39,9 @@ namespace Mivoza.Pdf.Render.Pcl
             }
 
             // Array items that are neither strings nor numbers are skipped without error.
-            if (activeValues.Type == PdfCosObjectType.Array)
+            if (operand.Type == PdfCosObjectType.Array)
             {
-                PdfCosArray array = activeValues as PdfCosArray;
+                PdfCosArray array = operand as PdfCosArray;
 
                 for (int i = 0; i < array.Length; i++)
                 {
@@ -58,9 +58,9 @@ namespace Mivoza.Pdf.Render.Pcl
                     }
                 }
             }
-            else if (activeValues.Type == PdfCosObjectType.String)
+            else if (operand.Type == PdfCosObjectType.String)
             {
-                PdfCosString cmd = activeValues as PdfCosString;
+                PdfCosString cmd = operand as PdfCosString;
                 ShowString(penContext, cmd);
             }
 
@@ -71,9 +71,9 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Walks the string bytes with the font's decoder. Each step consumes bytesDecoded bytes,
         /// so single-byte and multi-byte encodings advance correctly.
         /// </summary>
-        private void ShowString(PdfRenderingGraphicsState activeValues, PdfCosString lastUri)
+        private void ShowString(PdfRenderingGraphicsState state, PdfCosString text)
         {
-            byte[] bytes = lastUri.BinaryValue;
+            byte[] bytes = text.BinaryValue;
 
             int offset = 0;
             int charCode = 0;
@@ -81,20 +81,20 @@ namespace Mivoza.Pdf.Render.Pcl
             int glyphIndex = -1;
             while (offset < bytes.Length)
             {
-                charCode = activeValues.Font.EncodingCMap.ReadCode(bytes, offset, out bytesDecoded);
-                glyphIndex = activeValues.Font.EncodingCMap.Lookup(charCode);
+                charCode = state.Font.EncodingCMap.ReadCode(bytes, offset, out bytesDecoded);
+                glyphIndex = state.Font.EncodingCMap.Lookup(charCode);
                 // Codes that map to a negative glyph index are not drawn. Word spacing below still
                 // applies to them.
                 if (glyphIndex >= 0)
                 {
-                    ShowGlyph(activeValues, glyphIndex);
+                    ShowGlyph(state, glyphIndex);
                 }
 
                 // Word spacing applies only to a single-byte code 0x20. A two-byte code whose
                 // value is 0x20 gets no extra spacing.
                 if (charCode == 0x20 && bytesDecoded == 1)
                 {
-                    MovePen(activeValues, activeValues.WordSpacing);
+                    MovePen(state, state.WordSpacing);
                 }
 
                 offset += bytesDecoded;
@@ -105,47 +105,47 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Moves the pen by an offset in text space. In horizontal mode the offset is scaled by
         /// horizontal scaling and moves along x. Otherwise it moves down along y, without scaling.
         /// </summary>
-        private void MovePen(PdfRenderingGraphicsState activeValues, double lastUri)
+        private void MovePen(PdfRenderingGraphicsState state, double offset)
         {
 
-            if (activeValues.Font.IsHorizontal)
+            if (state.Font.IsHorizontal)
             {
-                activeValues.CurrentFontSizeMatrix.Translate(lastUri * activeValues.HorizontalScaling, 0);
+                state.CurrentFontSizeMatrix.Translate(offset * state.HorizontalScaling, 0);
                 return;
             }
 
-            activeValues.CurrentFontSizeMatrix.Translate(0, -lastUri);
+            state.CurrentFontSizeMatrix.Translate(0, -offset);
         }
 
         /// <summary>
         /// Places one glyph at the current pen position and then advances the pen by the glyph
         /// width plus character spacing.
         /// </summary>
-        private void ShowGlyph(PdfRenderingGraphicsState activeValues, int lastUri)
+        private void ShowGlyph(PdfRenderingGraphicsState state, int code)
         {
             // Text rendering matrix before the pen position is applied. Font size is scaled
             // horizontally by Tz, and the rise is put in the vertical translation.
-            PdfMatrix trm = new PdfMatrix(activeValues.FontSize * activeValues.HorizontalScaling,
+            PdfMatrix trm = new PdfMatrix(state.FontSize * state.HorizontalScaling,
                                                         0,
                                                         0,
-                                                        activeValues.FontSize,
+                                                        state.FontSize,
                                                         0,
-                                                        activeValues.TextRise);
+                                                        state.TextRise);
 
-            int glyphIndex = activeValues.Font.GetGlyphIndex(lastUri);
+            int glyphIndex = state.Font.GetGlyphIndex(code);
 
             // The copy keeps SelectProcess unchanged by the multiply, so the pen advances from its
             // own position.
-            PdfMatrix curTrm = new PdfMatrix(activeValues.CurrentFontSizeMatrix);
+            PdfMatrix curTrm = new PdfMatrix(state.CurrentFontSizeMatrix);
             curTrm.Multiply(trm);
 
             // Only the first glyph of a run records the matrix. Its translation is cleared so that
             // only scale, rotation and skew are kept for the whole run.
-            if (activeValues.GlyphDisplayContexts.Count == 0)
+            if (state.GlyphDisplayContexts.Count == 0)
             {
-                activeValues.PreviousFontSizeMatrix = new PdfMatrix(curTrm);
-                activeValues.PreviousFontSizeMatrix.TX = 0;
-                activeValues.PreviousFontSizeMatrix.TY = 0;
+                state.PreviousFontSizeMatrix = new PdfMatrix(curTrm);
+                state.PreviousFontSizeMatrix.TX = 0;
+                state.PreviousFontSizeMatrix.TY = 0;
             }
 
             GlyphDisplayContext contextInformation = new GlyphDisplayContext();
@@ -153,40 +153,40 @@ namespace Mivoza.Pdf.Render.Pcl
             contextInformation.X = curTrm.TX;
             contextInformation.Y = curTrm.TY;
 
-            activeValues.GlyphDisplayContexts.Add(contextInformation);
+            state.GlyphDisplayContexts.Add(contextInformation);
 
-            if (activeValues.Font.Font.Program.FontFormat != FontProgramFormat.Type3)
+            if (state.Font.Font.Program.FontFormat != FontProgramFormat.Type3)
             {
                 // A space in WinAnsiEncoding that maps to glyph 0 gets no vector outline. Its
                 // position is still recorded.
-                bool inf = lastUri == 0x20 &&
+                bool inf = code == 0x20 &&
                            glyphIndex == 0 &&
-                           activeValues.Font.EncodingCMap.Name == "/WinAnsiEncoding";
+                           state.Font.EncodingCMap.Name == "/WinAnsiEncoding";
 
                 if (!inf)
                 {
-                    GlyphDefinition gd = activeValues.Font.Font.Program.GetGlyph(glyphIndex, activeValues.Font);
+                    GlyphDefinition gd = state.Font.Font.Program.GetGlyph(glyphIndex, state.Font);
                     contextInformation.VectorGlyph = gd;
                 }
             }
 
             // GetWidthRange fills glyphMetrics with this code's metrics. Index 2 holds the width in
             // thousandths of text space.
-            activeValues.Font.GetWidthRange(lastUri, glyphMetrics);
+            state.Font.GetWidthRange(code, glyphMetrics);
 
             double dx = glyphMetrics[2] * 0.001; // character width times 1000.
-            if (activeValues.Font.IsHorizontal)
+            if (state.Font.IsHorizontal)
             {
                 // For example, width 500, font size 10, Tc 1 and Tz 100% give (0.5*10+1)*1 = 6.
-                double horWidth = (dx * activeValues.FontSize + activeValues.CharacterSpacing) * activeValues.HorizontalScaling;
-                activeValues.CurrentFontSizeMatrix.Translate(horWidth, 0);
+                double horWidth = (dx * state.FontSize + state.CharacterSpacing) * state.HorizontalScaling;
+                state.CurrentFontSizeMatrix.Translate(horWidth, 0);
                 return;
             }
 
             // In vertical mode, character spacing is subtracted from the advance and the pen moves
             // down.
-            double verWidth = (dx * activeValues.FontSize - activeValues.CharacterSpacing);
-            activeValues.CurrentFontSizeMatrix.Translate(0, -verWidth);
+            double verWidth = (dx * state.FontSize - state.CharacterSpacing);
+            state.CurrentFontSizeMatrix.Translate(0, -verWidth);
         }
     }
 }

@@ -86,13 +86,13 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Used for nested content such as forms. The caller's clip depth and text object count are
         /// inherited, so that End parsing pops only the clips added inside.
         /// </summary>
-        internal RenderingContentParser(PdfRenderingGraphicsState activeValues)
-            : base(activeValues)
+        internal RenderingContentParser(PdfRenderingGraphicsState state)
+            : base(state)
         {
             instanceId = Guid.NewGuid().ToString();
 
             PdfGraphicsState defActivity = graphicsState.Pop();
-            graphicsState.Push(new PdfRenderingGraphicsState(activeValues));
+            graphicsState.Push(new PdfRenderingGraphicsState(state));
             ResetPath();
 
             fontCache = new Dictionary<PdfContentStreamContainer, Dictionary<PdfCosName, object>>();
@@ -100,8 +100,8 @@ namespace Mivoza.Pdf.Render.Pcl
             glyphMetrics = new double[64];
 
             // End parsing pops clips only above this depth.
-            baseClipDepth = activeValues.ClipDepth;
-            textObjectCount = activeValues.TextRenderingModeChanged;
+            baseClipDepth = state.ClipDepth;
+            textObjectCount = state.TextRenderingModeChanged;
             errorHandling = PdfRenderingErrorHandling.IgnorePageContentErrors;
         }
 
@@ -783,19 +783,19 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Applies an ExtGState resource. Missing keys keep the current alpha, and an unknown name
         /// changes nothing.
         /// </summary>
-        private void ApplyExtGState(PdfCosName activeValues, PdfGraphicsState lastUri)
+        private void ApplyExtGState(PdfCosName name, PdfGraphicsState state)
         {
-            var graph = (context as PdfContentStreamContainer).GetGraphicsStateResource(activeValues);
+            var graph = (context as PdfContentStreamContainer).GetGraphicsStateResource(name);
             if (graph != null)
             {
-                lastUri.FillAlpha = graph.GetKeyValueAsNumber(PdfNames.ca, lastUri.FillAlpha);
-                lastUri.StrokeAlpha = graph.GetKeyValueAsNumber(PdfNames.CA, lastUri.StrokeAlpha);
+                state.FillAlpha = graph.GetKeyValueAsNumber(PdfNames.ca, state.FillAlpha);
+                state.StrokeAlpha = graph.GetKeyValueAsNumber(PdfNames.CA, state.StrokeAlpha);
 
                 PdfCosDictionary mask = graph[PdfNames.SMask] as PdfCosDictionary;
                 if (mask != null)
                 {
-                    (lastUri as PdfRenderingGraphicsState).SoftMask = GraphicSoftMask.FromDictionary(mask);
-                    softMaskHandler(lastUri as PdfRenderingGraphicsState);
+                    (state as PdfRenderingGraphicsState).SoftMask = GraphicSoftMask.FromDictionary(mask);
+                    softMaskHandler(state as PdfRenderingGraphicsState);
                 }
                 else
                 {
@@ -804,7 +804,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     {
                         if (maskName.Value == "/None")
                         {
-                            (lastUri as PdfRenderingGraphicsState).SoftMask = null;
+                            (state as PdfRenderingGraphicsState).SoftMask = null;
                         }
                     }
                 }
@@ -814,15 +814,15 @@ namespace Mivoza.Pdf.Render.Pcl
                 try
                 {
                     string bm = graph.GetKeyValueAsString(PdfNames.BM, "/Normal");
-                    lastUri.BlendMode = (PdfBlendMode)Enum.Parse(typeof(PdfBlendMode), bm.Substring(1), true);
+                    state.BlendMode = (PdfBlendMode)Enum.Parse(typeof(PdfBlendMode), bm.Substring(1), true);
                 }
                 catch { }
             }
         }
 
-        private GraphicShading ResolveShading(PdfCosName activeValues)
+        private GraphicShading ResolveShading(PdfCosName name)
         {
-            PdfCosDictionary dict = (context as PdfContentStreamContainer).GetShadingResource(activeValues);
+            PdfCosDictionary dict = (context as PdfContentStreamContainer).GetShadingResource(name);
             return ResolveShading(dict);
         }
 
@@ -830,28 +830,28 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Accepts either a shading dictionary or a type 2 pattern dictionary. For a pattern, its
         /// Matrix is used, and the shading is read from its Shading entry.
         /// </summary>
-        private GraphicShading ResolveShading(PdfCosDictionary activeValues)
+        private GraphicShading ResolveShading(PdfCosDictionary dictionary)
         {
             GraphicShading test = null;
             PdfMatrix patternMatrix = new PdfMatrix();
 
-            if (activeValues != null)
+            if (dictionary != null)
             {
-                if (activeValues[PdfNames.PatternType] != null)
+                if (dictionary[PdfNames.PatternType] != null)
                 {
-                    var array = activeValues[PdfNames.Matrix] as PdfCosArray;
+                    var array = dictionary[PdfNames.Matrix] as PdfCosArray;
                     if (array != null)
                     {
                         double[] m = CosArrayConverter.ToDoubleArray(array);
                         patternMatrix = new PdfMatrix(m[0], m[1], m[2], m[3], m[4], m[5]);
                     }
 
-                    activeValues = activeValues[PdfNames.Shading] as PdfCosDictionary;
+                    dictionary = dictionary[PdfNames.Shading] as PdfCosDictionary;
                 }
 
-                if (activeValues != null)
+                if (dictionary != null)
                 {
-                    test = GraphicShading.FromDictionary(activeValues);
+                    test = GraphicShading.FromDictionary(dictionary);
                 }
             }
 
@@ -868,7 +868,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Returns the font for a name, building it on first use. Failed builds are not cached, so
         /// they are retried on each Tf.
         /// </summary>
-        private RenderingFont GetFont(PdfGraphicsState activeValues, PdfCosName lastUri)
+        private RenderingFont GetFont(PdfGraphicsState state, PdfCosName name)
         {
             RenderingFont env = null;
 
@@ -881,7 +881,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
 
             Dictionary<PdfCosName, object> measure = fontCache[container];
-            PdfCosDictionary font = (context as PdfContentStreamContainer).GetFontResource(lastUri);
+            PdfCosDictionary font = (context as PdfContentStreamContainer).GetFontResource(name);
 
             if (font == null)
             {
@@ -894,11 +894,11 @@ namespace Mivoza.Pdf.Render.Pcl
                 font[PdfNames.BaseFont] = new PdfCosName("/Helvetica");
             }
 
-            activeValues.FontDictionary = font;
+            state.FontDictionary = font;
 
-            if (measure.ContainsKey(lastUri))
+            if (measure.ContainsKey(name))
             {
-                env = (RenderingFont)measure[lastUri];
+                env = (RenderingFont)measure[name];
             }
             else
             {
@@ -951,7 +951,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 if (env != null)
                 {
-                    measure[lastUri] = env;
+                    measure[name] = env;
                 }
             }
 
