@@ -3,8 +3,8 @@ using Mivoza.Pdf.Rendering.Core;
 namespace Mivoza.Pdf.Render.Pcl
 {
 	/// <summary>
-	/// A Coons or tensor-product patch: the 4 by 4 grid of control points (activeValues, row
-	/// then column) and the colours of its four corners (lastUri).
+	/// A Coons or tensor-product patch: the 4 by 4 grid of control points (ControlPoints, row
+	/// then column) and the colours of its four corners (CornerColors).
 	/// </summary>
 	internal class MeshPatch
 	{

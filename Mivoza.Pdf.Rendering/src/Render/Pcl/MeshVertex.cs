@@ -3,8 +3,8 @@ using Mivoza.Pdf.Rendering.Core;
 namespace Mivoza.Pdf.Render.Pcl
 {
 	/// <summary>
-	/// One vertex of a shading mesh: x (activeValues), y (lastUri) and its colour components or,
-	/// with a Function, its single parameter (activeGenerator).
+	/// One vertex of a shading mesh: x (X), y (Y) and its colour components or,
+	/// with a Function, its single parameter (Values).
 	/// </summary>
 	internal class MeshVertex
 	{
