@@ -143,13 +143,13 @@ namespace Mivoza.Pdf.Pcl {
 				return;
 			}
 
-			if (componentCount == 1) { components[0].lastUri = components[0].activeGenerator = 1; }
+			if (componentCount == 1) { components[0].horizontalSampling = components[0].verticalSampling = 1; }
 
-			frameMcuWidth	= components[0].lastUri;
-			frameMcuHeight = components[0].activeGenerator;
+			frameMcuWidth	= components[0].horizontalSampling;
+			frameMcuHeight = components[0].verticalSampling;
 			for (int h = 1; h < componentCount; h++) {
-				if (components[h].lastUri > frameMcuWidth) { frameMcuWidth = components[h].lastUri; }
-				if (components[h].activeGenerator > frameMcuHeight) { frameMcuHeight = components[h].activeGenerator; }
+				if (components[h].horizontalSampling > frameMcuWidth) { frameMcuWidth = components[h].horizontalSampling; }
+				if (components[h].verticalSampling > frameMcuHeight) { frameMcuHeight = components[h].verticalSampling; }
 			}
 			frameMcuWidth	*= 8;
 			frameMcuHeight *= 8;
@@ -157,9 +157,9 @@ namespace Mivoza.Pdf.Pcl {
 			if (colorTransform == -1) {
 				if (componentCount == 3) {
 					if (hasJfif) { colorTransform = 1; }
-					else if (components[0].activeValues == 82 /*R*/ &&
-							 components[1].activeValues == 71 /*G*/ &&
-							 components[2].activeValues == 66 /*B*/) { colorTransform = 0; }
+					else if (components[0].id == 82 /*R*/ &&
+							 components[1].id == 71 /*G*/ &&
+							 components[2].id == 66 /*B*/) { colorTransform = 0; }
 					else { colorTransform = 1; }
 				}
 				else { colorTransform = 0; }
@@ -368,7 +368,7 @@ namespace Mivoza.Pdf.Pcl {
 		void ResetScanState () {
 			bitCount = 0;
 			restartsLeft = restartInterval;
-			for (int a = 0; a < componentCount; a++) { components[a].activePath = 0; }
+			for (int a = 0; a < componentCount; a++) { components[a].dcPredictor = 0; }
 			eobRun = 0;
 		}
 
@@ -387,8 +387,8 @@ namespace Mivoza.Pdf.Pcl {
 				}
 
 				for (int h = 0; h < componentCount; h++) {
-					int _HorizScaleFactor = components[h].lastUri;
-					int _VertScaleFactor = components[h].activeGenerator;
+					int _HorizScaleFactor = components[h].horizontalSampling;
+					int _VertScaleFactor = components[h].verticalSampling;
 					int kx = frameMcuWidth / _HorizScaleFactor;
 					int ky = frameMcuHeight / _VertScaleFactor;
 					int kx1 = kx >> 3;
@@ -397,8 +397,8 @@ namespace Mivoza.Pdf.Pcl {
 					blockB = rowBuffers[h];
 					for (int y = 0; y < frameMcuHeight; y += ky) {
 						for (int x = 0; x < frameMcuWidth; x += kx) {
-							if (!DecodeBlock (dcTables[scan.activeGenerator[h]], acTables[scan.nameCollection[h]], ref components[h].activePath, coefficients)) { return false; }
-							InverseTransform (quantTables[components[h].nameCollection], coefficients, blockA);
+							if (!DecodeBlock (dcTables[scan.dcTableIndex[h]], acTables[scan.acTableIndex[h]], ref components[h].dcPredictor, coefficients)) { return false; }
+							InverseTransform (quantTables[components[h].quantTableIndex], coefficients, blockA);
 							if (kx1 == 1 && ky1 == 1) {
 								for (int j = 0, m = 0; j < 8; j++, m += 8) {
 									int[] buff = blockB[y + j];
@@ -486,10 +486,10 @@ namespace Mivoza.Pdf.Pcl {
 			int[] coefficients = new int[64];
 			int mcuWidth, mcuHeight;
 
-			if (scan.lastUri == 1) {
-				for (id = 0; id < componentCount; ++id) if (scan.activeValues[id]) break;
-				mcuWidth  = frameMcuWidth  / components[id].lastUri;
-				mcuHeight = frameMcuHeight / components[id].activeGenerator;
+			if (scan.componentCount == 1) {
+				for (id = 0; id < componentCount; ++id) if (scan.inScan[id]) break;
+				mcuWidth  = frameMcuWidth  / components[id].horizontalSampling;
+				mcuHeight = frameMcuHeight / components[id].verticalSampling;
 			}
 			else {
 				mcuWidth  = frameMcuWidth;
@@ -507,9 +507,9 @@ namespace Mivoza.Pdf.Pcl {
 					}
 
 					for (id = 0; id < componentCount; id++) {
-						if (scan.activeValues[id]) {
-							int _mcuWidth = components[id].lastUri;
-							int _mcuHeight = components[id].activeGenerator;
+						if (scan.inScan[id]) {
+							int _mcuWidth = components[id].horizontalSampling;
+							int _mcuHeight = components[id].verticalSampling;
 							int blockW = frameMcuWidth / _mcuWidth;
 							int blockH = frameMcuHeight / _mcuHeight;
 							int blockH1 = blockH >> 3;
@@ -531,10 +531,10 @@ namespace Mivoza.Pdf.Pcl {
 									}
 
 									if (progressive) {
-										if (!DecodeProgressiveBlock (dcTables[scan.activeGenerator[id]], acTables[scan.nameCollection[id]], ref components[id].activePath, coefficients)) { return; }
+										if (!DecodeProgressiveBlock (dcTables[scan.dcTableIndex[id]], acTables[scan.acTableIndex[id]], ref components[id].dcPredictor, coefficients)) { return; }
 									}
 									else {
-										if (!DecodeBlock (dcTables[scan.activeGenerator[id]], acTables[scan.nameCollection[id]], ref components[id].activePath, coefficients)) { return; }
+										if (!DecodeBlock (dcTables[scan.dcTableIndex[id]], acTables[scan.acTableIndex[id]], ref components[id].dcPredictor, coefficients)) { return; }
 									}
 
 									_block = planes[id];
@@ -598,10 +598,10 @@ namespace Mivoza.Pdf.Pcl {
 		bool DecodeProgressiveBlock (JpegHuffmanTable dcTable, JpegHuffmanTable acTable, ref int predictor, int[] block) {
 			int dcValue;
 			int m, k, i;
-			int a = scan.activePath;
+			int a = scan.spectralStart;
 
 			if (a == 0) {
-				if (scan.nextMessage == 0) {
+				if (scan.approximationHigh == 0) {
 					m = DecodeHuffman (dcTable);
 					if (m == 9999) { return false; }
 					if (m > 0) {
@@ -616,22 +616,22 @@ namespace Mivoza.Pdf.Pcl {
 					if (k == -1) { return false; }
 					dcValue = k;
 				}
-				block[0] += dcValue << scan.rootOutput;
+				block[0] += dcValue << scan.approximationLow;
 				a++;
 			}
 
-			if (scan.optionsDisposed == 0) {
+			if (scan.spectralEnd == 0) {
 				return true;
 			}
 
 			if (eobRun > 0) {
-				for (; a <= scan.optionsDisposed; a++) {
+				for (; a <= scan.spectralEnd; a++) {
 					int z = zigZag[a];
 					if (block[z] != 0) {
 						k = ReadBit ();
 						if (k == -1) { return false; }
 						if (k != 0) {
-							block[z] += (block[z] > 0 ? 1 : -1) << scan.rootOutput;
+							block[z] += (block[z] > 0 ? 1 : -1) << scan.approximationLow;
 						}
 					}
 				}
@@ -639,7 +639,7 @@ namespace Mivoza.Pdf.Pcl {
 				return true;
 			}
 
-			while (a <= scan.optionsDisposed) {
+			while (a <= scan.spectralEnd) {
 				int r = DecodeHuffman (acTable);
 				if (r == 9999) { return false; }
 				if (r == 240) {
@@ -650,7 +650,7 @@ namespace Mivoza.Pdf.Pcl {
 							k = ReadBit ();
 							if (k == -1) { return false; }
 							if (k != 0) {
-								block[z] += (block[z] > 0 ? 1 : -1) << scan.rootOutput;
+								block[z] += (block[z] > 0 ? 1 : -1) << scan.approximationLow;
 							}
 						}
 					}
@@ -666,13 +666,13 @@ namespace Mivoza.Pdf.Pcl {
 					}
 					eobRun += 1 << z;
 
-					for (; a <= scan.optionsDisposed; a++) {
+					for (; a <= scan.spectralEnd; a++) {
 						z = zigZag[a];
 						if (block[z] != 0) {
 							k = ReadBit ();
 							if (k == -1) { return false; }
 							if (k != 0) {
-								block[z] += (block[z] > 0 ? 1 : -1) << scan.rootOutput;
+								block[z] += (block[z] > 0 ? 1 : -1) << scan.approximationLow;
 							}
 						}
 					}
@@ -692,14 +692,14 @@ namespace Mivoza.Pdf.Pcl {
 						while (block[z] != 0) {
 							k = ReadBit ();
 							if (k == -1) { return false; }
-							if (k != 0) { block[z] += (block[z] > 0 ? 1 : -1) << scan.rootOutput; }
+							if (k != 0) { block[z] += (block[z] > 0 ? 1 : -1) << scan.approximationLow; }
 							z = zigZag[a++];
 						}
 						l++;
 					}
 					while (l <= run);
 
-					block[z] = i << scan.rootOutput;
+					block[z] = i << scan.approximationLow;
 				}
 			}
 			return true;
@@ -716,9 +716,9 @@ namespace Mivoza.Pdf.Pcl {
 
 					for (int h = 0; h < componentCount; h++) {
 						int k, i;
-						short[] _quantumTable = quantTables[components[h].nameCollection];
-						int _HorizScaleFactor = components[h].lastUri;
-						int _VertScaleFactor = components[h].activeGenerator;
+						short[] _quantumTable = quantTables[components[h].quantTableIndex];
+						int _HorizScaleFactor = components[h].horizontalSampling;
+						int _VertScaleFactor = components[h].verticalSampling;
 						int kx = frameMcuWidth / _HorizScaleFactor;
 						int ky = frameMcuHeight / _VertScaleFactor;
 						int kx1 = kx >> 3;
@@ -939,9 +939,9 @@ namespace Mivoza.Pdf.Pcl {
 				if (i == -1) { return 9999; }
 				bits = unchecked((short)((bits << 1) + i));
 				code++;
-				if (bits - table.lastUri[code] < table.activeGenerator[code]) {
-					bits -= table.lastUri[code];
-					return table.nameCollection[table.activeValues[code] + bits];
+				if (bits - table.firstCode[code] < table.codeCount[code]) {
+					bits -= table.firstCode[code];
+					return table.symbols[table.firstSymbol[code] + bits];
 				}
 			}
 			while (code < 16);
@@ -1052,11 +1052,11 @@ namespace Mivoza.Pdf.Pcl {
 
 			for (int k = 0; k < componentCount; k++) {
 				components[k] = new JpegComponent();
-				components[k].activeValues = ReadByte ();
+				components[k].id = ReadByte ();
 				int b = ReadByte ();
-				components[k].lastUri = (b >> 4) & 15;
-				components[k].activeGenerator = b & 15;
-				components[k].nameCollection = ReadByte ();
+				components[k].horizontalSampling = (b >> 4) & 15;
+				components[k].verticalSampling = b & 15;
+				components[k].quantTableIndex = ReadByte ();
 				if (!HasValidSampling (components[k])) { return false; }
 			}
 			progressive = false;
@@ -1078,11 +1078,11 @@ namespace Mivoza.Pdf.Pcl {
 
 			for (int l = 0; l < componentCount; l++) {
 				components[l] = new JpegComponent();
-				components[l].activeValues = ReadByte ();
+				components[l].id = ReadByte ();
 				int b = ReadByte ();
-				components[l].lastUri = (b >> 4) & 15;
-				components[l].activeGenerator = b & 15;
-				components[l].nameCollection = ReadByte ();
+				components[l].horizontalSampling = (b >> 4) & 15;
+				components[l].verticalSampling = b & 15;
+				components[l].quantTableIndex = ReadByte ();
 				if (!HasValidSampling (components[l])) { return false; }
 			}
 			progressive = true;
@@ -1090,48 +1090,48 @@ namespace Mivoza.Pdf.Pcl {
 		}
 
 		static bool HasValidSampling (JpegComponent component) {
-			return component.lastUri >= 1 && component.lastUri <= 4 &&
-				   component.activeGenerator >= 1 && component.activeGenerator <= 4 &&
-				   component.nameCollection >= 0 && component.nameCollection < 4;
+			return component.horizontalSampling >= 1 && component.horizontalSampling <= 4 &&
+				   component.verticalSampling >= 1 && component.verticalSampling <= 4 &&
+				   component.quantTableIndex >= 0 && component.quantTableIndex < 4;
 		}
 
 		bool ReadScanHeader () {
 			int i;
 			int l = ReadWord () - 2;
-			scan.lastUri = ReadByte ();
-			if (scan.lastUri <= 0 || scan.lastUri > 4) {
-				scan.lastUri = 0;
+			scan.componentCount = ReadByte ();
+			if (scan.componentCount <= 0 || scan.componentCount > 4) {
+				scan.componentCount = 0;
 				return false;
 			}
 			l--;
-			if (l != (2 * scan.lastUri + 3)) { return false; }
-			allComponentsInScan = (scan.lastUri == componentCount);
+			if (l != (2 * scan.componentCount + 3)) { return false; }
+			allComponentsInScan = (scan.componentCount == componentCount);
 
-			for (i = 0; i < componentCount; i++) { scan.activeValues[i] = false; }
+			for (i = 0; i < componentCount; i++) { scan.inScan[i] = false; }
 
-			for (int h = 0; h < scan.lastUri; h++) {
+			for (int h = 0; h < scan.componentCount; h++) {
 				int j = ReadByte ();// Csk
 
-				if (h < componentCount && j == components[h].activeValues) { i = h; }
+				if (h < componentCount && j == components[h].id) { i = h; }
 				else {
 					for (i = 0; i < componentCount; i++) {
-						if (j == components[i].activeValues) { break; }
+						if (j == components[i].id) { break; }
 					}
 					if (i == componentCount) { return false; }
 				}
-				scan.activeValues[i] = true;
+				scan.inScan[i] = true;
 
 				int g = ReadByte ();
-				scan.activeGenerator[i] = (g >> 4) & 15;
-				scan.nameCollection[i] = g & 15;
-				if (scan.activeGenerator[i] >= 4 || scan.nameCollection[i] >= 4) { return false; }
+				scan.dcTableIndex[i] = (g >> 4) & 15;
+				scan.acTableIndex[i] = g & 15;
+				if (scan.dcTableIndex[i] >= 4 || scan.acTableIndex[i] >= 4) { return false; }
 			}
-			scan.activePath = ReadByte ();
-			scan.optionsDisposed = ReadByte ();
-			if (scan.activePath < 0 || scan.optionsDisposed > 63 || scan.activePath > scan.optionsDisposed) { return false; }
+			scan.spectralStart = ReadByte ();
+			scan.spectralEnd = ReadByte ();
+			if (scan.spectralStart < 0 || scan.spectralEnd > 63 || scan.spectralStart > scan.spectralEnd) { return false; }
 			int c = ReadByte ();
-			scan.nextMessage = (c >> 4) & 15;
-			scan.rootOutput = c & 15;
+			scan.approximationHigh = (c >> 4) & 15;
+			scan.approximationLow = c & 15;
 			return true;
 		}
 
@@ -1182,9 +1182,9 @@ namespace Mivoza.Pdf.Pcl {
 				Wq = 0;
 				for (int i = 1; i <= 16; i++) {
 					Uq = ReadByte ();
-					huffmanTable.activeValues[i] = Xq;
-					huffmanTable.lastUri[i] = unchecked((short)Wq);
-					huffmanTable.activeGenerator[i] = unchecked((short)Uq);
+					huffmanTable.firstSymbol[i] = Xq;
+					huffmanTable.firstCode[i] = unchecked((short)Wq);
+					huffmanTable.codeCount[i] = unchecked((short)Uq);
 					Xq += Uq;
 					Wq = unchecked((short)((Wq + Uq) << 1));
 				}
@@ -1192,7 +1192,7 @@ namespace Mivoza.Pdf.Pcl {
 				if (Xq > 256) { return false; }
 
 				for (int i = 0; i < Xq; i++) {
-					huffmanTable.nameCollection[i] = ReadByte ();
+					huffmanTable.symbols[i] = ReadByte ();
 				}
 				length -= Xq;
 			}

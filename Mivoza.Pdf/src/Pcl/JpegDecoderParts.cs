@@ -2,44 +2,44 @@ namespace Mivoza.Pdf.Pcl
 {
     internal class JpegComponent
     {
-        internal int activeValues;
+        internal int id;
         
-        internal int lastUri;
+        internal int horizontalSampling;
         
-        internal int activeGenerator;
+        internal int verticalSampling;
         
-        internal int nameCollection;
+        internal int quantTableIndex;
         
-        internal int activePath;
+        internal int dcPredictor;
     }
     
     internal class JpegScan
     {
-        internal int lastUri;
+        internal int componentCount;
         
-        internal int activePath;
+        internal int spectralStart;
         
-        internal int optionsDisposed;
+        internal int spectralEnd;
         
-        internal int nextMessage;
+        internal int approximationHigh;
         
-        internal int rootOutput;
+        internal int approximationLow;
         
-        internal bool[] activeValues = new bool[4];
+        internal bool[] inScan = new bool[4];
         
-        internal int[] activeGenerator = new int[4];
+        internal int[] dcTableIndex = new int[4];
         
-        internal int[] nameCollection = new int[4];
+        internal int[] acTableIndex = new int[4];
     }
     
     internal class JpegHuffmanTable
     {
-        internal int[] activeValues = new int[17];
+        internal int[] firstSymbol = new int[17];
         
-        internal short[] lastUri = new short[17];
+        internal short[] firstCode = new short[17];
         
-        internal short[] activeGenerator = new short[17];
+        internal short[] codeCount = new short[17];
         
-        internal int[] nameCollection = new int[256];
+        internal int[] symbols = new int[256];
     }
 }
