@@ -191,9 +191,9 @@ namespace Mivoza.Pdf
 
             // The inserted file's display order is merged only when this document already has
             // optional content properties and the inserted file has an entry to read from.
-            if (sessionDisposed != null && insertingFile.ToggleDrive.SaveDevice != null)
+            if (sessionDisposed != null && insertingFile.ToggleDrive.OCProperties != null)
             {
-                PdfCosDictionary ocPropertiesCosDic = insertingFile.ToggleDrive.SaveDevice[PdfNames.D] as PdfCosDictionary;
+                PdfCosDictionary ocPropertiesCosDic = insertingFile.ToggleDrive.OCProperties[PdfNames.D] as PdfCosDictionary;
 
                 if (ocPropertiesCosDic != null)
                 {
@@ -1834,7 +1834,7 @@ namespace Mivoza.Pdf
                     {
                         // The page index is looked up by the page's object number in the file. A
                         // negative result leaves the destination unresolved.
-                        int pageIndex = pdfFile.ToggleDrive.FindDisk(pageCosDic.OrderRegistry);
+                        int pageIndex = pdfFile.ToggleDrive.GetPageIndex(pageCosDic.OrderRegistry);
 
                         if (pageIndex >= 0)
                         {

@@ -103,17 +103,17 @@ namespace Mivoza.Pdf.Core
             PdfDocumentParser file = new PdfDocumentParser(stream);
 
             // If the normal parse fails, a second parse is tried from the original position.
-            bool success = file.FreeXmlFile();
+            bool success = file.ReadCrossReference();
             if (!success)
             {
-                success = file.ToggleAssembly(position);
+                success = file.ReconstructCrossReference(position);
             }
 
             if (success)
             {
                 // An empty password with type 0 is used only to set up the security handler, so
                 // its type can be read.
-                file.CleanStub(string.Empty, 0);
+                file.AuthenticatePassword(string.Empty, 0);
             }
 
             stream.Position = position;
@@ -170,15 +170,15 @@ namespace Mivoza.Pdf.Core
             long position = stream.Position;
             PdfDocumentParser file = new PdfDocumentParser(stream);
 
-            bool success = file.FreeXmlFile();
+            bool success = file.ReadCrossReference();
             if (!success)
             {
-                success = file.ToggleAssembly(position);
+                success = file.ReconstructCrossReference(position);
             }
 
             if (success)
             {
-                result = file.CleanStub(password, passwordType);
+                result = file.AuthenticatePassword(password, passwordType);
             }
 
             stream.Position = position;
@@ -210,7 +210,7 @@ namespace Mivoza.Pdf.Core
                     {
                         // Only generation 0 is requested.
                         PdfCosIndirectReference stub = new PdfCosIndirectReference((int)objectNumber, 0);
-                        result = reader.CloseView(stub, securityHandler);
+                        result = reader.ResolveReference(stub, securityHandler);
                         cosObjectStub.ResolvedObject = result;
                     }
                 }
@@ -238,7 +238,7 @@ namespace Mivoza.Pdf.Core
 
         public PdfPageContent ExtractPageContent(int pageNumber, PdfVisualRectangle clipRectangle)
         {
-            PdfCosDictionary pageDictionary = reader.RegisterConnection(pageNumber);
+            PdfCosDictionary pageDictionary = reader.GetPageContentsCopy(pageNumber);
 
             if (clipRectangle != null)
             {
@@ -271,7 +271,7 @@ namespace Mivoza.Pdf.Core
 
         public string[] ExtractPageOptionalContentGroupNames(int pageNumber)
         {
-            PdfCosDictionary pageDictionary = reader.ReplaceOptions(pageNumber, true, false);
+            PdfCosDictionary pageDictionary = reader.GetPageWithInheritedEntries(pageNumber, true, false);
             List<string> names = new List<string>();
 
             PdfCosDictionary resourcesDictionary = pageDictionary[PdfNames.Resources] as PdfCosDictionary;
@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.Core
         {
             PdfPageOptionalContent pageOptionalContent = null;
 
-            PdfCosDictionary pageDictionary = reader.RegisterConnection(pageNumber);
+            PdfCosDictionary pageDictionary = reader.GetPageContentsCopy(pageNumber);
             PdfCosArray pageContents = pageDictionary[PdfNames.Contents] as PdfCosArray;
             if (pageContents == null)
             {
@@ -396,14 +396,14 @@ namespace Mivoza.Pdf.Core
 
         public PdfPageInfo ExtractPageInfo(int pageNumber)
         {
-            PdfCosDictionary pageDictionary = reader.ReplaceOptions(pageNumber, false, false);
+            PdfCosDictionary pageDictionary = reader.GetPageWithInheritedEntries(pageNumber, false, false);
             PdfPageInfo result = new PdfPageInfo(pageDictionary);
             return result;
         }
 
         internal PdfPage ExtractPage(int pageNumber, bool flag)
         {
-            PdfCosDictionary pageDictionary = reader.ReplaceOptions(pageNumber, true, flag);
+            PdfCosDictionary pageDictionary = reader.GetPageWithInheritedEntries(pageNumber, true, flag);
             PdfPage result = new PdfPage(pageDictionary as PdfCosDictionaryContainer, true, true, true);
 
             result.LoadAnnotations();
@@ -412,7 +412,7 @@ namespace Mivoza.Pdf.Core
 
             result.LoadFields();
 
-            result.LoadOptionalContentGroups(reader.SaveDevice);
+            result.LoadOptionalContentGroups(reader.OCProperties);
 
             return result;
         }
@@ -439,7 +439,7 @@ namespace Mivoza.Pdf.Core
                         PdfCosIndirectReference pageStub = pageDestination.ChangeToolbar[0] as PdfCosIndirectReference;
                         if (pageStub != null)
                         {
-                            int pageIndex = reader.FindDisk(pageStub.RegisterConnection);
+                            int pageIndex = reader.GetPageIndex(pageStub.RegisterConnection);
                             if (pageIndex >= 0)
                             {
                                 pageDestination.ChangeToolbar[0] = new PdfCosNumber(pageIndex);
@@ -461,7 +461,7 @@ namespace Mivoza.Pdf.Core
                                 PdfCosIndirectReference pageStub = pageDestination.ChangeToolbar[0] as PdfCosIndirectReference;
                                 if (pageStub != null)
                                 {
-                                    int pageIndex = reader.FindDisk(pageStub.RegisterConnection);
+                                    int pageIndex = reader.GetPageIndex(pageStub.RegisterConnection);
                                     if (pageIndex >= 0)
                                     {
                                         pageDestination.ChangeToolbar[0] = new PdfCosNumber(pageIndex);
@@ -479,7 +479,7 @@ namespace Mivoza.Pdf.Core
 
         public PdfJavaScriptBlockCollection ExtractJavaScriptFragments()
         {
-            reader.BuildStore();
+            reader.ReadJavaScriptNameTree();
 
             PdfJavaScriptBlockCollection result = new PdfJavaScriptBlockCollection(catalog);
 
@@ -498,7 +498,7 @@ namespace Mivoza.Pdf.Core
         /// <returns></returns>
         public PdfNamedDestinationCollection ExtractNamedDestinations(bool enableFastLookup)
         {
-            reader.CheckCondition();
+            reader.ReadDestsNameTree();
 
             PdfNamedDestinationCollection result = new PdfNamedDestinationCollection(catalog, enableFastLookup);
 
@@ -510,7 +510,7 @@ namespace Mivoza.Pdf.Core
                     PdfCosIndirectReference pageStub = pageDestination.ChangeToolbar[0] as PdfCosIndirectReference;
                     if (pageStub != null)
                     {
-                        int pageIndex = reader.FindDisk(pageStub.RegisterConnection);
+                        int pageIndex = reader.GetPageIndex(pageStub.RegisterConnection);
                         if (pageIndex >= 0)
                         {
                             pageDestination.ChangeToolbar[0] = new PdfCosNumber(pageIndex);
@@ -527,7 +527,7 @@ namespace Mivoza.Pdf.Core
 
         public PdfDocumentFileAttachmentCollection ExtractFileAttachments()
         {
-            reader.CloseStub();
+            reader.ReadEmbeddedFilesNameTree();
             PdfDocumentFileAttachmentCollection result = new PdfDocumentFileAttachmentCollection(catalog);
             return result;
         }
@@ -536,7 +536,7 @@ namespace Mivoza.Pdf.Core
         {
             PdfFixedDocument fixedDocument = new PdfFixedDocument();
 
-            PdfCosDictionary outlines = reader.EnableEmulator();
+            PdfCosDictionary outlines = reader.ReadOutlines();
             PdfCosDictionary first;
             if (outlines != null)
             {
@@ -572,7 +572,7 @@ namespace Mivoza.Pdf.Core
                     PdfCosIndirectReference pageStub = pageDestination.ChangeToolbar[0] as PdfCosIndirectReference;
                     if (pageStub != null)
                     {
-                        int pageIndex = reader.FindDisk(pageStub.RegisterConnection);
+                        int pageIndex = reader.GetPageIndex(pageStub.RegisterConnection);
                         if (pageIndex >= 0)
                         {
                             pageDestination.ChangeToolbar[0] = new PdfCosNumber(pageIndex);
@@ -593,7 +593,7 @@ namespace Mivoza.Pdf.Core
                             PdfCosIndirectReference pageStub = pageDestination.ChangeToolbar[0] as PdfCosIndirectReference;
                             if (pageStub != null)
                             {
-                                int pageIndex = reader.FindDisk(pageStub.RegisterConnection);
+                                int pageIndex = reader.GetPageIndex(pageStub.RegisterConnection);
                                 if (pageIndex >= 0)
                                 {
                                     pageDestination.ChangeToolbar[0] = new PdfCosNumber(pageIndex);
@@ -700,11 +700,11 @@ namespace Mivoza.Pdf.Core
         private void LoadFull(System.IO.Stream stream, string password)
         {
             LoadCore(stream, password);
-            reader.PublishNode();
+            reader.ResolvePageTree();
 
-            reader.ChangeDatabase();
+            reader.LoadAllObjects();
 
-            reader.HidePackage();
+            reader.ResolveAllReferences();
         }
 
         private void LoadCore(System.IO.Stream stream, string password)
@@ -712,21 +712,21 @@ namespace Mivoza.Pdf.Core
             long position = stream.Position;
             reader = new PdfDocumentParser(stream);
 
-            bool success = reader.FreeXmlFile();
+            bool success = reader.ReadCrossReference();
             if (!success)
             {
-                success = reader.ToggleAssembly(position);
+                success = reader.ReconstructCrossReference(position);
             }
 
             if (success)
             {
-                reader.OpenDialog(password);
-                reader.LoadSolution();
-                reader.RegisterBookmark();
-                reader.NavigateTreeNode();
+                reader.InitializeSecurity(password);
+                reader.ReadCatalog();
+                reader.ReadInfo();
+                reader.ReadOptionalContentProperties();
 
-                reader.HideOptions();
-                reader.HideActivity();
+                reader.ReadPageRoot();
+                reader.CollectPageObjectNumbers();
             }
         }
 
@@ -736,10 +736,10 @@ namespace Mivoza.Pdf.Core
             reader = new PdfDocumentParser(stream);
             long offset = 0;
 
-            bool success = reader.FreeXmlFile();
+            bool success = reader.ReadCrossReference();
             if (!success)
             {
-                success = reader.ToggleAssembly(position);
+                success = reader.ReconstructCrossReference(position);
             }
 
             if (success)
@@ -753,16 +753,16 @@ namespace Mivoza.Pdf.Core
                     offset = -offset;
                 }
 
-                reader.OpenDialog(password);
-                reader.LoadSolution();
-                reader.RegisterBookmark();
+                reader.InitializeSecurity(password);
+                reader.ReadCatalog();
+                reader.ReadInfo();
 
                 // Applications that only need access to annotations can save a lot of time 
                 // by skipping some steps that do need to be done when we need to access all pages.
                 if (features.EnablePages)
                 {
-                    reader.HideOptions();
-                    reader.PublishNode();
+                    reader.ReadPageRoot();
+                    reader.ResolvePageTree();
                 }
 
                 // Only the root keys the caller asked for are loaded, and any key not listed below
@@ -776,7 +776,7 @@ namespace Mivoza.Pdf.Core
                             {
                                 if (features.EnablePages)
                                 {
-                                    reader.ViewLine(key);
+                                    reader.LoadCatalogEntry(key);
                                 }
                             }
                             break;
@@ -784,7 +784,7 @@ namespace Mivoza.Pdf.Core
                             {
                                 if (features.EnableDocumentOutline)
                                 {
-                                    reader.ViewLine("/Outlines");
+                                    reader.LoadCatalogEntry("/Outlines");
                                 }
                             }
                             break;
@@ -792,7 +792,7 @@ namespace Mivoza.Pdf.Core
                             {
                                 if (features.EnableDocumentFormFields)
                                 {
-                                    reader.ViewLine("/AcroForm");
+                                    reader.LoadCatalogEntry("/AcroForm");
                                 }
                             }
                             break;
@@ -800,19 +800,19 @@ namespace Mivoza.Pdf.Core
                             {
                                 if (features.EnableDocumentJavaScriptFragments)
                                 {
-                                    reader.ViewLine("/JavaScript");
+                                    reader.LoadCatalogEntry("/JavaScript");
                                 }
                                 if (features.EnableDocumentFileAttachments)
                                 {
-                                    reader.ViewLine("/EmbeddedFiles");
+                                    reader.LoadCatalogEntry("/EmbeddedFiles");
                                 }
                                 if (features.EnableDocumentNamedDestinations)
                                 {
-                                    reader.ViewLine("/Dests");
+                                    reader.LoadCatalogEntry("/Dests");
                                 }
                                 if (features.InsertActivity)
                                 {
-                                    reader.ViewLine("/Threads");
+                                    reader.LoadCatalogEntry("/Threads");
                                 }
                             }
                             break;
@@ -820,13 +820,13 @@ namespace Mivoza.Pdf.Core
                             {
                                 if (features.ReplaceDatabase)
                                 {
-                                    reader.ViewLine("/StructTreeRoot");
+                                    reader.LoadCatalogEntry("/StructTreeRoot");
                                 }
                             }
                             break;
                         default:
                             {
-                                reader.ViewLine(key);
+                                reader.LoadCatalogEntry(key);
                             }
                             break;
                     }
@@ -840,7 +840,7 @@ namespace Mivoza.Pdf.Core
                     // access is not prepared.
                     for (int pageIndex = 0; pageIndex < reader.PageRootCount; pageIndex++)
                     {
-                        reader.BatchBuildFile(pageIndex, features.EnablePageAnnotations, features.EnablePageGraphics);
+                        reader.ResolvePage(pageIndex, features.EnablePageAnnotations, features.EnablePageGraphics);
                     }
                 }
 

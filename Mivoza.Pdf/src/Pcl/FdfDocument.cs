@@ -258,11 +258,11 @@ namespace Mivoza.Pdf.Pcl
 			long streamPosition = stream.Position;
 
 			PdfDocumentParser lexer = new PdfDocumentParser(stream);
-			lexer.ToggleAssembly(streamPosition);
+			lexer.ReconstructCrossReference(streamPosition);
 
-			lexer.ChangeDatabase();
-			lexer.HidePackage();
-			lexer.GenerateComponent();
+			lexer.LoadAllObjects();
+			lexer.ResolveAllReferences();
+			lexer.ReadCatalogFromObjectTable();
 
 			Mivoza.Pdf.Core.Cos.PdfCosDictionary fdf = lexer.Document[Mivoza.Pdf.Core.PdfNames.FDF] as Mivoza.Pdf.Core.Cos.PdfCosDictionary;
 

@@ -36,14 +36,14 @@ namespace Mivoza.Pdf.Pcl
             m_validatedIndirectObjects = new List<long>();
         }
 
-        internal void OpenDialog(string password)
+        internal void InitializeSecurity(string password)
         {
             m_securityHandler = new NullSecurityHandler();
 
             PdfCosIndirectReference encryptReference = m_pdfTrailers[0]["/Encrypt"] as PdfCosIndirectReference;
             if (encryptReference != null)
             {
-                PdfCosDictionaryContainer encryptDictionary = CloseView(encryptReference, m_securityHandler) as PdfCosDictionaryContainer;
+                PdfCosDictionaryContainer encryptDictionary = ResolveReference(encryptReference, m_securityHandler) as PdfCosDictionaryContainer;
                 if (encryptDictionary != null)
                 {
                     ContainerizeNestedDictionaries(encryptDictionary, false);
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal bool CleanStub(string accessPassword, int permissionToModify)
+        internal bool AuthenticatePassword(string accessPassword, int permissionToModify)
         {
             bool authenticationResult = true;
 
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Pcl
             PdfCosIndirectReference encryptReference = m_pdfTrailers[0]["/Encrypt"] as PdfCosIndirectReference;
             if (encryptReference != null)
             {
-                PdfCosDictionaryContainer encryptDictionary = CloseView(encryptReference, m_securityHandler) as PdfCosDictionaryContainer;
+                PdfCosDictionaryContainer encryptDictionary = ResolveReference(encryptReference, m_securityHandler) as PdfCosDictionaryContainer;
                 if (encryptDictionary != null)
                 {
                     ContainerizeNestedDictionaries(encryptDictionary, false);
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Pcl
             return authenticationResult;
         }
 
-        internal void LoadSolution()
+        internal void ReadCatalog()
         {
             PdfCosIndirectReference rootReference = m_pdfTrailers[0][PdfNames.Root] as PdfCosIndirectReference;
             if (rootReference == null)
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Pcl
                 throw new PdfInvalidDataException("Root entry is missing in file trailer.");
             }
 
-            PdfCosDictionaryContainer rootDictionary = CloseView(rootReference, m_securityHandler) as PdfCosDictionaryContainer;
+            PdfCosDictionaryContainer rootDictionary = ResolveReference(rootReference, m_securityHandler) as PdfCosDictionaryContainer;
             if (rootDictionary == null)
             {
                 throw new PdfInvalidDataException("Root object is missing in Pdf file.");
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Pcl
             m_objectDesciptorTable[rootDictionary.OrderRegistry].ResolvedObject = m_document;
         }
 
-        internal void NavigateTreeNode()
+        internal void ReadOptionalContentProperties()
         {
             m_catalog = m_document[PdfNames.OCProperties] as PdfCosDictionary;
             if (m_catalog == null)
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.Pcl
                 PdfCosIndirectReference catalogReference = m_document[PdfNames.OCProperties] as PdfCosIndirectReference;
                 if (catalogReference != null)
                 {
-                    m_catalog = CloseView(catalogReference, m_securityHandler) as PdfCosDictionary;
+                    m_catalog = ResolveReference(catalogReference, m_securityHandler) as PdfCosDictionary;
                 }
             }
 
@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.Pcl
                     PdfCosIndirectReference optionalContentConfigurationDictionaryReference = m_catalog[PdfNames.D] as PdfCosIndirectReference;
                     if (optionalContentConfigurationDictionaryReference != null)
                     {
-                        optionalContentConfigurationDictionary = CloseView(optionalContentConfigurationDictionaryReference, m_securityHandler) as PdfCosDictionary;
+                        optionalContentConfigurationDictionary = ResolveReference(optionalContentConfigurationDictionaryReference, m_securityHandler) as PdfCosDictionary;
                         if (optionalContentConfigurationDictionary != null)
                         {
                             m_catalog[PdfNames.D] = optionalContentConfigurationDictionary;
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.Pcl
                         PdfCosIndirectReference onArrayReference = optionalContentConfigurationDictionary[PdfNames.ON] as PdfCosIndirectReference;
                         if (onArrayReference != null)
                         {
-                            onArray = CloseView(onArrayReference, m_securityHandler) as PdfCosArray;
+                            onArray = ResolveReference(onArrayReference, m_securityHandler) as PdfCosArray;
                             if (onArray != null)
                             {
                                 optionalContentConfigurationDictionary[PdfNames.ON] = onArray;
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Pcl
                         PdfCosIndirectReference offArrayReference = optionalContentConfigurationDictionary[PdfNames.OFF] as PdfCosIndirectReference;
                         if (offArrayReference != null)
                         {
-                            offArray = CloseView(offArrayReference, m_securityHandler) as PdfCosArray;
+                            offArray = ResolveReference(offArrayReference, m_securityHandler) as PdfCosArray;
                             if (offArray != null)
                             {
                                 optionalContentConfigurationDictionary[PdfNames.OFF] = offArray;
@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.Pcl
                         PdfCosIndirectReference lockedArrayReference = optionalContentConfigurationDictionary[PdfNames.Locked] as PdfCosIndirectReference;
                         if (lockedArrayReference != null)
                         {
-                            lockedArray = CloseView(lockedArrayReference, m_securityHandler) as PdfCosArray;
+                            lockedArray = ResolveReference(lockedArrayReference, m_securityHandler) as PdfCosArray;
                             if (lockedArray != null)
                             {
                                 optionalContentConfigurationDictionary[PdfNames.Locked] = lockedArray;
@@ -195,16 +195,16 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal void RegisterBookmark()
+        internal void ReadInfo()
         {
             PdfCosIndirectReference infoRef = m_pdfTrailers[0][PdfNames.Info] as PdfCosIndirectReference;
             if (infoRef != null)
             {
-                m_info = CloseView(infoRef, m_securityHandler) as PdfCosDictionaryContainer;
+                m_info = ResolveReference(infoRef, m_securityHandler) as PdfCosDictionaryContainer;
             }
         }
 
-        internal void PublishNode()
+        internal void ResolvePageTree()
         {
             PdfCosDictionary page = m_document[PdfNames.Pages] as PdfCosDictionary;
             OptimizePageTree(page);
@@ -212,7 +212,7 @@ namespace Mivoza.Pdf.Pcl
             RemoveUnreferencedPages(page);
         }
 
-        internal PdfCosDictionary HideOptions()
+        internal PdfCosDictionary ReadPageRoot()
         {
             PdfCosIndirectReference pagesRef = m_document[PdfNames.Pages] as PdfCosIndirectReference;
             if (pagesRef == null)
@@ -221,7 +221,7 @@ namespace Mivoza.Pdf.Pcl
             }
 
             PdfCosDictionaryContainer pageRootDictionary = null;
-            PdfCosObject pagesObj = CloseView(pagesRef, m_securityHandler);
+            PdfCosObject pagesObj = ResolveReference(pagesRef, m_securityHandler);
 
             if (pagesObj == null || (pagesObj.Type != PdfCosObjectType.Dictionary && pagesObj.Type != PdfCosObjectType.Cos))
             {
@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.Pcl
 
             if (pageRootDictionary[PdfNames.Count] != null && pageRootDictionary[PdfNames.Count].Type == PdfCosObjectType.IndirectReference)
             {
-                pageRootDictionary[PdfNames.Count] = CloseView(pageRootDictionary[PdfNames.Count] as PdfCosIndirectReference, m_securityHandler);
+                pageRootDictionary[PdfNames.Count] = ResolveReference(pageRootDictionary[PdfNames.Count] as PdfCosIndirectReference, m_securityHandler);
             }
 
             m_pageRootCount = pageRootDictionary.GetIntValue("/Count", 0);
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.Pcl
                 PdfCosIndirectReference kidsArrayReference = pageNode[PdfNames.Kids] as PdfCosIndirectReference;
                 if (kidsArrayReference != null)
                 {
-                    kidsArray = CloseView(kidsArrayReference, m_securityHandler) as PdfCosArray;
+                    kidsArray = ResolveReference(kidsArrayReference, m_securityHandler) as PdfCosArray;
                 }
             }
 
@@ -282,7 +282,7 @@ namespace Mivoza.Pdf.Pcl
                         PdfCosIndirectReference pageRef = kidsArray[i] as PdfCosIndirectReference;
                         if (pageRef != null)
                         {
-                            PdfCosObject pageObj = CloseView(pageRef, m_securityHandler);
+                            PdfCosObject pageObj = ResolveReference(pageRef, m_securityHandler);
 
                             if (pageObj != null)
                             {
@@ -322,14 +322,14 @@ namespace Mivoza.Pdf.Pcl
                 PdfCosIndirectReference kidsArrayReference = pageNode[PdfNames.Kids] as PdfCosIndirectReference;
                 if (kidsArrayReference != null)
                 {
-                    kidsArray = CloseView(kidsArrayReference, m_securityHandler) as PdfCosArray;
+                    kidsArray = ResolveReference(kidsArrayReference, m_securityHandler) as PdfCosArray;
                 }
             }
 
             PdfCosIndirectReference parentRef = pageNode[PdfNames.Parent] as PdfCosIndirectReference;
             if (parentRef != null)
             {
-                pageNode[PdfNames.Parent] = CloseView(parentRef, m_securityHandler);
+                pageNode[PdfNames.Parent] = ResolveReference(parentRef, m_securityHandler);
             }
 
             if (kidsArray != null)
@@ -343,7 +343,7 @@ namespace Mivoza.Pdf.Pcl
                         PdfCosIndirectReference pageRef = kidsArray[i] as PdfCosIndirectReference;
                         if (pageRef != null)
                         {
-                            page = CloseView(pageRef, m_securityHandler) as PdfCosDictionary;
+                            page = ResolveReference(pageRef, m_securityHandler) as PdfCosDictionary;
                         }
                     }
 
@@ -375,7 +375,7 @@ namespace Mivoza.Pdf.Pcl
                                 PdfCosIndirectReference ancestorRef = ancestor[PdfNames.Parent] as PdfCosIndirectReference;
                                 if (ancestorRef != null)
                                 {
-                                    nextAncestor = CloseView(ancestorRef, m_securityHandler) as PdfCosDictionary;
+                                    nextAncestor = ResolveReference(ancestorRef, m_securityHandler) as PdfCosDictionary;
                                 }
                             }
 
@@ -395,7 +395,7 @@ namespace Mivoza.Pdf.Pcl
             pageNode.FreeXmlFile = false;
         }
 
-        internal void HideActivity()
+        internal void CollectPageObjectNumbers()
         {
             PdfCosDictionary page = m_document[PdfNames.Pages] as PdfCosDictionary;
             DiscardPageTree(page);
@@ -417,7 +417,7 @@ namespace Mivoza.Pdf.Pcl
                 PdfCosIndirectReference kidsArrayReference = pageNode[PdfNames.Kids] as PdfCosIndirectReference;
                 if (kidsArrayReference != null)
                 {
-                    kidsArray = CloseView(kidsArrayReference, m_securityHandler) as PdfCosArray;
+                    kidsArray = ResolveReference(kidsArrayReference, m_securityHandler) as PdfCosArray;
                 }
             }
 
@@ -432,7 +432,7 @@ namespace Mivoza.Pdf.Pcl
                         PdfCosIndirectReference pageRef = kidsArray[i] as PdfCosIndirectReference;
                         if (pageRef != null)
                         {
-                            page = CloseView(pageRef, m_securityHandler) as PdfCosDictionary;
+                            page = ResolveReference(pageRef, m_securityHandler) as PdfCosDictionary;
                         }
                     }
 
@@ -452,7 +452,7 @@ namespace Mivoza.Pdf.Pcl
             pageNode.FreeXmlFile = false;
         }
 
-        internal void ChangeDatabase()
+        internal void LoadAllObjects()
         {
             for (int i = 0; i < m_objectDesciptorTable.Length; i++)
             {
@@ -481,7 +481,7 @@ namespace Mivoza.Pdf.Pcl
                                 continue;
                             }
 
-                            PdfCosNumber length = CloseView(lenghtReference, m_securityHandler) as PdfCosNumber;
+                            PdfCosNumber length = ResolveReference(lenghtReference, m_securityHandler) as PdfCosNumber;
 
                             if (length == null)
                             {
@@ -497,7 +497,7 @@ namespace Mivoza.Pdf.Pcl
                     case 'o': // in object stream
                         {
                             PdfCosIndirectReference refer = new PdfCosIndirectReference((int)m_objectDesciptorTable[i].ObjectNumber, 0);
-                            PdfCosStream objectStream = CloseView(refer, m_securityHandler) as PdfCosStream;
+                            PdfCosStream objectStream = ResolveReference(refer, m_securityHandler) as PdfCosStream;
                             LoadObjectStream(objectStream, i);
                         }
                         break;
@@ -508,7 +508,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal void ViewLine(string nameKey)
+        internal void LoadCatalogEntry(string nameKey)
         {
             PdfCosDictionary root = m_document;
 
@@ -521,7 +521,7 @@ namespace Mivoza.Pdf.Pcl
                     PdfCosIndirectReference namesDictionaryReference = m_document[PdfNames.Names] as PdfCosIndirectReference;
                     if (namesDictionaryReference != null)
                     {
-                        namesDictionary = CloseView(namesDictionaryReference, m_securityHandler) as PdfCosDictionary;
+                        namesDictionary = ResolveReference(namesDictionaryReference, m_securityHandler) as PdfCosDictionary;
                         if (namesDictionary != null)
                         {
                             m_document[PdfNames.Names] = namesDictionary;
@@ -538,7 +538,7 @@ namespace Mivoza.Pdf.Pcl
 
             if (obj != null && obj.Type == PdfCosObjectType.IndirectReference)
             {
-                obj = CloseView(obj as PdfCosIndirectReference, m_securityHandler);
+                obj = ResolveReference(obj as PdfCosIndirectReference, m_securityHandler);
             }
 
             if (obj != null)
@@ -551,7 +551,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal PdfCosDictionary EnableEmulator()
+        internal PdfCosDictionary ReadOutlines()
         {
             PdfCosDictionary page = m_document[PdfNames.Pages] as PdfCosDictionary;
             OptimizePageTree(page);
@@ -562,7 +562,7 @@ namespace Mivoza.Pdf.Pcl
                 PdfCosIndirectReference outlinesDictionaryReference = m_document[PdfNames.Outlines] as PdfCosIndirectReference;
                 if (outlinesDictionaryReference != null)
                 {
-                    outlinesDictionary = CloseView(outlinesDictionaryReference, m_securityHandler) as PdfCosDictionary;
+                    outlinesDictionary = ResolveReference(outlinesDictionaryReference, m_securityHandler) as PdfCosDictionary;
                 }
             }
 
@@ -574,7 +574,7 @@ namespace Mivoza.Pdf.Pcl
             return outlinesDictionary;
         }
 
-        internal void BuildStore()
+        internal void ReadJavaScriptNameTree()
         {
             PdfCosDictionary namesRoot = m_document[PdfNames.Names] as PdfCosDictionary;
             if (namesRoot == null)
@@ -582,7 +582,7 @@ namespace Mivoza.Pdf.Pcl
                 PdfCosIndirectReference namesRootReference = m_document[PdfNames.Names] as PdfCosIndirectReference;
                 if (namesRootReference != null)
                 {
-                    namesRoot = CloseView(namesRootReference, m_securityHandler) as PdfCosDictionary;
+                    namesRoot = ResolveReference(namesRootReference, m_securityHandler) as PdfCosDictionary;
                     if (namesRoot != null)
                     {
                         m_document[PdfNames.Names] = namesRoot;
@@ -598,7 +598,7 @@ namespace Mivoza.Pdf.Pcl
                     PdfCosIndirectReference javaScriptNameTreeReference = namesRoot[PdfNames.JavaScript] as PdfCosIndirectReference;
                     if (javaScriptNameTreeReference != null)
                     {
-                        javaScriptNameTree = CloseView(javaScriptNameTreeReference, m_securityHandler) as PdfCosDictionary;
+                        javaScriptNameTree = ResolveReference(javaScriptNameTreeReference, m_securityHandler) as PdfCosDictionary;
                     }
                 }
 
@@ -610,7 +610,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal void CloseStub()
+        internal void ReadEmbeddedFilesNameTree()
         {
             PdfCosDictionary namesRoot = m_document[PdfNames.Names] as PdfCosDictionary;
             if (namesRoot == null)
@@ -618,7 +618,7 @@ namespace Mivoza.Pdf.Pcl
                 PdfCosIndirectReference namesRootReference = m_document[PdfNames.Names] as PdfCosIndirectReference;
                 if (namesRootReference != null)
                 {
-                    namesRoot = CloseView(namesRootReference, m_securityHandler) as PdfCosDictionary;
+                    namesRoot = ResolveReference(namesRootReference, m_securityHandler) as PdfCosDictionary;
                     if (namesRoot != null)
                     {
                         m_document[PdfNames.Names] = namesRoot;
@@ -634,7 +634,7 @@ namespace Mivoza.Pdf.Pcl
                     PdfCosIndirectReference embeddedFilesNameTreeReference = namesRoot[PdfNames.EmbeddedFiles] as PdfCosIndirectReference;
                     if (embeddedFilesNameTreeReference != null)
                     {
-                        embeddedFilesNameTree = CloseView(embeddedFilesNameTreeReference, m_securityHandler) as PdfCosDictionary;
+                        embeddedFilesNameTree = ResolveReference(embeddedFilesNameTreeReference, m_securityHandler) as PdfCosDictionary;
                     }
                 }
 
@@ -646,7 +646,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal void CheckCondition()
+        internal void ReadDestsNameTree()
         {
             PdfCosDictionary namesRoot = m_document[PdfNames.Names] as PdfCosDictionary;
             if (namesRoot == null)
@@ -654,7 +654,7 @@ namespace Mivoza.Pdf.Pcl
                 PdfCosIndirectReference namesRootReference = m_document[PdfNames.Names] as PdfCosIndirectReference;
                 if (namesRootReference != null)
                 {
-                    namesRoot = CloseView(namesRootReference, m_securityHandler) as PdfCosDictionary;
+                    namesRoot = ResolveReference(namesRootReference, m_securityHandler) as PdfCosDictionary;
                     if (namesRoot != null)
                     {
                         m_document[PdfNames.Names] = namesRoot;
@@ -670,7 +670,7 @@ namespace Mivoza.Pdf.Pcl
                     PdfCosIndirectReference destsNameTreeReference = namesRoot[PdfNames.Dests] as PdfCosIndirectReference;
                     if (destsNameTreeReference != null)
                     {
-                        destsNameTree = CloseView(destsNameTreeReference, m_securityHandler) as PdfCosDictionary;
+                        destsNameTree = ResolveReference(destsNameTreeReference, m_securityHandler) as PdfCosDictionary;
                     }
                 }
 
@@ -682,7 +682,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal PdfCosDictionary BatchBuildFile(int pageNumber, bool includeAnnotations, bool filterResources)
+        internal PdfCosDictionary ResolvePage(int pageNumber, bool includeAnnotations, bool filterResources)
         {
 
             if (pageNumber < 0 || pageNumber >= m_pageRootCount)
@@ -690,7 +690,7 @@ namespace Mivoza.Pdf.Pcl
                 throw new ArgumentOutOfRangeException("pageNumber");
             }
 
-            PdfCosDictionary page = QuoteVector(pageNumber);
+            PdfCosDictionary page = GetPage(pageNumber);
 
             string[] keys = page.Keys;
             foreach (string key in keys)
@@ -722,7 +722,7 @@ namespace Mivoza.Pdf.Pcl
 
                         long contentsDescriptor = contentsRef.RegisterConnection;
 
-                        contentsObj = CloseView(contentsRef, m_securityHandler);
+                        contentsObj = ResolveReference(contentsRef, m_securityHandler);
 
                         if (contentsObj.Type != PdfCosObjectType.Cos)
                         {
@@ -740,7 +740,7 @@ namespace Mivoza.Pdf.Pcl
 
                         if (resources.Type == PdfCosObjectType.IndirectReference)
                         {
-                            resources = CloseView(resources as PdfCosIndirectReference, m_securityHandler);
+                            resources = ResolveReference(resources as PdfCosIndirectReference, m_securityHandler);
                         }
 
                         if (resources == null)
@@ -755,37 +755,37 @@ namespace Mivoza.Pdf.Pcl
                         PdfCosIndirectReference fontReference = resourcesDictionary[PdfNames.Font] as PdfCosIndirectReference;
                         if (fontReference != null)
                         {
-                            resourcesDictionary[PdfNames.Font] = CloseView(fontReference, m_securityHandler);
+                            resourcesDictionary[PdfNames.Font] = ResolveReference(fontReference, m_securityHandler);
                         }
 
                         PdfCosIndirectReference xobjectReference = resourcesDictionary[PdfNames.XObject] as PdfCosIndirectReference;
                         if (xobjectReference != null)
                         {
-                            resourcesDictionary[PdfNames.XObject] = CloseView(xobjectReference, m_securityHandler);
+                            resourcesDictionary[PdfNames.XObject] = ResolveReference(xobjectReference, m_securityHandler);
                         }
 
                         PdfCosIndirectReference colorSpaceReference = resourcesDictionary[PdfNames.ColorSpace] as PdfCosIndirectReference;
                         if (colorSpaceReference != null)
                         {
-                            resourcesDictionary[PdfNames.ColorSpace] = CloseView(colorSpaceReference, m_securityHandler);
+                            resourcesDictionary[PdfNames.ColorSpace] = ResolveReference(colorSpaceReference, m_securityHandler);
                         }
 
                         PdfCosIndirectReference patternReference = resourcesDictionary[PdfNames.Pattern] as PdfCosIndirectReference;
                         if (patternReference != null)
                         {
-                            resourcesDictionary[PdfNames.Pattern] = CloseView(patternReference, m_securityHandler);
+                            resourcesDictionary[PdfNames.Pattern] = ResolveReference(patternReference, m_securityHandler);
                         }
 
                         PdfCosIndirectReference shadingReference = resourcesDictionary[PdfNames.Shading] as PdfCosIndirectReference;
                         if (shadingReference != null)
                         {
-                            resourcesDictionary[PdfNames.Shading] = CloseView(shadingReference, m_securityHandler);
+                            resourcesDictionary[PdfNames.Shading] = ResolveReference(shadingReference, m_securityHandler);
                         }
 
                         PdfCosIndirectReference propertiesReference = resourcesDictionary[PdfNames.Properties] as PdfCosIndirectReference;
                         if (propertiesReference != null)
                         {
-                            resourcesDictionary[PdfNames.Properties] = CloseView(propertiesReference, m_securityHandler);
+                            resourcesDictionary[PdfNames.Properties] = ResolveReference(propertiesReference, m_securityHandler);
                         }
 
                         resourcesDictionary.FreeXmlFile = false;
@@ -797,7 +797,7 @@ namespace Mivoza.Pdf.Pcl
                         PdfCosObject pageEntryObj = page[key];
                         if (pageEntryObj.Type == PdfCosObjectType.IndirectReference)
                         {
-                            pageEntryObj = CloseView(pageEntryObj as PdfCosIndirectReference, m_securityHandler);
+                            pageEntryObj = ResolveReference(pageEntryObj as PdfCosIndirectReference, m_securityHandler);
                             page[key] = pageEntryObj;
                         }
 
@@ -810,7 +810,7 @@ namespace Mivoza.Pdf.Pcl
             return page;
         }
 
-        internal PdfCosDictionary ReplaceOptions(int pageNumber, bool includeAnnotations, bool filterResources)
+        internal PdfCosDictionary GetPageWithInheritedEntries(int pageNumber, bool includeAnnotations, bool filterResources)
         {
             if (pageNumber < 0 || pageNumber >= m_pageRootCount)
             {
@@ -834,7 +834,7 @@ namespace Mivoza.Pdf.Pcl
                 m_objectDesciptorTable = changedOTE;
             }
 
-            PdfCosDictionary page = QuoteVector(pageNumber);
+            PdfCosDictionary page = GetPage(pageNumber);
 
             GetPageResources(page);
 
@@ -905,7 +905,7 @@ namespace Mivoza.Pdf.Pcl
 
                                 if (boundingBoxDescriptor.ResolvedObject == null)
                                 {
-                                    boundingBoxDescriptor.ResolvedObject = CloseView(boundingBoxArrayRef, m_securityHandler) as PdfCosArray;
+                                    boundingBoxDescriptor.ResolvedObject = ResolveReference(boundingBoxArrayRef, m_securityHandler) as PdfCosArray;
                                 }
                                 boundingBoxArray = boundingBoxDescriptor.ResolvedObject as PdfCosArray;
                             }
@@ -979,14 +979,14 @@ namespace Mivoza.Pdf.Pcl
 
         }
 
-        internal PdfCosDictionary RegisterConnection(int pageNumber)
+        internal PdfCosDictionary GetPageContentsCopy(int pageNumber)
         {
             if (pageNumber < 0 || pageNumber >= m_pageRootCount)
             {
                 throw new ArgumentOutOfRangeException("pageNumber");
             }
 
-            PdfCosDictionary pageDictionary = QuoteVector(pageNumber);
+            PdfCosDictionary pageDictionary = GetPage(pageNumber);
 
             RemoveBoundingBox(pageDictionary, PdfNames.MediaBox);
             RemoveBoundingBox(pageDictionary, PdfNames.CropBox);
@@ -1053,7 +1053,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal PdfCosDictionary SaveDevice
+        internal PdfCosDictionary OCProperties
         {
             get
             {
@@ -1101,17 +1101,17 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal bool FreeXmlFile()
+        internal bool ReadCrossReference()
         {
             bool isDocumentValid = false;
 
-            if (DisableToolbar() == true)
+            if (ReadHeader() == true)
             {
-                m_xreftStmOffset = SelectProcess();
+                m_xreftStmOffset = FindStartXref();
 
                 if (m_xreftStmOffset > 0)
                 {
-                    if (RebuildTextFile(m_focusedLinePosition, m_xreftStmOffset) == true)
+                    if (ReadCrossReferenceChain(m_focusedLinePosition, m_xreftStmOffset) == true)
                     {
                         isDocumentValid = true;
 
@@ -1150,7 +1150,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal bool DisableToolbar()
+        internal bool ReadHeader()
         {
             m_pdfStreamReader.Seek(0, SeekOrigin.Begin);
             m_pdfStreamReader.Read(m_focusedLinePosition, 0, 1024);
@@ -1167,7 +1167,7 @@ namespace Mivoza.Pdf.Pcl
             return headerPart >= 0;
         }
 
-        internal long SelectProcess()
+        internal long FindStartXref()
         {
             byte[] buffer = new byte[4096];
             long startxrefPos = -1;
@@ -1206,14 +1206,14 @@ namespace Mivoza.Pdf.Pcl
             return startxrefPos;
         }
 
-        internal bool RebuildTextFile(byte[] programBuffer, long offset)
+        internal bool ReadCrossReferenceChain(byte[] programBuffer, long offset)
         {
             if (!m_readXrefOffsets.Add(offset))
             {
                 return true;
             }
 
-            if (OrderRegistry(programBuffer, offset) == false)
+            if (ReadCrossReferenceAt(programBuffer, offset) == false)
             {
                 return false;
             }
@@ -1223,7 +1223,7 @@ namespace Mivoza.Pdf.Pcl
             long xrefStm = (long)trailer.GetNumberValue("/XRefStm", -1);
             if (xrefStm > 0)
             {
-                if (RebuildTextFile(programBuffer, xrefStm) == false)
+                if (ReadCrossReferenceChain(programBuffer, xrefStm) == false)
                 {
                     return false;
                 }
@@ -1232,7 +1232,7 @@ namespace Mivoza.Pdf.Pcl
             long prev = (long)trailer.GetNumberValue("/Prev", -1);
             if (prev > 0)
             {
-                if (RebuildTextFile(programBuffer, prev) == false)
+                if (ReadCrossReferenceChain(programBuffer, prev) == false)
                 {
                     return false;
                 }
@@ -1241,7 +1241,7 @@ namespace Mivoza.Pdf.Pcl
             return true;
         }
 
-        internal bool OrderRegistry(byte[] programBuffer, long offset)
+        internal bool ReadCrossReferenceAt(byte[] programBuffer, long offset)
         {
             bool hasReferenceBeenRead = false;
             m_pdfStreamReader.Seek(offset, SeekOrigin.Begin);
@@ -1259,7 +1259,7 @@ namespace Mivoza.Pdf.Pcl
             }
             else if (readbyte >= '0' && readbyte <= '9') // x-ref stream
             {
-                hasReferenceBeenRead = DeleteDatabase(programBuffer);
+                hasReferenceBeenRead = ExtractCrossReferenceStream(programBuffer);
             }
 
             return hasReferenceBeenRead;
@@ -1372,7 +1372,7 @@ namespace Mivoza.Pdf.Pcl
             return true;
         }
 
-        internal bool DeleteDatabase(byte[] programBuffer)
+        internal bool ExtractCrossReferenceStream(byte[] programBuffer)
         {
             bool hasReferenceBeenRead = false;
 
@@ -1411,7 +1411,7 @@ namespace Mivoza.Pdf.Pcl
                     PdfCosArray indexArray = xrefStream["/Index"] as PdfCosArray;
                     if (indexArray == null)
                     {
-                        hasReferenceBeenRead = ReplaceAddin(stm, 0, size, type, offset, generation);
+                        hasReferenceBeenRead = ReadCrossReferenceStreamEntries(stm, 0, size, type, offset, generation);
                     }
                     else
                     {
@@ -1427,7 +1427,7 @@ namespace Mivoza.Pdf.Pcl
 
                             EnsureObjectTableSize(start + length);
 
-                            hasReferenceBeenRead = ReplaceAddin(stm, start, length, type, offset, generation);
+                            hasReferenceBeenRead = ReadCrossReferenceStreamEntries(stm, start, length, type, offset, generation);
                         }
                     }
                 }
@@ -1436,7 +1436,7 @@ namespace Mivoza.Pdf.Pcl
             return hasReferenceBeenRead;
         }
 
-        internal bool ReplaceAddin(PdfBlockStream xrefStm, int index, int length, int type, int offset, int generation)
+        internal bool ReadCrossReferenceStreamEntries(PdfBlockStream xrefStm, int index, int length, int type, int offset, int generation)
         {
             int i;
             int fieldType = 0;
@@ -1497,7 +1497,7 @@ namespace Mivoza.Pdf.Pcl
             return true;
         }
 
-        internal void GenerateComponent()
+        internal void ReadCatalogFromObjectTable()
         {
             PdfCosDictionary trailerDictionary = m_pdfTrailers[0];
             PdfCosIndirectReference rootReference = trailerDictionary[PdfNames.Root] as PdfCosIndirectReference;
@@ -1508,7 +1508,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal PdfCosObject CloseView(PdfCosIndirectReference reference, PdfSecurityHandler securityHandler)
+        internal PdfCosObject ResolveReference(PdfCosIndirectReference reference, PdfSecurityHandler securityHandler)
         {
             PdfCosObject obj = null;
 
@@ -1534,7 +1534,7 @@ namespace Mivoza.Pdf.Pcl
                                     PdfCosIndirectReference lenghtReference = stream[PdfNames.Length] as PdfCosIndirectReference;
                                     if (lenghtReference != null)
                                     {
-                                        PdfCosNumber length = CloseView(lenghtReference, securityHandler) as PdfCosNumber;
+                                        PdfCosNumber length = ResolveReference(lenghtReference, securityHandler) as PdfCosNumber;
                                         if (length != null)
                                         {
                                             m_pdfStreamReader.Seek(stream.ReplaceAddin, SeekOrigin.Begin);
@@ -1548,7 +1548,7 @@ namespace Mivoza.Pdf.Pcl
                             case 'o': // in object stream
                                 {
                                     PdfCosIndirectReference objectStreamReference = new PdfCosIndirectReference((int)objDescriptor.ObjectNumber, 0);
-                                    PdfCosStream objectStream = CloseView(objectStreamReference, securityHandler) as PdfCosStream;
+                                    PdfCosStream objectStream = ResolveReference(objectStreamReference, securityHandler) as PdfCosStream;
 
                                     LoadObjectStream(objectStream, (int)descriptor);
 
@@ -1625,7 +1625,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal void HidePackage()
+        internal void ResolveAllReferences()
         {
             for (int i = 0; i < m_objectDesciptorTable.Length; i++)
             {
@@ -1654,7 +1654,7 @@ namespace Mivoza.Pdf.Pcl
                 {
                     case PdfCosObjectType.IndirectReference:
 
-                        PdfCosObject obj = CloseView(dictionary[key] as PdfCosIndirectReference, m_securityHandler);
+                        PdfCosObject obj = ResolveReference(dictionary[key] as PdfCosIndirectReference, m_securityHandler);
                         if (obj == null)
                         {
                             obj = PdfCosNull.GenerateProcess;
@@ -1680,7 +1680,7 @@ namespace Mivoza.Pdf.Pcl
                 switch (array[i].Type)
                 {
                     case PdfCosObjectType.IndirectReference:
-                        PdfCosObject obj = CloseView(array[i] as PdfCosIndirectReference, m_securityHandler);
+                        PdfCosObject obj = ResolveReference(array[i] as PdfCosIndirectReference, m_securityHandler);
                         if (obj == null)
                         {
                             obj = PdfCosNull.GenerateProcess;
@@ -1699,12 +1699,12 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal int FindDisk(long originalPageNumber)
+        internal int GetPageIndex(long originalPageNumber)
         {
             return m_validatedIndirectObjects.IndexOf(originalPageNumber);
         }
 
-        internal PdfCosDictionary QuoteVector(int pageNumber)
+        internal PdfCosDictionary GetPage(int pageNumber)
         {
             if (pageNumber < 0 || pageNumber >= m_pageRootCount)
             {
@@ -1741,7 +1741,7 @@ namespace Mivoza.Pdf.Pcl
                     PdfCosIndirectReference kidsArrayReference = pageNode[PdfNames.Kids] as PdfCosIndirectReference;
                     if (kidsArrayReference != null)
                     {
-                        kidsArray = CloseView(kidsArrayReference, m_securityHandler) as PdfCosArray;
+                        kidsArray = ResolveReference(kidsArrayReference, m_securityHandler) as PdfCosArray;
                     }
                 }
 
@@ -1760,7 +1760,7 @@ namespace Mivoza.Pdf.Pcl
                         PdfCosIndirectReference kidRef = kidsArray[i] as PdfCosIndirectReference;
                         if (kidRef != null)
                         {
-                            kid = CloseView(kidRef, m_securityHandler) as PdfCosDictionary;
+                            kid = ResolveReference(kidRef, m_securityHandler) as PdfCosDictionary;
                         }
                     }
 
@@ -1812,7 +1812,7 @@ namespace Mivoza.Pdf.Pcl
 
                             if (type == PdfCosObjectType.IndirectReference)
                             {
-                                obj = CloseView(obj as PdfCosIndirectReference, m_securityHandler);
+                                obj = ResolveReference(obj as PdfCosIndirectReference, m_securityHandler);
 
                                 if (obj != null)
                                 {
@@ -1859,7 +1859,7 @@ namespace Mivoza.Pdf.Pcl
 
                             if (type == PdfCosObjectType.IndirectReference)
                             {
-                                obj = CloseView(obj as PdfCosIndirectReference, m_securityHandler);
+                                obj = ResolveReference(obj as PdfCosIndirectReference, m_securityHandler);
 
                                 if (obj != null)
                                 {
@@ -1893,7 +1893,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal bool ToggleAssembly(long offset)
+        internal bool ReconstructCrossReference(long offset)
         {
             m_pdfStreamReader.Position = offset;
             long originalOffset = m_pdfStreamReader.Position;
