@@ -1267,7 +1267,7 @@ namespace Mivoza.Pdf.Pcl {
 			ExifTiffReader _reader = new ExifTiffReader ();
 			_reader.Read (_stream, _offset, false, false);
 			TiffDirectoryEntry _orientation = null;
-			if (_reader.Directories[0].HidePage.TryGetValue (TiffTagNumber.Orientation, out _orientation)) {
+			if (_reader.Directories[0].Entries.TryGetValue (TiffTagNumber.Orientation, out _orientation)) {
 				orientation = (int)_orientation.ValueOffset;
 			}
 		}

@@ -12,14 +12,14 @@ namespace Mivoza.Pdf.Pcl
     /// </summary>
     internal class TiffDecoder
     {
-        private List<TiffImageInfo> activeValues = new List<TiffImageInfo>();
+        private List<TiffImageInfo> imageInfos = new List<TiffImageInfo>();
 
         /// <summary>
         /// The frames, in file order.
         /// </summary>
         internal List<TiffImageInfo> TiffImageInfos
         {
-            get { return this.activeValues; }
+            get { return this.imageInfos; }
         }
 
         internal void Initialize(Stream stream)
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Pcl
                 throw new TiffDecodeException("The data is not a TIFF image.");
             }
 
-            this.activeValues.Clear();
+            this.imageInfos.Clear();
             uint directory = reader.ReadUInt32();
             HashSet<uint> seen = new HashSet<uint>();
             while (directory != 0 && directory < stream.Length && seen.Add(directory))
@@ -110,10 +110,10 @@ namespace Mivoza.Pdf.Pcl
                     {
                         entry.ValueOffset = reader.ReadUInt32();
                     }
-                    frame.HidePage[entry.Tag] = entry;
+                    frame.Entries[entry.Tag] = entry;
                     info.TiffTags[entry.Tag] = new TiffTag(entry.ValueOffset);
                 }
-                this.activeValues.Add(info);
+                this.imageInfos.Add(info);
                 directory = reader.ReadUInt32();
                 if (firstFrameOnly)
                 {
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Pcl
                 }
             }
 
-            if (this.activeValues.Count == 0)
+            if (this.imageInfos.Count == 0)
             {
                 throw new TiffDecodeException("The TIFF image has no frames.");
             }
@@ -168,13 +168,13 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal class TiffImageInfo
         {
-            private TiffFrame activeValues;
-            private bool lastUri;
+            private TiffFrame frame;
+            private bool onDemand;
 
             internal TiffImageInfo(TiffFrame frame, bool onDemand)
             {
-                this.activeValues = frame;
-                this.lastUri = onDemand;
+                this.frame = frame;
+                this.onDemand = onDemand;
                 this.TiffTags = new Dictionary<TiffTagNumber, TiffTag>();
             }
 
@@ -185,17 +185,17 @@ namespace Mivoza.Pdf.Pcl
             /// </summary>
             internal TiffFrame Frame
             {
-                get { return this.activeValues; }
+                get { return this.frame; }
             }
 
             internal int Width
             {
-                get { return this.activeValues.Width; }
+                get { return this.frame.Width; }
             }
 
             internal int Height
             {
-                get { return this.activeValues.Height; }
+                get { return this.frame.Height; }
             }
 
             /// <summary>
@@ -203,14 +203,14 @@ namespace Mivoza.Pdf.Pcl
             /// </summary>
             internal PdfCosStream CreatePdfForPage(bool closeStream)
             {
-                this.activeValues.GetBitsPerSample();
-                this.activeValues.GetExtraSamples();
-                this.activeValues.GetColorMap();
-                if (!this.lastUri && this.activeValues.Data.Count == 0 && this.activeValues.Data2.Count == 0)
+                this.frame.GetBitsPerSample();
+                this.frame.GetExtraSamples();
+                this.frame.GetColorMap();
+                if (!this.onDemand && this.frame.Data.Count == 0 && this.frame.TileData.Count == 0)
                 {
-                    this.activeValues.ReadData();
+                    this.frame.ReadData();
                 }
-                return this.activeValues.GetImageXObject(closeStream);
+                return this.frame.GetImageXObject(closeStream);
             }
         }
     }

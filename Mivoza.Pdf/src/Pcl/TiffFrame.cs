@@ -21,21 +21,21 @@ namespace Mivoza.Pdf.Pcl
 		/// Initializes a new instance of the <see cref="TiffFrame"/> with a TIFF file reader.
 		/// </summary>
 		/// <param name="reader">The TIFF file reader.</param>
-		/// <param name="byteReverse">Whether the image data is written on demand from the reader stream.</param>
-		internal TiffFrame(EndianBinaryReader reader, bool byteReverse)
+		/// <param name="onDemand">Whether the image data is written on demand from the reader stream.</param>
+		internal TiffFrame(EndianBinaryReader reader, bool onDemand)
 		{
 			_reader = reader;
-			_byteReverse = byteReverse;
+			_onDemand = onDemand;
 			_entries = new Dictionary<TiffTagNumber, TiffDirectoryEntry>();
 			_data = new List<byte[]>();
-			_data2 = new List<byte[]>();
+			_tileData = new List<byte[]>();
 		}
 
 		#endregion
 
 		#region Properties
 
-		internal Dictionary<TiffTagNumber, TiffDirectoryEntry> HidePage
+		internal Dictionary<TiffTagNumber, TiffDirectoryEntry> Entries
 		{
 			get
 			{
@@ -51,11 +51,11 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal List<byte[]> Data2
+		internal List<byte[]> TileData
 		{
 			get
 			{
-				return _data2;
+				return _tileData;
 			}
 		}
 
@@ -249,7 +249,7 @@ namespace Mivoza.Pdf.Pcl
 					{
 						return;
 					}
-					_data2.Add(bytes);
+					_tileData.Add(bytes);
 				}
 			}
 		}
@@ -510,7 +510,7 @@ namespace Mivoza.Pdf.Pcl
 		private PdfCosStream CreateImageXObject(TiffCompressionType compression, int predictor, TiffPhotometricInterpretation photometric, bool closeStream)
 		{
 			PdfCosStream imageXObject = null;
-			if (_byteReverse)
+			if (_onDemand)
 			{
 				CallbackCosStream direct = new CallbackCosStream(_reader.BaseStream, _extraSamples != null ? false : closeStream);
 				direct.WriteCallback += new StreamDataWriter(WriteImageData);
@@ -551,7 +551,7 @@ namespace Mivoza.Pdf.Pcl
 			switch (compression)
 			{
 				case TiffCompressionType.None:
-					if (!_byteReverse)
+					if (!_onDemand)
 					{
 						if (_extraSamples != null)
 						{
@@ -576,7 +576,7 @@ namespace Mivoza.Pdf.Pcl
 					break;
 				case TiffCompressionType.AdobeDeflate:
 				case TiffCompressionType.Deflate:
-					if (!_byteReverse)
+					if (!_onDemand)
 					{
 						for (int i = 0; i < _data.Count; i++)
 						{
@@ -595,7 +595,7 @@ namespace Mivoza.Pdf.Pcl
 					imageXObject[PdfNames.Filter] = PdfNames.FlateDecode;
 					break;
 				case TiffCompressionType.Lzw:
-					if (!_byteReverse)
+					if (!_onDemand)
 					{
 						PdfCosDictionary decodeParams = new PdfCosDictionary();
 
@@ -651,7 +651,7 @@ namespace Mivoza.Pdf.Pcl
 						decodeParms[PdfNames.BlackIs1] = new PdfCosBoolean(true);
 					}
 
-					if (!_byteReverse)
+					if (!_onDemand)
 					{
 						if (compression == TiffCompressionType.CcittGroup4)
 						{
@@ -704,10 +704,10 @@ namespace Mivoza.Pdf.Pcl
 			{
 				mainStream.SetLength(0);
 			}
-			if ((mainStream != null && mainStream.Length > 0) || (_byteReverse && _extraSamples != null))
+			if ((mainStream != null && mainStream.Length > 0) || (_onDemand && _extraSamples != null))
 			{
 				PdfCosStream smask = null;
-				if (_byteReverse)
+				if (_onDemand)
 				{
 					CallbackCosStream mask = new CallbackCosStream(_reader.BaseStream, closeStream);
 					mask.WriteCallback += new StreamDataWriter(WriteMaskData);
@@ -725,7 +725,7 @@ namespace Mivoza.Pdf.Pcl
 				smask[PdfNames.ColorSpace] = PdfNames.DeviceGray;
 				smask[PdfNames.Filter] = PdfNames.FlateDecode;
 
-				if (!_byteReverse)
+				if (!_onDemand)
 				{
 					smask.InternalStream = StreamFilters.FlateEncode(mainStream);
 				}
@@ -1263,7 +1263,7 @@ namespace Mivoza.Pdf.Pcl
 		// TIFF image file reader.
 		private EndianBinaryReader _reader = null;
 
-		private bool _byteReverse;
+		private bool _onDemand;
 
 		private TiffCompressionType _compression;
 
@@ -1284,7 +1284,7 @@ namespace Mivoza.Pdf.Pcl
 
 		private byte[] _colorMapData;
 
-		private List<byte[]> _data2;
+		private List<byte[]> _tileData;
 
 		#endregion
 	}
