@@ -21,12 +21,12 @@ namespace Mivoza.Pdf.Annotations
 			// The full chain of rendition objects is built up front so that the movie properties
 			// can walk it without null checks.
 			renditionAction = new PdfRenditionAction();
-			renditionAction.RegisterXmlFile = this;
-			renditionAction.OrderProcess = new MediaRendition();
-			renditionAction.OrderProcess.MediaClip = new MediaClipData();
-			renditionAction.OrderProcess.MediaClip.DataSource = new FileSpecification();
-			renditionAction.OrderProcess.MediaClip.DataSource.ChangeToolbar = new EmbeddedFilesWrapper();
-			renditionAction.OrderProcess.MediaClip.DataSource.ChangeToolbar.NavigateClient = new EmbeddedFileStreamWrapper();
+			renditionAction.ScreenAnnotation = this;
+			renditionAction.Rendition = new MediaRendition();
+			renditionAction.Rendition.MediaClip = new MediaClipData();
+			renditionAction.Rendition.MediaClip.DataSource = new FileSpecification();
+			renditionAction.Rendition.MediaClip.DataSource.ChangeToolbar = new EmbeddedFilesWrapper();
+			renditionAction.Rendition.MediaClip.DataSource.ChangeToolbar.NavigateClient = new EmbeddedFileStreamWrapper();
 
 			GenerateComponent[PdfNames.A] = renditionAction.CosAction;
 		}
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Annotations
 			if (actionDict != null)
 			{
 				renditionAction = new PdfRenditionAction(actionDict);
-				renditionAction.RegisterXmlFile = this;
+				renditionAction.ScreenAnnotation = this;
 			}
 			PdfCosDictionary mk = activeValues[PdfNames.MK] as PdfCosDictionary;
 			if (mk != null)
@@ -95,15 +95,15 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				byte[] m_MoviePayload = null;
-				if (renditionAction != null && renditionAction.OrderProcess != null
-					&& renditionAction.OrderProcess.MediaClip != null
-					&& renditionAction.OrderProcess.MediaClip.DataSource != null
-					&& renditionAction.OrderProcess.MediaClip.DataSource.ChangeToolbar != null
-					&& renditionAction.OrderProcess.MediaClip.DataSource.ChangeToolbar.NavigateClient != null)
+				if (renditionAction != null && renditionAction.Rendition != null
+					&& renditionAction.Rendition.MediaClip != null
+					&& renditionAction.Rendition.MediaClip.DataSource != null
+					&& renditionAction.Rendition.MediaClip.DataSource.ChangeToolbar != null
+					&& renditionAction.Rendition.MediaClip.DataSource.ChangeToolbar.NavigateClient != null)
 				{
 					// This chain is only built by the public constructor; a loaded action may
 					// leave parts of it unset.
-					m_MoviePayload = renditionAction.OrderProcess.MediaClip.DataSource.ChangeToolbar.NavigateClient.PrintServer;
+					m_MoviePayload = renditionAction.Rendition.MediaClip.DataSource.ChangeToolbar.NavigateClient.PrintServer;
 				}
 				return m_MoviePayload;
 			}
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 				else if (renditionAction != null)
 				{
-					renditionAction.OrderProcess.MediaClip.DataSource.ChangeToolbar.NavigateClient.PrintServer = value;
+					renditionAction.Rendition.MediaClip.DataSource.ChangeToolbar.NavigateClient.PrintServer = value;
 				}
 			}
 		}
@@ -128,13 +128,13 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				string mimeType = null;
-				if (renditionAction != null && renditionAction.OrderProcess != null
-					&& renditionAction.OrderProcess.MediaClip != null
-					&& renditionAction.OrderProcess.MediaClip.DataSource != null
-					&& renditionAction.OrderProcess.MediaClip.DataSource.ChangeToolbar != null
-					&& renditionAction.OrderProcess.MediaClip.DataSource.ChangeToolbar.NavigateClient != null)
+				if (renditionAction != null && renditionAction.Rendition != null
+					&& renditionAction.Rendition.MediaClip != null
+					&& renditionAction.Rendition.MediaClip.DataSource != null
+					&& renditionAction.Rendition.MediaClip.DataSource.ChangeToolbar != null
+					&& renditionAction.Rendition.MediaClip.DataSource.ChangeToolbar.NavigateClient != null)
 				{
-					mimeType = renditionAction.OrderProcess.MediaClip.DataSource.ChangeToolbar.NavigateClient.NavigateClient;
+					mimeType = renditionAction.Rendition.MediaClip.DataSource.ChangeToolbar.NavigateClient.NavigateClient;
 				}
 				return mimeType;
 			}
@@ -147,8 +147,8 @@ namespace Mivoza.Pdf.Annotations
 				else if (renditionAction != null)
 				{
 					// The media type is written to two places so both entries stay the same.
-					renditionAction.OrderProcess.MediaClip.ContentType = value;
-					renditionAction.OrderProcess.MediaClip.DataSource.ChangeToolbar.NavigateClient.NavigateClient = value;
+					renditionAction.Rendition.MediaClip.ContentType = value;
+					renditionAction.Rendition.MediaClip.DataSource.ChangeToolbar.NavigateClient.NavigateClient = value;
 				}
 			}
 		}
@@ -207,9 +207,9 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				bool showUserInterface = false;
-				if (renditionAction != null && renditionAction.OrderProcess != null)
+				if (renditionAction != null && renditionAction.Rendition != null)
 				{
-					showUserInterface = renditionAction.OrderProcess.ShowControls;
+					showUserInterface = renditionAction.Rendition.ShowControls;
 				}
 
 				return showUserInterface;
@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				if (renditionAction != null)
 				{
-					renditionAction.OrderProcess.ShowControls = value;
+					renditionAction.Rendition.ShowControls = value;
 				}
 			}
 		}
@@ -232,9 +232,9 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// -1 is returned when there is no rendition to read a duration from.
 				double duration = -1.0;
-				if (renditionAction != null && renditionAction.OrderProcess != null)
+				if (renditionAction != null && renditionAction.Rendition != null)
 				{
-					duration = renditionAction.OrderProcess.Duration;
+					duration = renditionAction.Rendition.Duration;
 				}
 
 				return duration;
@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				if (renditionAction != null)
 				{
-					renditionAction.OrderProcess.Duration = value;
+					renditionAction.Rendition.Duration = value;
 				}
 			}
 		}
@@ -297,11 +297,11 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				string url = "";
-				if (renditionAction != null && renditionAction.OrderProcess != null
-					&& renditionAction.OrderProcess.MediaClip != null
-					&& renditionAction.OrderProcess.MediaClip.DataSource != null)
+				if (renditionAction != null && renditionAction.Rendition != null
+					&& renditionAction.Rendition.MediaClip != null
+					&& renditionAction.Rendition.MediaClip.DataSource != null)
 				{
-					url = renditionAction.OrderProcess.MediaClip.DataSource.NavigateClient;
+					url = renditionAction.Rendition.MediaClip.DataSource.NavigateClient;
 				}
 
 				return url;
@@ -317,9 +317,9 @@ namespace Mivoza.Pdf.Annotations
 					// The file name is written to three places in the rendition chain so they all
 					// stay the same.
 					string u = value;
-					renditionAction.OrderProcess.MediaClip.DataSource.NavigateClient = u;
-					renditionAction.OrderProcess.Name = u;
-					renditionAction.OrderProcess.MediaClip.Name = u;
+					renditionAction.Rendition.MediaClip.DataSource.NavigateClient = u;
+					renditionAction.Rendition.Name = u;
+					renditionAction.Rendition.MediaClip.Name = u;
 				}
 			}
 		}

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Pcl
     /// </summary>
     class PdfRenditionAction : PdfAction
     {
-        protected MediaRendition nextMessage;
+        protected MediaRendition rendition;
 
         /// <summary>
         /// The new dictionary is built, then /Next is cleared explicitly, so a new rendition action
@@ -24,9 +24,9 @@ namespace Mivoza.Pdf.Pcl
             CosAction[PdfNames.Type] = PdfNames.Action;
             CosAction[PdfNames.S] = PdfNames.Rendition;
 
-            OrderProcess = new MediaRendition();
+            Rendition = new MediaRendition();
             // Sets /OP to 0 explicitly, although the getter also treats a missing /OP as 0.
-            InsertActivity = 0;
+            Operation = 0;
 
             CosAction[PdfNames.Next] = null;
         }
@@ -35,23 +35,23 @@ namespace Mivoza.Pdf.Pcl
             : base(cosAction)
         {
             // /R is read only when it is a PdfCosDictionaryContainer. Another dictionary type
-            // leaves OrderProcess null.
+            // leaves Rendition null.
             PdfCosDictionaryContainer mediaClip = cosAction[PdfNames.R] as PdfCosDictionaryContainer;
             if (mediaClip != null)
             {
-                nextMessage = new MediaRendition(mediaClip);
+                rendition = new MediaRendition(mediaClip);
             }
         }
 
-        internal MediaRendition OrderProcess
+        internal MediaRendition Rendition
         {
-            get { return nextMessage; }
+            get { return rendition; }
             set
             {
-                nextMessage = value;
-                if (nextMessage != null)
+                rendition = value;
+                if (rendition != null)
                 {
-                    CosAction[PdfNames.R] = nextMessage.Dictionary;
+                    CosAction[PdfNames.R] = rendition.Dictionary;
                 }
                 else
                 {
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal PdfScreenAnnotation RegisterXmlFile
+        internal PdfScreenAnnotation ScreenAnnotation
         {
             // The value must not be null, because the setter reads it without a check.
             set
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal int InsertActivity
+        internal int Operation
         {
             get
             {

@@ -10,14 +10,14 @@ namespace Mivoza.Pdf.Pcl
 	/// </summary>
 	internal class SignatureDictionaryWriter : PdfCosDictionaryContainer
 	{
-		private PdfDigitalSignature urlList;
-		private long previousKeywords;
-		private long rootSession;
-		private long filterInitialized;
+		private PdfDigitalSignature signature;
+		private long contentsStart;
+		private long contentsEnd;
+		private long byteRangeOffset;
 
 		internal SignatureDictionaryWriter(PdfDigitalSignature signature)
 		{
-			urlList = signature;
+			this.signature = signature;
 		}
 
 		internal SignatureDictionaryWriter(PdfCosDictionary dictionary)
@@ -45,22 +45,22 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal long QuoteVector
+		internal long ContentsStart
 		{
-			get { return previousKeywords; }
-			set { previousKeywords = value; }
+			get { return contentsStart; }
+			set { contentsStart = value; }
 		}
 
-		internal long OrderQueue
+		internal long ContentsEnd
 		{
-			get { return rootSession; }
-			set { rootSession = value; }
+			get { return contentsEnd; }
+			set { contentsEnd = value; }
 		}
 
-		internal long ToggleAssembly
+		internal long ByteRangeOffset
 		{
-			get { return filterInitialized; }
-			set { filterInitialized = value; }
+			get { return byteRangeOffset; }
+			set { byteRangeOffset = value; }
 		}
 
 		internal override void CloseStub(SaveContext activeValues, long lastUri)
@@ -98,21 +98,21 @@ namespace Mivoza.Pdf.Pcl
 					{
   						// The offset of the ByteRange value, taken after its key, is where the
   						// byte range is later overwritten.
-  						filterInitialized = activeValues.OutputStream.Position;
+  						byteRangeOffset = activeValues.OutputStream.Position;
 					}
 
 					if (kvp.Key.Equals(PdfNames.Contents))
 					{
 						// The start and end offsets around Contents mark the region the signature
 						// is later written into; both must enclose exactly the value.
-						previousKeywords = activeValues.OutputStream.Position;
+						contentsStart = activeValues.OutputStream.Position;
 					}
 					kvp.Value.CloseStub(activeValues, lastUri);
 
 
 					if (kvp.Key.Equals(PdfNames.Contents))
 					{
-						rootSession = activeValues.OutputStream.Position;
+						contentsEnd = activeValues.OutputStream.Position;
 					}
 				}
 			}
