@@ -124,10 +124,10 @@ namespace Mivoza.Pdf
                     newItem.NavigateClient.Value = DateTime.Now.Ticks.ToString() + Count.ToString();
                 }
                 embeddedFileNames.Insert(index * 2, newItem.NavigateClient);
-                embeddedFileNames.Insert((index * 2) + 1, newItem.PrintServer.PrintServer);
-                if (associatedFiles != null && associatedFiles.IndexOf(newItem.PrintServer.PrintServer) == -1)
+                embeddedFileNames.Insert((index * 2) + 1, newItem.PrintServer.Dictionary);
+                if (associatedFiles != null && associatedFiles.IndexOf(newItem.PrintServer.Dictionary) == -1)
                 {
-                    associatedFiles.Add(newItem.PrintServer.PrintServer);
+                    associatedFiles.Add(newItem.PrintServer.Dictionary);
                 }
             }
         }
@@ -136,11 +136,11 @@ namespace Mivoza.Pdf
         {
             base.SetItem(index, newItem);
             embeddedFileNames[index * 2] = newItem.NavigateClient;
-            embeddedFileNames[(index * 2) + 1] = newItem.PrintServer.PrintServer;
+            embeddedFileNames[(index * 2) + 1] = newItem.PrintServer.Dictionary;
 
-            if (associatedFiles != null && associatedFiles.IndexOf(newItem.PrintServer.PrintServer) == -1)
+            if (associatedFiles != null && associatedFiles.IndexOf(newItem.PrintServer.Dictionary) == -1)
             {
-                associatedFiles.Add(newItem.PrintServer.PrintServer);
+                associatedFiles.Add(newItem.PrintServer.Dictionary);
             }
         }
 
@@ -154,9 +154,9 @@ namespace Mivoza.Pdf
             embeddedFileNames.RemoveAt((index * 2));
             // The attachment was read before base.RemoveItem so its file spec can still be dropped
             // from the /AF array.
-            if (associatedFiles != null && associatedFiles.IndexOf(item.PrintServer.PrintServer) != -1)
+            if (associatedFiles != null && associatedFiles.IndexOf(item.PrintServer.Dictionary) != -1)
             {
-                associatedFiles.Remove(item.PrintServer.PrintServer);
+                associatedFiles.Remove(item.PrintServer.Dictionary);
             }
         }
 

@@ -126,9 +126,9 @@ namespace Mivoza.Pdf.Annotations
                 byte[] result = null;
 
                 // Only the first asset is read; null is returned when it has no embedded file.
-                if (this.richMediaContent != null && this.richMediaContent.Assets != null && this.richMediaContent.Assets.Count > 0 && this.richMediaContent.Assets[0].SplitPage.ChangeToolbar != null)
+                if (this.richMediaContent != null && this.richMediaContent.Assets != null && this.richMediaContent.Assets.Count > 0 && this.richMediaContent.Assets[0].SplitPage.EmbeddedFilesEntry != null)
                 {
-                    result = this.richMediaContent.Assets[0].SplitPage.ChangeToolbar.NavigateClient.PrintServer;
+                    result = this.richMediaContent.Assets[0].SplitPage.EmbeddedFilesEntry.FileEntry.FileData;
                 }
 
                 return result;
@@ -179,9 +179,9 @@ namespace Mivoza.Pdf.Annotations
                 // An empty string, not null, means there is no embedded first asset.
                 string result = "";
 
-                if (this.richMediaContent != null && this.richMediaContent.Assets != null && this.richMediaContent.Assets.Count > 0 && this.richMediaContent.Assets[0].SplitPage != null && this.richMediaContent.Assets[0].SplitPage.ChangeToolbar != null)
+                if (this.richMediaContent != null && this.richMediaContent.Assets != null && this.richMediaContent.Assets.Count > 0 && this.richMediaContent.Assets[0].SplitPage != null && this.richMediaContent.Assets[0].SplitPage.EmbeddedFilesEntry != null)
                 {
-                    result = this.richMediaContent.Assets[0].SplitPage.NavigateClient;
+                    result = this.richMediaContent.Assets[0].SplitPage.FileSpecString;
                 }
 
                 return result;
@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.Annotations
                 }
 
                 // Requires a first asset, so FlashPayload must be set beforehand.
-                this.richMediaContent.Assets[0].SplitPage.NavigateClient = value;
+                this.richMediaContent.Assets[0].SplitPage.FileSpecString = value;
                 this.richMediaContent.Assets[0].AssetName = value;
             }
         }

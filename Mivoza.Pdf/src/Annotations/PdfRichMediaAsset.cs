@@ -22,8 +22,8 @@ namespace Mivoza.Pdf.Annotations
             // The nested containers are created up front so that the data and MimeType setters can
             // write into them without null checks.
             specification = new FileSpecification();
-            specification.ChangeToolbar = new EmbeddedFilesWrapper();
-            specification.ChangeToolbar.NavigateClient = new EmbeddedFileStreamWrapper();
+            specification.EmbeddedFilesEntry = new EmbeddedFilesWrapper();
+            specification.EmbeddedFilesEntry.FileEntry = new EmbeddedFileStreamWrapper();
         }
 
         #endregion public PdfRichMediaAsset()
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return specification.NavigateClient;
+                return specification.FileSpecString;
             }
             set
             {
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Annotations
                     throw new System.ArgumentNullException("AssetName cannot be empty.");
                 }
 
-                specification.NavigateClient = value;
+                specification.FileSpecString = value;
             }
         }
 
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return specification.ChangeToolbar.NavigateClient.PrintServer;
+                return specification.EmbeddedFilesEntry.FileEntry.FileData;
             }
             set
             {
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Annotations
                     throw new System.ArgumentNullException();
                 }
 
-                specification.ChangeToolbar.NavigateClient.PrintServer = value;
+                specification.EmbeddedFilesEntry.FileEntry.FileData = value;
             }
         }
 
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return specification.ChangeToolbar.NavigateClient.NavigateClient;
+                return specification.EmbeddedFilesEntry.FileEntry.Subtype;
             }
             set
             {
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Annotations
                     throw new System.ArgumentNullException("MimeType", "MimeType cannot be null or empty.");
                 }
 
-                specification.ChangeToolbar.NavigateClient.NavigateClient = value;
+                specification.EmbeddedFilesEntry.FileEntry.Subtype = value;
             }
         }
 

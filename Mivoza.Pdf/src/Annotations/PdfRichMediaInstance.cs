@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Annotations
             // last one wins.
             for (int i = 0; i < assets.Count; ++i)
             {
-                if (assets[i].SplitPage.PrintServer == assetDictionary)
+                if (assets[i].SplitPage.Dictionary == assetDictionary)
                 {
                     asset = assets[i];
                 }
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     // Only the file dictionary is stored. The asset's name lives in the asset
                     // collection, not in the instance.
-                    dictionary[PdfNames.Asset] = asset.SplitPage.PrintServer;
+                    dictionary[PdfNames.Asset] = asset.SplitPage.Dictionary;
                 }
                 else
                 {

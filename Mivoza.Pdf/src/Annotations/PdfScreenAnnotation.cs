@@ -25,8 +25,8 @@ namespace Mivoza.Pdf.Annotations
 			renditionAction.Rendition = new MediaRendition();
 			renditionAction.Rendition.MediaClip = new MediaClipData();
 			renditionAction.Rendition.MediaClip.DataSource = new FileSpecification();
-			renditionAction.Rendition.MediaClip.DataSource.ChangeToolbar = new EmbeddedFilesWrapper();
-			renditionAction.Rendition.MediaClip.DataSource.ChangeToolbar.NavigateClient = new EmbeddedFileStreamWrapper();
+			renditionAction.Rendition.MediaClip.DataSource.EmbeddedFilesEntry = new EmbeddedFilesWrapper();
+			renditionAction.Rendition.MediaClip.DataSource.EmbeddedFilesEntry.FileEntry = new EmbeddedFileStreamWrapper();
 
 			GenerateComponent[PdfNames.A] = renditionAction.CosAction;
 		}
@@ -98,12 +98,12 @@ namespace Mivoza.Pdf.Annotations
 				if (renditionAction != null && renditionAction.Rendition != null
 					&& renditionAction.Rendition.MediaClip != null
 					&& renditionAction.Rendition.MediaClip.DataSource != null
-					&& renditionAction.Rendition.MediaClip.DataSource.ChangeToolbar != null
-					&& renditionAction.Rendition.MediaClip.DataSource.ChangeToolbar.NavigateClient != null)
+					&& renditionAction.Rendition.MediaClip.DataSource.EmbeddedFilesEntry != null
+					&& renditionAction.Rendition.MediaClip.DataSource.EmbeddedFilesEntry.FileEntry != null)
 				{
 					// This chain is only built by the public constructor; a loaded action may
 					// leave parts of it unset.
-					m_MoviePayload = renditionAction.Rendition.MediaClip.DataSource.ChangeToolbar.NavigateClient.PrintServer;
+					m_MoviePayload = renditionAction.Rendition.MediaClip.DataSource.EmbeddedFilesEntry.FileEntry.FileData;
 				}
 				return m_MoviePayload;
 			}
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 				else if (renditionAction != null)
 				{
-					renditionAction.Rendition.MediaClip.DataSource.ChangeToolbar.NavigateClient.PrintServer = value;
+					renditionAction.Rendition.MediaClip.DataSource.EmbeddedFilesEntry.FileEntry.FileData = value;
 				}
 			}
 		}
@@ -131,10 +131,10 @@ namespace Mivoza.Pdf.Annotations
 				if (renditionAction != null && renditionAction.Rendition != null
 					&& renditionAction.Rendition.MediaClip != null
 					&& renditionAction.Rendition.MediaClip.DataSource != null
-					&& renditionAction.Rendition.MediaClip.DataSource.ChangeToolbar != null
-					&& renditionAction.Rendition.MediaClip.DataSource.ChangeToolbar.NavigateClient != null)
+					&& renditionAction.Rendition.MediaClip.DataSource.EmbeddedFilesEntry != null
+					&& renditionAction.Rendition.MediaClip.DataSource.EmbeddedFilesEntry.FileEntry != null)
 				{
-					mimeType = renditionAction.Rendition.MediaClip.DataSource.ChangeToolbar.NavigateClient.NavigateClient;
+					mimeType = renditionAction.Rendition.MediaClip.DataSource.EmbeddedFilesEntry.FileEntry.Subtype;
 				}
 				return mimeType;
 			}
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Annotations
 				{
 					// The media type is written to two places so both entries stay the same.
 					renditionAction.Rendition.MediaClip.ContentType = value;
-					renditionAction.Rendition.MediaClip.DataSource.ChangeToolbar.NavigateClient.NavigateClient = value;
+					renditionAction.Rendition.MediaClip.DataSource.EmbeddedFilesEntry.FileEntry.Subtype = value;
 				}
 			}
 		}
@@ -301,7 +301,7 @@ namespace Mivoza.Pdf.Annotations
 					&& renditionAction.Rendition.MediaClip != null
 					&& renditionAction.Rendition.MediaClip.DataSource != null)
 				{
-					url = renditionAction.Rendition.MediaClip.DataSource.NavigateClient;
+					url = renditionAction.Rendition.MediaClip.DataSource.FileSpecString;
 				}
 
 				return url;
@@ -317,7 +317,7 @@ namespace Mivoza.Pdf.Annotations
 					// The file name is written to three places in the rendition chain so they all
 					// stay the same.
 					string u = value;
-					renditionAction.Rendition.MediaClip.DataSource.NavigateClient = u;
+					renditionAction.Rendition.MediaClip.DataSource.FileSpecString = u;
 					renditionAction.Rendition.Name = u;
 					renditionAction.Rendition.MediaClip.Name = u;
 				}

@@ -18,14 +18,14 @@ namespace Mivoza.Pdf.Pcl
             PdfCosStream stream = dictionary[PdfNames.F] as PdfCosStream;
             if (stream != null)
             {
-                this.NavigateClient = new EmbeddedFileStream(stream);
+                this.FileEntry = new EmbeddedFileStream(stream);
             }
         }
 
         internal EmbeddedFileStream EmbeddedFile
         {
-            get { return this.NavigateClient as EmbeddedFileStream; }
-            set { this.NavigateClient = value; }
+            get { return this.FileEntry as EmbeddedFileStream; }
+            set { this.FileEntry = value; }
         }
 
         internal EmbeddedFileStream Stream

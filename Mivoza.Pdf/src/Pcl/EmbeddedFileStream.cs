@@ -19,26 +19,26 @@ namespace Mivoza.Pdf.Pcl
 
         internal byte[] Data
         {
-            get { return this.PrintServer; }
-            set { this.PrintServer = value; }
+            get { return this.FileData; }
+            set { this.FileData = value; }
         }
 
         internal DateTime CreationDate
         {
-            get { return this.OrderDrive; }
-            set { this.OrderDrive = value; }
+            get { return this.FileCreationDate; }
+            set { this.FileCreationDate = value; }
         }
 
         internal DateTime ModifyDate
         {
-            get { return this.ChangeToolbar; }
-            set { this.ChangeToolbar = value; }
+            get { return this.FileModificationDate; }
+            set { this.FileModificationDate = value; }
         }
 
         internal string MimeType
         {
-            get { return this.NavigateClient; }
-            set { this.NavigateClient = value; }
+            get { return this.Subtype; }
+            set { this.Subtype = value; }
         }
     }
 }

@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Pcl {
             }
         }
 
-        internal byte[] PrintServer {
+        internal byte[] FileData {
             get {
                 // The getter assumes the decoded stream is a PdfBlockStream; any other type makes
                 // the cast return null.
@@ -44,10 +44,10 @@ namespace Mivoza.Pdf.Pcl {
                 parameters[PdfNames.Size] = new PdfCosNumber((double)value.Length);
 
                 // Writing data also stamps the modification date.
-                ChangeToolbar = DateTime.Now;
+                FileModificationDate = DateTime.Now;
             }
         }
-        internal string NavigateClient {
+        internal string Subtype {
             get {
 		    string subtype = stream.GetStringValue("/Subtype", "");
 		    if(subtype.Length > 0) {
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Pcl {
 	        }
         }
 
-        internal DateTime OrderDrive {
+        internal DateTime FileCreationDate {
             get {
                 DateTime result = DateTime.MinValue;
                 PdfCosDictionary parameters = stream[PdfNames.Params] as PdfCosDictionary;
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Pcl {
             }
         }
 
-        public DateTime ChangeToolbar {
+        public DateTime FileModificationDate {
             get {
                 DateTime result = DateTime.MinValue;
                 PdfCosDictionary parameters = stream[PdfNames.Params] as PdfCosDictionary;

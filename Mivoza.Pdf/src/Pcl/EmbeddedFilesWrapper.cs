@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Pcl {
 
         internal EmbeddedFilesWrapper(PdfCosDictionary dictionary) {
             this.dictionary = dictionary;
-            // The helper exists only when /F is a stream; otherwise NavigateClient stays null.
+            // The helper exists only when /F is a stream; otherwise FileEntry stays null.
             PdfCosStream stream = dictionary[PdfNames.F] as PdfCosStream;
             if (stream != null) {
                 fileStream = new EmbeddedFileStreamWrapper(stream);
@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Pcl {
             }
         }
 
-        internal EmbeddedFileStreamWrapper NavigateClient {
+        internal EmbeddedFileStreamWrapper FileEntry {
             get {
                 return fileStream;
             }

@@ -22,13 +22,13 @@ namespace Mivoza.Pdf.Pcl {
             }
         }
 
-        internal PdfCosDictionary PrintServer {
+        internal PdfCosDictionary Dictionary {
             get {
                 return fileSpec;
             }
         }
 
-        internal string NavigateClient {
+        internal string FileSpecString {
             get {
                 // /UF is preferred; /F is the fallback, and the result is empty when both are
                 // missing.
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Pcl {
             }
         }
 
-        internal string OrderDrive {
+        internal string DescriptionText {
             get {
                 return fileSpec.GetStringValue("/Desc", "");
             }
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Pcl {
             }
         }
 
-        internal EmbeddedFilesWrapper ChangeToolbar {
+        internal EmbeddedFilesWrapper EmbeddedFilesEntry {
             get {
                 return embeddedFile;
             }

@@ -18,14 +18,14 @@ namespace Mivoza.Pdf.Pcl
             PdfCosDictionary embeddedFiles = dictionary[PdfNames.EF] as PdfCosDictionary;
             if (embeddedFiles != null)
             {
-                this.ChangeToolbar = new EmbeddedFileDictionary(embeddedFiles);
+                this.EmbeddedFilesEntry = new EmbeddedFileDictionary(embeddedFiles);
             }
         }
 
         internal EmbeddedFileDictionary EmbeddedFiles
         {
-            get { return this.ChangeToolbar as EmbeddedFileDictionary; }
-            set { this.ChangeToolbar = value; }
+            get { return this.EmbeddedFilesEntry as EmbeddedFileDictionary; }
+            set { this.EmbeddedFilesEntry = value; }
         }
 
         internal EmbeddedFileDictionary EmbeddedFile
@@ -36,19 +36,19 @@ namespace Mivoza.Pdf.Pcl
 
         internal PdfCosDictionary CosDictionary
         {
-            get { return this.PrintServer; }
+            get { return this.Dictionary; }
         }
 
         internal string FileName
         {
-            get { return this.NavigateClient; }
-            set { this.NavigateClient = value; }
+            get { return this.FileSpecString; }
+            set { this.FileSpecString = value; }
         }
 
         internal string Description
         {
-            get { return this.OrderDrive; }
-            set { this.OrderDrive = value; }
+            get { return this.DescriptionText; }
+            set { this.DescriptionText = value; }
         }
     }
 }

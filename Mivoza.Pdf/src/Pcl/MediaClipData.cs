@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Pcl
 				// source.
 				if (this.lastUri != null)
 				{
-					this.activeValues[PdfNames.D] = (PdfCosObject)this.lastUri.PrintServer;
+					this.activeValues[PdfNames.D] = (PdfCosObject)this.lastUri.Dictionary;
 				}
 				else
 				{

@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.Portfolios
                     // The startup document is matched by its file-spec object, then /D is
                     // rewritten with the new, possibly prefixed, name.
                     if (this.collectionSettings != null && this.collectionSettings.StartupDocument != null && this.items.SplitPage[i + 1] == 
-                        this.collectionSettings.StartupDocument.OrderDrive.PrintServer)
+                        this.collectionSettings.StartupDocument.OrderDrive.Dictionary)
                     {
                         this.collectionSettings.Dictionary[PdfNames.D] = fileName;
                     }

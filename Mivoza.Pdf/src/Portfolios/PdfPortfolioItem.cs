@@ -23,10 +23,10 @@ namespace Mivoza.Pdf.Portfolios
             // getters below see them as present.
             EmbeddedFileStreamWrapper params0 = new EmbeddedFileStreamWrapper();
             EmbeddedFilesWrapper params1 = new EmbeddedFilesWrapper();
-            params1.NavigateClient = params0;
+            params1.FileEntry = params0;
 
             embeddedFile = new FileSpecification();
-            embeddedFile.ChangeToolbar = params1;
+            embeddedFile.EmbeddedFilesEntry = params1;
             name = new PdfCosString();
             
             DateTime now = DateTime.Now;
@@ -73,9 +73,9 @@ namespace Mivoza.Pdf.Portfolios
             {
                 byte[] buf = null;
                 // Returns null when the nested objects are missing, instead of throwing.
-                if (embeddedFile != null && embeddedFile.ChangeToolbar != null && embeddedFile.ChangeToolbar.NavigateClient != null)
+                if (embeddedFile != null && embeddedFile.EmbeddedFilesEntry != null && embeddedFile.EmbeddedFilesEntry.FileEntry != null)
                 {
-                    buf = embeddedFile.ChangeToolbar.NavigateClient.PrintServer;
+                    buf = embeddedFile.EmbeddedFilesEntry.FileEntry.FileData;
                 }
                 return buf;
             }
@@ -91,19 +91,19 @@ namespace Mivoza.Pdf.Portfolios
                 {
                     embeddedFile = new FileSpecification();
                 }
-                if (embeddedFile.ChangeToolbar == null)
+                if (embeddedFile.EmbeddedFilesEntry == null)
                 {
-                    embeddedFile.ChangeToolbar = new EmbeddedFilesWrapper();
+                    embeddedFile.EmbeddedFilesEntry = new EmbeddedFilesWrapper();
                 }
-                if (embeddedFile.ChangeToolbar.NavigateClient == null)
+                if (embeddedFile.EmbeddedFilesEntry.FileEntry == null)
                 {
-                    embeddedFile.ChangeToolbar.NavigateClient = new EmbeddedFileStreamWrapper();
+                    embeddedFile.EmbeddedFilesEntry.FileEntry = new EmbeddedFileStreamWrapper();
                 }
 
-                embeddedFile.ChangeToolbar.NavigateClient.PrintServer = value;
+                embeddedFile.EmbeddedFilesEntry.FileEntry.FileData = value;
                 // Setting the data also resets both creation and modification dates to now.
-                embeddedFile.ChangeToolbar.NavigateClient.OrderDrive = DateTime.Now;
-                embeddedFile.ChangeToolbar.NavigateClient.ChangeToolbar = DateTime.Now;
+                embeddedFile.EmbeddedFilesEntry.FileEntry.FileCreationDate = DateTime.Now;
+                embeddedFile.EmbeddedFilesEntry.FileEntry.FileModificationDate = DateTime.Now;
             }
         }
 
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return embeddedFile.NavigateClient;
+                return embeddedFile.FileSpecString;
             }
             set
             {
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Portfolios
                 // check skips both writes when the value is unchanged.
                 if (value != this.FileName)
                 {
-                    embeddedFile.NavigateClient = value;
+                    embeddedFile.FileSpecString = value;
                     name.Value = value;
                 }
             }
@@ -130,9 +130,9 @@ namespace Mivoza.Pdf.Portfolios
             get
             {
                 string mimeType = null;
-                if (embeddedFile != null && embeddedFile.ChangeToolbar != null && embeddedFile.ChangeToolbar.NavigateClient != null)
+                if (embeddedFile != null && embeddedFile.EmbeddedFilesEntry != null && embeddedFile.EmbeddedFilesEntry.FileEntry != null)
                 {
-                    mimeType = embeddedFile.ChangeToolbar.NavigateClient.NavigateClient;
+                    mimeType = embeddedFile.EmbeddedFilesEntry.FileEntry.Subtype;
                 }
                 return mimeType;
             }
@@ -142,18 +142,18 @@ namespace Mivoza.Pdf.Portfolios
                 {
                     embeddedFile = new FileSpecification();
                 }
-                if (embeddedFile.ChangeToolbar == null)
+                if (embeddedFile.EmbeddedFilesEntry == null)
                 {
-                    embeddedFile.ChangeToolbar = new EmbeddedFilesWrapper();
+                    embeddedFile.EmbeddedFilesEntry = new EmbeddedFilesWrapper();
                 }
-                if (embeddedFile.ChangeToolbar.NavigateClient == null)
+                if (embeddedFile.EmbeddedFilesEntry.FileEntry == null)
                 {
-                    embeddedFile.ChangeToolbar.NavigateClient = new EmbeddedFileStreamWrapper();
+                    embeddedFile.EmbeddedFilesEntry.FileEntry = new EmbeddedFileStreamWrapper();
                 }
-                embeddedFile.ChangeToolbar.NavigateClient.NavigateClient = value;
+                embeddedFile.EmbeddedFilesEntry.FileEntry.Subtype = value;
                 // Changing the MIME type counts as a modification and updates the modification
                 // date.
-                embeddedFile.ChangeToolbar.NavigateClient.ChangeToolbar = DateTime.Now;
+                embeddedFile.EmbeddedFilesEntry.FileEntry.FileModificationDate = DateTime.Now;
             }
         }
 
@@ -161,11 +161,11 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return embeddedFile.OrderDrive;
+                return embeddedFile.DescriptionText;
             }
             set
             {
-                embeddedFile.OrderDrive = value;
+                embeddedFile.DescriptionText = value;
                 // Changing the description also updates the modification date.
                 ModifyDate = DateTime.Now;
             }
@@ -176,9 +176,9 @@ namespace Mivoza.Pdf.Portfolios
             get
             {
                 DateTime creationDate = DateTime.MinValue;
-                if (embeddedFile != null && embeddedFile.ChangeToolbar != null && embeddedFile.ChangeToolbar.NavigateClient != null)
+                if (embeddedFile != null && embeddedFile.EmbeddedFilesEntry != null && embeddedFile.EmbeddedFilesEntry.FileEntry != null)
                 {
-                    creationDate = embeddedFile.ChangeToolbar.NavigateClient.OrderDrive;
+                    creationDate = embeddedFile.EmbeddedFilesEntry.FileEntry.FileCreationDate;
                 }
                 return creationDate;
             }
@@ -188,16 +188,16 @@ namespace Mivoza.Pdf.Portfolios
                 {
                     embeddedFile = new FileSpecification();
                 }
-                if (embeddedFile.ChangeToolbar == null)
+                if (embeddedFile.EmbeddedFilesEntry == null)
                 {
-                    embeddedFile.ChangeToolbar = new EmbeddedFilesWrapper();
+                    embeddedFile.EmbeddedFilesEntry = new EmbeddedFilesWrapper();
                 }
-                if (embeddedFile.ChangeToolbar.NavigateClient == null)
+                if (embeddedFile.EmbeddedFilesEntry.FileEntry == null)
                 {
-                    embeddedFile.ChangeToolbar.NavigateClient = new EmbeddedFileStreamWrapper();
+                    embeddedFile.EmbeddedFilesEntry.FileEntry = new EmbeddedFileStreamWrapper();
                 }
 
-                embeddedFile.ChangeToolbar.NavigateClient.OrderDrive = value;
+                embeddedFile.EmbeddedFilesEntry.FileEntry.FileCreationDate = value;
             }
         }
 
@@ -206,9 +206,9 @@ namespace Mivoza.Pdf.Portfolios
             get
             {
                 DateTime modificationDate = DateTime.MinValue;
-                if (embeddedFile != null && embeddedFile.ChangeToolbar != null && embeddedFile.ChangeToolbar.NavigateClient != null)
+                if (embeddedFile != null && embeddedFile.EmbeddedFilesEntry != null && embeddedFile.EmbeddedFilesEntry.FileEntry != null)
                 {
-                    modificationDate = embeddedFile.ChangeToolbar.NavigateClient.ChangeToolbar;
+                    modificationDate = embeddedFile.EmbeddedFilesEntry.FileEntry.FileModificationDate;
                 }
                 return modificationDate;
             }
@@ -218,15 +218,15 @@ namespace Mivoza.Pdf.Portfolios
                 {
                     embeddedFile = new FileSpecification();
                 }
-                if (embeddedFile.ChangeToolbar == null)
+                if (embeddedFile.EmbeddedFilesEntry == null)
                 {
-                    embeddedFile.ChangeToolbar = new EmbeddedFilesWrapper();
+                    embeddedFile.EmbeddedFilesEntry = new EmbeddedFilesWrapper();
                 }
-                if (embeddedFile.ChangeToolbar.NavigateClient == null)
+                if (embeddedFile.EmbeddedFilesEntry.FileEntry == null)
                 {
-                    embeddedFile.ChangeToolbar.NavigateClient = new EmbeddedFileStreamWrapper();
+                    embeddedFile.EmbeddedFilesEntry.FileEntry = new EmbeddedFileStreamWrapper();
                 }
-                embeddedFile.ChangeToolbar.NavigateClient.ChangeToolbar = value;
+                embeddedFile.EmbeddedFilesEntry.FileEntry.FileModificationDate = value;
             }
         }
 
@@ -244,11 +244,11 @@ namespace Mivoza.Pdf.Portfolios
                     attributes = value;
                     if (attributes != null)
                     {
-                        embeddedFile.PrintServer[PdfNames.CI] = attributes.CosObject;
+                        embeddedFile.Dictionary[PdfNames.CI] = attributes.CosObject;
                     }
                     else
                     {
-                        embeddedFile.PrintServer[PdfNames.CI] = null;
+                        embeddedFile.Dictionary[PdfNames.CI] = null;
                     }
                 }
             }

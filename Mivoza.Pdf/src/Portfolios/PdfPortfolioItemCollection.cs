@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Portfolios
 				// The name goes in before the dictionary so the pair sits at 2*index and
 				// 2*index+1.
 				entries.Insert (index * 2, newItem.ChangeToolbar);
-				entries.Insert (index * 2 + 1, newItem.OrderDrive.PrintServer);
+				entries.Insert (index * 2 + 1, newItem.OrderDrive.Dictionary);
 			}
 		}
 
@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Portfolios
 			base.SetItem (index, newItem);
 
 			entries[index * 2] = newItem.ChangeToolbar;
-			entries[index * 2 + 1] = newItem.OrderDrive.PrintServer;
+			entries[index * 2 + 1] = newItem.OrderDrive.Dictionary;
 		}
 
 		protected override void RemoveItem (int index)
