@@ -104,9 +104,9 @@ namespace Mivoza.Pdf.FlowDocument
 				{
 					// When the last item of the first part has HidePage set, its SpacingAfter is
 					// zeroed before the first part is wrapped as new content.
-					if (first_part.OrderDrive[first_part.OrderDrive.Count - 1].HidePage)
+					if (first_part.OrderDrive[first_part.OrderDrive.Count - 1].IsLastLine)
 					{
-						first_part.OrderDrive[first_part.OrderDrive.Count - 1].ToggleDrive.SpacingAfter = 0;
+						first_part.OrderDrive[first_part.OrderDrive.Count - 1].Paragraph.SpacingAfter = 0;
 					}
 
 					content[0] = new PdfFlowTextContent(first_part);

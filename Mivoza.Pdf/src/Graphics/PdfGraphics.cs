@@ -1618,7 +1618,7 @@ namespace Mivoza.Pdf.Graphics
       // The layout is computed for the given width. Content whose total height is zero or less
       // draws nothing.
       FormattedContentLayout layout = formattedContent.RegisterXmlFile(width);
-      double inititalHeight = layout.Build;
+      double inititalHeight = layout.TotalHeight;
       if (inititalHeight <= 0)
       {
         return;
@@ -1626,7 +1626,7 @@ namespace Mivoza.Pdf.Graphics
 
       // The first line's offset moves the origin, so drawing starts at the first baseline. The
       // link pass below adds the same offset.
-      double yAdjustment = layout[0].RegisterXmlFile;
+      double yAdjustment = layout[0].BaselineOffset;
 
       PdfCosDictionary resource = graphicsContainer.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
       if (resource == null)
@@ -1689,24 +1689,24 @@ namespace Mivoza.Pdf.Graphics
         // SelectConfig marks a paragraph's first line, where the spacing before it is added.
         // HidePage marks its last line, where the spacing after it is added and the background is
         // painted.
-        if (layout[index].SelectConfig)
+        if (layout[index].IsFirstLine)
         {
-          newHeitght += layout[index].ToggleDrive.SpacingBefore;
+          newHeitght += layout[index].Paragraph.SpacingBefore;
           // The first line's own height is kept only for the very first paragraph, so its
           // background reaches up to the top of the content.
-          indent = (index == 0) ? layout[index].OrderProcess : 0;
+          indent = (index == 0) ? layout[index].LineHeight : 0;
         }
 
-        if (layout[index].HidePage)
+        if (layout[index].IsLastLine)
         {
-          newHeitght += layout[index].ToggleDrive.SpacingAfter;
+          newHeitght += layout[index].Paragraph.SpacingAfter;
 
-          if (layout[index].ToggleDrive.BackgroundColor != null && layout[index].ToggleDrive.BackgroundColor.Color != null)
+          if (layout[index].Paragraph.BackgroundColor != null && layout[index].Paragraph.BackgroundColor.Color != null)
           {
-            CurrentState.TestProcess(contentStream.InternalStream, layout[index].ToggleDrive.BackgroundColor, graphicsContainer);
+            CurrentState.TestProcess(contentStream.InternalStream, layout[index].Paragraph.BackgroundColor, graphicsContainer);
             // One rectangle covers the whole paragraph, from the last painted height to the
             // current one, across the full content width.
-            ContentStreamWriter.DrawRectangle(contentStream.InternalStream, 0, newHeitght - layout[index].ToggleDrive.BackgroundBaselineOffset, width, -(newHeitght - lastHeight + indent), 0);
+            ContentStreamWriter.DrawRectangle(contentStream.InternalStream, 0, newHeitght - layout[index].Paragraph.BackgroundBaselineOffset, width, -(newHeitght - lastHeight + indent), 0);
             ContentStreamWriter.FillPath(contentStream.InternalStream);
           }
 
@@ -1716,22 +1716,22 @@ namespace Mivoza.Pdf.Graphics
         // The line advance follows the spacing mode, but a paragraph's last line always advances
         // by its own height. For example, Multiple with a height of 12 and a spacing of 1.5
         // advances by 18.
-        if (layout[index].HidePage)
+        if (layout[index].IsLastLine)
         {
-          newHeitght += layout[index].OrderProcess;
+          newHeitght += layout[index].LineHeight;
         }
         else
         {
-          switch (layout[index].ToggleDrive.LineSpacingMode)
+          switch (layout[index].Paragraph.LineSpacingMode)
           {
             case PdfFormattedParagraphLineSpacing.Single:
-              newHeitght += layout[index].OrderProcess;
+              newHeitght += layout[index].LineHeight;
               break;
             case PdfFormattedParagraphLineSpacing.Exact:
-              newHeitght += layout[index].ToggleDrive.LineSpacing;
+              newHeitght += layout[index].Paragraph.LineSpacing;
               break;
             case PdfFormattedParagraphLineSpacing.Multiple:
-              newHeitght += layout[index].OrderProcess * layout[index].ToggleDrive.LineSpacing;
+              newHeitght += layout[index].LineHeight * layout[index].Paragraph.LineSpacing;
               break;
           }
         }
@@ -1747,20 +1747,20 @@ namespace Mivoza.Pdf.Graphics
 
       for (int i = 0; i < lineCount; i++)
       {
-        blockLine = layout[i].CheckQueue;
+        blockLine = layout[i].Blocks;
         // Each line starts at its own indent. The running x moves across blocks, with justified
         // lines using the stretched width.
-        lastIndent = layout[i].OpenDialog;
+        lastIndent = layout[i].StartX;
 
-        if (layout[i].SelectConfig)
+        if (layout[i].IsFirstLine)
         {
-          newHeitght += layout[i].ToggleDrive.SpacingBefore;
+          newHeitght += layout[i].Paragraph.SpacingBefore;
         }
 
         for (int j = 0; j < blockLine.Count; j++)
         {
           textBlock = (PdfFormattedTextBlock)blockLine[j];
-          double lineWidth = (layout[i].ToggleDrive.HorizontalAlign == PdfStringHorizontalAlign.Justified && !layout[i].HidePage && !layout[i].ReplaceDatabase) ? textBlock.HidePage : textBlock.SelectConfig;
+          double lineWidth = (layout[i].Paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && !layout[i].IsLastLine && !layout[i].EndsWithLineBreak) ? textBlock.HidePage : textBlock.SelectConfig;
           // The larger of these two block values is treated as trailing space. It is skipped in
           // the fill but still advances x.
           double backgroundFillArea = Math.Max(textBlock.RegisterBookmark, textBlock.HideOptions);
@@ -1768,7 +1768,7 @@ namespace Mivoza.Pdf.Graphics
           if (textBlock.BackgroundColor != null && textBlock.BackgroundColor.Color != null)
           {
             CurrentState.TestProcess(contentStream.InternalStream, textBlock.BackgroundColor, graphicsContainer);
-            ContentStreamWriter.DrawRectangle(contentStream.InternalStream, lastIndent, newHeitght - textBlock.BackgroundBaselineOffset, lineWidth, -layout[i].OrderProcess, 0);
+            ContentStreamWriter.DrawRectangle(contentStream.InternalStream, lastIndent, newHeitght - textBlock.BackgroundBaselineOffset, lineWidth, -layout[i].LineHeight, 0);
             ContentStreamWriter.FillPath(contentStream.InternalStream);
           }
 
@@ -1811,29 +1811,29 @@ namespace Mivoza.Pdf.Graphics
 
         // This height bookkeeping must match DrawFormattedText's moves line by line, or the
         // backgrounds drift away from the text.
-        if (layout[i].HidePage)
+        if (layout[i].IsLastLine)
         {
-          newHeitght += layout[i].OrderProcess;
+          newHeitght += layout[i].LineHeight;
         }
         else
         {
-          switch (layout[i].ToggleDrive.LineSpacingMode)
+          switch (layout[i].Paragraph.LineSpacingMode)
           {
             case PdfFormattedParagraphLineSpacing.Single:
-              newHeitght += layout[i].OrderProcess;
+              newHeitght += layout[i].LineHeight;
               break;
             case PdfFormattedParagraphLineSpacing.Exact:
-              newHeitght += layout[i].ToggleDrive.LineSpacing;
+              newHeitght += layout[i].Paragraph.LineSpacing;
               break;
             case PdfFormattedParagraphLineSpacing.Multiple:
-              newHeitght += layout[i].OrderProcess * layout[i].ToggleDrive.LineSpacing;
+              newHeitght += layout[i].LineHeight * layout[i].Paragraph.LineSpacing;
               break;
           }
         }
 
-        if (layout[i].HidePage)
+        if (layout[i].IsLastLine)
         {
-          newHeitght += layout[i].ToggleDrive.SpacingAfter;
+          newHeitght += layout[i].Paragraph.SpacingAfter;
         }
       }
     }
@@ -1851,14 +1851,14 @@ namespace Mivoza.Pdf.Graphics
       ContentStreamWriter.BeginText(contentStream.InternalStream, 2, 0, 0, 0);
       for (int i = 0; i < lineCount; i++)
       {
-        if (layout[i].SelectConfig)
+        if (layout[i].IsFirstLine)
         {
           // The spacing before a paragraph is a pure vertical move before the line's indent.
-          ContentStreamWriter.MoveTextPosition(contentStream.InternalStream, 0, -layout[i].ToggleDrive.SpacingBefore);
+          ContentStreamWriter.MoveTextPosition(contentStream.InternalStream, 0, -layout[i].Paragraph.SpacingBefore);
         }
 
-        blockLine = layout[i].CheckQueue;
-        lineMove = layout[i].OpenDialog;
+        blockLine = layout[i].Blocks;
+        lineMove = layout[i].StartX;
         if (lineMove != 0)
         {
           ContentStreamWriter.MoveTextPosition(contentStream.InternalStream, lineMove, 0);
@@ -1908,7 +1908,7 @@ namespace Mivoza.Pdf.Graphics
           
           // A line is stretched only when it is justified and is not the paragraph's last line.
           // The ReplaceDatabase flag also exempts a line.
-          if (layout[i].ToggleDrive.HorizontalAlign == PdfStringHorizontalAlign.Justified && !layout[i].HidePage && !layout[i].ReplaceDatabase)
+          if (layout[i].Paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && !layout[i].IsLastLine && !layout[i].EndsWithLineBreak)
           {
             lineWidth = textBlock.HidePage;
             line = textBlock.Font.EncodeJustifiedString(separator, lineWidth);
@@ -1969,24 +1969,24 @@ namespace Mivoza.Pdf.Graphics
         // after.
         if (i < layout.Count - 1)
         {
-          if (layout[i].HidePage)
+          if (layout[i].IsLastLine)
           {
-            ContentStreamWriter.MoveTextPosition(contentStream.InternalStream, 0, -layout[i].ToggleDrive.SpacingAfter);
+            ContentStreamWriter.MoveTextPosition(contentStream.InternalStream, 0, -layout[i].Paragraph.SpacingAfter);
             // Returns x to the line start by subtracting everything moved on this line.
-            ContentStreamWriter.MoveTextPosition(contentStream.InternalStream, -lineMove, -layout[i + 1].OrderProcess);
+            ContentStreamWriter.MoveTextPosition(contentStream.InternalStream, -lineMove, -layout[i + 1].LineHeight);
           }
           else
           {
-            switch (layout[i + 1].ToggleDrive.LineSpacingMode)
+            switch (layout[i + 1].Paragraph.LineSpacingMode)
             {
               case PdfFormattedParagraphLineSpacing.Single:
-                ContentStreamWriter.MoveTextPosition(contentStream.InternalStream, -lineMove, -layout[i + 1].OrderProcess);
+                ContentStreamWriter.MoveTextPosition(contentStream.InternalStream, -lineMove, -layout[i + 1].LineHeight);
                 break;
               case PdfFormattedParagraphLineSpacing.Exact:
-                ContentStreamWriter.MoveTextPosition(contentStream.InternalStream, -lineMove, -layout[i + 1].ToggleDrive.LineSpacing);
+                ContentStreamWriter.MoveTextPosition(contentStream.InternalStream, -lineMove, -layout[i + 1].Paragraph.LineSpacing);
                 break;
               case PdfFormattedParagraphLineSpacing.Multiple:
-                ContentStreamWriter.MoveTextPosition(contentStream.InternalStream, -lineMove, -layout[i + 1].OrderProcess * layout[i + 1].ToggleDrive.LineSpacing);
+                ContentStreamWriter.MoveTextPosition(contentStream.InternalStream, -lineMove, -layout[i + 1].LineHeight * layout[i + 1].Paragraph.LineSpacing);
                 break;
             }
           }
@@ -2080,18 +2080,18 @@ namespace Mivoza.Pdf.Graphics
 
       for (int i = 0; i < lineCount; i++)
       {
-        blockLine = layout[i].CheckQueue;
-        lastIndent = layout[i].OpenDialog;
+        blockLine = layout[i].Blocks;
+        lastIndent = layout[i].StartX;
 
-        if (layout[i].SelectConfig)
+        if (layout[i].IsFirstLine)
         {
-          newHeitght += layout[i].ToggleDrive.SpacingBefore;
+          newHeitght += layout[i].Paragraph.SpacingBefore;
         }
 
         for (int j = 0; j < blockLine.Count; j++)
         {
           textBlock = (PdfFormattedTextBlock)blockLine[j];
-          double lineWidth = (layout[i].ToggleDrive.HorizontalAlign == PdfStringHorizontalAlign.Justified && !layout[i].HidePage && !layout[i].ReplaceDatabase) ? textBlock.HidePage : textBlock.SelectConfig;
+          double lineWidth = (layout[i].Paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && !layout[i].IsLastLine && !layout[i].EndsWithLineBreak) ? textBlock.HidePage : textBlock.SelectConfig;
           // Uses the same width and trailing-space rules as the text pass, so the decorations line
           // up with the drawn blocks.
           double backgroundFillArea = Math.Max(textBlock.RegisterBookmark, textBlock.HideOptions);
@@ -2181,29 +2181,29 @@ namespace Mivoza.Pdf.Graphics
           lastIndent += backgroundFillArea;
         }
 
-        if (layout[i].HidePage)
+        if (layout[i].IsLastLine)
         {
-          newHeitght += layout[i].OrderProcess;
+          newHeitght += layout[i].LineHeight;
         }
         else
         {
-          switch (layout[i].ToggleDrive.LineSpacingMode)
+          switch (layout[i].Paragraph.LineSpacingMode)
           {
             case PdfFormattedParagraphLineSpacing.Single:
-              newHeitght += layout[i].OrderProcess;
+              newHeitght += layout[i].LineHeight;
               break;
             case PdfFormattedParagraphLineSpacing.Exact:
-              newHeitght += layout[i].ToggleDrive.LineSpacing;
+              newHeitght += layout[i].Paragraph.LineSpacing;
               break;
             case PdfFormattedParagraphLineSpacing.Multiple:
-              newHeitght += layout[i].OrderProcess * layout[i].ToggleDrive.LineSpacing;
+              newHeitght += layout[i].LineHeight * layout[i].Paragraph.LineSpacing;
               break;
           }
         }
 
-        if (layout[i].HidePage)
+        if (layout[i].IsLastLine)
         {
-          newHeitght += layout[i].ToggleDrive.SpacingAfter;
+          newHeitght += layout[i].Paragraph.SpacingAfter;
         }
       }
     }
@@ -2217,18 +2217,18 @@ namespace Mivoza.Pdf.Graphics
 
       for (int i = 0; i < lineCount; i++)
       {
-        blockLine = layout[i].CheckQueue;
-        lastIndent = layout[i].OpenDialog;
+        blockLine = layout[i].Blocks;
+        lastIndent = layout[i].StartX;
 
-        if (layout[i].SelectConfig)
+        if (layout[i].IsFirstLine)
         {
-          newHeitght += layout[i].ToggleDrive.SpacingBefore;
+          newHeitght += layout[i].Paragraph.SpacingBefore;
         }
 
         for (int j = 0; j < blockLine.Count; j++)
         {
           textBlock = (PdfFormattedTextBlock)blockLine[j];
-          double lineWidth = (layout[i].ToggleDrive.HorizontalAlign == PdfStringHorizontalAlign.Justified && !layout[i].HidePage && !layout[i].ReplaceDatabase) ? textBlock.HidePage : textBlock.SelectConfig;
+          double lineWidth = (layout[i].Paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && !layout[i].IsLastLine && !layout[i].EndsWithLineBreak) ? textBlock.HidePage : textBlock.SelectConfig;
           double backgroundFillArea = Math.Max(textBlock.RegisterBookmark, textBlock.HideOptions);
 
           lineWidth -= backgroundFillArea;
@@ -2255,7 +2255,7 @@ namespace Mivoza.Pdf.Graphics
               linkAnnotation.HighlightStyle = Annotations.PdfLinkAnnotationHighlightStyle.None;
               // The rectangle spans the line height above the baseline, in page coordinates offset
               // by the content origin.
-              linkAnnotation.VisualRectangle = new PdfVisualRectangle(x + lastIndent, y + newHeitght - layout[i].OrderProcess, lineWidth, layout[i].OrderProcess);
+              linkAnnotation.VisualRectangle = new PdfVisualRectangle(x + lastIndent, y + newHeitght - layout[i].LineHeight, lineWidth, layout[i].LineHeight);
             }
           }
 
@@ -2302,29 +2302,29 @@ namespace Mivoza.Pdf.Graphics
           lastIndent += backgroundFillArea;
         }
 
-        if (layout[i].HidePage)
+        if (layout[i].IsLastLine)
         {
-          newHeitght += layout[i].OrderProcess;
+          newHeitght += layout[i].LineHeight;
         }
         else
         {
-          switch (layout[i].ToggleDrive.LineSpacingMode)
+          switch (layout[i].Paragraph.LineSpacingMode)
           {
             case PdfFormattedParagraphLineSpacing.Single:
-              newHeitght += layout[i].OrderProcess;
+              newHeitght += layout[i].LineHeight;
               break;
             case PdfFormattedParagraphLineSpacing.Exact:
-              newHeitght += layout[i].ToggleDrive.LineSpacing;
+              newHeitght += layout[i].Paragraph.LineSpacing;
               break;
             case PdfFormattedParagraphLineSpacing.Multiple:
-              newHeitght += layout[i].OrderProcess * layout[i].ToggleDrive.LineSpacing;
+              newHeitght += layout[i].LineHeight * layout[i].Paragraph.LineSpacing;
               break;
           }
         }
 
-        if (layout[i].HidePage)
+        if (layout[i].IsLastLine)
         {
-          newHeitght += layout[i].ToggleDrive.SpacingAfter;
+          newHeitght += layout[i].Paragraph.SpacingAfter;
         }
       }
     }

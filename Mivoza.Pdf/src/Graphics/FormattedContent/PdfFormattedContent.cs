@@ -114,30 +114,30 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
             int i = start;
             while (i < end)
             {
-                PdfFormattedParagraph source = layout[i].ToggleDrive;
+                PdfFormattedParagraph source = layout[i].Paragraph;
                 PdfFormattedParagraph paragraph = new PdfFormattedParagraph(source);
                 paragraph.Blocks.Clear();
-                if (!layout[i].SelectConfig)
+                if (!layout[i].IsFirstLine)
                 {
                     paragraph.SpacingBefore = 0;
                     paragraph.FirstLineIndent = 0;
                     paragraph.Bullet = null;
                 }
 
-                while (i < end && layout[i].ToggleDrive == source)
+                while (i < end && layout[i].Paragraph == source)
                 {
-                    for (int j = 0; j < layout[i].CheckQueue.Count; j++)
+                    for (int j = 0; j < layout[i].Blocks.Count; j++)
                     {
-                        PdfFormattedTextBlock block = layout[i].CheckQueue[j] as PdfFormattedTextBlock;
+                        PdfFormattedTextBlock block = layout[i].Blocks[j] as PdfFormattedTextBlock;
                         if (block != null && !(block is BulletBlock))
                         {
                             paragraph.Blocks.Add(block);
                         }
                     }
-                    bool last = layout[i].HidePage;
-                    if (layout[i].ReplaceDatabase && !last)
+                    bool last = layout[i].IsLastLine;
+                    if (layout[i].EndsWithLineBreak && !last)
                     {
-                        PdfFont font = layout[i].CheckQueue.Count > 0 ? ((PdfFormattedTextBlock)layout[i].CheckQueue[layout[i].CheckQueue.Count - 1]).Font : null;
+                        PdfFont font = layout[i].Blocks.Count > 0 ? ((PdfFormattedTextBlock)layout[i].Blocks[layout[i].Blocks.Count - 1]).Font : null;
                         paragraph.Blocks.Add(new PdfFormattedTextBlock("\n", font ?? new PdfStandardFont(PdfStandardFontFace.Helvetica, 12)));
                     }
                     i++;
@@ -199,27 +199,27 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// </summary>
         private static double LineStep(FormattedContentLayout.LayoutLine line, bool withSpacingAfter)
         {
-            double step = line.SelectConfig ? line.ToggleDrive.SpacingBefore : 0;
-            if (line.HidePage)
+            double step = line.IsFirstLine ? line.Paragraph.SpacingBefore : 0;
+            if (line.IsLastLine)
             {
-                step += line.OrderProcess;
+                step += line.LineHeight;
                 if (withSpacingAfter)
                 {
-                    step += line.ToggleDrive.SpacingAfter;
+                    step += line.Paragraph.SpacingAfter;
                 }
             }
             else
             {
-                switch (line.ToggleDrive.LineSpacingMode)
+                switch (line.Paragraph.LineSpacingMode)
                 {
                     case PdfFormattedParagraphLineSpacing.Exact:
-                        step += line.ToggleDrive.LineSpacing;
+                        step += line.Paragraph.LineSpacing;
                         break;
                     case PdfFormattedParagraphLineSpacing.Multiple:
-                        step += line.OrderProcess * line.ToggleDrive.LineSpacing;
+                        step += line.LineHeight * line.Paragraph.LineSpacing;
                         break;
                     default:
-                        step += line.OrderProcess;
+                        step += line.LineHeight;
                         break;
                 }
             }
@@ -250,7 +250,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
                 width = widest;
                 for (int i = 0; i < layout.Count; i++)
                 {
-                    Align(layout[i], width - layout[i].ToggleDrive.RightIndentation, LineWidth(layout[i].CheckQueue));
+                    Align(layout[i], width - layout[i].Paragraph.RightIndentation, LineWidth(layout[i].Blocks));
                 }
             }
 
@@ -259,7 +259,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
             {
                 height += LineStep(layout[i], true);
             }
-            layout.Build = height;
+            layout.TotalHeight = height;
 
             this.ChangeToolbar = width;
             this.Height = height;
@@ -293,26 +293,26 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
                 double available = width - indent - paragraph.RightIndentation;
 
                 FormattedContentLayout.LayoutLine line = new FormattedContentLayout.LayoutLine();
-                line.CheckQueue = new PdfFormattedBlockCollection();
-                line.ToggleDrive = paragraph;
-                line.SelectConfig = first;
+                line.Blocks = new PdfFormattedBlockCollection();
+                line.Paragraph = paragraph;
+                line.IsFirstLine = first;
 
                 PdfFormattedTextBlock bullet = paragraph.Bullet as PdfFormattedTextBlock;
                 if (first && bullet != null)
                 {
                     BulletBlock mark = new BulletBlock(bullet);
                     mark.Measure();
-                    line.CheckQueue.Add(mark);
+                    line.Blocks.Add(mark);
                 }
 
                 List<int> wordEnds = new List<int>();
-                double used = first && bullet != null ? ((PdfFormattedTextBlock)line.CheckQueue[0]).SelectConfig : 0;
+                double used = first && bullet != null ? ((PdfFormattedTextBlock)line.Blocks[0]).SelectConfig : 0;
                 while (w < words.Count)
                 {
                     FormattedWord word = words[w];
                     if (word.Text == "\n")
                     {
-                        line.ReplaceDatabase = true;
+                        line.EndsWithLineBreak = true;
                         w++;
                         break;
                     }
@@ -338,39 +338,39 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 
                     for (int b = 0; b < word.TextBlocks.Count; b++)
                     {
-                        line.CheckQueue.Add(word.TextBlocks[b]);
+                        line.Blocks.Add(word.TextBlocks[b]);
                     }
                     used += wordWidth;
-                    wordEnds.Add(line.CheckQueue.Count - 1);
+                    wordEnds.Add(line.Blocks.Count - 1);
                     w++;
                 }
                 first = false;
 
                 double lineHeight = 0;
-                for (int b = 0; b < line.CheckQueue.Count; b++)
+                for (int b = 0; b < line.Blocks.Count; b++)
                 {
-                    lineHeight = Math.Max(lineHeight, ((PdfFormattedTextBlock)line.CheckQueue[b]).InsertActivity);
+                    lineHeight = Math.Max(lineHeight, ((PdfFormattedTextBlock)line.Blocks[b]).InsertActivity);
                 }
-                if (line.CheckQueue.Count == 0 && words.Count > 0)
+                if (line.Blocks.Count == 0 && words.Count > 0)
                 {
                     // An empty line (two line breaks in a row) takes the height of the word
                     // before it.
                     FormattedWord previous = words[Math.Max(0, w - 1)];
                     lineHeight = previous.TextBlocks[0].InsertActivity;
                 }
-                line.OrderProcess = lineHeight;
-                line.RegisterXmlFile = lineHeight;
+                line.LineHeight = lineHeight;
+                line.BaselineOffset = lineHeight;
 
-                double contentWidth = LineWidth(line.CheckQueue);
-                line.OpenDialog = indent;
-                line.HidePage = w >= words.Count;
+                double contentWidth = LineWidth(line.Blocks);
+                line.StartX = indent;
+                line.IsLastLine = w >= words.Count;
 
-                if (paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && !line.HidePage && !line.ReplaceDatabase && wordEnds.Count > 1 && width != double.MaxValue)
+                if (paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && !line.IsLastLine && !line.EndsWithLineBreak && wordEnds.Count > 1 && width != double.MaxValue)
                 {
                     double extra = (available - contentWidth) / (wordEnds.Count - 1);
                     for (int e = 0; e < wordEnds.Count - 1; e++)
                     {
-                        PdfFormattedTextBlock block = (PdfFormattedTextBlock)line.CheckQueue[wordEnds[e]];
+                        PdfFormattedTextBlock block = (PdfFormattedTextBlock)line.Blocks[wordEnds[e]];
                         block.HidePage = block.SelectConfig + extra;
                     }
                 }
@@ -385,7 +385,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 
             if (layout.Count > firstLine)
             {
-                layout[layout.Count - 1].HidePage = true;
+                layout[layout.Count - 1].IsLastLine = true;
             }
             return widest;
         }
@@ -413,19 +413,19 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// </summary>
         private static void Align(FormattedContentLayout.LayoutLine line, double right, double contentWidth)
         {
-            PdfFormattedParagraph paragraph = line.ToggleDrive;
-            double left = paragraph.LeftIndentation + (line.SelectConfig ? paragraph.FirstLineIndent : 0);
+            PdfFormattedParagraph paragraph = line.Paragraph;
+            double left = paragraph.LeftIndentation + (line.IsFirstLine ? paragraph.FirstLineIndent : 0);
             double room = right - left - contentWidth;
             switch (paragraph.HorizontalAlign)
             {
                 case PdfStringHorizontalAlign.Center:
-                    line.OpenDialog = left + room / 2;
+                    line.StartX = left + room / 2;
                     break;
                 case PdfStringHorizontalAlign.Right:
-                    line.OpenDialog = left + room;
+                    line.StartX = left + room;
                     break;
                 default:
-                    line.OpenDialog = left;
+                    line.StartX = left;
                     break;
             }
         }
