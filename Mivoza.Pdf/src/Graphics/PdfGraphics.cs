@@ -945,7 +945,7 @@ namespace Mivoza.Pdf.Graphics
       if (pen != null)
       {
         CurrentState.TestProcess(contentStream.InternalStream, pen, graphicsContainer);
-        ContentStreamWriter.RebuildTextFile(contentStream.InternalStream, x1, y1, x2, y2, x3, y3, x4, y4);
+        ContentStreamWriter.DrawBezier(contentStream.InternalStream, x1, y1, x2, y2, x3, y3, x4, y4);
         ContentStreamWriter.StrokePath(contentStream.InternalStream);
       }
     }
@@ -1318,7 +1318,7 @@ namespace Mivoza.Pdf.Graphics
       // rotation. The decorations below use the moved point.
       StringLayout.AlignLine(s, font, horizontalAlign, verticalAlign, ref x, ref y, rotation);
 
-      ContentStreamWriter.DeleteDatabase(contentStream.InternalStream, textHex, fontResName, font.Size, textRenderingMode, x, y, rotation);
+      ContentStreamWriter.DrawText(contentStream.InternalStream, textHex, fontResName, font.Size, textRenderingMode, x, y, rotation);
 
       if (font.Underline || font.Strikethrough)
       {

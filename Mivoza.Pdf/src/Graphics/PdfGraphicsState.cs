@@ -619,9 +619,9 @@ namespace Mivoza.Pdf.Graphics
                     if (pn == null)
                         ContentStreamWriter.SetStrokeColor(stream, this._strokeColorSpace, this._strokeColor, 0, this._strokeColor.Length);
                     else if (pc == null)
-                        ContentStreamWriter.BuildStore(stream, this._strokeColorSpace, pn, null, 0, 0);
+                        ContentStreamWriter.SetStrokeColorN(stream, this._strokeColorSpace, pn, null, 0, 0);
                     else
-                        ContentStreamWriter.BuildStore(stream, this._strokeColorSpace, pn, pc, 0, pc.Length);
+                        ContentStreamWriter.SetStrokeColorN(stream, this._strokeColorSpace, pn, pc, 0, pc.Length);
                 }
             }
             #endregion
@@ -718,9 +718,9 @@ namespace Mivoza.Pdf.Graphics
                 if (pn == null)
                     ContentStreamWriter.SetFillColor(stream, this._fillColorSpace, this._fillColor, 0, this._fillColor.Length);
                 else if (pc == null)
-                    ContentStreamWriter.CheckCondition(stream, this._fillColorSpace, pn, null, 0, 0);
+                    ContentStreamWriter.SetFillColorN(stream, this._fillColorSpace, pn, null, 0, 0);
                 else
-                    ContentStreamWriter.CheckCondition(stream, this._fillColorSpace, pn, pc, 0, pc.Length);
+                    ContentStreamWriter.SetFillColorN(stream, this._fillColorSpace, pn, pc, 0, pc.Length);
             }
         }
 

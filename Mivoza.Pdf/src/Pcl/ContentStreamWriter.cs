@@ -363,7 +363,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueAspect">The aspect.</param>
         /// <param name="valueAngle">The angle.</param>
         /// <returns>Control points.</returns>
-        internal static double[] SelectConfig(double activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed)
+        internal static double[] GetArcControlPoints(double activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed)
         {
             // Segments are at most 90 degrees each, so the cubic approximation stays close to the
             // true ellipse.
@@ -697,7 +697,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueArgument1"></param>
         /// <param name="valueArgument2"></param>
         /// <param name="valueArgument3"></param>
-        internal static void BuildStore(Stream activeValues, PdfColorSpace lastUri, string activeGenerator, double[] nameCollection, int activePath, int optionsDisposed)
+        internal static void SetStrokeColorN(Stream activeValues, PdfColorSpace lastUri, string activeGenerator, double[] nameCollection, int activePath, int optionsDisposed)
         {
             // For SCN, the components come before the pattern name. Either part may be null; with
             // both null, only the operator is written.
@@ -739,9 +739,9 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueArgument1"></param>
         /// <param name="valueArgument2"></param>
         /// <param name="valueArgument3"></param>
-        internal static void CheckCondition(Stream activeValues, PdfColorSpace lastUri, string activeGenerator, double[] nameCollection, int activePath, int optionsDisposed)
+        internal static void SetFillColorN(Stream activeValues, PdfColorSpace lastUri, string activeGenerator, double[] nameCollection, int activePath, int optionsDisposed)
         {
-            // The components come first and then the pattern name, as in BuildStore but ending
+            // The components come first and then the pattern name, as in SetStrokeColorN but ending
             // with the fill operator scn.
             if (nameCollection != null)
             {
@@ -875,7 +875,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueY2"></param>
         /// <param name="valueX3"></param>
         /// <param name="valueY3"></param>
-        internal static void SaveDevice(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath)
+        internal static void CurveToV(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath)
         {
             PdfTokenWriter.WriteNumbers(activeValues, lastUri, activeGenerator, nameCollection, activePath);
             PdfTokenWriter.WriteText(activeValues, "v\n");
@@ -889,7 +889,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueY1"></param>
         /// <param name="valueX3"></param>
         /// <param name="valueY3"></param>
-        internal static void TestProcess(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath)
+        internal static void CurveToY(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath)
         {
             PdfTokenWriter.WriteNumbers(activeValues, lastUri, activeGenerator, nameCollection, activePath);
             PdfTokenWriter.WriteText(activeValues, "y\n");
@@ -1004,15 +1004,15 @@ namespace Mivoza.Pdf.Pcl
             // Each corner is drawn with y, which takes a first control point and an end point and
             // reuses the end as the second control point. The sharp corner acts as the control
             // point.
-            ContentStreamWriter.TestProcess(activeValues, parentUri, searchDehaze, transientModel, productId);
+            ContentStreamWriter.CurveToY(activeValues, parentUri, searchDehaze, transientModel, productId);
             ContentStreamWriter.LineTo(activeValues, resource, normalizedPath);
-            ContentStreamWriter.TestProcess(activeValues, monitorCustomOption, intoView, cookieConsentDlg, monitorScriptPath);
+            ContentStreamWriter.CurveToY(activeValues, monitorCustomOption, intoView, cookieConsentDlg, monitorScriptPath);
             ContentStreamWriter.LineTo(activeValues, connection, configFile);
-            ContentStreamWriter.TestProcess(activeValues, intoMargin, infoBoxWidth, diskPath, databaseDebugPath);
+            ContentStreamWriter.CurveToY(activeValues, intoMargin, infoBoxWidth, diskPath, databaseDebugPath);
             ContentStreamWriter.LineTo(activeValues, stubPath, assetEditor);
             // The last curve ends at the start point written by QuoteConfig, so the outline closes
             // without h.
-            ContentStreamWriter.TestProcess(activeValues, currentOutput, valuesCollection, changeTrust, editApplication);
+            ContentStreamWriter.CurveToY(activeValues, currentOutput, valuesCollection, changeTrust, editApplication);
         }
 
         /// <summary>
@@ -1117,7 +1117,7 @@ namespace Mivoza.Pdf.Pcl
         /// Draws the shape from points.
         /// </summary>
         /// <param name="valuePoints"></param>
-        internal static void FreeXmlFile(Stream activeValues, double[] lastUri)
+        internal static void DrawPolygon(Stream activeValues, double[] lastUri)
         {
             // The array holds X,Y pairs and must have an even length of at least 2. An odd length
             // makes the loop read past the end.
@@ -1136,12 +1136,12 @@ namespace Mivoza.Pdf.Pcl
         /// Draws the shape from lines.
         /// </summary>
         /// <param name="valueLines"></param>
-        internal static void SavePartition(Stream activeValues, double[][] lastUri)
+        internal static void DrawPolygons(Stream activeValues, double[][] lastUri)
         {
             // Each inner array becomes its own closed subpath, all within the same path.
             for (var activeGenerator = 0; activeGenerator < lastUri.Length; activeGenerator++)
             {
-                ContentStreamWriter.FreeXmlFile(activeValues, lastUri[activeGenerator]);
+                ContentStreamWriter.DrawPolygon(activeValues, lastUri[activeGenerator]);
             }
         }
 
@@ -1227,7 +1227,7 @@ namespace Mivoza.Pdf.Pcl
             double currentOutput;
             int valuesCollection;
 
-            // The sweep is split exactly as in SelectConfig: at most 90 degrees per curve, with
+            // The sweep is split exactly as in GetArcControlPoints: at most 90 degrees per curve, with
             // the sign kept. For example, -270 gives 3 curves of -90.
             if (Math.Abs(nextMessage) <= 90)
             {
@@ -1244,7 +1244,7 @@ namespace Mivoza.Pdf.Pcl
             var monitorCustomOption = activePath / 2;
 
             var langId = (double)(currentOutput * Math.PI / 360);
-            // This is the handle length 4/3 * tan(segment/4), the same as in SelectConfig. A zero
+            // This is the handle length 4/3 * tan(segment/4), the same as in GetArcControlPoints. A zero
             // sweep gives NaN.
             var cleanSize = (double)Math.Abs(1.3333333333333333 * (1 - Math.Cos(langId)) / Math.Sin(langId));
 
@@ -1335,7 +1335,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Draws the oval.
         /// </summary>
-        internal static void RebuildTextFile(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed, double nextMessage, double rootOutput, double parentUri)
+        internal static void DrawBezier(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed, double nextMessage, double rootOutput, double parentUri)
         {
             ContentStreamWriter.MoveTo(activeValues, lastUri, activeGenerator); //   First go to the starting point.
             // This writes one cubic curve from the start point, with no close and no painting.
@@ -1346,7 +1346,7 @@ namespace Mivoza.Pdf.Pcl
         /// Draws the sequential curves.
         /// </summary>
         /// <param name="valuePoints"></param>
-        internal static void OrderRegistry(Stream activeValues, double[] lastUri)
+        internal static void DrawCurves(Stream activeValues, double[] lastUri)
         {
             ContentStreamWriter.MoveTo(activeValues, lastUri[0], lastUri[1]); //   First go to the starting point.
             // After the start pair, the array must hold groups of six values. Any other length
@@ -1420,7 +1420,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueX"></param>
         /// <param name="valueY"></param>
         /// <param name="valueRotation"></param>
-        internal static void DeleteDatabase(Stream activeValues, byte[] lastUri, string activeGenerator, double nameCollection, int activePath, double optionsDisposed, double nextMessage, double rootOutput)
+        internal static void DrawText(Stream activeValues, byte[] lastUri, string activeGenerator, double nameCollection, int activePath, double optionsDisposed, double nextMessage, double rootOutput)
         {
             ////  Begins text and sets the text matrix.
             ContentStreamWriter.BeginText(activeValues, activePath, optionsDisposed, nextMessage, rootOutput);

@@ -542,7 +542,7 @@ namespace Mivoza.Pdf.Pcl
             ContentStreamWriter.SetStrokeColorSpace(stream, state.StrokeColorSpaceID);
             if (state.StrokeColorSpaceID == "/Pattern" || (state.StrokeColorSpace != null && state.StrokeColorSpace.Type== PdfColorSpaceType.Pattern))
             {
-                ContentStreamWriter.BuildStore(stream, state.StrokeColorSpace, state.StrokePatternColorID, state.StrokeColor, 0, state.StrokeColor.Length);
+                ContentStreamWriter.SetStrokeColorN(stream, state.StrokeColorSpace, state.StrokePatternColorID, state.StrokeColor, 0, state.StrokeColor.Length);
             }
             else
             {
@@ -551,7 +551,7 @@ namespace Mivoza.Pdf.Pcl
             ContentStreamWriter.SetFillColorSpace(stream, state.FillColorSpaceID);
             if (state.FillColorSpaceID == "/Pattern" || (state.FillColorSpace != null && state.FillColorSpace.Type == PdfColorSpaceType.Pattern))
             {
-                ContentStreamWriter.CheckCondition(stream, state.FillColorSpace, state.FillPatternColorID, state.FillColor, 0, state.FillColor.Length);
+                ContentStreamWriter.SetFillColorN(stream, state.FillColorSpace, state.FillPatternColorID, state.FillColor, 0, state.FillColor.Length);
             }
             else
             {
