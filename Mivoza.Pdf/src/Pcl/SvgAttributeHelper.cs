@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Pcl
         /// at the node's parent and climbs, so the nearest ancestor with a match wins. Returns null
         /// when the attribute is absent or nothing matches.
         /// </summary>
-        internal static XmlNode Build(XmlNode activeValues, XmlName lastUri)
+        internal static XmlNode FindReferencedElement(XmlNode activeValues, XmlName lastUri)
         {
             XmlNode node = null;
 
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Pcl
         /// an ancestor or a child of a "defs" element under one. The nearest ancestor holding a
         /// match wins, and null is returned when none is found.
         /// </summary>
-        internal static XmlNode SplitPage(XmlNode activeValues, XmlName lastUri)
+        internal static XmlNode FindClipPath(XmlNode activeValues, XmlName lastUri)
         {
             XmlNode node = null;
 
@@ -131,13 +131,13 @@ namespace Mivoza.Pdf.Pcl
         /// Resolves a paint reference to a linear or radial gradient. The same ancestor search as
         /// the clip lookup is used: direct children, then children of "defs".
         /// </summary>
-        internal static XmlNode PrintServer(XmlNode activeValues, XmlName lastUri)
+        internal static XmlNode FindGradient(XmlNode activeValues, XmlName lastUri)
         {
             XmlNode node = null;
 
             XmlName id = new XmlName("id");
 
-            string uri = LoadSolution(activeValues, lastUri);
+            string uri = GetStyleProperty(activeValues, lastUri);
 
             if (uri.Length > 0)
             {
@@ -197,10 +197,10 @@ namespace Mivoza.Pdf.Pcl
                 XmlName href = new XmlName("xlink:href");
                 if (node.Attributes.ContainsKey(href))
                 {
-                    var node2 = PrintServer(node, href);
+                    var node2 = FindGradient(node, href);
 
                     if (node2 != null)
-                        NavigateClient(node, node2, "gradientUnits", "x1", "y1", "x2", "y2", "cx", "cy", "r", "fx", "fy");
+                        CopyAttributes(node, node2, "gradientUnits", "x1", "y1", "x2", "y2", "cx", "cy", "r", "fx", "fy");
 
                     // The referenced node replaces the referring one here even when the lookup
                     // returned null.
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.Pcl
         /// it. Existing values on node2 are overwritten, and this changes node2 in the document
         /// tree itself, so every later reader of that node sees the copied values.
         /// </summary>
-        private static void NavigateClient(XmlNode activeValues, XmlNode node2, params string[] activeGenerator)
+        private static void CopyAttributes(XmlNode activeValues, XmlNode node2, params string[] activeGenerator)
         {
             for (int i = 0; i < activeGenerator.Length; ++i)
             {
@@ -235,18 +235,18 @@ namespace Mivoza.Pdf.Pcl
         /// unchanged when the reference does not resolve or names neither gradient type. Callers in
         /// this file pass null, so an unresolved reference leaves no colour.
         /// </summary>
-        internal static PdfColor OrderDrive(XmlNode activeValues, XmlName lastUri, PdfVisualRectangle activeGenerator, PdfColor nameCollection)
+        internal static PdfColor GetGradientColor(XmlNode activeValues, XmlName lastUri, PdfVisualRectangle activeGenerator, PdfColor nameCollection)
         {
             PdfColor color = nameCollection;
-            XmlNode node = PrintServer(activeValues, lastUri);
+            XmlNode node = FindGradient(activeValues, lastUri);
 
             if (node != null)
             {
                 if (node.Name.Value == "linearGradient")
-                    color = ChangeToolbar(node, activeGenerator);
+                    color = CreateLinearGradient(node, activeGenerator);
 
                 if (node.Name.Value == "radialGradient")
-                    color = InsertClient(node, activeGenerator);
+                    color = CreateRadialGradient(node, activeGenerator);
             }
 
             return color;
@@ -256,13 +256,13 @@ namespace Mivoza.Pdf.Pcl
         /// Builds an axial shading pattern from a linear gradient element. When an attribute is
         /// missing, the default shown beside it is used.
         /// </summary>
-        private static PdfColor ChangeToolbar(XmlNode activeValues, PdfVisualRectangle lastUri)
+        private static PdfColor CreateLinearGradient(XmlNode activeValues, PdfVisualRectangle lastUri)
         {
             bool percent;
-            double x1 = SelectConfig(activeValues, new XmlName("x1"), 0, out percent) / (percent ? 100 : 1);
-            double y1 = SelectConfig(activeValues, new XmlName("y1"), 0, out percent) / (percent ? 100 : 1);
-            double x2 = SelectConfig(activeValues, new XmlName("x2"), 1, out percent) / (percent ? 100 : 1);
-            double y2 = SelectConfig(activeValues, new XmlName("y2"), 0, out percent) / (percent ? 100 : 1);
+            double x1 = GetLengthAttribute(activeValues, new XmlName("x1"), 0, out percent) / (percent ? 100 : 1);
+            double y1 = GetLengthAttribute(activeValues, new XmlName("y1"), 0, out percent) / (percent ? 100 : 1);
+            double x2 = GetLengthAttribute(activeValues, new XmlName("x2"), 1, out percent) / (percent ? 100 : 1);
+            double y2 = GetLengthAttribute(activeValues, new XmlName("y2"), 0, out percent) / (percent ? 100 : 1);
 
             string gradientUnits;
             if (!activeValues.Attributes.TryGetValue(new XmlName("gradientUnits"), out gradientUnits))
@@ -280,7 +280,7 @@ namespace Mivoza.Pdf.Pcl
             }
 
 
-            PdfFunction function = CheckQueue(activeValues);
+            PdfFunction function = CreateStopFunction(activeValues);
             if (function == null)
                 return null;
 
@@ -295,7 +295,7 @@ namespace Mivoza.Pdf.Pcl
             axial.EndPoint = new PdfPoint(x2, y2);
 
 
-            // The shading is wrapped as a pattern colour. OrderProcess detects the Pattern colour
+            // The shading is wrapped as a pattern colour. GetPenAndBrush detects the Pattern colour
             // space and builds a pattern pen or brush from it.
             PdfShadingPattern axialPattern = new PdfShadingPattern(axial);
             PdfPatternColorSpace axialPatternColorSpace = new PdfPatternColorSpace(axialPattern);
@@ -309,14 +309,14 @@ namespace Mivoza.Pdf.Pcl
         /// (fx, fy) out to the circle of radius r at (cx, cy). Missing attributes take the defaults
         /// shown.
         /// </summary>
-        private static PdfColor InsertClient(XmlNode activeValues, PdfVisualRectangle lastUri)
+        private static PdfColor CreateRadialGradient(XmlNode activeValues, PdfVisualRectangle lastUri)
         {
             bool percent;
-            double cx = SelectConfig(activeValues, new XmlName("cx"), 0.5, out percent) / (percent ? 100 : 1);
-            double cy = SelectConfig(activeValues, new XmlName("cy"), 0.5, out percent) / (percent ? 100 : 1);
-            double r = SelectConfig(activeValues, new XmlName("r"), 0.5, out percent) / (percent ? 100 : 1);
-            double fx = SelectConfig(activeValues, new XmlName("fx"), cx, out percent) / (percent ? 100 : 1);
-            double fy = SelectConfig(activeValues, new XmlName("fy"), cy, out percent) / (percent ? 100 : 1);
+            double cx = GetLengthAttribute(activeValues, new XmlName("cx"), 0.5, out percent) / (percent ? 100 : 1);
+            double cy = GetLengthAttribute(activeValues, new XmlName("cy"), 0.5, out percent) / (percent ? 100 : 1);
+            double r = GetLengthAttribute(activeValues, new XmlName("r"), 0.5, out percent) / (percent ? 100 : 1);
+            double fx = GetLengthAttribute(activeValues, new XmlName("fx"), cx, out percent) / (percent ? 100 : 1);
+            double fy = GetLengthAttribute(activeValues, new XmlName("fy"), cy, out percent) / (percent ? 100 : 1);
 
             string gradientUnits;
             if (!activeValues.Attributes.TryGetValue(new XmlName("gradientUnits"), out gradientUnits))
@@ -331,7 +331,7 @@ namespace Mivoza.Pdf.Pcl
                 fy = lastUri.Top + lastUri.Height * fy;
             }
 
-            PdfFunction function = CheckQueue(activeValues);
+            PdfFunction function = CreateStopFunction(activeValues);
             if (function == null)
                 return null;
 
@@ -359,7 +359,7 @@ namespace Mivoza.Pdf.Pcl
         /// Turns the child stop elements of a gradient into a PDF function over the domain 0 to 1
         /// that yields colours. Stops are used in document order and are not sorted.
         /// </summary>
-        private static PdfFunction CheckQueue(XmlNode activeValues)
+        private static PdfFunction CreateStopFunction(XmlNode activeValues)
         {
             PdfFunction function = null;
 
@@ -374,14 +374,14 @@ namespace Mivoza.Pdf.Pcl
 
                 // Each call resets isPercent. A percentage offset is scaled to a fraction, so
                 // "50%" becomes 0.5.
-                double position = (SelectConfig(node, new XmlName("offset"), 0, out isPercent));
+                double position = (GetLengthAttribute(node, new XmlName("offset"), 0, out isPercent));
 
                 if (isPercent)
                     position = position / 100;
 
                 positions.Add(position);
                 // A stop with no stop-color, or with an unrecognised one, is black.
-                PdfColor color = HidePage(node, new XmlName("stop-color"), PdfRgbColor.Black);
+                PdfColor color = GetColorAttribute(node, new XmlName("stop-color"), PdfRgbColor.Black);
                 colors.Add(color);
             }
 
@@ -458,48 +458,48 @@ namespace Mivoza.Pdf.Pcl
         /// fitted to. activePath receives the pen and optionsDisposed the brush, and either may be
         /// null.
         /// </summary>
-        internal static void OrderProcess(XmlNode activeValues, XmlName lastUri, XmlName activeGenerator, PdfVisualRectangle nameCollection, out PdfPen activePath, out PdfBrush optionsDisposed)
+        internal static void GetPenAndBrush(XmlNode activeValues, XmlName lastUri, XmlName activeGenerator, PdfVisualRectangle nameCollection, out PdfPen activePath, out PdfBrush optionsDisposed)
         {
             PdfColor strokeColor = null;
-            string stroke = LoadSolution(activeValues, lastUri);
+            string stroke = GetStyleProperty(activeValues, lastUri);
             // A "url" stroke becomes a gradient pattern, and an unresolvable one gives null, so no
             // pen. Otherwise the default is null, so a missing or "none" stroke also draws
             // nothing.
             if (stroke.StartsWith("url"))
             {
-                strokeColor = OrderDrive(activeValues, lastUri, nameCollection, null);
+                strokeColor = GetGradientColor(activeValues, lastUri, nameCollection, null);
             }
             else
             {
-                strokeColor = ToggleDrive(stroke, null);
+                strokeColor = ParseColor(stroke, null);
             }
 
-            string strokeWidth = LoadSolution(activeValues, new XmlName("stroke-width"));
+            string strokeWidth = GetStyleProperty(activeValues, new XmlName("stroke-width"));
             // Width defaults to 1. Units are converted to points, and a width of 0 suppresses the
             // pen further down.
             double pWidth = 1;
             if (strokeWidth.Length > 0)
             {
-                pWidth = ReplaceDatabase(strokeWidth, pWidth);
+                pWidth = ParseLength(strokeWidth, pWidth);
             }
 
-            string strokeLineCap = LoadSolution(activeValues, new XmlName("stroke-linecap"));
+            string strokeLineCap = GetStyleProperty(activeValues, new XmlName("stroke-linecap"));
             // Defaults are a flat cap and a miter join. Unrecognised keywords keep these defaults.
             PdfLineCap pLineCap = PdfLineCap.Flat;
             if (strokeLineCap.Length > 0)
             {
-                pLineCap = RegisterXmlFile(strokeLineCap, pLineCap);
+                pLineCap = ParseLineCap(strokeLineCap, pLineCap);
             }
 
-            string strokeLineJoin = LoadSolution(activeValues, new XmlName("stroke-linejoin"));
+            string strokeLineJoin = GetStyleProperty(activeValues, new XmlName("stroke-linejoin"));
             PdfLineJoin pLineJoin = PdfLineJoin.Miter;
             if (strokeLineJoin.Length > 0)
             {
-                pLineJoin = InsertActivity(strokeLineJoin, pLineJoin);
+                pLineJoin = ParseLineJoin(strokeLineJoin, pLineJoin);
             }
 
 
-            string strokeDashOffset = LoadSolution(activeValues, new XmlName("stroke-dashoffset"));
+            string strokeDashOffset = GetStyleProperty(activeValues, new XmlName("stroke-dashoffset"));
             double dashOffset = 0;
             if (strokeDashOffset.Length > 0)
             {
@@ -507,7 +507,7 @@ namespace Mivoza.Pdf.Pcl
                 double.TryParse(strokeDashOffset, NumberStyles.Float, CultureInfo.InvariantCulture, out dashOffset);
             }
 
-            string strokeDashArray = LoadSolution(activeValues, new XmlName("stroke-dasharray"));
+            string strokeDashArray = GetStyleProperty(activeValues, new XmlName("stroke-dasharray"));
             double[] dashArray = null;
             if (strokeDashArray.Length > 0)
             {
@@ -532,17 +532,17 @@ namespace Mivoza.Pdf.Pcl
             // Unlike the stroke, the fill defaults to black. Only "none", or a url that resolves
             // to nothing, leaves it null.
             PdfColor fillColor = PdfRgbColor.Black;
-            string fill = LoadSolution(activeValues, activeGenerator);
+            string fill = GetStyleProperty(activeValues, activeGenerator);
             if (fill.StartsWith("url"))
             {
-                fillColor = OrderDrive(activeValues, activeGenerator, nameCollection, null);
+                fillColor = GetGradientColor(activeValues, activeGenerator, nameCollection, null);
             }
             else
             {
-                fillColor = ToggleDrive(fill, PdfRgbColor.Black);
+                fillColor = ParseColor(fill, PdfRgbColor.Black);
             }
 
-            string fillOpacity = LoadSolution(activeValues, new XmlName("fill-opacity"));
+            string fillOpacity = GetStyleProperty(activeValues, new XmlName("fill-opacity"));
 
             double opacity = 1;
             if (fillOpacity.Length > 0)
@@ -575,7 +575,7 @@ namespace Mivoza.Pdf.Pcl
         /// Maps the line cap keyword, and any unlisted keyword, including "butt", returns the
         /// passed default.
         /// </summary>
-        internal static PdfLineCap RegisterXmlFile(string activeValues, PdfLineCap lastUri)
+        internal static PdfLineCap ParseLineCap(string activeValues, PdfLineCap lastUri)
         {
             switch (activeValues)
             {
@@ -596,7 +596,7 @@ namespace Mivoza.Pdf.Pcl
         /// Maps the line join keyword, and any unlisted keyword, including "miter", returns the
         /// passed default.
         /// </summary>
-        internal static PdfLineJoin InsertActivity(string activeValues, PdfLineJoin lastUri)
+        internal static PdfLineJoin ParseLineJoin(string activeValues, PdfLineJoin lastUri)
         {
             switch (activeValues)
             {
@@ -613,10 +613,10 @@ namespace Mivoza.Pdf.Pcl
             return lastUri;
         }
 
-        internal static double ReplaceDatabase(string activeValues, double lastUri)
+        internal static double ParseLength(string activeValues, double lastUri)
         {
             bool percentage = false;
-            return ReplaceDatabase(activeValues, lastUri, out percentage);
+            return ParseLength(activeValues, lastUri, out percentage);
         }
 
         /// <summary>
@@ -625,7 +625,7 @@ namespace Mivoza.Pdf.Pcl
         /// Examples: "2.54cm" gives 72, "10mm" gives about 28.35, "1in" gives 72. pt, px and em
         /// values pass through unchanged.
         /// </summary>
-        internal static double ReplaceDatabase(string activeValues, double lastUri, out bool activeGenerator)
+        internal static double ParseLength(string activeValues, double lastUri, out bool activeGenerator)
         {
             activeGenerator = false;
 
@@ -667,17 +667,17 @@ namespace Mivoza.Pdf.Pcl
             return myNumber * ratio;
         }
 
-        internal static double SelectConfig(XmlNode activeValues, XmlName lastUri, double activeGenerator)
+        internal static double GetLengthAttribute(XmlNode activeValues, XmlName lastUri, double activeGenerator)
         {
             bool unit;
-            return SelectConfig(activeValues, lastUri, activeGenerator, out unit);
+            return GetLengthAttribute(activeValues, lastUri, activeGenerator, out unit);
         }
 
         /// <summary>
         /// The default is used only when the attribute is absent. A present value goes through the
         /// unit parser, and its percent flag is passed back.
         /// </summary>
-        internal static double SelectConfig(XmlNode activeValues, XmlName lastUri, double activeGenerator, out bool nameCollection)
+        internal static double GetLengthAttribute(XmlNode activeValues, XmlName lastUri, double activeGenerator, out bool nameCollection)
         {
             nameCollection = false;
 
@@ -688,7 +688,7 @@ namespace Mivoza.Pdf.Pcl
 
             if (activeValues.Attributes.TryGetValue(lastUri, out uint32Encoding))
             {
-                number = ReplaceDatabase(uint32Encoding, activeGenerator, out nameCollection);
+                number = ParseLength(uint32Encoding, activeGenerator, out nameCollection);
             }
 
             return number;
@@ -698,7 +698,7 @@ namespace Mivoza.Pdf.Pcl
         /// Reads a colour attribute. The default is kept when the attribute is absent or its value
         /// is not recognised.
         /// </summary>
-        internal static PdfColor HidePage(XmlNode activeValues, XmlName lastUri, PdfColor activeGenerator)
+        internal static PdfColor GetColorAttribute(XmlNode activeValues, XmlName lastUri, PdfColor activeGenerator)
         {
             PdfColor color = activeGenerator;
 
@@ -707,7 +707,7 @@ namespace Mivoza.Pdf.Pcl
 
             if (activeValues.Attributes.TryGetValue(lastUri, out hex7))
             {
-                color = ToggleDrive(hex7, color);
+                color = ParseColor(hex7, color);
             }
 
             return color;
@@ -717,7 +717,7 @@ namespace Mivoza.Pdf.Pcl
         /// Parses a colour value. "none" gives null, and an empty or unrecognised value keeps
         /// lastUri. Names are matched case-sensitively after trimming.
         /// </summary>
-        internal static PdfColor ToggleDrive(string activeValues, PdfColor lastUri)
+        internal static PdfColor ParseColor(string activeValues, PdfColor lastUri)
         {
             PdfColor color = lastUri;
 
@@ -1374,7 +1374,7 @@ namespace Mivoza.Pdf.Pcl
         /// Splits an inline style such as "fill:red; stroke:blue" into property/value pairs.
         /// Entries with an empty name are skipped, and a later duplicate overwrites an earlier one.
         /// </summary>
-        internal static Dictionary<string, string> OpenDialog(string activeValues)
+        internal static Dictionary<string, string> ParseStyle(string activeValues)
         {
             Dictionary<string, string> values = new Dictionary<string, string>();
 
@@ -1402,7 +1402,7 @@ namespace Mivoza.Pdf.Pcl
         /// and argument lists, and each operation is applied to the same matrix in the order
         /// written. Unknown names are skipped.
         /// </summary>
-        internal static PdfMatrix CleanStub(XmlNode activeValues, XmlName lastUri)
+        internal static PdfMatrix GetTransform(XmlNode activeValues, XmlName lastUri)
         {
             PdfMatrix matrix = null;
 
@@ -1486,7 +1486,7 @@ namespace Mivoza.Pdf.Pcl
         /// and earlier sources win. The walk stops at the first level that supplies the property,
         /// and "" is returned when none does.
         /// </summary>
-        internal static string LoadSolution(XmlNode activeValues, XmlName lastUri)
+        internal static string GetStyleProperty(XmlNode activeValues, XmlName lastUri)
         {
             string name = "";
             Dictionary<string, string> values = new Dictionary<string, string>();
@@ -1557,7 +1557,7 @@ namespace Mivoza.Pdf.Pcl
 
         // Convert from an endpoint parameterized to a center parameterized arc.
         // http://www.w3.org/TR/SVG/implnote.html#ArcImplementationNotes
-        internal static double[] NavigateTreeNode(PdfPoint activeValues, PdfPoint lastUri, double activeGenerator, double nameCollection, double activePath, bool optionsDisposed, bool nextMessage)
+        internal static double[] ArcEndpointToCenter(PdfPoint activeValues, PdfPoint lastUri, double activeGenerator, double nameCollection, double activePath, bool optionsDisposed, bool nextMessage)
         {
             // Converts an arc given by its endpoints into centre form. activeValues is the start
             // point and lastUri the end point. activeGenerator and nameCollection are the x and y
