@@ -1474,10 +1474,10 @@ namespace Mivoza.Pdf.Core
                     byte[] headerBytes = WinAnsiEncoding.Instance.OrderProcess(objectStreamPairs.ToString());
                     PdfBlockStream streamData = new PdfBlockStream();
                     ZlibCompressor tmpObjectStreamWriter = new ZlibCompressor(streamData);
-                    tmpObjectStreamWriter.NavigateClient(new System.IO.MemoryStream(headerBytes));
+                    tmpObjectStreamWriter.Write(new System.IO.MemoryStream(headerBytes));
                     objectStreamData.Position = 0;
-                    tmpObjectStreamWriter.NavigateClient(objectStreamData);
-                    tmpObjectStreamWriter.OrderDrive();
+                    tmpObjectStreamWriter.Write(objectStreamData);
+                    tmpObjectStreamWriter.Finish();
 
                     stream.InternalStream = streamData;
                     stream[PdfNames.Filter] = PdfNames.FlateDecode;

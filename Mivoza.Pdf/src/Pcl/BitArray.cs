@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Returns a string representation of the bits.
         /// </summary>
-        public string PrintServer()
+        public string ToText()
         {
             StringBuilder result = new StringBuilder(size);
             for (int i = 0; i < size; i++)

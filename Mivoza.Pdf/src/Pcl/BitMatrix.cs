@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Pcl
             return height;
         }
 
-        internal int HidePage()
+        internal int GetDimension()
         {
             return width;
         }
@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Returns a string representation of the matrix.
         /// </summary>
-        public string OrderDrive()
+        public string ToText()
         {
             StringBuilder result = new StringBuilder(height * (width + 1));
 

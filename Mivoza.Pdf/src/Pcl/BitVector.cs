@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Returns a string representation of the bits.
         /// </summary>
-        public string NavigateClient()
+        public string ToText()
         {
             StringBuilder result = new StringBuilder(bitCount);
             for (int i = 0; i < bitCount; i++)

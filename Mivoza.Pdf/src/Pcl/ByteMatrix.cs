@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Returns a string representation of the array.
         /// </summary>
-        public string NavigateClient()
+        public string ToText()
         {
             StringBuilder result = new StringBuilder(2 * width * height + 2);
             for (int y = 0; y < height; ++y)

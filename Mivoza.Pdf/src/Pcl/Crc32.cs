@@ -36,12 +36,12 @@ namespace Mivoza.Pdf.Pcl
             get { return ~(int)crc; }
         }
 
-        internal int OrderProcess(int checkSum, byte input)
+        internal int UpdateChecksum(int checkSum, byte input)
         {
-            return RegisterXmlFile((uint)checkSum, input);
+            return UpdateChecksum((uint)checkSum, input);
         }
 
-        internal int RegisterXmlFile(uint checkSum, byte input)
+        internal int UpdateChecksum(uint checkSum, byte input)
         {
             return (int)table[(checkSum ^ input) & 0xFF] ^ (int)(checkSum >> 8);
         }
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Pcl
             totalLength += length;
         }
 
-        internal void ReplaceDatabase(byte input)
+        internal void Update(byte input)
         {
             if (reversed)
             {
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal void ReplaceDatabase(byte input, int count)
+        internal void Update(byte input, int count)
         {
             while (count-- > 0)
             {
@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal void CleanStub(int checkSum, int length)
+        internal void Combine(int checkSum, int length)
         {
             uint[] even = new uint[32];
             uint[] odd = new uint[32];
@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.Pcl
             crc = ~result;
         }
 
-        internal void LoadSolution()
+        internal void Reset()
         {
             crc = 0xFFFFFFFF;
         }

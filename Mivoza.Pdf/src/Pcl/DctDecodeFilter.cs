@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Pcl
     {
         PdfCosDictionary activeValues;
 
-        bool lastUri;
+        bool cmyk;
 
         bool activeGenerator;
 
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Pcl
             if (this.activeValues != null)
             {
                 this.activeValues.GetStringValue("/ColorSpace", string.Empty);
-                lastUri = IsCmyk(this.activeValues);
+                cmyk = IsCmyk(this.activeValues);
             }
         }
 
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Pcl
         internal void Decode(Stream activeValues, PdfStream lastUri, bool activeGenerator)
         {
             JpegDecoder metafunctionDecoder = new JpegDecoder(activeValues);
-            metafunctionDecoder.Decode(this.lastUri);
+            metafunctionDecoder.Decode(this.cmyk);
 
             metafunctionDecoder.WritePixels(lastUri, activeGenerator);
         }

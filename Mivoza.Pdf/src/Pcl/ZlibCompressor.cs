@@ -8,11 +8,11 @@ namespace Mivoza.Pdf.Pcl
     /// </summary>
     internal class ZlibCompressor
     {
-        private Stream activeValues;
+        private Stream target;
 
-        private byte[] activeGenerator = new byte[16384];
+        private byte[] buffer = new byte[16384];
 
-        private ZlibCodec lastUri;
+        private ZlibCodec codec;
 
         /// <summary>
         /// Initializes a new instance of the transform.
@@ -20,33 +20,33 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="activeValues">Target stream.</param>
         internal ZlibCompressor(Stream activeValues)
         {
-            this.activeValues = activeValues;
+            this.target = activeValues;
             FlateCodecMode activeValue = FlateCodecMode.Compress;
-            lastUri = new ZlibCodec(activeValues, activeValue, FlateCompressionLevel.Level6);
+            codec = new ZlibCodec(activeValues, activeValue, FlateCompressionLevel.Level6);
         }
 
         /// <summary>
         /// Passes the content of a stream through the transform.
         /// </summary>
         /// <param name="activeValues">Source stream.</param>
-        internal void NavigateClient(Stream activeValues)
+        internal void Write(Stream activeValues)
         {
-            int current = activeValues.Read(activeGenerator, 0, activeGenerator.Length);
+            int current = activeValues.Read(buffer, 0, buffer.Length);
             while (current > 0)
             {
-                lastUri.Write(activeGenerator, 0, current);
-                current = activeValues.Read(activeGenerator, 0, activeGenerator.Length);
+                codec.Write(buffer, 0, current);
+                current = activeValues.Read(buffer, 0, buffer.Length);
             }
         }
 
         /// <summary>
         /// Processes data that was previously provided and stops further data processing.
         /// </summary>
-        internal void OrderDrive()
+        internal void Finish()
         {
-            lastUri.Finish();
-            lastUri.Close();
-            activeValues.Position = 0L;
+            codec.Finish();
+            codec.Close();
+            target.Position = 0L;
         }
     }
 }
