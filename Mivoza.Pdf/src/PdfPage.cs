@@ -455,7 +455,7 @@ namespace Mivoza.Pdf
             // SelectConfig holds the next free object number. Each AssignObjectNumber call returns
             // the number after the last one it used, so the loop chains through all objects. For
             // example, starting at 10 with three single-number objects, the loop returns 13.
-            long nextObjectNumber = document.SavePartition.SelectConfig;
+            long nextObjectNumber = document.SavePartition.CurrentStreamPointer;
             foreach (KeyValuePair<IIndirectObject, bool> objectInfo in objects)
             {
                 nextObjectNumber = objectInfo.Key.AssignObjectNumber(document.SavePartition, nextObjectNumber);
@@ -481,7 +481,7 @@ namespace Mivoza.Pdf
             }
             // The next page or save step starts numbering after this page's objects, so numbers
             // are never reused within one save.
-            document.SavePartition.SelectConfig = nextObjectNumber;
+            document.SavePartition.CurrentStreamPointer = nextObjectNumber;
 
             // Once the page is written, its annotations, fields and both graphics layers are
             // dropped. Any later use of Annotations, Fields or Graphics on this page sees null.
@@ -545,7 +545,7 @@ namespace Mivoza.Pdf
 
             // Numbering uses the same two passes as Save: reserve every number first, then write.
             // This keeps cross-references among the image objects consistent.
-            long nextObjectNumber = document.SavePartition.SelectConfig;
+            long nextObjectNumber = document.SavePartition.CurrentStreamPointer;
             int i;
             for (i = 0; i < orphanObjects.Count; i++)
             {
@@ -557,7 +557,7 @@ namespace Mivoza.Pdf
             {
                 orphanObjects[i].Write(document.SavePartition, orphanObjects[i].Number);
             }
-            document.SavePartition.SelectConfig = nextObjectNumber;
+            document.SavePartition.CurrentStreamPointer = nextObjectNumber;
 
             // InternalStream is cleared after writing so that the image data is released. A stream
             // whose data has been cleared should not be written again.
@@ -583,7 +583,7 @@ namespace Mivoza.Pdf
 
             // Only content streams that have a /Filter entry are numbered and written here.
             // Streams without a filter are left for the normal save path.
-            long nextObjectNumber = document.SavePartition.SelectConfig;
+            long nextObjectNumber = document.SavePartition.CurrentStreamPointer;
             // Contents is assumed to be an array here; both constructors and CreateLayerGraphics make it
             // one. If it is missing or is a single stream, graphicsArray is null and the loop
             // throws.
@@ -607,7 +607,7 @@ namespace Mivoza.Pdf
                     pdfStream.InternalStream = null;
                 }
             }
-            document.SavePartition.SelectConfig = nextObjectNumber;
+            document.SavePartition.CurrentStreamPointer = nextObjectNumber;
         }
 
         /// <summary>

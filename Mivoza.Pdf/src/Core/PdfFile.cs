@@ -882,7 +882,7 @@ namespace Mivoza.Pdf.Core
             SaveContext indexer = new SaveContext(random.Next(), stream, effectiveHandler, false);
 
             long objectNumber = 1;
-            indexer.SelectConfig = objectNumber;
+            indexer.CurrentStreamPointer = objectNumber;
 
             // Numbers are assigned in a fixed order, starting at 1: Info first, then Encrypt, then
             // everything reachable from the catalog. All numbers must be assigned before any
@@ -908,7 +908,7 @@ namespace Mivoza.Pdf.Core
             // One offset slot is kept per object number from SelectConfig through objectNumber
             // inclusive. In the object-stream path the last slot later holds the xref stream
             // offset.
-            indexer.ObjectOffsets = new long[objectNumber - indexer.SelectConfig + 1];
+            indexer.ObjectOffsets = new long[objectNumber - indexer.CurrentStreamPointer + 1];
 
 
             if (info != null)
@@ -960,7 +960,7 @@ namespace Mivoza.Pdf.Core
                 // Object numbers used by object streams were consumed by CreateObjectStreams, so
                 // the writer's counter is moved forward before the xref stream takes its number.
                 indexer.ResizeObjectOffsets(objectNumber);
-                indexer.SelectConfig = objectNumber;
+                indexer.CurrentStreamPointer = objectNumber;
 
                 // Write all stream objects
                 for (int i = 0; i < streamObjects.Count; i++)
@@ -1100,14 +1100,14 @@ namespace Mivoza.Pdf.Core
 
             PdfCosDictionaryContainer rootPages = this.catalog[PdfNames.Pages] as PdfCosDictionaryContainer;
             objectNumber = rootPages.ReplaceOptions(indexer, objectNumber);
-            indexer.SelectConfig = objectNumber;
+            indexer.CurrentStreamPointer = objectNumber;
 
             return indexer;
         }
 
         internal void ChangeDatabase(SaveContext writer, byte[] fileId)
         {
-            long objectNumber = writer.SelectConfig;
+            long objectNumber = writer.CurrentStreamPointer;
 
             if (info != null)
             {
@@ -1189,7 +1189,7 @@ namespace Mivoza.Pdf.Core
             handler = handler ?? new NullSecurityHandler();
             SaveContext indexer = new SaveContext(random.Next(), stream, handler, true);
 
-            indexer.SelectConfig = objectNumber;
+            indexer.CurrentStreamPointer = objectNumber;
 
             if (info != null)
             {
@@ -1203,7 +1203,7 @@ namespace Mivoza.Pdf.Core
                 objectNumber = objectId.Key.AssignObjectNumber(indexer, objectNumber);
             }
 
-            indexer.SelectConfig = objectNumber;
+            indexer.CurrentStreamPointer = objectNumber;
 
             // An extra slot is added for sources that use cross-reference streams.
             // CreateIncrementalXrefStream reads the entry before this last one to size its fields.
@@ -1346,7 +1346,7 @@ namespace Mivoza.Pdf.Core
             // create Cross Reference Stream dictionary object
             PdfCosStream streamObject = new PdfCosStream();
 
-            writer.SelectConfig = streamObject.ReplaceOptions(writer, writer.SelectConfig);
+            writer.CurrentStreamPointer = streamObject.ReplaceOptions(writer, writer.CurrentStreamPointer);
             streamObject.InternalStream = StreamFilters.FlateEncode(streamData);
             streamObject[PdfNames.Filter] = PdfNames.FlateDecode;
             streamObject[PdfNames.Type] = PdfNames.XRef;
@@ -1412,7 +1412,7 @@ namespace Mivoza.Pdf.Core
 
             PdfCosStream streamObject = new PdfCosStream();
 
-            writer.SelectConfig = streamObject.ReplaceOptions(writer, writer.SelectConfig);
+            writer.CurrentStreamPointer = streamObject.ReplaceOptions(writer, writer.CurrentStreamPointer);
             streamObject.InternalStream = StreamFilters.FlateEncode(streamData);
             streamObject[PdfNames.Filter] = PdfNames.FlateDecode;
             streamObject[PdfNames.Type] = PdfNames.XRef;

@@ -435,7 +435,7 @@ namespace Mivoza.Pdf.Graphics
             }
             else
             {
-                return standardEncoding.ReplaceOptions(unicode);
+                return standardEncoding.GetFixedWidth(unicode);
             }
 
         }

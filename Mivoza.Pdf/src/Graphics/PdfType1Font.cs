@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Graphics
 			if (fontStream != null)
 			{
 				int[] length = new int[3];
-				var typeFontStream = PfbReader.Build(fontStream, out length);
+				var typeFontStream = PfbReader.ReadSegments(fontStream, out length);
 				var fontFileStream = new PdfCosStream();
 				fontFileStream.InternalStream = StreamFilters.FlateEncode(typeFontStream);
 				typeFontStream.Dispose();

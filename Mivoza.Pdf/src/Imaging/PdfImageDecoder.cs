@@ -354,7 +354,7 @@ namespace Mivoza.Pdf.Imaging
                         {
                             LzwDecoder decoder = new LzwDecoder(filterDecodeParms[i] as PdfCosDictionary);
                             decoder.Reset();
-                            decoder.InsertActivity(input, output);
+                            decoder.DecodeData(input, output);
 
                             break;
                         }

@@ -89,12 +89,12 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Decodes the input from its position into the output.
         /// </summary>
-        internal void InsertActivity(Stream input, PdfBlockStream output)
+        internal void DecodeData(Stream input, PdfBlockStream output)
         {
             this.Decode(input, output);
         }
 
-        internal PdfBlockStream InsertActivity(MemoryStream input)
+        internal PdfBlockStream DecodeData(MemoryStream input)
         {
             PdfBlockStream output = new PdfBlockStream();
             this.Decode(input, output);

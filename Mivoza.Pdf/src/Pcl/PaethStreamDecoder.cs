@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.Pcl {
         private PaethPredictorDecoder paethDecoder;
 
         /// <summary>
-        /// With differences present they are fed through SplitPage once, priming the encoder state
+        /// With differences present they are fed through Decode once, priming the encoder state
         /// before real data arrives.
         /// </summary>
         public PaethStreamDecoder (bool hasDifferences, byte[] data, byte[] differences) {
@@ -13,19 +13,19 @@ namespace Mivoza.Pdf.Pcl {
             this.paethDecoder.Start (hasDifferences, differences, data);
 
             if (hasDifferences) {
-            this.SplitPage (differences, 0, differences.Length);
+            this.Decode (differences, 0, differences.Length);
             }
         }
 
-        internal byte[] SplitPage (byte[] data) {
-            return this.SplitPage (data, 0, data.Length);
+        internal byte[] Decode (byte[] data) {
+            return this.Decode (data, 0, data.Length);
         }
 
         /// <summary>
         /// Result stays null when the encoder reports no output for this count, and that null is
         /// still passed on and returned.
         /// </summary>
-        internal byte[] SplitPage (byte[] data, int index, int count) {
+        internal byte[] Decode (byte[] data, int index, int count) {
             int length = this.paethDecoder.GetOutputLength (count);
 
             byte[] result = null;
@@ -43,10 +43,10 @@ namespace Mivoza.Pdf.Pcl {
         }
 
         /// <summary>
-        /// Allocates the size reported by InsertClient(0), then trims to the byte count actually
+        /// Allocates the size reported by GetFinalOutputLength(0), then trims to the byte count actually
         /// written.
         /// </summary>
-        internal byte[] PrintServer () {
+        internal byte[] DecodeFinal () {
             int length = paethDecoder.GetFinalOutputLength (0);
             byte[] encodedData = new byte[length];
 
@@ -65,19 +65,19 @@ namespace Mivoza.Pdf.Pcl {
         }
 
         /// <summary>
-        /// Output is the processed input followed by the final bytes from PrintServer; any
-        /// exception from PrintServer is passed on to the caller.
+        /// Output is the processed input followed by the final bytes from DecodeFinal; any
+        /// exception from DecodeFinal is passed on to the caller.
         /// </summary>
-        internal byte[] NavigateClient (byte[] data) {
+        internal byte[] DecodeAll (byte[] data) {
             using (MemoryStream resultStream = new MemoryStream ()) {
-                byte[] differences = this.SplitPage (data, 0, data.Length);
+                byte[] differences = this.Decode (data, 0, data.Length);
 
                 if (differences != null && differences.Length > 0) {
                     resultStream.Write (differences, 0, differences.Length);
                 }
 
                 try {
-                    byte[] encodedData = this.PrintServer ();
+                    byte[] encodedData = this.DecodeFinal ();
 
                     resultStream.Write (encodedData, 0, encodedData.Length);
                 }

@@ -1269,7 +1269,7 @@ namespace Mivoza.Pdf.Pcl
         {
             byte[] xref = new byte[] { (byte)'x', (byte)'r', (byte)'e', (byte)'f' };
 
-            m_pdfStreamReader.NavigateTreeNode(programBuffer);
+            m_pdfStreamReader.ReadLine(programBuffer);
             if (PdfSyntaxHelper.IndexOf(programBuffer, 0, xref) == -1)
             {
                 return false;

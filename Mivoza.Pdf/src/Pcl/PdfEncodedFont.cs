@@ -64,14 +64,14 @@ namespace Mivoza.Pdf.Pcl
 
         internal override double GetCharWidth(char ch)
         {
-            return ReplaceOptions(ch);
+            return GetFixedWidth(ch);
         }
 
         /// <summary>
         /// Fixed metrics: codes below 256 are half width (500 units) and all others are full width
         /// (1000), matching DW 1000.
         /// </summary>
-        internal double ReplaceOptions(char ch)
+        internal double GetFixedWidth(char ch)
         {
             if (ch < 256)
                 return 500.0;

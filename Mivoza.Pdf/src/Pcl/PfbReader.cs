@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.Pcl
 {
     internal class PfbReader
     {
-        internal static PdfBlockStream Build(Stream stream, out int[] segmentLengths)
+        internal static PdfBlockStream ReadSegments(Stream stream, out int[] segmentLengths)
         {
             int streamLength = (int)stream.Length;
             int length = 0;

@@ -15,10 +15,10 @@ namespace Mivoza.Pdf.Pcl
 
         internal static string Process(string text)
         {
-            return Build(text);
+            return Prepare(text);
         }
 
-        internal static string Build(string text)
+        internal static string Prepare(string text)
         {
             if (text == null)
             {

@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Pcl {
             set { this.streamObjectsLengths = value; }
         }
 
-        internal long SelectConfig {
+        internal long CurrentStreamPointer {
             get { return this.currentStreamPointer; }
             set { this.currentStreamPointer = value; }
         }

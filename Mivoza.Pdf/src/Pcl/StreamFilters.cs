@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Pcl
                         lzwdecode.Reset();
                         try
                         {
-                            lzwdecode.InsertActivity(source, target);
+                            lzwdecode.DecodeData(source, target);
                         }
                         catch
                         {

@@ -608,7 +608,7 @@ namespace Mivoza.Pdf.Pcl
 						for (int i = 0; i < _data.Count; i++)
 						{
 							lzwDecoder.SetParameters(null, false);
-							PdfBlockStream imageData = lzwDecoder.InsertActivity(new System.IO.MemoryStream(_data[i]));
+							PdfBlockStream imageData = lzwDecoder.DecodeData(new System.IO.MemoryStream(_data[i]));
 							if (predictor == 2)
 							{
 								PdfBlockStream predictedData = new PdfBlockStream();
@@ -984,7 +984,7 @@ namespace Mivoza.Pdf.Pcl
 					ms.Position = 0;
 					outdat.Position = 0;
 					lzwDecoder.ClearTable();
-					lzwDecoder.InsertActivity(ms, outdat);
+					lzwDecoder.DecodeData(ms, outdat);
 					byte[] decodedData = outdat.Buffer;
 					long decodedLength = outdat.Position;
 
@@ -1208,7 +1208,7 @@ namespace Mivoza.Pdf.Pcl
 				{
 					ms.Position = 0;
 					outdat.Position = 0;
-					lzwDecoder.InsertActivity(ms, outdat);
+					lzwDecoder.DecodeData(ms, outdat);
 					byte[] decodedData = outdat.Buffer;
 					long decodedLength = outdat.Position;
 

@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Pcl
         /// Reads the rest of the current line, its end of line included (CR, LF or CR LF), into
         /// the start of the buffer and ends it with a zero byte.
         /// </summary>
-        internal void NavigateTreeNode(byte[] buffer)
+        internal void ReadLine(byte[] buffer)
         {
             int count = 0;
             int value = this.ReadByte();

@@ -573,7 +573,7 @@ namespace Mivoza.Pdf.Core.Security
         Array.Copy(userValue, 40, keySalt, 0, 8);
 
         string saslString = this.userPassword ?? String.Empty;
-        string saslPreparedString = SaslPrep.Build(saslString);
+        string saslPreparedString = SaslPrep.Prepare(saslString);
         byte[] passwordBytes = Encoding.UTF8.GetBytes(saslPreparedString);
 
         const int maxPasswordBytesCount = 127;
@@ -641,7 +641,7 @@ namespace Mivoza.Pdf.Core.Security
         Array.Copy(ownerValue, 40, keySalt, 0, 8);
 
         string saslString = this.ownerPassword ?? String.Empty;
-        string saslPreparedString = SaslPrep.Build(saslString);
+        string saslPreparedString = SaslPrep.Prepare(saslString);
         byte[] passwordBytes = Encoding.UTF8.GetBytes(saslPreparedString);
         const int maxPasswordBytesCount = 127;
 
