@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Pcl
 			lastOperator = op;
 		}
 
-		protected internal override void OpenToolbox (PdfGraphicsState state, TextParserContext viewContext, PdfCosString text, PdfContentStreamOperatorType operatorType)
+		protected internal override void HandleTextOperator (PdfGraphicsState state, TextParserContext viewContext, PdfCosString text, PdfContentStreamOperatorType operatorType)
 		{
 			// A null result means no glyph was covered, so the original operator bytes are copied
 			// unchanged.
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Pcl
 				if (viewContext.FontMetrics.ContainsKey (state.FontDictionary))
 				{
 					PdfFontMetrics metrics = viewContext.FontMetrics[state.FontDictionary];
-					DisableControl (fragment, state, metrics, null);
+					FillGlyphPositions (fragment, state, metrics, null);
 
 					for (int i = fragment.Glyphs.Count - 1; i >= 0; i--)
 					{

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Text fragments extracted so far.
         /// </summary>
-        protected List<PdfTextFragment> sessionDisposed;
+        protected List<PdfTextFragment> fragments;
 
         private PdfContentStreamOperatorType lastOperator;
 
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         public TextFragmentParser()
         {
-            sessionDisposed = new List<PdfTextFragment>();
+            fragments = new List<PdfTextFragment>();
             // Any operator other than the text ones serves as a neutral starting value.
             lastOperator = PdfContentStreamOperatorType.Stroke;
             activeForms = new List<object>();
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Pcl
         internal TextFragmentParser(PdfGraphicsState state)
             : base(state)
         {
-            sessionDisposed = new List<PdfTextFragment>();
+            fragments = new List<PdfTextFragment>();
             lastOperator = PdfContentStreamOperatorType.Stroke;
             activeForms = new List<object>();
         }
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Pcl
         {
             get
             {
-                return sessionDisposed;
+                return fragments;
             }
         }
 
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Pcl
                         // keeping content-stream order.
                         for (var i = 0; i < pdfContentParser.Fragments.Count; i++)
                         {
-                            sessionDisposed.Add(pdfContentParser.Fragments[i]);
+                            fragments.Add(pdfContentParser.Fragments[i]);
                         }
                     }
                 }
@@ -232,7 +232,7 @@ namespace Mivoza.Pdf.Pcl
             else if (op == PdfContentStreamOperatorType.ShowText)
             {
                 var str = objectOperands[0] as PdfCosString;
-                OpenToolbox(gs, context as TextParserContext, str, op);
+                HandleTextOperator(gs, context as TextParserContext, str, op);
             }
             else if (op == PdfContentStreamOperatorType.ShowText3)
             {
@@ -240,7 +240,7 @@ namespace Mivoza.Pdf.Pcl
                 HandleMoveStartNextTextLine(gs);
 
                 var str = objectOperands[0] as PdfCosString;
-                OpenToolbox(gs, context as TextParserContext, str, op);
+                HandleTextOperator(gs, context as TextParserContext, str, op);
             }
             else if (op == PdfContentStreamOperatorType.ShowText4)
             {
@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.Pcl
                 HandleMoveStartNextTextLine(gs);
 
                 var str = objectOperands[0] as PdfCosString;
-                OpenToolbox(gs, context as TextParserContext, str, op);
+                HandleTextOperator(gs, context as TextParserContext, str, op);
             }
             else if (op == PdfContentStreamOperatorType.ShowText2)
             {
@@ -277,7 +277,7 @@ namespace Mivoza.Pdf.Pcl
                             for (var j = 0; j < probe.Count; j++)
                             {
                                 // GlyphCorners[0].X temporarily carries the summed TJ kerning
-                                // before this string. DisableControl reads it as an offset and
+                                // before this string. FillGlyphPositions reads it as an offset and
                                 // then overwrites it with a real position.
                                 probe[j].GlyphCorners[0].X = x;
                             }
@@ -313,18 +313,18 @@ namespace Mivoza.Pdf.Pcl
                     ti.RegisterXmlFile = gs.FontDictionary;
                     ti.Glyphs = new PdfTextGlyphCollection(glyphs);
 
-                    sessionDisposed.Add(ti);
+                    fragments.Add(ti);
 
-                    HidePackage(ti, gs);
+                    HandleFragment(ti, gs);
 
                     if (rt.FontMetrics.ContainsKey(gs.FontDictionary))
                     {
                         var font = rt.FontMetrics[(PdfCosDictionary)gs.FontDictionary];
 
-                        DisableControl(ti, gs, font, rt.ExtractionOptions);
+                        FillGlyphPositions(ti, gs, font, rt.ExtractionOptions);
                     }
 
-                    // Trailing kerning is not covered by the glyph advance in DisableControl, so
+                    // Trailing kerning is not covered by the glyph advance in FillGlyphPositions, so
                     // it is applied to Tlm here. A positive number moves the pen left by number /
                     // 1000 of the font size.
                     if (xm != 0)
@@ -344,7 +344,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="parserContext">Context of parser</param>
         /// <param name="text">Text to show</param>
         /// <param name="operatorType">Type of text show operator</param>
-        protected internal virtual void OpenToolbox(PdfGraphicsState state, TextParserContext parserContext, PdfCosString text, PdfContentStreamOperatorType operatorType)
+        protected internal virtual void HandleTextOperator(PdfGraphicsState state, TextParserContext parserContext, PdfCosString text, PdfContentStreamOperatorType operatorType)
         {
             var arr = text.BinaryValue;
 
@@ -368,15 +368,15 @@ namespace Mivoza.Pdf.Pcl
                 ti.RegisterXmlFile = state.FontDictionary;
                 ti.Glyphs = new PdfTextGlyphCollection(glyphs);
 
-                sessionDisposed.Add(ti);
+                fragments.Add(ti);
 
-                HidePackage(ti, state);
+                HandleFragment(ti, state);
 
                 if (parserContext.FontMetrics.ContainsKey(state.FontDictionary))
                 {
                     var font = parserContext.FontMetrics[state.FontDictionary];
 
-                    DisableControl(ti, state, font, parserContext.ExtractionOptions);
+                    FillGlyphPositions(ti, state, font, parserContext.ExtractionOptions);
                 }
             }
         }
@@ -388,7 +388,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="fragment">PdfTextFragment object to handle.</param>
         /// <param name="state">Graphics state of parser.</param>
-        protected virtual void HidePackage(PdfTextFragment fragment, PdfGraphicsState state)
+        protected virtual void HandleFragment(PdfTextFragment fragment, PdfGraphicsState state)
         {
         }
 
@@ -399,7 +399,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="state">Graphics state</param>
         /// <param name="fontMetrics">Current font metrics</param>
         /// <param name="options">Text extraction options</param>
-        protected void DisableControl(PdfTextFragment fragment, PdfGraphicsState state, PdfFontMetrics fontMetrics, PdfTextExtractionOptions options)
+        protected void FillGlyphPositions(PdfTextFragment fragment, PdfGraphicsState state, PdfFontMetrics fontMetrics, PdfTextExtractionOptions options)
         {
             var gs = fragment.Glyphs;
 
@@ -696,7 +696,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="fragment">Text to show.</param>
         /// <param name="state">Graphics state of parser.</param>
-        protected override void HidePackage(PdfTextFragment fragment, PdfGraphicsState state)
+        protected override void HandleFragment(PdfTextFragment fragment, PdfGraphicsState state)
         {
             if (state.TextRenderingMode == PdfTextRenderingMode.FillText ||
                 state.TextRenderingMode == PdfTextRenderingMode.FillAndClipText ||
