@@ -222,9 +222,9 @@ namespace Mivoza.Pdf.Pcl
 					List<int> ranges = new List<int> ();
 					for (int i = 0; i < glyphs.Count; i++)
 					{
-						for (int j = 0; j < redactionContext.CleanStub.Count; j++)
+						for (int j = 0; j < redactionContext.Rectangles.Count; j++)
 						{
-							if ((redactionContext.LoadSolution[j] & PdfContentRedactType.Text) != 0 && ContentStreamWriter.IsRectangleVisible (redactionContext.CleanStub[j], glyphs[i].GlyphCorners))
+							if ((redactionContext.RedactTypes[j] & PdfContentRedactType.Text) != 0 && ContentStreamWriter.IsRectangleVisible (redactionContext.Rectangles[j], glyphs[i].GlyphCorners))
 							{
 								if (ranges.Count == 0)
 								{
@@ -336,11 +336,11 @@ namespace Mivoza.Pdf.Pcl
 			state.CTM.TransformPoints (unitSquare);
 
 			PdfVisualImage imageData = null;
-			for (int i = 0; i < redactionContext.CleanStub.Count; i++)
+			for (int i = 0; i < redactionContext.Rectangles.Count; i++)
 			{
-				if ((redactionContext.LoadSolution[i] & PdfContentRedactType.Image) != 0)
+				if ((redactionContext.RedactTypes[i] & PdfContentRedactType.Image) != 0)
 				{
-					PdfPoint[] polyPoints = redactionContext.CleanStub[i].OrderDrive (unitSquare);
+					PdfPoint[] polyPoints = redactionContext.Rectangles[i].OrderDrive (unitSquare);
 
 					if (polyPoints != null && polyPoints.Length > 0)
 					{
@@ -635,8 +635,8 @@ namespace Mivoza.Pdf.Pcl
 			RedactionContext newpagecontext = new RedactionContext (form);
 			// The form is filtered with the same rectangles and types as the page, using its own
 			// resources.
-			newpagecontext.CleanStub.AddRange (redactionContext.CleanStub);
-			newpagecontext.LoadSolution.AddRange (redactionContext.LoadSolution);
+			newpagecontext.Rectangles.AddRange (redactionContext.Rectangles);
+			newpagecontext.RedactTypes.AddRange (redactionContext.RedactTypes);
 			contentFilter.Context = newpagecontext;
 			contentFilter.OutputStream = new PdfBlockStream ();
 			contentFilter.ParseContent (form.DecodedStream, true, true);

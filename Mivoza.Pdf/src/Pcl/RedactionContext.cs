@@ -10,8 +10,8 @@ using Mivoza.Pdf.Graphics.Operators;
 namespace Mivoza.Pdf.Pcl
 {
 	/// <summary>
-	/// Context for redacting one content stream. Entry i of CleanStub is a rectangle and entry i of
-	/// LoadSolution is the content kinds it removes, so both lists must stay the same length.
+	/// Context for redacting one content stream. Entry i of Rectangles is a rectangle and entry i of
+	/// RedactTypes is the content kinds it removes, so both lists must stay the same length.
 	/// </summary>
 	internal class RedactionContext: TextParserContext
 	{
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Pcl
 			redactTypes = new List<PdfContentRedactType> ();
 		}
 
-		internal List<PdfStandardRectangle> CleanStub
+		internal List<PdfStandardRectangle> Rectangles
 		{
 			get
 			{
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal List<PdfContentRedactType> LoadSolution
+		internal List<PdfContentRedactType> RedactTypes
 		{
 			get
 			{

@@ -222,8 +222,8 @@ namespace Mivoza.Pdf.Redaction
             {
                 RedactionContentWriter redactor = new RedactionContentWriter();
                 RedactionContext contentFilter = new RedactionContext(m_page.ContentStreamContainer);
-                contentFilter.CleanStub.AddRange(redactionAreas);
-                contentFilter.LoadSolution.AddRange(contentRedactTypes);
+                contentFilter.Rectangles.AddRange(redactionAreas);
+                contentFilter.RedactTypes.AddRange(contentRedactTypes);
                 redactor.Context = contentFilter;
 
                 // Get all page content and merge it into single stream.
