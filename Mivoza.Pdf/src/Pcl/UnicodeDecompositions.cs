@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Pcl
     /// </summary>
     internal static class UnicodeDecompositions
     {
-        internal static readonly string[] activeValues = new string[]
+        internal static readonly string[] Decompositions = new string[]
         {
             "\u0041\u0300", "\u0041\u0301", "\u0041\u0302", "\u0041\u0303", "\u0041\u0308", "\u0041\u030A", "\u0043\u0327", "\u0045\u0300",
             "\u0045\u0301", "\u0045\u0302", "\u0045\u0308", "\u0049\u0300", "\u0049\u0301", "\u0049\u0302", "\u0049\u0308", "\u004E\u0303",

@@ -5,8 +5,8 @@ namespace Mivoza.Pdf.Pcl
 	internal class UnicodeNormalizer
 	{
 
-		private static readonly int ServiceValue = 588;
-		private const int LocalizationRange = 44032;
+		private static readonly int VowelTrailingCount = 588;
+		private const int SyllableBase = 44032;
 		internal static string Normalize(string InputString)
 		{
 			// Korean syllables split arithmetically; other characters use the decomposition table.
@@ -16,15 +16,15 @@ namespace Mivoza.Pdf.Pcl
 			{
 				char C = InputString[I];
 
-				// Only code points below 55204 are real syllables; OpenDialog returns any others
+				// Only code points below 55204 are real syllables; DecomposeSyllable returns any others
 				// in this range unchanged.
-				if (C >= LocalizationRange && C <= 55215)
+				if (C >= SyllableBase && C <= 55215)
 				{
-					OutputString.Append(OpenDialog(C));
+					OutputString.Append(DecomposeSyllable(C));
 				}
 				else
 				{
-					int Pos = InsertActivity(C);
+					int Pos = FindDecomposition(C);
 
 					if (Pos == -1)
 					{
@@ -32,14 +32,14 @@ namespace Mivoza.Pdf.Pcl
 					}
 					else
 					{
-						OutputString.Append(UnicodeDecompositions.activeValues[Pos]);
+						OutputString.Append(UnicodeDecompositions.Decompositions[Pos]);
 					}
 				}
 			}
 
 			// Marks must be in canonical order before composing, because the blocking test below
 			// compares neighbouring classes.
-			SelectConfig(OutputString);
+			ReorderMarks(OutputString);
 
 			// last is the index of the most recent starter, meaning class 0, that later characters
 			// may combine with.
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Pcl
 			int last = 0;
 			for (int I = 0; I < OutputString.Length; I++)
 			{
-				int order1 = ReplaceDatabase(OutputString[I]);
+				int order1 = GetCombiningClass(OutputString[I]);
 				if (I > 0)
 				{
 					// A mark is blocked when the previous mark has the same nonzero class. Class 0
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Pcl
 					{
 						char E = OutputString[last];
 						char V = OutputString[I];
-						int com = ToggleDrive(E, V);
+						int com = Compose(E, V);
 						if (com != -1)
 						{
 							OutputString[last] = (char)com;
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Pcl
 							}
 							else
 							{
-								order = ReplaceDatabase(OutputString[I - 1]);
+								order = GetCombiningClass(OutputString[I - 1]);
 							}
 							continue;
 						}
@@ -92,14 +92,14 @@ namespace Mivoza.Pdf.Pcl
 		/// <summary>
 		/// 19 leading consonants times 588 gives 11172 precomposed syllables.
 		/// </summary>
-		private static readonly int SelectCategory = ActivePath * ServiceValue;
-		private const int LastUri = 4352;
-		private const int ActiveGenerator = 4449;
-		private const int NameCollection = 4519;
-		private const int ActivePath = 19;
-		private const int OptionsDisposed = 21;
-		private const int NextMessage = 28;
-		private static int InsertActivity(char InputByte)
+		private static readonly int SyllableCount = LeadingCount * VowelTrailingCount;
+		private const int LeadingBase = 4352;
+		private const int VowelBase = 4449;
+		private const int TrailingBase = 4519;
+		private const int LeadingCount = 19;
+		private const int VowelCount = 21;
+		private const int TrailingCount = 28;
+		private static int FindDecomposition(char InputByte)
 		{
 			// Binary search over pairs of code and index. Keys must be sorted ascending. Returns
 			// -1 when absent.
@@ -133,24 +133,24 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		private static int ReplaceDatabase(char InputByte)
+		private static int GetCombiningClass(char InputByte)
 		{
 			// Two-level lookup: the high byte picks a page, the low byte picks the class. A page
 			// of -1 means class 0 for the whole page.
 			int Parent = InputByte >> 8;
 			int LastParent = InputByte & 255;
 
-			int Value = CombiningClasses.lastUri[Parent];
+			int Value = CombiningClasses.IndexRows[Parent];
 
 			if (Value > -1)
 			{
-				return CombiningClasses.activeValues[Value, LastParent];
+				return CombiningClasses.Classes[Value, LastParent];
 			}
 
 			return 0;
 		}
 
-		private static void SelectConfig(System.Text.StringBuilder InputString)
+		private static void ReorderMarks(System.Text.StringBuilder InputString)
 		{
 			bool Sorted = false;
 			while (!Sorted)
@@ -159,12 +159,12 @@ namespace Mivoza.Pdf.Pcl
 				int num = 0;
 				if (InputString.Length > 0)
 				{
-					num = ReplaceDatabase(InputString[0]);
+					num = GetCombiningClass(InputString[0]);
 				}
 
 				for (int I = 0; I < InputString.Length - 1; I++)
 				{
-					int num1 = ReplaceDatabase(InputString[I + 1]);
+					int num1 = GetCombiningClass(InputString[I + 1]);
 					// Class 0 characters never move. They act as barriers between runs of marks.
 					if (!(num1 == 0 || (int)num <= num1))
 					{
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Pcl
 								break;
 							}
 
-							if (ReplaceDatabase(InputString[z - 1]) <= num1)
+							if (GetCombiningClass(InputString[z - 1]) <= num1)
 							{
 								break;
 							}
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		private static int HidePage(char InputByte)
+		private static int GetCompositionIndex(char InputByte)
 		{
 			int Parent = InputByte >> 8;
 
@@ -217,14 +217,14 @@ namespace Mivoza.Pdf.Pcl
 			return Value;
 		}
 
-		private static int ToggleDrive(char E, char V)
+		private static int Compose(char E, char V)
 		{
-			int com = CleanStub(E, V);
+			int com = ComposeJamo(E, V);
 			if (com != -1)
 			{
 				return com;
 			}
-			int Pos = HidePage(E);
+			int Pos = GetCompositionIndex(E);
 			if (Pos >= CompositionPairs.FirstSingleStarter && Pos < CompositionPairs.FirstSingleEnder)
 			{
 				if (V == CompositionPairs.SingleStarterPairs[Pos - CompositionPairs.FirstSingleStarter, 0])
@@ -236,7 +236,7 @@ namespace Mivoza.Pdf.Pcl
 					return -1;
 				}
 			}
-			int Pos1 = HidePage(V);
+			int Pos1 = GetCompositionIndex(V);
 			if (Pos1 >= CompositionPairs.FirstSingleEnder)
 			{
 				if (E == CompositionPairs.SingleEnderPairs[Pos1 - CompositionPairs.FirstSingleEnder, 0])
@@ -267,11 +267,11 @@ namespace Mivoza.Pdf.Pcl
 			return -1;
 		}
 
-		private static string OpenDialog(char TheBuffer)
+		private static string DecomposeSyllable(char TheBuffer)
 		{
-			int TheData = (int)TheBuffer - LocalizationRange;
+			int TheData = (int)TheBuffer - SyllableBase;
 
-			if (TheData < 0 || TheData >= SelectCategory)
+			if (TheData < 0 || TheData >= SyllableCount)
 			{ // outside of Hangul syllables
 				return TheBuffer.ToString();
 			}
@@ -279,40 +279,40 @@ namespace Mivoza.Pdf.Pcl
 			System.Text.StringBuilder buffer = new System.Text.StringBuilder();
 
 			// Example: 44032 + 1 gives TheData 1, which decomposes to 4352, 4449 and 4520.
-			int Field1 = LastUri + TheData / ServiceValue;
-			int Field2 = ActiveGenerator + (TheData % ServiceValue) / NextMessage;
-			int Field3 = NameCollection + (TheData % NextMessage);
+			int Field1 = LeadingBase + TheData / VowelTrailingCount;
+			int Field2 = VowelBase + (TheData % VowelTrailingCount) / TrailingCount;
+			int Field3 = TrailingBase + (TheData % TrailingCount);
 
 
 			buffer.Append((char)Field1);
 			buffer.Append((char)Field2);
 			// A trailing index of 0 means no final consonant, so only two jamo are emitted.
-			if (Field3 != NameCollection)
+			if (Field3 != TrailingBase)
 			{
 				buffer.Append((char)Field3);
 			}
 
 			return buffer.ToString();
 		}
-		private static int CleanStub(char InputByte, char Type)
+		private static int ComposeJamo(char InputByte, char Type)
 		{
-			int ch = (int)(InputByte - LastUri);
-			if (0 <= ch && ch < ActivePath)
+			int ch = (int)(InputByte - LeadingBase);
+			if (0 <= ch && ch < LeadingCount)
 			{
-				int cr = Type - ActiveGenerator;
-				if (0 <= cr && cr < OptionsDisposed)
+				int cr = Type - VowelBase;
+				if (0 <= cr && cr < VowelCount)
 				{
 					// Leading plus vowel form a syllable with no final. Example: 4352 and 4449
 					// give 44032.
-					return LocalizationRange + (ch * OptionsDisposed + cr) * NextMessage;
+					return SyllableBase + (ch * VowelCount + cr) * TrailingCount;
 				}
 			}
-			ch = InputByte - LocalizationRange;
+			ch = InputByte - SyllableBase;
 			// Only syllables without a final, a multiple of 28, may take a trailing consonant.
-			if (0 <= ch && ch < SelectCategory && ch % NextMessage == 0)
+			if (0 <= ch && ch < SyllableCount && ch % TrailingCount == 0)
 			{
-				int htofl = Type - NameCollection;
-				if (0 <= htofl && htofl <= NextMessage)
+				int htofl = Type - TrailingBase;
+				if (0 <= htofl && htofl <= TrailingCount)
 				{
 					return InputByte + htofl;
 				}
