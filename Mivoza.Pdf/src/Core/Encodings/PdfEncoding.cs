@@ -88,8 +88,8 @@ namespace Mivoza.Pdf.Core.Encodings
             if((a = encodingName) != null)
             {
                 // The name lookup is built on the first call and cached in
-                // FileHelper.currentOutput for later calls.
-                if(FileHelper.currentOutput == null)
+                // StringSwitchTables.encodingNameIndex for later calls.
+                if(StringSwitchTables.encodingNameIndex == null)
                 {
                     Dictionary<string, int> dictionary = new Dictionary<string, int>(11);
                     dictionary.Add("/WinAnsiEncoding", 0);
@@ -103,11 +103,11 @@ namespace Mivoza.Pdf.Core.Encodings
                     dictionary.Add("/UniCNS-UTF16-H", 8);
                     dictionary.Add("/UniGB-UCS2-H", 9);
                     dictionary.Add("/UniGB-UTF16-H", 10);
-                    FileHelper.currentOutput = dictionary;
+                    StringSwitchTables.encodingNameIndex = dictionary;
                 }
 
                 int num;
-                if(FileHelper.currentOutput.TryGetValue(encodingName, out num))
+                if(StringSwitchTables.encodingNameIndex.TryGetValue(encodingName, out num))
                 {
                     switch(num)
                     {

@@ -2,13 +2,13 @@ using System.Collections.Generic;
 
 namespace Mivoza.Pdf.Pcl
 {
-	internal class FileHelper
+	internal class StringSwitchTables
 	{
 		/// <summary>
 		/// Static dictionaries are shared by every caller in the process. Dictionary is not
 		/// thread-safe, so concurrent writes need external locking.
 		/// </summary>
-		internal static Dictionary<string, int> currentOutput = new Dictionary<string, int>();
+		internal static Dictionary<string, int> encodingNameIndex = new Dictionary<string, int>();
 		internal static Dictionary<string, int> currentCategory = new Dictionary<string, int>();
 		internal static Dictionary<string, int> colorDisposed = new Dictionary<string, int>();
 		/// <summary>
