@@ -236,7 +236,7 @@ namespace Mivoza.Pdf
                         // A reference matches a group of this document whose original object
                         // number equals the referenced object number. Every matching group adds a
                         // node, and a reference with no match adds nothing.
-                        if ((sessionDisposed.CheckQueue[index].OrderDrive as PdfCosDictionaryContainer).OriginalObjectNumber == reference.RegisterConnection)
+                        if ((sessionDisposed.CheckQueue[index].OrderDrive as PdfCosDictionaryContainer).OriginalObjectNumber == reference.ObjectNumber)
                         {
                             newNode = new PdfOptionalContentDisplayTreeNode(sessionDisposed.CheckQueue[index]);
 

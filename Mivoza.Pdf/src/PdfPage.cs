@@ -750,7 +750,7 @@ namespace Mivoza.Pdf
                                         PdfCosIndirectReference ind = onArray[onIndex] as PdfCosIndirectReference;
                                         if (ind != null)
                                         {
-                                            if (ind.RegisterConnection == propertyDictionary.OriginalObjectNumber)
+                                            if (ind.ObjectNumber == propertyDictionary.OriginalObjectNumber)
                                             {
                                                 ocg.DefaultState = PdfOptionalContentGroupDefaultState.On;
                                             }
@@ -768,7 +768,7 @@ namespace Mivoza.Pdf
                                         PdfCosIndirectReference ind = offArray[offIndex] as PdfCosIndirectReference;
                                         if (ind != null)
                                         {
-                                            if (ind.RegisterConnection == propertyDictionary.OriginalObjectNumber)
+                                            if (ind.ObjectNumber == propertyDictionary.OriginalObjectNumber)
                                             {
                                                 ocg.DefaultState = PdfOptionalContentGroupDefaultState.Off;
                                             }
@@ -782,7 +782,7 @@ namespace Mivoza.Pdf
                                         PdfCosIndirectReference ind = lockedArray[lockedIndex] as PdfCosIndirectReference;
                                         if (ind != null)
                                         {
-                                            if (ind.RegisterConnection == propertyDictionary.OriginalObjectNumber)
+                                            if (ind.ObjectNumber == propertyDictionary.OriginalObjectNumber)
                                             {
                                                 ocg.Locked = true;
                                             }

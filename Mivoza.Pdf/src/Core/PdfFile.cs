@@ -439,7 +439,7 @@ namespace Mivoza.Pdf.Core
                         PdfCosIndirectReference pageStub = pageDestination.ChangeToolbar[0] as PdfCosIndirectReference;
                         if (pageStub != null)
                         {
-                            int pageIndex = reader.GetPageIndex(pageStub.RegisterConnection);
+                            int pageIndex = reader.GetPageIndex(pageStub.ObjectNumber);
                             if (pageIndex >= 0)
                             {
                                 pageDestination.ChangeToolbar[0] = new PdfCosNumber(pageIndex);
@@ -461,7 +461,7 @@ namespace Mivoza.Pdf.Core
                                 PdfCosIndirectReference pageStub = pageDestination.ChangeToolbar[0] as PdfCosIndirectReference;
                                 if (pageStub != null)
                                 {
-                                    int pageIndex = reader.GetPageIndex(pageStub.RegisterConnection);
+                                    int pageIndex = reader.GetPageIndex(pageStub.ObjectNumber);
                                     if (pageIndex >= 0)
                                     {
                                         pageDestination.ChangeToolbar[0] = new PdfCosNumber(pageIndex);
@@ -510,7 +510,7 @@ namespace Mivoza.Pdf.Core
                     PdfCosIndirectReference pageStub = pageDestination.ChangeToolbar[0] as PdfCosIndirectReference;
                     if (pageStub != null)
                     {
-                        int pageIndex = reader.GetPageIndex(pageStub.RegisterConnection);
+                        int pageIndex = reader.GetPageIndex(pageStub.ObjectNumber);
                         if (pageIndex >= 0)
                         {
                             pageDestination.ChangeToolbar[0] = new PdfCosNumber(pageIndex);
@@ -572,7 +572,7 @@ namespace Mivoza.Pdf.Core
                     PdfCosIndirectReference pageStub = pageDestination.ChangeToolbar[0] as PdfCosIndirectReference;
                     if (pageStub != null)
                     {
-                        int pageIndex = reader.GetPageIndex(pageStub.RegisterConnection);
+                        int pageIndex = reader.GetPageIndex(pageStub.ObjectNumber);
                         if (pageIndex >= 0)
                         {
                             pageDestination.ChangeToolbar[0] = new PdfCosNumber(pageIndex);
@@ -593,7 +593,7 @@ namespace Mivoza.Pdf.Core
                             PdfCosIndirectReference pageStub = pageDestination.ChangeToolbar[0] as PdfCosIndirectReference;
                             if (pageStub != null)
                             {
-                                int pageIndex = reader.GetPageIndex(pageStub.RegisterConnection);
+                                int pageIndex = reader.GetPageIndex(pageStub.ObjectNumber);
                                 if (pageIndex >= 0)
                                 {
                                     pageDestination.ChangeToolbar[0] = new PdfCosNumber(pageIndex);

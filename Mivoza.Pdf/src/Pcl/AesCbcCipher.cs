@@ -11,23 +11,23 @@ namespace Mivoza.Pdf.Pcl
     /// </summary>
     internal class AesCbcCipher
     {
-        private bool activeValues;
-        private ICryptoTransform lastUri;
-        private byte[] activeGenerator;
-        private byte[] nameCollection = new byte[16];
-        private int activePath;
-        private bool optionsDisposed;
+        private bool forEncryption;
+        private ICryptoTransform transform;
+        private byte[] iv;
+        private byte[] pending = new byte[16];
+        private int pendingCount;
+        private bool ivWritten;
 
         internal AesCbcCipher(bool forEncryption, byte[] key, byte[] iv)
         {
-            this.activeValues = forEncryption;
-            this.activeGenerator = iv;
+            this.forEncryption = forEncryption;
+            this.iv = iv;
             Aes aes = Aes.Create();
             aes.Mode = CipherMode.CBC;
             aes.Padding = PaddingMode.None;
             aes.Key = key;
             aes.IV = iv;
-            this.lastUri = forEncryption ? aes.CreateEncryptor() : aes.CreateDecryptor();
+            this.transform = forEncryption ? aes.CreateEncryptor() : aes.CreateDecryptor();
         }
 
         internal byte[] Process(byte[] data)
@@ -53,33 +53,33 @@ namespace Mivoza.Pdf.Pcl
         internal byte[] Update(byte[] data, int offset, int count)
         {
             MemoryStream output = new MemoryStream();
-            if (this.activeValues && !this.optionsDisposed)
+            if (this.forEncryption && !this.ivWritten)
             {
-                output.Write(this.activeGenerator, 0, this.activeGenerator.Length);
-                this.optionsDisposed = true;
+                output.Write(this.iv, 0, this.iv.Length);
+                this.ivWritten = true;
             }
 
             byte[] block = new byte[16];
             int end = offset + count;
             while (offset < end)
             {
-                if (this.activePath == 16)
+                if (this.pendingCount == 16)
                 {
-                    this.lastUri.TransformBlock(this.nameCollection, 0, 16, block, 0);
+                    this.transform.TransformBlock(this.pending, 0, 16, block, 0);
                     output.Write(block, 0, 16);
-                    this.activePath = 0;
+                    this.pendingCount = 0;
                 }
-                int n = Math.Min(16 - this.activePath, end - offset);
-                Buffer.BlockCopy(data, offset, this.nameCollection, this.activePath, n);
-                this.activePath += n;
+                int n = Math.Min(16 - this.pendingCount, end - offset);
+                Buffer.BlockCopy(data, offset, this.pending, this.pendingCount, n);
+                this.pendingCount += n;
                 offset += n;
             }
 
-            if (this.activeValues && this.activePath == 16)
+            if (this.forEncryption && this.pendingCount == 16)
             {
-                this.lastUri.TransformBlock(this.nameCollection, 0, 16, block, 0);
+                this.transform.TransformBlock(this.pending, 0, 16, block, 0);
                 output.Write(block, 0, 16);
-                this.activePath = 0;
+                this.pendingCount = 0;
             }
 
             return output.Length > 0 ? output.ToArray() : null;
@@ -92,33 +92,33 @@ namespace Mivoza.Pdf.Pcl
         internal byte[] Finish()
         {
             byte[] block = new byte[16];
-            if (this.activeValues)
+            if (this.forEncryption)
             {
                 MemoryStream output = new MemoryStream();
-                if (!this.optionsDisposed)
+                if (!this.ivWritten)
                 {
-                    output.Write(this.activeGenerator, 0, this.activeGenerator.Length);
-                    this.optionsDisposed = true;
+                    output.Write(this.iv, 0, this.iv.Length);
+                    this.ivWritten = true;
                 }
-                int pad = 16 - this.activePath;
-                for (int i = this.activePath; i < 16; i++)
+                int pad = 16 - this.pendingCount;
+                for (int i = this.pendingCount; i < 16; i++)
                 {
-                    this.nameCollection[i] = (byte)pad;
+                    this.pending[i] = (byte)pad;
                 }
-                this.lastUri.TransformBlock(this.nameCollection, 0, 16, block, 0);
+                this.transform.TransformBlock(this.pending, 0, 16, block, 0);
                 output.Write(block, 0, 16);
-                this.activePath = 0;
+                this.pendingCount = 0;
                 return output.ToArray();
             }
 
-            if (this.activePath < 16)
+            if (this.pendingCount < 16)
             {
-                this.activePath = 0;
+                this.pendingCount = 0;
                 return null;
             }
 
-            this.lastUri.TransformBlock(this.nameCollection, 0, 16, block, 0);
-            this.activePath = 0;
+            this.transform.TransformBlock(this.pending, 0, 16, block, 0);
+            this.pendingCount = 0;
             int padding = block[15];
             if (padding < 1 || padding > 16)
             {

@@ -20,35 +20,35 @@ namespace Mivoza.Pdf.Pcl
 
 		public PdfCosIndirectReference(int objectId, int generation) : this()
 		{
-			activeGenerator = objectId;
-			nameCollection = generation;
+			this.objectNumber = objectId;
+			this.generation = generation;
 		}
 
 	#endregion // Constructors
 
 	#region Properties
 
-		public long RegisterConnection
+		public long ObjectNumber
 		{
 			get
 			{
-				return activeGenerator;
+				return objectNumber;
 			}
 			set
 			{
-				activeGenerator = value;
+				objectNumber = value;
 			}
 		}
 
-		public int RemoveComponent
+		public int Generation
 		{
 			get
 			{
-				return nameCollection;
+				return generation;
 			}
 			set
 			{
-				nameCollection = value;
+				generation = value;
 			}
 		}
 
@@ -56,15 +56,15 @@ namespace Mivoza.Pdf.Pcl
 
 	#region Overrides
 
-		public virtual string RemoveMethod()
+		public virtual string ToReferenceString()
 		{
-			return string.Format(CultureInfo.InvariantCulture, "{0} {1} R", activeGenerator, nameCollection);
+			return string.Format(CultureInfo.InvariantCulture, "{0} {1} R", objectNumber, generation);
 		}
 
 		internal override void CloseStub(SaveContext activeValues, long lastUri)
 		{
 			// Writes the object number and generation before the "R".
-			PdfTokenWriter.WriteIntegers(activeValues.OutputStream, activeGenerator, nameCollection);
+			PdfTokenWriter.WriteIntegers(activeValues.OutputStream, objectNumber, generation);
 			PdfTokenWriter.WriteText(activeValues.OutputStream, "R");
 		}
 
@@ -77,15 +77,15 @@ namespace Mivoza.Pdf.Pcl
 			}
 			
 			// Matches by the object number and generation only, not by the object they point to.
-			return reference.RegisterConnection == RegisterConnection && reference.RemoveComponent == RemoveComponent;
+			return reference.ObjectNumber == ObjectNumber && reference.Generation == Generation;
 		}
 
 		#endregion // Overrides
 
 	#region Fields
 
-		private long activeGenerator;
-		private int nameCollection;
+		private long objectNumber;
+		private int generation;
 
 		#endregion // Fields
 	}

@@ -231,8 +231,8 @@ namespace Mivoza.Pdf.Pcl
             if (pagesObj.Type == PdfCosObjectType.Dictionary)
             {
                 pageRootDictionary = new PdfCosDictionaryContainer(pagesObj as PdfCosDictionary);
-                pageRootDictionary.OrderRegistry = pagesRef.RegisterConnection;
-                pageRootDictionary.OriginalObjectNumber = pagesRef.RegisterConnection;
+                pageRootDictionary.OrderRegistry = pagesRef.ObjectNumber;
+                pageRootDictionary.OriginalObjectNumber = pagesRef.ObjectNumber;
             }
             else
             {
@@ -720,7 +720,7 @@ namespace Mivoza.Pdf.Pcl
 
                         PdfCosIndirectReference contentsRef = contentsObj as PdfCosIndirectReference;
 
-                        long contentsDescriptor = contentsRef.RegisterConnection;
+                        long contentsDescriptor = contentsRef.ObjectNumber;
 
                         contentsObj = ResolveReference(contentsRef, m_securityHandler);
 
@@ -867,7 +867,7 @@ namespace Mivoza.Pdf.Pcl
                     PdfCosIndirectReference parentRef = page[PdfNames.Parent] as PdfCosIndirectReference;
                     while (parentRef != null)
                     {
-                        CrossReferenceEntry parentObjectDescriptor = m_objectDesciptorTable[parentRef.RegisterConnection];
+                        CrossReferenceEntry parentObjectDescriptor = m_objectDesciptorTable[parentRef.ObjectNumber];
                         if (parentObjectDescriptor == null)
                         {
                             break;
@@ -897,7 +897,7 @@ namespace Mivoza.Pdf.Pcl
                             PdfCosIndirectReference boundingBoxArrayRef = parentDictionary[boundingBoxName] as PdfCosIndirectReference;
                             if (boundingBoxArrayRef != null)
                             {
-                                CrossReferenceEntry boundingBoxDescriptor = m_objectDesciptorTable[boundingBoxArrayRef.RegisterConnection];
+                                CrossReferenceEntry boundingBoxDescriptor = m_objectDesciptorTable[boundingBoxArrayRef.ObjectNumber];
                                 if (boundingBoxDescriptor == null)
                                 {
                                     break;
@@ -937,7 +937,7 @@ namespace Mivoza.Pdf.Pcl
                     PdfCosIndirectReference parentRef = page[PdfNames.Parent] as PdfCosIndirectReference;
                     while (parentRef != null)
                     {
-                        CrossReferenceEntry parentObjectDescriptor = m_objectDesciptorTable[parentRef.RegisterConnection];
+                        CrossReferenceEntry parentObjectDescriptor = m_objectDesciptorTable[parentRef.ObjectNumber];
                         if (parentObjectDescriptor == null)
                         {
                             break;
@@ -1503,7 +1503,7 @@ namespace Mivoza.Pdf.Pcl
             PdfCosIndirectReference rootReference = trailerDictionary[PdfNames.Root] as PdfCosIndirectReference;
             if (rootReference != null)
             {
-                CrossReferenceEntry rootObjectDescriptor = ObjectDescriptorTable[rootReference.RegisterConnection];
+                CrossReferenceEntry rootObjectDescriptor = ObjectDescriptorTable[rootReference.ObjectNumber];
                 m_document = new CatalogDictionary(rootObjectDescriptor.ResolvedObject as PdfCosDictionary);
             }
         }
@@ -1512,7 +1512,7 @@ namespace Mivoza.Pdf.Pcl
         {
             PdfCosObject obj = null;
 
-            long descriptor = reference.RegisterConnection;
+            long descriptor = reference.ObjectNumber;
             if (descriptor > 0 && descriptor < m_objectDesciptorTable.Length)
             {
                 CrossReferenceEntry objDescriptor = m_objectDesciptorTable[descriptor];

@@ -11,11 +11,11 @@ namespace Mivoza.Pdf.Pcl
     /// </summary>
     internal class WindowedInputStream : PdfStream
     {
-        private Stream activeValues;
-        private byte[] lastUri = new byte[65536];
-        private long activeGenerator;
-        private int nameCollection;
-        private long activePath;
+        private Stream source;
+        private byte[] window = new byte[65536];
+        private long windowStart;
+        private int windowLength;
+        private long position;
 
         internal WindowedInputStream(Stream stream)
         {
@@ -26,9 +26,9 @@ namespace Mivoza.Pdf.Pcl
                 copy.Position = 0;
                 stream = copy;
             }
-            this.activeValues = stream;
-            this.activeGenerator = stream.Position;
-            this.activePath = stream.Position;
+            this.source = stream;
+            this.windowStart = stream.Position;
+            this.position = stream.Position;
         }
 
         public override bool CanRead => true;
@@ -37,12 +37,12 @@ namespace Mivoza.Pdf.Pcl
 
         public override bool CanWrite => false;
 
-        public override long Length => this.activeValues.Length;
+        public override long Length => this.source.Length;
 
         public override long Position
         {
-            get { return this.activePath; }
-            set { this.activePath = value < 0 ? 0 : value; }
+            get { return this.position; }
+            set { this.position = value < 0 ? 0 : value; }
         }
 
         public override void Flush()
@@ -57,13 +57,13 @@ namespace Mivoza.Pdf.Pcl
                     this.Position = offset;
                     break;
                 case SeekOrigin.Current:
-                    this.Position = this.activePath + offset;
+                    this.Position = this.position + offset;
                     break;
                 case SeekOrigin.End:
                     this.Position = this.Length + offset;
                     break;
             }
-            return this.activePath;
+            return this.position;
         }
 
         public override void SetLength(long value)
@@ -81,27 +81,27 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         private bool Fill()
         {
-            if (this.activePath >= this.activeGenerator && this.activePath < this.activeGenerator + this.nameCollection)
+            if (this.position >= this.windowStart && this.position < this.windowStart + this.windowLength)
             {
                 return true;
             }
-            if (this.activePath >= this.activeValues.Length)
+            if (this.position >= this.source.Length)
             {
                 return false;
             }
-            this.activeValues.Position = this.activePath;
+            this.source.Position = this.position;
             int read = 0;
-            while (read < this.lastUri.Length)
+            while (read < this.window.Length)
             {
-                int n = this.activeValues.Read(this.lastUri, read, this.lastUri.Length - read);
+                int n = this.source.Read(this.window, read, this.window.Length - read);
                 if (n <= 0)
                 {
                     break;
                 }
                 read += n;
             }
-            this.activeGenerator = this.activePath;
-            this.nameCollection = read;
+            this.windowStart = this.position;
+            this.windowLength = read;
             return read > 0;
         }
 
@@ -111,8 +111,8 @@ namespace Mivoza.Pdf.Pcl
             {
                 return -1;
             }
-            int value = this.lastUri[this.activePath - this.activeGenerator];
-            this.activePath++;
+            int value = this.window[this.position - this.windowStart];
+            this.position++;
             return value;
         }
 
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Pcl
             {
                 return -1;
             }
-            return this.lastUri[this.activePath - this.activeGenerator];
+            return this.window[this.position - this.windowStart];
         }
 
         public override int Read(byte[] buffer, int offset, int count)
@@ -130,11 +130,11 @@ namespace Mivoza.Pdf.Pcl
             int total = 0;
             while (total < count && this.Fill())
             {
-                int start = (int)(this.activePath - this.activeGenerator);
-                int n = Math.Min(count - total, this.nameCollection - start);
-                Buffer.BlockCopy(this.lastUri, start, buffer, offset + total, n);
+                int start = (int)(this.position - this.windowStart);
+                int n = Math.Min(count - total, this.windowLength - start);
+                Buffer.BlockCopy(this.window, start, buffer, offset + total, n);
                 total += n;
-                this.activePath += n;
+                this.position += n;
             }
             return total;
         }
