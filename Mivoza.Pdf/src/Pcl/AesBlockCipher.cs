@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Pcl
     /// </summary>
     internal class AesBlockCipher
     {
-        private ICryptoTransform activeValues;
+        private ICryptoTransform transform;
 
         internal void Init(bool forEncryption, byte[] iv, byte[] key)
         {
@@ -17,12 +17,12 @@ namespace Mivoza.Pdf.Pcl
             aes.Padding = PaddingMode.None;
             aes.Key = key;
             aes.IV = iv;
-            this.activeValues = forEncryption ? aes.CreateEncryptor() : aes.CreateDecryptor();
+            this.transform = forEncryption ? aes.CreateEncryptor() : aes.CreateDecryptor();
         }
 
         internal void ProcessBlock(byte[] input, int inputOffset, byte[] output, int outputOffset)
         {
-            this.activeValues.TransformBlock(input, inputOffset, 16, output, outputOffset);
+            this.transform.TransformBlock(input, inputOffset, 16, output, outputOffset);
         }
     }
 }

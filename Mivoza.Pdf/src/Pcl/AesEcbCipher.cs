@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Pcl
     /// </summary>
     internal class AesEcbCipher
     {
-        private ICryptoTransform activeValues;
+        private ICryptoTransform transform;
 
         internal AesEcbCipher()
         {
@@ -19,12 +19,12 @@ namespace Mivoza.Pdf.Pcl
             aes.Mode = CipherMode.ECB;
             aes.Padding = PaddingMode.None;
             aes.Key = key;
-            this.activeValues = forEncryption ? aes.CreateEncryptor() : aes.CreateDecryptor();
+            this.transform = forEncryption ? aes.CreateEncryptor() : aes.CreateDecryptor();
         }
 
         internal void ProcessBlock(byte[] input, int inputOffset, byte[] output, int outputOffset)
         {
-            this.activeValues.TransformBlock(input, inputOffset, 16, output, outputOffset);
+            this.transform.TransformBlock(input, inputOffset, 16, output, outputOffset);
         }
     }
 }

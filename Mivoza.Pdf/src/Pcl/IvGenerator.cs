@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Pcl
     /// </summary>
     internal class IvGenerator
     {
-        private RandomNumberGenerator activeValues = RandomNumberGenerator.Create();
+        private RandomNumberGenerator random = RandomNumberGenerator.Create();
 
         internal IvGenerator()
         {
@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Pcl
         internal byte[] Generate(byte[] seed)
         {
             byte[] iv = new byte[16];
-            this.activeValues.GetBytes(iv);
+            this.random.GetBytes(iv);
             for (int i = 0; i < iv.Length && i < seed.Length; i++)
             {
                 iv[i] ^= seed[i];

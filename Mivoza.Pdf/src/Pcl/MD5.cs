@@ -5,11 +5,11 @@ namespace Mivoza.Pdf.Pcl
     /// </summary>
     internal class MD5
     {
-        private System.Security.Cryptography.MD5 activeValues = System.Security.Cryptography.MD5.Create();
+        private System.Security.Cryptography.MD5 algorithm = System.Security.Cryptography.MD5.Create();
 
         internal byte[] ComputeHash(byte[] data)
         {
-            return this.activeValues.ComputeHash(data);
+            return this.algorithm.ComputeHash(data);
         }
 
         /// <summary>
@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal void Reset()
         {
-            this.activeValues.Initialize();
+            this.algorithm.Initialize();
         }
     }
 }

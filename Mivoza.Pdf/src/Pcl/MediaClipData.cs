@@ -9,28 +9,28 @@ namespace Mivoza.Pdf.Pcl
 	/// </summary>
 	internal class MediaClipData
 	{
-		private PdfCosDictionaryContainer activeValues;
-		private FileSpecification            lastUri;
+		private PdfCosDictionaryContainer dictionary;
+		private FileSpecification            dataSource;
 
 		internal MediaClipData()
 		{
-			this.activeValues = new PdfCosDictionaryContainer();
-			this.activeValues[PdfNames.S] = PdfNames.MCD;
+			this.dictionary = new PdfCosDictionaryContainer();
+			this.dictionary[PdfNames.S] = PdfNames.MCD;
 			PdfCosDictionary asset = new PdfCosDictionary();
 			// New clips always start with the temporary-access permission TEMPACCESS under P/TF.
 			asset[PdfNames.TF] = new PdfCosString("TEMPACCESS");
-			this.activeValues[PdfNames.P] = asset;
+			this.dictionary[PdfNames.P] = asset;
 		}
 
 		internal PdfCosDictionaryContainer Dictionary
 		{
 			get
 			{
-				return this.activeValues;
+				return this.dictionary;
 			}
 			set
 			{
-				this.activeValues = value;
+				this.dictionary = value;
 			}
 		}
 
@@ -39,11 +39,11 @@ namespace Mivoza.Pdf.Pcl
 			get
 			{
 				// A missing name reads back as an empty string rather than null.
-				return this.activeValues.GetStringValue("/N", "");
+				return this.dictionary.GetStringValue("/N", "");
 			}
 			set
 			{
-				this.activeValues[PdfNames.N] = new PdfCosString(value);
+				this.dictionary[PdfNames.N] = new PdfCosString(value);
 			}
 		}
 
@@ -51,11 +51,11 @@ namespace Mivoza.Pdf.Pcl
 		{
 			get
 			{
-				return this.activeValues.GetStringValue("/CT", "");
+				return this.dictionary.GetStringValue("/CT", "");
 			}
 			set
 			{
-				this.activeValues[PdfNames.CT] = new PdfCosString(value);
+				this.dictionary[PdfNames.CT] = new PdfCosString(value);
 			}
 		}
 
@@ -63,20 +63,20 @@ namespace Mivoza.Pdf.Pcl
 		{
 			get
 			{
-				return this.lastUri;
+				return this.dataSource;
 			}
 			set
 			{
-				this.lastUri = value;
+				this.dataSource = value;
 				// Clearing the source also clears D, so the dictionary never points at a stale
 				// source.
-				if (this.lastUri != null)
+				if (this.dataSource != null)
 				{
-					this.activeValues[PdfNames.D] = (PdfCosObject)this.lastUri.Dictionary;
+					this.dictionary[PdfNames.D] = (PdfCosObject)this.dataSource.Dictionary;
 				}
 				else
 				{
-					this.activeValues[PdfNames.D] = null;
+					this.dictionary[PdfNames.D] = null;
 				}
 			}
 		}

@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.Pcl
     /// </summary>
     internal class SHA256 : HashFunction
     {
-        private System.Security.Cryptography.SHA256 activeValues = System.Security.Cryptography.SHA256.Create();
+        private System.Security.Cryptography.SHA256 algorithm = System.Security.Cryptography.SHA256.Create();
 
         internal SHA256()
         {
@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Pcl
 
         protected override System.Security.Cryptography.HashAlgorithm Algorithm
         {
-            get { return this.activeValues; }
+            get { return this.algorithm; }
         }
     }
 

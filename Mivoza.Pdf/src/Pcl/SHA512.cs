@@ -5,17 +5,17 @@ namespace Mivoza.Pdf.Pcl
     /// </summary>
     internal class SHA512 : HashFunction
     {
-        private System.Security.Cryptography.HashAlgorithm activeValues;
+        private System.Security.Cryptography.HashAlgorithm algorithm;
 
         internal SHA512(int size)
         {
             if (size == 384)
             {
-                this.activeValues = System.Security.Cryptography.SHA384.Create();
+                this.algorithm = System.Security.Cryptography.SHA384.Create();
             }
             else
             {
-                this.activeValues = System.Security.Cryptography.SHA512.Create();
+                this.algorithm = System.Security.Cryptography.SHA512.Create();
             }
         }
 
@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Pcl
 
         protected override System.Security.Cryptography.HashAlgorithm Algorithm
         {
-            get { return this.activeValues; }
+            get { return this.algorithm; }
         }
     }
 }

@@ -6,10 +6,10 @@ namespace Mivoza.Pdf.Pcl
 	/// </summary>
 	internal class TiffDirectoryEntry
 	{
-		private TiffTagNumber activeValues;
-		private TiffFieldType lastUri;
-		private uint activeGenerator;
-		private int nameCollection;
+		private TiffTagNumber tag;
+		private TiffFieldType fieldType;
+		private uint valueOffset;
+		private int count;
 
 		internal TiffDirectoryEntry()
 		{
@@ -19,11 +19,11 @@ namespace Mivoza.Pdf.Pcl
 		{
 			get
 			{
-				return activeValues;
+				return tag;
 			}
 			set
 			{
-				activeValues = value;
+				tag = value;
 			}
 		}
 
@@ -31,11 +31,11 @@ namespace Mivoza.Pdf.Pcl
 		{
 			get
 			{
-				return lastUri;
+				return fieldType;
 			}
 			set
 			{
-				lastUri = value;
+				fieldType = value;
 			}
 		}
 
@@ -43,11 +43,11 @@ namespace Mivoza.Pdf.Pcl
 		{
 			get
 			{
-				return activeGenerator;
+				return valueOffset;
 			}
 			set
 			{
-				activeGenerator = value;
+				valueOffset = value;
 			}
 		}
 
@@ -55,11 +55,11 @@ namespace Mivoza.Pdf.Pcl
 		{
 			get
 			{
-				return nameCollection;
+				return count;
 			}
 			set
 			{
-				nameCollection = value;
+				count = value;
 			}
 		}
 	}
