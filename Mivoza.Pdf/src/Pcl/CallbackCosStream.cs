@@ -12,9 +12,9 @@ namespace Mivoza.Pdf.Pcl
 	/// </summary>
 	internal class CallbackCosStream : PdfCosStream
 	{
-		protected Stream outputPosition;
+		protected Stream source;
 
-		private bool filterPosition;
+		private bool closesSource;
 
 		internal StreamDataWriter WriteCallback;
 
@@ -22,18 +22,18 @@ namespace Mivoza.Pdf.Pcl
 		{
 			get
 			{
-				return this.filterPosition;
+				return this.closesSource;
 			}
 			set
 			{
-				this.filterPosition = value;
+				this.closesSource = value;
 			}
 		}
 
 		internal CallbackCosStream(Stream activeValues, bool lastUri)
 		{
-			this.outputPosition = activeValues;
-			this.filterPosition = lastUri;
+			this.source = activeValues;
+			this.closesSource = lastUri;
 			PdfCosNumber pdfCosNumber = new PdfCosNumber();
 			// /Length refers to a separate object, because the data size is unknown while the
 			// dictionary is being written.
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Pcl
 					long position = activeValues.OutputStream.Position;
 					if (this.WriteCallback != null)
 					{
-						this.WriteCallback(this.outputPosition, activeValues, this.RegisterConnection);
+						this.WriteCallback(this.source, activeValues, this.RegisterConnection);
 					}
 					long num = activeValues.OutputStream.Position;
 					PdfTokenWriter.WriteText(activeValues.OutputStream, "\nendstream");
@@ -81,9 +81,9 @@ namespace Mivoza.Pdf.Pcl
 					(item.WrappedObject as PdfCosNumber).Value = (double)(num - position);
 					// Closes the source stream only when the object owns it, as set by the
 					// constructor's flag.
-					if (this.filterPosition)
+					if (this.closesSource)
 					{
-						this.outputPosition.Dispose();
+						this.source.Dispose();
 					}
 				}
 			}

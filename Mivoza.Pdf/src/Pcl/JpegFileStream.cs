@@ -9,11 +9,11 @@ namespace Mivoza.Pdf.Pcl
     /// </summary>
     internal class JpegFileStream
     {
-        private Stream activeValues;
+        private Stream stream;
 
         internal JpegFileStream(Stream activeValues)
         {
-            this.activeValues = activeValues;
+            this.stream = activeValues;
             this.DataType = ImageSourceType.jpeg;
         }
 
@@ -33,17 +33,17 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal void ReadJpeg()
         {
-            long position = this.activeValues.Position;
+            long position = this.stream.Position;
             try
             {
-                if (this.activeValues.ReadByte() != 0xFF || this.activeValues.ReadByte() != 0xD8)
+                if (this.stream.ReadByte() != 0xFF || this.stream.ReadByte() != 0xD8)
                 {
                     return;
                 }
 
                 while (true)
                 {
-                    int marker = this.activeValues.ReadByte();
+                    int marker = this.stream.ReadByte();
                     if (marker == -1)
                     {
                         return;
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Pcl
                     // Fill bytes (0xFF) may come before the marker code.
                     do
                     {
-                        marker = this.activeValues.ReadByte();
+                        marker = this.stream.ReadByte();
                     }
                     while (marker == 0xFF);
 
@@ -98,14 +98,14 @@ namespace Mivoza.Pdf.Pcl
             }
             finally
             {
-                this.activeValues.Position = position;
+                this.stream.Position = position;
             }
         }
 
         private int ReadWord()
         {
-            int high = this.activeValues.ReadByte();
-            int low = this.activeValues.ReadByte();
+            int high = this.stream.ReadByte();
+            int low = this.stream.ReadByte();
             if (high == -1 || low == -1)
             {
                 return -1;
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Pcl
             int total = 0;
             while (total < buffer.Length)
             {
-                int read = this.activeValues.Read(buffer, total, buffer.Length - total);
+                int read = this.stream.Read(buffer, total, buffer.Length - total);
                 if (read <= 0)
                 {
                     break;

@@ -8,11 +8,11 @@ namespace Mivoza.Pdf.Pcl
     /// </summary>
     internal class PngChunkReader
     {
-        private Stream activeValues;
+        private Stream stream;
 
         internal PngChunkReader(Stream activeValues)
         {
-            this.activeValues = activeValues;
+            this.stream = activeValues;
         }
 
         /// <summary>
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal int ReadByte()
         {
-            int value = this.activeValues.ReadByte();
+            int value = this.stream.ReadByte();
             return value == -1 ? 0 : value;
         }
     }
