@@ -14,14 +14,14 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Target stream, mode (activeValues compresses, lastUri decompresses) and deflate stream.
         /// </summary>
-        private Stream activeValues;
-        private FlateCodecMode lastUri;
-        private DeflateStream activeGenerator;
+        private Stream target;
+        private FlateCodecMode mode;
+        private DeflateStream deflater;
 
         /// <summary>
         /// Compression: level, Adler-32 sums and the count of bytes taken in.
         /// </summary>
-        private FlateCompressionLevel nameCollection;
+        private FlateCompressionLevel level;
         private uint adlerA = 1;
         private uint adlerB = 0;
         private long bytesIn;
@@ -38,9 +38,9 @@ namespace Mivoza.Pdf.Pcl
 
         internal ZlibCodec(Stream activeValues, FlateCodecMode lastUri, FlateCompressionLevel nameCollection)
         {
-            this.activeValues = activeValues;
-            this.lastUri = lastUri;
-            this.nameCollection = nameCollection;
+            this.target = activeValues;
+            this.mode = lastUri;
+            this.level = nameCollection;
         }
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal int Write(byte[] data, int offset, int count)
         {
-            if (this.lastUri == FlateCodecMode.Compress)
+            if (this.mode == FlateCodecMode.Compress)
             {
                 this.Compress(data, offset, count);
                 return 0;
@@ -63,26 +63,26 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal void Finish()
         {
-            if (this.lastUri == FlateCodecMode.Compress)
+            if (this.mode == FlateCodecMode.Compress)
             {
-                if (this.activeGenerator == null)
+                if (this.deflater == null)
                 {
                     this.Compress(new byte[0], 0, 0);
                 }
 
-                this.activeGenerator.Dispose();
+                this.deflater.Dispose();
                 if (this.bytesIn == 0)
                 {
                     // An empty final block, since DeflateStream writes nothing for no data.
-                    this.activeValues.WriteByte(0x03);
-                    this.activeValues.WriteByte(0x00);
+                    this.target.WriteByte(0x03);
+                    this.target.WriteByte(0x00);
                 }
 
                 uint adler = (this.adlerB << 16) | this.adlerA;
-                this.activeValues.WriteByte((byte)(adler >> 24));
-                this.activeValues.WriteByte((byte)(adler >> 16));
-                this.activeValues.WriteByte((byte)(adler >> 8));
-                this.activeValues.WriteByte((byte)adler);
+                this.target.WriteByte((byte)(adler >> 24));
+                this.target.WriteByte((byte)(adler >> 16));
+                this.target.WriteByte((byte)(adler >> 8));
+                this.target.WriteByte((byte)adler);
             }
         }
 
@@ -91,22 +91,22 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal void Close()
         {
-            if (this.activeGenerator != null)
+            if (this.deflater != null)
             {
-                this.activeGenerator.Dispose();
-                this.activeGenerator = null;
+                this.deflater.Dispose();
+                this.deflater = null;
             }
         }
 
         private void Compress(byte[] data, int offset, int count)
         {
-            if (this.activeGenerator == null)
+            if (this.deflater == null)
             {
-                int level = (int)this.nameCollection;
+                int level = (int)this.level;
                 CompressionLevel compressionLevel = level <= 0 ? CompressionLevel.NoCompression : (level < 6 ? CompressionLevel.Fastest : CompressionLevel.Optimal);
-                this.activeValues.WriteByte(0x78);
-                this.activeValues.WriteByte((byte)(level < 6 ? 0x01 : 0x9C));
-                this.activeGenerator = new DeflateStream(this.activeValues, compressionLevel, true);
+                this.target.WriteByte(0x78);
+                this.target.WriteByte((byte)(level < 6 ? 0x01 : 0x9C));
+                this.deflater = new DeflateStream(this.target, compressionLevel, true);
             }
 
             for (int i = offset; i < offset + count; i++)
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Pcl
                 this.adlerB = (this.adlerB + this.adlerA) % 65521;
             }
             this.bytesIn += count;
-            this.activeGenerator.Write(data, offset, count);
+            this.deflater.Write(data, offset, count);
         }
 
         private int Decompress(byte[] data, int offset, int count)
@@ -137,19 +137,19 @@ namespace Mivoza.Pdf.Pcl
                 count--;
             }
 
-            if (this.activeGenerator == null)
+            if (this.deflater == null)
             {
                 this.input = new InputQueue();
                 this.buffer = new byte[16384];
-                this.activeGenerator = new DeflateStream(this.input, CompressionMode.Decompress, true);
+                this.deflater = new DeflateStream(this.input, CompressionMode.Decompress, true);
             }
 
             this.input.Add(data, offset, count);
             this.input.Starved = false;
             int read;
-            while ((read = this.activeGenerator.Read(this.buffer, 0, this.buffer.Length)) > 0)
+            while ((read = this.deflater.Read(this.buffer, 0, this.buffer.Length)) > 0)
             {
-                this.activeValues.Write(this.buffer, 0, read);
+                this.target.Write(this.buffer, 0, read);
             }
 
             // The inflater stops without asking for more input only at the end of the deflate data.
