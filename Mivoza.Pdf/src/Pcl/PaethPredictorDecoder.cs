@@ -9,9 +9,9 @@ namespace Mivoza.Pdf.Pcl
     /// </summary>
     internal class PaethPredictorDecoder
     {
-        private byte[] activeValues;
-        private byte[] lastUri;
-        private int activeGenerator;
+        private byte[] currentRow;
+        private byte[] previousRow;
+        private int rowPosition;
 
         /// <summary>
         /// Starts a new image. The row above the first row is all zero; when nameCollection is
@@ -19,9 +19,9 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal void Start(bool nameCollection, byte[] activePath, byte[] optionsDisposed)
         {
-            this.activeValues = new byte[optionsDisposed.Length];
-            this.lastUri = new byte[optionsDisposed.Length];
-            this.activeGenerator = 0;
+            this.currentRow = new byte[optionsDisposed.Length];
+            this.previousRow = new byte[optionsDisposed.Length];
+            this.rowPosition = 0;
         }
 
         /// <summary>
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal int GetOutputLength(int count)
         {
-            return ((this.activeGenerator + count) / this.activeValues.Length) * this.activeValues.Length;
+            return ((this.rowPosition + count) / this.currentRow.Length) * this.currentRow.Length;
         }
 
         /// <summary>
@@ -40,24 +40,24 @@ namespace Mivoza.Pdf.Pcl
         {
             for (int i = inputOffset; i < inputOffset + count; i++)
             {
-                int x = this.activeGenerator;
-                int left = x > 0 ? this.activeValues[x - 1] : 0;
-                int up = this.lastUri[x];
-                int upLeft = x > 0 ? this.lastUri[x - 1] : 0;
-                this.activeValues[x] = (byte)(input[i] + Paeth(left, up, upLeft));
-                this.activeGenerator++;
+                int x = this.rowPosition;
+                int left = x > 0 ? this.currentRow[x - 1] : 0;
+                int up = this.previousRow[x];
+                int upLeft = x > 0 ? this.previousRow[x - 1] : 0;
+                this.currentRow[x] = (byte)(input[i] + Paeth(left, up, upLeft));
+                this.rowPosition++;
 
-                if (this.activeGenerator == this.activeValues.Length)
+                if (this.rowPosition == this.currentRow.Length)
                 {
                     if (output != null)
                     {
-                        Array.Copy(this.activeValues, 0, output, outputOffset, this.activeValues.Length);
-                        outputOffset += this.activeValues.Length;
+                        Array.Copy(this.currentRow, 0, output, outputOffset, this.currentRow.Length);
+                        outputOffset += this.currentRow.Length;
                     }
-                    byte[] row = this.lastUri;
-                    this.lastUri = this.activeValues;
-                    this.activeValues = row;
-                    this.activeGenerator = 0;
+                    byte[] row = this.previousRow;
+                    this.previousRow = this.currentRow;
+                    this.currentRow = row;
+                    this.rowPosition = 0;
                 }
             }
         }
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal int GetFinalOutputLength(int count)
         {
-            return this.activeGenerator + count;
+            return this.rowPosition + count;
         }
 
         /// <summary>
@@ -76,10 +76,10 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal int Finish(byte[] output, int outputOffset)
         {
-            int length = this.activeGenerator;
-            Array.Copy(this.activeValues, 0, output, outputOffset, length);
-            this.activeGenerator = 0;
-            Array.Clear(this.lastUri, 0, this.lastUri.Length);
+            int length = this.rowPosition;
+            Array.Copy(this.currentRow, 0, output, outputOffset, length);
+            this.rowPosition = 0;
+            Array.Clear(this.previousRow, 0, this.previousRow.Length);
             return length;
         }
 
