@@ -19,19 +19,19 @@ namespace Mivoza.Pdf.Pcl
     internal abstract class TrueTypeFontFile
     {
         /// <summary>The font file.</summary>
-        protected Stream lastUri;
+        protected Stream fontStream;
 
         /// <summary>Big-endian reads go through this reader while the file is parsed.</summary>
-        protected BinaryReader activeGenerator;
+        protected BinaryReader fileReader;
 
         /// <summary>The offset table.</summary>
-        protected OffsetTable optionsDisposed;
+        protected OffsetTable offsetTable;
 
         /// <summary>Table directory by tag.</summary>
-        protected Dictionary<string, DirectoryEntry> parentUri;
+        protected Dictionary<string, DirectoryEntry> tableDirectory;
 
-        private bool nextMessage;
-        private string rootOutput;
+        private bool parsed;
+        private string postScriptName;
         private int unitsPerEm = 1000;
         private short[] bounds = new short[4];
         private int indexToLocFormat;
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Pcl
 
         protected Dictionary<string, DirectoryEntry> Tables
         {
-            get { return this.parentUri; }
+            get { return this.tableDirectory; }
         }
 
         /// <summary>
@@ -104,10 +104,10 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         protected void ReadTables()
         {
-            foreach (DirectoryEntry entry in this.parentUri.Values)
+            foreach (DirectoryEntry entry in this.tableDirectory.Values)
             {
-                this.activeGenerator.BaseStream.Seek(entry.Offset, SeekOrigin.Begin);
-                entry.TableData = this.activeGenerator.ReadBytes((int)entry.Length);
+                this.fileReader.BaseStream.Seek(entry.Offset, SeekOrigin.Begin);
+                entry.TableData = this.fileReader.ReadBytes((int)entry.Length);
             }
 
             byte[] head = this.Table("head");
@@ -359,7 +359,7 @@ namespace Mivoza.Pdf.Pcl
                 }
             }
             string result = postScript ?? full ?? "TrueTypeFont";
-            this.rootOutput = result.Replace(" ", "");
+            this.postScriptName = result.Replace(" ", "");
         }
 
         private void ReadPostScript()
@@ -394,12 +394,12 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal void Parse()
         {
-            if (this.nextMessage)
+            if (this.parsed)
             {
                 return;
             }
-            this.nextMessage = true;
-            this.lastUri.Position = 0;
+            this.parsed = true;
+            this.fontStream.Position = 0;
             this.Open();
             if (this.advances == null)
             {
@@ -412,8 +412,8 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal string PostScriptName
         {
-            get { return this.rootOutput; }
-            set { this.rootOutput = value; }
+            get { return this.postScriptName; }
+            set { this.postScriptName = value; }
         }
 
         /// <summary>
@@ -511,7 +511,7 @@ namespace Mivoza.Pdf.Pcl
         internal PdfCosDictionary CreateFontDictionary(bool embed, bool unicode)
         {
             this.unicode = unicode;
-            string baseFont = "/" + (embed && this.subset ? SubsetTag() + "+" : "") + this.rootOutput;
+            string baseFont = "/" + (embed && this.subset ? SubsetTag() + "+" : "") + this.postScriptName;
 
             PdfCosDictionary descriptor = new PdfCosDictionary();
             descriptor[PdfNames.Type] = PdfNames.FontDescriptor;
@@ -609,7 +609,7 @@ namespace Mivoza.Pdf.Pcl
         {
             // Six capital letters made from the font name and the time, so two subsets of one
             // font in a document do not share a name.
-            int seed = (this.rootOutput.GetHashCode() ^ Environment.TickCount ^ this.GetHashCode()) & 0x7FFFFFFF;
+            int seed = (this.postScriptName.GetHashCode() ^ Environment.TickCount ^ this.GetHashCode()) & 0x7FFFFFFF;
             char[] tag = new char[6];
             for (int i = 0; i < 6; i++)
             {
@@ -666,8 +666,8 @@ namespace Mivoza.Pdf.Pcl
             {
                 this.cidSet = null;
                 PdfBlockStream whole = new PdfBlockStream();
-                this.lastUri.Position = 0;
-                this.lastUri.CopyTo(whole);
+                this.fontStream.Position = 0;
+                this.fontStream.CopyTo(whole);
                 whole.Position = 0;
                 // A font taken from a collection is written out on its own.
                 if (!PeekCollection(whole))

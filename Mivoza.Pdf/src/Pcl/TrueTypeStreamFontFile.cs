@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Pcl
 
 		internal TrueTypeStreamFontFile(Stream stream)
 		{
-			lastUri = stream;
+			fontStream = stream;
 		}
 
 		internal int FontIndex
@@ -24,9 +24,9 @@ namespace Mivoza.Pdf.Pcl
 		{
 			var isValid = true;
 
-			if (lastUri != null)
+			if (fontStream != null)
 			{
-				activeGenerator = new BinaryReader(lastUri);
+				fileReader = new BinaryReader(fontStream);
 
 				// constants
 
@@ -36,14 +36,14 @@ namespace Mivoza.Pdf.Pcl
 
 				// read the offset table
 
-				var fileVersionRaw = ReadUInt32(activeGenerator);
+				var fileVersionRaw = ReadUInt32(fileReader);
 
 				// font collection: jump to the selected font
 
 				if (fileVersionRaw == ttc)
 				{
-					ReadUInt32(activeGenerator);
-					var subfonts = ReadUInt32(activeGenerator);
+					ReadUInt32(fileReader);
+					var subfonts = ReadUInt32(fileReader);
 
 					if (fontIndex < 0 || fontIndex >= subfonts)
 					{
@@ -54,37 +54,37 @@ namespace Mivoza.Pdf.Pcl
 
 					for (var i = 0; i < subfonts; i++)
 					{
-						subfontsOffsets[i] = ReadUInt32(activeGenerator);
+						subfontsOffsets[i] = ReadUInt32(fileReader);
 					}
 
-					activeGenerator.BaseStream.Seek(subfontsOffsets[fontIndex], SeekOrigin.Begin);
+					fileReader.BaseStream.Seek(subfontsOffsets[fontIndex], SeekOrigin.Begin);
 
-					fileVersionRaw = ReadUInt32(activeGenerator);
+					fileVersionRaw = ReadUInt32(fileReader);
 				}
 
-				optionsDisposed = new OffsetTable();
+				offsetTable = new OffsetTable();
 
-				optionsDisposed.SfntVersion = (float)fileVersionRaw / 65536;
+				offsetTable.SfntVersion = (float)fileVersionRaw / 65536;
 
-				if (optionsDisposed.SfntVersion == 1.0 || fileVersionRaw == ttfmac || fileVersionRaw == otf)
+				if (offsetTable.SfntVersion == 1.0 || fileVersionRaw == ttfmac || fileVersionRaw == otf)
 				{
-					optionsDisposed.NumTables = ReadUInt16(activeGenerator);
-					optionsDisposed.SearchRange = ReadUInt16(activeGenerator);
-					optionsDisposed.EntryRange = ReadUInt16(activeGenerator);
-					optionsDisposed.RangeShift = ReadUInt16(activeGenerator);
+					offsetTable.NumTables = ReadUInt16(fileReader);
+					offsetTable.SearchRange = ReadUInt16(fileReader);
+					offsetTable.EntryRange = ReadUInt16(fileReader);
+					offsetTable.RangeShift = ReadUInt16(fileReader);
 
-					parentUri = new Dictionary<string, DirectoryEntry>();
+					tableDirectory = new Dictionary<string, DirectoryEntry>();
 
 					// build tables
 
-					for (var i = 0; i < optionsDisposed.NumTables; i++)
+					for (var i = 0; i < offsetTable.NumTables; i++)
 					{
 						var entry = new DirectoryEntry();
 
-						entry.Tag = ReadUInt32(activeGenerator);
-						entry.CheckSum = ReadUInt32(activeGenerator);
-						entry.Offset = ReadUInt32(activeGenerator);
-						entry.Length = ReadUInt32(activeGenerator);
+						entry.Tag = ReadUInt32(fileReader);
+						entry.CheckSum = ReadUInt32(fileReader);
+						entry.Offset = ReadUInt32(fileReader);
+						entry.Length = ReadUInt32(fileReader);
 
 						Tables[entry.TagName] = entry;
 					}
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Pcl
 			{
 				ReadTables();
 
-				activeGenerator = null;
+				fileReader = null;
 			}
 		}
 
