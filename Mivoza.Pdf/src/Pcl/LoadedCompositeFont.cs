@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Pcl
 		/// Maps an individual code to its width. It is filled from the "start [w1 w2 ...]" entries
 		/// of /W.
 		/// </summary>
-		private Dictionary<int, int> valuesCollection;
+		private Dictionary<int, int> codeWidths;
 		/// <summary>
 		/// Flat triples of (first, last, width) taken from the "first last width" entries of /W.
 		/// </summary>
@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Pcl
 		/// <summary>
 		/// Default width from /DW. It is 1000 when /DW is absent.
 		/// </summary>
-		private int variableCache;
+		private int defaultWidth;
 
 		#endregion
 
@@ -36,9 +36,9 @@ namespace Mivoza.Pdf.Pcl
 		internal LoadedCompositeFont(PdfCosDictionary activeValues)
 		{
 			FontDictionary = activeValues;
-			valuesCollection = new Dictionary<int, int>();
+			codeWidths = new Dictionary<int, int>();
 			rangeCollection = new List<int>();
-			variableCache = 1000;
+			defaultWidth = 1000;
 
 			ViewDialog();
 		}
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Pcl
 				PdfCosDictionary cosCidFont = cosDescendantFonts[0] as PdfCosDictionary;
 				if (cosCidFont != null)
 				{
-					variableCache = cosCidFont.GetIntValue(PdfNames.DW, 1000);
+					defaultWidth = cosCidFont.GetIntValue(PdfNames.DW, 1000);
 					PdfCosArray cosWidths = cosCidFont[PdfNames.W] as PdfCosArray;
 					if (cosWidths != null)
 					{
@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Pcl
 									// An array entry gives consecutive codes. "10 [500 600]"
 									// stores 10→500 and 11→600, and a later entry overwrites an
 									// earlier one for the same code.
-									valuesCollection[startValue + j] = value;
+									codeWidths[startValue + j] = value;
 								}
 								i = i + 1;
 							}
@@ -205,10 +205,10 @@ namespace Mivoza.Pdf.Pcl
 		/// </summary>
 		internal override double GetCharWidth(char activeValues)
 		{
-			int output = variableCache;
-            if (!valuesCollection.TryGetValue((int)activeValues, out output))
+			int output = defaultWidth;
+            if (!codeWidths.TryGetValue((int)activeValues, out output))
             {
-                output = variableCache;
+                output = defaultWidth;
                 int code = (int)activeValues;
                 // Walks the range triples from last to first, so a later range wins where ranges
                 // overlap. Codes found nowhere get the /DW width.

@@ -2,28 +2,28 @@ namespace Mivoza.Pdf.Pcl
 {
 	internal class SingleByteFontMetrics : Mivoza.Pdf.Graphics.PdfFontMetrics
 	{
-		private int[] variableCache;
+		private int[] widths;
 
 		internal SingleByteFontMetrics(string name, double ascent, double descent, double leading, double capHeight, 
 			double xHeight, double stemV, double stemH, double averageWidth, double maxWidth, double[] boundingBox)
 			: base(name, ascent, descent, leading, capHeight, xHeight, stemV, stemH, averageWidth, maxWidth, boundingBox)
 		{
-			variableCache = new int[256];
+			widths = new int[256];
 		}
 
 		internal int[] Widths
 		{
-			get { return variableCache; }
-			set { variableCache = value; }
+			get { return widths; }
+			set { widths = value; }
 		}
 
 		internal override int HidePage(int unicode)
 		{
 			int width = 0;
 
-			if ((unicode >= 0) && (unicode < this.variableCache.Length))
+			if ((unicode >= 0) && (unicode < this.widths.Length))
 			{
-				width = this.variableCache[unicode];
+				width = this.widths[unicode];
 			}
 
 			return width;

@@ -4,19 +4,19 @@ namespace Mivoza.Pdf.Pcl
 {
 	internal class UnicodeFontMetrics : Mivoza.Pdf.Graphics.PdfFontMetrics
 	{
-		private Dictionary<int, double> variableCache;
+		private Dictionary<int, double> widths;
 
         internal UnicodeFontMetrics(string name, double ascent, double descent, double leading, double capHeight, 
 			double xHeight, double stemV, double stemH, double averageWidth, double maxWidth, double[] boundingBox)
 			: base(name, ascent, descent, leading, capHeight, xHeight, stemV, stemH, averageWidth, maxWidth, boundingBox)
 		{
-            this.variableCache = new Dictionary<int, double>();
+            this.widths = new Dictionary<int, double>();
 		}
 
 		internal Dictionary<int, double> Widths
 		{
-			get { return variableCache; }
-			set { variableCache = value; }
+			get { return widths; }
+			set { widths = value; }
 		}
 
 		private double currentUrl;
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Pcl
 		internal override int HidePage(int unicode)
 		{
 			double width = 0;
-			if (!variableCache.TryGetValue(unicode, out width))
+			if (!widths.TryGetValue(unicode, out width))
 			{
 				width = currentUrl;
 			}

@@ -6,19 +6,19 @@ namespace Mivoza.Pdf.Pcl
 	/// </summary>
 	internal class VisualObjectParserContext : TextParserContext
 	{
-		private bool optionsDisposed;
+		private bool includeImageData;
 
-		private bool nextMessage;
+		private bool keepGraphicContainers;
 
 		internal bool IncludeImageData
 		{
 			get
 			{
-				return this.optionsDisposed;
+				return this.includeImageData;
 			}
 			set
 			{
-				this.optionsDisposed = value;
+				this.includeImageData = value;
 			}
 		}
 
@@ -26,11 +26,11 @@ namespace Mivoza.Pdf.Pcl
 		{
 			get
 			{
-				return this.nextMessage;
+				return this.keepGraphicContainers;
 			}
 			set
 			{
-				this.nextMessage = value;
+				this.keepGraphicContainers = value;
 			}
 		}
 
