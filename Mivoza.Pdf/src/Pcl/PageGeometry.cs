@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Pcl
                         PdfCosObjectHolder lineProvider = font["/XFPDF:P"] as PdfCosObjectHolder;
                         if (lineProvider != null)
                         {
-                            TrueTypeFontFile fontEditor = lineProvider.FindDisk as TrueTypeFontFile;
+                            TrueTypeFontFile fontEditor = lineProvider.Value as TrueTypeFontFile;
                             string encoding = font.GetStringValue("/Encoding", "");
                             if (encoding == "/Identity-H")
                             {

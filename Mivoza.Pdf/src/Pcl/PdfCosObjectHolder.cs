@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Pcl
 	/// </summary>
 	internal class PdfCosObjectHolder : PdfCosObject
 	{
-		private object urlHeader;
+		private object heldObject;
 
 		internal PdfCosObjectHolder()
 		{
@@ -16,13 +16,13 @@ namespace Mivoza.Pdf.Pcl
 
 		internal PdfCosObjectHolder(object activeValues)
 		{
-			urlHeader = activeValues;
+			heldObject = activeValues;
 		}
 
-		internal object FindDisk
+		internal object Value
 		{
-			get { return urlHeader; }
-			set { urlHeader = value; }
+			get { return heldObject; }
+			set { heldObject = value; }
 		}
 
 		public virtual string RemoveMethod()
