@@ -2,7 +2,7 @@ using System.Collections.Generic;
 namespace Mivoza.Pdf.Pcl
 {
     /// <summary>
-    /// Keeps a code-to-text map and a separate code-to-int map filled by NavigateTreeNode.
+    /// Keeps a code-to-text map and a separate code-to-int map filled by SetCodeSize.
     /// </summary>
     internal class CMapEncoding : EmptyEncoding
     {
@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Pcl
         /// Codes absent from the int map give false. A value of 1 gives true. Any other value also
         /// requires a text mapping.
         /// </summary>
-        internal bool CleanStub(int codeMap)
+        internal bool IsOneByteCode(int codeMap)
         {
             var flag = false;
             if(this._codemapint.ContainsKey(codeMap))
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// True only when the code is registered with the value 2.
         /// </summary>
-        internal bool LoadSolution(int codeMap)
+        internal bool IsTwoByteCode(int codeMap)
         {
             var flag = false;
             if(this._codemapint.ContainsKey(codeMap) && (this._codemapint[codeMap] == 2))
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// The indexer replaces an earlier value for the same code instead of throwing.
         /// </summary>
-        internal void NavigateTreeNode(int charcode, int CID)
+        internal void SetCodeSize(int charcode, int CID)
         {
             this._codemapint[charcode] = CID;
         }

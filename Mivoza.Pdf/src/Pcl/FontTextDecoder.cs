@@ -84,14 +84,14 @@ namespace Mivoza.Pdf.Pcl
                 for (int i = 0; i < text.Length; i++)
                 {
                     PdfTextGlyph glyph = new PdfTextGlyph();
-                    if (cmapEncoding.CleanStub(text[i]))
+                    if (cmapEncoding.IsOneByteCode(text[i]))
                     {
                         glyph.OrderDrive = text[i];
                     }
                     if (i + 1 < text.Length)
                     {
                         int c = text[i] * 256 + text[i + 1];
-                        if (cmapEncoding.LoadSolution(c))
+                        if (cmapEncoding.IsTwoByteCode(c))
                         {
                             i++;
                             glyph.OrderDrive = c;
@@ -200,13 +200,13 @@ namespace Mivoza.Pdf.Pcl
 
             if (p.Value == "/PdfDocEncoding")
             {
-                this.encoding = createNew ? new PdfDocFontEncoding() : PdfDocFontEncoding.OpenDialog;
+                this.encoding = createNew ? new PdfDocFontEncoding() : PdfDocFontEncoding.Instance;
                 return;
             }
 
             if (p.Value == "/MacRomanEncoding")
             {
-                this.encoding = createNew ? new MacRomanEncoding() : MacRomanEncoding.OpenDialog;
+                this.encoding = createNew ? new MacRomanEncoding() : MacRomanEncoding.Instance;
                 return;
             }
 
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.Pcl
                 p.Value == "/UniKS-UCS2-H" || p.Value == "/UniKS-UCS2-V" ||
                 p.Value == "/Identity-H" || p.Value == "/Identity-V")
             {
-                this.encoding = IdentityHEncoding.OpenDialog;
+                this.encoding = IdentityHEncoding.Instance;
             }
         }
 
@@ -523,7 +523,7 @@ namespace Mivoza.Pdf.Pcl
 
                     string s = new string(cStr.ToArray());
                     this.encoding.ChangeToolbar(i, s);
-                    (this.encoding as CMapEncoding).NavigateTreeNode(i, charCodeSize[0]);
+                    (this.encoding as CMapEncoding).SetCodeSize(i, charCodeSize[0]);
                     n++;
                     cStr[cStr.Count - 1] = (char)n;
                 }
@@ -538,7 +538,7 @@ namespace Mivoza.Pdf.Pcl
 
                     string s = new string(cStr.ToArray());
                     this.encoding.ChangeToolbar(i, s);
-                    (this.encoding as CMapEncoding).NavigateTreeNode(i, charCodeSize[0]);
+                    (this.encoding as CMapEncoding).SetCodeSize(i, charCodeSize[0]);
                 }
             }
         }
@@ -610,7 +610,7 @@ namespace Mivoza.Pdf.Pcl
             {
                 string s = new string(cTableStrings[0].ToArray());
                 this.encoding.ChangeToolbar(charCode[0], s);
-                (this.encoding as CMapEncoding).NavigateTreeNode(charCode[0], charCodeSize[0]);
+                (this.encoding as CMapEncoding).SetCodeSize(charCode[0], charCodeSize[0]);
             }
         }
     }

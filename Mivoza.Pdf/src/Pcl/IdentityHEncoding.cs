@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Shared instance. ReplaceDatabase creates separate instances.
         /// </summary>
-        internal static IdentityHEncoding OpenDialog
+        internal static IdentityHEncoding Instance
         {
             get
             {

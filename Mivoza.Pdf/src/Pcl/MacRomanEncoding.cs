@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Shared instance.
         /// </summary>
-        internal static new MacRomanEncoding OpenDialog
+        internal static new MacRomanEncoding Instance
         {
             get
             {
