@@ -7,9 +7,9 @@ namespace Mivoza.Pdf.Pcl
     /// </summary>
     internal class BarcodeSymbolInfo
     {
-        protected char activeValues;
-        protected int lastUri;
-        protected byte[] activeGenerator;
+        protected char symbol;
+        protected int numericValue;
+        protected byte[] pattern;
 
         internal BarcodeSymbolInfo()
         {
@@ -17,20 +17,20 @@ namespace Mivoza.Pdf.Pcl
 
         internal BarcodeSymbolInfo(char symbol, int value, byte[] pattern)
         {
-            this.activeValues = symbol;
-            this.lastUri = value;
-            this.activeGenerator = pattern;
+            this.symbol = symbol;
+            this.numericValue = value;
+            this.pattern = pattern;
         }
 
         internal char Symbol
         {
             get
             {
-                return activeValues;
+                return symbol;
             }
             set
             {
-                activeValues = value;
+                symbol = value;
             }
         }
 
@@ -38,11 +38,11 @@ namespace Mivoza.Pdf.Pcl
         {
             get
             {
-                return lastUri;
+                return numericValue;
             }
             set
             {
-                lastUri = value;
+                numericValue = value;
             }
         }
 
@@ -50,11 +50,11 @@ namespace Mivoza.Pdf.Pcl
         {
             get
             {
-                return activeGenerator;
+                return pattern;
             }
             set
             {
-                activeGenerator = value;
+                pattern = value;
             }
         }
 
@@ -68,20 +68,20 @@ namespace Mivoza.Pdf.Pcl
             double pdfBarcode = 0;
             double flag = 1.0;
 
-            if (activeGenerator != null)
+            if (pattern != null)
             {
                 if (wideRatio == 1)
                 {
-                    for (int i = 0; i < activeGenerator.Length; i++)
+                    for (int i = 0; i < pattern.Length; i++)
                     {
-                        pdfBarcode += activeGenerator[i];
+                        pdfBarcode += pattern[i];
                     }
                 }
                 else
                 {
-                    for (int i = 0; i < activeGenerator.Length; i++)
+                    for (int i = 0; i < pattern.Length; i++)
                     {
-                        if (activeGenerator[i] > 1)
+                        if (pattern[i] > 1)
                         {
                             pdfBarcode += wideRatio * flag;
                         }

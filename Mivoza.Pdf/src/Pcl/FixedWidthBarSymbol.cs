@@ -18,10 +18,10 @@ namespace Mivoza.Pdf.Pcl
         {
             double pdfBarcode = 0;
 
-            if (activeGenerator != null)
+            if (pattern != null)
             {
                 // n elements plus n - 1 gaps: a 4-element pattern is 7 modules wide.
-                pdfBarcode = 2.0 * activeGenerator.Length - 1.0;
+                pdfBarcode = 2.0 * pattern.Length - 1.0;
             }
 
             return pdfBarcode;
