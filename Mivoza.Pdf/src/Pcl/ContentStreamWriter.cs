@@ -122,10 +122,10 @@ namespace Mivoza.Pdf.Pcl
             // the order only decides which boundary is applied first. Point [1] is used as the
             // upper bound in Y and X, and point [0] as the lower bound. An empty path stays empty
             // through every pass and gives an empty array.
-            var nextMessage = ContentStreamWriter.ChangeToolbar(activeValues[1].Y, new List<PdfPoint>(lastUri));
-            nextMessage = ContentStreamWriter.InsertClient(activeValues[1].X, nextMessage);
-            nextMessage = ContentStreamWriter.CheckQueue(activeValues[0].Y, nextMessage);
-            nextMessage = ContentStreamWriter.OrderProcess(activeValues[0].X, nextMessage);
+            var nextMessage = ContentStreamWriter.ClipToMaxY(activeValues[1].Y, new List<PdfPoint>(lastUri));
+            nextMessage = ContentStreamWriter.ClipToMaxX(activeValues[1].X, nextMessage);
+            nextMessage = ContentStreamWriter.ClipToMinY(activeValues[0].Y, nextMessage);
+            nextMessage = ContentStreamWriter.ClipToMinX(activeValues[0].X, nextMessage);
             return nextMessage.ToArray();
         }
 
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueMinY">The boundary.</param>
         /// <param name="valuesList">The polygon path.</param>
         /// <returns>Clipped polygon.</returns>
-        private static List<PdfPoint> ChangeToolbar(double activeValues, List<PdfPoint> lastUri)
+        private static List<PdfPoint> ClipToMaxY(double activeValues, List<PdfPoint> lastUri)
         {
             // This is one clipping step against the line Y = activeValues. Vertices with Y at or
             // below the line are kept. Each edge runs from a vertex to the next one, and the last
@@ -156,14 +156,14 @@ namespace Mivoza.Pdf.Pcl
                 if (activePath.Y < activeValues && optionsDisposed.Y > activeValues || activePath.Y > activeValues && optionsDisposed.Y < activeValues)
                 {
                     // A vertical edge has no finite slope, so the crossing point is built directly
-                    // from its X. Otherwise InsertActivity would divide by an infinite slope.
+                    // from its X. Otherwise IntersectHorizontal would divide by an infinite slope.
                     if (activePath.X == optionsDisposed.X)
                     {
                         activeGenerator.Add(new PdfPoint(activePath.X, activeValues));
                     }
                     else
                     {
-                        var nextMessage = ContentStreamWriter.InsertActivity(activeValues, activePath, optionsDisposed);
+                        var nextMessage = ContentStreamWriter.IntersectHorizontal(activeValues, activePath, optionsDisposed);
                         activeGenerator.Add(nextMessage);
                     }
                 }
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueMinX">The boundary.</param>
         /// <param name="valuesList">The polygon path.</param>
         /// <returns>Clipped polygon.</returns>
-        private static List<PdfPoint> InsertClient(double activeValues, List<PdfPoint> lastUri)
+        private static List<PdfPoint> ClipToMaxX(double activeValues, List<PdfPoint> lastUri)
         {
             // This is one clipping step against the line X = activeValues, keeping vertices with X
             // at or below it. Wrapping from the last vertex to the first closes the polygon.
@@ -197,14 +197,14 @@ namespace Mivoza.Pdf.Pcl
                 if (activePath.X < activeValues && optionsDisposed.X > activeValues || activePath.X > activeValues && optionsDisposed.X < activeValues)
                 {
                     // A horizontal edge crosses the vertical line at its own Y. Handling it here
-                    // means RegisterXmlFile is never called with a zero slope.
+                    // means IntersectVertical is never called with a zero slope.
                     if (activePath.Y == optionsDisposed.Y)
                     {
                         activeGenerator.Add(new PdfPoint(activeValues, activePath.Y));
                     }
                     else
                     {
-                        var nextMessage = ContentStreamWriter.RegisterXmlFile(activeValues, activePath, optionsDisposed);
+                        var nextMessage = ContentStreamWriter.IntersectVertical(activeValues, activePath, optionsDisposed);
                         activeGenerator.Add(nextMessage);
                     }
                 }
@@ -219,10 +219,10 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueMaxY">The boundary.</param>
         /// <param name="valuesList">The polygon path.</param>
         /// <returns>Clipped polygon.</returns>
-        private static List<PdfPoint> CheckQueue(double activeValues, List<PdfPoint> lastUri)
+        private static List<PdfPoint> ClipToMinY(double activeValues, List<PdfPoint> lastUri)
         {
             // This is one clipping step against the line Y = activeValues, keeping vertices with Y
-            // at or above it. It mirrors ChangeToolbar.
+            // at or above it. It mirrors ClipToMaxY.
             var activeGenerator = new List<PdfPoint>();
             for (var nameCollection = 0; nameCollection < lastUri.Count; nameCollection++)
             {
@@ -236,14 +236,14 @@ namespace Mivoza.Pdf.Pcl
                 if (activePath.Y > activeValues && optionsDisposed.Y < activeValues || activePath.Y < activeValues && optionsDisposed.Y > activeValues)
                 {
                     // A vertical edge is handled on its own, for the same reason as in
-                    // ChangeToolbar: its slope would be infinite.
+                    // ClipToMaxY: its slope would be infinite.
                     if (activePath.X == optionsDisposed.X)
                     {
                         activeGenerator.Add(new PdfPoint(activePath.X, activeValues));
                     }
                     else
                     {
-                        var nextMessage = ContentStreamWriter.InsertActivity(activeValues, activePath, optionsDisposed);
+                        var nextMessage = ContentStreamWriter.IntersectHorizontal(activeValues, activePath, optionsDisposed);
                         activeGenerator.Add(nextMessage);
                     }
                 }
@@ -258,10 +258,10 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueMaxX">The boundary.</param>
         /// <param name="valuesList">The polygon path.</param>
         /// <returns>Clipped polygon.</returns>
-        private static List<PdfPoint> OrderProcess(double activeValues, List<PdfPoint> lastUri)
+        private static List<PdfPoint> ClipToMinX(double activeValues, List<PdfPoint> lastUri)
         {
             // This is one clipping step against the line X = activeValues, keeping vertices with X
-            // at or above it. It mirrors InsertClient.
+            // at or above it. It mirrors ClipToMaxX.
             var activeGenerator = new List<PdfPoint>();
             for (var nameCollection = 0; nameCollection < lastUri.Count; nameCollection++)
             {
@@ -282,7 +282,7 @@ namespace Mivoza.Pdf.Pcl
                     }
                     else
                     {
-                        var nextMessage = ContentStreamWriter.RegisterXmlFile(activeValues, activePath, optionsDisposed);
+                        var nextMessage = ContentStreamWriter.IntersectVertical(activeValues, activePath, optionsDisposed);
                         activeGenerator.Add(nextMessage);
                     }
                 }
@@ -298,14 +298,14 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueA">The point A.</param>
         /// <param name="valueB">The point B.</param>
         /// <returns></returns>
-        private static PdfPoint RegisterXmlFile(double activeValues, PdfPoint lastUri, PdfPoint activeGenerator)
+        private static PdfPoint IntersectVertical(double activeValues, PdfPoint lastUri, PdfPoint activeGenerator)
         {
             // This finds where the line through the two points meets the vertical line X =
             // activeValues. The caller must have ruled out a vertical segment, because
-            // ReplaceDatabase divides by the X difference.
+            // GetLineEquation divides by the X difference.
             double nameCollection, activePath;
 
-            ReplaceDatabase(lastUri, activeGenerator, out nameCollection, out activePath);
+            GetLineEquation(lastUri, activeGenerator, out nameCollection, out activePath);
             var optionsDisposed = new PdfPoint();
             optionsDisposed.X = activeValues;
             // The crossing uses y = m * x + b. For example, points (0,0) and (10,5) give m = 0.5
@@ -321,13 +321,13 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueA">The point A.</param>
         /// <param name="valueB">The point B.</param>
         /// <returns></returns>
-        private static PdfPoint InsertActivity(double activeValues, PdfPoint lastUri, PdfPoint activeGenerator)
+        private static PdfPoint IntersectHorizontal(double activeValues, PdfPoint lastUri, PdfPoint activeGenerator)
         {
             // This finds where the line through the two points meets the horizontal line Y =
             // activeValues. The caller rules out a vertical segment.
             double nameCollection, activePath;
 
-            ReplaceDatabase(lastUri, activeGenerator, out nameCollection, out activePath);
+            GetLineEquation(lastUri, activeGenerator, out nameCollection, out activePath);
             var optionsDisposed = new PdfPoint();
             // The crossing uses x = (y - b) / m. The slope is never zero here, because a
             // horizontal edge cannot strictly cross a horizontal boundary. For example, m = 2 and
@@ -344,7 +344,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueB">The point B.</param>
         /// <param name="valueSlope">The slope.</param>
         /// <param name="valueYIntercept">The Y intercept.</param>
-        private static void ReplaceDatabase(PdfPoint activeValues, PdfPoint lastUri, out double activeGenerator, out double nameCollection)
+        private static void GetLineEquation(PdfPoint activeValues, PdfPoint lastUri, out double activeGenerator, out double nameCollection)
         {
             // Both values divide by the X difference, so a vertical segment gives an infinite or
             // NaN result. For example, A(2,1) and B(4,5) give a slope of 2 and an intercept of
