@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Pcl
 			rangeCollection = new List<int>();
 			defaultWidth = 1000;
 
-			ViewDialog();
+			LoadMetrics();
 		}
 
 		#endregion
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Pcl
 		/// Reads the widths and the descriptor metrics from the first descendant font. Each step is
 		/// skipped when its entry is missing or has the wrong type.
 		/// </summary>
-		private void ViewDialog()
+		private void LoadMetrics()
 		{
 			PdfCosDictionary cosFontDescriptor = null;
 

@@ -287,7 +287,7 @@ namespace Mivoza.Pdf.Pcl
 				case 4:
 				{
 					alpha = new PdfBlockStream();
-					_dataStream = RegisterXmlFile(_dataStream, alpha);
+					_dataStream = ExtractAlpha(_dataStream, alpha);
 
 					xObject[PdfNames.ColorSpace] = PdfNames.DeviceGray;
 					break;
@@ -296,7 +296,7 @@ namespace Mivoza.Pdf.Pcl
 				case 6:
 				{
 					alpha = new PdfBlockStream();
-					_dataStream = RegisterXmlFile(_dataStream, alpha);
+					_dataStream = ExtractAlpha(_dataStream, alpha);
 
 					xObject[PdfNames.ColorSpace] = PdfNames.DeviceRGB;
 					break;
@@ -330,7 +330,7 @@ namespace Mivoza.Pdf.Pcl
 		//      the structure of each pixel. This method is called when building the XObject,
 		//      only when alpha is interleaved(color type 4 and 6).
 		//
-		private PdfBlockStream RegisterXmlFile(Stream theOutputStream, Stream theLCD)
+		private PdfBlockStream ExtractAlpha(Stream theOutputStream, Stream theLCD)
 		{
 			PdfBlockStream streamDest = new PdfBlockStream();
 			bool modified = false;
