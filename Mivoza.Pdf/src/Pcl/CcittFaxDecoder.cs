@@ -36,17 +36,17 @@ namespace Mivoza.Pdf.Pcl
 
         private const byte outputPosition = 12;
 
-        private int filterPosition;
+        private int width;
 
-        private int messageHeader;
+        private int height;
 
-        private int parentGenerator;
+        private int t4Options;
 
-        private List<byte[]> activeLine;
+        private List<byte[]> data;
 
-        private int pathAvailable;
+        private int fillOrder;
 
-        private int reasonInitialized;
+        private int bytesPerRow;
 
         private byte[] urlHeader;
 
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Pcl
 
         private TiffCompressionType lockCount;
 
-        private TiffCompressionType lineLength;
+        private TiffCompressionType compression;
 
         private int variableCount;
 
@@ -104,16 +104,16 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal CcittFaxDecoder(TiffCompressionType activeValues, int lastUri, int activeGenerator, int nameCollection, List<byte[]> activePath, int optionsDisposed)
         {
-            this.lineLength = activeValues;
-            this.filterPosition = lastUri;
-            this.messageHeader = activeGenerator;
-            this.parentGenerator = nameCollection;
-            this.activeLine = activePath;
-            this.pathAvailable = optionsDisposed;
+            this.compression = activeValues;
+            this.width = lastUri;
+            this.height = activeGenerator;
+            this.t4Options = nameCollection;
+            this.data = activePath;
+            this.fillOrder = optionsDisposed;
             // Rounds the pixel count in the second constructor argument up to whole bytes at one
             // bit per pixel, so a partial last byte still gets room; for example 10 gives (10 + 7)
             // / 8 = 2 and 16 gives exactly 2.
-            this.reasonInitialized = (lastUri + 7) / 8;
+            this.bytesPerRow = (lastUri + 7) / 8;
         }
     }
 }
