@@ -466,7 +466,7 @@ namespace Mivoza.Pdf
 
                 if (name == "")
                 {
-                    name = "/" + pdfFile.ToggleDrive.TailBytes;
+                    name = "/" + pdfFile.ToggleDrive.HeaderVersion;
                 }
 
                 // Any value other than "/1.0" through "/1.7" is reported as Unknown.

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Pcl
         private WindowedInputStream m_pdfStreamReader;
         private PdfObjectParser m_streamScanner;
         private PdfSecurityHandler m_securityHandler;
-        private string m_tailBytes;
+        private string m_headerVersion;
         private long m_xreftStmOffset;
         private bool m_xrefStmIsLocated;
         private List<PdfCosStream> m_pdfTrailers;
@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Pcl
         private List<PdfCosObject> m_cachedFilteredPages;
         private List<long> m_validatedIndirectObjects;
         private int m_pageRootCount;
-        private byte[] m_focusedLinePosition = new byte[1048576];
+        private byte[] m_parseBuffer = new byte[1048576];
         private HashSet<long> m_readXrefOffsets = new HashSet<long>();
 
         internal PdfDocumentParser(Stream stream)
@@ -470,7 +470,7 @@ namespace Mivoza.Pdf.Pcl
                 {
                     case 'n': // used in file
                         m_pdfStreamReader.Seek(m_objectDesciptorTable[i].ObjectNumber, SeekOrigin.Begin);
-                        m_objectDesciptorTable[i].ResolvedObject = m_streamScanner.ParseObject(m_focusedLinePosition);
+                        m_objectDesciptorTable[i].ResolvedObject = m_streamScanner.ParseObject(m_parseBuffer);
 
                         PdfCosStream stream = m_objectDesciptorTable[i].ResolvedObject as PdfCosStream;
                         if (stream != null && stream.ReplaceAddin > 0 && stream.InternalStream == null)
@@ -491,7 +491,7 @@ namespace Mivoza.Pdf.Pcl
                             }
 
                             m_pdfStreamReader.Seek(stream.ReplaceAddin, SeekOrigin.Begin);
-                            stream.InternalStream = m_streamScanner.ReadStreamData((int)length.Value, (int)stream.OrderRegistry, (int)stream.RemoveComponent, m_securityHandler, m_focusedLinePosition);
+                            stream.InternalStream = m_streamScanner.ReadStreamData((int)length.Value, (int)stream.OrderRegistry, (int)stream.RemoveComponent, m_securityHandler, m_parseBuffer);
                         }
                         break;
                     case 'o': // in object stream
@@ -1021,11 +1021,11 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal string TailBytes
+        internal string HeaderVersion
         {
             get
             {
-                return m_tailBytes;
+                return m_headerVersion;
             }
         }
 
@@ -1111,7 +1111,7 @@ namespace Mivoza.Pdf.Pcl
 
                 if (m_xreftStmOffset > 0)
                 {
-                    if (ReadCrossReferenceChain(m_focusedLinePosition, m_xreftStmOffset) == true)
+                    if (ReadCrossReferenceChain(m_parseBuffer, m_xreftStmOffset) == true)
                     {
                         isDocumentValid = true;
 
@@ -1153,15 +1153,15 @@ namespace Mivoza.Pdf.Pcl
         internal bool ReadHeader()
         {
             m_pdfStreamReader.Seek(0, SeekOrigin.Begin);
-            m_pdfStreamReader.Read(m_focusedLinePosition, 0, 1024);
+            m_pdfStreamReader.Read(m_parseBuffer, 0, 1024);
 
             byte[] header = new byte[] { (byte)'%', (byte)'P', (byte)'D', (byte)'F', (byte)'-' };
 
-            int headerPart = PdfSyntaxHelper.IndexOf(m_focusedLinePosition, 0, header);
+            int headerPart = PdfSyntaxHelper.IndexOf(m_parseBuffer, 0, header);
 
             if (headerPart >= 0)
             {
-                m_tailBytes = WinAnsiEncoding.Instance.RegisterXmlFile(m_focusedLinePosition, headerPart + 5, 3);
+                m_headerVersion = WinAnsiEncoding.Instance.RegisterXmlFile(m_parseBuffer, headerPart + 5, 3);
             }
 
             return headerPart >= 0;
@@ -1526,7 +1526,7 @@ namespace Mivoza.Pdf.Pcl
                             case 'n': // is used in file
 
                                 m_pdfStreamReader.Seek(objDescriptor.ObjectNumber, SeekOrigin.Begin);
-                                obj = m_streamScanner.ParseObject(m_focusedLinePosition);
+                                obj = m_streamScanner.ParseObject(m_parseBuffer);
 
                                 PdfCosStream stream = obj as PdfCosStream;
                                 if (stream != null && stream.ReplaceAddin > 0 && stream.InternalStream == null)
@@ -1538,7 +1538,7 @@ namespace Mivoza.Pdf.Pcl
                                         if (length != null)
                                         {
                                             m_pdfStreamReader.Seek(stream.ReplaceAddin, SeekOrigin.Begin);
-                                            stream.InternalStream = m_streamScanner.ReadStreamData((int)length.Value, (int)stream.OrderRegistry, (int)stream.RemoveComponent, securityHandler, m_focusedLinePosition);
+                                            stream.InternalStream = m_streamScanner.ReadStreamData((int)length.Value, (int)stream.OrderRegistry, (int)stream.RemoveComponent, securityHandler, m_parseBuffer);
                                         }
                                     }
                                 }
@@ -1594,16 +1594,16 @@ namespace Mivoza.Pdf.Pcl
 
             for (int i = 0; i < n; i++)
             {
-                int tokenDescriptor = streamScanner.Tokenizer.ReadToken(m_focusedLinePosition, out token);
+                int tokenDescriptor = streamScanner.Tokenizer.ReadToken(m_parseBuffer, out token);
                 if (token == PdfTokenType.Number)
                 {
-                    objectNumber[i] = (int)PdfStrings.ParseNumber(m_focusedLinePosition, 0, tokenDescriptor);
+                    objectNumber[i] = (int)PdfStrings.ParseNumber(m_parseBuffer, 0, tokenDescriptor);
                 }
 
-                tokenDescriptor = streamScanner.Tokenizer.ReadToken(m_focusedLinePosition, out token);
+                tokenDescriptor = streamScanner.Tokenizer.ReadToken(m_parseBuffer, out token);
                 if (token == PdfTokenType.Number)
                 {
-                    objectOffset[i] = (int)PdfStrings.ParseNumber(m_focusedLinePosition, 0, tokenDescriptor);
+                    objectOffset[i] = (int)PdfStrings.ParseNumber(m_parseBuffer, 0, tokenDescriptor);
                 }
             }
 
@@ -1615,7 +1615,7 @@ namespace Mivoza.Pdf.Pcl
                 }
 
                 decodedStream.Seek(first + objectOffset[i], SeekOrigin.Begin);
-                PdfCosObject obj = streamScanner.ParseValue(m_focusedLinePosition, objectNumber[i]);
+                PdfCosObject obj = streamScanner.ParseValue(m_parseBuffer, objectNumber[i]);
 
                 // check if object related to reference
                 if (m_objectDesciptorTable[objectNumber[i]].Usage == 'o' && m_objectDesciptorTable[objectNumber[i]].ObjectNumber == objectStream.OrderRegistry)
@@ -1897,12 +1897,12 @@ namespace Mivoza.Pdf.Pcl
         {
             m_pdfStreamReader.Position = offset;
             long originalOffset = m_pdfStreamReader.Position;
-            m_pdfStreamReader.Read(m_focusedLinePosition, 0, 1024);
+            m_pdfStreamReader.Read(m_parseBuffer, 0, 1024);
             m_pdfStreamReader.Position = originalOffset;
 
             byte[] header = new byte[] { (byte)'%', (byte)'P', (byte)'D', (byte)'F', (byte)'-' };
 
-            int headerPart = PdfSyntaxHelper.IndexOf(m_focusedLinePosition, 0, header);
+            int headerPart = PdfSyntaxHelper.IndexOf(m_parseBuffer, 0, header);
 
             if (headerPart >= 0)
             {
@@ -1929,14 +1929,14 @@ namespace Mivoza.Pdf.Pcl
             {
                 tokenPosition = m_pdfStreamReader.Position;
 
-                int tokenDescriptor = m_streamScanner.Tokenizer.ReadToken(m_focusedLinePosition, out scanToken);
+                int tokenDescriptor = m_streamScanner.Tokenizer.ReadToken(m_parseBuffer, out scanToken);
                 if (scanToken == PdfTokenType.Number)
                 {
                     tokenOldOffset = tokenPrevOffset;
                     tokenObjectOffset = tokenObjectNumber;
 
                     tokenPrevOffset = tokenPosition;
-                    tokenObjectNumber = (int)PdfStrings.ParseNumber(m_focusedLinePosition, 0, tokenDescriptor);
+                    tokenObjectNumber = (int)PdfStrings.ParseNumber(m_parseBuffer, 0, tokenDescriptor);
                 }
                 else if (scanToken == PdfTokenType.Obj) // object
                 {
@@ -1995,7 +1995,7 @@ namespace Mivoza.Pdf.Pcl
                 }
                 else if (scanToken == PdfTokenType.DictionaryStart) // trailer
                 {
-                    PdfCosDictionary trailerDictionary = m_streamScanner.ParseDictionary(m_focusedLinePosition, 0, 0) as PdfCosDictionary;
+                    PdfCosDictionary trailerDictionary = m_streamScanner.ParseDictionary(m_parseBuffer, 0, 0) as PdfCosDictionary;
 
                     if (trailerDictionary[PdfNames.Encrypt] != null)
                     {
@@ -2065,10 +2065,10 @@ namespace Mivoza.Pdf.Pcl
 
             PdfCosDictionary dictionary = null;
 
-            m_streamScanner.Tokenizer.ReadToken(m_focusedLinePosition, out scanToken);
+            m_streamScanner.Tokenizer.ReadToken(m_parseBuffer, out scanToken);
             if (scanToken == PdfTokenType.DictionaryStart)
             {
-                dictionary = m_streamScanner.ParseDictionary(m_focusedLinePosition, 0, 0) as PdfCosDictionary;
+                dictionary = m_streamScanner.ParseDictionary(m_parseBuffer, 0, 0) as PdfCosDictionary;
                 if (dictionary == null)
                 {
                     throw new PdfInvalidDataException("Cannot parse dictionary.");
@@ -2098,7 +2098,7 @@ namespace Mivoza.Pdf.Pcl
 
             while (scanToken != PdfTokenType.Stream && scanToken != PdfTokenType.EndObj && scanToken != PdfTokenType.Invalid && scanToken != PdfTokenType.EndOfFile)
             {
-                m_streamScanner.Tokenizer.ReadToken(m_focusedLinePosition, out scanToken);
+                m_streamScanner.Tokenizer.ReadToken(m_parseBuffer, out scanToken);
             }
 
             if (scanToken == PdfTokenType.Stream) // stream
@@ -2119,7 +2119,7 @@ namespace Mivoza.Pdf.Pcl
                 {
                     m_pdfStreamReader.Position = position + length;
 
-                    m_streamScanner.Tokenizer.ReadToken(m_focusedLinePosition, out scanToken);
+                    m_streamScanner.Tokenizer.ReadToken(m_parseBuffer, out scanToken);
 
                     if (scanToken != PdfTokenType.EndStream)
                     {
@@ -2130,15 +2130,15 @@ namespace Mivoza.Pdf.Pcl
                         m_pdfStreamReader.Position = position;
                         lenendstream = endobj.Length;
 
-                        m_pdfStreamReader.Read(m_focusedLinePosition, 0, lenendstream);
+                        m_pdfStreamReader.Read(m_parseBuffer, 0, lenendstream);
                         while (true)
                         {
-                            if (PdfSyntaxHelper.BytesEqual(m_focusedLinePosition, 0, endstream, 0, lenendstream))       //end of data detected (no Length)
+                            if (PdfSyntaxHelper.BytesEqual(m_parseBuffer, 0, endstream, 0, lenendstream))       //end of data detected (no Length)
                             {
                                 break;
                             }
 
-                            if (PdfSyntaxHelper.BytesEqual(m_focusedLinePosition, 0, endobj, 0, lenendstream))       //end of data detected (no Length)
+                            if (PdfSyntaxHelper.BytesEqual(m_parseBuffer, 0, endobj, 0, lenendstream))       //end of data detected (no Length)
                             {
                                 break;
                             }
@@ -2152,10 +2152,10 @@ namespace Mivoza.Pdf.Pcl
 
                             for (i = 0; i < lenendstream - 1; i++)
                             {
-                                m_focusedLinePosition[i] = m_focusedLinePosition[i + 1];
+                                m_parseBuffer[i] = m_parseBuffer[i + 1];
                             }
 
-                            m_focusedLinePosition[lenendstream - 1] = (byte)readbyte;
+                            m_parseBuffer[lenendstream - 1] = (byte)readbyte;
                         }
 
                         length = m_pdfStreamReader.Position - position - lenendstream;
