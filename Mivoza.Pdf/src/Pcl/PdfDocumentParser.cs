@@ -398,10 +398,10 @@ namespace Mivoza.Pdf.Pcl
         internal void CollectPageObjectNumbers()
         {
             PdfCosDictionary page = m_document[PdfNames.Pages] as PdfCosDictionary;
-            DiscardPageTree(page);
+            CollectPageNumbersIn(page);
         }
 
-        void DiscardPageTree(PdfCosDictionary pageNode)
+        void CollectPageNumbersIn(PdfCosDictionary pageNode)
         {
             if (pageNode["/Visited"] != null)
             {
@@ -439,7 +439,7 @@ namespace Mivoza.Pdf.Pcl
                     if (page != null)
                     {
                         kidsArray[i] = page;
-                        DiscardPageTree(page as PdfCosDictionaryContainer);
+                        CollectPageNumbersIn(page as PdfCosDictionaryContainer);
                     }
                 }
                 kidsArray.FreeXmlFile = false;
@@ -1717,12 +1717,12 @@ namespace Mivoza.Pdf.Pcl
 
             int pageCounter = 0;
 
-            page = RemoveUnwantedPages(pageRoot, pageNumber, ref pageCounter);
+            page = FindPageNode(pageRoot, pageNumber, ref pageCounter);
 
             return page;
         }
 
-        PdfCosDictionary RemoveUnwantedPages(PdfCosDictionary pageNode, int pageNumber, ref int pageCounter)
+        PdfCosDictionary FindPageNode(PdfCosDictionary pageNode, int pageNumber, ref int pageCounter)
         {
             if ((pageNode.GetStringValue("/Type", "") == "/Page") || (pageNode[PdfNames.Kids] == null))
             {
@@ -1764,7 +1764,7 @@ namespace Mivoza.Pdf.Pcl
                         }
                     }
 
-                    kid = RemoveUnwantedPages(kid, pageNumber, ref pageCounter);
+                    kid = FindPageNode(kid, pageNumber, ref pageCounter);
 
                     if (kid != null)
                     {
