@@ -419,7 +419,7 @@ namespace Mivoza.Pdf.Core
 
         /// <summary>
         /// Link destinations that reference page objects are rewritten as page-number destinations.
-        /// A negative index from FindDisk means the page is not in this document, and the link is
+        /// A negative index from GetPageIndex means the page is not in this document, and the link is
         /// left unchanged.
         /// </summary>
         private void FixLinkDestinations(PdfPage page)
