@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Core
             this.Write(data, 0, data.Length);
         }
 
-        internal void NavigateClient(string text)
+        internal void WriteRaw(string text)
         {
             this.WriteString(text);
         }
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Core
             PdfTokenWriter.WriteColor(this, values, offset, length, stroke);
         }
 
-        internal void InsertClient(double x, double y)
+        internal void WritePoint(double x, double y)
         {
             PdfTokenWriter.WriteNumbers(this, x, y);
         }
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Core
         /// <summary>
         /// Rectangle (re). The last argument is kept for the callers' corner mode; 0 draws a plain rectangle.
         /// </summary>
-        internal void OrderIcon(double x, double y, double width, double height, int mode)
+        internal void Rectangle(double x, double y, double width, double height, int mode)
         {
             PdfTokenWriter.WriteNumbers(this, x, y, width, height);
             this.WriteString("re\n");
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Core
         /// <summary>
         /// Clips to the current path and ends it (W n).
         /// </summary>
-        internal void DisableAssistant()
+        internal void ClipPath()
         {
             this.WriteString("W n\n");
         }
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Core
         /// <summary>
         /// Begins a subpath (m).
         /// </summary>
-        internal void QuoteConfig(double x, double y)
+        internal void MoveTo(double x, double y)
         {
             PdfTokenWriter.WriteNumbers(this, x, y);
             this.WriteString("m\n");
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Core
         /// <summary>
         /// Appends a line (l).
         /// </summary>
-        internal void EnableDockingPane(double x, double y)
+        internal void LineTo(double x, double y)
         {
             PdfTokenWriter.WriteNumbers(this, x, y);
             this.WriteString("l\n");
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Core
         /// <summary>
         /// Closes the subpath (h).
         /// </summary>
-        internal void CopyDeployment()
+        internal void ClosePath()
         {
             this.WriteString("h\n");
         }
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Core
         /// <summary>
         /// Sets the stroking colour space (CS).
         /// </summary>
-        internal void ChangeDatabase(string colorSpaceName)
+        internal void SetStrokeColorSpace(string colorSpaceName)
         {
             this.WriteString(colorSpaceName + " CS\n");
         }
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Core
         /// <summary>
         /// Sets the non-stroking colour space (cs).
         /// </summary>
-        internal void ViewLine(string colorSpaceName)
+        internal void SetFillColorSpace(string colorSpaceName)
         {
             this.WriteString(colorSpaceName + " cs\n");
         }
@@ -169,7 +169,7 @@ namespace Mivoza.Pdf.Core
         /// <summary>
         /// Sets the stroking colour in the given space.
         /// </summary>
-        internal void EnableEmulator(PdfColorSpace colorSpace, double[] values, int offset, int count)
+        internal void SetStrokeColor(PdfColorSpace colorSpace, double[] values, int offset, int count)
         {
             PdfTokenWriter.WriteNumbers(this, values, offset, count);
             this.WriteString(colorSpace.StrokeOperator + "\n");
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Core
         /// <summary>
         /// Sets the non-stroking colour in the given space.
         /// </summary>
-        internal void CloseStub(PdfColorSpace colorSpace, double[] values, int offset, int count)
+        internal void SetFillColor(PdfColorSpace colorSpace, double[] values, int offset, int count)
         {
             PdfTokenWriter.WriteNumbers(this, values, offset, count);
             this.WriteString(colorSpace.FillOperator + "\n");
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Core
         /// <summary>
         /// Sets the line width (w).
         /// </summary>
-        internal void ToggleDrive(double width)
+        internal void SetLineWidth(double width)
         {
             PdfTokenWriter.WriteNumbers(this, new double[] { width });
             this.WriteString("w\n");
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.Core
         /// <summary>
         /// Strokes the path (S).
         /// </summary>
-        internal void BatchBuildFile()
+        internal void StrokePath()
         {
             this.WriteString("S\n");
         }
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Core
         /// <summary>
         /// Fills the path with the non-zero winding rule (f).
         /// </summary>
-        internal void ReplaceOptions()
+        internal void FillPath()
         {
             this.WriteString("f\n");
         }
