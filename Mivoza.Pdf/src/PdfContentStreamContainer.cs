@@ -139,13 +139,13 @@ namespace Mivoza.Pdf
             }
 
             string colorSpaceName = "";
-            // Matches on the color space's RegisterBookmark object by reference, so registering
+            // Matches on the color space's ColorSpaceObject object by reference, so registering
             // the same PdfColorSpace twice gives back the same name.
             foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in colorSpace.Items)
             {
                 // if color space is already registered
 
-                if (entry.Value == pdfColorSpace.RegisterBookmark)
+                if (entry.Value == pdfColorSpace.ColorSpaceObject)
                 {
                     colorSpaceName = entry.Key.Value;
                     break;
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf
                     colorSpaceName = string.Format("/CS{0}", iter);
                 }
 
-                colorSpace[colorSpaceName] = pdfColorSpace.RegisterBookmark;
+                colorSpace[colorSpaceName] = pdfColorSpace.ColorSpaceObject;
             }
             return colorSpaceName;
         }

@@ -986,7 +986,7 @@ namespace Mivoza.Pdf
             {
                 for (int i = 0; i < Pages.Count; i++)
                 {
-                    Pages[i].CheckPlugin();
+                    Pages[i].EmbedPendingFonts();
                 }
             }
         }
@@ -1015,11 +1015,11 @@ namespace Mivoza.Pdf
                             {
                                 // The flag is read before /Parent is removed and restored
                                 // afterward, so removing the key leaves the flag as it was.
-                                bool value = fieldCosDic.FreeXmlFile;
+                                bool value = fieldCosDic.IsModified;
 
                                 fieldCosDic[PdfNames.Parent] = null;
 
-                                fieldCosDic.FreeXmlFile = value;
+                                fieldCosDic.IsModified = value;
 
                                 PdfCosDictionary fieldResourcesCosDic = fieldCosDic[PdfNames.DR] as PdfCosDictionary;
 
@@ -1138,7 +1138,7 @@ namespace Mivoza.Pdf
             // class. A loaded file's own outline dictionary is never touched here.
             if (cosDic != null && cosDic["/Source:MIVOZA.Pdf"] != null)
             {
-                bool value = pdfFile.ReplaceDatabase.FreeXmlFile;
+                bool value = pdfFile.ReplaceDatabase.IsModified;
 
                 // A created outline dictionary that is still empty is removed entirely, so no
                 // empty outline is written.
@@ -1150,7 +1150,7 @@ namespace Mivoza.Pdf
                 // The marker is removed before saving so it never reaches the output file.
                 cosDic["/Source:MIVOZA.Pdf"] = null;
 
-                pdfFile.ReplaceDatabase.FreeXmlFile = value;
+                pdfFile.ReplaceDatabase.IsModified = value;
             }
         }
 
@@ -1160,11 +1160,11 @@ namespace Mivoza.Pdf
             // afterward so this removal leaves it unchanged.
             if (filterInitialized.Count == 0)
             {
-                bool value = pdfFile.ReplaceDatabase.FreeXmlFile;
+                bool value = pdfFile.ReplaceDatabase.IsModified;
 
                 DisablePciture.ReplaceDatabase[PdfNames.PageLabels] = null;
 
-                pdfFile.ReplaceDatabase.FreeXmlFile = value;
+                pdfFile.ReplaceDatabase.IsModified = value;
             }
         }
 
@@ -1184,7 +1184,7 @@ namespace Mivoza.Pdf
         /// </summary>
         private void UpdateOptionalContentProperties()
         {
-            bool value = pdfFile.ReplaceDatabase.FreeXmlFile;
+            bool value = pdfFile.ReplaceDatabase.IsModified;
 
             if (sessionDisposed != null && sessionDisposed.CheckQueue.Count > 0)
             {
@@ -1298,7 +1298,7 @@ namespace Mivoza.Pdf
             {
                 pdfFile.ReplaceDatabase[PdfNames.OCProperties] = null;
 
-                pdfFile.ReplaceDatabase.FreeXmlFile = value;
+                pdfFile.ReplaceDatabase.IsModified = value;
             }
         }
 
@@ -1518,7 +1518,7 @@ namespace Mivoza.Pdf
 
             // Loading sets entries on the catalog. The flag is reset afterward, so the loaded
             // state becomes the baseline.
-            pdfFile.ReplaceDatabase.FreeXmlFile = false;
+            pdfFile.ReplaceDatabase.IsModified = false;
 
             // A new or fully loaded document starts at 1. A document opened with explicit features
             // starts from the loaded file's value, which is then used by ViewLine and BeginSave.
@@ -1632,7 +1632,7 @@ namespace Mivoza.Pdf
 
                 SplitPciture(firstItemCosDic, pathAvailable);
 
-                outlinesCosDic.FreeXmlFile = false;
+                outlinesCosDic.IsModified = false;
             }
             else
             {
@@ -1647,7 +1647,7 @@ namespace Mivoza.Pdf
 
                 outlinesCosDic["/Source:MIVOZA.Pdf"] = new PdfCosBoolean(true);
 
-                outlinesCosDic.FreeXmlFile = false;
+                outlinesCosDic.IsModified = false;
 
                 DisablePciture.ReplaceDatabase[PdfNames.Outlines] = outlinesCosDic;
             }
@@ -1671,7 +1671,7 @@ namespace Mivoza.Pdf
 
                 if (lastUri.NavigateClient != null)
                 {
-                    lastUri.NavigateClient.ChangeToolbar.FreeXmlFile = false;
+                    lastUri.NavigateClient.ChangeToolbar.IsModified = false;
                 }
 
                 PdfPageDirectDestination pageDestination = item.Destination as PdfPageDirectDestination;
@@ -1728,7 +1728,7 @@ namespace Mivoza.Pdf
 
                 activeValues = nextOutlineItemCosDic;
 
-                item.ChangeToolbar.FreeXmlFile = false;
+                item.ChangeToolbar.IsModified = false;
             }
 
             lastUri.ChangeToolbar = false;

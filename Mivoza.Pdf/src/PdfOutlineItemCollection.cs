@@ -276,8 +276,8 @@ namespace Mivoza.Pdf
                 {
                     item.ChangeToolbar[PdfNames.Next] = this.Items[1].ChangeToolbar;
                     this.Items[1].ChangeToolbar[PdfNames.Prev] = item.ChangeToolbar;
-                    // Each dictionary whose sibling link changes gets FreeXmlFile set to false.
-                    this.Items[1].ChangeToolbar.FreeXmlFile = false;
+                    // Each dictionary whose sibling link changes gets IsModified set to false.
+                    this.Items[1].ChangeToolbar.IsModified = false;
                 }
                 else
                 {
@@ -305,7 +305,7 @@ namespace Mivoza.Pdf
                 {
                     item.ChangeToolbar[PdfNames.Prev] = this.Items[index - 1].ChangeToolbar;
                     this.Items[index - 1].ChangeToolbar[PdfNames.Next] = item.ChangeToolbar;
-                    this.Items[index - 1].ChangeToolbar.FreeXmlFile = false;
+                    this.Items[index - 1].ChangeToolbar.IsModified = false;
                 }
                 else
                 {
@@ -330,10 +330,10 @@ namespace Mivoza.Pdf
             {
                 item.ChangeToolbar[PdfNames.Prev] = this.Items[index - 1].ChangeToolbar;
                 this.Items[index - 1].ChangeToolbar[PdfNames.Next] = item.ChangeToolbar;
-                this.Items[index - 1].ChangeToolbar.FreeXmlFile = false;
+                this.Items[index - 1].ChangeToolbar.IsModified = false;
                 item.ChangeToolbar[PdfNames.Next] = this.Items[index + 1].ChangeToolbar;
                 this.Items[index + 1].ChangeToolbar[PdfNames.Prev] = item.ChangeToolbar;
-                this.Items[index + 1].ChangeToolbar.FreeXmlFile = false;
+                this.Items[index + 1].ChangeToolbar.IsModified = false;
             }
         }
     }

@@ -64,7 +64,7 @@ namespace Mivoza.Pdf
             PdfCosArray contentsCosArray = new PdfCosArray();
             ContentStreamContainer[PdfNames.Contents] = contentsCosArray;
             contentsCosArray.Add(overlayGraphics.PrefixStream);
-            contentsCosArray.Add(overlayGraphics.InsertClient);
+            contentsCosArray.Add(overlayGraphics.ContentStream);
             contentsCosArray.Add(overlayGraphics.SuffixStream);
 
             // 8.5x11 inch page
@@ -854,10 +854,10 @@ namespace Mivoza.Pdf
             contentsCosArray.Add(q1Stream);
 
             contentsCosArray.Insert(0, underlayGraphics.PrefixStream);
-            contentsCosArray.Insert(1, underlayGraphics.InsertClient);
+            contentsCosArray.Insert(1, underlayGraphics.ContentStream);
             contentsCosArray.Insert(2, underlayGraphics.SuffixStream);
             contentsCosArray.Add(overlayGraphics.PrefixStream);
-            contentsCosArray.Add(overlayGraphics.InsertClient);
+            contentsCosArray.Add(overlayGraphics.ContentStream);
             contentsCosArray.Add(overlayGraphics.SuffixStream);
             underlayGraphics.WritePrefix(cropBox != null ? cropBox : mediaBox);
             overlayGraphics.WritePrefix(cropBox != null ? cropBox : mediaBox);
@@ -891,7 +891,7 @@ namespace Mivoza.Pdf
                         annot = PdfAnnotation.CreateFromDictionary(annotDictionary);
                     }
                     annotations.Add(annot);
-                    annotDictionary.FreeXmlFile = false;
+                    annotDictionary.IsModified = false;
                 }
             }
         }
@@ -977,7 +977,7 @@ namespace Mivoza.Pdf
             }
         }
 
-        internal void CheckPlugin()
+        internal void EmbedPendingFonts()
         {
             PdfCosDictionary resources = ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
             if (resources != null)
@@ -987,22 +987,22 @@ namespace Mivoza.Pdf
             if (annotations != null)
             {
                 for (int annotationIndex = 0; annotationIndex < annotations.Count; annotationIndex++)
-                    annotations[annotationIndex].SearchDatabase();
+                    annotations[annotationIndex].EmbedAppearanceFonts();
             }
         }
 
         internal override void ResetPdfCoordinateSystem()
         {
-            ContentStreamWriter.RestoreGraphicsState(graphics.InsertClient.InternalStream);
+            ContentStreamWriter.RestoreGraphicsState(graphics.ContentStream.InternalStream);
         }
 
         internal override void RestoreVisualCoordinateSystem()
         {
-            ContentStreamWriter.SaveGraphicsState(graphics.InsertClient.InternalStream);
+            ContentStreamWriter.SaveGraphicsState(graphics.ContentStream.InternalStream);
             PdfStandardRectangle crop = cropBox != null ? cropBox : mediaBox;
             // The visible box, the crop box or else the media box, and the rotation are passed
             // together when the page stream is closed.
-            ContentStreamWriter.WriteRotation(graphics.InsertClient.InternalStream, crop.LLX, crop.LLY, crop.URX, crop.URY, Rotation);
+            ContentStreamWriter.WriteRotation(graphics.ContentStream.InternalStream, crop.LLX, crop.LLY, crop.URX, crop.URY, Rotation);
         }
 
         /// <summary>

@@ -52,9 +52,9 @@ namespace Mivoza.Pdf
                 PdfPage page = new PdfPage(document.DisablePciture.ToggleDrive.CachedFilteredPages[i] as PdfCosDictionaryContainer,
                                    loading, firstOption, secondOption);
                 page.Document = document;
-                // Pages built while loading are marked with FreeXmlFile = false, unlike pages
+                // Pages built while loading are marked with IsModified = false, unlike pages
                 // added later through InsertItem.
-                page.ContentStreamContainer.FreeXmlFile = false;
+                page.ContentStreamContainer.IsModified = false;
                 // Calls the base insert so the loaded pages, already present in the tree, are not
                 // inserted into /Kids a second time.
                 base.InsertItem(i, page);

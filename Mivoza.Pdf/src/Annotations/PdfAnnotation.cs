@@ -269,7 +269,7 @@ namespace Mivoza.Pdf.Annotations
                     {
                         // The dictionary /Rect is recomputed from the visual rectangle whenever
                         // the page is attached, because the mapping depends on the page.
-                        this.HidePackage = PageGeometry.ToStandardRectangle(this.visualRectangle, this.page);
+                        this.StandardRectangle = PageGeometry.ToStandardRectangle(this.visualRectangle, this.page);
                     }
                     // Page rotation is copied only when the annotation has no rotation of its own
                     // and the dictionary has no "/P" entry.
@@ -546,7 +546,7 @@ namespace Mivoza.Pdf.Annotations
         /// Gets or sets a rectangle in the underlying page where the annotation was originally specified to be displayed at the time it was created. 
         /// The location and size of the annotation may be different to what is set through the VisualRectangle property.
         /// </summary>
-        internal virtual PdfStandardRectangle HidePackage
+        internal virtual PdfStandardRectangle StandardRectangle
         {
             get
             {
@@ -601,14 +601,14 @@ namespace Mivoza.Pdf.Annotations
                     return this.visualRectangle;
                 }
 
-                return PageGeometry.ToVisualRectangle(this.HidePackage, this.Page);
+                return PageGeometry.ToVisualRectangle(this.StandardRectangle, this.Page);
             }
             set
             {
                 this.visualRectangle = value;
                 if (this.page != null)
                 {
-                    this.HidePackage = PageGeometry.ToStandardRectangle(value, this.page);
+                    this.StandardRectangle = PageGeometry.ToStandardRectangle(value, this.page);
                 }
             }
         }
@@ -853,7 +853,7 @@ namespace Mivoza.Pdf.Annotations
                 if (normalAp != null)
                 {
                     this.appearance = new PdfAnnotationAppearance(normalAp);
-                    normalAp.FreeXmlFile = false;
+                    normalAp.IsModified = false;
                 }
             }
         }
@@ -921,7 +921,7 @@ namespace Mivoza.Pdf.Annotations
         {
             // The appearance XObject is fitted into the /Rect box. Zero width or height, or no
             // appearance stream, writes nothing.
-            PdfStandardRectangle activeRect = this.HidePackage;
+            PdfStandardRectangle activeRect = this.StandardRectangle;
             double offsetX = System.Math.Min(activeRect.LLX, activeRect.URX);
             double offsetY = System.Math.Min(activeRect.LLY, activeRect.URY);
             double width = activeRect.Width;
@@ -994,7 +994,7 @@ namespace Mivoza.Pdf.Annotations
             }
         }
 
-        internal void SearchDatabase()
+        internal void EmbedAppearanceFonts()
         {
             PdfCosDictionary value = this.annotationDictionary[PdfNames.AP] as PdfCosDictionary;
             if (value != null)
@@ -1030,15 +1030,15 @@ namespace Mivoza.Pdf.Annotations
                     // A rotation of 90 shifts by the rectangle width so that the rotated content
                     // stays in the positive quadrant; for a width of 100, the result is [0 1 -1 0
                     // 100 0].
-                    translate = new PdfCosArray(new double[] { 0, 1, -1, 0, this.HidePackage.Width, 0 });
+                    translate = new PdfCosArray(new double[] { 0, 1, -1, 0, this.StandardRectangle.Width, 0 });
                     break;
                 case 180:
                 case -180:
-                    translate = new PdfCosArray(new double[] { -1, 0, 0, -1, this.HidePackage.Width, this.HidePackage.Height });
+                    translate = new PdfCosArray(new double[] { -1, 0, 0, -1, this.StandardRectangle.Width, this.StandardRectangle.Height });
                     break;
                 case 270:
                 case -90:
-                    translate = new PdfCosArray(new double[] { 0, -1, 1, 0, 0, this.HidePackage.Height });
+                    translate = new PdfCosArray(new double[] { 0, -1, 1, 0, 0, this.StandardRectangle.Height });
                     break;
             }
             return translate;

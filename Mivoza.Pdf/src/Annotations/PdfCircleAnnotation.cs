@@ -197,17 +197,17 @@ namespace Mivoza.Pdf.Annotations
 			}
 		}
 
-		internal override PdfStandardRectangle HidePackage
+		internal override PdfStandardRectangle StandardRectangle
 		{
 			get
 			{
-				return base.HidePackage;
+				return base.StandardRectangle;
 			}
 			set
 			{
 				// Moving or resizing the annotation changes the bounding box, so the appearance is
 				// rebuilt.
-				base.HidePackage = value;
+				base.StandardRectangle = value;
 				this.CreateAppearanceStream();
 			}
 		}
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Annotations
             }
             appearanceStream[PdfNames.Resources] = resourcesDictionaries;
 
-            PdfStandardRectangle pciture = this.HidePackage;
+            PdfStandardRectangle pciture = this.StandardRectangle;
 
             double width = pciture.Width;
             double height = pciture.Height;

@@ -314,15 +314,15 @@ namespace Mivoza.Pdf.Annotations
             }
         }
 
-        internal override PdfStandardRectangle HidePackage
+        internal override PdfStandardRectangle StandardRectangle
         {
             get
             {
-                return base.HidePackage;
+                return base.StandardRectangle;
             }
             set
             {
-                base.HidePackage = value;
+                base.StandardRectangle = value;
                 this.CreateAppearanceStream();
             }
         }
@@ -436,12 +436,12 @@ namespace Mivoza.Pdf.Annotations
         internal override void CreateAppearanceStream()
         {
             // An empty rectangle gets no appearance.
-            if (this.HidePackage.NavigateClient)
+            if (this.StandardRectangle.NavigateClient)
             {
                 return;
             }
 
-            var rect = this.HidePackage;
+            var rect = this.StandardRectangle;
 
             int rotate = this.Rotation;
             double width = rect.Width;
@@ -490,14 +490,14 @@ namespace Mivoza.Pdf.Annotations
 
                 resources[PdfNames.ExtGState] = extGState;
 
-                this.appearance.Graphics.InsertClient.InternalStream.WriteRaw("/Opacity gs\r\n");
+                this.appearance.Graphics.ContentStream.InternalStream.WriteRaw("/Opacity gs\r\n");
             }
 
             // The border is drawn first. Its returned width is then used as an inset on every side
             // for the clip rectangle.
             var padding = this.RebuildEmulator(this.appearance, false);
-            this.appearance.Graphics.InsertClient.InternalStream.Rectangle(padding[0], padding[1], width - padding[0] - padding[2], height - padding[1] - padding[3], 0);
-            this.appearance.Graphics.InsertClient.InternalStream.ClipPath();
+            this.appearance.Graphics.ContentStream.InternalStream.Rectangle(padding[0], padding[1], width - padding[0] - padding[2], height - padding[1] - padding[3], 0);
+            this.appearance.Graphics.ContentStream.InternalStream.ClipPath();
 
             // The fill comes after the border and the clip, so it covers only the area inside the
             // border.
@@ -541,10 +541,10 @@ namespace Mivoza.Pdf.Annotations
                 }
                 fonts2[font.ResourceName] = font.FontDictionary;
 
-                this.appearance.Graphics.InsertClient.InternalStream.WriteRaw("/Tx BMC\nBT\n");
+                this.appearance.Graphics.ContentStream.InternalStream.WriteRaw("/Tx BMC\nBT\n");
                 string daTextColor = this.OrderQueue(font, this.TextColor);
-                this.appearance.Graphics.InsertClient.InternalStream.WriteRaw(daTextColor);
-                this.appearance.Graphics.InsertClient.InternalStream.WriteRaw("\n");
+                this.appearance.Graphics.ContentStream.InternalStream.WriteRaw(daTextColor);
+                this.appearance.Graphics.ContentStream.InternalStream.WriteRaw("\n");
 
                 List<string> lines = null;
                 double lineOffset = 0;
@@ -571,17 +571,17 @@ namespace Mivoza.Pdf.Annotations
                     // Td moves relative to the previous line start. The first line moves by (dy2,
                     // dx); each later line moves by (0, -lineHeight), because xPos then equals
                     // dy2.
-                    this.appearance.Graphics.InsertClient.InternalStream.WritePoint(dy2 - xPos, dx);
-                    this.appearance.Graphics.InsertClient.InternalStream.WriteRaw("Td\n");
+                    this.appearance.Graphics.ContentStream.InternalStream.WritePoint(dy2 - xPos, dx);
+                    this.appearance.Graphics.ContentStream.InternalStream.WriteRaw("Td\n");
                     // Line breaks at the end of a wrapped line are trimmed before the text is
                     // encoded, so they are not written as glyphs.
                     byte[] binaryData = font.GetEncodedStringData(lines[i].TrimEnd(new char[] { '\r', '\n' }));
-                    this.appearance.Graphics.InsertClient.InternalStream.Write(binaryData, 0, binaryData.Length);
-                    this.appearance.Graphics.InsertClient.InternalStream.WriteRaw(" Tj\n");
+                    this.appearance.Graphics.ContentStream.InternalStream.Write(binaryData, 0, binaryData.Length);
+                    this.appearance.Graphics.ContentStream.InternalStream.WriteRaw(" Tj\n");
                     xPos = dy2;
                     dx = -font.Size * lineSpacingFactor;
                 }
-                this.appearance.Graphics.InsertClient.InternalStream.WriteRaw("ET\nEMC\n");
+                this.appearance.Graphics.ContentStream.InternalStream.WriteRaw("ET\nEMC\n");
 
                 // Only called when a font is present. With no font, the stream is left without
                 // this call.
@@ -608,17 +608,17 @@ namespace Mivoza.Pdf.Annotations
             {
                 double width = activeValues.Width;
                 double height = activeValues.Height;
-                activeValues.Graphics.InsertClient.InternalStream.MoveTo(borderWidth / 2, borderWidth / 2);
-                activeValues.Graphics.InsertClient.InternalStream.LineTo(width - borderWidth / 2, borderWidth / 2);
-                activeValues.Graphics.InsertClient.InternalStream.LineTo(width - borderWidth / 2, height - borderWidth / 2);
-                activeValues.Graphics.InsertClient.InternalStream.LineTo(borderWidth / 2, height - borderWidth / 2);
-                activeValues.Graphics.InsertClient.InternalStream.ClosePath();
+                activeValues.Graphics.ContentStream.InternalStream.MoveTo(borderWidth / 2, borderWidth / 2);
+                activeValues.Graphics.ContentStream.InternalStream.LineTo(width - borderWidth / 2, borderWidth / 2);
+                activeValues.Graphics.ContentStream.InternalStream.LineTo(width - borderWidth / 2, height - borderWidth / 2);
+                activeValues.Graphics.ContentStream.InternalStream.LineTo(borderWidth / 2, height - borderWidth / 2);
+                activeValues.Graphics.ContentStream.InternalStream.ClosePath();
 
-                activeValues.Graphics.InsertClient.InternalStream.SetStrokeColorSpace(borderColor.ColorSpace.Name);
+                activeValues.Graphics.ContentStream.InternalStream.SetStrokeColorSpace(borderColor.ColorSpace.Name);
                 int numberCount = borderColor.WriteComponents(this.doubleBuffer, 0);
-                activeValues.Graphics.InsertClient.InternalStream.SetStrokeColor(borderColor.ColorSpace, this.doubleBuffer, 0, numberCount);
-                activeValues.Graphics.InsertClient.InternalStream.SetLineWidth(borderWidth);
-                activeValues.Graphics.InsertClient.InternalStream.StrokePath();
+                activeValues.Graphics.ContentStream.InternalStream.SetStrokeColor(borderColor.ColorSpace, this.doubleBuffer, 0, numberCount);
+                activeValues.Graphics.ContentStream.InternalStream.SetLineWidth(borderWidth);
+                activeValues.Graphics.ContentStream.InternalStream.StrokePath();
 
                 rightMargin = bottomMargin = topMargin = leftMargin = borderWidth;
             }
@@ -635,15 +635,15 @@ namespace Mivoza.Pdf.Annotations
             double width = activeValues.Width;
             double height = activeValues.Height;
 
-            activeValues.Graphics.InsertClient.InternalStream.MoveTo(0, 0);
-            activeValues.Graphics.InsertClient.InternalStream.LineTo(width, 0);
-            activeValues.Graphics.InsertClient.InternalStream.LineTo(width, height);
-            activeValues.Graphics.InsertClient.InternalStream.LineTo(0, height);
-            activeValues.Graphics.InsertClient.InternalStream.ClosePath();
-            activeValues.Graphics.InsertClient.InternalStream.SetFillColorSpace(lastUri.ColorSpace.Name);
+            activeValues.Graphics.ContentStream.InternalStream.MoveTo(0, 0);
+            activeValues.Graphics.ContentStream.InternalStream.LineTo(width, 0);
+            activeValues.Graphics.ContentStream.InternalStream.LineTo(width, height);
+            activeValues.Graphics.ContentStream.InternalStream.LineTo(0, height);
+            activeValues.Graphics.ContentStream.InternalStream.ClosePath();
+            activeValues.Graphics.ContentStream.InternalStream.SetFillColorSpace(lastUri.ColorSpace.Name);
             int numberCount = lastUri.WriteComponents(this.doubleBuffer, 0);
-            activeValues.Graphics.InsertClient.InternalStream.SetFillColor(lastUri.ColorSpace, this.doubleBuffer, 0, numberCount);
-            activeValues.Graphics.InsertClient.InternalStream.FillPath();
+            activeValues.Graphics.ContentStream.InternalStream.SetFillColor(lastUri.ColorSpace, this.doubleBuffer, 0, numberCount);
+            activeValues.Graphics.ContentStream.InternalStream.FillPath();
         }
     }
 }

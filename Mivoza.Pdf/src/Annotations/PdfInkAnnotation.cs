@@ -295,7 +295,7 @@ namespace Mivoza.Pdf.Annotations
             apStream.InternalStream = new PdfBlockStream();
 
             PdfTokenWriter.WriteText(apStream.InternalStream, opacitySetter);
-            PdfStandardRectangle pageRect = HidePackage;
+            PdfStandardRectangle pageRect = StandardRectangle;
             double width = pageRect.Width;
             double height = pageRect.Height;
 

@@ -524,7 +524,7 @@ namespace Mivoza.Pdf.Annotations
 
             PdfTokenWriter.WriteText(formStream.InternalStream, opacityStr);
 
-            PdfStandardRectangle annotationRect = HidePackage;
+            PdfStandardRectangle annotationRect = StandardRectangle;
 
             double width = annotationRect.Width;
             double height = annotationRect.Height;

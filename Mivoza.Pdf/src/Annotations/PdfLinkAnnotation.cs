@@ -304,15 +304,15 @@ namespace Mivoza.Pdf.Annotations
 			}
 		}
 
-		internal override PdfStandardRectangle HidePackage
+		internal override PdfStandardRectangle StandardRectangle
 		{
 			get
 			{
-				return base.HidePackage;
+				return base.StandardRectangle;
 			}
 			set
 			{
-				base.HidePackage = value;
+				base.StandardRectangle = value;
 
 				// Changing the rectangle resizes the bounding box, so the appearance is redrawn.
 				CreateAppearanceStream();
@@ -344,7 +344,7 @@ namespace Mivoza.Pdf.Annotations
 			//for rotation 0 and 180 image has same rectangle
 			//for rotation 90 and 270 image has switched width and height
 
-			PdfStandardRectangle baseRectangle = HidePackage;
+			PdfStandardRectangle baseRectangle = StandardRectangle;
 
 			double width = baseRectangle.Width;
 			double height = baseRectangle.Height;

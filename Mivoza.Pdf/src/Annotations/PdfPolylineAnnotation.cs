@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.Annotations {
             appearanceStream.InternalStream = new PdfBlockStream();
             PdfTokenWriter.WriteText(appearanceStream.InternalStream, resourceOperators);
 
-            PdfStandardRectangle pdfRect = HidePackage;
+            PdfStandardRectangle pdfRect = StandardRectangle;
 
             double width = pdfRect.Width;
             double height = pdfRect.Height;

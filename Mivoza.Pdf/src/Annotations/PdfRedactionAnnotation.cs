@@ -255,16 +255,16 @@ namespace Mivoza.Pdf.Annotations
 
         #region Protected Properties
 
-        internal override PdfStandardRectangle HidePackage
+        internal override PdfStandardRectangle StandardRectangle
         {
             get
             {
-                return base.HidePackage;
+                return base.StandardRectangle;
             }
 
             set
             {
-                base.HidePackage = value;
+                base.StandardRectangle = value;
 
                 // The appearance BBox and matrix depend on the rectangle size, so every move or
                 // resize must rebuild them.
@@ -315,7 +315,7 @@ namespace Mivoza.Pdf.Annotations
 
             stream[PdfNames.Resources] = resources;
 
-            PdfStandardRectangle visualRectangle = HidePackage;
+            PdfStandardRectangle visualRectangle = StandardRectangle;
             double width = visualRectangle.Width;
             double height = visualRectangle.Height;
             int angle = Rotation;
@@ -403,7 +403,7 @@ namespace Mivoza.Pdf.Annotations
 
             stream[PdfNames.Resources] = resources;
 
-            PdfStandardRectangle visualRectangle = HidePackage;
+            PdfStandardRectangle visualRectangle = StandardRectangle;
             double width = visualRectangle.Width;
             double height = visualRectangle.Height;
             int angle = Rotation;

@@ -328,10 +328,10 @@ namespace Mivoza.Pdf.Annotations
 
                     // The display rectangle is preferred, then the visual one; with neither the
                     // appearance has zero size.
-                    if (this.HidePackage != null)
+                    if (this.StandardRectangle != null)
                     {
-                        width = this.HidePackage.Width;
-                        height = this.HidePackage.Height;
+                        width = this.StandardRectangle.Width;
+                        height = this.StandardRectangle.Height;
                     }
                     else if (this.VisualRectangle != null)
                     {

@@ -258,10 +258,10 @@ namespace Mivoza.Pdf.Annotations
 					// neither, the appearance has zero size.
 					double width = 0.0;
 					double height = 0.0;
-					if (HidePackage != null)
+					if (StandardRectangle != null)
 					{
-						width = HidePackage.Width;
-						height = HidePackage.Height;
+						width = StandardRectangle.Width;
+						height = StandardRectangle.Height;
 					}
 					else if (VisualRectangle != null)
 					{

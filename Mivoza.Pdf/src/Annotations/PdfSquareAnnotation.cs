@@ -202,16 +202,16 @@ namespace Mivoza.Pdf.Annotations
                 }
             }
         }
-        internal override PdfStandardRectangle HidePackage
+        internal override PdfStandardRectangle StandardRectangle
         {
            get
             {
-                return base.HidePackage;
+                return base.StandardRectangle;
             }
 
             set
             {
-                base.HidePackage = value;
+                base.StandardRectangle = value;
                 // Moving or resizing the rectangle rebuilds the appearance to match the new size.
                 CreateAppearanceStream();
             }
@@ -251,7 +251,7 @@ namespace Mivoza.Pdf.Annotations
             }
 
             appearanceStream[PdfNames.Resources] = resources;
-            PdfStandardRectangle rectangle = HidePackage;
+            PdfStandardRectangle rectangle = StandardRectangle;
             double width = rectangle.Width;
             double height = rectangle.Height;
             int rotation = Rotation;

@@ -76,15 +76,15 @@ namespace Mivoza.Pdf.Annotations
 			}
 		}
 
-		internal override PdfStandardRectangle HidePackage
+		internal override PdfStandardRectangle StandardRectangle
 		{
 			get
 			{
-				return base.HidePackage;
+				return base.StandardRectangle;
 			}
 			set
 			{
-				base.HidePackage = value;
+				base.StandardRectangle = value;
 
 				// The quad points cover the whole rectangle in the order upper-left, upper-right,
 				// lower-left, lower-right. For example, a rectangle from (10,20) to (110,40) gives
@@ -200,7 +200,7 @@ namespace Mivoza.Pdf.Annotations
 
 			pictureStream[PdfNames.Resources] = resourcesDictionary;
 
-			PdfStandardRectangle pictureStandardRectangle = HidePackage;
+			PdfStandardRectangle pictureStandardRectangle = StandardRectangle;
 			double pageWidth = pictureStandardRectangle.Width;
 			double pageHeight = pictureStandardRectangle.Height;
 			int rotation = Rotation;

@@ -844,7 +844,7 @@ namespace Mivoza.Pdf.Core
                     }
                 }
 
-                reader.Document.FreeXmlFile = false;
+                reader.Document.IsModified = false;
             }
 
             return offset;

@@ -53,13 +53,13 @@ namespace Mivoza.Pdf.FlowDocument
         #endregion
 
         #region Virtual Properties
-        internal virtual bool EnableEmulator
+        internal virtual bool CanSplit
         {
             get
             {
                 // The flag is true on the empty placeholder half made when content cannot start on
-                // the current page, so such a cell reports that it should not be emulated.
-                return !this.RemoveComponent;
+                // the current page, so such a cell reports that it should not be split.
+                return !this.IsEmptySplitPart;
             }
         }
         #endregion
@@ -256,13 +256,13 @@ namespace Mivoza.Pdf.FlowDocument
         }
 
         /// <summary>
-        /// Gets or sets RemoveComponent.
+        /// Gets or sets IsEmptySplitPart.
         /// </summary>
-        internal bool RemoveComponent
+        internal bool IsEmptySplitPart
         {
             get
             {
-                // The flag is named for splitting but is exposed as RemoveComponent; it is only
+                // The flag is named for splitting but is exposed as IsEmptySplitPart; it is only
                 // set on the empty leading half of a split.
                 return this.splittable;
             }

@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.FlowDocument
             if (cellContentHeight < 0.0)
             {
                 firstCell = (PdfFlowTableCompositeCell)this.CloneEmpty();
-                firstCell.RemoveComponent = true;
+                firstCell.IsEmptySplitPart = true;
                 secondCell = this;
             }
             else if (contentIndex < this.content.Count)
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.FlowDocument
                 if ((contentIndex == 0) && (contentSplitted[0] == null))
                 {
                     firstCell = (PdfFlowTableCompositeCell)this.CloneEmpty();
-                    firstCell.RemoveComponent = true;
+                    firstCell.IsEmptySplitPart = true;
                     secondCell = this;
                 }
                 else

@@ -1194,7 +1194,7 @@ namespace Mivoza.Pdf.FlowDocument
                     if (newCells[0] != null)
                     {
                         // A single cell whose first part is kept is enough to allow the split.
-                        rowSplitAllowed = rowSplitAllowed || !newCells[0].RemoveComponent;
+                        rowSplitAllowed = rowSplitAllowed || !newCells[0].IsEmptySplitPart;
                     }
 
                     if (site != null)

@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// This cell type never reports itself through the row's InsertClient check.
         /// </summary>
-        internal override bool EnableEmulator
+        internal override bool CanSplit
         {
             get
             {
@@ -279,8 +279,8 @@ namespace Mivoza.Pdf.FlowDocument
                 secondCell.InnerMargins.Top = 0d;
                 secondCell.ColSpan = ColSpan;
                 secondCell.RowSpan = RowSpan;
-                // The part left without content gets RemoveComponent set.
-                secondCell.RemoveComponent = true;
+                // The part left without content gets IsEmptySplitPart set.
+                secondCell.IsEmptySplitPart = true;
             }
             else
             {
@@ -289,7 +289,7 @@ namespace Mivoza.Pdf.FlowDocument
                 firstCell.InnerMargins.Bottom = 0d;
                 firstCell.ColSpan = ColSpan;
                 firstCell.RowSpan = RowSpan;
-                firstCell.RemoveComponent = true;
+                firstCell.IsEmptySplitPart = true;
                 secondCell = new PdfFlowTableFormXObjectCell(this);
                 secondCell.InnerMargins.Top = 0d;
                 secondCell.ColSpan = ColSpan;

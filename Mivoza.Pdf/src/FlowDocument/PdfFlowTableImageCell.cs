@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// Image cells never report themselves through the row's InsertClient check.
         /// </summary>
-        internal override bool EnableEmulator
+        internal override bool CanSplit
         {
             get
             {
@@ -268,7 +268,7 @@ namespace Mivoza.Pdf.FlowDocument
                 secondCell.InnerMargins.Top = 0d;
                 secondCell.ColSpan = ColSpan;
                 secondCell.RowSpan = RowSpan;
-                secondCell.RemoveComponent = true;
+                secondCell.IsEmptySplitPart = true;
             }
             else
             {
@@ -277,7 +277,7 @@ namespace Mivoza.Pdf.FlowDocument
                 firstCell.InnerMargins.Bottom = 0d;
                 firstCell.ColSpan = ColSpan;
                 firstCell.RowSpan = RowSpan;
-                firstCell.RemoveComponent = true;
+                firstCell.IsEmptySplitPart = true;
                 secondCell = new PdfFlowTableImageCell(this);
                 secondCell.InnerMargins.Top = 0d;
                 secondCell.ColSpan = ColSpan;

@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.FlowDocument
         #region internal properties
 
         /// <summary>
-        /// True when any non-null cell reports EnableEmulator.
+        /// True when any non-null cell reports CanSplit.
         /// </summary>
         internal bool InsertClient
         {
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.FlowDocument
                 {
                     if (_cells[i] != null)
                     {
-                        enable = enable || _cells[i].EnableEmulator;
+                        enable = enable || _cells[i].CanSplit;
                     }
                 }
                 return enable;

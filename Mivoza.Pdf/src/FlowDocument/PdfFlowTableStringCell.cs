@@ -287,7 +287,7 @@ namespace Mivoza.Pdf.FlowDocument
 					cell1.InnerMargins.Bottom = 0;
 					cell1.ColSpan = this.ColSpan;
 					cell1.RowSpan = this.RowSpan;
-					cell1.RemoveComponent = true;
+					cell1.IsEmptySplitPart = true;
 
 					cell2 = new PdfFlowTableStringCell(this);
 					cell2.InnerMargins.Top = 0;
@@ -315,7 +315,7 @@ namespace Mivoza.Pdf.FlowDocument
 					cell2.InnerMargins.Top = 0;
 					cell2.ColSpan = this.ColSpan;
 					cell2.RowSpan = this.RowSpan;
-					cell2.RemoveComponent = true;
+					cell2.IsEmptySplitPart = true;
 				}
 				else
 				{
@@ -324,7 +324,7 @@ namespace Mivoza.Pdf.FlowDocument
 					cell1.InnerMargins.Bottom = 0;
 					cell1.ColSpan = this.ColSpan;
 					cell1.RowSpan = this.RowSpan;
-					cell1.RemoveComponent = true;
+					cell1.IsEmptySplitPart = true;
 
 					cell2 = new PdfFlowTableStringCell(this);
 					cell2.InnerMargins.Top = 0;

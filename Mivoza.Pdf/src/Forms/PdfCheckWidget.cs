@@ -535,7 +535,7 @@ namespace Mivoza.Pdf.Forms
 								_uncheckedAppearance = new PdfAnnotationAppearance(appearanceStream);
 								// Loaded appearances are flagged this way unlike freshly drawn
 								// ones, which appears to keep streams read from the file intact.
-								_uncheckedAppearance.ContentStreamContainer.FreeXmlFile = false;
+								_uncheckedAppearance.ContentStreamContainer.IsModified = false;
 							}
 						}
 						else
@@ -544,7 +544,7 @@ namespace Mivoza.Pdf.Forms
 							if (appearanceStream != null)
 							{
 								appearance = new PdfAnnotationAppearance(appearanceStream);
-								appearance.ContentStreamContainer.FreeXmlFile = false;
+								appearance.ContentStreamContainer.IsModified = false;
 							}
 						}
 					}
@@ -562,7 +562,7 @@ namespace Mivoza.Pdf.Forms
 							if (appearanceStream != null)
 							{
 								_uncheckedRolloverAppearance = new PdfAnnotationAppearance(appearanceStream);
-								_uncheckedRolloverAppearance.ContentStreamContainer.FreeXmlFile = false;
+								_uncheckedRolloverAppearance.ContentStreamContainer.IsModified = false;
 							}
 						}
 						else
@@ -571,7 +571,7 @@ namespace Mivoza.Pdf.Forms
 							if (appearanceStream != null)
 							{
 								_checkedRolloverAppearance = new PdfAnnotationAppearance(appearanceStream);
-								_checkedRolloverAppearance.ContentStreamContainer.FreeXmlFile = false;
+								_checkedRolloverAppearance.ContentStreamContainer.IsModified = false;
 							}
 						}
 					}
@@ -589,7 +589,7 @@ namespace Mivoza.Pdf.Forms
 							if (appearanceStream != null)
 							{
 								_uncheckedDownAppearance = new PdfAnnotationAppearance(appearanceStream);
-								_uncheckedDownAppearance.ContentStreamContainer.FreeXmlFile = false;
+								_uncheckedDownAppearance.ContentStreamContainer.IsModified = false;
 							}
 						}
 						else
@@ -598,7 +598,7 @@ namespace Mivoza.Pdf.Forms
 							if (appearanceStream != null)
 							{
 								_checkedDownAppearance = new PdfAnnotationAppearance(appearanceStream);
-								_checkedDownAppearance.ContentStreamContainer.FreeXmlFile = false;
+								_checkedDownAppearance.ContentStreamContainer.IsModified = false;
 							}
 						}
 					}
@@ -611,12 +611,12 @@ namespace Mivoza.Pdf.Forms
 		internal override void CreateAppearanceStream()
 		{
 			// Nothing is drawn when the widget rectangle reports the NavigateClient condition.
-			if (HidePackage.NavigateClient)
+			if (StandardRectangle.NavigateClient)
 			{
 				return;
 			}
 
-			PdfStandardRectangle widgetRectangle = HidePackage;
+			PdfStandardRectangle widgetRectangle = StandardRectangle;
 			int rotation = Rotation;
 
 			double width = widgetRectangle.Width;
@@ -675,63 +675,63 @@ namespace Mivoza.Pdf.Forms
 				// The same colour components are written for both stroking and non-stroking use,
 				// because the mark styles either fill or stroke.
 				int stateCount = tickColor.WriteComponents(doubleBuffer, 0);
-				ContentStreamWriter.SetFillColorSpace(appearance.Graphics.InsertClient.InternalStream, tickColor.ColorSpace.Name);
-				ContentStreamWriter.SetFillColor(appearance.Graphics.InsertClient.InternalStream, tickColor.ColorSpace, doubleBuffer, 0, stateCount);
-				ContentStreamWriter.SetStrokeColorSpace(appearance.Graphics.InsertClient.InternalStream, tickColor.ColorSpace.Name);
-				ContentStreamWriter.SetStrokeColor(appearance.Graphics.InsertClient.InternalStream, tickColor.ColorSpace, doubleBuffer, 0, stateCount);
+				ContentStreamWriter.SetFillColorSpace(appearance.Graphics.ContentStream.InternalStream, tickColor.ColorSpace.Name);
+				ContentStreamWriter.SetFillColor(appearance.Graphics.ContentStream.InternalStream, tickColor.ColorSpace, doubleBuffer, 0, stateCount);
+				ContentStreamWriter.SetStrokeColorSpace(appearance.Graphics.ContentStream.InternalStream, tickColor.ColorSpace.Name);
+				ContentStreamWriter.SetStrokeColor(appearance.Graphics.ContentStream.InternalStream, tickColor.ColorSpace, doubleBuffer, 0, stateCount);
 
 				switch (CheckStyle)
 				{
 					case PdfCheckStyle.Check:
-						ContentStreamWriter.ConcatenateMatrix(appearance.Graphics.InsertClient.InternalStream, 1, 0, 0, 1, checkRect.LLX, checkRect.URY);
+						ContentStreamWriter.ConcatenateMatrix(appearance.Graphics.ContentStream.InternalStream, 1, 0, 0, 1, checkRect.LLX, checkRect.URY);
 						// Scales the fixed glyph path to the check box. The path coordinates span
 						// about 11.83 by 11.426 units.
-						ContentStreamWriter.ConcatenateMatrix(appearance.Graphics.InsertClient.InternalStream, checkRect.Width / 11.83, 0, 0, checkRect.Height / 11.426, 0, 0);
-						ContentStreamWriter.ConcatenateMatrix(appearance.Graphics.InsertClient.InternalStream, 1, 0, 0, 1, -1.3007813, 1.4000387);
+						ContentStreamWriter.ConcatenateMatrix(appearance.Graphics.ContentStream.InternalStream, checkRect.Width / 11.83, 0, 0, checkRect.Height / 11.426, 0, 0);
+						ContentStreamWriter.ConcatenateMatrix(appearance.Graphics.ContentStream.InternalStream, 1, 0, 0, 1, -1.3007813, 1.4000387);
 						// This flips the y axis, because the path below is written with y growing
 						// downward from the top-left corner.
-						ContentStreamWriter.ConcatenateMatrix(appearance.Graphics.InsertClient.InternalStream, 1, 0, 0, -1, 0, 0);
+						ContentStreamWriter.ConcatenateMatrix(appearance.Graphics.ContentStream.InternalStream, 1, 0, 0, -1, 0, 0);
 
 						string checkSequence = "12.867188 1.4000387 m 13.130859 1.85707 l 11.414063 3.0699606 9.8232422 4.6051168 8.3583984 6.4625387 c 6.8935547 8.3199606 5.8359375 10.139297 5.1855469 11.920547 c 4.7988281 12.175429 l 4.4648438 12.392226 4.1777344 12.609023 3.9375 12.82582 c 3.8964844 12.614882 3.7822266 12.275039 3.5947266 11.806289 c 3.3925781 11.305312 l 2.953125 10.221328 2.5825195 9.4640036 2.2807617 9.0333395 c 1.9790039 8.6026754 1.6523438 8.3697653 1.3007813 8.334609 c 1.7753906 7.9010153 2.1884766 7.6842184 2.5400391 7.6842184 c 3.0263672 7.6842184 3.5595703 8.3375387 4.1396484 9.6441793 c 4.4560547 10.347304 l 5.4931641 8.4898825 6.7456055 6.778945 8.2133789 5.2144918 c 9.6811523 3.6500387 11.232422 2.3785543 12.867188 1.4000387 c f ";
-						PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, checkSequence);
+						PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, checkSequence);
 
 						break;
 					case PdfCheckStyle.Circle:
-						ContentStreamWriter.DrawEllipse(appearance.Graphics.InsertClient.InternalStream, checkRect.LLX, checkRect.LLY, checkRect.Width, checkRect.Height, 0);
-						ContentStreamWriter.FillPath(appearance.Graphics.InsertClient.InternalStream);
+						ContentStreamWriter.DrawEllipse(appearance.Graphics.ContentStream.InternalStream, checkRect.LLX, checkRect.LLY, checkRect.Width, checkRect.Height, 0);
+						ContentStreamWriter.FillPath(appearance.Graphics.ContentStream.InternalStream);
 
 						break;
 					case PdfCheckStyle.Cross:
 						// Line width 1 for the two diagonals.
-						ContentStreamWriter.SetLineWidth(appearance.Graphics.InsertClient.InternalStream, 1);
-						ContentStreamWriter.DrawLine(appearance.Graphics.InsertClient.InternalStream, checkRect.LLX, checkRect.LLY, checkRect.URX, checkRect.URY);
-						ContentStreamWriter.DrawLine(appearance.Graphics.InsertClient.InternalStream, checkRect.LLX, checkRect.URY, checkRect.URX, checkRect.LLY);
-						ContentStreamWriter.StrokePath(appearance.Graphics.InsertClient.InternalStream);
+						ContentStreamWriter.SetLineWidth(appearance.Graphics.ContentStream.InternalStream, 1);
+						ContentStreamWriter.DrawLine(appearance.Graphics.ContentStream.InternalStream, checkRect.LLX, checkRect.LLY, checkRect.URX, checkRect.URY);
+						ContentStreamWriter.DrawLine(appearance.Graphics.ContentStream.InternalStream, checkRect.LLX, checkRect.URY, checkRect.URX, checkRect.LLY);
+						ContentStreamWriter.StrokePath(appearance.Graphics.ContentStream.InternalStream);
 
 						break;
 					case PdfCheckStyle.Diamond:
-						ContentStreamWriter.MoveTo(appearance.Graphics.InsertClient.InternalStream, checkRect.LLX, checkRect.LLY + checkRect.Height / 2);
-						ContentStreamWriter.LineTo(appearance.Graphics.InsertClient.InternalStream, checkRect.LLX + checkRect.Width / 2, checkRect.URY);
-						ContentStreamWriter.LineTo(appearance.Graphics.InsertClient.InternalStream, checkRect.URX, checkRect.LLY + checkRect.Height / 2);
-						ContentStreamWriter.LineTo(appearance.Graphics.InsertClient.InternalStream, checkRect.LLX + checkRect.Width / 2, checkRect.LLY);
-						ContentStreamWriter.FillPath(appearance.Graphics.InsertClient.InternalStream);
+						ContentStreamWriter.MoveTo(appearance.Graphics.ContentStream.InternalStream, checkRect.LLX, checkRect.LLY + checkRect.Height / 2);
+						ContentStreamWriter.LineTo(appearance.Graphics.ContentStream.InternalStream, checkRect.LLX + checkRect.Width / 2, checkRect.URY);
+						ContentStreamWriter.LineTo(appearance.Graphics.ContentStream.InternalStream, checkRect.URX, checkRect.LLY + checkRect.Height / 2);
+						ContentStreamWriter.LineTo(appearance.Graphics.ContentStream.InternalStream, checkRect.LLX + checkRect.Width / 2, checkRect.LLY);
+						ContentStreamWriter.FillPath(appearance.Graphics.ContentStream.InternalStream);
 
 						break;
 					case PdfCheckStyle.Square:
-						ContentStreamWriter.DrawRectangle(appearance.Graphics.InsertClient.InternalStream, checkRect.LLX, checkRect.LLY, checkRect.Width, checkRect.Height, 0);
-						ContentStreamWriter.FillPath(appearance.Graphics.InsertClient.InternalStream);
+						ContentStreamWriter.DrawRectangle(appearance.Graphics.ContentStream.InternalStream, checkRect.LLX, checkRect.LLY, checkRect.Width, checkRect.Height, 0);
+						ContentStreamWriter.FillPath(appearance.Graphics.ContentStream.InternalStream);
 						
 						break;
 					case PdfCheckStyle.Star:
-						ContentStreamWriter.ConcatenateMatrix(appearance.Graphics.InsertClient.InternalStream, 1, 0, 0, 1, checkRect.LLX, checkRect.URY);
+						ContentStreamWriter.ConcatenateMatrix(appearance.Graphics.ContentStream.InternalStream, 1, 0, 0, 1, checkRect.LLX, checkRect.URY);
 						// Same scheme as the check: move to top-left, scale the path's extent to
 						// the box, offset, then flip y.
-						ContentStreamWriter.ConcatenateMatrix(appearance.Graphics.InsertClient.InternalStream, checkRect.Width / 11.9, 0, 0, checkRect.Height / 11.324, 0, 0);
-						ContentStreamWriter.ConcatenateMatrix(appearance.Graphics.InsertClient.InternalStream, 1, 0, 0, 1, -1.7688802, 3.052578);
-						ContentStreamWriter.ConcatenateMatrix(appearance.Graphics.InsertClient.InternalStream, 1, 0, 0, -1, 0, 0);
+						ContentStreamWriter.ConcatenateMatrix(appearance.Graphics.ContentStream.InternalStream, checkRect.Width / 11.9, 0, 0, checkRect.Height / 11.324, 0, 0);
+						ContentStreamWriter.ConcatenateMatrix(appearance.Graphics.ContentStream.InternalStream, 1, 0, 0, 1, -1.7688802, 3.052578);
+						ContentStreamWriter.ConcatenateMatrix(appearance.Graphics.ContentStream.InternalStream, 1, 0, 0, -1, 0, 0);
 
 						string starSequence = "7.71875 3.052578 m 9.1236982 7.3774481 l 13.66862 7.3774481 l 9.9954424 10.051928 l 11.400391 14.376797 l 7.71875 11.702318 l 4.0371094 14.376797 l 5.4420571 10.051928 l 1.7688802 7.3774481 l 6.3138022 7.3774481 l f";
-						PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, starSequence);
+						PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, starSequence);
 						
 						break;
 				}

@@ -26,12 +26,12 @@ namespace Mivoza.Pdf.Forms
         internal override void CreateAppearanceStream()
         {
             // Nothing is drawn when the rectangle check is true.
-            if (HidePackage.NavigateClient)
+            if (StandardRectangle.NavigateClient)
             {
                 return;
             }
 
-            PdfStandardRectangle rect = HidePackage;
+            PdfStandardRectangle rect = StandardRectangle;
             int rotation = Rotation;
             double width = rect.Width;
             double height = rect.Height;
@@ -57,9 +57,9 @@ namespace Mivoza.Pdf.Forms
 
             // The box is inset by the four margins. For example, margins of 1 on every side inside
             // 100x20 give an area of 98x18.
-            ContentStreamWriter.DrawRectangle(appearance.Graphics.InsertClient.InternalStream, widgetDimensions[0], widgetDimensions[1], width - widgetDimensions[0] - widgetDimensions[2], height - widgetDimensions[1] - widgetDimensions[3], 0);
+            ContentStreamWriter.DrawRectangle(appearance.Graphics.ContentStream.InternalStream, widgetDimensions[0], widgetDimensions[1], width - widgetDimensions[0] - widgetDimensions[2], height - widgetDimensions[1] - widgetDimensions[3], 0);
 
-            ContentStreamWriter.ClipPath(appearance.Graphics.InsertClient.InternalStream);
+            ContentStreamWriter.ClipPath(appearance.Graphics.ContentStream.InternalStream);
 
             // Text is drawn only when there is a font and a selected item, so a typed unlisted
             // value never appears in the appearance.
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Forms
 
                 // The text is wrapped in /Tx BMC ... EMC so that viewers treat it as variable
                 // field content.
-                PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "/Tx BMC\nBT\n");
+                PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\nBT\n");
 
                 string fontData = OrderQueue(Font, TextColor);
 
@@ -123,8 +123,8 @@ namespace Mivoza.Pdf.Forms
                     Font.Size = 0;
                 }
 
-                PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, fontData);
-                PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "\n");
+                PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, fontData);
+                PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "\n");
 
                 // The text is centred vertically. For example, a height of 20 with a line height
                 // of 12 gives textY = 4. If the result is negative it is set to 1.
@@ -138,16 +138,16 @@ namespace Mivoza.Pdf.Forms
                 // The left inset is twice the left margin, with a minimum of 2.
                 double textX = Math.Max(widgetDimensions[0] * 2, 2);
 
-                PdfTokenWriter.WriteNumbers(appearance.Graphics.InsertClient.InternalStream, new double[] { textX, textY });
-                PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "Td\n");
+                PdfTokenWriter.WriteNumbers(appearance.Graphics.ContentStream.InternalStream, new double[] { textX, textY });
+                PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "Td\n");
 
                 byte[] textData = Font.GetEncodedStringData(TogglePage.SelectedItem.Name);
 
-                appearance.Graphics.InsertClient.InternalStream.Write(textData, 0, textData.Length);
+                appearance.Graphics.ContentStream.InternalStream.Write(textData, 0, textData.Length);
 
-                PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, " Tj\n");
+                PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
 
-                PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "ET\nEMC\n");
+                PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "ET\nEMC\n");
 
                 appearance.Graphics.CompressAndClose();
             }

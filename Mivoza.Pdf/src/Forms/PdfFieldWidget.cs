@@ -704,18 +704,18 @@ namespace Mivoza.Pdf.Forms
 
                 // A rectangle path from (0,0) to (width,height) is closed and then filled after
                 // the fill colour is set.
-                ContentStreamWriter.MoveTo(activeValues.Graphics.InsertClient.InternalStream, 0, 0);
-                ContentStreamWriter.LineTo(activeValues.Graphics.InsertClient.InternalStream, width, 0);
-                ContentStreamWriter.LineTo(activeValues.Graphics.InsertClient.InternalStream, width, height);
-                ContentStreamWriter.LineTo(activeValues.Graphics.InsertClient.InternalStream, 0, height);
-                ContentStreamWriter.ClosePath(activeValues.Graphics.InsertClient.InternalStream);
+                ContentStreamWriter.MoveTo(activeValues.Graphics.ContentStream.InternalStream, 0, 0);
+                ContentStreamWriter.LineTo(activeValues.Graphics.ContentStream.InternalStream, width, 0);
+                ContentStreamWriter.LineTo(activeValues.Graphics.ContentStream.InternalStream, width, height);
+                ContentStreamWriter.LineTo(activeValues.Graphics.ContentStream.InternalStream, 0, height);
+                ContentStreamWriter.ClosePath(activeValues.Graphics.ContentStream.InternalStream);
 
-                ContentStreamWriter.SetFillColorSpace(activeValues.Graphics.InsertClient.InternalStream, color.ColorSpace.Name);
+                ContentStreamWriter.SetFillColorSpace(activeValues.Graphics.ContentStream.InternalStream, color.ColorSpace.Name);
 
                 int tokenCount = color.WriteComponents(doubleBuffer, 0);
-                ContentStreamWriter.SetFillColor(activeValues.Graphics.InsertClient.InternalStream, color.ColorSpace, doubleBuffer, 0, tokenCount);
+                ContentStreamWriter.SetFillColor(activeValues.Graphics.ContentStream.InternalStream, color.ColorSpace, doubleBuffer, 0, tokenCount);
 
-                ContentStreamWriter.FillPath(activeValues.Graphics.InsertClient.InternalStream);
+                ContentStreamWriter.FillPath(activeValues.Graphics.ContentStream.InternalStream);
             }
         }
 
@@ -740,19 +740,19 @@ namespace Mivoza.Pdf.Forms
 
                 // The path is inset by half the line width so the stroke stays inside the box. For
                 // example, width 2 on a 100 x 20 box strokes from (1,1) to (99,19).
-                ContentStreamWriter.MoveTo(activeValues.Graphics.InsertClient.InternalStream, borderWidth / 2, borderWidth / 2);
-                ContentStreamWriter.LineTo(activeValues.Graphics.InsertClient.InternalStream, width - borderWidth / 2, borderWidth / 2);
-                ContentStreamWriter.LineTo(activeValues.Graphics.InsertClient.InternalStream, width - borderWidth / 2, height - borderWidth / 2);
-                ContentStreamWriter.LineTo(activeValues.Graphics.InsertClient.InternalStream, borderWidth / 2, height - borderWidth / 2);
-                ContentStreamWriter.ClosePath(activeValues.Graphics.InsertClient.InternalStream);
+                ContentStreamWriter.MoveTo(activeValues.Graphics.ContentStream.InternalStream, borderWidth / 2, borderWidth / 2);
+                ContentStreamWriter.LineTo(activeValues.Graphics.ContentStream.InternalStream, width - borderWidth / 2, borderWidth / 2);
+                ContentStreamWriter.LineTo(activeValues.Graphics.ContentStream.InternalStream, width - borderWidth / 2, height - borderWidth / 2);
+                ContentStreamWriter.LineTo(activeValues.Graphics.ContentStream.InternalStream, borderWidth / 2, height - borderWidth / 2);
+                ContentStreamWriter.ClosePath(activeValues.Graphics.ContentStream.InternalStream);
 
-                ContentStreamWriter.SetStrokeColorSpace(activeValues.Graphics.InsertClient.InternalStream, color.ColorSpace.Name);
+                ContentStreamWriter.SetStrokeColorSpace(activeValues.Graphics.ContentStream.InternalStream, color.ColorSpace.Name);
 
                 int tokenCount = color.WriteComponents(doubleBuffer, 0);
-                ContentStreamWriter.SetStrokeColor(activeValues.Graphics.InsertClient.InternalStream, color.ColorSpace, doubleBuffer, 0, tokenCount);
+                ContentStreamWriter.SetStrokeColor(activeValues.Graphics.ContentStream.InternalStream, color.ColorSpace, doubleBuffer, 0, tokenCount);
 
-                ContentStreamWriter.SetLineWidth(activeValues.Graphics.InsertClient.InternalStream, borderWidth);
-                ContentStreamWriter.StrokePath(activeValues.Graphics.InsertClient.InternalStream);
+                ContentStreamWriter.SetLineWidth(activeValues.Graphics.ContentStream.InternalStream, borderWidth);
+                ContentStreamWriter.StrokePath(activeValues.Graphics.ContentStream.InternalStream);
 
                 // Every side gets the full border width as its inset, so content placed inside
                 // does not overlap the stroke.

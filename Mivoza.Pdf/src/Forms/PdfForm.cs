@@ -292,7 +292,7 @@ namespace Mivoza.Pdf.Forms
                     // Root fields are parented to the AcroForm dictionary itself, presumably so
                     // that tree walks reach a common parent.
                     fieldDict[PdfNames.Parent] = assetData;
-                    fieldDict.FreeXmlFile = false;
+                    fieldDict.IsModified = false;
                 }
             }
 
@@ -349,7 +349,7 @@ namespace Mivoza.Pdf.Forms
         }
 
         /// <summary>
-        /// Sets FreeXmlFile on every node in the tree and on its /AP and /AP /N dictionaries. The
+        /// Sets IsModified on every node in the tree and on its /AP and /AP /N dictionaries. The
         /// found set guards against cycles and shared nodes, since /Parent links and shared kids
         /// could otherwise cause infinite recursion.
         /// </summary>
@@ -360,7 +360,7 @@ namespace Mivoza.Pdf.Forms
                 var v = children[i] as PdfCosDictionary;
                 if (v != null && !found.ContainsKey(v))
                 {
-                    v.FreeXmlFile = freeFileId;
+                    v.IsModified = freeFileId;
                     found[v] = true;
                     var k = v[PdfNames.Kids] as PdfCosArray;
                     if (k != null)
@@ -376,7 +376,7 @@ namespace Mivoza.Pdf.Forms
                         var nDict = apDict[PdfNames.N] as PdfCosDictionary;
                         if (nDict != null)
                         {
-                            nDict.FreeXmlFile = freeFileId;
+                            nDict.IsModified = freeFileId;
                             nDict.DisableToolbar(freeFileId);
                         }
                     }

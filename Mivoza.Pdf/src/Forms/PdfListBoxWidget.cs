@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         internal override void CreateAppearanceStream()
         {
-                PdfStandardRectangle rect = HidePackage;
+                PdfStandardRectangle rect = StandardRectangle;
                 // Nothing is drawn for a rectangle for which NavigateClient is true.
                 if (rect.NavigateClient)
                 {
@@ -80,10 +80,10 @@ namespace Mivoza.Pdf.Forms
                 double[] border = RebuildEmulator(appearance, false);
                 // Drawing is clipped to the area inside the border; border holds the left, bottom,
                 // right and top insets.
-                Mivoza.Pdf.Pcl.ContentStreamWriter.DrawRectangle(appearance.Graphics.InsertClient.InternalStream, border[0], border[1], w - border[0] - border[2], h - border[1] - border[3], 0);
+                Mivoza.Pdf.Pcl.ContentStreamWriter.DrawRectangle(appearance.Graphics.ContentStream.InternalStream, border[0], border[1], w - border[0] - border[2], h - border[1] - border[3], 0);
 
                
-                Mivoza.Pdf.Pcl.ContentStreamWriter.ClipPath(appearance.Graphics.InsertClient.InternalStream);
+                Mivoza.Pdf.Pcl.ContentStreamWriter.ClipPath(appearance.Graphics.ContentStream.InternalStream);
 
                 // Without a font only the border and background are kept; no /DA, resources or
                 // text are written.
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Forms
                     }
                 }
 
-                Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "/Tx BMC\n");
+                Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\n");
 
                 int[] indexes = SplitAssembly.SelectedIndexes;
 
@@ -207,13 +207,13 @@ namespace Mivoza.Pdf.Forms
                 }
 
 
-                Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "BT\n");
+                Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "BT\n");
 
                 // Write text...
 
                 string tfc = OrderQueue(Font, TextColor);
-                Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, tfc);
-                Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "\n");
+                Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, tfc);
+                Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "\n");
 
                 double off = zero;
                 double first = Math.Max(border[0] * 2, 2);
@@ -221,21 +221,21 @@ namespace Mivoza.Pdf.Forms
                 {
                     // Td moves relative to the previous line start: the first move sets the
                     // absolute inset, and each later one moves down by one pitch.
-                    Mivoza.Pdf.Pcl.PdfTokenWriter.WriteNumbers(appearance.Graphics.InsertClient.InternalStream, new double[] { first, off });
-                    Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "Td\n");
+                    Mivoza.Pdf.Pcl.PdfTokenWriter.WriteNumbers(appearance.Graphics.ContentStream.InternalStream, new double[] { first, off });
+                    Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "Td\n");
                     // GetEncodedStringData encodes the item's visible name into content bytes, written
                     // straight between Td and Tj.
                     byte[] lineText = Font.GetEncodedStringData(SplitAssembly.Items[i].Name);
 
-                    appearance.Graphics.InsertClient.InternalStream.Write(lineText, 0, lineText.Length);
-                    Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, " Tj\n");
+                    appearance.Graphics.ContentStream.InternalStream.Write(lineText, 0, lineText.Length);
+                    Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
 
                     first = 0;
                     off = -Font.Size * leading;
 
                 }
 
-                Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "ET\nEMC\n");
+                Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "ET\nEMC\n");
 
                 appearance.Graphics.CompressAndClose();
             

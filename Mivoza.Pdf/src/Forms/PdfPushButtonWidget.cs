@@ -412,12 +412,12 @@ namespace Mivoza.Pdf.Forms
         internal override void CreateAppearanceStream()
         {
             // Nothing is drawn when the widget rectangle reports NavigateClient.
-            if (this.HidePackage.NavigateClient)
+            if (this.StandardRectangle.NavigateClient)
             {
                 return;
             }
 
-            PdfStandardRectangle rc = this.HidePackage;
+            PdfStandardRectangle rc = this.StandardRectangle;
 
             int rotation = this.Rotation;
 
@@ -463,8 +463,8 @@ namespace Mivoza.Pdf.Forms
 
             // Indices 0 to 3 of borderWidth are used as left, bottom, right and top insets. The
             // inner box is the appearance minus those insets.
-            ContentStreamWriter.DrawRectangle(appearance.Graphics.InsertClient.InternalStream, borderWidth[0], borderWidth[1], width - borderWidth[0] - borderWidth[2], height - borderWidth[1] - borderWidth[3], 0d);
-            ContentStreamWriter.ClipPath(appearance.Graphics.InsertClient.InternalStream);
+            ContentStreamWriter.DrawRectangle(appearance.Graphics.ContentStream.InternalStream, borderWidth[0], borderWidth[1], width - borderWidth[0] - borderWidth[2], height - borderWidth[1] - borderWidth[3], 0d);
+            ContentStreamWriter.ClipPath(appearance.Graphics.ContentStream.InternalStream);
 
             string strCaption = this.Caption;
 
@@ -515,7 +515,7 @@ namespace Mivoza.Pdf.Forms
 
             appearanceResources[PdfNames.ProcSet] = procSetArray;
 
-            PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "BT\n");
+            PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "BT\n");
 
             string fontCommands = OrderQueue(font, this.TextColor);
 
@@ -527,7 +527,7 @@ namespace Mivoza.Pdf.Forms
                 fontCommands = OrderQueue(font, this.TextColor);
             }
 
-            PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, fontCommands + "\n");
+            PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, fontCommands + "\n");
 
 
             // Vertically centred. A negative result, meaning the font is taller than the box, is
@@ -632,15 +632,15 @@ namespace Mivoza.Pdf.Forms
             {
                 // Writes the x and y operands followed by Td. The caption bytes come from the
                 // font's own encoding.
-                PdfTokenWriter.WriteNumbers((System.IO.Stream)appearance.Graphics.InsertClient.InternalStream, new double[] { textLocationX, textLocationY });
-                PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "Td\n");
+                PdfTokenWriter.WriteNumbers((System.IO.Stream)appearance.Graphics.ContentStream.InternalStream, new double[] { textLocationX, textLocationY });
+                PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "Td\n");
 
                 byte[] contentText = font.GetEncodedStringData(strCaption);
-                appearance.Graphics.InsertClient.InternalStream.Write(contentText, 0, contentText.Length);
-                PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, " Tj\n");
+                appearance.Graphics.ContentStream.InternalStream.Write(contentText, 0, contentText.Length);
+                PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
             }
 
-            PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "ET\n");
+            PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "ET\n");
 
             appearance.Graphics.CompressAndClose();
         }

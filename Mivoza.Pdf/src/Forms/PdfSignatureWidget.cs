@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Forms
 			if (CloneAssistant.Signature == null)
 				return;
 
-			PdfStandardRectangle rectangle = HidePackage;
+			PdfStandardRectangle rectangle = StandardRectangle;
 
 			int rotation = Rotation;
 

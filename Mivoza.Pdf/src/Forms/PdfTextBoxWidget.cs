@@ -58,12 +58,12 @@ public class PdfTextBoxWidget : PdfFieldWidget
 
     internal override void CreateAppearanceStream()
     {
-        if (HidePackage.NavigateClient)
+        if (StandardRectangle.NavigateClient)
         {
             return;
         }
 
-        PdfStandardRectangle pdfStandardRectangle = HidePackage;
+        PdfStandardRectangle pdfStandardRectangle = StandardRectangle;
         int rotation = Rotation;
         var num = pdfStandardRectangle.Width;
         var num2 = pdfStandardRectangle.Height;
@@ -91,9 +91,9 @@ public class PdfTextBoxWidget : PdfFieldWidget
         double[] array = RebuildEmulator(appearance, false);
         // The clip rectangle is the box inset by the four values from RebuildEmulator, taken as
         // left, bottom, right and top.
-        Pcl.ContentStreamWriter.DrawRectangle(appearance.Graphics.InsertClient.InternalStream, array[0], array[1],
+        Pcl.ContentStreamWriter.DrawRectangle(appearance.Graphics.ContentStream.InternalStream, array[0], array[1],
             num - array[0] - array[2], num2 - array[1] - array[3], 0);
-        Pcl.ContentStreamWriter.ClipPath(appearance.Graphics.InsertClient.InternalStream);
+        Pcl.ContentStreamWriter.ClipPath(appearance.Graphics.ContentStream.InternalStream);
         double num4 = 0;
         if (TextBoxField.Comb && TextBoxField.MaxLength > 0)
         {
@@ -185,7 +185,7 @@ public class PdfTextBoxWidget : PdfFieldWidget
         pdfCosArray.Add(PdfNames.ImageB);
         pdfCosArray.Add(PdfNames.ImageI);
         pdfCosDictionary[PdfNames.ProcSet] = pdfCosArray;
-        Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "/Tx BMC\nBT\n");
+        Pcl.PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\nBT\n");
         string text3 = OrderQueue(pdfFont, TextColor);
         // A font size of 0 means auto size; drawing starts at 10 and is scaled from there, and the
         // 0 is restored at the end so later rebuilds auto size again.
@@ -217,8 +217,8 @@ public class PdfTextBoxWidget : PdfFieldWidget
             text3 = OrderQueue(pdfFont, TextColor);
         }
 
-        Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, text3);
-        Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "\n");
+        Pcl.PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, text3);
+        Pcl.PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "\n");
         // The multi-line first baseline uses a different offset when the form carries an XFA
         // entry.
         bool flag3 = Field.Form != null && !(Field.Form.OrderProcess[PdfNames.XFA] == null);
@@ -284,11 +284,11 @@ public class PdfTextBoxWidget : PdfFieldWidget
 
                 // Td moves relative to the last line start, so the previous x (num12) is taken
                 // away to get an absolute x for this line.
-                Pcl.PdfTokenWriter.WriteNumbers(appearance.Graphics.InsertClient.InternalStream, new double[] { num11 - num12, num10 });
-                Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "Td\n");
+                Pcl.PdfTokenWriter.WriteNumbers(appearance.Graphics.ContentStream.InternalStream, new double[] { num11 - num12, num10 });
+                Pcl.PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "Td\n");
                 byte[] buffer = pdfFont.GetEncodedStringData(activityQueue[k].TrimEnd(new char[] { '\r', '\n' }));
-                appearance.Graphics.InsertClient.InternalStream.Write(buffer, 0, buffer.Length);
-                Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, " Tj\n");
+                appearance.Graphics.ContentStream.InternalStream.Write(buffer, 0, buffer.Length);
+                Pcl.PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
                 num12 = num11;
                 // After the first line, each Td moves down one line height with no change of start
                 // position.
@@ -323,11 +323,11 @@ public class PdfTextBoxWidget : PdfFieldWidget
                 // character's position, which is why num14 is taken away.
                 var num16 = (num13 + l) * num4 + (num4 - num15) / 2;
                 var num17 = num16 - num14;
-                Pcl.PdfTokenWriter.WriteNumbers(appearance.Graphics.InsertClient.InternalStream, new double[] { num17, num10 });
-                Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "Td\n");
+                Pcl.PdfTokenWriter.WriteNumbers(appearance.Graphics.ContentStream.InternalStream, new double[] { num17, num10 });
+                Pcl.PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "Td\n");
                 byte[] buffer2 = pdfFont.GetEncodedStringData(text2.Substring(l, 1));
-                appearance.Graphics.InsertClient.InternalStream.Write(buffer2, 0, buffer2.Length);
-                Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, " Tj\n");
+                appearance.Graphics.ContentStream.InternalStream.Write(buffer2, 0, buffer2.Length);
+                Pcl.PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
                 num14 = num16;
                 num10 = 0;
             }
@@ -340,7 +340,7 @@ public class PdfTextBoxWidget : PdfFieldWidget
             Font.Size = 0;
         }
 
-        Pcl.PdfTokenWriter.WriteText(appearance.Graphics.InsertClient.InternalStream, "ET\nEMC\n");
+        Pcl.PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "ET\nEMC\n");
         appearance.Graphics.CompressAndClose();
     }
 }

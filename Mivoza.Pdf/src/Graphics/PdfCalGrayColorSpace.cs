@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Graphics
 
 		internal PdfCosArray PublishNode
 		{
-			get { return RegisterBookmark as PdfCosArray; }
+			get { return ColorSpaceObject as PdfCosArray; }
 		}
 
 		#region Instance Properties

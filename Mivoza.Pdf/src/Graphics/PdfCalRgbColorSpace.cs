@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Graphics
 
 		internal PdfCosArray HideOptions
 		{
-			get { return RegisterBookmark as PdfCosArray; }
+			get { return ColorSpaceObject as PdfCosArray; }
 		}
 
 		#region Instance Properties

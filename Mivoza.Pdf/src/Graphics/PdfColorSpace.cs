@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal PdfCosObject RegisterBookmark
+		internal PdfCosObject ColorSpaceObject
 		{
 			get
 			{
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// The colour space array, for spaces that are written as one.
 		/// </summary>
-		internal PdfCosArray ViewConnection
+		internal PdfCosArray ColorSpaceArray
 		{
 			get
 			{

@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="b">The byte to write.</param>
         public void WriteByte(byte b)
         {
-            graphics.InsertClient.InternalStream.WriteByte(b);
+            graphics.ContentStream.InternalStream.WriteByte(b);
         }
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Graphics
         public void AddOperator(PdfContentStreamOperator op)
         {
             // The operator writes itself onto the page's stream at the current position.
-            op.AddSelection(this.graphics.InsertClient.InternalStream);
+            op.AddSelection(this.graphics.ContentStream.InternalStream);
         }
 
         /// <summary>
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // Bytes go straight to the stream with no separator, so the caller must supply any
             // whitespace that is needed between tokens.
-            graphics.InsertClient.InternalStream.Write(buffer, offset, count);
+            graphics.ContentStream.InternalStream.Write(buffer, offset, count);
         }
 
 
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Graphics
         public void CloseFillNonZeroStroke(PdfFillMode fillMode)
         {
             // NonZeroWinding selects b; every other fill mode selects the even-odd form b*.
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, (fillMode == PdfFillMode.NonZeroWinding)?"b ":"b* ");            
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, (fillMode == PdfFillMode.NonZeroWinding)?"b ":"b* ");            
         }
 
         /// <summary>
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Graphics
         public void FillNonZeroStroke(PdfFillMode fillMode)
         {
             // NonZeroWinding selects B; every other fill mode selects the even-odd form B*.
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, (fillMode == PdfFillMode.NonZeroWinding)?"B ":"B* ");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, (fillMode == PdfFillMode.NonZeroWinding)?"B ":"B* ");
         }
 
         /// <summary>
@@ -171,12 +171,12 @@ namespace Mivoza.Pdf.Graphics
             // property list are serialised in place as PDF objects rather than as raw text; the
             // tag must be written before the properties, because the operator takes its operands
             // in that order.
-            SaveContext writer = new SaveContext(0, graphics.InsertClient.InternalStream, new NullSecurityHandler(), false);
+            SaveContext writer = new SaveContext(0, graphics.ContentStream.InternalStream, new NullSecurityHandler(), false);
             tag.CloseStub(writer,0);
             properties.CloseStub(writer, 0);
             // The leading space separates the last serialised operand from the operator; the
             // operator only takes effect once all its operands precede it.
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, " BDC ");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, " BDC ");
         }
 
         /// <summary>
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // Begins the sequence BI, then the entries, then ID, then the data, then EI; the
             // caller writes the entries and data itself, for example with WriteBytes.
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "BI ");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "BI ");
         }
 
         /// <summary>
@@ -206,7 +206,7 @@ namespace Mivoza.Pdf.Graphics
             // The tag's value passes through a conversion before being written; the result must be
             // a complete name token, since it is placed directly before the operator.
             name = PdfSyntaxHelper.EscapeName(name, true);
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, name + " BMC ");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, name + " BMC ");
         }
 
         /// <summary>
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.Graphics
         public void BeginText()
         {
             // Must be paired with EndText, and text operators belong between the two.
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "BT ");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "BT ");
         }
 
 
@@ -227,7 +227,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public void BeginCompatibilitySection()
         {
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "BX ");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "BX ");
         }
 
         /// <summary>
@@ -244,8 +244,8 @@ namespace Mivoza.Pdf.Graphics
         {
             // The six coordinates are written in the order the c operator reads them: both control
             // points and then the endpoint.
-            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { x1, y1, x2, y2, x3, y3 });
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "c ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.ContentStream.InternalStream, new double[] { x1, y1, x2, y2, x3, y3 });
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "c ");
         }
 
         /// <summary>
@@ -262,8 +262,8 @@ namespace Mivoza.Pdf.Graphics
         {
             // The six values are written in the order a, b, c, d, e, f, the order in which cm
             // reads them.
-            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { a, b, c, d, e, f });
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "cm ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.ContentStream.InternalStream, new double[] { a, b, c, d, e, f });
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "cm ");
         }
 
         /// <summary>
@@ -280,7 +280,7 @@ namespace Mivoza.Pdf.Graphics
             // The colour space is resolved to a name through the graphics object, and only that
             // name is written as the operand of cs.
             string colorSpaceName = this.graphics.Container.AddColorSpaceResource(colorSpace);
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, colorSpaceName + " cs ");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, colorSpaceName + " cs ");
         }
 
         /// <summary>
@@ -297,7 +297,7 @@ namespace Mivoza.Pdf.Graphics
             // Resolved to a name in the same way as the fill colour space, then used as the
             // operand of CS.
             string colorSpaceName = this.graphics.Container.AddColorSpaceResource(colorSpace);
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, colorSpaceName + " CS ");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, colorSpaceName + " CS ");
         }
 
         /// <summary>
@@ -312,16 +312,16 @@ namespace Mivoza.Pdf.Graphics
             // output is an empty array followed by the phase, which gives a solid line; with a
             // pattern such as 3 and 2 the output is an array of those two lengths and then the
             // phase.
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "[");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "[");
             if(dashPattern != null && dashPattern.Length > 0)
             {
-                PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, dashPattern);
+                PdfTokenWriter.WriteNumbers((Stream)this.graphics.ContentStream.InternalStream, dashPattern);
             }
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "]");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "]");
             // The phase follows the closing bracket because the d operator takes the array first
             // and the phase second.
-            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { dashPhase });
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "d ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.ContentStream.InternalStream, new double[] { dashPhase });
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "d ");
         }
         
         /// <summary>
@@ -334,7 +334,7 @@ namespace Mivoza.Pdf.Graphics
             // The image dictionary is resolved to a resource name, and Do refers to the image by
             // that name.
             string imageName = this.graphics.Container.AddXObjectResource(image.CosDictionary);
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, imageName + " Do "); 
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, imageName + " Do "); 
         }
         
         /// <summary>
@@ -347,7 +347,7 @@ namespace Mivoza.Pdf.Graphics
             // The form's dictionary is resolved to a resource name, and Do refers to the form by
             // that name.
             string xObjectName = this.graphics.Container.AddXObjectResource(xObject.CosDictionary);
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, xObjectName + " Do ");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, xObjectName + " Do ");
         }
         
         /// <summary>
@@ -374,10 +374,10 @@ namespace Mivoza.Pdf.Graphics
             }
             // Same serialisation as for BDC: tag first, then properties, then the operator, all on
             // the one stream.
-            SaveContext writer = new SaveContext(0, graphics.InsertClient.InternalStream, new NullSecurityHandler(), false);
+            SaveContext writer = new SaveContext(0, graphics.ContentStream.InternalStream, new NullSecurityHandler(), false);
             tag.CloseStub(writer,0);
             properties.CloseStub(writer, 0);
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, " DP ");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, " DP ");
         }
 
         /// <summary>
@@ -386,7 +386,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public void EndInlineImage()
         {
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "EI ");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "EI ");
         }
 
         /// <summary>
@@ -395,7 +395,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public void EndMarkedContent()
         {
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "EMC ");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "EMC ");
         }
 
         /// <summary>
@@ -404,7 +404,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public void EndText()
         {
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "ET ");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "ET ");
         }
 
 
@@ -414,7 +414,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public void EndCompatibilitySection()
         {
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "EX ");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "EX ");
         }
 
         /// <summary>
@@ -425,7 +425,7 @@ namespace Mivoza.Pdf.Graphics
         public void FillPath(PdfFillMode fillMode)
         {
             // NonZeroWinding selects f; every other fill mode selects f*.
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, (fillMode == PdfFillMode.NonZeroWinding)? "f ": "f* ");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, (fillMode == PdfFillMode.NonZeroWinding)? "f ": "f* ");
         }
 
         /// <summary>
@@ -438,8 +438,8 @@ namespace Mivoza.Pdf.Graphics
             // Gray is limited to the range 0 to 1; for example -0.2 is written as 0 and 1.5 as 1.
             // Values inside the range, including exactly 0 or 1, pass through unchanged.
             g = (g < 0)? 0:(g > 1)? 1:g;
-            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { g });
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "g ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.ContentStream.InternalStream, new double[] { g });
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "g ");
         }
 
         /// <summary>
@@ -451,8 +451,8 @@ namespace Mivoza.Pdf.Graphics
         {
             // Clamped to 0 to 1 in the same way as the fill gray.
             g = (g < 0) ? 0 : (g > 1) ? 1 : g;
-            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { g });
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "G ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.ContentStream.InternalStream, new double[] { g });
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "G ");
         }
 
         /// <summary>
@@ -464,7 +464,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // The state object is resolved to a resource name, which is the operand of gs.
             string paramName = this.graphics.Container.AddGraphicsStateResource(gs);
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, paramName + " gs ");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, paramName + " gs ");
         }
 
         /// <summary>
@@ -473,7 +473,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public void CloseSubpath()
         {
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "h ");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "h ");
         }
 
         /// <summary>
@@ -485,8 +485,8 @@ namespace Mivoza.Pdf.Graphics
         {
             // Flatness is limited to 0 to 100; for example 250 is written as 100 and -3 as 0.
             flatness = (flatness < 0) ? 0 : (flatness > 100) ? 100 : flatness;
-            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { flatness });
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "i ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.ContentStream.InternalStream, new double[] { flatness });
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "i ");
         }
 
         /// <summary>
@@ -497,7 +497,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // The image data starts right after this operator, so the next bytes written are taken
             // as image samples.
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "ID ");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "ID ");
         }
 
         /// <summary>
@@ -508,8 +508,8 @@ namespace Mivoza.Pdf.Graphics
         public void SetLineJoin(PdfLineJoin lineJoin)
         {
             // The enum is cast to its integer value and written as the numeric operand of j.
-            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { (int)lineJoin });
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "j ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.ContentStream.InternalStream, new double[] { (int)lineJoin });
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "j ");
         }
 
         /// <summary>
@@ -520,8 +520,8 @@ namespace Mivoza.Pdf.Graphics
         public void SetLineCap(PdfLineCap lineCap)
         {
             // The enum is cast to its integer value and written as the numeric operand of J.
-            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { (int)lineCap });
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "J ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.ContentStream.InternalStream, new double[] { (int)lineCap });
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "J ");
         }
 
         /// <summary>
@@ -535,8 +535,8 @@ namespace Mivoza.Pdf.Graphics
         public void SetCmykFillColor(double c, double m, double y, double k)
         {
             // The components are written as given, with no clamping, unlike the gray setters.
-            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { c, m, y, k });
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "k ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.ContentStream.InternalStream, new double[] { c, m, y, k });
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "k ");
         }
 
         /// <summary>
@@ -549,8 +549,8 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="k">The black level of stroke color.</param>
         public void SetCmykStrokeColor(double c, double m, double y, double k)
         {
-            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { c, m, y, k });
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "K ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.ContentStream.InternalStream, new double[] { c, m, y, k });
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "K ");
         }
 
         /// <summary>
@@ -561,8 +561,8 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="y">The y coordinate of the final endpoint.</param>
         public void LineTo(double x, double y)
         {
-            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { x, y });
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "l ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.ContentStream.InternalStream, new double[] { x, y });
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "l ");
         }
 
         /// <summary>
@@ -573,8 +573,8 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="y">The y coordinate of the start point.</param>
         public void MoveTo(double x, double y)
         {
-            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { x, y });
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "m ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.ContentStream.InternalStream, new double[] { x, y });
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "m ");
         }
 
         /// <summary>
@@ -584,8 +584,8 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="miterLimit">The miter limit.</param>
         public void SetMiterLimit(double miterLimit)
         {
-            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { miterLimit });
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "M ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.ContentStream.InternalStream, new double[] { miterLimit });
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "M ");
         }   
 
         /// <summary>
@@ -604,7 +604,7 @@ namespace Mivoza.Pdf.Graphics
             // Converted the same way as in BeginMarkedContent, so both operators write the tag
             // identically.
             name = PdfSyntaxHelper.EscapeName(name, true);
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, name + " MP ");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, name + " MP ");
         }
         
         /// <summary>
@@ -613,7 +613,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public void EndPath()
         {
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "n ");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "n ");
         }
  
         /// <summary>
@@ -624,7 +624,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // Must be balanced by a later RestoreGraphicsState; nothing here tracks the nesting
             // depth.
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "q ");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "q ");
         }
 
         /// <summary>
@@ -633,7 +633,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public void RestoreGraphicsState()
         {
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "Q ");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "Q ");
         }
 
         /// <summary>
@@ -647,8 +647,8 @@ namespace Mivoza.Pdf.Graphics
         public void Rectangle(double x, double y, double width, double height)
         {
             // The rectangle's corner comes first and its size second, the order re reads them.
-            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { x, y, width, height });
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "re ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.ContentStream.InternalStream, new double[] { x, y, width, height });
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "re ");
         }
 
         /// <summary>
@@ -661,8 +661,8 @@ namespace Mivoza.Pdf.Graphics
         public void SetRgbFillColor(double r, double g, double b)
         {
             // The components are written as given, with no clamping.
-            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { r, g, b });
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "rg ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.ContentStream.InternalStream, new double[] { r, g, b });
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "rg ");
         }
 
         /// <summary>
@@ -674,8 +674,8 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="b">The blue level of stroke color.</param>
         public void SetRgbStrokeColor(double r, double g, double b)
         {
-            PdfTokenWriter.WriteNumbers((Stream)graphics.InsertClient.InternalStream, new double[] { r, g, b });
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "RG ");
+            PdfTokenWriter.WriteNumbers((Stream)graphics.ContentStream.InternalStream, new double[] { r, g, b });
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "RG ");
         }
         
         /// <summary>
@@ -684,7 +684,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public void CloseAndStrokePath()
         {
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "s ");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "s ");
         }
 
         /// <summary>
@@ -693,7 +693,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public void StrokePath()
         {
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "S ");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "S ");
         }
 
         /// <summary>
@@ -705,8 +705,8 @@ namespace Mivoza.Pdf.Graphics
         {
             // The component count is not checked here, so it has to match the current fill colour
             // space.
-            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, color);
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "sc ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.ContentStream.InternalStream, color);
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "sc ");
         }
 
         /// <summary>
@@ -718,8 +718,8 @@ namespace Mivoza.Pdf.Graphics
         {
             // The component count is not checked here, so it has to match the current stroke
             // colour space.
-            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, color);
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "SC ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.ContentStream.InternalStream, color);
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "SC ");
         }
 
         /// <summary>
@@ -755,16 +755,16 @@ namespace Mivoza.Pdf.Graphics
             // writes the components before the pattern name, as scn expects.
             if (color != null)
             {
-                PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, color);
+                PdfTokenWriter.WriteNumbers((Stream)this.graphics.ContentStream.InternalStream, color);
             }
             // The pattern is registered through the graphics object, and the returned name is
             // written as the last operand before scn.
             if (pattern != null)
             {
                 string paramName = this.graphics.Container.AddPatternResource(pattern);
-                PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, paramName + " ");
+                PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, paramName + " ");
             }
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "scn ");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "scn ");
         }
 
         /// <summary>
@@ -799,15 +799,15 @@ namespace Mivoza.Pdf.Graphics
             // when null.
             if (color != null)
             {
-                PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, color);
+                PdfTokenWriter.WriteNumbers((Stream)this.graphics.ContentStream.InternalStream, color);
             }
             // The returned name becomes the final operand before SCN.
             if (pattern != null)
             {
                 string paramName = this.graphics.Container.AddPatternResource(pattern);
-                PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, paramName + " ");
+                PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, paramName + " ");
             }
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "SCN ");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "SCN ");
         }
 
         /// <summary>
@@ -823,7 +823,7 @@ namespace Mivoza.Pdf.Graphics
             }
             // The shading is resolved to a resource name, which is the operand of sh.
             string shadingName = this.graphics.Container.AddShadingResource(sh);
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, shadingName + " sh ");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, shadingName + " sh ");
         }
      
         /// <summary>
@@ -833,7 +833,7 @@ namespace Mivoza.Pdf.Graphics
         public void MoveToStartOfNextTextLine()
         {
             // Moves by the current leading, so the leading must already be set through TL or TD.
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "T* ");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "T* ");
         }
 
         /// <summary>
@@ -843,8 +843,8 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="characterSpacing">The value of character spacing parameter, in unscaled text space units.</param>
         public void SetCharacterSpacing(double characterSpacing)
         {
-            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { characterSpacing });
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "Tc ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.ContentStream.InternalStream, new double[] { characterSpacing });
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "Tc ");
         }
 
         /// <summary>
@@ -855,8 +855,8 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="ty">The vertical displacement.</param>
         public void MoveTextPosition(double tx, double ty)
         {
-            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { tx, ty });
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "Td ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.ContentStream.InternalStream, new double[] { tx, ty });
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "Td ");
         }
 
         /// <summary>
@@ -867,9 +867,9 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="ty">The vertical displacement.</param>
         public void MoveTextPositionAndSetLeading(double tx, double ty)
         {
-            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { tx, ty });
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.ContentStream.InternalStream, new double[] { tx, ty });
             // Besides moving the position, TD also sets the leading to minus ty.
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "TD ");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "TD ");
         }
 
         /// <summary>
@@ -888,9 +888,9 @@ namespace Mivoza.Pdf.Graphics
             // The font name must be written before the size, because Tf takes the font first and
             // the size second.
             string fontName = this.graphics.Container.AddFontResource(font);
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, fontName + " ");
-            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { size });
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "Tf ");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, fontName + " ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.ContentStream.InternalStream, new double[] { size });
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "Tf ");
         }
 
         /// <summary>
@@ -906,9 +906,9 @@ namespace Mivoza.Pdf.Graphics
             }
             // The binary string serialises itself, which keeps the char codes as bytes for the
             // current font instead of passing them through text conversion.
-            SaveContext writer = new SaveContext(0, graphics.InsertClient.InternalStream, new NullSecurityHandler(), false);
+            SaveContext writer = new SaveContext(0, graphics.ContentStream.InternalStream, new NullSecurityHandler(), false);
             text.CloseStub(writer,0);
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "Tj ");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "Tj ");
         }
 
         /// <summary>
@@ -925,9 +925,9 @@ namespace Mivoza.Pdf.Graphics
 
             // The array's own serialisation writes the strings and numeric adjustments in their
             // order, and TJ then consumes the whole array as one operand.
-            SaveContext writer = new SaveContext(0, graphics.InsertClient.InternalStream, new NullSecurityHandler(), false);
+            SaveContext writer = new SaveContext(0, graphics.ContentStream.InternalStream, new NullSecurityHandler(), false);
             textArray.CloseStub(writer,0);
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "TJ ");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "TJ ");
         }
 
         /// <summary>
@@ -937,8 +937,8 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="textLeading">The new value of text leading parameter, in unscaled text space units.</param>
         public void SetTextLeading(double textLeading)
         {
-            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { textLeading });
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "TL ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.ContentStream.InternalStream, new double[] { textLeading });
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "TL ");
         }
 
         /// <summary>
@@ -955,8 +955,8 @@ namespace Mivoza.Pdf.Graphics
         {
             // The six values are written in the order a, b, c, d, e, f, the order in which Tm
             // reads them.
-            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { a, b, c, d, e, f });
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "Tm ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.ContentStream.InternalStream, new double[] { a, b, c, d, e, f });
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "Tm ");
         }
         
         /// <summary>
@@ -968,8 +968,8 @@ namespace Mivoza.Pdf.Graphics
         {
             // The rendering mode is written as a whole number through the integer writer, so the
             // enum value appears without a fractional part.
-            PdfTokenWriter.WriteIntegers(this.graphics.InsertClient.InternalStream, new long[] { (int)textRenderingMode });
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "Tr ");
+            PdfTokenWriter.WriteIntegers(this.graphics.ContentStream.InternalStream, new long[] { (int)textRenderingMode });
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "Tr ");
         }
 
         /// <summary>
@@ -979,8 +979,8 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="textRise">, the new value of text rise parameter, in unscaled text space units.</param>
         public void SetTextRise(double textRise)
         {
-            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { textRise });
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "Ts ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.ContentStream.InternalStream, new double[] { textRise });
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "Ts ");
         }
 
         /// <summary>
@@ -990,8 +990,8 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="wordSpacing">The new value of word spacing parameter, in unscaled text space units.</param>
         public void SetWordSpacing(double wordSpacing)
         {
-            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { wordSpacing });
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "Tw ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.ContentStream.InternalStream, new double[] { wordSpacing });
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "Tw ");
         }
 
         /// <summary>
@@ -1001,8 +1001,8 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="horizontalScaling">The new value of horizontal scaling parameter, as a percentage of the normal width.</param>
         public void SetTextHorizontalScaling(double horizontalScaling)
         {
-            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { horizontalScaling });
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "Tz ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.ContentStream.InternalStream, new double[] { horizontalScaling });
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "Tz ");
         }
  
         /// <summary>
@@ -1017,8 +1017,8 @@ namespace Mivoza.Pdf.Graphics
         {
             // Only four numbers are written, because v takes the current point as its first
             // control point.
-            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { x2, y2, x3, y3 });
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "v ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.ContentStream.InternalStream, new double[] { x2, y2, x3, y3 });
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "v ");
         }
 
         /// <summary>
@@ -1028,8 +1028,8 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="lineWidth">The line width.</param>
         public void SetLineWidth(double lineWidth)
         {
-            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { lineWidth });
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "w ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.ContentStream.InternalStream, new double[] { lineWidth });
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "w ");
         }
  
         /// <summary>
@@ -1041,7 +1041,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // NonZeroWinding selects W, any other mode W*. The clip only takes effect with the
             // next path-painting operator, so a call such as EndPath must follow.
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, (fillMode == PdfFillMode.NonZeroWinding)? "W " : "W* ");
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, (fillMode == PdfFillMode.NonZeroWinding)? "W " : "W* ");
         }
 
         /// <summary>
@@ -1057,8 +1057,8 @@ namespace Mivoza.Pdf.Graphics
         {
             // Only four numbers are written, because y uses the endpoint as its second control
             // point.
-            PdfTokenWriter.WriteNumbers((Stream)this.graphics.InsertClient.InternalStream, new double[] { x1, y1, x3, y3 });
-            PdfTokenWriter.WriteText(graphics.InsertClient.InternalStream, "y ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.ContentStream.InternalStream, new double[] { x1, y1, x3, y3 });
+            PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "y ");
         }
 		#endregion
 		#endregion

@@ -20,17 +20,17 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// Slot 1 of the DeviceN array holds the colorant names; if it is not an array, null is
 			// passed to the name collection.
-			PdfCosArray colorants = base.ViewConnection[1] as PdfCosArray;
+			PdfCosArray colorants = base.ColorSpaceArray[1] as PdfCosArray;
 			this.nameCollection = new PdfDeviceNColorantNameCollection(colorants);
 
 			// Slot 2 is the alternate space, which tint values are mapped into before any RGB
 			// conversion.
-			PdfCosObject cosAlternateCS = base.ViewConnection.OpenToolbox(2);
+			PdfCosObject cosAlternateCS = base.ColorSpaceArray.OpenToolbox(2);
 			this.activePath = PdfColorSpace.CreateFromCosColorSpace(cosAlternateCS);
 
 			// The tint transform is read only when slot 3 is a dictionary; any other object leaves
 			// the function unset.
-			PdfCosDictionary cosTintTransform = base.ViewConnection[3] as PdfCosDictionary;
+			PdfCosDictionary cosTintTransform = base.ColorSpaceArray[3] as PdfCosDictionary;
 			if (cosTintTransform != null)
 			{
 				this.activeGenerator = PdfFunction.CreateFromCosFunction(cosTintTransform);
@@ -38,9 +38,9 @@ namespace Mivoza.Pdf.Graphics
 
 			// The attributes dictionary is optional, so slot 4 is read only when the array has
 			// more than four entries.
-			if (base.ViewConnection.Length > 4)
+			if (base.ColorSpaceArray.Length > 4)
 			{
-				PdfCosDictionary dictionary = base.ViewConnection[4] as PdfCosDictionary;
+				PdfCosDictionary dictionary = base.ColorSpaceArray[4] as PdfCosDictionary;
 				if (dictionary != null)
 				{
 					this.optionsDisposed = new PdfDeviceNAttributes(dictionary);
@@ -63,17 +63,17 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// Order of the Add calls fixes the array layout [/DeviceN names alternate
 			// tintTransform] that the indexers rely on.
-			this.ViewConnection.Add(new PdfCosName("/DeviceN"));
+			this.ColorSpaceArray.Add(new PdfCosName("/DeviceN"));
 
 			PdfCosArray names = new PdfCosArray();
-			this.ViewConnection.Add(names);
+			this.ColorSpaceArray.Add(names);
 
 			this.nameCollection = new PdfDeviceNColorantNameCollection(names);
 
 			// The default alternate is CMYK, so the function range below lists four 0..1 pairs,
 			// one per CMYK output.
 			this.activePath = new PdfCmykColorSpace();
-			this.ViewConnection.Add(this.activePath.RegisterBookmark);
+			this.ColorSpaceArray.Add(this.activePath.ColorSpaceObject);
 
 			this.activeGenerator = new PdfPostScriptFunction();
 			this.activeGenerator.Domain = new double[] { 0, 1 };
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Graphics
 
 			((PdfPostScriptFunction)this.activeGenerator).PostScript = new byte[] { (byte)'{', (byte)'d', (byte)'u', (byte)'p', (byte)' ', (byte)'d', (byte)'u', (byte)'p', (byte)' ', (byte)'d', (byte)'u', (byte)'p', (byte)'}' }; 
 			// Slot 3 holds the function's object.
-			this.ViewConnection.Add(this.activeGenerator.ChangeToolbar);
+			this.ColorSpaceArray.Add(this.activeGenerator.ChangeToolbar);
 
 			this.type = PdfColorSpaceType.DeviceN;
 			this.strokeOperator = "SCN";
@@ -183,11 +183,11 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Gets the PDF cos value underlying this color space.
         /// </summary>
-		internal PdfCosArray ViewConnection
+		internal PdfCosArray ColorSpaceArray
 		{
 			get
 			{
-                return this.RegisterBookmark as PdfCosArray;
+                return this.ColorSpaceObject as PdfCosArray;
 			}
 		}
 
@@ -210,7 +210,7 @@ namespace Mivoza.Pdf.Graphics
 				this.activeGenerator = value;
                 // Keeps the PDF array in step with the field so the written object matches the
                 // function in use.
-                this.ViewConnection[3] = this.activeGenerator.ChangeToolbar;
+                this.ColorSpaceArray[3] = this.activeGenerator.ChangeToolbar;
 			}
 		}
 
@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.Graphics
 
                 this.activePath = value;
                 // Keeps slot 2 of the PDF array in step with the field.
-                this.ViewConnection[2] = this.activePath.RegisterBookmark;
+                this.ColorSpaceArray[2] = this.activePath.ColorSpaceObject;
 			}
         }
 
@@ -260,16 +260,16 @@ namespace Mivoza.Pdf.Graphics
 			{
 				// Clearing removes slot 4 only when it exists, so the array drops back to four
 				// entries.
-				if (value == null && this.ViewConnection.Length == 5)
+				if (value == null && this.ColorSpaceArray.Length == 5)
 				{
-					this.ViewConnection.RemoveAt(4);
+					this.ColorSpaceArray.RemoveAt(4);
 				}
 
 				this.optionsDisposed = value;
 				if (this.optionsDisposed != null)
 				{
 					// Writes slot 4 of the array.
-					this.ViewConnection[4] = this.optionsDisposed.SplitPage;
+					this.ColorSpaceArray[4] = this.optionsDisposed.SplitPage;
 				}
 			}
         }

@@ -48,10 +48,10 @@ namespace Mivoza.Pdf.Graphics
             contentStreamContainer[PdfNames.Resources] = resources;
 
             graphics = new PdfGraphics(this);
-            graphics.InsertClient = contentStreamContainer as PdfCosStream;
-            graphics.InsertClient.InternalStream = new PdfBlockStream();
+            graphics.ContentStream = contentStreamContainer as PdfCosStream;
+            graphics.ContentStream.InternalStream = new PdfBlockStream();
             // Sets up the stream for the full width by height area.
-            ContentStreamWriter.WriteRotation(graphics.InsertClient.InternalStream, 0, 0, width, height, 0);
+            ContentStreamWriter.WriteRotation(graphics.ContentStream.InternalStream, 0, 0, width, height, 0);
         }
 
         /// <summary>
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Graphics
             contentStreamContainer[PdfNames.Subtype] = PdfNames.Form;
 
             graphics = new PdfGraphics(this);
-            graphics.InsertClient = contentStreamContainer as PdfCosStream;
+            graphics.ContentStream = contentStreamContainer as PdfCosStream;
 
             // A /Group entry already present is read into TransparencyGroup, so that the property
             // matches the stream.
@@ -102,9 +102,9 @@ namespace Mivoza.Pdf.Graphics
             contentStreamContainer[PdfNames.Resources] = resources;
 
             this.graphics = new PdfGraphics(this);
-            this.graphics.InsertClient = contentStreamContainer as PdfCosStream;
-            this.graphics.InsertClient.InternalStream = new PdfBlockStream();
-            ContentStreamWriter.WriteRotation(this.graphics.InsertClient.InternalStream, 0, 0, width, height, 0);
+            this.graphics.ContentStream = contentStreamContainer as PdfCosStream;
+            this.graphics.ContentStream.InternalStream = new PdfBlockStream();
+            ContentStreamWriter.WriteRotation(this.graphics.ContentStream.InternalStream, 0, 0, width, height, 0);
 
             var RotationMode = image.RotationMode;
             // The image's InsertActivity is cleared while it is drawn, so that its orientation is
@@ -150,8 +150,8 @@ namespace Mivoza.Pdf.Graphics
         internal override void ResetPdfCoordinateSystem()
         {
             // The second transform adds a vertical flip on top of the move by Height.
-            ContentStreamWriter.ConcatenateMatrix(graphics.InsertClient.InternalStream, 1, 0, 0, 1, 0, Height);
-            ContentStreamWriter.ConcatenateMatrix(graphics.InsertClient.InternalStream, 1, 0, 0, -1, 0, 0);
+            ContentStreamWriter.ConcatenateMatrix(graphics.ContentStream.InternalStream, 1, 0, 0, 1, 0, Height);
+            ContentStreamWriter.ConcatenateMatrix(graphics.ContentStream.InternalStream, 1, 0, 0, -1, 0, 0);
         }
 
         internal override void RestoreVisualCoordinateSystem()
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Graphics
             double w = bbox.GetElementAsNumber(2);
             double h = bbox.GetElementAsNumber(3);
 
-            ContentStreamWriter.WriteRotation(graphics.InsertClient.InternalStream, x, y, w, h, 0);
+            ContentStreamWriter.WriteRotation(graphics.ContentStream.InternalStream, x, y, w, h, 0);
         }
 
         /// <summary>

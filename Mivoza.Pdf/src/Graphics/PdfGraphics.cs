@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Graphics
     /// Gets or sets the stream object that holds graphics content.
     /// </summary>
     /// <value>The stream object that holds graphics content.</value>
-    internal PdfCosStream InsertClient
+    internal PdfCosStream ContentStream
     {
       get
       {

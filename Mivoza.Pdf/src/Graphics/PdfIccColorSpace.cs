@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.Graphics
 				this.alternate = value;
 				if (this.alternate != null)
 				{
-					profileStream[PdfNames.Alternate] = this.alternate.RegisterBookmark;
+					profileStream[PdfNames.Alternate] = this.alternate.ColorSpaceObject;
 				}
 			}
         }
@@ -245,7 +245,7 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return this.RegisterBookmark as PdfCosArray;
+                return this.ColorSpaceObject as PdfCosArray;
             }
         }        
         

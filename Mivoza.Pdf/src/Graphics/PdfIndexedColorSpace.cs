@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			this.HideActivity.Add(PdfNames.Indexed);
             this.rootOutput = new PdfRgbColorSpace();
-			this.HideActivity.Add(this.rootOutput.RegisterBookmark);
+			this.HideActivity.Add(this.rootOutput.ColorSpaceObject);
 			// Slot 2 holds hival, the highest valid index; 0 means one color.
 			this.HideActivity.Add(new PdfCosNumber(0));
 			PdfCosStream tableStream = new PdfCosStream();
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return this.RegisterBookmark as PdfCosArray;
+				return this.ColorSpaceObject as PdfCosArray;
 			}
 		}
         
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Graphics
 
                 this.rootOutput = value;
 				// Changing the base does not rebuild the cached tables built by Init.
-				this.HideActivity[1] = this.rootOutput.RegisterBookmark;
+				this.HideActivity[1] = this.rootOutput.ColorSpaceObject;
             }
         }
 

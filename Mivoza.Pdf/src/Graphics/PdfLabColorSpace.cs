@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 // Null if the stored object is not an array, and then every property that indexes
                 // it fails.
-                return this.RegisterBookmark as PdfCosArray;
+                return this.ColorSpaceObject as PdfCosArray;
             }
         }
 

@@ -77,11 +77,11 @@ namespace Mivoza.Pdf.Graphics
             var cosContent = (PdfCosArray)graphicsContainer.ContentStreamContainer[PdfNames.Contents];
             cosContent.Clear();
 
-            InsertClient = new PdfCosStream();
-            InsertClient.InternalStream = new PdfBlockStream();
-            InsertClient.DeleteMenu = true;
+            ContentStream = new PdfCosStream();
+            ContentStream.InternalStream = new PdfBlockStream();
+            ContentStream.DeleteMenu = true;
 
-            cosContent.Add(InsertClient);
+            cosContent.Add(ContentStream);
         }
 
         #endregion Clear()
@@ -92,8 +92,8 @@ namespace Mivoza.Pdf.Graphics
         public void Compress()
         {
             // Marks the current stream as Flate-encoded and converts its data.
-            InsertClient[PdfNames.Filter] = PdfNames.FlateDecode;
-            InsertClient.InternalStream = StreamFilters.FlateEncode(InsertClient.InternalStream);
+            ContentStream[PdfNames.Filter] = PdfNames.FlateDecode;
+            ContentStream.InternalStream = StreamFilters.FlateEncode(ContentStream.InternalStream);
 
             // Add additional stream.
             var cosContent = (PdfCosArray)graphicsContainer.ContentStreamContainer[PdfNames.Contents];
@@ -101,11 +101,11 @@ namespace Mivoza.Pdf.Graphics
             // A fresh stream is inserted right after the compressed one, so later drawing goes
             // into a new stream and the order is kept. If the current stream is not in the array,
             // the index is -1 and the new stream goes first.
-            int index = cosContent.IndexOf(InsertClient);
-            InsertClient = new PdfCosStream();
-            InsertClient.InternalStream = new PdfBlockStream();
-            InsertClient.DeleteMenu = true;
-            cosContent.Insert(index + 1, InsertClient);
+            int index = cosContent.IndexOf(ContentStream);
+            ContentStream = new PdfCosStream();
+            ContentStream.InternalStream = new PdfBlockStream();
+            ContentStream.DeleteMenu = true;
+            cosContent.Insert(index + 1, ContentStream);
         }
 
         /// <summary>
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.Graphics
             }
 
             // Initialize OCG section.
-            ContentStreamWriter.BeginOptionalContent(InsertClient.InternalStream, ocg.ChangeToolbar);
+            ContentStreamWriter.BeginOptionalContent(ContentStream.InternalStream, ocg.ChangeToolbar);
         }
 
         /// <summary>
@@ -166,7 +166,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // This closes the section opened by BeginOptionalContentGroup, so the calls must be
             // paired. Nesting is not tracked here.
-            ContentStreamWriter.EndMarkedContent(InsertClient.InternalStream);
+            ContentStreamWriter.EndMarkedContent(ContentStream.InternalStream);
         }
     }
 }

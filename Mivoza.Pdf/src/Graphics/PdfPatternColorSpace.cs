@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Graphics
             PdfCosArray cosArray = new PdfCosArray();
             cosArray.Add(PdfNames.Pattern);
             cosArray.Add(PdfNames.DeviceRGB);
-            this.RegisterBookmark = cosArray;
+            this.ColorSpaceObject = cosArray;
         }
 
         public PdfPattern Pattern
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         internal PdfCosArray EnableEmulator
         {
-            get { return this.RegisterBookmark as PdfCosArray; }
+            get { return this.ColorSpaceObject as PdfCosArray; }
         }
 
         internal override string Name

@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Graphics
             BuildStore.Add(PdfNames.All);
 
             alternateColorSpace = new PdfCmykColorSpace();
-            BuildStore.Add(alternateColorSpace.RegisterBookmark);
+            BuildStore.Add(alternateColorSpace.ColorSpaceObject);
 
             tintTransform = new PdfPostScriptFunction();
             tintTransform.Domain = new double[] { 0, 1 };
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return RegisterBookmark as PdfCosArray;
+                return ColorSpaceObject as PdfCosArray;
             }
         }
 
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Graphics
                 }
 
                 alternateColorSpace = value;
-                BuildStore[2] = alternateColorSpace.RegisterBookmark;
+                BuildStore[2] = alternateColorSpace.ColorSpaceObject;
             }
         }
 

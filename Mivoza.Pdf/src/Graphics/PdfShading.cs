@@ -270,7 +270,7 @@ namespace Mivoza.Pdf.Graphics
 					throw new ArgumentNullException("ColorSpace", "ColorSpace cannot be null.");
 				}
 				this.colorSpace = value;
-				shadingDictionary["/ColorSpace"] = colorSpace.RegisterBookmark;
+				shadingDictionary["/ColorSpace"] = colorSpace.ColorSpaceObject;
 			}
 		}
 

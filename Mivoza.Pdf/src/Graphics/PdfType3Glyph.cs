@@ -35,19 +35,19 @@ namespace Mivoza.Pdf.Graphics
                 bbox = new PdfStandardRectangle();
             }
             this.graphics = new PdfGraphics(this);
-            this.graphics.InsertClient = (PdfCosStream)this.contentStreamContainer;
-            this.graphics.InsertClient.InternalStream = new PdfBlockStream();
+            this.graphics.ContentStream = (PdfCosStream)this.contentStreamContainer;
+            this.graphics.ContentStream.InternalStream = new PdfBlockStream();
             if (coloredGlyph)
             {
-                PdfTokenWriter.WriteNumbers(this.graphics.InsertClient.InternalStream, new double[] { size.Width });
-                PdfTokenWriter.WriteText(this.graphics.InsertClient.InternalStream, " 0 d0\n");
+                PdfTokenWriter.WriteNumbers(this.graphics.ContentStream.InternalStream, new double[] { size.Width });
+                PdfTokenWriter.WriteText(this.graphics.ContentStream.InternalStream, " 0 d0\n");
             }
             else
             {
-                PdfTokenWriter.WriteNumbers(this.graphics.InsertClient.InternalStream, new double[] { size.Width, 0, bbox.LLX, bbox.LLY, bbox.URX, bbox.URY });
-                PdfTokenWriter.WriteText(this.graphics.InsertClient.InternalStream, " d1\n");
+                PdfTokenWriter.WriteNumbers(this.graphics.ContentStream.InternalStream, new double[] { size.Width, 0, bbox.LLX, bbox.LLY, bbox.URX, bbox.URY });
+                PdfTokenWriter.WriteText(this.graphics.ContentStream.InternalStream, " d1\n");
             }
-            ContentStreamWriter.WriteRotation(this.graphics.InsertClient.InternalStream, 0, 0, size.Width, size.Height, 0);
+            ContentStreamWriter.WriteRotation(this.graphics.ContentStream.InternalStream, 0, 0, size.Width, size.Height, 0);
         }
         internal byte EnableDockingPane
         {

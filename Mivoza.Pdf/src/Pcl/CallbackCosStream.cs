@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Pcl
 
 		internal override void CloseStub(SaveContext activeValues, long lastUri)
 		{
-			if (this.FreeXmlFile || !activeValues.NewlineAfterContent)
+			if (this.IsModified || !activeValues.NewlineAfterContent)
 			{
 				if (activeValues.SaveId != this.saveContextID)
 				{

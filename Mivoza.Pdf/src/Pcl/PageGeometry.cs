@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.Pcl
             }
             // The marker is removed only after the nested forms have been processed.
             resources.RemoveKey("/SubsetInProgress");
-            resources.FreeXmlFile = false;
+            resources.IsModified = false;
         }
 
         /// <summary>

@@ -292,7 +292,7 @@ namespace Mivoza.Pdf.Pcl
                         }
                     }
 
-                    kidsArray.FreeXmlFile = false;
+                    kidsArray.IsModified = false;
                 }
                 else
                 {
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.Pcl
                 }
             }
             pageNode.RemoveKey("/Visited");
-            pageNode.FreeXmlFile = false;
+            pageNode.IsModified = false;
         }
 
         void RemoveUnreferencedPages(PdfCosDictionary pageNode)
@@ -384,7 +384,7 @@ namespace Mivoza.Pdf.Pcl
                         } while (ancestor != null);
                     }
                 }
-                kidsArray.FreeXmlFile = false;
+                kidsArray.IsModified = false;
             }
             else
             {
@@ -392,7 +392,7 @@ namespace Mivoza.Pdf.Pcl
                 m_validatedIndirectObjects.Add((pageNode as PdfCosDictionaryContainer).OriginalObjectNumber);
             }
             pageNode.RemoveKey("/Visited");
-            pageNode.FreeXmlFile = false;
+            pageNode.IsModified = false;
         }
 
         internal void CollectPageObjectNumbers()
@@ -442,14 +442,14 @@ namespace Mivoza.Pdf.Pcl
                         CollectPageNumbersIn(page as PdfCosDictionaryContainer);
                     }
                 }
-                kidsArray.FreeXmlFile = false;
+                kidsArray.IsModified = false;
             }
             else
             {
                 m_validatedIndirectObjects.Add((pageNode as PdfCosDictionaryContainer).OriginalObjectNumber);
             }
             pageNode.RemoveKey("/Visited");
-            pageNode.FreeXmlFile = false;
+            pageNode.IsModified = false;
         }
 
         internal void LoadAllObjects()
@@ -788,7 +788,7 @@ namespace Mivoza.Pdf.Pcl
                             resourcesDictionary[PdfNames.Properties] = ResolveReference(propertiesReference, m_securityHandler);
                         }
 
-                        resourcesDictionary.FreeXmlFile = false;
+                        resourcesDictionary.IsModified = false;
 
                         break;
 
@@ -805,7 +805,7 @@ namespace Mivoza.Pdf.Pcl
                 }
             }
 
-            page.FreeXmlFile = false;
+            page.IsModified = false;
 
             return page;
         }
@@ -1798,7 +1798,7 @@ namespace Mivoza.Pdf.Pcl
                             if (replaceIndirectWithContainers == true)
                             {
                                 (obj as PdfCosDictionaryContainer).OrderRegistry = 0;
-                                (obj as PdfCosDictionaryContainer).FreeXmlFile = true;
+                                (obj as PdfCosDictionaryContainer).IsModified = true;
                             }
                         }
 
@@ -1844,7 +1844,7 @@ namespace Mivoza.Pdf.Pcl
                             }
                         }
 
-                        dict.FreeXmlFile = false;
+                        dict.IsModified = false;
 
                         break;
 
@@ -1886,7 +1886,7 @@ namespace Mivoza.Pdf.Pcl
                             }
                         }
 
-                        array.FreeXmlFile = false;
+                        array.IsModified = false;
 
                         break;
                 }

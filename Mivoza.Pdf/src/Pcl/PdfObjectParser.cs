@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Pcl
 				switch (token)
 				{
 				case PdfTokenType.ArrayEnd:
-					pdfCosArray.FreeXmlFile = false;
+					pdfCosArray.IsModified = false;
 					return pdfCosArray;
 				case PdfTokenType.Integer:
 					if (num3 == 0)

@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Redaction
                 PdfRedactionAnnotation redactionAnnotation = m_page.Annotations[i] as PdfRedactionAnnotation;
                 if (redactionAnnotation != null)
                 {
-                    hiddenAreas.Add(redactionAnnotation.HidePackage);
+                    hiddenAreas.Add(redactionAnnotation.StandardRectangle);
                     // A null color means no fill rectangle is painted; the annotation's own
                     // appearance is drawn afterwards instead.
                     redactionColors.Add(null);
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Redaction
             }
 
             List<PdfStandardRectangle> hiddenAreas = new List<PdfStandardRectangle>();
-            hiddenAreas.Add(redactionAnnotation.HidePackage);
+            hiddenAreas.Add(redactionAnnotation.StandardRectangle);
 
             List<PdfColor> redactionColors = new List<PdfColor>();
             redactionColors.Add(null);

@@ -230,7 +230,7 @@ namespace Mivoza.Pdf.Transforms
             PdfCosStream pdfObjet = new PdfCosStream(activeValues.CleanStub.Items);
             pdfObjet[PdfNames.Filter] = PdfNames.FlateDecode;
             
-            pdfObjet[PdfNames.ColorSpace] = grayScale.RegisterBookmark;
+            pdfObjet[PdfNames.ColorSpace] = grayScale.ColorSpaceObject;
             
             // The index samples are copied unchanged, which is valid only because the palette
             // keeps its entry count and order.

@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// True if this array or any nested dictionary or array is marked modified; the search
 		/// stops at the first hit and goes as deep as the nesting does.
 		/// </summary>
-		internal bool FreeXmlFile
+		internal bool IsModified
 		{
 			get
 			{
@@ -86,18 +86,18 @@ namespace Mivoza.Pdf.Core.Cos
 					{
 						if (dict.Type == PdfCosObjectType.Dictionary)
 						{
-							if (dict.FreeXmlFile)
+							if (dict.IsModified)
 							{
-								return dict.FreeXmlFile;
+								return dict.IsModified;
 							}
 						}
 					}
 					else
 					{
 						PdfCosArray array = parentGenerator[i] as PdfCosArray;
-						if (array != null && array.FreeXmlFile)
+						if (array != null && array.IsModified)
 						{
-							return array.FreeXmlFile;
+							return array.IsModified;
 						}
 					}
 				}

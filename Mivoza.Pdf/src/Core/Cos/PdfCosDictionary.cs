@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// True if this dictionary or any nested dictionary or array has been changed. A
 		/// non-dictionary Type is skipped here but is still checked as an array.
 		/// </summary>
-		internal bool FreeXmlFile
+		internal bool IsModified
 		{
 			get
 			{
@@ -29,18 +29,18 @@ namespace Mivoza.Pdf.Core.Cos
 					PdfCosDictionary value = keyValuePair.Value as PdfCosDictionary;
 					if (value != null && value.Type == PdfCosObjectType.Dictionary)
 					{
-						if (!value.FreeXmlFile)
+						if (!value.IsModified)
 						{
 							continue;
 						}
-						return value.FreeXmlFile;
+						return value.IsModified;
 					}
 					PdfCosArray pdfCosArray = keyValuePair.Value as PdfCosArray;
-					if (pdfCosArray == null || !pdfCosArray.FreeXmlFile)
+					if (pdfCosArray == null || !pdfCosArray.IsModified)
 					{
 						continue;
 					}
-					return pdfCosArray.FreeXmlFile;
+					return pdfCosArray.IsModified;
 				}
 				return false;
 			}

@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Core.Cos
 				this[str] = dictionary[str];
 				num++;
 			}
-			this.FreeXmlFile = false;
+			this.IsModified = false;
 		}
 
 		internal override void CheckCondition()
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			// When HidePage is set, only changed dictionaries are written again. At most one write
 			// happens per save pass.
-			if (this.FreeXmlFile || !activeValues.NewlineAfterContent)
+			if (this.IsModified || !activeValues.NewlineAfterContent)
 			{
 				if (activeValues.SaveId != this.saveContextID)
 				{

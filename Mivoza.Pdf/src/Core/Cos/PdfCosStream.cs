@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void CloseStub(SaveContext activeValues, long lastUri)
 		{
-			if (this.FreeXmlFile || !activeValues.NewlineAfterContent)
+			if (this.IsModified || !activeValues.NewlineAfterContent)
 			{
 				if (activeValues.SaveId != this.saveContextID)
 				{

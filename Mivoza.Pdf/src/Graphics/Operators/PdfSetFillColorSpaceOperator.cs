@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                         resources[PdfNames.ColorSpace] = colorspace;
                     }
 
-                    colorspace[colorSpaceID] = colorSpace.RegisterBookmark;
+                    colorspace[colorSpaceID] = colorSpace.ColorSpaceObject;
                 }
             }
         }

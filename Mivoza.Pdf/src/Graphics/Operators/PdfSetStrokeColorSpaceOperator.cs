@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                     }
                     // This overwrites any existing entry under the same ID, so a duplicate ID
                     // points at the last colour space written.
-                    dictionary2[colorSpaceID] = colorSpace.RegisterBookmark;
+                    dictionary2[colorSpaceID] = colorSpace.ColorSpaceObject;
                 }
             }
            

@@ -174,10 +174,10 @@ namespace Mivoza.Pdf.Graphics.Svg
 			{
 				contentStreamContainer[PdfNames.BBox] = new PdfCosArray(new double[] { 0, 0, width, height });
 
-				Graphics.InsertClient.InternalStream = new PdfBlockStream();
+				Graphics.ContentStream.InternalStream = new PdfBlockStream();
 
 
-				SvgHelper.FillArea(Graphics.InsertClient.InternalStream, 0, 0, width, height, 0);
+				SvgHelper.FillArea(Graphics.ContentStream.InternalStream, 0, 0, width, height, 0);
 
 				PdfGraphics currentgraphic = Graphics;
 
