@@ -490,12 +490,12 @@ namespace Mivoza.Pdf
             underlayGraphics = null;
             overlayGraphics = null;
 
-            // Parent and Resources are read before CheckCondition and then put back. This keeps
+            // Parent and Resources are read before ClearContents and then put back. This keeps
             // the page linked to its tree and keeps its resources after the dictionary has been
             // reset. Type is set back to /Page for the same reason.
             PdfCosDictionary resources = cosDictionary[PdfNames.Resources] as PdfCosDictionary;
             PdfCosObject parent = cosDictionary[PdfNames.Parent];
-            cosDictionary.CheckCondition();
+            cosDictionary.ClearContents();
             cosDictionary[PdfNames.Parent] = parent;
             cosDictionary[PdfNames.Resources] = resources;
             cosDictionary[PdfNames.Type] = PdfNames.Page;
@@ -592,7 +592,7 @@ namespace Mivoza.Pdf
             {
                 PdfCosStream cosStream = graphicsArray[graphicsIndex] as PdfCosStream;
                 if (cosStream != null && cosStream[PdfNames.Filter] != null)
-                    nextObjectNumber = cosStream.ReplaceOptions(document.SavePartition, nextObjectNumber);
+                    nextObjectNumber = cosStream.AssignNumber(document.SavePartition, nextObjectNumber);
             }
             document.SavePartition.ResizeObjectOffsets(nextObjectNumber - 1);
 
@@ -603,7 +603,7 @@ namespace Mivoza.Pdf
                 {
                     // The stream is written with the number it was given in the first loop; then
                     // its data is released.
-                    pdfStream.CloseStub(document.SavePartition, pdfStream.RegisterConnection);
+                    pdfStream.WriteObject(document.SavePartition, pdfStream.RegisterConnection);
                     pdfStream.InternalStream = null;
                 }
             }

@@ -889,14 +889,14 @@ namespace Mivoza.Pdf.Core
             // object is written so that references resolve.
             if (info != null)
             {
-                objectNumber = info.ReplaceOptions(indexer, objectNumber);
+                objectNumber = info.AssignNumber(indexer, objectNumber);
             }
 
             encryptDictionary = null;
             if (handler != null)
             {
                 encryptDictionary = handler.BatchBuildFile();
-                objectNumber = encryptDictionary.ReplaceOptions(indexer, objectNumber);
+                objectNumber = encryptDictionary.AssignNumber(indexer, objectNumber);
             }
 
             Dictionary<IIndirectObject, bool> objectIds = catalog.CollectObjects();
@@ -913,7 +913,7 @@ namespace Mivoza.Pdf.Core
 
             if (info != null)
             {
-                info.CloseStub(indexer, info.RegisterConnection);
+                info.WriteObject(indexer, info.RegisterConnection);
             }
 
             if (encryptDictionary != null)
@@ -924,7 +924,7 @@ namespace Mivoza.Pdf.Core
 
                 indexer.SecurityHandler = new NullSecurityHandler();
 
-                encryptDictionary.CloseStub(indexer, encryptDictionary.RegisterConnection);
+                encryptDictionary.WriteObject(indexer, encryptDictionary.RegisterConnection);
 
                 indexer.SecurityHandler = securityHandlerBackup;
             }
@@ -1034,7 +1034,7 @@ namespace Mivoza.Pdf.Core
 
                 trailerDictionary[PdfNames.ID] = fileIds;
 
-                trailerDictionary.CloseStub(writer, 0);
+                trailerDictionary.WriteObject(writer, 0);
             }
             else
             {
@@ -1066,10 +1066,10 @@ namespace Mivoza.Pdf.Core
                 trailerStreamDictionary[PdfNames.ID] = fileIds;
 
                 // The xref stream dictionary must be written without encryption, so the handler is
-                // replaced before CloseStub.
+                // replaced before WriteObject.
                 writer.SecurityHandler = new NullSecurityHandler();
 
-                trailerStreamDictionary.CloseStub(writer, 0);
+                trailerStreamDictionary.WriteObject(writer, 0);
             }
 
             PdfTokenWriter.WriteText(writer.OutputStream, "\r\nstartxref\r\n");
@@ -1099,7 +1099,7 @@ namespace Mivoza.Pdf.Core
             SaveContext indexer = new SaveContext(random.Next(), stream, handler, writePdfHeader);
 
             PdfCosDictionaryContainer rootPages = this.catalog[PdfNames.Pages] as PdfCosDictionaryContainer;
-            objectNumber = rootPages.ReplaceOptions(indexer, objectNumber);
+            objectNumber = rootPages.AssignNumber(indexer, objectNumber);
             indexer.CurrentStreamPointer = objectNumber;
 
             return indexer;
@@ -1111,12 +1111,12 @@ namespace Mivoza.Pdf.Core
 
             if (info != null)
             {
-                objectNumber = info.ReplaceOptions(writer, objectNumber);
+                objectNumber = info.AssignNumber(writer, objectNumber);
             }
 
             if (encryptDictionary != null)
             {
-                objectNumber = encryptDictionary.ReplaceOptions(writer, objectNumber);
+                objectNumber = encryptDictionary.AssignNumber(writer, objectNumber);
             }
 
             Dictionary<IIndirectObject, bool> objectIds = catalog.CollectObjects();
@@ -1131,7 +1131,7 @@ namespace Mivoza.Pdf.Core
 
             if (info != null)
             {
-                info.CloseStub(writer, info.RegisterConnection);
+                info.WriteObject(writer, info.RegisterConnection);
             }
 
             {
@@ -1141,7 +1141,7 @@ namespace Mivoza.Pdf.Core
 
                     writer.SecurityHandler = new NullSecurityHandler();
 
-                    encryptDictionary.CloseStub(writer, encryptDictionary.RegisterConnection);
+                    encryptDictionary.WriteObject(writer, encryptDictionary.RegisterConnection);
 
                     writer.SecurityHandler = securityHandlerBackup;
                 }
@@ -1193,7 +1193,7 @@ namespace Mivoza.Pdf.Core
 
             if (info != null)
             {
-                objectNumber = info.ReplaceOptions(indexer, objectNumber);
+                objectNumber = info.AssignNumber(indexer, objectNumber);
             }
 
             Dictionary<IIndirectObject, bool> objectIds = this.catalog.CollectObjects();
@@ -1216,7 +1216,7 @@ namespace Mivoza.Pdf.Core
 
             if (info != null)
             {
-                info.CloseStub(indexer, info.RegisterConnection);
+                info.WriteObject(indexer, info.RegisterConnection);
             }
 
             foreach (KeyValuePair<IIndirectObject, bool> objectId in objectIds)
@@ -1346,7 +1346,7 @@ namespace Mivoza.Pdf.Core
             // create Cross Reference Stream dictionary object
             PdfCosStream streamObject = new PdfCosStream();
 
-            writer.CurrentStreamPointer = streamObject.ReplaceOptions(writer, writer.CurrentStreamPointer);
+            writer.CurrentStreamPointer = streamObject.AssignNumber(writer, writer.CurrentStreamPointer);
             streamObject.InternalStream = StreamFilters.FlateEncode(streamData);
             streamObject[PdfNames.Filter] = PdfNames.FlateDecode;
             streamObject[PdfNames.Type] = PdfNames.XRef;
@@ -1412,7 +1412,7 @@ namespace Mivoza.Pdf.Core
 
             PdfCosStream streamObject = new PdfCosStream();
 
-            writer.CurrentStreamPointer = streamObject.ReplaceOptions(writer, writer.CurrentStreamPointer);
+            writer.CurrentStreamPointer = streamObject.AssignNumber(writer, writer.CurrentStreamPointer);
             streamObject.InternalStream = StreamFilters.FlateEncode(streamData);
             streamObject[PdfNames.Filter] = PdfNames.FlateDecode;
             streamObject[PdfNames.Type] = PdfNames.XRef;
@@ -1456,7 +1456,7 @@ namespace Mivoza.Pdf.Core
                 PdfCosDictionaryContainer dictionary = objects[i] as PdfCosDictionaryContainer;
                 // The cast assumes every non-stream object passed in is a dictionary container.
                 // Any other type would give a null reference here.
-                dictionary.SelectProcess(objectStreamWriter, 0);
+                dictionary.WriteDictionary(objectStreamWriter, 0);
 
                 // Records the object as compressed: the value is the negated (object stream number
                 // << 8) + index inside that stream. For example, stream 12 and index 3 give

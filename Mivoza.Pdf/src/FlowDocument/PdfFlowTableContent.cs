@@ -469,7 +469,7 @@ namespace Mivoza.Pdf.FlowDocument
                 {
                     if (lastRowIndex == _rowsProcessed)
                     {
-                        if (!_calculatedRows[lastRowIndex].InsertClient || !_calculatedRows[lastRowIndex].EnableRowSplit)
+                        if (!_calculatedRows[lastRowIndex].CanSplit || !_calculatedRows[lastRowIndex].EnableRowSplit)
                         {
                             // An unsplittable row that does not fit after a continuation, or after
                             // more than two empty attempts, is reported as an error so that the

@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.FlowDocument
         #region internal properties
 
         /// <summary>
-        /// This cell type never reports itself through the row's InsertClient check.
+        /// This cell type never reports itself through the row's CanSplit check.
         /// </summary>
         internal override bool CanSplit
         {

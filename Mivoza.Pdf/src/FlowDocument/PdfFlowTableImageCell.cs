@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.FlowDocument
         #region internal properties
 
         /// <summary>
-        /// Image cells never report themselves through the row's InsertClient check.
+        /// Image cells never report themselves through the row's CanSplit check.
         /// </summary>
         internal override bool CanSplit
         {

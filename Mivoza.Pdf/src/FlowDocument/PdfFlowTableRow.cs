@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// True when any non-null cell reports CanSplit.
         /// </summary>
-        internal bool InsertClient
+        internal bool CanSplit
         {
             get
             {

@@ -371,13 +371,13 @@ namespace Mivoza.Pdf.Forms
                     var apDict = v[PdfNames.AP] as PdfCosDictionary;
                     if (apDict != null)
                     {
-                        apDict.DisableToolbar(freeFileId);
+                        apDict.SetModified(freeFileId);
 
                         var nDict = apDict[PdfNames.N] as PdfCosDictionary;
                         if (nDict != null)
                         {
                             nDict.IsModified = freeFileId;
-                            nDict.DisableToolbar(freeFileId);
+                            nDict.SetModified(freeFileId);
                         }
                     }
                 }
@@ -568,7 +568,7 @@ namespace Mivoza.Pdf.Forms
 
             //body
             PdfCosDictionaryContainer catalogContainer = new PdfCosDictionaryContainer();
-            catalogContainer.ReplaceOptions(trailerParameters, 1);
+            catalogContainer.AssignNumber(trailerParameters, 1);
 
             PdfCosDictionary fdf = new PdfCosDictionary();
             fdf[PdfNames.F] = new PdfCosString(pdfFileName);
@@ -595,7 +595,7 @@ namespace Mivoza.Pdf.Forms
             }
 
             catalogContainer[PdfNames.FDF] = fdf;
-            catalogContainer.CloseStub(trailerParameters, 1);
+            catalogContainer.WriteObject(trailerParameters, 1);
 
             //trailer
             PdfTokenWriter.WriteText(stream, "trailer\n<</Root 1 0 R>>\n");

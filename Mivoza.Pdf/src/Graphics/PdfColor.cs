@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Always returns false.
 		/// </summary>
-		internal bool RegisterBookmark(double[] components)
+		internal bool MatchesComponents(double[] components)
 		{
 			return false;
 		}

@@ -172,8 +172,8 @@ namespace Mivoza.Pdf.Graphics
             // tag must be written before the properties, because the operator takes its operands
             // in that order.
             SaveContext writer = new SaveContext(0, graphics.ContentStream.InternalStream, new NullSecurityHandler(), false);
-            tag.CloseStub(writer,0);
-            properties.CloseStub(writer, 0);
+            tag.WriteObject(writer,0);
+            properties.WriteObject(writer, 0);
             // The leading space separates the last serialised operand from the operator; the
             // operator only takes effect once all its operands precede it.
             PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, " BDC ");
@@ -375,8 +375,8 @@ namespace Mivoza.Pdf.Graphics
             // Same serialisation as for BDC: tag first, then properties, then the operator, all on
             // the one stream.
             SaveContext writer = new SaveContext(0, graphics.ContentStream.InternalStream, new NullSecurityHandler(), false);
-            tag.CloseStub(writer,0);
-            properties.CloseStub(writer, 0);
+            tag.WriteObject(writer,0);
+            properties.WriteObject(writer, 0);
             PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, " DP ");
         }
 
@@ -907,7 +907,7 @@ namespace Mivoza.Pdf.Graphics
             // The binary string serialises itself, which keeps the char codes as bytes for the
             // current font instead of passing them through text conversion.
             SaveContext writer = new SaveContext(0, graphics.ContentStream.InternalStream, new NullSecurityHandler(), false);
-            text.CloseStub(writer,0);
+            text.WriteObject(writer,0);
             PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "Tj ");
         }
 
@@ -926,7 +926,7 @@ namespace Mivoza.Pdf.Graphics
             // The array's own serialisation writes the strings and numeric adjustments in their
             // order, and TJ then consumes the whole array as one operand.
             SaveContext writer = new SaveContext(0, graphics.ContentStream.InternalStream, new NullSecurityHandler(), false);
-            textArray.CloseStub(writer,0);
+            textArray.WriteObject(writer,0);
             PdfTokenWriter.WriteText(graphics.ContentStream.InternalStream, "TJ ");
         }
 

@@ -601,7 +601,7 @@ namespace Mivoza.Pdf.Graphics
 
                 // The operators are written only when the pen color differs from the stroke color
                 // already in effect, which keeps the content stream free of repeated settings.
-                if (!activePenBase.Color.RegisterBookmark(this._strokeColor))
+                if (!activePenBase.Color.MatchesComponents(this._strokeColor))
                 {
                     //To compare - new color space key with current color space key.
                     if (!activePenBase.Color.ColorSpace.Equals(this._strokeColorSpace))
@@ -702,7 +702,7 @@ namespace Mivoza.Pdf.Graphics
 
             // As with the stroke color, the fill operators are written only when the fill color
             // actually differs from the current one.
-            if (!activeBrush.Color.RegisterBookmark(this._fillColor))
+            if (!activeBrush.Color.MatchesComponents(this._fillColor))
             {
                     
 

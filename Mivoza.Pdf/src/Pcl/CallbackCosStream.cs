@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Pcl
 			return string.Format(invariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", registerConnection);
 		}
 
-		internal override void CloseStub(SaveContext activeValues, long lastUri)
+		internal override void WriteObject(SaveContext activeValues, long lastUri)
 		{
 			if (this.IsModified || !activeValues.NewlineAfterContent)
 			{
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Pcl
 					registerConnection[0] = this.RegisterConnection;
 					PdfTokenWriter.WriteIntegers(registerXmlFile, registerConnection);
 					PdfTokenWriter.WriteText(activeValues.OutputStream, "0 obj\n");
-					this.SelectProcess(activeValues, this.RegisterConnection);
+					this.WriteDictionary(activeValues, this.RegisterConnection);
 					PdfTokenWriter.WriteText(activeValues.OutputStream, "\nstream\n");
 					// Measures the bytes the callback writes, e.g. start 100 and end 612 give
 					// Length 512. The number object must be written after this method for the

@@ -1564,7 +1564,7 @@ namespace Mivoza.Pdf.Pcl
             // The property dictionary is written inline into the same stream, between the tag and
             // BDC, so BDC gets its two operands in order.
             var activePath = new SaveContext(0, activeValues, new NullSecurityHandler(), false);
-            activeGenerator.CloseStub(activePath, 0L);
+            activeGenerator.WriteObject(activePath, 0L);
             PdfTokenWriter.WriteText(activeValues, " BDC\n");
         }
 

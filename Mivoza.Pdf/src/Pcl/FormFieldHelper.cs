@@ -261,7 +261,7 @@ namespace Mivoza.Pdf.Pcl
                         // ancestors only fill gaps.
                         if (result[key] == null)
                         {
-                            result[key] = parent[key].BatchBuildFile();
+                            result[key] = parent[key].DeepClone();
                         }
                         else if (key == "/AA")
                         {
@@ -276,7 +276,7 @@ namespace Mivoza.Pdf.Pcl
                             {
                                 if (aa[aaKey] == null)
                                 {
-                                    aa[aaKey] = pAA[aaKey].BatchBuildFile();
+                                    aa[aaKey] = pAA[aaKey].DeepClone();
                                 }
                             }
                             // An empty merged action dictionary is not stored.

@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Pcl
 			return this.AssignNumber(saveContext as SaveContext, objectNumber);
 		}
 
-		internal override void CloseStub(SaveContext activeValues, long lastUri)
+		internal override void WriteObject(SaveContext activeValues, long lastUri)
 		{
 			// Writes the object only once per save pass. Its byte offset is recorded in the
 			// cross-reference map under its number before any bytes are written.
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Pcl
 				PdfTokenWriter.WriteText(activeValues.OutputStream, "0 obj\n");
 				// The wrapped object is written under this wrapper's number, not the number that
 				// was passed in.
-				this.WrappedObject.CloseStub(activeValues, this.objectNumber);
+				this.WrappedObject.WriteObject(activeValues, this.objectNumber);
 				PdfTokenWriter.WriteText(activeValues.OutputStream, "\nendobj\n");
 			}
 		}
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Pcl
 		[EditorBrowsableAttribute(EditorBrowsableState.Never)]
 		public void Write(object saveContext, long objectNumber)
 		{
-            this.CloseStub(saveContext as SaveContext, objectNumber);
+            this.WriteObject(saveContext as SaveContext, objectNumber);
 		}
 
 		internal IndirectObject(PdfCosObject activeValues)

@@ -227,7 +227,7 @@ namespace Mivoza.Pdf.Pcl
                 if (outputDepth > 0)
                 {
                     PdfTokenWriter.WriteText(outputStream, "\nBI\n");
-                    dict.RebuildTextFile(cosWriter, 0L);
+                    dict.WriteEntries(cosWriter, 0L);
                     PdfTokenWriter.WriteText(outputStream, "\nID");
                 }
                 int b = activeValues.Stream.ReadByte();
@@ -510,7 +510,7 @@ namespace Mivoza.Pdf.Pcl
                     }
                     for (int i = 0; i < objectOperands.Count; i++)
                     {
-                        objectOperands[i].CloseStub(cosWriter, 0L);
+                        objectOperands[i].WriteObject(cosWriter, 0L);
                         outputStream.WriteByte((byte)(' '));
                     }
                 }
@@ -518,7 +518,7 @@ namespace Mivoza.Pdf.Pcl
                 {
                     for (int i = 0; i < objectOperands.Count; i++)
                     {
-                        objectOperands[i].CloseStub(cosWriter, 0L);
+                        objectOperands[i].WriteObject(cosWriter, 0L);
                         outputStream.WriteByte((byte)(' '));
                     }
                     if (doubleOperands[0] > 0)

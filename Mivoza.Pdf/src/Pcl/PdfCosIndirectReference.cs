@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Pcl
 			return string.Format(CultureInfo.InvariantCulture, "{0} {1} R", objectNumber, generation);
 		}
 
-		internal override void CloseStub(SaveContext activeValues, long lastUri)
+		internal override void WriteObject(SaveContext activeValues, long lastUri)
 		{
 			// Writes the object number and generation before the "R".
 			PdfTokenWriter.WriteIntegers(activeValues.OutputStream, objectNumber, generation);

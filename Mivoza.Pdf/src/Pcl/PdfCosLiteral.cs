@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Pcl
             return this.Value;
         }
 
-        internal override void CloseStub(SaveContext activeValues, long lastUri)
+        internal override void WriteObject(SaveContext activeValues, long lastUri)
         {
             PdfTokenWriter.WriteText(activeValues.OutputStream, this.Value);
         }

@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Pcl
 			return "null";
 		}
 
-		internal override void CloseStub(SaveContext activeValues, long lastUri)
+		internal override void WriteObject(SaveContext activeValues, long lastUri)
 		{
 			PdfTokenWriter.WriteText(activeValues.OutputStream, "null");
 		}

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Pcl
 			return text;
 		}
 
-		internal override void CloseStub(SaveContext activeValues, long lastUri)
+		internal override void WriteObject(SaveContext activeValues, long lastUri)
 		{
 			PdfTokenWriter.WriteText(activeValues.OutputStream, ToString());
 		}

@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Pcl
 			if (redactedText != null)
 			{
 				SaveContext writer = new SaveContext (0, outputStream, new NullSecurityHandler(), false);
-				redactedText.CloseStub (writer, 0);
+				redactedText.WriteObject (writer, 0);
 
 				PdfTokenWriter.WriteText (outputStream, "TJ\n");
 			}
@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 
 			SaveContext writer = new SaveContext (0, outputStream, new NullSecurityHandler(), false);
-			result.CloseStub (writer, 0);
+			result.WriteObject (writer, 0);
 
 			PdfTokenWriter.WriteText (outputStream, "TJ\n");
 		}

@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Pcl
 			{
 				// Every entry is deep-copied, so changes to the source dictionary do not reach
 				// this one.
-				this[key] = dictionary[key].BatchBuildFile(); 
+				this[key] = dictionary[key].DeepClone(); 
 			}
 			{
 				PdfCosString value = dictionary[PdfNames.Contents] as PdfCosString;
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Pcl
 			set { byteRangeOffset = value; }
 		}
 
-		internal override void CloseStub(SaveContext activeValues, long lastUri)
+		internal override void WriteObject(SaveContext activeValues, long lastUri)
 		{
 			int size = 4096;
 
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Pcl
 						// is later written into; both must enclose exactly the value.
 						contentsStart = activeValues.OutputStream.Position;
 					}
-					kvp.Value.CloseStub(activeValues, lastUri);
+					kvp.Value.WriteObject(activeValues, lastUri);
 
 
 					if (kvp.Key.Equals(PdfNames.Contents))

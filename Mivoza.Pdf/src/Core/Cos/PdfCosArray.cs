@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// Sets or clears the modified flag on this array and, recursively, on every nested
 		/// dictionary and array.
 		/// </summary>
-		internal void DisableToolbar(bool activeValues)
+		internal void SetModified(bool activeValues)
 		{
 			nextMessage = activeValues;
 
@@ -124,14 +124,14 @@ namespace Mivoza.Pdf.Core.Cos
 				PdfCosDictionary dict = parentGenerator[i] as PdfCosDictionary;
 				if (dict != null)
 				{
-					dict.DisableToolbar(activeValues);
+					dict.SetModified(activeValues);
 					continue;
 				}
 
 				PdfCosArray array = parentGenerator[i] as PdfCosArray;
 				if (array != null)
 				{
-					array.DisableToolbar(activeValues);
+					array.SetModified(activeValues);
 				}
 			}
 		}
@@ -336,7 +336,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// A dictionary container is written as an indirect reference "N 0 R" and not inline, so
 		/// shared objects are written only once.
 		/// </summary>
-		internal override void CloseStub(SaveContext activeValues, long lastUri)
+		internal override void WriteObject(SaveContext activeValues, long lastUri)
 		{
 			PdfTokenWriter.WriteText(activeValues.OutputStream, "[");
 
@@ -350,7 +350,7 @@ namespace Mivoza.Pdf.Core.Cos
 				}
 				else
 				{
-					parentGenerator[i].CloseStub(activeValues, lastUri);
+					parentGenerator[i].WriteObject(activeValues, lastUri);
 					PdfTokenWriter.WriteText(activeValues.OutputStream, " ");
 				}
 			}
@@ -362,11 +362,11 @@ namespace Mivoza.Pdf.Core.Cos
 		/// Releases children depth-first and then empties the list, so the array cannot be used
 		/// afterwards.
 		/// </summary>
-		internal override void CheckCondition()
+		internal override void ClearContents()
 		{
 			for (int i = 0; i < parentGenerator.Count; i++)
 			{
-				parentGenerator[i].CheckCondition();
+				parentGenerator[i].ClearContents();
 			}
 
 			parentGenerator.Clear();
@@ -379,13 +379,13 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <summary>
 		/// Deep copy: each child is cloned, so the copy shares no mutable children with the source.
 		/// </summary>
-		internal override PdfCosObject BatchBuildFile()
+		internal override PdfCosObject DeepClone()
 		{
 			PdfCosArray array = new PdfCosArray();
 
 			for (int i = 0; i < parentGenerator.Count; i++)
 			{
-				array.Add(parentGenerator[i].BatchBuildFile());
+				array.Add(parentGenerator[i].DeepClone());
 			}
 
 			return array;

@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return "<" + builder.ToString() + ">";
 		}
 
-		internal override void CloseStub(SaveContext activeValues, long lastUri)
+		internal override void WriteObject(SaveContext activeValues, long lastUri)
 		{
 			string hexDigits = "0123456789ABCDEF";
 
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return false;
 		}
 
-		internal override PdfCosObject BatchBuildFile()
+		internal override PdfCosObject DeepClone()
 		{
 			return new PdfCosBinaryString(activeLine);
 		}

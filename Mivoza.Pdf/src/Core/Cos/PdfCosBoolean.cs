@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return "true";
 		}
 
-		internal override void CloseStub(SaveContext activeValues, long lastUri)
+		internal override void WriteObject(SaveContext activeValues, long lastUri)
 		{
 			PdfTokenWriter.WriteText(activeValues.OutputStream, (activeLine) ? "true" : "false");
 		}
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return boolean.Value == Value;
 		}
 
-		internal override PdfCosObject BatchBuildFile()
+		internal override PdfCosObject DeepClone()
 		{
 			return new PdfCosBoolean(activeLine);
 		}

@@ -352,7 +352,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <summary>
 		/// Sets the changed flag recursively through nested dictionaries and arrays.
 		/// </summary>
-		internal void DisableToolbar(bool activeValues)
+		internal void SetModified(bool activeValues)
 		{
 			this.nextMessage = activeValues;
 			foreach (KeyValuePair<PdfCosName, PdfCosObject> key in this.items)
@@ -361,7 +361,7 @@ namespace Mivoza.Pdf.Core.Cos
 				PdfCosDictionary pdfCosDictionary = value as PdfCosDictionary;
 				if (pdfCosDictionary != null)
 				{
-					pdfCosDictionary.DisableToolbar(activeValues);
+					pdfCosDictionary.SetModified(activeValues);
 				}
 				else
 				{
@@ -370,24 +370,24 @@ namespace Mivoza.Pdf.Core.Cos
 					{
 						continue;
 					}
-					pdfCosArray.DisableToolbar(activeValues);
+					pdfCosArray.SetModified(activeValues);
 				}
 			}
 		}
 
-		internal override void CloseStub(SaveContext activeValues, long lastUri)
+		internal override void WriteObject(SaveContext activeValues, long lastUri)
 		{
-			this.SelectProcess(activeValues, lastUri);
+			this.WriteDictionary(activeValues, lastUri);
 		}
 
-		internal void SelectProcess(SaveContext activeValues, long lastUri)
+		internal void WriteDictionary(SaveContext activeValues, long lastUri)
 		{
 			PdfTokenWriter.WriteText(activeValues.OutputStream, "<<");
-			this.RebuildTextFile(activeValues, lastUri);
+			this.WriteEntries(activeValues, lastUri);
 			PdfTokenWriter.WriteText(activeValues.OutputStream, ">>");
 		}
 
-		internal void RebuildTextFile(SaveContext activeValues, long lastUri)
+		internal void WriteEntries(SaveContext activeValues, long lastUri)
 		{
 			foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in this.items)
 			{
@@ -398,7 +398,7 @@ namespace Mivoza.Pdf.Core.Cos
 				IIndirectObject pdfCosObject = keyValuePair.Value as IIndirectObject;
 				if (pdfCosObject == null)
 				{
-					keyValuePair.Value.CloseStub(activeValues, lastUri);
+					keyValuePair.Value.WriteObject(activeValues, lastUri);
 				}
 				else
 				{

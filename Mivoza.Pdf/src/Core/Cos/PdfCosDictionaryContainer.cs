@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Core.Cos
 			{
 				return this.activeGenerator;
 			}
-			// The setter ignores the value. Use ReplaceOptions or RegisterConnection instead.
+			// The setter ignores the value. Use AssignNumber or RegisterConnection instead.
 			set
 			{
 			}
@@ -113,12 +113,12 @@ namespace Mivoza.Pdf.Core.Cos
 			this.IsModified = false;
 		}
 
-		internal override void CheckCondition()
+		internal override void ClearContents()
 		{
 			base.Items.Clear();
 		}
 
-		internal virtual long ReplaceOptions(SaveContext activeValues, long lastUri)
+		internal virtual long AssignNumber(SaveContext activeValues, long lastUri)
 		{
 			if (activeValues.SaveId != this.setObjectNumberContextID)
 			{
@@ -146,10 +146,10 @@ namespace Mivoza.Pdf.Core.Cos
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public long AssignObjectNumber(object saveContext, long objectNumber)
 		{
-			return this.ReplaceOptions(saveContext as SaveContext, objectNumber);
+			return this.AssignNumber(saveContext as SaveContext, objectNumber);
 		}
 
-		internal override void CloseStub(SaveContext activeValues, long lastUri)
+		internal override void WriteObject(SaveContext activeValues, long lastUri)
 		{
 			// When HidePage is set, only changed dictionaries are written again. At most one write
 			// happens per save pass.
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.Core.Cos
 					numArray[0] = this.activeGenerator;
 					PdfTokenWriter.WriteIntegers(registerXmlFile, numArray);
 					PdfTokenWriter.WriteText(activeValues.OutputStream, "0 obj\n");
-					base.CloseStub(activeValues, this.activeGenerator);
+					base.WriteObject(activeValues, this.activeGenerator);
 					PdfTokenWriter.WriteText(activeValues.OutputStream, "\nendobj\r\n");
 				}
 			}
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Core.Cos
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void Write(object saveContext, long objectNumber)
 		{
-            this.CloseStub(saveContext as SaveContext, objectNumber);
+            this.WriteObject(saveContext as SaveContext, objectNumber);
 		}
 	}
 }

@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return (object)name == null ? null : name.activeLine;
 		}
 
-		internal override void CloseStub(SaveContext activeValues, long lastUri)
+		internal override void WriteObject(SaveContext activeValues, long lastUri)
 		{
 			// The written form passes through an escaping step, so the bytes in the file can
 			// differ from ToString, which returns the raw text.
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return name.Value == Value;
 		}
 
-		internal override PdfCosObject BatchBuildFile()
+		internal override PdfCosObject DeepClone()
 		{
 			return new PdfCosName(activeLine);
 		}

@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return "null";
 		}
 
-		internal override void CloseStub(SaveContext activeValues, long lastUri)
+		internal override void WriteObject(SaveContext activeValues, long lastUri)
 		{
 			PdfTokenWriter.WriteText(activeValues.OutputStream, "null");
 		}

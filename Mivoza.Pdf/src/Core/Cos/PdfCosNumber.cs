@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return activeLine.ToString("0.#########", CultureInfo.InvariantCulture);
 		}
 
-		internal override void CloseStub(SaveContext activeValues, long lastUri)
+		internal override void WriteObject(SaveContext activeValues, long lastUri)
 		{
 			PdfTokenWriter.WriteNumbers(activeValues.OutputStream, activeLine);
 		}
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return number.Value == Value;
 		}
 
-		internal override PdfCosObject BatchBuildFile()
+		internal override PdfCosObject DeepClone()
 		{
 			return new PdfCosNumber(activeLine);
 		}

@@ -26,16 +26,16 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <summary>
 		/// The default returns this same instance.
 		/// </summary>
-		internal virtual PdfCosObject BatchBuildFile()
+		internal virtual PdfCosObject DeepClone()
 		{
 			return this;
 		}
 
-		internal virtual void CheckCondition()
+		internal virtual void ClearContents()
 		{
 		}
 
-		internal virtual void CloseStub(SaveContext activeValues, long lastUri)
+		internal virtual void WriteObject(SaveContext activeValues, long lastUri)
 		{
 		}
 

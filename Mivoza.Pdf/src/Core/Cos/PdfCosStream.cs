@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return string.Format(invariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", registerConnection);
 		}
 
-		internal override void CloseStub(SaveContext activeValues, long lastUri)
+		internal override void WriteObject(SaveContext activeValues, long lastUri)
 		{
 			if (this.IsModified || !activeValues.NewlineAfterContent)
 			{
@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.Core.Cos
 					registerConnection[0] = this.RegisterConnection;
 					PdfTokenWriter.WriteIntegers(registerXmlFile, registerConnection);
 					PdfTokenWriter.WriteText(activeValues.OutputStream, "0 obj\n");
-					this.SelectProcess(activeValues, this.RegisterConnection);
+					this.WriteDictionary(activeValues, this.RegisterConnection);
 					if (pdfStream != null)
 					{
 						PdfTokenWriter.WriteText(activeValues.OutputStream, "\nstream\n");

@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return activeLine;
 		}
 
-		internal override void CloseStub(SaveContext activeValues, long lastUri)
+		internal override void WriteObject(SaveContext activeValues, long lastUri)
 		{
 			var value = PdfStrings.EncodeTextString(activeLine);
 
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <summary>
 		/// The copy takes the text and a copy of any binary content.
 		/// </summary>
-		internal override PdfCosObject BatchBuildFile()
+		internal override PdfCosObject DeepClone()
 		{
 			return new PdfCosString(activeLine) { BinaryValue = previousMessage == null ? null : (byte[])previousMessage.Clone() };
 		}

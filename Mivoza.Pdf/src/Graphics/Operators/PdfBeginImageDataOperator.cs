@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                     }
                     else
                     {
-                        pair.Value.CloseStub(writer, 0);
+                        pair.Value.WriteObject(writer, 0);
                     }
                     // A newline ends each entry so that the next key starts on its own line.
                     stream.WriteByte((byte)10);

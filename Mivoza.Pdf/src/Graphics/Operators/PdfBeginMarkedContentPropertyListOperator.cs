@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 // The writer wraps the same stream, so a dictionary's properties are written
                 // inline in the content.
                 Mivoza.Pdf.Pcl.SaveContext writer = new Mivoza.Pdf.Pcl.SaveContext(0, stream, new Mivoza.Pdf.Pcl.NullSecurityHandler(), false);
-                properties.CloseStub(writer, 0);
+                properties.WriteObject(writer, 0);
                 stream.WriteByte((byte)32);
             }
 

@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             if (properties != null)
             {
                 Mivoza.Pdf.Pcl.SaveContext writer = new Mivoza.Pdf.Pcl.SaveContext(0, stream, new Mivoza.Pdf.Pcl.NullSecurityHandler(), false);
-                properties.CloseStub(writer, 0);
+                properties.WriteObject(writer, 0);
                 stream.WriteByte((byte)32);
             }
 
