@@ -187,7 +187,7 @@ namespace Mivoza.Pdf
 				// entry yields black, not null.
 				if (colorArray != null && colorArray.Length == 3)
 				{
-					double[] colorValues = colorArray.SplitPciture();
+					double[] colorValues = colorArray.ToDoubleArray();
 
 					// Components in the 0..1 range are scaled and rounded to bytes, e.g. 0.5 gives
 					// (byte)(127.5 + 0.5) = 128.

@@ -603,7 +603,7 @@ namespace Mivoza.Pdf
                 {
                     // The stream is written with the number it was given in the first loop; then
                     // its data is released.
-                    pdfStream.WriteObject(document.SavePartition, pdfStream.RegisterConnection);
+                    pdfStream.WriteObject(document.SavePartition, pdfStream.ObjectNumber);
                     pdfStream.InternalStream = null;
                 }
             }

@@ -64,7 +64,7 @@ namespace Mivoza.Pdf
                 // 1 skips a trailing unpaired entry, so a 5-element array yields 2 ranges.
                 for (int i = 0; i < nums.Length - 1; i = i + 2)
                 {
-                    int rangeStartPageIndex = nums.HidePackage(i);
+                    int rangeStartPageIndex = nums.GetElementAsInt(i);
                     PdfCosDictionary item = nums[i + 1] as PdfCosDictionary;
                     PdfPageLabelingRange range = new PdfPageLabelingRange(item);
                     range.DocumentPageNumber = rangeStartPageIndex;

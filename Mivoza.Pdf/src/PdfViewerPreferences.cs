@@ -316,7 +316,7 @@ namespace Mivoza.Pdf
                 {
                     // Returns null when the entry is absent, so callers must distinguish null from
                     // an empty array.
-                    result = value.RebuildBuilder();
+                    result = value.ToIntArray();
                 }
 
                 return result;

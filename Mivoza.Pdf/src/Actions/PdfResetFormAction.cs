@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Actions
             {
                 for (int i = 0; i < fieldsArray.Length; i++)
                 {
-                    PdfCosString field = fieldsArray.OpenToolbox(i) as PdfCosString;
+                    PdfCosString field = fieldsArray.GetElement(i) as PdfCosString;
                     if (field != null)
                     {
                         fields.Add(field.Value);

@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Actions {
 			PdfCosArray cosFields = activeValues.GetArrayValue("/Fields", null) as PdfCosArray;
 			if (cosFields != null) {
 				for (int i = 0; i < cosFields.Length; i++) {
-					PdfCosString str = cosFields.OpenToolbox(i) as PdfCosString;
+					PdfCosString str = cosFields.GetElement(i) as PdfCosString;
 					if (str != null) {
 						fields.Add(str.Value);
 					}

@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Annotations
 				var c = activeValues[PdfNames.C] as PdfCosArray;
 				if (c != null)
 				{
-					result = c.SplitPciture();
+					result = c.ToDoubleArray();
 				}
 
 				return result;
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Annotations
 					result = new object[o.Length];
 					for (int i = 0; i < result.Length; i++)
 					{
-						var element = o.OpenToolbox(i);
+						var element = o.GetElement(i);
 						var isNull = element as PdfCosNull;
 						if (isNull != null)
 						{

@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Annotations
 				var m = activeValues[PdfNames.M] as PdfCosArray;
 				if (m != null)
 				{
-					result = m.SplitPciture();
+					result = m.ToDoubleArray();
 				}
 
 				return result;

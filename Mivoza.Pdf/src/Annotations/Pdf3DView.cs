@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Annotations
 
 				if (m != null)
 				{
-					d = m.SplitPciture();
+					d = m.ToDoubleArray();
 				}
 
 				return d;

@@ -934,7 +934,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosArray matrixArr = tempStream[PdfNames.Matrix] as PdfCosArray;
                 if (matrixArr != null)
                 {
-                    matrixArray = matrixArr.SplitPciture();
+                    matrixArray = matrixArr.ToDoubleArray();
                     matrix = new PdfMatrix(matrixArray[0], matrixArray[1], matrixArray[2], matrixArray[3], matrixArray[4], matrixArray[5]);
                 }
 
@@ -946,7 +946,7 @@ namespace Mivoza.Pdf.Annotations
                     rectArr = new PdfCosArray(new double[] { 0, 0, 1, 1 });
                     tempStream[PdfNames.BBox] = rectArr;
                 }
-                double[] rectArray = rectArr.SplitPciture();
+                double[] rectArray = rectArr.ToDoubleArray();
 
                 // The bounding box is transformed by /Matrix first, so the scale maps what the
                 // form actually draws onto the rectangle.

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Annotations
             }
             set
             {
-                double[] bbox = (ContentStreamContainer[PdfNames.BBox] as PdfCosArray).SplitPciture();
+                double[] bbox = (ContentStreamContainer[PdfNames.BBox] as PdfCosArray).ToDoubleArray();
 
                 double[] Matrix = null;
 

@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosArray colorArray = GenerateComponent[PdfNames.IC] as PdfCosArray;
 				if (colorArray != null)
 				{
-					double[] components = colorArray.SplitPciture();
+					double[] components = colorArray.ToDoubleArray();
 					// The component count selects the colour space: 1 is gray, 3 is RGB, 4 is
 					// CMYK, and any other count yields null.
 					switch (components.Length)
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosArray colorArray = GenerateComponent[PdfNames.C] as PdfCosArray;
 				if (colorArray != null)
 				{
-					double[] components = colorArray.SplitPciture();
+					double[] components = colorArray.ToDoubleArray();
 					switch (components.Length)
 					{
 						case 1:

@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Annotations
                 if (interiorColor != null)
                 {
                     // Any array length other than 1, 3 or 4 returns null.
-                    double[] components = interiorColor.SplitPciture();
+                    double[] components = interiorColor.ToDoubleArray();
                     switch (components.Length)
                     {
                         case 1:

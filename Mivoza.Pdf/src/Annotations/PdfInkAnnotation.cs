@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosArray colorComps = GenerateComponent[PdfNames.C] as PdfCosArray;
                 if (colorComps != null)
                 {
-                    double[] colorDoubles = colorComps.SplitPciture();
+                    double[] colorDoubles = colorComps.ToDoubleArray();
                     switch (colorDoubles.Length)
                     {
                         case 1:
@@ -339,7 +339,7 @@ namespace Mivoza.Pdf.Annotations
                         PdfCosArray item = items[i] as PdfCosArray;
                         if (item != null && item.Length > 0)
                         {
-                            double[] itemArray = item.SplitPciture();
+                            double[] itemArray = item.ToDoubleArray();
                             if (itemArray.Length > 1)
                             {
                                 // Points are stored in page space; subtracting the page's

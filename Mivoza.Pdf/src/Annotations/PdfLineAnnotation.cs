@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosArray icArray = GenerateComponent[PdfNames.IC] as PdfCosArray;
                 if (icArray != null)
                 {
-                    double[] comps = icArray.SplitPciture();
+                    double[] comps = icArray.ToDoubleArray();
 
                     // Other array lengths, including empty, produce no colour, so the getter
                     // returns null.
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosArray cArray = GenerateComponent[PdfNames.C] as PdfCosArray;
                 if (cArray != null)
                 {
-                    double[] comps = cArray.SplitPciture();
+                    double[] comps = cArray.ToDoubleArray();
 
                     switch (comps.Length)
                     {

@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Annotations
 
 				if (arr != null)
 				{
-					double[] values = arr.SplitPciture();
+					double[] values = arr.ToDoubleArray();
 
 					// Arrays of any length other than 1, 3 or 4 give a null colour.
 					switch (values.Length)

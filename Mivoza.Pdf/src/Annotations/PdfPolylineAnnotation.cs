@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Annotations {
 
                 PdfCosArray icArray = GenerateComponent[PdfNames.IC] as PdfCosArray;
                 if (icArray != null) {
-                    double[] components = icArray.SplitPciture();
+                    double[] components = icArray.ToDoubleArray();
                     switch (components.Length) {
                         case 1:
                             result = new PdfGrayColor(components[0]);
@@ -210,7 +210,7 @@ namespace Mivoza.Pdf.Annotations {
 
                 PdfCosArray cArray = GenerateComponent[PdfNames.C] as PdfCosArray;
                 if (cArray != null) {
-                    double[] components = cArray.SplitPciture();
+                    double[] components = cArray.ToDoubleArray();
                     switch (components.Length) {
                         case 1:
                             result = new PdfGrayColor(components[0]);
@@ -392,7 +392,7 @@ namespace Mivoza.Pdf.Annotations {
             // corner moves them into the form's own space, which starts at 0,0. Example: a vertex
             // at 130,90 with Rect starting at 100,50 is drawn at 30,40.
             if (points != null && points.Length > 0) {
-                double[] polygonPoints = points.SplitPciture();
+                double[] polygonPoints = points.ToDoubleArray();
 
                 // With an odd count of numbers the final unpaired value is never read by the loop
                 // below, because the loop reads i + 1.

@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosArray ic = GenerateComponent[PdfNames.IC] as PdfCosArray;
                 if (ic != null)
                 {
-                    double[] values = ic.SplitPciture();
+                    double[] values = ic.ToDoubleArray();
                     switch (values.Length)
                     {
                         case 1:
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosArray c = GenerateComponent[PdfNames.C] as PdfCosArray;
                 if (c != null)
                 {
-                    double[] values = c.SplitPciture();
+                    double[] values = c.ToDoubleArray();
                     switch (values.Length)
                     {
                         case 1:

@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosArray arr = GenerateComponent[PdfNames.C] as PdfCosArray;
 				if (arr != null)
 				{
-					double[] doubles = arr.SplitPciture();
+					double[] doubles = arr.ToDoubleArray();
 					// An array of any other length gives a null colour.
 					switch (doubles.Length)
 					{

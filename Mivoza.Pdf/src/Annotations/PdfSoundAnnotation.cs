@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Annotations
 
                 if (colorArray != null)
                 {
-                    double[] components = colorArray.SplitPciture();
+                    double[] components = colorArray.ToDoubleArray();
 
                     // Component count picks the colour space: 1 is gray, 3 is RGB, 4 is CMYK; any
                     // other count returns null.
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Annotations
 
                 if (colorArray != null)
                 {
-                    double[] components = colorArray.SplitPciture();
+                    double[] components = colorArray.ToDoubleArray();
 
                     switch (components.Length)
                     {

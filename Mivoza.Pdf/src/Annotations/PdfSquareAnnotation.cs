@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Annotations
 
                 if (colorArray != null)
                 {
-                    double[] components = colorArray.SplitPciture();
+                    double[] components = colorArray.ToDoubleArray();
 
                     switch (components.Length)
                     {
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Annotations
 
                 if (colorArray != null)
                 {
-                    double[] components = colorArray.SplitPciture();
+                    double[] components = colorArray.ToDoubleArray();
 
                     switch (components.Length)
                     {

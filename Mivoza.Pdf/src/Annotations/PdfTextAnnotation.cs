@@ -434,7 +434,7 @@ namespace Mivoza.Pdf.Annotations
 				{
 					// The number of components picks the color space: 1 is gray, 3 is RGB and 4 is
 					// CMYK. Any other count returns null.
-					double[] components = stack.SplitPciture();
+					double[] components = stack.ToDoubleArray();
 
 					if (components.Length == 1)
 					{
@@ -493,7 +493,7 @@ namespace Mivoza.Pdf.Annotations
 
 				if (stack != null)
 				{
-					double[] components = stack.SplitPciture();
+					double[] components = stack.ToDoubleArray();
 
 					if (components.Length == 1)
 					{

@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Annotations
 
 				if (colorArray != null)
 				{
-					double[] values = colorArray.SplitPciture();
+					double[] values = colorArray.ToDoubleArray();
 
 					// The number of components picks the color space: 1 is gray, 3 is RGB and 4 is
 					// CMYK. Any other length returns null.

@@ -1207,7 +1207,7 @@ namespace Mivoza.Pdf.Content
 			if (decodeImageData)
 			{
 				stream1.InternalStream = this.activeValues.Stream;
-				stream1.DeleteDatabase = true;
+				stream1.IsInlineImage = true;
 				long num2 = this.activeValues.Stream.Position;
 				image1 = PdfImageDecoder.Decode(stream1, true, true, null);
 				long num3 = this.activeValues.Stream.Position;

@@ -913,7 +913,7 @@ namespace Mivoza.Pdf.Core
 
             if (info != null)
             {
-                info.WriteObject(indexer, info.RegisterConnection);
+                info.WriteObject(indexer, info.ObjectNumber);
             }
 
             if (encryptDictionary != null)
@@ -924,7 +924,7 @@ namespace Mivoza.Pdf.Core
 
                 indexer.SecurityHandler = new NullSecurityHandler();
 
-                encryptDictionary.WriteObject(indexer, encryptDictionary.RegisterConnection);
+                encryptDictionary.WriteObject(indexer, encryptDictionary.ObjectNumber);
 
                 indexer.SecurityHandler = securityHandlerBackup;
             }
@@ -1131,7 +1131,7 @@ namespace Mivoza.Pdf.Core
 
             if (info != null)
             {
-                info.WriteObject(writer, info.RegisterConnection);
+                info.WriteObject(writer, info.ObjectNumber);
             }
 
             {
@@ -1141,7 +1141,7 @@ namespace Mivoza.Pdf.Core
 
                     writer.SecurityHandler = new NullSecurityHandler();
 
-                    encryptDictionary.WriteObject(writer, encryptDictionary.RegisterConnection);
+                    encryptDictionary.WriteObject(writer, encryptDictionary.ObjectNumber);
 
                     writer.SecurityHandler = securityHandlerBackup;
                 }
@@ -1216,7 +1216,7 @@ namespace Mivoza.Pdf.Core
 
             if (info != null)
             {
-                info.WriteObject(indexer, info.RegisterConnection);
+                info.WriteObject(indexer, info.ObjectNumber);
             }
 
             foreach (KeyValuePair<IIndirectObject, bool> objectId in objectIds)

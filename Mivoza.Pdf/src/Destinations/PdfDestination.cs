@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Destinations
 			// Default destination: [null /XYZ 0 792 1], with left 0, top 792 and zoom 1. The first
 			// slot is empty.
 			this.internalObject = new PdfCosArray();
-			this.internalObject.Add(PdfCosNull.GenerateProcess);
+			this.internalObject.Add(PdfCosNull.Instance);
 			this.internalObject.Add(PdfNames.XYZ);
 			this.internalObject.Add(new PdfCosNumber(0d));
 			this.internalObject.Add(new PdfCosNumber(792d));

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Forms
             bsDictionary[PdfNames.W] = new PdfCosNumber(1);
             OpenDialog[PdfNames.BS] = bsDictionary;
             PdfCosDictionary stateToAppearance = new PdfCosDictionary();
-            stateToAppearance[PdfNames.Yes] = PdfCosNull.GenerateProcess;
+            stateToAppearance[PdfNames.Yes] = PdfCosNull.Instance;
             PdfCosDictionary appearanceDictionary = new PdfCosDictionary();
             appearanceDictionary[PdfNames.N] = stateToAppearance;
             OpenDialog[PdfNames.AP] = appearanceDictionary;

@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Forms
                     PdfCosArray bcArray = mkDictionary.GetArrayValue("/BC", null);
                     if (bcArray != null)
                     {
-                        double[] values = bcArray.SplitPciture();
+                        double[] values = bcArray.ToDoubleArray();
                         // The array length selects the colour model: 1 is gray, 3 is RGB and 4 is
                         // CMYK. Any other length reads as null.
                         switch (values.Length)
@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.Forms
                     PdfCosArray bgArray = mkDictionary.GetArrayValue("/BG", null);
                     if (bgArray != null)
                     {
-                        double[] values = bgArray.SplitPciture();
+                        double[] values = bgArray.ToDoubleArray();
                         switch (values.Length)
                         {
                             case 1: value = new PdfGrayColor(values[0]); break;

@@ -338,7 +338,7 @@ namespace Mivoza.Pdf.Forms
             if (iStore != null)
             {
                 flag = false;
-                selectedIndexes1.AddRange(iStore.RebuildBuilder());
+                selectedIndexes1.AddRange(iStore.ToIntArray());
             }
 
             if (selectedIndexes1.Count != selectedValues.Count)
@@ -358,21 +358,21 @@ namespace Mivoza.Pdf.Forms
                 for (int k = 0; k < optArray.Length; k++)
                 {
                     PdfListItem item = null;
-                    PdfCosArray optSubArray = optArray.OpenToolbox(k) as PdfCosArray;
+                    PdfCosArray optSubArray = optArray.GetElement(k) as PdfCosArray;
 
                     if (optSubArray != null)
                     {
                         string name = null;
                         string value = null;
 
-                        PdfCosString textStore = optSubArray.OpenToolbox(0) as PdfCosString;
+                        PdfCosString textStore = optSubArray.GetElement(0) as PdfCosString;
 
                         if (textStore != null)
                         {
                             name = textStore.Value;
                         }
 
-                        PdfCosString optTextStore = optSubArray.OpenToolbox(1) as PdfCosString;
+                        PdfCosString optTextStore = optSubArray.GetElement(1) as PdfCosString;
 
                         if (optTextStore != null)
                         {
@@ -398,7 +398,7 @@ namespace Mivoza.Pdf.Forms
                     }
                     else
                     {
-                        PdfCosString fieldStore = optArray.OpenToolbox(k) as PdfCosString;
+                        PdfCosString fieldStore = optArray.GetElement(k) as PdfCosString;
 
                         if (fieldStore != null)
                         {

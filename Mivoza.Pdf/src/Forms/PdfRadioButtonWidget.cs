@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Forms
 
 			PdfCosDictionary APDictionary = new PdfCosDictionary();
 			// The Yes entry is only a placeholder; the real checked appearance is assigned below.
-			APDictionary[PdfNames.Yes] = PdfCosNull.GenerateProcess;
+			APDictionary[PdfNames.Yes] = PdfCosNull.Instance;
 
 			PdfCosDictionary AP = new PdfCosDictionary();
 			AP[PdfNames.N] = APDictionary;

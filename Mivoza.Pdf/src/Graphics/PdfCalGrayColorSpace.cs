@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Graphics
 
 				if (arr != null)
 				{
-					retVal = arr.SplitPciture();
+					retVal = arr.ToDoubleArray();
 				}
 
 				return retVal;
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Graphics
 
 				if (arr != null)
 				{
-					retVal = arr.SplitPciture();
+					retVal = arr.ToDoubleArray();
 				}
 
 				return retVal;

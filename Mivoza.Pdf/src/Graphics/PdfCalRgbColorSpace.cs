@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Graphics
 
 				if (arr != null)
 				{
-					retVal = arr.SplitPciture();
+					retVal = arr.ToDoubleArray();
 				}
 
 				return retVal;
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Graphics
 
 				if (arr != null)
 				{
-					retVal = arr.SplitPciture();
+					retVal = arr.ToDoubleArray();
 				}
 
 				return retVal;
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Graphics
 
 				if (arr != null)
 				{
-					retVal = arr.SplitPciture();
+					retVal = arr.ToDoubleArray();
 				}
 
 				return retVal;
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.Graphics
 
 				if (arr != null)
 				{
-					retVal = arr.SplitPciture();
+					retVal = arr.ToDoubleArray();
 				}
 
 				return retVal;

@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Graphics
 
 			// Slot 2 is the alternate space, which tint values are mapped into before any RGB
 			// conversion.
-			PdfCosObject cosAlternateCS = base.ColorSpaceArray.OpenToolbox(2);
+			PdfCosObject cosAlternateCS = base.ColorSpaceArray.GetElement(2);
 			this.activePath = PdfColorSpace.CreateFromCosColorSpace(cosAlternateCS);
 
 			// The tint transform is read only when slot 3 is a dictionary; any other object leaves

@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Graphics
 			int c = 0;
 			for (int i = 0; i < array.Length; ++i)
 			{
-				PdfCosName n = array.OpenToolbox(i) as PdfCosName;
+				PdfCosName n = array.GetElement(i) as PdfCosName;
 				if (n != null)
 				{
 					// Strips the leading '/' before decoding the stored name.

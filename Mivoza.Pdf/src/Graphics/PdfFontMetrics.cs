@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray fontBBOX = fontDictionary[Core.PdfNames.FontBBox] as PdfCosArray;
 				if (fontBBOX != null && fontBBOX.Length == 4)
 				{
-					double[] bbox = fontBBOX.SplitPciture();
+					double[] bbox = fontBBOX.ToDoubleArray();
 					ascent = System.Math.Abs(bbox[3] - bbox[1]);
 					capHeight = ascent;
 				}
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray dictionaryWidths = fontDictionary[Core.PdfNames.Widths] as PdfCosArray;
 				if (dictionaryWidths != null)
 				{
-					widths = dictionaryWidths.RebuildBuilder();
+					widths = dictionaryWidths.ToIntArray();
 				}
 
 				int firstChar = fontDictionary.GetIntValue("/FirstChar", 0);
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.Graphics
 						PdfCosArray dictionaryWidths = fontDictionary[Core.PdfNames.Widths] as PdfCosArray;
 						if (dictionaryWidths != null)
 						{
-							widths = dictionaryWidths.RebuildBuilder();
+							widths = dictionaryWidths.ToIntArray();
 						}
 
 						int firstChar = fontDictionary.GetIntValue("/FirstChar", 0);
@@ -340,7 +340,7 @@ namespace Mivoza.Pdf.Graphics
 									PdfCosArray definitionArray = fontWidths[i + 1] as PdfCosArray;
 									if (definitionArray != null)
 									{
-										double[] wn = definitionArray.SplitPciture();
+										double[] wn = definitionArray.ToDoubleArray();
 										for (int j = 0; j < wn.Length; j++)
 										{
 											fontMetrics.Widths[startCID + j] = wn[j];

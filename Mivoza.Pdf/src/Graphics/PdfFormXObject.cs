@@ -305,7 +305,7 @@ namespace Mivoza.Pdf.Graphics
                 // A /Matrix entry that does not have exactly six numbers is read as null.
                 if (matrix != null && matrix.Length == 6)
                 {
-                    result = new PdfMatrix(matrix.SplitPciture());
+                    result = new PdfMatrix(matrix.ToDoubleArray());
                 }
 
                 return result;

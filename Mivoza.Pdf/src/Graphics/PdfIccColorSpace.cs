@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray cosRange = profileStream[PdfNames.Range] as PdfCosArray;
 				if (cosRange != null)
 				{
-					range = cosRange.SplitPciture();
+					range = cosRange.ToDoubleArray();
 				}
 				return range;
 			}

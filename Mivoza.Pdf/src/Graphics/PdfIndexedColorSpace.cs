@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Graphics
 		internal PdfIndexedColorSpace(PdfCosArray cosValues) : base(cosValues)
 		{			
             // Slot 1 is the base space that table entries are read in.
-            PdfCosObject cosBase = this.HideActivity.OpenToolbox(1);
+            PdfCosObject cosBase = this.HideActivity.GetElement(1);
             this.rootOutput = PdfColorSpace.CreateFromCosColorSpace(cosBase);
 			// An ICCBased base is swapped for the plain device space of its alternate, so table
 			// entries are converted without the profile. Other alternate types keep the ICC space.
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				// The stored value is hival, the highest index, so the count is one more: hival
 				// 255 gives 256 colors.
-				return this.HideActivity.HidePackage(2) + 1;
+				return this.HideActivity.GetElementAsInt(2) + 1;
 			}
 			set
 			{
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Graphics
 				else 
 				{
 					// The table may also be written inline as a string instead of a stream.
-					PdfCosString profileString = this.HideActivity.OpenToolbox(3) as PdfCosString;
+					PdfCosString profileString = this.HideActivity.GetElement(3) as PdfCosString;
 					if (profileString != null)
 					{
 						colorTable = profileString.BinaryValue;

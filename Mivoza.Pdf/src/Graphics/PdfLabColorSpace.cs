@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Graphics
                 // With no WhitePoint entry the result is null; no default is filled in here.
                 if (colorArray != null)
                 {
-                    obj = colorArray.SplitPciture();
+                    obj = colorArray.ToDoubleArray();
                 }
 
                 return obj;
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (colorArray != null)
                 {
-                    obj = colorArray.SplitPciture();
+                    obj = colorArray.ToDoubleArray();
                 }
 
                 return obj;
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (colorArray != null)
                 {
-                    obj = colorArray.SplitPciture();
+                    obj = colorArray.ToDoubleArray();
                 }
 
                 return obj;

@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Graphics
         internal PdfSeparationColorSpace(PdfCosArray cosArray)
             : base(cosArray)
         {
-            PdfCosObject alternateObject = BuildStore.OpenToolbox(2);
+            PdfCosObject alternateObject = BuildStore.GetElement(2);
             alternateColorSpace = PdfColorSpace.CreateFromCosColorSpace(alternateObject);
 
             PdfCosDictionary functionDictionary = BuildStore[3] as PdfCosDictionary;

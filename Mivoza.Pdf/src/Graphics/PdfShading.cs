@@ -433,7 +433,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray coords = this.ShadingDictionary[PdfNames.Coords] as PdfCosArray;
 				if (coords != null)
 				{
-					double[] coordsValues = coords.SplitPciture();
+					double[] coordsValues = coords.ToDoubleArray();
 					// Reading assumes at least four coordinate values; a shorter Coords array
 					// fails on indexing.
 					start = new PdfPoint(coordsValues[0], coordsValues[1]);
@@ -468,7 +468,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray coords = this.ShadingDictionary[PdfNames.Coords] as PdfCosArray;
 				if (coords != null)
 				{
-					double[] coordsValues = coords.SplitPciture();
+					double[] coordsValues = coords.ToDoubleArray();
 					end = new PdfPoint(coordsValues[2], coordsValues[3]);
 				}
 
@@ -499,7 +499,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray domainArray = this.ShadingDictionary[PdfNames.Domain] as PdfCosArray;
 				if (domainArray != null)
 				{
-					domain = domainArray.SplitPciture();
+					domain = domainArray.ToDoubleArray();
 				}
 
 				return domain;
@@ -778,7 +778,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray domainArray = this.ShadingDictionary[PdfNames.Domain] as PdfCosArray;
 				if (domainArray != null)
 				{
-					domain = domainArray.SplitPciture();
+					domain = domainArray.ToDoubleArray();
 				}
 
 				return domain;
@@ -855,7 +855,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray matrixArray = this.ShadingDictionary[PdfNames.Matrix] as PdfCosArray;
 				if (matrixArray != null)
 				{
-					matrix = matrixArray.SplitPciture();
+					matrix = matrixArray.ToDoubleArray();
 				}
 				return matrix;
 			}
@@ -984,7 +984,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray coords = this.ShadingDictionary[PdfNames.Coords] as PdfCosArray;
 				if (coords != null)
 				{
-					double[] coordsValues = coords.SplitPciture();
+					double[] coordsValues = coords.ToDoubleArray();
 					// Reading assumes six coordinate values in the order x0, y0, r0, x1, y1, r1.
 					start = new PdfPoint(coordsValues[0], coordsValues[1]);
 				}
@@ -1016,7 +1016,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray coords = this.ShadingDictionary[PdfNames.Coords] as PdfCosArray;
 				if (coords != null)
 				{
-					double[] coordsValues = coords.SplitPciture();
+					double[] coordsValues = coords.ToDoubleArray();
 					start = coordsValues[2];
 				}
 
@@ -1047,7 +1047,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray coords = this.ShadingDictionary[PdfNames.Coords] as PdfCosArray;
 				if (coords != null)
 				{
-					double[] coordsValues = coords.SplitPciture();
+					double[] coordsValues = coords.ToDoubleArray();
 					end = new PdfPoint(coordsValues[3], coordsValues[4]);
 				}
 
@@ -1078,7 +1078,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray coords = this.ShadingDictionary[PdfNames.Coords] as PdfCosArray;
 				if (coords != null)
 				{
-					double[] coordsValues = coords.SplitPciture();
+					double[] coordsValues = coords.ToDoubleArray();
 					end = coordsValues[5];
 				}
 
@@ -1109,7 +1109,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray domainArray = this.ShadingDictionary[PdfNames.Domain] as PdfCosArray;
 				if (domainArray != null)
 				{
-					domain = domainArray.SplitPciture();
+					domain = domainArray.ToDoubleArray();
 				}
 
 				return domain;

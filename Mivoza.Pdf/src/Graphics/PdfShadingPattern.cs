@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (matrixArray != null)
                 {
-                    double[] numArray = matrixArray.SplitPciture();
+                    double[] numArray = matrixArray.ToDoubleArray();
 
                     matrix = new PdfMatrix(numArray);
                 }

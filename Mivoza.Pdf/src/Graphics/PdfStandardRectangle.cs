@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // The swaps are done on the passed COS array itself, and that same array is kept, so
             // the caller's object is modified and shared.
-            double[] elements = rectangle.SplitPciture();
+            double[] elements = rectangle.ToDoubleArray();
 
             // Ensure that llx < urx and lly < ury.
             if (elements[0] > elements[2])
@@ -375,7 +375,7 @@ namespace Mivoza.Pdf.Graphics
 
         internal double[] PrintServer()
         {
-            return rectangle.SplitPciture();
+            return rectangle.ToDoubleArray();
         }
 
         internal bool NavigateClient

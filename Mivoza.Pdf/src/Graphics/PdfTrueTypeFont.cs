@@ -290,7 +290,7 @@ namespace Mivoza.Pdf.Graphics
 				double avgWidth = cosFontDescriptor.GetNumberValue("/AvgWidth", 0);
 				double maxWidth = cosFontDescriptor.GetNumberValue("/MaxWidth", 0);
 
-				fontMetrics = new PdfFontMetrics(baseFont, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, bBox.SplitPciture());
+				fontMetrics = new PdfFontMetrics(baseFont, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, bBox.ToDoubleArray());
 			}
 		}
 
@@ -612,7 +612,7 @@ namespace Mivoza.Pdf.Graphics
 						for (int j = 0; j < cosWidths.Length; j++)
 						{
 							double start = cosWidths.GetElementAsNumber(j);
-							PdfCosNumber cosNumber = cosWidths.OpenToolbox(j + 1) as PdfCosNumber;
+							PdfCosNumber cosNumber = cosWidths.GetElement(j + 1) as PdfCosNumber;
 							if (cosNumber != null)
 							{
 								double end = cosNumber.Value;

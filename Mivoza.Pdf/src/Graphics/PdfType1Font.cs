@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Graphics
 
 			if (glyphsWidthsArray != null)
 			{
-				var glyphsWidths = glyphsWidthsArray.SplitPciture();
+				var glyphsWidths = glyphsWidthsArray.ToDoubleArray();
 				var firstChar = dictionary.GetIntValue("/FirstChar", 0);
 				var lastChar = dictionary.GetIntValue("/LastChar", 255);
 
@@ -166,7 +166,7 @@ namespace Mivoza.Pdf.Graphics
 				double avgWidth = fontDescriptor.GetNumberValue("/AvgWidth", 0);
 				double maxWidth = fontDescriptor.GetNumberValue("/MaxWidth", 0);
 
-				fontMetrics = new PdfFontMetrics(baseFontName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, fontBBox.SplitPciture());
+				fontMetrics = new PdfFontMetrics(baseFontName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, fontBBox.ToDoubleArray());
 			}
 		}
 

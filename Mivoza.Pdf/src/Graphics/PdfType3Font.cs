@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics
                 PdfCosArray array = base.FontDictionary[PdfNames.Widths] as PdfCosArray;
                 if (array != null)
                 {
-                    widths = array.SplitPciture();
+                    widths = array.ToDoubleArray();
                 }
                 return widths;
             }
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Graphics
                 PdfCosArray array = base.FontDictionary[PdfNames.FontMatrix] as PdfCosArray;
                 if (array != null && array.Length >= 6)
                 {
-                    matrix = new PdfMatrix(array.SplitPciture());
+                    matrix = new PdfMatrix(array.ToDoubleArray());
                 }
                 return matrix;
             }

@@ -227,7 +227,7 @@ namespace Mivoza.Pdf.Imaging
 
                 for (int i = 0; i < filters.Length; i++)
                 {
-                    filterDecodeParms.Add(PdfCosNull.GenerateProcess);
+                    filterDecodeParms.Add(PdfCosNull.Instance);
                 }
             }
 
@@ -386,7 +386,7 @@ namespace Mivoza.Pdf.Imaging
 
             if (decodingArrayCosRepresentation != null)
             {
-                double[] decodingArrayRaw = decodingArrayCosRepresentation.SplitPciture();
+                double[] decodingArrayRaw = decodingArrayCosRepresentation.ToDoubleArray();
                 int length = System.Math.Min(colorComponentCount * 2, decodingArrayRaw.Length);
                 for (int i = 0; i < length; i++)
                 {
@@ -417,7 +417,7 @@ namespace Mivoza.Pdf.Imaging
 
             if (chromaKeyMask2 != null)
             {
-                int[] chromaKeyMaskRaw = chromaKeyMask2.RebuildBuilder();
+                int[] chromaKeyMaskRaw = chromaKeyMask2.ToIntArray();
                 int length = System.Math.Min(chromaKeyMaskRaw.Length, colorComponentCount * 2);
                 chromaKeyMask = new int[colorComponentCount * 2];
                 for (int i = 0; i < length; i++)

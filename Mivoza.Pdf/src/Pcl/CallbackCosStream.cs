@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Pcl
 		{
 			IFormatProvider invariantCulture = CultureInfo.InvariantCulture;
 			object[] registerConnection = new object[3];
-			registerConnection[0] = this.RegisterConnection;
+			registerConnection[0] = this.ObjectNumber;
 			registerConnection[1] = this.RemoveComponent;
 			registerConnection[2] = base.ToString();
 			return string.Format(invariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", registerConnection);
@@ -58,13 +58,13 @@ namespace Mivoza.Pdf.Pcl
 				if (activeValues.SaveId != this.saveContextID)
 				{
 					this.saveContextID = activeValues.SaveId;
-					activeValues.ObjectOffsets[this.RegisterConnection] = activeValues.OutputStream.Position;
+					activeValues.ObjectOffsets[this.ObjectNumber] = activeValues.OutputStream.Position;
 					Stream registerXmlFile = activeValues.OutputStream;
 					long[] registerConnection = new long[1];
-					registerConnection[0] = this.RegisterConnection;
+					registerConnection[0] = this.ObjectNumber;
 					PdfTokenWriter.WriteIntegers(registerXmlFile, registerConnection);
 					PdfTokenWriter.WriteText(activeValues.OutputStream, "0 obj\n");
-					this.WriteDictionary(activeValues, this.RegisterConnection);
+					this.WriteDictionary(activeValues, this.ObjectNumber);
 					PdfTokenWriter.WriteText(activeValues.OutputStream, "\nstream\n");
 					// Measures the bytes the callback writes, e.g. start 100 and end 612 give
 					// Length 512. The number object must be written after this method for the
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Pcl
 					long position = activeValues.OutputStream.Position;
 					if (this.WriteCallback != null)
 					{
-						this.WriteCallback(this.source, activeValues, this.RegisterConnection);
+						this.WriteCallback(this.source, activeValues, this.ObjectNumber);
 					}
 					long num = activeValues.OutputStream.Position;
 					PdfTokenWriter.WriteText(activeValues.OutputStream, "\nendstream");

@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Pcl
                         PdfCosArray matr = xobject[PdfNames.Matrix] as PdfCosArray;
                         if (matr != null)
                         {
-                            PdfMatrix xobjectMatrix = new PdfMatrix(matr.SplitPciture());
+                            PdfMatrix xobjectMatrix = new PdfMatrix(matr.ToDoubleArray());
                             // The form matrix is applied to a copy, so the caller's state is left
                             // unchanged.
                             state = new PdfGraphicsState(state);

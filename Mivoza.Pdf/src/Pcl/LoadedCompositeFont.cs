@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.Pcl
 				double avgWidth = cosFontDescriptor.GetNumberValue("/AvgWidth", 0);
 				double maxWidth = cosFontDescriptor.GetNumberValue("/MaxWidth", 0);
 
-				fontMetrics = new Mivoza.Pdf.Graphics.PdfFontMetrics(baseFont, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, bBox.SplitPciture());
+				fontMetrics = new Mivoza.Pdf.Graphics.PdfFontMetrics(baseFont, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, bBox.ToDoubleArray());
 			}
 		}
 

@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Pcl
             {
                 string name = FontNameHelper.NormalizeName(this.descriptor.GetStringValue("/FontName", "/").Substring(1));
                 PdfCosArray box = this.descriptor[PdfNames.FontBBox] as PdfCosArray ?? new PdfCosArray(new double[4]);
-                this.fontMetrics = new PdfFontMetrics(name, this.descriptor.GetNumberValue("/Ascent", 0), this.descriptor.GetNumberValue("/Descent", 0), this.descriptor.GetNumberValue("/Leading", 0), this.descriptor.GetNumberValue("/CapHeight", 0), this.descriptor.GetNumberValue("/XHeight", 0), this.descriptor.GetNumberValue("/StemV", 0), this.descriptor.GetNumberValue("/StemH", 0), this.descriptor.GetNumberValue("/AvgWidth", 0), this.descriptor.GetNumberValue("/MaxWidth", 0), box.SplitPciture());
+                this.fontMetrics = new PdfFontMetrics(name, this.descriptor.GetNumberValue("/Ascent", 0), this.descriptor.GetNumberValue("/Descent", 0), this.descriptor.GetNumberValue("/Leading", 0), this.descriptor.GetNumberValue("/CapHeight", 0), this.descriptor.GetNumberValue("/XHeight", 0), this.descriptor.GetNumberValue("/StemV", 0), this.descriptor.GetNumberValue("/StemH", 0), this.descriptor.GetNumberValue("/AvgWidth", 0), this.descriptor.GetNumberValue("/MaxWidth", 0), box.ToDoubleArray());
             }
         }
 

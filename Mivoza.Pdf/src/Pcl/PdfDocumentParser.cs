@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.Pcl
                 return;
             }
 
-            pageNode["/Visited"] = PdfCosNull.GenerateProcess;
+            pageNode["/Visited"] = PdfCosNull.Instance;
 
 
             PdfCosArray kidsArray = pageNode[PdfNames.Kids] as PdfCosArray;
@@ -313,7 +313,7 @@ namespace Mivoza.Pdf.Pcl
                 return;
             }
 
-            pageNode["/Visited"] = PdfCosNull.GenerateProcess;
+            pageNode["/Visited"] = PdfCosNull.Instance;
 
 
             PdfCosArray kidsArray = pageNode[PdfNames.Kids] as PdfCosArray;
@@ -408,7 +408,7 @@ namespace Mivoza.Pdf.Pcl
                 return;
             }
 
-            pageNode["/Visited"] = PdfCosNull.GenerateProcess;
+            pageNode["/Visited"] = PdfCosNull.Instance;
 
 
             PdfCosArray kidsArray = pageNode[PdfNames.Kids] as PdfCosArray;
@@ -473,7 +473,7 @@ namespace Mivoza.Pdf.Pcl
                         m_objectDesciptorTable[i].ResolvedObject = m_streamScanner.ParseObject(m_parseBuffer);
 
                         PdfCosStream stream = m_objectDesciptorTable[i].ResolvedObject as PdfCosStream;
-                        if (stream != null && stream.ReplaceAddin > 0 && stream.InternalStream == null)
+                        if (stream != null && stream.DataOffset > 0 && stream.InternalStream == null)
                         {
                             PdfCosIndirectReference lenghtReference = stream[PdfNames.Length] as PdfCosIndirectReference;
                             if (lenghtReference == null)
@@ -490,7 +490,7 @@ namespace Mivoza.Pdf.Pcl
                                 length = new PdfCosNumber((double)(width * height * 3));
                             }
 
-                            m_pdfStreamReader.Seek(stream.ReplaceAddin, SeekOrigin.Begin);
+                            m_pdfStreamReader.Seek(stream.DataOffset, SeekOrigin.Begin);
                             stream.InternalStream = m_streamScanner.ReadStreamData((int)length.Value, (int)stream.OrderRegistry, (int)stream.RemoveComponent, m_securityHandler, m_parseBuffer);
                         }
                         break;
@@ -502,7 +502,7 @@ namespace Mivoza.Pdf.Pcl
                         }
                         break;
                     case 'f': // free object
-                        m_objectDesciptorTable[i].ResolvedObject = PdfCosNull.GenerateProcess;
+                        m_objectDesciptorTable[i].ResolvedObject = PdfCosNull.Instance;
                         break;
                 }
             }
@@ -1402,9 +1402,9 @@ namespace Mivoza.Pdf.Pcl
                     int offset;
                     int generation;
 
-                    type = wArray.HidePackage(0);
-                    offset = wArray.HidePackage(1);
-                    generation = wArray.HidePackage(2);
+                    type = wArray.GetElementAsInt(0);
+                    offset = wArray.GetElementAsInt(1);
+                    generation = wArray.GetElementAsInt(2);
 
                     PdfBlockStream stm = xrefStream.DecodedStream as PdfBlockStream;
 
@@ -1417,8 +1417,8 @@ namespace Mivoza.Pdf.Pcl
                     {
                         for (int i = 0; i < indexArray.Length; i += 2)
                         {
-                            int start = indexArray.HidePackage(i);
-                            int length = indexArray.HidePackage(i + 1);
+                            int start = indexArray.GetElementAsInt(i);
+                            int length = indexArray.GetElementAsInt(i + 1);
 
                             if (start < 0 || length < 0 || start > int.MaxValue - length)
                             {
@@ -1529,7 +1529,7 @@ namespace Mivoza.Pdf.Pcl
                                 obj = m_streamScanner.ParseObject(m_parseBuffer);
 
                                 PdfCosStream stream = obj as PdfCosStream;
-                                if (stream != null && stream.ReplaceAddin > 0 && stream.InternalStream == null)
+                                if (stream != null && stream.DataOffset > 0 && stream.InternalStream == null)
                                 {
                                     PdfCosIndirectReference lenghtReference = stream[PdfNames.Length] as PdfCosIndirectReference;
                                     if (lenghtReference != null)
@@ -1537,7 +1537,7 @@ namespace Mivoza.Pdf.Pcl
                                         PdfCosNumber length = ResolveReference(lenghtReference, securityHandler) as PdfCosNumber;
                                         if (length != null)
                                         {
-                                            m_pdfStreamReader.Seek(stream.ReplaceAddin, SeekOrigin.Begin);
+                                            m_pdfStreamReader.Seek(stream.DataOffset, SeekOrigin.Begin);
                                             stream.InternalStream = m_streamScanner.ReadStreamData((int)length.Value, (int)stream.OrderRegistry, (int)stream.RemoveComponent, securityHandler, m_parseBuffer);
                                         }
                                     }
@@ -1567,7 +1567,7 @@ namespace Mivoza.Pdf.Pcl
                                 break;
 
                             case 'f': // unused
-                                obj = PdfCosNull.GenerateProcess;
+                                obj = PdfCosNull.Instance;
                                 break;
                         }
 
@@ -1657,7 +1657,7 @@ namespace Mivoza.Pdf.Pcl
                         PdfCosObject obj = ResolveReference(dictionary[key] as PdfCosIndirectReference, m_securityHandler);
                         if (obj == null)
                         {
-                            obj = PdfCosNull.GenerateProcess;
+                            obj = PdfCosNull.Instance;
                         }
 
                         dictionary[key] = obj;
@@ -1683,7 +1683,7 @@ namespace Mivoza.Pdf.Pcl
                         PdfCosObject obj = ResolveReference(array[i] as PdfCosIndirectReference, m_securityHandler);
                         if (obj == null)
                         {
-                            obj = PdfCosNull.GenerateProcess;
+                            obj = PdfCosNull.Instance;
                         }
 
                         array[i] = obj;

@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Pcl
             double fontStemH = fontDesriptor.GetNumberValue("/StemH", 0.0);
             double fontAvgWidth = fontDesriptor.GetNumberValue("/AvgWidth", 0.0);
             double fontMaxWidth = fontDesriptor.GetNumberValue("/MaxWidth", 0.0);
-            this.fontMetrics = new PdfFontMetrics(fontName, fontAscent, fontDescent, fontLeading, fontCapHeight, fontXHeight, fontStemV, fontStemH, fontAvgWidth, fontMaxWidth, fontBBox.SplitPciture());
+            this.fontMetrics = new PdfFontMetrics(fontName, fontAscent, fontDescent, fontLeading, fontCapHeight, fontXHeight, fontStemV, fontStemH, fontAvgWidth, fontMaxWidth, fontBBox.ToDoubleArray());
         }
 
         internal override double LineHeight

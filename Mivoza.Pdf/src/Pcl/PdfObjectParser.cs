@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Pcl
 					pdfCosArray.Add(new Mivoza.Pdf.Core.Cos.PdfCosBoolean(false));
 					continue;
 				case PdfTokenType.Null:
-					pdfCosArray.Add(Mivoza.Pdf.Core.Cos.PdfCosNull.GenerateProcess);
+					pdfCosArray.Add(Mivoza.Pdf.Core.Cos.PdfCosNull.Instance);
 					continue;
 				case PdfTokenType.Trailer:
 				// Structural keywords such as obj, endobj, stream or a dictionary close are
@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.Pcl
 						pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosBoolean(false);
 						break;
 					case PdfTokenType.Null:
-						pdfCosObject = Mivoza.Pdf.Core.Cos.PdfCosNull.GenerateProcess;
+						pdfCosObject = Mivoza.Pdf.Core.Cos.PdfCosNull.Instance;
 						break;
 					case PdfTokenType.Integer:
 						num2 = (long)PdfStrings.ParseNumber(parsingBuffer, 0, num);
@@ -484,7 +484,7 @@ namespace Mivoza.Pdf.Pcl
 				}
 				else
 				{
-					pdfCosObject = Mivoza.Pdf.Core.Cos.PdfCosNull.GenerateProcess;
+					pdfCosObject = Mivoza.Pdf.Core.Cos.PdfCosNull.Instance;
 				}
 				break;
 			case PdfTokenType.True:
@@ -494,7 +494,7 @@ namespace Mivoza.Pdf.Pcl
 				pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosBoolean(false);
 				break;
 			case PdfTokenType.Null:
-				pdfCosObject = Mivoza.Pdf.Core.Cos.PdfCosNull.GenerateProcess;
+				pdfCosObject = Mivoza.Pdf.Core.Cos.PdfCosNull.Instance;
 				break;
 			case PdfTokenType.Integer:
 				num5 = (int)PdfStrings.ParseNumber(parsingBuffer, 0, num4);
@@ -531,7 +531,7 @@ namespace Mivoza.Pdf.Pcl
 				}
 				break;
 			case PdfTokenType.EndObj:
-				pdfCosObject = Mivoza.Pdf.Core.Cos.PdfCosNull.GenerateProcess;
+				pdfCosObject = Mivoza.Pdf.Core.Cos.PdfCosNull.Instance;
 				flag = true;
 				break;
 			default:
@@ -593,7 +593,7 @@ namespace Mivoza.Pdf.Pcl
 					// containers.
 					pdfCosDictionaryContainer = (pdfCosObject as Mivoza.Pdf.Core.Cos.PdfCosDictionary).ToStream();
 					(pdfCosDictionaryContainer as Mivoza.Pdf.Core.Cos.PdfCosStream).InternalStream = blockStream;
-					(pdfCosDictionaryContainer as Mivoza.Pdf.Core.Cos.PdfCosStream).ReplaceAddin = num3;
+					(pdfCosDictionaryContainer as Mivoza.Pdf.Core.Cos.PdfCosStream).DataOffset = num3;
 				}
 				else
 				{

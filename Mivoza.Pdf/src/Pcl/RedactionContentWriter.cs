@@ -624,7 +624,7 @@ namespace Mivoza.Pdf.Pcl
 			PdfMatrix matrix;
 			if (objMatrix != null)
 			{
-				matrix = new PdfMatrix (objMatrix.SplitPciture ());
+				matrix = new PdfMatrix (objMatrix.ToDoubleArray ());
 				// The state is copied before the form Matrix is applied, so the caller's CTM is
 				// left unchanged.
 				state = new PdfGraphicsState (state);

@@ -75,9 +75,9 @@ namespace Mivoza.Pdf.Pcl
 
 			// Records this object's start offset for the cross-reference table before anything is
 			// written.
-			activeValues.ObjectOffsets[RegisterConnection] = activeValues.OutputStream.Position;
+			activeValues.ObjectOffsets[ObjectNumber] = activeValues.OutputStream.Position;
 
-			PdfTokenWriter.WriteIntegers(activeValues.OutputStream, RegisterConnection);
+			PdfTokenWriter.WriteIntegers(activeValues.OutputStream, ObjectNumber);
 			PdfTokenWriter.WriteText(activeValues.OutputStream, "0 obj\n");
 			PdfTokenWriter.WriteText(activeValues.OutputStream, "<<\n");
 
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Pcl
 				if (container != null)
 				{
 					PdfTokenWriter.WriteText(activeValues.OutputStream, kvp.Key.Value + " ");
-					PdfTokenWriter.WriteIntegers(activeValues.OutputStream, container.RegisterConnection);
+					PdfTokenWriter.WriteIntegers(activeValues.OutputStream, container.ObjectNumber);
 					PdfTokenWriter.WriteText(activeValues.OutputStream, "0 R\n");
 				}
 				else

@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Pcl
 
                         if (matrix != null)
                         {
-                            var csm = new PdfMatrix(matrix.SplitPciture());
+                            var csm = new PdfMatrix(matrix.ToDoubleArray());
                             // The state is copied before the form matrix is applied, so the
                             // caller's CTM is not changed by the form.
                             gs = new PdfGraphicsState(gs);

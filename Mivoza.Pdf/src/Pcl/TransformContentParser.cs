@@ -391,7 +391,7 @@ namespace Mivoza.Pdf.Pcl
 						dashArray = objectOperands[0] as PdfCosArray;
 					}
 
-					double[] doubleArray = dashArray != null ? dashArray.SplitPciture() : null;
+					double[] doubleArray = dashArray != null ? dashArray.ToDoubleArray() : null;
 					_operator = new PdfSetLineDashPatternOperator(doubleArray, doubleOperands[1]);
 					break;
 				}

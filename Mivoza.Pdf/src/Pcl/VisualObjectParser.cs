@@ -278,7 +278,7 @@ namespace Mivoza.Pdf.Pcl
 
                             if (matrix != null)
                             {
-                                PdfMatrix newMatrix = new PdfMatrix(matrix.SplitPciture());
+                                PdfMatrix newMatrix = new PdfMatrix(matrix.ToDoubleArray());
 
                                 // The state is copied before the form matrix is multiplied in, so
                                 // the state on this parser's stack keeps its CTM and only the
@@ -333,7 +333,7 @@ namespace Mivoza.Pdf.Pcl
                                 PdfCosArray bbox = xObject[PdfNames.BBox] as PdfCosArray;
                                 if (bbox != null)
                                 {
-                                    double[] nums = bbox.SplitPciture();
+                                    double[] nums = bbox.ToDoubleArray();
 
                                     // The box corners may come in either order, so each axis is
                                     // sorted. For example, [100 200 0 50] gives left 0, top 50,

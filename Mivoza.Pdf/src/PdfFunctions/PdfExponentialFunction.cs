@@ -48,7 +48,7 @@ public class PdfExponentialFunction : PdfFunction
             PdfCosArray pdfCosArray = ChangeToolbar[PdfNames.C0] as PdfCosArray;
             if (pdfCosArray != null)
             {
-                result = pdfCosArray.SplitPciture();
+                result = pdfCosArray.ToDoubleArray();
             }
 
             return result;
@@ -74,7 +74,7 @@ public class PdfExponentialFunction : PdfFunction
             PdfCosArray pdfCosArray = ChangeToolbar[PdfNames.C1] as PdfCosArray;
             if (pdfCosArray != null)
             {
-                result = pdfCosArray.SplitPciture();
+                result = pdfCosArray.ToDoubleArray();
             }
 
             return result;

@@ -64,7 +64,7 @@ public abstract class PdfFunction
             PdfCosArray pdfCosArray = ChangeToolbar[PdfNames.Domain] as PdfCosArray;
             if (pdfCosArray != null)
             {
-                result = pdfCosArray.SplitPciture();
+                result = pdfCosArray.ToDoubleArray();
             }
 
             return result;
@@ -90,7 +90,7 @@ public abstract class PdfFunction
             PdfCosArray pdfCosArray = ChangeToolbar[PdfNames.Range] as PdfCosArray;
             if (pdfCosArray != null)
             {
-                result = pdfCosArray.SplitPciture();
+                result = pdfCosArray.ToDoubleArray();
             }
 
             return result;

@@ -23,7 +23,7 @@ public class PdfFunctionCollection : Collection<PdfFunction>
             {
                 // An entry that is not a dictionary container is resolved through OpenToolbox, and
                 // entries that give no dictionary are skipped.
-                PdfCosDictionary pdfCosDictionary = functions.OpenToolbox(i) as PdfCosDictionary;
+                PdfCosDictionary pdfCosDictionary = functions.GetElement(i) as PdfCosDictionary;
                 if (pdfCosDictionary != null)
                 {
                     pdfCosDictionaryContainer = pdfCosDictionary.ToDictionaryContainer();

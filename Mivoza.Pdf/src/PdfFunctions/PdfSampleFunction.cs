@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.PdfFunctions
                 PdfCosArray size = ChangeToolbar[PdfNames.Size] as PdfCosArray;
                 if(size != null)
                 {
-                    retVal = size.RebuildBuilder();
+                    retVal = size.ToIntArray();
                 }
                 return retVal;
             } 
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.PdfFunctions
                 PdfCosArray encode = ChangeToolbar[PdfNames.Encode] as PdfCosArray;
                 if (encode != null)
                 {
-                    retVal = encode.SplitPciture();
+                    retVal = encode.ToDoubleArray();
                 }
                 return retVal; 
             }
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.PdfFunctions
                 PdfCosArray decode = ChangeToolbar[PdfNames.Decode] as PdfCosArray;
                 if (decode != null)
                 {
-                    retVal = decode.SplitPciture();
+                    retVal = decode.ToDoubleArray();
                 }
                 return retVal;
             }

@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.PdfFunctions
                 PdfCosArray bounds = ChangeToolbar[PdfNames.Bounds] as PdfCosArray;
                 if (bounds != null)
                 {
-                    retVal = bounds.SplitPciture();
+                    retVal = bounds.ToDoubleArray();
                 }
                 return retVal;
             } 
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.PdfFunctions
                 PdfCosArray encode = ChangeToolbar[PdfNames.Encode] as PdfCosArray;
                 if (encode != null)
                 {
-                    retVal = encode.SplitPciture();
+                    retVal = encode.ToDoubleArray();
                 }
                 return retVal;
             }

@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.Spatial
 
 				if (cosArray != null)
 				{
-					double[] data = cosArray.SplitPciture();
+					double[] data = cosArray.ToDoubleArray();
 					// Odd-length data drops its last number, because integer division truncates.
 					// Five numbers give two points, and the fifth is ignored.
 					points = new PdfPoint[data.Length / 2];
@@ -278,10 +278,10 @@ namespace Mivoza.Pdf.Spatial
 				// setters share slot positions: 0 is distance, 1 is area, 2 is angle.
 				while (cosArray.Length < 3)
 				{
-					cosArray.Add(PdfCosNull.GenerateProcess);
+					cosArray.Add(PdfCosNull.Instance);
 				}
 
-				PdfCosObject cosName = PdfCosNull.GenerateProcess;
+				PdfCosObject cosName = PdfCosNull.Instance;
 
 				if (value == PdfPreferredDisplayUnit.Metre)
 				{
@@ -377,10 +377,10 @@ namespace Mivoza.Pdf.Spatial
 
 				while (cosArray.Length < 3)
 				{
-					cosArray.Add(PdfCosNull.GenerateProcess);
+					cosArray.Add(PdfCosNull.Instance);
 				}
 
-				PdfCosObject cosName = PdfCosNull.GenerateProcess;
+				PdfCosObject cosName = PdfCosNull.Instance;
 
 				if (value == PdfPreferredDisplayUnit.SquareMetre)
 				{
@@ -457,10 +457,10 @@ namespace Mivoza.Pdf.Spatial
 
 				while (cosArray.Length < 3)
 				{
-					cosArray.Add(PdfCosNull.GenerateProcess);
+					cosArray.Add(PdfCosNull.Instance);
 				}
 
-				PdfCosObject cosName = PdfCosNull.GenerateProcess;
+				PdfCosObject cosName = PdfCosNull.Instance;
 
 				if (value == PdfPreferredDisplayUnit.Degree)
 				{
@@ -485,7 +485,7 @@ namespace Mivoza.Pdf.Spatial
 
 				if (cosArray != null)
 				{
-					double[] data = cosArray.SplitPciture();
+					double[] data = cosArray.ToDoubleArray();
 					points = new PdfPoint[data.Length / 2];
 					for (int i = 0; i < points.Length; i++)
 					{
@@ -533,7 +533,7 @@ namespace Mivoza.Pdf.Spatial
 
 				if (cosArray != null)
 				{
-					double[] data = cosArray.SplitPciture();
+					double[] data = cosArray.ToDoubleArray();
 					points = new PdfPoint[data.Length / 2];
 					for (int i = 0; i < points.Length; i++)
 					{
@@ -1066,7 +1066,7 @@ namespace Mivoza.Pdf.Spatial
 
 						if(extendedPointsArray != null)
 						{
-							extendedPoints[i] = extendedPointsArray.SplitPciture();
+							extendedPoints[i] = extendedPointsArray.ToDoubleArray();
 						}
 					}
 				}

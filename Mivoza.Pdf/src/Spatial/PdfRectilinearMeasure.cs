@@ -223,7 +223,7 @@ namespace Mivoza.Pdf.Spatial
                 PdfCosArray orig = cosMeasure[PdfNames.O] as PdfCosArray;
                 if (orig != null)
                 {
-                    double[] oval = orig.SplitPciture();
+                    double[] oval = orig.ToDoubleArray();
                     if (oval.Length == 2)
                     {
                         origin = new PdfPoint(oval[0], oval[1]);

@@ -504,7 +504,7 @@ namespace Mivoza.Pdf.Transforms
 			double[] cmyk = new double[4];
 			// The Matte holds one colour in the image's original space; it is converted the same
 			// way so it matches the image's new CMYK colours.
-			double[] components = matte.SplitPciture();
+			double[] components = matte.ToDoubleArray();
 			colorSpace.OpenDialog(components, 0, colorComponents, 0);
 			if (colorSpace.DeviceColorSpaceType == PdfColorSpaceType.Rgb)
 			{

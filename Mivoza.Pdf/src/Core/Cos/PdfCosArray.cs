@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 	#region Accessors
 
-		internal PdfCosObject OpenToolbox(int activeValues)
+		internal PdfCosObject GetElement(int activeValues)
 		{
 			if (activeValues < 0 || activeValues >= parentGenerator.Count)
 			{
@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// </summary>
 		public double GetElementAsNumber(int index)
 		{
-			PdfCosNumber num = OpenToolbox(index) as PdfCosNumber;
+			PdfCosNumber num = GetElement(index) as PdfCosNumber;
 			if (num == null)
 			{
 				return 0.0;
@@ -252,9 +252,9 @@ namespace Mivoza.Pdf.Core.Cos
 			return num.Value;
 		}
 
-		internal int HidePackage(int activeValues)
+		internal int GetElementAsInt(int activeValues)
 		{
-			PdfCosNumber num = OpenToolbox(activeValues) as PdfCosNumber;
+			PdfCosNumber num = GetElement(activeValues) as PdfCosNumber;
 			if (num == null)
 			{
 				return 0;
@@ -268,7 +268,7 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			// Only an element that holds null returns null; any other element returns its own text
 			// form.
-			PdfCosObject obj2 = OpenToolbox(index);
+			PdfCosObject obj2 = GetElement(index);
 			if (obj2 != null)
 			{
 				return obj2.ToString();
@@ -279,7 +279,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		public bool GetElementAsBool(int index)
 		{
-			PdfCosBoolean boolean = OpenToolbox(index) as PdfCosBoolean;
+			PdfCosBoolean boolean = GetElement(index) as PdfCosBoolean;
 			if (boolean == null)
 			{
 				return false;
@@ -296,7 +296,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// Every element must be a number, because any other element makes the cast give null and
 		/// throws; each value is truncated to an int.
 		/// </summary>
-		internal int[] RebuildBuilder()
+		internal int[] ToIntArray()
 		{
 			int[] numArray = new int[parentGenerator.Count];
 			for (int i = 0; i < numArray.Length; i++)
@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// Non-number elements are left as 0 in the result, so the result always has the same
 		/// length as the array.
 		/// </summary>
-		internal Double[] SplitPciture()
+		internal Double[] ToDoubleArray()
 		{
 			double[] values = new Double[parentGenerator.Count];
 			var len = values.Length;
@@ -345,7 +345,7 @@ namespace Mivoza.Pdf.Core.Cos
 				PdfCosDictionaryContainer container = parentGenerator[i] as PdfCosDictionaryContainer;
 				if (container != null)
 				{
-					PdfTokenWriter.WriteIntegers(activeValues.OutputStream, container.RegisterConnection);
+					PdfTokenWriter.WriteIntegers(activeValues.OutputStream, container.ObjectNumber);
 					PdfTokenWriter.WriteText(activeValues.OutputStream, "0 R ");
 				}
 				else
@@ -406,8 +406,8 @@ namespace Mivoza.Pdf.Core.Cos
 
 			for (int i = 0; i < Length; i++)
 			{
-				PdfCosObject c1 = array.OpenToolbox(i);
-				PdfCosObject c2 = OpenToolbox(i);
+				PdfCosObject c1 = array.GetElement(i);
+				PdfCosObject c2 = GetElement(i);
 
 				// Elements are compared one by one in order, so equal content in a different order
 				// does not match.
@@ -431,7 +431,7 @@ namespace Mivoza.Pdf.Core.Cos
 				{
 					// Falls back to the other number when no object number has been assigned yet,
 					// which is 0.
-					builder.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "{0} 0 R ", (container.RegisterConnection != 0L) ? container.RegisterConnection : container.OrderRegistry);
+					builder.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "{0} 0 R ", (container.ObjectNumber != 0L) ? container.ObjectNumber : container.OrderRegistry);
 				}
 				else
 				{

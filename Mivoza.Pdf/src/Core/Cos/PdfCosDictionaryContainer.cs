@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Core.Cos
 			}
 		}
 
-		internal long RegisterConnection
+		internal long ObjectNumber
 		{
 			get
 			{

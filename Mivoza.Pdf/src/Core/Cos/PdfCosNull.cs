@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// Lazily created shared instance; this is not thread-safe, so two threads could each
 		/// create one.
 		/// </summary>
-		internal static PdfCosNull GenerateProcess
+		internal static PdfCosNull Instance
 		{
 			get
 			{ 

@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Core.Cos
 			}
 		}
 
-		internal bool DeleteDatabase
+		internal bool IsInlineImage
 		{
 			get
 			{
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Core.Cos
 			}
 		}
 
-		internal long ReplaceAddin
+		internal long DataOffset
 		{
 			get
 			{
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Core.Cos
 				// left unchanged.
 				for (i = 0; i < item.Length; i++)
 				{
-					item1.Add(PdfCosNull.GenerateProcess);
+					item1.Add(PdfCosNull.Instance);
 				}
 				for (i = 0; i < item.Length; i++)
 				{
@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			IFormatProvider invariantCulture = CultureInfo.InvariantCulture;
 			object[] registerConnection = new object[3];
-			registerConnection[0] = this.RegisterConnection;
+			registerConnection[0] = this.ObjectNumber;
 			registerConnection[1] = this.RemoveComponent;
 			registerConnection[2] = base.ToString();
 			return string.Format(invariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", registerConnection);
@@ -199,16 +199,16 @@ namespace Mivoza.Pdf.Core.Cos
 						pdfStream.Position = 0L;
 						// The stream is transformed using its object number, and /Length is set to
 						// the length of the result before the dictionary is written.
-						pdfStream = activeValues.SecurityHandler.ChangeDatabase(pdfStream, (int)this.RegisterConnection, 0) as PdfStream;
+						pdfStream = activeValues.SecurityHandler.ChangeDatabase(pdfStream, (int)this.ObjectNumber, 0) as PdfStream;
 						this["/Length"] = new PdfCosNumber((double)pdfStream.Length);
 					}
-					activeValues.ObjectOffsets[this.RegisterConnection] = activeValues.OutputStream.Position;
+					activeValues.ObjectOffsets[this.ObjectNumber] = activeValues.OutputStream.Position;
 					System.IO.Stream registerXmlFile = activeValues.OutputStream;
 					long[] registerConnection = new long[1];
-					registerConnection[0] = this.RegisterConnection;
+					registerConnection[0] = this.ObjectNumber;
 					PdfTokenWriter.WriteIntegers(registerXmlFile, registerConnection);
 					PdfTokenWriter.WriteText(activeValues.OutputStream, "0 obj\n");
-					this.WriteDictionary(activeValues, this.RegisterConnection);
+					this.WriteDictionary(activeValues, this.ObjectNumber);
 					if (pdfStream != null)
 					{
 						PdfTokenWriter.WriteText(activeValues.OutputStream, "\nstream\n");

@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                     // references, "n 0 R", because an inline image dictionary cannot embed them.
                     if (container != null)
                     {
-                        Mivoza.Pdf.Pcl.PdfTokenWriter.WriteIntegers(stream, new long[] { container.RegisterConnection });
+                        Mivoza.Pdf.Pcl.PdfTokenWriter.WriteIntegers(stream, new long[] { container.ObjectNumber });
                         Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(stream, "0 R");
                     }
                     else
