@@ -180,7 +180,7 @@ namespace Mivoza.Pdf
             {
                 // Every name is re-encoded before sorting so the ordinal comparison below works on
                 // the stored form.
-                this[i].NavigateClient.Value = encoder.RegisterXmlFile(encoder.OrderProcess(this[i].NavigateClient.Value));
+                this[i].NavigateClient.Value = encoder.GetString(encoder.GetBytes(this[i].NavigateClient.Value));
             }
             // Bubble sort by ordinal name; each swap goes through SetItem, so the flat array is
             // reordered along with the list.

@@ -95,7 +95,7 @@ namespace Mivoza.Pdf
             }
             set {
                 if(value == null) throw new ArgumentNullException("Script", "script cannot be null.");
-                byte[] fileData = WinAnsiEncoding.Instance.OrderProcess(value);
+                byte[] fileData = WinAnsiEncoding.Instance.GetBytes(value);
                 PdfBlockStream ms = new PdfBlockStream();
                 ms.Write(fileData, 0, fileData.Length);
                 fileData = null;

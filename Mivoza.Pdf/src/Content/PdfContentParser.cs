@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Content
 						}
 					case PdfTokenType.Name:
 						{
-							obj1 = PdfNames.GetMatchingName("/" + Instance.RegisterXmlFile(workBuffer, 0, num1));
+							obj1 = PdfNames.GetMatchingName("/" + Instance.GetString(workBuffer, 0, num1));
 							this.activeGenerator.Add(obj1);
 							break;
 						}

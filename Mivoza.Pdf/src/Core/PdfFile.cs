@@ -1471,7 +1471,7 @@ namespace Mivoza.Pdf.Core
                 if (objectsInserted > 255 || i == objects.Count - 1)
                 {
                     PdfCosStream stream = new PdfCosStream();
-                    byte[] headerBytes = WinAnsiEncoding.Instance.OrderProcess(objectStreamPairs.ToString());
+                    byte[] headerBytes = WinAnsiEncoding.Instance.GetBytes(objectStreamPairs.ToString());
                     PdfBlockStream streamData = new PdfBlockStream();
                     ZlibCompressor tmpObjectStreamWriter = new ZlibCompressor(streamData);
                     tmpObjectStreamWriter.Write(new System.IO.MemoryStream(headerBytes));

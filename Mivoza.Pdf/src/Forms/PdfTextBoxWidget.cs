@@ -151,7 +151,7 @@ public class PdfTextBoxWidget : PdfFieldWidget
                     }
                 }
 
-                if (flag || !trueTypeFont.FontEncoding.InsertActivity(text2))
+                if (flag || !trueTypeFont.FontEncoding.CanEncode(text2))
                 {
                     pdfFont = trueTypeFont.QuoteConfig();
                     pdfFont.AddUsedCharacters(text2);

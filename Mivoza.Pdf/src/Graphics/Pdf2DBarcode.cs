@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Graphics
             else if (this.data != null)
             {
                 // Text is converted to bytes on every call, and the result is not cached.
-                return Instance.OrderProcess(this.data);
+                return Instance.GetBytes(this.data);
             }
             return null;
         }

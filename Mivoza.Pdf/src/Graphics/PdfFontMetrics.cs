@@ -299,7 +299,7 @@ namespace Mivoza.Pdf.Graphics
 
 								for (int i = 0; i < 256; i++)
 								{
-									char[] chars = encoding.CheckQueue(i);
+									char[] chars = encoding.GetChars(i);
 									if ((chars != null) && (chars.Length > 0) && widths.ContainsKey(chars[0]))
 									{
 										fontMetrics.Widths[i] = widths[chars[0]];

@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Graphics
             tintTransform.Domain = new double[] { 0, 1 };
             // Four output ranges of 0..1, one for each CMYK component of the alternate space.
             tintTransform.Range = new double[] { 0, 1, 0, 1, 0, 1, 0, 1 };
-            (tintTransform as PdfPostScriptFunction).PostScript = Mivoza.Pdf.Pcl.WinAnsiEncoding.Instance.OrderProcess("{dup dup dup}");
+            (tintTransform as PdfPostScriptFunction).PostScript = Mivoza.Pdf.Pcl.WinAnsiEncoding.Instance.GetBytes("{dup dup dup}");
             // The array order matters: name, colorant, alternate space, then function, matching
             // the indices 1..3 the properties write to.
             BuildStore.Add(tintTransform.ChangeToolbar);

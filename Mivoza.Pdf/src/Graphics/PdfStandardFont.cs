@@ -430,7 +430,7 @@ namespace Mivoza.Pdf.Graphics
 		{
             if (standardEncoding == null)
             {
-                byte[] bytes = Mivoza.Pdf.Pcl.WinAnsiEncoding.Instance.OrderProcess("" + unicode);
+                byte[] bytes = Mivoza.Pdf.Pcl.WinAnsiEncoding.Instance.GetBytes("" + unicode);
                 return Mivoza.Pdf.Pcl.StandardFontMetrics.Widths[(int)m_fontFace][(int)bytes[0]];
             }
             else
@@ -546,7 +546,7 @@ namespace Mivoza.Pdf.Graphics
             if (standardEncoding == null)
             {
                 inputText = "(" + this.EscapeString(inputText) + ")";
-                return Mivoza.Pdf.Pcl.WinAnsiEncoding.Instance.OrderProcess(inputText);
+                return Mivoza.Pdf.Pcl.WinAnsiEncoding.Instance.GetBytes(inputText);
             }
             return standardEncoding.GetEncodedStringData(inputText);
         }

@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Graphics
 
 			string encodingName = cosEncodingName != null ? cosEncodingName.Value : "";
 
-			encoding = PdfEncoding.ReplaceDatabase(encodingName);
+			encoding = PdfEncoding.FromName(encodingName);
 			enableTextCopy = true;
 
 			ViewDialog();
@@ -446,7 +446,7 @@ namespace Mivoza.Pdf.Graphics
 			if (IsPlainText)
 			{
 				text = EscapeString(text);
-				firstLine = encoding.OrderProcess(text);
+				firstLine = encoding.GetBytes(text);
 			}
 			else if (currentUrl != null)
 			{
@@ -465,7 +465,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 			else
 			{
-				firstLine = encoding.OrderProcess(text);
+				firstLine = encoding.GetBytes(text);
 			}
 
 			return firstLine;
@@ -479,7 +479,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				activeValues = "(" + EscapeString(activeValues) + ")";
 
-				firstLine = encoding.OrderProcess(activeValues);
+				firstLine = encoding.GetBytes(activeValues);
 			}
 			else
 			{
@@ -500,7 +500,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 				else
 				{
-					firstLine = encoding.OrderProcess(activeValues);
+					firstLine = encoding.GetBytes(activeValues);
 
 					for (int i = 0; i < firstLine.Length; i++)
 					{
@@ -509,7 +509,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 				text.Append(">");
 
-				firstLine = WinAnsiEncoding.Instance.OrderProcess(text.ToString());
+				firstLine = WinAnsiEncoding.Instance.GetBytes(text.ToString());
 			}
 
 			return firstLine;
@@ -531,7 +531,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 			text.Append(">");
 
-			firstLine = WinAnsiEncoding.Instance.OrderProcess(text.ToString());
+			firstLine = WinAnsiEncoding.Instance.GetBytes(text.ToString());
 
 			return firstLine;
 		}
@@ -571,7 +571,7 @@ namespace Mivoza.Pdf.Graphics
 				
 					if (currentUrl == null)
 					{
-						foreach (byte b in encoding.OrderProcess(activeValues[i].ToString()))
+						foreach (byte b in encoding.GetBytes(activeValues[i].ToString()))
 							text.AppendFormat(CultureInfo.InvariantCulture, "{0:X02}", b);
 						continue;
 					}
@@ -585,7 +585,7 @@ namespace Mivoza.Pdf.Graphics
 
 				text.Append(">");
 
-				firstLine = WinAnsiEncoding.Instance.OrderProcess(text.ToString());
+				firstLine = WinAnsiEncoding.Instance.GetBytes(text.ToString());
 			}
 
 			return firstLine;

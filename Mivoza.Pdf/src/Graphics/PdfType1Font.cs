@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 			}
 
-			encoding = PdfEncoding.SelectConfig(dictionary[PdfNames.Encoding]);
+			encoding = PdfEncoding.FromCosObject(dictionary[PdfNames.Encoding]);
 
 			LoadFontMetrics();
 		}
@@ -216,14 +216,14 @@ namespace Mivoza.Pdf.Graphics
 		internal override byte[] GetEncodedStringData(string text)
 		{
 			text = "(" + EscapeString(text) + ")";
-			byte[] bytes = encoding.OrderProcess(text);
+			byte[] bytes = encoding.GetBytes(text);
 
 			return bytes;
 		}
 
 		internal override double GetCharWidth(char c)
 		{
-			byte[] bytes = encoding.OrderProcess(c.ToString());
+			byte[] bytes = encoding.GetBytes(c.ToString());
 
 			double width = 0;
 

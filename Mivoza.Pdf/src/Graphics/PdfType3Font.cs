@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Graphics
         internal override byte[] GetEncodedStringData(string text)
         {
             text = "(" + base.EscapeString(text) + ")";
-            return WinAnsiEncoding.Instance.OrderProcess(text);
+            return WinAnsiEncoding.Instance.GetBytes(text);
         }
         internal override double GetCharWidth(char ch)
         {

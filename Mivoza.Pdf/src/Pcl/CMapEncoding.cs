@@ -54,15 +54,15 @@ namespace Mivoza.Pdf.Pcl
         {
             this._codemapint[charcode] = CID;
         }
-        internal override void ChangeToolbar(int leftBytes, string value)
+        internal override void AddMapping(int leftBytes, string value)
         {
             this._mapcode1[leftBytes] = value;
         }
-        internal override int InsertClient(char inChar)
+        internal override int GetCode(char inChar)
         {
             return -1;
         }
-        internal override char[] CheckQueue(int byteValue)
+        internal override char[] GetChars(int byteValue)
         {
             var ch = "";
             if(this._mapcode1.ContainsKey(byteValue))
@@ -76,15 +76,15 @@ namespace Mivoza.Pdf.Pcl
             }
             return ch.ToCharArray();
         }
-        internal override byte[] OrderProcess(string unicodeStr)
+        internal override byte[] GetBytes(string unicodeStr)
         {
             return null;
         }
-        internal override int OrderProcess(string unicodeStr, byte[] testBytes)
+        internal override int GetBytes(string unicodeStr, byte[] testBytes)
         {
             return 0;
         }
-        internal override string RegisterXmlFile(byte[] testBytes, int startIndex, int length)
+        internal override string GetString(byte[] testBytes, int startIndex, int length)
         {
             return null;
         }

@@ -14,15 +14,15 @@ namespace Mivoza.Pdf.Pcl
         {
             this._mapcode1 = new Dictionary<int, string>();
         }
-        internal override void ChangeToolbar(int leftBytes, string value)
+        internal override void AddMapping(int leftBytes, string value)
         {
             this._mapcode1[leftBytes] = value;
         }
-        internal override int InsertClient(char inChar)
+        internal override int GetCode(char inChar)
         {
             return -1;
         }
-        internal override char[] CheckQueue(int byteValue)
+        internal override char[] GetChars(int byteValue)
         {
             var str = "";
             var flag = this._mapcode1.TryGetValue(byteValue, out str);
@@ -33,15 +33,15 @@ namespace Mivoza.Pdf.Pcl
             }
             return str.ToCharArray();
         }
-        internal override byte[] OrderProcess(string unicodeStr)
+        internal override byte[] GetBytes(string unicodeStr)
         {
             return null;
         }
-        internal override int OrderProcess(string unicodeStr, byte[] testBytes)
+        internal override int GetBytes(string unicodeStr, byte[] testBytes)
         {
             return 0;
         }
-        internal override string RegisterXmlFile(byte[] testBytes, int startIndex, int length)
+        internal override string GetString(byte[] testBytes, int startIndex, int length)
         {
             return null;
         }

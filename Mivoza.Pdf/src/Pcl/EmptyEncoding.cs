@@ -9,26 +9,26 @@ namespace Mivoza.Pdf.Pcl
         public EmptyEncoding()
         {
         }
-        internal override void ChangeToolbar(int leftBytes, string value)
+        internal override void AddMapping(int leftBytes, string value)
         {
         }
-        internal override int InsertClient(char inChar)
+        internal override int GetCode(char inChar)
         {
             return -1;
         }
-        internal override char[] CheckQueue(int byteValue)
+        internal override char[] GetChars(int byteValue)
         {
             return null;
         }
-        internal override byte[] OrderProcess(string unicodeStr)
+        internal override byte[] GetBytes(string unicodeStr)
         {
             return null;
         }
-        internal override int OrderProcess(string unicodeStr, byte[] testBytes)
+        internal override int GetBytes(string unicodeStr, byte[] testBytes)
         {
             return 0;
         }
-        internal override string RegisterXmlFile(byte[] testBytes, int startIndex, int length)
+        internal override string GetString(byte[] testBytes, int startIndex, int length)
         {
             return null;
         }

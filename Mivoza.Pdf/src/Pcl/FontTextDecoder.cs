@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Pcl
                 {
                     PdfTextGlyph glyph = new PdfTextGlyph();
                     glyph.OrderDrive = text[i];
-                    glyph.Text = new string(this.encoding.CheckQueue(text[i]));
+                    glyph.Text = new string(this.encoding.GetChars(text[i]));
                     glyphs.Add(glyph);
                 }
                 return glyphs;
@@ -58,19 +58,19 @@ namespace Mivoza.Pdf.Pcl
                     if (text[i] < 128)
                     {
                         glyph.OrderDrive = text[i];
-                        glyph.Text = new string(this.encoding.CheckQueue(text[i]));
+                        glyph.Text = new string(this.encoding.GetChars(text[i]));
                     }
                     else if (i + 1 < text.Length)
                     {
                         glyph.OrderDrive = text[i] * 256 + text[i + 1];
                         glyph.ChangeToolbar = 2;
-                        glyph.Text = new string(this.encoding.CheckQueue(glyph.OrderDrive));
+                        glyph.Text = new string(this.encoding.GetChars(glyph.OrderDrive));
                         i++;
                     }
                     else
                     {
                         glyph.OrderDrive = text[i];
-                        glyph.Text = new string(this.encoding.CheckQueue(text[i]));
+                        glyph.Text = new string(this.encoding.GetChars(text[i]));
                     }
                     glyphs.Add(glyph);
                 }
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Pcl
                         }
                     }
 
-                    char[] u = this.encoding.CheckQueue(glyph.OrderDrive);
+                    char[] u = this.encoding.GetChars(glyph.OrderDrive);
                     if (u != null)
                     {
                         glyph.Text = new string(u);
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Pcl
                     PdfTextGlyph glyph = new PdfTextGlyph();
                     glyph.ChangeToolbar = 2;
                     glyph.OrderDrive = text[2 * i] * 256 + text[2 * i + 1];
-                    glyph.Text = new string(this.encoding.CheckQueue(glyph.OrderDrive));
+                    glyph.Text = new string(this.encoding.GetChars(glyph.OrderDrive));
                     glyphs.Add(glyph);
                 }
                 return glyphs;
@@ -247,7 +247,7 @@ namespace Mivoza.Pdf.Pcl
                         string n = glyphName.Value.Substring(1);
                         if (PdfAdobeGlyphList.GlyphNameMap.TryGetValue(n, out c))
                         {
-                            this.encoding.ChangeToolbar(index, c.ToString());
+                            this.encoding.AddMapping(index, c.ToString());
                         }
                         else
                         {
@@ -259,7 +259,7 @@ namespace Mivoza.Pdf.Pcl
                                     int code = 0;
                                     if (int.TryParse(n, System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out code))
                                     {
-                                        this.encoding.ChangeToolbar(index, Convert.ToChar(code).ToString());
+                                        this.encoding.AddMapping(index, Convert.ToChar(code).ToString());
                                     }
                                 }
                             }
@@ -409,7 +409,7 @@ namespace Mivoza.Pdf.Pcl
                         entryLength = 0;
                         continue;
                     case PdfTokenType.OtherKeyword:
-                        string keyword = WinAnsiEncoding.Instance.RegisterXmlFile(token, 0, length);
+                        string keyword = WinAnsiEncoding.Instance.GetString(token, 0, length);
                         if (keyword == "beginbfchar")
                         {
                             readChar = true;
@@ -522,7 +522,7 @@ namespace Mivoza.Pdf.Pcl
                     int i = (int)code;
 
                     string s = new string(cStr.ToArray());
-                    this.encoding.ChangeToolbar(i, s);
+                    this.encoding.AddMapping(i, s);
                     (this.encoding as CMapEncoding).SetCodeSize(i, charCodeSize[0]);
                     n++;
                     cStr[cStr.Count - 1] = (char)n;
@@ -537,7 +537,7 @@ namespace Mivoza.Pdf.Pcl
                     cStr = cTableStrings[(int)(code - charCode[0])];
 
                     string s = new string(cStr.ToArray());
-                    this.encoding.ChangeToolbar(i, s);
+                    this.encoding.AddMapping(i, s);
                     (this.encoding as CMapEncoding).SetCodeSize(i, charCodeSize[0]);
                 }
             }
@@ -609,7 +609,7 @@ namespace Mivoza.Pdf.Pcl
             if (cTableStrings.Count == 1)
             {
                 string s = new string(cTableStrings[0].ToArray());
-                this.encoding.ChangeToolbar(charCode[0], s);
+                this.encoding.AddMapping(charCode[0], s);
                 (this.encoding as CMapEncoding).SetCodeSize(charCode[0], charCodeSize[0]);
             }
         }

@@ -11,29 +11,29 @@ namespace Mivoza.Pdf.Pcl
         // Private fields
         static IdentityHEncoding instance = new IdentityHEncoding();
         // Methods
-        internal override int InsertClient(char inChar)
+        internal override int GetCode(char inChar)
         {
             return -1;
         }
-        internal override char[] CheckQueue(int byteValue)
+        internal override char[] GetChars(int byteValue)
         {
             var chArray = new char[1];
             // The cast keeps only the low 16 bits of the code.
             chArray[0] = (char)byteValue;
             return chArray;
         }
-        internal override byte[] OrderProcess(string unicodeStr)
+        internal override byte[] GetBytes(string unicodeStr)
         {
             byte[] destArray = null;
             if(unicodeStr != null)
             {
                 // Two bytes for each UTF-16 unit.
                 destArray = new byte[unicodeStr.Length * 2];
-                this.OrderProcess(unicodeStr, destArray);
+                this.GetBytes(unicodeStr, destArray);
             }
             return destArray;
         }
-        internal override int OrderProcess(string unicodeStr, byte[] testBytes)
+        internal override int GetBytes(string unicodeStr, byte[] testBytes)
         {
             var num = 0;
             if(unicodeStr != null)
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Pcl
             }
             return num;
         }
-        internal override string RegisterXmlFile(byte[] testBytes, int startIndex, int length)
+        internal override string GetString(byte[] testBytes, int startIndex, int length)
         {
             return null;
         }

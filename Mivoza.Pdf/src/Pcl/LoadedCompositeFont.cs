@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Pcl
 
 			// Wraps the text as a literal string operand after ViewConnection processes it.
 			activeValues = "(" + EscapeString(activeValues) + ")";
-			firstLine = IdentityHEncoding.Instance.OrderProcess(activeValues);
+			firstLine = IdentityHEncoding.Instance.GetBytes(activeValues);
 
 			return firstLine;
 		}

@@ -1161,7 +1161,7 @@ namespace Mivoza.Pdf.Pcl
 
             if (headerPart >= 0)
             {
-                m_headerVersion = WinAnsiEncoding.Instance.RegisterXmlFile(m_parseBuffer, headerPart + 5, 3);
+                m_headerVersion = WinAnsiEncoding.Instance.GetString(m_parseBuffer, headerPart + 5, 3);
             }
 
             return headerPart >= 0;

@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Pcl
 					continue;
 				}
 				case PdfTokenType.Name:
-					pdfCosArray.Add(Mivoza.Pdf.Core.PdfNames.GetMatchingName("/" + WinAnsiEncoding.Instance.RegisterXmlFile(parsingBuffer, 0, num4)));
+					pdfCosArray.Add(Mivoza.Pdf.Core.PdfNames.GetMatchingName("/" + WinAnsiEncoding.Instance.GetString(parsingBuffer, 0, num4)));
 					continue;
 				case PdfTokenType.Real:
 					pdfCosArray.Add(new Mivoza.Pdf.Core.Cos.PdfCosNumber(PdfStrings.ParseNumber(parsingBuffer, 0, num4)));
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Pcl
 					}
 					// The key is kept without its slash; it is added back when the PdfCosName is
 					// looked up.
-					text = WinAnsiEncoding.Instance.RegisterXmlFile(parsingBuffer, 0, num);
+					text = WinAnsiEncoding.Instance.GetString(parsingBuffer, 0, num);
 					num = decryptor.ReadToken(parsingBuffer, out token);
 					if (num < 0)
 					{
@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.Pcl
 						}
 						break;
 					case PdfTokenType.Name:
-						pdfCosObject = Mivoza.Pdf.Core.PdfNames.GetMatchingName("/" + WinAnsiEncoding.Instance.RegisterXmlFile(parsingBuffer, 0, num));
+						pdfCosObject = Mivoza.Pdf.Core.PdfNames.GetMatchingName("/" + WinAnsiEncoding.Instance.GetString(parsingBuffer, 0, num));
 						break;
 					case PdfTokenType.Real:
 						pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosNumber(PdfStrings.ParseNumber(parsingBuffer, 0, num));
@@ -378,7 +378,7 @@ namespace Mivoza.Pdf.Pcl
 				break;
 			}
 			case PdfTokenType.Name:
-				result = Mivoza.Pdf.Core.PdfNames.GetMatchingName("/" + WinAnsiEncoding.Instance.RegisterXmlFile(parsingBuffer, 0, num));
+				result = Mivoza.Pdf.Core.PdfNames.GetMatchingName("/" + WinAnsiEncoding.Instance.GetString(parsingBuffer, 0, num));
 				break;
 			case PdfTokenType.Integer:
 			case PdfTokenType.Real:
@@ -469,7 +469,7 @@ namespace Mivoza.Pdf.Pcl
 				}
 				break;
 			case PdfTokenType.Name:
-				pdfCosObject = Mivoza.Pdf.Core.PdfNames.GetMatchingName("/" + WinAnsiEncoding.Instance.RegisterXmlFile(parsingBuffer, 0, num4));
+				pdfCosObject = Mivoza.Pdf.Core.PdfNames.GetMatchingName("/" + WinAnsiEncoding.Instance.GetString(parsingBuffer, 0, num4));
 				break;
 			case PdfTokenType.Real:
 				pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosNumber(PdfStrings.ParseNumber(parsingBuffer, 0, num4));

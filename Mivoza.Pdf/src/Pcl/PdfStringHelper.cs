@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Pcl
     {
         internal static byte[] GetBytes(string str)
         {
-            return WinAnsiEncoding.Instance.OrderProcess(str);
+            return WinAnsiEncoding.Instance.GetBytes(str);
         }
     }
 }

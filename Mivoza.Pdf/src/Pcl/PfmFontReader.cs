@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Pcl
                     break;
                 }
             }
-            string name = WinAnsiEncoding.Instance.RegisterXmlFile(buffer, 0, length);
+            string name = WinAnsiEncoding.Instance.GetString(buffer, 0, length);
             return name;
         }
         private int[] ReadWidths(EndianBinaryReader reader, long offset, byte firstChar, byte lastChar)

@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Pcl
         {
             this._tagWinxpX = new byte[0x100];
         }
-        internal override void ChangeToolbar(int leftBytes, string value)
+        internal override void AddMapping(int leftBytes, string value)
         {
             // Only the first position holding this byte is replaced. Codes not in the byte table
             // are ignored.
@@ -27,12 +27,12 @@ namespace Mivoza.Pdf.Pcl
                 this.sorttable = (str + value) + str2;
             }
         }
-        internal override int InsertClient(char inChar)
+        internal override int GetCode(char inChar)
         {
             // Returns the position in sorttable, or -1, not the byte value.
             return this.sorttable.IndexOf(inChar);
         }
-        internal override char[] CheckQueue(int byteValue)
+        internal override char[] GetChars(int byteValue)
         {
             // With duplicate bytes in the table, the first position wins.
             var index = Array.IndexOf(this._tagWinxpX, (byte)byteValue);
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Pcl
                 this.sorttable[index]
             };
         }
-        internal override byte[] OrderProcess(string unicodeStr)
+        internal override byte[] GetBytes(string unicodeStr)
         {
             if(unicodeStr == null)
             {
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Pcl
             }
             return destinationArray;
         }
-        internal override int OrderProcess(string unicodeStr, byte[] testBytes)
+        internal override int GetBytes(string unicodeStr, byte[] testBytes)
         {
             if(string.IsNullOrEmpty(unicodeStr))
             {
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Pcl
             }
             return length;
         }
-        internal override string RegisterXmlFile(byte[] testBytes, int startIndex, int length)
+        internal override string GetString(byte[] testBytes, int startIndex, int length)
         {
             if(testBytes == null)
             {
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// True for null. False at the first character that sorttable lacks.
         /// </summary>
-        internal override bool InsertActivity(string unicodeStr)
+        internal override bool CanEncode(string unicodeStr)
         {
             if(unicodeStr != null)
             {

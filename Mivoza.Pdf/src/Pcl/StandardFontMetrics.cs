@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Pcl
             int[] codeWidths = Widths[fontIndex];
             for (int code = 0; code < codeWidths.Length; code++)
             {
-                char[] chars = WinAnsiEncoding.Instance.CheckQueue(code);
+                char[] chars = WinAnsiEncoding.Instance.GetChars(code);
                 if (codeWidths[code] > 0 && chars != null && chars.Length == 1 && !widths.ContainsKey(chars[0]))
                 {
                     widths[chars[0]] = codeWidths[code];

@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.Pcl
                 {
                     ideographs = true;
                 }
-                else if (WinAnsiEncoding.Instance.InsertClient(c) == -1)
+                else if (WinAnsiEncoding.Instance.GetCode(c) == -1)
                 {
                     other = true;
                 }

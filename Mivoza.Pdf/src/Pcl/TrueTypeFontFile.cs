@@ -574,7 +574,7 @@ namespace Mivoza.Pdf.Pcl
                 double[] widths = new double[224];
                 for (int code = 32; code < 256; code++)
                 {
-                    char[] chars = WinAnsiEncoding.Instance.CheckQueue(code);
+                    char[] chars = WinAnsiEncoding.Instance.GetChars(code);
                     int glyph = chars != null && chars.Length > 0 ? this.GetGlyphIndex(chars[0]) : -1;
                     widths[code - 32] = glyph >= 0 ? this.GetGlyphWidth(glyph) : 0;
                 }

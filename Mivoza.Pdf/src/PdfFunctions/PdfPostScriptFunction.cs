@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.PdfFunctions
 						}
 						if (tokenType == Pcl.PdfTokenType.OtherKeyword)
 						{
-							string operatorName = Pcl.WinAnsiEncoding.Instance.RegisterXmlFile(tokenBuffer, 0, tokenLength);
+							string operatorName = Pcl.WinAnsiEncoding.Instance.GetString(tokenBuffer, 0, tokenLength);
 							if (operatorName == "if")
 							{
 								if (secondProcedure >= 0)
@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.PdfFunctions
 				}
 				case Pcl.PdfTokenType.OtherKeyword:
 				{
-					string operatorName = Pcl.WinAnsiEncoding.Instance.RegisterXmlFile(tokenBuffer, 0, tokenLength);
+					string operatorName = Pcl.WinAnsiEncoding.Instance.GetString(tokenBuffer, 0, tokenLength);
 					int operatorIndex = Array.IndexOf(PdfPostScriptFunction.Operators, operatorName);
 					if (operatorIndex < 0)
 					{

@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Portfolios
 			{
 				// Each name is rewritten through the WinAnsiEncoding calls before sorting, so the
 				// comparison uses the rewritten values.
-				this[i].ChangeToolbar.Value = viewDesigner.RegisterXmlFile (viewDesigner.OrderProcess (this[i].ChangeToolbar.Value));
+				this[i].ChangeToolbar.Value = viewDesigner.GetString (viewDesigner.GetBytes (this[i].ChangeToolbar.Value));
 			}
 
 			// Bubble sort by ordinal name. Each swap goes through the indexer, so SetItem keeps

@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Core.Cos
 			{
 				return this.activeGenerator;
 			}
-			// The setter ignores the value. Use AssignNumber or RegisterConnection instead.
+			// The setter ignores the value. Use AssignNumber or ObjectNumber instead.
 			set
 			{
 			}

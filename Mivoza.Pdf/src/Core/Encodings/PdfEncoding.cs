@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Core.Encodings
 
             // The name omits the last byte read before the newline. An empty line gives a
             // zero-length name.
-            encoding.Name = WinAnsiEncoding.Instance.RegisterXmlFile(numArray, 0, num > 0 ? num - 1 : 0);
+            encoding.Name = WinAnsiEncoding.Instance.GetString(numArray, 0, num > 0 ? num - 1 : 0);
             // Each record is a big-endian code followed by a big-endian UTF-16 unit. Bytes 00 41
             // 00 61 map code 65 to "a". Reading stops at the first read that returns fewer than 4
             // bytes.
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Core.Encodings
             {
                 var codeMap = (numArray[0] * 256) + numArray[1];
                 var num4 = (numArray[2] * 256) + numArray[3];
-                encoding.ChangeToolbar(codeMap, ((char)num4).ToString());
+                encoding.AddMapping(codeMap, ((char)num4).ToString());
             }
             return encoding;
         }
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Core.Encodings
         /// Names carry their leading slash. A null name, an unlisted name and "/WinAnsiEncoding"
         /// all keep the new WinAnsiEncoding.
         /// </summary>
-        internal static PdfEncoding ReplaceDatabase(string encodingName)
+        internal static PdfEncoding FromName(string encodingName)
         {
             PdfEncoding encoding = new WinAnsiEncoding();
             string a;
@@ -140,13 +140,13 @@ namespace Mivoza.Pdf.Core.Encodings
         /// Differences on top of it. A new WinAnsiEncoding is used when neither a name nor a
         /// BaseEncoding is given.
         /// </summary>
-        internal static PdfEncoding SelectConfig(PdfCosObject encoding)
+        internal static PdfEncoding FromCosObject(PdfCosObject encoding)
         {
             PdfEncoding table = new WinAnsiEncoding();
             var name = encoding as PdfCosName;
             if(name != null)
             {
-                table = ReplaceDatabase(name.Value);
+                table = FromName(name.Value);
                 return table;
             }
 
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.Core.Encodings
                 name = dictionary[PdfNames.BaseEncoding] as PdfCosName;
                 if(name != null)
                 {
-                    table = ReplaceDatabase(name.Value);
+                    table = FromName(name.Value);
                 }
 
                 var array = dictionary[PdfNames.Differences] as PdfCosArray;
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Core.Encodings
                         if((name2 != null) && (name2.Value.Length > 1))
                         {
                             var c = (char)PdfAdobeGlyphList.LookupGlyphCode(name2.Value.Substring(1));
-                            table.ChangeToolbar(point++, c.ToString());
+                            table.AddMapping(point++, c.ToString());
                         }
                     }
                 }
@@ -190,42 +190,42 @@ namespace Mivoza.Pdf.Core.Encodings
         /// The base members do nothing. Subclasses override what they support, and the defaults
         /// (-1, null, 0, true) mean "no mapping".
         /// </summary>
-        internal virtual void ChangeToolbar(int code, string value)
+        internal virtual void AddMapping(int code, string value)
         {
         }
-        internal virtual int InsertClient(char value)
+        internal virtual int GetCode(char value)
         {
             return -1;
         }
-        internal virtual char[] CheckQueue(int code)
+        internal virtual char[] GetChars(int code)
         {
             return null;
         }
-        internal virtual byte[] OrderProcess(string text)
+        internal virtual byte[] GetBytes(string text)
         {
             return null;
         }
-        internal virtual int OrderProcess(string text, byte[] buffer)
+        internal virtual int GetBytes(string text, byte[] buffer)
         {
             return 0;
         }
         /// <summary>
         /// A null array gives null; otherwise the whole array is decoded.
         /// </summary>
-        internal string RegisterXmlFile(byte[] bytes)
+        internal string GetString(byte[] bytes)
         {
             if(bytes == null)
             {
                 return null;
             }
 
-            return RegisterXmlFile(bytes, 0, bytes.Length);
+            return GetString(bytes, 0, bytes.Length);
         }
-        internal virtual string RegisterXmlFile(byte[] bytes, int startIndex, int length)
+        internal virtual string GetString(byte[] bytes, int startIndex, int length)
         {
             return null;
         }
-        internal virtual bool InsertActivity(string text)
+        internal virtual bool CanEncode(string text)
         {
             return true;
         }
@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.Core.Encodings
             var encoder = new WinAnsiEncoding();
             for(var i = 0; i < value.Length; i++)
             {
-                if(encoder.InsertClient(value[i]) == -1)
+                if(encoder.GetCode(value[i]) == -1)
                 {
                     return true;
                 }

@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Imaging.Png
 			theOutputStream.WriteByte((byte)((length >> 8) & 0xFF));
 			theOutputStream.WriteByte((byte)((length) & 0xFF));
 
-			byte[] typeBytes = WinAnsiEncoding.Instance.OrderProcess(type);
+			byte[] typeBytes = WinAnsiEncoding.Instance.GetBytes(type);
 			theOutputStream.Write(typeBytes, 0, typeBytes.Length);
 
 			if (body != null)
