@@ -54,7 +54,7 @@ namespace Mivoza.Pdf
 		{
 			get
 			{
-				return this.pdfFile.ReplaceDatabase;
+				return this.pdfFile.Catalog;
 			}
 		}
 
@@ -101,12 +101,12 @@ namespace Mivoza.Pdf
 				{
 					// Null removes the DSS entry from the catalog; otherwise the catalog refers to
 					// the store's dictionary.
-					this.pdfFile.ReplaceDatabase[PdfNames.DSS] = null;
+					this.pdfFile.Catalog[PdfNames.DSS] = null;
 
 					return;
 				}
 
-				this.pdfFile.ReplaceDatabase[PdfNames.DSS] = this.documentSecurityStore.CosDictionary;
+				this.pdfFile.Catalog[PdfNames.DSS] = this.documentSecurityStore.CosDictionary;
 			}
 		}
 
@@ -174,7 +174,7 @@ namespace Mivoza.Pdf
 		{
 			// Writes with the ID given as a parameter. The security handler field is not updated
 			// here.
-			pdfFile.RegisterBookmark(stream, this.id, securityHandler, enableObjectCompression);
+			pdfFile.Save(stream, this.id, securityHandler, enableObjectCompression);
 		}
 
 		#endregion

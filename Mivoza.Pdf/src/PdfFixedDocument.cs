@@ -191,9 +191,9 @@ namespace Mivoza.Pdf
 
             // The inserted file's display order is merged only when this document already has
             // optional content properties and the inserted file has an entry to read from.
-            if (sessionDisposed != null && insertingFile.ToggleDrive.OCProperties != null)
+            if (sessionDisposed != null && insertingFile.Parser.OCProperties != null)
             {
-                PdfCosDictionary ocPropertiesCosDic = insertingFile.ToggleDrive.OCProperties[PdfNames.D] as PdfCosDictionary;
+                PdfCosDictionary ocPropertiesCosDic = insertingFile.Parser.OCProperties[PdfNames.D] as PdfCosDictionary;
 
                 if (ocPropertiesCosDic != null)
                 {
@@ -462,11 +462,11 @@ namespace Mivoza.Pdf
 
                 // A Version entry in the catalog takes precedence over the file header version.
                 // The header value has no leading slash, so one is added before it is compared.
-                string name = DisablePciture.ReplaceDatabase.GetKeyValueAsString(PdfNames.Version, "");
+                string name = DisablePciture.Catalog.GetKeyValueAsString(PdfNames.Version, "");
 
                 if (name == "")
                 {
-                    name = "/" + pdfFile.ToggleDrive.HeaderVersion;
+                    name = "/" + pdfFile.Parser.HeaderVersion;
                 }
 
                 // Any value other than "/1.0" through "/1.7" is reported as Unknown.
@@ -582,7 +582,7 @@ namespace Mivoza.Pdf
 
                         break;
                 }
-                DisablePciture.ReplaceDatabase[PdfNames.Version] = new PdfCosName(name);
+                DisablePciture.Catalog[PdfNames.Version] = new PdfCosName(name);
             }
         }
 
@@ -598,13 +598,13 @@ namespace Mivoza.Pdf
 
                     if (parentGenerator != null)
                     {
-                        PdfCosDictionary extDic = DisablePciture.ReplaceDatabase[PdfNames.Extensions] as PdfCosDictionary;
+                        PdfCosDictionary extDic = DisablePciture.Catalog[PdfNames.Extensions] as PdfCosDictionary;
 
                         if (extDic == null)
                         {
                             extDic = new PdfCosDictionary();
 
-                            DisablePciture.ReplaceDatabase[PdfNames.Extensions] = extDic;
+                            DisablePciture.Catalog[PdfNames.Extensions] = extDic;
                         }
 
                         PdfCosDictionary developerExtDic = extDic[parentGenerator.ExtensionDeveloperID] as PdfCosDictionary;
@@ -626,7 +626,7 @@ namespace Mivoza.Pdf
                     {
                         // Clearing the property removes only the ADBE level and base version. The
                         // Extensions dictionary and any other developers' entries are kept.
-                        PdfCosDictionary extDic = DisablePciture.ReplaceDatabase[PdfNames.Extensions] as PdfCosDictionary;
+                        PdfCosDictionary extDic = DisablePciture.Catalog[PdfNames.Extensions] as PdfCosDictionary;
 
                         if (extDic != null)
                         {
@@ -683,11 +683,11 @@ namespace Mivoza.Pdf
                 if (rootSession != null)
                 {
                     // The catalog entry follows the property. Null removes /OutputIntents.
-                    pdfFile.ReplaceDatabase[PdfNames.OutputIntents] = rootSession.SplitPage;
+                    pdfFile.Catalog[PdfNames.OutputIntents] = rootSession.SplitPage;
                 }
                 else
                 {
-                    pdfFile.ReplaceDatabase[PdfNames.OutputIntents] = null;
+                    pdfFile.Catalog[PdfNames.OutputIntents] = null;
                 }
             }
         }
@@ -706,11 +706,11 @@ namespace Mivoza.Pdf
 
                 if (sessionDisposed != null)
                 {
-                    pdfFile.ReplaceDatabase[PdfNames.OCProperties] = sessionDisposed.InsertClient;
+                    pdfFile.Catalog[PdfNames.OCProperties] = sessionDisposed.InsertClient;
                 }
                 else
                 {
-                    pdfFile.ReplaceDatabase[PdfNames.OCProperties] = null;
+                    pdfFile.Catalog[PdfNames.OCProperties] = null;
                 }
             }
         }
@@ -724,11 +724,11 @@ namespace Mivoza.Pdf
 
                 if (previousMessage != null)
                 {
-                    pdfFile.ReplaceDatabase[PdfNames.Metadata] = previousMessage.ChangeToolbar;
+                    pdfFile.Catalog[PdfNames.Metadata] = previousMessage.ChangeToolbar;
                 }
                 else
                 {
-                    pdfFile.ReplaceDatabase[PdfNames.Metadata] = null;
+                    pdfFile.Catalog[PdfNames.Metadata] = null;
                 }
             }
         }
@@ -742,11 +742,11 @@ namespace Mivoza.Pdf
 
                 if (outputDisposed != null)
                 {
-                    DisablePciture.ReplaceDatabase[PdfNames.OpenAction] = outputDisposed.CosAction;
+                    DisablePciture.Catalog[PdfNames.OpenAction] = outputDisposed.CosAction;
                 }
                 else
                 {
-                    DisablePciture.ReplaceDatabase[PdfNames.OpenAction] = null;
+                    DisablePciture.Catalog[PdfNames.OpenAction] = null;
                 }
             }
         }
@@ -820,14 +820,14 @@ namespace Mivoza.Pdf
                     {
                         // The document information dictionary is held by DisablePciture, not by
                         // the catalog.
-                        DisablePciture.SelectConfig = childData.SplitPage;
+                        DisablePciture.Info = childData.SplitPage;
                     }
                     else
                     {
-                        DisablePciture.SelectConfig = null;
+                        DisablePciture.Info = null;
                         // Clearing the document information also removes the catalog's /Metadata
                         // stream.
-                        DisablePciture.ReplaceDatabase[PdfNames.Metadata] = null;
+                        DisablePciture.Catalog[PdfNames.Metadata] = null;
                     }
                 }
             }
@@ -843,11 +843,11 @@ namespace Mivoza.Pdf
                     firstContainer = value;
                     if (firstContainer != null)
                     {
-                        DisablePciture.ReplaceDatabase[PdfNames.ViewerPreferences] = firstContainer.CosDictionary;
+                        DisablePciture.Catalog[PdfNames.ViewerPreferences] = firstContainer.CosDictionary;
                     }
                     else
                     {
-                        DisablePciture.ReplaceDatabase[PdfNames.ViewerPreferences] = null;
+                        DisablePciture.Catalog[PdfNames.ViewerPreferences] = null;
                     }
                 }
             }
@@ -859,7 +859,7 @@ namespace Mivoza.Pdf
             {
                 PdfDisplayMode pdfDisplayMode = PdfDisplayMode.UseNone;
 
-                string name = DisablePciture.ReplaceDatabase.GetKeyValueAsString(PdfNames.PageMode, "/UseNone");
+                string name = DisablePciture.Catalog.GetKeyValueAsString(PdfNames.PageMode, "/UseNone");
 
                 if (name == "/UseNone")
                 {
@@ -894,7 +894,7 @@ namespace Mivoza.Pdf
                 // current one.
                 if (DisplayMode != value)
                 {
-                    DisablePciture.ReplaceDatabase[PdfNames.PageMode] = new PdfCosName("/" + value.ToString());
+                    DisablePciture.Catalog[PdfNames.PageMode] = new PdfCosName("/" + value.ToString());
                 }
             }
         }
@@ -906,7 +906,7 @@ namespace Mivoza.Pdf
                 PdfPageLayout layout = PdfPageLayout.SinglePage;
 
                 // An unknown or missing /PageLayout is read as SinglePage.
-                string name = DisablePciture.ReplaceDatabase.GetStringValue("/PageLayout", "/SinglePage");
+                string name = DisablePciture.Catalog.GetStringValue("/PageLayout", "/SinglePage");
 
                 if (name == "/SinglePage")
                 {
@@ -939,7 +939,7 @@ namespace Mivoza.Pdf
                 // The value is written only on change, as "/" plus the enum member name.
                 if (PageLayout != value)
                 {
-                    DisablePciture.ReplaceDatabase[PdfNames.PageLayout] = new PdfCosName("/" + value.ToString());
+                    DisablePciture.Catalog[PdfNames.PageLayout] = new PdfCosName("/" + value.ToString());
                 }
             }
         }
@@ -953,20 +953,20 @@ namespace Mivoza.Pdf
         {
             if (lastUri != null)
             {
-                PdfCosDictionary additionalActionsCosDic = DisablePciture.ReplaceDatabase[PdfNames.AA] as PdfCosDictionary;
+                PdfCosDictionary additionalActionsCosDic = DisablePciture.Catalog[PdfNames.AA] as PdfCosDictionary;
 
                 if (additionalActionsCosDic == null)
                 {
                     additionalActionsCosDic = new PdfCosDictionary();
 
-                    DisablePciture.ReplaceDatabase[PdfNames.AA] = additionalActionsCosDic;
+                    DisablePciture.Catalog[PdfNames.AA] = additionalActionsCosDic;
                 }
 
                 additionalActionsCosDic[activeValues] = lastUri.CosAction;
             }
             else
             {
-                PdfCosDictionary additionalActionsCosDic = DisablePciture.ReplaceDatabase[PdfNames.AA] as PdfCosDictionary;
+                PdfCosDictionary additionalActionsCosDic = DisablePciture.Catalog[PdfNames.AA] as PdfCosDictionary;
 
                 if (additionalActionsCosDic != null)
                 {
@@ -974,7 +974,7 @@ namespace Mivoza.Pdf
 
                     if (additionalActionsCosDic.Count == 0)
                     {
-                        DisablePciture.ReplaceDatabase[PdfNames.AA] = null;
+                        DisablePciture.Catalog[PdfNames.AA] = null;
                     }
                 }
             }
@@ -1042,13 +1042,13 @@ namespace Mivoza.Pdf
         {
             if (urlList != null && urlList.Count > 0)
             {
-                PdfCosDictionary namesCosDic = pdfFile.ReplaceDatabase[PdfNames.Names] as PdfCosDictionary;
+                PdfCosDictionary namesCosDic = pdfFile.Catalog[PdfNames.Names] as PdfCosDictionary;
 
                 if (namesCosDic == null)
                 {
                     namesCosDic = new PdfCosDictionary();
 
-                    pdfFile.ReplaceDatabase[PdfNames.Names] = namesCosDic;
+                    pdfFile.Catalog[PdfNames.Names] = namesCosDic;
                 }
 
                 PdfCosDictionary jsCosDic = namesCosDic[PdfNames.JavaScript] as PdfCosDictionary;
@@ -1072,13 +1072,13 @@ namespace Mivoza.Pdf
         {
             if (urlHeader != null && urlHeader.Count > 0)
             {
-                PdfCosDictionary namesCosDic = pdfFile.ReplaceDatabase[PdfNames.Names] as PdfCosDictionary;
+                PdfCosDictionary namesCosDic = pdfFile.Catalog[PdfNames.Names] as PdfCosDictionary;
 
                 if (namesCosDic == null)
                 {
                     namesCosDic = new PdfCosDictionary();
 
-                    pdfFile.ReplaceDatabase[PdfNames.Names] = namesCosDic;
+                    pdfFile.Catalog[PdfNames.Names] = namesCosDic;
                 }
 
                 PdfCosDictionary destsCosDic = namesCosDic[PdfNames.Dests] as PdfCosDictionary;
@@ -1104,13 +1104,13 @@ namespace Mivoza.Pdf
         {
             if (previousKeywords != null && previousKeywords.Count > 0)
             {
-                PdfCosDictionary namesCosDic = DisablePciture.ReplaceDatabase[PdfNames.Names] as PdfCosDictionary;
+                PdfCosDictionary namesCosDic = DisablePciture.Catalog[PdfNames.Names] as PdfCosDictionary;
 
                 if (namesCosDic == null)
                 {
                     namesCosDic = new PdfCosDictionary();
 
-                    DisablePciture.ReplaceDatabase[PdfNames.Names] = namesCosDic;
+                    DisablePciture.Catalog[PdfNames.Names] = namesCosDic;
                 }
 
                 PdfCosDictionary embeddedFilesCosDic = namesCosDic[PdfNames.EmbeddedFiles] as PdfCosDictionary;
@@ -1132,25 +1132,25 @@ namespace Mivoza.Pdf
 
         private void UpdateOutlines()
         {
-            PdfCosDictionary cosDic = pdfFile.ReplaceDatabase[PdfNames.Outlines] as PdfCosDictionary;
+            PdfCosDictionary cosDic = pdfFile.Catalog[PdfNames.Outlines] as PdfCosDictionary;
 
             // The marker key exists only on an /Outlines dictionary created at load time by this
             // class. A loaded file's own outline dictionary is never touched here.
             if (cosDic != null && cosDic["/Source:MIVOZA.Pdf"] != null)
             {
-                bool value = pdfFile.ReplaceDatabase.IsModified;
+                bool value = pdfFile.Catalog.IsModified;
 
                 // A created outline dictionary that is still empty is removed entirely, so no
                 // empty outline is written.
                 if (Outline.Count == 0)
                 {
-                    pdfFile.ReplaceDatabase[PdfNames.Outlines] = null;
+                    pdfFile.Catalog[PdfNames.Outlines] = null;
                 }
 
                 // The marker is removed before saving so it never reaches the output file.
                 cosDic["/Source:MIVOZA.Pdf"] = null;
 
-                pdfFile.ReplaceDatabase.IsModified = value;
+                pdfFile.Catalog.IsModified = value;
             }
         }
 
@@ -1160,11 +1160,11 @@ namespace Mivoza.Pdf
             // afterward so this removal leaves it unchanged.
             if (filterInitialized.Count == 0)
             {
-                bool value = pdfFile.ReplaceDatabase.IsModified;
+                bool value = pdfFile.Catalog.IsModified;
 
-                DisablePciture.ReplaceDatabase[PdfNames.PageLabels] = null;
+                DisablePciture.Catalog[PdfNames.PageLabels] = null;
 
-                pdfFile.ReplaceDatabase.IsModified = value;
+                pdfFile.Catalog.IsModified = value;
             }
         }
 
@@ -1184,7 +1184,7 @@ namespace Mivoza.Pdf
         /// </summary>
         private void UpdateOptionalContentProperties()
         {
-            bool value = pdfFile.ReplaceDatabase.IsModified;
+            bool value = pdfFile.Catalog.IsModified;
 
             if (sessionDisposed != null && sessionDisposed.CheckQueue.Count > 0)
             {
@@ -1296,9 +1296,9 @@ namespace Mivoza.Pdf
             }
             else
             {
-                pdfFile.ReplaceDatabase[PdfNames.OCProperties] = null;
+                pdfFile.Catalog[PdfNames.OCProperties] = null;
 
-                pdfFile.ReplaceDatabase.IsModified = value;
+                pdfFile.Catalog.IsModified = value;
             }
         }
 
@@ -1333,16 +1333,16 @@ namespace Mivoza.Pdf
                 securityHandler.HideActivity();
             }
             // When no PdfDocumentFeatures were given, the whole file is written through
-            // RegisterBookmark with the compression option. A document opened with explicit
-            // features is written through ViewLine, starting from filterPosition, and the
+            // Save with the compression option. A document opened with explicit
+            // features is written through SaveIncremental, starting from filterPosition, and the
             // compression flag is not used.
             if (outputPosition == null)
             {
-                pdfFile.RegisterBookmark(stream, id, securityHandler, enableObjectCompression);
+                pdfFile.Save(stream, id, securityHandler, enableObjectCompression);
             }
             else
             {
-                pdfFile.ViewLine(stream, id, securityHandler, filterPosition);
+                pdfFile.SaveIncremental(stream, id, securityHandler, filterPosition);
             }
 
             AddSelection(stream);
@@ -1363,13 +1363,13 @@ namespace Mivoza.Pdf
 
                 securityHandler.HideActivity();
             }
-            currentUrl = pdfFile.HideActivity(stream, securityHandler, filterPosition);
+            currentUrl = pdfFile.BeginSave(stream, securityHandler, filterPosition);
         }
 
         public void BeginSave(Stream stream, PdfStandardFormatter standardFormatter)
         {
             // No security handler is used with a standard formatter.
-            currentUrl = pdfFile.HideActivity(stream, null, filterPosition);
+            currentUrl = pdfFile.BeginSave(stream, null, filterPosition);
 
             // The formatter is kept on the store so EndSave can call it.
             currentUrl.StandardFormatter = standardFormatter;
@@ -1414,7 +1414,7 @@ namespace Mivoza.Pdf
                 currentUrl.StandardFormatter.ChangeToolbar(this, true);
                 currentUrl.StandardFormatter.InsertClient(this);
             }
-            pdfFile.ChangeDatabase(currentUrl, id);
+            pdfFile.EndSave(currentUrl, id);
 
             AddSelection(currentUrl.OutputStream);
         }
@@ -1457,7 +1457,7 @@ namespace Mivoza.Pdf
 
             // /Perms is removed from the catalog on load, so a loaded permissions dictionary is
             // not carried into the saved file.
-            file.ReplaceDatabase[PdfNames.Perms] = null;
+            file.Catalog[PdfNames.Perms] = null;
 
             if (features.EnablePages)
             {
@@ -1477,7 +1477,7 @@ namespace Mivoza.Pdf
             // reference pages.
             if (features.EnablePages && features.EnableDocumentFormFields)
             {
-                FindDisk(file.ReplaceDatabase);
+                FindDisk(file.Catalog);
             }
 
             if (features.EnablePages && features.EnablePageAnnotations)
@@ -1509,7 +1509,7 @@ namespace Mivoza.Pdf
 
             OrderQueue();
 
-            PdfCosDictionary dssCosDic = pdfFile.ReplaceDatabase[PdfNames.DSS] as PdfCosDictionary;
+            PdfCosDictionary dssCosDic = pdfFile.Catalog[PdfNames.DSS] as PdfCosDictionary;
 
             if (dssCosDic != null)
             {
@@ -1518,7 +1518,7 @@ namespace Mivoza.Pdf
 
             // Loading sets entries on the catalog. The flag is reset afterward, so the loaded
             // state becomes the baseline.
-            pdfFile.ReplaceDatabase.IsModified = false;
+            pdfFile.Catalog.IsModified = false;
 
             // A new or fully loaded document starts at 1. A document opened with explicit features
             // starts from the loaded file's value, which is then used by ViewLine and BeginSave.
@@ -1526,19 +1526,19 @@ namespace Mivoza.Pdf
 
             if (outputPosition != null)
             {
-                filterPosition = pdfFile.ToggleDrive.ObjectCount;
+                filterPosition = pdfFile.Parser.ObjectCount;
             }
 
-            if (pdfFile.ToggleDrive != null)
+            if (pdfFile.Parser != null)
             {
                 // The table is indexed by object number. Entries with no object stay null.
-                messageHeader = new PdfCosObject[pdfFile.ToggleDrive.ObjectDescriptorTable.Length];
+                messageHeader = new PdfCosObject[pdfFile.Parser.ObjectDescriptorTable.Length];
 
                 for (int i = 0; i < messageHeader.Length; i++)
                 {
-                    if (pdfFile.ToggleDrive.ObjectDescriptorTable[i] != null)
+                    if (pdfFile.Parser.ObjectDescriptorTable[i] != null)
                     {
-                        messageHeader[i] = pdfFile.ToggleDrive.ObjectDescriptorTable[i].ResolvedObject;
+                        messageHeader[i] = pdfFile.Parser.ObjectDescriptorTable[i].ResolvedObject;
                     }
                 }
             }
@@ -1546,7 +1546,7 @@ namespace Mivoza.Pdf
 
         private void HidePackage()
         {
-            PdfCosDictionary extDic = DisablePciture.ReplaceDatabase[PdfNames.Extensions] as PdfCosDictionary;
+            PdfCosDictionary extDic = DisablePciture.Catalog[PdfNames.Extensions] as PdfCosDictionary;
 
             if (extDic != null)
             {
@@ -1624,7 +1624,7 @@ namespace Mivoza.Pdf
             pathAvailable = new PdfOutlineItemCollection(null);
             // The outline root has no parent item and is attached to this document.
             pathAvailable.OrderDrive = this;
-            PdfCosDictionary outlinesCosDic = DisablePciture.ReplaceDatabase[PdfNames.Outlines] as PdfCosDictionary;
+            PdfCosDictionary outlinesCosDic = DisablePciture.Catalog[PdfNames.Outlines] as PdfCosDictionary;
 
             if (outlinesCosDic != null)
             {
@@ -1649,7 +1649,7 @@ namespace Mivoza.Pdf
 
                 outlinesCosDic.IsModified = false;
 
-                DisablePciture.ReplaceDatabase[PdfNames.Outlines] = outlinesCosDic;
+                DisablePciture.Catalog[PdfNames.Outlines] = outlinesCosDic;
             }
         }
 
@@ -1743,13 +1743,13 @@ namespace Mivoza.Pdf
 
         private void QuoteVector()
         {
-            PdfCosDictionary openActionCosDic = DisablePciture.ReplaceDatabase[PdfNames.OpenAction] as PdfCosDictionary;
+            PdfCosDictionary openActionCosDic = DisablePciture.Catalog[PdfNames.OpenAction] as PdfCosDictionary;
 
             if (openActionCosDic != null)
             {
                 outputDisposed = PdfAction.CreateAction(openActionCosDic);
             }
-            PdfCosDictionary additionalActionsCosDic = DisablePciture.ReplaceDatabase[PdfNames.AA] as PdfCosDictionary;
+            PdfCosDictionary additionalActionsCosDic = DisablePciture.Catalog[PdfNames.AA] as PdfCosDictionary;
 
             if (additionalActionsCosDic != null)
             {
@@ -1794,18 +1794,18 @@ namespace Mivoza.Pdf
 
         private void OrderQueue()
         {
-            if (DisablePciture.SelectConfig != null)
+            if (DisablePciture.Info != null)
             {
-                childData = new PdfDocumentInformation(DisablePciture.SelectConfig);
+                childData = new PdfDocumentInformation(DisablePciture.Info);
             }
-            PdfCosDictionary viewerPreferencesCosDic = DisablePciture.ReplaceDatabase[PdfNames.ViewerPreferences] as PdfCosDictionary;
+            PdfCosDictionary viewerPreferencesCosDic = DisablePciture.Catalog[PdfNames.ViewerPreferences] as PdfCosDictionary;
 
             if (viewerPreferencesCosDic != null)
             {
                 firstContainer = new PdfViewerPreferences(viewerPreferencesCosDic);
             }
             // Only a stream is accepted as /Metadata, and any other object type is ignored.
-            PdfCosStream metadataStreamCosStream = DisablePciture.ReplaceDatabase[PdfNames.Metadata] as PdfCosStream;
+            PdfCosStream metadataStreamCosStream = DisablePciture.Catalog[PdfNames.Metadata] as PdfCosStream;
 
             if (metadataStreamCosStream != null)
             {
@@ -1815,12 +1815,12 @@ namespace Mivoza.Pdf
 
         private void ToggleAssembly()
         {
-            urlList = new PdfJavaScriptBlockCollection(pdfFile.ReplaceDatabase);
+            urlList = new PdfJavaScriptBlockCollection(pdfFile.Catalog);
         }
 
         private void RebuildEmulator()
         {
-            urlHeader = new PdfNamedDestinationCollection(pdfFile.ReplaceDatabase, false);
+            urlHeader = new PdfNamedDestinationCollection(pdfFile.Catalog, false);
 
             for (int i = 0; i < urlHeader.Count; i++)
             {
@@ -1834,7 +1834,7 @@ namespace Mivoza.Pdf
                     {
                         // The page index is looked up by the page's object number in the file. A
                         // negative result leaves the destination unresolved.
-                        int pageIndex = pdfFile.ToggleDrive.GetPageIndex(pageCosDic.OrderRegistry);
+                        int pageIndex = pdfFile.Parser.GetPageIndex(pageCosDic.OrderRegistry);
 
                         if (pageIndex >= 0)
                         {
@@ -1849,14 +1849,14 @@ namespace Mivoza.Pdf
         {
             // /AF is replaced by an empty array on load, so any associated-files list in the file
             // is dropped.
-            pdfFile.ReplaceDatabase["/AF"] = new PdfCosArray();
+            pdfFile.Catalog["/AF"] = new PdfCosArray();
 
-            previousKeywords = new PdfDocumentFileAttachmentCollection(pdfFile.ReplaceDatabase);
+            previousKeywords = new PdfDocumentFileAttachmentCollection(pdfFile.Catalog);
         }
 
         private void GenerateProcess()
         {
-            PdfCosArray outputIntentsCosArray = DisablePciture.ReplaceDatabase[PdfNames.OutputIntents] as PdfCosArray;
+            PdfCosArray outputIntentsCosArray = DisablePciture.Catalog[PdfNames.OutputIntents] as PdfCosArray;
 
             if (outputIntentsCosArray != null)
             {
@@ -1866,7 +1866,7 @@ namespace Mivoza.Pdf
 
         private void FormatDeployment()
         {
-            PdfCosDictionary ocProperitiesCosDic = pdfFile.ReplaceDatabase[PdfNames.OCProperties] as PdfCosDictionary;
+            PdfCosDictionary ocProperitiesCosDic = pdfFile.Catalog[PdfNames.OCProperties] as PdfCosDictionary;
 
             if (ocProperitiesCosDic != null)
             {
@@ -1921,7 +1921,7 @@ namespace Mivoza.Pdf
 
         private void OpenProcess()
         {
-            filterInitialized = new PdfPageLabelingRangeCollection(pdfFile.ReplaceDatabase);
+            filterInitialized = new PdfPageLabelingRangeCollection(pdfFile.Catalog);
         }
 
         private void SearchDatabase()

@@ -613,7 +613,7 @@ namespace Mivoza.Pdf.Core
             items.ChangeToolbar = false;
         }
 
-        internal CatalogDictionary ReplaceDatabase
+        internal CatalogDictionary Catalog
         {
             get
             {
@@ -621,7 +621,7 @@ namespace Mivoza.Pdf.Core
             }
         }
 
-        internal PdfCosDictionaryContainer SelectConfig
+        internal PdfCosDictionaryContainer Info
         {
             get
             {
@@ -633,7 +633,7 @@ namespace Mivoza.Pdf.Core
             }
         }
 
-        internal PdfCosDictionaryContainer HidePage
+        internal PdfCosDictionaryContainer EncryptDictionary
         {
             get
             {
@@ -653,7 +653,7 @@ namespace Mivoza.Pdf.Core
             }
         }
 
-        internal PdfDocumentParser ToggleDrive
+        internal PdfDocumentParser Parser
         {
             get
             {
@@ -850,7 +850,7 @@ namespace Mivoza.Pdf.Core
             return offset;
         }
 
-        internal void RegisterBookmark(System.IO.Stream stream, byte[] fileId, PdfSecurityHandler handler, bool useXrefStream)
+        internal void Save(System.IO.Stream stream, byte[] fileId, PdfSecurityHandler handler, bool useXrefStream)
         {
             WriteHeader(stream);
 
@@ -1077,7 +1077,7 @@ namespace Mivoza.Pdf.Core
             PdfTokenWriter.WriteText(writer.OutputStream, "\r\n%%EOF\r\n");
         }
 
-        internal SaveContext HideActivity(System.IO.Stream stream, PdfSecurityHandler handler, long objectNumber)
+        internal SaveContext BeginSave(System.IO.Stream stream, PdfSecurityHandler handler, long objectNumber)
         {
             bool writePdfHeader = true;
             // The PDF header is written only when numbering starts at 1, meaning a new file.
@@ -1105,7 +1105,7 @@ namespace Mivoza.Pdf.Core
             return indexer;
         }
 
-        internal void ChangeDatabase(SaveContext writer, byte[] fileId)
+        internal void EndSave(SaveContext writer, byte[] fileId)
         {
             long objectNumber = writer.CurrentStreamPointer;
 
@@ -1171,7 +1171,7 @@ namespace Mivoza.Pdf.Core
             }
         }
 
-        internal void ViewLine(System.IO.Stream stream, byte[] fileId, PdfSecurityHandler handler, long objectNumber)
+        internal void SaveIncremental(System.IO.Stream stream, byte[] fileId, PdfSecurityHandler handler, long objectNumber)
         {
             // An incremental update is appended at the end of the existing file, after a newline
             // that separates it from the previous %%EOF.

@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Portfolios
                 PdfVersion pdfVersion = PdfVersion.Unknown;
                 // Only /Version values from /1.0 to /1.7 are recognised; anything else, or a
                 // missing key, reads as Unknown.
-                string versionName = DisablePciture.ReplaceDatabase.GetStringValue("/Version", string.Empty);
+                string versionName = DisablePciture.Catalog.GetStringValue("/Version", string.Empty);
 
                 switch (versionName)
                 {
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Portfolios
                         break;
                 }
 
-                this.DisablePciture.ReplaceDatabase[PdfNames.Version] = new PdfCosName(versionName);
+                this.DisablePciture.Catalog[PdfNames.Version] = new PdfCosName(versionName);
             }
         }
 
@@ -149,11 +149,11 @@ namespace Mivoza.Pdf.Portfolios
                     PdfCosDictionary adbeExtension;
                     if (this.extension != null)
                     {
-                        extensions = this.DisablePciture.ReplaceDatabase[PdfNames.Extensions] as PdfCosDictionary;
+                        extensions = this.DisablePciture.Catalog[PdfNames.Extensions] as PdfCosDictionary;
                         if (extensions == null)
                         {
                             extensions = new PdfCosDictionary();
-                            this.DisablePciture.ReplaceDatabase[PdfNames.Extensions] = extensions;
+                            this.DisablePciture.Catalog[PdfNames.Extensions] = extensions;
                         }
 
                         adbeExtension = extensions[PdfNames.ADBE] as PdfCosDictionary;
@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.Portfolios
                     }
                     else
                     {
-                        extensions = this.DisablePciture.ReplaceDatabase[PdfNames.Extensions] as PdfCosDictionary;
+                        extensions = this.DisablePciture.Catalog[PdfNames.Extensions] as PdfCosDictionary;
                         if (extensions != null)
                         {
                             adbeExtension = extensions[PdfNames.ADBE] as PdfCosDictionary;
@@ -291,12 +291,12 @@ namespace Mivoza.Pdf.Portfolios
 
             if (this.items != null && this.items.Count > 0)
             {
-                var names = this.DisablePciture.ReplaceDatabase[PdfNames.Names] as PdfCosDictionary;
+                var names = this.DisablePciture.Catalog[PdfNames.Names] as PdfCosDictionary;
 
                 if (names == null)
                 {
                     names = new PdfCosDictionary();
-                    this.DisablePciture.ReplaceDatabase[PdfNames.Names] = names;
+                    this.DisablePciture.Catalog[PdfNames.Names] = names;
                 }
 
                 var embeddedFiles = names[PdfNames.EmbeddedFiles] as PdfCosDictionary;
@@ -345,7 +345,7 @@ namespace Mivoza.Pdf.Portfolios
             // Attachments must be rebuilt before writing, otherwise names, folders and /D would be
             // stale in the output.
             this.UpdateFileAttachments();
-            this.pdfFile.RegisterBookmark(stream, this.id, securityHandler, enableObjectCompression);
+            this.pdfFile.Save(stream, this.id, securityHandler, enableObjectCompression);
         }
 
         // creates defaults and initializes class members.
@@ -368,24 +368,24 @@ namespace Mivoza.Pdf.Portfolios
             versionExtension.PdfVersion = PdfVersion.Version17;
             this.VersionExtension = versionExtension;
             // Viewers open the attachments panel, and /Perms is dropped from the catalog.
-            file.ReplaceDatabase[PdfNames.PageMode] = PdfNames.UseAttachments;
-            file.ReplaceDatabase[PdfNames.Perms] = null;
+            file.Catalog[PdfNames.PageMode] = PdfNames.UseAttachments;
+            file.Catalog[PdfNames.Perms] = null;
             // The page tree must exist before collection loading; ToggleDrive is then cleared, so
             // pages are not loaded as a list.
             this.CreateDefaultPageTree();
             this.LoadCollection();
-            this.pdfFile.ToggleDrive = null;
+            this.pdfFile.Parser = null;
         }
 
         private void CreateDefaultPageTree()
         {
-            var pages = this.pdfFile.ReplaceDatabase[PdfNames.Pages] as PdfCosDictionary;
+            var pages = this.pdfFile.Catalog[PdfNames.Pages] as PdfCosDictionary;
 
             if (pages == null)
             {
                 pages = new PdfCosDictionaryContainer();
                 pages[PdfNames.Type] = PdfNames.Pages;
-                this.pdfFile.ReplaceDatabase[PdfNames.Pages] = pages;
+                this.pdfFile.Catalog[PdfNames.Pages] = pages;
             }
 
             int count = pages.GetIntValue("/Count", 0);
@@ -408,8 +408,8 @@ namespace Mivoza.Pdf.Portfolios
 
         private void LoadCollection()
         {
-            this.items = new PdfPortfolioItemCollection(this.pdfFile.ReplaceDatabase);
-            var collection = this.pdfFile.ReplaceDatabase[PdfNames.Collection] as PdfCosDictionary;
+            this.items = new PdfPortfolioItemCollection(this.pdfFile.Catalog);
+            var collection = this.pdfFile.Catalog[PdfNames.Collection] as PdfCosDictionary;
 
             if (collection != null)
             {
@@ -466,7 +466,7 @@ namespace Mivoza.Pdf.Portfolios
                 // the catalog at once.
                 this.collectionSettings = new PortfolioCollection();
                 this.collectionSettings.DisplayMode = PdfPortfolioDisplayMode.Details;
-                this.pdfFile.ReplaceDatabase[PdfNames.Collection] = this.collectionSettings.Dictionary;
+                this.pdfFile.Catalog[PdfNames.Collection] = this.collectionSettings.Dictionary;
             }
         }
     }
