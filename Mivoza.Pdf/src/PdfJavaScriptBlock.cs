@@ -89,7 +89,7 @@ namespace Mivoza.Pdf
             get {
                 string sourceCode = "";
                 PdfCosStream cosStream = actionDictionary[PdfNames.JS] as PdfCosStream;
-                byte[] fileData = (cosStream.DecodedStream as PdfBlockStream).CleanStub();
+                byte[] fileData = (cosStream.DecodedStream as PdfBlockStream).ToArray();
                 sourceCode = PdfStrings.DecodeTextString(fileData, 0, fileData.Length);
                 return sourceCode;
             }

@@ -164,7 +164,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                byte[] a = (this.metadataStream.DecodedStream as PdfBlockStream).CleanStub();
+                byte[] a = (this.metadataStream.DecodedStream as PdfBlockStream).ToArray();
                 string b = Encoding.UTF8.GetString(a, 0, a.Length);
                 return b;
             }

@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Actions
                 }
                 // The getter assumes the decoded stream is a PdfBlockStream. Another stream type
                 // would make the cast throw.
-                byte[] streamBytes = ((PdfBlockStream)streamObject.DecodedStream).CleanStub();
+                byte[] streamBytes = ((PdfBlockStream)streamObject.DecodedStream).ToArray();
                 return PdfStrings.DecodeTextString(streamBytes, 0, streamBytes.Length);
             }
             set

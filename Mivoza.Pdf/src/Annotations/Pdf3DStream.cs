@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// Assumes the dictionary is a stream whose decoded data is a block stream; any
 				// other object fails here.
-				return ((activeValues as PdfCosStream).DecodedStream as PdfBlockStream).CleanStub();
+				return ((activeValues as PdfCosStream).DecodedStream as PdfBlockStream).ToArray();
 			}
 			set
 			{

@@ -384,7 +384,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfBlockStream soundStream = sound.DecodedStream as PdfBlockStream;
-                return soundStream.CleanStub();
+                return soundStream.ToArray();
             }
 
             set

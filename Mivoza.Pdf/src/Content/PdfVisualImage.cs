@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Content
 		/// Gets or sets image content stream.
 		/// </summary>
 		/// 
-		internal PdfCosStream CleanStub
+		internal PdfCosStream ImageXObject
 		{
 			get
 			{

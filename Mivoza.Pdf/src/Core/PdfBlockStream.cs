@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Core
         /// <summary>
         /// Returns a copy of the data.
         /// </summary>
-        internal byte[] CleanStub()
+        internal byte[] ToArray()
         {
             byte[] data = new byte[this.length];
             Buffer.BlockCopy(this.buffer, 0, data, 0, (int)this.length);
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Core
         /// <summary>
         /// Copies the data into the start of target, which must be at least Length bytes long.
         /// </summary>
-        internal void LoadSolution(byte[] target)
+        internal void CopyDataTo(byte[] target)
         {
             Buffer.BlockCopy(this.buffer, 0, target, 0, (int)this.length);
         }
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Core
         /// The data as a list of blocks that can be read and changed in place. The stream keeps
         /// its data in one block, which is cut to the data length here.
         /// </summary>
-        internal List<byte[]> OpenDialog
+        internal List<byte[]> Blocks
         {
             get
             {

@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// values must hold at least one entry; Gray validates its range.
 		/// </summary>
-		internal override PdfColor CleanStub(double[] values)
+		internal override PdfColor CreateColor(double[] values)
 		{
 			PdfCalGrayColor color = new PdfCalGrayColor(this);
 			color.Gray = values[0];

@@ -326,7 +326,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Throws ArgumentOutOfRangeException if any value is outside 0..1.
 		/// </summary>
-		internal override PdfColor CleanStub(double[] values)
+		internal override PdfColor CreateColor(double[] values)
 		{
 			PdfCalRgbColor color = new PdfCalRgbColor(this);
 			color.Red = values[0];

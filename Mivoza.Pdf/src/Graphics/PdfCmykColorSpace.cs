@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Graphics
 			result[resultOffset + 3] = color[colorOffset + 3];
 		}
 
-		internal override PdfColor CleanStub(double[] values)
+		internal override PdfColor CreateColor(double[] values)
 		{
 			// Goes through the constructor, which does not range-check the values.
 			PdfCmykColor color = new PdfCmykColor(values[0], values[1], values[2], values[3]);

@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 		}
 
-		internal virtual PdfColor CleanStub(double[] components)
+		internal virtual PdfColor CreateColor(double[] components)
 		{
 			return null;
 		}

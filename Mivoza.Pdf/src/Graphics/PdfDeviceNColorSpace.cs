@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Graphics
 			this.activePath.OpenDialog(output, 0, activeGenerator, nameCollection);
 		}
 
-		internal override PdfColor CleanStub(double[] activeValues)
+		internal override PdfColor CreateColor(double[] activeValues)
 		{
 			PdfDeviceNColor color = new PdfDeviceNColor(this);
 

@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Graphics
 			activeGenerator[nameCollection] = activeValues[lastUri];
 		}
 
-		internal override PdfColor CleanStub(double[] activeValues)
+		internal override PdfColor CreateColor(double[] activeValues)
 		{
             // A null or empty array gives a gray of 0.0.
             if (activeValues == null || activeValues.Length == 0)

@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Graphics
 			this.alternate.OpenDialog(activeValues, lastUri, activeGenerator, nameCollection);
 		}
 
-		internal override PdfColor CleanStub(double[] activeValues)
+		internal override PdfColor CreateColor(double[] activeValues)
 		{
 			PdfIccColor color = new PdfIccColor(this);
 

@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Graphics
 				if (profileStream != null)
 				{
 					// A stream table is returned decoded, so filters are already applied.
-					colorTable = ((PdfBlockStream)profileStream.DecodedStream).CleanStub();
+					colorTable = ((PdfBlockStream)profileStream.DecodedStream).ToArray();
 				}
 				else 
 				{
@@ -432,7 +432,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override PdfColor CleanStub(double[] activeValues)
+		internal override PdfColor CreateColor(double[] activeValues)
 		{
 			PdfIndexedColor color = new PdfIndexedColor(this);
 

@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Expects at least three values, in the order L, a*, b*.
         /// </summary>
-        internal override PdfColor CleanStub(double[] values)
+        internal override PdfColor CreateColor(double[] values)
         {
             PdfLabColor lab = new PdfLabColor(this);
             lab.L = values[0];

@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Graphics
             destination[destinationOffset + 2] = sourceValues[sourceOffset + 2];
         }
 
-        internal override PdfColor CleanStub(double[] values)
+        internal override PdfColor CreateColor(double[] values)
         {
             // Any array that is not exactly three values long, including null, yields a default
             // color with all components zero.

@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.Graphics
             alternateColorSpace.OpenDialog(alternateValues, 0, destination, destinationOffset);
         }
 
-        internal override PdfColor CleanStub(double[] values)
+        internal override PdfColor CreateColor(double[] values)
         {
             PdfSeparationColor separationColor = new PdfSeparationColor(this);
             // Only the first value is used as the tint, so the array must hold at least one value.

@@ -389,8 +389,8 @@ namespace Mivoza.Pdf.Graphics
 					// Colours are rebuilt from the exponential function's C0 and C1 only; with any
 					// other function type, or no ColorSpace entry, StartColor and EndColor stay
 					// null.
-					this.startColor = ColorSpace.CleanStub(function.C0);
-					this.endColor = ColorSpace.CleanStub(function.C1);
+					this.startColor = ColorSpace.CreateColor(function.C0);
+					this.endColor = ColorSpace.CreateColor(function.C1);
 				}
 			}
 		}
@@ -940,8 +940,8 @@ namespace Mivoza.Pdf.Graphics
 					// Colours are rebuilt from the exponential function's C0 and C1 only; with any
 					// other function type, or no ColorSpace entry, StartColor and EndColor stay
 					// null.
-					this.startColor = ColorSpace.CleanStub(function.C0);
-					this.endColor = ColorSpace.CleanStub(function.C1);
+					this.startColor = ColorSpace.CreateColor(function.C0);
+					this.endColor = ColorSpace.CreateColor(function.C1);
 				}
 			}
 		}

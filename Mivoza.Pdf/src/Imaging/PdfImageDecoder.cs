@@ -99,8 +99,8 @@ namespace Mivoza.Pdf.Imaging
 
                 if (imageFormat == PdfVisualImageFormat.Raw && decodedImageData != null)
                 {
-                    if (decodedImageData.OpenDialog ==
-                        (imageObject.InternalStream as PdfBlockStream).OpenDialog)
+                    if (decodedImageData.Blocks ==
+                        (imageObject.InternalStream as PdfBlockStream).Blocks)
                     {
                         // hack to avoid overriding original image data
                         PdfBlockStream temp = new PdfBlockStream();
@@ -119,11 +119,11 @@ namespace Mivoza.Pdf.Imaging
 
                     if (isImageMask)
                     {
-                        for (int i = 0; i < decodedImageData.OpenDialog.Count; i++)
+                        for (int i = 0; i < decodedImageData.Blocks.Count; i++)
                         {
-                            for (int j = 0; j < decodedImageData.OpenDialog[i].Length; j++)
+                            for (int j = 0; j < decodedImageData.Blocks[i].Length; j++)
                             {
-                                decodedImageData.OpenDialog[i][j] = (byte)~decodedImageData.OpenDialog[i][j];
+                                decodedImageData.Blocks[i][j] = (byte)~decodedImageData.Blocks[i][j];
                             }
                         }
                     }
@@ -141,22 +141,22 @@ namespace Mivoza.Pdf.Imaging
 
             PdfVisualImage image = new PdfVisualImage();
 
-            image.CleanStub = imageObject;
+            image.ImageXObject = imageObject;
 
             image.ImageFormat = imageFormat;
 
             if (decodedImageData != null)
             {
                 bool useBuffer = context != null && context.UseBuffer;
-                byte[] buffer = useBuffer ? context.Buffer : decodedImageData.CleanStub();
+                byte[] buffer = useBuffer ? context.Buffer : decodedImageData.ToArray();
                 if (buffer.Length < decodedImageData.Length)
                 {
-                    buffer = decodedImageData.CleanStub();
+                    buffer = decodedImageData.ToArray();
                     context.Buffer = buffer;
                 }
                 else if (useBuffer)
                 {
-                    decodedImageData.LoadSolution(buffer);
+                    decodedImageData.CopyDataTo(buffer);
                 }
                 image.ImageStream = new PdfMemoryStream(buffer);
             }
@@ -441,12 +441,12 @@ namespace Mivoza.Pdf.Imaging
 
             if (min2 != 0 || max2 != max * 256)
             {
-                for (int i = 0; i < imageStream.OpenDialog.Count; i++)
+                for (int i = 0; i < imageStream.Blocks.Count; i++)
                 {
-                    for (int j = 0; j < imageStream.OpenDialog[i].Length; j++)
+                    for (int j = 0; j < imageStream.Blocks[i].Length; j++)
                     {
-                        imageStream.OpenDialog[i][j] =
-                            (byte)((offset + ((imageStream.OpenDialog[i][j] << 8) * shift >> 8)) >> 8);
+                        imageStream.Blocks[i][j] =
+                            (byte)((offset + ((imageStream.Blocks[i][j] << 8) * shift >> 8)) >> 8);
                     }
                 }
             }

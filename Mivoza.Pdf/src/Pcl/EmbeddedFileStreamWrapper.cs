@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Pcl {
             get {
                 // The getter assumes the decoded stream is a PdfBlockStream; any other type makes
                 // the cast return null.
-                byte[] data = (stream.DecodedStream as PdfBlockStream).CleanStub();
+                byte[] data = (stream.DecodedStream as PdfBlockStream).ToArray();
                 return data;
             }
             set {

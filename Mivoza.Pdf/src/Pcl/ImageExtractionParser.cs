@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Pcl
                             if (cs != null)
                                 image.ColorSpace = PdfColorSpace.CreateFromCosColorSpace(cs);
                             image.IsImageMask = xobject.GetKeyValueAsBool(PdfNames.ImageMask, false);
-                            image.CleanStub = xobject;
+                            image.ImageXObject = xobject;
                         }
                         image.ImageID = xobjectName.Value;
                         // An image fills the unit square in user space. Mapping its four corners

@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.Pcl
 						alpha = new PdfBlockStream();
 
 						// convert indexed alpha to plain gray alpha
-						byte[] alphaIndexTable = _transparency.CleanStub();
+						byte[] alphaIndexTable = _transparency.ToArray();
 
 						int rowBytes = (_width * _bitsPerComponent + 7) / 8;
 						byte[] row = new byte[rowBytes];

@@ -707,11 +707,11 @@ namespace Mivoza.Pdf.Pcl
                 {
                     if (state.FillColorSpace.Type == PdfColorSpaceType.Pattern)
                     {
-                        fragment.Brush = new PdfPatternBrush(state.FillColorSpace.CleanStub(state.FillColor) as PdfPatternColor);
+                        fragment.Brush = new PdfPatternBrush(state.FillColorSpace.CreateColor(state.FillColor) as PdfPatternColor);
                     }
                     else
                     {
-                        fragment.Brush = new PdfBrush(state.FillColorSpace.CleanStub(state.FillColor));
+                        fragment.Brush = new PdfBrush(state.FillColorSpace.CreateColor(state.FillColor));
                     }
                 }
             }
@@ -725,11 +725,11 @@ namespace Mivoza.Pdf.Pcl
                 {
                     if (state.StrokeColorSpace.Type == PdfColorSpaceType.Pattern)
                     {
-                        fragment.Pen = new PdfPatternPen(state.StrokeColorSpace.CleanStub(state.StrokeColor) as PdfPatternColor, state.LineWidth);
+                        fragment.Pen = new PdfPatternPen(state.StrokeColorSpace.CreateColor(state.StrokeColor) as PdfPatternColor, state.LineWidth);
                     }
                     else
                     {
-                        fragment.Pen = new PdfPen(state.StrokeColorSpace.CleanStub(state.StrokeColor), state.LineWidth);
+                        fragment.Pen = new PdfPen(state.StrokeColorSpace.CreateColor(state.StrokeColor), state.LineWidth);
                     }
                     fragment.Pen.LineCap = state.LineCap;
                     fragment.Pen.LineJoin = state.LineJoin;

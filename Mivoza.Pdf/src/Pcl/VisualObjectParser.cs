@@ -658,11 +658,11 @@ namespace Mivoza.Pdf.Pcl
             // value of any other type gives the pen a null colour.
             if (activeValues.StrokeColorSpace.Type == PdfColorSpaceType.Pattern)
             {
-                path.Pen = new PdfPatternPen((activeValues.StrokeColorSpace.CleanStub(activeValues.StrokeColor)) as PdfPatternColor, activeValues.LineWidth);
+                path.Pen = new PdfPatternPen((activeValues.StrokeColorSpace.CreateColor(activeValues.StrokeColor)) as PdfPatternColor, activeValues.LineWidth);
             }
             else
             {
-                path.Pen = new PdfPen(activeValues.StrokeColorSpace.CleanStub(activeValues.StrokeColor), activeValues.LineWidth);
+                path.Pen = new PdfPen(activeValues.StrokeColorSpace.CreateColor(activeValues.StrokeColor), activeValues.LineWidth);
             }
 
             // Cap, join, dash pattern and phase are copied onto the pen as they stand when the
@@ -738,11 +738,11 @@ namespace Mivoza.Pdf.Pcl
             path.FillMode = op == PdfContentStreamOperatorType.FillOddEven ? PdfFillMode.Alternate : PdfFillMode.Winding;
             if (activeValues.FillColorSpace.Type == PdfColorSpaceType.Pattern)
             {
-                path.Brush = new PdfPatternBrush((activeValues.FillColorSpace.CleanStub(activeValues.FillColor)) as PdfPatternColor);
+                path.Brush = new PdfPatternBrush((activeValues.FillColorSpace.CreateColor(activeValues.FillColor)) as PdfPatternColor);
             }
             else
             {
-                path.Brush = new PdfBrush(activeValues.FillColorSpace.CleanStub(activeValues.FillColor));
+                path.Brush = new PdfBrush(activeValues.FillColorSpace.CreateColor(activeValues.FillColor));
             }
 
             path.CTM = new PdfMatrix(activeValues.CTM);
@@ -773,11 +773,11 @@ namespace Mivoza.Pdf.Pcl
             SetPathPen(activeValues, path);
             if (activeValues.FillColorSpace.Type == PdfColorSpaceType.Pattern)
             {
-                path.Brush = new PdfPatternBrush((activeValues.FillColorSpace.CleanStub(activeValues.FillColor)) as PdfPatternColor);
+                path.Brush = new PdfPatternBrush((activeValues.FillColorSpace.CreateColor(activeValues.FillColor)) as PdfPatternColor);
             }
             else
             {
-                path.Brush = new PdfBrush(activeValues.FillColorSpace.CleanStub(activeValues.FillColor));
+                path.Brush = new PdfBrush(activeValues.FillColorSpace.CreateColor(activeValues.FillColor));
             }
 
             path.CTM = new PdfMatrix(activeValues.CTM);

@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Transforms
                 pdfCosObject = ReplaceDatabase(activeValues);
             }else if (activeValues.ColorSpace.Type == PdfColorSpaceType.CalGray)
             {
-                pdfCosObject = new PdfCosStream(activeValues.CleanStub.Items);
+                pdfCosObject = new PdfCosStream(activeValues.ImageXObject.Items);
 
                 pdfCosObject[PdfNames.Filter] = PdfNames.FlateDecode;
                 pdfCosObject[PdfNames.ColorSpace] = PdfNames.DeviceGray;
@@ -190,7 +190,7 @@ namespace Mivoza.Pdf.Transforms
             // The buffer is rewound so that compression reads it from the start.
             encodethis.Position = 0;
 
-            PdfCosStream grayObject = new PdfCosStream(activeValues.CleanStub.Items);
+            PdfCosStream grayObject = new PdfCosStream(activeValues.ImageXObject.Items);
             grayObject[PdfNames.Filter] = PdfNames.FlateDecode;
             grayObject[PdfNames.ColorSpace] = PdfNames.DeviceGray;
             // Output is always 8 bits per sample, even when the source used 4.
@@ -227,7 +227,7 @@ namespace Mivoza.Pdf.Transforms
             grayScale.ColorCount = grayTable.Length;
             grayScale.ColorTable = grayTable;
 
-            PdfCosStream pdfObjet = new PdfCosStream(activeValues.CleanStub.Items);
+            PdfCosStream pdfObjet = new PdfCosStream(activeValues.ImageXObject.Items);
             pdfObjet[PdfNames.Filter] = PdfNames.FlateDecode;
             
             pdfObjet[PdfNames.ColorSpace] = grayScale.ColorSpaceObject;
@@ -275,7 +275,7 @@ namespace Mivoza.Pdf.Transforms
 
             encodethis.Position = 0;
 
-            PdfCosStream grayObject = new PdfCosStream(activeValues.CleanStub.Items);
+            PdfCosStream grayObject = new PdfCosStream(activeValues.ImageXObject.Items);
             grayObject[PdfNames.Filter] = PdfNames.FlateDecode;
             grayObject[PdfNames.ColorSpace] = PdfNames.DeviceGray;
             grayObject[PdfNames.BitsPerComponent] = new PdfCosNumber(8);

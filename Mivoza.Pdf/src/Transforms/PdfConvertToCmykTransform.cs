@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.Transforms
 					imageStream.InternalStream = new PdfBlockStream();
 					imageStream.InternalStream.Write(imageDataOperator.ImageData, 0, imageDataOperator.ImageData.Length);
 					PdfCosStream cmykImage = ConvertImageToCmyk(imageStream, imageColorSpace, false);
-					imageDataOperator.ImageData = (cmykImage.DecodedStream as PdfBlockStream).CleanStub();
+					imageDataOperator.ImageData = (cmykImage.DecodedStream as PdfBlockStream).ToArray();
 					imageDataOperator.ImageDictionary[PdfNames.ColorSpace] = cmykImage[PdfNames.ColorSpace];
 					imageDataOperator.ImageDictionary[PdfNames.BitsPerComponent] = cmykImage[PdfNames.BitsPerComponent];
 					imageDataOperator.ImageDictionary[PdfNames.Filter] = null;

@@ -251,7 +251,7 @@ namespace Mivoza.Pdf.Transforms
                     cosXObject.InternalStream = new PdfBlockStream();
                     cosXObject.InternalStream.Write(beginImageDataOp.ImageData, 0, beginImageDataOp.ImageData.Length);
                     newStream = ConvertImageToGray(cosXObject, colorSpace, false);
-                    beginImageDataOp.ImageData = (newStream.DecodedStream as PdfBlockStream).CleanStub();
+                    beginImageDataOp.ImageData = (newStream.DecodedStream as PdfBlockStream).ToArray();
                     // For Indexed images the converted stream's ColorSpace is the original indexed
                     // space, now with a grey base.
                     beginImageDataOp.ImageDictionary[PdfNames.ColorSpace] = newStream[PdfNames.ColorSpace];

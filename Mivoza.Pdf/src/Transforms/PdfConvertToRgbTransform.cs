@@ -295,7 +295,7 @@ namespace Mivoza.Pdf.Transforms
 
 					PdfCosStream newImageStream = ConvertImageToRgb(imageStream, colorSpace, false);
 
-					op.ImageData = (newImageStream.DecodedStream as PdfBlockStream).CleanStub();
+					op.ImageData = (newImageStream.DecodedStream as PdfBlockStream).ToArray();
 
 					// The data is decoded, so no filter is left.
 					op.ImageDictionary[PdfNames.Filter] = null;

@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.Core.Cos
 					return null;
 				}
 				// Throws unless the internal stream is a PdfBlockStream.
-				return (this.currentUrl as PdfBlockStream).CleanStub();
+				return (this.currentUrl as PdfBlockStream).ToArray();
 			}
 			set
 			{
