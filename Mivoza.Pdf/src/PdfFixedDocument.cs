@@ -131,7 +131,7 @@ namespace Mivoza.Pdf
 
             // Outline destinations are resolved against the shifted named destinations before the
             // items are added to this document's Outline.
-            FreeXmlFile(this, pageIndex, outlines, namedDestinations);
+            OffsetOutlineDestinations(this, pageIndex, outlines, namedDestinations);
 
             for (int i = 0; i < outlines.Count; i++)
             {
@@ -374,7 +374,7 @@ namespace Mivoza.Pdf
         /// link annotations. It then recurses into child items, so the whole tree is shifted by
         /// lastUri.
         /// </summary>
-        private void FreeXmlFile(PdfFixedDocument activeValues, int lastUri, PdfOutlineItemCollection activeGenerator, PdfNamedDestinationCollection nameCollection)
+        private void OffsetOutlineDestinations(PdfFixedDocument activeValues, int lastUri, PdfOutlineItemCollection activeGenerator, PdfNamedDestinationCollection nameCollection)
         {
             for (int i = 0; i < activeGenerator.Count; i++)
             {
@@ -444,7 +444,7 @@ namespace Mivoza.Pdf
 
                 if (activeGenerator[i].Items.Count > 0)
                 {
-                    FreeXmlFile(activeValues, lastUri, activeGenerator[i].Items, nameCollection);
+                    OffsetOutlineDestinations(activeValues, lastUri, activeGenerator[i].Items, nameCollection);
                 }
             }
         }
@@ -760,7 +760,7 @@ namespace Mivoza.Pdf
 
                 // The before-close script is stored under /WC in the catalog's additional actions.
                 // Null removes it.
-                DisableToolbar(PdfNames.WC, namesID);
+                SetAdditionalAction(PdfNames.WC, namesID);
             }
         }
 
@@ -771,7 +771,7 @@ namespace Mivoza.Pdf
             {
                 childReason = value;
 
-                DisableToolbar(PdfNames.WS, childReason);
+                SetAdditionalAction(PdfNames.WS, childReason);
             }
         }
 
@@ -782,7 +782,7 @@ namespace Mivoza.Pdf
             {
                 urlCount = value;
 
-                DisableToolbar(PdfNames.DS, urlCount);
+                SetAdditionalAction(PdfNames.DS, urlCount);
             }
         }
 
@@ -793,7 +793,7 @@ namespace Mivoza.Pdf
             {
                 sessionCollection = value;
 
-                DisableToolbar(PdfNames.WP, sessionCollection);
+                SetAdditionalAction(PdfNames.WP, sessionCollection);
             }
         }
 
@@ -804,7 +804,7 @@ namespace Mivoza.Pdf
             {
                 managerToken = value;
 
-                DisableToolbar(PdfNames.DP, managerToken);
+                SetAdditionalAction(PdfNames.DP, managerToken);
             }
         }
 
@@ -949,7 +949,7 @@ namespace Mivoza.Pdf
         /// the first set. It is dropped from the catalog once its last entry is removed, so an
         /// empty /AA is never left behind.
         /// </summary>
-        private void DisableToolbar(PdfCosName activeValues, PdfAction lastUri)
+        private void SetAdditionalAction(PdfCosName activeValues, PdfAction lastUri)
         {
             if (lastUri != null)
             {
@@ -1491,23 +1491,23 @@ namespace Mivoza.Pdf
 
             if (features.EnableDocumentNamedDestinations)
             {
-                RebuildEmulator();
+                LoadNamedDestinations();
             }
 
             if (features.EnableDocumentJavaScriptFragments)
             {
-                ToggleAssembly();
+                LoadJavaScriptBlocks();
             }
 
-            OpenProcess();
+            LoadPageLabels();
 
-            QuoteVector();
+            LoadActions();
 
-            GenerateProcess();
+            LoadOutputIntents();
 
-            FormatDeployment();
+            LoadOptionalContentProperties();
 
-            OrderQueue();
+            LoadDocumentProperties();
 
             PdfCosDictionary dssCosDic = pdfFile.Catalog[PdfNames.DSS] as PdfCosDictionary;
 
@@ -1741,7 +1741,7 @@ namespace Mivoza.Pdf
             reasonInitialized.SelectConfig();
         }
 
-        private void QuoteVector()
+        private void LoadActions()
         {
             PdfCosDictionary openActionCosDic = DisablePciture.Catalog[PdfNames.OpenAction] as PdfCosDictionary;
 
@@ -1792,7 +1792,7 @@ namespace Mivoza.Pdf
             }
         }
 
-        private void OrderQueue()
+        private void LoadDocumentProperties()
         {
             if (DisablePciture.Info != null)
             {
@@ -1813,12 +1813,12 @@ namespace Mivoza.Pdf
             }
         }
 
-        private void ToggleAssembly()
+        private void LoadJavaScriptBlocks()
         {
             urlList = new PdfJavaScriptBlockCollection(pdfFile.Catalog);
         }
 
-        private void RebuildEmulator()
+        private void LoadNamedDestinations()
         {
             urlHeader = new PdfNamedDestinationCollection(pdfFile.Catalog, false);
 
@@ -1854,7 +1854,7 @@ namespace Mivoza.Pdf
             previousKeywords = new PdfDocumentFileAttachmentCollection(pdfFile.Catalog);
         }
 
-        private void GenerateProcess()
+        private void LoadOutputIntents()
         {
             PdfCosArray outputIntentsCosArray = DisablePciture.Catalog[PdfNames.OutputIntents] as PdfCosArray;
 
@@ -1864,7 +1864,7 @@ namespace Mivoza.Pdf
             }
         }
 
-        private void FormatDeployment()
+        private void LoadOptionalContentProperties()
         {
             PdfCosDictionary ocProperitiesCosDic = pdfFile.Catalog[PdfNames.OCProperties] as PdfCosDictionary;
 
@@ -1919,7 +1919,7 @@ namespace Mivoza.Pdf
             }
         }
 
-        private void OpenProcess()
+        private void LoadPageLabels()
         {
             filterInitialized = new PdfPageLabelingRangeCollection(pdfFile.Catalog);
         }

@@ -193,7 +193,7 @@ namespace Mivoza.Pdf.Content
 						{
 							this.operatorStartIndex = this.operatorEndIndex;
 							this.operatorEndIndex = stream.Position;
-							PdfContentStreamOperatorType operatorType1 = PdfContentStreamOperator.CopyNetwork(workBuffer, num1);
+							PdfContentStreamOperatorType operatorType1 = PdfContentStreamOperator.ParseBytes(workBuffer, num1);
 							this.HandleOperator(operatorType1, nameCollection, this.activeGenerator);
 							this.activeGenerator.Clear();
 							nameCollection[0] = 0;

@@ -498,7 +498,7 @@ namespace Mivoza.Pdf.Forms
         /// annotation types. -1 when there is no page. If this widget is not in the page's list,
         /// the result is the widget count minus one.
         /// </summary>
-        internal int ConnectPath
+        internal int PageWidgetIndex
         {
             get
             {
@@ -523,7 +523,7 @@ namespace Mivoza.Pdf.Forms
                 // Negative targets are treated as 0, the first widget position.
                 if (value < 0) value = 0;
 
-                int index = ConnectPath;
+                int index = PageWidgetIndex;
                 if (index != value && page != null)
                 {
                     // n is the number of widgets still to step past. movedIndex counts every

@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Forms
         private PdfAnnotationAppearance _downAppearance;
 
         /// <summary>
-        /// Icon drawn by CheckPlugin and stored under /I in the /MK dictionary.
+        /// Icon drawn by DrawButtonAppearance and stored under /I in the /MK dictionary.
         /// </summary>
         private PdfFormXObject _icon;
 
@@ -445,14 +445,14 @@ namespace Mivoza.Pdf.Forms
 
             this.appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 
-            CheckPlugin(appearance, "/N");
+            DrawButtonAppearance(appearance, "/N");
         }
 
         /// <summary>
         /// Draws the background, border, icon and caption into the given appearance and then closes
         /// its graphics. The state "/D" asks RebuildEmulator for the pressed border.
         /// </summary>
-        private void CheckPlugin(PdfAnnotationAppearance appearance, string appearanceState)
+        private void DrawButtonAppearance(PdfAnnotationAppearance appearance, string appearanceState)
         {
             double width = appearance.Width;
             double height = appearance.Height;

@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			s_OpCodes[PdfContentStreamOperatorType.EndCompatibilitySection] = "EX";
 			s_OpCodes[PdfContentStreamOperatorType.FillNonZero] = "f";
 			// FillNonZero2 maps to the upper-case "F" code, while FillNonZero maps to "f". Parse
-			// and CopyNetwork return different enum values for the two.
+			// and ParseBytes return different enum values for the two.
 			s_OpCodes[PdfContentStreamOperatorType.FillNonZero2] = "F";
 			s_OpCodes[PdfContentStreamOperatorType.FillOddEven] = "f*";
 			s_OpCodes[PdfContentStreamOperatorType.SetGrayFill] = "g";
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// <param name="content">A byte array representing the opcode.</param>
 		/// <param name="count">The number of bytes to process.</param>
 		/// <returns>PdfContentStreamOperatorType constant equivalent to the opcode.</returns>
-		internal static PdfContentStreamOperatorType CopyNetwork(byte[] content, int count)
+		internal static PdfContentStreamOperatorType ParseBytes(byte[] content, int count)
 		{
 			// This packs bytes the same way as Parse, so the two give equal values for equal ASCII
 			// text. Only the first count bytes of content are read.
