@@ -39,7 +39,7 @@ namespace Mivoza.Pdf
 
 		#region Properties
 
-		internal PdfFile DisablePciture
+		internal PdfFile File
 		{
 			get
 			{

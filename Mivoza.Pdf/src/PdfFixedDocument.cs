@@ -462,7 +462,7 @@ namespace Mivoza.Pdf
 
                 // A Version entry in the catalog takes precedence over the file header version.
                 // The header value has no leading slash, so one is added before it is compared.
-                string name = DisablePciture.Catalog.GetKeyValueAsString(PdfNames.Version, "");
+                string name = File.Catalog.GetKeyValueAsString(PdfNames.Version, "");
 
                 if (name == "")
                 {
@@ -582,7 +582,7 @@ namespace Mivoza.Pdf
 
                         break;
                 }
-                DisablePciture.Catalog[PdfNames.Version] = new PdfCosName(name);
+                File.Catalog[PdfNames.Version] = new PdfCosName(name);
             }
         }
 
@@ -598,13 +598,13 @@ namespace Mivoza.Pdf
 
                     if (parentGenerator != null)
                     {
-                        PdfCosDictionary extDic = DisablePciture.Catalog[PdfNames.Extensions] as PdfCosDictionary;
+                        PdfCosDictionary extDic = File.Catalog[PdfNames.Extensions] as PdfCosDictionary;
 
                         if (extDic == null)
                         {
                             extDic = new PdfCosDictionary();
 
-                            DisablePciture.Catalog[PdfNames.Extensions] = extDic;
+                            File.Catalog[PdfNames.Extensions] = extDic;
                         }
 
                         PdfCosDictionary developerExtDic = extDic[parentGenerator.ExtensionDeveloperID] as PdfCosDictionary;
@@ -626,7 +626,7 @@ namespace Mivoza.Pdf
                     {
                         // Clearing the property removes only the ADBE level and base version. The
                         // Extensions dictionary and any other developers' entries are kept.
-                        PdfCosDictionary extDic = DisablePciture.Catalog[PdfNames.Extensions] as PdfCosDictionary;
+                        PdfCosDictionary extDic = File.Catalog[PdfNames.Extensions] as PdfCosDictionary;
 
                         if (extDic != null)
                         {
@@ -742,11 +742,11 @@ namespace Mivoza.Pdf
 
                 if (outputDisposed != null)
                 {
-                    DisablePciture.Catalog[PdfNames.OpenAction] = outputDisposed.CosAction;
+                    File.Catalog[PdfNames.OpenAction] = outputDisposed.CosAction;
                 }
                 else
                 {
-                    DisablePciture.Catalog[PdfNames.OpenAction] = null;
+                    File.Catalog[PdfNames.OpenAction] = null;
                 }
             }
         }
@@ -820,14 +820,14 @@ namespace Mivoza.Pdf
                     {
                         // The document information dictionary is held by DisablePciture, not by
                         // the catalog.
-                        DisablePciture.Info = childData.SplitPage;
+                        File.Info = childData.SplitPage;
                     }
                     else
                     {
-                        DisablePciture.Info = null;
+                        File.Info = null;
                         // Clearing the document information also removes the catalog's /Metadata
                         // stream.
-                        DisablePciture.Catalog[PdfNames.Metadata] = null;
+                        File.Catalog[PdfNames.Metadata] = null;
                     }
                 }
             }
@@ -843,11 +843,11 @@ namespace Mivoza.Pdf
                     firstContainer = value;
                     if (firstContainer != null)
                     {
-                        DisablePciture.Catalog[PdfNames.ViewerPreferences] = firstContainer.CosDictionary;
+                        File.Catalog[PdfNames.ViewerPreferences] = firstContainer.CosDictionary;
                     }
                     else
                     {
-                        DisablePciture.Catalog[PdfNames.ViewerPreferences] = null;
+                        File.Catalog[PdfNames.ViewerPreferences] = null;
                     }
                 }
             }
@@ -859,7 +859,7 @@ namespace Mivoza.Pdf
             {
                 PdfDisplayMode pdfDisplayMode = PdfDisplayMode.UseNone;
 
-                string name = DisablePciture.Catalog.GetKeyValueAsString(PdfNames.PageMode, "/UseNone");
+                string name = File.Catalog.GetKeyValueAsString(PdfNames.PageMode, "/UseNone");
 
                 if (name == "/UseNone")
                 {
@@ -894,7 +894,7 @@ namespace Mivoza.Pdf
                 // current one.
                 if (DisplayMode != value)
                 {
-                    DisablePciture.Catalog[PdfNames.PageMode] = new PdfCosName("/" + value.ToString());
+                    File.Catalog[PdfNames.PageMode] = new PdfCosName("/" + value.ToString());
                 }
             }
         }
@@ -906,7 +906,7 @@ namespace Mivoza.Pdf
                 PdfPageLayout layout = PdfPageLayout.SinglePage;
 
                 // An unknown or missing /PageLayout is read as SinglePage.
-                string name = DisablePciture.Catalog.GetStringValue("/PageLayout", "/SinglePage");
+                string name = File.Catalog.GetStringValue("/PageLayout", "/SinglePage");
 
                 if (name == "/SinglePage")
                 {
@@ -939,7 +939,7 @@ namespace Mivoza.Pdf
                 // The value is written only on change, as "/" plus the enum member name.
                 if (PageLayout != value)
                 {
-                    DisablePciture.Catalog[PdfNames.PageLayout] = new PdfCosName("/" + value.ToString());
+                    File.Catalog[PdfNames.PageLayout] = new PdfCosName("/" + value.ToString());
                 }
             }
         }
@@ -953,20 +953,20 @@ namespace Mivoza.Pdf
         {
             if (lastUri != null)
             {
-                PdfCosDictionary additionalActionsCosDic = DisablePciture.Catalog[PdfNames.AA] as PdfCosDictionary;
+                PdfCosDictionary additionalActionsCosDic = File.Catalog[PdfNames.AA] as PdfCosDictionary;
 
                 if (additionalActionsCosDic == null)
                 {
                     additionalActionsCosDic = new PdfCosDictionary();
 
-                    DisablePciture.Catalog[PdfNames.AA] = additionalActionsCosDic;
+                    File.Catalog[PdfNames.AA] = additionalActionsCosDic;
                 }
 
                 additionalActionsCosDic[activeValues] = lastUri.CosAction;
             }
             else
             {
-                PdfCosDictionary additionalActionsCosDic = DisablePciture.Catalog[PdfNames.AA] as PdfCosDictionary;
+                PdfCosDictionary additionalActionsCosDic = File.Catalog[PdfNames.AA] as PdfCosDictionary;
 
                 if (additionalActionsCosDic != null)
                 {
@@ -974,7 +974,7 @@ namespace Mivoza.Pdf
 
                     if (additionalActionsCosDic.Count == 0)
                     {
-                        DisablePciture.Catalog[PdfNames.AA] = null;
+                        File.Catalog[PdfNames.AA] = null;
                     }
                 }
             }
@@ -1104,13 +1104,13 @@ namespace Mivoza.Pdf
         {
             if (previousKeywords != null && previousKeywords.Count > 0)
             {
-                PdfCosDictionary namesCosDic = DisablePciture.Catalog[PdfNames.Names] as PdfCosDictionary;
+                PdfCosDictionary namesCosDic = File.Catalog[PdfNames.Names] as PdfCosDictionary;
 
                 if (namesCosDic == null)
                 {
                     namesCosDic = new PdfCosDictionary();
 
-                    DisablePciture.Catalog[PdfNames.Names] = namesCosDic;
+                    File.Catalog[PdfNames.Names] = namesCosDic;
                 }
 
                 PdfCosDictionary embeddedFilesCosDic = namesCosDic[PdfNames.EmbeddedFiles] as PdfCosDictionary;
@@ -1162,7 +1162,7 @@ namespace Mivoza.Pdf
             {
                 bool value = pdfFile.Catalog.IsModified;
 
-                DisablePciture.Catalog[PdfNames.PageLabels] = null;
+                File.Catalog[PdfNames.PageLabels] = null;
 
                 pdfFile.Catalog.IsModified = value;
             }
@@ -1546,7 +1546,7 @@ namespace Mivoza.Pdf
 
         private void HidePackage()
         {
-            PdfCosDictionary extDic = DisablePciture.Catalog[PdfNames.Extensions] as PdfCosDictionary;
+            PdfCosDictionary extDic = File.Catalog[PdfNames.Extensions] as PdfCosDictionary;
 
             if (extDic != null)
             {
@@ -1624,7 +1624,7 @@ namespace Mivoza.Pdf
             pathAvailable = new PdfOutlineItemCollection(null);
             // The outline root has no parent item and is attached to this document.
             pathAvailable.OrderDrive = this;
-            PdfCosDictionary outlinesCosDic = DisablePciture.Catalog[PdfNames.Outlines] as PdfCosDictionary;
+            PdfCosDictionary outlinesCosDic = File.Catalog[PdfNames.Outlines] as PdfCosDictionary;
 
             if (outlinesCosDic != null)
             {
@@ -1649,7 +1649,7 @@ namespace Mivoza.Pdf
 
                 outlinesCosDic.IsModified = false;
 
-                DisablePciture.Catalog[PdfNames.Outlines] = outlinesCosDic;
+                File.Catalog[PdfNames.Outlines] = outlinesCosDic;
             }
         }
 
@@ -1743,13 +1743,13 @@ namespace Mivoza.Pdf
 
         private void LoadActions()
         {
-            PdfCosDictionary openActionCosDic = DisablePciture.Catalog[PdfNames.OpenAction] as PdfCosDictionary;
+            PdfCosDictionary openActionCosDic = File.Catalog[PdfNames.OpenAction] as PdfCosDictionary;
 
             if (openActionCosDic != null)
             {
                 outputDisposed = PdfAction.CreateAction(openActionCosDic);
             }
-            PdfCosDictionary additionalActionsCosDic = DisablePciture.Catalog[PdfNames.AA] as PdfCosDictionary;
+            PdfCosDictionary additionalActionsCosDic = File.Catalog[PdfNames.AA] as PdfCosDictionary;
 
             if (additionalActionsCosDic != null)
             {
@@ -1794,18 +1794,18 @@ namespace Mivoza.Pdf
 
         private void LoadDocumentProperties()
         {
-            if (DisablePciture.Info != null)
+            if (File.Info != null)
             {
-                childData = new PdfDocumentInformation(DisablePciture.Info);
+                childData = new PdfDocumentInformation(File.Info);
             }
-            PdfCosDictionary viewerPreferencesCosDic = DisablePciture.Catalog[PdfNames.ViewerPreferences] as PdfCosDictionary;
+            PdfCosDictionary viewerPreferencesCosDic = File.Catalog[PdfNames.ViewerPreferences] as PdfCosDictionary;
 
             if (viewerPreferencesCosDic != null)
             {
                 firstContainer = new PdfViewerPreferences(viewerPreferencesCosDic);
             }
             // Only a stream is accepted as /Metadata, and any other object type is ignored.
-            PdfCosStream metadataStreamCosStream = DisablePciture.Catalog[PdfNames.Metadata] as PdfCosStream;
+            PdfCosStream metadataStreamCosStream = File.Catalog[PdfNames.Metadata] as PdfCosStream;
 
             if (metadataStreamCosStream != null)
             {
@@ -1856,7 +1856,7 @@ namespace Mivoza.Pdf
 
         private void LoadOutputIntents()
         {
-            PdfCosArray outputIntentsCosArray = DisablePciture.Catalog[PdfNames.OutputIntents] as PdfCosArray;
+            PdfCosArray outputIntentsCosArray = File.Catalog[PdfNames.OutputIntents] as PdfCosArray;
 
             if (outputIntentsCosArray != null)
             {

@@ -91,7 +91,7 @@ namespace Mivoza.Pdf
             // dictionary, which requires document to be set for a root collection.
             if (parent == null)
             {
-                PdfCosDictionary catalogOutlines = document.DisablePciture.Catalog[PdfNames.Outlines] as PdfCosDictionary;
+                PdfCosDictionary catalogOutlines = document.File.Catalog[PdfNames.Outlines] as PdfCosDictionary;
 
                 if (catalogOutlines != null)
                 {
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf
             }
             else
             {
-                cosDictionary = document.DisablePciture.Catalog[PdfNames.Outlines] as PdfCosDictionary;
+                cosDictionary = document.File.Catalog[PdfNames.Outlines] as PdfCosDictionary;
             }
 
             if (!suppressCountUpdate)
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf
             }
             else
             {
-                cosDictionary = document.DisablePciture.Catalog[PdfNames.Outlines] as PdfCosDictionary;
+                cosDictionary = document.File.Catalog[PdfNames.Outlines] as PdfCosDictionary;
             }
 
             if (index == 0)
@@ -248,7 +248,7 @@ namespace Mivoza.Pdf
             }
             else
             {
-                cosDictionary = document.DisablePciture.Catalog[PdfNames.Outlines] as PdfCosDictionary;
+                cosDictionary = document.File.Catalog[PdfNames.Outlines] as PdfCosDictionary;
             }
 
             cosDictionary[PdfNames.First] = null;
@@ -292,7 +292,7 @@ namespace Mivoza.Pdf
                 }
                 else
                 {
-                    cosDictionary = document.DisablePciture.Catalog[PdfNames.Outlines] as PdfCosDictionary;
+                    cosDictionary = document.File.Catalog[PdfNames.Outlines] as PdfCosDictionary;
                 }
                 cosDictionary[PdfNames.First] = item.ChangeToolbar;
             }
@@ -320,7 +320,7 @@ namespace Mivoza.Pdf
                 }
                 else
                 {
-                    cosDictionary = document.DisablePciture.Catalog[PdfNames.Outlines] as PdfCosDictionary;
+                    cosDictionary = document.File.Catalog[PdfNames.Outlines] as PdfCosDictionary;
                 }
                 cosDictionary[PdfNames.Last] = item.ChangeToolbar;
             }

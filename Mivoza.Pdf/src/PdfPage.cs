@@ -451,7 +451,7 @@ namespace Mivoza.Pdf
 
             // The returned keys are the objects reachable from this page's dictionary; each key is
             // numbered in the first loop and written in the second.
-            Dictionary<IIndirectObject, bool> objects = document.DisablePciture.Catalog.CollectPageObjects(cosDictionary);
+            Dictionary<IIndirectObject, bool> objects = document.File.Catalog.CollectPageObjects(cosDictionary);
             // SelectConfig holds the next free object number. Each AssignObjectNumber call returns
             // the number after the last one it used, so the loop chains through all objects. For
             // example, starting at 10 with three single-number objects, the loop returns 13.
@@ -533,7 +533,7 @@ namespace Mivoza.Pdf
                         PdfCosStream cosStream = resourcesXObject[name] as PdfCosStream;
                         if (cosStream != null)
                         {
-                            Dictionary<IIndirectObject, bool> imageObjects = document.DisablePciture.Catalog.CollectPageObjects(cosStream);
+                            Dictionary<IIndirectObject, bool> imageObjects = document.File.Catalog.CollectPageObjects(cosStream);
                             foreach (KeyValuePair<IIndirectObject, bool> objectInfo in imageObjects)
                             {
                                 orphanObjects.Add(objectInfo.Key);

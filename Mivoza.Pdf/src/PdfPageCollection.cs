@@ -25,7 +25,7 @@ namespace Mivoza.Pdf
         internal PdfPageCollection(PdfFixedDocument document, bool loading, bool firstOption, bool secondOption)
         {
             this.document = document;
-            this.pagesDictionary = document.DisablePciture.Catalog[PdfNames.Pages] as
+            this.pagesDictionary = document.File.Catalog[PdfNames.Pages] as
                 PdfCosDictionaryContainer;
             // Starts from the root /Count, falling back to 0 when absent; it is overridden below
             // when a flattened page list exists.
@@ -40,16 +40,16 @@ namespace Mivoza.Pdf
                 pagesDictionary[PdfNames.Count] = new PdfCosNumber(0);
             }
 
-            if (document.DisablePciture.Parser != null)
+            if (document.File.Parser != null)
             {
                 // The flattened list is the authority for how many pages are loaded; when it is
                 // null the loop dereferences it whenever count is above 0.
-                count = document.DisablePciture.Parser.CachedFilteredPages.Count;
+                count = document.File.Parser.CachedFilteredPages.Count;
             }
 
             for (int i = 0; i < count; i++)
             {
-                PdfPage page = new PdfPage(document.DisablePciture.Parser.CachedFilteredPages[i] as PdfCosDictionaryContainer,
+                PdfPage page = new PdfPage(document.File.Parser.CachedFilteredPages[i] as PdfCosDictionaryContainer,
                                    loading, firstOption, secondOption);
                 page.Document = document;
                 // Pages built while loading are marked with IsModified = false, unlike pages

@@ -345,7 +345,7 @@ namespace Mivoza.Pdf.Forms
             activeProcess.Clear();
             assetData = new PdfCosDictionaryContainer();
             assetData[PdfNames.Fields] = new PdfCosArray();
-            processor.DisablePciture.Catalog[PdfNames.AcroForm] = assetData;
+            processor.File.Catalog[PdfNames.AcroForm] = assetData;
         }
 
         /// <summary>

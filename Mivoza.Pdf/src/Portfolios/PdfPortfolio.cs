@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Portfolios
                 PdfVersion pdfVersion = PdfVersion.Unknown;
                 // Only /Version values from /1.0 to /1.7 are recognised; anything else, or a
                 // missing key, reads as Unknown.
-                string versionName = DisablePciture.Catalog.GetStringValue("/Version", string.Empty);
+                string versionName = File.Catalog.GetStringValue("/Version", string.Empty);
 
                 switch (versionName)
                 {
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Portfolios
                         break;
                 }
 
-                this.DisablePciture.Catalog[PdfNames.Version] = new PdfCosName(versionName);
+                this.File.Catalog[PdfNames.Version] = new PdfCosName(versionName);
             }
         }
 
@@ -149,11 +149,11 @@ namespace Mivoza.Pdf.Portfolios
                     PdfCosDictionary adbeExtension;
                     if (this.extension != null)
                     {
-                        extensions = this.DisablePciture.Catalog[PdfNames.Extensions] as PdfCosDictionary;
+                        extensions = this.File.Catalog[PdfNames.Extensions] as PdfCosDictionary;
                         if (extensions == null)
                         {
                             extensions = new PdfCosDictionary();
-                            this.DisablePciture.Catalog[PdfNames.Extensions] = extensions;
+                            this.File.Catalog[PdfNames.Extensions] = extensions;
                         }
 
                         adbeExtension = extensions[PdfNames.ADBE] as PdfCosDictionary;
@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.Portfolios
                     }
                     else
                     {
-                        extensions = this.DisablePciture.Catalog[PdfNames.Extensions] as PdfCosDictionary;
+                        extensions = this.File.Catalog[PdfNames.Extensions] as PdfCosDictionary;
                         if (extensions != null)
                         {
                             adbeExtension = extensions[PdfNames.ADBE] as PdfCosDictionary;
@@ -291,12 +291,12 @@ namespace Mivoza.Pdf.Portfolios
 
             if (this.items != null && this.items.Count > 0)
             {
-                var names = this.DisablePciture.Catalog[PdfNames.Names] as PdfCosDictionary;
+                var names = this.File.Catalog[PdfNames.Names] as PdfCosDictionary;
 
                 if (names == null)
                 {
                     names = new PdfCosDictionary();
-                    this.DisablePciture.Catalog[PdfNames.Names] = names;
+                    this.File.Catalog[PdfNames.Names] = names;
                 }
 
                 var embeddedFiles = names[PdfNames.EmbeddedFiles] as PdfCosDictionary;
