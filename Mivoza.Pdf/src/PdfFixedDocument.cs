@@ -308,9 +308,9 @@ namespace Mivoza.Pdf
 
                                 // The destination array items are copied into a new array, so the
                                 // new direct destination does not share the original array object.
-                                for (int k = 0; k < pageDestination.ChangeToolbar.Length; k++)
+                                for (int k = 0; k < pageDestination.DestinationArray.Length; k++)
                                 {
-                                    pageDestinationArray.Add(pageDestination.ChangeToolbar[k]);
+                                    pageDestinationArray.Add(pageDestination.DestinationArray[k]);
                                 }
 
                                 PdfPageDirectDestination newPageDestination = null;
@@ -347,9 +347,9 @@ namespace Mivoza.Pdf
 
                                     PdfCosArray pageDestinationArray = new PdfCosArray();
 
-                                    for (int k = 0; k < pageDestination.ChangeToolbar.Length; k++)
+                                    for (int k = 0; k < pageDestination.DestinationArray.Length; k++)
                                     {
-                                        pageDestinationArray.Add(pageDestination.ChangeToolbar[k]);
+                                        pageDestinationArray.Add(pageDestination.DestinationArray[k]);
                                     }
 
                                     PdfPageDirectDestination newPageDestination = null;
@@ -395,9 +395,9 @@ namespace Mivoza.Pdf
 
                         PdfCosArray pageDestinationArray = new PdfCosArray();
 
-                        for (int j = 0; j < pageDestination.ChangeToolbar.Length; j++)
+                        for (int j = 0; j < pageDestination.DestinationArray.Length; j++)
                         {
-                            pageDestinationArray.Add(pageDestination.ChangeToolbar[j]);
+                            pageDestinationArray.Add(pageDestination.DestinationArray[j]);
                         }
 
                         PdfPageDirectDestination newPageDestination = new PdfPageDirectDestination(pageDestinationArray);
@@ -429,9 +429,9 @@ namespace Mivoza.Pdf
 
                             PdfCosArray pageDestinationArray = new PdfCosArray();
 
-                            for (int j = 0; j < pageDestination.ChangeToolbar.Length; j++)
+                            for (int j = 0; j < pageDestination.DestinationArray.Length; j++)
                             {
-                                pageDestinationArray.Add(pageDestination.ChangeToolbar[j]);
+                                pageDestinationArray.Add(pageDestination.DestinationArray[j]);
                             }
 
                             PdfPageDirectDestination newPageDestination = new PdfPageDirectDestination(pageDestinationArray);
@@ -1581,7 +1581,7 @@ namespace Mivoza.Pdf
                         // destination.
                         if (goToAction != null && goToAction.Destination != null && goToAction.Destination.Type != PdfDestinationType.NamedDestination)
                         {
-                            PdfCosDictionary pageCosDic = goToAction.Destination.ChangeToolbar[0] as PdfCosDictionary;
+                            PdfCosDictionary pageCosDic = goToAction.Destination.DestinationArray[0] as PdfCosDictionary;
 
                             if (pageCosDic != null)
                             {
@@ -1601,7 +1601,7 @@ namespace Mivoza.Pdf
 
                             if (dest != null)
                             {
-                                PdfCosDictionary pageCosDic = dest.ChangeToolbar[0] as PdfCosDictionary;
+                                PdfCosDictionary pageCosDic = dest.DestinationArray[0] as PdfCosDictionary;
 
                                 if (pageCosDic != null)
                                 {
@@ -1657,7 +1657,7 @@ namespace Mivoza.Pdf
         {
             // The collection is flagged while loading and cleared when the level is done. Items
             // added from the file are therefore told apart from later user additions.
-            lastUri.ChangeToolbar = true;
+            lastUri.SuppressCountUpdate = true;
 
             while (activeValues != null)
             {
@@ -1671,14 +1671,14 @@ namespace Mivoza.Pdf
 
                 if (lastUri.NavigateClient != null)
                 {
-                    lastUri.NavigateClient.ChangeToolbar.IsModified = false;
+                    lastUri.NavigateClient.OutlineDictionary.IsModified = false;
                 }
 
                 PdfPageDirectDestination pageDestination = item.Destination as PdfPageDirectDestination;
 
                 if (pageDestination != null)
                 {
-                    PdfCosDictionary pageCosDic = pageDestination.ChangeToolbar[0] as PdfCosDictionary;
+                    PdfCosDictionary pageCosDic = pageDestination.DestinationArray[0] as PdfCosDictionary;
 
                     if (pageCosDic != null)
                     {
@@ -1705,7 +1705,7 @@ namespace Mivoza.Pdf
 
                         if (pageDestination != null)
                         {
-                            PdfCosDictionary pageCosDic = pageDestination.ChangeToolbar[0] as PdfCosDictionary;
+                            PdfCosDictionary pageCosDic = pageDestination.DestinationArray[0] as PdfCosDictionary;
 
                             if (pageCosDic != null)
                             {
@@ -1728,10 +1728,10 @@ namespace Mivoza.Pdf
 
                 activeValues = nextOutlineItemCosDic;
 
-                item.ChangeToolbar.IsModified = false;
+                item.OutlineDictionary.IsModified = false;
             }
 
-            lastUri.ChangeToolbar = false;
+            lastUri.SuppressCountUpdate = false;
         }
 
         private void FindDisk(PdfCosDictionary activeValues)
@@ -1828,7 +1828,7 @@ namespace Mivoza.Pdf
 
                 if (pageDestination != null)
                 {
-                    PdfCosDictionaryContainer pageCosDic = pageDestination.ChangeToolbar[0] as PdfCosDictionaryContainer;
+                    PdfCosDictionaryContainer pageCosDic = pageDestination.DestinationArray[0] as PdfCosDictionaryContainer;
 
                     if (pageCosDic != null)
                     {

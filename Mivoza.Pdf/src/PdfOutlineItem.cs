@@ -89,7 +89,7 @@ namespace Mivoza.Pdf
 		/// <summary>
 		/// Gets outline item cos dictionary.
 		/// </summary>
-		internal PdfCosDictionary ChangeToolbar
+		internal PdfCosDictionary OutlineDictionary
 		{
 			get
 			{
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf
 
 					if (parent != null)
 					{
-						cosDictionary[PdfNames.Parent] = parent.ChangeToolbar;
+						cosDictionary[PdfNames.Parent] = parent.OutlineDictionary;
 					}
 					else
 					{
@@ -314,7 +314,7 @@ namespace Mivoza.Pdf
 						}
 						else
 						{
-							cosDictionary[PdfNames.Dest] = destination.ChangeToolbar;
+							cosDictionary[PdfNames.Dest] = destination.DestinationArray;
 						}
 						// Setting a destination clears any action, mirroring the Action setter.
 						cosDictionary[PdfNames.A] = null;

@@ -58,7 +58,7 @@ namespace Mivoza.Pdf
         /// <summary>
         /// Gets or sets value indicating that count must not be updated.
         /// </summary>
-        internal bool ChangeToolbar
+        internal bool SuppressCountUpdate
         {
             get
             {
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf
 
                 if (catalogOutlines != null)
                 {
-                    newItem.ChangeToolbar[PdfNames.Parent] = catalogOutlines;
+                    newItem.OutlineDictionary[PdfNames.Parent] = catalogOutlines;
                 }
             }
             LinkItem(index, newItem);
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf
 
             if (parent != null)
             {
-                cosDictionary = parent.ChangeToolbar;
+                cosDictionary = parent.OutlineDictionary;
             }
             else
             {
@@ -145,8 +145,8 @@ namespace Mivoza.Pdf
             // The replaced item is unlinked and detached before the base replacement, while it can
             // still be read at that index.
             PdfOutlineItem removedItem = this.Items[index];
-            removedItem.ChangeToolbar[PdfNames.Prev] = null;
-            removedItem.ChangeToolbar[PdfNames.Next] = null;
+            removedItem.OutlineDictionary[PdfNames.Prev] = null;
+            removedItem.OutlineDictionary[PdfNames.Next] = null;
             removedItem.Parent = null;
 
             base.SetItem(index, newItem);
@@ -165,14 +165,14 @@ namespace Mivoza.Pdf
             // After the base removal, Count is already one less, so the First and Last checks
             // below compare against the shortened list.
             base.RemoveItem(index);
-            PdfCosDictionary removedPrevItem = removedItem.ChangeToolbar[PdfNames.Prev] as PdfCosDictionary;
+            PdfCosDictionary removedPrevItem = removedItem.OutlineDictionary[PdfNames.Prev] as PdfCosDictionary;
 
             if (removedPrevItem != null)
             {
                 removedPrevItem[PdfNames.Next] = null;
             }
 
-            PdfCosDictionary removedNextItem = removedItem.ChangeToolbar[PdfNames.Next] as PdfCosDictionary;
+            PdfCosDictionary removedNextItem = removedItem.OutlineDictionary[PdfNames.Next] as PdfCosDictionary;
 
             if (removedNextItem != null)
             {
@@ -183,16 +183,16 @@ namespace Mivoza.Pdf
             // simply loses its link to the removed item.
             if (removedPrevItem != null && removedNextItem != null)
             {
-                removedPrevItem[PdfNames.Next] = removedItem.ChangeToolbar[PdfNames.Next];
-                removedNextItem[PdfNames.Prev] = removedItem.ChangeToolbar[PdfNames.Prev];
+                removedPrevItem[PdfNames.Next] = removedItem.OutlineDictionary[PdfNames.Next];
+                removedNextItem[PdfNames.Prev] = removedItem.OutlineDictionary[PdfNames.Prev];
             }
-            removedItem.ChangeToolbar[PdfNames.Prev] = null;
-            removedItem.ChangeToolbar[PdfNames.Next] = null;
+            removedItem.OutlineDictionary[PdfNames.Prev] = null;
+            removedItem.OutlineDictionary[PdfNames.Next] = null;
             PdfCosDictionary cosDictionary = null;
 
             if (parent != null)
             {
-                cosDictionary = parent.ChangeToolbar;
+                cosDictionary = parent.OutlineDictionary;
             }
             else
             {
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf
 
                 if (this.Count > 0)
                 {
-                    cosDictionary[PdfNames.First] = this.Items[0].ChangeToolbar;
+                    cosDictionary[PdfNames.First] = this.Items[0].OutlineDictionary;
                 }
             }
 
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf
 
                 if (this.Count > 0)
                 {
-                    cosDictionary[PdfNames.Last] = this.Items[this.Count - 1].ChangeToolbar;
+                    cosDictionary[PdfNames.Last] = this.Items[this.Count - 1].OutlineDictionary;
                 }
             }
             int count = cosDictionary.GetIntValue("/Count", 0);
@@ -244,7 +244,7 @@ namespace Mivoza.Pdf
 
             if (parent != null)
             {
-                cosDictionary = parent.ChangeToolbar;
+                cosDictionary = parent.OutlineDictionary;
             }
             else
             {
@@ -270,70 +270,70 @@ namespace Mivoza.Pdf
             // takes both branches and gets both First and Last.
             if (index == 0)
             {
-                item.ChangeToolbar[PdfNames.Prev] = null;
+                item.OutlineDictionary[PdfNames.Prev] = null;
 
                 if (this.Count > 1)
                 {
-                    item.ChangeToolbar[PdfNames.Next] = this.Items[1].ChangeToolbar;
-                    this.Items[1].ChangeToolbar[PdfNames.Prev] = item.ChangeToolbar;
+                    item.OutlineDictionary[PdfNames.Next] = this.Items[1].OutlineDictionary;
+                    this.Items[1].OutlineDictionary[PdfNames.Prev] = item.OutlineDictionary;
                     // Each dictionary whose sibling link changes gets IsModified set to false.
-                    this.Items[1].ChangeToolbar.IsModified = false;
+                    this.Items[1].OutlineDictionary.IsModified = false;
                 }
                 else
                 {
-                    item.ChangeToolbar[PdfNames.Next] = null;
+                    item.OutlineDictionary[PdfNames.Next] = null;
                 }
 
                 PdfCosDictionary cosDictionary = null;
 
                 if (parent != null)
                 {
-                    cosDictionary = parent.ChangeToolbar;
+                    cosDictionary = parent.OutlineDictionary;
                 }
                 else
                 {
                     cosDictionary = document.File.Catalog[PdfNames.Outlines] as PdfCosDictionary;
                 }
-                cosDictionary[PdfNames.First] = item.ChangeToolbar;
+                cosDictionary[PdfNames.First] = item.OutlineDictionary;
             }
 
             if (index == this.Count - 1)
             {
-                item.ChangeToolbar[PdfNames.Next] = null;
+                item.OutlineDictionary[PdfNames.Next] = null;
 
                 if (this.Count > 1)
                 {
-                    item.ChangeToolbar[PdfNames.Prev] = this.Items[index - 1].ChangeToolbar;
-                    this.Items[index - 1].ChangeToolbar[PdfNames.Next] = item.ChangeToolbar;
-                    this.Items[index - 1].ChangeToolbar.IsModified = false;
+                    item.OutlineDictionary[PdfNames.Prev] = this.Items[index - 1].OutlineDictionary;
+                    this.Items[index - 1].OutlineDictionary[PdfNames.Next] = item.OutlineDictionary;
+                    this.Items[index - 1].OutlineDictionary.IsModified = false;
                 }
                 else
                 {
-                    item.ChangeToolbar[PdfNames.Prev] = null;
+                    item.OutlineDictionary[PdfNames.Prev] = null;
                 }
 
                 PdfCosDictionary cosDictionary = null;
 
                 if (parent != null)
                 {
-                    cosDictionary = parent.ChangeToolbar;
+                    cosDictionary = parent.OutlineDictionary;
                 }
                 else
                 {
                     cosDictionary = document.File.Catalog[PdfNames.Outlines] as PdfCosDictionary;
                 }
-                cosDictionary[PdfNames.Last] = item.ChangeToolbar;
+                cosDictionary[PdfNames.Last] = item.OutlineDictionary;
             }
 
             // A middle insert links both neighbours; First and Last of the parent stay unchanged.
             if (index > 0 && index < this.Count - 1)
             {
-                item.ChangeToolbar[PdfNames.Prev] = this.Items[index - 1].ChangeToolbar;
-                this.Items[index - 1].ChangeToolbar[PdfNames.Next] = item.ChangeToolbar;
-                this.Items[index - 1].ChangeToolbar.IsModified = false;
-                item.ChangeToolbar[PdfNames.Next] = this.Items[index + 1].ChangeToolbar;
-                this.Items[index + 1].ChangeToolbar[PdfNames.Prev] = item.ChangeToolbar;
-                this.Items[index + 1].ChangeToolbar.IsModified = false;
+                item.OutlineDictionary[PdfNames.Prev] = this.Items[index - 1].OutlineDictionary;
+                this.Items[index - 1].OutlineDictionary[PdfNames.Next] = item.OutlineDictionary;
+                this.Items[index - 1].OutlineDictionary.IsModified = false;
+                item.OutlineDictionary[PdfNames.Next] = this.Items[index + 1].OutlineDictionary;
+                this.Items[index + 1].OutlineDictionary[PdfNames.Prev] = item.OutlineDictionary;
+                this.Items[index + 1].OutlineDictionary.IsModified = false;
             }
         }
     }

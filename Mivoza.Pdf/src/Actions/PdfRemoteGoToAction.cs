@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Actions
                     }
                     else
                     {
-                        CosAction[PdfNames.D] = destination.ChangeToolbar;
+                        CosAction[PdfNames.D] = destination.DestinationArray;
                     }
                 }
             }

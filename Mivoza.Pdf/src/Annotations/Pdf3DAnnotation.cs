@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Annotations
                 // own dictionary is stored, so the two stay in sync.
                 if (this.stream3D != null)
                 {
-                    this.GenerateComponent[PdfNames._3DD] = this.stream3D.ChangeToolbar;
+                    this.GenerateComponent[PdfNames._3DD] = this.stream3D.StreamDictionary;
                 }
                 else
                 {

@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Annotations
 
 		#region Pdf
 
-		internal PdfCosDictionary ChangeToolbar
+		internal PdfCosDictionary StreamDictionary
 		{
 			get
 			{

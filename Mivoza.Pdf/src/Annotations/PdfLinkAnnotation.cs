@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Annotations
 					{
 						// This mirrors the Action setter. Assigning a destination clears any
 						// action.
-						GenerateComponent[PdfNames.Dest] = destination.ChangeToolbar;
+						GenerateComponent[PdfNames.Dest] = destination.DestinationArray;
 						//remove action if one exists
 						GenerateComponent[PdfNames.A] = null;
 						action = null;

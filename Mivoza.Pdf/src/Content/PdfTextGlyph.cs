@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Content
         /// <summary>
         /// Gets or sets character code size.
         /// </summary>
-        internal int ChangeToolbar
+        internal int CharCodeSize
         {
             get { return this.charCodeSize; }
             set { this.charCodeSize = value; }

@@ -436,14 +436,14 @@ namespace Mivoza.Pdf.Core
                     PdfPageDirectDestination pageDestination = link.Destination as PdfPageDirectDestination;
                     if (pageDestination != null)
                     {
-                        PdfCosIndirectReference pageStub = pageDestination.ChangeToolbar[0] as PdfCosIndirectReference;
+                        PdfCosIndirectReference pageStub = pageDestination.DestinationArray[0] as PdfCosIndirectReference;
                         if (pageStub != null)
                         {
                             int pageIndex = reader.GetPageIndex(pageStub.ObjectNumber);
                             if (pageIndex >= 0)
                             {
-                                pageDestination.ChangeToolbar[0] = new PdfCosNumber(pageIndex);
-                                PdfPageNumberDestination checkedDestination = new PdfPageNumberDestination(pageDestination.ChangeToolbar);
+                                pageDestination.DestinationArray[0] = new PdfCosNumber(pageIndex);
+                                PdfPageNumberDestination checkedDestination = new PdfPageNumberDestination(pageDestination.DestinationArray);
                                 link.Destination = checkedDestination;
                                 pageDestination = null;
                             }
@@ -458,14 +458,14 @@ namespace Mivoza.Pdf.Core
                             pageDestination = action.Destination as PdfPageDirectDestination;
                             if (pageDestination != null)
                             {
-                                PdfCosIndirectReference pageStub = pageDestination.ChangeToolbar[0] as PdfCosIndirectReference;
+                                PdfCosIndirectReference pageStub = pageDestination.DestinationArray[0] as PdfCosIndirectReference;
                                 if (pageStub != null)
                                 {
                                     int pageIndex = reader.GetPageIndex(pageStub.ObjectNumber);
                                     if (pageIndex >= 0)
                                     {
-                                        pageDestination.ChangeToolbar[0] = new PdfCosNumber(pageIndex);
-                                        PdfPageNumberDestination checkedDestination = new PdfPageNumberDestination(pageDestination.ChangeToolbar);
+                                        pageDestination.DestinationArray[0] = new PdfCosNumber(pageIndex);
+                                        PdfPageNumberDestination checkedDestination = new PdfPageNumberDestination(pageDestination.DestinationArray);
                                         action.Destination = checkedDestination;
                                         pageDestination = null;
                                     }
@@ -507,14 +507,14 @@ namespace Mivoza.Pdf.Core
                 PdfPageDirectDestination pageDestination = result[i].Destination as PdfPageDirectDestination;
                 if (pageDestination != null)
                 {
-                    PdfCosIndirectReference pageStub = pageDestination.ChangeToolbar[0] as PdfCosIndirectReference;
+                    PdfCosIndirectReference pageStub = pageDestination.DestinationArray[0] as PdfCosIndirectReference;
                     if (pageStub != null)
                     {
                         int pageIndex = reader.GetPageIndex(pageStub.ObjectNumber);
                         if (pageIndex >= 0)
                         {
-                            pageDestination.ChangeToolbar[0] = new PdfCosNumber(pageIndex);
-                            PdfPageNumberDestination checkedDestination = new PdfPageNumberDestination(pageDestination.ChangeToolbar);
+                            pageDestination.DestinationArray[0] = new PdfCosNumber(pageIndex);
+                            PdfPageNumberDestination checkedDestination = new PdfPageNumberDestination(pageDestination.DestinationArray);
                             result[i].Destination = checkedDestination;
                             pageDestination = null;
                         }
@@ -558,7 +558,7 @@ namespace Mivoza.Pdf.Core
             PdfCosDictionary next;
             // Walks siblings through /Next and recurses into children through /First, so the depth
             // of recursion follows the depth of the outline.
-            items.ChangeToolbar = true;
+            items.SuppressCountUpdate = true;
             while (outlineDictionary != null)
             {
                 next = outlineDictionary[PdfNames.Next] as PdfCosDictionary;
@@ -569,14 +569,14 @@ namespace Mivoza.Pdf.Core
                 PdfPageDirectDestination pageDestination = outlineItem.Destination as PdfPageDirectDestination;
                 if (pageDestination != null)
                 {
-                    PdfCosIndirectReference pageStub = pageDestination.ChangeToolbar[0] as PdfCosIndirectReference;
+                    PdfCosIndirectReference pageStub = pageDestination.DestinationArray[0] as PdfCosIndirectReference;
                     if (pageStub != null)
                     {
                         int pageIndex = reader.GetPageIndex(pageStub.ObjectNumber);
                         if (pageIndex >= 0)
                         {
-                            pageDestination.ChangeToolbar[0] = new PdfCosNumber(pageIndex);
-                            PdfPageNumberDestination checkedDestination = new PdfPageNumberDestination(pageDestination.ChangeToolbar);
+                            pageDestination.DestinationArray[0] = new PdfCosNumber(pageIndex);
+                            PdfPageNumberDestination checkedDestination = new PdfPageNumberDestination(pageDestination.DestinationArray);
                             outlineItem.Destination = checkedDestination;
                             pageDestination = null;
                         }
@@ -590,14 +590,14 @@ namespace Mivoza.Pdf.Core
                         pageDestination = goToAction.Destination as PdfPageDirectDestination;
                         if (pageDestination != null)
                         {
-                            PdfCosIndirectReference pageStub = pageDestination.ChangeToolbar[0] as PdfCosIndirectReference;
+                            PdfCosIndirectReference pageStub = pageDestination.DestinationArray[0] as PdfCosIndirectReference;
                             if (pageStub != null)
                             {
                                 int pageIndex = reader.GetPageIndex(pageStub.ObjectNumber);
                                 if (pageIndex >= 0)
                                 {
-                                    pageDestination.ChangeToolbar[0] = new PdfCosNumber(pageIndex);
-                                    PdfPageNumberDestination checkedDestination = new PdfPageNumberDestination(pageDestination.ChangeToolbar);
+                                    pageDestination.DestinationArray[0] = new PdfCosNumber(pageIndex);
+                                    PdfPageNumberDestination checkedDestination = new PdfPageNumberDestination(pageDestination.DestinationArray);
                                     goToAction.Destination = checkedDestination;
                                     pageDestination = null;
                                 }
@@ -610,7 +610,7 @@ namespace Mivoza.Pdf.Core
 
                 outlineDictionary = next;
             }
-            items.ChangeToolbar = false;
+            items.SuppressCountUpdate = false;
         }
 
         internal CatalogDictionary Catalog

@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Destinations
         /// <summary>
         /// Gets or sets an array destination value.
         /// </summary>
-        internal PdfCosArray ChangeToolbar
+        internal PdfCosArray DestinationArray
 		{
 			get
 			{
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Destinations
         /// </summary>
         public PdfNamedDestination()
 		{
-			this.ChangeToolbar = null;
+			this.DestinationArray = null;
 
             // With no name given, the current tick count is used as the name, so names made close
             // together can be the same.
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Destinations
 			{
 				throw new ArgumentNullException("name");
 			}
-			this.ChangeToolbar = null;
+			this.DestinationArray = null;
 
 			this.destinationName = new PdfCosString(name);
 			this.cosDictionary = new PdfCosDictionaryContainer();
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Destinations
 
 		internal PdfNamedDestination(PdfCosDictionary destination)
 		{
-			this.ChangeToolbar = null;
+			this.DestinationArray = null;
 
 			this.cosDictionary = destination;
 			PdfCosArray value = destination[PdfNames.D] as PdfCosArray;
@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Destinations
 
 				// Writing the array into the D entry keeps the name tree value in step with the
 				// managed object.
-				this.cosDictionary[PdfNames.D] = this.destination.ChangeToolbar;
+				this.cosDictionary[PdfNames.D] = this.destination.DestinationArray;
 			}
 		}
 

@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Graphics
 
 			((PdfPostScriptFunction)this.activeGenerator).PostScript = new byte[] { (byte)'{', (byte)'d', (byte)'u', (byte)'p', (byte)' ', (byte)'d', (byte)'u', (byte)'p', (byte)' ', (byte)'d', (byte)'u', (byte)'p', (byte)'}' }; 
 			// Slot 3 holds the function's object.
-			this.ColorSpaceArray.Add(this.activeGenerator.ChangeToolbar);
+			this.ColorSpaceArray.Add(this.activeGenerator.FunctionDictionary);
 
 			this.type = PdfColorSpaceType.DeviceN;
 			this.strokeOperator = "SCN";
@@ -210,7 +210,7 @@ namespace Mivoza.Pdf.Graphics
 				this.activeGenerator = value;
                 // Keeps the PDF array in step with the field so the written object matches the
                 // function in use.
-                this.ColorSpaceArray[3] = this.activeGenerator.ChangeToolbar;
+                this.ColorSpaceArray[3] = this.activeGenerator.FunctionDictionary;
 			}
 		}
 

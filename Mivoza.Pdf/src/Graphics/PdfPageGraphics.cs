@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Graphics
 
             // Maps the group's resource name to its object, so that marked content can refer to
             // it.
-            properties[ocg.ChangeToolbar] = ocg.OrderDrive;
+            properties[ocg.ResourceName] = ocg.OrderDrive;
 
             // Add the OCG to PDF document.
             page.Document.OptionalContentProperties.CheckQueue.Add(ocg);
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.Graphics
             }
 
             // Initialize OCG section.
-            ContentStreamWriter.BeginOptionalContent(ContentStream.InternalStream, ocg.ChangeToolbar);
+            ContentStreamWriter.BeginOptionalContent(ContentStream.InternalStream, ocg.ResourceName);
         }
 
         /// <summary>

@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Graphics
             (tintTransform as PdfPostScriptFunction).PostScript = Mivoza.Pdf.Pcl.WinAnsiEncoding.Instance.GetBytes("{dup dup dup}");
             // The array order matters: name, colorant, alternate space, then function, matching
             // the indices 1..3 the properties write to.
-            BuildStore.Add(tintTransform.ChangeToolbar);
+            BuildStore.Add(tintTransform.FunctionDictionary);
 
             type = PdfColorSpaceType.Separation;
             strokeOperator = "SCN";
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Graphics
                 tintTransform = value;
                 // The array entry is updated together with the field so the written space matches
                 // what conversions use.
-                BuildStore[3] = tintTransform.ChangeToolbar;
+                BuildStore[3] = tintTransform.FunctionDictionary;
             }
         }
 

@@ -417,7 +417,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 
 				this.shadingFunction = value;
-				this.ShadingDictionary[PdfNames.Function] = this.shadingFunction.ChangeToolbar;
+				this.ShadingDictionary[PdfNames.Function] = this.shadingFunction.FunctionDictionary;
 			}
 		}
 
@@ -762,7 +762,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 
 				this.shadingFunction = value;
-				this.ShadingDictionary[PdfNames.Function] = this.shadingFunction.ChangeToolbar;
+				this.ShadingDictionary[PdfNames.Function] = this.shadingFunction.FunctionDictionary;
 			}
 		}
 
@@ -968,7 +968,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 
 				this.shadingFunction = value;
-				this.ShadingDictionary[PdfNames.Function] = this.shadingFunction.ChangeToolbar;
+				this.ShadingDictionary[PdfNames.Function] = this.shadingFunction.FunctionDictionary;
 			}
 		}
 

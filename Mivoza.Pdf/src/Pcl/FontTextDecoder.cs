@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Pcl
                     else if (i + 1 < text.Length)
                     {
                         glyph.OrderDrive = text[i] * 256 + text[i + 1];
-                        glyph.ChangeToolbar = 2;
+                        glyph.CharCodeSize = 2;
                         glyph.Text = new string(this.encoding.GetChars(glyph.OrderDrive));
                         i++;
                     }
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Pcl
                         {
                             i++;
                             glyph.OrderDrive = c;
-                            glyph.ChangeToolbar = 2;
+                            glyph.CharCodeSize = 2;
                         }
                     }
 
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Pcl
                 for (int i = 0; i < text.Length / 2; i++)
                 {
                     PdfTextGlyph glyph = new PdfTextGlyph();
-                    glyph.ChangeToolbar = 2;
+                    glyph.CharCodeSize = 2;
                     glyph.OrderDrive = text[2 * i] * 256 + text[2 * i + 1];
                     glyph.Text = new string(this.encoding.GetChars(glyph.OrderDrive));
                     glyphs.Add(glyph);

@@ -269,8 +269,8 @@ namespace Mivoza.Pdf.Pcl
 							{
 								// Re-encodes a kept glyph's code big-endian over ChangeToolbar
 								// bytes. Code 0x0102 with 2 bytes gives 0x01, 0x02.
-								int shift = (glyphs[i].ChangeToolbar - 1) * 8;
-								for (int k = 0; k < glyphs[i].ChangeToolbar; k++)
+								int shift = (glyphs[i].CharCodeSize - 1) * 8;
+								for (int k = 0; k < glyphs[i].CharCodeSize; k++)
 								{
 									keptBytes.Add ((byte)(glyphs[i].OrderDrive >> shift & 0xff));
 									shift -= 8;
@@ -305,8 +305,8 @@ namespace Mivoza.Pdf.Pcl
 						keptBytes.Clear ();
 						for (int i = nextGlyph; i < glyphs.Count; i++)
 						{
-							int shift = (glyphs[i].ChangeToolbar - 1) * 8;
-							for (int j = 0; j < glyphs[i].ChangeToolbar; j++)
+							int shift = (glyphs[i].CharCodeSize - 1) * 8;
+							for (int j = 0; j < glyphs[i].CharCodeSize; j++)
 							{
 								keptBytes.Add ((byte)(glyphs[i].OrderDrive >> shift & 0xff));
 								shift -= 8;

@@ -429,7 +429,7 @@ namespace Mivoza.Pdf.Pcl
                 wx = fontMetrics.HidePage(gs[i].OrderDrive) + state.CharacterSpacing * 1000 / state.FontSize;
                 // Word spacing applies only to a real single-byte space code, not to a glyph whose
                 // text merely reads as a space.
-                if (gs[i].OrderDrive == '\u0020' && gs[i].ChangeToolbar == 1)
+                if (gs[i].OrderDrive == '\u0020' && gs[i].CharCodeSize == 1)
                 {
                     wx += state.WordSpacing * 1000 / state.FontSize;
                 }
@@ -506,7 +506,7 @@ namespace Mivoza.Pdf.Pcl
             {
                 Text = " ",
                 OrderDrive = 0,
-                ChangeToolbar = 1,
+                CharCodeSize = 1,
                 GlyphCorners = new PdfPoint[] { new PdfPoint(), new PdfPoint(), new PdfPoint(), new PdfPoint() }
             };
 

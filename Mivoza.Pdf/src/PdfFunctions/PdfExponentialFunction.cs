@@ -15,7 +15,7 @@ public class PdfExponentialFunction : PdfFunction
 
     public PdfExponentialFunction()
     {
-        ChangeToolbar[PdfNames.FunctionType] = new PdfCosNumber(2);
+        FunctionDictionary[PdfNames.FunctionType] = new PdfCosNumber(2);
     }
 
     /// <summary>
@@ -29,7 +29,7 @@ public class PdfExponentialFunction : PdfFunction
         Range = new double[8] { 0, 1, 0, 1, 0, 1, 0, 1 };
         Exponent = 1;
         C0 = new double[4];
-        ChangeToolbar[PdfNames.FunctionType] = new PdfCosNumber(2);
+        FunctionDictionary[PdfNames.FunctionType] = new PdfCosNumber(2);
     }
 
     public PdfExponentialFunction(double[] c0, double[] c1, int exponent)
@@ -37,7 +37,7 @@ public class PdfExponentialFunction : PdfFunction
         C0 = c0;
         C1 = c1;
         Exponent = exponent;
-        ChangeToolbar[PdfNames.FunctionType] = new PdfCosNumber(2);
+        FunctionDictionary[PdfNames.FunctionType] = new PdfCosNumber(2);
     }
 
     public double[] C0
@@ -45,7 +45,7 @@ public class PdfExponentialFunction : PdfFunction
         get
         {
             double[] result = null;
-            PdfCosArray pdfCosArray = ChangeToolbar[PdfNames.C0] as PdfCosArray;
+            PdfCosArray pdfCosArray = FunctionDictionary[PdfNames.C0] as PdfCosArray;
             if (pdfCosArray != null)
             {
                 result = pdfCosArray.ToDoubleArray();
@@ -57,11 +57,11 @@ public class PdfExponentialFunction : PdfFunction
         {
             if (value != null)
             {
-                ChangeToolbar[PdfNames.C0] = new PdfCosArray(value);
+                FunctionDictionary[PdfNames.C0] = new PdfCosArray(value);
             }
             else
             {
-                ChangeToolbar[PdfNames.C0] = null;
+                FunctionDictionary[PdfNames.C0] = null;
             }
         }
     }
@@ -71,7 +71,7 @@ public class PdfExponentialFunction : PdfFunction
         get
         {
             double[] result = null;
-            PdfCosArray pdfCosArray = ChangeToolbar[PdfNames.C1] as PdfCosArray;
+            PdfCosArray pdfCosArray = FunctionDictionary[PdfNames.C1] as PdfCosArray;
             if (pdfCosArray != null)
             {
                 result = pdfCosArray.ToDoubleArray();
@@ -83,11 +83,11 @@ public class PdfExponentialFunction : PdfFunction
         {
             if (value != null)
             {
-                ChangeToolbar[PdfNames.C1] = new PdfCosArray(value);
+                FunctionDictionary[PdfNames.C1] = new PdfCosArray(value);
             }
             else
             {
-                ChangeToolbar[PdfNames.C1] = null;
+                FunctionDictionary[PdfNames.C1] = null;
             }
         }
     }
@@ -95,8 +95,8 @@ public class PdfExponentialFunction : PdfFunction
     public double Exponent
     {
         // N defaults to 0 when missing, and with x to the power 0 equal to 1 every output is C1.
-        get => ChangeToolbar.GetNumberValue("/N", 0);
-        set => ChangeToolbar[PdfNames.N] = new PdfCosNumber(value);
+        get => FunctionDictionary.GetNumberValue("/N", 0);
+        set => FunctionDictionary[PdfNames.N] = new PdfCosNumber(value);
     }
 
     internal override int OrderDrive

@@ -23,7 +23,7 @@ public abstract class PdfFunction
         cosFunction = new PdfCosDictionaryContainer();
     }
 
-    internal PdfCosDictionary ChangeToolbar
+    internal PdfCosDictionary FunctionDictionary
     {
         get => cosFunction;
         set => cosFunction = value;
@@ -61,7 +61,7 @@ public abstract class PdfFunction
         get
         {
             double[] result = null;
-            PdfCosArray pdfCosArray = ChangeToolbar[PdfNames.Domain] as PdfCosArray;
+            PdfCosArray pdfCosArray = FunctionDictionary[PdfNames.Domain] as PdfCosArray;
             if (pdfCosArray != null)
             {
                 result = pdfCosArray.ToDoubleArray();
@@ -78,7 +78,7 @@ public abstract class PdfFunction
                 throw new ArgumentNullException("Domain");
             }
 
-            ChangeToolbar[PdfNames.Domain] = new PdfCosArray(value);
+            FunctionDictionary[PdfNames.Domain] = new PdfCosArray(value);
         }
     }
 
@@ -87,7 +87,7 @@ public abstract class PdfFunction
         get
         {
             double[] result = null;
-            PdfCosArray pdfCosArray = ChangeToolbar[PdfNames.Range] as PdfCosArray;
+            PdfCosArray pdfCosArray = FunctionDictionary[PdfNames.Range] as PdfCosArray;
             if (pdfCosArray != null)
             {
                 result = pdfCosArray.ToDoubleArray();
@@ -99,11 +99,11 @@ public abstract class PdfFunction
         {
             if (value != null)
             {
-                ChangeToolbar[PdfNames.Range] = new PdfCosArray(value);
+                FunctionDictionary[PdfNames.Range] = new PdfCosArray(value);
             }
             else
             {
-                ChangeToolbar[PdfNames.Range] = null;
+                FunctionDictionary[PdfNames.Range] = null;
             }
         }
     }

@@ -44,23 +44,23 @@ public class PdfFunctionCollection : Collection<PdfFunction>
     {
         base.InsertItem(index, newItem);
         // An existing COS function is not added to the array a second time.
-        if (functions.IndexOf(newItem.ChangeToolbar) == -1)
+        if (functions.IndexOf(newItem.FunctionDictionary) == -1)
         {
-            functions.Insert(index, newItem.ChangeToolbar);
+            functions.Insert(index, newItem.FunctionDictionary);
         }
     }
 
     protected override void SetItem(int index, PdfFunction newItem)
     {
         base.SetItem(index, newItem);
-        functions[index] = newItem.ChangeToolbar;
+        functions[index] = newItem.FunctionDictionary;
     }
 
     protected override void RemoveItem(int index)
     {
         PdfFunction removedItem = this[index];
         base.RemoveItem(index);
-        functions.Remove(removedItem.ChangeToolbar);
+        functions.Remove(removedItem.FunctionDictionary);
     }
 
     protected override void ClearItems()

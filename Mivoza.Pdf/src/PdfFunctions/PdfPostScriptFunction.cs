@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.PdfFunctions
 		public PdfPostScriptFunction()
 			: base(new Core.Cos.PdfCosStream())
 		{
-			ChangeToolbar[PdfNames.FunctionType] = new Core.Cos.PdfCosNumber(4);
+			FunctionDictionary[PdfNames.FunctionType] = new Core.Cos.PdfCosNumber(4);
 		}
 
 		
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.PdfFunctions
 			: this()
 		{
 			PostScript = postScript;
-			ChangeToolbar[PdfNames.FunctionType] = new Core.Cos.PdfCosNumber(4);
+			FunctionDictionary[PdfNames.FunctionType] = new Core.Cos.PdfCosNumber(4);
 		}
         private static string[] Operators = new string[]
                                               			{
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.PdfFunctions
 		{
 			get
 			{
-				return (this.ChangeToolbar as Core.Cos.PdfCosStream).Stream;
+				return (this.FunctionDictionary as Core.Cos.PdfCosStream).Stream;
 			}
 			set
 			{
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.PdfFunctions
                 {
                     throw new ArgumentNullException("Stream", "Stream cannot be null.");
                 }
-                (this.ChangeToolbar as Core.Cos.PdfCosStream).Stream = value;
+                (this.FunctionDictionary as Core.Cos.PdfCosStream).Stream = value;
                 this.instructions = null;
 			}
 		}
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.PdfFunctions
 			{
 				this.instructions = new List<Instruction>();
 				byte[] tokenBuffer = new byte[64];
-				Pcl.PdfLexer reader = new Pcl.PdfLexer((this.ChangeToolbar as Core.Cos.PdfCosStream).DecodedStream);
+				Pcl.PdfLexer reader = new Pcl.PdfLexer((this.FunctionDictionary as Core.Cos.PdfCosStream).DecodedStream);
 				ParseProcedure(reader, tokenBuffer);
 			}
 		}

@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.PdfFunctions
         {
             // Marks the dictionary as PDF function type 0 so readers treat it as a sampled
             // function.
-            ChangeToolbar[PdfNames.FunctionType] = new PdfCosNumber(0);
+            FunctionDictionary[PdfNames.FunctionType] = new PdfCosNumber(0);
         }
 
         /// <summary>
@@ -72,14 +72,14 @@ namespace Mivoza.Pdf.PdfFunctions
         public byte[] Samples
         {
             // The function must sit on a stream object; the samples are the stream's raw bytes.
-            get { return (ChangeToolbar as PdfCosStream).Stream; }
+            get { return (FunctionDictionary as PdfCosStream).Stream; }
             set
             {
                 if (value == null)
                 {
                     throw new ArgumentNullException("Samples");
                 }
-                (ChangeToolbar as PdfCosStream).Stream = value;
+                (FunctionDictionary as PdfCosStream).Stream = value;
             }
         }
 
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.PdfFunctions
             get
             {
                 int[] retVal = null;
-                PdfCosArray size = ChangeToolbar[PdfNames.Size] as PdfCosArray;
+                PdfCosArray size = FunctionDictionary[PdfNames.Size] as PdfCosArray;
                 if(size != null)
                 {
                     retVal = size.ToIntArray();
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.PdfFunctions
                 }
                 // Size holds one entry per input dimension and is mandatory, so null is rejected
                 // instead of removing the entry.
-                ChangeToolbar[PdfNames.Size] = new PdfCosArray(value);
+                FunctionDictionary[PdfNames.Size] = new PdfCosArray(value);
             }
         }
 
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.PdfFunctions
             get 
             {
                 double[] retVal = null;
-                PdfCosArray encode = ChangeToolbar[PdfNames.Encode] as PdfCosArray;
+                PdfCosArray encode = FunctionDictionary[PdfNames.Encode] as PdfCosArray;
                 if (encode != null)
                 {
                     retVal = encode.ToDoubleArray();
@@ -130,13 +130,13 @@ namespace Mivoza.Pdf.PdfFunctions
             {
                 if (value != null)
                 {
-                    ChangeToolbar[PdfNames.Encode] = new PdfCosArray(value);
+                    FunctionDictionary[PdfNames.Encode] = new PdfCosArray(value);
                 }
                 else
                 {
                     // Assigning null removes the entry, and Calculate then falls back to the
                     // default mapping of each input onto 0..Size-1.
-                    ChangeToolbar[PdfNames.Encode] = null;
+                    FunctionDictionary[PdfNames.Encode] = null;
                 }
             }
         }
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.PdfFunctions
             get
             {
                 double[] retVal = null;
-                PdfCosArray decode = ChangeToolbar[PdfNames.Decode] as PdfCosArray;
+                PdfCosArray decode = FunctionDictionary[PdfNames.Decode] as PdfCosArray;
                 if (decode != null)
                 {
                     retVal = decode.ToDoubleArray();
@@ -160,11 +160,11 @@ namespace Mivoza.Pdf.PdfFunctions
             {
                 if (value != null)
                 {
-                    ChangeToolbar[PdfNames.Decode] = new PdfCosArray(value);
+                    FunctionDictionary[PdfNames.Decode] = new PdfCosArray(value);
                 }
                 else
                 {
-                    ChangeToolbar[PdfNames.Decode] = null;
+                    FunctionDictionary[PdfNames.Decode] = null;
                 }
             }
         }
@@ -176,10 +176,10 @@ namespace Mivoza.Pdf.PdfFunctions
         {
             // A missing BitsPerSample reads as 0, which matches no case in ReadSamples, so every
             // sample would come out as 0.
-            get { return ChangeToolbar.GetIntValue("/BitsPerSample", 0); }
+            get { return FunctionDictionary.GetIntValue("/BitsPerSample", 0); }
             set
             {
-                ChangeToolbar[PdfNames.BitsPerSample] = new PdfCosNumber(value);
+                FunctionDictionary[PdfNames.BitsPerSample] = new PdfCosNumber(value);
             }
         }
 
@@ -190,10 +190,10 @@ namespace Mivoza.Pdf.PdfFunctions
         {
             // Order defaults to 1 when absent; Calculate always interpolates linearly whatever the
             // value.
-            get { return (PdfFunctionInterpolationMode)ChangeToolbar.GetIntValue("/Order", 1); } 
+            get { return (PdfFunctionInterpolationMode)FunctionDictionary.GetIntValue("/Order", 1); } 
             set
             {
-                ChangeToolbar[PdfNames.Order] = new PdfCosNumber((int)value);
+                FunctionDictionary[PdfNames.Order] = new PdfCosNumber((int)value);
             }
         }
 
@@ -388,7 +388,7 @@ namespace Mivoza.Pdf.PdfFunctions
                 }
             }            
 
-            var sample = (ChangeToolbar as PdfCosStream).DecodedStream;
+            var sample = (FunctionDictionary as PdfCosStream).DecodedStream;
             int bits = BitsPerSample;
             // Guards reads past the end of the data; bits 0 counts as 1 so the check still runs.
             // For 8-bit samples a 2x3 table with 3 outputs needs 18 bytes.

@@ -26,11 +26,11 @@ namespace Mivoza.Pdf.PdfFunctions
         internal PdfStitchingFunction(PdfCosDictionary dictionary) : base(dictionary)
         {
             // NOTE: mandatory argument.
-            PdfCosArray functions = ChangeToolbar[PdfNames.Functions] as PdfCosArray;
+            PdfCosArray functions = FunctionDictionary[PdfNames.Functions] as PdfCosArray;
             if (functions == null)
             {
                 functions = new PdfCosArray();
-                ChangeToolbar[PdfNames.Functions] = functions;
+                FunctionDictionary[PdfNames.Functions] = functions;
             }
             this.functions = new PdfFunctionCollection(functions);
         }
@@ -42,10 +42,10 @@ namespace Mivoza.Pdf.PdfFunctions
         {
             // NOTE: mandatory argument.
             var functions = new PdfCosArray();
-            ChangeToolbar[PdfNames.Functions] = functions;
+            FunctionDictionary[PdfNames.Functions] = functions;
             this.functions = new PdfFunctionCollection(functions);
             // Marks the dictionary as PDF function type 3, stitching.
-            ChangeToolbar[PdfNames.FunctionType] = new PdfCosNumber(3);
+            FunctionDictionary[PdfNames.FunctionType] = new PdfCosNumber(3);
         }
 
         #endregion
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.PdfFunctions
             get
             {
                 double[] retVal = null;
-                PdfCosArray bounds = ChangeToolbar[PdfNames.Bounds] as PdfCosArray;
+                PdfCosArray bounds = FunctionDictionary[PdfNames.Bounds] as PdfCosArray;
                 if (bounds != null)
                 {
                     retVal = bounds.ToDoubleArray();
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.PdfFunctions
                 {
                     throw new ArgumentNullException("Bounds");
                 }
-                ChangeToolbar[PdfNames.Bounds] = new PdfCosArray(value);
+                FunctionDictionary[PdfNames.Bounds] = new PdfCosArray(value);
             }
         }
         
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.PdfFunctions
             get
             {
                 double[] retVal = null;
-                PdfCosArray encode = ChangeToolbar[PdfNames.Encode] as PdfCosArray;
+                PdfCosArray encode = FunctionDictionary[PdfNames.Encode] as PdfCosArray;
                 if (encode != null)
                 {
                     retVal = encode.ToDoubleArray();
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.PdfFunctions
                 {
                     throw new ArgumentNullException("Encode");
                 }
-                ChangeToolbar[PdfNames.Encode] = new PdfCosArray(value);
+                FunctionDictionary[PdfNames.Encode] = new PdfCosArray(value);
             }
         }
 

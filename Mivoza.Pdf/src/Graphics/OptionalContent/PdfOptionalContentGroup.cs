@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
 				ocg = value;
 			}
 		}
-        internal string ChangeToolbar
+        internal string ResourceName
         {
 			get
 			{
