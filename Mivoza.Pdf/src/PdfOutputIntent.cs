@@ -216,7 +216,7 @@ namespace Mivoza.Pdf
                 {
                     // Element 1 of the colour-space array is the profile itself, matching the
                     // [/ICCBased profile] layout built in the constructor.
-                    cosDictionary[PdfNames.DestOutputProfile] = destOutputProfile.DisableAssistant[1];
+                    cosDictionary[PdfNames.DestOutputProfile] = destOutputProfile.ColorSpaceArray[1];
                 }
             }
         }

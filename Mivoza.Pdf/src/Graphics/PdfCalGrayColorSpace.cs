@@ -29,8 +29,8 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// The array is laid out as [name, dictionary]; every property below reads element 1 as
 			// that dictionary, so this order must be kept.
-			PublishNode.Add(PdfNames.CalGray);
-			PublishNode.Add(new PdfCosDictionary());
+			ColorSpaceArray.Add(PdfNames.CalGray);
+			ColorSpaceArray.Add(new PdfCosDictionary());
 			// Y is 1 so the white point is normalized to unit luminance; WhitePoint is required
 			// and must be set before any conversion reads it.
 			WhitePoint = new double[] { 0.9505 /*X*/, 1/*Y=1*/, 1.0890 /*Z*/};
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Graphics
 			type = PdfColorSpaceType.CalGray;
 		}
 
-		internal PdfCosArray PublishNode
+		internal PdfCosArray ColorSpaceArray
 		{
 			get { return ColorSpaceObject as PdfCosArray; }
 		}
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Graphics
 
 				// Assumes element 1 is a dictionary; an array loaded without one makes dict null
 				// and this line throws.
-				PdfCosDictionary dict = this.PublishNode[1] as PdfCosDictionary;
+				PdfCosDictionary dict = this.ColorSpaceArray[1] as PdfCosDictionary;
 				PdfCosArray arr = dict[PdfNames.WhitePoint] as PdfCosArray;
 
 				if (arr != null)
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					throw new ArgumentOutOfRangeException("WhitePoint", "WhitePoint array must have 3 elements.");
 				}
-				PdfCosDictionary dict = this.PublishNode[1] as PdfCosDictionary;
+				PdfCosDictionary dict = this.ColorSpaceArray[1] as PdfCosDictionary;
 				dict[PdfNames.WhitePoint] = new PdfCosArray(value);
 			}
 		}
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				double[] retVal = null;
 
-				PdfCosDictionary dict = this.PublishNode[1] as PdfCosDictionary;
+				PdfCosDictionary dict = this.ColorSpaceArray[1] as PdfCosDictionary;
 				PdfCosArray arr = dict[PdfNames.BlackPoint] as PdfCosArray;
 
 				if (arr != null)
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					throw new ArgumentOutOfRangeException("BlackPoint", "BlackPoint array must have 3 elements.");
 				}
-				PdfCosDictionary dict = this.PublishNode[1] as PdfCosDictionary;
+				PdfCosDictionary dict = this.ColorSpaceArray[1] as PdfCosDictionary;
 				if (value != null)
 				{
 					dict[PdfNames.BlackPoint] = new PdfCosArray(value);
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.Graphics
 			get
 			{
 				double retVal = 0.0;
-				PdfCosDictionary dict = this.PublishNode[1] as PdfCosDictionary;
+				PdfCosDictionary dict = this.ColorSpaceArray[1] as PdfCosDictionary;
 
 				// A missing Gamma entry reads as 1.0, that is, a linear response.
 				retVal = dict.GetNumberValue("/Gamma", 1.0);
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 			set
 			{
-				PdfCosDictionary dict = this.PublishNode[1] as PdfCosDictionary;
+				PdfCosDictionary dict = this.ColorSpaceArray[1] as PdfCosDictionary;
 				dict[PdfNames.Gamma] = new PdfCosNumber(value);
 			}
 		}

@@ -35,14 +35,14 @@ namespace Mivoza.Pdf.Graphics
 			: base(new PdfCosArray())
 		{
 			// Same [name, dictionary] layout as CalGray; every property reads element 1.
-			HideOptions.Add(PdfNames.CalRGB);
-			HideOptions.Add(new PdfCosDictionary());
+			ColorSpaceArray.Add(PdfNames.CalRGB);
+			ColorSpaceArray.Add(new PdfCosDictionary());
 			WhitePoint = new double[] { 0.9505, 1, 1.0890 };
 			type = PdfColorSpaceType.CalRgb;
 			tmpRGB = new double[32];
 		}
 
-		internal PdfCosArray HideOptions
+		internal PdfCosArray ColorSpaceArray
 		{
 			get { return ColorSpaceObject as PdfCosArray; }
 		}
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				double[] retVal = null;
 
-				PdfCosDictionary dict = this.HideOptions[1] as PdfCosDictionary;
+				PdfCosDictionary dict = this.ColorSpaceArray[1] as PdfCosDictionary;
 				PdfCosArray arr = dict[PdfNames.WhitePoint] as PdfCosArray;
 
 				if (arr != null)
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					throw new ArgumentOutOfRangeException("WhitePoint", "WhitePoint array must have 3 elements.");
 				}
-				PdfCosDictionary dict = this.HideOptions[1] as PdfCosDictionary;
+				PdfCosDictionary dict = this.ColorSpaceArray[1] as PdfCosDictionary;
 				dict[PdfNames.WhitePoint] = new PdfCosArray(value);
 			}
 		}
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				double[] retVal = null;
 
-				PdfCosDictionary dict = this.HideOptions[1] as PdfCosDictionary;
+				PdfCosDictionary dict = this.ColorSpaceArray[1] as PdfCosDictionary;
 				PdfCosArray arr = dict[PdfNames.BlackPoint] as PdfCosArray;
 
 				if (arr != null)
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					throw new ArgumentOutOfRangeException("BlackPoint", "BlackPoint array must have 3 elements.");
 				}
-				PdfCosDictionary dict = this.HideOptions[1] as PdfCosDictionary;
+				PdfCosDictionary dict = this.ColorSpaceArray[1] as PdfCosDictionary;
 				if (value != null)
 				{
 					dict[PdfNames.BlackPoint] = new PdfCosArray(value);
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				double[] retVal = null;
 
-				PdfCosDictionary dict = this.HideOptions[1] as PdfCosDictionary;
+				PdfCosDictionary dict = this.ColorSpaceArray[1] as PdfCosDictionary;
 				PdfCosArray arr = dict[PdfNames.Gamma] as PdfCosArray;
 
 				if (arr != null)
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					throw new ArgumentOutOfRangeException("Gamma", "Gamma array must have 3 elements.");
 				}
-				PdfCosDictionary dict = this.HideOptions[1] as PdfCosDictionary;
+				PdfCosDictionary dict = this.ColorSpaceArray[1] as PdfCosDictionary;
 				if (value != null)
 				{
 					dict[PdfNames.Gamma] = new PdfCosArray(value);
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				double[] retVal = null;
 
-				PdfCosDictionary dict = this.HideOptions[1] as PdfCosDictionary;
+				PdfCosDictionary dict = this.ColorSpaceArray[1] as PdfCosDictionary;
 				PdfCosArray arr = dict[PdfNames.Matrix] as PdfCosArray;
 
 				if (arr != null)
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					throw new ArgumentOutOfRangeException("Matrix", "Matrix array must have 9 elements.");
 				}
-				PdfCosDictionary dict = this.HideOptions[1] as PdfCosDictionary;
+				PdfCosDictionary dict = this.ColorSpaceArray[1] as PdfCosDictionary;
 				if (value != null)
 				{
 					dict[PdfNames.Matrix] = new PdfCosArray(value);

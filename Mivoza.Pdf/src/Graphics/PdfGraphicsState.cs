@@ -589,7 +589,7 @@ namespace Mivoza.Pdf.Graphics
                         // The pattern color space's second entry is set to the name of the paint
                         // color's space, so the pattern space refers to the space its paint
                         // components are given in.
-                        patternColorSpace.EnableEmulator[1] = new PdfCosName(csn);
+                        patternColorSpace.ColorSpaceArray[1] = new PdfCosName(csn);
                     }
                     else
                         csName = "/Pattern";
@@ -688,7 +688,7 @@ namespace Mivoza.Pdf.Graphics
                     csName = content.AddColorSpaceResource(activeBrush.Color.ColorSpace);
 
                     var patternColorSpace = activeBrush.Color.ColorSpace as PdfPatternColorSpace;
-                    patternColorSpace.EnableEmulator[1] = new PdfCosName(csn);
+                    patternColorSpace.ColorSpaceArray[1] = new PdfCosName(csn);
                 }
                 else
                     csName = "/Pattern";

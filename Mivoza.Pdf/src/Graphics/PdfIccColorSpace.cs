@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// Slot 1 of an ICCBased array is the profile stream. Its /Alternate and /N entries are
 			// read below.
-			PdfCosStream profileStream = this.DisableAssistant[1] as PdfCosStream;
+			PdfCosStream profileStream = this.ColorSpaceArray[1] as PdfCosStream;
 
 			// Creating colour profile based on alternate colour space will take precedence over number of component-based color profile.
 
@@ -59,9 +59,9 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public PdfIccColorSpace() : base(new PdfCosArray())
 		{
-			this.DisableAssistant.Add(new PdfCosName("/ICCBased"));
+			this.ColorSpaceArray.Add(new PdfCosName("/ICCBased"));
 			PdfCosStream profileStream = new PdfCosStream();
-            this.DisableAssistant.Add(profileStream);
+            this.ColorSpaceArray.Add(profileStream);
 			// Creating colour profile based on alternate colour space will take precedence over number of component-based color profile.            
             this.AlternateColorSpace = new PdfRgbColorSpace();
             // Sets /N to 3, which matches the RGB alternate set on the line before.
@@ -122,12 +122,12 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				PdfCosStream profileStream = this.DisableAssistant[1] as PdfCosStream;
+				PdfCosStream profileStream = this.ColorSpaceArray[1] as PdfCosStream;
 				return profileStream.Stream;
 			}
 			set
 			{
-				PdfCosStream profileStream = this.DisableAssistant[1] as PdfCosStream;
+				PdfCosStream profileStream = this.ColorSpaceArray[1] as PdfCosStream;
 				profileStream.Stream = value;
 			}
 		}
@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 			set
 			{
-				PdfCosStream profileStream = this.DisableAssistant[1] as PdfCosStream;
+				PdfCosStream profileStream = this.ColorSpaceArray[1] as PdfCosStream;
 
 				if (value == null)
 				{
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                PdfCosStream stream = this.DisableAssistant[1] as PdfCosStream;
+                PdfCosStream stream = this.ColorSpaceArray[1] as PdfCosStream;
                 // A missing /N reads as 0.
                 return stream.GetIntValue("/N", 0);
             }
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Graphics
                         throw new ArgumentOutOfRangeException("ColorComponents", "ColorComponents must be 1, 3 or 4.");
                 }
 
-                PdfCosStream stream = this.DisableAssistant[1] as PdfCosStream;
+                PdfCosStream stream = this.ColorSpaceArray[1] as PdfCosStream;
                 // Only the dictionary entry changes; the alternate and the profile data are left
                 // as they are.
                 stream[PdfNames.N] = new PdfCosNumber(value);
@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.Graphics
 			get
 			{
 				double[] range = null;
-				PdfCosStream profileStream = this.DisableAssistant[1] as PdfCosStream;
+				PdfCosStream profileStream = this.ColorSpaceArray[1] as PdfCosStream;
 				PdfCosArray cosRange = profileStream[PdfNames.Range] as PdfCosArray;
 				if (cosRange != null)
 				{
@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 			set
 			{
-				PdfCosStream profileStream = this.DisableAssistant[1] as PdfCosStream;
+				PdfCosStream profileStream = this.ColorSpaceArray[1] as PdfCosStream;
 				if (value != null)
 				{
 					// The array is written as given and is not checked against /N.
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Gets the PDF cos value underlying this color space.
         /// </summary>
-        internal PdfCosArray DisableAssistant
+        internal PdfCosArray ColorSpaceArray
         {
             get
             {

@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Graphics
 		internal PdfIndexedColorSpace(PdfCosArray cosValues) : base(cosValues)
 		{			
             // Slot 1 is the base space that table entries are read in.
-            PdfCosObject cosBase = this.HideActivity.GetElement(1);
+            PdfCosObject cosBase = this.ColorSpaceArray.GetElement(1);
             this.rootOutput = PdfColorSpace.CreateFromCosColorSpace(cosBase);
 			// An ICCBased base is swapped for the plain device space of its alternate, so table
 			// entries are converted without the profile. Other alternate types keep the ICC space.
@@ -45,22 +45,22 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
 		public PdfIndexedColorSpace() : base(new PdfCosArray())
 		{
-			this.HideActivity.Add(PdfNames.Indexed);
+			this.ColorSpaceArray.Add(PdfNames.Indexed);
             this.rootOutput = new PdfRgbColorSpace();
-			this.HideActivity.Add(this.rootOutput.ColorSpaceObject);
+			this.ColorSpaceArray.Add(this.rootOutput.ColorSpaceObject);
 			// Slot 2 holds hival, the highest valid index; 0 means one color.
-			this.HideActivity.Add(new PdfCosNumber(0));
+			this.ColorSpaceArray.Add(new PdfCosNumber(0));
 			PdfCosStream tableStream = new PdfCosStream();
 			// Three zero bytes give one RGB entry, matching hival 0 and the RGB base.
 			tableStream.Stream = new byte[3];
-			this.HideActivity.Add(tableStream);
+			this.ColorSpaceArray.Add(tableStream);
             this.type = PdfColorSpaceType.Indexed;
 		}        
 
         /// <summary>
         /// Gets the PDF cos value underlying this color space.
         /// </summary>
-		internal PdfCosArray HideActivity
+		internal PdfCosArray ColorSpaceArray
 		{
 			get
 			{
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Graphics
 
                 this.rootOutput = value;
 				// Changing the base does not rebuild the cached tables built by Init.
-				this.HideActivity[1] = this.rootOutput.ColorSpaceObject;
+				this.ColorSpaceArray[1] = this.rootOutput.ColorSpaceObject;
             }
         }
 
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				// The stored value is hival, the highest index, so the count is one more: hival
 				// 255 gives 256 colors.
-				return this.HideActivity.GetElementAsInt(2) + 1;
+				return this.ColorSpaceArray.GetElementAsInt(2) + 1;
 			}
 			set
 			{
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 
 				// Stored as hival, so a count of 256 is written as 255.
-				this.HideActivity[2] = new PdfCosNumber(value - 1);
+				this.ColorSpaceArray[2] = new PdfCosNumber(value - 1);
 			}
 		}
 
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.Graphics
 			get
 			{
 				byte[] colorTable = null;
-				PdfCosStream profileStream = this.HideActivity[3] as PdfCosStream;
+				PdfCosStream profileStream = this.ColorSpaceArray[3] as PdfCosStream;
 				if (profileStream != null)
 				{
 					// A stream table is returned decoded, so filters are already applied.
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Graphics
 				else 
 				{
 					// The table may also be written inline as a string instead of a stream.
-					PdfCosString profileString = this.HideActivity.GetElement(3) as PdfCosString;
+					PdfCosString profileString = this.ColorSpaceArray.GetElement(3) as PdfCosString;
 					if (profileString != null)
 					{
 						colorTable = profileString.BinaryValue;
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Graphics
                     throw new ArgumentNullException("ColorTable", "ColorTable cannot be null");
                 }
 
-				PdfCosStream profileStream = this.HideActivity[3] as PdfCosStream;
+				PdfCosStream profileStream = this.ColorSpaceArray[3] as PdfCosStream;
 				if (profileStream != null)
 				{
 					// The filter is removed because the new bytes are stored raw.
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 				else
 				{
-					PdfCosString profileString = this.HideActivity[3] as PdfCosString;
+					PdfCosString profileString = this.ColorSpaceArray[3] as PdfCosString;
 					if (profileString != null)
 					{
 						profileString.BinaryValue = value;

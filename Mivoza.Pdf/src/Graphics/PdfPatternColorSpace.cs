@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// The [/Pattern /CS] array of the space.
         /// </summary>
-        internal PdfCosArray EnableEmulator
+        internal PdfCosArray ColorSpaceArray
         {
             get { return this.ColorSpaceObject as PdfCosArray; }
         }

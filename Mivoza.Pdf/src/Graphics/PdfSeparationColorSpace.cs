@@ -29,10 +29,10 @@ namespace Mivoza.Pdf.Graphics
         internal PdfSeparationColorSpace(PdfCosArray cosArray)
             : base(cosArray)
         {
-            PdfCosObject alternateObject = BuildStore.GetElement(2);
+            PdfCosObject alternateObject = ColorSpaceArray.GetElement(2);
             alternateColorSpace = PdfColorSpace.CreateFromCosColorSpace(alternateObject);
 
-            PdfCosDictionary functionDictionary = BuildStore[3] as PdfCosDictionary;
+            PdfCosDictionary functionDictionary = ColorSpaceArray[3] as PdfCosDictionary;
             // If element 3 is not a dictionary, the tint transform stays null.
             if (functionDictionary != null)
             {
@@ -53,11 +53,11 @@ namespace Mivoza.Pdf.Graphics
         public PdfSeparationColorSpace()
             : base(new PdfCosArray())
         {
-            BuildStore.Add(PdfNames.Separation);
-            BuildStore.Add(PdfNames.All);
+            ColorSpaceArray.Add(PdfNames.Separation);
+            ColorSpaceArray.Add(PdfNames.All);
 
             alternateColorSpace = new PdfCmykColorSpace();
-            BuildStore.Add(alternateColorSpace.ColorSpaceObject);
+            ColorSpaceArray.Add(alternateColorSpace.ColorSpaceObject);
 
             tintTransform = new PdfPostScriptFunction();
             tintTransform.Domain = new double[] { 0, 1 };
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Graphics
             (tintTransform as PdfPostScriptFunction).PostScript = Mivoza.Pdf.Pcl.WinAnsiEncoding.Instance.GetBytes("{dup dup dup}");
             // The array order matters: name, colorant, alternate space, then function, matching
             // the indices 1..3 the properties write to.
-            BuildStore.Add(tintTransform.FunctionDictionary);
+            ColorSpaceArray.Add(tintTransform.FunctionDictionary);
 
             type = PdfColorSpaceType.Separation;
             strokeOperator = "SCN";
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Graphics
             rgbCache = new Dictionary<double, byte[]>();
         }
 
-        internal PdfCosArray BuildStore
+        internal PdfCosArray ColorSpaceArray
         {
             get
             {
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Graphics
                 tintTransform = value;
                 // The array entry is updated together with the field so the written space matches
                 // what conversions use.
-                BuildStore[3] = tintTransform.FunctionDictionary;
+                ColorSpaceArray[3] = tintTransform.FunctionDictionary;
             }
         }
 
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 // Drops the leading slash of the stored name before decoding it.
-                string colorantName = BuildStore.GetElementAsString(1).Substring(1);
+                string colorantName = ColorSpaceArray.GetElementAsString(1).Substring(1);
                 return PdfSyntaxHelper.UnescapeName(colorantName);
             }
             set
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Graphics
 
                 // The name is encoded and stored with a leading slash, which the getter strips
                 // again.
-                BuildStore[1] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(value));
+                ColorSpaceArray[1] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(value));
             }
         }
 
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Graphics
                 }
 
                 alternateColorSpace = value;
-                BuildStore[2] = alternateColorSpace.ColorSpaceObject;
+                ColorSpaceArray[2] = alternateColorSpace.ColorSpaceObject;
             }
         }
 
