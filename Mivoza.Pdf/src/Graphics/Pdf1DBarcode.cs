@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         protected override double GetActualHeight()
         {
-            double width = yDimension + ((HidePackage + RebuildBuilder) * xDimension);
+            double width = yDimension + ((QuietZoneTop + QuietZoneBottom) * xDimension);
 
             if (barcodeTextPosition == PdfBarcodeTextPosition.Top || barcodeTextPosition == PdfBarcodeTextPosition.Bottom)
             {
@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.Graphics
             double fontSize = 0;
             double actualHeight = Height;
             double actualWidth = Width;
-            double barcodeYOffset = lastUri + (HidePackage * xDimension);
+            double barcodeYOffset = lastUri + (QuietZoneTop * xDimension);
             string barcodeText = GetBarcodeText();
 
             if (barcodeTextPosition != PdfBarcodeTextPosition.None)
@@ -271,7 +271,7 @@ namespace Mivoza.Pdf.Graphics
 
             // The bar area excludes the top and bottom quiet zones. Outside text takes a further
             // font size plus one point, and text on top pushes the bars down by that amount.
-            actualHeight = actualHeight - ((HidePackage + RebuildBuilder) * xDimension);
+            actualHeight = actualHeight - ((QuietZoneTop + QuietZoneBottom) * xDimension);
             double dynamicHeight = actualHeight;
 
             if (barcodeTextPosition != PdfBarcodeTextPosition.None)
@@ -290,7 +290,7 @@ namespace Mivoza.Pdf.Graphics
 
             // Drawing starts after the left quiet zone. Each symbol is followed by a gap,
             // including the last one; GetBarcodeWidth counts the gap only between symbols.
-            double x = CloseView * xDimension;
+            double x = QuietZoneLeft * xDimension;
             for (int i = 0; i < barcodeSymbols.Length; i++)
             {
                 double patternWidth = DeleteMenu(barcodeSymbols[i], x, barcodeYOffset, dynamicHeight, xDimension);
@@ -300,7 +300,7 @@ namespace Mivoza.Pdf.Graphics
             if (barcodeTextPosition != PdfBarcodeTextPosition.None)
             {
                 PdfStringVerticalAlign barcodeTextVerticalAlign = (barcodeTextPosition == PdfBarcodeTextPosition.Top || barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded) ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom;
-                activeValues.DrawText(barcodeText, font, left, lastUri + (HidePackage * xDimension), barcodeWidth, actualHeight, textHeight, barcodeTextVerticalAlign, textColor, backgroundColor);
+                activeValues.DrawText(barcodeText, font, left, lastUri + (QuietZoneTop * xDimension), barcodeWidth, actualHeight, textHeight, barcodeTextVerticalAlign, textColor, backgroundColor);
             }
         }
 
@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         protected internal virtual double GetBarcodeWidth()
         {
-            double barcodeWidth = CloseView;
+            double barcodeWidth = QuietZoneLeft;
             string barcodeSymbols = GetBarcodeSymbols();
 
             for (int i = 0; i < barcodeSymbols.Length; i++)
@@ -363,7 +363,7 @@ namespace Mivoza.Pdf.Graphics
                 }
             }
 
-            barcodeWidth = barcodeWidth + OpenToolbox;
+            barcodeWidth = barcodeWidth + QuietZoneRight;
             return barcodeWidth;
         }
 

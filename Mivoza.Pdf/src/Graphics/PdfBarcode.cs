@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal double CloseView
+        internal double QuietZoneLeft
         {
             get
             {
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal double OpenToolbox
+        internal double QuietZoneRight
         {
             get
             {
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal double HidePackage
+        internal double QuietZoneTop
         {
             get
             {
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal double RebuildBuilder
+        internal double QuietZoneBottom
         {
             get
             {
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal double SplitPciture
+        internal double Left
         {
             get
             {
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal double FindDisk
+        internal double Top
         {
             get
             {

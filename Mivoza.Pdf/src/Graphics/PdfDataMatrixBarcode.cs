@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Graphics
                 // Width is RegisterXmlFile modules plus the left and right quiet zones, all in
                 // xDimension units. It is 0 when no entry fits, whereas Render throws in that
                 // case. Each call encodes the data again.
-                result = symbolSize.SymbolColumns*xDimension + (CloseView + OpenToolbox)*xDimension;
+                result = symbolSize.SymbolColumns*xDimension + (QuietZoneLeft + QuietZoneRight)*xDimension;
             }
             return result;
         }
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Graphics
             if (symbolSize != null)
             {
                 // Same rule as the width, using OrderProcess and the top and bottom quiet zones.
-                result = symbolSize.SymbolRows*xDimension + (HidePackage + RebuildBuilder)*xDimension;
+                result = symbolSize.SymbolRows*xDimension + (QuietZoneTop + QuietZoneBottom)*xDimension;
             }
             return result;
         }
@@ -388,8 +388,8 @@ namespace Mivoza.Pdf.Graphics
                 activeValues.DrawBar(x, y, Width, Height, backgroundColor);
             }
 
-            x += CloseView*xDimension;
-            y += HidePackage*xDimension;
+            x += QuietZoneLeft*xDimension;
+            y += QuietZoneTop*xDimension;
 
             // Each region is its data area plus one border module on each side, hence the + 2.
             var regionWidth = (symbolSize.RegionDataColumns + 2)*moduleWidth;
@@ -447,8 +447,8 @@ namespace Mivoza.Pdf.Graphics
 
             // Restart at the first data module, past the quiet zone and one border module on each
             // axis.
-            x = left + CloseView*xDimension + moduleWidth;
-            y = lastUri + HidePackage*xDimension + moduleHeight;
+            x = left + QuietZoneLeft*xDimension + moduleWidth;
+            y = lastUri + QuietZoneTop*xDimension + moduleHeight;
             for (int i = 0; i < symbolSize.DataRows; ++i)
             {
                 for (int j = 0; j < symbolSize.DataColumns; ++j)

@@ -279,7 +279,7 @@ namespace Mivoza.Pdf.Graphics
       {
          // Text placed above or below adds a full font size of height. Embedded text only adds
          // half, because it overlaps the shortened data bars.
-         var height = yDimension + (RebuildBuilder + HidePackage) * xDimension;
+         var height = yDimension + (QuietZoneBottom + QuietZoneTop) * xDimension;
 
          if (barcodeTextPosition != PdfBarcodeTextPosition.None)
          {
@@ -529,7 +529,7 @@ namespace Mivoza.Pdf.Graphics
                supplementWidth += fontInfo.GetWidth(1) * xDimension;
             }
 
-            supplementWidth += supplementGap * xDimension + OpenToolbox * xDimension;
+            supplementWidth += supplementGap * xDimension + QuietZoneRight * xDimension;
          }
 
          return supplementWidth;
@@ -561,7 +561,7 @@ namespace Mivoza.Pdf.Graphics
 
             // Height passed to RenderSupplement excludes the quiet zones so the add-on centres on
             // the bar area.
-            RenderSupplement(barcodeHeight - (RebuildBuilder + HidePackage) * barStrokeValue, supplementWidth);
+            RenderSupplement(barcodeHeight - (QuietZoneBottom + QuietZoneTop) * barStrokeValue, supplementWidth);
          }
          else
          {
@@ -573,7 +573,7 @@ namespace Mivoza.Pdf.Graphics
             }
 
             // adjust the barcode y position
-            var barcodeTop = lastUri + HidePackage * barStrokeValue;
+            var barcodeTop = lastUri + QuietZoneTop * barStrokeValue;
 
             // paint the background
             if (backgroundColor != null)
@@ -582,7 +582,7 @@ namespace Mivoza.Pdf.Graphics
             }
 
             // From here on barcodeHeight covers only the bar area, which text placement relies on.
-            barcodeHeight -= (RebuildBuilder + HidePackage) * barStrokeValue;
+            barcodeHeight -= (QuietZoneBottom + QuietZoneTop) * barStrokeValue;
 
             double firstDigit = font.GetStringWidth(GetFirstDigit());
 
@@ -597,7 +597,7 @@ namespace Mivoza.Pdf.Graphics
 
             // Bars begin after the left quiet zone plus the overhang-digit width; characterLeft is
             // relative to this.left.
-            var characterLeft = firstDigit + CloseView * barStrokeValue;
+            var characterLeft = firstDigit + QuietZoneLeft * barStrokeValue;
             double symbolHeight = 0;
             double padding = 0;
             double alignY = 0;
@@ -634,7 +634,7 @@ namespace Mivoza.Pdf.Graphics
             {
                var textTop = firstDigitOnSameBaseline ? barcodeTop : barcodeTop + supplementWidth / 2;
                var textHeight = firstDigitOnSameBaseline ? barcodeHeight : barcodeHeight - supplementWidth;
-               activeValues.DrawText(GetFirstDigit(), font, left + CloseView * barStrokeValue, textTop, firstDigit, textHeight, firstDigit, PdfStringHorizontalAlign.Left, verticalAlign, textColor, null);
+               activeValues.DrawText(GetFirstDigit(), font, left + QuietZoneLeft * barStrokeValue, textTop, firstDigit, textHeight, firstDigit, PdfStringHorizontalAlign.Left, verticalAlign, textColor, null);
             }
 
             // adjust rightmost position
@@ -651,7 +651,7 @@ namespace Mivoza.Pdf.Graphics
                var barcodeInfo = barcodeText.Substring(startIndex, groupDisplayCount);
 
                supplementHeight = font.GetStringWidth(barcodeInfo);
-               activeValues.DrawText(barcodeInfo, font, left + CloseView * barStrokeValue + firstDigit + digitAdjustment, barcodeTop, barcodeInfoWidth, barcodeHeight, supplementHeight, verticalAlign, textColor, null);
+               activeValues.DrawText(barcodeInfo, font, left + QuietZoneLeft * barStrokeValue + firstDigit + digitAdjustment, barcodeTop, barcodeInfoWidth, barcodeHeight, supplementHeight, verticalAlign, textColor, null);
 
                barcodeInfo = barcodeText.Substring(groupDisplayCount + startIndex);
 
@@ -665,7 +665,7 @@ namespace Mivoza.Pdf.Graphics
 
                // The second group starts after the first group plus the 5-module middle guard (3 +
                // 1 + 1).
-               activeValues.DrawText(barcodeInfo, font, left + CloseView * barStrokeValue + firstDigit + digitAdjustment + barcodeInfoWidth + digitAdjustment + barStrokeValue, barcodeTop, barcodeInfoWidth, barcodeHeight, supplementHeight, verticalAlign, textColor, null);
+               activeValues.DrawText(barcodeInfo, font, left + QuietZoneLeft * barStrokeValue + firstDigit + digitAdjustment + barcodeInfoWidth + digitAdjustment + barStrokeValue, barcodeTop, barcodeInfoWidth, barcodeHeight, supplementHeight, verticalAlign, textColor, null);
             }
             else
             {
@@ -685,7 +685,7 @@ namespace Mivoza.Pdf.Graphics
                   barcodeInfo = barcodeInfo.Substring(0, barcodeInfo.Length - 1);
                }
 
-               activeValues.DrawText(barcodeInfo, font, left + CloseView * barStrokeValue + firstDigit + 1 + digitAdjustment, barcodeTop, supplementHeight, barcodeHeight, supplementHeight, verticalAlign, textColor, null);
+               activeValues.DrawText(barcodeInfo, font, left + QuietZoneLeft * barStrokeValue + firstDigit + 1 + digitAdjustment, barcodeTop, supplementHeight, barcodeHeight, supplementHeight, verticalAlign, textColor, null);
             }
 
             // draw check digit
@@ -695,15 +695,15 @@ namespace Mivoza.Pdf.Graphics
 
                // The separate check digit is right-aligned at the end of the bar area, after the
                // overhang width.
-               var alignX = base.GetActualWidth() - (CloseView + OpenToolbox) * barStrokeValue;
+               var alignX = base.GetActualWidth() - (QuietZoneLeft + QuietZoneRight) * barStrokeValue;
 
                var barcodeInfo = barcodeText.Substring(barcodeText.Length - 1);
 
-               activeValues.DrawText(barcodeInfo, font, left + CloseView * barStrokeValue + firstDigit + alignX, barcodeTop + supplementWidth / 2, lastDigit, barcodeHeight - supplementWidth, lastDigit, PdfStringHorizontalAlign.Right, verticalAlign, textColor, null);
+               activeValues.DrawText(barcodeInfo, font, left + QuietZoneLeft * barStrokeValue + firstDigit + alignX, barcodeTop + supplementWidth / 2, lastDigit, barcodeHeight - supplementWidth, lastDigit, PdfStringHorizontalAlign.Right, verticalAlign, textColor, null);
             }
 
             // print supplement
-            RenderSupplement(barcodeHeight - (RebuildBuilder + HidePackage) * barStrokeValue, supplementWidth);
+            RenderSupplement(barcodeHeight - (QuietZoneBottom + QuietZoneTop) * barStrokeValue, supplementWidth);
          }
       }
 
@@ -846,7 +846,7 @@ namespace Mivoza.Pdf.Graphics
             var cancelFontWidth = 0d;
             // The add-on, together with its text height when shown, is centred vertically within
             // the bar area.
-            var cancelY = lastUri + HidePackage * unit + (barcodeHeight - roundY) / 2;
+            var cancelY = lastUri + QuietZoneTop * unit + (barcodeHeight - roundY) / 2;
             var textTopAlign = cancelY;
             if (supplementTextPosition == PdfBarcodeTextPosition.Top || supplementTextPosition == PdfBarcodeTextPosition.TopEmbedded)
             {

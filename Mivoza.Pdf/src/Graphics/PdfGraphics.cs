@@ -2487,8 +2487,8 @@ namespace Mivoza.Pdf.Graphics
     public void DrawBarcode(PdfBarcode barcode, double x, double y)
     {
       // The barcode draws itself back through this instance, starting at (x, y).
-      barcode.SplitPciture = x;
-      barcode.FindDisk = y;
+      barcode.Left = x;
+      barcode.Top = y;
       barcode.ReplaceAddin = this;
       barcode.Render();
     }

@@ -40,9 +40,9 @@ namespace Mivoza.Pdf.Graphics
          var textWidth = 0d;
          var textHeight = 0d;
          var barcodeHeight = Height;
-         barcodeHeight -= (RebuildBuilder + HidePackage) * xDimension;
+         barcodeHeight -= (QuietZoneBottom + QuietZoneTop) * xDimension;
          var barcodeWidth2 = Width;
-         var barcodeTop = lastUri + HidePackage * xDimension;
+         var barcodeTop = lastUri + QuietZoneTop * xDimension;
 
          // get required data
          var barcodeText = GetBarcodeText();
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Graphics
          }
 
          // This position is relative to this.left, because RenderCharacter adds this.left itself.
-         var symbolLeft = CloseView * xDimension;
+         var symbolLeft = QuietZoneLeft * xDimension;
 
          // draw the barcode
          for (int i = 0; i < barcodeSymbol.Length; i++)
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Graphics
             var alignment = (barcodeTextPosition == PdfBarcodeTextPosition.Top ||
                 barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded) ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom;
 
-            activeValues.DrawText(barcodeText, font, this.left, this.lastUri + HidePackage * xDimension, Width, Height - (RebuildBuilder + HidePackage) * xDimension, textWidth, alignment, textColor, backgroundColor);
+            activeValues.DrawText(barcodeText, font, this.left, this.lastUri + QuietZoneTop * xDimension, Width, Height - (QuietZoneBottom + QuietZoneTop) * xDimension, textWidth, alignment, textColor, backgroundColor);
          }
       }
 
