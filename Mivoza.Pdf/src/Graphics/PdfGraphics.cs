@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Graphics
       {
         // The pen's color, width and dash are written before the path, because the stroke operator
         // uses the state that is current when it runs.
-        CurrentState.TestProcess(contentStream.InternalStream, pen, graphicsContainer);
+        CurrentState.WriteStyle(contentStream.InternalStream, pen, graphicsContainer);
         ContentStreamWriter.DrawLine(contentStream.InternalStream, x1, y1, x2, y2);
         ContentStreamWriter.StrokePath(contentStream.InternalStream);
       }
@@ -242,8 +242,8 @@ namespace Mivoza.Pdf.Graphics
       {
         // Both calls run unconditionally. TestProcess is passed the null one as well, and only the
         // non-null style takes effect.
-        CurrentState.TestProcess(contentStream.InternalStream, pen, graphicsContainer);
-        CurrentState.TestProcess(contentStream.InternalStream, brush, graphicsContainer);
+        CurrentState.WriteStyle(contentStream.InternalStream, pen, graphicsContainer);
+        CurrentState.WriteStyle(contentStream.InternalStream, brush, graphicsContainer);
         ContentStreamWriter.DrawRectangle(contentStream.InternalStream, x, y, width, height, rotation);
         // Pen and brush together use one combined fill-and-stroke operator, so the outline is
         // drawn over the fill in a single paint.
@@ -358,8 +358,8 @@ namespace Mivoza.Pdf.Graphics
       // combined operator is used when both are given.
       if (pen != null || brush != null)
       {
-        CurrentState.TestProcess(contentStream.InternalStream, pen, graphicsContainer);
-        CurrentState.TestProcess(contentStream.InternalStream, brush, graphicsContainer);
+        CurrentState.WriteStyle(contentStream.InternalStream, pen, graphicsContainer);
+        CurrentState.WriteStyle(contentStream.InternalStream, brush, graphicsContainer);
         ContentStreamWriter.DrawRoundRectangle(contentStream.InternalStream, x, y, width, height, ellipseWidth, ellipseHeight, rotation);
         if (pen != null && brush != null)
         {
@@ -435,8 +435,8 @@ namespace Mivoza.Pdf.Graphics
       }
       if (pen != null || brush != null)
       {
-        CurrentState.TestProcess(contentStream.InternalStream, pen, graphicsContainer);
-        CurrentState.TestProcess(contentStream.InternalStream, brush, graphicsContainer);
+        CurrentState.WriteStyle(contentStream.InternalStream, pen, graphicsContainer);
+        CurrentState.WriteStyle(contentStream.InternalStream, brush, graphicsContainer);
         // The path's recorded construction operators are copied verbatim. The painting operator
         // chosen below ends the path.
         path.OrderProcess.WriteTo(contentStream.InternalStream);
@@ -553,8 +553,8 @@ namespace Mivoza.Pdf.Graphics
       // Same pen/brush rules as DrawRectangle.
       if (pen != null || brush != null)
       {
-        CurrentState.TestProcess(contentStream.InternalStream, pen, graphicsContainer);
-        CurrentState.TestProcess(contentStream.InternalStream, brush, graphicsContainer);
+        CurrentState.WriteStyle(contentStream.InternalStream, pen, graphicsContainer);
+        CurrentState.WriteStyle(contentStream.InternalStream, brush, graphicsContainer);
         ContentStreamWriter.DrawEllipse(contentStream.InternalStream, x, y, width, height, rotation);
         if (pen != null && brush != null)
         {
@@ -667,8 +667,8 @@ namespace Mivoza.Pdf.Graphics
       // DrawPie and 2 in DrawChord. All three share the same geometry code.
       if (pen != null || brush != null)
       {
-        CurrentState.TestProcess(contentStream.InternalStream, pen, graphicsContainer);
-        CurrentState.TestProcess(contentStream.InternalStream, brush, graphicsContainer);
+        CurrentState.WriteStyle(contentStream.InternalStream, pen, graphicsContainer);
+        CurrentState.WriteStyle(contentStream.InternalStream, brush, graphicsContainer);
         ContentStreamWriter.DrawArc(contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 0);
         if (pen != null && brush != null)
         {
@@ -782,8 +782,8 @@ namespace Mivoza.Pdf.Graphics
       // outline.
       if (pen != null || brush != null)
       {
-        CurrentState.TestProcess(contentStream.InternalStream, pen, graphicsContainer);
-        CurrentState.TestProcess(contentStream.InternalStream, brush, graphicsContainer);
+        CurrentState.WriteStyle(contentStream.InternalStream, pen, graphicsContainer);
+        CurrentState.WriteStyle(contentStream.InternalStream, brush, graphicsContainer);
         ContentStreamWriter.DrawArc(contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 1);
         if (pen != null && brush != null)
         {
@@ -896,8 +896,8 @@ namespace Mivoza.Pdf.Graphics
       // outline.
       if (pen != null || brush != null)
       {
-        CurrentState.TestProcess(contentStream.InternalStream, pen, graphicsContainer);
-        CurrentState.TestProcess(contentStream.InternalStream, brush, graphicsContainer);
+        CurrentState.WriteStyle(contentStream.InternalStream, pen, graphicsContainer);
+        CurrentState.WriteStyle(contentStream.InternalStream, brush, graphicsContainer);
         ContentStreamWriter.DrawArc(contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 2);
         if (pen != null && brush != null)
         {
@@ -944,7 +944,7 @@ namespace Mivoza.Pdf.Graphics
       // A Bezier curve is stroke only. There is no brush overload, and a null pen writes nothing.
       if (pen != null)
       {
-        CurrentState.TestProcess(contentStream.InternalStream, pen, graphicsContainer);
+        CurrentState.WriteStyle(contentStream.InternalStream, pen, graphicsContainer);
         ContentStreamWriter.DrawBezier(contentStream.InternalStream, x1, y1, x2, y2, x3, y3, x4, y4);
         ContentStreamWriter.StrokePath(contentStream.InternalStream);
       }
@@ -1163,7 +1163,7 @@ namespace Mivoza.Pdf.Graphics
 
       // The brush is applied before the mask is placed, because a stencil mask is painted with the
       // current fill color.
-      CurrentState.TestProcess(contentStream.InternalStream, brush, graphicsContainer);
+      CurrentState.WriteStyle(contentStream.InternalStream, brush, graphicsContainer);
       ContentStreamWriter.DrawFormXObject(contentStream.InternalStream, imageResName, x, y, width, height, rotation, width, height, verticalFipping, horizontalFlipping);
 
       return actualSize;
@@ -1283,8 +1283,8 @@ namespace Mivoza.Pdf.Graphics
 
       if (pen != null || brush != null)
       {
-        CurrentState.TestProcess(contentStream.InternalStream, pen, graphicsContainer);
-        CurrentState.TestProcess(contentStream.InternalStream, brush, graphicsContainer);
+        CurrentState.WriteStyle(contentStream.InternalStream, pen, graphicsContainer);
+        CurrentState.WriteStyle(contentStream.InternalStream, brush, graphicsContainer);
       }
 
       string fontResName = graphicsContainer.AddFontResource(font);
@@ -1391,8 +1391,8 @@ namespace Mivoza.Pdf.Graphics
       // color writes nothing.
       if ((appearanceOptions.Pen != null && appearanceOptions.Pen.Color != null) || (appearanceOptions.Brush != null && appearanceOptions.Brush.Color != null))
       {
-        CurrentState.TestProcess(contentStream.InternalStream, appearanceOptions.Pen, graphicsContainer);
-        CurrentState.TestProcess(contentStream.InternalStream, appearanceOptions.Brush, graphicsContainer);
+        CurrentState.WriteStyle(contentStream.InternalStream, appearanceOptions.Pen, graphicsContainer);
+        CurrentState.WriteStyle(contentStream.InternalStream, appearanceOptions.Brush, graphicsContainer);
       }
 
       string fontResName = graphicsContainer.AddFontResource(appearanceOptions.Font);
@@ -1703,7 +1703,7 @@ namespace Mivoza.Pdf.Graphics
 
           if (layout[index].Paragraph.BackgroundColor != null && layout[index].Paragraph.BackgroundColor.Color != null)
           {
-            CurrentState.TestProcess(contentStream.InternalStream, layout[index].Paragraph.BackgroundColor, graphicsContainer);
+            CurrentState.WriteStyle(contentStream.InternalStream, layout[index].Paragraph.BackgroundColor, graphicsContainer);
             // One rectangle covers the whole paragraph, from the last painted height to the
             // current one, across the full content width.
             ContentStreamWriter.DrawRectangle(contentStream.InternalStream, 0, newHeitght - layout[index].Paragraph.BackgroundBaselineOffset, width, -(newHeitght - lastHeight + indent), 0);
@@ -1767,7 +1767,7 @@ namespace Mivoza.Pdf.Graphics
           lineWidth -= backgroundFillArea;
           if (textBlock.BackgroundColor != null && textBlock.BackgroundColor.Color != null)
           {
-            CurrentState.TestProcess(contentStream.InternalStream, textBlock.BackgroundColor, graphicsContainer);
+            CurrentState.WriteStyle(contentStream.InternalStream, textBlock.BackgroundColor, graphicsContainer);
             ContentStreamWriter.DrawRectangle(contentStream.InternalStream, lastIndent, newHeitght - textBlock.BackgroundBaselineOffset, lineWidth, -layout[i].LineHeight, 0);
             ContentStreamWriter.FillPath(contentStream.InternalStream);
           }
@@ -1798,7 +1798,7 @@ namespace Mivoza.Pdf.Graphics
               double scriptLineWidth = scriptTextBlock.SelectConfig;
               if (scriptTextBlock.BackgroundColor != null && scriptTextBlock.BackgroundColor.Color != null)
               {
-                CurrentState.TestProcess(contentStream.InternalStream, scriptTextBlock.BackgroundColor, graphicsContainer);
+                CurrentState.WriteStyle(contentStream.InternalStream, scriptTextBlock.BackgroundColor, graphicsContainer);
                 ContentStreamWriter.DrawRectangle(contentStream.InternalStream, lastScriptIndent, -baselineOffset + newHeitght, scriptLineWidth, -scriptTextBlock.ReplaceDatabase, 0);
                 ContentStreamWriter.FillPath(contentStream.InternalStream);
               }
@@ -1877,7 +1877,7 @@ namespace Mivoza.Pdf.Graphics
 
           if (textBlock.TextColor != null && textBlock.TextColor.Color != null)
           {
-            CurrentState.TestProcess(contentStream.InternalStream, textBlock.TextColor, graphicsContainer);
+            CurrentState.WriteStyle(contentStream.InternalStream, textBlock.TextColor, graphicsContainer);
           }
 
           tr = (int)textBlock.Font.TextRenderingMode;
@@ -2027,7 +2027,7 @@ namespace Mivoza.Pdf.Graphics
 
           if (textBlock.TextColor != null && textBlock.TextColor.Color != null)
           {
-            CurrentState.TestProcess(contentStream.InternalStream, textBlock.TextColor, graphicsContainer);
+            CurrentState.WriteStyle(contentStream.InternalStream, textBlock.TextColor, graphicsContainer);
           }
 
           tr = (int)textBlock.Font.TextRenderingMode;
@@ -2108,7 +2108,7 @@ namespace Mivoza.Pdf.Graphics
               double m_widthOf_m = textBlock.Font.GetStringWidth("m");
               double lineWidth2 = m_widthOf_i == m_widthOf_m ? m_widthOf_i / 10 : m_widthOf_i / 3;
               PdfPen pen = new PdfPen(textBlock.TextColor.Color, lineWidth2 * 0.75);
-              CurrentState.TestProcess(contentStream.InternalStream, pen, graphicsContainer);
+              CurrentState.WriteStyle(contentStream.InternalStream, pen, graphicsContainer);
               if (textBlock.Font.Underline)
               {
                 // The underline lies 1.5 thicknesses below the baseline. Here y grows downward,
@@ -2157,7 +2157,7 @@ namespace Mivoza.Pdf.Graphics
                   double m_widthOf_m = scriptTextBlock.Font.GetStringWidth("m");
                   double lineWidth2 = m_widthOf_i == m_widthOf_m ? m_widthOf_i / 10 : m_widthOf_i / 3;
                   PdfPen pen = new PdfPen(scriptTextBlock.TextColor.Color, lineWidth2 * 0.75);
-                  CurrentState.TestProcess(contentStream.InternalStream, pen, graphicsContainer);
+                  CurrentState.WriteStyle(contentStream.InternalStream, pen, graphicsContainer);
                   if (scriptTextBlock.Font.Underline)
                   {
                     ContentStreamWriter.MoveTo(contentStream.InternalStream, lastScriptIndent, -baselineOffset + newHeitght + (lineWidth2 * 1.5));

@@ -117,13 +117,13 @@ namespace Mivoza.Pdf.Graphics
 
             this._cDepth = source.ClipDepth;
             this._blendMode = source.BlendMode;
-            this._softClipName = source.SaveDevice;
+            this._softClipName = source.SoftClipName;
             this._activeClipMask = source._activeClipMask;
         }
         #endregion
 
         #region Public members
-        internal PdfPathVisualObject EditBookmark
+        internal PdfPathVisualObject ActiveClipMask
         {
             get {
                 return this._activeClipMask;
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal string SaveDevice
+        internal string SoftClipName
         {
             get {
                 return this._softClipName; }
@@ -548,7 +548,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Writes the stroke color and line settings of the given pen where they differ from the current state.
         /// </summary>
-        internal void TestProcess(Stream stream, PdfPen activePenBase, PdfContentStreamContainer content)
+        internal void WriteStyle(Stream stream, PdfPen activePenBase, PdfContentStreamContainer content)
         {
 
             // A null pen changes nothing; neither color nor line settings are written.
@@ -658,7 +658,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Writes the fill color of the given brush where it differs from the current state.
         /// </summary>
-        internal void TestProcess(Stream stream, PdfBrush activeBrush, PdfContentStreamContainer content)
+        internal void WriteStyle(Stream stream, PdfBrush activeBrush, PdfContentStreamContainer content)
         {
             // A brush with no color leaves the fill state untouched.
             if (activeBrush == null || activeBrush.Color == null)
@@ -727,7 +727,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// returns font name without sub-type prefix
         /// </summary>
-        internal string ClearEditor()
+        internal string GetBaseFontName()
         {
             // The method returns an empty string when no font is set or the dictionary has no
             // BaseFont entry.

@@ -309,7 +309,7 @@ namespace Mivoza.Pdf.Pcl
                     // The vertical component from the transform scales the font size to device
                     // space.
                     ti.TransformedFontSize = gs.FontSize * point.Y;
-                    ti.PostScriptFontName = gs.ClearEditor();
+                    ti.PostScriptFontName = gs.GetBaseFontName();
                     ti.RegisterXmlFile = gs.FontDictionary;
                     ti.Glyphs = new PdfTextGlyphCollection(glyphs);
 
@@ -364,7 +364,7 @@ namespace Mivoza.Pdf.Pcl
 
                 ti.FontSize = state.FontSize;
                 ti.TransformedFontSize = state.FontSize * point.Y;
-                ti.PostScriptFontName = state.ClearEditor();
+                ti.PostScriptFontName = state.GetBaseFontName();
                 ti.RegisterXmlFile = state.FontDictionary;
                 ti.Glyphs = new PdfTextGlyphCollection(glyphs);
 

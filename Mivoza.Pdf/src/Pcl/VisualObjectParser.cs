@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Pcl
                 // The resource name is stored on the state even when no dictionary is found for
                 // it.
                 PdfCosName state = objectOperands[0] as PdfCosName;
-                graphicsState.SaveDevice = state.Value;
+                graphicsState.SoftClipName = state.Value;
                 PdfCosDictionary dictionary = FindExtGStateInResources((this.context as VisualObjectParserContext).Resources, state);
                 if (dictionary != null)
                 {
@@ -256,10 +256,10 @@ namespace Mivoza.Pdf.Pcl
                             // were already emitted.
                             visualObject.CTM = new PdfMatrix(graphicsState.CTM);
                             visualObject.GraphicsState = new PdfVisualObjectGraphicsState();
-                            visualObject.GraphicsState.ClippingPath = graphicsState.EditBookmark;
+                            visualObject.GraphicsState.ClippingPath = graphicsState.ActiveClipMask;
                             visualObject.GraphicsState.FillAlpha = graphicsState.FillAlpha;
                             visualObject.GraphicsState.StrokeAlpha = graphicsState.StrokeAlpha;
-                            visualObject.GraphicsState.OrderDrive = graphicsState.SaveDevice;
+                            visualObject.GraphicsState.OrderDrive = graphicsState.SoftClipName;
                             m_visualObjects.Add(visualObject);
                             return;
                         }
@@ -368,9 +368,9 @@ namespace Mivoza.Pdf.Pcl
                                 visualObject.GraphicsState = new PdfVisualObjectGraphicsState();
                                 visualObject.GraphicsState.FillAlpha = graphicsState.FillAlpha;
                                 visualObject.GraphicsState.StrokeAlpha = graphicsState.StrokeAlpha;
-                                visualObject.GraphicsState.ClippingPath = graphicsState.EditBookmark;
+                                visualObject.GraphicsState.ClippingPath = graphicsState.ActiveClipMask;
 
-                                visualObject.GraphicsState.OrderDrive = graphicsState.SaveDevice;
+                                visualObject.GraphicsState.OrderDrive = graphicsState.SoftClipName;
                                 visualObject.FormXObjectCorners = formCorners;
                                 visualObject.Width = right - left;
                                 visualObject.Height = bottom - top;
@@ -439,10 +439,10 @@ namespace Mivoza.Pdf.Pcl
                     PdfVisualObject visualObject = new PdfImageVisualObject(imageClass);
                     visualObject.CTM = new PdfMatrix(graphicsState.CTM);
                     visualObject.GraphicsState = new PdfVisualObjectGraphicsState();
-                    visualObject.GraphicsState.ClippingPath = graphicsState.EditBookmark;
+                    visualObject.GraphicsState.ClippingPath = graphicsState.ActiveClipMask;
                     visualObject.GraphicsState.FillAlpha = graphicsState.FillAlpha;
                     visualObject.GraphicsState.StrokeAlpha = graphicsState.StrokeAlpha;
-                    visualObject.GraphicsState.OrderDrive = graphicsState.SaveDevice;
+                    visualObject.GraphicsState.OrderDrive = graphicsState.SoftClipName;
                     m_visualObjects.Add(visualObject);
                     return;
                 }
@@ -540,10 +540,10 @@ namespace Mivoza.Pdf.Pcl
                             visualObject.ShadingID = name.Value;
                             visualObject.CTM = new PdfMatrix(graphicsState.CTM);
                             visualObject.GraphicsState = new PdfVisualObjectGraphicsState();
-                            visualObject.GraphicsState.ClippingPath = graphicsState.EditBookmark;
+                            visualObject.GraphicsState.ClippingPath = graphicsState.ActiveClipMask;
                             visualObject.GraphicsState.FillAlpha = graphicsState.FillAlpha;
                             visualObject.GraphicsState.StrokeAlpha = graphicsState.StrokeAlpha;
-                            visualObject.GraphicsState.OrderDrive = graphicsState.SaveDevice;
+                            visualObject.GraphicsState.OrderDrive = graphicsState.SoftClipName;
                             m_visualObjects.Add(visualObject);
                             return;
                         }
@@ -626,10 +626,10 @@ namespace Mivoza.Pdf.Pcl
                         visualObject.CTM = new PdfMatrix(graphicsState.CTM);
                         visualObject.TextMatrix = new PdfMatrix(graphicsState.Tm);
                         visualObject.GraphicsState = new PdfVisualObjectGraphicsState();
-                        visualObject.GraphicsState.ClippingPath = graphicsState.EditBookmark;
+                        visualObject.GraphicsState.ClippingPath = graphicsState.ActiveClipMask;
                         visualObject.GraphicsState.FillAlpha = graphicsState.FillAlpha;
                         visualObject.GraphicsState.StrokeAlpha = graphicsState.StrokeAlpha;
-                        visualObject.GraphicsState.OrderDrive = graphicsState.SaveDevice;
+                        visualObject.GraphicsState.OrderDrive = graphicsState.SoftClipName;
                         visualObject.CharacterSpacing = graphicsState.CharacterSpacing;
                         visualObject.WordSpacing = graphicsState.WordSpacing;
                         visualObject.HorizontalScaling = graphicsState.HorizontalScaling;
@@ -712,10 +712,10 @@ namespace Mivoza.Pdf.Pcl
             SetPathPen(activeValues, path);
             path.CTM = new PdfMatrix(activeValues.CTM);
             path.GraphicsState = new PdfVisualObjectGraphicsState();
-            path.GraphicsState.ClippingPath = activeValues.EditBookmark;
+            path.GraphicsState.ClippingPath = activeValues.ActiveClipMask;
             path.GraphicsState.FillAlpha = activeValues.FillAlpha;
             path.GraphicsState.StrokeAlpha = activeValues.StrokeAlpha;
-            path.GraphicsState.OrderDrive = activeValues.SaveDevice;
+            path.GraphicsState.OrderDrive = activeValues.SoftClipName;
             m_visualObjects.Add(path);
 
             // The path is emptied only after the object is added. Every painting operator starts
@@ -747,11 +747,11 @@ namespace Mivoza.Pdf.Pcl
 
             path.CTM = new PdfMatrix(activeValues.CTM);
             path.GraphicsState = new PdfVisualObjectGraphicsState();
-            path.GraphicsState.ClippingPath = activeValues.EditBookmark;
+            path.GraphicsState.ClippingPath = activeValues.ActiveClipMask;
             path.GraphicsState.FillAlpha = activeValues.FillAlpha;
             path.GraphicsState.StrokeAlpha = activeValues.StrokeAlpha;
 
-            path.GraphicsState.OrderDrive = activeValues.SaveDevice;
+            path.GraphicsState.OrderDrive = activeValues.SoftClipName;
             m_visualObjects.Add(path);
 
             m_pathItems = new List<PdfPathItem>();
@@ -782,11 +782,11 @@ namespace Mivoza.Pdf.Pcl
 
             path.CTM = new PdfMatrix(activeValues.CTM);
             path.GraphicsState = new PdfVisualObjectGraphicsState();
-            path.GraphicsState.ClippingPath = activeValues.EditBookmark;
+            path.GraphicsState.ClippingPath = activeValues.ActiveClipMask;
             path.GraphicsState.FillAlpha = activeValues.FillAlpha;
             path.GraphicsState.StrokeAlpha = activeValues.StrokeAlpha;
 
-            path.GraphicsState.OrderDrive = activeValues.SaveDevice;
+            path.GraphicsState.OrderDrive = activeValues.SoftClipName;
             m_visualObjects.Add(path);
 
             m_pathItems = new List<PdfPathItem>();
@@ -811,15 +811,15 @@ namespace Mivoza.Pdf.Pcl
 
             path.CTM = new PdfMatrix(activeValues.CTM);
             path.GraphicsState = new PdfVisualObjectGraphicsState();
-            path.GraphicsState.ClippingPath = activeValues.EditBookmark;
+            path.GraphicsState.ClippingPath = activeValues.ActiveClipMask;
             path.GraphicsState.FillAlpha = activeValues.FillAlpha;
             path.GraphicsState.StrokeAlpha = activeValues.StrokeAlpha;
-            path.GraphicsState.OrderDrive = activeValues.SaveDevice;
+            path.GraphicsState.OrderDrive = activeValues.SoftClipName;
             m_visualObjects.Add(path);
 
             // The new clip becomes current only on this state. The state pushed by q is a copy, so
             // Q brings back the earlier clip.
-            activeValues.EditBookmark = path;
+            activeValues.ActiveClipMask = path;
         }
 
         /// <summary>
@@ -856,10 +856,10 @@ namespace Mivoza.Pdf.Pcl
             path.PathItems = new PdfPathItemCollection(itemList);
             path.CTM = new PdfMatrix(activeValues.CTM);
             path.GraphicsState = new PdfVisualObjectGraphicsState();
-            path.GraphicsState.ClippingPath = activeValues.EditBookmark;
+            path.GraphicsState.ClippingPath = activeValues.ActiveClipMask;
             path.GraphicsState.FillAlpha = activeValues.FillAlpha;
             path.GraphicsState.StrokeAlpha = activeValues.StrokeAlpha;
-            path.GraphicsState.OrderDrive = activeValues.SaveDevice;
+            path.GraphicsState.OrderDrive = activeValues.SoftClipName;
             m_visualObjects.Add(path);
 
             m_pathItems = new List<PdfPathItem>();
