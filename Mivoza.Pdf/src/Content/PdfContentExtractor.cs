@@ -425,7 +425,7 @@ namespace Mivoza.Pdf.Content
                     }
 
                     // Runs after every glyph corner of the fragment has been transformed.
-                    textFragment.ReplaceDatabase();
+                    textFragment.UpdateCorners();
                 }
             }
 
@@ -691,7 +691,7 @@ namespace Mivoza.Pdf.Content
                     // one piece, and matching continues at glyph 0 of the next fragment.
                     if (startGlyph >= textFragments[fragment].Glyphs.Count)
                     {
-                        PdfTextFragment mergedTextFragment = textFragments[fragment].InsertActivity(fragmentStartIndex, startGlyph - fragmentStartIndex);
+                        PdfTextFragment mergedTextFragment = textFragments[fragment].GetSubFragment(fragmentStartIndex, startGlyph - fragmentStartIndex);
 
                         textFragmentsToMerge.Add(mergedTextFragment);
 
@@ -706,7 +706,7 @@ namespace Mivoza.Pdf.Content
                 // boundary.
                 if (fragmentStartIndex != startGlyph)
                 {
-                    PdfTextFragment mergedTextFragment = textFragments[fragment].InsertActivity(fragmentStartIndex, startGlyph - fragmentStartIndex);
+                    PdfTextFragment mergedTextFragment = textFragments[fragment].GetSubFragment(fragmentStartIndex, startGlyph - fragmentStartIndex);
 
                     textFragmentsToMerge.Add(mergedTextFragment);
                 }

@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Content
 		/// Emits the item as a page drawing operator with operands first, for example "10 20 m";
 		/// the invariant culture keeps the decimal point a dot.
 		/// </summary>
-		internal string PrintServer()
+		internal string ToOperator()
 		{
 			string command = null;
 

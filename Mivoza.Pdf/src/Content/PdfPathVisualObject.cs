@@ -84,13 +84,13 @@ namespace Mivoza.Pdf.Content
 		/// Same walk as ToString but emits drawing operators, so the output can be read back as a
 		/// path in a content stream.
 		/// </summary>
-		internal string ViewLine()
+		internal string ToOperators()
 		{
 			StringBuilder collection = new StringBuilder();
 
 			for (int i = 0; i < _pathItems.Count; i++)
 			{
-				collection.Append(_pathItems[i].PrintServer() + "\r\n");
+				collection.Append(_pathItems[i].ToOperator() + "\r\n");
 			}
 
 			return collection.ToString();

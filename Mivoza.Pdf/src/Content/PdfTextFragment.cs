@@ -325,7 +325,7 @@ namespace Mivoza.Pdf.Content
             return bytes;
         }
 
-        internal PdfTextFragment InsertActivity(int start, int count)
+        internal PdfTextFragment GetSubFragment(int start, int count)
         {
             if (start < 0)
             {
@@ -354,11 +354,11 @@ namespace Mivoza.Pdf.Content
                 a.Add(this.glyphs[n]);
             }
             f.Glyphs = new PdfTextGlyphCollection(a);
-            f.ReplaceDatabase();
+            f.UpdateCorners();
             return f;
         }
 
-        internal void ReplaceDatabase()
+        internal void UpdateCorners()
         {
             if (this.glyphs.Count > 0)
             {
