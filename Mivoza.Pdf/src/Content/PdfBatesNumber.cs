@@ -51,12 +51,12 @@ namespace  Mivoza.Pdf.Content
 
             // The provider's document settings are read once and copied into every page's
             // PieceInfo.
-            string docSettings = batesNumberProvider.OrderDrive();
+            string docSettings = batesNumberProvider.ToXml();
 
             for (int pageIndex = 0; pageIndex < document.Pages.Count; pageIndex++)
             {
                 // The page index passed to the provider is zero-based.
-                string batesNumber = batesNumberProvider.ChangeToolbar(pageIndex);
+                string batesNumber = batesNumberProvider.FormatNumber(pageIndex);
                 PdfStringAppearanceOptions stringAppearanceOptions =
                     new PdfStringAppearanceOptions(batesNumberAppearance.Font, null, batesNumberAppearance.Brush);
 

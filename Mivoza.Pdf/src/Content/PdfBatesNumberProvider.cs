@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Content
 		/// Uses the invariant culture so the numbers in the attributes never pick up
 		/// locale-specific formatting.
 		/// </summary>
-		internal string OrderDrive()
+		internal string ToXml()
 		{
 			CultureInfo ci = CultureInfo.InvariantCulture;
 			String template = @"<Bates start=""{0}"" ndigits=""{1}"" prefix=""{2}"" suffix=""{3}""/>";
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Content
 		/// example, start 1, delta 41 and 6 digits gives "000042" between the prefix and suffix. A
 		/// longer number is not cut, and a negative value gets padded zeros before its minus sign.
 		/// </summary>
-		internal string ChangeToolbar(int delta)
+		internal string FormatNumber(int delta)
 		{
 			CultureInfo ci = CultureInfo.InvariantCulture;
 			String template = @"{0}";

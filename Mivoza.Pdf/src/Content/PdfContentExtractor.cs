@@ -336,13 +336,13 @@ namespace Mivoza.Pdf.Content
                 throw new ArgumentNullException("context");
             }
 
-            return InsertClient<StyledTextFragmentParser>(context);
+            return ParseTextFragments<StyledTextFragmentParser>(context);
         }
 
         /// <typeparam name="TTokenizer">
         /// Tokenizer to be used for content consumption.
         /// </typeparam>
-        PdfTextFragmentCollection InsertClient<TTokenizer>(PdfContentExtractionContext context) where TTokenizer : TextFragmentParser, new()
+        PdfTextFragmentCollection ParseTextFragments<TTokenizer>(PdfContentExtractionContext context) where TTokenizer : TextFragmentParser, new()
         {
             PdfTextFragmentCollection results = new PdfTextFragmentCollection(new List<PdfTextFragment>());
 
@@ -449,7 +449,7 @@ namespace Mivoza.Pdf.Content
             }
 
             StringBuilder sb = new StringBuilder();
-            PdfTextFragmentCollection textFragments = this.InsertClient<TextFragmentParser>(context);
+            PdfTextFragmentCollection textFragments = this.ParseTextFragments<TextFragmentParser>(context);
             for (int fragment = 0; fragment < textFragments.Count; fragment++)
             {
                 if (fragment > 0)

@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Content
         /// <summary>
         /// Gets or sets character code.
         /// </summary>
-        internal int OrderDrive
+        internal int CharCode
         {
             get { return this.charCode; }
             set { this.charCode = value; }

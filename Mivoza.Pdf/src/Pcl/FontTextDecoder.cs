@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Pcl
                 for (int i = 0; i < text.Length; i++)
                 {
                     PdfTextGlyph glyph = new PdfTextGlyph();
-                    glyph.OrderDrive = text[i];
+                    glyph.CharCode = text[i];
                     glyph.Text = new string(this.encoding.GetChars(text[i]));
                     glyphs.Add(glyph);
                 }
@@ -57,19 +57,19 @@ namespace Mivoza.Pdf.Pcl
                     PdfTextGlyph glyph = new PdfTextGlyph();
                     if (text[i] < 128)
                     {
-                        glyph.OrderDrive = text[i];
+                        glyph.CharCode = text[i];
                         glyph.Text = new string(this.encoding.GetChars(text[i]));
                     }
                     else if (i + 1 < text.Length)
                     {
-                        glyph.OrderDrive = text[i] * 256 + text[i + 1];
+                        glyph.CharCode = text[i] * 256 + text[i + 1];
                         glyph.CharCodeSize = 2;
-                        glyph.Text = new string(this.encoding.GetChars(glyph.OrderDrive));
+                        glyph.Text = new string(this.encoding.GetChars(glyph.CharCode));
                         i++;
                     }
                     else
                     {
-                        glyph.OrderDrive = text[i];
+                        glyph.CharCode = text[i];
                         glyph.Text = new string(this.encoding.GetChars(text[i]));
                     }
                     glyphs.Add(glyph);
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Pcl
                     PdfTextGlyph glyph = new PdfTextGlyph();
                     if (cmapEncoding.IsOneByteCode(text[i]))
                     {
-                        glyph.OrderDrive = text[i];
+                        glyph.CharCode = text[i];
                     }
                     if (i + 1 < text.Length)
                     {
@@ -94,12 +94,12 @@ namespace Mivoza.Pdf.Pcl
                         if (cmapEncoding.IsTwoByteCode(c))
                         {
                             i++;
-                            glyph.OrderDrive = c;
+                            glyph.CharCode = c;
                             glyph.CharCodeSize = 2;
                         }
                     }
 
-                    char[] u = this.encoding.GetChars(glyph.OrderDrive);
+                    char[] u = this.encoding.GetChars(glyph.CharCode);
                     if (u != null)
                     {
                         glyph.Text = new string(u);
@@ -115,8 +115,8 @@ namespace Mivoza.Pdf.Pcl
                 {
                     PdfTextGlyph glyph = new PdfTextGlyph();
                     glyph.CharCodeSize = 2;
-                    glyph.OrderDrive = text[2 * i] * 256 + text[2 * i + 1];
-                    glyph.Text = new string(this.encoding.GetChars(glyph.OrderDrive));
+                    glyph.CharCode = text[2 * i] * 256 + text[2 * i + 1];
+                    glyph.Text = new string(this.encoding.GetChars(glyph.CharCode));
                     glyphs.Add(glyph);
                 }
                 return glyphs;
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Pcl
             for (int i = 0; i < text.Length; i++)
             {
                 PdfTextGlyph glyph = new PdfTextGlyph();
-                glyph.OrderDrive = text[i];
+                glyph.CharCode = text[i];
                 glyph.Text = Convert.ToChar(text[i]).ToString();
                 glyphs.Add(glyph);
             }

@@ -210,7 +210,7 @@ namespace Mivoza.Pdf.Pcl
 					{
 						// Zero-code space glyphs are dropped from the fragment after metrics are
 						// applied.
-						if (fragment.Glyphs[i].OrderDrive == 0 && fragment.Glyphs[i].Text == " ")
+						if (fragment.Glyphs[i].CharCode == 0 && fragment.Glyphs[i].Text == " ")
 						{
 							fragment.Glyphs.SplitPage (i);
 						}
@@ -272,7 +272,7 @@ namespace Mivoza.Pdf.Pcl
 								int shift = (glyphs[i].CharCodeSize - 1) * 8;
 								for (int k = 0; k < glyphs[i].CharCodeSize; k++)
 								{
-									keptBytes.Add ((byte)(glyphs[i].OrderDrive >> shift & 0xff));
+									keptBytes.Add ((byte)(glyphs[i].CharCode >> shift & 0xff));
 									shift -= 8;
 								}
 							}
@@ -308,7 +308,7 @@ namespace Mivoza.Pdf.Pcl
 							int shift = (glyphs[i].CharCodeSize - 1) * 8;
 							for (int j = 0; j < glyphs[i].CharCodeSize; j++)
 							{
-								keptBytes.Add ((byte)(glyphs[i].OrderDrive >> shift & 0xff));
+								keptBytes.Add ((byte)(glyphs[i].CharCode >> shift & 0xff));
 								shift -= 8;
 							}
 						}

@@ -426,10 +426,10 @@ namespace Mivoza.Pdf.Pcl
                 // Character spacing is in unscaled text units, so it is converted to thousandths
                 // of the font size to match glyph widths: with Tc = 1 and size 10, 1 * 1000 / 10 =
                 // 100 is added.
-                wx = fontMetrics.HidePage(gs[i].OrderDrive) + state.CharacterSpacing * 1000 / state.FontSize;
+                wx = fontMetrics.HidePage(gs[i].CharCode) + state.CharacterSpacing * 1000 / state.FontSize;
                 // Word spacing applies only to a real single-byte space code, not to a glyph whose
                 // text merely reads as a space.
-                if (gs[i].OrderDrive == '\u0020' && gs[i].CharCodeSize == 1)
+                if (gs[i].CharCode == '\u0020' && gs[i].CharCodeSize == 1)
                 {
                     wx += state.WordSpacing * 1000 / state.FontSize;
                 }
@@ -505,7 +505,7 @@ namespace Mivoza.Pdf.Pcl
             var gl = new PdfTextGlyph()
             {
                 Text = " ",
-                OrderDrive = 0,
+                CharCode = 0,
                 CharCodeSize = 1,
                 GlyphCorners = new PdfPoint[] { new PdfPoint(), new PdfPoint(), new PdfPoint(), new PdfPoint() }
             };
