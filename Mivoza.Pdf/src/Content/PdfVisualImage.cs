@@ -699,7 +699,7 @@ namespace Mivoza.Pdf.Content
 		/// Clears the whole image data for redaction.
 		/// </summary>
 		/// 
-		internal void RegisterBookmark()
+		internal void ClearImageData()
 		{
 			PdfMemoryStream stream = this.m_imageStream as PdfMemoryStream;
 			Array.Clear(stream.Buffer, 0, stream.Buffer.Length);
@@ -710,12 +710,12 @@ namespace Mivoza.Pdf.Content
 		/// Marks image region for redaction.
 		/// </summary>
 		/// 
-		internal void PublishNode(int left, int top, int right, int bottom)
+		internal void RedactRegion(int left, int top, int right, int bottom)
 		{
 			// Both top and bottom are inclusive rows.
 			for (int y = top; y <= bottom; y++)
 			{
-				HideOptions(left, right, y);
+				RedactRow(left, right, y);
 			}
 		}
 
@@ -723,7 +723,7 @@ namespace Mivoza.Pdf.Content
 		/// Handles actual image data redaction.
 		/// </summary>
 		/// 
-		internal void HideOptions(int left, int right, int y)
+		internal void RedactRow(int left, int right, int y)
 		{
 			// A right edge of -1 means the row has nothing to blank.
 			if (right == -1)

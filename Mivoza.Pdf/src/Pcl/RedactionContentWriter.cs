@@ -394,11 +394,11 @@ namespace Mivoza.Pdf.Pcl
 							// the rectangle call.
 							if (minX == 0 && maxX == imageData.Width - 1 && minY == 0 && maxY == imageData.Height - 1)
 							{
-								imageData.RegisterBookmark();
+								imageData.ClearImageData();
 							}
 							else
 							{
-								imageData.PublishNode(minX, minY, maxX, maxY);
+								imageData.RedactRegion(minX, minY, maxX, maxY);
 							}
 						}
 						else
@@ -415,7 +415,7 @@ namespace Mivoza.Pdf.Pcl
 							{
 								if (spans[j] != null)
 								{
-									imageData.HideOptions(spans[j][0], spans[j][1], j + minY);
+									imageData.RedactRow(spans[j][0], spans[j][1], j + minY);
 								}
 							}
 						}
