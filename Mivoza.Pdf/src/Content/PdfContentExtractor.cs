@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Content
             }
         }
 
-        internal void OrderDrive()
+        internal void ParseContentStreams()
         {
             PdfCosArray contentArray = m_page.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
             if (contentArray != null)
