@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Content
             instanceReference = new VisualObjectParserContext(null);
         }
 
-        internal TextParserContext PrintServer
+        internal TextParserContext TextContext
         {
             get { return accountRecord; }
         }
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Content
             }
         }
 
-        internal VisualObjectParserContext NavigateClient
+        internal VisualObjectParserContext VisualObjectContext
         {
             get { return instanceReference; }
         }

@@ -95,11 +95,11 @@ namespace Mivoza.Pdf.Content
             if (contentArray != null)
             {
                 VisualObjectParser tokenParser = new VisualObjectParser();
-                context.NavigateClient.Resources = m_page.ContentStreamContainer;
-                context.NavigateClient.Encodings = m_encodings;
-                context.NavigateClient.IncludeImageData = includeImageData;
-                context.NavigateClient.KeepGraphicContainers = keepGraphicContainers;
-                tokenParser.Context = context.NavigateClient;
+                context.VisualObjectContext.Resources = m_page.ContentStreamContainer;
+                context.VisualObjectContext.Encodings = m_encodings;
+                context.VisualObjectContext.IncludeImageData = includeImageData;
+                context.VisualObjectContext.KeepGraphicContainers = keepGraphicContainers;
+                tokenParser.Context = context.VisualObjectContext;
 
                 PdfBlockStream buffer = new PdfBlockStream();
 
@@ -351,15 +351,15 @@ namespace Mivoza.Pdf.Content
             {
                 // Visual bounds are converted to content space before parsing, so fragments can be
                 // clipped while they are tokenized.
-                if (context.PrintServer.ExtractionOptions != null && context.PrintServer.ExtractionOptions.VisualExtractionBounds != null)
+                if (context.TextContext.ExtractionOptions != null && context.TextContext.ExtractionOptions.VisualExtractionBounds != null)
                 {
-                    context.PrintServer.ExtractionOptions.NavigateClient = PageGeometry.ToStandardRectangle(context.PrintServer.ExtractionOptions.VisualExtractionBounds, m_page);
+                    context.TextContext.ExtractionOptions.StandardExtractionBounds = PageGeometry.ToStandardRectangle(context.TextContext.ExtractionOptions.VisualExtractionBounds, m_page);
                 }
 
                 TTokenizer tokenParser = new TTokenizer();
-                context.PrintServer.Resources = m_page.ContentStreamContainer;
-                context.PrintServer.Encodings = m_encodings;
-                tokenParser.Context = context.PrintServer;
+                context.TextContext.Resources = m_page.ContentStreamContainer;
+                context.TextContext.Encodings = m_encodings;
+                tokenParser.Context = context.TextContext;
 
                 PdfBlockStream buffer = new PdfBlockStream();
 
@@ -381,7 +381,7 @@ namespace Mivoza.Pdf.Content
                 buffer.Position = 0;
                 tokenParser.ParseContent(buffer, true, true);
 
-                if (context.PrintServer.ExtractionOptions != null && context.PrintServer.ExtractionOptions.VisualExtractionBounds != null)
+                if (context.TextContext.ExtractionOptions != null && context.TextContext.ExtractionOptions.VisualExtractionBounds != null)
                 {
                     // Remove text fragments that don't have any glyphs. Only if visual extraction context is used.
                     for (int index = tokenParser.Fragments.Count - 1; index >= 0; index--)

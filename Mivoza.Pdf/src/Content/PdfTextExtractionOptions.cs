@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Content
         /// <summary>
         /// Gets or sets standard rectangle to limit text extraction bounds.
         /// </summary>
-        internal PdfStandardRectangle NavigateClient
+        internal PdfStandardRectangle StandardExtractionBounds
         {
             get { return this.standardExtractionBounds; }
             set { this.standardExtractionBounds = value; }

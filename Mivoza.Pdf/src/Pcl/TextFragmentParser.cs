@@ -464,11 +464,11 @@ namespace Mivoza.Pdf.Pcl
             // The advance moves Tlm, not Tm, so the next show operator starts after this text.
             state.Tlm.Translate(twx * fontScale * state.HorizontalScaling, 0);
 
-            if (options != null && options.NavigateClient != null)
+            if (options != null && options.StandardExtractionBounds != null)
             {
                 // Filtering removes glyphs from the collection and returns a shorter widths array
                 // whose indexes stay paired with the remaining glyphs.
-                widths = FilterGlyphsInRectangle(gs, options.NavigateClient, options.IncludePartialMatches, widths);
+                widths = FilterGlyphsInRectangle(gs, options.StandardExtractionBounds, options.IncludePartialMatches, widths);
             }
 
             var chars = new StringBuilder();
