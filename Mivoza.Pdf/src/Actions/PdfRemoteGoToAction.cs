@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Actions
         /// Read-only access to the destination name that was loaded. No setter writes a named
         /// remote destination.
         /// </summary>
-        internal string CheckQueue
+        internal string DestinationName
         {
             get { return destinationName; }
         }
