@@ -104,8 +104,7 @@ namespace Mivoza.Pdf.Content
 		{
 			CultureInfo ci = CultureInfo.InvariantCulture;
 			String template = @"<Bates start=""{0}"" ndigits=""{1}"" prefix=""{2}"" suffix=""{3}""/>";
-			string val = String.Format(ci, template, m_startNumber, m_numberOfDigits, System.Security.SecurityElement.Escape(m_prefix), System.Security.SecurityElement.Escape(m_suffix));
-			return val;
+			return String.Format(ci, template, m_startNumber, m_numberOfDigits, System.Security.SecurityElement.Escape(m_prefix), System.Security.SecurityElement.Escape(m_suffix));
 		}
 
 
@@ -120,8 +119,7 @@ namespace Mivoza.Pdf.Content
 			CultureInfo ci = CultureInfo.InvariantCulture;
 			String template = @"{0}";
 			string res1 = String.Format(ci, template, m_startNumber + delta).PadLeft(m_numberOfDigits, '0');
-			string res = m_prefix + res1 + m_suffix;
-			return res;
+			return m_prefix + res1 + m_suffix;
 		}
 	}
 }

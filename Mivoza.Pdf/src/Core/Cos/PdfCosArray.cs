@@ -315,8 +315,7 @@ namespace Mivoza.Pdf.Core.Cos
 		internal Double[] ToDoubleArray()
 		{
 			double[] values = new Double[parentGenerator.Count];
-			var len = values.Length;
-			for (int i = 0; i < len; i++)
+			for (int i = 0; i < values.Length; i++)
 			{
 				PdfCosNumber num = parentGenerator[i] as PdfCosNumber;
 				if (num != null)
