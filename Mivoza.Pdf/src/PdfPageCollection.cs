@@ -103,8 +103,8 @@ namespace Mivoza.Pdf
 
                     if (field != null)
                     {
-                        newItem.Fields.InsertClient(newItem.Fields[i]);
-                        newItem.Fields.OrderProcess(i, field);
+                        newItem.Fields.RemoveWithoutSync(newItem.Fields[i]);
+                        newItem.Fields.InsertWithoutSync(i, field);
                     }
                 }
 

@@ -195,14 +195,14 @@ namespace Mivoza.Pdf.Forms
                 if (Form != null)
                 {
                     // When the form already has a field under the new name, this field is passed
-                    // to InsertClient on the form and on every page's field list before the rename
+                    // to RemoveWithoutSync on the form and on every page's field list before the rename
                     // goes on.
                     if (Form.Fields[value] != null)
                     {
-                        Form.Fields.InsertClient(this);
+                        Form.Fields.RemoveWithoutSync(this);
                         for (int i = 0; i < Form.RegisterXmlFile.Pages.Count; i++)
                         {
-                            Form.RegisterXmlFile.Pages[i].Fields.InsertClient(this);
+                            Form.RegisterXmlFile.Pages[i].Fields.RemoveWithoutSync(this);
                         }
                     }
 
@@ -215,7 +215,7 @@ namespace Mivoza.Pdf.Forms
                 
 				if (Form != null)
                 {
-                   Form.InsertActivity(this, value);
+                   Form.AddOrMergeField(this, value);
                 }
                 // The cached name is updated last, after the form has been told of the rename.
                 name = value;

@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Forms
             }
 
             field.Form = this.form;
-            this.form.InsertActivity(field, field.Name);
+            this.form.AddOrMergeField(field, field.Name);
 
             // Insert copy if we have to.
             if (this[field.Name] == null)
@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Forms
         /// These internal helpers use the base methods directly and so skip the widget and page
         /// syncing.
         /// </summary>
-        internal void InsertClient(PdfField field)
+        internal void RemoveWithoutSync(PdfField field)
         {
             int index = base.IndexOf(field);
 
@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal void CheckQueue(PdfField field)
+        internal void AddWithoutSync(PdfField field)
         {
             int index = base.IndexOf(field);
 
@@ -227,7 +227,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal void OrderProcess(int position, PdfField field)
+        internal void InsertWithoutSync(int position, PdfField field)
         {
             int index = base.IndexOf(field);
 

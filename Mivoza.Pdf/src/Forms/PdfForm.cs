@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Forms
         /// new field's widgets are moved onto the existing field instead of creating a second
         /// field.
         /// </summary>
-        internal void InsertActivity(PdfField field, string fieldName)
+        internal void AddOrMergeField(PdfField field, string fieldName)
         {
             if (activeProcess[fieldName] != null)
             {
@@ -325,7 +325,7 @@ namespace Mivoza.Pdf.Forms
 
                     if (findPage >= 0)
                     {
-                        processor.Pages[findPage].Fields.CheckQueue(field);
+                        processor.Pages[findPage].Fields.AddWithoutSync(field);
                         field.Widgets[widgetIndex].Page = processor.Pages[findPage];
                     }
                 }

@@ -346,7 +346,7 @@ namespace Mivoza.Pdf.Pcl
                         // Each terminal field is created with value false and added to the
                         // collection in tree order.
                         PdfField field = CreateField(child, false);
-                        formDictionary.CheckQueue(field);
+                        formDictionary.AddWithoutSync(field);
                     }
                 }
             }
