@@ -80,8 +80,8 @@ namespace Mivoza.Pdf.Annotations
             // The appearance and actions are loaded from the given dictionary; both are virtual,
             // so a subclass override runs before the subclass constructor body.
             this.doubleBuffer = new double[32];
-            this.FindDisk();
-            this.QuoteVector();
+            this.LoadAppearance();
+            this.LoadActions();
         }
 
         #region PdfAnnotation Members
@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.Annotations
             set
             {
                 this.mouseEnterAction = value;
-                this.FormatDeployment("/E", this.mouseEnterAction);
+                this.SetAdditionalAction("/E", this.mouseEnterAction);
             }
         }
         /// <summary>
@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Annotations
             set
             {
                 this.mouseLeaveAction = value;
-                this.FormatDeployment("/X", this.mouseLeaveAction);
+                this.SetAdditionalAction("/X", this.mouseLeaveAction);
             }
         }
         /// <summary>
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Annotations
             set
             {
                 this.mouseDownAction = value;
-                this.FormatDeployment("/D", this.mouseDownAction);
+                this.SetAdditionalAction("/D", this.mouseDownAction);
             }
         }
         /// <summary>
@@ -185,8 +185,8 @@ namespace Mivoza.Pdf.Annotations
             set
             {
                 this.mouseUpAction = value;
-                this.FormatDeployment("/U", this.mouseUpAction);
-                // Setting MouseUp also removes /A, because QuoteVector loads /A into
+                this.SetAdditionalAction("/U", this.mouseUpAction);
+                // Setting MouseUp also removes /A, because LoadActions loads /A into
                 // mouseUpAction; without this a stale /A could still fire on release.
                 this.annotationDictionary[PdfNames.A] = null;
             }
@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.Annotations
             set
             {
                 this.pageOpenAction = value;
-                this.FormatDeployment("/PO", this.pageOpenAction);
+                this.SetAdditionalAction("/PO", this.pageOpenAction);
             }
         }
         /// <summary>
@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Annotations
             set
             {
                 this.pageCloseAction = value;
-                this.FormatDeployment("/PC", this.pageCloseAction);
+                this.SetAdditionalAction("/PC", this.pageCloseAction);
             }
         }
         /// <summary>
@@ -233,7 +233,7 @@ namespace Mivoza.Pdf.Annotations
             set
             {
                 this.pageVisibleAction = value;
-                this.FormatDeployment("/PV", this.pageVisibleAction);
+                this.SetAdditionalAction("/PV", this.pageVisibleAction);
             }
         }
         /// <summary>
@@ -248,7 +248,7 @@ namespace Mivoza.Pdf.Annotations
             set
             {
                 this.pageInvisibleAction = value;
-                this.FormatDeployment("/PI", this.pageInvisibleAction);
+                this.SetAdditionalAction("/PI", this.pageInvisibleAction);
             }
         }
         /// <summary>
@@ -842,7 +842,7 @@ namespace Mivoza.Pdf.Annotations
         {
         }
 
-        internal virtual void FindDisk()
+        internal virtual void LoadAppearance()
         {
             PdfCosDictionary value = this.annotationDictionary[PdfNames.AP] as PdfCosDictionary;
             if (value != null)
@@ -858,7 +858,7 @@ namespace Mivoza.Pdf.Annotations
             }
         }
 
-        internal virtual void QuoteVector()
+        internal virtual void LoadActions()
         {
             PdfCosDictionary aaDictionary = this.annotationDictionary[PdfNames.AA] as PdfCosDictionary;
             if (aaDictionary != null)
@@ -890,7 +890,7 @@ namespace Mivoza.Pdf.Annotations
             }
         }
 
-        internal void FormatDeployment(string actionKey, PdfAction action)
+        internal void SetAdditionalAction(string actionKey, PdfAction action)
         {
             if (action != null)
             {

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Annotations
             : base(activeValues)
         {
             this.annotationType = PdfAnnotationType.FreeText;
-            this.FindDisk();
+            this.LoadAppearance();
         }
 
         /// <summary>
@@ -327,9 +327,9 @@ namespace Mivoza.Pdf.Annotations
             }
         }
 
-        internal override void FindDisk()
+        internal override void LoadAppearance()
         {
-            base.FindDisk();
+            base.LoadAppearance();
             string fontName = string.Empty;
             double fontSize = 0;
             string da = this.GenerateComponent.GetDefaultAppearance();

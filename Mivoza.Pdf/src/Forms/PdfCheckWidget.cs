@@ -514,7 +514,7 @@ namespace Mivoza.Pdf.Forms
 		/// <summary>
 		/// Finds appearances in the annotation dictionary.
 		/// </summary>
-		internal override void FindDisk()
+		internal override void LoadAppearance()
 		{
 			PdfCosDictionary appearanceDictionary = GenerateComponent[PdfNames.AP] as PdfCosDictionary;
 			if (appearanceDictionary != null)

@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Forms
         {
             annotationType = PdfAnnotationType.Widget;
             // Focus and blur actions are read from the existing dictionary of a loaded widget.
-            QuoteVector();
+            LoadActions();
         }
 
         /// <summary>
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Forms
                 focus = value;
 
                 // The action is stored under /Fo in the additional-actions dictionary.
-                FormatDeployment("/Fo", focus);
+                SetAdditionalAction("/Fo", focus);
             }
         }
 
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Forms
             {
                 blur = value;
 
-                FormatDeployment("/Bl", blur);
+                SetAdditionalAction("/Bl", blur);
             }
         }
 
@@ -582,9 +582,9 @@ namespace Mivoza.Pdf.Forms
             page = null;
         }
 
-        internal override void FindDisk()
+        internal override void LoadAppearance()
         {
-            base.FindDisk();
+            base.LoadAppearance();
 
             string fontName = "";
             double fontSize = 0;
@@ -621,9 +621,9 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal override void QuoteVector()
+        internal override void LoadActions()
         {
-            base.QuoteVector();
+            base.LoadActions();
 
             // Focus and blur actions are loaded from the additional-actions dictionary only when
             // that dictionary is present.

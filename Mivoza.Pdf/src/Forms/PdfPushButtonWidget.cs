@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Forms
     {
         /// <summary>
         /// Rollover look, written to the /R entry of the appearance dictionary. It is loaded from
-        /// the existing dictionary in FindDisk.
+        /// the existing dictionary in LoadAppearance.
         /// </summary>
         private PdfAnnotationAppearance _rolloverAppearance;
 
@@ -357,9 +357,9 @@ namespace Mivoza.Pdf.Forms
         /// Rebuilds the cached appearance and icon wrappers from the stored dictionaries. A stream
         /// that is missing leaves the matching field as it was.
         /// </summary>
-        internal override void FindDisk()
+        internal override void LoadAppearance()
         {
-            base.FindDisk();
+            base.LoadAppearance();
 
             PdfCosDictionary apDictionary = this.GenerateComponent[PdfNames.AP] as PdfCosDictionary;
 
