@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Graphics
         public void AddOperator(PdfContentStreamOperator op)
         {
             // The operator writes itself onto the page's stream at the current position.
-            op.AddSelection(this.graphics.ContentStream.InternalStream);
+            op.WriteTo(this.graphics.ContentStream.InternalStream);
         }
 
         /// <summary>

@@ -527,7 +527,7 @@ namespace Mivoza.Pdf.Pcl
                     }
                 }
 
-                string opName = PdfContentStreamOperator.DetachStream(op);
+                string opName = PdfContentStreamOperator.ToOpCode(op);
                 PdfTokenWriter.WriteText(outputStream, opName + "\n");
             }
         }

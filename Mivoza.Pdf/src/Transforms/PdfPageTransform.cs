@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Transforms
             PdfBlockStream blockStream = this.transformedStreams.Peek();
             for (int i = 0; i < this.outputOperators.Count; i++)
             {
-                this.outputOperators[i].AddSelection(blockStream);
+                this.outputOperators[i].WriteTo(blockStream);
                 blockStream.WriteByte((byte)'\n');
             }
 

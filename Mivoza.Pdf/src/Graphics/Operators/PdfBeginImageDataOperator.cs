@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// Nothing is written when the dictionary is null, so an operator built with the
         /// parameterless constructor adds no bytes at all.
         /// </summary>
-        internal override void AddSelection(Stream stream)
+        internal override void WriteTo(Stream stream)
         {
             if (imageDictionary != null)
             {

@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// The order is the tag, then the properties, then the operator, each followed by a space.
         /// A null part is skipped and the rest is still written.
         /// </summary>
-        internal override void AddSelection(Stream stream)
+        internal override void WriteTo(Stream stream)
         {
             if (tag != null)
             {
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 stream.WriteByte((byte)32);
             }
 
-            base.AddSelection(stream);
+            base.WriteTo(stream);
         }
     }
 }

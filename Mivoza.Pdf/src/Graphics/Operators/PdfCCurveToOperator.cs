@@ -141,10 +141,10 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// The six coordinates are written in the order x1 y1 x2 y2 x3 y3, ahead of the operator.
         /// Changing this order moves the control points.
         /// </summary>
-        internal override void AddSelection(Stream stream)
+        internal override void WriteTo(Stream stream)
         {
             Mivoza.Pdf.Pcl.PdfTokenWriter.WriteNumbers(stream, new double[] { x1, y1, x2, y2, x3, y3 });
-            base.AddSelection(stream);
+            base.WriteTo(stream);
         }
     }
 }

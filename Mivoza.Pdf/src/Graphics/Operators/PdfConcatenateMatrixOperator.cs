@@ -141,10 +141,10 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// The matrix is written as "m11 m12 m21 m22 dx dy" before the operator. For example, 1 0 0
         /// 1 10 20 is a pure translation by (10, 20).
         /// </summary>
-        internal override void AddSelection(Stream stream)
+        internal override void WriteTo(Stream stream)
         {
             Mivoza.Pdf.Pcl.PdfTokenWriter.WriteNumbers(stream, new double[] { m11, m12, m21, m22, dx, dy });
-            base.AddSelection(stream);
+            base.WriteTo(stream);
         }
     }
 }

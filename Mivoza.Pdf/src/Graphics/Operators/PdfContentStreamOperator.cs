@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			}
 		}
 
-		internal virtual void AddSelection(Stream stream)
+		internal virtual void WriteTo(Stream stream)
 		{
 			PdfAsciiWriter.Write(stream, PdfContentStreamOperator.s_OpCodes[this.type]);
 		}
@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// </summary>
 		/// <param name="type">A content stream operator type.</param>
 		/// <returns>A string that represents the content stream operator opcode.</returns>
-		internal static string DetachStream(PdfContentStreamOperatorType type)
+		internal static string ToOpCode(PdfContentStreamOperatorType type)
 		{
 			return PdfContentStreamOperator.s_OpCodes[type];
 		}

@@ -53,14 +53,14 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// Writes the tag and a space, then the operator. With a null tag only the operator is
         /// written.
         /// </summary>
-        internal override void AddSelection(Stream stream)
+        internal override void WriteTo(Stream stream)
         {
             if (tag != null)
             {
                 Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(stream, tag.Value);
                 stream.WriteByte((byte)32);
             }
-            base.AddSelection(stream);
+            base.WriteTo(stream);
         }
     }
 }

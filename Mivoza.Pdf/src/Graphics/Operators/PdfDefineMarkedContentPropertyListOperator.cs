@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// The order is the tag, then the properties, then the operator. A null part is left out.
         /// </summary>
-        internal override void AddSelection(Stream stream)
+        internal override void WriteTo(Stream stream)
         {
             if (tag != null)
             {
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 stream.WriteByte((byte)32);
             }
 
-            base.AddSelection(stream);
+            base.WriteTo(stream);
         }
     }
 }

@@ -97,13 +97,13 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// When the ID is null nothing is written, not even the operator, so no stray operator is
         /// left without an operand.
         /// </summary>
-        internal override void AddSelection(Stream stream)
+        internal override void WriteTo(Stream stream)
         {
             if (formXObjectID != null)
             {
                 Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(stream, formXObjectID.Value);
                 stream.WriteByte((byte)32);
-                base.AddSelection(stream);
+                base.WriteTo(stream);
             }
         }
     }

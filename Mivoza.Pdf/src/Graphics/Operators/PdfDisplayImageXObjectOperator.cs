@@ -87,13 +87,13 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// Nothing is written when the ID is null, so the operator is never left without its
         /// operand.
         /// </summary>
-        internal override void AddSelection(Stream stream)
+        internal override void WriteTo(Stream stream)
         {
             if (imageID != null)
             {
                 Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(stream, imageID.Value);
                 stream.WriteByte((byte)32);
-                base.AddSelection(stream);
+                base.WriteTo(stream);
             }
         }
     }

@@ -64,10 +64,10 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// Writes "tx ty" and then the operator. The values are written exactly as stored.
         /// </summary>
-        internal override void AddSelection(Stream stream)
+        internal override void WriteTo(Stream stream)
         {
             Mivoza.Pdf.Pcl.PdfTokenWriter.WriteNumbers(stream, new double[] { tx, ty });
-            base.AddSelection(stream);
+            base.WriteTo(stream);
         }
     }
 }

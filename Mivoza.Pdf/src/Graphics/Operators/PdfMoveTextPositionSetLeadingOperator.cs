@@ -65,10 +65,10 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// Writes "tx ty" and then the operator. The values are not checked, as with the plain
         /// move.
         /// </summary>
-        internal override void AddSelection(Stream stream)
+        internal override void WriteTo(Stream stream)
         {
             Mivoza.Pdf.Pcl.PdfTokenWriter.WriteNumbers(stream, new double[] { tx, ty });
-            base.AddSelection(stream);
+            base.WriteTo(stream);
         }
     }
 }

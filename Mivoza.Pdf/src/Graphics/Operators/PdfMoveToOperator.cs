@@ -64,10 +64,10 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// Writes "x y" and then the operator, which starts a new subpath.
         /// </summary>
-        internal override void AddSelection(Stream stream)
+        internal override void WriteTo(Stream stream)
         {
             Mivoza.Pdf.Pcl.PdfTokenWriter.WriteNumbers(stream, new double[] { x, y });
-            base.AddSelection(stream);
+            base.WriteTo(stream);
         }
     }
 }

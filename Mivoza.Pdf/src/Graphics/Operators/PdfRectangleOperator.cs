@@ -103,10 +103,10 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// The values are written in the order x y width height. Negative sizes are passed through
         /// unchanged.
         /// </summary>
-        internal override void AddSelection(Stream stream)
+        internal override void WriteTo(Stream stream)
         {
             Mivoza.Pdf.Pcl.PdfTokenWriter.WriteNumbers(stream, new double[] { x, y, width, height });
-            base.AddSelection(stream);
+            base.WriteTo(stream);
         }
     }
 }

@@ -45,10 +45,10 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// The single value is written before the operator, without any clamping.
         /// </summary>
-        internal override void AddSelection(Stream stream)
+        internal override void WriteTo(Stream stream)
         {
             Mivoza.Pdf.Pcl.PdfTokenWriter.WriteNumbers(stream, new double[] { characterSpacing });
-            base.AddSelection(stream);
+            base.WriteTo(stream);
         }
     }
 }

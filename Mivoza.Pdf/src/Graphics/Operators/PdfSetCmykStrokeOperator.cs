@@ -107,10 +107,10 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// The four values are written in C M Y K order, already clamped.
         /// </summary>
-        internal override void AddSelection(Stream stream)
+        internal override void WriteTo(Stream stream)
         {
             Mivoza.Pdf.Pcl.PdfTokenWriter.WriteNumbers(stream, new double[] { cyan, magenta, yellow, black });
-            base.AddSelection(stream);
+            base.WriteTo(stream);
         }
     }
 }

@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// The components are written first and the pattern name last, then the operator. Either
         /// part may be null and is then left out.
         /// </summary>
-        internal override void AddSelection(Stream stream)
+        internal override void WriteTo(Stream stream)
         {
             if (colorComponents != null)
             {
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(stream, patternID.Value);
                 stream.WriteByte((byte)32);
             }
-            base.AddSelection(stream);
+            base.WriteTo(stream);
 
         }
     }

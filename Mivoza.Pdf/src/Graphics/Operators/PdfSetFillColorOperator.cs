@@ -50,10 +50,10 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// The components are written as given. The constructor can store a null array, which the
         /// setter does not allow.
         /// </summary>
-        internal override void AddSelection(Stream stream)
+        internal override void WriteTo(Stream stream)
         {
             Mivoza.Pdf.Pcl.PdfTokenWriter.WriteNumbers(stream, colorComponents);
-            base.AddSelection(stream);
+            base.WriteTo(stream);
         }
     }
 }

@@ -88,13 +88,13 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// With a null ID nothing is written. The resource entry is added only after the operator
         /// text.
         /// </summary>
-        internal override void AddSelection(Stream stream)
+        internal override void WriteTo(Stream stream)
         {
             if (colorSpaceID != null)
             {
                 Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(stream, colorSpaceID.Value);
                 stream.WriteByte((byte)32);
-                base.AddSelection(stream);
+                base.WriteTo(stream);
 
                 // The Resources and ColorSpace dictionaries are created if they are missing. The
                 // ID is then mapped to the colour space, replacing any earlier entry with the same

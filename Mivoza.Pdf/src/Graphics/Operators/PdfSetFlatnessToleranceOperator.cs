@@ -43,10 +43,10 @@ namespace Mivoza.Pdf.Graphics.Operators
             }
         }
 
-        internal override void AddSelection(Stream stream)
+        internal override void WriteTo(Stream stream)
         {
             Mivoza.Pdf.Pcl.PdfTokenWriter.WriteNumbers(stream, new double[] { flatness });
-            base.AddSelection(stream);
+            base.WriteTo(stream);
         }
     }
 }

@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         public PdfSetGraphicsStateOperator(PdfCosName graphicsStateID) : base(PdfContentStreamOperatorType.SetGraphicsState)
         {
             // The constructor does not check for null, unlike the setter. A null stored here makes
-            // AddSelection write nothing.
+            // WriteTo write nothing.
             this.graphicsStateID = graphicsStateID;
         }
 
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// Adss operator selection.
         /// </summary>
         /// <param name="activeValues">Stream to add selection.</param>
-        internal override void AddSelection(Stream activeValues)
+        internal override void WriteTo(Stream activeValues)
         {
             // Without a resource name nothing is written, not even the operator itself, so the
             // stream never gets an operator with no operand.
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 // Swapping these would put the operator before its operand.
                 activeValues.WriteText(graphicsStateID.Value);
                 activeValues.WriteByte(PdfStrings.ENAVAIL);
-                base.AddSelection(activeValues);
+                base.WriteTo(activeValues);
             }
         }
 

@@ -64,11 +64,11 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// Adss operator selection.
         /// </summary>
         /// <param name="activeValues">Stream to add selection.</param>
-        internal override void AddSelection(Stream activeValues)
+        internal override void WriteTo(Stream activeValues)
         {
             // The operand is written before the base call adds the operator token.
             activeValues.WriteNumbers(g);
-            base.AddSelection(activeValues);
+            base.WriteTo(activeValues);
         }
 
         #endregion

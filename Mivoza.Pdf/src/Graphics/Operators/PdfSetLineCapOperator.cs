@@ -62,12 +62,12 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// Adss operator selection.
         /// </summary>
         /// <param name="activeValues">Stream to add selection.</param>
-        internal override void AddSelection(Stream activeValues)
+        internal override void WriteTo(Stream activeValues)
         {
             // The enum is written as its integer value, so reordering or renumbering PdfLineCap
             // changes the output.
             activeValues.WriteIntegers((int)lineCap);
-            base.AddSelection(activeValues);
+            base.WriteTo(activeValues);
         }
 
         #endregion

@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// Adss operator selection.
         /// </summary>
         /// <param name="activeValues">Stream to add selection.</param>
-        internal override void AddSelection(Stream activeValues)
+        internal override void WriteTo(Stream activeValues)
         {
             // The brackets are always written. A null dash array gives an empty array operand, and
             // the phase still follows.
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             // The phase has to come after the array, because the operator expects its operands in
             // that order.
             activeValues.WriteNumbers(dashPhase);
-            base.AddSelection(activeValues);
+            base.WriteTo(activeValues);
         }
 
         #endregion

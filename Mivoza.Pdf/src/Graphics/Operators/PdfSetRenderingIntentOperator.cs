@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         public PdfSetRenderingIntentOperator(PdfCosName renderingIntent) : base(PdfContentStreamOperatorType.SetRenderingIntent)
         {
             // The constructor does not check for null, unlike the setter. A null stored here makes
-            // AddSelection write nothing.
+            // WriteTo write nothing.
             this.renderingIntent = renderingIntent;
         }
 
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// Adss operator selection.
         /// </summary>
         /// <param name="activeValues">Stream to add selection.</param>
-        internal override void AddSelection(Stream activeValues)
+        internal override void WriteTo(Stream activeValues)
         {
             // Without an intent name nothing is written, not even the operator itself.
             if(renderingIntent != null)
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 activeValues.WriteText(renderingIntent.Value);
                 activeValues.WriteByte(PdfStrings.ENAVAIL);
 
-                base.AddSelection(activeValues);
+                base.WriteTo(activeValues);
             }
         }
 

@@ -109,12 +109,12 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// Adss operator selection.
         /// </summary>
         /// <param name="activeValues">Stream to add selection.</param>
-        internal override void AddSelection(Stream activeValues)
+        internal override void WriteTo(Stream activeValues)
         {
             // The components are written in R, G, B order before the operator token. Changing the
             // argument order changes the colour.
             activeValues.WriteNumbers(r,g,b);
-            base.AddSelection(activeValues);
+            base.WriteTo(activeValues);
         }
 
         #endregion

@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// Adss operator selection.
         /// </summary>
         /// <param name="activeValues">Stream to add selection.</param>
-        internal override void AddSelection(Stream activeValues)
+        internal override void WriteTo(Stream activeValues)
         {
             // Without a shading name nothing is written, not even the operator itself.
             if(shadingID != null)
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 // The name operand goes first and the operator token last, through the base call.
                 activeValues.WriteText(shadingID.Value);
                 activeValues.WriteByte(PdfStrings.ENAVAIL);
-                base.AddSelection(activeValues);
+                base.WriteTo(activeValues);
             }
         }
         #endregion

@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// Adss operator selection.
         /// </summary>
         /// <param name="activeValues">Stream to add selection.</param>
-        internal override void AddSelection(Stream activeValues)
+        internal override void WriteTo(Stream activeValues)
         {
             // The components come before the pattern name, matching the operand order the operator
             // expects.
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             }
             // The operator token is always written, even if both operands are null, which gives
             // the operator with no operands.
-            base.AddSelection(activeValues);
+            base.WriteTo(activeValues);
         }
 
         #endregion

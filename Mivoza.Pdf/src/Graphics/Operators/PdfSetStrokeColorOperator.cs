@@ -67,12 +67,12 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// Adss operator selection.
         /// </summary>
         /// <param name="activeValues">Stream to add selection.</param>
-        internal override void AddSelection(Stream activeValues)
+        internal override void WriteTo(Stream activeValues)
         {
             // The components are written with no null check, so a null passed to the constructor
             // reaches the write call.
             activeValues.WriteNumbers(colorComponents);
-            base.AddSelection(activeValues);
+            base.WriteTo(activeValues);
         }
 
         #endregion

@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// Adss operator selection.
         /// </summary>
         /// <param name="activeValues">Stream to add selection.</param>
-        internal override void AddSelection(Stream activeValues)
+        internal override void WriteTo(Stream activeValues)
         {
             // Without an ID nothing is written, and nothing is registered either.
             if(colorSpaceID != null)
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Graphics.Operators
    
                 // The operator is written before the resources are updated, so registration
                 // happens only after the operator has been emitted.
-                base.AddSelection(activeValues);
+                base.WriteTo(activeValues);
 
                 // All three must hold. A missing context or colour space skips registration
                 // without an error.

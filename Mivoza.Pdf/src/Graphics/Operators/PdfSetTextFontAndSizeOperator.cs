@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// Adss operator selection.
         /// </summary>
         /// <param name="activeValues">Stream to add selection.</param>
-        internal override void AddSelection(Stream activeValues)
+        internal override void WriteTo(Stream activeValues)
         {
             // Without a font ID nothing is written, neither the size nor the operator, and nothing
             // is registered.
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
                 activeValues.WriteNumbers(fontSize);
 
-                base.AddSelection(activeValues);
+                base.WriteTo(activeValues);
 
                 // All three must hold. A missing context or font skips registration without an
                 // error.

@@ -172,13 +172,13 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// Adss operator selection.
         /// </summary>
         /// <param name="activeValues">Stream to add selection.</param>
-        internal override void AddSelection(Stream activeValues)
+        internal override void WriteTo(Stream activeValues)
         {
             // The order here is the operand order. For example, (1, 0, 0, 1, 72, 700) gives an
             // unscaled matrix translated to (72, 700), while swapping dx and dy would move the
             // text.
             activeValues.WriteNumbers(m11,m12,m21,m22,dx,dy);
-            base.AddSelection(activeValues);
+            base.WriteTo(activeValues);
         }
 
         #endregion

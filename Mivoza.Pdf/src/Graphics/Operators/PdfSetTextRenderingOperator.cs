@@ -63,11 +63,11 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// Adss operator selection.
         /// </summary>
         /// <param name="activeValues">Stream to add selection.</param>
-        internal override void AddSelection(Stream activeValues)
+        internal override void WriteTo(Stream activeValues)
         {
             // The mode is written as an integer operand before the operator token.
             activeValues.WriteIntegers(textRendering);
-            base.AddSelection(activeValues);
+            base.WriteTo(activeValues);
         }
         #endregion
     }

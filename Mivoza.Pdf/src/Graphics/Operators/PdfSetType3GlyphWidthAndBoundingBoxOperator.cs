@@ -172,12 +172,12 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// Adss operator selection.
         /// </summary>
         /// <param name="activeValues">Stream to add selection.</param>
-        internal override void AddSelection(Stream activeValues)
+        internal override void WriteTo(Stream activeValues)
         {
             // The operand order is fixed as width first, then the box. For example, (500, 0, 0, 0,
             // 450, 700) gives a width of 500 and a box 450 wide and 700 high.
             activeValues.WriteNumbers(wx,wy,llx,lly,urx,ury);
-            base.AddSelection(activeValues);
+            base.WriteTo(activeValues);
         }
 
         #endregion

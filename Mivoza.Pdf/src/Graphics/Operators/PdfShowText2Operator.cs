@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// Adss operator selection.
         /// </summary>
         /// <param name="activeValues">Stream to add selection.</param>
-        internal override void AddSelection(Stream activeValues)
+        internal override void WriteTo(Stream activeValues)
         {
             // A null array writes nothing, not even the brackets or the operator.
             if(text != null)
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 // The brackets close the array before the operator token is added. An empty array
                 // still gives an empty bracket pair.
                 activeValues.WriteByte(PdfStrings.SQCLOSE);
-                base.AddSelection(activeValues);
+                base.WriteTo(activeValues);
             }
         }
         #endregion

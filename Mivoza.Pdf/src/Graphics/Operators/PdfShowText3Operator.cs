@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <param name="text">Text.</param>
         public PdfShowText3Operator(PdfCosString text) : base(PdfContentStreamOperatorType.ShowText3)
         {
-            // The string is stored as given, and a null one makes AddSelection write nothing.
+            // The string is stored as given, and a null one makes WriteTo write nothing.
             this.text = text;
         }
 
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// Adss operator selection.
         /// </summary>
         /// <param name="activeValues">Stream to add selection.</param>
-        internal override void AddSelection(Stream activeValues)
+        internal override void WriteTo(Stream activeValues)
         {
             // Without text nothing is written, not even the operator itself.
             if(text !=  null)
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
                 text.OpenProcess(activeValues, wrapperManager);
 
-                base.AddSelection(activeValues);
+                base.WriteTo(activeValues);
             }
         }
 

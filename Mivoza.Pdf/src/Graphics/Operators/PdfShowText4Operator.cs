@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 	public class PdfShowText4Operator : PdfContentStreamOperator
     {
         /// <summary>
-        /// The string operand written before the operator; when it is null AddSelection writes
+        /// The string operand written before the operator; when it is null WriteTo writes
         /// nothing at all, not even the operator.
         /// </summary>
         PdfCosString text;
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// Writes the operands and then the operator through the base call. Order matters: the two
         /// spacing numbers come first, then the string, then the operator itself.
         /// </summary>
-        internal override void AddSelection(Stream stream)
+        internal override void WriteTo(Stream stream)
         {
             if (text != null)
             {
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 byte[] textBytes = text.BinaryValue != null ? text.BinaryValue : Mivoza.Pdf.Pcl.PdfStrings.EncodeTextString(text.Value);
                 text.OpenProcess(stream, textBytes);
                 // Called last so the operator keyword follows its operands.
-                base.AddSelection(stream);
+                base.WriteTo(stream);
             }
         }
     }

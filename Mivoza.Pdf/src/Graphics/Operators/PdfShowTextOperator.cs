@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 	public class PdfShowTextOperator : PdfContentStreamOperator
     {
         /// <summary>
-        /// When null, AddSelection emits nothing, so an operator without text is silently dropped
+        /// When null, WriteTo emits nothing, so an operator without text is silently dropped
         /// from the stream.
         /// </summary>
         PdfCosString text;
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// When overridden in derived class saves bytes which represents an operator.
         /// </summary>
         /// <param name="stream">Target stream.</param>
-        internal override void AddSelection(Stream stream)
+        internal override void WriteTo(Stream stream)
         {
             // Skipping the base call as well keeps the stream free of an operator keyword with no
             // operand.
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 // file are preserved unchanged.
                 byte[] textBytes = text.BinaryValue != null ? text.BinaryValue : Mivoza.Pdf.Pcl.PdfStrings.EncodeTextString(text.Value);
                 text.OpenProcess(stream, textBytes);
-				base.AddSelection(stream);
+				base.WriteTo(stream);
             }
         }
     }

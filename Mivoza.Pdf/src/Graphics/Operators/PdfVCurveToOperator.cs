@@ -103,11 +103,11 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// Writes the four coordinates in the order x2 y2 x3 y3 and then the operator. Swapping the
         /// array order would move the control point and the endpoint.
         /// </summary>
-        internal override void AddSelection(Stream stream)
+        internal override void WriteTo(Stream stream)
         {
             Mivoza.Pdf.Pcl.PdfTokenWriter.WriteNumbers(stream, new double[] { x2, y2, x3, y3 });
 			// Must follow the operands, because the operator keyword comes after its numbers.
-			base.AddSelection(stream);
+			base.WriteTo(stream);
         }
     }
 }

@@ -103,11 +103,11 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// Writes x1 y1 x3 y3 and then the operator. This differs from the v operator, which writes
         /// the second control point instead of the first.
         /// </summary>
-        internal override void AddSelection(Stream stream)
+        internal override void WriteTo(Stream stream)
         {
             Mivoza.Pdf.Pcl.PdfTokenWriter.WriteNumbers(stream, new double[] { x1, y1, x3, y3 });
 			// The base call writes the operator keyword after its operands.
-			base.AddSelection(stream);
+			base.WriteTo(stream);
         }
     }
 }
