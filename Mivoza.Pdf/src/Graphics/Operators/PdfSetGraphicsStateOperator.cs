@@ -67,8 +67,8 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// Adss operator selection.
         /// </summary>
-        /// <param name="activeValues">Stream to add selection.</param>
-        internal override void WriteTo(Stream activeValues)
+        /// <param name="stream">Stream to add selection.</param>
+        internal override void WriteTo(Stream stream)
         {
             // Without a resource name nothing is written, not even the operator itself, so the
             // stream never gets an operator with no operand.
@@ -76,9 +76,9 @@ namespace Mivoza.Pdf.Graphics.Operators
             {
                 // The name operand goes first and the operator token last, through the base call.
                 // Swapping these would put the operator before its operand.
-                activeValues.WriteText(graphicsStateID.Value);
-                activeValues.WriteByte(PdfStrings.ENAVAIL);
-                base.WriteTo(activeValues);
+                stream.WriteText(graphicsStateID.Value);
+                stream.WriteByte(PdfStrings.ENAVAIL);
+                base.WriteTo(stream);
             }
         }
 

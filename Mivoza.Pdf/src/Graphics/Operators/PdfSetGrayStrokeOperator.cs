@@ -63,12 +63,12 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// Adss operator selection.
         /// </summary>
-        /// <param name="activeValues">Stream to add selection.</param>
-        internal override void WriteTo(Stream activeValues)
+        /// <param name="stream">Stream to add selection.</param>
+        internal override void WriteTo(Stream stream)
         {
             // The operand is written before the base call adds the operator token.
-            activeValues.WriteNumbers(g);
-            base.WriteTo(activeValues);
+            stream.WriteNumbers(g);
+            base.WriteTo(stream);
         }
 
         #endregion

@@ -61,13 +61,13 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// Adss operator selection.
         /// </summary>
-        /// <param name="activeValues">Stream to add selection.</param>
-        internal override void WriteTo(Stream activeValues)
+        /// <param name="stream">Stream to add selection.</param>
+        internal override void WriteTo(Stream stream)
         {
             // The enum is written as its integer value, so reordering or renumbering PdfLineCap
             // changes the output.
-            activeValues.WriteIntegers((int)lineCap);
-            base.WriteTo(activeValues);
+            stream.WriteIntegers((int)lineCap);
+            base.WriteTo(stream);
         }
 
         #endregion

@@ -83,24 +83,24 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// Adss operator selection.
         /// </summary>
-        /// <param name="activeValues">Stream to add selection.</param>
-        internal override void WriteTo(Stream activeValues)
+        /// <param name="stream">Stream to add selection.</param>
+        internal override void WriteTo(Stream stream)
         {
             // The brackets are always written. A null dash array gives an empty array operand, and
             // the phase still follows.
-            activeValues.WriteByte(PdfStrings.SQOPEN);
+            stream.WriteByte(PdfStrings.SQOPEN);
             if(dashArray != null)
             {
-                activeValues.WriteNumbers(dashArray);
+                stream.WriteNumbers(dashArray);
             }
             // This closes the array and writes the separator before the phase, so the phase is not
             // joined to the last dash value.
-            activeValues.WriteByte(PdfStrings.SQCLOSE);
-            activeValues.WriteByte(PdfStrings.ENAVAIL);
+            stream.WriteByte(PdfStrings.SQCLOSE);
+            stream.WriteByte(PdfStrings.ENAVAIL);
             // The phase has to come after the array, because the operator expects its operands in
             // that order.
-            activeValues.WriteNumbers(dashPhase);
-            base.WriteTo(activeValues);
+            stream.WriteNumbers(dashPhase);
+            base.WriteTo(stream);
         }
 
         #endregion

@@ -61,12 +61,12 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// Adss operator selection.
         /// </summary>
-        /// <param name="activeValues">Stream to add selection.</param>
-        internal override void WriteTo(Stream activeValues)
+        /// <param name="stream">Stream to add selection.</param>
+        internal override void WriteTo(Stream stream)
         {
             // The operand is written before the base call adds the operator token.
-            activeValues.WriteNumbers(m);
-            base.WriteTo(activeValues);
+            stream.WriteNumbers(m);
+            base.WriteTo(stream);
         }
         #endregion
     }

@@ -67,17 +67,17 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// Adss operator selection.
         /// </summary>
-        /// <param name="activeValues">Stream to add selection.</param>
-        internal override void WriteTo(Stream activeValues)
+        /// <param name="stream">Stream to add selection.</param>
+        internal override void WriteTo(Stream stream)
         {
             // Without an intent name nothing is written, not even the operator itself.
             if(renderingIntent != null)
             {
                 // The name operand goes first and the operator token last, through the base call.
-                activeValues.WriteText(renderingIntent.Value);
-                activeValues.WriteByte(PdfStrings.ENAVAIL);
+                stream.WriteText(renderingIntent.Value);
+                stream.WriteByte(PdfStrings.ENAVAIL);
 
-                base.WriteTo(activeValues);
+                base.WriteTo(stream);
             }
         }
 

@@ -108,13 +108,13 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// Adds operator selection.
         /// </summary>
-        /// <param name="activeValues">Stream to add selection.</param>
-        internal override void WriteTo(Stream activeValues)
+        /// <param name="stream">Stream to add selection.</param>
+        internal override void WriteTo(Stream stream)
         {
             // The components are written in R, G, B order before the operator token. Changing the
             // argument order changes the colour.
-            activeValues.WriteNumbers(r,g,b);
-            base.WriteTo(activeValues);
+            stream.WriteNumbers(r,g,b);
+            base.WriteTo(stream);
         }
 
         #endregion

@@ -103,16 +103,16 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// Adss operator selection.
         /// </summary>
-        /// <param name="activeValues">Stream to add selection.</param>
-        internal override void WriteTo(Stream activeValues)
+        /// <param name="stream">Stream to add selection.</param>
+        internal override void WriteTo(Stream stream)
         {
             // Without a shading name nothing is written, not even the operator itself.
             if(shadingID != null)
             {
                 // The name operand goes first and the operator token last, through the base call.
-                activeValues.WriteText(shadingID.Value);
-                activeValues.WriteByte(PdfStrings.ENAVAIL);
-                base.WriteTo(activeValues);
+                stream.WriteText(shadingID.Value);
+                stream.WriteByte(PdfStrings.ENAVAIL);
+                base.WriteTo(stream);
             }
         }
         #endregion

@@ -83,26 +83,26 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// Adss operator selection.
         /// </summary>
-        /// <param name="activeValues">Stream to add selection.</param>
-        internal override void WriteTo(Stream activeValues)
+        /// <param name="stream">Stream to add selection.</param>
+        internal override void WriteTo(Stream stream)
         {
             // The components come before the pattern name, matching the operand order the operator
             // expects.
             if(colorComponents != null)
             {
-                activeValues.WriteNumbers(colorComponents);
+                stream.WriteNumbers(colorComponents);
             }
 
             // The pattern name is written only when present, and it gets its own separator after
             // it.
             if(patternID != null)
             {
-                activeValues.WriteText(patternID.Value);
-                activeValues.WriteByte(PdfStrings.ENAVAIL);
+                stream.WriteText(patternID.Value);
+                stream.WriteByte(PdfStrings.ENAVAIL);
             }
             // The operator token is always written, even if both operands are null, which gives
             // the operator with no operands.
-            base.WriteTo(activeValues);
+            base.WriteTo(stream);
         }
 
         #endregion

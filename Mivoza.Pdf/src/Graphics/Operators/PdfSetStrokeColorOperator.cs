@@ -66,13 +66,13 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// Adss operator selection.
         /// </summary>
-        /// <param name="activeValues">Stream to add selection.</param>
-        internal override void WriteTo(Stream activeValues)
+        /// <param name="stream">Stream to add selection.</param>
+        internal override void WriteTo(Stream stream)
         {
             // The components are written with no null check, so a null passed to the constructor
             // reaches the write call.
-            activeValues.WriteNumbers(colorComponents);
-            base.WriteTo(activeValues);
+            stream.WriteNumbers(colorComponents);
+            base.WriteTo(stream);
         }
 
         #endregion

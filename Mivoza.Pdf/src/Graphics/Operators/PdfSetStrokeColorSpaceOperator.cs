@@ -108,18 +108,18 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// Adss operator selection.
         /// </summary>
-        /// <param name="activeValues">Stream to add selection.</param>
-        internal override void WriteTo(Stream activeValues)
+        /// <param name="stream">Stream to add selection.</param>
+        internal override void WriteTo(Stream stream)
         {
             // Without an ID nothing is written, and nothing is registered either.
             if(colorSpaceID != null)
             {
-                activeValues.WriteText(colorSpaceID.Value);
-                activeValues.WriteByte(PdfStrings.ENAVAIL);
+                stream.WriteText(colorSpaceID.Value);
+                stream.WriteByte(PdfStrings.ENAVAIL);
    
                 // The operator is written before the resources are updated, so registration
                 // happens only after the operator has been emitted.
-                base.WriteTo(activeValues);
+                base.WriteTo(stream);
 
                 // All three must hold. A missing context or colour space skips registration
                 // without an error.

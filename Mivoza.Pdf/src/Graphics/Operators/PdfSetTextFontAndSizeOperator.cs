@@ -132,8 +132,8 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// Adss operator selection.
         /// </summary>
-        /// <param name="activeValues">Stream to add selection.</param>
-        internal override void WriteTo(Stream activeValues)
+        /// <param name="stream">Stream to add selection.</param>
+        internal override void WriteTo(Stream stream)
         {
             // Without a font ID nothing is written, neither the size nor the operator, and nothing
             // is registered.
@@ -141,12 +141,12 @@ namespace Mivoza.Pdf.Graphics.Operators
             {
                 // The operands are written as the name, then a separator, then the size, then the
                 // operator token. Changing this order breaks the operator.
-                activeValues.WriteText(fontID.Value);
-                activeValues.WriteByte(PdfStrings.ENAVAIL);
+                stream.WriteText(fontID.Value);
+                stream.WriteByte(PdfStrings.ENAVAIL);
 
-                activeValues.WriteNumbers(fontSize);
+                stream.WriteNumbers(fontSize);
 
-                base.WriteTo(activeValues);
+                base.WriteTo(stream);
 
                 // All three must hold. A missing context or font skips registration without an
                 // error.

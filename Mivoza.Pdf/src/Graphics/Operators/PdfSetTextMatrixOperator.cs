@@ -171,14 +171,14 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// Adss operator selection.
         /// </summary>
-        /// <param name="activeValues">Stream to add selection.</param>
-        internal override void WriteTo(Stream activeValues)
+        /// <param name="stream">Stream to add selection.</param>
+        internal override void WriteTo(Stream stream)
         {
             // The order here is the operand order. For example, (1, 0, 0, 1, 72, 700) gives an
             // unscaled matrix translated to (72, 700), while swapping dx and dy would move the
             // text.
-            activeValues.WriteNumbers(m11,m12,m21,m22,dx,dy);
-            base.WriteTo(activeValues);
+            stream.WriteNumbers(m11,m12,m21,m22,dx,dy);
+            base.WriteTo(stream);
         }
 
         #endregion

@@ -62,12 +62,12 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// Adss operator selection.
         /// </summary>
-        /// <param name="activeValues">Stream to add selection.</param>
-        internal override void WriteTo(Stream activeValues)
+        /// <param name="stream">Stream to add selection.</param>
+        internal override void WriteTo(Stream stream)
         {
             // The mode is written as an integer operand before the operator token.
-            activeValues.WriteIntegers(textRendering);
-            base.WriteTo(activeValues);
+            stream.WriteIntegers(textRendering);
+            base.WriteTo(stream);
         }
         #endregion
     }

@@ -60,12 +60,12 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// Adss operator selection.
         /// </summary>
-        /// <param name="activeValues">Stream to add selection.</param>
-        internal override void WriteTo(Stream activeValues)
+        /// <param name="stream">Stream to add selection.</param>
+        internal override void WriteTo(Stream stream)
         {
             // The operand is written before the base call adds the operator token.
-            activeValues.WriteNumbers(textRise);
-            base.WriteTo(activeValues);
+            stream.WriteNumbers(textRise);
+            base.WriteTo(stream);
         }
 
         #endregion

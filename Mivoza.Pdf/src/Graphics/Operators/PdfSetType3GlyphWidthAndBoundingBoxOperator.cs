@@ -171,13 +171,13 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// Adss operator selection.
         /// </summary>
-        /// <param name="activeValues">Stream to add selection.</param>
-        internal override void WriteTo(Stream activeValues)
+        /// <param name="stream">Stream to add selection.</param>
+        internal override void WriteTo(Stream stream)
         {
             // The operand order is fixed as width first, then the box. For example, (500, 0, 0, 0,
             // 450, 700) gives a width of 500 and a box 450 wide and 700 high.
-            activeValues.WriteNumbers(wx,wy,llx,lly,urx,ury);
-            base.WriteTo(activeValues);
+            stream.WriteNumbers(wx,wy,llx,lly,urx,ury);
+            base.WriteTo(stream);
         }
 
         #endregion

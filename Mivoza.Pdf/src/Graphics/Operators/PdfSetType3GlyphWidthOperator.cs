@@ -82,12 +82,12 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// Adss operator selection.
         /// </summary>
-        /// <param name="activeValues">Stream to add selection.</param>
-        internal override void WriteTo(Stream activeValues)
+        /// <param name="stream">Stream to add selection.</param>
+        internal override void WriteTo(Stream stream)
         {
             // wx comes before wy. This order is the operand order the operator expects.
-            activeValues.WriteNumbers(wx,wy);
-            base.WriteTo(activeValues);
+            stream.WriteNumbers(wx,wy);
+            base.WriteTo(stream);
         }
 
         #endregion

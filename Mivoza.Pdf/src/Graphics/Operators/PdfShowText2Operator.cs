@@ -62,20 +62,20 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// Adss operator selection.
         /// </summary>
-        /// <param name="activeValues">Stream to add selection.</param>
-        internal override void WriteTo(Stream activeValues)
+        /// <param name="stream">Stream to add selection.</param>
+        internal override void WriteTo(Stream stream)
         {
             // A null array writes nothing, not even the brackets or the operator.
             if(text != null)
             {
-                activeValues.WriteByte(PdfStrings.SQOPEN);
+                stream.WriteByte(PdfStrings.SQOPEN);
                 for(int i = 0; i < text.Length; i++)
                 {
                     // Only numbers and strings are written. Elements of any other type are skipped
                     // without an error.
                     if(text[i].Type == PdfCosObjectType.Number)
                     {
-                        activeValues.WriteNumbers(((PdfCosNumber)text[i]).Value);
+                        stream.WriteNumbers(((PdfCosNumber)text[i]).Value);
                     }
                     else if(text[i].Type == PdfCosObjectType.String)
                     {
@@ -85,13 +85,13 @@ namespace Mivoza.Pdf.Graphics.Operators
                         // converted.
                         byte[] wrapperManager = innerWrapper.BinaryValue != null ? innerWrapper.BinaryValue : PdfStrings.EncodeTextString(innerWrapper.Value);
                         
-                        innerWrapper.OpenProcess(activeValues, wrapperManager);
+                        innerWrapper.OpenProcess(stream, wrapperManager);
                     }
                 }
                 // The brackets close the array before the operator token is added. An empty array
                 // still gives an empty bracket pair.
-                activeValues.WriteByte(PdfStrings.SQCLOSE);
-                base.WriteTo(activeValues);
+                stream.WriteByte(PdfStrings.SQCLOSE);
+                base.WriteTo(stream);
             }
         }
         #endregion

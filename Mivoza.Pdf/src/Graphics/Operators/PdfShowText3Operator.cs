@@ -61,8 +61,8 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// Adss operator selection.
         /// </summary>
-        /// <param name="activeValues">Stream to add selection.</param>
-        internal override void WriteTo(Stream activeValues)
+        /// <param name="stream">Stream to add selection.</param>
+        internal override void WriteTo(Stream stream)
         {
             // Without text nothing is written, not even the operator itself.
             if(text !=  null)
@@ -71,9 +71,9 @@ namespace Mivoza.Pdf.Graphics.Operators
                 // converted.
                 byte[] wrapperManager = text.BinaryValue != null ? text.BinaryValue : PdfStrings.EncodeTextString(text.Value);
 
-                text.OpenProcess(activeValues, wrapperManager);
+                text.OpenProcess(stream, wrapperManager);
 
-                base.WriteTo(activeValues);
+                base.WriteTo(stream);
             }
         }
 
