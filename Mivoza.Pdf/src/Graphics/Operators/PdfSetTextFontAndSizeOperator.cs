@@ -26,12 +26,12 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// Register flag.
         /// </summary>
-        private bool EnableRegister;
+        private bool register;
 
         /// <summary>
         /// Font emulator.
         /// </summary>
-        private PdfFont fontEmulator;
+        private PdfFont font;
 
         #endregion
 
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         public PdfSetTextFontAndSizeOperator(PdfCosName fontID, double fontSize):base(PdfContentStreamOperatorType.SetTextFontAndSize)
         {
             // Nothing is registered for an operator built from an ID and size alone, because
-            // EnableRegister stays false.
+            // register stays false.
             this.fontID = fontID;
             this.fontSize = fontSize;
         }
@@ -60,12 +60,12 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// </summary>
         /// <param name="fontID">Font resource ID.</param>
         /// <param name="fontSize">Font size.</param>
-        /// <param name="fontEmulator">Font emulator.</param>
-        internal PdfSetTextFontAndSizeOperator(PdfCosName fontID, double fontSize, PdfFont fontEmulator):this(fontID, fontSize)
+        /// <param name="font">Font emulator.</param>
+        internal PdfSetTextFontAndSizeOperator(PdfCosName fontID, double fontSize, PdfFont font):this(fontID, fontSize)
         {
-            // Setting the field directly leaves EnableRegister false, so this font is not added to
+            // Setting the field directly leaves register false, so this font is not added to
             // the resources unless the Font property is assigned later.
-            this.fontEmulator = fontEmulator;
+            this.font = font;
         }
 
         #endregion
@@ -114,14 +114,14 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             get
             {
-                return fontEmulator;
+                return font;
             }
             set
             {
                 // Registration is flagged only when a different instance is assigned. Assigning
                 // the same font again clears the flag.
-                EnableRegister = value != fontEmulator;
-                fontEmulator = value;
+                register = value != font;
+                font = value;
             }
         }
 
@@ -150,28 +150,28 @@ namespace Mivoza.Pdf.Graphics.Operators
 
                 // All three must hold. A missing context or font skips registration without an
                 // error.
-                if(EnableRegister && fontEmulator != null && Context != null)
+                if(register && font != null && Context != null)
                 {
                     // A missing Resources dictionary, or a value of another type, is replaced by a
                     // new empty dictionary.
-                    PdfCosDictionary innerWrapper = Context.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
-                    if(innerWrapper == null)
+                    PdfCosDictionary resources = Context.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
+                    if(resources == null)
                     {
-                        innerWrapper = new PdfCosDictionary();
-                        Context.ContentStreamContainer[PdfNames.Resources] = innerWrapper;
+                        resources = new PdfCosDictionary();
+                        Context.ContentStreamContainer[PdfNames.Resources] = resources;
                     }
 
                     // A missing Font subdictionary, or a value of another type, is replaced by a
                     // new empty dictionary.
-                    PdfCosDictionary dictionary2 = innerWrapper[PdfNames.Font] as PdfCosDictionary;
+                    PdfCosDictionary dictionary2 = resources[PdfNames.Font] as PdfCosDictionary;
                     if(dictionary2 == null)
                     {
                         dictionary2 = new PdfCosDictionary();
-                        innerWrapper[PdfNames.Font] = dictionary2;
+                        resources[PdfNames.Font] = dictionary2;
                     }
                     // This overwrites any existing entry under the same ID, so a duplicate ID
                     // points at the last font written.
-                    dictionary2[fontID] = fontEmulator.FontDictionary;
+                    dictionary2[fontID] = font.FontDictionary;
                 }
             }
         }

@@ -79,13 +79,13 @@ namespace Mivoza.Pdf.Graphics.Operators
                     }
                     else if(text[i].Type == PdfCosObjectType.String)
                     {
-                        PdfCosString innerWrapper = text[i] as PdfCosString;
+                        PdfCosString textString = text[i] as PdfCosString;
 
                         // Raw bytes are preferred when present. Only otherwise is the string value
                         // converted.
-                        byte[] wrapperManager = innerWrapper.BinaryValue != null ? innerWrapper.BinaryValue : PdfStrings.EncodeTextString(innerWrapper.Value);
+                        byte[] textBytes = textString.BinaryValue != null ? textString.BinaryValue : PdfStrings.EncodeTextString(textString.Value);
                         
-                        innerWrapper.OpenProcess(stream, wrapperManager);
+                        textString.OpenProcess(stream, textBytes);
                     }
                 }
                 // The brackets close the array before the operator token is added. An empty array

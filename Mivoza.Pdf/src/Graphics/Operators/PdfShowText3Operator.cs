@@ -69,9 +69,9 @@ namespace Mivoza.Pdf.Graphics.Operators
             {
                 // Raw bytes are preferred when present. Only otherwise is the string value
                 // converted.
-                byte[] wrapperManager = text.BinaryValue != null ? text.BinaryValue : PdfStrings.EncodeTextString(text.Value);
+                byte[] textBytes = text.BinaryValue != null ? text.BinaryValue : PdfStrings.EncodeTextString(text.Value);
 
-                text.OpenProcess(stream, wrapperManager);
+                text.OpenProcess(stream, textBytes);
 
                 base.WriteTo(stream);
             }
