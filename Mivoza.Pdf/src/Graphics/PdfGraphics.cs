@@ -1760,10 +1760,10 @@ namespace Mivoza.Pdf.Graphics
         for (int j = 0; j < blockLine.Count; j++)
         {
           textBlock = (PdfFormattedTextBlock)blockLine[j];
-          double lineWidth = (layout[i].Paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && !layout[i].IsLastLine && !layout[i].EndsWithLineBreak) ? textBlock.HidePage : textBlock.SelectConfig;
+          double lineWidth = (layout[i].Paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && !layout[i].IsLastLine && !layout[i].EndsWithLineBreak) ? textBlock.JustifiedWidth : textBlock.LayoutWidth;
           // The larger of these two block values is treated as trailing space. It is skipped in
           // the fill but still advances x.
-          double backgroundFillArea = Math.Max(textBlock.RegisterBookmark, textBlock.HideOptions);
+          double backgroundFillArea = Math.Max(textBlock.TrailingSpaceWidth, textBlock.ScriptWidth);
           lineWidth -= backgroundFillArea;
           if (textBlock.BackgroundColor != null && textBlock.BackgroundColor.Color != null)
           {
@@ -1783,23 +1783,23 @@ namespace Mivoza.Pdf.Graphics
             if (m == 0)
             {
               scriptBlockCollection = textBlock.Superscript;
-              baselineOffset = textBlock.PublishNode;
+              baselineOffset = textBlock.SuperscriptOffset;
             }
             else
             {
               scriptBlockCollection = textBlock.Subscript;
-              baselineOffset = textBlock.ViewConnection;
+              baselineOffset = textBlock.SubscriptOffset;
             }
 
             double lastScriptIndent = lastIndent;
             for (int uu = 0; uu < scriptBlockCollection.Count; uu++)
             {
               PdfFormattedTextBlock scriptTextBlock = scriptBlockCollection[uu];
-              double scriptLineWidth = scriptTextBlock.SelectConfig;
+              double scriptLineWidth = scriptTextBlock.LayoutWidth;
               if (scriptTextBlock.BackgroundColor != null && scriptTextBlock.BackgroundColor.Color != null)
               {
                 CurrentState.WriteStyle(contentStream.InternalStream, scriptTextBlock.BackgroundColor, graphicsContainer);
-                ContentStreamWriter.DrawRectangle(contentStream.InternalStream, lastScriptIndent, -baselineOffset + newHeitght, scriptLineWidth, -scriptTextBlock.ReplaceDatabase, 0);
+                ContentStreamWriter.DrawRectangle(contentStream.InternalStream, lastScriptIndent, -baselineOffset + newHeitght, scriptLineWidth, -scriptTextBlock.BoxHeight, 0);
                 ContentStreamWriter.FillPath(contentStream.InternalStream);
               }
 
@@ -1904,18 +1904,18 @@ namespace Mivoza.Pdf.Graphics
 
           byte[] line = null;
           double lineWidth = 0.0;
-          double backgroundFillArea = Math.Max(textBlock.HideOptions, textBlock.RegisterBookmark);
+          double backgroundFillArea = Math.Max(textBlock.ScriptWidth, textBlock.TrailingSpaceWidth);
           
           // A line is stretched only when it is justified and is not the paragraph's last line.
           // The ReplaceDatabase flag also exempts a line.
           if (layout[i].Paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && !layout[i].IsLastLine && !layout[i].EndsWithLineBreak)
           {
-            lineWidth = textBlock.HidePage;
+            lineWidth = textBlock.JustifiedWidth;
             line = textBlock.Font.EncodeJustifiedString(separator, lineWidth);
           }
           else
           {
-            lineWidth = textBlock.SelectConfig;
+            lineWidth = textBlock.LayoutWidth;
             line = textBlock.Font.GetEncodedStringData(separator);
           }
 
@@ -2008,12 +2008,12 @@ namespace Mivoza.Pdf.Graphics
         if (i == 0)
         {
           scriptBlockCollection = parentBlock.Superscript;
-          baselineOffset = parentBlock.PublishNode;
+          baselineOffset = parentBlock.SuperscriptOffset;
         }
         else
         {
           scriptBlockCollection = parentBlock.Subscript;
-          baselineOffset = parentBlock.ViewConnection;
+          baselineOffset = parentBlock.SubscriptOffset;
         }
 
         headLength = 0;
@@ -2054,9 +2054,9 @@ namespace Mivoza.Pdf.Graphics
 
           byte[] line = null;
           double lineWidth = 0.0;
-          double backgroundFillArea = Math.Max(textBlock.HideOptions, textBlock.RegisterBookmark);
+          double backgroundFillArea = Math.Max(textBlock.ScriptWidth, textBlock.TrailingSpaceWidth);
 
-          lineWidth = textBlock.SelectConfig;
+          lineWidth = textBlock.LayoutWidth;
           line = textBlock.Font.GetEncodedStringData(textBlock.Text);
 
           lineWidth -= backgroundFillArea;
@@ -2091,10 +2091,10 @@ namespace Mivoza.Pdf.Graphics
         for (int j = 0; j < blockLine.Count; j++)
         {
           textBlock = (PdfFormattedTextBlock)blockLine[j];
-          double lineWidth = (layout[i].Paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && !layout[i].IsLastLine && !layout[i].EndsWithLineBreak) ? textBlock.HidePage : textBlock.SelectConfig;
+          double lineWidth = (layout[i].Paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && !layout[i].IsLastLine && !layout[i].EndsWithLineBreak) ? textBlock.JustifiedWidth : textBlock.LayoutWidth;
           // Uses the same width and trailing-space rules as the text pass, so the decorations line
           // up with the drawn blocks.
-          double backgroundFillArea = Math.Max(textBlock.RegisterBookmark, textBlock.HideOptions);
+          double backgroundFillArea = Math.Max(textBlock.TrailingSpaceWidth, textBlock.ScriptWidth);
 
           lineWidth -= backgroundFillArea;
 
@@ -2136,19 +2136,19 @@ namespace Mivoza.Pdf.Graphics
             if (m == 0)
             {
               scriptBlockCollection = textBlock.Superscript;
-              baselineOffset = textBlock.PublishNode;
+              baselineOffset = textBlock.SuperscriptOffset;
             }
             else
             {
               scriptBlockCollection = textBlock.Subscript;
-              baselineOffset = textBlock.ViewConnection;
+              baselineOffset = textBlock.SubscriptOffset;
             }
 
             double lastScriptIndent = lastIndent;
             for (int uu = 0; uu < scriptBlockCollection.Count; uu++)
             {
               PdfFormattedTextBlock scriptTextBlock = scriptBlockCollection[uu];
-              double scriptLineWidth = scriptTextBlock.SelectConfig;
+              double scriptLineWidth = scriptTextBlock.LayoutWidth;
               if (scriptTextBlock.TextColor != null && scriptTextBlock.TextColor.Color != null)
               {
                 if (scriptTextBlock.Font.Underline || scriptTextBlock.Font.Strikethrough)
@@ -2228,8 +2228,8 @@ namespace Mivoza.Pdf.Graphics
         for (int j = 0; j < blockLine.Count; j++)
         {
           textBlock = (PdfFormattedTextBlock)blockLine[j];
-          double lineWidth = (layout[i].Paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && !layout[i].IsLastLine && !layout[i].EndsWithLineBreak) ? textBlock.HidePage : textBlock.SelectConfig;
-          double backgroundFillArea = Math.Max(textBlock.RegisterBookmark, textBlock.HideOptions);
+          double lineWidth = (layout[i].Paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && !layout[i].IsLastLine && !layout[i].EndsWithLineBreak) ? textBlock.JustifiedWidth : textBlock.LayoutWidth;
+          double backgroundFillArea = Math.Max(textBlock.TrailingSpaceWidth, textBlock.ScriptWidth);
 
           lineWidth -= backgroundFillArea;
 
@@ -2268,19 +2268,19 @@ namespace Mivoza.Pdf.Graphics
             if (m == 0)
             {
               scriptBlockCollection = textBlock.Superscript;
-              baselineOffset = textBlock.PublishNode;
+              baselineOffset = textBlock.SuperscriptOffset;
             }
             else
             {
               scriptBlockCollection = textBlock.Subscript;
-              baselineOffset = textBlock.ViewConnection;
+              baselineOffset = textBlock.SubscriptOffset;
             }
 
             double lastScriptIndent = lastIndent;
             for (int uu = 0; uu < scriptBlockCollection.Count; uu++)
             {
               PdfFormattedTextBlock scriptTextBlock = scriptBlockCollection[uu];
-              double scriptLineWidth = scriptTextBlock.SelectConfig;
+              double scriptLineWidth = scriptTextBlock.LayoutWidth;
               if (scriptTextBlock.Action != null)
               {
                 PdfPage page = graphicsContainer as PdfPage;
@@ -2292,7 +2292,7 @@ namespace Mivoza.Pdf.Graphics
                   linkAnnotation.BorderColor = null;
                   linkAnnotation.Action = scriptTextBlock.Action;
                   linkAnnotation.HighlightStyle = Annotations.PdfLinkAnnotationHighlightStyle.None;
-                  linkAnnotation.VisualRectangle = new PdfVisualRectangle(x + lastScriptIndent, -baselineOffset + y + newHeitght - scriptTextBlock.ReplaceDatabase, scriptLineWidth, scriptTextBlock.ReplaceDatabase);
+                  linkAnnotation.VisualRectangle = new PdfVisualRectangle(x + lastScriptIndent, -baselineOffset + y + newHeitght - scriptTextBlock.BoxHeight, scriptLineWidth, scriptTextBlock.BoxHeight);
                 }
               }
 

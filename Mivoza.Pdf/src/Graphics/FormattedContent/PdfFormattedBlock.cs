@@ -2,7 +2,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 {
     public abstract class PdfFormattedBlock
     {
-        internal virtual double InsertActivity
+        internal virtual double LineHeight
         {
             get
             {
@@ -16,25 +16,25 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
                 return 0;
             }
         }
-        internal virtual double ReplaceDatabase
+        internal virtual double BoxHeight
         {
             get
             {
-                return this.InsertActivity;
+                return this.LineHeight;
             }
         }
-        internal virtual double SelectConfig
+        internal virtual double LayoutWidth
         {
             get
             {
                 return 0;
             }
         }
-        internal virtual double HidePage
+        internal virtual double JustifiedWidth
         {
             get
             {
-                return this.SelectConfig;
+                return this.LayoutWidth;
             }
             set
             {

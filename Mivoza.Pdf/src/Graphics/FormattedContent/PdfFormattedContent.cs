@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
                 }
 
                 List<int> wordEnds = new List<int>();
-                double used = first && bullet != null ? ((PdfFormattedTextBlock)line.Blocks[0]).SelectConfig : 0;
+                double used = first && bullet != null ? ((PdfFormattedTextBlock)line.Blocks[0]).LayoutWidth : 0;
                 while (w < words.Count)
                 {
                     FormattedWord word = words[w];
@@ -322,12 +322,12 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
                     for (int b = 0; b < word.TextBlocks.Count; b++)
                     {
                         word.TextBlocks[b].Measure();
-                        wordWidth += word.TextBlocks[b].SelectConfig;
+                        wordWidth += word.TextBlocks[b].LayoutWidth;
                     }
                     PdfFormattedTextBlock lastBlock = word.TextBlocks[word.TextBlocks.Count - 1];
-                    if (lastBlock.RegisterBookmark > lastBlock.HideOptions)
+                    if (lastBlock.TrailingSpaceWidth > lastBlock.ScriptWidth)
                     {
-                        wordTrailing = lastBlock.RegisterBookmark - lastBlock.HideOptions;
+                        wordTrailing = lastBlock.TrailingSpaceWidth - lastBlock.ScriptWidth;
                     }
 
                     // A word that does not fit goes to the next line, unless the line is empty.
@@ -349,14 +349,14 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
                 double lineHeight = 0;
                 for (int b = 0; b < line.Blocks.Count; b++)
                 {
-                    lineHeight = Math.Max(lineHeight, ((PdfFormattedTextBlock)line.Blocks[b]).InsertActivity);
+                    lineHeight = Math.Max(lineHeight, ((PdfFormattedTextBlock)line.Blocks[b]).LineHeight);
                 }
                 if (line.Blocks.Count == 0 && words.Count > 0)
                 {
                     // An empty line (two line breaks in a row) takes the height of the word
                     // before it.
                     FormattedWord previous = words[Math.Max(0, w - 1)];
-                    lineHeight = previous.TextBlocks[0].InsertActivity;
+                    lineHeight = previous.TextBlocks[0].LineHeight;
                 }
                 line.LineHeight = lineHeight;
                 line.BaselineOffset = lineHeight;
@@ -371,7 +371,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
                     for (int e = 0; e < wordEnds.Count - 1; e++)
                     {
                         PdfFormattedTextBlock block = (PdfFormattedTextBlock)line.Blocks[wordEnds[e]];
-                        block.HidePage = block.SelectConfig + extra;
+                        block.JustifiedWidth = block.LayoutWidth + extra;
                     }
                 }
                 else if (width != double.MaxValue)
@@ -399,10 +399,10 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
             for (int b = 0; b < blocks.Count; b++)
             {
                 PdfFormattedTextBlock block = (PdfFormattedTextBlock)blocks[b];
-                width += block.SelectConfig;
-                if (b == blocks.Count - 1 && block.RegisterBookmark > block.HideOptions)
+                width += block.LayoutWidth;
+                if (b == blocks.Count - 1 && block.TrailingSpaceWidth > block.ScriptWidth)
                 {
-                    width -= block.RegisterBookmark - block.HideOptions;
+                    width -= block.TrailingSpaceWidth - block.ScriptWidth;
                 }
             }
             return width;

@@ -67,27 +67,27 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// <summary>
         /// Width of the trailing spaces (set by the layout).
         /// </summary>
-        internal double RegisterBookmark { get; set; }
+        internal double TrailingSpaceWidth { get; set; }
 
         /// <summary>
         /// Width of the longer of the superscript and subscript runs (set by the layout).
         /// </summary>
-        internal double HideOptions { get; set; }
+        internal double ScriptWidth { get; set; }
 
         /// <summary>
         /// Baseline shift of the superscript run, upwards (set by the layout).
         /// </summary>
-        internal double PublishNode { get; set; }
+        internal double SuperscriptOffset { get; set; }
 
         /// <summary>
         /// Baseline shift of the subscript run, upwards, so it is negative (set by the layout).
         /// </summary>
-        internal double ViewConnection { get; set; }
+        internal double SubscriptOffset { get; set; }
 
         /// <summary>
         /// Line height of the block's font.
         /// </summary>
-        internal override double InsertActivity
+        internal override double LineHeight
         {
             get { return this.Font == null ? 0 : this.Font.TextHeight; }
         }
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// Laid-out width: the text without its trailing spaces, then the larger of the trailing
         /// spaces and the scripts.
         /// </summary>
-        internal override double SelectConfig
+        internal override double LayoutWidth
         {
             get { return this.measuredWidth; }
         }
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// <summary>
         /// Width on a justified line; the laid-out width unless the layout stretched the block.
         /// </summary>
-        internal override double HidePage
+        internal override double JustifiedWidth
         {
             get { return this.justifiedWidth < 0 ? this.measuredWidth : this.justifiedWidth; }
             set { this.justifiedWidth = value; }
@@ -124,25 +124,25 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
             string text = this.Text ?? string.Empty;
             string visible = text.TrimEnd(' ');
             double visibleWidth = this.Font.GetStringWidth(visible);
-            this.RegisterBookmark = text.Length > visible.Length ? this.Font.GetStringWidth(text.Substring(visible.Length)) : 0;
+            this.TrailingSpaceWidth = text.Length > visible.Length ? this.Font.GetStringWidth(text.Substring(visible.Length)) : 0;
 
             double superscript = 0;
             for (int i = 0; i < this.Superscript.Count; i++)
             {
                 this.Superscript[i].Measure();
-                superscript += this.Superscript[i].SelectConfig;
+                superscript += this.Superscript[i].LayoutWidth;
             }
             double subscript = 0;
             for (int i = 0; i < this.Subscript.Count; i++)
             {
                 this.Subscript[i].Measure();
-                subscript += this.Subscript[i].SelectConfig;
+                subscript += this.Subscript[i].LayoutWidth;
             }
-            this.HideOptions = System.Math.Max(superscript, subscript);
-            this.PublishNode = this.Font.Size / 3;
-            this.ViewConnection = -this.Font.Size / 5;
+            this.ScriptWidth = System.Math.Max(superscript, subscript);
+            this.SuperscriptOffset = this.Font.Size / 3;
+            this.SubscriptOffset = -this.Font.Size / 5;
 
-            this.measuredWidth = visibleWidth + System.Math.Max(this.RegisterBookmark, this.HideOptions);
+            this.measuredWidth = visibleWidth + System.Math.Max(this.TrailingSpaceWidth, this.ScriptWidth);
             this.justifiedWidth = -1;
         }
 
