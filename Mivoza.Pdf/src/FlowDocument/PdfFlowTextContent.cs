@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.FlowDocument
 			
 			// The word-wrap state is cleared only when InsertClient is false, so content carried
 			// over from a split keeps its state.
-			if (!formattedContent.InsertClient)
+			if (!formattedContent.IsSplitPart)
 			{
 				formattedContent.ClearWordWrapState();
 			}
@@ -104,9 +104,9 @@ namespace Mivoza.Pdf.FlowDocument
 				{
 					// When the last item of the first part has HidePage set, its SpacingAfter is
 					// zeroed before the first part is wrapped as new content.
-					if (first_part.OrderDrive[first_part.OrderDrive.Count - 1].IsLastLine)
+					if (first_part.LastLayout[first_part.LastLayout.Count - 1].IsLastLine)
 					{
-						first_part.OrderDrive[first_part.OrderDrive.Count - 1].Paragraph.SpacingAfter = 0;
+						first_part.LastLayout[first_part.LastLayout.Count - 1].Paragraph.SpacingAfter = 0;
 					}
 
 					content[0] = new PdfFlowTextContent(first_part);
@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.FlowDocument
 			{
 				double split_height = 0;
 
-				int s_res = _Content.InsertActivity(textavailable_height, out split_height);
+				int s_res = _Content.CountFittingLines(textavailable_height, out split_height);
 
 				if (s_res > 0)
 				{

@@ -1617,7 +1617,7 @@ namespace Mivoza.Pdf.Graphics
     {
       // The layout is computed for the given width. Content whose total height is zero or less
       // draws nothing.
-      FormattedContentLayout layout = formattedContent.RegisterXmlFile(width);
+      FormattedContentLayout layout = formattedContent.BuildLayout(width);
       double inititalHeight = layout.TotalHeight;
       if (inititalHeight <= 0)
       {
@@ -1658,7 +1658,7 @@ namespace Mivoza.Pdf.Graphics
 
       // Returns how many layout lines fit in the height. All passes below draw only that many
       // lines.
-      int elementCount = formattedContent.InsertActivity(height);
+      int elementCount = formattedContent.CountFittingLines(height);
 
       // Paints in a fixed order: paragraph backgrounds, then text backgrounds, then text, then
       // decorations. Each pass paints over the one before, so reordering them would hide text
@@ -1667,7 +1667,7 @@ namespace Mivoza.Pdf.Graphics
 
       DrawTextBackgrounds(layout, elementCount);
 
-      DrawFormattedText(layout, elementCount, formattedContent.ChangeToolbar);
+      DrawFormattedText(layout, elementCount, formattedContent.WrapWidth);
 
       DrawTextDecorations(layout, elementCount);
 
@@ -1676,7 +1676,7 @@ namespace Mivoza.Pdf.Graphics
 
       // Link annotations are page objects, not stream content. They are added after Q and need
       // absolute coordinates, so x and y are passed with the offset applied.
-      AddLinkAnnotations(layout, x, y + yAdjustment, elementCount, formattedContent.ChangeToolbar);
+      AddLinkAnnotations(layout, x, y + yAdjustment, elementCount, formattedContent.WrapWidth);
     }
 
     private void DrawParagraphBackgrounds(FormattedContentLayout layout, int lineCount, double width)

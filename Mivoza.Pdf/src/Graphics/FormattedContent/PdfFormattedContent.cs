@@ -30,8 +30,8 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
             {
                 this.paragraphs.Add(new PdfFormattedParagraph(source.paragraphs[i]));
             }
-            this.InsertClient = source.InsertClient;
-            this.ChangeToolbar = source.ChangeToolbar;
+            this.IsSplitPart = source.IsSplitPart;
+            this.WrapWidth = source.WrapWidth;
             this.Height = source.Height;
         }
 
@@ -48,24 +48,24 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// <summary>
         /// True for a part made by SplitByBox; such a part keeps its wrap state.
         /// </summary>
-        internal bool InsertClient { get; set; }
+        internal bool IsSplitPart { get; set; }
 
         /// <summary>
         /// The width of the last layout.
         /// </summary>
-        internal double ChangeToolbar { get; set; }
+        internal double WrapWidth { get; set; }
 
         /// <summary>
         /// The last layout.
         /// </summary>
-        internal FormattedContentLayout OrderDrive { get; set; }
+        internal FormattedContentLayout LastLayout { get; set; }
 
         /// <summary>
         /// Lays the content out for the width and sets Height.
         /// </summary>
         public void Wrap(double width)
         {
-            this.RegisterXmlFile(width);
+            this.BuildLayout(width);
         }
 
         /// <summary>
@@ -75,25 +75,25 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// </summary>
         public PdfFormattedContent SplitByBox(double width, double height, bool splitWords)
         {
-            FormattedContentLayout layout = this.RegisterXmlFile(width);
+            FormattedContentLayout layout = this.BuildLayout(width);
             double usedHeight;
-            int count = this.InsertActivity(height, out usedHeight);
+            int count = this.CountFittingLines(height, out usedHeight);
             if (count == 0)
             {
                 return null;
             }
 
             PdfFormattedContent first = new PdfFormattedContent();
-            first.InsertClient = true;
+            first.IsSplitPart = true;
             this.AddLines(layout, 0, count, first.paragraphs);
 
             PdfFormattedParagraphCollection rest = new PdfFormattedParagraphCollection();
             this.AddLines(layout, count, layout.Count, rest);
             this.paragraphs = rest;
-            this.InsertClient = true;
-            this.OrderDrive = null;
+            this.IsSplitPart = true;
+            this.LastLayout = null;
 
-            width = this.ChangeToolbar;
+            width = this.WrapWidth;
             first.Wrap(width);
             if (this.paragraphs.Count > 0)
             {
@@ -159,25 +159,25 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// </summary>
         internal void ClearWordWrapState()
         {
-            this.OrderDrive = null;
+            this.LastLayout = null;
         }
 
         /// <summary>
         /// Number of laid-out lines that fit in the height.
         /// </summary>
-        internal int InsertActivity(double height)
+        internal int CountFittingLines(double height)
         {
             double usedHeight;
-            return this.InsertActivity(height, out usedHeight);
+            return this.CountFittingLines(height, out usedHeight);
         }
 
         /// <summary>
         /// Number of laid-out lines that fit in the height, and the height they take.
         /// </summary>
-        internal int InsertActivity(double height, out double usedHeight)
+        internal int CountFittingLines(double height, out double usedHeight)
         {
             usedHeight = 0;
-            FormattedContentLayout layout = this.OrderDrive ?? this.RegisterXmlFile(this.ChangeToolbar);
+            FormattedContentLayout layout = this.LastLayout ?? this.BuildLayout(this.WrapWidth);
             double total = 0;
             for (int i = 0; i < layout.Count; i++)
             {
@@ -230,11 +230,11 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// Lays the content out for the width. A width of 0 reuses the width of the last layout,
         /// or, with none, breaks lines only at line breaks.
         /// </summary>
-        internal FormattedContentLayout RegisterXmlFile(double width)
+        internal FormattedContentLayout BuildLayout(double width)
         {
             if (width <= 0)
             {
-                width = this.ChangeToolbar;
+                width = this.WrapWidth;
             }
             bool noWrap = width <= 0;
 
@@ -261,9 +261,9 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
             }
             layout.TotalHeight = height;
 
-            this.ChangeToolbar = width;
+            this.WrapWidth = width;
             this.Height = height;
-            this.OrderDrive = layout;
+            this.LastLayout = layout;
             return layout;
         }
 
