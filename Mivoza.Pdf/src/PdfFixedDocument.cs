@@ -231,14 +231,14 @@ namespace Mivoza.Pdf
 
                 if (reference != null)
                 {
-                    for (int index = 0; index < sessionDisposed.CheckQueue.Count; index++)
+                    for (int index = 0; index < sessionDisposed.Groups.Count; index++)
                     {
                         // A reference matches a group of this document whose original object
                         // number equals the referenced object number. Every matching group adds a
                         // node, and a reference with no match adds nothing.
-                        if ((sessionDisposed.CheckQueue[index].OrderDrive as PdfCosDictionaryContainer).OriginalObjectNumber == reference.ObjectNumber)
+                        if ((sessionDisposed.Groups[index].OrderDrive as PdfCosDictionaryContainer).OriginalObjectNumber == reference.ObjectNumber)
                         {
-                            newNode = new PdfOptionalContentDisplayTreeNode(sessionDisposed.CheckQueue[index]);
+                            newNode = new PdfOptionalContentDisplayTreeNode(sessionDisposed.Groups[index]);
 
                             activeValues.Nodes.Add(newNode);
                         }
@@ -706,7 +706,7 @@ namespace Mivoza.Pdf
 
                 if (sessionDisposed != null)
                 {
-                    pdfFile.Catalog[PdfNames.OCProperties] = sessionDisposed.InsertClient;
+                    pdfFile.Catalog[PdfNames.OCProperties] = sessionDisposed.CosDictionary;
                 }
                 else
                 {
@@ -1186,7 +1186,7 @@ namespace Mivoza.Pdf
         {
             bool value = pdfFile.Catalog.IsModified;
 
-            if (sessionDisposed != null && sessionDisposed.CheckQueue.Count > 0)
+            if (sessionDisposed != null && sessionDisposed.Groups.Count > 0)
             {
                 PdfCosArray viewEvArray = new PdfCosArray();
 
@@ -1194,40 +1194,40 @@ namespace Mivoza.Pdf
 
                 PdfCosArray exportEvArray = new PdfCosArray();
 
-                for (int i = 0; i < sessionDisposed.CheckQueue.Count; i++)
+                for (int i = 0; i < sessionDisposed.Groups.Count; i++)
                 {
-                    if (sessionDisposed.CheckQueue[i].DefaultState == PdfOptionalContentDefaultState.ON)
+                    if (sessionDisposed.Groups[i].DefaultState == PdfOptionalContentDefaultState.ON)
                     {
-                        sessionDisposed.OrderProcess.Add(sessionDisposed.CheckQueue[i]);
+                        sessionDisposed.OnGroups.Add(sessionDisposed.Groups[i]);
                     }
                     else
                     {
-                        sessionDisposed.RegisterXmlFile.Add(sessionDisposed.CheckQueue[i]);
+                        sessionDisposed.OffGroups.Add(sessionDisposed.Groups[i]);
                     }
 
-                    if (sessionDisposed.CheckQueue[i].Locked)
+                    if (sessionDisposed.Groups[i].Locked)
                     {
-                        sessionDisposed.InsertActivity.Add(sessionDisposed.CheckQueue[i]);
+                        sessionDisposed.LockedGroups.Add(sessionDisposed.Groups[i]);
                     }
 
-                    if (sessionDisposed.CheckQueue[i].VisibilityState != PdfOptionalContentVisibilityState.Undefined)
+                    if (sessionDisposed.Groups[i].VisibilityState != PdfOptionalContentVisibilityState.Undefined)
                     {
-                        viewEvArray.Add(sessionDisposed.CheckQueue[i].OrderDrive);
+                        viewEvArray.Add(sessionDisposed.Groups[i].OrderDrive);
                     }
 
-                    if (sessionDisposed.CheckQueue[i].PrintState != PdfOptionalContentPrintState.Undefined)
+                    if (sessionDisposed.Groups[i].PrintState != PdfOptionalContentPrintState.Undefined)
                     {
-                        printEvArray.Add(sessionDisposed.CheckQueue[i].OrderDrive);
+                        printEvArray.Add(sessionDisposed.Groups[i].OrderDrive);
                     }
 
-                    if (sessionDisposed.CheckQueue[i].ExportState != PdfOptionalContentExportState.Undefined)
+                    if (sessionDisposed.Groups[i].ExportState != PdfOptionalContentExportState.Undefined)
                     {
-                        exportEvArray.Add(sessionDisposed.CheckQueue[i].OrderDrive);
+                        exportEvArray.Add(sessionDisposed.Groups[i].OrderDrive);
                     }
                 }
                 // The /D dictionary is expected to exist once optional content properties are
                 // present.
-                PdfCosDictionary ocPropertiesCosDic = sessionDisposed.InsertClient[PdfNames.D] as PdfCosDictionary;
+                PdfCosDictionary ocPropertiesCosDic = sessionDisposed.CosDictionary[PdfNames.D] as PdfCosDictionary;
 
                 // The /Order entry is regenerated from the display tree, so tree edits replace any
                 // loaded order.
@@ -1900,7 +1900,7 @@ namespace Mivoza.Pdf
                                     // Other property dictionaries are skipped.
                                     if (name == "/OCG")
                                     {
-                                        PdfOptionalContentGroup optionalContentGroup = sessionDisposed.CheckQueue.GetOptionalContentGroupForCosObject(ocgCosDic);
+                                        PdfOptionalContentGroup optionalContentGroup = sessionDisposed.Groups.GetOptionalContentGroupForCosObject(ocgCosDic);
 
                                         // A group missing from the document-level list is not
                                         // added to the page.

@@ -119,13 +119,13 @@ namespace Mivoza.Pdf
 
                     for (int i = 0; i < newItem.OptionalContentGroups.Count; i++)
                     {
-                        PdfOptionalContentGroup group = document.OptionalContentProperties.CheckQueue.GetOptionalContentGroupForCosObject(newItem.OptionalContentGroups[i].OrderDrive);
+                        PdfOptionalContentGroup group = document.OptionalContentProperties.Groups.GetOptionalContentGroupForCosObject(newItem.OptionalContentGroups[i].OrderDrive);
 
                         // Groups already known for the same COS object are reused so one layer is
                         // not registered twice.
                         if (group == null)
                         {
-                            document.OptionalContentProperties.CheckQueue.Add(newItem.OptionalContentGroups[i]);
+                            document.OptionalContentProperties.Groups.Add(newItem.OptionalContentGroups[i]);
                         }
                         else
                         {

@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Graphics
             properties[ocg.ResourceName] = ocg.OrderDrive;
 
             // Add the OCG to PDF document.
-            page.Document.OptionalContentProperties.CheckQueue.Add(ocg);
+            page.Document.OptionalContentProperties.Groups.Add(ocg);
 
             // Prevents the group from being added twice to the page. SplitPage is set only around
             // the Add call.

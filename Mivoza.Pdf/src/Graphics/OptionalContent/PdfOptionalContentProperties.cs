@@ -168,32 +168,32 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
         }
 
         // Gets or sets the properties dictionary.
-        internal PdfCosDictionary InsertClient
+        internal PdfCosDictionary CosDictionary
         {
             get { return propertiesDictionary; }
             set { propertiesDictionary = value; }
         }
 
         // Gets optional content groups.
-        internal PdfOptionalContentGroupList CheckQueue
+        internal PdfOptionalContentGroupList Groups
         {
             get { return groups; }
         }
 
         // Gets on optional content groups.
-        internal PdfOptionalContentGroupList OrderProcess
+        internal PdfOptionalContentGroupList OnGroups
         {
             get { return onGroups; }
         }
 
         // Gets off optional content groups.
-        internal PdfOptionalContentGroupList RegisterXmlFile
+        internal PdfOptionalContentGroupList OffGroups
         {
             get { return offGroups; }
         }
 
         // Gets locked optional content groups.
-        internal PdfOptionalContentGroupList InsertActivity
+        internal PdfOptionalContentGroupList LockedGroups
         {
             get { return lockedGroups; }
         }
