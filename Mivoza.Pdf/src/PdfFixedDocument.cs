@@ -236,7 +236,7 @@ namespace Mivoza.Pdf
                         // A reference matches a group of this document whose original object
                         // number equals the referenced object number. Every matching group adds a
                         // node, and a reference with no match adds nothing.
-                        if ((sessionDisposed.Groups[index].OrderDrive as PdfCosDictionaryContainer).OriginalObjectNumber == reference.ObjectNumber)
+                        if ((sessionDisposed.Groups[index].CosDictionary as PdfCosDictionaryContainer).OriginalObjectNumber == reference.ObjectNumber)
                         {
                             newNode = new PdfOptionalContentDisplayTreeNode(sessionDisposed.Groups[index]);
 
@@ -1212,17 +1212,17 @@ namespace Mivoza.Pdf
 
                     if (sessionDisposed.Groups[i].VisibilityState != PdfOptionalContentVisibilityState.Undefined)
                     {
-                        viewEvArray.Add(sessionDisposed.Groups[i].OrderDrive);
+                        viewEvArray.Add(sessionDisposed.Groups[i].CosDictionary);
                     }
 
                     if (sessionDisposed.Groups[i].PrintState != PdfOptionalContentPrintState.Undefined)
                     {
-                        printEvArray.Add(sessionDisposed.Groups[i].OrderDrive);
+                        printEvArray.Add(sessionDisposed.Groups[i].CosDictionary);
                     }
 
                     if (sessionDisposed.Groups[i].ExportState != PdfOptionalContentExportState.Undefined)
                     {
-                        exportEvArray.Add(sessionDisposed.Groups[i].OrderDrive);
+                        exportEvArray.Add(sessionDisposed.Groups[i].CosDictionary);
                     }
                 }
                 // The /D dictionary is expected to exist once optional content properties are
@@ -1884,7 +1884,7 @@ namespace Mivoza.Pdf
                         {
                             // The group collection is flagged while it is filled from the file and
                             // cleared afterward, so these additions count as loaded state.
-                            activeLine[i].OptionalContentGroups.SplitPage = true;
+                            activeLine[i].OptionalContentGroups.AllowInsert = true;
 
                             string[] keys = propertiesCosDic.Keys;
 
@@ -1912,7 +1912,7 @@ namespace Mivoza.Pdf
                                 }
                             }
 
-                            activeLine[i].OptionalContentGroups.SplitPage = false;
+                            activeLine[i].OptionalContentGroups.AllowInsert = false;
                         }
                     }
                 }

@@ -731,7 +731,7 @@ namespace Mivoza.Pdf
                 {
                     // SplitPage stays true while the groups are filled from the page's properties
                     // and is reset to false afterwards.
-                    optionalContentGroups.SplitPage = true;
+                    optionalContentGroups.AllowInsert = true;
                     string[] names = propertiesDictionary.Keys;
                     foreach (string name in names)
                     {
@@ -792,7 +792,7 @@ namespace Mivoza.Pdf
                             }
                         }
                     }
-                    optionalContentGroups.SplitPage = false;
+                    optionalContentGroups.AllowInsert = false;
                 }
             }
         }

@@ -119,7 +119,7 @@ namespace Mivoza.Pdf
 
                     for (int i = 0; i < newItem.OptionalContentGroups.Count; i++)
                     {
-                        PdfOptionalContentGroup group = document.OptionalContentProperties.Groups.GetOptionalContentGroupForCosObject(newItem.OptionalContentGroups[i].OrderDrive);
+                        PdfOptionalContentGroup group = document.OptionalContentProperties.Groups.GetOptionalContentGroupForCosObject(newItem.OptionalContentGroups[i].CosDictionary);
 
                         // Groups already known for the same COS object are reused so one layer is
                         // not registered twice.
@@ -131,9 +131,9 @@ namespace Mivoza.Pdf
                         {
                             // SplitPage is raised only around the swap, presumably to keep the
                             // replacement from triggering the collection's own change handling.
-                            newItem.OptionalContentGroups.SplitPage = true;
+                            newItem.OptionalContentGroups.AllowInsert = true;
                             newItem.OptionalContentGroups[i] = group;
-                            newItem.OptionalContentGroups.SplitPage = false;
+                            newItem.OptionalContentGroups.AllowInsert = false;
                         }
                     }
                 }

@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Graphics
 
             // Maps the group's resource name to its object, so that marked content can refer to
             // it.
-            properties[ocg.ResourceName] = ocg.OrderDrive;
+            properties[ocg.ResourceName] = ocg.CosDictionary;
 
             // Add the OCG to PDF document.
             page.Document.OptionalContentProperties.Groups.Add(ocg);
@@ -150,9 +150,9 @@ namespace Mivoza.Pdf.Graphics
             // the Add call.
             if (page.OptionalContentGroups.IndexOf(ocg) == -1)
             {
-                page.OptionalContentGroups.SplitPage = true;
+                page.OptionalContentGroups.AllowInsert = true;
                 page.OptionalContentGroups.Add(ocg);
-                page.OptionalContentGroups.SplitPage = false;
+                page.OptionalContentGroups.AllowInsert = false;
             }
 
             // Initialize OCG section.

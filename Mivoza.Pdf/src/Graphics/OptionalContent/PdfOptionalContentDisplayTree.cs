@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
         /// Flattens the nodes back into an order array using the same layout that the constructor
         /// reads.
         /// </summary>
-        internal PdfCosArray SplitPage()
+        internal PdfCosArray Build()
         {
             return nodes.Build();
         }

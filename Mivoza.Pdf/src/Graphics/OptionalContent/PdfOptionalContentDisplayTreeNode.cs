@@ -104,12 +104,12 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
         /// that starts with the label, for example [(Title) g1 g2]. A label with no children gives
         /// a bare string.
         /// </summary>
-        internal PdfCosArray NavigateClient()
+        internal PdfCosArray BuildEntries()
         {
             PdfCosArray array = new PdfCosArray();
             if (group != null)
             {
-                array.Add(group.OrderDrive);
+                array.Add(group.CosDictionary);
                 if(nodes.Count > 0)
                 {
                     array.Add(nodes.Build());

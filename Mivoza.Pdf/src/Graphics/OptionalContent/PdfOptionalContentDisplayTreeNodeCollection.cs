@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
             PdfCosArray array = new PdfCosArray();
             for (int x = 0; x < Count; x++)
             {
-                PdfCosArray currentArray = this[x].NavigateClient();
+                PdfCosArray currentArray = this[x].BuildEntries();
                 for (int n = 0; n < currentArray.Length; n++)
                 {
                     array.Add(currentArray[n]);

@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
 			this.ocg = ocg;
             defaultState = PdfOptionalContentGroupDefaultState.None;
         }
-        internal PdfCosDictionary OrderDrive
+        internal PdfCosDictionary CosDictionary
         {
 			get
 			{

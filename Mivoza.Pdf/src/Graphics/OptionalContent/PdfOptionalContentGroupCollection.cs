@@ -20,20 +20,20 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
 		/// A switch used inside the library. While it is false, public insertion or replacement
 		/// throws, and removal and clearing always throw.
 		/// </summary>
-		bool splitPage;
+		bool allowInsert;
         internal PdfOptionalContentGroupCollection() : base()
         {
-            splitPage = false;
+            allowInsert = false;
         }
-        internal bool SplitPage
+        internal bool AllowInsert
         {
             get
             {
-                return splitPage;
+                return allowInsert;
             }
             set 
             {
-                splitPage = value;
+                allowInsert = value;
             }
         }
         /// <summary>
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
         {
             // Callers outside the library cannot add groups unless the switch is on. This keeps
             // the collection in step with the document's groups.
-            if (!splitPage)
+            if (!allowInsert)
             {
                 throw new NotSupportedException("Optional content groups cannot be inserted in the collection.");
             }
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
         /// <param name="item">Optional content group.</param>
 		protected override void SetItem(int index, PdfOptionalContentGroup item)
 		{
-            if (!splitPage)
+            if (!allowInsert)
             {
                 throw new NotSupportedException("Optional content groups cannot be inserted in the collection.");
             }

@@ -65,27 +65,27 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
             {
                 base.InsertItem(index, newItem);
             }
-            if (cosOCGArray.IndexOf(newItem.OrderDrive) == -1)
+            if (cosOCGArray.IndexOf(newItem.CosDictionary) == -1)
             {
                 // An index past the end of the array appends, avoiding an out-of-range insert.
                 if (index > cosOCGArray.Length)
                 {
-                    cosOCGArray.Add(newItem.OrderDrive);
+                    cosOCGArray.Add(newItem.CosDictionary);
                     return;
                 }
-                cosOCGArray.Insert(index, newItem.OrderDrive);
+                cosOCGArray.Insert(index, newItem.CosDictionary);
             }
         }
         protected override void SetItem(int index, PdfOptionalContentGroup newItem)
         {
             base.SetItem(index, newItem);
-            cosOCGArray[index] = newItem.OrderDrive;
+            cosOCGArray[index] = newItem.CosDictionary;
         }
         protected override void RemoveItem(int index)
         {
             PdfOptionalContentGroup item = this[index];
             base.RemoveItem(index);
-            int cosIndex = cosOCGArray.IndexOf(item.OrderDrive);
+            int cosIndex = cosOCGArray.IndexOf(item.CosDictionary);
             if (cosIndex != -1)
             {
                 cosOCGArray.RemoveAt(cosIndex);

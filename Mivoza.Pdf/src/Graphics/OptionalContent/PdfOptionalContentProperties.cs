@@ -129,21 +129,21 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
             {
                 // With no ON array in the document, every group starts On unless OFF also lists
                 // it.
-                if (onArray.IndexOf(groups[i].OrderDrive) != -1 || createOnArray)
+                if (onArray.IndexOf(groups[i].CosDictionary) != -1 || createOnArray)
                 {
                     groups[i].DefaultState = PdfOptionalContentGroupDefaultState.On;
 
                     onGroups.Add(groups[i]);
                 }
 
-                if (offArray.IndexOf(groups[i].OrderDrive) != -1)
+                if (offArray.IndexOf(groups[i].CosDictionary) != -1)
                 {
                     groups[i].DefaultState = PdfOptionalContentGroupDefaultState.Off;
 
                     offGroups.Add(groups[i]);
                 }
 
-                if (lockedArray.IndexOf(groups[i].OrderDrive) != -1)
+                if (lockedArray.IndexOf(groups[i].CosDictionary) != -1)
                 {
                     groups[i].Locked = true;
 
