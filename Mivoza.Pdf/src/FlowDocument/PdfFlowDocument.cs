@@ -506,7 +506,7 @@ namespace Mivoza.Pdf.FlowDocument
 			// Zero-based index, so odd indexes are the even page numbers 2, 4, 6 and so on.
 			bool isEvenPage = _fixedDocument.Pages.IndexOf(page) % 2 == 1;
 
-			PdfFlowDocumentFooter flowDocumentFooter = _headersFooters.CheckFooter(isFirstPage, isEvenPage);
+			PdfFlowDocumentFooter flowDocumentFooter = _headersFooters.GetFooter(isFirstPage, isEvenPage);
 
 			if (flowDocumentFooter != null)
 			{
@@ -539,7 +539,7 @@ namespace Mivoza.Pdf.FlowDocument
 				_verticalTop = _pageDefaults.Margins.Top;
 			}
 
-			PdfFlowDocumentHeader flowDocumentHeader = _headersFooters.CheckHeader(isFirstPage, isEvenPage);
+			PdfFlowDocumentHeader flowDocumentHeader = _headersFooters.GetHeader(isFirstPage, isEvenPage);
 			if (flowDocumentHeader != null)
 			{
 				_verticalTop = flowDocumentHeader.TopMargin;

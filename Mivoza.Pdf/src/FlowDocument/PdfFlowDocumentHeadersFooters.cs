@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.FlowDocument
 		/// First page wins over even pages; other pages use the main header. A null result means no
 		/// header on that page.
 		/// </summary>
-		internal PdfFlowDocumentHeader CheckHeader(bool isFirstPage, bool isEvenPage)
+		internal PdfFlowDocumentHeader GetHeader(bool isFirstPage, bool isEvenPage)
 		{
 			PdfFlowDocumentHeader result = _mainHeader;
 
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.FlowDocument
 		/// Same choice as for headers: first page, then even pages, then the main footer; null
 		/// means no footer.
 		/// </summary>
-		internal PdfFlowDocumentFooter CheckFooter(bool isFirstPage, bool isEvenPage)
+		internal PdfFlowDocumentFooter GetFooter(bool isFirstPage, bool isEvenPage)
 		{
 			PdfFlowDocumentFooter result = _mainFooter;
 

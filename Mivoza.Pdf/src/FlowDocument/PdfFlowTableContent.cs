@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.FlowDocument
                 {
                     for (int i = 0; i < _headerRows.Rows.Count; i++)
                     {
-                        tableContent1.HeaderRows.Add(_headerRows.Rows[i].ChangeToolbar());
+                        tableContent1.HeaderRows.Add(_headerRows.Rows[i].Clone());
                     }
                 }
                 tableContent1.DefaultCell = _cell;
@@ -335,7 +335,7 @@ namespace Mivoza.Pdf.FlowDocument
                 // TestLayoutCore, so the two parts divide at _lastProcessedRow.
                 for (int i = 0; i <= _lastProcessedRow; i++)
                 {
-                    tableContent1.Rows.Add(_calculatedRows[i].ChangeToolbar());
+                    tableContent1.Rows.Add(_calculatedRows[i].Clone());
                 }
 
                 var tableContent2 = new PdfFlowTableContent(_columns);
@@ -343,7 +343,7 @@ namespace Mivoza.Pdf.FlowDocument
                 {
                     for (int i = 0; i < _headerRows.Rows.Count; i++)
                     {
-                        tableContent2.HeaderRows.Add(_headerRows.Rows[i].ChangeToolbar());
+                        tableContent2.HeaderRows.Add(_headerRows.Rows[i].Clone());
                     }
                 }
                 tableContent2.DefaultCell = _cell;
@@ -362,7 +362,7 @@ namespace Mivoza.Pdf.FlowDocument
                 }
                 for (int i = _lastProcessedRow + 1; i < _calculatedRows.Count; i++)
                 {
-                    tableContent2.Rows.Add(_calculatedRows[i].ChangeToolbar());
+                    tableContent2.Rows.Add(_calculatedRows[i].Clone());
                 }
                 splitPackageParts[0] = tableContent1;
                 splitPackageParts[1] = tableContent2;
@@ -486,7 +486,7 @@ namespace Mivoza.Pdf.FlowDocument
                     if (remainingHeight > _calculatedRows[lastRowIndex].MinHeight &&
                         _calculatedRows[lastRowIndex].EnableRowSplit)
                     {
-                        var rows = SplitList(_calculatedRows[lastRowIndex], remainingHeight);
+                        var rows = SplitRow(_calculatedRows[lastRowIndex], remainingHeight);
                         if (rows[0] != null)
                         {
                             // The split inserts a new row after this one, so the heights, the cell
@@ -1058,7 +1058,7 @@ namespace Mivoza.Pdf.FlowDocument
                     {
                         // The start row is copied before the cell is replaced, so the caller's
                         // original row is not modified.
-                        var row = _calculatedRows[site.row].ChangeToolbar();
+                        var row = _calculatedRows[site.row].Clone();
                         var index = _calculatedRows[site.row].Cells.IndexOf(site.cell);
                         _calculatedRows[site.row] = row;
                         row.Cells[index] = site1.cell;
@@ -1144,7 +1144,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// entry in the second part. If no cell yields a part that is kept, the result is { null,
         /// row } and the row moves whole.
         /// </summary>
-        internal PdfFlowTableRow[] SplitList(PdfFlowTableRow row, double splitPosition)
+        internal PdfFlowTableRow[] SplitRow(PdfFlowTableRow row, double splitPosition)
         {
             var firstNewRow = new PdfFlowTableRow();
             var secondNewRow = new PdfFlowTableRow();

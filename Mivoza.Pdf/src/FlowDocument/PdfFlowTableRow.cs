@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// Copies the row with copies of its cells; null cell slots are kept so that column
         /// positions stay aligned.
         /// </summary>
-        internal virtual PdfFlowTableRow ChangeToolbar()
+        internal virtual PdfFlowTableRow Clone()
         {
             PdfFlowTableRow row = new PdfFlowTableRow();
             row.EnableRowSplit = _resizable;
