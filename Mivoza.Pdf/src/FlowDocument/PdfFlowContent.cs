@@ -101,14 +101,14 @@ namespace Mivoza.Pdf.FlowDocument
         }
 
         /// <summary>
-        /// The base implementation returns 1 and leaves nextClipByX unchanged.
+        /// The base implementation returns 1 and leaves usedHeight unchanged.
         /// </summary>
-        internal virtual int TestLayoutCore(double X, double Y, double scaleX, double scaleY, PdfVisualRectangle[] clipRect, ref double nextClipByX)
+        internal virtual int TestLayoutCore(double left, double top, double width, double height, PdfVisualRectangle[] rects, ref double usedHeight)
         {
             return 1;
         }
 
-        internal virtual void Draw(PdfGraphics graphics, double X, double Y, double scaleX, double scaleY, double scaleWidthHeight, PdfVisualRectangle[] clipRect)
+        internal virtual void Draw(PdfGraphics graphics, double left, double top, double width, double height, double visibleHeight, PdfVisualRectangle[] rects)
         {
         }
 
