@@ -503,7 +503,7 @@ namespace Mivoza.Pdf.Imaging
             imageObject.InternalStream.Position = 0;
 
             DctDecodeFilter decoder = new DctDecodeFilter(imageObject);
-            decoder.NavigateClient = false;
+            decoder.IsInlineImage = false;
             decoder.Decode(imageObject.InternalStream, decodedImageData, true);
 
             return decodedImageData;

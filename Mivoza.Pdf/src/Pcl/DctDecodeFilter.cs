@@ -9,51 +9,51 @@ namespace Mivoza.Pdf.Pcl
     /// </summary>
     internal class DctDecodeFilter
     {
-        PdfCosDictionary activeValues;
+        PdfCosDictionary decodeParms;
 
         bool cmyk;
 
-        bool activeGenerator;
+        bool isInlineImage;
 
         /// <summary>
         /// Initializes new instance of the filter.
         /// </summary>
-        /// <param name="activeValues">Filter parameters.</param>
-        internal DctDecodeFilter(PdfCosDictionary activeValues)
+        /// <param name="decodeParms">Filter parameters.</param>
+        internal DctDecodeFilter(PdfCosDictionary decodeParms)
         {
-            this.activeValues = activeValues;
+            this.decodeParms = decodeParms;
 
-            if (this.activeValues != null)
+            if (this.decodeParms != null)
             {
-                this.activeValues.GetStringValue("/ColorSpace", string.Empty);
-                cmyk = IsCmyk(this.activeValues);
+                this.decodeParms.GetStringValue("/ColorSpace", string.Empty);
+                cmyk = IsCmyk(this.decodeParms);
             }
         }
 
-        internal bool NavigateClient
+        internal bool IsInlineImage
         {
             get
             {
-                return activeGenerator;
+                return isInlineImage;
             }
             set
             {
-                activeGenerator = value;
+                isInlineImage = value;
             }
         }
 
-        bool IsCmyk(PdfCosDictionary activeValues)
+        bool IsCmyk(PdfCosDictionary decodeParms)
         {
             bool value = false;
 
-            PdfCosName colorSpaceName = activeValues[PdfNames.ColorSpace] as PdfCosName;
+            PdfCosName colorSpaceName = decodeParms[PdfNames.ColorSpace] as PdfCosName;
             if (colorSpaceName != null)
             {
                 value = (colorSpaceName.Value == "/DeviceCMYK" || colorSpaceName.Value == "/CMYK");
             }
             else
             {
-                PdfCosArray colorSpaceCosArray = activeValues[PdfNames.ColorSpace] as PdfCosArray;
+                PdfCosArray colorSpaceCosArray = decodeParms[PdfNames.ColorSpace] as PdfCosArray;
                 if (colorSpaceCosArray != null && colorSpaceCosArray.Length > 0)
                 {
                     colorSpaceName = colorSpaceCosArray[0] as PdfCosName;
@@ -71,12 +71,12 @@ namespace Mivoza.Pdf.Pcl
             return value;
         }
 
-        internal void Decode(Stream activeValues, PdfStream lastUri, bool activeGenerator)
+        internal void Decode(Stream source, PdfStream target, bool argb)
         {
-            JpegDecoder metafunctionDecoder = new JpegDecoder(activeValues);
+            JpegDecoder metafunctionDecoder = new JpegDecoder(source);
             metafunctionDecoder.Decode(this.cmyk);
 
-            metafunctionDecoder.WritePixels(lastUri, activeGenerator);
+            metafunctionDecoder.WritePixels(target, argb);
         }
     }
 }

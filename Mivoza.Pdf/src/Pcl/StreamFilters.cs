@@ -13,41 +13,41 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Decodes data using the specified filters.
         /// </summary>
-        /// <param name="activeValues">Encoded data stream.</param>
-        /// <param name="lastUri">Filter names.</param>
-        /// <param name="activeGenerator">Original filters parameters.</param>
-        internal static PdfBlockStream Decode(Stream activeValues, PdfCosArray lastUri, PdfCosArray activeGenerator)
+        /// <param name="input">Encoded data stream.</param>
+        /// <param name="filters">Filter names.</param>
+        /// <param name="decodeParms">Original filters parameters.</param>
+        internal static PdfBlockStream Decode(Stream input, PdfCosArray filters, PdfCosArray decodeParms)
         {
             PdfBlockStream value = new PdfBlockStream();
-            Decode(activeValues, lastUri, activeGenerator, false, ref value);
+            Decode(input, filters, decodeParms, false, ref value);
             return value;
         }
 
         /// <summary>
         /// Decodes data using the specified filters.
         /// </summary>
-        /// <param name="activeValues">Original Pdf stream content.</param>
-        /// <param name="lastUri">Original Pdf stream filters.</param>
-        /// <param name="activeGenerator">Original Pdf stream filters parameters.</param>
-        /// <param name="nameCollection">Flag passed to the flate and DCT decoders.</param>
-        /// <param name="activePath">A result of stream filtering, e.g. decoding.</param>
-        internal static void Decode(Stream activeValues, PdfCosArray lastUri, PdfCosArray activeGenerator, bool nameCollection, ref PdfBlockStream activePath)
+        /// <param name="input">Original Pdf stream content.</param>
+        /// <param name="filters">Original Pdf stream filters.</param>
+        /// <param name="decodeParms">Original Pdf stream filters parameters.</param>
+        /// <param name="isInlineImage">Flag passed to the flate and DCT decoders.</param>
+        /// <param name="output">A result of stream filtering, e.g. decoding.</param>
+        internal static void Decode(Stream input, PdfCosArray filters, PdfCosArray decodeParms, bool isInlineImage, ref PdfBlockStream output)
         {
-            Stream result = activeValues;
-            if (lastUri != null && lastUri.Length > 0)
+            Stream result = input;
+            if (filters != null && filters.Length > 0)
             {
-                PdfBlockStream source = activeValues as PdfBlockStream;
+                PdfBlockStream source = input as PdfBlockStream;
                 PdfBlockStream target = new PdfBlockStream();
                 PdfBlockStream swap = null;
                 bool filterKnown = true;
                 bool decoded = false;
-                for (int index = 0; index < lastUri.Length; index++)
+                for (int index = 0; index < filters.Length; index++)
                 {
                     if (index > 0)
                     {
                         if (filterKnown)
                         {
-                            if (object.ReferenceEquals(source, activeValues))
+                            if (object.ReferenceEquals(source, input))
                             {
                                 source = new PdfBlockStream();
                             }
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Pcl
                         }
                     }
                     filterKnown = true;
-                    string filterName = lastUri[index].ToString();
+                    string filterName = filters[index].ToString();
                     if (filterName == "/ASCIIHexDecode" || filterName == "/AHx")
                     {
                         AsciiHexDecode(source, target);
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Pcl
                     }
                     else if (filterName == "/FlateDecode" || filterName == "/Fl")
                     {
-                        if (nameCollection)
+                        if (isInlineImage)
                         {
                             FlateDecodeToEnd(source, target);
                         }
@@ -85,10 +85,10 @@ namespace Mivoza.Pdf.Pcl
                             FlateDecode(source, target);
                         }
 
-                        PdfCosDictionary flateParms = activeGenerator[index] as PdfCosDictionary;
+                        PdfCosDictionary flateParms = decodeParms[index] as PdfCosDictionary;
                         if (flateParms != null)
                         {
-                            if (object.ReferenceEquals(source, activeValues))
+                            if (object.ReferenceEquals(source, input))
                             {
                                 source = new PdfBlockStream();
                             }
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Pcl
                     }
                     else if (filterName == "/CCITTFaxDecode" || filterName == "/CCF")
                     {
-                        CcittFaxDecodeFilter ccdf = new CcittFaxDecodeFilter(activeGenerator[index] as PdfCosDictionary);
+                        CcittFaxDecodeFilter ccdf = new CcittFaxDecodeFilter(decodeParms[index] as PdfCosDictionary);
                         ccdf.Decode(source, target);
                         decoded = true;
                     }
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Pcl
                     {
                         try
                         {
-                            Jbig2Decoder jbig2decode = new Jbig2Decoder(activeGenerator[index] as PdfCosDictionary);
+                            Jbig2Decoder jbig2decode = new Jbig2Decoder(decodeParms[index] as PdfCosDictionary);
                             jbig2decode.Decode(source, target);
                         }
                         catch
@@ -123,8 +123,8 @@ namespace Mivoza.Pdf.Pcl
                     }
                     else if (filterName == "/DCTDecode" || filterName == "/DCT")
                     {
-                        DctDecodeFilter dctdecode = new DctDecodeFilter(activeGenerator[index] as PdfCosDictionary);
-                        dctdecode.NavigateClient = nameCollection;
+                        DctDecodeFilter dctdecode = new DctDecodeFilter(decodeParms[index] as PdfCosDictionary);
+                        dctdecode.IsInlineImage = isInlineImage;
                         dctdecode.Decode(source, target, false);
                         decoded = true;
                     }
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Pcl
                     }
                     else if (filterName == "/LZWDecode" || filterName == "/LZW")
                     {
-                        LzwDecoder lzwdecode = new LzwDecoder(activeGenerator[index] as PdfCosDictionary);
+                        LzwDecoder lzwdecode = new LzwDecoder(decodeParms[index] as PdfCosDictionary);
                         lzwdecode.Reset();
                         try
                         {
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Pcl
                     }
                 }
 
-                if (object.ReferenceEquals(source, activeValues) && !decoded)
+                if (object.ReferenceEquals(source, input) && !decoded)
                 {
                     result = source;
                 }
@@ -174,15 +174,15 @@ namespace Mivoza.Pdf.Pcl
             }
             else
             {
-                result = activeValues as PdfBlockStream;
+                result = input as PdfBlockStream;
             }
 
-            if (result != null && lastUri != null && lastUri.Length > 0)
+            if (result != null && filters != null && filters.Length > 0)
             {
                 result.Position = 0L;
             }
 
-            activePath = result as PdfBlockStream;
+            output = result as PdfBlockStream;
         }
 
         /// <summary>
