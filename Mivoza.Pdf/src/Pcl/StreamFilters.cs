@@ -442,16 +442,16 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Reverses the predictor applied to the decoded data.
         /// </summary>
-        /// <param name="activeValues">Decoded data stream.</param>
-        /// <param name="lastUri">Filter parameters.</param>
-        /// <param name="activeGenerator">Output data stream.</param>
-        internal static void RemovePredictor(Stream activeValues, PdfCosDictionary lastUri, PdfBlockStream activeGenerator)
+        /// <param name="source">Decoded data stream.</param>
+        /// <param name="decodeParms">Filter parameters.</param>
+        /// <param name="target">Output data stream.</param>
+        internal static void RemovePredictor(Stream source, PdfCosDictionary decodeParms, PdfBlockStream target)
         {
-            int predictor = lastUri.GetIntValue("/Predictor", 0);
+            int predictor = decodeParms.GetIntValue("/Predictor", 0);
 
-            int bitsPerComponent = lastUri.GetIntValue("/BitsPerComponent", 8);
-            int colors = lastUri.GetIntValue("/Colors", 1);
-            int colums = lastUri.GetIntValue("/Columns", 1);
+            int bitsPerComponent = decodeParms.GetIntValue("/BitsPerComponent", 8);
+            int colors = decodeParms.GetIntValue("/Colors", 1);
+            int colums = decodeParms.GetIntValue("/Columns", 1);
 
             // parameters that do not describe a row leave the data as it is.
             if (predictor > 1 && (bitsPerComponent < 1 || colors < 1 || colums < 1 || (long)bitsPerComponent * colors * colums + 7 > int.MaxValue))
@@ -467,7 +467,7 @@ namespace Mivoza.Pdf.Pcl
             {
                 case 0: // tiff or png None
                     {
-                        (activeValues as PdfBlockStream).WriteTo(activeGenerator);
+                        (source as PdfBlockStream).WriteTo(target);
                     }
 
                     break;
@@ -476,19 +476,19 @@ namespace Mivoza.Pdf.Pcl
                         byte[] buffer = new byte[0x10000];
                         while (true)
                         {
-                            int count = activeValues.Read(buffer, 0, buffer.Length);
+                            int count = source.Read(buffer, 0, buffer.Length);
                             if (count <= 0)
                             {
                                 break;
                             }
-                            activeGenerator.Write(buffer, 0, count);
+                            target.Write(buffer, 0, count);
                         }
                     }
 
                     break;
                 case 2: // tiff
                     {
-                        RemoveTiffPredictor(activeValues, bpt, colums, colors, bitsPerComponent, activeGenerator);
+                        RemoveTiffPredictor(source, bpt, colums, colors, bitsPerComponent, target);
                     }
 
                     break;
@@ -499,58 +499,58 @@ namespace Mivoza.Pdf.Pcl
                 case 14: // PNG Paeth
                 case 15: // PNG Optimum
                     {
-                        RemovePngPredictor(activeValues, bpt, bptNonInterlaced, activeGenerator);
+                        RemovePngPredictor(source, bpt, bptNonInterlaced, target);
                     }
 
                     break;
             }
 
-            activeGenerator.Position = 0L;
+            target.Position = 0L;
         }
 
 
         /// <summary>
         /// Reverses the TIFF predictor.
         /// </summary>
-        /// <param name="activeValues">Encoded data stream.</param>
-        ///<param name="lastUri">Bytes per row.</param>
-        ///<param name="activeGenerator">Number of columns.</param>
-        ///<param name="nameCollection">Number of color components.</param>
-        ///<param name="activePath">Number of bits per color component.</param>
-        /// <param name="optionsDisposed">Decoded data stream.</param>
-        private static void RemoveTiffPredictor(Stream activeValues, int lastUri, int activeGenerator, int nameCollection, int activePath, PdfBlockStream optionsDisposed)
+        /// <param name="source">Encoded data stream.</param>
+        ///<param name="bytesPerRow">Bytes per row.</param>
+        ///<param name="columns">Number of columns.</param>
+        ///<param name="colors">Number of color components.</param>
+        ///<param name="bitsPerComponent">Number of bits per color component.</param>
+        /// <param name="target">Decoded data stream.</param>
+        private static void RemoveTiffPredictor(Stream source, int bytesPerRow, int columns, int colors, int bitsPerComponent, PdfBlockStream target)
         {
-            byte[] bufLast = new byte[lastUri];
-            byte[] bufCurrent = new byte[lastUri];
+            byte[] bufLast = new byte[bytesPerRow];
+            byte[] bufCurrent = new byte[bytesPerRow];
 
             int off = 0;
-            int[] pix = new int[Math.Max(nameCollection, 16)]; // table of pixel value for previous row.
+            int[] pix = new int[Math.Max(colors, 16)]; // table of pixel value for previous row.
 
             int row;
             int col;
-            for (col = 0; col < nameCollection; col++)
+            for (col = 0; col < colors; col++)
             {
                 pix[col] = 0;
             }
 
             while (true)
             {
-                off = activeValues.Read(bufLast, 0, bufLast.Length);
+                off = source.Read(bufLast, 0, bufLast.Length);
                 if (off < bufLast.Length)
                 {
                     break;
                 }
 
-                for (row = 0; row < activeGenerator; row++)
+                for (row = 0; row < columns; row++)
                 {
                     col = 0;
-                    for (; col < nameCollection; col++)
+                    for (; col < colors; col++)
                     {
                         int pixOffset = 0;
-                        int curOffset = row * nameCollection + col;
+                        int curOffset = row * colors + col;
                         int bitOffset;
                         int pixOrig;
-                        switch (activePath)
+                        switch (bitsPerComponent)
                         {
                             case 1:
                                 pixOffset = (bufLast[curOffset / 8] >> (7 - (curOffset & 7)) & 1);
@@ -574,9 +574,9 @@ namespace Mivoza.Pdf.Pcl
                         }
 
                         pixOrig = pixOffset + pix[col];
-                        bitOffset = pixOrig % (1 << activePath);
+                        bitOffset = pixOrig % (1 << bitsPerComponent);
 
-                        switch (activePath)
+                        switch (bitsPerComponent)
                         {
                             case 1:
                                 bufCurrent[curOffset / 8] |= (byte)((bitOffset << (7 - (curOffset & 7))));
@@ -602,93 +602,93 @@ namespace Mivoza.Pdf.Pcl
                         pix[col] = bitOffset;
                     }
                 }
-                optionsDisposed.Write(bufCurrent, 0, (int)bufCurrent.Length);
+                target.Write(bufCurrent, 0, (int)bufCurrent.Length);
                 Array.Clear(bufCurrent, 0, bufCurrent.Length);
                 Array.Clear(pix, 0, pix.Length);
             }
         }
 
-        private static void RemovePngPredictor(Stream activeValues, int lastUri, int activeGenerator, PdfBlockStream nameCollection)
+        private static void RemovePngPredictor(Stream source, int bytesPerRow, int bytesPerPixel, PdfBlockStream target)
         {
-            byte[] prev = new byte[lastUri];
-            byte[] curr = new byte[lastUri];
-            byte[] decoded = new byte[lastUri];
+            byte[] prev = new byte[bytesPerRow];
+            byte[] curr = new byte[bytesPerRow];
+            byte[] decoded = new byte[bytesPerRow];
 
-            activeValues.Position = 0;
+            source.Position = 0;
 
             int filterMethod = 0;
 
             bool doLoop = true;
             while (doLoop)
             {
-                filterMethod = activeValues.ReadByte();
+                filterMethod = source.ReadByte();
 
-                int readCount = activeValues.Read(prev, 0, lastUri);
+                int readCount = source.Read(prev, 0, bytesPerRow);
                 switch (filterMethod)
                 {
                     case 0: // None
                         {
-                            System.Buffer.BlockCopy(prev, 0, curr, 0, lastUri);
-                            System.Buffer.BlockCopy(curr, 0, decoded, 0, lastUri);
+                            System.Buffer.BlockCopy(prev, 0, curr, 0, bytesPerRow);
+                            System.Buffer.BlockCopy(curr, 0, decoded, 0, bytesPerRow);
                         }
 
                         break;
                     case 1: // Sub
                         {
-                            for (int index = 0; index < activeGenerator; index++)
+                            for (int index = 0; index < bytesPerPixel; index++)
                             {
                                 curr[index] = prev[index];
                             }
 
-                            for (int index = activeGenerator; index < lastUri; index++)
+                            for (int index = bytesPerPixel; index < bytesPerRow; index++)
                             {
-                                curr[index] = (byte)(prev[index] + curr[index - activeGenerator]);
+                                curr[index] = (byte)(prev[index] + curr[index - bytesPerPixel]);
                             }
 
-                            System.Array.Copy(curr, decoded, lastUri);
+                            System.Array.Copy(curr, decoded, bytesPerRow);
                         }
 
                         break;
                     case 2: // Up
                         {
-                            for (int index = 0; index < lastUri; index++)
+                            for (int index = 0; index < bytesPerRow; index++)
                             {
                                 curr[index] = (byte)(prev[index] + decoded[index]);
                             }
 
-                            System.Array.Copy(curr, decoded, lastUri);
+                            System.Array.Copy(curr, decoded, bytesPerRow);
                         }
 
                         break;
                     case 3: // Average
                         {
-                            for (int index = 0; index < activeGenerator; index++)
+                            for (int index = 0; index < bytesPerPixel; index++)
                             {
                                 curr[index] = (byte)(prev[index] + decoded[index] / 2);
                             }
 
-                            for (int index = activeGenerator; index < lastUri; index++)
+                            for (int index = bytesPerPixel; index < bytesPerRow; index++)
                             {
-                                curr[index] = (byte)(prev[index] + (curr[index - activeGenerator] + decoded[index]) / 2);
+                                curr[index] = (byte)(prev[index] + (curr[index - bytesPerPixel] + decoded[index]) / 2);
                             }
 
-                            System.Array.Copy(curr, decoded, lastUri);
+                            System.Array.Copy(curr, decoded, bytesPerRow);
                         }
 
                         break;
                     case 4: // Paeth
                         {
-                            for (int index = 0; index < activeGenerator; index++)
+                            for (int index = 0; index < bytesPerPixel; index++)
                             {
                                 curr[index] = (byte)(prev[index] + PaethPredictor(0, decoded[index], 0));
                             }
 
-                            for (int index = activeGenerator; index < lastUri; index++)
+                            for (int index = bytesPerPixel; index < bytesPerRow; index++)
                             {
-                                curr[index] = (byte)(prev[index] + PaethPredictor(curr[index - activeGenerator], decoded[index], decoded[index - activeGenerator]));
+                                curr[index] = (byte)(prev[index] + PaethPredictor(curr[index - bytesPerPixel], decoded[index], decoded[index - bytesPerPixel]));
                             }
 
-                            System.Array.Copy(curr, decoded, lastUri);
+                            System.Array.Copy(curr, decoded, bytesPerRow);
                         }
 
                         break;
@@ -702,9 +702,9 @@ namespace Mivoza.Pdf.Pcl
 
                 if (doLoop)
                 {
-                    nameCollection.Write(decoded, 0, lastUri);
+                    target.Write(decoded, 0, bytesPerRow);
                 }
-                if (readCount < lastUri)
+                if (readCount < bytesPerRow)
                 {
                     doLoop = false;
                 }
@@ -714,42 +714,42 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Decodes interlaced PNG predicted data.
         /// </summary>
-        /// <param name="activeValues">Original data stream.</param>
-        /// <param name="lastUri">Number of pixels per line.</param>
-        /// <param name="activeGenerator">Number of rows.</param>
-        /// <param name="nameCollection">Number of bytes per pixel.</param>
-        /// <param name="activePath">Output data stream.</param>
+        /// <param name="source">Original data stream.</param>
+        /// <param name="imageWidth">Number of pixels per line.</param>
+        /// <param name="imageHeight">Number of rows.</param>
+        /// <param name="bytesPerPixel">Number of bytes per pixel.</param>
+        /// <param name="target">Output data stream.</param>
         /// <returns>Decoded data.</returns>
-        internal static PdfBlockStream DecodeInterlacedPng(Stream activeValues, int lastUri, int activeGenerator, int nameCollection, PdfBlockStream activePath)
+        internal static PdfBlockStream DecodeInterlacedPng(Stream source, int imageWidth, int imageHeight, int bytesPerPixel, PdfBlockStream target)
         {
             int[] width = new int[7];
             int[] height = new int[7];
 
-            width[0] = ((lastUri - 1) / 8) + 1;
-            height[0] = ((activeGenerator - 1) / 8) + 1;
+            width[0] = ((imageWidth - 1) / 8) + 1;
+            height[0] = ((imageHeight - 1) / 8) + 1;
 
-            width[1] = ((lastUri - 5) / 8) + 1;
-            height[1] = ((activeGenerator - 1) / 8) + 1;
+            width[1] = ((imageWidth - 5) / 8) + 1;
+            height[1] = ((imageHeight - 1) / 8) + 1;
 
-            width[2] = ((lastUri - 1) / 4) + 1;
-            height[2] = ((activeGenerator - 5) / 8) + 1;
+            width[2] = ((imageWidth - 1) / 4) + 1;
+            height[2] = ((imageHeight - 5) / 8) + 1;
 
-            width[3] = ((lastUri - 3) / 4) + 1;
-            height[3] = ((activeGenerator - 1) / 4) + 1;
+            width[3] = ((imageWidth - 3) / 4) + 1;
+            height[3] = ((imageHeight - 1) / 4) + 1;
 
-            width[4] = ((lastUri - 1) / 2) + 1;
-            height[4] = ((activeGenerator - 3) / 4) + 1;
+            width[4] = ((imageWidth - 1) / 2) + 1;
+            height[4] = ((imageHeight - 3) / 4) + 1;
 
-            width[5] = ((lastUri - 2) / 2) + 1;
-            height[5] = ((activeGenerator - 1) / 2) + 1;
+            width[5] = ((imageWidth - 2) / 2) + 1;
+            height[5] = ((imageHeight - 1) / 2) + 1;
 
-            width[6] = lastUri;
-            height[6] = ((activeGenerator - 2) / 2) + 1;
+            width[6] = imageWidth;
+            height[6] = ((imageHeight - 2) / 2) + 1;
 
             PdfBlockStream decoded = new PdfBlockStream();
             for (int pass = 0; pass < 7; pass++)
             {
-                int len = width[pass] * nameCollection;
+                int len = width[pass] * bytesPerPixel;
                 byte[] prev = new byte[len];
                 byte[] curr = new byte[len];
                 byte[] buff = new byte[len];
@@ -758,8 +758,8 @@ namespace Mivoza.Pdf.Pcl
                 int filter = 0;
                 while (i < height[pass])
                 {
-                    filter = (int)activeValues.ReadByte();
-                    activeValues.Read(prev, 0, len);
+                    filter = (int)source.ReadByte();
+                    source.Read(prev, 0, len);
 
                     i++;
 
@@ -770,13 +770,13 @@ namespace Mivoza.Pdf.Pcl
                             System.Buffer.BlockCopy(buff, 0, curr, 0, len);
                             break;
                         case 1:
-                            for (int k = 0; k < nameCollection; k++)
+                            for (int k = 0; k < bytesPerPixel; k++)
                             {
                                 buff[k] = prev[k];
                             }
-                            for (int k = nameCollection; k < len; k++)
+                            for (int k = bytesPerPixel; k < len; k++)
                             {
-                                buff[k] = (byte)(prev[k] + (buff[k - nameCollection]));
+                                buff[k] = (byte)(prev[k] + (buff[k - bytesPerPixel]));
                             }
 
                             System.Array.Copy(buff, curr, len);
@@ -790,27 +790,27 @@ namespace Mivoza.Pdf.Pcl
                             System.Array.Copy(buff, curr, len);
                             break;
                         case 3:
-                            for (int k = 0; k < nameCollection; k++)
+                            for (int k = 0; k < bytesPerPixel; k++)
                             {
                                 buff[k] = (byte)(prev[k] + (curr[k] / 2));
                             }
 
-                            for (int k = nameCollection; k < len; k++)
+                            for (int k = bytesPerPixel; k < len; k++)
                             {
-                                buff[k] = (byte)(prev[k] + (buff[k - nameCollection] + curr[k]) / 2);
+                                buff[k] = (byte)(prev[k] + (buff[k - bytesPerPixel] + curr[k]) / 2);
                             }
 
                             System.Array.Copy(buff, curr, len);
                             break;
                         case 4:
-                            for (int k = 0; k < nameCollection; k++)
+                            for (int k = 0; k < bytesPerPixel; k++)
                             {
                                 buff[k] = (byte)(prev[k] + PaethPredictor(0, curr[k], 0));
                             }
 
-                            for (int k = nameCollection; k < len; k++)
+                            for (int k = bytesPerPixel; k < len; k++)
                             {
-                                buff[k] = (byte)(prev[k] + PaethPredictor(buff[k - nameCollection], curr[k], curr[k - nameCollection]));
+                                buff[k] = (byte)(prev[k] + PaethPredictor(buff[k - bytesPerPixel], curr[k], curr[k - bytesPerPixel]));
                             }
 
                             System.Array.Copy(buff, curr, len);
@@ -825,9 +825,9 @@ namespace Mivoza.Pdf.Pcl
 
             // decode
             decoded.Position = 0;
-            activePath.SetLength(lastUri * activeGenerator * nameCollection);
+            target.SetLength(imageWidth * imageHeight * bytesPerPixel);
 
-            byte[] bit = new byte[nameCollection];
+            byte[] bit = new byte[bytesPerPixel];
             int xPos = 0;
             int yPos = 0;
 
@@ -872,13 +872,13 @@ namespace Mivoza.Pdf.Pcl
                                 break;
                         }
 
-                        activePath.Position = ((yPos * lastUri + xPos) * nameCollection);
-                        activePath.Write(bit, 0, bit.Length);
+                        target.Position = ((yPos * imageWidth + xPos) * bytesPerPixel);
+                        target.Write(bit, 0, bit.Length);
                     }
                 }
             }
 
-            return activePath;
+            return target;
         }
 
 
