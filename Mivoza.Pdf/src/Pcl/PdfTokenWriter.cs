@@ -13,50 +13,50 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Writes the text one byte per character (the low 8 bits of each character).
         /// </summary>
-        internal static void WriteText(this Stream activeValues, string lastUri)
+        internal static void WriteText(this Stream stream, string text)
         {
-            if (lastUri == null)
+            if (text == null)
             {
                 return;
             }
 
-            byte[] bytes = new byte[lastUri.Length];
-            for (int i = 0; i < lastUri.Length; i++)
+            byte[] bytes = new byte[text.Length];
+            for (int i = 0; i < text.Length; i++)
             {
-                bytes[i] = (byte)lastUri[i];
+                bytes[i] = (byte)text[i];
             }
-            activeValues.Write(bytes, 0, bytes.Length);
+            stream.Write(bytes, 0, bytes.Length);
         }
 
         /// <summary>
         /// Writes each number followed by a space.
         /// </summary>
-        internal static void WriteNumbers(this Stream activeValues, params double[] lastUri)
+        internal static void WriteNumbers(this Stream stream, params double[] numbers)
         {
-            WriteNumbers(activeValues, lastUri, 0, lastUri.Length);
+            WriteNumbers(stream, numbers, 0, numbers.Length);
         }
 
         /// <summary>
         /// Writes count numbers starting at offset, each followed by a space.
         /// </summary>
-        internal static void WriteNumbers(this Stream activeValues, double[] lastUri, int activeGenerator, int nameCollection)
+        internal static void WriteNumbers(this Stream stream, double[] numbers, int offset, int count)
         {
-            for (int i = activeGenerator; i < activeGenerator + nameCollection; i++)
+            for (int i = offset; i < offset + count; i++)
             {
-                WriteText(activeValues, FormatNumber(lastUri[i]));
-                activeValues.WriteByte((byte)' ');
+                WriteText(stream, FormatNumber(numbers[i]));
+                stream.WriteByte((byte)' ');
             }
         }
 
         /// <summary>
         /// Writes each integer followed by a space, for example "12 0 " before "obj" or "R".
         /// </summary>
-        internal static void WriteIntegers(this Stream activeValues, params long[] lastUri)
+        internal static void WriteIntegers(this Stream stream, params long[] numbers)
         {
-            for (int i = 0; i < lastUri.Length; i++)
+            for (int i = 0; i < numbers.Length; i++)
             {
-                WriteText(activeValues, lastUri[i].ToString(CultureInfo.InvariantCulture));
-                activeValues.WriteByte((byte)' ');
+                WriteText(stream, numbers[i].ToString(CultureInfo.InvariantCulture));
+                stream.WriteByte((byte)' ');
             }
         }
 
@@ -64,11 +64,11 @@ namespace Mivoza.Pdf.Pcl
         /// Writes the file header: "%PDF-" and the version, then a comment line of four bytes above
         /// 127 that marks the file as binary.
         /// </summary>
-        internal static void WriteHeader(this Stream activeValues, string lastUri)
+        internal static void WriteHeader(this Stream stream, string version)
         {
-            WriteText(activeValues, "%PDF-" + lastUri + "\r\n%");
-            activeValues.Write(new byte[] { 0xE2, 0xE3, 0xCF, 0xD3 }, 0, 4);
-            WriteText(activeValues, "\r\n");
+            WriteText(stream, "%PDF-" + version + "\r\n%");
+            stream.Write(new byte[] { 0xE2, 0xE3, 0xCF, 0xD3 }, 0, 4);
+            WriteText(stream, "\r\n");
         }
 
         /// <summary>
@@ -76,11 +76,11 @@ namespace Mivoza.Pdf.Pcl
         /// gray (G/g), 3 is RGB (RG/rg), 4 is CMYK (K/k). The upper-case stroking operator is used
         /// when nextMessage is true.
         /// </summary>
-        internal static void WriteColor(this Stream activeValues, double[] lastUri, int activeGenerator, int nameCollection, bool activePath)
+        internal static void WriteColor(this Stream stream, double[] components, int offset, int count, bool stroke)
         {
-            WriteNumbers(activeValues, lastUri, activeGenerator, nameCollection);
+            WriteNumbers(stream, components, offset, count);
             string op;
-            switch (nameCollection)
+            switch (count)
             {
                 case 1:
                     op = "g";
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Pcl
                     op = "rg";
                     break;
             }
-            WriteText(activeValues, (activePath ? op.ToUpperInvariant() : op) + "\n");
+            WriteText(stream, (stroke ? op.ToUpperInvariant() : op) + "\n");
         }
 
         /// <summary>
