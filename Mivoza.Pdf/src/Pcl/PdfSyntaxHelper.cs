@@ -14,31 +14,31 @@ namespace Mivoza.Pdf.Pcl
         /// become "#" and two hex digits; characters above 126 are written as their UTF-8 bytes,
         /// each escaped the same way.
         /// </summary>
-        internal static string EscapeName(string activeValues)
+        internal static string EscapeName(string text)
         {
-            return EscapeName(activeValues, false);
+            return EscapeName(text, false);
         }
 
         /// <summary>
         /// As EscapeName(string); when lastUri is true the first character is the name's leading
         /// slash and is kept as it is.
         /// </summary>
-        internal static string EscapeName(string activeValues, bool lastUri)
+        internal static string EscapeName(string text, bool lastUri)
         {
-            StringBuilder name = new StringBuilder(activeValues.Length + 8);
+            StringBuilder name = new StringBuilder(text.Length + 8);
             int start = 0;
-            if (lastUri && activeValues.Length > 0)
+            if (lastUri && text.Length > 0)
             {
-                name.Append(activeValues[0]);
+                name.Append(text[0]);
                 start = 1;
             }
 
-            for (int i = start; i < activeValues.Length; i++)
+            for (int i = start; i < text.Length; i++)
             {
-                char c = activeValues[i];
+                char c = text[i];
                 if (c > 126)
                 {
-                    foreach (byte b in Encoding.UTF8.GetBytes(activeValues[i].ToString()))
+                    foreach (byte b in Encoding.UTF8.GetBytes(text[i].ToString()))
                     {
                         name.Append('#').Append(b.ToString("X2", CultureInfo.InvariantCulture));
                     }
@@ -59,26 +59,26 @@ namespace Mivoza.Pdf.Pcl
         /// Undoes the "#XX" escapes of a name. The bytes are read as UTF-8 when they form valid
         /// UTF-8, otherwise one character per byte.
         /// </summary>
-        internal static string UnescapeName(string activeValues)
+        internal static string UnescapeName(string escapedName)
         {
-            if (activeValues.IndexOf('#') < 0)
+            if (escapedName.IndexOf('#') < 0)
             {
-                return activeValues;
+                return escapedName;
             }
 
-            byte[] bytes = new byte[activeValues.Length];
+            byte[] bytes = new byte[escapedName.Length];
             int count = 0;
-            for (int i = 0; i < activeValues.Length; i++)
+            for (int i = 0; i < escapedName.Length; i++)
             {
                 int value;
-                if (activeValues[i] == '#' && i + 2 < activeValues.Length && int.TryParse(activeValues.Substring(i + 1, 2), NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out value))
+                if (escapedName[i] == '#' && i + 2 < escapedName.Length && int.TryParse(escapedName.Substring(i + 1, 2), NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out value))
                 {
                     bytes[count++] = (byte)value;
                     i += 2;
                 }
                 else
                 {
-                    bytes[count++] = (byte)activeValues[i];
+                    bytes[count++] = (byte)escapedName[i];
                 }
             }
 
@@ -101,9 +101,9 @@ namespace Mivoza.Pdf.Pcl
         /// True for the PDF white-space bytes: NUL, tab, line feed, form feed, carriage return
         /// and space.
         /// </summary>
-        internal static bool IsWhiteSpace(int activeValues)
+        internal static bool IsWhiteSpace(int value)
         {
-            return activeValues == 32 || activeValues == 10 || activeValues == 13 || activeValues == 9 || activeValues == 12 || activeValues == 0;
+            return value == 32 || value == 10 || value == 13 || value == 9 || value == 12 || value == 0;
         }
 
         /// <summary>
@@ -125,16 +125,16 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// True when count bytes of both arrays, from their offsets, are equal.
         /// </summary>
-        internal static bool BytesEqual(byte[] activeValues, int lastUri, byte[] activeGenerator, int nameCollection, int activePath)
+        internal static bool BytesEqual(byte[] first, int firstOffset, byte[] second, int secondOffset, int count)
         {
-            if (lastUri + activePath > activeValues.Length || nameCollection + activePath > activeGenerator.Length)
+            if (firstOffset + count > first.Length || secondOffset + count > second.Length)
             {
                 return false;
             }
 
-            for (int i = 0; i < activePath; i++)
+            for (int i = 0; i < count; i++)
             {
-                if (activeValues[lastUri + i] != activeGenerator[nameCollection + i])
+                if (first[firstOffset + i] != second[secondOffset + i])
                 {
                     return false;
                 }
