@@ -18,11 +18,11 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Tells whether a byte is an ASCII hex digit, in either upper or lower case.
         /// </summary>
-        internal static bool IsHexDigit( int activeValues )
+        internal static bool IsHexDigit( int value )
         {
-            return ((activeValues >= (byte)'0') && (activeValues <= (byte)'9')) ||
-                    ((activeValues >= (byte)'A') && (activeValues <= (byte)'F')) ||
-                    ((activeValues >= (byte)'a') && (activeValues <= (byte)'f'));
+            return ((value >= (byte)'0') && (value <= (byte)'9')) ||
+                    ((value >= (byte)'A') && (value <= (byte)'F')) ||
+                    ((value >= (byte)'a') && (value <= (byte)'f'));
         }
 
 
@@ -30,19 +30,19 @@ namespace Mivoza.Pdf.Pcl
         /// Returns the value of a hex digit, for example 'c' gives 12. A byte that is not a hex
         /// digit gives 0, so callers check the byte first.
         /// </summary>
-        internal static int HexDigitValue( int activeValues )
+        internal static int HexDigitValue( int value )
         {
-            if ((activeValues >= (byte)'0') && (activeValues <= (byte)'9'))
+            if ((value >= (byte)'0') && (value <= (byte)'9'))
             {
-                return (int)(activeValues - (byte)'0');
+                return (int)(value - (byte)'0');
             }
-            if ((activeValues >= (byte)'A') && (activeValues <= (byte)'F'))
+            if ((value >= (byte)'A') && (value <= (byte)'F'))
             {
-                return (int)((activeValues - (byte)'A') + 10);
+                return (int)((value - (byte)'A') + 10);
             }
-            if ((activeValues >= (byte)'a') && (activeValues <= (byte)'f'))
+            if ((value >= (byte)'a') && (value <= (byte)'f'))
             {
-                return (int)((activeValues - (byte)'a') + 10);
+                return (int)((value - (byte)'a') + 10);
             }
             return 0;
         }
@@ -52,75 +52,75 @@ namespace Mivoza.Pdf.Pcl
         /// any index is read, so the buffer is never read past the word. A length of zero, or any
         /// word not listed, gives the fallback kind.
         /// </summary>
-        internal static PdfTokenType GetKeywordKind( byte[] activeValues, int lastUri )
+        internal static PdfTokenType GetKeywordKind( byte[] buffer, int length )
         {
-            if (lastUri > 0)
+            if (length > 0)
             {
-                switch (activeValues[0])
+                switch (buffer[0])
                 {
                     case (byte)'R':
-                    if ((lastUri == 1) && (activeValues[0] == (byte)'R'))
+                    if ((length == 1) && (buffer[0] == (byte)'R'))
                     {
                         return PdfTokenType.Reference;
                     }
                     break;
 
                     case (byte)'f':
-                    if ((lastUri == 5) && (activeValues[0] == (byte)'f') && (activeValues[1] == (byte)'a') && (activeValues[2] == (byte)'l') && (activeValues[3] == (byte)'s') && (activeValues[4] == (byte)'e'))
+                    if ((length == 5) && (buffer[0] == (byte)'f') && (buffer[1] == (byte)'a') && (buffer[2] == (byte)'l') && (buffer[3] == (byte)'s') && (buffer[4] == (byte)'e'))
                     {
                         return PdfTokenType.False;
                     }
                     break;
 
                     case (byte)'e':
-                    if ((lastUri == 6) && (activeValues[0] == (byte)'e') && (activeValues[1] == (byte)'n') && (activeValues[2] == (byte)'d') && (activeValues[3] == (byte)'o') && (activeValues[4] == (byte)'b') && (activeValues[5] == (byte)'j'))
+                    if ((length == 6) && (buffer[0] == (byte)'e') && (buffer[1] == (byte)'n') && (buffer[2] == (byte)'d') && (buffer[3] == (byte)'o') && (buffer[4] == (byte)'b') && (buffer[5] == (byte)'j'))
                     {
                         return PdfTokenType.EndObj;
                     }
-                    if ((lastUri == 9) && (activeValues[0] == (byte)'e') && (activeValues[1] == (byte)'n') && (activeValues[2] == (byte)'d') && (activeValues[3] == (byte)'s') && (activeValues[4] == (byte)'t') && (activeValues[5] == (byte)'r') && (activeValues[6] == (byte)'e') && (activeValues[7] == (byte)'a') && (activeValues[8] == (byte)'m'))
+                    if ((length == 9) && (buffer[0] == (byte)'e') && (buffer[1] == (byte)'n') && (buffer[2] == (byte)'d') && (buffer[3] == (byte)'s') && (buffer[4] == (byte)'t') && (buffer[5] == (byte)'r') && (buffer[6] == (byte)'e') && (buffer[7] == (byte)'a') && (buffer[8] == (byte)'m'))
                     {
                         return PdfTokenType.EndStream;
                     }
                     break;
 
                     case (byte)'n':
-                    if ((lastUri == 4) && (activeValues[0] == (byte)'n') && (activeValues[1] == (byte)'u') && (activeValues[2] == (byte)'l') && (activeValues[3] == (byte)'l'))
+                    if ((length == 4) && (buffer[0] == (byte)'n') && (buffer[1] == (byte)'u') && (buffer[2] == (byte)'l') && (buffer[3] == (byte)'l'))
                     {
                         return PdfTokenType.Null;
                     }
                     break;
 
                     case (byte)'o':
-                    if ((lastUri == 3) && (activeValues[0] == (byte)'o') && (activeValues[1] == (byte)'b') && (activeValues[2] == (byte)'j'))
+                    if ((length == 3) && (buffer[0] == (byte)'o') && (buffer[1] == (byte)'b') && (buffer[2] == (byte)'j'))
                     {
                         return PdfTokenType.Obj;
                     }
                     break;
 
                     case (byte)'s':
-                    if ((lastUri == 6) && (activeValues[0] == (byte)'s') && (activeValues[1] == (byte)'t') && (activeValues[2] == (byte)'r') && (activeValues[3] == (byte)'e') && (activeValues[4] == (byte)'a') && (activeValues[5] == (byte)'m'))
+                    if ((length == 6) && (buffer[0] == (byte)'s') && (buffer[1] == (byte)'t') && (buffer[2] == (byte)'r') && (buffer[3] == (byte)'e') && (buffer[4] == (byte)'a') && (buffer[5] == (byte)'m'))
                     {
                         return PdfTokenType.Stream;
                     }
-                    if ((lastUri == 9) && (activeValues[0] == (byte)'s') && (activeValues[1] == (byte)'t') && (activeValues[2] == (byte)'a') && (activeValues[3] == (byte)'r') && (activeValues[4] == (byte)'t') && (activeValues[5] == (byte)'x') && (activeValues[6] == (byte)'r') && (activeValues[7] == (byte)'e') && (activeValues[8] == (byte)'f'))
+                    if ((length == 9) && (buffer[0] == (byte)'s') && (buffer[1] == (byte)'t') && (buffer[2] == (byte)'a') && (buffer[3] == (byte)'r') && (buffer[4] == (byte)'t') && (buffer[5] == (byte)'x') && (buffer[6] == (byte)'r') && (buffer[7] == (byte)'e') && (buffer[8] == (byte)'f'))
                     {
                         return PdfTokenType.StartXref;
                     }
                     break;
 
                     case (byte)'t':
-                    if ((lastUri == 4) && (activeValues[0] == (byte)'t') && (activeValues[1] == (byte)'r') && (activeValues[2] == (byte)'u') && (activeValues[3] == (byte)'e'))
+                    if ((length == 4) && (buffer[0] == (byte)'t') && (buffer[1] == (byte)'r') && (buffer[2] == (byte)'u') && (buffer[3] == (byte)'e'))
                     {
                         return PdfTokenType.True;
                     }
-                    if ((lastUri == 7) && (activeValues[0] == (byte)'t') && (activeValues[1] == (byte)'r') && (activeValues[2] == (byte)'a') && (activeValues[3] == (byte)'i') && (activeValues[4] == (byte)'l') && (activeValues[5] == (byte)'e') && (activeValues[6] == (byte)'r'))
+                    if ((length == 7) && (buffer[0] == (byte)'t') && (buffer[1] == (byte)'r') && (buffer[2] == (byte)'a') && (buffer[3] == (byte)'i') && (buffer[4] == (byte)'l') && (buffer[5] == (byte)'e') && (buffer[6] == (byte)'r'))
                     {
                         return PdfTokenType.Trailer;
                     }
                     break;
 
                     case (byte)'x':
-                    if ((lastUri == 4) && (activeValues[0] == (byte)'x') && (activeValues[1] == (byte)'r') && (activeValues[2] == (byte)'e') && (activeValues[3] == (byte)'f'))
+                    if ((length == 4) && (buffer[0] == (byte)'x') && (buffer[1] == (byte)'r') && (buffer[2] == (byte)'e') && (buffer[3] == (byte)'f'))
                     {
                         return PdfTokenType.Xref;
                     }
@@ -164,10 +164,10 @@ namespace Mivoza.Pdf.Pcl
         /// and is switched to the other kind once a '.' is seen. A sign or digit may begin the
         /// number. At most one '.' is accepted, and after it only digits follow.
         /// </summary>
-        internal int ReadNumber( byte[] activeValues, out PdfTokenType lastUri )
+        internal int ReadNumber( byte[] buffer, out PdfTokenType tokenType )
         {
             int wIndex = 0;
-            lastUri = PdfTokenType.Integer;
+            tokenType = PdfTokenType.Integer;
             bool wBreak = false;
             bool wIsNumberString= false;
 
@@ -177,8 +177,8 @@ namespace Mivoza.Pdf.Pcl
                 case -1:
                     break;
                 case '.':
-                    activeValues[wIndex++]= (byte) wValue;
-                    lastUri = PdfTokenType.Real;
+                    buffer[wIndex++]= (byte) wValue;
+                    tokenType = PdfTokenType.Real;
                     wBreak= true;
                     break;
                 case '+':
@@ -193,7 +193,7 @@ namespace Mivoza.Pdf.Pcl
                 case '7':
                 case '8':
                 case '9':
-                    activeValues[wIndex++]= (byte) wValue;
+                    buffer[wIndex++]= (byte) wValue;
                     wIsNumberString= true;
                     break;
                 default:
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Pcl
 
                 // Stops when the buffer is full. Any further digits stay in the stream and become
                 // part of the next token.
-                while ((wIndex < activeValues.Length) && (!wBreak2))
+                while ((wIndex < buffer.Length) && (!wBreak2))
                 {
                     wValue= this.stream.ReadByte();
                     switch (wValue)
@@ -220,8 +220,8 @@ namespace Mivoza.Pdf.Pcl
                         // The '.' ends the integer part; the loop below then reads the fraction
                         // digits.
                         case '.':
-                            activeValues[wIndex++]= (byte) wValue;
-                            lastUri = PdfTokenType.Real;
+                            buffer[wIndex++]= (byte) wValue;
+                            tokenType = PdfTokenType.Real;
                             wBreak= true;
                             wBreak2= true;
                             break;
@@ -235,7 +235,7 @@ namespace Mivoza.Pdf.Pcl
                         case '7':
                         case '8':
                         case '9':
-                            activeValues[wIndex++]= (byte) wValue;
+                            buffer[wIndex++]= (byte) wValue;
                             break;
                         default:
                             this.stream.Seek(-1, System.IO.SeekOrigin.Current);
@@ -248,7 +248,7 @@ namespace Mivoza.Pdf.Pcl
             {
                 bool wBreak2= false;
 
-                while ((wIndex < activeValues.Length) && (!wBreak2))
+                while ((wIndex < buffer.Length) && (!wBreak2))
                 {
                     wValue= this.stream.ReadByte();
                     switch (wValue)
@@ -266,7 +266,7 @@ namespace Mivoza.Pdf.Pcl
                         case '7':
                         case '8':
                         case '9':
-                            activeValues[wIndex++]= (byte) wValue;
+                            buffer[wIndex++]= (byte) wValue;
                             break;
                         default:
                             this.stream.Seek(-1, System.IO.SeekOrigin.Current);
@@ -284,12 +284,12 @@ namespace Mivoza.Pdf.Pcl
         /// full. The delimiter is pushed back so the next token starts at it. A '#' followed by two
         /// hex digits is decoded into one byte.
         /// </summary>
-        internal int ReadName( byte[] activeValues )
+        internal int ReadName( byte[] buffer )
         {
             int wIndex = 0;
             bool wBreak = false;
 
-            while (wIndex < activeValues.Length)
+            while (wIndex < buffer.Length)
             {
                 int wValue = this.stream.ReadByte();
                 switch (wValue)
@@ -389,7 +389,7 @@ namespace Mivoza.Pdf.Pcl
                                 // If the stream ends after one hex digit, that digit is stored
                                 // alone as the high nibble.
                                 case -1:
-                                    activeValues[wIndex++] = (byte)wHexValue;
+                                    buffer[wIndex++] = (byte)wHexValue;
                                     wBreak = true;
                                     break;
                                 case 0: // terminating character
@@ -446,12 +446,12 @@ namespace Mivoza.Pdf.Pcl
                             }
                             if (!wBreak)
                             {
-                                activeValues[wIndex++] = (byte)(wHexValue + wValue);
+                                buffer[wIndex++] = (byte)(wHexValue + wValue);
                             }
                         }
                         break;
                     default:
-                        activeValues[wIndex++] = (byte)wValue;
+                        buffer[wIndex++] = (byte)wValue;
                         break;
                 }
                 if (wBreak)
@@ -467,36 +467,36 @@ namespace Mivoza.Pdf.Pcl
         /// the number of bytes written, or the buffer length if the buffer fills before the closing
         /// parenthesis.
         /// </summary>
-        internal int ReadLiteralString( byte[] activeValues )
+        internal int ReadLiteralString( byte[] buffer )
         {
             int wIndex = 0;
-            int wResult = activeValues.Length;
+            int wResult = buffer.Length;
             int wBraceCount = 1;
             int wOctalValue;
             int wValue = 0;
 
-            while (wIndex < activeValues.Length)
+            while (wIndex < buffer.Length)
             {
                 wValue = this.stream.ReadByte();
                 switch (wValue)
                 {
                     case -1:
                         wResult = wIndex;
-                        wIndex = activeValues.Length;
+                        wIndex = buffer.Length;
                         break;
                     case '(':
                         wBraceCount++;
-                        activeValues[wIndex++] = (byte)wValue;
+                        buffer[wIndex++] = (byte)wValue;
                         break;
                     case ')':
                         wBraceCount--;
                         if (wBraceCount == 0)
                         {
                             wResult = wIndex;
-                            wIndex = activeValues.Length;
+                            wIndex = buffer.Length;
                         }
                         else
-                            activeValues[wIndex++] = (byte)wValue;
+                            buffer[wIndex++] = (byte)wValue;
                         break;
                     case '\\':
                         wValue = this.stream.ReadByte();
@@ -504,35 +504,35 @@ namespace Mivoza.Pdf.Pcl
                         {
                             case -1:
                                 wResult = wIndex;
-                                wIndex = activeValues.Length;
+                                wIndex = buffer.Length;
                                 break;
                             // A backslash before LF is also a line continuation and stores
                             // nothing.
                             case (byte)'\n':
                                 break;
                             case (byte)'b':
-                                activeValues[wIndex++] = (byte)'\b';
+                                buffer[wIndex++] = (byte)'\b';
                                 break;
                             case (byte)'(':
-                                activeValues[wIndex++] = (byte)'(';
+                                buffer[wIndex++] = (byte)'(';
                                 break;
                             case (byte)')':
-                                activeValues[wIndex++] = (byte)')';
+                                buffer[wIndex++] = (byte)')';
                                 break;
                             case (byte)'n':
-                                activeValues[wIndex++] = (byte)'\n';
+                                buffer[wIndex++] = (byte)'\n';
                                 break;
                             case (byte)'r':
-                                activeValues[wIndex++] = (byte)'\r';
+                                buffer[wIndex++] = (byte)'\r';
                                 break;
                             case (byte)'t':
-                                activeValues[wIndex++] = (byte)'\t';
+                                buffer[wIndex++] = (byte)'\t';
                                 break;
                             case (byte)'f':
-                                activeValues[wIndex++] = (byte)'\f';
+                                buffer[wIndex++] = (byte)'\f';
                                 break;
                             case (byte)'\\':
-                                activeValues[wIndex++] = (byte)'\\';
+                                buffer[wIndex++] = (byte)'\\';
                                 break;
                             case (byte)'0':
                             case (byte)'1':
@@ -565,7 +565,7 @@ namespace Mivoza.Pdf.Pcl
                                 } else if (wValue != -1)
                                     this.stream.Seek(-1, System.IO.SeekOrigin.Current);
 
-                                activeValues[wIndex++] = (byte)wOctalValue;
+                                buffer[wIndex++] = (byte)wOctalValue;
                                 break;
                             // A backslash followed by CR, or by CR LF, is a line continuation and
                             // adds nothing to the string. A byte after the CR that is not LF is
@@ -584,12 +584,12 @@ namespace Mivoza.Pdf.Pcl
                             // For any other escaped byte the backslash is dropped and the byte is
                             // kept as it is.
                             default:
-                                activeValues[wIndex++] = (byte)wValue;
+                                buffer[wIndex++] = (byte)wValue;
                                 break;
                         }
                         break;
                     default:
-                        activeValues[wIndex++] = (byte)wValue;
+                        buffer[wIndex++] = (byte)wValue;
                         break;
                 }
             }
@@ -603,22 +603,22 @@ namespace Mivoza.Pdf.Pcl
         /// 0x48. If the digit count is odd, the last digit is held in the stored value and is never
         /// written.
         /// </summary>
-        internal int ReadHexString( byte[] activeValues )
+        internal int ReadHexString( byte[] buffer )
         {
             int wIndex = 0;
-            int wResult = activeValues.Length;
+            int wResult = buffer.Length;
             bool wDigit = false;
             int wStoredValue = 0;
             int wValue;
 
-            while (wIndex < activeValues.Length)
+            while (wIndex < buffer.Length)
             {
                 wValue = this.stream.ReadByte();
                 switch (wValue)
                 {
                     case -1: // special case
                         wResult = wIndex;
-                        wIndex = activeValues.Length;
+                        wIndex = buffer.Length;
                         break;
                     case (byte)'0':
                     case (byte)'1':
@@ -644,7 +644,7 @@ namespace Mivoza.Pdf.Pcl
                     case (byte)'f':
                         if (wDigit)
                         {
-                            activeValues[wIndex] = (byte)(wStoredValue * 16 + HexDigitValue(wValue));
+                            buffer[wIndex] = (byte)(wStoredValue * 16 + HexDigitValue(wValue));
                             wIndex++;
                         }
                         else
@@ -655,7 +655,7 @@ namespace Mivoza.Pdf.Pcl
                         break;
                     case (byte)'>':
                         wResult = wIndex;
-                        wIndex = activeValues.Length;
+                        wIndex = buffer.Length;
                         break;
                     default: // ignore it
                         break;
@@ -669,7 +669,7 @@ namespace Mivoza.Pdf.Pcl
         /// and comments are skipped first. Single-character tokens return a length of zero, and so
         /// do some two-character ones.
         /// </summary>
-        internal int ReadToken( byte[] activeValues, out PdfTokenType lastUri )
+        internal int ReadToken( byte[] buffer, out PdfTokenType tokenType )
         {
             int wLength = 0;
             int wValue = 0;
@@ -681,7 +681,7 @@ namespace Mivoza.Pdf.Pcl
                 switch (wValue)
                 {
                     case -1: // special case
-                        lastUri = PdfTokenType.EndOfFile;
+                        tokenType = PdfTokenType.EndOfFile;
                         return wLength;
                     case 0: // null character.
                     case 9: // HTAB (ht) 
@@ -700,12 +700,12 @@ namespace Mivoza.Pdf.Pcl
                     case '(':
                         // Only a literal string or hex string token gives the string kind; the
                         // buffer then holds the decoded bytes.
-                        wLength = ReadLiteralString(activeValues);
-                        lastUri = PdfTokenType.String;
+                        wLength = ReadLiteralString(buffer);
+                        tokenType = PdfTokenType.String;
                         return wLength;
                     // A stray ')' leaves the loop, so the method returns -1 with this kind.
                     case ')':
-                        lastUri = PdfTokenType.Invalid;
+                        tokenType = PdfTokenType.Invalid;
                         wBreak = false;
                         break;
                     // "<<" is a dictionary start. A single '<' begins a hex string, so the byte
@@ -714,11 +714,11 @@ namespace Mivoza.Pdf.Pcl
                         wValue = this.stream.ReadByte();
                         if (wValue == '<')
                         {
-                            lastUri = PdfTokenType.DictionaryStart;
+                            tokenType = PdfTokenType.DictionaryStart;
                         } else {
                             this.stream.Seek(-1, System.IO.SeekOrigin.Current);
-                            wLength = ReadHexString(activeValues);
-                            lastUri = PdfTokenType.String;
+                            wLength = ReadHexString(buffer);
+                            tokenType = PdfTokenType.String;
                         }
                         return wLength;
                     // ">>" is a dictionary end. A lone '>' is given the same kind as ')' and ends
@@ -727,27 +727,27 @@ namespace Mivoza.Pdf.Pcl
                         wValue = this.stream.ReadByte();
                         if (wValue == '>')
                         {
-                            lastUri = PdfTokenType.DictionaryEnd;
+                            tokenType = PdfTokenType.DictionaryEnd;
                             return wLength;
                         }
-                        lastUri = PdfTokenType.Invalid;
+                        tokenType = PdfTokenType.Invalid;
                         wBreak = false;
                         break;
                     case '[': // LEFT SQUARE BRACKET
-                        lastUri = PdfTokenType.ArrayStart;
+                        tokenType = PdfTokenType.ArrayStart;
                         return wLength;
                     case ']': // RIGHT SQUARE BRACKET
-                        lastUri = PdfTokenType.ArrayEnd;
+                        tokenType = PdfTokenType.ArrayEnd;
                         return wLength;
                     case '{': // LEFT CURLY BRACKET
-                        lastUri = PdfTokenType.ProcedureStart;
+                        tokenType = PdfTokenType.ProcedureStart;
                         return wLength;
                     case '}': // RIGHT CURLY BRACKET
-                        lastUri = PdfTokenType.ProcedureEnd;
+                        tokenType = PdfTokenType.ProcedureEnd;
                         return wLength;
                     case '/':
-                        wLength = ReadName(activeValues);
-                        lastUri = PdfTokenType.Name;
+                        wLength = ReadName(buffer);
+                        tokenType = PdfTokenType.Name;
                         return wLength;
                     case '+':
                     case '-':
@@ -763,18 +763,18 @@ namespace Mivoza.Pdf.Pcl
                     case '8':
                     case '9':
                         this.stream.Seek(-1, System.IO.SeekOrigin.Current);
-                        wLength = ReadNumber(activeValues, out lastUri);
+                        wLength = ReadNumber(buffer, out tokenType);
                         return wLength;
                     // Any other byte begins a bare word. It is read like a name and then matched
                     // against the keyword table. Words not in the table get the fallback kind.
                     default:
                         this.stream.Seek(-1, System.IO.SeekOrigin.Current);
-                        wLength = ReadName(activeValues);
-                        lastUri = GetKeywordKind(activeValues, wLength);
+                        wLength = ReadName(buffer);
+                        tokenType = GetKeywordKind(buffer, wLength);
                         return wLength;
                 }
             }
-            lastUri = PdfTokenType.Invalid;
+            tokenType = PdfTokenType.Invalid;
             return -1;
         }
     }
