@@ -521,10 +521,10 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="valueStream"></param>
         /// <param name="valueLineWidth"></param>
-        internal static void SetLineWidth(Stream activeValues, double lastUri)
+        internal static void SetLineWidth(Stream stream, double lineWidth)
         {
-            PdfTokenWriter.WriteNumbers(activeValues, lastUri);
-            PdfTokenWriter.WriteText(activeValues, "w\n");
+            PdfTokenWriter.WriteNumbers(stream, lineWidth);
+            PdfTokenWriter.WriteText(stream, "w\n");
         }
 
         /// <summary>
@@ -532,10 +532,10 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="valueStream"></param>
         /// <param name="valueArgument"></param>
-        internal static void SetMiterLimit(Stream activeValues, double lastUri)
+        internal static void SetMiterLimit(Stream stream, double miterLimit)
         {
-            PdfTokenWriter.WriteNumbers(activeValues, lastUri);
-            PdfTokenWriter.WriteText(activeValues, "M\n");
+            PdfTokenWriter.WriteNumbers(stream, miterLimit);
+            PdfTokenWriter.WriteText(stream, "M\n");
         }
 
         /// <summary>
@@ -543,10 +543,10 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="valueStream"></param>
         /// <param name="valueArgument"></param>
-        internal static void SetLineCap(Stream activeValues, int lastUri)
+        internal static void SetLineCap(Stream stream, int lineCap)
         {
-            PdfTokenWriter.WriteNumbers(activeValues, lastUri);
-            PdfTokenWriter.WriteText(activeValues, "J\n");
+            PdfTokenWriter.WriteNumbers(stream, lineCap);
+            PdfTokenWriter.WriteText(stream, "J\n");
         }
 
         /// <summary>
@@ -554,10 +554,10 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="valueStream"></param>
         /// <param name="valueLineJoin"></param>
-        internal static void SetLineJoin(Stream activeValues, int lastUri)
+        internal static void SetLineJoin(Stream stream, int lineJoin)
         {
-            PdfTokenWriter.WriteNumbers(activeValues, lastUri);
-            PdfTokenWriter.WriteText(activeValues, "j\n");
+            PdfTokenWriter.WriteNumbers(stream, lineJoin);
+            PdfTokenWriter.WriteText(stream, "j\n");
         }
 
         /// <summary>
@@ -566,20 +566,20 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueStream"></param>
         /// <param name="valueDashPattern"></param>
         /// <param name="valueDashPatternPhase"></param>
-        internal static void SetDashPattern(Stream activeValues, double[] lastUri, double activeGenerator)
+        internal static void SetDashPattern(Stream stream, double[] dashPattern, double dashPhase)
         {
             // A null pattern writes an empty dash array with phase 0, which draws a solid line.
-            if (lastUri == null)
+            if (dashPattern == null)
             {
-                PdfTokenWriter.WriteText(activeValues, "[] 0 d\n");
+                PdfTokenWriter.WriteText(stream, "[] 0 d\n");
             }
             else
             {
-                PdfTokenWriter.WriteText(activeValues, "[");
-                PdfTokenWriter.WriteNumbers(activeValues, lastUri);
-                PdfTokenWriter.WriteText(activeValues, "] ");
-                PdfTokenWriter.WriteNumbers(activeValues, activeGenerator);
-                PdfTokenWriter.WriteText(activeValues, "d\n");
+                PdfTokenWriter.WriteText(stream, "[");
+                PdfTokenWriter.WriteNumbers(stream, dashPattern);
+                PdfTokenWriter.WriteText(stream, "] ");
+                PdfTokenWriter.WriteNumbers(stream, dashPhase);
+                PdfTokenWriter.WriteText(stream, "d\n");
             }
         }
 
@@ -593,11 +593,11 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueD"></param>
         /// <param name="valueE"></param>
         /// <param name="valueF"></param>
-        internal static void ConcatenateMatrix(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed, double nextMessage)
+        internal static void ConcatenateMatrix(Stream stream, double a, double b, double c, double d, double e, double f)
         {
             // The six values follow the cm operand order a b c d e f.
-            PdfTokenWriter.WriteNumbers(activeValues, lastUri, activeGenerator, nameCollection, activePath, optionsDisposed, nextMessage);
-            PdfTokenWriter.WriteText(activeValues, "cm\n");
+            PdfTokenWriter.WriteNumbers(stream, a, b, c, d, e, f);
+            PdfTokenWriter.WriteText(stream, "cm\n");
         }
 
         /// <summary>
@@ -605,49 +605,49 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="valueStream"></param>
         /// <param name="valueGsName"></param>
-        internal static void SetGraphicsState(Stream activeValues, string lastUri)
+        internal static void SetGraphicsState(Stream stream, string stateName)
         {
-            PdfTokenWriter.WriteText(activeValues, lastUri);
-            PdfTokenWriter.WriteText(activeValues, " gs\n");
+            PdfTokenWriter.WriteText(stream, stateName);
+            PdfTokenWriter.WriteText(stream, " gs\n");
         }
 
         /// <summary>
         /// Saves graphics state including the clip.
         /// </summary>
         /// <param name="valueStream"></param>
-        internal static void SaveGraphicsState(Stream activeValues)
+        internal static void SaveGraphicsState(Stream stream)
         {
-            PdfTokenWriter.WriteText(activeValues, "q\n");
+            PdfTokenWriter.WriteText(stream, "q\n");
         }
 
         /// <summary>
         /// Restores graphics state including the clip.
         /// </summary>
         /// <param name="valueStream"></param>
-        internal static void RestoreGraphicsState(Stream activeValues)
+        internal static void RestoreGraphicsState(Stream stream)
         {
-            PdfTokenWriter.WriteText(activeValues, "Q\n");
+            PdfTokenWriter.WriteText(stream, "Q\n");
         }
 
         /// <summary>
         /// Sets content clip to the path and ends the path.
         /// </summary>
         /// <param name="valueStream"></param>
-        internal static void ClipPath(Stream activeValues)
+        internal static void ClipPath(Stream stream)
         {
             // The clip operator does not end the path by itself, so n follows it. Without n, the
             // clip path would still be open for the next painting operator.
-            PdfTokenWriter.WriteText(activeValues, "W\nn\n");
+            PdfTokenWriter.WriteText(stream, "W\nn\n");
         }
 
         /// <summary>
         /// Sets content clip to the path using even-odd rule and ends the path.
         /// </summary>
         /// <param name="valueStream"></param>
-        internal static void ClipPathEvenOdd(Stream activeValues)
+        internal static void ClipPathEvenOdd(Stream stream)
         {
             // This is the even-odd version of the same clip-then-end sequence.
-            PdfTokenWriter.WriteText(activeValues, "W*\nn\n");
+            PdfTokenWriter.WriteText(stream, "W*\nn\n");
         }
 
         /// <summary>
@@ -655,10 +655,10 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="valueStream"></param>
         /// <param name="valueColorSpace"></param>
-        internal static void SetStrokeColorSpace(Stream activeValues, string lastUri)
+        internal static void SetStrokeColorSpace(Stream stream, string colorSpaceName)
         {
-            PdfTokenWriter.WriteText(activeValues, lastUri);
-            PdfTokenWriter.WriteText(activeValues, " CS\n");
+            PdfTokenWriter.WriteText(stream, colorSpaceName);
+            PdfTokenWriter.WriteText(stream, " CS\n");
         }
 
         /// <summary>
@@ -666,10 +666,10 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="valueStream"></param>
         /// <param name="valueColorSpace"></param>
-        internal static void SetFillColorSpace(Stream activeValues, string lastUri)
+        internal static void SetFillColorSpace(Stream stream, string colorSpaceName)
         {
-            PdfTokenWriter.WriteText(activeValues, lastUri);
-            PdfTokenWriter.WriteText(activeValues, " cs\n");
+            PdfTokenWriter.WriteText(stream, colorSpaceName);
+            PdfTokenWriter.WriteText(stream, " cs\n");
         }
 
         /// <summary>
@@ -680,12 +680,12 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueArgument1"></param>
         /// <param name="valueArgument2"></param>
         /// <param name="valueArgument3"></param>
-        internal static void SetStrokeColor(Stream activeValues, PdfColorSpace lastUri, double[] activeGenerator, int nameCollection, int activePath)
+        internal static void SetStrokeColor(Stream stream, PdfColorSpace colorSpace, double[] components, int offset, int count)
         {
-            PdfTokenWriter.WriteNumbers(activeValues, activeGenerator, nameCollection, activePath);
+            PdfTokenWriter.WriteNumbers(stream, components, offset, count);
             // The operator text comes from the colour space, so the same components can be written
             // for any colour space's stroke operator.
-            PdfTokenWriter.WriteText(activeValues, lastUri.StrokeOperator + "\n");
+            PdfTokenWriter.WriteText(stream, colorSpace.StrokeOperator + "\n");
         }
 
         /// <summary>
@@ -697,22 +697,22 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueArgument1"></param>
         /// <param name="valueArgument2"></param>
         /// <param name="valueArgument3"></param>
-        internal static void SetStrokeColorN(Stream activeValues, PdfColorSpace lastUri, string activeGenerator, double[] nameCollection, int activePath, int optionsDisposed)
+        internal static void SetStrokeColorN(Stream stream, PdfColorSpace colorSpace, string patternName, double[] components, int offset, int count)
         {
             // For SCN, the components come before the pattern name. Either part may be null; with
             // both null, only the operator is written.
-            if (nameCollection != null)
+            if (components != null)
             {
-                PdfTokenWriter.WriteNumbers(activeValues, nameCollection, activePath, optionsDisposed);
+                PdfTokenWriter.WriteNumbers(stream, components, offset, count);
             }
 
             // The pattern name is written as given, so it must already carry its leading slash.
-            if (activeGenerator != null)
+            if (patternName != null)
             {
-                PdfTokenWriter.WriteText(activeValues, activeGenerator + " ");
+                PdfTokenWriter.WriteText(stream, patternName + " ");
             }
 
-            PdfTokenWriter.WriteText(activeValues, "SCN\n");
+            PdfTokenWriter.WriteText(stream, "SCN\n");
         }
 
         /// <summary>
@@ -723,12 +723,12 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueArgument1"></param>
         /// <param name="valueArgument2"></param>
         /// <param name="valueArgument3"></param>
-        internal static void SetFillColor(Stream activeValues, PdfColorSpace lastUri, double[] activeGenerator, int nameCollection, int activePath)
+        internal static void SetFillColor(Stream stream, PdfColorSpace colorSpace, double[] components, int offset, int count)
         {
-            PdfTokenWriter.WriteNumbers(activeValues, activeGenerator, nameCollection, activePath);
+            PdfTokenWriter.WriteNumbers(stream, components, offset, count);
             // The fill operator text comes from the colour space, matching SetStrokeColor for
             // strokes.
-            PdfTokenWriter.WriteText(activeValues, lastUri.FillOperator + "\n");
+            PdfTokenWriter.WriteText(stream, colorSpace.FillOperator + "\n");
         }
 
         /// <summary>
@@ -739,72 +739,72 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueArgument1"></param>
         /// <param name="valueArgument2"></param>
         /// <param name="valueArgument3"></param>
-        internal static void SetFillColorN(Stream activeValues, PdfColorSpace lastUri, string activeGenerator, double[] nameCollection, int activePath, int optionsDisposed)
+        internal static void SetFillColorN(Stream stream, PdfColorSpace colorSpace, string patternName, double[] components, int offset, int count)
         {
             // The components come first and then the pattern name, as in SetStrokeColorN but ending
             // with the fill operator scn.
-            if (nameCollection != null)
+            if (components != null)
             {
-                PdfTokenWriter.WriteNumbers(activeValues, nameCollection, activePath, optionsDisposed);
+                PdfTokenWriter.WriteNumbers(stream, components, offset, count);
             }
 
-            if (activeGenerator != null)
+            if (patternName != null)
             {
-                PdfTokenWriter.WriteText(activeValues, activeGenerator + " ");
+                PdfTokenWriter.WriteText(stream, patternName + " ");
             }
 
-            PdfTokenWriter.WriteText(activeValues, "scn\n");
+            PdfTokenWriter.WriteText(stream, "scn\n");
         }
 
         /// <summary>
         /// Strokes path.
         /// </summary>
         /// <param name="valueStream"></param>
-        internal static void StrokePath(Stream activeValues)
+        internal static void StrokePath(Stream stream)
         {
-            PdfTokenWriter.WriteText(activeValues, "S\n");
+            PdfTokenWriter.WriteText(stream, "S\n");
         }
 
         /// <summary>
         /// Fill path using nonzero winding number rule.
         /// </summary>
         /// <param name="valueStream"></param>
-        internal static void FillPath(Stream activeValues)
+        internal static void FillPath(Stream stream)
         {
-            PdfTokenWriter.WriteText(activeValues, "f\n");
+            PdfTokenWriter.WriteText(stream, "f\n");
         }
 
         /// <summary>
         /// Fill path using even-odd rule.
         /// </summary>
         /// <param name="valueStream"></param>
-        internal static void FillPathEvenOdd(Stream activeValues)
+        internal static void FillPathEvenOdd(Stream stream)
         {
-            PdfTokenWriter.WriteText(activeValues, "f*\n");
+            PdfTokenWriter.WriteText(stream, "f*\n");
         }
 
         /// <summary>
         /// Fill and stroke path using non-zero winding number rule.
         /// </summary>
-        internal static void FillAndStrokePath(Stream activeValues)
+        internal static void FillAndStrokePath(Stream stream)
         {
-            PdfTokenWriter.WriteText(activeValues, "B\n");
+            PdfTokenWriter.WriteText(stream, "B\n");
         }
 
         /// <summary>
         /// Fill and stroke path using even-odd rule.
         /// </summary>
-        internal static void FillAndStrokePathEvenOdd(Stream activeValues)
+        internal static void FillAndStrokePathEvenOdd(Stream stream)
         {
-            PdfTokenWriter.WriteText(activeValues, "B*\n");
+            PdfTokenWriter.WriteText(stream, "B*\n");
         }
 
         /// <summary>
         /// Ends path without filling or stroking.
         /// </summary>
-        internal static void EndPath(Stream activeValues)
+        internal static void EndPath(Stream stream)
         {
-            PdfTokenWriter.WriteText(activeValues, "n\n");
+            PdfTokenWriter.WriteText(stream, "n\n");
         }
 
         /// <summary>
@@ -812,19 +812,19 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="valueStream"></param>
         /// <param name="valueShadingName"></param>
-        internal static void PaintShading(Stream activeValues, string lastUri)
+        internal static void PaintShading(Stream stream, string shadingName)
         {
-            PdfTokenWriter.WriteText(activeValues, lastUri);
-            PdfTokenWriter.WriteText(activeValues, " sh\n");
+            PdfTokenWriter.WriteText(stream, shadingName);
+            PdfTokenWriter.WriteText(stream, " sh\n");
         }
 
         /// <summary>
         /// Closes path.
         /// </summary>
         /// <param name="valueStream"></param>
-        internal static void ClosePath(Stream activeValues)
+        internal static void ClosePath(Stream stream)
         {
-            PdfTokenWriter.WriteText(activeValues, "h\n");
+            PdfTokenWriter.WriteText(stream, "h\n");
         }
 
         /// <summary>
@@ -833,10 +833,10 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueStream"></param>
         /// <param name="valueX"></param>
         /// <param name="valueY"></param>
-        internal static void MoveTo(Stream activeValues, double lastUri, double activeGenerator)
+        internal static void MoveTo(Stream stream, double x, double y)
         {
-            PdfTokenWriter.WriteNumbers(activeValues, lastUri, activeGenerator);
-            PdfTokenWriter.WriteText(activeValues, "m\n");
+            PdfTokenWriter.WriteNumbers(stream, x, y);
+            PdfTokenWriter.WriteText(stream, "m\n");
         }
 
         /// <summary>
@@ -845,10 +845,10 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueStream"></param>
         /// <param name="valueX"></param>
         /// <param name="valueY"></param>
-        internal static void LineTo(Stream activeValues, double lastUri, double activeGenerator)
+        internal static void LineTo(Stream stream, double x, double y)
         {
-            PdfTokenWriter.WriteNumbers(activeValues, lastUri, activeGenerator);
-            PdfTokenWriter.WriteText(activeValues, "l\n");
+            PdfTokenWriter.WriteNumbers(stream, x, y);
+            PdfTokenWriter.WriteText(stream, "l\n");
         }
 
         /// <summary>
@@ -861,10 +861,10 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueY2"></param>
         /// <param name="valueX3"></param>
         /// <param name="valueY3"></param>
-        internal static void CurveTo(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed, double nextMessage)
+        internal static void CurveTo(Stream stream, double x1, double y1, double x2, double y2, double x3, double y3)
         {
-            PdfTokenWriter.WriteNumbers(activeValues, lastUri, activeGenerator, nameCollection, activePath, optionsDisposed, nextMessage);
-            PdfTokenWriter.WriteText(activeValues, "c\n");
+            PdfTokenWriter.WriteNumbers(stream, x1, y1, x2, y2, x3, y3);
+            PdfTokenWriter.WriteText(stream, "c\n");
         }
 
         /// <summary>
@@ -875,10 +875,10 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueY2"></param>
         /// <param name="valueX3"></param>
         /// <param name="valueY3"></param>
-        internal static void CurveToV(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath)
+        internal static void CurveToV(Stream stream, double x2, double y2, double x3, double y3)
         {
-            PdfTokenWriter.WriteNumbers(activeValues, lastUri, activeGenerator, nameCollection, activePath);
-            PdfTokenWriter.WriteText(activeValues, "v\n");
+            PdfTokenWriter.WriteNumbers(stream, x2, y2, x3, y3);
+            PdfTokenWriter.WriteText(stream, "v\n");
         }
 
         /// <summary>
@@ -889,10 +889,10 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueY1"></param>
         /// <param name="valueX3"></param>
         /// <param name="valueY3"></param>
-        internal static void CurveToY(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath)
+        internal static void CurveToY(Stream stream, double x1, double y1, double x3, double y3)
         {
-            PdfTokenWriter.WriteNumbers(activeValues, lastUri, activeGenerator, nameCollection, activePath);
-            PdfTokenWriter.WriteText(activeValues, "y\n");
+            PdfTokenWriter.WriteNumbers(stream, x1, y1, x3, y3);
+            PdfTokenWriter.WriteText(stream, "y\n");
         }
 
         /// <summary>
@@ -1465,78 +1465,78 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="valueStream"></param>
         /// <param name="valueRenderingMode"></param>
-        internal static void SetTextRenderingMode(Stream activeValues, int lastUri)
+        internal static void SetTextRenderingMode(Stream stream, int renderingMode)
         {
-            PdfTokenWriter.WriteIntegers(activeValues, lastUri);
-            PdfTokenWriter.WriteText(activeValues, "Tr\n");
+            PdfTokenWriter.WriteIntegers(stream, renderingMode);
+            PdfTokenWriter.WriteText(stream, "Tr\n");
         }
 
         /// <summary>
         /// Show text.
         /// </summary>
         /// <param name="valueStream"></param>
-        internal static void ShowText(Stream activeValues, byte[] lastUri)
+        internal static void ShowText(Stream stream, byte[] text)
         {
             // The bytes are written raw between the brackets. The caller must pass complete TJ
             // array contents, already encoded and delimited.
-            activeValues.WriteByte((byte)'[');
-            activeValues.Write(lastUri, 0, lastUri.Length);
-            PdfTokenWriter.WriteText(activeValues, "] TJ\n");
+            stream.WriteByte((byte)'[');
+            stream.Write(text, 0, text.Length);
+            PdfTokenWriter.WriteText(stream, "] TJ\n");
         }
 
         /// <summary>
         /// Sets word spacing.
         /// </summary>
-        internal static void SetWordSpacing(Stream activeValues, double lastUri)
+        internal static void SetWordSpacing(Stream stream, double wordSpacing)
         {
-            PdfTokenWriter.WriteNumbers(activeValues, lastUri);
-            PdfTokenWriter.WriteText(activeValues, "Tw\n");
+            PdfTokenWriter.WriteNumbers(stream, wordSpacing);
+            PdfTokenWriter.WriteText(stream, "Tw\n");
         }
 
         /// <summary>
         /// Moves to next line with specified offsets.
         /// </summary>
-        internal static void MoveTextPosition(Stream activeValues, double lastUri, double activeGenerator)
+        internal static void MoveTextPosition(Stream stream, double tx, double ty)
         {
-            PdfTokenWriter.WriteNumbers(activeValues, lastUri, activeGenerator);
-            PdfTokenWriter.WriteText(activeValues, "Td\n");
+            PdfTokenWriter.WriteNumbers(stream, tx, ty);
+            PdfTokenWriter.WriteText(stream, "Td\n");
         }
 
         /// <summary>
         /// Sets font.
         /// </summary>
-        internal static void SetFont(Stream activeValues, string lastUri, double activeGenerator)
+        internal static void SetFont(Stream stream, string fontName, double fontSize)
         {
             // The font name is written as given, so it must already carry its leading slash.
-            PdfTokenWriter.WriteText(activeValues, lastUri + " ");
-            PdfTokenWriter.WriteNumbers(activeValues, activeGenerator);
-            PdfTokenWriter.WriteText(activeValues, "Tf\n");
+            PdfTokenWriter.WriteText(stream, fontName + " ");
+            PdfTokenWriter.WriteNumbers(stream, fontSize);
+            PdfTokenWriter.WriteText(stream, "Tf\n");
         }
 
         /// <summary>
         /// Ends text object.
         /// </summary>
-        internal static void EndText(Stream activeValues)
+        internal static void EndText(Stream stream)
         {
-            PdfTokenWriter.WriteText(activeValues, "ET\n");
+            PdfTokenWriter.WriteText(stream, "ET\n");
         }
 
         /// <summary>
         /// Change horizontal spacing between caracters.
         /// </summary>
-        internal static void SetCharacterSpacing(Stream activeValues, double lastUri)
+        internal static void SetCharacterSpacing(Stream stream, double characterSpacing)
         {
-            PdfTokenWriter.WriteNumbers(activeValues, lastUri);
-            PdfTokenWriter.WriteText(activeValues, "Tc\n");
+            PdfTokenWriter.WriteNumbers(stream, characterSpacing);
+            PdfTokenWriter.WriteText(stream, "Tc\n");
         }
 
         /// <summary>
         /// Scales text horizontally.
         /// </summary>
-        internal static void SetHorizontalScaling(Stream activeValues, double lastUri)
+        internal static void SetHorizontalScaling(Stream stream, double scaling)
         {
-            PdfTokenWriter.WriteNumbers(activeValues, lastUri);
-            PdfTokenWriter.WriteText(activeValues, "Tz\n");
+            PdfTokenWriter.WriteNumbers(stream, scaling);
+            PdfTokenWriter.WriteText(stream, "Tz\n");
         }
 
         /// <summary>
@@ -1544,11 +1544,11 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="valueStream"></param>
         /// <param name="valueRoleType"></param>
-        internal static void BeginMarkedContent(Stream activeValues, string lastUri)
+        internal static void BeginMarkedContent(Stream stream, string roleType)
         {
             // The second argument tells whether the role type already starts with a slash.
-            var intoView = PdfSyntaxHelper.EscapeName(lastUri, lastUri.StartsWith("/"));
-            PdfTokenWriter.WriteText(activeValues, intoView + " BMC\n");
+            var intoView = PdfSyntaxHelper.EscapeName(roleType, roleType.StartsWith("/"));
+            PdfTokenWriter.WriteText(stream, intoView + " BMC\n");
         }
 
         /// <summary>
@@ -1557,15 +1557,15 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueStream">The stream to write to.</param>
         /// <param name="valueRoleType">The role type.</param>
         /// <param name="valueAttributes">The property list.</param>
-        internal static void BeginMarkedContent(Stream activeValues, string lastUri, PdfCosDictionary activeGenerator)
+        internal static void BeginMarkedContent(Stream stream, string roleType, PdfCosDictionary properties)
         {
-            var nameCollection = PdfSyntaxHelper.EscapeName(lastUri, lastUri.StartsWith("/"));
-            PdfTokenWriter.WriteText(activeValues, nameCollection + " ");
+            var tag = PdfSyntaxHelper.EscapeName(roleType, roleType.StartsWith("/"));
+            PdfTokenWriter.WriteText(stream, tag + " ");
             // The property dictionary is written inline into the same stream, between the tag and
             // BDC, so BDC gets its two operands in order.
-            var activePath = new SaveContext(0, activeValues, new NullSecurityHandler(), false);
-            activeGenerator.WriteObject(activePath, 0L);
-            PdfTokenWriter.WriteText(activeValues, " BDC\n");
+            var saveContext = new SaveContext(0, stream, new NullSecurityHandler(), false);
+            properties.WriteObject(saveContext, 0L);
+            PdfTokenWriter.WriteText(stream, " BDC\n");
         }
 
         /// <summary>
@@ -1573,20 +1573,20 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         /// <param name="valueStream"></param>
         /// <param name="valueName"></param>
-        internal static void BeginOptionalContent(Stream activeValues, string lastUri)
+        internal static void BeginOptionalContent(Stream stream, string name)
         {
             // The name is written as given after /OC, so it must already carry its leading slash.
-            PdfTokenWriter.WriteText(activeValues, "/OC " + lastUri + " BDC\n");
+            PdfTokenWriter.WriteText(stream, "/OC " + name + " BDC\n");
         }
 
         /// <summary>
         /// Ends marked content sequence.
         /// </summary>
         /// <param name="valueStream"></param>
-        internal static void EndMarkedContent(Stream activeValues)
+        internal static void EndMarkedContent(Stream stream)
         {
             // Each BMC or BDC must be matched by one EMC in the same content stream.
-            PdfTokenWriter.WriteText(activeValues, "EMC\n");
+            PdfTokenWriter.WriteText(stream, "EMC\n");
         }
     }
 }
