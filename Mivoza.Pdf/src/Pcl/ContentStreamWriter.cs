@@ -14,31 +14,31 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Rotates the point <c>(C,D)</c> around the center <c>(A,B)</c> by the specified angle.
         /// </summary>
-        /// <param name="activeValues">The X coordinate of the center.</param>
-        /// <param name="lastUri">The Y coordinate of the center.</param>
-        /// <param name="activeGenerator">The X coordinate of the point.</param>
-        /// <param name="nameCollection">The Y coordinate of the point.</param>
-        /// <param name="activePath">The rotation angle in degrees.</param>
-        /// <param name="optionsDisposed">The X coordinate of the rotated point.</param>
-        /// <param name="nextMessage">The Y coordinate of the rotated point.</param>
-        internal static void RotatePoint(double activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, out double optionsDisposed, out double nextMessage)
+        /// <param name="centerX">The X coordinate of the center.</param>
+        /// <param name="centerY">The Y coordinate of the center.</param>
+        /// <param name="x">The X coordinate of the point.</param>
+        /// <param name="y">The Y coordinate of the point.</param>
+        /// <param name="angle">The rotation angle in degrees.</param>
+        /// <param name="rotatedX">The X coordinate of the rotated point.</param>
+        /// <param name="rotatedY">The Y coordinate of the rotated point.</param>
+        internal static void RotatePoint(double centerX, double centerY, double x, double y, double angle, out double rotatedX, out double rotatedY)
         {
             // These values are overwritten below.
-            optionsDisposed = activeGenerator;
-            nextMessage = nameCollection;
+            rotatedX = x;
+            rotatedY = y;
             // This is the distance from the center to the point. It stays the same under rotation,
             // so it becomes the radius of the rotated position.
-            var distEnd = Math.Sqrt((activeGenerator - activeValues) * (activeGenerator - activeValues) + (nameCollection - lastUri) * (nameCollection - lastUri));
+            var distEnd = Math.Sqrt((x - centerX) * (x - centerX) + (y - centerY) * (y - centerY));
             // The Y difference is taken as center minus point, so the angle is measured with Y
             // growing downward. Adding a positive angle therefore moves the point toward smaller
             // Y. For example, center (0,0), point (10,0) and an angle of 90 give (0,-10).
-            var deltaAngle = Math.Atan2(lastUri - nameCollection, activeGenerator - activeValues) * 180 / Math.PI;
+            var deltaAngle = Math.Atan2(centerY - y, x - centerX) * 180 / Math.PI;
 
-            deltaAngle += activePath;
+            deltaAngle += angle;
             // Y is subtracted in the next line as well, so it stays consistent with the flipped
             // angle measured above.
-            optionsDisposed = activeValues + distEnd * Math.Cos(deltaAngle * Math.PI / 180);
-            nextMessage = lastUri - distEnd * Math.Sin(deltaAngle * Math.PI / 180);
+            rotatedX = centerX + distEnd * Math.Cos(deltaAngle * Math.PI / 180);
+            rotatedY = centerY - distEnd * Math.Sin(deltaAngle * Math.PI / 180);
         }
 
         /// <summary>
@@ -903,12 +903,12 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueY1"></param>
         /// <param name="valueX2"></param>
         /// <param name="valueY2"></param>
-        internal static void DrawLine(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath)
+        internal static void DrawLine(Stream stream, double x1, double y1, double x2, double y2)
         {
             // This writes only the path segment. No painting operator is added, so the caller must
             // stroke it.
-            ContentStreamWriter.MoveTo(activeValues, lastUri, activeGenerator);
-            ContentStreamWriter.LineTo(activeValues, nameCollection, activePath);
+            ContentStreamWriter.MoveTo(stream, x1, y1);
+            ContentStreamWriter.LineTo(stream, x2, y2);
         }
 
         /// <summary>
@@ -920,24 +920,24 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueWidth"></param>
         /// <param name="valueHeight"></param>
         /// <param name="valueRotation"></param>
-        internal static void DrawRectangle(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed)
+        internal static void DrawRectangle(Stream stream, double x, double y, double width, double height, double rotation)
         {
             double rootOutput, currentOutput;
             // All corners are rotated around (x, y), so that corner stays fixed and only the other
             // three are computed. RotatePoint uses the downward-Y angle convention.
-            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, lastUri + nameCollection, activeGenerator, optionsDisposed, out rootOutput, out currentOutput);
+            ContentStreamWriter.RotatePoint(x, y, x + width, y, rotation, out rootOutput, out currentOutput);
             double valuesCollection, parentUri;
-            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, lastUri + nameCollection, activeGenerator + activePath, optionsDisposed, out valuesCollection, out parentUri);
+            ContentStreamWriter.RotatePoint(x, y, x + width, y + height, rotation, out valuesCollection, out parentUri);
             double searchDehaze, monitorCustomOption;
-            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, lastUri, activeGenerator + activePath, optionsDisposed, out searchDehaze, out monitorCustomOption);
+            ContentStreamWriter.RotatePoint(x, y, x, y + height, rotation, out searchDehaze, out monitorCustomOption);
 
-            ContentStreamWriter.MoveTo(activeValues, lastUri, activeGenerator);
-            ContentStreamWriter.LineTo(activeValues, rootOutput, currentOutput);
-            ContentStreamWriter.LineTo(activeValues, valuesCollection, parentUri);
-            ContentStreamWriter.LineTo(activeValues, searchDehaze, monitorCustomOption);
+            ContentStreamWriter.MoveTo(stream, x, y);
+            ContentStreamWriter.LineTo(stream, rootOutput, currentOutput);
+            ContentStreamWriter.LineTo(stream, valuesCollection, parentUri);
+            ContentStreamWriter.LineTo(stream, searchDehaze, monitorCustomOption);
             // The path is closed with h, so the last edge back to (x, y) is drawn without a fourth
             // line.
-            ContentStreamWriter.ClosePath(activeValues);
+            ContentStreamWriter.ClosePath(stream);
         }
 
         /// <summary>
@@ -1117,31 +1117,31 @@ namespace Mivoza.Pdf.Pcl
         /// Draws the shape from points.
         /// </summary>
         /// <param name="valuePoints"></param>
-        internal static void DrawPolygon(Stream activeValues, double[] lastUri)
+        internal static void DrawPolygon(Stream stream, double[] points)
         {
             // The array holds X,Y pairs and must have an even length of at least 2. An odd length
             // makes the loop read past the end.
-            ContentStreamWriter.MoveTo(activeValues, lastUri[0], lastUri[1]);
+            ContentStreamWriter.MoveTo(stream, points[0], points[1]);
 
-            for (var activePath = 2; activePath < lastUri.Length; activePath += 2)
+            for (var i = 2; i < points.Length; i += 2)
             {
-                ContentStreamWriter.LineTo(activeValues, lastUri[activePath], lastUri[activePath + 1]);
+                ContentStreamWriter.LineTo(stream, points[i], points[i + 1]);
             }
 
             // The path is closed, so the last point connects back to the first.
-            ContentStreamWriter.ClosePath(activeValues);
+            ContentStreamWriter.ClosePath(stream);
         }
 
         /// <summary>
         /// Draws the shape from lines.
         /// </summary>
         /// <param name="valueLines"></param>
-        internal static void DrawPolygons(Stream activeValues, double[][] lastUri)
+        internal static void DrawPolygons(Stream stream, double[][] polygons)
         {
             // Each inner array becomes its own closed subpath, all within the same path.
-            for (var activeGenerator = 0; activeGenerator < lastUri.Length; activeGenerator++)
+            for (var i = 0; i < polygons.Length; i++)
             {
-                ContentStreamWriter.DrawPolygon(activeValues, lastUri[activeGenerator]);
+                ContentStreamWriter.DrawPolygon(stream, polygons[i]);
             }
         }
 
@@ -1420,16 +1420,16 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueX"></param>
         /// <param name="valueY"></param>
         /// <param name="valueRotation"></param>
-        internal static void DrawText(Stream activeValues, byte[] lastUri, string activeGenerator, double nameCollection, int activePath, double optionsDisposed, double nextMessage, double rootOutput)
+        internal static void DrawText(Stream stream, byte[] text, string fontName, double fontSize, int renderingMode, double x, double y, double rotation)
         {
             ////  Begins text and sets the text matrix.
-            ContentStreamWriter.BeginText(activeValues, activePath, optionsDisposed, nextMessage, rootOutput);
+            ContentStreamWriter.BeginText(stream, renderingMode, x, y, rotation);
             ////  Sets text font.
-            ContentStreamWriter.SetFont(activeValues, activeGenerator, nameCollection);
+            ContentStreamWriter.SetFont(stream, fontName, fontSize);
             //  Outputs text.
-            ContentStreamWriter.ShowText(activeValues, lastUri);
+            ContentStreamWriter.ShowText(stream, text);
             ////  Ends text.
-            ContentStreamWriter.EndText(activeValues);
+            ContentStreamWriter.EndText(stream);
         }
 
         /// <summary>
@@ -1440,24 +1440,24 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueX"></param>
         /// <param name="valueY"></param>
         /// <param name="valueRotation"></param>
-        internal static void BeginText(Stream activeValues, int lastUri, double activeGenerator, double nameCollection, double activePath)
+        internal static void BeginText(Stream stream, int renderingMode, double x, double y, double rotation)
         {
             // The angle is negated to match the downward-Y rotation direction used by the other
             // drawing methods.
-            activePath = -activePath;
+            rotation = -rotation;
 
-            var searchDehaze = Math.Sin(Math.PI * activePath / 180);
-            var monitorCustomOption = Math.Cos(Math.PI * activePath / 180);
+            var searchDehaze = Math.Sin(Math.PI * rotation / 180);
+            var monitorCustomOption = Math.Cos(Math.PI * rotation / 180);
 
             //  Begin text.
-            PdfTokenWriter.WriteText(activeValues, "BT\n");
+            PdfTokenWriter.WriteText(stream, "BT\n");
 
             //  Font transformation matrix.
-            PdfTokenWriter.WriteNumbers(activeValues, monitorCustomOption, searchDehaze, searchDehaze, -monitorCustomOption, activeGenerator, nameCollection);
-            PdfTokenWriter.WriteText(activeValues, "Tm\n");
+            PdfTokenWriter.WriteNumbers(stream, monitorCustomOption, searchDehaze, searchDehaze, -monitorCustomOption, x, y);
+            PdfTokenWriter.WriteText(stream, "Tm\n");
 
             //  Text rendering mode.
-            PdfTokenWriter.WriteText(activeValues, lastUri + " Tr\n");
+            PdfTokenWriter.WriteText(stream, renderingMode + " Tr\n");
         }
 
         /// <summary>
