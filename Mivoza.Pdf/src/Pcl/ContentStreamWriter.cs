@@ -57,76 +57,76 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Gets the normalization transformation matrix for specified bounding box and page rotation.
         /// </summary>
-        /// <param name="activeValues">The bounding box of the virtual page.</param>
-        /// <param name="lastUri">The rotation angle of virtual page in degrees.</param>
+        /// <param name="boundingBox">The bounding box of the virtual page.</param>
+        /// <param name="rotation">The rotation angle of virtual page in degrees.</param>
         /// <returns>Normalization matrix cm.</returns>
-        internal static double[] GetNormalizationMatrix(double[] activeValues, int lastUri)
+        internal static double[] GetNormalizationMatrix(double[] boundingBox, int rotation)
         {
             // Only rotations of 0, 90, 180 and 270 build a matrix. Any other value, including -90
             // or 360, returns null, so callers must handle a null result.
-            double[] parentUri = null;
-            switch (lastUri)
+            double[] matrix = null;
+            switch (rotation)
             {
                 case 0:
                     // The array is read as [llx, lly, urx, ury]. With no rotation, the box is only
                     // shifted so that its lower left corner lands on the origin. For example, a
                     // box starting at (10,20) gets a translation of (-10,-20).
-                    parentUri = new double[6] { 1, 0, 0, 1, -activeValues[0], -activeValues[1] };
+                    matrix = new double[6] { 1, 0, 0, 1, -boundingBox[0], -boundingBox[1] };
                     break;
 
                 case 90:
                     // For 90 degrees, x' = -y + ury and y' = x - llx. This maps the corner (llx,
                     // ury) to the origin.
-                    parentUri = new double[6] { 0, 1, -1, 0, activeValues[3], -activeValues[0] };
+                    matrix = new double[6] { 0, 1, -1, 0, boundingBox[3], -boundingBox[0] };
                     break;
 
                 case 180:
                     // For 180 degrees, the page is turned half way and the upper right corner
                     // (urx, ury) moves to the origin.
-                    parentUri = new double[6] { -1, 0, 0, -1, activeValues[2], activeValues[3] };
+                    matrix = new double[6] { -1, 0, 0, -1, boundingBox[2], boundingBox[3] };
                     break;
 
                 case 270:
                     // For 270 degrees, x' = y - lly and y' = -x + urx. This maps the corner (urx,
                     // lly) to the origin.
-                    parentUri = new double[6] { 0, -1, 1, 0, -activeValues[1], activeValues[2] };
+                    matrix = new double[6] { 0, -1, 1, 0, -boundingBox[1], boundingBox[2] };
                     break;
             }
 
-            return parentUri;
+            return matrix;
         }
 
         /// <summary>
         /// Tests if rectangle has some visible part.
         /// </summary>
-        /// <param name="activeValues">The bounding rectangle.</param>
-        /// <param name="lastUri">The path.</param>
+        /// <param name="rectangle">The bounding rectangle.</param>
+        /// <param name="path">The path.</param>
         /// <returns><c>true</c> if rectangle has some visible part; otherwise <c>false</c>.</returns>
-        internal static bool IsRectangleVisible(PdfStandardRectangle activeValues, PdfPoint[] lastUri)
+        internal static bool IsRectangleVisible(PdfStandardRectangle rectangle, PdfPoint[] path)
         {
             // The result is true when clipping the path to the rectangle leaves at least one
             // vertex. A path lying entirely outside gives false.
-            var activeGenerator = activeValues.OrderDrive(lastUri);
-            return activeGenerator.Length > 0;
+            var clipped = rectangle.OrderDrive(path);
+            return clipped.Length > 0;
         }
 
         /// <summary>
         /// Intersects the rectangle with specified path.
         /// </summary>
-        /// <param name="activeValues">The bounding rectangle.</param>
-        /// <param name="lastUri">The path.</param>
+        /// <param name="rectangle">The bounding rectangle.</param>
+        /// <param name="path">The path.</param>
         /// <returns>Path polygon.</returns>
-        internal static PdfPoint[] IntersectRectangle(PdfPoint[] activeValues, PdfPoint[] lastUri)
+        internal static PdfPoint[] IntersectRectangle(PdfPoint[] rectangle, PdfPoint[] path)
         {
             // The four passes clip one edge each. Each pass takes the previous pass's output, so
             // the order only decides which boundary is applied first. Point [1] is used as the
             // upper bound in Y and X, and point [0] as the lower bound. An empty path stays empty
             // through every pass and gives an empty array.
-            var nextMessage = ContentStreamWriter.ClipToMaxY(activeValues[1].Y, new List<PdfPoint>(lastUri));
-            nextMessage = ContentStreamWriter.ClipToMaxX(activeValues[1].X, nextMessage);
-            nextMessage = ContentStreamWriter.ClipToMinY(activeValues[0].Y, nextMessage);
-            nextMessage = ContentStreamWriter.ClipToMinX(activeValues[0].X, nextMessage);
-            return nextMessage.ToArray();
+            var clipped = ContentStreamWriter.ClipToMaxY(rectangle[1].Y, new List<PdfPoint>(path));
+            clipped = ContentStreamWriter.ClipToMaxX(rectangle[1].X, clipped);
+            clipped = ContentStreamWriter.ClipToMinY(rectangle[0].Y, clipped);
+            clipped = ContentStreamWriter.ClipToMinX(rectangle[0].X, clipped);
+            return clipped.ToArray();
         }
 
         /// <summary>
