@@ -9,26 +9,26 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Unlike ToDoubleArray, a null array is not handled here; the array and every element must be
         /// present numbers.
         /// </summary>
-        internal static int[] ToIntArray(PdfCosArray activeValues)
+        internal static int[] ToIntArray(PdfCosArray array)
         {
-            int[] values = new int[activeValues.Length];
+            int[] values = new int[array.Length];
             for (int index = 0; index < values.Length; index++)
             {
-                PdfCosNumber number = activeValues[index] as PdfCosNumber;
+                PdfCosNumber number = array[index] as PdfCosNumber;
                 // The cast to int truncates toward zero, so 2.9 gives 2 and -2.9 gives -2.
                 values[index] = (int)number.Value;
             }
             return values;
         }
 
-        internal static double[] ToDoubleArray(PdfCosArray activeValues)
+        internal static double[] ToDoubleArray(PdfCosArray array)
         {
-            if (activeValues != null)
+            if (array != null)
             {
-                double[] values = new double[activeValues.Length];
+                double[] values = new double[array.Length];
                 for (int index = 0; index < values.Length; index++)
                 {
-                    PdfCosNumber number = activeValues[index] as PdfCosNumber;
+                    PdfCosNumber number = array[index] as PdfCosNumber;
                     values[index] = number.Value;
                 }
                 return values;
