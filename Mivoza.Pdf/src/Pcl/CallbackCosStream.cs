@@ -30,10 +30,10 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal CallbackCosStream(Stream activeValues, bool lastUri)
+		internal CallbackCosStream(Stream source, bool closesSource)
 		{
-			this.source = activeValues;
-			this.closesSource = lastUri;
+			this.source = source;
+			this.closesSource = closesSource;
 			PdfCosNumber pdfCosNumber = new PdfCosNumber();
 			// /Length refers to a separate object, because the data size is unknown while the
 			// dictionary is being written.

@@ -68,17 +68,17 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal long AssignNumber(SaveContext activeValues, long lastUri)
+		internal long AssignNumber(SaveContext saveContext, long nextNumber)
 		{
 			// The context id guards against repeats, so a number is assigned at most once per save
 			// pass. Returns the next free number, e.g. 7 in gives 8 back.
-			if (activeValues.SaveId != this.numberedSaveId)
+			if (saveContext.SaveId != this.numberedSaveId)
 			{
-				this.numberedSaveId = activeValues.SaveId;
-				this.objectNumber = lastUri;
-				lastUri += 1;
+				this.numberedSaveId = saveContext.SaveId;
+				this.objectNumber = nextNumber;
+				nextNumber += 1;
 			}
-			return lastUri;
+			return nextNumber;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -113,10 +113,10 @@ namespace Mivoza.Pdf.Pcl
             this.WriteObject(saveContext as SaveContext, objectNumber);
 		}
 
-		internal IndirectObject(PdfCosObject activeValues)
+		internal IndirectObject(PdfCosObject wrappedObject)
 		{
 			this.activeValues = PdfCosObjectType.CosContainer;
-			this.wrappedObject = activeValues;
+			this.wrappedObject = wrappedObject;
 		}
 	}
 }

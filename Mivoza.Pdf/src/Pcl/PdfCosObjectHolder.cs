@@ -14,9 +14,9 @@ namespace Mivoza.Pdf.Pcl
 		{
 		}
 
-		internal PdfCosObjectHolder(object activeValues)
+		internal PdfCosObjectHolder(object value)
 		{
-			heldObject = activeValues;
+			heldObject = value;
 		}
 
 		internal object Value

@@ -14,9 +14,9 @@ namespace Mivoza.Pdf.Pcl
 
 		internal PdfCosRawString() { }
 
-		internal PdfCosRawString(string activeValues)
+		internal PdfCosRawString(string text)
 		{
-			Value = activeValues;
+			Value = text;
 		}
 
 		internal string Value
