@@ -11,9 +11,9 @@ namespace Mivoza.Pdf.Pcl
     {
         private Stream stream;
 
-        internal JpegFileStream(Stream activeValues)
+        internal JpegFileStream(Stream stream)
         {
-            this.stream = activeValues;
+            this.stream = stream;
             this.DataType = ImageSourceType.jpeg;
         }
 

@@ -33,9 +33,9 @@ namespace Mivoza.Pdf.Pcl
 
 		#region internal constructors
 
-		internal LoadedCompositeFont(PdfCosDictionary activeValues)
+		internal LoadedCompositeFont(PdfCosDictionary fontDictionary)
 		{
-			FontDictionary = activeValues;
+			FontDictionary = fontDictionary;
 			codeWidths = new Dictionary<int, int>();
 			rangeCollection = new List<int>();
 			defaultWidth = 1000;

@@ -10,9 +10,9 @@ namespace Mivoza.Pdf.Pcl
     {
         private Stream stream;
 
-        internal PngChunkReader(Stream activeValues)
+        internal PngChunkReader(Stream stream)
         {
-            this.stream = activeValues;
+            this.stream = stream;
         }
 
         /// <summary>

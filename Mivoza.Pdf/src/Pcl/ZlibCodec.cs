@@ -36,11 +36,11 @@ namespace Mivoza.Pdf.Pcl
         private InputQueue input;
         private byte[] buffer;
 
-        internal ZlibCodec(Stream activeValues, FlateCodecMode lastUri, FlateCompressionLevel nameCollection)
+        internal ZlibCodec(Stream target, FlateCodecMode mode, FlateCompressionLevel level)
         {
-            this.target = activeValues;
-            this.mode = lastUri;
-            this.level = nameCollection;
+            this.target = target;
+            this.mode = mode;
+            this.level = level;
         }
 
         /// <summary>

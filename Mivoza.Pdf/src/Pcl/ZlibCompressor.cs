@@ -17,25 +17,25 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Initializes a new instance of the transform.
         /// </summary>
-        /// <param name="activeValues">Target stream.</param>
-        internal ZlibCompressor(Stream activeValues)
+        /// <param name="target">Target stream.</param>
+        internal ZlibCompressor(Stream target)
         {
-            this.target = activeValues;
+            this.target = target;
             FlateCodecMode activeValue = FlateCodecMode.Compress;
-            codec = new ZlibCodec(activeValues, activeValue, FlateCompressionLevel.Level6);
+            codec = new ZlibCodec(target, activeValue, FlateCompressionLevel.Level6);
         }
 
         /// <summary>
         /// Passes the content of a stream through the transform.
         /// </summary>
-        /// <param name="activeValues">Source stream.</param>
-        internal void Write(Stream activeValues)
+        /// <param name="source">Source stream.</param>
+        internal void Write(Stream source)
         {
-            int current = activeValues.Read(buffer, 0, buffer.Length);
+            int current = source.Read(buffer, 0, buffer.Length);
             while (current > 0)
             {
                 codec.Write(buffer, 0, current);
-                current = activeValues.Read(buffer, 0, buffer.Length);
+                current = source.Read(buffer, 0, buffer.Length);
             }
         }
 
