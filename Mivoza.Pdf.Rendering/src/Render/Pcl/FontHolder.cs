@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        internal bool RegisterXmlFile
+        internal bool FirstFlag
         {
             get
             {
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        internal bool InsertActivity
+        internal bool SecondFlag
         {
             get
             {
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        internal bool ReplaceDatabase
+        internal bool ThirdFlag
         {
             get
             {
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 this.points = value;
             }
         }
-        internal bool HidePage
+        internal bool FourthFlag
         {
             get
             {
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        internal Mivoza.Pdf.Rendering.Core.BoundingBox[] ToggleDrive
+        internal Mivoza.Pdf.Rendering.Core.BoundingBox[] Boxes
         {
             get
             {
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        internal int[] OpenDialog
+        internal int[] Indices
         {
             get
             {
@@ -133,18 +133,18 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Builds a font holder from a stream; never throws for a bad font program and yields a
         /// holder whose program is null instead.
         /// </summary>
-        internal static FontHolder Load(Stream stream, string firstName, string secondName, int index, bool pageFlag, bool loadFlag)
+        internal static FontHolder Load(Stream stream, string subtype, string fontName, int faceIndex, bool pageFlag, bool isCidFont)
         {
             FontHolder list             = new FontHolder();
             try
             {
-                list.Program = FontProgram.Create(stream, firstName, secondName, index, loadFlag);
+                list.Program = FontProgram.Create(stream, subtype, fontName, faceIndex, isCidFont);
             }
             catch
             {
             }
             // Set after the try so the flag is recorded whether or not loading succeeded.
-            list.HidePage     = pageFlag;
+            list.FourthFlag     = pageFlag;
             return list;
         }
     }
