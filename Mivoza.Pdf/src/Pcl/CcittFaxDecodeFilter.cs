@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Pcl
             throw new Mivoza.Pdf.Core.Exceptions.PdfUnsupportedDataException("CCITT fax data is not supported.");
         }
 
-        internal void QuoteConfig()
+        internal void Reset()
         {
             throw new Mivoza.Pdf.Core.Exceptions.PdfUnsupportedDataException("CCITT fax data is not supported.");
         }

@@ -684,7 +684,7 @@ namespace Mivoza.Pdf.Pcl
 								encoder.Decode(new System.IO.MemoryStream(_data[i]), encodedDataStream);
 
 								encodedDataStream.WriteTo(stripsStream);
-								encoder.QuoteConfig();
+								encoder.Reset();
 							}
 							decodeParms[PdfNames.Rows] = null;
 						}

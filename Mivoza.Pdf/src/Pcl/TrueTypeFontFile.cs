@@ -670,7 +670,7 @@ namespace Mivoza.Pdf.Pcl
                 this.fontStream.CopyTo(whole);
                 whole.Position = 0;
                 // A font taken from a collection is written out on its own.
-                if (!PeekCollection(whole))
+                if (!IsTrueTypeCollection(whole))
                 {
                     return whole;
                 }
@@ -679,7 +679,7 @@ namespace Mivoza.Pdf.Pcl
             return this.WriteFont(true);
         }
 
-        private static bool PeekCollection(PdfBlockStream data)
+        private static bool IsTrueTypeCollection(PdfBlockStream data)
         {
             byte[] tag = new byte[4];
             data.Read(tag, 0, 4);

@@ -19,11 +19,11 @@ namespace Mivoza.Pdf.Pcl
 			set { widths = value; }
 		}
 
-		private double currentUrl;
+		private double defaultWidth;
 		internal double DefaultWidth
 		{
-			get { return currentUrl; }
-			set {currentUrl = value; }
+			get { return defaultWidth; }
+			set {defaultWidth = value; }
 		}
 
 		internal override int HidePage(int unicode)
@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Pcl
 			double width = 0;
 			if (!widths.TryGetValue(unicode, out width))
 			{
-				width = currentUrl;
+				width = defaultWidth;
 			}
 
 			return (int)width;
