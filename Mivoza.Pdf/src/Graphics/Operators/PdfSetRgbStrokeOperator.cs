@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// Adds operator selection.
         /// </summary>
-        /// <param name="stream">Stream to add selection.</param>
+        /// <param name="stream">Stream to write to.</param>
         internal override void WriteTo(Stream stream)
         {
             // The components are written in R, G, B order before the operator token. Changing the

@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         private bool register;
 
         /// <summary>
-        /// Font emulator.
+        /// The font.
         /// </summary>
         private PdfFont font;
 
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// </summary>
         /// <param name="fontID">Font resource ID.</param>
         /// <param name="fontSize">Font size.</param>
-        /// <param name="font">Font emulator.</param>
+        /// <param name="font">The font.</param>
         internal PdfSetTextFontAndSizeOperator(PdfCosName fontID, double fontSize, PdfFont font):this(fontID, fontSize)
         {
             // Setting the field directly leaves register false, so this font is not added to
@@ -130,9 +130,9 @@ namespace Mivoza.Pdf.Graphics.Operators
         #region Overriden method(s)
 
         /// <summary>
-        /// Adss operator selection.
+        /// Writes the operator to a stream.
         /// </summary>
-        /// <param name="stream">Stream to add selection.</param>
+        /// <param name="stream">Stream to write to.</param>
         internal override void WriteTo(Stream stream)
         {
             // Without a font ID nothing is written, neither the size nor the operator, and nothing

@@ -169,9 +169,9 @@ namespace Mivoza.Pdf.Graphics.Operators
         #region Overriden method(s)
 
         /// <summary>
-        /// Adss operator selection.
+        /// Writes the operator to a stream.
         /// </summary>
-        /// <param name="stream">Stream to add selection.</param>
+        /// <param name="stream">Stream to write to.</param>
         internal override void WriteTo(Stream stream)
         {
             // The operand order is fixed as width first, then the box. For example, (500, 0, 0, 0,
