@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.FlowDocument
 
 			_Content = formattedContent;
 			
-			// The word-wrap state is cleared only when InsertClient is false, so content carried
+			// The word-wrap state is cleared only when IsSplitPart is false, so content carried
 			// over from a split keeps its state.
 			if (!formattedContent.IsSplitPart)
 			{

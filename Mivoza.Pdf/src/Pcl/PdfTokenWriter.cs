@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Writes count colour components and the colour operator that matches their number: 1 is
         /// gray (G/g), 3 is RGB (RG/rg), 4 is CMYK (K/k). The upper-case stroking operator is used
-        /// when nextMessage is true.
+        /// when stroke is true.
         /// </summary>
         internal static void WriteColor(this Stream stream, double[] components, int offset, int count, bool stroke)
         {

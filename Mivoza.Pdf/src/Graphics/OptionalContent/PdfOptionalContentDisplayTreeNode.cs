@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
                     throw new ArgumentNullException("Label");
                 }
                 label = value;
-                // Clearing the group turns this into a label node, and NavigateClient then writes
+                // Clearing the group turns this into a label node, and BuildEntries then writes
                 // it as a string.
                 group = null;
             }
