@@ -900,13 +900,13 @@ namespace Mivoza.Pdf
         {
             for (int annotationIndex = 0; annotationIndex < annotations.Count; annotationIndex++)
             {
-                string subtype = annotations[annotationIndex].GenerateComponent.GetStringValue("/Subtype", "");
+                string subtype = annotations[annotationIndex].AnnotationDictionary.GetStringValue("/Subtype", "");
                 if (subtype == "/Widget")
                 {
                     // Each widget that belongs to a field is replaced in the annotation list by
                     // the field's first widget, so the list and the field collection hold the same
                     // object.
-                    PdfCosDictionary widgetDictionary = FormFieldHelper.FlattenField(annotations[annotationIndex].GenerateComponent);
+                    PdfCosDictionary widgetDictionary = FormFieldHelper.FlattenField(annotations[annotationIndex].AnnotationDictionary);
                     if (widgetDictionary != null)
                     {
                         PdfField field = FormFieldHelper.CreateField(widgetDictionary, true);

@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Actions
                 {
                     // The annotation's own dictionary is stored under /TA, so the action refers to
                     // that annotation object.
-                    CosAction[PdfNames.TA] = targetAnnotation.GenerateComponent;
+                    CosAction[PdfNames.TA] = targetAnnotation.AnnotationDictionary;
                 }
                 else
                 {

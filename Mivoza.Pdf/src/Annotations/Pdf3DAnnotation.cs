@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Annotations
         {
             // The subtype is written into the dictionary so the factory maps it back to this type
             // when it is reloaded.
-            this.GenerateComponent[PdfNames.Subtype] = PdfNames._3D;
+            this.AnnotationDictionary[PdfNames.Subtype] = PdfNames._3D;
             this.annotationType = PdfAnnotationType._3D;
         }
         /// <summary>
@@ -30,12 +30,12 @@ namespace Mivoza.Pdf.Annotations
         {
             // /3DD and /3DA are wrapped only when they are dictionaries; otherwise Stream and
             // Activation stay null.
-            PdfCosDictionary tempValue = this.GenerateComponent[PdfNames._3DD] as PdfCosDictionary;
+            PdfCosDictionary tempValue = this.AnnotationDictionary[PdfNames._3DD] as PdfCosDictionary;
             if (tempValue != null)
             {
                 this.stream3D = new Pdf3DStream(tempValue);
             }
-            PdfCosDictionary tempValue2 = this.GenerateComponent[PdfNames._3DA] as PdfCosDictionary;
+            PdfCosDictionary tempValue2 = this.AnnotationDictionary[PdfNames._3DA] as PdfCosDictionary;
             if (tempValue2 != null)
             {
                 this.activation = new Pdf3DActivation(tempValue2);
@@ -60,11 +60,11 @@ namespace Mivoza.Pdf.Annotations
                 // own dictionary is stored, so the two stay in sync.
                 if (this.stream3D != null)
                 {
-                    this.GenerateComponent[PdfNames._3DD] = this.stream3D.StreamDictionary;
+                    this.AnnotationDictionary[PdfNames._3DD] = this.stream3D.StreamDictionary;
                 }
                 else
                 {
-                    this.GenerateComponent[PdfNames._3DD] = null;
+                    this.AnnotationDictionary[PdfNames._3DD] = null;
                 }
             }
         }
@@ -83,11 +83,11 @@ namespace Mivoza.Pdf.Annotations
                 // Setting null removes /3DA from the dictionary.
                 if (this.activation != null)
                 {
-                    this.GenerateComponent[PdfNames._3DA] = this.activation.SplitPage;
+                    this.AnnotationDictionary[PdfNames._3DA] = this.activation.SplitPage;
                 }
                 else
                 {
-                    this.GenerateComponent[PdfNames._3DA] = null;
+                    this.AnnotationDictionary[PdfNames._3DA] = null;
                 }
             }
         }

@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Annotations
         /// <para>Generally this should not be used, but it is provided for limited scenarios that requires accessing some functionality not explicitly exposed by the public APIs. 
         /// Inappropriate use of this property can lead to unpredictable results, including corrupt and unreadable PDF content.</para>
         /// </remarks>
-        internal PdfCosDictionary GenerateComponent
+        internal PdfCosDictionary AnnotationDictionary
         {
             get
             {

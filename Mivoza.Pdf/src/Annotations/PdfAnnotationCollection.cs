@@ -53,10 +53,10 @@ namespace Mivoza.Pdf.Annotations
 
 				// The dictionary is added to /Annots only if absent, so indexes stay aligned only
 				// while both lists hold the same items in the same order.
-				if (annots.IndexOf(newItem.GenerateComponent) == -1)
+				if (annots.IndexOf(newItem.AnnotationDictionary) == -1)
 				{
-					annots.Insert(index, newItem.GenerateComponent);
-                    newItem.GenerateComponent[PdfNames.P] = this.activeValues.ContentStreamContainer;
+					annots.Insert(index, newItem.AnnotationDictionary);
+                    newItem.AnnotationDictionary[PdfNames.P] = this.activeValues.ContentStreamContainer;
 				}
 			}
 		}
@@ -84,8 +84,8 @@ namespace Mivoza.Pdf.Annotations
 
 			// This overwrites the same index in /Annots, assuming it already has an entry there; a
 			// freshly created empty array has none.
-			array[index] = newItem.GenerateComponent;
-            newItem.GenerateComponent[PdfNames.P] = this.activeValues.ContentStreamContainer;
+			array[index] = newItem.AnnotationDictionary;
+            newItem.AnnotationDictionary[PdfNames.P] = this.activeValues.ContentStreamContainer;
 		}
 
 		/// <summary>
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Annotations
 			// dropped, so no dictionary still points at the page.
 			for (int i = this.Count - 1; i >= 0; i--)
 			{
-				this[i].GenerateComponent[PdfNames.P] = null;
+				this[i].AnnotationDictionary[PdfNames.P] = null;
 			}
 
             activeValues.ContentStreamContainer[PdfNames.Annots] = null;

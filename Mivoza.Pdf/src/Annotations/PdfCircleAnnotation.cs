@@ -18,11 +18,11 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public PdfCircleAnnotation()
 		{
-			GenerateComponent[PdfNames.Subtype] = PdfNames.Circle;
+			AnnotationDictionary[PdfNames.Subtype] = PdfNames.Circle;
             // A 1 by 1 placeholder rectangle and a red border (RGB 1, 0, 0) are set so the first
             // appearance has something to draw.
-            GenerateComponent[PdfNames.Rect] = new PdfCosArray(new double[4] { 0, 0, 1, 1 });
-			GenerateComponent[PdfNames.C] = new PdfCosArray(new double[3] { 1, 0, 0 });
+            AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[4] { 0, 0, 1, 1 });
+			AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[3] { 1, 0, 0 });
 			annotationType = PdfAnnotationType.Circle;
 			this.CreateAppearanceStream();
 
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfColor color = null;
-				PdfCosArray colorArray = GenerateComponent[PdfNames.IC] as PdfCosArray;
+				PdfCosArray colorArray = AnnotationDictionary[PdfNames.IC] as PdfCosArray;
 				if (colorArray != null)
 				{
 					double[] components = colorArray.ToDoubleArray();
@@ -88,11 +88,11 @@ namespace Mivoza.Pdf.Annotations
 						}
 
 						double[] components = value.Components;
-						GenerateComponent[PdfNames.IC] = new PdfCosArray(components);
+						AnnotationDictionary[PdfNames.IC] = new PdfCosArray(components);
 					}
 					else
 					{
-						GenerateComponent[PdfNames.IC] = null;
+						AnnotationDictionary[PdfNames.IC] = null;
 					}
 
 					this.CreateAppearanceStream();
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfColor borderColor = null;
-				PdfCosArray colorArray = GenerateComponent[PdfNames.C] as PdfCosArray;
+				PdfCosArray colorArray = AnnotationDictionary[PdfNames.C] as PdfCosArray;
 				if (colorArray != null)
 				{
 					double[] components = colorArray.ToDoubleArray();
@@ -144,11 +144,11 @@ namespace Mivoza.Pdf.Annotations
 					}
 
 					double[] components = value.Components;
-					GenerateComponent[PdfNames.C] = new PdfCosArray(components);
+					AnnotationDictionary[PdfNames.C] = new PdfCosArray(components);
 				}
 				else
 				{
-					GenerateComponent[PdfNames.C] = null;
+					AnnotationDictionary[PdfNames.C] = null;
 				}
 
 				this.CreateAppearanceStream();
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// With no /BS dictionary or no /W entry, the width defaults to 1.0.
 				double width = 1.0;
-				PdfCosDictionary borderStyleDictionary = GenerateComponent[PdfNames.BS] as PdfCosDictionary;
+				PdfCosDictionary borderStyleDictionary = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 				if (borderStyleDictionary != null)
 				{
 					width = borderStyleDictionary.GetNumberValue("/W", 1.0);
@@ -181,11 +181,11 @@ namespace Mivoza.Pdf.Annotations
 
 				if (value != BorderWidth)
 				{
-					PdfCosDictionary borderStyleDictionary = GenerateComponent[PdfNames.BS] as PdfCosDictionary;
+					PdfCosDictionary borderStyleDictionary = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 					if (borderStyleDictionary == null)
 					{
 						borderStyleDictionary = new PdfCosDictionary();
-						GenerateComponent[PdfNames.BS] = borderStyleDictionary;
+						AnnotationDictionary[PdfNames.BS] = borderStyleDictionary;
 						// A new border style dictionary is given /S set to /S, which is the solid
 						// style.
 						borderStyleDictionary[PdfNames.S] = PdfNames.S;
@@ -317,7 +317,7 @@ namespace Mivoza.Pdf.Annotations
 
             PdfCosDictionary appearanceDictionary = new PdfCosDictionary();
             appearanceDictionary[PdfNames.N] = appearanceStream;
-            GenerateComponent[PdfNames.AP] = appearanceDictionary;
+            AnnotationDictionary[PdfNames.AP] = appearanceDictionary;
             appearance = new PdfAnnotationAppearance(appearanceStream);
 		}
 	}

@@ -18,9 +18,9 @@ namespace Mivoza.Pdf.Annotations
 
         public PdfFileAttachmentAnnotation()
         {
-            this.GenerateComponent[PdfNames.Subtype] = new PdfCosName("/FileAttachment");
-            this.GenerateComponent[PdfNames.Name] = new PdfCosName("/PushPin");
-            this.GenerateComponent[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 20, 20 });
+            this.AnnotationDictionary[PdfNames.Subtype] = new PdfCosName("/FileAttachment");
+            this.AnnotationDictionary[PdfNames.Name] = new PdfCosName("/PushPin");
+            this.AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 20, 20 });
             this.annotationType = PdfAnnotationType.FileAttachment;
             this.Print = true;
         }

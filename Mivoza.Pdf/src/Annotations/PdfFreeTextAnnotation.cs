@@ -20,8 +20,8 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public PdfFreeTextAnnotation()
         {
-            this.GenerateComponent[PdfNames.Subtype] = PdfNames.FreeText;
-            this.GenerateComponent[PdfNames.DA] = new PdfCosString("/Courier 12 Tf 0 0 0 rg");
+            this.AnnotationDictionary[PdfNames.Subtype] = PdfNames.FreeText;
+            this.AnnotationDictionary[PdfNames.DA] = new PdfCosString("/Courier 12 Tf 0 0 0 rg");
             this.BorderColor = new PdfRgbColor(0, 0, 0);
             this.BorderWidth = 1;
             this.Font = new PdfStandardFont(PdfStandardFontFace.Courier, 12);
@@ -56,11 +56,11 @@ namespace Mivoza.Pdf.Annotations
                 {
                     if (value != null)
                     {
-                        this.GenerateComponent[PdfNames.Contents] = new PdfCosString(value);
+                        this.AnnotationDictionary[PdfNames.Contents] = new PdfCosString(value);
                     }
                     else
                     {
-                        this.GenerateComponent[PdfNames.Contents] = null;
+                        this.AnnotationDictionary[PdfNames.Contents] = null;
                     }
                     this.CreateAppearanceStream();
                 }
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfColor color = null;
-                PdfCosArray interiorColor = this.GenerateComponent[PdfNames.C] as PdfCosArray;
+                PdfCosArray interiorColor = this.AnnotationDictionary[PdfNames.C] as PdfCosArray;
                 if (interiorColor != null)
                 {
                     // Any array length other than 1, 3 or 4 returns null.
@@ -113,11 +113,11 @@ namespace Mivoza.Pdf.Annotations
                     // The colour's components are stored as /C, the same key that is read back in
                     // the getter above.
                     var components = value.Components;
-                    this.GenerateComponent[PdfNames.C] = new PdfCosArray(components);
+                    this.AnnotationDictionary[PdfNames.C] = new PdfCosArray(components);
                 }
                 else
                 {
-                    this.GenerateComponent[PdfNames.C] = null;
+                    this.AnnotationDictionary[PdfNames.C] = null;
                 }
                 this.CreateAppearanceStream();
             }
@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // When there is no /BS dictionary or it has no /W entry, the width is 1.
                 double borderWidth = 1;
-                var borderStyle = this.GenerateComponent[PdfNames.BS] as PdfCosDictionary;
+                var borderStyle = this.AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                 if (borderStyle != null)
                 {
                     borderWidth = borderStyle.GetNumberValue("/W", 1.0);
@@ -174,11 +174,11 @@ namespace Mivoza.Pdf.Annotations
                 // note without /BS creates nothing.
                 if (value != this.BorderWidth)
                 {
-                    var borderStyle = this.GenerateComponent[PdfNames.BS] as PdfCosDictionary;
+                    var borderStyle = this.AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                     if (borderStyle == null)
                     {
                         borderStyle = new PdfCosDictionary();
-                        this.GenerateComponent[PdfNames.BS] = borderStyle;
+                        this.AnnotationDictionary[PdfNames.BS] = borderStyle;
                         borderStyle[PdfNames.S] = PdfNames.S;
                     }
 
@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfColor color = null;
-                string da = this.GenerateComponent.GetDefaultAppearance();
+                string da = this.AnnotationDictionary.GetDefaultAppearance();
                 if (da != "")
                 {
                     string[] components = da.Split(new char[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.Annotations
             base.LoadAppearance();
             string fontName = string.Empty;
             double fontSize = 0;
-            string da = this.GenerateComponent.GetDefaultAppearance();
+            string da = this.AnnotationDictionary.GetDefaultAppearance();
             if (da != "")
             {
                 // Splits on '/' as well as spaces, so the leading slash is stripped from the font
@@ -359,7 +359,7 @@ namespace Mivoza.Pdf.Annotations
             // appearance.
             if (fontName != string.Empty)
             {
-                var defaultResources = this.GenerateComponent.GetDefaultResourceFont(fontName);
+                var defaultResources = this.AnnotationDictionary.GetDefaultResourceFont(fontName);
                 if (defaultResources != null)
                 {
                     this.font = PdfFont.CreateFromDictionary(defaultResources);
@@ -378,14 +378,14 @@ namespace Mivoza.Pdf.Annotations
         private void QuoteOutline(PdfFont activeValues, PdfColor lastUri)
         {
             string daContent = this.OrderQueue(activeValues, lastUri);
-            this.GenerateComponent[PdfNames.DA] = new PdfCosString(daContent);
+            this.AnnotationDictionary[PdfNames.DA] = new PdfCosString(daContent);
             if (activeValues != null)
             {
-                var resources = this.GenerateComponent[PdfNames.DR] as PdfCosDictionary;
+                var resources = this.AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
                 if (resources == null)
                 {
                     resources = new PdfCosDictionary();
-                    this.GenerateComponent[PdfNames.DR] = resources;
+                    this.AnnotationDictionary[PdfNames.DR] = resources;
                 }
                 var fonts = new PdfCosDictionary();
                 fonts[activeValues.ResourceName] = activeValues.FontDictionary;
@@ -509,18 +509,18 @@ namespace Mivoza.Pdf.Annotations
 
             if (this.Font != null)
             {
-                PdfCosDictionary defaultResources = this.GenerateComponent[PdfNames.DR] as PdfCosDictionary;
+                PdfCosDictionary defaultResources = this.AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
                 if (defaultResources == null)
                 {
                     defaultResources = new PdfCosDictionary();
-                    this.GenerateComponent[PdfNames.DR] = defaultResources;
+                    this.AnnotationDictionary[PdfNames.DR] = defaultResources;
                 }
                 var fonts = new PdfCosDictionary();
                 defaultResources[PdfNames.Font] = fonts;
                 fonts[this.Font.ResourceName] = this.Font.FontDictionary;
 
                 string daContent = this.OrderQueue(this.Font, this.TextColor);
-                this.GenerateComponent[PdfNames.DA] = new PdfCosString(daContent);
+                this.AnnotationDictionary[PdfNames.DA] = new PdfCosString(daContent);
 
 
                 string text = this.Contents;

@@ -15,12 +15,12 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public PdfInkAnnotation() : base()
         {
-            GenerateComponent[PdfNames.Subtype] = PdfNames.Ink;
-            GenerateComponent[PdfNames.InkList] = new PdfCosArray();            
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.Ink;
+            AnnotationDictionary[PdfNames.InkList] = new PdfCosArray();            
             // A placeholder rectangle is used until Points is set and computes the real bounds.
-            GenerateComponent[PdfNames.Rect] = new PdfCosArray(0, 0, 1, 1);
+            AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(0, 0, 1, 1);
             // New ink annotations default to red in RGB components.
-            GenerateComponent[PdfNames.C] = new PdfCosArray(1, 0, 0);
+            AnnotationDictionary[PdfNames.C] = new PdfCosArray(1, 0, 0);
             annotationType = PdfAnnotationType.Ink;
         }
 
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfPoint[][] result = null;
-                PdfCosArray inkList = GenerateComponent[PdfNames.InkList] as PdfCosArray;
+                PdfCosArray inkList = AnnotationDictionary[PdfNames.InkList] as PdfCosArray;
                 if (inkList != null && inkList.Length > 0)
                 {
                     result = new PdfPoint[inkList.Length][];
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     // A null value removes InkList, leaving Rect untouched, and rebuilds the
                     // appearance so that no strokes are drawn.
-                    GenerateComponent[PdfNames.InkList] = null;
+                    AnnotationDictionary[PdfNames.InkList] = null;
                     CreateAppearanceStream();
                     return;
                 }
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Annotations
                     bool hasPoints = false;
 
                     PdfCosArray inkList = new PdfCosArray();
-                    GenerateComponent[PdfNames.InkList] = inkList;
+                    AnnotationDictionary[PdfNames.InkList] = inkList;
                     for (int i = 0; i < value.Length; i++)
                     {
                         // Null or empty strokes are dropped rather than stored as empty arrays, so
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Annotations
                         // Rect is the bounding box of all stored points, padded by 25 on every
                         // side so wide strokes are not clipped. Example: points (10,20) and
                         // (50,80) give Rect [-15 -5 75 105].
-                        GenerateComponent[PdfNames.Rect] = new PdfCosArray(xmin - 25, ymin - 25, xmax + 25, ymax + 25);
+                        AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(xmin - 25, ymin - 25, xmax + 25, ymax + 25);
                     }
                 }
                 CreateAppearanceStream();
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfColor result = null;
-                PdfCosArray colorComps = GenerateComponent[PdfNames.C] as PdfCosArray;
+                PdfCosArray colorComps = AnnotationDictionary[PdfNames.C] as PdfCosArray;
                 if (colorComps != null)
                 {
                     double[] colorDoubles = colorComps.ToDoubleArray();
@@ -195,12 +195,12 @@ namespace Mivoza.Pdf.Annotations
                         throw new System.ArgumentOutOfRangeException("InkColor", "InkColor must be Gray, RGB or CMYK.");
                     }
                     double[] components = value.Components;
-                    GenerateComponent[PdfNames.C] = new PdfCosArray(components);
+                    AnnotationDictionary[PdfNames.C] = new PdfCosArray(components);
                 }
                 else
                 {
                     // Removing C leaves InkColor null, so the rebuilt appearance draws no strokes.
-                    GenerateComponent[PdfNames.C] = null;
+                    AnnotationDictionary[PdfNames.C] = null;
                 }
                 CreateAppearanceStream();
             }
@@ -215,7 +215,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // Without a BS dictionary or W entry the width defaults to 1.
                 double result = 1;
-                PdfCosDictionary BS = GenerateComponent[PdfNames.BS] as PdfCosDictionary;
+                PdfCosDictionary BS = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                 if (BS != null)
                 {
                     result = BS.GetNumberValue("/W", 1);
@@ -231,11 +231,11 @@ namespace Mivoza.Pdf.Annotations
                 // Setting the same width again skips the appearance rebuild.
                 if (value != InkWidth)
                 {
-                    PdfCosDictionary BS = GenerateComponent[PdfNames.BS] as PdfCosDictionary;
+                    PdfCosDictionary BS = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                     if (BS == null)
                     {
                         BS = new PdfCosDictionary();
-                        GenerateComponent[PdfNames.BS] = BS;
+                        AnnotationDictionary[PdfNames.BS] = BS;
                         BS[PdfNames.S] = PdfNames.S;
                     }
                     BS[PdfNames.W] = new PdfCosNumber(value);
@@ -331,7 +331,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfTokenWriter.WriteNumbers(apStream.InternalStream, weight);
                 PdfTokenWriter.WriteText(apStream.InternalStream, "w\n");
 
-                PdfCosArray items = GenerateComponent[PdfNames.InkList] as PdfCosArray;
+                PdfCosArray items = AnnotationDictionary[PdfNames.InkList] as PdfCosArray;
                 if (items != null)
                 {
                     for (int i = 0; i < items.Length; i++)
@@ -381,7 +381,7 @@ namespace Mivoza.Pdf.Annotations
             ap[PdfNames.N] = apStream;
             // The normal appearance is replaced on every rebuild, and the cached appearance object
             // is kept in step with it.
-            GenerateComponent[PdfNames.AP] = ap;
+            AnnotationDictionary[PdfNames.AP] = ap;
             appearance = new PdfAnnotationAppearance(apStream);
         }
 

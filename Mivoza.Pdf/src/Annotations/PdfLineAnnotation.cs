@@ -13,10 +13,10 @@ namespace Mivoza.Pdf.Annotations
         {
             // A new annotation starts as a red line from 0,0 to 1,1 with a matching rectangle, and
             // its appearance is built at once so it can be shown before any property is set.
-            GenerateComponent[PdfNames.Subtype] = PdfNames.Line;
-            GenerateComponent[PdfNames.C] = new PdfCosArray(new double[] { 1d, 0d, 0d });
-            GenerateComponent[PdfNames.Rect] = new PdfCosArray(new double[] { 0d, 0d, 1d, 1d });
-            GenerateComponent[PdfNames.L] = new PdfCosArray(new double[] { 0d, 0d, 1d, 1d });
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.Line;
+            AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1d, 0d, 0d });
+            AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0d, 0d, 1d, 1d });
+            AnnotationDictionary[PdfNames.L] = new PdfCosArray(new double[] { 0d, 0d, 1d, 1d });
 
             annotationType = PdfAnnotationType.Line;
             CreateAppearanceStream();
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfColor color = null;
 
-                PdfCosArray icArray = GenerateComponent[PdfNames.IC] as PdfCosArray;
+                PdfCosArray icArray = AnnotationDictionary[PdfNames.IC] as PdfCosArray;
                 if (icArray != null)
                 {
                     double[] comps = icArray.ToDoubleArray();
@@ -83,13 +83,13 @@ namespace Mivoza.Pdf.Annotations
                         }
 
                         double[] comps = value.Components;
-                        GenerateComponent[PdfNames.IC] = new PdfCosArray(comps);
+                        AnnotationDictionary[PdfNames.IC] = new PdfCosArray(comps);
                     }
                     else
                     {
                         // Clearing the entry means no interior colour, so closed symbols are no
                         // longer filled.
-                        GenerateComponent[PdfNames.IC] = null;
+                        AnnotationDictionary[PdfNames.IC] = null;
                     }
 
                     CreateAppearanceStream();
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfColor color = null;
 
-                PdfCosArray cArray = GenerateComponent[PdfNames.C] as PdfCosArray;
+                PdfCosArray cArray = AnnotationDictionary[PdfNames.C] as PdfCosArray;
                 if (cArray != null)
                 {
                     double[] comps = cArray.ToDoubleArray();
@@ -138,11 +138,11 @@ namespace Mivoza.Pdf.Annotations
                     }
 
                     double[] comps = value.Components;
-                    GenerateComponent[PdfNames.C] = new PdfCosArray(comps);
+                    AnnotationDictionary[PdfNames.C] = new PdfCosArray(comps);
                 }
                 else
                 {
-                    GenerateComponent[PdfNames.C] = null;
+                    AnnotationDictionary[PdfNames.C] = null;
                 }
 
                 CreateAppearanceStream();
@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 double lineWidth = 1.0;
 
-                PdfCosDictionary bs = GenerateComponent[PdfNames.BS] as PdfCosDictionary;
+                PdfCosDictionary bs = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                 if (bs != null)
                 {
                     // A missing /BS dictionary or a missing /W entry both give the default width
@@ -176,11 +176,11 @@ namespace Mivoza.Pdf.Annotations
                 // not rebuild the appearance.
                 if (value != LineWidth)
                 {
-                    PdfCosDictionary bs = GenerateComponent[PdfNames.BS] as PdfCosDictionary;
+                    PdfCosDictionary bs = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                     if (bs == null)
                     {
                         bs = new PdfCosDictionary();
-                        GenerateComponent[PdfNames.BS] = bs;
+                        AnnotationDictionary[PdfNames.BS] = bs;
 
                         // A newly created border style dictionary gets a style entry along with
                         // the width.
@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.Annotations
                     }
                     bs[PdfNames.W] = new PdfCosNumber(value);
 
-                    PdfCosArray lArray = GenerateComponent[PdfNames.L] as PdfCosArray;
+                    PdfCosArray lArray = AnnotationDictionary[PdfNames.L] as PdfCosArray;
                     if (lArray != null && lArray.Length == 4)
                     {
                         double tx = lArray.GetElementAsNumber(0);
@@ -200,7 +200,7 @@ namespace Mivoza.Pdf.Annotations
                         // Rect is kept five line widths beyond the line's bounding box on every
                         // side so end symbols, which are at most five widths in size, stay inside.
                         // With L = 10 10 50 20 and width 2 this gives 0 0 60 30.
-                        GenerateComponent[PdfNames.Rect] = new PdfCosArray(new double[]
+                        AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[]
                                                                          {
                                                                              Math.Min(tx, rx) - (5d * lw),
                                                                              Math.Min(ty, ry) - (5d * lw),
@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfLineEndSymbol startLineStyle = PdfLineEndSymbol.None;
 
-                PdfCosArray leArray = GenerateComponent.GetArrayValue("/LE", null);
+                PdfCosArray leArray = AnnotationDictionary.GetArrayValue("/LE", null);
                 // The first /LE entry is the start symbol. Names that are not recognised, or a
                 // missing /LE array, read as None.
                 if (leArray != null)
@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 if (value != StartLineSymbol)
                 {
-                    PdfCosArray leArray = GenerateComponent[PdfNames.LE] as PdfCosArray;
+                    PdfCosArray leArray = AnnotationDictionary[PdfNames.LE] as PdfCosArray;
                     // A missing /LE array is created with both ends None, so setting one end
                     // leaves the other unchanged.
                     if (leArray == null)
@@ -260,7 +260,7 @@ namespace Mivoza.Pdf.Annotations
                         leArray = new PdfCosArray();
                         leArray.Add(new PdfCosName("/None"));
                         leArray.Add(new PdfCosName("/None"));
-                        GenerateComponent[PdfNames.LE] = leArray;
+                        AnnotationDictionary[PdfNames.LE] = leArray;
                     }
 
                     // The stored name is built from the enum member's name, so the enum names must
@@ -278,7 +278,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfLineEndSymbol endLineStyle = PdfLineEndSymbol.None;
 
-                PdfCosArray leArray = GenerateComponent.GetArrayValue("/LE", null);
+                PdfCosArray leArray = AnnotationDictionary.GetArrayValue("/LE", null);
                 // The second /LE entry is the end symbol; the rules are the same as for
                 // StartLineSymbol.
                 if (leArray != null)
@@ -310,13 +310,13 @@ namespace Mivoza.Pdf.Annotations
             {
                 if (value != EndLineSymbol)
                 {
-                    PdfCosArray leArray = GenerateComponent[PdfNames.LE] as PdfCosArray;
+                    PdfCosArray leArray = AnnotationDictionary[PdfNames.LE] as PdfCosArray;
                     if (leArray == null)
                     {
                         leArray = new PdfCosArray();
                         leArray.Add(new PdfCosName("/None"));
                         leArray.Add(new PdfCosName("/None"));
-                        GenerateComponent[PdfNames.LE] = leArray;
+                        AnnotationDictionary[PdfNames.LE] = leArray;
                     }
 
                     // Writes only the end slot; same enum-name rule as StartLineSymbol.
@@ -347,7 +347,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfPoint point = null;
 
-                PdfCosArray lArray = GenerateComponent[PdfNames.L] as PdfCosArray;
+                PdfCosArray lArray = AnnotationDictionary[PdfNames.L] as PdfCosArray;
                 if (lArray != null && lArray.Length == 4)
                 {
                     point = new PdfPoint();
@@ -374,7 +374,7 @@ namespace Mivoza.Pdf.Annotations
                     throw new ArgumentNullException("StartPoint");
                 }
 
-                PdfCosArray lArray = GenerateComponent[PdfNames.L] as PdfCosArray;
+                PdfCosArray lArray = AnnotationDictionary[PdfNames.L] as PdfCosArray;
                 // A missing or malformed /L array is replaced with the default line from 0,0 to
                 // 1,1 before the start point is overwritten, so the end point then defaults to
                 // 1,1.
@@ -385,7 +385,7 @@ namespace Mivoza.Pdf.Annotations
                     lArray.Add(new PdfCosNumber(0d));
                     lArray.Add(new PdfCosNumber(1d));
                     lArray.Add(new PdfCosNumber(1d));
-                    GenerateComponent[PdfNames.L] = lArray;
+                    AnnotationDictionary[PdfNames.L] = lArray;
                 }
 
                 // Converted from the caller's coordinates into stored page coordinates through the
@@ -402,7 +402,7 @@ namespace Mivoza.Pdf.Annotations
                 double lw = LineWidth;
                 // Same five-line-width margin as in LineWidth, using the new start point and the
                 // stored end point.
-                GenerateComponent[PdfNames.Rect] = new PdfCosArray(new double[]
+                AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[]
                                                                          {
                                                                              Math.Min(value.X, rx) - (5d * lw),
                                                                              Math.Min(value.Y, ry) - (5d * lw),
@@ -420,7 +420,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfPoint point = null;
 
-                PdfCosArray lArray = GenerateComponent[PdfNames.L] as PdfCosArray;
+                PdfCosArray lArray = AnnotationDictionary[PdfNames.L] as PdfCosArray;
                 if (lArray != null && lArray.Length == 4)
                 {
                     point = new PdfPoint();
@@ -447,7 +447,7 @@ namespace Mivoza.Pdf.Annotations
                     throw new ArgumentNullException("EndPoint");
                 }
 
-                PdfCosArray lArray = GenerateComponent[PdfNames.L] as PdfCosArray;
+                PdfCosArray lArray = AnnotationDictionary[PdfNames.L] as PdfCosArray;
                 // Same default /L array as in StartPoint; here the start point then defaults to
                 // 0,0.
                 if (lArray == null || lArray.Length != 4)
@@ -457,7 +457,7 @@ namespace Mivoza.Pdf.Annotations
                     lArray.Add(new PdfCosNumber(0d));
                     lArray.Add(new PdfCosNumber(1d));
                     lArray.Add(new PdfCosNumber(1d));
-                    GenerateComponent[PdfNames.L] = lArray;
+                    AnnotationDictionary[PdfNames.L] = lArray;
                 }
 
                 value = PageGeometry.ToStandardPoint(value, Page);
@@ -470,7 +470,7 @@ namespace Mivoza.Pdf.Annotations
 
                 double lw = LineWidth;
                 // Same five-line-width margin, using the new end point and the stored start point.
-                GenerateComponent[PdfNames.Rect] = new PdfCosArray(new double[]
+                AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[]
                                                                          {
                                                                              Math.Min(value.X, tx) - (5d * lw),
                                                                              Math.Min(value.Y, ty) - (5d * lw),
@@ -581,7 +581,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfTokenWriter.WriteText(formStream.InternalStream, "w\n");
             }
 
-            PdfCosArray lArray = GenerateComponent[PdfNames.L] as PdfCosArray;
+            PdfCosArray lArray = AnnotationDictionary[PdfNames.L] as PdfCosArray;
             if (lArray != null && lArray.Length == 4)
             {
                 // Line endpoints are stored in page space; subtracting the annotation rectangle's
@@ -614,7 +614,7 @@ namespace Mivoza.Pdf.Annotations
             PdfCosDictionary apDict = new PdfCosDictionary();
             apDict[PdfNames.N] = formStream;
 
-            GenerateComponent[PdfNames.AP] = apDict;
+            AnnotationDictionary[PdfNames.AP] = apDict;
             appearance = new PdfAnnotationAppearance(formStream);
         }
 

@@ -20,11 +20,11 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public PdfLinkAnnotation()
 		{
-			GenerateComponent[PdfNames.Subtype] = PdfNames.Link;
-			GenerateComponent[PdfNames.H] = PdfNames.I;
+			AnnotationDictionary[PdfNames.Subtype] = PdfNames.Link;
+			AnnotationDictionary[PdfNames.H] = PdfNames.I;
 			// A placeholder unit rectangle so the annotation has a valid /Rect before its bounds
 			// are assigned.
-			GenerateComponent[PdfNames.Rect] = new PdfCosArray(new double[]{0, 0, 1, 1});
+			AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[]{0, 0, 1, 1});
 
 			annotationType = PdfAnnotationType.Link;
 		}
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Annotations
 			: base(activeValues)
 		{
 			//initialize action
-			PdfCosDictionary dictionary = GenerateComponent[PdfNames.A] as PdfCosDictionary;
+			PdfCosDictionary dictionary = AnnotationDictionary[PdfNames.A] as PdfCosDictionary;
 
 			if (dictionary != null)
 			{
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Annotations
 			}
 
 			//initialize direct destination
-			PdfCosArray destinationArray = GenerateComponent[PdfNames.Dest] as PdfCosArray;
+			PdfCosArray destinationArray = AnnotationDictionary[PdfNames.Dest] as PdfCosArray;
 
 			if (destinationArray != null)
 			{
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Annotations
 			else
 			{
 				//try to get named destination
-				PdfCosString destinationString = GenerateComponent[PdfNames.Dest] as PdfCosString;
+				PdfCosString destinationString = AnnotationDictionary[PdfNames.Dest] as PdfCosString;
 
 				if (destinationString != null)
 				{
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 				else
 				{
-					PdfCosName destinationName = GenerateComponent[PdfNames.Dest] as PdfCosName;
+					PdfCosName destinationName = AnnotationDictionary[PdfNames.Dest] as PdfCosName;
 
 					if (destinationName != null)
 					{
@@ -106,14 +106,14 @@ namespace Mivoza.Pdf.Annotations
 						// Action and destination exclude each other. Setting one removes the other
 						// from both the dictionary and the cached field, so the object never
 						// carries both /A and /Dest.
-						GenerateComponent[PdfNames.A] = action.CosAction;
+						AnnotationDictionary[PdfNames.A] = action.CosAction;
 						//remove destination if one exists
-						GenerateComponent[PdfNames.Dest] = null;
+						AnnotationDictionary[PdfNames.Dest] = null;
 						destination = null;
 					}
 					else
 					{
-						GenerateComponent[PdfNames.A] = null;
+						AnnotationDictionary[PdfNames.A] = null;
 					}
 				}
 			}
@@ -139,14 +139,14 @@ namespace Mivoza.Pdf.Annotations
 					{
 						// This mirrors the Action setter. Assigning a destination clears any
 						// action.
-						GenerateComponent[PdfNames.Dest] = destination.DestinationArray;
+						AnnotationDictionary[PdfNames.Dest] = destination.DestinationArray;
 						//remove action if one exists
-						GenerateComponent[PdfNames.A] = null;
+						AnnotationDictionary[PdfNames.A] = null;
 						action = null;
 					}
 					else
 					{
-						GenerateComponent[PdfNames.Dest] = null;
+						AnnotationDictionary[PdfNames.Dest] = null;
 					}
 				}
 			}
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				PdfLinkAnnotationHighlightStyle style = PdfLinkAnnotationHighlightStyle.None;
 
-				string styleValue = GenerateComponent.GetStringValue("/H", "");
+				string styleValue = AnnotationDictionary.GetStringValue("/H", "");
 
 				switch(styleValue)
 				{
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Annotations
 				// Writes "/" plus the first letter of the enum member name, e.g. Invert becomes
 				// "/I" and Outline becomes "/O". The getter's switch depends on these letters, so
 				// renaming or adding members must keep their first letters distinct.
-				GenerateComponent[PdfNames.H] = new PdfCosName("/" + value.ToString().Substring(0, 1));
+				AnnotationDictionary[PdfNames.H] = new PdfCosName("/" + value.ToString().Substring(0, 1));
 			}
 		}
 
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				PdfColor color = null;
 
-				PdfCosArray arr = GenerateComponent[PdfNames.C] as PdfCosArray;
+				PdfCosArray arr = AnnotationDictionary[PdfNames.C] as PdfCosArray;
 
 				if (arr != null)
 				{
@@ -242,11 +242,11 @@ namespace Mivoza.Pdf.Annotations
 
 					double[] colorValues = value.Components;
 
-					GenerateComponent[PdfNames.C] = new PdfCosArray(colorValues);
+					AnnotationDictionary[PdfNames.C] = new PdfCosArray(colorValues);
 				}
 				else
 				{
-					GenerateComponent[PdfNames.C] = null;
+					AnnotationDictionary[PdfNames.C] = null;
 				}
 
 				// The appearance is rebuilt after every colour change, including when the colour
@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.Annotations
 				// Without a /BS dictionary, or without /W inside it, the width reads as 1.
 				double borderWidth = 1;
 
-				PdfCosDictionary borderStyleDictionary = GenerateComponent[PdfNames.BS] as PdfCosDictionary;
+				PdfCosDictionary borderStyleDictionary = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 
 				if (borderStyleDictionary != null)
 				{
@@ -285,12 +285,12 @@ namespace Mivoza.Pdf.Annotations
 				// link with no /BS writes nothing.
 				if(value != BorderWidth)
 				{
-					PdfCosDictionary dictionary = GenerateComponent[PdfNames.BS] as PdfCosDictionary;
+					PdfCosDictionary dictionary = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 
 					if (dictionary == null)
 					{
 						dictionary = new PdfCosDictionary();
-						GenerateComponent[PdfNames.BS] = dictionary;
+						AnnotationDictionary[PdfNames.BS] = dictionary;
 						// A new border style dictionary gets /S set to S (solid) along with the
 						// width.
 						dictionary[PdfNames.S] = PdfNames.S;
@@ -404,7 +404,7 @@ namespace Mivoza.Pdf.Annotations
 			PdfCosDictionary apearanceDictionary = new PdfCosDictionary();
 			apearanceDictionary[PdfNames.N] = apearanceStream;
 
-			GenerateComponent[PdfNames.AP] = apearanceDictionary;
+			AnnotationDictionary[PdfNames.AP] = apearanceDictionary;
 
 			appearance = new PdfAnnotationAppearance(apearanceStream);
 		}

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Annotations
         protected PdfMarkupAnnotation()
         {
             // A new markup annotation is stamped with the creation time.
-            GenerateComponent[PdfNames.CreationDate] = new PdfCosString(PdfStrings.FormatDate(System.DateTime.Now));
+            AnnotationDictionary[PdfNames.CreationDate] = new PdfCosString(PdfStrings.FormatDate(System.DateTime.Now));
             // The default subject is the runtime type name, for example "PdfCircleAnnotation" for
             // a circle.
             Subject = base.GetType().Name;
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // A missing /CA entry reads as 1.0, fully opaque, and stored values outside 0.0 to
                 // 1.0 are clamped on read.
-                double value = GenerateComponent.GetNumberValue("/CA", 1.0);
+                double value = AnnotationDictionary.GetNumberValue("/CA", 1.0);
 
                 // According to Pdf spec the CA value must lay in the range 0.0 to 1.0.
                 if (value > 1.0)
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Annotations
                         value = 0.0;
                     }
 
-                    GenerateComponent[PdfNames.CA] = new PdfCosNumber(value);
+                    AnnotationDictionary[PdfNames.CA] = new PdfCosNumber(value);
                     // The appearance stream is rebuilt because the stored opacity decides whether
                     // a graphics state is emitted.
                     CreateAppearanceStream(); 
@@ -90,14 +90,14 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 // A missing /T entry reads as an empty string.
-                return GenerateComponent.GetStringValue("/T", "");
+                return AnnotationDictionary.GetStringValue("/T", "");
             }
             set
             {
                 // Writing only on change leaves /T untouched when the same author is set again.
                 if (value != Author)
                 {
-                    GenerateComponent[PdfNames.T] = new PdfCosString(value); 
+                    AnnotationDictionary[PdfNames.T] = new PdfCosString(value); 
                 }
             }
         }
@@ -109,13 +109,13 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return GenerateComponent.GetStringValue("/Subj", "");
+                return AnnotationDictionary.GetStringValue("/Subj", "");
             }
             set
             {
                 if (value != Subject)
                 {
-                    GenerateComponent[PdfNames.Subj] = new PdfCosString(value); 
+                    AnnotationDictionary[PdfNames.Subj] = new PdfCosString(value); 
                 }
             }
         }
@@ -143,27 +143,27 @@ namespace Mivoza.Pdf.Annotations
                     {
                         // Clearing the target also removes /RT, so no reply type is left without a
                         // target.
-                        GenerateComponent[PdfNames.IRT] = null;
-                        GenerateComponent[PdfNames.RT] = null;
+                        AnnotationDictionary[PdfNames.IRT] = null;
+                        AnnotationDictionary[PdfNames.RT] = null;
                         return;
                     }
 
-                    GenerateComponent[PdfNames.IRT] = value.GenerateComponent;
+                    AnnotationDictionary[PdfNames.IRT] = value.AnnotationDictionary;
                     // A reply is hidden, so it does not draw its own appearance on the page.
                     this.Hidden = true;
 
                     // /R, a plain reply, is set only when no reply type exists, so an existing one
                     // is kept.
-                    if (GenerateComponent[PdfNames.RT] == null)
+                    if (AnnotationDictionary[PdfNames.RT] == null)
                     {
-                        GenerateComponent[PdfNames.RT] = PdfNames.R;
+                        AnnotationDictionary[PdfNames.RT] = PdfNames.R;
                     }
 
                     // A reply without its own rectangle takes the target's, so it has a valid
                     // /Rect.
-                    if (GenerateComponent[PdfNames.Rect] == null)
+                    if (AnnotationDictionary[PdfNames.Rect] == null)
                     {
-                        GenerateComponent[PdfNames.Rect] = this.variableCache.GenerateComponent[PdfNames.Rect];
+                        AnnotationDictionary[PdfNames.Rect] = this.variableCache.AnnotationDictionary[PdfNames.Rect];
                     }
                 }
             }

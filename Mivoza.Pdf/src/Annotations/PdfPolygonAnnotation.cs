@@ -12,9 +12,9 @@ namespace Mivoza.Pdf.Annotations {
         /// Initializes a new instance of the <see cref="PdfPolygonAnnotation"/> class.
         /// </summary>
         public PdfPolygonAnnotation() {
-            GenerateComponent[PdfNames.Subtype] = PdfNames.Polygon;
-            GenerateComponent[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-            GenerateComponent[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.Polygon;
+            AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
             // The type must be Polygon before CreateAppearanceStream runs, because only that type closes the
             // path.
             annotationType = PdfAnnotationType.Polygon;

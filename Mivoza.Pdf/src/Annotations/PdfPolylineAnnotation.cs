@@ -16,12 +16,12 @@ namespace Mivoza.Pdf.Annotations {
         /// Initializes a new instance of the <see cref="PdfPolylineAnnotation"/> class.
         /// </summary>
         public PdfPolylineAnnotation() {
-            GenerateComponent[PdfNames.Subtype] = PdfNames.PolyLine;
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.PolyLine;
             // The initial Rect is a 1 x 1 placeholder. It is kept until Points is set with at
             // least one vertex.
-            GenerateComponent[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
             // Red is the default line colour.
-            GenerateComponent[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
+            AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
             annotationType = PdfAnnotationType.Polyline;
             // Builds the first appearance at once, so a new annotation always carries an AP entry.
             CreateAppearanceStream();
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Annotations {
             get {
                 PdfPoint[] result = null;
 
-                PdfCosArray points = GenerateComponent[PdfNames.Vertices] as PdfCosArray;
+                PdfCosArray points = AnnotationDictionary[PdfNames.Vertices] as PdfCosArray;
                 if (points != null && points.Length > 0) {
                     // An odd count drops the final unpaired number.
                     result = new PdfPoint[points.Length / 2];
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Annotations {
 
                 if (value == null) {
                     // Clearing the vertices rebuilds the appearance, which then draws no path.
-                    GenerateComponent[PdfNames.Vertices] = null;
+                    AnnotationDictionary[PdfNames.Vertices] = null;
                 }
                 else {
                     // These bounds start as sentinels, so the first non-null point replaces all
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Annotations {
                     // The new array replaces the old vertices before any point is added. An array
                     // holding only nulls therefore leaves an empty Vertices entry and keeps the
                     // previous Rect.
-                    GenerateComponent[PdfNames.Vertices] = points;
+                    AnnotationDictionary[PdfNames.Vertices] = points;
 
                     for (int i = 0; i < value.Length; i++) {
                         if (value[i] != null) {
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Annotations {
                         // The 25-unit margin on every side keeps line width and joins inside the
                         // rectangle. Example: points spanning x 100..200 give a Rect x range of
                         // 75..225.
-                        GenerateComponent[PdfNames.Rect] = new PdfCosArray(new double[] { left - 25, bottom - 25, right + 25, top + 25 });
+                        AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { left - 25, bottom - 25, right + 25, top + 25 });
                     }
                 }
 
@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.Annotations {
             get {
                 PdfColor result = null;
 
-                PdfCosArray icArray = GenerateComponent[PdfNames.IC] as PdfCosArray;
+                PdfCosArray icArray = AnnotationDictionary[PdfNames.IC] as PdfCosArray;
                 if (icArray != null) {
                     double[] components = icArray.ToDoubleArray();
                     switch (components.Length) {
@@ -186,10 +186,10 @@ namespace Mivoza.Pdf.Annotations {
                         }
 
                         double[] components = value.Components;
-                        GenerateComponent[PdfNames.IC] = new PdfCosArray(components);
+                        AnnotationDictionary[PdfNames.IC] = new PdfCosArray(components);
                     }
                     else {
-                        GenerateComponent[PdfNames.IC] = null;
+                        AnnotationDictionary[PdfNames.IC] = null;
                     }
 
                     CreateAppearanceStream();
@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.Annotations {
             get {
                 PdfColor result = null;
 
-                PdfCosArray cArray = GenerateComponent[PdfNames.C] as PdfCosArray;
+                PdfCosArray cArray = AnnotationDictionary[PdfNames.C] as PdfCosArray;
                 if (cArray != null) {
                     double[] components = cArray.ToDoubleArray();
                     switch (components.Length) {
@@ -233,10 +233,10 @@ namespace Mivoza.Pdf.Annotations {
                     }
 
                     double[] components = value.Components;
-                    GenerateComponent[PdfNames.C] = new PdfCosArray(components);
+                    AnnotationDictionary[PdfNames.C] = new PdfCosArray(components);
                 }
                 else {
-                    GenerateComponent[PdfNames.C] = null;
+                    AnnotationDictionary[PdfNames.C] = null;
                 }
 
                 CreateAppearanceStream();
@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.Annotations {
             get {
                 double result = 1;
 
-                PdfCosDictionary bsDict = GenerateComponent[PdfNames.BS] as PdfCosDictionary;
+                PdfCosDictionary bsDict = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                 if (bsDict != null) {
                     // A missing /W inside an existing BS dictionary falls back to the same default
                     // of 1.
@@ -273,10 +273,10 @@ namespace Mivoza.Pdf.Annotations {
                 // A width of 1 on an annotation with no BS dictionary matches the default, so no
                 // dictionary is created.
                 if (value != LineWidth) {
-                    PdfCosDictionary bsDict = GenerateComponent[PdfNames.BS] as PdfCosDictionary;
+                    PdfCosDictionary bsDict = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                     if (bsDict == null) {
                         bsDict = new PdfCosDictionary();
-                        GenerateComponent[PdfNames.BS] = bsDict;
+                        AnnotationDictionary[PdfNames.BS] = bsDict;
 
                         // The border style is set only when this dictionary is first created. An
                         // existing dictionary keeps its own style.
@@ -387,7 +387,7 @@ namespace Mivoza.Pdf.Annotations {
                 PdfTokenWriter.WriteText(appearanceStream.InternalStream, "w\n");
             }
 
-            PdfCosArray points = GenerateComponent[PdfNames.Vertices] as PdfCosArray;
+            PdfCosArray points = AnnotationDictionary[PdfNames.Vertices] as PdfCosArray;
             // The vertices are stored relative to the page. Subtracting the rectangle's lower-left
             // corner moves them into the form's own space, which starts at 0,0. Example: a vertex
             // at 130,90 with Rect starting at 100,50 is drawn at 30,40.
@@ -436,7 +436,7 @@ namespace Mivoza.Pdf.Annotations {
 
             // Replaces any earlier appearance dictionary, so only the normal (N) appearance
             // remains.
-            GenerateComponent[PdfNames.AP] = nDict;
+            AnnotationDictionary[PdfNames.AP] = nDict;
 
             appearance = new PdfAnnotationAppearance(appearanceStream);
         }

@@ -18,11 +18,11 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public PdfRedactionAnnotation()
         {
-            GenerateComponent[PdfNames.Subtype] = PdfNames.Redact;
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.Redact;
 
-            GenerateComponent[PdfNames.Rect] = new PdfCosArray(new double[4] { 0, 0, 1, 1 });
-            GenerateComponent[PdfNames.C] = new PdfCosArray(new double[3] { 0, 0, 0 });
-            GenerateComponent[PdfNames.IC] = new PdfCosArray(new double[3] { 0, 0, 0 });
+            AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[4] { 0, 0, 1, 1 });
+            AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[3] { 0, 0, 0 });
+            AnnotationDictionary[PdfNames.IC] = new PdfCosArray(new double[3] { 0, 0, 0 });
 
             annotationType = PdfAnnotationType.Redaction;
 
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfRgbColor result = null;
 
-                PdfCosArray ic = GenerateComponent[PdfNames.IC] as PdfCosArray;
+                PdfCosArray ic = AnnotationDictionary[PdfNames.IC] as PdfCosArray;
                 if (ic != null)
                 {
                     double[] values = ic.ToDoubleArray();
@@ -97,13 +97,13 @@ namespace Mivoza.Pdf.Annotations
                     if (value != null)
                     {
                         double[] values = value.Components;
-                        GenerateComponent[PdfNames.IC] = new PdfCosArray(values);
+                        AnnotationDictionary[PdfNames.IC] = new PdfCosArray(values);
                     }
                     else
                     {
                         // Storing null for IC, read as no fill, leaves the overlay rectangle
                         // unfilled in SaveNode.
-                        GenerateComponent[PdfNames.IC] = null;
+                        AnnotationDictionary[PdfNames.IC] = null;
                     }
 
                     CreateAppearanceStream();
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfColor result = null;
 
-                PdfCosArray c = GenerateComponent[PdfNames.C] as PdfCosArray;
+                PdfCosArray c = AnnotationDictionary[PdfNames.C] as PdfCosArray;
                 if (c != null)
                 {
                     double[] values = c.ToDoubleArray();
@@ -161,11 +161,11 @@ namespace Mivoza.Pdf.Annotations
                     }
 
                     double[] values = value.Components;
-                    GenerateComponent[PdfNames.C] = new PdfCosArray(values);
+                    AnnotationDictionary[PdfNames.C] = new PdfCosArray(values);
                 }
                 else
                 {
-                    GenerateComponent[PdfNames.C] = null;
+                    AnnotationDictionary[PdfNames.C] = null;
                 }
 
                 // Unlike the other setters, this always rebuilds the appearance, even when the
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Annotations
                 // With no BS dictionary, or no W entry in it, the width is 1 point.
                 double result = 1;
 
-                PdfCosDictionary bs = GenerateComponent[PdfNames.BS] as PdfCosDictionary;
+                PdfCosDictionary bs = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                 if (bs != null)
                 {
                     result = bs.GetNumberValue("/W", 1);
@@ -207,11 +207,11 @@ namespace Mivoza.Pdf.Annotations
 
                 if (value != BorderWidth)
                 {
-                    PdfCosDictionary bs = GenerateComponent[PdfNames.BS] as PdfCosDictionary;
+                    PdfCosDictionary bs = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                     if (bs == null)
                     {
                         bs = new PdfCosDictionary();
-                        GenerateComponent[PdfNames.BS] = bs;
+                        AnnotationDictionary[PdfNames.BS] = bs;
                         // A new BS dictionary gets a style entry before the width so it is
                         // complete when first created.
                         bs[PdfNames.S] = PdfNames.S;
@@ -242,11 +242,11 @@ namespace Mivoza.Pdf.Annotations
                 {
                     // The overlay is stored as RO but the appearance streams are not rebuilt here,
                     // so R and D keep the old overlay until a later rebuild.
-                    GenerateComponent[PdfNames.RO] = overlayAppearance.ContentStreamContainer;
+                    AnnotationDictionary[PdfNames.RO] = overlayAppearance.ContentStreamContainer;
                 }
                 else
                 {
-                    GenerateComponent[PdfNames.RO] = null;
+                    AnnotationDictionary[PdfNames.RO] = null;
                 }
             }
         }
@@ -380,7 +380,7 @@ namespace Mivoza.Pdf.Annotations
             ap[PdfNames.R] = r;
             ap[PdfNames.D] = r;
 
-            GenerateComponent[PdfNames.AP] = ap;
+            AnnotationDictionary[PdfNames.AP] = ap;
             appearance = new PdfAnnotationAppearance(stream);
         }
 

@@ -20,14 +20,14 @@ namespace Mivoza.Pdf.Annotations
         {
             // A new annotation starts with empty content and settings, both linked into the
             // dictionary so later setters can write into them.
-            this.GenerateComponent[PdfNames.Subtype] = PdfNames.RichMedia;
+            this.AnnotationDictionary[PdfNames.Subtype] = PdfNames.RichMedia;
             this.annotationType = PdfAnnotationType.RichMedia;
 
             this.richMediaContent = new PdfRichMediaContent();
-            this.GenerateComponent[PdfNames.RichMediaContent] = this.richMediaContent.NavigateClient;
+            this.AnnotationDictionary[PdfNames.RichMediaContent] = this.richMediaContent.NavigateClient;
 
             this.mediaSettings = new PdfRichMediaSettings();
-            this.GenerateComponent[PdfNames.RichMediaSettings] = this.mediaSettings.NavigateClient;
+            this.AnnotationDictionary[PdfNames.RichMediaSettings] = this.mediaSettings.NavigateClient;
         }
 
         internal PdfRichMediaAnnotation(PdfCosDictionary activeValues)
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Annotations
         {
             annotationType = PdfAnnotationType.RichMedia;
 
-            PdfCosDictionary settings = this.GenerateComponent[PdfNames.RichMediaSettings] as PdfCosDictionary;
+            PdfCosDictionary settings = this.AnnotationDictionary[PdfNames.RichMediaSettings] as PdfCosDictionary;
             if (settings != null)
             {
                 this.mediaSettings = new PdfRichMediaSettings(settings);
@@ -46,18 +46,18 @@ namespace Mivoza.Pdf.Annotations
                 // Missing settings are created and stored so the activation setters always find a
                 // settings dictionary.
                 this.mediaSettings = new PdfRichMediaSettings();
-                this.GenerateComponent[PdfNames.RichMediaSettings] = this.mediaSettings.NavigateClient;
+                this.AnnotationDictionary[PdfNames.RichMediaSettings] = this.mediaSettings.NavigateClient;
             }
 
             // Content is left null when absent; FlashPayload creates it on demand, but FlashFile
             // does not.
-            PdfCosDictionary richMediaContent = this.GenerateComponent[PdfNames.RichMediaContent] as PdfCosDictionary;
+            PdfCosDictionary richMediaContent = this.AnnotationDictionary[PdfNames.RichMediaContent] as PdfCosDictionary;
             if (richMediaContent != null)
             {
                 this.richMediaContent = new PdfRichMediaContent(richMediaContent);
             }
 
-            PdfCosDictionary mk = this.GenerateComponent[PdfNames.MK] as PdfCosDictionary;
+            PdfCosDictionary mk = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 
             if (mk != null)
             {
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Annotations
                 this.mediaSettings = value;
 
                 // Setting null also removes the settings entry from the dictionary.
-                this.GenerateComponent[PdfNames.RichMediaSettings] = this.mediaSettings == null ? null : this.mediaSettings.NavigateClient;
+                this.AnnotationDictionary[PdfNames.RichMediaSettings] = this.mediaSettings == null ? null : this.mediaSettings.NavigateClient;
             }
         }
 
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Annotations
                 if (this.richMediaContent == null)
                 {
                     this.richMediaContent = new PdfRichMediaContent();
-                    this.GenerateComponent[PdfNames.RichMediaContent] = this.richMediaContent.NavigateClient;
+                    this.AnnotationDictionary[PdfNames.RichMediaContent] = this.richMediaContent.NavigateClient;
                 }
 
                 PdfRichMediaAsset asset = new PdfRichMediaAsset("FlashData", value);
@@ -224,7 +224,7 @@ namespace Mivoza.Pdf.Annotations
                 if (this.mediaSettings == null)
                 {
                     this.mediaSettings = new PdfRichMediaSettings();
-                    this.GenerateComponent[PdfNames.RichMediaSettings] = this.mediaSettings.NavigateClient;
+                    this.AnnotationDictionary[PdfNames.RichMediaSettings] = this.mediaSettings.NavigateClient;
                 }
 
                 this.mediaSettings.MediaActivation.ActivationCondition = value;
@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.Annotations
                 if (this.mediaSettings == null)
                 {
                     this.mediaSettings = new PdfRichMediaSettings();
-                    this.GenerateComponent[PdfNames.RichMediaSettings] = this.mediaSettings.NavigateClient;
+                    this.AnnotationDictionary[PdfNames.RichMediaSettings] = this.mediaSettings.NavigateClient;
                 }
 
                 this.mediaSettings.MediaDeactivation.DeactivationCondition = value;
@@ -279,19 +279,19 @@ namespace Mivoza.Pdf.Annotations
 
                     if (this.placeholder != null)
                     {
-                        PdfCosDictionary mk = this.GenerateComponent[PdfNames.MK] as PdfCosDictionary;
+                        PdfCosDictionary mk = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 
                         if (mk == null)
                         {
                             mk = new PdfCosDictionary();
-                            this.GenerateComponent[PdfNames.MK] = mk;
+                            this.AnnotationDictionary[PdfNames.MK] = mk;
                         }
 
                         mk[PdfNames.I] = this.placeholder.ContentStreamContainer;
                     }
                     else
                     {
-                        PdfCosDictionary mk = this.GenerateComponent[PdfNames.MK] as PdfCosDictionary;
+                        PdfCosDictionary mk = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 
                         if (mk != null)
                         {
@@ -300,7 +300,7 @@ namespace Mivoza.Pdf.Annotations
                             // The MK dictionary is dropped once removing the icon leaves it empty.
                             if (mk.Count == 0)
                             {
-                                this.GenerateComponent[PdfNames.MK] = null;
+                                this.AnnotationDictionary[PdfNames.MK] = null;
                             }
                         }
                     }

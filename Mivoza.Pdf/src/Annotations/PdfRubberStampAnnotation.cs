@@ -19,10 +19,10 @@ namespace Mivoza.Pdf.Annotations
 			base()
 		{
 			// A new stamp starts as a Draft stamp in a unit rectangle drawn in red (RGB 1, 0, 0).
-			GenerateComponent[PdfNames.Subtype] = PdfNames.Stamp;
-			GenerateComponent[PdfNames.Name] = PdfNames.Draft;
-			GenerateComponent[PdfNames.Rect] = new PdfCosArray(new double[] { 0.0, 0.0, 1.0, 1.0 });
-			GenerateComponent[PdfNames.C] = new PdfCosArray(new double[] { 1.0, 0.0, 0.0 });
+			AnnotationDictionary[PdfNames.Subtype] = PdfNames.Stamp;
+			AnnotationDictionary[PdfNames.Name] = PdfNames.Draft;
+			AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0.0, 0.0, 1.0, 1.0 });
+			AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1.0, 0.0, 0.0 });
 			annotationType = PdfAnnotationType.RubberStamp;
 		}
 
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Annotations
 
 			PdfCosDictionary dict = new PdfCosDictionary();
 			dict[PdfNames.N] = stamp;
-			GenerateComponent[PdfNames.AP] = dict;
+			AnnotationDictionary[PdfNames.AP] = dict;
 			appearance = new PdfAnnotationAppearance(stamp);
 		}
 
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				// The stored name keeps its leading slash, which is stripped here.
-				string name = GenerateComponent.GetStringValue("/Name", "/").Substring(1);
+				string name = AnnotationDictionary.GetStringValue("/Name", "/").Substring(1);
 				return PdfSyntaxHelper.UnescapeName(name);
 			}
 			set
@@ -166,12 +166,12 @@ namespace Mivoza.Pdf.Annotations
 					// after conversion, leaving the current appearance in place.
 					if (PdfRubberStampAnnotationName.Build(value))
 					{
-						GenerateComponent[PdfNames.Name] = PdfNames.GetMatchingName("/" + value);
+						AnnotationDictionary[PdfNames.Name] = PdfNames.GetMatchingName("/" + value);
 						CreateAppearanceStream();
 					}
 					else
 					{
-						GenerateComponent[PdfNames.Name] = PdfNames.GetMatchingName("/" + PdfSyntaxHelper.EscapeName(value));
+						AnnotationDictionary[PdfNames.Name] = PdfNames.GetMatchingName("/" + PdfSyntaxHelper.EscapeName(value));
 					}
 				}
 			}
@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfColor color = null;
-				PdfCosArray arr = GenerateComponent[PdfNames.C] as PdfCosArray;
+				PdfCosArray arr = AnnotationDictionary[PdfNames.C] as PdfCosArray;
 				if (arr != null)
 				{
 					double[] doubles = arr.ToDoubleArray();
@@ -240,13 +240,13 @@ namespace Mivoza.Pdf.Annotations
 						throw new System.ArgumentOutOfRangeException("Color", "Color must be Gray, RGB or CMYK.");
 					}
 					double[] doubles = value.Components;
-					GenerateComponent[PdfNames.C] = new PdfCosArray(doubles);
+					AnnotationDictionary[PdfNames.C] = new PdfCosArray(doubles);
 				}
 				else
 				{
 					// A null colour removes the entry and the redraw then produces a stamp with no
 					// border or text.
-					GenerateComponent[PdfNames.C] = null;
+					AnnotationDictionary[PdfNames.C] = null;
 				}
 
 				CreateAppearanceStream();

@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public PdfScreenAnnotation()
 		{
-			GenerateComponent[PdfNames.Subtype] = PdfNames.Screen;
+			AnnotationDictionary[PdfNames.Subtype] = PdfNames.Screen;
 			annotationType = PdfAnnotationType.Screen;
 
 			// The full chain of rendition objects is built up front so that the movie properties
@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Annotations
 			renditionAction.Rendition.MediaClip.DataSource.EmbeddedFilesEntry = new EmbeddedFilesWrapper();
 			renditionAction.Rendition.MediaClip.DataSource.EmbeddedFilesEntry.FileEntry = new EmbeddedFileStreamWrapper();
 
-			GenerateComponent[PdfNames.A] = renditionAction.CosAction;
+			AnnotationDictionary[PdfNames.A] = renditionAction.CosAction;
 		}
 
 
@@ -72,17 +72,17 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return GenerateComponent.GetStringValue("/T", "");
+				return AnnotationDictionary.GetStringValue("/T", "");
 			}
 			set
 			{
 				if (value != null)
 				{
-					GenerateComponent[PdfNames.T] = new PdfCosString(value);
+					AnnotationDictionary[PdfNames.T] = new PdfCosString(value);
 				}
 				else
 				{
-					GenerateComponent[PdfNames.T] = null;
+					AnnotationDictionary[PdfNames.T] = null;
 				}
 			}
 		}
@@ -169,17 +169,17 @@ namespace Mivoza.Pdf.Annotations
 					placeholder = value;
 					if (placeholder != null)
 					{
-						PdfCosDictionary mk = GenerateComponent[PdfNames.MK] as PdfCosDictionary;
+						PdfCosDictionary mk = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 						if (mk == null)
 						{
 							mk = new PdfCosDictionary();
-							GenerateComponent[PdfNames.MK] = mk;
+							AnnotationDictionary[PdfNames.MK] = mk;
 						}
 						mk[PdfNames.I] = placeholder.ContentStreamContainer;
 					}
 					else
 					{
-						PdfCosDictionary mk = GenerateComponent[PdfNames.MK] as PdfCosDictionary;
+						PdfCosDictionary mk = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 						if (mk != null)
 						{
 							mk[PdfNames.I] = null;
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Annotations
 							// written.
 							if (mk.Count == 0)
 							{
-								GenerateComponent[PdfNames.MK] = null;
+								AnnotationDictionary[PdfNames.MK] = null;
 							}
 						}
 					}

@@ -23,14 +23,14 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public PdfSoundAnnotation()
         {
-            GenerateComponent[PdfNames.Subtype] = PdfNames.Sound;
-            GenerateComponent[PdfNames.Name] = PdfNames.Note;
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.Sound;
+            AnnotationDictionary[PdfNames.Name] = PdfNames.Note;
             // Default rectangle is 20 by 20 units at the origin.
-            GenerateComponent[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 20, 20 });
+            AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 20, 20 });
             // Default colour is black, given as three RGB components of zero.
-            GenerateComponent[PdfNames.C] = new PdfCosArray(new double[] { 0, 0, 0 });
+            AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 0, 0, 0 });
             sound = new PdfCosStream();
-            GenerateComponent[PdfNames.Sound] = sound;
+            AnnotationDictionary[PdfNames.Sound] = sound;
             // Type is set after the stream is attached; both refer to the same object, so the
             // order does not matter.
             sound[PdfNames.Type] = PdfNames.Sound;
@@ -53,13 +53,13 @@ namespace Mivoza.Pdf.Annotations
             annotationType = PdfAnnotationType.Sound;
             // A loaded dictionary may lack /Sound or hold another object type there; either case
             // yields null here.
-            sound = GenerateComponent[PdfNames.Sound] as PdfCosStream;
+            sound = AnnotationDictionary[PdfNames.Sound] as PdfCosStream;
 
             // Guarantees a stream exists so the audio property accessors never see null.
             if (sound == null)
             {
                 sound = new PdfCosStream();
-                GenerateComponent[PdfNames.Sound] = sound;
+                AnnotationDictionary[PdfNames.Sound] = sound;
             }
 
             // Type is forced to /Sound even on loaded streams, overwriting whatever value was
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // Substring(1) drops the leading slash of the stored name, so "/Speaker" becomes
                 // "Speaker".
-                string iconName = GenerateComponent.GetStringValue("/Name", "/").Substring(1);
+                string iconName = AnnotationDictionary.GetStringValue("/Name", "/").Substring(1);
                 return PdfSyntaxHelper.UnescapeName(iconName);
             }
 
@@ -99,13 +99,13 @@ namespace Mivoza.Pdf.Annotations
                     // appearance is left as is.
                     if (PdfTextAnnotationName.Build(value))
                     {
-                        GenerateComponent[PdfNames.Name] = new PdfCosName("/" + value);
+                        AnnotationDictionary[PdfNames.Name] = new PdfCosName("/" + value);
                         CreateAppearanceStream();
                     }
                     else
                     {
                         string encodedName = PdfSyntaxHelper.EscapeName(value);
-                        GenerateComponent[PdfNames.Name] = new PdfCosName("/" + encodedName);
+                        AnnotationDictionary[PdfNames.Name] = new PdfCosName("/" + encodedName);
                     }
                 }
             }
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfColor color = null;
-                PdfCosArray colorArray = GenerateComponent[PdfNames.C] as PdfCosArray;
+                PdfCosArray colorArray = AnnotationDictionary[PdfNames.C] as PdfCosArray;
 
                 if (colorArray != null)
                 {
@@ -159,12 +159,12 @@ namespace Mivoza.Pdf.Annotations
                     }
 
                     double[] components = value.Components;
-                    GenerateComponent[PdfNames.C] = new PdfCosArray(components);
+                    AnnotationDictionary[PdfNames.C] = new PdfCosArray(components);
                 }
                 else
                 {
                     // Null removes the /C entry.
-                    GenerateComponent[PdfNames.C] = null;
+                    AnnotationDictionary[PdfNames.C] = null;
                 }
 
                 CreateAppearanceStream();
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfColor color = new PdfRgbColor((byte)0, (byte)0, (byte)0);
-                PdfCosArray colorArray = GenerateComponent["/XFPDF:OC"] as PdfCosArray;
+                PdfCosArray colorArray = AnnotationDictionary["/XFPDF:OC"] as PdfCosArray;
 
                 if (colorArray != null)
                 {
@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.Annotations
                 }
 
                 double[] components = value.Components;
-                GenerateComponent["/XFPDF:OC"] = new PdfCosArray(components);
+                AnnotationDictionary["/XFPDF:OC"] = new PdfCosArray(components);
                 CreateAppearanceStream();
             }
         }
@@ -245,7 +245,7 @@ namespace Mivoza.Pdf.Annotations
                     {
                         PdfCosDictionary appearanceDictionary = new PdfCosDictionary();
                         appearanceDictionary[PdfNames.N] = appearance.ContentStreamContainer;
-                        GenerateComponent[PdfNames.AP] = appearanceDictionary;
+                        AnnotationDictionary[PdfNames.AP] = appearanceDictionary;
                         // Marks the appearance as user-supplied.
                         isStandardAppearance = false;
                         PdfVisualRectangle visualRectangle = VisualRectangle;
@@ -260,13 +260,13 @@ namespace Mivoza.Pdf.Annotations
                             if (page != null)
                             {
                                 PdfStandardRectangle standardRectangle = PageGeometry.ToStandardRectangle(visualRectangle, page);
-                                GenerateComponent[PdfNames.Rect] = standardRectangle.SplitPage;
+                                AnnotationDictionary[PdfNames.Rect] = standardRectangle.SplitPage;
                             }
                         }
                     }
                     else
                     {
-                        GenerateComponent[PdfNames.AP] = null;
+                        AnnotationDictionary[PdfNames.AP] = null;
                     }
                 }
             }

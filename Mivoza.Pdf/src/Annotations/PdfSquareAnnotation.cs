@@ -19,11 +19,11 @@ namespace Mivoza.Pdf.Annotations
         public PdfSquareAnnotation()
             : base()
         {
-            GenerateComponent[PdfNames.Subtype] = PdfNames.Square;
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.Square;
             // Default rectangle is 1 by 1 unit at the origin.
-            GenerateComponent[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
             // Default border colour is red in RGB.
-            GenerateComponent[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
+            AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
             annotationType = PdfAnnotationType.Square;
             CreateAppearanceStream();
         }
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfColor color = null;
-                PdfCosArray colorArray = GenerateComponent[PdfNames.IC] as PdfCosArray;
+                PdfCosArray colorArray = AnnotationDictionary[PdfNames.IC] as PdfCosArray;
 
                 if (colorArray != null)
                 {
@@ -90,11 +90,11 @@ namespace Mivoza.Pdf.Annotations
                         }
 
                         double[] components = value.Components;
-                        GenerateComponent[PdfNames.IC] = new PdfCosArray(components);
+                        AnnotationDictionary[PdfNames.IC] = new PdfCosArray(components);
                     }
                     else
                     {
-                        GenerateComponent[PdfNames.IC] = null;
+                        AnnotationDictionary[PdfNames.IC] = null;
                     }
 
                     CreateAppearanceStream();
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfColor color = null;
-                PdfCosArray colorArray = GenerateComponent[PdfNames.C] as PdfCosArray;
+                PdfCosArray colorArray = AnnotationDictionary[PdfNames.C] as PdfCosArray;
 
                 if (colorArray != null)
                 {
@@ -146,11 +146,11 @@ namespace Mivoza.Pdf.Annotations
                     }
 
                     double[] components = value.Components;
-                    GenerateComponent[PdfNames.C] = new PdfCosArray(components);
+                    AnnotationDictionary[PdfNames.C] = new PdfCosArray(components);
                 }
                 else
                 {
-                    GenerateComponent[PdfNames.C] = null;
+                    AnnotationDictionary[PdfNames.C] = null;
                 }
 
                 CreateAppearanceStream();
@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // 1 is the default width when /BS or its /W entry is missing.
                 double borderWidth = 1;
-                PdfCosDictionary borderStyle = GenerateComponent[PdfNames.BS] as PdfCosDictionary;
+                PdfCosDictionary borderStyle = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 
                 if (borderStyle != null)
                 {
@@ -187,12 +187,12 @@ namespace Mivoza.Pdf.Annotations
 
                 if (value != BorderWidth)
                 {
-                    PdfCosDictionary borderStyle = GenerateComponent[PdfNames.BS] as PdfCosDictionary;
+                    PdfCosDictionary borderStyle = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 
                     if (borderStyle == null)
                     {
                         borderStyle = new PdfCosDictionary();
-                        GenerateComponent[PdfNames.BS] = borderStyle;
+                        AnnotationDictionary[PdfNames.BS] = borderStyle;
                         // Sets the style entry /S to the name /S.
                         borderStyle[PdfNames.S] = PdfNames.S;
                     }
@@ -307,7 +307,7 @@ namespace Mivoza.Pdf.Annotations
             appearanceStream[PdfNames.Filter] = PdfNames.FlateDecode;
             PdfCosDictionary appearanceDictionary = new PdfCosDictionary();
             appearanceDictionary[PdfNames.N] = appearanceStream;
-            GenerateComponent[PdfNames.AP] = appearanceDictionary;
+            AnnotationDictionary[PdfNames.AP] = appearanceDictionary;
             appearance = new PdfAnnotationAppearance(appearanceStream);
         }
 

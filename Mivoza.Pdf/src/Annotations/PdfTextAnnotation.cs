@@ -16,12 +16,12 @@ namespace Mivoza.Pdf.Annotations
 		{
 			// Dictionary entries are set before CreateAppearanceStream runs, because it reads the icon name
 			// and the C color to build the appearance.
-			this.GenerateComponent[PdfNames.Subtype] = (PdfCosObject)PdfNames.Text;
-			this.GenerateComponent[PdfNames.Name] = (PdfCosObject)PdfNames.Note;
+			this.AnnotationDictionary[PdfNames.Subtype] = (PdfCosObject)PdfNames.Text;
+			this.AnnotationDictionary[PdfNames.Name] = (PdfCosObject)PdfNames.Note;
 			// The 20 by 20 Rect matches the BBox that CreateAppearanceStream gives the appearance stream, so
 			// the icon is drawn at its natural size.
-			this.GenerateComponent[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 20, 20 });
-			this.GenerateComponent[PdfNames.C] = new PdfCosArray(new double[] { 1, 1, 1 });
+			this.AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 20, 20 });
+			this.AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 1, 1 });
             this.annotationType = PdfAnnotationType.Text;
 			// NoZoom and NoRotate keep the icon a fixed size and upright, whatever the viewer's
 			// zoom or page rotation.
@@ -295,7 +295,7 @@ namespace Mivoza.Pdf.Annotations
 			appearances[PdfNames.N] = (PdfCosObject)appearanceStream;
 			// The whole AP dictionary is replaced, so any other appearance entries such as /D or
 			// /R are dropped.
-			this.GenerateComponent[PdfNames.AP] = (PdfCosObject)appearances;
+			this.AnnotationDictionary[PdfNames.AP] = (PdfCosObject)appearances;
 			this.appearance = new PdfAnnotationAppearance(appearanceStream);
 		}
 
@@ -309,22 +309,22 @@ namespace Mivoza.Pdf.Annotations
 					if (value == PdfTextAnnotationState.NoState)
 					{
 						// NoState removes both keys, so the annotation carries no state at all.
-						this.GenerateComponent[PdfNames.State] = null;
-						this.GenerateComponent[PdfNames.StateModel] = null;
+						this.AnnotationDictionary[PdfNames.State] = null;
+						this.AnnotationDictionary[PdfNames.StateModel] = null;
 					}
 					else
 					{
-						this.GenerateComponent[PdfNames.State] = new PdfCosString(value.ToString());
+						this.AnnotationDictionary[PdfNames.State] = new PdfCosString(value.ToString());
 
 						// Marked and Unmarked belong to the "Marked" state model. Every other
 						// state is written under the "Review" model.
 						if (value == PdfTextAnnotationState.Marked || value == PdfTextAnnotationState.Unmarked)
 						{
-							this.GenerateComponent[PdfNames.StateModel] = new PdfCosString("Marked");
+							this.AnnotationDictionary[PdfNames.StateModel] = new PdfCosString("Marked");
 						}
 						else
 						{
-							this.GenerateComponent[PdfNames.StateModel] = new PdfCosString("Review");
+							this.AnnotationDictionary[PdfNames.StateModel] = new PdfCosString("Review");
 						}
 					}
 				}
@@ -335,7 +335,7 @@ namespace Mivoza.Pdf.Annotations
 				// The state model alone gives a default: Review becomes None and Marked becomes
 				// Unmarked. A recognized /State value then overrides it. An unrecognized /State
 				// keeps the model's default.
-				string stateValue = this.GenerateComponent.GetStringValue("/StateModel", "");
+				string stateValue = this.AnnotationDictionary.GetStringValue("/StateModel", "");
 
 				if (stateValue == "Review")
 				{
@@ -346,7 +346,7 @@ namespace Mivoza.Pdf.Annotations
 					state = PdfTextAnnotationState.Unmarked;
 				}
 
-				stateValue = this.GenerateComponent.GetStringValue("/State", "");
+				stateValue = this.AnnotationDictionary.GetStringValue("/State", "");
 
 				if (stateValue == "NoState")
 				{
@@ -404,13 +404,13 @@ namespace Mivoza.Pdf.Annotations
 					{
 						// The name is stored with a leading slash, and the getter removes it
 						// again.
-						this.GenerateComponent[PdfNames.Name] = new PdfCosName("/" + value);
+						this.AnnotationDictionary[PdfNames.Name] = new PdfCosName("/" + value);
 
 						this.CreateAppearanceStream();
 					}
 					else
 					{
-						this.GenerateComponent[PdfNames.Name] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(value));
+						this.AnnotationDictionary[PdfNames.Name] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(value));
 					}
 				}
 			}
@@ -418,7 +418,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// When /Name is absent, the default "/" is used, so Substring(1) gives an empty
 				// string rather than throwing.
-				string iconName = this.GenerateComponent.GetStringValue("/Name", "/").Substring(1);
+				string iconName = this.AnnotationDictionary.GetStringValue("/Name", "/").Substring(1);
 				return PdfSyntaxHelper.UnescapeName(iconName);
 			}
 		}
@@ -428,7 +428,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfColor color = null;
-				PdfCosArray stack = this.GenerateComponent[PdfNames.C] as PdfCosArray;
+				PdfCosArray stack = this.AnnotationDictionary[PdfNames.C] as PdfCosArray;
 
 				if (stack != null)
 				{
@@ -467,12 +467,12 @@ namespace Mivoza.Pdf.Annotations
 					}
 
 					double[] components = value.Components;
-					this.GenerateComponent[PdfNames.C] = new PdfCosArray(components);
+					this.AnnotationDictionary[PdfNames.C] = new PdfCosArray(components);
 				}
 				else
 				{
 					// Null removes C, so the next redraw writes no interior color.
-					this.GenerateComponent[PdfNames.C] = null;
+					this.AnnotationDictionary[PdfNames.C] = null;
 				}
 
 				// The redraw runs in both branches, so the appearance always follows the new
@@ -489,7 +489,7 @@ namespace Mivoza.Pdf.Annotations
 				// The outline color is stored under a library-specific key rather than a standard
 				// annotation key. When the key is absent or has an unsupported length, the color
 				// defaults to black.
-				PdfCosArray stack = this.GenerateComponent["/XFPDF:OC"] as PdfCosArray;
+				PdfCosArray stack = this.AnnotationDictionary["/XFPDF:OC"] as PdfCosArray;
 
 				if (stack != null)
 				{
@@ -527,7 +527,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 
 				double[] components = value.Components;
-				this.GenerateComponent["/XFPDF:OC"] = new PdfCosArray(components);
+				this.AnnotationDictionary["/XFPDF:OC"] = new PdfCosArray(components);
 
 				this.CreateAppearanceStream();
 			}
@@ -538,11 +538,11 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				// When /Open is absent, it reads as false.
-				return this.GenerateComponent.GetBoolValue("/Open", false);
+				return this.AnnotationDictionary.GetBoolValue("/Open", false);
 			}
 			set
 			{
-				this.GenerateComponent[PdfNames.Open] = new PdfCosBoolean(value);
+				this.AnnotationDictionary[PdfNames.Open] = new PdfCosBoolean(value);
 			}
 		}
 
@@ -563,7 +563,7 @@ namespace Mivoza.Pdf.Annotations
 					{
 						PdfCosDictionary normal = new PdfCosDictionary();
 						normal[PdfNames.N] = (PdfCosObject)this.appearance.ContentStreamContainer;
-						this.GenerateComponent[PdfNames.AP] = (PdfCosObject)normal;
+						this.AnnotationDictionary[PdfNames.AP] = (PdfCosObject)normal;
 
 						// The appearance is flagged as non-standard, and the rectangle is resized
 						// to the appearance's own width and height.
@@ -582,7 +582,7 @@ namespace Mivoza.Pdf.Annotations
 							{
 								PdfStandardRectangle pageRect = PageGeometry.ToStandardRectangle(rect, page);
 
-								this.GenerateComponent[PdfNames.Rect] = pageRect.SplitPage;
+								this.AnnotationDictionary[PdfNames.Rect] = pageRect.SplitPage;
 							}
 						}
 					}
@@ -590,7 +590,7 @@ namespace Mivoza.Pdf.Annotations
 					{
 						// Null removes AP entirely, so the annotation has no normal appearance
 						// until CreateAppearanceStream runs again.
-						this.GenerateComponent[PdfNames.AP] = null;
+						this.AnnotationDictionary[PdfNames.AP] = null;
 					}
 				}
 			}

@@ -18,12 +18,12 @@ namespace Mivoza.Pdf.Annotations
 		{
 			// The default subtype is Highlight, so a new annotation reads back as
 			// TextMarkupType.Highlight until the type is changed.
-			GenerateComponent[PdfNames.Subtype] = PdfNames.Highlight;
+			AnnotationDictionary[PdfNames.Subtype] = PdfNames.Highlight;
 			// A unit rectangle gives the appearance a nonzero size before the caller sets real
 			// bounds.
-			GenerateComponent[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+			AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
 			// The default color is RGB yellow, stored as components from 0 to 1.
-			GenerateComponent[PdfNames.C] = new PdfCosArray(new double[] { 1, 1, 0 });
+			AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 1, 0 });
 			annotationType = PdfAnnotationType.TextMarkup;
 			// The appearance is built last because it reads the subtype, rectangle and color set
 			// just above.
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// Any missing or unrecognized subtype falls back to Highlight.
 				PdfTextMarkupAnnotationType type = PdfTextMarkupAnnotationType.Highlight;
-				string subType = GenerateComponent.GetStringValue("/Subtype", "");
+				string subType = AnnotationDictionary.GetStringValue("/Subtype", "");
 
 				if (subType == "/Highlight")
 				{
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Annotations
 				{
 					// The enum member name becomes the PDF name, so enum names must stay spelled
 					// exactly as the subtypes, for example "/StrikeOut".
-					GenerateComponent[PdfNames.Subtype] = new PdfCosName("/" + value.ToString());
+					AnnotationDictionary[PdfNames.Subtype] = new PdfCosName("/" + value.ToString());
 					CreateAppearanceStream();
 				}
 			}
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Annotations
 				// The quad points cover the whole rectangle in the order upper-left, upper-right,
 				// lower-left, lower-right. For example, a rectangle from (10,20) to (110,40) gives
 				// 10 40 110 40 10 20 110 20.
-				GenerateComponent[PdfNames.QuadPoints] = new PdfCosArray(new double[] { value.LLX, value.URY, value.URX, value.URY, value.LLX, value.LLY, value.URX, value.LLY });
+				AnnotationDictionary[PdfNames.QuadPoints] = new PdfCosArray(new double[] { value.LLX, value.URY, value.URX, value.URY, value.LLX, value.LLY, value.URX, value.LLY });
 				// The rectangle changes the size of the drawing, so the appearance must be
 				// regenerated.
 				CreateAppearanceStream();
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfColor color = null;
-				PdfCosArray colorArray = GenerateComponent[PdfNames.C] as PdfCosArray;
+				PdfCosArray colorArray = AnnotationDictionary[PdfNames.C] as PdfCosArray;
 
 				if (colorArray != null)
 				{
@@ -143,13 +143,13 @@ namespace Mivoza.Pdf.Annotations
 
 					double[] values = value.Components;
 
-					GenerateComponent[PdfNames.C] = new PdfCosArray(values);
+					AnnotationDictionary[PdfNames.C] = new PdfCosArray(values);
 				}
 				else
 				{
 					// Setting null removes the color, and the regenerated appearance then contains
 					// no drawing commands.
-					GenerateComponent[PdfNames.C] = null;
+					AnnotationDictionary[PdfNames.C] = null;
 				}
 
 				CreateAppearanceStream();
@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.Annotations
 			PdfCosDictionary picturenL = new PdfCosDictionary();
 			picturenL[PdfNames.N] = pictureStream;
 
-			GenerateComponent[PdfNames.AP] = picturenL;
+			AnnotationDictionary[PdfNames.AP] = picturenL;
 
 			// The normal appearance replaces any earlier AP entry each time the appearance is
 			// rebuilt.

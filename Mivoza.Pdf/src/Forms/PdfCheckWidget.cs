@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			exportValue = "Yes";
 
-			PdfCosDictionary appearanceDictionary = GenerateComponent[PdfNames.AP] as PdfCosDictionary;
+			PdfCosDictionary appearanceDictionary = AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
 			if (appearanceDictionary != null)
 			{
 				PdfCosDictionary normalDictionary = appearanceDictionary[PdfNames.N] as PdfCosDictionary;
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Forms
 							// leading slash is dropped before the name is converted back to text.
 							exportValue = PdfSyntaxHelper.UnescapeName(key.Substring(1));
 
-							PdfCosDictionary fieldDictionary = GenerateComponent[PdfNames.Parent] as PdfCosDictionary;
+							PdfCosDictionary fieldDictionary = AnnotationDictionary[PdfNames.Parent] as PdfCosDictionary;
 							if (fieldDictionary != null)
 							{
 								// When the parent field has an /Opt array, the state name is an
@@ -121,19 +121,19 @@ namespace Mivoza.Pdf.Forms
 			get
 			{
 				// The appearance state (/AS) of this widget. It is treated as /Off when absent.
-				return GenerateComponent.GetStringValue("/AS", "/Off");
+				return AnnotationDictionary.GetStringValue("/AS", "/Off");
 			}
 			set
 			{
 				if (value != RebuildBookmark)
 				{
-					GenerateComponent[PdfNames.AS] = new PdfCosName(value);
+					AnnotationDictionary[PdfNames.AS] = new PdfCosName(value);
 
 					// /V is rewritten only when this dictionary already has one, so a widget that
 					// has no value of its own does not get one.
-					if (GenerateComponent.GetStringValue("/V", "") != "")
+					if (AnnotationDictionary.GetStringValue("/V", "") != "")
 					{
-						GenerateComponent[PdfNames.V] = new PdfCosName(value);
+						AnnotationDictionary[PdfNames.V] = new PdfCosName(value);
 					}
 				}
 			}
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Forms
 			{
 				PdfCheckStyle checkStyle = PdfCheckStyle.Unknown;
 
-				PdfCosDictionary appearanceCharacteristicsDictionary = GenerateComponent[PdfNames.MK] as PdfCosDictionary;
+				PdfCosDictionary appearanceCharacteristicsDictionary = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 				if (appearanceCharacteristicsDictionary != null)
 				{
 					string value = appearanceCharacteristicsDictionary.GetStringValue("/CA", "");
@@ -187,11 +187,11 @@ namespace Mivoza.Pdf.Forms
 				// Unknown removes /CA, and it drops /MK as well when that leaves /MK empty.
 				if (value != PdfCheckStyle.Unknown)
 				{
-					PdfCosDictionary appearanceCharacteristicsDictionary = GenerateComponent[PdfNames.MK] as PdfCosDictionary;
+					PdfCosDictionary appearanceCharacteristicsDictionary = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 					if (appearanceCharacteristicsDictionary == null)
 					{
 						appearanceCharacteristicsDictionary = new PdfCosDictionary();
-						GenerateComponent[PdfNames.MK] = appearanceCharacteristicsDictionary;
+						AnnotationDictionary[PdfNames.MK] = appearanceCharacteristicsDictionary;
 					}
 
 					// The default code is used when the style is not matched by the branches
@@ -227,13 +227,13 @@ namespace Mivoza.Pdf.Forms
 				}
 				else
 				{
-					PdfCosDictionary appearanceCharacteristicsDictionary = GenerateComponent[PdfNames.MK] as PdfCosDictionary;
+					PdfCosDictionary appearanceCharacteristicsDictionary = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 					if (appearanceCharacteristicsDictionary != null)
 					{
 						appearanceCharacteristicsDictionary[PdfNames.CA] = null;
 						if (appearanceCharacteristicsDictionary.Count == 0)
 						{
-							GenerateComponent[PdfNames.MK] = null;
+							AnnotationDictionary[PdfNames.MK] = null;
 						}
 					}
 				}
@@ -266,7 +266,7 @@ namespace Mivoza.Pdf.Forms
 					string selectedOption = "/" + PdfSyntaxHelper.EscapeName(exportValue);
 					exportValue = value;
 
-					PdfCosDictionary appearanceDictionary = GenerateComponent[PdfNames.AP] as PdfCosDictionary;
+					PdfCosDictionary appearanceDictionary = AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
 					if (appearanceDictionary != null)
 					{
 						PdfCosDictionary normalDictionary = appearanceDictionary[PdfNames.N] as PdfCosDictionary;
@@ -477,11 +477,11 @@ namespace Mivoza.Pdf.Forms
 			// once it is empty.
 			if (appearanceGenerator != null)
 			{
-				PdfCosDictionary appearanceDictionary = GenerateComponent[PdfNames.AP] as PdfCosDictionary;
+				PdfCosDictionary appearanceDictionary = AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
 				if (appearanceDictionary == null)
 				{
 					appearanceDictionary = new PdfCosDictionary();
-					GenerateComponent[PdfNames.AP] = appearanceDictionary;
+					AnnotationDictionary[PdfNames.AP] = appearanceDictionary;
 				}
 
 				PdfCosDictionary appearanceStatesDictionary = appearanceDictionary[key] as PdfCosDictionary;
@@ -495,7 +495,7 @@ namespace Mivoza.Pdf.Forms
 			}
 			else
 			{
-				PdfCosDictionary appearanceDictionary = GenerateComponent[PdfNames.AP] as PdfCosDictionary;
+				PdfCosDictionary appearanceDictionary = AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
 				if (appearanceDictionary != null)
 				{
 					PdfCosDictionary appearanceStatesDictionary = appearanceDictionary[key] as PdfCosDictionary;
@@ -516,7 +516,7 @@ namespace Mivoza.Pdf.Forms
 		/// </summary>
 		internal override void LoadAppearance()
 		{
-			PdfCosDictionary appearanceDictionary = GenerateComponent[PdfNames.AP] as PdfCosDictionary;
+			PdfCosDictionary appearanceDictionary = AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
 			if (appearanceDictionary != null)
 			{
 				PdfCosDictionary normalDictionary = appearanceDictionary[PdfNames.N] as PdfCosDictionary;

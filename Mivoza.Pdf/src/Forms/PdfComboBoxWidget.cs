@@ -65,12 +65,12 @@ namespace Mivoza.Pdf.Forms
             // value never appears in the appearance.
             if (Font != null && TogglePage.SelectedIndex != -1)
             {
-                PdfCosDictionary dr = GenerateComponent[PdfNames.DR] as PdfCosDictionary;
+                PdfCosDictionary dr = AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
 
                 if (dr == null)
                 {
                     dr = new PdfCosDictionary();
-                    GenerateComponent[PdfNames.DR] = dr;
+                    AnnotationDictionary[PdfNames.DR] = dr;
                 }
 
                 // This replaces the whole Font subdictionary of DR with a dictionary that holds
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Forms
                 fontRes[Font.ResourceName] = Font.FontDictionary;
 
                 string daString = OrderQueue(Font, TextColor);
-                GenerateComponent[PdfNames.DA] = new PdfCosString(daString);
+                AnnotationDictionary[PdfNames.DA] = new PdfCosString(daString);
 
                 PdfCosDictionary resources = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
 

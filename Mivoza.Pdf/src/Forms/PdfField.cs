@@ -401,7 +401,7 @@ namespace Mivoza.Pdf.Forms
                 PdfCosDictionary newField = Mivoza.Pdf.Pcl.FormFieldHelper.SeparateWidget(activeValues);
                 if (newField != null)
                 {
-                    nameCollection[0].GenerateComponent = newField;
+                    nameCollection[0].AnnotationDictionary = newField;
                     if (fieldIndex != -1)
                     {
                         PdfCosArray annotations = nameCollection[0].Page.ContentStreamContainer[PdfNames.Annots] as PdfCosArray;

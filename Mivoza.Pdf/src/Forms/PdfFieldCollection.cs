@@ -247,7 +247,7 @@ namespace Mivoza.Pdf.Forms
                 {
                     // Widgets are matched by reference to the same dictionary object, not by equal
                     // content.
-                    if (widgets[i].GenerateComponent == widgetData)
+                    if (widgets[i].AnnotationDictionary == widgetData)
                     {
                         return widgets[i];
                     }

@@ -25,11 +25,11 @@ namespace Mivoza.Pdf.Forms
         {
             // A new widget starts with a border-style dictionary of width 1, which is the same
             // value BorderWidth reports when BS is missing.
-            GenerateComponent[PdfNames.Subtype] = PdfNames.Widget;
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.Widget;
             PdfCosDictionary bsDictionary=new PdfCosDictionary();
             bsDictionary[PdfNames.S] = PdfNames.S;
             bsDictionary[PdfNames.W] = new PdfCosNumber(1);
-            GenerateComponent[PdfNames.BS] = bsDictionary;
+            AnnotationDictionary[PdfNames.BS] = bsDictionary;
 
             annotationType = PdfAnnotationType.Widget;
         }
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Forms
             get
             {
                 PdfColor value = null;
-                PdfCosDictionary mkDictionary = GenerateComponent[PdfNames.MK] as PdfCosDictionary;
+                PdfCosDictionary mkDictionary = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 
                 if (mkDictionary != null)
                 {
@@ -125,11 +125,11 @@ namespace Mivoza.Pdf.Forms
                         value.ColorSpace.Type != PdfColorSpaceType.Cmyk)
                         throw new ArgumentOutOfRangeException("BorderColor", "BorderColor must be Gray, RGB or CMYK.");
 
-                    PdfCosDictionary mkDictionary = GenerateComponent[PdfNames.MK] as PdfCosDictionary;
+                    PdfCosDictionary mkDictionary = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                     if (mkDictionary == null)
                     {
                         mkDictionary = new PdfCosDictionary();
-                        GenerateComponent[PdfNames.MK] = mkDictionary;
+                        AnnotationDictionary[PdfNames.MK] = mkDictionary;
                     }
 
                     double[] values = value.Components;
@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Forms
                 }
                 else
                 {
-                    PdfCosDictionary mkDictionary = GenerateComponent[PdfNames.MK] as PdfCosDictionary;
+                    PdfCosDictionary mkDictionary = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                     if (mkDictionary != null)
                     {
                         // Clearing the colour removes the BC entry, and MK is dropped altogether
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Forms
                         mkDictionary[PdfNames.BC] = null;
 
                         if (mkDictionary.Count == 0)
-                            GenerateComponent[PdfNames.MK] = null;
+                            AnnotationDictionary[PdfNames.MK] = null;
                     }
                 }
 
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Forms
             {
                 // A missing BS dictionary or W entry reads as width 1.
                 double value = 1;
-                PdfCosDictionary bsDictionary = GenerateComponent[PdfNames.BS] as PdfCosDictionary;
+                PdfCosDictionary bsDictionary = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                 if (bsDictionary != null)
                 {
                     value = bsDictionary.GetNumberValue("/W", 1);
@@ -181,12 +181,12 @@ namespace Mivoza.Pdf.Forms
                 // An unchanged width writes nothing and does not call CreateAppearanceStream.
                 if (value != BorderWidth)
                 {
-                    PdfCosDictionary bsDictionary = GenerateComponent[PdfNames.BS] as PdfCosDictionary;
+                    PdfCosDictionary bsDictionary = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 
                     if (bsDictionary == null)
                     {
                         bsDictionary = new PdfCosDictionary();
-                        GenerateComponent[PdfNames.BS] = bsDictionary;
+                        AnnotationDictionary[PdfNames.BS] = bsDictionary;
                         // A newly created BS dictionary also gets its S entry, matching the
                         // constructor's default.
                         bsDictionary[PdfNames.S] = PdfNames.S;
@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Forms
             get
             {
                 PdfColor value = null;
-                PdfCosDictionary mkDictionary = GenerateComponent[PdfNames.MK] as PdfCosDictionary;
+                PdfCosDictionary mkDictionary = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 
                 if (mkDictionary != null)
                 {
@@ -238,11 +238,11 @@ namespace Mivoza.Pdf.Forms
                         value.ColorSpace.Type != PdfColorSpaceType.Cmyk)
                         throw new ArgumentOutOfRangeException("BackgroundColor", "BackgroundColor must be Gray, RGB or CMYK.");
 
-                    PdfCosDictionary mkDictionary = GenerateComponent[PdfNames.MK] as PdfCosDictionary;
+                    PdfCosDictionary mkDictionary = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                     if (mkDictionary == null)
                     {
                         mkDictionary = new PdfCosDictionary();
-                        GenerateComponent[PdfNames.MK] = mkDictionary;
+                        AnnotationDictionary[PdfNames.MK] = mkDictionary;
                     }
 
                     double[] values = value.Components;
@@ -251,14 +251,14 @@ namespace Mivoza.Pdf.Forms
                 }
                 else
                 {
-                    PdfCosDictionary mkDictionary = GenerateComponent[PdfNames.MK] as PdfCosDictionary;
+                    PdfCosDictionary mkDictionary = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                     if (mkDictionary != null)
                     {
                         // Removes BG, and drops MK once it is empty.
                         mkDictionary[PdfNames.BG] = null;
 
                         if (mkDictionary.Count == 0)
-                            GenerateComponent[PdfNames.MK] = null;
+                            AnnotationDictionary[PdfNames.MK] = null;
                     }
                 }
 
@@ -275,7 +275,7 @@ namespace Mivoza.Pdf.Forms
             {
                 PdfColor value = null;
                 // An empty appearance string gives a null colour.
-                string daString = FormFieldHelper.GetDefaultAppearance(GenerateComponent);
+                string daString = FormFieldHelper.GetDefaultAppearance(AnnotationDictionary);
 
                 if (daString != "")
                 {
@@ -381,7 +381,7 @@ namespace Mivoza.Pdf.Forms
             get
             {
                 int value = 0;
-                PdfCosDictionary mkDictionary = GenerateComponent[PdfNames.MK] as PdfCosDictionary;
+                PdfCosDictionary mkDictionary = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                 if (mkDictionary != null)
                 {
                     // A missing MK or R entry reads as 0.
@@ -405,12 +405,12 @@ namespace Mivoza.Pdf.Forms
                             // Setting the current rotation again writes nothing.
                             if (value != Rotation)
                             {
-                                PdfCosDictionary mkDictionary = GenerateComponent[PdfNames.MK] as PdfCosDictionary;
+                                PdfCosDictionary mkDictionary = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 
                                 if (mkDictionary == null)
                                 {
                                     mkDictionary = new PdfCosDictionary();
-                                    GenerateComponent[PdfNames.MK] = mkDictionary;
+                                    AnnotationDictionary[PdfNames.MK] = mkDictionary;
                                 }
 
                                 mkDictionary[PdfNames.R] = new PdfCosNumber(value);
@@ -489,7 +489,7 @@ namespace Mivoza.Pdf.Forms
             {
                 // The enum value is written directly as the whole F entry, replacing any other
                 // annotation flags stored there.
-                GenerateComponent[PdfNames.F] = new PdfCosNumber((int)value);
+                AnnotationDictionary[PdfNames.F] = new PdfCosNumber((int)value);
             }
         }
 
@@ -588,7 +588,7 @@ namespace Mivoza.Pdf.Forms
 
             string fontName = "";
             double fontSize = 0;
-            string daString = FormFieldHelper.GetDefaultAppearance(GenerateComponent);
+            string daString = FormFieldHelper.GetDefaultAppearance(AnnotationDictionary);
             if (daString != "")
             {
                 // Only spaces separate tokens here. There is no break in the loop, so when several
@@ -611,7 +611,7 @@ namespace Mivoza.Pdf.Forms
             {
                 // The font is looked up by its resource name in the default resources. If it is
                 // not found, the font field keeps its previous value.
-                PdfCosDictionary drDictionary = FormFieldHelper.FindFontDictionary(GenerateComponent, fontName);
+                PdfCosDictionary drDictionary = FormFieldHelper.FindFontDictionary(AnnotationDictionary, fontName);
                 if (drDictionary != null)
                 {
                     font = PdfFont.CreateFromDictionary(drDictionary);
@@ -627,7 +627,7 @@ namespace Mivoza.Pdf.Forms
 
             // Focus and blur actions are loaded from the additional-actions dictionary only when
             // that dictionary is present.
-            PdfCosDictionary additionalAction = GenerateComponent[PdfNames.AA] as PdfCosDictionary;
+            PdfCosDictionary additionalAction = AnnotationDictionary[PdfNames.AA] as PdfCosDictionary;
             if (additionalAction != null)
             {
                 InitAdditionalAction(additionalAction, "/Fo", ref focus);
@@ -669,15 +669,15 @@ namespace Mivoza.Pdf.Forms
             // DA is always replaced, even with an empty string when both font and colour are null.
             string daString = OrderQueue(font, color);
 
-            GenerateComponent[PdfNames.DA] = new PdfCosString(daString);
+            AnnotationDictionary[PdfNames.DA] = new PdfCosString(daString);
 
             if (font != null)
             {
-                PdfCosDictionary drDictionary = GenerateComponent[PdfNames.DR] as PdfCosDictionary;
+                PdfCosDictionary drDictionary = AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
                 if (drDictionary == null)
                 {
                     drDictionary = new PdfCosDictionary();
-                    GenerateComponent[PdfNames.DR] = drDictionary;
+                    AnnotationDictionary[PdfNames.DR] = drDictionary;
                 }
 
                 // The DR Font entry is replaced by a dictionary holding only this font, so any

@@ -91,10 +91,10 @@ namespace Mivoza.Pdf.Forms
                 // again.
                 PdfCosArray cosOptions = activeValues.OpenDialog[PdfNames.Kids] as PdfCosArray;
 
-                if (cosOptions != null && cosOptions.IndexOf(newItem.GenerateComponent) == -1)
+                if (cosOptions != null && cosOptions.IndexOf(newItem.AnnotationDictionary) == -1)
                 {
-                    cosOptions.Add(newItem.GenerateComponent);
-                    newItem.GenerateComponent[PdfNames.Parent] = activeValues.OpenDialog;
+                    cosOptions.Add(newItem.AnnotationDictionary);
+                    newItem.AnnotationDictionary[PdfNames.Parent] = activeValues.OpenDialog;
                 }
             }
 
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Forms
             {
                 // When the widget dictionary is the field dictionary itself (a merged
                 // field/widget), there is no Kids entry to maintain.
-                if (newItem.GenerateComponent != activeValues.OpenDialog) // for loaded forms, this is the only widget field contained in field entity.
+                if (newItem.AnnotationDictionary != activeValues.OpenDialog) // for loaded forms, this is the only widget field contained in field entity.
                 {
                     // PublishNode is called before Kids is read, and the result is used without a
                     // null check. The code depends on this call leaving a Kids array in place.
@@ -112,10 +112,10 @@ namespace Mivoza.Pdf.Forms
 
                     PdfCosArray cosOptions = activeValues.OpenDialog[PdfNames.Kids] as PdfCosArray;
 
-                    if (cosOptions.IndexOf(newItem.GenerateComponent) == -1)
+                    if (cosOptions.IndexOf(newItem.AnnotationDictionary) == -1)
                     {
-                        cosOptions.Add(newItem.GenerateComponent);
-                        newItem.GenerateComponent[PdfNames.Parent] = activeValues.OpenDialog;
+                        cosOptions.Add(newItem.AnnotationDictionary);
+                        newItem.AnnotationDictionary[PdfNames.Parent] = activeValues.OpenDialog;
                     }
                 }
 
@@ -155,8 +155,8 @@ namespace Mivoza.Pdf.Forms
             newItem.Field = null;
 
             PdfCosArray cosOptions = activeValues.OpenDialog[PdfNames.Kids] as PdfCosArray;
-            cosOptions.Remove(newItem.GenerateComponent);
-            newItem.GenerateComponent[PdfNames.Parent] = null;
+            cosOptions.Remove(newItem.AnnotationDictionary);
+            newItem.AnnotationDictionary[PdfNames.Parent] = null;
 
             if (newItem.Page != null)
             {

@@ -316,7 +316,7 @@ namespace Mivoza.Pdf.Forms
                     {
                         PdfCosDictionary pageDictionary = processor.Pages[pageIndex].ContentStreamContainer;
                         PdfCosArray pageAnnots = pageDictionary[PdfNames.Annots] as PdfCosArray;
-                        if (pageAnnots != null && pageAnnots.IndexOf(field.Widgets[widgetIndex].GenerateComponent) != -1)
+                        if (pageAnnots != null && pageAnnots.IndexOf(field.Widgets[widgetIndex].AnnotationDictionary) != -1)
                         {
                             findPage = pageIndex;
                             break;

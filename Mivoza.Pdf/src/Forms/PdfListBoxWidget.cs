@@ -92,11 +92,11 @@ namespace Mivoza.Pdf.Forms
                     return;
                 }
 
-                PdfCosDictionary dr = GenerateComponent[PdfNames.DR] as PdfCosDictionary;
+                PdfCosDictionary dr = AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
                 if (dr == null)
                 {
                     dr = new PdfCosDictionary();
-                    GenerateComponent[PdfNames.DR] = dr;
+                    AnnotationDictionary[PdfNames.DR] = dr;
                 }
 
                 // The /DR font dictionary is replaced, not merged, so it lists only this widget's
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Forms
 
                 string fontRes = OrderQueue(Font, TextColor);
 
-                GenerateComponent[PdfNames.DA] = new PdfCosString(fontRes);
+                AnnotationDictionary[PdfNames.DA] = new PdfCosString(fontRes);
 
                 // Resouces in appearance...
                 PdfCosDictionary resources = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;

@@ -70,20 +70,20 @@ namespace Mivoza.Pdf.Forms
                     _rolloverAppearance = value;
                     if (_rolloverAppearance != null)
                     {
-                        PdfCosDictionary apDictionary = this.GenerateComponent[PdfNames.AP] as PdfCosDictionary;
+                        PdfCosDictionary apDictionary = this.AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
 
                         if (apDictionary == null)
                         {
                             apDictionary = new PdfCosDictionary();
 
-                            this.GenerateComponent[PdfNames.AP] = apDictionary;
+                            this.AnnotationDictionary[PdfNames.AP] = apDictionary;
                         }
 
                         apDictionary[PdfNames.R] = _rolloverAppearance.ContentStreamContainer;
                     }
                     else
                     {
-                        PdfCosDictionary apDictionary = this.GenerateComponent[PdfNames.AP] as PdfCosDictionary;
+                        PdfCosDictionary apDictionary = this.AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
 
                         if (apDictionary != null)
                         {
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Forms
 
                             if (apDictionary.Count == 0)
                             {
-                                this.GenerateComponent[PdfNames.AP] = null;
+                                this.AnnotationDictionary[PdfNames.AP] = null;
                             }
                         }
                     }
@@ -115,20 +115,20 @@ namespace Mivoza.Pdf.Forms
 
                     if (_downAppearance != null)
                     {
-                        PdfCosDictionary apDictionary = this.GenerateComponent[PdfNames.AP] as PdfCosDictionary;
+                        PdfCosDictionary apDictionary = this.AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
 
                         if (apDictionary == null)
                         {
                             apDictionary = new PdfCosDictionary();
 
-                            this.GenerateComponent[PdfNames.AP] = apDictionary;
+                            this.AnnotationDictionary[PdfNames.AP] = apDictionary;
                         }
 
                         apDictionary[PdfNames.D] = _downAppearance.ContentStreamContainer;
                     }
                     else
                     {
-                        PdfCosDictionary apDictionary = this.GenerateComponent[PdfNames.AP] as PdfCosDictionary;
+                        PdfCosDictionary apDictionary = this.AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
 
                         if (apDictionary != null)
                         {
@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Forms
 
                             if (apDictionary.Count == 0)
                             {
-                                this.GenerateComponent[PdfNames.AP] = null;
+                                this.AnnotationDictionary[PdfNames.AP] = null;
                             }
                         }
                     }
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Forms
                 PdfPushButtonHighlightMode highlightMode = PdfPushButtonHighlightMode.None;
 
                 // A missing or unknown /H gives None.
-                string strHighlightMode = this.GenerateComponent.GetStringValue("/H", "");
+                string strHighlightMode = this.AnnotationDictionary.GetStringValue("/H", "");
 
                 switch (strHighlightMode)
                 {
@@ -169,7 +169,7 @@ namespace Mivoza.Pdf.Forms
                 // Only the first letter of the enum name is written, for example Invert gives /I
                 // and Outline gives /O. The getter reads those letters back, so renaming an enum
                 // member changes the name that gets stored.
-                this.GenerateComponent[PdfNames.H] = new PdfCosName("/" + value.ToString().Substring(0, 1));
+                this.AnnotationDictionary[PdfNames.H] = new PdfCosName("/" + value.ToString().Substring(0, 1));
             }
         }
 
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Forms
             {
                 string caption = "";
 
-                PdfCosDictionary mkDictionary = this.GenerateComponent[PdfNames.MK] as PdfCosDictionary;
+                PdfCosDictionary mkDictionary = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 
                 if (mkDictionary != null)
                 {
@@ -194,20 +194,20 @@ namespace Mivoza.Pdf.Forms
                 // empty.
                 if (string.IsNullOrEmpty(value) == false)
                 {
-                    PdfCosDictionary mkDictionary = this.GenerateComponent[PdfNames.MK] as PdfCosDictionary;
+                    PdfCosDictionary mkDictionary = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 
                     if (mkDictionary == null)
                     {
                         mkDictionary = new PdfCosDictionary();
 
-                        this.GenerateComponent[PdfNames.MK] = mkDictionary;
+                        this.AnnotationDictionary[PdfNames.MK] = mkDictionary;
                     }
 
                     mkDictionary[PdfNames.CA] = new PdfCosString(value);
                 }
                 else
                 {
-                    PdfCosDictionary mkDictionary = this.GenerateComponent[PdfNames.MK] as PdfCosDictionary;
+                    PdfCosDictionary mkDictionary = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 
                     if (mkDictionary != null)
                     {
@@ -215,7 +215,7 @@ namespace Mivoza.Pdf.Forms
 
                         if (mkDictionary.Count == 0)
                         {
-                            this.GenerateComponent[PdfNames.MK] = null;
+                            this.AnnotationDictionary[PdfNames.MK] = null;
                         }
                     }
                 }
@@ -247,20 +247,20 @@ namespace Mivoza.Pdf.Forms
                             _iconSize = new PdfSize(_icon.Width, _icon.Height);
                         }
 
-                        PdfCosDictionary mkDictionary = this.GenerateComponent[PdfNames.MK] as PdfCosDictionary;
+                        PdfCosDictionary mkDictionary = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 
                         if (mkDictionary == null)
                         {
                             mkDictionary = new PdfCosDictionary();
 
-                            this.GenerateComponent[PdfNames.MK] = mkDictionary;
+                            this.AnnotationDictionary[PdfNames.MK] = mkDictionary;
                         }
 
                         mkDictionary[PdfNames.I] = value.ContentStreamContainer;
                     }
                     else
                     {
-                        PdfCosDictionary mkDictionary = this.GenerateComponent[PdfNames.MK] as PdfCosDictionary;
+                        PdfCosDictionary mkDictionary = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 
                         if (mkDictionary != null)
                         {
@@ -268,7 +268,7 @@ namespace Mivoza.Pdf.Forms
 
                             if (mkDictionary.Count == 0)
                             {
-                                this.GenerateComponent[PdfNames.MK] = null;
+                                this.AnnotationDictionary[PdfNames.MK] = null;
                             }
                         }
                     }
@@ -302,7 +302,7 @@ namespace Mivoza.Pdf.Forms
             {
                 PdfPushButtonIconLayout iconLayout = PdfPushButtonIconLayout.NoIcon;
 
-                PdfCosDictionary mkDictionary = this.GenerateComponent[PdfNames.MK] as PdfCosDictionary;
+                PdfCosDictionary mkDictionary = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 
                 if (mkDictionary != null)
                 {
@@ -319,13 +319,13 @@ namespace Mivoza.Pdf.Forms
                 // Setting NoIcon then neither creates /MK nor redraws.
                 if (this.IconLayout != value)
                 {
-                    PdfCosDictionary mkDictionary = this.GenerateComponent[PdfNames.MK] as PdfCosDictionary;
+                    PdfCosDictionary mkDictionary = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 
                     if (mkDictionary == null)
                     {
                         mkDictionary = new PdfCosDictionary();
 
-                        this.GenerateComponent[PdfNames.MK] = mkDictionary;
+                        this.AnnotationDictionary[PdfNames.MK] = mkDictionary;
                     }
 
                     mkDictionary[PdfNames.TP] = new PdfCosNumber((int)value);
@@ -340,13 +340,13 @@ namespace Mivoza.Pdf.Forms
             get
             {
                 // A missing /Q reads as 1, which is cast to the alignment enum.
-                return (PdfStringHorizontalAlign)this.GenerateComponent.GetIntValue("/Q", 1);
+                return (PdfStringHorizontalAlign)this.AnnotationDictionary.GetIntValue("/Q", 1);
             }
             set
             {
                 if (value != this.Align)
                 {
-                    this.GenerateComponent[PdfNames.Q] = new PdfCosNumber((int)value);
+                    this.AnnotationDictionary[PdfNames.Q] = new PdfCosNumber((int)value);
 
                     CreateAppearanceStream();
                 }
@@ -361,7 +361,7 @@ namespace Mivoza.Pdf.Forms
         {
             base.LoadAppearance();
 
-            PdfCosDictionary apDictionary = this.GenerateComponent[PdfNames.AP] as PdfCosDictionary;
+            PdfCosDictionary apDictionary = this.AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
 
             if (apDictionary != null)
             {
@@ -387,7 +387,7 @@ namespace Mivoza.Pdf.Forms
                 }
             }
 
-            PdfCosDictionary mkDictionary = this.GenerateComponent[PdfNames.MK] as PdfCosDictionary;
+            PdfCosDictionary mkDictionary = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 
             if (mkDictionary != null)
             {

@@ -11,12 +11,12 @@ namespace Mivoza.Pdf.Forms
 	{
 		public PdfRadioButtonWidget()
 		{
-			GenerateComponent[PdfNames.Type] = PdfNames.Annot;
-			GenerateComponent[PdfNames.Subtype] = PdfNames.Widget;
-			GenerateComponent[PdfNames.H] = PdfNames.I;
-			GenerateComponent[PdfNames.AS] = PdfNames.Off;
-			GenerateComponent[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-			GenerateComponent[PdfNames.F] = new PdfCosNumber(4);
+			AnnotationDictionary[PdfNames.Type] = PdfNames.Annot;
+			AnnotationDictionary[PdfNames.Subtype] = PdfNames.Widget;
+			AnnotationDictionary[PdfNames.H] = PdfNames.I;
+			AnnotationDictionary[PdfNames.AS] = PdfNames.Off;
+			AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+			AnnotationDictionary[PdfNames.F] = new PdfCosNumber(4);
 
 			PdfCosDictionary APDictionary = new PdfCosDictionary();
 			// The Yes entry is only a placeholder; the real checked appearance is assigned below.
@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Forms
 
 			PdfCosDictionary AP = new PdfCosDictionary();
 			AP[PdfNames.N] = APDictionary;
-			GenerateComponent[PdfNames.AP] = AP;
+			AnnotationDictionary[PdfNames.AP] = AP;
 
 			// ZapfDingbats at size 1 supplies the check mark glyphs; the size scales with the
 			// widget.

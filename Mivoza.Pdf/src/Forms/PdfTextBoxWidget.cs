@@ -29,8 +29,8 @@ public class PdfTextBoxWidget : PdfFieldWidget
         // with no Q anywhere the result is 0, the left alignment.
         get
         {
-            PdfCosDictionary pdfCosDictionary = GenerateComponent[PdfNames.Parent] as PdfCosDictionary;
-            int num = GenerateComponent.GetIntValue(PdfNames.Q, -1);
+            PdfCosDictionary pdfCosDictionary = AnnotationDictionary[PdfNames.Parent] as PdfCosDictionary;
+            int num = AnnotationDictionary.GetIntValue(PdfNames.Q, -1);
             while (num == -1 && pdfCosDictionary != null)
             {
                 num = pdfCosDictionary.GetIntValue(PdfNames.Q, -1);
@@ -50,7 +50,7 @@ public class PdfTextBoxWidget : PdfFieldWidget
             // replaces NormalAppearance.
             if (value != Align)
             {
-                GenerateComponent[PdfNames.Q] = new PdfCosNumber((int)value);
+                AnnotationDictionary[PdfNames.Q] = new PdfCosNumber((int)value);
                 CreateAppearanceStream();
             }
         }
@@ -118,19 +118,19 @@ public class PdfTextBoxWidget : PdfFieldWidget
 
         // The field keeps its own DR font entry so the DA string written below names a font that
         // can be resolved.
-        PdfCosDictionary dictionary = GenerateComponent[PdfNames.DR] as PdfCosDictionary;
+        PdfCosDictionary dictionary = AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
 
         if (dictionary == null)
         {
             dictionary = new PdfCosDictionary();
-            GenerateComponent[PdfNames.DR] = dictionary;
+            AnnotationDictionary[PdfNames.DR] = dictionary;
         }
 
         PdfCosDictionary dictionary1 = new PdfCosDictionary();
         dictionary[PdfNames.Font] = dictionary1;
         dictionary1[Font.ResourceName] = Font.FontDictionary;
         var text = OrderQueue(Font, TextColor);
-        GenerateComponent[PdfNames.DA] = new PdfCosString(text);
+        AnnotationDictionary[PdfNames.DA] = new PdfCosString(text);
         var text2 = TextBoxField.Text ?? "";
         PdfFont pdfFont = appearanceFont;
         if (pdfFont == null)

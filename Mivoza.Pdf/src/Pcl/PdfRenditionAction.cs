@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Pcl
             // The value must not be null, because the setter reads it without a check.
             set
             {
-                CosAction[PdfNames.AN] = value.GenerateComponent;
+                CosAction[PdfNames.AN] = value.AnnotationDictionary;
             }
         }
 
