@@ -316,7 +316,7 @@ namespace Mivoza.Pdf.Annotations
                         // /Rotate.
                         if (this.appearance != null)
                         {
-                            this.appearance.BatchBuildFile = value;
+                            this.appearance.Rotation = value;
                         }
                         break;
                     default:

@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Annotations
         /// Reading always gives 0. Setting the value writes a /Matrix that turns the /BBox by the
         /// given angle and moves it back to the origin.
         /// </summary>
-        internal virtual int BatchBuildFile
+        internal virtual int Rotation
         {
 			get 
             {

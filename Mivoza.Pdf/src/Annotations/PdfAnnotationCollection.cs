@@ -14,17 +14,17 @@ namespace Mivoza.Pdf.Annotations
 	public class PdfAnnotationCollection : Collection<PdfAnnotation>
 	{
 		// Owning page.
-		private PdfPage activeValues;
+		private PdfPage page;
 
 		/// <summary>
 		/// Creates new instance of PdfAnnotationCollection.
 		/// </summary>
-		/// <param name="activeValues">Owning page.</param>
-		internal PdfAnnotationCollection(PdfPage activeValues)
+		/// <param name="page">Owning page.</param>
+		internal PdfAnnotationCollection(PdfPage page)
 		{
 			// The page is kept so every insert, set or remove can mirror itself into the page's
 			// /Annots array.
-			this.activeValues = activeValues;
+			this.page = page;
 		}
 
 		/// <summary>
@@ -40,23 +40,23 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// The /Annots array is created on first use, so a page with no annotations carries
 				// no empty entry.
-				PdfCosArray annots = activeValues.ContentStreamContainer[PdfNames.Annots] as PdfCosArray;
+				PdfCosArray annots = page.ContentStreamContainer[PdfNames.Annots] as PdfCosArray;
 				if (annots == null)
 				{
 					annots = new PdfCosArray();
-					activeValues.ContentStreamContainer[PdfNames.Annots] = annots;
+					page.ContentStreamContainer[PdfNames.Annots] = annots;
 				}
 
 				base.InsertItem(index, newItem);
                 // Set page for the annotation.
-                newItem.Page = activeValues;
+                newItem.Page = page;
 
 				// The dictionary is added to /Annots only if absent, so indexes stay aligned only
 				// while both lists hold the same items in the same order.
 				if (annots.IndexOf(newItem.AnnotationDictionary) == -1)
 				{
 					annots.Insert(index, newItem.AnnotationDictionary);
-                    newItem.AnnotationDictionary[PdfNames.P] = this.activeValues.ContentStreamContainer;
+                    newItem.AnnotationDictionary[PdfNames.P] = this.page.ContentStreamContainer;
 				}
 			}
 		}
@@ -73,19 +73,19 @@ namespace Mivoza.Pdf.Annotations
             sourceAnnotation.Page = null;
 			base.SetItem(index, newItem);
             // Set page for the annotation.
-            newItem.Page = activeValues;
+            newItem.Page = page;
 
-			PdfCosArray array = activeValues.ContentStreamContainer[PdfNames.Annots] as PdfCosArray;
+			PdfCosArray array = page.ContentStreamContainer[PdfNames.Annots] as PdfCosArray;
 			if (array == null)
 			{
 				array = new PdfCosArray();
-				activeValues.ContentStreamContainer[PdfNames.Annots] = array;
+				page.ContentStreamContainer[PdfNames.Annots] = array;
 			}
 
 			// This overwrites the same index in /Annots, assuming it already has an entry there; a
 			// freshly created empty array has none.
 			array[index] = newItem.AnnotationDictionary;
-            newItem.AnnotationDictionary[PdfNames.P] = this.activeValues.ContentStreamContainer;
+            newItem.AnnotationDictionary[PdfNames.P] = this.page.ContentStreamContainer;
 		}
 
 		/// <summary>
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Annotations
 
 			// There is no null check here, so removal relies on /Annots having been set up by an
 			// earlier insert.
-			PdfCosArray array = activeValues.ContentStreamContainer[PdfNames.Annots] as PdfCosArray;
+			PdfCosArray array = page.ContentStreamContainer[PdfNames.Annots] as PdfCosArray;
 			array.RemoveAt(index);
 		}
 
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Annotations
 				this[i].AnnotationDictionary[PdfNames.P] = null;
 			}
 
-            activeValues.ContentStreamContainer[PdfNames.Annots] = null;
+            page.ContentStreamContainer[PdfNames.Annots] = null;
 			base.ClearItems();
 		}
 
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Annotations
 			// not touch /Annots a second time.
 			base.RemoveItem(index);
 			base.InsertItem(index + step, annotation);
-			PdfCosArray annots = activeValues.ContentStreamContainer[PdfNames.Annots] as PdfCosArray;
+			PdfCosArray annots = page.ContentStreamContainer[PdfNames.Annots] as PdfCosArray;
 			// The /Annots entry is moved by the same step so both lists keep the same order.
 			PdfCosObject dictionary = annots[index];
 			annots.RemoveAt(index);

@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.Annotations
                 // Rewrites DA and the /DR font entry together so they name the same font before
                 // the appearance is rebuilt.
                 this.font = value;
-                this.QuoteOutline(this.font, this.TextColor);
+                this.SetDefaultAppearance(this.font, this.TextColor);
                 this.CreateAppearanceStream();
             }
         }
@@ -309,7 +309,7 @@ namespace Mivoza.Pdf.Annotations
                 }
 
                 // Only DA stores the colour; the getter parses it back out of that string.
-                this.QuoteOutline(this.font, value);
+                this.SetDefaultAppearance(this.font, value);
                 this.CreateAppearanceStream();
             }
         }
@@ -375,11 +375,11 @@ namespace Mivoza.Pdf.Annotations
         /// Replaces /DR /Font with a dictionary holding only this font, discarding any other fonts
         /// listed there.
         /// </summary>
-        private void QuoteOutline(PdfFont activeValues, PdfColor lastUri)
+        private void SetDefaultAppearance(PdfFont font, PdfColor textColor)
         {
-            string daContent = this.OrderQueue(activeValues, lastUri);
+            string daContent = this.FormatDefaultAppearance(font, textColor);
             this.AnnotationDictionary[PdfNames.DA] = new PdfCosString(daContent);
-            if (activeValues != null)
+            if (font != null)
             {
                 var resources = this.AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
                 if (resources == null)
@@ -388,7 +388,7 @@ namespace Mivoza.Pdf.Annotations
                     this.AnnotationDictionary[PdfNames.DR] = resources;
                 }
                 var fonts = new PdfCosDictionary();
-                fonts[activeValues.ResourceName] = activeValues.FontDictionary;
+                fonts[font.ResourceName] = font.FontDictionary;
                 resources[PdfNames.Font] = fonts;
             }
         }
@@ -398,18 +398,18 @@ namespace Mivoza.Pdf.Annotations
         /// decimals, and invariant culture keeps the decimal point a '.' whatever the current
         /// locale.
         /// </summary>
-        private string OrderQueue(PdfFont activeValues, PdfColor lastUri)
+        private string FormatDefaultAppearance(PdfFont font, PdfColor textColor)
         {
             string fontCommands = string.Empty;
-            if (activeValues != null)
+            if (font != null)
             {
-                fontCommands = string.Format(CultureInfo.InvariantCulture, "{0} {1:0.######} Tf ", activeValues.ResourceName, activeValues.Size);
+                fontCommands = string.Format(CultureInfo.InvariantCulture, "{0} {1:0.######} Tf ", font.ResourceName, font.Size);
             }
 
             string colorCommands = string.Empty;
-            if (lastUri != null)
+            if (textColor != null)
             {
-                double[] uriComponents = lastUri.Components;
+                double[] uriComponents = textColor.Components;
                 switch (uriComponents.Length)
                 {
                     case 1:
@@ -495,7 +495,7 @@ namespace Mivoza.Pdf.Annotations
 
             // The border is drawn first. Its returned width is then used as an inset on every side
             // for the clip rectangle.
-            var padding = this.RebuildEmulator(this.appearance, false);
+            var padding = this.DrawBorder(this.appearance, false);
             this.appearance.Graphics.ContentStream.InternalStream.Rectangle(padding[0], padding[1], width - padding[0] - padding[2], height - padding[1] - padding[3], 0);
             this.appearance.Graphics.ContentStream.InternalStream.ClipPath();
 
@@ -504,7 +504,7 @@ namespace Mivoza.Pdf.Annotations
             PdfColor fillColor = this.InteriorColor;
             if (fillColor != null)
             {
-                this.ConnectTextFile(this.appearance, fillColor);
+                this.FillBackground(this.appearance, fillColor);
             }
 
             if (this.Font != null)
@@ -519,7 +519,7 @@ namespace Mivoza.Pdf.Annotations
                 defaultResources[PdfNames.Font] = fonts;
                 fonts[this.Font.ResourceName] = this.Font.FontDictionary;
 
-                string daContent = this.OrderQueue(this.Font, this.TextColor);
+                string daContent = this.FormatDefaultAppearance(this.Font, this.TextColor);
                 this.AnnotationDictionary[PdfNames.DA] = new PdfCosString(daContent);
 
 
@@ -542,7 +542,7 @@ namespace Mivoza.Pdf.Annotations
                 fonts2[font.ResourceName] = font.FontDictionary;
 
                 this.appearance.Graphics.ContentStream.InternalStream.WriteRaw("/Tx BMC\nBT\n");
-                string daTextColor = this.OrderQueue(font, this.TextColor);
+                string daTextColor = this.FormatDefaultAppearance(font, this.TextColor);
                 this.appearance.Graphics.ContentStream.InternalStream.WriteRaw(daTextColor);
                 this.appearance.Graphics.ContentStream.InternalStream.WriteRaw("\n");
 
@@ -594,7 +594,7 @@ namespace Mivoza.Pdf.Annotations
         /// box, then returns the border width as the margin on every side. Returns zero margins
         /// when there is no colour or the width is 0.
         /// </summary>
-        private double[] RebuildEmulator(PdfAnnotationAppearance activeValues, bool lastUri)
+        private double[] DrawBorder(PdfAnnotationAppearance activeValues, bool lastUri)
         {
             PdfColor borderColor = this.BorderColor;
             double borderWidth = this.BorderWidth;
@@ -630,7 +630,7 @@ namespace Mivoza.Pdf.Annotations
         /// Fills the whole appearance box in the given colour. The current clip limits what is
         /// actually painted.
         /// </summary>
-        private void ConnectTextFile(PdfAnnotationAppearance activeValues, PdfColor lastUri)
+        private void FillBackground(PdfAnnotationAppearance activeValues, PdfColor lastUri)
         {
             double width = activeValues.Width;
             double height = activeValues.Height;

@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Annotations
                     else
                     {
                         // Storing null for IC, read as no fill, leaves the overlay rectangle
-                        // unfilled in SaveNode.
+                        // unfilled in CreateOverlayAppearance.
                         AnnotationDictionary[PdfNames.IC] = null;
                     }
 
@@ -277,7 +277,7 @@ namespace Mivoza.Pdf.Annotations
         #region Private Methods
 
         /// <summary>
-        /// Builds the normal appearance as the border and uses SaveNode for both the rollover and
+        /// Builds the normal appearance as the border and uses CreateOverlayAppearance for both the rollover and
         /// down appearances, so the overlay shows on hover and press.
         /// </summary>
         internal override void CreateAppearanceStream()
@@ -376,7 +376,7 @@ namespace Mivoza.Pdf.Annotations
             ap[PdfNames.N] = stream;
 
             // The same stream object is shared by R and D.
-            PdfCosStream r = SaveNode();
+            PdfCosStream r = CreateOverlayAppearance();
             ap[PdfNames.R] = r;
             ap[PdfNames.D] = r;
 
@@ -388,7 +388,7 @@ namespace Mivoza.Pdf.Annotations
         /// Builds the overlay appearance: the RO form scaled to fill the area, or else a rectangle
         /// filled with the overlay interior color.
         /// </summary>
-        internal PdfCosStream SaveNode()
+        internal PdfCosStream CreateOverlayAppearance()
         {
             PdfCosStream stream = new PdfCosStream();
             stream[PdfNames.Type] = PdfNames.XObject;

@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.Annotations
 				{
 					// Only standard names regenerate the appearance; a custom name is only stored
 					// after conversion, leaving the current appearance in place.
-					if (PdfRubberStampAnnotationName.Build(value))
+					if (PdfRubberStampAnnotationName.IsStandardName(value))
 					{
 						AnnotationDictionary[PdfNames.Name] = PdfNames.GetMatchingName("/" + value);
 						CreateAppearanceStream();
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Annotations
 				{
 					base.Opacity = value;
 					// Opacity changes redraw only standard stamps, matching the StampName setter.
-					if (PdfRubberStampAnnotationName.Build(StampName))
+					if (PdfRubberStampAnnotationName.IsStandardName(StampName))
 					{
 						CreateAppearanceStream();
 					}

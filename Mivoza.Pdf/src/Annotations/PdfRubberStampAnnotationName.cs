@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Annotations
 		/// names; null and custom names give false. A true result lets the stamp generate its own
 		/// appearance, while other names are stored as given without redrawing.
 		/// </summary>
-		internal static bool Build(string activeValues)
+		internal static bool IsStandardName(string activeValues)
 		{
 			return activeValues == Approved || 
 				activeValues == AsIs||

@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Annotations
                     // Only names that PdfTextAnnotationName.Build accepts are stored as given and
                     // trigger an appearance rebuild; any other name is encoded first and the
                     // appearance is left as is.
-                    if (PdfTextAnnotationName.Build(value))
+                    if (PdfTextAnnotationName.IsStandardName(value))
                     {
                         AnnotationDictionary[PdfNames.Name] = new PdfCosName("/" + value);
                         CreateAppearanceStream();

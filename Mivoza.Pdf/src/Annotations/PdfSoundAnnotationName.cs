@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         /// <param name="name">The name to check.</param>
         /// <returns>True if icon name is a PDF-defined icon name; otherwise, false.</returns>
-        internal static bool Build(string name)
+        internal static bool IsStandardName(string name)
         {
             // Exact, case-sensitive match against the two names.
             return (name == Speaker || name == Microphone);

@@ -400,7 +400,7 @@ namespace Mivoza.Pdf.Annotations
 					// Only names accepted by PdfTextAnnotationName.Build cause the appearance to
 					// be redrawn. Other names are stored after passing through
 					// PdfSyntaxHelper.EscapeName, and the existing appearance is kept.
-					if (PdfTextAnnotationName.Build(value))
+					if (PdfTextAnnotationName.IsStandardName(value))
 					{
 						// The name is stored with a leading slash, and the getter removes it
 						// again.

@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Annotations
 		/// the comparison is ordinal and case-sensitive, so "comment" or a name with a leading
 		/// slash returns false.
 		/// </summary>
-		internal static bool Build(string name)
+		internal static bool IsStandardName(string name)
 		{
 			// Null or an empty string matches none of the constants and yields false.
 			return name == Comment || name == Check || name == Circle || name == Cross || name == Help ||

@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Redaction
 
             for (int i = 0; i < redactionAnnotations.Count; i++)
             {
-                PdfCosStream redactionAnnotationData = redactionAnnotations[i].SaveNode();
+                PdfCosStream redactionAnnotationData = redactionAnnotations[i].CreateOverlayAppearance();
                 PdfFormXObject redactionAnnotationContent = new PdfFormXObject(redactionAnnotationData);
                 PdfVisualRectangle visualRectangle = redactionAnnotations[i].VisualRectangle;
                 m_page.Graphics.DrawFormXObject(redactionAnnotationContent, visualRectangle.Left, visualRectangle.Top, visualRectangle.Width, visualRectangle.Height);
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Redaction
 
             RedactContent(hiddenAreas, redactionColors, contentTypes);
 
-            PdfCosStream redactionAnnotationData = redactionAnnotation.SaveNode();
+            PdfCosStream redactionAnnotationData = redactionAnnotation.CreateOverlayAppearance();
             PdfFormXObject redactionAnnotationContent = new PdfFormXObject(redactionAnnotationData);
             PdfVisualRectangle visualRectangle = redactionAnnotation.VisualRectangle;
             m_page.Graphics.DrawFormXObject(redactionAnnotationContent, visualRectangle.Left, visualRectangle.Top, visualRectangle.Width, visualRectangle.Height);
