@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Actions
                 {
                     // View, ViewIndex and ViewName all write /V, so whichever is set last wins.
                     // The cached view field is not cleared by the other two setters.
-                    CosAction[PdfNames.V] = value.CheckQueue;
+                    CosAction[PdfNames.V] = value.CosDictionary;
                 }
                 else
                 {

@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Annotations {
 		public Pdf3DActivationMode ActivationMode {
 			get {
 				Pdf3DActivationMode mode = Pdf3DActivationMode.ExplicitActivation;
-				string activation = SplitPage.GetStringValue("/A", "");
+				string activation = CosDictionary.GetStringValue("/A", "");
 
 				switch (activation) {
 					case "/PO":
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Annotations {
 						break;
 				}
 
-				SplitPage[PdfNames.A] = PdfNames.GetMatchingName(mode);
+				CosDictionary[PdfNames.A] = PdfNames.GetMatchingName(mode);
 			}
 		}
 
@@ -68,13 +68,13 @@ namespace Mivoza.Pdf.Annotations {
 		/// </summary>
 		public Pdf3DActivationState ActivationState {
 			get {
-				string ais = SplitPage.GetStringValue("/AIS", "/L");
+				string ais = CosDictionary.GetStringValue("/AIS", "/L");
 
 				return ais == "/L" ? Pdf3DActivationState.Live : Pdf3DActivationState.Instantiated;
 			}
 			set {
 				string ais = value == Pdf3DActivationState.Live ? "/L" : "/I";
-				SplitPage[PdfNames.AIS] = PdfNames.GetMatchingName(ais);
+				CosDictionary[PdfNames.AIS] = PdfNames.GetMatchingName(ais);
 			}
 		}
 
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Annotations {
 		public Pdf3DDeactivationMode DeactivationMode {
 			get {
 				Pdf3DDeactivationMode mode = Pdf3DDeactivationMode.ExplicitDeactivation;
-				string deactivation = SplitPage.GetStringValue("/D", "");
+				string deactivation = CosDictionary.GetStringValue("/D", "");
 
 				switch (deactivation) {
 					case "/PC":
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Annotations {
 						break;
 				}
 
-				SplitPage[PdfNames.D] = PdfNames.GetMatchingName(mode);
+				CosDictionary[PdfNames.D] = PdfNames.GetMatchingName(mode);
 			}
 		}
 
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Annotations {
 		public Pdf3DDeactivationState DeactivationState {
 			get {
 				Pdf3DDeactivationState state = Pdf3DDeactivationState.Uninstantiated;
-				string deactivation = SplitPage.GetStringValue("/DIS", "");
+				string deactivation = CosDictionary.GetStringValue("/DIS", "");
 
 				switch (deactivation) {
 					case "/L":
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Annotations {
 						break;
 				}
 
-				SplitPage[PdfNames.DIS] = PdfNames.GetMatchingName(ais);
+				CosDictionary[PdfNames.DIS] = PdfNames.GetMatchingName(ais);
 			}
 		}
 
@@ -153,10 +153,10 @@ namespace Mivoza.Pdf.Annotations {
 		/// </summary>
 		public bool ShowToolbar {
 			get {
-				return SplitPage.GetBoolValue("/TB", true);
+				return CosDictionary.GetBoolValue("/TB", true);
 			}
 			set {
-				SplitPage[PdfNames.TB] = new PdfCosBoolean(value);
+				CosDictionary[PdfNames.TB] = new PdfCosBoolean(value);
 			}
 		}
 
@@ -165,10 +165,10 @@ namespace Mivoza.Pdf.Annotations {
 		/// </summary>
 		public bool ShowUserInterface {
 			get {
-				return SplitPage.GetBoolValue("/NP", true);
+				return CosDictionary.GetBoolValue("/NP", true);
 			}
 			set {
-				SplitPage[PdfNames.NP] = new PdfCosBoolean(value);
+				CosDictionary[PdfNames.NP] = new PdfCosBoolean(value);
 			}
 		}
 

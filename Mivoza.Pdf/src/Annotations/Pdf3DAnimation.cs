@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Annotations {
 
 		PdfCosDictionary cosAnimation;
 
-		internal PdfCosDictionary SplitPage {
+		internal PdfCosDictionary CosDictionary {
 			get { return cosAnimation; }
 			set { cosAnimation = value; }
 		}

@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Annotations
                 // Setting null removes /3DA from the dictionary.
                 if (this.activation != null)
                 {
-                    this.AnnotationDictionary[PdfNames._3DA] = this.activation.SplitPage;
+                    this.AnnotationDictionary[PdfNames._3DA] = this.activation.CosDictionary;
                 }
                 else
                 {

@@ -63,10 +63,10 @@ namespace Mivoza.Pdf.Annotations
 
 			// An item whose dictionary is already in the array is ignored without error, so one
 			// cross section cannot appear twice.
-			if (saArray.IndexOf(newItem.SplitPage) == -1)
+			if (saArray.IndexOf(newItem.CosDictionary) == -1)
 			{
 				base.InsertItem(index, newItem);
-				saArray.Insert(index, newItem.SplitPage);
+				saArray.Insert(index, newItem.CosDictionary);
 			}
 		}
 
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Annotations
 			// Replacing writes the same index in the list and in the array, so the array must
 			// already hold that index.
 			base.SetItem(index, newItem);
-			saArray[index] = newItem.SplitPage;
+			saArray[index] = newItem.CosDictionary;
 		}
 
 		/// <summary>
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Annotations
 			var saArray = activeValues[PdfNames.SA] as PdfCosArray;
 			if (saArray != null)
 			{
-				saArray.Remove(removedItem.SplitPage);
+				saArray.Remove(removedItem.CosDictionary);
 				// An array left empty is dropped rather than kept as an empty entry.
 				if (saArray.Length == 0)
 				{

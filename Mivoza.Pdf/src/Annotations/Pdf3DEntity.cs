@@ -7,23 +7,23 @@ namespace Mivoza.Pdf.Annotations {
 	/// </summary>
 	public abstract class Pdf3DEntity {
 
-		PdfCosDictionary cosPage;
+		PdfCosDictionary cosDictionary;
 
 		/// <summary>
 		/// Initializes a new instance of the Pdf3DEntity class.
 		/// </summary>
 		public Pdf3DEntity() {
-			cosPage = new PdfCosDictionaryContainer();
+			cosDictionary = new PdfCosDictionaryContainer();
 		}
 
 		internal Pdf3DEntity(PdfCosDictionary activeValues) {
 
-			cosPage = activeValues;
+			cosDictionary = activeValues;
 		}
 
-		internal PdfCosDictionary SplitPage {
-			get { return cosPage; }
-			set { cosPage = value; }
+		internal PdfCosDictionary CosDictionary {
+			get { return cosDictionary; }
+			set { cosDictionary = value; }
 		}
 
 	}

@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Annotations
 
 		private PdfCosDictionary activeValues;
 
-		internal PdfCosDictionary SplitPage
+		internal PdfCosDictionary CosDictionary
 		{
 			get { return activeValues; }
 			set { activeValues = value; }

@@ -61,10 +61,10 @@ namespace Mivoza.Pdf.Annotations
 
 			// A node whose dictionary is already in the array is ignored without error, so one
 			// node cannot appear twice.
-			if (naArray.IndexOf(newItem.SplitPage) == -1)
+			if (naArray.IndexOf(newItem.CosDictionary) == -1)
 			{
 				base.InsertItem(index, newItem);
-				naArray.Insert(index, newItem.SplitPage);
+				naArray.Insert(index, newItem.CosDictionary);
 			}
 		}
 
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Annotations
 			// Replacing writes the same index in the list and in the array, so the array must
 			// already hold that index.
 			base.SetItem(index, newItem);
-			naArray[index] = newItem.SplitPage;
+			naArray[index] = newItem.CosDictionary;
 		}
 
 		/// <summary>
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Annotations
 			var naArray = activeValues.GetArrayValue(PdfNames.NA, null);
 			if (naArray != null)
 			{
-				naArray.Remove(removedItem.SplitPage);
+				naArray.Remove(removedItem.CosDictionary);
 				// An array left empty is dropped rather than kept as an empty entry.
 				if (naArray.Length == 0)
 				{

@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Annotations
 
 		#region Pdf
 
-		internal PdfCosDictionary SplitPage
+		internal PdfCosDictionary CosDictionary
 		{
 			get
 			{

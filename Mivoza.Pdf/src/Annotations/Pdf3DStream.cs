@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Annotations
 				{
 					// DefaultView, DefaultViewIndex and DefaultViewName all share the DV entry, so
 					// setting one replaces whatever the others wrote.
-					activeValues[PdfNames.DV] = defaultView.CheckQueue;
+					activeValues[PdfNames.DV] = defaultView.CosDictionary;
 				}
 				else
 				{
@@ -212,7 +212,7 @@ namespace Mivoza.Pdf.Annotations
 
 				if (animation != null)
 				{
-					activeValues[PdfNames.AN] = animation.SplitPage;
+					activeValues[PdfNames.AN] = animation.CosDictionary;
 				}
 				else
 				{

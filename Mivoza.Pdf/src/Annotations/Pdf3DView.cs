@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Annotations
 
 		#region Pdf
 		
-		internal PdfCosDictionary CheckQueue
+		internal PdfCosDictionary CosDictionary
 		{
 			get
 			{
@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Annotations
 
 				if (projection != null)
 				{
-					activeValues[PdfNames.P] = projection.SplitPage;
+					activeValues[PdfNames.P] = projection.CosDictionary;
 				}
 				else
 				{
@@ -239,7 +239,7 @@ namespace Mivoza.Pdf.Annotations
 
 				if (background != null)
 				{
-					activeValues[PdfNames.BG] = background.SplitPage;
+					activeValues[PdfNames.BG] = background.CosDictionary;
 				}
 				else
 				{
@@ -260,7 +260,7 @@ namespace Mivoza.Pdf.Annotations
 
 				if (renderMode != null)
 				{
-					activeValues[PdfNames.RM] = renderMode.SplitPage;
+					activeValues[PdfNames.RM] = renderMode.CosDictionary;
 				}
 				else
 				{
@@ -281,7 +281,7 @@ namespace Mivoza.Pdf.Annotations
 
 				if (lightingScheme != null)
 				{
-					activeValues[PdfNames.LS] = lightingScheme.SplitPage;
+					activeValues[PdfNames.LS] = lightingScheme.CosDictionary;
 				}
 				else
 				{

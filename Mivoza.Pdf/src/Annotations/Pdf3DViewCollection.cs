@@ -44,10 +44,10 @@ namespace Mivoza.Pdf.Annotations
 		{
 			// A view whose dictionary is already in the array is silently ignored, so duplicates
 			// never get added.
-			if (activeValues.IndexOf(newItem.CheckQueue) == -1)
+			if (activeValues.IndexOf(newItem.CosDictionary) == -1)
 			{
 				base.InsertItem(index, newItem);
-				activeValues.Insert(index, newItem.CheckQueue);
+				activeValues.Insert(index, newItem.CosDictionary);
 			}
 		}
 
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			base.SetItem(index, newItem);
 			// Unlike insertion, replacement does not check for duplicates.
-			activeValues[index] = newItem.CheckQueue;
+			activeValues[index] = newItem.CosDictionary;
 
 		}
 
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Annotations
 			base.RemoveItem(index);
 			// Removes by value from the array, not by index, so the first matching dictionary is
 			// the one removed.
-			activeValues.Remove(removedItem.CheckQueue);
+			activeValues.Remove(removedItem.CosDictionary);
 		}
 
 		protected override void ClearItems()
