@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Annotations
 
         #region internal PdfCosDictionary PrintServer
 
-        internal PdfCosDictionary PrintServer
+        internal PdfCosDictionary CosDictionary
         {
             get
             {
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 configuration = value;
                 // Setting null removes the Configuration entry from the dictionary.
-                dictionary[PdfNames.Configuration] = configuration != null ? configuration.PrintServer : null;
+                dictionary[PdfNames.Configuration] = configuration != null ? configuration.CosDictionary : null;
             }
         }
 

@@ -24,10 +24,10 @@ namespace Mivoza.Pdf.Annotations
             this.annotationType = PdfAnnotationType.RichMedia;
 
             this.richMediaContent = new PdfRichMediaContent();
-            this.AnnotationDictionary[PdfNames.RichMediaContent] = this.richMediaContent.NavigateClient;
+            this.AnnotationDictionary[PdfNames.RichMediaContent] = this.richMediaContent.CosDictionary;
 
             this.mediaSettings = new PdfRichMediaSettings();
-            this.AnnotationDictionary[PdfNames.RichMediaSettings] = this.mediaSettings.NavigateClient;
+            this.AnnotationDictionary[PdfNames.RichMediaSettings] = this.mediaSettings.CosDictionary;
         }
 
         internal PdfRichMediaAnnotation(PdfCosDictionary activeValues)
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Annotations
                 // Missing settings are created and stored so the activation setters always find a
                 // settings dictionary.
                 this.mediaSettings = new PdfRichMediaSettings();
-                this.AnnotationDictionary[PdfNames.RichMediaSettings] = this.mediaSettings.NavigateClient;
+                this.AnnotationDictionary[PdfNames.RichMediaSettings] = this.mediaSettings.CosDictionary;
             }
 
             // Content is left null when absent; FlashPayload creates it on demand, but FlashFile
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Annotations
                 this.mediaSettings = value;
 
                 // Setting null also removes the settings entry from the dictionary.
-                this.AnnotationDictionary[PdfNames.RichMediaSettings] = this.mediaSettings == null ? null : this.mediaSettings.NavigateClient;
+                this.AnnotationDictionary[PdfNames.RichMediaSettings] = this.mediaSettings == null ? null : this.mediaSettings.CosDictionary;
             }
         }
 
@@ -126,9 +126,9 @@ namespace Mivoza.Pdf.Annotations
                 byte[] result = null;
 
                 // Only the first asset is read; null is returned when it has no embedded file.
-                if (this.richMediaContent != null && this.richMediaContent.Assets != null && this.richMediaContent.Assets.Count > 0 && this.richMediaContent.Assets[0].SplitPage.EmbeddedFilesEntry != null)
+                if (this.richMediaContent != null && this.richMediaContent.Assets != null && this.richMediaContent.Assets.Count > 0 && this.richMediaContent.Assets[0].FileSpecification.EmbeddedFilesEntry != null)
                 {
-                    result = this.richMediaContent.Assets[0].SplitPage.EmbeddedFilesEntry.FileEntry.FileData;
+                    result = this.richMediaContent.Assets[0].FileSpecification.EmbeddedFilesEntry.FileEntry.FileData;
                 }
 
                 return result;
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Annotations
                 if (this.richMediaContent == null)
                 {
                     this.richMediaContent = new PdfRichMediaContent();
-                    this.AnnotationDictionary[PdfNames.RichMediaContent] = this.richMediaContent.NavigateClient;
+                    this.AnnotationDictionary[PdfNames.RichMediaContent] = this.richMediaContent.CosDictionary;
                 }
 
                 PdfRichMediaAsset asset = new PdfRichMediaAsset("FlashData", value);
@@ -179,9 +179,9 @@ namespace Mivoza.Pdf.Annotations
                 // An empty string, not null, means there is no embedded first asset.
                 string result = "";
 
-                if (this.richMediaContent != null && this.richMediaContent.Assets != null && this.richMediaContent.Assets.Count > 0 && this.richMediaContent.Assets[0].SplitPage != null && this.richMediaContent.Assets[0].SplitPage.EmbeddedFilesEntry != null)
+                if (this.richMediaContent != null && this.richMediaContent.Assets != null && this.richMediaContent.Assets.Count > 0 && this.richMediaContent.Assets[0].FileSpecification != null && this.richMediaContent.Assets[0].FileSpecification.EmbeddedFilesEntry != null)
                 {
-                    result = this.richMediaContent.Assets[0].SplitPage.FileSpecString;
+                    result = this.richMediaContent.Assets[0].FileSpecification.FileSpecString;
                 }
 
                 return result;
@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.Annotations
                 }
 
                 // Requires a first asset, so FlashPayload must be set beforehand.
-                this.richMediaContent.Assets[0].SplitPage.FileSpecString = value;
+                this.richMediaContent.Assets[0].FileSpecification.FileSpecString = value;
                 this.richMediaContent.Assets[0].AssetName = value;
             }
         }
@@ -224,7 +224,7 @@ namespace Mivoza.Pdf.Annotations
                 if (this.mediaSettings == null)
                 {
                     this.mediaSettings = new PdfRichMediaSettings();
-                    this.AnnotationDictionary[PdfNames.RichMediaSettings] = this.mediaSettings.NavigateClient;
+                    this.AnnotationDictionary[PdfNames.RichMediaSettings] = this.mediaSettings.CosDictionary;
                 }
 
                 this.mediaSettings.MediaActivation.ActivationCondition = value;
@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.Annotations
                 if (this.mediaSettings == null)
                 {
                     this.mediaSettings = new PdfRichMediaSettings();
-                    this.AnnotationDictionary[PdfNames.RichMediaSettings] = this.mediaSettings.NavigateClient;
+                    this.AnnotationDictionary[PdfNames.RichMediaSettings] = this.mediaSettings.CosDictionary;
                 }
 
                 this.mediaSettings.MediaDeactivation.DeactivationCondition = value;

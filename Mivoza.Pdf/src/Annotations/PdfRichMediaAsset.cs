@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Annotations
 
         #region internal FileSpecification SplitPage
 
-        internal FileSpecification SplitPage
+        internal FileSpecification FileSpecification
         {
             get
             {

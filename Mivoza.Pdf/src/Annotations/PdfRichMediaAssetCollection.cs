@@ -59,10 +59,10 @@ namespace Mivoza.Pdf.Annotations
 
             // An asset whose dictionary is already in the array is silently not added, so the same
             // file dictionary never appears twice.
-            if (arr.IndexOf(newItem.SplitPage.Dictionary) == -1)
+            if (arr.IndexOf(newItem.FileSpecification.Dictionary) == -1)
             {
                 arr.Insert(2 * index, new PdfCosString(newItem.AssetName));
-                arr.Insert(2 * index + 1, newItem.SplitPage.Dictionary);
+                arr.Insert(2 * index + 1, newItem.FileSpecification.Dictionary);
                 base.InsertItem(index, newItem);
             }
         }
@@ -73,11 +73,11 @@ namespace Mivoza.Pdf.Annotations
 
             // If the new asset's dictionary is already present, the slot keeps its old asset and
             // no error is raised.
-            if (arr.IndexOf(newItem.SplitPage.Dictionary) == -1)
+            if (arr.IndexOf(newItem.FileSpecification.Dictionary) == -1)
             {
-                int pos = arr.IndexOf(this[index].SplitPage.Dictionary);
+                int pos = arr.IndexOf(this[index].FileSpecification.Dictionary);
                 arr[pos - 1] = new PdfCosString(newItem.AssetName);
-                arr[pos] = newItem.SplitPage.Dictionary; 
+                arr[pos] = newItem.FileSpecification.Dictionary; 
 
                 base.SetItem(index, newItem);
             }
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Annotations
             base.RemoveItem(index);
 
             var arr = _dictionary[PdfNames.Names] as PdfCosArray;
-            int pos = arr.IndexOf(item.SplitPage.Dictionary);
+            int pos = arr.IndexOf(item.FileSpecification.Dictionary);
             arr.RemoveAt(pos);
             arr.RemoveAt(pos - 1);
         }
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Annotations
             base.ClearItems();
         }
 
-        internal PdfCosDictionary SplitPage
+        internal PdfCosDictionary CosDictionary
         {
             get { return _dictionary; }
         }

@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Annotations
             this.instances = new PdfRichMediaInstanceCollection(this, assets);
         }
 
-        internal PdfCosDictionary PrintServer
+        internal PdfCosDictionary CosDictionary
         {
             get { return dictionary; }
             set { dictionary = value; }

@@ -21,12 +21,12 @@ namespace Mivoza.Pdf.Annotations
         {
             this.content = content;
 
-            PdfCosArray confs = content.NavigateClient[PdfNames.Configurations] as PdfCosArray;
+            PdfCosArray confs = content.CosDictionary[PdfNames.Configurations] as PdfCosArray;
 
             if (confs == null)
             {
                 confs = new PdfCosArray();
-                content.NavigateClient[PdfNames.Configurations] = confs;
+                content.CosDictionary[PdfNames.Configurations] = confs;
             }
 
             int counter = 0;
@@ -62,19 +62,19 @@ namespace Mivoza.Pdf.Annotations
             // Duplicates are ignored without an error.
             if (IndexOf(newItem) == -1)
             {
-                PdfCosArray confs = content.NavigateClient[PdfNames.Configurations] as PdfCosArray;
+                PdfCosArray confs = content.CosDictionary[PdfNames.Configurations] as PdfCosArray;
 
                 if (confs == null)
                 {
                     confs = new PdfCosArray();
-                    content.NavigateClient[PdfNames.Configurations] = confs;
+                    content.CosDictionary[PdfNames.Configurations] = confs;
                 }
 
                 int slot = index < Count ? FindArrayIndex(confs, base.Items[index]) : -1;
                 base.InsertItem(index, newItem);
                 // The item is appended to the array and then moved in front of the array entry
                 // of the configuration that held this list index before.
-                confs.Add(newItem.PrintServer);
+                confs.Add(newItem.CosDictionary);
 
                 if (slot >= 0)
                 {
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Annotations
                         confs[j] = confs[j - 1];
                     }
 
-                    confs[slot] = newItem.PrintServer;
+                    confs[slot] = newItem.CosDictionary;
                 }
             }
         }
@@ -102,12 +102,12 @@ namespace Mivoza.Pdf.Annotations
             PdfRichMediaConfiguration item = base.Items[index];
             base.SetItem(index, newItem);
 
-            PdfCosArray confs = content.NavigateClient[PdfNames.Configurations] as PdfCosArray;
+            PdfCosArray confs = content.CosDictionary[PdfNames.Configurations] as PdfCosArray;
 
             if (confs == null)
             {
                 confs = new PdfCosArray();
-                content.NavigateClient[PdfNames.Configurations] = confs;
+                content.CosDictionary[PdfNames.Configurations] = confs;
             }
 
             // The array is updated at the slot that holds the replaced configuration.
@@ -115,11 +115,11 @@ namespace Mivoza.Pdf.Annotations
 
             if (slot >= 0)
             {
-                confs[slot] = newItem.PrintServer;
+                confs[slot] = newItem.CosDictionary;
             }
             else
             {
-                confs.Add(newItem.PrintServer);
+                confs.Add(newItem.CosDictionary);
             }
         }
 
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Annotations
             PdfRichMediaConfiguration item = base.Items[index];
             base.RemoveItem(index);
 
-            PdfCosArray confs = content.NavigateClient[PdfNames.Configurations] as PdfCosArray;
+            PdfCosArray confs = content.CosDictionary[PdfNames.Configurations] as PdfCosArray;
 
             if (confs != null)
             {
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Annotations
         {
             // The whole Configurations entry is dropped instead of emptied, and later inserts
             // create it again.
-            content.NavigateClient[PdfNames.Configurations] = null;
+            content.CosDictionary[PdfNames.Configurations] = null;
             base.ClearItems();
         }
 
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Annotations
         {
             for (int i = 0; i < confs.Length; i++)
             {
-                if (object.ReferenceEquals(confs[i], item.PrintServer))
+                if (object.ReferenceEquals(confs[i], item.CosDictionary))
                 {
                     return i;
                 }

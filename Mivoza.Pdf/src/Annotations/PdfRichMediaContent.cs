@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Annotations
             configurations = new PdfRichMediaConfigurationCollection(this, assets);
         }
 
-        internal PdfCosDictionary NavigateClient
+        internal PdfCosDictionary CosDictionary
         {
             get { return dictionary; }
             set { dictionary = value; }
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Annotations
                 assets = value;
                 if (assets != null)
                 {
-                    dictionary[PdfNames.Assets] = assets.SplitPage;
+                    dictionary[PdfNames.Assets] = assets.CosDictionary;
                 }
                 else
                 {

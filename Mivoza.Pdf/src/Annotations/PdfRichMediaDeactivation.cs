@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Annotations
 
         #region internal PdfCosDictionary SplitPage
 
-        internal PdfCosDictionary SplitPage
+        internal PdfCosDictionary CosDictionary
         {
             get
             {

@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Annotations
             // last one wins.
             for (int i = 0; i < assets.Count; ++i)
             {
-                if (assets[i].SplitPage.Dictionary == assetDictionary)
+                if (assets[i].FileSpecification.Dictionary == assetDictionary)
                 {
                     asset = assets[i];
                 }
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Annotations
             }
         }
 
-        internal PdfCosDictionary NavigateClient
+        internal PdfCosDictionary CosDictionary
         {
             get { return dictionary; }
             set { dictionary = value; }
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Annotations
                 parameters = value;
                 if (parameters != null)
                 {
-                    dictionary[PdfNames.Params] = parameters.SplitPage;
+                    dictionary[PdfNames.Params] = parameters.CosDictionary;
                 }
                 else
                 {
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     // Only the file dictionary is stored. The asset's name lives in the asset
                     // collection, not in the instance.
-                    dictionary[PdfNames.Asset] = asset.SplitPage.Dictionary;
+                    dictionary[PdfNames.Asset] = asset.FileSpecification.Dictionary;
                 }
                 else
                 {

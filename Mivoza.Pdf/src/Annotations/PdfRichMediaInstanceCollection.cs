@@ -21,12 +21,12 @@ namespace Mivoza.Pdf.Annotations
         {
             this.configuration = configuration;
 
-            PdfCosArray instances = configuration.PrintServer[PdfNames.Instances] as PdfCosArray;
+            PdfCosArray instances = configuration.CosDictionary[PdfNames.Instances] as PdfCosArray;
 
             if (instances == null)
             {
                 instances = new PdfCosArray();
-                configuration.PrintServer[PdfNames.Instances] = instances;
+                configuration.CosDictionary[PdfNames.Instances] = instances;
             }
 
             int counter = 0;
@@ -62,24 +62,24 @@ namespace Mivoza.Pdf.Annotations
             // Duplicates are ignored without an error.
             if (IndexOf(newItem) == -1)
             {
-                PdfCosArray instances = configuration.PrintServer[PdfNames.Instances] as PdfCosArray;
+                PdfCosArray instances = configuration.CosDictionary[PdfNames.Instances] as PdfCosArray;
 
                 if (instances == null)
                 {
                     instances = new PdfCosArray();
-                    configuration.PrintServer[PdfNames.Instances] = instances;
+                    configuration.CosDictionary[PdfNames.Instances] = instances;
                 }
 
-                int arrayIndex = index < Count ? FindInArray(instances, base.Items[index].NavigateClient) : -1;
+                int arrayIndex = index < Count ? FindInArray(instances, base.Items[index].CosDictionary) : -1;
                 base.InsertItem(index, newItem);
                 // The item is placed before the array entry of the item it precedes in the list,
                 // or appended when adding at the end.
-                instances.Add(newItem.NavigateClient);
+                instances.Add(newItem.CosDictionary);
                 if (arrayIndex != -1)
                 {
                     for (int i = instances.Length - 1; i > arrayIndex; i--)
                         instances[i] = instances[i - 1];
-                    instances[arrayIndex] = newItem.NavigateClient;
+                    instances[arrayIndex] = newItem.CosDictionary;
                 }
             }
         }
@@ -98,20 +98,20 @@ namespace Mivoza.Pdf.Annotations
             PdfRichMediaInstance item = base.Items[index];
             base.SetItem(index, newItem);
 
-            PdfCosArray instances = configuration.PrintServer[PdfNames.Instances] as PdfCosArray;
+            PdfCosArray instances = configuration.CosDictionary[PdfNames.Instances] as PdfCosArray;
 
             if (instances == null)
             {
                 instances = new PdfCosArray();
-                configuration.PrintServer[PdfNames.Instances] = instances;
+                configuration.CosDictionary[PdfNames.Instances] = instances;
             }
 
             // The array entry of the replaced item is overwritten.
-            int arrayIndex = FindInArray(instances, item.NavigateClient);
+            int arrayIndex = FindInArray(instances, item.CosDictionary);
             if (arrayIndex != -1)
-                instances[arrayIndex] = newItem.NavigateClient;
+                instances[arrayIndex] = newItem.CosDictionary;
             else
-                instances.Add(newItem.NavigateClient);
+                instances.Add(newItem.CosDictionary);
         }
 
         #endregion protected override void SetItem(int index, PdfRichMediaInstance newItem)
@@ -127,10 +127,10 @@ namespace Mivoza.Pdf.Annotations
             PdfRichMediaInstance item = base.Items[index];
             base.RemoveItem(index);
 
-            PdfCosArray instances = configuration.PrintServer[PdfNames.Instances] as PdfCosArray;
+            PdfCosArray instances = configuration.CosDictionary[PdfNames.Instances] as PdfCosArray;
             // No null check is made here, so the Instances array must exist; after ClearItems it
             // no longer does.
-            int arrayIndex = FindInArray(instances, item.NavigateClient);
+            int arrayIndex = FindInArray(instances, item.CosDictionary);
             if (arrayIndex != -1)
                 instances.RemoveAt(arrayIndex);
         }
@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Annotations
         protected override void ClearItems()
         {
             // The whole Instances entry is dropped, and later inserts recreate it.
-            configuration.PrintServer[PdfNames.Instances] = null;
+            configuration.CosDictionary[PdfNames.Instances] = null;
             base.ClearItems();
         }
 

@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Annotations
 
         }
 
-        internal PdfCosDictionary NavigateClient
+        internal PdfCosDictionary CosDictionary
         {
             get { return dictionary; }
             set { dictionary = value; }
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 activation = value;
                 // Null removes the Activation entry.
-                dictionary[PdfNames.Activation] = activation != null ? activation.PrintServer : null;
+                dictionary[PdfNames.Activation] = activation != null ? activation.CosDictionary : null;
             }
         }
 
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Annotations
             internal set
             {
                 deactivation = value;
-                dictionary[PdfNames.Deactivation] = deactivation != null ? deactivation.SplitPage : null;
+                dictionary[PdfNames.Deactivation] = deactivation != null ? deactivation.CosDictionary : null;
             }
         }
     }
