@@ -400,7 +400,7 @@ namespace Mivoza.Pdf
                 viewports = value;
                 if (viewports != null)
                 {
-                    CosDictionary[PdfNames.VP] = viewports.SplitPage;
+                    CosDictionary[PdfNames.VP] = viewports.CosArray;
                     return;
                 }
                 CosDictionary[PdfNames.VP] = null;

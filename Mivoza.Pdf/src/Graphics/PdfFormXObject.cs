@@ -237,7 +237,7 @@ namespace Mivoza.Pdf.Graphics
                 // always follows the property.
                 if (this.measure != null)
                 {
-                    contentStreamContainer[PdfNames.Measure] = this.measure.OrderProcess;
+                    contentStreamContainer[PdfNames.Measure] = this.measure.CosDictionary;
                 }
                 else
                 {
@@ -260,7 +260,7 @@ namespace Mivoza.Pdf.Graphics
                 this.pointData = value;
                 if (this.pointData != null)
                 {
-                    contentStreamContainer[PdfNames.PtData] = this.pointData.SplitPage;
+                    contentStreamContainer[PdfNames.PtData] = this.pointData.CosDictionary;
                 }
                 else
                 {

@@ -272,7 +272,7 @@ namespace Mivoza.Pdf.Graphics
                 mMeasure = value;
                 if (mMeasure != null)
                 {
-                    mCosStream[PdfNames.Measure] = mMeasure.OrderProcess;
+                    mCosStream[PdfNames.Measure] = mMeasure.CosDictionary;
                 }
                 else
                 {
@@ -292,7 +292,7 @@ namespace Mivoza.Pdf.Graphics
                 mPointData = value;
                 if (mPointData != null)
                 {
-                    mCosStream[PdfNames.PtData] = mPointData.SplitPage;
+                    mCosStream[PdfNames.PtData] = mPointData.CosDictionary;
                 }
                 else
                 {

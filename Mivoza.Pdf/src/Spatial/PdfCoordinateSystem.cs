@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Spatial
         /// <summary>
         /// Returns null when /Type is missing or is neither /GEOGCS nor /PROJCS.
         /// </summary>
-        internal static PdfCoordinateSystem SplitPage(PdfCosDictionary cosDictionary)
+        internal static PdfCoordinateSystem CreateFromDictionary(PdfCosDictionary cosDictionary)
         {
             PdfCoordinateSystem coordinateSystem = null;
             PdfCosName type = cosDictionary[PdfNames.Type] as PdfCosName;

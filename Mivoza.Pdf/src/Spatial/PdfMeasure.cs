@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Spatial
 
 		#region Internal Properties
 
-		internal PdfCosDictionary OrderProcess
+		internal PdfCosDictionary CosDictionary
 		{
 			get
 			{
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Spatial
 
 		#region Internal Static Methods
 
-		internal static PdfMeasure RegisterXmlFile(PdfCosDictionary measureDictionary)
+		internal static PdfMeasure CreateFromDictionary(PdfCosDictionary measureDictionary)
 		{
 			PdfMeasure measure = null;
 
@@ -101,14 +101,14 @@ namespace Mivoza.Pdf.Spatial
 
 			if (cosDictionary != null)
 			{
-				this.coordinateSystem = PdfCoordinateSystem.SplitPage(cosDictionary);
+				this.coordinateSystem = PdfCoordinateSystem.CreateFromDictionary(cosDictionary);
 			}
 
 			cosDictionary = measureDictionary[PdfNames.DCS] as PdfCosDictionary;
 
 			if (cosDictionary != null)
 			{
-				this.displayCoordinateSystem = PdfCoordinateSystem.SplitPage(cosDictionary);
+				this.displayCoordinateSystem = PdfCoordinateSystem.CreateFromDictionary(cosDictionary);
 			}
 		}
 
@@ -597,7 +597,7 @@ namespace Mivoza.Pdf.Spatial
 
 		#region Internal Properties
 
-		internal PdfCosDictionary SplitPage
+		internal PdfCosDictionary CosDictionary
 		{
 			get
 			{
@@ -873,7 +873,7 @@ namespace Mivoza.Pdf.Spatial
 
 		#region Internal Properties
 
-		internal PdfCosArray SplitPage
+		internal PdfCosArray CosArray
 		{
 			get
 			{
@@ -893,9 +893,9 @@ namespace Mivoza.Pdf.Spatial
 
 			// The IndexOf check keeps the same dictionary from being inserted into the array
 			// twice.
-			if (cosNumberFormats.IndexOf(numberFormat.SplitPage) == -1)
+			if (cosNumberFormats.IndexOf(numberFormat.CosDictionary) == -1)
 			{
-				cosNumberFormats.Insert(index, numberFormat.SplitPage);
+				cosNumberFormats.Insert(index, numberFormat.CosDictionary);
 			}
 		}
 
@@ -909,11 +909,11 @@ namespace Mivoza.Pdf.Spatial
 
 			base.SetItem(index, viewport);
 
-			int arrayIndex = cosNumberFormats.IndexOf(oldNumberFormat.SplitPage);
+			int arrayIndex = cosNumberFormats.IndexOf(oldNumberFormat.CosDictionary);
 
 			if (arrayIndex != -1)
 			{
-				cosNumberFormats[arrayIndex] = viewport.SplitPage;
+				cosNumberFormats[arrayIndex] = viewport.CosDictionary;
 			}
 		}
 
@@ -925,7 +925,7 @@ namespace Mivoza.Pdf.Spatial
 
 			// Removal is by dictionary identity, not by index. This matters when collection
 			// positions and array positions differ.
-			cosNumberFormats.Remove(numberFormat.SplitPage);
+			cosNumberFormats.Remove(numberFormat.CosDictionary);
 		}
 
 		protected override void ClearItems()
@@ -968,7 +968,7 @@ namespace Mivoza.Pdf.Spatial
 
 		#region Internal Properties
 
-		internal PdfCosDictionary SplitPage
+		internal PdfCosDictionary CosDictionary
 		{
 			get
 			{

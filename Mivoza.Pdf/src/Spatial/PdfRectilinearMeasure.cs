@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Spatial
                 xFormat = value;
                 // Stores the collection's COS object in the dictionary, so later changes to that
                 // object show up in the saved measure.
-                cosMeasure[PdfNames.X] = xFormat.SplitPage;
+                cosMeasure[PdfNames.X] = xFormat.CosArray;
             }
         }
 
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Spatial
 
                 if (yFormat != null)
                 {
-                    cosMeasure[PdfNames.Y] = yFormat.SplitPage;
+                    cosMeasure[PdfNames.Y] = yFormat.CosArray;
                 }
                 else
                 {
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.Spatial
                 }
 
                 distanceFormat = value;
-                cosMeasure[PdfNames.D] = distanceFormat.SplitPage;
+                cosMeasure[PdfNames.D] = distanceFormat.CosArray;
             }
         }
 
@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Spatial
                 }
 
                 areaFormat = value;
-                cosMeasure[PdfNames.A] = areaFormat.SplitPage;
+                cosMeasure[PdfNames.A] = areaFormat.CosArray;
             }
         }
 
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Spatial
 
                 if (angleFormat != null)
                 {
-                    cosMeasure[PdfNames.T] = angleFormat.SplitPage;
+                    cosMeasure[PdfNames.T] = angleFormat.CosArray;
                 }
                 else
                 {
@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.Spatial
 
                 if (slopeFormat != null)
                 {
-                    cosMeasure[PdfNames.S] = slopeFormat.SplitPage;
+                    cosMeasure[PdfNames.S] = slopeFormat.CosArray;
                 }
                 else
                 {
@@ -295,7 +295,7 @@ namespace Mivoza.Pdf.Spatial
             if (measure != null)
             {
                 // Chooses the concrete measure type from the dictionary's contents.
-                this.measure = PdfMeasure.RegisterXmlFile(measure);
+                this.measure = PdfMeasure.CreateFromDictionary(measure);
             }
 
             PdfCosDictionary ptData = dict[PdfNames.PtData] as PdfCosDictionary;
@@ -374,7 +374,7 @@ namespace Mivoza.Pdf.Spatial
 
                 if (measure != null)
                 {
-                    dict[PdfNames.Measure] = measure.OrderProcess;
+                    dict[PdfNames.Measure] = measure.CosDictionary;
                 }
                 else
                 {
@@ -401,7 +401,7 @@ namespace Mivoza.Pdf.Spatial
 
                 if (data != null)
                 {
-                    dict[PdfNames.PtData] = data.SplitPage;
+                    dict[PdfNames.PtData] = data.CosDictionary;
                 }
                 else
                 {
@@ -447,7 +447,7 @@ namespace Mivoza.Pdf.Spatial
             }
         }
 
-        internal PdfCosArray SplitPage
+        internal PdfCosArray CosArray
         {
             get
             {
