@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Pcl
                     sortInformation = value;
                     if (sortInformation != null)
                     {
-                        cosObject[PdfNames.Sort] = sortInformation.SplitPage;
+                        cosObject[PdfNames.Sort] = sortInformation.CosDictionary;
                     }
                     else
                     {
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Pcl
                     portfolioAttributeDefinitions = value;
                     if(portfolioAttributeDefinitions != null)
                     {
-                        cosObject[PdfNames.Schema] = portfolioAttributeDefinitions.PrintServer;
+                        cosObject[PdfNames.Schema] = portfolioAttributeDefinitions.CosDictionary;
                     }
                     else
                     {

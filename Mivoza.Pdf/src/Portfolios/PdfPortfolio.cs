@@ -286,7 +286,7 @@ namespace Mivoza.Pdf.Portfolios
             if (this.collectionSettings.RootFolder != null)
             {
                 int index = 0;
-                this.collectionSettings.RootFolder.OrderProcess(ref index);
+                this.collectionSettings.RootFolder.AssignIDs(ref index);
             }
 
             if (this.items != null && this.items.Count > 0)
@@ -309,7 +309,7 @@ namespace Mivoza.Pdf.Portfolios
 
                 // SplitPage is a flat name-tree array of name/value pairs, so i steps by 2 and
                 // item i/2 owns entries i and i+1.
-                for (int i = 0; i < this.items.SplitPage.Length; i += 2)
+                for (int i = 0; i < this.items.NameArray.Length; i += 2)
                 {
                     string folderPath = string.Empty;
 
@@ -321,13 +321,13 @@ namespace Mivoza.Pdf.Portfolios
                     }
 
                     var fileName = new PdfCosString(folderPath + this.items[i / 2].FileName);
-                    this.items[i / 2].ChangeToolbar = fileName;
-                    this.items.SplitPage[i] = fileName;
+                    this.items[i / 2].NameTreeKey = fileName;
+                    this.items.NameArray[i] = fileName;
 
                     // The startup document is matched by its file-spec object, then /D is
                     // rewritten with the new, possibly prefixed, name.
-                    if (this.collectionSettings != null && this.collectionSettings.StartupDocument != null && this.items.SplitPage[i + 1] == 
-                        this.collectionSettings.StartupDocument.OrderDrive.Dictionary)
+                    if (this.collectionSettings != null && this.collectionSettings.StartupDocument != null && this.items.NameArray[i + 1] == 
+                        this.collectionSettings.StartupDocument.EmbeddedFile.Dictionary)
                     {
                         this.collectionSettings.Dictionary[PdfNames.D] = fileName;
                     }
@@ -335,8 +335,8 @@ namespace Mivoza.Pdf.Portfolios
 
                 // Called after all names are rewritten; the array is then stored as the
                 // /EmbeddedFiles /Names entry.
-                this.items.OrderDrive();
-                embeddedFiles[PdfNames.Names] = this.items.SplitPage;
+                this.items.SortByName();
+                embeddedFiles[PdfNames.Names] = this.items.NameArray;
             }
         }
 
@@ -419,9 +419,9 @@ namespace Mivoza.Pdf.Portfolios
                 // When several names match /D, the last match becomes the startup document.
                 if (startupName != string.Empty)
                 {
-                    for (int i = 0; i < this.items.SplitPage.Length; i += 2)
+                    for (int i = 0; i < this.items.NameArray.Length; i += 2)
                     {
-                        var name = this.items.SplitPage[i] as PdfCosString;
+                        var name = this.items.NameArray[i] as PdfCosString;
 
                         if (name != null && name.Value == startupName)
                         {
@@ -432,9 +432,9 @@ namespace Mivoza.Pdf.Portfolios
 
                 if (this.collectionSettings.RootFolder != null)
                 {
-                    for (int i = 0; i < this.items.SplitPage.Length; i += 2)
+                    for (int i = 0; i < this.items.NameArray.Length; i += 2)
                     {
-                        var name = this.items.SplitPage[i] as PdfCosString;
+                        var name = this.items.NameArray[i] as PdfCosString;
 
                         if (name != null)
                         {
@@ -453,7 +453,7 @@ namespace Mivoza.Pdf.Portfolios
                                 // Folder.
                                 if (int.TryParse(folderName, NumberStyles.Integer, CultureInfo.InvariantCulture, out folderIndex))
                                 {
-                                    this.items[i / 2].Folder = this.collectionSettings.RootFolder.RegisterXmlFile(folderIndex);
+                                    this.items[i / 2].Folder = this.collectionSettings.RootFolder.FindFolder(folderIndex);
                                 }
                             }
                         }

@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Portfolios
             this.dictionary = dictionary;
         }
 
-        internal PdfCosDictionary PrintServer
+        internal PdfCosDictionary CosDictionary
         {
             get
             {

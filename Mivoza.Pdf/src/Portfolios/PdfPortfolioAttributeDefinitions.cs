@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Portfolios
             }
         }
 
-        internal PdfCosDictionary PrintServer
+        internal PdfCosDictionary CosDictionary
         {
             get
             {
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Portfolios
 
                 if (value != null)
                 {
-                    this.dictionary[key] = value.PrintServer;
+                    this.dictionary[key] = value.CosDictionary;
                     this.definitions[key] = value;
                 }
                 else

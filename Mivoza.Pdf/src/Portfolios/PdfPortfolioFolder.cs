@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.Portfolios
         /// Returns the largest ID in this subtree, or -1 if no folder has one yet. Example: IDs 0,
         /// 3 and an unnumbered folder give 3.
         /// </summary>
-        internal int CheckQueue()
+        internal int GetMaxID()
         {
             int maxID = -1;
 
@@ -224,7 +224,7 @@ namespace Mivoza.Pdf.Portfolios
 
             for (int i = 0; i < folders.Count; i++)
             {
-                int temp = folders[i].CheckQueue();
+                int temp = folders[i].GetMaxID();
                 if (maxID < temp)
                 {
                     maxID = temp;
@@ -239,14 +239,14 @@ namespace Mivoza.Pdf.Portfolios
         /// Starting at 0 with a root and two leaf children yields 0, 1, 2, and the counter ends at
         /// 3.
         /// </summary>
-        internal void OrderProcess(ref int crossedAlongID)
+        internal void AssignIDs(ref int nextID)
         {
-            ID = crossedAlongID;
-            crossedAlongID = crossedAlongID + 1;
+            ID = nextID;
+            nextID = nextID + 1;
 
             for (int i = 0; i < folders.Count; i++)
             {
-                folders[i].OrderProcess(ref crossedAlongID);
+                folders[i].AssignIDs(ref nextID);
             }
         }
 
@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.Portfolios
         /// Depth-first search for the folder with this ID; stops at the first match and returns
         /// null if none is found.
         /// </summary>
-        internal PdfPortfolioFolder RegisterXmlFile(int id)
+        internal PdfPortfolioFolder FindFolder(int id)
         {
             PdfPortfolioFolder foundFolder = null;
             if (ID == id)
@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.Portfolios
             {
                 for (int i = 0; i < folders.Count; i++)
                 {
-                    foundFolder = folders[i].RegisterXmlFile(id);
+                    foundFolder = folders[i].FindFolder(id);
 
                     if (foundFolder != null)
                     {

@@ -63,9 +63,9 @@ namespace Mivoza.Pdf.Portfolios
             Payload = itemData;
         }
 
-        internal FileSpecification OrderDrive { get { return embeddedFile; } set { embeddedFile = value; } }
+        internal FileSpecification EmbeddedFile { get { return embeddedFile; } set { embeddedFile = value; } }
 
-        internal PdfCosString ChangeToolbar { get { return name; } set { name = value; } }
+        internal PdfCosString NameTreeKey { get { return name; } set { name = value; } }
 
         public byte[] Payload
         {

@@ -37,14 +37,14 @@ namespace Mivoza.Pdf.Portfolios
 			{
 				PdfCosDictionary objectDictionary = this.entries[i + 1] as PdfCosDictionary;
 				PdfPortfolioItem item = new PdfPortfolioItem (objectDictionary);
-				item.ChangeToolbar = this.entries[i] as PdfCosString;
+				item.NameTreeKey = this.entries[i] as PdfCosString;
 				// Calls base.InsertItem directly so the override does not insert the pair into
 				// entries a second time.
 				base.InsertItem (i / 2, item);
 			}
 		}
 
-		internal PdfCosArray SplitPage
+		internal PdfCosArray NameArray
 		{
 			get
 			{
@@ -112,18 +112,18 @@ namespace Mivoza.Pdf.Portfolios
 			{
 				base.InsertItem (index, newItem);
 
-				if (string.IsNullOrEmpty (newItem.ChangeToolbar.Value))
+				if (string.IsNullOrEmpty (newItem.NameTreeKey.Value))
 				{
 					// An empty name gets ticks plus the new count, for example
 					// "638000000000000000" + "3". This keeps names distinct when several items are
 					// added within one tick.
-					newItem.ChangeToolbar.Value = DateTime.Now.Ticks.ToString () + base.Count.ToString ();
+					newItem.NameTreeKey.Value = DateTime.Now.Ticks.ToString () + base.Count.ToString ();
 				}
 
 				// The name goes in before the dictionary so the pair sits at 2*index and
 				// 2*index+1.
-				entries.Insert (index * 2, newItem.ChangeToolbar);
-				entries.Insert (index * 2 + 1, newItem.OrderDrive.Dictionary);
+				entries.Insert (index * 2, newItem.NameTreeKey);
+				entries.Insert (index * 2 + 1, newItem.EmbeddedFile.Dictionary);
 			}
 		}
 
@@ -131,8 +131,8 @@ namespace Mivoza.Pdf.Portfolios
 		{
 			base.SetItem (index, newItem);
 
-			entries[index * 2] = newItem.ChangeToolbar;
-			entries[index * 2 + 1] = newItem.OrderDrive.Dictionary;
+			entries[index * 2] = newItem.NameTreeKey;
+			entries[index * 2 + 1] = newItem.EmbeddedFile.Dictionary;
 		}
 
 		protected override void RemoveItem (int index)
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.Portfolios
 			base.ClearItems ();
 		}
 
-		internal void OrderDrive ()
+		internal void SortByName ()
 		{
 			WinAnsiEncoding viewDesigner = WinAnsiEncoding.Instance;
 
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Portfolios
 			{
 				// Each name is rewritten through the WinAnsiEncoding calls before sorting, so the
 				// comparison uses the rewritten values.
-				this[i].ChangeToolbar.Value = viewDesigner.GetString (viewDesigner.GetBytes (this[i].ChangeToolbar.Value));
+				this[i].NameTreeKey.Value = viewDesigner.GetString (viewDesigner.GetBytes (this[i].NameTreeKey.Value));
 			}
 
 			// Bubble sort by ordinal name. Each swap goes through the indexer, so SetItem keeps
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Portfolios
 				sorted = true;
 				for (int i = 0; i < Count - 1; i++)
 				{
-					if (string.CompareOrdinal (this[i].ChangeToolbar.Value, this[i + 1].ChangeToolbar.Value) > 0)
+					if (string.CompareOrdinal (this[i].NameTreeKey.Value, this[i + 1].NameTreeKey.Value) > 0)
 					{
 						PdfPortfolioItem temp = this[i];
 						this[i] = this[i + 1];
@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.Portfolios
 				PdfPortfolioItem result = null;
 				for (int i = 0; i < Count; i++)
 				{
-					if (this[i].ChangeToolbar.Value == name)
+					if (this[i].NameTreeKey.Value == name)
 					{
 						result = this[i];
 						break;

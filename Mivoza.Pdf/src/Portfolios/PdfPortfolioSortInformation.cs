@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Portfolios
 			this.sortDictionary = sortDictionary;
 		}
 
-		internal PdfCosDictionary SplitPage
+		internal PdfCosDictionary CosDictionary
 		{
 			get
 			{
