@@ -83,7 +83,7 @@ namespace Mivoza.Pdf
 
 		#region Properties
 
-		internal FileSpecificationDictionary PrintServer
+		internal FileSpecificationDictionary FileSpecification
 		{
 			get
 			{
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf
 			}
 		}
 
-		internal PdfCosString NavigateClient
+		internal PdfCosString NameTreeKey
 		{
 			get
 			{
@@ -158,13 +158,13 @@ namespace Mivoza.Pdf
 			{
 				byte[] result = null;
 
-				if (this.PrintServer != null)
+				if (this.FileSpecification != null)
 				{
-					if (this.PrintServer.EmbeddedFiles != null)
+					if (this.FileSpecification.EmbeddedFiles != null)
 					{
-						if (this.PrintServer.EmbeddedFiles.EmbeddedFile != null)
+						if (this.FileSpecification.EmbeddedFiles.EmbeddedFile != null)
 						{
-							result = this.PrintServer.EmbeddedFiles.EmbeddedFile.Data;
+							result = this.FileSpecification.EmbeddedFiles.EmbeddedFile.Data;
 						}
 					}
 				}

@@ -39,14 +39,14 @@ namespace Mivoza.Pdf
             {
                 PdfCosDictionary fileSpec = embeddedFileNames[i + 1] as PdfCosDictionary;
                 var newAttachment = new PdfDocumentFileAttachment(fileSpec);
-                newAttachment.NavigateClient = embeddedFileNames[i] as PdfCosString;
+                newAttachment.NameTreeKey = embeddedFileNames[i] as PdfCosString;
                 // base.InsertItem skips the override, which would otherwise insert the pair a
                 // second time into the array it is reading from.
                 base.InsertItem(i / 2, newAttachment);
             }
         }
 
-        internal PdfCosArray PrintServer
+        internal PdfCosArray NameArray
         {
             get
             {
@@ -119,15 +119,15 @@ namespace Mivoza.Pdf
 
                 // An empty name gets a unique one from the clock ticks plus the new count, e.g.
                 // ticks 637000000000000000 and Count 3 give "6370000000000000003".
-                if (string.IsNullOrEmpty(newItem.NavigateClient.Value))
+                if (string.IsNullOrEmpty(newItem.NameTreeKey.Value))
                 {
-                    newItem.NavigateClient.Value = DateTime.Now.Ticks.ToString() + Count.ToString();
+                    newItem.NameTreeKey.Value = DateTime.Now.Ticks.ToString() + Count.ToString();
                 }
-                embeddedFileNames.Insert(index * 2, newItem.NavigateClient);
-                embeddedFileNames.Insert((index * 2) + 1, newItem.PrintServer.Dictionary);
-                if (associatedFiles != null && associatedFiles.IndexOf(newItem.PrintServer.Dictionary) == -1)
+                embeddedFileNames.Insert(index * 2, newItem.NameTreeKey);
+                embeddedFileNames.Insert((index * 2) + 1, newItem.FileSpecification.Dictionary);
+                if (associatedFiles != null && associatedFiles.IndexOf(newItem.FileSpecification.Dictionary) == -1)
                 {
-                    associatedFiles.Add(newItem.PrintServer.Dictionary);
+                    associatedFiles.Add(newItem.FileSpecification.Dictionary);
                 }
             }
         }
@@ -135,12 +135,12 @@ namespace Mivoza.Pdf
         protected override void SetItem(int index, PdfDocumentFileAttachment newItem)
         {
             base.SetItem(index, newItem);
-            embeddedFileNames[index * 2] = newItem.NavigateClient;
-            embeddedFileNames[(index * 2) + 1] = newItem.PrintServer.Dictionary;
+            embeddedFileNames[index * 2] = newItem.NameTreeKey;
+            embeddedFileNames[(index * 2) + 1] = newItem.FileSpecification.Dictionary;
 
-            if (associatedFiles != null && associatedFiles.IndexOf(newItem.PrintServer.Dictionary) == -1)
+            if (associatedFiles != null && associatedFiles.IndexOf(newItem.FileSpecification.Dictionary) == -1)
             {
-                associatedFiles.Add(newItem.PrintServer.Dictionary);
+                associatedFiles.Add(newItem.FileSpecification.Dictionary);
             }
         }
 
@@ -154,9 +154,9 @@ namespace Mivoza.Pdf
             embeddedFileNames.RemoveAt((index * 2));
             // The attachment was read before base.RemoveItem so its file spec can still be dropped
             // from the /AF array.
-            if (associatedFiles != null && associatedFiles.IndexOf(item.PrintServer.Dictionary) != -1)
+            if (associatedFiles != null && associatedFiles.IndexOf(item.FileSpecification.Dictionary) != -1)
             {
-                associatedFiles.Remove(item.PrintServer.Dictionary);
+                associatedFiles.Remove(item.FileSpecification.Dictionary);
             }
         }
 
@@ -172,7 +172,7 @@ namespace Mivoza.Pdf
             base.ClearItems();
         }
 
-        internal void ChangeToolbar()
+        internal void SortByName()
         {
             bool needSort = false;
             WinAnsiEncoding encoder = WinAnsiEncoding.Instance;
@@ -180,7 +180,7 @@ namespace Mivoza.Pdf
             {
                 // Every name is re-encoded before sorting so the ordinal comparison below works on
                 // the stored form.
-                this[i].NavigateClient.Value = encoder.GetString(encoder.GetBytes(this[i].NavigateClient.Value));
+                this[i].NameTreeKey.Value = encoder.GetString(encoder.GetBytes(this[i].NameTreeKey.Value));
             }
             // Bubble sort by ordinal name; each swap goes through SetItem, so the flat array is
             // reordered along with the list.
@@ -189,7 +189,7 @@ namespace Mivoza.Pdf
                 needSort = true;
                 for (int u = 0; u < Count - 1; u++)
                 {
-                    if (string.CompareOrdinal(this[u].NavigateClient.Value, this[u + 1].NavigateClient.Value) > 0)
+                    if (string.CompareOrdinal(this[u].NameTreeKey.Value, this[u + 1].NameTreeKey.Value) > 0)
                     {
                         PdfDocumentFileAttachment tmp = this[u];
                         this[u] = this[u + 1];
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf
                 PdfDocumentFileAttachment current = null;
                 for (int i = 0; i < Count; i++)
                 {
-                    if (this[i].NavigateClient.Value == name)
+                    if (this[i].NameTreeKey.Value == name)
                     {
                         current = this[i];
                         break;

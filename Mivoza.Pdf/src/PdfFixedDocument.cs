@@ -174,15 +174,15 @@ namespace Mivoza.Pdf
                 // becomes "f_0", then "f_0_1".
                 num = 0;
 
-                if (FileAttachments[fileAttachments[i].NavigateClient.Value] != null)
+                if (FileAttachments[fileAttachments[i].NameTreeKey.Value] != null)
                 {
-                    fileAttachments[i].NavigateClient.Value = fileAttachments[i].NavigateClient.Value + "_" + num.ToString();
+                    fileAttachments[i].NameTreeKey.Value = fileAttachments[i].NameTreeKey.Value + "_" + num.ToString();
 
-                    while (FileAttachments[fileAttachments[i].NavigateClient.Value] != null)
+                    while (FileAttachments[fileAttachments[i].NameTreeKey.Value] != null)
                     {
                         num++;
 
-                        fileAttachments[i].NavigateClient.Value = fileAttachments[i].NavigateClient.Value + "_" + num.ToString();
+                        fileAttachments[i].NameTreeKey.Value = fileAttachments[i].NameTreeKey.Value + "_" + num.ToString();
                     }
                 }
 
@@ -1062,9 +1062,9 @@ namespace Mivoza.Pdf
 
                 // The collection is prepared before its array is written as the /Names entry of
                 // the JavaScript name tree.
-                urlList.OrderDrive();
+                urlList.SortByName();
 
-                jsCosDic[PdfNames.Names] = urlList.SplitPage;
+                jsCosDic[PdfNames.Names] = urlList.NameArray;
             }
         }
 
@@ -1122,11 +1122,11 @@ namespace Mivoza.Pdf
                     namesCosDic[PdfNames.EmbeddedFiles] = embeddedFilesCosDic;
                 }
 
-                previousKeywords.ChangeToolbar();
+                previousKeywords.SortByName();
 
                 // The embedded files name tree is rebuilt only when attachments exist. An existing
                 // tree is left as it is when the collection is empty.
-                embeddedFilesCosDic[PdfNames.Names] = previousKeywords.PrintServer;
+                embeddedFilesCosDic[PdfNames.Names] = previousKeywords.NameArray;
             }
         }
 

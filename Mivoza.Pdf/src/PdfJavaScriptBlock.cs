@@ -53,13 +53,13 @@ namespace Mivoza.Pdf
                 actionDictionary[PdfNames.JS] = script;
             }
         }
-        internal PdfCosDictionary PrintServer {
+        internal PdfCosDictionary CosAction {
             get {
                 return actionDictionary;
             }
         }
 
-        internal PdfCosString NavigateClient{ 
+        internal PdfCosString NameTreeKey{ 
             get{
                 return blockName;
             }

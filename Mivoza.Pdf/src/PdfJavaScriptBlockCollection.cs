@@ -34,13 +34,13 @@ namespace Mivoza.Pdf
             {
                 PdfCosDictionary action = this.nameArray[i + 1] as PdfCosDictionary;
                 var jsBlock = new PdfJavaScriptBlock(action);
-                jsBlock.NavigateClient = this.nameArray[i] as PdfCosString;
+                jsBlock.NameTreeKey = this.nameArray[i] as PdfCosString;
                 base.InsertItem(i / 2, jsBlock);
             }
         }
 
 
-        internal PdfCosArray SplitPage
+        internal PdfCosArray NameArray
         {
             get
             {
@@ -114,14 +114,14 @@ namespace Mivoza.Pdf
                     nameArray.Insert(index * 2, new PdfCosString(DateTime.Now.Ticks.ToString() + Count.ToString()));
                 }
                 else {
-                    nameArray.Insert(index * 2, newItem.NavigateClient);
+                    nameArray.Insert(index * 2, newItem.NameTreeKey);
                 }
-                nameArray.Insert((index * 2) + 1, newItem.PrintServer);
+                nameArray.Insert((index * 2) + 1, newItem.CosAction);
             }
         }
         protected override void SetItem(int index, PdfJavaScriptBlock newItem)
         {
-            PdfCosString key = newItem.NavigateClient;
+            PdfCosString key = newItem.NameTreeKey;
             if (string.IsNullOrEmpty(newItem.Name))
             {
                 // An unnamed block keeps the array name it already has, or gets a generated one.
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf
             }
             base.SetItem(index, newItem);
             nameArray[index * 2] = key;
-            nameArray[(index * 2) + 1] = newItem.PrintServer;
+            nameArray[(index * 2) + 1] = newItem.CosAction;
         }
         protected override void RemoveItem(int index)
         {
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf
             base.ClearItems();
         }
 
-        internal void OrderDrive()
+        internal void SortByName()
         {
             bool needSort = false;
             while (!needSort)

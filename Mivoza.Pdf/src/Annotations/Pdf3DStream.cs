@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Annotations
 				{
 					// Stores the script's JS entry, not the script block itself, under
 					// OnInstantiate.
-					PdfCosDictionary onInstantiate = onInstantiateScript.PrintServer[PdfNames.JS] as PdfCosDictionary;
+					PdfCosDictionary onInstantiate = onInstantiateScript.CosAction[PdfNames.JS] as PdfCosDictionary;
 					activeValues[PdfNames.OnInstantiate] = onInstantiate;
 				}
 				else
