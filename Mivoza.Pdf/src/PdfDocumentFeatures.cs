@@ -239,12 +239,12 @@ namespace Mivoza.Pdf
 		/// <summary>
 		/// Whether the article threads (/Threads) of a loaded catalog are kept.
 		/// </summary>
-		internal bool InsertActivity { get; set; }
+		internal bool EnableDocumentArticleThreads { get; set; }
 
 		/// <summary>
 		/// Whether the structure tree (/StructTreeRoot) of a loaded catalog is kept.
 		/// </summary>
-		internal bool ReplaceDatabase { get; set; }
+		internal bool EnableDocumentStructureTree { get; set; }
 
 		/// <summary>
 		/// Fields rely on the bool default of false; any field the public constructor does not

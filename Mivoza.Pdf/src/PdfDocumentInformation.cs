@@ -29,7 +29,7 @@ namespace Mivoza.Pdf
             this.information = information;
         }
 
-        internal PdfCosDictionaryContainer SplitPage
+        internal PdfCosDictionaryContainer InfoDictionary
         {
             get
             {

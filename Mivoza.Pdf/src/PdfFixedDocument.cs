@@ -614,12 +614,12 @@ namespace Mivoza.Pdf
                         // updated.
                         if (developerExtDic == null)
                         {
-                            extDic[parentGenerator.ExtensionDeveloperID] = parentGenerator.PrintServer;
+                            extDic[parentGenerator.ExtensionDeveloperID] = parentGenerator.CosDictionary;
                         }
                         else
                         {
-                            developerExtDic[PdfNames.ExtensionLevel] = parentGenerator.PrintServer[PdfNames.ExtensionLevel];
-                            developerExtDic[PdfNames.BaseVersion] = parentGenerator.PrintServer[PdfNames.BaseVersion];
+                            developerExtDic[PdfNames.ExtensionLevel] = parentGenerator.CosDictionary[PdfNames.ExtensionLevel];
+                            developerExtDic[PdfNames.BaseVersion] = parentGenerator.CosDictionary[PdfNames.BaseVersion];
                         }
                     }
                     else
@@ -683,7 +683,7 @@ namespace Mivoza.Pdf
                 if (rootSession != null)
                 {
                     // The catalog entry follows the property. Null removes /OutputIntents.
-                    pdfFile.Catalog[PdfNames.OutputIntents] = rootSession.SplitPage;
+                    pdfFile.Catalog[PdfNames.OutputIntents] = rootSession.CosArray;
                 }
                 else
                 {
@@ -820,7 +820,7 @@ namespace Mivoza.Pdf
                     {
                         // The document information dictionary is held by DisablePciture, not by
                         // the catalog.
-                        File.Info = childData.SplitPage;
+                        File.Info = childData.InfoDictionary;
                     }
                     else
                     {
@@ -1585,7 +1585,7 @@ namespace Mivoza.Pdf
 
                             if (pageCosDic != null)
                             {
-                                int index = Pages.PrintServer(pageCosDic);
+                                int index = Pages.IndexOfPageDictionary(pageCosDic);
 
                                 // PrintServer returns -1 for a page dictionary that is not in the
                                 // collection, and such destinations are left unresolved.
@@ -1605,7 +1605,7 @@ namespace Mivoza.Pdf
 
                                 if (pageCosDic != null)
                                 {
-                                    int index = Pages.PrintServer(pageCosDic);
+                                    int index = Pages.IndexOfPageDictionary(pageCosDic);
 
                                     if (index != -1 && index < Pages.Count)
                                     {
@@ -1623,7 +1623,7 @@ namespace Mivoza.Pdf
         {
             pathAvailable = new PdfOutlineItemCollection(null);
             // The outline root has no parent item and is attached to this document.
-            pathAvailable.OrderDrive = this;
+            pathAvailable.Document = this;
             PdfCosDictionary outlinesCosDic = File.Catalog[PdfNames.Outlines] as PdfCosDictionary;
 
             if (outlinesCosDic != null)
@@ -1669,9 +1669,9 @@ namespace Mivoza.Pdf
 
                 lastUri.Add(item);
 
-                if (lastUri.NavigateClient != null)
+                if (lastUri.Parent != null)
                 {
-                    lastUri.NavigateClient.OutlineDictionary.IsModified = false;
+                    lastUri.Parent.OutlineDictionary.IsModified = false;
                 }
 
                 PdfPageDirectDestination pageDestination = item.Destination as PdfPageDirectDestination;

@@ -332,7 +332,7 @@ namespace Mivoza.Pdf
 			get
 			{
 				// Zero counts as expanded, so an item with no children reports true.
-				return InsertClient >= 0;
+				return Count >= 0;
 			}
 			set
 			{
@@ -340,7 +340,7 @@ namespace Mivoza.Pdf
 				{
 					// Negating toggles the open or closed sign while keeping the magnitude; with a
 					// count of zero, collapsing changes nothing and Expanded stays true.
-					InsertClient = -InsertClient;
+					Count = -Count;
 				}
 			}
 		}
@@ -349,7 +349,7 @@ namespace Mivoza.Pdf
 		/// Gets or sets the count value that indicates number of unexpanded items in the current outline tree.
 		/// When the item is closed, a negative value count is used, when the item is opened - a positive value.
 		/// </summary>
-		internal int InsertClient
+		internal int Count
 		{
 			get
 			{
@@ -359,7 +359,7 @@ namespace Mivoza.Pdf
 			{
 				// Equal values are not rewritten, which avoids adding a Count entry when the
 				// default 0 is assigned.
-				if (value != InsertClient)
+				if (value != Count)
 				{
 					cosDictionary[PdfNames.Count] = new PdfCosNumber(value);
 				}

@@ -28,7 +28,7 @@ namespace Mivoza.Pdf
         /// <summary>
         /// Gets or sets parent outline item.
         /// </summary>
-        internal PdfOutlineItem NavigateClient
+        internal PdfOutlineItem Parent
         {
             get
             {
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf
         /// <summary>
         /// Gets or sets document for root items collection.
         /// </summary>
-        internal PdfFixedDocument OrderDrive
+        internal PdfFixedDocument Document
         {
             get
             {

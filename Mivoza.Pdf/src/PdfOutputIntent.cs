@@ -48,7 +48,7 @@ namespace Mivoza.Pdf
         /// <summary>
         /// Gets a output intent COS dictionary.
         /// </summary>
-        internal PdfCosDictionary PrintServer
+        internal PdfCosDictionary CosDictionary
         {
             get
             {

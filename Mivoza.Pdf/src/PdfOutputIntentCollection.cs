@@ -46,7 +46,7 @@ namespace Mivoza.Pdf
         /// <summary>
         /// Gets or sets the output intent collection COS array.
         /// </summary>
-        internal PdfCosArray SplitPage
+        internal PdfCosArray CosArray
         {
             get
             {
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf
             if (this.IndexOf(newItem) == -1)
             {
                 base.InsertItem(index, newItem);
-                cosArray.Insert(index, newItem.PrintServer);
+                cosArray.Insert(index, newItem.CosDictionary);
             }
         }
 
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf
             // The base call and the array update go to the same index, keeping the wrapper list
             // and the array in step.
             base.SetItem(index, newItem);
-            cosArray[index] = newItem.PrintServer;
+            cosArray[index] = newItem.CosDictionary;
         }
 
         /// <summary>

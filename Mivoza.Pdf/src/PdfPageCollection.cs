@@ -198,7 +198,7 @@ namespace Mivoza.Pdf
         /// Returns the collection index of the page whose dictionary is the same object, or -1;
         /// reference equality, not content.
         /// </summary>
-        internal int PrintServer(PdfCosDictionary dictionary)
+        internal int IndexOfPageDictionary(PdfCosDictionary dictionary)
         {
             for (int i = 0; i < this.Count; i++)
             {

@@ -41,7 +41,7 @@ namespace Mivoza.Pdf
         /// <summary>
         /// Gets or sets range COS dictionary.
         /// </summary>
-        internal PdfCosDictionary PrintServer
+        internal PdfCosDictionary CosDictionary
         {
             get
             {

@@ -132,7 +132,7 @@ namespace Mivoza.Pdf
             // loaded; ranges read from Kids subtrees are not in this node's Nums, so the slot
             // arithmetic assumes a single flat Nums array.
             nums.Insert(2 * index, new PdfCosNumber(newItem.DocumentPageNumber));
-            nums.Insert(2 * index + 1, newItem.PrintServer);
+            nums.Insert(2 * index + 1, newItem.CosDictionary);
         }
 
         /// <summary>
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf
 
             PdfCosArray nums = this.GetNums(true);
             nums[2 * index] = new PdfCosNumber(newItem.DocumentPageNumber);
-            nums[2 * index + 1] = newItem.PrintServer;
+            nums[2 * index + 1] = newItem.CosDictionary;
         }
 
         /// <summary>

@@ -57,7 +57,7 @@ namespace Mivoza.Pdf
 
         #region Properties
 
-        internal PdfCosDictionary PrintServer
+        internal PdfCosDictionary CosDictionary
         {
             get { return this.dictionary; }
             set { this.dictionary = value; }

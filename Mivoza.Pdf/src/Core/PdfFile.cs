@@ -547,7 +547,7 @@ namespace Mivoza.Pdf.Core
             PdfOutlineItemCollection result = fixedDocument.Outline;
             // The collection is detached from the temporary document so it can be returned on its
             // own.
-            result.OrderDrive = null;
+            result.Document = null;
             fixedDocument = null;
 
             return result;
@@ -810,7 +810,7 @@ namespace Mivoza.Pdf.Core
                                 {
                                     reader.LoadCatalogEntry("/Dests");
                                 }
-                                if (features.InsertActivity)
+                                if (features.EnableDocumentArticleThreads)
                                 {
                                     reader.LoadCatalogEntry("/Threads");
                                 }
@@ -818,7 +818,7 @@ namespace Mivoza.Pdf.Core
                             break;
                         case "/StructTreeRoot":
                             {
-                                if (features.ReplaceDatabase)
+                                if (features.EnableDocumentStructureTree)
                                 {
                                     reader.LoadCatalogEntry("/StructTreeRoot");
                                 }

@@ -162,14 +162,14 @@ namespace Mivoza.Pdf.Portfolios
                         {
                             // The extension's own dictionary is stored, so later edits to that
                             // object appear directly in the catalog.
-                            extensions[PdfNames.ADBE] = this.extension.PrintServer;
+                            extensions[PdfNames.ADBE] = this.extension.CosDictionary;
                         }
                         else
                         {
                             // An existing ADBE entry is updated in place, keeping any other keys
                             // it holds.
-                            adbeExtension[PdfNames.ExtensionLevel] = this.extension.PrintServer[PdfNames.ExtensionLevel];
-                            adbeExtension[PdfNames.BaseVersion] = this.extension.PrintServer[PdfNames.BaseVersion];
+                            adbeExtension[PdfNames.ExtensionLevel] = this.extension.CosDictionary[PdfNames.ExtensionLevel];
+                            adbeExtension[PdfNames.BaseVersion] = this.extension.CosDictionary[PdfNames.BaseVersion];
                         }
                     }
                     else
