@@ -724,7 +724,7 @@ namespace Mivoza.Pdf
 
                 if (previousMessage != null)
                 {
-                    pdfFile.Catalog[PdfNames.Metadata] = previousMessage.ChangeToolbar;
+                    pdfFile.Catalog[PdfNames.Metadata] = previousMessage.CosStream;
                 }
                 else
                 {
@@ -1172,7 +1172,7 @@ namespace Mivoza.Pdf
         {
             if (previousMessage != null && childData != null)
             {
-                previousMessage.RegisterXmlFile(childData);
+                previousMessage.UpdateFromDocumentInformation(childData);
             }
         }
 

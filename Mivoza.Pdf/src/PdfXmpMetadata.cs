@@ -113,7 +113,7 @@ namespace Mivoza.Pdf
             this.metadataStream = stream;
         }
 
-        internal Mivoza.Pdf.Core.Cos.PdfCosStream ChangeToolbar
+        internal Mivoza.Pdf.Core.Cos.PdfCosStream CosStream
         {
             get
             {
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf
             }
         }
 
-        internal bool InsertClient
+        internal bool IsPdfA
         {
             get
             {
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf
             }
         }
 
-        internal string CheckQueue
+        internal string PdfAPart
         {
             get
             {
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf
             }
         }
 
-        internal string OrderProcess
+        internal string PdfAConformance
         {
             get
             {
@@ -189,7 +189,7 @@ namespace Mivoza.Pdf
         /// overwriting only the properties it manages. Any failure is swallowed, so the stream may
         /// be left partly written or truncated.
         /// </summary>
-        internal void RegisterXmlFile(PdfDocumentInformation info)
+        internal void UpdateFromDocumentInformation(PdfDocumentInformation info)
         {
             Mivoza.Pdf.Core.Xml.XmlDocument xmpDocument = new Mivoza.Pdf.Core.Xml.XmlDocument();
             Mivoza.Pdf.Core.Xml.XmlDocument xdoc = new Mivoza.Pdf.Core.Xml.XmlDocument();            

@@ -136,36 +136,36 @@ namespace Mivoza.Pdf.Standards
 			// Maps the format to a part number and a conformance letter. For example, PdfA2u
 			// writes "2" and "U", and PdfA3b writes "3" and "B". A format not listed leaves both
 			// values unchanged.
-			document.XmpMetadata.InsertClient = true;
+			document.XmpMetadata.IsPdfA = true;
 			switch (m_activeFormat)
 			{
 				case PdfAFormat.PdfA1b:
-				document.XmpMetadata.CheckQueue = "1";
-				document.XmpMetadata.OrderProcess = "B";
+				document.XmpMetadata.PdfAPart = "1";
+				document.XmpMetadata.PdfAConformance = "B";
 				break;
 				case PdfAFormat.PdfA2a:
-				document.XmpMetadata.CheckQueue = "2";
-				document.XmpMetadata.OrderProcess = "A";
+				document.XmpMetadata.PdfAPart = "2";
+				document.XmpMetadata.PdfAConformance = "A";
 				break;
 				case PdfAFormat.PdfA2b:
-				document.XmpMetadata.CheckQueue = "2";
-				document.XmpMetadata.OrderProcess = "B";
+				document.XmpMetadata.PdfAPart = "2";
+				document.XmpMetadata.PdfAConformance = "B";
 				break;
 				case PdfAFormat.PdfA2u:
-				document.XmpMetadata.CheckQueue = "2";
-				document.XmpMetadata.OrderProcess = "U";
+				document.XmpMetadata.PdfAPart = "2";
+				document.XmpMetadata.PdfAConformance = "U";
 				break;
 				case PdfAFormat.PdfA3a:
-				document.XmpMetadata.CheckQueue = "3";
-				document.XmpMetadata.OrderProcess = "A";
+				document.XmpMetadata.PdfAPart = "3";
+				document.XmpMetadata.PdfAConformance = "A";
 				break;
 				case PdfAFormat.PdfA3b:
-				document.XmpMetadata.CheckQueue = "3";
-				document.XmpMetadata.OrderProcess = "B";
+				document.XmpMetadata.PdfAPart = "3";
+				document.XmpMetadata.PdfAConformance = "B";
 				break;
 				case PdfAFormat.PdfA3u:
-				document.XmpMetadata.CheckQueue = "3";
-				document.XmpMetadata.OrderProcess = "U";
+				document.XmpMetadata.PdfAPart = "3";
+				document.XmpMetadata.PdfAConformance = "U";
 				break;
 				default:
 				break;
