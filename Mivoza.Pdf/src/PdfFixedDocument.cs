@@ -17,7 +17,7 @@ namespace Mivoza.Pdf
     public class PdfFixedDocument : PdfDocument
     {
 
-        private SaveContext currentUrl;
+        private SaveContext saveContext;
 
         private PdfPageCollection activeLine;
 
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf
 
             // Links are rewritten only after every inserted page is in Pages, because the new
             // direct destinations point at entries of this document's Pages collection.
-            OpenToolbar(this, pageIndex, insertingFile.PageCount, namedDestinations);
+            OffsetLinkDestinations(this, pageIndex, insertingFile.PageCount, namedDestinations);
 
             // Outline destinations are resolved against the shifted named destinations before the
             // items are added to this document's Outline.
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf
                         // this document's display tree.
                         PdfOptionalContentDisplayTreeNode ocDisplayTree = new PdfOptionalContentDisplayTreeNode("dummy");
 
-                        UnregisterReference(ocDisplayTree, ocOrder);
+                        LoadDisplayTreeNodes(ocDisplayTree, ocOrder);
 
                         for (int i = 0; i < ocDisplayTree.Nodes.Count; i++)
                         {
@@ -221,13 +221,13 @@ namespace Mivoza.Pdf
         /// nodes, strings become label nodes, and nested arrays become children of the node created
         /// last.
         /// </summary>
-        private void UnregisterReference(PdfOptionalContentDisplayTreeNode activeValues, PdfCosArray lastUri)
+        private void LoadDisplayTreeNodes(PdfOptionalContentDisplayTreeNode parentNode, PdfCosArray orderArray)
         {
-            PdfOptionalContentDisplayTreeNode newNode = activeValues as PdfOptionalContentDisplayTreeNode;
+            PdfOptionalContentDisplayTreeNode newNode = parentNode as PdfOptionalContentDisplayTreeNode;
 
-            for (int i = 0; i < lastUri.Length; i++)
+            for (int i = 0; i < orderArray.Length; i++)
             {
-                PdfCosIndirectReference reference = lastUri[i] as PdfCosIndirectReference;
+                PdfCosIndirectReference reference = orderArray[i] as PdfCosIndirectReference;
 
                 if (reference != null)
                 {
@@ -240,30 +240,30 @@ namespace Mivoza.Pdf
                         {
                             newNode = new PdfOptionalContentDisplayTreeNode(sessionDisposed.Groups[index]);
 
-                            activeValues.Nodes.Add(newNode);
+                            parentNode.Nodes.Add(newNode);
                         }
                     }
                 }
                 else
                 {
-                    PdfCosString str = lastUri[i] as PdfCosString;
+                    PdfCosString str = orderArray[i] as PdfCosString;
 
                     if (str != null)
                     {
                         newNode = new PdfOptionalContentDisplayTreeNode(str.Value);
 
-                        activeValues.Nodes.Add(newNode);
+                        parentNode.Nodes.Add(newNode);
                     }
                     else
                     {
-                        PdfCosArray arr = lastUri[i] as PdfCosArray;
+                        PdfCosArray arr = orderArray[i] as PdfCosArray;
 
                         if (arr != null)
                         {
                             // A nested array is attached to the node created most recently in this
                             // array. If no node has been created yet, it is attached to the node
                             // passed in.
-                            UnregisterReference(newNode, arr);
+                            LoadDisplayTreeNodes(newNode, arr);
                         }
                     }
                 }
@@ -275,7 +275,7 @@ namespace Mivoza.Pdf
         /// pages. Named destinations are replaced by the target found in nameCollection.
         /// Page-number destinations become direct destinations to pages of this document.
         /// </summary>
-        private void OpenToolbar(PdfFixedDocument activeValues, int lastUri, int activeGenerator, PdfNamedDestinationCollection nameCollection)
+        private void OffsetLinkDestinations(PdfFixedDocument activeValues, int lastUri, int activeGenerator, PdfNamedDestinationCollection nameCollection)
         {
             for (int i = 0; i < activeGenerator; i++)
             {
@@ -449,9 +449,9 @@ namespace Mivoza.Pdf
             }
         }
 
-        internal SaveContext SavePartition
+        internal SaveContext SaveContext
         {
-            get { return currentUrl; }
+            get { return saveContext; }
         }
 
         public PdfVersion PdfVersion
@@ -949,9 +949,9 @@ namespace Mivoza.Pdf
         /// the first set. It is dropped from the catalog once its last entry is removed, so an
         /// empty /AA is never left behind.
         /// </summary>
-        private void SetAdditionalAction(PdfCosName activeValues, PdfAction lastUri)
+        private void SetAdditionalAction(PdfCosName key, PdfAction action)
         {
-            if (lastUri != null)
+            if (action != null)
             {
                 PdfCosDictionary additionalActionsCosDic = File.Catalog[PdfNames.AA] as PdfCosDictionary;
 
@@ -962,7 +962,7 @@ namespace Mivoza.Pdf
                     File.Catalog[PdfNames.AA] = additionalActionsCosDic;
                 }
 
-                additionalActionsCosDic[activeValues] = lastUri.CosAction;
+                additionalActionsCosDic[key] = action.CosAction;
             }
             else
             {
@@ -970,7 +970,7 @@ namespace Mivoza.Pdf
 
                 if (additionalActionsCosDic != null)
                 {
-                    additionalActionsCosDic[activeValues] = null;
+                    additionalActionsCosDic[key] = null;
 
                     if (additionalActionsCosDic.Count == 0)
                     {
@@ -980,7 +980,7 @@ namespace Mivoza.Pdf
             }
         }
 
-        internal void SelectProcess()
+        internal void EmbedPendingFonts()
         {
             if (activeLine != null)
             {
@@ -1168,7 +1168,7 @@ namespace Mivoza.Pdf
             }
         }
 
-        private void CloseView()
+        private void UpdateXmpMetadata()
         {
             if (previousMessage != null && childData != null)
             {
@@ -1318,9 +1318,9 @@ namespace Mivoza.Pdf
 
             UpdateOptionalContentProperties();
 
-            CloseView();
+            UpdateXmpMetadata();
 
-            SelectProcess();
+            EmbedPendingFonts();
 
             SearchDatabase();
 
@@ -1363,16 +1363,16 @@ namespace Mivoza.Pdf
 
                 securityHandler.HideActivity();
             }
-            currentUrl = pdfFile.BeginSave(stream, securityHandler, filterPosition);
+            saveContext = pdfFile.BeginSave(stream, securityHandler, filterPosition);
         }
 
         public void BeginSave(Stream stream, PdfStandardFormatter standardFormatter)
         {
             // No security handler is used with a standard formatter.
-            currentUrl = pdfFile.BeginSave(stream, null, filterPosition);
+            saveContext = pdfFile.BeginSave(stream, null, filterPosition);
 
             // The formatter is kept on the store so EndSave can call it.
-            currentUrl.StandardFormatter = standardFormatter;
+            saveContext.StandardFormatter = standardFormatter;
         }
 
         /// <summary>
@@ -1395,28 +1395,28 @@ namespace Mivoza.Pdf
 
             UpdateOptionalContentProperties();
 
-            if (currentUrl.StandardFormatter != null)
+            if (saveContext.StandardFormatter != null)
             {
                 // The formatter is called once after optional content is rebuilt. It is called
                 // again, through ChangeToolbar and InsertClient, after metadata and pages are
                 // updated, so it sees the final state.
-                currentUrl.StandardFormatter.InsertClient(this);
+                saveContext.StandardFormatter.InsertClient(this);
             }
 
-            CloseView();
+            UpdateXmpMetadata();
 
-            SelectProcess();
+            EmbedPendingFonts();
 
             SearchDatabase();
 
-            if (currentUrl.StandardFormatter != null)
+            if (saveContext.StandardFormatter != null)
             {
-                currentUrl.StandardFormatter.ChangeToolbar(this, true);
-                currentUrl.StandardFormatter.InsertClient(this);
+                saveContext.StandardFormatter.ChangeToolbar(this, true);
+                saveContext.StandardFormatter.InsertClient(this);
             }
-            pdfFile.EndSave(currentUrl, id);
+            pdfFile.EndSave(saveContext, id);
 
-            AddSelection(currentUrl.OutputStream);
+            AddSelection(saveContext.OutputStream);
         }
 
         public int GetCosObjectCount()
@@ -1466,27 +1466,27 @@ namespace Mivoza.Pdf
                 activeLine = new PdfPageCollection(this, features.EnablePageGraphics, features.EnablePageAnnotations, features.EnableDocumentFormFields);
             }
 
-            HidePackage();
+            LoadVersionExtension();
 
             if (features.EnableDocumentOutline)
             {
-                SplitPciture();
+                LoadOutlines();
             }
 
             // Form fields and annotations are read only when pages are enabled, since they
             // reference pages.
             if (features.EnablePages && features.EnableDocumentFormFields)
             {
-                FindDisk(file.Catalog);
+                LoadForm(file.Catalog);
             }
 
             if (features.EnablePages && features.EnablePageAnnotations)
             {
-                RebuildBuilder();
+                ResolveLinkDestinations();
             }
             if (features.EnableDocumentFileAttachments)
             {
-                GenerateComponent();
+                LoadFileAttachments();
             }
 
             if (features.EnableDocumentNamedDestinations)
@@ -1544,7 +1544,7 @@ namespace Mivoza.Pdf
             }
         }
 
-        private void HidePackage()
+        private void LoadVersionExtension()
         {
             PdfCosDictionary extDic = File.Catalog[PdfNames.Extensions] as PdfCosDictionary;
 
@@ -1559,7 +1559,7 @@ namespace Mivoza.Pdf
             }
         }
 
-        private void RebuildBuilder()
+        private void ResolveLinkDestinations()
         {
             for (int i = 0; i < activeLine.Count; i++)
             {
@@ -1619,7 +1619,7 @@ namespace Mivoza.Pdf
             }
         }
 
-        private void SplitPciture()
+        private void LoadOutlines()
         {
             pathAvailable = new PdfOutlineItemCollection(null);
             // The outline root has no parent item and is attached to this document.
@@ -1630,7 +1630,7 @@ namespace Mivoza.Pdf
             {
                 PdfCosDictionary firstItemCosDic = outlinesCosDic[PdfNames.First] as PdfCosDictionary;
 
-                SplitPciture(firstItemCosDic, pathAvailable);
+                LoadOutlineItems(firstItemCosDic, pathAvailable);
 
                 outlinesCosDic.IsModified = false;
             }
@@ -1653,25 +1653,25 @@ namespace Mivoza.Pdf
             }
         }
 
-        private void SplitPciture(PdfCosDictionary activeValues, PdfOutlineItemCollection lastUri)
+        private void LoadOutlineItems(PdfCosDictionary itemDictionary, PdfOutlineItemCollection items)
         {
             // The collection is flagged while loading and cleared when the level is done. Items
             // added from the file are therefore told apart from later user additions.
-            lastUri.SuppressCountUpdate = true;
+            items.SuppressCountUpdate = true;
 
-            while (activeValues != null)
+            while (itemDictionary != null)
             {
                 // The next sibling is read before the item is created, and the walk continues from
                 // it after the children are loaded.
-                PdfCosDictionary nextOutlineItemCosDic = activeValues[PdfNames.Next] as PdfCosDictionary;
+                PdfCosDictionary nextOutlineItemCosDic = itemDictionary[PdfNames.Next] as PdfCosDictionary;
 
-                PdfOutlineItem item = new PdfOutlineItem(activeValues);
+                PdfOutlineItem item = new PdfOutlineItem(itemDictionary);
 
-                lastUri.Add(item);
+                items.Add(item);
 
-                if (lastUri.Parent != null)
+                if (items.Parent != null)
                 {
-                    lastUri.Parent.OutlineDictionary.IsModified = false;
+                    items.Parent.OutlineDictionary.IsModified = false;
                 }
 
                 PdfPageDirectDestination pageDestination = item.Destination as PdfPageDirectDestination;
@@ -1724,19 +1724,19 @@ namespace Mivoza.Pdf
                 }
 
                 // Children are loaded depth-first, before moving to the next sibling.
-                SplitPciture(activeValues[PdfNames.First] as PdfCosDictionary, item.Items);
+                LoadOutlineItems(itemDictionary[PdfNames.First] as PdfCosDictionary, item.Items);
 
-                activeValues = nextOutlineItemCosDic;
+                itemDictionary = nextOutlineItemCosDic;
 
                 item.OutlineDictionary.IsModified = false;
             }
 
-            lastUri.SuppressCountUpdate = false;
+            items.SuppressCountUpdate = false;
         }
 
-        private void FindDisk(PdfCosDictionary activeValues)
+        private void LoadForm(PdfCosDictionary catalog)
         {
-            reasonInitialized = new PdfForm(this, activeValues);
+            reasonInitialized = new PdfForm(this, catalog);
             // Fields are loaded right after the form is created from the catalog.
             reasonInitialized.SelectConfig();
         }
@@ -1845,7 +1845,7 @@ namespace Mivoza.Pdf
             }
         }
 
-        private void GenerateComponent()
+        private void LoadFileAttachments()
         {
             // /AF is replaced by an empty array on load, so any associated-files list in the file
             // is dropped.

@@ -443,11 +443,11 @@ namespace Mivoza.Pdf
             PdfCosDictionary cosDictionary = contentStreamContainer;
             if (document == null)
                 throw new InvalidOperationException("The page must be included in a document before it can be saved.");
-            if (document.SavePartition == null)
+            if (document.SaveContext == null)
                 throw new InvalidOperationException("Save procedure must be initiated using PdfDocument.BeginSave before saving the page.");
 
-            if (document.SavePartition.StandardFormatter != null)
-                document.SavePartition.StandardFormatter.ChangeToolbar(document, false);
+            if (document.SaveContext.StandardFormatter != null)
+                document.SaveContext.StandardFormatter.ChangeToolbar(document, false);
 
             // The returned keys are the objects reachable from this page's dictionary; each key is
             // numbered in the first loop and written in the second.
@@ -455,14 +455,14 @@ namespace Mivoza.Pdf
             // SelectConfig holds the next free object number. Each AssignObjectNumber call returns
             // the number after the last one it used, so the loop chains through all objects. For
             // example, starting at 10 with three single-number objects, the loop returns 13.
-            long nextObjectNumber = document.SavePartition.CurrentStreamPointer;
+            long nextObjectNumber = document.SaveContext.CurrentStreamPointer;
             foreach (KeyValuePair<IIndirectObject, bool> objectInfo in objects)
             {
-                nextObjectNumber = objectInfo.Key.AssignObjectNumber(document.SavePartition, nextObjectNumber);
+                nextObjectNumber = objectInfo.Key.AssignObjectNumber(document.SaveContext, nextObjectNumber);
             }
             // After the loop, nextObjectNumber - 1 is the highest number just reserved, as in 12
             // for the example above.
-            document.SavePartition.ResizeObjectOffsets(nextObjectNumber - 1);
+            document.SaveContext.ResizeObjectOffsets(nextObjectNumber - 1);
 
             PdfCosName typeName = null;
             foreach (KeyValuePair<IIndirectObject, bool> objectInfo in objects)
@@ -477,11 +477,11 @@ namespace Mivoza.Pdf
                         continue;
                 }
 
-                objectInfo.Key.Write(document.SavePartition, objectInfo.Key.Number);
+                objectInfo.Key.Write(document.SaveContext, objectInfo.Key.Number);
             }
             // The next page or save step starts numbering after this page's objects, so numbers
             // are never reused within one save.
-            document.SavePartition.CurrentStreamPointer = nextObjectNumber;
+            document.SaveContext.CurrentStreamPointer = nextObjectNumber;
 
             // Once the page is written, its annotations, fields and both graphics layers are
             // dropped. Any later use of Annotations, Fields or Graphics on this page sees null.
@@ -515,7 +515,7 @@ namespace Mivoza.Pdf
             PdfCosDictionary cosDictionary = contentStreamContainer;
             if (document == null)
                 throw new InvalidOperationException("The page must be included in a document before images can be saved.");
-            if (document.SavePartition == null)
+            if (document.SaveContext == null)
                 throw new InvalidOperationException("Save procedure must be initiated using PdfDocument.BeginSave before saving the images.");
 
             // Only streams that sit directly in the page's XObject resource dictionary are
@@ -545,19 +545,19 @@ namespace Mivoza.Pdf
 
             // Numbering uses the same two passes as Save: reserve every number first, then write.
             // This keeps cross-references among the image objects consistent.
-            long nextObjectNumber = document.SavePartition.CurrentStreamPointer;
+            long nextObjectNumber = document.SaveContext.CurrentStreamPointer;
             int i;
             for (i = 0; i < orphanObjects.Count; i++)
             {
-                nextObjectNumber = orphanObjects[i].AssignObjectNumber(document.SavePartition, nextObjectNumber);
+                nextObjectNumber = orphanObjects[i].AssignObjectNumber(document.SaveContext, nextObjectNumber);
             }
-            document.SavePartition.ResizeObjectOffsets(nextObjectNumber - 1);
+            document.SaveContext.ResizeObjectOffsets(nextObjectNumber - 1);
 
             for (i = 0; i < orphanObjects.Count; i++)
             {
-                orphanObjects[i].Write(document.SavePartition, orphanObjects[i].Number);
+                orphanObjects[i].Write(document.SaveContext, orphanObjects[i].Number);
             }
-            document.SavePartition.CurrentStreamPointer = nextObjectNumber;
+            document.SaveContext.CurrentStreamPointer = nextObjectNumber;
 
             // InternalStream is cleared after writing so that the image data is released. A stream
             // whose data has been cleared should not be written again.
@@ -578,12 +578,12 @@ namespace Mivoza.Pdf
             PdfCosDictionary cosDictionary = contentStreamContainer;
             if (document == null)
                 throw new InvalidOperationException("The page must be included in a document before images can be saved.");
-            if (document.SavePartition == null)
+            if (document.SaveContext == null)
                 throw new InvalidOperationException("Save procedure must be initiated using PdfDocument.BeginSave before saving the images.");
 
             // Only content streams that have a /Filter entry are numbered and written here.
             // Streams without a filter are left for the normal save path.
-            long nextObjectNumber = document.SavePartition.CurrentStreamPointer;
+            long nextObjectNumber = document.SaveContext.CurrentStreamPointer;
             // Contents is assumed to be an array here; both constructors and CreateLayerGraphics make it
             // one. If it is missing or is a single stream, graphicsArray is null and the loop
             // throws.
@@ -592,9 +592,9 @@ namespace Mivoza.Pdf
             {
                 PdfCosStream cosStream = graphicsArray[graphicsIndex] as PdfCosStream;
                 if (cosStream != null && cosStream[PdfNames.Filter] != null)
-                    nextObjectNumber = cosStream.AssignNumber(document.SavePartition, nextObjectNumber);
+                    nextObjectNumber = cosStream.AssignNumber(document.SaveContext, nextObjectNumber);
             }
-            document.SavePartition.ResizeObjectOffsets(nextObjectNumber - 1);
+            document.SaveContext.ResizeObjectOffsets(nextObjectNumber - 1);
 
             for (int graphicsIndex = 0; graphicsIndex < graphicsArray.Length; graphicsIndex++)
             {
@@ -603,11 +603,11 @@ namespace Mivoza.Pdf
                 {
                     // The stream is written with the number it was given in the first loop; then
                     // its data is released.
-                    pdfStream.WriteObject(document.SavePartition, pdfStream.ObjectNumber);
+                    pdfStream.WriteObject(document.SaveContext, pdfStream.ObjectNumber);
                     pdfStream.InternalStream = null;
                 }
             }
-            document.SavePartition.CurrentStreamPointer = nextObjectNumber;
+            document.SaveContext.CurrentStreamPointer = nextObjectNumber;
         }
 
         /// <summary>

@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Standards
 			// over.
 			PdfAFormatter formatter = new PdfAFormatter(format);
 
-			document.SelectProcess();
+			document.EmbedPendingFonts();
 			// This call collects violations only. Nothing is thrown until every check has run.
 			formatter.CheckQueue(document.CosDictionary, true);
 			// The metadata is stamped and the file is written only when no violation was found. A
