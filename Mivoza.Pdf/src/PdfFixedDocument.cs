@@ -39,17 +39,17 @@ namespace Mivoza.Pdf
 
         private PdfXmpMetadata previousMessage;
 
-        private PdfAction outputDisposed;
+        private PdfAction openAction;
 
-        private PdfJavaScriptAction namesID;
+        private PdfJavaScriptAction beforeCloseAction;
 
-        private PdfJavaScriptAction childReason;
+        private PdfJavaScriptAction beforeSaveAction;
 
-        private PdfJavaScriptAction urlCount;
+        private PdfJavaScriptAction afterSaveAction;
 
-        private PdfJavaScriptAction sessionCollection;
+        private PdfJavaScriptAction beforePrintAction;
 
-        private PdfJavaScriptAction managerToken;
+        private PdfJavaScriptAction afterPrintAction;
 
         private PdfDocumentInformation childData;
 
@@ -735,14 +735,14 @@ namespace Mivoza.Pdf
 
         public PdfAction OpenAction
         {
-            get { return outputDisposed; }
+            get { return openAction; }
             set
             {
-                outputDisposed = value;
+                openAction = value;
 
-                if (outputDisposed != null)
+                if (openAction != null)
                 {
-                    File.Catalog[PdfNames.OpenAction] = outputDisposed.CosAction;
+                    File.Catalog[PdfNames.OpenAction] = openAction.CosAction;
                 }
                 else
                 {
@@ -753,58 +753,58 @@ namespace Mivoza.Pdf
 
         public PdfJavaScriptAction BeforeCloseAction
         {
-            get { return namesID; }
+            get { return beforeCloseAction; }
             set
             {
-                namesID = value;
+                beforeCloseAction = value;
 
                 // The before-close script is stored under /WC in the catalog's additional actions.
                 // Null removes it.
-                SetAdditionalAction(PdfNames.WC, namesID);
+                SetAdditionalAction(PdfNames.WC, beforeCloseAction);
             }
         }
 
         public PdfJavaScriptAction BeforeSaveAction
         {
-            get { return childReason; }
+            get { return beforeSaveAction; }
             set
             {
-                childReason = value;
+                beforeSaveAction = value;
 
-                SetAdditionalAction(PdfNames.WS, childReason);
+                SetAdditionalAction(PdfNames.WS, beforeSaveAction);
             }
         }
 
         public PdfJavaScriptAction AfterSaveAction
         {
-            get { return urlCount; }
+            get { return afterSaveAction; }
             set
             {
-                urlCount = value;
+                afterSaveAction = value;
 
-                SetAdditionalAction(PdfNames.DS, urlCount);
+                SetAdditionalAction(PdfNames.DS, afterSaveAction);
             }
         }
 
         public PdfJavaScriptAction BeforePrintAction
         {
-            get { return sessionCollection; }
+            get { return beforePrintAction; }
             set
             {
-                sessionCollection = value;
+                beforePrintAction = value;
 
-                SetAdditionalAction(PdfNames.WP, sessionCollection);
+                SetAdditionalAction(PdfNames.WP, beforePrintAction);
             }
         }
 
         public PdfJavaScriptAction AfterPrintAction
         {
-            get { return managerToken; }
+            get { return afterPrintAction; }
             set
             {
-                managerToken = value;
+                afterPrintAction = value;
 
-                SetAdditionalAction(PdfNames.DP, managerToken);
+                SetAdditionalAction(PdfNames.DP, afterPrintAction);
             }
         }
 
@@ -1747,7 +1747,7 @@ namespace Mivoza.Pdf
 
             if (openActionCosDic != null)
             {
-                outputDisposed = PdfAction.CreateAction(openActionCosDic);
+                openAction = PdfAction.CreateAction(openActionCosDic);
             }
             PdfCosDictionary additionalActionsCosDic = File.Catalog[PdfNames.AA] as PdfCosDictionary;
 
@@ -1759,35 +1759,35 @@ namespace Mivoza.Pdf
                 {
                     // An additional action that is not a JavaScript action yields null after the
                     // cast, and it is not exposed.
-                    namesID = PdfAction.CreateAction(actionCosDic) as PdfJavaScriptAction;
+                    beforeCloseAction = PdfAction.CreateAction(actionCosDic) as PdfJavaScriptAction;
                 }
 
                 actionCosDic = additionalActionsCosDic[PdfNames.WS] as PdfCosDictionary;
 
                 if (actionCosDic != null)
                 {
-                    childReason = PdfAction.CreateAction(actionCosDic) as PdfJavaScriptAction;
+                    beforeSaveAction = PdfAction.CreateAction(actionCosDic) as PdfJavaScriptAction;
                 }
 
                 actionCosDic = additionalActionsCosDic[PdfNames.DS] as PdfCosDictionary;
 
                 if (actionCosDic != null)
                 {
-                    urlCount = PdfAction.CreateAction(actionCosDic) as PdfJavaScriptAction;
+                    afterSaveAction = PdfAction.CreateAction(actionCosDic) as PdfJavaScriptAction;
                 }
 
                 actionCosDic = additionalActionsCosDic[PdfNames.WP] as PdfCosDictionary;
 
                 if (actionCosDic != null)
                 {
-                    sessionCollection = PdfAction.CreateAction(actionCosDic) as PdfJavaScriptAction;
+                    beforePrintAction = PdfAction.CreateAction(actionCosDic) as PdfJavaScriptAction;
                 }
 
                 actionCosDic = additionalActionsCosDic[PdfNames.DP] as PdfCosDictionary;
 
                 if (actionCosDic != null)
                 {
-                    managerToken = PdfAction.CreateAction(actionCosDic) as PdfJavaScriptAction;
+                    afterPrintAction = PdfAction.CreateAction(actionCosDic) as PdfJavaScriptAction;
                 }
             }
         }
