@@ -1377,7 +1377,7 @@ namespace Mivoza.Pdf
 
         /// <summary>
         /// Finishes a save started by BeginSave and runs the same preparation steps as Save.
-        /// Calling it without BeginSave leaves currentUrl null.
+        /// Calling it without BeginSave leaves saveContext null.
         /// </summary>
         public void EndSave()
         {
@@ -1587,7 +1587,7 @@ namespace Mivoza.Pdf
                             {
                                 int index = Pages.IndexOfPageDictionary(pageCosDic);
 
-                                // PrintServer returns -1 for a page dictionary that is not in the
+                                // IndexOfPageDictionary returns -1 for a page dictionary that is not in the
                                 // collection, and such destinations are left unresolved.
                                 if (index != -1 && index < Pages.Count)
                                 {

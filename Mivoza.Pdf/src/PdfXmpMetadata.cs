@@ -505,7 +505,7 @@ namespace Mivoza.Pdf
         }
 
         /// <summary>
-        /// A new child gets no ParentNode link here, unlike the nodes built in RegisterXmlFile.
+        /// A new child gets no ParentNode link here, unlike the nodes built in UpdateFromDocumentInformation.
         /// </summary>
         private XmlNode GetOrAddChild(XmlNode parent, string name, XmlNameCache nameCache)
         {

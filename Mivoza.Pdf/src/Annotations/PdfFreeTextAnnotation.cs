@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Annotations
             }
             set
             {
-                // Zero is allowed and means no border is drawn, as RebuildEmulator checks for
+                // Zero is allowed and means no border is drawn, as DrawBorder checks for
                 // borderWidth > 0.
                 if (value < 0)
                 {

@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Annotations
 
         #endregion internal PdfRichMediaActivation(PdfCosDictionary dictionary)
 
-        #region internal PdfCosDictionary PrintServer
+        #region internal PdfCosDictionary CosDictionary
 
         internal PdfCosDictionary CosDictionary
         {
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Annotations
             }
         }
 
-        #endregion internal PdfCosDictionary PrintServer
+        #endregion internal PdfCosDictionary CosDictionary
 
         #region public PdfRichMediaActivationCondition ActivationCondition
 

@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Annotations
 
         #endregion internal PdfRichMediaAsset(string name, PdfCosDictionary dictionary)
 
-        #region internal FileSpecification SplitPage
+        #region internal FileSpecification FileSpecification
 
         internal FileSpecification FileSpecification
         {
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Annotations
             }
         }
 
-        #endregion internal FileSpecification SplitPage
+        #endregion internal FileSpecification FileSpecification
 
         #region public string AssetName
 

@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Annotations
 
         #endregion internal PdfRichMediaDeactivation(PdfCosDictionary dictionary)
 
-        #region internal PdfCosDictionary SplitPage
+        #region internal PdfCosDictionary CosDictionary
 
         internal PdfCosDictionary CosDictionary
         {
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Annotations
             }
         }
 
-        #endregion internal PdfCosDictionary SplitPage
+        #endregion internal PdfCosDictionary CosDictionary
 
         #region public PdfRichMediaDeactivationCondition DeactivationCondition
 

@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Annotations
                 // Assigning the current name writes nothing and does not rebuild the appearance.
                 if (value != IconName)
                 {
-                    // Only names that PdfTextAnnotationName.Build accepts are stored as given and
+                    // Only names that PdfTextAnnotationName.IsStandardName accepts are stored as given and
                     // trigger an appearance rebuild; any other name is encoded first and the
                     // appearance is left as is.
                     if (PdfTextAnnotationName.IsStandardName(value))

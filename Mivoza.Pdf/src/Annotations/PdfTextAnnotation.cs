@@ -397,7 +397,7 @@ namespace Mivoza.Pdf.Annotations
 
 				if (value != this.IconName)
 				{
-					// Only names accepted by PdfTextAnnotationName.Build cause the appearance to
+					// Only names accepted by PdfTextAnnotationName.IsStandardName cause the appearance to
 					// be redrawn. Other names are stored after passing through
 					// PdfSyntaxHelper.EscapeName, and the existing appearance is kept.
 					if (PdfTextAnnotationName.IsStandardName(value))

@@ -307,7 +307,7 @@ namespace Mivoza.Pdf.Portfolios
                     names[PdfNames.EmbeddedFiles] = embeddedFiles;
                 }
 
-                // SplitPage is a flat name-tree array of name/value pairs, so i steps by 2 and
+                // NameArray is a flat name-tree array of name/value pairs, so i steps by 2 and
                 // item i/2 owns entries i and i+1.
                 for (int i = 0; i < this.items.NameArray.Length; i += 2)
                 {

@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Portfolios
         internal PdfCosDictionary CosObject { get { return cosObject; } set { cosObject = value; } }
 
         /// <summary>
-        /// Returns -1 when the dictionary has no /ID, which lets CheckQueue treat an unnumbered
+        /// Returns -1 when the dictionary has no /ID, which lets GetMaxID treat an unnumbered
         /// folder as lower than any assigned ID.
         /// </summary>
         internal int ID

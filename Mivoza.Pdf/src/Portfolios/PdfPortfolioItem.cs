@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Portfolios
             }
             set
             {
-                // The file name is stored in two places, embeddedFile and ChangeToolbar; the equality
+                // The file name is stored in two places, embeddedFile and name; the equality
                 // check skips both writes when the value is unchanged.
                 if (value != this.FileName)
                 {
