@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Forms
 
 				// The matching dictionary goes in at the same index, keeping this list and the /CO
 				// array in the same order.
-				calculatedFields.Insert(index, newItem.OpenDialog);
+				calculatedFields.Insert(index, newItem.CosDictionary);
 			}
 		}
 
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Forms
 				this.form.OrderProcess[PdfNames.CO] = calculatedFields;
 			}
 
-			calculatedFields[index] = newItem.OpenDialog;
+			calculatedFields[index] = newItem.CosDictionary;
 		}
 
 		/// <summary>

@@ -22,29 +22,29 @@ namespace Mivoza.Pdf.Forms
 
             Type = PdfFieldType.CheckBox;
 
-            OpenDialog[PdfNames.FT] = PdfNames.Btn;
-            OpenDialog[PdfNames.Type] = PdfNames.Annot;
-            OpenDialog[PdfNames.Subtype] = PdfNames.Widget;
-            OpenDialog[PdfNames.H] = PdfNames.I;
+            CosDictionary[PdfNames.FT] = PdfNames.Btn;
+            CosDictionary[PdfNames.Type] = PdfNames.Annot;
+            CosDictionary[PdfNames.Subtype] = PdfNames.Widget;
+            CosDictionary[PdfNames.H] = PdfNames.I;
             // New checkboxes start unchecked, with both the appearance state and the value set to
             // /Off.
-            OpenDialog[PdfNames.AS] = PdfNames.Off;
-            OpenDialog[PdfNames.V] = PdfNames.Off;
+            CosDictionary[PdfNames.AS] = PdfNames.Off;
+            CosDictionary[PdfNames.V] = PdfNames.Off;
             // A 1x1 placeholder rectangle. The appearances created below use the same size.
-            OpenDialog[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-            OpenDialog[PdfNames.F] = new PdfCosNumber((int)PdfAnnotationFlags.Print);
-            OpenDialog[PdfNames.T] = new PdfCosString(name);
+            CosDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            CosDictionary[PdfNames.F] = new PdfCosNumber((int)PdfAnnotationFlags.Print);
+            CosDictionary[PdfNames.T] = new PdfCosString(name);
             PdfCosDictionary bsDictionary = new PdfCosDictionary();
             bsDictionary[PdfNames.S] = PdfNames.S;
             bsDictionary[PdfNames.W] = new PdfCosNumber(1);
-            OpenDialog[PdfNames.BS] = bsDictionary;
+            CosDictionary[PdfNames.BS] = bsDictionary;
             PdfCosDictionary stateToAppearance = new PdfCosDictionary();
             stateToAppearance[PdfNames.Yes] = PdfCosNull.Instance;
             PdfCosDictionary appearanceDictionary = new PdfCosDictionary();
             appearanceDictionary[PdfNames.N] = stateToAppearance;
-            OpenDialog[PdfNames.AP] = appearanceDictionary;
+            CosDictionary[PdfNames.AP] = appearanceDictionary;
 
-            CleanStub = Mivoza.Pdf.Pcl.FormFieldHelper.BuildParentHierarchy(OpenDialog);
+            RootDictionary = Mivoza.Pdf.Pcl.FormFieldHelper.BuildParentHierarchy(CosDictionary);
 
             // The widget is built from the finished dictionary, so every entry above must be in
             // place before this call.
@@ -68,12 +68,12 @@ namespace Mivoza.Pdf.Forms
         {
             Type = PdfFieldType.CheckBox;
 
-            OpenDialog = container;
+            CosDictionary = container;
 
             if (dictionaryCreator)
             {
                 this.name = name;
-                CleanStub = Mivoza.Pdf.Pcl.FormFieldHelper.BuildParentHierarchy(OpenDialog);
+                RootDictionary = Mivoza.Pdf.Pcl.FormFieldHelper.BuildParentHierarchy(CosDictionary);
             }
 
             ViewConnection();
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.Forms
 
                 // A checkbox default is stored as a name object, not a string. This compares
                 // against DefaultValue, as in the base class.
-                OpenDialog[PdfNames.DV] = new PdfCosName(sv);
+                CosDictionary[PdfNames.DV] = new PdfCosName(sv);
             }
         }
 

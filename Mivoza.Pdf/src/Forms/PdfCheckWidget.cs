@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.Forms
 			}
 			set
 			{
-				PdfCosDictionary fieldDictionary = Field.OpenDialog;
+				PdfCosDictionary fieldDictionary = Field.CosDictionary;
 				// A widget without /T is not the field itself, so the value is stored on its
 				// parent field dictionary.
 				if (fieldDictionary.GetStringValue("/T", "") == "")

@@ -18,31 +18,31 @@ namespace Mivoza.Pdf.Forms
             // Set field properties.
             HideOptions(name);
             Type = PdfFieldType.ComboBox;
-            OpenDialog[PdfNames.FT] = PdfNames.Ch;
+            CosDictionary[PdfNames.FT] = PdfNames.Ch;
             // Flag 131072 (0x20000) is the PDF Combo bit, which makes the choice field a drop-down
             // rather than a list box.
-            OpenDialog[PdfNames.Ff] = new PdfCosNumber(131072);
+            CosDictionary[PdfNames.Ff] = new PdfCosNumber(131072);
 
             // Create field bounds.
-            OpenDialog[PdfNames.Type] = PdfNames.Annot;
-            OpenDialog[PdfNames.Subtype] = PdfNames.Widget;
+            CosDictionary[PdfNames.Type] = PdfNames.Annot;
+            CosDictionary[PdfNames.Subtype] = PdfNames.Widget;
             // A placeholder rectangle of 1 by 1 point until real bounds are set.
-            OpenDialog[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            CosDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
 
             // Construct basic field meta information.
-            OpenDialog[PdfNames.F] = new PdfCosNumber(4);
-            OpenDialog[PdfNames.T] = new PdfCosString(name);
-            OpenDialog[PdfNames.Opt] = new PdfCosArray();
+            CosDictionary[PdfNames.F] = new PdfCosNumber(4);
+            CosDictionary[PdfNames.T] = new PdfCosString(name);
+            CosDictionary[PdfNames.Opt] = new PdfCosArray();
 
             // Border style with thickness 1.
             PdfCosDictionary borderStyle = new PdfCosDictionary();
             // The border style S is set to the name S, meaning solid.
             borderStyle[PdfNames.S] = PdfNames.S;
             borderStyle[PdfNames.W] = new PdfCosNumber(1);
-            OpenDialog[PdfNames.BS] = borderStyle;
+            CosDictionary[PdfNames.BS] = borderStyle;
 
             // Instantiate empty widget annotation.
-            CleanStub = FormFieldHelper.BuildParentHierarchy(OpenDialog);
+            RootDictionary = FormFieldHelper.BuildParentHierarchy(CosDictionary);
 
             // Establish connection to field widgets.
             ViewConnection();
@@ -67,14 +67,14 @@ namespace Mivoza.Pdf.Forms
                 fieldData[PdfNames.Opt] = optArray;
             }
 
-            OpenDialog = fieldData;
+            CosDictionary = fieldData;
 
             if (isNew)
             {
                 // The name is assigned directly, before CleanStub is created, instead of going
                 // through a setter.
                 this.name = name;
-                CleanStub = FormFieldHelper.BuildParentHierarchy(OpenDialog);
+                RootDictionary = FormFieldHelper.BuildParentHierarchy(CosDictionary);
             }
 
             ViewConnection();

@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Forms
             this.name = name;
             nameCollection = new PdfFieldWidgetCollection(this);
             activePath = PdfFieldType.Unknown;
-			activeValues = new Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer();
+			fieldDictionary = new Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer();
         }
 
 		/// <summary>
@@ -69,15 +69,15 @@ namespace Mivoza.Pdf.Forms
 		/// Setting the container rebuilds the dot-separated full name from the /T entries up the
 		/// /Parent chain, then reloads the script actions from /AA.
 		/// </summary>
-		internal PdfCosDictionary OpenDialog { 
+		internal PdfCosDictionary CosDictionary { 
 			get {
-				return activeValues;
+				return fieldDictionary;
 			}
 			set {
-				activeValues = value;
+				fieldDictionary = value;
  
 				string fieldName = "";
-				PdfCosDictionary currentNode = activeValues;
+				PdfCosDictionary currentNode = fieldDictionary;
 				bool fieldExist = true;
 				while (true)
 				{
@@ -122,10 +122,10 @@ namespace Mivoza.Pdf.Forms
 			} 
 		}
 		
-        internal PdfCosDictionary CleanStub
+        internal PdfCosDictionary RootDictionary
         {
-            get { return lastUri; }
-            set { lastUri = value; }
+            get { return rootDictionary; }
+            set { rootDictionary = value; }
         }
 		
         /// <summary>
@@ -138,9 +138,9 @@ namespace Mivoza.Pdf.Forms
             {
 				List<PdfCosDictionary> path = new List<PdfCosDictionary>();
  
-				path.Add(activeValues);
+				path.Add(fieldDictionary);
  
-				PdfCosDictionary top = activeValues;
+				PdfCosDictionary top = fieldDictionary;
  
 				while (true)
 				{
@@ -171,8 +171,8 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         internal int Flags
         {
-            get { return activeValues.GetIntValue("/Ff", 0); }
-            set { activeValues[PdfNames.Ff] = new PdfCosNumber(value); }
+            get { return fieldDictionary.GetIntValue("/Ff", 0); }
+            set { fieldDictionary[PdfNames.Ff] = new PdfCosNumber(value); }
         }
         #endregion
 
@@ -208,10 +208,10 @@ namespace Mivoza.Pdf.Forms
 
                     Form.ReplaceDatabase(this);
                 }
-                OpenDialog[PdfNames.T] = new PdfCosString(value);
+                CosDictionary[PdfNames.T] = new PdfCosString(value);
                 // /T has just been changed, so this result is taken again from the updated
                 // dictionary.
-                lastUri=Mivoza.Pdf.Pcl.FormFieldHelper.BuildParentHierarchy(activeValues);
+                rootDictionary=Mivoza.Pdf.Pcl.FormFieldHelper.BuildParentHierarchy(fieldDictionary);
                 
 				if (Form != null)
                 {
@@ -227,7 +227,7 @@ namespace Mivoza.Pdf.Forms
 
         public virtual string AlternateName
         {
-            get { return activeValues.GetStringValue("/TU", null); }
+            get { return fieldDictionary.GetStringValue("/TU", null); }
             set
             {
                 // Assigning the current value is a no-op. Null removes /TU.
@@ -235,11 +235,11 @@ namespace Mivoza.Pdf.Forms
                 {
                     if (value != null)
                     {
-                        activeValues[PdfNames.TU] = new PdfCosString(value);
+                        fieldDictionary[PdfNames.TU] = new PdfCosString(value);
                     }
                     else
                     {
-                        activeValues[PdfNames.TU] = null;
+                        fieldDictionary[PdfNames.TU] = null;
                     }
                 }
             }
@@ -247,7 +247,7 @@ namespace Mivoza.Pdf.Forms
 
         public string MappingName
         {
-            get { return activeValues.GetStringValue("/TM", null); }
+            get { return fieldDictionary.GetStringValue("/TM", null); }
             set
             {
                 // Assigning the current value is a no-op. Null removes /TM.
@@ -255,11 +255,11 @@ namespace Mivoza.Pdf.Forms
                 {
                     if (value != null)
                     {
-                        activeValues[PdfNames.TM] = new PdfCosString(value);
+                        fieldDictionary[PdfNames.TM] = new PdfCosString(value);
                     }
                     else
                     {
-                        activeValues[PdfNames.TM] = null;
+                        fieldDictionary[PdfNames.TM] = null;
                     }
                 }
             }
@@ -348,7 +348,7 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         protected virtual object GetFieldValue()
         {
-            return activeValues.GetStringValue("/V", "");
+            return fieldDictionary.GetStringValue("/V", "");
         }
 
         protected virtual void SetFieldValue(object value)
@@ -358,13 +358,13 @@ namespace Mivoza.Pdf.Forms
             if (value != Value)
             {
                 string sv = (value != null) ? value.ToString() : "";
-                activeValues[PdfNames.V] = new PdfCosString(sv);
+                fieldDictionary[PdfNames.V] = new PdfCosString(sv);
             }
         }
 
         protected virtual object GetFieldDefaultValue()
         {
-            return activeValues.GetStringValue("/DV", "");
+            return fieldDictionary.GetStringValue("/DV", "");
         }
 
         protected virtual void SetFieldDefaultValue(object value)
@@ -373,7 +373,7 @@ namespace Mivoza.Pdf.Forms
             if (value != DefaultValue)
             {
                 string sv = (value != null) ? value.ToString() : "";
-                activeValues[PdfNames.DV] = new PdfCosString(sv);
+                fieldDictionary[PdfNames.DV] = new PdfCosString(sv);
             }
         }
 
@@ -388,7 +388,7 @@ namespace Mivoza.Pdf.Forms
 		/// </summary>
 		internal void PublishNode()
         {
-            if (activeValues.GetStringValue("/Subtype", "") == "/Widget")
+            if (fieldDictionary.GetStringValue("/Subtype", "") == "/Widget")
             {
                 int fieldIndex = -1;
 
@@ -398,7 +398,7 @@ namespace Mivoza.Pdf.Forms
                     fieldIndex = nameCollection[0].Page.Annotations.IndexOf(nameCollection[0]);
                 }
 
-                PdfCosDictionary newField = Mivoza.Pdf.Pcl.FormFieldHelper.SeparateWidget(activeValues);
+                PdfCosDictionary newField = Mivoza.Pdf.Pcl.FormFieldHelper.SeparateWidget(fieldDictionary);
                 if (newField != null)
                 {
                     nameCollection[0].AnnotationDictionary = newField;
@@ -438,15 +438,15 @@ namespace Mivoza.Pdf.Forms
 		/// </summary>
 		internal void ViewConnection()
         {
-            string subtype =activeValues.GetStringValue("/Subtype", "");
+            string subtype =fieldDictionary.GetStringValue("/Subtype", "");
             if ( subtype== "/Widget")
             {
-                PdfFieldWidget widget =DisableAssistant(activeValues);
+                PdfFieldWidget widget =DisableAssistant(fieldDictionary);
                 nameCollection.Add(widget);
             }
             else
             {
-                PdfCosArray kids = activeValues[PdfNames.Kids] as PdfCosArray;
+                PdfCosArray kids = fieldDictionary[PdfNames.Kids] as PdfCosArray;
                 if (kids != null)
                 {
                     for (int i = 0; i < kids.Length; i++)
@@ -504,7 +504,7 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         private void HideActivity()
         {
-            PdfCosDictionary databaseUri = OpenDialog[PdfNames.AA] as PdfCosDictionary;
+            PdfCosDictionary databaseUri = CosDictionary[PdfNames.AA] as PdfCosDictionary;
             if (databaseUri != null)
             {
                 PdfCosDictionary relativeDatabaseUri = databaseUri[PdfNames.C] as PdfCosDictionary;
@@ -541,18 +541,18 @@ namespace Mivoza.Pdf.Forms
         {
             if (activity != null)
             {
-                PdfCosDictionary activityDatabaseUri = OpenDialog[PdfNames.AA] as PdfCosDictionary;
+                PdfCosDictionary activityDatabaseUri = CosDictionary[PdfNames.AA] as PdfCosDictionary;
                 if (activityDatabaseUri == null)
                 {
                     activityDatabaseUri = new PdfCosDictionary();
-                    OpenDialog[PdfNames.AA] = activityDatabaseUri;
+                    CosDictionary[PdfNames.AA] = activityDatabaseUri;
                 }
 
                 activityDatabaseUri[event_type] = activity.CosAction;
             }
             else
             {
-                PdfCosDictionary activityDatabaseUri = OpenDialog[PdfNames.AA] as PdfCosDictionary;
+                PdfCosDictionary activityDatabaseUri = CosDictionary[PdfNames.AA] as PdfCosDictionary;
                 if (activityDatabaseUri != null)
                 {
                     activityDatabaseUri[event_type] = null;
@@ -561,14 +561,14 @@ namespace Mivoza.Pdf.Forms
                     // field.
                     if (activityDatabaseUri.Count == 0)
                     {
-                        OpenDialog[PdfNames.AA] = null;
+                        CosDictionary[PdfNames.AA] = null;
                     }
                 }
             }
         }
 
-        private PdfCosDictionary activeValues;
-        private PdfCosDictionary lastUri;
+        private PdfCosDictionary fieldDictionary;
+        private PdfCosDictionary rootDictionary;
 
         private PdfFieldWidgetCollection nameCollection;
         private PdfFieldType activePath;

@@ -89,12 +89,12 @@ namespace Mivoza.Pdf.Forms
                 // A radio widget is linked into Kids as soon as the field dictionary already has a
                 // Kids array. The general linking below then finds it present and does not add it
                 // again.
-                PdfCosArray cosOptions = activeValues.OpenDialog[PdfNames.Kids] as PdfCosArray;
+                PdfCosArray cosOptions = activeValues.CosDictionary[PdfNames.Kids] as PdfCosArray;
 
                 if (cosOptions != null && cosOptions.IndexOf(newItem.AnnotationDictionary) == -1)
                 {
                     cosOptions.Add(newItem.AnnotationDictionary);
-                    newItem.AnnotationDictionary[PdfNames.Parent] = activeValues.OpenDialog;
+                    newItem.AnnotationDictionary[PdfNames.Parent] = activeValues.CosDictionary;
                 }
             }
 
@@ -104,18 +104,18 @@ namespace Mivoza.Pdf.Forms
             {
                 // When the widget dictionary is the field dictionary itself (a merged
                 // field/widget), there is no Kids entry to maintain.
-                if (newItem.AnnotationDictionary != activeValues.OpenDialog) // for loaded forms, this is the only widget field contained in field entity.
+                if (newItem.AnnotationDictionary != activeValues.CosDictionary) // for loaded forms, this is the only widget field contained in field entity.
                 {
                     // PublishNode is called before Kids is read, and the result is used without a
                     // null check. The code depends on this call leaving a Kids array in place.
                     activeValues.PublishNode();
 
-                    PdfCosArray cosOptions = activeValues.OpenDialog[PdfNames.Kids] as PdfCosArray;
+                    PdfCosArray cosOptions = activeValues.CosDictionary[PdfNames.Kids] as PdfCosArray;
 
                     if (cosOptions.IndexOf(newItem.AnnotationDictionary) == -1)
                     {
                         cosOptions.Add(newItem.AnnotationDictionary);
-                        newItem.AnnotationDictionary[PdfNames.Parent] = activeValues.OpenDialog;
+                        newItem.AnnotationDictionary[PdfNames.Parent] = activeValues.CosDictionary;
                     }
                 }
 
@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.Forms
             newItem.Field.PublishNode();
             newItem.Field = null;
 
-            PdfCosArray cosOptions = activeValues.OpenDialog[PdfNames.Kids] as PdfCosArray;
+            PdfCosArray cosOptions = activeValues.CosDictionary[PdfNames.Kids] as PdfCosArray;
             cosOptions.Remove(newItem.AnnotationDictionary);
             newItem.AnnotationDictionary[PdfNames.Parent] = null;
 

@@ -235,7 +235,7 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         internal void ReplaceDatabase(PdfField field)
         {
-            PdfCosDictionary fieldDictionary = field.OpenDialog;
+            PdfCosDictionary fieldDictionary = field.CosDictionary;
             PdfCosDictionary parentDictionary = fieldDictionary[PdfNames.Parent] as PdfCosDictionary;
             while (parentDictionary != null)
             {

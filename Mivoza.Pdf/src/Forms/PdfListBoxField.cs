@@ -22,28 +22,28 @@ namespace Mivoza.Pdf.Forms
 
             Type = PdfFieldType.ListBox;
 
-            OpenDialog[PdfNames.FT] = PdfNames.Ch;
-            OpenDialog[PdfNames.Type] = PdfNames.Annot;
-            OpenDialog[PdfNames.Subtype] = PdfNames.Widget;
+            CosDictionary[PdfNames.FT] = PdfNames.Ch;
+            CosDictionary[PdfNames.Type] = PdfNames.Annot;
+            CosDictionary[PdfNames.Subtype] = PdfNames.Widget;
             // A 1x1 placeholder rectangle at the origin; the real placement is set later through
             // the widget.
-            OpenDialog[PdfNames.Rect] = new PdfCosArray(new double[] { 0.0, 0.0, 1.0, 1.0 });
-            OpenDialog[PdfNames.F] = new PdfCosNumber((int)PdfAnnotationFlags.Print);
-            OpenDialog[PdfNames.T] = new PdfCosString(name);
+            CosDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0.0, 0.0, 1.0, 1.0 });
+            CosDictionary[PdfNames.F] = new PdfCosNumber((int)PdfAnnotationFlags.Print);
+            CosDictionary[PdfNames.T] = new PdfCosString(name);
             // Starts empty so that PdfListItemCollection can add, replace and remove entries in
             // /Opt without a null check.
-            OpenDialog[PdfNames.Opt] = new PdfCosArray();
+            CosDictionary[PdfNames.Opt] = new PdfCosArray();
      
 
             PdfCosDictionary border = new PdfCosDictionary();
             // The /BS style entry is set to the name /S, giving a solid border 1 unit wide.
             border[PdfNames.S] = PdfNames.S;
             border[PdfNames.W] = new PdfCosNumber(1.0);
-            OpenDialog[PdfNames.BS] = border;
+            CosDictionary[PdfNames.BS] = border;
 
             // The entry order matters: the dictionary must be complete before it is passed to
             // InsertClient and before ViewConnection builds the widgets.
-            CleanStub =Mivoza.Pdf.Pcl.FormFieldHelper.BuildParentHierarchy(OpenDialog);
+            RootDictionary =Mivoza.Pdf.Pcl.FormFieldHelper.BuildParentHierarchy(CosDictionary);
             ViewConnection();
 
             // Widgets[0] exists only after ViewConnection; a 10pt black Helvetica is the default
@@ -67,13 +67,13 @@ namespace Mivoza.Pdf.Forms
                 fieldDict[PdfNames.Opt] = opt;
             }
 
-            OpenDialog = fieldDict;
+            CosDictionary = fieldDict;
             // Only when addOpt is true is the name stored and the dictionary registered through
             // InsertClient; otherwise the dictionary is adopted as it is.
             if (addOpt)
             {
                 name = fieldName;
-                CleanStub = Mivoza.Pdf.Pcl.FormFieldHelper.BuildParentHierarchy(OpenDialog);
+                RootDictionary = Mivoza.Pdf.Pcl.FormFieldHelper.BuildParentHierarchy(CosDictionary);
             }
 
             ViewConnection();

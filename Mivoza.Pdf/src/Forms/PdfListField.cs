@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Forms
                     valStore = new PdfCosArray(new double[] { selectedIndex });
                 }
 
-                OpenDialog[PdfNames.I] = valStore;
+                CosDictionary[PdfNames.I] = valStore;
             }
         }
 
@@ -203,8 +203,8 @@ namespace Mivoza.Pdf.Forms
                     selectedIndexes = null;
                 }
 
-                OpenDialog[PdfNames.I] = iStore;
-                OpenDialog[PdfNames.V] = vStore;
+                CosDictionary[PdfNames.I] = iStore;
+                CosDictionary[PdfNames.V] = vStore;
 
                 for (int i = 0; i < Widgets.Count; i++)
                 {
@@ -309,14 +309,14 @@ namespace Mivoza.Pdf.Forms
             List<int> selectedIndexes1 = new List<int>();
             List<int> selectedIndexes2 = new List<int>();
 
-            PdfCosString vStore = OpenDialog[PdfNames.V] as PdfCosString;
+            PdfCosString vStore = CosDictionary[PdfNames.V] as PdfCosString;
 
             if (vStore != null)
             {
                 selectedValue = vStore.Value;
             }
 
-            PdfCosArray vArray = OpenDialog[PdfNames.V] as PdfCosArray;
+            PdfCosArray vArray = CosDictionary[PdfNames.V] as PdfCosArray;
 
             if (vArray != null)
             {
@@ -333,7 +333,7 @@ namespace Mivoza.Pdf.Forms
                 }
             }
 
-            PdfCosArray iStore = OpenDialog[PdfNames.I] as PdfCosArray;
+            PdfCosArray iStore = CosDictionary[PdfNames.I] as PdfCosArray;
 
             if (iStore != null)
             {
@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.Forms
             // PrintServer stays on while the items are loaded and is turned off again at the end.
             currentOutput.PrintServer = true;
 
-            PdfCosArray optArray = OpenDialog[PdfNames.Opt] as PdfCosArray;
+            PdfCosArray optArray = CosDictionary[PdfNames.Opt] as PdfCosArray;
 
             if (optArray != null)
             {

@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Forms
             {
                 // Each /Opt entry is a pair of export value then visible name, kept at the same
                 // index as the item; this relies on /Opt having been set by the field.
-                PdfCosArray opt = field.OpenDialog[PdfNames.Opt] as PdfCosArray;
+                PdfCosArray opt = field.CosDictionary[PdfNames.Opt] as PdfCosArray;
                 PdfCosArray arrayopt = new PdfCosArray();
                 arrayopt.Add(new PdfCosString(newItem.Value));
                 arrayopt.Add(new PdfCosString(newItem.Name));
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Forms
         {
             if (!readOnly)
             {
-                PdfCosArray opt = field.OpenDialog[PdfNames.Opt] as PdfCosArray;
+                PdfCosArray opt = field.CosDictionary[PdfNames.Opt] as PdfCosArray;
 
                 PdfCosArray arrayopt = new PdfCosArray();
                 arrayopt.Add(new PdfCosString(newItem.Value));
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Forms
         {
             if (!readOnly)
             {
-                PdfCosArray opt = field.OpenDialog[PdfNames.Opt] as PdfCosArray;
+                PdfCosArray opt = field.CosDictionary[PdfNames.Opt] as PdfCosArray;
                 opt.RemoveAt(index);
             }
             base.RemoveItem(index);
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Forms
             // Clearing also empties /Opt unless the read-only flag is set.
             if (!readOnly)
             {
-                PdfCosArray opt = field.OpenDialog[PdfNames.Opt] as PdfCosArray;
+                PdfCosArray opt = field.CosDictionary[PdfNames.Opt] as PdfCosArray;
                 opt.Clear();
             }
             base.ClearItems();

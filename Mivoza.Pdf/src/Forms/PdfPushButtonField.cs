@@ -20,24 +20,24 @@ namespace Mivoza.Pdf.Forms
 
             Type = PdfFieldType.PushButton;
 
-            OpenDialog[PdfNames.FT] = PdfNames.Btn;
+            CosDictionary[PdfNames.FT] = PdfNames.Btn;
             // The PushButton flag in /Ff separates this field from check boxes and radio buttons,
             // which share the /Btn type.
-            OpenDialog[PdfNames.Ff] = new PdfCosNumber((int)PdfButtonFieldFlags.PushButton);
-            OpenDialog[PdfNames.Type] = PdfNames.Annot;
-            OpenDialog[PdfNames.Subtype] = PdfNames.Widget;
+            CosDictionary[PdfNames.Ff] = new PdfCosNumber((int)PdfButtonFieldFlags.PushButton);
+            CosDictionary[PdfNames.Type] = PdfNames.Annot;
+            CosDictionary[PdfNames.Subtype] = PdfNames.Widget;
             // The /H highlight mode is set to /I.
-            OpenDialog[PdfNames.H] = PdfNames.I;
-            OpenDialog[PdfNames.Rect] = new PdfCosArray(new double[] { 0.0, 0.0, 1.0, 1.0 });
-            OpenDialog[PdfNames.F] = new PdfCosNumber((int)PdfAnnotationFlags.Print);
-            OpenDialog[PdfNames.T] = new PdfCosString(name);
+            CosDictionary[PdfNames.H] = PdfNames.I;
+            CosDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0.0, 0.0, 1.0, 1.0 });
+            CosDictionary[PdfNames.F] = new PdfCosNumber((int)PdfAnnotationFlags.Print);
+            CosDictionary[PdfNames.T] = new PdfCosString(name);
 
             PdfCosDictionary border = new PdfCosDictionary();
             border[PdfNames.S] = PdfNames.S;
             border[PdfNames.W] = new PdfCosNumber(1.0);
-            OpenDialog[PdfNames.BS] = border;
+            CosDictionary[PdfNames.BS] = border;
 
-            CleanStub = Pcl.FormFieldHelper.BuildParentHierarchy(OpenDialog);
+            RootDictionary = Pcl.FormFieldHelper.BuildParentHierarchy(CosDictionary);
             ViewConnection();
 
             Widgets[0].Font = new Mivoza.Pdf.Graphics.PdfStandardFont(Mivoza.Pdf.Graphics.PdfStandardFontFace.Helvetica, 10f);
@@ -49,14 +49,14 @@ namespace Mivoza.Pdf.Forms
         {
             Type = PdfFieldType.PushButton;
 
-            OpenDialog = fieldDict;
+            CosDictionary = fieldDict;
 
             // Only when addFlags is true is the name stored and the dictionary registered; the
             // loaded dictionary is used unchanged either way.
             if (addFlags)
             {
                 name = fieldName;
-                CleanStub = Pcl.FormFieldHelper.BuildParentHierarchy(OpenDialog);
+                RootDictionary = Pcl.FormFieldHelper.BuildParentHierarchy(CosDictionary);
             }
 
             ViewConnection();

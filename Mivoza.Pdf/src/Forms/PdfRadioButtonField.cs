@@ -37,13 +37,13 @@ namespace Mivoza.Pdf.Forms
 
             this.Type = PdfFieldType.RadioButton;
 
-            this.OpenDialog[PdfNames.FT] = PdfNames.Btn;
-            this.OpenDialog[PdfNames.T] = new PdfCosString(name);
-            this.OpenDialog[PdfNames.V] = PdfNames.Off;
-            this.OpenDialog[PdfNames.Kids] = new PdfCosArray();
-            this.OpenDialog[PdfNames.Ff] = new PdfCosNumber(RadioButtonFieldFlag);
+            this.CosDictionary[PdfNames.FT] = PdfNames.Btn;
+            this.CosDictionary[PdfNames.T] = new PdfCosString(name);
+            this.CosDictionary[PdfNames.V] = PdfNames.Off;
+            this.CosDictionary[PdfNames.Kids] = new PdfCosArray();
+            this.CosDictionary[PdfNames.Ff] = new PdfCosNumber(RadioButtonFieldFlag);
 
-            CleanStub = FormFieldHelper.BuildParentHierarchy(this.OpenDialog);
+            RootDictionary = FormFieldHelper.BuildParentHierarchy(this.CosDictionary);
         }
 
         internal PdfRadioButtonField(string name, PdfCosDictionary cosDictionary, bool createName) : base(name)
@@ -54,12 +54,12 @@ namespace Mivoza.Pdf.Forms
 
             // The dictionary is used as it is. It is registered with FormFieldHelper only when createName
             // is true.
-            this.OpenDialog = cosDictionary;
+            this.CosDictionary = cosDictionary;
 
             if (createName == true)
             {
                 this.name = name;
-                this.CleanStub = FormFieldHelper.BuildParentHierarchy(this.OpenDialog);
+                this.RootDictionary = FormFieldHelper.BuildParentHierarchy(this.CosDictionary);
             }
 
             ViewConnection();
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.Forms
                 string strValue = value != null ? value.ToString() : "";
 
                 // A null value becomes the name built from an empty string.
-                this.OpenDialog[PdfNames.DV] = new PdfCosName(strValue);
+                this.CosDictionary[PdfNames.DV] = new PdfCosName(strValue);
             }
         }
 

@@ -22,21 +22,21 @@ namespace Mivoza.Pdf.Forms
 		{
 			HideOptions(name);
 			Type = PdfFieldType.Signature;
-			OpenDialog[PdfNames.FT] = PdfNames.Sig;
-			OpenDialog[PdfNames.T] = new PdfCosString(name);
-			OpenDialog[PdfNames.Type] = PdfNames.Annot;
-			OpenDialog[PdfNames.Subtype] = PdfNames.Widget;
-			OpenDialog[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-			OpenDialog[PdfNames.F] = new PdfCosNumber(4);
+			CosDictionary[PdfNames.FT] = PdfNames.Sig;
+			CosDictionary[PdfNames.T] = new PdfCosString(name);
+			CosDictionary[PdfNames.Type] = PdfNames.Annot;
+			CosDictionary[PdfNames.Subtype] = PdfNames.Widget;
+			CosDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+			CosDictionary[PdfNames.F] = new PdfCosNumber(4);
 
 			PdfCosDictionary borderStyleDictionary = new PdfCosDictionary();
 			borderStyleDictionary[PdfNames.S] = PdfNames.S;
 			borderStyleDictionary[PdfNames.W] = new PdfCosNumber(1);
-			OpenDialog[PdfNames.BS] = borderStyleDictionary;
+			CosDictionary[PdfNames.BS] = borderStyleDictionary;
 
 			// The widget must exist before ViewConnection runs, because CreateAppearance reads
 			// Widgets[0].
-			CleanStub = FormFieldHelper.BuildParentHierarchy(OpenDialog);
+			RootDictionary = FormFieldHelper.BuildParentHierarchy(CosDictionary);
 
 			ViewConnection();
 		}
@@ -45,19 +45,19 @@ namespace Mivoza.Pdf.Forms
 			: base(name)
 		{
 			Type = PdfFieldType.Signature;
-			OpenDialog = fieldDictionary;
+			CosDictionary = fieldDictionary;
 
 			// A Lock entry that is missing or is not a dictionary leaves LockFieldAction null.
-			PdfCosDictionary lockDictionary = OpenDialog[PdfNames.Lock] as PdfCosDictionary;
+			PdfCosDictionary lockDictionary = CosDictionary[PdfNames.Lock] as PdfCosDictionary;
 			if (lockDictionary != null)
 				lockFieldAction = new PdfSignatureLockFieldAction(lockDictionary);
 
 			// When initializeWidget is false, the widget comes from elsewhere and is not built
 			// here.
 			if (initializeWidget)
-				CleanStub = FormFieldHelper.BuildParentHierarchy(OpenDialog);
+				RootDictionary = FormFieldHelper.BuildParentHierarchy(CosDictionary);
 
-			PdfCosDictionary valueDictionary = OpenDialog[PdfNames.V] as PdfCosDictionary;
+			PdfCosDictionary valueDictionary = CosDictionary[PdfNames.V] as PdfCosDictionary;
 			if (valueDictionary != null)
 				signature = new PdfDigitalSignature(valueDictionary);
 
@@ -72,9 +72,9 @@ namespace Mivoza.Pdf.Forms
 				signature = value;
 
 				if (signature == null)
-					OpenDialog[PdfNames.V] = null;
+					CosDictionary[PdfNames.V] = null;
 				else
-					OpenDialog[PdfNames.V] = signature.SearchDatabase;
+					CosDictionary[PdfNames.V] = signature.SearchDatabase;
 
 				// Changing the signature always rebuilds the stamp, or clears it when the
 				// signature is null.
@@ -90,9 +90,9 @@ namespace Mivoza.Pdf.Forms
 				lockFieldAction = value;
 
 				if (lockFieldAction == null)
-					OpenDialog[PdfNames.Lock] = null;
+					CosDictionary[PdfNames.Lock] = null;
 				else
-					OpenDialog[PdfNames.Lock] = lockFieldAction.SplitPage;
+					CosDictionary[PdfNames.Lock] = lockFieldAction.SplitPage;
 
 			}
 		}

@@ -18,24 +18,24 @@ namespace Mivoza.Pdf.Forms
 		{
 			HideOptions(name);
 			Type = PdfFieldType.TextBox;
-			OpenDialog[PdfNames.FT] = PdfNames.Tx;
-			OpenDialog[PdfNames.Type] = PdfNames.Annot;
-			OpenDialog[PdfNames.Subtype] = PdfNames.Widget;
-			OpenDialog[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-			OpenDialog[PdfNames.F] = new PdfCosNumber(4);
-			OpenDialog[PdfNames.T] = new PdfCosString(name);
+			CosDictionary[PdfNames.FT] = PdfNames.Tx;
+			CosDictionary[PdfNames.Type] = PdfNames.Annot;
+			CosDictionary[PdfNames.Subtype] = PdfNames.Widget;
+			CosDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+			CosDictionary[PdfNames.F] = new PdfCosNumber(4);
+			CosDictionary[PdfNames.T] = new PdfCosString(name);
 
 			PdfCosDictionary borderStyleDictionary = new PdfCosDictionary();
 			borderStyleDictionary[PdfNames.S] = PdfNames.S;
 			borderStyleDictionary[PdfNames.W] = new PdfCosNumber(1);
-			OpenDialog[PdfNames.BS] = borderStyleDictionary;
+			CosDictionary[PdfNames.BS] = borderStyleDictionary;
 
 			// Scroll and SpellCheck are stored inverted: a set bit means the feature is off.
 			// Setting Scroll to true therefore clears bit 0x800000.
 			Scroll = true;
 			ReadOnly = false;
 
-			CleanStub = FormFieldHelper.BuildParentHierarchy(OpenDialog);
+			RootDictionary = FormFieldHelper.BuildParentHierarchy(CosDictionary);
 
 			ViewConnection();
 
@@ -47,12 +47,12 @@ namespace Mivoza.Pdf.Forms
 			: base(fieldName)
 		{
 			Type = PdfFieldType.TextBox;
-			OpenDialog = fieldDictionary;
+			CosDictionary = fieldDictionary;
 
 			if(initializeWidget)
 			{
 				name = fieldName;
-				CleanStub = FormFieldHelper.BuildParentHierarchy(OpenDialog);
+				RootDictionary = FormFieldHelper.BuildParentHierarchy(CosDictionary);
 			}
 
 			ViewConnection();
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Forms
 
 		public string Text
 		{
-			get { return OpenDialog.GetStringValue("/V", null); }
+			get { return CosDictionary.GetStringValue("/V", null); }
 			set
 			{
 				SetFieldValue(value);
@@ -224,13 +224,13 @@ namespace Mivoza.Pdf.Forms
 
 		public string DefaultValue
 		{
-			get { return OpenDialog.GetStringValue("/DV", null); }
+			get { return CosDictionary.GetStringValue("/DV", null); }
 			set
 			{
 				if (value == null)
-					OpenDialog[PdfNames.DV] = null;
+					CosDictionary[PdfNames.DV] = null;
 				else
-					OpenDialog[PdfNames.DV] = new PdfCosString(value);
+					CosDictionary[PdfNames.DV] = new PdfCosString(value);
 			}
 		}
 
@@ -256,13 +256,13 @@ namespace Mivoza.Pdf.Forms
 
 		public int MaxLength
 		{
-			get { return OpenDialog.GetIntValue("/MaxLen", 0); }
+			get { return CosDictionary.GetIntValue("/MaxLen", 0); }
 			set
 			{
 				// An equal value is not written, so a MaxLen entry that does not exist is not
 				// created just to hold the default of 0.
 				if (MaxLength != value)
-					OpenDialog[PdfNames.MaxLen] = new PdfCosNumber(value);
+					CosDictionary[PdfNames.MaxLen] = new PdfCosNumber(value);
 			}
 		}
 
@@ -273,9 +273,9 @@ namespace Mivoza.Pdf.Forms
 			if (value != Value)
 			{
 				if (value != null)
-					OpenDialog[PdfNames.V] = new PdfCosString(value.ToString());
+					CosDictionary[PdfNames.V] = new PdfCosString(value.ToString());
 				else
-					OpenDialog[PdfNames.V] = null;
+					CosDictionary[PdfNames.V] = null;
 
 				for (int i = 0; i < Widgets.Count; i++)
 					Widgets[i].CreateAppearanceStream();

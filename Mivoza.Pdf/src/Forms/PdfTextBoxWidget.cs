@@ -100,7 +100,7 @@ public class PdfTextBoxWidget : PdfFieldWidget
             // Each comb cell is the full width divided by MaxLength, so a width of 100 with
             // MaxLength 5 gives cells 20 wide; with no MaxLength the field is drawn as plain text.
             num4 = num / TextBoxField.MaxLength;
-            if (TextBoxField.OpenDialog["/XFld"] != null && array[0] > 0)
+            if (TextBoxField.CosDictionary["/XFld"] != null && array[0] > 0)
             {
                 PdfPen pen = new PdfPen(BorderColor, 1);
                 // The dividers go between cells only, so MaxLength 5 draws 4 lines.
