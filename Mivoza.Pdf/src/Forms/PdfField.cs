@@ -18,8 +18,8 @@ namespace Mivoza.Pdf.Forms
         internal PdfField(string name)
         {
             this.name = name;
-            nameCollection = new PdfFieldWidgetCollection(this);
-            activePath = PdfFieldType.Unknown;
+            widgets = new PdfFieldWidgetCollection(this);
+            type = PdfFieldType.Unknown;
 			fieldDictionary = new Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer();
         }
 
@@ -178,9 +178,9 @@ namespace Mivoza.Pdf.Forms
 
         internal bool UpdateInProgress { get { return updateInProgress; } set { updateInProgress = value; } }
         
-        public PdfForm Form { get { return activeGenerator; } internal set { activeGenerator = value; } }
-        public PdfFieldWidgetCollection Widgets { get { return nameCollection; } }
-        public PdfFieldType Type { get { return activePath; } internal set { activePath = value; } }
+        public PdfForm Form { get { return form; } internal set { form = value; } }
+        public PdfFieldWidgetCollection Widgets { get { return widgets; } }
+        public PdfFieldType Type { get { return type; } internal set { type = value; } }
 
         /// <summary>
         /// The new name is validated first, so an invalid name throws before the form or the
@@ -338,10 +338,10 @@ namespace Mivoza.Pdf.Forms
         /// Each setter updates the cached action and writes it into /AA under its event key. Null
         /// removes that key.
         /// </summary>
-        public PdfJavaScriptAction KeyPressAction { get { return optionsDisposed; } set { optionsDisposed = value; ChangeDatabase( "/K", optionsDisposed); } }
-        public PdfJavaScriptAction FormatAction { get { return nextMessage; } set { nextMessage = value; ChangeDatabase( "/F", nextMessage); } }
-        public PdfJavaScriptAction ValidateAction { get { return rootOutput; } set { rootOutput = value; ChangeDatabase( "/V", rootOutput); } }
-        public PdfJavaScriptAction CalculateAction { get { return parentUri; } set { parentUri = value; ChangeDatabase( "/C", parentUri); } }
+        public PdfJavaScriptAction KeyPressAction { get { return keyPressAction; } set { keyPressAction = value; ChangeDatabase( "/K", keyPressAction); } }
+        public PdfJavaScriptAction FormatAction { get { return formatAction; } set { formatAction = value; ChangeDatabase( "/F", formatAction); } }
+        public PdfJavaScriptAction ValidateAction { get { return validateAction; } set { validateAction = value; ChangeDatabase( "/V", validateAction); } }
+        public PdfJavaScriptAction CalculateAction { get { return calculateAction; } set { calculateAction = value; ChangeDatabase( "/C", calculateAction); } }
 
         /// <summary>
         /// Returns an empty string when /V is absent.
@@ -393,18 +393,18 @@ namespace Mivoza.Pdf.Forms
                 int fieldIndex = -1;
 
                 // fieldIndex stays -1 when the widget has no page, and then /Annots is left alone.
-                if (nameCollection[0].Page != null && nameCollection[0].Page.Annotations != null)
+                if (widgets[0].Page != null && widgets[0].Page.Annotations != null)
                 {
-                    fieldIndex = nameCollection[0].Page.Annotations.IndexOf(nameCollection[0]);
+                    fieldIndex = widgets[0].Page.Annotations.IndexOf(widgets[0]);
                 }
 
                 PdfCosDictionary newField = Mivoza.Pdf.Pcl.FormFieldHelper.SeparateWidget(fieldDictionary);
                 if (newField != null)
                 {
-                    nameCollection[0].AnnotationDictionary = newField;
+                    widgets[0].AnnotationDictionary = newField;
                     if (fieldIndex != -1)
                     {
-                        PdfCosArray annotations = nameCollection[0].Page.ContentStreamContainer[PdfNames.Annots] as PdfCosArray;
+                        PdfCosArray annotations = widgets[0].Page.ContentStreamContainer[PdfNames.Annots] as PdfCosArray;
                         annotations[fieldIndex] = newField;
                     }
                 }
@@ -442,7 +442,7 @@ namespace Mivoza.Pdf.Forms
             if ( subtype== "/Widget")
             {
                 PdfFieldWidget widget =DisableAssistant(fieldDictionary);
-                nameCollection.Add(widget);
+                widgets.Add(widget);
             }
             else
             {
@@ -453,7 +453,7 @@ namespace Mivoza.Pdf.Forms
                     {
                         PdfCosDictionary kid = kids[i] as PdfCosDictionary;
                         PdfFieldWidget widget =DisableAssistant(kid);
-                        nameCollection.Add(widget);
+                        widgets.Add(widget);
                     }
                 }
             }
@@ -467,7 +467,7 @@ namespace Mivoza.Pdf.Forms
         private PdfFieldWidget DisableAssistant(PdfCosDictionary activeValues)
         {
             PdfFieldWidget widget = null;
-            switch (activePath)
+            switch (type)
             {
                 case PdfFieldType.TextBox:
                     widget = new PdfTextBoxWidget(activeValues);
@@ -510,25 +510,25 @@ namespace Mivoza.Pdf.Forms
                 PdfCosDictionary relativeDatabaseUri = databaseUri[PdfNames.C] as PdfCosDictionary;
                 if (relativeDatabaseUri != null)
                 {
-                    parentUri = new PdfJavaScriptAction(relativeDatabaseUri);
+                    calculateAction = new PdfJavaScriptAction(relativeDatabaseUri);
                 }
 
                 PdfCosDictionary calculateDatabaseUri = databaseUri[PdfNames.F] as PdfCosDictionary;
                 if (calculateDatabaseUri != null)
                 {
-                    nextMessage = new PdfJavaScriptAction(calculateDatabaseUri);
+                    formatAction = new PdfJavaScriptAction(calculateDatabaseUri);
                 }
 
-                PdfCosDictionary validateAction = databaseUri[PdfNames.V] as PdfCosDictionary;
-                if (validateAction != null)
+                PdfCosDictionary validateDictionary = databaseUri[PdfNames.V] as PdfCosDictionary;
+                if (validateDictionary != null)
                 {
-                    rootOutput = new PdfJavaScriptAction(validateAction);
+                    validateAction = new PdfJavaScriptAction(validateDictionary);
                 }
 
                 PdfCosDictionary keypressDatabaseUri = databaseUri[PdfNames.K] as PdfCosDictionary;
                 if (keypressDatabaseUri != null)
                 {
-                    optionsDisposed = new PdfJavaScriptAction(keypressDatabaseUri);
+                    keyPressAction = new PdfJavaScriptAction(keypressDatabaseUri);
                 }
             }
         }
@@ -570,18 +570,18 @@ namespace Mivoza.Pdf.Forms
         private PdfCosDictionary fieldDictionary;
         private PdfCosDictionary rootDictionary;
 
-        private PdfFieldWidgetCollection nameCollection;
-        private PdfFieldType activePath;
+        private PdfFieldWidgetCollection widgets;
+        private PdfFieldType type;
         protected string name;
         protected object value;
         protected object defaultValue;
 
-        private PdfJavaScriptAction optionsDisposed;
-        private PdfJavaScriptAction nextMessage;
-        private PdfJavaScriptAction rootOutput;
-        private PdfJavaScriptAction parentUri;
+        private PdfJavaScriptAction keyPressAction;
+        private PdfJavaScriptAction formatAction;
+        private PdfJavaScriptAction validateAction;
+        private PdfJavaScriptAction calculateAction;
 		
-		private PdfForm activeGenerator;
+		private PdfForm form;
 		
 		protected bool updateInProgress;
     }
