@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Forms
         {
             // The name is validated here because this constructor writes /T directly and does not
             // go through the Name setter.
-            HideOptions(name);
+            ValidateName(name);
 
             Type = PdfFieldType.CheckBox;
 
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Forms
 
             // The widget is built from the finished dictionary, so every entry above must be in
             // place before this call.
-            ViewConnection();
+            LoadWidgets();
 
             //default values
             Widgets[0].Font = new Pdf.Graphics.PdfStandardFont(Pdf.Graphics.PdfStandardFontFace.Helvetica, 10);
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Forms
                 RootDictionary = Mivoza.Pdf.Pcl.FormFieldHelper.BuildParentHierarchy(CosDictionary);
             }
 
-            ViewConnection();
+            LoadWidgets();
         }
 
         public bool Checked

@@ -12,11 +12,11 @@ namespace Mivoza.Pdf.Forms
             : base(name)
         {
             // HideOptions and Type are each set twice; the second calls repeat the first ones.
-            HideOptions(name);
+            ValidateName(name);
             Type = PdfFieldType.ComboBox;
 
             // Set field properties.
-            HideOptions(name);
+            ValidateName(name);
             Type = PdfFieldType.ComboBox;
             CosDictionary[PdfNames.FT] = PdfNames.Ch;
             // Flag 131072 (0x20000) is the PDF Combo bit, which makes the choice field a drop-down
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Forms
             RootDictionary = FormFieldHelper.BuildParentHierarchy(CosDictionary);
 
             // Establish connection to field widgets.
-            ViewConnection();
+            LoadWidgets();
 
             // We need default font.
             Widgets[0].Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Forms
                 RootDictionary = FormFieldHelper.BuildParentHierarchy(CosDictionary);
             }
 
-            ViewConnection();
+            LoadWidgets();
 
             // Must run after OpenDialog and the widgets are set up, because it reads the stored
             // entries.

@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Forms
 				
 				this.name = fieldName;
 
-				HideActivity();
+				LoadActions();
 
 			} 
 		}
@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.Forms
             get { return name; }
             set
             {
-                HideOptions( value);
+                ValidateName( value);
                 if (Form != null)
                 {
                     // When the form already has a field under the new name, this field is passed
@@ -338,10 +338,10 @@ namespace Mivoza.Pdf.Forms
         /// Each setter updates the cached action and writes it into /AA under its event key. Null
         /// removes that key.
         /// </summary>
-        public PdfJavaScriptAction KeyPressAction { get { return keyPressAction; } set { keyPressAction = value; ChangeDatabase( "/K", keyPressAction); } }
-        public PdfJavaScriptAction FormatAction { get { return formatAction; } set { formatAction = value; ChangeDatabase( "/F", formatAction); } }
-        public PdfJavaScriptAction ValidateAction { get { return validateAction; } set { validateAction = value; ChangeDatabase( "/V", validateAction); } }
-        public PdfJavaScriptAction CalculateAction { get { return calculateAction; } set { calculateAction = value; ChangeDatabase( "/C", calculateAction); } }
+        public PdfJavaScriptAction KeyPressAction { get { return keyPressAction; } set { keyPressAction = value; SetAdditionalAction( "/K", keyPressAction); } }
+        public PdfJavaScriptAction FormatAction { get { return formatAction; } set { formatAction = value; SetAdditionalAction( "/F", formatAction); } }
+        public PdfJavaScriptAction ValidateAction { get { return validateAction; } set { validateAction = value; SetAdditionalAction( "/V", validateAction); } }
+        public PdfJavaScriptAction CalculateAction { get { return calculateAction; } set { calculateAction = value; SetAdditionalAction( "/C", calculateAction); } }
 
         /// <summary>
         /// Returns an empty string when /V is absent.
@@ -386,7 +386,7 @@ namespace Mivoza.Pdf.Forms
 		/// rebuilt, assigned to the first widget, and put back in the page's /Annots at the same
 		/// index so page order is kept.
 		/// </summary>
-		internal void PublishNode()
+		internal void SeparateWidget()
         {
             if (fieldDictionary.GetStringValue("/Subtype", "") == "/Widget")
             {
@@ -415,19 +415,19 @@ namespace Mivoza.Pdf.Forms
         /// The parameter is the name to check. It throws on null or empty, and on any dot-separated
         /// part that is blank after trimming, such as "a..b" or "a. .b".
         /// </summary>
-        internal void HideOptions(string activeValues)
+        internal void ValidateName(string name)
         {
-            if (string.IsNullOrEmpty(activeValues))
+            if (string.IsNullOrEmpty(name))
             {
                 throw new System.ArgumentNullException("name", "Name cannot be null or empty.");
             }
 
-            string[] nameParts = activeValues.Split('.');
+            string[] nameParts = name.Split('.');
             foreach (string namePart in nameParts)
             {
                 if (namePart.Trim() == "")
                 {
-                    throw new System.ArgumentException("Invalid field name \"" + activeValues + "\". Empty string is not allowed between dots (.)", "name");
+                    throw new System.ArgumentException("Invalid field name \"" + name + "\". Empty string is not allowed between dots (.)", "name");
                 }
             }
         }
@@ -436,12 +436,12 @@ namespace Mivoza.Pdf.Forms
 		/// A dictionary whose subtype is /Widget is its own single widget. Otherwise each /Kids
 		/// entry becomes a widget, and a field with neither gets none.
 		/// </summary>
-		internal void ViewConnection()
+		internal void LoadWidgets()
         {
             string subtype =fieldDictionary.GetStringValue("/Subtype", "");
             if ( subtype== "/Widget")
             {
-                PdfFieldWidget widget =DisableAssistant(fieldDictionary);
+                PdfFieldWidget widget =CreateWidget(fieldDictionary);
                 widgets.Add(widget);
             }
             else
@@ -452,7 +452,7 @@ namespace Mivoza.Pdf.Forms
                     for (int i = 0; i < kids.Length; i++)
                     {
                         PdfCosDictionary kid = kids[i] as PdfCosDictionary;
-                        PdfFieldWidget widget =DisableAssistant(kid);
+                        PdfFieldWidget widget =CreateWidget(kid);
                         widgets.Add(widget);
                     }
                 }
@@ -464,34 +464,34 @@ namespace Mivoza.Pdf.Forms
         /// The widget class follows the field type, so Type must be set before this runs. Any type
         /// not listed gives null.
         /// </summary>
-        private PdfFieldWidget DisableAssistant(PdfCosDictionary activeValues)
+        private PdfFieldWidget CreateWidget(PdfCosDictionary widgetDictionary)
         {
             PdfFieldWidget widget = null;
             switch (type)
             {
                 case PdfFieldType.TextBox:
-                    widget = new PdfTextBoxWidget(activeValues);
+                    widget = new PdfTextBoxWidget(widgetDictionary);
                     break;
                 case PdfFieldType.PushButton:
-                    widget = new PdfPushButtonWidget(activeValues);
+                    widget = new PdfPushButtonWidget(widgetDictionary);
                     break;
                 case PdfFieldType.CheckBox:
-                    widget = new PdfCheckBoxWidget(activeValues);
+                    widget = new PdfCheckBoxWidget(widgetDictionary);
                     break;
                 case PdfFieldType.RadioButton:
-                    widget = new PdfRadioButtonWidget(activeValues);
+                    widget = new PdfRadioButtonWidget(widgetDictionary);
                     break;
                 case PdfFieldType.ComboBox:
-                    widget = new PdfComboBoxWidget(activeValues);
+                    widget = new PdfComboBoxWidget(widgetDictionary);
                     break;
                 case PdfFieldType.ListBox:
-                    widget = new PdfListBoxWidget(activeValues);
+                    widget = new PdfListBoxWidget(widgetDictionary);
                     break;
                 case PdfFieldType.Signature:
-                    widget = new PdfSignatureWidget(activeValues);
+                    widget = new PdfSignatureWidget(widgetDictionary);
                     break;
                 case PdfFieldType.Unknown:
-                    widget = new PdfFieldWidget(activeValues);
+                    widget = new PdfFieldWidget(widgetDictionary);
                     break;
             }
 
@@ -502,21 +502,21 @@ namespace Mivoza.Pdf.Forms
         /// Loads the actions found under /AA. Absent event keys leave the cached actions as they
         /// were.
         /// </summary>
-        private void HideActivity()
+        private void LoadActions()
         {
             PdfCosDictionary databaseUri = CosDictionary[PdfNames.AA] as PdfCosDictionary;
             if (databaseUri != null)
             {
-                PdfCosDictionary relativeDatabaseUri = databaseUri[PdfNames.C] as PdfCosDictionary;
-                if (relativeDatabaseUri != null)
+                PdfCosDictionary calculateDictionary = databaseUri[PdfNames.C] as PdfCosDictionary;
+                if (calculateDictionary != null)
                 {
-                    calculateAction = new PdfJavaScriptAction(relativeDatabaseUri);
+                    calculateAction = new PdfJavaScriptAction(calculateDictionary);
                 }
 
-                PdfCosDictionary calculateDatabaseUri = databaseUri[PdfNames.F] as PdfCosDictionary;
-                if (calculateDatabaseUri != null)
+                PdfCosDictionary formatDictionary = databaseUri[PdfNames.F] as PdfCosDictionary;
+                if (formatDictionary != null)
                 {
-                    formatAction = new PdfJavaScriptAction(calculateDatabaseUri);
+                    formatAction = new PdfJavaScriptAction(formatDictionary);
                 }
 
                 PdfCosDictionary validateDictionary = databaseUri[PdfNames.V] as PdfCosDictionary;
@@ -525,10 +525,10 @@ namespace Mivoza.Pdf.Forms
                     validateAction = new PdfJavaScriptAction(validateDictionary);
                 }
 
-                PdfCosDictionary keypressDatabaseUri = databaseUri[PdfNames.K] as PdfCosDictionary;
-                if (keypressDatabaseUri != null)
+                PdfCosDictionary keyPressDictionary = databaseUri[PdfNames.K] as PdfCosDictionary;
+                if (keyPressDictionary != null)
                 {
-                    keyPressAction = new PdfJavaScriptAction(keypressDatabaseUri);
+                    keyPressAction = new PdfJavaScriptAction(keyPressDictionary);
                 }
             }
         }
@@ -537,7 +537,7 @@ namespace Mivoza.Pdf.Forms
         /// Creates /AA when the first action is added. Removing the last action deletes /AA
         /// entirely.
         /// </summary>
-        private void ChangeDatabase(string event_type, PdfAction activity)
+        private void SetAdditionalAction(string event_type, PdfAction activity)
         {
             if (activity != null)
             {

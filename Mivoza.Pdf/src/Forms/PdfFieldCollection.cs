@@ -94,8 +94,8 @@ namespace Mivoza.Pdf.Forms
             // move over and the new field object is not stored.
             if (this[newItem.Name] != null)
             {
-                newItem.PublishNode();
-                this[newItem.Name].PublishNode();
+                newItem.SeparateWidget();
+                this[newItem.Name].SeparateWidget();
 
                 for (int i = 0; i < newItem.Widgets.Count; i++)
                 {
@@ -114,8 +114,8 @@ namespace Mivoza.Pdf.Forms
 
                 if (fieldStore != null)
                 {
-                    newItem.PublishNode();
-                    fieldStore.PublishNode();
+                    newItem.SeparateWidget();
+                    fieldStore.SeparateWidget();
 
                     for (int i = 0; i < newItem.Widgets.Count; i++)
                     {

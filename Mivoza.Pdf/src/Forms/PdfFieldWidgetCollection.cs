@@ -106,9 +106,9 @@ namespace Mivoza.Pdf.Forms
                 // field/widget), there is no Kids entry to maintain.
                 if (newItem.AnnotationDictionary != activeValues.CosDictionary) // for loaded forms, this is the only widget field contained in field entity.
                 {
-                    // PublishNode is called before Kids is read, and the result is used without a
+                    // SeparateWidget is called before Kids is read, and the result is used without a
                     // null check. The code depends on this call leaving a Kids array in place.
-                    activeValues.PublishNode();
+                    activeValues.SeparateWidget();
 
                     PdfCosArray cosOptions = activeValues.CosDictionary[PdfNames.Kids] as PdfCosArray;
 
@@ -149,9 +149,9 @@ namespace Mivoza.Pdf.Forms
         protected override void RemoveItem(int index)
         {
             PdfFieldWidget newItem = this.Items[index];
-            // The Field is read through the widget before it is set to null, so PublishNode runs
+            // The Field is read through the widget before it is set to null, so SeparateWidget runs
             // on the owning field.
-            newItem.Field.PublishNode();
+            newItem.Field.SeparateWidget();
             newItem.Field = null;
 
             PdfCosArray cosOptions = activeValues.CosDictionary[PdfNames.Kids] as PdfCosArray;

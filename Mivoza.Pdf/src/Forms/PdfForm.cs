@@ -143,8 +143,8 @@ namespace Mivoza.Pdf.Forms
             {
                 PdfField existingField = activeProcess[fieldName];
 
-                existingField.PublishNode();
-                field.PublishNode();
+                existingField.SeparateWidget();
+                field.SeparateWidget();
                 // Field is cleared first because the widget collection rejects a widget whose
                 // Field is still set. Add also links the widget dictionary into the existing
                 // field's Kids.

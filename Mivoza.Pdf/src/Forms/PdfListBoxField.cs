@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Forms
         {
             // Done before the dictionary entries are filled in, because the base constructor only
             // receives the name.
-            HideOptions(name);
+            ValidateName(name);
 
             Type = PdfFieldType.ListBox;
 
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Forms
             // The entry order matters: the dictionary must be complete before it is passed to
             // InsertClient and before ViewConnection builds the widgets.
             RootDictionary =Mivoza.Pdf.Pcl.FormFieldHelper.BuildParentHierarchy(CosDictionary);
-            ViewConnection();
+            LoadWidgets();
 
             // Widgets[0] exists only after ViewConnection; a 10pt black Helvetica is the default
             // look that CreateAppearanceStream draws with.
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Forms
                 RootDictionary = Mivoza.Pdf.Pcl.FormFieldHelper.BuildParentHierarchy(CosDictionary);
             }
 
-            ViewConnection();
+            LoadWidgets();
             // Runs after ViewConnection so that the items and widgets read from the dictionary
             // that was just adopted.
             PopulateField();

@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Forms
         public PdfPushButtonField(string name)
             : base(name)
         {
-            HideOptions(name);
+            ValidateName(name);
 
             Type = PdfFieldType.PushButton;
 
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Forms
             CosDictionary[PdfNames.BS] = border;
 
             RootDictionary = Pcl.FormFieldHelper.BuildParentHierarchy(CosDictionary);
-            ViewConnection();
+            LoadWidgets();
 
             Widgets[0].Font = new Mivoza.Pdf.Graphics.PdfStandardFont(Mivoza.Pdf.Graphics.PdfStandardFontFace.Helvetica, 10f);
             Widgets[0].TextColor = new Mivoza.Pdf.Graphics.PdfRgbColor(0, 0, 0);
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Forms
                 RootDictionary = Pcl.FormFieldHelper.BuildParentHierarchy(CosDictionary);
             }
 
-            ViewConnection();
+            LoadWidgets();
         }
 
 

@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Forms
         public PdfRadioButtonField(string name) : base(name)
         {
             // A new field starts with value Off, no kids, and only the radio flag set.
-            HideOptions(name);
+            ValidateName(name);
 
             this.Type = PdfFieldType.RadioButton;
 
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Forms
 
         internal PdfRadioButtonField(string name, PdfCosDictionary cosDictionary, bool createName) : base(name)
         {
-            HideOptions(name);
+            ValidateName(name);
 
             this.Type = PdfFieldType.RadioButton;
 
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Forms
                 this.RootDictionary = FormFieldHelper.BuildParentHierarchy(this.CosDictionary);
             }
 
-            ViewConnection();
+            LoadWidgets();
         }
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Forms
 		public PdfSignatureField(string name)
 			: base(name)
 		{
-			HideOptions(name);
+			ValidateName(name);
 			Type = PdfFieldType.Signature;
 			CosDictionary[PdfNames.FT] = PdfNames.Sig;
 			CosDictionary[PdfNames.T] = new PdfCosString(name);
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Forms
 			// Widgets[0].
 			RootDictionary = FormFieldHelper.BuildParentHierarchy(CosDictionary);
 
-			ViewConnection();
+			LoadWidgets();
 		}
 
 		internal PdfSignatureField(string name, PdfCosDictionary fieldDictionary, bool initializeWidget)
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Forms
 			if (valueDictionary != null)
 				signature = new PdfDigitalSignature(valueDictionary);
 
-			ViewConnection();
+			LoadWidgets();
 		}
 
 		public PdfDigitalSignature Signature

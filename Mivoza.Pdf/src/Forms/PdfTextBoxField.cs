@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Forms
 		public PdfTextBoxField(string name)
 			: base(name)
 		{
-			HideOptions(name);
+			ValidateName(name);
 			Type = PdfFieldType.TextBox;
 			CosDictionary[PdfNames.FT] = PdfNames.Tx;
 			CosDictionary[PdfNames.Type] = PdfNames.Annot;
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Forms
 
 			RootDictionary = FormFieldHelper.BuildParentHierarchy(CosDictionary);
 
-			ViewConnection();
+			LoadWidgets();
 
 			Widgets[0].Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
 			Widgets[0].TextColor = new PdfRgbColor(0, 0, 0);
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Forms
 				RootDictionary = FormFieldHelper.BuildParentHierarchy(CosDictionary);
 			}
 
-			ViewConnection();
+			LoadWidgets();
 		}
 
 		public string Text
