@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Forms
         /// ReadOnly is cleared around the value update and then restored. A leading "/" is
         /// stripped, so "/Yes" becomes "Yes" before it is matched against export values.
         /// </summary>
-        internal override void SelectConfig(Mivoza.Pdf.Pcl.FdfField processor)
+        internal override void ImportFdfField(Mivoza.Pdf.Pcl.FdfField processor)
         {
             bool readOnly = ReadOnly;
 
@@ -186,13 +186,13 @@ namespace Mivoza.Pdf.Forms
 
             // The base call runs after the value is set, so flags from the masks replace the
             // ReadOnly value restored above.
-            base.SelectConfig(processor);
+            base.ImportFdfField(processor);
         }
 
 		/// <summary>
 		/// As above, ReadOnly is cleared while the value is set and restored afterwards.
 		/// </summary>
-		internal override void HidePage(XfdfFieldValue processor)
+		internal override void ImportXfdfValue(XfdfFieldValue processor)
 		{
 			bool readOnly = ReadOnly;
 			ReadOnly = false;

@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal override void SelectConfig(FdfField fieldModel)
+        internal override void ImportFdfField(FdfField fieldModel)
         {
             bool readOnly = ReadOnly;
             ReadOnly = false;
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Forms
             EnableEmulator = fieldModel.Value;
             ReadOnly = readOnly;
 
-            base.SelectConfig(fieldModel);
+            base.ImportFdfField(fieldModel);
 
             // long.MaxValue marks an unset model entry. Every branch below reads the entry
             // that its test selected.

@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Forms
 		/// and the rest are skipped. Otherwise the second mask sets the flags and the third, read
 		/// inverted, overrides them.
 		/// </summary>
-		internal virtual void SelectConfig(FdfField memoryHelper)
+		internal virtual void ImportFdfField(FdfField memoryHelper)
         {
             if (memoryHelper.FieldFlags != long.MaxValue)
             {
@@ -55,12 +55,12 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal virtual void HidePage(XfdfFieldValue processor)
+        internal virtual void ImportXfdfValue(XfdfFieldValue processor)
         {
             Value = processor.Value;
         }
 
-        internal virtual void ToggleDrive(string[] value)
+        internal virtual void ImportXmlValues(string[] value)
         {
             Value = value[0];
         }

@@ -392,20 +392,20 @@ namespace Mivoza.Pdf.Forms
             if (dataFormat == PdfFormDataFormat.FDF)
             {
                 FdfDocument fdfInfoDictionary = FdfDocument.Load(stream);
-                OpenDialog(fdfInfoDictionary);
+                ImportFdf(fdfInfoDictionary);
             }
             if (dataFormat == PdfFormDataFormat.XFDF)
             {
                 XfdfFormData xfdfInfoDictionary = XfdfFormData.Load(stream);
-                OpenDialog(xfdfInfoDictionary);
+                ImportXfdf(xfdfInfoDictionary);
             }
             if (dataFormat == PdfFormDataFormat.XML)
             {
-                CleanStub(stream);
+                ImportXml(stream);
             }
         }
 
-        internal void OpenDialog(FdfDocument fdfInfoDictionary)
+        internal void ImportFdf(FdfDocument fdfInfoDictionary)
         {
             var formData = fdfInfoDictionary.Fields;
             for (int i = 0; i < formData.Count; i++)
@@ -419,7 +419,7 @@ namespace Mivoza.Pdf.Forms
                     // import continues; a bad value leaves that field unchanged.
                     try
                     {
-                        field.SelectConfig(fieldProperties);
+                        field.ImportFdfField(fieldProperties);
                     }
                     catch
                     {
@@ -428,7 +428,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal void OpenDialog(XfdfFormData xfdfInfoDictionary)
+        internal void ImportXfdf(XfdfFormData xfdfInfoDictionary)
         {
             var formData = xfdfInfoDictionary.Values;
             if (formData != null)
@@ -440,7 +440,7 @@ namespace Mivoza.Pdf.Forms
                     {
                         try
                         {
-                            field.HidePage(formData[i]);
+                            field.ImportXfdfValue(formData[i]);
                         }
                         catch
                         {
@@ -450,7 +450,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        private void CleanStub(Stream stream)
+        private void ImportXml(Stream stream)
         {
             var xmlDocument = new XmlDocument();
             xmlDocument.Load(stream);
@@ -460,15 +460,15 @@ namespace Mivoza.Pdf.Forms
             {
                 throw new ArgumentException("The XML form data stream is not valid");
             }
-            this.LoadSolution(xmlDocument.Root.ChildNodes);
+            this.ImportXmlFields(xmlDocument.Root.ChildNodes);
         }
 
         /// <summary>
         /// Each node's full dotted name is built by walking up to the "fields" root. An ancestor
         /// with an xfdf:original attribute uses that attribute instead of its element name,
-        /// matching what DisableAssistant writes for names that start with a digit.
+        /// matching what WriteXmlField writes for names that start with a digit.
         /// </summary>
-        private void LoadSolution(List<XmlNode> fieldNodes)
+        private void ImportXmlFields(List<XmlNode> fieldNodes)
         {
             XmlName xfdfOriginalName = new XmlName("xfdf:original");
             for (int i = 0; i < fieldNodes.Count; i++)
@@ -524,7 +524,7 @@ namespace Mivoza.Pdf.Forms
                 {
                     try
                     {
-                        field.ToggleDrive(fieldValues);
+                        field.ImportXmlValues(fieldValues);
                     }
                     catch
                     {
@@ -535,7 +535,7 @@ namespace Mivoza.Pdf.Forms
                 // value elements are never treated as fields.
                 if (fieldNodes[i].ChildNodes != null && !hasValueAsChild)
                 {
-                    LoadSolution(fieldNodes[i].ChildNodes);
+                    ImportXmlFields(fieldNodes[i].ChildNodes);
                 }
             }
         }
@@ -544,19 +544,19 @@ namespace Mivoza.Pdf.Forms
         {
             if (format == PdfFormDataFormat.FDF)
             {
-                NavigateTreeNode(stream, pdfFileName);
+                ExportFdf(stream, pdfFileName);
             }
             if (format == PdfFormDataFormat.XFDF)
             {
-                PublishNode(stream, pdfFileName);
+                ExportXfdf(stream, pdfFileName);
             }
             if (format == PdfFormDataFormat.XML)
             {
-                ViewConnection(stream);
+                ExportXml(stream);
             }
         }
 
-        private void NavigateTreeNode(Stream stream, string pdfFileName)
+        private void ExportFdf(Stream stream, string pdfFileName)
         {
             SaveContext trailerParameters = new SaveContext(1, stream, new NullSecurityHandler(), false);
             // The array of two longs is presumably the cross-reference slots for object numbers 0
@@ -590,7 +590,7 @@ namespace Mivoza.Pdf.Forms
                 for (var i = 0; i < formFields.Length; i++)
                 {
                     var fieldDict = formFields[i] as PdfCosDictionary;
-                    RegisterBookmark(fields, fieldDict);
+                    AddFdfField(fields, fieldDict);
                 }
             }
 
@@ -606,7 +606,7 @@ namespace Mivoza.Pdf.Forms
         /// Nodes without /T, which are pure widget kids, are skipped together with their whole
         /// subtree; the FDF holds only named fields and their values.
         /// </summary>
-        private void RegisterBookmark(PdfCosArray fdfFields, PdfCosDictionary fieldDictionary)
+        private void AddFdfField(PdfCosArray fdfFields, PdfCosDictionary fieldDictionary)
         {
             //T key is required for every field except the one contained in kids array
             PdfCosObject name = fieldDictionary[PdfNames.T];
@@ -623,7 +623,7 @@ namespace Mivoza.Pdf.Forms
                     for (int i = 0; i < kids.Length; i++)
                     {
                         PdfCosDictionary kidDict = kids[i] as PdfCosDictionary;
-                        RegisterBookmark(fdfKids, kidDict);
+                        AddFdfField(fdfKids, kidDict);
                     }
                 }
 
@@ -636,7 +636,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        private void PublishNode(Stream stream, string pdfFileName)
+        private void ExportXfdf(Stream stream, string pdfFileName)
         {
             XmlWriterSettings setting = new XmlWriterSettings();
             setting.Encoding = System.Text.Encoding.UTF8;
@@ -665,7 +665,7 @@ namespace Mivoza.Pdf.Forms
                 for (int i = 0; i < formFields.Length; i++)
                 {
                     PdfCosDictionary fd = formFields[i] as PdfCosDictionary;
-                    HideOptions(xfdf, fd);
+                    WriteXfdfField(xfdf, fd);
                 }
             }
 
@@ -675,7 +675,7 @@ namespace Mivoza.Pdf.Forms
             xfdf.Flush();
         }
 
-        private void HideOptions(XmlWriter writer, PdfCosDictionary field)
+        private void WriteXfdfField(XmlWriter writer, PdfCosDictionary field)
         {
             string fieldName = field.GetStringValue("/T", string.Empty);
             string fieldValue = field.GetStringValue("/V", string.Empty);
@@ -695,7 +695,7 @@ namespace Mivoza.Pdf.Forms
                     for (int i = 0; i < kids.Length; i++)
                     {
                         PdfCosDictionary kid = kids[i] as PdfCosDictionary;
-                        HideOptions(writer, kid);
+                        WriteXfdfField(writer, kid);
                     }
                 }
 
@@ -727,7 +727,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        private void ViewConnection(Stream stream)
+        private void ExportXml(Stream stream)
         {
             XmlWriterSettings setting = new XmlWriterSettings();
             setting.Encoding = System.Text.Encoding.UTF8;
@@ -741,7 +741,7 @@ namespace Mivoza.Pdf.Forms
                 for (int i = 0; i < formFields.Length; i++)
                 {
                     PdfCosDictionary fd = formFields[i] as PdfCosDictionary;
-                    DisableAssistant(xfdf, fd);
+                    WriteXmlField(xfdf, fd);
                 }
             }
 
@@ -755,7 +755,7 @@ namespace Mivoza.Pdf.Forms
         /// xfdf:original="..."&gt; for LoadSolution to read back. Unnamed nodes, with or without
         /// kids, are not written at all.
         /// </summary>
-        private void DisableAssistant(XmlWriter writer, PdfCosDictionary field)
+        private void WriteXmlField(XmlWriter writer, PdfCosDictionary field)
         {
             var fieldName = field.GetStringValue("/T", string.Empty);
             var fieldValue = field.GetStringValue("/V", string.Empty);
@@ -780,7 +780,7 @@ namespace Mivoza.Pdf.Forms
                     for (int i = 0; i < kids.Length; i++)
                     {
                         PdfCosDictionary kid = kids[i] as PdfCosDictionary;
-                        DisableAssistant(writer, kid);
+                        WriteXmlField(writer, kid);
                     }
                 }
 

@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Forms
         }
 
 
-        internal override void SelectConfig(Pcl.FdfField config)
+        internal override void ImportFdfField(Pcl.FdfField config)
         {
             bool ro = ReadOnly;
             // ReadOnly is cleared for the length of the import so that the selection can be
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Forms
             }
 
             ReadOnly = ro;
-            base.SelectConfig(config);
+            base.ImportFdfField(config);
 
             // long.MaxValue marks "not supplied". The first supplied mask wins and returns; the
             // later branches test their own mask bits.

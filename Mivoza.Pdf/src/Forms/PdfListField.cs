@@ -471,7 +471,7 @@ namespace Mivoza.Pdf.Forms
         /// ReadOnly is lifted temporarily so the setters below apply, then restored. A null
         /// InsertClient means a single value.
         /// </summary>
-        internal override void HidePage(XfdfFieldValue nodeTree)
+        internal override void ImportXfdfValue(XfdfFieldValue nodeTree)
         {
             bool readOnly = ReadOnly;
             ReadOnly = false;
@@ -506,7 +506,7 @@ namespace Mivoza.Pdf.Forms
             ReadOnly = readOnly;
         }
 
-        internal override void ToggleDrive(string[] names)
+        internal override void ImportXmlValues(string[] names)
         {
             bool readOnly = ReadOnly;
             ReadOnly = false;

@@ -307,7 +307,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal override void SelectConfig(FdfField specification)
+        internal override void ImportFdfField(FdfField specification)
         {
             // ReadOnly is cleared for a moment, so imported values can be applied to read-only
             // fields. It is then restored before the base settings run.
@@ -330,7 +330,7 @@ namespace Mivoza.Pdf.Forms
                 this.ReadOnly = readOnly;
             }
 
-            base.SelectConfig(specification);
+            base.ImportFdfField(specification);
 
             // Int64.MaxValue means the setting was not given. When FieldFlags is set it wins and the
             // other two are ignored.
@@ -357,7 +357,7 @@ namespace Mivoza.Pdf.Forms
         /// The same read-only bypass as in SelectConfig. An unknown non-empty value throws from
         /// SelectedValue after ReadOnly has been restored.
         /// </summary>
-        internal override void HidePage(XfdfFieldValue plugin)
+        internal override void ImportXfdfValue(XfdfFieldValue plugin)
         {
             bool readOnly = this.ReadOnly;
             

@@ -282,7 +282,7 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal override void SelectConfig(FdfField data)
+		internal override void ImportFdfField(FdfField data)
 		{
 			// ReadOnly is turned off for the import and then restored, so read-only fields still
 			// receive the imported value.
@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.Forms
 
 			ReadOnly = readOnly;
 
-			base.SelectConfig(data);
+			base.ImportFdfField(data);
 
 			// long.MaxValue means "not supplied". FieldFlags wins over SetFieldFlags, and when it is
 			// present the method returns early.
@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.Forms
 
 		}
 
-		internal override void HidePage(XfdfFieldValue data)
+		internal override void ImportXfdfValue(XfdfFieldValue data)
 		{
 			bool readOnly = ReadOnly;
 			ReadOnly = false;
