@@ -999,11 +999,11 @@ namespace Mivoza.Pdf
         {
             if (Form != null)
             {
-                PdfCosDictionary docResourcesCosDic = Form.OrderProcess[PdfNames.DR] as PdfCosDictionary;
+                PdfCosDictionary docResourcesCosDic = Form.CosDictionary[PdfNames.DR] as PdfCosDictionary;
 
                 if (Form != null)
                 {
-                    PdfCosArray fields = Form.OrderProcess[PdfNames.Fields] as PdfCosArray;
+                    PdfCosArray fields = Form.CosDictionary[PdfNames.Fields] as PdfCosArray;
 
                     if (fields != null)
                     {
@@ -1033,7 +1033,7 @@ namespace Mivoza.Pdf
                         }
                     }
 
-                    Form.OrderProcess[PdfNames.DR] = docResourcesCosDic;
+                    Form.CosDictionary[PdfNames.DR] = docResourcesCosDic;
                 }
             }
         }

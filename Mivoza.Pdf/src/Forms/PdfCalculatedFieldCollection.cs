@@ -21,11 +21,11 @@ namespace Mivoza.Pdf.Forms
 
 			if (form != null)
 			{
-				PdfCosArray calculatedFields = form.OrderProcess[PdfNames.CO] as PdfCosArray;
+				PdfCosArray calculatedFields = form.CosDictionary[PdfNames.CO] as PdfCosArray;
 				if (calculatedFields == null)
 				{
 					calculatedFields = new PdfCosArray();
-					form.OrderProcess[PdfNames.CO] = calculatedFields;
+					form.CosDictionary[PdfNames.CO] = calculatedFields;
 				}
 			}
 		}
@@ -41,11 +41,11 @@ namespace Mivoza.Pdf.Forms
 			// once.
 			if (base.IndexOf(newItem) == -1)
 			{
-				PdfCosArray calculatedFields = this.form.OrderProcess[PdfNames.CO] as PdfCosArray;
+				PdfCosArray calculatedFields = this.form.CosDictionary[PdfNames.CO] as PdfCosArray;
 				if (calculatedFields == null)
 				{
 					calculatedFields = new PdfCosArray();
-					this.form.OrderProcess[PdfNames.CO] = calculatedFields;
+					this.form.CosDictionary[PdfNames.CO] = calculatedFields;
 				}
 
 				base.InsertItem(index, newItem);
@@ -65,11 +65,11 @@ namespace Mivoza.Pdf.Forms
 		{
 			base.SetItem(index, newItem);
 
-			PdfCosArray calculatedFields = this.form.OrderProcess[PdfNames.CO] as PdfCosArray;
+			PdfCosArray calculatedFields = this.form.CosDictionary[PdfNames.CO] as PdfCosArray;
 			if (calculatedFields == null)
 			{
 				calculatedFields = new PdfCosArray();
-				this.form.OrderProcess[PdfNames.CO] = calculatedFields;
+				this.form.CosDictionary[PdfNames.CO] = calculatedFields;
 			}
 
 			calculatedFields[index] = newItem.CosDictionary;
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			base.RemoveItem(index);
 
-			PdfCosArray calculatedFields = this.form.OrderProcess[PdfNames.CO] as PdfCosArray;
+			PdfCosArray calculatedFields = this.form.CosDictionary[PdfNames.CO] as PdfCosArray;
 
 			// Removes the matching entry at the same index so both stay aligned.
 			calculatedFields.RemoveAt(index);
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Forms
 		protected override void ClearItems()
 		{
 			// The /CO entry itself is removed, so later inserts must create a new array.
-			this.form.OrderProcess[PdfNames.CO] = null;
+			this.form.CosDictionary[PdfNames.CO] = null;
 			base.ClearItems();
 		}
 	}

@@ -200,9 +200,9 @@ namespace Mivoza.Pdf.Forms
                     if (Form.Fields[value] != null)
                     {
                         Form.Fields.RemoveWithoutSync(this);
-                        for (int i = 0; i < Form.RegisterXmlFile.Pages.Count; i++)
+                        for (int i = 0; i < Form.Document.Pages.Count; i++)
                         {
-                            Form.RegisterXmlFile.Pages[i].Fields.RemoveWithoutSync(this);
+                            Form.Document.Pages[i].Fields.RemoveWithoutSync(this);
                         }
                     }
 

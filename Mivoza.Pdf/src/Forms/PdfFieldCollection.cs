@@ -25,13 +25,13 @@ namespace Mivoza.Pdf.Forms
             if (form != null)
             {
                 // Check if fields is valid. If not then we will construct new one.
-                PdfCosArray refFieldsArray = form.OrderProcess[PdfNames.Fields] as PdfCosArray;
+                PdfCosArray refFieldsArray = form.CosDictionary[PdfNames.Fields] as PdfCosArray;
 
                 // Construct fields array.
                 if (refFieldsArray == null)
                 {
                     refFieldsArray = new PdfCosArray();
-                    form.OrderProcess[PdfNames.Fields] = refFieldsArray;
+                    form.CosDictionary[PdfNames.Fields] = refFieldsArray;
                 }
             }
         }
@@ -191,11 +191,11 @@ namespace Mivoza.Pdf.Forms
             else
             {
                 // Clear all fields on all pages.
-                for (int i = 0; i < form.RegisterXmlFile.Pages.Count; i++)
+                for (int i = 0; i < form.Document.Pages.Count; i++)
                 {
-                    if (form.RegisterXmlFile.Pages[i].Fields != null)
+                    if (form.Document.Pages[i].Fields != null)
                     {
-                        form.RegisterXmlFile.Pages[i].Fields.Clear();
+                        form.Document.Pages[i].Fields.Clear();
                     }
                 }
             }

@@ -20,10 +20,10 @@ namespace Mivoza.Pdf.Forms
 
         private bool subStack;
         private Dictionary<string, object> options;
-        private PdfCosDictionary assetData;
-        private PdfFixedDocument processor;
-        private PdfFieldCollection activeProcess;
-        private PdfCalculatedFieldCollection mappedCollection;
+        private PdfCosDictionary acroFormDictionary;
+        private PdfFixedDocument document;
+        private PdfFieldCollection fields;
+        private PdfCalculatedFieldCollection calculatedFields;
 
         #endregion Fields
 
@@ -35,18 +35,18 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         internal PdfForm(PdfFixedDocument fixedDocument, PdfCosDictionary documentCatalogDictionary)
         {
-            processor = fixedDocument;
+            document = fixedDocument;
 
-            this.assetData = documentCatalogDictionary[PdfNames.AcroForm] as PdfCosDictionary;
-            if (this.assetData == null)
+            this.acroFormDictionary = documentCatalogDictionary[PdfNames.AcroForm] as PdfCosDictionary;
+            if (this.acroFormDictionary == null)
             {
-                this.assetData = new PdfCosDictionaryContainer();
-                this.assetData[PdfNames.Fields] = new PdfCosArray();
-                documentCatalogDictionary[PdfNames.AcroForm] = this.assetData;
+                this.acroFormDictionary = new PdfCosDictionaryContainer();
+                this.acroFormDictionary[PdfNames.Fields] = new PdfCosArray();
+                documentCatalogDictionary[PdfNames.AcroForm] = this.acroFormDictionary;
             }
 
-            activeProcess = new PdfFieldCollection(this);
-            mappedCollection = new PdfCalculatedFieldCollection(this);
+            fields = new PdfFieldCollection(this);
+            calculatedFields = new PdfCalculatedFieldCollection(this);
             options = new Dictionary<string, object>();
         }
 
@@ -79,24 +79,24 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal PdfCosDictionary OrderProcess
+        internal PdfCosDictionary CosDictionary
         {
             get
             {
-                return assetData;
+                return acroFormDictionary;
             }
 
             set
             {
-                assetData = value;
+                acroFormDictionary = value;
             }
         }
 
-        internal PdfFixedDocument RegisterXmlFile
+        internal PdfFixedDocument Document
         {
             get
             {
-                return processor;
+                return document;
             }
         }
 
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                return activeProcess;
+                return fields;
             }
         }
 
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                return mappedCollection;
+                return calculatedFields;
             }
         }
 
@@ -120,11 +120,11 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                return assetData.GetKeyValueAsBool(PdfNames.NeedAppearances, false);
+                return acroFormDictionary.GetKeyValueAsBool(PdfNames.NeedAppearances, false);
             }
             set
             {
-                assetData[PdfNames.NeedAppearances] = new PdfCosBoolean(value);
+                acroFormDictionary[PdfNames.NeedAppearances] = new PdfCosBoolean(value);
             }
         }
 
@@ -139,9 +139,9 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         internal void AddOrMergeField(PdfField field, string fieldName)
         {
-            if (activeProcess[fieldName] != null)
+            if (fields[fieldName] != null)
             {
-                PdfField existingField = activeProcess[fieldName];
+                PdfField existingField = fields[fieldName];
 
                 existingField.SeparateWidget();
                 field.SeparateWidget();
@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.Forms
             else
             {
                 PdfCosDictionary existingDictFields = null;
-                PdfCosArray formFields = this.assetData[PdfNames.Fields] as PdfCosArray;
+                PdfCosArray formFields = this.acroFormDictionary[PdfNames.Fields] as PdfCosArray;
 
                 // FieldPath appears to hold the field's ancestor chain, root first, with one
                 // dictionary per name segment. nameList[0] already present in Fields means the
@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.Forms
 
             if (fieldDictionary != null)
             {
-                PdfCosArray formFields = OrderProcess[PdfNames.Fields] as PdfCosArray;
+                PdfCosArray formFields = CosDictionary[PdfNames.Fields] as PdfCosArray;
                 formFields.Remove(fieldDictionary);
             }
         }
@@ -277,13 +277,13 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         internal void SelectConfig()
         {
-            if (assetData == null)
+            if (acroFormDictionary == null)
             {
                 return;
             }
 
-            activeProcess.Clear();
-            PdfCosArray formFields = assetData[PdfNames.Fields] as PdfCosArray;
+            fields.Clear();
+            PdfCosArray formFields = acroFormDictionary[PdfNames.Fields] as PdfCosArray;
             for (int i = 0; i < formFields.Length; i++)
             {
                 PdfCosDictionary fieldDict = formFields[i] as PdfCosDictionary;
@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.Forms
                 {
                     // Root fields are parented to the AcroForm dictionary itself, presumably so
                     // that tree walks reach a common parent.
-                    fieldDict[PdfNames.Parent] = assetData;
+                    fieldDict[PdfNames.Parent] = acroFormDictionary;
                     fieldDict.IsModified = false;
                 }
             }
@@ -300,21 +300,21 @@ namespace Mivoza.Pdf.Forms
             // Fields array fails earlier than this check.
             if (formFields != null)
             {
-                FormFieldHelper.CollectTerminalFields(formFields, activeProcess);
+                FormFieldHelper.CollectTerminalFields(formFields, fields);
             }
 
-            for (int fieldIndex = 0; fieldIndex < activeProcess.Count; fieldIndex++)
+            for (int fieldIndex = 0; fieldIndex < fields.Count; fieldIndex++)
             {
-                PdfField field = activeProcess[fieldIndex];
+                PdfField field = fields[fieldIndex];
                 field.Form = this;
                 for (int widgetIndex = 0; widgetIndex < field.Widgets.Count; widgetIndex++)
                 {
                     int findPage = -1;
                     // A widget's page is found by a linear search of each page's Annots for the
                     // widget dictionary. Widgets that are on no page keep Page unset.
-                    for (int pageIndex = 0; pageIndex < processor.Pages.Count; pageIndex++) //find the page on which is the widget
+                    for (int pageIndex = 0; pageIndex < document.Pages.Count; pageIndex++) //find the page on which is the widget
                     {
-                        PdfCosDictionary pageDictionary = processor.Pages[pageIndex].ContentStreamContainer;
+                        PdfCosDictionary pageDictionary = document.Pages[pageIndex].ContentStreamContainer;
                         PdfCosArray pageAnnots = pageDictionary[PdfNames.Annots] as PdfCosArray;
                         if (pageAnnots != null && pageAnnots.IndexOf(field.Widgets[widgetIndex].AnnotationDictionary) != -1)
                         {
@@ -325,13 +325,13 @@ namespace Mivoza.Pdf.Forms
 
                     if (findPage >= 0)
                     {
-                        processor.Pages[findPage].Fields.AddWithoutSync(field);
-                        field.Widgets[widgetIndex].Page = processor.Pages[findPage];
+                        document.Pages[findPage].Fields.AddWithoutSync(field);
+                        field.Widgets[widgetIndex].Page = document.Pages[findPage];
                     }
                 }
             }
 
-            formFields = assetData[PdfNames.Fields] as PdfCosArray;
+            formFields = acroFormDictionary[PdfNames.Fields] as PdfCosArray;
             Dictionary<PdfCosDictionary, bool> found = new Dictionary<PdfCosDictionary, bool>();
             ToggleDrive(formFields, false, found);
         }
@@ -342,10 +342,10 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         internal void HidePage()
         {
-            activeProcess.Clear();
-            assetData = new PdfCosDictionaryContainer();
-            assetData[PdfNames.Fields] = new PdfCosArray();
-            processor.File.Catalog[PdfNames.AcroForm] = assetData;
+            fields.Clear();
+            acroFormDictionary = new PdfCosDictionaryContainer();
+            acroFormDictionary[PdfNames.Fields] = new PdfCosArray();
+            document.File.Catalog[PdfNames.AcroForm] = acroFormDictionary;
         }
 
         /// <summary>
@@ -412,7 +412,7 @@ namespace Mivoza.Pdf.Forms
             {
                 //get the field
                 var fieldProperties = formData[i];
-                PdfField field = activeProcess[fieldProperties.FieldName];
+                PdfField field = fields[fieldProperties.FieldName];
                 if (field != null)
                 {
                     // Errors while applying one field's value are swallowed so the rest of the
@@ -435,7 +435,7 @@ namespace Mivoza.Pdf.Forms
             {
                 for (int i = 0; i < formData.Count; i++)
                 {
-                    PdfField field = activeProcess[formData[i].FullName];
+                    PdfField field = fields[formData[i].FullName];
                     if (field != null)
                     {
                         try
@@ -519,7 +519,7 @@ namespace Mivoza.Pdf.Forms
                     parentNode = parentNode.ParentNode;
                 }
 
-                PdfField field = activeProcess[fieldName];
+                PdfField field = fields[fieldName];
                 if (field != null)
                 {
                     try
@@ -576,7 +576,7 @@ namespace Mivoza.Pdf.Forms
             PdfCosArray idArray = new PdfCosArray();
             // The document ID is written twice, as both the original and the modified ID, because
             // only one ID is known.
-            var statement = new PdfCosRawString(PdfStrings.ToHexString(processor.ID));
+            var statement = new PdfCosRawString(PdfStrings.ToHexString(document.ID));
             idArray.Add(statement);
             idArray.Add(statement);
             fdf[PdfNames.ID] = idArray;
@@ -584,7 +584,7 @@ namespace Mivoza.Pdf.Forms
             PdfCosArray fields = new PdfCosArray();
             fdf[PdfNames.Fields] = fields;
 
-            PdfCosArray formFields = assetData[PdfNames.Fields] as PdfCosArray;
+            PdfCosArray formFields = acroFormDictionary[PdfNames.Fields] as PdfCosArray;
             if (formFields != null)
             {
                 for (var i = 0; i < formFields.Length; i++)
@@ -649,7 +649,7 @@ namespace Mivoza.Pdf.Forms
             xfdf.WriteEndElement();
 
             xfdf.WriteStartElement("ids");
-            string fileId = PdfStrings.ToHexString(processor.ID);
+            string fileId = PdfStrings.ToHexString(document.ID);
             // Strips the first and last characters of the ID string, presumably the delimiters,
             // leaving only the hex text in the attributes.
             fileId = fileId.Substring(1, fileId.Length - 2);
@@ -659,7 +659,7 @@ namespace Mivoza.Pdf.Forms
 
             xfdf.WriteStartElement("fields");
 
-            PdfCosArray formFields = OrderProcess[PdfNames.Fields] as PdfCosArray;
+            PdfCosArray formFields = CosDictionary[PdfNames.Fields] as PdfCosArray;
             if (formFields != null)
             {
                 for (int i = 0; i < formFields.Length; i++)
@@ -735,7 +735,7 @@ namespace Mivoza.Pdf.Forms
             xfdf.WriteStartDocument();
             xfdf.WriteStartElement("fields");
 
-            PdfCosArray formFields = OrderProcess[PdfNames.Fields] as PdfCosArray;
+            PdfCosArray formFields = CosDictionary[PdfNames.Fields] as PdfCosArray;
             if (formFields != null)
             {
                 for (int i = 0; i < formFields.Length; i++)
@@ -813,9 +813,9 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         public void FlattenFields()
         {
-            for (int p = 0; p < processor.Pages.Count; p++)
+            for (int p = 0; p < document.Pages.Count; p++)
             {
-                processor.Pages[p].FlattenFormFields();
+                document.Pages[p].FlattenFormFields();
             }
             this.HidePage();
         }

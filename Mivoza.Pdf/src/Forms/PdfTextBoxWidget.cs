@@ -221,7 +221,7 @@ public class PdfTextBoxWidget : PdfFieldWidget
         Pcl.PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "\n");
         // The multi-line first baseline uses a different offset when the form carries an XFA
         // entry.
-        bool flag3 = Field.Form != null && !(Field.Form.OrderProcess[PdfNames.XFA] == null);
+        bool flag3 = Field.Form != null && !(Field.Form.CosDictionary[PdfNames.XFA] == null);
         List<string> activityQueue = null;
         double num8 = 0;
         var num9 = 1.2f;
