@@ -1738,7 +1738,7 @@ namespace Mivoza.Pdf
         {
             reasonInitialized = new PdfForm(this, catalog);
             // Fields are loaded right after the form is created from the catalog.
-            reasonInitialized.SelectConfig();
+            reasonInitialized.LoadFields();
         }
 
         private void LoadActions()

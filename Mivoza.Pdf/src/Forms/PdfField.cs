@@ -206,7 +206,7 @@ namespace Mivoza.Pdf.Forms
                         }
                     }
 
-                    Form.ReplaceDatabase(this);
+                    Form.RemoveFieldDictionary(this);
                 }
                 CosDictionary[PdfNames.T] = new PdfCosString(value);
                 // /T has just been changed, so this result is taken again from the updated

@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Forms
                     fieldStore.Widgets[i].Page.Annotations.Remove(fieldStore.Widgets[i]);
                 }
 
-                form.ReplaceDatabase(fieldStore);
+                form.RemoveFieldDictionary(fieldStore);
             }
 
             base.RemoveItem(index);

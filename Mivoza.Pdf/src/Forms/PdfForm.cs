@@ -233,7 +233,7 @@ namespace Mivoza.Pdf.Forms
         /// left with an empty Kids array. Example: with A→B→field and B having no other kids, both
         /// field and B are removed, and A stays only if it has other kids.
         /// </summary>
-        internal void ReplaceDatabase(PdfField field)
+        internal void RemoveFieldDictionary(PdfField field)
         {
             PdfCosDictionary fieldDictionary = field.CosDictionary;
             PdfCosDictionary parentDictionary = fieldDictionary[PdfNames.Parent] as PdfCosDictionary;
@@ -275,7 +275,7 @@ namespace Mivoza.Pdf.Forms
         /// fields, builds field objects, binds widgets to pages, then resets the flags on the whole
         /// tree.
         /// </summary>
-        internal void SelectConfig()
+        internal void LoadFields()
         {
             if (acroFormDictionary == null)
             {
@@ -333,14 +333,14 @@ namespace Mivoza.Pdf.Forms
 
             formFields = acroFormDictionary[PdfNames.Fields] as PdfCosArray;
             Dictionary<PdfCosDictionary, bool> found = new Dictionary<PdfCosDictionary, bool>();
-            ToggleDrive(formFields, false, found);
+            SetFieldTreeModified(formFields, false, found);
         }
 
         /// <summary>
         /// Replaces the AcroForm with an empty one in the catalog; existing field dictionaries
         /// become detached from the form.
         /// </summary>
-        internal void HidePage()
+        internal void ResetAcroForm()
         {
             fields.Clear();
             acroFormDictionary = new PdfCosDictionaryContainer();
@@ -353,31 +353,31 @@ namespace Mivoza.Pdf.Forms
         /// found set guards against cycles and shared nodes, since /Parent links and shared kids
         /// could otherwise cause infinite recursion.
         /// </summary>
-        internal void ToggleDrive(PdfCosArray children, bool freeFileId, Dictionary<PdfCosDictionary, bool> found)
+        internal void SetFieldTreeModified(PdfCosArray children, bool modified, Dictionary<PdfCosDictionary, bool> found)
         {
             for (int i = 0; i < children.Length; i++)
             {
                 var v = children[i] as PdfCosDictionary;
                 if (v != null && !found.ContainsKey(v))
                 {
-                    v.IsModified = freeFileId;
+                    v.IsModified = modified;
                     found[v] = true;
                     var k = v[PdfNames.Kids] as PdfCosArray;
                     if (k != null)
                     {
-                        ToggleDrive(k, freeFileId, found);
+                        SetFieldTreeModified(k, modified, found);
                     }
 
                     var apDict = v[PdfNames.AP] as PdfCosDictionary;
                     if (apDict != null)
                     {
-                        apDict.SetModified(freeFileId);
+                        apDict.SetModified(modified);
 
                         var nDict = apDict[PdfNames.N] as PdfCosDictionary;
                         if (nDict != null)
                         {
-                            nDict.IsModified = freeFileId;
-                            nDict.SetModified(freeFileId);
+                            nDict.IsModified = modified;
+                            nDict.SetModified(modified);
                         }
                     }
                 }
@@ -817,7 +817,7 @@ namespace Mivoza.Pdf.Forms
             {
                 document.Pages[p].FlattenFormFields();
             }
-            this.HidePage();
+            this.ResetAcroForm();
         }
 
         public void FlattenField(PdfField field)
