@@ -32,7 +32,7 @@ namespace Mivoza.Pdf
             if (initFields)
             {
                 fields = new PdfFieldCollection(null);
-                fields.OrderDrive = this;
+                fields.Page = this;
             }
             // Viewports are read only when /VP is an array; otherwise Viewports stays null.
             PdfCosArray vpArray = nodeDictionary[PdfNames.VP] as PdfCosArray;
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf
 
             annotations = new PdfAnnotationCollection(this);
             fields = new PdfFieldCollection(null);
-            fields.OrderDrive = this;
+            fields.Page = this;
             optionalContentGroups = new PdfOptionalContentGroupCollection();
         }
 
@@ -884,7 +884,7 @@ namespace Mivoza.Pdf
                     string subtype = annotDictionary.GetStringValue("/Subtype", "");
                     if (subtype == "/Widget")
                     {
-                        annot = fields.RegisterXmlFile(annotDictionary);
+                        annot = fields.FindWidget(annotDictionary);
                     }
                     if (annot == null)
                     {

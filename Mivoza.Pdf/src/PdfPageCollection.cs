@@ -99,7 +99,7 @@ namespace Mivoza.Pdf
                 {
                     PdfField field = document.Form.Fields[newItem.Fields[i].Name];
 
-                    document.Form.Fields.ChangeToolbar(newItem.Fields[i]);
+                    document.Form.Fields.AddDocumentField(newItem.Fields[i]);
 
                     if (field != null)
                     {

@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Forms
             set { internalFlag = value; }
         }
 
-        internal PdfPage OrderDrive
+        internal PdfPage Page
         {
             get { return page; }
             set { page = value; }
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Forms
         /// Used only for the document list. It registers the field with the form and adds it only
         /// if no field of that name is listed yet.
         /// </summary>
-        internal void ChangeToolbar(PdfField field)
+        internal void AddDocumentField(PdfField field)
         {
             if (page != null)
             {
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Forms
                 }
                 else
                 {
-                    page.Document.Form.Fields.ChangeToolbar(newItem);
+                    page.Document.Form.Fields.AddDocumentField(newItem);
                 }
             }
 
@@ -237,7 +237,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal PdfFieldWidget RegisterXmlFile(PdfCosDictionary widgetData)
+        internal PdfFieldWidget FindWidget(PdfCosDictionary widgetData)
         {
             for (int j = 0; j < Count; j++)
             {

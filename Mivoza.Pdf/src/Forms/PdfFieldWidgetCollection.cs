@@ -18,15 +18,15 @@ namespace Mivoza.Pdf.Forms
         /// Field that owns this collection; every widget inserted here gets its Field set to it,
         /// and its dictionary is linked under this field's Kids array.
         /// </summary>
-        private PdfField activeValues;
+        private PdfField field;
 
         #endregion Fields
 
         #region Constructors
 
-        internal PdfFieldWidgetCollection(PdfField activeValues)
+        internal PdfFieldWidgetCollection(PdfField field)
         {
-            this.activeValues = activeValues;
+            this.field = field;
         }
 
         #endregion Constructors
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Forms
             // field; the two messages differ only to say which.
             if (newItem.Field != null)
             {
-                if (newItem.Field == activeValues)
+                if (newItem.Field == field)
                 {
                     throw new ArgumentException("The field widget cannot be added twice to the same field");
                 }
@@ -54,34 +54,34 @@ namespace Mivoza.Pdf.Forms
                 }
             }
 
-            if (activeValues.Type != PdfFieldType.Signature && newItem is PdfSignatureWidget)
+            if (field.Type != PdfFieldType.Signature && newItem is PdfSignatureWidget)
             {
                 throw new ArgumentException("A PdfSignatureWidget can be added only to a PdfSignatureField.");
             }
 
-            if (activeValues.Type != PdfFieldType.TextBox && newItem is PdfTextBoxWidget)
+            if (field.Type != PdfFieldType.TextBox && newItem is PdfTextBoxWidget)
             {
                 throw new ArgumentException("A PdfTextBoxWidget can be added only to a PdfTextBoxField.");
             }
 
-            if (activeValues.Type != PdfFieldType.PushButton && newItem is PdfPushButtonWidget)
+            if (field.Type != PdfFieldType.PushButton && newItem is PdfPushButtonWidget)
             {
                 throw new ArgumentException("A PdfPushButtonWidget can be added only to a PdfPushButtonField.");
             }
 
-            if (activeValues.Type != PdfFieldType.ComboBox && newItem is PdfComboBoxWidget)
+            if (field.Type != PdfFieldType.ComboBox && newItem is PdfComboBoxWidget)
             {
                 throw new ArgumentException("A PdfDropDownListWidget can be added only to a PdfDropDownListField.");
             }
 
-            if (activeValues.Type != PdfFieldType.CheckBox && newItem is PdfCheckBoxWidget)
+            if (field.Type != PdfFieldType.CheckBox && newItem is PdfCheckBoxWidget)
             {
                 throw new ArgumentException("A PdfCheckBoxWidget can be added only to a PdfCheckBoxField.");
             }
 
             if (newItem is PdfRadioButtonWidget)
             {
-                if (activeValues.Type != PdfFieldType.RadioButton)
+                if (field.Type != PdfFieldType.RadioButton)
                 {
                     throw new ArgumentException("A PdfRadioButtonItem can be added only to a PdfRadioButtonListField.");
                 }
@@ -89,12 +89,12 @@ namespace Mivoza.Pdf.Forms
                 // A radio widget is linked into Kids as soon as the field dictionary already has a
                 // Kids array. The general linking below then finds it present and does not add it
                 // again.
-                PdfCosArray cosOptions = activeValues.CosDictionary[PdfNames.Kids] as PdfCosArray;
+                PdfCosArray cosOptions = field.CosDictionary[PdfNames.Kids] as PdfCosArray;
 
                 if (cosOptions != null && cosOptions.IndexOf(newItem.AnnotationDictionary) == -1)
                 {
                     cosOptions.Add(newItem.AnnotationDictionary);
-                    newItem.AnnotationDictionary[PdfNames.Parent] = activeValues.CosDictionary;
+                    newItem.AnnotationDictionary[PdfNames.Parent] = field.CosDictionary;
                 }
             }
 
@@ -104,25 +104,25 @@ namespace Mivoza.Pdf.Forms
             {
                 // When the widget dictionary is the field dictionary itself (a merged
                 // field/widget), there is no Kids entry to maintain.
-                if (newItem.AnnotationDictionary != activeValues.CosDictionary) // for loaded forms, this is the only widget field contained in field entity.
+                if (newItem.AnnotationDictionary != field.CosDictionary) // for loaded forms, this is the only widget field contained in field entity.
                 {
                     // SeparateWidget is called before Kids is read, and the result is used without a
                     // null check. The code depends on this call leaving a Kids array in place.
-                    activeValues.SeparateWidget();
+                    field.SeparateWidget();
 
-                    PdfCosArray cosOptions = activeValues.CosDictionary[PdfNames.Kids] as PdfCosArray;
+                    PdfCosArray cosOptions = field.CosDictionary[PdfNames.Kids] as PdfCosArray;
 
                     if (cosOptions.IndexOf(newItem.AnnotationDictionary) == -1)
                     {
                         cosOptions.Add(newItem.AnnotationDictionary);
-                        newItem.AnnotationDictionary[PdfNames.Parent] = activeValues.CosDictionary;
+                        newItem.AnnotationDictionary[PdfNames.Parent] = field.CosDictionary;
                     }
                 }
 
                 base.InsertItem(index, newItem);
 
                 //set after the base insert item to avoid wrong changes recorded if exception in widget or exception in general
-                newItem.Field = activeValues;
+                newItem.Field = field;
                 // Reading NormalAppearance is done only for its side effect once Field is set; the
                 // value is discarded.
                 var o = newItem.NormalAppearance;
@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Forms
             PdfFieldWidget old = this.Items[index];
             old.Field = null;
             base.SetItem(index, newItem);
-            newItem.Field = activeValues;
+            newItem.Field = field;
         }
 
         /// <summary>
@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.Forms
             newItem.Field.SeparateWidget();
             newItem.Field = null;
 
-            PdfCosArray cosOptions = activeValues.CosDictionary[PdfNames.Kids] as PdfCosArray;
+            PdfCosArray cosOptions = field.CosDictionary[PdfNames.Kids] as PdfCosArray;
             cosOptions.Remove(newItem.AnnotationDictionary);
             newItem.AnnotationDictionary[PdfNames.Parent] = null;
 
