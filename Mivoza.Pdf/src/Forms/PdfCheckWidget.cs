@@ -649,10 +649,10 @@ namespace Mivoza.Pdf.Forms
 
 		private void UpdateAppearance(PdfAnnotationAppearance appearance, string key, bool checkSettings)
 		{
-			ToggleAssembly(appearance);
+			DrawBackground(appearance);
 			// The border drawing returns the insets used to place the mark. The pressed (/D)
 			// variant is flagged by the key.
-			double[] widgetRect = RebuildEmulator(appearance, key == "/D");
+			double[] widgetRect = DrawBorder(appearance, key == "/D");
 			if (checkSettings)
 			{
 				UpdateImage(appearance, widgetRect);
@@ -743,9 +743,9 @@ namespace Mivoza.Pdf.Forms
 		/// <param name="currentFont"></param>
 		/// <param name="currentColor"></param>
 		/// <returns></returns>
-		internal override string OrderQueue(PdfFont currentFont, PdfColor currentColor)
+		internal override string BuildDefaultAppearance(PdfFont currentFont, PdfColor currentColor)
 		{
-			string setParameters = base.OrderQueue(currentFont, currentColor);
+			string setParameters = base.BuildDefaultAppearance(currentFont, currentColor);
 			// With no font, ZapfDingbats at size 0 (auto size) is prefixed so the /CA code can be
 			// shown as a glyph.
 			if (currentFont == null)

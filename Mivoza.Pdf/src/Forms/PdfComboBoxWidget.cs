@@ -51,9 +51,9 @@ namespace Mivoza.Pdf.Forms
             PdfCosArray matrix = GetFlipTransformMatrix();
             appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 
-            ToggleAssembly(appearance);
+            DrawBackground(appearance);
 
-            double[] widgetDimensions = RebuildEmulator(appearance, false);
+            double[] widgetDimensions = DrawBorder(appearance, false);
 
             // The box is inset by the four margins. For example, margins of 1 on every side inside
             // 100x20 give an area of 98x18.
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Forms
                 dr[PdfNames.Font] = fontRes;
                 fontRes[Font.ResourceName] = Font.FontDictionary;
 
-                string daString = OrderQueue(Font, TextColor);
+                string daString = BuildDefaultAppearance(Font, TextColor);
                 AnnotationDictionary[PdfNames.DA] = new PdfCosString(daString);
 
                 PdfCosDictionary resources = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
@@ -112,14 +112,14 @@ namespace Mivoza.Pdf.Forms
                 // field content.
                 PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\nBT\n");
 
-                string fontData = OrderQueue(Font, TextColor);
+                string fontData = BuildDefaultAppearance(Font, TextColor);
 
                 // Sometimes font size is 0 and viewers do not draw text.
                 // If this is the case we will set default font size.
                 if (Font.Size == 0)
                 {
                     Font.Size = 10;
-                    fontData = OrderQueue(Font, TextColor);
+                    fontData = BuildDefaultAppearance(Font, TextColor);
                     Font.Size = 0;
                 }
 

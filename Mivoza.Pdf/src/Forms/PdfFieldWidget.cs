@@ -370,7 +370,7 @@ namespace Mivoza.Pdf.Forms
                     throw new ArgumentOutOfRangeException("TextColor", "TextColor must be Gray, RGB or CMYK.");
 
                 // The current font is passed along so rewriting DA keeps the font part.
-                QuoteOutline(font, value);
+                SetDefaultAppearance(font, value);
 
                 CreateAppearanceStream();
             }
@@ -441,7 +441,7 @@ namespace Mivoza.Pdf.Forms
 
                 // TextColor is read from the existing DA before DA is rewritten, so the text
                 // colour survives a font change.
-                QuoteOutline(font, TextColor);
+                SetDefaultAppearance(font, TextColor);
 
                 CreateAppearanceStream();
             }
@@ -640,7 +640,7 @@ namespace Mivoza.Pdf.Forms
         /// example, size 12.5 with RGB (0, 0, 1) gives "&lt;name&gt; 12.5 Tf 0 0 1 rg ". Numbers
         /// use the invariant culture and at most six decimals.
         /// </summary>
-        internal virtual string OrderQueue(PdfFont font, PdfColor color)
+        internal virtual string BuildDefaultAppearance(PdfFont font, PdfColor color)
         {
             string daString = "";
             if (font != null)
@@ -664,10 +664,10 @@ namespace Mivoza.Pdf.Forms
             return daString + colorString;
         }
 
-        internal void QuoteOutline(PdfFont font, PdfColor color)
+        internal void SetDefaultAppearance(PdfFont font, PdfColor color)
         {
             // DA is always replaced, even with an empty string when both font and colour are null.
-            string daString = OrderQueue(font, color);
+            string daString = BuildDefaultAppearance(font, color);
 
             AnnotationDictionary[PdfNames.DA] = new PdfCosString(daString);
 
@@ -693,7 +693,7 @@ namespace Mivoza.Pdf.Forms
         /// Fills the whole appearance box with the background colour. When there is no background
         /// colour, nothing is drawn.
         /// </summary>
-        internal virtual void ToggleAssembly(PdfAnnotationAppearance activeValues)
+        internal virtual void DrawBackground(PdfAnnotationAppearance activeValues)
         {
             PdfColor color = BackgroundColor;
 
@@ -723,7 +723,7 @@ namespace Mivoza.Pdf.Forms
         /// Strokes the border and returns the inset on each of four sides. All four are 0 when
         /// there is no border colour or the width is 0.
         /// </summary>
-        internal virtual double[] RebuildEmulator(PdfAnnotationAppearance activeValues, bool fitContent)
+        internal virtual double[] DrawBorder(PdfAnnotationAppearance activeValues, bool fitContent)
         {
             PdfColor color = BorderColor;
             double borderWidth = BorderWidth;

@@ -73,11 +73,11 @@ namespace Mivoza.Pdf.Forms
 
                 appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 
-                ToggleAssembly(appearance);
+                DrawBackground(appearance);
 
 
               
-                double[] border = RebuildEmulator(appearance, false);
+                double[] border = DrawBorder(appearance, false);
                 // Drawing is clipped to the area inside the border; border holds the left, bottom,
                 // right and top insets.
                 Mivoza.Pdf.Pcl.ContentStreamWriter.DrawRectangle(appearance.Graphics.ContentStream.InternalStream, border[0], border[1], w - border[0] - border[2], h - border[1] - border[3], 0);
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Forms
                 drfonts[Font.ResourceName] = Font.FontDictionary;
 
 
-                string fontRes = OrderQueue(Font, TextColor);
+                string fontRes = BuildDefaultAppearance(Font, TextColor);
 
                 AnnotationDictionary[PdfNames.DA] = new PdfCosString(fontRes);
 
@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.Forms
 
                 // Write text...
 
-                string tfc = OrderQueue(Font, TextColor);
+                string tfc = BuildDefaultAppearance(Font, TextColor);
                 Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, tfc);
                 Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "\n");
 

@@ -457,9 +457,9 @@ namespace Mivoza.Pdf.Forms
             double width = appearance.Width;
             double height = appearance.Height;
 
-            this.ToggleAssembly(appearance);
+            this.DrawBackground(appearance);
 
-            double[] borderWidth = RebuildEmulator(appearance, appearanceState == "/D");
+            double[] borderWidth = DrawBorder(appearance, appearanceState == "/D");
 
             // Indices 0 to 3 of borderWidth are used as left, bottom, right and top insets. The
             // inner box is the appearance minus those insets.
@@ -517,14 +517,14 @@ namespace Mivoza.Pdf.Forms
 
             PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "BT\n");
 
-            string fontCommands = OrderQueue(font, this.TextColor);
+            string fontCommands = BuildDefaultAppearance(font, this.TextColor);
 
             // A size of 0 is replaced by 10 and the font commands are built again. This also
             // changes the font object itself.
             if (font.Size == 0)
             {
                 font.Size = 10;
-                fontCommands = OrderQueue(font, this.TextColor);
+                fontCommands = BuildDefaultAppearance(font, this.TextColor);
             }
 
             PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, fontCommands + "\n");

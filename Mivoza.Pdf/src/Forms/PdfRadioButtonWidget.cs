@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Forms
 			: base(dictionary)
 		{ }
 
-		internal override void ToggleAssembly(PdfAnnotationAppearance widgetAppearance)
+		internal override void DrawBackground(PdfAnnotationAppearance widgetAppearance)
 		{
 			PdfColor buttonColor = BackgroundColor;
 			if (buttonColor != null)
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal override double[] RebuildEmulator(PdfAnnotationAppearance widgetAppearance, bool state)
+		internal override double[] DrawBorder(PdfAnnotationAppearance widgetAppearance, bool state)
 		{
 			PdfColor borderColor = BorderColor;
 

@@ -87,8 +87,8 @@ public class PdfTextBoxWidget : PdfFieldWidget
         NormalAppearance.Graphics.Clear();
         PdfCosArray matrix = GetFlipTransformMatrix();
         appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
-        ToggleAssembly(appearance);
-        double[] array = RebuildEmulator(appearance, false);
+        DrawBackground(appearance);
+        double[] array = DrawBorder(appearance, false);
         // The clip rectangle is the box inset by the four values from RebuildEmulator, taken as
         // left, bottom, right and top.
         Pcl.ContentStreamWriter.DrawRectangle(appearance.Graphics.ContentStream.InternalStream, array[0], array[1],
@@ -129,7 +129,7 @@ public class PdfTextBoxWidget : PdfFieldWidget
         PdfCosDictionary dictionary1 = new PdfCosDictionary();
         dictionary[PdfNames.Font] = dictionary1;
         dictionary1[Font.ResourceName] = Font.FontDictionary;
-        var text = OrderQueue(Font, TextColor);
+        var text = BuildDefaultAppearance(Font, TextColor);
         AnnotationDictionary[PdfNames.DA] = new PdfCosString(text);
         var text2 = TextBoxField.Text ?? "";
         PdfFont pdfFont = appearanceFont;
@@ -186,7 +186,7 @@ public class PdfTextBoxWidget : PdfFieldWidget
         pdfCosArray.Add(PdfNames.ImageI);
         pdfCosDictionary[PdfNames.ProcSet] = pdfCosArray;
         Pcl.PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\nBT\n");
-        string text3 = OrderQueue(pdfFont, TextColor);
+        string text3 = BuildDefaultAppearance(pdfFont, TextColor);
         // A font size of 0 means auto size; drawing starts at 10 and is scaled from there, and the
         // 0 is restored at the end so later rebuilds auto size again.
         var flag2 = Font.Size == 0;
@@ -214,7 +214,7 @@ public class PdfTextBoxWidget : PdfFieldWidget
                 }
             }
 
-            text3 = OrderQueue(pdfFont, TextColor);
+            text3 = BuildDefaultAppearance(pdfFont, TextColor);
         }
 
         Pcl.PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, text3);
