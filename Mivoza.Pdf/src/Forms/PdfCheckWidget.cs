@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal string UncheckVector
+		internal string CheckedStateName
 		{
 			get
 			{
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal string RebuildBookmark
+		internal string AppearanceState
 		{
 			get
 			{
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Forms
 			}
 			set
 			{
-				if (value != RebuildBookmark)
+				if (value != AppearanceState)
 				{
 					AnnotationDictionary[PdfNames.AS] = new PdfCosName(value);
 
@@ -297,11 +297,11 @@ namespace Mivoza.Pdf.Forms
 			{
 				if (_option == -1)
 				{
-					return RebuildBookmark == "/" + ExportValue;
+					return AppearanceState == "/" + ExportValue;
 				}
 				else
 				{
-					return RebuildBookmark == "/" + _option;
+					return AppearanceState == "/" + _option;
 				}
 			}
 			set
@@ -327,12 +327,12 @@ namespace Mivoza.Pdf.Forms
 						PdfCheckWidget tmp = Field.Widgets[i] as PdfCheckWidget;
 						if (tmp.ExportValue == ExportValue)
 						{
-							tmp.RebuildBookmark = PdfSyntaxHelper.UnescapeName(tmp.UncheckVector);
-							fieldDictionary[PdfNames.V] = new PdfCosName(tmp.RebuildBookmark);
+							tmp.AppearanceState = PdfSyntaxHelper.UnescapeName(tmp.CheckedStateName);
+							fieldDictionary[PdfNames.V] = new PdfCosName(tmp.AppearanceState);
 						}
 						else
 						{
-							tmp.RebuildBookmark = "/Off";
+							tmp.AppearanceState = "/Off";
 						}
 					}
 				}
@@ -345,12 +345,12 @@ namespace Mivoza.Pdf.Forms
 						{
 							// The field value is cleared only if it still names this widget's
 							// on-state, so a value held by other widgets is left alone.
-							if (fieldDictionary.GetStringValue("/V", "") == tmp.RebuildBookmark)
+							if (fieldDictionary.GetStringValue("/V", "") == tmp.AppearanceState)
 							{
 								fieldDictionary[PdfNames.V] = PdfNames.Off;
 							}
 							
-							tmp.RebuildBookmark = "/Off";
+							tmp.AppearanceState = "/Off";
 						}
 					}
 				}
@@ -370,7 +370,7 @@ namespace Mivoza.Pdf.Forms
 				if (appearance != value)
 				{
 					appearance = value;
-					UpdateAppearance("/N", UncheckVector, appearance);
+					UpdateAppearance("/N", CheckedStateName, appearance);
 				}
 			}
 		}
@@ -406,7 +406,7 @@ namespace Mivoza.Pdf.Forms
 				if (_checkedRolloverAppearance != value)
 				{
 					_checkedRolloverAppearance = value;
-					UpdateAppearance("/R", UncheckVector, _checkedRolloverAppearance);
+					UpdateAppearance("/R", CheckedStateName, _checkedRolloverAppearance);
 				}
 			}
 		}
@@ -442,7 +442,7 @@ namespace Mivoza.Pdf.Forms
 				if (_checkedDownAppearance != value)
 				{
 					_checkedDownAppearance = value;
-					UpdateAppearance("/D", UncheckVector, _checkedDownAppearance);
+					UpdateAppearance("/D", CheckedStateName, _checkedDownAppearance);
 				}
 			}
 		}
@@ -467,8 +467,8 @@ namespace Mivoza.Pdf.Forms
 
 		private void UpdateAppearance(string key, string stateName, PdfAnnotationAppearance appearanceGenerator)
 		{
-			// The state name is decoded and then encoded the same way as UncheckVector, so a name
-			// that UncheckVector has already encoded ends up encoded only once.
+			// The state name is decoded and then encoded the same way as CheckedStateName, so a name
+			// that CheckedStateName has already encoded ends up encoded only once.
 			stateName = stateName.Substring(1);
 			stateName = PdfSyntaxHelper.EscapeName(PdfSyntaxHelper.UnescapeName(stateName));
 			stateName = "/" + stateName;
