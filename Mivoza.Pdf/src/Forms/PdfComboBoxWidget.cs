@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Forms
         {
         }
 
-        internal PdfComboBoxField TogglePage
+        internal PdfComboBoxField ComboBoxField
         {
             get { return Field as PdfComboBoxField; }
         }
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Forms
 
             // Text is drawn only when there is a font and a selected item, so a typed unlisted
             // value never appears in the appearance.
-            if (Font != null && TogglePage.SelectedIndex != -1)
+            if (Font != null && ComboBoxField.SelectedIndex != -1)
             {
                 PdfCosDictionary dr = AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
 
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Forms
                 PdfTokenWriter.WriteNumbers(appearance.Graphics.ContentStream.InternalStream, new double[] { textX, textY });
                 PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "Td\n");
 
-                byte[] textData = Font.GetEncodedStringData(TogglePage.SelectedItem.Name);
+                byte[] textData = Font.GetEncodedStringData(ComboBoxField.SelectedItem.Name);
 
                 appearance.Graphics.ContentStream.InternalStream.Write(textData, 0, textData.Length);
 

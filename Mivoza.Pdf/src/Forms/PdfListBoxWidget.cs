@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Forms
         /// <summary>
         /// Null when the owning field is not a list box.
         /// </summary>
-        internal PdfListBoxField SplitAssembly
+        internal PdfListBoxField ListBoxField
         {
             get
             {
@@ -155,22 +155,22 @@ namespace Mivoza.Pdf.Forms
                 int maxLines = (int)((h - border[1] - border[3]) / offset);
 
 
-                int goaway = 0;
+                int topIndex = 0;
 
 
-                int stop = SplitAssembly.Items.Count - 1;
+                int stop = ListBoxField.Items.Count - 1;
 
                 // When the items overflow, the list is scrolled so that a selected item beyond the
                 // visible rows becomes the last row drawn. For example, with 4 rows and index 6
                 // selected, items 3 to 6 are shown.
-                if (maxLines < SplitAssembly.Items.Count)
+                if (maxLines < ListBoxField.Items.Count)
                 {
                     // Only SelectedIndex is used for scrolling; with several selections, later
                     // ones may still fall outside the visible rows.
-                    if ((SplitAssembly.SelectedIndex != -1) && (SplitAssembly.SelectedIndex >= maxLines))
+                    if ((ListBoxField.SelectedIndex != -1) && (ListBoxField.SelectedIndex >= maxLines))
                     {
-                        stop = SplitAssembly.SelectedIndex;
-                        goaway = stop - (maxLines - 1);
+                        stop = ListBoxField.SelectedIndex;
+                        topIndex = stop - (maxLines - 1);
                     }
                     else
                     {
@@ -180,12 +180,12 @@ namespace Mivoza.Pdf.Forms
 
                 Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\n");
 
-                int[] indexes = SplitAssembly.SelectedIndexes;
+                int[] indexes = ListBoxField.SelectedIndexes;
 
                 // Highlight selected..
-                if (indexes == null && SplitAssembly.SelectedIndex != -1)
+                if (indexes == null && ListBoxField.SelectedIndex != -1)
                 {
-                    indexes = new int[] { SplitAssembly.SelectedIndex };
+                    indexes = new int[] { ListBoxField.SelectedIndex };
                 }
 
                 if (indexes != null)
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Forms
                     {
                         // The row position is taken relative to the first row shown, so each
                         // highlight lines up with its drawn text.
-                        int pos = indexes[j] - goaway;
+                        int pos = indexes[j] - topIndex;
                         double curpos = h - border[3] * 2 - offset;
 
                         double current = curpos - (pos * offset);
@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.Forms
 
                 double off = zero;
                 double first = Math.Max(border[0] * 2, 2);
-                for (int i = goaway; i <= stop; i++)
+                for (int i = topIndex; i <= stop; i++)
                 {
                     // Td moves relative to the previous line start: the first move sets the
                     // absolute inset, and each later one moves down by one pitch.
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Forms
                     Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "Td\n");
                     // GetEncodedStringData encodes the item's visible name into content bytes, written
                     // straight between Td and Tj.
-                    byte[] lineText = Font.GetEncodedStringData(SplitAssembly.Items[i].Name);
+                    byte[] lineText = Font.GetEncodedStringData(ListBoxField.Items[i].Name);
 
                     appearance.Graphics.ContentStream.InternalStream.Write(lineText, 0, lineText.Length);
                     Mivoza.Pdf.Pcl.PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, " Tj\n");

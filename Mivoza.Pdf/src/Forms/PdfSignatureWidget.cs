@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Forms
 			: base(dictionary)
 		{ }
 
-		internal PdfSignatureField CloneAssistant { get { return Field as PdfSignatureField; } }
+		internal PdfSignatureField SignatureField { get { return Field as PdfSignatureField; } }
 
 		/// <summary>
 		/// Builds the visible stamp: signer, reason, location and date in Helvetica 10, one line
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Forms
 		/// </summary>
 		internal override void CreateAppearanceStream()
 		{
-			if (CloneAssistant.Signature == null)
+			if (SignatureField.Signature == null)
 				return;
 
 			PdfStandardRectangle rectangle = StandardRectangle;
@@ -47,21 +47,21 @@ namespace Mivoza.Pdf.Forms
 
 			NormalAppearance = new PdfAnnotationAppearance(width, height);
 
-			PdfCosArray toggleDrive = GetFlipTransformMatrix();
+			PdfCosArray flipMatrix = GetFlipTransformMatrix();
 			// The matrix turns the appearance to match the page rotation.
-			appearance.ContentStreamContainer[PdfNames.Matrix] = toggleDrive;
+			appearance.ContentStreamContainer[PdfNames.Matrix] = flipMatrix;
 
 			PdfStandardFont font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
 
 			PdfBrush brush = new PdfBrush(TextColor != null ? TextColor : new PdfRgbColor(0, 0, 0));
 
-			PdfCosString nameCosString = CloneAssistant.Signature.SearchDatabase[PdfNames.Name] as PdfCosString;
+			PdfCosString nameCosString = SignatureField.Signature.SearchDatabase[PdfNames.Name] as PdfCosString;
 			string nameText = (nameCosString == null || string.IsNullOrEmpty(nameCosString.Value)) ? "" : "Digitally signed by " + nameCosString.Value;
-			string reasonText = string.IsNullOrEmpty(CloneAssistant.Signature.Reason) ? "" : "Reason: " + CloneAssistant.Signature.Reason;
-			string locationText = string.IsNullOrEmpty(CloneAssistant.Signature.Location) ? "" : "Location: " + CloneAssistant.Signature.Location;
+			string reasonText = string.IsNullOrEmpty(SignatureField.Signature.Reason) ? "" : "Reason: " + SignatureField.Signature.Reason;
+			string locationText = string.IsNullOrEmpty(SignatureField.Signature.Location) ? "" : "Location: " + SignatureField.Signature.Location;
 			string dateText = "";
 
-			PdfCosString dateCosString = CloneAssistant.Signature.SearchDatabase[PdfNames.M] as PdfCosString;
+			PdfCosString dateCosString = SignatureField.Signature.SearchDatabase[PdfNames.M] as PdfCosString;
 			if (dateCosString != null)
 				dateText = string.Format(CultureInfo.InvariantCulture, "{0}", PdfStrings.ParseDate(dateCosString.Value));
 
