@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Forms
             ReadOnly = false;
             // The value is applied while ReadOnly is temporarily off, because the EnableEmulator
             // setter ignores writes on read-only fields.
-            EnableEmulator = fieldModel.Value;
+            SelectedValue = fieldModel.Value;
             ReadOnly = readOnly;
 
             base.ImportFdfField(fieldModel);

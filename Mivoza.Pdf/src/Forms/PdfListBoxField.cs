@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Forms
             ReadOnly = false;
             if (config.Values == null)
             {
-                EnableEmulator = config.Value;
+                SelectedValue = config.Value;
             }
             else
             {
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Forms
                 // selection is left unchanged.
                 for (int i = 0; i < config.Values.Length; i++)
                 {
-                    index = currentOutput.NavigateClient(config.Values[i]);
+                    index = items.IndexOfValue(config.Values[i]);
                     if (index != -1)
                     {
                         temp.Add(index);

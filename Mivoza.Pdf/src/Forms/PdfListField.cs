@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         protected bool isUnlistedValue;
         protected bool edit;
-        internal PdfListItemCollection currentOutput;
+        internal PdfListItemCollection items;
         protected int selectedIndex;
         protected int[] selectedIndexes;
 
@@ -28,14 +28,14 @@ namespace Mivoza.Pdf.Forms
         {
             edit = false;
             isUnlistedValue = false;
-            currentOutput = new PdfListItemCollection(this);
+            items = new PdfListItemCollection(this);
             selectedIndex = -1;
             selectedIndexes = null;
         }
 
         public PdfListItemCollection Items
         {
-            get { return currentOutput; }
+            get { return items; }
         }
 
         public bool Sort
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Forms
             set
             {
                 // Valid range is -1 to Items.Count - 1; -1 clears the selection.
-                if (value < -1 || value >= currentOutput.Count)
+                if (value < -1 || value >= items.Count)
                 {
                     throw new ArgumentOutOfRangeException("SelectedIndex", "SelectedIndex can not be lower than -1 or greater than or equal to Items.Count");
                 }
@@ -166,10 +166,10 @@ namespace Mivoza.Pdf.Forms
                     {
                         // Out-of-range indexes are skipped silently. For example, {5, 0, 9} with 3
                         // items becomes I = [0] and V = [the value of item 0].
-                        if (value[i] >= 0 && value[i] < currentOutput.Count)
+                        if (value[i] >= 0 && value[i] < items.Count)
                         {
                             iStore.Add(new PdfCosNumber(value[i]));
-                            vStore.Add(new PdfCosString(currentOutput[value[i]].Value));
+                            vStore.Add(new PdfCosString(items[value[i]].Value));
                             nStore.Add(value[i]);
                         }
                     }
@@ -222,13 +222,13 @@ namespace Mivoza.Pdf.Forms
                     return null;
                 }
 
-                return currentOutput[selectedIndex];
+                return items[selectedIndex];
             }
             set
             {
                 // A null item gives -1, which clears the selection; a non-null item that is not in
                 // the list throws.
-                int selIndex = currentOutput.IndexOf(value);
+                int selIndex = items.IndexOf(value);
 
                 if (selIndex == -1 && value != null)
                 {
@@ -240,7 +240,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal string EnableEmulator
+        internal string SelectedValue
         {
             get
             {
@@ -255,7 +255,7 @@ namespace Mivoza.Pdf.Forms
                     return null;
                 }
 
-                return currentOutput[selectedIndex].Value;
+                return items[selectedIndex].Value;
             }
             set
             {
@@ -272,11 +272,11 @@ namespace Mivoza.Pdf.Forms
 
                     bool found = false;
 
-                    for (int k = 0; k < currentOutput.Count; k++)
+                    for (int k = 0; k < items.Count; k++)
                     {
                         // Ordinal string comparison; the first item whose value matches wins, even
                         // when there are duplicates.
-                        if (currentOutput[k].Value == value)
+                        if (items[k].Value == value)
                         {
                             SelectedIndex = k;
                             found = true;
@@ -349,7 +349,7 @@ namespace Mivoza.Pdf.Forms
             edit = (Flags & 0x40000) == 0x40000;
 
             // PrintServer stays on while the items are loaded and is turned off again at the end.
-            currentOutput.PrintServer = true;
+            items.SuspendOptSync = true;
 
             PdfCosArray optArray = CosDictionary[PdfNames.Opt] as PdfCosArray;
 
@@ -415,22 +415,22 @@ namespace Mivoza.Pdf.Forms
 
                     if (item != null)
                     {
-                        currentOutput.Add(item);
+                        items.Add(item);
 
                         if (flag && item.Value == selectedValue)
                         {
                             // For a single string V, the last item whose value matches sets the
                             // index.
-                            selectedIndex = currentOutput.Count - 1;
+                            selectedIndex = items.Count - 1;
                             selectedIndexes = new int[] { selectedIndex };
                         }
-                        else if (selectedIndexes1.Contains(currentOutput.Count - 1))
+                        else if (selectedIndexes1.Contains(items.Count - 1))
                         {
-                            selectedIndexes2.Add(currentOutput.Count - 1);
+                            selectedIndexes2.Add(items.Count - 1);
                         }
                         else if (selectedValues.Contains(item.Value))
                         {
-                            selectedIndexes2.Add(currentOutput.Count - 1);
+                            selectedIndexes2.Add(items.Count - 1);
                         }
                     }
                 }
@@ -443,7 +443,7 @@ namespace Mivoza.Pdf.Forms
                 selectedIndexes = selectedIndexes2.ToArray();
             }
 
-            currentOutput.PrintServer = false;
+            items.SuspendOptSync = false;
         }
 
         protected override void SetFieldValue(object value)
@@ -463,7 +463,7 @@ namespace Mivoza.Pdf.Forms
             }
             else
             {
-                EnableEmulator = value.ToString();
+                SelectedValue = value.ToString();
             }
         }
 
@@ -478,7 +478,7 @@ namespace Mivoza.Pdf.Forms
 
             if (nodeTree.Values == null)
             {
-                EnableEmulator = nodeTree.Value;
+                SelectedValue = nodeTree.Value;
             }
             else
             {
@@ -487,7 +487,7 @@ namespace Mivoza.Pdf.Forms
 
                 for (int i = 0; i < nodeTree.Values.Length; i++)
                 {
-                    navIndex = currentOutput.NavigateClient(nodeTree.Values[i]);
+                    navIndex = items.IndexOfValue(nodeTree.Values[i]);
 
                     if (navIndex != -1)
                     {
@@ -516,7 +516,7 @@ namespace Mivoza.Pdf.Forms
 
             for (int i = 0; i < names.Length; i++)
             {
-                navIndex = currentOutput.NavigateClient(names[i]);
+                navIndex = items.IndexOfValue(names[i]);
 
                 if (navIndex != -1)
                 {

@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Forms
         }
 
 
-        internal static PdfListItem PrintServer(string name, string value)
+        internal static PdfListItem Create(string name, string value)
         {
             return new PdfListItem(name, value);
         }

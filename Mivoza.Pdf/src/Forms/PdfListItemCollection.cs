@@ -18,21 +18,21 @@ namespace Mivoza.Pdf.Forms
         }
 
 
-        private bool readOnly;
+        private bool suspendOptSync;
 
         /// <summary>
         /// While this is true, edits change only the in-memory list and leave /Opt alone, for
         /// example while items are loaded from an existing /Opt.
         /// </summary>
-        internal bool PrintServer
+        internal bool SuspendOptSync
         {
             get
             {
-                return readOnly;
+                return suspendOptSync;
             }
             set
             {
-                readOnly = value;
+                suspendOptSync = value;
             }
         }
 
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Forms
         /// <param name="newItem">The new item.</param>
         protected override void InsertItem(int index, PdfListItem newItem)
         {
-            if (!readOnly)
+            if (!suspendOptSync)
             {
                 // Each /Opt entry is a pair of export value then visible name, kept at the same
                 // index as the item; this relies on /Opt having been set by the field.
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Forms
         /// <param name="newItem">The new value for the element at the specified index.</param>
         protected override void SetItem(int index, PdfListItem newItem)
         {
-            if (!readOnly)
+            if (!suspendOptSync)
             {
                 PdfCosArray opt = field.CosDictionary[PdfNames.Opt] as PdfCosArray;
 
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Forms
         /// <param name="index">The zero-based index of the item to remove.</param>
         protected override void RemoveItem(int index)
         {
-            if (!readOnly)
+            if (!suspendOptSync)
             {
                 PdfCosArray opt = field.CosDictionary[PdfNames.Opt] as PdfCosArray;
                 opt.RemoveAt(index);
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Forms
         protected override void ClearItems()
         {
             // Clearing also empties /Opt unless the read-only flag is set.
-            if (!readOnly)
+            if (!suspendOptSync)
             {
                 PdfCosArray opt = field.CosDictionary[PdfNames.Opt] as PdfCosArray;
                 opt.Clear();
@@ -110,14 +110,14 @@ namespace Mivoza.Pdf.Forms
         }
 
 
-        internal int NavigateClient(string v)
+        internal int IndexOfValue(string value)
         {
 
             // A linear search by export value using ordinal string equality; it returns the first
             // match, or -1 when there is none.
             for (int i = 0; i < this.Count; i++)
             {
-                if (this[i].Value == v)
+                if (this[i].Value == value)
                 {
                     return i;
                 }

@@ -234,7 +234,7 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal bool BuildStore
+		internal bool RichText
 		{
 			get
 			{
