@@ -1090,9 +1090,9 @@ namespace Mivoza.Pdf
                     namesCosDic[PdfNames.Dests] = destsCosDic;
                 }
 
-                urlHeader.ChangeToolbar();
+                urlHeader.SortByName();
 
-                destsCosDic[PdfNames.Names] = urlHeader.PrintServer;
+                destsCosDic[PdfNames.Names] = urlHeader.NamesArray;
 
                 // /Kids is removed so the tree holds only the flat /Names array. Otherwise stale
                 // child nodes from the loaded file would remain.

@@ -72,7 +72,7 @@ namespace Mivoza.Pdf
 				if (destString != null)
 				{
 					destination = new PdfNamedDestination();
-					(destination as PdfNamedDestination).CheckQueue = destString;
+					(destination as PdfNamedDestination).NameObject = destString;
 					return;
 				}
 
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf
 				if (destName != null)
 				{
 					destination = new PdfNamedDestination();
-					(destination as PdfNamedDestination).CheckQueue = new PdfCosString(destName.Value);
+					(destination as PdfNamedDestination).NameObject = new PdfCosString(destName.Value);
 				}
 			}
 		}
@@ -310,7 +310,7 @@ namespace Mivoza.Pdf
 						{
 							// Named destinations are written as their name string; other
 							// destinations write their own array object.
-							cosDictionary[PdfNames.Dest] = nameDestination.CheckQueue;
+							cosDictionary[PdfNames.Dest] = nameDestination.NameObject;
 						}
 						else
 						{

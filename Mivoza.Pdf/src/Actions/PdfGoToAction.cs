@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Actions
                     // A string /D becomes a named destination. A name-typed /D gives no
                     // destination.
                     destination = new PdfNamedDestination();
-                    ((PdfNamedDestination)destination).CheckQueue = destString;
+                    ((PdfNamedDestination)destination).NameObject = destString;
                 }
             }
         }
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Actions
                         {
                             // A named destination is written as its string, and every other kind
                             // as its array.
-                            CosAction[PdfNames.D] = namedDestination.CheckQueue;
+                            CosAction[PdfNames.D] = namedDestination.NameObject;
                         }
                         else
                         {

@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Annotations
 					// A string or a name under /Dest both produce a named destination. Any other
 					// type leaves the destination null.
 					destination = new PdfNamedDestination();
-					(destination as PdfNamedDestination).CheckQueue = destinationString;
+					(destination as PdfNamedDestination).NameObject = destinationString;
 				}
 				else
 				{
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Annotations
 					if (destinationName != null)
 					{
 						destination = new PdfNamedDestination();
-						(destination as PdfNamedDestination).CheckQueue = destinationName;
+						(destination as PdfNamedDestination).NameObject = destinationName;
 					}
 				}
 			}

@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Destinations
         /// <summary>
         /// Gets or sets the name object.
         /// </summary>
-        internal PdfCosObject CheckQueue
+        internal PdfCosObject NameObject
 		{
 			get
 			{
@@ -266,7 +266,7 @@ namespace Mivoza.Pdf.Destinations
 					dictionary = dests[PdfNames.Dests] as PdfCosDictionary;
 					if (dictionary != null)
 					{
-						this.array = this.WritePartition(dictionary);
+						this.array = this.ReadNameTree(dictionary);
 					}
 				}
 			}
@@ -293,7 +293,7 @@ namespace Mivoza.Pdf.Destinations
 				if (value != null)
 				{
 					PdfNamedDestination iValue = new PdfNamedDestination(value);
-					iValue.CheckQueue = this.array[i] as PdfCosString;
+					iValue.NameObject = this.array[i] as PdfCosString;
                     // base.InsertItem is used so the entries already in the array are not added
                     // again by the override.
                     base.InsertItem(index, iValue);
@@ -345,7 +345,7 @@ namespace Mivoza.Pdf.Destinations
 			}
 		}
 
-        internal PdfCosArray PrintServer
+        internal PdfCosArray NamesArray
 		{
 			get
 			{
@@ -370,7 +370,7 @@ namespace Mivoza.Pdf.Destinations
                 }
                 else
                 {
-                    array.Insert(index*2, item.CheckQueue);
+                    array.Insert(index*2, item.NameObject);
                 }
                 this.array.Insert(index*2 + 1, item.Dictionary);
                 this.RefreshMap();
@@ -380,7 +380,7 @@ namespace Mivoza.Pdf.Destinations
         protected override void SetItem(int index, PdfNamedDestination item)
         {
             base.SetItem(index, item);
-            this.array[index*2] = item.CheckQueue;
+            this.array[index*2] = item.NameObject;
             this.array[index*2 + 1] = item.Dictionary;
             this.RefreshMap();
         }
@@ -422,10 +422,10 @@ namespace Mivoza.Pdf.Destinations
         private Dictionary<string, PdfNamedDestination> dictionary;
 	    private PdfCosArray array;
 
-	    private PdfCosArray WritePartition(PdfCosDictionary dictionary)
+	    private PdfCosArray ReadNameTree(PdfCosDictionary dictionary)
 		{
 			PdfCosArray array = new PdfCosArray();
-			this.OrderPage(array, dictionary);
+			this.CollectNameTreeEntries(array, dictionary);
 			return array;
 		}
 
@@ -433,9 +433,9 @@ namespace Mivoza.Pdf.Destinations
 		/// Walks the name tree depth first, adding leaf Names pairs in tree order. Pairs with a
 		/// non-string key or an unusable value are dropped.
 		/// </summary>
-		private void OrderPage(PdfCosArray array, PdfCosDictionary document)
+		private void CollectNameTreeEntries(PdfCosArray array, PdfCosDictionary node)
 		{
-            var names = document[PdfNames.Names] as PdfCosArray;
+            var names = node[PdfNames.Names] as PdfCosArray;
 			if (names != null)
 			{
                 var count = names.Length/2;
@@ -454,7 +454,7 @@ namespace Mivoza.Pdf.Destinations
 					}
 				}
 			}
-            var kidsindirect = document[PdfNames.Kids] as PdfCosArray;
+            var kidsindirect = node[PdfNames.Kids] as PdfCosArray;
 			if (kidsindirect != null)
 			{
 				for (int i = 0; i < kidsindirect.Length; i++)
@@ -462,7 +462,7 @@ namespace Mivoza.Pdf.Destinations
 					PdfCosDictionary dict = kidsindirect[i] as PdfCosDictionary;
 					if (dict != null)
 					{
-						this.OrderPage(array, dict);
+						this.CollectNameTreeEntries(array, dict);
 					}
 				}
 			}
@@ -472,7 +472,7 @@ namespace Mivoza.Pdf.Destinations
 		/// A bubble sort by Name using ordinal comparison. Each swap goes through SetItem,
 		/// so the array stays in the same order.
 		/// </summary>
-		internal void ChangeToolbar()
+		internal void SortByName()
 		{
 			bool done = false;
 			while (!done)

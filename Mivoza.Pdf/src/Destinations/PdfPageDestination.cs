@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Destinations
 					// The array length depends on the mode, so it must be trimmed or padded after
 					// the name changes; otherwise the coordinate getters would read the wrong
 					// slots.
-					this.OrderProcess();
+					this.ResizeToZoomMode();
 				}
 			}
 		}
@@ -296,7 +296,7 @@ namespace Mivoza.Pdf.Destinations
 		/// Resizes the array to fit the current mode: 5 elements for XYZ, 2 for Fit and FitB, 3 for
 		/// the single-coordinate modes, and at least 6 for FitR. Missing slots are padded with 0.
 		/// </summary>
-		private void OrderProcess()
+		private void ResizeToZoomMode()
 		{
 			switch (this.ZoomMode)
 			{
