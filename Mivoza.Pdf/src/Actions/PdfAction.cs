@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Actions
                 nextActions = value;
                 if (value != null)
                 {
-                    cosDictionary[PdfNames.Next] = value.SplitPage;
+                    cosDictionary[PdfNames.Next] = value.CosArray;
                 }
                 else
                 {

@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Actions
             }
         }
 
-        internal PdfCosArray SplitPage
+        internal PdfCosArray CosArray
         {
             get { return cosArray; }
         }

@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 
 		#region Properties
 
-		internal PdfSignatureDictionary SearchDatabase
+		internal PdfSignatureDictionary SignatureDictionary
 		{
 			get
 			{

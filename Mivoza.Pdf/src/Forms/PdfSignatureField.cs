@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Forms
 				if (signature == null)
 					CosDictionary[PdfNames.V] = null;
 				else
-					CosDictionary[PdfNames.V] = signature.SearchDatabase;
+					CosDictionary[PdfNames.V] = signature.SignatureDictionary;
 
 				// Changing the signature always rebuilds the stamp, or clears it when the
 				// signature is null.
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Forms
 				if (lockFieldAction == null)
 					CosDictionary[PdfNames.Lock] = null;
 				else
-					CosDictionary[PdfNames.Lock] = lockFieldAction.SplitPage;
+					CosDictionary[PdfNames.Lock] = lockFieldAction.CosDictionary;
 
 			}
 		}

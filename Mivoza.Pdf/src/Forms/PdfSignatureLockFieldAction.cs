@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Forms
 			this.dictionary = dictionary;
 		}
 
-		internal PdfCosDictionary SplitPage { get { return dictionary; } }
+		internal PdfCosDictionary CosDictionary { get { return dictionary; } }
 
 		public PdfSignatureLockType SignatureLockType
 		{

@@ -55,13 +55,13 @@ namespace Mivoza.Pdf.Forms
 
 			PdfBrush brush = new PdfBrush(TextColor != null ? TextColor : new PdfRgbColor(0, 0, 0));
 
-			PdfCosString nameCosString = SignatureField.Signature.SearchDatabase[PdfNames.Name] as PdfCosString;
+			PdfCosString nameCosString = SignatureField.Signature.SignatureDictionary[PdfNames.Name] as PdfCosString;
 			string nameText = (nameCosString == null || string.IsNullOrEmpty(nameCosString.Value)) ? "" : "Digitally signed by " + nameCosString.Value;
 			string reasonText = string.IsNullOrEmpty(SignatureField.Signature.Reason) ? "" : "Reason: " + SignatureField.Signature.Reason;
 			string locationText = string.IsNullOrEmpty(SignatureField.Signature.Location) ? "" : "Location: " + SignatureField.Signature.Location;
 			string dateText = "";
 
-			PdfCosString dateCosString = SignatureField.Signature.SearchDatabase[PdfNames.M] as PdfCosString;
+			PdfCosString dateCosString = SignatureField.Signature.SignatureDictionary[PdfNames.M] as PdfCosString;
 			if (dateCosString != null)
 				dateText = string.Format(CultureInfo.InvariantCulture, "{0}", PdfStrings.ParseDate(dateCosString.Value));
 
