@@ -1400,7 +1400,7 @@ namespace Mivoza.Pdf
                 // The formatter is called once after optional content is rebuilt. It is called
                 // again, through ChangeToolbar and InsertClient, after metadata and pages are
                 // updated, so it sees the final state.
-                saveContext.StandardFormatter.InsertClient(this);
+                saveContext.StandardFormatter.UpdateMetadata(this);
             }
 
             UpdateXmpMetadata();
@@ -1411,8 +1411,8 @@ namespace Mivoza.Pdf
 
             if (saveContext.StandardFormatter != null)
             {
-                saveContext.StandardFormatter.ChangeToolbar(this, true);
-                saveContext.StandardFormatter.InsertClient(this);
+                saveContext.StandardFormatter.Validate(this, true);
+                saveContext.StandardFormatter.UpdateMetadata(this);
             }
             pdfFile.EndSave(saveContext, id);
 

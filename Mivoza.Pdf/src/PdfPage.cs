@@ -447,7 +447,7 @@ namespace Mivoza.Pdf
                 throw new InvalidOperationException("Save procedure must be initiated using PdfDocument.BeginSave before saving the page.");
 
             if (document.SaveContext.StandardFormatter != null)
-                document.SaveContext.StandardFormatter.ChangeToolbar(document, false);
+                document.SaveContext.StandardFormatter.Validate(document, false);
 
             // The returned keys are the objects reachable from this page's dictionary; each key is
             // numbered in the first loop and written in the second.

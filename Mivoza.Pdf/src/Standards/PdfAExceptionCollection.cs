@@ -29,11 +29,11 @@ namespace Mivoza.Pdf.Standards
         {
         }
 
-        internal virtual void ChangeToolbar(PdfFixedDocument doc, bool metadataOnly)
+        internal virtual void Validate(PdfFixedDocument doc, bool metadataOnly)
         {
         }
 
-        internal virtual void InsertClient(PdfFixedDocument doc)
+        internal virtual void UpdateMetadata(PdfFixedDocument doc)
         {
         }
     }

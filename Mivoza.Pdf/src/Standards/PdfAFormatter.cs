@@ -102,14 +102,14 @@ namespace Mivoza.Pdf.Standards
 
 			document.EmbedPendingFonts();
 			// This call collects violations only. Nothing is thrown until every check has run.
-			formatter.CheckQueue(document.CosDictionary, true);
+			formatter.CheckDocument(document.CosDictionary, true);
 			// The metadata is stamped and the file is written only when no violation was found. A
 			// non-conforming document is never saved by this method.
 			if (formatter.m_currentExceptions.Count > 0)
 			{
 				throw new PdfAAggregateException(PdfAError.InvalidPdfADocument, "One or more errors have occured.", formatter.m_currentExceptions);
 			}
-			formatter.InsertClient(document);
+			formatter.UpdateMetadata(document);
 			document.Save(stream);
 		}
 
@@ -117,21 +117,21 @@ namespace Mivoza.Pdf.Standards
 
 		#region internal methods
 
-		internal override void ChangeToolbar(Mivoza.Pdf.PdfFixedDocument document, bool execute)
+		internal override void Validate(Mivoza.Pdf.PdfFixedDocument document, bool execute)
 		{
 			// The list is cleared first because this instance may be reused. Without this,
 			// violations from an earlier call would be reported again.
 			m_currentExceptions.Clear();
 			m_outputIntentKindRgb = false;
 			m_outputIntentKindCmyk = false;
-			CheckQueue(document.CosDictionary, execute);
+			CheckDocument(document.CosDictionary, execute);
 			if (m_currentExceptions.Count > 0)
 			{
 				throw new PdfAAggregateException(PdfAError.InvalidPdfADocument, "One or more errors have occured.", m_currentExceptions);
 			}
 		}
 
-		internal override void InsertClient(Mivoza.Pdf.PdfFixedDocument document)
+		internal override void UpdateMetadata(Mivoza.Pdf.PdfFixedDocument document)
 		{
 			// Maps the format to a part number and a conformance letter. For example, PdfA2u
 			// writes "2" and "U", and PdfA3b writes "3" and "B". A format not listed leaves both
@@ -176,32 +176,32 @@ namespace Mivoza.Pdf.Standards
 
 		#region private methods
 
-		private void CheckQueue(PdfCosDictionary cosdocument, bool execute)
+		private void CheckDocument(PdfCosDictionary cosdocument, bool execute)
 		{
 			// The checks for file attachments and optional content run only for PdfA1b. For the
 			// other formats, both features pass this check.
 			if (m_activeFormat == PdfAFormat.PdfA1b)
 			{
-				OrderProcess(cosdocument);
+				CheckEmbeddedFiles(cosdocument);
 			}
 
 			if (m_activeFormat == PdfAFormat.PdfA1b)
 			{
-				RegisterXmlFile(cosdocument);
+				CheckOptionalContent(cosdocument);
 			}
 
 			// These checks must keep this order. HidePage sets the output intent flags that
 			// ToggleDrive reads when it checks page colours, annotation colours, colour spaces and
 			// shadings. If ToggleDrive ran first, every colour would be judged as if there were no
 			// output profile.
-			InsertActivity(cosdocument);
-			ReplaceDatabase(cosdocument);
-			SelectConfig(cosdocument);
-			HidePage(cosdocument);
-			ToggleDrive(cosdocument, execute);
+			CheckDocumentActions(cosdocument);
+			CheckMetadata(cosdocument);
+			CheckAcroForm(cosdocument);
+			ReadOutputIntents(cosdocument);
+			CheckPages(cosdocument, execute);
 		}
 
-		private void OrderProcess(PdfCosDictionary cosDocumentDictionary)
+		private void CheckEmbeddedFiles(PdfCosDictionary cosDocumentDictionary)
 		{
 			// An /EmbeddedFiles name tree inside /Names is reported as soon as it exists, even if
 			// it holds no entries.
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.Standards
 			}
 		}
 
-		private void RegisterXmlFile(PdfCosDictionary cosDocumentDictionary)
+		private void CheckOptionalContent(PdfCosDictionary cosDocumentDictionary)
 		{
 			// The presence of /OCProperties in the catalog is enough to report optional content.
 			PdfCosDictionary optionalContentProperties = cosDocumentDictionary[PdfNames.OCProperties] as PdfCosDictionary;
@@ -226,7 +226,7 @@ namespace Mivoza.Pdf.Standards
 			}
 		}
 
-		private void InsertActivity(PdfCosDictionary cosDocumentDictionary)
+		private void CheckDocumentActions(PdfCosDictionary cosDocumentDictionary)
 		{
 			PdfCosDictionary additionalActionsDictionary = cosDocumentDictionary[PdfNames.AA] as PdfCosDictionary;
 			if (additionalActionsDictionary != null)
@@ -239,14 +239,14 @@ namespace Mivoza.Pdf.Standards
 			if (openActionDictionary != null)
 			{
 				string type = openActionDictionary.GetStringValue("/S", "");
-				if (RemoveMethod(type))
+				if (IsForbiddenActionType(type))
 				{
 					m_currentExceptions.Add(new PdfAException(PdfAError.DocumentOpenActionTypeIsNotAllowed, "Document: The type of the document's open action is not allowed in a " + m_formatText + " document."));
 				}
 			}
 		}
 
-		private void ReplaceDatabase(PdfCosDictionary cosDocumentDictionary)
+		private void CheckMetadata(PdfCosDictionary cosDocumentDictionary)
 		{
 			// The catalog /Metadata entry must be a stream. An entry of any other object type is
 			// reported as missing.
@@ -257,7 +257,7 @@ namespace Mivoza.Pdf.Standards
 			}
 		}
 
-		private void SelectConfig(PdfCosDictionary cosDocumentDictionary)
+		private void CheckAcroForm(PdfCosDictionary cosDocumentDictionary)
 		{
 			PdfCosDictionary acroFormDict = cosDocumentDictionary[PdfNames.AcroForm] as PdfCosDictionary;
 			if (acroFormDict != null)
@@ -272,7 +272,7 @@ namespace Mivoza.Pdf.Standards
 			}
 		}
 
-		private void HidePage(PdfCosDictionary cosDocumentDictionary)
+		private void ReadOutputIntents(PdfCosDictionary cosDocumentDictionary)
 		{
 			// Only output intents whose /S is /GTS_PDFA1 and whose /DestOutputProfile is a stream
 			// are counted. A profile without /N reads as 0 and sets neither flag.
@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.Standards
 			}
 		}
 
-		private void ToggleDrive(PdfCosDictionary cosDocumentDictionary, bool execute)
+		private void CheckPages(PdfCosDictionary cosDocumentDictionary, bool execute)
 		{
 			PdfCosDictionary pagesDictionary = cosDocumentDictionary[PdfNames.Pages] as PdfCosDictionary;
 			if (pagesDictionary != null)
@@ -325,7 +325,7 @@ namespace Mivoza.Pdf.Standards
 						{
 							// Each page is checked for its annotations first, then its content
 							// colours, then its resources.
-							OpenDialog(pageDictionary, pageNumber, execute, m_activeFormat, m_formatText);
+							CheckPage(pageDictionary, pageNumber, execute, m_activeFormat, m_formatText);
 						}
 						pageNumber++;
 					}
@@ -333,15 +333,15 @@ namespace Mivoza.Pdf.Standards
 			}
 		}
 
-		private void OpenDialog(PdfCosDictionary pageDictionary, int pageNumber, bool execute, PdfAFormat activeFormat, string formatText)
+		private void CheckPage(PdfCosDictionary pageDictionary, int pageNumber, bool execute, PdfAFormat activeFormat, string formatText)
 		{
-			LoadSolution(pageDictionary, pageNumber, execute, activeFormat, formatText);
-			CleanStub(pageDictionary, pageNumber, formatText);
+			CheckAnnotations(pageDictionary, pageNumber, execute, activeFormat, formatText);
+			CheckPageColors(pageDictionary, pageNumber, formatText);
 			PdfCosDictionary resourcesDictionary = pageDictionary[PdfNames.Resources] as PdfCosDictionary;
-			PublishNode(resourcesDictionary, "Page " + pageNumber, execute, activeFormat, formatText);
+			CheckResources(resourcesDictionary, "Page " + pageNumber, execute, activeFormat, formatText);
 		}
 
-		private void CleanStub(PdfCosDictionary pageDictionary, int pageNumber, string formatText)
+		private void CheckPageColors(PdfCosDictionary pageDictionary, int pageNumber, string formatText)
 		{
 			// /Contents may be one stream or an array of streams. It is turned into an array here
 			// so both cases go through the same loop. A page without contents gives an empty
@@ -395,7 +395,7 @@ namespace Mivoza.Pdf.Standards
 			}
 		}
 
-		private void LoadSolution(PdfCosDictionary pageDictionary, int pageNumber, bool execute, PdfAFormat activeFormat, string formatText)
+		private void CheckAnnotations(PdfCosDictionary pageDictionary, int pageNumber, bool execute, PdfAFormat activeFormat, string formatText)
 		{
 			// A page without /Annots, or with a non-array value, skips all annotation checks.
 			PdfCosArray annots = pageDictionary.GetArrayValue("/Annots", null);
@@ -406,17 +406,17 @@ namespace Mivoza.Pdf.Standards
 					PdfCosDictionary annotationDictionary = annots[j] as PdfCosDictionary;
 					string annotationType = annotationDictionary.GetStringValue("/Subtype", "");
 					// Every annotation gets the general checks. Widgets also get the form-field
-					// checks in RegisterBookmark.
-					NavigateTreeNode(annotationDictionary, pageNumber, j, execute, activeFormat, formatText);
+					// checks in CheckWidget.
+					CheckAnnotation(annotationDictionary, pageNumber, j, execute, activeFormat, formatText);
 					if (annotationType == "/Widget")
 					{
-						RegisterBookmark(annotationDictionary, pageNumber, j, activeFormat, formatText);
+						CheckWidget(annotationDictionary, pageNumber, j, activeFormat, formatText);
 					}
 				}
 			}
 		}
 
-		private void NavigateTreeNode(PdfCosDictionary annotationDictionary, int pageNumber, int annotationIndex, bool execute, PdfAFormat activeFormat, string formatText)
+		private void CheckAnnotation(PdfCosDictionary annotationDictionary, int pageNumber, int annotationIndex, bool execute, PdfAFormat activeFormat, string formatText)
 		{
 			string annotationType = annotationDictionary.GetStringValue("/Subtype", "");
 			// Allow-list of annotation subtypes. Any subtype not named here is reported, including
@@ -440,7 +440,7 @@ namespace Mivoza.Pdf.Standards
 			if (actionDictionary != null)
 			{
 				string actionType = actionDictionary.GetStringValue("/S", "");
-				if (RemoveMethod(actionType))
+				if (IsForbiddenActionType(actionType))
 				{
 					m_currentExceptions.Add(new PdfAException(PdfAError.AnnotationActionTypeIsNotAllowed, "Page " + pageNumber + " Annotation " + annotationIndex + ": Annotation action type \"" + actionType + "\" is not allowed in a " + formatText + " document."));
 				}
@@ -564,7 +564,7 @@ namespace Mivoza.Pdf.Standards
 						if (apnEntryDict[PdfNames.BBox] != null)
 						{
 							PdfCosDictionary resources = apnEntryDict[PdfNames.Resources] as PdfCosDictionary;
-							PublishNode(resources, "Page " + pageNumber + " Annotation " + annotationIndex, execute, activeFormat, formatText);
+							CheckResources(resources, "Page " + pageNumber + " Annotation " + annotationIndex, execute, activeFormat, formatText);
 						}
 						else
 						{
@@ -579,7 +579,7 @@ namespace Mivoza.Pdf.Standards
 								else
 								{
 									PdfCosDictionary resources = xObjectStream[PdfNames.Resources] as PdfCosDictionary;
-									PublishNode(resources, "Page " + pageNumber + " Annotation " + annotationIndex, execute, activeFormat, formatText);
+									CheckResources(resources, "Page " + pageNumber + " Annotation " + annotationIndex, execute, activeFormat, formatText);
 								}
 							}
 						}
@@ -588,7 +588,7 @@ namespace Mivoza.Pdf.Standards
 			}
 		}
 
-		private void RegisterBookmark(PdfCosDictionary annotationDictionary, int pageNumber, int annotationIndex, PdfAFormat activeFormat, string formatText)
+		private void CheckWidget(PdfCosDictionary annotationDictionary, int pageNumber, int annotationIndex, PdfAFormat activeFormat, string formatText)
 		{
 			PdfCosDictionary actionDictionary = annotationDictionary[PdfNames.A] as PdfCosDictionary;
 			if (actionDictionary != null)
@@ -617,7 +617,7 @@ namespace Mivoza.Pdf.Standards
 			}
 		}
 
-		private void PublishNode(PdfCosDictionary resources, string location, bool execute, PdfAFormat activeFormat, string documentType)
+		private void CheckResources(PdfCosDictionary resources, string location, bool execute, PdfAFormat activeFormat, string documentType)
 		{
 			// Pages, patterns and appearances without resources are allowed, so a null value is
 			// simply skipped.
@@ -629,41 +629,41 @@ namespace Mivoza.Pdf.Standards
 			PdfCosDictionary xObjectsDictionary = resources[PdfNames.XObject] as PdfCosDictionary;
 			if (xObjectsDictionary != null)
 			{
-				HideOptions(xObjectsDictionary, location, execute, activeFormat, documentType);
+				CheckXObjects(xObjectsDictionary, location, execute, activeFormat, documentType);
 			}
 
 			PdfCosDictionary fontDictionary = resources[PdfNames.Font] as PdfCosDictionary;
 			if (fontDictionary != null)
 			{
-				ChangeDatabase(fontDictionary, location, execute, documentType);
+				CheckFonts(fontDictionary, location, execute, documentType);
 			}
 
 			PdfCosDictionary graphicsStateDictionary = resources[PdfNames.ExtGState] as PdfCosDictionary;
 			if (graphicsStateDictionary != null)
 			{
-				EnableEmulator(graphicsStateDictionary, location, activeFormat, documentType);
+				CheckGraphicsStates(graphicsStateDictionary, location, activeFormat, documentType);
 			}
 
 			PdfCosDictionary resourceColorSpaces = resources[PdfNames.ColorSpace] as PdfCosDictionary;
 			if (resourceColorSpaces != null)
 			{
-				CloseStub(resourceColorSpaces, location, documentType);
+				CheckColorSpaces(resourceColorSpaces, location, documentType);
 			}
 
 			PdfCosDictionary patternDictionary = resources[PdfNames.Pattern] as PdfCosDictionary;
 			if (patternDictionary != null)
 			{
-				CheckCondition(patternDictionary, location, execute, activeFormat, documentType);
+				CheckPatterns(patternDictionary, location, execute, activeFormat, documentType);
 			}
 
 			PdfCosDictionary shadingDictionary = resources[PdfNames.Shading] as PdfCosDictionary;
 			if (shadingDictionary != null)
 			{
-				BatchBuildFile(shadingDictionary, location);
+				CheckShadings(shadingDictionary, location);
 			}
 		}
 
-		private void HideOptions(PdfCosDictionary xObjectsDictionary, string location, bool execute, PdfAFormat activeFormat, string documentType)
+		private void CheckXObjects(PdfCosDictionary xObjectsDictionary, string location, bool execute, PdfAFormat activeFormat, string documentType)
 		{
 			string[] keysArray = xObjectsDictionary.Keys;
 			foreach (string key in keysArray)
@@ -672,16 +672,16 @@ namespace Mivoza.Pdf.Standards
 				// Soft masks and transparency groups on XObjects are checked only for PdfA1b.
 				if (activeFormat == PdfAFormat.PdfA1b)
 				{
-					ViewConnection(xObjectStream, location + " " + key, documentType);
+					CheckXObjectTransparency(xObjectStream, location + " " + key, documentType);
 				}
 				string xObjectType = xObjectStream.GetStringValue("/Subtype", "");
 				if (xObjectType == "/Image")
 				{
-					DisableAssistant(xObjectStream, location + " " + key, documentType);
+					CheckImageXObject(xObjectStream, location + " " + key, documentType);
 				}
 				if (xObjectType == "/Form")
 				{
-					HideActivity(xObjectStream, location + " " + key, documentType);
+					CheckFormXObject(xObjectStream, location + " " + key, documentType);
 				}
 				if (xObjectType == "/PS")
 				{
@@ -693,13 +693,13 @@ namespace Mivoza.Pdf.Standards
 				PdfCosDictionary resources = xObjectStream[PdfNames.Resources] as PdfCosDictionary;
 				if (resources != null)
 				{
-					PublishNode(resources, location, execute, activeFormat, documentType);
+					CheckResources(resources, location, execute, activeFormat, documentType);
 				}
 			}
 
 		}
 
-		private void ViewConnection(PdfCosStream xObjectStream, string location, string documentType)
+		private void CheckXObjectTransparency(PdfCosStream xObjectStream, string location, string documentType)
 		{
 			// A missing /SMask reads as /None and passes. Any other value, including a stream, is
 			// reported.
@@ -719,7 +719,7 @@ namespace Mivoza.Pdf.Standards
 			}
 		}
 
-		private void DisableAssistant(PdfCosStream xObjectStream, string location, string documentType)
+		private void CheckImageXObject(PdfCosStream xObjectStream, string location, string documentType)
 		{
 			if (xObjectStream[PdfNames.Alternates] != null)
 			{
@@ -743,7 +743,7 @@ namespace Mivoza.Pdf.Standards
 			}
 		}
 
-		private void HideActivity(PdfCosStream xObjectStream, string location, string documentType)
+		private void CheckFormXObject(PdfCosStream xObjectStream, string location, string documentType)
 		{
 			if (xObjectStream[PdfNames.OPI] != null)
 			{
@@ -763,17 +763,17 @@ namespace Mivoza.Pdf.Standards
 			}
 		}
 
-		private void ChangeDatabase(PdfCosDictionary fontDictionary, string location, bool execute, string documentType)
+		private void CheckFonts(PdfCosDictionary fontDictionary, string location, bool execute, string documentType)
 		{
 			string[] keysArray = fontDictionary.Keys;
 			foreach (string key in keysArray)
 			{
 				PdfCosDictionary resourceFontDictionary = fontDictionary[key] as PdfCosDictionary;
-				ViewLine(resourceFontDictionary, location + " " + key, execute, documentType);
+				CheckFont(resourceFontDictionary, location + " " + key, execute, documentType);
 			}
 		}
 
-		private void ViewLine(PdfCosDictionary resourceFontDictionary, string location, bool execute, string documentType)
+		private void CheckFont(PdfCosDictionary resourceFontDictionary, string location, bool execute, string documentType)
 		{
 			PdfCosDictionary fontDescriptorDictionary = resourceFontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 			if (fontDescriptorDictionary == null)
@@ -833,17 +833,17 @@ namespace Mivoza.Pdf.Standards
 			}
 		}
 
-		private void EnableEmulator(PdfCosDictionary graphicsStateDictionary, string location, PdfAFormat activeFormat, string documentType)
+		private void CheckGraphicsStates(PdfCosDictionary graphicsStateDictionary, string location, PdfAFormat activeFormat, string documentType)
 		{
 			string[] keysArray = graphicsStateDictionary.Keys;
 			foreach (string key in keysArray)
 			{
 				PdfCosDictionary graphicsStateResourceDictionary = graphicsStateDictionary[key] as PdfCosDictionary;
-				BuildStore(graphicsStateResourceDictionary, location + " " + key, activeFormat, documentType);
+				CheckGraphicsState(graphicsStateResourceDictionary, location + " " + key, activeFormat, documentType);
 			}
 		}
 
-		private void BuildStore(PdfCosDictionary graphicsStateResourceDictionary, string location, PdfAFormat activeFormat, string documentType)
+		private void CheckGraphicsState(PdfCosDictionary graphicsStateResourceDictionary, string location, PdfAFormat activeFormat, string documentType)
 		{
 			if (graphicsStateResourceDictionary[PdfNames.TR] != null)
 			{
@@ -890,7 +890,7 @@ namespace Mivoza.Pdf.Standards
 			}
 		}
 
-		private void CloseStub(PdfCosDictionary colorSpaceDictionary, string location, string documentType)
+		private void CheckColorSpaces(PdfCosDictionary colorSpaceDictionary, string location, string documentType)
 		{
 			bool foundDeviceRgbColorSpace = false;
 			bool foundDeviceCmykColorSpace = false;
@@ -967,7 +967,7 @@ namespace Mivoza.Pdf.Standards
 			}
 		}
 
-		private void CheckCondition(PdfCosDictionary patternDictionary, string location, bool execute, PdfAFormat activeFormat, string documentType)
+		private void CheckPatterns(PdfCosDictionary patternDictionary, string location, bool execute, PdfAFormat activeFormat, string documentType)
 		{
 			string[] patternsArray = patternDictionary.Keys;
 			foreach (string key in patternsArray)
@@ -986,36 +986,36 @@ namespace Mivoza.Pdf.Standards
 						PdfCosDictionary resources = pattern[PdfNames.Resources] as PdfCosDictionary;
 						if (resources != null)
 						{
-							PublishNode(resources, location + " " + key + " Pattern Resource", execute, activeFormat, documentType);
+							CheckResources(resources, location + " " + key + " Pattern Resource", execute, activeFormat, documentType);
 						}
 						break;
 					case 2:
 						PdfCosDictionary graphicsState = pattern[PdfNames.ExtGState] as PdfCosDictionary;
 						if (graphicsState != null)
 						{
-							BuildStore(graphicsState, location + " " + key, activeFormat, documentType);
+							CheckGraphicsState(graphicsState, location + " " + key, activeFormat, documentType);
 						}
 						PdfCosDictionary shading = pattern[PdfNames.Shading] as PdfCosDictionary;
 						if (shading != null)
 						{
-							ReplaceOptions(shading, location + " " + key);
+							CheckShading(shading, location + " " + key);
 						}
 						break;
 				}
 			}
 		}
 
-		private void BatchBuildFile(PdfCosDictionary shadingDictionary, string location)
+		private void CheckShadings(PdfCosDictionary shadingDictionary, string location)
 		{
 			string[] shadingsArray = shadingDictionary.Keys;
 			foreach (string key in shadingsArray)
 			{
 				PdfCosDictionary shading = shadingDictionary[key] as PdfCosDictionary;
-				ReplaceOptions(shading, location + " " + key);
+				CheckShading(shading, location + " " + key);
 			}
 		}
 
-		private void ReplaceOptions(PdfCosDictionary shading, string location)
+		private void CheckShading(PdfCosDictionary shading, string location)
 		{
 			// Only a colour space given as a name is checked here; an array colour space reads as
 			// not matching. /DeviceGray is compared against both flags, so it needs an RGB profile
@@ -1041,7 +1041,7 @@ namespace Mivoza.Pdf.Standards
 		/// Action types that are reported wherever this is called: on the document open action and
 		/// on annotation actions.
 		/// </summary>
-		private bool RemoveMethod(string actionType)
+		private bool IsForbiddenActionType(string actionType)
 		{
 			return actionType == "/Launch" || actionType == "/Sound" || actionType == "/Movie" || actionType == "/ResetForm" || actionType == "/ImportData" || actionType == "/JavaScript";
 		}
