@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Pcl
 		/// <summary>
 		/// Apply transform to the page.
 		/// </summary>
-		internal override void OrderProcess()
+		internal override void TransformPage()
 		{
 			// OrderProcess is overridden so each stream in the Contents array is parsed with one
 			// parser, giving a single combined sequence.

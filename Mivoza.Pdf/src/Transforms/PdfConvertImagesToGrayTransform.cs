@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Transforms
                                 if (colorSpace != "/DeviceGray")
                                 {
                                     PdfVisualImage pOb = PdfImageDecoder.Build(iObject, true);
-                                    PdfCosStream xObj = InsertActivity(pOb);
+                                    PdfCosStream xObj = ConvertImageToGray(pOb);
                                     // Only the XObject resource entry is replaced. The operator
                                     // still names the same ImageID, so it now draws the gray
                                     // stream.
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Transforms
         /// <summary>
         /// It will change anything to grey.
         /// </summary>
-        private PdfCosStream InsertActivity(PdfVisualImage activeValues)
+        private PdfCosStream ConvertImageToGray(PdfVisualImage activeValues)
         {
             PdfCosStream pdfCosObject = null;
             // RGB and CalRGB share one path, CalGray only has its colour space relabelled, Indexed
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Transforms
             // ConvertToRgb.
             if((activeValues.ColorSpace.Type == PdfColorSpaceType.Rgb) || (activeValues.ColorSpace.Type == PdfColorSpaceType.CalRgb))
             {
-                pdfCosObject = ReplaceDatabase(activeValues);
+                pdfCosObject = ConvertRgbImageToGray(activeValues);
             }else if (activeValues.ColorSpace.Type == PdfColorSpaceType.CalGray)
             {
                 pdfCosObject = new PdfCosStream(activeValues.ImageXObject.Items);
@@ -88,11 +88,11 @@ namespace Mivoza.Pdf.Transforms
                 pdfCosObject.InternalStream = StreamFilters.FlateEncode(activeValues.ImageStream);
             }else if(activeValues.ColorSpace.Type == PdfColorSpaceType.Indexed)
             {
-                pdfCosObject = SelectConfig(activeValues);
+                pdfCosObject = ConvertIndexedImageToGray(activeValues);
             }
             else
             {
-                pdfCosObject = HidePage(activeValues);
+                pdfCosObject = ConvertOtherImageToGray(activeValues);
             }
 
             return pdfCosObject;
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Transforms
         /// <summary>
         /// Converts RGB image data to gray.
         /// </summary>
-        private PdfCosStream ReplaceDatabase(PdfVisualImage activeValues)
+        private PdfCosStream ConvertRgbImageToGray(PdfVisualImage activeValues)
         {
             PdfBlockStream encodethis = new PdfBlockStream();
 
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Transforms
         /// <summary>
         /// Change IndexColor to Gray
         /// </summary>
-        private PdfCosStream SelectConfig(PdfVisualImage activeValues)
+        private PdfCosStream ConvertIndexedImageToGray(PdfVisualImage activeValues)
         {
             PdfIndexedColorSpace respondToThis = activeValues.ColorSpace as PdfIndexedColorSpace;
 
@@ -242,7 +242,7 @@ namespace Mivoza.Pdf.Transforms
         /// <summary>
         /// In case everything failed
         /// </summary>
-        private PdfCosStream HidePage(PdfVisualImage activeValues)
+        private PdfCosStream ConvertOtherImageToGray(PdfVisualImage activeValues)
         {
             PdfBlockStream encodethis = new PdfBlockStream();
 

@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Transforms
             this.activeContainers = new List<object>();
         }
         
-        internal virtual void OrderProcess()
+        internal virtual void TransformPage()
         {
             this.transformedStreams.Push(new PdfBlockStream());
             this.outputOperators = new List<PdfContentStreamOperator>();
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Transforms
             this.context = container;
             try
             {
-                this.OrderProcess();
+                this.TransformPage();
             }
             finally
             {

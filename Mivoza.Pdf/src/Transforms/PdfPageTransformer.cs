@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Transforms
 			// The transform reads its page through Context, so it must be set before OrderProcess
 			// runs.
 			pageTransform.Context = this.page;
-			pageTransform.OrderProcess();
+			pageTransform.TransformPage();
 		}
 	}
 }
