@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Pcl
 
 		internal IndirectObject(PdfCosObject wrappedObject)
 		{
-			this.activeValues = PdfCosObjectType.CosContainer;
+			this.type = PdfCosObjectType.CosContainer;
 			this.wrappedObject = wrappedObject;
 		}
 	}

@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Pcl
 
 		public PdfCosIndirectReference()
 		{
-			activeValues = PdfCosObjectType.IndirectReference;
+			type = PdfCosObjectType.IndirectReference;
 		}
 
 		public PdfCosIndirectReference(int objectId, int generation) : this()

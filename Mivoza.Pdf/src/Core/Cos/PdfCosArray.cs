@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Core.Cos
 			parentGenerator = activeValues;
 			// A new array counts as modified, so it is written out even when nothing was added.
 			nextMessage = true;
-		    this.activeValues = PdfCosObjectType.Array;
+		    this.type = PdfCosObjectType.Array;
 		}
 
 		internal PdfCosArray(params double[] activeValues)

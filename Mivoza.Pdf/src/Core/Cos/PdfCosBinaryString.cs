@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		public PdfCosBinaryString()
 		{
-			activeValues = PdfCosObjectType.String;
+			type = PdfCosObjectType.String;
 		}
 
 		public PdfCosBinaryString(byte[] value)

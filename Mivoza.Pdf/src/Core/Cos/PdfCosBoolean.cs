@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		public PdfCosBoolean()
 		{
-			activeValues = PdfCosObjectType.Bool;
+			type = PdfCosObjectType.Bool;
 		}
 
 		public PdfCosBoolean(bool value) : this()
@@ -30,19 +30,19 @@ namespace Mivoza.Pdf.Core.Cos
 		/// The shared True and False instances are mutable through Value, so changing them affects
 		/// every place that uses them.
 		/// </summary>
-		private static PdfCosBoolean pathAvailable = new PdfCosBoolean(true);
+		private static PdfCosBoolean trueInstance = new PdfCosBoolean(true);
 
-		private static PdfCosBoolean reasonInitialized = new PdfCosBoolean(false);
+		private static PdfCosBoolean falseInstance = new PdfCosBoolean(false);
 
 		public static PdfCosBoolean True
 		{
 			get
 			{
-				if (pathAvailable == null)
+				if (trueInstance == null)
 				{
-					pathAvailable = new PdfCosBoolean(true);
+					trueInstance = new PdfCosBoolean(true);
 				}
-				return pathAvailable;
+				return trueInstance;
 			}
 		}
 
@@ -50,11 +50,11 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			get
 			{
-				if (reasonInitialized == null)
+				if (falseInstance == null)
 				{
-					reasonInitialized = new PdfCosBoolean(false);
+					falseInstance = new PdfCosBoolean(false);
 				}
-				return reasonInitialized;
+				return falseInstance;
 			}
 		}
 

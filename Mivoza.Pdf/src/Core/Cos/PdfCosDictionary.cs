@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			this.items = new Dictionary<PdfCosName, PdfCosObject>();
 			this.nextMessage = true;
-			this.activeValues = PdfCosObjectType.Dictionary;
+			this.type = PdfCosObjectType.Dictionary;
 		}
 
 		/// <summary>
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			this.items = (activeValues != null ? activeValues : new Dictionary<PdfCosName, PdfCosObject>());
 			this.nextMessage = false;
-			this.activeValues = PdfCosObjectType.Dictionary;
+			this.type = PdfCosObjectType.Dictionary;
 		}
 
 		internal byte[] GetBytesValue(string activeValues, byte[] lastUri)

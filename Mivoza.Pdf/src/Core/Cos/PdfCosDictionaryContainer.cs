@@ -85,13 +85,13 @@ namespace Mivoza.Pdf.Core.Cos
 		public PdfCosDictionaryContainer()
 		{
 			this.rootOutput = 0L;
-			this.activeValues = PdfCosObjectType.Cos;
+			this.type = PdfCosObjectType.Cos;
 		}
 
 		internal PdfCosDictionaryContainer(Dictionary<PdfCosName, PdfCosObject> activeValues) : base(activeValues)
 		{
 			this.rootOutput = 0L;
-			this.activeValues = PdfCosObjectType.Cos;
+			this.type = PdfCosObjectType.Cos;
 		}
 
 		/// <summary>
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Core.Cos
 		public PdfCosDictionaryContainer(PdfCosDictionary dictionary)
 		{
 			this.rootOutput = 0L;
-			this.activeValues = PdfCosObjectType.Cos;
+			this.type = PdfCosObjectType.Cos;
 			string[] keys = dictionary.Keys;
 			int num = 0;
 			while (num < keys.Length)

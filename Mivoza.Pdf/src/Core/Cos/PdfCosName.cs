@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		public PdfCosName()
 		{
-			activeValues = PdfCosObjectType.Name;
+			type = PdfCosObjectType.Name;
 		}
 
 		public PdfCosName(string value) : this()

@@ -14,14 +14,14 @@ namespace Mivoza.Pdf.Core.Cos
 
 		public PdfCosNull()
 		{
-			activeValues = PdfCosObjectType.Null;
+			type = PdfCosObjectType.Null;
 		}
 
 	#endregion // Constructors
 
 	#region Statics
 
-		private static PdfCosNull sessionDisposed;
+		private static PdfCosNull instance;
 
 		/// <summary>
 		/// Lazily created shared instance; this is not thread-safe, so two threads could each
@@ -31,11 +31,11 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			get
 			{ 
-				if (sessionDisposed == null)
+				if (instance == null)
 				{
-					sessionDisposed = new PdfCosNull();
+					instance = new PdfCosNull();
 				}
-				return sessionDisposed;
+				return instance;
 			}
 		}
 

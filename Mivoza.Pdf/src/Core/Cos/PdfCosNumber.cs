@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		public PdfCosNumber()
 		{
-			activeValues = PdfCosObjectType.Number;
+			type = PdfCosObjectType.Number;
 		}
 
 		public PdfCosNumber(double value) : this()

@@ -9,13 +9,13 @@ namespace Mivoza.Pdf.Core.Cos
 	/// </summary>
 	public abstract class PdfCosObject
 	{
-		internal PdfCosObjectType activeValues;
+		internal PdfCosObjectType type;
 
 		public PdfCosObjectType Type
 		{
 			get
 			{
-				return this.activeValues;
+				return this.type;
 			}
 		}
 

@@ -13,11 +13,11 @@ namespace Mivoza.Pdf.Core.Cos
 	{
 		string activeLine;
 
-		byte[] previousMessage;
+		byte[] binaryValue;
 
 		public PdfCosString()
 		{
-			activeValues = PdfCosObjectType.String;
+			type = PdfCosObjectType.String;
 		}
 
 		public PdfCosString(string value)
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Core.Cos
 		internal PdfCosString(byte[] activeValues)
 			: this()
 		{
-			previousMessage = activeValues;
+			binaryValue = activeValues;
 		}
 		/// <summary>
 		/// Gets or sets string value.
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Core.Cos
 			set
 			{
 				activeLine = value;
-				previousMessage = null;
+				binaryValue = null;
 			}
 		}
 		/// <summary>
@@ -58,11 +58,11 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			get
 			{
-				return previousMessage;
+				return binaryValue;
 			}
 			internal set
 			{
-				previousMessage = value;
+				binaryValue = value;
 			}
 		}
 
@@ -77,9 +77,9 @@ namespace Mivoza.Pdf.Core.Cos
 
 			// Binary content takes precedence, so the text is built first and then discarded when
 			// bytes are present.
-			if (previousMessage != null)
+			if (binaryValue != null)
 			{
-				value = previousMessage;
+				value = binaryValue;
 			}
 
 			if (value != null)
@@ -89,13 +89,13 @@ namespace Mivoza.Pdf.Core.Cos
 				value = activeValues.SecurityHandler.ChangeDatabase(value, (int)lastUri, 0);
 			}
 
-			OpenProcess(activeValues.OutputStream, value);
+			WriteLiteralString(activeValues.OutputStream, value);
 		}
 
 		/// <summary>
 		/// Writes a literal string in parentheses; a null array yields "()".
 		/// </summary>
-		internal void OpenProcess(Stream activeValues, byte[] lastUri)
+		internal void WriteLiteralString(Stream activeValues, byte[] lastUri)
 		{
 			activeValues.WriteByte((byte)'(');
 
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// </summary>
 		internal override PdfCosObject DeepClone()
 		{
-			return new PdfCosString(activeLine) { BinaryValue = previousMessage == null ? null : (byte[])previousMessage.Clone() };
+			return new PdfCosString(activeLine) { BinaryValue = binaryValue == null ? null : (byte[])binaryValue.Clone() };
 		}
 	}
 }

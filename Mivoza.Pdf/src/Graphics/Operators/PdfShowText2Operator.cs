@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                         // converted.
                         byte[] textBytes = textString.BinaryValue != null ? textString.BinaryValue : PdfStrings.EncodeTextString(textString.Value);
                         
-                        textString.OpenProcess(stream, textBytes);
+                        textString.WriteLiteralString(stream, textBytes);
                     }
                 }
                 // The brackets close the array before the operator token is added. An empty array

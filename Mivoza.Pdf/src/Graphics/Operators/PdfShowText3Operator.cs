@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 // converted.
                 byte[] textBytes = text.BinaryValue != null ? text.BinaryValue : PdfStrings.EncodeTextString(text.Value);
 
-                text.OpenProcess(stream, textBytes);
+                text.WriteLiteralString(stream, textBytes);
 
                 base.WriteTo(stream);
             }

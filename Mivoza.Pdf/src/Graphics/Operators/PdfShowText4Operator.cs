@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 // Raw bytes take precedence over the string value, so a string that was read as
                 // binary is written back byte for byte.
                 byte[] textBytes = text.BinaryValue != null ? text.BinaryValue : Mivoza.Pdf.Pcl.PdfStrings.EncodeTextString(text.Value);
-                text.OpenProcess(stream, textBytes);
+                text.WriteLiteralString(stream, textBytes);
                 // Called last so the operator keyword follows its operands.
                 base.WriteTo(stream);
             }

@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 // Binary content wins over the string value so that bytes read from an existing
                 // file are preserved unchanged.
                 byte[] textBytes = text.BinaryValue != null ? text.BinaryValue : Mivoza.Pdf.Pcl.PdfStrings.EncodeTextString(text.Value);
-                text.OpenProcess(stream, textBytes);
+                text.WriteLiteralString(stream, textBytes);
 				base.WriteTo(stream);
             }
         }
