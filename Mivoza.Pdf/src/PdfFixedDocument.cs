@@ -1834,7 +1834,7 @@ namespace Mivoza.Pdf
                     {
                         // The page index is looked up by the page's object number in the file. A
                         // negative result leaves the destination unresolved.
-                        int pageIndex = pdfFile.Parser.GetPageIndex(pageCosDic.OrderRegistry);
+                        int pageIndex = pdfFile.Parser.GetPageIndex(pageCosDic.FileObjectNumber);
 
                         if (pageIndex >= 0)
                         {

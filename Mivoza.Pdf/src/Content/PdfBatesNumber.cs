@@ -172,7 +172,7 @@ namespace  Mivoza.Pdf.Content
                     var stream = contents[j] as PdfCosStream;
                     if (stream != null)
                     {
-                        if (!stream.DeleteMenu)
+                        if (!stream.IsGeneratedContent)
                         {
                             if (n == -1)
                             {

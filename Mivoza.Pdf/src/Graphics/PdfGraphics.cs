@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Graphics
       // its compressed form.
       contentStream = new PdfCosStream();
       contentStream.InternalStream = new PdfBlockStream();
-      contentStream.DeleteMenu = true;
+      contentStream.IsGeneratedContent = true;
     }
 
     /// <summary>

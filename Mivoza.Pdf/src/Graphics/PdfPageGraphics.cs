@@ -23,11 +23,11 @@ namespace Mivoza.Pdf.Graphics
         {
             prefixStream = new PdfCosStream();
             prefixStream.InternalStream = new PdfBlockStream();
-            prefixStream.DeleteMenu = true;
+            prefixStream.IsGeneratedContent = true;
 
             suffixStream = new PdfCosStream();
             suffixStream.InternalStream = new PdfBlockStream();
-            suffixStream.DeleteMenu = true;
+            suffixStream.IsGeneratedContent = true;
 
             // The suffix is written only once, here in the constructor.
             PdfTokenWriter.WriteText(suffixStream.InternalStream, " Q\n");
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Graphics
 
             ContentStream = new PdfCosStream();
             ContentStream.InternalStream = new PdfBlockStream();
-            ContentStream.DeleteMenu = true;
+            ContentStream.IsGeneratedContent = true;
 
             cosContent.Add(ContentStream);
         }
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Graphics
             int index = cosContent.IndexOf(ContentStream);
             ContentStream = new PdfCosStream();
             ContentStream.InternalStream = new PdfBlockStream();
-            ContentStream.DeleteMenu = true;
+            ContentStream.IsGeneratedContent = true;
             cosContent.Insert(index + 1, ContentStream);
         }
 

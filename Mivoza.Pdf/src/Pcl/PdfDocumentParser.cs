@@ -114,10 +114,10 @@ namespace Mivoza.Pdf.Pcl
             }
 
             m_document = new CatalogDictionary(rootDictionary);
-            m_document.OrderRegistry = rootDictionary.OrderRegistry;
-            m_document.OriginalObjectNumber = rootDictionary.OrderRegistry;
+            m_document.FileObjectNumber = rootDictionary.FileObjectNumber;
+            m_document.OriginalObjectNumber = rootDictionary.FileObjectNumber;
 
-            m_objectDesciptorTable[rootDictionary.OrderRegistry].ResolvedObject = m_document;
+            m_objectDesciptorTable[rootDictionary.FileObjectNumber].ResolvedObject = m_document;
         }
 
         internal void ReadOptionalContentProperties()
@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.Pcl
             if (pagesObj.Type == PdfCosObjectType.Dictionary)
             {
                 pageRootDictionary = new PdfCosDictionaryContainer(pagesObj as PdfCosDictionary);
-                pageRootDictionary.OrderRegistry = pagesRef.ObjectNumber;
+                pageRootDictionary.FileObjectNumber = pagesRef.ObjectNumber;
                 pageRootDictionary.OriginalObjectNumber = pagesRef.ObjectNumber;
             }
             else
@@ -491,7 +491,7 @@ namespace Mivoza.Pdf.Pcl
                             }
 
                             m_pdfStreamReader.Seek(stream.DataOffset, SeekOrigin.Begin);
-                            stream.InternalStream = m_streamScanner.ReadStreamData((int)length.Value, (int)stream.OrderRegistry, (int)stream.RemoveComponent, m_securityHandler, m_parseBuffer);
+                            stream.InternalStream = m_streamScanner.ReadStreamData((int)length.Value, (int)stream.FileObjectNumber, (int)stream.GenerationNumber, m_securityHandler, m_parseBuffer);
                         }
                         break;
                     case 'o': // in object stream
@@ -1390,9 +1390,9 @@ namespace Mivoza.Pdf.Pcl
 
                 EnsureObjectTableSize(size);
 
-                if (xrefStream.OrderRegistry >= m_objectDesciptorTable.Length)
+                if (xrefStream.FileObjectNumber >= m_objectDesciptorTable.Length)
                 {
-                    EnsureObjectTableSize(xrefStream.OrderRegistry + 1);
+                    EnsureObjectTableSize(xrefStream.FileObjectNumber + 1);
                 }
 
                 PdfCosArray wArray = xrefStream["/W"] as PdfCosArray;
@@ -1538,7 +1538,7 @@ namespace Mivoza.Pdf.Pcl
                                         if (length != null)
                                         {
                                             m_pdfStreamReader.Seek(stream.DataOffset, SeekOrigin.Begin);
-                                            stream.InternalStream = m_streamScanner.ReadStreamData((int)length.Value, (int)stream.OrderRegistry, (int)stream.RemoveComponent, securityHandler, m_parseBuffer);
+                                            stream.InternalStream = m_streamScanner.ReadStreamData((int)length.Value, (int)stream.FileObjectNumber, (int)stream.GenerationNumber, securityHandler, m_parseBuffer);
                                         }
                                     }
                                 }
@@ -1558,7 +1558,7 @@ namespace Mivoza.Pdf.Pcl
                                     if (dictionary != null)
                                     {
                                         PdfCosDictionaryContainer dictionaryContainer = new PdfCosDictionaryContainer(dictionary);
-                                        dictionaryContainer.OrderRegistry = descriptor;
+                                        dictionaryContainer.FileObjectNumber = descriptor;
                                         dictionaryContainer.OriginalObjectNumber = descriptor;
                                         m_objectDesciptorTable[descriptor].ResolvedObject = dictionaryContainer;
                                         obj = dictionaryContainer;
@@ -1618,7 +1618,7 @@ namespace Mivoza.Pdf.Pcl
                 PdfCosObject obj = streamScanner.ParseValue(m_parseBuffer, objectNumber[i]);
 
                 // check if object related to reference
-                if (m_objectDesciptorTable[objectNumber[i]].Usage == 'o' && m_objectDesciptorTable[objectNumber[i]].ObjectNumber == objectStream.OrderRegistry)
+                if (m_objectDesciptorTable[objectNumber[i]].Usage == 'o' && m_objectDesciptorTable[objectNumber[i]].ObjectNumber == objectStream.FileObjectNumber)
                 {
                     m_objectDesciptorTable[objectNumber[i]].ResolvedObject = obj;
                 }
@@ -1797,7 +1797,7 @@ namespace Mivoza.Pdf.Pcl
                         {
                             if (replaceIndirectWithContainers == true)
                             {
-                                (obj as PdfCosDictionaryContainer).OrderRegistry = 0;
+                                (obj as PdfCosDictionaryContainer).FileObjectNumber = 0;
                                 (obj as PdfCosDictionaryContainer).IsModified = true;
                             }
                         }

@@ -373,7 +373,7 @@ namespace Mivoza.Pdf.Pcl
 					return null;
 				}
 				result = new Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer(dictionary);
-				(result as Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer).OrderRegistry = generationNumber;
+				(result as Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer).FileObjectNumber = generationNumber;
 				(result as Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer).OriginalObjectNumber = generationNumber;
 				break;
 			}
@@ -599,9 +599,9 @@ namespace Mivoza.Pdf.Pcl
 				{
 					pdfCosDictionaryContainer = (pdfCosObject as Mivoza.Pdf.Core.Cos.PdfCosDictionary).ToDictionaryContainer();
 				}
-				pdfCosDictionaryContainer.OrderRegistry = num;
+				pdfCosDictionaryContainer.FileObjectNumber = num;
 				pdfCosDictionaryContainer.OriginalObjectNumber = num;
-				pdfCosDictionaryContainer.RemoveComponent = num2;
+				pdfCosDictionaryContainer.GenerationNumber = num2;
 				pdfCosObject = pdfCosDictionaryContainer;
 			}
 			return pdfCosObject;

@@ -242,9 +242,9 @@ namespace Mivoza.Pdf.Redaction
                     PdfCosStream activeStream = pageContent[contentIndex] as PdfCosStream;
                     if (activeStream != null)
                     {
-                        // Streams with DeleteMenu unset are collected into one buffer, presumably
+                        // Streams with IsGeneratedContent unset are collected into one buffer, presumably
                         // so operators split across streams are parsed together.
-                        if (!activeStream.DeleteMenu)
+                        if (!activeStream.IsGeneratedContent)
                         {
                             if (emptyStartIndex == -1)
                             {

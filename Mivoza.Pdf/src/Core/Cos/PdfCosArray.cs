@@ -430,7 +430,7 @@ namespace Mivoza.Pdf.Core.Cos
 				{
 					// Falls back to the other number when no object number has been assigned yet,
 					// which is 0.
-					builder.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "{0} 0 R ", (container.ObjectNumber != 0L) ? container.ObjectNumber : container.OrderRegistry);
+					builder.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "{0} 0 R ", (container.ObjectNumber != 0L) ? container.ObjectNumber : container.FileObjectNumber);
 				}
 				else
 				{

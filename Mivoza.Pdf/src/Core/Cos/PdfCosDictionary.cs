@@ -341,7 +341,7 @@ namespace Mivoza.Pdf.Core.Cos
 					IFormatProvider formatProvider = CultureInfo.InvariantCulture;
 					object[] objArray1 = new object[2];
 					objArray1[0] = key.Key;
-					objArray1[1] = (value.ObjectNumber != 0L ? value.ObjectNumber : value.OrderRegistry);
+					objArray1[1] = (value.ObjectNumber != 0L ? value.ObjectNumber : value.FileObjectNumber);
 					stringBuilder2.AppendFormat(formatProvider, "{0} {1} 0 R\n", objArray1);
 				}
 			}

@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Core.Cos
 			}
 		}
 
-		internal long RemoveComponent
+		internal long GenerationNumber
 		{
 			get
 			{
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Core.Cos
 			}
 		}
 
-		internal long OrderRegistry
+		internal long FileObjectNumber
 		{
 			get
 			{
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Core.Cos
 			if (activeValues.SaveId != this.setObjectNumberContextID)
 			{
 				this.setObjectNumberContextID = activeValues.SaveId;
-				// When HidePage is set and OrderRegistry is nonzero, that number is reused and no
+				// When HidePage is set and FileObjectNumber is nonzero, that number is reused and no
 				// new number is consumed. Otherwise the next number is taken.
 				if (!activeValues.NewlineAfterContent)
 				{

@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		private PdfStream currentUrl;
 
-		internal bool DeleteMenu
+		internal bool IsGeneratedContent
 		{
 			get
 			{
@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.Core.Cos
 			IFormatProvider invariantCulture = CultureInfo.InvariantCulture;
 			object[] registerConnection = new object[3];
 			registerConnection[0] = this.ObjectNumber;
-			registerConnection[1] = this.RemoveComponent;
+			registerConnection[1] = this.GenerationNumber;
 			registerConnection[2] = base.ToString();
 			return string.Format(invariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", registerConnection);
 		}
