@@ -1328,9 +1328,9 @@ namespace Mivoza.Pdf
             {
                 // The document id is handed to the security handler before HideActivity runs, so
                 // the handler is prepared with this document's id.
-                securityHandler.RemoveMethod = id;
+                securityHandler.FileId = id;
 
-                securityHandler.HideActivity();
+                securityHandler.PrepareForSave();
             }
             // When no PdfDocumentFeatures were given, the whole file is written through
             // Save with the compression option. A document opened with explicit
@@ -1359,9 +1359,9 @@ namespace Mivoza.Pdf
             if (securityHandler != null)
             {
                 // The document id is given to the handler before the writer is created.
-                securityHandler.RemoveMethod = id;
+                securityHandler.FileId = id;
 
-                securityHandler.HideActivity();
+                securityHandler.PrepareForSave();
             }
             saveContext = pdfFile.BeginSave(stream, securityHandler, filterPosition);
         }

@@ -895,7 +895,7 @@ namespace Mivoza.Pdf.Core
             encryptDictionary = null;
             if (handler != null)
             {
-                encryptDictionary = handler.BatchBuildFile();
+                encryptDictionary = handler.CreateEncryptDictionary();
                 objectNumber = encryptDictionary.AssignNumber(indexer, objectNumber);
             }
 
@@ -1091,7 +1091,7 @@ namespace Mivoza.Pdf.Core
             encryptDictionary = null;
             if (handler != null)
             {
-                encryptDictionary = handler.BatchBuildFile();
+                encryptDictionary = handler.CreateEncryptDictionary();
             }
 
             Random random = new Random();

@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Pcl
 					Array.Copy(parsingBuffer, array, num4);
 					// The string is copied first so decryption never touches the shared parsing
 					// buffer, which the next token read overwrites.
-					array = securityHandler.ViewLine(array, (int)objectNumber, generationNumber);
+					array = securityHandler.DecryptObjectData(array, (int)objectNumber, generationNumber);
 					// A failed decryption becomes an empty string rather than aborting the array.
 					if (array == null)
 					{
@@ -273,7 +273,7 @@ namespace Mivoza.Pdf.Pcl
 					case PdfTokenType.String:
 						array = new byte[num];
 						Array.Copy(parsingBuffer, array, num);
-						array = securityHandler.ViewLine(array, (int)objectNumber, generationNumber);
+						array = securityHandler.DecryptObjectData(array, (int)objectNumber, generationNumber);
 						if (array != null)
 						{
 							pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosString(PdfStrings.DecodeTextString(array, 0, array.Length));
@@ -477,7 +477,7 @@ namespace Mivoza.Pdf.Pcl
 			case PdfTokenType.String:
 				array = new byte[num4];
 				Array.Copy(parsingBuffer, array, num4);
-				array = securityHandler.ViewLine(array, (int)num, num2);
+				array = securityHandler.DecryptObjectData(array, (int)num, num2);
 				if (array != null)
 				{
 					pdfCosObject = new Mivoza.Pdf.Core.Cos.PdfCosString(PdfStrings.DecodeTextString(array, 0, array.Length));
@@ -627,7 +627,7 @@ namespace Mivoza.Pdf.Pcl
 			while (length > 0 && num == num2);
 			// Rewound so the security handler reads the data from the start.
 			pdfBlockStream.Position = 0L;
-			return securityHandler.ViewLine(pdfBlockStream, objectNumber, generationNumber) as Mivoza.Pdf.Core.PdfBlockStream;
+			return securityHandler.DecryptObjectData(pdfBlockStream, objectNumber, generationNumber) as Mivoza.Pdf.Core.PdfBlockStream;
 		}
 	}
 }

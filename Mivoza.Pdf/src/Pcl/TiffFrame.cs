@@ -797,7 +797,7 @@ namespace Mivoza.Pdf.Pcl
 			{
 				case TiffCompressionType.None:
 					{
-						context.SecurityHandler.EnableEmulator((int)size, 0);
+						context.SecurityHandler.BeginObjectEncryption((int)size, 0);
 						for (int index = 0; index < _stripOffsets.Length; index++)
 						{
 							stream.Seek(_stripOffsets[index], System.IO.SeekOrigin.Begin);
@@ -818,13 +818,13 @@ namespace Mivoza.Pdf.Pcl
 
 									ms2.Position = 0;
 									bw2.Write(data, 0, colorMapIndex);
-									context.SecurityHandler.BuildStore(newData2, 0, (int)ms2.Position, context.OutputStream);
+									context.SecurityHandler.EncryptChunk(newData2, 0, (int)ms2.Position, context.OutputStream);
 								}
 								else
 								{
 									ms2.Position = 0;
 									bw2.Write(rawData, 0, rawDataLength);
-									context.SecurityHandler.BuildStore(newData2, 0, (int)ms2.Position, context.OutputStream);
+									context.SecurityHandler.EncryptChunk(newData2, 0, (int)ms2.Position, context.OutputStream);
 								}
 								rawDataLength = reader2.Read(rawData, 0, rawData.Length);
 							}
@@ -833,8 +833,8 @@ namespace Mivoza.Pdf.Pcl
 						ms2.Position = 0;
 						bw2.Finish();
 						bw2.Close();
-						context.SecurityHandler.BuildStore(newData2, 0, (int)ms2.Position, context.OutputStream);
-						context.SecurityHandler.CloseStub(context.OutputStream);
+						context.SecurityHandler.EncryptChunk(newData2, 0, (int)ms2.Position, context.OutputStream);
+						context.SecurityHandler.EndObjectEncryption(context.OutputStream);
 						return;
 					}
 				case TiffCompressionType.AdobeDeflate:
@@ -845,7 +845,7 @@ namespace Mivoza.Pdf.Pcl
 						PdfMemoryStream tempRawDataMemoryStream = new PdfMemoryStream(1024 * 8 * 1024);
 						ZlibCodec tempRawDataMemoryStreamWriter = new ZlibCodec(tempRawDataMemoryStream, FlateCodecMode.Decompress, FlateCompressionLevel.Level8);
 
-						context.SecurityHandler.EnableEmulator((int)size, 0);
+						context.SecurityHandler.BeginObjectEncryption((int)size, 0);
 						for (int index = 0; index < _stripOffsets.Length; index++)
 						{
 							stream.Seek(_stripOffsets[index], System.IO.SeekOrigin.Begin);
@@ -876,13 +876,13 @@ namespace Mivoza.Pdf.Pcl
 
 									ms2.Position = 0;
 									bw2.Write(data, 0, colorMapIndex);
-									context.SecurityHandler.BuildStore(newData2, 0, (int)ms2.Position, context.OutputStream);
+									context.SecurityHandler.EncryptChunk(newData2, 0, (int)ms2.Position, context.OutputStream);
 								}
 								else
 								{
 									ms2.Position = 0;
 									bw2.Write(rawData2, 0, (int)rawData2Length);
-									context.SecurityHandler.BuildStore(newData2, 0, (int)ms2.Position, context.OutputStream);
+									context.SecurityHandler.EncryptChunk(newData2, 0, (int)ms2.Position, context.OutputStream);
 								}
 								rawDataLength = reader2.Read(rawData, 0, rawData.Length);
 							}
@@ -913,13 +913,13 @@ namespace Mivoza.Pdf.Pcl
 
 									ms2.Position = 0;
 									bw2.Write(data, 0, colorMapIndex);
-									context.SecurityHandler.BuildStore(newData2, 0, (int)ms2.Position, context.OutputStream);
+									context.SecurityHandler.EncryptChunk(newData2, 0, (int)ms2.Position, context.OutputStream);
 								}
 								else
 								{
 									ms2.Position = 0;
 									bw2.Write(rawData2, 0, (int)rawData2Length);
-									context.SecurityHandler.BuildStore(newData2, 0, (int)ms2.Position, context.OutputStream);
+									context.SecurityHandler.EncryptChunk(newData2, 0, (int)ms2.Position, context.OutputStream);
 								}
 							}
 						}
@@ -927,8 +927,8 @@ namespace Mivoza.Pdf.Pcl
 						ms2.Position = 0;
 						bw2.Finish();
 						bw2.Close();
-						context.SecurityHandler.BuildStore(newData2, 0, (int)ms2.Position, context.OutputStream);
-						context.SecurityHandler.CloseStub(context.OutputStream);
+						context.SecurityHandler.EncryptChunk(newData2, 0, (int)ms2.Position, context.OutputStream);
+						context.SecurityHandler.EndObjectEncryption(context.OutputStream);
 						return;
 					}
 				case TiffCompressionType.Lzw:
@@ -966,7 +966,7 @@ namespace Mivoza.Pdf.Pcl
 
 			int width = (int)Width;
 
-			context.SecurityHandler.EnableEmulator((int)size, 0);
+			context.SecurityHandler.BeginObjectEncryption((int)size, 0);
 			for (int index = 0; index < _stripOffsets.Length; index++)
 			{
 				bp[0] = bp[1] = bp[2] = bp[3] = 0;
@@ -1026,13 +1026,13 @@ namespace Mivoza.Pdf.Pcl
 
 						ms2.Position = 0;
 						bw2.Write(data, 0, pindex);
-						context.SecurityHandler.BuildStore(newData2, 0, (int)ms2.Position, context.OutputStream);
+						context.SecurityHandler.EncryptChunk(newData2, 0, (int)ms2.Position, context.OutputStream);
 					}
 					else
 					{
 						ms2.Position = 0;
 						bw2.Write(decodedData, 0, (int)decodedLength);
-						context.SecurityHandler.BuildStore(newData2, 0, (int)ms2.Position, context.OutputStream);
+						context.SecurityHandler.EncryptChunk(newData2, 0, (int)ms2.Position, context.OutputStream);
 					}
 
 					rawDataLength = reader2.Read(rawData, 0, rawData.Length);
@@ -1042,8 +1042,8 @@ namespace Mivoza.Pdf.Pcl
 			ms2.Position = 0;
 			bw2.Finish();
 			bw2.Close();
-			context.SecurityHandler.BuildStore(newData2, 0, (int)ms2.Position, context.OutputStream);
-			context.SecurityHandler.CloseStub(context.OutputStream);
+			context.SecurityHandler.EncryptChunk(newData2, 0, (int)ms2.Position, context.OutputStream);
+			context.SecurityHandler.EndObjectEncryption(context.OutputStream);
 		}
 
 		private void WriteMaskData(System.IO.Stream stream, SaveContext context, long size)
@@ -1073,7 +1073,7 @@ namespace Mivoza.Pdf.Pcl
 			{
 				case TiffCompressionType.None:
 					{
-						context.SecurityHandler.EnableEmulator((int)size, 0);
+						context.SecurityHandler.BeginObjectEncryption((int)size, 0);
 						for (int index = 0; index < _stripOffsets.Length; index++)
 						{
 							stream.Seek(_stripOffsets[index], System.IO.SeekOrigin.Begin);
@@ -1090,7 +1090,7 @@ namespace Mivoza.Pdf.Pcl
 
 								ms2.Position = 0;
 								bw2.Write(data, 0, dataOffset);
-								context.SecurityHandler.BuildStore(newData2, 0, (int)ms2.Position, context.OutputStream);
+								context.SecurityHandler.EncryptChunk(newData2, 0, (int)ms2.Position, context.OutputStream);
 
 								rawDataLength = reader2.Read(rawData, 0, rawData.Length);
 							}
@@ -1099,8 +1099,8 @@ namespace Mivoza.Pdf.Pcl
 						ms2.Position = 0;
 						bw2.Finish();
 						bw2.Close();
-						context.SecurityHandler.BuildStore(newData2, 0, (int)ms2.Position, context.OutputStream);
-						context.SecurityHandler.CloseStub(context.OutputStream);
+						context.SecurityHandler.EncryptChunk(newData2, 0, (int)ms2.Position, context.OutputStream);
+						context.SecurityHandler.EndObjectEncryption(context.OutputStream);
 						return;
 					}
 				case TiffCompressionType.AdobeDeflate:
@@ -1111,7 +1111,7 @@ namespace Mivoza.Pdf.Pcl
 						PdfMemoryStream tempRawDataMemoryStream = new PdfMemoryStream(1024 * 8 * 1024);
 						ZlibCodec tempRawDataMemoryStreamWriter = new ZlibCodec(tempRawDataMemoryStream, FlateCodecMode.Decompress, FlateCompressionLevel.Level8);
 
-						context.SecurityHandler.EnableEmulator((int)size, 0);
+						context.SecurityHandler.BeginObjectEncryption((int)size, 0);
 						for (int index = 0; index < _stripOffsets.Length; index++)
 						{
 							stream.Seek(_stripOffsets[index], System.IO.SeekOrigin.Begin);
@@ -1136,7 +1136,7 @@ namespace Mivoza.Pdf.Pcl
 
 								ms2.Position = 0;
 								bw2.Write(data, 0, dataOffset);
-								context.SecurityHandler.BuildStore(newData2, 0, (int)ms2.Position, context.OutputStream);
+								context.SecurityHandler.EncryptChunk(newData2, 0, (int)ms2.Position, context.OutputStream);
 
 								rawDataLength = reader2.Read(rawData, 0, rawData.Length);
 							}
@@ -1160,15 +1160,15 @@ namespace Mivoza.Pdf.Pcl
 
 								ms2.Position = 0;
 								bw2.Write(data, 0, dataOffset);
-								context.SecurityHandler.BuildStore(newData2, 0, (int)ms2.Position, context.OutputStream);
+								context.SecurityHandler.EncryptChunk(newData2, 0, (int)ms2.Position, context.OutputStream);
 							}
 						}
 
 						ms2.Position = 0;
 						bw2.Finish();
 						bw2.Close();
-						context.SecurityHandler.BuildStore(newData2, 0, (int)ms2.Position, context.OutputStream);
-						context.SecurityHandler.CloseStub(context.OutputStream);
+						context.SecurityHandler.EncryptChunk(newData2, 0, (int)ms2.Position, context.OutputStream);
+						context.SecurityHandler.EndObjectEncryption(context.OutputStream);
 						return;
 					}
 				case TiffCompressionType.Lzw:
@@ -1192,7 +1192,7 @@ namespace Mivoza.Pdf.Pcl
 
 			int width = (int)Width;
 
-			context.SecurityHandler.EnableEmulator((int)size, 0);
+			context.SecurityHandler.BeginObjectEncryption((int)size, 0);
 			for (int index = 0; index < _stripOffsets.Length; index++)
 			{
 				bp[0] = bp[1] = bp[2] = bp[3] = 0;
@@ -1244,7 +1244,7 @@ namespace Mivoza.Pdf.Pcl
 
 					ms2.Position = 0;
 					bw2.Write(data, 0, dataOffset);
-					context.SecurityHandler.BuildStore(newData2, 0, (int)ms2.Position, context.OutputStream);
+					context.SecurityHandler.EncryptChunk(newData2, 0, (int)ms2.Position, context.OutputStream);
 					rawDataLength = reader2.Read(rawData, 0, rawData.Length);
 				}
 			}
@@ -1252,8 +1252,8 @@ namespace Mivoza.Pdf.Pcl
 			ms2.Position = 0;
 			bw2.Finish();
 			bw2.Close();
-			context.SecurityHandler.BuildStore(newData2, 0, (int)ms2.Position, context.OutputStream);
-			context.SecurityHandler.CloseStub(context.OutputStream);
+			context.SecurityHandler.EncryptChunk(newData2, 0, (int)ms2.Position, context.OutputStream);
+			context.SecurityHandler.EndObjectEncryption(context.OutputStream);
 		}
 
 		#endregion

@@ -34,15 +34,15 @@ namespace Mivoza.Pdf.Pcl
             }
 
             Stream output = context.OutputStream;
-            context.SecurityHandler.EnableEmulator((int)objectNumber, 0);
+            context.SecurityHandler.BeginObjectEncryption((int)objectNumber, 0);
             byte[] buffer = new byte[65536];
             int read = source.Read(buffer, 0, buffer.Length);
             while (read > 0)
             {
-                context.SecurityHandler.BuildStore(buffer, 0, read, output);
+                context.SecurityHandler.EncryptChunk(buffer, 0, read, output);
                 read = source.Read(buffer, 0, buffer.Length);
             }
-            context.SecurityHandler.CloseStub(output);
+            context.SecurityHandler.EndObjectEncryption(output);
         }
     }
 }

@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 			// The bytes pass through the writer's transform with the object number first, so the
 			// file can hold different bytes than ToString shows.
-			byte[] output = activeValues.SecurityHandler.ChangeDatabase(activeLine, (int)lastUri, 0);
+			byte[] output = activeValues.SecurityHandler.EncryptObjectData(activeLine, (int)lastUri, 0);
 
 			activeValues.OutputStream.WriteByte((byte)'<');
 			if (output != null)

@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.Core.Cos
 						pdfStream.Position = 0L;
 						// The stream is transformed using its object number, and /Length is set to
 						// the length of the result before the dictionary is written.
-						pdfStream = activeValues.SecurityHandler.ChangeDatabase(pdfStream, (int)this.ObjectNumber, 0) as PdfStream;
+						pdfStream = activeValues.SecurityHandler.EncryptObjectData(pdfStream, (int)this.ObjectNumber, 0) as PdfStream;
 						this["/Length"] = new PdfCosNumber((double)pdfStream.Length);
 					}
 					activeValues.ObjectOffsets[this.ObjectNumber] = activeValues.OutputStream.Position;

@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Core.Cos
 			{
 				// The object number is narrowed to int before the bytes are transformed, so values
 				// above int.MaxValue wrap.
-				value = activeValues.SecurityHandler.ChangeDatabase(value, (int)lastUri, 0);
+				value = activeValues.SecurityHandler.EncryptObjectData(value, (int)lastUri, 0);
 			}
 
 			WriteLiteralString(activeValues.OutputStream, value);

@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Core.Security
             set { this.documentID = value; }
         }
 
-        internal byte[] RemoveMethod
+        internal byte[] FileId
         {
             get { return this.documentID; }
             set { this.documentID = value; }
@@ -112,48 +112,48 @@ namespace Mivoza.Pdf.Core.Security
         /// Prepares the handler for writing: derives the keys, then lets handlers that make a
         /// fresh file key (AES-256) make it.
         /// </summary>
-        internal void HideActivity()
+        internal void PrepareForSave()
         {
             this.Initialize();
             this.ResetEncryptionKey(null);
         }
 
-        internal PdfCosDictionaryContainer BatchBuildFile()
+        internal PdfCosDictionaryContainer CreateEncryptDictionary()
         {
             return this.BuildEncryptionDictionary();
         }
 
-        internal byte[] ChangeDatabase(byte[] data, int objectNumber, int generationNumber)
+        internal byte[] EncryptObjectData(byte[] data, int objectNumber, int generationNumber)
         {
             return this.EncryptData(data, objectNumber, generationNumber);
         }
 
-        internal Stream ChangeDatabase(Stream data, int objectNumber, int generationNumber)
+        internal Stream EncryptObjectData(Stream data, int objectNumber, int generationNumber)
         {
             return this.EncryptData(data, objectNumber, generationNumber);
         }
 
-        internal byte[] ViewLine(byte[] data, int objectNumber, int generationNumber)
+        internal byte[] DecryptObjectData(byte[] data, int objectNumber, int generationNumber)
         {
             return this.DecryptData(data, objectNumber, generationNumber);
         }
 
-        internal Stream ViewLine(Stream data, int objectNumber, int generationNumber)
+        internal Stream DecryptObjectData(Stream data, int objectNumber, int generationNumber)
         {
             return this.DecryptData(data, objectNumber, generationNumber);
         }
 
-        internal void EnableEmulator(int objectNumber, int generationNumber)
+        internal void BeginObjectEncryption(int objectNumber, int generationNumber)
         {
             this.Encrypt(objectNumber, generationNumber);
         }
 
-        internal void BuildStore(byte[] data, int offset, int length, Stream output)
+        internal void EncryptChunk(byte[] data, int offset, int length, Stream output)
         {
             this.EncryptData(data, offset, length, output);
         }
 
-        internal void CloseStub(Stream output)
+        internal void EndObjectEncryption(Stream output)
         {
             this.FinishEncryption(output);
         }
