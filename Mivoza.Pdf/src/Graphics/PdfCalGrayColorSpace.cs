@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.Graphics
 		/// Same pipeline as ConvertToRgb, but it returns one luminance value in 0..1 instead of RGB
 		/// bytes.
 		/// </summary>
-		internal override void OpenDialog(double[] color, int colorOffset, double[] result, int resultOffset)
+		internal override void ConvertToDeviceComponents(double[] color, int colorOffset, double[] result, int resultOffset)
 		{
 			double[] whitePoint = WhitePoint;
 

@@ -285,7 +285,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Same as ConvertToRgb, but writes three doubles in 0..1 instead of bytes.
 		/// </summary>
-		internal override void OpenDialog(double[] color, int colorOffset, double[] result, int resultOffset)
+		internal override void ConvertToDeviceComponents(double[] color, int colorOffset, double[] result, int resultOffset)
 		{
 			double[] gamma = this.Gamma;
 			if (gamma == null)

@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Copies CMYK through as-is, since no conversion is needed within the device space.
 		/// </summary>
-		internal override void OpenDialog(double[] color, int colorOffset, double[] result, int resultOffset)
+		internal override void ConvertToDeviceComponents(double[] color, int colorOffset, double[] result, int resultOffset)
 		{
 			result[resultOffset] = color[colorOffset];
 			result[resultOffset + 1] = color[colorOffset + 1];

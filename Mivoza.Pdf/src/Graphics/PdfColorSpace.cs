@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Converts components of this space to components of its base space. The base copies them unchanged.
 		/// </summary>
-		internal virtual void OpenDialog(double[] sourceValues, int sourceOffset, double[] destination, int destinationOffset)
+		internal virtual void ConvertToDeviceComponents(double[] sourceValues, int sourceOffset, double[] destination, int destinationOffset)
 		{
 			Array.Copy(sourceValues, sourceOffset, destination, destinationOffset, ColorComponentCount);
 		}

@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Graphics
 
 		#region Internal Static Methods
 
-		internal static void Build(double r, double g, double b, out double c, out double m, out double y, out double k)
+		internal static void ConvertRgbToCmyk(double r, double g, double b, out double c, out double m, out double y, out double k)
 		{
 			// Pure black is handled separately because k would be 1 and the divisions below would
 			// divide by zero.

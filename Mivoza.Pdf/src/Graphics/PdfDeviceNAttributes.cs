@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 		}
 
-		internal PdfCosDictionary SplitPage
+		internal PdfCosDictionary CosDictionary
 		{
 			get { return dictionary; }
 			set { dictionary = value; }

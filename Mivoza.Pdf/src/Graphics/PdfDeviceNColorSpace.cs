@@ -151,14 +151,14 @@ namespace Mivoza.Pdf.Graphics
 			}
         }
 
-		internal override void OpenDialog(double[] activeValues, int lastUri, double[] activeGenerator, int nameCollection)
+		internal override void ConvertToDeviceComponents(double[] sourceValues, int sourceOffset, double[] destination, int destinationOffset)
 		{
 			// Tint values are mapped into the alternate space, which then writes its own
 			// components into the output array.
 			double[] input = new double[this.ColorComponentCount];
-			Array.Copy(activeValues, lastUri, input, 0, input.Length);
+			Array.Copy(sourceValues, sourceOffset, input, 0, input.Length);
 			double[] output = this.activeGenerator.Calculate(input);
-			this.activePath.OpenDialog(output, 0, activeGenerator, nameCollection);
+			this.activePath.ConvertToDeviceComponents(output, 0, destination, destinationOffset);
 		}
 
 		internal override PdfColor CreateColor(double[] activeValues)
@@ -269,7 +269,7 @@ namespace Mivoza.Pdf.Graphics
 				if (this.optionsDisposed != null)
 				{
 					// Writes slot 4 of the array.
-					this.ColorSpaceArray[4] = this.optionsDisposed.SplitPage;
+					this.ColorSpaceArray[4] = this.optionsDisposed.CosDictionary;
 				}
 			}
         }

@@ -95,9 +95,9 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Gray passes its single component through unchanged.
 		/// </summary>
-		internal override void OpenDialog(double[] activeValues, int lastUri, double[] activeGenerator, int nameCollection)
+		internal override void ConvertToDeviceComponents(double[] sourceValues, int sourceOffset, double[] destination, int destinationOffset)
 		{
-			activeGenerator[nameCollection] = activeValues[lastUri];
+			destination[destinationOffset] = sourceValues[sourceOffset];
 		}
 
 		internal override PdfColor CreateColor(double[] activeValues)

@@ -99,9 +99,9 @@ namespace Mivoza.Pdf.Graphics
             this.alternate.ConvertToRgb(color, colorOffset, rgb, rgbOffset);
         }
 
-		internal override void OpenDialog(double[] activeValues, int lastUri, double[] activeGenerator, int nameCollection)
+		internal override void ConvertToDeviceComponents(double[] sourceValues, int sourceOffset, double[] destination, int destinationOffset)
 		{
-			this.alternate.OpenDialog(activeValues, lastUri, activeGenerator, nameCollection);
+			this.alternate.ConvertToDeviceComponents(sourceValues, sourceOffset, destination, destinationOffset);
 		}
 
 		internal override PdfColor CreateColor(double[] activeValues)

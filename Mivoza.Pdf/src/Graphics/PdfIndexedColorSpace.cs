@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Graphics
 			}
         }
 
-		internal double[] ChangeDatabase
+		internal double[] DeviceColorTable
 		{
 			get
 			{
@@ -348,7 +348,7 @@ namespace Mivoza.Pdf.Graphics
 								{
 									colorComponents[j] = colorTable[i * componentCount + j] / 255.0;
 								}
-								this.rootOutput.OpenDialog(colorComponents, 0, this.afGroup, i * gg);
+								this.rootOutput.ConvertToDeviceComponents(colorComponents, 0, this.afGroup, i * gg);
 							}
 						}
 						break;
@@ -375,7 +375,7 @@ namespace Mivoza.Pdf.Graphics
 								array[j] = number2[i * cmykCC + j] / 255.0;
 							}
 
-							this.rootOutput.OpenDialog(array, 0, this.afGroup, i * gg2);
+							this.rootOutput.ConvertToDeviceComponents(array, 0, this.afGroup, i * gg2);
 						}
 						break;
 				}
@@ -404,9 +404,9 @@ namespace Mivoza.Pdf.Graphics
 			}
         }
 
-		internal override void OpenDialog(double[] activeValues, int lastUri, double[] activeGenerator, int nameCollection)
+		internal override void ConvertToDeviceComponents(double[] sourceValues, int sourceOffset, double[] destination, int destinationOffset)
 		{
-			int index = (int)activeValues[lastUri];			
+			int index = (int)sourceValues[sourceOffset];			
 			int count = this.rootOutput.ColorComponentCount;
 			// Separation and DeviceN entries were stored with the alternate space's component count.
 			PdfDeviceNColorSpace deviceN = this.rootOutput as PdfDeviceNColorSpace;
@@ -428,7 +428,7 @@ namespace Mivoza.Pdf.Graphics
 
 			for (int i = 0; i < count; i++)
 			{
-				activeGenerator[nameCollection + i] = this.afGroup[count * index + i];
+				destination[destinationOffset + i] = this.afGroup[count * index + i];
 			}
 		}
 

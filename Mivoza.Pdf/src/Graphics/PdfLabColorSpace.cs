@@ -239,7 +239,7 @@ namespace Mivoza.Pdf.Graphics
         /// This matches ConvertToRgb step for step but returns doubles in 0..1 without scaling to
         /// bytes. Both must change together to give the same colours.
         /// </summary>
-        internal override void OpenDialog(double[] values, int valuesOffset, double[] rgb, int rgbOffset)
+        internal override void ConvertToDeviceComponents(double[] values, int valuesOffset, double[] rgb, int rgbOffset)
         {
             double l = values[valuesOffset];
             double a = values[valuesOffset + 1];

@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Graphics
             rgb[rgbOffset + 2] = (byte)((color[colorOffset + 2] * 255.0) + 0.5);
         }
 
-        internal override void OpenDialog(double[] sourceValues, int sourceOffset, double[] destination, int destinationOffset)
+        internal override void ConvertToDeviceComponents(double[] sourceValues, int sourceOffset, double[] destination, int destinationOffset)
         {
             // RGB needs no conversion, so the three components are copied straight across.
             destination[destinationOffset] = sourceValues[sourceOffset];

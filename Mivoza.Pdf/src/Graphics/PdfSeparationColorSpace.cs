@@ -189,11 +189,11 @@ namespace Mivoza.Pdf.Graphics
             rgbCache[tint[0]] = rgbEntry;
         }
 
-        internal override void OpenDialog(double[] sourceValues, int sourceOffset, double[] destination, int destinationOffset)
+        internal override void ConvertToDeviceComponents(double[] sourceValues, int sourceOffset, double[] destination, int destinationOffset)
         {
             // The tint at sourceOffset is passed to the function.
             double[] alternateValues = tintTransform.Calculate(new double[] { sourceValues[sourceOffset] });
-            alternateColorSpace.OpenDialog(alternateValues, 0, destination, destinationOffset);
+            alternateColorSpace.ConvertToDeviceComponents(alternateValues, 0, destination, destinationOffset);
         }
 
         internal override PdfColor CreateColor(double[] values)

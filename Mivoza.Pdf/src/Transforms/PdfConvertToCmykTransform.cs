@@ -170,10 +170,10 @@ namespace Mivoza.Pdf.Transforms
 				// colorComponents; the family checked next decides how they become CMYK. For grey
 				// only black is set, e.g. grey 0.25 gives K 0.75. Any other family falls through
 				// and gives CMYK 0,0,0,0.
-				strokeColorSpaces[strokeColorSpaces.Count - 1].OpenDialog(strokeColor.ColorComponents, 0, colorComponents, 0);
+				strokeColorSpaces[strokeColorSpaces.Count - 1].ConvertToDeviceComponents(strokeColor.ColorComponents, 0, colorComponents, 0);
 				if (strokeColorSpaces[strokeColorSpaces.Count - 1].DeviceColorSpaceType == PdfColorSpaceType.Rgb)
 				{
-					PdfColorUtility.Build(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
+					PdfColorUtility.ConvertRgbToCmyk(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
 				}
 				else if (strokeColorSpaces[strokeColorSpaces.Count - 1].DeviceColorSpaceType == PdfColorSpaceType.Cmyk)
 				{
@@ -189,10 +189,10 @@ namespace Mivoza.Pdf.Transforms
 			{
 				double[] cmyk = new double[4];
 				PdfSetFillColorOperator fillColor = input as PdfSetFillColorOperator;
-				fillColorSpaces[fillColorSpaces.Count - 1].OpenDialog(fillColor.ColorComponents, 0, colorComponents, 0);
+				fillColorSpaces[fillColorSpaces.Count - 1].ConvertToDeviceComponents(fillColor.ColorComponents, 0, colorComponents, 0);
 				if (fillColorSpaces[fillColorSpaces.Count - 1].DeviceColorSpaceType == PdfColorSpaceType.Rgb)
 				{
-					PdfColorUtility.Build(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
+					PdfColorUtility.ConvertRgbToCmyk(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
 				}
 				else if (fillColorSpaces[fillColorSpaces.Count - 1].DeviceColorSpaceType == PdfColorSpaceType.Cmyk)
 				{
@@ -212,10 +212,10 @@ namespace Mivoza.Pdf.Transforms
 				// unchanged.
 				if (strokeColorSpaces[strokeColorSpaces.Count - 1].Type != PdfColorSpaceType.Pattern)
 				{
-					strokeColorSpaces[strokeColorSpaces.Count - 1].OpenDialog(strokeColorN.ColorComponents, 0, colorComponents, 0);
+					strokeColorSpaces[strokeColorSpaces.Count - 1].ConvertToDeviceComponents(strokeColorN.ColorComponents, 0, colorComponents, 0);
 					if (strokeColorSpaces[strokeColorSpaces.Count - 1].DeviceColorSpaceType == PdfColorSpaceType.Rgb)
 					{
-						PdfColorUtility.Build(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
+						PdfColorUtility.ConvertRgbToCmyk(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
 					}
 					else if (strokeColorSpaces[strokeColorSpaces.Count - 1].DeviceColorSpaceType == PdfColorSpaceType.Cmyk)
 					{
@@ -234,10 +234,10 @@ namespace Mivoza.Pdf.Transforms
 				PdfSetFillColorNOperator fillColorN = input as PdfSetFillColorNOperator;
 				if (fillColorSpaces[fillColorSpaces.Count - 1].Type != PdfColorSpaceType.Pattern)
 				{
-					fillColorSpaces[fillColorSpaces.Count - 1].OpenDialog(fillColorN.ColorComponents, 0, colorComponents, 0);
+					fillColorSpaces[fillColorSpaces.Count - 1].ConvertToDeviceComponents(fillColorN.ColorComponents, 0, colorComponents, 0);
 					if (fillColorSpaces[fillColorSpaces.Count - 1].DeviceColorSpaceType == PdfColorSpaceType.Rgb)
 					{
-						PdfColorUtility.Build(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
+						PdfColorUtility.ConvertRgbToCmyk(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
 					}
 					else if (fillColorSpaces[fillColorSpaces.Count - 1].DeviceColorSpaceType == PdfColorSpaceType.Cmyk)
 					{
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.Transforms
 				PdfSetRgbStrokeOperator rgbStroke = input as PdfSetRgbStrokeOperator;
 				double[] rgb = new double[] { rgbStroke.R, rgbStroke.G, rgbStroke.B };
 				double[] cmyk = new double[4];
-				PdfColorUtility.Build(rgb[0], rgb[1], rgb[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
+				PdfColorUtility.ConvertRgbToCmyk(rgb[0], rgb[1], rgb[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
 				input = new PdfSetCmykStrokeOperator(cmyk[0], cmyk[1], cmyk[2], cmyk[3]);
 			}
 			else if (input.Type == PdfContentStreamOperatorType.SetRgbFill)
@@ -275,7 +275,7 @@ namespace Mivoza.Pdf.Transforms
 				PdfSetRgbFillOperator rgbFill = input as PdfSetRgbFillOperator;
 				double[] rgb = new double[] { rgbFill.R, rgbFill.G, rgbFill.B };
 				double[] cmyk = new double[4];
-				PdfColorUtility.Build(rgb[0], rgb[1], rgb[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
+				PdfColorUtility.ConvertRgbToCmyk(rgb[0], rgb[1], rgb[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
 				input = new PdfSetCmykFillOperator(cmyk[0], cmyk[1], cmyk[2], cmyk[3]);
 			}
 			else if (input.Type == PdfContentStreamOperatorType.BeginImageData)
@@ -364,7 +364,7 @@ namespace Mivoza.Pdf.Transforms
 				if (indexedColorSpace.BaseColorSpace.DeviceColorSpaceType != PdfColorSpaceType.Gray && indexedColorSpace.BaseColorSpace.DeviceColorSpaceType != PdfColorSpaceType.Cmyk)
 				{
 					indexedColorSpace.Init();
-					double[] colorTable = indexedColorSpace.ChangeDatabase;
+					double[] colorTable = indexedColorSpace.DeviceColorTable;
 					// The table is read as three components per entry, so a table of 768 values
 					// gives 256 entries and 1024 CMYK bytes.
 					int colorCount = colorTable.Length / 3;
@@ -372,7 +372,7 @@ namespace Mivoza.Pdf.Transforms
 					byte[] cmykTable = new byte[colorCount * 4];
 					for (int i = 0; i < colorCount; ++i)
 					{
-						PdfColorUtility.Build(colorTable[3 * i], colorTable[3 * i + 1], colorTable[3 * i + 2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
+						PdfColorUtility.ConvertRgbToCmyk(colorTable[3 * i], colorTable[3 * i + 1], colorTable[3 * i + 2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
 						// Each component in 0..1 is scaled to a byte and rounded, e.g. 0.5 gives
 						// 128.
 						cmykTable[4 * i] = (byte)(cmyk[0] * 255 + 0.5);
@@ -413,10 +413,10 @@ namespace Mivoza.Pdf.Transforms
 			// Converts one pixel's components and writes it as four CMYK bytes.
 			void WriteCmykPixel(double[] components)
 			{
-				image.ColorSpace.OpenDialog(components, 0, colorComponents, 0);
+				image.ColorSpace.ConvertToDeviceComponents(components, 0, colorComponents, 0);
 				if (image.ColorSpace.DeviceColorSpaceType == PdfColorSpaceType.Rgb)
 				{
-					PdfColorUtility.Build(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
+					PdfColorUtility.ConvertRgbToCmyk(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
 				}
 				else if (image.ColorSpace.DeviceColorSpaceType == PdfColorSpaceType.Cmyk)
 				{
@@ -505,10 +505,10 @@ namespace Mivoza.Pdf.Transforms
 			// The Matte holds one colour in the image's original space; it is converted the same
 			// way so it matches the image's new CMYK colours.
 			double[] components = matte.ToDoubleArray();
-			colorSpace.OpenDialog(components, 0, colorComponents, 0);
+			colorSpace.ConvertToDeviceComponents(components, 0, colorComponents, 0);
 			if (colorSpace.DeviceColorSpaceType == PdfColorSpaceType.Rgb)
 			{
-				PdfColorUtility.Build(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
+				PdfColorUtility.ConvertRgbToCmyk(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
 			}
 			else if (colorSpace.DeviceColorSpaceType == PdfColorSpaceType.Cmyk)
 			{

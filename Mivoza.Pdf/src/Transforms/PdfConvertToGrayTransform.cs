@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Transforms
                 PdfColorSpace lastColorSpace = strokeColorSpaces[strokeColorSpaces.Count - 1];
                 // Converts through the original colour space on the stack, not the DeviceGray now
                 // in the stream. colorBuffer is read according to DeviceColorSpaceType.
-                lastColorSpace.OpenDialog(setColorOp.ColorComponents, 0, colorBuffer, 0);
+                lastColorSpace.ConvertToDeviceComponents(setColorOp.ColorComponents, 0, colorBuffer, 0);
                 double[] resultColor = new double[1];
                 // Only Rgb, Cmyk and Gray results are handled. For any other DeviceColorSpaceType the grey
                 // value keeps its initial 0 (black).
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Transforms
                 PdfSetFillColorOperator setColorOp = input as PdfSetFillColorOperator;
                 PdfColorSpace lastColorSpace = fillColorSpaces[fillColorSpaces.Count - 1];
                 // Same conversion as for stroke, but based on the fill stack.
-                lastColorSpace.OpenDialog(setColorOp.ColorComponents, 0, colorBuffer, 0);
+                lastColorSpace.ConvertToDeviceComponents(setColorOp.ColorComponents, 0, colorBuffer, 0);
                 double[] resultColor = new double[1];
                 if (lastColorSpace.DeviceColorSpaceType == PdfColorSpaceType.Rgb) resultColor[0] = 0.21 * colorBuffer[0] + 0.72 * colorBuffer[1] + 0.07 * colorBuffer[2];
                 else if (lastColorSpace.DeviceColorSpaceType == PdfColorSpaceType.Cmyk)
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Transforms
                 // unchanged.
                 if (lastColorSpace.Type != PdfColorSpaceType.Pattern)
                 {
-                    lastColorSpace.OpenDialog(setColorOp.ColorComponents, 0, colorBuffer, 0);
+                    lastColorSpace.ConvertToDeviceComponents(setColorOp.ColorComponents, 0, colorBuffer, 0);
                     double[] resultColor = new double[1];
                     if (lastColorSpace.DeviceColorSpaceType == PdfColorSpaceType.Rgb) resultColor[0] = 0.21 * colorBuffer[0] + 0.72 * colorBuffer[1] + 0.07 * colorBuffer[2];
                     else if (lastColorSpace.DeviceColorSpaceType == PdfColorSpaceType.Cmyk)
@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.Transforms
                 PdfColorSpace lastColorSpace = fillColorSpaces[fillColorSpaces.Count - 1];
                 if (lastColorSpace.Type != PdfColorSpaceType.Pattern)
                 {
-                    lastColorSpace.OpenDialog(setColorOp.ColorComponents, 0, colorBuffer, 0);
+                    lastColorSpace.ConvertToDeviceComponents(setColorOp.ColorComponents, 0, colorBuffer, 0);
                     double[] resultColor = new double[1];
                     if (lastColorSpace.DeviceColorSpaceType == PdfColorSpaceType.Rgb) resultColor[0] = 0.21 * colorBuffer[0] + 0.72 * colorBuffer[1] + 0.07 * colorBuffer[2];
                     else if (lastColorSpace.DeviceColorSpaceType == PdfColorSpaceType.Cmyk)
@@ -392,7 +392,7 @@ namespace Mivoza.Pdf.Transforms
                             // 255, and the grey result is scaled back by 255 with rounding. For
                             // example, grey 0.5 gives 128.
                             for (compIdx = 0; compIdx < compCount; compIdx++) colorArr[compIdx] = decodedBuffer[colIdx * compCount + compIdx] / 255.0;
-                            image.ColorSpace.OpenDialog(colorArr, 0, colorBuffer, 0);
+                            image.ColorSpace.ConvertToDeviceComponents(colorArr, 0, colorBuffer, 0);
                             if (image.ColorSpace.DeviceColorSpaceType == PdfColorSpaceType.Rgb) gray = 0.21 * colorBuffer[0] + 0.72 * colorBuffer[1] + 0.07 * colorBuffer[2];
                             else if (image.ColorSpace.DeviceColorSpaceType == PdfColorSpaceType.Cmyk)
                             {
