@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal int[] ResolveDevice
+        internal int[] RequiredLength
         {
             get
             {
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal char parentUri
+        internal char StartSymbol
         {
             get
             {
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal char currentOutput
+        internal char StopSymbol
         {
             get
             {
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal double ChangeBitmap
+        internal double IntercharacterGapSize
         {
             get
             {
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal string ConnectMethod
+        internal string AllowedSymbols
         {
             get
             {
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal Dictionary<char, BarcodeSymbolInfo> TestDrive
+        internal Dictionary<char, BarcodeSymbolInfo> Symbols
         {
             get
             {
@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.Graphics
             double fontSize = 0;
             double actualHeight = Height;
             double actualWidth = Width;
-            double barcodeYOffset = lastUri + (QuietZoneTop * xDimension);
+            double barcodeYOffset = top + (QuietZoneTop * xDimension);
             string barcodeText = GetBarcodeText();
 
             if (barcodeTextPosition != PdfBarcodeTextPosition.None)
@@ -266,7 +266,7 @@ namespace Mivoza.Pdf.Graphics
             // The background is filled before the bars so the bars are painted on top of it.
             if (backgroundColor != null)
             {
-                activeValues.DrawBar(left, lastUri, actualWidth, actualHeight, backgroundColor);
+                renderer.DrawBar(left, top, actualWidth, actualHeight, backgroundColor);
             }
 
             // The bar area excludes the top and bottom quiet zones. Outside text takes a further
@@ -293,14 +293,14 @@ namespace Mivoza.Pdf.Graphics
             double x = QuietZoneLeft * xDimension;
             for (int i = 0; i < barcodeSymbols.Length; i++)
             {
-                double patternWidth = DeleteMenu(barcodeSymbols[i], x, barcodeYOffset, dynamicHeight, xDimension);
+                double patternWidth = RenderSymbol(barcodeSymbols[i], x, barcodeYOffset, dynamicHeight, xDimension);
                 x = x + patternWidth + intercharacterGapSize * xDimension;
             }
 
             if (barcodeTextPosition != PdfBarcodeTextPosition.None)
             {
                 PdfStringVerticalAlign barcodeTextVerticalAlign = (barcodeTextPosition == PdfBarcodeTextPosition.Top || barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded) ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom;
-                activeValues.DrawText(barcodeText, font, left, lastUri + (QuietZoneTop * xDimension), barcodeWidth, actualHeight, textHeight, barcodeTextVerticalAlign, textColor, backgroundColor);
+                renderer.DrawText(barcodeText, font, left, top + (QuietZoneTop * xDimension), barcodeWidth, actualHeight, textHeight, barcodeTextVerticalAlign, textColor, backgroundColor);
             }
         }
 
@@ -309,7 +309,7 @@ namespace Mivoza.Pdf.Graphics
         /// spaces become gaps. Each bar is narrowed by barWidthReduction and kept centred, and it
         /// is skipped if it would have no width. Returns the width consumed, relative to startX.
         /// </summary>
-        internal override double DeleteMenu(char symbol, double x, double y, double height, double moduleWidth)
+        internal override double RenderSymbol(char symbol, double x, double y, double height, double moduleWidth)
         {
             // The indexer throws KeyNotFoundException for a symbol that has no entry, so the null
             // check below only covers entries stored as null.
@@ -323,7 +323,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     if (i % 2 == 0 && patternDefinition.Pattern[i] * moduleWidth - barWidthReduction > 0)
                     {
-                        this.activeValues.DrawBar(x + (barWidthReduction / 2), y, patternDefinition.Pattern[i] * moduleWidth - barWidthReduction, height, barColor);
+                        this.renderer.DrawBar(x + (barWidthReduction / 2), y, patternDefinition.Pattern[i] * moduleWidth - barWidthReduction, height, barColor);
                     }
 
                     x = x + (patternDefinition.Pattern[i] * moduleWidth);
@@ -333,7 +333,7 @@ namespace Mivoza.Pdf.Graphics
             return x - left - startX;
         }
 
-        internal virtual double DeleteDatabase(char symbol)
+        internal virtual double GetSymbolWidth(char symbol)
         {
             BarcodeSymbolInfo patternDefinition = previousUrl[symbol];
 
@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.Graphics
 
             for (int i = 0; i < barcodeSymbols.Length; i++)
             {
-                barcodeWidth = barcodeWidth + DeleteDatabase(barcodeSymbols[i]);
+                barcodeWidth = barcodeWidth + GetSymbolWidth(barcodeSymbols[i]);
                 if (i != barcodeSymbols.Length - 1)
                 {
                     barcodeWidth = barcodeWidth + intercharacterGapSize;

@@ -5,9 +5,9 @@ namespace Mivoza.Pdf.Graphics
 {
     public abstract class PdfBarcode
     {
-        internal BarcodeRenderer activeValues;
+        internal BarcodeRenderer renderer;
         protected double left;
-        internal double lastUri;
+        internal double top;
         protected PdfColor backgroundColor;
         protected PdfColor barColor;
         protected PdfColor textColor;
@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Graphics
             this.barColor = new PdfRgbColor(0, 0, 0);
             this.textColor = new PdfRgbColor(0, 0, 0);
 
-            this.activeValues = new BarcodeRenderer();
+            this.renderer = new BarcodeRenderer();
 
             // The default module width is 0.864 points, and each bar width is a whole multiple of
             // it.
@@ -36,15 +36,15 @@ namespace Mivoza.Pdf.Graphics
             this.quietZones.Left = this.quietZones.Right = this.quietZones.Top = this.quietZones.Bottom = 3; // 3 points
         }
 
-        internal PdfGraphics ReplaceAddin
+        internal PdfGraphics Graphics
         {
             get
             {
-                return this.activeValues.Graphics;
+                return this.renderer.Graphics;
             }
             set
             {
-                this.activeValues.Graphics = value;
+                this.renderer.Graphics = value;
             }
         }
 
@@ -96,11 +96,11 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return this.lastUri;
+                return this.top;
             }
             set
             {
-                this.lastUri = value;
+                this.top = value;
             }
         }
 
@@ -237,7 +237,7 @@ namespace Mivoza.Pdf.Graphics
 
         protected internal virtual void Render() { }
 
-        internal virtual double DeleteMenu(char character, double x, double y, double width, double height)
+        internal virtual double RenderSymbol(char character, double x, double y, double width, double height)
         {
             return 0;
         }
@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 if (isBarLocal)
                 {
-                    this.activeValues.DrawBar(left, top, bars[i] * barWidth, barHeight, this.barColor);
+                    this.renderer.DrawBar(left, top, bars[i] * barWidth, barHeight, this.barColor);
                 }
 
                 left += bars[i] * barWidth;

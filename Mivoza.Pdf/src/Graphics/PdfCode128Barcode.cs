@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Graphics
             // this value holds only until data is encoded.
             stopSymbol = 'ÿ';
             // Accepts codes 0 to 127 plus 240 to 244, i.e. every character any of the three tables
-            // can take; per-table membership is checked later against each table's ConnectMethod.
+            // can take; per-table membership is checked later against each table's AllowedSymbols.
             allowedSymbols =    "" +
                                 (char)0 + (char)1 + (char)2 + (char)3 + (char)4 +
                                 (char)5 + (char)6 + (char)7 + (char)8 + (char)9 +
@@ -169,7 +169,7 @@ namespace Mivoza.Pdf.Graphics
 
             int checkSum = 0;
             BarcodeSymbolInfo charInfo = null;
-            // New instances of each table subclass are built only to borrow their TestDrive
+            // New instances of each table subclass are built only to borrow their Symbols
             // mappings and special symbols; their own data is never set.
             PdfCode128ABarcode code128A = new PdfCode128ABarcode();
             PdfCode128BBarcode code128B = new PdfCode128BBarcode();
@@ -183,11 +183,11 @@ namespace Mivoza.Pdf.Graphics
             {
                 // Empty input still gets a set A start and stop pair and an entry for code 0, so
                 // rendering can go ahead with nothing to encode.
-                startSymbol = code128A.parentUri;
-                previousUrl[code128A.parentUri] = code128A.TestDrive[code128A.parentUri];
-                stopSymbol = code128A.currentOutput;
-                previousUrl[code128A.currentOutput] = code128A.TestDrive[code128A.currentOutput];
-                previousUrl[(char)0] = code128A.TestDrive[(char)0];
+                startSymbol = code128A.StartSymbol;
+                previousUrl[code128A.StartSymbol] = code128A.Symbols[code128A.StartSymbol];
+                stopSymbol = code128A.StopSymbol;
+                previousUrl[code128A.StopSymbol] = code128A.Symbols[code128A.StopSymbol];
+                previousUrl[(char)0] = code128A.Symbols[(char)0];
                 return "";
             }
 
@@ -196,20 +196,20 @@ namespace Mivoza.Pdf.Graphics
             {
                 // A single character is returned unchanged, preferring set A when it is available
                 // there, and the check symbol is registered under its plain key.
-                if (code128A.ConnectMethod.IndexOf(originalData[0]) != -1)
+                if (code128A.AllowedSymbols.IndexOf(originalData[0]) != -1)
                 {
                     // 103 is the set A start value, which also acts as the first check-sum term.
                     checkSum = 103;
-                    startSymbol = code128A.parentUri;
-                    previousUrl[code128A.parentUri] = code128A.TestDrive[code128A.parentUri];
-                    stopSymbol = code128A.currentOutput;
-                    previousUrl[code128A.currentOutput] = code128A.TestDrive[code128A.currentOutput];
-                    previousUrl[originalData[0]] = code128A.TestDrive[originalData[0]];
-                    charInfo = code128A.TestDrive[originalData[0]];
+                    startSymbol = code128A.StartSymbol;
+                    previousUrl[code128A.StartSymbol] = code128A.Symbols[code128A.StartSymbol];
+                    stopSymbol = code128A.StopSymbol;
+                    previousUrl[code128A.StopSymbol] = code128A.Symbols[code128A.StopSymbol];
+                    previousUrl[originalData[0]] = code128A.Symbols[originalData[0]];
+                    charInfo = code128A.Symbols[originalData[0]];
                     checkSum += charInfo.Value;
                     checkSum %= 103;
                     char checkSymbol = code128A.GetSymbolByValue(checkSum);
-                    previousUrl[checkSymbol] = code128A.TestDrive[checkSymbol];
+                    previousUrl[checkSymbol] = code128A.Symbols[checkSymbol];
                     lockCount = checkSymbol - checkSum;
                     return originalData;
                 }
@@ -217,16 +217,16 @@ namespace Mivoza.Pdf.Graphics
                 {
                     // 104 is the set B start value.
                     checkSum = 104;
-                    startSymbol = code128B.parentUri;
-                    previousUrl[code128B.parentUri] = code128B.TestDrive[code128B.parentUri];
-                    stopSymbol = code128B.currentOutput;
-                    previousUrl[code128B.currentOutput] = code128B.TestDrive[code128B.currentOutput];
-                    previousUrl[originalData[0]] = code128B.TestDrive[originalData[0]];
-                    charInfo = code128B.TestDrive[originalData[0]];
+                    startSymbol = code128B.StartSymbol;
+                    previousUrl[code128B.StartSymbol] = code128B.Symbols[code128B.StartSymbol];
+                    stopSymbol = code128B.StopSymbol;
+                    previousUrl[code128B.StopSymbol] = code128B.Symbols[code128B.StopSymbol];
+                    previousUrl[originalData[0]] = code128B.Symbols[originalData[0]];
+                    charInfo = code128B.Symbols[originalData[0]];
                     checkSum += charInfo.Value;
                     checkSum %= 103;
                     char checkSymbol = code128B.GetSymbolByValue(checkSum);
-                    previousUrl[checkSymbol] = code128B.TestDrive[checkSymbol];
+                    previousUrl[checkSymbol] = code128B.Symbols[checkSymbol];
                     lockCount = checkSymbol - checkSum;
                     return originalData;
                 }
@@ -246,74 +246,74 @@ namespace Mivoza.Pdf.Graphics
             {
                 currentCodingTable = "C";
                 checkSum = 105; /* START */
-                startSymbol = code128C.parentUri;
-                previousUrl[code128C.parentUri] = code128C.TestDrive[code128C.parentUri];
+                startSymbol = code128C.StartSymbol;
+                previousUrl[code128C.StartSymbol] = code128C.Symbols[code128C.StartSymbol];
                 // Packs two ASCII digits into one set C value, e.g. "4" and "7" give 4*10 + 7 =
                 // 47.
                 char digit = (char)(((int)originalData[0] - 0x30) * 10 + ((int)originalData[1] - 0x30));
                 char symbol = GetUniqueSymbol(digit);
-                previousUrl[symbol] = code128C.TestDrive[digit];
+                previousUrl[symbol] = code128C.Symbols[digit];
                 encodedBuffer.Append(symbol);
                 index += 2;
-                charInfo = code128C.TestDrive[digit];
+                charInfo = code128C.Symbols[digit];
                 checkSum += (charInfo.Value * checkSumIndex);
                 checkSumIndex++;
             }
-            else if (code128B.ConnectMethod.IndexOf(originalData[0]) != -1 && code128B.ConnectMethod.IndexOf(
+            else if (code128B.AllowedSymbols.IndexOf(originalData[0]) != -1 && code128B.AllowedSymbols.IndexOf(
                 originalData[1]) != -1)
             {
                 currentCodingTable = "B";
                 checkSum = 104; /* START */
-                startSymbol = code128B.parentUri;
-                previousUrl[code128B.parentUri] = code128B.TestDrive[code128B.parentUri];
+                startSymbol = code128B.StartSymbol;
+                previousUrl[code128B.StartSymbol] = code128B.Symbols[code128B.StartSymbol];
                 char symbol = GetUniqueSymbol(originalData[0]);
-                previousUrl[symbol] = code128B.TestDrive[originalData[0]];
+                previousUrl[symbol] = code128B.Symbols[originalData[0]];
                 encodedBuffer.Append(symbol);
                 symbol = GetUniqueSymbol(originalData[1]);
-                previousUrl[symbol] = code128B.TestDrive[originalData[1]];
+                previousUrl[symbol] = code128B.Symbols[originalData[1]];
                 encodedBuffer.Append(symbol);
                 index += 2;
-                charInfo = code128B.TestDrive[originalData[0]];
+                charInfo = code128B.Symbols[originalData[0]];
                 checkSum += (charInfo.Value * checkSumIndex);
                 checkSumIndex++;
-                charInfo = code128B.TestDrive[originalData[1]];
+                charInfo = code128B.Symbols[originalData[1]];
                 checkSum += (charInfo.Value * checkSumIndex);
                 checkSumIndex++;
             }
-            else if (code128A.ConnectMethod.IndexOf(originalData[0]) != -1 && code128A.ConnectMethod.IndexOf(
+            else if (code128A.AllowedSymbols.IndexOf(originalData[0]) != -1 && code128A.AllowedSymbols.IndexOf(
                 originalData[1]) != -1)
             {
                 currentCodingTable = "A";
                 checkSum = 103; /* START */
-                startSymbol = code128A.parentUri;
-                previousUrl[code128A.parentUri] = code128A.TestDrive[code128A.parentUri];
+                startSymbol = code128A.StartSymbol;
+                previousUrl[code128A.StartSymbol] = code128A.Symbols[code128A.StartSymbol];
 
                 char symbol = GetUniqueSymbol(originalData[0]);
-                previousUrl[symbol] = code128A.TestDrive[originalData[0]];
+                previousUrl[symbol] = code128A.Symbols[originalData[0]];
                 encodedBuffer.Append(symbol);
                 symbol = GetUniqueSymbol(originalData[1]);
-                previousUrl[symbol] = code128A.TestDrive[originalData[1]];
+                previousUrl[symbol] = code128A.Symbols[originalData[1]];
                 encodedBuffer.Append(symbol);
 
                 index += 2;
-                charInfo = code128A.TestDrive[originalData[0]];
+                charInfo = code128A.Symbols[originalData[0]];
                 checkSum += (charInfo.Value * checkSumIndex);
                 checkSumIndex++;
-                charInfo = code128A.TestDrive[originalData[1]];
+                charInfo = code128A.Symbols[originalData[1]];
                 checkSum += (charInfo.Value * checkSumIndex);
                 checkSumIndex++;
             }
-            else if (code128B.ConnectMethod.IndexOf(originalData[0]) != -1)
+            else if (code128B.AllowedSymbols.IndexOf(originalData[0]) != -1)
             {
                 currentCodingTable = "B";
                 checkSum = 104;
-                startSymbol = code128B.parentUri;
-                previousUrl[code128B.parentUri] = code128B.TestDrive[code128B.parentUri];
+                startSymbol = code128B.StartSymbol;
+                previousUrl[code128B.StartSymbol] = code128B.Symbols[code128B.StartSymbol];
                 char symbol = GetUniqueSymbol(originalData[0]);
-                previousUrl[symbol] = code128B.TestDrive[originalData[0]];
+                previousUrl[symbol] = code128B.Symbols[originalData[0]];
                 encodedBuffer.Append(symbol);
                 index++;
-                charInfo = code128B.TestDrive[originalData[0]];
+                charInfo = code128B.Symbols[originalData[0]];
                 checkSum += (charInfo.Value * checkSumIndex);
                 checkSumIndex++;
             }
@@ -321,13 +321,13 @@ namespace Mivoza.Pdf.Graphics
             {
                 currentCodingTable = "A";
                 checkSum = 103;
-                startSymbol = code128A.parentUri;
-                previousUrl[code128A.parentUri] = code128A.TestDrive[code128A.parentUri];
+                startSymbol = code128A.StartSymbol;
+                previousUrl[code128A.StartSymbol] = code128A.Symbols[code128A.StartSymbol];
                 char symbol = GetUniqueSymbol(originalData[0]);
-                previousUrl[symbol] = code128A.TestDrive[originalData[0]];
+                previousUrl[symbol] = code128A.Symbols[originalData[0]];
                 encodedBuffer.Append(symbol);
                 index++;
-                charInfo = code128A.TestDrive[originalData[0]];
+                charInfo = code128A.Symbols[originalData[0]];
                 checkSum += (charInfo.Value * checkSumIndex);
                 checkSumIndex++;
             }
@@ -356,33 +356,33 @@ namespace Mivoza.Pdf.Graphics
                         // The set A code-switch key is appended, but it is looked up in the active
                         // table's mapping so the value matches that table.
                         encodedBuffer.Append(PdfCode128ABarcode.SHIFT_C);
-                        previousUrl[PdfCode128ABarcode.SHIFT_C] = code128A.TestDrive[PdfCode128ABarcode.SHIFT_C];
-                        charInfo = code128A.TestDrive[PdfCode128ABarcode.SHIFT_C];
+                        previousUrl[PdfCode128ABarcode.SHIFT_C] = code128A.Symbols[PdfCode128ABarcode.SHIFT_C];
+                        charInfo = code128A.Symbols[PdfCode128ABarcode.SHIFT_C];
                         checkSum += (charInfo.Value * checkSumIndex);
                         checkSumIndex++;
                     }
                     else
                     {
-                        if (code128A.ConnectMethod.IndexOf(originalData[index]) != -1)
+                        if (code128A.AllowedSymbols.IndexOf(originalData[index]) != -1)
                         {
                             char symbol = GetUniqueSymbol(originalData[index]);
                             encodedBuffer.Append(symbol);
-                            previousUrl[symbol] = code128A.TestDrive[originalData[index]];
-                            charInfo = code128A.TestDrive[originalData[index]];
+                            previousUrl[symbol] = code128A.Symbols[originalData[index]];
+                            charInfo = code128A.Symbols[originalData[index]];
                             checkSum += (charInfo.Value * checkSumIndex);
                             checkSumIndex++;
                             index++;
                         }
-                        else if (code128B.ConnectMethod.IndexOf(originalData[index]) != -1)
+                        else if (code128B.AllowedSymbols.IndexOf(originalData[index]) != -1)
                         {
                             // Check whether to switch to the CODE-128B table if two letters or more.
-                            if ((index + 1) < originalData.Length && code128B.ConnectMethod.IndexOf(
+                            if ((index + 1) < originalData.Length && code128B.AllowedSymbols.IndexOf(
                                 originalData[index + 1]) != -1)
                             {
                                 currentCodingTable = "B";
                                 encodedBuffer.Append(PdfCode128ABarcode.SHIFT_B);
-                                previousUrl[PdfCode128ABarcode.SHIFT_B] = code128A.TestDrive[PdfCode128ABarcode.SHIFT_B];
-                                charInfo = code128A.TestDrive[PdfCode128ABarcode.SHIFT_B];
+                                previousUrl[PdfCode128ABarcode.SHIFT_B] = code128A.Symbols[PdfCode128ABarcode.SHIFT_B];
+                                charInfo = code128A.Symbols[PdfCode128ABarcode.SHIFT_B];
                                 checkSum += (charInfo.Value * checkSumIndex);
                                 checkSumIndex++;
                             }
@@ -390,14 +390,14 @@ namespace Mivoza.Pdf.Graphics
                             {
                                 // Only one B-table character, use the SHIFT to CODE-128B table and back to CODE-128A.
                                 encodedBuffer.Append(PdfCode128ABarcode.SHIFT_A);
-                                previousUrl[PdfCode128ABarcode.SHIFT_A] = code128A.TestDrive[PdfCode128ABarcode.SHIFT_A];
+                                previousUrl[PdfCode128ABarcode.SHIFT_A] = code128A.Symbols[PdfCode128ABarcode.SHIFT_A];
                                 char symbol = GetUniqueSymbol(originalData[index]);
                                 encodedBuffer.Append(symbol);
-                                previousUrl[symbol] = code128B.TestDrive[originalData[index]];
-                                charInfo = code128A.TestDrive[PdfCode128ABarcode.SHIFT_A];
+                                previousUrl[symbol] = code128B.Symbols[originalData[index]];
+                                charInfo = code128A.Symbols[PdfCode128ABarcode.SHIFT_A];
                                 checkSum += (charInfo.Value * checkSumIndex);
                                 checkSumIndex++;
-                                charInfo = code128B.TestDrive[originalData[index]];
+                                charInfo = code128B.Symbols[originalData[index]];
                                 checkSum += (charInfo.Value * checkSumIndex);
                                 checkSumIndex++;
                                 index++;
@@ -420,26 +420,26 @@ namespace Mivoza.Pdf.Graphics
                     {
                         currentCodingTable = "C";
                         encodedBuffer.Append(PdfCode128ABarcode.SHIFT_C);
-                        previousUrl[PdfCode128ABarcode.SHIFT_C] = code128B.TestDrive[PdfCode128ABarcode.SHIFT_C];
-                        charInfo = code128B.TestDrive[PdfCode128ABarcode.SHIFT_C];
+                        previousUrl[PdfCode128ABarcode.SHIFT_C] = code128B.Symbols[PdfCode128ABarcode.SHIFT_C];
+                        charInfo = code128B.Symbols[PdfCode128ABarcode.SHIFT_C];
                         checkSum += (charInfo.Value * checkSumIndex);
                         checkSumIndex++;
                     }
                     else
                     {
-                        if (code128B.ConnectMethod.IndexOf(originalData[index]) != -1)
+                        if (code128B.AllowedSymbols.IndexOf(originalData[index]) != -1)
                         {
                             char symbol = GetUniqueSymbol(originalData[index]);
                             encodedBuffer.Append(symbol);
-                            previousUrl[symbol] = code128B.TestDrive[originalData[index]];
-                            charInfo = code128B.TestDrive[originalData[index]];
+                            previousUrl[symbol] = code128B.Symbols[originalData[index]];
+                            charInfo = code128B.Symbols[originalData[index]];
                             checkSum += (charInfo.Value * checkSumIndex);
                             checkSumIndex++;
                             index++;
                         }
-                        else if (code128A.ConnectMethod.IndexOf(originalData[index]) != -1)
+                        else if (code128A.AllowedSymbols.IndexOf(originalData[index]) != -1)
                         {
-                            if ((index + 1) < originalData.Length && code128A.ConnectMethod.IndexOf(
+                            if ((index + 1) < originalData.Length && code128A.AllowedSymbols.IndexOf(
                                 originalData[index + 1]) != -1)
                             {
                                 // Switch to CODE-128A table.
@@ -447,8 +447,8 @@ namespace Mivoza.Pdf.Graphics
                                 // The 'ú' key here stands for the switch to set A and is looked up
                                 // in the set B mapping.
                                 encodedBuffer.Append('ú');
-                                previousUrl['ú'] = code128B.TestDrive['ú'];
-                                charInfo = code128B.TestDrive['ú'];
+                                previousUrl['ú'] = code128B.Symbols['ú'];
+                                charInfo = code128B.Symbols['ú'];
                                 checkSum += (charInfo.Value * checkSumIndex);
                                 checkSumIndex++;
                             }
@@ -456,14 +456,14 @@ namespace Mivoza.Pdf.Graphics
                             {
                                 // Only one A-table character, use the SHIFT to CODE-128A table and back to CODE-128B.
                                 encodedBuffer.Append(PdfCode128ABarcode.SHIFT_A);
-                                previousUrl[PdfCode128ABarcode.SHIFT_A] = code128B.TestDrive[PdfCode128ABarcode.SHIFT_A];
+                                previousUrl[PdfCode128ABarcode.SHIFT_A] = code128B.Symbols[PdfCode128ABarcode.SHIFT_A];
                                 char symbol = GetUniqueSymbol(originalData[index]);
                                 encodedBuffer.Append(symbol);
-                                previousUrl[symbol] = code128A.TestDrive[originalData[index]];
-                                charInfo = code128B.TestDrive[PdfCode128ABarcode.SHIFT_A];
+                                previousUrl[symbol] = code128A.Symbols[originalData[index]];
+                                charInfo = code128B.Symbols[PdfCode128ABarcode.SHIFT_A];
                                 checkSum += (charInfo.Value * checkSumIndex);
                                 checkSumIndex++;
-                                charInfo = code128A.TestDrive[originalData[index]];
+                                charInfo = code128A.Symbols[originalData[index]];
                                 checkSum += (charInfo.Value * checkSumIndex);
                                 checkSumIndex++;
                                 index++;
@@ -479,43 +479,43 @@ namespace Mivoza.Pdf.Graphics
                     {
                         char digit = (char)(((int)originalData[index] - 0x30) * 10 + ((int)originalData[index + 1] - 0x30));
                         char symbol = GetUniqueSymbol(digit);
-                        previousUrl[symbol] = code128C.TestDrive[digit];
+                        previousUrl[symbol] = code128C.Symbols[digit];
                         encodedBuffer.Append(symbol);
                         index += 2;
-                        charInfo = code128C.TestDrive[digit];
+                        charInfo = code128C.Symbols[digit];
                         checkSum += (charInfo.Value * checkSumIndex);
                         checkSumIndex++;
                     }
-                    else if ((index + 1) < originalData.Length && code128B.ConnectMethod.IndexOf(
-                        originalData[index]) != -1 && code128B.ConnectMethod.IndexOf(
+                    else if ((index + 1) < originalData.Length && code128B.AllowedSymbols.IndexOf(
+                        originalData[index]) != -1 && code128B.AllowedSymbols.IndexOf(
                         originalData[index + 1]) != -1)
                     {
                         // Switch to CODE-128B table.
                         currentCodingTable = "B";
                         encodedBuffer.Append(PdfCode128ABarcode.SHIFT_B);
-                        previousUrl[PdfCode128ABarcode.SHIFT_B] = code128C.TestDrive[PdfCode128ABarcode.SHIFT_B];
-                        charInfo = code128C.TestDrive[PdfCode128ABarcode.SHIFT_B];
+                        previousUrl[PdfCode128ABarcode.SHIFT_B] = code128C.Symbols[PdfCode128ABarcode.SHIFT_B];
+                        charInfo = code128C.Symbols[PdfCode128ABarcode.SHIFT_B];
                         checkSum += (charInfo.Value * checkSumIndex);
                         checkSumIndex++;
                     }
-                    else if ((index + 1) < originalData.Length && code128A.ConnectMethod.IndexOf(
-                        originalData[index]) != -1 && code128A.ConnectMethod.IndexOf(originalData[index]) != -1)
+                    else if ((index + 1) < originalData.Length && code128A.AllowedSymbols.IndexOf(
+                        originalData[index]) != -1 && code128A.AllowedSymbols.IndexOf(originalData[index]) != -1)
                     {
                         // Switch to CODE-128A table.
                         currentCodingTable = "A";
                         encodedBuffer.Append('ú');
-                        previousUrl['ú'] = code128C.TestDrive['ú'];
-                        charInfo = code128C.TestDrive['ú'];
+                        previousUrl['ú'] = code128C.Symbols['ú'];
+                        charInfo = code128C.Symbols['ú'];
                         checkSum += (charInfo.Value * checkSumIndex);
                         checkSumIndex++;
                     }
-                    else if (code128B.ConnectMethod.IndexOf(originalData[index]) != -1)
+                    else if (code128B.AllowedSymbols.IndexOf(originalData[index]) != -1)
                     {
                         // Switch to CODE-128B table.
                         currentCodingTable = "B";
                         encodedBuffer.Append(PdfCode128ABarcode.SHIFT_B);
-                        previousUrl[PdfCode128ABarcode.SHIFT_B] = code128C.TestDrive[PdfCode128ABarcode.SHIFT_B];
-                        charInfo = code128C.TestDrive[PdfCode128ABarcode.SHIFT_B];
+                        previousUrl[PdfCode128ABarcode.SHIFT_B] = code128C.Symbols[PdfCode128ABarcode.SHIFT_B];
+                        charInfo = code128C.Symbols[PdfCode128ABarcode.SHIFT_B];
                         checkSum += (charInfo.Value * checkSumIndex);
                         checkSumIndex++;
                     }
@@ -524,8 +524,8 @@ namespace Mivoza.Pdf.Graphics
                         // Switch to CODE-128A table.
                         currentCodingTable = "A";
                         encodedBuffer.Append('ú');
-                        previousUrl['ú'] = code128C.TestDrive['ú'];
-                        charInfo = code128C.TestDrive['ú'];
+                        previousUrl['ú'] = code128C.Symbols['ú'];
+                        charInfo = code128C.Symbols['ú'];
                         checkSum += (charInfo.Value * checkSumIndex);
                         checkSumIndex++;
                     }
@@ -538,12 +538,12 @@ namespace Mivoza.Pdf.Graphics
             char checksumSymbol = code128A.GetSymbolByValue(checkSum);
             char lockSymbol = GetUniqueSymbol((char)checkSum);
             lockCount = lockSymbol - checkSum;
-            previousUrl[lockSymbol] = code128A.TestDrive[checksumSymbol];
+            previousUrl[lockSymbol] = code128A.Symbols[checksumSymbol];
 
             // The mixed encoding always ends with the set A stop pattern, whichever table is
             // active at the end.
-            stopSymbol = code128A.currentOutput;
-            previousUrl[code128A.currentOutput] = code128A.TestDrive[code128A.currentOutput];
+            stopSymbol = code128A.StopSymbol;
+            previousUrl[code128A.StopSymbol] = code128A.Symbols[code128A.StopSymbol];
 
             return encodedBuffer.ToString();
         }

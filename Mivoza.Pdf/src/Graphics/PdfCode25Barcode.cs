@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		/// <param name="symbol">Symbol.</param>
 		/// <returns>The widtd in pixels.</returns>
-		internal override double DeleteDatabase(char symbol)
+		internal override double GetSymbolWidth(char symbol)
 		{
 			Mivoza.Pdf.Pcl.BarcodeSymbolInfo symbolInfo=previousUrl[symbol];
 			if(symbolInfo==null)
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="height">Barcode height.</param>
 		/// <param name="moduleWidth">One module width</param>
 		/// <returns>Returns a width of the drawn barcode element.</returns>
-		internal override double DeleteMenu(char symbol, double x, double y, double height, double moduleWidth)
+		internal override double RenderSymbol(char symbol, double x, double y, double height, double moduleWidth)
 		{
 			Mivoza.Pdf.Pcl.BarcodeSymbolInfo symbolInfo=previousUrl[symbol];
 			double start=x;
@@ -146,12 +146,12 @@ namespace Mivoza.Pdf.Graphics
 							// The bar is narrowed by barWidthReduction and centred by half of it.
 							// The position still advances by the full width, so the layout is
 							// unchanged.
-							this.activeValues.DrawBar(x+barWidthReduction/2d, y, moduleWidth*wideToNarrowRatio-barWidthReduction, height, barColor);
+							this.renderer.DrawBar(x+barWidthReduction/2d, y, moduleWidth*wideToNarrowRatio-barWidthReduction, height, barColor);
 							x+=moduleWidth*wideToNarrowRatio;
 						}
 						else
 						{
-							this.activeValues.DrawBar(x+barWidthReduction/2d, y, moduleWidth-barWidthReduction, height, barColor);
+							this.renderer.DrawBar(x+barWidthReduction/2d, y, moduleWidth-barWidthReduction, height, barColor);
 							x+=moduleWidth;
 						}
 					}

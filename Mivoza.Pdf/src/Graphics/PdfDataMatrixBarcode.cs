@@ -379,13 +379,13 @@ namespace Mivoza.Pdf.Graphics
             double moduleWidth = xDimension;
             double moduleHeight = xDimension;
             double x = left;
-            double y = lastUri;
+            double y = top;
 
             // The background is filled first so that the borders and modules painted after it are
             // drawn on top.
             if (backgroundColor != null)
             {
-                activeValues.DrawBar(x, y, Width, Height, backgroundColor);
+                renderer.DrawBar(x, y, Width, Height, backgroundColor);
             }
 
             x += QuietZoneLeft*xDimension;
@@ -400,7 +400,7 @@ namespace Mivoza.Pdf.Graphics
                 for (int j = 0; j < symbolSize.HorizontalRegions; ++j)
                 {
                     // A solid column at the start of each region, spanning the full region height.
-                    activeValues.DrawBar(
+                    renderer.DrawBar(
                         x + j*regionWidth,
                         y + i*regionHeight,
                         moduleWidth,
@@ -408,7 +408,7 @@ namespace Mivoza.Pdf.Graphics
                         barColor);
                     // A solid row along the opposite edge at y + regionHeight - moduleHeight,
                     // spanning the full region width.
-                    activeValues.DrawBar(
+                    renderer.DrawBar(
                         x + j*regionWidth,
                         y + i*regionHeight + regionHeight - moduleHeight,
                         regionWidth,
@@ -420,7 +420,7 @@ namespace Mivoza.Pdf.Graphics
                         // Only odd k is painted.
                         if (k%2 == 1)
                         {
-                            activeValues.DrawBar(
+                            renderer.DrawBar(
                                 x + j*regionWidth + moduleWidth + k*moduleWidth,
                                 y + i*regionHeight,
                                 moduleWidth,
@@ -434,7 +434,7 @@ namespace Mivoza.Pdf.Graphics
                         // covers the corner.
                         if (n%2 == 1)
                         {
-                            activeValues.DrawBar(
+                            renderer.DrawBar(
                                 x + j*regionWidth + regionWidth - moduleWidth,
                                 y + i*regionHeight + n*moduleHeight,
                                 moduleWidth,
@@ -448,7 +448,7 @@ namespace Mivoza.Pdf.Graphics
             // Restart at the first data module, past the quiet zone and one border module on each
             // axis.
             x = left + QuietZoneLeft*xDimension + moduleWidth;
-            y = lastUri + QuietZoneTop*xDimension + moduleHeight;
+            y = top + QuietZoneTop*xDimension + moduleHeight;
             for (int i = 0; i < symbolSize.DataRows; ++i)
             {
                 for (int j = 0; j < symbolSize.DataColumns; ++j)
@@ -468,7 +468,7 @@ namespace Mivoza.Pdf.Graphics
                     moduleY += (i/symbolSize.RegionDataRows)*2*moduleHeight;
                     if (module == 1)
                     {
-                        activeValues.DrawBar(moduleX, moduleY, moduleWidth, moduleHeight, barColor);
+                        renderer.DrawBar(moduleX, moduleY, moduleWidth, moduleHeight, barColor);
                     }
                     else
                     {
@@ -482,7 +482,7 @@ namespace Mivoza.Pdf.Graphics
                         var bit = ((codeword & 1) == 1);
                         if (bit)
                         {
-                            activeValues.DrawBar(moduleX, moduleY, moduleWidth, moduleHeight, barColor);
+                            renderer.DrawBar(moduleX, moduleY, moduleWidth, moduleHeight, barColor);
                         }
                     }
                 }

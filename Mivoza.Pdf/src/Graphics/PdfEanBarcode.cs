@@ -573,12 +573,12 @@ namespace Mivoza.Pdf.Graphics
             }
 
             // adjust the barcode y position
-            var barcodeTop = lastUri + QuietZoneTop * barStrokeValue;
+            var barcodeTop = top + QuietZoneTop * barStrokeValue;
 
             // paint the background
             if (backgroundColor != null)
             {
-               activeValues.DrawBar(left, lastUri, barcodeWidth, barcodeHeight, backgroundColor);
+               renderer.DrawBar(left, top, barcodeWidth, barcodeHeight, backgroundColor);
             }
 
             // From here on barcodeHeight covers only the bar area, which text placement relies on.
@@ -623,7 +623,7 @@ namespace Mivoza.Pdf.Graphics
                }
 
                // draw the character
-               symbolHeight = DeleteMenu(barcodeSymbol[i], characterLeft, barcodeTop + alignY, barHeight - padding, barStrokeValue);
+               symbolHeight = RenderSymbol(barcodeSymbol[i], characterLeft, barcodeTop + alignY, barHeight - padding, barStrokeValue);
                characterLeft += symbolHeight;
             }
 
@@ -634,7 +634,7 @@ namespace Mivoza.Pdf.Graphics
             {
                var textTop = firstDigitOnSameBaseline ? barcodeTop : barcodeTop + supplementWidth / 2;
                var textHeight = firstDigitOnSameBaseline ? barcodeHeight : barcodeHeight - supplementWidth;
-               activeValues.DrawText(GetFirstDigit(), font, left + QuietZoneLeft * barStrokeValue, textTop, firstDigit, textHeight, firstDigit, PdfStringHorizontalAlign.Left, verticalAlign, textColor, null);
+               renderer.DrawText(GetFirstDigit(), font, left + QuietZoneLeft * barStrokeValue, textTop, firstDigit, textHeight, firstDigit, PdfStringHorizontalAlign.Left, verticalAlign, textColor, null);
             }
 
             // adjust rightmost position
@@ -651,7 +651,7 @@ namespace Mivoza.Pdf.Graphics
                var barcodeInfo = barcodeText.Substring(startIndex, groupDisplayCount);
 
                supplementHeight = font.GetStringWidth(barcodeInfo);
-               activeValues.DrawText(barcodeInfo, font, left + QuietZoneLeft * barStrokeValue + firstDigit + digitAdjustment, barcodeTop, barcodeInfoWidth, barcodeHeight, supplementHeight, verticalAlign, textColor, null);
+               renderer.DrawText(barcodeInfo, font, left + QuietZoneLeft * barStrokeValue + firstDigit + digitAdjustment, barcodeTop, barcodeInfoWidth, barcodeHeight, supplementHeight, verticalAlign, textColor, null);
 
                barcodeInfo = barcodeText.Substring(groupDisplayCount + startIndex);
 
@@ -665,7 +665,7 @@ namespace Mivoza.Pdf.Graphics
 
                // The second group starts after the first group plus the 5-module middle guard (3 +
                // 1 + 1).
-               activeValues.DrawText(barcodeInfo, font, left + QuietZoneLeft * barStrokeValue + firstDigit + digitAdjustment + barcodeInfoWidth + digitAdjustment + barStrokeValue, barcodeTop, barcodeInfoWidth, barcodeHeight, supplementHeight, verticalAlign, textColor, null);
+               renderer.DrawText(barcodeInfo, font, left + QuietZoneLeft * barStrokeValue + firstDigit + digitAdjustment + barcodeInfoWidth + digitAdjustment + barStrokeValue, barcodeTop, barcodeInfoWidth, barcodeHeight, supplementHeight, verticalAlign, textColor, null);
             }
             else
             {
@@ -685,7 +685,7 @@ namespace Mivoza.Pdf.Graphics
                   barcodeInfo = barcodeInfo.Substring(0, barcodeInfo.Length - 1);
                }
 
-               activeValues.DrawText(barcodeInfo, font, left + QuietZoneLeft * barStrokeValue + firstDigit + 1 + digitAdjustment, barcodeTop, supplementHeight, barcodeHeight, supplementHeight, verticalAlign, textColor, null);
+               renderer.DrawText(barcodeInfo, font, left + QuietZoneLeft * barStrokeValue + firstDigit + 1 + digitAdjustment, barcodeTop, supplementHeight, barcodeHeight, supplementHeight, verticalAlign, textColor, null);
             }
 
             // draw check digit
@@ -699,7 +699,7 @@ namespace Mivoza.Pdf.Graphics
 
                var barcodeInfo = barcodeText.Substring(barcodeText.Length - 1);
 
-               activeValues.DrawText(barcodeInfo, font, left + QuietZoneLeft * barStrokeValue + firstDigit + alignX, barcodeTop + supplementWidth / 2, lastDigit, barcodeHeight - supplementWidth, lastDigit, PdfStringHorizontalAlign.Right, verticalAlign, textColor, null);
+               renderer.DrawText(barcodeInfo, font, left + QuietZoneLeft * barStrokeValue + firstDigit + alignX, barcodeTop + supplementWidth / 2, lastDigit, barcodeHeight - supplementWidth, lastDigit, PdfStringHorizontalAlign.Right, verticalAlign, textColor, null);
             }
 
             // print supplement
@@ -716,7 +716,7 @@ namespace Mivoza.Pdf.Graphics
       /// <param name="height">Specifies a height whole character should fit into.</param>
       /// <param name="unit">Specifies a barcode unit used to scale the widths of the bars.</param>
       /// <returns>Returns a character's width in barcode units.</returns>
-      internal override double DeleteMenu(char symbol, double left, double top, double height, double unit)
+      internal override double RenderSymbol(char symbol, double left, double top, double height, double unit)
       {
          int width = 1;
          double fontWidth = 0;
@@ -799,7 +799,7 @@ namespace Mivoza.Pdf.Graphics
                   // stop paint for negative or empty symbol width
                   if (symbolPattern[i] * unit - barWidthReduction > 0)
                   {
-                     activeValues.DrawBar(left + barWidthReduction / 2, top, symbolPattern[i] * unit - barWidthReduction - scale, height, barColor);
+                     renderer.DrawBar(left + barWidthReduction / 2, top, symbolPattern[i] * unit - barWidthReduction - scale, height, barColor);
                   }
                }
 
@@ -846,7 +846,7 @@ namespace Mivoza.Pdf.Graphics
             var cancelFontWidth = 0d;
             // The add-on, together with its text height when shown, is centred vertically within
             // the bar area.
-            var cancelY = lastUri + QuietZoneTop * unit + (barcodeHeight - roundY) / 2;
+            var cancelY = top + QuietZoneTop * unit + (barcodeHeight - roundY) / 2;
             var textTopAlign = cancelY;
             if (supplementTextPosition == PdfBarcodeTextPosition.Top || supplementTextPosition == PdfBarcodeTextPosition.TopEmbedded)
             {
@@ -860,7 +860,7 @@ namespace Mivoza.Pdf.Graphics
             // render supplement
             for (int i = 0; i < symbols.Length; i++)
             {
-               cancelFontWidth = DeleteMenu(symbols[i], symbolWidth, textTopAlign, supplementSymbolHeight, unit);
+               cancelFontWidth = RenderSymbol(symbols[i], symbolWidth, textTopAlign, supplementSymbolHeight, unit);
                symbolWidth += cancelFontWidth;
             }
 
@@ -871,7 +871,7 @@ namespace Mivoza.Pdf.Graphics
 
                var supplementValueWidth = font.GetStringWidth(supplement);
 
-               activeValues.DrawText(supplement, font, this.left + Width - cancelSymbolWidth, cancelY, cancelSymbolWidth, roundY, supplementValueWidth, verticalAlign, textColor, null);
+               renderer.DrawText(supplement, font, this.left + Width - cancelSymbolWidth, cancelY, cancelSymbolWidth, roundY, supplementValueWidth, verticalAlign, textColor, null);
             }
          }
       }

@@ -2489,7 +2489,7 @@ namespace Mivoza.Pdf.Graphics
       // The barcode draws itself back through this instance, starting at (x, y).
       barcode.Left = x;
       barcode.Top = y;
-      barcode.ReplaceAddin = this;
+      barcode.Graphics = this;
       barcode.Render();
     }
 

@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="height">Vertical line height.</param>
         /// <param name="narrowWidth">Narrow bar width.</param>
         /// <returns>Char's width.</returns>
-        internal override double DeleteMenu(char symbol, double x, double y, double height, double narrowWidth)
+        internal override double RenderSymbol(char symbol, double x, double y, double height, double narrowWidth)
         {
             var code = this.previousUrl[symbol];
 
@@ -101,12 +101,12 @@ namespace Mivoza.Pdf.Graphics
             {
                 // Half the reduction is shifted onto x so the narrowed bar stays centred in its
                 // slot.
-                this.activeValues.DrawBar(x + (this.barWidthReduction / 2), y, (narrowWidth * this.wideToNarrowRatio) - this.barWidthReduction, height, this.barColor);
+                this.renderer.DrawBar(x + (this.barWidthReduction / 2), y, (narrowWidth * this.wideToNarrowRatio) - this.barWidthReduction, height, this.barColor);
                 x += narrowWidth * this.wideToNarrowRatio;
             }
             else
             {
-                this.activeValues.DrawBar(x + (this.barWidthReduction / 2), y, narrowWidth - this.barWidthReduction, height, this.barColor);
+                this.renderer.DrawBar(x + (this.barWidthReduction / 2), y, narrowWidth - this.barWidthReduction, height, this.barColor);
 
                 x += narrowWidth;
             }

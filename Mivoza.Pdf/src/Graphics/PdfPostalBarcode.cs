@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Graphics
          var barcodeHeight = Height;
          barcodeHeight -= (QuietZoneBottom + QuietZoneTop) * xDimension;
          var barcodeWidth2 = Width;
-         var barcodeTop = lastUri + QuietZoneTop * xDimension;
+         var barcodeTop = top + QuietZoneTop * xDimension;
 
          // get required data
          var barcodeText = GetBarcodeText();
@@ -60,14 +60,14 @@ namespace Mivoza.Pdf.Graphics
             {
                // When the text is above, the bars start below it. This value is not offset by the
                // top quiet zone, unlike the default.
-               barcodeTop = lastUri + textHeight + 1;
+               barcodeTop = top + textHeight + 1;
             }
          }
 
          // paint the background
          if (backgroundColor != null)
          {
-            activeValues.DrawBar(left, lastUri, barcodeWidth2, Height, backgroundColor);
+            renderer.DrawBar(left, top, barcodeWidth2, Height, backgroundColor);
          }
 
          // This position is relative to this.left, because RenderCharacter adds this.left itself.
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Graphics
          for (int i = 0; i < barcodeSymbol.Length; i++)
          {
             // draw the character
-            var symbolWitdh = DeleteMenu(barcodeSymbol[i], symbolLeft, barcodeTop, barcodeHeight, xDimension);
+            var symbolWitdh = RenderSymbol(barcodeSymbol[i], symbolLeft, barcodeTop, barcodeHeight, xDimension);
             symbolLeft += symbolWitdh + intercharacterGapSize * xDimension;
          }
 
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Graphics
             var alignment = (barcodeTextPosition == PdfBarcodeTextPosition.Top ||
                 barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded) ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom;
 
-            activeValues.DrawText(barcodeText, font, this.left, this.lastUri + QuietZoneTop * xDimension, Width, Height - (QuietZoneBottom + QuietZoneTop) * xDimension, textWidth, alignment, textColor, backgroundColor);
+            renderer.DrawText(barcodeText, font, this.left, this.top + QuietZoneTop * xDimension, Width, Height - (QuietZoneBottom + QuietZoneTop) * xDimension, textWidth, alignment, textColor, backgroundColor);
          }
       }
 
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Graphics
       /// <param name="height">Specifies a height whole character should fit into.</param>
       /// <param name="unit">Specifies a barcode unit used to scale the widths of the bars.</param>
       /// <returns>Returns a character's width in barcode units.</returns>
-      internal override double DeleteMenu(char symbol, double left, double top, double height, double unit)
+      internal override double RenderSymbol(char symbol, double left, double top, double height, double unit)
       {
          var fontInfo = previousUrl[symbol];
 
@@ -117,31 +117,31 @@ namespace Mivoza.Pdf.Graphics
                // full tracker
                if (symbolTemplate[i] == 1)
                {
-                  activeValues.DrawBar(left + barWidthReduction / 2, top + height / 2, unit - barWidthReduction, height / 2, barColor);
+                  renderer.DrawBar(left + barWidthReduction / 2, top + height / 2, unit - barWidthReduction, height / 2, barColor);
                }
 
                // full bar
                if (symbolTemplate[i] == 2)
                {
-                  activeValues.DrawBar(left + barWidthReduction / 2, top, unit - barWidthReduction, height, barColor);
+                  renderer.DrawBar(left + barWidthReduction / 2, top, unit - barWidthReduction, height, barColor);
                }
 
                // high bar
                if (symbolTemplate[i] == 3)
                {
-                  activeValues.DrawBar(left + barWidthReduction / 2, top, unit - barWidthReduction, 0.625 * height, barColor);
+                  renderer.DrawBar(left + barWidthReduction / 2, top, unit - barWidthReduction, 0.625 * height, barColor);
                }
 
                // low bar
                if (symbolTemplate[i] == 0)
                {
-                  activeValues.DrawBar(left + barWidthReduction / 2, top + 0.375 * height, unit - barWidthReduction, 0.25 * height, barColor);
+                  renderer.DrawBar(left + barWidthReduction / 2, top + 0.375 * height, unit - barWidthReduction, 0.25 * height, barColor);
                }
 
                // medium size bar
                if (symbolTemplate[i] == 6)
                {
-                  activeValues.DrawBar(left + barWidthReduction / 2, top + 0.375 * height, unit - barWidthReduction, 0.625 * height, barColor);
+                  renderer.DrawBar(left + barWidthReduction / 2, top + 0.375 * height, unit - barWidthReduction, 0.625 * height, barColor);
                }
 
                // Each bar takes one unit, followed by a one-unit space. A pattern of n bars

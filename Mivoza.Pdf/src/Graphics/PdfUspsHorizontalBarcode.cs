@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Graphics
 
 			double actualHeight = Height;
 			double actualWidth = Width;
-			double barsOffsetY = lastUri + quietZones.Bottom * xDimension;
+			double barsOffsetY = top + quietZones.Bottom * xDimension;
 
 			string barcodeText = GetBarcodeText();
 
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Graphics
 
 			if (backgroundColor != null)
 			{
-				activeValues.DrawBar(left, lastUri, actualWidth, actualHeight, backgroundColor);
+				renderer.DrawBar(left, top, actualWidth, actualHeight, backgroundColor);
 			}
 
 			// The quiet zones are removed here, after the background fill, so the background still
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Graphics
 			// 2 * xDimension.
 			for (int i = 0; i < bars.Length; i += 1)
 			{
-				activeValues.DrawBar(barsOffsetX, barsOffsetY, yDimension, xDimension, barColor);
+				renderer.DrawBar(barsOffsetX, barsOffsetY, yDimension, xDimension, barColor);
 				barsOffsetY += 2 * xDimension;
 			}
 
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				PdfStringVerticalAlign vAlign;
 				vAlign = barcodeTextPosition == PdfBarcodeTextPosition.Top || barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom;
-				activeValues.DrawText(barcodeText, font, left, lastUri + quietZones.Bottom * xDimension, barcodeWidth, actualHeight, textWidth, vAlign, textColor, backgroundColor);
+				renderer.DrawText(barcodeText, font, left, top + quietZones.Bottom * xDimension, barcodeWidth, actualHeight, textWidth, vAlign, textColor, backgroundColor);
 			}
 		}
 
