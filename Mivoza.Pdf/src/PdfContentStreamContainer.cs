@@ -280,7 +280,7 @@ namespace Mivoza.Pdf
             string patternName = "";
             foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in patterns.Items)
             {
-                if (entry.Value == pattern.PrintServer)
+                if (entry.Value == pattern.CosDictionary)
                 {
                     patternName = entry.Key.Value;
                     break;
@@ -296,7 +296,7 @@ namespace Mivoza.Pdf
                     iter++;
                     patternName = string.Format("/PAT{0}", iter);
                 }
-                patterns[patternName] = pattern.PrintServer;
+                patterns[patternName] = pattern.CosDictionary;
             }
             return patternName;
         }

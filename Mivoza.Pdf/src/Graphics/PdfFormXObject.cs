@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Graphics
             PdfCosDictionary group = contentStreamContainer[PdfNames.Group] as PdfCosDictionary;
             if (group != null)
             {
-                transparencyGroup = PdfGroupXObject.PrintServer(group);
+                transparencyGroup = PdfGroupXObject.CreateFromDictionary(group);
             }
         }
 

@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		/// <param name="cosDictionary">The PdfCosDictionary object used as the internal dictionary of the returned instance.</param>
 		/// <returns>A PdfGroupXObject object created based on the specified PdfCosDictionary.</returns>
-		internal static PdfGroupXObject PrintServer(PdfCosDictionary cosDictionary)
+		internal static PdfGroupXObject CreateFromDictionary(PdfCosDictionary cosDictionary)
 		{
 			PdfGroupXObject retval = null;
 

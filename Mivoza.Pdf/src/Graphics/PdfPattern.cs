@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Graphics
         }
 
         // Gets reference to container.
-        internal virtual PdfCosDictionaryContainer PrintServer
+        internal virtual PdfCosDictionaryContainer CosDictionary
         {
             // The base class has no container and returns null; subclasses that write a dictionary
             // override this.
@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Graphics
         #region internal
 
         // Creates the pattern stored in specified dictionary.
-        internal static PdfPattern NavigateClient(PdfCosDictionary patternDictionary)
+        internal static PdfPattern CreateFromDictionary(PdfCosDictionary patternDictionary)
         {
             PdfPattern pattern = null;
 

@@ -298,7 +298,7 @@ namespace Mivoza.Pdf.Graphics
 
 		#region Static.
 
-		internal static PdfShading InsertClient(PdfCosDictionaryContainer shadingDictionary)
+		internal static PdfShading CreateFromDictionary(PdfCosDictionaryContainer shadingDictionary)
 		{
 			PdfShading result = null;
 

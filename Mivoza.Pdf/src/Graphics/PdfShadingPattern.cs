@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Graphics
         }
 
         // Gets reference to pattern container.
-        internal override PdfCosDictionaryContainer PrintServer
+        internal override PdfCosDictionaryContainer CosDictionary
         {
             get { return patternDictionary; }
         }

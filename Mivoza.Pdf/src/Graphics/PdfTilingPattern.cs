@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Graphics
         }
 
         // Gets reference to pattern container.
-        internal override PdfCosDictionaryContainer PrintServer
+        internal override PdfCosDictionaryContainer CosDictionary
         {
             get { return patternContainer.ContentStreamContainer; }
         }

@@ -377,7 +377,7 @@ namespace Mivoza.Pdf.Pcl
                                 PdfCosDictionary group = xObject[PdfNames.Group] as PdfCosDictionary;
                                 if (group != null)
                                 {
-                                    visualObject.TransparencyGroup = PdfGroupXObject.PrintServer(group);
+                                    visualObject.TransparencyGroup = PdfGroupXObject.CreateFromDictionary(group);
                                 }
                                 m_visualObjects.Add(visualObject);
                                 return;
@@ -534,7 +534,7 @@ namespace Mivoza.Pdf.Pcl
                         PdfCosDictionaryContainer shadingClass = FindShadingInResources(args.Resources, name) as PdfCosDictionaryContainer;
                         if (shadingClass != null)
                         {
-                            PdfShading shading = PdfShading.InsertClient(shadingClass);
+                            PdfShading shading = PdfShading.CreateFromDictionary(shadingClass);
                             PdfShadingVisualObject visualObject = new PdfShadingVisualObject();
                             visualObject.Shading = shading;
                             visualObject.ShadingID = name.Value;

@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Transforms
                 if (colorOperator.PatternID != null)
                 {
                     PdfCosDictionary pattern = this.context.GetPatternResource(colorOperator.PatternID);
-                    PdfTilingPattern tilingPattern = PdfPattern.NavigateClient(pattern) as PdfTilingPattern;
+                    PdfTilingPattern tilingPattern = PdfPattern.CreateFromDictionary(pattern) as PdfTilingPattern;
                     if (tilingPattern != null)
                     {
                         this.outputOperators.Clear();
@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Transforms
                 if (colorOperator.PatternID != null)
                 {
                     PdfCosDictionary pattern = this.context.GetPatternResource(colorOperator.PatternID);
-                    PdfTilingPattern tilingPattern = PdfPattern.NavigateClient(pattern) as PdfTilingPattern;
+                    PdfTilingPattern tilingPattern = PdfPattern.CreateFromDictionary(pattern) as PdfTilingPattern;
                     if (tilingPattern != null)
                     {
                         this.outputOperators.Clear();

@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 {
                     // If the container is null, this branch is skipped and null is returned on
                     // every read.
-                    shading = PdfShading.InsertClient(container);
+                    shading = PdfShading.CreateFromDictionary(container);
                 }
                 return shading;
             }
