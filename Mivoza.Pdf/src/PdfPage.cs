@@ -141,7 +141,7 @@ namespace Mivoza.Pdf
                 if (mediaBox != value)
                 {
                     mediaBox = value;
-                    ContentStreamContainer[PdfNames.MediaBox] = mediaBox.SplitPage;
+                    ContentStreamContainer[PdfNames.MediaBox] = mediaBox.CosArray;
                 }
 
                 // The graphics layers follow the crop box when there is one, so a new media box
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf
                 else if (cropBox != value)
                 {
                     cropBox = value;
-                    ContentStreamContainer[PdfNames.CropBox] = cropBox.SplitPage;
+                    ContentStreamContainer[PdfNames.CropBox] = cropBox.CosArray;
                 }
 
                 // This runs even when the value did not change, so the layers always match the
@@ -208,7 +208,7 @@ namespace Mivoza.Pdf
                 else if (artBox != value)
                 {
                     artBox = value;
-                    ContentStreamContainer[PdfNames.ArtBox] = artBox.SplitPage;
+                    ContentStreamContainer[PdfNames.ArtBox] = artBox.CosArray;
                 }
             }
         }
@@ -232,7 +232,7 @@ namespace Mivoza.Pdf
                 else if (trimBox != value)
                 {
                     trimBox = value;
-                    ContentStreamContainer[PdfNames.TrimBox] = trimBox.SplitPage;
+                    ContentStreamContainer[PdfNames.TrimBox] = trimBox.CosArray;
                 }
             }
         }
@@ -256,7 +256,7 @@ namespace Mivoza.Pdf
                 else if (bleedBox != value)
                 {
                     bleedBox = value;
-                    ContentStreamContainer[PdfNames.BleedBox] = bleedBox.SplitPage;
+                    ContentStreamContainer[PdfNames.BleedBox] = bleedBox.CosArray;
                 }
             }
         }

@@ -583,7 +583,7 @@ namespace Mivoza.Pdf.Annotations
                     value.URY = temp;
                 }
 
-                this.annotationDictionary[PdfNames.Rect] = value.SplitPage;
+                this.annotationDictionary[PdfNames.Rect] = value.CosArray;
             }
         }
 

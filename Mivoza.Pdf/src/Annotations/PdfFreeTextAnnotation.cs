@@ -436,7 +436,7 @@ namespace Mivoza.Pdf.Annotations
         internal override void CreateAppearanceStream()
         {
             // An empty rectangle gets no appearance.
-            if (this.StandardRectangle.NavigateClient)
+            if (this.StandardRectangle.IsEmpty)
             {
                 return;
             }

@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Annotations
 			stamp.InternalStream = new PdfBlockStream();
 			PdfTokenWriter.WriteText(stamp.InternalStream, opPrefix);
 
-			double[] size = StandardRectangle.PrintServer();
+			double[] size = StandardRectangle.ToDoubleArray();
 			// The box uses absolute widths, so a rectangle given with corners in either order
 			// still yields a positive size, e.g. (10, 50, 110, 20) gives 100 by 30.
 			double[] bb = new double[] { 0.0, 0.0, System.Math.Abs(size[2] - size[0]), System.Math.Abs(size[3] - size[1]) };

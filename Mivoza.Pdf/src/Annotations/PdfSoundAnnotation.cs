@@ -260,7 +260,7 @@ namespace Mivoza.Pdf.Annotations
                             if (page != null)
                             {
                                 PdfStandardRectangle standardRectangle = PageGeometry.ToStandardRectangle(visualRectangle, page);
-                                AnnotationDictionary[PdfNames.Rect] = standardRectangle.SplitPage;
+                                AnnotationDictionary[PdfNames.Rect] = standardRectangle.CosArray;
                             }
                         }
                     }

@@ -582,7 +582,7 @@ namespace Mivoza.Pdf.Annotations
 							{
 								PdfStandardRectangle pageRect = PageGeometry.ToStandardRectangle(rect, page);
 
-								this.AnnotationDictionary[PdfNames.Rect] = pageRect.SplitPage;
+								this.AnnotationDictionary[PdfNames.Rect] = pageRect.CosArray;
 							}
 						}
 					}

@@ -262,7 +262,7 @@ namespace Mivoza.Pdf.Core
                 PdfStandardRectangle cropRect = new PdfStandardRectangle(point1.X, point1.Y, point2.X, point2.Y);
 
                 // This overwrites the page's CropBox in the dictionary returned by the reader.
-                pageDictionary[PdfNames.CropBox] = cropRect.SplitPage;
+                pageDictionary[PdfNames.CropBox] = cropRect.CosArray;
             }
 
             PdfPageContent pageContent = new PdfPageContent(pageDictionary);

@@ -611,7 +611,7 @@ namespace Mivoza.Pdf.Forms
 		internal override void CreateAppearanceStream()
 		{
 			// Nothing is drawn when the widget rectangle reports the NavigateClient condition.
-			if (StandardRectangle.NavigateClient)
+			if (StandardRectangle.IsEmpty)
 			{
 				return;
 			}

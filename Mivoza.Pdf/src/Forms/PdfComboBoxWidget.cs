@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Forms
         internal override void CreateAppearanceStream()
         {
             // Nothing is drawn when the rectangle check is true.
-            if (StandardRectangle.NavigateClient)
+            if (StandardRectangle.IsEmpty)
             {
                 return;
             }

@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Forms
         {
                 PdfStandardRectangle rect = StandardRectangle;
                 // Nothing is drawn for a rectangle for which NavigateClient is true.
-                if (rect.NavigateClient)
+                if (rect.IsEmpty)
                 {
                     return;
                 }

@@ -412,7 +412,7 @@ namespace Mivoza.Pdf.Forms
         internal override void CreateAppearanceStream()
         {
             // Nothing is drawn when the widget rectangle reports NavigateClient.
-            if (this.StandardRectangle.NavigateClient)
+            if (this.StandardRectangle.IsEmpty)
             {
                 return;
             }

@@ -58,7 +58,7 @@ public class PdfTextBoxWidget : PdfFieldWidget
 
     internal override void CreateAppearanceStream()
     {
-        if (StandardRectangle.NavigateClient)
+        if (StandardRectangle.IsEmpty)
         {
             return;
         }

@@ -367,24 +367,24 @@ namespace Mivoza.Pdf.Graphics
 
         private PdfCosArray rectangle;
 
-        internal PdfCosArray SplitPage
+        internal PdfCosArray CosArray
         {
             get { return rectangle; }
             set { rectangle = value; }
         }
 
-        internal double[] PrintServer()
+        internal double[] ToDoubleArray()
         {
             return rectangle.ToDoubleArray();
         }
 
-        internal bool NavigateClient
+        internal bool IsEmpty
         {
             // A null array, or one whose four coordinates are all zero, counts as empty.
             get { return rectangle == null || (LLX == 0 && LLY == 0 && URX == 0 && URY == 0); }
         }
 
-        internal PdfPoint[] OrderDrive(PdfPoint[] points)
+        internal PdfPoint[] IntersectPath(PdfPoint[] points)
         {
             // Only the lower-left and upper-right corners are passed along with the points.
             var corners = new[] { new PdfPoint(LLX, LLY), new PdfPoint(URX, URY) };

@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     throw new ArgumentNullException("FontBBox");
                 }
-                base.FontDictionary[PdfNames.FontBBox] = value.SplitPage;
+                base.FontDictionary[PdfNames.FontBBox] = value.CosArray;
             }
         }
         public PdfMatrix FontMatrix

@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Pcl
         {
             // The result is true when clipping the path to the rectangle leaves at least one
             // vertex. A path lying entirely outside gives false.
-            var clipped = rectangle.OrderDrive(path);
+            var clipped = rectangle.IntersectPath(path);
             return clipped.Length > 0;
         }
 

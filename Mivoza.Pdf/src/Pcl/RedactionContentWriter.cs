@@ -340,7 +340,7 @@ namespace Mivoza.Pdf.Pcl
 			{
 				if ((redactionContext.RedactTypes[i] & PdfContentRedactType.Image) != 0)
 				{
-					PdfPoint[] polyPoints = redactionContext.Rectangles[i].OrderDrive (unitSquare);
+					PdfPoint[] polyPoints = redactionContext.Rectangles[i].IntersectPath (unitSquare);
 
 					if (polyPoints != null && polyPoints.Length > 0)
 					{

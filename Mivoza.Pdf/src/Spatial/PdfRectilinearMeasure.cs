@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.Spatial
             if (bbox != null)
             {
                 this.box = new PdfStandardRectangle();
-                this.box.SplitPage = bbox;
+                this.box.CosArray = bbox;
             }
 
             PdfCosDictionary measure = dict[PdfNames.Measure] as PdfCosDictionary;
@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.Spatial
                 this.box = value;
                 // The wrapper and the BBox entry are kept in step; changing the rectangle's COS
                 // object afterwards also changes the dictionary.
-                dict[PdfNames.BBox] = value.SplitPage;
+                dict[PdfNames.BBox] = value.CosArray;
             }
         }
 
