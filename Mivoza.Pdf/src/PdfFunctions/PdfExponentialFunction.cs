@@ -99,13 +99,13 @@ public class PdfExponentialFunction : PdfFunction
         set => FunctionDictionary[PdfNames.N] = new PdfCosNumber(value);
     }
 
-    internal override int OrderDrive
+    internal override int OutputCount
     {
         get
         {
             // Without Range the output count comes from the length of C0, then of C1, and is 1
             // when both are missing.
-            int num = base.OrderDrive;
+            int num = base.OutputCount;
             if (num == 0)
             {
                 double[] c = C0;
@@ -127,7 +127,7 @@ public class PdfExponentialFunction : PdfFunction
     [EditorBrowsable(EditorBrowsableState.Never)]
     public override double[] Calculate(double[] input)
     {
-        var psArgsCountOut = OrderDrive;
+        var psArgsCountOut = OutputCount;
         // Missing C0 falls back to an array of zeros and missing C1 to an array of ones, of the output count.
         var array = C0 ?? new double[psArgsCountOut];
         var array2 = C1 ?? Enumerable.Repeat(1.0, psArgsCountOut).ToArray();

@@ -29,7 +29,7 @@ public abstract class PdfFunction
         set => cosFunction = value;
     }
 
-    internal int InsertClient
+    internal int InputCount
     {
         get
         {
@@ -43,7 +43,7 @@ public abstract class PdfFunction
         }
     }
 
-    internal virtual int OrderDrive
+    internal virtual int OutputCount
     {
         get
         {

@@ -113,8 +113,8 @@ namespace Mivoza.Pdf.PdfFunctions
 		public override double[] Calculate(double[] input)
 		{
 			OperandStack stack = new OperandStack();
-			int inputCount = this.InsertClient;
-			int outputCount = this.OrderDrive;
+			int inputCount = this.InputCount;
+			int outputCount = this.OutputCount;
 			double[] output = new double[outputCount];
 			double[] domain = this.Domain;
 			double[] range = this.Range;

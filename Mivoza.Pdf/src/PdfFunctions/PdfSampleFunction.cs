@@ -224,8 +224,8 @@ namespace Mivoza.Pdf.PdfFunctions
             int[] size = Size;
             // m is the number of inputs and n the number of outputs, interleaved n per sample
             // point in sampleValues.
-            int m = InsertClient;
-            int n = OrderDrive;
+            int m = InputCount;
+            int n = OutputCount;
             double[] outputvalue = new double[n];
 
             double[] domain = Domain;
@@ -367,8 +367,8 @@ namespace Mivoza.Pdf.PdfFunctions
         private void ReadSamples()
         {
             int i = 0;
-            int m = OrderDrive;
-            int validmax = InsertClient;
+            int m = OutputCount;
+            int validmax = InputCount;
             int[] size = Size;
             // count starts at the output count and is multiplied by every size, giving the total
             // number of values in the table.
