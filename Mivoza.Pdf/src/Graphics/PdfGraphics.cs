@@ -439,7 +439,7 @@ namespace Mivoza.Pdf.Graphics
         CurrentState.WriteStyle(contentStream.InternalStream, brush, graphicsContainer);
         // The path's recorded construction operators are copied verbatim. The painting operator
         // chosen below ends the path.
-        path.OrderProcess.WriteTo(contentStream.InternalStream);
+        path.PathStream.WriteTo(contentStream.InternalStream);
         if (pen != null && brush != null)
         {
           // The fill mode matters only when a brush is present. A stroke-only path ignores it.
@@ -2367,7 +2367,7 @@ namespace Mivoza.Pdf.Graphics
 
       // The clip operator follows the path, and no painting operator is written. The clip lasts
       // until the enclosing state is restored.
-      path.OrderProcess.WriteTo(contentStream.InternalStream);
+      path.PathStream.WriteTo(contentStream.InternalStream);
 
       if (fillMode == PdfFillMode.NonZeroWinding)
       {

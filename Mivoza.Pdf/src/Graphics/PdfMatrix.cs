@@ -695,7 +695,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal double OrderProcess()
+        internal double GetRotationAngle()
         {
             // Returns radians, measured as the direction of the transformed x axis.
             return Math.Atan2(m12, m11);
@@ -710,7 +710,7 @@ namespace Mivoza.Pdf.Graphics
             var sourceVector = new[] { new PdfPoint(1, 1) };
             var transformedVector = new[] { new PdfPoint(1, 1) };
 
-            double rotation = OrderProcess() * 180 / Math.PI;
+            double rotation = GetRotationAngle() * 180 / Math.PI;
 
             var rotatingMatrix = new PdfMatrix();
             // Casting to float drops some precision from the angle.
@@ -743,7 +743,7 @@ namespace Mivoza.Pdf.Graphics
 
         #region InsertActivity
 
-        internal PdfPoint InsertActivity()
+        internal PdfPoint GetScaleFactors()
         {
             double xnorm;
             double ynorm;

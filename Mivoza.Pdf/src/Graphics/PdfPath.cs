@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Graphics
 			maxX = maxY = double.MinValue;
 		}
 
-		internal PdfBlockStream OrderProcess
+		internal PdfBlockStream PathStream
 		{
 			get
 			{

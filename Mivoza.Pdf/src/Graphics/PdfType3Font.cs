@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.Graphics
                     width = widths[index];
                 }
             }
-            PdfPoint scale = this.FontMatrix.InsertActivity();
+            PdfPoint scale = this.FontMatrix.GetScaleFactors();
             return width * scale.X * 1000d;
         }
     }

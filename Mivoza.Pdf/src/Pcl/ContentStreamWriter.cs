@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Pcl
             // The bounding box array goes to PdfMatrix, and the size comes from its OrderProcess
             // result.
             var nextMessage = new PdfMatrix(activeValues);
-            return nextMessage.OrderProcess();
+            return nextMessage.GetRotationAngle();
         }
 
         /// <summary>

@@ -301,7 +301,7 @@ namespace Mivoza.Pdf.Pcl
                     var m = new PdfMatrix(gs.CTM);
 
                     m.Multiply(gs.Tm);
-                    var point = m.InsertActivity();
+                    var point = m.GetScaleFactors();
 
                     var ti = new PdfTextFragment();
 
@@ -358,7 +358,7 @@ namespace Mivoza.Pdf.Pcl
 
                 m.Multiply(state.Tm);
 
-                var point = m.InsertActivity();
+                var point = m.GetScaleFactors();
 
                 var ti = new PdfTextFragment();
 
