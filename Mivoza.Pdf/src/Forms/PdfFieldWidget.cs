@@ -433,11 +433,11 @@ namespace Mivoza.Pdf.Forms
             set
             {
                 font = value;
-                // For a TrueType font the RemoveComponent flag is cleared before the font is
+                // For a TrueType font the IsSubset flag is cleared before the font is
                 // recorded in the resources.
                 PdfTrueTypeFont trueTypefont = font as PdfTrueTypeFont;
                 if (trueTypefont != null)
-                    trueTypefont.RemoveComponent = false;
+                    trueTypefont.IsSubset = false;
 
                 // TextColor is read from the existing DA before DA is rewritten, so the text
                 // colour survives a font change.

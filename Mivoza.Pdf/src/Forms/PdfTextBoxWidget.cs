@@ -153,7 +153,7 @@ public class PdfTextBoxWidget : PdfFieldWidget
 
                 if (flag || !trueTypeFont.FontEncoding.CanEncode(text2))
                 {
-                    pdfFont = trueTypeFont.QuoteConfig();
+                    pdfFont = trueTypeFont.CreateEmbeddedCopy();
                     pdfFont.AddUsedCharacters(text2);
                 }
             }

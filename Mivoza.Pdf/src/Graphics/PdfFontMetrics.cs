@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Graphics
 
 		#region Methods
 
-		internal virtual int HidePage(int unicode)
+		internal virtual int GetCharWidth(int unicode)
 		{
 			return 0;
 		}
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Graphics
 		private PdfStandardRectangle m_boundingBox;
 		#endregion
 
-		internal static PdfFontMetrics ToggleDrive(PdfCosDictionary fontDictionary, Core.Encodings.PdfEncoding encoding)
+		internal static PdfFontMetrics CreateFromDictionary(PdfCosDictionary fontDictionary, Core.Encodings.PdfEncoding encoding)
 		{
 			PdfFontMetrics metrics = null;
 			// Type3 font.

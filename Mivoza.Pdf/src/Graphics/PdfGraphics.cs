@@ -1297,7 +1297,7 @@ namespace Mivoza.Pdf.Graphics
         PdfCosObjectHolder lineProvider = font.FontDictionary["/XFPDF:P"] as PdfCosObjectHolder;
         if (lineProvider != null)
         {
-          trueTypeFont.RegisterConnection = lineProvider.Value as TrueTypeFontFile;
+          trueTypeFont.FontFile = lineProvider.Value as TrueTypeFontFile;
         }
         trueTypeFont.AddUsedCharacters(s);
       }
@@ -1403,7 +1403,7 @@ namespace Mivoza.Pdf.Graphics
         PdfCosObjectHolder lineProvider = appearanceOptions.Font.FontDictionary["/XFPDF:P"] as PdfCosObjectHolder;
         if (lineProvider != null)
         {
-          trueTypeFont.RegisterConnection = lineProvider.Value as TrueTypeFontFile;
+          trueTypeFont.FontFile = lineProvider.Value as TrueTypeFontFile;
         }
         trueTypeFont.AddUsedCharacters(s);
       }
@@ -1895,7 +1895,7 @@ namespace Mivoza.Pdf.Graphics
             PdfCosObjectHolder lineProvider = textBlock.Font.FontDictionary["/XFPDF:P"] as PdfCosObjectHolder;
             if (lineProvider != null)
             {
-              trueTypeFont.RegisterConnection = lineProvider.Value as TrueTypeFontFile;
+              trueTypeFont.FontFile = lineProvider.Value as TrueTypeFontFile;
             }
             trueTypeFont.AddUsedCharacters(separator);
           }
@@ -2045,7 +2045,7 @@ namespace Mivoza.Pdf.Graphics
             PdfCosObjectHolder lineProvider = textBlock.Font.FontDictionary["/XFPDF:P"] as PdfCosObjectHolder;
             if (lineProvider != null)
             {
-              trueTypeFont.RegisterConnection = lineProvider.Value as TrueTypeFontFile;
+              trueTypeFont.FontFile = lineProvider.Value as TrueTypeFontFile;
             }
             trueTypeFont.AddUsedCharacters(textBlock.Text);
           }

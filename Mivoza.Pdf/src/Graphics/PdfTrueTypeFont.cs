@@ -18,10 +18,10 @@ namespace Mivoza.Pdf.Graphics
 		#region private fields
 
 		private TrueTypeFontFile currentUrl;
-		private ushort[] valuesCollection;
+		private ushort[] widthRanges;
 		protected bool enableTextCopy;
 		private bool outputPosition;
-		private string filterPosition;
+		private string fontName;
 		#endregion
 
 		#region internal constructors
@@ -42,14 +42,14 @@ namespace Mivoza.Pdf.Graphics
 				if (cosFontFile != null && lastUri != false)
 				{
 					currentUrl = new TrueTypeStreamFontFile(cosFontFile.DecodedStream);
-					filterPosition = currentUrl.PostScriptName;
+					fontName = currentUrl.PostScriptName;
 				}
 				else
 				{
-					filterPosition = activeValues.GetStringValue("/BaseFont", "/").Substring(1);
-					int plusIndex = filterPosition.IndexOf("+");
+					fontName = activeValues.GetStringValue("/BaseFont", "/").Substring(1);
+					int plusIndex = fontName.IndexOf("+");
 					if(plusIndex != -1)
-						filterPosition = filterPosition.Substring(plusIndex + 1);
+						fontName = fontName.Substring(plusIndex + 1);
 				}
 			}
 
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Graphics
 			encoding = PdfEncoding.FromName(encodingName);
 			enableTextCopy = true;
 
-			ViewDialog();
+			ReadFontDescriptor();
 		}
 
 		#endregion
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Graphics
 
 
 		/// <summary>
-		/// Loads from a font file stream. This always sets outputPosition, so RemoveComponent can
+		/// Loads from a font file stream. This always sets outputPosition, so IsSubset can
 		/// later be turned off.
 		/// </summary>
 		internal PdfTrueTypeFont(Stream activeValues, double lastUri, bool activeGenerator, bool nameCollection)
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Graphics
 			currentUrl = new TrueTypeStreamFontFile(activeValues);
 
 
-			DisablePciture(activeGenerator, nameCollection);
+			LoadFontFile(activeGenerator, nameCollection);
 		}
 
 		/// <summary>
@@ -102,11 +102,11 @@ namespace Mivoza.Pdf.Graphics
 		internal PdfTrueTypeFont(PdfTrueTypeFont activeValues)
 		{
 			Size = activeValues.Size;
-			currentUrl = activeValues.RegisterConnection;
+			currentUrl = activeValues.FontFile;
 			FontDictionary = activeValues.FontDictionary;
 			fontMetrics = activeValues.fontMetrics;
 			encoding = activeValues.FontEncoding;
-			filterPosition = activeValues.filterPosition;
+			fontName = activeValues.fontName;
 			enableTextCopy = activeValues.enableTextCopy;
 			outputPosition = activeValues.outputPosition;
 		}
@@ -117,14 +117,14 @@ namespace Mivoza.Pdf.Graphics
 			currentUrl = new TrueTypeStreamFontFile(activeValues);
 			(currentUrl as TrueTypeStreamFontFile).FontIndex = lastUri;
 
-			DisablePciture(nameCollection, activePath);
+			LoadFontFile(nameCollection, activePath);
 		}
 
 		#endregion
 
 		#region internal properties
 
-		internal TrueTypeFontFile RegisterConnection
+		internal TrueTypeFontFile FontFile
 		{
 			get
 			{
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal bool RemoveComponent
+		internal bool IsSubset
 		{
 			get
 			{
@@ -226,7 +226,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return filterPosition;
+				return fontName;
 			}
 		}
 
@@ -235,10 +235,10 @@ namespace Mivoza.Pdf.Graphics
 		#region private methods
 
 		/// <summary>
-		/// CopyDeployment and the metrics read in ViewDialog need FontDictionary. Because of that,
-		/// the dictionary must be built before ViewDialog runs.
+		/// ReadWidths and the metrics read in ReadFontDescriptor need FontDictionary. Because of that,
+		/// the dictionary must be built before ReadFontDescriptor runs.
 		/// </summary>
-		private void DisablePciture(bool activeValues, bool lastUri)
+		private void LoadFontFile(bool embed, bool unicode)
 		{
 				outputPosition = true;
 				enableTextCopy = true;
@@ -247,16 +247,16 @@ namespace Mivoza.Pdf.Graphics
 
 				currentUrl.Parse();
 
-				filterPosition = currentUrl.PostScriptName;
+				fontName = currentUrl.PostScriptName;
 
-				FontDictionary = currentUrl.CreateFontDictionary(activeValues, lastUri);
+				FontDictionary = currentUrl.CreateFontDictionary(embed, unicode);
 
-				ViewDialog();
+				ReadFontDescriptor();
 		}
 
-		private void ViewDialog()
+		private void ReadFontDescriptor()
 		{
-			CopyDeployment();
+			ReadWidths();
 			
 			PdfCosDictionary cosFontDescriptor = FontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 			if (cosFontDescriptor == null)
@@ -298,7 +298,7 @@ namespace Mivoza.Pdf.Graphics
 		/// Flattens every width source into triples of (first, last, width). /Widths takes priority
 		/// over a descendant's /W, and /W over /DW alone.
 		/// </summary>
-		private void CopyDeployment()
+		private void ReadWidths()
 		{
 			List<ushort> widths = new List<ushort>();
 
@@ -384,7 +384,7 @@ namespace Mivoza.Pdf.Graphics
 				widths.Add((ushort)cosWidthValue.Value);
 			}
 
-			valuesCollection = widths.ToArray();
+			widthRanges = widths.ToArray();
 		}
 
 		#endregion
@@ -395,7 +395,7 @@ namespace Mivoza.Pdf.Graphics
 		/// from /FontFile2 or from BuildStore when not already present, and the method returns this
 		/// font itself if no program is available.
 		/// </summary>
-		internal PdfTrueTypeFont QuoteConfig()
+		internal PdfTrueTypeFont CreateEmbeddedCopy()
 		{
 			PdfTrueTypeFont retVal = this;
 
@@ -426,11 +426,11 @@ namespace Mivoza.Pdf.Graphics
 			if (currentUrl != null)
 			{
 				retVal = new PdfTrueTypeFont(FontDictionary, false);
-				retVal.RegisterConnection = currentUrl;
+				retVal.FontFile = currentUrl;
 				retVal.FontDictionary = currentUrl.CreateFontDictionary(true, true);
 				retVal.Size = Size;
 
-				retVal.ViewDialog();
+				retVal.ReadFontDescriptor();
 			}
 
 			return retVal;
@@ -515,7 +515,7 @@ namespace Mivoza.Pdf.Graphics
 			return firstLine;
 		}
 
-		internal byte[] EnableDockingPane(int[] activeValues)
+		internal byte[] EncodeGlyphIndices(int[] activeValues)
 		{
 			byte[] firstLine = null;
 
@@ -591,7 +591,7 @@ namespace Mivoza.Pdf.Graphics
 			return firstLine;
 		}
 
-		internal void EditBookmark(int[] activeValues)
+		internal void AddUsedGlyphs(int[] activeValues)
 		{
 			// Records the glyphs for subsetting. For composite fonts it also appends a "g [width]"
 			// entry to /W for each glyph not yet covered.
@@ -663,7 +663,7 @@ namespace Mivoza.Pdf.Graphics
                         values.Add(index);
                 }
 
-                EditBookmark(values.ToArray());
+                AddUsedGlyphs(values.ToArray());
 
 				if (enableTextCopy)
 				{
@@ -672,7 +672,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal ushort SaveDevice(int activeValues)
+		internal ushort GetGlyphAdvanceWidth(int activeValues)
 		{
 			ushort width = 0;
 
@@ -686,12 +686,12 @@ namespace Mivoza.Pdf.Graphics
 			return width;
 		}
 
-		internal int TestProcess(int[] activeValues)
+		internal int GetGlyphsAdvanceWidth(int[] activeValues)
 		{
 			int retVal = 0;
 			for (int i = 0; i < activeValues.Length; i++)
 			{
-				retVal += this.SaveDevice(activeValues[i]);
+				retVal += this.GetGlyphAdvanceWidth(activeValues[i]);
 			}
 			return retVal;
 		}
@@ -717,7 +717,7 @@ namespace Mivoza.Pdf.Graphics
 
 		public void UpdateGlyphsSubset(int[] glyphs)
 		{
-            EditBookmark(glyphs);
+            AddUsedGlyphs(glyphs);
 		}
 
 		#endregion
@@ -737,13 +737,13 @@ namespace Mivoza.Pdf.Graphics
 			}
 			else
 			{
-				if (valuesCollection != null)
+				if (widthRanges != null)
 				{
-					for (int i = 0; i < valuesCollection.Length; i = i + 3)
+					for (int i = 0; i < widthRanges.Length; i = i + 3)
 					{
-						if (activeValues >= valuesCollection[i] && activeValues <= valuesCollection[i + 1])
+						if (activeValues >= widthRanges[i] && activeValues <= widthRanges[i + 1])
 						{
-							retVal = valuesCollection[i + 2];
+							retVal = widthRanges[i + 2];
 							break;
 						}
 					}

@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Graphics
             }
             ContentStreamWriter.WriteRotation(this.graphics.ContentStream.InternalStream, 0, 0, size.Width, size.Height, 0);
         }
-        internal byte EnableDockingPane
+        internal byte Code
         {
             get
             {

@@ -16,20 +16,20 @@ namespace Mivoza.Pdf.Graphics
         protected override void InsertItem(int index, PdfType3Glyph newItem)
         {
             base.InsertItem(index, newItem);
-            string glyphName = string.Format("/{0:x02}", newItem.EnableDockingPane);
+            string glyphName = string.Format("/{0:x02}", newItem.Code);
             this.charProcs[glyphName] = newItem.ContentStreamContainer;
         }
         protected override void SetItem(int index, PdfType3Glyph newItem)
         {
             base.SetItem(index, newItem);
-            string glyphName = string.Format("/{0:x02}", newItem.EnableDockingPane);
+            string glyphName = string.Format("/{0:x02}", newItem.Code);
             this.charProcs[glyphName] = newItem.ContentStreamContainer;
         }
         protected override void RemoveItem(int index)
         {
             PdfType3Glyph glyph = base[index];
             base.RemoveItem(index);
-            string glyphName = string.Format("/{0:x02}", glyph.EnableDockingPane);
+            string glyphName = string.Format("/{0:x02}", glyph.Code);
             this.charProcs.RemoveKey(glyphName);
         }
         protected override void ClearItems()

@@ -554,7 +554,7 @@ namespace Mivoza.Pdf.Pcl
                                     result = fonttd["Font:" + ttfFont.ResourceName] as PdfTrueTypeFont;
                                     break;
                                 }
-                                result = ttfFont.QuoteConfig();
+                                result = ttfFont.CreateEmbeddedCopy();
 
                                 fonttd["Font:" + ttfFont.ResourceName] = result;
                             }

@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Pcl
 			set { widths = value; }
 		}
 
-		internal override int HidePage(int unicode)
+		internal override int GetCharWidth(int unicode)
 		{
 			int width = 0;
 

@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.Pcl
 
                     if (!rt.FontMetrics.ContainsKey(gs.FontDictionary))
                     {
-                        var font = PdfFontMetrics.ToggleDrive(gs.FontDictionary, rt.FontSerializers[gs.FontDictionary].FontEncoding);
+                        var font = PdfFontMetrics.CreateFromDictionary(gs.FontDictionary, rt.FontSerializers[gs.FontDictionary].FontEncoding);
                         // Metrics may be missing, and then fragments get glyphs but no positions
                         // or text.
                         if (font != null)
@@ -426,7 +426,7 @@ namespace Mivoza.Pdf.Pcl
                 // Character spacing is in unscaled text units, so it is converted to thousandths
                 // of the font size to match glyph widths: with Tc = 1 and size 10, 1 * 1000 / 10 =
                 // 100 is added.
-                wx = fontMetrics.HidePage(gs[i].CharCode) + state.CharacterSpacing * 1000 / state.FontSize;
+                wx = fontMetrics.GetCharWidth(gs[i].CharCode) + state.CharacterSpacing * 1000 / state.FontSize;
                 // Word spacing applies only to a real single-byte space code, not to a glyph whose
                 // text merely reads as a space.
                 if (gs[i].CharCode == '\u0020' && gs[i].CharCodeSize == 1)

@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Pcl
 			set {defaultWidth = value; }
 		}
 
-		internal override int HidePage(int unicode)
+		internal override int GetCharWidth(int unicode)
 		{
 			double width = 0;
 			if (!widths.TryGetValue(unicode, out width))
