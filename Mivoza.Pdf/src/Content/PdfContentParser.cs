@@ -29,9 +29,9 @@ namespace Mivoza.Pdf.Content
 
 		#endregion
 
-		internal PdfObjectParser activeValues;
+		internal PdfObjectParser objectParser;
 
-		private volatile bool lastUri;
+		private volatile bool stopRequested;
 
 		protected object context;
 
@@ -48,12 +48,12 @@ namespace Mivoza.Pdf.Content
 		/// <summary>
 		/// Active PDF object operands.
 		/// </summary>
-		private List<PdfCosObject> activeGenerator;
+		private List<PdfCosObject> objectOperands;
 
 		/// <summary>
 		/// Active PDF floating point numbers.
 		/// </summary>
-		private double[] nameCollection;
+		private double[] doubleOperands;
 
 		#region Private
 
@@ -69,10 +69,10 @@ namespace Mivoza.Pdf.Content
 			this.graphicsState = new Stack<PdfGraphicsState>();
 			this.graphicsState.Push(new PdfGraphicsState());
 
-			activeGenerator = new List<PdfCosObject>();
-			nameCollection = new double[65];
-			nameCollection[0] = 0;
-			lastUri = false;
+			objectOperands = new List<PdfCosObject>();
+			doubleOperands = new double[65];
+			doubleOperands[0] = 0;
+			stopRequested = false;
 			workBuffer = new byte[1024 * 16];
 		}
 
@@ -86,9 +86,9 @@ namespace Mivoza.Pdf.Content
 			this.graphicsState = new Stack<PdfGraphicsState>();
 			this.graphicsState.Push(new PdfGraphicsState(initialGraphicsState));
 
-			activeGenerator = new List<PdfCosObject>();
-			nameCollection = new double[65];
-			nameCollection[0] = 0;
+			objectOperands = new List<PdfCosObject>();
+			doubleOperands = new double[65];
+			doubleOperands[0] = 0;
 			workBuffer = new byte[1024 * 16];
 		}
 
@@ -126,18 +126,18 @@ namespace Mivoza.Pdf.Content
 			this.operatorEndIndex = 0;
 			if (clearOperandsList)
 			{
-				this.activeGenerator.Clear();
-				nameCollection[0] = 0;
+				this.objectOperands.Clear();
+				doubleOperands[0] = 0;
 			}
 			PdfCosObject obj1 = null;
-			this.activeValues = new PdfObjectParser(stream);
+			this.objectParser = new PdfObjectParser(stream);
 			while (flag1 == false)
 			{
-				if (this.lastUri)
+				if (this.stopRequested)
 				{
 					break;
 				}
-				num1 = this.activeValues.Tokenizer.ReadToken(workBuffer, out queueFactory);
+				num1 = this.objectParser.Tokenizer.ReadToken(workBuffer, out queueFactory);
 				if (num1 < 0)
 				{
 					throw new PdfInvalidPageContentException("Invalid token in page content stream.");
@@ -153,31 +153,31 @@ namespace Mivoza.Pdf.Content
 						}
 					case PdfTokenType.ArrayStart:
 						{
-							obj1 = this.activeValues.ParseArray(workBuffer, 0, 0);
-							this.activeGenerator.Add(obj1);
+							obj1 = this.objectParser.ParseArray(workBuffer, 0, 0);
+							this.objectOperands.Add(obj1);
 							break;
 						}
 					case PdfTokenType.DictionaryStart:
 						{
-							obj1 = this.activeValues.ParseDictionary(workBuffer, 0, 0);
-							this.activeGenerator.Add(obj1);
+							obj1 = this.objectParser.ParseDictionary(workBuffer, 0, 0);
+							this.objectOperands.Add(obj1);
 							break;
 						}
 					case PdfTokenType.Name:
 						{
 							obj1 = PdfNames.GetMatchingName("/" + Instance.GetString(workBuffer, 0, num1));
-							this.activeGenerator.Add(obj1);
+							this.objectOperands.Add(obj1);
 							break;
 						}
 					case PdfTokenType.Real:
 					case PdfTokenType.Integer:
 						{
-							nameCollection[0]++;
-							if ((int)nameCollection[0] >= nameCollection.Length)
+							doubleOperands[0]++;
+							if ((int)doubleOperands[0] >= doubleOperands.Length)
 							{
-								Array.Resize(ref nameCollection, nameCollection.Length * 2);
+								Array.Resize(ref doubleOperands, doubleOperands.Length * 2);
 							}
-							nameCollection[(int)nameCollection[0]] = PdfStrings.ParseNumber(workBuffer, 0, num1);
+							doubleOperands[(int)doubleOperands[0]] = PdfStrings.ParseNumber(workBuffer, 0, num1);
 							break;
 						}
 					case PdfTokenType.String:
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Content
 							Array.Copy(workBuffer, buffer1, num1);
 							obj1 = new PdfCosString();
 							(obj1 as PdfCosString).BinaryValue = buffer1;
-							this.activeGenerator.Add(obj1);
+							this.objectOperands.Add(obj1);
 							break;
 						}
 					case PdfTokenType.OtherKeyword:
@@ -194,21 +194,21 @@ namespace Mivoza.Pdf.Content
 							this.operatorStartIndex = this.operatorEndIndex;
 							this.operatorEndIndex = stream.Position;
 							PdfContentStreamOperatorType operatorType1 = PdfContentStreamOperator.ParseBytes(workBuffer, num1);
-							this.HandleOperator(operatorType1, nameCollection, this.activeGenerator);
-							this.activeGenerator.Clear();
-							nameCollection[0] = 0;
+							this.HandleOperator(operatorType1, doubleOperands, this.objectOperands);
+							this.objectOperands.Clear();
+							doubleOperands[0] = 0;
 							break;
 						}
 				}
 
 			}
 
-			if (notifyEndParsing && !this.lastUri)
+			if (notifyEndParsing && !this.stopRequested)
 			{
 				this.HandleEndParsing();
 			}
 
-			this.activeValues = null;
+			this.objectParser = null;
 		}
 
 		#endregion
@@ -240,17 +240,17 @@ namespace Mivoza.Pdf.Content
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void Stop()
 		{
-			this.lastUri = true;
+			this.stopRequested = true;
 		}
 
 		/// <summary>
 		/// Rebuilds the internal graphics state for content parser.
 		/// </summary>
-		/// <param name="activeValues">Graphics state for PDF document.</param>
-		internal void RebuildBuilder(PdfGraphicsState activeValues)
+		/// <param name="state">Graphics state for PDF document.</param>
+		internal void ResetGraphicsState(PdfGraphicsState state)
 		{
 			this.graphicsState.Clear();
-			this.graphicsState.Push(activeValues);
+			this.graphicsState.Push(state);
 		}
 
 		/// <summary>
@@ -1141,15 +1141,15 @@ namespace Mivoza.Pdf.Content
 		{
 			if (imageDictionary == null)
 			{
-				imageDictionary = this.activeValues.ParseDictionary(this.workBuffer, 0, 0);
+				imageDictionary = this.objectParser.ParseDictionary(this.workBuffer, 0, 0);
 			}
-			int value = this.activeValues.Stream.Peek();
+			int value = this.objectParser.Stream.Peek();
 			if ((value == 13) || (value == 10) || (value == 32))
 			{
-				this.activeValues.Stream.ReadByte();
-				if (this.activeValues.Stream.Peek() == 10)
+				this.objectParser.Stream.ReadByte();
+				if (this.objectParser.Stream.Peek() == 10)
 				{
-					value = this.activeValues.Stream.ReadByte();
+					value = this.objectParser.Stream.ReadByte();
 				}
 			}
 			PdfCosStream stream1 = imageDictionary.ToStream();
@@ -1206,16 +1206,16 @@ namespace Mivoza.Pdf.Content
 			PdfVisualImage image1 = null;
 			if (decodeImageData)
 			{
-				stream1.InternalStream = this.activeValues.Stream;
+				stream1.InternalStream = this.objectParser.Stream;
 				stream1.IsInlineImage = true;
-				long num2 = this.activeValues.Stream.Position;
+				long num2 = this.objectParser.Stream.Position;
 				image1 = PdfImageDecoder.Decode(stream1, true, true, null);
-				long num3 = this.activeValues.Stream.Position;
+				long num3 = this.objectParser.Stream.Position;
 				if (num2 == num3)
 				{
-					this.activeValues.Stream.Position += image1.ImageStream.Length;
+					this.objectParser.Stream.Position += image1.ImageStream.Length;
 				}
-				value = this.activeValues.Stream.Peek();
+				value = this.objectParser.Stream.Peek();
 				if (value == 73)
 				{
 					value = 69;
@@ -1224,7 +1224,7 @@ namespace Mivoza.Pdf.Content
 				else if (value == 69)
 				{
 					num1 = 32;
-					this.activeValues.Stream.ReadByte();
+					this.objectParser.Stream.ReadByte();
 				}
 			}
 			else if (stream1[PdfNames.Filter] == null)
@@ -1252,22 +1252,22 @@ namespace Mivoza.Pdf.Content
 							break;
 						}
 				}
-				this.activeValues.Stream.Position += num5 * num8;
+				this.objectParser.Stream.Position += num5 * num8;
                 value = 32;
 			}
             while (value != -1)
             {
                 if (value == 69)
                 {
-                    value = this.activeValues.Stream.ReadByte();
-                    if ((value == 73) && PdfSyntaxHelper.IsWhiteSpace(this.activeValues.Stream.Peek()) && (PdfSyntaxHelper.IsWhiteSpace(num1) || (num1 == 62) || (num1 == 126)))
+                    value = this.objectParser.Stream.ReadByte();
+                    if ((value == 73) && PdfSyntaxHelper.IsWhiteSpace(this.objectParser.Stream.Peek()) && (PdfSyntaxHelper.IsWhiteSpace(num1) || (num1 == 62) || (num1 == 126)))
                     {
                         break;
                     }
                 }
 
                 num1 = value;
-                value = this.activeValues.Stream.ReadByte();
+                value = this.objectParser.Stream.ReadByte();
             }
             return image1;
         }

@@ -145,15 +145,15 @@ namespace Mivoza.Pdf.Pcl
 			{
 				// Inline image data is raw bytes, so it is scanned byte by byte for the end marker
 				// instead of being tokenized.
-				this.activeValues.ParseDictionary(workBuffer, 0, 0);
+				this.objectParser.ParseDictionary(workBuffer, 0, 0);
 
-				int b = this.activeValues.Stream.ReadByte();
+				int b = this.objectParser.Stream.ReadByte();
 				// A CR LF pair after the begin-data operator is treated as one line break, so the
 				// first data byte is the one after LF.
-				if (b == 13 && this.activeValues.Stream.Peek() == 10)
+				if (b == 13 && this.objectParser.Stream.Peek() == 10)
 				{
 					// ignore leading EOL
-					b = this.activeValues.Stream.ReadByte();
+					b = this.objectParser.Stream.ReadByte();
 				}
 
 				int prevB = 0;
@@ -164,8 +164,8 @@ namespace Mivoza.Pdf.Pcl
 					// same pair inside binary data does not end the scan.
 					if (b == 69)
 					{
-						b = this.activeValues.Stream.ReadByte();
-						if (b == 73 && PdfSyntaxHelper.IsWhiteSpace(this.activeValues.Stream.Peek()))
+						b = this.objectParser.Stream.ReadByte();
+						if (b == 73 && PdfSyntaxHelper.IsWhiteSpace(this.objectParser.Stream.Peek()))
 						{
 							if (PdfSyntaxHelper.IsWhiteSpace(prevB) || prevB == 62) // EI found or '>'
 							{
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Pcl
 					}
 
 					prevB = b;
-					b = this.activeValues.Stream.ReadByte();
+					b = this.objectParser.Stream.ReadByte();
 				}	
 			}
 			else if (op == PdfContentStreamOperatorType.BeginMarkedContentPropertyList)
@@ -263,13 +263,13 @@ namespace Mivoza.Pdf.Pcl
 					base.HandleOperator(op, doubleOperands, objectOperands);
 
 					// copy unmodified data to output stream.
-					this.activeValues.Stream.Position = operatorStartIndex;
+					this.objectParser.Stream.Position = operatorStartIndex;
 					// Copies in chunks of at most m_buffer.Length (16384) bytes and stops on the
 					// bytes actually read.
 					while (length > 0)
 					{
 						int n = (int)Math.Min(length, m_buffer.Length);
-						n = this.activeValues.Stream.Read(m_buffer, 0, n);
+						n = this.objectParser.Stream.Read(m_buffer, 0, n);
 						m_outStream.Write(m_buffer, 0, n);
 						length -= n;
 					}

@@ -100,17 +100,17 @@ namespace Mivoza.Pdf.Pcl
                 // Skip inline image stream processing:
 
                 // Skip all the data up to "EI":
-                this.activeValues.ParseDictionary(this.workBuffer, 0, 0);
+                this.objectParser.ParseDictionary(this.workBuffer, 0, 0);
 
                 // Inline image data follows the ID operator as raw bytes, which must not be
                 // tokenized as content operators.
-                int data = this.activeValues.Stream.ReadByte();
+                int data = this.objectParser.Stream.ReadByte();
 
                 // A CR LF pair after ID is treated as a single separator, so the data starts after
                 // the LF.
-                if (data == 13 && this.activeValues.Stream.Peek() == 10)
+                if (data == 13 && this.objectParser.Stream.Peek() == 10)
                 {
-                    data = this.activeValues.Stream.ReadByte();
+                    data = this.objectParser.Stream.ReadByte();
                 }
 
                 // Holds the byte before the current one, so the check for a whitespace or '>' in
@@ -121,11 +121,11 @@ namespace Mivoza.Pdf.Pcl
                 {
                     if (data == 'E')
                     {
-                        data = this.activeValues.Stream.ReadByte();
+                        data = this.objectParser.Stream.ReadByte();
 
                         if (data == 'I')
                         {
-                            if (PdfSyntaxHelper.IsWhiteSpace(this.activeValues.Stream.Peek()))
+                            if (PdfSyntaxHelper.IsWhiteSpace(this.objectParser.Stream.Peek()))
                             {
                                 if (PdfSyntaxHelper.IsWhiteSpace(prev) || prev == '>')
                                 {
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Pcl
 
                     // skip:
 
-                    data = this.activeValues.Stream.ReadByte();
+                    data = this.objectParser.Stream.ReadByte();
                 }
             }
             else if (op == PdfContentStreamOperatorType.SetStrokeColorSpace)

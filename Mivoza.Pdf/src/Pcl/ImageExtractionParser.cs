@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Pcl
             else if (op == PdfContentStreamOperatorType.BeginImage)
             {
                 // An inline image has no resource name, which is why ImageID is null.
-                PdfCosDictionary imageParameters = this.activeValues.ParseDictionary(this.workBuffer, 0, 0);
+                PdfCosDictionary imageParameters = this.objectParser.ParseDictionary(this.workBuffer, 0, 0);
 
                 PdfVisualImage image = new PdfVisualImage();
                 image.ImageID = null;
@@ -183,9 +183,9 @@ namespace Mivoza.Pdf.Pcl
                 // One whitespace byte separates the inline dictionary from the data. CR LF counts
                 // as one separator, so the LF is consumed as well. Without this the data would
                 // start one byte late.
-                int stopByte = this.activeValues.Stream.ReadByte();
-                if (stopByte == 0x0D && this.activeValues.Stream.Peek() == 0x0A)
-                    stopByte = this.activeValues.Stream.ReadByte();
+                int stopByte = this.objectParser.Stream.ReadByte();
+                if (stopByte == 0x0D && this.objectParser.Stream.Peek() == 0x0A)
+                    stopByte = this.objectParser.Stream.ReadByte();
                 PdfVisualImage imageStub = HandleInlineImage(new PdfContentStreamContainer(context as PdfCosDictionaryContainer), imageParameters, decodeImageData);
                 // If the handler returns no stub, colour space and bit depth are read straight
                 // from the inline dictionary. In that case no image stream is attached.

@@ -223,21 +223,21 @@ namespace Mivoza.Pdf.Pcl
             }
             else if (op == PdfContentStreamOperatorType.BeginImage) // BI
             {
-                PdfCosDictionary dict = activeValues.ParseDictionary(workBuffer, 0L, 0);
+                PdfCosDictionary dict = objectParser.ParseDictionary(workBuffer, 0L, 0);
                 if (outputDepth > 0)
                 {
                     PdfTokenWriter.WriteText(outputStream, "\nBI\n");
                     dict.WriteEntries(cosWriter, 0L);
                     PdfTokenWriter.WriteText(outputStream, "\nID");
                 }
-                int b = activeValues.Stream.ReadByte();
+                int b = objectParser.Stream.ReadByte();
                 if (outputDepth > 0)
                 {
                     outputStream.WriteByte((byte)b);
                 }
-                if (b == 13 && activeValues.Stream.Peek() == 10)
+                if (b == 13 && objectParser.Stream.Peek() == 10)
                 {
-                    b = activeValues.Stream.ReadByte();
+                    b = objectParser.Stream.ReadByte();
                     if (outputDepth > 0)
                     {
                         outputStream.WriteByte((byte)b);
@@ -289,7 +289,7 @@ namespace Mivoza.Pdf.Pcl
                     long remaining = byteCount;
                     while (remaining > 0)
                     {
-                        int read = activeValues.Stream.Read(bytes, 0, (int)Math.Min(remaining, (long)bytes.Length));
+                        int read = objectParser.Stream.Read(bytes, 0, (int)Math.Min(remaining, (long)bytes.Length));
                         if (read <= 0)
                         {
                             break;
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.Pcl
                 }
                 else
                 {
-                    b = activeValues.Stream.ReadByte();
+                    b = objectParser.Stream.ReadByte();
                     if (outputDepth > 0)
                     {
                         outputStream.WriteByte((byte)b);
@@ -315,12 +315,12 @@ namespace Mivoza.Pdf.Pcl
                 {
                     if (b == (int)'E')
                     {
-                        b = activeValues.Stream.ReadByte();
+                        b = objectParser.Stream.ReadByte();
                         if (outputDepth > 0)
                         {
                             outputStream.WriteByte((byte)b);
                         }
-                        if (b == (int)'I' && PdfSyntaxHelper.IsWhiteSpace(activeValues.Stream.Peek()))
+                        if (b == (int)'I' && PdfSyntaxHelper.IsWhiteSpace(objectParser.Stream.Peek()))
                         {
                             if (PdfSyntaxHelper.IsWhiteSpace(tempb) || tempb == (int)'>' || tempb == (int)'~')
                             {
@@ -333,7 +333,7 @@ namespace Mivoza.Pdf.Pcl
                         }
                     }
                     tempb = b;
-                    b = activeValues.Stream.ReadByte();
+                    b = objectParser.Stream.ReadByte();
                     if (outputDepth > 0)
                     {
                         outputStream.WriteByte((byte)b);

@@ -95,11 +95,11 @@ namespace Mivoza.Pdf.Pcl
 
 				// Copies the operator's source bytes in chunks of up to copyBuffer.Length. Read
 				// may return fewer bytes, and the loop subtracts whatever it actually got.
-				activeValues.Stream.Position = operatorStartIndex;
+				objectParser.Stream.Position = operatorStartIndex;
 				while (remaining > 0)
 				{
 					int chunkLength = (int)Math.Min (remaining, copyBuffer.Length);
-					chunkLength = activeValues.Stream.Read (copyBuffer, 0, chunkLength);
+					chunkLength = objectParser.Stream.Read (copyBuffer, 0, chunkLength);
 					outputStream.Write (copyBuffer, 0, chunkLength);
 					remaining -= chunkLength;
 				}
@@ -122,12 +122,12 @@ namespace Mivoza.Pdf.Pcl
 			}
 			else
 			{
-				this.activeValues.Stream.Position = operatorStartIndex;
+				this.objectParser.Stream.Position = operatorStartIndex;
 				long remaining = operatorEndIndex - operatorStartIndex;
 				while (remaining > 0)
 				{
 					int chunkLength = (int)Math.Min (remaining, copyBuffer.Length);
-					chunkLength = this.activeValues.Stream.Read (copyBuffer, 0, chunkLength);
+					chunkLength = this.objectParser.Stream.Read (copyBuffer, 0, chunkLength);
 					outputStream.Write (copyBuffer, 0, chunkLength);
 					remaining -= chunkLength;
 				}

@@ -500,7 +500,7 @@ namespace Mivoza.Pdf.Pcl
 				case PdfContentStreamOperatorType.BeginImage:
 				{
 					PdfCosDictionary dict =
-						this.activeValues.ParseDictionary(this.workBuffer, 0, 0);
+						this.objectParser.ParseDictionary(this.workBuffer, 0, 0);
 
 					PdfVisualImage inlineImage = HandleInlineImage(
 						this.context as PdfContentStreamContainer, dict, true);

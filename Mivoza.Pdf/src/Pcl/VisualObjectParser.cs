@@ -393,7 +393,7 @@ namespace Mivoza.Pdf.Pcl
                 else if (op == PdfContentStreamOperatorType.BeginImage)
                 {
                     // The inline image dictionary is read from workBuffer at offset 0.
-                    PdfCosDictionary image = activeValues.ParseDictionary(workBuffer, 0, 0);
+                    PdfCosDictionary image = objectParser.ParseDictionary(workBuffer, 0, 0);
 
                     PdfVisualImage imageClass = new PdfVisualImage();
 
@@ -608,14 +608,14 @@ namespace Mivoza.Pdf.Pcl
                 {
                     // The text parser is given the current state before each text operator,
                     // because q and Q can change which state is on top.
-                    m_textParser.RebuildBuilder(graphicsState);
+                    m_textParser.ResetGraphicsState(graphicsState);
                     m_textParser.HandleOperator(op, doubleOperands, objectOperands);
                     return;
                 }
                 else if (op == PdfContentStreamOperatorType.ShowText || op == PdfContentStreamOperatorType.ShowText2 || op == PdfContentStreamOperatorType.ShowText3
                   || op == PdfContentStreamOperatorType.ShowText4)
                 {
-                    m_textParser.RebuildBuilder(graphicsState);
+                    m_textParser.ResetGraphicsState(graphicsState);
                     m_textParser.HandleOperator(op, doubleOperands, objectOperands);
                     // Each text run gets copies of the CTM and text matrix as they stand after the
                     // show operator has run, together with the current spacing and font values.
