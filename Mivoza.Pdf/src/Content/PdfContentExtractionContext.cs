@@ -7,8 +7,8 @@ namespace Mivoza.Pdf.Content
     /// </summary>
     public class PdfContentExtractionContext
     {
-        private TextParserContext accountRecord;                         
-        private VisualObjectParserContext instanceReference;             
+        private TextParserContext textContext;                         
+        private VisualObjectParserContext visualObjectContext;             
 
         /// <summary>
         /// Initializes a new instance of PdfContentExtractionContext class.
@@ -16,13 +16,13 @@ namespace Mivoza.Pdf.Content
         public PdfContentExtractionContext()
         {
             // Both members are created at construction, so the properties below never return null.
-            accountRecord = new TextParserContext(null);
-            instanceReference = new VisualObjectParserContext(null);
+            textContext = new TextParserContext(null);
+            visualObjectContext = new VisualObjectParserContext(null);
         }
 
         internal TextParserContext TextContext
         {
-            get { return accountRecord; }
+            get { return textContext; }
         }
 
         /// <summary>
@@ -34,17 +34,17 @@ namespace Mivoza.Pdf.Content
             {
                 // Text options live on the shared list object, so setting them here changes what
                 // the extraction process reads through it.
-                return accountRecord.ExtractionOptions;
+                return textContext.ExtractionOptions;
             }
             set
             {
-                accountRecord.ExtractionOptions = value;
+                textContext.ExtractionOptions = value;
             }
         }
 
         internal VisualObjectParserContext VisualObjectContext
         {
-            get { return instanceReference; }
+            get { return visualObjectContext; }
         }
     }
 }

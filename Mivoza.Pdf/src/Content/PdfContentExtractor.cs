@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Content
                 // state carries across stream boundaries.
                 tokenParser.ParseContent(buffer, true, true);
 
-                ChangeToolbar(tokenParser.VisualObjects);
+                TransformToVisualCoordinates(tokenParser.VisualObjects);
                 results = new PdfVisualObjectCollection(tokenParser.VisualObjects);
             }
 
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Content
         /// Transform page coordination space graph constructs to global coordination space.
         /// </summary>
         /// <param name="visualObjects">The visual objects to be transformed.</param>
-        void ChangeToolbar(IList<PdfVisualObject> visualObjects)
+        void TransformToVisualCoordinates(IList<PdfVisualObject> visualObjects)
         {
             for (int index = 0; index < visualObjects.Count; index++)
             {
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Content
                     }
 
                     // Transform form XObject visual objects recursively.
-                    ChangeToolbar(visualObject.VisualObjects);
+                    TransformToVisualCoordinates(visualObject.VisualObjects);
                 }
                 // Transform text constructs coordinates.
                 else if (visualObjects[index].Type == PdfVisualObjectType.Text)
@@ -623,7 +623,7 @@ namespace Mivoza.Pdf.Content
             string textExtraction = sb.ToString();
             List<string> foundedSearchText = new List<string>();
             List<int> foundedSearchIndex = new List<int>();
-            this.CheckQueue(textExtraction, text, searchOptions, foundedSearchText, foundedSearchIndex);
+            this.FindMatches(textExtraction, text, searchOptions, foundedSearchText, foundedSearchIndex);
 
             int index = 0;
             string lowerText = "";
@@ -725,7 +725,7 @@ namespace Mivoza.Pdf.Content
         /// effect. In plain mode without CaseSensitiveSearch, both strings are lowercased, so
         /// reported text is the lowercased search string.
         /// </summary>
-        void CheckQueue(string input, string search, PdfTextSearchOptions searchOptions, List<string> foundedSearchText, List<int> foundedSearchIndex)
+        void FindMatches(string input, string search, PdfTextSearchOptions searchOptions, List<string> foundedSearchText, List<int> foundedSearchIndex)
         {
             if ((searchOptions & PdfTextSearchOptions.RegExSearch) == PdfTextSearchOptions.RegExSearch)
             {

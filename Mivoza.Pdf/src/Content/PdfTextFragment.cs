@@ -253,7 +253,7 @@ namespace Mivoza.Pdf.Content
         /// <summary>
         /// Gets font dictionary.
         /// </summary>
-        internal PdfCosDictionary RegisterXmlFile
+        internal PdfCosDictionary FontDictionary
         {
             get
             {

@@ -16,12 +16,12 @@ namespace Mivoza.Pdf.Content
         {
         }
 
-        internal void Build(int i, PdfTextGlyph g)
+        internal void InsertGlyph(int i, PdfTextGlyph g)
         {
             base.Items.Insert(i, g);
         }
 
-        internal void SplitPage(int i)
+        internal void RemoveGlyphAt(int i)
         {
             base.Items.RemoveAt(i);
         }

@@ -98,13 +98,13 @@ namespace Mivoza.Pdf.Content
 		/// Internal only and freely settable by the library, so it never appears in the public
 		/// surface.
 		/// </summary>
-		internal string EnableEmulator
+		internal string FontDictionaryID
 		{
 			get { return _emuLookupTableName; }
 			set { _emuLookupTableName = value; }
 		}
 
-		internal PdfCosDictionary BuildStore
+		internal PdfCosDictionary FontDictionary
 		{
 			get { return _emuDictionary; }
 			set { _emuDictionary = value; }

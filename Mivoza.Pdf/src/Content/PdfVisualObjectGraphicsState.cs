@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Content
             }
         }
 
-        internal string OrderDrive
+        internal string SoftClipName
         {
             get
             {

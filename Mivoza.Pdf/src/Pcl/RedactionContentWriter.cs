@@ -212,7 +212,7 @@ namespace Mivoza.Pdf.Pcl
 						// applied.
 						if (fragment.Glyphs[i].CharCode == 0 && fragment.Glyphs[i].Text == " ")
 						{
-							fragment.Glyphs.SplitPage (i);
+							fragment.Glyphs.RemoveGlyphAt (i);
 						}
 					}
 

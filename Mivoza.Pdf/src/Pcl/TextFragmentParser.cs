@@ -310,7 +310,7 @@ namespace Mivoza.Pdf.Pcl
                     // space.
                     ti.TransformedFontSize = gs.FontSize * point.Y;
                     ti.PostScriptFontName = gs.GetBaseFontName();
-                    ti.RegisterXmlFile = gs.FontDictionary;
+                    ti.FontDictionary = gs.FontDictionary;
                     ti.Glyphs = new PdfTextGlyphCollection(glyphs);
 
                     fragments.Add(ti);
@@ -365,7 +365,7 @@ namespace Mivoza.Pdf.Pcl
                 ti.FontSize = state.FontSize;
                 ti.TransformedFontSize = state.FontSize * point.Y;
                 ti.PostScriptFontName = state.GetBaseFontName();
-                ti.RegisterXmlFile = state.FontDictionary;
+                ti.FontDictionary = state.FontDictionary;
                 ti.Glyphs = new PdfTextGlyphCollection(glyphs);
 
                 fragments.Add(ti);
@@ -537,7 +537,7 @@ namespace Mivoza.Pdf.Pcl
             }
 
 
-            glyphs.Build(index, gl);
+            glyphs.InsertGlyph(index, gl);
 
         }
 
@@ -570,7 +570,7 @@ namespace Mivoza.Pdf.Pcl
                 }
                 else
                 {
-                    glyphs.SplitPage(i);
+                    glyphs.RemoveGlyphAt(i);
                 }
             }
             widths = list.ToArray();

@@ -259,7 +259,7 @@ namespace Mivoza.Pdf.Pcl
                             visualObject.GraphicsState.ClippingPath = graphicsState.ActiveClipMask;
                             visualObject.GraphicsState.FillAlpha = graphicsState.FillAlpha;
                             visualObject.GraphicsState.StrokeAlpha = graphicsState.StrokeAlpha;
-                            visualObject.GraphicsState.OrderDrive = graphicsState.SoftClipName;
+                            visualObject.GraphicsState.SoftClipName = graphicsState.SoftClipName;
                             m_visualObjects.Add(visualObject);
                             return;
                         }
@@ -370,7 +370,7 @@ namespace Mivoza.Pdf.Pcl
                                 visualObject.GraphicsState.StrokeAlpha = graphicsState.StrokeAlpha;
                                 visualObject.GraphicsState.ClippingPath = graphicsState.ActiveClipMask;
 
-                                visualObject.GraphicsState.OrderDrive = graphicsState.SoftClipName;
+                                visualObject.GraphicsState.SoftClipName = graphicsState.SoftClipName;
                                 visualObject.FormXObjectCorners = formCorners;
                                 visualObject.Width = right - left;
                                 visualObject.Height = bottom - top;
@@ -442,7 +442,7 @@ namespace Mivoza.Pdf.Pcl
                     visualObject.GraphicsState.ClippingPath = graphicsState.ActiveClipMask;
                     visualObject.GraphicsState.FillAlpha = graphicsState.FillAlpha;
                     visualObject.GraphicsState.StrokeAlpha = graphicsState.StrokeAlpha;
-                    visualObject.GraphicsState.OrderDrive = graphicsState.SoftClipName;
+                    visualObject.GraphicsState.SoftClipName = graphicsState.SoftClipName;
                     m_visualObjects.Add(visualObject);
                     return;
                 }
@@ -543,7 +543,7 @@ namespace Mivoza.Pdf.Pcl
                             visualObject.GraphicsState.ClippingPath = graphicsState.ActiveClipMask;
                             visualObject.GraphicsState.FillAlpha = graphicsState.FillAlpha;
                             visualObject.GraphicsState.StrokeAlpha = graphicsState.StrokeAlpha;
-                            visualObject.GraphicsState.OrderDrive = graphicsState.SoftClipName;
+                            visualObject.GraphicsState.SoftClipName = graphicsState.SoftClipName;
                             m_visualObjects.Add(visualObject);
                             return;
                         }
@@ -629,14 +629,14 @@ namespace Mivoza.Pdf.Pcl
                         visualObject.GraphicsState.ClippingPath = graphicsState.ActiveClipMask;
                         visualObject.GraphicsState.FillAlpha = graphicsState.FillAlpha;
                         visualObject.GraphicsState.StrokeAlpha = graphicsState.StrokeAlpha;
-                        visualObject.GraphicsState.OrderDrive = graphicsState.SoftClipName;
+                        visualObject.GraphicsState.SoftClipName = graphicsState.SoftClipName;
                         visualObject.CharacterSpacing = graphicsState.CharacterSpacing;
                         visualObject.WordSpacing = graphicsState.WordSpacing;
                         visualObject.HorizontalScaling = graphicsState.HorizontalScaling;
                         visualObject.TextLeading = graphicsState.TextLeading;
                         visualObject.TextRise = graphicsState.TextRise;
-                        visualObject.BuildStore = graphicsState.FontDictionary;
-                        visualObject.EnableEmulator = graphicsState.FontDictionaryID;
+                        visualObject.FontDictionary = graphicsState.FontDictionary;
+                        visualObject.FontDictionaryID = graphicsState.FontDictionaryID;
                         m_visualObjects.Add(visualObject);
                     }
                     // The runs are cleared once they are emitted, so the next show operator does
@@ -715,7 +715,7 @@ namespace Mivoza.Pdf.Pcl
             path.GraphicsState.ClippingPath = activeValues.ActiveClipMask;
             path.GraphicsState.FillAlpha = activeValues.FillAlpha;
             path.GraphicsState.StrokeAlpha = activeValues.StrokeAlpha;
-            path.GraphicsState.OrderDrive = activeValues.SoftClipName;
+            path.GraphicsState.SoftClipName = activeValues.SoftClipName;
             m_visualObjects.Add(path);
 
             // The path is emptied only after the object is added. Every painting operator starts
@@ -751,7 +751,7 @@ namespace Mivoza.Pdf.Pcl
             path.GraphicsState.FillAlpha = activeValues.FillAlpha;
             path.GraphicsState.StrokeAlpha = activeValues.StrokeAlpha;
 
-            path.GraphicsState.OrderDrive = activeValues.SoftClipName;
+            path.GraphicsState.SoftClipName = activeValues.SoftClipName;
             m_visualObjects.Add(path);
 
             m_pathItems = new List<PdfPathItem>();
@@ -786,7 +786,7 @@ namespace Mivoza.Pdf.Pcl
             path.GraphicsState.FillAlpha = activeValues.FillAlpha;
             path.GraphicsState.StrokeAlpha = activeValues.StrokeAlpha;
 
-            path.GraphicsState.OrderDrive = activeValues.SoftClipName;
+            path.GraphicsState.SoftClipName = activeValues.SoftClipName;
             m_visualObjects.Add(path);
 
             m_pathItems = new List<PdfPathItem>();
@@ -814,7 +814,7 @@ namespace Mivoza.Pdf.Pcl
             path.GraphicsState.ClippingPath = activeValues.ActiveClipMask;
             path.GraphicsState.FillAlpha = activeValues.FillAlpha;
             path.GraphicsState.StrokeAlpha = activeValues.StrokeAlpha;
-            path.GraphicsState.OrderDrive = activeValues.SoftClipName;
+            path.GraphicsState.SoftClipName = activeValues.SoftClipName;
             m_visualObjects.Add(path);
 
             // The new clip becomes current only on this state. The state pushed by q is a copy, so
@@ -859,7 +859,7 @@ namespace Mivoza.Pdf.Pcl
             path.GraphicsState.ClippingPath = activeValues.ActiveClipMask;
             path.GraphicsState.FillAlpha = activeValues.FillAlpha;
             path.GraphicsState.StrokeAlpha = activeValues.StrokeAlpha;
-            path.GraphicsState.OrderDrive = activeValues.SoftClipName;
+            path.GraphicsState.SoftClipName = activeValues.SoftClipName;
             m_visualObjects.Add(path);
 
             m_pathItems = new List<PdfPathItem>();
