@@ -405,7 +405,7 @@ namespace Mivoza.Pdf.Content
 				PdfStream imageStream = m_imageStream;
 				if (m_format == PdfVisualImageFormat.Jpeg)
 				{
-					PdfVisualImage newImage = PdfImageDecoder.Build(m_imageStm, true);
+					PdfVisualImage newImage = PdfImageDecoder.Decode(m_imageStm, true);
 					imageStream = newImage.ImageStream;
 				}
 
@@ -645,7 +645,7 @@ namespace Mivoza.Pdf.Content
 					if (m_colorSpace.Type == PdfColorSpaceType.Indexed)
 					{
 						(m_colorSpace as PdfIndexedColorSpace).Init();
-						encoder.CheckQueue = (m_colorSpace as PdfIndexedColorSpace).RgbColorTable;
+						encoder.Palette = (m_colorSpace as PdfIndexedColorSpace).RgbColorTable;
 					}
 				}
 				encoder.Encode(stream);

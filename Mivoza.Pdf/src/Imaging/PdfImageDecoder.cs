@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Imaging
         {
         }
 
-        internal static PdfVisualImage Build(PdfCosStream imageObject, bool forceJpegDecoding)
+        internal static PdfVisualImage Decode(PdfCosStream imageObject, bool forceJpegDecoding)
         {
             return Decode(imageObject, forceJpegDecoding, false, null);
         }

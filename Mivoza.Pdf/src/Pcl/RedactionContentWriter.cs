@@ -350,7 +350,7 @@ namespace Mivoza.Pdf.Pcl
 						{
 							// Decoded once, on the first rectangle that overlaps the image. JPEG
 							// 2000 images are left unchanged.
-							imageData = PdfImageDecoder.Build (image, true);
+							imageData = PdfImageDecoder.Decode (image, true);
 
 							if (imageData.ImageFormat == PdfVisualImageFormat.Jpeg2000)
 								return;

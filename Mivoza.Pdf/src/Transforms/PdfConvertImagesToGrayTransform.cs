@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Transforms
                             {
                                 if (colorSpace != "/DeviceGray")
                                 {
-                                    PdfVisualImage pOb = PdfImageDecoder.Build(iObject, true);
+                                    PdfVisualImage pOb = PdfImageDecoder.Decode(iObject, true);
                                     PdfCosStream xObj = ConvertImageToGray(pOb);
                                     // Only the XObject resource entry is replaced. The operator
                                     // still names the same ImageID, so it now draws the gray

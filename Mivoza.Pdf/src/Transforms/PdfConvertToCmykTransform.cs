@@ -389,7 +389,7 @@ namespace Mivoza.Pdf.Transforms
 				// Other images are decoded to samples and rebuilt as 8-bit DeviceCMYK, which drops
 				// their original filters and dictionary keys, so the soft mask is set again on the
 				// new stream.
-				PdfVisualImage visualImage = PdfImageDecoder.Build(image, true);
+				PdfVisualImage visualImage = PdfImageDecoder.Decode(image, true);
 				image = CreateCmykImage(visualImage, compress);
 				image[PdfNames.SMask] = softMask;
 			}

@@ -343,7 +343,7 @@ namespace Mivoza.Pdf.Transforms
             {
                 // Any other colour space is decoded to samples and re-encoded as an 8-bit
                 // DeviceGray image.
-                PdfVisualImage image = PdfImageDecoder.Build(imageStream, true);
+                PdfVisualImage image = PdfImageDecoder.Decode(imageStream, true);
                 imageStream = BuildGrayImageStream(image, compress);
             }
             return imageStream;

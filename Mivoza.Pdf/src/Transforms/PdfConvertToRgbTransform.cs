@@ -394,7 +394,7 @@ namespace Mivoza.Pdf.Transforms
 			}
 			else
 			{
-				PdfVisualImage decodedImage = PdfImageDecoder.Build(imageStream, true);
+				PdfVisualImage decodedImage = PdfImageDecoder.Decode(imageStream, true);
 				imageStream = CreateRgbImage(decodedImage, nonMonochromeAsRGB);
 			}
 

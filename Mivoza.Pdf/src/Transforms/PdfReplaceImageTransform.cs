@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Transforms
 						// The old image is decoded only when DecodeOldImage is set, so handlers
 						// otherwise receive a null OldImage.
 						PdfVisualImage oldImage =
-							xObject != null ? (this.decodeOldImage ? PdfImageDecoder.Build(xObject, true) : null) : null;
+							xObject != null ? (this.decodeOldImage ? PdfImageDecoder.Decode(xObject, true) : null) : null;
 
 						if (this.ReplaceImage != null)
 						{

@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 {
                     // The decoded image is cached after the first read, so later changes to the
                     // stream are not seen.
-                    image = PdfImageDecoder.Build(imageStream, false);
+                    image = PdfImageDecoder.Decode(imageStream, false);
                 }
                 return image;
             }

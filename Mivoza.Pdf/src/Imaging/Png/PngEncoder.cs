@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Imaging.Png
 
 		#region Public properties
 
-		internal byte[] CheckQueue
+		internal byte[] Palette
 		{
 			get
 			{
@@ -60,22 +60,22 @@ namespace Mivoza.Pdf.Imaging.Png
 			outputStream.Write(PngEncoder.png_signature, 0, PngEncoder.png_signature.Length);
 
 			int components = 1;
-			byte[] headerData = InsertActivity(ref components);
+			byte[] headerData = CreateHeader(ref components);
 			
-			OrderProcess(outputStream, "IHDR", headerData);
+			WriteChunk(outputStream, "IHDR", headerData);
 
 			if (_palette != null)
 			{
-				OrderProcess(outputStream, "PLTE", _palette);
+				WriteChunk(outputStream, "PLTE", _palette);
 			}
 			
-			RegisterXmlFile(outputStream, components);
+			WriteImageData(outputStream, components);
 
-			OrderProcess(outputStream, "IEND", null);
+			WriteChunk(outputStream, "IEND", null);
 		}
 
 		// write block and computer crc
-		private void OrderProcess(Stream theOutputStream, string type, byte[] body)
+		private void WriteChunk(Stream theOutputStream, string type, byte[] body)
 		{
 			int length = (body == null) ? 0 : body.Length;
 
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Imaging.Png
 			theOutputStream.WriteByte((byte)((checksum) & 0xFF));
 		}
 
-		private void RegisterXmlFile(Stream theOutputStream, int bytesPerPixel)
+		private void WriteImageData(Stream theOutputStream, int bytesPerPixel)
 		{
 			byte[] buffer = new byte[65536];
 			PdfBlockStream data = new PdfBlockStream();
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Imaging.Png
 			theOutputStream.WriteByte((byte)((checksum) & 0xFF));
 		}
 
-		private byte[] InsertActivity(ref int components)
+		private byte[] CreateHeader(ref int components)
 		{
 			components = 1;
 			byte type = 0;
