@@ -236,7 +236,7 @@ namespace Mivoza.Pdf
             string extGStateName = "";
             foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in extGStates.Items)
             {
-                if (entry.Value == graphicState.SplitPage)
+                if (entry.Value == graphicState.DictionaryContainer)
                 {
                     extGStateName = entry.Key.Value;
                     break;
@@ -252,7 +252,7 @@ namespace Mivoza.Pdf
                     iter++;
                     extGStateName = string.Format("/GS{0}", iter);
                 }
-                extGStates[extGStateName] = graphicState.SplitPage;
+                extGStates[extGStateName] = graphicState.DictionaryContainer;
             }
             return extGStateName;
         }

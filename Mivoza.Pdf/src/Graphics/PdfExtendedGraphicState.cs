@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Graphics
         /// Replacing the container redirects every property, and CosDictionary, to the new
         /// dictionary.
         /// </summary>
-        internal PdfCosDictionaryContainer SplitPage
+        internal PdfCosDictionaryContainer DictionaryContainer
         {
             get { return this.activeValues; }
             set { this.activeValues = value; }

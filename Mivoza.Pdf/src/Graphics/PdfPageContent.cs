@@ -24,14 +24,14 @@ namespace Mivoza.Pdf.Graphics
             ContentStreamContainer[PdfNames.Name] = new PdfCosName("/PageContent_" + uniqueFileName);
 
             //configure the content
-            QuoteConfig(activeValues);
+            LoadFromPage(activeValues);
         }
 
         /// <summary>
         /// Builds the form from a page dictionary: content streams, bounding box, resources,
         /// rotation matrix and the visible size.
         /// </summary>
-        private void QuoteConfig(PdfCosDictionary activeValues)
+        private void LoadFromPage(PdfCosDictionary activeValues)
         {
 
             PdfCosArray quoteText = null;
