@@ -224,7 +224,7 @@ namespace Mivoza.Pdf
                 contentStreamContainer[PdfNames.Resources] = resources;
             }
 
-            // Graphic states are matched by the reference of SplitPage and named /GS0, /GS1, and
+            // Graphic states are matched by the reference of DictionaryContainer and named /GS0, /GS1, and
             // so on.
             PdfCosDictionary extGStates = resources[PdfNames.ExtGState] as PdfCosDictionary;
             if (extGStates == null)
@@ -268,7 +268,7 @@ namespace Mivoza.Pdf
                 contentStreamContainer[PdfNames.Resources] = resources;
             }
 
-            // Patterns are matched by the reference of PrintServer and named /PAT0, /PAT1, and so
+            // Patterns are matched by the reference of CosDictionary and named /PAT0, /PAT1, and so
             // on.
             PdfCosDictionary patterns = resources[PdfNames.Pattern] as PdfCosDictionary;
             if (patterns == null)
@@ -312,7 +312,7 @@ namespace Mivoza.Pdf
                 contentStreamContainer[PdfNames.Resources] = resources;
             }
 
-            // Shadings are matched by the reference of ChangeToolbar and named /SH0, /SH1, and so
+            // Shadings are matched by the reference of ShadingDictionary and named /SH0, /SH1, and so
             // on.
             PdfCosDictionary shadings = resources[PdfNames.Shading] as PdfCosDictionary;
             if (shadings == null)

@@ -818,7 +818,7 @@ namespace Mivoza.Pdf
                     childData = value;
                     if (childData != null)
                     {
-                        // The document information dictionary is held by DisablePciture, not by
+                        // The document information dictionary is held by File, not by
                         // the catalog.
                         File.Info = childData.InfoDictionary;
                     }
@@ -1326,7 +1326,7 @@ namespace Mivoza.Pdf
 
             if (securityHandler != null)
             {
-                // The document id is handed to the security handler before HideActivity runs, so
+                // The document id is handed to the security handler before PrepareForSave runs, so
                 // the handler is prepared with this document's id.
                 securityHandler.FileId = id;
 
@@ -1398,7 +1398,7 @@ namespace Mivoza.Pdf
             if (saveContext.StandardFormatter != null)
             {
                 // The formatter is called once after optional content is rebuilt. It is called
-                // again, through ChangeToolbar and InsertClient, after metadata and pages are
+                // again, through Validate and UpdateMetadata, after metadata and pages are
                 // updated, so it sees the final state.
                 saveContext.StandardFormatter.UpdateMetadata(this);
             }
@@ -1521,7 +1521,7 @@ namespace Mivoza.Pdf
             pdfFile.Catalog.IsModified = false;
 
             // A new or fully loaded document starts at 1. A document opened with explicit features
-            // starts from the loaded file's value, which is then used by ViewLine and BeginSave.
+            // starts from the loaded file's value, which is then used by SaveIncremental and BeginSave.
             filterPosition = 1;
 
             if (outputPosition != null)

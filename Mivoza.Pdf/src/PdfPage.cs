@@ -452,7 +452,7 @@ namespace Mivoza.Pdf
             // The returned keys are the objects reachable from this page's dictionary; each key is
             // numbered in the first loop and written in the second.
             Dictionary<IIndirectObject, bool> objects = document.File.Catalog.CollectPageObjects(cosDictionary);
-            // SelectConfig holds the next free object number. Each AssignObjectNumber call returns
+            // CurrentStreamPointer holds the next free object number. Each AssignObjectNumber call returns
             // the number after the last one it used, so the loop chains through all objects. For
             // example, starting at 10 with three single-number objects, the loop returns 13.
             long nextObjectNumber = document.SaveContext.CurrentStreamPointer;
@@ -729,7 +729,7 @@ namespace Mivoza.Pdf
                 PdfCosDictionary propertiesDictionary = resources[PdfNames.Properties] as PdfCosDictionary;
                 if (propertiesDictionary != null)
                 {
-                    // SplitPage stays true while the groups are filled from the page's properties
+                    // AllowInsert stays true while the groups are filled from the page's properties
                     // and is reset to false afterwards.
                     optionalContentGroups.AllowInsert = true;
                     string[] names = propertiesDictionary.Keys;

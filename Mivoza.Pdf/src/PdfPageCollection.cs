@@ -129,7 +129,7 @@ namespace Mivoza.Pdf
                         }
                         else
                         {
-                            // SplitPage is raised only around the swap, presumably to keep the
+                            // AllowInsert is raised only around the swap, presumably to keep the
                             // replacement from triggering the collection's own change handling.
                             newItem.OptionalContentGroups.AllowInsert = true;
                             newItem.OptionalContentGroups[i] = group;

@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Annotations
 				if(value == null) throw new ArgumentNullException("Content", "Content canot be null.");
 
 				(activeValues as PdfCosStream).InternalStream = StreamFilters.FlateEncode(new MemoryStream(value));
-				// The filter is declared FlateDecode, which must agree with how CheckQueue encodes
+				// The filter is declared FlateDecode, which must agree with how FlateEncode encodes
 				// the data.
 				activeValues[PdfNames.Filter] = PdfNames.FlateDecode;
 			}

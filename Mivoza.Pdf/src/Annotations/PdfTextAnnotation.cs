@@ -286,7 +286,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfTokenWriter.WriteText(appearanceStream.InternalStream, upLeftArrowIcon);
 			}
 
-			// The stream is replaced by the result of CheckQueue and then marked FlateDecode. Keep
+			// The stream is replaced by the result of FlateEncode and then marked FlateDecode. Keep
 			// these two steps together and in this order.
 			appearanceStream.InternalStream = StreamFilters.FlateEncode(appearanceStream.InternalStream);
 			appearanceStream[PdfNames.Filter] = (PdfCosObject)PdfNames.FlateDecode;

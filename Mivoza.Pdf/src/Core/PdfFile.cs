@@ -905,7 +905,7 @@ namespace Mivoza.Pdf.Core
                 objectNumber = objectId.Key.AssignObjectNumber(indexer, objectNumber);
             }
 
-            // One offset slot is kept per object number from SelectConfig through objectNumber
+            // One offset slot is kept per object number from CurrentStreamPointer through objectNumber
             // inclusive. In the object-stream path the last slot later holds the xref stream
             // offset.
             indexer.ObjectOffsets = new long[objectNumber - indexer.CurrentStreamPointer + 1];
@@ -1153,7 +1153,7 @@ namespace Mivoza.Pdf.Core
 
                 long xrefLocation = 0;
 
-                // HidePage selects the subsection-style incremental table. The table is skipped
+                // NewlineAfterContent selects the subsection-style incremental table. The table is skipped
                 // when the source used xref streams.
                 if (writer.NewlineAfterContent)
                 {

@@ -364,7 +364,7 @@ namespace Mivoza.Pdf.Destinations
                 base.InsertItem(index, item);
                 if (string.IsNullOrEmpty(item.Name))
                 {
-                    // A nameless item gets a tick-based string key in the array only. item.CheckQueue
+                    // A nameless item gets a tick-based string key in the array only. item.NameObject
                     // itself is left unchanged.
                     this.array.Insert(index*2, new PdfCosString(DateTime.Now.Ticks + Count.ToString()));
                 }

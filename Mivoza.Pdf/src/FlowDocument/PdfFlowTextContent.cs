@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.FlowDocument
 
 				if (first_part != null)
 				{
-					// When the last item of the first part has HidePage set, its SpacingAfter is
+					// When the last item of the first part has IsLastLine set, its SpacingAfter is
 					// zeroed before the first part is wrapped as new content.
 					if (first_part.LastLayout[first_part.LastLayout.Count - 1].IsLastLine)
 					{

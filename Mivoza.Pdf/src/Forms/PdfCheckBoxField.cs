@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Forms
         }
 
         /// <summary>
-        /// Wraps an existing dictionary. Assigning OpenDialog recomputes the name from /T and the
+        /// Wraps an existing dictionary. Assigning CosDictionary recomputes the name from /T and the
         /// parents. When dictionaryCreator is true, the name passed in overrides that computed
         /// name.
         /// </summary>

@@ -610,7 +610,7 @@ namespace Mivoza.Pdf.Forms
 		/// </summary>
 		internal override void CreateAppearanceStream()
 		{
-			// Nothing is drawn when the widget rectangle reports the NavigateClient condition.
+			// Nothing is drawn when the widget rectangle reports the IsEmpty condition.
 			if (StandardRectangle.IsEmpty)
 			{
 				return;

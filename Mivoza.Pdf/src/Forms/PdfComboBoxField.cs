@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Forms
         public PdfComboBoxField(string name)
             : base(name)
         {
-            // HideOptions and Type are each set twice; the second calls repeat the first ones.
+            // ValidateName and Type are each set twice; the second calls repeat the first ones.
             ValidateName(name);
             Type = PdfFieldType.ComboBox;
 
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Forms
 
             if (isNew)
             {
-                // The name is assigned directly, before CleanStub is created, instead of going
+                // The name is assigned directly, before RootDictionary is created, instead of going
                 // through a setter.
                 this.name = name;
                 RootDictionary = FormFieldHelper.BuildParentHierarchy(CosDictionary);
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Forms
 
             LoadWidgets();
 
-            // Must run after OpenDialog and the widgets are set up, because it reads the stored
+            // Must run after CosDictionary and the widgets are set up, because it reads the stored
             // entries.
             PopulateField();
         }
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Forms
         {
             bool readOnly = ReadOnly;
             ReadOnly = false;
-            // The value is applied while ReadOnly is temporarily off, because the EnableEmulator
+            // The value is applied while ReadOnly is temporarily off, because the SelectedValue
             // setter ignores writes on read-only fields.
             SelectedValue = fieldModel.Value;
             ReadOnly = readOnly;

@@ -752,7 +752,7 @@ namespace Mivoza.Pdf.Forms
 
         /// <summary>
         /// XML element names cannot start with a digit, so such fields are written as &lt;field
-        /// xfdf:original="..."&gt; for LoadSolution to read back. Unnamed nodes, with or without
+        /// xfdf:original="..."&gt; for ImportXmlFields to read back. Unnamed nodes, with or without
         /// kids, are not written at all.
         /// </summary>
         private void WriteXmlField(XmlWriter writer, PdfCosDictionary field)

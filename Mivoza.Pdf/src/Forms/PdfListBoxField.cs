@@ -42,11 +42,11 @@ namespace Mivoza.Pdf.Forms
             CosDictionary[PdfNames.BS] = border;
 
             // The entry order matters: the dictionary must be complete before it is passed to
-            // InsertClient and before ViewConnection builds the widgets.
+            // BuildParentHierarchy and before LoadWidgets builds the widgets.
             RootDictionary =Mivoza.Pdf.Pcl.FormFieldHelper.BuildParentHierarchy(CosDictionary);
             LoadWidgets();
 
-            // Widgets[0] exists only after ViewConnection; a 10pt black Helvetica is the default
+            // Widgets[0] exists only after LoadWidgets; a 10pt black Helvetica is the default
             // look that CreateAppearanceStream draws with.
             Widgets[0].Font = new Mivoza.Pdf.Graphics.PdfStandardFont(Mivoza.Pdf.Graphics.PdfStandardFontFace.Helvetica, 10f);
             Widgets[0].TextColor = new Mivoza.Pdf.Graphics.PdfRgbColor(0, 0, 0);
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Forms
 
             CosDictionary = fieldDict;
             // Only when addOpt is true is the name stored and the dictionary registered through
-            // InsertClient; otherwise the dictionary is adopted as it is.
+            // BuildParentHierarchy; otherwise the dictionary is adopted as it is.
             if (addOpt)
             {
                 name = fieldName;
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Forms
             }
 
             LoadWidgets();
-            // Runs after ViewConnection so that the items and widgets read from the dictionary
+            // Runs after LoadWidgets so that the items and widgets read from the dictionary
             // that was just adopted.
             PopulateField();
         }

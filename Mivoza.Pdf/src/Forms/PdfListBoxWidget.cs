@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Forms
         internal override void CreateAppearanceStream()
         {
                 PdfStandardRectangle rect = StandardRectangle;
-                // Nothing is drawn for a rectangle for which NavigateClient is true.
+                // Nothing is drawn for a rectangle for which IsEmpty is true.
                 if (rect.IsEmpty)
                 {
                     return;

@@ -348,7 +348,7 @@ namespace Mivoza.Pdf.Forms
 
             edit = (Flags & 0x40000) == 0x40000;
 
-            // PrintServer stays on while the items are loaded and is turned off again at the end.
+            // SuspendOptSync stays on while the items are loaded and is turned off again at the end.
             items.SuspendOptSync = true;
 
             PdfCosArray optArray = CosDictionary[PdfNames.Opt] as PdfCosArray;
@@ -469,7 +469,7 @@ namespace Mivoza.Pdf.Forms
 
         /// <summary>
         /// ReadOnly is lifted temporarily so the setters below apply, then restored. A null
-        /// InsertClient means a single value.
+        /// Values means a single value.
         /// </summary>
         internal override void ImportXfdfValue(XfdfFieldValue nodeTree)
         {

@@ -411,7 +411,7 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         internal override void CreateAppearanceStream()
         {
-            // Nothing is drawn when the widget rectangle reports NavigateClient.
+            // Nothing is drawn when the widget rectangle reports IsEmpty.
             if (this.StandardRectangle.IsEmpty)
             {
                 return;
@@ -450,7 +450,7 @@ namespace Mivoza.Pdf.Forms
 
         /// <summary>
         /// Draws the background, border, icon and caption into the given appearance and then closes
-        /// its graphics. The state "/D" asks RebuildEmulator for the pressed border.
+        /// its graphics. The state "/D" asks DrawBorder for the pressed border.
         /// </summary>
         private void DrawButtonAppearance(PdfAnnotationAppearance appearance, string appearanceState)
         {

@@ -354,7 +354,7 @@ namespace Mivoza.Pdf.Forms
         }
 
         /// <summary>
-        /// The same read-only bypass as in SelectConfig. An unknown non-empty value throws from
+        /// The same read-only bypass as in ImportFdfField. An unknown non-empty value throws from
         /// SelectedValue after ReadOnly has been restored.
         /// </summary>
         internal override void ImportXfdfValue(XfdfFieldValue plugin)

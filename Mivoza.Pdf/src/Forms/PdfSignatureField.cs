@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Forms
 			borderStyleDictionary[PdfNames.W] = new PdfCosNumber(1);
 			CosDictionary[PdfNames.BS] = borderStyleDictionary;
 
-			// The widget must exist before ViewConnection runs, because CreateAppearance reads
+			// The widget must exist before LoadWidgets runs, because CreateAppearance reads
 			// Widgets[0].
 			RootDictionary = FormFieldHelper.BuildParentHierarchy(CosDictionary);
 

@@ -333,7 +333,7 @@ namespace Mivoza.Pdf.Forms
 			ReadOnly = false;
 
 			Value = data.Value;
-			// As in SelectConfig, the value is written while ReadOnly is temporarily cleared.
+			// As in ImportFdfField, the value is written while ReadOnly is temporarily cleared.
 			Text = data.Value;
 
 			ReadOnly = readOnly;

@@ -89,7 +89,7 @@ public class PdfTextBoxWidget : PdfFieldWidget
         appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
         DrawBackground(appearance);
         double[] array = DrawBorder(appearance, false);
-        // The clip rectangle is the box inset by the four values from RebuildEmulator, taken as
+        // The clip rectangle is the box inset by the four values from DrawBorder, taken as
         // left, bottom, right and top.
         Pcl.ContentStreamWriter.DrawRectangle(appearance.Graphics.ContentStream.InternalStream, array[0], array[1],
             num - array[0] - array[2], num2 - array[1] - array[3], 0);
@@ -141,7 +141,7 @@ public class PdfTextBoxWidget : PdfFieldWidget
             {
                 bool flag = false;
                 // Any character above 255 needs a font that is not limited to single-byte codes,
-                // so the TrueType font is swapped for the one QuoteConfig returns.
+                // so the TrueType font is swapped for the one CreateEmbeddedCopy returns.
                 for (int j = 0; j < text2.Length; j++)
                 {
                     if (text2[j] > 255)

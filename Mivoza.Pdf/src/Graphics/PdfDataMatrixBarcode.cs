@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Order matters here. An explicit BarcodeSize is used as an index into this array, so the
         /// DataMatrixBarcodeSize values must line up with these entries. Auto mode scans the
-        /// entries top to bottom and takes the first whose CleanStub holds the data.
+        /// entries top to bottom and takes the first whose DataCodewords holds the data.
         /// </summary>
         private static DataMatrixSymbolSize[] SymbolSizes =
             {
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Graphics
             DataMatrixSymbolSize symbolSize = FindSymbolSize(data);
             if (symbolSize != null)
             {
-                // Width is RegisterXmlFile modules plus the left and right quiet zones, all in
+                // Width is SymbolColumns modules plus the left and right quiet zones, all in
                 // xDimension units. It is 0 when no entry fits, whereas Render throws in that
                 // case. Each call encodes the data again.
                 result = symbolSize.SymbolColumns*xDimension + (QuietZoneLeft + QuietZoneRight)*xDimension;
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Graphics
             DataMatrixSymbolSize symbolSize = FindSymbolSize(data);
             if (symbolSize != null)
             {
-                // Same rule as the width, using OrderProcess and the top and bottom quiet zones.
+                // Same rule as the width, using SymbolRows and the top and bottom quiet zones.
                 result = symbolSize.SymbolRows*xDimension + (QuietZoneTop + QuietZoneBottom)*xDimension;
             }
             return result;
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Graphics
             }
             else
             {
-                // Every rectangular entry follows the 144 x 144 entry, whose CleanStub is larger
+                // Every rectangular entry follows the 144 x 144 entry, whose DataCodewords is larger
                 // than theirs, so Auto only ever returns a square entry.
                 for (int i = 0; i < SymbolSizes.Length; i++)
                 {
@@ -257,7 +257,7 @@ namespace Mivoza.Pdf.Graphics
 
 
         /// <summary>
-        /// Fills up to CleanStub bytes: 129 first, then Randomize253State(129, i) with i the
+        /// Fills up to DataCodewords bytes: 129 first, then Randomize253State(129, i) with i the
         /// absolute index. If the data already fills the capacity, the same array is returned, not
         /// a copy.
         /// </summary>
@@ -301,12 +301,12 @@ namespace Mivoza.Pdf.Graphics
             else
             {
                 // For the 144 x 144 entry, the last two of its 10 blocks carry one data byte
-                // fewer: 8 x 156 + 2 x 155 = 1558, its CleanStub.
+                // fewer: 8 x 156 + 2 x 155 = 1558, its DataCodewords.
                 var useModifierB8 = symbolSize.SymbolRows == 144 && symbolSize.SymbolColumns == 144;
                 byte[][] blockData = new byte[symbolSize.DataBlockSize][];
                 byte[][] blockErrors = new byte[symbolSize.DataBlockSize][];
                 int dataColumns = symbolSize.ErrorBlockSize;
-                // Assumes LoadSolution divides evenly by the block count. For 144 x 144 this is
+                // Assumes ErrorCodewords divides evenly by the block count. For 144 x 144 this is
                 // 620 / 10 = 62 per block.
                 int errorWordsBlock = symbolSize.ErrorCodewords / symbolSize.DataBlockSize;
                 for (int i = 0; i < symbolSize.DataBlockSize; ++i)
@@ -371,8 +371,8 @@ namespace Mivoza.Pdf.Graphics
             byte[] bits = AddErrorCorrection(data, symbolSize);
 
             var placementBuilder = new DataMatrixPlacement();
-            // placement is row-major: ToggleDrive rows of OpenDialog values, read below at i *
-            // OpenDialog + j.
+            // placement is row-major: DataRows rows of DataColumns values, read below at i *
+            // DataColumns + j.
             int[] placement = placementBuilder.PlaceModules(symbolSize.DataRows, symbolSize.DataColumns);
             placementBuilder = null;
 

@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Graphics
             ContentStreamWriter.WriteRotation(this.graphics.ContentStream.InternalStream, 0, 0, width, height, 0);
 
             var RotationMode = image.RotationMode;
-            // The image's InsertActivity is cleared while it is drawn, so that its orientation is
+            // The image's RotationMode is cleared while it is drawn, so that its orientation is
             // applied only once, here. The stored value is put back afterwards.
             image.RotationMode = ImageOrientation.TopLeft;
 

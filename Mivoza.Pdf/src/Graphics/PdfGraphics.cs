@@ -240,7 +240,7 @@ namespace Mivoza.Pdf.Graphics
       // they lack.
       if (pen != null || brush != null)
       {
-        // Both calls run unconditionally. TestProcess is passed the null one as well, and only the
+        // Both calls run unconditionally. WriteStyle is passed the null one as well, and only the
         // non-null style takes effect.
         CurrentState.WriteStyle(contentStream.InternalStream, pen, graphicsContainer);
         CurrentState.WriteStyle(contentStream.InternalStream, brush, graphicsContainer);
@@ -663,7 +663,7 @@ namespace Mivoza.Pdf.Graphics
     /// <param name="rotation">Rotation angle of the arc.</param>
     public void DrawArc(PdfPen pen, PdfBrush brush, double x, double y, double width, double height, double startAngle, double sweepAngle, double rotation)
     {
-      // The final argument to SelectProcess selects the shape: 0 here for an open arc, 1 in
+      // The final argument to DrawArc selects the shape: 0 here for an open arc, 1 in
       // DrawPie and 2 in DrawChord. All three share the same geometry code.
       if (pen != null || brush != null)
       {
@@ -778,7 +778,7 @@ namespace Mivoza.Pdf.Graphics
     /// <param name="rotation">Pie rotation angle.</param>
     public void DrawPie(PdfPen pen, PdfBrush brush, double x, double y, double width, double height, double startAngle, double sweepAngle, double rotation)
     {
-      // Same pen/brush rules as DrawRectangle. Shape kind 1 makes SelectProcess produce the pie
+      // Same pen/brush rules as DrawRectangle. Shape kind 1 makes DrawArc produce the pie
       // outline.
       if (pen != null || brush != null)
       {
@@ -892,7 +892,7 @@ namespace Mivoza.Pdf.Graphics
     /// <param name="rotation">Chord rotation angle.</param>
     public void DrawChord(PdfPen pen, PdfBrush brush, double x, double y, double width, double height, double startAngle, double sweepAngle, double rotation)
     {
-      // Same pen/brush rules as DrawRectangle. Shape kind 2 makes SelectProcess produce the chord
+      // Same pen/brush rules as DrawRectangle. Shape kind 2 makes DrawArc produce the chord
       // outline.
       if (pen != null || brush != null)
       {
@@ -1416,7 +1416,7 @@ namespace Mivoza.Pdf.Graphics
 
       List<string> lines;
 
-      // Splits the string into lines for the layout width. ChangeToolbar then adjusts that list
+      // Splits the string into lines for the layout width. FitLinesToHeight then adjusts that list
       // and reports the line height.
       lines = StringLayout.WrapLines(s, appearanceOptions.Font, layoutOptions);
 
@@ -1686,8 +1686,8 @@ namespace Mivoza.Pdf.Graphics
       double indent = 0;
       for (int index = 0; index < lineCount; index++)
       {
-        // SelectConfig marks a paragraph's first line, where the spacing before it is added.
-        // HidePage marks its last line, where the spacing after it is added and the background is
+        // IsFirstLine marks a paragraph's first line, where the spacing before it is added.
+        // IsLastLine marks its last line, where the spacing after it is added and the background is
         // painted.
         if (layout[index].IsFirstLine)
         {
@@ -1907,7 +1907,7 @@ namespace Mivoza.Pdf.Graphics
           double backgroundFillArea = Math.Max(textBlock.ScriptWidth, textBlock.TrailingSpaceWidth);
           
           // A line is stretched only when it is justified and is not the paragraph's last line.
-          // The ReplaceDatabase flag also exempts a line.
+          // The EndsWithLineBreak flag also exempts a line.
           if (layout[i].Paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && !layout[i].IsLastLine && !layout[i].EndsWithLineBreak)
           {
             lineWidth = textBlock.JustifiedWidth;

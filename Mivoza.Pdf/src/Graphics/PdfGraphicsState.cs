@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Graphics
         public PdfGraphicsState()
         {
             // The defaults stand for an initial state of black gray stroke and fill, a width of 1,
-            // flat caps, miter joins, a miter limit of 10 and no dash, so that TestProcess emits
+            // flat caps, miter joins, a miter limit of 10 and no dash, so that WriteStyle emits
             // an operator only when a pen or brush moves away from these values.
             this._strokeColorSpace = new PdfGrayColorSpace();
             this._strokeColorSpaceId = "/DeviceGray";
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Graphics
             this._lineCap = PdfLineCap.Flat;
             this._lineJoin = PdfLineJoin.Miter;
             this._dashPhase = 0.0d;
-            // A null dash pattern means a solid line; TestProcess compares against this
+            // A null dash pattern means a solid line; WriteStyle compares against this
             // reference, so a pen whose pattern is also null writes no dash operator.
             this._dashPattern = null;
             this._miterLimit = 10.0d;

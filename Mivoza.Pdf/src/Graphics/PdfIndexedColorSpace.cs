@@ -284,7 +284,7 @@ namespace Mivoza.Pdf.Graphics
             }
 			
 			// afGroup holds each entry's components in the base's device space as 0..1 doubles.
-			// OpenDialog reads from it.
+			// ConvertToDeviceComponents reads from it.
 			if (this.afGroup == null)
 			{
 				switch (this.rootOutput.Type)

@@ -741,7 +741,7 @@ namespace Mivoza.Pdf.Graphics
 
         #endregion BoundingBoxToRotationAngle
 
-        #region InsertActivity
+        #region GetScaleFactors
 
         internal PdfPoint GetScaleFactors()
         {
@@ -765,7 +765,7 @@ namespace Mivoza.Pdf.Graphics
             return new PdfPoint(xnorm, ynorm);
         }
 
-        #endregion InsertActivity
+        #endregion GetScaleFactors
 
         #region ApplyTransform(PdfPoint point)
 

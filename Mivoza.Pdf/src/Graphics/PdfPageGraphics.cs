@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Graphics
             // Add the OCG to PDF document.
             page.Document.OptionalContentProperties.Groups.Add(ocg);
 
-            // Prevents the group from being added twice to the page. SplitPage is set only around
+            // Prevents the group from being added twice to the page. AllowInsert is set only around
             // the Add call.
             if (page.OptionalContentGroups.IndexOf(ocg) == -1)
             {

@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Graphics
                 if (value == null)
                     throw new ArgumentNullException("Color", "Pattern color cannot be null.");
 
-                // Pattern brushes only accept pattern colors; TestProcess relies on the color
+                // Pattern brushes only accept pattern colors; WriteStyle relies on the color
                 // space being a PdfPatternColorSpace.
                 PdfPatternColor patternColor = value as PdfPatternColor;
 
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Graphics
                 return this._uncoloredPatternPaintColor;
             }
             set {
-                // A null value is accepted here, but TestProcess throws when an uncolored tiling
+                // A null value is accepted here, but WriteStyle throws when an uncolored tiling
                 // pattern is drawn with no paint color.
                 if (value is PdfPatternColor)
                     throw new ArgumentException("The paint color for an uncolored pattern cannot be another pattern color.");

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Graphics
 			// are still given distinct names.
 			this.m_imageDictionary[PdfNames.Name] = new PdfCosName("/Image_" + imageName);
 
-			// This must run after OrderProcess, because that call supplies the /ColorSpace entry
+			// This must run after CreateXObject, because that call supplies the /ColorSpace entry
 			// read here.
 			this.colorSpace = PdfColorSpace.CreateFromCosColorSpace(this.m_imageDictionary[PdfNames.ColorSpace]);
 		}

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public PdfStandardRectangle()
         {
-            // All four values start at zero, and NavigateClient treats an all-zero rectangle as empty.
+            // All four values start at zero, and IsEmpty treats an all-zero rectangle as empty.
             this.rectangle = new PdfCosArray(new double[4]);
         }
 

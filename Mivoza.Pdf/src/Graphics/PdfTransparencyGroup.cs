@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Graphics
 		public PdfTransparencyGroup()
 		{
 			// The base constructor has already set /Type; this adds /S so that
-			// PrintServer maps the group back to this class.
+			// CreateFromDictionary maps the group back to this class.
 			this.cosGroup[PdfNames.S] = PdfNames.Transparency;
 		}
 

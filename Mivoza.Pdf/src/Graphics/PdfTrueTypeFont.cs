@@ -392,7 +392,7 @@ namespace Mivoza.Pdf.Graphics
 
 		/// <summary>
 		/// Returns a copy whose dictionary is rebuilt from the font program. The program is loaded
-		/// from /FontFile2 or from BuildStore when not already present, and the method returns this
+		/// from /FontFile2 or from ResourceName when not already present, and the method returns this
 		/// font itself if no program is available.
 		/// </summary>
 		internal PdfTrueTypeFont CreateEmbeddedCopy()

@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Graphics
 
 		/// <summary>
 		/// Width and height are swapped because the bars are horizontal. Width is the bar length
-		/// plus the top and lastUri quiet zones.
+		/// plus the top and bottom quiet zones.
 		/// </summary>
 		protected override double GetActualWidth()
 		{

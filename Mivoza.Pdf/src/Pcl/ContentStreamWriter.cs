@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Pcl
         /// <returns>Gets the width or height of the page.</returns>
         internal static double SplitPage(double[] activeValues)
         {
-            // The bounding box array goes to PdfMatrix, and the size comes from its OrderProcess
+            // The bounding box array goes to PdfMatrix, and the size comes from its GetRotationAngle
             // result.
             var nextMessage = new PdfMatrix(activeValues);
             return nextMessage.GetRotationAngle();
@@ -1010,7 +1010,7 @@ namespace Mivoza.Pdf.Pcl
             ContentStreamWriter.LineTo(activeValues, connection, configFile);
             ContentStreamWriter.CurveToY(activeValues, intoMargin, infoBoxWidth, diskPath, databaseDebugPath);
             ContentStreamWriter.LineTo(activeValues, stubPath, assetEditor);
-            // The last curve ends at the start point written by QuoteConfig, so the outline closes
+            // The last curve ends at the start point written by MoveTo, so the outline closes
             // without h.
             ContentStreamWriter.CurveToY(activeValues, currentOutput, valuesCollection, changeTrust, editApplication);
         }
@@ -1150,7 +1150,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal static void DrawEllipse(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed)
         {
-            // This is the same approximate handle length as in OpenToolbar.
+            // This is the same approximate handle length as in DrawRoundRectangle.
             const double epsilon = 0.55;
 
             var searchDehaze = nameCollection / 2;

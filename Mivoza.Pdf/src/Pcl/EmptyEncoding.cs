@@ -2,7 +2,7 @@ namespace Mivoza.Pdf.Pcl
 {
     /// <summary>
     /// Every override here returns an empty result, so subclasses override only the directions they
-    /// support. An InsertClient result of -1 means there is no reverse lookup.
+    /// support. An GetCode result of -1 means there is no reverse lookup.
     /// </summary>
     internal class EmptyEncoding : Mivoza.Pdf.Core.Encodings.PdfEncoding
     {

@@ -561,7 +561,7 @@ namespace Mivoza.Pdf.Pcl
                         }
                         break;
                     case 3:
-                        // A font whose ViewLine is a IdentityHEncoding is kept as is; otherwise one
+                        // A font whose FontEncoding is a IdentityHEncoding is kept as is; otherwise one
                         // shared CJK font per script is created and cached.
                         if (font.FontEncoding != null && font.FontEncoding is IdentityHEncoding)
                         {

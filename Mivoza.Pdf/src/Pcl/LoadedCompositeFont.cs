@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Pcl
 		{
 			byte[] firstLine = null;
 
-			// Wraps the text as a literal string operand after ViewConnection processes it.
+			// Wraps the text as a literal string operand after EscapeString processes it.
 			activeValues = "(" + EscapeString(activeValues) + ")";
 			firstLine = IdentityHEncoding.Instance.GetBytes(activeValues);
 

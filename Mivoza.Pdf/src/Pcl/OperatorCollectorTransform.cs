@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Pcl
 		/// </summary>
 		internal override void TransformPage()
 		{
-			// OrderProcess is overridden so each stream in the Contents array is parsed with one
+			// TransformPage is overridden so each stream in the Contents array is parsed with one
 			// parser, giving a single combined sequence.
 			this.transformedStreams.Push(new PdfBlockStream());
 			this.outputOperators = new List<PdfContentStreamOperator>();

@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.Pcl
 							keptBytes.Clear ();
 							for (int i = nextGlyph; i < rangeStart; i++)
 							{
-								// Re-encodes a kept glyph's code big-endian over ChangeToolbar
+								// Re-encodes a kept glyph's code big-endian over CharCodeSize
 								// bytes. Code 0x0102 with 2 bytes gives 0x01, 0x02.
 								int shift = (glyphs[i].CharCodeSize - 1) * 8;
 								for (int k = 0; k < glyphs[i].CharCodeSize; k++)

@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.Pcl
 
                         if (subtype == "/Image")
                         {
-                            // Pixel data is decoded only when ToggleDrive is set. Otherwise the
+                            // Pixel data is decoded only when IncludeImageData is set. Otherwise the
                             // image has an empty body but still gets its corners, size and DPI.
                             PdfVisualImage image = args.IncludeImageData ? PdfImageDecoder.Decode(xObject, false, true, null) : new PdfVisualImage();
                             image.ImageID = name.Value;
@@ -293,7 +293,7 @@ namespace Mivoza.Pdf.Pcl
                             // entered at any depth are seen by the check above.
                             parser.m_formStack = m_formStack;
                             // Parent is set to the resources in use before the form is parsed and
-                            // cleared afterwards. RegisterXmlFile is swapped to the form for the
+                            // cleared afterwards. Resources is swapped to the form for the
                             // nested parse and put back once it ends.
                             xObject[PdfNames.Parent] = args.Resources;
                             PdfCosDictionary oldRegisterXmlFile = args.Resources;
@@ -318,7 +318,7 @@ namespace Mivoza.Pdf.Pcl
 
                             args.Resources = oldRegisterXmlFile;
 
-                            // When OpenDialog is set, the form's objects are wrapped in one form
+                            // When KeepGraphicContainers is set, the form's objects are wrapped in one form
                             // object. Otherwise they are added flat to this list, carrying the
                             // transforms and clipping they got during the nested parse.
                             if (args.KeepGraphicContainers)
@@ -654,7 +654,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="path">Path that receives the pen.</param>
         private void SetPathPen(PdfGraphicsState activeValues, PdfPathVisualObject path)
         {
-            // In a Pattern stroke space, the colour from CleanStub is cast to a pattern colour. A
+            // In a Pattern stroke space, the colour from CreateColor is cast to a pattern colour. A
             // value of any other type gives the pen a null colour.
             if (activeValues.StrokeColorSpace.Type == PdfColorSpaceType.Pattern)
             {

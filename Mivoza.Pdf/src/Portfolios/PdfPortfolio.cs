@@ -370,7 +370,7 @@ namespace Mivoza.Pdf.Portfolios
             // Viewers open the attachments panel, and /Perms is dropped from the catalog.
             file.Catalog[PdfNames.PageMode] = PdfNames.UseAttachments;
             file.Catalog[PdfNames.Perms] = null;
-            // The page tree must exist before collection loading; ToggleDrive is then cleared, so
+            // The page tree must exist before collection loading; Parser is then cleared, so
             // pages are not loaded as a list.
             this.CreateDefaultPageTree();
             this.LoadCollection();

@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.Portfolios
                     thumbnail = value;
                     if (thumbnail != null)
                     {
-                        // The thumbnail is referenced through the dictionary that RegisterXmlFile
+                        // The thumbnail is referenced through the dictionary that ImageXObject
                         // returns; clearing the thumbnail removes /Thumb.
                         cosObject[PdfNames.Thumb] = thumbnail.ImageXObject;
                     }

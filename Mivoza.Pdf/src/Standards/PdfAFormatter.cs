@@ -29,13 +29,13 @@ namespace Mivoza.Pdf.Standards
 		/// </summary>
 		private List<PdfAException> m_currentExceptions;
 		/// <summary>
-		/// Set by HidePage when an output intent of subtype /GTS_PDFA1 carries a 3-component (/N 3)
+		/// Set by ReadOutputIntents when an output intent of subtype /GTS_PDFA1 carries a 3-component (/N 3)
 		/// profile. Colour checks on pages, annotations, colour spaces and shadings read this, so
-		/// HidePage must run before them.
+		/// ReadOutputIntents must run before them.
 		/// </summary>
 		private bool m_outputIntentKindRgb;
 		/// <summary>
-		/// Set by HidePage when an output intent of subtype /GTS_PDFA1 carries a 4-component (/N 4)
+		/// Set by ReadOutputIntents when an output intent of subtype /GTS_PDFA1 carries a 4-component (/N 4)
 		/// profile. Both flags can be true when the document has several such output intents.
 		/// </summary>
 		private bool m_outputIntentKindCmyk;
@@ -190,9 +190,9 @@ namespace Mivoza.Pdf.Standards
 				CheckOptionalContent(cosdocument);
 			}
 
-			// These checks must keep this order. HidePage sets the output intent flags that
-			// ToggleDrive reads when it checks page colours, annotation colours, colour spaces and
-			// shadings. If ToggleDrive ran first, every colour would be judged as if there were no
+			// These checks must keep this order. ReadOutputIntents sets the output intent flags that
+			// CheckPages reads when it checks page colours, annotation colours, colour spaces and
+			// shadings. If CheckPages ran first, every colour would be judged as if there were no
 			// output profile.
 			CheckDocumentActions(cosdocument);
 			CheckMetadata(cosdocument);

@@ -266,7 +266,7 @@ namespace Mivoza.Pdf.Transforms
 
                     activeValues.ColorSpace.ConvertToRgb(normalize, 0, workBuffer, 0);
 
-                    // The RGB result is weighted exactly like ReplaceDatabase, so every path
+                    // The RGB result is weighted exactly like ConvertRgbImageToGray, so every path
                     // yields the same gray for the same colour.
                     byte gray = (byte)(0.21 * workBuffer[0] + 0.72 * workBuffer[1] + 0.07 * workBuffer[2] + 0.5);
                     encodethis.WriteByte(gray);

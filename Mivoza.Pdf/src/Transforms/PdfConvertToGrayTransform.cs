@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Transforms
             fillColorSpaces = new List<PdfColorSpace>();
             fillColorSpaces.Add(new PdfGrayColorSpace());
             colorSpaceCache = new Dictionary<PdfContentStreamContainer, Dictionary<PdfCosName, PdfColorSpace>>();
-            // Scratch output for OpenDialog. It is reused by every conversion, so its values are
+            // Scratch output for ConvertToDeviceComponents. It is reused by every conversion, so its values are
             // only valid until the next call.
             colorBuffer = new double[8];
         }
@@ -419,7 +419,7 @@ namespace Mivoza.Pdf.Transforms
             {
                 colorStream[PdfNames.Filter] = PdfNames.FlateDecode;
                 // With compress set, the Filter entry is FlateDecode and the internal stream comes
-                // from CheckQueue instead of the raw bytes.
+                // from FlateEncode instead of the raw bytes.
                 colorStream.InternalStream = Pcl.StreamFilters.FlateEncode(pdfBlockStream);
             }
             else colorStream.InternalStream = pdfBlockStream;

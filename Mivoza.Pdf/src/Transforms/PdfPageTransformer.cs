@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Transforms
 		/// <param name="pageTransform"></param>
 		public void ApplyTransform(PdfPageTransform pageTransform)
 		{
-			// The transform reads its page through Context, so it must be set before OrderProcess
+			// The transform reads its page through Context, so it must be set before TransformPage
 			// runs.
 			pageTransform.Context = this.page;
 			pageTransform.TransformPage();

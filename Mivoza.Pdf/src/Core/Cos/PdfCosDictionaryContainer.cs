@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Core.Cos
 			if (activeValues.SaveId != this.setObjectNumberContextID)
 			{
 				this.setObjectNumberContextID = activeValues.SaveId;
-				// When HidePage is set and FileObjectNumber is nonzero, that number is reused and no
+				// When NewlineAfterContent is set and FileObjectNumber is nonzero, that number is reused and no
 				// new number is consumed. Otherwise the next number is taken.
 				if (!activeValues.NewlineAfterContent)
 				{
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void WriteObject(SaveContext activeValues, long lastUri)
 		{
-			// When HidePage is set, only changed dictionaries are written again. At most one write
+			// When NewlineAfterContent is set, only changed dictionaries are written again. At most one write
 			// happens per save pass.
 			if (this.IsModified || !activeValues.NewlineAfterContent)
 			{

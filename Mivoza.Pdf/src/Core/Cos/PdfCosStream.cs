@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		/// <summary>
 		/// Returns a decoded copy that combines Filter and DecodeParms given as either a single
-		/// value or an array. Only when DeleteDatabase is set does reading move the underlying
+		/// value or an array. Only when IsInlineImage is set does reading move the underlying
 		/// stream position forward.
 		/// </summary>
 		public PdfStream DecodedStream
