@@ -19,21 +19,21 @@ namespace Mivoza.Pdf
 
         private SaveContext saveContext;
 
-        private PdfPageCollection activeLine;
+        private PdfPageCollection pages;
 
-        private PdfOutlineItemCollection pathAvailable;
+        private PdfOutlineItemCollection outline;
 
-        private PdfForm reasonInitialized;
+        private PdfForm form;
 
-        private PdfNamedDestinationCollection urlHeader;
+        private PdfNamedDestinationCollection namedDestinations;
 
-        private PdfJavaScriptBlockCollection urlList;
+        private PdfJavaScriptBlockCollection javaScriptBlocks;
 
-        private PdfDocumentFileAttachmentCollection previousKeywords;
+        private PdfDocumentFileAttachmentCollection fileAttachments;
 
-        private PdfOutputIntentCollection rootSession;
+        private PdfOutputIntentCollection outputIntents;
 
-        private PdfPageLabelingRangeCollection filterInitialized;
+        private PdfPageLabelingRangeCollection pageLabelingRanges;
 
         private PdfOptionalContentProperties sessionDisposed;
 
@@ -645,45 +645,45 @@ namespace Mivoza.Pdf
 
         public PdfPageCollection Pages
         {
-            get { return activeLine; }
+            get { return pages; }
         }
 
         public PdfOutlineItemCollection Outline
         {
-            get { return pathAvailable; }
+            get { return outline; }
         }
 
         public PdfForm Form
         {
-            get { return reasonInitialized; }
+            get { return form; }
         }
 
         public PdfNamedDestinationCollection NamedDestinations
         {
-            get { return urlHeader; }
+            get { return namedDestinations; }
         }
 
         public PdfJavaScriptBlockCollection JavaScriptBlocks
         {
-            get { return urlList; }
+            get { return javaScriptBlocks; }
         }
 
         public PdfDocumentFileAttachmentCollection FileAttachments
         {
-            get { return previousKeywords; }
+            get { return fileAttachments; }
         }
 
         public PdfOutputIntentCollection OutputIntents
         {
-            get { return rootSession; }
+            get { return outputIntents; }
             set
             {
-                rootSession = value;
+                outputIntents = value;
 
-                if (rootSession != null)
+                if (outputIntents != null)
                 {
                     // The catalog entry follows the property. Null removes /OutputIntents.
-                    pdfFile.Catalog[PdfNames.OutputIntents] = rootSession.CosArray;
+                    pdfFile.Catalog[PdfNames.OutputIntents] = outputIntents.CosArray;
                 }
                 else
                 {
@@ -694,7 +694,7 @@ namespace Mivoza.Pdf
 
         public PdfPageLabelingRangeCollection PageLabelingRanges
         {
-            get { return filterInitialized; }
+            get { return pageLabelingRanges; }
         }
 
         public PdfOptionalContentProperties OptionalContentProperties
@@ -982,7 +982,7 @@ namespace Mivoza.Pdf
 
         internal void EmbedPendingFonts()
         {
-            if (activeLine != null)
+            if (pages != null)
             {
                 for (int i = 0; i < Pages.Count; i++)
                 {
@@ -1040,7 +1040,7 @@ namespace Mivoza.Pdf
 
         private void UpdateJavaScript()
         {
-            if (urlList != null && urlList.Count > 0)
+            if (javaScriptBlocks != null && javaScriptBlocks.Count > 0)
             {
                 PdfCosDictionary namesCosDic = pdfFile.Catalog[PdfNames.Names] as PdfCosDictionary;
 
@@ -1062,15 +1062,15 @@ namespace Mivoza.Pdf
 
                 // The collection is prepared before its array is written as the /Names entry of
                 // the JavaScript name tree.
-                urlList.SortByName();
+                javaScriptBlocks.SortByName();
 
-                jsCosDic[PdfNames.Names] = urlList.NameArray;
+                jsCosDic[PdfNames.Names] = javaScriptBlocks.NameArray;
             }
         }
 
         private void UpdateNamedDestinations()
         {
-            if (urlHeader != null && urlHeader.Count > 0)
+            if (namedDestinations != null && namedDestinations.Count > 0)
             {
                 PdfCosDictionary namesCosDic = pdfFile.Catalog[PdfNames.Names] as PdfCosDictionary;
 
@@ -1090,9 +1090,9 @@ namespace Mivoza.Pdf
                     namesCosDic[PdfNames.Dests] = destsCosDic;
                 }
 
-                urlHeader.SortByName();
+                namedDestinations.SortByName();
 
-                destsCosDic[PdfNames.Names] = urlHeader.NamesArray;
+                destsCosDic[PdfNames.Names] = namedDestinations.NamesArray;
 
                 // /Kids is removed so the tree holds only the flat /Names array. Otherwise stale
                 // child nodes from the loaded file would remain.
@@ -1102,7 +1102,7 @@ namespace Mivoza.Pdf
 
         protected override void UpdateFileAttachments()
         {
-            if (previousKeywords != null && previousKeywords.Count > 0)
+            if (fileAttachments != null && fileAttachments.Count > 0)
             {
                 PdfCosDictionary namesCosDic = File.Catalog[PdfNames.Names] as PdfCosDictionary;
 
@@ -1122,11 +1122,11 @@ namespace Mivoza.Pdf
                     namesCosDic[PdfNames.EmbeddedFiles] = embeddedFilesCosDic;
                 }
 
-                previousKeywords.SortByName();
+                fileAttachments.SortByName();
 
                 // The embedded files name tree is rebuilt only when attachments exist. An existing
                 // tree is left as it is when the collection is empty.
-                embeddedFilesCosDic[PdfNames.Names] = previousKeywords.NameArray;
+                embeddedFilesCosDic[PdfNames.Names] = fileAttachments.NameArray;
             }
         }
 
@@ -1158,7 +1158,7 @@ namespace Mivoza.Pdf
         {
             // An empty labeling collection removes /PageLabels. The catalog flag is restored
             // afterward so this removal leaves it unchanged.
-            if (filterInitialized.Count == 0)
+            if (pageLabelingRanges.Count == 0)
             {
                 bool value = pdfFile.Catalog.IsModified;
 
@@ -1463,7 +1463,7 @@ namespace Mivoza.Pdf
             {
                 // Pages are created first, because outlines, forms, annotations, named
                 // destinations and optional content all resolve targets against this collection.
-                activeLine = new PdfPageCollection(this, features.EnablePageGraphics, features.EnablePageAnnotations, features.EnableDocumentFormFields);
+                pages = new PdfPageCollection(this, features.EnablePageGraphics, features.EnablePageAnnotations, features.EnableDocumentFormFields);
             }
 
             LoadVersionExtension();
@@ -1561,12 +1561,12 @@ namespace Mivoza.Pdf
 
         private void ResolveLinkDestinations()
         {
-            for (int i = 0; i < activeLine.Count; i++)
+            for (int i = 0; i < pages.Count; i++)
             {
                 // Each page is prepared before its annotations are read.
-                activeLine[i].LoadAnnotations();
+                pages[i].LoadAnnotations();
 
-                PdfAnnotationCollection annots = activeLine[i].Annotations;
+                PdfAnnotationCollection annots = pages[i].Annotations;
 
                 for (int k = 0; k < annots.Count; k++)
                 {
@@ -1621,16 +1621,16 @@ namespace Mivoza.Pdf
 
         private void LoadOutlines()
         {
-            pathAvailable = new PdfOutlineItemCollection(null);
+            outline = new PdfOutlineItemCollection(null);
             // The outline root has no parent item and is attached to this document.
-            pathAvailable.Document = this;
+            outline.Document = this;
             PdfCosDictionary outlinesCosDic = File.Catalog[PdfNames.Outlines] as PdfCosDictionary;
 
             if (outlinesCosDic != null)
             {
                 PdfCosDictionary firstItemCosDic = outlinesCosDic[PdfNames.First] as PdfCosDictionary;
 
-                LoadOutlineItems(firstItemCosDic, pathAvailable);
+                LoadOutlineItems(firstItemCosDic, outline);
 
                 outlinesCosDic.IsModified = false;
             }
@@ -1736,9 +1736,9 @@ namespace Mivoza.Pdf
 
         private void LoadForm(PdfCosDictionary catalog)
         {
-            reasonInitialized = new PdfForm(this, catalog);
+            form = new PdfForm(this, catalog);
             // Fields are loaded right after the form is created from the catalog.
-            reasonInitialized.LoadFields();
+            form.LoadFields();
         }
 
         private void LoadActions()
@@ -1815,16 +1815,16 @@ namespace Mivoza.Pdf
 
         private void LoadJavaScriptBlocks()
         {
-            urlList = new PdfJavaScriptBlockCollection(pdfFile.Catalog);
+            javaScriptBlocks = new PdfJavaScriptBlockCollection(pdfFile.Catalog);
         }
 
         private void LoadNamedDestinations()
         {
-            urlHeader = new PdfNamedDestinationCollection(pdfFile.Catalog, false);
+            namedDestinations = new PdfNamedDestinationCollection(pdfFile.Catalog, false);
 
-            for (int i = 0; i < urlHeader.Count; i++)
+            for (int i = 0; i < namedDestinations.Count; i++)
             {
-                PdfPageDirectDestination pageDestination = urlHeader[i].Destination as PdfPageDirectDestination;
+                PdfPageDirectDestination pageDestination = namedDestinations[i].Destination as PdfPageDirectDestination;
 
                 if (pageDestination != null)
                 {
@@ -1851,7 +1851,7 @@ namespace Mivoza.Pdf
             // is dropped.
             pdfFile.Catalog["/AF"] = new PdfCosArray();
 
-            previousKeywords = new PdfDocumentFileAttachmentCollection(pdfFile.Catalog);
+            fileAttachments = new PdfDocumentFileAttachmentCollection(pdfFile.Catalog);
         }
 
         private void LoadOutputIntents()
@@ -1860,7 +1860,7 @@ namespace Mivoza.Pdf
 
             if (outputIntentsCosArray != null)
             {
-                rootSession = new PdfOutputIntentCollection(outputIntentsCosArray);
+                outputIntents = new PdfOutputIntentCollection(outputIntentsCosArray);
             }
         }
 
@@ -1872,9 +1872,9 @@ namespace Mivoza.Pdf
             {
                 sessionDisposed = new PdfOptionalContentProperties(ocProperitiesCosDic);
 
-                for (int i = 0; i < activeLine.Count; i++)
+                for (int i = 0; i < pages.Count; i++)
                 {
-                    PdfCosDictionary resourcesCosDic = activeLine[i].CosDictionary[PdfNames.Resources] as PdfCosDictionary;
+                    PdfCosDictionary resourcesCosDic = pages[i].CosDictionary[PdfNames.Resources] as PdfCosDictionary;
 
                     if (resourcesCosDic != null)
                     {
@@ -1884,7 +1884,7 @@ namespace Mivoza.Pdf
                         {
                             // The group collection is flagged while it is filled from the file and
                             // cleared afterward, so these additions count as loaded state.
-                            activeLine[i].OptionalContentGroups.AllowInsert = true;
+                            pages[i].OptionalContentGroups.AllowInsert = true;
 
                             string[] keys = propertiesCosDic.Keys;
 
@@ -1906,13 +1906,13 @@ namespace Mivoza.Pdf
                                         // added to the page.
                                         if (optionalContentGroup != null)
                                         {
-                                            activeLine[i].OptionalContentGroups.Add(optionalContentGroup);
+                                            pages[i].OptionalContentGroups.Add(optionalContentGroup);
                                         }
                                     }
                                 }
                             }
 
-                            activeLine[i].OptionalContentGroups.AllowInsert = false;
+                            pages[i].OptionalContentGroups.AllowInsert = false;
                         }
                     }
                 }
@@ -1921,7 +1921,7 @@ namespace Mivoza.Pdf
 
         private void LoadPageLabels()
         {
-            filterInitialized = new PdfPageLabelingRangeCollection(pdfFile.Catalog);
+            pageLabelingRanges = new PdfPageLabelingRangeCollection(pdfFile.Catalog);
         }
 
         private void SearchDatabase()
