@@ -35,9 +35,9 @@ namespace Mivoza.Pdf
 
         private PdfPageLabelingRangeCollection pageLabelingRanges;
 
-        private PdfOptionalContentProperties sessionDisposed;
+        private PdfOptionalContentProperties optionalContentProperties;
 
-        private PdfXmpMetadata previousMessage;
+        private PdfXmpMetadata xmpMetadata;
 
         private PdfAction openAction;
 
@@ -51,9 +51,9 @@ namespace Mivoza.Pdf
 
         private PdfJavaScriptAction afterPrintAction;
 
-        private PdfDocumentInformation childData;
+        private PdfDocumentInformation documentInformation;
 
-        private PdfViewerPreferences firstContainer;
+        private PdfViewerPreferences viewerPreferences;
 
         private long filterPosition;
 
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf
 
         private PdfDocumentFeatures outputPosition;
 
-        private PdfVersionExtension parentGenerator;
+        private PdfVersionExtension versionExtension;
 
         public PdfFixedDocument()
         {
@@ -191,7 +191,7 @@ namespace Mivoza.Pdf
 
             // The inserted file's display order is merged only when this document already has
             // optional content properties and the inserted file has an entry to read from.
-            if (sessionDisposed != null && insertingFile.Parser.OCProperties != null)
+            if (optionalContentProperties != null && insertingFile.Parser.OCProperties != null)
             {
                 PdfCosDictionary ocPropertiesCosDic = insertingFile.Parser.OCProperties[PdfNames.D] as PdfCosDictionary;
 
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf
 
                         for (int i = 0; i < ocDisplayTree.Nodes.Count; i++)
                         {
-                            sessionDisposed.DisplayTree.Nodes.Add(ocDisplayTree.Nodes[i]);
+                            optionalContentProperties.DisplayTree.Nodes.Add(ocDisplayTree.Nodes[i]);
                         }
                     }
                 }
@@ -231,14 +231,14 @@ namespace Mivoza.Pdf
 
                 if (reference != null)
                 {
-                    for (int index = 0; index < sessionDisposed.Groups.Count; index++)
+                    for (int index = 0; index < optionalContentProperties.Groups.Count; index++)
                     {
                         // A reference matches a group of this document whose original object
                         // number equals the referenced object number. Every matching group adds a
                         // node, and a reference with no match adds nothing.
-                        if ((sessionDisposed.Groups[index].CosDictionary as PdfCosDictionaryContainer).OriginalObjectNumber == reference.ObjectNumber)
+                        if ((optionalContentProperties.Groups[index].CosDictionary as PdfCosDictionaryContainer).OriginalObjectNumber == reference.ObjectNumber)
                         {
-                            newNode = new PdfOptionalContentDisplayTreeNode(sessionDisposed.Groups[index]);
+                            newNode = new PdfOptionalContentDisplayTreeNode(optionalContentProperties.Groups[index]);
 
                             parentNode.Nodes.Add(newNode);
                         }
@@ -588,15 +588,15 @@ namespace Mivoza.Pdf
 
         public PdfVersionExtension VersionExtension
         {
-            get { return parentGenerator; }
+            get { return versionExtension; }
             set
             {
                 // Assigning the same instance again does nothing, so the catalog is not rewritten.
-                if (!ReferenceEquals(parentGenerator, value))
+                if (!ReferenceEquals(versionExtension, value))
                 {
-                    parentGenerator = value;
+                    versionExtension = value;
 
-                    if (parentGenerator != null)
+                    if (versionExtension != null)
                     {
                         PdfCosDictionary extDic = File.Catalog[PdfNames.Extensions] as PdfCosDictionary;
 
@@ -607,19 +607,19 @@ namespace Mivoza.Pdf
                             File.Catalog[PdfNames.Extensions] = extDic;
                         }
 
-                        PdfCosDictionary developerExtDic = extDic[parentGenerator.ExtensionDeveloperID] as PdfCosDictionary;
+                        PdfCosDictionary developerExtDic = extDic[versionExtension.ExtensionDeveloperID] as PdfCosDictionary;
 
                         // A new developer entry uses the extension's own dictionary. An existing
                         // entry keeps any other keys, and only its level and base version are
                         // updated.
                         if (developerExtDic == null)
                         {
-                            extDic[parentGenerator.ExtensionDeveloperID] = parentGenerator.CosDictionary;
+                            extDic[versionExtension.ExtensionDeveloperID] = versionExtension.CosDictionary;
                         }
                         else
                         {
-                            developerExtDic[PdfNames.ExtensionLevel] = parentGenerator.CosDictionary[PdfNames.ExtensionLevel];
-                            developerExtDic[PdfNames.BaseVersion] = parentGenerator.CosDictionary[PdfNames.BaseVersion];
+                            developerExtDic[PdfNames.ExtensionLevel] = versionExtension.CosDictionary[PdfNames.ExtensionLevel];
+                            developerExtDic[PdfNames.BaseVersion] = versionExtension.CosDictionary[PdfNames.BaseVersion];
                         }
                     }
                     else
@@ -699,14 +699,14 @@ namespace Mivoza.Pdf
 
         public PdfOptionalContentProperties OptionalContentProperties
         {
-            get { return sessionDisposed; }
+            get { return optionalContentProperties; }
             set
             {
-                sessionDisposed = value;
+                optionalContentProperties = value;
 
-                if (sessionDisposed != null)
+                if (optionalContentProperties != null)
                 {
-                    pdfFile.Catalog[PdfNames.OCProperties] = sessionDisposed.CosDictionary;
+                    pdfFile.Catalog[PdfNames.OCProperties] = optionalContentProperties.CosDictionary;
                 }
                 else
                 {
@@ -717,14 +717,14 @@ namespace Mivoza.Pdf
 
         public PdfXmpMetadata XmpMetadata
         {
-            get { return previousMessage; }
+            get { return xmpMetadata; }
             set
             {
-                previousMessage = value;
+                xmpMetadata = value;
 
-                if (previousMessage != null)
+                if (xmpMetadata != null)
                 {
-                    pdfFile.Catalog[PdfNames.Metadata] = previousMessage.CosStream;
+                    pdfFile.Catalog[PdfNames.Metadata] = xmpMetadata.CosStream;
                 }
                 else
                 {
@@ -810,17 +810,17 @@ namespace Mivoza.Pdf
 
         public PdfDocumentInformation DocumentInformation
         {
-            get { return childData; }
+            get { return documentInformation; }
             set
             {
-                if (!ReferenceEquals(childData, value))
+                if (!ReferenceEquals(documentInformation, value))
                 {
-                    childData = value;
-                    if (childData != null)
+                    documentInformation = value;
+                    if (documentInformation != null)
                     {
                         // The document information dictionary is held by File, not by
                         // the catalog.
-                        File.Info = childData.InfoDictionary;
+                        File.Info = documentInformation.InfoDictionary;
                     }
                     else
                     {
@@ -835,15 +835,15 @@ namespace Mivoza.Pdf
 
         public PdfViewerPreferences ViewerPreferences
         {
-            get { return firstContainer; }
+            get { return viewerPreferences; }
             set
             {
-                if (!ReferenceEquals(firstContainer, value))
+                if (!ReferenceEquals(viewerPreferences, value))
                 {
-                    firstContainer = value;
-                    if (firstContainer != null)
+                    viewerPreferences = value;
+                    if (viewerPreferences != null)
                     {
-                        File.Catalog[PdfNames.ViewerPreferences] = firstContainer.CosDictionary;
+                        File.Catalog[PdfNames.ViewerPreferences] = viewerPreferences.CosDictionary;
                     }
                     else
                     {
@@ -1170,9 +1170,9 @@ namespace Mivoza.Pdf
 
         private void UpdateXmpMetadata()
         {
-            if (previousMessage != null && childData != null)
+            if (xmpMetadata != null && documentInformation != null)
             {
-                previousMessage.UpdateFromDocumentInformation(childData);
+                xmpMetadata.UpdateFromDocumentInformation(documentInformation);
             }
         }
 
@@ -1186,7 +1186,7 @@ namespace Mivoza.Pdf
         {
             bool value = pdfFile.Catalog.IsModified;
 
-            if (sessionDisposed != null && sessionDisposed.Groups.Count > 0)
+            if (optionalContentProperties != null && optionalContentProperties.Groups.Count > 0)
             {
                 PdfCosArray viewEvArray = new PdfCosArray();
 
@@ -1194,44 +1194,44 @@ namespace Mivoza.Pdf
 
                 PdfCosArray exportEvArray = new PdfCosArray();
 
-                for (int i = 0; i < sessionDisposed.Groups.Count; i++)
+                for (int i = 0; i < optionalContentProperties.Groups.Count; i++)
                 {
-                    if (sessionDisposed.Groups[i].DefaultState == PdfOptionalContentDefaultState.ON)
+                    if (optionalContentProperties.Groups[i].DefaultState == PdfOptionalContentDefaultState.ON)
                     {
-                        sessionDisposed.OnGroups.Add(sessionDisposed.Groups[i]);
+                        optionalContentProperties.OnGroups.Add(optionalContentProperties.Groups[i]);
                     }
                     else
                     {
-                        sessionDisposed.OffGroups.Add(sessionDisposed.Groups[i]);
+                        optionalContentProperties.OffGroups.Add(optionalContentProperties.Groups[i]);
                     }
 
-                    if (sessionDisposed.Groups[i].Locked)
+                    if (optionalContentProperties.Groups[i].Locked)
                     {
-                        sessionDisposed.LockedGroups.Add(sessionDisposed.Groups[i]);
+                        optionalContentProperties.LockedGroups.Add(optionalContentProperties.Groups[i]);
                     }
 
-                    if (sessionDisposed.Groups[i].VisibilityState != PdfOptionalContentVisibilityState.Undefined)
+                    if (optionalContentProperties.Groups[i].VisibilityState != PdfOptionalContentVisibilityState.Undefined)
                     {
-                        viewEvArray.Add(sessionDisposed.Groups[i].CosDictionary);
+                        viewEvArray.Add(optionalContentProperties.Groups[i].CosDictionary);
                     }
 
-                    if (sessionDisposed.Groups[i].PrintState != PdfOptionalContentPrintState.Undefined)
+                    if (optionalContentProperties.Groups[i].PrintState != PdfOptionalContentPrintState.Undefined)
                     {
-                        printEvArray.Add(sessionDisposed.Groups[i].CosDictionary);
+                        printEvArray.Add(optionalContentProperties.Groups[i].CosDictionary);
                     }
 
-                    if (sessionDisposed.Groups[i].ExportState != PdfOptionalContentExportState.Undefined)
+                    if (optionalContentProperties.Groups[i].ExportState != PdfOptionalContentExportState.Undefined)
                     {
-                        exportEvArray.Add(sessionDisposed.Groups[i].CosDictionary);
+                        exportEvArray.Add(optionalContentProperties.Groups[i].CosDictionary);
                     }
                 }
                 // The /D dictionary is expected to exist once optional content properties are
                 // present.
-                PdfCosDictionary ocPropertiesCosDic = sessionDisposed.CosDictionary[PdfNames.D] as PdfCosDictionary;
+                PdfCosDictionary ocPropertiesCosDic = optionalContentProperties.CosDictionary[PdfNames.D] as PdfCosDictionary;
 
                 // The /Order entry is regenerated from the display tree, so tree edits replace any
                 // loaded order.
-                ocPropertiesCosDic[PdfNames.Order] = sessionDisposed.DisplayTree.Nodes.Build();
+                ocPropertiesCosDic[PdfNames.Order] = optionalContentProperties.DisplayTree.Nodes.Build();
 
                 PdfCosArray cosArr = null;
 
@@ -1554,7 +1554,7 @@ namespace Mivoza.Pdf
 
                 if (adbeExtDic != null)
                 {
-                    parentGenerator = new PdfVersionExtension(adbeExtDic);
+                    versionExtension = new PdfVersionExtension(adbeExtDic);
                 }
             }
         }
@@ -1796,20 +1796,20 @@ namespace Mivoza.Pdf
         {
             if (File.Info != null)
             {
-                childData = new PdfDocumentInformation(File.Info);
+                documentInformation = new PdfDocumentInformation(File.Info);
             }
             PdfCosDictionary viewerPreferencesCosDic = File.Catalog[PdfNames.ViewerPreferences] as PdfCosDictionary;
 
             if (viewerPreferencesCosDic != null)
             {
-                firstContainer = new PdfViewerPreferences(viewerPreferencesCosDic);
+                viewerPreferences = new PdfViewerPreferences(viewerPreferencesCosDic);
             }
             // Only a stream is accepted as /Metadata, and any other object type is ignored.
             PdfCosStream metadataStreamCosStream = File.Catalog[PdfNames.Metadata] as PdfCosStream;
 
             if (metadataStreamCosStream != null)
             {
-                previousMessage = new PdfXmpMetadata(metadataStreamCosStream);
+                xmpMetadata = new PdfXmpMetadata(metadataStreamCosStream);
             }
         }
 
@@ -1870,7 +1870,7 @@ namespace Mivoza.Pdf
 
             if (ocProperitiesCosDic != null)
             {
-                sessionDisposed = new PdfOptionalContentProperties(ocProperitiesCosDic);
+                optionalContentProperties = new PdfOptionalContentProperties(ocProperitiesCosDic);
 
                 for (int i = 0; i < pages.Count; i++)
                 {
@@ -1900,7 +1900,7 @@ namespace Mivoza.Pdf
                                     // Other property dictionaries are skipped.
                                     if (name == "/OCG")
                                     {
-                                        PdfOptionalContentGroup optionalContentGroup = sessionDisposed.Groups.GetOptionalContentGroupForCosObject(ocgCosDic);
+                                        PdfOptionalContentGroup optionalContentGroup = optionalContentProperties.Groups.GetOptionalContentGroupForCosObject(ocgCosDic);
 
                                         // A group missing from the document-level list is not
                                         // added to the page.
