@@ -55,11 +55,11 @@ namespace Mivoza.Pdf
 
         private PdfViewerPreferences viewerPreferences;
 
-        private long filterPosition;
+        private long firstObjectNumber;
 
-        private PdfCosObject[] messageHeader;
+        private PdfCosObject[] cosObjects;
 
-        private PdfDocumentFeatures outputPosition;
+        private PdfDocumentFeatures documentFeatures;
 
         private PdfVersionExtension versionExtension;
 
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf
         public PdfFixedDocument(Stream stream, string password, PdfDocumentFeatures documentFeatures)
         {
             pdfFile = new PdfFile(stream, password, documentFeatures);
-            outputPosition = documentFeatures;
+            this.documentFeatures = documentFeatures;
             InitDocument(pdfFile);
         }
 
@@ -1336,13 +1336,13 @@ namespace Mivoza.Pdf
             // Save with the compression option. A document opened with explicit
             // features is written through SaveIncremental, starting from filterPosition, and the
             // compression flag is not used.
-            if (outputPosition == null)
+            if (documentFeatures == null)
             {
                 pdfFile.Save(stream, id, securityHandler, enableObjectCompression);
             }
             else
             {
-                pdfFile.SaveIncremental(stream, id, securityHandler, filterPosition);
+                pdfFile.SaveIncremental(stream, id, securityHandler, firstObjectNumber);
             }
 
             AddSelection(stream);
@@ -1363,13 +1363,13 @@ namespace Mivoza.Pdf
 
                 securityHandler.PrepareForSave();
             }
-            saveContext = pdfFile.BeginSave(stream, securityHandler, filterPosition);
+            saveContext = pdfFile.BeginSave(stream, securityHandler, firstObjectNumber);
         }
 
         public void BeginSave(Stream stream, PdfStandardFormatter standardFormatter)
         {
             // No security handler is used with a standard formatter.
-            saveContext = pdfFile.BeginSave(stream, null, filterPosition);
+            saveContext = pdfFile.BeginSave(stream, null, firstObjectNumber);
 
             // The formatter is kept on the store so EndSave can call it.
             saveContext.StandardFormatter = standardFormatter;
@@ -1424,9 +1424,9 @@ namespace Mivoza.Pdf
             // Returns 0 when the file had no object table.
             int count = 0;
 
-            if (messageHeader != null)
+            if (cosObjects != null)
             {
-                count = messageHeader.Length;
+                count = cosObjects.Length;
             }
 
             return count;
@@ -1438,9 +1438,9 @@ namespace Mivoza.Pdf
 
             // The object number is used as an index. Numbers at or beyond the table length return
             // null.
-            if (objectNumber < messageHeader.Length)
+            if (objectNumber < cosObjects.Length)
             {
-                cosObject = messageHeader[objectNumber];
+                cosObject = cosObjects[objectNumber];
             }
 
             return cosObject;
@@ -1453,7 +1453,7 @@ namespace Mivoza.Pdf
             securityHandler = file.SecurityHandler;
 
             // Without explicit features, a PdfDocumentFeatures created with true is used.
-            PdfDocumentFeatures features = outputPosition ?? new PdfDocumentFeatures(true);
+            PdfDocumentFeatures features = documentFeatures ?? new PdfDocumentFeatures(true);
 
             // /Perms is removed from the catalog on load, so a loaded permissions dictionary is
             // not carried into the saved file.
@@ -1522,23 +1522,23 @@ namespace Mivoza.Pdf
 
             // A new or fully loaded document starts at 1. A document opened with explicit features
             // starts from the loaded file's value, which is then used by SaveIncremental and BeginSave.
-            filterPosition = 1;
+            firstObjectNumber = 1;
 
-            if (outputPosition != null)
+            if (documentFeatures != null)
             {
-                filterPosition = pdfFile.Parser.ObjectCount;
+                firstObjectNumber = pdfFile.Parser.ObjectCount;
             }
 
             if (pdfFile.Parser != null)
             {
                 // The table is indexed by object number. Entries with no object stay null.
-                messageHeader = new PdfCosObject[pdfFile.Parser.ObjectDescriptorTable.Length];
+                cosObjects = new PdfCosObject[pdfFile.Parser.ObjectDescriptorTable.Length];
 
-                for (int i = 0; i < messageHeader.Length; i++)
+                for (int i = 0; i < cosObjects.Length; i++)
                 {
                     if (pdfFile.Parser.ObjectDescriptorTable[i] != null)
                     {
-                        messageHeader[i] = pdfFile.Parser.ObjectDescriptorTable[i].ResolvedObject;
+                        cosObjects[i] = pdfFile.Parser.ObjectDescriptorTable[i].ResolvedObject;
                     }
                 }
             }
