@@ -20,8 +20,8 @@ namespace Mivoza.Pdf.Annotations {
 			ShowUserInterface = false;
 		}
 
-		internal Pdf3DActivation(PdfCosDictionary activeValues)
-			: base(activeValues) {
+		internal Pdf3DActivation(PdfCosDictionary cosDictionary)
+			: base(cosDictionary) {
 
 		}
 

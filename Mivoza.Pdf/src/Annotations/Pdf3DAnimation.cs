@@ -19,9 +19,9 @@ namespace Mivoza.Pdf.Annotations {
 			cosAnimation[PdfNames.TM] = new PdfCosNumber(1);
 		}
 
-		internal Pdf3DAnimation(PdfCosDictionary activeValues) {
+		internal Pdf3DAnimation(PdfCosDictionary cosDictionary) {
 
-			cosAnimation = activeValues;
+			cosAnimation = cosDictionary;
 		}
 
 		PdfCosDictionary cosAnimation;

@@ -19,37 +19,37 @@ namespace Mivoza.Pdf.Annotations
 		{
 			// The constructor writes every entry up front, so a new background is complete before
 			// any property is set.
-			activeValues = new PdfCosDictionaryContainer();
+			cosDictionary = new PdfCosDictionaryContainer();
 
-			activeValues[PdfNames.Subtype] = PdfNames.SC;
-			activeValues[PdfNames.Type] = PdfNames._3DBG;
-			activeValues[PdfNames.CS] = PdfNames.DeviceRGB;
-			activeValues[PdfNames.EA] = new PdfCosBoolean(false);
+			cosDictionary[PdfNames.Subtype] = PdfNames.SC;
+			cosDictionary[PdfNames.Type] = PdfNames._3DBG;
+			cosDictionary[PdfNames.CS] = PdfNames.DeviceRGB;
+			cosDictionary[PdfNames.EA] = new PdfCosBoolean(false);
 
 			// Components are stored as fractions from 0 to 1, so 1 1 1 is white.
 			var c = new PdfCosArray(new double[] { 1, 1, 1 });
-			activeValues[PdfNames.C] = c;
+			cosDictionary[PdfNames.C] = c;
 		}
 
 		/// <summary>
 		/// This wraps an existing dictionary without adding defaults, so a background read from a
 		/// document keeps its own entries.
 		/// </summary>
-		internal Pdf3DBackground(PdfCosDictionary activeValues)
+		internal Pdf3DBackground(PdfCosDictionary cosDictionary)
 		{
-			this.activeValues = activeValues;
+			this.cosDictionary = cosDictionary;
 		}
 
 		#endregion
 
 		#region Fields
 
-		private PdfCosDictionary activeValues;
+		private PdfCosDictionary cosDictionary;
 
 		internal PdfCosDictionary CosDictionary
 		{
-			get { return activeValues; }
-			set { activeValues = value; }
+			get { return cosDictionary; }
+			set { cosDictionary = value; }
 		}
 
 		#endregion
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfRgbColor result = null;
-				var c = activeValues[PdfNames.C] as PdfCosArray;
+				var c = cosDictionary[PdfNames.C] as PdfCosArray;
 				// An array that does not have exactly three components gives null rather than a
 				// partial colour.
 				if (c != null && c.Length == 3)
@@ -90,10 +90,10 @@ namespace Mivoza.Pdf.Annotations
 					a.Add(new PdfCosNumber((double)(value.G / 255d)));
 					a.Add(new PdfCosNumber((double)(value.B / 255d)));
 
-					activeValues[PdfNames.C] = a;
+					cosDictionary[PdfNames.C] = a;
 				}
 				else
-					activeValues[PdfNames.C] = null;
+					cosDictionary[PdfNames.C] = null;
 			}
 		}
 
@@ -103,8 +103,8 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public bool Extend
 		{
-			get { return activeValues.GetBoolValue(PdfNames.EA, false); }
-			set { activeValues[PdfNames.EA] = new PdfCosBoolean(value); }
+			get { return cosDictionary.GetBoolValue(PdfNames.EA, false); }
+			set { cosDictionary[PdfNames.EA] = new PdfCosBoolean(value); }
 		}
 
 		#endregion

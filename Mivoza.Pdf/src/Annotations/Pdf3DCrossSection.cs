@@ -19,27 +19,27 @@ namespace Mivoza.Pdf.Annotations
 		{
 			// New cross sections start at half opacity with intersection curves off. These match
 			// the fallbacks the getters use.
-			activeValues = new PdfCosDictionaryContainer();
+			cosDictionary = new PdfCosDictionaryContainer();
 
-			activeValues[PdfNames.PO] = new PdfCosNumber(0.5);
-			activeValues[PdfNames.IV] = new PdfCosBoolean(false);
+			cosDictionary[PdfNames.PO] = new PdfCosNumber(0.5);
+			cosDictionary[PdfNames.IV] = new PdfCosBoolean(false);
 		}
 
-		internal Pdf3DCrossSection(PdfCosDictionary activeValues)
+		internal Pdf3DCrossSection(PdfCosDictionary cosDictionary)
 		{
-			this.activeValues = activeValues;
+			this.cosDictionary = cosDictionary;
 		}
 
 		#endregion
 
 		#region Fields
 
-		private PdfCosDictionary activeValues;
+		private PdfCosDictionary cosDictionary;
 
 		internal PdfCosDictionary CosDictionary
 		{
-			get { return activeValues; }
-			set { activeValues = value; }
+			get { return cosDictionary; }
+			set { cosDictionary = value; }
 		}
 
 		#endregion
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				double[] result = null;
-				var c = activeValues[PdfNames.C] as PdfCosArray;
+				var c = cosDictionary[PdfNames.C] as PdfCosArray;
 				if (c != null)
 				{
 					result = c.ToDoubleArray();
@@ -75,11 +75,11 @@ namespace Mivoza.Pdf.Annotations
 					}
 
 					var a = new PdfCosArray(value);
-					activeValues[PdfNames.C] = a;
+					cosDictionary[PdfNames.C] = a;
 				}
 				else
 				{
-					activeValues[PdfNames.C] = null;
+					cosDictionary[PdfNames.C] = null;
 				}
 			}
 		}
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				object[] result = null;
-				var o = activeValues[PdfNames.O] as PdfCosArray;
+				var o = cosDictionary[PdfNames.O] as PdfCosArray;
 				if (o != null)
 				{
 					// Null elements come back as null, so a caller can tell an unset angle from a
@@ -140,11 +140,11 @@ namespace Mivoza.Pdf.Annotations
 						}
 					}
 
-					activeValues[PdfNames.O] = a;
+					cosDictionary[PdfNames.O] = a;
 				}
 				else
 				{
-					activeValues[PdfNames.O] = null;
+					cosDictionary[PdfNames.O] = null;
 				}
 			}
 		}
@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public double Opacity
 		{
-			get { return activeValues.GetNumberValue(PdfNames.PO, 0.5d); }
+			get { return cosDictionary.GetNumberValue(PdfNames.PO, 0.5d); }
 			set
 			{
 				// Out-of-range values are clamped, not rejected. For example, -0.2 stores 0 and
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Annotations
 				if (value > 1)
 					value = 1;
 
-				activeValues[PdfNames.PO] = new PdfCosNumber(value);
+				cosDictionary[PdfNames.PO] = new PdfCosNumber(value);
 			}
 		}
 
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfRgbColor result = null;
-				var c = activeValues[PdfNames.PC] as PdfCosArray;
+				var c = cosDictionary[PdfNames.PC] as PdfCosArray;
 				// Index 0 holds the colour-space name and indexes 1–3 hold the components, so only
 				// four-element arrays are read.
 				if (c != null && c.Length == 4)
@@ -202,10 +202,10 @@ namespace Mivoza.Pdf.Annotations
 					a.Add(new PdfCosNumber((double)value.R / 255d));
 					a.Add(new PdfCosNumber((double)value.G / 255d));
 					a.Add(new PdfCosNumber((double)value.B / 255d));
-					activeValues[PdfNames.PC] = a;
+					cosDictionary[PdfNames.PC] = a;
 				}
 				else
-					activeValues[PdfNames.PC] = null;
+					cosDictionary[PdfNames.PC] = null;
 			}
 		}
 
@@ -215,8 +215,8 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public bool VisibleIntersection
 		{
-			get { return activeValues.GetBoolValue(PdfNames.IV, false); }
-			set { activeValues[PdfNames.IV] = new PdfCosBoolean(value); }
+			get { return cosDictionary.GetBoolValue(PdfNames.IV, false); }
+			set { cosDictionary[PdfNames.IV] = new PdfCosBoolean(value); }
 		}
 
 		/// <summary>
@@ -227,7 +227,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfRgbColor result = null;
-				var c = activeValues[PdfNames.IC] as PdfCosArray;
+				var c = cosDictionary[PdfNames.IC] as PdfCosArray;
 				// This uses the same four-element layout as Color: the name first, then three
 				// components.
 				if (c != null && c.Length == 4)
@@ -250,10 +250,10 @@ namespace Mivoza.Pdf.Annotations
 					a.Add(new PdfCosNumber((double)value.R / 255d));
 					a.Add(new PdfCosNumber((double)value.G / 255d));
 					a.Add(new PdfCosNumber((double)value.B / 255d));
-					activeValues[PdfNames.IC] = a;
+					cosDictionary[PdfNames.IC] = a;
 				}
 				else
-					activeValues[PdfNames.IC] = null;
+					cosDictionary[PdfNames.IC] = null;
 			}
 		}
 

@@ -16,9 +16,9 @@ namespace Mivoza.Pdf.Annotations {
 			cosDictionary = new PdfCosDictionaryContainer();
 		}
 
-		internal Pdf3DEntity(PdfCosDictionary activeValues) {
+		internal Pdf3DEntity(PdfCosDictionary cosDictionary) {
 
-			cosDictionary = activeValues;
+			this.cosDictionary = cosDictionary;
 		}
 
 		internal PdfCosDictionary CosDictionary {

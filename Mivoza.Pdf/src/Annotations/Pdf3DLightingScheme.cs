@@ -16,25 +16,25 @@ namespace Mivoza.Pdf.Annotations
 		public Pdf3DLightingScheme()
 		{
 			// The style is written through the property, so a new scheme always has a Subtype.
-			activeValues = new PdfCosDictionary();
+			cosDictionary = new PdfCosDictionary();
 			Style = Pdf3DLightingStyle.Artwork;
 		}
 
-		internal Pdf3DLightingScheme(PdfCosDictionary activeValues)
+		internal Pdf3DLightingScheme(PdfCosDictionary cosDictionary)
 		{
-			this.activeValues = activeValues;
+			this.cosDictionary = cosDictionary;
 		}
 
 		#endregion
 
 		#region Fields
 
-		private PdfCosDictionary activeValues;
+		private PdfCosDictionary cosDictionary;
 
 		internal PdfCosDictionary CosDictionary
 		{
-			get { return activeValues; }
-			set { activeValues = value; }
+			get { return cosDictionary; }
+			set { cosDictionary = value; }
 		}
 
 		#endregion
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				Pdf3DLightingStyle result = Pdf3DLightingStyle.Artwork;
 				// A missing Subtype reads as Artwork, and so does any name not listed below.
-				string val = activeValues.GetStringValue(PdfNames.Subtype, PdfNames.Artwork);
+				string val = cosDictionary.GetStringValue(PdfNames.Subtype, PdfNames.Artwork);
 				if (val == PdfNames.Artwork) result = Pdf3DLightingStyle.Artwork;
 				else if (val == PdfNames.None) result = Pdf3DLightingStyle.None;
 				else if (val == PdfNames.White) result = Pdf3DLightingStyle.White;
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// The enum member's name is written as the name, so member names must match the
 				// names the getter compares against.
-				activeValues[PdfNames.Subtype] = new PdfCosName("/" + value.ToString());
+				cosDictionary[PdfNames.Subtype] = new PdfCosName("/" + value.ToString());
 			}
 		}
 

@@ -16,25 +16,25 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public Pdf3DNode()
 		{
-			activeValues = new PdfCosDictionaryContainer();
+			cosDictionary = new PdfCosDictionaryContainer();
 			// Opacity is clamped to 0–1, so this stores 1.
 			Opacity = 100;
 		}
 
-		internal Pdf3DNode(PdfCosDictionary activeValues)
+		internal Pdf3DNode(PdfCosDictionary cosDictionary)
 		{
-			this.activeValues = activeValues;
+			this.cosDictionary = cosDictionary;
 		}
 
 		#endregion
 
 		#region Fields
 
-		private PdfCosDictionary activeValues;
+		private PdfCosDictionary cosDictionary;
 		internal PdfCosDictionary CosDictionary
 		{
-			get { return activeValues; }
-			set { activeValues = value; }
+			get { return cosDictionary; }
+			set { cosDictionary = value; }
 		}
 
 		#endregion
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public string Name
 		{
-			get { return activeValues.GetStringValue(PdfNames.N, null); }
+			get { return cosDictionary.GetStringValue(PdfNames.N, null); }
 			set
 			{
 				// An empty name is rejected as well as null.
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Annotations
 				{
 					throw new ArgumentNullException("Name", "Name cannot be null or empty.");
 				}
-				activeValues[PdfNames.N] = new PdfCosString(value);
+				cosDictionary[PdfNames.N] = new PdfCosString(value);
 			}
 		}
 
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public double Opacity
 		{
-			get { return activeValues.GetNumberValue(PdfNames.O, 1.0d); }
+			get { return cosDictionary.GetNumberValue(PdfNames.O, 1.0d); }
 			set
 			{
 				// Out-of-range values are clamped, not rejected. For example, -1 stores 0 and 2
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Annotations
 				if (value > 1)
 					value = 1;
 
-				activeValues[PdfNames.O] = new PdfCosNumber(value);
+				cosDictionary[PdfNames.O] = new PdfCosNumber(value);
 			}
 		}
 
@@ -82,8 +82,8 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public bool Visible
 		{
-			get { return activeValues.GetBoolValue(PdfNames.V, true); }
-			set { activeValues[PdfNames.V] = new PdfCosBoolean(value); }
+			get { return cosDictionary.GetBoolValue(PdfNames.V, true); }
+			set { cosDictionary[PdfNames.V] = new PdfCosBoolean(value); }
 		}
 
 		/// <summary>
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				double[] result = null;
-				var m = activeValues[PdfNames.M] as PdfCosArray;
+				var m = cosDictionary[PdfNames.M] as PdfCosArray;
 				if (m != null)
 				{
 					result = m.ToDoubleArray();
@@ -115,11 +115,11 @@ namespace Mivoza.Pdf.Annotations
 					}
 
 					var m = new PdfCosArray(value);
-					activeValues[PdfNames.M] = m;
+					cosDictionary[PdfNames.M] = m;
 				}
 				else
 				{
-					activeValues[PdfNames.M] = null;
+					cosDictionary[PdfNames.M] = null;
 				}
 			}
 		}

@@ -15,29 +15,29 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public Pdf3DProjection()
 		{
-			activeValues = new PdfCosDictionaryContainer();
+			cosDictionary = new PdfCosDictionaryContainer();
 
-			activeValues[PdfNames.Subtype] = new PdfCosString("/P");
-			activeValues[PdfNames.CS] = new PdfCosString("/ANF");
-			activeValues[PdfNames.FOV] = new PdfCosNumber(90);
+			cosDictionary[PdfNames.Subtype] = new PdfCosString("/P");
+			cosDictionary[PdfNames.CS] = new PdfCosString("/ANF");
+			cosDictionary[PdfNames.FOV] = new PdfCosNumber(90);
 
 
 		}
 
-		internal Pdf3DProjection(PdfCosDictionary activeValues)
+		internal Pdf3DProjection(PdfCosDictionary cosDictionary)
 		{
-			this.activeValues = activeValues;
+			this.cosDictionary = cosDictionary;
 		}
 
 		#endregion
 
 		#region Fields
 
-		private PdfCosDictionary activeValues;
+		private PdfCosDictionary cosDictionary;
 
 		internal PdfCosDictionary CosDictionary
 		{
-			get { return activeValues; }
+			get { return cosDictionary; }
 		}
 
 		#endregion
@@ -55,13 +55,13 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// A missing Subtype reads as Orthographic. Any stored value other than O reads as
 				// Perspective.
-				string val = activeValues.GetStringValue(PdfNames.Subtype, PdfNames.O);
+				string val = cosDictionary.GetStringValue(PdfNames.Subtype, PdfNames.O);
 				return val == PdfNames.O ? Pdf3DProjectionType.Orthographic : Pdf3DProjectionType.Perspective;
 			}
 			set
 			{
 				string name = value == Pdf3DProjectionType.Orthographic ? PdfNames.O : PdfNames.P;
-				activeValues[PdfNames.Subtype] = new PdfCosString(name);
+				cosDictionary[PdfNames.Subtype] = new PdfCosString(name);
 			}
 		}
 
@@ -76,13 +76,13 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// A missing CS reads as AutomaticNearFar. Any stored value other than ANF reads as
 				// ExplicitNearFar.
-				string val = activeValues.GetStringValue(PdfNames.CS, PdfNames.ANF);
+				string val = cosDictionary.GetStringValue(PdfNames.CS, PdfNames.ANF);
 				return val == PdfNames.ANF ? Pdf3DProjectionClippingStyle.AutomaticNearFar : Pdf3DProjectionClippingStyle.ExplicitNearFar;
 			}
 			set
 			{
 				string name = value == Pdf3DProjectionClippingStyle.AutomaticNearFar ? PdfNames.ANF : PdfNames.XNF;
-				activeValues[PdfNames.CS] = new PdfCosString(name);
+				cosDictionary[PdfNames.CS] = new PdfCosString(name);
 			}
 		}
 
@@ -92,10 +92,10 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public double FarClippingDistance
 		{
-			get { return activeValues.GetNumberValue(PdfNames.F, 0); }
+			get { return cosDictionary.GetNumberValue(PdfNames.F, 0); }
 			set
 			{
-				activeValues[PdfNames.F] = new PdfCosNumber(value);
+				cosDictionary[PdfNames.F] = new PdfCosNumber(value);
 			}
 		}
 
@@ -105,10 +105,10 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public double NearClippingDistance
 		{
-			get { return activeValues.GetNumberValue(PdfNames.N, 0); }
+			get { return cosDictionary.GetNumberValue(PdfNames.N, 0); }
 			set
 			{
-				activeValues[PdfNames.N] = new PdfCosNumber(value);
+				cosDictionary[PdfNames.N] = new PdfCosNumber(value);
 			}
 		}
 
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public double FieldOfView
 		{
-			get { return activeValues.GetNumberValue(PdfNames.FOV, 0); }
+			get { return cosDictionary.GetNumberValue(PdfNames.FOV, 0); }
 			set
 			{
 				// Out-of-range angles are clamped. For example, 200 stores 180 and -10 stores 0.
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Annotations
 
 				if (value < 0) value = 0;
 
-				activeValues[PdfNames.FOV] = new PdfCosNumber(value);
+				cosDictionary[PdfNames.FOV] = new PdfCosNumber(value);
 			}
 		}
 
@@ -143,9 +143,9 @@ namespace Mivoza.Pdf.Annotations
 				// The value lives under OS or PS depending on the current Type. Set Type before
 				// Scaling, because changing Type later makes this read the other entry.
 				if (Type == Pdf3DProjectionType.Orthographic)
-					return activeValues.GetNumberValue(PdfNames.OS, 0);
+					return cosDictionary.GetNumberValue(PdfNames.OS, 0);
 				else
-					return activeValues.GetNumberValue(PdfNames.PS, 0);
+					return cosDictionary.GetNumberValue(PdfNames.PS, 0);
 			}
 			set
 			{
@@ -156,9 +156,9 @@ namespace Mivoza.Pdf.Annotations
 				}
 
 				if (Type == Pdf3DProjectionType.Orthographic)
-					activeValues[PdfNames.OS] = new PdfCosNumber(value);
+					cosDictionary[PdfNames.OS] = new PdfCosNumber(value);
 				else
-					activeValues[PdfNames.PS] = new PdfCosNumber(value);
+					cosDictionary[PdfNames.PS] = new PdfCosNumber(value);
 			}
 		}
 
@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				Pdf3DProjectionOrthoScaleStrategy result = Pdf3DProjectionOrthoScaleStrategy.Absolute;
 				// A missing OB, or any name not listed below, reads as Absolute.
-				string val = activeValues.GetStringValue(PdfNames.OB, "");
+				string val = cosDictionary.GetStringValue(PdfNames.OB, "");
 				switch (val)
 				{
 					case "/W":
@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.Annotations
 						break;
 				}
 
-				activeValues[PdfNames.OB] = PdfNames.GetMatchingName(v);
+				cosDictionary[PdfNames.OB] = PdfNames.GetMatchingName(v);
 			}
 		}
 

@@ -20,13 +20,13 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public Pdf3DRendering()
 		{
-			activeValues = new PdfCosDictionaryContainer();
-			activeValues[PdfNames.Type] = PdfNames._3DRenderMode;
+			cosDictionary = new PdfCosDictionaryContainer();
+			cosDictionary[PdfNames.Type] = PdfNames._3DRenderMode;
 			
-			activeValues[PdfNames.Subtype] = PdfNames.GetMatchingName("/Solid");
+			cosDictionary[PdfNames.Subtype] = PdfNames.GetMatchingName("/Solid");
 
-			activeValues[PdfNames.O] = new PdfCosNumber(0.5);
-			activeValues[PdfNames.CV] = new PdfCosNumber(45);
+			cosDictionary[PdfNames.O] = new PdfCosNumber(0.5);
+			cosDictionary[PdfNames.CV] = new PdfCosNumber(45);
 
 		}
 
@@ -34,16 +34,16 @@ namespace Mivoza.Pdf.Annotations
 		/// Adopts an existing dictionary without copying or validating it, so edits here alter the
 		/// caller's dictionary.
 		/// </summary>
-		internal Pdf3DRendering(PdfCosDictionary activeValues)
+		internal Pdf3DRendering(PdfCosDictionary cosDictionary)
 		{
-			this.activeValues = activeValues;
+			this.cosDictionary = cosDictionary;
 		}
 
 		#endregion
 		
 		#region Private Fields
 
-		private PdfCosDictionary activeValues;
+		private PdfCosDictionary cosDictionary;
 
 		#endregion
 
@@ -53,11 +53,11 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return activeValues;
+				return cosDictionary;
 			}
 			set
 			{
-				activeValues = value;
+				cosDictionary = value;
 			}
 		}
 
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfRgbColor color = null;
 				// Only a four-element array (colour space name followed by three components) is
 				// decoded; any other shape reads back as null.
-				PdfCosArray array = activeValues[PdfNames.AC] as PdfCosArray;
+				PdfCosArray array = cosDictionary[PdfNames.AC] as PdfCosArray;
 				if (array != null && array.Length == 4)
 				{
 					// Components are stored as 0..1 and scaled back to bytes with rounding, e.g.
@@ -95,12 +95,12 @@ namespace Mivoza.Pdf.Annotations
 					array.Add(new PdfCosNumber(value.G/255.0));
 					array.Add(new PdfCosNumber(value.B/255.0));
 
-					activeValues[PdfNames.AC] = array;
+					cosDictionary[PdfNames.AC] = array;
 				}
 				else
 				{
 					// Setting null clears the entry rather than writing a default colour.
-					activeValues[PdfNames.AC] = null;
+					cosDictionary[PdfNames.AC] = null;
 				}
 			}
 		}
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfRgbColor color = null;
-				PdfCosArray array = activeValues[PdfNames.FC] as PdfCosArray;
+				PdfCosArray array = cosDictionary[PdfNames.FC] as PdfCosArray;
 				if (array != null && array.Length == 4)
 				{
 					byte r = (byte)(array.GetElementAsNumber(1) * 255 + 0.5);
@@ -131,11 +131,11 @@ namespace Mivoza.Pdf.Annotations
 					array.Add(new PdfCosNumber(value.G / 255.0));
 					array.Add(new PdfCosNumber(value.B / 255.0));
 
-					activeValues[PdfNames.FC] = array;
+					cosDictionary[PdfNames.FC] = array;
 				}
 				else
 				{
-					activeValues[PdfNames.FC] = null;
+					cosDictionary[PdfNames.FC] = null;
 				}
 
 			}
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Annotations
 				Pdf3DRenderingMode mode = Pdf3DRenderingMode.Solid;
 				// An unrecognised subtype name also falls through to Solid, so the getter never
 				// throws on unexpected data.
-				string name = activeValues.GetStringValue("/Subtype", "/Solid");
+				string name = cosDictionary.GetStringValue("/Subtype", "/Solid");
 
 				if (name == "/Solid") mode = Pdf3DRenderingMode.Solid;
 				else if (name == "/SolidWireframe") mode = Pdf3DRenderingMode.SolidWireframe;
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Annotations
 
 				// The name is built from the enum member's name, so each member must match its
 				// subtype name exactly, e.g. SolidWireframe becomes "/SolidWireframe".
-				activeValues[PdfNames.Subtype] = PdfNames.GetMatchingName("/" + value.ToString());
+				cosDictionary[PdfNames.Subtype] = PdfNames.GetMatchingName("/" + value.ToString());
 
 			}
 		}
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return activeValues.GetNumberValue("/O", 0.5);
+				return cosDictionary.GetNumberValue("/O", 0.5);
 
 			}
 			set
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.Annotations
 				if (value < 0) value = 0;
 				if (value > 1) value = 1;
 
-				activeValues[PdfNames.O] = new PdfCosNumber(value);
+				cosDictionary[PdfNames.O] = new PdfCosNumber(value);
 			}
 		}
 
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return activeValues.GetNumberValue("/CV", 45);
+				return cosDictionary.GetNumberValue("/CV", 45);
 			}
 			set
 			{
@@ -212,7 +212,7 @@ namespace Mivoza.Pdf.Annotations
 				if (value < 0) value = 0;
 				if (value > 360) value = 360;
 
-				activeValues[PdfNames.CV] = new PdfCosNumber(value);
+				cosDictionary[PdfNames.CV] = new PdfCosNumber(value);
 			}
 		}
 

@@ -14,23 +14,23 @@ namespace Mivoza.Pdf.Annotations
 
 		public Pdf3DView()
 		{
-			activeValues = new PdfCosDictionaryContainer();
-			activeValues[PdfNames.Type] = PdfNames._3DView;
+			cosDictionary = new PdfCosDictionaryContainer();
+			cosDictionary[PdfNames.Type] = PdfNames._3DView;
 			
 			// Both collections work on the view dictionary itself rather than on a separate array.
-			crossSections = new Pdf3DCrossSectionCollection(activeValues);
-			nodes = new Pdf3DNodeCollection(activeValues);
+			crossSections = new Pdf3DCrossSectionCollection(cosDictionary);
+			nodes = new Pdf3DNodeCollection(cosDictionary);
 		}
 
-		internal Pdf3DView(PdfCosDictionary activeValues)
+		internal Pdf3DView(PdfCosDictionary cosDictionary)
 		{
 			
-			this.activeValues = activeValues;
+			this.cosDictionary = cosDictionary;
 			
-			crossSections = new Pdf3DCrossSectionCollection(activeValues);
-			nodes = new Pdf3DNodeCollection(activeValues);
+			crossSections = new Pdf3DCrossSectionCollection(cosDictionary);
+			nodes = new Pdf3DNodeCollection(cosDictionary);
 
-			PdfCosDictionary p = activeValues[PdfNames.P] as PdfCosDictionary;
+			PdfCosDictionary p = cosDictionary[PdfNames.P] as PdfCosDictionary;
 
 			if (p != null)
 			{
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Annotations
 				projection = new Pdf3DProjection(p );
 			}
 
-			PdfCosDictionary bg = activeValues[PdfNames.BG] as PdfCosDictionary;
+			PdfCosDictionary bg = cosDictionary[PdfNames.BG] as PdfCosDictionary;
 
 			if (bg != null)
 			{
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Annotations
 			}
 
 
-			PdfCosDictionary rm = activeValues[PdfNames.RM] as PdfCosDictionary;
+			PdfCosDictionary rm = cosDictionary[PdfNames.RM] as PdfCosDictionary;
 
 			if (rm != null)
 			{
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Annotations
 			}
 
 
-			PdfCosDictionary ls = activeValues[PdfNames.LS] as PdfCosDictionary;
+			PdfCosDictionary ls = cosDictionary[PdfNames.LS] as PdfCosDictionary;
 
 			if (ls != null)
 			{
@@ -77,13 +77,13 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return activeValues;
+				return cosDictionary;
 			}
 		}
 		#endregion
 		#region Private Fields
 
-		private PdfCosDictionary activeValues;
+		private PdfCosDictionary cosDictionary;
 		private Pdf3DProjection projection;
 		private Pdf3DBackground background;
 		private Pdf3DRendering renderMode;
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return activeValues.GetStringValue("/XN", null);
+				return cosDictionary.GetStringValue("/XN", null);
 
 			}
 			set
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Annotations
 				if (String.IsNullOrEmpty(value))
 					throw new ArgumentNullException("ExternalName", "ExternalName cannot be null or empty.");
 				
-				activeValues[PdfNames.XN] = new PdfCosString(value);
+				cosDictionary[PdfNames.XN] = new PdfCosString(value);
 			}
 		}
 
@@ -115,14 +115,14 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return activeValues.GetStringValue("/IN", null);
+				return cosDictionary.GetStringValue("/IN", null);
 			}
 			set
 			{
 				if (String.IsNullOrEmpty(value))
 					throw new ArgumentNullException("InternalName", "InternalName cannot be null or empty.");
 
-				activeValues[PdfNames.IN] = new PdfCosString(value);
+				cosDictionary[PdfNames.IN] = new PdfCosString(value);
 			}
 		}
 
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				double[] d = null;
-				PdfCosArray m = activeValues[PdfNames.C2W] as PdfCosArray;
+				PdfCosArray m = cosDictionary[PdfNames.C2W] as PdfCosArray;
 
 				if (m != null)
 				{
@@ -154,17 +154,17 @@ namespace Mivoza.Pdf.Annotations
 
 					PdfCosArray d = new PdfCosArray(value);
 
-					activeValues[PdfNames.C2W] = d;
+					cosDictionary[PdfNames.C2W] = d;
 					// Setting the matrix also sets MS to M, overwriting the U3D value U3DPath may
 					// have set; the last one written decides MS.
-					activeValues[PdfNames.MS] = PdfNames.M;
+					cosDictionary[PdfNames.MS] = PdfNames.M;
 
 				}
 				else
 				{
 					// Clearing the matrix also removes MS even if U3DPath still relies on it.
-					activeValues[PdfNames.C2W] = null;
-					activeValues[PdfNames.MS] = null;
+					cosDictionary[PdfNames.C2W] = null;
+					cosDictionary[PdfNames.MS] = null;
 				}
 			}
 		}
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return activeValues.GetStringValue("/U3DPath", null);
+				return cosDictionary.GetStringValue("/U3DPath", null);
 			}
 			set
 			{
@@ -181,13 +181,13 @@ namespace Mivoza.Pdf.Annotations
 				// setters.
 				if (String.IsNullOrEmpty(value))
 				{
-					activeValues[PdfNames.U3DPath] = null;
-					activeValues[PdfNames.MS] = null; 
+					cosDictionary[PdfNames.U3DPath] = null;
+					cosDictionary[PdfNames.MS] = null; 
 				}
 				else
 				{
-					activeValues[PdfNames.U3DPath] = new PdfCosString(value);
-					activeValues[PdfNames.MS] = PdfNames.U3D;
+					cosDictionary[PdfNames.U3DPath] = new PdfCosString(value);
+					cosDictionary[PdfNames.MS] = PdfNames.U3D;
 				}
 			}
 		}
@@ -198,12 +198,12 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				// Returns 0.0 when CO is absent.
-				return activeValues.GetNumberValue("/CO", 0.0);
+				return cosDictionary.GetNumberValue("/CO", 0.0);
 
 			}
 			set
 			{
-				activeValues[PdfNames.CO] = new PdfCosNumber(value);
+				cosDictionary[PdfNames.CO] = new PdfCosNumber(value);
 			}
 		}
 		public Pdf3DProjection Projection
@@ -218,11 +218,11 @@ namespace Mivoza.Pdf.Annotations
 
 				if (projection != null)
 				{
-					activeValues[PdfNames.P] = projection.CosDictionary;
+					cosDictionary[PdfNames.P] = projection.CosDictionary;
 				}
 				else
 				{
-					activeValues[PdfNames.P] = null;
+					cosDictionary[PdfNames.P] = null;
 				}
 			}
 		}
@@ -239,11 +239,11 @@ namespace Mivoza.Pdf.Annotations
 
 				if (background != null)
 				{
-					activeValues[PdfNames.BG] = background.CosDictionary;
+					cosDictionary[PdfNames.BG] = background.CosDictionary;
 				}
 				else
 				{
-					activeValues[PdfNames.BG] = null;
+					cosDictionary[PdfNames.BG] = null;
 				}
 			}
 		}
@@ -260,11 +260,11 @@ namespace Mivoza.Pdf.Annotations
 
 				if (renderMode != null)
 				{
-					activeValues[PdfNames.RM] = renderMode.CosDictionary;
+					cosDictionary[PdfNames.RM] = renderMode.CosDictionary;
 				}
 				else
 				{
-					activeValues[PdfNames.RM] = null;
+					cosDictionary[PdfNames.RM] = null;
 				}
 			}
 		}
@@ -281,11 +281,11 @@ namespace Mivoza.Pdf.Annotations
 
 				if (lightingScheme != null)
 				{
-					activeValues[PdfNames.LS] = lightingScheme.CosDictionary;
+					cosDictionary[PdfNames.LS] = lightingScheme.CosDictionary;
 				}
 				else
 				{
-					activeValues[PdfNames.LS] = null;
+					cosDictionary[PdfNames.LS] = null;
 				}
 			}
 		}
@@ -311,11 +311,11 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				// Returns false when NR is absent.
-				return activeValues.GetBoolValue("/NR", false);
+				return cosDictionary.GetBoolValue("/NR", false);
 			}
 			set
 			{
-				activeValues[PdfNames.NR] = new PdfCosBoolean(value);
+				cosDictionary[PdfNames.NR] = new PdfCosBoolean(value);
 			}
 		}
 
