@@ -14,11 +14,11 @@ namespace Mivoza.Pdf.Annotations
 		/// Builds the list from the existing SA array. Entries that are not dictionaries are
 		/// skipped.
 		/// </summary>
-		internal Pdf3DCrossSectionCollection(PdfCosDictionary activeValues)
+		internal Pdf3DCrossSectionCollection(PdfCosDictionary viewDictionary)
 		{
-			this.activeValues = activeValues;
+			this.viewDictionary = viewDictionary;
 
-			var sa = activeValues.GetArrayValue(PdfNames.SA, null);
+			var sa = viewDictionary.GetArrayValue(PdfNames.SA, null);
 			if (sa != null)
 			{
 				for (int i = 0; i < sa.Length; i++)
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Annotations
 
 		#region Fields
 
-		private PdfCosDictionary activeValues;
+		private PdfCosDictionary viewDictionary;
 
 		#endregion
 
@@ -54,11 +54,11 @@ namespace Mivoza.Pdf.Annotations
 		{
 			// The SA array is created on first insert, so a collection that was never filled
 			// writes no SA entry.
-			var saArray = activeValues.GetArrayValue(PdfNames.SA, null);
+			var saArray = viewDictionary.GetArrayValue(PdfNames.SA, null);
 			if (saArray == null)
 			{
 				saArray = new PdfCosArray();
-				activeValues[PdfNames.SA] = saArray;
+				viewDictionary[PdfNames.SA] = saArray;
 			}
 
 			// An item whose dictionary is already in the array is ignored without error, so one
@@ -77,11 +77,11 @@ namespace Mivoza.Pdf.Annotations
 		/// <param name="newItem">New item.</param>
 		protected override void SetItem(int index, Pdf3DCrossSection newItem)
 		{
-			var saArray = activeValues.GetArrayValue(PdfNames.SA, null);
+			var saArray = viewDictionary.GetArrayValue(PdfNames.SA, null);
 			if (saArray == null)
 			{
 				saArray = new PdfCosArray();
-				activeValues[PdfNames.SA] = saArray;
+				viewDictionary[PdfNames.SA] = saArray;
 			}
 
 			// Replacing writes the same index in the list and in the array, so the array must
@@ -100,14 +100,14 @@ namespace Mivoza.Pdf.Annotations
 			// array afterwards.
 			var removedItem = this[index];
 			base.RemoveItem(index);
-			var saArray = activeValues[PdfNames.SA] as PdfCosArray;
+			var saArray = viewDictionary[PdfNames.SA] as PdfCosArray;
 			if (saArray != null)
 			{
 				saArray.Remove(removedItem.CosDictionary);
 				// An array left empty is dropped rather than kept as an empty entry.
 				if (saArray.Length == 0)
 				{
-					activeValues[PdfNames.SA] = null;
+					viewDictionary[PdfNames.SA] = null;
 				}
 			}
 		}
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Annotations
 		protected override void ClearItems()
 		{
 			base.ClearItems();
-			activeValues[PdfNames.SA] = null;
+			viewDictionary[PdfNames.SA] = null;
 		}
 
 		#endregion

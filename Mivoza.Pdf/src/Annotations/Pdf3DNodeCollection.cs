@@ -10,13 +10,13 @@ namespace Mivoza.Pdf.Annotations
 	public class Pdf3DNodeCollection : Collection<Pdf3DNode>
 	{
 		#region Constructors
-		internal Pdf3DNodeCollection(PdfCosDictionary activeValues)
+		internal Pdf3DNodeCollection(PdfCosDictionary viewDictionary)
 		{
-			this.activeValues = activeValues;
+			this.viewDictionary = viewDictionary;
 
 			// Builds the list from the existing NA array. Entries that are not dictionaries are
 			// skipped.
-			var na = activeValues.GetArrayValue(PdfNames.NA, null);
+			var na = viewDictionary.GetArrayValue(PdfNames.NA, null);
 			if (na != null)
 			{
 				for (int i = 0; i < na.Length; i++)
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Annotations
 
 		#region Fields
 
-		private PdfCosDictionary activeValues;
+		private PdfCosDictionary viewDictionary;
 
 		#endregion
 
@@ -52,11 +52,11 @@ namespace Mivoza.Pdf.Annotations
 		{
 			// The NA array is created on first insert, so a collection that was never filled
 			// writes no NA entry.
-			var naArray = activeValues.GetArrayValue(PdfNames.NA, null);
+			var naArray = viewDictionary.GetArrayValue(PdfNames.NA, null);
 			if (naArray == null)
 			{
 				naArray = new PdfCosArray();
-				activeValues[PdfNames.NA] = naArray;
+				viewDictionary[PdfNames.NA] = naArray;
 			}
 
 			// A node whose dictionary is already in the array is ignored without error, so one
@@ -75,11 +75,11 @@ namespace Mivoza.Pdf.Annotations
 		/// <param name="newItem">New item.</param>
 		protected override void SetItem(int index, Pdf3DNode newItem)
 		{
-			var naArray = activeValues.GetArrayValue(PdfNames.NA, null);
+			var naArray = viewDictionary.GetArrayValue(PdfNames.NA, null);
 			if (naArray == null)
 			{
 				naArray = new PdfCosArray();
-				activeValues[PdfNames.NA] = naArray;
+				viewDictionary[PdfNames.NA] = naArray;
 			}
 
 			// Replacing writes the same index in the list and in the array, so the array must
@@ -98,14 +98,14 @@ namespace Mivoza.Pdf.Annotations
 			// array afterwards.
 			var removedItem = this[index];
 			base.RemoveItem(index);
-			var naArray = activeValues.GetArrayValue(PdfNames.NA, null);
+			var naArray = viewDictionary.GetArrayValue(PdfNames.NA, null);
 			if (naArray != null)
 			{
 				naArray.Remove(removedItem.CosDictionary);
 				// An array left empty is dropped rather than kept as an empty entry.
 				if (naArray.Length == 0)
 				{
-					activeValues[PdfNames.NA] = null;
+					viewDictionary[PdfNames.NA] = null;
 				}
 			}
 		}
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Annotations
 		protected override void ClearItems()
 		{
 			base.ClearItems();
-			activeValues[PdfNames.NA] = null;
+			viewDictionary[PdfNames.NA] = null;
 		}
 
 		#endregion

@@ -16,39 +16,39 @@ namespace Mivoza.Pdf.Annotations
 
 		public Pdf3DStream()
 		{
-			activeValues = new PdfCosStream();
+			streamDictionary = new PdfCosStream();
 			
-			activeValues[PdfNames.Type] = PdfNames._3D;
+			streamDictionary[PdfNames.Type] = PdfNames._3D;
 			
-			activeValues[PdfNames.Subtype] = PdfNames.U3D;
+			streamDictionary[PdfNames.Subtype] = PdfNames.U3D;
 
 			// The view array is placed in the dictionary before the collection wraps it, so views
 			// added later land in the stream itself.
 			PdfCosArray vA = new PdfCosArray();
-			activeValues[PdfNames.VA] = vA;
+			streamDictionary[PdfNames.VA] = vA;
 			
 			views = new Pdf3DViewCollection(vA);
 
 
 		}
 
-		internal Pdf3DStream(PdfCosDictionary activeValues)
+		internal Pdf3DStream(PdfCosDictionary streamDictionary)
 		{
 			
-			this.activeValues = activeValues;
+			this.streamDictionary = streamDictionary;
 
-			PdfCosArray vA = activeValues[PdfNames.VA] as PdfCosArray;
+			PdfCosArray vA = streamDictionary[PdfNames.VA] as PdfCosArray;
 			
 			// Streams read without a view array get an empty one, so Views is never null.
 			if (vA == null)
 			{
 				vA = new PdfCosArray();
-				activeValues[PdfNames.VA] = vA;
+				streamDictionary[PdfNames.VA] = vA;
 			}
 				
 			views = new Pdf3DViewCollection(vA);
 
-			PdfCosDictionary an = activeValues[PdfNames.AN] as PdfCosDictionary;
+			PdfCosDictionary an = streamDictionary[PdfNames.AN] as PdfCosDictionary;
 
 			if (an != null)
 			{
@@ -68,18 +68,18 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return activeValues;
+				return streamDictionary;
 			}
 			set
 			{
-				activeValues = value;
+				streamDictionary = value;
 			}
 		}
 		#endregion
 
 		#region Private Fields
 
-		private PdfCosDictionary activeValues;
+		private PdfCosDictionary streamDictionary;
 		private PdfJavaScriptBlock onInstantiateScript;
 		private Pdf3DViewCollection views;
 		private Pdf3DView defaultView;
@@ -96,17 +96,17 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// Assumes the dictionary is a stream whose decoded data is a block stream; any
 				// other object fails here.
-				return ((activeValues as PdfCosStream).DecodedStream as PdfBlockStream).ToArray();
+				return ((streamDictionary as PdfCosStream).DecodedStream as PdfBlockStream).ToArray();
 			}
 			set
 			{
 				// An empty array is accepted; only null is rejected.
 				if(value == null) throw new ArgumentNullException("Content", "Content canot be null.");
 
-				(activeValues as PdfCosStream).InternalStream = StreamFilters.FlateEncode(new MemoryStream(value));
+				(streamDictionary as PdfCosStream).InternalStream = StreamFilters.FlateEncode(new MemoryStream(value));
 				// The filter is declared FlateDecode, which must agree with how FlateEncode encodes
 				// the data.
-				activeValues[PdfNames.Filter] = PdfNames.FlateDecode;
+				streamDictionary[PdfNames.Filter] = PdfNames.FlateDecode;
 			}
 		}
 
@@ -126,11 +126,11 @@ namespace Mivoza.Pdf.Annotations
 					// Stores the script's JS entry, not the script block itself, under
 					// OnInstantiate.
 					PdfCosDictionary onInstantiate = onInstantiateScript.CosAction[PdfNames.JS] as PdfCosDictionary;
-					activeValues[PdfNames.OnInstantiate] = onInstantiate;
+					streamDictionary[PdfNames.OnInstantiate] = onInstantiate;
 				}
 				else
 				{
-					activeValues[PdfNames.OnInstantiate] = null;
+					streamDictionary[PdfNames.OnInstantiate] = null;
 				}
 
 			}
@@ -159,11 +159,11 @@ namespace Mivoza.Pdf.Annotations
 				{
 					// DefaultView, DefaultViewIndex and DefaultViewName all share the DV entry, so
 					// setting one replaces whatever the others wrote.
-					activeValues[PdfNames.DV] = defaultView.CosDictionary;
+					streamDictionary[PdfNames.DV] = defaultView.CosDictionary;
 				}
 				else
 				{
-					activeValues[PdfNames.DV] = null;
+					streamDictionary[PdfNames.DV] = null;
 				}
 			}
 		}
@@ -173,11 +173,11 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				// Returns -1 when DV is absent.
-				return activeValues.GetIntValue("/DV", -1);
+				return streamDictionary.GetIntValue("/DV", -1);
 			}
 			set
 			{
-				activeValues[PdfNames.DV] = new PdfCosNumber(value);
+				streamDictionary[PdfNames.DV] = new PdfCosNumber(value);
 			}
 		}
 
@@ -185,17 +185,17 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return activeValues.GetStringValue("/DV", null);
+				return streamDictionary.GetStringValue("/DV", null);
 			}
 			set
 			{
 				if (value != null)
 				{
-					activeValues[PdfNames.DV] = new PdfCosString(value);
+					streamDictionary[PdfNames.DV] = new PdfCosString(value);
 				}
 				else
 				{
-					activeValues[PdfNames.DV] = null;
+					streamDictionary[PdfNames.DV] = null;
 				}
 			}
 		}
@@ -212,11 +212,11 @@ namespace Mivoza.Pdf.Annotations
 
 				if (animation != null)
 				{
-					activeValues[PdfNames.AN] = animation.CosDictionary;
+					streamDictionary[PdfNames.AN] = animation.CosDictionary;
 				}
 				else
 				{
-					activeValues[PdfNames.AN] = null;
+					streamDictionary[PdfNames.AN] = null;
 				}
 			}
 		}

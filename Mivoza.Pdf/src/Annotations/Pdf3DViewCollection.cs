@@ -12,22 +12,22 @@ namespace Mivoza.Pdf.Annotations
 	{
 		#region Private Fields
 
-		private PdfCosArray activeValues;
+		private PdfCosArray cosArray;
 
 		#endregion
 
 		#region Constructors
 
-		internal Pdf3DViewCollection(PdfCosArray activeValues)
+		internal Pdf3DViewCollection(PdfCosArray cosArray)
 		{
-			this.activeValues = activeValues;
+			this.cosArray = cosArray;
 
-			int  count = activeValues.Length, i;
+			int  count = cosArray.Length, i;
 			// Array entries that are not dictionaries are skipped, so list indexes may differ from
 			// array indexes when such entries exist.
 			for (i = 0; i < count; i++)
 			{
-				PdfCosDictionary dictionary = activeValues[i] as PdfCosDictionary;
+				PdfCosDictionary dictionary = cosArray[i] as PdfCosDictionary;
 				if (dictionary != null)
 				{
 					Pdf3DView view = new Pdf3DView(dictionary);
@@ -44,10 +44,10 @@ namespace Mivoza.Pdf.Annotations
 		{
 			// A view whose dictionary is already in the array is silently ignored, so duplicates
 			// never get added.
-			if (activeValues.IndexOf(newItem.CosDictionary) == -1)
+			if (cosArray.IndexOf(newItem.CosDictionary) == -1)
 			{
 				base.InsertItem(index, newItem);
-				activeValues.Insert(index, newItem.CosDictionary);
+				cosArray.Insert(index, newItem.CosDictionary);
 			}
 		}
 
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			base.SetItem(index, newItem);
 			// Unlike insertion, replacement does not check for duplicates.
-			activeValues[index] = newItem.CosDictionary;
+			cosArray[index] = newItem.CosDictionary;
 
 		}
 
@@ -65,13 +65,13 @@ namespace Mivoza.Pdf.Annotations
 			base.RemoveItem(index);
 			// Removes by value from the array, not by index, so the first matching dictionary is
 			// the one removed.
-			activeValues.Remove(removedItem.CosDictionary);
+			cosArray.Remove(removedItem.CosDictionary);
 		}
 
 		protected override void ClearItems()
 		{
 			base.ClearItems();
-			activeValues.Clear();
+			cosArray.Clear();
 		}
 
 		#endregion
