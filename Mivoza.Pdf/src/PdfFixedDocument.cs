@@ -275,11 +275,11 @@ namespace Mivoza.Pdf
         /// pages. Named destinations are replaced by the target found in nameCollection.
         /// Page-number destinations become direct destinations to pages of this document.
         /// </summary>
-        private void OffsetLinkDestinations(PdfFixedDocument activeValues, int lastUri, int activeGenerator, PdfNamedDestinationCollection nameCollection)
+        private void OffsetLinkDestinations(PdfFixedDocument document, int pageIndex, int pageCount, PdfNamedDestinationCollection namedDestinations)
         {
-            for (int i = 0; i < activeGenerator; i++)
+            for (int i = 0; i < pageCount; i++)
             {
-                PdfAnnotationCollection annotations = Pages[i + lastUri].Annotations;
+                PdfAnnotationCollection annotations = Pages[i + pageIndex].Annotations;
 
                 for (int j = 0; j < annotations.Count; j++)
                 {
@@ -293,7 +293,7 @@ namespace Mivoza.Pdf
                             {
                                 // A name missing from nameCollection leaves the link's named
                                 // destination unchanged.
-                                PdfNamedDestination namedDestination = nameCollection[(linkAnnot.Destination as PdfNamedDestination).Name];
+                                PdfNamedDestination namedDestination = namedDestinations[(linkAnnot.Destination as PdfNamedDestination).Name];
 
                                 if (namedDestination != null)
                                 {
@@ -317,10 +317,10 @@ namespace Mivoza.Pdf
 
                                 // A target index at or beyond the page count sets the destination
                                 // to null instead of a direct destination.
-                                if (lastUri + pageDestination.PageNumber < activeValues.Pages.Count)
+                                if (pageIndex + pageDestination.PageNumber < document.Pages.Count)
                                 {
                                     newPageDestination = new PdfPageDirectDestination(pageDestinationArray);
-                                    newPageDestination.Page = activeValues.Pages[lastUri + pageDestination.PageNumber];
+                                    newPageDestination.Page = document.Pages[pageIndex + pageDestination.PageNumber];
                                 }
 
                                 linkAnnot.Destination = newPageDestination;
@@ -334,7 +334,7 @@ namespace Mivoza.Pdf
                             {
                                 if (goToAction.Destination.Type == PdfDestinationType.NamedDestination)
                                 {
-                                    PdfNamedDestination namedDestination = nameCollection[(goToAction.Destination as PdfNamedDestination).Name];
+                                    PdfNamedDestination namedDestination = namedDestinations[(goToAction.Destination as PdfNamedDestination).Name];
 
                                     if (namedDestination != null)
                                     {
@@ -354,10 +354,10 @@ namespace Mivoza.Pdf
 
                                     PdfPageDirectDestination newPageDestination = null;
 
-                                    if (lastUri + pageDestination.PageNumber < activeValues.Pages.Count)
+                                    if (pageIndex + pageDestination.PageNumber < document.Pages.Count)
                                     {
                                         newPageDestination = new PdfPageDirectDestination(pageDestinationArray);
-                                        newPageDestination.Page = activeValues.Pages[lastUri + pageDestination.PageNumber];
+                                        newPageDestination.Page = document.Pages[pageIndex + pageDestination.PageNumber];
                                     }
 
                                     goToAction.Destination = newPageDestination;
@@ -374,24 +374,24 @@ namespace Mivoza.Pdf
         /// link annotations. It then recurses into child items, so the whole tree is shifted by
         /// lastUri.
         /// </summary>
-        private void OffsetOutlineDestinations(PdfFixedDocument activeValues, int lastUri, PdfOutlineItemCollection activeGenerator, PdfNamedDestinationCollection nameCollection)
+        private void OffsetOutlineDestinations(PdfFixedDocument document, int pageIndex, PdfOutlineItemCollection outlines, PdfNamedDestinationCollection namedDestinations)
         {
-            for (int i = 0; i < activeGenerator.Count; i++)
+            for (int i = 0; i < outlines.Count; i++)
             {
-                if (activeGenerator[i].Destination != null)
+                if (outlines[i].Destination != null)
                 {
-                    if (activeGenerator[i].Destination.Type == PdfDestinationType.NamedDestination)
+                    if (outlines[i].Destination.Type == PdfDestinationType.NamedDestination)
                     {
-                        PdfNamedDestination namedDestination = nameCollection[(activeGenerator[i].Destination as PdfNamedDestination).Name];
+                        PdfNamedDestination namedDestination = namedDestinations[(outlines[i].Destination as PdfNamedDestination).Name];
 
                         if (namedDestination != null)
                         {
-                            activeGenerator[i].Destination = namedDestination.Destination;
+                            outlines[i].Destination = namedDestination.Destination;
                         }
                     }
-                    else if (activeGenerator[i].Destination.Type == PdfDestinationType.PageNumberDestination)
+                    else if (outlines[i].Destination.Type == PdfDestinationType.PageNumberDestination)
                     {
-                        PdfPageNumberDestination pageDestination = activeGenerator[i].Destination as PdfPageNumberDestination;
+                        PdfPageNumberDestination pageDestination = outlines[i].Destination as PdfPageNumberDestination;
 
                         PdfCosArray pageDestinationArray = new PdfCosArray();
 
@@ -403,20 +403,20 @@ namespace Mivoza.Pdf
                         PdfPageDirectDestination newPageDestination = new PdfPageDirectDestination(pageDestinationArray);
                         // The target page is Pages[lastUri + PageNumber]. For example, page 0
                         // inserted at 3 resolves to Pages[3].
-                        newPageDestination.Page = activeValues.Pages[lastUri + pageDestination.PageNumber];
+                        newPageDestination.Page = document.Pages[pageIndex + pageDestination.PageNumber];
 
-                        activeGenerator[i].Destination = newPageDestination;
+                        outlines[i].Destination = newPageDestination;
                     }
                 }
-                else if (activeGenerator[i].Action is PdfGoToAction)
+                else if (outlines[i].Action is PdfGoToAction)
                 {
-                    PdfGoToAction goToAction = activeGenerator[i].Action as PdfGoToAction;
+                    PdfGoToAction goToAction = outlines[i].Action as PdfGoToAction;
 
                     if (goToAction.Destination != null)
                     {
                         if (goToAction.Destination.Type == PdfDestinationType.NamedDestination)
                         {
-                            PdfNamedDestination namedDestination = nameCollection[(goToAction.Destination as PdfNamedDestination).Name];
+                            PdfNamedDestination namedDestination = namedDestinations[(goToAction.Destination as PdfNamedDestination).Name];
 
                             if (namedDestination != null)
                             {
@@ -435,16 +435,16 @@ namespace Mivoza.Pdf
                             }
 
                             PdfPageDirectDestination newPageDestination = new PdfPageDirectDestination(pageDestinationArray);
-                            newPageDestination.Page = activeValues.Pages[lastUri + pageDestination.PageNumber];
+                            newPageDestination.Page = document.Pages[pageIndex + pageDestination.PageNumber];
 
                             goToAction.Destination = newPageDestination;
                         }
                     }
                 }
 
-                if (activeGenerator[i].Items.Count > 0)
+                if (outlines[i].Items.Count > 0)
                 {
-                    OffsetOutlineDestinations(activeValues, lastUri, activeGenerator[i].Items, nameCollection);
+                    OffsetOutlineDestinations(document, pageIndex, outlines[i].Items, namedDestinations);
                 }
             }
         }
