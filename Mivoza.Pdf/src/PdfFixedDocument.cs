@@ -271,8 +271,8 @@ namespace Mivoza.Pdf
         }
 
         /// <summary>
-        /// Rewrites link destinations on the inserted pages, from page lastUri for activeGenerator
-        /// pages. Named destinations are replaced by the target found in nameCollection.
+        /// Rewrites link destinations on the inserted pages, from page pageIndex for pageCount
+        /// pages. Named destinations are replaced by the target found in namedDestinations.
         /// Page-number destinations become direct destinations to pages of this document.
         /// </summary>
         private void OffsetLinkDestinations(PdfFixedDocument document, int pageIndex, int pageCount, PdfNamedDestinationCollection namedDestinations)
@@ -291,7 +291,7 @@ namespace Mivoza.Pdf
                         {
                             if (linkAnnot.Destination.Type == PdfDestinationType.NamedDestination)
                             {
-                                // A name missing from nameCollection leaves the link's named
+                                // A name missing from namedDestinations leaves the link's named
                                 // destination unchanged.
                                 PdfNamedDestination namedDestination = namedDestinations[(linkAnnot.Destination as PdfNamedDestination).Name];
 
@@ -372,7 +372,7 @@ namespace Mivoza.Pdf
         /// <summary>
         /// Rewrites outline destinations and GoTo actions from the inserted file in the same way as
         /// link annotations. It then recurses into child items, so the whole tree is shifted by
-        /// lastUri.
+        /// pageIndex.
         /// </summary>
         private void OffsetOutlineDestinations(PdfFixedDocument document, int pageIndex, PdfOutlineItemCollection outlines, PdfNamedDestinationCollection namedDestinations)
         {
@@ -401,7 +401,7 @@ namespace Mivoza.Pdf
                         }
 
                         PdfPageDirectDestination newPageDestination = new PdfPageDirectDestination(pageDestinationArray);
-                        // The target page is Pages[lastUri + PageNumber]. For example, page 0
+                        // The target page is Pages[pageIndex + PageNumber]. For example, page 0
                         // inserted at 3 resolves to Pages[3].
                         newPageDestination.Page = document.Pages[pageIndex + pageDestination.PageNumber];
 
@@ -1334,7 +1334,7 @@ namespace Mivoza.Pdf
             }
             // When no PdfDocumentFeatures were given, the whole file is written through
             // Save with the compression option. A document opened with explicit
-            // features is written through SaveIncremental, starting from filterPosition, and the
+            // features is written through SaveIncremental, starting from firstObjectNumber, and the
             // compression flag is not used.
             if (documentFeatures == null)
             {
