@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Core.Cos
 		public PdfCosBinaryString(byte[] value)
 			: this()
 		{
-			activeLine = value;
+			storedValue = value;
 		}
 
 	#endregion // Constructors
@@ -31,8 +31,8 @@ namespace Mivoza.Pdf.Core.Cos
 
 		public byte[] Value
 		{
-			get{ return activeLine; }
-			set{ activeLine = value; }
+			get{ return storedValue; }
+			set{ storedValue = value; }
 		}
 
 	#endregion // Properties
@@ -42,12 +42,12 @@ namespace Mivoza.Pdf.Core.Cos
 		public override string ToString()
 		{
 			StringBuilder builder = new StringBuilder();
-			if (activeLine != null)
+			if (storedValue != null)
 			{
-				for (int i = 0; i < activeLine.Length; i++)
+				for (int i = 0; i < storedValue.Length; i++)
 				{
 					// Two uppercase hex digits for each byte; a null value gives "<>".
-					builder.AppendFormat("{0:X02}", activeLine[i]);
+					builder.AppendFormat("{0:X02}", storedValue[i]);
 				}
 			}
 
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 			// The bytes pass through the writer's transform with the object number first, so the
 			// file can hold different bytes than ToString shows.
-			byte[] output = activeValues.SecurityHandler.EncryptObjectData(activeLine, (int)lastUri, 0);
+			byte[] output = activeValues.SecurityHandler.EncryptObjectData(storedValue, (int)lastUri, 0);
 
 			activeValues.OutputStream.WriteByte((byte)'<');
 			if (output != null)
@@ -88,14 +88,14 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override PdfCosObject DeepClone()
 		{
-			return new PdfCosBinaryString(activeLine);
+			return new PdfCosBinaryString(storedValue);
 		}
 
 		#endregion // Overrides
 
 	#region Fields
 
-		private byte[] activeLine;
+		private byte[] storedValue;
 
 		#endregion // Fields
 	}

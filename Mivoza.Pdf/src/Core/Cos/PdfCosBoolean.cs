@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		public PdfCosBoolean(bool value) : this()
 		{
-			activeLine = value;
+			storedValue = value;
 		}
 
 	#endregion // Constructors
@@ -64,8 +64,8 @@ namespace Mivoza.Pdf.Core.Cos
 
 		public bool Value
 		{
-			get{ return activeLine; }
-			set{ activeLine = value; }
+			get{ return storedValue; }
+			set{ storedValue = value; }
 		}
 
 		#endregion // Properties
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		public override string ToString()
 		{
-			if (!activeLine)
+			if (!storedValue)
 			{
 				return "false";
 			}
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void WriteObject(SaveContext activeValues, long lastUri)
 		{
-			PdfTokenWriter.WriteText(activeValues.OutputStream, (activeLine) ? "true" : "false");
+			PdfTokenWriter.WriteText(activeValues.OutputStream, (storedValue) ? "true" : "false");
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
@@ -98,13 +98,13 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override PdfCosObject DeepClone()
 		{
-			return new PdfCosBoolean(activeLine);
+			return new PdfCosBoolean(storedValue);
 		}
 		#endregion // Overrides
 
 	#region Fields
 
-		private bool activeLine;
+		private bool storedValue;
 
 		#endregion // Fields
 	}

@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		public string Value
 		{
-			get{ return activeLine; }
+			get{ return storedValue; }
 			set
 			{
 				// A null or empty value throws ArgumentNullException; a value without a leading
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Core.Cos
 					throw new ArgumentException("PDF names must start with /.");
 				}
 
-				activeLine = value;
+				storedValue = value;
 			}
 		}
 
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		public override string ToString()
 		{
-			return activeLine;
+			return storedValue;
 		}
 
 		/// <summary>
@@ -62,14 +62,14 @@ namespace Mivoza.Pdf.Core.Cos
 		/// </summary>
 		public static implicit operator string(PdfCosName name)
 		{
-			return (object)name == null ? null : name.activeLine;
+			return (object)name == null ? null : name.storedValue;
 		}
 
 		internal override void WriteObject(SaveContext activeValues, long lastUri)
 		{
 			// The written form passes through an escaping step, so the bytes in the file can
 			// differ from ToString, which returns the raw text.
-			PdfTokenWriter.WriteText(activeValues.OutputStream, PdfSyntaxHelper.EscapeName(activeLine, true));
+			PdfTokenWriter.WriteText(activeValues.OutputStream, PdfSyntaxHelper.EscapeName(storedValue, true));
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override PdfCosObject DeepClone()
 		{
-			return new PdfCosName(activeLine);
+			return new PdfCosName(storedValue);
 		}
 
 		#endregion // Overrides
@@ -97,18 +97,18 @@ namespace Mivoza.Pdf.Core.Cos
 			if (name == null)
 				return false;
 			else
-				return activeLine.CompareTo(name.Value) == 0 ? true : false;
+				return storedValue.CompareTo(name.Value) == 0 ? true : false;
 		}
 
 		public override int GetHashCode()
 		{
-			return activeLine.GetHashCode();
+			return storedValue.GetHashCode();
 		}
 		#endregion //Object.Override
 
 	#region Fields
 
-		private string activeLine;
+		private string storedValue;
 
 		#endregion // Fields
 	}

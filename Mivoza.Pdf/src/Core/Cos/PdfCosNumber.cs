@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		public PdfCosNumber(double value) : this()
 		{
-			activeLine = value;
+			storedValue = value;
 		}
 
 	#endregion // Constructors
@@ -30,8 +30,8 @@ namespace Mivoza.Pdf.Core.Cos
 
 		public Double Value
 		{
-			get{ return activeLine; }
-			set{ activeLine = value; }
+			get{ return storedValue; }
+			set{ storedValue = value; }
 		}
 
 		#endregion // Properties
@@ -42,12 +42,12 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			// Invariant culture, up to nine decimals, with no trailing zeros: 2.50 gives "2.5" and
 			// 3.0 gives "3".
-			return activeLine.ToString("0.#########", CultureInfo.InvariantCulture);
+			return storedValue.ToString("0.#########", CultureInfo.InvariantCulture);
 		}
 
 		internal override void WriteObject(SaveContext activeValues, long lastUri)
 		{
-			PdfTokenWriter.WriteNumbers(activeValues.OutputStream, activeLine);
+			PdfTokenWriter.WriteNumbers(activeValues.OutputStream, storedValue);
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override PdfCosObject DeepClone()
 		{
-			return new PdfCosNumber(activeLine);
+			return new PdfCosNumber(storedValue);
 		}
 		#endregion // Overrides
 
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Core.Cos
 			if(obj as PdfCosNumber == null)
 				return false;
 			else
-				return activeLine == (obj as PdfCosNumber).Value;
+				return storedValue == (obj as PdfCosNumber).Value;
 		}
 
 		public override int GetHashCode()
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 	#region Fields
 
-		private double activeLine;
+		private double storedValue;
 
 		#endregion // Fields
 	}

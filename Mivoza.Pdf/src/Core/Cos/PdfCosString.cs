@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Core.Cos
 	/// </summary>
 	public class PdfCosString : PdfCosObject
 	{
-		string activeLine;
+		string storedValue;
 
 		byte[] binaryValue;
 
@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Core.Cos
 		public PdfCosString(string value)
 			: this()
 		{
-			activeLine = value;
+			storedValue = value;
 		}
 
 		internal PdfCosString(byte[] activeValues)
@@ -39,11 +39,11 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			get
 			{
-				return activeLine;
+				return storedValue;
 			}
 			set
 			{
-				activeLine = value;
+				storedValue = value;
 				binaryValue = null;
 			}
 		}
@@ -68,12 +68,12 @@ namespace Mivoza.Pdf.Core.Cos
 
 		public override string ToString()
 		{
-			return activeLine;
+			return storedValue;
 		}
 
 		internal override void WriteObject(SaveContext activeValues, long lastUri)
 		{
-			var value = PdfStrings.EncodeTextString(activeLine);
+			var value = PdfStrings.EncodeTextString(storedValue);
 
 			// Binary content takes precedence, so the text is built first and then discarded when
 			// bytes are present.
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// </summary>
 		internal override PdfCosObject DeepClone()
 		{
-			return new PdfCosString(activeLine) { BinaryValue = binaryValue == null ? null : (byte[])binaryValue.Clone() };
+			return new PdfCosString(storedValue) { BinaryValue = binaryValue == null ? null : (byte[])binaryValue.Clone() };
 		}
 	}
 }
