@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Core.Cos
 			{
 				throw new ArgumentNullException("Items cannot be null");
 			}
-			parentGenerator = activeValues;
+			items = activeValues;
 			// A new array counts as modified, so it is written out even when nothing was added.
 			nextMessage = true;
 		    this.type = PdfCosObjectType.Array;
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Core.Cos
 			}
 			for (int i = 0; i < activeValues.Length; i++)
 			{
-				parentGenerator.Add(new PdfCosNumber(activeValues[i]));
+				items.Add(new PdfCosNumber(activeValues[i]));
 			}
 		}
 
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Core.Cos
 			}
 			for (int i = 0; i < activeValues.Length; i++)
 			{
-				parentGenerator.Add(new PdfCosNumber(activeValues[i]));
+				items.Add(new PdfCosNumber(activeValues[i]));
 			}
 		}
 
@@ -79,9 +79,9 @@ namespace Mivoza.Pdf.Core.Cos
 					return nextMessage;
 				}
 
-				for (int i = 0; i < parentGenerator.Count; i++)
+				for (int i = 0; i < items.Count; i++)
 				{
-					PdfCosDictionary dict = parentGenerator[i] as PdfCosDictionary;
+					PdfCosDictionary dict = items[i] as PdfCosDictionary;
 					if (dict != null)
 					{
 						if (dict.Type == PdfCosObjectType.Dictionary)
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Core.Cos
 					}
 					else
 					{
-						PdfCosArray array = parentGenerator[i] as PdfCosArray;
+						PdfCosArray array = items[i] as PdfCosArray;
 						if (array != null && array.IsModified)
 						{
 							return array.IsModified;
@@ -119,16 +119,16 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			nextMessage = activeValues;
 
-			for (int i = 0; i < parentGenerator.Count; i++)
+			for (int i = 0; i < items.Count; i++)
 			{
-				PdfCosDictionary dict = parentGenerator[i] as PdfCosDictionary;
+				PdfCosDictionary dict = items[i] as PdfCosDictionary;
 				if (dict != null)
 				{
 					dict.SetModified(activeValues);
 					continue;
 				}
 
-				PdfCosArray array = parentGenerator[i] as PdfCosArray;
+				PdfCosArray array = items[i] as PdfCosArray;
 				if (array != null)
 				{
 					array.SetModified(activeValues);
@@ -142,31 +142,31 @@ namespace Mivoza.Pdf.Core.Cos
 
 		public int Length
 		{
-			get { return parentGenerator.Count; }
+			get { return items.Count; }
 		}
 
 		public PdfCosObject this[int index]
 		{
 			get
 			{
-				if (index < 0 || index >= parentGenerator.Count)
+				if (index < 0 || index >= items.Count)
 				{
 					throw new ArgumentOutOfRangeException("index");
 				}
 
-				return parentGenerator[index];
+				return items[index];
 			}
 
 			set
 			{
-				if (index < 0 || index >= parentGenerator.Count)
+				if (index < 0 || index >= items.Count)
 				{
 					throw new ArgumentOutOfRangeException("index");
 				}
 
 				// A null value is accepted here, unlike in Add and Insert, and would later fail
 				// during writing or matching.
-				parentGenerator[index] = value;
+				items[index] = value;
 				nextMessage = true;
 			}
 		}
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Core.Cos
 				throw new ArgumentNullException("item", "item cannot be null.");
 			}
 
-			parentGenerator.Add(item);
+			items.Add(item);
 			nextMessage = true;
 		}
 
@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Core.Cos
 				throw new ArgumentNullException("item", "item cannot be null.");
 			}
 
-			parentGenerator.Insert(index, item);
+			items.Insert(index, item);
 			nextMessage = true;
 		}
 
@@ -198,30 +198,30 @@ namespace Mivoza.Pdf.Core.Cos
 		/// </summary>
 		public void Clear()
 		{
-			parentGenerator.Clear();
+			items.Clear();
 		}
 
 		public void RemoveAt(int index)
 		{
-			if (index < 0 || index >= parentGenerator.Count)
+			if (index < 0 || index >= items.Count)
 			{
 				throw new ArgumentOutOfRangeException("index");
 			}
 			
-			parentGenerator.RemoveAt(index);
+			items.RemoveAt(index);
 			nextMessage = true;
 		}
 
 		public void Remove(PdfCosObject obj)
 		{
 			// The flag is set even when the object was not in the list and nothing was removed.
-			parentGenerator.Remove(obj);
+			items.Remove(obj);
 			nextMessage = true;
 		}
 
 		public int IndexOf(PdfCosObject obj)
 		{
-			return parentGenerator.IndexOf(obj);
+			return items.IndexOf(obj);
 		}
 
 		#endregion // Public
@@ -230,12 +230,12 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal PdfCosObject GetElement(int activeValues)
 		{
-			if (activeValues < 0 || activeValues >= parentGenerator.Count)
+			if (activeValues < 0 || activeValues >= items.Count)
 			{
 				throw new ArgumentOutOfRangeException("index");
 			}
 
-			return parentGenerator[activeValues];
+			return items[activeValues];
 		}
 
 		/// <summary>
@@ -298,10 +298,10 @@ namespace Mivoza.Pdf.Core.Cos
 		/// </summary>
 		internal int[] ToIntArray()
 		{
-			int[] numArray = new int[parentGenerator.Count];
+			int[] numArray = new int[items.Count];
 			for (int i = 0; i < numArray.Length; i++)
 			{
-				PdfCosNumber num2 = parentGenerator[i] as PdfCosNumber;
+				PdfCosNumber num2 = items[i] as PdfCosNumber;
 				numArray[i] = (int)num2.Value;
 			}
 
@@ -314,10 +314,10 @@ namespace Mivoza.Pdf.Core.Cos
 		/// </summary>
 		internal Double[] ToDoubleArray()
 		{
-			double[] values = new Double[parentGenerator.Count];
+			double[] values = new Double[items.Count];
 			for (int i = 0; i < values.Length; i++)
 			{
-				PdfCosNumber num = parentGenerator[i] as PdfCosNumber;
+				PdfCosNumber num = items[i] as PdfCosNumber;
 				if (num != null)
 				{
 					values[i] = num.Value;	
@@ -339,9 +339,9 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			PdfTokenWriter.WriteText(activeValues.OutputStream, "[");
 
-			for (int i = 0; i < parentGenerator.Count; i++)
+			for (int i = 0; i < items.Count; i++)
 			{
-				PdfCosDictionaryContainer container = parentGenerator[i] as PdfCosDictionaryContainer;
+				PdfCosDictionaryContainer container = items[i] as PdfCosDictionaryContainer;
 				if (container != null)
 				{
 					PdfTokenWriter.WriteIntegers(activeValues.OutputStream, container.ObjectNumber);
@@ -349,7 +349,7 @@ namespace Mivoza.Pdf.Core.Cos
 				}
 				else
 				{
-					parentGenerator[i].WriteObject(activeValues, lastUri);
+					items[i].WriteObject(activeValues, lastUri);
 					PdfTokenWriter.WriteText(activeValues.OutputStream, " ");
 				}
 			}
@@ -363,12 +363,12 @@ namespace Mivoza.Pdf.Core.Cos
 		/// </summary>
 		internal override void ClearContents()
 		{
-			for (int i = 0; i < parentGenerator.Count; i++)
+			for (int i = 0; i < items.Count; i++)
 			{
-				parentGenerator[i].ClearContents();
+				items[i].ClearContents();
 			}
 
-			parentGenerator.Clear();
+			items.Clear();
 		}
 
 		#endregion // Implementation
@@ -382,9 +382,9 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			PdfCosArray array = new PdfCosArray();
 
-			for (int i = 0; i < parentGenerator.Count; i++)
+			for (int i = 0; i < items.Count; i++)
 			{
-				array.Add(parentGenerator[i].DeepClone());
+				array.Add(items[i].DeepClone());
 			}
 
 			return array;
@@ -423,9 +423,9 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			System.Text.StringBuilder builder = new System.Text.StringBuilder();
 			builder.Append("[");
-			for (int i = 0; i < parentGenerator.Count; i++)
+			for (int i = 0; i < items.Count; i++)
 			{
-				PdfCosDictionaryContainer container = parentGenerator[i] as PdfCosDictionaryContainer;
+				PdfCosDictionaryContainer container = items[i] as PdfCosDictionaryContainer;
 				if (container != null)
 				{
 					// Falls back to the other number when no object number has been assigned yet,
@@ -434,7 +434,7 @@ namespace Mivoza.Pdf.Core.Cos
 				}
 				else
 				{
-					builder.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "{0} ", new object[] { parentGenerator[i].ToString() });
+					builder.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "{0} ", new object[] { items[i].ToString() });
 				}
 			}
 
@@ -449,7 +449,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		private bool nextMessage;
 
-		private List<PdfCosObject> parentGenerator;
+		private List<PdfCosObject> items;
 
 		#endregion // Fields
 	}
