@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Core.Cos
 			}
 			items = activeValues;
 			// A new array counts as modified, so it is written out even when nothing was added.
-			nextMessage = true;
+			isModified = true;
 		    this.type = PdfCosObjectType.Array;
 		}
 
@@ -74,9 +74,9 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			get
 			{
-				if (nextMessage)
+				if (isModified)
 				{
-					return nextMessage;
+					return isModified;
 				}
 
 				for (int i = 0; i < items.Count; i++)
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 			set
 			{
-				nextMessage = value;
+				isModified = value;
 			}
 		}
 
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// </summary>
 		internal void SetModified(bool activeValues)
 		{
-			nextMessage = activeValues;
+			isModified = activeValues;
 
 			for (int i = 0; i < items.Count; i++)
 			{
@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Core.Cos
 				// A null value is accepted here, unlike in Add and Insert, and would later fail
 				// during writing or matching.
 				items[index] = value;
-				nextMessage = true;
+				isModified = true;
 			}
 		}
 
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Core.Cos
 			}
 
 			items.Add(item);
-			nextMessage = true;
+			isModified = true;
 		}
 
 		public void Insert(int index, PdfCosObject item)
@@ -190,7 +190,7 @@ namespace Mivoza.Pdf.Core.Cos
 			}
 
 			items.Insert(index, item);
-			nextMessage = true;
+			isModified = true;
 		}
 
 		/// <summary>
@@ -209,14 +209,14 @@ namespace Mivoza.Pdf.Core.Cos
 			}
 			
 			items.RemoveAt(index);
-			nextMessage = true;
+			isModified = true;
 		}
 
 		public void Remove(PdfCosObject obj)
 		{
 			// The flag is set even when the object was not in the list and nothing was removed.
 			items.Remove(obj);
-			nextMessage = true;
+			isModified = true;
 		}
 
 		public int IndexOf(PdfCosObject obj)
@@ -447,7 +447,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		#region Fields
 
-		private bool nextMessage;
+		private bool isModified;
 
 		private List<PdfCosObject> items;
 

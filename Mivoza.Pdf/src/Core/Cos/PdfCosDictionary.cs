@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Core.Cos
 {
 	public class PdfCosDictionary : PdfCosObject
 	{
-		private bool nextMessage;
+		private bool isModified;
 
 		protected Dictionary<PdfCosName, PdfCosObject> items;
 
@@ -20,9 +20,9 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			get
 			{
-				if (this.nextMessage)
+				if (this.isModified)
 				{
-					return this.nextMessage;
+					return this.isModified;
 				}
 				foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in this.items)
 				{
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Core.Cos
 			}
 			set
 			{
-				this.nextMessage = value;
+				this.isModified = value;
 			}
 		}
 
@@ -121,13 +121,13 @@ namespace Mivoza.Pdf.Core.Cos
 				if (value != null)
 				{
 					this.items[key] = value;
-					this.nextMessage = true;
+					this.isModified = true;
 					return;
 				}
 				if (this.items.ContainsKey(key))
 				{
 					this.items.Remove(key);
-					this.nextMessage = true;
+					this.isModified = true;
 				}
 			}
 		}
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Core.Cos
 		public PdfCosDictionary()
 		{
 			this.items = new Dictionary<PdfCosName, PdfCosObject>();
-			this.nextMessage = true;
+			this.isModified = true;
 			this.type = PdfCosObjectType.Dictionary;
 		}
 
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Core.Cos
 		internal PdfCosDictionary(Dictionary<PdfCosName, PdfCosObject> activeValues)
 		{
 			this.items = (activeValues != null ? activeValues : new Dictionary<PdfCosName, PdfCosObject>());
-			this.nextMessage = false;
+			this.isModified = false;
 			this.type = PdfCosObjectType.Dictionary;
 		}
 
@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.Core.Cos
 			this.ValidateKey(activeValues);
 			PdfCosName matchingName = PdfNames.GetMatchingName(activeValues);
 			this[matchingName] = null;
-			this.nextMessage = true;
+			this.isModified = true;
 		}
 
 		public double GetKeyValueAsNumber(PdfCosName key, double defaultValue)
@@ -354,7 +354,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// </summary>
 		internal void SetModified(bool activeValues)
 		{
-			this.nextMessage = activeValues;
+			this.isModified = activeValues;
 			foreach (KeyValuePair<PdfCosName, PdfCosObject> key in this.items)
 			{
 				PdfCosObject value = key.Value;
