@@ -9,13 +9,13 @@ namespace Mivoza.Pdf.Core.Cos
 	/// </summary>
 	public class PdfCosDictionaryContainer : PdfCosDictionary, IIndirectObject
 	{
-		private long activeGenerator;
+		private long objectNumber;
 
-		private long nameCollection;
+		private long generationNumber;
 
-		private long rootOutput;
+		private long fileObjectNumber;
 
-		private long parentUri;
+		private long originalObjectNumber;
 
 		protected int setObjectNumberContextID;
 
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			get
 			{
-				return this.activeGenerator;
+				return this.objectNumber;
 			}
 			// The setter ignores the value. Use AssignNumber or ObjectNumber instead.
 			set
@@ -38,11 +38,11 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			get
 			{
-				return this.activeGenerator;
+				return this.objectNumber;
 			}
 			set
 			{
-				this.activeGenerator = value;
+				this.objectNumber = value;
 			}
 		}
 
@@ -50,11 +50,11 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			get
 			{
-				return this.nameCollection;
+				return this.generationNumber;
 			}
 			set
 			{
-				this.nameCollection = value;
+				this.generationNumber = value;
 			}
 		}
 
@@ -62,11 +62,11 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			get
 			{
-				return this.rootOutput;
+				return this.fileObjectNumber;
 			}
 			set
 			{
-				this.rootOutput = value;
+				this.fileObjectNumber = value;
 			}
 		}
 
@@ -74,23 +74,23 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			get
 			{
-				return this.parentUri;
+				return this.originalObjectNumber;
 			}
 			internal set
 			{
-				this.parentUri = value;
+				this.originalObjectNumber = value;
 			}
 		}
 
 		public PdfCosDictionaryContainer()
 		{
-			this.rootOutput = 0L;
+			this.fileObjectNumber = 0L;
 			this.type = PdfCosObjectType.Cos;
 		}
 
 		internal PdfCosDictionaryContainer(Dictionary<PdfCosName, PdfCosObject> activeValues) : base(activeValues)
 		{
-			this.rootOutput = 0L;
+			this.fileObjectNumber = 0L;
 			this.type = PdfCosObjectType.Cos;
 		}
 
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// </summary>
 		public PdfCosDictionaryContainer(PdfCosDictionary dictionary)
 		{
-			this.rootOutput = 0L;
+			this.fileObjectNumber = 0L;
 			this.type = PdfCosObjectType.Cos;
 			string[] keys = dictionary.Keys;
 			int num = 0;
@@ -127,16 +127,16 @@ namespace Mivoza.Pdf.Core.Cos
 				// new number is consumed. Otherwise the next number is taken.
 				if (!activeValues.NewlineAfterContent)
 				{
-					this.activeGenerator = lastUri;
+					this.objectNumber = lastUri;
 					lastUri += 1L;
 				}
-				else if (this.rootOutput != 0L)
+				else if (this.fileObjectNumber != 0L)
 				{
-					this.activeGenerator = this.rootOutput;
+					this.objectNumber = this.fileObjectNumber;
 				}
 				else
 				{
-					this.activeGenerator = lastUri;
+					this.objectNumber = lastUri;
 					lastUri += 1L;
 				}
 			}
@@ -158,13 +158,13 @@ namespace Mivoza.Pdf.Core.Cos
 				if (activeValues.SaveId != this.saveContextID)
 				{
 					this.saveContextID = activeValues.SaveId;
-					activeValues.ObjectOffsets[this.activeGenerator] = activeValues.OutputStream.Position;
+					activeValues.ObjectOffsets[this.objectNumber] = activeValues.OutputStream.Position;
 					System.IO.Stream registerXmlFile = activeValues.OutputStream;
 					long[] numArray = new long[1];
-					numArray[0] = this.activeGenerator;
+					numArray[0] = this.objectNumber;
 					PdfTokenWriter.WriteIntegers(registerXmlFile, numArray);
 					PdfTokenWriter.WriteText(activeValues.OutputStream, "0 obj\n");
-					base.WriteObject(activeValues, this.activeGenerator);
+					base.WriteObject(activeValues, this.objectNumber);
 					PdfTokenWriter.WriteText(activeValues.OutputStream, "\nendobj\r\n");
 				}
 			}
