@@ -9,23 +9,23 @@ namespace Mivoza.Pdf.Core.Cos
 {
 	public class PdfCosStream : PdfCosDictionaryContainer
 	{
-		private bool currentOutput;
+		private bool isGeneratedContent;
 
-		private bool valuesCollection;
+		private bool isInlineImage;
 
-		private long variableCache;
+		private long dataOffset;
 
-		private PdfStream currentUrl;
+		private PdfStream internalStream;
 
 		internal bool IsGeneratedContent
 		{
 			get
 			{
-				return this.currentOutput;
+				return this.isGeneratedContent;
 			}
 			set
 			{
-				this.currentOutput = value;
+				this.isGeneratedContent = value;
 			}
 		}
 
@@ -33,11 +33,11 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			get
 			{
-				return this.valuesCollection;
+				return this.isInlineImage;
 			}
 			set
 			{
-				this.valuesCollection = value;
+				this.isInlineImage = value;
 			}
 		}
 
@@ -45,11 +45,11 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			get
 			{
-				return this.variableCache;
+				return this.dataOffset;
 			}
 			set
 			{
-				this.variableCache = value;
+				this.dataOffset = value;
 			}
 		}
 
@@ -58,11 +58,11 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			get
 			{
-				return this.currentUrl;
+				return this.internalStream;
 			}
 			set
 			{
-				this.currentUrl = value;
+				this.internalStream = value;
 			}
 		}
 
@@ -76,8 +76,8 @@ namespace Mivoza.Pdf.Core.Cos
 			get
 			{
 				int i;
-				PdfStream pdfStream = this.currentUrl.Clone();
-				if (!this.valuesCollection)
+				PdfStream pdfStream = this.internalStream.Clone();
+				if (!this.isInlineImage)
 				{
 					pdfStream.Position = 0L;
 				}
@@ -131,15 +131,15 @@ namespace Mivoza.Pdf.Core.Cos
 						item1[i] = this;
 					}
 				}
-				if (this.valuesCollection)
+				if (this.isInlineImage)
 				{
-					pdfStream.Position = this.currentUrl.Position;
+					pdfStream.Position = this.internalStream.Position;
 				}
 				PdfBlockStream pdfBlockStream = new PdfBlockStream();
-				StreamFilters.Decode(pdfStream, item, item1, this.valuesCollection, ref pdfBlockStream);
-				if (this.valuesCollection)
+				StreamFilters.Decode(pdfStream, item, item1, this.isInlineImage, ref pdfBlockStream);
+				if (this.isInlineImage)
 				{
-					this.currentUrl.Position = pdfStream.Position;
+					this.internalStream.Position = pdfStream.Position;
 				}
 				return pdfBlockStream;
 			}
@@ -149,22 +149,22 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			get
 			{
-				if (this.currentUrl == null)
+				if (this.internalStream == null)
 				{
 					return null;
 				}
 				// Throws unless the internal stream is a PdfBlockStream.
-				return (this.currentUrl as PdfBlockStream).ToArray();
+				return (this.internalStream as PdfBlockStream).ToArray();
 			}
 			set
 			{
 				if (value != null)
 				{
-					this.currentUrl = new PdfBlockStream();
-					this.currentUrl.Write(value, 0, value.Length);
+					this.internalStream = new PdfBlockStream();
+					this.internalStream.Write(value, 0, value.Length);
 					return;
 				}
-				this.currentUrl = null;
+				this.internalStream = null;
 			}
 		}
 
@@ -193,7 +193,7 @@ namespace Mivoza.Pdf.Core.Cos
 				if (activeValues.SaveId != this.saveContextID)
 				{
 					this.saveContextID = activeValues.SaveId;
-					PdfStream pdfStream = this.currentUrl;
+					PdfStream pdfStream = this.internalStream;
 					if (pdfStream != null)
 					{
 						pdfStream.Position = 0L;
