@@ -335,26 +335,26 @@ namespace Mivoza.Pdf.Core.Cos
 		/// A dictionary container is written as an indirect reference "N 0 R" and not inline, so
 		/// shared objects are written only once.
 		/// </summary>
-		internal override void WriteObject(SaveContext activeValues, long lastUri)
+		internal override void WriteObject(SaveContext saveContext, long objectNumber)
 		{
-			PdfTokenWriter.WriteText(activeValues.OutputStream, "[");
+			PdfTokenWriter.WriteText(saveContext.OutputStream, "[");
 
 			for (int i = 0; i < items.Count; i++)
 			{
 				PdfCosDictionaryContainer container = items[i] as PdfCosDictionaryContainer;
 				if (container != null)
 				{
-					PdfTokenWriter.WriteIntegers(activeValues.OutputStream, container.ObjectNumber);
-					PdfTokenWriter.WriteText(activeValues.OutputStream, "0 R ");
+					PdfTokenWriter.WriteIntegers(saveContext.OutputStream, container.ObjectNumber);
+					PdfTokenWriter.WriteText(saveContext.OutputStream, "0 R ");
 				}
 				else
 				{
-					items[i].WriteObject(activeValues, lastUri);
-					PdfTokenWriter.WriteText(activeValues.OutputStream, " ");
+					items[i].WriteObject(saveContext, objectNumber);
+					PdfTokenWriter.WriteText(saveContext.OutputStream, " ");
 				}
 			}
 
-			PdfTokenWriter.WriteText(activeValues.OutputStream, "]");
+			PdfTokenWriter.WriteText(saveContext.OutputStream, "]");
 		}
 
 		/// <summary>

@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return "<" + builder.ToString() + ">";
 		}
 
-		internal override void WriteObject(SaveContext activeValues, long lastUri)
+		internal override void WriteObject(SaveContext saveContext, long objectNumber)
 		{
 			string hexDigits = "0123456789ABCDEF";
 
@@ -62,21 +62,21 @@ namespace Mivoza.Pdf.Core.Cos
 
 			// The bytes pass through the writer's transform with the object number first, so the
 			// file can hold different bytes than ToString shows.
-			byte[] output = activeValues.SecurityHandler.EncryptObjectData(storedValue, (int)lastUri, 0);
+			byte[] output = saveContext.SecurityHandler.EncryptObjectData(storedValue, (int)objectNumber, 0);
 
-			activeValues.OutputStream.WriteByte((byte)'<');
+			saveContext.OutputStream.WriteByte((byte)'<');
 			if (output != null)
 			{
 				for (int i = 0; i < output.Length; i++)
 				{
 					valueStart = (output[i] >> 4) & 0xF;
-					activeValues.OutputStream.WriteByte((byte)hexDigits[valueStart]);
+					saveContext.OutputStream.WriteByte((byte)hexDigits[valueStart]);
 
 					valueStart = output[i] & 0xF;
-					activeValues.OutputStream.WriteByte((byte)hexDigits[valueStart]);
+					saveContext.OutputStream.WriteByte((byte)hexDigits[valueStart]);
 				}
 			}
-			activeValues.OutputStream.WriteByte((byte)'>');
+			saveContext.OutputStream.WriteByte((byte)'>');
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

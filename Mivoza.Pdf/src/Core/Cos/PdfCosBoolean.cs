@@ -81,9 +81,9 @@ namespace Mivoza.Pdf.Core.Cos
 			return "true";
 		}
 
-		internal override void WriteObject(SaveContext activeValues, long lastUri)
+		internal override void WriteObject(SaveContext saveContext, long objectNumber)
 		{
-			PdfTokenWriter.WriteText(activeValues.OutputStream, (storedValue) ? "true" : "false");
+			PdfTokenWriter.WriteText(saveContext.OutputStream, (storedValue) ? "true" : "false");
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -375,38 +375,38 @@ namespace Mivoza.Pdf.Core.Cos
 			}
 		}
 
-		internal override void WriteObject(SaveContext activeValues, long lastUri)
+		internal override void WriteObject(SaveContext saveContext, long objectNumber)
 		{
-			this.WriteDictionary(activeValues, lastUri);
+			this.WriteDictionary(saveContext, objectNumber);
 		}
 
-		internal void WriteDictionary(SaveContext activeValues, long lastUri)
+		internal void WriteDictionary(SaveContext saveContext, long objectNumber)
 		{
-			PdfTokenWriter.WriteText(activeValues.OutputStream, "<<");
-			this.WriteEntries(activeValues, lastUri);
-			PdfTokenWriter.WriteText(activeValues.OutputStream, ">>");
+			PdfTokenWriter.WriteText(saveContext.OutputStream, "<<");
+			this.WriteEntries(saveContext, objectNumber);
+			PdfTokenWriter.WriteText(saveContext.OutputStream, ">>");
 		}
 
-		internal void WriteEntries(SaveContext activeValues, long lastUri)
+		internal void WriteEntries(SaveContext saveContext, long objectNumber)
 		{
 			foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in this.items)
 			{
-				PdfTokenWriter.WriteText(activeValues.OutputStream, PdfSyntaxHelper.EscapeName(keyValuePair.Key.Value, true));
-				activeValues.OutputStream.WriteByte(32);
+				PdfTokenWriter.WriteText(saveContext.OutputStream, PdfSyntaxHelper.EscapeName(keyValuePair.Key.Value, true));
+				saveContext.OutputStream.WriteByte(32);
 				// Values that carry an object number are written as references, e.g. "/Length 12 0
 				// R". Other values are written inline.
 				IIndirectObject pdfCosObject = keyValuePair.Value as IIndirectObject;
 				if (pdfCosObject == null)
 				{
-					keyValuePair.Value.WriteObject(activeValues, lastUri);
+					keyValuePair.Value.WriteObject(saveContext, objectNumber);
 				}
 				else
 				{
-					System.IO.Stream registerXmlFile = activeValues.OutputStream;
+					System.IO.Stream registerXmlFile = saveContext.OutputStream;
 					long[] numArray = new long[1];
 					numArray[0] = pdfCosObject.Number;
 					PdfTokenWriter.WriteIntegers(registerXmlFile, numArray);
-					PdfTokenWriter.WriteText(activeValues.OutputStream, "0 R");
+					PdfTokenWriter.WriteText(saveContext.OutputStream, "0 R");
 				}
 			}
 		}

@@ -118,17 +118,17 @@ namespace Mivoza.Pdf.Core.Cos
 			base.Items.Clear();
 		}
 
-		internal virtual long AssignNumber(SaveContext activeValues, long lastUri)
+		internal virtual long AssignNumber(SaveContext saveContext, long nextNumber)
 		{
-			if (activeValues.SaveId != this.setObjectNumberContextID)
+			if (saveContext.SaveId != this.setObjectNumberContextID)
 			{
-				this.setObjectNumberContextID = activeValues.SaveId;
+				this.setObjectNumberContextID = saveContext.SaveId;
 				// When NewlineAfterContent is set and FileObjectNumber is nonzero, that number is reused and no
 				// new number is consumed. Otherwise the next number is taken.
-				if (!activeValues.NewlineAfterContent)
+				if (!saveContext.NewlineAfterContent)
 				{
-					this.objectNumber = lastUri;
-					lastUri += 1L;
+					this.objectNumber = nextNumber;
+					nextNumber += 1L;
 				}
 				else if (this.fileObjectNumber != 0L)
 				{
@@ -136,11 +136,11 @@ namespace Mivoza.Pdf.Core.Cos
 				}
 				else
 				{
-					this.objectNumber = lastUri;
-					lastUri += 1L;
+					this.objectNumber = nextNumber;
+					nextNumber += 1L;
 				}
 			}
-			return lastUri;
+			return nextNumber;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -149,23 +149,23 @@ namespace Mivoza.Pdf.Core.Cos
 			return this.AssignNumber(saveContext as SaveContext, objectNumber);
 		}
 
-		internal override void WriteObject(SaveContext activeValues, long lastUri)
+		internal override void WriteObject(SaveContext saveContext, long objectNumber)
 		{
 			// When NewlineAfterContent is set, only changed dictionaries are written again. At most one write
 			// happens per save pass.
-			if (this.IsModified || !activeValues.NewlineAfterContent)
+			if (this.IsModified || !saveContext.NewlineAfterContent)
 			{
-				if (activeValues.SaveId != this.saveContextID)
+				if (saveContext.SaveId != this.saveContextID)
 				{
-					this.saveContextID = activeValues.SaveId;
-					activeValues.ObjectOffsets[this.objectNumber] = activeValues.OutputStream.Position;
-					System.IO.Stream registerXmlFile = activeValues.OutputStream;
+					this.saveContextID = saveContext.SaveId;
+					saveContext.ObjectOffsets[this.objectNumber] = saveContext.OutputStream.Position;
+					System.IO.Stream registerXmlFile = saveContext.OutputStream;
 					long[] numArray = new long[1];
 					numArray[0] = this.objectNumber;
 					PdfTokenWriter.WriteIntegers(registerXmlFile, numArray);
-					PdfTokenWriter.WriteText(activeValues.OutputStream, "0 obj\n");
-					base.WriteObject(activeValues, this.objectNumber);
-					PdfTokenWriter.WriteText(activeValues.OutputStream, "\nendobj\r\n");
+					PdfTokenWriter.WriteText(saveContext.OutputStream, "0 obj\n");
+					base.WriteObject(saveContext, this.objectNumber);
+					PdfTokenWriter.WriteText(saveContext.OutputStream, "\nendobj\r\n");
 				}
 			}
 		}

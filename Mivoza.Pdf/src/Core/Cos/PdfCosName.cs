@@ -65,11 +65,11 @@ namespace Mivoza.Pdf.Core.Cos
 			return (object)name == null ? null : name.storedValue;
 		}
 
-		internal override void WriteObject(SaveContext activeValues, long lastUri)
+		internal override void WriteObject(SaveContext saveContext, long objectNumber)
 		{
 			// The written form passes through an escaping step, so the bytes in the file can
 			// differ from ToString, which returns the raw text.
-			PdfTokenWriter.WriteText(activeValues.OutputStream, PdfSyntaxHelper.EscapeName(storedValue, true));
+			PdfTokenWriter.WriteText(saveContext.OutputStream, PdfSyntaxHelper.EscapeName(storedValue, true));
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -48,9 +48,9 @@ namespace Mivoza.Pdf.Core.Cos
 			return "null";
 		}
 
-		internal override void WriteObject(SaveContext activeValues, long lastUri)
+		internal override void WriteObject(SaveContext saveContext, long objectNumber)
 		{
-			PdfTokenWriter.WriteText(activeValues.OutputStream, "null");
+			PdfTokenWriter.WriteText(saveContext.OutputStream, "null");
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -45,9 +45,9 @@ namespace Mivoza.Pdf.Core.Cos
 			return storedValue.ToString("0.#########", CultureInfo.InvariantCulture);
 		}
 
-		internal override void WriteObject(SaveContext activeValues, long lastUri)
+		internal override void WriteObject(SaveContext saveContext, long objectNumber)
 		{
-			PdfTokenWriter.WriteNumbers(activeValues.OutputStream, storedValue);
+			PdfTokenWriter.WriteNumbers(saveContext.OutputStream, storedValue);
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 		}
 
-		internal virtual void WriteObject(SaveContext activeValues, long lastUri)
+		internal virtual void WriteObject(SaveContext saveContext, long objectNumber)
 		{
 		}
 

@@ -186,36 +186,36 @@ namespace Mivoza.Pdf.Core.Cos
 			return string.Format(invariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", registerConnection);
 		}
 
-		internal override void WriteObject(SaveContext activeValues, long lastUri)
+		internal override void WriteObject(SaveContext saveContext, long objectNumber)
 		{
-			if (this.IsModified || !activeValues.NewlineAfterContent)
+			if (this.IsModified || !saveContext.NewlineAfterContent)
 			{
-				if (activeValues.SaveId != this.saveContextID)
+				if (saveContext.SaveId != this.saveContextID)
 				{
-					this.saveContextID = activeValues.SaveId;
+					this.saveContextID = saveContext.SaveId;
 					PdfStream pdfStream = this.internalStream;
 					if (pdfStream != null)
 					{
 						pdfStream.Position = 0L;
 						// The stream is transformed using its object number, and /Length is set to
 						// the length of the result before the dictionary is written.
-						pdfStream = activeValues.SecurityHandler.EncryptObjectData(pdfStream, (int)this.ObjectNumber, 0) as PdfStream;
+						pdfStream = saveContext.SecurityHandler.EncryptObjectData(pdfStream, (int)this.ObjectNumber, 0) as PdfStream;
 						this["/Length"] = new PdfCosNumber((double)pdfStream.Length);
 					}
-					activeValues.ObjectOffsets[this.ObjectNumber] = activeValues.OutputStream.Position;
-					System.IO.Stream registerXmlFile = activeValues.OutputStream;
+					saveContext.ObjectOffsets[this.ObjectNumber] = saveContext.OutputStream.Position;
+					System.IO.Stream registerXmlFile = saveContext.OutputStream;
 					long[] registerConnection = new long[1];
 					registerConnection[0] = this.ObjectNumber;
 					PdfTokenWriter.WriteIntegers(registerXmlFile, registerConnection);
-					PdfTokenWriter.WriteText(activeValues.OutputStream, "0 obj\n");
-					this.WriteDictionary(activeValues, this.ObjectNumber);
+					PdfTokenWriter.WriteText(saveContext.OutputStream, "0 obj\n");
+					this.WriteDictionary(saveContext, this.ObjectNumber);
 					if (pdfStream != null)
 					{
-						PdfTokenWriter.WriteText(activeValues.OutputStream, "\nstream\n");
-						pdfStream.WriteTo(activeValues.OutputStream);
-						PdfTokenWriter.WriteText(activeValues.OutputStream, "\nendstream");
+						PdfTokenWriter.WriteText(saveContext.OutputStream, "\nstream\n");
+						pdfStream.WriteTo(saveContext.OutputStream);
+						PdfTokenWriter.WriteText(saveContext.OutputStream, "\nendstream");
 					}
-					PdfTokenWriter.WriteText(activeValues.OutputStream, "\nendobj\r\n");
+					PdfTokenWriter.WriteText(saveContext.OutputStream, "\nendobj\r\n");
 				}
 			}
 		}

@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return storedValue;
 		}
 
-		internal override void WriteObject(SaveContext activeValues, long lastUri)
+		internal override void WriteObject(SaveContext saveContext, long objectNumber)
 		{
 			var value = PdfStrings.EncodeTextString(storedValue);
 
@@ -86,10 +86,10 @@ namespace Mivoza.Pdf.Core.Cos
 			{
 				// The object number is narrowed to int before the bytes are transformed, so values
 				// above int.MaxValue wrap.
-				value = activeValues.SecurityHandler.EncryptObjectData(value, (int)lastUri, 0);
+				value = saveContext.SecurityHandler.EncryptObjectData(value, (int)objectNumber, 0);
 			}
 
-			WriteLiteralString(activeValues.OutputStream, value);
+			WriteLiteralString(saveContext.OutputStream, value);
 		}
 
 		/// <summary>
