@@ -150,65 +150,65 @@ namespace Mivoza.Pdf.Core.Cos
 			this.type = PdfCosObjectType.Dictionary;
 		}
 
-		internal byte[] GetBytesValue(string activeValues, byte[] lastUri)
+		internal byte[] GetBytesValue(string key, byte[] defaultValue)
 		{
-			PdfCosString item = this[activeValues] as PdfCosString;
+			PdfCosString item = this[key] as PdfCosString;
 			if (item != null)
 			{
 				return item.BinaryValue;
 			}
-			return lastUri;
+			return defaultValue;
 		}
 
-		internal int GetIntValue(string activeValues, int lastUri)
+		internal int GetIntValue(string key, int defaultValue)
 		{
-			PdfCosNumber item = this[activeValues] as PdfCosNumber;
+			PdfCosNumber item = this[key] as PdfCosNumber;
 			if (item != null)
 			{
 				// Truncates toward zero, so 2.9 becomes 2.
 				return (int)item.Value;
 			}
-			return lastUri;
+			return defaultValue;
 		}
 
-		internal int GetIntValue(PdfCosName activeValues, int lastUri)
+		internal int GetIntValue(PdfCosName key, int defaultValue)
 		{
-			PdfCosNumber item = this[activeValues] as PdfCosNumber;
+			PdfCosNumber item = this[key] as PdfCosNumber;
 			if (item != null)
 			{
 				return (int)item.Value;
 			}
-			return lastUri;
+			return defaultValue;
 		}
 
-		internal double GetNumberValue(string activeValues, double lastUri)
+		internal double GetNumberValue(string key, double defaultValue)
 		{
-			PdfCosNumber item = this[activeValues] as PdfCosNumber;
+			PdfCosNumber item = this[key] as PdfCosNumber;
 			if (item != null)
 			{
 				return item.Value;
 			}
-			return lastUri;
+			return defaultValue;
 		}
 
-		internal string GetStringValue(string activeValues, string lastUri)
+		internal string GetStringValue(string key, string defaultValue)
 		{
-			PdfCosObject item = this[activeValues];
+			PdfCosObject item = this[key];
 			if (item != null)
 			{
 				return item.ToString();
 			}
-			return lastUri;
+			return defaultValue;
 		}
 
-		internal bool GetBoolValue(string activeValues, bool lastUri)
+		internal bool GetBoolValue(string key, bool defaultValue)
 		{
-			PdfCosBoolean item = this[activeValues] as PdfCosBoolean;
+			PdfCosBoolean item = this[key] as PdfCosBoolean;
 			if (item != null)
 			{
 				return item.Value;
 			}
-			return lastUri;
+			return defaultValue;
 		}
 
 		/// <summary>
@@ -229,34 +229,34 @@ namespace Mivoza.Pdf.Core.Cos
 			return fonts != null ? fonts[fontName] as PdfCosDictionary : null;
 		}
 
-		internal PdfCosArray GetArrayValue(string activeValues, PdfCosArray lastUri)
+		internal PdfCosArray GetArrayValue(string key, PdfCosArray defaultValue)
 		{
-			PdfCosArray item = this[activeValues] as PdfCosArray;
+			PdfCosArray item = this[key] as PdfCosArray;
 			if (item != null)
 			{
 				return item;
 			}
-			return lastUri;
+			return defaultValue;
 		}
 
-		internal PdfCosDictionaryContainer GetDictionaryValue(string activeValues, PdfCosDictionaryContainer lastUri)
+		internal PdfCosDictionaryContainer GetDictionaryValue(string key, PdfCosDictionaryContainer defaultValue)
 		{
-			PdfCosDictionaryContainer item = this[activeValues] as PdfCosDictionaryContainer;
+			PdfCosDictionaryContainer item = this[key] as PdfCosDictionaryContainer;
 			if (item != null)
 			{
 				return item;
 			}
-			return lastUri;
+			return defaultValue;
 		}
 
 		/// <summary>
 		/// Throws on an invalid key. Otherwise removes the key and marks the dictionary changed
 		/// even if the key was absent.
 		/// </summary>
-		internal void RemoveKey(string activeValues)
+		internal void RemoveKey(string key)
 		{
-			this.ValidateKey(activeValues);
-			PdfCosName matchingName = PdfNames.GetMatchingName(activeValues);
+			this.ValidateKey(key);
+			PdfCosName matchingName = PdfNames.GetMatchingName(key);
 			this[matchingName] = null;
 			this.isModified = true;
 		}
@@ -291,16 +291,16 @@ namespace Mivoza.Pdf.Core.Cos
 			return defaultValue;
 		}
 
-		private void ValidateKey(string activeValues)
+		private void ValidateKey(string key)
 		{
 			// Null or empty keys throw ArgumentNullException. The message is passed as the
 			// parameter name.
-			if (activeValues == null || activeValues.Length == 0)
+			if (key == null || key.Length == 0)
 			{
 				throw new ArgumentNullException("Dictionary key cannot be null or empty.");
 			}
 			// A bare "/" is also rejected.
-			if (!activeValues.StartsWith("/") || activeValues.Length == 1)
+			if (!key.StartsWith("/") || key.Length == 1)
 			{
 				throw new ArgumentException("Dictionary key must start with /.");
 			}
