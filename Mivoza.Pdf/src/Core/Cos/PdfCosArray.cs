@@ -24,41 +24,41 @@ namespace Mivoza.Pdf.Core.Cos
 		/// The list is used as the backing store, not copied, so later changes by the caller show
 		/// up in the array.
 		/// </summary>
-		internal PdfCosArray(List<PdfCosObject> activeValues)
+		internal PdfCosArray(List<PdfCosObject> list)
 		{
-			if (activeValues == null)
+			if (list == null)
 			{
 				throw new ArgumentNullException("Items cannot be null");
 			}
-			items = activeValues;
+			items = list;
 			// A new array counts as modified, so it is written out even when nothing was added.
 			isModified = true;
 		    this.type = PdfCosObjectType.Array;
 		}
 
-		internal PdfCosArray(params double[] activeValues)
+		internal PdfCosArray(params double[] values)
 			: this()
 		{
-			if (activeValues == null)
+			if (values == null)
 			{
 				throw new ArgumentNullException("Items cannot be null");
 			}
-			for (int i = 0; i < activeValues.Length; i++)
+			for (int i = 0; i < values.Length; i++)
 			{
-				items.Add(new PdfCosNumber(activeValues[i]));
+				items.Add(new PdfCosNumber(values[i]));
 			}
 		}
 
-		internal PdfCosArray(int[] activeValues)
+		internal PdfCosArray(int[] values)
 			: this()
 		{
-			if (activeValues == null)
+			if (values == null)
 			{
 				throw new ArgumentNullException("Items cannot be null");
 			}
-			for (int i = 0; i < activeValues.Length; i++)
+			for (int i = 0; i < values.Length; i++)
 			{
-				items.Add(new PdfCosNumber(activeValues[i]));
+				items.Add(new PdfCosNumber(values[i]));
 			}
 		}
 
@@ -115,23 +115,23 @@ namespace Mivoza.Pdf.Core.Cos
 		/// Sets or clears the modified flag on this array and, recursively, on every nested
 		/// dictionary and array.
 		/// </summary>
-		internal void SetModified(bool activeValues)
+		internal void SetModified(bool modified)
 		{
-			isModified = activeValues;
+			isModified = modified;
 
 			for (int i = 0; i < items.Count; i++)
 			{
 				PdfCosDictionary dict = items[i] as PdfCosDictionary;
 				if (dict != null)
 				{
-					dict.SetModified(activeValues);
+					dict.SetModified(modified);
 					continue;
 				}
 
 				PdfCosArray array = items[i] as PdfCosArray;
 				if (array != null)
 				{
-					array.SetModified(activeValues);
+					array.SetModified(modified);
 				}
 			}
 		}
@@ -228,14 +228,14 @@ namespace Mivoza.Pdf.Core.Cos
 
 	#region Accessors
 
-		internal PdfCosObject GetElement(int activeValues)
+		internal PdfCosObject GetElement(int index)
 		{
-			if (activeValues < 0 || activeValues >= items.Count)
+			if (index < 0 || index >= items.Count)
 			{
 				throw new ArgumentOutOfRangeException("index");
 			}
 
-			return items[activeValues];
+			return items[index];
 		}
 
 		/// <summary>
@@ -252,9 +252,9 @@ namespace Mivoza.Pdf.Core.Cos
 			return num.Value;
 		}
 
-		internal int GetElementAsInt(int activeValues)
+		internal int GetElementAsInt(int index)
 		{
-			PdfCosNumber num = GetElement(activeValues) as PdfCosNumber;
+			PdfCosNumber num = GetElement(index) as PdfCosNumber;
 			if (num == null)
 			{
 				return 0;

@@ -143,9 +143,9 @@ namespace Mivoza.Pdf.Core.Cos
 		/// Wraps the given dictionary without copying it and starts unchanged. Null gives an empty
 		/// map.
 		/// </summary>
-		internal PdfCosDictionary(Dictionary<PdfCosName, PdfCosObject> activeValues)
+		internal PdfCosDictionary(Dictionary<PdfCosName, PdfCosObject> items)
 		{
-			this.items = (activeValues != null ? activeValues : new Dictionary<PdfCosName, PdfCosObject>());
+			this.items = (items != null ? items : new Dictionary<PdfCosName, PdfCosObject>());
 			this.isModified = false;
 			this.type = PdfCosObjectType.Dictionary;
 		}
@@ -352,16 +352,16 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <summary>
 		/// Sets the changed flag recursively through nested dictionaries and arrays.
 		/// </summary>
-		internal void SetModified(bool activeValues)
+		internal void SetModified(bool modified)
 		{
-			this.isModified = activeValues;
+			this.isModified = modified;
 			foreach (KeyValuePair<PdfCosName, PdfCosObject> key in this.items)
 			{
 				PdfCosObject value = key.Value;
 				PdfCosDictionary pdfCosDictionary = value as PdfCosDictionary;
 				if (pdfCosDictionary != null)
 				{
-					pdfCosDictionary.SetModified(activeValues);
+					pdfCosDictionary.SetModified(modified);
 				}
 				else
 				{
@@ -370,7 +370,7 @@ namespace Mivoza.Pdf.Core.Cos
 					{
 						continue;
 					}
-					pdfCosArray.SetModified(activeValues);
+					pdfCosArray.SetModified(modified);
 				}
 			}
 		}

@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Core.Cos
 			this.type = PdfCosObjectType.Cos;
 		}
 
-		internal PdfCosDictionaryContainer(Dictionary<PdfCosName, PdfCosObject> activeValues) : base(activeValues)
+		internal PdfCosDictionaryContainer(Dictionary<PdfCosName, PdfCosObject> items) : base(items)
 		{
 			this.fileObjectNumber = 0L;
 			this.type = PdfCosObjectType.Cos;

@@ -172,7 +172,7 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 		}
 
-		internal PdfCosStream(Dictionary<PdfCosName, PdfCosObject> activeValues) : base(activeValues)
+		internal PdfCosStream(Dictionary<PdfCosName, PdfCosObject> items) : base(items)
 		{
 		}
 

@@ -26,10 +26,10 @@ namespace Mivoza.Pdf.Core.Cos
 			storedValue = value;
 		}
 
-		internal PdfCosString(byte[] activeValues)
+		internal PdfCosString(byte[] bytes)
 			: this()
 		{
-			binaryValue = activeValues;
+			binaryValue = bytes;
 		}
 		/// <summary>
 		/// Gets or sets string value.
