@@ -95,68 +95,68 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <summary>
 		/// Writes a literal string in parentheses; a null array yields "()".
 		/// </summary>
-		internal void WriteLiteralString(Stream activeValues, byte[] lastUri)
+		internal void WriteLiteralString(Stream stream, byte[] bytes)
 		{
-			activeValues.WriteByte((byte)'(');
+			stream.WriteByte((byte)'(');
 
-			if (lastUri != null)
+			if (bytes != null)
 			{
-				for (int i = 0; i < lastUri.Length; i++)
+				for (int i = 0; i < bytes.Length; i++)
 				{
-					switch (lastUri[i])
+					switch (bytes[i])
 					{
 						case (byte)'\n':
-						activeValues.WriteByte((byte)'\\');
-						activeValues.WriteByte((byte)'n');
+						stream.WriteByte((byte)'\\');
+						stream.WriteByte((byte)'n');
 						break;
 
 						case (byte)'\r':
-						activeValues.WriteByte((byte)'\\');
-						activeValues.WriteByte((byte)'r');
+						stream.WriteByte((byte)'\\');
+						stream.WriteByte((byte)'r');
 						break;
 
 						case (byte)'\t':
-						activeValues.WriteByte((byte)'\\');
-						activeValues.WriteByte((byte)'t');
+						stream.WriteByte((byte)'\\');
+						stream.WriteByte((byte)'t');
 						break;
 
 						case (byte)'\b':
-						activeValues.WriteByte((byte)'\\');
-						activeValues.WriteByte((byte)'b');
+						stream.WriteByte((byte)'\\');
+						stream.WriteByte((byte)'b');
 						break;
 
 						case (byte)'\f':
-						activeValues.WriteByte((byte)'\\');
-						activeValues.WriteByte((byte)'f');
+						stream.WriteByte((byte)'\\');
+						stream.WriteByte((byte)'f');
 						break;
 
 						// Backslashes and both brackets are escaped so that a reader neither ends
 						// the string early nor misreads an escape sequence.
 						case (byte)'\\':
-						activeValues.WriteByte((byte)'\\');
-						activeValues.WriteByte(lastUri[i]);
+						stream.WriteByte((byte)'\\');
+						stream.WriteByte(bytes[i]);
 						break;
 
 						case (byte)'(':
-						activeValues.WriteByte((byte)'\\');
-						activeValues.WriteByte(lastUri[i]);
+						stream.WriteByte((byte)'\\');
+						stream.WriteByte(bytes[i]);
 						break;
 
 						case (byte)')':
-						activeValues.WriteByte((byte)'\\');
-						activeValues.WriteByte(lastUri[i]);
+						stream.WriteByte((byte)'\\');
+						stream.WriteByte(bytes[i]);
 						break;
 
 						// All other bytes, including other control bytes and bytes above 127, are
 						// written unchanged.
 						default:
-						activeValues.WriteByte(lastUri[i]);
+						stream.WriteByte(bytes[i]);
 						break;
 					}
 				}
 			}
 
-			activeValues.WriteByte((byte)')');
+			stream.WriteByte((byte)')');
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
