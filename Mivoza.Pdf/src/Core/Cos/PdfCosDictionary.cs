@@ -402,10 +402,10 @@ namespace Mivoza.Pdf.Core.Cos
 				}
 				else
 				{
-					System.IO.Stream registerXmlFile = saveContext.OutputStream;
+					System.IO.Stream outputStream = saveContext.OutputStream;
 					long[] numArray = new long[1];
 					numArray[0] = pdfCosObject.Number;
-					PdfTokenWriter.WriteIntegers(registerXmlFile, numArray);
+					PdfTokenWriter.WriteIntegers(outputStream, numArray);
 					PdfTokenWriter.WriteText(saveContext.OutputStream, "0 R");
 				}
 			}

@@ -159,10 +159,10 @@ namespace Mivoza.Pdf.Core.Cos
 				{
 					this.saveContextID = saveContext.SaveId;
 					saveContext.ObjectOffsets[this.objectNumber] = saveContext.OutputStream.Position;
-					System.IO.Stream registerXmlFile = saveContext.OutputStream;
+					System.IO.Stream outputStream = saveContext.OutputStream;
 					long[] numArray = new long[1];
 					numArray[0] = this.objectNumber;
-					PdfTokenWriter.WriteIntegers(registerXmlFile, numArray);
+					PdfTokenWriter.WriteIntegers(outputStream, numArray);
 					PdfTokenWriter.WriteText(saveContext.OutputStream, "0 obj\n");
 					base.WriteObject(saveContext, this.objectNumber);
 					PdfTokenWriter.WriteText(saveContext.OutputStream, "\nendobj\r\n");

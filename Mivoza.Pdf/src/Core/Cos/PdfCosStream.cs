@@ -179,11 +179,11 @@ namespace Mivoza.Pdf.Core.Cos
 		public override string ToString()
 		{
 			IFormatProvider invariantCulture = CultureInfo.InvariantCulture;
-			object[] registerConnection = new object[3];
-			registerConnection[0] = this.ObjectNumber;
-			registerConnection[1] = this.GenerationNumber;
-			registerConnection[2] = base.ToString();
-			return string.Format(invariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", registerConnection);
+			object[] formatArgs = new object[3];
+			formatArgs[0] = this.ObjectNumber;
+			formatArgs[1] = this.GenerationNumber;
+			formatArgs[2] = base.ToString();
+			return string.Format(invariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", formatArgs);
 		}
 
 		internal override void WriteObject(SaveContext saveContext, long objectNumber)
@@ -203,10 +203,10 @@ namespace Mivoza.Pdf.Core.Cos
 						this["/Length"] = new PdfCosNumber((double)pdfStream.Length);
 					}
 					saveContext.ObjectOffsets[this.ObjectNumber] = saveContext.OutputStream.Position;
-					System.IO.Stream registerXmlFile = saveContext.OutputStream;
-					long[] registerConnection = new long[1];
-					registerConnection[0] = this.ObjectNumber;
-					PdfTokenWriter.WriteIntegers(registerXmlFile, registerConnection);
+					System.IO.Stream outputStream = saveContext.OutputStream;
+					long[] numArray = new long[1];
+					numArray[0] = this.ObjectNumber;
+					PdfTokenWriter.WriteIntegers(outputStream, numArray);
 					PdfTokenWriter.WriteText(saveContext.OutputStream, "0 obj\n");
 					this.WriteDictionary(saveContext, this.ObjectNumber);
 					if (pdfStream != null)
