@@ -8,14 +8,14 @@ namespace Mivoza.Pdf.Core
     /// </summary>
     public class BitStreamReader
     {
-        private Stream activeValues;
-        private ulong lastUri;
-        private int activeGenerator;
-        private bool nameCollection;
+        private Stream stream;
+        private ulong bitBuffer;
+        private int bufferedBits;
+        private bool moreData;
 
         public BitStreamReader(Stream stream)
         {
-            this.activeValues = stream;
+            this.stream = stream;
             this.MoreData = true;
         }
 
@@ -27,15 +27,15 @@ namespace Mivoza.Pdf.Core
         {
             get
             {
-                if (!this.nameCollection || !this.activeValues.CanSeek)
+                if (!this.moreData || !this.stream.CanSeek)
                 {
-                    return this.nameCollection;
+                    return this.moreData;
                 }
-                return this.activeGenerator >= 8 || this.activeValues.Position < this.activeValues.Length;
+                return this.bufferedBits >= 8 || this.stream.Position < this.stream.Length;
             }
             set
             {
-                this.nameCollection = value;
+                this.moreData = value;
             }
         }
 
@@ -44,19 +44,19 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         public int ReadBits(int count)
         {
-            while (this.activeGenerator < count)
+            while (this.bufferedBits < count)
             {
-                int value = this.activeValues.ReadByte();
+                int value = this.stream.ReadByte();
                 if (value < 0)
                 {
                     this.MoreData = false;
                     value = 0;
                 }
-                this.lastUri = (this.lastUri << 8) | (uint)value;
-                this.activeGenerator += 8;
+                this.bitBuffer = (this.bitBuffer << 8) | (uint)value;
+                this.bufferedBits += 8;
             }
-            this.activeGenerator -= count;
-            return (int)((this.lastUri >> this.activeGenerator) & ((1UL << count) - 1));
+            this.bufferedBits -= count;
+            return (int)((this.bitBuffer >> this.bufferedBits) & ((1UL << count) - 1));
         }
     }
 }
