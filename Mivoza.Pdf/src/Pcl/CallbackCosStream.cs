@@ -51,32 +51,32 @@ namespace Mivoza.Pdf.Pcl
 			return string.Format(invariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", registerConnection);
 		}
 
-		internal override void WriteObject(SaveContext activeValues, long lastUri)
+		internal override void WriteObject(SaveContext saveContext, long objectNumber)
 		{
-			if (this.IsModified || !activeValues.NewlineAfterContent)
+			if (this.IsModified || !saveContext.NewlineAfterContent)
 			{
-				if (activeValues.SaveId != this.saveContextID)
+				if (saveContext.SaveId != this.saveContextID)
 				{
-					this.saveContextID = activeValues.SaveId;
-					activeValues.ObjectOffsets[this.ObjectNumber] = activeValues.OutputStream.Position;
-					Stream registerXmlFile = activeValues.OutputStream;
+					this.saveContextID = saveContext.SaveId;
+					saveContext.ObjectOffsets[this.ObjectNumber] = saveContext.OutputStream.Position;
+					Stream registerXmlFile = saveContext.OutputStream;
 					long[] registerConnection = new long[1];
 					registerConnection[0] = this.ObjectNumber;
 					PdfTokenWriter.WriteIntegers(registerXmlFile, registerConnection);
-					PdfTokenWriter.WriteText(activeValues.OutputStream, "0 obj\n");
-					this.WriteDictionary(activeValues, this.ObjectNumber);
-					PdfTokenWriter.WriteText(activeValues.OutputStream, "\nstream\n");
+					PdfTokenWriter.WriteText(saveContext.OutputStream, "0 obj\n");
+					this.WriteDictionary(saveContext, this.ObjectNumber);
+					PdfTokenWriter.WriteText(saveContext.OutputStream, "\nstream\n");
 					// Measures the bytes the callback writes, e.g. start 100 and end 612 give
 					// Length 512. The number object must be written after this method for the
 					// value to reach the file.
-					long position = activeValues.OutputStream.Position;
+					long position = saveContext.OutputStream.Position;
 					if (this.WriteCallback != null)
 					{
-						this.WriteCallback(this.source, activeValues, this.ObjectNumber);
+						this.WriteCallback(this.source, saveContext, this.ObjectNumber);
 					}
-					long num = activeValues.OutputStream.Position;
-					PdfTokenWriter.WriteText(activeValues.OutputStream, "\nendstream");
-					PdfTokenWriter.WriteText(activeValues.OutputStream, "\nendobj\n");
+					long num = saveContext.OutputStream.Position;
+					PdfTokenWriter.WriteText(saveContext.OutputStream, "\nendstream");
+					PdfTokenWriter.WriteText(saveContext.OutputStream, "\nendobj\n");
 					IndirectObject item = this[PdfNames.Length] as IndirectObject;
 					(item.WrappedObject as PdfCosNumber).Value = (double)(num - position);
 					// Closes the source stream only when the object owns it, as set by the

@@ -87,23 +87,23 @@ namespace Mivoza.Pdf.Pcl
 			return this.AssignNumber(saveContext as SaveContext, objectNumber);
 		}
 
-		internal override void WriteObject(SaveContext activeValues, long lastUri)
+		internal override void WriteObject(SaveContext saveContext, long objectNumber)
 		{
 			// Writes the object only once per save pass. Its byte offset is recorded in the
 			// cross-reference map under its number before any bytes are written.
-			if (activeValues.SaveId != this.writtenSaveId)
+			if (saveContext.SaveId != this.writtenSaveId)
 			{
-				this.writtenSaveId = activeValues.SaveId;
-				activeValues.ObjectOffsets[this.objectNumber] = activeValues.OutputStream.Position;
-				Stream outputStream = activeValues.OutputStream;
+				this.writtenSaveId = saveContext.SaveId;
+				saveContext.ObjectOffsets[this.objectNumber] = saveContext.OutputStream.Position;
+				Stream outputStream = saveContext.OutputStream;
 				long[] numArray = new long[1];
 				numArray[0] = this.objectNumber;
 				PdfTokenWriter.WriteIntegers(outputStream, numArray);
-				PdfTokenWriter.WriteText(activeValues.OutputStream, "0 obj\n");
+				PdfTokenWriter.WriteText(saveContext.OutputStream, "0 obj\n");
 				// The wrapped object is written under this wrapper's number, not the number that
 				// was passed in.
-				this.WrappedObject.WriteObject(activeValues, this.objectNumber);
-				PdfTokenWriter.WriteText(activeValues.OutputStream, "\nendobj\n");
+				this.WrappedObject.WriteObject(saveContext, this.objectNumber);
+				PdfTokenWriter.WriteText(saveContext.OutputStream, "\nendobj\n");
 			}
 		}
 

@@ -61,11 +61,11 @@ namespace Mivoza.Pdf.Pcl
 			return string.Format(CultureInfo.InvariantCulture, "{0} {1} R", objectNumber, generation);
 		}
 
-		internal override void WriteObject(SaveContext activeValues, long lastUri)
+		internal override void WriteObject(SaveContext saveContext, long objectNumber)
 		{
-			// Writes the object number and generation before the "R".
-			PdfTokenWriter.WriteIntegers(activeValues.OutputStream, objectNumber, generation);
-			PdfTokenWriter.WriteText(activeValues.OutputStream, "R");
+            // Writes the object number and generation before the "R".
+            PdfTokenWriter.WriteIntegers(saveContext.OutputStream, this.objectNumber, generation);
+			PdfTokenWriter.WriteText(saveContext.OutputStream, "R");
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

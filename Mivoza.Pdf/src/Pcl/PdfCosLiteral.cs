@@ -19,9 +19,9 @@ namespace Mivoza.Pdf.Pcl
             return this.Value;
         }
 
-        internal override void WriteObject(SaveContext activeValues, long lastUri)
+        internal override void WriteObject(SaveContext saveContext, long objectNumber)
         {
-            PdfTokenWriter.WriteText(activeValues.OutputStream, this.Value);
+            PdfTokenWriter.WriteText(saveContext.OutputStream, this.Value);
         }
     }
 }

@@ -30,9 +30,9 @@ namespace Mivoza.Pdf.Pcl
 			return "null";
 		}
 
-		internal override void WriteObject(SaveContext activeValues, long lastUri)
+		internal override void WriteObject(SaveContext saveContext, long objectNumber)
 		{
-			PdfTokenWriter.WriteText(activeValues.OutputStream, "null");
+			PdfTokenWriter.WriteText(saveContext.OutputStream, "null");
 		}
 	}
 }

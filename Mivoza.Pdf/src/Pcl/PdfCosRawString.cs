@@ -39,9 +39,9 @@ namespace Mivoza.Pdf.Pcl
 			return text;
 		}
 
-		internal override void WriteObject(SaveContext activeValues, long lastUri)
+		internal override void WriteObject(SaveContext saveContext, long objectNumber)
 		{
-			PdfTokenWriter.WriteText(activeValues.OutputStream, ToString());
+			PdfTokenWriter.WriteText(saveContext.OutputStream, ToString());
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

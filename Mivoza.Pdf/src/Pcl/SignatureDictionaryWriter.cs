@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Pcl
 			set { byteRangeOffset = value; }
 		}
 
-		internal override void WriteObject(SaveContext activeValues, long lastUri)
+		internal override void WriteObject(SaveContext saveContext, long objectNumber)
 		{
 			int size = 4096;
 
@@ -75,49 +75,49 @@ namespace Mivoza.Pdf.Pcl
 
 			// Records this object's start offset for the cross-reference table before anything is
 			// written.
-			activeValues.ObjectOffsets[ObjectNumber] = activeValues.OutputStream.Position;
+			saveContext.ObjectOffsets[ObjectNumber] = saveContext.OutputStream.Position;
 
-			PdfTokenWriter.WriteIntegers(activeValues.OutputStream, ObjectNumber);
-			PdfTokenWriter.WriteText(activeValues.OutputStream, "0 obj\n");
-			PdfTokenWriter.WriteText(activeValues.OutputStream, "<<\n");
+			PdfTokenWriter.WriteIntegers(saveContext.OutputStream, ObjectNumber);
+			PdfTokenWriter.WriteText(saveContext.OutputStream, "0 obj\n");
+			PdfTokenWriter.WriteText(saveContext.OutputStream, "<<\n");
 
 			foreach (var kvp in Items)
 			{
 				var container = kvp.Value as PdfCosDictionaryContainer;
 				if (container != null)
 				{
-					PdfTokenWriter.WriteText(activeValues.OutputStream, kvp.Key.Value + " ");
-					PdfTokenWriter.WriteIntegers(activeValues.OutputStream, container.ObjectNumber);
-					PdfTokenWriter.WriteText(activeValues.OutputStream, "0 R\n");
+					PdfTokenWriter.WriteText(saveContext.OutputStream, kvp.Key.Value + " ");
+					PdfTokenWriter.WriteIntegers(saveContext.OutputStream, container.ObjectNumber);
+					PdfTokenWriter.WriteText(saveContext.OutputStream, "0 R\n");
 				}
 				else
 				{
-					PdfTokenWriter.WriteText(activeValues.OutputStream, kvp.Key.Value + " ");
+					PdfTokenWriter.WriteText(saveContext.OutputStream, kvp.Key.Value + " ");
 
 					if (kvp.Key.Equals(PdfNames.ByteRange))
 					{
   						// The offset of the ByteRange value, taken after its key, is where the
   						// byte range is later overwritten.
-  						byteRangeOffset = activeValues.OutputStream.Position;
+  						byteRangeOffset = saveContext.OutputStream.Position;
 					}
 
 					if (kvp.Key.Equals(PdfNames.Contents))
 					{
 						// The start and end offsets around Contents mark the region the signature
 						// is later written into; both must enclose exactly the value.
-						contentsStart = activeValues.OutputStream.Position;
+						contentsStart = saveContext.OutputStream.Position;
 					}
-					kvp.Value.WriteObject(activeValues, lastUri);
+					kvp.Value.WriteObject(saveContext, objectNumber);
 
 
 					if (kvp.Key.Equals(PdfNames.Contents))
 					{
-						contentsEnd = activeValues.OutputStream.Position;
+						contentsEnd = saveContext.OutputStream.Position;
 					}
 				}
 			}
-			PdfTokenWriter.WriteText(activeValues.OutputStream, ">>");
-			PdfTokenWriter.WriteText(activeValues.OutputStream, "\nendobj\r\n");
+			PdfTokenWriter.WriteText(saveContext.OutputStream, ">>");
+			PdfTokenWriter.WriteText(saveContext.OutputStream, "\nendobj\r\n");
 		}
 	}
 }
