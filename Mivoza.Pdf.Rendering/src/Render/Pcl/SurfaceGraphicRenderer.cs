@@ -16,8 +16,8 @@ namespace Mivoza.Pdf.Render.Pcl
     // provides callback functions for the PdfRenderer.
     internal class SurfaceGraphicRenderer : IGraphicRenderer
     {
-        private BoundingBox m_nextFrame;
-        private EdgeList m_lastToken;
+        private BoundingBox m_currentFrame;
+        private EdgeList m_edgeList;
 
         private PdfRenderingSurface m_currentSurface;
 
@@ -31,9 +31,9 @@ namespace Mivoza.Pdf.Render.Pcl
 
         internal SurfaceGraphicRenderer(PdfRenderingSurface renderingSurface, BoundingBox pageImageBox)
         {
-            m_lastToken = new EdgeList();
+            m_edgeList = new EdgeList();
             m_currentSurface = renderingSurface;
-            m_nextFrame = new BoundingBox(pageImageBox.X1, pageImageBox.Y1, pageImageBox.X2, pageImageBox.Y2);
+            m_currentFrame = new BoundingBox(pageImageBox.X1, pageImageBox.Y1, pageImageBox.X2, pageImageBox.Y2);
             m_renderingSurfaceStack = new Stack<SurfaceStackLevel>();
             m_argbByteColor = new byte[65536];
             m_externalCapabilities = new Dictionary<string, string>();
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Render.Pcl
             // scale of 2 gives 0.15.
             double flatness = 0.3 / ctmScaleFactor;
 
-            m_lastToken.Begin(m_nextFrame);
+            m_edgeList.Begin(m_currentFrame);
 
             if (isStroke)
             {
@@ -96,18 +96,18 @@ namespace Mivoza.Pdf.Render.Pcl
                     lineWidth = 1 / ctmScaleFactor;
 
                 if (gs.DashPattern != null && gs.DashPattern.Length > 0)
-                    m_lastToken.AddDashedStroke(path.Start, gs, renderingMatrix, flatness, lineWidth);
+                    m_edgeList.AddDashedStroke(path.Start, gs, renderingMatrix, flatness, lineWidth);
                 else
-                    m_lastToken.AddStroke(path.Start, gs, renderingMatrix, flatness, lineWidth);
+                    m_edgeList.AddStroke(path.Start, gs, renderingMatrix, flatness, lineWidth);
             }
             else
             {
-                m_lastToken.AddFill(path.Start, renderingMatrix, flatness);
+                m_edgeList.AddFill(path.Start, renderingMatrix, flatness);
             }
 
-            m_lastToken.Finish();
+            m_edgeList.Finish();
 
-            result = m_lastToken.Bounds;
+            result = m_edgeList.Bounds;
 
             return result.ToArray();
         }
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             node.StrokeCtx.Flatness = flatness;
 
-            m_lastToken.Begin(m_nextFrame);
+            m_edgeList.Begin(m_currentFrame);
 
             node.StrokeCtx.Ctm = renderingMatrix;
 
@@ -131,22 +131,22 @@ namespace Mivoza.Pdf.Render.Pcl
 
             if (node.StrokeCtx.DashPattern != null && node.StrokeCtx.DashPattern.Length > 0)
             {
-                m_lastToken.AddContextDashedStroke(((GraphicPath)node.DisplayItem).Start, stroke,
+                m_edgeList.AddContextDashedStroke(((GraphicPath)node.DisplayItem).Start, stroke,
                     renderingMatrix, flatness, lineWidth);
             }
             else
             {
-                m_lastToken.AddContextStroke(((GraphicPath)node.DisplayItem).Start, stroke,
+                m_edgeList.AddContextStroke(((GraphicPath)node.DisplayItem).Start, stroke,
                     renderingMatrix, flatness, lineWidth);
             }
 
 
-            m_lastToken.Finish();
-            BoundingBox drawingRegion = m_lastToken.Bounds;
+            m_edgeList.Finish();
+            BoundingBox drawingRegion = m_edgeList.Bounds;
 
             BeginGroup(drawingRegion.ToArray(), node.SoftMask, node.BlendMode);
 
-            BoundingBox devRegion = BoundingBox.Intersect(drawingRegion, m_nextFrame);
+            BoundingBox devRegion = BoundingBox.Intersect(drawingRegion, m_currentFrame);
 
             // When the intersection is empty or inverted, nothing is painted, but EndGroup below
             // still runs to pop whatever BeginGroup pushed.
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     m_argbByteColor[1] = (byte)(node.Alpha * 255d);
                 }
 
-                ScanConverter.Fill(m_lastToken, PdfFillMode.NotZero, devRegion, m_currentSurface,
+                ScanConverter.Fill(m_edgeList, PdfFillMode.NotZero, devRegion, m_currentSurface,
                     m_argbByteColor, false);
             }
 
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             node.StrokeCtx.Flatness = flatness;
 
-            m_lastToken.Begin(m_nextFrame);
+            m_edgeList.Begin(m_currentFrame);
 
             node.StrokeCtx.Ctm = renderingMatrix;
 
@@ -191,36 +191,36 @@ namespace Mivoza.Pdf.Render.Pcl
 
             if (node.StrokeCtx.DashPattern != null && node.StrokeCtx.DashPattern.Length > 0)
             {
-                m_lastToken.AddContextDashedStroke(((GraphicPath)node.DisplayItem).Start, stroke,
+                m_edgeList.AddContextDashedStroke(((GraphicPath)node.DisplayItem).Start, stroke,
                     renderingMatrix, flatness, lineWidth);
             }
             else
             {
-                m_lastToken.AddContextStroke(((GraphicPath)node.DisplayItem).Start, stroke,
+                m_edgeList.AddContextStroke(((GraphicPath)node.DisplayItem).Start, stroke,
                     renderingMatrix, flatness, lineWidth);
             }
 
 
-            m_lastToken.Finish();
+            m_edgeList.Finish();
 
             SurfaceStackLevel newState = new SurfaceStackLevel();
             m_renderingSurfaceStack.Push(newState);
-            BoundingBox drawingRegion = m_lastToken.Bounds;
+            BoundingBox drawingRegion = m_edgeList.Bounds;
 
-            drawingRegion = BoundingBox.Intersect(drawingRegion, m_nextFrame);
+            drawingRegion = BoundingBox.Intersect(drawingRegion, m_currentFrame);
 
             newState.MaskSurface = new SingleChannelRenderingSurface(drawingRegion.X1, drawingRegion.Y1, drawingRegion.X2 - drawingRegion.X1, drawingRegion.Y2 - drawingRegion.Y1);
 
             PdfRenderingSurface nextSurface = m_currentSurface.CreateCompatibleSurface(drawingRegion.X1, drawingRegion.Y1,
                 drawingRegion.X2 - drawingRegion.X1, drawingRegion.Y2 - drawingRegion.Y1);
 
-            ScanConverter.Fill(m_lastToken, PdfFillMode.NotZero,
+            ScanConverter.Fill(m_edgeList, PdfFillMode.NotZero,
                 drawingRegion, newState.MaskSurface, null, false);
 
-            newState.RestoreFrame = m_nextFrame;
+            newState.RestoreFrame = m_currentFrame;
             newState.RestoreSurface = m_currentSurface;
 
-            m_nextFrame = drawingRegion;
+            m_currentFrame = drawingRegion;
 
             m_currentSurface = nextSurface;
         }
@@ -232,25 +232,25 @@ namespace Mivoza.Pdf.Render.Pcl
             double flatness = 0.3 / ctmScaleFactor;
 
 
-            m_lastToken.Begin(m_nextFrame);
+            m_edgeList.Begin(m_currentFrame);
 
-            m_lastToken.AddFill(((GraphicPath)node.DisplayItem).Start,
+            m_edgeList.AddFill(((GraphicPath)node.DisplayItem).Start,
                 renderingMatrix, flatness);
 
-            m_lastToken.Finish();
-            BoundingBox drawingRegion = m_lastToken.Bounds;
+            m_edgeList.Finish();
+            BoundingBox drawingRegion = m_edgeList.Bounds;
 
             BeginGroup(drawingRegion.ToArray(), node.SoftMask, node.BlendMode);
 
-            BoundingBox devRegion = BoundingBox.Intersect(drawingRegion, m_nextFrame);
+            BoundingBox devRegion = BoundingBox.Intersect(drawingRegion, m_currentFrame);
 
 
             if (devRegion.X1 < devRegion.X2)
             {
-                bool disablePath = ((node.Flags & 1) == 1);
+                bool isText = ((node.Flags & 1) == 1);
                 // Flag bit 1 marks a shared clip path. Anti-aliasing is used only when grid
                 // snapping is on and the token reports IsRectangle.
-                bool useAntialiasing = m_lastToken.IsRectangle && m_snapToGrid && !disablePath;
+                bool useAntialiasing = m_edgeList.IsRectangle && m_snapToGrid && !isText;
 
                 node.ColorSpace.ConvertToRgb(node.Color, 0, m_argbByteColor, 0);
                 m_argbByteColor[3] = (byte)(node.Alpha * 255d);
@@ -266,7 +266,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 PdfFillMode fillMode = ((node.Flags & 2) == 2)
 ? PdfFillMode.NotZero : PdfFillMode.EvenOdd;
 
-                ScanConverter.Fill(m_lastToken, fillMode, devRegion, m_currentSurface,
+                ScanConverter.Fill(m_edgeList, fillMode, devRegion, m_currentSurface,
                     m_argbByteColor, useAntialiasing);
             }
 
@@ -280,29 +280,29 @@ namespace Mivoza.Pdf.Render.Pcl
             double ctmScaleFactor = MatrixHelper.MeanScale(renderingMatrix);
             double flatness = 0.3 / ctmScaleFactor;
 
-            bool disablePath = ((node.Flags & 1) == 1);
+            bool isSharedClip = ((node.Flags & 1) == 1);
 
             // A shared clip is traced against a huge fixed box instead of the current frame. Its
             // coverage is later unioned into the frame, so it must not be cut to the frame before
             // that.
-            if (disablePath)
-                m_lastToken.Begin(new BoundingBox(-65536, -65536, 65536, 65536));
+            if (isSharedClip)
+                m_edgeList.Begin(new BoundingBox(-65536, -65536, 65536, 65536));
             else
-                m_lastToken.Begin(m_nextFrame);
+                m_edgeList.Begin(m_currentFrame);
 
-            m_lastToken.AddFill(((GraphicPath)node.DisplayItem).Start,
+            m_edgeList.AddFill(((GraphicPath)node.DisplayItem).Start,
                 renderingMatrix, flatness);
 
-            m_lastToken.Finish();
+            m_edgeList.Finish();
 
-            BoundingBox drawingRegion = m_lastToken.Bounds;
+            BoundingBox drawingRegion = m_edgeList.Bounds;
 
             SurfaceStackLevel newState = null;
 
             // A clip with flag bit 1 set can merge into the clip level on top of the stack instead
             // of opening its own. This is only allowed when that level was itself opened as a
             // shared clip, that is, its ClipLevel is non-zero.
-            if (disablePath)
+            if (isSharedClip)
             {
                 if (m_renderingSurfaceStack.Count > 0)
                 {
@@ -315,25 +315,25 @@ namespace Mivoza.Pdf.Render.Pcl
             // so a level of 0 can mean "not a shared clip" and 0 is never a valid shared level.
             int parentId = ((int)node.Flags >> 24) & 255;
 
-            if (!disablePath || newState == null)
+            if (!isSharedClip || newState == null)
             {
                 newState = new SurfaceStackLevel();
 
                 m_renderingSurfaceStack.Push(newState);
 
-                newState.ClipLevel = disablePath ? parentId + 1 : 0;
+                newState.ClipLevel = isSharedClip ? parentId + 1 : 0;
 
-                newState.RestoreFrame = m_nextFrame;
+                newState.RestoreFrame = m_currentFrame;
 
-                drawingRegion = BoundingBox.Intersect(drawingRegion, m_nextFrame);
-                m_nextFrame = drawingRegion;
+                drawingRegion = BoundingBox.Intersect(drawingRegion, m_currentFrame);
+                m_currentFrame = drawingRegion;
 
                 // An empty or degenerate private clip still pushed its level, with RestoreSurface
                 // and MaskSurface left null. ApplyClipPath will then only restore the frame and will
                 // not composite anything.
-                if (drawingRegion.X1 == drawingRegion.X2 || m_lastToken.IsRectangle)
+                if (drawingRegion.X1 == drawingRegion.X2 || m_edgeList.IsRectangle)
                 {
-                    if (!disablePath)
+                    if (!isSharedClip)
                         return;
                 }
 
@@ -359,14 +359,14 @@ namespace Mivoza.Pdf.Render.Pcl
 
                     newState.RestoreSurface = m_currentSurface;
 
-                    newState.RestoreFrame = m_nextFrame;
+                    newState.RestoreFrame = m_currentFrame;
                 }
 
                 // Shared clips grow the frame by union, so several paths under the same parent add
                 // up to one clip area. The mask and the drawing surface are then resized to the
                 // union instead of being recreated.
-                drawingRegion = BoundingBox.Union(drawingRegion, m_nextFrame);
-                m_nextFrame = drawingRegion;
+                drawingRegion = BoundingBox.Union(drawingRegion, m_currentFrame);
+                m_currentFrame = drawingRegion;
 
                 if (newState.MaskSurface == null)
                 {
@@ -383,12 +383,12 @@ namespace Mivoza.Pdf.Render.Pcl
                 // The coverage is rasterised only inside the frame that was saved when the shared
                 // level was opened, so a union can never paint mask pixels outside the original
                 // clip.
-                drawingRegion = BoundingBox.Intersect(m_lastToken.Bounds, newState.RestoreFrame);
+                drawingRegion = BoundingBox.Intersect(m_edgeList.Bounds, newState.RestoreFrame);
             }
 
             PdfFillMode fillMode = ((node.Flags & 2) == 2) ? PdfFillMode.NotZero : PdfFillMode.EvenOdd;
 
-            ScanConverter.Fill(m_lastToken, fillMode, drawingRegion, newState.MaskSurface, null, false);
+            ScanConverter.Fill(m_edgeList, fillMode, drawingRegion, newState.MaskSurface, null, false);
         }
 
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
@@ -399,7 +399,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 SurfaceStackLevel state = m_renderingSurfaceStack.Pop();
                 if (state.RestoreFrame != null)
                 {
-                    m_nextFrame = state.RestoreFrame;
+                    m_currentFrame = state.RestoreFrame;
                     PdfRenderingSurface childSurface = state.MaskSurface;
                     PdfRenderingSurface mainSurface = state.RestoreSurface;
 
@@ -419,7 +419,7 @@ namespace Mivoza.Pdf.Render.Pcl
             GraphicShading shading = node.DisplayItem as GraphicShading;
             BoundingBox box = shading.GetBounds(renderingMatrix);
 
-            BoundingBox drawingRegion = BoundingBox.Intersect(box, m_nextFrame);
+            BoundingBox drawingRegion = BoundingBox.Intersect(box, m_currentFrame);
 
             // The shading is skipped when it lies entirely outside the current frame.
             if (drawingRegion.X1 == drawingRegion.X2)
@@ -456,11 +456,11 @@ namespace Mivoza.Pdf.Render.Pcl
                     m_argbByteColor[1] = 255;
                 }
 
-                for (int j = m_nextFrame.Y1; j < m_nextFrame.Y2; j++)
+                for (int j = m_currentFrame.Y1; j < m_currentFrame.Y2; j++)
                 {
-                    for (int i = m_nextFrame.X1; i < m_nextFrame.X2; i++)
+                    for (int i = m_currentFrame.X1; i < m_currentFrame.X2; i++)
                     {
-                        helper.SetPixel(i - m_nextFrame.X1, j - m_nextFrame.Y1, m_argbByteColor, 0);
+                        helper.SetPixel(i - m_currentFrame.X1, j - m_currentFrame.Y1, m_argbByteColor, 0);
                     }
                 }
             }
@@ -546,7 +546,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             BeginGroup(box, node.SoftMask, node.BlendMode);
 
-            ImageDrawer.Draw(img, m_currentSurface, m_nextFrame, imageMatrix, null, 0, (int)(node.Alpha * 255d));
+            ImageDrawer.Draw(img, m_currentSurface, m_currentFrame, imageMatrix, null, 0, (int)(node.Alpha * 255d));
 
             EndGroup(node.SoftMask, node.BlendMode);
         }
@@ -565,7 +565,7 @@ namespace Mivoza.Pdf.Render.Pcl
             double[] bounds3 = invM.TransformRectangle(0, 0, 1, 1);
 
             BoundingBox bounds = new BoundingBox(bounds3[0], bounds3[1], bounds3[2], bounds3[3]);
-            bounds = BoundingBox.Intersect(bounds, m_nextFrame);
+            bounds = BoundingBox.Intersect(bounds, m_currentFrame);
 
             int wx = (int)System.Math.Sqrt(invM.M11 * invM.M11 + invM.M12 * invM.M12);
             int hy = (int)System.Math.Sqrt(invM.M21 * invM.M21 + invM.M22 * invM.M22);
@@ -595,10 +595,10 @@ namespace Mivoza.Pdf.Render.Pcl
 
             if (imgMask == null)
             {
-                newState.RestoreFrame = m_nextFrame;
+                newState.RestoreFrame = m_currentFrame;
                 newState.MaskSurface = null;
                 newState.RestoreSurface = null;
-                m_nextFrame = new BoundingBox(0, 0, 0, 0);
+                m_currentFrame = new BoundingBox(0, 0, 0, 0);
                 return;
             }
 
@@ -606,7 +606,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             double[] bounds3 = imageMatrix.TransformRectangle(0, 0, 1, 1);
             BoundingBox bounds = new BoundingBox(bounds3[0], bounds3[1], bounds3[2], bounds3[3]);
-            bounds = BoundingBox.Intersect(bounds, m_nextFrame);
+            bounds = BoundingBox.Intersect(bounds, m_currentFrame);
 
             newState.MaskSurface = new SingleChannelRenderingSurface(bounds.X1, bounds.Y1, bounds.X2 - bounds.X1, bounds.Y2 - bounds.Y1);
             PdfRenderingSurface toSurface = m_currentSurface.CreateCompatibleSurface(bounds.X1, bounds.Y1, bounds.X2 - bounds.X1, bounds.Y2 - bounds.Y1);
@@ -614,10 +614,10 @@ namespace Mivoza.Pdf.Render.Pcl
             ImageDrawer.Draw(imgMask, newState.MaskSurface,
                 newState.MaskSurface.Bounds, imageMatrix, null, 0, 255);
 
-            newState.RestoreFrame = m_nextFrame;
+            newState.RestoreFrame = m_currentFrame;
             newState.RestoreSurface = m_currentSurface;
 
-            m_nextFrame = bounds;
+            m_currentFrame = bounds;
 
             m_currentSurface = toSurface;
         }
@@ -774,10 +774,10 @@ namespace Mivoza.Pdf.Render.Pcl
             PdfRenderingSurface imageSurface = m_currentSurface.CreateCompatibleSurface(tileArea.X1,
                 tileArea.Y1, tileArea.X2 - tileArea.X1, tileArea.Y2 - tileArea.Y1);
 
-            newState.RestoreFrame = m_nextFrame;
+            newState.RestoreFrame = m_currentFrame;
             newState.RestoreSurface = m_currentSurface;
 
-            m_nextFrame = tileArea;
+            m_currentFrame = tileArea;
             m_currentSurface = imageSurface;
         }
 
@@ -789,7 +789,7 @@ namespace Mivoza.Pdf.Render.Pcl
             if (m_renderingSurfaceStack.Count > 0)
             {
                 SurfaceStackLevel newState = m_renderingSurfaceStack.Pop();
-                m_nextFrame = newState.RestoreFrame;
+                m_currentFrame = newState.RestoreFrame;
                 surface = m_currentSurface;
                 if (newState.RestoreSurface != null)
                     m_currentSurface = newState.RestoreSurface;
@@ -843,7 +843,7 @@ namespace Mivoza.Pdf.Render.Pcl
             toCurrentSurface.TY = heleperImage.Y;
 
             // main loop for drawing tiling pattern
-            BoundingBox bounds = new BoundingBox(m_nextFrame);
+            BoundingBox bounds = new BoundingBox(m_currentFrame);
 
             PdfRenderingSurface shallow = heleperImage.ShallowClone();
             for (int j = topMostTileIndex; j < bottomMostTileIndex; j++)
@@ -852,10 +852,10 @@ namespace Mivoza.Pdf.Render.Pcl
                 {
                     // The clip bounds are reset on every iteration in case the blending call
                     // narrows them.
-                    bounds.X1 = m_nextFrame.X1;
-                    bounds.Y1 = m_nextFrame.Y1;
-                    bounds.X2 = m_nextFrame.X2;
-                    bounds.Y2 = m_nextFrame.Y2;
+                    bounds.X1 = m_currentFrame.X1;
+                    bounds.Y1 = m_currentFrame.Y1;
+                    bounds.X2 = m_currentFrame.X2;
+                    bounds.Y2 = m_currentFrame.Y2;
                     
                     PdfMatrix temp = PdfMatrix.TranslatedMatrix(i * pattern.XStep, j * pattern.YStep);
                     temp.Multiply(toCurrentSurface, true);
@@ -895,7 +895,7 @@ namespace Mivoza.Pdf.Render.Pcl
             BoundingBox drawingRegion = new BoundingBox(softMaskBounds[0],
                 softMaskBounds[1], softMaskBounds[2], softMaskBounds[3]);
 
-            drawingRegion = BoundingBox.Intersect(drawingRegion, m_nextFrame);
+            drawingRegion = BoundingBox.Intersect(drawingRegion, m_currentFrame);
             PdfRenderingSurface toSurface = new NChannelRenderingSurface(drawingRegion.X1,
                 drawingRegion.Y1, drawingRegion.X2 - drawingRegion.X1,
                 drawingRegion.Y2 - drawingRegion.Y1, 2);
@@ -917,10 +917,10 @@ namespace Mivoza.Pdf.Render.Pcl
 
             m_renderingSurfaceStack.Push(newState);
 
-            newState.RestoreFrame = m_nextFrame;
+            newState.RestoreFrame = m_currentFrame;
             newState.RestoreSurface = m_currentSurface;
 
-            m_nextFrame = drawingRegion;
+            m_currentFrame = drawingRegion;
             m_currentSurface = toSurface;
         }
 
@@ -978,7 +978,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 }
 
                 softMask.SoftMaskSurface = resSoftMaskSurface;
-                m_nextFrame = newState.RestoreFrame;
+                m_currentFrame = newState.RestoreFrame;
                 m_currentSurface = newState.RestoreSurface;
             }
         }
@@ -1007,7 +1007,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 m_renderingSurfaceStack.Push(newState);
 
-                newState.RestoreFrame = m_nextFrame;
+                newState.RestoreFrame = m_currentFrame;
                 newState.MaskSurface = softMask.SoftMaskSurface;
                 newState.RestoreSurface = m_currentSurface;
 
@@ -1016,7 +1016,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 PdfRenderingSurface newSurface = m_currentSurface.CreateCompatibleSurface(toNewSurface.X1, toNewSurface.Y1, toNewSurface.X2 - toNewSurface.X1,
                         toNewSurface.Y2 - toNewSurface.Y1);
 
-                m_nextFrame = toNewSurface;
+                m_currentFrame = toNewSurface;
 
                 m_currentSurface = newSurface;
             }
@@ -1037,14 +1037,14 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 m_renderingSurfaceStack.Push(newState);
 
-                drawingRegion = BoundingBox.Intersect(drawingRegion, m_nextFrame);
+                drawingRegion = BoundingBox.Intersect(drawingRegion, m_currentFrame);
 
                 PdfRenderingSurface toSurface = m_currentSurface.CreateCompatibleSurface(drawingRegion.X1,
                     drawingRegion.Y1, drawingRegion.X2 - drawingRegion.X1, drawingRegion.Y2 - drawingRegion.Y1);
 
-                newState.RestoreFrame = m_nextFrame;
+                newState.RestoreFrame = m_currentFrame;
                 newState.RestoreSurface = m_currentSurface;
-                m_nextFrame = drawingRegion;
+                m_currentFrame = drawingRegion;
                 m_currentSurface = toSurface;
 
             }
@@ -1065,7 +1065,7 @@ namespace Mivoza.Pdf.Render.Pcl
                         child = m_currentSurface;
                         if (newState.RestoreSurface != null)
                         {
-                            m_nextFrame = newState.RestoreFrame;
+                            m_currentFrame = newState.RestoreFrame;
                             m_currentSurface = newState.RestoreSurface;
 
                             SurfaceCompositor.CompositeSurfaceWithBlendMode(m_currentSurface, child,
@@ -1107,7 +1107,7 @@ namespace Mivoza.Pdf.Render.Pcl
             m_renderingSurfaceStack.Push(newState);
             BoundingBox drawingRegion = new BoundingBox(type3Bounds[0], type3Bounds[1], type3Bounds[2], type3Bounds[3]);
 
-            drawingRegion = BoundingBox.Intersect(drawingRegion, m_nextFrame);
+            drawingRegion = BoundingBox.Intersect(drawingRegion, m_currentFrame);
 
             // An empty region still leaves its pushed level with null surfaces.
             // EndTransparencyGroup will pop it without compositing.
@@ -1126,10 +1126,10 @@ namespace Mivoza.Pdf.Render.Pcl
             toSurface.IsKnockout = transGroup.Knockout;
             toSurface.Alpha = node.Alpha;
 
-            newState.RestoreFrame = m_nextFrame;
+            newState.RestoreFrame = m_currentFrame;
             newState.RestoreSurface = m_currentSurface;
 
-            m_nextFrame = drawingRegion;
+            m_currentFrame = drawingRegion;
 
             m_currentSurface = toSurface;
         }
@@ -1146,7 +1146,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 child = m_currentSurface;
                 if (newState.RestoreSurface != null)
                 {
-                    m_nextFrame = newState.RestoreFrame;
+                    m_currentFrame = newState.RestoreFrame;
                     m_currentSurface = newState.RestoreSurface;
 
                     SurfaceCompositor.CompositeSurface(m_currentSurface, child,
@@ -1261,10 +1261,10 @@ namespace Mivoza.Pdf.Render.Pcl
             PdfRenderingSurface gliphSurface = new NChannelRenderingSurface(glyphBounds.X1,
                 glyphBounds.Y1, glyphBounds.X2 - glyphBounds.X1, glyphBounds.Y2 - glyphBounds.Y1, 2);
 
-            newState.RestoreFrame = m_nextFrame;
+            newState.RestoreFrame = m_currentFrame;
             newState.RestoreSurface = m_currentSurface;
 
-            m_nextFrame = glyphBounds;
+            m_currentFrame = glyphBounds;
             m_currentSurface = gliphSurface;
 
 
@@ -1280,7 +1280,7 @@ namespace Mivoza.Pdf.Render.Pcl
             if (m_renderingSurfaceStack.Count > 0)
             {
                 SurfaceStackLevel newState = m_renderingSurfaceStack.Pop();
-                m_nextFrame = newState.RestoreFrame;
+                m_currentFrame = newState.RestoreFrame;
 
                 gliphSurface = m_currentSurface as NChannelRenderingSurface;
                 if (newState.RestoreSurface != null)
