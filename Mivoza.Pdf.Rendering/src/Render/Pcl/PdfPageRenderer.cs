@@ -21,13 +21,13 @@ namespace Mivoza.Pdf.Render.Pcl
 		private RenderCommandList m_PclRenderer;
 		private List<RenderingContentParser> m_ActiveContentStreamRenderers;
 		private PdfFontSubstitution m_FontSubstitutions;
-		private bool m_OperationsDisposed;
+		private bool m_stopped;
 
 		internal PdfPageRenderer(PdfPage page)
 		{
 			this.m_CurrentPage = page;
 			this.m_ActiveContentStreamRenderers = new List<RenderingContentParser>();
-			this.m_OperationsDisposed = false;
+			this.m_stopped = false;
 		}
 
 		internal PdfRenderNode Render(PdfTileRenderer imageTileRenderer, double offsetX, double offsetY, PdfRendererSettings settings, Dictionary<string, string> properties)
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			PdfRenderNode node = null;
 
 			// If Stop was called before Render, nothing is produced and null is returned.
-			if (this.m_OperationsDisposed == false)
+			if (this.m_stopped == false)
 			{
 				node = this.ProduceRenderNode(imageTileRenderer, offsetX, offsetY, settings, properties);
 			}
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		internal void Stop()
 		{
-			this.m_OperationsDisposed = true;
+			this.m_stopped = true;
 
 			for (int i = 0; i < this.m_ActiveContentStreamRenderers.Count; i++)
 			{
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				{
 					// Cancellation is checked between content streams and between annotations. A
 					// cancelled run returns whatever output was produced so far.
-					if (this.m_OperationsDisposed)
+					if (this.m_stopped)
 					{
 						return this.m_PclRenderer.First;
 					}
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				}
 			}
 
-			if (this.m_OperationsDisposed)
+			if (this.m_stopped)
 			{
 				return this.m_PclRenderer.First;
 			}
@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				{
 				for (int i = 0; i < this.m_CurrentPage.Annotations.Count; i++)
 				{
-					if (this.m_OperationsDisposed)
+					if (this.m_stopped)
 					{
 						return this.m_PclRenderer.First;
 					}
