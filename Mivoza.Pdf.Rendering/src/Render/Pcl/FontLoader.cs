@@ -741,9 +741,9 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             string baseFont = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
 
-            RenderingFont typeOptions = new RenderingFont();
-            typeOptions.Font = FontHolder.Load(null, PdfNames.Type3.Value, "", 0, false, false);
-            Type3FontProgram bitmapFont = typeOptions.Font.Program as Type3FontProgram;
+            RenderingFont font = new RenderingFont();
+            font.Font = FontHolder.Load(null, PdfNames.Type3.Value, "", 0, false, false);
+            Type3FontProgram bitmapFont = font.Font.Program as Type3FontProgram;
 
 
             var fontMatrix = fontDictionary[PdfNames.FontMatrix] as PdfCosArray;
@@ -770,8 +770,8 @@ namespace Mivoza.Pdf.Render.Pcl
             }
             bitmapFont.FontBBox = bitmapFont.Type3FontMatrix.TransformRectangle(bitmapFont.FontBBox[0], bitmapFont.FontBBox[1], bitmapFont.FontBBox[2], bitmapFont.FontBBox[3]);
 
-            BuildEncoding(typeOptions, fontDictionary);
-            BuildWidths(typeOptions, fontDictionary, bitmapFont.Type3FontMatrix.M11 * 1000);
+            BuildEncoding(font, fontDictionary);
+            BuildWidths(font, fontDictionary, bitmapFont.Type3FontMatrix.M11 * 1000);
 
             var charProcs = fontDictionary[PdfNames.CharProcs] as PdfCosDictionary;
             if (charProcs != null)
@@ -779,7 +779,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 bitmapFont.LoadCharProcs(charProcs);
             }
 
-            return typeOptions;
+            return font;
         }
     }
 }

@@ -19,23 +19,23 @@ namespace Mivoza.Pdf.Render.Pcl
         /// </summary>
         private void ShowText(PdfCosObject operand)
         {
-            PdfRenderingGraphicsState penContext = graphicsState.Peek() as PdfRenderingGraphicsState;
+            PdfRenderingGraphicsState state = graphicsState.Peek() as PdfRenderingGraphicsState;
             // With no font set by Tf, nothing can be decoded, so the operator is dropped.
-            if (penContext.Font == null)
+            if (state.Font == null)
             {
                 return;
             }
 
             // Each show operation starts a new glyph list. ShowGlyph checks for an empty list
             // to know it is placing the first glyph of this run.
-            penContext.GlyphDisplayContexts = new List<GlyphDisplayContext>();
+            state.GlyphDisplayContexts = new List<GlyphDisplayContext>();
             // When ViewLine is false, the origin is shifted left by half the font size and down by
             // 0.88 of it before any glyph is placed. For example, font size 10 gives (-5, -8.8).
-            if (!penContext.Font.IsHorizontal)
+            if (!state.Font.IsHorizontal)
             {
-                double canAscent = 0.5 * penContext.FontSize;
-                double canDescent = 0.88 * penContext.FontSize;
-                penContext.CurrentFontSizeMatrix.Translate(-canAscent, -canDescent);
+                double canAscent = 0.5 * state.FontSize;
+                double canDescent = 0.88 * state.FontSize;
+                state.CurrentFontSizeMatrix.Translate(-canAscent, -canDescent);
             }
 
             // Array items that are neither strings nor numbers are skipped without error.
@@ -47,24 +47,24 @@ namespace Mivoza.Pdf.Render.Pcl
                 {
                     if (array[i].Type == PdfCosObjectType.String)
                     {
-                        ShowString(penContext, (PdfCosString)array[i]);
+                        ShowString(state, (PdfCosString)array[i]);
                     }
                     else if (array[i].Type == PdfCosObjectType.Number)
                     {
                         // TJ numbers are in thousandths of text space and move against the
                         // advance. For example, 250 at font size 12 gives -3, which moves the pen
                         // back 3 units.
-                        MovePen(penContext, -((PdfCosNumber)array[i]).Value * penContext.FontSize * 0.001);
+                        MovePen(state, -((PdfCosNumber)array[i]).Value * state.FontSize * 0.001);
                     }
                 }
             }
             else if (operand.Type == PdfCosObjectType.String)
             {
                 PdfCosString cmd = operand as PdfCosString;
-                ShowString(penContext, cmd);
+                ShowString(state, cmd);
             }
 
-            textHandler.Invoke(penContext);
+            textHandler.Invoke(state);
         }
 
         /// <summary>

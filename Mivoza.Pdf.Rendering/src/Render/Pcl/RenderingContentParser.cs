@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             // The base parser's initial state is swapped for the rendering subclass, because every
             // later Peek is cast to PdfRenderingGraphicsState.
-            PdfGraphicsState defActivity = graphicsState.Pop();
+            PdfGraphicsState initialState = graphicsState.Pop();
             graphicsState.Push(new PdfRenderingGraphicsState());
             ResetPath();
 
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             instanceId = Guid.NewGuid().ToString();
 
-            PdfGraphicsState defActivity = graphicsState.Pop();
+            PdfGraphicsState initialState = graphicsState.Pop();
             graphicsState.Push(new PdfRenderingGraphicsState(state));
             ResetPath();
 

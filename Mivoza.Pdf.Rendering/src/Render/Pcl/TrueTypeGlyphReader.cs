@@ -268,7 +268,7 @@ namespace Mivoza.Pdf.Render.Pcl
             CompositeGlyph action = null;
             ushort flags = 0;
 
-            List<CompositeGlyph> setActivity = new List<CompositeGlyph>();
+            List<CompositeGlyph> components = new List<CompositeGlyph>();
 
             PdfNumberReader.ReadShort(this.contextInvoker.GlyfData, this.buffer); // xMin
             PdfNumberReader.ReadShort(this.contextInvoker.GlyfData, this.buffer); // yMin
@@ -278,7 +278,7 @@ namespace Mivoza.Pdf.Render.Pcl
             do
             {
                 action = new CompositeGlyph();
-                setActivity.Add(action);
+                components.Add(action);
 
                 flags = PdfNumberReader.ReadUShort(glyphData, this.buffer);
                 action.Flags = flags;
@@ -333,9 +333,9 @@ namespace Mivoza.Pdf.Render.Pcl
 
             // The offset and scale variables are not reset between components, so a component
             // without its own values reuses the values of the one before it.
-            for (int i = 0; i < setActivity.Count; ++i)
+            for (int i = 0; i < components.Count; ++i)
             {
-                action = setActivity[i];
+                action = components[i];
                 
                 if ((action.Flags & 2) == 2) // translate
                 {
