@@ -23,11 +23,11 @@ namespace Mivoza.Pdf.Pcl
         /// As EscapeName(string); when lastUri is true the first character is the name's leading
         /// slash and is kept as it is.
         /// </summary>
-        internal static string EscapeName(string text, bool lastUri)
+        internal static string EscapeName(string text, bool keepLeadingSlash)
         {
             StringBuilder name = new StringBuilder(text.Length + 8);
             int start = 0;
-            if (lastUri && text.Length > 0)
+            if (keepLeadingSlash && text.Length > 0)
             {
                 name.Append(text[0]);
                 start = 1;
@@ -110,11 +110,11 @@ namespace Mivoza.Pdf.Pcl
         /// Returns the index of the first occurrence of activeGenerator in activeValues at or
         /// after lastUri, or -1.
         /// </summary>
-        internal static int IndexOf(byte[] activeValues, int lastUri, byte[] activeGenerator)
+        internal static int IndexOf(byte[] data, int startIndex, byte[] pattern)
         {
-            for (int i = lastUri; i <= activeValues.Length - activeGenerator.Length; i++)
+            for (int i = startIndex; i <= data.Length - pattern.Length; i++)
             {
-                if (BytesEqual(activeValues, i, activeGenerator, 0, activeGenerator.Length))
+                if (BytesEqual(data, i, pattern, 0, pattern.Length))
                 {
                     return i;
                 }
