@@ -135,41 +135,41 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueMinY">The boundary.</param>
         /// <param name="valuesList">The polygon path.</param>
         /// <returns>Clipped polygon.</returns>
-        private static List<PdfPoint> ClipToMaxY(double activeValues, List<PdfPoint> lastUri)
+        private static List<PdfPoint> ClipToMaxY(double maxY, List<PdfPoint> polygon)
         {
             // This is one clipping step against the line Y = activeValues. Vertices with Y at or
             // below the line are kept. Each edge runs from a vertex to the next one, and the last
             // vertex wraps back to the first, so the polygon is treated as closed.
-            var activeGenerator = new List<PdfPoint>();
-            for (var nameCollection = 0; nameCollection < lastUri.Count; nameCollection++)
+            var clipped = new List<PdfPoint>();
+            for (var i = 0; i < polygon.Count; i++)
             {
-                var activePath = lastUri[nameCollection];
-                var optionsDisposed = nameCollection == lastUri.Count - 1 ? lastUri[0] : lastUri[nameCollection + 1];
-                if (activePath.Y <= activeValues)
+                var current = polygon[i];
+                var next = i == polygon.Count - 1 ? polygon[0] : polygon[i + 1];
+                if (current.Y <= maxY)
                 {
-                    activeGenerator.Add(activePath);
+                    clipped.Add(current);
                 }
 
                 // A crossing point is added only when the edge strictly crosses the line. A vertex
                 // lying exactly on the line is already kept by the test above, so it is not added
                 // a second time.
-                if (activePath.Y < activeValues && optionsDisposed.Y > activeValues || activePath.Y > activeValues && optionsDisposed.Y < activeValues)
+                if (current.Y < maxY && next.Y > maxY || current.Y > maxY && next.Y < maxY)
                 {
                     // A vertical edge has no finite slope, so the crossing point is built directly
                     // from its X. Otherwise IntersectHorizontal would divide by an infinite slope.
-                    if (activePath.X == optionsDisposed.X)
+                    if (current.X == next.X)
                     {
-                        activeGenerator.Add(new PdfPoint(activePath.X, activeValues));
+                        clipped.Add(new PdfPoint(current.X, maxY));
                     }
                     else
                     {
-                        var nextMessage = ContentStreamWriter.IntersectHorizontal(activeValues, activePath, optionsDisposed);
-                        activeGenerator.Add(nextMessage);
+                        var crossing = ContentStreamWriter.IntersectHorizontal(maxY, current, next);
+                        clipped.Add(crossing);
                     }
                 }
             }
 
-            return activeGenerator;
+            return clipped;
         }
 
         /// <summary>
@@ -178,39 +178,39 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueMinX">The boundary.</param>
         /// <param name="valuesList">The polygon path.</param>
         /// <returns>Clipped polygon.</returns>
-        private static List<PdfPoint> ClipToMaxX(double activeValues, List<PdfPoint> lastUri)
+        private static List<PdfPoint> ClipToMaxX(double maxX, List<PdfPoint> polygon)
         {
             // This is one clipping step against the line X = activeValues, keeping vertices with X
             // at or below it. Wrapping from the last vertex to the first closes the polygon.
-            var activeGenerator = new List<PdfPoint>();
-            for (var nameCollection = 0; nameCollection < lastUri.Count; nameCollection++)
+            var clipped = new List<PdfPoint>();
+            for (var i = 0; i < polygon.Count; i++)
             {
-                var activePath = lastUri[nameCollection];
-                var optionsDisposed = nameCollection == lastUri.Count - 1 ? lastUri[0] : lastUri[nameCollection + 1];
-                if (activePath.X <= activeValues)
+                var current = polygon[i];
+                var next = i == polygon.Count - 1 ? polygon[0] : polygon[i + 1];
+                if (current.X <= maxX)
                 {
-                    activeGenerator.Add(activePath);
+                    clipped.Add(current);
                 }
 
                 // The strict comparisons mean that endpoints sitting on the boundary add no extra
                 // intersection point.
-                if (activePath.X < activeValues && optionsDisposed.X > activeValues || activePath.X > activeValues && optionsDisposed.X < activeValues)
+                if (current.X < maxX && next.X > maxX || current.X > maxX && next.X < maxX)
                 {
                     // A horizontal edge crosses the vertical line at its own Y. Handling it here
                     // means IntersectVertical is never called with a zero slope.
-                    if (activePath.Y == optionsDisposed.Y)
+                    if (current.Y == next.Y)
                     {
-                        activeGenerator.Add(new PdfPoint(activeValues, activePath.Y));
+                        clipped.Add(new PdfPoint(maxX, current.Y));
                     }
                     else
                     {
-                        var nextMessage = ContentStreamWriter.IntersectVertical(activeValues, activePath, optionsDisposed);
-                        activeGenerator.Add(nextMessage);
+                        var crossing = ContentStreamWriter.IntersectVertical(maxX, current, next);
+                        clipped.Add(crossing);
                     }
                 }
             }
 
-            return activeGenerator;
+            return clipped;
         }
 
         /// <summary>
@@ -219,37 +219,37 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueMaxY">The boundary.</param>
         /// <param name="valuesList">The polygon path.</param>
         /// <returns>Clipped polygon.</returns>
-        private static List<PdfPoint> ClipToMinY(double activeValues, List<PdfPoint> lastUri)
+        private static List<PdfPoint> ClipToMinY(double minY, List<PdfPoint> polygon)
         {
             // This is one clipping step against the line Y = activeValues, keeping vertices with Y
             // at or above it. It mirrors ClipToMaxY.
-            var activeGenerator = new List<PdfPoint>();
-            for (var nameCollection = 0; nameCollection < lastUri.Count; nameCollection++)
+            var clipped = new List<PdfPoint>();
+            for (var i = 0; i < polygon.Count; i++)
             {
-                var activePath = lastUri[nameCollection];
-                var optionsDisposed = nameCollection == lastUri.Count - 1 ? lastUri[0] : lastUri[nameCollection + 1];
-                if (activePath.Y >= activeValues)
+                var current = polygon[i];
+                var next = i == polygon.Count - 1 ? polygon[0] : polygon[i + 1];
+                if (current.Y >= minY)
                 {
-                    activeGenerator.Add(activePath);
+                    clipped.Add(current);
                 }
 
-                if (activePath.Y > activeValues && optionsDisposed.Y < activeValues || activePath.Y < activeValues && optionsDisposed.Y > activeValues)
+                if (current.Y > minY && next.Y < minY || current.Y < minY && next.Y > minY)
                 {
                     // A vertical edge is handled on its own, for the same reason as in
                     // ClipToMaxY: its slope would be infinite.
-                    if (activePath.X == optionsDisposed.X)
+                    if (current.X == next.X)
                     {
-                        activeGenerator.Add(new PdfPoint(activePath.X, activeValues));
+                        clipped.Add(new PdfPoint(current.X, minY));
                     }
                     else
                     {
-                        var nextMessage = ContentStreamWriter.IntersectHorizontal(activeValues, activePath, optionsDisposed);
-                        activeGenerator.Add(nextMessage);
+                        var crossing = ContentStreamWriter.IntersectHorizontal(minY, current, next);
+                        clipped.Add(crossing);
                     }
                 }
             }
 
-            return activeGenerator;
+            return clipped;
         }
 
         /// <summary>
@@ -258,37 +258,37 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueMaxX">The boundary.</param>
         /// <param name="valuesList">The polygon path.</param>
         /// <returns>Clipped polygon.</returns>
-        private static List<PdfPoint> ClipToMinX(double activeValues, List<PdfPoint> lastUri)
+        private static List<PdfPoint> ClipToMinX(double minX, List<PdfPoint> polygon)
         {
             // This is one clipping step against the line X = activeValues, keeping vertices with X
             // at or above it. It mirrors ClipToMaxX.
-            var activeGenerator = new List<PdfPoint>();
-            for (var nameCollection = 0; nameCollection < lastUri.Count; nameCollection++)
+            var clipped = new List<PdfPoint>();
+            for (var i = 0; i < polygon.Count; i++)
             {
-                var activePath = lastUri[nameCollection];
-                var optionsDisposed = nameCollection == lastUri.Count - 1 ? lastUri[0] : lastUri[nameCollection + 1];
-                if (activePath.X >= activeValues)
+                var current = polygon[i];
+                var next = i == polygon.Count - 1 ? polygon[0] : polygon[i + 1];
+                if (current.X >= minX)
                 {
-                    activeGenerator.Add(activePath);
+                    clipped.Add(current);
                 }
 
-                if (activePath.X < activeValues && optionsDisposed.X > activeValues || activePath.X > activeValues && optionsDisposed.X < activeValues)
+                if (current.X < minX && next.X > minX || current.X > minX && next.X < minX)
                 {
                     // A horizontal edge keeps its own Y at the crossing, which avoids a zero
                     // slope.
-                    if (activePath.Y == optionsDisposed.Y)
+                    if (current.Y == next.Y)
                     {
-                        activeGenerator.Add(new PdfPoint(activeValues, activePath.Y));
+                        clipped.Add(new PdfPoint(minX, current.Y));
                     }
                     else
                     {
-                        var nextMessage = ContentStreamWriter.IntersectVertical(activeValues, activePath, optionsDisposed);
-                        activeGenerator.Add(nextMessage);
+                        var crossing = ContentStreamWriter.IntersectVertical(minX, current, next);
+                        clipped.Add(crossing);
                     }
                 }
             }
 
-            return activeGenerator;
+            return clipped;
         }
 
         /// <summary>
@@ -298,20 +298,20 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueA">The point A.</param>
         /// <param name="valueB">The point B.</param>
         /// <returns></returns>
-        private static PdfPoint IntersectVertical(double activeValues, PdfPoint lastUri, PdfPoint activeGenerator)
+        private static PdfPoint IntersectVertical(double x, PdfPoint start, PdfPoint end)
         {
             // This finds where the line through the two points meets the vertical line X =
             // activeValues. The caller must have ruled out a vertical segment, because
             // GetLineEquation divides by the X difference.
-            double nameCollection, activePath;
+            double slope, intercept;
 
-            GetLineEquation(lastUri, activeGenerator, out nameCollection, out activePath);
-            var optionsDisposed = new PdfPoint();
-            optionsDisposed.X = activeValues;
+            GetLineEquation(start, end, out slope, out intercept);
+            var crossing = new PdfPoint();
+            crossing.X = x;
             // The crossing uses y = m * x + b. For example, points (0,0) and (10,5) give m = 0.5
             // and b = 0, so at X = 4 the point is (4, 2).
-            optionsDisposed.Y = nameCollection * activeValues + activePath;
-            return optionsDisposed;
+            crossing.Y = slope * x + intercept;
+            return crossing;
         }
 
         /// <summary>
@@ -321,20 +321,20 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueA">The point A.</param>
         /// <param name="valueB">The point B.</param>
         /// <returns></returns>
-        private static PdfPoint IntersectHorizontal(double activeValues, PdfPoint lastUri, PdfPoint activeGenerator)
+        private static PdfPoint IntersectHorizontal(double y, PdfPoint start, PdfPoint end)
         {
             // This finds where the line through the two points meets the horizontal line Y =
             // activeValues. The caller rules out a vertical segment.
-            double nameCollection, activePath;
+            double slope, intercept;
 
-            GetLineEquation(lastUri, activeGenerator, out nameCollection, out activePath);
-            var optionsDisposed = new PdfPoint();
+            GetLineEquation(start, end, out slope, out intercept);
+            var crossing = new PdfPoint();
             // The crossing uses x = (y - b) / m. The slope is never zero here, because a
             // horizontal edge cannot strictly cross a horizontal boundary. For example, m = 2 and
             // b = -3 give x = 2 at Y = 1.
-            optionsDisposed.X = (activeValues - activePath) / nameCollection;
-            optionsDisposed.Y = activeValues;
-            return optionsDisposed;
+            crossing.X = (y - intercept) / slope;
+            crossing.Y = y;
+            return crossing;
         }
 
         /// <summary>
@@ -344,13 +344,13 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueB">The point B.</param>
         /// <param name="valueSlope">The slope.</param>
         /// <param name="valueYIntercept">The Y intercept.</param>
-        private static void GetLineEquation(PdfPoint activeValues, PdfPoint lastUri, out double activeGenerator, out double nameCollection)
+        private static void GetLineEquation(PdfPoint start, PdfPoint end, out double slope, out double intercept)
         {
             // Both values divide by the X difference, so a vertical segment gives an infinite or
             // NaN result. For example, A(2,1) and B(4,5) give a slope of 2 and an intercept of
             // (1*4 - 5*2) / 2 = -3.
-            activeGenerator = (lastUri.Y - activeValues.Y) / (lastUri.X - activeValues.X);
-            nameCollection = (activeValues.Y * lastUri.X - lastUri.Y * activeValues.X) / (lastUri.X - activeValues.X);
+            slope = (end.Y - start.Y) / (end.X - start.X);
+            intercept = (start.Y * end.X - end.Y * start.X) / (end.X - start.X);
         }
 
         /// <summary>
