@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Annotations
 				ContentStreamWriter.SetLineWidth(stamp.InternalStream, 1.0);
 				// The border is inset by 1 on each side, which is why 2 is taken from each
 				// dimension.
-				ContentStreamWriter.UnregisterReference(stamp.InternalStream, 1.0, 1.0, bb[2] - 2.0, bb[3] - 2.0, 5.0, 5.0, 0.0);
+				ContentStreamWriter.DrawRoundedCornerRectangle(stamp.InternalStream, 1.0, 1.0, bb[2] - 2.0, bb[3] - 2.0, 5.0, 5.0, 0.0);
 				ContentStreamWriter.StrokePath(stamp.InternalStream);
 				ContentStreamWriter.ConcatenateMatrix(stamp.InternalStream, 1.0, 0.0, 0.0, -1.0, 0.0, 10.0);
 				// The text form is scaled to the box width less 8 and the full height, offset 4

@@ -44,14 +44,14 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Gets the width or height of the page.
         /// </summary>
-        /// <param name="activeValues">The bounding box array.</param>
+        /// <param name="matrix">The bounding box array.</param>
         /// <returns>Gets the width or height of the page.</returns>
-        internal static double SplitPage(double[] activeValues)
+        internal static double GetRotationAngle(double[] matrix)
         {
             // The bounding box array goes to PdfMatrix, and the size comes from its GetRotationAngle
             // result.
-            var nextMessage = new PdfMatrix(activeValues);
-            return nextMessage.GetRotationAngle();
+            var pdfMatrix = new PdfMatrix(matrix);
+            return pdfMatrix.GetRotationAngle();
         }
 
         /// <summary>
@@ -951,7 +951,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueCornerWidth"></param>
         /// <param name="valueCornerHeight"></param>
         /// <param name="valueRotation"></param>
-        internal static void UnregisterReference(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed, double nextMessage, double rootOutput)
+        internal static void DrawRoundedCornerRectangle(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed, double nextMessage, double rootOutput)
         {
             // The eight values are the four corners. From lines 857 to 873, each corner
             // contributes two points, each half a corner size away from it.
