@@ -922,19 +922,19 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="valueRotation"></param>
         internal static void DrawRectangle(Stream stream, double x, double y, double width, double height, double rotation)
         {
-            double rootOutput, currentOutput;
+            double x2, y2;
             // All corners are rotated around (x, y), so that corner stays fixed and only the other
             // three are computed. RotatePoint uses the downward-Y angle convention.
-            ContentStreamWriter.RotatePoint(x, y, x + width, y, rotation, out rootOutput, out currentOutput);
-            double valuesCollection, parentUri;
-            ContentStreamWriter.RotatePoint(x, y, x + width, y + height, rotation, out valuesCollection, out parentUri);
-            double searchDehaze, monitorCustomOption;
-            ContentStreamWriter.RotatePoint(x, y, x, y + height, rotation, out searchDehaze, out monitorCustomOption);
+            ContentStreamWriter.RotatePoint(x, y, x + width, y, rotation, out x2, out y2);
+            double x3, y3;
+            ContentStreamWriter.RotatePoint(x, y, x + width, y + height, rotation, out x3, out y3);
+            double x4, y4;
+            ContentStreamWriter.RotatePoint(x, y, x, y + height, rotation, out x4, out y4);
 
             ContentStreamWriter.MoveTo(stream, x, y);
-            ContentStreamWriter.LineTo(stream, rootOutput, currentOutput);
-            ContentStreamWriter.LineTo(stream, valuesCollection, parentUri);
-            ContentStreamWriter.LineTo(stream, searchDehaze, monitorCustomOption);
+            ContentStreamWriter.LineTo(stream, x2, y2);
+            ContentStreamWriter.LineTo(stream, x3, y3);
+            ContentStreamWriter.LineTo(stream, x4, y4);
             // The path is closed with h, so the last edge back to (x, y) is drawn without a fourth
             // line.
             ContentStreamWriter.ClosePath(stream);
