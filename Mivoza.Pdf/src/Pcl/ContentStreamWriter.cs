@@ -1222,113 +1222,113 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Draws the swept arc.
         /// </summary>
-        internal static void DrawArc(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed, double nextMessage, double rootOutput, int parentUri)
+        internal static void DrawArc(Stream stream, double x, double y, double width, double height, double startAngle, double sweepAngle, double rotation, int mode)
         {
-            double currentOutput;
-            int valuesCollection;
+            double segmentAngle;
+            int segmentCount;
 
             // The sweep is split exactly as in GetArcControlPoints: at most 90 degrees per curve, with
             // the sign kept. For example, -270 gives 3 curves of -90.
-            if (Math.Abs(nextMessage) <= 90)
+            if (Math.Abs(sweepAngle) <= 90)
             {
-                currentOutput = nextMessage;
-                valuesCollection = 1;
+                segmentAngle = sweepAngle;
+                segmentCount = 1;
             }
             else
             {
-                valuesCollection = (int)Math.Ceiling(Math.Abs(nextMessage) / 90);
-                currentOutput = nextMessage / valuesCollection;
+                segmentCount = (int)Math.Ceiling(Math.Abs(sweepAngle) / 90);
+                segmentAngle = sweepAngle / segmentCount;
             }
 
-            var searchDehaze = nameCollection / 2;
-            var monitorCustomOption = activePath / 2;
+            var radiusX = width / 2;
+            var radiusY = height / 2;
 
-            var langId = (double)(currentOutput * Math.PI / 360);
+            var halfSegment = (double)(segmentAngle * Math.PI / 360);
             // This is the handle length 4/3 * tan(segment/4), the same as in GetArcControlPoints. A zero
             // sweep gives NaN.
-            var cleanSize = (double)Math.Abs(1.3333333333333333 * (1 - Math.Cos(langId)) / Math.Sin(langId));
+            var handleFactor = (double)Math.Abs(1.3333333333333333 * (1 - Math.Cos(halfSegment)) / Math.Sin(halfSegment));
 
             // The flag makes sure the path start is written only once, before the first curve, and
             // never again for later segments.
-            var hand = true;
+            var isFirstSegment = true;
 
             //  Calculating Bezier control points for each 90 degree rotation.
-            for (var searchDehaze1 = 0; searchDehaze1 < valuesCollection; searchDehaze1++)
+            for (var segment = 0; segment < segmentCount; segment++)
             {
-                var ellisHeight1 = lastUri + nameCollection / 2;
-                var ellisHeight2 = activeGenerator + activePath / 2;
+                var centerX = x + width / 2;
+                var centerY = y + height / 2;
 
-                var copyMaster = (double)((optionsDisposed + searchDehaze1 * currentOutput) * Math.PI / 180);      //   Start angle
-                var sidebarBase = (double)((optionsDisposed + (searchDehaze1 + 1) * currentOutput) * Math.PI / 180);  //   End angle
+                var segmentStart = (double)((startAngle + segment * segmentAngle) * Math.PI / 180);      //   Start angle
+                var segmentEnd = (double)((startAngle + (segment + 1) * segmentAngle) * Math.PI / 180);  //   End angle
 
-                var thumb = (double)Math.Cos(copyMaster);
-                var cellsize = (double)Math.Cos(sidebarBase);
+                var cosStart = (double)Math.Cos(segmentStart);
+                var cosEnd = (double)Math.Cos(segmentEnd);
 
-                var orderQueue = (double)Math.Sin(copyMaster);
-                var toto = (double)Math.Sin(sidebarBase);
+                var sinStart = (double)Math.Sin(segmentStart);
+                var sinEnd = (double)Math.Sin(segmentEnd);
 
                 double[] values;
 
-                if (currentOutput > 0)
+                if (segmentAngle > 0)
                 {
                     //  (rx + r*k*sin(a1), ry + r/k*cos(a1)) equation of the Ellipse; k - aspect ratio
                     //  (rx + r*k*sin(Math.PI/2 - a1), ry + r/k*cos(Math.PI/2 - a1)) equation of the derivation value
 
-                    values = new double[] { ellisHeight1 + searchDehaze * thumb, ellisHeight2 - monitorCustomOption * orderQueue,
-                        ellisHeight1 + searchDehaze * (thumb - cleanSize * orderQueue), ellisHeight2 - monitorCustomOption * (orderQueue + cleanSize * thumb),
-                        ellisHeight1 + searchDehaze * (cellsize + cleanSize * toto), ellisHeight2 - monitorCustomOption * (toto - cleanSize * cellsize),
-                        ellisHeight1 + searchDehaze * cellsize, ellisHeight2 - monitorCustomOption * toto };
+                    values = new double[] { centerX + radiusX * cosStart, centerY - radiusY * sinStart,
+                        centerX + radiusX * (cosStart - handleFactor * sinStart), centerY - radiusY * (sinStart + handleFactor * cosStart),
+                        centerX + radiusX * (cosEnd + handleFactor * sinEnd), centerY - radiusY * (sinEnd - handleFactor * cosEnd),
+                        centerX + radiusX * cosEnd, centerY - radiusY * sinEnd };
                 }
                 else
                 {
                     //  v2.1 (rx + r*k*sin(a1), ry - r/k*cos(a1)) equation of the Ellipse; k - aspect ratio
                     //  v2.2 (rx + r*k*sin(Math.PI/2 - a1), ry - r/k*cos(Math.PI/2 - a1)) equation of the derivation
 
-                    values = new double[] { ellisHeight1 + searchDehaze * thumb, ellisHeight2 - monitorCustomOption * orderQueue,
-                        ellisHeight1 + searchDehaze * (thumb + cleanSize * orderQueue), ellisHeight2 - monitorCustomOption * (orderQueue - cleanSize * thumb),
-                        ellisHeight1 + searchDehaze * (cellsize - cleanSize * toto), ellisHeight2 - monitorCustomOption * (toto + cleanSize * cellsize),
-                        ellisHeight1 + searchDehaze * cellsize, ellisHeight2 - monitorCustomOption * toto };
+                    values = new double[] { centerX + radiusX * cosStart, centerY - radiusY * sinStart,
+                        centerX + radiusX * (cosStart + handleFactor * sinStart), centerY - radiusY * (sinStart - handleFactor * cosStart),
+                        centerX + radiusX * (cosEnd - handleFactor * sinEnd), centerY - radiusY * (sinEnd + handleFactor * cosEnd),
+                        centerX + radiusX * cosEnd, centerY - radiusY * sinEnd };
                 }
 
                 //  Transforming back to the coordinate system with the center at (valueX,valueY)
-                ContentStreamWriter.RotatePoint(lastUri, activeGenerator, ellisHeight1, ellisHeight2, rootOutput, out ellisHeight1, out ellisHeight2);
+                ContentStreamWriter.RotatePoint(x, y, centerX, centerY, rotation, out centerX, out centerY);
                 // The center and every control point are rotated around (x, y) with the same
                 // angle, so the arc turns as a whole.
-                ContentStreamWriter.RotatePoint(lastUri, activeGenerator, values[0], values[1], rootOutput, out values[0], out values[1]);
-                ContentStreamWriter.RotatePoint(lastUri, activeGenerator, values[2], values[3], rootOutput, out values[2], out values[3]);
-                ContentStreamWriter.RotatePoint(lastUri, activeGenerator, values[4], values[5], rootOutput, out values[4], out values[5]);
-                ContentStreamWriter.RotatePoint(lastUri, activeGenerator, values[6], values[7], rootOutput, out values[6], out values[7]);
+                ContentStreamWriter.RotatePoint(x, y, values[0], values[1], rotation, out values[0], out values[1]);
+                ContentStreamWriter.RotatePoint(x, y, values[2], values[3], rotation, out values[2], out values[3]);
+                ContentStreamWriter.RotatePoint(x, y, values[4], values[5], rotation, out values[4], out values[5]);
+                ContentStreamWriter.RotatePoint(x, y, values[6], values[7], rotation, out values[6], out values[7]);
 
-                if (hand)
+                if (isFirstSegment)
                 {
                     // Mode 0 and 2 start at the arc's first point. Mode 1 starts at the center and
                     // draws a line to the arc, forming a pie. Any other mode writes no start
                     // point.
-                    switch (parentUri)
+                    switch (mode)
                     {
                         case 0:
                         case 2:
-                            ContentStreamWriter.MoveTo(activeValues, values[0], values[1]);
+                            ContentStreamWriter.MoveTo(stream, values[0], values[1]);
                             break;
 
                         case 1:
-                            ContentStreamWriter.MoveTo(activeValues, ellisHeight1, ellisHeight2);
-                            ContentStreamWriter.LineTo(activeValues, values[0], values[1]);
+                            ContentStreamWriter.MoveTo(stream, centerX, centerY);
+                            ContentStreamWriter.LineTo(stream, values[0], values[1]);
                             break;
                     }
-                    hand = false;
+                    isFirstSegment = false;
                 }
 
                 // Only the two handles and the end are written. The start is the current point,
                 // either from the move above or from the previous curve.
-                ContentStreamWriter.CurveTo(activeValues, values[2], values[3], values[4], values[5], values[6], values[7]);
+                ContentStreamWriter.CurveTo(stream, values[2], values[3], values[4], values[5], values[6], values[7]);
             }
 
             // Modes 1 and 2 close the path. Mode 2 joins the arc's ends with a chord, and mode 1
             // closes back to the center. Mode 0 leaves the arc open.
-            if (parentUri == 1 || parentUri == 2)
+            if (mode == 1 || mode == 2)
             {
-                ContentStreamWriter.ClosePath(activeValues);
+                ContentStreamWriter.ClosePath(stream);
             }
         }
 
