@@ -1018,99 +1018,99 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Draws the rotated rectangle with elliptic rounded corners.
         /// </summary>
-        internal static void DrawRoundRectangle(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed, double nextMessage, double rootOutput)
+        internal static void DrawRoundRectangle(Stream stream, double x, double y, double width, double height, double ellipseWidth, double ellipseHeight, double rotation)
         {
             // 0.55 approximates 4/3 * (sqrt(2) - 1), about 0.5523. That is the handle length, as a
             // fraction of the radius, for a quarter ellipse drawn as one cubic curve.
             const double epsilon = 0.55;
 
             // These are the corner radii, half of the given corner width and height.
-            var searchDehaze = optionsDisposed / 2;
-            var monitorCustomOption = nextMessage / 2;
+            var radiusX = ellipseWidth / 2;
+            var radiusY = ellipseHeight / 2;
 
-            var intoView = lastUri + searchDehaze;
-            var changeTrust = activeGenerator;
+            var startX = x + radiusX;
+            var startY = y;
 
-            var editApplication = lastUri + nameCollection - searchDehaze;
-            var baseSettings = activeGenerator;
-            var deviceDebugStub = editApplication + epsilon * searchDehaze;
-            var parentUri = activeGenerator;
+            var topRightStartX = x + width - radiusX;
+            var topRightStartY = y;
+            var topRightHandle1X = topRightStartX + epsilon * radiusX;
+            var topRightHandle1Y = y;
 
-            var productId = lastUri + nameCollection;
-            var diskPath = activeGenerator + monitorCustomOption - epsilon * monitorCustomOption;
-            var databaseDebugPath = lastUri + nameCollection;
-            var stubPath = activeGenerator + monitorCustomOption;
+            var topRightHandle2X = x + width;
+            var topRightHandle2Y = y + radiusY - epsilon * radiusY;
+            var topRightEndX = x + width;
+            var topRightEndY = y + radiusY;
 
-            var resource = lastUri + nameCollection;
-            var normalizedPath = activeGenerator + activePath - monitorCustomOption;
-            var cookieConsentDlg = lastUri + nameCollection;
-            var connection = normalizedPath + epsilon * monitorCustomOption;
+            var bottomRightStartX = x + width;
+            var bottomRightStartY = y + height - radiusY;
+            var bottomRightHandle1X = x + width;
+            var bottomRightHandle1Y = bottomRightStartY + epsilon * radiusY;
 
-            var monitorScriptPath = lastUri + nameCollection - searchDehaze + epsilon * searchDehaze;
-            var diskDriver = activeGenerator + activePath;
-            var expirationDate = lastUri + nameCollection - searchDehaze;
-            var cdnResource = activeGenerator + activePath;
+            var bottomRightHandle2X = x + width - radiusX + epsilon * radiusX;
+            var bottomRightHandle2Y = y + height;
+            var bottomRightEndX = x + width - radiusX;
+            var bottomRightEndY = y + height;
 
-            var copyConfiguration = lastUri + searchDehaze;
-            var debugState = activeGenerator + activePath;
-            var assetEditor = copyConfiguration - epsilon * searchDehaze;
-            var intoMargin = activeGenerator + activePath;
+            var bottomLeftStartX = x + radiusX;
+            var bottomLeftStartY = y + height;
+            var bottomLeftHandle1X = bottomLeftStartX - epsilon * radiusX;
+            var bottomLeftHandle1Y = y + height;
 
-            var infoBoxWidth = lastUri;
-            var ellisWidth = activeGenerator + activePath - monitorCustomOption + epsilon * monitorCustomOption;
-            var canAccessRoot = lastUri;
-            var changeTrustState = activeGenerator + activePath - monitorCustomOption;
+            var bottomLeftHandle2X = x;
+            var bottomLeftHandle2Y = y + height - radiusY + epsilon * radiusY;
+            var bottomLeftEndX = x;
+            var bottomLeftEndY = y + height - radiusY;
 
-            var defaultSettings = lastUri;
-            var isDisposed = activeGenerator + monitorCustomOption;
-            var newConstraints = lastUri;
-            var transientModel = activeGenerator + monitorCustomOption - epsilon * monitorCustomOption;
-            var databaseId = lastUri + searchDehaze - epsilon * searchDehaze;
-            var debugger = activeGenerator;
+            var topLeftStartX = x;
+            var topLeftStartY = y + radiusY;
+            var topLeftHandle1X = x;
+            var topLeftHandle1Y = y + radiusY - epsilon * radiusY;
+            var topLeftHandle2X = x + radiusX - epsilon * radiusX;
+            var topLeftHandle2Y = y;
             // The closing curve ends at the first point. It is copied here, before rotation, so it
             // is rotated the same way as the start.
-            var closeX = intoView;
-            var closeY = changeTrust;
+            var closeX = startX;
+            var closeY = startY;
 
             // Every point is rotated around (x, y) with the same angle, so the shape turns as a
             // whole.
-            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, intoView, changeTrust, rootOutput, out intoView, out changeTrust);
-            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, editApplication, baseSettings, rootOutput, out editApplication, out baseSettings);
-            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, deviceDebugStub, parentUri, rootOutput, out deviceDebugStub, out parentUri);
+            ContentStreamWriter.RotatePoint(x, y, startX, startY, rotation, out startX, out startY);
+            ContentStreamWriter.RotatePoint(x, y, topRightStartX, topRightStartY, rotation, out topRightStartX, out topRightStartY);
+            ContentStreamWriter.RotatePoint(x, y, topRightHandle1X, topRightHandle1Y, rotation, out topRightHandle1X, out topRightHandle1Y);
 
-            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, productId, diskPath, rootOutput, out productId, out diskPath);
-            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, databaseDebugPath, stubPath, rootOutput, out databaseDebugPath, out stubPath);
+            ContentStreamWriter.RotatePoint(x, y, topRightHandle2X, topRightHandle2Y, rotation, out topRightHandle2X, out topRightHandle2Y);
+            ContentStreamWriter.RotatePoint(x, y, topRightEndX, topRightEndY, rotation, out topRightEndX, out topRightEndY);
 
-            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, resource, normalizedPath, rootOutput, out resource, out normalizedPath);
-            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, cookieConsentDlg, connection, rootOutput, out cookieConsentDlg, out connection);
+            ContentStreamWriter.RotatePoint(x, y, bottomRightStartX, bottomRightStartY, rotation, out bottomRightStartX, out bottomRightStartY);
+            ContentStreamWriter.RotatePoint(x, y, bottomRightHandle1X, bottomRightHandle1Y, rotation, out bottomRightHandle1X, out bottomRightHandle1Y);
 
-            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, monitorScriptPath, diskDriver, rootOutput, out monitorScriptPath, out diskDriver);
-            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, expirationDate, cdnResource, rootOutput, out expirationDate, out cdnResource);
+            ContentStreamWriter.RotatePoint(x, y, bottomRightHandle2X, bottomRightHandle2Y, rotation, out bottomRightHandle2X, out bottomRightHandle2Y);
+            ContentStreamWriter.RotatePoint(x, y, bottomRightEndX, bottomRightEndY, rotation, out bottomRightEndX, out bottomRightEndY);
 
-            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, copyConfiguration, debugState, rootOutput, out copyConfiguration, out debugState);
-            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, assetEditor, intoMargin, rootOutput, out assetEditor, out intoMargin);
+            ContentStreamWriter.RotatePoint(x, y, bottomLeftStartX, bottomLeftStartY, rotation, out bottomLeftStartX, out bottomLeftStartY);
+            ContentStreamWriter.RotatePoint(x, y, bottomLeftHandle1X, bottomLeftHandle1Y, rotation, out bottomLeftHandle1X, out bottomLeftHandle1Y);
 
-            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, infoBoxWidth, ellisWidth, rootOutput, out infoBoxWidth, out ellisWidth);
-            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, canAccessRoot, changeTrustState, rootOutput, out canAccessRoot, out changeTrustState);
+            ContentStreamWriter.RotatePoint(x, y, bottomLeftHandle2X, bottomLeftHandle2Y, rotation, out bottomLeftHandle2X, out bottomLeftHandle2Y);
+            ContentStreamWriter.RotatePoint(x, y, bottomLeftEndX, bottomLeftEndY, rotation, out bottomLeftEndX, out bottomLeftEndY);
 
-            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, defaultSettings, isDisposed, rootOutput, out defaultSettings, out isDisposed);
-            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, newConstraints, transientModel, rootOutput, out newConstraints, out transientModel);
-            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, databaseId, debugger, rootOutput, out databaseId, out debugger);
-            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, closeX, closeY, rootOutput, out closeX, out closeY);
+            ContentStreamWriter.RotatePoint(x, y, topLeftStartX, topLeftStartY, rotation, out topLeftStartX, out topLeftStartY);
+            ContentStreamWriter.RotatePoint(x, y, topLeftHandle1X, topLeftHandle1Y, rotation, out topLeftHandle1X, out topLeftHandle1Y);
+            ContentStreamWriter.RotatePoint(x, y, topLeftHandle2X, topLeftHandle2Y, rotation, out topLeftHandle2X, out topLeftHandle2Y);
+            ContentStreamWriter.RotatePoint(x, y, closeX, closeY, rotation, out closeX, out closeY);
 
-            ContentStreamWriter.MoveTo(activeValues, intoView, changeTrust);
-            ContentStreamWriter.LineTo(activeValues, editApplication, baseSettings);
+            ContentStreamWriter.MoveTo(stream, startX, startY);
+            ContentStreamWriter.LineTo(stream, topRightStartX, topRightStartY);
             // Each corner is one cubic curve, with its two handles pulled from the adjoining edge
             // points toward the sharp corner.
-            ContentStreamWriter.CurveTo(activeValues, deviceDebugStub, parentUri, productId, diskPath, databaseDebugPath, stubPath);
-            ContentStreamWriter.LineTo(activeValues, resource, normalizedPath);
-            ContentStreamWriter.CurveTo(activeValues, cookieConsentDlg, connection, monitorScriptPath, diskDriver, expirationDate, cdnResource);
-            ContentStreamWriter.LineTo(activeValues, copyConfiguration, debugState);
-            ContentStreamWriter.CurveTo(activeValues, assetEditor, intoMargin, infoBoxWidth, ellisWidth, canAccessRoot, changeTrustState);
-            ContentStreamWriter.LineTo(activeValues, defaultSettings, isDisposed);
+            ContentStreamWriter.CurveTo(stream, topRightHandle1X, topRightHandle1Y, topRightHandle2X, topRightHandle2Y, topRightEndX, topRightEndY);
+            ContentStreamWriter.LineTo(stream, bottomRightStartX, bottomRightStartY);
+            ContentStreamWriter.CurveTo(stream, bottomRightHandle1X, bottomRightHandle1Y, bottomRightHandle2X, bottomRightHandle2Y, bottomRightEndX, bottomRightEndY);
+            ContentStreamWriter.LineTo(stream, bottomLeftStartX, bottomLeftStartY);
+            ContentStreamWriter.CurveTo(stream, bottomLeftHandle1X, bottomLeftHandle1Y, bottomLeftHandle2X, bottomLeftHandle2Y, bottomLeftEndX, bottomLeftEndY);
+            ContentStreamWriter.LineTo(stream, topLeftStartX, topLeftStartY);
             // The last curve returns to the start point. No h is written, so the caller decides
             // how to paint.
-            ContentStreamWriter.CurveTo(activeValues, newConstraints, transientModel, databaseId, debugger, closeX, closeY);
+            ContentStreamWriter.CurveTo(stream, topLeftHandle1X, topLeftHandle1Y, topLeftHandle2X, topLeftHandle2Y, closeX, closeY);
         }
 
         /// <summary>
