@@ -1148,75 +1148,75 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Draws the rotated ellipse.
         /// </summary>
-        internal static void DrawEllipse(Stream activeValues, double lastUri, double activeGenerator, double nameCollection, double activePath, double optionsDisposed)
+        internal static void DrawEllipse(Stream stream, double x, double y, double width, double height, double rotation)
         {
             // This is the same approximate handle length as in DrawRoundRectangle.
             const double epsilon = 0.55;
 
-            var searchDehaze = nameCollection / 2;
-            var monitorCustomOption = activePath / 2;
+            var radiusX = width / 2;
+            var radiusY = height / 2;
 
             // The ellipse is inscribed in the box (x, y, width, height). Drawing starts at the
             // middle of the right edge and goes round through the bottom, left and top middles.
-            var intoView = lastUri + nameCollection;
-            var changeTrust = activeGenerator + monitorCustomOption;
+            var rightX = x + width;
+            var rightY = y + radiusY;
 
-            var editApplication = lastUri + nameCollection;
-            var baseSettings = activeGenerator + monitorCustomOption + epsilon * monitorCustomOption;
-            var deviceDebugStub = lastUri + searchDehaze + epsilon * searchDehaze;
-            var parentUri = activeGenerator + activePath;
+            var rightBottomX = x + width;
+            var rightBottomY = y + radiusY + epsilon * radiusY;
+            var bottomRightX = x + radiusX + epsilon * radiusX;
+            var bottomRightY = y + height;
 
-            var productId = lastUri + searchDehaze;
-            var diskPath = activeGenerator + activePath;
-            var databaseDebugPath = lastUri + searchDehaze - epsilon * searchDehaze;
-            var stubPath = activeGenerator + activePath;
+            var bottomX = x + radiusX;
+            var bottomY = y + height;
+            var bottomLeftX = x + radiusX - epsilon * radiusX;
+            var bottomLeftY = y + height;
 
-            var resource = lastUri;
-            var normalizedPath = activeGenerator + monitorCustomOption + epsilon * monitorCustomOption;
-            var cookieConsentDlg = lastUri;
-            var connection = activeGenerator + monitorCustomOption;
+            var leftBottomX = x;
+            var leftBottomY = y + radiusY + epsilon * radiusY;
+            var leftX = x;
+            var leftY = y + radiusY;
 
-            var monitorScriptPath = lastUri;
-            var diskDriver = activeGenerator + monitorCustomOption - epsilon * monitorCustomOption;
-            var expirationDate = lastUri + searchDehaze - epsilon * searchDehaze;
-            var cdnResource = activeGenerator;
+            var leftTopX = x;
+            var leftTopY = y + radiusY - epsilon * radiusY;
+            var topLeftX = x + radiusX - epsilon * radiusX;
+            var topLeftY = y;
 
-            var copyConfiguration = lastUri + searchDehaze;
-            var debugState = activeGenerator;
-            var assetEditor = lastUri + searchDehaze + epsilon * searchDehaze;
-            var intoMargin = activeGenerator;
+            var topX = x + radiusX;
+            var topY = y;
+            var topRightX = x + radiusX + epsilon * radiusX;
+            var topRightY = y;
 
-            var infoBoxWidth = lastUri + nameCollection;
-            var ellisWidth = activeGenerator + monitorCustomOption - epsilon * monitorCustomOption;
-            var canAccessRoot = lastUri + nameCollection;
-            var changeTrustState = activeGenerator + monitorCustomOption;
+            var rightTopX = x + width;
+            var rightTopY = y + radiusY - epsilon * radiusY;
+            var endX = x + width;
+            var endY = y + radiusY;
 
             // All points are rotated around (x, y), the box corner, not around the ellipse center.
-            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, intoView, changeTrust, optionsDisposed, out intoView, out changeTrust);
-            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, editApplication, baseSettings, optionsDisposed, out editApplication, out baseSettings);
-            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, deviceDebugStub, parentUri, optionsDisposed, out deviceDebugStub, out parentUri);
+            ContentStreamWriter.RotatePoint(x, y, rightX, rightY, rotation, out rightX, out rightY);
+            ContentStreamWriter.RotatePoint(x, y, rightBottomX, rightBottomY, rotation, out rightBottomX, out rightBottomY);
+            ContentStreamWriter.RotatePoint(x, y, bottomRightX, bottomRightY, rotation, out bottomRightX, out bottomRightY);
 
-            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, productId, diskPath, optionsDisposed, out productId, out diskPath);
-            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, databaseDebugPath, stubPath, optionsDisposed, out databaseDebugPath, out stubPath);
+            ContentStreamWriter.RotatePoint(x, y, bottomX, bottomY, rotation, out bottomX, out bottomY);
+            ContentStreamWriter.RotatePoint(x, y, bottomLeftX, bottomLeftY, rotation, out bottomLeftX, out bottomLeftY);
 
-            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, resource, normalizedPath, optionsDisposed, out resource, out normalizedPath);
-            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, cookieConsentDlg, connection, optionsDisposed, out cookieConsentDlg, out connection);
+            ContentStreamWriter.RotatePoint(x, y, leftBottomX, leftBottomY, rotation, out leftBottomX, out leftBottomY);
+            ContentStreamWriter.RotatePoint(x, y, leftX, leftY, rotation, out leftX, out leftY);
 
-            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, monitorScriptPath, diskDriver, optionsDisposed, out monitorScriptPath, out diskDriver);
-            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, expirationDate, cdnResource, optionsDisposed, out expirationDate, out cdnResource);
+            ContentStreamWriter.RotatePoint(x, y, leftTopX, leftTopY, rotation, out leftTopX, out leftTopY);
+            ContentStreamWriter.RotatePoint(x, y, topLeftX, topLeftY, rotation, out topLeftX, out topLeftY);
 
-            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, copyConfiguration, debugState, optionsDisposed, out copyConfiguration, out debugState);
-            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, assetEditor, intoMargin, optionsDisposed, out assetEditor, out intoMargin);
+            ContentStreamWriter.RotatePoint(x, y, topX, topY, rotation, out topX, out topY);
+            ContentStreamWriter.RotatePoint(x, y, topRightX, topRightY, rotation, out topRightX, out topRightY);
 
-            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, infoBoxWidth, ellisWidth, optionsDisposed, out infoBoxWidth, out ellisWidth);
-            ContentStreamWriter.RotatePoint(lastUri, activeGenerator, canAccessRoot, changeTrustState, optionsDisposed, out canAccessRoot, out changeTrustState);
+            ContentStreamWriter.RotatePoint(x, y, rightTopX, rightTopY, rotation, out rightTopX, out rightTopY);
+            ContentStreamWriter.RotatePoint(x, y, endX, endY, rotation, out endX, out endY);
 
-            ContentStreamWriter.MoveTo(activeValues, intoView, changeTrust);
-            ContentStreamWriter.CurveTo(activeValues, editApplication, baseSettings, deviceDebugStub, parentUri, productId, diskPath);
-            ContentStreamWriter.CurveTo(activeValues, databaseDebugPath, stubPath, resource, normalizedPath, cookieConsentDlg, connection);
-            ContentStreamWriter.CurveTo(activeValues, monitorScriptPath, diskDriver, expirationDate, cdnResource, copyConfiguration, debugState);
+            ContentStreamWriter.MoveTo(stream, rightX, rightY);
+            ContentStreamWriter.CurveTo(stream, rightBottomX, rightBottomY, bottomRightX, bottomRightY, bottomX, bottomY);
+            ContentStreamWriter.CurveTo(stream, bottomLeftX, bottomLeftY, leftBottomX, leftBottomY, leftX, leftY);
+            ContentStreamWriter.CurveTo(stream, leftTopX, leftTopY, topLeftX, topLeftY, topX, topY);
             // The fourth curve ends at the start point, so the ellipse closes without h.
-            ContentStreamWriter.CurveTo(activeValues, assetEditor, intoMargin, infoBoxWidth, ellisWidth, canAccessRoot, changeTrustState);
+            ContentStreamWriter.CurveTo(stream, topRightX, topRightY, rightTopX, rightTopY, endX, endY);
         }
 
         /// <summary>
