@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Pcl
         /// <returns>Clipped polygon.</returns>
         private static List<PdfPoint> ClipToMaxY(double maxY, List<PdfPoint> polygon)
         {
-            // This is one clipping step against the line Y = activeValues. Vertices with Y at or
+            // This is one clipping step against the line Y = maxY. Vertices with Y at or
             // below the line are kept. Each edge runs from a vertex to the next one, and the last
             // vertex wraps back to the first, so the polygon is treated as closed.
             var clipped = new List<PdfPoint>();
@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.Pcl
         /// <returns>Clipped polygon.</returns>
         private static List<PdfPoint> ClipToMaxX(double maxX, List<PdfPoint> polygon)
         {
-            // This is one clipping step against the line X = activeValues, keeping vertices with X
+            // This is one clipping step against the line X = maxX, keeping vertices with X
             // at or below it. Wrapping from the last vertex to the first closes the polygon.
             var clipped = new List<PdfPoint>();
             for (var i = 0; i < polygon.Count; i++)
@@ -221,7 +221,7 @@ namespace Mivoza.Pdf.Pcl
         /// <returns>Clipped polygon.</returns>
         private static List<PdfPoint> ClipToMinY(double minY, List<PdfPoint> polygon)
         {
-            // This is one clipping step against the line Y = activeValues, keeping vertices with Y
+            // This is one clipping step against the line Y = minY, keeping vertices with Y
             // at or above it. It mirrors ClipToMaxY.
             var clipped = new List<PdfPoint>();
             for (var i = 0; i < polygon.Count; i++)
@@ -260,7 +260,7 @@ namespace Mivoza.Pdf.Pcl
         /// <returns>Clipped polygon.</returns>
         private static List<PdfPoint> ClipToMinX(double minX, List<PdfPoint> polygon)
         {
-            // This is one clipping step against the line X = activeValues, keeping vertices with X
+            // This is one clipping step against the line X = minX, keeping vertices with X
             // at or above it. It mirrors ClipToMaxX.
             var clipped = new List<PdfPoint>();
             for (var i = 0; i < polygon.Count; i++)
@@ -301,7 +301,7 @@ namespace Mivoza.Pdf.Pcl
         private static PdfPoint IntersectVertical(double x, PdfPoint start, PdfPoint end)
         {
             // This finds where the line through the two points meets the vertical line X =
-            // activeValues. The caller must have ruled out a vertical segment, because
+            // x. The caller must have ruled out a vertical segment, because
             // GetLineEquation divides by the X difference.
             double slope, intercept;
 
@@ -324,7 +324,7 @@ namespace Mivoza.Pdf.Pcl
         private static PdfPoint IntersectHorizontal(double y, PdfPoint start, PdfPoint end)
         {
             // This finds where the line through the two points meets the horizontal line Y =
-            // activeValues. The caller rules out a vertical segment.
+            // y. The caller rules out a vertical segment.
             double slope, intercept;
 
             GetLineEquation(start, end, out slope, out intercept);

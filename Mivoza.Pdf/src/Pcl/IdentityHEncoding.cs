@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Pcl
             return null;
         }
         /// <summary>
-        /// Shared instance. ReplaceDatabase creates separate instances.
+        /// Shared instance. PdfEncoding.FromName creates separate instances.
         /// </summary>
         internal static IdentityHEncoding Instance
         {

@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Pcl
         }
 
         /// <summary>
-        /// fontFace stays at its default here, so LoadSolution uses table row 0 no matter what the
+        /// fontFace stays at its default here, so LineHeight uses table row 0 no matter what the
         /// dictionary describes.
         /// </summary>
         internal PdfEncodedFont(PdfCosDictionary fontDictionary)
@@ -250,7 +250,7 @@ namespace Mivoza.Pdf.Pcl
                     break;
                 }
 
-                // Bold or italic extra width is not applied here, unlike HideActivity.
+                // Bold or italic extra width is not applied here, unlike GetStringWidth.
                 double currentCharWidth = GetCharWidth(text[index]) * this.Size / 1000.0;
                 if (totalWidth + currentCharWidth > width)
                     break;

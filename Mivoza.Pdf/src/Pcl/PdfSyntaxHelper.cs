@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Pcl
         }
 
         /// <summary>
-        /// As EscapeName(string); when lastUri is true the first character is the name's leading
+        /// As EscapeName(string); when keepLeadingSlash is true the first character is the name's leading
         /// slash and is kept as it is.
         /// </summary>
         internal static string EscapeName(string text, bool keepLeadingSlash)
@@ -107,8 +107,8 @@ namespace Mivoza.Pdf.Pcl
         }
 
         /// <summary>
-        /// Returns the index of the first occurrence of activeGenerator in activeValues at or
-        /// after lastUri, or -1.
+        /// Returns the index of the first occurrence of pattern in data at or
+        /// after startIndex, or -1.
         /// </summary>
         internal static int IndexOf(byte[] data, int startIndex, byte[] pattern)
         {

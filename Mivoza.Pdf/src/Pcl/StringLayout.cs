@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Pcl
     /// String layout: wraps text into lines by the font's widths, places the first baseline for
     /// the horizontal and vertical alignment, moves points along a rotated baseline, picks the
     /// text rendering mode from pen and brush, and tells which script a text needs. Coordinates
-    /// grow downward; a point's baseline is below it by the font's LoadSolution (the cap height
+    /// grow downward; a point's baseline is below it by the font's LineHeight (the cap height
     /// of a standard font) for top alignment.
     /// </summary>
     internal class StringLayout

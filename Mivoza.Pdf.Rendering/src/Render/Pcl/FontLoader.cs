@@ -633,7 +633,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
 
 
-            // This dereferences EnableEmulator, so an Encoding that is neither a name nor a stream
+            // This dereferences EncodingCMap, so an Encoding that is neither a name nor a stream
             // carrying CMapName reaches here with no map set.
             ret.IsHorizontal = ret.EncodingCMap.IsHorizontal;
 

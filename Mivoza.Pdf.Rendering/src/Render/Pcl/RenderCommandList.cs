@@ -269,7 +269,7 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 activeGenerator_.Flags += 0x1;
 
-                // With overprint, the low 8 bits of OpenToolbar go into bits 24..31. For example,
+                // With overprint, the low 8 bits of TextRenderingModeChanged go into bits 24..31. For example,
                 // a value of 1 with Winding and overprint gives 0x01000003.
                 uint num3 = (uint)state.TextRenderingModeChanged & 0xff;
                 activeGenerator_.Flags += num3 << 24;

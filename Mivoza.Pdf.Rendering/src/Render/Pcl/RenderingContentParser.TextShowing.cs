@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Render.Pcl
             // Each show operation starts a new glyph list. ShowGlyph checks for an empty list
             // to know it is placing the first glyph of this run.
             state.GlyphDisplayContexts = new List<GlyphDisplayContext>();
-            // When ViewLine is false, the origin is shifted left by half the font size and down by
+            // When IsHorizontal is false, the origin is shifted left by half the font size and down by
             // 0.88 of it before any glyph is placed. For example, font size 10 gives (-5, -8.8).
             if (!state.Font.IsHorizontal)
             {
@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             int glyphIndex = state.Font.GetGlyphIndex(code);
 
-            // The copy keeps SelectProcess unchanged by the multiply, so the pen advances from its
+            // The copy keeps CurrentFontSizeMatrix unchanged by the multiply, so the pen advances from its
             // own position.
             PdfMatrix curTrm = new PdfMatrix(state.CurrentFontSizeMatrix);
             curTrm.Multiply(trm);

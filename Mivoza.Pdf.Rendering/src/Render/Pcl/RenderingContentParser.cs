@@ -660,7 +660,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 PdfRenderingGraphicsState activity = (graphicsState.Peek() as PdfRenderingGraphicsState);
                 activity.Tm = m;
                 activity.Tlm = m;
-                // SelectProcess is a copy, so advancing the pen leaves Tm and Tlm unchanged.
+                // CurrentFontSizeMatrix is a copy, so advancing the pen leaves Tm and Tlm unchanged.
                 activity.CurrentFontSizeMatrix = new PdfMatrix(m);
             }
             else if (op == PdfContentStreamOperatorType.Tr)

@@ -248,8 +248,8 @@ namespace Mivoza.Pdf.Render.Pcl
             if (devRegion.X1 < devRegion.X2)
             {
                 bool isText = ((node.Flags & 1) == 1);
-                // Flag bit 1 marks a shared clip path. Anti-aliasing is used only when grid
-                // snapping is on and the token reports IsRectangle.
+                // Flag bit 1 marks text (isText). Anti-aliasing is used only when grid
+                // snapping is on and the edge list reports IsRectangle.
                 bool useAntialiasing = m_edgeList.IsRectangle && m_snapToGrid && !isText;
 
                 node.ColorSpace.ConvertToRgb(node.Color, 0, m_argbByteColor, 0);
