@@ -186,10 +186,10 @@ namespace Mivoza.Pdf.Render.Pcl
 
             if (op == PdfContentStreamOperatorType.q)
             {
-                PdfGraphicsState activity = graphicsState.Peek();
+                PdfGraphicsState state = graphicsState.Peek();
                 // q pushes a copy of the current state, so that changes made until the matching Q
                 // are discarded.
-                graphicsState.Push(new PdfRenderingGraphicsState(activity as PdfRenderingGraphicsState));
+                graphicsState.Push(new PdfRenderingGraphicsState(state as PdfRenderingGraphicsState));
             }
             else if (op == PdfContentStreamOperatorType.Q)
             {
@@ -197,14 +197,14 @@ namespace Mivoza.Pdf.Render.Pcl
                 // depending on ErrorHandling.
                 if (graphicsState.Count > 1)
                 {
-                    PdfGraphicsState activity = graphicsState.Peek();
-                    int clipDepth = activity.ClipDepth;
+                    PdfGraphicsState state = graphicsState.Peek();
+                    int clipDepth = state.ClipDepth;
                     graphicsState.Pop();
-                    activity = graphicsState.Peek();
+                    state = graphicsState.Peek();
 
                     // Each clip level added after the matching q is undone through restoreClipHandler,
                     // one call per level.
-                    while (clipDepth > activity.ClipDepth)
+                    while (clipDepth > state.ClipDepth)
                     {
                         restoreClipHandler();
                         clipDepth--;
@@ -232,23 +232,23 @@ namespace Mivoza.Pdf.Render.Pcl
             }
             else if (op == PdfContentStreamOperatorType.SC)
             {
-                PdfGraphicsState activity = graphicsState.Peek();
+                PdfGraphicsState state = graphicsState.Peek();
                 // The number of components comes from the current space, so surplus operands are
                 // ignored. Too few operands would make the copy fail.
-                double[] color = new double[activity.StrokeColorSpace.ColorComponentCount];
+                double[] color = new double[state.StrokeColorSpace.ColorComponentCount];
                 Array.Copy(doubleOperands, 1, color, 0, color.Length);
-                activity.StrokeColor = color;
+                state.StrokeColor = color;
             }
             else if (op == PdfContentStreamOperatorType.SCN)
             {
-                PdfGraphicsState activity = graphicsState.Peek();
+                PdfGraphicsState state = graphicsState.Peek();
 
                 // Without a stroke colour space, SCN is ignored.
-                if (activity.StrokeColorSpace != null)
+                if (state.StrokeColorSpace != null)
                 {
-                    if (activity.StrokeColorSpace.Type == PdfColorSpaceType.Pattern)
+                    if (state.StrokeColorSpace.Type == PdfColorSpaceType.Pattern)
                     {
-                        activity.StrokeColorSpaceID = objectOperands[0].ToString();
+                        state.StrokeColorSpaceID = objectOperands[0].ToString();
                         // For pattern spaces, the first object operand names the pattern. Type 1
                         // is handed to tilingPatternHandler, type 2 becomes a shading pattern, and other
                         // types are ignored.
@@ -260,39 +260,39 @@ namespace Mivoza.Pdf.Render.Pcl
                             if (type == 1)
                             {
                                 // The last argument tells stroke (true) from fill (false).
-                                tilingPatternHandler(info, activity as PdfRenderingGraphicsState, true);
+                                tilingPatternHandler(info, state as PdfRenderingGraphicsState, true);
                             }
                             else if (type == 2)
                             {
-                                (activity as PdfRenderingGraphicsState).StrokePattern = new GraphicPattern();
-                                (activity as PdfRenderingGraphicsState).StrokePattern.Shading = ResolveShading(info);
+                                (state as PdfRenderingGraphicsState).StrokePattern = new GraphicPattern();
+                                (state as PdfRenderingGraphicsState).StrokePattern.Shading = ResolveShading(info);
                             }
                         }
                     }
                     else
                     {
-                        double[] color = new double[activity.StrokeColorSpace.ColorComponentCount];
+                        double[] color = new double[state.StrokeColorSpace.ColorComponentCount];
                         Array.Copy(doubleOperands, 1, color, 0, color.Length);
-                        activity.StrokeColor = color;
+                        state.StrokeColor = color;
                     }
                 }
             }
             else if (op == PdfContentStreamOperatorType.sc)
             {
-                PdfGraphicsState activity = graphicsState.Peek();
-                double[] color = new double[activity.FillColorSpace.ColorComponentCount];
+                PdfGraphicsState state = graphicsState.Peek();
+                double[] color = new double[state.FillColorSpace.ColorComponentCount];
                 Array.Copy(doubleOperands, 1, color, 0, color.Length);
-                activity.FillColor = color;
+                state.FillColor = color;
             }
             else if (op == PdfContentStreamOperatorType.scn)
             {
-                PdfGraphicsState activity = graphicsState.Peek();
+                PdfGraphicsState state = graphicsState.Peek();
 
-                if (activity.FillColorSpace != null)
+                if (state.FillColorSpace != null)
                 {
-                    if (activity.FillColorSpace.Type == PdfColorSpaceType.Pattern)
+                    if (state.FillColorSpace.Type == PdfColorSpaceType.Pattern)
                     {
-                        activity.FillColorSpaceID = objectOperands[0].ToString();
+                        state.FillColorSpaceID = objectOperands[0].ToString();
                         PdfCosDictionary info = (context as PdfContentStreamContainer).GetPatternResource(objectOperands[0] as PdfCosName);
 
                         if (info != null)
@@ -300,20 +300,20 @@ namespace Mivoza.Pdf.Render.Pcl
                             int type = (int)info.GetKeyValueAsNumber(PdfNames.PatternType, 0);
                             if (type == 1)
                             {
-                                tilingPatternHandler(info, activity as PdfRenderingGraphicsState, false);
+                                tilingPatternHandler(info, state as PdfRenderingGraphicsState, false);
                             }
                             else if (type == 2)
                             {
-                                (activity as PdfRenderingGraphicsState).FillPattern = new GraphicPattern();
-                                (activity as PdfRenderingGraphicsState).FillPattern.Shading = ResolveShading(info);
+                                (state as PdfRenderingGraphicsState).FillPattern = new GraphicPattern();
+                                (state as PdfRenderingGraphicsState).FillPattern.Shading = ResolveShading(info);
                             }
                         }
                     }
                     else
                     {
-                        double[] color = new double[activity.FillColorSpace.ColorComponentCount];
+                        double[] color = new double[state.FillColorSpace.ColorComponentCount];
                         Array.Copy(doubleOperands, 1, color, 0, color.Length);
-                        activity.FillColor = color;
+                        state.FillColor = color;
                     }
                 }
             }
@@ -322,61 +322,61 @@ namespace Mivoza.Pdf.Render.Pcl
                 // The colour space must be set first, because its component count sizes the colour
                 // array that follows.
                 SetStrokeColorSpace(PdfNames.DeviceRGB);
-                PdfGraphicsState activity = graphicsState.Peek();
-                double[] color = new double[activity.StrokeColorSpace.ColorComponentCount];
+                PdfGraphicsState state = graphicsState.Peek();
+                double[] color = new double[state.StrokeColorSpace.ColorComponentCount];
                 Array.Copy(doubleOperands, 1, color, 0, color.Length);
-                activity.StrokeColor = color;
+                state.StrokeColor = color;
             }
             else if (op == PdfContentStreamOperatorType.rg)
             {
                 SetFillColorSpace(PdfNames.DeviceRGB);
 
-                PdfGraphicsState activity = graphicsState.Peek();
-                double[] color = new double[activity.FillColorSpace.ColorComponentCount];
+                PdfGraphicsState state = graphicsState.Peek();
+                double[] color = new double[state.FillColorSpace.ColorComponentCount];
                 Array.Copy(doubleOperands, 1, color, 0, color.Length);
-                activity.FillColor = color;
+                state.FillColor = color;
             }
             else if (op == PdfContentStreamOperatorType.K)
             {
                 SetStrokeColorSpace(PdfNames.DeviceCMYK);
-                PdfGraphicsState activity = graphicsState.Peek();
-                double[] color = new double[activity.StrokeColorSpace.ColorComponentCount];
+                PdfGraphicsState state = graphicsState.Peek();
+                double[] color = new double[state.StrokeColorSpace.ColorComponentCount];
                 Array.Copy(doubleOperands, 1, color, 0, color.Length);
-                activity.StrokeColor = color;
+                state.StrokeColor = color;
             }
             else if (op == PdfContentStreamOperatorType.k)
             {
                 SetFillColorSpace(PdfNames.DeviceCMYK);
 
-                PdfGraphicsState activity = graphicsState.Peek();
-                double[] color = new double[activity.FillColorSpace.ColorComponentCount];
+                PdfGraphicsState state = graphicsState.Peek();
+                double[] color = new double[state.FillColorSpace.ColorComponentCount];
                 Array.Copy(doubleOperands, 1, color, 0, color.Length);
-                activity.FillColor = color;
+                state.FillColor = color;
             }
             else if (op == PdfContentStreamOperatorType.G)
             {
                 SetStrokeColorSpace(PdfNames.DeviceGray);
-                PdfGraphicsState activity = graphicsState.Peek();
-                double[] color = new double[activity.StrokeColorSpace.ColorComponentCount];
+                PdfGraphicsState state = graphicsState.Peek();
+                double[] color = new double[state.StrokeColorSpace.ColorComponentCount];
                 Array.Copy(doubleOperands, 1, color, 0, color.Length);
-                activity.StrokeColor = color;
+                state.StrokeColor = color;
             }
             else if (op == PdfContentStreamOperatorType.g)
             {
                 SetFillColorSpace(PdfNames.DeviceGray);
 
-                PdfGraphicsState activity = graphicsState.Peek();
-                double[] color = new double[activity.FillColorSpace.ColorComponentCount];
+                PdfGraphicsState state = graphicsState.Peek();
+                double[] color = new double[state.FillColorSpace.ColorComponentCount];
                 Array.Copy(doubleOperands, 1, color, 0, color.Length);
-                activity.FillColor = color;
+                state.FillColor = color;
             }
             else if (op == PdfContentStreamOperatorType.cm)
             {
                 PdfMatrix m = new PdfMatrix(doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4], doubleOperands[5], doubleOperands[6]);
-                PdfGraphicsState activity = graphicsState.Peek();
+                PdfGraphicsState state = graphicsState.Peek();
                 // Concatenates the operand matrix with the CTM. The false flag selects the operand
                 // order in Multiply.
-                activity.CTM.Multiply(m, false);
+                state.CTM.Multiply(m, false);
             }
             else if (op == PdfContentStreamOperatorType.m)
             {
@@ -463,25 +463,25 @@ namespace Mivoza.Pdf.Render.Pcl
             }
             else if (op == PdfContentStreamOperatorType.w)
             {
-                PdfGraphicsState activity = graphicsState.Peek();
-                activity.LineWidth = doubleOperands[1];
+                PdfGraphicsState state = graphicsState.Peek();
+                state.LineWidth = doubleOperands[1];
             }
             else if (op == PdfContentStreamOperatorType.j)
             {
-                PdfGraphicsState activity = graphicsState.Peek();
-                activity.LineJoin = (PdfLineJoin)((int)doubleOperands[1]);
+                PdfGraphicsState state = graphicsState.Peek();
+                state.LineJoin = (PdfLineJoin)((int)doubleOperands[1]);
             }
             else if (op == PdfContentStreamOperatorType.J)
             {
-                PdfGraphicsState activity = graphicsState.Peek();
-                activity.LineCap = (PdfLineCap)((int)doubleOperands[1]);
+                PdfGraphicsState state = graphicsState.Peek();
+                state.LineCap = (PdfLineCap)((int)doubleOperands[1]);
             }
             else if (op == PdfContentStreamOperatorType.d)
             {
-                PdfGraphicsState activity = graphicsState.Peek();
-                activity.DashPhase = doubleOperands[1];
+                PdfGraphicsState state = graphicsState.Peek();
+                state.DashPhase = doubleOperands[1];
                 // The dash array is an object operand, and the phase is a numeric operand.
-                activity.DashPattern = CosArrayConverter.ToDoubleArray(objectOperands[0] as PdfCosArray);
+                state.DashPattern = CosArrayConverter.ToDoubleArray(objectOperands[0] as PdfCosArray);
             }
             else if (op == PdfContentStreamOperatorType.S)
             {
@@ -647,76 +647,76 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 // BT resets both text matrices and the pen to identity. Tlm and Tm point to the
                 // same instance until Td, TD or T* rebuilds Tm.
-                PdfRenderingGraphicsState activity = (graphicsState.Peek() as PdfRenderingGraphicsState);
+                PdfRenderingGraphicsState state = (graphicsState.Peek() as PdfRenderingGraphicsState);
                 TextObjectCount++;
-                activity.TextRenderingModeChanged = TextObjectCount;
-                activity.Tm = new PdfMatrix();
-                activity.Tlm = activity.Tm;
-                activity.CurrentFontSizeMatrix = new PdfMatrix();
+                state.TextRenderingModeChanged = TextObjectCount;
+                state.Tm = new PdfMatrix();
+                state.Tlm = state.Tm;
+                state.CurrentFontSizeMatrix = new PdfMatrix();
             }
             else if (op == PdfContentStreamOperatorType.Tm)
             {
                 PdfMatrix m = new PdfMatrix(doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4], doubleOperands[5], doubleOperands[6]);
-                PdfRenderingGraphicsState activity = (graphicsState.Peek() as PdfRenderingGraphicsState);
-                activity.Tm = m;
-                activity.Tlm = m;
+                PdfRenderingGraphicsState state = (graphicsState.Peek() as PdfRenderingGraphicsState);
+                state.Tm = m;
+                state.Tlm = m;
                 // CurrentFontSizeMatrix is a copy, so advancing the pen leaves Tm and Tlm unchanged.
-                activity.CurrentFontSizeMatrix = new PdfMatrix(m);
+                state.CurrentFontSizeMatrix = new PdfMatrix(m);
             }
             else if (op == PdfContentStreamOperatorType.Tr)
             {
-                PdfGraphicsState activity = (graphicsState.Peek() as PdfRenderingGraphicsState);
-                activity.TextRenderingMode = (PdfTextRenderingMode)((int)doubleOperands[1]);
+                PdfGraphicsState state = (graphicsState.Peek() as PdfRenderingGraphicsState);
+                state.TextRenderingMode = (PdfTextRenderingMode)((int)doubleOperands[1]);
             }
             else if (op == PdfContentStreamOperatorType.Tz)
             {
-                PdfGraphicsState activity = (graphicsState.Peek() as PdfRenderingGraphicsState);
+                PdfGraphicsState state = (graphicsState.Peek() as PdfRenderingGraphicsState);
                 // Tz is given as a percentage. For example, 150 is stored as 1.5.
-                activity.HorizontalScaling = doubleOperands[1] / 100;
+                state.HorizontalScaling = doubleOperands[1] / 100;
             }
             else if (op == PdfContentStreamOperatorType.Ts)
             {
-                PdfGraphicsState activity = (graphicsState.Peek() as PdfRenderingGraphicsState);
-                activity.TextRise = doubleOperands[1];
+                PdfGraphicsState state = (graphicsState.Peek() as PdfRenderingGraphicsState);
+                state.TextRise = doubleOperands[1];
             }
             else if (op == PdfContentStreamOperatorType.Tc)
             {
-                PdfGraphicsState activity = (graphicsState.Peek() as PdfRenderingGraphicsState);
-                activity.CharacterSpacing = doubleOperands[1];
+                PdfGraphicsState state = (graphicsState.Peek() as PdfRenderingGraphicsState);
+                state.CharacterSpacing = doubleOperands[1];
             }
             else if (op == PdfContentStreamOperatorType.Tw)
             {
-                PdfGraphicsState activity = (graphicsState.Peek() as PdfRenderingGraphicsState);
-                activity.WordSpacing = doubleOperands[1];
+                PdfGraphicsState state = (graphicsState.Peek() as PdfRenderingGraphicsState);
+                state.WordSpacing = doubleOperands[1];
             }
             else if (op == PdfContentStreamOperatorType.TL)
             {
-                PdfGraphicsState activity = (graphicsState.Peek() as PdfRenderingGraphicsState);
-                activity.TextLeading = doubleOperands[1];
+                PdfGraphicsState state = (graphicsState.Peek() as PdfRenderingGraphicsState);
+                state.TextLeading = doubleOperands[1];
             }
             else if (op == PdfContentStreamOperatorType.Td)
             {
-                PdfRenderingGraphicsState activity = (graphicsState.Peek() as PdfRenderingGraphicsState);
+                PdfRenderingGraphicsState state = (graphicsState.Peek() as PdfRenderingGraphicsState);
                 // The line matrix moves, and then Tm and the pen restart from the new line start.
-                activity.Tlm.Translate(doubleOperands[1], doubleOperands[2]);
-                activity.Tm = new PdfMatrix(activity.Tlm);
-                activity.CurrentFontSizeMatrix = new PdfMatrix(activity.Tlm);
+                state.Tlm.Translate(doubleOperands[1], doubleOperands[2]);
+                state.Tm = new PdfMatrix(state.Tlm);
+                state.CurrentFontSizeMatrix = new PdfMatrix(state.Tlm);
             }
             else if (op == PdfContentStreamOperatorType.TD)
             {
-                PdfRenderingGraphicsState activity = (graphicsState.Peek() as PdfRenderingGraphicsState);
+                PdfRenderingGraphicsState state = (graphicsState.Peek() as PdfRenderingGraphicsState);
                 // TD also sets the leading to minus ty. For example, ty -14 gives a leading of 14.
-                activity.TextLeading = -doubleOperands[2];
-                activity.Tlm.Translate(doubleOperands[1], doubleOperands[2]);
-                activity.Tm = new PdfMatrix(activity.Tlm);
-                activity.CurrentFontSizeMatrix = new PdfMatrix(activity.Tlm);
+                state.TextLeading = -doubleOperands[2];
+                state.Tlm.Translate(doubleOperands[1], doubleOperands[2]);
+                state.Tm = new PdfMatrix(state.Tlm);
+                state.CurrentFontSizeMatrix = new PdfMatrix(state.Tlm);
             }
             else if (op == PdfContentStreamOperatorType.TStar)
             {
-                PdfRenderingGraphicsState activity = (graphicsState.Peek() as PdfRenderingGraphicsState);
-                activity.Tlm.Translate(0, -activity.TextLeading);
-                activity.Tm = new PdfMatrix(activity.Tlm);
-                activity.CurrentFontSizeMatrix = new PdfMatrix(activity.Tlm);
+                PdfRenderingGraphicsState state = (graphicsState.Peek() as PdfRenderingGraphicsState);
+                state.Tlm.Translate(0, -state.TextLeading);
+                state.Tm = new PdfMatrix(state.Tlm);
+                state.CurrentFontSizeMatrix = new PdfMatrix(state.Tlm);
             }
             else if (op == PdfContentStreamOperatorType.Tf)
             {
@@ -735,23 +735,23 @@ namespace Mivoza.Pdf.Render.Pcl
             else if (op == PdfContentStreamOperatorType.Quote)
             {
                 // ' moves to the next line before showing the string.
-                PdfRenderingGraphicsState activity = (graphicsState.Peek() as PdfRenderingGraphicsState);
-                activity.Tlm.Translate(0, -activity.TextLeading);
-                activity.Tm = new PdfMatrix(activity.Tlm);
-                activity.CurrentFontSizeMatrix = new PdfMatrix(activity.Tlm);
+                PdfRenderingGraphicsState state = (graphicsState.Peek() as PdfRenderingGraphicsState);
+                state.Tlm.Translate(0, -state.TextLeading);
+                state.Tm = new PdfMatrix(state.Tlm);
+                state.CurrentFontSizeMatrix = new PdfMatrix(state.Tlm);
 
                 ShowText(objectOperands[0]);
             }
             else if (op == PdfContentStreamOperatorType.DoubleQuote)
             {
-                PdfRenderingGraphicsState activity = (graphicsState.Peek() as PdfRenderingGraphicsState);
+                PdfRenderingGraphicsState state = (graphicsState.Peek() as PdfRenderingGraphicsState);
                 // " sets word and character spacing first, because they affect the glyphs shown on
                 // the new line.
-                activity.WordSpacing = doubleOperands[1];
-                activity.CharacterSpacing = doubleOperands[2];
-                activity.Tlm.Translate(0, -activity.TextLeading);
-                activity.Tm = new PdfMatrix(activity.Tlm);
-                activity.CurrentFontSizeMatrix = new PdfMatrix(activity.Tlm);
+                state.WordSpacing = doubleOperands[1];
+                state.CharacterSpacing = doubleOperands[2];
+                state.Tlm.Translate(0, -state.TextLeading);
+                state.Tm = new PdfMatrix(state.Tlm);
+                state.CurrentFontSizeMatrix = new PdfMatrix(state.Tlm);
 
                 ShowText(objectOperands[0]);
             }
