@@ -191,20 +191,20 @@ namespace Mivoza.Pdf.Render.Pcl
                 {
                     stream.Position = position;
 
-                    TrueTypeFontProgram invoker = new TrueTypeFontProgram();
+                    TrueTypeFontProgram trueTypeFont = new TrueTypeFontProgram();
                     // A null result means the data parsed as this type directly; otherwise the
                     // returned bytes hold a compact font program that is parsed again below.
-                    byte[] bytes = invoker.Load(stream, faceIndex);
+                    byte[] bytes = trueTypeFont.Load(stream, faceIndex);
                     if (bytes == null)
-                        result = invoker;
+                        result = trueTypeFont;
                     else
                     {
-                        MemoryStream activeLine = new MemoryStream(bytes);
-                        CffFontProgram registry = new CffFontProgram();
+                        MemoryStream cffStream = new MemoryStream(bytes);
+                        CffFontProgram cffFont = new CffFontProgram();
                         // Same parser call and flag as the Type1C and CIDFontType0C branch, since
                         // the extracted bytes are handled as that compact form.
-                        registry.Load(activeLine, true);
-                        result = registry;
+                        cffFont.Load(cffStream, true);
+                        result = cffFont;
                     }
                 }
                 else
@@ -213,16 +213,16 @@ namespace Mivoza.Pdf.Render.Pcl
                     if (Type1FontProgram.IsType1Font(stream) == true)
                     {
                         stream.Position = position;
-                        Type1FontProgram serializer = new Type1FontProgram();
-                        serializer.Load(stream);
-                        result = serializer;
+                        Type1FontProgram type1Font = new Type1FontProgram();
+                        type1Font.Load(stream);
+                        result = type1Font;
                     }
                     else if (subtype == "/CIDFontType0C" || subtype == "/Type1C")
                     {
                         stream.Position = position;
-                        CffFontProgram compactRegistry = new CffFontProgram();
-                        compactRegistry.Load(stream, true);
-                        result = compactRegistry;
+                        CffFontProgram compactFont = new CffFontProgram();
+                        compactFont.Load(stream, true);
+                        result = compactFont;
                     }
                     else if (subtype == "/CIDFontType0")
                     {
@@ -237,15 +237,15 @@ namespace Mivoza.Pdf.Render.Pcl
                 result = new Type3FontProgram();
             else if (StandardFontProgram.IsStandardFont(fontName) && isCidFont == false)
             {
-                StandardFontProgram eventArgs = new StandardFontProgram();
-                eventArgs.Load(fontName);
-                result = eventArgs;
+                StandardFontProgram standardFont = new StandardFontProgram();
+                standardFont.Load(fontName);
+                result = standardFont;
             }
             else
             {
-                SubstituteFontProgram converter = new SubstituteFontProgram();
-                converter.Load(fontName);
-                result = converter;
+                SubstituteFontProgram substituteFont = new SubstituteFontProgram();
+                substituteFont.Load(fontName);
+                result = substituteFont;
             }
             return result;
         }
