@@ -663,7 +663,7 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 PdfCosObject pdfCosObject = null;
 
-                List<ushort> extObject = new List<ushort>();
+                List<ushort> widthRanges = new List<ushort>();
 
                 int num0 = 0;
 
@@ -682,12 +682,12 @@ namespace Mivoza.Pdf.Render.Pcl
                     pdfCosObject = wArray[i + 1];
                     PdfCosArray pdfCosArray = pdfCosObject as PdfCosArray;
 
-                    num0 = extObject.Count;
+                    num0 = widthRanges.Count;
                     // Triples are kept sorted by first CID. A new entry goes before the first
                     // existing triple that starts after it.
-                    for (int j = extObject.Count - 3; j >= 0; j -= 3)
+                    for (int j = widthRanges.Count - 3; j >= 0; j -= 3)
                     {
-                        if (cidFirst >= extObject[j]) break;
+                        if (cidFirst >= widthRanges[j]) break;
                         num0 = j;
                     }
 
@@ -697,9 +697,9 @@ namespace Mivoza.Pdf.Render.Pcl
                         for (ushort k = 0; k < cNum1; k++)
                         {
                             ushort wx = (ushort)pdfCosArray.GetElementAsNumber(k);
-                            extObject.Insert(num0++, (ushort)(cidFirst + k));
-                            extObject.Insert(num0++, (ushort)(cidFirst + k));
-                            extObject.Insert(num0++, wx);
+                            widthRanges.Insert(num0++, (ushort)(cidFirst + k));
+                            widthRanges.Insert(num0++, (ushort)(cidFirst + k));
+                            widthRanges.Insert(num0++, wx);
                         }
 
                         i++;
@@ -713,20 +713,20 @@ namespace Mivoza.Pdf.Render.Pcl
 
                         ushort cidLast = (ushort)wArray.GetElementAsNumber(i + 1);
                         ushort wx = (ushort)wArray.GetElementAsNumber(i + 2);
-                        extObject.Insert(num0++, cidFirst);
-                        extObject.Insert(num0++, cidLast);
-                        extObject.Insert(num0++, wx);
+                        widthRanges.Insert(num0++, cidFirst);
+                        widthRanges.Insert(num0++, cidLast);
+                        widthRanges.Insert(num0++, wx);
                         i += 2;
                     }
                 }
 
                 // A leading zero triple is added whenever the first range does not start at CID 0.
-                if (extObject.Count > 0 && extObject[0] != 0)
+                if (widthRanges.Count > 0 && widthRanges[0] != 0)
                 {
-                    extObject.InsertRange(0, new[] { (ushort)0, (ushort)0, (ushort)0 });
+                    widthRanges.InsertRange(0, new[] { (ushort)0, (ushort)0, (ushort)0 });
                 }
 
-                ret.WidthRanges = extObject.ToArray();
+                ret.WidthRanges = widthRanges.ToArray();
             }
 
             return ret;

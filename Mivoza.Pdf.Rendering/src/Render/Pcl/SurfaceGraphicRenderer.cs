@@ -425,9 +425,9 @@ namespace Mivoza.Pdf.Render.Pcl
             if (drawingRegion.X1 == drawingRegion.X2)
                 return;
 
-            bool disableNode = ((node.Flags & 4) == 4);
+            bool isGroup = ((node.Flags & 4) == 4);
 
-            if (disableNode)
+            if (isGroup)
             {
                 BeginGroup(drawingRegion.ToArray(), node.SoftMask, node.BlendMode);
             }
@@ -472,7 +472,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 SurfaceCompositor.CompositeSurface(m_currentSurface, helper, (int)(node.Alpha * 255d), m_argbByteColor);
             }
 
-            if (disableNode)
+            if (isGroup)
                 EndGroup(node.SoftMask, node.BlendMode);
         }
 

@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             MemoryStream glyphData = this.contextInvoker.GlyfData;
 
-            CompositeGlyph action = null;
+            CompositeGlyph component = null;
             ushort flags = 0;
 
             List<CompositeGlyph> components = new List<CompositeGlyph>();
@@ -277,27 +277,27 @@ namespace Mivoza.Pdf.Render.Pcl
 
             do
             {
-                action = new CompositeGlyph();
-                components.Add(action);
+                component = new CompositeGlyph();
+                components.Add(component);
 
                 flags = PdfNumberReader.ReadUShort(glyphData, this.buffer);
-                action.Flags = flags;
-                action.GlyphIndex = PdfNumberReader.ReadUShort(glyphData, this.buffer);
+                component.Flags = flags;
+                component.GlyphIndex = PdfNumberReader.ReadUShort(glyphData, this.buffer);
 
-                action.XScale = 1d;
-                action.YScale = 1d;
+                component.XScale = 1d;
+                component.YScale = 1d;
 
                 // Bit 1 means both arguments are signed 16-bit words. Otherwise they are signed
                 // bytes.
                 if ((flags & 1) == 1)
                 {
-                    action.Argument1 = PdfNumberReader.ReadShort(glyphData, this.buffer);
-                    action.Argument2 = PdfNumberReader.ReadShort(glyphData, this.buffer);
+                    component.Argument1 = PdfNumberReader.ReadShort(glyphData, this.buffer);
+                    component.Argument2 = PdfNumberReader.ReadShort(glyphData, this.buffer);
                 }
                 else
                 {
-                    action.Argument1 = (sbyte)PdfNumberReader.ReadByte(glyphData);
-                    action.Argument2 = (sbyte)PdfNumberReader.ReadByte(glyphData);
+                    component.Argument1 = (sbyte)PdfNumberReader.ReadByte(glyphData);
+                    component.Argument2 = (sbyte)PdfNumberReader.ReadByte(glyphData);
                 }
 
                 // The scale can be given three ways: bit 8 is a single uniform scale, bit 64 is
@@ -305,20 +305,20 @@ namespace Mivoza.Pdf.Render.Pcl
                 // F2Dot14 values, for example 0x4000 = 1.0.
                 if ((flags & 8) == 8)
                 {
-                    action.XScale = PdfNumberReader.ReadF2Dot14(glyphData, this.buffer);
-                    action.YScale = action.XScale;
+                    component.XScale = PdfNumberReader.ReadF2Dot14(glyphData, this.buffer);
+                    component.YScale = component.XScale;
                 }
                 else if ((flags & 64) == 64)
                 {
-                    action.XScale = PdfNumberReader.ReadF2Dot14(glyphData, this.buffer);
-                    action.YScale = PdfNumberReader.ReadF2Dot14(glyphData, this.buffer);
+                    component.XScale = PdfNumberReader.ReadF2Dot14(glyphData, this.buffer);
+                    component.YScale = PdfNumberReader.ReadF2Dot14(glyphData, this.buffer);
                 }
                 else if ((flags & 128) == 128 || flags == 0x110F)
                 {
-                    action.XScale = PdfNumberReader.ReadF2Dot14(glyphData, this.buffer);
-                    action.Scale01 = PdfNumberReader.ReadF2Dot14(glyphData, this.buffer);
-                    action.Scale10 = PdfNumberReader.ReadF2Dot14(glyphData, this.buffer);
-                    action.YScale = PdfNumberReader.ReadF2Dot14(glyphData, this.buffer);
+                    component.XScale = PdfNumberReader.ReadF2Dot14(glyphData, this.buffer);
+                    component.Scale01 = PdfNumberReader.ReadF2Dot14(glyphData, this.buffer);
+                    component.Scale10 = PdfNumberReader.ReadF2Dot14(glyphData, this.buffer);
+                    component.YScale = PdfNumberReader.ReadF2Dot14(glyphData, this.buffer);
                 }
             }
             while ((flags & 32) != 0);
@@ -335,28 +335,28 @@ namespace Mivoza.Pdf.Render.Pcl
             // without its own values reuses the values of the one before it.
             for (int i = 0; i < components.Count; ++i)
             {
-                action = components[i];
+                component = components[i];
                 
-                if ((action.Flags & 2) == 2) // translate
+                if ((component.Flags & 2) == 2) // translate
                 {
-                    xOffset = action.Argument1;
-                    yOffset = action.Argument2;
+                    xOffset = component.Argument1;
+                    yOffset = component.Argument2;
                 }
 
-                if ((action.Flags & 8) == 8 || (action.Flags & 64) == 64)
+                if ((component.Flags & 8) == 8 || (component.Flags & 64) == 64)
                 {
-                    xScale = action.XScale;
-                    yScale = action.YScale;
+                    xScale = component.XScale;
+                    yScale = component.YScale;
                 }
 
-                if ((action.Flags & 128) == 128 || action.Flags == 0x110F)
+                if ((component.Flags & 128) == 128 || component.Flags == 0x110F)
                 {
-                    xOffset = action.Argument1;
-                    yOffset = action.Argument2;
-                    xScale = action.XScale;
-                    scale01 = action.Scale01;
-                    scale10 = action.Scale10;
-                    yScale = action.YScale;
+                    xOffset = component.Argument1;
+                    yOffset = component.Argument2;
+                    xScale = component.XScale;
+                    scale01 = component.Scale01;
+                    scale10 = component.Scale10;
+                    yScale = component.YScale;
                 }
 
                 // Component points are transformed in font units before ReadGlyph applies the
@@ -364,7 +364,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 PdfMatrix matrix = new PdfMatrix(xScale, scale01, scale10, yScale, xOffset, yOffset);
                 // The composite data has been read in full at this point, so ReadSimpleGlyph can
                 // move the shared stream to each component without losing its place.
-                this.ReadSimpleGlyph(action.GlyphIndex, defiition, matrix);
+                this.ReadSimpleGlyph(component.GlyphIndex, defiition, matrix);
             }
         }
 
