@@ -227,9 +227,9 @@ namespace Mivoza.Pdf.Render.Pcl
                     else if (subtype == "/CIDFontType0")
                     {
                         stream.Position = position;
-                        Type1FontProgram cidSerializer = new Type1FontProgram();
-                        cidSerializer.Load(stream);
-                        result = cidSerializer;
+                        Type1FontProgram cidFont = new Type1FontProgram();
+                        cidFont.Load(stream);
+                        result = cidFont;
                     }
                 }
             }

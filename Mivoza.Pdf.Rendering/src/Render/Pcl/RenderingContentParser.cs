@@ -724,9 +724,9 @@ namespace Mivoza.Pdf.Render.Pcl
                 // falls back to a built-in default dictionary.
                 PdfCosName fontName = objectOperands[0] as PdfCosName;
                 double fontSize = doubleOperands[1];
-                PdfRenderingGraphicsState activities = (graphicsState.Peek() as PdfRenderingGraphicsState);
-                activities.Font = GetFont(activities, fontName);
-                activities.FontSize = fontSize;
+                PdfRenderingGraphicsState state = (graphicsState.Peek() as PdfRenderingGraphicsState);
+                state.Font = GetFont(state, fontName);
+                state.FontSize = fontSize;
             }
             else if (op == PdfContentStreamOperatorType.Tj || op == PdfContentStreamOperatorType.TJ)
             {
@@ -770,8 +770,8 @@ namespace Mivoza.Pdf.Render.Pcl
         /// </summary>
         public override void HandleEndParsing()
         {
-            PdfGraphicsState activities = graphicsState.Peek();
-            int clipDepth = activities.ClipDepth;
+            PdfGraphicsState state = graphicsState.Peek();
+            int clipDepth = state.ClipDepth;
 
             for (int i = clipDepth; i > baseClipDepth; i--)
             {
