@@ -31,8 +31,8 @@ namespace Mivoza.Pdf.Annotations
 		/// <summary>
 		/// The dictionary is used as stored, and no appearance is rebuilt on load.
 		/// </summary>
-		internal PdfCircleAnnotation(PdfCosDictionary activeValues)
-			: base(activeValues)
+		internal PdfCircleAnnotation(PdfCosDictionary annotationDictionary)
+			: base(annotationDictionary)
 		{
 			annotationType = PdfAnnotationType.Circle;
 		}

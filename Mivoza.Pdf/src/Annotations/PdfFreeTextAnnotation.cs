@@ -32,8 +32,8 @@ namespace Mivoza.Pdf.Annotations
         /// Wraps an existing dictionary and reads the font back from its DA and resources without
         /// regenerating the appearance.
         /// </summary>
-        internal PdfFreeTextAnnotation(PdfCosDictionary activeValues)
-            : base(activeValues)
+        internal PdfFreeTextAnnotation(PdfCosDictionary annotationDictionary)
+            : base(annotationDictionary)
         {
             this.annotationType = PdfAnnotationType.FreeText;
             this.LoadAppearance();

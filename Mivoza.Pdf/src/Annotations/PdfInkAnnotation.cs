@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Annotations
         /// Used when loading an existing annotation; the dictionary's entries are kept as they are,
         /// with no defaults added.
         /// </summary>
-        internal PdfInkAnnotation(PdfCosDictionary activeValues) : base(activeValues)
+        internal PdfInkAnnotation(PdfCosDictionary annotationDictionary) : base(annotationDictionary)
         {
             annotationType = PdfAnnotationType.Ink;
         }

@@ -29,8 +29,8 @@ namespace Mivoza.Pdf.Annotations
 			annotationType = PdfAnnotationType.Link;
 		}
 
-		internal PdfLinkAnnotation(PdfCosDictionary activeValues)
-			: base(activeValues)
+		internal PdfLinkAnnotation(PdfCosDictionary annotationDictionary)
+			: base(annotationDictionary)
 		{
 			//initialize action
 			PdfCosDictionary dictionary = AnnotationDictionary[PdfNames.A] as PdfCosDictionary;

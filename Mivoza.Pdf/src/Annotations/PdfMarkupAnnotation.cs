@@ -29,8 +29,8 @@ namespace Mivoza.Pdf.Annotations
             Subject = base.GetType().Name;
         }
 
-        internal PdfMarkupAnnotation(PdfCosDictionary activeValues)
-            : base(activeValues)
+        internal PdfMarkupAnnotation(PdfCosDictionary annotationDictionary)
+            : base(annotationDictionary)
         {
         }
 

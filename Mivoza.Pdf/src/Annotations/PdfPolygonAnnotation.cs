@@ -28,9 +28,9 @@ namespace Mivoza.Pdf.Annotations {
         /// <summary>
         /// Initializes a new instance of the <see cref="PdfPolygonAnnotation"/> class.
         /// </summary>
-        /// <param name="activeValues">The dictionary object that represents the annotation.</param>
-        internal PdfPolygonAnnotation(PdfCosDictionary activeValues)
-            : base(activeValues) {
+        /// <param name="annotationDictionary">The dictionary object that represents the annotation.</param>
+        internal PdfPolygonAnnotation(PdfCosDictionary annotationDictionary)
+            : base(annotationDictionary) {
             // Setting this after the base constructor makes later rebuilds close the path.
             annotationType = PdfAnnotationType.Polygon;
         }

@@ -34,9 +34,9 @@ namespace Mivoza.Pdf.Annotations {
         /// <summary>
         /// Initializes a new instance of the <see cref="PdfPolylineAnnotation"/> class.
         /// </summary>
-        /// <param name="activeValues">The dictionary object that represents the annotation.</param>
-        internal PdfPolylineAnnotation(PdfCosDictionary activeValues)
-            : base(activeValues) {
+        /// <param name="annotationDictionary">The dictionary object that represents the annotation.</param>
+        internal PdfPolylineAnnotation(PdfCosDictionary annotationDictionary)
+            : base(annotationDictionary) {
             // An existing dictionary keeps its stored appearance. Nothing is rebuilt until a
             // property changes.
             annotationType = PdfAnnotationType.Polyline;

@@ -29,13 +29,13 @@ namespace Mivoza.Pdf.Annotations
             CreateAppearanceStream();
         }
 
-        internal PdfRedactionAnnotation(PdfCosDictionary activeValues)
+        internal PdfRedactionAnnotation(PdfCosDictionary annotationDictionary)
             :
-            base(activeValues)
+            base(annotationDictionary)
         {
             annotationType = PdfAnnotationType.Redaction;
 
-            PdfCosStream ro = activeValues[PdfNames.RO] as PdfCosStream;
+            PdfCosStream ro = annotationDictionary[PdfNames.RO] as PdfCosStream;
             if (ro != null)
             {
                 overlayAppearance = new PdfFormXObject(ro);

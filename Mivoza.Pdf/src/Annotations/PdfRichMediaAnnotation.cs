@@ -30,9 +30,9 @@ namespace Mivoza.Pdf.Annotations
             this.AnnotationDictionary[PdfNames.RichMediaSettings] = this.mediaSettings.CosDictionary;
         }
 
-        internal PdfRichMediaAnnotation(PdfCosDictionary activeValues)
+        internal PdfRichMediaAnnotation(PdfCosDictionary annotationDictionary)
             :
-            base(activeValues)
+            base(annotationDictionary)
         {
             annotationType = PdfAnnotationType.RichMedia;
 

@@ -30,9 +30,9 @@ namespace Mivoza.Pdf.Annotations
 		/// <summary>
 		/// Creates PDF rubber stamp annotation.
 		/// </summary>
-		/// <param name="activeValues"> PDF dictionary describing annotation.</param>
-		internal PdfRubberStampAnnotation(PdfCosDictionary activeValues) :
-			base(activeValues)
+		/// <param name="annotationDictionary"> PDF dictionary describing annotation.</param>
+		internal PdfRubberStampAnnotation(PdfCosDictionary annotationDictionary) :
+			base(annotationDictionary)
 		{
 			annotationType = PdfAnnotationType.RubberStamp;
 		}

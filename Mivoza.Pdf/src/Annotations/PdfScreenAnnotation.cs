@@ -35,20 +35,20 @@ namespace Mivoza.Pdf.Annotations
 		/// <summary>
 		/// Creates PDF Screen annotation.
 		/// </summary>
-		/// <param name="activeValues"> PDF dictionary describing annotation.</param>
-		internal PdfScreenAnnotation(PdfCosDictionary activeValues) :
-			base(activeValues)
+		/// <param name="annotationDictionary"> PDF dictionary describing annotation.</param>
+		internal PdfScreenAnnotation(PdfCosDictionary annotationDictionary) :
+			base(annotationDictionary)
 		{
 
 			// A loaded annotation without an action dictionary has no rendition, and the movie
 			// properties then return defaults and ignore values set.
-			PdfCosDictionary actionDict = activeValues[PdfNames.A] as PdfCosDictionary;
+			PdfCosDictionary actionDict = annotationDictionary[PdfNames.A] as PdfCosDictionary;
 			if (actionDict != null)
 			{
 				renditionAction = new PdfRenditionAction(actionDict);
 				renditionAction.ScreenAnnotation = this;
 			}
-			PdfCosDictionary mk = activeValues[PdfNames.MK] as PdfCosDictionary;
+			PdfCosDictionary mk = annotationDictionary[PdfNames.MK] as PdfCosDictionary;
 			if (mk != null)
 			{
 				PdfCosStream iStream = mk[PdfNames.I] as PdfCosStream;

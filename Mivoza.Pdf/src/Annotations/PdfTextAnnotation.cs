@@ -35,8 +35,8 @@ namespace Mivoza.Pdf.Annotations
 		/// Builds the annotation around a dictionary that already exists. No appearance is
 		/// generated here, so any appearance in the dictionary is left as it is.
 		/// </summary>
-		internal PdfTextAnnotation(PdfCosDictionary activeValues) :
-			base(activeValues)
+		internal PdfTextAnnotation(PdfCosDictionary annotationDictionary) :
+			base(annotationDictionary)
 		{
 			this.annotationType = PdfAnnotationType.Text;
 		}
