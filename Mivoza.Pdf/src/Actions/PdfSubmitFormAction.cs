@@ -21,13 +21,13 @@ namespace Mivoza.Pdf.Actions {
 			DataFormat = PdfSubmitDataFormat.FDF;
 		}
 
-		internal PdfSubmitFormAction(PdfCosDictionary activeValues)
-			: base(activeValues) {
+		internal PdfSubmitFormAction(PdfCosDictionary cosAction)
+			: base(cosAction) {
 
 			fields = new List<string>();
 
 			// load fields
-			PdfCosArray cosFields = activeValues.GetArrayValue("/Fields", null) as PdfCosArray;
+			PdfCosArray cosFields = cosAction.GetArrayValue("/Fields", null) as PdfCosArray;
 			if (cosFields != null) {
 				for (int i = 0; i < cosFields.Length; i++) {
 					PdfCosString str = cosFields.GetElement(i) as PdfCosString;

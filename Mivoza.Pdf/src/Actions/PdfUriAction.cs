@@ -26,8 +26,8 @@ namespace Mivoza.Pdf.Actions {
 			URI = uri;
 		}
 
-		internal PdfUriAction(PdfCosDictionary activeValues)
-			: base(activeValues) {
+		internal PdfUriAction(PdfCosDictionary cosAction)
+			: base(cosAction) {
 		}
 
 		/// <summary>

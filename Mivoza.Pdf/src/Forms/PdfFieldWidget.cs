@@ -37,8 +37,8 @@ namespace Mivoza.Pdf.Forms
         /// <summary>
         /// Initializes new instance of the PdfFieldWidget class.
         /// </summary>
-        internal PdfFieldWidget(PdfCosDictionary activeValues)
-            : base(activeValues)
+        internal PdfFieldWidget(PdfCosDictionary widgetDictionary)
+            : base(widgetDictionary)
         {
             annotationType = PdfAnnotationType.Widget;
             // Focus and blur actions are read from the existing dictionary of a loaded widget.
