@@ -594,7 +594,7 @@ namespace Mivoza.Pdf.Annotations
         /// box, then returns the border width as the margin on every side. Returns zero margins
         /// when there is no colour or the width is 0.
         /// </summary>
-        private double[] DrawBorder(PdfAnnotationAppearance activeValues, bool lastUri)
+        private double[] DrawBorder(PdfAnnotationAppearance annotationAppearance, bool pressed)
         {
             PdfColor borderColor = this.BorderColor;
             double borderWidth = this.BorderWidth;
@@ -606,19 +606,19 @@ namespace Mivoza.Pdf.Annotations
 
             if (borderColor != null && borderWidth > 0)
             {
-                double width = activeValues.Width;
-                double height = activeValues.Height;
-                activeValues.Graphics.ContentStream.InternalStream.MoveTo(borderWidth / 2, borderWidth / 2);
-                activeValues.Graphics.ContentStream.InternalStream.LineTo(width - borderWidth / 2, borderWidth / 2);
-                activeValues.Graphics.ContentStream.InternalStream.LineTo(width - borderWidth / 2, height - borderWidth / 2);
-                activeValues.Graphics.ContentStream.InternalStream.LineTo(borderWidth / 2, height - borderWidth / 2);
-                activeValues.Graphics.ContentStream.InternalStream.ClosePath();
+                double width = annotationAppearance.Width;
+                double height = annotationAppearance.Height;
+                annotationAppearance.Graphics.ContentStream.InternalStream.MoveTo(borderWidth / 2, borderWidth / 2);
+                annotationAppearance.Graphics.ContentStream.InternalStream.LineTo(width - borderWidth / 2, borderWidth / 2);
+                annotationAppearance.Graphics.ContentStream.InternalStream.LineTo(width - borderWidth / 2, height - borderWidth / 2);
+                annotationAppearance.Graphics.ContentStream.InternalStream.LineTo(borderWidth / 2, height - borderWidth / 2);
+                annotationAppearance.Graphics.ContentStream.InternalStream.ClosePath();
 
-                activeValues.Graphics.ContentStream.InternalStream.SetStrokeColorSpace(borderColor.ColorSpace.Name);
+                annotationAppearance.Graphics.ContentStream.InternalStream.SetStrokeColorSpace(borderColor.ColorSpace.Name);
                 int numberCount = borderColor.WriteComponents(this.doubleBuffer, 0);
-                activeValues.Graphics.ContentStream.InternalStream.SetStrokeColor(borderColor.ColorSpace, this.doubleBuffer, 0, numberCount);
-                activeValues.Graphics.ContentStream.InternalStream.SetLineWidth(borderWidth);
-                activeValues.Graphics.ContentStream.InternalStream.StrokePath();
+                annotationAppearance.Graphics.ContentStream.InternalStream.SetStrokeColor(borderColor.ColorSpace, this.doubleBuffer, 0, numberCount);
+                annotationAppearance.Graphics.ContentStream.InternalStream.SetLineWidth(borderWidth);
+                annotationAppearance.Graphics.ContentStream.InternalStream.StrokePath();
 
                 rightMargin = bottomMargin = topMargin = leftMargin = borderWidth;
             }
@@ -630,20 +630,20 @@ namespace Mivoza.Pdf.Annotations
         /// Fills the whole appearance box in the given colour. The current clip limits what is
         /// actually painted.
         /// </summary>
-        private void FillBackground(PdfAnnotationAppearance activeValues, PdfColor lastUri)
+        private void FillBackground(PdfAnnotationAppearance annotationAppearance, PdfColor fillColor)
         {
-            double width = activeValues.Width;
-            double height = activeValues.Height;
+            double width = annotationAppearance.Width;
+            double height = annotationAppearance.Height;
 
-            activeValues.Graphics.ContentStream.InternalStream.MoveTo(0, 0);
-            activeValues.Graphics.ContentStream.InternalStream.LineTo(width, 0);
-            activeValues.Graphics.ContentStream.InternalStream.LineTo(width, height);
-            activeValues.Graphics.ContentStream.InternalStream.LineTo(0, height);
-            activeValues.Graphics.ContentStream.InternalStream.ClosePath();
-            activeValues.Graphics.ContentStream.InternalStream.SetFillColorSpace(lastUri.ColorSpace.Name);
-            int numberCount = lastUri.WriteComponents(this.doubleBuffer, 0);
-            activeValues.Graphics.ContentStream.InternalStream.SetFillColor(lastUri.ColorSpace, this.doubleBuffer, 0, numberCount);
-            activeValues.Graphics.ContentStream.InternalStream.FillPath();
+            annotationAppearance.Graphics.ContentStream.InternalStream.MoveTo(0, 0);
+            annotationAppearance.Graphics.ContentStream.InternalStream.LineTo(width, 0);
+            annotationAppearance.Graphics.ContentStream.InternalStream.LineTo(width, height);
+            annotationAppearance.Graphics.ContentStream.InternalStream.LineTo(0, height);
+            annotationAppearance.Graphics.ContentStream.InternalStream.ClosePath();
+            annotationAppearance.Graphics.ContentStream.InternalStream.SetFillColorSpace(fillColor.ColorSpace.Name);
+            int numberCount = fillColor.WriteComponents(this.doubleBuffer, 0);
+            annotationAppearance.Graphics.ContentStream.InternalStream.SetFillColor(fillColor.ColorSpace, this.doubleBuffer, 0, numberCount);
+            annotationAppearance.Graphics.ContentStream.InternalStream.FillPath();
         }
     }
 }
