@@ -320,7 +320,7 @@ namespace Mivoza.Pdf.Forms
 
                             case "sc":
                                 {
-                                    List<double> activeValues = new List<double>();
+                                    List<double> operands = new List<double>();
                                     // "sc" has a variable number of operands. Numbers are
                                     // collected backwards until a non-number appears, and the
                                     // count of 1, 3 or 4 picks the colour model. Any other count
@@ -330,7 +330,7 @@ namespace Mivoza.Pdf.Forms
                                         double result = 0;
                                         if (double.TryParse(daTokens[j], NumberStyles.Float, CultureInfo.InvariantCulture, out result))
                                         {
-                                            activeValues.Insert(0, result);
+                                            operands.Insert(0, result);
                                         }
                                         else
                                         {
@@ -338,11 +338,11 @@ namespace Mivoza.Pdf.Forms
                                         }
                                     }
 
-                                    switch (activeValues.Count)
+                                    switch (operands.Count)
                                     {
-                                        case 1: value = new PdfGrayColor(activeValues[0]); break;
-                                        case 3: value = new PdfRgbColor((byte)(activeValues[0] * 255 + .5), (byte)(activeValues[1] * 255 + .5), (byte)(activeValues[2] * 255 + .5)); break;
-                                        case 4: value = new PdfCmykColor(activeValues[0], activeValues[1], activeValues[2], activeValues[3]); break;
+                                        case 1: value = new PdfGrayColor(operands[0]); break;
+                                        case 3: value = new PdfRgbColor((byte)(operands[0] * 255 + .5), (byte)(operands[1] * 255 + .5), (byte)(operands[2] * 255 + .5)); break;
+                                        case 4: value = new PdfCmykColor(operands[0], operands[1], operands[2], operands[3]); break;
                                         default: break;
                                     }
                                 }
@@ -693,29 +693,29 @@ namespace Mivoza.Pdf.Forms
         /// Fills the whole appearance box with the background colour. When there is no background
         /// colour, nothing is drawn.
         /// </summary>
-        internal virtual void DrawBackground(PdfAnnotationAppearance activeValues)
+        internal virtual void DrawBackground(PdfAnnotationAppearance widgetAppearance)
         {
             PdfColor color = BackgroundColor;
 
             if (color != null)
             {
-                double width = activeValues.Width;
-                double height = activeValues.Height;
+                double width = widgetAppearance.Width;
+                double height = widgetAppearance.Height;
 
                 // A rectangle path from (0,0) to (width,height) is closed and then filled after
                 // the fill colour is set.
-                ContentStreamWriter.MoveTo(activeValues.Graphics.ContentStream.InternalStream, 0, 0);
-                ContentStreamWriter.LineTo(activeValues.Graphics.ContentStream.InternalStream, width, 0);
-                ContentStreamWriter.LineTo(activeValues.Graphics.ContentStream.InternalStream, width, height);
-                ContentStreamWriter.LineTo(activeValues.Graphics.ContentStream.InternalStream, 0, height);
-                ContentStreamWriter.ClosePath(activeValues.Graphics.ContentStream.InternalStream);
+                ContentStreamWriter.MoveTo(widgetAppearance.Graphics.ContentStream.InternalStream, 0, 0);
+                ContentStreamWriter.LineTo(widgetAppearance.Graphics.ContentStream.InternalStream, width, 0);
+                ContentStreamWriter.LineTo(widgetAppearance.Graphics.ContentStream.InternalStream, width, height);
+                ContentStreamWriter.LineTo(widgetAppearance.Graphics.ContentStream.InternalStream, 0, height);
+                ContentStreamWriter.ClosePath(widgetAppearance.Graphics.ContentStream.InternalStream);
 
-                ContentStreamWriter.SetFillColorSpace(activeValues.Graphics.ContentStream.InternalStream, color.ColorSpace.Name);
+                ContentStreamWriter.SetFillColorSpace(widgetAppearance.Graphics.ContentStream.InternalStream, color.ColorSpace.Name);
 
                 int tokenCount = color.WriteComponents(doubleBuffer, 0);
-                ContentStreamWriter.SetFillColor(activeValues.Graphics.ContentStream.InternalStream, color.ColorSpace, doubleBuffer, 0, tokenCount);
+                ContentStreamWriter.SetFillColor(widgetAppearance.Graphics.ContentStream.InternalStream, color.ColorSpace, doubleBuffer, 0, tokenCount);
 
-                ContentStreamWriter.FillPath(activeValues.Graphics.ContentStream.InternalStream);
+                ContentStreamWriter.FillPath(widgetAppearance.Graphics.ContentStream.InternalStream);
             }
         }
 
@@ -723,7 +723,7 @@ namespace Mivoza.Pdf.Forms
         /// Strokes the border and returns the inset on each of four sides. All four are 0 when
         /// there is no border colour or the width is 0.
         /// </summary>
-        internal virtual double[] DrawBorder(PdfAnnotationAppearance activeValues, bool fitContent)
+        internal virtual double[] DrawBorder(PdfAnnotationAppearance widgetAppearance, bool pressed)
         {
             PdfColor color = BorderColor;
             double borderWidth = BorderWidth;
@@ -735,24 +735,24 @@ namespace Mivoza.Pdf.Forms
 
             if (color != null && borderWidth > 0)
             {
-                double width = activeValues.Width;
-                double height = activeValues.Height;
+                double width = widgetAppearance.Width;
+                double height = widgetAppearance.Height;
 
                 // The path is inset by half the line width so the stroke stays inside the box. For
                 // example, width 2 on a 100 x 20 box strokes from (1,1) to (99,19).
-                ContentStreamWriter.MoveTo(activeValues.Graphics.ContentStream.InternalStream, borderWidth / 2, borderWidth / 2);
-                ContentStreamWriter.LineTo(activeValues.Graphics.ContentStream.InternalStream, width - borderWidth / 2, borderWidth / 2);
-                ContentStreamWriter.LineTo(activeValues.Graphics.ContentStream.InternalStream, width - borderWidth / 2, height - borderWidth / 2);
-                ContentStreamWriter.LineTo(activeValues.Graphics.ContentStream.InternalStream, borderWidth / 2, height - borderWidth / 2);
-                ContentStreamWriter.ClosePath(activeValues.Graphics.ContentStream.InternalStream);
+                ContentStreamWriter.MoveTo(widgetAppearance.Graphics.ContentStream.InternalStream, borderWidth / 2, borderWidth / 2);
+                ContentStreamWriter.LineTo(widgetAppearance.Graphics.ContentStream.InternalStream, width - borderWidth / 2, borderWidth / 2);
+                ContentStreamWriter.LineTo(widgetAppearance.Graphics.ContentStream.InternalStream, width - borderWidth / 2, height - borderWidth / 2);
+                ContentStreamWriter.LineTo(widgetAppearance.Graphics.ContentStream.InternalStream, borderWidth / 2, height - borderWidth / 2);
+                ContentStreamWriter.ClosePath(widgetAppearance.Graphics.ContentStream.InternalStream);
 
-                ContentStreamWriter.SetStrokeColorSpace(activeValues.Graphics.ContentStream.InternalStream, color.ColorSpace.Name);
+                ContentStreamWriter.SetStrokeColorSpace(widgetAppearance.Graphics.ContentStream.InternalStream, color.ColorSpace.Name);
 
                 int tokenCount = color.WriteComponents(doubleBuffer, 0);
-                ContentStreamWriter.SetStrokeColor(activeValues.Graphics.ContentStream.InternalStream, color.ColorSpace, doubleBuffer, 0, tokenCount);
+                ContentStreamWriter.SetStrokeColor(widgetAppearance.Graphics.ContentStream.InternalStream, color.ColorSpace, doubleBuffer, 0, tokenCount);
 
-                ContentStreamWriter.SetLineWidth(activeValues.Graphics.ContentStream.InternalStream, borderWidth);
-                ContentStreamWriter.StrokePath(activeValues.Graphics.ContentStream.InternalStream);
+                ContentStreamWriter.SetLineWidth(widgetAppearance.Graphics.ContentStream.InternalStream, borderWidth);
+                ContentStreamWriter.StrokePath(widgetAppearance.Graphics.ContentStream.InternalStream);
 
                 // Every side gets the full border width as its inset, so content placed inside
                 // does not overlap the stroke.

@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal override double[] DrawBorder(PdfAnnotationAppearance widgetAppearance, bool state)
+		internal override double[] DrawBorder(PdfAnnotationAppearance widgetAppearance, bool pressed)
 		{
 			PdfColor borderColor = BorderColor;
 
