@@ -28,18 +28,18 @@ namespace Mivoza.Pdf
 		/// enabled set and false a fully disabled one, including pages, unlike the public
 		/// constructor.
 		/// </summary>
-		internal PdfDocumentFeatures(bool activeValues)
+		internal PdfDocumentFeatures(bool enableAll)
 		{
-			this.enableDocumentFileAttachments = activeValues;
-			this.enableDocumentFormFields = activeValues;
-			this.enableDocumentOutline = activeValues;
-			this.enableDocumentJavaScriptFragments = activeValues;
-			this.enablePageGraphics = activeValues;
-			this.mergingDocument = activeValues;
-			this.merging = activeValues;
-			this.enablePages = activeValues;
-			this.enablePageAnnotations = activeValues;
-			this.enableDocumentNamedDestinations = activeValues;
+			this.enableDocumentFileAttachments = enableAll;
+			this.enableDocumentFormFields = enableAll;
+			this.enableDocumentOutline = enableAll;
+			this.enableDocumentJavaScriptFragments = enableAll;
+			this.enablePageGraphics = enableAll;
+			this.mergingDocument = enableAll;
+			this.merging = enableAll;
+			this.enablePages = enableAll;
+			this.enablePageAnnotations = enableAll;
+			this.enableDocumentNamedDestinations = enableAll;
 		}
 
 		#endregion
