@@ -67,32 +67,32 @@ namespace Mivoza.Pdf.Transforms
         /// <summary>
         /// It will change anything to grey.
         /// </summary>
-        private PdfCosStream ConvertImageToGray(PdfVisualImage activeValues)
+        private PdfCosStream ConvertImageToGray(PdfVisualImage image)
         {
             PdfCosStream pdfCosObject = null;
             // RGB and CalRGB share one path, CalGray only has its colour space relabelled, Indexed
             // keeps its pixel indices with a gray palette, and every other space goes through
             // ConvertToRgb.
-            if((activeValues.ColorSpace.Type == PdfColorSpaceType.Rgb) || (activeValues.ColorSpace.Type == PdfColorSpaceType.CalRgb))
+            if((image.ColorSpace.Type == PdfColorSpaceType.Rgb) || (image.ColorSpace.Type == PdfColorSpaceType.CalRgb))
             {
-                pdfCosObject = ConvertRgbImageToGray(activeValues);
-            }else if (activeValues.ColorSpace.Type == PdfColorSpaceType.CalGray)
+                pdfCosObject = ConvertRgbImageToGray(image);
+            }else if (image.ColorSpace.Type == PdfColorSpaceType.CalGray)
             {
-                pdfCosObject = new PdfCosStream(activeValues.ImageXObject.Items);
+                pdfCosObject = new PdfCosStream(image.ImageXObject.Items);
 
                 pdfCosObject[PdfNames.Filter] = PdfNames.FlateDecode;
                 pdfCosObject[PdfNames.ColorSpace] = PdfNames.DeviceGray;
 
                 // The decoded samples are stored as they are, so one gray component per pixel is
                 // assumed with no recalculation.
-                pdfCosObject.InternalStream = StreamFilters.FlateEncode(activeValues.ImageStream);
-            }else if(activeValues.ColorSpace.Type == PdfColorSpaceType.Indexed)
+                pdfCosObject.InternalStream = StreamFilters.FlateEncode(image.ImageStream);
+            }else if(image.ColorSpace.Type == PdfColorSpaceType.Indexed)
             {
-                pdfCosObject = ConvertIndexedImageToGray(activeValues);
+                pdfCosObject = ConvertIndexedImageToGray(image);
             }
             else
             {
-                pdfCosObject = ConvertOtherImageToGray(activeValues);
+                pdfCosObject = ConvertOtherImageToGray(image);
             }
 
             return pdfCosObject;
@@ -101,17 +101,17 @@ namespace Mivoza.Pdf.Transforms
         /// <summary>
         /// Converts RGB image data to gray.
         /// </summary>
-        private PdfCosStream ConvertRgbImageToGray(PdfVisualImage activeValues)
+        private PdfCosStream ConvertRgbImageToGray(PdfVisualImage image)
         {
             PdfBlockStream encodethis = new PdfBlockStream();
 
             // 8 and 4 bits have their own paths; other bit depths are unpacked bit by bit.
-            if(activeValues.BitsPerComponent == 8)
+            if(image.BitsPerComponent == 8)
             {
                 byte[] codejoin = new byte[3];
 
                 // A trailing partial pixel of fewer than 3 bytes is dropped.
-                while (activeValues.ImageStream.Read(codejoin,0,3)==3)
+                while (image.ImageStream.Read(codejoin,0,3)==3)
                 {
                     // The weights sum to 1.0 and the +0.5 rounds before truncation. For example,
                     // (255,0,0) gives 53.55+0.5 and stores 54, and white gives 255.5 and stores
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Transforms
                     byte gray = (byte)(0.21 * codejoin[0] + 0.72*codejoin[1] + 0.07*codejoin[2] + 0.5);
                     encodethis.WriteByte(gray); 
                 }
-            }else if(activeValues.BitsPerComponent == 4)
+            }else if(image.BitsPerComponent == 4)
             {
                 // At 4 bits, two pixels take 12 bits each and fill three bytes, so firstTime
                 // alternates between the two byte layouts.
@@ -129,23 +129,23 @@ namespace Mivoza.Pdf.Transforms
                 byte red = 0, green = 0, blue = 0;
                 byte byteGray = 0;
 
-                for(int s = 0; s < activeValues.Height; s++)
+                for(int s = 0; s < image.Height; s++)
                 {
                     // Each row restarts the alternation because a row begins on a byte boundary.
                     firstTime = true;
-                    for(int w = 0; w < activeValues.Width; w++)
+                    for(int w = 0; w < image.Width; w++)
                     {
                         if (firstTime)
                         {
-                            stock = (byte)activeValues.ImageStream.ReadByte();
-                            memorize = (byte)activeValues.ImageStream.ReadByte();
+                            stock = (byte)image.ImageStream.ReadByte();
+                            memorize = (byte)image.ImageStream.ReadByte();
                             red = (byte)(stock|15);
                             green = (byte)((stock<<4)|15);
                             blue = (byte)(memorize | 15);
                         }
                         else
                         {
-                            stock = (byte)activeValues.ImageStream.ReadByte();
+                            stock = (byte)image.ImageStream.ReadByte();
                             red = (byte)((memorize<<4)|15);
                             green = (byte)(stock |15);
                             blue = (byte)((stock<<4)|15);
@@ -158,21 +158,21 @@ namespace Mivoza.Pdf.Transforms
             }else
             {
                 // Samples are unpacked bit by bit and scaled to 0..255; each row begins on a byte boundary.
-                int bits = activeValues.BitsPerComponent;
+                int bits = image.BitsPerComponent;
                 int maxSample = (1 << bits) - 1;
                 int[] rgb = new int[3];
 
-                for (int s = 0; s < activeValues.Height; s++)
+                for (int s = 0; s < image.Height; s++)
                 {
                     int bitBuffer = 0;
                     int bitCount = 0;
-                    for (int w = 0; w < activeValues.Width; w++)
+                    for (int w = 0; w < image.Width; w++)
                     {
                         for (int c = 0; c < 3; c++)
                         {
                             while (bitCount < bits)
                             {
-                                int next = activeValues.ImageStream.ReadByte();
+                                int next = image.ImageStream.ReadByte();
                                 bitBuffer = (bitBuffer << 8) | (next < 0 ? 0 : next);
                                 bitCount += 8;
                             }
@@ -190,7 +190,7 @@ namespace Mivoza.Pdf.Transforms
             // The buffer is rewound so that compression reads it from the start.
             encodethis.Position = 0;
 
-            PdfCosStream grayObject = new PdfCosStream(activeValues.ImageXObject.Items);
+            PdfCosStream grayObject = new PdfCosStream(image.ImageXObject.Items);
             grayObject[PdfNames.Filter] = PdfNames.FlateDecode;
             grayObject[PdfNames.ColorSpace] = PdfNames.DeviceGray;
             // Output is always 8 bits per sample, even when the source used 4.
@@ -204,9 +204,9 @@ namespace Mivoza.Pdf.Transforms
         /// <summary>
         /// Change IndexColor to Gray
         /// </summary>
-        private PdfCosStream ConvertIndexedImageToGray(PdfVisualImage activeValues)
+        private PdfCosStream ConvertIndexedImageToGray(PdfVisualImage image)
         {
-            PdfIndexedColorSpace respondToThis = activeValues.ColorSpace as PdfIndexedColorSpace;
+            PdfIndexedColorSpace respondToThis = image.ColorSpace as PdfIndexedColorSpace;
 
             respondToThis.Init();
 
@@ -227,14 +227,14 @@ namespace Mivoza.Pdf.Transforms
             grayScale.ColorCount = grayTable.Length;
             grayScale.ColorTable = grayTable;
 
-            PdfCosStream pdfObjet = new PdfCosStream(activeValues.ImageXObject.Items);
+            PdfCosStream pdfObjet = new PdfCosStream(image.ImageXObject.Items);
             pdfObjet[PdfNames.Filter] = PdfNames.FlateDecode;
             
             pdfObjet[PdfNames.ColorSpace] = grayScale.ColorSpaceObject;
             
             // The index samples are copied unchanged, which is valid only because the palette
             // keeps its entry count and order.
-            pdfObjet.InternalStream = StreamFilters.FlateEncode(activeValues.ImageStream);
+            pdfObjet.InternalStream = StreamFilters.FlateEncode(image.ImageStream);
 
             return pdfObjet;
         }
@@ -242,19 +242,19 @@ namespace Mivoza.Pdf.Transforms
         /// <summary>
         /// In case everything failed
         /// </summary>
-        private PdfCosStream ConvertOtherImageToGray(PdfVisualImage activeValues)
+        private PdfCosStream ConvertOtherImageToGray(PdfVisualImage image)
         {
             PdfBlockStream encodethis = new PdfBlockStream();
 
             // The component count sets how many bytes form one pixel at 8 bits per component.
-            int loop = activeValues.ColorSpace.ColorComponentCount;
+            int loop = image.ColorSpace.ColorComponentCount;
 
-            if (activeValues.BitsPerComponent == 8)
+            if (image.BitsPerComponent == 8)
             {
                 double[] normalize = new double[loop];
                 // A trailing partial pixel is dropped. Bit depths other than 8 produce an empty
                 // image.
-                while (activeValues.ImageStream.Read(workBuffer, 0, loop) == loop)
+                while (image.ImageStream.Read(workBuffer, 0, loop) == loop)
                 {
 
                     for (int i =0; i< loop; i++)
@@ -264,7 +264,7 @@ namespace Mivoza.Pdf.Transforms
                         normalize[i] = workBuffer[i] / 255d;
                     }
 
-                    activeValues.ColorSpace.ConvertToRgb(normalize, 0, workBuffer, 0);
+                    image.ColorSpace.ConvertToRgb(normalize, 0, workBuffer, 0);
 
                     // The RGB result is weighted exactly like ConvertRgbImageToGray, so every path
                     // yields the same gray for the same colour.
@@ -275,7 +275,7 @@ namespace Mivoza.Pdf.Transforms
 
             encodethis.Position = 0;
 
-            PdfCosStream grayObject = new PdfCosStream(activeValues.ImageXObject.Items);
+            PdfCosStream grayObject = new PdfCosStream(image.ImageXObject.Items);
             grayObject[PdfNames.Filter] = PdfNames.FlateDecode;
             grayObject[PdfNames.ColorSpace] = PdfNames.DeviceGray;
             grayObject[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
