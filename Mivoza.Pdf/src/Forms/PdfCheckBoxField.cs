@@ -170,33 +170,33 @@ namespace Mivoza.Pdf.Forms
         /// ReadOnly is cleared around the value update and then restored. A leading "/" is
         /// stripped, so "/Yes" becomes "Yes" before it is matched against export values.
         /// </summary>
-        internal override void ImportFdfField(Mivoza.Pdf.Pcl.FdfField processor)
+        internal override void ImportFdfField(Mivoza.Pdf.Pcl.FdfField fdfField)
         {
             bool readOnly = ReadOnly;
 
             ReadOnly = false;
 
-            if (processor.Value.Length > 0)
+            if (fdfField.Value.Length > 0)
             {
-                int startIndex = processor.Value.StartsWith("/") ? 1 : 0;
-                Value = processor.Value.Substring(startIndex);
+                int startIndex = fdfField.Value.StartsWith("/") ? 1 : 0;
+                Value = fdfField.Value.Substring(startIndex);
             }
 
             ReadOnly = readOnly;
 
             // The base call runs after the value is set, so flags from the masks replace the
             // ReadOnly value restored above.
-            base.ImportFdfField(processor);
+            base.ImportFdfField(fdfField);
         }
 
 		/// <summary>
 		/// As above, ReadOnly is cleared while the value is set and restored afterwards.
 		/// </summary>
-		internal override void ImportXfdfValue(XfdfFieldValue processor)
+		internal override void ImportXfdfValue(XfdfFieldValue xfdfValue)
 		{
 			bool readOnly = ReadOnly;
 			ReadOnly = false;
-			Value = processor.Value;
+			Value = xfdfValue.Value;
 			ReadOnly = readOnly;
 		}
     }

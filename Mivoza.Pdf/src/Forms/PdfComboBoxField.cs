@@ -137,42 +137,42 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal override void ImportFdfField(FdfField fieldModel)
+        internal override void ImportFdfField(FdfField fdfField)
         {
             bool readOnly = ReadOnly;
             ReadOnly = false;
             // The value is applied while ReadOnly is temporarily off, because the SelectedValue
             // setter ignores writes on read-only fields.
-            SelectedValue = fieldModel.Value;
+            SelectedValue = fdfField.Value;
             ReadOnly = readOnly;
 
-            base.ImportFdfField(fieldModel);
+            base.ImportFdfField(fdfField);
 
             // long.MaxValue marks an unset model entry. Every branch below reads the entry
             // that its test selected.
-            if (fieldModel.FieldFlags != long.MaxValue)
+            if (fdfField.FieldFlags != long.MaxValue)
             {
-                Editable = (fieldModel.FieldFlags & 0x40000) == 0x40000;
-                Sort = (fieldModel.FieldFlags & 0x80000) == 0x80000;
-                EnableSpellCheck = (fieldModel.FieldFlags & 0x400000) != 0x400000;
-                CommitOnSelectionChange = (fieldModel.FieldFlags & 0x4000000) == 0x4000000;
+                Editable = (fdfField.FieldFlags & 0x40000) == 0x40000;
+                Sort = (fdfField.FieldFlags & 0x80000) == 0x80000;
+                EnableSpellCheck = (fdfField.FieldFlags & 0x400000) != 0x400000;
+                CommitOnSelectionChange = (fdfField.FieldFlags & 0x4000000) == 0x4000000;
                 return;
             }
-            else if (fieldModel.SetFieldFlags != long.MaxValue)
+            else if (fdfField.SetFieldFlags != long.MaxValue)
             {
-                Editable = (fieldModel.SetFieldFlags & 0x40000) == 0x40000;
-                Sort = (fieldModel.SetFieldFlags & 0x80000) == 0x80000;
-                EnableSpellCheck = (fieldModel.SetFieldFlags & 0x400000) != 0x400000;
-                CommitOnSelectionChange = (fieldModel.SetFieldFlags & 0x4000000) == 0x4000000;
+                Editable = (fdfField.SetFieldFlags & 0x40000) == 0x40000;
+                Sort = (fdfField.SetFieldFlags & 0x80000) == 0x80000;
+                EnableSpellCheck = (fdfField.SetFieldFlags & 0x400000) != 0x400000;
+                CommitOnSelectionChange = (fdfField.SetFieldFlags & 0x4000000) == 0x4000000;
             }
 
-            if (fieldModel.ClearFieldFlags != long.MaxValue)
+            if (fdfField.ClearFieldFlags != long.MaxValue)
             {
                 // A set bit here clears its flag; a clear bit leaves the flag as it is.
-                Editable = Editable && (fieldModel.ClearFieldFlags & 0x40000) != 0x40000;
-                Sort = Sort && (fieldModel.ClearFieldFlags & 0x80000) != 0x80000;
-                EnableSpellCheck = EnableSpellCheck || (fieldModel.ClearFieldFlags & 0x400000) == 0x400000;
-                CommitOnSelectionChange = CommitOnSelectionChange && (fieldModel.ClearFieldFlags & 0x4000000) != 0x4000000;
+                Editable = Editable && (fdfField.ClearFieldFlags & 0x40000) != 0x40000;
+                Sort = Sort && (fdfField.ClearFieldFlags & 0x80000) != 0x80000;
+                EnableSpellCheck = EnableSpellCheck || (fdfField.ClearFieldFlags & 0x400000) == 0x400000;
+                CommitOnSelectionChange = CommitOnSelectionChange && (fdfField.ClearFieldFlags & 0x4000000) != 0x4000000;
             }
         }
     }

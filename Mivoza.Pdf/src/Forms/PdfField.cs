@@ -28,36 +28,36 @@ namespace Mivoza.Pdf.Forms
 		/// and the rest are skipped. Otherwise the second mask sets the flags and the third, read
 		/// inverted, overrides them.
 		/// </summary>
-		internal virtual void ImportFdfField(FdfField memoryHelper)
+		internal virtual void ImportFdfField(FdfField fdfField)
         {
-            if (memoryHelper.FieldFlags != long.MaxValue)
+            if (fdfField.FieldFlags != long.MaxValue)
             {
-                ReadOnly = (memoryHelper.FieldFlags & 1) == 1;
-                Required = (memoryHelper.FieldFlags & 2) == 2;
-                Export = (memoryHelper.FieldFlags & 4) == 4;
+                ReadOnly = (fdfField.FieldFlags & 1) == 1;
+                Required = (fdfField.FieldFlags & 2) == 2;
+                Export = (fdfField.FieldFlags & 4) == 4;
                 return;
             }
 
-            if (memoryHelper.SetFieldFlags != long.MaxValue)
+            if (fdfField.SetFieldFlags != long.MaxValue)
             {
-                ReadOnly = (memoryHelper.SetFieldFlags & 1) == 1;
-                Required = (memoryHelper.SetFieldFlags & 2) == 2;
-                Export = (memoryHelper.SetFieldFlags & 4) == 4;
+                ReadOnly = (fdfField.SetFieldFlags & 1) == 1;
+                Required = (fdfField.SetFieldFlags & 2) == 2;
+                Export = (fdfField.SetFieldFlags & 4) == 4;
             }
 
-            if (memoryHelper.ClearFieldFlags != long.MaxValue)
+            if (fdfField.ClearFieldFlags != long.MaxValue)
             {
                 // A set bit here clears the flag, and a clear bit leaves it: a mask of 5 gives
                 // ReadOnly false and Export true (bit 3 is NoExport) and keeps Required.
-                ReadOnly = ReadOnly && !((memoryHelper.ClearFieldFlags & 1) == 1);
-                Required = Required && !((memoryHelper.ClearFieldFlags & 2) == 2);
-                Export = Export || (memoryHelper.ClearFieldFlags & 4) == 4;
+                ReadOnly = ReadOnly && !((fdfField.ClearFieldFlags & 1) == 1);
+                Required = Required && !((fdfField.ClearFieldFlags & 2) == 2);
+                Export = Export || (fdfField.ClearFieldFlags & 4) == 4;
             }
         }
 
-        internal virtual void ImportXfdfValue(XfdfFieldValue processor)
+        internal virtual void ImportXfdfValue(XfdfFieldValue xfdfValue)
         {
-            Value = processor.Value;
+            Value = xfdfValue.Value;
         }
 
         internal virtual void ImportXmlValues(string[] value)

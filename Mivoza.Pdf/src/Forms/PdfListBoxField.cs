@@ -113,15 +113,15 @@ namespace Mivoza.Pdf.Forms
         }
 
 
-        internal override void ImportFdfField(Pcl.FdfField config)
+        internal override void ImportFdfField(Pcl.FdfField fdfField)
         {
             bool ro = ReadOnly;
             // ReadOnly is cleared for the length of the import so that the selection can be
             // written, then the saved value is put back.
             ReadOnly = false;
-            if (config.Values == null)
+            if (fdfField.Values == null)
             {
-                SelectedValue = config.Value;
+                SelectedValue = fdfField.Value;
             }
             else
             {
@@ -129,9 +129,9 @@ namespace Mivoza.Pdf.Forms
                 int index = -1;
                 // Values that match no item's export value are skipped; if none match, the current
                 // selection is left unchanged.
-                for (int i = 0; i < config.Values.Length; i++)
+                for (int i = 0; i < fdfField.Values.Length; i++)
                 {
-                    index = items.IndexOfValue(config.Values[i]);
+                    index = items.IndexOfValue(fdfField.Values[i]);
                     if (index != -1)
                     {
                         temp.Add(index);
@@ -145,28 +145,28 @@ namespace Mivoza.Pdf.Forms
             }
 
             ReadOnly = ro;
-            base.ImportFdfField(config);
+            base.ImportFdfField(fdfField);
 
             // long.MaxValue marks "not supplied". The first supplied mask wins and returns; the
             // later branches test their own mask bits.
-            if (config.FieldFlags != long.MaxValue)
+            if (fdfField.FieldFlags != long.MaxValue)
             {
-                Sort = (config.FieldFlags & (long)PdfFieldFormat.Sort) == (long)PdfFieldFormat.Sort;
-                CommitOnSelectionChange = (config.FieldFlags & (long)PdfFieldFormat.CommitOnSelChange) == (long)PdfFieldFormat.CommitOnSelChange;
+                Sort = (fdfField.FieldFlags & (long)PdfFieldFormat.Sort) == (long)PdfFieldFormat.Sort;
+                CommitOnSelectionChange = (fdfField.FieldFlags & (long)PdfFieldFormat.CommitOnSelChange) == (long)PdfFieldFormat.CommitOnSelChange;
                 return;
             }
-            else if (config.SetFieldFlags != long.MaxValue)
+            else if (fdfField.SetFieldFlags != long.MaxValue)
             {
-                Sort = (config.SetFieldFlags & (long)PdfFieldFormat.Sort) == (long)PdfFieldFormat.Sort;
-                CommitOnSelectionChange = (config.SetFieldFlags & (long)PdfFieldFormat.CommitOnSelChange) == (long)PdfFieldFormat.CommitOnSelChange;
+                Sort = (fdfField.SetFieldFlags & (long)PdfFieldFormat.Sort) == (long)PdfFieldFormat.Sort;
+                CommitOnSelectionChange = (fdfField.SetFieldFlags & (long)PdfFieldFormat.CommitOnSelChange) == (long)PdfFieldFormat.CommitOnSelChange;
             }
 
-            if (config.ClearFieldFlags != long.MaxValue)
+            if (fdfField.ClearFieldFlags != long.MaxValue)
             {
                 // Here each flag is cleared when its bit is present in ClearFieldFlags, the reverse of the
                 // branches above.
-                Sort = Sort && (config.ClearFieldFlags & (long)PdfFieldFormat.Sort) != (long)PdfFieldFormat.Sort;
-                CommitOnSelectionChange = CommitOnSelectionChange && (config.ClearFieldFlags & (long)PdfFieldFormat.CommitOnSelChange) != (long)PdfFieldFormat.CommitOnSelChange;
+                Sort = Sort && (fdfField.ClearFieldFlags & (long)PdfFieldFormat.Sort) != (long)PdfFieldFormat.Sort;
+                CommitOnSelectionChange = CommitOnSelectionChange && (fdfField.ClearFieldFlags & (long)PdfFieldFormat.CommitOnSelChange) != (long)PdfFieldFormat.CommitOnSelChange;
             }
         }
     }

@@ -471,23 +471,23 @@ namespace Mivoza.Pdf.Forms
         /// ReadOnly is lifted temporarily so the setters below apply, then restored. A null
         /// Values means a single value.
         /// </summary>
-        internal override void ImportXfdfValue(XfdfFieldValue nodeTree)
+        internal override void ImportXfdfValue(XfdfFieldValue xfdfValue)
         {
             bool readOnly = ReadOnly;
             ReadOnly = false;
 
-            if (nodeTree.Values == null)
+            if (xfdfValue.Values == null)
             {
-                SelectedValue = nodeTree.Value;
+                SelectedValue = xfdfValue.Value;
             }
             else
             {
                 List<int> indexes = new List<int>();
                 int navIndex = -1;
 
-                for (int i = 0; i < nodeTree.Values.Length; i++)
+                for (int i = 0; i < xfdfValue.Values.Length; i++)
                 {
-                    navIndex = items.IndexOfValue(nodeTree.Values[i]);
+                    navIndex = items.IndexOfValue(xfdfValue.Values[i]);
 
                     if (navIndex != -1)
                     {

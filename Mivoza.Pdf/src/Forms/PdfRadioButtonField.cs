@@ -307,7 +307,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal override void ImportFdfField(FdfField specification)
+        internal override void ImportFdfField(FdfField fdfField)
         {
             // ReadOnly is cleared for a moment, so imported values can be applied to read-only
             // fields. It is then restored before the base settings run.
@@ -317,12 +317,12 @@ namespace Mivoza.Pdf.Forms
 
             try
             {
-                if (specification.Value.Length > 0)
+                if (fdfField.Value.Length > 0)
                 {
                     // A leading slash is dropped, for example "/Yes" becomes "Yes".
-                    int nameStartIndex = specification.Value.StartsWith("/") ? 1 : 0;
+                    int nameStartIndex = fdfField.Value.StartsWith("/") ? 1 : 0;
 
-                    this.SelectedValue = specification.Value.Substring(nameStartIndex);
+                    this.SelectedValue = fdfField.Value.Substring(nameStartIndex);
                 }
             }
             finally
@@ -330,23 +330,23 @@ namespace Mivoza.Pdf.Forms
                 this.ReadOnly = readOnly;
             }
 
-            base.ImportFdfField(specification);
+            base.ImportFdfField(fdfField);
 
             // Int64.MaxValue means the setting was not given. When FieldFlags is set it wins and the
             // other two are ignored.
-            if (specification.FieldFlags != Int64.MaxValue)
+            if (fdfField.FieldFlags != Int64.MaxValue)
             {
-                this.NoToggleToOff = (specification.FieldFlags & NoToggleToOffFlag) == NoToggleToOffFlag;
+                this.NoToggleToOff = (fdfField.FieldFlags & NoToggleToOffFlag) == NoToggleToOffFlag;
                 return;
             }
-            if (specification.SetFieldFlags != Int64.MaxValue)
+            if (fdfField.SetFieldFlags != Int64.MaxValue)
             {
-                this.NoToggleToOff = (specification.SetFieldFlags & NoToggleToOffFlag) == NoToggleToOffFlag;
+                this.NoToggleToOff = (fdfField.SetFieldFlags & NoToggleToOffFlag) == NoToggleToOffFlag;
             }
-            if (specification.ClearFieldFlags != Int64.MaxValue)
+            if (fdfField.ClearFieldFlags != Int64.MaxValue)
             {
                 // Unlike the two checks above, a set bit here turns NoToggleToOff off.
-                if ((specification.ClearFieldFlags & NoToggleToOffFlag) == NoToggleToOffFlag)
+                if ((fdfField.ClearFieldFlags & NoToggleToOffFlag) == NoToggleToOffFlag)
                 {
                     this.NoToggleToOff = false;
                 }
@@ -357,7 +357,7 @@ namespace Mivoza.Pdf.Forms
         /// The same read-only bypass as in ImportFdfField. An unknown non-empty value throws from
         /// SelectedValue after ReadOnly has been restored.
         /// </summary>
-        internal override void ImportXfdfValue(XfdfFieldValue plugin)
+        internal override void ImportXfdfValue(XfdfFieldValue xfdfValue)
         {
             bool readOnly = this.ReadOnly;
             
@@ -365,7 +365,7 @@ namespace Mivoza.Pdf.Forms
 
             try
             {
-                this.SelectedValue = plugin.Value;
+                this.SelectedValue = xfdfValue.Value;
             }
             finally
             {

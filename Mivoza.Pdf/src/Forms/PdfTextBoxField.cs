@@ -282,59 +282,59 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal override void ImportFdfField(FdfField data)
+		internal override void ImportFdfField(FdfField fdfField)
 		{
 			// ReadOnly is turned off for the import and then restored, so read-only fields still
 			// receive the imported value.
 			bool readOnly = ReadOnly;
 			ReadOnly = false;
 
-			Value = data.Value;
-			Text = data.Value;
+			Value = fdfField.Value;
+			Text = fdfField.Value;
 
 			ReadOnly = readOnly;
 
-			base.ImportFdfField(data);
+			base.ImportFdfField(fdfField);
 
 			// long.MaxValue means "not supplied". FieldFlags wins over SetFieldFlags, and when it is
 			// present the method returns early.
-			if (data.FieldFlags != long.MaxValue)
+			if (fdfField.FieldFlags != long.MaxValue)
 			{
-				Multiline = (data.FieldFlags & 0x1000) == 0x1000;
-				Password = (data.FieldFlags & 0x2000) == 0x2000;
-				SpellCheck = !((data.FieldFlags & 0x400000) == 0x400000);
-				Scroll = !((data.FieldFlags & 0x800000) == 0x800000);
-				Comb = (data.FieldFlags & 0x1000000) == 0x1000000;
+				Multiline = (fdfField.FieldFlags & 0x1000) == 0x1000;
+				Password = (fdfField.FieldFlags & 0x2000) == 0x2000;
+				SpellCheck = !((fdfField.FieldFlags & 0x400000) == 0x400000);
+				Scroll = !((fdfField.FieldFlags & 0x800000) == 0x800000);
+				Comb = (fdfField.FieldFlags & 0x1000000) == 0x1000000;
 				return;
 			}
-			else if(data.SetFieldFlags != long.MaxValue)
+			else if(fdfField.SetFieldFlags != long.MaxValue)
 			{
-				Multiline = (data.SetFieldFlags & 0x1000) == 0x1000;
-				Password = (data.SetFieldFlags & 0x2000) == 0x2000;
-				SpellCheck = !((data.SetFieldFlags & 0x400000) == 0x400000);
-				Scroll = !((data.SetFieldFlags & 0x800000) == 0x800000);
-				Comb = (data.SetFieldFlags & 0x1000000) == 0x1000000;
+				Multiline = (fdfField.SetFieldFlags & 0x1000) == 0x1000;
+				Password = (fdfField.SetFieldFlags & 0x2000) == 0x2000;
+				SpellCheck = !((fdfField.SetFieldFlags & 0x400000) == 0x400000);
+				Scroll = !((fdfField.SetFieldFlags & 0x800000) == 0x800000);
+				Comb = (fdfField.SetFieldFlags & 0x1000000) == 0x1000000;
 			}
 
-			if (data.ClearFieldFlags != long.MaxValue)
+			if (fdfField.ClearFieldFlags != long.MaxValue)
 			{
-				Multiline = Multiline && !((data.ClearFieldFlags & 0x1000) == 0x1000);
-				Password = Password && !((data.ClearFieldFlags & 0x2000) == 0x2000);
-				SpellCheck = SpellCheck || (data.ClearFieldFlags & 0x400000) == 0x400000;
-				Scroll = Scroll || (data.ClearFieldFlags & 0x800000) == 0x800000;
-				Comb = Comb && !((data.ClearFieldFlags & 0x1000000) == 0x1000000);
+				Multiline = Multiline && !((fdfField.ClearFieldFlags & 0x1000) == 0x1000);
+				Password = Password && !((fdfField.ClearFieldFlags & 0x2000) == 0x2000);
+				SpellCheck = SpellCheck || (fdfField.ClearFieldFlags & 0x400000) == 0x400000;
+				Scroll = Scroll || (fdfField.ClearFieldFlags & 0x800000) == 0x800000;
+				Comb = Comb && !((fdfField.ClearFieldFlags & 0x1000000) == 0x1000000);
 			}
 
 		}
 
-		internal override void ImportXfdfValue(XfdfFieldValue data)
+		internal override void ImportXfdfValue(XfdfFieldValue xfdfValue)
 		{
 			bool readOnly = ReadOnly;
 			ReadOnly = false;
 
-			Value = data.Value;
+			Value = xfdfValue.Value;
 			// As in ImportFdfField, the value is written while ReadOnly is temporarily cleared.
-			Text = data.Value;
+			Text = xfdfValue.Value;
 
 			ReadOnly = readOnly;
 		}
