@@ -88,22 +88,22 @@ namespace Mivoza.Pdf.Annotations
 		/// names; null and custom names give false. A true result lets the stamp generate its own
 		/// appearance, while other names are stored as given without redrawing.
 		/// </summary>
-		internal static bool IsStandardName(string activeValues)
+		internal static bool IsStandardName(string name)
 		{
-			return activeValues == Approved || 
-				activeValues == AsIs||
-				activeValues == Confidential ||
-				activeValues == Departmental ||
-				activeValues == Draft ||
-				activeValues == Experimental ||
-				activeValues == Expired ||
-				activeValues == Final ||
-				activeValues == ForComment ||
-				activeValues == ForPublicRelease ||
-				activeValues == NotApproved || 
-				activeValues == NotForPublicRelease || 
-				activeValues == Sold || 
-				activeValues == TopSecret;
+			return name == Approved || 
+				name == AsIs||
+				name == Confidential ||
+				name == Departmental ||
+				name == Draft ||
+				name == Experimental ||
+				name == Expired ||
+				name == Final ||
+				name == ForComment ||
+				name == ForPublicRelease ||
+				name == NotApproved || 
+				name == NotForPublicRelease || 
+				name == Sold || 
+				name == TopSecret;
 		}
 	}
 }
