@@ -36,10 +36,13 @@ namespace TorleMex.Mobile.Shared
         private Model.V3.ActionPlan.ActionPlanDetail _item;
         /// <summary>
         /// Loads the facility's plans and picks the one matching ActionPlanId, then reads the
-        /// current user. Async void, so Save can run before _plan or _userDetail are set.
+        /// current user. Async void, so Save can run before _plan or _userDetail are set; a failed
+        /// load is kept in _error and shown.
         /// </summary>
         public async void Init(ActionPlanParameter param)
         {
+            try
+            {
             var r = new List<KeyValuePair<string, string>>();
             r.Add(new KeyValuePair<string, string>("facilityId", param.LocationId.ToString()));
 
@@ -52,6 +55,12 @@ namespace TorleMex.Mobile.Shared
             using (var userInfoDB = Mvx.Resolve<IUpdatingRepository>())
             {
                 _userDetail = await userInfoDB.GetUserInfoAsync();
+            }
+            }
+            catch (Exception ex)
+            {
+                _error = ex.Message;
+                ShowMomentaryNotification(_error);
             }
         }
 

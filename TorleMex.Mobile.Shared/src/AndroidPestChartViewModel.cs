@@ -69,8 +69,9 @@ namespace TorleMex.Mobile.Shared
         }
         public void Init(PestChartParameter param)
         {
-            // The sticky notice is only shown here; param is not read.
             ShowStickyNotification("Processing...");
+            _location = new Location();
+            _location.Id = param.LocaitonId;
         }
         #region "Commands"
         public ICommand GoBack
@@ -97,8 +98,6 @@ namespace TorleMex.Mobile.Shared
         private void ShowPestDetailChartView()
         {
             var param = new PestChartParameter();
-            // _location is never assigned in the code shown, so this line needs it to be set
-            // before the command runs.
             param.LocaitonId = _location.Id;
             param.StartDate = _detailStartDate;
             param.PestGroup = _pestGroup;

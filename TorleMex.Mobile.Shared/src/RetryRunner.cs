@@ -42,10 +42,10 @@ namespace TorleMex.Mobile.Shared
                 try
                 {
                     result.ReturnedValue = await action();
-                    if (successTester(result)) break;
                     // Clears an error left by an earlier failed attempt, so that error does not
                     // stay attached to a later result that came back without throwing.
                     result.Error = null;
+                    if (successTester(result)) break;
                 }
                 catch (Exception e)
                 {
@@ -74,8 +74,8 @@ namespace TorleMex.Mobile.Shared
                 try
                 {
                     result.ReturnedValue = await action(data);
-                    if (successTester(result)) break;
                     result.Error = null;
+                    if (successTester(result)) break;
                 }
                 catch (Exception e)
                 {

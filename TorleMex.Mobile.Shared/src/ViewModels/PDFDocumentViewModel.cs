@@ -121,7 +121,7 @@ namespace TorleMex.Mobile.Shared.ViewModels
 
         public ICommand ViewDocument
         {
-            get {return new MvxCommand(() => ShowViewModel<PDFDocumentViewModel>());}
+            get {return new MvxCommand(() => ShowViewModel<PDFDocumentViewModel>(doc));}
         }
 
 		public ICommand Send

@@ -74,6 +74,15 @@ namespace TorleMex.Tests.Shared
             await Assert.ThrowsAsync<RTServerException>(() => new TorleMexV1(NewServerCalls()).GetFacilityData<ActionPlanItem>(Guid.Empty, null, Values("facilityId", "f"), null));
         }
 
+        [Fact]
+        public async Task ReRunOnException_ASuccessAfterAFailedAttemptCarriesNoError()
+        {
+            int attempts = 0;
+            var result = await RetryRunner.ReRunOnException(3, () => ++attempts == 1 ? throw new HttpRequestException("offline") : Task.FromResult(true), r => r.ReturnedValue);
+            Assert.True(result.ReturnedValue);
+            Assert.Null(result.Error);
+        }
+
         class RecordingHttpClient : IHttpClient
         {
             public HttpRequestMessage Request;

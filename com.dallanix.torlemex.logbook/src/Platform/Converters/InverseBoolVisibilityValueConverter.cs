@@ -9,8 +9,7 @@ namespace com.dallanix.torlemex.logbook.Platform.Converters
 	{
 		protected override MvxVisibility Convert(bool value, Type targetType, object parameter, CultureInfo culture)
 		{
-			// Despite the name this is not inverted: true shows the view, false collapses it.
-			return value ? MvxVisibility.Visible : MvxVisibility.Collapsed;
+			return value ? MvxVisibility.Collapsed : MvxVisibility.Visible;
 		}
 	}
 }
