@@ -323,19 +323,19 @@ namespace Mivoza.Pdf.Render.Pcl
             }
             while ((flags & 32) != 0);
           
-            double xScale = 1;
-            double scale01 = 0;
-            double scale10 = 0;
-            double yScale = 1;
-
-            double xOffset = 0;
-            double yOffset = 0;
-
-            // The offset and scale variables are not reset between components, so a component
-            // without its own values reuses the values of the one before it.
+            // The offset and scale start afresh for each component, so a component without its
+            // own values is drawn unscaled at the origin.
             for (int i = 0; i < components.Count; ++i)
             {
                 component = components[i];
+
+                double xScale = 1;
+                double scale01 = 0;
+                double scale10 = 0;
+                double yScale = 1;
+
+                double xOffset = 0;
+                double yOffset = 0;
                 
                 if ((component.Flags & 2) == 2) // translate
                 {
