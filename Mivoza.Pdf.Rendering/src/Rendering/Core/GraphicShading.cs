@@ -889,6 +889,7 @@ namespace Mivoza.Pdf.Rendering.Core
                     for (j = 0; j < 12; ++j)
                     {
                         currentPatch[j] = points[j];
+                        points[j] = new DoublePair();
                     }
 
                     for (j = 0; j < 4; ++j)
@@ -1037,6 +1038,7 @@ namespace Mivoza.Pdf.Rendering.Core
                     for (j = 0; j < 16; ++j)
                     {
                         currentPatch[j] = points[j];
+                        points[j] = new DoublePair();
                     }
 
                     for (j = 0; j < 4; ++j)
