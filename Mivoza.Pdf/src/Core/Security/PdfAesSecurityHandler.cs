@@ -108,23 +108,11 @@ namespace Mivoza.Pdf.Core.Security
         }
 
         /// <summary>
-        /// Fills the buffer 32 bytes at a time, each block being the SHA-256 of two fresh GUIDs.
-        /// For a 16-byte buffer the first block is cut to 16 bytes and the loop ends.
+        /// Fills the buffer from the system cryptographic random number generator.
         /// </summary>
         private static void FillRandomBytes(byte[] buffer)
         {
-            Sha256 hash = new Sha256();
-            int offset = 0;
-            while (offset < buffer.Length)
-            {
-                byte[] seed = new byte[32];
-                Buffer.BlockCopy(Guid.NewGuid().ToByteArray(), 0, seed, 0, 16);
-                Buffer.BlockCopy(Guid.NewGuid().ToByteArray(), 0, seed, 16, 16);
-                byte[] block = hash.ComputeHash(seed);
-                int count = Math.Min(block.Length, buffer.Length - offset);
-                Buffer.BlockCopy(block, 0, buffer, offset, count);
-                offset += count;
-            }
+            System.Security.Cryptography.RandomNumberGenerator.Create().GetBytes(buffer);
         }
 
         private void EvaluateUserKey(byte[] encryptionKey)
