@@ -60,14 +60,6 @@ namespace Mivoza.Pdf
 
 			// Wraps a specification dictionary read from a file.
 			this.fileSpecification = new FileSpecificationDictionary(fileSpecification);
-
-			// Both dates are overwritten with now, even when the file already stored them, as long
-			// as the embedded-file chain exists.
-			DateTime nowDate = DateTime.Now;
-
-			this.CreationDate = nowDate;
-
-			this.ModifyDate = nowDate;
 		}
 
 		/// <summary>

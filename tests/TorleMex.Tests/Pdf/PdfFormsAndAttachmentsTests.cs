@@ -61,6 +61,23 @@ namespace TorleMex.Tests.Pdf
         }
 
         [Fact]
+        public void AttachmentDatesStoredInTheFileAreReadBackUnchanged()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add();
+            PdfDocumentFileAttachment attachment = new PdfDocumentFileAttachment(new byte[] { 1, 2, 3 });
+            attachment.FileName = "log.bin";
+            attachment.CreationDate = new DateTime(2021, 4, 6, 8, 30, 0);
+            attachment.ModifyDate = new DateTime(2022, 7, 9, 17, 45, 0);
+            document.FileAttachments.Add(attachment);
+
+            PdfFixedDocument reopened = new PdfFixedDocument(new MemoryStream(PdfTools.Save(document)));
+
+            Assert.Equal(new DateTime(2021, 4, 6, 8, 30, 0), reopened.FileAttachments[0].CreationDate);
+            Assert.Equal(new DateTime(2022, 7, 9, 17, 45, 0), reopened.FileAttachments[0].ModifyDate);
+        }
+
+        [Fact]
         public void UnnamedJavaScriptBlockIsSavedBesideANamedOne()
         {
             PdfFixedDocument document = new PdfFixedDocument();
