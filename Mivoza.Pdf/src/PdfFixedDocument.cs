@@ -469,7 +469,7 @@ namespace Mivoza.Pdf
                     name = "/" + pdfFile.Parser.HeaderVersion;
                 }
 
-                // Any value other than "/1.0" through "/1.7" is reported as Unknown.
+                // Any value other than "/1.0" through "/1.7" and "/2.0" is reported as Unknown.
                 switch (name)
                 {
                     case "/1.0":
@@ -517,6 +517,12 @@ namespace Mivoza.Pdf
                     case "/1.7":
 
                         version = PdfVersion.Version17;
+
+                        break;
+
+                    case "/2.0":
+
+                        version = PdfVersion.Version20;
 
                         break;
                 }
@@ -579,6 +585,12 @@ namespace Mivoza.Pdf
                     case PdfVersion.Version17:
 
                         name = "/1.7";
+
+                        break;
+
+                    case PdfVersion.Version20:
+
+                        name = "/2.0";
 
                         break;
                 }

@@ -139,6 +139,9 @@ namespace Mivoza.Pdf
                     case "/1.7":
                         result = PdfVersion.Version17;
                         break;
+                    case "/2.0":
+                        result = PdfVersion.Version20;
+                        break;
                 }
 
                 return result;
@@ -179,6 +182,9 @@ namespace Mivoza.Pdf
                         break;
                     case PdfVersion.Version17:
                         version = "/1.7";
+                        break;
+                    case PdfVersion.Version20:
+                        version = "/2.0";
                         break;
                 }
 

@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Portfolios
             get
             {
                 PdfVersion pdfVersion = PdfVersion.Unknown;
-                // Only /Version values from /1.0 to /1.7 are recognised; anything else, or a
+                // Only /Version values from /1.0 to /1.7 and /2.0 are recognised; anything else, or a
                 // missing key, reads as Unknown.
                 string versionName = File.Catalog.GetStringValue("/Version", string.Empty);
 
@@ -83,6 +83,9 @@ namespace Mivoza.Pdf.Portfolios
                         break;
                     case "/1.7":
                         pdfVersion = PdfVersion.Version17;
+                        break;
+                    case "/2.0":
+                        pdfVersion = PdfVersion.Version20;
                         break;
                 }
 
@@ -123,6 +126,9 @@ namespace Mivoza.Pdf.Portfolios
                         break;
                     case PdfVersion.Version17:
                         versionName = "/1.7";
+                        break;
+                    case PdfVersion.Version20:
+                        versionName = "/2.0";
                         break;
                 }
 

@@ -168,6 +168,20 @@ namespace TorleMex.Tests.Pdf
             Assert.Contains("<Zone xmlns=\"http://example.com/audit/\">Z2</Zone>", metadata);
         }
 
+        [Fact]
+        public void WritesPdf20VersionsThatReadBackAs20()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add();
+            document.PdfVersion = PdfVersion.Version20;
+            document.VersionExtension = new PdfVersionExtension { PdfVersion = PdfVersion.Version20 };
+
+            PdfFixedDocument reopened = new PdfFixedDocument(new MemoryStream(PdfTools.Save(document)));
+
+            Assert.Equal(PdfVersion.Version20, reopened.PdfVersion);
+            Assert.Equal(PdfVersion.Version20, reopened.VersionExtension.PdfVersion);
+        }
+
         private static string Save(PdfFixedDocument document)
         {
             string folder = Path.Combine(Path.GetTempPath(), "pdfwrite-" + Guid.NewGuid().ToString("N"));
