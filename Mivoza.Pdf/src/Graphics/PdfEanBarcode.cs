@@ -703,7 +703,7 @@ namespace Mivoza.Pdf.Graphics
             }
 
             // print supplement
-            RenderSupplement(barcodeHeight - (QuietZoneBottom + QuietZoneTop) * barStrokeValue, supplementWidth);
+            RenderSupplement(barcodeHeight, supplementWidth);
          }
       }
 

@@ -126,14 +126,31 @@ namespace TorleMex.Tests.Pdf
             Assert.Contains("123 45678 9012 3456 7890 17", PdfTools.PageText(new PdfFixedDocument(new MemoryStream(PdfTools.Save(document))), 0));
         }
 
+        [Fact]
+        public void EanSupplementWithEmbeddedTextIsCentredOnTheBarsWhateverTheQuietZones()
+        {
+            // The add-on's top stands as far below the guard bars' top with quiet zones of 10
+            // modules above and below as without them.
+            double[] offsets = new double[2];
+            for (int i = 0; i < 2; i++)
+            {
+                PdfEan13Barcode barcode = new PdfEan13Barcode("123456789012") { Supplement = "12" };
+                barcode.QuietZones.Top = barcode.QuietZones.Bottom = 10 * i;
+                List<double[]> drawn = Bars(barcode, PdfBarcodeTextPosition.BottomEmbedded);
+                offsets[i] = drawn.Last()[2] - drawn[0][2];
+            }
+
+            Assert.Equal(offsets[0], offsets[1], 6);
+        }
+
         /// <summary>
         /// The bars of the barcode drawn alone on a page and read back from the saved file, each
-        /// as { left, right, top, bottom }, left to right.
+        /// as { left, right, top, bottom }, left to right; the text is drawn where textPosition says.
         /// </summary>
-        private static List<double[]> Bars(Pdf1DBarcode barcode)
+        private static List<double[]> Bars(Pdf1DBarcode barcode, PdfBarcodeTextPosition textPosition = PdfBarcodeTextPosition.None)
         {
             barcode.BackgroundColor = null;
-            barcode.BarcodeTextPosition = PdfBarcodeTextPosition.None;
+            barcode.BarcodeTextPosition = textPosition;
             PdfFixedDocument document = new PdfFixedDocument();
             document.Pages.Add().Graphics.DrawBarcode(barcode, 50, 50);
             PdfFixedDocument reopened = new PdfFixedDocument(new MemoryStream(PdfTools.Save(document)));
