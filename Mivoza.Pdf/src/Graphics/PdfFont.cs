@@ -356,9 +356,7 @@ namespace Mivoza.Pdf.Graphics
 
                 case "/Type0":
 
-                    // Index 0 of the name table never matches here because the test is > 0, not >=
-                    // 0.
-                    if (Array.IndexOf(PdfConstants.StandardFontsStandardEncodingNames, sBaseFont) > 0)
+                    if (Array.IndexOf(PdfConstants.StandardFontsStandardEncodingNames, sBaseFont) >= 0)
                     {
                         font = new PdfEncodedFont(fontCosDict);
                     }
