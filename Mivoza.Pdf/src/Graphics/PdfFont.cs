@@ -124,14 +124,15 @@ namespace Mivoza.Pdf.Graphics
                     ++numSpaces;
             }
 
+            var textWidth = GetStringWidth(str);
             str = EscapeString(str);
             var stringWidth = 0.0;
             if (numSpaces > 0)
             {
                 // Example: wordSpacing 100, width 80, 4 spaces, Size 10 gives 1000*20/4/10 = 500.
                 // Each space then becomes ")-500( ", which widens the gap by 5 points. The width
-                // is measured on the escaped text, so backslashes count toward it.
-                stringWidth = ((1000.0 * (wordSpacing - GetStringWidth(str))) / (double)numSpaces) / Size;
+                // is measured before escaping, so the added backslashes do not count toward it.
+                stringWidth = ((1000.0 * (wordSpacing - textWidth)) / (double)numSpaces) / Size;
                 var justifyString = String.Format(System.Globalization.CultureInfo.InvariantCulture, ")-{0:0.######}( ", stringWidth);
                 str = str.Replace(" ", justifyString);
 

@@ -6,6 +6,7 @@ using System.Text;
 using Mivoza.Pdf;
 using Mivoza.Pdf.Content;
 using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Graphics;
 using Xunit;
 
 namespace TorleMex.Tests.Pdf
@@ -38,6 +39,20 @@ namespace TorleMex.Tests.Pdf
             Assert.Equal(110, GlyphX(document, 2, 2), 2);
             // 50 % scaling halves both the advance of AB and the kerning after it: (13.34 + 10) / 2.
             Assert.Equal(111.67, GlyphX(document, 3, 2), 2);
+        }
+
+        [Fact]
+        public void JustifiedLineWithParenthesesReachesTheRightEdge()
+        {
+            // The first line holds four parentheses, which are written escaped with backslashes.
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfStringAppearanceOptions appearance = new PdfStringAppearanceOptions { Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10), Brush = new PdfBrush(new PdfRgbColor(0, 0, 0)) };
+            PdfStringLayoutOptions layout = new PdfStringLayoutOptions { X = 40, Y = 40, Width = 200, HorizontalAlign = PdfStringHorizontalAlign.Justified, VerticalAlign = PdfStringVerticalAlign.Top };
+            document.Pages.Add().Graphics.DrawString("Bait (B) and trap (T) checks at the dock doors were done and all the seals were found in order.", appearance, layout);
+            PdfFixedDocument reopened = new PdfFixedDocument(new MemoryStream(PdfTools.Save(document)));
+
+            PdfTextFragment firstLine = new PdfContentExtractor(reopened.Pages[0]).ExtractTextFragments().First();
+            Assert.Equal(240, firstLine.Glyphs.Max(g => g.GlyphCorners.Max(c => c.X)), 1);
         }
 
         /// <summary>
