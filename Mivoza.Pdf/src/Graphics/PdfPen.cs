@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Graphics
                 throw new ArgumentNullException("pen");
             }
 
-            if (pen is PdfPatternPen)
+            if (pen is PdfPatternPen && !(this is PdfPatternPen))
             {
                 throw new ArgumentException("A pen cannot created from a pattern pen.");
             }

@@ -51,6 +51,19 @@ namespace TorleMex.Tests.Pdf
         }
 
         [Fact]
+        public void ACopyOfAPatternPenStrokesWithItsPattern()
+        {
+            // A pattern of red tiles, stroked by a copy of its pen in a line 20 points wide.
+            PdfColoredTilingPattern pattern = new PdfColoredTilingPattern(10, 10);
+            pattern.Graphics.DrawRectangle(new PdfBrush(new PdfRgbColor(255, 0, 0)), 0, 0, 10, 10);
+            PdfPatternPen pen = new PdfPatternPen(new PdfPatternColor(new PdfPatternColorSpace(pattern)), 20);
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawLine(new PdfPatternPen(pen), 40, 100, 200, 100);
+
+            Assert.Equal(new byte[] { 255, 0, 0 }, PdfTools.Rendered(PdfTools.WriteFile(PdfTools.Save(document)))(100, 100));
+        }
+
+        [Fact]
         public void AGrayTransformKeepsTheContentOfAPageWithOneContentStream()
         {
             // A red square near the top left, as the page's only content stream.
