@@ -504,6 +504,7 @@ namespace Mivoza.Pdf.Graphics
                 }
                 fontDictionary[Core.PdfNames.BaseFont] = new PdfCosName(Mivoza.Pdf.Pcl.StandardFontMetrics.FontNames[idx]);
                 this.encoding = new Mivoza.Pdf.Pcl.WinAnsiEncoding();
+                this.standardEncoding = null;
             }
             else
             {

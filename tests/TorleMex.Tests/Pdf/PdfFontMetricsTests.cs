@@ -30,6 +30,17 @@ namespace TorleMex.Tests.Pdf
             Assert.Equal(12, barcode.Width);
         }
 
+        [Fact]
+        public void StandardFaceSetOnACjkFontTakesItsOwnMetricsAndEncoding()
+        {
+            PdfStandardFont font = new PdfStandardFont(PdfStandardFontFace.HeiseiKakuGothicW5, 10) { FontFace = PdfStandardFontFace.Helvetica };
+            PdfStandardFont helvetica = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
+
+            Assert.Equal(helvetica.Metrics.Name, font.Metrics.Name);
+            // The CJK face writes each character as four hex digits.
+            Assert.Equal(helvetica.EncodeString("Wi"), font.EncodeString("Wi"));
+        }
+
         /// <summary>
         /// A PFM file (little-endian) of the font "Plain" with the space and "!", 500 units wide.
         /// </summary>
