@@ -115,6 +115,20 @@ namespace Mivoza.Pdf.Pcl
 			PdfCosArray redactedText = RedactText (state, viewContext, text, 0);
 			if (redactedText != null)
 			{
+				// The TJ that replaces ' or " is preceded by the spacing " sets and the line move
+				// both make.
+				if (operatorType == PdfContentStreamOperatorType.ShowText4)
+				{
+					PdfTokenWriter.WriteText (outputStream, "\n");
+					PdfTokenWriter.WriteNumbers (outputStream, state.WordSpacing);
+					PdfTokenWriter.WriteText (outputStream, "Tw ");
+					PdfTokenWriter.WriteNumbers (outputStream, state.CharacterSpacing);
+					PdfTokenWriter.WriteText (outputStream, "Tc");
+				}
+				if (operatorType != PdfContentStreamOperatorType.ShowText)
+				{
+					PdfTokenWriter.WriteText (outputStream, "\nT* ");
+				}
 				SaveContext writer = new SaveContext (0, outputStream, new NullSecurityHandler(), false);
 				redactedText.WriteObject (writer, 0);
 

@@ -215,6 +215,12 @@ namespace Mivoza.Pdf.Redaction
         // Private functionality - Redactiona.
         private void RedactContent(List<PdfStandardRectangle> redactionAreas, List<PdfColor> redactionColors, List<PdfContentRedactType> contentRedactTypes)
         {
+            // A single content stream is first turned into a Contents array, as the page
+            // transforms do, so that it is redacted too.
+            if (m_page.ContentStreamContainer[PdfNames.Contents] is PdfCosStream)
+            {
+                m_page.CreateLayerGraphics();
+            }
             // Only a Contents array is processed; any other Contents value leaves the content
             // untouched, although colored fills are still painted below.
             PdfCosArray pageContent = m_page.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;

@@ -6,7 +6,9 @@ using System.Text;
 using Mivoza.Pdf;
 using Mivoza.Pdf.Content;
 using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Redaction;
 using Xunit;
 
 namespace TorleMex.Tests.Pdf
@@ -53,6 +55,33 @@ namespace TorleMex.Tests.Pdf
 
             PdfTextFragment firstLine = new PdfContentExtractor(reopened.Pages[0]).ExtractTextFragments().First();
             Assert.Equal(240, firstLine.Glyphs.Max(g => g.GlyphCorners.Max(c => c.X)), 1);
+        }
+
+        [Fact]
+        public void RedactedTextLeavesTheRestOfItsLinesInPlace()
+        {
+            // C on the line of ' and E on the line of " (character spacing 2) are redacted.
+            PdfFixedDocument document = new PdfFixedDocument(new MemoryStream(Pdf("BT /F1 10 Tf 100 712 Td 12 TL (AB) Tj (CD) ' 0 2 (EFG) \" ET")));
+            new PdfContentRedactor(document.Pages[0]).RedactArea(new PdfVisualRectangle(101, 88, 3, 12), null, PdfContentRedactType.Text);
+            PdfFixedDocument reopened = new PdfFixedDocument(new MemoryStream(PdfTools.Save(document)));
+
+            Assert.Equal("AB D FG", PdfTools.PageText(reopened, 0));
+            // D follows the removed C (7.22); G follows E (6.67) and F (6.11), each with the spacing 2.
+            Assert.Equal(107.22, GlyphX(reopened, 0, 2), 2);
+            Assert.Equal(116.78, GlyphX(reopened, 0, 4), 2);
+        }
+
+        [Fact]
+        public void RedactionRemovesTextFromAPageWithOneContentStream()
+        {
+            PdfFixedDocument document = new PdfFixedDocument(new MemoryStream(Pdf("BT ET")));
+            PdfCosStream content = new PdfCosStream();
+            content.Stream = Encoding.ASCII.GetBytes("BT /F1 12 Tf 100 700 Td (Secret) Tj ET");
+            document.Pages[0].ContentStreamContainer[PdfNames.Contents] = content;
+
+            new PdfContentRedactor(document.Pages[0]).RedactArea(new PdfVisualRectangle(90, 80, 100, 20), null, PdfContentRedactType.Text);
+
+            Assert.Equal("", PdfTools.Poppler("pdftotext", PdfTools.WriteFile(PdfTools.Save(document)), "-").Trim());
         }
 
         /// <summary>
