@@ -252,8 +252,7 @@ namespace Mivoza.Pdf.Transforms
             if (image.BitsPerComponent == 8)
             {
                 double[] normalize = new double[loop];
-                // A trailing partial pixel is dropped. Bit depths other than 8 produce an empty
-                // image.
+                // A trailing partial pixel is dropped.
                 while (image.ImageStream.Read(workBuffer, 0, loop) == loop)
                 {
 
@@ -270,6 +269,38 @@ namespace Mivoza.Pdf.Transforms
                     // yields the same gray for the same colour.
                     byte gray = (byte)(0.21 * workBuffer[0] + 0.72 * workBuffer[1] + 0.07 * workBuffer[2] + 0.5);
                     encodethis.WriteByte(gray);
+                }
+            }
+            else
+            {
+                // Samples are unpacked bit by bit and scaled to 0..1; each row begins on a byte boundary.
+                int bits = image.BitsPerComponent;
+                int maxSample = (1 << bits) - 1;
+                double[] normalize = new double[loop];
+
+                for (int s = 0; s < image.Height; s++)
+                {
+                    int bitBuffer = 0;
+                    int bitCount = 0;
+                    for (int w = 0; w < image.Width; w++)
+                    {
+                        for (int c = 0; c < loop; c++)
+                        {
+                            while (bitCount < bits)
+                            {
+                                int next = image.ImageStream.ReadByte();
+                                bitBuffer = (bitBuffer << 8) | (next < 0 ? 0 : next);
+                                bitCount += 8;
+                            }
+                            bitCount -= bits;
+                            normalize[c] = ((bitBuffer >> bitCount) & maxSample) / (double)maxSample;
+                            bitBuffer &= (1 << bitCount) - 1;
+                        }
+
+                        image.ColorSpace.ConvertToRgb(normalize, 0, workBuffer, 0);
+                        byte gray = (byte)(0.21 * workBuffer[0] + 0.72 * workBuffer[1] + 0.07 * workBuffer[2] + 0.5);
+                        encodethis.WriteByte(gray);
+                    }
                 }
             }
 

@@ -255,6 +255,7 @@ namespace Mivoza.Pdf.Transforms
                     // For Indexed images the converted stream's ColorSpace is the original indexed
                     // space, now with a grey base.
                     beginImageDataOp.ImageDictionary[PdfNames.ColorSpace] = newStream[PdfNames.ColorSpace];
+                    beginImageDataOp.ImageDictionary[PdfNames.BitsPerComponent] = newStream[PdfNames.BitsPerComponent];
                 }
             }
             else if (input.Type == PdfContentStreamOperatorType.DisplayXObject)
@@ -363,20 +364,32 @@ namespace Mivoza.Pdf.Transforms
             bool isRgb = image.ColorSpace.Type == PdfColorSpaceType.Rgb;
             double[] colorArr;
             double rgbR, rgbG, rgbB, gray;
-            // Samples are read only for 8 bits per component.
-            if (image.BitsPerComponent == 8)
+            // Samples of 8 bits per component are read as they are; other depths are unpacked
+            // from packed rows and scaled to 0..255.
+            int bitsPerComponent = image.BitsPerComponent;
+            byte[] packedRow = new byte[((long)image.Width * compCount * bitsPerComponent + 7) / 8];
             {
                 colorArr = new double[compCount];
                 rgbR = 0;
                 rgbG = 0;
                 rgbB = 0;
                 gray = 0;
-                // One decoded row holds Width × compCount bytes. With 8-bit samples every row
-                // starts on a byte boundary, so rows can be read one at a time.
+                // One decoded row holds Width × compCount bytes. Every packed row starts on a
+                // byte boundary, so rows can be read one at a time.
                 byte[] decodedBuffer = new byte[image.Width * compCount];
                 for (rowIdx = 0; rowIdx < height; rowIdx++)
                 {
-                    image.ImageStream.Read(decodedBuffer, 0, decodedBuffer.Length);
+                    if (bitsPerComponent == 8) image.ImageStream.Read(decodedBuffer, 0, decodedBuffer.Length);
+                    else
+                    {
+                        image.ImageStream.Read(packedRow, 0, packedRow.Length);
+                        for (int sampleIdx = 0, bitPosition = 0; sampleIdx < decodedBuffer.Length; sampleIdx++)
+                        {
+                            int value = 0;
+                            for (int bitIdx = 0; bitIdx < bitsPerComponent; bitIdx++, bitPosition++) value = (value << 1) | ((packedRow[bitPosition >> 3] >> (7 - (bitPosition & 7))) & 1);
+                            decodedBuffer[sampleIdx] = (byte)(value * 255.0 / ((1 << bitsPerComponent) - 1) + 0.5);
+                        }
+                    }
                     for (colIdx = 0; colIdx < width; colIdx++)
                     {
                         if (isRgb)

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Text;
 using Mivoza.Pdf;
 using Mivoza.Pdf.Core;
@@ -77,6 +78,27 @@ namespace TorleMex.Tests.Pdf
 
             // Red is 0.21 gray.
             Assert.Equal(new byte[] { 54, 54, 54 }, PdfTools.Rendered(PdfTools.WriteFile(PdfTools.Save(document)))(60, 60));
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void AGrayTransformConvertsAnImageOfFourBitsPerComponent(bool imagesOnly)
+        {
+            // One cyan pixel of 4-bit CMYK samples: F, 0, 0, 0.
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfRawImage image = new PdfRawImage(new MemoryStream(new byte[] { 0xF0, 0x00 }));
+            image.Width = 1;
+            image.Height = 1;
+            image.ColorSpace = new PdfCmykColorSpace();
+            image.BitsPerComponent = 4;
+            page.Graphics.DrawImage(image, 40, 40, 40, 40);
+
+            new PdfPageTransformer(page).ApplyTransform(imagesOnly ? (PdfPageTransform)new PdfConvertImagesToGrayTransform() : new PdfConvertToGrayTransform());
+
+            // The library's cyan, about (0, 174, 239), is 141 gray.
+            Assert.Equal(new byte[] { 141, 141, 141 }, PdfTools.Rendered(PdfTools.WriteFile(PdfTools.Save(document)))(60, 60));
         }
     }
 }
