@@ -57,6 +57,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
         }
 
+        internal override int StoredPixelSize { get { return 3; } }
+
         internal override PdfRenderingSurface CreateCloneInstance()
         {
             // Made at 0 by 0, so its own width and height stay zero while it holds this surface's
@@ -69,9 +71,25 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override PdfRenderingSurface CreateCompatibleSurface(int x, int y, int width, int height, bool copyData)
         {
-            // Returns a four-byte-per-pixel surface and never copies pixels, even when copyData is
-            // true.
+            // Returns a four-byte-per-pixel surface, so copied pixels gain an alpha byte.
             PdfBgraByteRenderingSurface surface = new PdfBgraByteRenderingSurface(x, y, width, height);
+
+            if (copyData)
+            {
+                for (int j = 0; j < height; j++)
+                {
+                    for (int i = 0; i < width; i++)
+                    {
+                        int bufferCoor = ((j + y - Bounds.Y1) * this.width + (i + x - Bounds.X1)) * 3;
+                        int coor = (j * width + i) * 4;
+
+                        surface.Bitmap[coor] = buffer[bufferCoor];
+                        surface.Bitmap[coor + 1] = buffer[bufferCoor + 1];
+                        surface.Bitmap[coor + 2] = buffer[bufferCoor + 2];
+                        surface.Bitmap[coor + 3] = 255;
+                    }
+                }
+            }
 
             return surface;
         }

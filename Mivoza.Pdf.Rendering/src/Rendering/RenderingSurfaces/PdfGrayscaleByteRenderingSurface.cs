@@ -53,6 +53,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
         }
 
+        internal override int StoredPixelSize { get { return 1; } }
+
         internal override PdfRenderingSurface CreateCloneInstance()
         {
             PdfGrayscaleByteRenderingSurface surface = new PdfGrayscaleByteRenderingSurface(0, 0);

@@ -144,6 +144,12 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
+        /// <summary>
+        /// Bytes stored per pixel in a byte buffer; surfaces that store fewer bytes than they
+        /// exchange override it.
+        /// </summary>
+        internal virtual int StoredPixelSize { get { return this.channelCount; } }
+
 
 
         [EditorBrowsable(EditorBrowsableState.Never)]
@@ -357,13 +363,13 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
             if (BoundingBox.AreEqual(a, this.Bounds) == false)
             {
-                // Byte surfaces copy with their channel count; every other surface is treated as
-                // one int per pixel.
+                // Byte surfaces copy with the bytes they store per pixel; every other surface is
+                // treated as one int per pixel.
                 IByteBitmapSurface rgbByte = this as IByteBitmapSurface;
                 if (rgbByte != null)
                 {
-                    byte[] rawBitmap = new byte[a.Width * a.Height * this.channelCount];
-                    this.CopyBitmap(rawBitmap, a, rgbByte.Bitmap, this.Bounds, this.channelCount);
+                    byte[] rawBitmap = new byte[a.Width * a.Height * this.StoredPixelSize];
+                    this.CopyBitmap(rawBitmap, a, rgbByte.Bitmap, this.Bounds, this.StoredPixelSize);
                     this.SetBitmap(rawBitmap);
                 }
                 else

@@ -55,6 +55,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
         }
 
+        internal override int StoredPixelSize { get { return 3; } }
+
         internal override PdfRenderingSurface CreateCloneInstance()
         {
             PdfRgbByteRenderingSurface surface = new PdfRgbByteRenderingSurface(0, 0);
