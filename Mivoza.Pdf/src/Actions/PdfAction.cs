@@ -29,9 +29,20 @@ namespace Mivoza.Pdf.Actions
             // below writes straight into the document object.
             cosDictionary = cosAction;
 
-            // A /Next entry that is a single dictionary rather than an array is not read, and
-            // Actions then stays null.
+            // A /Next entry that is a single dictionary is stored as a one-element array, so the
+            // collection shares the array the document holds, as after setting Actions. Loading
+            // alone leaves the action's modified flag as it was.
             PdfCosArray nextArray = cosAction[PdfNames.Next] as PdfCosArray;
+            PdfCosDictionary nextDictionary = cosAction[PdfNames.Next] as PdfCosDictionary;
+            if (nextDictionary != null)
+            {
+                bool modified = cosAction.IsModified;
+                nextArray = new PdfCosArray();
+                nextArray.Add(nextDictionary);
+                cosAction[PdfNames.Next] = nextArray;
+                nextArray.IsModified = false;
+                cosAction.IsModified = modified;
+            }
             if (nextArray != null)
             {
                 nextActions = new PdfActionCollection(nextArray);

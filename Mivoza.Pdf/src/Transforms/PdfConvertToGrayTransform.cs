@@ -346,6 +346,19 @@ namespace Mivoza.Pdf.Transforms
                 // DeviceGray image.
                 PdfVisualImage image = PdfImageDecoder.Decode(imageStream, true);
                 imageStream = BuildGrayImageStream(image, compress);
+                // The new image keeps the soft mask, a stencil mask and Interpolate, as the indexed
+                // branch keeps them. Decode is already applied to the samples, and a colour key
+                // mask holds old components, so neither is kept; a Matte is converted to grey.
+                PdfCosDictionary softMask = image.ImageXObject[PdfNames.SMask] as PdfCosDictionary;
+                imageStream[PdfNames.SMask] = softMask;
+                imageStream[PdfNames.Mask] = image.ImageXObject[PdfNames.Mask] as PdfCosStream;
+                imageStream[PdfNames.Interpolate] = image.ImageXObject[PdfNames.Interpolate];
+                PdfCosArray matte = softMask == null ? null : softMask[PdfNames.Matte] as PdfCosArray;
+                if (matte != null)
+                {
+                    image.ColorSpace.ConvertToRgb(matte.ToDoubleArray(), 0, workBuffer, 0);
+                    softMask[PdfNames.Matte] = new PdfCosArray((0.21 * workBuffer[0] + 0.72 * workBuffer[1] + 0.07 * workBuffer[2]) / 255.0);
+                }
             }
             return imageStream;
         }

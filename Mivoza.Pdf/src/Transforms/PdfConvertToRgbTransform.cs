@@ -396,6 +396,19 @@ namespace Mivoza.Pdf.Transforms
 			{
 				PdfVisualImage decodedImage = PdfImageDecoder.Decode(imageStream, true);
 				imageStream = CreateRgbImage(decodedImage, nonMonochromeAsRGB);
+				// The new image keeps the soft mask, a stencil mask and Interpolate, as the other
+				// branches keep them. Decode is already applied to the samples, and a colour key
+				// mask holds old components, so neither is kept; a Matte is converted to RGB.
+				PdfCosDictionary softMask = decodedImage.ImageXObject[PdfNames.SMask] as PdfCosDictionary;
+				imageStream[PdfNames.SMask] = softMask;
+				imageStream[PdfNames.Mask] = decodedImage.ImageXObject[PdfNames.Mask] as PdfCosStream;
+				imageStream[PdfNames.Interpolate] = decodedImage.ImageXObject[PdfNames.Interpolate];
+				PdfCosArray matte = softMask == null ? null : softMask[PdfNames.Matte] as PdfCosArray;
+				if (matte != null)
+				{
+					decodedImage.ColorSpace.ConvertToRgb(matte.ToDoubleArray(), 0, workBuffer, 0);
+					softMask[PdfNames.Matte] = new PdfCosArray(workBuffer[0] / 255.0, workBuffer[1] / 255.0, workBuffer[2] / 255.0);
+				}
 			}
 
 			return imageStream;

@@ -100,5 +100,31 @@ namespace TorleMex.Tests.Pdf
             // The library's cyan, about (0, 174, 239), is 141 gray.
             Assert.Equal(new byte[] { 141, 141, 141 }, PdfTools.Rendered(PdfTools.WriteFile(PdfTools.Save(document)))(60, 60));
         }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void AConvertedCmykImageKeepsItsSoftMask(bool gray)
+        {
+            // One cyan pixel under a soft mask that makes it fully transparent.
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfRawImage image = new PdfRawImage(new MemoryStream(new byte[] { 0xFF, 0, 0, 0 }));
+            image.Width = 1;
+            image.Height = 1;
+            image.ColorSpace = new PdfCmykColorSpace();
+            image.BitsPerComponent = 8;
+            PdfRawImage mask = new PdfRawImage(new MemoryStream(new byte[] { 0 }));
+            mask.Width = 1;
+            mask.Height = 1;
+            mask.ColorSpace = new PdfGrayColorSpace();
+            mask.BitsPerComponent = 8;
+            image.Mask = new PdfSoftMask(mask);
+            page.Graphics.DrawImage(image, 40, 40, 40, 40);
+
+            new PdfPageTransformer(page).ApplyTransform(gray ? (PdfPageTransform)new PdfConvertToGrayTransform() : new PdfConvertToRgbTransform());
+
+            Assert.Equal(new byte[] { 255, 255, 255 }, PdfTools.Rendered(PdfTools.WriteFile(PdfTools.Save(document)))(60, 60));
+        }
     }
 }

@@ -138,6 +138,24 @@ namespace TorleMex.Tests.Pdf
         }
 
         [Fact]
+        public void AFollowUpActionGivenAsOneDictionaryIsRead()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add();
+            PdfJavaScriptAction script = new PdfJavaScriptAction();
+            script.Script = "app.alert('Audit');";
+            PdfSubmitFormAction submit = new PdfSubmitFormAction();
+            submit.Fields = new List<string> { "technician" };
+            // /Next may hold a single action dictionary instead of an array.
+            script.CosAction["/Next"] = submit.CosAction;
+            document.OpenAction = script;
+
+            PdfAction reopened = new PdfFixedDocument(new MemoryStream(PdfTools.Save(document))).OpenAction;
+
+            Assert.Equal(new[] { "technician" }, ((PdfSubmitFormAction)Assert.Single(reopened.Actions)).Fields);
+        }
+
+        [Fact]
         public void ClearedInkAnnotationNoLongerShowsItsStroke()
         {
             PdfFixedDocument document = new PdfFixedDocument();

@@ -56,6 +56,22 @@ namespace TorleMex.Tests.Pdf
             Assert.Equal(new byte[] { 0, 0, 255 }, Pixel(ppm, 150, 80));
         }
 
+        [Fact]
+        public void NestedSvgWithoutWidthAndHeightFillsTheOuterOne()
+        {
+            // The nested view box is 2 by 1, so it is scaled by 100 to fill the outer 200 by 100.
+            string svg = "<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"200\" height=\"100\" viewBox=\"0 0 200 100\">"
+                + "<svg viewBox=\"0 0 2 1\"><rect width=\"1\" height=\"1\" fill=\"#ff0000\"/>"
+                + "<rect x=\"1\" width=\"1\" height=\"1\" fill=\"#0000ff\"/></svg></svg>";
+            PdfSvgDrawing drawing = new PdfSvgDrawing(new MemoryStream(Encoding.UTF8.GetBytes(svg)));
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawFormXObject(drawing, 0, 0, 200, 100);
+
+            byte[] ppm = Render(PdfTools.WriteFile(PdfTools.Save(document)));
+            Assert.Equal(new byte[] { 255, 0, 0 }, Pixel(ppm, 50, 50));
+            Assert.Equal(new byte[] { 0, 0, 255 }, Pixel(ppm, 150, 50));
+        }
+
         private static byte[] Render(string file)
         {
             string prefix = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(file) + "-ppm");

@@ -22,6 +22,10 @@ namespace Mivoza.Pdf.Graphics.Svg
 		private PdfFont m_defaultBoldFont;
 		private PdfFont m_defaultItalicFont;
 		private PdfFont m_defaultBoldItalicFont;
+		// The extent of the outer svg's user space, which a nested svg without width or height
+		// fills (100%).
+		private double m_viewportWidth;
+		private double m_viewportHeight;
 
 
 
@@ -168,6 +172,8 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 			width = gw;
 			height = gh;
+			m_viewportWidth = view_boxx2 - view_boxx1 > 0 ? view_boxx2 - view_boxx1 : width;
+			m_viewportHeight = view_boxy2 - view_boxy1 > 0 ? view_boxy2 - view_boxy1 : height;
 
 
 			if (width > 0 && height > 0)
@@ -362,6 +368,10 @@ namespace Mivoza.Pdf.Graphics.Svg
 			// clip to show area
 			double width = SvgRenderer.ParseNumber(node, m_xmlNc.GetName("width"), 0);
 			double height = SvgRenderer.ParseNumber(node, m_xmlNc.GetName("height"), 0);
+			if (width <= 0)
+				width = m_viewportWidth;
+			if (height <= 0)
+				height = m_viewportHeight;
 
 			PdfPath clipPath= new PdfPath();
 			clipPath.AddRectangle(0,0, width, height);
