@@ -148,9 +148,9 @@ namespace Mivoza.Pdf.Forms
                 PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
 
                 PdfTokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "ET\nEMC\n");
-
-                appearance.Graphics.CompressAndClose();
             }
+
+            appearance.Graphics.CompressAndClose();
         }
     }
 }

@@ -89,6 +89,7 @@ namespace Mivoza.Pdf.Forms
                 // text are written.
                 if (Font == null)
                 {
+                    appearance.Graphics.CompressAndClose();
                     return;
                 }
 

@@ -113,6 +113,7 @@ public class PdfTextBoxWidget : PdfFieldWidget
 
         if (Font == null)
         {
+            appearance.Graphics.CompressAndClose();
             return;
         }
 

@@ -167,8 +167,8 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Returns how many characters of text fit in width. A line break ends the line and is
         /// included in the count. A result of zero or less means the first word alone is wider than
-        /// the line. The negated value is its length, so callers can tell overflow apart from a
-        /// plain fit.
+        /// the line. The negated value is its length with any leading spaces, so callers can tell
+        /// overflow apart from a plain fit.
         /// </summary>
         protected internal virtual int GetFittedTextLength(string text, double width, PdfStringLayoutOptions slo)
         {
@@ -266,8 +266,10 @@ namespace Mivoza.Pdf.Graphics
             }
             while (remainingText != "");
 
-            // When the first word is negative, adding trimmedLength shifts the sign meaning, for
-            // example -7 + 2 = -5.
+            // A negative result keeps its sign: the skipped leading spaces are added to its
+            // magnitude, for example -7 with 2 spaces gives -9.
+            if (fittedLength < 0)
+                return fittedLength - trimmedLength;
             return fittedLength + trimmedLength;
         }
 

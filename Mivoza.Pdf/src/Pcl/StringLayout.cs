@@ -23,10 +23,10 @@ namespace Mivoza.Pdf.Pcl
             string text = input;
             while (text.Length > 0)
             {
-                int trimmed = options.HorizontalAlign == PdfStringHorizontalAlign.Justified ? text.Length - text.TrimStart(' ').Length : 0;
-                int length = font.GetFittedTextLength(text, options.Width, options) - trimmed;
-                // A negative count is the length of a first word that overflows the line.
-                length = (length < 0 ? -length : length) + trimmed;
+                int length = font.GetFittedTextLength(text, options.Width, options);
+                // A negative count is the length of a first word, with its leading spaces, that
+                // overflows the line.
+                length = length < 0 ? -length : length;
                 if (length <= 0)
                 {
                     // Not even one character fits: one character per line still makes progress.

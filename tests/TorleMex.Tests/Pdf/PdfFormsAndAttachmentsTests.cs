@@ -5,6 +5,7 @@ using System.Text;
 using Mivoza.Pdf;
 using Mivoza.Pdf.Actions;
 using Mivoza.Pdf.Annotations;
+using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Forms;
 using Mivoza.Pdf.Graphics;
@@ -216,6 +217,24 @@ namespace TorleMex.Tests.Pdf
             string text = PdfTools.Poppler("pdftotext", PdfTools.WriteFile(PdfTools.Save(document)), "-");
 
             Assert.Contains("A12", text);
+        }
+
+        [Fact]
+        public void AppearancesWithoutTextAreCompressedLikeThoseWithText()
+        {
+            // Without a font (and the combo box with nothing selected) only the border and
+            // background are drawn.
+            PdfPage page = new PdfFixedDocument().Pages.Add();
+            PdfFieldWidget[] widgets = { new PdfComboBoxField("trap").Widgets[0], new PdfListBoxField("bait").Widgets[0], new PdfTextBoxField("code").Widgets[0] };
+            foreach (PdfFieldWidget widget in widgets)
+            {
+                page.Fields.Add(widget.Field);
+                widget.Font = null;
+                widget.VisualRectangle = new PdfVisualRectangle(50, 50, 200, 30);
+                widget.BorderColor = new PdfRgbColor(0, 0, 0);
+
+                Assert.Equal(PdfNames.FlateDecode, widget.NormalAppearance.ContentStreamContainer[PdfNames.Filter]);
+            }
         }
 
         /// <summary>

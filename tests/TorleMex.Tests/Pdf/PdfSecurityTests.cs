@@ -4,6 +4,8 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using Mivoza.Pdf;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Core.Exceptions;
 using Mivoza.Pdf.Core.Security;
 using Mivoza.Pdf.Graphics;
@@ -116,6 +118,36 @@ namespace TorleMex.Tests.Pdf
             pdf.Append(xref + "trailer\n<< /Size 7 /Root 1 0 R /Encrypt 6 0 R /ID [" + ids + ids + "] >>\nstartxref\n" + pdf.Length + "\n%%EOF\n");
 
             Assert.Contains(Secret, PdfTools.PageText(new PdfFixedDocument(new MemoryStream(Encoding.Latin1.GetBytes(pdf.ToString()))), 0));
+        }
+
+        [Fact]
+        public void AesEncryptsAStreamThatReadsInShortPiecesWhole()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfFormXObject form = new PdfFormXObject(300, 40);
+            form.Graphics.DrawString(Secret, new PdfStandardFont(PdfStandardFontFace.Helvetica, 12), new PdfBrush(new PdfRgbColor(0, 0, 0)), 0, 10);
+            PdfCosStream stream = (PdfCosStream)form.ContentStreamContainer;
+            stream.InternalStream = new ShortReadStream(stream.Stream);
+            document.Pages.Add().Graphics.DrawFormXObject(form, 40, 40, 300, 40);
+
+            byte[] pdf = PdfTools.Save(document, new PdfAesSecurityHandler { UserPassword = "tech42" });
+
+            Assert.Contains(Secret, PdfTools.PageText(new PdfFixedDocument(new MemoryStream(pdf), "tech42"), 0));
+        }
+
+        /// <summary>
+        /// Returns at most 10 bytes a read, as a decompressing stream may.
+        /// </summary>
+        private class ShortReadStream : PdfBlockStream
+        {
+            public ShortReadStream(byte[] data) : base(data)
+            {
+            }
+
+            public override int Read(byte[] buffer, int offset, int count)
+            {
+                return base.Read(buffer, offset, Math.Min(count, 10));
+            }
         }
 
         private static byte[] Rc4(byte[] key, byte[] data)

@@ -58,6 +58,16 @@ namespace TorleMex.Tests.Pdf
         }
 
         [Fact]
+        public void JustifiedFirstWordTooWideCountsItsLeadingSpacesAsOverflow()
+        {
+            // Leading spaces and a word wider than the line: all the characters overflow.
+            PdfStringLayoutOptions layout = new PdfStringLayoutOptions { Width = 20, HorizontalAlign = PdfStringHorizontalAlign.Justified };
+
+            Assert.Equal(-9, new FittingFont().Fit("  Monitor", layout));
+            Assert.Equal(-12, new FittingFont().Fit("        Wood", layout));
+        }
+
+        [Fact]
         public void RedactedTextLeavesTheRestOfItsLinesInPlace()
         {
             // C on the line of ' and E on the line of " (character spacing 2) are redacted.
@@ -82,6 +92,21 @@ namespace TorleMex.Tests.Pdf
             new PdfContentRedactor(document.Pages[0]).RedactArea(new PdfVisualRectangle(90, 80, 100, 20), null, PdfContentRedactType.Text);
 
             Assert.Equal("", PdfTools.Poppler("pdftotext", PdfTools.WriteFile(PdfTools.Save(document)), "-").Trim());
+        }
+
+        /// <summary>
+        /// Helvetica 10 with the fitted length of a text in a layout width in reach.
+        /// </summary>
+        private class FittingFont : PdfStandardFont
+        {
+            public FittingFont() : base(PdfStandardFontFace.Helvetica, 10)
+            {
+            }
+
+            public int Fit(string text, PdfStringLayoutOptions layout)
+            {
+                return GetFittedTextLength(text, layout.Width, layout);
+            }
         }
 
         /// <summary>

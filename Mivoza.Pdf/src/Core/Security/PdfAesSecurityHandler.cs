@@ -424,8 +424,8 @@ namespace Mivoza.Pdf.Core.Security
             int count = 0;
             byte[] outputBuffer;
 
-            // The loop stops on the first read shorter than 1024 bytes, so a source that returns
-            // short reads before its end is cut off there.
+            // The loop runs until a read returns 0, so a source that returns short reads before
+            // its end is still read whole.
             do
             {
                 count = source.Read(inputBuffer, 0, inputBuffer.Length);
@@ -438,7 +438,7 @@ namespace Mivoza.Pdf.Core.Security
                     }
                 }
             }
-            while (count >= inputBuffer.Length);
+            while (count > 0);
 
             // Finish flushes the last block with its padding; leaving it out drops the tail of the
             // data.
@@ -490,7 +490,7 @@ namespace Mivoza.Pdf.Core.Security
                         }
                     }
                 }
-                while (count >= inputBuffer.Length);
+                while (count > 0);
 
                 outputBuffer = alg.Finish();
                 if (outputBuffer != null)
