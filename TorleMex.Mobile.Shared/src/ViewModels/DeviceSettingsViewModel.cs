@@ -128,7 +128,7 @@ namespace TorleMex.Mobile.Shared.ViewModels
                     RaisePropertyChanged(() => CanRemoveDevice);
             
                     // When no thresholds are stored for the device, a new object is used for
-                    // editing. It is not added to the thresholds list.
+                    // editing. It is added to the thresholds list once the server accepts it.
                     if (_selectedDevice != null)
                     {
                         selectedDeviceThresholds = thresholds.Where(d => d.Id == _selectedDevice.Id).FirstOrDefault();
@@ -317,6 +317,7 @@ namespace TorleMex.Mobile.Shared.ViewModels
                         i = 0;
                     }
                     Month = BoilerPlate.Months[i];
+                    Day = Math.Min(Day, DateTime.DaysInMonth(Year, i + 1));
                 });
             }
         }
@@ -334,6 +335,7 @@ namespace TorleMex.Mobile.Shared.ViewModels
                         i = 11;
                     }
                     Month = BoilerPlate.Months[i];
+                    Day = Math.Min(Day, DateTime.DaysInMonth(Year, i + 1));
                 });
             }
         }
@@ -390,6 +392,7 @@ namespace TorleMex.Mobile.Shared.ViewModels
                 return new MvxCommand(() =>
                 {
                     Year++;
+                    Day = Math.Min(Day, DateTime.DaysInMonth(Year, Array.IndexOf(BoilerPlate.Months, Month) + 1));
                 });
             }
         }
@@ -400,6 +403,7 @@ namespace TorleMex.Mobile.Shared.ViewModels
                 return new MvxCommand(() =>
                 {
                     Year--;
+                    Day = Math.Min(Day, DateTime.DaysInMonth(Year, Array.IndexOf(BoilerPlate.Months, Month) + 1));
                 });
             }
         }
@@ -727,6 +731,8 @@ namespace TorleMex.Mobile.Shared.ViewModels
                             {
                                 if (await _serverCalls.PostAsync("api/MapV1/SetDeviceThreshold", selectedDeviceThresholds))
                                 {
+                                    if (!thresholds.Contains(selectedDeviceThresholds))
+                                        thresholds.Add(selectedDeviceThresholds);
                                     // The full thresholds list is written to the cache, not just
                                     // the single entry.
                                     await _updatingRepository.UpdateFacilityData<DeviceThresholdsItem, List<DeviceThresholds>>(_location.Id, thresholds);
@@ -759,7 +765,14 @@ namespace TorleMex.Mobile.Shared.ViewModels
             {
                 return new MvxCommand(async () =>
                     {
-                        await SetAllDevicesToSameThreshold();
+                        try
+                        {
+                            await SetAllDevicesToSameThreshold();
+                        }
+                        catch (Exception e)
+                        {
+                            ShowMomentaryNotification("Unable to Set Threshold");
+                        }
                     });
             }
         }
@@ -773,7 +786,7 @@ namespace TorleMex.Mobile.Shared.ViewModels
             foreach (MapDevice dv in _allMappedDevices.Where(t => t.DeviceTypeId == _selectedDevice.DeviceTypeId))
             {
                 // A device with no stored thresholds gets a new object here. That object is posted
-                // but never added to the thresholds list.
+                // and, once the server accepts it, added to the thresholds list.
                 var dt = thresholds.Where(d => d.Id == dv.Id).FirstOrDefault();
                 if (dt == null)
                     dt = new DeviceThresholds { Id = dv.Id };
@@ -786,6 +799,8 @@ namespace TorleMex.Mobile.Shared.ViewModels
                 dt.VisitSightingThreshold = selectedDeviceThresholds.VisitSightingThreshold;
 
                 ret = await _serverCalls.PostAsync("api/MapV1/SetDeviceThreshold", dt);
+                if (ret && !thresholds.Contains(dt))
+                    thresholds.Add(dt);
                 if (!ret)
                 {
                     ShowMomentaryNotification("Unable to Set Threshold");
@@ -863,6 +878,7 @@ namespace TorleMex.Mobile.Shared.ViewModels
 
                         try
                         {
+                            var previousDate = _selectedDevice.ExpirationDate;
                             _selectedDevice.ExpirationDate = null;
 
                             if (await _serverCalls.PostAsync("api/MapV1/SetDeviceExpirationDate", _selectedDevice))
@@ -881,6 +897,12 @@ namespace TorleMex.Mobile.Shared.ViewModels
                                 {
                                     ShowMomentaryNotification("Unable to Set To Permanent");
                                 }
+                            }
+                            else
+                            {
+                                // The server kept the date, so the device keeps it here too.
+                                _selectedDevice.ExpirationDate = previousDate;
+                                ShowMomentaryNotification("Unable to Set To Permanent");
                             }
 
                             RaisePropertyChanged(() => CanSetPermanent);

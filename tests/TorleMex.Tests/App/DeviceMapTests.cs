@@ -33,7 +33,12 @@ namespace TorleMex.Tests.App
 
         static DeviceLocation Placed(AppSession app, string name)
         {
-            return Devices(app.Store.Facility(AuditsTests.Harbor).MapHierarchy.Hierarchy).SingleOrDefault(d => d.Name == name);
+            return Placed(app.Store, name);
+        }
+
+        static DeviceLocation Placed(LogbookServer.LogbookStore store, string name)
+        {
+            return Devices(store.Facility(AuditsTests.Harbor).MapHierarchy.Hierarchy).SingleOrDefault(d => d.Name == name);
         }
 
         [Fact]
@@ -120,6 +125,67 @@ namespace TorleMex.Tests.App
                     Assert.Null(Placed(app, "ILT-1"));
                     Assert.Contains(facility.UnmappedDevices, d => d.Name == "ILT-1");
                 }
+            }
+        }
+
+        [Fact]
+        public void AnExpiryOnThe31stMovedToFebruaryOfAnotherYearIsItsLastDay()
+        {
+            using (var app = new AppSession(seed: store => Placed(store, "MON-1").ExpirationDate = new DateTime(2028, 1, 31)))
+            {
+                OpenMap(app);
+                app.Do("tap showDeviceConfiguration", "pick main_changelist MON-1", "tap monthUp", "tap yearUp");
+                Assert.Contains("[Success: Expiration Date Set]", app.Do("tap setDeviceExpiration"));
+                lock (app.Store.Sync)
+                    Assert.Equal(new DateTime(2029, 2, 28), Placed(app, "MON-1").ExpirationDate);
+            }
+        }
+
+        [Fact]
+        public void ThresholdsSetForDevicesWithoutStoredOnesAreKeptInTheCache()
+        {
+            using (var app = new AppSession(seed: store => store.Facility(AuditsTests.Harbor).DeviceThresholds.RemoveAll(t =>
+                t.Id == Placed(store, "MON-1").DeviceId || t.Id == Placed(store, "ILT-1").DeviceId)))
+            {
+                OpenMap(app);
+                app.Do("tap showDeviceConfiguration", "pick main_changelist MON-1", "tap thresholdUp", "tap setDeviceThreshold");
+                app.Do("pick main_changelist ILT-2", "tap thresholdUp", "tap setDeviceThresholdAll", "back", "tap showDeviceConfiguration");
+                Assert.Contains("TextView #thresholdValue \"1\"", app.Do("pick main_changelist MON-1"));
+                Assert.Contains("TextView #thresholdValue \"7\"", app.Do("pick main_changelist ILT-1"));
+            }
+        }
+
+        [Fact]
+        public void SettingAThresholdForAllWithTheServerDownSaysSoWithoutACrash()
+        {
+            using (var app = new AppSession())
+            {
+                OpenMap(app);
+                app.Do("tap showDeviceConfiguration", "pick main_changelist MON-1");
+                app.Server.StopAsync().Wait();
+                var unhandled = Android.App.AndroidHost.RaisedExceptions.Count;
+                Assert.Contains("[Success: Unable to Set Threshold]", app.Do("tap setDeviceThresholdAll"));
+                Assert.Equal(unhandled, Android.App.AndroidHost.RaisedExceptions.Count);
+            }
+        }
+
+        [Fact]
+        public void APermanentDeviceRefusedByTheServerSaysSoAndKeepsItsDate()
+        {
+            using (var app = new AppSession())
+            {
+                OpenMap(app);
+                app.Do("tap showDeviceConfiguration", "pick main_changelist BAIT-2");
+                lock (app.Store.Sync)
+                {
+                    // The server no longer knows the device, so it refuses the post.
+                    var bait = Placed(app, "BAIT-2");
+                    app.Store.Facility(AuditsTests.Harbor).DeviceThresholds.RemoveAll(t => t.Id == bait.DeviceId);
+                    bait.DeviceId = Guid.NewGuid();
+                }
+                var refused = app.Do("tap setDeviceAsPermanent");
+                Assert.Contains("[Success: Unable to Set To Permanent]", refused);
+                Assert.Contains("Button #setDeviceAsPermanent \"Permanent\"\n", refused);
             }
         }
 
